@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Heimdall.SubjectNaming.Domain
+{
+    public static class SubjectNameElementExtension
+    {
+        /// <summary>
+        /// Returns the index of the first matching transformation, or the sequence length when none
+        /// matches.
+        /// </summary>
+        public static int TransformationSequencePosition(
+            IEnumerable<Transformation> sequence, SubjectNameElementType elementType)
+        {
+            var indexInSequence = sequence.ToList()
+                .FindIndex(trans => trans.Is(elementType) || trans.Value == elementType.ToString().ToLower());
+
+            if (indexInSequence == -1)
+                indexInSequence = sequence.Count();
+
+            return indexInSequence;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Cajerohandler owns one CajeroDao for its lifetime.
+/// </summary>
+public class CajeroDao
+{
+}

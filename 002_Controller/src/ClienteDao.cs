@@ -1,0 +1,6 @@
+/// <summary>
+/// Clientehandler owns one ClienteDao per instance.
+/// </summary>
+public class ClienteDao
+{
+}

@@ -1,0 +1,19 @@
+#region
+
+using AppCache;
+
+#endregion
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// Type and attribute type are plain ints.
+    /// </summary>
+    public class BCNStructComponentDTO
+    {
+        private int _type;
+        private int _attributeType;
+        private string _attributeValue;
+        private int _applyFrom;
+    }
+}

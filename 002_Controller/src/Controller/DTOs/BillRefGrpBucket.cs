@@ -1,0 +1,13 @@
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// Value still remaining on a reference within a named bucket.
+    /// </summary>
+    public class BillRefGrpBucket
+    {
+        private long _Ref;
+        private string _Bucket;
+        private double _ValueRemaining;
+        private int _Flag;
+    }
+}

@@ -1,0 +1,12 @@
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// A bill series row by number and description, tied to one site.
+    /// </summary>
+    public class BoSeriesRowDTO
+    {
+        private int _Number;
+        private string _Description;
+        private long _SiteID;
+    }
+}

@@ -1,0 +1,33 @@
+using Domain.Config.Settings;
+
+namespace Controller.DTOs
+{
+/// <summary>
+/// Outcome of checking whether a bulk upload may start. LastSessionId and InProgressByLogin stay
+/// null unless set.
+/// </summary>
+public class BulkUploadPreCheckResult
+{
+/// <summary>
+/// A new instance holds ReadyToUpload, because that status has the value 0.
+/// </summary>
+BulkUploadPreCheckStatus status;
+public BulkUploadPreCheckStatus Status { get { return this.status; } set { this.status = value; } }
+string lastSessionId;
+public string LastSessionId { get { return this.lastSessionId; } set { this.lastSessionId = value; } }
+string inProgressByLogin;
+public string InProgressByLogin { get { return this.inProgressByLogin; } set { this.inProgressByLogin = value; } }
+}
+/// <summary>
+/// These numeric values may be stored or sent as ints. Renumbering them would change the meaning of
+/// existing values, and 0 must stay as the default.
+/// </summary>
+public enum BulkUploadPreCheckStatus : int
+{
+ReadyToUpload = 0,
+MultipleUsersLoggedIn = 1,
+DateCheckFailed = 2,
+NeedsRestartConfirmation = 3,
+AlreadyInProgressElsewhere = 4
+}
+}

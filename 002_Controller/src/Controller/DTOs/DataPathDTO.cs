@@ -1,0 +1,12 @@
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// Maps a PropID to its data path and lock name.
+    /// </summary>
+    public class DataPathDTO
+    {
+        public int PropID { get; set; }
+        public string DataPath { get; set; }
+        public string LockName { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// A feature flag: Activate turns on the feature named by FeatureId.
+    /// </summary>
+    public class FeatureInfoDTO
+    {
+        public string Feature_Str { get; set; }
+        public bool Activate { get; set; }
+        public long FeatureId { get; set; }
+        public string Feature_Nm { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// Licence details held as strings; validity is text, not a date.
+    /// </summary>
+    public class LicenseDetDTO
+    {
+		private string licenseNo;
+
+		private string licenseType;
+
+		private string validity;
+
+		private bool isActive;
+	}
+}

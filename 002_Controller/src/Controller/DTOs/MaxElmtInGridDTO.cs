@@ -1,0 +1,24 @@
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// Per-voucher-type grid size limits.
+    /// </summary>
+    public class MaxElmtInGridDTO
+    {
+		private int voucherType;
+
+		private int maxItems;
+
+		private int maxAccounts;
+
+		private int maxBillSundries;
+
+		private int maxRows;
+
+		private int maxColumns;
+
+		private int maxPayments;
+
+		private int maxNarrations;
+	}
+}

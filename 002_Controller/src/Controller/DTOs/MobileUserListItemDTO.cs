@@ -1,0 +1,16 @@
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// Row shown in the mobile user list.
+    /// </summary>
+    public class MobileUserListItemDTO
+    {
+		private string userName;
+
+		private int userCode;
+
+		private string mobileNo;
+
+		private bool isActive;
+	}
+}

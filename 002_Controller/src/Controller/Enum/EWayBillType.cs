@@ -1,0 +1,13 @@
+using System;
+
+namespace Controller.Enum
+{
+    /// <summary>
+    /// Numbers 0 and 1 may be stored as is. Keep them fixed when adding members.
+    /// </summary>
+    public enum EWayBillType
+    {
+        GeneratedBySelf = 0,  
+        GeneratedByOthers = 1 
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using Domain.Helpers;
+
+namespace Controller.Helpers
+{
+    /// <summary>
+    /// Tracks temporary image files to delete, with paths compared without regard to case.
+    /// </summary>
+    public static class TempImageFileTracker
+    {
+        /// <summary>
+        /// Concurrent dictionary used as a set; the byte value is unused.
+        /// </summary>
+        private static readonly ConcurrentDictionary<string, byte> pending =
+            new ConcurrentDictionary<string, byte>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>
+        /// A plain HashSet is not thread safe, so access to it needs outside locking.
+        /// </summary>
+        private static readonly HashSet<string> startupRemoved =
+            new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+    }
+}

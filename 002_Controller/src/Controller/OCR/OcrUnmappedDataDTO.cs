@@ -1,0 +1,13 @@
+using Newtonsoft.Json.Linq;
+
+namespace Controller.OCR
+{
+    /// <summary>
+    /// Raw JSON kept so fields the models do not cover still go through.
+    /// </summary>
+    public class OcrUnmappedDataDTO
+    {
+        public JObject OriginalPayload { get; set; } = new();
+
+    }
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using Controller.DTOs;
+
+namespace Controller.Reports.OnEnterHandlers
+{
+    /// <summary>
+    /// Outcome of an Enter action: whether it was handled, what should be opened or refreshed next,
+    /// and any choices to show.
+    /// </summary>
+    public class OnEnterActionResult
+    {
+        /// <summary>
+        /// When set, the caller skips its default handling.
+        /// </summary>
+        private bool shouldHandled;
+        private int returnValue;
+        private RepOptionsDTO repOptions;
+        private long reportId;
+        private int voucherType;
+        private long bookNo;
+        private int voucherSeriesId;
+        private List<string> selectedSeries;
+        private string voucherClassCode;
+        private string message;
+        /// <summary>
+        /// choiceTitles and choiceRules go together, one entry of each for every choice shown to
+        /// the user.
+        /// </summary>
+        private List<string> choiceTitles;
+        private int invokeProc;
+        private OnEnterContext context;
+        private string refreshAction;
+        private string accessCommand;
+        private List<OnEnterUserChoice> choiceRules;
+        /// <summary>
+        /// Controls whether the target opens modally.
+        /// </summary>
+        private bool isModal;
+        /// <summary>
+        /// Columns to reload once the action has finished.
+        /// </summary>
+        private List<string> refreshCols;
+        private int rSNo;
+        private long cmpAccId;
+        private bool autoExecute;
+        private bool setChsDelay;
+        private SROnEnterInfoDTO onEnterInfo;
+        private int invokedFromFieldNo;
+        private int vchColIdx;
+    }
+}

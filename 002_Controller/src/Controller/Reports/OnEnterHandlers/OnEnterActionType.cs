@@ -1,0 +1,18 @@
+namespace Controller.Reports.OnEnterHandlers
+{
+    /// <summary>
+    /// None means the Enter key has no effect.
+    /// </summary>
+    public enum OnEnterActionType
+    {
+        None,
+        OpenVoucher,
+        OpenSubReport,
+        ModifyMaster,
+        ShowChoiceDialog,
+        ShowMessage,
+        ShowOnEnterChs,
+        OpenChoiceDialog,
+        ShowClosingStockDialog
+    }
+}

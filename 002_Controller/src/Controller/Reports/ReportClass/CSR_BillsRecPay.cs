@@ -1,0 +1,27 @@
+using Controller.DTOs;
+using Controller.Services;
+using Domain.Issues;
+using Domain.Masters;
+using Domain.Reporting;
+using Domain.Services;
+using Domain.Utility;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Service;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+namespace Controller.Reports.ReportClass
+{
+    /// <summary>
+    /// Bills receivable and payable screen report, using a transaction service together with its
+    /// options and field list.
+    /// </summary>
+    public class CSR_BillsRecPay : IScreenReport
+    {
+        readonly TranServices mTranServ;
+        RepOptionsDTO mRepOptions;
+        int mOptValue;
+        private List<SRFieldInfoDTO> mFieldList;
+    } // end public class CSR_BillsRecPay 
+} // end namespace Controller.Reports.ReportClass 

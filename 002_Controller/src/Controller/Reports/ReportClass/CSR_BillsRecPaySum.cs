@@ -1,0 +1,27 @@
+using Controller.DTOs;
+using Controller.Models;
+using Controller.Services;
+using Domain.Issues;
+using Domain.Masters;
+using Domain.Reporting;
+using Domain.Services;
+using Domain.Utility;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Service;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+namespace Controller.Reports.ReportClass
+{
+    /// <summary>
+    /// Summary form of the bills receivable and payable report, holding its options, option value
+    /// and field list.
+    /// </summary>
+    public class CSR_BillsRecPaySum : IScreenReport
+    {
+        RepOptionsDTO mRepOptions;
+        int mOptValue;
+        private List<SRFieldInfoDTO> mFieldList;
+    } // end public class CSR_BillsRecPaySum 
+} // end namespace Controller.Reports.ReportClass 

@@ -1,0 +1,26 @@
+using Controller.DTOs;
+using Controller.Models;
+using Controller.Services;
+using Domain.Issues;
+using Domain.Masters;
+using Domain.Reporting;
+using Domain.Services;
+using Domain.Utility;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Service;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+namespace Controller.Reports.ReportClass
+{
+    /// <summary>
+    /// Broker outstanding summary screen report, holding its options, option value and field list.
+    /// </summary>
+    public class CSR_BrokerOutstandingSum : IScreenReport
+    {
+        RepOptionsDTO mRepOptions;
+        int mOptValue;
+        private List<SRFieldInfoDTO> mFieldList;
+    } // end class CSR_BrokerOutstandingSum 
+} // end namespace Controller.Reports.ReportClass 

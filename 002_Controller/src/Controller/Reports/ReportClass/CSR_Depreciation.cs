@@ -1,0 +1,27 @@
+using Controller.DTOs;
+using Controller.Models;
+using Controller.Services;
+using Domain.Issues;
+using Domain.Masters;
+using Domain.Reporting;
+using Domain.Services;
+using Domain.Utility;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using Service;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+namespace Controller.Reports.ReportClass
+{
+    /// <summary>
+    /// Depreciation screen report, holding its options, option value and field list.
+    /// </summary>
+    public class CSR_Depreciation : IScreenReport
+    {
+        RepOptionsDTO mRepOptions;
+        int mOptValue;
+        private List<SRFieldInfoDTO> mFieldList;
+
+    }// end public class CSR_Depreciation 
+} // end namespace Controller.Reports.ReportClass 

@@ -1,0 +1,14 @@
+using Controller.DTOs;
+using Controller.gst;
+using Domain;
+using Heimdall;
+using System.Collections.Generic;
+
+namespace Controller.Reports.ReportClass
+{
+    public class CSR_GSTPurchaseRegister : IScreenReport
+    {
+        private RepOptionsDTO _repOptions;
+        private List<SRFieldInfoDTO> _fieldInfos;
+    }
+}

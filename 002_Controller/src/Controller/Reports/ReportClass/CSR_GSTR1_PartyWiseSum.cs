@@ -1,0 +1,20 @@
+using Controller.DTOs;
+using Domain;
+using Heimdall;
+using System.Collections.Generic;
+
+namespace Controller.Reports.ReportClass
+{
+    /// <summary>
+    /// Party-wise summary report for GSTR-1, with switches for details and amended entries.
+    /// </summary>
+    public class CSR_GSTR1_PartyWiseSum:IScreenReport
+    {
+        private const long ErrorColor = 255L;
+        private const long HighlightFlag = 64L;
+        private bool _showDetails;
+        private bool _showAmended;
+        private RepOptionsDTO _repOptions;
+        private List<SRFieldInfoDTO> _fieldInfos;
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Heimdall;
+using Controller.DTOs;
+
+namespace Controller.Reports.ReportClass
+{
+    /// <summary>
+    /// Screen report that keeps only its options and field layout.
+    /// </summary>
+    public class CSR_InvalidTaxRateAccVch : IScreenReport
+    {
+        RepOptionsDTO repOptions;
+        List<SRFieldInfoDTO> fieldInfos;
+
+	}
+}

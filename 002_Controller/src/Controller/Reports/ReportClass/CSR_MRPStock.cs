@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using Heimdall;
+using Controller.DTOs;
+
+namespace Controller.Reports.ReportClass
+{
+    /// <summary>
+    /// Stock report that keeps its options, mode and field layout.
+    /// </summary>
+    public class CSR_MRPStock : IScreenReport
+    {
+        RepOptionsDTO repOptions;
+        int repMode;
+        List<SRFieldInfoDTO> fieldInfos;
+
+	}
+}

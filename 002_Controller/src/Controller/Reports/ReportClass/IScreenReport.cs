@@ -1,0 +1,66 @@
+using Controller.DTOs;
+using Controller.Reports.ReportClass;
+using Controller.Resources;
+using System;
+using System.Collections.Generic;
+
+namespace Controller.Reports.ReportClass
+{
+    public class ReportColumnInfo
+    {
+        private string m_Header;
+        private string m_SourceColumn;
+        private Type m_SourceType;
+        private int m_PrintWidth;
+        private bool m_PrintTotals;
+    }
+    /// <summary>
+    /// Contract every screen report implements: init receives the options before generateReport
+    /// runs, and the field list and columns describe the output layout.
+    /// </summary>
+    public interface IScreenReport
+    {
+        RepOptionsDTO RepOpt { get; set; }
+        List<SRFieldInfoDTO> FieldsInfo { get; }
+        void init(RepOptionsDTO p_RepOpt);
+        bool generateReport();
+        List<SRFieldInfoDTO> getFieldsInfo();
+        /// <summary>
+        /// Takes the recordset as a plain object, so each implementation must cast it to the type
+        /// it expects.
+        /// </summary>
+        SRRepDataDTO getSRRepData(Object recordset);
+        List<ReportColumnInfo> getColumns();
+    }
+    public static class ScreenReportFactory
+    {
+        /// <summary>
+        /// Maps report names to constructors, so each lookup makes a fresh report. It is built
+        /// once, guarded by the flag and lock below.
+        /// </summary>
+        static Dictionary<string, Func<IScreenReport>> map;
+        static bool m_init = false;
+        private static readonly object _initLock = new object();
+    }
+    /// <summary>
+    /// Row styling codes 1 to 14; each value must stay unique because rows are matched on the
+    /// number.
+    /// </summary>
+    public static class SpecialEffectsConstants
+    {
+        public const int SPECIAL_EFFECTS_SUB_DETAILS = 1;
+        public const int SPECIAL_EFFECTS_TOTALS = 2;
+        public const int SPECIAL_EFFECTS_STATIC_DETAILS = 3;
+        public const int SPECIAL_EFFECTS_PROPOTIONAL_FONT = 4;
+        public const int SPECIAL_EFFECTS_PROPOTIONAL_FONT_ITALIC = 5;
+        public const int SPECIAL_EFFECTS_PROPOTIONAL_FONT_TOTALS = 6;
+        public const int SPECIAL_EFFECTS_HEADING = 7;
+        public const int SPECIAL_EFFECTS_USER_DEFINED_COLUMN = 8;
+        public const int SPECIAL_EFFECTS_SUB_DETAILS_1 = 9;
+        public const int SPECIAL_EFFECTS_HEADING_1 = 10;
+        public const int SPECIAL_EFFECTS_HEADING_FOR_GSTSUMMARY = 11;
+        public const int SPECIAL_EFFECTS_SUB_DETAILS_1_BOLD = 12;
+        public const int SPECIAL_EFFECTS_HEADING_2 = 13;
+        public const int SPECIAL_EFFECTS_BLACK_COLOR = 14;
+    }
+}

@@ -1,0 +1,162 @@
+using Controller.DTOs;
+using Controller.Reports.ReportClass;
+using Controller.Reports.ReportView.Prints.Printer;
+using Controller.Services;
+using Controller.Traits;
+using Domain.Enums;
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Controller.Reports.ReportRegistry
+{
+    public static class CostCentreReportDefinitions
+    {
+        /// <summary>
+        /// Voucher-type and special report codes used to build the cost-centre report catalogue;
+        /// the numbers must match the codes stored with the data.
+        /// </summary>
+        private const int VCH_SALE                     = 294;
+        private const int VCH_SALERET                  = 251;
+        private const int VCH_SALEEXPT                 = 551;
+        private const int VCH_SOrder                   = 560;
+        private const int VCH_JobOrder                 = 559;
+        private const int VCH_PURC                     = 401;
+        private const int VCH_AUTOPURC                 = 4;
+        private const int VCH_DIRECTPURC               = 5;
+        private const int VCH_FORECASTPURC             = 700;
+        private const int VCH_P_ORDER                  = 557;
+        private const int VCH_PORDER_BUYER_ORDER       = 565;
+        private const int VCH_POrderAutoBill           = 566;
+        private const int VCH_EXPORT_PURCHASE          = 661;
+        private const int VCH_EXPORT_PURCHASE_RET      = 662;
+        private const int VCH_STOCKADJ                 = 600;
+        private const int VCH_ADDSTOCKADJ              = 601;
+        private const int VCH_INT                      = 3;
+        private const int VCH_JOURNAL                  = 1;
+        private const int VCH_DEBITCREDIT              = 2;
+        private const int SPEC_OTGS_DEPS               = 110;
+        private const int SPEC_OTGS_DEPS_F             = 116;
+        private const int SPEC_QUALITY_COMPARISON      = 282;
+        private const int SPEC_OTGS_DEPS_F1            = 117;
+        private const int SPEC_QUALITY_UPDTMSTK        = 292;
+        private const int SPEC_QPM_COMPARISON          = 275;
+        private const int VCH_PRD_LOT_ISSUE            = 701;
+        private const int SPEC_QUALITY_UPDTMSTK_MOBILE = 262;
+        private const int SPEC_QPM_COMPARISON_MOBILE   = 266;
+        private const int SPEC_PRD_ISSUE_COMP          = 147;
+        private const int SPEC_PRD_ISSUE_COMP_MOBILE   = 269;
+        private const int SPEC_PRD_RECEIPT_COMP        = 150;
+        private const int SPEC_PRD_LOT_ISSUE_COMP      = 151;
+        private const int SPEC_PRD_LOT_ISSUE_VISUAL_QM = 160;
+        private const int SPEC_HACCP_MONITOR           = 152;
+        private const int SPEC_T_BALANCE_CHECK         = 155;
+        private const int SPEC_REPORT_156              = 156;
+        private const int SPEC_REPORT_157              = 157;
+        private const int SPEC_REPORT_158              = 158;
+        private const int SPEC_REPORT_159              = 159;
+        /// <summary>
+        /// Grouping and basis selectors. Several share values, such as 1 for stock-compare,
+        /// voucher-wise and order basis, so a value means something only alongside its own kind of
+        /// option.
+        /// </summary>
+        private const short RPDISP_DETAILED            = 4;
+        private const short QUALITYPM_BATCH            = 3;
+        private const short QPMGROUP_BATCH             = 2;
+        private const short STOCK_COMPARE_BATCH        = 1;
+        private const int GROUPBY_ITEMWISE             = 5;
+        private const int GROUPBY_BATCHWISE            = 6;
+        private const int PURCORDER_BASIS              = 1;
+        private const int SALEINVOICE_BASIS            = 2;
+        private const int GROUPBY_VOUCHERWISE          = 1;
+        private const int VCH_BASIS_ALL                = 2;
+        private const int VCH_BASIS_OPT3               = 3;
+        private const int VCH_BASIS_OPT4               = 4;
+        private const int VCH_BASIS_OPT6               = 6;
+        private const int VCH_BASIS_ORDER              = 1;
+    }
+    // ===========================================================================
+    //  Format Option — one sub-category under a report heading
+    // ===========================================================================
+    public class ReportFormatOption
+    {
+        private int m_FormatOpt;
+        private string m_SubHeading;
+        private string m_UniqueKey;
+        private int m_SortOrder;
+
+        // ── Voucher type filter ───────────────────────────────────────────
+        private List<int> m_VchTypes;
+        /// <summary>
+        /// Types listed here are left out even when the inclusion list would allow them.
+        /// </summary>
+        private List<int> m_VchTypesExclude;
+
+        private System.Action<RepOptionsDTO> m_SetRepOptAction;
+        /// <summary>
+        /// Asked each time the option is shown, so availability can change at runtime.
+        /// </summary>
+        private System.Func<bool> m_AvailabilityCheck;
+        private bool m_ExtraFlag;
+        private bool m_IsDefault;
+        private bool m_IsLayoutOption;
+    }
+    // ===========================================================================
+    //  Report Definition — one top-level report heading
+    //  Contains one or more ReportFormatOption sub-categories.
+    // ===========================================================================
+    public class ReportDefinition
+    {
+        private int m_HeadingID;
+        private string m_DisplayName;
+        private string m_SQLFunction;
+        private string m_SpecialEffectsName;
+        private string m_UserDefColsName;
+        private string m_Description;
+        private List<int> m_FormatOptions;
+        private System.Action<RepOptionsDTO> m_SetRepOpts;
+        private bool m_ShowOnStandardRptScrn;
+        private bool m_ShowOnPrintOptScrn;
+        private bool m_IsVchReg;
+        private int m_VchRegBasisType;
+        private List<ReportFormatOption> m_SubCategories;
+        private bool m_HasRepFormat;
+        private bool m_HasCostCentre;
+        private bool m_HasPgBreakTotals;
+        private bool m_HasColFontSize;
+        private bool m_HasColSortAlign;
+        private bool m_HasCustomerCopyCount;
+        private bool m_OpenPreview;
+        private bool m_HasApplyTemplateFilters;
+        private bool m_HasItemRefFlt;
+        private bool m_HasIgnoreZeroDR;
+        private bool m_HasReportOption;
+        private string m_PrinterExClsName;
+        private bool m_HasCol;
+        private bool m_HasColOption1;
+        private bool m_HasColOption2;
+        private string m_SpecialEffectsOptName;
+        /// <summary>
+        /// Keeps the group-by value as it was set originally, so it can be restored after an option
+        /// changes it.
+        /// </summary>
+        private int m_GroupByOriginalOptionValue;
+    }
+    // ===========================================================================
+    //  Report Registry — catalogue of the cost-centre report headings.
+    // ===========================================================================
+    public static class ReportRegistry
+    {
+        /// <summary>
+        /// Two lookups over the same definitions, by heading id and by display name. Display names
+        /// must be unique or the name lookup drops entries.
+        /// </summary>
+        private static Dictionary<int, ReportDefinition> m_byHeadingID;
+        private static Dictionary<string, ReportDefinition> m_byDisplayName;
+        /// <summary>
+        /// Built once under the lock; the flag stops concurrent first callers from filling the maps
+        /// twice.
+        /// </summary>
+        private static bool m_init = false;
+        private static readonly object _initLock = new object();
+    }
+}

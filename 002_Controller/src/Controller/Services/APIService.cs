@@ -1,0 +1,24 @@
+using System.Web;
+using CrossCutting.API.Http.Classes;
+using CrossCutting.API.Http.Logs;
+using CrossCutting.API.Http.Responses;
+using CrossCutting.Common;
+using CrossCutting.DB.Local.Default;
+using CrossCutting.Environment;
+using CrossCutting.Exceptions;
+using Newtonsoft.Json;
+using System.Reflection.Emit;
+using Controller.DTOs;
+using Controller.Interfaces;
+
+namespace Controller.Services
+{
+    public class APIService
+    {
+        private readonly IApiRepository _apiRepo;
+        /// <summary>
+        /// Header provider kept per instance and sent with each outbound request.
+        /// </summary>
+        private CrossCutting.API.Http.Classes.DefaultHeadersProvider m_authHeader;
+    }
+}

@@ -1,0 +1,26 @@
+using Controller.DTOs;
+using Controller.Features.PayableReceivables;
+using Controller.Handler;
+using Controller.Interfaces;
+using Controller.Repositories;
+using CrossCutting.DB.Local.Default;
+using Domain.Entities;
+using Domain.Enums;
+using Domain.Enums.CryptoContainer;
+using Domain.Model.Paging;
+
+using ACC_CONSTANTS = Domain.Enums.ACCConstants;
+
+namespace Controller.Services
+{
+    public class AccountService
+    {
+        private readonly IAccountRepository _repository;
+        private readonly IMasterServiceRepository _msRepo;
+    }
+    /// <summary>
+    /// Lets the service ask the user a yes/no question without knowing the UI; returns true for
+    /// yes.
+    /// </summary>
+    public delegate bool AskYesNoCallback(string p_Message, string p_Caption);
+}

@@ -1,0 +1,26 @@
+using Controller.DTOs;
+using Controller.DTOs.BDEP;
+using Controller.Handler;
+using CrossCutting.API.Http.Classes;
+using CrossCutting.API.Http.Responses;
+using CrossCutting.Common;
+using Domain.Enums;
+using Domain.Helper;
+using ACC_CONSTANTS = Domain.Enums.ACCConstants;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Service for BDEP API operations.
+    /// </summary>
+    public class BDEPService
+    {
+        /// <summary>
+        /// Lazily created single instance, guarded by the lock so two threads cannot each build
+        /// one.
+        /// </summary>
+        private static BDEPService s_instance;
+        private static readonly object s_lock = new object();
+        private readonly ApiClient _client;
+    }
+}

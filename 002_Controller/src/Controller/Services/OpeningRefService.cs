@@ -1,0 +1,13 @@
+using Controller.Interfaces;
+using Domain.DTOs;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Service for opening references, working through its repository.
+    /// </summary>
+    public class OpeningRefService
+    {
+        private readonly IOpeningRefRepository openingRefRepository;
+    }
+}

@@ -1,0 +1,12 @@
+using Controller.Interfaces;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Service for party opening stock, working through its repository.
+    /// </summary>
+    public class PartyOpStockService
+    {
+        private readonly IPartyOpStockRepository partyOpStockRepository;
+    }
+}

@@ -1,0 +1,12 @@
+using Controller.Interfaces;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Service for the STPT master, working through its repository.
+    /// </summary>
+    public class STPTMastService
+    {
+        private readonly ISTPTMastRepository stptMastRepository;
+    }
+}

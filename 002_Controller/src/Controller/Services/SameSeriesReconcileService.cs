@@ -1,0 +1,14 @@
+using CrossCutting.API.Http.Classes;
+using Domain.DTOs;
+using Domain.DataObjects;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Reconciles same-series data through the API client.
+    /// </summary>
+    public class SameSeriesReconcileService
+    {
+        private readonly ApiClient apiClient;
+    }
+}

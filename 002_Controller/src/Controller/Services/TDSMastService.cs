@@ -1,0 +1,9 @@
+using Controller.Interfaces;
+
+namespace Controller.Services
+{
+    public class TDSMastService
+    {
+        private readonly ITDSMastRepository tdsMastRepository;
+    }
+}

@@ -1,0 +1,9 @@
+using Controller.Interfaces;
+
+namespace Controller.Services
+{
+    public class TaxCategoryService
+    {
+        private readonly ITaxCategoryRepository taxCategoryRepository;
+    }
+}

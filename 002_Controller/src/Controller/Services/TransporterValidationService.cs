@@ -1,0 +1,16 @@
+using Controller.DTOs;
+using Controller.Interfaces;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Validates transporters using the GWS and GSTIN validation services.
+    /// </summary>
+    public class TransporterValidationService
+    {
+        private readonly GWSService gwsService;
+        private readonly GSTINValidationService gstinValidationService;
+        private readonly OtherServices otherServices;
+        private readonly IMasterServiceRepository masterServiceRepository;
+    }
+}

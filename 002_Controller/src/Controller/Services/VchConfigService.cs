@@ -1,0 +1,16 @@
+using Controller.DTOs;
+using Domain.DataObjects;
+using Controller.Interfaces;
+
+namespace Controller.Services
+{
+    public class VchConfigService
+    {
+        private readonly IVchSeriesConfigRepository vchSeriesConfigRepository;
+
+        /// <summary>
+        /// Voucher configuration is made up of four sections.
+        /// </summary>
+        private const int ConfigSectionCount = 4;
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// FacturaHandler calls ObtenerFacturas(Filtro) on this and returns the resulting list unchanged.
+/// </summary>
+public class FacturaDao
+{
+}

@@ -1,0 +1,58 @@
+public partial class JFAA46B9
+{
+    /// <summary>
+    /// Pushes two entries in a fixed order: an NA34A51B wrapping the byte operand, then an O409CD26
+    /// wrapping JBABBCA9 of a 32-bit value.
+    /// </summary>
+    private void AC30772A()
+    {
+        int state = -70;
+        byte operand;
+        int flag;
+        do
+        {
+            flag =
+                state % ~(state > 1535690551 ? 1 : 0) < 882463626
+                ? 1 : 0;
+            state = flag & 92812315;
+            // The operand depends only on state and flag, and both start from constants, so every
+            // call derives the same byte.
+            operand = (byte) (
+                29987 ^ (int) ((uint) (
+                    -476110068 - state + state ^ 165291366
+                ) >> (
+                        -746010077 >> flag << (
+                            state >> 30
+                        )
+                    ))
+            );
+            if ((flag & (
+                      -1582129366 | (int) (1334548878u >>
+                      state)
+                  )) < -1193717760 >> ~(state + flag) %
+                    (flag % 614344496)) break;
+            G9B1699A.MC1E5C17(new NA34A51B(operand));
+            state = (state - 1745588614) * 965339429 == -1936538320
+                ? 1 : 0;
+            if ((uint) (short) (
+                    -1684482665 %
+                    (
+                        -552041597 |
+                        (state < 1359139773
+                            ? 1 : 0)
+                        )
+                ) >= (uint) (
+                    (
+                        -1273803259 | flag
+                        ) - -947310019)) continue;
+            break;
+        } while (true);
+
+        // This read follows the loop, so its converted entry always lands above the NA34A51B
+        // entry.
+        int value = M192F589.I4A38189();
+        G9B1699A.MC1E5C17(new O409CD26(
+                              JBABBCA9(value)
+                          ));
+    }
+}

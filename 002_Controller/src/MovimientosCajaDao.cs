@@ -1,0 +1,6 @@
+/// <summary>
+/// MovimientosCajaHandler owns one MovimientosCajaDao for its lifetime.
+/// </summary>
+public class MovimientosCajaDao
+{
+}

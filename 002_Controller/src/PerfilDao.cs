@@ -1,0 +1,9 @@
+using Dapper;
+using System.Data.SqlClient;
+
+/// <summary>
+/// PerfilHandler creates one of these per instance.
+/// </summary>
+public class PerfilDao
+{
+}

@@ -1,0 +1,9 @@
+using Dapper;
+using System.Data.SqlClient;
+
+/// <summary>
+/// This is PerfilesDao, although its file is PerfilDao.cs; PerfilHandler uses PerfilDao instead.
+/// </summary>
+public class PerfilesDao
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// GestionCobranzaHandler owns one instance of this, held as _gestionCobranzaDao.
+/// </summary>
+public class RegistroGestionCobranzaDao
+{
+}

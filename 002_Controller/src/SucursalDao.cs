@@ -1,0 +1,6 @@
+/// <summary>
+/// SucursalHandler creates one SucursalDao per handler instance.
+/// </summary>
+public class SucursalDao
+{
+}

@@ -1,0 +1,35 @@
+using ADODB;
+using Controller;
+using Controller.Constants;
+using Controller.HelperClasses;
+using Controller.Interfaces;
+using Domain;
+using Domain.DTO;
+using Domain.Entities;
+using Domain.ViewModels;
+using Infrastructure.Constants;
+using Infrastructure.Database.DatabaseContext;
+using System.Data.OleDb;
+using System.Drawing.Imaging;
+using Domain.FunctionClasses;
+using static System.Net.WebRequestMethods;
+using System.Data.Common;
+using Domain.Controller;
+using Domain.Constants;
+using System.Data.Entity;
+using Utility;
+using System.Windows.Forms;
+
+namespace Infrastructure.Repositories.EF
+{
+    /// <summary>
+    /// Static company code and lock shared by all instances, so switching company affects every
+    /// caller.
+    /// </summary>
+    public class CompanyRepository : ICompanyRepository
+    {
+        private static string fCompCode = null;
+
+        private static readonly object lockObj = new object();
+    }
+}

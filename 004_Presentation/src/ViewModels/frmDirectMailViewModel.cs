@@ -1,0 +1,236 @@
+using System.ComponentModel;
+using System.Windows.Input;
+using Microsoft.Win32;
+using Presentation.Commands;
+using Presentation.Helpers;
+using Presentation.Views;
+using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Navigation;
+
+namespace Presentation.ViewModels
+{
+    /// <summary>
+    /// Backs the direct-mail form; all fields are plain strings bound two-way and notify on every
+    /// set, even when the value has not changed.
+    /// </summary>
+    public class frmDirectMailViewModel : INotifyPropertyChanged
+    {
+        #region Top Menus Properties
+        
+        public ObservableCollection<TopBarMenuMasterViewModel> TopMenu { get; set; }
+        
+        #endregion
+
+        private string _titleText;
+        public string TitleText
+        {
+            get => _titleText;
+            set { _titleText = value; OnPropertyChanged(); }
+        }
+
+        private string _sendEmailTo;
+        public string SendEmailTo
+        {
+            get => _sendEmailTo;
+            set { _sendEmailTo = value; OnPropertyChanged(); }
+        }
+
+        private string _selectAccountGroup;
+        public string SelectAccountGroup
+        {
+            get => _selectAccountGroup;
+            set { _selectAccountGroup = value; OnPropertyChanged(); }
+        }
+
+        private string _pickEmailIdFrom;
+        public string PickEmailIdFrom
+        {
+            get => _pickEmailIdFrom;
+            set { _pickEmailIdFrom = value; OnPropertyChanged(); }
+        }
+
+        private string _voucherType;
+        public string VoucherType
+        {
+            get => _voucherType;
+            set { _voucherType = value; OnPropertyChanged(); }
+        }
+
+        private string _voucherSeries;
+        public string VoucherSeries
+        {
+            get => _voucherSeries;
+            set { _voucherSeries = value; OnPropertyChanged(); }
+        }
+
+        private string _startingDate;
+        public string StartingDate
+        {
+            get => _startingDate;
+            set { _startingDate = value; OnPropertyChanged(); }
+        }
+
+        private string _endingDate;
+        public string EndingDate
+        {
+            get => _endingDate;
+            set { _endingDate = value; OnPropertyChanged(); }
+        }
+
+        private string _sendBodyAs;
+        public string SendBodyAs
+        {
+            get => _sendBodyAs;
+            set { _sendBodyAs = value; OnPropertyChanged(); }
+        }
+
+        private string _to;
+        public string To
+        {
+            get => _to;
+            set { _to = value; OnPropertyChanged(); }
+        }
+
+        private string _cc;
+        public string CC
+        {
+            get => _cc;
+            set { _cc = value; OnPropertyChanged(); }
+        }
+
+        private string _bcc;
+        public string BCC
+        {
+            get => _bcc;
+            set { _bcc = value; OnPropertyChanged(); }
+        }
+
+        private string _subject;
+        public string Subject
+        {
+            get => _subject;
+            set { _subject = value; OnPropertyChanged(); }
+        }
+
+        private string _attachmentFileName;
+        public string AttachmentFileName
+        {
+            get => _attachmentFileName;
+            set { _attachmentFileName = value; OnPropertyChanged(); }
+        }
+
+        private string _externalAttachment;
+        public string ExternalAttachment
+        {
+            get => _externalAttachment;
+            set { _externalAttachment = value; OnPropertyChanged(); }
+        }
+
+        private string _header;
+        public string Header
+        {
+            get => _header;
+            set { _header = value; OnPropertyChanged(); }
+        }
+
+        private string _body;
+        public string Body
+        {
+            get => _body;
+            set { _body = value; OnPropertyChanged(); }
+        }
+
+        private string _footer;
+        public string Footer
+        {
+            get => _footer;
+            set { _footer = value; OnPropertyChanged(); }
+        }
+
+        public ICommand SendCommand { get; private set; }
+        public ICommand BrowseCommand { get; private set; }
+
+        public frmDirectMailViewModel()
+        {
+            this.TitleText = "Direct Mail";
+            // Set before anything is picked; browsing changes ExternalAttachment, not this name.
+            this.AttachmentFileName = "File1.pdf";
+
+            SendCommand = new RelayCommand(sendCommandExecute);
+            BrowseCommand = new RelayCommand(browseCommandExecute);
+
+            // TitleText is assigned above first, because the menu item copies its value once and
+            // will not follow later changes.
+            this.initializeTopMenu();
+        }
+        
+        private void initializeTopMenu()
+        {
+            this.TopMenu = new ObservableCollection<TopBarMenuMasterViewModel>
+            {
+                new TopBarMenuMasterViewModel()
+                {
+                    TitleText = this.TitleText,
+                    UsedForListing = false,
+                    StarSource = ImageLoader.LoadImage("Assets/Icons/Black_Color_Icons/star-empty.png"),
+                    BackCommandSource = ImageLoader.LoadImage("Assets/Icons/Black_Color_Icons/arrow-left.png"),
+                    SettingSource = ImageLoader.LoadImage("Assets/Icons/Black_Color_Icons/settings.png"),
+                    BackCommand = new RelayCommand(backCommandExecute)
+                }
+            };
+        }
+
+        private void backCommandExecute(object obj)
+        {
+            // The command parameter must be an element inside the view; any other parameter,
+            // including null, does nothing.
+            if (obj is DependencyObject d)
+            {
+                var nav = NavigationService.GetNavigationService(d);
+                // Inside a navigation host this steps back a page; the window is closed only when
+                // there is no page to return to.
+                if (nav != null && nav.CanGoBack)
+                {
+                    nav.GoBack();
+                    return;
+                }
+                // Fallback: close the window
+                var win = Window.GetWindow(d);
+                // The element may not belong to a window, so the close is skipped in that case.
+                win?.Close();
+            }
+        }
+
+        private void sendCommandExecute(object obj)
+        {
+            MessageBox.Show("Email sent successfully!", "Direct Mail", MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+
+        private void browseCommandExecute(object obj)
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.Filter = "All Files (*.*)|*.*";
+            // ShowDialog returns a nullable bool; cancel or close gives false or null, and the
+            // previous attachment is kept.
+            if (openFileDialog.ShowDialog() == true)
+            {
+                ExternalAttachment = openFileDialog.FileName;
+            }
+        }
+
+        #region INotifyPropertyChanged Implementation
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// CallerMemberName fills in the name of the calling property, so the setters above pass no
+        /// argument.
+        /// </summary>
+        private void OnPropertyChanged([CallerMemberName] string name = "")
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,827 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Presentation.Views.Reports
+{
+    public partial class frmRepOptionsDialog : System.Windows.Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    {
+        /// <summary>
+        /// Rebinds the master-name entry box to the control's master and record type and clears its
+        /// text, so a value picked under the previous type is never carried over. Does nothing when
+        /// the box has not been created.
+        /// </summary>
+        private void updateMasterName1QuaraNex(Presentation.ViewModels.Reports.RepOptionControlInfo masterName1Control)
+        {
+            if (_masterName1QuaraNex != null)
+            {
+                _masterName1QuaraNex.MasterType = masterName1Control.MasterType;
+                _masterName1QuaraNex.RecType = masterName1Control.RecType;
+                // A fresh browse helper is built for each rebind and kept in _masterName1BrHelp,
+                // so later lookups use the current RecType rather than the one from the first
+                // load.
+                Presentation.Views.Reports.CBrHelp1 cBrHelp = new Presentation.Views.Reports.CBrHelp1();
+                cBrHelp.MaxElmt = 10;
+                cBrHelp.ShowAllMasters = false;
+                cBrHelp.RecType = masterName1Control.RecType;
+                _masterName1BrHelp = cBrHelp;
+                _masterName1QuaraNex.UpdateBrowse(cBrHelp, true);
+                // The suggestion popup and its list are found by walking the parent Grid, so this
+                // only works when the box sits directly in a Grid that holds a Popup whose child
+                // is a Border wrapping a ListBox. Any other layout skips UpdateListBox and leaves
+                // the old list attached.
+                if (_masterName1QuaraNex.Parent is System.Windows.Controls.Grid grid)
+                {
+                    System.Windows.Controls.Primitives.Popup popup = null;
+                    System.Windows.Controls.ListBox listBox = null;
+                    // The loop does not stop early, so if the Grid holds several popups the last
+                    // one wins. A later popup without a Border/ListBox still replaces the popup
+                    // while the ListBox from an earlier one is kept.
+                    foreach (object child in grid.Children)
+                    {
+                        if (child is System.Windows.Controls.Primitives.Popup childPopup)
+                        {
+                            popup = childPopup;
+                            if (popup.Child is System.Windows.Controls.Border border && border.Child is System.Windows.Controls.ListBox childListBox)
+                            {
+                                listBox = childListBox;
+                            }
+                        }
+                    }
+
+                    if (listBox != null && popup != null)
+                    {
+                        _masterName1QuaraNex.UpdateListBox(listBox, popup);
+                    }
+                }
+
+                // Both the visible text and the bound StringValue are cleared, so the box and the
+                // option model agree on an empty selection.
+                _masterName1QuaraNex.Text = "";
+                masterName1Control.StringValue = "";
+            }
+        }
+
+        /// <summary>
+        /// Entry point for the second custom-action dropdown. Report-specific cases are checked in
+        /// a fixed order and each one returns, so the generic bills receivable/payable handling at
+        /// the end only runs when no earlier case matched. Moving a check changes which handler a
+        /// shared RepID reaches.
+        /// </summary>
+        private void handleCustomAction2Change(int sumChs)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            _viewModel.RepOpt.CustomAction2Value = sumChs;
+            if (_viewModel.RepOpt.RepID == 75)
+            {
+                _viewModel.RepOpt.Int1 = sumChs;
+                // Maps the choice to a date mode: 1 -> 0, 2 -> 1, 3 -> 2. Any other value also
+                // gives 0.
+                _viewModel.RepOpt.ReportDateMode = ((sumChs != 2) ? ((sumChs == 3) ? 2 : 0) : 1);
+                bool flag = sumChs == 1;
+                bool flag2 = sumChs == 2;
+                bool flag3 = sumChs == 3;
+                // Exactly one pair of option fields stays visible for choices 1 to 3. Any other
+                // value hides all six.
+                setOptionVisibility(1, flag);
+                setOptionVisibility(2, flag);
+                setOptionVisibility(262, flag2);
+                setOptionVisibility(266, flag2);
+                setOptionVisibility(298, flag3);
+                setOptionVisibility(299, flag3);
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 120)
+            {
+                handleApprovalCA2Change(sumChs);
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 1157)
+            {
+                _viewModel.RepOpt.Int3 = sumChs;
+                Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo = _viewModel.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 251);
+                if (repOptionControlInfo != null)
+                {
+                    repOptionControlInfo.IsVisible = sumChs == 2;
+                }
+
+                return;
+            }
+
+            // tmpOrgRepID is checked as well, so the audit-trail refresh still happens after RepID
+            // has been switched away from 142.
+            if (_viewModel.RepOpt.RepID == 142 || _viewModel.RepOpt.tmpOrgRepID == 142)
+            {
+                _viewModel.refreshAuditTrailControls();
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 1065 || _viewModel.RepOpt.RepID == 1066 || _viewModel.RepOpt.RepID == 1067)
+            {
+                handleCriticalLevelMCChsChange(sumChs);
+                return;
+            }
+
+            // Stored format options apply only when option 616 is absent from the dialog. When it
+            // is present they are ignored and the legacy handlers below take over.
+            bool flag4 = _viewModel.OptionControls?.Any((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 616) == true;
+            List<Controller.Reports.ReportRegistry.ReportFormatOption> storedFormatOptions = _viewModel.RepOpt.StoredFormatOptions;
+            if (!flag4 && storedFormatOptions != null && storedFormatOptions.Count > 0)
+            {
+                // Matches on FormatChoice. If no stored option matches the choice, control falls
+                // through to the handlers below with RepID unchanged.
+                Controller.Reports.ReportRegistry.ReportFormatOption reportFormatOption = storedFormatOptions.FirstOrDefault((Controller.Reports.ReportRegistry.ReportFormatOption f) => f.FormatChoice == sumChs);
+                if (reportFormatOption != null)
+                {
+                    _viewModel.RepOpt.CsrName = reportFormatOption.CsrName;
+                    _viewModel.RepOpt.RepID = reportFormatOption.RepID;
+                    _viewModel.RepOpt.lvwAllowSorting = reportFormatOption.AllowSorting;
+                    _viewModel.RepOpt.ShowOnLV = reportFormatOption.ShowOnLV;
+                    // InitializeOptions runs after CsrName and RepID have been set, so it sees the
+                    // new report identity.
+                    reportFormatOption.InitializeOptions?.Invoke(_viewModel.RepOpt);
+                    if (reportFormatOption.Options != null && reportFormatOption.Options.Count > 0)
+                    {
+                        // Rebuilds the dialog's option fields for the new RepID and returns. A
+                        // matching format without options instead falls through to the checks
+                        // below, which now test the switched RepID.
+                        _viewModel.showFormScrRep(reportFormatOption.Options.ToList(), _viewModel.RepOpt, reportFormatOption.RepID);
+                        return;
+                    }
+                }
+            }
+
+            // Custom action type 7 takes precedence over all the RepID checks after it. RepID 10
+            // is the only one sent to the payment/receipt handler.
+            if (_viewModel.RepOpt.CustomActionType == 7)
+            {
+                if (_viewModel.RepOpt.RepID == 10)
+                {
+                    handleColPymtRcptRepType(sumChs);
+                }
+                else
+                {
+                    handleColAccRegPartyChs(sumChs);
+                }
+
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 63 || _viewModel.RepOpt.RepID == 80)
+            {
+                handleSettlementDetailsModeChange(sumChs);
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 213 || _viewModel.RepOpt.RepID == 215 || _viewModel.RepOpt.RepID == 214)
+            {
+                // Both choices use the same CSR and differ only in RepID. Other choices leave
+                // CsrName and RepID unchanged. RepID 214 can be switched to 213 or 215 here, but
+                // nothing switches back to 214.
+                switch (sumChs)
+                {
+                    case 1:
+                        _viewModel.RepOpt.CsrName = "CSR_BillsRecPay_FIFO";
+                        _viewModel.RepOpt.RepID = 213;
+                        break;
+                    case 2:
+                        _viewModel.RepOpt.CsrName = "CSR_BillsRecPay_FIFO";
+                        _viewModel.RepOpt.RepID = 215;
+                        break;
+                }
+
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 50 || _viewModel.RepOpt.RepID == 55)
+            {
+                handleMonthlySummaryFormatChange(sumChs);
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 1051 || _viewModel.RepOpt.RepID == 1056)
+            {
+                handleInvMonthlySummaryFormatChange(sumChs);
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 152 || _viewModel.RepOpt.RepID == 155)
+            {
+                handleCCMonthlySummaryFormatChange(sumChs);
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 66 || _viewModel.RepOpt.RepID == 71)
+            {
+                handleAgeingFIFOPartyChsChange(sumChs);
+                return;
+            }
+
+            if (_viewModel.RepOpt.RepID == 1064)
+            {
+                handleStockAgeingFIFOItemChsChange(sumChs);
+                return;
+            }
+
+            // Report 1810 ignores this dropdown, so it must not reach the generic bills handling
+            // below.
+            if (_viewModel.RepOpt.RepID == 1810)
+            {
+                return;
+            }
+
+            // Generic fallback: 1 gives the detailed bills report and 2 the summary. Other values
+            // keep the current CSR but still show the detail-only fields, because flag5 is false
+            // for them.
+            switch (sumChs)
+            {
+                case 1:
+                    _viewModel.RepOpt.CsrName = "CSR_BillsRecPay";
+                    _viewModel.RepOpt.BillDetails = true;
+                    break;
+                case 2:
+                    _viewModel.RepOpt.CsrName = "CSR_BillsRecPaySum";
+                    _viewModel.RepOpt.BillDetails = false;
+                    break;
+            }
+
+            bool flag5 = sumChs == 2;
+            setOptionVisibility(402, !flag5);
+            setOptionVisibility(407, !flag5);
+            setOptionVisibility(154, !flag5);
+            setOptionVisibility(105, !flag5);
+            setOptionVisibility(104, !flag5);
+        }
+
+        /// <summary>
+        /// Stores the choice in both Int2 and MasterRange. Choice 1 allows all users and shows 278;
+        /// choice 2 restricts to one user and shows 257. Other values change no visibility but
+        /// still show the second custom-action control.
+        /// </summary>
+        private void handleSettlementDetailsTypeChange(int masterChs, Presentation.ViewModels.Reports.RepOptionControlInfo customAction2Control)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            _viewModel.RepOpt.Int2 = masterChs;
+            _viewModel.RepOpt.MasterRange = masterChs;
+            switch (masterChs)
+            {
+                case 1:
+                    setOptionVisibility(257, false);
+                    setOptionVisibility(278, true);
+                    setOptionVisibility(272, true);
+                    _viewModel.RepOpt.AllowAllUsers = true;
+                    break;
+                case 2:
+                    setOptionVisibility(257, true);
+                    setOptionVisibility(278, false);
+                    setOptionVisibility(272, true);
+                    _viewModel.RepOpt.AllowAllUsers = false;
+                    break;
+            }
+
+            if (customAction2Control != null)
+            {
+                customAction2Control.IsVisible = true;
+            }
+        }
+
+        /// <summary>
+        /// Range 1 shows option 565 and range 2 shows option 566, never both. Any other range hides
+        /// both.
+        /// </summary>
+        private void handleCCRangeChange(int ccRange)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            _viewModel.RepOpt.CCRange = ccRange;
+            Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo = _viewModel.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 565);
+            Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo2 = _viewModel.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 566);
+            switch (ccRange)
+            {
+                case 1:
+                    if (repOptionControlInfo != null)
+                    {
+                        repOptionControlInfo.IsVisible = true;
+                        repOptionControlInfo.IsEnabled = true;
+                        // During initial load the saved text is kept. Later range changes clear it
+                        // so a stale name is not reused.
+                        if (!_isInitialLoad)
+                        {
+                            repOptionControlInfo.StringValue = "";
+                        }
+                    }
+
+                    if (repOptionControlInfo2 != null)
+                    {
+                        repOptionControlInfo2.IsVisible = false;
+                        repOptionControlInfo2.IsEnabled = false;
+                    }
+
+                    break;
+                case 2:
+                    if (repOptionControlInfo2 != null)
+                    {
+                        repOptionControlInfo2.IsVisible = true;
+                        repOptionControlInfo2.IsEnabled = true;
+                        if (!_isInitialLoad)
+                        {
+                            repOptionControlInfo2.StringValue = "";
+                        }
+                    }
+
+                    if (repOptionControlInfo != null)
+                    {
+                        repOptionControlInfo.IsVisible = false;
+                        repOptionControlInfo.IsEnabled = false;
+                    }
+
+                    break;
+                default:
+                    if (repOptionControlInfo != null)
+                    {
+                        repOptionControlInfo.IsVisible = false;
+                        repOptionControlInfo.IsEnabled = false;
+                    }
+
+                    if (repOptionControlInfo2 != null)
+                    {
+                        repOptionControlInfo2.IsVisible = false;
+                        repOptionControlInfo2.IsEnabled = false;
+                    }
+
+                    break;
+            }
+
+            // The detailed-view fields depend on the range only in mode 2, the consolidated
+            // summary set by handleCCTrialModeChange.
+            if (_viewModel.RepOpt.CustomAction1Value == 2)
+            {
+                applyCCTrialDetailedVisibility(ccRange);
+            }
+        }
+
+        /// <summary>
+        /// Mode 1 selects the cost centre trial balance. Any other value selects the consolidated
+        /// summary.
+        /// </summary>
+        private void handleCCTrialModeChange(int mode)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            _viewModel.RepOpt.CustomAction1Value = mode;
+            // A CCRange of 0 or less is treated as 3.
+            int num = ((_viewModel.RepOpt.CCRange > 0) ? _viewModel.RepOpt.CCRange : 3);
+            if (mode == 1)
+            {
+                _viewModel.RepOpt.CsrName = "CSR_CCTrialBal";
+                _viewModel.RepOpt.RepID = 151;
+                _viewModel.RepOpt.SmallFont = false;
+                // The range dropdown must be rebuilt after IgnoreCCRangeType changes, because
+                // rebuildCCRangeDropdown reads it to decide which ranges to list.
+                _viewModel.RepOpt.IgnoreCCRangeType = 6;
+                rebuildCCRangeDropdown();
+                // Type 6 removes range 1 from the dropdown, so a current range of 1 is moved to 3
+                // and the field visibility is redone to match.
+                if (num == 1)
+                {
+                    num = 3;
+                    _viewModel.RepOpt.CCRange = 3;
+                    handleCCRangeChange(num);
+                }
+
+                setOptionVisibility(3, true);
+                setOptionVisibility(110, true);
+                setOptionVisibility(661, true);
+                setOptionVisibility(662, true);
+                setOptionVisibility(1, false);
+                setOptionVisibility(2, false);
+                setOptionVisibility(600, false);
+                setOptionVisibility(601, false);
+                setOptionVisibility(282, false);
+                setOptionVisibility(117, false);
+                setOptionVisibility(116, false);
+            }
+            else
+            {
+                _viewModel.RepOpt.CsrName = "CSR_CCConSum";
+                _viewModel.RepOpt.RepID = 160;
+                _viewModel.RepOpt.SmallFont = true;
+                _viewModel.RepOpt.MasterRange = 4;
+                _viewModel.RepOpt.IgnoreCCRangeType = 4;
+                rebuildCCRangeDropdown();
+                setOptionVisibility(1, true);
+                setOptionVisibility(2, true);
+                setOptionVisibility(110, false);
+                setOptionVisibility(3, false);
+                applyCCTrialDetailedVisibility(num);
+            }
+        }
+
+        /// <summary>
+        /// Range 1 hides the amount and layout fields. Range 2 hides only option 116. Every other
+        /// range shows them all.
+        /// </summary>
+        private void applyCCTrialDetailedVisibility(int ccRange)
+        {
+            bool flag = ccRange == 1;
+            bool flag2 = ccRange == 2;
+            setOptionVisibility(600, !flag);
+            setOptionVisibility(601, !flag);
+            setOptionVisibility(661, !flag);
+            setOptionVisibility(662, !flag);
+            setOptionVisibility(282, !flag);
+            setOptionVisibility(117, !flag);
+            setOptionVisibility(116, !flag2);
+        }
+
+        /// <summary>
+        /// IgnoreCCRangeType removes entries: 1 removes range 1, 2 removes 2, 3 removes 3, 4
+        /// removes 4, and 6 removes both 1 and 4. For example, type 6 lists only ranges 2 and 3.
+        /// </summary>
+        private void rebuildCCRangeDropdown()
+        {
+            Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo = _viewModel.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 557);
+            if (repOptionControlInfo == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            int ignoreCCRangeType = _viewModel.RepOpt.IgnoreCCRangeType;
+            List<string> list = new List<string>();
+            bool flag = ignoreCCRangeType == 1 || ignoreCCRangeType == 6;
+            bool flag2 = ignoreCCRangeType == 4 || ignoreCCRangeType == 6;
+            if (!flag)
+            {
+                list.Add(Controller.Helpers.OtherServices.masterRange2Name(1));
+            }
+
+            if (ignoreCCRangeType != 2)
+            {
+                list.Add(Controller.Helpers.OtherServices.masterRange2Name(2));
+            }
+
+            if (ignoreCCRangeType != 3)
+            {
+                list.Add(Controller.Helpers.OtherServices.masterRange2Name(3));
+            }
+
+            if (!flag2)
+            {
+                list.Add(Controller.Helpers.OtherServices.masterRange2Name(4));
+            }
+
+            repOptionControlInfo.DropdownItems = list;
+            // The selected value is not checked against the rebuilt list. A CCRange that was just
+            // removed stays selected unless the caller resets it, as mode 1 does for range 1.
+            int num = ((_viewModel.RepOpt.CCRange > 0) ? _viewModel.RepOpt.CCRange : 3);
+            repOptionControlInfo.IntValue = num;
+            repOptionControlInfo.StringValue = Controller.Helpers.OtherServices.masterRange2Name(num);
+        }
+
+        /// <summary>
+        /// True for the stock status report IDs that this set of handlers can switch between: 501,
+        /// 502, 506 and 1054.
+        /// </summary>
+        private bool isStockStatusUnified(int repID)
+        {
+            if (repID != 502 && repID != 1054 && repID != 501)
+            {
+                return repID == 506;
+            }
+
+            return true;
+        }
+
+        private void handleStockStatusFormatTypeChange(int formatType)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            _viewModel.RepOpt.CustomAction1Value = formatType;
+            // A CustomAction3Value of 0 or less counts as view 1, so the detailed view is chosen
+            // only when it is exactly 2.
+            bool flag = ((_viewModel.RepOpt.CustomAction3Value > 0) ? _viewModel.RepOpt.CustomAction3Value : 1) == 2;
+            if (formatType == 1)
+            {
+                if (flag)
+                {
+                    _viewModel.RepOpt.CsrName = "CSR_ItemConSum";
+                    _viewModel.RepOpt.RepID = 1054;
+                    _viewModel.RepOpt.SmallFont = true;
+                    _viewModel.RepOpt.MasterRange = 6;
+                }
+                else
+                {
+                    _viewModel.RepOpt.CsrName = "CSR_StockAlpha";
+                    _viewModel.RepOpt.RepID = 502;
+                    // Non-consolidated reports take the warehouse range from MCRange, while the
+                    // consolidated item summary forces MasterRange to 6.
+                    _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
+                    _viewModel.RepOpt.SmallFont = false;
+                }
+
+                _viewModel.RepOpt.FullDet = flag;
+            }
+            else if (formatType == 2)
+            {
+                _viewModel.RepOpt.CsrName = "CSR_StockGrouped";
+                _viewModel.RepOpt.RepID = 501;
+                _viewModel.RepOpt.FullDet = false;
+                _viewModel.RepOpt.SmallFont = false;
+                // The grouped format has no detailed view, so the view is reset to 1 and flag is
+                // cleared to keep the option fields in step.
+                _viewModel.RepOpt.CustomAction3Value = 1;
+                flag = false;
+                _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
+                bool num = _viewModel.RepOpt.CustomAction2Value == 2;
+                // Balance type 2 is the opening balance, so the date is read as the start of the
+                // period. Otherwise it is read as the end.
+                _viewModel.RepOpt.strRepDate = (num ? "At the Start of" : "At the End of");
+            }
+
+            // Format 1 always uses a plain report date. Other format values change neither the CSR
+            // nor the label.
+            if (formatType == 1)
+            {
+                _viewModel.RepOpt.strRepDate = "Report Date";
+            }
+
+            updateStockStatusOptionsForFormat(formatType, flag);
+        }
+
+        private void handleStockStatusBalanceTypeChange(int balanceType)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            _viewModel.RepOpt.CustomAction2Value = balanceType;
+            bool flag = balanceType == 2;
+            _viewModel.RepOpt.tmpOpTrial = flag;
+            // The opening-balance type forces the summary view and returns to the non-detailed CSR
+            // for the current format. A format of 0 or less is treated as 1.
+            if (flag)
+            {
+                _viewModel.RepOpt.CustomAction3Value = 1;
+                _viewModel.RepOpt.FullDet = false;
+                if (((_viewModel.RepOpt.CustomAction1Value > 0) ? _viewModel.RepOpt.CustomAction1Value : 1) == 1)
+                {
+                    _viewModel.RepOpt.CsrName = "CSR_StockAlpha";
+                    _viewModel.RepOpt.RepID = 502;
+                    _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
+                    _viewModel.RepOpt.SmallFont = false;
+                }
+                else
+                {
+                    _viewModel.RepOpt.CsrName = "CSR_StockGrouped";
+                    _viewModel.RepOpt.RepID = 501;
+                    _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
+                    _viewModel.RepOpt.SmallFont = false;
+                }
+            }
+
+            // Option 134 is hidden for the opening balance here, and again in
+            // updateStockStatusOptionsForFormat, which also looks at the format and view.
+            setOptionVisibility(134, !flag);
+            int num = ((_viewModel.RepOpt.CustomAction1Value > 0) ? _viewModel.RepOpt.CustomAction1Value : 1);
+            if (num == 2)
+            {
+                _viewModel.RepOpt.strRepDate = (flag ? "At the Start of" : "At the End of");
+            }
+
+            int num2 = ((_viewModel.RepOpt.CustomAction3Value > 0) ? _viewModel.RepOpt.CustomAction3Value : 1);
+            updateStockStatusOptionsForFormat(num, num2 == 2);
+        }
+
+        private void handleStockStatusReportViewChange(int reportView)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            _viewModel.RepOpt.CustomAction3Value = reportView;
+            bool flag = reportView == 2;
+            int num = ((_viewModel.RepOpt.CustomAction1Value > 0) ? _viewModel.RepOpt.CustomAction1Value : 1);
+            if (num == 1)
+            {
+                if (flag)
+                {
+                    _viewModel.RepOpt.CsrName = "CSR_ItemConSum";
+                    _viewModel.RepOpt.RepID = 1054;
+                    _viewModel.RepOpt.SmallFont = true;
+                    _viewModel.RepOpt.MasterRange = 6;
+                    // Copies the warehouse range into Int3 for the consolidated report. Values
+                    // other than 1 to 3 leave Int3 unchanged.
+                    switch (_viewModel.RepOpt.MCRange)
+                    {
+                        case 3:
+                            _viewModel.RepOpt.Int3 = 3;
+                            break;
+                        case 1:
+                            _viewModel.RepOpt.Int3 = 1;
+                            break;
+                        case 2:
+                            _viewModel.RepOpt.Int3 = 2;
+                            break;
+                    }
+                }
+                else
+                {
+                    _viewModel.RepOpt.CsrName = "CSR_StockAlpha";
+                    _viewModel.RepOpt.RepID = 502;
+                    _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
+                    _viewModel.RepOpt.SmallFont = false;
+                }
+
+                _viewModel.RepOpt.FullDet = flag;
+            }
+            else if (num == 2)
+            {
+                _viewModel.RepOpt.CsrName = "CSR_StockGrouped";
+                if (flag)
+                {
+                    // The grouped detailed view has its own RepID (506) and shares the CSR with
+                    // 501.
+                    _viewModel.RepOpt.RepID = 506;
+                    _viewModel.RepOpt.FullDet = true;
+                    _viewModel.RepOpt.SmallFont = true;
+                }
+                else
+                {
+                    _viewModel.RepOpt.RepID = 501;
+                    _viewModel.RepOpt.FullDet = false;
+                    _viewModel.RepOpt.SmallFont = false;
+                }
+
+                _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
+            }
+
+            updateStockStatusOptionsForFormat(num, flag);
+        }
+
+        /// <summary>
+        /// Central visibility rules for stock status. The grouped format (formatType 2) can never
+        /// be detailed, so isDetailed is forced to false. An MCRange that cannot be read counts as
+        /// 3 and an Int1 that cannot be read counts as 1.
+        /// </summary>
+        private void updateStockStatusOptionsForFormat(int formatType, bool isDetailed)
+        {
+            bool flag = formatType == 2;
+            bool flag2 = _viewModel?.RepOpt?.CustomAction2Value == 2;
+            int num = _viewModel?.RepOpt?.MCRange ?? 3;
+            setOptionVisibility(702, !flag && !flag2);
+            if (flag)
+            {
+                isDetailed = false;
+            }
+
+            Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 2);
+            if (repOptionControlInfo != null)
+            {
+                repOptionControlInfo.Label = (isDetailed ? "End Date" : "As on Date");
+            }
+
+            Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo2 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 110);
+            if (repOptionControlInfo2 != null)
+            {
+                repOptionControlInfo2.Label = (flag ? "Show Zero Balance Items/Groups ?" : "Show Zero Stock Items ?");
+            }
+
+            Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo3 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 401);
+            if (repOptionControlInfo3 != null)
+            {
+                repOptionControlInfo3.Label = (isDetailed ? "Show Sale/Purchase Separately ?" : "Show MRP Also ?");
+            }
+
+            setOptionVisibility(602, !flag);
+            setOptionVisibility(603, !flag);
+            setOptionVisibility(583, !flag);
+            setOptionVisibility(116, !flag);
+            // Option 163 shows only for the non-grouped summary view. Option 134 additionally
+            // needs a balance type other than 2.
+            setOptionVisibility(163, !flag && !isDetailed);
+            setOptionVisibility(401, !flag);
+            setOptionVisibility(134, !flag && !isDetailed && !flag2);
+            int num2 = _viewModel?.RepOpt?.IUT ?? 0;
+            setOptionVisibility(160, !flag && num2 == 2);
+            setOptionVisibility(1, isDetailed);
+            setOptionVisibility(2, isDetailed || flag);
+            setOptionVisibility(3, !isDetailed && !flag);
+            // Option 400 shows only for the detailed view with MCRange 3.
+            setOptionVisibility(400, isDetailed && num == 3);
+            setOptionVisibility(282, isDetailed && !flag);
+            setOptionVisibility(149, isDetailed && !flag);
+            bool num3 = _viewModel?.RepOpt?.ApplyTaxRateFilter == true;
+            setOptionVisibility(205, isDetailed && !flag && num3);
+            // Option 351 shows in every summary view except the non-grouped one with MCRange 1.
+            setOptionVisibility(351, !isDetailed && (flag || num != 1));
+            setOptionVisibility(110, !isDetailed);
+            if (flag || isDetailed)
+            {
+                Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo4 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 553);
+                if (repOptionControlInfo4 != null)
+                {
+                    _viewModel.RepOpt.ItemRangeItems = new List<string> { "All Items", "Group of Items" };
+                    _viewModel.RepOpt.ItemRangeValues = new List<int> { 1, 2 };
+                    repOptionControlInfo4.DropdownItems = _viewModel.RepOpt.ItemRangeItems;
+                    repOptionControlInfo4.DropdownItemValues = _viewModel.RepOpt.ItemRangeValues;
+                    // "One Item" (3) is not offered in the grouped or detailed views, so a current
+                    // selection of 3 is reset to all items (1) in ItemRange, Int1 and the control.
+                    if (_viewModel.RepOpt.ItemRange == 3)
+                    {
+                        _viewModel.RepOpt.ItemRange = 1;
+                        _viewModel.RepOpt.Int1 = 1;
+                        repOptionControlInfo4.IntValue = 1;
+                    }
+                }
+            }
+            else
+            {
+                Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo5 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 553);
+                if (repOptionControlInfo5 != null)
+                {
+                    _viewModel.RepOpt.ItemRangeItems = new List<string> { "All Items", "Group of Items", "One Item" };
+                    _viewModel.RepOpt.ItemRangeValues = new List<int> { 1, 2, 3 };
+                    repOptionControlInfo5.DropdownItems = _viewModel.RepOpt.ItemRangeItems;
+                    repOptionControlInfo5.DropdownItemValues = _viewModel.RepOpt.ItemRangeValues;
+                }
+            }
+
+            Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo6 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 555);
+            // The grouped format drops "Group of WH" (2) and forces MCRange 2 to 3. The values are
+            // 3, 1 and 2 in that order, not positions in the list.
+            if (repOptionControlInfo6 != null && flag)
+            {
+                repOptionControlInfo6.DropdownItems = new List<string> { "All WH", "One WH" };
+                repOptionControlInfo6.DropdownItemValues = new List<int> { 3, 1 };
+                if (_viewModel.RepOpt.MCRange == 2)
+                {
+                    _viewModel.RepOpt.MCRange = 3;
+                    repOptionControlInfo6.IntValue = 3;
+                }
+            }
+            else if (repOptionControlInfo6 != null && !flag && repOptionControlInfo6.DropdownItems != null && repOptionControlInfo6.DropdownItems.Count == 2)
+            {
+                repOptionControlInfo6.DropdownItems = new List<string> { "All WH", "One WH", "Group of WH" };
+                repOptionControlInfo6.DropdownItemValues = new List<int> { 3, 1, 2 };
+            }
+
+            int num4 = _viewModel?.RepOpt?.Int1 ?? 1;
+            bool num5 = num4 == 3;
+            // Option 292 is hidden only when the single-item range (Int1 3) is combined with
+            // MCRange 1.
+            setOptionVisibility(292, !num5 || num != 1);
+        }
+
+        private void handleSettlementDetailsModeChange(int modeChs)
+        {
+            if (_viewModel == null || _viewModel.RepOpt == null)
+            {
+                return;
+            }
+
+            // Bool1 is true in mode 1, which also hides option 277. Other modes change nothing.
+            switch (modeChs)
+            {
+                case 1:
+                    _viewModel.RepOpt.Bool1 = true;
+                    setOptionVisibility(277, false);
+                    break;
+                case 2:
+                    _viewModel.RepOpt.Bool1 = false;
+                    setOptionVisibility(277, true);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Only stores the choice. No option visibility depends on it here.
+        /// </summary>
+        private void handlePANAuditModeChange(int masterChs)
+        {
+            if (_viewModel != null && _viewModel.RepOpt != null)
+            {
+                _viewModel.RepOpt.Int1 = masterChs;
+            }
+        }
+    }
+}

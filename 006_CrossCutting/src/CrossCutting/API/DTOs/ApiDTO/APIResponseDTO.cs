@@ -1,0 +1,20 @@
+using CrossCutting.Converters;
+using System.Collections.Generic;
+using System.Net;
+
+namespace CrossCutting.API.DTOs.ApiDTO
+{
+    /// <summary>
+    /// Generic reply in which T is the type of the returned data, kept together with the response
+    /// headers and the HTTP status code.
+    /// </summary>
+    public class APIResponseDTO<T>
+    {
+        private T _data;
+        /// <summary>
+        /// Holds one string value per header name.
+        /// </summary>
+        private IDictionary<string, string> _headers;
+        private HttpStatusCode _statusCode;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Domain.DTOs
+{
+    public class InvoiceSubjectDTO
+    {
+        /// <summary>
+        /// Pairs a name with its subject text; both are null until set.
+        /// </summary>
+        public string Name { get; set; }
+        public string Subject { get; set; }
+    }
+}

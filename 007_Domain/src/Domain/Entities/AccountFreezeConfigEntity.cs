@@ -1,0 +1,20 @@
+using System;
+
+namespace Domain.Entities
+{
+    /// <summary>
+    /// Freeze settings keyed by forms and featureno together.
+    /// </summary>
+    public class AccountFreezeConfigEntity
+    {
+        private short _forms;
+        public short forms { get { return _forms; } set { _forms = value; } }
+        private int _featureno;
+        public int featureno { get { return _featureno; } set { _featureno = value; } }
+        /// <summary>
+        /// Nullable, so a row can exist with no end date at all.
+        /// </summary>
+        private DateTime? _allowedtill;
+        public DateTime? allowedtill { get { return _allowedtill; } set { _allowedtill = value; } }
+    }
+}

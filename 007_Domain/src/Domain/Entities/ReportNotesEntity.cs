@@ -1,0 +1,74 @@
+using System;
+
+namespace Domain.Entities
+{
+    /// <summary>
+    /// A note attached to a report for a company and a user. CreatedOn and ModifiedOn are not
+    /// nullable, so a note that has never been set shows DateTime.MinValue.
+    /// </summary>
+    public class ReportNotesEntity
+    {
+        public int NoteId
+        {
+            get;
+            set;
+        }
+        
+        public short CompanyId
+        {
+            get;
+            set;
+        }
+        
+        public short ReportId
+        {
+            get;
+            set;
+        }
+        
+        public short NoteType
+        {
+            get;
+            set;
+        }
+        
+        public int UserId
+        {
+            get;
+            set;
+        }
+        
+        public string NoteText
+        {
+            get;
+            set;
+        }
+        
+        /// <summary>
+        /// Defaults to DateTime.MinValue when it is not assigned.
+        /// </summary>
+        public DateTime CreatedOn
+        {
+            get;
+            set;
+        }
+        
+        public string CreatedBy
+        {
+            get;
+            set;
+        }
+        
+        public bool IsActive
+        {
+            get;
+            set;
+        }
+        
+        public DateTime ModifiedOn
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Domain.Entities
+{
+    /// <summary>
+    /// Lists which users may enter back-dated transactions.
+    /// </summary>
+    public class UserBackDateRightsEntity
+    {
+        private int RECRUITID;
+        private int LOGINID;
+        private int YYYY;
+        private int SLIPNO;
+        private bool ISHOLIDAY;
+        private int OTHERBRANCHID;
+        /// <summary>
+        /// Besides the holiday flag, this bool sets whether the fixed time can be bypassed.
+        /// </summary>
+        private bool BYPASSFIXEDTIME;
+        private int RECRUIT_YYYY;
+        private int RECRUITSLIPNO;
+    }
+}

@@ -1,0 +1,39 @@
+using Domain.Enums;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Domain.Entities
+{
+    /// <summary>
+    /// Both control type fields use MasterControlType, so they take the same set of values. Each
+    /// starts at the enum's zero value until assigned.
+    /// </summary>
+    public class UserMasterControlRightsEntity
+    {
+        public int Id { get; set; }
+
+        public int Number1 { get; set; }
+
+        public int Number2 { get; set; }
+
+
+        public int Number3 { get; set; }
+
+        public int Number4 { get; set; }
+
+
+        public int Number5 { get; set; }
+        /// <summary>
+        /// Defaults to false on a new instance.
+        /// </summary>
+        public bool Flag { get; set; }
+
+
+        public MasterControlType ControlType1 { get; set; }
+
+        public MasterControlType ControlType2 { get; set; }
+
+        public int Number6 { get; set; }
+        public int Number7 { get; set; }
+    }
+}

@@ -1,0 +1,34 @@
+using Domain.Enums;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Domain.Entities
+{
+    /// <summary>
+    /// One menu permission row per user and item. Text1, Text2 and Text3 carry no length limit.
+    /// </summary>
+    public class UserMenuPermissionsEntity
+    {
+        public int Id { get; set; }
+
+        public int UserId { get; set; } 
+
+        public string Text1 { get; set; }
+
+
+        public string Text2 { get; set; }
+
+        public bool Allowed { get; set; }
+        public int Number { get; set; }
+
+        public string Text3 { get; set; }
+
+
+        /// <summary>
+        /// Identifies the item this row applies to only together with EntityId.
+        /// </summary>
+        public EntityType EntityType { get; set; }
+
+        public int EntityId { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Domain.Entities
+{
+    /// <summary>
+    /// This is the profile shown for a logged-in user. FullName and ProfilePath stay null until
+    /// they are assigned.
+    /// </summary>
+    public class UserProfileEntity
+    {
+        public int branchID { get; set; }
+        public Boolean isCrossUser { get; set; }
+        public string FullName { get; set; }
+        public string ProfilePath { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using Domain.Enums;
+
+namespace Domain.Users.UserPermissions
+{
+    public sealed class MasterTypeControlPermission
+    {
+        /// <summary>
+        /// Nothing here checks that _minLength stays at or below _maxLength.
+        /// </summary>
+        private bool _masterTypeRequired;
+        private MasterControlType _type;
+        private MasterControlType _type2;
+        private int _maxLength;
+        /// <summary>
+        /// Holds an int rather than a bool.
+        /// </summary>
+        private int _conditionalRequired;
+        private int _minLength;
+    }
+}
