@@ -59,7 +59,7 @@ public partial class G7985C09
     }
 
 
-    private void CombineTopValues()
+    private void CombineTopValues64()
     {
         // The right operand is on top of the stack, so it is popped before the left.
         O89AD2BA right = I71DEC18.H3163D01();

@@ -252,7 +252,7 @@ public partial class F2309ABE
         }
     }
 
-    private class K426E91D : F2309ABE.E5349B3B
+    private partial class K426E91D : F2309ABE.E5349B3B
     {
         private F2309ABE.EAB46A9F inner;
         private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, F2309ABE.K426E91D.AddressReader> readers;

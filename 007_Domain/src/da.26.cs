@@ -99,6 +99,11 @@ public partial class da
     {
         private sbyte number;
 
+        public dh(sbyte number)
+        {
+            this.number = number;
+        }
+
         public override sbyte fkx()
         {
             return number;

@@ -14,6 +14,11 @@ public partial class da
     {
         private char value;
 
+        public ev(char value)
+        {
+            this.value = value;
+        }
+
 
         public override er A516953F()
         {

@@ -1,6 +1,4 @@
 using CrossCutting.ByteOps;
-using CrossCutting.Cryptography.Hashes.Interfaces;
-using Domain.Interfaces.Operations;
 using static CrossCutting.ByteOps.ByteOps;
 
 namespace CrossCutting
@@ -8,8 +6,7 @@ namespace CrossCutting
     public class Base64OperationsService
     {
         /// <summary>
-        /// ToUtf8Bytes and ToUtf8 are not shown, so a null plainText is not covered by the null
-        /// check in ToBase64.
+        /// A null plainText becomes no bytes in ToUtf8Bytes, so it encodes to an empty string.
         /// </summary>
         public string Encode(string plainText)
             => ToBase64(plainText.ToUtf8Bytes()).ToUtf8();

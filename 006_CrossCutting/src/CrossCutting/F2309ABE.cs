@@ -1,5 +1,3 @@
-namespace CrossCutting
-{
     public partial class F2309ABE
     {
         private void NA0AE580()
@@ -141,4 +139,3 @@ namespace CrossCutting
             M0BBCEBC.JF88D9AC(PE161CBE.F29ACD3C(left, right));
         }
     }
-}

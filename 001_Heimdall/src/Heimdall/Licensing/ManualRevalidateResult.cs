@@ -1,13 +1,13 @@
 namespace Heimdall.Licensing
 {
     /// <summary>
-    /// Outcome of a manual revalidation, from refreshed to no licence file.
+    /// Outcome of a manual revalidation, from success to an invalid or missing licence file.
     /// </summary>
     public enum ManualRevalidateResult
     {
-        Refreshed = 0,
+        Success = 0,
         NetworkError = 1,
-        Rejected = 2,
-        NoLicenseFile = 3
+        ServerRefused = 2,
+        InvalidLicenseFile = 3
     }
 }

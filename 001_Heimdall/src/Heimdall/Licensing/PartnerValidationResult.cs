@@ -5,8 +5,8 @@ namespace Heimdall.Licensing
     /// </summary>
     public class PartnerValidationResult
     {
-        public bool Ok { get; set; }
-        public string Reason { get; set; }
+        public bool Valid { get; set; }
+        public string ErrorMessage { get; set; }
         public string Role { get; set; }
     }
 }

@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace Heimdall.Licensing
 {
     /// <summary>
-    /// Holds only P/Invoke declarations for the Windows Terminal Services session API and the calls
-    /// that map a process to its session.
+    /// Holds the P/Invoke declarations for the Windows Terminal Services session API and the calls
+    /// that map a process to its session, and tells whether this process runs over Remote Desktop.
     /// </summary>
     public static class WtsSessionService
     {
@@ -42,5 +42,41 @@ namespace Heimdall.Licensing
         [DllImport("wtsapi32.dll", EntryPoint = "WTSFreeMemory")] private static extern void FreeMemory(IntPtr memory);
         [DllImport("kernel32.dll", EntryPoint = "GetCurrentProcessId")] private static extern uint GetCurrentProcessId();
         [DllImport("kernel32.dll", EntryPoint = "ProcessIdToSessionId")] private static extern int ProcessIdToSessionId(uint processId, out uint sessionId);
+
+        /// <summary>
+        /// True when this process's session sits on a Remote Desktop window station ("RDP-...");
+        /// false where the session API is absent.
+        /// </summary>
+        public static bool IsCurrentSessionRemote()
+        {
+            try
+            {
+                if (ProcessIdToSessionId(GetCurrentProcessId(), out uint sessionId) == 0)
+                    return false;
+                IntPtr buffer = IntPtr.Zero;
+                int count = 0;
+                if (EnumerateSessions(IntPtr.Zero, 0, 1, ref buffer, ref count) == 0)
+                    return false;
+                try
+                {
+                    int size = Marshal.SizeOf(typeof(WtsSessionInfo));
+                    for (int i = 0; i < count; i++)
+                    {
+                        var info = (WtsSessionInfo)Marshal.PtrToStructure(buffer + i * size, typeof(WtsSessionInfo));
+                        if (info.SessionId == sessionId)
+                            return info.WinStationName != null && info.WinStationName.StartsWith("RDP-", StringComparison.OrdinalIgnoreCase);
+                    }
+                    return false;
+                }
+                finally
+                {
+                    FreeMemory(buffer);
+                }
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                return false;
+            }
+        }
     }
 }

@@ -2,7 +2,7 @@ using Heimdall.SubjectNaming.Domain;
 using Heimdall.SubjectNaming.Infra;
 using System;
 
-namespace SubjectNaming.Domain
+namespace Heimdall.SubjectNaming.Domain
 {
     /// <summary>
     /// Returns a writer that does nothing, whatever type is asked for.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Domain.DTOs;
 using Controller.DTOs;
-using Domain.Helper;
-using Domain.Master_Config;
 
 
 namespace Controller.Constants
@@ -14,7 +12,7 @@ namespace Controller.Constants
     /// which can be accessed anywhere within the module just by referring the variable.
     /// No object creation is required.
     /// </summary>
-    public static class CompSettings
+    public static partial class CompSettings
     {
         /// <summary>
         /// Backs STATUS_PENDING; it stays null until some caller sets it.

@@ -19,6 +19,8 @@ namespace Controller.Constants
         public static LicenseDetDTO licenseDetDTO;
         public static HeimdallLicenseInfoDTO LicenseInfo;
         static EWBWorkflowContext ewbWorkflowContext;
+        public static EWBWorkflowContext ActiveEWBWorkflow { get { return ewbWorkflowContext; } set { ewbWorkflowContext = value; } }
+        public static EInvWorkflowContext ActiveEInvWorkflow;
         /// <summary>
         /// Plain static fields with no locking; only userLoggedOut is volatile, so it is the one
         /// flag whose writes are guaranteed visible to other threads without further
@@ -101,5 +103,37 @@ namespace Controller.Constants
         /// </summary>
         public const int TYPE_LOCAL = 0;
         public const int TYPE_CENTRAL = 1;
+
+        /// <summary>
+        /// Where an image belongs: 1 a master, 2 a voucher.
+        /// </summary>
+        public enum ImageSrc
+        {
+            Master = 1,
+            Voucher = 2
+        }
+
+        public enum FormMode
+        {
+            Add = 1,
+            Edit = 2
+        }
+
+        /// <summary>
+        /// Provider 4 is the Access data store of a cloud-sync ID.
+        /// </summary>
+        public enum CloudSyncProvider
+        {
+            Access = 4
+        }
+
+        /// <summary>
+        /// 1 uploads table by table (the Access mode); 2 sends the full data dump.
+        /// </summary>
+        public enum CloudSyncDBUploadMode
+        {
+            TableWise = 1,
+            FullDataDump = 2
+        }
     }
 }

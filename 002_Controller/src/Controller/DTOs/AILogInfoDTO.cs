@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Data Transfer Object for AILogInfo.
     /// </summary>    
-    public class AILogInfoDTO
+    public partial class AILogInfoDTO
     {
         /// <summary>
         /// Processing status values are consecutive from 0; a new entry defaults to ST_PENDING

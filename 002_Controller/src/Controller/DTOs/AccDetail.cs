@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Account Detail
     /// </summary>
-    public class AccDetail
+    public partial class AccDetail
     {
         private DateTime orderDate;
         private int orderNo;

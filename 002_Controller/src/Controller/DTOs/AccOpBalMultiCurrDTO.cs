@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// Opening balance of an account in a single currency; the pair of identifiers links it to its
     /// order row.
     /// </summary>
-    public class AccOpBalMultiCurrDTO
+    public partial class AccOpBalMultiCurrDTO
     {
         private string accountName;
         private string accountNameCurrency;

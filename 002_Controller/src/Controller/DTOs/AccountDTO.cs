@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 using System.Collections.Generic;
 using System.Resources;
 

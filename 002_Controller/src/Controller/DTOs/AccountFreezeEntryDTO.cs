@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 using System;
 
 #endregion
@@ -10,7 +9,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Freeze row, keyed by a group-or-ledger code and a year code.
     /// </summary>
-    public class AccountFreezeEntryDTO
+    public partial class AccountFreezeEntryDTO
     {
         private int _groupOrLedgerCode;
         private int _yearCode;

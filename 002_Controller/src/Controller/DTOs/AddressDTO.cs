@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 using System;
 
 #endregion
@@ -10,7 +9,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Holds postal, contact, shipping and bank details; each reference field is null until set.
     /// </summary>
-    public class AddressDTO
+    public partial class AddressDTO
     {
         private string _addressLine1;
         private string _addressLine2;

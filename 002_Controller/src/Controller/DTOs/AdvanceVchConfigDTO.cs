@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 
 #endregion
 
@@ -9,7 +8,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Every setting here is an int, not a bool, so values other than 0 and 1 can be stored.
     /// </summary>
-    public class AdvanceVchConfigDTO
+    public partial class AdvanceVchConfigDTO
     {
         private int _useOrderForMIS;
         private int _usePalletForMIS;

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// The Approve through AutoPrint flags are strings, while the totals are doubles.
     /// </summary>
-    public class ApprovalDetailsDTO
+    public partial class ApprovalDetailsDTO
     {
         public string Approve { get; set; }
         public string AuthorizeInv { get; set; }

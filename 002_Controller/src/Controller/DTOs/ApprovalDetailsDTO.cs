@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 using System;
 
 #endregion
@@ -10,7 +9,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Stage is a short, so it cannot go above 32767.
     /// </summary>
-    public class ApprovalDetailsDTO
+    public partial class ApprovalDetailsDTO
     {
         private short _stage;
         private string _approvalStageOpsUser;

@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 using Domain.Enums;
 using System;
 using System.Collections.Generic;

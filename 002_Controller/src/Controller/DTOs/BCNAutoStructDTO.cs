@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 using System.Collections.Generic;
 
 #endregion
@@ -10,7 +9,7 @@ namespace Controller.DTOs
     /// <summary>
     /// A named barcode structure built from an ordered list of components.
     /// </summary>
-    public class BCNAutoStructDTO
+    public partial class BCNAutoStructDTO
     {
         private string _structName;
         private List<BCNStructComponentDTO> _structComponents;

@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 
 #endregion
 
@@ -9,7 +8,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Type and attribute type are plain ints.
     /// </summary>
-    public class BCNStructComponentDTO
+    public partial class BCNStructComponentDTO
     {
         private int _type;
         private int _attributeType;

@@ -1,6 +1,5 @@
 #region
 
-using AppCache;
 
 #endregion
 
@@ -9,7 +8,7 @@ namespace Controller.DTOs
     /// <summary>
     /// All numeric settings are stored as strings and must be parsed before use.
     /// </summary>
-    public class BDEPConfigDTO
+    public partial class BDEPConfigDTO
     {
         private string _lastTok;
         private string _bankUIType;

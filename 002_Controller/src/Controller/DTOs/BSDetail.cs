@@ -2,7 +2,6 @@ using System;
 
 #region UsingDirectives
 
-using AppCache;
 
 #endregion
 
@@ -11,7 +10,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One balance sheet or ledger row; level gives its depth in the tree.
     /// </summary>
-    public class BSDetail
+    public partial class BSDetail
     {
         private int _selectedNodeID;
         private string _selectedNodeName;
@@ -46,9 +45,9 @@ namespace Controller.DTOs
         private int _masterID;
         private short _masterType;
         /// <summary>
-        /// Fully qualified with AppCache even though that namespace is already imported.
+        /// Both types are the Controller.DTOs ones.
         /// </summary>
-        private AppCache.BSMastDTO _selectedBSMastID;
-        private AppCache.SchemeInfoDTO _schemeDetails;
+        private BSMastDTO _selectedBSMastID;
+        private SchemeInfoDTO _schemeDetails;
     }
 }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Sub-account billing settings; the _fl fields are on/off switches, and _nu, _tx and _mn mark
     /// numeric, text and money values.
     /// </summary>
-    public class BSMastDTO
+    public partial class BSMastDTO
     {
         private short _Status_Nu;
         private string _StatusDesc_Tx;

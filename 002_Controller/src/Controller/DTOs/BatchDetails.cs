@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Totals and switches for one payment batch on screen, both due and paid, net and gross.
     /// </summary>
-    public class BatchDetails
+    public partial class BatchDetails
     {
         private int _Type;
         private int _DeleteType;        

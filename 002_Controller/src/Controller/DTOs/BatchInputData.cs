@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Input state of a batch payment: ids of contract, account, sub-account and site, amounts, and
     /// the references it matches.
     /// </summary>
-    public class BatchInputData
+    public partial class BatchInputData
     {
         private string _Misc1;
         private string _Misc2;

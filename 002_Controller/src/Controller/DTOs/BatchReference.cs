@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One bill reference a batch can match against, with matched, VAT and allocated amounts.
     /// </summary>
-    public class BatchReference
+    public partial class BatchReference
     {
         private int _ID;
         private string _Ref;

@@ -3,7 +3,7 @@ using System;
 namespace Controller.DTOs
 {
     // We have this as DTO (not just Query resulted object, as we need to project remaining props from SL table later on)
-    public class BillByBillDetDto
+    public partial class BillByBillDetDto
     {
         /// <summary>
         /// IdBill and IdSub identify the bill and sub-account the row belongs to.

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Billing keys for one record; the _Ky fields are text keys, not numbers.
     /// </summary>
-    public class BillingDetDTO
+    public partial class BillingDetDTO
     {
         private string _Sad_Ky;
         private string _Cex_Ky;

@@ -7,7 +7,7 @@ namespace Controller.DTOs
 /// is a plain get/set over its own field, with no checks. Unset strings and lists stay null, unset
 /// numbers stay 0, and unset flags stay false.
 /// </summary>
-public class BranchDTO
+public partial class BranchDTO
 {
 /// <summary>
 /// This is a short, while GROUPID in BranchHOConfigDTO and GroupId in BranchMasterState are long.

@@ -6,7 +6,7 @@ namespace Controller.DTOs
 /// One branch-wise sale price line. Every amount and weight is a double with no range check, so
 /// negative and zero values pass through.
 /// </summary>
-public class BranchWisePriceInfo
+public partial class BranchWisePriceInfo
 {
 string subItemName;
 public string SubItemName { get { return this.subItemName; } set { this.subItemName = value; } }

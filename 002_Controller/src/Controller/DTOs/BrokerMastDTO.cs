@@ -6,7 +6,7 @@ namespace Controller.DTOs
 /// <summary>
 /// Broker master record. ADDRESS and APPROVAL are nested objects that stay null until assigned.
 /// </summary>
-public class BrokerMastDTO
+public partial class BrokerMastDTO
 {
 string brokerName;
 public string BROKERNAME { get { return this.brokerName; } set { this.brokerName = value; } }

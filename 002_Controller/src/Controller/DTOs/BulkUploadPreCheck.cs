@@ -1,4 +1,3 @@
-using Domain.Config.Settings;
 
 namespace Controller.DTOs
 {

@@ -6,7 +6,7 @@ namespace Controller.DTOs
 /// Cheque and cancellation data row. DELDATE is a non-nullable DateTime, so it holds
 /// DateTime.MinValue if it is never set.
 /// </summary>
-public class CCDataDTO
+public partial class CCDataDTO
 {
 DateTime delDate;
 public DateTime DELDATE { get { return this.delDate; } set { this.delDate = value; } }

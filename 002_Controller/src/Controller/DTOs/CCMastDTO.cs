@@ -7,7 +7,7 @@ namespace Controller.DTOs
 /// Cost-centre master record with a list of opening balances. OPBAL, ADDRESS and APPROVAL stay null
 /// until assigned.
 /// </summary>
-public class CCMastDTO
+public partial class CCMastDTO
 {
 /// <summary>
 /// This is a short, so values outside -32768 to 32767 cannot be stored.

@@ -3,7 +3,7 @@ namespace Controller.DTOs
 /// <summary>
 /// One opening balance for a cost centre, identified by its financial year and currency.
 /// </summary>
-public class CCOpBalDTO
+public partial class CCOpBalDTO
 {
 string finYearId;
 public string FINYEARID { get { return this.finYearId; } set { this.finYearId = value; } }

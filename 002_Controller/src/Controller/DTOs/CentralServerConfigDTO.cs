@@ -1,5 +1,3 @@
-using Domain.DTO;
-using Domain.Config.Settings;
 using Domain.Enums;
 
 namespace Controller.DTOs
@@ -8,7 +6,7 @@ namespace Controller.DTOs
 /// Central server connection and sync settings. The public names Webserver, Webip and autoSync
 /// differ from their field names.
 /// </summary>
-public class CentralServerConfigDTO
+public partial class CentralServerConfigDTO
 {
 bool serverStop;
 public bool ServerStop { get { return this.serverStop; } set { this.serverStop = value; } }

@@ -1,5 +1,4 @@
 using Domain;
-using Domain.DTOResources;
 using System.Collections.Generic;
 
 namespace Controller.DTOs
@@ -7,7 +6,7 @@ namespace Controller.DTOs
 /// <summary>
 /// Scheme check data for a customer. All lists, schinfo and schempmntconfig start as null.
 /// </summary>
-public class CheckSchemeDataDTO
+public partial class CheckSchemeDataDTO
 {
     List<ItemDetail> itemDetailList;    
     public List<ItemDetail> itemDetails { get { return this.itemDetailList; } set { this.itemDetailList = value; } }

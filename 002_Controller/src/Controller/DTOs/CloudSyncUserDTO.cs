@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Carries cloud sync options, last-synced ids and run-state flags. Every bool defaults to
     /// false and every id and count to zero until a caller sets it.
     /// </summary>
-    public class CloudSyncUserDTO
+    public partial class CloudSyncUserDTO
     {
         public string AliasName { get; set; }
         public string ConfigFolder { get; set; }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Upper-case names follow the column names the values are mapped from.
     /// </summary>
-    public class CompDetails
+    public partial class CompDetails
     {
         public int PARID { get; set; }
         public int PROPID { get; set; }

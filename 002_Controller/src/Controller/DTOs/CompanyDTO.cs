@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Company master record. The string fields are null when unset, and INSERTDATE is
     /// DateTime.MinValue unless it is assigned.
     /// </summary>
-    public class CompanyDTO
+    public partial class CompanyDTO
     {
         public string COMPNAME { get; set; }
         public string COMPADDRESS { get; set; }

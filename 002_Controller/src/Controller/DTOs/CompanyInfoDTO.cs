@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Client machine and session details. COMPTIME is non-nullable and defaults to
     /// DateTime.MinValue.
     /// </summary>
-    public class CompanyInfoDTO
+    public partial class CompanyInfoDTO
     {
 
         public string UNAME { get; set; }

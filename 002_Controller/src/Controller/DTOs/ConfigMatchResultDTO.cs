@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// PasswordType is a string and UserNameTokens may be null when not set.
     /// </summary>
-    public class ConfigMatchResultDTO
+    public partial class ConfigMatchResultDTO
     {
         public bool Active { get; set; }
         public List<string> UserNameTokens { get; set; }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One control-master reference. The level and ledger refs are int but HeadRef is long.
     /// </summary>
-    public class ControlMasterForVchDTO
+    public partial class ControlMasterForVchDTO
     {
         public int LevelRef { get; set; }
         public bool ForList { get; set; }
@@ -14,7 +14,7 @@ namespace Controller.DTOs
     /// Each master reference below is null until assigned, so readers must test for null before
     /// using one.
     /// </summary>
-    public class ControlMastersInVchDTO
+    public partial class ControlMastersInVchDTO
     {
         public long VoucherNo { get; set; }
         public ControlMasterForVchDTO AccCtlMaster { get; set; }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// NATID and BASIC are short, while COUNTRYID is int.
     /// </summary>
-    public class CountryDTO
+    public partial class CountryDTO
     {
         public short NATID { get; set; }
         public int COUNTRYID { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Natures and APPROVALDETAILS start out null. CONDSPERCENTAGE is a long, so it cannot hold
     /// fractional percentages.
     /// </summary>
-    public class DSMastDTO
+    public partial class DSMastDTO
     {
         public string DSMASTDESC { get; set; }
         public int DSMASTID { get; set; }

@@ -8,5 +8,8 @@ namespace Controller.DTOs
         public int PropID { get; set; }
         public string DataPath { get; set; }
         public string LockName { get; set; }
+        public string dataPath { get; set; }
+        public int mode { get; set; }
+        public string securityFilePath { get; set; }
     }
 }

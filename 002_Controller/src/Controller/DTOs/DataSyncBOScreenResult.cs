@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Result of collecting the data the Data Sync BO screen needs in one pass.
     /// </summary>
-    public class DataSyncBOScreenResult
+    public partial class DataSyncBOScreenResult
     {
         public bool HighRecomFlagExists { get; set; }
         public bool LowRecomFlagExists { get; set; }

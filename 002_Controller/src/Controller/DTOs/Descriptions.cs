@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Description texts; any of them may be null.
     /// </summary>
-    public class Descriptions
+    public partial class Descriptions
     {
         public string STARTINGPREFIXDESCRIPTION { get; set; }
         public string STARTINGFROMDESCRIPTION { get; set; }

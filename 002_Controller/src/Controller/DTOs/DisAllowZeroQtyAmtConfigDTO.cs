@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// Per voucher letter flags. Zero amount is covered only for W and R, and the other letters
     /// have only a zero-quantity check.
     /// </summary>
-    public class DisAllowZeroQtyAmtConfigDTO
+    public partial class DisAllowZeroQtyAmtConfigDTO
     {
         public bool DisAllowZeroQtyForW { get; set; }
         public bool DisAllowZeroQtyForR { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// E-way bill details attached to one voucher, with the raw API reply kept alongside the parsed
     /// fields.
     /// </summary>
-    public class EWayBillVchDTO
+    public partial class EWayBillVchDTO
     {
         public int KVchMstId { get; set; }
 

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Company identity plus licence state, as read from an outside source.
     /// </summary>
-    public class ExternalDataDTO
+    public partial class ExternalDataDTO
     {
         public string CompGuid { get; set; }
         public long CompId { get; set; }

@@ -9,5 +9,9 @@ namespace Controller.DTOs
         public bool Activate { get; set; }
         public long FeatureId { get; set; }
         public string Feature_Nm { get; set; }
+        /// <summary>
+        /// Usage limit granted with the feature (e.g. e-way bills / e-invoices), 0 when none.
+        /// </summary>
+        public long Limit { get; set; }
     }
 }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Per-folio totals held as arrays; each pair like Cr and Cr_ is kept as two parallel arrays.
     /// </summary>
-    public class FolioSumDTO
+    public partial class FolioSumDTO
     {
         /// <summary>
         /// The arrays stay null until assigned, so callers must create them and keep indexes

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Maps a field to its label; DataTypeId holds a FieldDataType code.
     /// </summary>
-    public class FormatFieldMapping
+    public partial class FormatFieldMapping
     {
         public string FieldName { get; set; }
         public string DisplayName { get; set; }

@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Period freeze settings; VchConfigFreeze holds per-voucher-type overrides keyed by voucher
     /// type id.
     /// </summary>
-    public class FreezeConfigDTO
+    public partial class FreezeConfigDTO
     {
         public bool IsDefault { get; set; }
         public FreezeType FreezenType { get; set; }

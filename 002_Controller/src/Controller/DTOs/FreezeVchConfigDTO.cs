@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Freeze rule for one voucher type; its VchTypeId should equal its dictionary key in
     /// FreezeConfigDTO.
     /// </summary>
-    public class FreezeVchConfigDTO
+    public partial class FreezeVchConfigDTO
     {
         public int VchTypeId { set; get; }
         public bool IsFreezSrcoped { set; get; }

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// GSTIN lookup result with the parsed registration, e-invoice and e-way bill status.
     /// </summary>
-    public class GSTINDetDTO
+    public partial class GSTINDetDTO
     {
         public string kGStinNo { get; set; }
         public string GSTStateNm { get; set; }

@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Session-wide settings: financial year, limits, default rates, serial or licence details,
     /// paths and option flags.
     /// </summary>
-    public class GeneralDTO
+    public partial class GeneralDTO
     {
         /// <summary>
         /// DateTime fields default to DateTime.MinValue when not set, so a zero check is not

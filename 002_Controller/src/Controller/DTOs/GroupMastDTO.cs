@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Stock group master record. Its ids use mixed widths: GroupId is long, and ParentGroupId and
     /// BranchId are int.
     /// </summary>
-    public class GroupMastDTO
+    public partial class GroupMastDTO
     {
         public short GroupType { get; set; }
         public long GroupId { get; set; }

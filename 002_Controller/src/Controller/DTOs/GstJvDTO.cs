@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Tax journal figures are held as decimal, so amounts add up without binary rounding. For
     /// example, 0.1m + 0.2m is exactly 0.3m.
     /// </summary>
-    public class GstJvDTO
+    public partial class GstJvDTO
     {
         public long JvId { get; set; }
         /// <summary>

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Bundles one branch with its master and voucher lists so they travel in one call. Both lists
     /// are null until assigned, so check them before you iterate.
     /// </summary>
-    public class HOConfigCreationDataDTO
+    public partial class HOConfigCreationDataDTO
     {
         public BranchHOConfigDTO Branch { get; set; }
         public List<MCMastDTO> Masters { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Shape returned when the head-office screen loads. Its ids are long, while HOCompConfigDTO
     /// holds the same-named ids as int.
     /// </summary>
-    public class HeadOfficeConfigLoadResult
+    public partial class HeadOfficeConfigLoadResult
     {
         public long BranchRefId { get; set; }
         public string BranchCode { get; set; }

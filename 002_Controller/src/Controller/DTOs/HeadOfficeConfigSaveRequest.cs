@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Mirrors HeadOfficeConfigLoadResult and adds the log switches below. Any switch left unset
     /// goes to the save as false.
     /// </summary>
-    public class HeadOfficeConfigSaveRequest
+    public partial class HeadOfficeConfigSaveRequest
     {
         /// <summary>
         /// This is long, the same as the load result, so a loaded value can be copied back without

@@ -15,5 +15,6 @@ namespace Controller.DTOs
         public string MachineId { get; set; }
         public string Status { get; set; }
         public bool IsValid { get; set; }
+        public string SerialNo { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// Dates are carried as strings, so their format is whatever the sender and receiver agree on.
     /// This type does not check them.
     /// </summary>
-    public class IMSSummaryInputDTO
+    public partial class IMSSummaryInputDTO
     {
         public int CompId { get; set; }
         public bool IsHO { get; set; }

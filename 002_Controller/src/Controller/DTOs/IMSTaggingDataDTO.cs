@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Input for tagging purchase responses. All the lists start null, and LastLinkedDate starts at
     /// DateTime.MinValue unless it is assigned.
     /// </summary>
-    public class IMSTaggingDataDTO
+    public partial class IMSTaggingDataDTO
     {
         public string Guid { get; set; }
         public List<int> BranchIds { get; set; }
@@ -28,7 +28,7 @@ namespace Controller.DTOs
         public DateTime LastLinkedDate { get; set; }
     }
 
-    public class IMSVoucherInfoDTO
+    public partial class IMSVoucherInfoDTO
     {
         /// <summary>
         /// This is long, while IntrTxnTyp below is int.
@@ -39,7 +39,7 @@ namespace Controller.DTOs
         public int IntrTxnTyp { get; set; }
     }
 
-    public class IMSPartyInfoDTO
+    public partial class IMSPartyInfoDTO
     {
         public string PartyGSTIN { get; set; }
         public string PartyName { get; set; }
@@ -49,7 +49,7 @@ namespace Controller.DTOs
     /// VoucherDate is a non-nullable DateTime, so a missing date arrives as DateTime.MinValue
     /// rather than null.
     /// </summary>
-    public class IMSPrevYrVchDTO
+    public partial class IMSPrevYrVchDTO
     {
         public string VoucherNumber { get; set; }
         public DateTime VoucherDate { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Quantities and amounts here are double, while GstJvDTO uses decimal, so moving values
     /// between the two needs conversion.
     /// </summary>
-    public class IQDData
+    public partial class IQDData
     {
         public DateTime TranDate { get; set; }
         public long ProdId { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Excel import defaults. The fields mix short and int widths, so assigning between them may
     /// need casts.
     /// </summary>
-    public class ImportExcelConfigDTO
+    public partial class ImportExcelConfigDTO
     {
         public bool DefaultsSetFromSys { get; set; }
         public bool ProductTransPostingPartyIsMdl { get; set; }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Controller.DTOs
 {
     // ===== INPUT =====
-    public class ImportVchContextDTO
+    public partial class ImportVchContextDTO
     {
         /// <summary>
         /// Every bool in this class starts false and every int or long starts at 0 until the caller
@@ -90,7 +90,7 @@ namespace Controller.DTOs
     }
 
     // ===== OUTPUT =====
-    public class ImportVchResultDTO
+    public partial class ImportVchResultDTO
     {
         public int ProcessedCount { get; set; }
         public int ImportedCount { get; set; }

@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Collection and nested properties are created when the record is constructed, so a new
     /// invoice has empty detail lists and default child objects rather than nulls.
     /// </summary>
-    public class InvoiceDTO
+    public partial class InvoiceDTO
     {
         public bool IsSelected { get; set; }
         public long VchCode { get; set; }

@@ -1,4 +1,3 @@
-using Heimdall.Auth.Models;
 using System.Collections.Generic;
 
 namespace Controller.DTOs
@@ -7,7 +6,7 @@ namespace Controller.DTOs
     /// Holds one item master record as private fields only; no properties, constructors or logic
     /// are declared here, so the fields carry no defaults beyond those of their types.
     /// </summary>
-    public class ItemDTO
+    public partial class ItemDTO
     {
         /// <summary>
         /// Manufacturer details reuse the address carrier type rather than holding a plain

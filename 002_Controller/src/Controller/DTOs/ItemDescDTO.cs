@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// Settings for the item description view, with column names and widths kept in two separate
     /// arrays.
     /// </summary>
-    public class ItemDescConfigDTO
+    public partial class ItemDescConfigDTO
     {
         private int _mTermId;
         /// <summary>
@@ -30,7 +30,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Description details for one item, mostly display strings, all of which default to null.
     /// </summary>
-    public class ItemDescInfoDTO
+    public partial class ItemDescInfoDTO
     {
         private string _groupName;
         private string _modelCode;
@@ -72,7 +72,7 @@ namespace Controller.DTOs
     /// Search input combining the description details, the view settings and the free-text search
     /// terms.
     /// </summary>
-    public class ItemDescInputDTO
+    public partial class ItemDescInputDTO
     {
         private ItemDescInfoDTO _itemDescInfoDTO;
         private ItemDescConfigDTO _itemDescConfigDTO;

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Serial-number row using 64-bit codes; ItemSerialNoDetail carries the same fields with 32-bit
     /// codes, so copying between them can overflow.
     /// </summary>
-    public class ItemSerialNoDataDTO
+    public partial class ItemSerialNoDataDTO
     {
 		private DateTime vchDate;
 

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Same fields as ItemSerialNoDataDTO but codes are int; values above int range cannot pass
     /// through this type.
     /// </summary>
-    public class ItemSerialNoDetail
+    public partial class ItemSerialNoDetail
     {
 		private DateTime vchDate;
 

@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Input for serial-number entry on one voucher row, with int codes; ItemSerialNoInputDTO holds
     /// the long-code equivalent.
     /// </summary>
-    public class ItemSerialNoInput
+    public partial class ItemSerialNoInput
     {
 		private string itemName;
 

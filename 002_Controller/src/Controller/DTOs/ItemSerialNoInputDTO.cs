@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Long-code counterpart of ItemSerialNoInput, carrying ItemSerialNoDataDTO rows instead of
     /// ItemSerialNoDetail.
     /// </summary>
-    public class ItemSerialNoInputDTO
+    public partial class ItemSerialNoInputDTO
     {
 		private string itemName;
 

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Auto-numbering structure string together with its component breakdown.
     /// </summary>
-    public class ItemSrAutoNumStructDTO
+    public partial class ItemSrAutoNumStructDTO
     {
 		private string structure;
 

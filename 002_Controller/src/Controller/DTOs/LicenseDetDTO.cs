@@ -12,5 +12,10 @@ namespace Controller.DTOs
 		private string validity;
 
 		private bool isActive;
+
+		public string hddNoNew { get; set; }
+		public string machineIdNew { get; set; }
+		public string ipInfo { get; set; }
+		public bool validLicense { get; set; }
 	}
 }

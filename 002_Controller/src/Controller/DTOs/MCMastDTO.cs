@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Master record; masterType distinguishes kinds sharing this shape.
     /// </summary>
-    public class MCMastDTO
+    public partial class MCMastDTO
     {
 		private short masterType;
 

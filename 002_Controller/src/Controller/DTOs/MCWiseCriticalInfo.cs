@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Per-location stock limits, both by quantity and by days.
     /// </summary>
-    public class MCWiseCriticalInfo
+    public partial class MCWiseCriticalInfo
     {
 		private string mcName;
 

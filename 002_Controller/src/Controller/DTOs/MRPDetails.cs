@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One MRP line; srNo orders lines within a row.
     /// </summary>
-    public class MRPDetails
+    public partial class MRPDetails
     {
 		private int srNo;
 

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Parallel per-field arrays, indexed by field position.
     /// </summary>
-    public class MastConfigDTO
+    public partial class MastConfigDTO
     {
 		private int masterType;
 

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Export options for master details; dates apply only when useDateRange is set.
     /// </summary>
-    public class MastDet2ExportDTO
+    public partial class MastDet2ExportDTO
     {
 		private int masterType;
 

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Maps a source name onto a target master.
     /// </summary>
-    public class MasterMappingDTO
+    public partial class MasterMappingDTO
     {
 		private int masterType;
 

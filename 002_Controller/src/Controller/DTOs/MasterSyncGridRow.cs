@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One grid row selecting which master kinds sync and which operations.
     /// </summary>
-    public class MasterSyncGridRow
+    public partial class MasterSyncGridRow
     {
 		private int masterType;
 

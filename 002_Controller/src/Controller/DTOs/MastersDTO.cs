@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Controller.DTOs
 {
-    public class TDSCatMastDTO
+    public partial class TDSCatMastDTO
     {
         #region Declaration Section
 
@@ -34,7 +34,7 @@ namespace Controller.DTOs
         /// Nested twin of TDSCatDetDTO with wider int keys and a nullable date. Converting between
         /// the two is not a plain assignment in either direction.
         /// </summary>
-        public class TDSCategoryDet
+        public partial class TDSCategoryDet
         {
             #region Declaration Section
 
@@ -57,7 +57,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class TDSInfoDTO
+    public partial class TDSInfoDTO
     {
         #region Declaration Section
 
@@ -145,7 +145,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class TaxCategoryMastDTO
+    public partial class TaxCategoryMastDTO
     {
         #region Declaration Section
 
@@ -166,7 +166,7 @@ namespace Controller.DTOs
 
         #region Sub Class
 
-        public class BranchTaxDetail
+        public partial class BranchTaxDetail
         {
             #region Declaration Section
 
@@ -180,7 +180,7 @@ namespace Controller.DTOs
             #endregion
         }
 
-        public class DateWiseTaxInfo
+        public partial class DateWiseTaxInfo
         {
             #region Declaration Section
 
@@ -276,7 +276,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class TransporterValidationResult
+    public partial class TransporterValidationResult
     {
         #region Declaration Section
 
@@ -293,7 +293,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class UnitMastDTO
+    public partial class UnitMastDTO
     {
         #region Declaration Section
 
@@ -312,7 +312,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class UnreconciledEntryDTO
+    public partial class UnreconciledEntryDTO
     {
         #region Declaration Section
 
@@ -329,7 +329,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class UserControlDTO
+    public partial class UserControlDTO
     {
         #region Declaration Section
 
@@ -350,7 +350,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class VchConfigDTO
+    public partial class VchConfigDTO
     {
         #region Declaration Section
 

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Per-voucher-type grid size limits.
     /// </summary>
-    public class MaxElmtInGridDTO
+    public partial class MaxElmtInGridDTO
     {
 		private int voucherType;
 

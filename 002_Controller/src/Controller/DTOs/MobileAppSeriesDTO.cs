@@ -3,7 +3,7 @@ namespace Controller.DTOs
 	/// <summary>
 	/// Series identifiers used by the mobile app per voucher kind.
 	/// </summary>
-	public class MobileAppSeriesDTO
+	public partial class MobileAppSeriesDTO
 	{
 		private int salesSeries;
 

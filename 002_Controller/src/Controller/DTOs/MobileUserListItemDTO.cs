@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Row shown in the mobile user list.
     /// </summary>
-    public class MobileUserListItemDTO
+    public partial class MobileUserListItemDTO
     {
 		private string userName;
 

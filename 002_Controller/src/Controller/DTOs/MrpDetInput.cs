@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Input for MRP entry on one voucher row with its detail lines.
     /// </summary>
-    public class MrpDetInput
+    public partial class MrpDetInput
     {
 		private string itemName;
 

@@ -4,7 +4,7 @@ namespace Controller.DTOs
 	/// Holds one stock row per item, material centre, unit and up to three parameter values; the
 	/// parameter codes pair with the parameter strings.
 	/// </summary>
-	public class MultiParamStockDataDTO
+	public partial class MultiParamStockDataDTO
 	{
 		private int itemCode;
 

@@ -7,7 +7,7 @@ namespace Controller.DTOs
 	/// Carries one voucher line through parameter-wise stock entry, with flags for new, modified,
 	/// deleted and pending rows.
 	/// </summary>
-	public class MultiParamStockInput
+	public partial class MultiParamStockInput
 	{
 		private string itemName;
 

@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Each list holds one value per unit or price name for priceDate, so the lists are read by the
     /// same index.
     /// </summary>
-    public class MultiPriceDateWiseUI
+    public partial class MultiPriceDateWiseUI
     {
         #region Variables
 

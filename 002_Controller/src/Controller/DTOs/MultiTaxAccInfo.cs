@@ -3,7 +3,7 @@ namespace Controller.DTOs
 	/// <summary>
 	/// Holds one tax line, with separate account codes for tax, surcharge and cess.
 	/// </summary>
-	public class MultiTaxAccInfo
+	public partial class MultiTaxAccInfo
 	{
 		private string taxName;
 

@@ -8,7 +8,7 @@ namespace Controller.DTOs
 	/// <summary>
 	/// Holds opening stock for one item at one material centre.
 	/// </summary>
-	public class OPMCStockDetail
+	public partial class OPMCStockDetail
 	{
 		private int materialCentreCode;
 

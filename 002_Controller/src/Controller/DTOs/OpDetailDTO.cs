@@ -6,7 +6,7 @@ namespace Controller.DTOs
 	/// <summary>
 	/// Holds one opening reference line; a null dueDate means none was set.
 	/// </summary>
-	public class OpDetailDTO
+	public partial class OpDetailDTO
 	{
 		private int srNo;
 

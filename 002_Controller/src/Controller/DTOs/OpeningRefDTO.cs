@@ -6,7 +6,7 @@ namespace Controller.DTOs
 	/// Holds an opening bill reference; refDate and dueDate are nullable, so null means no date was
 	/// given.
 	/// </summary>
-	public class OpeningRefDTO
+	public partial class OpeningRefDTO
 	{
 		private int srNo;
 

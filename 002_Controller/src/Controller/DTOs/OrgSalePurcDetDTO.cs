@@ -6,7 +6,7 @@ namespace Controller.DTOs
 	/// Holds sale or purchase history with decimal amounts, unlike the double values used in the
 	/// other holders.
 	/// </summary>
-	public class OrgSalePurcDetDTO
+	public partial class OrgSalePurcDetDTO
 	{
 		private string voucherNo;
 

@@ -5,7 +5,7 @@ namespace Controller.DTOs
 	/// <summary>
 	/// Holds one stock movement row with running balance quantity and amount.
 	/// </summary>
-	public class PIRData
+	public partial class PIRData
 	{
 		private double quantity;
 

@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// Plain settable bag of grid layout values; nothing here checks that widths, row counts or
     /// column numbers agree with each other, so consumers must not assume they do.
     /// </summary>
-    public class POSGridConfigDTO
+    public partial class POSGridConfigDTO
     {
         /// <summary>
         /// Sizes are doubles while row and column positions further down are ints, so mixing them

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// POS voucher configuration.
     /// </summary>
-    public class POSVchConfigDTO
+    public partial class POSVchConfigDTO
     {
         public POSGridConfigDTO Grid { get; set; }
         public POSSettlementConfigDTO Settlement { get; set; }

@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// One report field's display settings; Position and Idx are separate values and nothing ties
     /// them together.
     /// </summary>
-    public class PRFieldInfoDTO
+    public partial class PRFieldInfoDTO
     {
         public int VType { get; set; }
         public int FieldID { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
 	/// One type serves as both the filter input and the stock row result, so a given use fills only
 	/// part of it.
 	/// </summary>
-	public class ParamStockDetails
+	public partial class ParamStockDetails
 	{
 		public string Bin { get; set; }
 		/// <summary>

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// DTO for predefined bill-settlement entry data.
     /// </summary>
-    public class PredefinedBSEntry
+    public partial class PredefinedBSEntry
     {
         public string PreDefinedID { get; set; }
         public string BName { get; set; }

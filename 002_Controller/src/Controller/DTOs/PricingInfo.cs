@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Pricing information.
     /// </summary>
-    public class PricingInfo
+    public partial class PricingInfo
     {
         public double Disc { get; set; }
         public double SaleIx { get; set; }

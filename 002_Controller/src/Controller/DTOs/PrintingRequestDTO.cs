@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Carries everything one print, preview or duplicate run needs; fields are public and nothing
     /// here checks PageFrom against PageTo.
     /// </summary>
-    public class PrintingRequestDTO
+    public partial class PrintingRequestDTO
     {   public EntityType EntityType;
 
         public int EntityId;

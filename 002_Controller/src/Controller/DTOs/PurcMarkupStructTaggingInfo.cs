@@ -1,4 +1,3 @@
-using Domain.Models.MasterSetup.DTO;
 
 
 namespace Controller.DTOs
@@ -6,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Markup structure tagging for a purchase, keyed by a date type string.
     /// </summary>
-    public class PurcMarkupStructTaggingInfo
+    public partial class PurcMarkupStructTaggingInfo
     {
         public string DateType;
 

@@ -1,6 +1,4 @@
 using Domain.Enums;
-using Domain.Models.Masters.DTO;
-using Domain.Models.MasterSetup.DTO;
 using CrossCutting;
 using System;
 using System.Collections.Generic;
@@ -12,7 +10,7 @@ namespace Controller.DTOs
     /// Input for building or verifying bill references on a voucher; several fields are plain ints
     /// used as flags or ids.
     /// </summary>
-    public class RefInputDTO
+    public partial class RefInputDTO
     {
         public string VocherType;
         public int vchTypeid;

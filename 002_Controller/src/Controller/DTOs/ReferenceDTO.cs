@@ -1,5 +1,3 @@
-using Domain.Models.Masters.DTO;
-using Domain.Models.MasterSetup.DTO;
 using System;
 using System.Net.Http;
 
@@ -9,7 +7,7 @@ namespace Controller.DTOs
     /// One bill reference row linking a ledger amount to an original bill, with currency and
     /// base-currency amounts side by side.
     /// </summary>
-    public class ReferenceDTO
+    public partial class ReferenceDTO
     {
         public int TransactionId;
         public int TransactionDetailId;

@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Contains options for report creation requests.
     /// </summary>
-    public class RepOptionsDTO
+    public partial class RepOptionsDTO
     {
         /// <summary>
         /// None of these fields has an initializer, so each one starts at its type's default until
@@ -250,7 +250,7 @@ namespace Controller.DTOs
         /// The report format choices start as null, just like the other lists. Code that picks an
         /// output format must handle the case where none was set.
         /// </summary>
-        private List<ReportRegistry.ReportFormatOption> _formatOptions;
+        private List<Controller.Reports.ReportRegistry.ReportFormatOption> _formatOptions;
         private int _number44;
         private bool _flag81;
         private bool _flag82;

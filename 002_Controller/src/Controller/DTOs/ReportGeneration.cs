@@ -10,7 +10,7 @@ namespace Controller.DTOs
     /// untyped lists, the on-enter settings, a DataTable copy of the values, a file location and
     /// the header block.
     /// </summary>
-    public class ReportDataResultDTO
+    public partial class ReportDataResultDTO
     {
         private List<string> columnsInfo;
         private List<SRFieldInfoDTO> vngInfo;
@@ -43,7 +43,7 @@ namespace Controller.DTOs
     /// Header settings for a report run. ApproximatedTime is a double here and a string in
     /// ReportHeaderComponentsDTO, so it has to be converted when one is built from the other.
     /// </summary>
-    public class ReportHeaderDTO
+    public partial class ReportHeaderDTO
     {
         private string LoginDate;
         private double ApproximatedTime;
@@ -88,7 +88,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Report Rows DTO
     /// </summary>
-    public class ReportRowsDTO
+    public partial class ReportRowsDTO
     {
         /// <summary>
         /// Every field name joins a source table name to a column name, and most values are strings
@@ -156,7 +156,13 @@ namespace Controller.DTOs
     /// </summary>
     public class SRFieldInfoDTO
     {
-        private string Name;
+        public string Name { get; set; }
+        public int ColumnID { get; set; }
+        public string Heading { get; set; }
+        public int Width { get; set; }
+        public int Alignment { get; set; }
+        public int DataType { get; set; }
+        public bool ShowTotal { get; set; }
         private string columnType;
         private int ColumnWidth;
         private int createID;
@@ -178,8 +184,9 @@ namespace Controller.DTOs
     /// Settings used when a user acts on a report cell. Besides the many long key fields, it
     /// carries command, template and drop-down state.
     /// </summary>
-    public class SROnEnterInfoDTO
+    public partial class SROnEnterInfoDTO
     {
+        public long VchCode { get; set; }
         private long BalanceUniqKey;
         private long BillUniqKey;
         private int TH;
@@ -265,13 +272,17 @@ namespace Controller.DTOs
         private bool warning;
         private List<SRRepDataDTO> childTables;
         private SROnEnterInfoDTO onEnterInfo;
+
+        public List<object> RepFields { get; set; }
+        public int SpecialEffects { get; set; }
+        public SROnEnterInfoDTO OnEnterInfo { get { return onEnterInfo; } set { onEnterInfo = value; } }
     }
 
     /// <summary>
     /// Party settings used during transaction entry: which fields can be edited, credit limits, tax
     /// flags, compound markup and discount choices, and transfer options.
     /// </summary>
-    public class STPTMastDTO
+    public partial class STPTMastDTO
     {
         private short ACCOUNTSMASTERARCHIVED;
         private string SOCategory;
@@ -365,13 +376,13 @@ namespace Controller.DTOs
     /// Holds the document and item tagging for a discount structure. It has the same shape as
     /// SaleMarkupStructTaggingInfo but is kept as a separate type.
     /// </summary>
-    public class SaleDiscStructTaggingInfo
+    public partial class SaleDiscStructTaggingInfo
     {
         private string doc;
         private string item;
     }
 
-    public class SaleMarkupStructTaggingInfo
+    public partial class SaleMarkupStructTaggingInfo
     {
         private string doc;
         private string item;
@@ -402,7 +413,7 @@ namespace Controller.DTOs
     /// One line of a scheme. Ranges come as From/To and Min/Max pairs, and nothing here enforces
     /// that the lower value is at most the upper one.
     /// </summary>
-    public class SchemeDetailDTO
+    public partial class SchemeDetailDTO
     {
         private int slno;
         private string IDescription;
@@ -442,7 +453,7 @@ namespace Controller.DTOs
         private long schemeUniqKey;
     }
 
-    public class SchemeInfoDTO
+    public partial class SchemeInfoDTO
     {
         private string cat;
         private int disamt;
@@ -456,7 +467,7 @@ namespace Controller.DTOs
     /// class name, so renaming the class leaves the root element unchanged.
     /// </summary>
     [System.Xml.Serialization.XmlRootAttribute("Scheme")]
-    public class SchemeMasterDTO
+    public partial class SchemeMasterDTO
     {
         private string internalvno;
         private string externalvno;
@@ -500,7 +511,7 @@ namespace Controller.DTOs
     /// Party search result list. HasUserDefineField tells the caller whether user-defined fields
     /// are present.
     /// </summary>
-    public class SearchPartyResponseDTO
+    public partial class SearchPartyResponseDTO
     {
         private List<SearchPartyResultDTO> Result;
         private bool HasUserDefineField;

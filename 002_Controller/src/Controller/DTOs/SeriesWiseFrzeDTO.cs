@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Freeze entry for a series; EffectiveFrom_AD is non-nullable, so an unset value becomes
     /// DateTime.MinValue.
     /// </summary>
-    public class SeriesWiseFrzeDTO
+    public partial class SeriesWiseFrzeDTO
     {
         public int CompSegMonthNo { get; set; }
         public long DelConfigID { get; set; }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Bill-wise settlement options, mostly flags read as a group.
     /// </summary>
-    public class SettlementConfigDTO
+    public partial class SettlementConfigDTO
     {
         public bool Calculate_OBDiff_Automatically { get; set; }
         public bool Calculate_RD_FromBillRate { get; set; }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Short voucher type summary; the flags are short or int, not bool, so compare them with zero.
     /// </summary>
-    public class ShortMasterDTO
+    public partial class ShortMasterDTO
     {
         public string BalOrRef { get; set; }
         public long F_VchTypeID { get; set; }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Import and export settings for silent mode.
     /// </summary>
-    public class SilentConfigDTO
+    public partial class SilentConfigDTO
     {
         public long CompAgencyID { get; set; }
         public int CreationMode_ExternalImportExport { get; set; }

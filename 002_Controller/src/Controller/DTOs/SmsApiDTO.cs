@@ -3,8 +3,11 @@ namespace Controller.DTOs
     /// <summary>
     /// Gateway settings for SMS, WhatsApp and web-port sending.
     /// </summary>
-    public class SmsApiDTO
+    public partial class SmsApiDTO
     {
+        public string apiName { get; set; }
+        public int smsLength { get; set; }
+        public string smsApi { get; set; }
         public string ApiUrl { get; set; }
         /// <summary>
         /// Holds an API credential in plain text; it is serialised with the rest of the object.

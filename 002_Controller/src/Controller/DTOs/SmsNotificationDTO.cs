@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// SMS notification preferences.
     /// </summary>
-    public class SmsNotificationDTO
+    public partial class SmsNotificationDTO
     {
         public bool AutoSpeechToTextRecognition { get; set; }
         /// <summary>

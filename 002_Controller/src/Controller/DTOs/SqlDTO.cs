@@ -16,5 +16,10 @@ namespace Controller.DTOs
         /// </summary>
         public int SQLStructureXMLData { get; set; }
         public string SQLStructureXMLFile { get; set; }
+        public string serverName { get; set; }
+        public string sqlUserName { get; set; }
+        public string sqlPassword { get; set; }
+        public int mode { get; set; }
+        public string securityFilePath { get; set; }
     }
 }

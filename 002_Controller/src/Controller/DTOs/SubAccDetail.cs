@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Sub-account line of a voucher with amounts in three currencies.
     /// </summary>
-    public class SubAccDetail
+    public partial class SubAccDetail
     {
         public DateTime AccDate { get; set; }
         public int AccMasterID { get; set; }

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Progress report during a sync; the counters are 64-bit for large batches.
     /// </summary>
-    public class SyncProgressDTO
+    public partial class SyncProgressDTO
     {
         public SyncPhase arnPhase { get; set; }
         /// <summary>

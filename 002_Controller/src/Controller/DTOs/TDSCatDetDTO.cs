@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// TDSCategoryDet uses int, so copying a value from that type into this one needs an explicit
     /// cast, and values above 32767 overflow.
     /// </summary>
-    public class TDSCatDetDTO
+    public partial class TDSCatDetDTO
     {
         #region Declaration Section
 

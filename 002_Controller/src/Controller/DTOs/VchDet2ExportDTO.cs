@@ -1,6 +1,6 @@
 namespace Controller.DTOs
 {
-    public class VchDet2ExportDTO
+    public partial class VchDet2ExportDTO
     {
         /// <summary>
         /// Voucher data gathered for export. It holds only data and has no behaviour, so any checks

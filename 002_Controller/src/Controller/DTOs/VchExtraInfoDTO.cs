@@ -1,4 +1,3 @@
-using HeimdallDataAccess.Models;
 using System.Collections.Generic;
 
 namespace Controller.DTOs
@@ -19,7 +18,7 @@ namespace Controller.DTOs
         /// Uses the data-access model type directly instead of a DTO, so changes to that model also
         /// change this shape.
         /// </summary>
-        public List<HeimdallDataAccess.Models.ItemDetail> ItemDetails { get; set; }
+        public List<ItemDetail> ItemDetails { get; set; }
 
         public string VchRemarks { get; set; }
 

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Voucher G S T summary d t o
     /// </summary>
-    public class VchGstSumDTO
+    public partial class VchGstSumDTO
     {
         /// <summary>
         /// Unlike the other voucher DTOs, this one uses short for the type and subtype. Values from

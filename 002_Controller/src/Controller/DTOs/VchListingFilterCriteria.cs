@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Voucher Listing Filter Criteria
     /// </summary>
-    public class VchListingFilterCriteria
+    public partial class VchListingFilterCriteria
     {
         /// <summary>
         /// Start Account Number

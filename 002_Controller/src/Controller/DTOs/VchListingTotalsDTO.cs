@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Summary totals DTO for voucher listing and summary pages
     /// </summary>
-    public class VchListingTotalsDTO
+    public partial class VchListingTotalsDTO
     {
         /// <summary>
         /// Total number of records

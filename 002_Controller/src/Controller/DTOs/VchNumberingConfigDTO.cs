@@ -1,4 +1,3 @@
-using HeimdallDataAccess.Models;
 
 namespace Controller.DTOs
 {

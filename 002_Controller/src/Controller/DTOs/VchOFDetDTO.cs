@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One other-information entry. The line number is a string and the index is an int.
     /// </summary>
-    public class VchOFDetDTO
+    public partial class VchOFDetDTO
     {
         public long OFInfo { get; set; }
         public string OFLineNo { get; set; }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Controller.DTOs
 {
-    public class VchOtherInfoDTO
+    public partial class VchOtherInfoDTO
     {
         /// <summary>
         /// The details and the separate list of line numbers are not kept in step by this class.

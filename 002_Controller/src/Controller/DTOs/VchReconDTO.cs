@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// The amount here is a double, while VchReconcileDTO holds the same amount as a decimal, so
     /// converting between them can change rounding.
     /// </summary>
-    public class VchReconDTO
+    public partial class VchReconDTO
     {
         public string VchRef { get; set; }
         public string VchRefNo { get; set; }

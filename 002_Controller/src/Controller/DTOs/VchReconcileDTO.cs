@@ -1,6 +1,5 @@
 namespace Controller.DTOs
 {
-    using HeimdallDataAccess.Models;
 
     using Newtonsoft.Json;
     /// <summary>

@@ -1,12 +1,11 @@
 namespace Controller.DTOs
 {
-    using HeimdallDataAccess.Models;
     using System.Data.SqlTypes;
 
     /// <summary>
     /// AutoVoucher is an int here, but long in most other DTOs, so large ids cannot fit.
     /// </summary>
-    public class VchRequestDTO
+    public partial class VchRequestDTO
     {
         public int MyCompCode { get; set; }
 

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One series choice. LastVchNo is a long, while AutoVoucher is an int.
     /// </summary>
-    public class VchSeriesDTO
+    public partial class VchSeriesDTO
     {
         public string DisplayName { get; set; }
 

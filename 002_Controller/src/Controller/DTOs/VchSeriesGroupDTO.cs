@@ -1,4 +1,3 @@
-using HeimdallDataAccess.Models;
 using System.Collections.Generic;
 
 namespace Controller.DTOs

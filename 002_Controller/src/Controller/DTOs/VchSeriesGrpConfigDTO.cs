@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Holds untyped collections for the screen, so callers must cast each item to its actual type.
     /// </summary>
-    public class VchSeriesGrpConfigDTO
+    public partial class VchSeriesGrpConfigDTO
     {
         public Collection<object> VchSeriesGroups { get; set; }
 

@@ -1,11 +1,10 @@
 namespace Controller.DTOs
 {
-    using HeimdallDataAccess.Models;
 
     /// <summary>
     /// DTO to represent voucher series number
     /// </summary>
-    public class VchSeriesIDDTO
+    public partial class VchSeriesIDDTO
     {
         /// <summary>
         /// The start and destination numbers are ints here, but VchStNo is a long in

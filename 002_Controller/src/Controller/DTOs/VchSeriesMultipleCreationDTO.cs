@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Input for creating several series at once. The ranges and intervals are strings, so callers
     /// must parse and check them.
     /// </summary>
-    public class VchSeriesMultipleCreationDTO
+    public partial class VchSeriesMultipleCreationDTO
     {
         public List<int> AccessiblePeriods { get; set; }
 

@@ -1,11 +1,10 @@
-using HeimdallDataAccess.Models;
 
 namespace Controller.DTOs
 {
     /// <summary>
     /// Numbering details that go with a voucher series.
     /// </summary>
-    public class VoucherNumberingDTO
+    public partial class VoucherNumberingDTO
     {
         /// <summary>
         /// Voucher type

@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// One row of the bank sync grid. The date and narration columns are bools, not values, so each
     /// row shows flags rather than the data itself.
     /// </summary>
-    public class VoucherSyncGridRow
+    public partial class VoucherSyncGridRow
     {
         public int RecordId { get; set; }
 

@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// Holds warning and alarm options. Most are int settings and some are bool switches;
     /// _eNtAssetValue and _scmPers are double, so converting them to int would lose fractions.
     /// </summary>
-    public class WarningAlarmDTO
+    public partial class WarningAlarmDTO
     {
         private int _bkBase;
         private int _bkCatBase;

@@ -7,7 +7,7 @@ namespace Controller.DTOs
     /// Settings for one XML export or import run. The DateTime pairs bound the period and stay
     /// DateTime.MinValue until set.
     /// </summary>
-    public class XMLExportImportConfigDTO
+    public partial class XMLExportImportConfigDTO
     {
         private string _avdTaxId;
         private int _bookPrefix;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Controller.DTOs
 {
-    public class XMLVchDetDTO
+    public partial class XMLVchDetDTO
     {
         private int _fldId;
         private long _fldNo;

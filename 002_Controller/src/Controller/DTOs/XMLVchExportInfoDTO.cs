@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Inputs for one voucher export run, including two callbacks and the voucher selection.
     /// </summary>
-    public class XMLVchExportInfoDTO
+    public partial class XMLVchExportInfoDTO
     {
         private string _avdTaxId;
         private long _cmpId;

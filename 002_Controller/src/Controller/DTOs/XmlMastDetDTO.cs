@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One master row picked for export, keyed by master id and folio id.
     /// </summary>
-    public class XmlMastDetDTO
+    public partial class XmlMastDetDTO
     {
         private int _fldId;
         private long _mastId;

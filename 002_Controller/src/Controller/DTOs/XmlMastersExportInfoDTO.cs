@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Controller.DTOs
 {
-    public class XmlMastersExportInfoDTO
+    public partial class XmlMastersExportInfoDTO
     {
         private string _avdVendorID;
         private bool _EM;

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// General-purpose carrier of public fields, grouped by type. Unset fields keep their defaults:
     /// 0, false, DateTime.MinValue, or null for the Collection and string fields.
     /// </summary>
-    public class udtGeneral
+    public partial class udtGeneral
     {
         public double Amount1;
         public double D10;

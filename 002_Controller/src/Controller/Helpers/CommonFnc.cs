@@ -6,7 +6,6 @@ using System.Management;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
-using Controller.Encrypt;
 using NPOI.SS.Formula.Functions;
 
 namespace Controller.Helpers
@@ -15,7 +14,7 @@ namespace Controller.Helpers
     /// Shared helpers: drive space status, group lists, setting texts, native session and disk
     /// calls, and date constants.
     /// </summary>
-    public static class CommonFnc
+    public static partial class CommonFnc
     {
         /// <summary>
         /// Declared in rising severity with implicit values 0, 1 and 2. Inserting a member shifts
@@ -33,6 +32,10 @@ namespace Controller.Helpers
             private DriveSpaceSeverity localDriveSeverity;
 
             private string localDriveWarningMessage;
+
+            public DriveSpaceSeverity Severity { get { return localDriveSeverity; } set { localDriveSeverity = value; } }
+
+            public string Message { get { return localDriveWarningMessage; } set { localDriveWarningMessage = value; } }
         }
 
         /// <summary>
@@ -203,6 +206,23 @@ namespace Controller.Helpers
         /// <summary>
         /// BufferBytes must be allocated with exactly 20 elements to match SizeConst.
         /// </summary>
+        /// <summary>
+        /// Drive details filled by GetDiskSerial.dll's GetDriveInfo: the model, serial and firmware
+        /// texts as fixed ANSI buffers.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+        private struct DiskInfo
+        {
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 41)]
+            public string ModelNumber;
+
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 21)]
+            public string SerialNumber;
+
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 9)]
+            public string RevisionNumber;
+        }
+
         private struct DriveBuffer
         {
             public int BufferLength;

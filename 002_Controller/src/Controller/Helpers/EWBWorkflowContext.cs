@@ -19,7 +19,16 @@ namespace Controller.Helpers
         Generating,         
         Printing,           
         Completed,            
-        Failed             
+        Failed,
+        // States the report and e-way bill screens move the workflow through.
+        ExecutingPrintEWB,
+        ErrorReportDisplayed,
+        ErrorDisplayed,
+        ErrorGridShown,
+        ShowingErrorGrid,
+        EditMode,
+        RevalidationRequired,
+        UserProceedWithValidVouchers
     }
 
     /// Holds all state for one EWB generation workflow
@@ -52,5 +61,14 @@ namespace Controller.Helpers
         /// DateTime.MinValue until set, so check it before measuring elapsed time.
         /// </summary>
         private DateTime _startTime;
+        private RepOptionsDTO _editRepOptions;
+        private bool _isRevalidation;
+
+        public EWBWorkflowState State { get { return _state; } set { _state = value; } }
+        public DateTime VchDate { get { return _vchDate; } set { _vchDate = value; } }
+        public RepOptionsDTO RepOpt { get { return _repOptions; } set { _repOptions = value; } }
+        public RepOptionsDTO EditRepOpt { get { return _editRepOptions; } set { _editRepOptions = value; } }
+        public bool IsRevalidation { get { return _isRevalidation; } set { _isRevalidation = value; } }
+        public int RevalidationCount { get { return _revalidationCount; } set { _revalidationCount = value; } }
     }
 }

@@ -10,7 +10,7 @@ namespace Controller.Helpers
     /// <summary>
     /// Per-thread master lookups used while resolving names during import.
     /// </summary>
-    public static class MasterHelper
+    public static partial class MasterHelper
     {
         /// <summary>
         /// ThreadStatic, so each thread starts with null and must fill its own copy.

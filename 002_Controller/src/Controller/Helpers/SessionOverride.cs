@@ -22,5 +22,33 @@ namespace Controller.Helpers
         private static string hoPassword;
         private static string hoDatabase;
         private static SqlDTO hoSqlConfig;
+
+        /// <summary>
+        /// True while session-only settings are in force; the saved settings stay untouched.
+        /// </summary>
+        public static bool IsActive;
+        public static SqlDTO SqlCredentials { get { return currentSqlConfig; } set { currentSqlConfig = value; } }
+        public static string Edition;
+        public static string AccessDataPath;
+        /// <summary>
+        /// The saved settings from before the session override started.
+        /// </summary>
+        public static string OriginalEdition;
+        public static SqlDTO OriginalSqlCredentials;
+        public static string OriginalAccessDataPath;
+
+        /// <summary>
+        /// Ends the session override.
+        /// </summary>
+        public static void Clear()
+        {
+            IsActive = false;
+            currentSqlConfig = null;
+            Edition = null;
+            AccessDataPath = null;
+            OriginalEdition = null;
+            OriginalSqlCredentials = null;
+            OriginalAccessDataPath = null;
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using Domain.Helpers;
 
 namespace Controller.Helpers
 {
@@ -20,5 +19,29 @@ namespace Controller.Helpers
         /// </summary>
         private static readonly HashSet<string> startupRemoved =
             new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Deletes every tracked file that still exists; a file that cannot be deleted (still
+        /// open) stays tracked for the next call.
+        /// </summary>
+        public static void deleteAll()
+        {
+            foreach (string path in pending.Keys)
+            {
+                try
+                {
+                    if (System.IO.File.Exists(path))
+                        System.IO.File.Delete(path);
+                    pending.TryRemove(path, out byte unused);
+                    lock (startupRemoved)
+                    {
+                        startupRemoved.Add(path);
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
     }
 }

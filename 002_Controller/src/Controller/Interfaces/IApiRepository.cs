@@ -1,4 +1,3 @@
-using codeIsFun;
 using Controller.DTOs;
 
 namespace Controller.Interfaces

@@ -1,7 +1,5 @@
 using Controller.DTOs;
-using Controller.HttpRequestTask.AzureWebsite;
 using Domain.Entities;
-using Domain.Helpers;
 using System.Collections.Generic;
 using System.Data.Entity.Core.Objects;
 

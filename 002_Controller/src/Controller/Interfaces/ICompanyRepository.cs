@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Controller.DTOs;
 using System.Data.Entity;
-using Controller.Security;
 using Domain.Entities;
 
 namespace Controller.Interfaces

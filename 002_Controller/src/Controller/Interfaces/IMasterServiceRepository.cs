@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using static Controller.Globals.EnumService;
 using Domain;
 using Controller.DTOs;
 using Controller.Constants;
-using Controller.Globals;
 using Controller.Services;
 using Newtonsoft.Json;
 using System;

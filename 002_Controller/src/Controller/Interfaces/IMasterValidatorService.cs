@@ -1,5 +1,4 @@
 using Controller.Services;
-using static Controller.Globals.EnumService;
 
 namespace Controller.Interfaces
 {

@@ -19,6 +19,29 @@ namespace Controller.Registry
         /// <summary>
         /// A scope that does nothing, shared so there is no need to allocate a new one each time.
         /// </summary>
-        private static readonly IDisposable noOpScope;
+        private static readonly IDisposable noOpScope = new NoOpScope();
+
+        private sealed class NoOpScope : IDisposable
+        {
+            public void Dispose() { }
+        }
+
+        public static IDisposable openFormLoadScope()
+        {
+            return OpenFormLoadScopeFactory?.Invoke() ?? noOpScope;
+        }
+
+        public static IDisposable openFinancialYearScope(int fy)
+        {
+            return OpenFinancialYearScopeFactory?.Invoke(fy) ?? noOpScope;
+        }
+
+        /// <summary>
+        /// False when no data layer has registered a check, since no other year can then be opened.
+        /// </summary>
+        public static bool financialYearAvailable(int fy)
+        {
+            return FinancialYearAvailableCheck != null && FinancialYearAvailableCheck(fy);
+        }
     }
 }

@@ -7,5 +7,14 @@ namespace Controller.Reports
     {
         private readonly string name;
         private readonly object value;
+
+        public DaoFieldProxy(string name, object value)
+        {
+            this.name = name;
+            this.value = value;
+        }
+
+        public string Name { get { return name; } }
+        public object Value { get { return value; } }
     }
 }

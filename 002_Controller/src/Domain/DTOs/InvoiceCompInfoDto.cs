@@ -1,4 +1,3 @@
-using Domain.DataObjects;
 
 namespace Domain.DTOs
 {

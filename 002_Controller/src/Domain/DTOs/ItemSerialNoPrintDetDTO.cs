@@ -4,7 +4,7 @@ namespace Domain.DTOs
     /// Layout for printing item serial numbers. Each optional column has a width and a show flag
     /// that work as a pair.
     /// </summary>
-    public class ItemSerialNoPrintDetDTO
+    public partial class ItemSerialNoPrintDetDTO
     {
         private int itemCode;
         private int vchCode;

@@ -18,11 +18,11 @@ namespace Infrastructure.Constants
         public static int GST_TYPE_OF_DEALER_OVERSEAS_TOURIST = 5;
         public static int GST_TYPE_OF_DEALER_GOVERNMENT_BODY = 6;
         /// <summary>
-        /// Ledger types are copied from TallyConstants at type initialization so both sets of
+        /// Ledger types are copied from Controller.Constants.MasterConstants at type initialization so both sets of
         /// constants keep the same values.
         /// </summary>
-        public static int LEDGER_TYPE_GENERAL = TallyConstants.LEDGER_TYPE_GENERAL;
-        public static int LEDGER_TYPE_SUB = TallyConstants.LEDGER_TYPE_SUB;
+        public static int LEDGER_TYPE_GENERAL = Controller.Constants.MasterConstants.LEDGER_TYPE_GENERAL;
+        public static int LEDGER_TYPE_SUB = Controller.Constants.MasterConstants.LEDGER_TYPE_SUB;
         public static short ACC_REF = 1;
         /// <summary>
         /// Reference method codes for bill-wise entries: a new reference versus an adjustment

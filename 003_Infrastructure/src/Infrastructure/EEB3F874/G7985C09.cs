@@ -1,5 +1,3 @@
-namespace Infrastructure.EEB3F874
-{
     public partial class G7985C09
     {
         private void K3A4933B()
@@ -169,4 +167,3 @@ namespace Infrastructure.EEB3F874
             I71DEC18.HC972B21(new LDA47AAB(BC3BBC04(token)));
         }
     }
-}

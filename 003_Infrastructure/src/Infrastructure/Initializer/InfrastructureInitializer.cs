@@ -1,4 +1,7 @@
 using Infrastructure.Database.DatabaseContext;
+using Controller.Interfaces;
+using Controller.Registry;
+using Infrastructure.Repositories.EF;
 
 namespace Infrastructure.Initializer
 {
@@ -12,5 +15,64 @@ namespace Infrastructure.Initializer
         /// True once initialization has run.
         /// </summary>
         public static bool initialized = false;
+
+        /// <summary>
+        /// Points the contexts and the engine objects at the company compCode and year fy and, for an
+        /// opened company (neither registerCompReg nor commonRepOnly), registers every repository of
+        /// that database's context in ServiceRegistry. The company and common repositories that
+        /// registerCompReg and commonRepOnly stand for are not built yet (see the README).
+        /// </summary>
+        public static void Initialize(bool registerCompReg, bool isSqlDb, string compCode, int fy, string accessDbPath, bool commonRepOnly)
+        {
+            lock (_lockObject)
+            {
+                ContextFactory.Configure(isSqlDb, compCode, fy, accessDbPath);
+                // The engine objects open the same company and year.
+                Controller.BusyObjects.BusyObj.compCode = compCode;
+                Controller.BusyObjects.BusyObj.isSqlDb = isSqlDb;
+                Controller.BusyObjects.BusyObj.fy = fy;
+                Controller.BusyObjects.BusyObj.accessDbPath = accessDbPath;
+                if (registerCompReg || commonRepOnly)
+                {
+                    initialized = true;
+                    return;
+                }
+                RegisterRepositories(ContextFactory.GetDbContext());
+                initialized = true;
+            }
+        }
+
+        /// <summary>
+        /// Registers every repository of a company database on the given context.
+        /// </summary>
+        public static void RegisterRepositories(IMasterDbContext context)
+        {
+            ServiceRegistry.Register<IConnectionInfoProvider>(new ConnectionInfoProvider());
+            ServiceRegistry.Register<IDbContextBatchController>(new DbContextBatchController(context));
+            ServiceRegistry.Register<IImageRepository>(new ImageRepository(context));
+            ServiceRegistry.Register<IUserControlRepository>(new UserControlRepository(context));
+            ServiceRegistry.Register<IUserLogRepository>(new UserLogRepository(context));
+            ServiceRegistry.Register<IUserRepository>(new UserRepository(context));
+            ServiceRegistry.Register<IDashboardCacheRepository>(new DashboardCacheRepository(context));
+            ServiceRegistry.Register<ICountryRepository>(new CountryRepository(context));
+            ServiceRegistry.Register<IImportExcelConfigRepository>(new ImportExcelConfigRepository(context));
+            ServiceRegistry.Register<ISmsApiConfigRepository>(new SmsApiConfigRepository(context));
+            ServiceRegistry.Register<IMCMastRepository>(new MCMastRepository(context));
+            ServiceRegistry.Register<ISTPTMastRepository>(new STPTMastRepository(context));
+            ServiceRegistry.Register<ITaxCategoryRepository>(new TaxCategoryRepository(context));
+            ServiceRegistry.Register<IUnitMastRepository>(new UnitMastRepository(context));
+            ServiceRegistry.Register<IBrokerMastRepository>(new BrokerMastRepository(context));
+            ServiceRegistry.Register<IDSMastRepository>(new DSMastRepository(context));
+            ServiceRegistry.Register<ICCMastRepository>(new CCMastRepository(context));
+            ServiceRegistry.Register<IGroupRepository>(new GroupRepository(context));
+            ServiceRegistry.Register<IBranchRepository>(new BranchRepository(context));
+            ServiceRegistry.Register<IWarningAlarmRepository>(new WarningAlarmRepository(context));
+            ServiceRegistry.Register<IFAQGroupRepository>(new FAQGroupRepository(context));
+            ServiceRegistry.Register<IBackupLogRepository>(new BackupLogRepository(context));
+            ServiceRegistry.Register<IVoucherNumberingRepository>(new VoucherNumberingRepository(context));
+            ServiceRegistry.Register<IMastConfigRepository>(new MastConfigRepository(context));
+            ServiceRegistry.Register<IPartyOpStockRepository>(new PartyOpStockRepository(context));
+            ServiceRegistry.Register<IBCNAutoStructRepository>(new BCNAutoStructRepository(context));
+        }
     }
 }

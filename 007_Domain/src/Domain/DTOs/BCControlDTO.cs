@@ -52,5 +52,42 @@ namespace Domain.DTOs
         List<string> m_BarcodeSameType;
         BCImageStretch m_ImageStretch;
         string m_ImagePathField;
+
+        // Members the screens read and write by these names.
+        public BCTextAlignment Alignment { get; set; }
+        public bool ApplyRotation { get; set; }
+        public int BarWidthMilliInches { get; set; }
+        public string BarcodeCaption { get; set; }
+        public bool Bold { get; set; }
+        public string Caption { get; set; }
+        public bool DrawOuterBox { get; set; }
+        public System.Collections.Generic.List<string> EncodingMap { get; set; }
+        public string FontName { get; set; }
+        public double FontSize { get; set; }
+        public string ForeColor { get; set; }
+        public double HeightInches { get; set; }
+        public string ImagePath { get; set; }
+        public BCImageStretch ImageStretch { get; set; }
+        public bool IsEncodingApplied { get; set; }
+        public bool IsMultiplierApplied { get; set; }
+        public bool Italic { get; set; }
+        public BCControlKind Kind { get; set; }
+        public double LeftMarginInches { get; set; }
+        public int MaxChars { get; set; }
+        public int MaxDecimals { get; set; }
+        public double MultiplierValue { get; set; }
+        public BCTextPlacement Placement { get; set; }
+        public bool PrintInSecondLanguage { get; set; }
+        public int RotationDegrees { get; set; }
+        public bool ShowCaption { get; set; }
+        public string SqlQueryName { get; set; }
+        public bool StrikeThrough { get; set; }
+        public BCSymbology Symbology { get; set; }
+        public int Tag { get; set; }
+        public double TopMarginInches { get; set; }
+        public bool Underline { get; set; }
+        public string Value { get; set; }
+        public double WidthInches { get; set; }
+        public int ZOrder { get; set; }
     }
 }

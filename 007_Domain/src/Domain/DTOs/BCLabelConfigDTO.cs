@@ -11,5 +11,9 @@ namespace Domain.DTOs
         public double LabelWidth { get; set; }
         public double LabelHeight { get; set; }
         public List<BCControlDTO> Controls { get; set; }
+
+        // Members the screens read and write by these names.
+        public double LabelHeightInches { get; set; }
+        public double LabelWidthInches { get; set; }
     }
 }

@@ -41,5 +41,21 @@ namespace Domain.DTOs
         /// </summary>
         public int CreatePageAfterEveryNItems { get; set; }
         public int PrintFromSerialNo { get; set; }
+
+        // The names the sheet and label screens use; all but the last five stand for the members above.
+        public string SheetName { get => FormName; set => FormName = value; }
+        public BCUnit DisplayUnit { get => Unit; set => Unit = value; }
+        public BCSheetStatus SheetStatus { get => Status; set => Status = value; }
+        public double PaperHeightInches { get => PageHeight; set => PageHeight = value; }
+        public double PaperWidthInches { get => PageWidth; set => PageWidth = value; }
+        public double HorizontalGapInches { get => HorizontalGap; set => HorizontalGap = value; }
+        public double VerticalGapInches { get => VerticalGap; set => VerticalGap = value; }
+        public int StickersPerRow { get => LabelsAcross; set => LabelsAcross = value; }
+        public int RowsOfStickers { get => LabelsDown; set => LabelsDown = value; }
+        public double LeftMarginInches { get; set; }
+        public double TopMarginInches { get; set; }
+        public int BarcodeType { get; set; }
+        public string PrinterDriver { get; set; }
+        public bool SetPrinterConfig { get; set; }
     }
 }

@@ -15,5 +15,9 @@ namespace Domain.DTOs
         /// </summary>
         public bool UseDataRows { get; set; } = false;
         public int FormVersion { get; set; } = 0;
+
+        // The format's name, and whether no format is stored under it.
+        public string FormatName { get; set; }
+        public bool FormatNotConfigured { get; set; }
     }
 }

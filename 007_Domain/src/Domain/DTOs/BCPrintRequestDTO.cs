@@ -26,5 +26,16 @@ namespace Domain.DTOs
         /// </summary>
         public bool KeepInSingleFile { get; set; }
         public System.Collections.IList ControlsMasterForVch { get; set; }
+
+        // Members the screens read and write by these names.
+        public System.Collections.IList BCDataDtoList { get; set; }
+        public string FilePath { get; set; }
+        public string FormatName { get; set; }
+        public bool IsThermalPrinter { get; set; }
+        public System.Collections.IList ItemList { get; set; }
+        public int LabelsToSkip { get; set; }
+        public string PriceCategory { get; set; }
+        public int PrinterDpi { get; set; }
+        public string PrinterName { get; set; }
     }
 }

@@ -18,5 +18,16 @@ namespace Domain.DTOs
         public short TitleColumn { get; set; }
         public int Sno { get; set; }
         public int CopyTitlePrintType { get; set; }
+
+        // Members the screens read and write by these names.
+        public int noOfCopies { get; set; }
+        public int rectype { get; set; }
+        public string title1 { get; set; }
+        public string title2 { get; set; }
+        public string title3 { get; set; }
+        public string title4 { get; set; }
+        public string title5 { get; set; }
+        public string titleForNoOfCopies { get; set; }
+        public short type { get; set; }
     }
 }

@@ -14,5 +14,12 @@ namespace Domain.DTOs
         public bool IsText { get; set; }
         public string ByteValue { get; set; }
         public string StringValue { get; set; }
+
+        // Members the screens read and write by these names.
+        public string dscCertName { get; set; }
+        public string dscPin { get; set; }
+        public int dscVendorId { get; set; }
+        public bool printDSC { get; set; }
+        public string strToReplaceForDSC { get; set; }
     }
 }

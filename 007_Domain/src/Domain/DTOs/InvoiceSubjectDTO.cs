@@ -7,5 +7,9 @@ namespace Domain.DTOs
         /// </summary>
         public string Name { get; set; }
         public string Subject { get; set; }
+
+        // Members the screens read and write by these names.
+        public string vchName { get; set; }
+        public string vchNo { get; set; }
     }
 }

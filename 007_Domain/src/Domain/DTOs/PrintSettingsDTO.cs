@@ -150,6 +150,18 @@ namespace Domain.DTOs
         /// </summary>
         private PaperFormat CurrentPaperFormat;// PageSettings;
         private PageLogoDataDto PageLogoData;// PageSettings;
+
+        // Members the screens read and write by these names.
+        public bool ejectPage { get; set; }
+        public bool enableDoubleBody { get; set; }
+        public int pageNo { get; set; }
+        public bool printZeroBS { get; set; }
+        public bool printZeroItems { get; set; }
+        public int totalBodyLines { get; set; }
+        public int totalFooterLines { get; set; }
+        public int totalHeaderLines { get; set; }
+        public bool useFullBodySpace { get; set; }
+        public int winFontType { get; set; }
     }
     /// <summary>
     /// Printer-level settings. The margins here are doubles in millimetres, while the
@@ -174,6 +186,23 @@ namespace Domain.DTOs
         private int RegularPrintCount;// PrinterConfigDTO;
         private int ExtendedPrintCount;// PrinterConfigDTO;
         private PaperFormat PaperFormat;// PrinterConfigDTO;
+
+        // Members the screens read and write by these names.
+        public bool alwaysCreateSpoolFile { get; set; }
+        public string dosDrvName { get; set; }
+        public int fileNameBasis { get; set; }
+        public string filePath { get; set; }
+        public double leftMargin { get; set; }
+        public int linesPerPage { get; set; }
+        public int linesPerPageLandscape { get; set; }
+        public double multiplierLandscape { get; set; }
+        public double multiplierNormal { get; set; }
+        public int noOfCopies { get; set; }
+        public int pageLen { get; set; }
+        public PaperFormat paperFormat { get; set; }
+        public int printType { get; set; }
+        public double topMargin { get; set; }
+        public string winDrvName { get; set; }
     }
     /// <summary>
     /// Both arrays start null, and nothing here ties their lengths together.
@@ -186,6 +215,10 @@ namespace Domain.DTOs
         /// </summary>
         private double[] noOfBillOutstanding;
         private double[] outstanding;
+
+        // Members the screens read and write by these names.
+        public double[] payable { get; set; }
+        public double[] receivable { get; set; }
     }
     /// <summary>
     /// Receivable and payable totals, each paired with its bill count.
@@ -201,6 +234,10 @@ namespace Domain.DTOs
 
         private double payableAmt;
         private double noOfBillsPayable;
+
+        // Members the screens read and write by these names.
+        public double payables { get; set; }
+        public double receivables { get; set; }
     }
     /// <summary>
     /// Second-language printing switches. Several flags here share names with fields in
@@ -330,6 +367,32 @@ namespace Domain.DTOs
         private bool showPlainAmtSeperator;
         private bool highlightNetAmtByZoom;
         private bool showNarrInNextPage;
+
+        // Members the screens read and write by these names.
+        public string AutoPrintHeading { get; set; }
+        public string DocumentName { get; set; }
+        public bool Eject { get; set; }
+        public string Header { get; set; }
+        public StdInvOtherInfoDTO InvOtherInfo { get; set; }
+        public bool MultiTaxRI { get; set; }
+        public bool PrintCancelledImage { get; set; }
+        public bool PrintChallanNoCont { get; set; }
+        public bool PrintItemsValue { get; set; }
+        public bool PrintLandScapeMode { get; set; }
+        public bool PrintLogo { get; set; }
+        public bool PrintNonImpactBS { get; set; }
+        public bool PrintOF { get; set; }
+        public bool PrintOrderNoCont { get; set; }
+        public bool PrintPartyAadhaarNo { get; set; }
+        public bool PrintPartyEMailID { get; set; }
+        public bool PrintPartyMobileNo { get; set; }
+        public bool PrintPartyPANNO { get; set; }
+        public bool PrintPartyStateSep { get; set; }
+        public bool PrintQuotationNoCont { get; set; }
+        public bool PrintSubLedger { get; set; }
+        public bool PrintZeroBS { get; set; }
+        public string Sign1 { get; set; }
+        public bool SkipBSSubTotals { get; set; }
     }
     /// <summary>
     /// Extra invoice switches. Each field is a bool, so a new instance has every switch off.
@@ -362,6 +425,33 @@ namespace Domain.DTOs
     private bool bShowRefNoPartyRefNo;
     private bool bShowStocktransferCompGSTNO;
 
+
+        // Members the screens read and write by these names.
+        public bool OF0 { get; set; }
+        public bool OF1 { get; set; }
+        public bool OF10 { get; set; }
+        public bool OF11 { get; set; }
+        public bool OF12 { get; set; }
+        public bool OF13 { get; set; }
+        public bool OF14 { get; set; }
+        public bool OF15 { get; set; }
+        public bool OF16 { get; set; }
+        public bool OF17 { get; set; }
+        public bool OF18 { get; set; }
+        public bool OF19 { get; set; }
+        public bool OF2 { get; set; }
+        public bool OF3 { get; set; }
+        public bool OF4 { get; set; }
+        public bool OF5 { get; set; }
+        public bool OF6 { get; set; }
+        public bool OF7 { get; set; }
+        public bool OF8 { get; set; }
+        public bool OF9 { get; set; }
+        public bool PrintEWayBillNo { get; set; }
+        public bool PrintGRNo { get; set; }
+        public bool PrintStation { get; set; }
+        public bool PrintTransport { get; set; }
+        public bool PrintVehicle { get; set; }
     }
     /// <summary>
     /// Amounts for one item line of a transaction.

@@ -218,5 +218,9 @@ namespace Domain.DTOs
         /// Each entry is a BDEntryDto carrying a default value both as a serial number and as text.
         /// </summary>
         public List<BDEntryDto> BodSerType { get; set; }
+
+        // Members the screens read and write by these names.
+        public long BranchCode { get; set; }
+        public bool SuperUser { get; set; }
     }
 }

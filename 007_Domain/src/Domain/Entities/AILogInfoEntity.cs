@@ -47,5 +47,21 @@ namespace Domain.Entities
         public DateTime createdon { get { return _createdon; } set { _createdon = value; } }
         private DateTime _updatedon;
         public DateTime updatedon { get { return _updatedon; } set { _updatedon = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int Userno { get => _userno; set => _userno = value; }
+        public int Reportopid { get => _reportopid; set => _reportopid = value; }
+        public string Modelused { get => _modelused; set => _modelused = value; }
+        public string Reportname { get => _reportname; set => _reportname = value; }
+        public string Reportfilters { get => _reportfilters; set => _reportfilters = value; }
+        public DateTime Requestgenerateddt { get => _requestgenerateddt; set => _requestgenerateddt = value; }
+        public int Responsegeneratetimesec { get => _responsegeneratetimesec; set => _responsegeneratetimesec = value; }
+        public string Vouchertype { get => _vouchertype; set => _vouchertype = value; }
+        public string Voucherno { get => _voucherno; set => _voucherno = value; }
+        public string Vouchermaster_guid { get => _vouchermaster_guid; set => _vouchermaster_guid = value; }
+        public string Vouchertrans_guid { get => _vouchertrans_guid; set => _vouchertrans_guid = value; }
+        public string Responsedata { get => _responsedata; set => _responsedata = value; }
+        public DateTime Createdon { get => _createdon; set => _createdon = value; }
+        public DateTime Updatedon { get => _updatedon; set => _updatedon = value; }
     }
 }

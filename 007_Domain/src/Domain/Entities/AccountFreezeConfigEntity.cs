@@ -16,5 +16,10 @@ namespace Domain.Entities
         /// </summary>
         private DateTime? _allowedtill;
         public DateTime? allowedtill { get { return _allowedtill; } set { _allowedtill = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short Forms { get => _forms; set => _forms = value; }
+        public int Featureno { get => _featureno; set => _featureno = value; }
+        public DateTime? Allowedtill { get => _allowedtill; set => _allowedtill = value; }
     }
 }

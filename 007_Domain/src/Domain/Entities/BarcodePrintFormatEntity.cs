@@ -25,5 +25,14 @@ namespace Domain.Entities
         /// </summary>
         private bool _issystemdefined;
         public bool issystemdefined { get { return _issystemdefined; }set { _issystemdefined = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int Guid { get => _guid; set => _guid = value; }
+        public string Formatname { get => _formatname; set => _formatname = value; }
+        public string Formatstring { get => _formatstring; set => _formatstring = value; }
+        public int Masteridno { get => _masteridno; set => _masteridno = value; }
+        public DateTime Createdon { get => _createdon; set => _createdon = value; }
+        public DateTime Updatedon { get => _updatedon; set => _updatedon = value; }
+        public bool Issystemdefined { get => _issystemdefined; set => _issystemdefined = value; }
     }
 }

@@ -92,5 +92,38 @@ namespace Domain.Entities
         /// </summary>
         private short? _galist;
         public short? galist { get { return _galist; } set { _galist = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int Guid { get => _guid; set => _guid = value; }
+        public string Userinfo { get => _userinfo; set => _userinfo = value; }
+        public string Companyname { get => _companyname; set => _companyname = value; }
+        public string Authenticationtoken { get => _authenticationtoken; set => _authenticationtoken = value; }
+        public string Businessid { get => _businessid; set => _businessid = value; }
+        public string Apikey { get => _apikey; set => _apikey = value; }
+        public string Apisecretkey { get => _apisecretkey; set => _apisecretkey = value; }
+        public string Billsenderip { get => _billsenderip; set => _billsenderip = value; }
+        public string Billsenderdeviceid { get => _billsenderdeviceid; set => _billsenderdeviceid = value; }
+        public string Billsenderdevicename { get => _billsenderdevicename; set => _billsenderdevicename = value; }
+        public string Uniqueidgenurl { get => _uniqueidgenurl; set => _uniqueidgenurl = value; }
+        public string Uploadbilljsonurl { get => _uploadbilljsonurl; set => _uploadbilljsonurl = value; }
+        public string Generateirnurl { get => _generateirnurl; set => _generateirnurl = value; }
+        public string Getpdfurl { get => _getpdfurl; set => _getpdfurl = value; }
+        public string Lasttokengenerated { get => _lasttokengenerated; set => _lasttokengenerated = value; }
+        public string Bulkgenerateirnurl { get => _bulkgenerateirnurl; set => _bulkgenerateirnurl = value; }
+        public string Printbarcode { get => _printbarcode; set => _printbarcode = value; }
+        public string Printbarcodeqty { get => _printbarcodeqty; set => _printbarcodeqty = value; }
+        public string Barcodefooter { get => _barcodefooter; set => _barcodefooter = value; }
+        public int? Usebarcodevalue { get => _usebarcodevalue; set => _usebarcodevalue = value; }
+        public string Makenearbillsettleentry { get => _makenearbillsettleentry; set => _makenearbillsettleentry = value; }
+        public short? Printbarcodeonbackendentry { get => _printbarcodeonbackendentry; set => _printbarcodeonbackendentry = value; }
+        public string Useeinvoiceapi { get => _useeinvoiceapi; set => _useeinvoiceapi = value; }
+        public string Earlierproductionsite { get => _earlierproductionsite; set => _earlierproductionsite = value; }
+        public string Apidtlurl { get => _apidtlurl; set => _apidtlurl = value; }
+        public string Overrideeinvdate { get => _overrideeinvdate; set => _overrideeinvdate = value; }
+        public string Overrideeinvdtto { get => _overrideeinvdtto; set => _overrideeinvdtto = value; }
+        public string Proxyserver { get => _proxyserver; set => _proxyserver = value; }
+        public string Proxyenable { get => _proxyenable; set => _proxyenable = value; }
+        public string Proxyport { get => _proxyport; set => _proxyport = value; }
+        public short? Galist { get => _galist; set => _galist = value; }
     }
 }

@@ -63,5 +63,26 @@ namespace Domain.Entities
         /// </summary>
         private string _changedprop;
         public string changedprop { get { return _changedprop; } set { _changedprop = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public string Guid { get => _guid; set => _guid = value; }
+        public DateTime Entrydate { get => _entrydate; set => _entrydate = value; }
+        public short Dbsite { get => _dbsite; set => _dbsite = value; }
+        public short Forms { get => _forms; set => _forms = value; }
+        public short Entryid { get => _entryid; set => _entryid = value; }
+        public string Usrname { get => _usrname; set => _usrname = value; }
+        public string Masterid { get => _masterid; set => _masterid = value; }
+        public int Fcyear { get => _fcyear; set => _fcyear = value; }
+        public int Userno { get => _userno; set => _userno = value; }
+        public int Masteridno { get => _masteridno; set => _masteridno = value; }
+        public short Evntid { get => _evntid; set => _evntid = value; }
+        public short Invtyp { get => _invtyp; set => _invtyp = value; }
+        public short Isauditlog { get => _isauditlog; set => _isauditlog = value; }
+        public double Tottrackid { get => _tottrackid; set => _tottrackid = value; }
+        public double Sysid { get => _sysid; set => _sysid = value; }
+        public double Workid { get => _workid; set => _workid = value; }
+        public string Dbtitle { get => _dbtitle; set => _dbtitle = value; }
+        public string Comptitle { get => _comptitle; set => _comptitle = value; }
+        public string Changedprop { get => _changedprop; set => _changedprop = value; }
     }
 }

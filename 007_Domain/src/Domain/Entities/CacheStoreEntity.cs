@@ -28,5 +28,14 @@ namespace Domain.Entities
         public string createuser { get { return _createuser; } set { _createuser = value; } }
         private DateTime _createdon;
         public DateTime createdon { get { return _createdon; } set { _createdon = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public string Cachekey { get => _cachekey; set => _cachekey = value; }
+        public string Cachevalue { get => _cachevalue; set => _cachevalue = value; }
+        public string Cachemasterid { get => _cachemasterid; set => _cachemasterid = value; }
+        public int Cacheuserid { get => _cacheuserid; set => _cacheuserid = value; }
+        public int? Licenceid { get => _licenceid; set => _licenceid = value; }
+        public string Createuser { get => _createuser; set => _createuser = value; }
+        public DateTime Createdon { get => _createdon; set => _createdon = value; }
     }
 }

@@ -31,5 +31,15 @@ namespace Domain.Entities
         /// </summary>
         private string _payorrcvdby;
         public string payorrcvdby { get { return _payorrcvdby; } set { _payorrcvdby = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short Context { get => _context; set => _context = value; }
+        public int Id { get => _id; set => _id = value; }
+        public short? Eid { get => _eid; set => _eid = value; }
+        public DateTime? Dated { get => _dated; set => _dated = value; }
+        public string Chqno { get => _chqno; set => _chqno = value; }
+        public double? Dbhamt { get => _dbhamt; set => _dbhamt = value; }
+        public double? Crhamt { get => _crhamt; set => _crhamt = value; }
+        public string Payorrcvdby { get => _payorrcvdby; set => _payorrcvdby = value; }
     }
 }

@@ -37,5 +37,18 @@ namespace Domain.Entities
         public double? currencyrate { get { return _currencyrate; } set { _currencyrate = value; } }
         private string _payorrcvdby;
         public string payorrcvdby { get { return _payorrcvdby; } set { _payorrcvdby = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short Forms { get => _forms; set => _forms = value; }
+        public int Context { get => _context; set => _context = value; }
+        public short? Id { get => _id; set => _id = value; }
+        public DateTime? Dated { get => _dated; set => _dated = value; }
+        public string Chqno { get => _chqno; set => _chqno = value; }
+        public double? Openingamt { get => _openingamt; set => _openingamt = value; }
+        public double? Closingamt { get => _closingamt; set => _closingamt = value; }
+        public double? Chequedebitamt { get => _chequedebitamt; set => _chequedebitamt = value; }
+        public double? Chequecreditamt { get => _chequecreditamt; set => _chequecreditamt = value; }
+        public double? Currencyrate { get => _currencyrate; set => _currencyrate = value; }
+        public string Payorrcvdby { get => _payorrcvdby; set => _payorrcvdby = value; }
     }
 }

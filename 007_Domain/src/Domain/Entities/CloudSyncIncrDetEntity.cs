@@ -18,5 +18,10 @@ namespace Domain.Entities
         /// </summary>
         private string _incrid;
         public string incrid { get { return _incrid; } set { _incrid = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int Crid { get => _crid; set => _crid = value; }
+        public short Entrynofield { get => _entrynofield; set => _entrynofield = value; }
+        public string Incrid { get => _incrid; set => _incrid = value; }
     }
 }

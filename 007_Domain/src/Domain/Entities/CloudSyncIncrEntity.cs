@@ -40,5 +40,19 @@ namespace Domain.Entities
         /// </summary>
         private string _updatequerystr;
         public string updatequerystr { get { return _updatequerystr; } set { _updatequerystr = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int Guid { get => _guid; set => _guid = value; }
+        public short? Evntid { get => _evntid; set => _evntid = value; }
+        public short? Forms { get => _forms; set => _forms = value; }
+        public short? Dbsite { get => _dbsite; set => _dbsite = value; }
+        public int? Masteridno { get => _masteridno; set => _masteridno = value; }
+        public DateTime? Entrydate { get => _entrydate; set => _entrydate = value; }
+        public short? Entryid { get => _entryid; set => _entryid = value; }
+        public string Usrnm { get => _usrnm; set => _usrnm = value; }
+        public short? Evntidcr { get => _evntidcr; set => _evntidcr = value; }
+        public string Evntstr { get => _evntstr; set => _evntstr = value; }
+        public string Merge { get => _merge; set => _merge = value; }
+        public string Updatequerystr { get => _updatequerystr; set => _updatequerystr = value; }
     }
 }

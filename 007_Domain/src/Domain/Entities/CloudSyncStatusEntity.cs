@@ -29,5 +29,14 @@ namespace Domain.Entities
         public string dbname { get { return _dbname; } set { _dbname = value; } }
         private DateTime? _updatedat;
         public DateTime? updatedat { get { return _updatedat; } set { _updatedat = value; } }
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int Syncid { get => _syncid; set => _syncid = value; }
+        public short? Attemptno { get => _attemptno; set => _attemptno = value; }
+        public string Autoruminterval { get => _autoruminterval; set => _autoruminterval = value; }
+        public string Applicationid { get => _applicationid; set => _applicationid = value; }
+        public string Ipaddress { get => _ipaddress; set => _ipaddress = value; }
+        public string Dbname { get => _dbname; set => _dbname = value; }
+        public DateTime? Updatedat { get => _updatedat; set => _updatedat = value; }
     }
 }

@@ -33,5 +33,24 @@ namespace Domain.Entities
         private string buyerGstin;
         private string transporterName;
         private string vehicleNo;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public string EwbNo { get => ewbNo; set => ewbNo = value; }
+        public string DestRef { get => destRef; set => destRef = value; }
+        public Nullable<DateTime> GeneratedDate { get => generatedDate; set => generatedDate = value; }
+        public string GeneratedBy { get => generatedBy; set => generatedBy = value; }
+        public Nullable<DateTime> ExpiryDate { get => expiryDate; set => expiryDate = value; }
+        public string GenMode { get => genMode; set => genMode = value; }
+        public string ActualDist { get => actualDist; set => actualDist = value; }
+        public string Status { get => status; set => status = value; }
+        public string Json { get => json; set => json = value; }
+        public Nullable<double> OverAllTaxable { get => overAllTaxable; set => overAllTaxable = value; }
+        public string SupplierCity { get => supplierCity; set => supplierCity = value; }
+        public string BuyerLegalName { get => buyerLegalName; set => buyerLegalName = value; }
+        public Nullable<DateTime> LastModifiedOn { get => lastModifiedOn; set => lastModifiedOn = value; }
+        public Nullable<int> DocCount { get => docCount; set => docCount = value; }
+        public string BuyerGstin { get => buyerGstin; set => buyerGstin = value; }
+        public string TransporterName { get => transporterName; set => transporterName = value; }
+        public string VehicleNo { get => vehicleNo; set => vehicleNo = value; }
     }
 }

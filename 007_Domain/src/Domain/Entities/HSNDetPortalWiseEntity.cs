@@ -20,5 +20,15 @@ namespace Domain.Entities
         private string descriptionForHSN;
         private Nullable<short> compSchemeRate;
         private string descriptionForCompositionSchemeHSN;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public string Hsn { get => hsn; set => hsn = value; }
+        public Nullable<DateTime> EffectiveFromDate { get => effectiveFromDate; set => effectiveFromDate = value; }
+        public Nullable<short> RegularRate { get => regularRate; set => regularRate = value; }
+        public string Description { get => description; set => description = value; }
+        public Nullable<short> Cess { get => cess; set => cess = value; }
+        public string DescriptionForHSN { get => descriptionForHSN; set => descriptionForHSN = value; }
+        public Nullable<short> CompSchemeRate { get => compSchemeRate; set => compSchemeRate = value; }
+        public string DescriptionForCompositionSchemeHSN { get => descriptionForCompositionSchemeHSN; set => descriptionForCompositionSchemeHSN = value; }
     }
 }

@@ -24,5 +24,21 @@ namespace Domain.Entities
         private string alias;
         private string remarks;
         private string extraInfo;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short RecordType { get => recordType; set => recordType = value; }
+        public string NameAlias { get => nameAlias; set => nameAlias = value; }
+        public int Code { get => code; set => code = value; }
+        public short MasterType { get => masterType; set => masterType = value; }
+        public short Status { get => status; set => status = value; }
+        public string Name { get => name; set => name = value; }
+        public int? ParentCode { get => parentCode; set => parentCode = value; }
+        public int? GroupCode { get => groupCode; set => groupCode = value; }
+        public short? SortOrder { get => sortOrder; set => sortOrder = value; }
+        public int? LinkCode { get => linkCode; set => linkCode = value; }
+        public string PrintName { get => printName; set => printName = value; }
+        public string Alias { get => alias; set => alias = value; }
+        public string Remarks { get => remarks; set => remarks = value; }
+        public string ExtraInfo { get => extraInfo; set => extraInfo = value; }
     }
 }

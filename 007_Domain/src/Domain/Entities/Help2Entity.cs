@@ -12,5 +12,11 @@ namespace Domain.Entities
         /// A null reference is the default when unset.
         /// </summary>
         private string value;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short RecordType { get => recordType; set => recordType = value; }
+        public short MasterType { get => masterType; set => masterType = value; }
+        public int Code { get => code; set => code = value; }
+        public string Value { get => this.value; set => this.value = value; }
     }
 }

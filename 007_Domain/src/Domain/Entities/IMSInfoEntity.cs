@@ -60,5 +60,47 @@ namespace Domain.Entities
         private DateTime createdOn;
         private DateTime modifiedOn;
         private string notes;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short Id { get => id; set => id = value; }
+        public short ProductType { get => productType; set => productType = value; }
+        public short Version { get => version; set => version = value; }
+        public string SerialNo { get => serialNo; set => serialNo = value; }
+        public string CompanyName { get => companyName; set => companyName = value; }
+        public string Address1 { get => address1; set => address1 = value; }
+        public string Address2 { get => address2; set => address2 = value; }
+        public string Address3 { get => address3; set => address3 = value; }
+        public string City { get => city; set => city = value; }
+        public string State { get => state; set => state = value; }
+        public string Phone { get => phone; set => phone = value; }
+        public string Email { get => email; set => email = value; }
+        public DateTime InstallDate { get => installDate; set => installDate = value; }
+        public string InstalledBy { get => installedBy; set => installedBy = value; }
+        public DateTime ExpiryDate { get => expiryDate; set => expiryDate = value; }
+        public string LicenceKey { get => licenceKey; set => licenceKey = value; }
+        public string ActivationCode { get => activationCode; set => activationCode = value; }
+        public string Remarks { get => remarks; set => remarks = value; }
+        public double Rate { get => rate; set => rate = value; }
+        public double Discount { get => discount; set => discount = value; }
+        public double TaxRate { get => taxRate; set => taxRate = value; }
+        public double Amount { get => amount; set => amount = value; }
+        public double PaidAmount { get => paidAmount; set => paidAmount = value; }
+        public double BalanceAmount { get => balanceAmount; set => balanceAmount = value; }
+        public short UserCount { get => userCount; set => userCount = value; }
+        public short NodeCount { get => nodeCount; set => nodeCount = value; }
+        public short CompanyCount { get => companyCount; set => companyCount = value; }
+        public bool IsActive { get => isActive; set => isActive = value; }
+        public bool IsRegistered { get => isRegistered; set => isRegistered = value; }
+        public bool IsNetwork { get => isNetwork; set => isNetwork = value; }
+        public bool IsDemo { get => isDemo; set => isDemo = value; }
+        public bool IsBlocked { get => isBlocked; set => isBlocked = value; }
+        public int LoginCount { get => loginCount; set => loginCount = value; }
+        public int VoucherCount { get => voucherCount; set => voucherCount = value; }
+        public int MasterCount { get => masterCount; set => masterCount = value; }
+        public int ItemCount { get => itemCount; set => itemCount = value; }
+        public int MaxVoucherCount { get => maxVoucherCount; set => maxVoucherCount = value; }
+        public DateTime CreatedOn { get => createdOn; set => createdOn = value; }
+        public DateTime ModifiedOn { get => modifiedOn; set => modifiedOn = value; }
+        public string Notes { get => notes; set => notes = value; }
     }
 }

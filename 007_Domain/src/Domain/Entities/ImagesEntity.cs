@@ -16,5 +16,15 @@ namespace Domain.Entities
         /// </summary>
         private bool isDefault;
         private string description;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short RecordType { get => recordType; set => recordType = value; }
+        public int Code { get => code; set => code = value; }
+        public byte[] ImageData { get => imageData; set => imageData = value; }
+        public string ImageName { get => imageName; set => imageName = value; }
+        public byte[] ThumbnailData { get => thumbnailData; set => thumbnailData = value; }
+        public string ThumbnailName { get => thumbnailName; set => thumbnailName = value; }
+        public bool IsDefault { get => isDefault; set => isDefault = value; }
+        public string Description { get => description; set => description = value; }
     }
 }

@@ -60,5 +60,49 @@ namespace Domain.Entities
         private int? creatorCode;
         private DateTime? modifiedOn;
         private int? modifierCode;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public DateTime Date { get => date; set => date = value; }
+        public int VoucherCode { get => voucherCode; set => voucherCode = value; }
+        public int ItemCode { get => itemCode; set => itemCode = value; }
+        public short SerialNo { get => serialNo; set => serialNo = value; }
+        public short? RecordType { get => recordType; set => recordType = value; }
+        public string BatchNo { get => batchNo; set => batchNo = value; }
+        public short? MasterType { get => masterType; set => masterType = value; }
+        public short? VoucherType { get => voucherType; set => voucherType = value; }
+        public int? AccountCode { get => accountCode; set => accountCode = value; }
+        public short? ItemSrNo { get => itemSrNo; set => itemSrNo = value; }
+        public short? ParamSrNo { get => paramSrNo; set => paramSrNo = value; }
+        public int? MaterialCentreCode { get => materialCentreCode; set => materialCentreCode = value; }
+        public string ParamText1 { get => paramText1; set => paramText1 = value; }
+        public string ParamText2 { get => paramText2; set => paramText2 = value; }
+        public string ParamText3 { get => paramText3; set => paramText3 = value; }
+        public string ParamText4 { get => paramText4; set => paramText4 = value; }
+        public string ParamText5 { get => paramText5; set => paramText5 = value; }
+        public string ParamText6 { get => paramText6; set => paramText6 = value; }
+        public string ParamText7 { get => paramText7; set => paramText7 = value; }
+        public string ParamText8 { get => paramText8; set => paramText8 = value; }
+        public string ParamText9 { get => paramText9; set => paramText9 = value; }
+        public string ParamText10 { get => paramText10; set => paramText10 = value; }
+        public string ParamText11 { get => paramText11; set => paramText11 = value; }
+        public string ParamText12 { get => paramText12; set => paramText12 = value; }
+        public string ParamText13 { get => paramText13; set => paramText13 = value; }
+        public double? ParamValue1 { get => paramValue1; set => paramValue1 = value; }
+        public double? ParamValue2 { get => paramValue2; set => paramValue2 = value; }
+        public double? ParamValue3 { get => paramValue3; set => paramValue3 = value; }
+        public double? ParamValue4 { get => paramValue4; set => paramValue4 = value; }
+        public double? ParamValue5 { get => paramValue5; set => paramValue5 = value; }
+        public double? ParamValue6 { get => paramValue6; set => paramValue6 = value; }
+        public double? ParamValue7 { get => paramValue7; set => paramValue7 = value; }
+        public double? ParamValue8 { get => paramValue8; set => paramValue8 = value; }
+        public double? ParamValue9 { get => paramValue9; set => paramValue9 = value; }
+        public double? ParamValue10 { get => paramValue10; set => paramValue10 = value; }
+        public double? ParamValue11 { get => paramValue11; set => paramValue11 = value; }
+        public double? ParamValue12 { get => paramValue12; set => paramValue12 = value; }
+        public double? ParamValue13 { get => paramValue13; set => paramValue13 = value; }
+        public string Remarks { get => remarks; set => remarks = value; }
+        public int? CreatorCode { get => creatorCode; set => creatorCode = value; }
+        public DateTime? ModifiedOn { get => modifiedOn; set => modifiedOn = value; }
+        public int? ModifierCode { get => modifierCode; set => modifierCode = value; }
     }
 }

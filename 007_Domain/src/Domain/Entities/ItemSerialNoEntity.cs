@@ -42,5 +42,35 @@ namespace Domain.Entities
         /// </summary>
         private short status;
         private int sourceCode;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public short RecordType { get => recordType; set => recordType = value; }
+        public string SerialNo { get => serialNo; set => serialNo = value; }
+        public short VoucherType { get => voucherType; set => voucherType = value; }
+        public DateTime Date { get => date; set => date = value; }
+        public int VoucherCode { get => voucherCode; set => voucherCode = value; }
+        public int ItemCode { get => itemCode; set => itemCode = value; }
+        public int AccountCode { get => accountCode; set => accountCode = value; }
+        public string VoucherNo { get => voucherNo; set => voucherNo = value; }
+        public int MaterialCentreCode { get => materialCentreCode; set => materialCentreCode = value; }
+        public double? Quantity { get => quantity; set => quantity = value; }
+        public double? AltQuantity { get => altQuantity; set => altQuantity = value; }
+        public double? Price { get => price; set => price = value; }
+        public double? Amount { get => amount; set => amount = value; }
+        public double? Mrp { get => mrp; set => mrp = value; }
+        public double? Discount { get => discount; set => discount = value; }
+        public short ItemSrNo { get => itemSrNo; set => itemSrNo = value; }
+        public string BatchNo { get => batchNo; set => batchNo = value; }
+        public string MfgDate { get => mfgDate; set => mfgDate = value; }
+        public string ExpiryDate { get => expiryDate; set => expiryDate = value; }
+        public string Warranty { get => warranty; set => warranty = value; }
+        public string Remarks { get => remarks; set => remarks = value; }
+        public string Narration1 { get => narration1; set => narration1 = value; }
+        public string Narration2 { get => narration2; set => narration2 = value; }
+        public string Reference { get => reference; set => reference = value; }
+        public string CustomField1 { get => customField1; set => customField1 = value; }
+        public string CustomField2 { get => customField2; set => customField2 = value; }
+        public short Status { get => status; set => status = value; }
+        public int SourceCode { get => sourceCode; set => sourceCode = value; }
     }
 }

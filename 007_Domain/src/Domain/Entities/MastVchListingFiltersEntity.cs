@@ -25,5 +25,18 @@ namespace Domain.Entities
         /// Null leaves the choice open, distinct from false.
         /// </summary>
         private bool? showCancelled;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int UserCode { get => userCode; set => userCode = value; }
+        public int VoucherType { get => voucherType; set => voucherType = value; }
+        public int SeriesCode { get => seriesCode; set => seriesCode = value; }
+        public int AccountCode { get => accountCode; set => accountCode = value; }
+        public int? MaterialCentreCode { get => materialCentreCode; set => materialCentreCode = value; }
+        public DateTime? FromDate { get => fromDate; set => fromDate = value; }
+        public DateTime? ToDate { get => toDate; set => toDate = value; }
+        public string VoucherNoFrom { get => voucherNoFrom; set => voucherNoFrom = value; }
+        public string VoucherNoTo { get => voucherNoTo; set => voucherNoTo = value; }
+        public string Narration { get => narration; set => narration = value; }
+        public bool? ShowCancelled { get => showCancelled; set => showCancelled = value; }
     }
 }

@@ -178,6 +178,84 @@ namespace Domain.Entities
         /// reference, not an id, so it can be null when the related record is not loaded.
         /// </summary>
         private Master1Entity _Master1;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int ID { get => _ID; set => _ID = value; }
+        public string CMASTERID { get => _CMASTERID; set => _CMASTERID = value; }
+        public string CNAME { get => _CNAME; set => _CNAME = value; }
+        public string CPERSONTITLE { get => _CPERSONTITLE; set => _CPERSONTITLE = value; }
+        public string CADDRESS1 { get => _CADDRESS1; set => _CADDRESS1 = value; }
+        public string CADDRESS2 { get => _CADDRESS2; set => _CADDRESS2 = value; }
+        public string CADDRESS3 { get => _CADDRESS3; set => _CADDRESS3 = value; }
+        public string CADDRESS4 { get => _CADDRESS4; set => _CADDRESS4 = value; }
+        public string CPOSTCODE { get => _CPOSTCODE; set => _CPOSTCODE = value; }
+        public string CCOUNTRYCODE { get => _CCOUNTRYCODE; set => _CCOUNTRYCODE = value; }
+        public string CCOUNTRYNAME { get => _CCOUNTRYNAME; set => _CCOUNTRYNAME = value; }
+        public string CSTATECODE { get => _CSTATECODE; set => _CSTATECODE = value; }
+        public string CSTATENAME { get => _CSTATENAME; set => _CSTATENAME = value; }
+        public string CCITYCODE { get => _CCITYCODE; set => _CCITYCODE = value; }
+        public string CCITYNAME { get => _CCITYNAME; set => _CCITYNAME = value; }
+        public string CAREACODE { get => _CAREACODE; set => _CAREACODE = value; }
+        public string CAREANAME { get => _CAREANAME; set => _CAREANAME = value; }
+        public string CPHONE1 { get => _CPHONE1; set => _CPHONE1 = value; }
+        public string CPHONE2 { get => _CPHONE2; set => _CPHONE2 = value; }
+        public string CFAX1 { get => _CFAX1; set => _CFAX1 = value; }
+        public string CFAX2 { get => _CFAX2; set => _CFAX2 = value; }
+        public string CHP { get => _CHP; set => _CHP = value; }
+        public string CEMAILADDRESS { get => _CEMAILADDRESS; set => _CEMAILADDRESS = value; }
+        public string CDELIVERYADDRESS { get => _CDELIVERYADDRESS; set => _CDELIVERYADDRESS = value; }
+        public string CINVOICEADDRESS { get => _CINVOICEADDRESS; set => _CINVOICEADDRESS = value; }
+        public string CSTATEMENTADDRESS { get => _CSTATEMENTADDRESS; set => _CSTATEMENTADDRESS = value; }
+        public string CMAILINGADDRESS { get => _CMAILINGADDRESS; set => _CMAILINGADDRESS = value; }
+        public string CCUSTPRODUCTCODE { get => _CCUSTPRODUCTCODE; set => _CCUSTPRODUCTCODE = value; }
+        public string CCUSTPRODUCTLIST { get => _CCUSTPRODUCTLIST; set => _CCUSTPRODUCTLIST = value; }
+        public string CCUSTCOLLECTCODE { get => _CCUSTCOLLECTCODE; set => _CCUSTCOLLECTCODE = value; }
+        public string CTERRITORY { get => _CTERRITORY; set => _CTERRITORY = value; }
+        public string CSALESPERSON { get => _CSALESPERSON; set => _CSALESPERSON = value; }
+        public string CCREATEDBY { get => _CCREATEDBY; set => _CCREATEDBY = value; }
+        public string CLASTUPDATEDBY { get => _CLASTUPDATEDBY; set => _CLASTUPDATEDBY = value; }
+        public string CTXREGCODE { get => _CTXREGCODE; set => _CTXREGCODE = value; }
+        public string CWEBSITE { get => _CWEBSITE; set => _CWEBSITE = value; }
+        public string CCONTACTPERSON { get => _CCONTACTPERSON; set => _CCONTACTPERSON = value; }
+        public System.Nullable<int> CCURRENCYID { get => _CCURRENCYID; set => _CCURRENCYID = value; }
+        public System.Nullable<int> CINCOTERMID { get => _CINCOTERMID; set => _CINCOTERMID = value; }
+        public System.Nullable<int> CTERMID { get => _CTERMID; set => _CTERMID = value; }
+        public System.Nullable<int> CSHIPMENTMODEID { get => _CSHIPMENTMODEID; set => _CSHIPMENTMODEID = value; }
+        public System.Nullable<int> CBANKID { get => _CBANKID; set => _CBANKID = value; }
+        public System.Nullable<int> CBANKACCOUNTID { get => _CBANKACCOUNTID; set => _CBANKACCOUNTID = value; }
+        public string CACCTASSETCODE { get => _CACCTASSETCODE; set => _CACCTASSETCODE = value; }
+        public string CACCTREVCODE { get => _CACCTREVCODE; set => _CACCTREVCODE = value; }
+        public string CMASTERTYPE { get => _CMASTERTYPE; set => _CMASTERTYPE = value; }
+        public string CBANKACCOUNTNO { get => _CBANKACCOUNTNO; set => _CBANKACCOUNTNO = value; }
+        public string CBANKACCOUNTTYPE { get => _CBANKACCOUNTTYPE; set => _CBANKACCOUNTTYPE = value; }
+        public string CBANKACCOUNTNAME { get => _CBANKACCOUNTNAME; set => _CBANKACCOUNTNAME = value; }
+        public System.Nullable<System.DateTime> DADDDATE { get => _DADDDATE; set => _DADDDATE = value; }
+        public System.Nullable<System.DateTime> DLASTUPDATE { get => _DLASTUPDATE; set => _DLASTUPDATE = value; }
+        public System.Nullable<System.DateTime> EXPORTDATE { get => _EXPORTDATE; set => _EXPORTDATE = value; }
+        public System.Nullable<System.DateTime> IMPORTDATE { get => _IMPORTDATE; set => _IMPORTDATE = value; }
+        public System.Nullable<System.DateTime> EXPIREDDATE { get => _EXPIREDDATE; set => _EXPIREDDATE = value; }
+        public System.Nullable<System.DateTime> DTCLEARINGEXPIRYDATE { get => _DTCLEARINGEXPIRYDATE; set => _DTCLEARINGEXPIRYDATE = value; }
+        public System.Nullable<System.DateTime> DTCUSTOMSEXPIRYDATE { get => _DTCUSTOMSEXPIRYDATE; set => _DTCUSTOMSEXPIRYDATE = value; }
+        public System.Nullable<System.DateTime> DTCUSTOMSVALIDITYDATE { get => _DTCUSTOMSVALIDITYDATE; set => _DTCUSTOMSVALIDITYDATE = value; }
+        public string NNATIONALITY { get => _NNATIONALITY; set => _NNATIONALITY = value; }
+        public string NRACE { get => _NRACE; set => _NRACE = value; }
+        public string CISOCODECURRENCY { get => _CISOCODECURRENCY; set => _CISOCODECURRENCY = value; }
+        public string CMYCURRENCYCODE { get => _CMYCURRENCYCODE; set => _CMYCURRENCYCODE = value; }
+        public string CPAYPLANTYPE { get => _CPAYPLANTYPE; set => _CPAYPLANTYPE = value; }
+        public string CCHARGECODE { get => _CCHARGECODE; set => _CCHARGECODE = value; }
+        public string CAGENTCODE { get => _CAGENTCODE; set => _CAGENTCODE = value; }
+        public string CDISCOUNTCODE { get => _CDISCOUNTCODE; set => _CDISCOUNTCODE = value; }
+        public string CPRICELEVEL { get => _CPRICELEVEL; set => _CPRICELEVEL = value; }
+        public string CREMARKS { get => _CREMARKS; set => _CREMARKS = value; }
+        public string COTHER1 { get => _COTHER1; set => _COTHER1 = value; }
+        public System.Nullable<double> NTOLDISCOUNTVALUE { get => _NTOLDISCOUNTVALUE; set => _NTOLDISCOUNTVALUE = value; }
+        public System.Nullable<short> NCURTYPE { get => _NCURTYPE; set => _NCURTYPE = value; }
+        public string CBROADCASTVENDOR { get => _CBROADCASTVENDOR; set => _CBROADCASTVENDOR = value; }
+        public string CONETIMECUST { get => _CONETIMECUST; set => _CONETIMECUST = value; }
+        public string UDF_SINAMEBOARD { get => _UDF_SINAMEBOARD; set => _UDF_SINAMEBOARD = value; }
+        public string CTAXID { get => _CTAXID; set => _CTAXID = value; }
+        public string CTAXADDRESS { get => _CTAXADDRESS; set => _CTAXADDRESS = value; }
+        public Master1Entity Master1 { get => _Master1; set => _Master1 = value; }
     }
     /// <summary>
     /// Running receivable and payable figures. Each kind of document appears twice, once with an OS
@@ -301,6 +379,59 @@ namespace Domain.Entities
         /// This is a short like the counts above, so the same 32767 upper bound applies.
         /// </summary>
         private System.Nullable<short> _CCREDITRATING;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int CUNIQUEID { get => _CUNIQUEID; set => _CUNIQUEID = value; }
+        public System.Nullable<int> CAPINVID { get => _CAPINVID; set => _CAPINVID = value; }
+        public System.Nullable<int> CARINVID { get => _CARINVID; set => _CARINVID = value; }
+        public System.Nullable<int> CCSBRANCHID { get => _CCSBRANCHID; set => _CCSBRANCHID = value; }
+        public System.Nullable<int> CCSPERSONID { get => _CCSPERSONID; set => _CCSPERSONID = value; }
+        public System.Nullable<int> CEREBRANCHID { get => _CEREBRANCHID; set => _CEREBRANCHID = value; }
+        public System.Nullable<int> CERENUMBERID { get => _CERENUMBERID; set => _CERENUMBERID = value; }
+        public System.Nullable<double> NARINVAMTOS { get => _NARINVAMTOS; set => _NARINVAMTOS = value; }
+        public System.Nullable<double> NARCRAMTOS { get => _NARCRAMTOS; set => _NARCRAMTOS = value; }
+        public System.Nullable<double> NARCNAMTOS { get => _NARCNAMTOS; set => _NARCNAMTOS = value; }
+        public System.Nullable<double> NARDRAMTOS { get => _NARDRAMTOS; set => _NARDRAMTOS = value; }
+        public System.Nullable<double> NAPINVAMTOS { get => _NAPINVAMTOS; set => _NAPINVAMTOS = value; }
+        public System.Nullable<double> NAPDRAMTOS { get => _NAPDRAMTOS; set => _NAPDRAMTOS = value; }
+        public System.Nullable<double> NAPCNAMTOS { get => _NAPCNAMTOS; set => _NAPCNAMTOS = value; }
+        public System.Nullable<double> NAPCRAMTOS { get => _NAPCRAMTOS; set => _NAPCRAMTOS = value; }
+        public System.Nullable<double> NARINVAMT { get => _NARINVAMT; set => _NARINVAMT = value; }
+        public System.Nullable<double> NARCRAMT { get => _NARCRAMT; set => _NARCRAMT = value; }
+        public System.Nullable<double> NARCNAMT { get => _NARCNAMT; set => _NARCNAMT = value; }
+        public System.Nullable<double> NARDRAMT { get => _NARDRAMT; set => _NARDRAMT = value; }
+        public System.Nullable<double> NAPINVAMT { get => _NAPINVAMT; set => _NAPINVAMT = value; }
+        public System.Nullable<double> NAPDRAMT { get => _NAPDRAMT; set => _NAPDRAMT = value; }
+        public System.Nullable<double> NAPCNAMT { get => _NAPCNAMT; set => _NAPCNAMT = value; }
+        public System.Nullable<double> NAPCRAMT { get => _NAPCRAMT; set => _NAPCRAMT = value; }
+        public System.Nullable<short> CAPINVCNT { get => _CAPINVCNT; set => _CAPINVCNT = value; }
+        public System.Nullable<short> CARINVCNT { get => _CARINVCNT; set => _CARINVCNT = value; }
+        public System.Nullable<short> CARDRCNT { get => _CARDRCNT; set => _CARDRCNT = value; }
+        public System.Nullable<short> CARCRCNT { get => _CARCRCNT; set => _CARCRCNT = value; }
+        public System.Nullable<short> CARCNCNT { get => _CARCNCNT; set => _CARCNCNT = value; }
+        public System.Nullable<short> CAPDRCNT { get => _CAPDRCNT; set => _CAPDRCNT = value; }
+        public System.Nullable<short> CAPCRCNT { get => _CAPCRCNT; set => _CAPCRCNT = value; }
+        public System.Nullable<short> CAPCNCNT { get => _CAPCNCNT; set => _CAPCNCNT = value; }
+        public System.Nullable<short> CARADJCNT { get => _CARADJCNT; set => _CARADJCNT = value; }
+        public System.Nullable<DateTime> DAROPENINGDATE { get => _DAROPENINGDATE; set => _DAROPENINGDATE = value; }
+        public System.Nullable<DateTime> DAPOPENINGDATE { get => _DAPOPENINGDATE; set => _DAPOPENINGDATE = value; }
+        public System.Nullable<DateTime> DCSCREDITREVIEWDATE { get => _DCSCREDITREVIEWDATE; set => _DCSCREDITREVIEWDATE = value; }
+        public System.Nullable<DateTime> DARINVDATE { get => _DARINVDATE; set => _DARINVDATE = value; }
+        public System.Nullable<short> NAPVALIDATION { get => _NAPVALIDATION; set => _NAPVALIDATION = value; }
+        public System.Nullable<short> NARVALIDATION { get => _NARVALIDATION; set => _NARVALIDATION = value; }
+        public string CCSIDENTITY { get => _CCSIDENTITY; set => _CCSIDENTITY = value; }
+        public string CCSISSUEPLACE { get => _CCSISSUEPLACE; set => _CCSISSUEPLACE = value; }
+        public string CCREDITRATINGDESC { get => _CCREDITRATINGDESC; set => _CCREDITRATINGDESC = value; }
+        public string CCSSERVICECODE { get => _CCSSERVICECODE; set => _CCSSERVICECODE = value; }
+        public string CCUSTSERVICECODE { get => _CCUSTSERVICECODE; set => _CCUSTSERVICECODE = value; }
+        public System.Nullable<bool> CCSADDRESSEXISTS { get => _CCSADDRESSEXISTS; set => _CCSADDRESSEXISTS = value; }
+        public System.Nullable<bool> CCSISINSTALLMENT { get => _CCSISINSTALLMENT; set => _CCSISINSTALLMENT = value; }
+        public System.Nullable<bool> CCSCREDITBLACKLIST { get => _CCSCREDITBLACKLIST; set => _CCSCREDITBLACKLIST = value; }
+        public System.Nullable<bool> CCSONETIME { get => _CCSONETIME; set => _CCSONETIME = value; }
+        public System.Nullable<bool> CCSONETIMECUST { get => _CCSONETIMECUST; set => _CCSONETIMECUST = value; }
+        public System.Nullable<bool> CCSNODRAFTCHQ { get => _CCSNODRAFTCHQ; set => _CCSNODRAFTCHQ = value; }
+        public string CCITYCODE { get => _CCITYCODE; set => _CCITYCODE = value; }
+        public System.Nullable<short> CCREDITRATING { get => _CCREDITRATING; set => _CCREDITRATING = value; }
     }
     /// <summary>
     /// The Table attribute fixes the table name, so renaming the class does not change the table it
@@ -455,6 +586,76 @@ namespace Domain.Entities
         private System.Nullable<Int32> _NUSERGROUPID;
 
         private string _C_DEFAULTPRICELIST;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int CUSERID { get => _CUSERID; set => _CUSERID = value; }
+        public string CUSERNAME { get => _CUSERNAME; set => _CUSERNAME = value; }
+        public string CPASSWORD { get => _CPASSWORD; set => _CPASSWORD = value; }
+        public System.Nullable<Int32> NUSERLEVEL { get => _NUSERLEVEL; set => _NUSERLEVEL = value; }
+        public System.Nullable<Boolean> L_AGENTUSER { get => _L_AGENTUSER; set => _L_AGENTUSER = value; }
+        public System.Nullable<Boolean> L_BROADCASTGROUPUSER { get => _L_BROADCASTGROUPUSER; set => _L_BROADCASTGROUPUSER = value; }
+        public System.Nullable<Boolean> L_BROADCASTMSGUSER { get => _L_BROADCASTMSGUSER; set => _L_BROADCASTMSGUSER = value; }
+        public System.Nullable<Boolean> L_COMMISSIONUSER { get => _L_COMMISSIONUSER; set => _L_COMMISSIONUSER = value; }
+        public System.Nullable<Boolean> L_CREDITUSER { get => _L_CREDITUSER; set => _L_CREDITUSER = value; }
+        public System.Nullable<Boolean> L_CURRENTREGUSER { get => _L_CURRENTREGUSER; set => _L_CURRENTREGUSER = value; }
+        public System.Nullable<Boolean> L_CUSTCREDITUSER { get => _L_CUSTCREDITUSER; set => _L_CUSTCREDITUSER = value; }
+        public System.Nullable<Boolean> L_CUSTSADDRESSUSER { get => _L_CUSTSADDRESSUSER; set => _L_CUSTSADDRESSUSER = value; }
+        public System.Nullable<Boolean> L_CUSTSTATEMENTUSER { get => _L_CUSTSTATEMENTUSER; set => _L_CUSTSTATEMENTUSER = value; }
+        public System.Nullable<Boolean> L_DELETECOMSSIONUSER { get => _L_DELETECOMSSIONUSER; set => _L_DELETECOMSSIONUSER = value; }
+        public System.Nullable<Boolean> L_DELETECUSTCREDITUSER { get => _L_DELETECUSTCREDITUSER; set => _L_DELETECUSTCREDITUSER = value; }
+        public System.Nullable<Boolean> L_DELETECUSTSTATEMENTUSER { get => _L_DELETECUSTSTATEMENTUSER; set => _L_DELETECUSTSTATEMENTUSER = value; }
+        public System.Nullable<Boolean> L_DELETEMSG { get => _L_DELETEMSG; set => _L_DELETEMSG = value; }
+        public System.Nullable<Boolean> L_DELETERECEIPT { get => _L_DELETERECEIPT; set => _L_DELETERECEIPT = value; }
+        public System.Nullable<Boolean> L_DISPLAYHISTORYUSER { get => _L_DISPLAYHISTORYUSER; set => _L_DISPLAYHISTORYUSER = value; }
+        public System.Nullable<Boolean> L_EDITCOMSSIONUSER { get => _L_EDITCOMSSIONUSER; set => _L_EDITCOMSSIONUSER = value; }
+        public System.Nullable<Boolean> L_EDITCURRENTREGUSER { get => _L_EDITCURRENTREGUSER; set => _L_EDITCURRENTREGUSER = value; }
+        public System.Nullable<Boolean> L_EDITCUSTCREDITUSER { get => _L_EDITCUSTCREDITUSER; set => _L_EDITCUSTCREDITUSER = value; }
+        public System.Nullable<Boolean> L_EDITDEFINEULOCATIONUSER { get => _L_EDITDEFINEULOCATIONUSER; set => _L_EDITDEFINEULOCATIONUSER = value; }
+        public System.Nullable<Boolean> L_EDITST { get => _L_EDITST; set => _L_EDITST = value; }
+        public System.Nullable<Boolean> L_EDITSTATEMENTUSER { get => _L_EDITSTATEMENTUSER; set => _L_EDITSTATEMENTUSER = value; }
+        public System.Nullable<Boolean> L_EXECUTE { get => _L_EXECUTE; set => _L_EXECUTE = value; }
+        public System.Nullable<Boolean> L_FASPOPORTION { get => _L_FASPOPORTION; set => _L_FASPOPORTION = value; }
+        public System.Nullable<Boolean> L_FASPOPTIONS { get => _L_FASPOPTIONS; set => _L_FASPOPTIONS = value; }
+        public System.Nullable<Boolean> L_LOCATIONCHANGE { get => _L_LOCATIONCHANGE; set => _L_LOCATIONCHANGE = value; }
+        public System.Nullable<Boolean> L_LOCATIONCURRENT { get => _L_LOCATIONCURRENT; set => _L_LOCATIONCURRENT = value; }
+        public System.Nullable<Boolean> L_MULTIWG { get => _L_MULTIWG; set => _L_MULTIWG = value; }
+        public System.Nullable<Boolean> L_NORMALUSER { get => _L_NORMALUSER; set => _L_NORMALUSER = value; }
+        public System.Nullable<Boolean> L_ONLYCURRENTACTION { get => _L_ONLYCURRENTACTION; set => _L_ONLYCURRENTACTION = value; }
+        public System.Nullable<Boolean> L_ONLYSALESMAN { get => _L_ONLYSALESMAN; set => _L_ONLYSALESMAN = value; }
+        public System.Nullable<Boolean> L_PERMANENTUSER { get => _L_PERMANENTUSER; set => _L_PERMANENTUSER = value; }
+        public System.Nullable<Boolean> L_PRICESCHEMEUSER { get => _L_PRICESCHEMEUSER; set => _L_PRICESCHEMEUSER = value; }
+        public System.Nullable<Boolean> L_QUERYREGCHEATUSER { get => _L_QUERYREGCHEATUSER; set => _L_QUERYREGCHEATUSER = value; }
+        public System.Nullable<Boolean> L_RECEIPTUSER { get => _L_RECEIPTUSER; set => _L_RECEIPTUSER = value; }
+        public System.Nullable<Boolean> L_REFUNDUSER { get => _L_REFUNDUSER; set => _L_REFUNDUSER = value; }
+        public System.Nullable<Boolean> L_REPEATREGI { get => _L_REPEATREGI; set => _L_REPEATREGI = value; }
+        public System.Nullable<Boolean> L_REPRINTDAILYCHEAT { get => _L_REPRINTDAILYCHEAT; set => _L_REPRINTDAILYCHEAT = value; }
+        public System.Nullable<Boolean> L_RETAILFINALPRICE { get => _L_RETAILFINALPRICE; set => _L_RETAILFINALPRICE = value; }
+        public System.Nullable<Boolean> L_RETAILPROMOTION { get => _L_RETAILPROMOTION; set => _L_RETAILPROMOTION = value; }
+        public System.Nullable<Boolean> L_RETAILUSER { get => _L_RETAILUSER; set => _L_RETAILUSER = value; }
+        public System.Nullable<Boolean> L_ROUNDDOWNUSER { get => _L_ROUNDDOWNUSER; set => _L_ROUNDDOWNUSER = value; }
+        public System.Nullable<Boolean> L_SAVEPIN { get => _L_SAVEPIN; set => _L_SAVEPIN = value; }
+        public System.Nullable<Boolean> L_SHIPPINGORSER { get => _L_SHIPPINGORSER; set => _L_SHIPPINGORSER = value; }
+        public System.Nullable<Boolean> L_SHOPPOPTION { get => _L_SHOPPOPTION; set => _L_SHOPPOPTION = value; }
+        public System.Nullable<Boolean> L_STATEMENTAUTOPRINT { get => _L_STATEMENTAUTOPRINT; set => _L_STATEMENTAUTOPRINT = value; }
+        public System.Nullable<Boolean> L_SUPERVISORUSER { get => _L_SUPERVISORUSER; set => _L_SUPERVISORUSER = value; }
+        public System.Nullable<Boolean> L_VOIDUSER { get => _L_VOIDUSER; set => _L_VOIDUSER = value; }
+        public System.Nullable<Boolean> L_VIEWCOSTUSER { get => _L_VIEWCOSTUSER; set => _L_VIEWCOSTUSER = value; }
+        public System.Nullable<Boolean> L_DISCOUNTUSER { get => _L_DISCOUNTUSER; set => _L_DISCOUNTUSER = value; }
+        public System.Nullable<Int32> NBACKUPRETAILGROUP { get => _NBACKUPRETAILGROUP; set => _NBACKUPRETAILGROUP = value; }
+        public System.Nullable<Int32> NBRANCHID { get => _NBRANCHID; set => _NBRANCHID = value; }
+        public System.Nullable<Int32> NCUSTCATEGORY { get => _NCUSTCATEGORY; set => _NCUSTCATEGORY = value; }
+        public System.Nullable<Int32> NEXIT { get => _NEXIT; set => _NEXIT = value; }
+        public System.Nullable<Int32> NMULTIPLIERUSER { get => _NMULTIPLIERUSER; set => _NMULTIPLIERUSER = value; }
+        public System.Nullable<Int32> NPOSINSTANCENO { get => _NPOSINSTANCENO; set => _NPOSINSTANCENO = value; }
+        public System.Nullable<Int32> NQUERYTOTALDISCAMTFROMDAY { get => _NQUERYTOTALDISCAMTFROMDAY; set => _NQUERYTOTALDISCAMTFROMDAY = value; }
+        public System.Nullable<Int32> NQUERYTOTALRETAILAMTFROMDAY { get => _NQUERYTOTALRETAILAMTFROMDAY; set => _NQUERYTOTALRETAILAMTFROMDAY = value; }
+        public System.Nullable<Int32> NRANGINGSKUFROMQTY { get => _NRANGINGSKUFROMQTY; set => _NRANGINGSKUFROMQTY = value; }
+        public System.Nullable<Int32> NRANGINGSKUTOQTY { get => _NRANGINGSKUTOQTY; set => _NRANGINGSKUTOQTY = value; }
+        public System.Nullable<Int32> NREPRINTCHEATTYPE { get => _NREPRINTCHEATTYPE; set => _NREPRINTCHEATTYPE = value; }
+        public System.Nullable<Int32> NSHOPCOMMLOCCODE { get => _NSHOPCOMMLOCCODE; set => _NSHOPCOMMLOCCODE = value; }
+        public System.Nullable<Int32> NUSERDISCAMTCHK { get => _NUSERDISCAMTCHK; set => _NUSERDISCAMTCHK = value; }
+        public System.Nullable<Int32> NUSERGROUPID { get => _NUSERGROUPID; set => _NUSERGROUPID = value; }
+        public string C_DEFAULTPRICELIST { get => _C_DEFAULTPRICELIST; set => _C_DEFAULTPRICELIST = value; }
     }
     /// <summary>
     /// The Table attribute fixes the table name here too, independent of the class name.
@@ -523,6 +724,33 @@ namespace Domain.Entities
         private System.Nullable<int> _NFIXEDDECIMALPLACES;
 
         private System.Nullable<int> _NLASTBILLREPRINTPAPERSIZE;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int CUNIQUEID { get => _CUNIQUEID; set => _CUNIQUEID = value; }
+        public string CUSERID { get => _CUSERID; set => _CUSERID = value; }
+        public System.Nullable<System.DateTime> DLASTUPDATED { get => _DLASTUPDATED; set => _DLASTUPDATED = value; }
+        public System.Nullable<int> NREGFROMBRANCHID { get => _NREGFROMBRANCHID; set => _NREGFROMBRANCHID = value; }
+        public System.Nullable<int> NREGFROMTERMINALID { get => _NREGFROMTERMINALID; set => _NREGFROMTERMINALID = value; }
+        public System.Nullable<int> NREGLEVEL { get => _NREGLEVEL; set => _NREGLEVEL = value; }
+        public string C_DEFAULTREGBRANCHCODE { get => _C_DEFAULTREGBRANCHCODE; set => _C_DEFAULTREGBRANCHCODE = value; }
+        public string C_DEFAULTREGTERMINAL { get => _C_DEFAULTREGTERMINAL; set => _C_DEFAULTREGTERMINAL = value; }
+        public string C_LASTBILLLAYOUT { get => _C_LASTBILLLAYOUT; set => _C_LASTBILLLAYOUT = value; }
+        public System.Nullable<bool> L_COMMISSIONUSER { get => _L_COMMISSIONUSER; set => _L_COMMISSIONUSER = value; }
+        public System.Nullable<bool> L_COUPONUSER { get => _L_COUPONUSER; set => _L_COUPONUSER = value; }
+        public System.Nullable<bool> L_CUSTADDRESSUSER { get => _L_CUSTADDRESSUSER; set => _L_CUSTADDRESSUSER = value; }
+        public System.Nullable<bool> L_DELETECOMMISSIONUSER { get => _L_DELETECOMMISSIONUSER; set => _L_DELETECOMMISSIONUSER = value; }
+        public System.Nullable<bool> L_DELETECUSTADDRESSUSER { get => _L_DELETECUSTADDRESSUSER; set => _L_DELETECUSTADDRESSUSER = value; }
+        public System.Nullable<bool> L_DELETECUSTSTATEMENTUSER { get => _L_DELETECUSTSTATEMENTUSER; set => _L_DELETECUSTSTATEMENTUSER = value; }
+        public System.Nullable<bool> L_EDITCOMMISSIONUSER { get => _L_EDITCOMMISSIONUSER; set => _L_EDITCOMMISSIONUSER = value; }
+        public System.Nullable<bool> L_EDITCURRENTREGUSER { get => _L_EDITCURRENTREGUSER; set => _L_EDITCURRENTREGUSER = value; }
+        public System.Nullable<bool> L_INSTAFAILEDUSER { get => _L_INSTAFAILEDUSER; set => _L_INSTAFAILEDUSER = value; }
+        public System.Nullable<bool> L_LOYALTYUSER { get => _L_LOYALTYUSER; set => _L_LOYALTYUSER = value; }
+        public System.Nullable<bool> L_NORMALUSER { get => _L_NORMALUSER; set => _L_NORMALUSER = value; }
+        public System.Nullable<bool> L_ONLYSALESMAN { get => _L_ONLYSALESMAN; set => _L_ONLYSALESMAN = value; }
+        public System.Nullable<int> N_BILLPRINTLAYOUT { get => _N_BILLPRINTLAYOUT; set => _N_BILLPRINTLAYOUT = value; }
+        public System.Nullable<int> N_VALIDATIONDIALOGTIMEOUT { get => _N_VALIDATIONDIALOGTIMEOUT; set => _N_VALIDATIONDIALOGTIMEOUT = value; }
+        public System.Nullable<int> NFIXEDDECIMALPLACES { get => _NFIXEDDECIMALPLACES; set => _NFIXEDDECIMALPLACES = value; }
+        public System.Nullable<int> NLASTBILLREPRINTPAPERSIZE { get => _NLASTBILLREPRINTPAPERSIZE; set => _NLASTBILLREPRINTPAPERSIZE = value; }
     }
     /// <summary>
     /// Unlike the records above, the numeric fields here are not nullable. A new instance starts at
@@ -574,5 +802,24 @@ namespace Domain.Entities
         private int _NITEMSTATUS;
 
         private int _NITMBONUSPOINTS;
+
+        // Public properties over the fields above, for EF and the repositories.
+        public int CUNIQUEID { get => _CUNIQUEID; set => _CUNIQUEID = value; }
+        public double NDISCOUNTTOTAL { get => _NDISCOUNTTOTAL; set => _NDISCOUNTTOTAL = value; }
+        public double NPROMOTIONDISCTOTAL { get => _NPROMOTIONDISCTOTAL; set => _NPROMOTIONDISCTOTAL = value; }
+        public double NPROMOTIONDISCTOTAL1 { get => _NPROMOTIONDISCTOTAL1; set => _NPROMOTIONDISCTOTAL1 = value; }
+        public double NQUANTITY { get => _NQUANTITY; set => _NQUANTITY = value; }
+        public double NSELLINGTOTALPRICE { get => _NSELLINGTOTALPRICE; set => _NSELLINGTOTALPRICE = value; }
+        public string CAGENTCODE { get => _CAGENTCODE; set => _CAGENTCODE = value; }
+        public string CCOUPDESCRIPTION { get => _CCOUPDESCRIPTION; set => _CCOUPDESCRIPTION = value; }
+        public string CORDERNO { get => _CORDERNO; set => _CORDERNO = value; }
+        public string CSHIPMENTNO { get => _CSHIPMENTNO; set => _CSHIPMENTNO = value; }
+        public string CREMARKS { get => _CREMARKS; set => _CREMARKS = value; }
+        public double NACVALUE { get => _NACVALUE; set => _NACVALUE = value; }
+        public int NCHARGEID { get => _NCHARGEID; set => _NCHARGEID = value; }
+        public int NDAYSCADUSER4 { get => _NDAYSCADUSER4; set => _NDAYSCADUSER4 = value; }
+        public int NEXMODE { get => _NEXMODE; set => _NEXMODE = value; }
+        public int NITEMSTATUS { get => _NITEMSTATUS; set => _NITEMSTATUS = value; }
+        public int NITMBONUSPOINTS { get => _NITMBONUSPOINTS; set => _NITMBONUSPOINTS = value; }
     }
 }

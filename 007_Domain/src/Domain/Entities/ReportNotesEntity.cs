@@ -70,5 +70,13 @@ namespace Domain.Entities
             get;
             set;
         }
+
+        // The names the report-notes screen reads; all but FinYear stand for the columns above.
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public int NoteID { get => NoteId; set => NoteId = value; }
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public DateTime Date { get => CreatedOn; set => CreatedOn = value; }
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public string UserName { get => CreatedBy; set => CreatedBy = value; }
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public string Description { get => NoteText; set => NoteText = value; }
+        /// <summary>Start date of the financial year the note belongs to.</summary>
+        public DateTime FinYear { get; set; }
     }
 }

@@ -152,5 +152,14 @@ namespace Domain.Entities
         private string Item_From_Chiller_Or_Godown_Tran_Year;
         private string Affix_Price_Tran_Year;
         private bool? Is_Adjustment_Tran_Year;
+
+        // Voucher header columns the screens read by these names.
+        public int VchCode { get; set; }
+        public int? VchType { get; set; }
+        public DateTime? Date { get; set; }
+        public string VchNo { get; set; }
+        public int? VchSeriesCode { get; set; }
+        public int? MasterCode1 { get; set; }
+        public double? VchAmtBaseCur { get; set; }
     }
 }

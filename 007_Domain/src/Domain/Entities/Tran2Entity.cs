@@ -132,5 +132,8 @@ namespace Domain.Entities
         private short Shift_No_2024;
         private bool Is_Synced_2024;
         private string Machine_Name_2024;
+
+        // Voucher line column the screens read by this name.
+        public int? MasterCode1 { get; set; }
     }
 }

@@ -17,5 +17,15 @@ namespace Domain.Entities
         private bool BYPASSFIXEDTIME;
         private int RECRUIT_YYYY;
         private int RECRUITSLIPNO;
+
+        /// <summary>The user these rules belong to (the login id).</summary>
+        public int UserId { get => LOGINID; set => LOGINID = value; }
+
+        public int vchtype { get; set; }
+        public int vchSeriesCode { get; set; }
+        public bool allowBackDateEntry { get; set; }
+        public int maxBackDateDays { get; set; }
+        public bool checkWithSystemDate { get; set; }
+        public int financialYear { get; set; }
     }
 }

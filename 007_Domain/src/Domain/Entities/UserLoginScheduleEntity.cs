@@ -21,5 +21,11 @@ namespace Domain.Entities
         public TimeSpan StartTime { get; set; }
 
         public TimeSpan EndTime { get; set; }
+
+        // The names LoginScheduleMapper reads; they stand for the columns above.
+        [NotMapped] public int userId { get => UserId; set => UserId = value; }
+        [NotMapped] public DayType dayType { get => Day; set => Day = value; }
+        [NotMapped] public TimeSpan fromTime { get => StartTime; set => StartTime = value; }
+        [NotMapped] public TimeSpan toTime { get => EndTime; set => EndTime = value; }
     }
 }

@@ -35,5 +35,17 @@ namespace Domain.Entities
 
         public int Number6 { get; set; }
         public int Number7 { get; set; }
+
+        /// <summary>The user these controls belong to.</summary>
+        public int UserId { get; set; }
+        // The names MasterControlPermissionsMapper reads.
+        [NotMapped] public bool applyControlsOnMaster { get => Flag; set => Flag = value; }
+        [NotMapped] public MasterControlType masterAllowed { get => ControlType1; set => ControlType1 = value; }
+        [NotMapped] public MasterControlType masterGroupAllowed { get => ControlType2; set => ControlType2 = value; }
+        public int vchtype { get; set; }
+        public int vchSeriesCode { get; set; }
+        public int masterCode { get; set; }
+        public int masterGrpCode { get; set; }
+        public Domain._utils.MasterType mastertype { get; set; }
     }
 }

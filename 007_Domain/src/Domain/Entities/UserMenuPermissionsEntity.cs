@@ -23,6 +23,10 @@ namespace Domain.Entities
 
         public string Text3 { get; set; }
 
+        // The names MenuPermissionsMapper reads; they stand for the columns above.
+        [NotMapped] public string nodeCode { get => Text1; set => Text1 = value; }
+        [NotMapped] public bool isEnabled { get => Allowed; set => Allowed = value; }
+
 
         /// <summary>
         /// Identifies the item this row applies to only together with EntityId.

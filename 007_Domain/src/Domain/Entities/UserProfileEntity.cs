@@ -12,5 +12,11 @@ namespace Domain.Entities
         public Boolean isCrossUser { get; set; }
         public string FullName { get; set; }
         public string ProfilePath { get; set; }
+
+        public int userId { get; set; }
+        public bool isSuperUser { get; set; }
+        public string userName { get; set; }
+        public string password { get; set; }
+        public bool loginDetRequired { get; set; }
     }
 }

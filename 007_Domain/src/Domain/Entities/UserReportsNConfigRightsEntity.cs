@@ -16,6 +16,15 @@ namespace Domain.Entities
         public int divSecMID { get; set; }
         public Boolean isAdd { get; set; }
         public Boolean isEdit { get; set; }
+
+        /// <summary>The user these rights belong to.</summary>
+        public int UserId { get; set; }
+        // The names the report and config mappers read. recordType stands for configType.
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped]
+        public Domain.Enums.EntityType recordType { get => configType; set => configType = value; }
+        public int entityType { get; set; }
+        public bool canView { get; set; }
+        public bool canPrint { get; set; }
         public int menuID { get; set; }
     }
 }

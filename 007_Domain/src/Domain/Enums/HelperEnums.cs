@@ -13,7 +13,14 @@ namespace Domain.Enums
 	{
 		NotRequired,
 		Ask,
-		Enforced
+		Enforced,
+		// The spellings the data-sync screens use: asking (now or later) or a sync that is enforced
+		// (always, immediately, or by the review screen).
+		ASK = Ask,
+		Later = Ask,
+		Always = Enforced,
+		Immediately = Enforced,
+		REVIEW = Enforced,
 	}
 
 	public enum BCControlKind
@@ -22,7 +29,11 @@ namespace Domain.Enums
 		DataField,
 		Barcode,
 		QrCode,
-		Image
+		Image,
+		// The spellings the label designer uses.
+		QR = QrCode,
+		Qrcode = QrCode,
+		OtherImage = Image,
 	}
 
 	public enum BCImageStretch
@@ -30,19 +41,28 @@ namespace Domain.Enums
 		Fill,
 		Uniform,
 		UniformToFill,
-		None
+		None,
+		// The spellings the label designer uses.
+		NoDistortion = UniformToFill,
+		Original = None,
 	}
 
 	public enum BCPaperType
 	{
 		CutSheet,
-		ContinuousRoll
+		ContinuousRoll,
+		// The spellings the label screens use.
+		Continuous = ContinuousRoll,
+		CONTINUOUSPAPER = ContinuousRoll,
+		Roll = ContinuousRoll,
 	}
 
 	public enum BCSheetStatus
 	{
 		Custom,
-		Predefined
+		Predefined,
+		// A sheet the user has just added counts as his own.
+		New = Custom,
 	}
 
 	public enum BCSymbology
@@ -60,13 +80,19 @@ namespace Domain.Enums
 	public enum BCTextPlacement
 	{
 		Horizontal,
-		Vertical
+		Vertical,
+		// The spellings the label designer uses.
+		Transparent = Horizontal,
+		RotatedRight90 = Vertical,
 	}
 
 	public enum BCUnit
 	{
 		Inch,
-		Millimetre
+		Millimetre,
+		// The spellings the sheet screen uses.
+		Inches = Inch,
+		Millimeters = Millimetre,
 	}
 
 	public enum BoxLineDirection
@@ -271,7 +297,10 @@ namespace Domain.Enums
 		/// in the master and voucher schemes.
 		/// </summary>
 		VIEW = 1,
-		NULLIFY = 3
+		NULLIFY = 3,
+		// The spellings the user-rights screen uses; Unknown is no right.
+		Unknown = 0,
+		View = VIEW,
 	}
 
 	public enum CpiSetting
@@ -313,7 +342,16 @@ namespace Domain.Enums
 		THURSDAY,
 		FRIDAY,
 		SATURDAY,
-		ALL_DAYS
+		ALL_DAYS,
+		// The spellings the login-schedule screen uses.
+		Sunday = SUNDAY,
+		Monday = MONDAY,
+		Tuesday = TUESDAY,
+		Wednesday = WEDNESDAY,
+		Thursday = THURSDAY,
+		Friday = FRIDAY,
+		Saturday = SATURDAY,
+		AllDays = ALL_DAYS,
 	}
 
 	public enum DocumentType
@@ -327,13 +365,35 @@ namespace Domain.Enums
 	public enum EntityType
 	{
 		/// <summary>
-		/// Starts at 1, so default(EntityType) is 0, which is not a named member.
+		/// Starts at 1, so default(EntityType) is 0, which only the menu name Undefined carries.
 		/// </summary>
 		MASTER = 1,
 		VOUCHER,
 		REPORT,
 		CONFIGURATION,
-		NULL_ENTITY_TYPE
+		NULL_ENTITY_TYPE,
+		// Names the menu, side bar and user-rights screens use: the plural and other spellings
+		// stand for the same kinds; the menu-only kinds follow.
+		Master = MASTER,
+		Masters = MASTER,
+		Master1 = MASTER,
+		Voucher = VOUCHER,
+		Vouchers = VOUCHER,
+		Report = REPORT,
+		Reports = REPORT,
+		Configuration = CONFIGURATION,
+		NULL = NULL_ENTITY_TYPE,
+		Undefined = 0,
+		Other = 6,
+		ExtraFunctions = 7,
+		Accounts = 8,
+		Account = Accounts,
+		MENU = 9,
+		SETTINGS_MENU = 10,
+		BILL = 11,
+		Book = 12,
+		Box = 13,
+		None = 14,
 	}
 
 	public enum ExportFileType
@@ -343,7 +403,13 @@ namespace Domain.Enums
 		CSV,
 		HTML,
 		TEXT_DELIMITED,
-		TEXT_FIXED_WIDTH
+		TEXT_FIXED_WIDTH,
+		// The spellings the export screen uses.
+		Pdf = PDF,
+		Excel = EXCEL,
+		ExcelFile = EXCEL,
+		Csv = CSV,
+		Html = HTML,
 	}
 
 	public enum FieldAlignment
@@ -430,7 +496,12 @@ namespace Domain.Enums
 		/// ALLOWED is 1 and DISALLOWED is 0, so a zero-initialised value reads as DISALLOWED.
 		/// </summary>
 		ALLOWED = 1,
-		DISALLOWED = 0
+		DISALLOWED = 0,
+		// The spellings the master-control screens use.
+		Allow = ALLOWED,
+		EnableControls = ALLOWED,
+		Disallow = DISALLOWED,
+		DisableControls = DISALLOWED,
 	}
 
 	public enum MasterPermissionType
@@ -444,7 +515,14 @@ namespace Domain.Enums
 		DELETE,
 		VIEW,
 		LIST,
-		NULLIFY
+		NULLIFY,
+		// The spellings the user-rights screen uses; Unknown is no right.
+		Unknown = 0,
+		Create = CREATE,
+		Modify = MODIFY,
+		Delete = DELETE,
+		View = VIEW,
+		List = LIST,
 	}
 
 	public enum MenuPermissionType
@@ -487,7 +565,8 @@ namespace Domain.Enums
 		Inch3,
 		Inch4,
 		Letter,
-		Legal
+		Legal,
+		Slips
 	}
 
 	public enum PrintDataType
@@ -526,7 +605,9 @@ namespace Domain.Enums
 		Thermal,
 		Dos,
 		Xps,
-		Excel
+		Excel,
+		// The spelling the bulk upload screen uses.
+		PdfFile = Pdf,
 	}
 
 	public enum PrinterCommandType
@@ -544,14 +625,20 @@ namespace Domain.Enums
 	{
 		VIEW = 1,
 		PRINT,
-		NULLIFY
+		NULLIFY,
+		// The spellings the user-rights screen uses; Unknown is no right.
+		Unknown = 0,
+		View = VIEW,
+		Print = PRINT,
 	}
 
 	public enum SqlQueryMode
 	{
 		NOT_ALLOWED,
 		CREATE_AND_EXECUTE,
-		EXECUTE
+		EXECUTE,
+		// The user-rights screen names creating and executing queries Multiple.
+		Multiple = CREATE_AND_EXECUTE,
 	}
 
 	public enum StyleType
@@ -582,7 +669,13 @@ namespace Domain.Enums
 		Add = 1,
 		Modify,
 		Delete = 5,
-		Read = 8
+		Read = 8,
+		// The spellings the voucher screens use.
+		Create = Add,
+		Addition = Add,
+		WRITE = Add,
+		Modification = Modify,
+		UPDATE = Modify,
 	}
 
 	public enum SyncEntityKind
@@ -607,7 +700,15 @@ namespace Domain.Enums
 		CancelIndent,
 		Deletions,
 		VchSeriesConfigCheck,
-		DeleteRejectedByBo
+		DeleteRejectedByBo,
+		// The spellings the HO data-sync screen uses; saving the XML progress is a phase of its own.
+		BankReconciliation = BankReco,
+		OrderCancellation = CancelOrder,
+		QuotationCancellation = CancelQuotation,
+		IndentCancellation = CancelIndent,
+		Deletion = Deletions,
+		SeriesConfigCheck = VchSeriesConfigCheck,
+		SaveXmlProgress = 9,
 	}
 
 	public enum SyncRecordType
@@ -628,7 +729,11 @@ namespace Domain.Enums
 		HoToBoCancelQuotation = 21,
 		BoToHoCancelQuotation,
 		HoToBoCancelIndent,
-		BoToHoCancelIndent
+		BoToHoCancelIndent,
+		// The spellings the HO data-sync screens use.
+		RecdFromBm = BoToHo,
+		RECEIVEDATAFROMBO = BoToHo,
+		XmlFromBoDeleted = BoDeleted,
 	}
 
 	public enum SyncRole
@@ -682,6 +787,14 @@ namespace Domain.Enums
 		/// not numeric order.
 		/// </summary>
 		CANCEL = 7,
-		NULLIFY = 6
+		NULLIFY = 6,
+		// The spellings the user-rights screen uses; Unknown is no right.
+		Unknown = 0,
+		Create = CREATE,
+		Modify = MODIFY,
+		Delete = DELETE,
+		View = VIEW,
+		List = LIST,
+		Cancel = CANCEL,
 	}
 }

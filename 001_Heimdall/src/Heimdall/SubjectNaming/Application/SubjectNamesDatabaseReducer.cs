@@ -1,9 +1,10 @@
 using Heimdall.SubjectNaming.Domain;
+using System.Collections.Generic;
 
 namespace Heimdall.SubjectNaming.Application
 {
     /// <summary>
-    /// Only stores a transformer and a keeper, with no behaviour of its own.
+    /// Runs a set of stub names through the transformer and returns the keeper that holds them.
     /// </summary>
     public class SubjectNamesDatabaseReducer
     {
@@ -14,6 +15,13 @@ namespace Heimdall.SubjectNaming.Application
         {
             _subjectNames = subjectNames;
             _namesKeeper = namesKeeper;
+        }
+
+        public SubjectNamesKeeper Reduce(IEnumerable<SubjectName> stubNames)
+        {
+            foreach (var stubName in stubNames)
+                _subjectNames.ForStub(stubName);
+            return _namesKeeper;
         }
     }
 }

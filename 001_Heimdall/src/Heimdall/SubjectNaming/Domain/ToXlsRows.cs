@@ -3,7 +3,7 @@ using System.Data;
 namespace Heimdall.SubjectNaming.Domain
 {
     /// <summary>
-    /// Holds an xls target; Save does nothing with either argument.
+    /// Hands each row to its xls target together with the writer factory.
     /// </summary>
     public class ToXlsRows
     {
@@ -16,7 +16,7 @@ namespace Heimdall.SubjectNaming.Domain
 
         public void Save(DataRow row, CanBeWrittenToXls nameForXlsFileWriter)
         {
-
+            _xlsFile.Save(row, nameForXlsFileWriter);
         }
     }
 }

@@ -1,14 +1,18 @@
 using System.Data;
+using Heimdall.SubjectNaming.Domain;
 
 namespace Heimdall.SubjectNaming.Infra
 {
     /// <summary>
-    /// Takes a flag and a row but does nothing with them.
+    /// When the flag allows it, saves the row through the stub xls file with the writer factory.
     /// </summary>
     public class TaskKeyHandling
     {
         public void For(bool itmAllowed, DataRow row)
         {
+            if (!itmAllowed)
+                return;
+            new ToXlsRows(new StubNameToXlsFile(row["full_task_key"].ToString())).Save(row, new WorkbookWriterFactory());
         }
     }
 }

@@ -5,7 +5,6 @@ using Controller.Authorization.UserDTOs;
 using Domain.Entities;
 using Domain.Enums;
 using Domain.DTOs;
-using CrossCutting.TableSchema;
 
 namespace Controller.Authorization.AuthServices
 {

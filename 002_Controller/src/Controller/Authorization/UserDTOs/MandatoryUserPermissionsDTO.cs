@@ -7,7 +7,7 @@ namespace Controller.Authorization.UserDTOs
     /// Core account fields every user carries, including password state, lock and tamper flags and
     /// login limits.
     /// </summary>
-    public class MandatoryUserPermissionsDTO
+    public partial class MandatoryUserPermissionsDTO
     {
         public int CompCode { get; set; }
         public bool IsMaster { get; set; }

@@ -5,7 +5,7 @@ namespace Controller.Authorization.UserDTOs
     /// <summary>
     /// One control right over a master record, scoped by master code, years and department.
     /// </summary>
-    public class MasterControl
+    public partial class MasterControl
     {
         public bool Enabled { get; set; }
 

@@ -3,7 +3,7 @@ namespace Controller.Authorization.UserDTOs
     /// <summary>
     /// Back-dated editing limits for one entity type within a company.
     /// </summary>
-    public class UserBackDateDTO
+    public partial class UserBackDateDTO
     {
         public int CompCode { get; set; }
         public int EntityTypeCode { get; set; }

@@ -7,7 +7,7 @@ namespace Controller.Authorization.UserDTOs
     /// <summary>
     /// Insert, list and update rights on one configuration sub-menu under a root menu.
     /// </summary>
-    public class UserConfigPermissionsDTO
+    public partial class UserConfigPermissionsDTO
     {
         public bool Update { get; set; }
         public bool List { get; set; }

@@ -7,7 +7,7 @@ namespace Controller.Authorization.UserDTOs
     /// <summary>
     /// The full set of settings loaded for one user, grouped by permission area.
     /// </summary>
-    public class UserConfigurationDTO
+    public partial class UserConfigurationDTO
     {
         public UserProfileDTO UserProfile { get; set; }
         public UserGeneralPermissionsDTO GeneralPermissions { get; set; }

@@ -7,7 +7,7 @@ namespace Controller.Authorization.UserDTOs
     /// General rights and options for one user, covering login methods, master update rules,
     /// verification and a configurable value field.
     /// </summary>
-    public class UserGeneralPermissionsDTO
+    public partial class UserGeneralPermissionsDTO
     {
         public bool IsEnabled { get; set; }
 

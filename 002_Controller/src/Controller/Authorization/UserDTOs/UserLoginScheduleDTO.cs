@@ -6,7 +6,7 @@ namespace Controller.Authorization.UserDTOs
     /// <summary>
     /// One allowed login window on a given day type.
     /// </summary>
-    public class UserLoginScheduleDTO
+    public partial class UserLoginScheduleDTO
     {
         public DayType DayType { get; set; }
 

@@ -47,5 +47,15 @@ namespace Controller.Reports.OnEnterHandlers
         private SROnEnterInfoDTO onEnterInfo;
         private int invokedFromFieldNo;
         private int vchColIdx;
+
+        public bool Handled { get { return shouldHandled; } set { shouldHandled = value; } }
+        public int SubReportRepID { get { return (int)reportId; } set { reportId = value; } }
+        public RepOptionsDTO SubReportOptions { get { return repOptions; } set { repOptions = value; } }
+        public int VchType { get { return voucherType; } set { voucherType = value; } }
+        public long VchCode { get; set; }
+        public long MasterCode { get { return cmpAccId; } set { cmpAccId = value; } }
+        public string Message { get { return message; } set { message = value; } }
+        public List<OnEnterUserChoice> Choices { get { return choiceRules; } set { choiceRules = value; } }
+        public List<string> RefreshCols { get { return refreshCols; } set { refreshCols = value; } }
     }
 }

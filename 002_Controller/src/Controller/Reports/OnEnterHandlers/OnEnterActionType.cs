@@ -13,6 +13,11 @@ namespace Controller.Reports.OnEnterHandlers
         ShowMessage,
         ShowOnEnterChs,
         OpenChoiceDialog,
-        ShowClosingStockDialog
+        ShowClosingStockDialog,
+        // Names the 004 callers use for the same actions.
+        SubReport = OpenSubReport,
+        VoucherEdit = OpenVoucher,
+        MasterEntry = ModifyMaster,
+        MultipleRecords = OpenChoiceDialog
     }
 }

@@ -23,5 +23,15 @@ namespace Controller.Reports.OnEnterHandlers
         /// Index of the column that was clicked in the current row.
         /// </summary>
         private int clickedColIdx;
+
+        public int RepID { get { return reportId; } set { reportId = value; } }
+        public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+        public SROnEnterInfoDTO OnEnterInfo { get { return onEnterInfo; } set { onEnterInfo = value; } }
+        public DataRowView RowData { get { return currentRow; } set { currentRow = value; } }
+        public int ColumnIndex { get { return clickedColIdx; } set { clickedColIdx = value; } }
+        /// <summary>
+        /// 1-based choice picked by the user when the handler offered choices.
+        /// </summary>
+        public int ChoiceIndex { get; set; }
     }
 }

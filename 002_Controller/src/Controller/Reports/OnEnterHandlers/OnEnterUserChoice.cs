@@ -20,5 +20,8 @@ namespace Controller.Reports.OnEnterHandlers
         /// Columns left out of the refresh for this choice.
         /// </summary>
         private List<string> excludedCols;
+
+        public string Label { get { return choiceTitle; } set { choiceTitle = value; } }
+        public OnEnterActionResult Result { get { return actionResult; } set { actionResult = value; } }
     }
 }

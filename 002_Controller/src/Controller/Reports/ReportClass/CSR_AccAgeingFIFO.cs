@@ -3,7 +3,6 @@ using Domain.Enums;
 using Domain.Entities;
 using Domain.DTOs;
 using Controller.Services;
-using Controller.Services.Configuration;
 using Controller.Helpers;
 using Controller.DTOs;
 using Controller.Interfaces;

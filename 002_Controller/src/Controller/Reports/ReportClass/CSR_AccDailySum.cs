@@ -7,7 +7,6 @@ using Domain.Inx.Wheat.Extensions;
 using Domain.DTOs;
 using Controller.Services;
 using Heimdall.DBContext;
-using Controller.Services.Configuration;
 using Controller.Helpers;
 using Controller.DTOs;
 using Controller.Interfaces;
@@ -26,5 +25,62 @@ namespace Controller.Reports.ReportClass
         private RepOptionsDTO repOptions;
         private int recGrp;
         private List<SRFieldInfoDTO> srFields;
+
+        /// <summary>
+        /// Recordset columns of a day: I1 = 0 marks the opening balance row (D1 - D2), Date1 the
+        /// day, D1 debits, D2 credits.
+        /// </summary>
+        private const string SRC_ROWTYPE = "I1", SRC_DATE = "Date1", SRC_DR = "D1", SRC_CR = "D2";
+        private double balance;
+
+        private static string DrCr(double bal)
+        {
+            return System.Math.Abs(bal).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (bal < 0 ? " Cr" : " Dr");
+        }
+
+        public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            repOptions = p_RepOpt;
+            srFields = null;
+            if (repOptions != null && repOptions.tmpVchType == 0) repOptions.tmpVchType = DEF_VCHTYPE_0;
+            balance = 0;
+        }
+
+        public bool generateReport()
+        {
+            if (repOptions == null) return false;
+            balance = 0;
+            return true;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (srFields != null) return srFields;
+            srFields = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
+                ScreenReportData.Field(2, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(3, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(4, "Closing Balance", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+            };
+            return srFields;
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            double dr = ScreenReportData.Dbl(recordset, SRC_DR), cr = ScreenReportData.Dbl(recordset, SRC_CR);
+            balance = System.Math.Round(balance + dr - cr, 2);
+            if (ScreenReportData.Lng(recordset, SRC_ROWTYPE) == 0)
+                return ScreenReportData.Row(new List<object> { null, 0d, 0d, DrCr(balance) }, SpecialEffectsConstants.SPECIAL_EFFECTS_STATIC_DETAILS);
+            return ScreenReportData.Row(new List<object> { ScreenReportData.Date(recordset, SRC_DATE), dr, cr, DrCr(balance) });
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
     }
 }

@@ -9,8 +9,6 @@ using Domain.Inx.Wheat.Extensions;
 using Heimdall.DBContext;
 using Controller.Services;
 using Controller.Helpers;
-using Controller.ModelsDBMD;
-using Controller.Services.Configuration;
 using Controller.DTOs;
 using Controller.Interfaces;
 
@@ -36,5 +34,57 @@ namespace Controller.Reports.ReportClass
         private RepOptionsDTO rO;
         private int recGrp;
         private List<SRFieldInfoDTO> srFields;
+
+        /// <summary>
+        /// Recordset columns of a day-book line: Date1 date, C1 voucher type, C2 voucher number, C3
+        /// account, D1 debit, D2 credit.
+        /// </summary>
+        private const string SRC_DATE = "Date1", SRC_VCHTYPE = "C1", SRC_VCHNO = "C2", SRC_ACCOUNT = "C3", SRC_DR = "D1", SRC_CR = "D2", SRC_VCHCODE = "L1";
+
+        public RepOptionsDTO RepOpt { get { return rO; } set { rO = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            rO = p_RepOpt;
+            srFields = null;
+        }
+
+        public bool generateReport()
+        {
+            if (rO == null) return false;
+            return true;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (srFields != null) return srFields;
+            srFields = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
+                ScreenReportData.Field(2, "Vch. Type", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(4, "Account", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(5, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(6, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+            };
+            return srFields;
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            {
+                ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_VCHTYPE), ScreenReportData.Text(recordset, SRC_VCHNO),
+                ScreenReportData.Text(recordset, SRC_ACCOUNT), ScreenReportData.Dbl(recordset, SRC_DR), ScreenReportData.Dbl(recordset, SRC_CR)
+            });
+            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
+            return row;
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
     }
 }

@@ -7,9 +7,7 @@ using Domain.DTOs;
 using Domain.Entities;
 using Controller.Helpers;
 using Controller.Services;
-using Controller.ModelsDBMD;
 using Heimdall.DBContext;
-using Controller.Services.Configuration;
 using Controller.DTOs;
 using Controller.Interfaces;
 

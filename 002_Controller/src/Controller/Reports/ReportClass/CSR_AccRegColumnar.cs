@@ -1,8 +1,6 @@
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Resources.ReportProjections;
 using Controller.Services;
-using Controller.Services.Configuration;
 using Domain.DTOs;
 using Domain.Entities;
 using Domain.Enums;
@@ -12,7 +10,6 @@ using Domain.Inx.Wheat.Extensions;
 using Heimdall.DBContext;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using Domain.Entities.Reports;
 using Controller.Interfaces;
 
 namespace Controller.Reports.ReportClass

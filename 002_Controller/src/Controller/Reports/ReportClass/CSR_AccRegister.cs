@@ -7,8 +7,6 @@ using Domain.Inx.Wheat.Constants;
 using Domain.DTOs;
 using Domain.Entities;
 using Controller.Helpers;
-using Controller.ModelsDBMD;
-using Controller.Services.Configuration;
 using Controller.DTOs;
 using Controller.Interfaces;
 

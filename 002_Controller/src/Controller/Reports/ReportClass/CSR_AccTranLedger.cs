@@ -5,10 +5,8 @@ using Domain.Inx.Wheat.Constants;
 using Domain.Inx.Wheat.Extensions;
 using Domain.DTOs;
 using Controller.Services;
-using Controller.ModelsDBMD;
 using Domain.Entities;
 using Controller.Helpers;
-using Controller.Services.Configuration;
 using Controller.DTOs;
 using Controller.Interfaces;
 

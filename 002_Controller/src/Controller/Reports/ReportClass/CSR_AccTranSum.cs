@@ -6,14 +6,9 @@ using Domain.Inx.Wheat.Constants;
 using Domain.Inx.Wheat.Extensions;
 using Domain.DTOs;
 using Controller.Services;
-using Controller.ModelsDBMD;
-using Controller.Services.Configuration;
 using Heimdall.DBContext;
 using Controller.Helpers;
-using Controller.Resources.ReportProjections;
-using Domain.Entities.Reports;
 using Controller.DTOs;
-using Domain.Enums.DbColumns;
 using Controller.Interfaces;
 
 namespace Controller.Reports.ReportClass

@@ -4,7 +4,6 @@ using Domain.Entities;
 using Domain.DTOs;
 using Controller.Services;
 using Controller.Helpers;
-using Controller.Services.Configuration;
 using Controller.DTOs;
 using Controller.Interfaces;
 

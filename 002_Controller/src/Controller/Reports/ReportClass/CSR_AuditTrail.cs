@@ -7,7 +7,6 @@ using Domain.Inx.Wheat.Extensions;
 using Domain.DTOs;
 using Domain.Entities;
 using Controller.Helpers;
-using Controller.Services.Configuration;
 using Controller.DTOs;
 using Controller.Interfaces;
 

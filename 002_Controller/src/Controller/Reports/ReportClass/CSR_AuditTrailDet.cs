@@ -7,7 +7,6 @@ using Domain.Inx.Wheat.Extensions;
 using Domain.DTOs;
 using Controller.Services;
 using Heimdall.DBContext;
-using Controller.Services.Configuration;
 using Controller.Helpers;
 using Controller.DTOs;
 using Controller.Interfaces;

@@ -9,7 +9,6 @@ using Controller.Services;
 using Controller.Helpers;
 using ConstsR = Domain.Enums.Constants.Reports;
 using System.Data.OleDb;
-using Controller.ModelsDBMD;
 using ConstsA = Domain.Enums.Constants.Acc;
 using Heimdall.DBContext;
 using Controller.DTOs;

@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.Models;
 using Controller.Services;
 using Domain.Issues;
 using Domain.Masters;
@@ -8,7 +7,6 @@ using Domain.Services;
 using Domain.Utility;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using Service;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
@@ -29,5 +27,54 @@ namespace Controller.Reports.ReportClass
         RepOptionsDTO mRepOptions;
         int mOptValue;
         private List<SRFieldInfoDTO> mFieldList;
+
+        /// <summary>
+        /// Recordset columns of a balance sheet line: liabilities in C1/D1, assets in C2/D2.
+        /// </summary>
+        const string SRC_LEFT = "C1", SRC_LEFTAMT = "D1", SRC_RIGHT = "C2", SRC_RIGHTAMT = "D2";
+
+        public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            mRepOptions = p_RepOpt;
+            mFieldList = null;
+        }
+
+        public bool generateReport()
+        {
+            return mRepOptions != null;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (mFieldList != null) return mFieldList;
+            mFieldList = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Particulars", 3000, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(2, "Amount", 1500, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
+                ScreenReportData.Field(3, "Particulars", 3000, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(4, "Amount", 1500, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
+            };
+            return mFieldList;
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            string left = ScreenReportData.Text(recordset, SRC_LEFT);
+            string right = ScreenReportData.Text(recordset, SRC_RIGHT);
+            object leftAmt = ScreenReportData.Value(recordset, SRC_LEFTAMT) == null ? null : (object)ScreenReportData.Dbl(recordset, SRC_LEFTAMT);
+            object rightAmt = ScreenReportData.Value(recordset, SRC_RIGHTAMT) == null ? null : (object)ScreenReportData.Dbl(recordset, SRC_RIGHTAMT);
+            int effects = 0;
+            if (left.Trim() == "Total" || right.Trim() == "Total")
+                effects = SpecialEffectsConstants.SPECIAL_EFFECTS_TOTALS;
+            return ScreenReportData.Row(new List<object> { left, leftAmt, right, rightAmt }, effects);
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
     } // end class CSR_BalSheet 
 } // end namespace Controller.Reports.ReportClass 

@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.Models;
 using Controller.Services;
 using Domain.Issues;
 using Domain.Masters;
@@ -8,7 +7,6 @@ using Domain.Services;
 using Domain.Utility;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using Service;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
@@ -37,5 +35,70 @@ namespace Controller.Reports.ReportClass
         int mOptValue;
 
         private List<SRFieldInfoDTO> mFieldList;
+
+        /// <summary>
+        /// Recordset columns of a bank entry: Date1 date, C1 particulars, C2 voucher number, C3
+        /// cheque or reference number, D1 deposit (debit), D2 withdrawal (credit).
+        /// </summary>
+        const string SRC_DATE = "Date1", SRC_PARTICULARS = "C1", SRC_VCHNO = "C2", SRC_CHQ = "C3", SRC_DR = "D1", SRC_CR = "D2", SRC_VCHCODE = "L1";
+
+        public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            mRepOptions = p_RepOpt;
+            mFieldList = null;
+            mGrandDr = mGrandCr = iSubTotDr = mSubTotCr = 0;
+        }
+
+        public bool generateReport()
+        {
+            if (mRepOptions == null) return false;
+            mGrandDr = mGrandCr = iSubTotDr = mSubTotCr = 0;
+            return true;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (mFieldList != null) return mFieldList;
+            iColChequeOrRefNo = 4;
+            iColDr = 5;
+            iColCr = 6;
+            mFieldList = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
+                ScreenReportData.Field(2, "Particulars", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(iColChequeOrRefNo, "Cheque/Ref. No.", 1300, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(iColDr, "Deposit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(iColCr, "Withdrawal", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(7, "Balance", 1500, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
+            };
+            return mFieldList;
+        }
+
+        /// <summary>
+        /// Deposits and withdrawals build up into the grand totals; the balance column is deposits
+        /// less withdrawals so far.
+        /// </summary>
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            double dr = ScreenReportData.Dbl(recordset, SRC_DR), cr = ScreenReportData.Dbl(recordset, SRC_CR);
+            mGrandDr += dr;
+            mGrandCr += cr;
+            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            {
+                ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_PARTICULARS), ScreenReportData.Text(recordset, SRC_VCHNO),
+                ScreenReportData.Text(recordset, SRC_CHQ), dr, cr, System.Math.Round(mGrandDr - mGrandCr, 2)
+            });
+            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
+            return row;
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
     } // end public class CSR_BankBook 
 } // end namespace Controller.Reports.ReportClass 

@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.Models;
 using Controller.Services;
 using Domain.Issues;
 using Domain.Masters;
@@ -8,7 +7,6 @@ using Domain.Services;
 using Domain.Utility;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using Service;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
@@ -26,5 +24,81 @@ namespace Controller.Reports.ReportClass
         int mPageBreaks;
         RepOptionsDTO mRepOptions;
         private List<SRFieldInfoDTO> mFieldList;
+
+        /// <summary>
+        /// Recordset columns of a cost-centre ledger entry: D1 debit, D2 credit.
+        /// </summary>
+        const string SRC_DATE = "Date1", SRC_VCHTYPE = "C1", SRC_VCHNO = "C2", SRC_ACCOUNT = "C3",
+            SRC_DR = "D1", SRC_CR = "D2", SRC_VCHCODE = "L1";
+
+        public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            mRepOptions = p_RepOpt;
+            mFieldList = null;
+            mTotDr = 0;
+            mTotCr = 0;
+            mPageBreaks = 0;
+            bActive = false;
+        }
+
+        public bool generateReport()
+        {
+            if (mRepOptions == null) return false;
+            mTotDr = 0;
+            mTotCr = 0;
+            bActive = true;
+            return true;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (mFieldList != null) return mFieldList;
+            iColDr = 5;
+            iColCr = 6;
+            mFieldList = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
+                ScreenReportData.Field(2, "Vch. Type", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(4, "Account", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(iColDr, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(iColCr, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(7, "Balance", 1600, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_TEXT),
+            };
+            return mFieldList;
+        }
+
+        /// <summary>
+        /// One entry; its debit and credit are added to the running totals, and the balance
+        /// column shows their difference with Dr or Cr.
+        /// </summary>
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            double dr = ScreenReportData.Dbl(recordset, SRC_DR);
+            double cr = ScreenReportData.Dbl(recordset, SRC_CR);
+            mTotDr += dr;
+            mTotCr += cr;
+            double bal = System.Math.Round(mTotDr - mTotCr, 2);
+            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            {
+                ScreenReportData.Date(recordset, SRC_DATE),
+                ScreenReportData.Text(recordset, SRC_VCHTYPE),
+                ScreenReportData.Text(recordset, SRC_VCHNO),
+                ScreenReportData.Text(recordset, SRC_ACCOUNT),
+                dr,
+                cr,
+                System.Math.Abs(bal).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (bal < 0 ? " Cr" : " Dr"),
+            });
+            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
+            return row;
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
     } // end public class CSR_CCLedger 
 } // end namespace Controller.Reports.ReportClass 

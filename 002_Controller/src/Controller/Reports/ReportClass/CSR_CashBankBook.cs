@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.Models;
 using Controller.Services;
 using Domain.Issues;
 using Domain.Masters;
@@ -8,7 +7,6 @@ using Domain.Services;
 using Domain.Utility;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using Service;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
@@ -28,5 +26,87 @@ namespace Controller.Reports.ReportClass
         RepOptionsDTO mRepOptions;
         int mOptValue;
         private List<SRFieldInfoDTO> mFieldList;
+
+        /// <summary>
+        /// Recordset columns of a cash or bank entry. I1 = 0 marks the balance brought forward
+        /// (D1 debit, D2 credit); other lines carry Date1 date, C1 particulars, C2 voucher number,
+        /// D1 receipt (debit) and D2 payment (credit).
+        /// </summary>
+        const string SRC_ROWTYPE = "I1", SRC_DATE = "Date1", SRC_PARTICULARS = "C1", SRC_VCHNO = "C2", SRC_DR = "D1", SRC_CR = "D2", SRC_VCHCODE = "L1";
+
+        public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            mRepOptions = p_RepOpt;
+            mFieldList = null;
+            resetTotals();
+        }
+
+        void resetTotals()
+        {
+            mGrandDr = mGrandCr = mGrandBFDr = mGrandBFCr = mTotDr = mTotCr = 0;
+            bActive = false;
+        }
+
+        public bool generateReport()
+        {
+            if (mRepOptions == null) return false;
+            resetTotals();
+            bActive = true;
+            return true;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (mFieldList != null) return mFieldList;
+            iColDr = 4;
+            iColCr = 5;
+            mFieldList = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
+                ScreenReportData.Field(2, "Particulars", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(iColDr, "Receipt", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
+                ScreenReportData.Field(iColCr, "Payment", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
+                ScreenReportData.Field(6, "Balance", 1500, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
+            };
+            return mFieldList;
+        }
+
+        /// <summary>
+        /// The brought-forward line starts the grand totals; each entry adds to the period totals
+        /// and the grand totals, and the balance is grand receipts less grand payments.
+        /// </summary>
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            double dr = ScreenReportData.Dbl(recordset, SRC_DR), cr = ScreenReportData.Dbl(recordset, SRC_CR);
+            if (ScreenReportData.Lng(recordset, SRC_ROWTYPE) == 0)
+            {
+                mGrandBFDr += dr;
+                mGrandBFCr += cr;
+                mGrandDr += dr;
+                mGrandCr += cr;
+                return ScreenReportData.Row(new List<object> { null, "Balance B/F", "", dr, cr, System.Math.Round(mGrandDr - mGrandCr, 2) },
+                    SpecialEffectsConstants.SPECIAL_EFFECTS_STATIC_DETAILS);
+            }
+            mTotDr += dr;
+            mTotCr += cr;
+            mGrandDr += dr;
+            mGrandCr += cr;
+            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            {
+                ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_PARTICULARS), ScreenReportData.Text(recordset, SRC_VCHNO),
+                dr, cr, System.Math.Round(mGrandDr - mGrandCr, 2)
+            });
+            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
+            return row;
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
     } // end public class CSR_CashBankBook 
 } // end namespace Controller.Reports.ReportClass 

@@ -7,7 +7,6 @@ using Domain.Services;
 using Domain.Utility;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using Service;
 using System.Collections.Generic;
 
 namespace Controller.Reports.ReportClass

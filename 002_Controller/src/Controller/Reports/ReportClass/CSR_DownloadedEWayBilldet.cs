@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.Models;
 using Controller.Services;
 using Domain.Issues;
 using Domain.Masters;
@@ -8,7 +7,6 @@ using Domain.Services;
 using Domain.Utility;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
-using Service;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 

@@ -1,12 +1,10 @@
 using Controller.DTOs;
-using Controller.Models;
 using Domain.DTOs;
 using Domain.Issues;
 using Domain.Masters;
 using Domain.Reporting;
 using Domain.Services;
 using NPOI.SS.UserModel;
-using Service;
 using System;
 using System.Collections.Generic;
 

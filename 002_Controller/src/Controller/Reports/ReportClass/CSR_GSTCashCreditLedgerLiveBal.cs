@@ -1,12 +1,10 @@
 using Controller.DTOs;
-using Controller.Models;
 using Controller.Services;
 using Domain.Masters;
 using Domain.Reporting;
 using Domain.Services;
 using Domain.Utility;
 using NPOI.SS.UserModel;
-using Service;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.gst;
 using Domain;
 using Heimdall;
 using System.Collections.Generic;
@@ -14,5 +13,59 @@ namespace Controller.Reports.ReportClass
     {
         private RepOptionsDTO _repOptions;
         private List<SRFieldInfoDTO> _fieldInfos;
+
+        /// <summary>
+        /// Recordset columns of an expense head: C1 expense account, D1 taxable value, D2 IGST,
+        /// D3 CGST, D4 SGST, D5 cess.
+        /// </summary>
+        private const string SRC_EXPENSE = "C1", SRC_TAXABLE = "D1", SRC_IGST = "D2", SRC_CGST = "D3", SRC_SGST = "D4", SRC_CESS = "D5";
+
+        public RepOptionsDTO RepOpt { get { return _repOptions; } set { _repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            _repOptions = p_RepOpt;
+            _fieldInfos = null;
+        }
+
+        public bool generateReport()
+        {
+            return _repOptions != null;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (_fieldInfos != null) return _fieldInfos;
+            _fieldInfos = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Expense", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(2, "Taxable Value", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(3, "IGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(4, "CGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(5, "SGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(6, "Cess", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(7, "Total Tax", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(8, "Total", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+            };
+            return _fieldInfos;
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            double taxable = ScreenReportData.Dbl(recordset, SRC_TAXABLE);
+            double tax = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_IGST) + ScreenReportData.Dbl(recordset, SRC_CGST)
+                + ScreenReportData.Dbl(recordset, SRC_SGST) + ScreenReportData.Dbl(recordset, SRC_CESS), 2);
+            return ScreenReportData.Row(new List<object>
+            {
+                ScreenReportData.Text(recordset, SRC_EXPENSE), taxable, ScreenReportData.Dbl(recordset, SRC_IGST), ScreenReportData.Dbl(recordset, SRC_CGST),
+                ScreenReportData.Dbl(recordset, SRC_SGST), ScreenReportData.Dbl(recordset, SRC_CESS), tax, System.Math.Round(taxable + tax, 2)
+            });
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.gst;
 using Heimdall;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.gst;
 using Controller.Interfaces;
 using Domain;
 using Heimdall;

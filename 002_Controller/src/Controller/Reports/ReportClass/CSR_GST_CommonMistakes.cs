@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Controller.gst;
 using Domain;
 using Heimdall;
 using System.Collections.Generic;

@@ -50,5 +50,98 @@ namespace Controller.Reports.ReportClass
 		double[] subTotals;
 		string filterText;
 
+		/// <summary>
+		/// Recordset columns of an IMS invoice row; C4 holds the action code (A, P, R or N).
+		/// </summary>
+		const string SRC_SUPPLIER = "C1", SRC_GSTIN = "C2", SRC_DOCNO = "C3", SRC_DOCDATE = "Date1",
+			SRC_TAXABLE = "D1", SRC_TAX = "D2", SRC_ACTION = "C4", SRC_REMARKS = "C5";
+
+		public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+		public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+		/// <summary>
+		/// Display text of an IMS action code; an unknown code is shown as it is.
+		/// </summary>
+		public static string GetIMStatusVal2Str(string code)
+		{
+			switch ((code ?? "").Trim().ToUpperInvariant())
+			{
+				case actionAccepted: return "Accepted";
+				case actionPending: return "Pending";
+				case actionRejected: return "Rejected";
+				case actionNone: return "No Action";
+				default: return code;
+			}
+		}
+
+		public void init(RepOptionsDTO p_RepOpt)
+		{
+			repOptions = p_RepOpt;
+			fieldInfos = null;
+			totals = new double[colRemarks + 1];
+			subTotals = new double[colRemarks + 1];
+			acceptedCount = 0;
+			rejectedCount = 0;
+		}
+
+		public bool generateReport()
+		{
+			if (repOptions == null) return false;
+			totals = new double[colRemarks + 1];
+			subTotals = new double[colRemarks + 1];
+			acceptedCount = 0;
+			rejectedCount = 0;
+			return true;
+		}
+
+		public List<SRFieldInfoDTO> getFieldsInfo()
+		{
+			if (fieldInfos != null) return fieldInfos;
+			fieldInfos = new List<SRFieldInfoDTO>
+			{
+				ScreenReportData.Field(colSupplier, "Supplier", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+				ScreenReportData.Field(colGstin, "GSTIN", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+				ScreenReportData.Field(colDocNo, "Doc. No.", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+				ScreenReportData.Field(colDocDate, "Doc. Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
+				ScreenReportData.Field(colTaxable, "Taxable Amt.", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+				ScreenReportData.Field(colTax, "Tax Amt.", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+				ScreenReportData.Field(colAction, "Action", 1000, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+				ScreenReportData.Field(colRemarks, "Remarks", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+			};
+			return fieldInfos;
+		}
+
+		/// <summary>
+		/// One invoice row with amounts rounded to amountDecimals; the taxable and tax amounts are
+		/// added to the running totals, and accepted and rejected invoices are counted.
+		/// </summary>
+		public SRRepDataDTO getSRRepData(object recordset)
+		{
+			if (totals == null) init(repOptions);
+			string action = ScreenReportData.Text(recordset, SRC_ACTION).Trim().ToUpperInvariant();
+			double taxable = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_TAXABLE), amountDecimals);
+			double tax = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_TAX), amountDecimals);
+			totals[colTaxable] += taxable;
+			totals[colTax] += tax;
+			if (action == actionAccepted) acceptedCount++;
+			else if (action == actionRejected) rejectedCount++;
+			return ScreenReportData.Row(new List<object>
+			{
+				ScreenReportData.Text(recordset, SRC_SUPPLIER),
+				ScreenReportData.Text(recordset, SRC_GSTIN),
+				ScreenReportData.Text(recordset, SRC_DOCNO),
+				ScreenReportData.Date(recordset, SRC_DOCDATE),
+				taxable,
+				tax,
+				GetIMStatusVal2Str(action),
+				ScreenReportData.Text(recordset, SRC_REMARKS),
+			});
+		}
+
+		public List<ReportColumnInfo> getColumns()
+		{
+			return ScreenReportData.Columns(getFieldsInfo());
+		}
+
 	}
 }

@@ -16,5 +16,53 @@ namespace Controller.Reports.ReportClass
         int repMode;
         List<SRFieldInfoDTO> fieldInfos;
 
+        /// <summary>
+        /// Recordset columns of a consumption line: C1 item consumed, C2 unit, D1 quantity
+        /// consumed, D2 its value.
+        /// </summary>
+        const string SRC_ITEM = "C1", SRC_UNIT = "C2", SRC_QTY = "D1", SRC_VALUE = "D2";
+
+        public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            repOptions = p_RepOpt;
+            fieldInfos = null;
+        }
+
+        public bool generateReport()
+        {
+            return repOptions != null;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (fieldInfos != null) return fieldInfos;
+            fieldInfos = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Item", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(2, "Unit", 800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(3, "Qty. Consumed", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(4, "Value", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(5, "Avg. Rate", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
+            };
+            return fieldInfos;
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            double qty = ScreenReportData.Dbl(recordset, SRC_QTY), value = ScreenReportData.Dbl(recordset, SRC_VALUE);
+            return ScreenReportData.Row(new List<object>
+            {
+                ScreenReportData.Text(recordset, SRC_ITEM), ScreenReportData.Text(recordset, SRC_UNIT), qty, value, qty == 0 ? 0d : System.Math.Round(value / qty, 2)
+            });
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
+
 	}
 }

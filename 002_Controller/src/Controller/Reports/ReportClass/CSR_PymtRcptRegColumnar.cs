@@ -1,9 +1,7 @@
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Repositories;
 using Controller.Services;
 using CrossCutting;
-using CrossCutting.DB.Local.Default;
 using Domain.Enums;
 using Domain.Helper;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Controller.DTOs;
 using Controller.Reports.ReportClass;
-using Controller.Resources;
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +12,21 @@ namespace Controller.Reports.ReportClass
         private Type m_SourceType;
         private int m_PrintWidth;
         private bool m_PrintTotals;
+
+        public ReportColumnInfo(string header, string sourceColumn, Type sourceType, int printWidth, bool printTotals)
+        {
+            m_Header = header;
+            m_SourceColumn = sourceColumn;
+            m_SourceType = sourceType;
+            m_PrintWidth = printWidth;
+            m_PrintTotals = printTotals;
+        }
+
+        public string Header { get { return m_Header; } }
+        public string SourceColumn { get { return m_SourceColumn; } }
+        public Type SourceType { get { return m_SourceType; } }
+        public int PrintWidth { get { return m_PrintWidth; } }
+        public bool PrintTotals { get { return m_PrintTotals; } }
     }
     /// <summary>
     /// Contract every screen report implements: init receives the options before generateReport
@@ -41,6 +55,39 @@ namespace Controller.Reports.ReportClass
         static Dictionary<string, Func<IScreenReport>> map;
         static bool m_init = false;
         private static readonly object _initLock = new object();
+
+        /// <summary>
+        /// A fresh report for the given class name (RepOptionsDTO.CsrName), or null when no report
+        /// of that name is built.
+        /// </summary>
+        public static IScreenReport Create(string csrName)
+        {
+            if (!m_init)
+            {
+                lock (_initLock)
+                {
+                    if (!m_init)
+                    {
+                        map = new Dictionary<string, Func<IScreenReport>>(StringComparer.OrdinalIgnoreCase);
+                        Type[] types;
+                        try { types = typeof(IScreenReport).Assembly.GetTypes(); }
+                        catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types; }
+                        foreach (Type t in types)
+                        {
+                            if (t == null) continue;
+                            if (t.IsClass && !t.IsAbstract && typeof(IScreenReport).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                            {
+                                Type rt = t;
+                                map[rt.Name] = () => (IScreenReport)Activator.CreateInstance(rt);
+                            }
+                        }
+                        m_init = true;
+                    }
+                }
+            }
+            Func<IScreenReport> ctor;
+            return csrName != null && map.TryGetValue(csrName, out ctor) ? ctor() : null;
+        }
     }
     /// <summary>
     /// Row styling codes 1 to 14; each value must stay unique because rows are matched on the

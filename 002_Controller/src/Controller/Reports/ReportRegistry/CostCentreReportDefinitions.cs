@@ -1,8 +1,6 @@
 using Controller.DTOs;
 using Controller.Reports.ReportClass;
-using Controller.Reports.ReportView.Prints.Printer;
 using Controller.Services;
-using Controller.Traits;
 using Domain.Enums;
 using System.Collections.Generic;
 using System.Windows;
@@ -99,6 +97,18 @@ namespace Controller.Reports.ReportRegistry
         private bool m_ExtraFlag;
         private bool m_IsDefault;
         private bool m_IsLayoutOption;
+
+        public int FormatChoice { get { return m_FormatOpt; } set { m_FormatOpt = value; } }
+        public string SubHeading { get { return m_SubHeading; } set { m_SubHeading = value; } }
+        public System.Action<RepOptionsDTO> InitializeOptions { get { return m_SetRepOptAction; } set { m_SetRepOptAction = value; } }
+        public int RepID { get; set; }
+        public string CsrName { get; set; }
+        public bool ShowOnLV { get; set; }
+        public bool AllowSorting { get; set; }
+        /// <summary>
+        /// Option ids shown on the options screen when this format is picked.
+        /// </summary>
+        public List<int> Options { get; set; }
     }
     // ===========================================================================
     //  Report Definition — one top-level report heading
@@ -140,6 +150,25 @@ namespace Controller.Reports.ReportRegistry
         /// changes it.
         /// </summary>
         private int m_GroupByOriginalOptionValue;
+
+        public int RepID { get { return m_HeadingID; } set { m_HeadingID = value; } }
+        public string Caption { get { return m_DisplayName; } set { m_DisplayName = value; } }
+        public string Description { get { return m_Description; } set { m_Description = value; } }
+        /// <summary>
+        /// Option ids offered on the options screen, in order.
+        /// </summary>
+        public List<int> DefaultOptions { get { return m_FormatOptions ?? (m_FormatOptions = new List<int>()); } set { m_FormatOptions = value; } }
+        public System.Action<RepOptionsDTO> InitializeOptions { get { return m_SetRepOpts; } set { m_SetRepOpts = value; } }
+        public List<ReportFormatOption> FormatOptions { get { return m_SubCategories; } set { m_SubCategories = value; } }
+        public string MenuCode { get; set; }
+        public string CsrName { get; set; }
+        public string ProjectName { get; set; }
+        public string Category { get; set; }
+        public bool ShowOnLV { get; set; }
+        public bool AllowSorting { get; set; }
+        public bool UsedForScrRepOnly { get; set; }
+        public bool SmallFont { get; set; }
+        public string DefaultMasterName1 { get; set; }
     }
     // ===========================================================================
     //  Report Registry — catalogue of the cost-centre report headings.
@@ -158,5 +187,54 @@ namespace Controller.Reports.ReportRegistry
         /// </summary>
         private static bool m_init = false;
         private static readonly object _initLock = new object();
+        private static Dictionary<string, ReportDefinition> m_byMenuCode;
+
+        public static void Initialize()
+        {
+            if (m_init) return;
+            lock (_initLock)
+            {
+                if (m_init) return;
+                m_byHeadingID = new Dictionary<int, ReportDefinition>();
+                m_byDisplayName = new Dictionary<string, ReportDefinition>(System.StringComparer.OrdinalIgnoreCase);
+                m_byMenuCode = new Dictionary<string, ReportDefinition>(System.StringComparer.OrdinalIgnoreCase);
+                m_init = true;
+            }
+        }
+
+        /// <summary>
+        /// Adds a definition, or replaces the one already held under the same heading id, display
+        /// name or menu code.
+        /// </summary>
+        public static void Register(ReportDefinition def)
+        {
+            Initialize();
+            lock (_initLock)
+            {
+                m_byHeadingID[def.RepID] = def;
+                if (!string.IsNullOrEmpty(def.Caption)) m_byDisplayName[def.Caption] = def;
+                if (!string.IsNullOrEmpty(def.MenuCode)) m_byMenuCode[def.MenuCode] = def;
+            }
+        }
+
+        public static ReportDefinition GetByRepID(int repID)
+        {
+            Initialize();
+            lock (_initLock)
+            {
+                ReportDefinition def;
+                return m_byHeadingID.TryGetValue(repID, out def) ? def : null;
+            }
+        }
+
+        public static ReportDefinition GetByMenuCode(string menuCode)
+        {
+            Initialize();
+            lock (_initLock)
+            {
+                ReportDefinition def;
+                return menuCode != null && m_byMenuCode.TryGetValue(menuCode, out def) ? def : null;
+            }
+        }
     }
 }

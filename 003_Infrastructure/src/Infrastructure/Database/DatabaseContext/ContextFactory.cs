@@ -3,6 +3,7 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using System.Security.Policy;
 using System.Data.Common;
+using System.Linq;
 using Domain;
 
 namespace Infrastructure.Database.DatabaseContext
@@ -44,12 +45,159 @@ namespace Infrastructure.Database.DatabaseContext
         public static string accessDbPath = null;
         public static int fy = 0;
 
+        /// <summary>
+        /// SQL Server connection string of a company database; {0} is the company code, {1} the financial year.
+        /// Taken from the "BusySql" connection string of the application configuration when present.
+        /// </summary>
+        public static string sqlConnectionTemplate =
+            System.Configuration.ConfigurationManager.ConnectionStrings["BusySql"]?.ConnectionString
+            ?? "Data Source=(local);Initial Catalog={0}_{1};Integrated Security=True";
+
+        /// <summary>
+        /// Sets the store, company and year that contexts are handed out for. A changed
+        /// setting drops the contexts built for the old one.
+        /// </summary>
+        public static void Configure(bool isSql, string company, int year, string accessPath)
+        {
+            lock (typeof(ContextFactory))
+            {
+                bool changed = !initialized || isSql != isSqlDb || company != compCode || year != fy || accessPath != accessDbPath;
+                isSqlDb = isSql;
+                compCode = company;
+                fy = year;
+                accessDbPath = accessPath;
+                if (changed)
+                {
+                    if (accessDbContext != null || sqlServerDbContext != null)
+                        Controller.Registry.DbContextLifecycle.OnContextDisposing?.Invoke();
+                    accessDbContext?.Dispose();
+                    sqlServerDbContext?.Dispose();
+                    accessDbContext = null;
+                    sqlServerDbContext = null;
+                    dbContext = null;
+                }
+                initialized = true;
+                Controller.Registry.DbContextLifecycle.OpenFormLoadScopeFactory = KeepConnectionOpen;
+                Controller.Registry.DbContextLifecycle.OpenFinancialYearScopeFactory = OpenFinancialYearScope;
+                Controller.Registry.DbContextLifecycle.FinancialYearAvailableCheck = FinancialYearAvailable;
+                if (changed) Controller.Registry.DbContextLifecycle.OnContextInitialized?.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// Makes the calling thread work on the database of another financial year until the scope
+        /// is disposed. An Access company keeps all its years in its one file, so there the
+        /// thread stays on the current context.
+        /// </summary>
+        public static IDisposable OpenFinancialYearScope(int year)
+        {
+            IMasterDbContext previous = dbContext;
+            IMasterDbContext yearContext = null;
+            if (isSqlDb && year != fy)
+            {
+                yearContext = new SqlServerDbContext(GetSqlConnectionString(year));
+                dbContext = yearContext;
+            }
+            return new FinancialYearScope(previous, yearContext);
+        }
+
+        private sealed class FinancialYearScope : IDisposable
+        {
+            private readonly IMasterDbContext previous;
+            private readonly IMasterDbContext yearContext;
+            private bool disposed;
+
+            public FinancialYearScope(IMasterDbContext previous, IMasterDbContext yearContext)
+            {
+                this.previous = previous;
+                this.yearContext = yearContext;
+            }
+
+            public void Dispose()
+            {
+                if (disposed) return;
+                disposed = true;
+                if (yearContext == null) return;
+                dbContext = previous;
+                yearContext.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// True when the company has a database for the year: on SQL Server its database exists,
+        /// on Access the company file exists.
+        /// </summary>
+        public static bool FinancialYearAvailable(int year)
+        {
+            if (!isSqlDb)
+                return !string.IsNullOrEmpty(accessDbPath) && System.IO.File.Exists(accessDbPath);
+            string database = new SqlConnectionStringBuilder(GetSqlConnectionString(year)).InitialCatalog;
+            try
+            {
+                return GetDbContext().Database.SqlQuery<int>("SELECT COUNT(*) FROM sys.databases WHERE name = @p0", database).FirstOrDefault() > 0;
+            }
+            catch (SqlException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The context of the current store: this thread's own when one was set, else the shared one
+        /// for Access or SQL Server, made on first use.
+        /// </summary>
+        public static IMasterDbContext GetDbContext()
+        {
+            if (dbContext != null) return dbContext;
+            lock (typeof(ContextFactory))
+            {
+                if (isSqlDb)
+                    return sqlServerDbContext ?? (sqlServerDbContext = new SqlServerDbContext(GetSqlConnectionString(fy)));
+                return accessDbContext ?? (accessDbContext = new AccessDbContext(accessDbPath));
+            }
+        }
+
+        /// <summary>
+        /// Gives the calling thread its own context (null returns it to the shared one).
+        /// </summary>
+        public static void SetThreadDbContext(IMasterDbContext context) => dbContext = context;
+
+        /// <summary>
+        /// Connection string of the company database for the given financial year.
+        /// </summary>
+        public static string GetSqlConnectionString(int year) => string.Format(sqlConnectionTemplate, compCode, year);
+
+        /// <summary>
+        /// Keeps the current context's connection open until the returned object is disposed.
+        /// </summary>
+        public static IDisposable KeepConnectionOpen() => new ConnectionKeeper(GetDbContext().Database.Connection, false);
+
         // ConnectionKeeper owns the connection
         private sealed class ConnectionKeeper : IDisposable
         {
             private readonly DbConnection connection;
             private readonly bool ownsConnection;
             private bool disposed;
+            private readonly bool opened;
+
+            public ConnectionKeeper(DbConnection connection, bool ownsConnection)
+            {
+                this.connection = connection;
+                this.ownsConnection = ownsConnection;
+                if (connection.State != System.Data.ConnectionState.Open)
+                {
+                    connection.Open();
+                    opened = true;
+                }
+            }
+
+            public void Dispose()
+            {
+                if (disposed) return;
+                disposed = true;
+                if (opened) connection.Close();
+                if (ownsConnection) connection.Dispose();
+            }
         }
     }
 }

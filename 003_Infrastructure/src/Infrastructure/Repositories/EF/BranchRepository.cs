@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Domain.Entities;
+using Infrastructure.Repositories.EF.Helpers;
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Misc.Queries;
 using System.Data.Entity;
 using JetEntityFrameworkProvider;
 namespace Infrastructure.Repositories.EF
@@ -8,9 +12,125 @@ namespace Infrastructure.Repositories.EF
 	public class BranchRepository : IBranchRepository
 	{
 		/// <summary>
-		/// Not readonly and with no initializer, so this starts null, and lock on null throws
+		/// Not readonly and with no initializer; the constructor sets it, since lock on null throws
 		/// ArgumentNullException.
 		/// </summary>
 		private object syncLock;
+
+		private readonly Infrastructure.Database.DatabaseContext.IMasterDbContext oDbcontext;
+
+		public BranchRepository(Infrastructure.Database.DatabaseContext.IMasterDbContext dbContext)
+		{
+			oDbcontext = dbContext;
+			syncLock = new object();
+		}
+
+		private static short branchType => Controller.Constants.MasterConstants.BRANCH_MAST;
+
+		/// <summary>
+		/// items is the JSON of the new branch's Master1Entity record.
+		/// </summary>
+		public bool createBranch(string items, ref string msg)
+		{
+			lock (syncLock)
+			{
+				var record = string.IsNullOrWhiteSpace(items) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(items);
+				return ShortMasterStore.Create(oDbcontext, branchType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items)) != null;
+			}
+		}
+
+		/// <summary>
+		/// filldata is the JSON of the branch's record (found by Code, else Name); fieldnames names
+		/// the columns to take from it.
+		/// </summary>
+		public bool modifyBranch(string filldata, string fieldnames, ref string msg)
+		{
+			lock (syncLock)
+			{
+				if (string.IsNullOrWhiteSpace(filldata))
+				{
+					msg = "No branch data.";
+					return false;
+				}
+				var record = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(filldata);
+				var branch = ShortMasterStore.FindByCode(oDbcontext, branchType, record.Code) ?? ShortMasterStore.FindByName(oDbcontext, branchType, record.Name);
+				if (branch == null)
+				{
+					msg = "Branch not found.";
+					return false;
+				}
+				string before = branch.Name;
+				ShortMasterStore.ApplyJson(branch, filldata, fieldnames);
+				var clash = ShortMasterStore.FindByName(oDbcontext, branchType, branch.Name);
+				if (string.IsNullOrWhiteSpace(branch.Name) || (clash != null && clash.Code != branch.Code))
+				{
+					msg = string.IsNullOrWhiteSpace(branch.Name) ? "Name cannot be blank." : "'" + branch.Name + "' already exists.";
+					branch.Name = before;
+					return false;
+				}
+				branch.ModifiedOn = DateTime.Now;
+				oDbcontext.SaveChanges();
+				return true;
+			}
+		}
+
+		public string getBranchByName(string strName)
+		{
+			lock (syncLock)
+				return ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, branchType, strName));
+		}
+
+		public bool checkIfBranchExists(string strName)
+		{
+			lock (syncLock)
+				return ShortMasterStore.FindByName(oDbcontext, branchType, strName) != null;
+		}
+
+		public List<Master1Entity> getBranchList()
+		{
+			lock (syncLock)
+				return oDbcontext.Master1Set.Where(m => m.MasterType == branchType).OrderBy(m => m.Name).ToList();
+		}
+
+		public bool deleteBranch(long lngBranchCode)
+		{
+			lock (syncLock)
+			{
+				var branch = ShortMasterStore.FindByCode(oDbcontext, branchType, lngBranchCode);
+				if (branch == null) return false;
+				oDbcontext.Master1Set.Remove(branch);
+				oDbcontext.SaveChanges();
+				return true;
+			}
+		}
+
+		/// <summary>
+		/// newAlias must follow aliasFormat, where each '#' stands for a digit and every other
+		/// character for itself, and must not be another branch's alias; aliasNo gets its digits.
+		/// </summary>
+		public bool validBranchAlias(string aliasFormat, string newAlias, ref string aliasNo)
+		{
+			lock (syncLock)
+			{
+				string format = (aliasFormat ?? string.Empty).Trim();
+				string alias = (newAlias ?? string.Empty).Trim();
+				if (alias.Length == 0 || alias.Length != format.Length) return false;
+				var digits = new System.Text.StringBuilder();
+				for (int i = 0; i < format.Length; i++)
+				{
+					if (format[i] == '#')
+					{
+						if (!char.IsDigit(alias[i])) return false;
+						digits.Append(alias[i]);
+					}
+					else if (char.ToUpperInvariant(format[i]) != char.ToUpperInvariant(alias[i])) return false;
+				}
+				string key = alias.ToUpperInvariant();
+				if (oDbcontext.Master1Set.Where(m => m.MasterType == branchType).ToList().Any(m => (m.Alias ?? string.Empty).Trim().ToUpperInvariant() == key))
+					return false;
+				aliasNo = digits.ToString();
+				return true;
+			}
+		}
 	}
 }

@@ -1,8 +1,9 @@
+using System;
+using System.Linq;
 using Controller.Interfaces;
 using Domain.Entities;
 using Infrastructure.Database.DatabaseContext;
 using Domain.Extensions;
-using ADODB;
 using Domain.ViewModels;
 using System.Data.Entity;
 using Domain.Constants;
@@ -17,5 +18,67 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         private readonly IMasterDbContext oDbcontext;
 
+        public CountryRepository(IMasterDbContext dbContext)
+        {
+            oDbcontext = dbContext;
+        }
+
+        /// <summary>
+        /// Adds a country master under the next free master code; a name already used by another
+        /// country is refused.
+        /// </summary>
+        public bool createCountry(Master1Entity inputEntity, out string message)
+        {
+            message = string.Empty;
+            if (inputEntity == null || string.IsNullOrWhiteSpace(inputEntity.Name))
+            {
+                message = "Country name cannot be blank.";
+                return false;
+            }
+            try
+            {
+                string name = inputEntity.Name.Trim();
+                short countryType = Controller.Constants.MasterConstants.COUNTRY_MAST;
+                bool duplicate = oDbcontext.Master1Set.Any(m => m.MasterType == countryType && m.Name == name && m.Code != inputEntity.Code);
+                if (duplicate)
+                {
+                    message = "Country '" + name + "' already exists.";
+                    return false;
+                }
+                inputEntity.Name = name;
+                inputEntity.MasterType = countryType;
+                var existing = inputEntity.Code > 0 ? oDbcontext.Master1Set.FirstOrDefault(m => m.Code == inputEntity.Code && m.MasterType == countryType) : null;
+                if (existing == null)
+                {
+                    inputEntity.Code = (oDbcontext.Master1Set.Select(m => (int?)m.Code).Max() ?? 0) + 1;
+                    inputEntity.CreatedOn = DateTime.Now;
+                    oDbcontext.Master1Set.Add(inputEntity);
+                }
+                else
+                {
+                    existing.Name = name;
+                    existing.Alias = inputEntity.Alias;
+                    existing.PrintName = inputEntity.PrintName;
+                    existing.ModifiedOn = DateTime.Now;
+                }
+                oDbcontext.SaveChanges();
+                message = "Country saved.";
+                return true;
+            }
+            catch (Exception ex)
+            {
+                message = ex.Message;
+                return false;
+            }
+        }
+
+        public Controller.DTOs.CountryDTO getCountryByName(string strCountryName)
+        {
+            string name = (strCountryName ?? string.Empty).Trim();
+            short countryType = Controller.Constants.MasterConstants.COUNTRY_MAST;
+            var row = oDbcontext.Master1Set.FirstOrDefault(m => m.MasterType == countryType && m.Name == name);
+            if (row == null) return null;
+            return new Controller.DTOs.CountryDTO { COUNTRYID = row.Code, COUNTRYNAME = row.Name };
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Controller.Interfaces;
 using Domain.Entities;
 using Domain.ViewModels;
@@ -7,11 +9,11 @@ using Domain.Extensions;
 using System.Data.Entity;
 using System.Data.Entity.Validation;
 using Infrastructure.Constants;
-using Domain.FunctionClasses.Vouchers.BackEndCalc;
-using Domain.FunctionClasses.DBMethods;
 using Infrastructure.Database.DatabaseContext;
 using System.Windows.Forms;
 using Domain.Enums;
+
+using Infrastructure.Repositories.EF.Helpers;
 
 namespace Infrastructure.Repositories.EF
 {
@@ -22,5 +24,47 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         private object oTrans = null;
         private object oLocalClsMast = null;
+
+        private readonly IMasterDbContext oDbcontext;
+
+        public DSMastRepository(IMasterDbContext dbContext)
+        {
+            oDbcontext = dbContext;
+        }
+
+        /// <summary>
+        /// Adds a master of type GType named Name.
+        /// </summary>
+        public bool createDSMast(short GType, string Name, ref string Msg)
+            => ShortMasterStore.Create(oDbcontext, GType, Name, ref Msg) != null;
+
+        /// <summary>
+        /// Updates the master of type GType named Name from fieldnames, the JSON of its
+        /// Master1Entity record (the properties it sets are taken).
+        /// </summary>
+        public bool modifyDSMast(short GType, string Name, string fieldnames, ref string msg)
+        {
+            var master = ShortMasterStore.FindByName(oDbcontext, GType, Name);
+            if (master == null)
+            {
+                msg = "'" + Name + "' not found.";
+                return false;
+            }
+            string before = master.Name;
+            ShortMasterStore.ApplyJson(master, fieldnames);
+            var clash = ShortMasterStore.FindByName(oDbcontext, GType, master.Name);
+            if (string.IsNullOrWhiteSpace(master.Name) || (clash != null && clash.Code != master.Code))
+            {
+                msg = string.IsNullOrWhiteSpace(master.Name) ? "Name cannot be blank." : "'" + master.Name + "' already exists.";
+                master.Name = before;
+                return false;
+            }
+            master.ModifiedOn = DateTime.Now;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public string getDSMastByName(short vchNature, string strName)
+            => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, vchNature, strName));
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using Infrastructure.Repositories.EF.Helpers;
 using Controller.Interfaces;
 using Domain.Entities;
 using Domain.ViewModels;
@@ -5,7 +8,6 @@ using Domain;
 using Domain.Extensions;
 using System.Data.Entity;
 using Domain.Constants;
-using Domain.FunctionClasses.Vouchers.BackEndCalc;
 using Infrastructure.Database.DatabaseContext;
 
 namespace Infrastructure.Repositories.EF
@@ -18,5 +20,79 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         private readonly object oTrans = null;
         private object oLocalClsMast = null;
+
+        private readonly IMasterDbContext oDbcontext;
+
+        public GroupRepository(IMasterDbContext dbContext)
+        {
+            oDbcontext = dbContext;
+        }
+
+        /// <summary>
+        /// Adds a group under the group parentCode, of the parent's master type (an account group
+        /// when the parent is not found).
+        /// </summary>
+        public bool createGroup(short parentCode, string name, ref string errorMessage)
+        {
+            var parent = oDbcontext.Master1Set.FirstOrDefault(m => m.Code == parentCode);
+            short type = parent?.MasterType ?? Controller.Constants.MasterConstants.AGRP_MAST;
+            return ShortMasterStore.Create(oDbcontext, type, name, ref errorMessage, m => m.ParentGroupCode = parentCode) != null;
+        }
+
+        /// <summary>
+        /// Renames the group groupCode to name, with localName as its print name.
+        /// </summary>
+        public bool modifyGroup(short groupCode, string name, string localName, ref string errorMessage)
+        {
+            var group = oDbcontext.Master1Set.FirstOrDefault(m => m.Code == groupCode);
+            if (group == null)
+            {
+                errorMessage = "Group not found.";
+                return false;
+            }
+            if (string.IsNullOrWhiteSpace(name))
+            {
+                errorMessage = "Name cannot be blank.";
+                return false;
+            }
+            var clash = ShortMasterStore.FindByName(oDbcontext, group.MasterType, name);
+            if (clash != null && clash.Code != group.Code)
+            {
+                errorMessage = "'" + name.Trim() + "' already exists.";
+                return false;
+            }
+            group.Name = name.Trim();
+            group.PrintName = string.IsNullOrWhiteSpace(localName) ? group.Name : localName.Trim();
+            group.ModifiedOn = DateTime.Now;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public bool createGroup(Master1Entity group)
+        {
+            if (group == null) return false;
+            string error = null;
+            short type = group.MasterType != 0 ? group.MasterType : Controller.Constants.MasterConstants.AGRP_MAST;
+            return ShortMasterStore.Create(oDbcontext, type, group.Name, ref error,
+                m => ShortMasterStore.ApplyJson(m, Newtonsoft.Json.JsonConvert.SerializeObject(group))) != null;
+        }
+
+        /// <summary>
+        /// The group of type groupCode whose name or alias is aliasName, as JSON.
+        /// </summary>
+        public string getGroupByName(short groupCode, string aliasName)
+            => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, groupCode, aliasName) ?? byAlias(groupCode, aliasName));
+
+        public bool checkIfGroupExists(short groupCode, string groupName) => ShortMasterStore.FindByName(oDbcontext, groupCode, groupName) != null;
+
+        public bool checkIfAliasExists(short groupCode, string aliasName) => byAlias(groupCode, aliasName) != null;
+
+        private Master1Entity byAlias(short groupCode, string alias)
+        {
+            string key = (alias ?? string.Empty).Trim().ToUpperInvariant();
+            if (key.Length == 0) return null;
+            return oDbcontext.Master1Set.Where(m => m.MasterType == groupCode).ToList()
+                .FirstOrDefault(m => (m.Alias ?? string.Empty).Trim().ToUpperInvariant() == key);
+        }
     }
 }

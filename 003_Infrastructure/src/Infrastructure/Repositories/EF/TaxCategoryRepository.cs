@@ -1,3 +1,7 @@
+using System;
+using System.Linq;
+using Infrastructure.Database.DatabaseContext;
+using Infrastructure.Repositories.EF.Helpers;
 using System.Collections.Concurrent;
 using Controller.DTOs;
 using Controller.Helpers;
@@ -20,4 +24,108 @@ public class TaxCategoryRepository : ITaxCategoryRepository
     private object _saveSyncRoot = new object();
 
     #endregion Private Fields
+
+    private readonly IMasterDbContext oDbcontext;
+
+    public TaxCategoryRepository(IMasterDbContext dbContext)
+    {
+        oDbcontext = dbContext;
+    }
+
+    /// <summary>
+    /// Tax categories are TAX_CATEGORY_MAST masters; the tax type they belong to (taxCat) is kept
+    /// in Option1, their rates in Value1..Value6 (input, output, purchase, sale, cess on excise,
+    /// cess on value) and the calculation and applicability options in Option2 and Option3.
+    /// </summary>
+    private IQueryable<Master1Entity> categories(short taxCat)
+    {
+        short type = Controller.Constants.MasterConstants.TAX_CATEGORY_MAST;
+        return oDbcontext.Master1Set.Where(m => m.MasterType == type && m.Option1 == taxCat);
+    }
+
+    private Master1Entity byName(short taxCat, string name)
+    {
+        string key = (name ?? string.Empty).Trim().ToUpperInvariant();
+        return categories(taxCat).ToList().FirstOrDefault(m => (m.Name ?? string.Empty).Trim().ToUpperInvariant() == key);
+    }
+
+    public bool createTaxCategory(short taxCat, string taxName, ref string errorMessage)
+    {
+        lock (_saveSyncRoot)
+        {
+            if (byName(taxCat, taxName) != null)
+            {
+                errorMessage = "'" + taxName.Trim() + "' already exists.";
+                return false;
+            }
+            var master = new Master1Entity
+            {
+                Code = ShortMasterStore.NextCode(oDbcontext),
+                MasterType = Controller.Constants.MasterConstants.TAX_CATEGORY_MAST,
+                Name = (taxName ?? string.Empty).Trim(),
+                PrintName = (taxName ?? string.Empty).Trim(),
+                Option1 = taxCat,
+                CreatedOn = DateTime.Now
+            };
+            if (string.IsNullOrEmpty(master.Name))
+            {
+                errorMessage = "Name cannot be blank.";
+                return false;
+            }
+            oDbcontext.Master1Set.Add(master);
+            oDbcontext.SaveChanges();
+            return true;
+        }
+    }
+
+    public bool modifyTaxCategory(short taxCat, string oldName, string newName, ref string errorMessage)
+    {
+        lock (_saveSyncRoot)
+        {
+            var master = byName(taxCat, oldName);
+            if (master == null)
+            {
+                errorMessage = "'" + oldName + "' not found.";
+                return false;
+            }
+            var clash = byName(taxCat, newName);
+            if (string.IsNullOrWhiteSpace(newName) || (clash != null && clash.Code != master.Code))
+            {
+                errorMessage = string.IsNullOrWhiteSpace(newName) ? "Name cannot be blank." : "'" + newName.Trim() + "' already exists.";
+                return false;
+            }
+            master.Name = newName.Trim();
+            master.ModifiedOn = DateTime.Now;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+    }
+
+    public string getTaxCategoryByName(short taxCat, string name)
+    {
+        lock (_loadSyncRoot)
+            return ShortMasterStore.ToJson(byName(taxCat, name));
+    }
+
+    public string getTaxCategoryByCode(short taxCat, long masterCode)
+    {
+        lock (_loadSyncRoot)
+            return ShortMasterStore.ToJson(categories(taxCat).FirstOrDefault(m => m.Code == masterCode));
+    }
+
+    public void GetTaxRateFromTaxCategoryCode(long taxCategoryCode, out double inputRate, out double outputRate, out double purcRate, out double saleRate,
+                        out double cessOnExcRate, out double cessOnValueRate, out int calcInExcOption, out int taxApplOn)
+    {
+        short type = Controller.Constants.MasterConstants.TAX_CATEGORY_MAST;
+        var m = oDbcontext.Master1Set.FirstOrDefault(x => x.MasterType == type && x.Code == taxCategoryCode);
+        inputRate = m?.Value1 ?? 0;
+        outputRate = m?.Value2 ?? 0;
+        purcRate = m?.Value3 ?? 0;
+        saleRate = m?.Value4 ?? 0;
+        cessOnExcRate = m?.Value5 ?? 0;
+        cessOnValueRate = m?.Value6 ?? 0;
+        calcInExcOption = m?.Option2 ?? 0;
+        taxApplOn = m?.Option3 ?? 0;
+    }
 }
+

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using CrossCutting.PrintModule.DOSPrinting.Excel;
 using CrossCutting.PrintModule.Models.Document;
 using Domain.Enums;
 

@@ -26,6 +26,7 @@ internal static class UserProfilesMapper
             isSuperUser = entity.isSuperUser,
             userName = entity.userName,
             password = entity.password,
+            loginDetRequired = entity.loginDetRequired,
             noUserExists = !userProfileExists,
         };
     }

@@ -8,5 +8,12 @@ namespace Domain.Users.UserPermissions
         /// Ordered list of time windows, and duplicate rules are allowed.
         /// </summary>
         private readonly List<UserLoginScheduleRule> _rules;
+
+        public LoginSchedules(List<UserLoginScheduleRule> rules)
+        {
+            _rules = rules;
+        }
+
+        public IReadOnlyList<UserLoginScheduleRule> rules => _rules;
     }
 }

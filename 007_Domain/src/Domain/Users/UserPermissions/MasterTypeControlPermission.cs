@@ -16,5 +16,12 @@ namespace Domain.Users.UserPermissions
         /// </summary>
         private int _conditionalRequired;
         private int _minLength;
+
+        public bool applyControlsOnMasters { get; set; }
+        public MasterControlType masterAllowed { get; set; }
+        public MasterControlType masterGroupAllowed { get; set; }
+        public int masterCode { get; set; }
+        public int masterGrpCode { get; set; }
+        public _utils.MasterType masterType { get; set; }
     }
 }

@@ -9,5 +9,8 @@ namespace Domain.Users.UserPermissions
         private string _sourceReportTokenId;
         private bool _isFavourite;
         private string _ownerFolderName;
+
+        public string nodeCode { get; set; }
+        public bool isEnabled { get; set; }
     }
 }

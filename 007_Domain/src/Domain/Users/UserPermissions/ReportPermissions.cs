@@ -8,5 +8,10 @@ namespace Domain.Users.UserPermissions
         /// Public field, readonly only for the reference and not the contents.
         /// </summary>
         public readonly IReadOnlyDictionary<int, UserReportPermission> reports;
+
+        public ReportPermissions(IReadOnlyDictionary<int, UserReportPermission> reports)
+        {
+            this.reports = reports;
+        }
     }
 }

@@ -7,13 +7,16 @@ namespace Domain.Users.UserPermissions
     {
         private bool _isModerator;
         private bool _canEditSettings;
+
+        public bool canView { get; set; }
+        public bool canExecute { get; set; }
     }
 
     public static class UserConfigPermissionDefaults
     {
         /// <summary>
-        /// Shared instance for every caller, never assigned by the code in this file.
+        /// Shared instance for every caller, with every right off.
         /// </summary>
-        public static readonly UserConfigPermission none;
+        public static readonly UserConfigPermission none = new();
     }
 }

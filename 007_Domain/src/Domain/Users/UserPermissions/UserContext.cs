@@ -20,5 +20,16 @@ namespace Domain.Users.UserPermissions
         /// </summary>
         private BackDatePermissions _backDatePermissions;
         private LoginSchedules _loginSchedules;
+
+        public UserProfile profile { get; set; }
+        public GeneralPermissions general { get; set; }
+        public MenuPermissions menus { get; set; }
+        public VoucherPermissions vouchers { get; set; }
+        public MasterPermissions masters { get; set; }
+        public ReportPermissions reports { get; set; }
+        public ConfigPermissions configs { get; set; }
+        public MasterControlPermissions masterControls { get; set; }
+        public BackDatePermissions backDateRules { get; set; }
+        public LoginSchedules loginSchedule { get; set; }
     }
 }

@@ -15,5 +15,10 @@ namespace Domain.Users.UserPermissions
         /// Nothing here checks that the end time comes after the start time.
         /// </summary>
         private TimeSpan _endTime;
+
+        public int userId { get; set; }
+        public DayType dayType { get; set; }
+        public TimeSpan fromTime { get; set; }
+        public TimeSpan toTime { get; set; }
     }
 }

@@ -24,5 +24,15 @@ namespace Domain.Users.UserPermissions
         private MasterTypeControlPermission _supportControl3;
         private MasterTypeControlPermission _supportControl4;
         private MasterTypeControlPermission _supportControl5;
+
+        public MasterTypeControlPermission item { get; set; }
+        public MasterTypeControlPermission itemGenerated { get; set; }
+        public MasterTypeControlPermission account { get; set; }
+        public MasterTypeControlPermission accountCr { get; set; }
+        public MasterTypeControlPermission costcenter { get; set; }
+        public MasterTypeControlPermission materialCenter { get; set; }
+        public MasterTypeControlPermission targetMC { get; set; }
+        public MasterTypeControlPermission billSundries { get; set; }
+        public MasterTypeControlPermission saleType { get; set; }
     }
 }

@@ -10,13 +10,19 @@ namespace Domain.Users.UserPermissions
         private bool _isDeletionAllowed;
         private bool _canExport;
         private bool _canMerge;
+
+        public bool canCreate { get; set; }
+        public bool canModify { get; set; }
+        public bool canDelete { get; set; }
+        public bool canView { get; set; }
+        public bool canList { get; set; }
     }
 
     public static class UserMasterPermissionDefaults
     {
         /// <summary>
-        /// Shared fallback for callers, never assigned in this file.
+        /// Shared fallback for callers, with every right off.
         /// </summary>
-        public static readonly UserMasterPermission none;
+        public static readonly UserMasterPermission none = new();
     }
 }

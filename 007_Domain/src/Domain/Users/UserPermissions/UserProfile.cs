@@ -11,5 +11,14 @@ namespace Domain.Users.UserPermissions
         private string _displayName;
         private bool _isActive;
         private bool _canLogin;
+
+        public int userId { get; set; }
+        public bool isSuperUser { get; set; }
+        public string userName { get; set; }
+        public string password { get; set; }
+        /// <summary>True when no user profile exists for the company, so every right is open.</summary>
+        public bool noUserExists { get; set; }
+        /// <summary>True when the user has to give login details (user authentication is on).</summary>
+        public bool loginDetRequired { get; set; }
     }
 }

@@ -7,10 +7,13 @@ namespace Domain.Users.UserPermissions
         /// </summary>
         private bool _showInMenu;
         private bool _canView;
+
+        public bool canView { get; set; }
+        public bool canPrint { get; set; }
     }
 
     public static class UserReportPermissionDefaults
     {
-        public static readonly UserReportPermission none;
+        public static readonly UserReportPermission none = new();
     }
 }

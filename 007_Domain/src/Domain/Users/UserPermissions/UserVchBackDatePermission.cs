@@ -11,5 +11,15 @@ namespace Domain.Users.UserPermissions
         private int _voucherTypeId;
         private bool _isVchDateEditable;
         private int _voucherTypeGroup;
+
+        public int vchType { get; set; }
+        public int vchSeriesCode { get; set; }
+        public bool allowBackDateEntry { get; set; }
+        /// <summary>How many days before the reference date an entry may be dated; 0 sets no limit.</summary>
+        public int maxBackDateDays { get; set; }
+        /// <summary>True: days count back from the system date; false: from the last voucher's date.</summary>
+        public bool checkWithSystemDate { get; set; }
+        /// <summary>The financial year the rule was set for; 0 applies to every year.</summary>
+        public int financialYear { get; set; }
     }
 }

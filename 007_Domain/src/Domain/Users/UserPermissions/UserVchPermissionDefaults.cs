@@ -3,8 +3,8 @@ namespace Domain.Users.UserPermissions
     public static class UserVchPermissionDefaults
     {
         /// <summary>
-        /// Shared fallback for callers, never assigned in this file.
+        /// Shared fallback for callers, with every right off.
         /// </summary>
-        public static readonly UserVoucherPermission none;
+        public static readonly UserVoucherPermission none = new();
     }
 }

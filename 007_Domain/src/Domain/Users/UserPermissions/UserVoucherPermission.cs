@@ -17,5 +17,15 @@ namespace Domain.Users.UserPermissions
         /// </summary>
         private bool _allEvenNotOwner;
         private bool _allBasedOnLocationCreated;
+
+        public bool canCreate { get; set; }
+        public bool canModify { get; set; }
+        public bool canDelete { get; set; }
+        public bool canView { get; set; }
+        public bool canList { get; set; }
+        public bool canCancel { get; set; }
+        public bool allowPriceChange { get; set; }
+        public bool allowDiscChange { get; set; }
+        public bool allowMarkupChange { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using CrossCutting.Converters;
 using System.Collections.Generic;
 using System.Net;
 
@@ -16,5 +15,9 @@ namespace CrossCutting.API.DTOs.ApiDTO
         /// </summary>
         private IDictionary<string, string> _headers;
         private HttpStatusCode _statusCode;
+
+        public T body { get => _data; set => _data = value; }
+        public IDictionary<string, string> responseHeaders { get => _headers; set => _headers = value; }
+        public HttpStatusCode statusCode { get => _statusCode; set => _statusCode = value; }
     }
 }

@@ -1,5 +1,3 @@
-using CrossCutting.Converters;
-
 namespace CrossCutting.API.DTOs.BDEP
 {
     /// <summary>

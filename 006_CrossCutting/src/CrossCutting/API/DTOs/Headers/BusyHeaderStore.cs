@@ -8,5 +8,9 @@ namespace CrossCutting.API.DTOs.Headers
         private static string _environment;
         private static string _companyCode;
         private static string _databaseDsn;
+
+        public static string Environment { get => _environment; set => _environment = value; }
+        public static string CompanyCode { get => _companyCode; set => _companyCode = value; }
+        public static string DatabaseDsn { get => _databaseDsn; set => _databaseDsn = value; }
     }
 }

@@ -33,6 +33,10 @@ namespace CrossCutting.PrintModule.Models.Document
         /// Used in TSPL mode to distinguish manual height (both axes locked) from auto-fit (one axis locked).
         /// </summary>
         public bool HasHeight { get; set; }
+        /// <summary>Width of the element in character positions of its line.</summary>
+        public int WidthInCharacters { get; set; }
+        /// <summary>True when the text is a piece of a horizontal rule.</summary>
+        public bool IsHorLineSegment { get; set; }
     }
     public enum DocumentElementType
     {

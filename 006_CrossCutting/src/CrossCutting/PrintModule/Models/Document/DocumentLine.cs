@@ -27,6 +27,10 @@ namespace CrossCutting.PrintModule.Models.Document
         /// When this is null, the line height comes from its content.
         /// </summary>
         public double? HeightInches { get; set; }
+        /// <summary>True when the line is a rule across the whole width.</summary>
+        public bool IsFullHorizontalLine { get; set; }
+        /// <summary>Line height as a multiple of a normal line; 0 means normal.</summary>
+        public double LineHeightMultiplier { get; set; }
     }
     public class VerticalLineInfo
     {
@@ -36,5 +40,7 @@ namespace CrossCutting.PrintModule.Models.Document
         /// </summary>
         public double Position { get; set; }
         public Domain.Enums.LineMode Mode { get; set; }
+        /// <summary>Character position on the line where the vertical line stands.</summary>
+        public int CharacterPosition { get; set; }
     }
 }

@@ -22,5 +22,11 @@ namespace CrossCutting.PrintModule.Models.Document
         public byte ColorR { get; set; }
         public byte ColorG { get; set; }
         public byte ColorB { get; set; }
+        /// <summary>Dot-matrix print modes: thick underline, 18 and 15 point fonts, double width, 12 cpi.</summary>
+        public bool IsUnderlineThick { get; set; }
+        public bool IsFont18 { get; set; }
+        public bool IsFont15 { get; set; }
+        public bool IsDoubleWidth { get; set; }
+        public bool IsCpi12 { get; set; }
     }
 }

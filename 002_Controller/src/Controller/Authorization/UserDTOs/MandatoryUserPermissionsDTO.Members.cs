@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.Authorization.UserDTOs
+{
+    /// <summary>
+    /// The MandatoryUserPermissionsDTO members the program reads and sets.
+    /// </summary>
+    public partial class MandatoryUserPermissionsDTO
+    {
+        public bool allowState { get; set; }
+        public bool bindHdd { get; set; }
+        public string branchName { get; set; }
+        public string departmentName { get; set; }
+        public string disableMasterSeriesGrpFilterOnReports { get; set; }
+        public string disableVchSeriesGrpFilterOnReports { get; set; }
+        public string executiveName { get; set; }
+        public string hddErrorMessage { get; set; }
+        public string hddNo { get; set; }
+        public int hierarchyLevel { get; set; }
+        public string masterSeriesGrpName { get; set; }
+        public object readCtrlFromOtherUser { get; set; }
+        public object specifyBranch { get; set; }
+        public object specifyExecutive { get; set; }
+        public string specifyMasterSeriesGrp { get; set; }
+        public string specifyVchSeriesGrp { get; set; }
+        public string stateName { get; set; }
+        public bool userNameForCtrl { get; set; }
+        public string vchSeriesGrpName { get; set; }
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The AccountDTO members the program reads and sets.
+    /// </summary>
+    public partial class AccountDTO
+    {
+        public string AccCatCol { get; set; }
+        public AddressDTO Address { get { return _address; } set { _address = value; } }
+        public string Alias { get; set; }
+        public object ApprovalDetails { get; set; }
+        public string BDEPID { get; set; }
+        public string BSScheduleIIIAc { get; set; }
+        public bool BillByBillBalancing { get; set; }
+        public List<BillByBillDetDto> BillByBillDetail { get; set; }
+        public int BlockedVchType { get; set; }
+        public bool BranchwiseBalReq { get; set; }
+        public bool BrokerAssigned { get; set; }
+        public string BrokerName { get; set; }
+        public object Brokerage { get; set; }
+        public int BrokerageMode { get; set; }
+        public object ChequesDepositedDetails { get; set; }
+        public object ChequesIssuedDetails { get; set; }
+        public int Code { get; set; }
+        public bool CostCenterApplicable { get; set; }
+        public int CreditDaysForPurc { get; set; }
+        public int CreditDaysForSale { get; set; }
+        public double CreditInterestRate { get; set; }
+        public string DateWiseHSNInfo { get; set; }
+        public double DebitInterestRate { get; set; }
+        public bool DefaultBrokerage { get; set; }
+        public string DefaultPTName { get; set; }
+        public string DefaultSTName { get; set; }
+        public bool DefineCreditLimit { get; set; }
+        public object DepAccordToCompAct { get; set; }
+        public object DepForIIndHalf { get; set; }
+        public object DepForIstHalf { get; set; }
+        public bool FreezeBroker { get; set; }
+        public bool FreezeBrokerage { get; set; }
+        public object FreezeDefPT { get; set; }
+        public object FreezeDefST { get; set; }
+        public string GLName { get; set; }
+        public int GSTReturnFilingPeriod { get; set; }
+        public int GSTType { get; set; }
+        public string HSNCode { get; set; }
+        public object ITReturnNotFiled { get; set; }
+        public string ImagePath { get; set; }
+        public int InputType { get; set; }
+        public int MSMEType { get; set; }
+        public bool MaintainZeroAmtTDSRef { get; set; }
+        public bool MasterBlocked { get; set; }
+        public bool MasterDeactive { get; set; }
+        public string MasterNotes { get; set; }
+        public string MasterSeriesGroup { get; set; }
+        public int MasterType { get; set; }
+        public double MaxCrdtLmt { get; set; }
+        public string ModifyRemarks { get; set; }
+        public List<object> MultipleAccAlias { get; set; }
+        public string Name { get; set; }
+        public double OPBal { get; set; }
+        public object OPBalITAct { get; set; }
+        public object OpBalsBranchwise { get; set; }
+        public string PLScheduleIIIAc { get; set; }
+        public double PYBal { get; set; }
+        public string ParentGroup { get; set; }
+        public string PriceLevel { get; set; }
+        public string PriceLevelForPurc { get; set; }
+        public string PrintName { get; set; }
+        public object RegDealer { get; set; }
+        public string ReverseChargeType { get; set; }
+        public bool SpecifyDefPT { get; set; }
+        public bool SpecifyDefST { get; set; }
+        public bool TDSApplicable { get; set; }
+        public string TDSCatName { get; set; }
+        public int TDSDeducteeCatCode { get; set; }
+        public string TaxCategoryName { get; set; }
+        public short TaxType { get; set; }
+        public object TxnApplicable115BAC { get; set; }
+        public int TypeOfDealer { get; set; }
+        public string TypeOfDealerGST { get; set; }
+        public int TypeOfLedger { get; set; }
+        public int tmpCode { get; set; }
+        public int tmpParentGrpCode { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The ApprovalDetailsDTO members the program reads and sets.
+    /// </summary>
+    public partial class ApprovalDetailsDTO
+    {
+        public int ApprovalStatus { get; set; }
+        public DateTime ApprovalTime { get; set; }
+        public object ApprovedBy { get; set; }
+        public bool CreatedBy { get; set; }
+        public DateTime CreationTime { get; set; }
+        public DateTime ModificationTime { get; set; }
+        public object ModifiedBy { get; set; }
+        public object RejectedBy { get; set; }
+        public string RejectionStatus { get; set; }
+        public DateTime RejectionTime { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The BCNStructComponentDTO members the program reads and sets.
+    /// </summary>
+    public partial class BCNStructComponentDTO
+    {
+        public object Component { get; set; }
+        public object PadAlign { get; set; }
+        public string PadChar { get; set; }
+        public int Width { get; set; }
+    }
+}

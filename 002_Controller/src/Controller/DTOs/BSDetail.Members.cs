@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The BSDetail members the program reads and sets.
+    /// </summary>
+    public partial class BSDetail
+    {
+        public double Amt { get; set; }
+        public string BSName { get; set; }
+        public double PercentOperatedOn { get; set; }
+        public double PercentVal { get; set; }
+        public object tmpBSMast { get; set; }
+        public object tmpSchemeInfo { get; set; }
+    }
+}

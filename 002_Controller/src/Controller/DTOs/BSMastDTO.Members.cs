@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The BSMastDTO members the program reads and sets.
+    /// </summary>
+    public partial class BSMastDTO
+    {
+        public object AddPBS { get; set; }
+        public double AdjustInPurcAmt { get; set; }
+        public double AdjustInSaleAmt { get; set; }
+        public double AdjustPurcInPartyAmt { get; set; }
+        public double AdjustSaleInPartyAmt { get; set; }
+        public object AffactMatIss { get; set; }
+        public object AffactMatRec { get; set; }
+        public object AffactPurc { get; set; }
+        public object AffactSale { get; set; }
+        public object AffactStkTfr { get; set; }
+        public object AffectAccInMI { get; set; }
+        public bool AffectAccInMR { get; set; }
+        public bool AffectAccInStk { get; set; }
+        public object AffectAccountingInPurc { get; set; }
+        public object AffectAccountingInSale { get; set; }
+        public string Alias { get; set; }
+        public int AmountBasis { get; set; }
+        public object ApprovalDetails { get; set; }
+        public object BSNature { get; set; }
+        public object BSNatureInt { get; set; }
+        public double DefaultValue { get; set; }
+        public object IfSelectiveCalc { get; set; }
+        public object IfSelectiveCalcOfBS { get; set; }
+        public object ImpactZeroTaxPurc { get; set; }
+        public object ImpactZeroTaxSale { get; set; }
+        public bool IncludeAddCessAmt { get; set; }
+        public bool IncludeDiscAmt1 { get; set; }
+        public bool IncludeDiscAmt2 { get; set; }
+        public bool IncludeDiscAmt3 { get; set; }
+        public bool IncludeDiscAmt4 { get; set; }
+        public bool IncludeDiscAmt5 { get; set; }
+        public bool IncludeListAmt { get; set; }
+        public bool IncludeMRPAmt { get; set; }
+        public bool IncludeMarkUpAmt1 { get; set; }
+        public bool IncludeMarkUpAmt2 { get; set; }
+        public bool IncludeMarkUpAmt3 { get; set; }
+        public bool IncludeMarkUpAmt4 { get; set; }
+        public bool IncludeMarkUpAmt5 { get; set; }
+        public bool IncludeSTAmt { get; set; }
+        public bool IncludeTaxAmt { get; set; }
+        public string ItemDescFormula { get; set; }
+        public string MIAccName { get; set; }
+        public object MIAccSpecifiedInVch { get; set; }
+        public object MIAdjustInParty { get; set; }
+        public object MIOverNAbove { get; set; }
+        public string MIPartyAccName { get; set; }
+        public object MIPartyAccSpecifiedInVch { get; set; }
+        public string MRAccName { get; set; }
+        public object MRAccSpecifiedInVch { get; set; }
+        public object MRAdjustInParty { get; set; }
+        public object MROverNAbove { get; set; }
+        public bool MRPOverNAbove { get; set; }
+        public string MRPartyAccName { get; set; }
+        public object MRPartyAccSpecifiedInVch { get; set; }
+        public bool MasterBlocked { get; set; }
+        public bool MasterDeactive { get; set; }
+        public string MasterSeriesGroup { get; set; }
+        public string Name { get; set; }
+        public object NoOfPBS { get; set; }
+        public string OtherBSName { get; set; }
+        public string OtherBSNameCol { get; set; }
+        public string PartyPurcAccName { get; set; }
+        public bool PartyPurcAccToBeSpecifiedInVch { get; set; }
+        public bool PartySaleAccToBeSpecifiedInVch { get; set; }
+        public string PartySalesAccName { get; set; }
+        public double PercentOfAmount { get; set; }
+        public object PointOfCalculation { get; set; }
+        public object PostOverNAbovepurc { get; set; }
+        public object PostOverNAbovesale { get; set; }
+        public bool PrintName { get; set; }
+        public string PurcAccName { get; set; }
+        public bool PurcAccToBeSpecifiedInVch { get; set; }
+        public double RoundOffNearestVal { get; set; }
+        public int RoundOffType { get; set; }
+        public bool SaleAccToBeSpecifiedInVch { get; set; }
+        public string SalesAccName { get; set; }
+        public string StkAccName { get; set; }
+        public object StkAccSpecifiedInVch { get; set; }
+        public object StkAdjustInParty { get; set; }
+        public object StkOverNAbove { get; set; }
+        public string StkPartyAccName { get; set; }
+        public object StkPartyAccSpecifiedInVch { get; set; }
+        public string SubTotalDesc { get; set; }
+        public int Type { get; set; }
+        public int tmpCode { get; set; }
+    }
+}

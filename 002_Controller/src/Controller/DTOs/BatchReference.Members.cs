@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The BatchReference members the program reads and sets.
+    /// </summary>
+    public partial class BatchReference
+    {
+        public double AltUnitPrice { get; set; }
+        public double BatchConFactor { get; set; }
+        public string BatchNarration { get; set; }
+        public string BatchNo { get; set; }
+        public DateTime Date { get; set; }
+        public DateTime ExpiryDate { get; set; }
+        public int ItemCode { get; set; }
+        public double ItemMRP { get; set; }
+        public int ItemSrNo { get; set; }
+        public int MCCode { get; set; }
+        public double MainUnitPrice { get; set; }
+        public object MasterCode1 { get; set; }
+        public object MasterCode2 { get; set; }
+        public DateTime MfgDate { get; set; }
+        public double NewRefAmount { get; set; }
+        public double Qty { get; set; }
+        public double QtyAltUnit { get; set; }
+        public double SalesPrice { get; set; }
+        public string SrNo { get; set; }
+        public double TotalAmt { get; set; }
+        public double Value1 { get; set; }
+        public object Value2 { get; set; }
+        public int VchCode { get; set; }
+        public short VchType { get; set; }
+    }
+}

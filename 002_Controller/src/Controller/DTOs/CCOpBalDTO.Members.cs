@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The CCOpBalDTO members the program reads and sets.
+    /// </summary>
+    public partial class CCOpBalDTO
+    {
+        public string AccName { get; set; }
+        public double CCOpBal { get; set; }
+        public int DCType { get; set; }
+        public object Length { get; set; }
+        public string SrNo { get; set; }
+        public int tmpAccCode { get; set; }
+        public long tmpCCCode { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The FreezeConfigDTO members the program reads and sets.
+    /// </summary>
+    public partial class FreezeConfigDTO
+    {
+        public bool CurrencyCon { get; set; }
+        public DateTime CurrencyConDate { get; set; }
+        public bool DataFreezed { get; set; }
+        public DateTime FreezeDate { get; set; }
+        public int FreezeType { get; set; }
+        public bool OpAccountBal { get; set; }
+        public bool OpCostCentreBal { get; set; }
+        public bool OpItemBal { get; set; }
+        public object PartialFreezConfig { get; set; }
+    }
+}

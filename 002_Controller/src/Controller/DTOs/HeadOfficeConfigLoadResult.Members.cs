@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The HeadOfficeConfigLoadResult members the program reads and sets.
+    /// </summary>
+    public partial class HeadOfficeConfigLoadResult
+    {
+        public bool EnableDataSync { get; set; }
+        public object Error { get; set; }
+        public object ExistingBlob { get; set; }
+        public object FullConfig { get; set; }
+        public object Masters { get; set; }
+        public object Stamp { get; set; }
+        public bool Success { get; set; }
+        public int VchSeriesGrpCode { get; set; }
+        public object Vouchers { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The IMSPartyInfoDTO members the program reads and sets.
+    /// </summary>
+    public partial class IMSPartyInfoDTO
+    {
+        public object Section { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The ImportExcelConfigDTO members the program reads and sets.
+    /// </summary>
+    public partial class ImportExcelConfigDTO
+    {
+        public int AltUnit { get; set; }
+        public short CFMode { get; set; }
+        public List<object> ConnectedStrings { get; set; }
+        public string DocName { get; set; }
+        public int EmpSalaryMode { get; set; }
+        public int EndingRow { get; set; }
+        public string ExcelFilePath { get; set; }
+        public short ExcelSheetNo { get; set; }
+        public short ImportType { get; set; }
+        public int KeyField { get; set; }
+        public int MCCode { get; set; }
+        public int MSGroup { get; set; }
+        public int MasterType { get; set; }
+        public string PackingUnit { get; set; }
+        public int ParentGroup { get; set; }
+        public int StartingRow { get; set; }
+        public int Unit { get; set; }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The ItemSerialNoInputDTO members the program reads and sets.
+    /// </summary>
+    public partial class ItemSerialNoInputDTO
+    {
+        public string AltCurUnitName { get; set; }
+        public bool AltCurUnitReq { get; set; }
+        public double AltQty { get; set; }
+        public double Amount { get { return amount; } set { amount = value; } }
+        public int AutoNumFreq { get { return autoNumFreq; } set { autoNumFreq = value; } }
+        public bool AutoNumReq { get; set; }
+        public bool AutoNumStructure { get; set; }
+        public long AutoNumVal { get; set; }
+        public int CFMode { get; set; }
+        public double ConFactor { get; set; }
+        public int DefaultPricesAppliedOnPurc { get; set; }
+        public int DefaultPricesAppliedOnSales { get; set; }
+        public int InputMode { get; set; }
+        public string ItemAlias { get; set; }
+        public string ItemDesc { get; set; }
+        public double ItemMRP { get; set; }
+        public string ItemName { get { return itemName; } set { itemName = value; } }
+        public List<ItemSerialNoDataDTO> ItemSerialNoArr { get; set; }
+        public List<ItemSerialNoDataDTO> LastSerialNo { get; set; }
+        public string MCName { get { return mcName; } set { mcName = value; } }
+        public string MainCurUnitName { get; set; }
+        public double MainQty { get; set; }
+        public bool ManualNumbering { get; set; }
+        public bool PickFromBarCode { get; set; }
+        public double SalesPrice { get; set; }
+        public bool SerialNoChanged { get; set; }
+        public DateTime VchDate { get { return vchDate; } set { vchDate = value; } }
+        public int VchItemSN { get; set; }
+        public string VchNo { get { return vchNo; } set { vchNo = value; } }
+        public int VchType { get { return vchType; } set { vchType = value; } }
+        public int WarrantyMonths { get; set; }
+        public bool WarrantyRequired { get; set; }
+        public long tmpIGRPCode { get; set; }
+        public long tmpItemCode { get; set; }
+        public long tmpMCCode { get; set; }
+        public long tmpPartyCode { get; set; }
+        public long tmpVchCode { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The MobileUserListItemDTO members the program reads and sets.
+    /// </summary>
+    public partial class MobileUserListItemDTO
+    {
+        public int RecType { get; set; }
+        public object RecTypeDisplay { get; set; }
+        public string UserName { get { return userName; } set { userName = value; } }
+    }
+}

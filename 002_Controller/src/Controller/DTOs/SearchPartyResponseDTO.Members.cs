@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The SearchPartyResponseDTO members the program reads and sets.
+    /// </summary>
+    public partial class SearchPartyResponseDTO
+    {
+        public List<object> Rows { get; set; }
+        public bool ShowAll { get; set; }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The VchGstSumDTO members the program reads and sets.
+    /// </summary>
+    public partial class VchGstSumDTO
+    {
+        public List<object> AccEntries { get; set; }
+        public string Address { get; set; }
+        public int BDStateCode { get; set; }
+        public string BDStateTinDigit { get; set; }
+        public string GSTIN { get; set; }
+        public int GSTRepBasis { get; set; }
+        public List<ItemGstDetDTO> ItemGstDet { get; set; }
+        public int LocType { get; set; }
+        public long PartyCode { get; set; }
+        public string PartyName { get; set; }
+        public long PartyStateCode { get; set; }
+        public string PartyStateTinDigit { get; set; }
+        public string PinCode { get; set; }
+        public string Place { get; set; }
+        public short Reason { get; set; }
+        public short RecType { get; set; }
+        public string SeriesName { get; set; }
+        public string State { get; set; }
+        public short TypeOfDealer { get; set; }
+    }
+}

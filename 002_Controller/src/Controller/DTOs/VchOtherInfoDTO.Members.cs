@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The VchOtherInfoDTO members the program reads and sets.
+    /// </summary>
+    public partial class VchOtherInfoDTO
+    {
+        public bool CombinedEwayBillEInvoice { get; set; }
+        public double DispatchAddr1 { get; set; }
+        public object DispatchAddr2 { get; set; }
+        public object DispatchAddr3 { get; set; }
+        public object DispatchAddr4 { get; set; }
+        public bool DispatchDetReq { get; set; }
+        public string DispatchGSTIN { get; set; }
+        public string DispatchPIN { get; set; }
+        public string DispatchPartyName { get; set; }
+        public string DispatchPlace { get; set; }
+        public int DispatchStateCode { get; set; }
+        public DateTime EInvoiceAckDate { get; set; }
+        public string EInvoiceAckNo { get; set; }
+        public string EInvoiceIrn { get; set; }
+        public bool EInvoiceReq { get; set; }
+        public DateTime EWayBillDate { get; set; }
+        public string EWayBillNo { get; set; }
+        public bool EWayBillReqd { get; set; }
+        public int EWayBillSubType { get; set; }
+        public string EWayBillSubTypeDesc { get; set; }
+        public int EWayBillTranType { get; set; }
+        public DateTime EWayBillValidDate { get; set; }
+        public string Form31No { get; set; }
+        public string FromPlace { get; set; }
+        public string FromState { get; set; }
+        public string GRNo { get; set; }
+        public DateTime GrDate { get; set; }
+        public bool IsPartyInSEZUnitForEWB { get; set; }
+        public string ItemDesc { get; set; }
+        public List<object> OFValues { get; set; }
+        public string PINCode { get; set; }
+        public string PurchaseBillDate { get; set; }
+        public string PurchaseBillNo { get; set; }
+        public object Purpose { get; set; }
+        public int ReasonCode { get; set; }
+        public string ReasonRem { get; set; }
+        public string Station { get; set; }
+        public string TotalQty { get; set; }
+        public string Transport { get; set; }
+        public double tmpEntryTaxAmount { get; set; }
+        public int tmpOtherMCCode { get; set; }
+        public string tmpStateName { get; set; }
+        public DateTime tmpVchDate { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.DTOs
+{
+    /// <summary>
+    /// The VoucherSyncGridRow members the program reads and sets.
+    /// </summary>
+    public partial class VoucherSyncGridRow
+    {
+        public bool AllowCreateInBO { get; set; }
+        public bool AllowModifyInBO { get; set; }
+        public object SendHoCreationToBO { get; set; }
+        public object SendHoModificationToBO { get; set; }
+        public string SeriesCode { get; set; }
+        public string SeriesName { get; set; }
+        public int VMType { get; set; }
+        public string VoucherTypeName { get; set; }
+    }
+}

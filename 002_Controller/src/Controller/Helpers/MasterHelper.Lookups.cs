@@ -1,0 +1,118 @@
+using System;
+using Controller.Constants;
+using Controller.Interfaces;
+using Controller.Registry;
+
+namespace Controller.Helpers
+{
+    /// <summary>
+    /// Master name and code lookups over the registered master repository.
+    /// </summary>
+    public static partial class MasterHelper
+    {
+        /// <summary>
+        /// Master types as the screens pass them to the lookups.
+        /// </summary>
+        public enum MasterTypes
+        {
+            Group = MasterConstants.AGRP_MAST,
+            Account = MasterConstants.ACC_MAST,
+            ACC_LEDG = MasterConstants.ACC_MAST,
+            ACC_SERIS = MasterConstants.SERIES_MAST,
+            Branch = MasterConstants.BRANCH_MAST,
+            GRP_CLASS = MasterConstants.VCH_SERIES_GRP_MAST
+        }
+
+        /// <summary>
+        /// GST registration of a party, as MasterConstants.GST_TYPE_OF_DEALER_* hold it.
+        /// </summary>
+        public enum DealerTypes
+        {
+            Unregistered = MasterConstants.GST_TYPE_OF_DEALER_UNREG,
+            Regular = MasterConstants.GST_TYPE_OF_DEALER_REG
+        }
+
+        /// <summary>
+        /// Deepest parent chain walked before ifChild gives up (guards against a cycle in bad
+        /// data).
+        /// </summary>
+        private const int MAX_GROUP_DEPTH = 64;
+
+        private static IMasterServiceRepository repository()
+        {
+            return ServiceRegistry.Resolve<IMasterServiceRepository>();
+        }
+
+        /// <summary>
+        /// Code of the master with this name (of masterType; 0 means any type), or 0 when there is
+        /// none.
+        /// </summary>
+        public static int MasterName2CodeIfExist(string name, int masterType = 0)
+        {
+            if (CommonFnc.BlankStr(name)) return 0;
+            return repository().getMasterCode(name.Trim(), masterType);
+        }
+
+        public static int MasterName2CodeIfExist(string name, int masterType, ref bool ifExists)
+        {
+            int code = MasterName2CodeIfExist(name, masterType);
+            ifExists = code != 0;
+            return code;
+        }
+
+        public static int masterName2CodeIfExist(string name, int masterType = 0) => MasterName2CodeIfExist(name, masterType);
+
+        public static int masterName2CodeIfExist(string name, int masterType, ref bool ifExists) => MasterName2CodeIfExist(name, masterType, ref ifExists);
+
+        /// <summary>
+        /// Name of the master with this code, or "" when there is none.
+        /// </summary>
+        public static string masterCode2NameIfExist(long code)
+        {
+            if (code == 0) return string.Empty;
+            return repository().getMasterName(code) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Whether a master of this name exists (of masterType; 0 means any type).
+        /// </summary>
+        public static bool MasterNameExist(string name, int masterType = 0, bool ignoreCase = true)
+        {
+            if (CommonFnc.BlankStr(name)) return false;
+            return repository().masterNameExists(masterType, name.Trim());
+        }
+
+        /// <summary>
+        /// Reserved groups of parties: Sundry Creditors and Sundry Debtors.
+        /// </summary>
+        public const int GRP_SUNDRY_CREDITORS = 116;
+        public const int GRP_SUNDRY_DEBTORS = 117;
+
+        /// <summary>
+        /// Whether a master is groupCode or lies under it, directly or through its parent groups.
+        /// </summary>
+        public static bool ifChild(long code, long groupCode)
+        {
+            if (code == 0 || groupCode == 0) return false;
+            if (code == groupCode) return true;
+            IMasterServiceRepository repo = repository();
+            long current = code;
+            for (int depth = 0; depth < MAX_GROUP_DEPTH; depth++)
+            {
+                long parent = repo.getParentGrp(current);
+                if (parent == 0 || parent == current) return false;
+                if (parent == groupCode) return true;
+                current = parent;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// A party: a master (or group) under Sundry Creditors or Sundry Debtors.
+        /// </summary>
+        public static bool ifParty(long code)
+        {
+            return ifChild(code, GRP_SUNDRY_CREDITORS) || ifChild(code, GRP_SUNDRY_DEBTORS);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Controller.Interfaces
+{
+    /// <summary>
+    /// Vouchers the user put on hold during the session.
+    /// </summary>
+    public interface IHoldVoucherService
+    {
+        bool HasAnyHolds();
+
+        void ClearAll();
+    }
+}

@@ -1,0 +1,21 @@
+using Controller.Interfaces;
+using JetEntityFrameworkProvider;
+
+namespace Infrastructure.Database.DatabaseContext
+{
+    /// <summary>
+    /// Connection strings of the company databases that ContextFactory is set to.
+    /// An Access company keeps all its years in the one file at accessDbPath.
+    /// </summary>
+    public class ConnectionInfoProvider : IConnectionInfoProvider
+    {
+        public bool IsAccess => !ContextFactory.isSqlDb;
+
+        public string GetCurrentFyConnectionString() => connectionStringFor(ContextFactory.fy);
+
+        public string GetPreviousFyConnectionString() => connectionStringFor(ContextFactory.fy - 1);
+
+        private static string connectionStringFor(int year)
+            => ContextFactory.isSqlDb ? ContextFactory.GetSqlConnectionString(year) : JetConnection.BuildConnectionString(ContextFactory.accessDbPath);
+    }
+}

@@ -1,0 +1,72 @@
+namespace Domain.Enums
+{
+    // Codes of the accounting engine that the screens name as Domain.Enums.X. Only the members the
+    // callers use are listed. The voucher type codes are the ones the main window opens its voucher
+    // screens with (sale 9, purchase 2, sale order 12, purchase order 13, quotations 26/27, challans
+    // 11/4, stock transfer 5, receipt 14, payment 19) and the names the registers give (contra 15,
+    // journal 16, debit note 17, credit note 18); notes with and without items share their code.
+
+    /// <summary>Voucher types as the engine and the bulk upload of documents name them.</summary>
+    public enum VchType
+    {
+        Bill = 2,
+        GRN = 4,
+        StockTransfer = 5,
+        Invoice = 9,
+        DeliveryChallan = 11,
+        SaleOrder = 12,
+        PurchaseOrder = 13,
+        ReceiptVch = 14,
+        ContraVch = 15,
+        JournalVch = 16,
+        DebitNote = 17,
+        CFormDebit = 17,
+        CreditNote = 18,
+        CFormCredit = 18,
+        PaymentVch = 19,
+        SaleQuotation = 26,
+        PurchaseQuotation = 27,
+    }
+
+    /// <summary>How a broker's or salesman's commission is worked out.</summary>
+    public enum bmBrokerageMode
+    {
+        bmbOnSelectedAmounts = 1,
+        bmbProductWiseRate,
+        bmbDefaultRate,
+        bmbPerAlternateUnit,
+        bmbPerPackagingUnit,
+    }
+
+    /// <summary>The account a commission is debited from.</summary>
+    public enum bmBrokerageDebitFrom
+    {
+        bmbdAccount = 1,
+    }
+
+    /// <summary>Kind of master a code or name is looked up in.</summary>
+    public enum bmMasterCodeType
+    {
+        bmctOfAccount = 2,
+    }
+
+    /// <summary>Country of the company.</summary>
+    public enum bmCountry
+    {
+        bmcIndia = 1,
+    }
+
+    /// <summary>Where a company's data is kept.</summary>
+    public enum SysProviders
+    {
+        DataPath = 0,
+        MYSQL,
+        POSTGRESQL,
+    }
+
+    /// <summary>How the SQL provider is set up; MASTER is the server that creates companies.</summary>
+    public enum SqlProviderMode
+    {
+        MASTER = 0,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Domain.DTO
+{
+    /// <summary>
+    /// First-commit files import Domain.DTO (and read no member of it yet), so the namespace holds this
+    /// one type; members come when a caller needs them.
+    /// </summary>
+    public static class DTONamespace
+    {
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the legacy accounting engine's CMasterServices object (ProgID BM2L.CMasterServices), a host program that is not
+// rebuilt here. It carries only the members the program calls, late-bound through BusyObj.ms. It keeps no
+// accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
+// licence/expiry question answers "expired", and nothing is computed except plain date handling.
+using System;
+using System.Runtime.InteropServices;
+
+namespace BusyEngine.BM2L
+{
+    [ComVisible(true)]
+    [ProgId("BM2L.CMasterServices")]
+    public class CMasterServices
+    {
+        public bool CheckIfMasterIsDeactivated(object p1, object p2) { return false; }
+        public object GetAllMasterSeriesGrpColByMasterCode(object p1, object p2) { return null; }
+        public object GetBranchMastData(object p1) { return null; }
+        public string GetItemMainUnitName(object p1) { return null; }
+        public int GetMasterSeriesGrpCodeForCurUser() { return 0; }
+        public bool IfBranchTaggedInAnyUser(object p1, ref string p2) { return false; }
+        public bool IfClosingStockFreezed(object p1, object p2) { return false; }
+        public string MasterCode2Name(object p1) { return null; }
+        public string MasterCode2NameIfExist(object p1) { return null; }
+        public int MasterName2CodeIfExist(object p1, object p2) { return 0; }
+        public object TagMasterSeriesGrpCodeForCurUser() { return null; }
+        public bool ValidMasterName(object p1, object p2, object p3, object p4, object p5, ref string p6) { return false; }
+        public object getallmc(object p1, object p2) { return null; }
+    }
+}

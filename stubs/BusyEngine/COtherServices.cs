@@ -1,0 +1,49 @@
+// Stand-in for the legacy accounting engine's COtherServices object (ProgID BMExt.COtherServices), a host program that is not
+// rebuilt here. It carries only the members the program calls, late-bound through BusyObj.os. It keeps no
+// accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
+// licence/expiry question answers "expired", and nothing is computed except plain date handling.
+using System;
+using System.Runtime.InteropServices;
+
+namespace BusyEngine.BMExt
+{
+    [ComVisible(true)]
+    [ProgId("BMExt.COtherServices")]
+    public class COtherServices
+    {
+        public bool ApplyPatchOnDatabase(object p1) { return false; }
+        public bool BalancesUpdationFreezedInYear(object p1, ref string p2) { return false; }
+        public object BeginTran() { return null; }
+        public bool CanUserChangeFYForApproval() { return false; }
+        public object CheckForUpdateMasterBalancesMsg(ref bool p1) { return null; }
+        public object CommitTran() { return null; }
+        public object DontCreateLog(object p1) { return null; }
+        public object ExecuteQuery(object p1) { return null; }
+        public object ExecuteStrQry(object p1) { return null; }
+        public bool FinYrExist(object p1) { return false; }
+        public object GetAgeingSlabs(object p1, object p2) { return null; }
+        public object GetAllMasterCode(object p1, object p2) { return null; }
+        public double GetClosingStockWithGPRatio(object p1, object p2) { return 0; }
+        public object GetFirstMasterCode(object p1, object p2 = null) { return null; }
+        public object GetFldVal(object p1) { return null; }
+        public string GetFullMonthStr(object p1) { return null; }
+        public object GetRecordset(object p1) { return null; }
+        public object GetRecordsetFromDB(object p1) { return null; }
+        public string GetSuperUserName() { return null; }
+        public bool IfBranchTagged(object p1, ref string p2) { return false; }
+        public bool IfMasterSeriesTaggingEnableInMasterType(object p1) { return false; }
+        public string MasterRange2Name(object p1) { return null; }
+        public string MasterType2Name(object p1) { return null; }
+        public int Name2MasterRange(object p1) { return 0; }
+        public object RollBackTran() { return null; }
+        public object SaveAdminTaskUserLog(object p1, object p2, object p3, object p4 = null, object p5 = null) { return null; }
+        public object SaveConfigUserLog(object p1, object p2, object p3, object p4, object p5) { return null; }
+        public object SaveDataImportExportUserLog(object p1, object p2, object p3, object p4 = null) { return null; }
+        public object SaveUtilitesUserLog(object p1, object p2, object p3, object p4, object p5 = null, object p6 = null) { return null; }
+        public string Series2MasterName(object p1, object p2) { return null; }
+        public object UpdateAgeingSlabs(object p1, object p2, object p3) { return null; }
+        public string VchType2FullName(object p1) { return null; }
+        public string VchType2ShortName(object p1, object p2, object p3) { return null; }
+        public bool WorkingOnServer { get { return false; } }
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the legacy accounting engine's CProcessesWithEvents object (ProgID BMExt.CProcessesWithEvents), a host program that is not
+// rebuilt here. It carries only the members the program calls, late-bound through BusyObj.cPWE. It keeps no
+// accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
+// licence/expiry question answers "expired", and nothing is computed except plain date handling.
+using System;
+using System.Runtime.InteropServices;
+
+namespace BusyEngine.BMExt
+{
+    [ComVisible(true)]
+    [ProgId("BMExt.CProcessesWithEvents")]
+    public class CProcessesWithEvents
+    {
+        public object ClearAllRef(object p1, object p2, object p3) { return null; }
+        public object ClearGrpRefs(object p1, object p2, object p3, object p4, object p5) { return null; }
+        public object ClearMastRef(object p1, object p2, object p3, object p4, object p5) { return null; }
+        public bool ExportPartyItemCode(object p1, object p2) { return false; }
+        public object GenerateAutoBCN() { return null; }
+        public bool ImportPartyItemCodeDatafromXML(object p1, ref string p2) { return false; }
+        public object RegenerateInventoryVoucher(object p1, object p2, object p3, object p4, object p5, ref string p6, object p7, object p8) { return null; }
+        public object UpdateAccVoucherItemSrNoInBillRefs(object p1, object p2, object p3) { return null; }
+        public object UpdateCRMVouchers(object p1) { return null; }
+        public object UpdateItemParamNettAmount() { return null; }
+        public object UpdateMasterBalances(object p1) { return null; }
+        public object UpdatePriceForReferences(object p1) { return null; }
+        public object UpdateVoucherVATGSTSum(object p1, object p2 = null, object p3 = null, object p4 = null) { return null; }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the legacy accounting engine's CTranServices object (ProgID BMExt.CTranServices), a host program that is not
+// rebuilt here. It carries only the members the program calls, late-bound through BusyObj.ts. It keeps no
+// accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
+// licence/expiry question answers "expired", and nothing is computed except plain date handling.
+using System;
+using System.Runtime.InteropServices;
+
+namespace BusyEngine.BMExt
+{
+    [ComVisible(true)]
+    [ProgId("BMExt.CTranServices")]
+    public class CTranServices
+    {
+        public DateTime GetFirstVchDate() { return DateTime.MinValue; }
+    }
+}

@@ -1,0 +1,163 @@
+using System;
+using Controller.Constants;
+using Controller.Helpers;
+using Controller.Registry;
+using Xunit;
+
+namespace Tests.Controller
+{
+    public class CommonFncTests
+    {
+        [Theory]
+        [InlineData(null, true)]
+        [InlineData("   ", true)]
+        [InlineData(" a ", false)]
+        public void BlankStrTreatsNullAndSpacesAsBlank(string text, bool blank)
+        {
+            Assert.Equal(blank, CommonFnc.BlankStr(text));
+        }
+
+        [Fact]
+        public void CompareStrTrimsAndIgnoresCaseUnlessAsked()
+        {
+            Assert.Equal(0, CommonFnc.CompareStr(" Box ", "BOX", false));
+            Assert.NotEqual(0, CommonFnc.CompareStr("Box", "BOX", true));
+            Assert.Equal(0, CommonFnc.CompareStr(null, "  ", false));
+            Assert.Equal(-1, CommonFnc.CompareStr("A", "B"));
+        }
+
+        [Fact]
+        public void DivideNumGivesZeroForAZeroDivisorAndRoundsOnlyWhenAsked()
+        {
+            Assert.Equal(0, CommonFnc.DivideNum(10, 0));
+            Assert.Equal(3.33, CommonFnc.DivideNum(10, 3, 2));
+            Assert.Equal(10.0 / 3, CommonFnc.DivideNum(10, 3, -1));
+        }
+
+        [Fact]
+        public void ZeroAndEqualityUseATolerance()
+        {
+            Assert.True(CommonFnc.IfZero(0.00001));
+            Assert.False(CommonFnc.IfZero(0.001));
+            Assert.True(CommonFnc.EqualNums(0.1 + 0.2, 0.3));
+        }
+
+        [Theory]
+        [InlineData("1,234.50", 1234.5)]
+        [InlineData("abc", 0)]
+        [InlineData("", 0)]
+        public void Text2DblReadsNumbersWithSeparatorsAndFallsBackToZero(string text, double value)
+        {
+            Assert.Equal(value, CommonFnc.Text2Dbl(text));
+        }
+
+        [Fact]
+        public void FormatNumRoundsSeparatesAndBlanksZeroOnRequest()
+        {
+            Assert.Equal("1234.57", CommonFnc.FormatNum(1234.567, 16, 2));
+            Assert.Equal("1,234.57", CommonFnc.FormatNum(1234.567, 16, 2, true));
+            Assert.Equal("", CommonFnc.FormatNum(0, 16, 2, false, true));
+            Assert.Equal("0.00", CommonFnc.FormatNum(0, 16, 2));
+            Assert.Equal("3", CommonFnc.formatNum(2.5, 0));
+        }
+
+        [Fact]
+        public void FinancialMonthsCountFromTheYearStart()
+        {
+            var aprilStart = new DateTime(2025, 4, 1);
+            Assert.Equal(4, CommonFnc.Fin2ActualMonth(1, aprilStart));
+            Assert.Equal(3, CommonFnc.Fin2ActualMonth(12, aprilStart));
+            Assert.Equal(10, CommonFnc.Actual2FinMonth(1, aprilStart));
+            Assert.Equal(1, CommonFnc.Actual2FinMonth(1, new DateTime(2025, 1, 1)));
+
+            CommonFnc.GetFinMonthStartDateEndDate(11, aprilStart, out DateTime s, out DateTime e);
+            Assert.Equal(new DateTime(2026, 2, 1), s);
+            Assert.Equal(new DateTime(2026, 2, 28), e);
+
+            CommonFnc.GetQuarterStartDateEndDate(4, aprilStart, out s, out e);
+            Assert.Equal(new DateTime(2026, 1, 1), s);
+            Assert.Equal(new DateTime(2026, 3, 31), e);
+        }
+
+        [Fact]
+        public void FormatDateFollowsTheCompanyOrderAndBlanksTheZeroDate()
+        {
+            string sep = CompSettings.DateSeperator;
+            int fmt = CompSettings.DateFormat;
+            try
+            {
+                CompSettings.DateSeperator = "-";
+                CompSettings.DateFormat = 1;
+                Assert.Equal("05-03-2026", CommonFnc.formatDate(new DateTime(2026, 3, 5), true));
+                Assert.Equal("5-3-2026", CommonFnc.formatDate(new DateTime(2026, 3, 5), false));
+                CompSettings.DateFormat = 2;
+                Assert.Equal("03-05-2026", CommonFnc.formatDate(new DateTime(2026, 3, 5), true));
+                Assert.Equal("          ", CommonFnc.formatDate(new DateTime(1900, 1, 1), true));
+            }
+            finally
+            {
+                CompSettings.DateSeperator = sep;
+                CompSettings.DateFormat = fmt;
+            }
+        }
+
+        [Theory]
+        [InlineData("March", 3)]
+        [InlineData("dec", 12)]
+        [InlineData("Ma", 0)]
+        [InlineData("", 0)]
+        public void MonthNamesMapToCalendarNumbers(string name, int month)
+        {
+            Assert.Equal(month, CommonFnc.fullMonthStr2No(name));
+        }
+
+        [Fact]
+        public void AmountsWithDrCrShowTheMagnitudeAndTheSideOfTheSign()
+        {
+            Assert.Equal("1,500.50 Dr", CommonFnc.formatAmountWithDC(-1500.5, 16, 2));
+            Assert.Equal("1,500.50 Cr", CommonFnc.formatAmountWithDC(1500.5, 16, 2));
+            Assert.Equal("25.00 Dr", CommonFnc.formatAmountWithDC(25, 16, 2, true, false));
+            Assert.Equal("0.00", CommonFnc.formatAmountWithDC(0, 16, 2));
+            Assert.Equal("10.00", CommonFnc.formatAmountWithDC(-10, 16, 2, false, true, true));
+        }
+
+        [Fact]
+        public void TaxableIsTakenOutOfATotalIncludingTaxAndCess()
+        {
+            Assert.Equal(1000m, CommonFnc.calculateTaxableFromTotal(1190m, 18m, 1m));
+            Assert.Equal(1180m, CommonFnc.calculateTaxableFromTotal(1180m, 0m, 0m));
+        }
+
+        [Fact]
+        public void AddressesSplitAtSpacesIntoFixedLines()
+        {
+            string[] lines = CommonFnc.splitAddress("12 Long Street Name Near The Big Market Square City", 20, 4);
+            Assert.Equal(new[] { "12 Long Street Name", "Near The Big Market", "Square City", "" }, lines);
+        }
+
+        [Fact]
+        public void VoucherTypeNamesMapBothWays()
+        {
+            Assert.Equal("Journal", CommonFnc.vchType2FullName(16, 0, false));
+            Assert.Equal(9, CommonFnc.fullName2VchType(" sales "));
+            Assert.Equal("", CommonFnc.vchType2FullName(999));
+            Assert.Equal(0, CommonFnc.fullName2VchType("Nothing"));
+        }
+
+        [Fact]
+        public void DatesAreReadDayFirstAndBadTextGivesNoDate()
+        {
+            Assert.Equal(new DateTime(2025, 4, 1), CommonFnc.str2Date("1/4/2025"));
+            Assert.Equal(new DateTime(2025, 4, 1), CommonFnc.str2Date("01-Apr-2025"));
+            Assert.False(CommonFnc.ifDateIsValid("31/2/2025"));
+            Assert.Equal(new DateTime(2026, 1, 31), CommonFnc.GetUniversalDateStr2Date("2026-01-31"));
+        }
+
+        [Fact]
+        public void FormLoadScopeWithoutADataLayerIsANoOpAndNoOtherYearIsAvailable()
+        {
+            using (DbContextLifecycle.openFormLoadScope()) { }
+            Assert.False(DbContextLifecycle.financialYearAvailable(2024));
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using System.Linq;
+using Controller.DTOs;
+using Domain.Entities;
+using Infrastructure.Database.DatabaseContext;
+using Infrastructure.Repositories.EF;
+using Xunit;
+
+namespace Tests.Infrastructure
+{
+    public class MasterRepositoriesTests
+    {
+        [Fact]
+        public void Country_CreateAssignsNextCode_RefusesDuplicateName()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 7, MasterType = 2, Name = "India" });
+            var repo = new CountryRepository(db);
+
+            Assert.True(repo.createCountry(new Master1Entity { Name = " India " }, out _));
+            var dto = repo.getCountryByName("India");
+            Assert.Equal(8, dto.COUNTRYID);
+
+            Assert.False(repo.createCountry(new Master1Entity { Name = "India" }, out string msg));
+            Assert.Contains("already exists", msg);
+            Assert.False(repo.createCountry(new Master1Entity { Name = " " }, out _));
+            Assert.Null(repo.getCountryByName("Nepal"));
+        }
+
+        [Fact]
+        public void ImportExcelConfig_WriteThenReadSameSlot()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new ImportExcelConfigRepository(db);
+            Assert.Null(repo.Read(6, 83));
+
+            repo.Write(new ImportExcelConfigDTO { VchDateFormat = "dd-MM-yyyy", Qty = 2 }, 83);
+            repo.Write(new ImportExcelConfigDTO { VchDateFormat = "yyyy-MM-dd", Qty = 3 }, 83);
+
+            var read = repo.Read(6, 83);
+            Assert.Equal("yyyy-MM-dd", read.VchDateFormat);
+            Assert.Equal(3, read.Qty);
+            Assert.Single(db.ConfigSet.ToList());
+            Assert.Null(repo.Read(6, 20));
+        }
+
+        [Fact]
+        public void SmsApiConfig_AddRenameDelete()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new SmsApiConfigRepository(db);
+            string err = "";
+
+            Assert.True(repo.SaveSmsApiConfig(new SmsApiDTO { apiName = "WhatsApp API", smsLength = 500 }, 1, ref err));
+            Assert.False(repo.SaveSmsApiConfig(new SmsApiDTO { apiName = "whatsapp api" }, 1, ref err));
+            Assert.False(repo.SaveSmsApiConfig(new SmsApiDTO { apiName = "Other" }, 2, ref err));
+            Assert.True(repo.SaveSmsApiConfig(new SmsApiDTO { apiName = "Bulk SMS", smsLength = 160 }, 2, "WhatsApp API", ref err));
+
+            Assert.Equal(new[] { "Bulk SMS" }, repo.GetAllSmsApiNames());
+            Assert.Equal(160, repo.LoadSmsApiConfig("bulk sms").smsLength);
+            Assert.True(repo.DeleteSmsApiConfig("Bulk SMS", ref err));
+            Assert.False(repo.DeleteSmsApiConfig("Bulk SMS", ref err));
+            Assert.Empty(repo.GetAllSmsApiNames());
+        }
+
+        [Fact]
+        public void ShortMasters_CreateRenameFindAsJson()
+        {
+            var db = new InMemoryMasterDbContext();
+            var units = new UnitMastRepository(db);
+            var stpt = new STPTMastRepository(db);
+            string err = "";
+
+            Assert.True(units.createUnitMaster("Pcs.", ref err));
+            Assert.False(units.createUnitMaster(" PCS. ", ref err));
+            Assert.True(stpt.createStPtMaster(13, "Pcs.", ref err));
+            Assert.True(units.checkIfUnitMasterExists("pcs."));
+            Assert.Equal("Pcs.", Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(units.getUnitMasterByNameForOcr("PCS")).Name);
+
+            Assert.True(units.createUnitMaster("Kg", ref err));
+            Assert.False(units.modifyUnitMaster("Kg", "pcs.", ref err));
+            Assert.True(units.modifyUnitMaster("Kg", "Kgs", ref err));
+            var kgs = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(units.getUnitMasterByName("kgs"));
+            Assert.Equal(8, kgs.MasterType);
+            Assert.Null(units.getUnitMasterByName("Kg"));
+            Assert.NotNull(stpt.getStPtMasterByCode(13, 2));
+            Assert.Null(stpt.getStPtMasterByCode(14, 2));
+        }
+
+        [Fact]
+        public void MCMaster_FromXmlRecord()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new MCMastRepository(db);
+            string code = "";
+            Assert.True(repo.createMCMaster(11, "<Master><Name>Main Store</Name><Alias>MS</Alias><ParentGroupCode>3</ParentGroupCode></Master>", ref code));
+            Assert.Equal("1", code);
+            Assert.False(repo.createMCMaster(11, "<Master><Name>main store</Name></Master>", ref code));
+            Assert.True(repo.modifyMCMaster(11, "1", "<Master><Alias>M1</Alias></Master>", ref code));
+            var mc = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(repo.getMCMasterByName(11, "Main Store"));
+            Assert.Equal("M1", mc.Alias);
+            Assert.Equal(3, mc.ParentGroupCode);
+        }
+
+        [Fact]
+        public void TaxCategory_RatesAndTaxTypeScope()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new TaxCategoryRepository(db);
+            string err = "";
+            Assert.True(repo.createTaxCategory(1, "GST 18%", ref err));
+            Assert.True(repo.createTaxCategory(2, "GST 18%", ref err));
+            Assert.False(repo.createTaxCategory(1, "gst 18%", ref err));
+            var cat = db.Master1Set.First(m => m.Option1 == 1);
+            cat.Value1 = 18; cat.Value4 = 9; cat.Option2 = 1;
+
+            repo.GetTaxRateFromTaxCategoryCode(cat.Code, out double input, out _, out _, out double sale, out _, out _, out int calc, out _);
+            Assert.Equal(18, input);
+            Assert.Equal(9, sale);
+            Assert.Equal(1, calc);
+            Assert.Null(repo.getTaxCategoryByCode(2, cat.Code));
+        }
+
+        [Fact]
+        public void Broker_CreateFromJson_ModifyListedFieldsOnly()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new BrokerMastRepository(db);
+            string msg = "";
+            Assert.True(repo.createBroker("{\"Name\":\"Ravi\",\"Alias\":\"R\",\"Value1\":2.5}", ref msg));
+            var ravi = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(repo.getBrokerByName("ravi"));
+            Assert.Equal(19, ravi.MasterType);
+            Assert.Equal(2.5, ravi.Value1);
+
+            Assert.True(repo.modifyBroker("{\"Code\":" + ravi.Code + ",\"Name\":\"Ravi K\",\"Alias\":\"X\"}", "Name", ref msg));
+            var after = db.Master1Set.Single();
+            Assert.Equal("Ravi K", after.Name);
+            Assert.Equal("R", after.Alias);
+            Assert.False(repo.modifyBroker("{\"Code\":99}", "Name", ref msg));
+        }
+
+        [Fact]
+        public void CostCentre_RenameAndOpeningBalance()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new CCMastRepository(db);
+            string msg = "";
+            Assert.True(repo.saveCCMaster(3, "Admin", ref msg));
+            Assert.True(repo.saveCCMaster(3, "Sales", ref msg));
+            Assert.False(repo.modifyCCMaster(3, "sales", "Admin", ref msg));
+            Assert.True(repo.modifyCCMaster(3, "Office", "Admin", ref msg));
+            Assert.NotNull(repo.getCCMasterByName(3, "office"));
+            db.Folio1Set.Add(new Folio1Entity { Number = 2, Amount1 = 150 });
+            Assert.Equal(150, repo.getCCOpBalFromFolio1(2));
+            Assert.Null(repo.getCCOpBalFromFolio1(1));
+        }
+
+        [Fact]
+        public void Group_CreateUnderParentType_FindByAlias()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 5, MasterType = 5, Name = "Finished Goods" });
+            var repo = new GroupRepository(db);
+            string err = "";
+            Assert.True(repo.createGroup(5, "Soaps", ref err));
+            var soaps = db.Master1Set.Single(m => m.Name == "Soaps");
+            Assert.Equal(5, soaps.MasterType);
+            Assert.Equal(5, soaps.ParentGroupCode);
+
+            Assert.True(repo.modifyGroup((short)soaps.Code, "Soap", "Sabun", ref err));
+            Assert.False(repo.modifyGroup((short)soaps.Code, "finished goods", "", ref err));
+            soaps.Alias = "SP";
+            Assert.True(repo.checkIfAliasExists(5, "sp"));
+            Assert.Equal("Sabun", Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(repo.getGroupByName(5, "SP")).PrintName);
+        }
+
+        [Fact]
+        public void BranchAlias_FollowsFormatAndIsUnique()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new BranchRepository(db);
+            string msg = "", no = "";
+            Assert.True(repo.createBranch("{\"Name\":\"Pune\",\"Alias\":\"BR001\"}", ref msg));
+            Assert.True(repo.validBranchAlias("BR###", "br002", ref no));
+            Assert.Equal("002", no);
+            Assert.False(repo.validBranchAlias("BR###", "BR001", ref no));
+            Assert.False(repo.validBranchAlias("BR###", "BRX02", ref no));
+            Assert.False(repo.validBranchAlias("BR###", "BR02", ref no));
+            Assert.True(repo.deleteBranch(1));
+            Assert.Empty(repo.getBranchList());
+        }
+
+        [Fact]
+        public void CreateTableScript_MapsColumnsAndSkipsAliases()
+        {
+            using (var ctx = new SqlServerDbContext("Data Source=127.0.0.1;Initial Catalog=none"))
+            {
+                string script = ctx.CreateTableScript(typeof(UserLoginScheduleEntity));
+                Assert.StartsWith("CREATE TABLE [UserLoginSchedule] (", script);
+                Assert.Contains("[UserId] INT", script);
+                Assert.Contains("[StartTime] TIME", script);
+                Assert.DoesNotContain("[userId]", script);
+                Assert.DoesNotContain("[fromTime]", script);
+            }
+        }
+    }
+}

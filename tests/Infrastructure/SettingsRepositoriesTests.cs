@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using Controller.DTOs;
+using Domain.Entities;
+using Infrastructure.Repositories.EF;
+using Xunit;
+
+namespace Tests.Infrastructure
+{
+    public class SettingsRepositoriesTests
+    {
+        [Fact]
+        public void BackupLog_StartThenEnd_LastSuccessfulWins()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new BackupLogRepository(db);
+            Assert.True(repo.IsNewCompany("Acme"));
+
+            repo.InsertBackupLogStart("Full", "Local", "1.0", "Acme", true, new DateTime(2025, 1, 1, 10, 0, 0));
+            repo.UpdateBackupLogStatus("Acme", true, new DateTime(2025, 1, 1, 10, 5, 0), 1, "admin", 1024);
+            repo.InsertBackupLogStart("Full", "Local", "1.0", "Acme", false, new DateTime(2025, 1, 2, 10, 0, 0));
+            repo.UpdateBackupLogStatus("Acme", false, new DateTime(2025, 1, 2, 10, 1, 0), 1, "admin", 0);
+
+            var last = repo.GetLastBackupInfo("acme");
+            Assert.Equal(new DateTime(2025, 1, 1, 10, 5, 0), last.dtLastBackupDate);
+            Assert.True(last.blnIsBackgroundBackup);
+            Assert.False(repo.IsNewCompany("Acme"));
+            Assert.True(repo.IsNewCompany("Other"));
+            Assert.Equal(DateTime.MinValue, repo.GetLastBackupInfo("Other").dtLastBackupDate);
+        }
+
+        [Fact]
+        public void FAQGroup_AddModifyDelete_OthersStay()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new FAQGroupRepository(db);
+            string err = "";
+            Assert.True(repo.saveFAQGroup(313, new FAQGroupDTO { Name = "Others", MasterType = 103 }, 1, ref err));
+            Assert.True(repo.saveFAQGroup(0, new FAQGroupDTO { Name = "Billing", MasterType = 103 }, 1, ref err));
+            Assert.False(repo.saveFAQGroup(0, new FAQGroupDTO { Name = "billing", MasterType = 103 }, 1, ref err));
+            Assert.Equal(314, repo.faqGroupName2Code("BILLING", 103));
+            Assert.True(repo.saveFAQGroup(314, new FAQGroupDTO { Name = "Invoices", MasterType = 103 }, 2, ref err));
+            Assert.Equal("Invoices", repo.loadFAQGroup(314, 103, ref err).GroupName);
+
+            Assert.False(repo.deleteFAQGroup(313, ref err));
+            Assert.True(repo.deleteFAQGroup(314, ref err));
+            Assert.Equal(string.Empty, repo.faqGroupCode2Name(314));
+        }
+
+        [Fact]
+        public void MastConfig_OptionalFieldsPerType()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new MastConfigRepository(db);
+            string msg = "";
+            Assert.False(repo.HasOptionalFields(2));
+            Assert.False(repo.SaveConfig(new MastConfigDTO { MasterType = 2, NoOfFld = -1 }, ref msg));
+            Assert.True(repo.SaveConfig(new MastConfigDTO { MasterType = 2, NoOfFld = 3, OF = "Size,Colour,Fit" }, ref msg));
+            repo.SaveActionData(2, true);
+
+            Assert.True(repo.HasOptionalFields(2));
+            Assert.Equal(3, repo.GetOptionalFieldCount(2));
+            Assert.Equal("Size,Colour,Fit", repo.LoadConfig(2).OF);
+            Assert.Equal(0, repo.GetOptionalFieldCount(6));
+        }
+
+        [Fact]
+        public void WarningAlarm_SaveBoth_ReadCopyIsDetached()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new WarningAlarmRepository(db);
+            string err = "";
+            Assert.Null(repo.getWarningConfig().Value);
+            Assert.True(repo.save(new ConfigEntity { Value = "W1" }, new ConfigEntity { Value = "T1" }, ref err));
+            Assert.True(repo.save(new ConfigEntity { Value = "W2" }, null, ref err));
+
+            Assert.Equal("W2", repo.getWarningConfig().Value);
+            Assert.Equal("T1", repo.getTdsConfig().Value);
+            repo.getWarningConfigForRead().Value = "changed";
+            Assert.Equal("W2", repo.getWarningConfig().Value);
+            Assert.Equal(2, db.ConfigSet.Count());
+        }
+    
+        [Fact]
+        public void BCNAutoStruct_SaveRenameDelete()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new BCNAutoStructRepository(db);
+            string msg = "";
+            Assert.False(repo.saveBCNAutoStructConfig(new BCNAutoStructDTO { StructureName = " " }, ref msg));
+            Assert.True(repo.saveBCNAutoStructConfig(new BCNAutoStructDTO { StructureName = "Std" }, ref msg));
+            Assert.True(repo.saveBCNAutoStructConfig(new BCNAutoStructDTO { StructureName = "Alt" }, ref msg));
+            Assert.True(repo.saveBCNAutoStructConfig(new BCNAutoStructDTO { StructureName = "std" }, ref msg));
+            Assert.Equal(new[] { "Alt", "std" }, repo.getAllBCNAutoStructureFormats());
+
+            Assert.False(repo.updateBCNAutoStructureName("Std", "ALT"));
+            Assert.True(repo.updateBCNAutoStructureName("Std", "Main"));
+            Assert.True(repo.isBCNAutoStructureExists("main"));
+            Assert.True(repo.deleteBCNAutoStructure("Main"));
+            Assert.Null(repo.loadBCNAutoStructConfig("Main"));
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using Controller.DTOs;
+using Domain.Entities;
+using Infrastructure.Repositories.EF;
+using Xunit;
+
+namespace Tests.Infrastructure
+{
+    public class VoucherRepositoriesTests
+    {
+        private static InMemoryMasterDbContext withVouchers()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 3, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 4, 2), VchNo = "S/7" });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 4, 3), VchNo = "S/12" });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 5, 1), VchNo = "S/30" });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 4, VchType = 9, VchSeriesCode = 6, Date = new DateTime(2025, 4, 1), VchNo = "99" });
+            return db;
+        }
+
+        [Fact]
+        public void Numbering_SaveLoad_LastNumber_Renumber()
+        {
+            var db = withVouchers();
+            var repo = new VoucherNumberingRepository(db);
+            string err = "";
+            Assert.False(repo.modify(new VoucherNumberingDTO(), ref err));
+            Assert.Equal(1, repo.load(5).StartingNo);
+            Assert.False(repo.TryGetVchNumberingConfig(5, out _, out _));
+
+            Assert.True(repo.modify(new VoucherNumberingDTO { VSCode = 5, Prefix = "S/", NoOfDigits = 3, StartingNo = 1, NumberingType = 1 }, ref err));
+            Assert.True(repo.TryGetVchNumberingConfig(5, out int digits, out _));
+            Assert.Equal(3, digits);
+            Assert.True(repo.getVchSeriesStampFromCode(5) > 0);
+
+            Assert.Equal(12, repo.getLastAutoVchNo(5, 0, new DateTime(2025, 4, 30)));
+            Assert.Equal(30, repo.getLastAutoVchNo(5, 1, new DateTime(2025, 5, 31)));
+
+            Assert.True(repo.renumVchNos(5, new DateTime(2025, 4, 1), new DateTime(2025, 4, 30), 0, 9, null, "S/", true, 3, "", false, 0, 0, null, false));
+            Assert.Equal("S/001", db.Tran1Set.Single(t => t.VchCode == 3).VchNo);
+            Assert.Equal("S/002", db.Tran1Set.Single(t => t.VchCode == 1).VchNo);
+            Assert.Equal("S/30", db.Tran1Set.Single(t => t.VchCode == 2).VchNo);
+            Assert.Equal("99", db.Tran1Set.Single(t => t.VchCode == 4).VchNo);
+        }
+
+        [Fact]
+        public void Numbering_MobileTagging()
+        {
+            var db = withVouchers();
+            db.VchDataMobileAppSet.Add(new VchDataMobileAppEntity { transID = "1", userID = 7 });
+            var repo = new VoucherNumberingRepository(db);
+            string err = "";
+            Assert.True(repo.CheckCSUserTagging(1, ref err, false, 7));
+            Assert.False(repo.CheckCSUserTagging(1, ref err, false, 8));
+            Assert.NotEmpty(err);
+            Assert.True(repo.CheckCSUserTagging4SameSeries(5));
+            Assert.False(repo.CheckCSUserTagging4SameSeries(6));
+        }
+    
+        [Fact]
+        public void PartyOpStock_SerialPerPartyAndItem()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new PartyOpStockRepository(db);
+            Assert.True(repo.Insert(new Tran6Entity { MasterCode1 = 10, MasterCode2 = 200, StockType = 1, D1 = 5 }));
+            Assert.True(repo.Insert(new Tran6Entity { MasterCode1 = 10, MasterCode2 = 200, StockType = 1, D1 = 7 }));
+            Assert.True(repo.Insert(new Tran6Entity { MasterCode1 = 10, MasterCode2 = 201, StockType = 1 }));
+            Assert.False(repo.Insert(new Tran6Entity { MasterCode1 = 10, MasterCode2 = 200, StockType = 1, SrNo = 2 }));
+            Assert.False(repo.Insert(new Tran6Entity { MasterCode1 = 0, MasterCode2 = 200 }));
+            Assert.Equal(3, repo.GetNextSrNo(10, 200));
+
+            Assert.True(repo.Modify(new Tran6Entity { MasterCode1 = 10, MasterCode2 = 200, StockType = 1, SrNo = 2, D1 = 9 }));
+            Assert.Equal(new double[] { 5, 9, 0 }, repo.LoadByParty(10, 1).Select(t => t.D1));
+            Assert.True(repo.Delete(10, 200, 1));
+            Assert.False(repo.Delete(10, 200, 1));
+            Assert.Single(repo.LoadByParty(10, 1));
+        }
+    }
+}
