@@ -115,6 +115,12 @@ public partial class F2309ABE
 
     private abstract partial class E5349B3B
     {
+        /// <summary>PABE36A5 is the pointer size (G6BD8495 reads 32-bit addresses when it is 4).</summary>
+        static E5349B3B()
+        {
+            PABE36A5 = IntPtr.Size;
+        }
+
         /// <summary>This value converted to <paramref name="type"/>, in the holder for that type.</summary>
         public virtual E5349B3B BE334D95(Type type) => HB3CD88D(K510751F(), type);
     }

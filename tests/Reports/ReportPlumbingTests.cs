@@ -76,5 +76,26 @@ namespace Tests.Reports
             Assert.Equal(OnEnterActionType.None, handler.ResolveAction(new OnEnterContext { RowData = Row(null, 0) }));
             Assert.Equal(OnEnterActionType.None, handler.ResolveAction(new OnEnterContext { RowData = Row("_VchCode", 0) }));
         }
+
+        [Fact]
+        public void QueryMasterEnterOffersStandardOrExtendedForm()
+        {
+            Assert.True(OnEnterHandlerRegistry.HasHandler(1756));
+            IOnEnterHandler handler = OnEnterHandlerRegistry.GetHandler(1756);
+            var ctx = new OnEnterContext { RepID = 1756, RowData = Row("_ControlCode", 31) };
+
+            OnEnterActionType action = handler.ResolveAction(ctx);
+            Assert.Equal(OnEnterActionType.ShowChoiceDialog, action);
+            OnEnterActionResult offered = handler.Execute(ctx, action);
+            Assert.Equal(2, offered.Choices.Count);
+            Assert.Equal(2, offered.Choices[1].Result.ReturnValue);
+
+            ctx.ChoiceIndex = 2;
+            OnEnterActionResult chosen = handler.Execute(ctx, OnEnterActionType.MultipleRecords);
+            Assert.True(chosen.Handled);
+            Assert.Equal(31, chosen.MasterCode);
+            Assert.Equal(2, chosen.ReturnValue);
+            Assert.False(handler.ExecuteChoice(ctx, 3).Handled);
+        }
     }
 }

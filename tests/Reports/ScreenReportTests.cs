@@ -375,6 +375,23 @@ namespace Tests.Reports
         }
 
         [Fact]
+        public void PanAuditChecksPanFormat()
+        {
+            var rows = Run(new RepOptionsDTO { CsrName = "CSR_PANAudit" }, new[] { "C1", "C2" },
+                new object[] { "A", "abcde1234f" }, new object[] { "B", "ABCD1234F" }, new object[] { "C", "" });
+            Assert.Equal(new[] { "Valid", "Invalid", "Not Given" }, rows.ConvertAll(r => (string)r.RepFields[2]).ToArray());
+            Assert.Equal("ABCDE1234F", rows[0].RepFields[1]);
+        }
+
+        [Fact]
+        public void MsmeDetailsCheckUdyamNumber()
+        {
+            var rows = Run(new RepOptionsDTO { CsrName = "CSR_MSMEDet" }, new[] { "C1", "C2" },
+                new object[] { "A", "UDYAM-MH-26-0012345" }, new object[] { "B", "UDYAM-MH-26-12" }, new object[] { "C", null });
+            Assert.Equal(new[] { "", "Invalid Reg. No.", "Not Registered" }, rows.ConvertAll(r => (string)r.RepFields[4]).ToArray());
+        }
+
+        [Fact]
         public void FactoryKnowsNoUnbuiltReport()
         {
             Assert.Null(ScreenReportFactory.Create("CSR_NoSuchReport"));

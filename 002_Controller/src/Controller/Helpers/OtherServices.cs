@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Controller.DTOs;
 using Controller.Interfaces;
 using System.Net.NetworkInformation;
@@ -17,5 +19,83 @@ namespace Controller.Helpers
         private static IMasterServiceRepository busyWSObj;
         private static IMastListingRepository objML;
         private static IItemRepository objI;
+
+        private static readonly string[] LedgerTypeNames = { "All", "Payable", "Employee", "Sundry", "Receivable" };
+
+        /// <summary>
+        /// The master repository registered for the open company.
+        /// </summary>
+        private static IMasterServiceRepository masterRepository()
+        {
+            busyWSObj = Controller.Registry.ServiceRegistry.Resolve<IMasterServiceRepository>();
+            return busyWSObj;
+        }
+
+        /// <summary>
+        /// Ledger kinds of the outstanding reports: 0 All, 1 Payable, 2 Employee, 3 Sundry,
+        /// 4 Receivable; "" for any other number.
+        /// </summary>
+        public static string GetLedgerTypeStr(int ledgerType)
+        {
+            return ledgerType >= 0 && ledgerType < LedgerTypeNames.Length ? LedgerTypeNames[ledgerType] : string.Empty;
+        }
+
+        /// <summary>
+        /// Name of a master range (1..4) as the accounting engine words it.
+        /// </summary>
+        public static string masterRange2Name(int range)
+        {
+            return (string)Controller.BusyObjects.BusyObj.os.MasterRange2Name(range) ?? string.Empty;
+        }
+
+        public static int name2MasterRange(string name)
+        {
+            return (int)Controller.BusyObjects.BusyObj.os.Name2MasterRange(name ?? string.Empty);
+        }
+
+        public static long getAccCodeFromTaxType(int taxType, ref string accName, int vchType)
+        {
+            return masterRepository().getAccCodeFromTaxType(taxType, ref accName, vchType);
+        }
+
+        public static List<long> getAllChildsFromDataBase(long grpCode, bool includeGroups, int mastType)
+        {
+            return masterRepository().getAllChildsFromDataBase(grpCode, includeGroups, mastType);
+        }
+
+        public static void setDeactiveMaster(long mastCode, bool deactive)
+        {
+            masterRepository().setDeactiveMaster(mastCode, deactive);
+        }
+
+        public static bool getMasterDeactiveStatus(long mastCode)
+        {
+            return masterRepository().getMasterDeactiveStatus(mastCode);
+        }
+
+        public static int getMasterTypeFromCode(long mastCode)
+        {
+            return masterRepository().getMasterTypeFromCode(mastCode);
+        }
+
+        public static DateTime? getLastVchDate()
+        {
+            return masterRepository().getLastVchDate();
+        }
+
+        public static DateTime? getLastPDCVchDate()
+        {
+            return masterRepository().getLastPDCVchDate();
+        }
+
+        public static void getRepOptValues(RepOptionsDTO options, int repCode, int userCode, List<int> codes, out string errorMsg)
+        {
+            masterRepository().getRepOptValues(options, repCode, userCode, codes, out errorMsg);
+        }
+
+        public static void saveRepOptionValues(RepOptionsDTO options, int repCode, int userCode, List<int> codes, string formatName = "")
+        {
+            masterRepository().saveRepOptionValues(options, repCode, userCode, codes, formatName);
+        }
     }
 }

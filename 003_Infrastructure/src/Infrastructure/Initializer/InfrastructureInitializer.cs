@@ -73,6 +73,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IMastConfigRepository>(new MastConfigRepository(context));
             ServiceRegistry.Register<IPartyOpStockRepository>(new PartyOpStockRepository(context));
             ServiceRegistry.Register<IBCNAutoStructRepository>(new BCNAutoStructRepository(context));
+            ServiceRegistry.Register<IFreezingRepository>(new FreezingRepository(context));
         }
     }
 }

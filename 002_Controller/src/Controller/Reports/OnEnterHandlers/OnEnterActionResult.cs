@@ -54,6 +54,7 @@ namespace Controller.Reports.OnEnterHandlers
         public int VchType { get { return voucherType; } set { voucherType = value; } }
         public long VchCode { get; set; }
         public long MasterCode { get { return cmpAccId; } set { cmpAccId = value; } }
+        public int ReturnValue { get { return returnValue; } set { returnValue = value; } }
         public string Message { get { return message; } set { message = value; } }
         public List<OnEnterUserChoice> Choices { get { return choiceRules; } set { choiceRules = value; } }
         public List<string> RefreshCols { get { return refreshCols; } set { refreshCols = value; } }

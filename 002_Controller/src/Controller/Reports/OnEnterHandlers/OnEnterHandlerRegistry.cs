@@ -25,6 +25,7 @@ namespace Controller.Reports.OnEnterHandlers
                 if (registered) return;
                 handlers = new Dictionary<int, IOnEnterHandler>();
                 defaultHandler = new DefaultOnEnterHandler();
+                handlers[QueryMasterOnEnterHandler.REPID_QUERY_MASTER] = new QueryMasterOnEnterHandler();
                 registered = true;
             }
         }

@@ -40,5 +40,9 @@ namespace CrossCutting.API.DTOs.BWS
         
         [JsonProperty("ErrorCode")]
         public string ErrorCode { get; set; }
+
+        /// <summary>Link of the demo video shown on the dashboard.</summary>
+        [JsonProperty("demoVideoLink")]
+        public string demoVideoLink { get; set; }
     }
 }

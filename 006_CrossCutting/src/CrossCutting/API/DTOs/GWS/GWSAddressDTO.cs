@@ -56,5 +56,19 @@ namespace CrossCutting.API.DTOs.GWS
         
         [JsonProperty("BUILDINGNUMBER")]
         public string BUILDINGNUMBER { get; set; }
+
+        /// <summary>
+        /// The GST portal's short keys for the same fields (bno, flno, bnm, st, loc, dst, pncd, stcd);
+        /// each reads and writes the member above it stands for. "city" is CITY itself.
+        /// </summary>
+        [JsonProperty("bno")] public string Bno { get => BUILDINGNUMBER; set => BUILDINGNUMBER = value; }
+        [JsonProperty("flno")] public string Flno { get => FLOORNUMBER; set => FLOORNUMBER = value; }
+        [JsonProperty("bnm")] public string Bnm { get => BUILDINGNAMES; set => BUILDINGNAMES = value; }
+        [JsonProperty("st")] public string St { get => STREET; set => STREET = value; }
+        [JsonProperty("loc")] public string Loc { get => LOCATION; set => LOCATION = value; }
+        [JsonProperty("dst")] public string Dst { get => DISTRICTNAME; set => DISTRICTNAME = value; }
+        [JsonProperty("pncd")] public string Pncd { get => PINCD; set => PINCD = value; }
+        [JsonProperty("stcd")] public string Stcd { get => STATECD; set => STATECD = value; }
+        public string City { get => CITY; set => CITY = value; }
     }
 }

@@ -86,5 +86,18 @@ namespace CrossCutting.API.DTOs.GWS
         
         [JsonProperty("ORGINTAX")]
         public string ORGINTAX { get; set; }
+
+        /// <summary>
+        /// Legal and trade name, and the principal address under the GST portal's own key names
+        /// (pradr), which the activation screen reads; pradr fills the same member as PRIMARY_ADDRESS.
+        /// </summary>
+        [JsonProperty("lgnm")]
+        public string Lgnm { get; set; }
+
+        [JsonProperty("tradeNam")]
+        public string TradeNam { get; set; }
+
+        [JsonProperty("pradr")]
+        public GWSPrimaryAddressDTO Pradr { get => PRIMARY_ADDRESS; set => PRIMARY_ADDRESS = value; }
     }
 }

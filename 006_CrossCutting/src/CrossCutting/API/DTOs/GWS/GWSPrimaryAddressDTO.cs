@@ -15,5 +15,9 @@ namespace CrossCutting.API.DTOs.GWS
         
         [JsonProperty("ADDRBNW")]
         public string ADDRBNW { get; set; }
+
+        /// <summary>The portal's key for ADDR; both fill the same member.</summary>
+        [JsonProperty("addr")]
+        public GWSAddressDTO Addr { get => ADDR; set => ADDR = value; }
     }
 }

@@ -1,0 +1,28 @@
+using Controller.DTOs;
+using Controller.Interfaces;
+using Controller.Registry;
+
+namespace Controller.Helpers
+{
+    /// <summary>
+    /// Voucher lookups shared by the voucher screens.
+    /// </summary>
+    public static class VchHelper
+    {
+        /// <summary>
+        /// Standard name of a voucher type ("" when the type has none).
+        /// </summary>
+        public static string getVchNameFromVchType(int vchType)
+        {
+            return CommonFnc.vchType2FullName(vchType);
+        }
+
+        /// <summary>
+        /// Numbering settings of a voucher series, from the registered numbering repository.
+        /// </summary>
+        public static VoucherNumberingDTO getVchNumInfoData(int vchSeriesCode)
+        {
+            return ServiceRegistry.Resolve<IVoucherNumberingRepository>().getVchNumInfoData(vchSeriesCode);
+        }
+    }
+}
