@@ -1,3 +1,4 @@
+namespace Controller.API;
 public partial class JFAA46B9
 {
     private void D18B4018()

@@ -1,3 +1,4 @@
+namespace Controller.API;
 public partial class JFAA46B9 {
     private void H6A01B0F() {
         // Divisor is on top, so pop it first.

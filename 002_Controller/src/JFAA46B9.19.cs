@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Reflection.Emit;
 using System.Runtime.InteropServices;
+namespace Controller.API;
 
 public partial class JFAA46B9
 {

@@ -1,3 +1,4 @@
+namespace Controller.API;
 public partial class JFAA46B9 {
     private void I0392484() {
         JFAA46B9.H3093623 top = G9B1699A.O1A3C883();

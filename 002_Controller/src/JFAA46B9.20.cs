@@ -4,6 +4,7 @@ using System.Dynamic;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using Object = System.Object;
+namespace Controller.API;
 
 public partial class JFAA46B9
 {

@@ -1,4 +1,5 @@
 using System.Reflection.Emit;
+namespace Controller.API;
 
 public partial class JFAA46B9 {
     private unsafe void LoadFloatConstant() {

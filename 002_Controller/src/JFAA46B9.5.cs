@@ -1,3 +1,4 @@
+namespace Controller.API;
 public partial class JFAA46B9 {
     private void D4208DA1() {
         // The first value taken off is the top, the right operand.

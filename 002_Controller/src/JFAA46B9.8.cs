@@ -1,3 +1,4 @@
+namespace Controller.API;
 public partial class JFAA46B9 {
     private void FE1E5A1F() {
         H3093623 first = G9B1699A.O1A3C883();

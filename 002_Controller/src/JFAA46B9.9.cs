@@ -1,4 +1,5 @@
 using System;
+namespace Controller.API;
 
 public partial class JFAA46B9
 {

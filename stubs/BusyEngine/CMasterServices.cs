@@ -12,6 +12,8 @@ namespace BusyEngine.BM2L
     public class CMasterServices
     {
         public bool CheckIfMasterIsDeactivated(object p1, object p2) { return false; }
+        /// <summary>Called by reflection with the mail text by reference; no books are frozen here.</summary>
+        public object CheckForFrozenStockAcc(object finMonth, ref string emailBody) { return null; }
         public object GetAllMasterSeriesGrpColByMasterCode(object p1, object p2) { return null; }
         public object GetBranchMastData(object p1) { return null; }
         public string GetItemMainUnitName(object p1) { return null; }

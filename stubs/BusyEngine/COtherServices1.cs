@@ -15,6 +15,8 @@ namespace BusyEngine.BMExt
         public object GetMasterSeriesGroupColFromNameStr(object p1) { return null; }
         public object GetVchCodeColForRegeneration(object p1, object p2, object p3, object p4, object p5) { return null; }
         public object SaveActionData(object p1, object p2) { return null; }
+        /// <summary>Called by reflection with two by-ref flags (frmPDC); nothing is retained.</summary>
+        public int LoadRetainPDCDateForVch(ref int p1, ref int p2) { return 0; }
         public bool UpdateMastSerGrpFromItemGrpAccGrpToAllChilds(object p1, object p2, object p3, object p4) { return false; }
     }
 }

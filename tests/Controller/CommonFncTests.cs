@@ -135,6 +135,47 @@ namespace Tests.Controller
             Assert.Equal(new[] { "12 Long Street Name", "Near The Big Market", "Square City", "" }, lines);
         }
 
+        [Theory]
+        [InlineData("0+0.00", true)]
+        [InlineData("5+-5", true)]
+        [InlineData("  ", true)]
+        [InlineData("5+2.5", false)]
+        public void CompoundDiscountIsBlankWhenItsStagesAddUpToZero(string disc, bool blank)
+        {
+            Assert.Equal(blank, CommonFnc.BlankCompDiscStr(disc));
+        }
+
+        [Fact]
+        public void OnlineServicesStayOffWhileTheEngineReportsTheLicenceServiceExpired()
+        {
+            string msg = "";
+            Assert.True(CommonFnc.DemoOrBLSExpired(ref msg));
+            Assert.False(string.IsNullOrEmpty(msg));
+        }
+
+        [Fact]
+        public void CompanySettingsLoadFromTheirXmlByFieldName()
+        {
+            int qty = CompSettings.QtyDecimal;
+            bool bill = CompSettings.BillByBill;
+            DateTime fy = CompSettings.CurFY;
+            try
+            {
+                CompSettings.loadConfiguration("<CompSettings><QtyDecimal>3</QtyDecimal><BillByBill>Y</BillByBill>" +
+                    "<CurFY>2025-04-01</CurFY><NoSuchSetting>x</NoSuchSetting></CompSettings>");
+                Assert.Equal(3, CompSettings.QtyDecimal);
+                Assert.True(CompSettings.BillByBill);
+                Assert.Equal(new DateTime(2025, 4, 1), CompSettings.CurFY);
+                Assert.ThrowsAny<FormatException>(() => CompSettings.loadConfiguration("<CompSettings><QtyDecimal>two</QtyDecimal></CompSettings>"));
+            }
+            finally
+            {
+                CompSettings.QtyDecimal = qty;
+                CompSettings.BillByBill = bill;
+                CompSettings.CurFY = fy;
+            }
+        }
+
         [Fact]
         public void VoucherTypeNamesMapBothWays()
         {

@@ -9,6 +9,15 @@ using Xunit;
 
 namespace Tests.Controller
 {
+    /// <summary>
+    /// Registers a master repository in the process-wide ServiceRegistry, so it runs alone.
+    /// </summary>
+    [CollectionDefinition("Controller.ServiceRegistry", DisableParallelization = true)]
+    public class ServiceRegistryCollection
+    {
+    }
+
+    [Collection("Controller.ServiceRegistry")]
     public class MasterHelperTests
     {
         /// <summary>

@@ -13,6 +13,7 @@ using Xunit;
 namespace Tests.CrossCutting
 {
     /// <summary>ApiConfig's URL choice and ApiClient against an HTTP stand-in on 127.0.0.1 (one class: both use the API_BASE_URL setting).</summary>
+    [Collection("ApiBaseUrl")]
     public class ApiTests
     {
         /// <summary>Answers each request with the next (status, body) pair and records what came in.</summary>

@@ -10,9 +10,26 @@ using Xunit;
 
 namespace Tests.Infrastructure
 {
-    [Collection("ContextFactory")]
-    public class InitializerTests
+    /// <summary>
+    /// These tests set process-wide state (ContextFactory, the DbContextLifecycle hooks, ServiceRegistry),
+    /// so they run alone and put the hooks back afterwards.
+    /// </summary>
+    [CollectionDefinition("ContextFactory", DisableParallelization = true)]
+    public class ContextFactoryCollection
     {
+    }
+
+    [Collection("ContextFactory")]
+    public class InitializerTests : IDisposable
+    {
+        public void Dispose()
+        {
+            global::Controller.Registry.DbContextLifecycle.OpenFormLoadScopeFactory = null;
+            global::Controller.Registry.DbContextLifecycle.OpenFinancialYearScopeFactory = null;
+            global::Controller.Registry.DbContextLifecycle.FinancialYearAvailableCheck = null;
+            ContextFactory.SetThreadDbContext(null);
+        }
+
         [Fact]
         public void Initialize_RegistersRepositoriesOnTheCompanyContext()
         {

@@ -392,6 +392,17 @@ namespace Tests.Reports
         }
 
         [Fact]
+        public void InterestSummaryOnNetProducts()
+        {
+            var rows = Run(new RepOptionsDTO { CsrName = "CSR_IntProdSum" }, new[] { "C1", "D1", "D2", "D3" },
+                new object[] { "A", 1000000.0, 270000.0, 10.0 }, new object[] { "B", 0.0, 365000.0, 10.0 });
+            Assert.Equal(200.0, rows[0].RepFields[4]);
+            Assert.Equal("Dr", rows[0].RepFields[5]);
+            Assert.Equal(100.0, rows[1].RepFields[4]);
+            Assert.Equal("Cr", rows[1].RepFields[5]);
+        }
+
+        [Fact]
         public void FactoryKnowsNoUnbuiltReport()
         {
             Assert.Null(ScreenReportFactory.Create("CSR_NoSuchReport"));

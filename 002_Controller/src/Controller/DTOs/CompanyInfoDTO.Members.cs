@@ -8,7 +8,17 @@ namespace Controller.DTOs
     /// </summary>
     public partial class CompanyInfoDTO
     {
-        public int Code { get; set; }
+        /// <summary>
+        /// The company code: the name of its data folder / database.
+        /// </summary>
+        public string Code { get; set; }
         public string Name { get; set; }
+        /// <summary>
+        /// Financial years held, e.g. "2023-24, 2024-25".
+        /// </summary>
+        public string CompFYStr { get; set; }
+        public string GSTNo { get; set; }
+        public string LastLogin { get; set; }
+        public string dataFilePath { get; set; }
     }
 }

@@ -13,6 +13,10 @@ namespace Controller.DTOs
         public int VchSerGrp { get; set; }
 
         public string VchSerGrpName { get; set; }
+        /// <summary>
+        /// The group's name (VchSerGrpName), as the series-group pickers read it.
+        /// </summary>
+        public string Name { get { return VchSerGrpName; } set { VchSerGrpName = value; } }
 
         public string VchSerGrpDispName { get; set; }
         /// <summary>

@@ -36,6 +36,66 @@ namespace Controller.Helpers
 
         public static string masterCode2Name(long code) => MasterHelper.masterCode2NameIfExist(code);
 
+        /// <summary>
+        /// Whether master mastCode is group grpCode or lies under it.
+        /// </summary>
+        public static bool IfChild(long grpCode, long mastCode) => MasterHelper.ifChild(mastCode, grpCode);
+
+        /// <summary>
+        /// Whether master mastCode is group grpCode or lies under it, looked up within the cached
+        /// group list grpCol (e.g. g_Agrps).
+        /// </summary>
+        public static bool IfChildInGrpCol(long grpCode, long mastCode, List<string> grpCol)
+        {
+            if (grpCode == 0 || mastCode == 0) return false;
+            if (grpCode == mastCode) return true;
+            List<long> children = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceRepository>()
+                .getAllChildsInGrpCol(grpCode, true, grpCol);
+            return children != null && children.Contains(mastCode);
+        }
+
+        /// <summary>
+        /// A compound discount text ("5+2.5") is blank when it is empty or its '+'-separated
+        /// stages add up to zero.
+        /// </summary>
+        public static bool BlankCompDiscStr(string str)
+        {
+            if (string.IsNullOrWhiteSpace(str)) return true;
+            double val = 0;
+            foreach (string stage in str.Split('+'))
+                val += Text2Dbl(stage);
+            return IfZero(val);
+        }
+
+        /// <summary>
+        /// True (with a reason in msg) when this copy runs as a demo or its licence service has
+        /// expired, so the online GST services are not to be used.
+        /// </summary>
+        public static bool DemoOrBLSExpired(ref string msg)
+        {
+            if (Controller.Constants.GlobalVars.DEMO_COPY)
+            {
+                msg = "This feature is not available in the demo copy.";
+                return true;
+            }
+            bool expired;
+            try
+            {
+                expired = (bool)Controller.BusyObjects.BusyObj.comp.BLSExpired;
+            }
+            catch (Exception)
+            {
+                expired = true;
+            }
+            if (expired)
+            {
+                msg = "Your licence service has expired.";
+                return true;
+            }
+            msg = string.Empty;
+            return false;
+        }
+
         public static int masterName2Code(string name, int masterType = 0) => MasterHelper.MasterName2CodeIfExist(name, masterType);
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Controller.Constants;
 using Controller.Interfaces;
 using Controller.Registry;
@@ -105,6 +106,42 @@ namespace Controller.Helpers
                 current = parent;
             }
             return false;
+        }
+
+        /// <summary>
+        /// True when the company keeps a single material centre.
+        /// </summary>
+        public static bool IfSingleMC() => repository().IfSingleMC();
+
+        public static string masterCode2Alias(int mastCode, int mastType) => repository().masterCode2Alias(mastCode, mastType);
+
+        public static int getMasterTypeFromCode(long mastCode) => repository().getMasterTypeFromCode(mastCode);
+
+        public static long getVchSeriesGrpCodeForBranch(long branchCode) => repository().getVchSeriesGrpCodeForBranch(branchCode);
+
+        public static long getMastSeriesGrpCodeForBranch(long branchCode) => repository().getMastSeriesGrpCodeForBranch(branchCode);
+
+        public static List<long> getMCCodesForBranch(long branchCode) => repository().getMCCodesForBranch(branchCode);
+
+        /// <summary>
+        /// Codes of the voucher series of a type that the logged-in user may use.
+        /// </summary>
+        public static List<int> getAllVchSeriesCodes(int vchType) => repository().getAllVchSeriesCodes(vchType, GlobalVars.currUser);
+
+        /// <summary>
+        /// Master name under which the accounting engine keeps a voucher series of a type.
+        /// </summary>
+        public static string series2MasterName(int vchType, string seriesName)
+        {
+            return (string)Controller.BusyObjects.BusyObj.os.Series2MasterName(vchType, seriesName ?? string.Empty) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Series name held in a voucher-series master name (the reverse of series2MasterName).
+        /// </summary>
+        public static string MasterName2Series(string masterName)
+        {
+            return (string)Controller.BusyObjects.BusyObj.fi.MasterName2Series(masterName ?? string.Empty) ?? string.Empty;
         }
 
         /// <summary>

@@ -1,11 +1,5 @@
 using System.Web;
 using CrossCutting.API.Http.Classes;
-using CrossCutting.API.Http.Logs;
-using CrossCutting.API.Http.Responses;
-using CrossCutting.Common;
-using CrossCutting.DB.Local.Default;
-using CrossCutting.Environment;
-using CrossCutting.Exceptions;
 using Newtonsoft.Json;
 using System.Reflection.Emit;
 using Controller.DTOs;

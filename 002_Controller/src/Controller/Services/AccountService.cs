@@ -1,19 +1,13 @@
 using Controller.DTOs;
-using Controller.Features.PayableReceivables;
-using Controller.Handler;
 using Controller.Interfaces;
-using Controller.Repositories;
-using CrossCutting.DB.Local.Default;
 using Domain.Entities;
 using Domain.Enums;
-using Domain.Enums.CryptoContainer;
-using Domain.Model.Paging;
 
 using ACC_CONSTANTS = Domain.Enums.ACCConstants;
 
 namespace Controller.Services
 {
-    public class AccountService
+    public partial class AccountService
     {
         private readonly IAccountRepository _repository;
         private readonly IMasterServiceRepository _msRepo;

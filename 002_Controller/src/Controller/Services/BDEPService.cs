@@ -1,9 +1,5 @@
 using Controller.DTOs;
-using Controller.DTOs.BDEP;
-using Controller.Handler;
 using CrossCutting.API.Http.Classes;
-using CrossCutting.API.Http.Responses;
-using CrossCutting.Common;
 using Domain.Enums;
 using Domain.Helper;
 using ACC_CONSTANTS = Domain.Enums.ACCConstants;

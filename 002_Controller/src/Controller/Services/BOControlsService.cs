@@ -1,6 +1,4 @@
 using Controller.DTOs;
-using Controller.Handler;
-using Controller.Repositories;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 

@@ -1,8 +1,6 @@
 using System.Security.Cryptography;
 using Controller.DTOs;
-using Controller.DTOs.Mast;
 using Controller.Interfaces;
-using CrossCutting.Common;
 
 namespace Controller.Services
 {

@@ -1,10 +1,9 @@
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Repositories;
 
 namespace Controller.Services
 {
-    public class BSMastService
+    public partial class BSMastService
     {
         /// <summary>
         /// Repository injected so the service stays free of storage details.

@@ -1,15 +1,5 @@
-using Controller.Handler;
-using CrossCutting.DB.Local.DataDump;
-using CrossCutting.DB.Migrator;
-using CrossCutting.EncryptDecrypt;
-using CrossCutting.Zip;
-using loggerObj = CrossCutting.Logger.clsErrLog;
-using Hlp;
 using System.Security.Cryptography;
-using TransactionTestHelper.Util;
 using System.Web.UI;
-using Microsoft.Win32.TaskScheduler;
-using CrossCutting.Utility;
 
 namespace Controller.Services
 {

@@ -2,11 +2,10 @@ using Domain.Entities;
 
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Categories;
 
 namespace Controller.Services
 {
-    public class BranchService
+    public partial class BranchService
     {
         /// <summary>
         /// Repository injected so the service stays free of storage details.

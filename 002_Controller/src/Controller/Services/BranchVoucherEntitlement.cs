@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Controller.Categories;
 using Controller.Helpers;
 using Domain.Constants;
 using Domain.Entities;

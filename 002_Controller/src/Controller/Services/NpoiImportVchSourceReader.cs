@@ -8,7 +8,7 @@ namespace Controller.Services
     /// Reads voucher import rows from an Excel source through NPOI and releases the reader when
     /// disposed.
     /// </summary>
-    public sealed class NpoiImportVchSourceReader : IDisposable, IImportVchSourceReader
+    public sealed partial class NpoiImportVchSourceReader : IDisposable, IImportVchSourceReader
     {
         private readonly NpoiExcelReader npoiReader;
         private bool disposed;

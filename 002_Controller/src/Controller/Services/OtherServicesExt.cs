@@ -8,7 +8,6 @@ using NPOI.SS.Util;
 using NPOI.XSSF.Streaming;
 using NPOI.XSSF.UserModel;
 using Controller.Helpers;
-using Domain.DataObjects;
 using System.Net.Http;
 using System.Net.Http.Headers;
 

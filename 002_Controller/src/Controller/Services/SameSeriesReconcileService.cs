@@ -1,6 +1,5 @@
 using CrossCutting.API.Http.Classes;
 using Domain.DTOs;
-using Domain.DataObjects;
 
 namespace Controller.Services
 {

@@ -1,5 +1,6 @@
 using Controller.DTOs;
 using Controller.Interfaces;
+using Controller.Helpers;
 
 namespace Controller.Services
 {

@@ -3,7 +3,7 @@ using Domain.DTOs;
 
 namespace Controller.Services
 {
-    public class UserControlService : IUserControlService
+    public partial class UserControlService : IUserControlService
     {
         private readonly IUserControlRepository userControlRepository;
     }

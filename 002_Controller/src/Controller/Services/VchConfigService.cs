@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Domain.DataObjects;
 using Controller.Interfaces;
 
 namespace Controller.Services

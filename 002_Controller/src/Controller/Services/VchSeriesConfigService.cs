@@ -5,7 +5,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class VchSeriesConfigService
+    public partial class VchSeriesConfigService
     {
         /// <summary>
         /// Cached grid config. IsLoaded separates "loaded but null" from "not yet loaded".

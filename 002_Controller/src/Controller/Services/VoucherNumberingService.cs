@@ -4,7 +4,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class VoucherNumberingService
+    public partial class VoucherNumberingService
     {
         /// <summary>
         /// Carries numbering details to handlers. A handler can set handled to claim the event.

@@ -4,7 +4,7 @@ namespace Controller.Services
     /// Master configuration service. The report classes only create and hold it; the members the
     /// screens call (Load, Save, MasterType2Name, ...) belong with the services.
     /// </summary>
-    public class MastConfigService
+    public partial class MastConfigService
     {
     }
 }

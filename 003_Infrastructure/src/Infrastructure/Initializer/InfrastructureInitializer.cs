@@ -2,6 +2,7 @@ using Infrastructure.Database.DatabaseContext;
 using Controller.Interfaces;
 using Controller.Registry;
 using Infrastructure.Repositories.EF;
+using Infrastructure.Repositories.Common;
 
 namespace Infrastructure.Initializer
 {
@@ -17,10 +18,10 @@ namespace Infrastructure.Initializer
         public static bool initialized = false;
 
         /// <summary>
-        /// Points the contexts and the engine objects at the company compCode and year fy and, for an
-        /// opened company (neither registerCompReg nor commonRepOnly), registers every repository of
-        /// that database's context in ServiceRegistry. The company and common repositories that
-        /// registerCompReg and commonRepOnly stand for are not built yet (see the README).
+        /// Points the contexts and the engine objects at the company compCode and year fy and registers
+        /// the repositories in ServiceRegistry: the common repository always, the company repository
+        /// with registerCompReg, and, for an opened company (neither registerCompReg nor commonRepOnly),
+        /// every repository of that database's context.
         /// </summary>
         public static void Initialize(bool registerCompReg, bool isSqlDb, string compCode, int fy, string accessDbPath, bool commonRepOnly)
         {
@@ -32,6 +33,9 @@ namespace Infrastructure.Initializer
                 Controller.BusyObjects.BusyObj.isSqlDb = isSqlDb;
                 Controller.BusyObjects.BusyObj.fy = fy;
                 Controller.BusyObjects.BusyObj.accessDbPath = accessDbPath;
+                ServiceRegistry.Register<ICommonRepository>(new CommonRepository());
+                if (registerCompReg)
+                    ServiceRegistry.Register<ICompanyRepository>(new CompanyRepository());
                 if (registerCompReg || commonRepOnly)
                 {
                     initialized = true;
@@ -74,6 +78,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IPartyOpStockRepository>(new PartyOpStockRepository(context));
             ServiceRegistry.Register<IBCNAutoStructRepository>(new BCNAutoStructRepository(context));
             ServiceRegistry.Register<IFreezingRepository>(new FreezingRepository(context));
+            ServiceRegistry.Register<IBSMastRepository>(new BSMastRepository(context));
         }
     }
 }

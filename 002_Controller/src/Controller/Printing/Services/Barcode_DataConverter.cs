@@ -1,11 +1,9 @@
-using Controller.Abstractions.Data;
 using Controller.DTOs;
 using Controller.Printing.Barcode_Printing.Interfaces;
 using Controller.Printing.DTOs;
 using CrossCutting;
 using Domain.DTOs;
 using Domain.Entities;
-using Domain.Printing.Data_Accessors;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

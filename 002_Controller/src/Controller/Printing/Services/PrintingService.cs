@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using Controller.Modules.Printing.Services.Interface;
 using Domain.Entities;
 using Controller.Interfaces;
-using Controller.ModelView;
 using Domain.Enums;
-using Domain.Utilities;
 using System.Text.RegularExpressions;
 using Domain.Enums.Constants;
 using Controller.Services;
@@ -18,7 +15,7 @@ namespace Controller.Printing.Services
     /// Builds the printed text of an invoice from invoice data, the standard configuration and a
     /// print script.
     /// </summary>
-    public class PrintingService 
+    public partial class PrintingService 
     {
         private InvoiceDTO invoiceData;
         /// <summary>

@@ -13,5 +13,56 @@ namespace Controller.Reports.ReportClass
         int repMode;
         List<SRFieldInfoDTO> fieldInfos;
 
+        /// <summary>
+        /// Recordset columns of an item: C1 item, D1/D2 quantity and value received, D3/D4
+        /// quantity and value issued.
+        /// </summary>
+        const string SRC_ITEM = "C1", SRC_RCPTQTY = "D1", SRC_RCPTVAL = "D2", SRC_ISSQTY = "D3", SRC_ISSVAL = "D4";
+
+        public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            repOptions = p_RepOpt;
+            fieldInfos = null;
+        }
+
+        public bool generateReport()
+        {
+            return repOptions != null;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (fieldInfos != null) return fieldInfos;
+            fieldInfos = new List<SRFieldInfoDTO>
+            {
+                ScreenReportData.Field(1, "Item", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
+                ScreenReportData.Field(2, "Rcpt. Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(3, "Rcpt. Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(4, "Issue Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(5, "Issue Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(6, "Net Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Field(7, "Net Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+            };
+            return fieldInfos;
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            double rq = ScreenReportData.Dbl(recordset, SRC_RCPTQTY), rv = ScreenReportData.Dbl(recordset, SRC_RCPTVAL),
+                iq = ScreenReportData.Dbl(recordset, SRC_ISSQTY), iv = ScreenReportData.Dbl(recordset, SRC_ISSVAL);
+            return ScreenReportData.Row(new List<object>
+            {
+                ScreenReportData.Text(recordset, SRC_ITEM), rq, rv, iq, iv, System.Math.Round(rq - iq, 4), System.Math.Round(rv - iv, 2)
+            });
+        }
+
+        public List<ReportColumnInfo> getColumns()
+        {
+            return ScreenReportData.Columns(getFieldsInfo());
+        }
+
 	}
 }

@@ -5,7 +5,7 @@ namespace Infrastructure.Database.DatabaseContext
 {
     /// <summary>
     /// Connection strings of the company databases that ContextFactory is set to.
-    /// An Access company keeps all its years in the one file at accessDbPath.
+    /// An Access company keeps one file per year (ContextFactory.GetAccessFilePath).
     /// </summary>
     public class ConnectionInfoProvider : IConnectionInfoProvider
     {
@@ -16,6 +16,6 @@ namespace Infrastructure.Database.DatabaseContext
         public string GetPreviousFyConnectionString() => connectionStringFor(ContextFactory.fy - 1);
 
         private static string connectionStringFor(int year)
-            => ContextFactory.isSqlDb ? ContextFactory.GetSqlConnectionString(year) : JetConnection.BuildConnectionString(ContextFactory.accessDbPath);
+            => ContextFactory.isSqlDb ? ContextFactory.GetSqlConnectionString(year) : JetConnection.BuildConnectionString(ContextFactory.GetAccessFilePath(ContextFactory.compCode, year));
     }
 }

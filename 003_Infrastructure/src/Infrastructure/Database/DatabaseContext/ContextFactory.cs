@@ -86,16 +86,15 @@ namespace Infrastructure.Database.DatabaseContext
 
         /// <summary>
         /// Makes the calling thread work on the database of another financial year until the scope
-        /// is disposed. An Access company keeps all its years in its one file, so there the
-        /// thread stays on the current context.
+        /// is disposed.
         /// </summary>
         public static IDisposable OpenFinancialYearScope(int year)
         {
             IMasterDbContext previous = dbContext;
             IMasterDbContext yearContext = null;
-            if (isSqlDb && year != fy)
+            if (year != fy)
             {
-                yearContext = new SqlServerDbContext(GetSqlConnectionString(year));
+                yearContext = CreateContext(compCode, year);
                 dbContext = yearContext;
             }
             return new FinancialYearScope(previous, yearContext);
@@ -125,12 +124,12 @@ namespace Infrastructure.Database.DatabaseContext
 
         /// <summary>
         /// True when the company has a database for the year: on SQL Server its database exists,
-        /// on Access the company file exists.
+        /// on Access the year's file exists.
         /// </summary>
         public static bool FinancialYearAvailable(int year)
         {
             if (!isSqlDb)
-                return !string.IsNullOrEmpty(accessDbPath) && System.IO.File.Exists(accessDbPath);
+                return !string.IsNullOrEmpty(accessDbPath) && System.IO.File.Exists(GetAccessFilePath(compCode, year));
             string database = new SqlConnectionStringBuilder(GetSqlConnectionString(year)).InitialCatalog;
             try
             {
@@ -153,9 +152,54 @@ namespace Infrastructure.Database.DatabaseContext
             {
                 if (isSqlDb)
                     return sqlServerDbContext ?? (sqlServerDbContext = new SqlServerDbContext(GetSqlConnectionString(fy)));
-                return accessDbContext ?? (accessDbContext = new AccessDbContext(accessDbPath));
+                return accessDbContext ?? (accessDbContext = new AccessDbContext(GetAccessFilePath(compCode, fy)));
             }
         }
+
+        /// <summary>
+        /// A new context (owned by the caller) on the database of a company and year in the current store.
+        /// </summary>
+        public static IMasterDbContext CreateContext(string company, int year)
+        {
+            return isSqlDb ? (IMasterDbContext)new SqlServerDbContext(GetSqlConnectionString(company, year))
+                           : new AccessDbContext(GetAccessFilePath(company, year));
+        }
+
+        /// <summary>
+        /// Drops the shared contexts; the next GetDbContext builds them again.
+        /// </summary>
+        public static void DisposeContexts()
+        {
+            lock (typeof(ContextFactory))
+            {
+                if (accessDbContext != null || sqlServerDbContext != null)
+                    Controller.Registry.DbContextLifecycle.OnContextDisposing?.Invoke();
+                accessDbContext?.Dispose();
+                sqlServerDbContext?.Dispose();
+                accessDbContext = null;
+                sqlServerDbContext = null;
+            }
+        }
+
+        /// <summary>
+        /// An Access company keeps one file per financial year in its folder, which is the data path
+        /// joined directly to the company code (as 004 builds it: GlobalVars.dataPath + compCode).
+        /// {0} is the year.
+        /// </summary>
+        public const string AccessYearFileFormat = "DB{0}.bds";
+
+        /// <summary>
+        /// The Access file of a company and year. accessDbPath is the data path (a folder); when it
+        /// names a file instead, that file is the company database.
+        /// </summary>
+        public static string GetAccessFilePath(string company, int year)
+        {
+            if (!string.IsNullOrEmpty(accessDbPath) && System.IO.File.Exists(accessDbPath))
+                return accessDbPath;
+            return System.IO.Path.Combine(GetAccessCompanyFolder(accessDbPath, company), string.Format(AccessYearFileFormat, year));
+        }
+
+        public static string GetAccessCompanyFolder(string dataPath, string company) => (dataPath ?? "") + company;
 
         /// <summary>
         /// Gives the calling thread its own context (null returns it to the shared one).
@@ -163,9 +207,39 @@ namespace Infrastructure.Database.DatabaseContext
         public static void SetThreadDbContext(IMasterDbContext context) => dbContext = context;
 
         /// <summary>
+        /// The calling thread's own context (null when it uses the shared one).
+        /// </summary>
+        public static IMasterDbContext ThreadDbContext => dbContext;
+
+        /// <summary>
         /// Connection string of the company database for the given financial year.
         /// </summary>
-        public static string GetSqlConnectionString(int year) => string.Format(sqlConnectionTemplate, compCode, year);
+        public static string GetSqlConnectionString(int year) => GetSqlConnectionString(compCode, year);
+
+        public static string GetSqlConnectionString(string company, int year) => string.Format(sqlConnectionTemplate, company, year);
+
+        /// <summary>
+        /// Name of the SQL Server database of a company and year.
+        /// </summary>
+        public static string GetSqlDatabaseName(string company, int year)
+            => new SqlConnectionStringBuilder(GetSqlConnectionString(company, year)).InitialCatalog;
+
+        /// <summary>
+        /// Connection string to the server's master database: the server of the company databases,
+        /// or serverName when given (SQL login and password when login is given, else Windows login).
+        /// </summary>
+        public static string GetSqlMasterConnectionString(string serverName = "", string login = "", string password = "")
+        {
+            var b = new SqlConnectionStringBuilder(GetSqlConnectionString("", 0)) { InitialCatalog = "master" };
+            if (!string.IsNullOrEmpty(serverName)) b.DataSource = serverName;
+            if (!string.IsNullOrEmpty(login))
+            {
+                b.IntegratedSecurity = false;
+                b.UserID = login;
+                b.Password = password ?? "";
+            }
+            return b.ConnectionString;
+        }
 
         /// <summary>
         /// Keeps the current context's connection open until the returned object is disposed.

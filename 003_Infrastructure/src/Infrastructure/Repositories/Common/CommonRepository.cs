@@ -6,7 +6,12 @@ using System.Data.Common;
 using System.Data.Entity;
 using ADODB;
 using Infrastructure.Database.DatabaseContext;
-using Domain.DTO;
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using Controller.BusyObjects;
+using JetEntityFrameworkProvider;
 
 namespace Infrastructure.Repositories.Common
 {
@@ -25,5 +30,130 @@ namespace Infrastructure.Repositories.Common
         private static int fMasterCode = 0;
         private static int fSerialNo = 0;
         private static readonly object lockObj = new object();
+
+        /// <summary>
+        /// Runs the query as given on the open company's database and hands back its rows as an
+        /// ADODB.Recordset. An Access company's ADODB connection is kept open in oAccessConn for
+        /// the next query of the same company.
+        /// </summary>
+        public object getRecordset(string strQry)
+        {
+            lock (lockObj)
+            {
+                var rs = new ADODB.Recordset();
+                if (ContextFactory.isSqlDb)
+                {
+                    rs.Open(strQry, ContextFactory.GetSqlConnectionString(ContextFactory.fy));
+                    return rs;
+                }
+                string key = ContextFactory.compCode + "|" + ContextFactory.fy + "|" + ContextFactory.accessDbPath;
+                if (oAccessConn == null || fCompCode != key || oAccessConn.State != (int)ADODB.ObjectStateEnum.adStateOpen)
+                {
+                    oAccessConn?.Dispose();
+                    oAccessConn = new ADODB.Connection();
+                    oAccessConn.Open(JetConnection.BuildConnectionString(ContextFactory.GetAccessFilePath(ContextFactory.compCode, ContextFactory.fy)));
+                    fCompCode = key;
+                }
+                rs.Open(strQry, oAccessConn);
+                return rs;
+            }
+        }
+
+        /// <summary>
+        /// Runs the query on the open company's database with the extra values as its parameters, in
+        /// order (written @p0, @p1, ... on SQL Server and ? on Access, see DBGateway.Param).
+        /// </summary>
+        public DataTable getDataTable(string strQry, params object[] vchType)
+        {
+            var conn = ContextFactory.GetDbContext().Database.Connection;
+            bool wasClosed = conn.State != ConnectionState.Open;
+            if (wasClosed) conn.Open();
+            try
+            {
+                using (var cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = strQry;
+                    for (int i = 0; i < (vchType?.Length ?? 0); i++)
+                    {
+                        var p = cmd.CreateParameter();
+                        p.ParameterName = "@p" + i;
+                        p.Value = vchType[i] ?? DBNull.Value;
+                        cmd.Parameters.Add(p);
+                    }
+                    var table = new DataTable();
+                    using (var reader = cmd.ExecuteReader())
+                        table.Load(reader);
+                    return table;
+                }
+            }
+            finally
+            {
+                if (wasClosed) conn.Close();
+            }
+        }
+
+        public object getBusyObjFI() => BusyObj.fi;
+        public object getBusyObjFI1() => BusyObj.fi1;
+        public object getBusyObjComp() => BusyObj.comp;
+        public object getBusyObjMS() => BusyObj.ms;
+        public object getBusyObjOS() => BusyObj.os;
+        public object getBusyObjCL() => BusyObj.cl;
+
+        /// <summary>
+        /// Drops the cached ADODB connection and serial state, so the next query opens the company
+        /// that is open now.
+        /// </summary>
+        public void initialize()
+        {
+            lock (lockObj)
+            {
+                oAccessConn?.Dispose();
+                oAccessConn = null;
+                fCompCode = null;
+                fMasterCode = 0;
+                fSerialNo = 0;
+            }
+        }
+
+        /// <summary>
+        /// Opens the server's master database with the login: an empty login tries Windows
+        /// authentication, else SQL Server authentication. portNo, when given, follows the server name.
+        /// </summary>
+        public bool ValidateSqlCredentials(string inputLogin, string inputPassword, string serverName, string portNo, out string errorMessage)
+        {
+            errorMessage = "";
+            string server = string.IsNullOrWhiteSpace(portNo) ? serverName : serverName + "," + portNo.Trim();
+            var b = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = "master", ConnectTimeout = 15 };
+            if (string.IsNullOrEmpty(inputLogin))
+                b.IntegratedSecurity = true;
+            else
+            {
+                b.UserID = inputLogin;
+                b.Password = inputPassword ?? "";
+            }
+            try
+            {
+                using (var conn = new SqlConnection(b.ConnectionString))
+                    conn.Open();
+                return true;
+            }
+            catch (Exception ex) when (ex is SqlException || ex is InvalidOperationException || ex is ArgumentException)
+            {
+                errorMessage = ex.Message;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The folder exports are written to (the program's Export folder, made when missing).
+        /// </summary>
+        public string getAppPathForExport(out string filePath)
+        {
+            filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Export");
+            Directory.CreateDirectory(filePath);
+            return filePath;
+        }
+
+        public bool finYrExist(int inputFinYrNo) => ContextFactory.FinancialYearAvailable(inputFinYrNo);
     }
 }

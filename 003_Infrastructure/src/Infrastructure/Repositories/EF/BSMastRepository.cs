@@ -4,8 +4,10 @@ using Domain.Constants;
 using Domain.Enums;
 using Domain.Extensions;
 using System.Dynamic;
-using System.Windows.Forms;
-using Cms.BusinessLayer.BusinessMaster;
+using System;
+using System.Linq;
+using Domain.Entities;
+using Infrastructure.Repositories.EF.Helpers;
 using Domain.ViewModels;
 using Infrastructure.Database.DatabaseContext;
 using Infrastructure.Constants;
@@ -20,5 +22,91 @@ namespace Infrastructure.Repositories.EF
     {
         private object oTrans = null;
         private object oLocalClsMast = null;
+
+        private readonly IMasterDbContext oDbcontext;
+
+        public BSMastRepository(IMasterDbContext dbContext)
+        {
+            oDbcontext = dbContext;
+        }
+
+        private static short bsType => Controller.Constants.MasterConstants.BS_MAST;
+
+        /// <summary>
+        /// A bill sundry keeps its nature in Option1 and its "MRP over and above" option in Flag1.
+        /// </summary>
+        private static int natureOf(Master1Entity m) => m?.Option1 ?? 0;
+
+        /// <summary>
+        /// items is the JSON of the new bill sundry's Master1Entity record.
+        /// </summary>
+        public bool createBSMast(string items, ref string msg)
+        {
+            Master1Entity record = string.IsNullOrWhiteSpace(items) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(items);
+            return ShortMasterStore.Create(oDbcontext, bsType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items)) != null;
+        }
+
+        /// <summary>
+        /// filldata is the JSON of the bill sundry's record (found by its Code, else by Name);
+        /// fieldnames names the columns to take from it.
+        /// </summary>
+        public bool modifyBSMast(string filldata, string fieldnames, ref string msg)
+        {
+            if (string.IsNullOrWhiteSpace(filldata))
+            {
+                msg = "No bill sundry data.";
+                return false;
+            }
+            var record = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(filldata);
+            var bs = ShortMasterStore.FindByCode(oDbcontext, bsType, record.Code) ?? ShortMasterStore.FindByName(oDbcontext, bsType, record.Name);
+            if (bs == null)
+            {
+                msg = "Bill sundry not found.";
+                return false;
+            }
+            var beforeName = bs.Name;
+            ShortMasterStore.ApplyJson(bs, filldata, fieldnames);
+            var clash = ShortMasterStore.FindByName(oDbcontext, bsType, bs.Name);
+            if (string.IsNullOrWhiteSpace(bs.Name) || (clash != null && clash.Code != bs.Code))
+            {
+                msg = string.IsNullOrWhiteSpace(bs.Name) ? "Name cannot be blank." : "'" + bs.Name + "' already exists.";
+                bs.Name = beforeName;
+                return false;
+            }
+            bs.ModifiedOn = DateTime.Now;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public bool createBSMast(Master1Entity masterObj)
+        {
+            string msg = null;
+            return masterObj != null && ShortMasterStore.Create(oDbcontext, bsType, masterObj.Name, ref msg,
+                m => ShortMasterStore.ApplyJson(m, Newtonsoft.Json.JsonConvert.SerializeObject(masterObj))) != null;
+        }
+
+        public string getBSMastByName(string strName) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, bsType, strName));
+
+        public int getBSNatureByName(string strName) => natureOf(ShortMasterStore.FindByName(oDbcontext, bsType, strName));
+
+        public bool getMRPOverNAboveByName(string strName) => ShortMasterStore.FindByName(oDbcontext, bsType, strName)?.Flag1 == true;
+
+        public void setMRPOverNAboveByName(string strName, bool MRPAboveOver)
+        {
+            var bs = ShortMasterStore.FindByName(oDbcontext, bsType, strName);
+            if (bs == null) return;
+            bs.Flag1 = MRPAboveOver;
+            bs.ModifiedOn = DateTime.Now;
+            oDbcontext.SaveChanges();
+        }
+
+        /// <summary>
+        /// The first bill sundry (lowest code) of the nature; ("", 0) when there is none.
+        /// </summary>
+        public (string bsName, long bsCode) getBSNameByNature(int nature)
+        {
+            var bs = oDbcontext.Master1Set.Where(m => m.MasterType == bsType && m.Option1 == nature).OrderBy(m => m.Code).FirstOrDefault();
+            return bs == null ? ("", 0L) : (bs.Name, (long)bs.Code);
+        }
     }
 }

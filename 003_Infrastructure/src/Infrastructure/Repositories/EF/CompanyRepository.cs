@@ -1,7 +1,6 @@
 using ADODB;
 using Controller;
 using Controller.Constants;
-using Controller.HelperClasses;
 using Controller.Interfaces;
 using Domain;
 using Domain.DTO;
@@ -11,14 +10,10 @@ using Infrastructure.Constants;
 using Infrastructure.Database.DatabaseContext;
 using System.Data.OleDb;
 using System.Drawing.Imaging;
-using Domain.FunctionClasses;
 using static System.Net.WebRequestMethods;
 using System.Data.Common;
-using Domain.Controller;
 using Domain.Constants;
 using System.Data.Entity;
-using Utility;
-using System.Windows.Forms;
 
 namespace Infrastructure.Repositories.EF
 {
@@ -26,7 +21,7 @@ namespace Infrastructure.Repositories.EF
     /// Static company code and lock shared by all instances, so switching company affects every
     /// caller.
     /// </summary>
-    public class CompanyRepository : ICompanyRepository
+    public partial class CompanyRepository : ICompanyRepository
     {
         private static string fCompCode = null;
 
