@@ -135,14 +135,31 @@ namespace Tests.Infrastructure
                 Assert.Equal("", err);
                 CompanyInfoDTO c = Assert.Single(list);
                 Assert.Equal("1001", c.Name);
+                Assert.Equal("1001", c.Code);
+                Assert.Equal("2023-24, 2025-26", c.CompFYStr);
                 Assert.Equal(new[] { "2023", "2025" }, repo.getAllFinYears("", "1001"));
                 Assert.Empty(repo.getAllFinYears("", "Backup"));
                 Assert.False(repo.isCompanyDatabaseInUse("1001"));
+
+                // A Jet lock file entry of this computer is the program itself; another computer's is another user.
+                string ldb = Path.Combine(dataPath + "1001", "DB2025.ldb");
+                File.WriteAllBytes(ldb, ldbEntry(Environment.MachineName));
+                Assert.False(repo.isCompanyDatabaseInUse("1001"));
+                File.WriteAllBytes(ldb, ldbEntry(Environment.MachineName).Concat(ldbEntry("OTHER-PC")).ToArray());
+                Assert.True(repo.isCompanyDatabaseInUse("1001"));
             }
             finally
             {
                 Directory.Delete(dataPath, true);
             }
+        }
+
+        private static byte[] ldbEntry(string machine)
+        {
+            var entry = new byte[64];
+            System.Text.Encoding.ASCII.GetBytes(machine).CopyTo(entry, 0);
+            System.Text.Encoding.ASCII.GetBytes("Admin").CopyTo(entry, 32);
+            return entry;
         }
 
         [Fact]

@@ -53,6 +53,7 @@ namespace Tests.Infrastructure
             Assert.NotNull(ServiceRegistry.Resolve<IPartyOpStockRepository>());
             Assert.NotNull(ServiceRegistry.Resolve<IBCNAutoStructRepository>());
             Assert.NotNull(ServiceRegistry.Resolve<IBackupLogRepository>());
+            Assert.NotNull(ServiceRegistry.Resolve<IBSMastRepository>());
             Assert.NotNull(ServiceRegistry.Resolve<IDbContextBatchController>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);

@@ -202,5 +202,28 @@ namespace Tests.Infrastructure
                 Assert.DoesNotContain("[fromTime]", script);
             }
         }
+
+        [Fact]
+        public void BillSundry_NatureAndMrpFlag_ByName()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new BSMastRepository(db);
+            string msg = null;
+            Assert.True(repo.createBSMast("{\"Name\":\"Freight\",\"Option1\":3}", ref msg));
+            Assert.True(repo.createBSMast(new Master1Entity { Name = "Round Off", Option1 = 5 }));
+            Assert.True(repo.createBSMast(new Master1Entity { Name = "Round Off 2", Option1 = 5 }));
+            Assert.False(repo.createBSMast("{\"Name\":\"freight \"}", ref msg));
+
+            Assert.Equal(3, repo.getBSNatureByName("FREIGHT"));
+            Assert.Equal("Round Off", repo.getBSNameByNature(5).bsName);
+            Assert.Equal(("", 0L), repo.getBSNameByNature(9));
+
+            Assert.False(repo.getMRPOverNAboveByName("Freight"));
+            repo.setMRPOverNAboveByName("Freight", true);
+            Assert.True(repo.getMRPOverNAboveByName("Freight"));
+
+            Assert.True(repo.modifyBSMast("{\"Name\":\"Freight\",\"Option1\":4}", "Option1", ref msg));
+            Assert.Equal(4, repo.getBSNatureByName("Freight"));
+        }
     }
 }

@@ -79,6 +79,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IBCNAutoStructRepository>(new BCNAutoStructRepository(context));
             ServiceRegistry.Register<IFreezingRepository>(new FreezingRepository(context));
             ServiceRegistry.Register<IBSMastRepository>(new BSMastRepository(context));
+            ServiceRegistry.Register<ICloudSyncRepository>(new CloudSyncRepository(context));
         }
     }
 }

@@ -174,21 +174,6 @@ namespace Infrastructure.Repositories.EF
                 return work(ctx);
         }
 
-        /// <summary>
-        /// Sets a member of the DTO when it has one of that name, converting the value to its type.
-        /// </summary>
-        private static void setMember(object target, string name, object value)
-        {
-            PropertyInfo p = target.GetType().GetProperty(name);
-            if (p != null && p.CanWrite)
-            {
-                p.SetValue(target, value == null ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType));
-                return;
-            }
-            FieldInfo f = target.GetType().GetField(name);
-            f?.SetValue(target, value == null ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(f.FieldType) ?? f.FieldType));
-        }
-
         private static string fyLabel(int year) => year + "-" + ((year + 1) % 100).ToString("00");
 
         /// <summary>
@@ -214,12 +199,12 @@ namespace Infrastructure.Repositories.EF
             {
                 // Unreadable company database: listed under its code.
             }
-            setMember(info, "Code", c.Code);
+            info.Code = c.Code;
             info.Name = name;
-            setMember(info, "CompFYStr", string.Join(", ", c.Years.Select(fyLabel)));
-            setMember(info, "GSTNo", gst);
-            setMember(info, "LastLogin", lastLogin);
-            setMember(info, "dataFilePath", c.Folder ?? "");
+            info.CompFYStr = string.Join(", ", c.Years.Select(fyLabel));
+            info.GSTNo = gst;
+            info.LastLogin = lastLogin;
+            info.dataFilePath = c.Folder ?? "";
             return info;
         }
 
@@ -367,7 +352,7 @@ namespace Infrastructure.Repositories.EF
             string code = (dbPrefix ?? "") + databaseName;
             try
             {
-                if (isAccessProvider || !ContextFactory.isSqlDb && !string.IsNullOrEmpty(ContextFactory.accessDbPath))
+                if (isAccessProvider)
                 {
                     message = "An Access company database is created by the accounting engine.";
                     return false;
@@ -611,21 +596,37 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// True when another connection uses one of the company's databases: other sessions on SQL
-        /// Server, a Jet lock file beside a year file on Access.
+        /// True when another program uses one of the company's databases: sessions of other processes
+        /// on SQL Server; on Access, another computer listed in a Jet lock file (.ldb) beside a year file
+        /// (each 64-byte entry starts with the computer name).
         /// </summary>
         public bool isCompanyDatabaseInUse(string databaseName)
         {
             CompanyYears c = findCompany(databaseName);
             if (c == null) return false;
             if (c.Folder != null)
-                return Directory.GetFiles(c.Folder, "*.ldb").Length > 0 || Directory.GetFiles(c.Folder, "*.laccdb").Length > 0;
+            {
+                foreach (string ldb in Directory.GetFiles(c.Folder, "*.ldb"))
+                {
+                    byte[] bytes;
+                    try { bytes = System.IO.File.ReadAllBytes(ldb); }
+                    catch (IOException) { return true; }
+                    for (int i = 0; i + 32 <= bytes.Length; i += 64)
+                    {
+                        string machine = System.Text.Encoding.ASCII.GetString(bytes, i, 32).Split('\0')[0].Trim();
+                        if (machine.Length > 0 && !string.Equals(machine, Environment.MachineName, StringComparison.OrdinalIgnoreCase))
+                            return true;
+                    }
+                }
+                return false;
+            }
             foreach (int y in c.Years)
             {
                 using (var conn = new SqlConnection(masterConnectionString("", "")))
-                using (var cmd = new SqlCommand("SELECT COUNT(*) FROM sys.dm_exec_sessions WHERE database_id = DB_ID(@p0) AND session_id <> @@SPID", conn))
+                using (var cmd = new SqlCommand("SELECT COUNT(*) FROM sys.dm_exec_sessions WHERE database_id = DB_ID(@p0) AND NOT (host_process_id = @p1 AND host_name = HOST_NAME())", conn))
                 {
                     cmd.Parameters.AddWithValue("@p0", ContextFactory.GetSqlDatabaseName(c.Code, y));
+                    cmd.Parameters.AddWithValue("@p1", System.Diagnostics.Process.GetCurrentProcess().Id);
                     conn.Open();
                     if (Convert.ToInt32(cmd.ExecuteScalar()) > 0) return true;
                 }
@@ -917,7 +918,7 @@ namespace Infrastructure.Repositories.EF
             string server = string.IsNullOrEmpty(strSQLAuthServerName) ? serverName : strSQLAuthServerName;
             if (!string.IsNullOrEmpty(server) && !string.IsNullOrEmpty(strSQLAuthPort)) server += "," + strSQLAuthPort;
             string master = isAccessProvider ? null : ContextFactory.GetSqlMasterConnectionString(server, strSQLAuthUserID, strSQLAuthPassword);
-            CompanyYears c = scanCompanies(isAccessProvider, isAccessProvider ? (string.IsNullOrEmpty(appPath) ? GlobalVars.dataPath : appPath) : null, master, true)
+            CompanyYears c = scanCompanies(isAccessProvider, GlobalVars.dataPath, master, true)
                 .FirstOrDefault(x => string.Equals(x.Code, databaseName, StringComparison.OrdinalIgnoreCase));
             if (c == null) return DateTime.MinValue;
             int first = c.Years.First();

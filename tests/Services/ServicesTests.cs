@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Text;
+using System.Threading.Tasks;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Interfaces;
+using Controller.Registry;
+using Controller.Services;
+using CrossCutting.Configuration;
+using Domain.Entities;
+using Infrastructure.Repositories.EF;
+using Newtonsoft.Json;
+using Tests.Infrastructure;
+using Xunit;
+
+namespace Tests.Services
+{
+    /// <summary>
+    /// A repository interface answered by the test: each named method returns what its function gives
+    /// for the call's arguments; every call is recorded as "name(arg, arg)".
+    /// </summary>
+    internal sealed class RepoDouble<T> : RealProxy
+    {
+        private readonly Dictionary<string, Func<object[], object>> answers = new Dictionary<string, Func<object[], object>>();
+        public readonly List<string> Calls = new List<string>();
+
+        public RepoDouble() : base(typeof(T)) { }
+
+        public RepoDouble<T> On(string method, Func<object[], object> answer) { answers[method] = answer; return this; }
+
+        public T Instance => (T)GetTransparentProxy();
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            Calls.Add(call.MethodName + "(" + string.Join(", ", call.Args) + ")");
+            if (!answers.TryGetValue(call.MethodName, out var answer))
+                throw new NotSupportedException(call.MethodName);
+            return new ReturnMessage(answer(call.Args), null, 0, call.LogicalCallContext, call);
+        }
+    }
+
+    public class MasterAndGstinServiceTests
+    {
+        [Fact]
+        public void ScreenArgumentOrderReachesTheRepositoryInItsOwnOrder()
+        {
+            var repo = new RepoDouble<IMasterServiceRepository>()
+                .On("masterNameExists", a => (int)a[0] == 30 && (string)a[1] == "Festive")
+                .On("getMasterName", a => "Branch " + a[0]);
+            var service = new MasterService(repo.Instance);
+
+            Assert.True(service.masterNameExists("Festive", 30));
+            Assert.Equal("Branch 7", service.MasterCode2Name(7));
+            Assert.Equal(new[] { "masterNameExists(30, Festive)", "getMasterName(7)" }, repo.Calls);
+        }
+
+        [Fact]
+        public void GstinIsActiveUnlessItsSavedStatusSaysOtherwiseOnTheDate()
+        {
+            var saved = new Dictionary<string, GSTStatusDetDTO>
+            {
+                ["27AAAAA0000A1Z5"] = new GSTStatusDetDTO { Status = "Active" },
+                ["27BBBBB0000B1Z5"] = new GSTStatusDetDTO { Status = "Cancelled", CancellationDate_Dt = new DateTime(2025, 6, 1) },
+            };
+            var repo = new RepoDouble<IMasterServiceRepository>()
+                .On("getGSTStatusDet", a => saved.TryGetValue((string)a[0], out var d) ? d : null);
+            var service = new GSTINValidationService(repo.Instance);
+
+            Assert.True(service.Check4ActiveGSTIN("27AAAAA0000A1Z5", false, new DateTime(2025, 7, 1), out string status));
+            Assert.True(service.Check4ActiveGSTIN("29CCCCC0000C1Z5", false, new DateTime(2025, 7, 1), out status));
+            Assert.True(service.Check4ActiveGSTIN("27BBBBB0000B1Z5", false, new DateTime(2025, 5, 31), out status));
+            Assert.Equal("", status);
+            Assert.False(service.Check4ActiveGSTIN("27BBBBB0000B1Z5", false, new DateTime(2025, 6, 1), out status));
+            Assert.Equal("Cancelled", status);
+        }
+    }
+
+    [Collection("ApiBaseUrl")]
+    public class GwsServiceTests
+    {
+        [Fact]
+        public async Task GstinDetailsAreAskedOfGwsAndReadFromItsAnswer()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string url = "http://127.0.0.1:" + port + "/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            string seen = null;
+            var server = Task.Run(async () =>
+            {
+                var ctx = await listener.GetContextAsync();
+                seen = ctx.Request.Url.PathAndQuery;
+                string gstin = ctx.Request.QueryString["GSTIN"];
+                byte[] body = Encoding.UTF8.GetBytes("{\"lgnm\":\"Legal " + gstin + "\",\"tradeNam\":\"Trade\"}");
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            });
+            try
+            {
+                Environment.SetEnvironmentVariable("API_BASE_URL", url);
+                ApiConfig.initialize();
+                var det = await new GWSService().GetGSTINDetailsForActivationAsync("07ABCDE1234F1Z5");
+                await server;
+                Assert.Equal("/GWSServices.ashx?SC=GSTINDET&GSTIN=07ABCDE1234F1Z5", seen);
+                Assert.Equal("Legal 07ABCDE1234F1Z5", det.Lgnm);
+                Assert.Equal("Trade", det.TradeNam);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("API_BASE_URL", null);
+                ApiConfig.initialize();
+                listener.Close();
+            }
+        }
+    }
+
+    public class VoucherNumberingServiceTests
+    {
+        [Fact]
+        public void ChoiceTextsRoundTripToTheNumbersTheScreensCompare()
+        {
+            var service = new VoucherNumberingService(null);
+            Assert.Equal("Not Required", service.numTypeNum2Str(3));
+            Assert.Equal(1, service.numTypeStr2Num(service.numTypeNum2Str((int)enuNumType.Automatic)));
+            Assert.Equal(2, service.frequencyStr2Num("monthly"));
+            Assert.Equal(0, service.embedDateStr2Num(service.embedDateNum2Str(0)));
+            Assert.Equal((int)enuEmbedFormatType.JanNumeric, service.embedFormatStr2Num("Jan Numeric"));
+            Assert.Equal(0, service.blankActionStr2Num("Sometimes"));
+            Assert.Equal("", service.duplicateActionNum2Str(9));
+        }
+    }
+
+    [Collection("ContextFactory")]
+    public class RepositoryBackedServiceTests
+    {
+        [Fact]
+        public void FavouritesAreSavedAndListedForTheSignedInUserOnly()
+        {
+            var db = new InMemoryMasterDbContext();
+            var service = new UserControlService(new UserControlRepository(db));
+            string saved = GlobalVars.currUser;
+            try
+            {
+                Assert.True(service.AddToFavorites(new UserControlDTO { UserName = "ANIL", NodeKey = "M02-04-01", NodeCaption = "Data Freezing", Rectype = 2 }, out _));
+                Assert.True(service.AddToFavorites(new UserControlDTO { UserName = "RITA", NodeKey = "M03-01", NodeCaption = "Ledger" }, out _));
+                Assert.False(service.AddToFavorites(new UserControlDTO { UserName = "ANIL", NodeKey = "M02-04-01" }, out string dup));
+                Assert.NotEqual("", dup);
+                Assert.True(service.UpdateFavoriteCaption("M02-04-01", "Freeze", out _));
+
+                GlobalVars.currUser = "anil";
+                var mine = service.GetFavorites().Single();
+                Assert.Equal(("M02-04-01", "Freeze", (short)2), (mine.NodeKey, mine.NodeCaption, mine.Rectype));
+
+                Assert.True(service.RemoveFromFavorites("M02-04-01", out _));
+                Assert.Empty(service.GetFavorites());
+            }
+            finally { GlobalVars.currUser = saved; }
+        }
+
+        [Fact]
+        public void BrokerServiceUsesTheRegisteredRepository()
+        {
+            var db = new InMemoryMasterDbContext();
+            ServiceRegistry.Register<IBrokerMastRepository>(new BrokerMastRepository(db));
+            var service = new BrokerMastService();
+            string msg = "";
+            Assert.True(service.createBroker("{\"Name\":\"Ravi\",\"Alias\":\"R\"}", ref msg));
+            var ravi = JsonConvert.DeserializeObject<Master1Entity>(service.getBrokerByName("RAVI"));
+            Assert.Equal("R", ravi.Alias);
+            Assert.True(service.modifyBroker("{\"Code\":" + ravi.Code + ",\"Name\":\"Ravi K\"}", "Name", ref msg));
+            Assert.Equal("Ravi K", db.Master1Set.Single().Name);
+        }
+    }
+}
