@@ -20,7 +20,7 @@ public partial class CBrHelp1
         string ListQueryQry = string.Empty;
         if (!(BlankStr(p_ListBoxStr) ))
         {
-            ListQueryQry = " And Name " + LE + " " + MakeQueryStr(g_CL, p_ListBoxStr);
+            ListQueryQry = " And Name " + LE + " " + g_CL.MakeQueryStr(p_ListBoxStr);
 
         }
 
@@ -38,7 +38,7 @@ public partial class CBrHelp1
         // narrowed by it.
         if (!(BlankStr(p_TextBoxStr)) & !(p_EnableEndOfList))
         {
-            Qry += " And Name Like " + MakeQueryStr(g_CL, p_TextBoxStr+m_LikeQryChar);
+            Qry += " And Name Like " + g_CL.MakeQueryStr(p_TextBoxStr+m_LikeQryChar);
         }
  
         Qry += ListQueryQry + " ORDER BY Name" + (p_GetPrev ? " DESC" : "");
@@ -62,7 +62,7 @@ public partial class CBrHelp1
                 {
                     // The marker goes first and only when rows came back, so an empty result
                     // yields an empty collection.
-                    p_RetCol.Add(GetEndOfListStr(g_CL));
+                    p_RetCol.Add(g_CL.GetEndOfListStr());
                 }
 
                 m_Rst.MoveFirst();

@@ -1,24 +1,10 @@
-using CrossCutting.Types;
-using GRIDVIEWATTRIBUTE;
 using Heimdall;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using RestoreFromBackup;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static Controller.glbFunctions;
 using static GlobalConst;
-using static InfoWindowViewModule;
-using static PrintMethodFunctions;
-using static UpdateBasedOnDelta;
-using static clsBillAmount;
-using static clsBlnItemExpiry;
-using static clsDelInsItem;
-using static clsInsertData;
-using static clsItemStockPostingAP;
-using static clsPopulateMaster;
-using static clsShowMaster;
 
 public partial class CBrHelp1
 {

@@ -2,14 +2,6 @@ using System;
 using System.Data;
 using System.Xml.Linq;
 using System.Runtime.CompilerServices;
-using FILENAME = GlobalConst.FILENAME;
-using REPORTTYPE = GlobalConst.REPORTTYPE;
-using BRFRCTRLTYPE = GlobalConst.BRFRCTRLTYPE;
-using BRLISTTYPE = GlobalConst.BRLISTTYPE;
-using EDITTYPE = GlobalConst.EDITTYPE;
-using CTRLTYPE = GlobalConst.CTRLTYPE;
-using RECTYPE = GlobalConst.RECTYPE;
-using KEYTYPE = GlobalConst.KEYTYPE;
 using Microsoft.VisualBasic;
 using ADODB;
 

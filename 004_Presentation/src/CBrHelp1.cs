@@ -1,7 +1,5 @@
 using System;
 using ADODB;
-using BMDDC;
-using BMDSystem;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 

@@ -126,5 +126,27 @@ namespace Tests.Infrastructure
             repo.DeleteData4AccountFreezing();
             Assert.False(repo.LoadDataFreezed4Account());
         }
+
+        [Fact]
+        public void AILog_ActiveScans_StaleScanReset_BankMappings()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new AILogInfoRepository(db);
+            int a = repo.Insert(new AILogInfoDTO { FileName = "a.pdf", ScanDateTime = new DateTime(2025, 1, 1) });
+            int b = repo.Insert(new AILogInfoDTO { FileName = "b.pdf", ScanDateTime = new DateTime(2025, 1, 2) });
+            repo.UpdateStatus(a, AILogInfoDTO.ST_SCANNING, null, @"C:\scan\a.pdf");
+            repo.Dismiss(b);
+            repo.SaveBankRecoStatementBank("NEFT HDFC", "HDFC Bank");
+            repo.SaveBankRecoStatementBank("NEFT HDFC", "HDFC Bank A/c 2");
+
+            repo.ResetStaleScanning();
+
+            var active = Assert.Single(repo.GetActive());
+            Assert.Equal(a, active.LogID);
+            Assert.Equal(AILogInfoDTO.ST_PENDING, active.Status);
+            Assert.Equal(@"C:\scan\a.pdf", active.FilePath);
+            Assert.Equal("HDFC Bank A/c 2", repo.GetBankRecoStatementBank("NEFT HDFC"));
+            Assert.Single(repo.GetAllBankRecoStatementBanks());
+        }
     }
 }

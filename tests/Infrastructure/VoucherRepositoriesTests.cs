@@ -76,5 +76,43 @@ namespace Tests.Infrastructure
             Assert.False(repo.Delete(10, 200, 1));
             Assert.Single(repo.LoadByParty(10, 1));
         }
+
+        [Fact]
+        public void VchSeries_SaveByTypeAndName_GroupTagsAndConfig()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new VchSeriesConfigRepository(db);
+            int main = repo.saveVchSeries(new VchSeriesIDDTO { SeriesName = "Main", VchSeriesPrefix = "S/" }, 9, null, 0);
+            Assert.True(main > 0);
+            Assert.Equal(0, repo.saveVchSeries(new VchSeriesIDDTO { SeriesName = "main " }, 9, null, 0));
+            Assert.True(repo.saveVchSeries(new VchSeriesIDDTO { SeriesName = "Main" }, 2, null, 0) > main);
+            var got = repo.getVchSeriesByCode(main);
+            Assert.Equal(9, got.VchType);
+            Assert.Equal("S/", got.VchSeriesPrefix);
+
+            repo.saveVchSeriesGrpConfig(new VchSeriesGrpConfigDTO { TmpVchSerGrpCode = 70, VchSeriesCodeCol = new System.Collections.Generic.List<object> { main } });
+            repo.saveVchSeriesGrpConfig(new VchSeriesGrpConfigDTO { TmpVchSerGrpCode = 71, VchSeriesCodeCol = new System.Collections.Generic.List<object> { 99 } });
+            Assert.Equal(new[] { main }, repo.getSeriesCodesTaggedInOtherGroups(71).ToArray());
+
+            Assert.Equal(main, repo.loadConfig(main).VsCode);
+            string err = null;
+            Assert.False(repo.saveVoucherConfiguration(new VchConfigDTO { VsCode = 555 }, ref err));
+            Assert.Contains("555", err);
+            Assert.True(repo.saveVoucherConfiguration(new VchConfigDTO { VsCode = main, NoOfFld = 3 }, ref err));
+            Assert.Equal(3, repo.loadConfig(main).NoOfFld);
+        }
+
+        [Fact]
+        public void VchSeries_RemovedOptionalField_ClearedOnlyInItsSeries()
+        {
+            var db = withVouchers();
+            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 3, StringValue02 = "red" });
+            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 42, StringValue02 = "blue" });
+
+            new VchSeriesConfigRepository(db).initAllTablesContainingOFMast(2, 9, 5);
+
+            Assert.Null(db.VchOtherInfoSet.Single(i => i.IntValue1 == 3).StringValue02);
+            Assert.Equal("blue", db.VchOtherInfoSet.Single(i => i.IntValue1 == 42).StringValue02);
+        }
     }
 }

@@ -83,6 +83,50 @@ namespace Tests.Services
         }
     }
 
+    public class MasterValidatorServiceTests
+    {
+        [Fact]
+        public void NameMustBeFreeUnlessItIsTheModifiedMastersOwn()
+        {
+            var repo = new RepoDouble<IMasterServiceRepository>()
+                .On("nameOrAliasExists", a => (string)a[1] == "Ram");
+            var validator = new MasterValidatorService(repo.Instance);
+
+            Assert.True(validator.validateMasterName(19, "ram ", "Ram", 2, 0, out string msg, "Salesman Name"));
+            Assert.Empty(repo.Calls);
+            Assert.False(validator.validateMasterName(19, "Ram", "", 1, 0, out msg, "Salesman Name"));
+            Assert.Equal("Salesman Name 'Ram' already exists.", msg);
+            Assert.False(validator.validateMasterName(19, "  ", "", 1, 0, out msg, "Alias"));
+            Assert.Equal("Alias can not be blank.", msg);
+            Assert.True(validator.validateMasterName(19, "Shyam", "Ram", 2, 0, out msg));
+        }
+
+        [Fact]
+        public void GstinNeedsItsFormatAndCheckCharacter()
+        {
+            var validator = new MasterValidatorService(null);
+            Assert.True(validator.validateGstin("27AAPFU0939F1ZV", out _));
+            Assert.True(validator.validateGstin("29aagcb7383j1z4", out _));
+            Assert.False(validator.validateGstin("27AAPFU0939F1ZA", out string msg));
+            Assert.Equal("Invalid GSTIN check digit.", msg);
+            Assert.False(validator.validateGstin("27AAPFU0939F1Z", out msg));
+            Assert.Equal("Invalid GSTIN format.", msg);
+        }
+    }
+
+    public class MastConfigServiceTests
+    {
+        [Fact]
+        public void ConfigScreenNamesMapToMasterTypesAndBack()
+        {
+            var service = new MastConfigService();
+            Assert.Equal(11, service.MasterName2Type("warehouse"));
+            Assert.Equal(0, service.MasterName2Type("Voucher"));
+            Assert.Equal("Contact", service.MasterType2Name(service.MasterName2Type("Contact")));
+            Assert.Equal("", service.MasterType2Name(999));
+        }
+    }
+
     [Collection("ApiBaseUrl")]
     public class GwsServiceTests
     {
@@ -116,6 +160,45 @@ namespace Tests.Services
                 Assert.Equal("/GWSServices.ashx?SC=GSTINDET&GSTIN=07ABCDE1234F1Z5", seen);
                 Assert.Equal("Legal 07ABCDE1234F1Z5", det.Lgnm);
                 Assert.Equal("Trade", det.TradeNam);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("API_BASE_URL", null);
+                ApiConfig.initialize();
+                listener.Close();
+            }
+        }
+    }
+
+    [Collection("ApiBaseUrl")]
+    public class BwsServiceTests
+    {
+        [Fact]
+        public async Task InternetIsAvailableOnlyWhenTheUtilityServiceAnswers()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string url = "http://127.0.0.1:" + port + "/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var server = Task.Run(async () =>
+            {
+                var ctx = await listener.GetContextAsync();
+                byte[] body = Encoding.UTF8.GetBytes(ctx.Request.Url.AbsolutePath == "/GetMyIP.aspx" ? ctx.Request.RemoteEndPoint.Address.ToString() : "");
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            });
+            try
+            {
+                Environment.SetEnvironmentVariable("API_BASE_URL", url);
+                ApiConfig.initialize();
+                Assert.True(await new BWSService().isInternetAvailable());
+                await server;
+                listener.Close();
+                Assert.False(await BWSService.Instance.isInternetAvailable());
             }
             finally
             {

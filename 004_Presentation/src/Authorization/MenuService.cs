@@ -1,10 +1,7 @@
 using Domain.Enums;
-using Domain.GlobalVariables;
 using Domain.Users.Policies;
-using Domain.Users.User;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Presentation.Catalog.Common;
 using Presentation.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Domain.Users.Execution;
 using Presentation.Services;
 using System;
 

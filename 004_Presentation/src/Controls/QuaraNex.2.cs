@@ -4,8 +4,6 @@ using WinInput = System.Windows.Input;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using View;
-using Controller_SyteRia;
 
 namespace Presentation.Controls
 {
@@ -342,7 +340,7 @@ namespace Presentation.Controls
         /// Only "{TAB}" and "+{TAB}" are handled, and any other text is ignored. The wait flag is
         /// not used.
         /// </summary>
-        public void MySendkeys(string p_Text, bool wait = false)
+        public void MySendkeys(string p_Text, bool bDontWaitKey = false)
         {
             if (p_Text == "{TAB}")
             {
@@ -756,14 +754,14 @@ namespace Presentation.Controls
             System.Windows.Input.TextCompositionManager.StartComposition(
                 new System.Windows.Input.TextComposition(System.Windows.Input.InputManager.Current, this.innerTextBox, text));
         }
-        public void SetListVisibility(bool p_Value)
+        public void SetListVisibility(bool show)
         {
             if (m_Listbox1 == null)
             {
                 return;
             }
 
-            if (p_Value)
+            if (show)
             {
                 // A disabled control never opens its list or joins the set of open lists.
                 if (!this.IsEnabled) return;
@@ -785,7 +783,7 @@ namespace Presentation.Controls
             // Use the parent popup if available, otherwise use inline list
             if (m_ParentPopup != null)
             {
-                if (p_Value)
+                if (show)
                 {
                     // Show the popup
                     m_ParentPopup.PlacementTarget = this;
@@ -803,7 +801,7 @@ namespace Presentation.Controls
             else
             {
                 // Inline list visibility
-                m_Listbox1.Visibility = p_Value ? Visibility.Visible : Visibility.Collapsed;
+                m_Listbox1.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
             }
 
             if (m_TextBoxBT != null)
@@ -812,7 +810,7 @@ namespace Presentation.Controls
                 {
                     // With the extra-info line on, the info box hides only when the list opens
                     // empty. It stays shown while the list is closed.
-                    m_TextBoxBT.Visibility = (!p_Value || m_Listbox1.Items.Count > 0) ? Visibility.Visible : Visibility.Collapsed;
+                    m_TextBoxBT.Visibility = (!show || m_Listbox1.Items.Count > 0) ? Visibility.Visible : Visibility.Collapsed;
                 }
                 else
                 {

@@ -54,8 +54,6 @@ using ColumnDefinition = System.Windows.Controls.ColumnDefinition;
 using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
 using TextBlock = System.Windows.Controls.TextBlock;
 using TextDecoration = System.Windows.TextDecoration;
-using ThemeType = Heimdall.Theme.ThemeType;
-using ThemeColors = Heimdall.Theme.ThemeColors;
 
 namespace Presentation.Controls;
 
@@ -182,7 +180,7 @@ public partial class QuaraNex : UserControl
 				{
 					sSearch = innerTextBox.Text.Substring(0, innerTextBox.SelectionStart) + innerTextBox.Text.Substring(innerTextBox.SelectionStart + 1);
 				}
-				UpdateList(sSearch);
+				UpdateList(sSearch, false);
 			}
 			break;
 		case Key.F3:
@@ -291,7 +289,7 @@ public partial class QuaraNex : UserControl
 					// Intellisense lookup in type 4 searches from the item above the selection for
 					// text longer than one character. Fewer characters fall back to plain one-step
 					// movement.
-					iFindItm = FindItemInList(innerTextBox.Text, bPhoneticSearch: false, m_Listbox1.SelectedIndex - 1, bGoingDown: true);
+					iFindItm = FindItemInList(innerTextBox.Text, false, m_Listbox1.SelectedIndex - 1, true);
 					if (iFindItm != -1)
 					{
 						m_Listbox1.SelectedIndex = iFindItm;
@@ -372,14 +370,14 @@ public partial class QuaraNex : UserControl
 					}
 					// The fetched name is appended only when it is not already listed, so repeated
 					// Down presses at the end never add duplicates.
-					if (!string.IsNullOrWhiteSpace(sSearch) && FindItemInList(sSearch, bPhoneticSearch: false, 0, bGoingDown: false) == -1)
+					if (!string.IsNullOrWhiteSpace(sSearch) && FindItemInList(sSearch, false, 0, false) == -1)
 					{
 						m_Listbox1.Items.Add(sSearch);
 					}
 				}
 				if (m_BoxType == 4 && m_IntellisenseBoxType4 && innerTextBox.Text.Trim().Length > 1)
 				{
-					int iFindItm2 = FindItemInList(innerTextBox.Text, bPhoneticSearch: false, m_Listbox1.SelectedIndex + 1, bGoingDown: false);
+					int iFindItm2 = FindItemInList(innerTextBox.Text, false, m_Listbox1.SelectedIndex + 1, false);
 					if (iFindItm2 != -1)
 					{
 						m_Listbox1.SelectedIndex = iFindItm2;

@@ -9,16 +9,8 @@ namespace Presentation.Controls
   {
     #region properties
 
-    public string Text { set; get; }
-    public int BoxType { set; get; }
-    public double DoubleVal { set; get; }
 
-    public DateTime DateVal { set; get; }
 
-    public DateTime TimeVal { set; get; }
-    public int DateType { set; get; }
-    public string MonYrVal { set; get; }
-    public int CaretIndex { set; get; }
 
     #endregion properties
 

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using static CrossCutting.Common.ParseHandler;
 using static Microsoft.VisualBasic.Strings;
 
 
@@ -43,7 +42,7 @@ namespace Presentation.Controls
                         return;
                     }
 
-                    if (FindItemInList(innerTextBox.Text) < 0)
+                    if (FindItemInList(innerTextBox.Text, true) < 0)
                         m_ValidEntry = false;
 
                     if (!m_ValidEntry)
@@ -304,7 +303,7 @@ namespace Presentation.Controls
 
             // A key is accepted only if the browse source returns at least one row for the
             // candidate text. With no browse source the key is rejected.
-            List1 = m_Browse?.GetList(Key1);
+            List1 = m_Browse?.GetList(Key1, "");
             if (List1 != null && List1.Count > 0)
             {
                 UpdateList(Key1, false, List1);

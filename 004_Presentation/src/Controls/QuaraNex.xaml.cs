@@ -11,10 +11,8 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Threading;
-using BusyMaGic;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using MyMsgBox;
 using Presentation.Helpers;
 using Presentation.Services;
 
@@ -244,15 +242,15 @@ public partial class QuaraNex : UserControl, IComponentConnector
 
 	private string m_ListValue;
 
-	private static object g_CL;
+	private static dynamic g_CL;
 
-	private static object g_CF;
+	private static dynamic g_CF;
 
-	private static object g_FI;
+	private static dynamic g_FI;
 
-	private static object g_FI1;
+	private static dynamic g_FI1;
 
-	private static object g_CC;
+	private static dynamic g_CC;
 
 	private readonly List<ScrollViewer> m_AncestorScrollViewers = new List<ScrollViewer>();
 
@@ -278,7 +276,7 @@ public partial class QuaraNex : UserControl, IComponentConnector
 		QuaraNex[] array2 = array;
 		foreach (QuaraNex quaraNex in array2)
 		{
-			quaraNex.SetListVisibility(val: false);
+			quaraNex.SetListVisibility(false);
 		}
 	}
 
@@ -1184,7 +1182,7 @@ public partial class QuaraNex : UserControl, IComponentConnector
 		// A second click on the arrow closes an open list instead of reopening it.
 		if (IsListVisible())
 		{
-			SetListVisibility(val: false);
+			SetListVisibility(false);
 			return;
 		}
 		// Both logical and keyboard focus move to the inner box before the list opens, so arrow

@@ -27,7 +27,6 @@ namespace Presentation.Controls
         #region Variables
 
         // Password
-        private string m_RealPassword;
 
         #endregion
 

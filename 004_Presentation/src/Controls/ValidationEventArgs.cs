@@ -1,4 +1,3 @@
-using Domain.Interfaces;
 using System;
 
 namespace Presentation.Controls

@@ -5,8 +5,6 @@ using Domain;
 using Microsoft.VisualBasic;
 using Microsoft.CSharp.RuntimeBinder;
 
-namespace Custom
-{
     public partial class CBrHelp1
     {
         private void GetMultiWordQryCombination(string p_Str1, string p_Str2, string p_Str3, Collection p_Col)
@@ -166,4 +164,3 @@ namespace Custom
         }
 
     }
-}

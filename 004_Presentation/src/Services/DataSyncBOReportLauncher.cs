@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Controller.Constants;
-using Controller.Datasets;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Reports.Core.Common;
 using Presentation.ViewModels.Reports;
 using Presentation.Views.Reports;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using Controller.DTOs;
-using Controller.Reports.Engine.SRViewer;
-using Controller.Reports.Core.Common;
 using Controller.Reports.OnEnterHandlers;
 
 namespace Presentation.Services

@@ -1,11 +1,9 @@
 using Controller.Constants;
-using Controller.Core;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Reports.OnEnterHandlers;
-using Presentation.ClsMain;
 using Presentation.Controls;
 using Presentation.ViewModels;
 using Presentation.Views;

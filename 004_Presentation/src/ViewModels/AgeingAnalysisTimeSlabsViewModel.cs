@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using Presentation.Commands;
 using Presentation.Services;
-using Controller.Models;
 using Controller.BusyObjects;
 using Presentation.Helpers;
 

@@ -1,9 +1,6 @@
-using Controller.Clients;
-using Controller.Context;
 using Controller.Helpers;
 using Controller.Services;
 using CrossCutting.DTO;
-using Domain.Application.Context;
 using Domain.Constants;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,3 @@
-using Controller.BillByBill;
 using Controller.Helpers;
 using Controller.Services;
 using Microsoft.VisualBasic;

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Controller;
 using Controller.Helpers;
-using Controller.Printing.PrintJob;
-using Controller.Printing.Structures;
 using Domain.DTOs;
 using Domain.Enums;
 using Domain.Models;

@@ -10,8 +10,6 @@ using Controller;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
-using Controller.Managers;
-using Controller.Preloads;
 using Controller.Registry;
 using Controller.Services;
 using Microsoft.VisualBasic;

@@ -4,7 +4,6 @@ using System.Windows.Threading;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Views.Windows;
 using Heimdall;
 
 namespace Presentation.ViewModels

@@ -3,7 +3,6 @@ using Controller.Helpers;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Views.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -10,7 +10,6 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
-using Controller.Validation.Schema;
 using CrossCutting.ExtensionMethods;
 using Domain.Entities;
 using Domain.Enums;

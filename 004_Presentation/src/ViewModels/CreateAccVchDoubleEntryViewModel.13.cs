@@ -6,19 +6,12 @@ using Controller;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Keyboard;
-using Controller.Keyboard.Actions;
 using Controller.OCR;
-using Controller.Repo;
 using Controller.Services;
 using CrossCutting;
 using Presentation.Services;
-using Presentation.ViewModels.General;
 using Presentation.ViewModels.Reports;
 using Presentation.Views;
-using Presentation.Views.General;
-using Presentation.Views.OCR;
-using Presentation.Views.MSG;
 using Presentation.Views.Reports;
 
 

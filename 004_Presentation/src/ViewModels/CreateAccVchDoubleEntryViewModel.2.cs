@@ -5,7 +5,6 @@ using Controller.DTOs;
 using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
-using Presentation.Extensions;
 using Presentation.Services;
 using System;
 using System.Collections.Generic;

@@ -11,8 +11,6 @@ using Controller.DTOs;
 using Controller.Registry;
 using Domain.DTOs;
 using Presentation.Services;
-using Domain.Models.Masters;
-using Controller.Settings;
 
 namespace Presentation.ViewModels
 {

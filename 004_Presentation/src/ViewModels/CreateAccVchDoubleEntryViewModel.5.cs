@@ -3,7 +3,6 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
 using CrossCutting;
-using Domain.Tax.GST.Warehouse;
 using Domain.Users.Core;
 using Domain.Users.Policies;
 using Presentation.Services;

@@ -5,12 +5,10 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Controller.Constants;
 using Controller.Helpers;
-using Controller.LocalStorage;
 using Controller.Services;
 using Controller.DTOs;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Tracking;
 
 namespace Presentation.ViewModels
 {

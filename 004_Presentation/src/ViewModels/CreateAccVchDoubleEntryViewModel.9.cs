@@ -1,7 +1,6 @@
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Implementations;
 using Controller.Interfaces;
 using Controller.Services;
 using Presentation.Services;

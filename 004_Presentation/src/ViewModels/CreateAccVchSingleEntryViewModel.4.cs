@@ -1,12 +1,9 @@
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.JsonStore;
 using Controller.Printing.Services;
 using Controller.Registry;
 using Controller.Services;
-using Controller.ViewModels;
-using Domain.DTO.DTO;
 using Domain.Enums;
 using Presentation.Helpers;
 using Presentation.Services;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Repositories;
 using Controller.Services;
 using Heimdall.Controller.Auth;
 using Heimdall.Controller.Grants;
@@ -13,7 +12,6 @@ using Heimdall.Controller.Plugin;
 using Heimdall.Helpers.Utilities;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Utilities;
 using Domain.Entities;
 using Controller.Constants;
 

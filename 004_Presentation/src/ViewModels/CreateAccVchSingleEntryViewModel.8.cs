@@ -3,7 +3,6 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
-using Controller.Services.Sales;
 using Presentation.Services;
 using Presentation.Views;
 using System;

@@ -4,8 +4,6 @@ namespace Presentation.ViewModels
     using CrossCutting;
     using Data;
     using Presentation.Services;
-    using Presentation.State;
-    using Presentation.Stores;
     using System;
     using System.Collections.Generic;
     using System.Windows;

@@ -1,6 +1,5 @@
 using Controller.Constants;
 using Controller.Helpers;
-using Controller.Models;
 using Domain.Models;
 using Microsoft.VisualBasic;
 using Presentation.Services;

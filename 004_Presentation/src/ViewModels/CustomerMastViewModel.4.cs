@@ -9,14 +9,10 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Controller.BusyObjects;
 using Controller.Constants;
-using Controller.DBOperations;
 using Controller.DTOs;
-using Controller.Events;
 using Controller.Helpers;
-using Controller.ViewModels;
 using Presentation.Commands;
 using Presentation.Helpers;
-using Presentation.Modal;
 using Presentation.Services;
 using Presentation.Views;
 

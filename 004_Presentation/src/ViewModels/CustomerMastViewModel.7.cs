@@ -10,13 +10,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 
-using Controller.Queries;
-using Controller.Services.DataRepository;
 using Microsoft.VisualBasic;
 
-using Domain.Transactions;
-using Controller.Builders;
-using Domain.Repositories;
 using Domain.Services;
 using Controller.DTOs;
 using System.Threading.Tasks;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Controller;
 using Controller.Constants;
 using Controller.DTOs;
-using Controller.Enums;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Services;

@@ -467,7 +467,7 @@ namespace Presentation.ViewModels {
                     folderDialog.SelectedPath = Location;
                 }
                 folderDialog.ShowNewFolderButton = true;
-                if (folderDialog.ShowDialog() == DialogResult.OK) {
+                if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
                     Location = folderDialog.SelectedPath;
                 }
             }

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Controller;
 using Controller.BusyObjects;
 using Controller.DTOs;
-using Controller.Enums;
 using Controller.Helpers;
 using Controller.Services;
 using Controller.Constants;

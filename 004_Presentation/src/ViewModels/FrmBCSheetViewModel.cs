@@ -1,5 +1,4 @@
 using Controller.Constants;
-using Controller.Enums;
 using Controller.Helpers;
 using Controller.Printing.Barcode_Printing.Services;
 using Domain.DTOs;

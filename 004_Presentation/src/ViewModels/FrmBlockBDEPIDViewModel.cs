@@ -1,7 +1,4 @@
 using Controller.Constants;
-using Controller.MISServices;
-using Controller.CoreIntegration;
-using Controller.BroadbandIntegration;
 using Presentation.Helpers;
 using Presentation.Services;
 using System;
@@ -12,20 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using Presentation.Commands;
 using Microsoft.Win32;
-using Domain.Entities.Core;
-using Domain.Entities.Broadband;
-using Controller.Services.Telephone;
-using Domain.ExportEntities.Broadband;
-using Controller.InventoryServices;
-using Domain.Logic.Inventory;
-using Domain.Entities.Inventory;
-using Controller.Repositories.Inventory;
-using Controller.Services.Inventory;
-using Domain.Entities.Inventory.Tables;
-using Domain.Core.Constants.EntitiyConsts.Inventory;
-using Controller.Repositories;
 using Controller.Services;
-using Domain.Logic.Broadband;
 using System.Windows.Markup;
 namespace Presentation.ViewModels
 {

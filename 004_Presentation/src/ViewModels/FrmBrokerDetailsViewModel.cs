@@ -3,7 +3,6 @@ using Controller.Constants;
 using Controller.Services;
 using Presentation.Commands;
 using Presentation.Services;
-using Presentation.Views.Admin;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,8 +1,6 @@
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Registry;
-using Controller.Table_Interfaces;
-using Domain.Companies;
 using Presentation.Commands;
 using Presentation.Services;
 using System;

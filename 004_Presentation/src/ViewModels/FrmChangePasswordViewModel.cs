@@ -1,6 +1,3 @@
-using Controller.MISServices;
-using Controller.CoreIntegration;
-using Controller.BroadbandIntegration;
 using Presentation.Services;
 using System;
 using System.Collections.ObjectModel;
@@ -12,7 +9,6 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Controller.Constants;
 using Controller.Authorization.AuthServices;
-using Domain.Constants.User;
 namespace Presentation.ViewModels
 {
     public class FrmChangePasswordViewModel :  INotifyPropertyChanged, IDataErrorInfo

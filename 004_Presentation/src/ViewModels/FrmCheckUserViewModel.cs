@@ -7,7 +7,6 @@ using Controller.Registry;
 using Domain.Entities;
 using Domain.Users.Core;
 using Presentation.Helpers;
-using Presentation.Popup;
 using Presentation.Commands;
 using Presentation.Services;
 using System;

@@ -15,7 +15,6 @@ using Controller.Helpers;
 using System.Globalization;
 using System.Windows.Threading;
 using System.Windows.Media;
-using Controller.Facades;
 
 namespace Presentation.ViewModels
 {

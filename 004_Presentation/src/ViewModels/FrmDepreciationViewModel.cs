@@ -11,7 +11,6 @@ using Heimdall;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Views.Windows;
 using Controller;
 
 namespace Presentation.ViewModels

@@ -15,7 +15,6 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
-using Controller.UserPreference;
 using CrossCutting.Configuration;
 using Domain.DTOs;
 using Domain.Enums;

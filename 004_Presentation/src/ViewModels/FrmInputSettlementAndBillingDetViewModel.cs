@@ -1,10 +1,7 @@
 using Controller;
-using Controller.BaseClass;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
-using Controller.MediatorClasses;
-using Controller.Modules.FileHandling.GSTR1;
 using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;

@@ -1,14 +1,10 @@
 using Controller;
 using Controller.BusyObjects;
-using Controller.DBConnectivity;
 using Controller.DTOs;
-using Controller.Operations;
 using Controller.Services;
-using Controller.Utilities;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Utilities;
 using Presentation.Views;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -7,7 +7,6 @@ using Controller.BusyObjects;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Domain.Vouchers;
 using Presentation.Services;
 using Presentation.Views;
 

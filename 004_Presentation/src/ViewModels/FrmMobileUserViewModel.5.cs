@@ -7,7 +7,6 @@ using Controller.Services;
 using CrossCutting;
 using Domain.Enums;
 using Presentation.Services;
-using Presentation.UserCtrl;
 using System;
 using System.ComponentModel;
 using System.Text.RegularExpressions;

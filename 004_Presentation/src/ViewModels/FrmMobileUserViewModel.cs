@@ -3,8 +3,6 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Domain;
 using Presentation.Services;
-using Presentation.Views.Pages;
-using Presentation.Views.Popups;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Domain.Session;
 using Microsoft.VisualBasic;
 using Controller.Constants;
 using Controller.DTOs;
@@ -14,7 +13,6 @@ using Presentation.Services;
 using Presentation.Helpers;
 using System.IO;
 using System.Diagnostics;
-using Presentation.Common.Base;
 using System.Windows;
 
 namespace Presentation.ViewModels

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Views.Windows;
 using Controller;
 using Controller.DTOs;
 

@@ -16,8 +16,8 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
-using Domain.Master;
 using Presentation.Helpers;
+using Presentation.Commands;
 using Presentation.Services;
 namespace Presentation.ViewModels
 {
@@ -376,27 +376,6 @@ namespace Presentation.ViewModels
                 }
                 return result;
             }
-        }
-        private class RelayCommand : ICommand
-        {
-            private readonly Action<object> execute;
-            private readonly Predicate<object> canExecute;
-            public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
-            {
-                this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
-                this.canExecute = canExecute;
-            }
-            /// <summary>
-            /// CanExecuteChanged is wired to CommandManager.RequerySuggested, so WPF re-checks
-            /// canExecuteSave on input events without explicit raises.
-            /// </summary>
-            public event EventHandler CanExecuteChanged
-            {
-                add { CommandManager.RequerySuggested += value; }
-                remove { CommandManager.RequerySuggested -= value; }
-            }
-            public bool CanExecute(object parameter) => canExecute == null || canExecute(parameter);
-            public void Execute(object parameter) => execute(parameter);
         }
     }
     /// <summary>

@@ -6,11 +6,9 @@ using System.Windows.Input;
 using System.Windows.Navigation;
 using Controller.Enum;
 using Controller.Helpers;
-using Controller.Tables;
 using Presentation.Commands;
 using Presentation.Services;
 using Presentation.Helpers;
-using Controller.Query;
 
 namespace Presentation.ViewModels
 {

@@ -18,8 +18,6 @@ using Controller.DTOs;
 using System.IO;
 using Controller.Helpers;
 using Controller.Interfaces;
-using Controller.Interfaces.Import;
-using Controller.Interfaces.Masters;
 using Controller.Interfaces.Reports;
 using Controller.Registry;
 using Controller.Reports.ReportClass;
@@ -27,7 +25,6 @@ using Controller.Services;
 using Domain.Users.Policies;
 using Presentation.Commands;
 using Presentation.Helpers;
-using Presentation.Kernel;
 using Presentation.Services;
 using Presentation.Views;
 using Presentation.Views.Reports;
@@ -35,14 +32,9 @@ using Presentation.ViewModels.Reports;
 using static Presentation.ViewModels.BackupOptionVm;
 using System.Globalization;
 using System.Net.WebSockets;
-using Controller.Services.Reports;
 using Newtonsoft.Json;
-using Presentation.Helpers.BankStatement;
 using Microsoft.VisualBasic;
-using Controller.Helpers.Reports;
 using System.Data;
-using Controller.Registry.ServiceExtensions;
-using Controller.Synchronization;
 
 namespace Presentation.ViewModels
 {

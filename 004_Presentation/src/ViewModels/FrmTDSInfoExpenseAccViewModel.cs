@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Controller;
 using Controller.Constants;
 using Controller.Interfaces;
-using Controller.Models;
 using Controller.Registry;
 using Domain;
 using Presentation.Commands;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using Controller;
 using Controller.Interfaces;
-using Controller.Models;
 using Controller.Registry;
 using Controller.Services;
 using Domain;

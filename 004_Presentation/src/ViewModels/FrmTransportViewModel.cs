@@ -6,7 +6,6 @@ using Controller.Services;
 using Microsoft.VisualBasic;
 using Presentation.Commands;
 using Presentation.Views;
-using Presentation.Converters;
 using Presentation.Services;
 using Presentation.Helpers;
 using System;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Threading.Tasks;
-using Domain.Filters;
 using Presentation.Commands;
 using Presentation.Services;
 using Presentation.Helpers;

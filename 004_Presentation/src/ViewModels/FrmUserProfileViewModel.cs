@@ -14,7 +14,6 @@ using Presentation.Views;
 using Controller.Helpers;
 using Controller.Authorization.AuthServices;
 using Controller.Authorization.UserDTOs;
-using Controller.Authorization.UserEntityMapper;
 using Domain.Enums;
 using Controller.Constants;
 

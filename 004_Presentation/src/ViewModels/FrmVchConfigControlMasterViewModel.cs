@@ -1,10 +1,8 @@
 using Controller;
 using Controller.Authorization.UserDTOs;
 using Controller.Constants;
-using Controller.DAL;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.HelperModels;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;

@@ -11,7 +11,6 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
-using Controller.Validations;
 
 namespace Presentation.ViewModels
 {

@@ -11,7 +11,6 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Interfaces;
 using Presentation.Views;
-using Presentation.Views.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -20,7 +19,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
-using Presentation.Domain;
 
 namespace Presentation.ViewModels
 {

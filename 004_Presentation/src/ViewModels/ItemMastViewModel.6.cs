@@ -1,9 +1,7 @@
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.LocalClients;
 using Domain.Entities;
-using Domain.Entities.Masters;
 using Heimdall.MVVM;
 using Microsoft.VisualBasic;
 using Presentation.Services;

@@ -15,7 +15,6 @@ using Domain;
 using Domain.Users.Core;
 using Domain.Users.Policies;
 using Presentation.Services;
-using Presentation.Windows;
 using Presentation.Views;
 using Presentation.Helpers;
 

@@ -9,13 +9,11 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Heimdall.AccountingModule.MainModule.CustomComponent;
-using Controller.Logging;
 using Heimdall.ModuleCore.Transactions.Interfaces;
 using Microsoft.VisualBasic;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
-using Presentation.Views.IMGRP;
 
 namespace Presentation.ViewModels
 {

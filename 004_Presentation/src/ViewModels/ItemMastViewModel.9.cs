@@ -4,7 +4,6 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
-using Presentation.Caching;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;

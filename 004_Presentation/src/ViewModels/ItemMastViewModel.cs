@@ -1,15 +1,12 @@
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Selectors;
 using Controller.Services;
 using Data.Models;
 using Domain.Models;
 using Presentation.Commands;
-using Presentation.Enums;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Themes;
 using Microsoft.Win32;
 using System;
 using System.Collections;

@@ -1,16 +1,10 @@
 using Presentation.ViewModels;
-using Controller.Caches;
 using Controller.Constants;
-using Controller.DAL;
-using Controller.DataAccess;
 using Controller.Helpers;
-using Controller.Lib;
 using Domain.Constants;
 using LiveChartsCore;
 using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.VisualElements;
-using Presentation.Converters;
-using Presentation.Models.Interface;
 using Presentation.Services;
 using Presentation.Views;
 using System;

@@ -20,7 +20,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Domain.Entities;
-using Domain.Interfaces.Repositories;
 using Invoice = Domain.Entities.InvoiceEntity;
 using ClosedXML.Excel;
 using System.Linq;
@@ -32,7 +31,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.VisualBasic;
 using Controller.Interfaces;
-using Controller.Constants.GridMapper;
 
 namespace Presentation.ViewModels
 {

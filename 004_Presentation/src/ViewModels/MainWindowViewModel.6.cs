@@ -15,7 +15,6 @@ namespace Presentation.ViewModels
     using Controller.Constants;
     using Controller.Enum;
     using Controller.Helpers;
-    using Controller.Licence;
     using Controller.Services;
     using Domain.Users.Policies;
     using Logger;

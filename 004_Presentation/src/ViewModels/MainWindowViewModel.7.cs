@@ -1,6 +1,5 @@
 using Domain.Users.Policies;
 using Presentation.Authorization;
-using Presentation.Constants;
 using Presentation.Services;
 using Presentation.Views;
 using System;

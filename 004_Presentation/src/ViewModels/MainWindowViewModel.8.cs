@@ -1,5 +1,4 @@
 using Controller.Authorization;
-using Controller.Controllers;
 using Controller.Constants;
 using Controller.Enum;
 using Controller.Helpers;
@@ -10,7 +9,6 @@ using Heimdall;
 using Microsoft.Web.WebView2.Wpf;
 using Presentation.Authorization;
 using Presentation.Helpers;
-using Presentation.Navigation;
 using Presentation.Services;
 using Presentation.Views;
 using System;

@@ -1,8 +1,6 @@
 using Controller;
 using Controller.DTOs;
-using Controller.Inventory;
 using Domain.Users.UserPermissions;
-using Presentation.BaseClasses;
 using Presentation.Commands;
 using Presentation.Helpers;
 using System;
@@ -13,7 +11,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Presentation.Utilities.Services;
 
 namespace Presentation.ViewModels
 {

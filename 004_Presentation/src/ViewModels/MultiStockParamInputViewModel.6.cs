@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 using Controller.Constants;
-using Controller.DAL;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;

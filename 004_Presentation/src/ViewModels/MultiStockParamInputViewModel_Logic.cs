@@ -5,10 +5,8 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
-using Controller.LicenseManagement;
 using Controller.Registry;
 using Controller.Services;
-using Domain.Repository;
 
 namespace Presentation.ViewModels
 {

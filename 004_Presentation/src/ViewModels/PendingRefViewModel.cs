@@ -1,7 +1,6 @@
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Models;
-using Presentation.Views.Global;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,4 @@
 using Domain;
-using Presentation.Features.PirReadImport;
-using Presentation.Utilities;
 using System.Windows;
 
 namespace Presentation.ViewModels

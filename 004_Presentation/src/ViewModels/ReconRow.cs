@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Domain.ModelClass.BankReco;
 
 namespace Presentation.ViewModels
 {

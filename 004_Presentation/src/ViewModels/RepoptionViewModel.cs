@@ -32,7 +32,6 @@ using Presentation.Views.Barcode_Printing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Presentation.ViewModels.Barcode_Printing;
-using Presentation.Views.Printing;
 using Window = System.Windows.Window;
 using System.Windows;
 using System.Windows.Controls.Primitives;

@@ -8,17 +8,13 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using Controller.BusyObjects;
-using Controller.Enums;
-using Controller.GlobalValues;
 using Controller.Helpers;
 using Controller.Services;
 using CrossCutting.DataTransferObjects;
 using CrossCutting.Utilities;
 using Presentation.Commands;
-using Presentation.DataTransferObjects;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Validation;
 
 namespace Presentation.ViewModels
 {

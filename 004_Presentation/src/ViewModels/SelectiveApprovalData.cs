@@ -3,7 +3,6 @@ using System.Windows.Automation.Peers;
 using Domain.Entities;
 using Controller.Constants;
 using Controller;
-using Controller.Authorization.Model;
 using Controller.Authorization.AuthServices;
 using Controller.Services;
 using Controller.Registry;

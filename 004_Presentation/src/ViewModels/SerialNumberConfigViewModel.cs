@@ -1,8 +1,6 @@
 using Controller;
-using Presentation.BaseClasses;
 using Presentation.Commands;
 using Presentation.Helpers;
-using Presentation.Utilities.Services;
 using Presentation.Views;
 using System;
 using System.Collections.ObjectModel;

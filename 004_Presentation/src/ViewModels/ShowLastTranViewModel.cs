@@ -15,7 +15,6 @@ using Controller.Interfaces;
 using Controller.Registry;
 using Presentation.Commands;
 using Presentation.Helpers;
-using Presentation.Views.UserControls;
 
 namespace Presentation.ViewModels
 {

@@ -1,12 +1,10 @@
 using Controller.Authorization.AuthServices;
 using Controller.BusyObjects;
 using Controller.Constants;
-using Controller.Logging;
 using Controller.Registry;
 using Controller.Services;
 using Domain.DTOs;
 using Presentation;
-using Presentation.Dashboard.AIPowered.Payment;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;

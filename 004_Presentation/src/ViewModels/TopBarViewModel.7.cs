@@ -1,10 +1,8 @@
 using Controller;
 using Controller.BusyObjects;
 using Controller.Constants;
-using Controller.DataAccess;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Tools;
 using Domain;
 using Presentation.Helpers;
 using Presentation.Services;

@@ -1,13 +1,9 @@
 using Controller;
 using Controller.Authorization;
-using Controller.Authorization.Authorizers;
 using Controller.Authorization.AuthServices;
 using Controller.BusyObjects;
 using Controller.Constants;
 using Controller.DTOs;
-using Domain.Authorization;
-using Domain.BusyObjects;
-using Domain.DailyCashBook;
 using Domain.Users.Core;
 using Controller.Interfaces;
 using Controller.Registry;

@@ -1,7 +1,6 @@
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Resources;
 using Controller.Services;
 using Domain.Users.Policies;
 using Presentation.Commands;

@@ -13,7 +13,6 @@ using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
 using Controller.Helpers;
-using Controller.Security;
 using Controller.DTOs;
 using Controller.Services;
 

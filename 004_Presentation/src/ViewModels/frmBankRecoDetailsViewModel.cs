@@ -6,8 +6,6 @@ using System.IO;
 using System.Windows.Input;
 using System.Windows.Media;
 using Presentation.Commands;
-using Controller.BankReco;
-using Controller.DAL;
 using Controller.Helpers;
 
 namespace Presentation.ViewModels

@@ -5,7 +5,6 @@ using Controller.Helpers;
 using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
-using Presentation.Helpers.Key_Strokes;
 using Presentation.Services;
 using Presentation.Views;
 using System;

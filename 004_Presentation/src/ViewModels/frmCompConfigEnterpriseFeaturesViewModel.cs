@@ -1,4 +1,3 @@
-using Controller.Authorization.Model;
 using Controller.Authorization.AuthServices;
 using Controller.Constants;
 using Presentation.Commands;

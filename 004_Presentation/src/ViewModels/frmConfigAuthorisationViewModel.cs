@@ -1,5 +1,4 @@
 using Controller.Authorization.AuthServices;
-using Controller.Authorization.Model;
 using Presentation.Commands;
 using Presentation.Services;
 using Presentation.Views;

@@ -34,7 +34,6 @@ using SkiaSharp;
 using Presentation.Views.Reports;
 using Controller.Helpers;
 using Controller.Reports.ReportRegistry;
-using Controller.Reports.Engine;
 using Controller.DTOs;
 using Domain.Users.Policies;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using Controller.Helpers;
-using Controller.Helpers.Account;
 using Controller.Services;
 using Presentation.Commands;
 using Presentation.ViewModels;

@@ -6,8 +6,6 @@ using Controller;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Helpers.Account;
-using Controller.Helpers.Internet;
 using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;

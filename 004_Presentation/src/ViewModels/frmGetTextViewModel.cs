@@ -4,8 +4,6 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
 using Presentation.Services;
-using Presentation.Utilities;
-using Presentation.Views.MastersForms.MastersExtForms;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

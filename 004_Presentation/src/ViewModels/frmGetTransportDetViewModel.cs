@@ -1,4 +1,3 @@
-using Domain.Core.ValueObjects;
 using Presentation.Helpers;
 using System;
 using System.Collections.ObjectModel;
@@ -9,7 +8,6 @@ using System.Windows.Input;
 using Controller.Helpers;
 using HelperClass = Controller.Helpers;
 using Cnst = Controller.Constants;
-using cFW = Controller.Utilities;
 using Commands = Presentation.Commands;
 
 

@@ -14,9 +14,6 @@ using Controller.Reports.OnEnterHandlers;
 using Controller.Reports.OnEnterHandlers.Handlers;
 using Controller.Helpers;
 using Controller.Constants;
-using static Controller.Constants.Navigation;
-using static Controller.Constants.Misc;
-using static Controller.Constants.Enumerations;
 using Application = System.Windows.Application;
 
 namespace Presentation.ViewModels

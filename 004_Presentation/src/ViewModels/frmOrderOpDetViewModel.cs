@@ -13,7 +13,6 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
-using Presentation.Views.PopUpWindows;
 
 namespace Presentation.ViewModels
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows.Input;
 using Presentation.Commands;
-using Controller.Models;
 using Controller.Helpers;
 using Controller.Constants;
 using Presentation.ViewModels;

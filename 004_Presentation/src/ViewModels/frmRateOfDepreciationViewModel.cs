@@ -6,9 +6,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using Controller.Query;
 using Controller.Helpers;
-using Controller.Models;
 using Presentation.Helpers;
 using Presentation.Commands;
 

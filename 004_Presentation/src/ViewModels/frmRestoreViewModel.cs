@@ -1,6 +1,5 @@
 using Controller.Services;
 using Domain.Entities;
-using Domain.DTOs.Heimdall;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;

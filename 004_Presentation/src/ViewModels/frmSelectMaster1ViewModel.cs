@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
 using Controller.Helpers;
-using Controller.Models;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;

@@ -2,7 +2,6 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
-using Controller.Misc;
 using Controller.Services;
 using Domain.Users.Policies;
 using System;

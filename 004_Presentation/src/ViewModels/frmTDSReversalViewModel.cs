@@ -13,8 +13,6 @@ using Controller.Helpers;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Data.TDS;
-using Controller.BusinessLogic;
 using Controller.Registry;
 using Presentation.Commands;
 using Presentation.Services;

@@ -129,7 +129,7 @@ namespace Presentation.ViewModels
                 // first entry combines all allowed extensions.
                 fileDialog.Filter =
                     $"(*.BMP;*.DIB;*.EMF;*.JPEG;*.JPG;*.GIF;*.GIFF;*.WMF;*.PDF)|*.bmp;*.dib;*.emf;*.jpeg;*.jpg;*.gif;*.GIFF;*.WMF;*.pdf|(*.BMP)|*.bmp|(*.DIB)|*.dib|(*.EMF)|*.emf|(*.JPEG)|*.jpeg|(*.JPG)|*.jpg|(*.GIF)|*.gif|(*.GIFF)|*.GIFF|(*.WMF)|*.WMF|(*.PDF)|*.pdf";
-                if (fileDialog.ShowDialog() == DialogResult.OK)
+                if (fileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     ImageFilePath = fileDialog.FileName; // Update the image file path
                 }

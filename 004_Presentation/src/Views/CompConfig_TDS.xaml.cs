@@ -1,6 +1,5 @@
 using Controller.DTOs;
 using Heimdall.Secure;
-using Presentation.Helpers.WinForms;
 using Presentation.Models;
 using Presentation.Services;
 using Presentation.ViewModels;

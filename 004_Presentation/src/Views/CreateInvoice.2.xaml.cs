@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Controller.DTOs;
-using Presentation.Navigation;
 using Controller.Constants;
 using Controller.Helpers;
 using Controller.Services;

@@ -12,13 +12,9 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
 using Domain;
-using Domain.Decorators;
 using Presentation.Controls;
 using Presentation.Services;
-using Presentation.Views.Vouchers;
 using Presentation.ViewModels;
-using Presentation.Signals;
-using Presentation.Windows;
 using BusyGrid = Presentation.Controls.BusyGrid;
 using QuaraNex = Presentation.Controls.QuaraNex;
 

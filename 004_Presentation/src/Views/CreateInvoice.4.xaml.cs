@@ -15,7 +15,6 @@ using Controller.Helpers;
 using CrossCutting.Entry;
 using PdfSharp.Pdf;
 using Newtonsoft.Json;
-using Domain.Inv.Core;
 using CrossCutting.Inv;
 
 namespace Presentation.Views

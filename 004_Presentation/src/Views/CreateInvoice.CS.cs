@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Models;
 using Microsoft.Win32;
 using Presentation.Controls;
 using Presentation.Services;

@@ -14,11 +14,8 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Registry;
 using Controller.Services;
-using Controller.Models;
 using Controller.Interfaces;
 
-using Domain.CompanyDB;
-using Domain.IRepository;
 
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;
@@ -26,7 +23,6 @@ using Newtonsoft.Json.Linq;
 
 using Presentation.Helpers;
 using Presentation.Controls;
-using Presentation.Validators;
 using Presentation.ViewModels;
 
 namespace Presentation.Views

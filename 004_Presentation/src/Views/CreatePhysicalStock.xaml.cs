@@ -1,8 +1,5 @@
-using Presentation.Cache;
 using Presentation.Controls;
 using Presentation.Data;
-using Presentation.Features;
-using Presentation.Properties;
 using Presentation.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,6 @@ using Controller.DTOs;
 using Controller.Registry;
 using Controller.Interfaces;
 using Application = System.Windows.Application;
-using Controller.Models;
 using Presentation.Services;
 using MessageBox = System.Windows.MessageBox;
 

@@ -1,8 +1,6 @@
-using Controller.Utils;
 using Domain.DTOs;
 using Microsoft.Win32;
 using Presentation.Controls;
-using Presentation.DTOs;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;

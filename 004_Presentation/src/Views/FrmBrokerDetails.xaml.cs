@@ -1,7 +1,6 @@
 using Controller;
 using Controller.Constants;
 using Controller.Helpers;
-using Controller.SQLite;
 using Controller.DTOs;
 
 using Presentation.Controls;

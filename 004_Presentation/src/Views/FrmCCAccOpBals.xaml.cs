@@ -9,7 +9,6 @@ using Presentation.Controls;
 using Presentation.Data;
 using Controller.DTOs;
 using Controller.Helpers;
-using Presentation.Dialogs;
 using Presentation.Services;
 using Presentation.ViewModels;
 

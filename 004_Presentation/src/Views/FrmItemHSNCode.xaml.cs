@@ -3,7 +3,6 @@ using CrossCutting;
 using Presentation.Commands;
 using Presentation.Controls;
 using Presentation.Services;
-using Presentation.Utilities;
 using Presentation.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

@@ -10,7 +10,6 @@ using Presentation.ViewModels;
 using Presentation.Services;
 using Controller;
 using Controller.DTOs;
-using Controller.Enums;
 using Controller.Helpers;
 using Controller.Interfaces;
 using ControllerConstants = Controller.Constants;

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Presentation.Controls;
-using Presentation.Managers;
 using Presentation.ViewModels;
 
 namespace Presentation.Views

@@ -1,13 +1,8 @@
 using Controller;
 using Controller.DTOs;
 using Presentation.Controls;
-using Presentation.Constants;
 using Presentation.Data;
-using Presentation.DataModels;
-using Presentation.Enums;
-using Presentation.HelperForm.MasterHelper;
 using Presentation.Services;
-using Presentation.Utilities;
 using Presentation.ViewModels;
 using System.Collections.Generic;
 using System.Windows;

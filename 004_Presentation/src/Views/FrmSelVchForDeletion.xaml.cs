@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Controller;
 using Presentation.Controls;
-using Presentation.UI.Controls;
-using Presentation.UI.Views;
 using Presentation.ViewModels;
 
 namespace Presentation.Views

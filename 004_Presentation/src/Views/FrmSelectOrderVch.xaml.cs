@@ -1,5 +1,3 @@
-using Controller.DAL;
-using Presentation.Constants;
 using Presentation.ViewModels;
 using System;
 using System.Windows;

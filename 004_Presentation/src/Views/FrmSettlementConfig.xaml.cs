@@ -1,7 +1,6 @@
 using Controller;
 using Controller.DTOs;
 using Presentation.Controls;
-using Presentation.DataModels;
 using Presentation.Services;
 using Presentation.ViewModels;
 using System;

@@ -1,6 +1,3 @@
-using Domain.Interface;
-using Domain.ObjParam;
-using Domain.SQLAccess;
 using Heimdall;
 using Presentation.Controls;
 using Presentation.Data;

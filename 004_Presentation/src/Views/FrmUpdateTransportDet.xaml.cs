@@ -13,7 +13,6 @@ using System.Windows.Navigation;
 using Presentation.Controls;
 using Presentation.Data;
 using Presentation.Services;
-using Presentation.Utils;
 using Presentation.ViewModels;
 using Presentation.Views.Reports;
 namespace Presentation.Views

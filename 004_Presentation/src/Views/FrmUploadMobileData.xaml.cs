@@ -7,7 +7,6 @@ using Controller.Services;
 using CrossCutting.Constants;
 using CrossCutting.Helpers;
 using Presentation.Services;
-using Presentation.Utilities;
 using Presentation.ViewModels;
 
 namespace Presentation.Views

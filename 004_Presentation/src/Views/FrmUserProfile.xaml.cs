@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Presentation.ExtendedControls;
 using Presentation.ViewModels;
 using Presentation.Controls;
 using Presentation.Services;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using Controller.DBOperations;
 using Presentation.Controls;
 using Presentation.ViewModels;
 using Presentation.Services;

@@ -5,7 +5,6 @@ using Presentation.Controls;
 using Presentation.Data;
 using Presentation.Helpers;
 using Presentation.Services;
-using Presentation.Utils;
 using Presentation.ViewModels;
 using System;
 using System.Collections.Generic;

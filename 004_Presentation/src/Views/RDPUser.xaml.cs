@@ -1,7 +1,6 @@
 using Heimdall.Services;
 using Presentation.Controls;
 using Presentation.Data;
-using Presentation.StateContainer;
 using Presentation.ViewModels;
 using System;
 using System.ComponentModel;

@@ -13,7 +13,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Controller.Interface;
 
 namespace Presentation.Views
 {

@@ -1,4 +1,3 @@
-using Domain.AppServices;
 using Presentation.Controls;
 using Presentation.ViewModels;
 using System;

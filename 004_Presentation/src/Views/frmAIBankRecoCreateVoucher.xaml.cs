@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Controller.BusyObjects;
 using Controller.Constants;
 using Controller.Helpers;
-using Controller.BankReco;
 using Controller.DTOs;
 using Controller.Services;
 using Newtonsoft.Json.Linq;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Presentation.Controls;
 using Presentation.Data;
-using Presentation.Dialogs;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;

@@ -1,5 +1,4 @@
 using Controller.Services;
-using Controller.Services.Reports;
 using CrossCutting;
 using Presentation.Data;
 using Presentation.Services;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Controller.Constants;
 using Controller.DTOs;
-using Controller.Enums;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Presentation.ViewModels;

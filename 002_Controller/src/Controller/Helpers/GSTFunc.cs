@@ -11,5 +11,38 @@ namespace Controller.Helpers
         private GWSService _gwsService;
 
         private IGSTRepository _gstRepository;
+
+        private IGSTRepository gstRepository()
+        {
+            return _gstRepository ?? (_gstRepository = Controller.Registry.ServiceRegistry.Resolve<IGSTRepository>());
+        }
+
+        /// <summary>
+        /// Date of the latest downloaded e-way bill of the history recType picks (self or
+        /// others), DateTime.MinValue when none.
+        /// </summary>
+        public System.DateTime GetLastGeneratedEWayBill(int recType)
+        {
+            return gstRepository().getLastGeneratedEWayBillDate(recType);
+        }
+
+        /// <summary>
+        /// Folder for exported GST files as the accounting engine gives it; when the engine gives
+        /// none the program's folder is used. A failure of the engine is reported in errStr.
+        /// </summary>
+        public static string GetAppPathForExport(out string errStr)
+        {
+            errStr = string.Empty;
+            string path = null;
+            try
+            {
+                path = (string)Controller.BusyObjects.BusyObj.fi1.GetAppPathForExport();
+            }
+            catch (System.Exception ex)
+            {
+                errStr = ex.Message;
+            }
+            return CommonFnc.BlankStr(path) ? System.AppDomain.CurrentDomain.BaseDirectory : path;
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace Controller.Services
     /// <summary>
     /// Service for BDEP API operations.
     /// </summary>
-    public class BDEPService
+    public partial class BDEPService
     {
         /// <summary>
         /// Lazily created single instance, guarded by the lock so two threads cannot each build

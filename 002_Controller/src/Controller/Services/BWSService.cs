@@ -10,7 +10,7 @@ using System.Windows;
 
 namespace Controller.Services
 {
-    public class BWSService
+    public partial class BWSService
     {
         private CrossCutting.API.Http.Classes.ApiClient _apiClient;
 

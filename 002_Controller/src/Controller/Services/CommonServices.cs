@@ -1,47 +1,42 @@
-using System;
-using System.Data.SqlClient;
-using Controller.BusyObjects;
+using Controller.Interfaces;
+using Controller.Registry;
 
 namespace Controller.Services
 {
     /// <summary>
-    /// Hands the screens the engine objects BusyObj holds, and checks SQL Server sign-in details.
+    /// Hands the screens the engine objects and checks SQL Server sign-in details, through the
+    /// common repository registered in ServiceRegistry.
     /// </summary>
     public class CommonServices
     {
-        public dynamic getBusyObjMS() => BusyObj.ms;
-        public dynamic getBusyObjComp() => BusyObj.comp;
-        public dynamic getBusyObjOS() => BusyObj.os;
-        public dynamic getBusyObjCL() => BusyObj.cl;
-        public dynamic getBusyObjFI() => BusyObj.fi;
+        private ICommonRepository repository;
+
+        public CommonServices()
+        {
+        }
+
+        public CommonServices(ICommonRepository repository)
+        {
+            this.repository = repository;
+        }
+
+        private ICommonRepository Repo => repository ?? (repository = ServiceRegistry.Resolve<ICommonRepository>());
+
+        public dynamic getBusyObjMS() => Repo.getBusyObjMS();
+        public dynamic getBusyObjComp() => Repo.getBusyObjComp();
+        public dynamic getBusyObjOS() => Repo.getBusyObjOS();
+        public dynamic getBusyObjCL() => Repo.getBusyObjCL();
+        public dynamic getBusyObjFI() => Repo.getBusyObjFI();
 
         /// <summary>
-        /// Opens a connection to the database on the server with the given login; on failure the
-        /// server's message is put in message and false is returned.
+        /// Signs in to the server with the login (the repository checks against its master
+        /// database, which is the one the screens name); the server's message comes back on failure.
         /// </summary>
         public bool ValidateSqlCredentials(string serverName, string databaseName, string userId, string password, ref string message)
         {
-            var builder = new SqlConnectionStringBuilder
-            {
-                DataSource = serverName,
-                InitialCatalog = databaseName,
-                UserID = userId,
-                Password = password,
-                ConnectTimeout = 15
-            };
-            try
-            {
-                using (var connection = new SqlConnection(builder.ConnectionString))
-                {
-                    connection.Open();
-                }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                message = ex.Message;
-                return false;
-            }
+            bool valid = Repo.ValidateSqlCredentials(userId, password, serverName, string.Empty, out string error);
+            if (!valid) message = error;
+            return valid;
         }
     }
 }

@@ -3,7 +3,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class VchConfigService
+    public partial class VchConfigService
     {
         private readonly IVchSeriesConfigRepository vchSeriesConfigRepository;
 

@@ -80,6 +80,9 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IFreezingRepository>(new FreezingRepository(context));
             ServiceRegistry.Register<IBSMastRepository>(new BSMastRepository(context));
             ServiceRegistry.Register<ICloudSyncRepository>(new CloudSyncRepository(context));
+            ServiceRegistry.Register<IAILogInfoRepository>(new AILogInfoRepository(context));
+            ServiceRegistry.Register<IItemRepository>(new ItemRepository(context));
+            ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }
     }
 }

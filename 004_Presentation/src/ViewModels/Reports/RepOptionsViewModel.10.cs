@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Controller.Constants;
-using Controller.DataBase;
-using Controller.DTOs.Reports;
 using Controller.Helpers;
-using Controller.Model;
 using Controller.Printing;
 using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
-using Controller.Services.Queries;
-using Presentation.Views.Dialogs;
-using Presentation.Views.Reports.MasterBrowserService;
-using Presentation.ViewModels.Dialogs;
 
 namespace Presentation.ViewModels.Reports
 {

@@ -4,12 +4,10 @@ using System.Linq;
 using System.Windows;
 using Controller;
 using Controller.BusyObjects;
-using Controller.Bussiness;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
-using Controller.Models;
 
 namespace Presentation.ViewModels.Reports
 {

@@ -14,7 +14,6 @@ using Microsoft.Win32;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.ViewModels;
-using Presentation.ViewModels.Payroll;
 
 namespace Presentation.ViewModels.Reports
 {

@@ -5,16 +5,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Controller.DTOs;
-using Controller.Services.Reports;
 using Controller.Helpers;
-using Controller.Queries;
 using Model.Heimdall;
 using Model.Heimdall.Sales;
 using Model.Heimdall.Irsaliye;
 using Model.Heimdall.Disposition;
 using Model.Heimdall.Monitor;
-using Domain.SeedWork;
-using Presentation.Utilities;
 
 namespace Presentation.ViewModels.Reports
 {

@@ -4,11 +4,9 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Controller;
 using Controller.DTOs;
-using Controller.Events;
 using Controller.Helpers;
 using Controller.Reports;
 using Controller.Reports.ReportRegistry;
-using Domain.Applications.Events.Core;
 using Domain.Users.Core;
 
 namespace Presentation.ViewModels.Reports

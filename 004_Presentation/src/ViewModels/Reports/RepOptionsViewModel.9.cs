@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using CrossCutting;
-using Presentation.UserControls;
 using Controller;
 using Controller.DTOs;
-using Controller.Enums;
 using DTO.Reports;
 
 namespace Presentation.ViewModels.Reports;

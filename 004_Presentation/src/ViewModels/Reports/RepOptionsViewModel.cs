@@ -10,7 +10,6 @@ using Controller.Constants;
 using Controller.Helpers;
 using Controller.Registry;
 using Controller.Interfaces;
-using Controller.Controllers;
 using Controller.Services;
 
 namespace Presentation.ViewModels.Reports

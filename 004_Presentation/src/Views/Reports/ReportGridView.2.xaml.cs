@@ -9,8 +9,6 @@ using Presentation.Interfaces;
 using Presentation.Services;
 using Presentation.ViewModels;
 using Presentation.ViewModels.Reports;
-using Presentation.Views.Help;
-using Presentation.Views.Settings;
 using System;
 using System.Data;
 using System.Diagnostics;

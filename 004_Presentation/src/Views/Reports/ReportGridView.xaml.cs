@@ -16,13 +16,11 @@ using Controller;
 using CrossCutting;
 using _Domain = Domain;
 using System.Media;
-using Controller.Reporting;
 using System.Windows.Interop;
 using System.Windows.Controls.Primitives;
 using Controller.Registry;
 using Controller.Interfaces;
 using Presentation.Interfaces;
-using Presentation.PopupForms;
 using Presentation.ViewModels.Reports;
 using Presentation.Services;
 

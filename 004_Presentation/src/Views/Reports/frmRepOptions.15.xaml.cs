@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using Presentation.Services;
 using Presentation.ViewModels.Reports;
-using Presentation.ViewsForReports;
 
 namespace Presentation.Views.Reports
 {

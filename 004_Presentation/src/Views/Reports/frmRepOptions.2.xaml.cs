@@ -1,6 +1,5 @@
 #nullable disable
 using Controller;
-using Presentation.Controllers.Reports;
 using Presentation.Helpers;
 using Presentation.ViewModels.Reports;
 using System;

@@ -7,11 +7,8 @@ using System.Windows.Controls;
 using Controller;
 using Controller.DTOs;
 using Controller.Services;
-using Domain.Entities.ReportData;
 using Presentation.Services;
-using Presentation.ViewModels.Masters;
 using Presentation.ViewModels.Reports;
-using Presentation.Views.Masters;
 
 namespace Presentation.Views.Reports
 {

@@ -2,8 +2,6 @@
 using Controller;
 using Controller.DTOs;
 using Controller.Helpers;
-using Controller.Helpers.Commands;
-using Controller.Helpers.MapInfo;
 using Controller.Reports;
 using CrossCutting.CustomEvents;
 using Domain.Entity;
@@ -11,7 +9,6 @@ using Heimdall;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
 using Presentation.Controls;
-using Presentation.Utilities;
 using Presentation.ViewModels.Reports;
 using System;
 using System.Collections.Generic;

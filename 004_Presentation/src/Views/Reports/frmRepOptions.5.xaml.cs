@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Presentation.Views.Selection;
 using System.Windows;
 using System.Windows.Controls;
 using Presentation.ViewModels.Reports;
@@ -10,9 +9,7 @@ using Controller.Services;
 using Controller.DTOs;
 using Controller.Reports;
 using Controller;
-using Presentation.Views.Master;
 using Domain;
-using Controller.interfaces;
 
 using Utilities;
 using CrossCutting;

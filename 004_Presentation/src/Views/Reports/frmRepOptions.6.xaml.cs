@@ -4,10 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Controller.DTOs;
-using Controller.SPs;
 using CrossCutting;
 using Presentation.Helpers;
-using Presentation.ViewModels.Base;
 using Presentation.ViewModels.Reports;
 
 namespace Presentation.Views.Reports

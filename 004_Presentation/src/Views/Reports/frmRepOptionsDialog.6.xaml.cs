@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Controller.BL;
 using Controller.DTOs;
 using Domain.Models;
 using Presentation.Controls;
-using Presentation.Templates.Reports;
 using Presentation.ViewModels.Reports;
 
 namespace Presentation.Views.Reports

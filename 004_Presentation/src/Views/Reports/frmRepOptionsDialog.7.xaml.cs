@@ -7,7 +7,6 @@ using System.Windows.Interop;
 using Presentation.ViewModels;
 using Presentation.ViewModels.Reports;
 using Presentation.Controls;
-using Controller.Models;
 using Controller.Constants;
 using static Controller.Constants.Enumerations;
 using static Controller.Helpers.CommonFnc;

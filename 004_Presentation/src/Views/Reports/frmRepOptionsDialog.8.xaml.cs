@@ -12,7 +12,6 @@ using Domain.Constants;
 using Heimdall;
 using Presentation.Controls;
 using Presentation.ViewModels.Reports;
-using Presentation.Views.Account;
 using Key = System.Windows.Input.Key;
 
 #endregion

@@ -1,0 +1,789 @@
+// The editable entry grid of the screens (written for the build; the first commit used it from 59 code
+// files and 74 XAML elements without declaring it). It sits on WPF's own DataGrid: every cell holds text,
+// the first FixedCols columns are fixed (serial numbers and the like), and each of the other columns is
+// edited through the QuaraNex editor handed to it by AssignEditors. Only the members the screens use.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media;
+using Presentation.Data;
+using Presentation.Services;
+
+namespace Presentation.Controls
+{
+    public class BusyGrid : UserControl
+    {
+        #region Event arguments
+
+        public class MyGridTextChangedEventArgs : EventArgs
+        {
+            public int p_Row { get; }
+            public int p_Col { get; }
+            public string p_Contents { get; }
+            public MyGridTextChangedEventArgs(int row, int col, string contents) { p_Row = row; p_Col = col; p_Contents = contents; }
+        }
+
+        public class MyColEntryDoneEventArgs : EventArgs
+        {
+            public int p_Row { get; }
+            public int p_Col { get; }
+            public MyColEntryDoneEventArgs(int row, int col) { p_Row = row; p_Col = col; }
+        }
+
+        public class ValidateColEventArgs : EventArgs
+        {
+            public int p_RowNo { get; }
+            public int p_ColNo { get; }
+            public bool Cancel { get; set; }
+            public string ErrorMessage { get; set; }
+            public ValidateColEventArgs(int row, int col) { p_RowNo = row; p_ColNo = col; }
+        }
+
+        public class ValidateRowEventArgs : EventArgs
+        {
+            public int p_RowNo { get; }
+            public bool Cancel { get; set; }
+            public string ErrorMessage { get; set; }
+            public ValidateRowEventArgs(int row) { p_RowNo = row; }
+        }
+
+        public class MyCanEditColEventArgs : EventArgs
+        {
+            public int RowNo { get; }
+            public int ColNo { get; }
+            public bool Cancel { get; set; }
+            public string strError { get; set; }
+            public MyCanEditColEventArgs(int row, int col) { RowNo = row; ColNo = col; }
+        }
+
+        public class MyRowDeletedEventArgs : EventArgs
+        {
+            public int RowNo { get; }
+            public MyRowDeletedEventArgs(int row) { RowNo = row; }
+        }
+
+        public class MyRowChangedEventArgs : EventArgs
+        {
+            public int NewRowNo { get; }
+            public MyRowChangedEventArgs(int row) { NewRowNo = row; }
+        }
+
+        public class RowColChangeEventArgs : EventArgs
+        {
+            public int OldRow { get; }
+            public int OldCol { get; }
+            public int NewRow { get; }
+            public int NewCol { get; }
+            public RowColChangeEventArgs(int oldRow, int oldCol, int newRow, int newCol) { OldRow = oldRow; OldCol = oldCol; NewRow = newRow; NewCol = newCol; }
+        }
+
+        public class MyCanDeleteRowEventArgs : EventArgs
+        {
+            public int RowNo { get; }
+            public bool Cancel { get; set; }
+            public MyCanDeleteRowEventArgs(int row) { RowNo = row; }
+        }
+
+        public class MyCanInsertRowEventArgs : EventArgs
+        {
+            public int RowNo { get; }
+            public bool Cancel { get; set; }
+            public MyCanInsertRowEventArgs(int row) { RowNo = row; }
+        }
+
+        /// <summary>KeyCode is the Windows virtual-key code; Shift holds 1 for Shift, 2 for Ctrl, 4 for Alt.</summary>
+        public class KeyDownEventArgs : EventArgs
+        {
+            public int KeyCode { get; }
+            public int Shift { get; }
+            public bool Handled { get; set; }
+            public KeyDownEventArgs(int keyCode, int shift) { KeyCode = keyCode; Shift = shift; }
+        }
+
+        public class KeyPressEventArgs : EventArgs
+        {
+            public int KeyAscii { get; }
+            public bool Handled { get; set; }
+            public KeyPressEventArgs(int keyAscii) { KeyAscii = keyAscii; }
+        }
+
+        /// <summary>Raised for each pasted cell; clearing Continue stops the rest of the paste.</summary>
+        public class AfterCopyPasteEventArgs : EventArgs
+        {
+            public int RowNo { get; }
+            public int ColNo { get; }
+            public bool Continue { get; set; } = true;
+            public AfterCopyPasteEventArgs(int row, int col) { RowNo = row; ColNo = col; }
+        }
+
+        #endregion
+
+        #region Events
+
+        public event EventHandler<MyGridTextChangedEventArgs> MyGridTextChanged;
+        public event EventHandler<MyColEntryDoneEventArgs> MyColEntryDone;
+        public event EventHandler<ValidateColEventArgs> ValidateCol;
+        public event EventHandler<ValidateRowEventArgs> ValidateRow;
+        public event EventHandler<MyCanEditColEventArgs> MyCanEditCol;
+        public event EventHandler<MyRowDeletedEventArgs> MyRowDeleted;
+        public event EventHandler<MyRowChangedEventArgs> MyRowChanged;
+        public event EventHandler<RowColChangeEventArgs> RowColChange;
+        public event EventHandler<MyCanDeleteRowEventArgs> MyCanDeleteRow;
+        public event EventHandler<MyCanInsertRowEventArgs> MyCanInsertRow;
+        public new event EventHandler<KeyDownEventArgs> KeyDown;
+        public event EventHandler<KeyPressEventArgs> KeyPress;
+        public event EventHandler<AfterCopyPasteEventArgs> ActionAfterCopyPaste;
+        public event EventHandler MyGotFocus;
+        public event EventHandler MyLostFocus;
+        /// <summary>Raised when Enter leaves the last column of the last row and ExitOnLastRow is set.</summary>
+        public event EventHandler ExitFromLastRow;
+
+        #endregion
+
+        /// <summary>One grid row: the text of each column and whether each cell is highlighted.</summary>
+        public class GridRow : INotifyPropertyChanged
+        {
+            private readonly List<string> cells = new List<string>();
+            public ObservableCollection<bool> Highlights { get; } = new ObservableCollection<bool>();
+
+            public GridRow(int columnCount) { Resize(columnCount); }
+
+            public string this[int col]
+            {
+                get { return col >= 0 && col < cells.Count ? cells[col] : null; }
+                set
+                {
+                    if (col < 0 || col >= cells.Count) return;
+                    cells[col] = value;
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item[]"));
+                }
+            }
+
+            internal void Resize(int columnCount)
+            {
+                while (cells.Count < columnCount) cells.Add("");
+                while (Highlights.Count < columnCount) Highlights.Add(false);
+                if (cells.Count > columnCount) cells.RemoveRange(columnCount, cells.Count - columnCount);
+                while (Highlights.Count > columnCount) Highlights.RemoveAt(Highlights.Count - 1);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Item[]"));
+            }
+
+            public event PropertyChangedEventHandler PropertyChanged;
+        }
+
+        private sealed class HighlightBrushConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+                => value is bool b && b ? (object)Brushes.LightYellow : DependencyProperty.UnsetValue;
+            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+                => throw new NotSupportedException();
+        }
+
+        private static readonly HighlightBrushConverter highlightConverter = new HighlightBrushConverter();
+
+        private readonly ObservableCollection<GridRow> rows = new ObservableCollection<GridRow>();
+        private List<GridColDef> colDefs = new List<GridColDef>();
+        private List<QuaraNex> editors = new List<QuaraNex>();
+        private readonly HashSet<int> noTabStop = new HashSet<int>();
+        private readonly TextBox findBox;
+        private int fixedCols;
+        private int lastRow = -1;
+        private int lastCol = -1;
+        private QuaraNex activeEditor;
+
+        /// <summary>The DataGrid the cells are shown in.</summary>
+        public DataGrid dg { get; }
+
+        public BusyGrid()
+        {
+            dg = new DataGrid
+            {
+                AutoGenerateColumns = false,
+                CanUserAddRows = false,
+                CanUserDeleteRows = false,
+                CanUserSortColumns = false,
+                CanUserReorderColumns = false,
+                SelectionUnit = DataGridSelectionUnit.Cell,
+                SelectionMode = DataGridSelectionMode.Single,
+                HeadersVisibility = DataGridHeadersVisibility.Column,
+                ItemsSource = rows
+            };
+            findBox = new TextBox { Visibility = Visibility.Collapsed };
+            var panel = new DockPanel();
+            DockPanel.SetDock(findBox, Dock.Top);
+            panel.Children.Add(findBox);
+            panel.Children.Add(dg);
+            Content = panel;
+
+            dg.BeginningEdit += dg_BeginningEdit;
+            dg.PreparingCellForEdit += dg_PreparingCellForEdit;
+            dg.CellEditEnding += dg_CellEditEnding;
+            dg.CurrentCellChanged += dg_CurrentCellChanged;
+            dg.PreviewKeyDown += dg_PreviewKeyDown;
+            dg.PreviewTextInput += dg_PreviewTextInput;
+            findBox.TextChanged += (s, e) => findNext(false);
+            findBox.PreviewKeyDown += findBox_PreviewKeyDown;
+            IsKeyboardFocusWithinChanged += (s, e) =>
+            {
+                if ((bool)e.NewValue) MyGotFocus?.Invoke(this, EventArgs.Empty);
+                else MyLostFocus?.Invoke(this, EventArgs.Empty);
+            };
+        }
+
+        #region Layout and columns
+
+        /// <summary>The number of leading columns that stay fixed and are never edited.</summary>
+        public int FixedCols
+        {
+            get { return fixedCols; }
+            set { fixedCols = value; dg.FrozenColumnCount = Math.Min(value, dg.Columns.Count); }
+        }
+
+        public int GridWidth
+        {
+            get { return double.IsNaN(Width) ? (int)ActualWidth : (int)Width; }
+            set { Width = value; }
+        }
+
+        public int GridHeight
+        {
+            get { return double.IsNaN(Height) ? (int)ActualHeight : (int)Height; }
+            set { Height = value; }
+        }
+
+        public bool AutoSkipNonEditableOnEntry { get; set; } = true;
+        public bool ExitOnLastRow { get; set; }
+        public bool ActionAfterCopyPasteEnabled { get; set; }
+
+        public int RowCount => rows.Count;
+        public int CurrentEditRow { get; private set; } = -1;
+        public int CurrentEditCol { get; private set; } = -1;
+        /// <summary>The grid column of the current cell, or -1.</summary>
+        public int CurrentDisplayCol => dg.CurrentColumn == null ? -1 : dg.Columns.IndexOf(dg.CurrentColumn);
+
+        /// <summary>
+        /// Builds the columns: FixedCols fixed columns first (headers set by SetColumnHeader), then one
+        /// column for each definition.
+        /// </summary>
+        public void LoadColumns(List<GridColDef> defs)
+        {
+            colDefs = defs ?? new List<GridColDef>();
+            dg.Columns.Clear();
+            for (int i = 0; i < fixedCols; i++)
+                dg.Columns.Add(makeColumn(i, "", 40, TextAlignment.Left, true));
+            for (int i = 0; i < colDefs.Count; i++)
+            {
+                var def = colDefs[i];
+                dg.Columns.Add(makeColumn(fixedCols + i, def.Name ?? "", def.Width, def.Alignment, def.IsReadOnly));
+            }
+            dg.FrozenColumnCount = Math.Min(fixedCols, dg.Columns.Count);
+            foreach (var row in rows) row.Resize(dg.Columns.Count);
+        }
+
+        private DataGridColumn makeColumn(int index, string header, double width, TextAlignment alignment, bool readOnly)
+        {
+            var display = new FrameworkElementFactory(typeof(TextBlock));
+            display.SetBinding(TextBlock.TextProperty, new Binding("[" + index + "]"));
+            display.SetValue(TextBlock.TextAlignmentProperty, alignment);
+            display.SetValue(TextBlock.PaddingProperty, new Thickness(2, 0, 2, 0));
+
+            var cellStyle = new Style(typeof(DataGridCell));
+            cellStyle.Setters.Add(new Setter(Control.BackgroundProperty,
+                new Binding("Highlights[" + index + "]") { Converter = highlightConverter }));
+
+            return new DataGridTemplateColumn
+            {
+                Header = header,
+                Width = new DataGridLength(width),
+                IsReadOnly = readOnly,
+                CellTemplate = new DataTemplate { VisualTree = display },
+                CellEditingTemplate = new DataTemplate { VisualTree = new FrameworkElementFactory(typeof(ContentControl)) },
+                CellStyle = cellStyle
+            };
+        }
+
+        /// <summary>The editors of the non-fixed columns, in column order.</summary>
+        public void AssignEditors(List<QuaraNex> editorList)
+        {
+            editors = editorList ?? new List<QuaraNex>();
+        }
+
+        /// <summary>The editor of the given non-fixed column (0 = first column after the fixed ones).</summary>
+        public QuaraNex GetEditor(int editorIndex)
+            => editorIndex >= 0 && editorIndex < editors.Count ? editors[editorIndex] : null;
+
+        /// <summary>The definition of the given non-fixed column.</summary>
+        public GridColDef GetColumnDef(int editorIndex)
+            => editorIndex >= 0 && editorIndex < colDefs.Count ? colDefs[editorIndex] : null;
+
+        /// <summary>Replaces the pick list of the given non-fixed column's editor.</summary>
+        public void UpdateColumnList(int editorIndex, List<string> items)
+        {
+            var def = GetColumnDef(editorIndex);
+            if (def != null) def.FixedListItems = new List<string>(items ?? new List<string>());
+            var editor = GetEditor(editorIndex);
+            if (editor == null) return;
+            editor.ClearList();
+            foreach (var item in items ?? new List<string>())
+                editor.AddListItem(item, null);
+        }
+
+        public void SetColumnHeader(int col, string header)
+        {
+            if (col >= 0 && col < dg.Columns.Count) dg.Columns[col].Header = header;
+        }
+
+        public void SetColumnWidth(int col, double width)
+        {
+            if (col >= 0 && col < dg.Columns.Count) dg.Columns[col].Width = new DataGridLength(width);
+        }
+
+        /// <summary>The width of a shown column; 0 for a hidden one.</summary>
+        public double GetColumnWidth(int col)
+        {
+            if (col < 0 || col >= dg.Columns.Count) return 0;
+            var column = dg.Columns[col];
+            return column.Visibility == Visibility.Visible ? column.Width.DisplayValue : 0;
+        }
+
+        public void SetColumnVisibility(int col, bool visible)
+        {
+            if (col >= 0 && col < dg.Columns.Count)
+                dg.Columns[col].Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        public void SetColumnVisible(int col, bool visible) => SetColumnVisibility(col, visible);
+
+        /// <summary>A column without a tab stop is skipped when Enter or Tab moves to the next cell.</summary>
+        public void SetColumnTabStop(int col, bool tabStop)
+        {
+            if (tabStop) noTabStop.Remove(col);
+            else noTabStop.Add(col);
+        }
+
+        public bool IsColumnTabbable(int col)
+        {
+            if (col < fixedCols || col >= dg.Columns.Count) return false;
+            var column = dg.Columns[col];
+            return column.Visibility == Visibility.Visible && !column.IsReadOnly && !noTabStop.Contains(col);
+        }
+
+        /// <summary>Makes the grid as wide as its shown columns plus the given margin.</summary>
+        public void RefreshGridWidth(int extra)
+        {
+            double total = 0;
+            for (int i = 0; i < dg.Columns.Count; i++) total += GetColumnWidth(i);
+            GridWidth = (int)Math.Ceiling(total) + extra;
+        }
+
+        /// <summary>Lets the last shown column take the room left over.</summary>
+        public void FillColumns()
+        {
+            var last = dg.Columns.LastOrDefault(c => c.Visibility == Visibility.Visible);
+            if (last != null) last.Width = new DataGridLength(1, DataGridLengthUnitType.Star);
+        }
+
+        public void RefreshView() => dg.Items.Refresh();
+
+        #endregion
+
+        #region Rows and cells
+
+        /// <summary>Sets the grid to the given number of blank rows.</summary>
+        public void AddRows(int count)
+        {
+            rows.Clear();
+            AppendRows(count);
+        }
+
+        public void AppendRows(int count)
+        {
+            for (int i = 0; i < count; i++) rows.Add(new GridRow(dg.Columns.Count));
+        }
+
+        public string GetGridText(int row, int col)
+            => row >= 0 && row < rows.Count ? rows[row][col] : null;
+
+        public void SetGridText(int row, int col, string text)
+        {
+            if (row >= 0 && row < rows.Count) rows[row][col] = text ?? "";
+        }
+
+        public void SetCellHighlight(int row, int col, bool highlight)
+        {
+            if (row < 0 || row >= rows.Count) return;
+            var marks = rows[row].Highlights;
+            if (col >= 0 && col < marks.Count) marks[col] = highlight;
+        }
+
+        #endregion
+
+        #region Editing
+
+        /// <summary>The text in the editor of the cell being edited, or null when no cell is being edited.</summary>
+        public string GetActiveEditorText() => activeEditor?.Text;
+
+        public void SetActiveEditorText(string text)
+        {
+            if (activeEditor != null) activeEditor.Text = text ?? "";
+        }
+
+        /// <summary>Ends the edit of the current cell and keeps what its editor holds.</summary>
+        public void ForceCommitCurrentEditor()
+        {
+            if (activeEditor != null) dg.CommitEdit(DataGridEditingUnit.Cell, true);
+        }
+
+        /// <summary>Moves to the given cell and starts editing it.</summary>
+        public void PositionCursorOnCell(int row, int col)
+        {
+            if (row < 0 || row >= rows.Count || col < 0 || col >= dg.Columns.Count) return;
+            dg.CurrentCell = new DataGridCellInfo(rows[row], dg.Columns[col]);
+            dg.ScrollIntoView(rows[row], dg.Columns[col]);
+            dg.Focus();
+            dg.BeginEdit();
+        }
+
+        private int rowOf(object item) => item is GridRow r ? rows.IndexOf(r) : -1;
+
+        private void dg_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            int row = rowOf(e.Row.Item);
+            int col = dg.Columns.IndexOf(e.Column);
+            if (col < fixedCols || GetEditor(col - fixedCols) == null)
+            {
+                e.Cancel = true;
+                return;
+            }
+            var args = new MyCanEditColEventArgs(row, col);
+            MyCanEditCol?.Invoke(this, args);
+            if (args.Cancel)
+            {
+                e.Cancel = true;
+                if (!string.IsNullOrEmpty(args.strError))
+                    PopupService.Instance.ShowError("Can't Edit !", args.strError);
+            }
+        }
+
+        private void dg_PreparingCellForEdit(object sender, DataGridPreparingCellForEditEventArgs e)
+        {
+            int row = rowOf(e.Row.Item);
+            int col = dg.Columns.IndexOf(e.Column);
+            var editor = GetEditor(col - fixedCols);
+            (e.EditingElement as FrameworkElement)?.ApplyTemplate();
+            var host = findChild<ContentControl>(e.EditingElement);
+            if (editor == null || host == null) return;
+            if (editor.Parent is ContentControl oldHost) oldHost.Content = null;
+            editor.Text = GetGridText(row, col) ?? "";
+            host.Content = editor;
+            activeEditor = editor;
+            CurrentEditRow = row;
+            CurrentEditCol = col;
+            editor.Focus();
+        }
+
+        private void dg_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+        {
+            var editor = activeEditor;
+            int row = CurrentEditRow;
+            int col = CurrentEditCol;
+            if (editor == null) return;
+
+            if (e.EditAction == DataGridEditAction.Commit)
+            {
+                var check = new ValidateColEventArgs(row, col);
+                ValidateCol?.Invoke(this, check);
+                if (check.Cancel)
+                {
+                    e.Cancel = true;
+                    if (!string.IsNullOrEmpty(check.ErrorMessage))
+                        PopupService.Instance.ShowError("Invalid Entry !", check.ErrorMessage);
+                    return;
+                }
+                string text = editor.Text ?? "";
+                bool changed = text != (GetGridText(row, col) ?? "");
+                SetGridText(row, col, text);
+                releaseEditor(editor);
+                if (changed) MyGridTextChanged?.Invoke(this, new MyGridTextChangedEventArgs(row, col, text));
+                MyColEntryDone?.Invoke(this, new MyColEntryDoneEventArgs(row, col));
+                return;
+            }
+            releaseEditor(editor);
+        }
+
+        private void releaseEditor(QuaraNex editor)
+        {
+            if (editor.Parent is ContentControl host) host.Content = null;
+            activeEditor = null;
+            CurrentEditRow = -1;
+            CurrentEditCol = -1;
+        }
+
+        private void dg_CurrentCellChanged(object sender, EventArgs e)
+        {
+            int newRow = rowOf(dg.CurrentItem);
+            int newCol = CurrentDisplayCol;
+            if (newRow < 0 || newCol < 0) return;
+            if (newRow == lastRow && newCol == lastCol) return;
+
+            if (lastRow >= 0 && newRow != lastRow)
+            {
+                var check = new ValidateRowEventArgs(lastRow);
+                ValidateRow?.Invoke(this, check);
+                if (check.Cancel)
+                {
+                    if (!string.IsNullOrEmpty(check.ErrorMessage))
+                        PopupService.Instance.ShowError("Invalid Entry !", check.ErrorMessage);
+                    int backRow = lastRow, backCol = lastCol;
+                    Dispatcher.BeginInvoke(new Action(() => moveTo(backRow, backCol, false)));
+                    return;
+                }
+            }
+
+            int oldRow = lastRow, oldCol = lastCol;
+            lastRow = newRow;
+            lastCol = newCol;
+            RowColChange?.Invoke(this, new RowColChangeEventArgs(oldRow, oldCol, newRow, newCol));
+            if (newRow != oldRow) MyRowChanged?.Invoke(this, new MyRowChangedEventArgs(newRow));
+
+            if (AutoSkipNonEditableOnEntry && !IsColumnTabbable(newCol) && newCol >= fixedCols)
+            {
+                int next = nextTabbable(newCol);
+                if (next >= 0) Dispatcher.BeginInvoke(new Action(() => moveTo(newRow, next, false)));
+            }
+        }
+
+        private void moveTo(int row, int col, bool edit)
+        {
+            if (row < 0 || row >= rows.Count || col < 0 || col >= dg.Columns.Count) return;
+            dg.CurrentCell = new DataGridCellInfo(rows[row], dg.Columns[col]);
+            dg.ScrollIntoView(rows[row], dg.Columns[col]);
+            if (edit) dg.BeginEdit();
+        }
+
+        private int nextTabbable(int fromCol)
+        {
+            for (int c = fromCol + 1; c < dg.Columns.Count; c++)
+                if (IsColumnTabbable(c)) return c;
+            return -1;
+        }
+
+        private int firstTabbable() => nextTabbable(fixedCols - 1);
+
+        /// <summary>Enter and Tab move to the next editable cell, then to the next row.</summary>
+        private void moveNext()
+        {
+            int row = rowOf(dg.CurrentItem);
+            int col = CurrentDisplayCol;
+            if (row < 0) return;
+            int next = nextTabbable(col);
+            if (next >= 0)
+            {
+                moveTo(row, next, true);
+                return;
+            }
+            if (row + 1 < rows.Count)
+            {
+                moveTo(row + 1, firstTabbable(), true);
+                return;
+            }
+            if (ExitOnLastRow) ExitFromLastRow?.Invoke(this, EventArgs.Empty);
+        }
+
+        #endregion
+
+        #region Keys
+
+        private static int shiftState()
+        {
+            var m = Keyboard.Modifiers;
+            return ((m & ModifierKeys.Shift) != 0 ? 1 : 0) | ((m & ModifierKeys.Control) != 0 ? 2 : 0) | ((m & ModifierKeys.Alt) != 0 ? 4 : 0);
+        }
+
+        private void dg_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            var key = e.Key == Key.System ? e.SystemKey : e.Key;
+            var args = new KeyDownEventArgs(KeyInterop.VirtualKeyFromKey(key), shiftState());
+            KeyDown?.Invoke(this, args);
+            if (args.Handled)
+            {
+                e.Handled = true;
+                return;
+            }
+
+            bool ctrl = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
+            if ((key == Key.Enter || key == Key.Tab) && Keyboard.Modifiers == ModifierKeys.None)
+            {
+                if (activeEditor != null && !dg.CommitEdit(DataGridEditingUnit.Cell, true))
+                {
+                    e.Handled = true;
+                    return;
+                }
+                if (activeEditor != null) { e.Handled = true; return; }
+                e.Handled = true;
+                moveNext();
+            }
+            else if (ctrl && key == Key.D)
+            {
+                e.Handled = true;
+                deleteCurrentRow();
+            }
+            else if (ctrl && key == Key.I)
+            {
+                e.Handled = true;
+                insertRowAtCurrent();
+            }
+            else if (ctrl && key == Key.V && ActionAfterCopyPasteEnabled && activeEditor == null)
+            {
+                e.Handled = true;
+                pasteFromClipboard();
+            }
+            else if (key == Key.F3 && Keyboard.Modifiers == ModifierKeys.None)
+            {
+                e.Handled = true;
+                HandleF3FromEditor();
+            }
+            else if (key == Key.F2 && IsInFindMode)
+            {
+                e.Handled = true;
+                findNext(true);
+            }
+            else if (key == Key.Escape && IsInFindMode)
+            {
+                e.Handled = true;
+                CloseFindMode();
+            }
+        }
+
+        private void dg_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        {
+            if (string.IsNullOrEmpty(e.Text)) return;
+            var args = new KeyPressEventArgs(e.Text[0]);
+            KeyPress?.Invoke(this, args);
+            if (args.Handled) e.Handled = true;
+        }
+
+        private void deleteCurrentRow()
+        {
+            int row = rowOf(dg.CurrentItem);
+            if (row < 0) return;
+            var ask = new MyCanDeleteRowEventArgs(row);
+            MyCanDeleteRow?.Invoke(this, ask);
+            if (ask.Cancel) return;
+            dg.CancelEdit();
+            rows.RemoveAt(row);
+            rows.Add(new GridRow(dg.Columns.Count));
+            lastRow = -1;
+            MyRowDeleted?.Invoke(this, new MyRowDeletedEventArgs(row));
+        }
+
+        private void insertRowAtCurrent()
+        {
+            int row = rowOf(dg.CurrentItem);
+            if (row < 0) return;
+            var ask = new MyCanInsertRowEventArgs(row);
+            MyCanInsertRow?.Invoke(this, ask);
+            if (ask.Cancel) return;
+            dg.CancelEdit();
+            rows.Insert(row, new GridRow(dg.Columns.Count));
+            lastRow = -1;
+        }
+
+        /// <summary>Pastes tab-separated clipboard text from the current cell on, one grid row per line.</summary>
+        private void pasteFromClipboard()
+        {
+            int startRow = rowOf(dg.CurrentItem);
+            int startCol = CurrentDisplayCol;
+            if (startRow < 0 || startCol < 0 || !Clipboard.ContainsText()) return;
+            var lines = Clipboard.GetText().Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
+            for (int i = 0; i < lines.Length && startRow + i < rows.Count; i++)
+            {
+                var values = lines[i].Split('\t');
+                for (int j = 0; j < values.Length && startCol + j < dg.Columns.Count; j++)
+                {
+                    int row = startRow + i, col = startCol + j;
+                    if (col < fixedCols) continue;
+                    SetGridText(row, col, values[j]);
+                    MyGridTextChanged?.Invoke(this, new MyGridTextChangedEventArgs(row, col, values[j]));
+                    var after = new AfterCopyPasteEventArgs(row, col);
+                    ActionAfterCopyPaste?.Invoke(this, after);
+                    if (!after.Continue) return;
+                }
+            }
+        }
+
+        #endregion
+
+        #region Find mode
+
+        /// <summary>True while the find box above the grid is open (F3; F2 finds the next match, Esc closes it).</summary>
+        public bool IsInFindMode => findBox.Visibility == Visibility.Visible;
+
+        /// <summary>F3, also when pressed in a cell's editor: ends the edit and opens the find box.</summary>
+        public void HandleF3FromEditor()
+        {
+            ForceCommitCurrentEditor();
+            openFindMode();
+        }
+
+        private void openFindMode()
+        {
+            findBox.Text = "";
+            findBox.Visibility = Visibility.Visible;
+            findBox.Focus();
+        }
+
+        public void CloseFindMode()
+        {
+            findBox.Visibility = Visibility.Collapsed;
+            dg.Focus();
+        }
+
+        private void findBox_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape) { e.Handled = true; CloseFindMode(); }
+            else if (e.Key == Key.F2 || e.Key == Key.Enter) { e.Handled = true; findNext(true); }
+        }
+
+        /// <summary>Moves to the first row at or after the current one (after it for a next match) whose cell in the current column holds the find text.</summary>
+        private void findNext(bool after)
+        {
+            string text = findBox.Text;
+            int col = CurrentDisplayCol >= 0 ? CurrentDisplayCol : Math.Max(fixedCols, 0);
+            if (string.IsNullOrEmpty(text) || col >= dg.Columns.Count) return;
+            int start = Math.Max(rowOf(dg.CurrentItem), 0) + (after ? 1 : 0);
+            for (int n = 0; n < rows.Count; n++)
+            {
+                int row = (start + n) % rows.Count;
+                if ((GetGridText(row, col) ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    moveTo(row, col, false);
+                    return;
+                }
+            }
+        }
+
+        #endregion
+
+        private static T findChild<T>(DependencyObject parent) where T : DependencyObject
+        {
+            if (parent == null) return null;
+            if (parent is T self) return self;
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                var found = findChild<T>(VisualTreeHelper.GetChild(parent, i));
+                if (found != null) return found;
+            }
+            if (parent is ContentPresenter presenter && presenter.Content is T content) return content;
+            return null;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// The date ranges DateFilterControl offers (written for the build from the names the control, the
+// dashboards and the voucher listing use).
+namespace Presentation.Controls
+{
+    public enum DateFilterKey
+    {
+        Today,
+        Yesterday,
+        Last7Days,
+        Last30Days,
+        ThisWeek,
+        LastWeek,
+        ThisMonth,
+        ThisQuarter,
+        CurrentFinancialYear,
+        ThisFinYear,
+        TillCurrentDate,
+        Custom
+    }
+}

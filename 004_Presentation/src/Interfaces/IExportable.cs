@@ -1,0 +1,12 @@
+// A page whose content the top bar's export, print and e-mail buttons can hand out (written for the
+// build from TopBarMenuMaster, which calls these on the nearest page implementing it).
+namespace Presentation.Interfaces
+{
+    public interface IExportable
+    {
+        void ExportToExcel();
+        void ExportToPdf();
+        void PrintReport();
+        void ExportAndEmail();
+    }
+}

@@ -1,0 +1,199 @@
+// The program's main window (written for the build; the first commit used it without its files). It
+// hands its frame to NavigationService, lets MainWindowViewModel open the first page, and holds the
+// licence state the activation screens and the licence page publish.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Threading;
+using Controller.Constants;
+using Controller.DTOs;
+using Heimdall.Licensing;
+using Presentation.Services;
+using Presentation.ViewModels;
+using Presentation.Views;
+
+namespace Presentation
+{
+    public partial class MainWindow : Window
+    {
+        private static LicenseContext licenseContext;
+        private static DispatcherTimer heartbeatTimer;
+        private static readonly TimeSpan HeartbeatInterval = TimeSpan.FromHours(1);
+
+        /// <summary>True when the activation page was opened from inside the program rather than at start.</summary>
+        public static bool ActivationOpenedInApp { get; set; }
+        /// <summary>Set when the user closes the start-up activation page without activating.</summary>
+        public static bool UserDismissedStartupActivation { get; set; }
+
+        private readonly MainWindowViewModel viewModel;
+
+        private static MainWindow current => Application.Current?.MainWindow as MainWindow;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            NavigationService.Instance.Initialize(MainFrame);
+            viewModel = new MainWindowViewModel(NavigationService.Instance);
+            DataContext = viewModel;
+            PreviewKeyDown += MainWindow_PreviewKeyDown;
+            Loaded += MainWindow_Loaded;
+        }
+
+        private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            // The splash thread polls this flag and closes itself.
+            GlobalVars.hideSplash = true;
+            await loadLicenseStateAsync();
+            if (RequiresActivation())
+            {
+                ActivationOpenedInApp = false;
+                ShowActivationPage(new frmActivate());
+                return;
+            }
+            viewModel.OpenInitialPage();
+        }
+
+        private void MainWindow_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (ActivationOverlay.Visibility == Visibility.Visible) return;
+            var keyHandler = (MainFrame.Content as FrameworkElement)?.DataContext as IKeyHandler;
+            var key = e.Key == Key.System ? e.SystemKey : e.Key;
+            if (viewModel.formKeyDownHandler(key, Keyboard.Modifiers, keyHandler))
+                e.Handled = true;
+        }
+
+        #region Licence state
+
+        /// <summary>Checks this machine's licence with the licence server and publishes it; a demo registration counts when there is none.</summary>
+        private static async System.Threading.Tasks.Task loadLicenseStateAsync()
+        {
+            try
+            {
+                string appPath = AppDomain.CurrentDomain.BaseDirectory;
+                var (backend, source) = CompInfoConnectionResolver.Resolve();
+                var ctx = GetOrCreateLicenseContext();
+                var result = await new LicenseValidationService(ctx, new LicenseApiClient(), appPath, new CompInfoLicenseStore(backend, source))
+                    .ManualRevalidateAsync();
+                if (result == ManualRevalidateResult.Success && ctx.Cache != null)
+                    AdoptLicenseStateForHeartbeat(ctx, appPath, backend, source);
+            }
+            catch (Exception ex)
+            {
+                try { Controller.Helpers.CommonFnc.logErrorToFile("MainWindow.loadLicenseState", ex.Message, ex); } catch { }
+            }
+
+            if (GlobalVars.LicenseInfo == null || !GlobalVars.LicenseInfo.IsValid)
+            {
+                try { GlobalVars.DEMO_COPY = DemoRegistryMarker.IsRegistered(); } catch { GlobalVars.DEMO_COPY = false; }
+            }
+        }
+
+        public static LicenseContext GetOrCreateLicenseContext()
+        {
+            if (licenseContext == null)
+                licenseContext = new LicenseContext { SerialNo = GlobalVars.LicenseInfo?.SerialNo };
+            return licenseContext;
+        }
+
+        /// <summary>No valid licence is published and no demo is running.</summary>
+        public static bool RequiresActivation()
+        {
+            if (GlobalVars.DEMO_COPY) return false;
+            var info = GlobalVars.LicenseInfo;
+            return info == null || !info.IsValid || info.ExpiryDate.Date < DateTime.Today;
+        }
+
+        public static void PublishLicenseToGlobalVars(LicenseCacheDTO cache, bool demoMode)
+        {
+            if (cache == null) return;
+            bool valid = cache.ValidUpto.Date >= DateTime.Today;
+            GlobalVars.LicenseInfo = new HeimdallLicenseInfoDTO
+            {
+                SerialNo = cache.SerialNo,
+                MachineId = cache.MachineId,
+                ExpiryDate = cache.ValidUpto,
+                IsValid = valid,
+                Status = valid ? "Active" : "Expired"
+            };
+            GlobalVars.DEMO_COPY = demoMode;
+        }
+
+        public static void ClearLicenseGlobalsToDemo()
+        {
+            GlobalVars.LicenseInfo = null;
+            GlobalVars.DEMO_COPY = true;
+        }
+
+        /// <summary>
+        /// Reads the licence row the store now holds into the context, publishes it, and rechecks it with
+        /// the licence server every hour; a refusal drops the program back to demo.
+        /// </summary>
+        public static void AdoptLicenseStateForHeartbeat(LicenseContext ctx, string appPath, CompInfoBackend backend, string connectionString)
+        {
+            var store = new CompInfoLicenseStore(backend, connectionString);
+            var stored = string.IsNullOrEmpty(ctx.SerialNo) ? null : store.Load(ctx.SerialNo);
+            if (stored != null) ctx.Cache = stored;
+            if (ctx.Cache != null) PublishLicenseToGlobalVars(ctx.Cache, demoMode: false);
+
+            heartbeatTimer?.Stop();
+            heartbeatTimer = new DispatcherTimer { Interval = HeartbeatInterval };
+            heartbeatTimer.Tick += async (s, e) =>
+            {
+                try
+                {
+                    var result = await new LicenseValidationService(ctx, new LicenseApiClient(), appPath, store).ManualRevalidateAsync();
+                    if (result == ManualRevalidateResult.Success && ctx.Cache != null)
+                        PublishLicenseToGlobalVars(ctx.Cache, demoMode: false);
+                    else if (result == ManualRevalidateResult.ServerRefused || result == ManualRevalidateResult.InvalidLicenseFile)
+                        ClearLicenseGlobalsToDemo();
+                }
+                catch { }
+            };
+            heartbeatTimer.Start();
+        }
+
+        #endregion
+
+        #region Activation overlay
+
+        public static void ShowActivationPage(Page page)
+        {
+            var win = current;
+            if (win == null || page == null) return;
+            win.ActivationFrame.Navigate(page);
+            win.ActivationOverlay.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>Closes the overlay after an activation or a demo registration; at start the first page opens then.</summary>
+        public static void HideActivationOverlay(LicenseCacheDTO cache)
+        {
+            if (cache != null) PublishLicenseToGlobalVars(cache, demoMode: false);
+            bool atStartup = !ActivationOpenedInApp;
+            CloseActivationOverlay();
+            if (atStartup) current?.viewModel.OpenInitialPage();
+        }
+
+        public static void CloseActivationOverlay()
+        {
+            var win = current;
+            if (win == null) return;
+            win.ActivationOverlay.Visibility = Visibility.Collapsed;
+            win.ActivationFrame.Content = null;
+            ActivationOpenedInApp = false;
+        }
+
+        public static void CloseActivationOverlayAndOpenDataManagement()
+        {
+            CloseActivationOverlay();
+            current?.viewModel.OpenDataManagementFromUnlicensedShell();
+        }
+
+        #endregion
+
+        public static void FocusSidebarOnInvoice()
+        {
+            current?.SideBarView.FocusSideBar();
+        }
+    }
+}

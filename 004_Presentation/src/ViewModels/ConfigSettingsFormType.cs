@@ -1,0 +1,28 @@
+// Which configuration settings popup is shown (written for the build from the members its callers use).
+namespace Presentation.ViewModels
+{
+    public enum ConfigSettingsFormType
+    {
+        AccountingInPureInvVouchers,
+        AlternateUnitOfItems,
+        BillReferenceGroup,
+        CalculateItemSalePrice,
+        CostCentres,
+        CreditLimitOptions,
+        FreeQuantityInVoucher,
+        MrpWiseDetails,
+        MultipleAccountAliases,
+        MultipleGodownInventory,
+        MultipleItemAliases,
+        OrderProcessing,
+        PriceChangeConfig,
+        PrintBillSundryDetails,
+        PrintQuotationOrderChallanNo,
+        PrintingOfDocuments,
+        PrintingOptionsForPartyDetails,
+        QuotationProcessing,
+        SalePurchaseChallan,
+        ShowLastTransactions,
+        UpdateItemPriceFromVoucher
+    }
+}

@@ -1,0 +1,19 @@
+// Which button closed a two-option or three/four-option dialog (written for the build).
+namespace Presentation.ViewModels
+{
+    public enum DialogResult
+    {
+        None,
+        Primary,
+        Secondary
+    }
+
+    public enum DialogResult3
+    {
+        None,
+        Primary,
+        Secondary,
+        Tertiary,
+        Quaternary
+    }
+}

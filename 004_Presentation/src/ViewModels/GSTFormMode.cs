@@ -1,0 +1,10 @@
+// Which GST documents the e-way bill / e-invoice voucher selection produces (written for the build from the members its callers use).
+namespace Presentation.ViewModels
+{
+    public enum GSTFormMode
+    {
+        EWay,
+        EInvoice,
+        EInvoiceAndEWay
+    }
+}

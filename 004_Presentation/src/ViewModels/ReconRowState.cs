@@ -1,0 +1,11 @@
+// State of a bank statement line in reconciliation (written for the build from the members its callers use).
+namespace Presentation.ViewModels
+{
+    public enum ReconRowState
+    {
+        Unmatched,
+        Clearable,
+        NeedsReview,
+        AlreadyReconciled
+    }
+}

@@ -1,0 +1,14 @@
+// Which screen the printing/report options dialog is opened for (written for the build from the members its callers use).
+namespace Presentation.ViewModels
+{
+    public enum RepoptionSection
+    {
+        Report,
+        Accounting,
+        Sale,
+        Payment,
+        DebitCredit,
+        Quotation,
+        Barcode
+    }
+}

@@ -1,0 +1,15 @@
+// Fields of the scheme screen focus moves between (written for the build from the members its callers use).
+namespace Presentation.ViewModels
+{
+    public enum SchemeField
+    {
+        None,
+        SchemeName,
+        Alias,
+        SelectParty,
+        Voucher,
+        SchemeConfig,
+        DetailGrid,
+        TimeGrid
+    }
+}
