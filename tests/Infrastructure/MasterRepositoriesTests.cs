@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Controller.DTOs;
 using Domain.Entities;
@@ -224,6 +225,71 @@ namespace Tests.Infrastructure
 
             Assert.True(repo.modifyBSMast("{\"Name\":\"Freight\",\"Option1\":4}", "Option1", ref msg));
             Assert.Equal(4, repo.getBSNatureByName("Freight"));
+        }
+
+        [Fact]
+        public void Item_CreateModifyByXml_HsnAsOfDate()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new ItemRepository(db);
+            string msg = null;
+            Assert.True(repo.createItem("<Item><Name>Pen</Name><Alias>P1</Alias><HSNCode>9608</HSNCode>"
+                + "<DateWiseHSNInfo><DateWiseHSN><HSN>960810</HSN><wef>2025-04-01</wef></DateWiseHSN></DateWiseHSNInfo></Item>", ref msg));
+            Assert.True(repo.createItem("<Item><Name>Ink</Name></Item>", ref msg));
+            Assert.False(repo.modifyItem("Pen", "<Item><Name>ink</Name></Item>", ref msg));
+            Assert.Contains("already exists", msg);
+
+            Assert.Equal("9608", repo.getItemHSNAsOfDate("Pen", new DateTime(2025, 3, 31)));
+            Assert.Equal("960810", repo.getItemHSNAsOfDate("Pen", new DateTime(2025, 4, 1)));
+            Assert.Contains("\"Alias\":\"P1\"", repo.getItemByName("pen"));
+        }
+
+        [Fact]
+        public void Item_PendingBatches_BalanceOverOtherVouchers()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.ItemSerialNoSet.Add(new ItemSerialNoEntity { RecordType = 2, ItemCode = 5, MaterialCentreCode = 1, VoucherCode = 10, BatchNo = "B1", Quantity = 10, Date = new DateTime(2025, 4, 1), ExpiryDate = "2026-01-31" });
+            db.ItemSerialNoSet.Add(new ItemSerialNoEntity { RecordType = 2, ItemCode = 5, MaterialCentreCode = 1, VoucherCode = 11, BatchNo = "b1", Quantity = -4, Date = new DateTime(2025, 4, 2) });
+            db.ItemSerialNoSet.Add(new ItemSerialNoEntity { RecordType = 2, ItemCode = 5, MaterialCentreCode = 1, VoucherCode = 12, BatchNo = "B2", Quantity = 3, Date = new DateTime(2025, 4, 3), ExpiryDate = "2025-05-01" });
+            db.ItemSerialNoSet.Add(new ItemSerialNoEntity { RecordType = 2, ItemCode = 5, MaterialCentreCode = 1, VoucherCode = 13, BatchNo = "B2", Quantity = -3, Date = new DateTime(2025, 4, 4) });
+            var repo = new ItemRepository(db);
+
+            var pending = repo.GetItemBatchesPendingRefs(5, 1, 0, 1, DateTime.MinValue, new DateTime(2025, 6, 1));
+            var b1 = Assert.Single(pending);
+            Assert.Equal(6, b1.Qty);
+            Assert.Equal(new DateTime(2026, 1, 31), b1.ExpiryDate);
+            // Editing voucher 13: its outward row does not count, so B2 is pending again unless expired.
+            Assert.Equal(2, repo.GetItemBatchesPendingRefs(5, 1, 13, 1, DateTime.MinValue, new DateTime(2025, 4, 20)).Count);
+            Assert.Single(repo.GetItemBatchesPendingRefs(5, 1, 13, 1, DateTime.MinValue, new DateTime(2025, 6, 1), true));
+
+            Assert.Equal(2, repo.CheckIfBatchExist(5, new System.Collections.Generic.List<string> { "NEW", " b2 " }, 10));
+            Assert.Equal(0, repo.CheckIfBatchExist(6, new System.Collections.Generic.List<string> { "B1" }, 10));
+        }
+
+        [Fact]
+        public void Account_BulkByGstin_RefusesTakenGstin_ContactFallback()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new AccountRepository(db);
+            string err = null;
+            Assert.False(repo.saveAccMast4BulkCreationByGSTINFromXML(
+                "<Accounts><Account><Name>Alpha</Name><GSTIN>07AAAAA0000A1Z5</GSTIN></Account>"
+                + "<Account><Name>Beta</Name><GSTIN>07aaaaa0000a1z5</GSTIN></Account>"
+                + "<Account><Name>Gamma</Name></Account></Accounts>", ref err));
+            Assert.Contains("Beta", err);
+            Assert.True(repo.checkIfAccountExists("gamma"));
+            Assert.False(repo.checkIfAccountExists("Beta"));
+
+            int alpha = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(repo.getAccountByNamne("Alpha")).Code;
+            Assert.Equal("Alpha", repo.IsGSTINAlreadyExist("07AAAAA0000A1Z5"));
+            Assert.Equal("", repo.IsGSTINAlreadyExist("07AAAAA0000A1Z5", alpha));
+            Assert.Equal("07AAAAA0000A1Z5", repo.getGSTINForPartyCode(alpha));
+
+            Assert.True(repo.updateMobileByMasterCode(alpha, "9800000001", false));
+            Assert.Equal("9800000001", repo.getWhatsAppOrMobileByMasterCode(alpha, true));
+            Assert.True(repo.updateMobileByMasterCode(alpha, "9800000002", true));
+            Assert.Equal("9800000002", repo.getWhatsAppOrMobileByMasterCode(alpha, true));
+            Assert.False(repo.updateEmailByMasterCode(999, "x@y.z"));
         }
     }
 }

@@ -209,6 +209,30 @@ namespace Tests.Services
         }
     }
 
+    public class CompanyServiceTests
+    {
+        [Fact]
+        public void SavedCompanySettingsLoadBackIntoCompSettings()
+        {
+            string stored = null;
+            var repo = new RepoDouble<ICompanyRepository>()
+                .On("saveCompSettings", a => { stored = (string)a[0]; return true; })
+                .On("loadCompSettings", a => stored);
+            var service = new CompanyService(repo.Instance);
+            int qty = CompSettings.QtyDecimal; bool alt = CompSettings.AlternateUnit; string addr = CompSettings.Address1;
+            try
+            {
+                CompSettings.QtyDecimal = 3; CompSettings.AlternateUnit = true; CompSettings.Address1 = "Plot 4 & <Main> Rd";
+                string msg = "";
+                Assert.True(service.saveCompSettings(ref msg));
+                CompSettings.QtyDecimal = 0; CompSettings.AlternateUnit = false; CompSettings.Address1 = "";
+                service.loadCompSettings(false);
+                Assert.Equal((3, true, "Plot 4 & <Main> Rd"), (CompSettings.QtyDecimal, CompSettings.AlternateUnit, CompSettings.Address1));
+            }
+            finally { CompSettings.QtyDecimal = qty; CompSettings.AlternateUnit = alt; CompSettings.Address1 = addr; }
+        }
+    }
+
     public class VoucherNumberingServiceTests
     {
         [Fact]

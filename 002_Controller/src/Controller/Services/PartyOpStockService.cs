@@ -5,7 +5,7 @@ namespace Controller.Services
     /// <summary>
     /// Service for party opening stock, working through its repository.
     /// </summary>
-    public class PartyOpStockService
+    public partial class PartyOpStockService
     {
         private readonly IPartyOpStockRepository partyOpStockRepository;
     }

@@ -5,7 +5,7 @@ namespace Controller.Services
     /// <summary>
     /// Service for the STPT master, working through its repository.
     /// </summary>
-    public class STPTMastService
+    public partial class STPTMastService
     {
         private readonly ISTPTMastRepository stptMastRepository;
     }

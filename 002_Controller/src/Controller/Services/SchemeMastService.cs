@@ -3,7 +3,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class SchemeMastService
+    public partial class SchemeMastService
     {
         private readonly ISchemeMastRepository schemeMastRepository;
     }

@@ -3,7 +3,7 @@ using Domain.DTOs;
 
 namespace Controller.Services
 {
-    public class ShortMasterService
+    public partial class ShortMasterService
     {
         private readonly IShortMasterRepository shortMasterRepository;
     }

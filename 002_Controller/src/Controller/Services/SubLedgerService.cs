@@ -3,7 +3,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class SubLedgerService
+    public partial class SubLedgerService
     {
         private readonly IMastListingRepository mastListingRepository;
 

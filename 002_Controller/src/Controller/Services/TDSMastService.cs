@@ -2,7 +2,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class TDSMastService
+    public partial class TDSMastService
     {
         private readonly ITDSMastRepository tdsMastRepository;
     }

@@ -2,7 +2,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class TaxCategoryService
+    public partial class TaxCategoryService
     {
         private readonly ITaxCategoryRepository taxCategoryRepository;
     }

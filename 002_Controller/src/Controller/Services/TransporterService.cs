@@ -3,7 +3,7 @@ using Domain.DTOs;
 
 namespace Controller.Services
 {
-    public class TransporterService
+    public partial class TransporterService
     {
         private readonly ITransporterRepository transporterRepository;
     }

@@ -2,7 +2,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class UnitMasterService
+    public partial class UnitMasterService
     {
         private readonly IUnitMastRepository unitMastRepository;
     }

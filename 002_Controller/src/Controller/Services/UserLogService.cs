@@ -2,7 +2,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class UserLogService
+    public partial class UserLogService
     {
         private readonly IUserLogRepository userLogRepository;
     }

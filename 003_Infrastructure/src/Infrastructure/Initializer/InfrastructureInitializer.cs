@@ -82,6 +82,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<ICloudSyncRepository>(new CloudSyncRepository(context));
             ServiceRegistry.Register<IAILogInfoRepository>(new AILogInfoRepository(context));
             ServiceRegistry.Register<IItemRepository>(new ItemRepository(context));
+            ServiceRegistry.Register<IAccountRepository>(new AccountRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }
     }

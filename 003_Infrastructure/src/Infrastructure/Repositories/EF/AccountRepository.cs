@@ -4,7 +4,12 @@ using Domain.Constants;
 using Domain;
 using Domain.Extensions;
 using System.Data.Entity;
-using System.Runtime.Remoting.Contexts;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Infrastructure.Repositories.EF.Helpers;
+using Newtonsoft.Json;
 using Domain.ViewModels;
 using Infrastructure.Database.DatabaseContext;
 using System.Data.Entity.Validation;
@@ -18,5 +23,235 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         private object oVchSummary;
         private object oVchLedger;
+
+        private readonly IMasterDbContext oDbcontext;
+
+        public AccountRepository(IMasterDbContext dbContext)
+        {
+            oDbcontext = dbContext;
+        }
+
+        private static short accType => Controller.Constants.MasterConstants.ACC_MAST;
+
+        // An account's contact and tax numbers are kept in its MasterAddressInfo row (CMASTERID = the
+        // account code as text): CEMAILADDRESS e-mail, CHP mobile, CPHONE2 WhatsApp number, CTXREGCODE
+        // GSTIN, CTAXID TIN/VAT number, COTHER1 Aadhaar number. Further rows of the account are its
+        // other sites (found by their ID). In Master1: Flag2 = multi-currency, Option3/Option4 = the
+        // Schedule III master-centre type and group.
+
+        #region Create and modify
+
+        public bool createAccount(string items, ref string msg)
+        {
+            Master1Entity record = string.IsNullOrWhiteSpace(items) ? null : JsonConvert.DeserializeObject<Master1Entity>(items);
+            return ShortMasterStore.Create(oDbcontext, accType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items)) != null;
+        }
+
+        /// <summary>
+        /// As createAccount; uCLW is not used by this store.
+        /// </summary>
+        public bool createAccount(string items, ref string msg, bool uCLW) => createAccount(items, ref msg);
+
+        public bool modifyAccount(string filldata, string fieldnames, ref string msg)
+        {
+            if (string.IsNullOrWhiteSpace(filldata))
+            {
+                msg = "No account data.";
+                return false;
+            }
+            var record = JsonConvert.DeserializeObject<Master1Entity>(filldata);
+            var acc = ShortMasterStore.FindByCode(oDbcontext, accType, record.Code) ?? ShortMasterStore.FindByName(oDbcontext, accType, record.Name);
+            if (acc == null)
+            {
+                msg = "Account not found.";
+                return false;
+            }
+            var beforeName = acc.Name;
+            ShortMasterStore.ApplyJson(acc, filldata, fieldnames);
+            var clash = ShortMasterStore.FindByName(oDbcontext, accType, acc.Name);
+            if (string.IsNullOrWhiteSpace(acc.Name) || (clash != null && clash.Code != acc.Code))
+            {
+                msg = string.IsNullOrWhiteSpace(acc.Name) ? "Name cannot be blank." : "'" + acc.Name + "' already exists.";
+                acc.Name = beforeName;
+                return false;
+            }
+            acc.ModifiedOn = DateTime.Now;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public bool createAccount(Master1Entity masterObj)
+        {
+            string msg = null;
+            return masterObj != null && ShortMasterStore.Create(oDbcontext, accType, masterObj.Name, ref msg,
+                m => ShortMasterStore.ApplyJson(m, JsonConvert.SerializeObject(masterObj))) != null;
+        }
+
+        /// <summary>
+        /// inputXML holds one element per account, each with its Name and GSTIN (other elements named as
+        /// Master1 columns fill the master). Accounts whose GSTIN another account has are refused; every
+        /// refusal is listed in errMessage and the others are created.
+        /// </summary>
+        public bool saveAccMast4BulkCreationByGSTINFromXML(string inputXML, ref string errMessage)
+        {
+            var errors = new List<string>();
+            foreach (XElement acc in XElement.Parse(inputXML).Elements())
+            {
+                string name = acc.Elements().FirstOrDefault(e => e.Name.LocalName.Equals("Name", StringComparison.OrdinalIgnoreCase))?.Value;
+                string gstin = acc.Elements().FirstOrDefault(e => e.Name.LocalName.Equals("GSTIN", StringComparison.OrdinalIgnoreCase))?.Value?.Trim();
+                string owner = string.IsNullOrEmpty(gstin) ? "" : IsGSTINAlreadyExist(gstin);
+                if (owner.Length > 0)
+                {
+                    errors.Add("GSTIN " + gstin + " of '" + name + "' already belongs to '" + owner + "'.");
+                    continue;
+                }
+                string msg = null;
+                var created = ShortMasterStore.Create(oDbcontext, accType, name, ref msg, m => ShortMasterStore.FillFromXml(m, acc.ToString()));
+                if (created == null)
+                {
+                    errors.Add(msg);
+                    continue;
+                }
+                if (!string.IsNullOrEmpty(gstin))
+                {
+                    addressOf(created.Code, true).CTXREGCODE = gstin;
+                    oDbcontext.SaveChanges();
+                }
+            }
+            errMessage = string.Join(Environment.NewLine, errors);
+            return errors.Count == 0;
+        }
+
+        #endregion
+
+        #region Lookups
+
+        public string getAccountByNamne(string strName) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, accType, strName));
+
+        /// <summary>
+        /// For names read by OCR: the account with the name, else the one with that alias.
+        /// </summary>
+        public string getAccountByNameForOcr(string strName)
+        {
+            var acc = ShortMasterStore.FindByName(oDbcontext, accType, strName);
+            if (acc == null)
+            {
+                string key = (strName ?? "").Trim().ToUpperInvariant();
+                acc = oDbcontext.Master1Set.Where(m => m.MasterType == accType).ToList()
+                    .FirstOrDefault(m => (m.Alias ?? "").Trim().ToUpperInvariant() == key && key.Length > 0);
+            }
+            return ShortMasterStore.ToJson(acc);
+        }
+
+        public bool checkIfAccountExists(string strName) => ShortMasterStore.FindByName(oDbcontext, accType, strName) != null;
+
+        /// <summary>
+        /// Every account, by name. hTableProcessedChequeNumbers is handed back as given.
+        /// </summary>
+        public List<Master1Entity> getAccountList(ref Dictionary<int, string> hTableProcessedChequeNumbers)
+            => oDbcontext.Master1Set.Where(m => m.MasterType == accType).OrderBy(m => m.Name).ToList();
+
+        public bool ifMultiCurrencyEnableInAccMast(long intMasterCode)
+            => ShortMasterStore.FindByCode(oDbcontext, accType, intMasterCode)?.Flag2 == true;
+
+        public bool updateScheduleIIICodes(int accCode, short? mcType, short? iGroup)
+        {
+            var acc = ShortMasterStore.FindByCode(oDbcontext, accType, accCode);
+            if (acc == null) return false;
+            acc.Option3 = mcType;
+            acc.Option4 = iGroup;
+            acc.ModifiedOn = DateTime.Now;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        #endregion
+
+        #region Contact and tax numbers
+
+        private MasterAddressInfoEntity addressOf(long code, bool create)
+        {
+            string key = code.ToString();
+            var row = oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == key).OrderBy(a => a.ID).FirstOrDefault();
+            if (row == null && create)
+            {
+                int id = (oDbcontext.MasterAddressInfoSet.Select(a => (int?)a.ID).Max() ?? 0) + 1;
+                row = new MasterAddressInfoEntity { ID = id, CMASTERID = key, CMASTERTYPE = accType.ToString() };
+                oDbcontext.MasterAddressInfoSet.Add(row);
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// The name of another account (not mastCode) whose address row has the value in the column; "" when none.
+        /// </summary>
+        private string ownerOf(Func<MasterAddressInfoEntity, string> column, string value, long mastCode)
+        {
+            string v = (value ?? "").Trim();
+            if (v.Length == 0) return "";
+            string self = mastCode.ToString();
+            var holder = oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID != self).ToList()
+                .FirstOrDefault(a => string.Equals((column(a) ?? "").Trim(), v, StringComparison.OrdinalIgnoreCase));
+            if (holder == null || !long.TryParse(holder.CMASTERID, out long code)) return "";
+            return ShortMasterStore.FindByCode(oDbcontext, accType, code)?.Name ?? "";
+        }
+
+        public string IsAadhaarNoAlreadyExist(string aadhaarNo, long mastCode = 0) => ownerOf(a => a.COTHER1, aadhaarNo, mastCode);
+
+        public string IsGSTINAlreadyExist(string mastGSTIN, long mastCode = 0) => ownerOf(a => a.CTXREGCODE, mastGSTIN, mastCode);
+
+        /// <summary>
+        /// GSTINorTIN true checks the GSTIN, false the TIN/VAT number.
+        /// </summary>
+        public string IsTin_GSTAlreadyExist(string vat, bool GSTINorTIN, long mastCode = 0)
+            => GSTINorTIN ? IsGSTINAlreadyExist(vat, mastCode) : ownerOf(a => a.CTAXID, vat, mastCode);
+
+        public string getEmailByMasterCode(int masterCode) => addressOf(masterCode, false)?.CEMAILADDRESS ?? "";
+
+        public bool updateEmailByMasterCode(int masterCode, string email)
+        {
+            if (ShortMasterStore.FindByCode(oDbcontext, accType, masterCode) == null) return false;
+            addressOf(masterCode, true).CEMAILADDRESS = email;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public bool updateMobileByMasterCode(int masterCode, string mobileNo, bool forWhatsApp)
+        {
+            if (ShortMasterStore.FindByCode(oDbcontext, accType, masterCode) == null) return false;
+            var row = addressOf(masterCode, true);
+            if (forWhatsApp) row.CPHONE2 = mobileNo;
+            else row.CHP = mobileNo;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        /// <summary>
+        /// The WhatsApp number (when asked for and set), else the mobile number.
+        /// </summary>
+        public string getWhatsAppOrMobileByMasterCode(int masterCode, bool forWhatsApp)
+        {
+            var row = addressOf(masterCode, false);
+            if (row == null) return "";
+            return forWhatsApp && !string.IsNullOrWhiteSpace(row.CPHONE2) ? row.CPHONE2 : row.CHP ?? "";
+        }
+
+        /// <summary>
+        /// The GSTIN of the account; of the service centre sCenCode instead when given; of the account's
+        /// site (its address row with ID siteCode) when given.
+        /// </summary>
+        public string getGSTINForPartyCode(long accCode, long sCenCode = 0, int siteCode = 0)
+        {
+            long code = sCenCode > 0 ? sCenCode : accCode;
+            if (siteCode > 0)
+            {
+                string key = code.ToString();
+                var site = oDbcontext.MasterAddressInfoSet.FirstOrDefault(a => a.CMASTERID == key && a.ID == siteCode);
+                if (site != null) return site.CTXREGCODE ?? "";
+            }
+            return addressOf(code, false)?.CTXREGCODE ?? "";
+        }
+
+        #endregion
     }
 }

@@ -11,7 +11,7 @@ namespace Controller.Printing.Barcode_Printing.Services
     /// <summary>
     /// Builds printer commands and layout boxes for barcode labels.
     /// </summary>
-    public class BarCodeService
+    public partial class BarCodeService
     {
         /// <summary>
         /// Bad JSON is skipped rather than thrown, so a damaged layout loads with missing parts and

@@ -1,0 +1,51 @@
+using System;
+using System.Globalization;
+using System.Reflection;
+using System.Xml.Linq;
+using Controller.Constants;
+
+namespace Controller.Services
+{
+    public partial class CompanyService
+    {
+        /// <summary>
+        /// Reads the company settings stored in the company database into CompSettings (nothing
+        /// changes when none are stored). They are always read from the database, whatever the flag.
+        /// </summary>
+        public void loadCompSettings(bool fromDatabase = true)
+        {
+            string xml = Repo.loadCompSettings();
+            if (!string.IsNullOrWhiteSpace(xml))
+                CompSettings.loadConfiguration(xml);
+        }
+
+        /// <summary>
+        /// Stores CompSettings in the company database, in the XML form loadConfiguration reads:
+        /// one element per setting, invariant values, booleans true/false, dates yyyy-MM-dd.
+        /// </summary>
+        public bool saveCompSettings(ref string result)
+        {
+            var root = new XElement("CompSettings");
+            foreach (FieldInfo f in typeof(CompSettings).GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                if (f.FieldType != typeof(string) && f.FieldType != typeof(bool) && f.FieldType != typeof(DateTime)
+                    && !f.FieldType.IsEnum && !f.FieldType.IsPrimitive && f.FieldType != typeof(decimal)) continue;
+                root.Add(new XElement(f.Name, settingText(f.GetValue(null))));
+            }
+            return Repo.saveCompSettings(root.ToString(SaveOptions.DisableFormatting), ref result);
+        }
+
+        private static string settingText(object value)
+        {
+            switch (value)
+            {
+                case null: return string.Empty;
+                case bool b: return b ? "true" : "false";
+                case DateTime d: return d == DateTime.MinValue ? string.Empty : d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                case IFormattable n when !(value is System.Enum): return n.ToString(null, CultureInfo.InvariantCulture);
+                default: return value.ToString();
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Controller.Interfaces;
+using Controller.Registry;
+using System.Collections.Generic;
+using System;
+
+namespace Controller.Services
+{
+    public partial class TaxCategoryService
+    {
+        public TaxCategoryService()
+            : this(ServiceRegistry.Resolve<ITaxCategoryRepository>())
+        {
+        }
+
+        public TaxCategoryService(ITaxCategoryRepository repository)
+        {
+            taxCategoryRepository = repository;
+        }
+
+        public string getTaxCategoryByName(short taxCat, string name) => taxCategoryRepository.getTaxCategoryByName(taxCat, name);
+    }
+}
