@@ -42,10 +42,14 @@ namespace Tests.Infrastructure
         [Fact]
         public void StartPath_RegistersCompanyAndCommonRepositories()
         {
+            InfrastructureInitializer.Initialize(false, true, "T010", 2025, "", false);
             InfrastructureInitializer.Initialize(true, true, "", 0, "", false);
 
             Assert.IsType<CompanyRepository>(ServiceRegistry.Resolve<ICompanyRepository>());
             Assert.IsType<CommonRepository>(ServiceRegistry.Resolve<ICommonRepository>());
+            // Registering the company repository again (as the backup screen does) keeps the open company.
+            Assert.Equal("T010", ContextFactory.compCode);
+            Assert.Equal(2025, global::Controller.BusyObjects.BusyObj.fy);
         }
 
         [Fact]

@@ -63,6 +63,24 @@ namespace Tests.Services
         }
 
         [Fact]
+        public void SeriesListedWithUserRightsAreOnlyThoseTheUserMayUse()
+        {
+            var all = new List<VchSeriesIDDTO>
+            {
+                new VchSeriesIDDTO { TmpCode = 1, VchType = 9, SeriesName = "Main" },
+                new VchSeriesIDDTO { TmpCode = 2, VchType = 9, SeriesName = "Branch" },
+                new VchSeriesIDDTO { TmpCode = 3, VchType = 11, SeriesName = "Main" },
+            };
+            var repo = new RepoDouble<IMasterServiceRepository>()
+                .On("loadAllVchSeries", a => a[0] == null ? all : all.FindAll(s => s.VchType == (int)a[0]))
+                .On("getAllVchSeriesCodes", a => (int)a[0] == 9 ? new List<int> { 2 } : new List<int> { 3 });
+            var service = new MasterService(repo.Instance);
+
+            Assert.Equal(new[] { 2, 3 }, service.loadAllVchSeries(true, 0).Select(s => s.TmpCode));
+            Assert.Equal(new[] { 1, 2 }, service.loadAllVchSeries(false, 9).Select(s => s.TmpCode));
+        }
+
+        [Fact]
         public void GstinIsActiveUnlessItsSavedStatusSaysOtherwiseOnTheDate()
         {
             var saved = new Dictionary<string, GSTStatusDetDTO>
@@ -233,7 +251,7 @@ namespace Tests.Services
         }
     }
 
-    public class VoucherNumberingServiceTests
+    public class NumberingServiceTests
     {
         [Fact]
         public void ChoiceTextsRoundTripToTheNumbersTheScreensCompare()
@@ -246,6 +264,16 @@ namespace Tests.Services
             Assert.Equal((int)enuEmbedFormatType.JanNumeric, service.embedFormatStr2Num("Jan Numeric"));
             Assert.Equal(0, service.blankActionStr2Num("Sometimes"));
             Assert.Equal("", service.duplicateActionNum2Str(9));
+        }
+
+        [Fact]
+        public void NextSerialRaisesTheLastNumberKeepingItsWidth()
+        {
+            var service = new ItemSerialNoService();
+            Assert.Equal("SN-0100-A", service.GetIncrementedSerialNo("SN-0099-A"));
+            Assert.Equal("A100", service.GetIncrementedSerialNo("A99"));
+            Assert.Equal("B7-010", service.GetIncrementedSerialNo("B7-009"));
+            Assert.Equal("", service.GetIncrementedSerialNo("ABC"));
         }
     }
 

@@ -92,7 +92,7 @@ namespace Presentation.Authorization
         /// step hides the node, and the settings are read only for nodes that pass the rights
         /// checks.
         /// </summary>
-        public bool showNode(string nodeCode, EntityType recordtype, int entityType)
+        public bool showNode(string nodeCode, EntityType recordtype = EntityType.Undefined, int entityType = 0)
         {
             bool exists = true;
             //check for any of the parent codes was false

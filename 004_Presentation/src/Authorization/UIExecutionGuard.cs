@@ -1,3 +1,4 @@
+using Domain.Users.Execution;
 using Presentation.Services;
 using System;
 

@@ -1,6 +1,5 @@
 using Controller.Helpers;
 using Controller.Services;
-using CrossCutting.DTO;
 using Domain.Constants;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

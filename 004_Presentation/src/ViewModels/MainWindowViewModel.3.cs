@@ -12,9 +12,8 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Automation;
-using static Presentation.Services.MenuService;
+using static Presentation.Authorization.MenuService;
 using static Presentation.Services.NavigationService;
-using VoucherLookup = Presentation.Views.VoucherLookup;
 
 namespace Presentation.ViewModels
 {

@@ -17,8 +17,6 @@ namespace Presentation.ViewModels
     using Controller.Helpers;
     using Controller.Services;
     using Domain.Users.Policies;
-    using Logger;
-    using Logger.Loggers;
     using Microsoft.VisualBasic;
     using Presentation.Authorization;
     using Presentation.Helpers;

@@ -2,7 +2,6 @@ using Controller.Constants;
 using Controller.DTOs;
 using Domain.Entities;
 using Domain.Enums;
-using Heimdall.Managers;
 using Presentation.Data;
 using Presentation.Services;
 using Presentation.Views;
@@ -13,10 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Heimdall.Database;
 using Presentation.Controls;
-using Scheduler;
-using IMS_Invoice;
 
 namespace Presentation.ViewModels
 {

@@ -760,8 +760,8 @@ namespace Presentation.ViewModels
             ImageSource? arrowDown = null,
             ImageSource? plusIcon = null,
             ImageSource? plusIconHover = null,
-            bool isPreLoginControl = false,
-            bool isVisible = true,
+            bool isNodeEnabled = false,
+            bool isNodeVisible = true,
             EntityType recordType = EntityType.Undefined,
             int entityType = 0)
         {
@@ -775,11 +775,11 @@ namespace Presentation.ViewModels
                 ArrowDownSource = arrowDown,
                 Level = 1,
                 Parent = null,
-                IsPreLoginControl = isPreLoginControl,
+                IsPreLoginControl = isNodeEnabled,
                 HasPlusButton = hasPlusButton,
                 PlusIconSource = plusIcon,
                 PlusIconHoverSource = plusIconHover,
-                IsVisible = isVisible,
+                IsVisible = isNodeVisible,
                 RecordType = recordType,
                 EntityType = entityType,
                 IsDemoDisabled = GlobalVars.DEMO_COPY && DemoRestrictedGstCodes.Contains(code)
@@ -814,14 +814,14 @@ namespace Presentation.ViewModels
             SideBarItemViewModel parent,
             string code,
             string caption,
-            bool hasPlusButton = false,
+            bool isParent = false,
             ImageSource? arrowRight = null,
             ImageSource? arrowDown = null,
             ImageSource? plusIcon = null,
             ImageSource? plusIconHover = null,
             bool isVisible = true,
-            EntityType recordType = EntityType.Undefined,
-            int entityType = 0)
+            EntityType entityKind = EntityType.Undefined,
+            int recordType = 0)
         {
             var item = new SideBarItemViewModel
             {
@@ -829,14 +829,14 @@ namespace Presentation.ViewModels
                 Caption = caption,
                 Level = parent.Level + 1,
                 Parent = parent,
-                HasPlusButton = hasPlusButton,
+                HasPlusButton = isParent,
                 ArrowRightSource = arrowRight,
                 ArrowDownSource = arrowDown,
                 PlusIconSource = plusIcon,
                 PlusIconHoverSource = plusIconHover,
                 IsVisible = isVisible,
-                RecordType = recordType,
-                EntityType = entityType,
+                RecordType = entityKind,
+                EntityType = recordType,
                 IsDemoDisabled = GlobalVars.DEMO_COPY && DemoRestrictedGstCodes.Contains(code)
             };
 
@@ -844,7 +844,7 @@ namespace Presentation.ViewModels
             item.ClickCommand = new RelayCommand(param => OnItemClicked(item));
 
             // Create plus click command if needed
-            if (hasPlusButton)
+            if (isParent)
             {
                 item.PlusClickCommand = new RelayCommand(param => OnPlusClicked(item));
             }
@@ -1420,7 +1420,7 @@ namespace Presentation.ViewModels
         /// <summary>
         /// Add an empty vertical spacer with configurable height and no icons/text
         /// </summary>
-        public void AddSpacer(double height = 16.0)
+        public SideBarItemViewModel AddSpacer(double height = 16.0)
         {
             var item = new SideBarItemViewModel
             {
@@ -1429,6 +1429,7 @@ namespace Presentation.ViewModels
                 Level = 1
             };
             MenuItems.Add(item);
+            return item;
         }
 
         /// <summary>

@@ -11,8 +11,6 @@ namespace Presentation.ViewModels
 {
     public partial class TopBarViewModel : INotifyPropertyChanged,IDisposable
     {
-        private bool _isTopBarEnabled;
-
         private ObservableCollection<PopupItemsViewModel> buildUserSubMenu()
         {
             var subMenuItems = new ObservableCollection<PopupItemsViewModel>();

@@ -9,7 +9,6 @@ using Domain.Users.Core;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
-using Presentation.Views.Reports;
 using System;
 using System.ComponentModel;
 using System.Windows;

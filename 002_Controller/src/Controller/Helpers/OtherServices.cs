@@ -97,5 +97,19 @@ namespace Controller.Helpers
         {
             masterRepository().saveRepOptionValues(options, repCode, userCode, codes, formatName);
         }
+
+        /// <summary>
+        /// Party-wise item rates (PIR) of a party for a voucher type as on a date, for a branch.
+        /// </summary>
+        public List<PIRData> loadPIR(int pirType, long partyCode, int vchType, DateTime date, long branchCode)
+        {
+            return masterRepository().loadPIR(pirType, partyCode, vchType, date, branchCode: branchCode);
+        }
+
+        public void savePIR(int pirType, long code, long grpCode, List<PIRData> pirData, int vchType, long branchCode,
+            List<long> itemCodes, int saveMode, DateTime? date = null)
+        {
+            masterRepository().savePIR(pirType, code, grpCode, pirData, vchType, branchCode, itemCodes, saveMode, date);
+        }
     }
 }

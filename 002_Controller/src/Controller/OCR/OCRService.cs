@@ -6,7 +6,7 @@ namespace Controller.OCR
     /// Turns scanned supplier bills into data for vouchers; on a busy reply or a lost connection
     /// the voucher is left unchanged.
     /// </summary>
-    public class OCRService
+    public partial class OCRService
     {
         private const string AiBusyMessage = "The AI service is busy right now. Please try again in a few minutes — your voucher is unchanged.";
         /// <summary>

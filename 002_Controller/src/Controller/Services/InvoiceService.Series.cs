@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Controller.Constants;
@@ -12,6 +13,14 @@ namespace Controller.Services
 
         private IMasterServiceRepository MasterRepo =>
             masterServiceRepository ?? (masterServiceRepository = ServiceRegistry.Resolve<IMasterServiceRepository>());
+
+        /// <summary>
+        /// Balance of the account of that name (see the code overload).
+        /// </summary>
+        public double getAccountBalance(string accName, DateTime balDate, long exclVchCode = 0L, bool doZero = false)
+        {
+            return Repo.getAccountBalance(MasterRepo.getMasterCode(accName, MasterConstants.ACC_MAST), balDate, exclVchCode, doZero);
+        }
 
         /// <summary>
         /// Names of the series of a voucher type that the signed-in user may use.

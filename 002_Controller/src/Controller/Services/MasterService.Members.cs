@@ -15,6 +15,23 @@ namespace Controller.Services
         public string MasterCode2Name(long mastCode) => Repo.getMasterName(mastCode);
         public bool masterNameExists(string name, int mastType) => Repo.masterNameExists(mastType, name);
         public bool nameOrAliasExists(string name, int mastType, long ignoreAliasCode) => Repo.nameOrAliasExists(mastType, name, ignoreAliasCode);
+        /// <summary>
+        /// Series of a voucher type (0: of every type); with userRights only those the signed-in
+        /// user may use.
+        /// </summary>
+        public List<VchSeriesIDDTO> loadAllVchSeries(bool userRights, int vchType = 0)
+        {
+            List<VchSeriesIDDTO> all = Repo.loadAllVchSeries(vchType == 0 ? (int?)null : vchType);
+            if (!userRights || all == null) return all;
+            var allowed = new Dictionary<int, HashSet<int>>();
+            return all.FindAll(s =>
+            {
+                if (!allowed.TryGetValue(s.VchType, out HashSet<int> codes))
+                    allowed[s.VchType] = codes = new HashSet<int>(Repo.getAllVchSeriesCodes(s.VchType, GlobalVars.currUser));
+                return codes.Contains(s.TmpCode);
+            });
+        }
+
         public bool ifTranExistForSL(int mastCode, ref string message)
         {
             bool exists = Repo.ifTranExistForSL(mastCode, out string text);

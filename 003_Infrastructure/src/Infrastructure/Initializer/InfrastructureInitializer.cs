@@ -18,21 +18,17 @@ namespace Infrastructure.Initializer
         public static bool initialized = false;
 
         /// <summary>
-        /// Points the contexts and the engine objects at the company compCode and year fy and registers
-        /// the repositories in ServiceRegistry: the common repository always, the company repository
-        /// with registerCompReg, and, for an opened company (neither registerCompReg nor commonRepOnly),
-        /// every repository of that database's context.
+        /// Registers the repositories in ServiceRegistry: the common repository always, the company
+        /// repository with registerCompReg. For an opened company (neither registerCompReg nor
+        /// commonRepOnly) it points the contexts and the engine objects at the company compCode and
+        /// year fy and registers every repository of that database's context; the other two calls
+        /// (made at start-up and again by screens such as backup while a company is open) leave the
+        /// open company as it is.
         /// </summary>
         public static void Initialize(bool registerCompReg, bool isSqlDb, string compCode, int fy, string accessDbPath, bool commonRepOnly)
         {
             lock (_lockObject)
             {
-                ContextFactory.Configure(isSqlDb, compCode, fy, accessDbPath);
-                // The engine objects open the same company and year.
-                Controller.BusyObjects.BusyObj.compCode = compCode;
-                Controller.BusyObjects.BusyObj.isSqlDb = isSqlDb;
-                Controller.BusyObjects.BusyObj.fy = fy;
-                Controller.BusyObjects.BusyObj.accessDbPath = accessDbPath;
                 ServiceRegistry.Register<ICommonRepository>(new CommonRepository());
                 if (registerCompReg)
                     ServiceRegistry.Register<ICompanyRepository>(new CompanyRepository());
@@ -41,6 +37,12 @@ namespace Infrastructure.Initializer
                     initialized = true;
                     return;
                 }
+                ContextFactory.Configure(isSqlDb, compCode, fy, accessDbPath);
+                // The engine objects open the same company and year.
+                Controller.BusyObjects.BusyObj.compCode = compCode;
+                Controller.BusyObjects.BusyObj.isSqlDb = isSqlDb;
+                Controller.BusyObjects.BusyObj.fy = fy;
+                Controller.BusyObjects.BusyObj.accessDbPath = accessDbPath;
                 RegisterRepositories(ContextFactory.GetDbContext());
                 initialized = true;
             }

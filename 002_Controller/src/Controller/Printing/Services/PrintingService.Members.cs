@@ -25,6 +25,6 @@ namespace Controller.Printing.Services
         public bool checkIfAnyStdFormatExist() => printRepository.checkIfAnyStdFormatExist();
         public void saveDocCopyConfiguration(ConfigEntity configEntity) => printRepository.saveDocCopyConfiguration(configEntity);
         public bool getLandscapeMode(int vchCode, ref bool isLandscape) => printRepository.getLandscapeMode(vchCode, ref isLandscape);
-        public void saveLandscapeMode(bool isLandscape, int repId, bool isNewConfigSet = false, bool isReset = false) => printRepository.saveLandscapeMode(isLandscape, repId, isNewConfigSet, isReset);
+        public void saveLandscapeMode(int repId, bool isLandscape, bool isNewConfigSet = false, bool isReset = false) => printRepository.saveLandscapeMode(isLandscape, repId, isNewConfigSet, isReset);
     }
 }
