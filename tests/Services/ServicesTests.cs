@@ -251,6 +251,49 @@ namespace Tests.Services
         }
     }
 
+    public class ShortMasterAndEWayBillTests
+    {
+        [Fact]
+        public void FaqGroupNameMustBeFreeInItsMasterTypeUnlessUnchanged()
+        {
+            var repo = new RepoDouble<IFAQGroupRepository>()
+                .On("faqGroupName2Code", a => (string)a[0] == "Billing" && (short)a[1] == 62 ? 7 : 0);
+            var service = new FAQGroupService(repo.Instance);
+            string err = "";
+            Assert.False(service.validateFAQGroup(new FAQGroupDTO { Name = "Billing", MasterType = 62 }, 1, "", ref err));
+            Assert.Equal("Name 'Billing' already exists.", err);
+            Assert.True(service.validateFAQGroup(new FAQGroupDTO { Name = "billing", MasterType = 62 }, 2, "Billing", ref err));
+            Assert.True(service.validateFAQGroup(new FAQGroupDTO { Name = "Billing", MasterType = 63 }, 1, "", ref err));
+            Assert.False(service.validateFAQGroup(new FAQGroupDTO { Name = " ", MasterType = 62 }, 1, "", ref err));
+        }
+
+        [Fact]
+        public void EWayBillCancellingNeedsGstIndiaEWayBillsAndARegularDealer()
+        {
+            bool gst = CompSettings.ApplicableGSTIndia, ewb = CompSettings.EWayBillReqd; int dealer = CompSettings.TypeOfDealer;
+            try
+            {
+                CompSettings.ApplicableGSTIndia = true; CompSettings.EWayBillReqd = true; CompSettings.TypeOfDealer = 0;
+                Assert.True(EWayBillCancelService.isFeatureEnabledForCompany());
+                CompSettings.TypeOfDealer = 1;
+                Assert.False(EWayBillCancelService.isFeatureEnabledForCompany());
+                Assert.False(EWayBillCancelService.isFeatureAvailable());
+            }
+            finally { CompSettings.ApplicableGSTIndia = gst; CompSettings.EWayBillReqd = ewb; CompSettings.TypeOfDealer = dealer; }
+            Assert.Equal("123456789012", EWayBillCancelService.normalizeEWayBillNo(" 1234 5678-9012 "));
+        }
+    }
+
+    public class PrintingServiceTests
+    {
+        [Fact]
+        public void FourAddressLinesPrintAsTwoSkippingBlanks()
+        {
+            global::Controller.Printing.Services.PrintingService.makeAddressIn2Lines(" 12 MG Road ", "", "Pune", "411001", out string l1, out string l2);
+            Assert.Equal(("12 MG Road", "Pune, 411001"), (l1, l2));
+        }
+    }
+
     public class NumberingServiceTests
     {
         [Fact]

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using CrossCutting.API.DTOs.GWS;
 using CrossCutting.API.Http.Classes;
 using CrossCutting.Configuration;
+using Controller.Constants;
 
 namespace Controller.Services
 {
@@ -20,6 +21,15 @@ namespace Controller.Services
         public GWSService(ApiClient client)
         {
             apiClient = client;
+        }
+
+        /// <summary>
+        /// True when the company's GSTIN (CompSettings.GSTNo) is a well-formed GSTIN with a right
+        /// check character; the screen shows its own message (the one it passes) otherwise.
+        /// </summary>
+        public bool CheckForCompanyGSTIN(string invalidMessage)
+        {
+            return new MasterValidatorService(null).validateGstin(CompSettings.GSTNo, out _);
         }
 
         /// <summary>

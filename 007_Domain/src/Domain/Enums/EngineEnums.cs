@@ -24,6 +24,11 @@ namespace Domain.Enums
         CreditNote = 18,
         CFormCredit = 18,
         PaymentVch = 19,
+        // The spellings the main window uses.
+        Receipt = ReceiptVch,
+        Contra = ContraVch,
+        Journal = JournalVch,
+        Payment = PaymentVch,
         SaleQuotation = 26,
         PurchaseQuotation = 27,
     }
