@@ -13,6 +13,7 @@ using System.IO;
 using System.Threading;
 using Controller.Services;
 using Controller.Registry;
+using Controller.Interfaces;
 
 namespace Presentation
 {

@@ -294,6 +294,26 @@ namespace Tests.Services
         }
     }
 
+    public class BackupRestoreServiceTests
+    {
+        [Fact]
+        public void SqlServerFactsComeFromServerProperties()
+        {
+            var repo = new RepoDouble<ICommonRepository>().On("getDataTable", a =>
+            {
+                var t = new System.Data.DataTable();
+                t.Columns.Add("v", typeof(string));
+                string property = (string)((object[])a[1])[0];
+                t.Rows.Add(property == "ProductVersion" ? "15.0.2000.5" : Environment.MachineName.ToLowerInvariant());
+                return t;
+            });
+            var service = new BackupRestoreService(repo.Instance);
+            Assert.Equal(15, service.GetSqlMajorVersion(service.GetInstalledSqlVersion()));
+            Assert.True(service.IsWorkingOnServer());
+            Assert.Equal(0, service.GetSqlMajorVersion("unknown"));
+        }
+    }
+
     public class NumberingServiceTests
     {
         [Fact]

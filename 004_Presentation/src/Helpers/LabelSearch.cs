@@ -143,7 +143,7 @@ namespace Presentation.Helpers
 
             var state = GetOrCreateState(root);
 
-            var popup = new frmGetText(GetTextFormType.LabelSearch, refreshLables: true);
+            var popup = new frmGetText(GetTextFormType.LabelSearch, true);
             var fvm = popup.ViewModel;
             if (fvm == null) return;
 

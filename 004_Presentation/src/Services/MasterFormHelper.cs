@@ -120,7 +120,7 @@ namespace Presentation.Services
                     customerType,
                     "Other Account",
                     "Cancel",
-                    showCloseButton: true);
+                    isPopupMode: true);
                 var optionsVm = (ViewModels.FrmOptionsViewModel)optionsPopup.DataContext;
                 // The overlay reports completion through the callback, which captures the chosen
                 // option.
@@ -234,14 +234,14 @@ namespace Presentation.Services
                 case 32: return new Views.FrmSchemeMast(1);
                 case 52: return new Views.FrmShortMaster((short)52, 0, 1);
                 case 26: return new Views.FrmShortMaster((short)26, 0, 1);
-                case 51: return new Views.SeriesMaster(0, 1, rectype: 51);
+                case 51: return new Views.SeriesMaster(0, 1, masterType: 51);
                 case 33: return new Views.FrmShortMaster((short)0, 33, 1);
                 default:
                     // getOFRecType is checked before the 1000–5000 custom range; the two ranges do
                     // not overlap.
                     int addOfRecType = getOFRecType(masterType);
                     if (addOfRecType > 0) return new Views.FrmShortMaster((short)masterType, addOfRecType, 1);
-                    if (masterType >= 1000 && masterType <= 5000) return new Views.FrmShortMaster((short)masterType, openFromRecType: 0, 1);
+                    if (masterType >= 1000 && masterType <= 5000) return new Views.FrmShortMaster((short)masterType, 0, 1);
                     return null;
             }
         }
@@ -308,7 +308,7 @@ namespace Presentation.Services
                     {
                         long catCode = MasterHelper.masterName2CodeIfExist(masterName, masterType);
                         if (catCode == 0) return null;
-                        return new Views.FrmShortMaster((short)masterType, openFromRecType: 0, FormMode: 2, CodeToEdit: catCode);
+                        return new Views.FrmShortMaster((short)masterType, 0, 2, catCode);
                     }
                     return null;
             }

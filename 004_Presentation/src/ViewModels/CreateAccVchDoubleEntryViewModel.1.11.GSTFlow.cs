@@ -624,7 +624,7 @@ namespace Presentation.ViewModels
 
         public void OpenCancelNarrationPopup()
         {
-            _cancellationNarrationPage = new frmGetText(GetTextFormType.CancellationNarration, isAddMode: true);
+            _cancellationNarrationPage = new frmGetText(GetTextFormType.CancellationNarration, true);
             var viewModel = _cancellationNarrationPage.ViewModel;
 
             viewModel.SetData(_cancellationNarrationData);

@@ -114,7 +114,7 @@ namespace Presentation.ViewModels
             var main = System.Windows.Application.Current.MainWindow?.DataContext as MainWindowViewModel;
             if (main != null)
             {
-                main.sideBarViewModel?.SelectByCode("M10-11-01-01", passwordProtecting: false);
+                main.sideBarViewModel?.SelectByCode("M10-11-01-01", false);
             }
         }
 

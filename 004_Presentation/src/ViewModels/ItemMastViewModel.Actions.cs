@@ -35,7 +35,7 @@ namespace Presentation.ViewModels
                             if (_mode == 2 && CompSettings.MaintainDetailedCheckList)
                             {
                                 // Show modification narration popup
-                                var narrationPopup = new frmGetText(GetTextFormType.ModificationNarration, isImportant: true);
+                                var narrationPopup = new frmGetText(GetTextFormType.ModificationNarration, true);
                                 var getTextVM = narrationPopup.ViewModel;
                                 if (getTextVM != null)
                                 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using Controller.Constants;
+using Domain.Enums;
 using Domain.Users.Policies;
 using Presentation.Authorization;
 using Presentation.Services;
@@ -146,7 +147,7 @@ namespace Presentation.ViewModels
                     openFrmExportMastData();
                     break;
                 case "M10-25-14":
-                    openMastListing(TableName: (int)DbTables.tacplcodeMast);
+                    openMastListing((int)DbTables.tacplcodeMast);
                     break;
 
 
@@ -163,7 +164,7 @@ namespace Presentation.ViewModels
                 #region Dashboard menu
 
                 case "M01-03":
-                    openAccountMaster(AcGroupInputType: "Customer", groupCode: 116);
+                    openAccountMaster("Customer", 1, 116);
                     break;
                 case "M01-01":
                     createSaleInvoice();
@@ -379,7 +380,7 @@ namespace Presentation.ViewModels
                 #region E-Invoice Data menu
 
                 case "M07-03-01":
-                    openSelectEInvoiceVchs(navigationPath: item.Code);
+                    openSelectEInvoiceVchs(item.Code);
                     break;
 
                 #endregion
@@ -387,16 +388,16 @@ namespace Presentation.ViewModels
                 #region E-Way Bill Data menu
 
                 case "M07-07-01":
-                    openSelectEInvoiceAndEWayVchs(navigationPath: item.Code);
+                    openSelectEInvoiceAndEWayVchs(item.Code);
                     break;
                 case "M07-01-01":
-                    openSelectEWayBillVchs(navigationPath: item.Code);
+                    openSelectEWayBillVchs(item.Code);
                     break;
                 case "M07-01-02":
-                    openSelectEInvoiceVchs(navigationPath: item.Code);
+                    openSelectEInvoiceVchs(item.Code);
                     break;
                 case "M07-01-03":
-                    openSelectEInvoiceAndEWayVchs(navigationPath: item.Code);
+                    openSelectEInvoiceAndEWayVchs(item.Code);
                     break;
 
                 #endregion
@@ -991,73 +992,73 @@ namespace Presentation.ViewModels
                     openItemGroupList();
                     break;
                 case "M10-15-06":  // Location Master
-                    openMastListing(TableName: (int)DbTables.tblocationMast);
+                    openMastListing((int)DbTables.tblocationMast);
                     break;
                 case "M10-15-07":  // Warehouse Master
-                    openMastListing(TableName: 3);
+                    openMastListing(3);
                     break;
                 case "M10-15-04":  // Cost Center Master
-                    openMastListing(TableName: (int)DbTables.tccMast);
+                    openMastListing((int)DbTables.tccMast);
                     break;
                 case "M10-15-22":  // Bill-To Ship-To Master
-                    openMastListing(TableName: (int)DbTables.tacplcodeMast);
+                    openMastListing((int)DbTables.tacplcodeMast);
                     break;
                 case "M10-15-16":  // Bank Master
-                    openMastListing(TableName: (int)DbTables.tbankMast);
+                    openMastListing((int)DbTables.tbankMast);
                     break;
                 case "M10-15-17":  // Branch Master
-                    openMastListing(TableName: (int)DbTables.tbankbranchMast);
+                    openMastListing((int)DbTables.tbankbranchMast);
                     break;
                 case "M10-15-15":  // Transporter Master
-                    openMastListing(TableName: (int)DbTables.transportMast);
+                    openMastListing((int)DbTables.transportMast);
                     break;
                 case "M10-15-32":  // Godown Movement Info Master
-                    openMastListing(TableName: (int)DbTables.tblorryMast);
+                    openMastListing((int)DbTables.tblorryMast);
                     break;
                 case "M10-15-23":  // Bank Onlie Service Master
-                    openMastListing(TableName: (int)DbTables.tposMast);
+                    openMastListing((int)DbTables.tposMast);
                     break;
                 case "M10-15-08":  // Industry Segment Master
-                    openMastListing(TableName: (int)DbTables.tindustrySegMast);
+                    openMastListing((int)DbTables.tindustrySegMast);
                     break;
                 case "M10-15-30":  // Broker Master
-                    openMastListing(TableName: (int)DbTables.tbrokerMast);
+                    openMastListing((int)DbTables.tbrokerMast);
                     break;
                 case "M10-15-31":  // Jurisdiction Master
-                    openMastListing(TableName: (int)DbTables.tJurisdictionMast);
+                    openMastListing((int)DbTables.tJurisdictionMast);
                     break;
                 case "M10-15-33":
-                    openMastListing(TableName: (int)DbTables.tvehicleMast);
+                    openMastListing((int)DbTables.tvehicleMast);
                     break;
                 case "M10-15-34":  // GST RCM Commodity Master  
-                    openMastListing(TableName: (int)DbTables.tRCMMast);
+                    openMastListing((int)DbTables.tRCMMast);
                     break;
                 case "M10-15-27":  // Mode of Payment Master
-                    openMastListing(TableName: (int)DbTables.tmodeofPaymentMast);
+                    openMastListing((int)DbTables.tmodeofPaymentMast);
                     break;
                 case "M10-15-18":  // Department Master
-                    openMastListing(TableName: (int)DbTables.tdeptMast);
+                    openMastListing((int)DbTables.tdeptMast);
                     break;
                 case "M10-15-19":  // Category Master
-                    openMastListing(TableName: (int)DbTables.tcatMast);
+                    openMastListing((int)DbTables.tcatMast);
                     break;
                 case "M10-15-20":  // Brand Master
-                    openMastListing(TableName: (int)DbTables.tbrandMast);
+                    openMastListing((int)DbTables.tbrandMast);
                     break;
                 case "M10-15-25":  // External Codes Master
-                    openMastListing(TableName: (int)DbTables.texternalcode);
+                    openMastListing((int)DbTables.texternalcode);
                     break;
                 case "M10-15-28":  // Account Closing Values
                     openFrmCompConfigInv();
                     break;
                 case "M10-15-26":  // Lot Number Master
-                    openMastListing(TableName: (int)DbTables.tlotnoMast);
+                    openMastListing((int)DbTables.tlotnoMast);
                     break;
                 case "M10-16-06":  // Batch Config Master
-                    openMastListing(TableName: 32);
+                    openMastListing(32);
                     break;
                 case "M10-16-07":  // Param Master
-                    openMastListing(TableName: 30);
+                    openMastListing(30);
                     break;
                 case "M10-15-29":  // Item Opening Values
                     openFrmCompConfigInv();
@@ -1170,14 +1171,14 @@ namespace Presentation.ViewModels
                     // passes only isSuperUser. Both open the same user listing and differ only in
                     // the OpenAsFrmUserLogMast flag.
                     UIExecutionGuard.run(
-                        restriction: [UserPolicy.isSuperUser(), UserPolicy.isNoUserExists()],
-                        onSuccessAction: () => openUserListing(OpenAsFrmUserLogMast: true)
+                        [UserPolicy.isSuperUser(), UserPolicy.isNoUserExists()],
+                        () => openUserListing(true)
                     );
                     break;
                 case "M10-19-02":  // Change Password
                     UIExecutionGuard.run(
-                        restriction: UserPolicy.isSuperUser(),
-                        onSuccessAction: () => openUserListing(OpenAsFrmUserLogMast: false)
+                        UserPolicy.isSuperUser(),
+                        () => openUserListing(false)
                     );
                     break;
 
@@ -1273,9 +1274,9 @@ namespace Presentation.ViewModels
                     // every other value uses 136. The other GSTR-2A codes below pass fixed desk
                     // numbers.
                     if (CompSettings.TypeOfDealer == 1)
-                        OpenSaveGSTR2A(deskno: 144, paraAutoOrManual: "Automatic");
+                        OpenSaveGSTR2A(144, "Automatic");
                     else
-                        OpenSaveGSTR2A(deskno: 136, paraAutoOrManual: "Automatic");
+                        OpenSaveGSTR2A(136, "Automatic");
                     break;
 
                 case "M07-05-02": // in TN M07-06-02-01

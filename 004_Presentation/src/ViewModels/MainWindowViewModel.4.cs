@@ -19,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Domain.Entities;
 using Domain.Enums;
-using static Controller.Helpers.MasterHelper;
 using ClosedXML.Excel;
 using System.Linq;
 using System.Drawing.Printing;
@@ -302,7 +301,7 @@ namespace Presentation.ViewModels
             if (index >= warnings.Count) return;
             var (title, message) = warnings[index];
             PopupService.Instance.ShowWarning(title, message,
-                onOK: () => showStartupWarningsSequentially(warnings, index + 1));
+                () => showStartupWarningsSequentially(warnings, index + 1));
         }
 
         private void checkNegativeCashAtStartup(System.Collections.Generic.List<(string title, string message)> warnings)
@@ -683,7 +682,7 @@ namespace Presentation.ViewModels
             navigationService.NavigateTo(new frmStockJournalVch(1));
         }
 
-        void createStptType(MasterTypes mastType, int mode, string name = "")
+        void createStptType(short mastType, int mode, string name = "")
         {
             navigationService.NavigateTo(new CreateSaleType(mastType, mode, name));
         }
@@ -693,7 +692,7 @@ namespace Presentation.ViewModels
             navigationService.NavigateTo(new CreateTaxCategory(mode, name));
         }
 
-        void createSalesman(int mode, string name)
+        void createSalesman(int mode, string name = "")
         {
             navigationService.NavigateTo(new CreateSalesman(1));
         }

@@ -697,7 +697,7 @@ namespace Presentation.ViewModels
                 () => MasterPolicy.canCreate(MasterEnums.FormConfigMasters.ItemMaster)()
                     || MasterPolicy.canModify(MasterEnums.FormConfigMasters.ItemMaster)(),
                 () => this.navigationService.NavigateTo(new frmImportWarehouseOpStock()),
-                hasDefault: false);
+                false);
         }
 
         private void openFrmBBdetails()
@@ -792,7 +792,7 @@ namespace Presentation.ViewModels
                 () => MasterPolicy.canCreate(MasterEnums.FormConfigMasters.ItemMaster)()
                     || MasterPolicy.canModify(MasterEnums.FormConfigMasters.ItemMaster)(),
                 () => this.navigationService.NavigateTo(new frmImportWarehouseOpStock()),
-                hasDefault: false);
+                false);
         }
 
         private void openBalSheetOpts()

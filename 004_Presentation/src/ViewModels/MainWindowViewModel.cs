@@ -134,7 +134,7 @@ namespace Presentation.ViewModels
             // Restore selection without firing SelectionChanged (prevents navigation)
             if (!string.IsNullOrEmpty(savedSelectedCode))
             {
-                sideBarViewModel.SelectByCode(savedSelectedCode, fireEvent: false);
+                sideBarViewModel.SelectByCode(savedSelectedCode, false);
             }
 
             // Force-collapse sub-item expansions if sidebar is currently collapsed

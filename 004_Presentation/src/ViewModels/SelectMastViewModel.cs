@@ -10,8 +10,6 @@ using System.Windows.Navigation;
 using Controller.BusyObjects;
 using Controller.Helpers;
 using Controller.Services;
-using CrossCutting.DataTransferObjects;
-using CrossCutting.Utilities;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;

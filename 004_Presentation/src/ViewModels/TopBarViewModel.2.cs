@@ -1,5 +1,6 @@
 using Controller.BusyObjects;
 using Controller.Constants;
+using Controller.Reports;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
@@ -110,7 +111,7 @@ namespace Presentation.ViewModels
                                 // non-Access provider this call needs the bar to have been built
                                 // with postLogin true; Access instead checks the company folder
                                 // built from dataPath plus the company code.
-                                bool chkUser = (bool)(GlobalVars.provider == (short)GlobalEnumAi.Access ? BusyObj.fi1.UserExistInCompany(path1, 0) : companyService.userExistsInCompany(BusyObj.compCode));
+                                bool chkUser = (bool)(GlobalVars.provider == (short)DatabaseProviders.Access ? BusyObj.fi1.UserExistInCompany(path1, 0) : companyService.userExistsInCompany(BusyObj.compCode));
                                 if (chkUser)
                                 {
                                     PopupService.Instance.ShowError(" Can't Reindex Database !", "Some other user is working in this company. Can't proceed for reindexing of databases.", null);
@@ -168,7 +169,7 @@ namespace Presentation.ViewModels
                                 string path1 = GlobalVars.dataPath + BusyObj.compCode;
                                 // Same concurrent-user guard as reindexing: rewriting books is
                                 // refused while anyone else is in the company.
-                                bool chkUser = (bool)(GlobalVars.provider == (short)GlobalEnumAi.Access ? BusyObj.fi1.UserExistInCompany(path1, 0) : companyService.userExistsInCompany(BusyObj.compCode));
+                                bool chkUser = (bool)(GlobalVars.provider == (short)DatabaseProviders.Access ? BusyObj.fi1.UserExistInCompany(path1, 0) : companyService.userExistsInCompany(BusyObj.compCode));
                                 if (chkUser)
                                 {
                                     PopupService.Instance.ShowError(" Can't Rewrite Books !", "Some other user is working in this company. Can't proceed for rewriting of books.", null);
@@ -330,7 +331,7 @@ namespace Presentation.ViewModels
                                 // server, so the warning below appears only for SQL Server
                                 // clients.
                                 bool isServer = true;
-                                if(GlobalVars.provider == (short)GlobalEnumAi.SQLServer)
+                                if(GlobalVars.provider == (short)DatabaseProviders.SQLServer)
                                 {
                                     isServer = BusyObj.os.WorkingOnServer;
                                 }
@@ -349,7 +350,7 @@ namespace Presentation.ViewModels
                                 if (proceed)
                                 {
                                     string path1 = GlobalVars.dataPath + BusyObj.compCode;
-                                    bool chkUser = (bool)(GlobalVars.provider == (short)GlobalEnumAi.Access ? BusyObj.fi1.UserExistInCompany(path1, 0) : companyService.userExistsInCompany(BusyObj.compCode));
+                                    bool chkUser = (bool)(GlobalVars.provider == (short)DatabaseProviders.Access ? BusyObj.fi1.UserExistInCompany(path1, 0) : companyService.userExistsInCompany(BusyObj.compCode));
                                     if (chkUser)
                                     {
                                         PopupService.Instance.ShowError(" Can't check vouchers !", "Some other user is working in this company. Can't proceed for Checking of Incomplete Vouchers.", null);
@@ -420,7 +421,7 @@ namespace Presentation.ViewModels
                                 // busy or bulk-process guard, only the server warning.
                                 bool isServer = true;
                                 bool proceed = true;
-                                if (GlobalVars.provider == (short)GlobalEnumAi.SQLServer)
+                                if (GlobalVars.provider == (short)DatabaseProviders.SQLServer)
                                 {
                                     isServer = BusyObj.os.WorkingOnServer;
                                 }
@@ -604,7 +605,7 @@ namespace Presentation.ViewModels
                         Text = "Create New Year " + formatFY(createNewYearTarget),
                         IsSeparatorBefore = true,
                         Command = new RelayCommand(o => {
-                            adminChangeFY(createNewYearTarget, createNewYear: true);
+                            adminChangeFY(createNewYearTarget, isCreateNewYear: true);
                         }, null)
                     });
                 }

@@ -112,7 +112,7 @@ namespace Presentation.ViewModels
         /// </summary>
         public static bool isBusyMagicSyncBlocking()
         {
-            if (!Authorization.CompLoginServices.IsBusyMagicSyncInProgress) return false;
+            if (!Authorization.CompLoginServices.IsSyteRiaSyncInProgress) return false;
             PopupService.Instance.ShowInfo("Background Process",
                 "Some background process is currently running in BusyMagic. Please try again in a few moments.", null);
             return true;

@@ -18,7 +18,7 @@ namespace Presentation.ViewModels
 {
     public partial class TopBarViewModel : INotifyPropertyChanged, IDisposable
     {
-        void executeFYChange(int targetYear, bool carryBals, int carryBalType, bool createNewYear)
+        void executeFYChange(int targetYear, bool carryBals, int carryBalType, bool createNewYear = false)
         {
             // Without carrying balances the switch goes straight to targetYear in one step.
             if (!carryBals)

@@ -1,6 +1,7 @@
 using Controller;
 using Controller.BusyObjects;
 using Controller.Constants;
+using Controller.Reports;
 using Controller.DTOs;
 using Controller.Helpers;
 using Domain;

@@ -48,14 +48,14 @@ namespace Presentation.ViewModels {
         }
 
         private void adminLogOut(object o) {
-	        if (TopBarViewModel.isSyteRiaSyncBlocking()) {
+	        if (TopBarViewModel.isBusyMagicSyncBlocking()) {
 		        return;
 	        }
             logOut();
         }
 
         private void adminCompanySwitch(object o) {
-	        if (TopBarViewModel.isSyteRiaSyncBlocking()) {
+	        if (TopBarViewModel.isBusyMagicSyncBlocking()) {
 		        return;
 	        }
 	        // Stops here when logout does not complete, so the create-company screen opens only

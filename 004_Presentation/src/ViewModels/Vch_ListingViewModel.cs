@@ -463,7 +463,7 @@ namespace Presentation.ViewModels
             }
 
             // 7. Ask for cancellation narration
-            var narrationPage = new frmGetText(GetTextFormType.CancellationNarration, isModal: true);
+            var narrationPage = new frmGetText(GetTextFormType.CancellationNarration, true);
             var narrationVm = narrationPage.ViewModel;
             if (narrationVm == null) return;
 
@@ -541,7 +541,7 @@ namespace Presentation.ViewModels
                 }
             }
 
-            var txtEWbEInvPage = new frmGetText(GetTextFormType.EWBEInvCancellation, isModal: true);
+            var txtEWbEInvPage = new frmGetText(GetTextFormType.EWBEInvCancellation, true);
             var txtEWbEInvVm = txtEWbEInvPage.ViewModel;
             if (txtEWbEInvVm == null) return false;
 
@@ -867,7 +867,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            var ewbCancelPage = new frmGetText(GetTextFormType.EWBCancellationOnly, isModal: true);
+            var ewbCancelPage = new frmGetText(GetTextFormType.EWBCancellationOnly, true);
             var ewbCancelVm = ewbCancelPage.ViewModel;
             if (ewbCancelVm == null) return;
 

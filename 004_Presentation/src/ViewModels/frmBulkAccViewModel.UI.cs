@@ -42,7 +42,7 @@ namespace Presentation.ViewModels
         {
             // A new page is created on every open, so values left in an earlier popup do not carry
             // over.
-            var page = new frmGetText(formType, useAsPopup: true);
+            var page = new frmGetText(formType, true);
             var pageVm = page.ViewModel;
 
             switch (formType)

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Presentation.Models;
 using Controller;
 using Domain.DTOs;
-using CrossCutting.Log;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;

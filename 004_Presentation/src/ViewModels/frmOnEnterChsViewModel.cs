@@ -10,6 +10,7 @@ using Presentation.Services;
 using Presentation.Commands;
 using Presentation.Views;
 using Controller.DTOs;
+using Controller.Reports;
 using Controller.Reports.OnEnterHandlers;
 using Controller.Reports.OnEnterHandlers.Handlers;
 using Controller.Helpers;

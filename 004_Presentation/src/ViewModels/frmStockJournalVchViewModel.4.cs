@@ -469,7 +469,7 @@ namespace Presentation.ViewModels
             string prefill = narration ?? string.Empty;
             try
             {
-                var popup = new frmGetText(GetTextFormType.CancellationNarration, showPassword: true);
+                var popup = new frmGetText(GetTextFormType.CancellationNarration, true);
                 // If the popup has no view model, the prefilled narration is used and the cancel
                 // goes on.
                 if (popup.ViewModel is not frmGetTextViewModel getTextVm) { proceed = true; return prefill; }

@@ -482,7 +482,7 @@ namespace Presentation.Views
                     }
                     // The format was already checked above, so only the remaining GSTIN checks run
                     // here.
-                    if (_vm.ValidateGSTINEntry(checkGSTINFormat: false))
+                    if (_vm.ValidateGSTINEntry(false))
                         TxtCompanyName.Focus();
                 }
                 finally

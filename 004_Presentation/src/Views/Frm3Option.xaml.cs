@@ -4,6 +4,7 @@ using System.Windows.Input;
 using Presentation.ViewModels;
 using Presentation.Services;
 using Controller.Services;
+using Controller.Helpers;
 
 namespace Presentation.Views
 {

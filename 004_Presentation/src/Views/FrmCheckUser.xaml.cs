@@ -34,7 +34,7 @@ namespace Presentation.Views
             _oldCompSync = oldCompSync;
             InitializeComponent();
             ThemeManager.Attach(this);
-            vm = new FrmCheckUserViewModel(userList, isLoginRequired: false);
+            vm = new FrmCheckUserViewModel(userList);
             DataContext = vm;
 
             vm.RequestClose += OnRequestClose;

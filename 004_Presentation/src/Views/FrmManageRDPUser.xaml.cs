@@ -23,7 +23,7 @@ namespace Presentation.Views
 
             // Defer loading to after first paint so the page shell stays responsive.
             Loaded += (_, __) =>
-                Dispatcher.BeginInvoke((Action)(() => _ = vm.initializeAsync()),
+                Dispatcher.BeginInvoke((Action)(() => vm.initializeAsync()),
                                         DispatcherPriority.ApplicationIdle);
         }
 

@@ -39,7 +39,7 @@ namespace Presentation.Views
         /// Rights are checked before the view model exists. A refused check returns with vm null
         /// and no handlers wired, so no key or validation handler can reach the null vm.
         /// </summary>
-        public FrmShortMaster(short masterType, int recType, int inputMode, long code)
+        public FrmShortMaster(short masterType, int recType, int inputMode, long code = 0)
         {
             InitializeComponent();
             Presentation.Services.ThemeManager.Attach(this);

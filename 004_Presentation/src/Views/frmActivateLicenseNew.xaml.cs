@@ -50,9 +50,9 @@ namespace Presentation.Views
             TxtGstin.MyTextChanged += (s, e) =>
             {
                 string text = TxtGstin.Text?.Trim();
-                // The task is discarded; the view model handles the outcome.
+                // The call is not awaited; the view model handles the outcome.
                 if (text?.Length == 15)
-                    _ = _vm.ValidateGstin(text);
+                    _vm.ValidateGstin(text);
             };
 
             // Lookup pincode when user finishes typing
@@ -60,7 +60,7 @@ namespace Presentation.Views
             {
                 string text = TxtPincode.Text?.Trim();
                 if (text?.Length == 6)
-                    _ = _vm.LookupPincode(text);
+                    _vm.LookupPincode(text);
             };
 
             // Queued so focus moves only after the raiser's handlers have returned.

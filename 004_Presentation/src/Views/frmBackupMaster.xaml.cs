@@ -29,7 +29,7 @@ namespace Presentation.Views
             // ── Subscribe to login popup request ───────────────────────────
             viewModel.RequestShowLogin += (s, e) =>
             {
-                var loginPage = new FrmCheckUser(viewModel.UserProfilesForAuth, isSwitchUser: false);
+                var loginPage = new FrmCheckUser(viewModel.UserProfilesForAuth, deleteCompanyMode: false);
 
                 // Wire login success → complete login
                 loginPage.LoginSuccessful += (ls, le) =>

@@ -43,7 +43,7 @@ namespace Presentation.Views
             viewModel.RequestShowDeleteAuth += (s, e) =>
             {
                 // isComeFromDeleteAuth=true: only authorized users can log in
-                var loginPage = new FrmCheckUser(viewModel.UserProfilesForDeleteAuth, isComeFromDeleteAuth: true);
+                var loginPage = new FrmCheckUser(viewModel.UserProfilesForDeleteAuth, deleteCompanyMode: true);
                 // The user name is read when login succeeds; if the page's view model or name is
                 // null, an empty name is passed on.
                 loginPage.LoginSuccessful += (ls, le) =>
@@ -65,7 +65,7 @@ namespace Presentation.Views
             {
                 // Uses the same user list as the delete flow; only the flag and the completion and
                 // cancel callbacks differ.
-                var loginPage = new FrmCheckUser(viewModel.UserProfilesForDeleteAuth, isComeFromDeleteAuth: false);
+                var loginPage = new FrmCheckUser(viewModel.UserProfilesForDeleteAuth, deleteCompanyMode: false);
                 loginPage.LoginSuccessful += (ls, le) =>
                 {
                     string authUserName = loginPage.ViewModel?.AuthenticatedUserName ?? "";

@@ -14,5 +14,8 @@ namespace Controller.DTOs
         private string _accountName;
         private double _amount;
         private string _vchType;
+
+        public string AccountName { get { return _accountName; } set { _accountName = value; } }
+        public double Amount { get { return _amount; } set { _amount = value; } }
     }
 }

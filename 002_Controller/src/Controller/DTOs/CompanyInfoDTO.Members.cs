@@ -20,5 +20,6 @@ namespace Controller.DTOs
         public string GSTNo { get; set; }
         public string LastLogin { get; set; }
         public string dataFilePath { get; set; }
+        public string GUID { get; set; }
     }
 }

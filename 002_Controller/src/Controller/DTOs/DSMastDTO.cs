@@ -38,6 +38,7 @@ namespace Controller.DTOs
             public bool NATUREALLOW { get; set; }
             public string MALLKEY { get; set; }
             public bool NATUREACTIVE { get; set; }
+            public int DiscountBasis { get; set; }
         }
     }
 }

@@ -16,5 +16,11 @@ namespace Controller.DTOs
         public string Status { get; set; }
         public bool IsValid { get; set; }
         public string SerialNo { get; set; }
+        public string Plan { get; set; }
+        public DateTime? ValidUpto { get; set; }
+        /// <summary>
+        /// Whether the licence allows SQL Server data; null when the licence does not say.
+        /// </summary>
+        public bool? SqlSupport { get; set; }
     }
 }

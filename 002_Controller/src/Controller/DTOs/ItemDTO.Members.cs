@@ -159,11 +159,11 @@ namespace Controller.DTOs
         public bool TrackSaleWarranty { get; set; }
         public short WarrantyMonths { get { return _warrantyMonths; } set { _warrantyMonths = value; } }
         public bool WarrantyRequired { get; set; }
-        public string tmpAltUnitCode { get; set; }
+        public long tmpAltUnitCode { get; set; }
         public int tmpBrokerCode { get; set; }
         public int tmpCode { get; set; }
         public long tmpGroupCode { get; set; }
-        public string tmpMainUnitCode { get; set; }
+        public long tmpMainUnitCode { get; set; }
         public int tmpTaxCategoryCode { get; set; }
     }
 }

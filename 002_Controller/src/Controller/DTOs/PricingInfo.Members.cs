@@ -16,8 +16,8 @@ namespace Controller.DTOs
         public double MarkupAmt { get; set; }
         public double MarkupPercentage { get; set; }
         public double Price { get; set; }
-        public int PriceDU { get; set; }
-        public object PricePU { get; set; }
+        public double PriceDU { get; set; }
+        public double PricePU { get; set; }
         public bool tmpCategoryPriceFound { get; set; }
     }
 }

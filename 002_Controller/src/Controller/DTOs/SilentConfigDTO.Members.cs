@@ -8,6 +8,10 @@ namespace Controller.DTOs
     /// </summary>
     public partial class SilentConfigDTO
     {
+        /// <summary>
+        /// Whether rejected entries are offered for approval (2 = yes).
+        /// </summary>
+        public int IncludeRejectedOptForApproval { get; set; }
         public string SPFromPPConfigAtVchSaving { get; set; }
     }
 }

@@ -305,6 +305,24 @@ namespace Controller.Helpers
         }
 
         /// <summary>
+        /// Splits an OLE Automation date into day, month and year (Gregorian).
+        /// </summary>
+        public static void GetDayMonthYear(ref int day, ref int month, ref int year, double oaDate, int dateType = 0)
+        {
+            GetDayMonthYear(out day, out month, out year, DateTime.FromOADate(oaDate), dateType);
+        }
+
+        /// <summary>
+        /// A date from its parts: Gregorian for date type 0, otherwise through the accounting
+        /// engine's calendar conversion.
+        /// </summary>
+        public static DateTime Convert2Date(int day, int month, int year, int dateType = 0)
+        {
+            if (dateType == 0) return new DateTime(year, month, day);
+            return (DateTime)Controller.BusyObjects.BusyObj.cl.Convert2Date((short)day, (short)month, (short)year, (short)dateType);
+        }
+
+        /// <summary>
         /// Name of a calendar month (1 = January); "" outside 1..12.
         /// </summary>
         public static string GetFullMonthStr(int month)

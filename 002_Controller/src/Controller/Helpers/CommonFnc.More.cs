@@ -34,6 +34,16 @@ namespace Controller.Helpers
 
         public static string VchType2Name(int vchType) => vchType2FullName(vchType);
 
+        /// <summary>
+        /// Names of all voucher types, in voucher-type code order.
+        /// </summary>
+        public static List<string> getAllVoucherTypesList(bool flag = false)
+        {
+            var keys = new List<int>(VchTypeFullNames.Keys);
+            keys.Sort();
+            return keys.ConvertAll(k => VchTypeFullNames[k]);
+        }
+
         public static string masterCode2Name(long code) => MasterHelper.masterCode2NameIfExist(code);
 
         /// <summary>

@@ -12,6 +12,20 @@ namespace Controller.Helpers
 
         private IGSTRepository _gstRepository;
 
+        private static readonly string[] CancelReasons = { "Duplicate", "Order Cancelled", "Data Entry Mistake", "Others" };
+
+        /// <summary>
+        /// Portal code of an e-way bill / e-invoice cancellation reason: 1 Duplicate, 2 Order
+        /// Cancelled, 3 Data Entry Mistake, 4 Others (case ignored); 0 for any other text.
+        /// </summary>
+        public static int EWayEInvoiceReasonStr2Num(string reason)
+        {
+            string r = (reason ?? string.Empty).Trim();
+            for (int i = 0; i < CancelReasons.Length; i++)
+                if (string.Equals(CancelReasons[i], r, System.StringComparison.OrdinalIgnoreCase)) return i + 1;
+            return 0;
+        }
+
         private IGSTRepository gstRepository()
         {
             return _gstRepository ?? (_gstRepository = Controller.Registry.ServiceRegistry.Resolve<IGSTRepository>());

@@ -144,6 +144,42 @@ namespace Controller.Helpers
             return (string)Controller.BusyObjects.BusyObj.fi.MasterName2Series(masterName ?? string.Empty) ?? string.Empty;
         }
 
+        private const string GSTIN_CHARS = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+
+        /// <summary>
+        /// Checks the 15th character of a GSTIN, the check character over the first 14 (base 36,
+        /// weights 1 and 2 alternating). On failure msg says why.
+        /// </summary>
+        public static bool GSTINValidation4CheckSum(string gstin, ref string msg)
+        {
+            string g = (gstin ?? string.Empty).Trim().ToUpperInvariant();
+            if (g.Length != 15)
+            {
+                msg = "GSTIN must be 15 characters long.";
+                return false;
+            }
+            int sum = 0;
+            for (int i = 0; i < 14; i++)
+            {
+                int value = GSTIN_CHARS.IndexOf(g[i]);
+                if (value < 0)
+                {
+                    msg = "GSTIN may hold only letters and digits.";
+                    return false;
+                }
+                int product = value * (i % 2 == 0 ? 1 : 2);
+                sum += product / 36 + product % 36;
+            }
+            char check = GSTIN_CHARS[(36 - sum % 36) % 36];
+            if (g[14] != check)
+            {
+                msg = "Invalid GSTIN (check character does not match).";
+                return false;
+            }
+            msg = string.Empty;
+            return true;
+        }
+
         /// <summary>
         /// A party: a master (or group) under Sundry Creditors or Sundry Debtors.
         /// </summary>

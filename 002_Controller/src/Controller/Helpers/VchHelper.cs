@@ -24,5 +24,13 @@ namespace Controller.Helpers
         {
             return ServiceRegistry.Resolve<IVoucherNumberingRepository>().getVchNumInfoData(vchSeriesCode);
         }
+
+        /// <summary>
+        /// Has the accounting engine create a voucher series of this name for a voucher type.
+        /// </summary>
+        public static void SaveVchSeriesForMultiSeriesCreation(string seriesName, int vchType)
+        {
+            Controller.BusyObjects.BusyObj.fi1.SaveVchSeriesForMultiSeriesCreation(seriesName, vchType);
+        }
     }
 }

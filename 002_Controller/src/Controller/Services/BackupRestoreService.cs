@@ -15,7 +15,7 @@ namespace Controller.Services
         private string m_UserName;
         private string m_Remarks;
     }
-    public class BackupRestoreService
+    public partial class BackupRestoreService
     {
         /// <summary>
         /// Extra configuration files added to every backup alongside the data archives.

@@ -17,6 +17,51 @@ namespace Controller.Authorization.AuthServices
         private readonly IUserRepository _userRepository;
         private Dictionary<string, string> DbtoEntityColumns;
 
+        public UserService() : this(Controller.Registry.ServiceRegistry.Resolve<IUserRepository>())
+        {
+        }
+
+        public UserService(IUserRepository userRepository)
+        {
+            _userRepository = userRepository;
+        }
+
+        public bool checkIfAuthEnabledInBusy() => _userRepository.checkIfAuthEnabledInBusy();
+
+        public bool checkIfSuperUserExists() => _userRepository.checkIfSuperUserExists();
+
+        public bool checkIfUserExists(string userName) => _userRepository.checkIfUserExists(userName);
+
+        public bool isSuperUser(string userName) => _userRepository.isSuperUser(userName);
+
+        public List<string> getUserList(bool includeActiveFlag = false, bool defaultFirstRecord = false)
+            => _userRepository.getUserList(includeActiveFlag, defaultFirstRecord);
+
+        /// <summary>
+        /// Deletes a user; false with the reason in message when the store refuses.
+        /// </summary>
+        public bool deleteUser(string userName, out string message)
+        {
+            _userRepository.deleteUser(userName, out message);
+            return string.IsNullOrEmpty(message);
+        }
+
+        /// <summary>
+        /// Stores a new password (hashed) for a user.
+        /// </summary>
+        public bool updatePassword(string userName, string newPassword, ref string message)
+        {
+            UserProfileEntity profile = _userRepository.getUserProfileByUserName(userName, out string err);
+            if (profile == null)
+            {
+                message = string.IsNullOrEmpty(err) ? "User '" + userName + "' does not exist." : err;
+                return false;
+            }
+            profile.password = new PasswordService().hashPassword(newPassword);
+            _userRepository.updateUserPassword(profile);
+            return true;
+        }
+
         /// <summary>
         /// One node per table or column; Columns holds child nodes, so a table node nests its
         /// columns.

@@ -1,0 +1,10 @@
+namespace Controller.Authorization.UserDTOs
+{
+    /// <summary>
+    /// Outcome of mapping existing users into the company's user store.
+    /// </summary>
+    public class UserMapDTO
+    {
+        public bool userSaved { get; set; }
+    }
+}
