@@ -242,7 +242,12 @@ namespace Tests.Services
             {
                 CompSettings.QtyDecimal = 3; CompSettings.AlternateUnit = true; CompSettings.Address1 = "Plot 4 & <Main> Rd";
                 string msg = "";
-                Assert.True(service.saveCompSettings(ref msg));
+                int raised = 0;
+                Action onSaved = () => raised++;
+                CompanyService.CompSettingsSaved += onSaved;
+                try { Assert.True(service.saveCompSettings(ref msg)); }
+                finally { CompanyService.CompSettingsSaved -= onSaved; }
+                Assert.Equal(1, raised);
                 CompSettings.QtyDecimal = 0; CompSettings.AlternateUnit = false; CompSettings.Address1 = "";
                 service.loadCompSettings(false);
                 Assert.Equal((3, true, "Plot 4 & <Main> Rd"), (CompSettings.QtyDecimal, CompSettings.AlternateUnit, CompSettings.Address1));

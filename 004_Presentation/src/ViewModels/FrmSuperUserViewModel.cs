@@ -7,6 +7,7 @@ using System.Windows.Input;
 
 using Controller;
 using Controller.Authorization.AuthServices;
+using Constants = Controller.Constants;
 using Controller.Authorization.UserDTOs;
 
 using Presentation.Commands;

@@ -797,7 +797,7 @@ namespace Presentation.ViewModels
         {
             // This dialog is built from an explicitly created view model, so the subscription
             // needs no DataContext type check.
-            var vm = new frmGetTextViewModel(isPopupMode: true);
+            var vm = new frmGetTextViewModel(true);
             var page = new frmGetText(vm);
             // Subscribe to VM's RequestClose event (MVVM proper approach)
             vm.RequestClose += (s, result) => closePopupOverlay();

@@ -128,9 +128,9 @@ namespace Presentation.ViewModels
             }
 
 
-            string vchType = MasterHelper.VchType2ShortName(_vchType);
+            string vchTypeName = MasterHelper.VchType2ShortName(_vchType);
             string dt = _vchDate.ToString("dd-MM-yyyy");
-            VchInfoText = $"VchType : {vchType}  ;  Date : {dt}  ;  VchNo : {_vchNo}";
+            VchInfoText = $"VchType : {vchTypeName}  ;  Date : {dt}  ;  VchNo : {_vchNo}";
             setInfo1Caption();
         }
 

@@ -54,7 +54,7 @@ namespace Presentation.Views
             }
 
             // Must come before InitializeControls, which reads vm's UQC lists.
-            vm = new UnitMasterViewModel(mode: mode, mastName: mastName);
+            vm = new UnitMasterViewModel(inputMode: mode, mastName: mastName);
 
             this.DataContext = vm;
 
@@ -185,7 +185,7 @@ namespace Presentation.Views
         private void TxtUQC_GotFocus(object sender, RoutedEventArgs e)
         {
             // Check UnitName validation
-            if (!vm.validateUnitName(showMsg: false))
+            if (!vm.validateUnitName(showMessage: false))
             {
                 TxtUnitName.Focus();
             }
@@ -198,7 +198,7 @@ namespace Presentation.Views
         private void TxtUQCEInv_GotFocus(object sender, RoutedEventArgs e)
         {
             // Check UnitName validation
-            if (!vm.validateUnitName(showMsg: false))
+            if (!vm.validateUnitName(showMessage: false))
             {
                 TxtUnitName.Focus();
             }
@@ -211,7 +211,7 @@ namespace Presentation.Views
         private void TxtUQCEWay_GotFocus(object sender, RoutedEventArgs e)
         {
             // Check UnitName validation
-            if (!vm.validateUnitName(showMsg: false))
+            if (!vm.validateUnitName(showMessage: false))
             {
                 TxtUnitName.Focus();
             }
@@ -294,7 +294,7 @@ namespace Presentation.Views
             }
 
             // Check database uniqueness for non-empty UnitName
-            e.IsValid = vm.validateUnitName(isValidation: true);
+            e.IsValid = vm.validateUnitName(showMessage: true);
         }
 
         // Validation for UnitAlias field using the standard ValidateEntry event

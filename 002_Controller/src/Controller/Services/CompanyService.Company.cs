@@ -1,8 +1,30 @@
+using System.Collections.Generic;
+using Controller.Constants;
+using Controller.DTOs;
+
 namespace Controller.Services
 {
     public partial class CompanyService
     {
         public void closeCompany() => Repo.closeCompany();
+
+        /// <summary>
+        /// Companies in the data folder given (the repository scans GlobalVars.dataPath, which is
+        /// pointed there for the call).
+        /// </summary>
+        public List<CompanyInfoDTO> getCompanyList(string dataPath, bool listBackupFYCompForcefully = false)
+        {
+            string saved = GlobalVars.dataPath;
+            GlobalVars.dataPath = dataPath;
+            try
+            {
+                return Repo.getCompanyList(out _, string.Empty, string.Empty, listBackupFYCompForcefully);
+            }
+            finally
+            {
+                GlobalVars.dataPath = saved;
+            }
+        }
 
         /// <summary>Copies the users of another company into the open one.</summary>
         public bool copyUsers(string companyCode, ref string errorMessage) => Repo.copyUsersFromCompany(companyCode, ref errorMessage);

@@ -9,6 +9,11 @@ namespace Controller.Services
     public partial class CompanyService
     {
         /// <summary>
+        /// Raised after the company settings are stored, so open screens can reread them.
+        /// </summary>
+        public static event Action CompSettingsSaved;
+
+        /// <summary>
         /// Reads the company settings stored in the company database into CompSettings (nothing
         /// changes when none are stored). They are always read from the database, whatever the flag.
         /// </summary>
@@ -33,7 +38,9 @@ namespace Controller.Services
                     && !f.FieldType.IsEnum && !f.FieldType.IsPrimitive && f.FieldType != typeof(decimal)) continue;
                 root.Add(new XElement(f.Name, settingText(f.GetValue(null))));
             }
-            return Repo.saveCompSettings(root.ToString(SaveOptions.DisableFormatting), ref result);
+            bool saved = Repo.saveCompSettings(root.ToString(SaveOptions.DisableFormatting), ref result);
+            if (saved) CompSettingsSaved?.Invoke();
+            return saved;
         }
 
         private static string settingText(object value)

@@ -13,7 +13,7 @@ using System.Net.Http.Headers;
 
 namespace Controller.Services
 {
-    public class OtherServicesExt
+    public partial class OtherServicesExt
     {
         /// <summary>
         /// Pairs one bank statement column with the field it maps to.

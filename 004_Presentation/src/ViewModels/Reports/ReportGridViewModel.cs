@@ -1,0 +1,6 @@
+namespace Presentation.ViewModels.Reports
+{
+    public partial class ReportGridViewModel
+    {
+    }
+}
