@@ -407,7 +407,7 @@ namespace Presentation.ViewModels
             // is not called on this path.
             if (obj is DependencyObject dependencyObject)
             {
-                var navService = NavigationService.GetNavigationService(dependencyObject);
+                var navService = System.Windows.Navigation.NavigationService.GetNavigationService(dependencyObject);
                 if (navService != null && navService.CanGoBack)
                 {
                     navService.GoBack();

@@ -564,7 +564,7 @@ namespace Presentation.ViewModels
         {
             if (obj is DependencyObject dep)
             {
-                var navService = NavigationService.GetNavigationService(dep);
+                var navService = System.Windows.Navigation.NavigationService.GetNavigationService(dep);
                 if (navService != null && navService.CanGoBack)
                     navService.GoBack();
                 else

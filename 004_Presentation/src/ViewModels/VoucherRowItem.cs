@@ -337,7 +337,7 @@ namespace Presentation.ViewModels
             {
                 if (_rowData.L1 != value)
                 {
-                    _rowData.L1 = value;
+                    _rowData.L1 = (int)value;
                     OnPropertyChanged(nameof(L1));
                 }
             }

@@ -12,10 +12,13 @@ namespace Controller.DTOs
         public DateTime CurrencyConDate { get; set; }
         public bool DataFreezed { get; set; }
         public DateTime FreezeDate { get; set; }
-        public int FreezeType { get; set; }
+        public FreezeType FreezeType { get { return FreezenType; } set { FreezenType = value; } }
         public bool OpAccountBal { get; set; }
         public bool OpCostCentreBal { get; set; }
         public bool OpItemBal { get; set; }
-        public object PartialFreezConfig { get; set; }
+        /// <summary>
+        /// Partial freeze settings keyed by voucher type.
+        /// </summary>
+        public Dictionary<int, FreezeVchConfigDTO> PartialFreezConfig { get; set; }
     }
 }

@@ -35,6 +35,11 @@ namespace Controller.DTOs
         /// </summary>
         Full,
         Partial,
-        Account
+        Account,
+        /// <summary>
+        /// The names the freeze checks use for Full and Partial.
+        /// </summary>
+        FreezeAll = Full,
+        FreezeSelected = Partial
     }
 }

@@ -8,9 +8,9 @@ namespace Controller.DTOs
     /// </summary>
     public partial class FreezeVchConfigDTO
     {
-        public bool Frze { get; set; }
-        public List<object> FrzeCol { get; set; }
-        public DateTime FrzeDate { get; set; }
-        public int FrzeType { get; set; }
+        public bool Frze { get { return IsFreezSrcoped; } set { IsFreezSrcoped = value; } }
+        public List<SeriesWiseFrzeDTO> FrzeCol { get { return VchSrciesWiseToFreze; } set { VchSrciesWiseToFreze = value; } }
+        public DateTime FrzeDate { get { return ToFreezeDate; } set { ToFreezeDate = value; } }
+        public PartialFreezeMode FrzeType { get { return FreezeMode; } set { FreezeMode = value; } }
     }
 }

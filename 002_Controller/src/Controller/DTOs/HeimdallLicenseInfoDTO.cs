@@ -17,7 +17,7 @@ namespace Controller.DTOs
         public bool IsValid { get; set; }
         public string SerialNo { get; set; }
         public string Plan { get; set; }
-        public DateTime? ValidUpto { get; set; }
+        public DateTime ValidUpto { get; set; }
         /// <summary>
         /// Whether the licence allows SQL Server data; null when the licence does not say.
         /// </summary>

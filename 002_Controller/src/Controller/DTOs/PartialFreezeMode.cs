@@ -12,5 +12,10 @@ namespace Controller.DTOs
         None = 0,
         ApplyToAll = 1,
         ApplyOnSeries = 2,
+        /// <summary>
+        /// The names the freeze checks use: one date for the voucher type, or dates per series.
+        /// </summary>
+        SingleDate = ApplyToAll,
+        MultipleDate = ApplyOnSeries,
     }
 }

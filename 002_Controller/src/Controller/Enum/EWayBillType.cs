@@ -8,6 +8,11 @@ namespace Controller.Enum
     public enum EWayBillType
     {
         GeneratedBySelf = 0,  
-        GeneratedByOthers = 1 
+        GeneratedByOthers = 1,
+        /// <summary>
+        /// The names the sidebar uses for the same two kinds.
+        /// </summary>
+        Self = GeneratedBySelf,
+        OtherTransporter = GeneratedByOthers
     }
 }

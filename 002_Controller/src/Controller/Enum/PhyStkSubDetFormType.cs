@@ -8,6 +8,10 @@ namespace Controller.Enum
         Parameter = 1,
         MRP = 2,
         Batch = 3,
-        SerialNo = 4
+        SerialNo = 4,
+        /// <summary>
+        /// Physical stock valuation, the form's fifth kind.
+        /// </summary>
+        PhyStkVal = 5
     }
 }

@@ -46,6 +46,25 @@ namespace Controller.Helpers
 
         public static string masterCode2Name(long code) => MasterHelper.masterCode2NameIfExist(code);
 
+        public static string masterName2Series(string masterName) => MasterHelper.MasterName2Series(masterName);
+
+        /// <summary>
+        /// True when the company works under GST in India and the engine reports the licence
+        /// service expired, so the GST online features stay closed.
+        /// </summary>
+        public static bool BLSExpired4BasicOnwardEditionInGSTIndia()
+        {
+            if (!Controller.Constants.CompSettings.ApplicableGSTIndia) return false;
+            try
+            {
+                return (bool)Controller.BusyObjects.BusyObj.comp.BLSExpired;
+            }
+            catch (Exception)
+            {
+                return true;
+            }
+        }
+
         /// <summary>
         /// Whether master mastCode is group grpCode or lies under it.
         /// </summary>

@@ -8,6 +8,9 @@ namespace Controller.Services
     {
         public void closeCompany() => Repo.closeCompany();
 
+        /// <summary>True when the open company has financial years besides the current one.</summary>
+        public bool checkIfOtherFinYearsExist() => Repo.getAllFinYears(string.Empty).Count > 1;
+
         /// <summary>
         /// Companies in the data folder given (the repository scans GlobalVars.dataPath, which is
         /// pointed there for the call).

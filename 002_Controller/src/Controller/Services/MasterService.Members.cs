@@ -32,6 +32,16 @@ namespace Controller.Services
             });
         }
 
+        /// <summary>
+        /// True when the master is a control master (one the program itself needs), with the
+        /// reason in message.
+        /// </summary>
+        public bool ControlMaster(int mastCode, ref string message)
+        {
+            string name = string.Empty;
+            return Repo.checkControlMaster(mastCode, ref name, ref message);
+        }
+
         public bool ifTranExistForSL(int mastCode, ref string message)
         {
             bool exists = Repo.ifTranExistForSL(mastCode, out string text);

@@ -1,7 +1,4 @@
-using Axis.Misc.Structures.Spread;
 using CrossCutting;
-using CrossCutting.Structures.MiscSt;
-using CrossCutting.Structures.MisStruct;
 using Domain;
 using Heimdall;
 using System;
@@ -9,7 +6,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using static Presentation.ViewModels.Reports.ClsReportOptionVM;
 
 namespace Presentation.ViewModels.Reports
 {

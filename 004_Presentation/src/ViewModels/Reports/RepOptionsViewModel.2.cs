@@ -1,5 +1,3 @@
-using BusyGSTr;
-using BusyMasters;
 using Controller;
 using Controller.BusyObjects;
 using Controller.DTOs;

@@ -17,15 +17,12 @@ using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
-using static Domain.Models.Tally.Inventory.BillCrNoteAdj;
 using Controller.Interfaces.Reports;
 using LiveChartsCore;
 using System.Security.RightsManagement;
 using System.Security.Policy;
 using System.CodeDom;
 using PdfSharp;
-using SreeGSTR2.Views;
-using CrossCutting.JSON;
 using System.Security.Principal;
 
 namespace Presentation.ViewModels.Reports

@@ -6,11 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Controller.DTOs;
 using Controller.Helpers;
-using Model.Heimdall;
-using Model.Heimdall.Sales;
-using Model.Heimdall.Irsaliye;
-using Model.Heimdall.Disposition;
-using Model.Heimdall.Monitor;
 
 namespace Presentation.ViewModels.Reports
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using CrossCutting;
 using Controller;
 using Controller.DTOs;
-using DTO.Reports;
 
 namespace Presentation.ViewModels.Reports;
 

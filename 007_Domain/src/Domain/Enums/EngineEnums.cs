@@ -1,10 +1,10 @@
 namespace Domain.Enums
 {
     // Codes of the accounting engine that the screens name as Domain.Enums.X. Only the members the
-    // callers use are listed. The voucher type codes are the ones the main window opens its voucher
-    // screens with (sale 9, purchase 2, sale order 12, purchase order 13, quotations 26/27, challans
-    // 11/4, stock transfer 5, receipt 14, payment 19) and the names the registers give (contra 15,
-    // journal 16, debit note 17, credit note 18); notes with and without items share their code.
+    // callers use are listed. The voucher type codes are those of Controller.Constants.VoucherConstants
+    // (purchase 2, material receipt 4, stock transfer 5, sale 9, material issue 11, orders 12/13,
+    // receipt 14, contra 15, journal 16, notes 17/18, payment 19, quotations 26/27, indent 31), which
+    // the main window also opens its voucher screens with; notes with and without items share a code.
 
     /// <summary>Voucher types as the engine and the bulk upload of documents name them.</summary>
     public enum VchType
@@ -29,6 +29,10 @@ namespace Domain.Enums
         Contra = ContraVch,
         Journal = JournalVch,
         Payment = PaymentVch,
+        TaxInvoice = Invoice,
+        PurchaseInvoice = Bill,
+        SaleQuot = SaleQuotation,
+        Indent = 31,
         SaleQuotation = 26,
         PurchaseQuotation = 27,
     }

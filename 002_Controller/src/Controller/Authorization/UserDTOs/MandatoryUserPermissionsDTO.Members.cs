@@ -12,20 +12,20 @@ namespace Controller.Authorization.UserDTOs
         public bool bindHdd { get; set; }
         public string branchName { get; set; }
         public string departmentName { get; set; }
-        public string disableMasterSeriesGrpFilterOnReports { get; set; }
-        public string disableVchSeriesGrpFilterOnReports { get; set; }
+        public bool disableMasterSeriesGrpFilterOnReports { get; set; }
+        public bool disableVchSeriesGrpFilterOnReports { get; set; }
         public string executiveName { get; set; }
         public string hddErrorMessage { get; set; }
         public string hddNo { get; set; }
         public int hierarchyLevel { get; set; }
         public string masterSeriesGrpName { get; set; }
-        public object readCtrlFromOtherUser { get; set; }
-        public object specifyBranch { get; set; }
+        public bool readCtrlFromOtherUser { get; set; }
+        public bool specifyBranch { get; set; }
         public object specifyExecutive { get; set; }
-        public string specifyMasterSeriesGrp { get; set; }
-        public string specifyVchSeriesGrp { get; set; }
+        public bool specifyMasterSeriesGrp { get; set; }
+        public bool specifyVchSeriesGrp { get; set; }
         public string stateName { get; set; }
-        public bool userNameForCtrl { get; set; }
+        public string userNameForCtrl { get; set; }
         public string vchSeriesGrpName { get; set; }
     }
 }

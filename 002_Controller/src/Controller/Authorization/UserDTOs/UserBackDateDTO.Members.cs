@@ -15,7 +15,7 @@ namespace Controller.Authorization.UserDTOs
         public int financialYear { get; set; }
         public int maxBackDateDays { get; set; }
         public object orderOfEntity { get; set; }
-        public string vchSeriesCode { get; set; }
+        public int vchSeriesCode { get; set; }
         public string vchSeriesName { get; set; }
         public string vchTypeName { get; set; }
         public int vchtype { get; set; }

@@ -11,6 +11,6 @@ namespace Controller.Authorization.UserDTOs
         public bool canView { get; set; }
         public int entityType { get; set; }
         public object orderOfEntity { get; set; }
-        public int recordType { get; set; }
+        public Domain.Enums.EntityType recordType { get; set; }
     }
 }

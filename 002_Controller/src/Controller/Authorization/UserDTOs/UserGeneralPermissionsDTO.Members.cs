@@ -49,9 +49,9 @@ namespace Controller.Authorization.UserDTOs
         public string masterSeriesGrpName { get; set; }
         public string priceCategoryForPurchase { get; set; }
         public string priceCategoryForSales { get; set; }
-        public int queryMode { get; set; }
+        public Domain.Enums.SqlQueryMode queryMode { get; set; }
         public bool readCtrlFromOtherUser { get; set; }
-        public object reportNotes { get; set; }
+        public string reportNotes { get; set; }
         public bool restrictBackDateEntries { get; set; }
         public bool sendEmailSmsNotOfflineMode { get; set; }
         public bool setLoginSchedule { get; set; }

@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Presentation.Services;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    /// <summary>
+    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// CreateSaleTypeViewModel, which does the loading, validation and saving, and goes back when the view
+    /// model asks to close.
+    /// </summary>
+    public partial class CreateSaleType : Page
+    {
+        private readonly CreateSaleTypeViewModel vm;
+
+        public CreateSaleType(short masterType, int mode, string name = "")
+        {
+            InitializeComponent();
+            ThemeManager.Attach(this);
+            vm = new CreateSaleTypeViewModel(masterType, mode, name);
+            DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            vm.FocusNameRequested += (s, e) => TxtName.Focus();
+            Loaded += (s, e) => TxtName.Focus();
+        }
+    }
+}

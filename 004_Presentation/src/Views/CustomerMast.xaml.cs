@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Presentation.Services;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    /// <summary>
+    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// CustomerMastViewModel, which does the loading, validation and saving, and goes back when the view
+    /// model asks to close.
+    /// </summary>
+    public partial class CustomerMast : Page
+    {
+        private readonly CustomerMastViewModel vm;
+
+        public CustomerMast(string title, int mode, string modifyAccName = "", int? groupCode = null, int AccountType = 0)
+        {
+            InitializeComponent();
+            ThemeManager.Attach(this);
+            vm = new CustomerMastViewModel(title, mode, modifyAccName, groupCode ?? (AccountType != 0 ? AccountType : (int?)null));
+            DataContext = vm;
+            vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+
+            Loaded += (s, e) => TxtName.Focus();
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Presentation.Services;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    /// <summary>
+    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// FrmAccountOtherViewModel, which does the loading, validation and saving, and goes back when the view
+    /// model asks to close.
+    /// </summary>
+    public partial class FrmAccountOther : Page
+    {
+        private readonly FrmAccountOtherViewModel vm;
+
+        public FrmAccountOther(string title, int mode, string accountName = "")
+        {
+            InitializeComponent();
+            ThemeManager.Attach(this);
+            vm = new FrmAccountOtherViewModel(title, mode, accountName);
+            DataContext = vm;
+            vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            vm.FocusRequested += (s, e) => TxtName.Focus();
+            Loaded += (s, e) => TxtName.Focus();
+        }
+    }
+}

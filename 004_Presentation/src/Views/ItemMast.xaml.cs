@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Presentation.Services;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    /// <summary>
+    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// ItemMastViewModel, which does the loading, validation and saving, and goes back when the view
+    /// model asks to close.
+    /// </summary>
+    public partial class ItemMast : Page
+    {
+        private readonly ItemMastViewModel vm;
+
+        public ItemMast(int mode, string itemName = "")
+        {
+            InitializeComponent();
+            ThemeManager.Attach(this);
+            vm = new ItemMastViewModel(mode, itemName);
+            DataContext = vm;
+            vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            vm.FocusRequested += (s, e) => TxtName.Focus();
+            Loaded += (s, e) => TxtName.Focus();
+        }
+    }
+}

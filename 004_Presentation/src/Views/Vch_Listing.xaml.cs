@@ -1,0 +1,154 @@
+// Voucher list page: the first commit names it (NavigationService, MainWindowViewModel, FrmDashboard2ViewModel)
+// but lacks it; written in its plainest working form around Vch_ListingViewModel.
+using Controller.Constants;
+using Controller.DTOs;
+using Presentation.Services;
+using Presentation.ViewModels;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+
+namespace Presentation.Views
+{
+    public partial class Vch_Listing : Page
+    {
+        public Vch_ListingViewModel ViewModel { get; }
+
+        public Vch_Listing(int vchType, bool isChallanMode = false)
+        {
+            InitializeComponent();
+            ViewModel = new Vch_ListingViewModel(vchType, isChallanMode);
+            DataContext = ViewModel;
+
+            // A caller (the dashboard) may have left a date range for the list to open with.
+            var saved = Vch_ListingViewModel.GetAndClearSavedDateFilter();
+            ViewModel.setInitialDateFilter(saved.from, saved.to, saved.label);
+
+            ViewModel.CreateVoucherRequested += () => openVoucher(1, 0);
+            ViewModel.RequestNavigateBack += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            ViewModel.HighlightVoucherRequested += highlightVoucher;
+            ViewModel.FocusFirstRowRequested += focusFirstRow;
+            buildColumns();
+            buildActionMenu();
+            Loaded += onLoaded;
+        }
+
+        private bool _loadedOnce;
+
+        private void onLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_loadedOnce)
+            {
+                // Back from a voucher page: reload when a voucher was saved meanwhile.
+                if (Vch_ListingViewModel.CheckAndClearNeedsRefresh()) ViewModel.refreshData();
+                return;
+            }
+            _loadedOnce = true;
+            ViewModel.completeInitialization();
+            buildColumns();
+            txtSearch.Focus();
+        }
+
+        // One column per visible header of the listing config, bound to the row's Cn property.
+        private void buildColumns()
+        {
+            dgVouchers.Columns.Clear();
+            foreach (ReportHeaderDTO h in ViewModel.ColumnHeaders)
+            {
+                if (string.Equals(h.Visibility, "Collapsed", StringComparison.OrdinalIgnoreCase)
+                    || string.IsNullOrEmpty(h.BindingPath)) continue;
+                var col = new DataGridTextColumn
+                {
+                    Header = h.Caption,
+                    Binding = new Binding(h.BindingPath),
+                    CanUserSort = h.CanUserSort,
+                };
+                if (h.Width > 0) col.Width = h.Width;
+                dgVouchers.Columns.Add(col);
+            }
+        }
+
+        // The row actions of the config run through MenuActionCommand with (action, row).
+        private void buildActionMenu()
+        {
+            cmActions.Items.Clear();
+            foreach (string action in ViewModel.AvailableActions)
+            {
+                var item = new MenuItem { Header = action };
+                item.Click += (s, e) =>
+                {
+                    if (dgVouchers.SelectedItem is VoucherRowItem row)
+                        ViewModel.MenuActionCommand.Execute(Tuple.Create(action, (object)row));
+                };
+                cmActions.Items.Add(item);
+            }
+        }
+
+        private void dgVouchers_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (dgVouchers.SelectedItem is VoucherRowItem row) openVoucher(2, row.L1);
+        }
+
+        private void dgVouchers_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter && dgVouchers.SelectedItem is VoucherRowItem row)
+            {
+                e.Handled = true;
+                openVoucher(2, row.L1);
+            }
+            else if (e.Key == Key.Escape)
+            {
+                e.Handled = true;
+                Presentation.Services.NavigationService.Instance.GoBack();
+            }
+        }
+
+        // More rows are fetched when the grid is scrolled to its end.
+        private void dgVouchers_ScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            if (e.VerticalChange > 0 && e.VerticalOffset + e.ViewportHeight >= e.ExtentHeight - 1
+                && ViewModel.HasMoreData && !ViewModel.IsLoadingMore)
+                ViewModel.loadMoreData();
+        }
+
+        private void highlightVoucher(long vchCode)
+        {
+            foreach (var item in dgVouchers.Items)
+            {
+                if (item is VoucherRowItem row && row.L1 == vchCode)
+                {
+                    dgVouchers.SelectedItem = row;
+                    dgVouchers.ScrollIntoView(row);
+                    return;
+                }
+            }
+        }
+
+        private void focusFirstRow()
+        {
+            if (dgVouchers.Items.Count == 0) return;
+            dgVouchers.SelectedIndex = 0;
+            dgVouchers.ScrollIntoView(dgVouchers.SelectedItem);
+            dgVouchers.Focus();
+        }
+
+        // Mode 1 adds a voucher, mode 2 modifies vchCode; the page follows the voucher type as in
+        // frmSearchPartyViewModel.openVoucherByCode.
+        private void openVoucher(int mode, long vchCode)
+        {
+            int vchType = ViewModel.VoucherType;
+            Page page;
+            if (vchType == 19 || vchType == 14 || vchType == 16 || vchType == 15 || vchType == 17 || vchType == 18)
+                page = (!CompSettings.DoubleEntry && (vchType == 19 || vchType == 14))
+                    ? (Page)new CreateAccVchSingleEntry(vchType, mode, vchCode)
+                    : new CreateAccVchDoubleEntry(vchType, mode, vchCode);
+            else if (vchType == 8)
+                page = new frmStockJournalVch(mode, vchCode);
+            else
+                page = new CreateInvoice((short)vchType, mode, vchCode);
+            Presentation.Services.NavigationService.Instance.NavigateTo(page);
+        }
+    }
+}
