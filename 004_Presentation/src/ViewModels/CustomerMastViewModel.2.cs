@@ -8,8 +8,6 @@ using Presentation.Commands;
 using Controller.Services; // Added for MasterService
 using Controller.Interfaces; // Added for IMasterRepository
 using Controller.Helpers; // Added for MasterHelper
-using Controller.Classes; // Added for modDeclare legacy support
-using Presentation.Services.Validation; // Added for SyncValidationEngine
 using Presentation.Services; // For KeyFilter
 using Presentation.Views;
 using Newtonsoft.Json;

@@ -462,16 +462,16 @@ namespace Presentation.ViewModels
         /// newAlias through AddressDTO's own property definitions. A null source gives an empty
         /// list, and null items are not skipped.
         /// </summary>
-        private List<AccountDTO.MultipleAlias> ConvertToMultipleAliasList(List<AddressDTO> source)
+        private List<MultipleAlias> ConvertToMultipleAliasList(List<AddressDTO> source)
         {
             if (source == null)
-                return new List<AccountDTO.MultipleAlias>();
+                return new List<MultipleAlias>();
 
-            List<AccountDTO.MultipleAlias> result = new List<AccountDTO.MultipleAlias>();
+            List<MultipleAlias> result = new List<MultipleAlias>();
 
             foreach (var item in source)
             {
-                var newAlias = new AccountDTO.MultipleAlias();
+                var newAlias = new MultipleAlias();
 
                 var properties = typeof(AddressDTO).GetProperties();
                 foreach (var prop in properties)
@@ -631,7 +631,6 @@ namespace Presentation.ViewModels
             set => SetProperty(ref _wantToSetCreditLimit, value);
         }
 
-        private string _maximumCreditAllowed;
         public string MaximumCreditAllowed
         {
             get => _maximumCreditAllowed;
@@ -690,21 +689,18 @@ namespace Presentation.ViewModels
 
         #region Bill by Bill Details
 
-        private ObservableCollection<BBDetailItem> _bbDetails;
         public ObservableCollection<BBDetailItem> BBDetails
         {
             get => _bbDetails;
             set => SetProperty(ref _bbDetails, value);
         }
 
-        private string _bbTotalAmount;
         public string BBTotalAmount
         {
             get => _bbTotalAmount;
             set => SetProperty(ref _bbTotalAmount, value);
         }
 
-        private string _bbTotalDC;
         public string BBTotalDC
         {
             get => _bbTotalDC;
@@ -752,7 +748,6 @@ namespace Presentation.ViewModels
         #endregion
 
         #region Master Notes
-        private string _accountNotes;
         /// <summary>
         /// Master notes
         /// </summary>
@@ -791,14 +786,12 @@ namespace Presentation.ViewModels
         #endregion
 
         #region Tag Schedule III Account
-        private string _tagBalanceSheet;
         public string TagBalanceSheet
         {
             get => _tagBalanceSheet;
             set => SetProperty(ref _tagBalanceSheet, value);
         }
 
-        private string _tagProfitLoss;
         public string TagProfitLoss
         {
             get => _tagProfitLoss;
@@ -838,7 +831,6 @@ namespace Presentation.ViewModels
         #endregion
 
         #region Budget Target
-        private BudgetTargetData _budgetTargetData;
         public BudgetTargetData BudgetTargetData
         {
             get => _budgetTargetData;
@@ -892,7 +884,6 @@ namespace Presentation.ViewModels
         #endregion
 
         #region Depreciation
-        private DepreciationData _depreciationData;
         public DepreciationData DepreciationData
         {
             get => _depreciationData;
@@ -937,7 +928,6 @@ namespace Presentation.ViewModels
 
         #endregion
         #region TDS Information
-        private TDSInfoData _tdsInfoData;
         public TDSInfoData TDSInfoData
         {
             get => _tdsInfoData;
@@ -993,7 +983,6 @@ namespace Presentation.ViewModels
         #endregion
 
         #region TDS Information for Expense Account
-        private TDSInfoExpenseAccData _tdsInfoExpenseAccData;
         public TDSInfoExpenseAccData TDSInfoExpenseAccData
         {
             get => _tdsInfoExpenseAccData;

@@ -13,10 +13,6 @@ using Controller.Interfaces;
 using Controller.Services;
 using Controller.Registry;
 using Domain;
-using Heimdall.Enums;
-using Heimdall.Models;
-using Heimdall.Services;
-using Heimdall.ViewModels.Masters;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using Presentation.Commands;
@@ -78,22 +74,9 @@ namespace Presentation.ViewModels
         private bool _updateAccDetsOnF4 = false;
 
         // ── Visibility flags ──
-        private bool _isAccNoVisible = true;
-        private bool _isBankNameVisible = true;
-        private bool _isIFSCVisible = true;
-        private bool _isSwiftCodeVisible = true;
-        private bool _isChequePrintNameVisible = true;
-        private string _chequePrintNameLabel = "Cheque Print Name";
-        private bool _isCountryVisible = true;
-        private bool _isStateVisible = true;
-        private bool _isStateCodeVisible = true;
-        private string _stateCode = "";
 
         private List<AddressDTO> multiAliasCol;
-        private string branchwiseBalReq = "N";
         private List<AccOpBalMultiCurrDTO> _opBalsBranchwise = new List<AccOpBalMultiCurrDTO>();
-        private string _categoryLabel = "Category";
-        private bool _isAddressInfoEnabled = true;
 
         // ---------- Window / Title ----------
         object currentPopupPage;
@@ -135,90 +118,27 @@ namespace Presentation.ViewModels
         string selectedGroup;
         string selectedState;
         string selectedCountry;
-        string station;
-        string transport;
-        string pinCode;
-        string distance;
-        string accountNo;
-        string bankName;
-        string iFSCCode;
-        string swiftCode;
-        string fssaiNo;
-        string udyamNo;
-        string ward;
-        string cstNo;
-        string _lstNo;
-        string _tinNo;
-        string _telNo;
-        string _fax;
-        string ieCode;
-        string dlNo1;
-        string dlNo2;
-        string bdepId;
 
         // Interest & Pricing
-        string drInterestRate;
-        string crInterestRate;
-        string priceLevelSale;
-        string priceLevelPurc;
 
         // MSME / Udyam
-        string selectedMsmeType;
 
         // Default Sale / Purchase Types
-        string defaultSaleType;
-        bool defaultSaleTypeEnabled;
-        bool freezeSaleType;
-        string defaultPurcType;
-        bool defaultPurcTypeEnabled;
-        bool freezePurcType;
 
         // WhatsApp
-        string whatsapp;
 
-        string selectedDealerType;
-        string selectedFillingFreq;
 
         // ========== CONDITIONAL VISIBILITY FIELDS ==========
-        bool isDLNoVisible;
-        bool isMSMEVisible;
-        bool isUdyamVisible;
-        bool isCSTVisible;
-        bool isLSTVisible;
-        bool isIECodeVisible;
-        bool isFSSAIVisible;
 
-        bool _isChequePrintingVisible;
-        bool _isChequeFormatVisible;
-        string _chequePrintName;
 
-        bool _isEPaymentVisible;
-        bool _enableEPayment;
 
-        bool _isRegionVisible;
-        string _region;
 
-        bool isDefaultSaleTypeVisible;
-        bool isDefaultPurcTypeVisible;
 
-        private string selectedBillByBill;
-        bool isBillByBillVisible;
-        bool isCreditDaysVisible;
-        bool isBranchwiseBalReqVisible;
 
         double m_LastBal = 0;
 
-        private string creditDaysSale;
-        private string creditDaysPurc;
 
-        bool isInterestRateVisible;
-        bool isPriceCategoryVisible;
-        bool isPriceLevelVisible;
-        bool isPricePurcLevelVisible;
-        bool isDefaultSaleTypePopupOpen;
-        bool isDefaultPurcTypePopupOpen;
 
-        bool _isCategoryVisible;
 
         private string _accCatCol = "";
         private string _masterSeriesGroupCol = "";
@@ -228,29 +148,15 @@ namespace Presentation.ViewModels
 
         bool _isSavingFromPopup;
         object _saveCommandParam;
-        private string selectedLedgerType;
 
-        private bool isSubLedger;
 
-        private bool _isLedgerNameVisible;
 
-        private string selectedLedgerName;
 
-        private string opBal = "0.00";
 
-        private string drCr = "D";
 
         // ---------- Broker Settings Tab ----------
-        private string brokerName;
-        private bool brokerSpecifyDefault;
-        private bool brokerFreeze;
-        private bool brokerSpecifyComm;
-        private string brokerMode;
-        private string brokerComm;
-        private bool brokerFreezeComm;
 
         // ---------- Additional Details Tab ----------
-        private bool _costCenterApplicable;
 
         bool _brokerDetailsConfirmed;
         bool _scheduleIIITaggingConfirmed;
@@ -264,11 +170,9 @@ namespace Presentation.ViewModels
         bool _tagSeriesConfirmed;
         bool _optionalFieldsConfirmed;
 
-        bool _isLedgerTypeVisible = true, _isLedgerTypeEnabled = true, _isTypeOfDealerVisible = true, _isFillingFreqVisible = true;
 
         private Action _onPopupClosed;
 
-        private bool _wantToSetCreditLimit;
         private string _maximumCreditAllowed = "";
 
         private string _accountNotes = "";

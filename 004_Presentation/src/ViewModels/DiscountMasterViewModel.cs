@@ -4,7 +4,6 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
 using Domain.Users.Policies;
-using Helpers;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;

@@ -2982,14 +2982,14 @@ namespace Presentation.ViewModels
         }
 
 
-        private List<AccountDTO.MultipleAlias> ConvertToMultipleAliasList(List<AddressDTO> source)
+        private List<MultipleAlias> ConvertToMultipleAliasList(List<AddressDTO> source)
         {
-            if (source == null) return new List<AccountDTO.MultipleAlias>();
+            if (source == null) return new List<MultipleAlias>();
 
-            var list = new List<AccountDTO.MultipleAlias>();
+            var list = new List<MultipleAlias>();
             foreach (var item in source)
             {
-                var newItem = new AccountDTO.MultipleAlias();
+                var newItem = new MultipleAlias();
 
                 // Copies every readable and writable AddressDTO property onto the MultipleAlias
                 // item by reflection.

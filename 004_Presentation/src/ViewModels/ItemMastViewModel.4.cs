@@ -14,8 +14,6 @@ using CrossCutting;
 using ClosedXML.Excel;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using OfficeOpenXml;
-using PdfiumViewer;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;

@@ -2,7 +2,6 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Domain.Entities;
-using Heimdall.MVVM;
 using Microsoft.VisualBasic;
 using Presentation.Services;
 using Presentation.Views;

@@ -8,8 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Heimdall.AccountingModule.MainModule.CustomComponent;
-using Heimdall.ModuleCore.Transactions.Interfaces;
 using Microsoft.VisualBasic;
 using Presentation.Helpers;
 using Presentation.Services;

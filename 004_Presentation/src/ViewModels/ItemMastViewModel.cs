@@ -2,7 +2,6 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Services;
-using Data.Models;
 using Domain.Models;
 using Presentation.Commands;
 using Presentation.Helpers;
@@ -16,8 +15,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
-using MessageBox = Presentation.Helpers.MessageBoxHelper;
-using static Presentation.ViewModels.ItemMastHelper;
 using Controller.Helpers;
 using System.Drawing;
 

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Reports;
 using Presentation.Commands;
 using Presentation.Services;
 using Presentation.Helpers;

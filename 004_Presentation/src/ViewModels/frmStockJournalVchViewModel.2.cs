@@ -10,7 +10,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using static Controller.Registry.ServiceRegistry;
-using CrossCutting.Common;
 using System.Linq;
 using System.Data;
 using System.Net.Mail;

@@ -1,4 +1,3 @@
-using CrossCutting.DataTypes;
 using Microsoft.Win32;
 using Presentation.Services;
 using Presentation.Views;

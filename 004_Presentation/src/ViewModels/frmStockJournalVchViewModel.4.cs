@@ -5,7 +5,6 @@ using Controller.Interfaces;
 using Controller.Registry;
 using Controller.DTOs;
 using Controller.Services;
-using Diagnostics;
 using Domain.Enums;
 using Domain.Users.Core;
 using Domain.Users.Policies;

@@ -251,7 +251,6 @@ namespace Presentation.ViewModels
             set { _isUserDetailsVisible = value; raisePropertyChanged(nameof(IsUserDetailsVisible)); }
         }
 
-        public enum RepeatField : int { VchSeries, VchNo, MCName, BOM, Narration }
         public enum AfterSaveActionType : int { PrintInvVch, UploadToGoogleDrive, PrintDoc, PrintItemBarcode, CreateBarcodeFormat }
         private struct SavePerfRow { public string Label; public long Delta; public bool User; }
 

@@ -12,10 +12,8 @@ using Controller.DTOs;
 using Controller.Services;
 using ClosedXML.Excel;
 using Controller.Helpers;
-using CrossCutting.Entry;
 using PdfSharp.Pdf;
 using Newtonsoft.Json;
-using CrossCutting.Inv;
 
 namespace Presentation.Views
 {

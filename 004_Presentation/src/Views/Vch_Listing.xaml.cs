@@ -30,6 +30,11 @@ namespace Presentation.Views
             ViewModel.RequestNavigateBack += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             ViewModel.HighlightVoucherRequested += highlightVoucher;
             ViewModel.FocusFirstRowRequested += focusFirstRow;
+            // The column set follows the view (voucher-wise / item-wise).
+            ViewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Vch_ListingViewModel.ColumnHeaders)) buildColumns();
+            };
             buildColumns();
             buildActionMenu();
             Loaded += onLoaded;

@@ -4,7 +4,6 @@ using Controller.Helpers;
 using Controller.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PdfiumViewer;
 using Presentation.Interfaces;
 using Presentation.Services;
 using Presentation.ViewModels;

@@ -1,0 +1,327 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Presentation.Controls;
+using Presentation.Interfaces;
+using Presentation.Services;
+using Presentation.ViewModels;
+using Presentation.ViewModels.Reports;
+using ClosedXML.Excel;
+using Microsoft.Win32;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+
+namespace Presentation.Views.Reports
+{
+    /// <summary>
+    /// The report grid page (written for the build: the first commit has its other pieces but not
+    /// this one nor the .xaml). Shows the rows of a ReportGridViewModel, one column per column
+    /// definition, and goes back when the view model asks to close.
+    /// </summary>
+    public partial class ReportGridView : Page, IExportable
+    {
+        private readonly ReportGridViewModel _viewModel;
+        private int _lastFocusedRowIndex = -1;
+
+        /// <summary>The date filter the next opened report starts on (set by the dashboard).</summary>
+        private static DateFilterKey? s_savedDateFilterKey;
+        /// <summary>Set when an IMS upload is under way; the next load of an open grid then refreshes.</summary>
+        private static bool s_pendingIMSRefresh;
+
+        public ReportGridView(ReportGridViewModel viewModel)
+        {
+            InitializeComponent();
+            _viewModel = viewModel;
+            DataContext = viewModel;
+            buildColumns();
+            if (viewModel != null)
+            {
+                viewModel.PropertyChanged += viewModel_PropertyChanged;
+                viewModel.RequestClose += (s, e) => { if (NavigationService.Instance.CanGoBack) NavigationService.Instance.GoBack(); };
+            }
+            ReportDataGrid.SelectionChanged += (s, e) =>
+            {
+                if (_viewModel == null) return;
+                _viewModel.SelectedItem = ReportDataGrid.SelectedItem;
+                _viewModel.SelectedItems = ReportDataGrid.SelectedItems.Cast<object>().ToList();
+            };
+            Loaded += (s, e) => { if (s_pendingIMSRefresh) { s_pendingIMSRefresh = false; } restoreFocusToGrid(); };
+        }
+
+        public static void SaveDateFilterKey(DateFilterKey key)
+        {
+            s_savedDateFilterKey = key;
+        }
+
+        public static void SetPendingIMSRefresh()
+        {
+            s_pendingIMSRefresh = true;
+        }
+
+        /// <summary>Closes the popups this grid opened (PopupForms of the page).</summary>
+        public void CloseAllPopups()
+        {
+            foreach (Window w in Application.Current.Windows.OfType<Window>().Where(w => w.Owner != null && w.IsVisible && !(w is MainWindow)).ToList())
+                w.Close();
+        }
+
+        private void viewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(ReportGridViewModel.ReportData)) buildColumns();
+        }
+
+        /// <summary>One column per column definition; hidden metadata columns (names starting with _) are not shown.</summary>
+        private void buildColumns()
+        {
+            ReportDataGrid.Columns.Clear();
+            DataTable table = _viewModel?.FullData;
+            if (table == null) return;
+            var defs = _viewModel.ColumnDefinitions;
+            if (defs != null && defs.Count > 0)
+            {
+                foreach (var d in defs)
+                {
+                    if (!table.Columns.Contains(d.ColumnName)) continue;
+                    ReportDataGrid.Columns.Add(new DataGridTextColumn
+                    {
+                        Header = d.Header ?? d.ColumnName,
+                        Binding = new Binding("[" + d.ColumnName + "]"),
+                        Width = d.Width > 0 ? new DataGridLength(d.Width) : DataGridLength.Auto
+                    });
+                }
+                return;
+            }
+            foreach (DataColumn c in table.Columns)
+            {
+                if (c.ColumnName.StartsWith("_")) continue;
+                ReportDataGrid.Columns.Add(new DataGridTextColumn { Header = c.Caption, Binding = new Binding("[" + c.ColumnName + "]") });
+            }
+        }
+
+        private string reportTitle()
+        {
+            string t = _viewModel?.TopMenu?.FirstOrDefault()?.TitleText;
+            if (string.IsNullOrEmpty(t)) t = _viewModel?.ReportHeaderLine1;
+            return string.IsNullOrEmpty(t) ? "Report" : t;
+        }
+
+        private static string safeFileName(string name)
+        {
+            foreach (char c in System.IO.Path.GetInvalidFileNameChars()) name = name.Replace(c, '_');
+            return name;
+        }
+
+        /// <summary>The shown columns with the cell text of every shown row, in grid order.</summary>
+        private List<DataGridColumn> shownColumns()
+        {
+            return ReportDataGrid.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).ToList();
+        }
+
+        private static string cellText(DataRowView row, DataGridColumn col)
+        {
+            var bound = col as DataGridBoundColumn;
+            var path = (bound?.Binding as Binding)?.Path?.Path;
+            if (string.IsNullOrEmpty(path)) return "";
+            string name = path.Trim('[', ']');
+            if (!row.Row.Table.Columns.Contains(name)) return "";
+            object v = row[name];
+            if (v == null || v is DBNull) return "";
+            if (v is DateTime d) return d.ToString("dd-MM-yyyy");
+            return Convert.ToString(v);
+        }
+
+        public void ExportToExcel()
+        {
+            var dlg = new SaveFileDialog { Filter = "Excel Workbook (*.xlsx)|*.xlsx", FileName = safeFileName(reportTitle()) + ".xlsx" };
+            if (dlg.ShowDialog() != true) return;
+            writeExcel(dlg.FileName);
+            PopupService.Instance.ShowInfo("Export", "Report exported to " + dlg.FileName);
+        }
+
+        private void writeExcel(string filePath)
+        {
+            List<DataGridColumn> cols = shownColumns();
+            using (var wb = new XLWorkbook())
+            {
+                var ws = wb.Worksheets.Add("Report");
+                for (int c = 0; c < cols.Count; c++) ws.Cell(1, c + 1).Value = Convert.ToString(cols[c].Header);
+                int r = 2;
+                foreach (var item in ReportDataGrid.Items)
+                {
+                    if (!(item is DataRowView row)) continue;
+                    for (int c = 0; c < cols.Count; c++)
+                    {
+                        string text = cellText(row, cols[c]);
+                        double num;
+                        if (double.TryParse(text, out num)) ws.Cell(r, c + 1).Value = num;
+                        else ws.Cell(r, c + 1).Value = text;
+                    }
+                    r++;
+                }
+                ws.Row(1).Style.Font.Bold = true;
+                wb.SaveAs(filePath);
+            }
+        }
+
+        public void ExportToPdf()
+        {
+            var dlg = new SaveFileDialog { Filter = "PDF (*.pdf)|*.pdf", FileName = safeFileName(reportTitle()) + ".pdf" };
+            if (dlg.ShowDialog() != true) return;
+            writePdf(dlg.FileName);
+            PopupService.Instance.ShowInfo("Export", "Report exported to " + dlg.FileName);
+        }
+
+        /// <summary>
+        /// Writes the shown rows as a PDF table (landscape A4): the title lines, then a header row on
+        /// every page and one row per grid row, columns scaled to the page width.
+        /// </summary>
+        private void writePdf(string filePath)
+        {
+            List<DataGridColumn> cols = shownColumns();
+            if (cols.Count == 0) return;
+            var doc = new PdfDocument();
+            doc.Info.Title = reportTitle();
+            var titleFont = new XFont("Arial", 12, XFontStyleEx.Bold);
+            var p = new PdfRenderContext
+            {
+                headers = cols,
+                headerFont = new XFont("Arial", 8, XFontStyleEx.Bold),
+                dataFont = new XFont("Arial", 8, XFontStyleEx.Regular),
+                dataBoldFont = new XFont("Arial", 8, XFontStyleEx.Bold),
+                headerBrush = XBrushes.LightGray,
+                pen = new XPen(XColors.Gray, 0.5),
+                xStart = 20,
+                bdCfAccountIdx = -1, bdCfDebitIdx = -1, bdCfCreditIdx = -1, bdCfBalanceIdx = -1
+            };
+            p.colAlignments = cols.Select(c => XStringFormats.TopLeft).ToArray();
+            var rows = ReportDataGrid.Items.OfType<DataRowView>().ToList();
+            int rowIdx = 0;
+            do
+            {
+                PdfPage page = doc.AddPage();
+                page.Size = PdfSharp.PageSize.A4;
+                page.Orientation = PdfSharp.PageOrientation.Landscape;
+                using (XGraphics gfx = XGraphics.FromPdfPage(page))
+                {
+                    p.gfx = gfx;
+                    if (p.columnWidths == null)
+                        p.columnWidths = CalculateColumnWidths(cols, page.Width.Point - 40, null, null, gfx, p.headerFont, p.dataFont);
+                    p.yPosition = 20;
+                    gfx.DrawString(reportTitle(), titleFont, XBrushes.Black, new XRect(20, p.yPosition, page.Width.Point - 40, 16), XStringFormats.TopCenter);
+                    p.yPosition += 18;
+                    foreach (string line in new[] { _viewModel?.ReportHeaderLine2, _viewModel?.ReportHeaderLine3 }.Where(l => !string.IsNullOrEmpty(l)))
+                    {
+                        gfx.DrawString(line, p.dataFont, XBrushes.Black, new XRect(20, p.yPosition, page.Width.Point - 40, 12), XStringFormats.TopCenter);
+                        p.yPosition += 12;
+                    }
+                    p.yPosition += 4;
+                    DrawPdfHeaderRow(ref p);
+                    while (rowIdx < rows.Count && p.yPosition < page.Height.Point - 40)
+                    {
+                        string[] texts = cols.Select(c => cellText(rows[rowIdx], c)).ToArray();
+                        DrawPdfRow(texts, Enumerable.Repeat(p.dataFont, cols.Count).ToArray(), Enumerable.Repeat(3.0, cols.Count).ToArray(),
+                            p.colAlignments, null, 14, false, ref p);
+                        rowIdx++;
+                    }
+                }
+            } while (rowIdx < rows.Count);
+            doc.Save(filePath);
+        }
+
+        public void PrintReport()
+        {
+            var dlg = new PrintDialog();
+            if (dlg.ShowDialog() != true) return;
+            dlg.PrintVisual(ReportDataGrid, reportTitle());
+        }
+
+        /// <summary>Writes the report as a PDF in the temp folder and opens the mail page with it attached.</summary>
+        public void ExportAndEmail()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), safeFileName(reportTitle()) + ".pdf");
+            writePdf(file);
+            var mail = new frmDirectMail();
+            if (mail.DataContext is frmDirectMailViewModel mvm)
+            {
+                mvm.ExternalAttachment = file;
+                mvm.AttachmentFileName = System.IO.Path.GetFileName(file);
+            }
+            NavigationService.Instance.NavigateTo(mail);
+        }
+
+        private int getCurrentRowIndex()
+        {
+            return ReportDataGrid.SelectedIndex;
+        }
+
+        private void restoreFocusToGrid()
+        {
+            if (ReportDataGrid.Items.Count == 0) return;
+            int idx = _lastFocusedRowIndex >= 0 ? Math.Min(_lastFocusedRowIndex, ReportDataGrid.Items.Count - 1) : 0;
+            ReportDataGrid.SelectedIndex = idx;
+            ReportDataGrid.ScrollIntoView(ReportDataGrid.Items[idx]);
+            ReportDataGrid.Focus();
+        }
+    }
+
+    /// <summary>The state the PDF row painters of ReportGridView share while one PDF is written.</summary>
+    internal struct PdfRenderContext
+    {
+        public XGraphics gfx;
+        public List<DataGridColumn> headers;
+        public double[] columnWidths;
+        public XStringFormat[] colAlignments;
+        public XFont headerFont;
+        public XFont dataFont;
+        public XFont dataBoldFont;
+        public XBrush headerBrush;
+        public XPen pen;
+        public double xStart;
+        public double yPosition;
+        public double totalDebit;
+        public double totalCredit;
+        public double lastRenderedBalance;
+        public int bdCfAccountIdx;
+        public int bdCfDebitIdx;
+        public int bdCfCreditIdx;
+        public int bdCfBalanceIdx;
+    }
+
+    internal static class PdfExportHelpers
+    {
+        /// <summary>Splits text into lines no wider than maxWidth in the given font, breaking at spaces (or inside a word too long for a line).</summary>
+        public static List<string> WrapTextToLines(XGraphics gfx, string text, XFont font, double maxWidth)
+        {
+            var lines = new List<string>();
+            foreach (string para in text.Replace("\r", "").Split('\n'))
+            {
+                string line = "";
+                foreach (string word in para.Split(' '))
+                {
+                    string candidate = line.Length == 0 ? word : line + " " + word;
+                    if (gfx.MeasureString(candidate, font).Width <= maxWidth || line.Length == 0 && word.Length <= 1)
+                    {
+                        line = candidate;
+                        continue;
+                    }
+                    if (line.Length > 0) lines.Add(line);
+                    line = word;
+                    while (line.Length > 1 && gfx.MeasureString(line, font).Width > maxWidth)
+                    {
+                        int cut = line.Length - 1;
+                        while (cut > 1 && gfx.MeasureString(line.Substring(0, cut), font).Width > maxWidth) cut--;
+                        lines.Add(line.Substring(0, cut));
+                        line = line.Substring(cut);
+                    }
+                }
+                lines.Add(line);
+            }
+            return lines;
+        }
+    }
+}
