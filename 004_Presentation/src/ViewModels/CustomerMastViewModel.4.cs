@@ -475,7 +475,7 @@ namespace Presentation.ViewModels
                 AccName,
                 (DrCr == "D" ? -1 : 1) * opBalValue,
                 // Branchwise option selected
-                BranchwiseBalReq == "Y"
+                BranchwiseBalReq == "Y", 0L
             );
             vm.RequestClose += OnRequestClose;
             
@@ -944,12 +944,12 @@ namespace Presentation.ViewModels
         private void showSuccessPopup(string title, string message)
         {
             PopupService.Instance.ShowMessageWithResult(
-                messageBoxType: MessageBoxType.Success,
+                type: MessageBoxType.Success,
                 title: title,
                 message: message,
-                buttonText: "Ok",
+                primaryButtonText: "Ok",
                 secondaryButtonText: "Close",
-                action: (result) =>
+                onResult: (result) =>
                 {
                     // Only the primary button (result 1) clears the form; Close keeps the entered
                     // data.

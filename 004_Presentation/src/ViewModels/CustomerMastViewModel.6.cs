@@ -952,7 +952,7 @@ namespace Presentation.ViewModels
                 ProcessNextValidationPopup();
                 return;
             }
-            _tdsInfoPage = new FrmTDSInfo(forAccMaster: true);
+            _tdsInfoPage = new FrmTDSInfo(isPopupMode: true);
             var viewModel = _tdsInfoPage.ViewModel;
             viewModel.SetAccountName(AccName);
             viewModel.SetData(_tdsInfoData);

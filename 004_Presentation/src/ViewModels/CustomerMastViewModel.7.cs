@@ -38,7 +38,7 @@ namespace Presentation.ViewModels
             }
 
             _tdsInfoExpenseAccPage = new FrmTDSInfoExpenseAcc(
-                isModifyMode: true,
+                isPopupMode: true,
                 accountName: this.AccName);
 
             FrmTDSInfoExpenseAccViewModel vm = _tdsInfoExpenseAccPage.ViewModel;

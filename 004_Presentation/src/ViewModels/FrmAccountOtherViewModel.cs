@@ -3686,7 +3686,7 @@ namespace Presentation.ViewModels
                     else if (hsnDetail.I1 == 1) popupData.Description = gst;
                     else popupData.Description = !string.IsNullOrEmpty(gst) ? gst : !string.IsNullOrEmpty(ewb) ? ewb : ewB2C;
 
-                    var popup = new frmHSNDet(forEdit: true);
+                    var popup = new frmHSNDet(isPopupMode: true);
                     if (popup.DataContext is frmHSNDetViewModel vm)
                     {
                         vm.SetData(popupData);

@@ -184,7 +184,7 @@ namespace Presentation.ViewModels
                 {
                     if (obj is DependencyObject dependencyObject)
                     {
-                        var navigationService = NavigationService.GetNavigationService(dependencyObject);
+                        var navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(dependencyObject);
                         // With no back history, for example when the page was hosted directly in a
                         // window, the whole window closes.
                         if (navigationService != null && navigationService.CanGoBack)

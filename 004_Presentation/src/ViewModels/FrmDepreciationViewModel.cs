@@ -221,7 +221,7 @@ namespace Presentation.ViewModels
                 // popup mode.
                 if (obj is DependencyObject current)
                 {
-                    NavigationService nav = NavigationService.GetNavigationService(current);
+                    System.Windows.Navigation.NavigationService nav = System.Windows.Navigation.NavigationService.GetNavigationService(current);
                     // Prefer going back within a navigation host; only when there is no back entry
                     // is the containing window closed.
                     if (nav != null && nav.CanGoBack) { nav.GoBack(); return; }

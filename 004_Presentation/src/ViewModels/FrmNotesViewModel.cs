@@ -161,7 +161,7 @@ namespace Presentation.ViewModels
             {
                 if (obj is DependencyObject current)
                 {
-                    NavigationService nav = NavigationService.GetNavigationService(current);
+                    System.Windows.Navigation.NavigationService nav = System.Windows.Navigation.NavigationService.GetNavigationService(current);
                     if (nav != null && nav.CanGoBack) { nav.GoBack(); return; }
 
                     Window win = Window.GetWindow(current);

@@ -210,7 +210,7 @@ namespace Presentation.ViewModels
                 {
                     if (obj is DependencyObject dependencyObject)
                     {
-                        var navigationService = NavigationService.GetNavigationService(dependencyObject);
+                        var navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(dependencyObject);
                         if (navigationService != null && navigationService.CanGoBack)
                         {
                             navigationService.GoBack();

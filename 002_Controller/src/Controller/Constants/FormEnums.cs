@@ -9,16 +9,16 @@ namespace Controller.Constants
         Modify = 2
     }
 
-    public enum FormOpenType
+    public static class FormOpenType
     {
-        CREATE = 1,
-        MODIFY = 2
+        public const int CREATE = 1;
+        public const int MODIFY = 2;
     }
 
-    public enum INPUT_MODE
+    public static class INPUT_MODE
     {
-        CREATE = 1,
-        MODIFY = 2
+        public const int CREATE = 1;
+        public const int MODIFY = 2;
     }
 
     /// <summary>

@@ -15,9 +15,9 @@ namespace Controller.DTOs
         public int AmtAltCur { get; set; }
         public double AmtMainCur { get; set; }
         public List<object> BillRefs { get; set; }
-        public object Broker { get; set; }
-        public object BrokerInvolved { get; set; }
-        public object Brokerage { get; set; }
+        public string Broker { get; set; }
+        public bool BrokerInvolved { get; set; }
+        public double Brokerage { get; set; }
         public double BrokerageAmt { get; set; }
         public int BrokerageMode { get; set; }
         public DateTime Date { get; set; }
@@ -30,6 +30,6 @@ namespace Controller.DTOs
         public int VchType { get; set; }
         public int tmpAccCode { get; set; }
         public object tmpAccMast { get; set; }
-        public object tmpIfCashBank { get; set; }
+        public bool tmpIfCashBank { get; set; }
     }
 }

@@ -20,7 +20,7 @@ namespace Controller.DTOs
         public bool BranchwiseBalReq { get; set; }
         public bool BrokerAssigned { get; set; }
         public string BrokerName { get; set; }
-        public object Brokerage { get; set; }
+        public double Brokerage { get; set; }
         public int BrokerageMode { get; set; }
         public object ChequesDepositedDetails { get; set; }
         public object ChequesIssuedDetails { get; set; }

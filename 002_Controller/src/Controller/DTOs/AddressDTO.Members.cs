@@ -31,9 +31,9 @@ namespace Controller.DTOs
         public string CountryName { get; set; }
         public string DLNo { get; set; }
         public int DLNo2 { get; set; }
-        public object Distance { get; set; }
+        public double Distance { get; set; }
         public string Email { get { return _eMail; } set { _eMail = value; } }
-        public object Fax { get; set; }
+        public string Fax { get; set; }
         public string FormattedAddress { get; set; }
         public string GSTNo { get { return _gstNo; } set { _gstNo = value; } }
         public int IECode { get; set; }

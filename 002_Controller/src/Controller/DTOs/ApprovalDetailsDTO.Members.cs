@@ -14,8 +14,8 @@ namespace Controller.DTOs
         public bool CreatedBy { get; set; }
         public DateTime CreationTime { get; set; }
         public DateTime ModificationTime { get; set; }
-        public object ModifiedBy { get; set; }
-        public object RejectedBy { get; set; }
+        public string ModifiedBy { get; set; }
+        public string RejectedBy { get; set; }
         public string RejectionStatus { get; set; }
         public DateTime RejectionTime { get; set; }
     }

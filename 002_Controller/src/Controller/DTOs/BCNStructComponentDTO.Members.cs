@@ -8,8 +8,8 @@ namespace Controller.DTOs
     /// </summary>
     public partial class BCNStructComponentDTO
     {
-        public object Component { get; set; }
-        public object PadAlign { get; set; }
+        public string Component { get; set; }
+        public int PadAlign { get; set; }
         public string PadChar { get; set; }
         public int Width { get; set; }
     }

@@ -26,7 +26,7 @@ namespace Controller.DTOs
         public string Alias { get; set; }
         public int AmountBasis { get; set; }
         public object ApprovalDetails { get; set; }
-        public object BSNature { get; set; }
+        public string BSNature { get; set; }
         public object BSNatureInt { get; set; }
         public double DefaultValue { get; set; }
         public object IfSelectiveCalc { get; set; }

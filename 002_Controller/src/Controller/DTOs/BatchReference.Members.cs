@@ -19,8 +19,8 @@ namespace Controller.DTOs
         public int ItemSrNo { get; set; }
         public int MCCode { get; set; }
         public double MainUnitPrice { get; set; }
-        public object MasterCode1 { get; set; }
-        public object MasterCode2 { get; set; }
+        public int MasterCode1 { get; set; }
+        public int MasterCode2 { get; set; }
         public DateTime MfgDate { get; set; }
         public double NewRefAmount { get; set; }
         public double Qty { get; set; }
@@ -29,7 +29,7 @@ namespace Controller.DTOs
         public string SrNo { get; set; }
         public double TotalAmt { get; set; }
         public double Value1 { get; set; }
-        public object Value2 { get; set; }
+        public double Value2 { get; set; }
         public int VchCode { get; set; }
         public short VchType { get; set; }
     }

@@ -74,7 +74,7 @@ namespace Controller.DTOs
         public string TelNo { get; set; }
         public bool TransDetInLocalSales { get; set; }
         public bool TreatSaleAmtAsTaxableAmt { get; set; }
-        public object TypeOfDealer { get; set; }
+        public string TypeOfDealer { get; set; }
         public string UPIBankAccNo { get; set; }
         public string UPIBankIFSC { get; set; }
         public string UPIId { get; set; }

@@ -12,7 +12,7 @@ namespace Controller.DTOs
         public int AmtMainCur { get; set; }
         public string CCName { get; set; }
         public DateTime Date { get; set; }
-        public object Length { get; set; }
+        public string Length { get; set; }
         public string ShortNar { get; set; }
         public string SrNo { get; set; }
         public string VchNo { get; set; }

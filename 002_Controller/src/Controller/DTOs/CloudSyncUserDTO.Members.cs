@@ -35,7 +35,7 @@ namespace Controller.DTOs
         public bool PRListingRights { get; set; }
         public bool PaymentListingRights { get; set; }
         public int PendingBills { get; set; }
-        public object PriceChange { get; set; }
+        public bool PriceChange { get; set; }
         public bool PurcListingRights { get; set; }
         public bool ReceiptListingRights { get; set; }
         public bool SOListingRights { get; set; }

@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public string Address { get; set; }
         public DateTime BooksStart { get; set; }
-        public object CIN { get; set; }
+        public string CIN { get; set; }
         public string City { get; set; }
         public string CompanyName { get; set; }
         public string Country { get; set; }

@@ -23,7 +23,7 @@ namespace Controller.DTOs
         public int NoOfDisc { get; set; }
         public object PartyAccHeadToPost { get; set; }
         public object PostInAccount { get; set; }
-        public object PostInPartyAccount { get; set; }
+        public string PostInPartyAccount { get; set; }
         public int TmpCode { get; set; }
     }
 }

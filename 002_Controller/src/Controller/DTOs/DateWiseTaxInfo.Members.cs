@@ -12,7 +12,7 @@ namespace Controller.DTOs
             public int AdditionalCessBasis { get; set; }
             public int CessBasis { get; set; }
             public bool CessRequired { get; set; }
-            public object MRPOverNAbove { get; set; }
+            public bool MRPOverNAbove { get; set; }
             public double PercentOfAmount { get; set; }
             public bool PriceWiseDetApplicable { get; set; }
             public double SchgRateCentral { get; set; }
@@ -20,8 +20,8 @@ namespace Controller.DTOs
             public double StateCessPercent { get; set; }
             public bool TaxOnMRP { get; set; }
             public double TaxRateCentral { get; set; }
-            public object TaxRateLocal { get; set; }
-            public object TaxRateLocal1 { get; set; }
+            public string TaxRateLocal { get; set; }
+            public string TaxRateLocal1 { get; set; }
             public int TaxationType { get; set; }
             public int VATGSTType { get; set; }
             public DateTime WEFDate { get; set; }

@@ -28,22 +28,22 @@ namespace Controller.DTOs
         public object IGSTPrcnt { get; set; }
         public bool Interest { get; set; }
         public object InterestAcess { get; set; }
-        public object InterestCGST { get; set; }
+        public string InterestCGST { get; set; }
         public double InterestCess { get; set; }
-        public object InterestIGST { get; set; }
-        public object InterestSGST { get; set; }
+        public string InterestIGST { get; set; }
+        public string InterestSGST { get; set; }
         public bool LateFee { get; set; }
         public object LateFeeAcess { get; set; }
-        public object LateFeeCGST { get; set; }
+        public string LateFeeCGST { get; set; }
         public double LateFeeCess { get; set; }
-        public object LateFeeIGST { get; set; }
-        public object LateFeeSGST { get; set; }
+        public string LateFeeIGST { get; set; }
+        public string LateFeeSGST { get; set; }
         public bool Penalty { get; set; }
         public object PenaltyAcess { get; set; }
-        public object PenaltyCGST { get; set; }
+        public string PenaltyCGST { get; set; }
         public double PenaltyCess { get; set; }
-        public object PenaltyIGST { get; set; }
-        public object PenaltySGST { get; set; }
+        public string PenaltyIGST { get; set; }
+        public string PenaltySGST { get; set; }
         public short RecType { get; set; }
         public decimal SGSTAmt { get; set; }
         public object SGSTPrcnt { get; set; }

@@ -9,11 +9,11 @@ namespace Controller.DTOs
     public partial class HeadOfficeConfigLoadResult
     {
         public bool EnableDataSync { get; set; }
-        public object Error { get; set; }
+        public string Error { get; set; }
         public object ExistingBlob { get; set; }
         public object FullConfig { get; set; }
         public object Masters { get; set; }
-        public object Stamp { get; set; }
+        public long Stamp { get; set; }
         public bool Success { get; set; }
         public int VchSeriesGrpCode { get; set; }
         public object Vouchers { get; set; }

@@ -19,7 +19,7 @@ namespace Controller.DTOs
         public bool ItemOpBalBO { get; set; }
         public bool ItemOpBalHO { get; set; }
         public object LoadedConfig { get; set; }
-        public object Stamp { get; set; }
+        public long Stamp { get; set; }
         public string VchSeriesGrpCode { get; set; }
         public object VisibleMasters { get; set; }
         public object VisibleVouchers { get; set; }

@@ -49,7 +49,7 @@ namespace Controller.DTOs
         public bool PickMRPFromItem { get; set; }
         public bool PickPriceFromItem { get; set; }
         public bool PickTaxRateFromItem { get; set; }
-        public object ReferencesFor { get; set; }
+        public string ReferencesFor { get; set; }
         public int RepID { get; set; }
         public int SPAccCode { get; set; }
         public int SaleOrPurcTypeCode { get; set; }

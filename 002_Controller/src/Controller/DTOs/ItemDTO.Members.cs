@@ -22,7 +22,7 @@ namespace Controller.DTOs
         public DateTime BatchSpecifyDate { get; set; }
         public object BrokerAssigned { get; set; }
         public string BrokerName { get; set; }
-        public object Brokerage { get; set; }
+        public double Brokerage { get; set; }
         public int BrokerageMode { get; set; }
         public int CFMode { get; set; }
         public int CessBasis { get; set; }
@@ -50,9 +50,9 @@ namespace Controller.DTOs
         public bool EnableItemSizingInfo { get; set; }
         public bool EnableMRPWiseStock { get; set; }
         public bool EnableMultiParamStock { get; set; }
-        public object FreezeBroker { get; set; }
+        public bool FreezeBroker { get; set; }
         public object FreezeBrokerage { get; set; }
-        public object FreezeDefaultMC { get; set; }
+        public bool FreezeDefaultMC { get; set; }
         public string HSNCode { get { return _hsnCode; } set { _hsnCode = value; } }
         public string HSNCodeGST { get; set; }
         public string ImagePath { get { return _imagePath; } set { _imagePath = value; } }
@@ -68,14 +68,14 @@ namespace Controller.DTOs
         public short ItemSrNoType { get; set; }
         public List<MCWiseCriticalInfo> MCWiseCriticalLevel { get; set; }
         public double MRP { get; set; }
-        public object MRPOverNAbove { get; set; }
+        public bool MRPOverNAbove { get; set; }
         public string MainUnit { get; set; }
         public string MainUnitName { get; set; }
         public bool MaintainItemSrNoTracking { get; set; }
         public List<BranchWisePriceInfo> MaintainMultiBranchDet { get; set; }
         public bool MaintainSerialNoTracking { get; set; }
-        public object MasterBlocked { get; set; }
-        public object MasterDeactive { get; set; }
+        public bool MasterBlocked { get; set; }
+        public bool MasterDeactive { get; set; }
         public string MasterNotes { get; set; }
         public string MasterSeriesGroup { get; set; }
         public int MasterType { get; set; }
@@ -88,7 +88,7 @@ namespace Controller.DTOs
         public string ModifyRemarks { get; set; }
         public List<ParamStockDetails> MultiParamStockOpDet { get; set; }
         public string MultipleItemAliases { get; set; }
-        public object MultiplePriceListForSale { get; set; }
+        public bool MultiplePriceListForSale { get; set; }
         public string Name { get; set; }
         public object OFInfo { get; set; }
         public double OPAmount { get; set; }
@@ -106,9 +106,9 @@ namespace Controller.DTOs
         public double PurcMarkup { get; set; }
         public string PurcMarkupStructTagging { get; set; }
         public List<object> PurcMultiPrices { get; set; }
-        public object PurcPricePU { get; set; }
+        public string PurcPricePU { get; set; }
         public int PurcWarrMonth { get; set; }
-        public object PurchaseAccount { get; set; }
+        public string PurchaseAccount { get; set; }
         public double PurchasePrice { get; set; }
         public double PurchasePriceDU { get; set; }
         public int ReorderDays { get; set; }
@@ -125,9 +125,9 @@ namespace Controller.DTOs
         public List<object> SaleMultiPrices { get; set; }
         public double SalePrice { get; set; }
         public double SalePriceDU { get; set; }
-        public object SalePricePU { get; set; }
+        public string SalePricePU { get; set; }
         public int SaleWarrMonth { get; set; }
-        public object SalesAccount { get; set; }
+        public string SalesAccount { get; set; }
         public double SalesDiscount { get; set; }
         public int SavedBatchExpDays { get; set; }
         public object SchgRateCentral { get; set; }
@@ -151,9 +151,9 @@ namespace Controller.DTOs
         public double TaxInclPurcPrice { get; set; }
         public double TaxInclSalePrice { get; set; }
         public double TaxOnMRP { get; set; }
-        public object TaxRateCentral { get; set; }
-        public object TaxRateLocal { get; set; }
-        public object TaxRateLocal1 { get; set; }
+        public string TaxRateCentral { get; set; }
+        public string TaxRateLocal { get; set; }
+        public string TaxRateLocal1 { get; set; }
         public bool TrackInstallWarranty { get; set; }
         public bool TrackPurcWarranty { get; set; }
         public bool TrackSaleWarranty { get; set; }

@@ -19,8 +19,8 @@ namespace Controller.DTOs
         public string Description8 { get; set; }
         public string Description9 { get; set; }
         public double FreeQty { get; set; }
-        public string FreeQtyAltUnit { get; set; }
-        public string FreeQtyMainUnit { get; set; }
+        public double FreeQtyAltUnit { get; set; }
+        public double FreeQtyMainUnit { get; set; }
         public int tmpSrNo { get; set; }
     }
 }

@@ -8,6 +8,8 @@ namespace Controller.DTOs
     /// </summary>
     public partial class ItemSerialNoDetail
     {
+        public int tmpItemCode { get; set; }
+        public int tmpMCCode { get; set; }
         public double AltQty { get; set; }
         public string AltUnitPrice { get; set; }
         public int AutoSrNo { get; set; }

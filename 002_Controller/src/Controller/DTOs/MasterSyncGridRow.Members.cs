@@ -11,8 +11,8 @@ namespace Controller.DTOs
         public bool AllowCreateInBO { get; set; }
         public bool AllowModifyInBO { get; set; }
         public string MasterTypeName { get; set; }
-        public object SendHoCreationToBO { get; set; }
-        public object SendHoModificationToBO { get; set; }
+        public bool SendHoCreationToBO { get; set; }
+        public bool SendHoModificationToBO { get; set; }
         public int VMType { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace Controller.DTOs
     public partial class MobileUserListItemDTO
     {
         public int RecType { get; set; }
-        public object RecTypeDisplay { get; set; }
+        public string RecTypeDisplay { get; set; }
         public string UserName { get { return userName; } set { userName = value; } }
     }
 }

@@ -22,7 +22,7 @@ namespace Controller.DTOs
         public string TaxAccName { get; set; }
         public string TaxAccName1 { get; set; }
         public double TaxRate { get { return taxRate; } set { taxRate = value; } }
-        public object TaxRate1 { get; set; }
+        public double TaxRate1 { get; set; }
         public string TaxType { get { return taxType; } set { taxType = value; } }
     }
 }

@@ -8,6 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class OPMCStockDetail
     {
+        public List<BatchReference> LastBatchNo { get; set; }
         public string AltCurUnitName { get; set; }
         public bool AltCurUnitReq { get; set; }
         public double Amount { get { return amount; } set { amount = value; } }

@@ -9,7 +9,7 @@ namespace Controller.DTOs
     public partial class POSGridConfigDTO
     {
         public object AltQtyConFactorWidth { get; set; }
-        public object AltQtyWidth { get; set; }
+        public int AltQtyWidth { get; set; }
         public string AltUnitWidth { get; set; }
         public object BCNWidth { get; set; }
         public object BatchNoWidth { get; set; }

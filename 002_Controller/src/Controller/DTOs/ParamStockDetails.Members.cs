@@ -18,14 +18,14 @@ namespace Controller.DTOs
         public double ConFactor { get; set; }
         public DateTime Date { get; set; }
         public double Disc { get; set; }
-        public decimal Discount { get; set; }
+        public double Discount { get; set; }
         public string DiscountStr { get; set; }
         public int ItemCode { get; set; }
         public double ListPrice { get; set; }
         public double ListPriceAlt { get; set; }
         public double ListPriceMain { get; set; }
         public long MCCode { get; set; }
-        public string MainUnitPrice { get; set; }
+        public double MainUnitPrice { get; set; }
         public decimal Markup { get; set; }
         public string MarkupStr { get; set; }
         public double Mkp { get; set; }

@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class PrintingRequestDTO
     {
-        public object accPrintStyle { get; set; }
+        public int accPrintStyle { get; set; }
         public Domain.DTOs.DSCRequestDTO dscRequestDTO { get; set; }
         public object entity { get; set; }
         public string formatName { get; set; }

@@ -319,9 +319,9 @@ namespace Controller.DTOs
         public string strAccRange { get; set; }
         public string strAmt1 { get; set; }
         public string strAmt2 { get; set; }
-        public DateTime strAnyEndDate { get; set; }
-        public DateTime strAnyRepDate { get; set; }
-        public DateTime strAnyStartDate { get; set; }
+        public string strAnyEndDate { get; set; }
+        public string strAnyRepDate { get; set; }
+        public string strAnyStartDate { get; set; }
         public string strApplyFilter { get; set; }
         public string strApprovalStatus { get; set; }
         public string strBalanceType { get; set; }
@@ -357,7 +357,7 @@ namespace Controller.DTOs
         public string strDaysInYear { get; set; }
         public string strDocFormatName { get; set; }
         public string strDoubleWoZero { get; set; }
-        public DateTime strEndDate { get; set; }
+        public string strEndDate { get; set; }
         public string strEndMonthName { get; set; }
         public string strEndQuarterName { get; set; }
         public string strEntryStatus { get; set; }
@@ -438,7 +438,7 @@ namespace Controller.DTOs
         public string strShowFreeQtyBifurcation { get; set; }
         public string strShowReportNotesInCol { get; set; }
         public string strShowVal { get; set; }
-        public DateTime strStartDate { get; set; }
+        public string strStartDate { get; set; }
         public string strStartMonthName { get; set; }
         public string strStartQuarterName { get; set; }
         public string strSummaryType { get; set; }

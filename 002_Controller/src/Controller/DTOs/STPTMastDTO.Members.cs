@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public string AddSchgAccName { get; set; }
         public double AddSchgPercent { get; set; }
-        public object AdjustTaxInSalesAcc { get; set; }
+        public string AdjustTaxInSalesAcc { get; set; }
         public object AppForECommSuppliesUnderSec9_5 { get; set; }
         public object ApplicableForECommerce { get; set; }
         public object ApprovalDetails { get; set; }
@@ -28,7 +28,7 @@ namespace Controller.DTOs
         public bool IssueForm { get; set; }
         public bool LocalStkTransfer { get; set; }
         public bool LumpSumDealer { get; set; }
-        public object MRPOverNAbove { get; set; }
+        public bool MRPOverNAbove { get; set; }
         public bool MasterBlocked { get; set; }
         public bool MasterDeactive { get; set; }
         public string MasterSeriesGroup { get; set; }

@@ -24,7 +24,7 @@ namespace Controller.DTOs
         public object pwd { get; set; }
         public bool removeLineFeed { get; set; }
         public string senderId { get; set; }
-        public object uid { get; set; }
+        public long uid { get; set; }
         public int uploadFileToServer { get; set; }
         public object usingProxy { get; set; }
     }

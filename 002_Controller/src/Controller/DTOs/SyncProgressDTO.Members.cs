@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class SyncProgressDTO
     {
-        public object Done { get; set; }
+        public bool Done { get; set; }
         public object Phase { get; set; }
         public SyncRecordDTO Record { get; set; }
         public int RejCount { get; set; }

@@ -20,7 +20,7 @@ namespace Controller.DTOs
         public DateTime DateOfCredit { get; set; }
         public DateTime EntryDate { get; set; }
         public object Feeus234E { get; set; }
-        public object Interest { get; set; }
+        public string Interest { get; set; }
         public bool LowerRateApplicable { get; set; }
         public int Method { get; set; }
         public object Others { get; set; }

@@ -37,11 +37,11 @@ namespace Controller.DTOs
         public bool FreezeSmsFormat { get; set; }
         public object GenerateEInv { get; set; }
         public bool GenerateEWayBill { get; set; }
-        public object InputMrp { get; set; }
+        public string InputMrp { get; set; }
         public string InvVchFormatName { get; set; }
         public ItemDescConfigDTO ItemDescConfig { get { return itemDescConfig; } set { itemDescConfig = value; } }
         public string ItemFilterStr { get; set; }
-        public object ItemWiseAf { get; set; }
+        public string ItemWiseAf { get; set; }
         public string ItemWiseDesc { get; set; }
         public double ItemwiseDiscount { get; set; }
         public double ItemwiseMarkup { get; set; }
@@ -94,7 +94,7 @@ namespace Controller.DTOs
         public bool SendEmailToBroker { get; set; }
         public bool SendEmailToSelf { get; set; }
         public bool SendMailToParty { get; set; }
-        public object SendNotification { get; set; }
+        public string SendNotification { get; set; }
         public bool SendNotificationToBroker { get; set; }
         public bool SendNotificationToParty { get; set; }
         public bool SendNotificationToSelf { get; set; }

@@ -8,9 +8,9 @@ namespace Controller.DTOs
     /// </summary>
     public partial class VchListingFilterCriteria
     {
-        public long BranchCode { get; set; }
-        public long MastSeriesGrpCode { get; set; }
-        public long VchSeriesCode { get; set; }
-        public long VchSeriesGrpCode { get; set; }
+        public long? BranchCode { get; set; }
+        public long? MastSeriesGrpCode { get; set; }
+        public long? VchSeriesCode { get; set; }
+        public long? VchSeriesGrpCode { get; set; }
     }
 }

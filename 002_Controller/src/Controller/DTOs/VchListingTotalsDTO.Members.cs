@@ -9,6 +9,9 @@ namespace Controller.DTOs
     public partial class VchListingTotalsDTO
     {
         public int ClearedCount { get; set; }
+        public int TotalCount { get; set; }
+        public int OverdueCount { get; set; }
+        public decimal TotalBalance { get; set; }
         public int NACount { get; set; }
         public int PartialCount { get; set; }
         public int PdcCount { get; set; }

@@ -41,7 +41,7 @@ namespace Controller.DTOs
         public string PINCode { get; set; }
         public string PurchaseBillDate { get; set; }
         public string PurchaseBillNo { get; set; }
-        public object Purpose { get; set; }
+        public string Purpose { get; set; }
         public int ReasonCode { get; set; }
         public string ReasonRem { get; set; }
         public string Station { get; set; }

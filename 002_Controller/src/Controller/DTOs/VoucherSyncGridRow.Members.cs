@@ -10,8 +10,8 @@ namespace Controller.DTOs
     {
         public bool AllowCreateInBO { get; set; }
         public bool AllowModifyInBO { get; set; }
-        public object SendHoCreationToBO { get; set; }
-        public object SendHoModificationToBO { get; set; }
+        public bool SendHoCreationToBO { get; set; }
+        public bool SendHoModificationToBO { get; set; }
         public string SeriesCode { get; set; }
         public string SeriesName { get; set; }
         public int VMType { get; set; }

@@ -52,6 +52,13 @@ namespace Controller.Helpers
         /// True when the company works under GST in India and the engine reports the licence
         /// service expired, so the GST online features stay closed.
         /// </summary>
+        public static bool BLSExpired4BasicOnwardEditionInGSTIndia(ref string msg)
+        {
+            bool expired = BLSExpired4BasicOnwardEditionInGSTIndia();
+            msg = expired ? "Your licence service has expired." : string.Empty;
+            return expired;
+        }
+
         public static bool BLSExpired4BasicOnwardEditionInGSTIndia()
         {
             if (!Controller.Constants.CompSettings.ApplicableGSTIndia) return false;

@@ -117,6 +117,25 @@ namespace Controller.Helpers
 
         public static int getMasterTypeFromCode(long mastCode) => repository().getMasterTypeFromCode(mastCode);
 
+        /// <summary>
+        /// Code of the master of a type whose alias this is, 0 when none.
+        /// </summary>
+        public static int masterAlias2Code(string alias, int mastType)
+        {
+            if (CommonFnc.BlankStr(alias)) return 0;
+            return repository().getMasterCodeAndNameByAlias(alias.Trim(), mastType).Item1;
+        }
+
+        public static string MasterName2Alias(string name, int mastType) => repository().masterName2Alias(name, mastType);
+
+        /// <summary>
+        /// Code (and name) of the master that has this among its multiple aliases, 0 when none.
+        /// </summary>
+        public static long masterMultipleAlias2CodeIfExist(string alias, int mastType, out string name)
+        {
+            return repository().masterMultipleAlias2CodeIfExist(alias, mastType, out name);
+        }
+
         public static long getVchSeriesGrpCodeForBranch(long branchCode) => repository().getVchSeriesGrpCodeForBranch(branchCode);
 
         public static long getMastSeriesGrpCodeForBranch(long branchCode) => repository().getMastSeriesGrpCodeForBranch(branchCode);

@@ -34,6 +34,16 @@ namespace Controller.Services
             return true;
         }
 
+        /// <summary>
+        /// Saves in the screen's argument order: the mode (1 add, 2 modify), the group and the code
+        /// of the group as loaded (text; blank or not a number when adding).
+        /// </summary>
+        public bool saveFAQGroup(int mode, FAQGroupDTO group, string oldCode, ref string errorMessage)
+        {
+            int.TryParse((oldCode ?? string.Empty).Trim(), out int groupCode);
+            return Repo.saveFAQGroup(groupCode, group, mode, ref errorMessage);
+        }
+
         /// <summary>Code of the group before / after the named one of the master type.</summary>
         public long getPrevFAQGroup(string name, short masterType) => MasterRepo.getPrevMaster(name, masterType);
 

@@ -42,6 +42,9 @@ namespace Controller.Services
             return Repo.checkControlMaster(mastCode, ref name, ref message);
         }
 
+        /// <summary>Account groups that are no party groups (the account-group master type).</summary>
+        public List<string> getNonPartyGroupNames() => Repo.getNonPartyGroupNames(MasterConstants.AGRP_MAST);
+
         public bool ifTranExistForSL(int mastCode, ref string message)
         {
             bool exists = Repo.ifTranExistForSL(mastCode, out string text);

@@ -39,8 +39,8 @@ namespace Presentation.ViewModels.Reports
         private DataView m_ReportData;
         private string m_FooterMessage;
         private string m_EWayBillStatusMessage;
-        private DateTime? m_FilterFromDate;
-        private DateTime? m_FilterToDate;
+        private DateTime m_FilterFromDate;
+        private DateTime m_FilterToDate;
         private string m_ProceedButtonText = "Proceed";
         private bool m_ShowProceedButton;
         private bool m_ShowSecondaryButton;
@@ -126,8 +126,8 @@ namespace Presentation.ViewModels.Reports
         public bool ShowDateRangeFilter { get { return ShowFilterBar && !HideDateFilter && !IsSingleDateReport; } }
         public bool ShowSingleDateFilter { get { return ShowFilterBar && !HideDateFilter && IsSingleDateReport; } }
         public bool ShowFilterBar { get { return m_ShowFilterBar; } set { m_ShowFilterBar = value; OnPropertyChanged(); } }
-        public DateTime? FilterFromDate { get { return m_FilterFromDate; } set { m_FilterFromDate = value; OnPropertyChanged(); } }
-        public DateTime? FilterToDate { get { return m_FilterToDate; } set { m_FilterToDate = value; OnPropertyChanged(); } }
+        public DateTime FilterFromDate { get { return m_FilterFromDate; } set { m_FilterFromDate = value; OnPropertyChanged(); } }
+        public DateTime FilterToDate { get { return m_FilterToDate; } set { m_FilterToDate = value; OnPropertyChanged(); } }
 
         // ── Footer and buttons ────────────────────────────────────────────
         public string FooterMessage { get { return m_FooterMessage; } set { m_FooterMessage = value; OnPropertyChanged(); } }
@@ -167,8 +167,8 @@ namespace Presentation.ViewModels.Reports
             if (repOpt == null) return;
             RepOpt = repOpt;
             if (repOptVM != null) { RepID = repOptVM.RepID; Options = repOptVM.Options; }
-            if (FilterFromDate.HasValue) repOpt.StartDate = FilterFromDate.Value;
-            if (FilterToDate.HasValue) repOpt.EndDate = FilterToDate.Value;
+            if (FilterFromDate != default(DateTime)) repOpt.StartDate = FilterFromDate;
+            if (FilterToDate != default(DateTime)) repOpt.EndDate = FilterToDate;
             setTitle(repOpt.RepTitle ?? repOpt.Caption);
             IsLoading = true;
             onLoading?.Invoke();
@@ -214,8 +214,8 @@ namespace Presentation.ViewModels.Reports
         public void SetData(DataTable data, List<SRFieldInfoDTO> fieldsInfo, string title, DateTime? fromDate = null, DateTime? toDate = null)
         {
             setTitle(title);
-            if (fromDate.HasValue) FilterFromDate = fromDate;
-            if (toDate.HasValue) FilterToDate = toDate;
+            if (fromDate.HasValue) FilterFromDate = fromDate.Value;
+            if (toDate.HasValue) FilterToDate = toDate.Value;
             ColumnDefinitions = toDefinitions(fieldsInfo);
             OnEnterData = new List<SROnEnterInfoDTO>();
             setRows(data);

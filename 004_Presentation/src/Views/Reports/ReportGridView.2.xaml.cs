@@ -1,5 +1,6 @@
 using Controller;
 using Controller.Constants;
+using Constants = Controller.Constants;
 using Controller.Helpers;
 using Controller.Services;
 using Newtonsoft.Json;

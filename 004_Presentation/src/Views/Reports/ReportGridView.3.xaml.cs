@@ -84,7 +84,7 @@ public partial class ReportGridView : IExportable
         if (columnDefs != null)
         {
             foreach (var cd in columnDefs)
-                if (cd.Visible) visibleDefs.Add(cd);
+                if (cd.IsVisible) visibleDefs.Add(cd);
         }
 
         // Determine if we should use PDF font measurements

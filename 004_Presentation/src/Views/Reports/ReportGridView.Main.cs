@@ -11,7 +11,6 @@ using Presentation.Interfaces;
 using Presentation.Services;
 using Presentation.ViewModels;
 using Presentation.ViewModels.Reports;
-using ClosedXML.Excel;
 using Microsoft.Win32;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
@@ -27,6 +26,8 @@ namespace Presentation.Views.Reports
     {
         private readonly ReportGridViewModel _viewModel;
         private int _lastFocusedRowIndex = -1;
+        /// <summary>Set when this grid changed data shown by the report it was opened from; that report reloads when shown again.</summary>
+        private bool _pendingParentRefresh;
 
         /// <summary>The date filter the next opened report starts on (set by the dashboard).</summary>
         private static DateFilterKey? s_savedDateFilterKey;
@@ -42,13 +43,21 @@ namespace Presentation.Views.Reports
             if (viewModel != null)
             {
                 viewModel.PropertyChanged += viewModel_PropertyChanged;
-                viewModel.RequestClose += (s, e) => { if (NavigationService.Instance.CanGoBack) NavigationService.Instance.GoBack(); };
+                viewModel.RequestClose += (s, e) => { if (Presentation.Services.NavigationService.Instance.CanGoBack) Presentation.Services.NavigationService.Instance.GoBack(); };
             }
             ReportDataGrid.SelectionChanged += (s, e) =>
             {
                 if (_viewModel == null) return;
                 _viewModel.SelectedItem = ReportDataGrid.SelectedItem;
                 _viewModel.SelectedItems = ReportDataGrid.SelectedItems.Cast<object>().ToList();
+            };
+            Unloaded += (s, e) =>
+            {
+                if (!_pendingParentRefresh) return;
+                _pendingParentRefresh = false;
+                var parent = Presentation.Services.NavigationService.Instance.CurrentContent as ReportGridView;
+                if (parent != null && parent != this && parent._viewModel?.RepOptionsVM != null && !parent._viewModel.DataSuppliedByCaller)
+                    _ = parent._viewModel.LoadDataAsync(parent._viewModel.RepOptionsVM);
             };
             Loaded += (s, e) => { if (s_pendingIMSRefresh) { s_pendingIMSRefresh = false; } restoreFocusToGrid(); };
         }
@@ -135,37 +144,13 @@ namespace Presentation.Views.Reports
             return Convert.ToString(v);
         }
 
+        /// <summary>Exports the shown rows with the report's header lines as a CSV file that Excel opens (ExportToCsvFile).</summary>
         public void ExportToExcel()
         {
-            var dlg = new SaveFileDialog { Filter = "Excel Workbook (*.xlsx)|*.xlsx", FileName = safeFileName(reportTitle()) + ".xlsx" };
+            var dlg = new SaveFileDialog { Filter = "CSV for Excel (*.csv)|*.csv", FileName = safeFileName(reportTitle()) + ".csv" };
             if (dlg.ShowDialog() != true) return;
-            writeExcel(dlg.FileName);
+            ExportToCsvFile(dlg.FileName);
             PopupService.Instance.ShowInfo("Export", "Report exported to " + dlg.FileName);
-        }
-
-        private void writeExcel(string filePath)
-        {
-            List<DataGridColumn> cols = shownColumns();
-            using (var wb = new XLWorkbook())
-            {
-                var ws = wb.Worksheets.Add("Report");
-                for (int c = 0; c < cols.Count; c++) ws.Cell(1, c + 1).Value = Convert.ToString(cols[c].Header);
-                int r = 2;
-                foreach (var item in ReportDataGrid.Items)
-                {
-                    if (!(item is DataRowView row)) continue;
-                    for (int c = 0; c < cols.Count; c++)
-                    {
-                        string text = cellText(row, cols[c]);
-                        double num;
-                        if (double.TryParse(text, out num)) ws.Cell(r, c + 1).Value = num;
-                        else ws.Cell(r, c + 1).Value = text;
-                    }
-                    r++;
-                }
-                ws.Row(1).Style.Font.Bold = true;
-                wb.SaveAs(filePath);
-            }
         }
 
         public void ExportToPdf()
@@ -251,7 +236,61 @@ namespace Presentation.Views.Reports
                 mvm.ExternalAttachment = file;
                 mvm.AttachmentFileName = System.IO.Path.GetFileName(file);
             }
-            NavigationService.Instance.NavigateTo(mail);
+            Presentation.Services.NavigationService.Instance.NavigateTo(mail);
+        }
+
+        /// <summary>Numbers the rows in the row headers (1, 2, ...) in their shown order.</summary>
+        private void refreshRowHeaders()
+        {
+            for (int i = 0; i < ReportDataGrid.Items.Count; i++)
+            {
+                var row = ReportDataGrid.ItemContainerGenerator.ContainerFromIndex(i) as DataGridRow;
+                if (row != null) row.Header = (i + 1).ToString();
+            }
+        }
+
+        // Hidden metadata columns (_VchCode, _Long1, ...) of a report row; a missing column or DBNull gives the default.
+        private static object getHiddenValue(DataRowView row, DataTable table, string column)
+        {
+            if (row == null || table == null || !table.Columns.Contains(column)) return null;
+            object v = row.Row[column];
+            return v is DBNull ? null : v;
+        }
+
+        private static long getHiddenLong(DataRowView row, DataTable table, string column)
+        {
+            object v = getHiddenValue(row, table, column);
+            return v == null ? 0L : Convert.ToInt64(v);
+        }
+
+        private static int getHiddenInt(DataRowView row, DataTable table, string column)
+        {
+            object v = getHiddenValue(row, table, column);
+            return v == null ? 0 : Convert.ToInt32(v);
+        }
+
+        private static double getHiddenDouble(DataRowView row, DataTable table, string column)
+        {
+            object v = getHiddenValue(row, table, column);
+            return v == null ? 0d : Convert.ToDouble(v);
+        }
+
+        private static bool getHiddenBool(DataRowView row, DataTable table, string column)
+        {
+            object v = getHiddenValue(row, table, column);
+            return v != null && Convert.ToBoolean(v);
+        }
+
+        private static DateTime getHiddenDate(DataRowView row, DataTable table, string column)
+        {
+            object v = getHiddenValue(row, table, column);
+            return v == null ? DateTime.MinValue : Convert.ToDateTime(v);
+        }
+
+        private static string getHiddenString(DataRowView row, DataTable table, string column)
+        {
+            object v = getHiddenValue(row, table, column);
+            return v == null ? "" : Convert.ToString(v);
         }
 
         private int getCurrentRowIndex()

@@ -59,6 +59,21 @@ namespace Domain.Enums
         bmctOfAccount = 2,
     }
 
+    /// <summary>Master kinds the salesman screen names; 19 is the salesman master (MasterFormHelper).</summary>
+    public enum bmMaster
+    {
+        bmSalesman = 19,
+    }
+
+    /// <summary>
+    /// Reserved master codes asked of the engine with GetFirstMasterCode; the tree gives no code for
+    /// the Open account, so it takes 1.
+    /// </summary>
+    public enum bmMasterCode
+    {
+        bmc_Open = 1,
+    }
+
     /// <summary>Country of the company.</summary>
     public enum bmCountry
     {

@@ -1,9 +1,9 @@
 namespace Domain
 {
-    /// <summary>Master types the permission checks name; 19 is the TDS master (MasterPolicy.canView(19)).</summary>
+    /// <summary>Master types the permission checks name; 22 is the TDS master (MasterFormHelper opens frmTDSMast for it).</summary>
     public enum ENTITY
     {
-        TDSDEF = 19,
+        TDSDEF = 22,
     }
 }
 

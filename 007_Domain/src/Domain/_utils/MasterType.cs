@@ -2,9 +2,9 @@ namespace Domain._utils
 {
     /// <summary>
     /// Master types a master-control row names, by the engine's master type codes as the screens
-    /// pass them to MasterHelper.masterName2CodeIfExist (1 account group, 2 account, 3 cost centre
-    /// group, 4 cost centre, 5 item group, 6 item, 10 material centre group, 11 material centre).
-    /// The tree names no code for bill sundries and sale/purchase types; they take 9, 12 and 13.
+    /// use them (MasterHelper.masterName2CodeIfExist, MasterFormHelper): 1 account group, 2 account,
+    /// 3 cost centre group, 4 cost centre, 5 item group, 6 item, 9 bill sundry, 10 material centre
+    /// group, 11 material centre, 13 sale type, 14 purchase type.
     /// </summary>
     public enum MasterType
     {
@@ -17,7 +17,7 @@ namespace Domain._utils
         BILL_SUNDRY = 9,
         MATL_CTR_GROUP = 10,
         MATL_CTR = 11,
-        VCH_TYPE = 12,
-        VCH_TYPE_GROUP = 13,
+        VCH_TYPE = 13,
+        VCH_TYPE_GROUP = 14,
     }
 }
