@@ -177,6 +177,23 @@ namespace Tests.Controller
         }
 
         [Fact]
+        public void CompanyNumberFormatGroupsInLakhsUnlessMillionsAreChosen()
+        {
+            bool millions = CompSettings.MillionsFormat;
+            try
+            {
+                CompSettings.MillionsFormat = false;
+                Assert.Equal("1,23,45,678.90", 12345678.9.ToString("N2", CommonFnc.getCompanyNumberFormat()));
+                CompSettings.MillionsFormat = true;
+                Assert.Equal("12,345,678.90", 12345678.9.ToString("N2", CommonFnc.getCompanyNumberFormat()));
+            }
+            finally
+            {
+                CompSettings.MillionsFormat = millions;
+            }
+        }
+
+        [Fact]
         public void VoucherTypeNamesMapBothWays()
         {
             Assert.Equal("Journal", CommonFnc.vchType2FullName(16, 0, false));

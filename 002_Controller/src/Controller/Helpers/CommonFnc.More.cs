@@ -49,6 +49,21 @@ namespace Controller.Helpers
         public static string masterName2Series(string masterName) => MasterHelper.MasterName2Series(masterName);
 
         /// <summary>
+        /// The company's number format: "." decimals, "," groups, in threes when the company uses
+        /// the millions format (999,999,999.99), else in the Indian lakh grouping (9,99,99,999.99).
+        /// </summary>
+        public static NumberFormatInfo getCompanyNumberFormat()
+        {
+            var nfi = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
+            int[] groups = Controller.Constants.CompSettings.MillionsFormat ? new[] { 3 } : new[] { 3, 2 };
+            nfi.NumberDecimalSeparator = nfi.CurrencyDecimalSeparator = ".";
+            nfi.NumberGroupSeparator = nfi.CurrencyGroupSeparator = ",";
+            nfi.NumberGroupSizes = groups;
+            nfi.CurrencyGroupSizes = groups;
+            return nfi;
+        }
+
+        /// <summary>
         /// True when the company works under GST in India and the engine reports the licence
         /// service expired, so the GST online features stay closed.
         /// </summary>

@@ -33,11 +33,6 @@ namespace Controller.Reports.ReportClass
         private const string SRC_ROWTYPE = "I1", SRC_DATE = "Date1", SRC_DR = "D1", SRC_CR = "D2";
         private double balance;
 
-        private static string DrCr(double bal)
-        {
-            return System.Math.Abs(bal).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (bal < 0 ? " Cr" : " Dr");
-        }
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
 
@@ -62,8 +57,8 @@ namespace Controller.Reports.ReportClass
             srFields = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-                ScreenReportData.Field(2, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Debit", 1400),
+                ScreenReportData.Amount(3, "Credit", 1400),
                 ScreenReportData.Field(4, "Closing Balance", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
             return srFields;
@@ -74,8 +69,8 @@ namespace Controller.Reports.ReportClass
             double dr = ScreenReportData.Dbl(recordset, SRC_DR), cr = ScreenReportData.Dbl(recordset, SRC_CR);
             balance = System.Math.Round(balance + dr - cr, 2);
             if (ScreenReportData.Lng(recordset, SRC_ROWTYPE) == 0)
-                return ScreenReportData.Row(new List<object> { null, 0d, 0d, DrCr(balance) }, SpecialEffectsConstants.SPECIAL_EFFECTS_STATIC_DETAILS);
-            return ScreenReportData.Row(new List<object> { ScreenReportData.Date(recordset, SRC_DATE), dr, cr, DrCr(balance) });
+                return ScreenReportData.Row(new List<object> { null, 0d, 0d, ScreenReportData.BalanceText(balance) }, SpecialEffectsConstants.SPECIAL_EFFECTS_STATIC_DETAILS);
+            return ScreenReportData.Row(new List<object> { ScreenReportData.Date(recordset, SRC_DATE), dr, cr, ScreenReportData.BalanceText(balance) });
         }
 
         public List<ReportColumnInfo> getColumns()

@@ -59,27 +59,22 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> getFieldsInfo()
         {
             if (srFields != null) return srFields;
-            srFields = new List<SRFieldInfoDTO>
+            srFields = new List<SRFieldInfoDTO>(ScreenReportData.VoucherFields())
             {
-                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-                ScreenReportData.Field(2, "Vch. Type", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(4, "Account", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(5, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(5, "Debit", 1400),
+                ScreenReportData.Amount(6, "Credit", 1400),
             };
             return srFields;
         }
 
         public SRRepDataDTO getSRRepData(object recordset)
         {
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_VCHTYPE), ScreenReportData.Text(recordset, SRC_VCHNO),
                 ScreenReportData.Text(recordset, SRC_ACCOUNT), ScreenReportData.Dbl(recordset, SRC_DR), ScreenReportData.Dbl(recordset, SRC_CR)
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

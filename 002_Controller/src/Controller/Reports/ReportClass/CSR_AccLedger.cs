@@ -82,14 +82,11 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> getFieldsInfo()
         {
             if (srFields != null) return srFields;
-            srFields = new List<SRFieldInfoDTO>
+            srFields = new List<SRFieldInfoDTO>(ScreenReportData.VoucherFields())
             {
-                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-                ScreenReportData.Field(2, "Vch. Type", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(4, "Particulars", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(5, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(5, "Debit", 1400),
+                ScreenReportData.Amount(6, "Credit", 1400),
                 ScreenReportData.Field(7, "Balance", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(8, "Narration", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
@@ -118,13 +115,11 @@ namespace Controller.Reports.ReportClass
             if (dr != 0) nextDR++;
             if (cr != 0) nextCR++;
             totClose = System.Math.Round(totClose + dr - cr, 2);
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_VCHTYPE), ScreenReportData.Text(recordset, SRC_VCHNO),
                 ScreenReportData.Text(recordset, SRC_PARTICULARS), dr, cr, balanceText(totClose), ScreenReportData.Text(recordset, SRC_NARRATION)
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

@@ -31,11 +31,6 @@ namespace Controller.Reports.ReportClass
         /// </summary>
         private const string SRC_ACCOUNT = "C1", SRC_OPENING = "D1", SRC_DR = "D2", SRC_CR = "D3";
 
-        private static string DrCr(double bal)
-        {
-            return System.Math.Abs(bal).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (bal < 0 ? " Cr" : " Dr");
-        }
-
         public RepOptionsDTO RepOpt { get { return rOpt; } set { rOpt = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
 
@@ -62,8 +57,8 @@ namespace Controller.Reports.ReportClass
             {
                 ScreenReportData.Field(1, "Account", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(2, "Opening", 1500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(3, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(3, "Debit", 1400),
+                ScreenReportData.Amount(4, "Credit", 1400),
                 ScreenReportData.Field(5, "Closing", 1500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
             return srFields;
@@ -77,7 +72,7 @@ namespace Controller.Reports.ReportClass
             double cl = System.Math.Round(op + dr - cr, 2);
             totBO += op;
             totAc += cl;
-            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_ACCOUNT), DrCr(op), dr, cr, DrCr(cl) });
+            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_ACCOUNT), ScreenReportData.BalanceText(op), dr, cr, ScreenReportData.BalanceText(cl) });
         }
 
         public List<ReportColumnInfo> getColumns()

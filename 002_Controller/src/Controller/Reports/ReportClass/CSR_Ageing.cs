@@ -65,13 +65,7 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Field(3, "Bill Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
                 ScreenReportData.Field(4, "Days", 700, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_LONG),
             };
-            int from = 0;
-            for (int i = 0; i < limits.Length; i++)
-            {
-                srFields.Add(ScreenReportData.Field(5 + i, from + "-" + limits[i] + " Days", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true));
-                from = limits[i] + 1;
-            }
-            srFields.Add(ScreenReportData.Field(5 + limits.Length, "Above " + limits[limits.Length - 1] + " Days", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true));
+            srFields.AddRange(ScreenReportData.AgeingSlabFields(5, limits));
             return srFields;
         }
 

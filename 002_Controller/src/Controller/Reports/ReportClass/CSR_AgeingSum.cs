@@ -58,14 +58,8 @@ namespace Controller.Reports.ReportClass
             if (srFields != null) return srFields;
             int[] limits = timePeriods ?? ScreenReportData.DEFAULT_AGEING_SLABS;
             srFields = new List<SRFieldInfoDTO> { ScreenReportData.Field(1, "Party", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT) };
-            int from = 0;
-            for (int i = 0; i < limits.Length; i++)
-            {
-                srFields.Add(ScreenReportData.Field(2 + i, from + "-" + limits[i] + " Days", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true));
-                from = limits[i] + 1;
-            }
-            srFields.Add(ScreenReportData.Field(2 + limits.Length, "Above " + limits[limits.Length - 1] + " Days", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true));
-            srFields.Add(ScreenReportData.Field(3 + limits.Length, "Total", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true));
+            srFields.AddRange(ScreenReportData.AgeingSlabFields(2, limits));
+            srFields.Add(ScreenReportData.Amount(3 + limits.Length, "Total", 1400));
             return srFields;
         }
 

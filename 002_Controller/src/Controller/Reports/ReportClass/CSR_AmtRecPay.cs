@@ -45,8 +45,8 @@ namespace Controller.Reports.ReportClass
             srFields = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Party", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Receivable", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Payable", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Receivable", 1400),
+                ScreenReportData.Amount(3, "Payable", 1400),
                 ScreenReportData.Field(4, "Net", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
                 ScreenReportData.Field(5, "Rec./Pay.", 900, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };

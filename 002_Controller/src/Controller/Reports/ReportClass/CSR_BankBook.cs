@@ -71,8 +71,8 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Field(2, "Particulars", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(iColChequeOrRefNo, "Cheque/Ref. No.", 1300, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(iColDr, "Deposit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(iColCr, "Withdrawal", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(iColDr, "Deposit", 1400),
+                ScreenReportData.Amount(iColCr, "Withdrawal", 1400),
                 ScreenReportData.Field(7, "Balance", 1500, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
             };
             return mFieldList;
@@ -87,13 +87,11 @@ namespace Controller.Reports.ReportClass
             double dr = ScreenReportData.Dbl(recordset, SRC_DR), cr = ScreenReportData.Dbl(recordset, SRC_CR);
             mGrandDr += dr;
             mGrandCr += cr;
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_PARTICULARS), ScreenReportData.Text(recordset, SRC_VCHNO),
                 ScreenReportData.Text(recordset, SRC_CHQ), dr, cr, System.Math.Round(mGrandDr - mGrandCr, 2)
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

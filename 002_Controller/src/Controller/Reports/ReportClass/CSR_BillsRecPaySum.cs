@@ -49,9 +49,9 @@ namespace Controller.Reports.ReportClass
             {
                 ScreenReportData.Field(1, "Party", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(2, "Bills", 700, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_LONG, true),
-                ScreenReportData.Field(3, "Pending", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Not Due", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Overdue", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(3, "Pending", 1400),
+                ScreenReportData.Amount(4, "Not Due", 1400),
+                ScreenReportData.Amount(5, "Overdue", 1400),
                 ScreenReportData.Field(6, "Overdue %", 900, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
             };
             return mFieldList;
@@ -63,7 +63,7 @@ namespace Controller.Reports.ReportClass
             return ScreenReportData.Row(new List<object>
             {
                 ScreenReportData.Text(recordset, SRC_PARTY), ScreenReportData.Lng(recordset, SRC_BILLS), pending,
-                System.Math.Round(pending - overdue, 2), overdue, pending == 0 ? 0d : System.Math.Round(overdue * 100 / pending, 2)
+                System.Math.Round(pending - overdue, 2), overdue, ScreenReportData.Percent(overdue, pending)
             });
         }
 

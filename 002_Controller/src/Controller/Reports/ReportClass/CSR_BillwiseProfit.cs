@@ -51,9 +51,9 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
                 ScreenReportData.Field(2, "Bill No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(3, "Party", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(4, "Invoice Amt.", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Cost", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Profit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(4, "Invoice Amt.", 1400),
+                ScreenReportData.Amount(5, "Cost", 1400),
+                ScreenReportData.Amount(6, "Profit", 1400),
                 ScreenReportData.Field(7, "Profit %", 800, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
             };
             return mFieldList;
@@ -64,13 +64,11 @@ namespace Controller.Reports.ReportClass
             mInvAmt = ScreenReportData.Dbl(recordset, SRC_INVAMT);
             mGitIn = ScreenReportData.Dbl(recordset, SRC_COST);
             double profit = System.Math.Round(mInvAmt - mGitIn, 2);
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_BILLNO), ScreenReportData.Text(recordset, SRC_PARTY),
-                mInvAmt, mGitIn, profit, mInvAmt == 0 ? 0d : System.Math.Round(profit * 100 / mInvAmt, 2)
+                mInvAmt, mGitIn, profit, ScreenReportData.Percent(profit, mInvAmt)
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

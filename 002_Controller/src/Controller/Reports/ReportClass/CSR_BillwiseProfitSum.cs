@@ -50,9 +50,9 @@ namespace Controller.Reports.ReportClass
             {
                 ScreenReportData.Field(1, "Party", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(2, "Bills", 700, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_LONG, true),
-                ScreenReportData.Field(3, "Invoice Amt.", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Cost", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Profit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(3, "Invoice Amt.", 1400),
+                ScreenReportData.Amount(4, "Cost", 1400),
+                ScreenReportData.Amount(5, "Profit", 1400),
                 ScreenReportData.Field(6, "Profit %", 800, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
             };
             return mFieldList;
@@ -65,7 +65,7 @@ namespace Controller.Reports.ReportClass
             return ScreenReportData.Row(new List<object>
             {
                 ScreenReportData.Text(recordset, SRC_PARTY), ScreenReportData.Lng(recordset, SRC_BILLS), inv, cost, profit,
-                inv == 0 ? 0d : System.Math.Round(profit * 100 / inv, 2)
+                ScreenReportData.Percent(profit, inv)
             });
         }
 

@@ -47,8 +47,8 @@ namespace Controller.Reports.ReportClass
             mFieldList = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Broker", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Receivable", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Payable", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Receivable", 1400),
+                ScreenReportData.Amount(3, "Payable", 1400),
                 ScreenReportData.Field(4, "Net", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
                 ScreenReportData.Field(5, "Dr/Cr", 500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
@@ -59,7 +59,7 @@ namespace Controller.Reports.ReportClass
         {
             double rec = ScreenReportData.Dbl(recordset, SRC_RECEIVABLE), pay = ScreenReportData.Dbl(recordset, SRC_PAYABLE);
             double net = System.Math.Round(rec - pay, 2);
-            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_BROKER), rec, pay, System.Math.Abs(net), net < 0 ? "Cr" : "Dr" });
+            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_BROKER), rec, pay, System.Math.Abs(net), ScreenReportData.DrCr(net) });
         }
 
         public List<ReportColumnInfo> getColumns()

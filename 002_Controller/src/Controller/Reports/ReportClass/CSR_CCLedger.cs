@@ -58,14 +58,11 @@ namespace Controller.Reports.ReportClass
             if (mFieldList != null) return mFieldList;
             iColDr = 5;
             iColCr = 6;
-            mFieldList = new List<SRFieldInfoDTO>
+            mFieldList = new List<SRFieldInfoDTO>(ScreenReportData.VoucherFields())
             {
-                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-                ScreenReportData.Field(2, "Vch. Type", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(4, "Account", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(iColDr, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(iColCr, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(iColDr, "Debit", 1400),
+                ScreenReportData.Amount(iColCr, "Credit", 1400),
                 ScreenReportData.Field(7, "Balance", 1600, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_TEXT),
             };
             return mFieldList;
@@ -82,7 +79,7 @@ namespace Controller.Reports.ReportClass
             mTotDr += dr;
             mTotCr += cr;
             double bal = System.Math.Round(mTotDr - mTotCr, 2);
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE),
                 ScreenReportData.Text(recordset, SRC_VCHTYPE),
@@ -90,10 +87,8 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Text(recordset, SRC_ACCOUNT),
                 dr,
                 cr,
-                System.Math.Abs(bal).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (bal < 0 ? " Cr" : " Dr"),
+                ScreenReportData.BalanceText(bal),
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

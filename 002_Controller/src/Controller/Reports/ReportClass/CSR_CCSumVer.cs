@@ -56,8 +56,8 @@ namespace Controller.Reports.ReportClass
             mFieldList = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Cost Centre", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Debit", 1400),
+                ScreenReportData.Amount(3, "Credit", 1400),
                 ScreenReportData.Field(4, "Balance", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
                 ScreenReportData.Field(5, "Dr/Cr", 500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
@@ -71,7 +71,7 @@ namespace Controller.Reports.ReportClass
             mTotDr += dr;
             mTotCr += cr;
             double bal = System.Math.Round(dr - cr, 2);
-            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_CC), dr, cr, System.Math.Abs(bal), bDrCrShow ? (bal < 0 ? "Cr" : "Dr") : "" });
+            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_CC), dr, cr, System.Math.Abs(bal), bDrCrShow ? ScreenReportData.DrCr(bal) : "" });
         }
 
         public List<ReportColumnInfo> getColumns()

@@ -51,11 +51,11 @@ namespace Controller.Reports.ReportClass
             mFieldList = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Cost Centre", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Opening", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Closing Dr", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Closing Cr", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Opening", 1400),
+                ScreenReportData.Amount(3, "Debit", 1400),
+                ScreenReportData.Amount(4, "Credit", 1400),
+                ScreenReportData.Amount(5, "Closing Dr", 1400),
+                ScreenReportData.Amount(6, "Closing Cr", 1400),
             };
             return mFieldList;
         }

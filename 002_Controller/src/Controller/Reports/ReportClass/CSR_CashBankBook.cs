@@ -95,13 +95,11 @@ namespace Controller.Reports.ReportClass
             mTotCr += cr;
             mGrandDr += dr;
             mGrandCr += cr;
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_PARTICULARS), ScreenReportData.Text(recordset, SRC_VCHNO),
                 dr, cr, System.Math.Round(mGrandDr - mGrandCr, 2)
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

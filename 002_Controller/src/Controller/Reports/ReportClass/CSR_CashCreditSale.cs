@@ -47,9 +47,9 @@ namespace Controller.Reports.ReportClass
             mFieldList = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-                ScreenReportData.Field(2, "Cash Sale", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Credit Sale", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Total Sale", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Cash Sale", 1400),
+                ScreenReportData.Amount(3, "Credit Sale", 1400),
+                ScreenReportData.Amount(4, "Total Sale", 1400),
                 ScreenReportData.Field(5, "Cash %", 800, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
             };
             return mFieldList;
@@ -61,7 +61,7 @@ namespace Controller.Reports.ReportClass
             double total = System.Math.Round(cash + credit, 2);
             return ScreenReportData.Row(new List<object>
             {
-                ScreenReportData.Date(recordset, SRC_DATE), cash, credit, total, total == 0 ? 0d : System.Math.Round(cash * 100 / total, 2)
+                ScreenReportData.Date(recordset, SRC_DATE), cash, credit, total, ScreenReportData.Percent(cash, total)
             });
         }
 

@@ -50,9 +50,9 @@ namespace Controller.Reports.ReportClass
             mFieldList = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Particulars", 3000, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Inflow", iColAC * 100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Outflow", iColAC * 100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Net Flow", iColAC * 100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Inflow", iColAC * 100),
+                ScreenReportData.Amount(3, "Outflow", iColAC * 100),
+                ScreenReportData.Amount(4, "Net Flow", iColAC * 100),
             };
             return mFieldList;
         }

@@ -49,7 +49,7 @@ namespace Controller.Reports.ReportClass
             {
                 ScreenReportData.Field(1, "Party", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(2, "Credit Limit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
-                ScreenReportData.Field(3, "Balance", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(3, "Balance", 1400),
                 ScreenReportData.Field(4, "Variance", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
                 ScreenReportData.Field(5, "Status", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };

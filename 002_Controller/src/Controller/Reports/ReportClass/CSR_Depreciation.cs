@@ -47,12 +47,12 @@ namespace Controller.Reports.ReportClass
             mFieldList = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Asset", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Opening WDV", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Additions", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Deletions", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Opening WDV", 1400),
+                ScreenReportData.Amount(3, "Additions", 1300),
+                ScreenReportData.Amount(4, "Deletions", 1300),
                 ScreenReportData.Field(5, "Rate %", 700, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
-                ScreenReportData.Field(6, "Depreciation", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(7, "Closing WDV", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(6, "Depreciation", 1400),
+                ScreenReportData.Amount(7, "Closing WDV", 1400),
             };
             return mFieldList;
         }

@@ -40,13 +40,13 @@ namespace Controller.Reports.ReportClass
             _fieldInfos = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Expense", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Taxable Value", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "IGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "CGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "SGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Cess", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(7, "Total Tax", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(8, "Total", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Taxable Value", 1400),
+                ScreenReportData.Amount(3, "IGST", 1200),
+                ScreenReportData.Amount(4, "CGST", 1200),
+                ScreenReportData.Amount(5, "SGST", 1200),
+                ScreenReportData.Amount(6, "Cess", 1100),
+                ScreenReportData.Amount(7, "Total Tax", 1300),
+                ScreenReportData.Amount(8, "Total", 1400),
             };
             return _fieldInfos;
         }
@@ -54,8 +54,8 @@ namespace Controller.Reports.ReportClass
         public SRRepDataDTO getSRRepData(object recordset)
         {
             double taxable = ScreenReportData.Dbl(recordset, SRC_TAXABLE);
-            double tax = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_IGST) + ScreenReportData.Dbl(recordset, SRC_CGST)
-                + ScreenReportData.Dbl(recordset, SRC_SGST) + ScreenReportData.Dbl(recordset, SRC_CESS), 2);
+            double tax = ScreenReportData.TaxTotal(ScreenReportData.Dbl(recordset, SRC_IGST), ScreenReportData.Dbl(recordset, SRC_CGST),
+                ScreenReportData.Dbl(recordset, SRC_SGST), ScreenReportData.Dbl(recordset, SRC_CESS));
             return ScreenReportData.Row(new List<object>
             {
                 ScreenReportData.Text(recordset, SRC_EXPENSE), taxable, ScreenReportData.Dbl(recordset, SRC_IGST), ScreenReportData.Dbl(recordset, SRC_CGST),

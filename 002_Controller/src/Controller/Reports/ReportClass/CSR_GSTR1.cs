@@ -124,7 +124,7 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Lng(recordset, SRC_DOCS),
                 ScreenReportData.Dbl(recordset, SRC_TAXABLE),
                 igst, cgst, sgst, cess,
-                System.Math.Round(igst + cgst + sgst + cess, 2),
+                ScreenReportData.TaxTotal(igst, cgst, sgst, cess),
             }, detail ? SpecialEffectsConstants.SPECIAL_EFFECTS_SUB_DETAILS : SpecialEffectsConstants.SPECIAL_EFFECTS_HEADING);
         }
 

@@ -53,12 +53,12 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Field(1, "GSTIN", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(2, "Party", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(3, "Invoices", 800, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_LONG, true),
-                ScreenReportData.Field(4, "Taxable Value", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "IGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "CGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(7, "SGST", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(8, "Cess", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(9, "Total Tax", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(4, "Taxable Value", 1400),
+                ScreenReportData.Amount(5, "IGST", 1200),
+                ScreenReportData.Amount(6, "CGST", 1200),
+                ScreenReportData.Amount(7, "SGST", 1200),
+                ScreenReportData.Amount(8, "Cess", 1100),
+                ScreenReportData.Amount(9, "Total Tax", 1300),
                 ScreenReportData.Field(10, "Remarks", 1300, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
             return _fieldInfos;
@@ -72,7 +72,7 @@ namespace Controller.Reports.ReportClass
             return ScreenReportData.Row(new List<object>
             {
                 gstin, ScreenReportData.Text(recordset, SRC_PARTY), ScreenReportData.Lng(recordset, SRC_INVOICES), ScreenReportData.Dbl(recordset, SRC_TAXABLE),
-                igst, cgst, sgst, cess, System.Math.Round(igst + cgst + sgst + cess, 2), IsGstinWellFormed(gstin) ? "" : "Invalid GSTIN"
+                igst, cgst, sgst, cess, ScreenReportData.TaxTotal(igst, cgst, sgst, cess), IsGstinWellFormed(gstin) ? "" : "Invalid GSTIN"
             });
         }
 

@@ -58,11 +58,11 @@ namespace Controller.Reports.ReportClass
             {
                 ScreenReportData.Field(1, "Party", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(2, "GSTIN", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(3, "Taxable (Books)", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Tax (Books)", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Taxable (GSTR-2)", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Tax (GSTR-2)", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(7, "Tax Difference", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(3, "Taxable (Books)", 1400),
+                ScreenReportData.Amount(4, "Tax (Books)", 1300),
+                ScreenReportData.Amount(5, "Taxable (GSTR-2)", 1400),
+                ScreenReportData.Amount(6, "Tax (GSTR-2)", 1300),
+                ScreenReportData.Amount(7, "Tax Difference", 1300),
                 ScreenReportData.Field(8, "Status", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
             return _fieldInfos;

@@ -103,8 +103,8 @@ namespace Controller.Reports.ReportClass
 				ScreenReportData.Field(colGstin, "GSTIN", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
 				ScreenReportData.Field(colDocNo, "Doc. No.", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
 				ScreenReportData.Field(colDocDate, "Doc. Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-				ScreenReportData.Field(colTaxable, "Taxable Amt.", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-				ScreenReportData.Field(colTax, "Tax Amt.", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+				ScreenReportData.Amount(colTaxable, "Taxable Amt.", 1400),
+				ScreenReportData.Amount(colTax, "Tax Amt.", 1300),
 				ScreenReportData.Field(colAction, "Action", 1000, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
 				ScreenReportData.Field(colRemarks, "Remarks", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
 			};
@@ -118,7 +118,7 @@ namespace Controller.Reports.ReportClass
 		public SRRepDataDTO getSRRepData(object recordset)
 		{
 			if (totals == null) init(repOptions);
-			string action = ScreenReportData.Text(recordset, SRC_ACTION).Trim().ToUpperInvariant();
+			string action = ScreenReportData.Code(recordset, SRC_ACTION);
 			double taxable = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_TAXABLE), amountDecimals);
 			double tax = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_TAX), amountDecimals);
 			totals[colTaxable] += taxable;

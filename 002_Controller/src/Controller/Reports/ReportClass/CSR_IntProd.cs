@@ -25,11 +25,6 @@ namespace Controller.Reports.ReportClass
         double balance;
         System.DateTime? lastDate;
 
-        static string DrCr(double bal)
-        {
-            return System.Math.Abs(bal).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (bal < 0 ? " Cr" : " Dr");
-        }
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
 
@@ -55,12 +50,12 @@ namespace Controller.Reports.ReportClass
             fieldInfos = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-                ScreenReportData.Field(2, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Debit", 1400),
+                ScreenReportData.Amount(3, "Credit", 1400),
                 ScreenReportData.Field(4, "Balance", 1500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(5, "Days", 700, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_LONG),
-                ScreenReportData.Field(6, "Product", 1600, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(7, "Interest", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(6, "Product", 1600),
+                ScreenReportData.Amount(7, "Interest", 1300),
             };
             return fieldInfos;
         }
@@ -79,7 +74,7 @@ namespace Controller.Reports.ReportClass
             balance = System.Math.Round(balance + dr - cr, 2);
             if (date.HasValue) lastDate = date;
             bool opening = ScreenReportData.Lng(recordset, SRC_ROWTYPE) == 0;
-            return ScreenReportData.Row(new List<object> { date, dr, cr, DrCr(balance), days, product, interest },
+            return ScreenReportData.Row(new List<object> { date, dr, cr, ScreenReportData.BalanceText(balance), days, product, interest },
                 opening ? SpecialEffectsConstants.SPECIAL_EFFECTS_STATIC_DETAILS : 0);
         }
 

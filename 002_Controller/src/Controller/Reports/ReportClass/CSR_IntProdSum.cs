@@ -43,10 +43,10 @@ namespace Controller.Reports.ReportClass
             fieldInfos = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Account", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Dr. Products", 1600, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Cr. Products", 1600, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Dr. Products", 1600),
+                ScreenReportData.Amount(3, "Cr. Products", 1600),
                 ScreenReportData.Field(4, "Rate %", 700, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
-                ScreenReportData.Field(5, "Interest", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(5, "Interest", 1300),
                 ScreenReportData.Field(6, "Dr/Cr", 500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
             return fieldInfos;
@@ -62,7 +62,7 @@ namespace Controller.Reports.ReportClass
             double interest = System.Math.Round((drp - crp) * interestRate / (100.0 * daysInYear), 2);
             return ScreenReportData.Row(new List<object>
             {
-                ScreenReportData.Text(recordset, SRC_ACCOUNT), drp, crp, interestRate, System.Math.Abs(interest), interest < 0 ? "Cr" : "Dr"
+                ScreenReportData.Text(recordset, SRC_ACCOUNT), drp, crp, interestRate, System.Math.Abs(interest), ScreenReportData.DrCr(interest)
             });
         }
 

@@ -63,16 +63,13 @@ namespace Controller.Reports.ReportClass
 		public List<SRFieldInfoDTO> getFieldsInfo()
 		{
 			if (fieldInfos != null) return fieldInfos;
-			fieldInfos = new List<SRFieldInfoDTO>
+			fieldInfos = new List<SRFieldInfoDTO>(ScreenReportData.VoucherFields())
 			{
-				ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-				ScreenReportData.Field(2, "Vch. Type", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-				ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
 				ScreenReportData.Field(4, "Particulars", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-				ScreenReportData.Field(5, "Rcpt. Qty.", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-				ScreenReportData.Field(6, "Rcpt. Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-				ScreenReportData.Field(7, "Issue Qty.", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-				ScreenReportData.Field(8, "Issue Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+				ScreenReportData.Amount(5, "Rcpt. Qty.", 1200),
+				ScreenReportData.Amount(6, "Rcpt. Value", 1300),
+				ScreenReportData.Amount(7, "Issue Qty.", 1200),
+				ScreenReportData.Amount(8, "Issue Value", 1300),
 				ScreenReportData.Field(9, "Closing Qty.", 1200, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
 				ScreenReportData.Field(10, "Closing Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
 			};

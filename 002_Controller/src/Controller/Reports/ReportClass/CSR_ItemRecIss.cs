@@ -46,16 +46,13 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> getFieldsInfo()
         {
             if (fieldInfos != null) return fieldInfos;
-            fieldInfos = new List<SRFieldInfoDTO>
+            fieldInfos = new List<SRFieldInfoDTO>(ScreenReportData.VoucherFields())
             {
-                ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
-                ScreenReportData.Field(2, "Vch. Type", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(4, "Particulars", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(5, "Rcpt. Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Issue Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(5, "Rcpt. Qty.", 1100),
+                ScreenReportData.Amount(6, "Issue Qty.", 1100),
                 ScreenReportData.Field(7, "Rate", 1000, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
-                ScreenReportData.Field(8, "Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(8, "Value", 1300),
             };
             return fieldInfos;
         }
@@ -65,13 +62,11 @@ namespace Controller.Reports.ReportClass
             double qty = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_QTY), qtyDecimals);
             double value = System.Math.Round(ScreenReportData.Dbl(recordset, SRC_VALUE), valueDecimals);
             double rate = qty == 0 ? 0 : System.Math.Round(System.Math.Abs(value / qty), rateDecimals);
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_VCHTYPE), ScreenReportData.Text(recordset, SRC_VCHNO),
                 ScreenReportData.Text(recordset, SRC_PARTICULARS), qty > 0 ? qty : 0d, qty < 0 ? -qty : 0d, rate, System.Math.Abs(value)
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

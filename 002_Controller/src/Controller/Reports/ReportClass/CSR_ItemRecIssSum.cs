@@ -39,12 +39,12 @@ namespace Controller.Reports.ReportClass
             fieldInfos = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Item", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Rcpt. Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Rcpt. Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Issue Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Issue Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(6, "Net Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(7, "Net Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Rcpt. Qty.", 1100),
+                ScreenReportData.Amount(3, "Rcpt. Value", 1300),
+                ScreenReportData.Amount(4, "Issue Qty.", 1100),
+                ScreenReportData.Amount(5, "Issue Value", 1300),
+                ScreenReportData.Amount(6, "Net Qty.", 1100),
+                ScreenReportData.Amount(7, "Net Value", 1300),
             };
             return fieldInfos;
         }

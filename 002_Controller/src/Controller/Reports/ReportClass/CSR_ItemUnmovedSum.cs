@@ -50,7 +50,7 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Field(3, "Last Movement", 1200, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
                 ScreenReportData.Field(4, "Days Unmoved", 900, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_LONG),
                 ScreenReportData.Field(5, "Cl. Qty.", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
-                ScreenReportData.Field(6, "Cl. Value", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(6, "Cl. Value", 1300),
             };
             return fieldInfos;
         }

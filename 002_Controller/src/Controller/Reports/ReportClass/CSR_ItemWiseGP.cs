@@ -22,14 +22,6 @@ namespace Controller.Reports.ReportClass
 		/// </summary>
 		const string SRC_ITEM = "C1", SRC_QTY = "D1", SRC_SALES = "D2", SRC_COST = "D3";
 
-		/// <summary>
-		/// Gross profit as a percentage of sales; 0 when there are no sales.
-		/// </summary>
-		static double GPPercent(double sales, double cost)
-		{
-			return sales == 0 ? 0 : System.Math.Round((sales - cost) * 100 / sales, 2);
-		}
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
 
@@ -55,10 +47,10 @@ namespace Controller.Reports.ReportClass
             fieldInfos = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Item", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "Qty. Sold", 1100, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "Sale Value", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(4, "Cost", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Gross Profit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "Qty. Sold", 1100),
+                ScreenReportData.Amount(3, "Sale Value", 1400),
+                ScreenReportData.Amount(4, "Cost", 1400),
+                ScreenReportData.Amount(5, "Gross Profit", 1400),
                 ScreenReportData.Field(6, "GP %", 800, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
             };
             return fieldInfos;
@@ -70,7 +62,7 @@ namespace Controller.Reports.ReportClass
             double cost = ScreenReportData.Dbl(recordset, SRC_COST);
             totalSales += sales;
             totalCost += cost;
-            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_ITEM), ScreenReportData.Dbl(recordset, SRC_QTY), sales, cost, System.Math.Round(sales - cost, 2), GPPercent(sales, cost) });
+            return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_ITEM), ScreenReportData.Dbl(recordset, SRC_QTY), sales, cost, System.Math.Round(sales - cost, 2), ScreenReportData.Percent(sales - cost, sales) });
         }
 
         public List<ReportColumnInfo> getColumns()

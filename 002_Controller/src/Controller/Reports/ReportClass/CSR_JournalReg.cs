@@ -48,8 +48,8 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Field(1, "Date", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_DATE),
                 ScreenReportData.Field(2, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(3, "Account", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(4, "Debit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(5, "Credit", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(4, "Debit", 1400),
+                ScreenReportData.Amount(5, "Credit", 1400),
                 ScreenReportData.Field(6, "Dr - Cr", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
             };
             return fieldInfos;
@@ -60,13 +60,11 @@ namespace Controller.Reports.ReportClass
             double dr = ScreenReportData.Dbl(recordset, SRC_DR), cr = ScreenReportData.Dbl(recordset, SRC_CR);
             totalDebit += dr;
             totalCredit += cr;
-            SRRepDataDTO row = ScreenReportData.Row(new List<object>
+            return ScreenReportData.VchRow(recordset, SRC_VCHCODE, new List<object>
             {
                 ScreenReportData.Date(recordset, SRC_DATE), ScreenReportData.Text(recordset, SRC_VCHNO), ScreenReportData.Text(recordset, SRC_ACCOUNT),
                 dr, cr, System.Math.Round(totalDebit - totalCredit, 2)
             });
-            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-            return row;
         }
 
         public List<ReportColumnInfo> getColumns()

@@ -49,7 +49,7 @@ namespace Controller.Reports.ReportClass
                 ScreenReportData.Field(1, "Party", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(2, "Udyam Reg. No.", 2000, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
                 ScreenReportData.Field(3, "Type", 900, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(4, "Outstanding", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(4, "Outstanding", 1400),
                 ScreenReportData.Field(5, "Remarks", 1600, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
             return fieldInfos;
@@ -57,7 +57,7 @@ namespace Controller.Reports.ReportClass
 
         public SRRepDataDTO getSRRepData(object recordset)
         {
-            string regNo = ScreenReportData.Text(recordset, SRC_REGNO).Trim().ToUpperInvariant();
+            string regNo = ScreenReportData.Code(recordset, SRC_REGNO);
             string remarks = regNo.Length == 0 ? "Not Registered" : IsUdyamNoWellFormed(regNo) ? "" : "Invalid Reg. No.";
             return ScreenReportData.Row(new List<object>
             {

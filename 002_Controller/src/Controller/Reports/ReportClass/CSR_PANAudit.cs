@@ -54,7 +54,7 @@ namespace Controller.Reports.ReportClass
 
         public SRRepDataDTO getSRRepData(object recordset)
         {
-            string pan = ScreenReportData.Text(recordset, SRC_PAN).Trim().ToUpperInvariant();
+            string pan = ScreenReportData.Code(recordset, SRC_PAN);
             string status = pan.Length == 0 ? "Not Given" : IsPanWellFormed(pan) ? "Valid" : "Invalid";
             return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_PARTY), pan, status });
         }

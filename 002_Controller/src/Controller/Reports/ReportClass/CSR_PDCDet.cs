@@ -49,8 +49,8 @@ namespace Controller.Reports.ReportClass
 				ScreenReportData.Field(2, "Type", 700, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
 				ScreenReportData.Field(3, "Vch. No.", 1100, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
 				ScreenReportData.Field(4, "Account", 2500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-				ScreenReportData.Field(5, "PDC Issued", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-				ScreenReportData.Field(6, "PDC Receipt", 1300, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+				ScreenReportData.Amount(5, "PDC Issued", 1300),
+				ScreenReportData.Amount(6, "PDC Receipt", 1300),
 			};
 			int id = 7;
 			if (repMode == 1)
@@ -90,9 +90,7 @@ namespace Controller.Reports.ReportClass
 				vals.Add(ScreenReportData.Text(recordset, SRC_SHORTNAR));
 			vals.Add(ScreenReportData.Text(recordset, SRC_NAR1));
 			vals.Add(ScreenReportData.Text(recordset, SRC_NAR2));
-			SRRepDataDTO row = ScreenReportData.Row(vals);
-			row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = ScreenReportData.Lng(recordset, SRC_VCHCODE) };
-			return row;
+			return ScreenReportData.VchRow(recordset, SRC_VCHCODE, vals);
 		}
 
 		public List<ReportColumnInfo> getColumns()

@@ -39,8 +39,8 @@ namespace Controller.Reports.ReportClass
             fieldInfos = new List<SRFieldInfoDTO>
             {
                 ScreenReportData.Field(1, "Account", 2800, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
-                ScreenReportData.Field(2, "PDC Issued", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
-                ScreenReportData.Field(3, "PDC Receipt", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE, true),
+                ScreenReportData.Amount(2, "PDC Issued", 1400),
+                ScreenReportData.Amount(3, "PDC Receipt", 1400),
                 ScreenReportData.Field(4, "Net", 1400, ScreenReportData.ALIGN_RIGHT, ScreenReportData.TYPE_DOUBLE),
                 ScreenReportData.Field(5, "Dr/Cr", 500, ScreenReportData.ALIGN_LEFT, ScreenReportData.TYPE_TEXT),
             };
@@ -55,7 +55,7 @@ namespace Controller.Reports.ReportClass
         {
 			double iss = ScreenReportData.Dbl(recordset, SRC_ISSUED), rcv = ScreenReportData.Dbl(recordset, SRC_RECEIVED);
 			double net = System.Math.Round(iss - rcv, 2);
-			return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_ACCOUNT), iss, rcv, System.Math.Abs(net), net < 0 ? "Cr" : "Dr" });
+			return ScreenReportData.Row(new List<object> { ScreenReportData.Text(recordset, SRC_ACCOUNT), iss, rcv, System.Math.Abs(net), ScreenReportData.DrCr(net) });
         }
 
         public List<ReportColumnInfo> getColumns()

@@ -52,10 +52,8 @@ namespace Controller.Reports.ReportClass
 
         public SRRepDataDTO getSRRepData(object recordset)
         {
-            string left = ScreenReportData.Text(recordset, SRC_LEFT);
-            string right = ScreenReportData.Text(recordset, SRC_RIGHT);
-            object leftAmt = ScreenReportData.Value(recordset, SRC_LEFTAMT) == null ? null : (object)ScreenReportData.Dbl(recordset, SRC_LEFTAMT);
-            object rightAmt = ScreenReportData.Value(recordset, SRC_RIGHTAMT) == null ? null : (object)ScreenReportData.Dbl(recordset, SRC_RIGHTAMT);
+            List<object> sides = ScreenReportData.Sides(recordset, SRC_LEFT, SRC_LEFTAMT, SRC_RIGHT, SRC_RIGHTAMT);
+            string left = (string)sides[0], right = (string)sides[2];
             int effects = 0;
             if (left.Trim() == "Nett Profit")
             {
@@ -67,9 +65,9 @@ namespace Controller.Reports.ReportClass
                 netProfit = -ScreenReportData.Dbl(recordset, SRC_RIGHTAMT);
                 effects = SpecialEffectsConstants.SPECIAL_EFFECTS_TOTALS;
             }
-            else if (left.Trim() == "Total" || right.Trim() == "Total")
+            else if (ScreenReportData.IsTotalLine(left, right))
                 effects = SpecialEffectsConstants.SPECIAL_EFFECTS_TOTALS;
-            return ScreenReportData.Row(new List<object> { left, leftAmt, right, rightAmt }, effects);
+            return ScreenReportData.Row(sides, effects);
         }
 
         public List<ReportColumnInfo> getColumns()

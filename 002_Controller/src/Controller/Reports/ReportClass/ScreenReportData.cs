@@ -59,6 +59,71 @@ namespace Controller.Reports.ReportClass
             return v is DateTime d ? d : Convert.ToDateTime(v);
         }
 
+        /// <summary>
+        /// An amount column that stays empty (null) when the recordset has no value for it.
+        /// </summary>
+        public static object OptDbl(object recordset, string field)
+        {
+            return Value(recordset, field) == null ? null : (object)Dbl(recordset, field);
+        }
+
+        /// <summary>
+        /// A code as entered (PAN, registration number, action), trimmed and in capitals.
+        /// </summary>
+        public static string Code(object recordset, string field)
+        {
+            return Text(recordset, field).Trim().ToUpperInvariant();
+        }
+
+        /// <summary>
+        /// part as a percentage of whole, to 2 places; 0 when whole is 0.
+        /// </summary>
+        public static double Percent(double part, double whole)
+        {
+            return whole == 0 ? 0d : Math.Round(part * 100 / whole, 2);
+        }
+
+        /// <summary>
+        /// "Cr" for a negative (credit) balance, else "Dr".
+        /// </summary>
+        public static string DrCr(double bal)
+        {
+            return bal < 0 ? "Cr" : "Dr";
+        }
+
+        /// <summary>
+        /// A balance as its amount to 2 places followed by Dr or Cr, e.g. "12.50 Cr".
+        /// </summary>
+        public static string BalanceText(double bal)
+        {
+            return Math.Abs(bal).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + DrCr(bal);
+        }
+
+        /// <summary>
+        /// Total GST of a line: IGST, CGST, SGST and cess added, to 2 places.
+        /// </summary>
+        public static double TaxTotal(double igst, double cgst, double sgst, double cess)
+        {
+            return Math.Round(igst + cgst + sgst + cess, 2);
+        }
+
+        /// <summary>
+        /// The four columns of a two-sided statement line (balance sheet, profit and loss): left
+        /// particulars and amount, right particulars and amount; an amount with no value stays empty.
+        /// </summary>
+        public static List<object> Sides(object recordset, string left, string leftAmt, string right, string rightAmt)
+        {
+            return new List<object> { Text(recordset, left), OptDbl(recordset, leftAmt), Text(recordset, right), OptDbl(recordset, rightAmt) };
+        }
+
+        /// <summary>
+        /// A two-sided line whose particulars read "Total" on either side.
+        /// </summary>
+        public static bool IsTotalLine(string left, string right)
+        {
+            return left.Trim() == "Total" || right.Trim() == "Total";
+        }
+
         public static SRFieldInfoDTO Field(int id, string heading, int width, int align, int dataType, bool showTotal = false)
         {
             return new SRFieldInfoDTO
@@ -73,9 +138,40 @@ namespace Controller.Reports.ReportClass
             };
         }
 
+        /// <summary>
+        /// A right-aligned amount column whose total is shown.
+        /// </summary>
+        public static SRFieldInfoDTO Amount(int id, string heading, int width)
+        {
+            return Field(id, heading, width, ALIGN_RIGHT, TYPE_DOUBLE, true);
+        }
+
+        /// <summary>
+        /// The Date, Vch. Type and Vch. No. columns (1 to 3) that voucher-wise reports start with.
+        /// </summary>
+        public static List<SRFieldInfoDTO> VoucherFields()
+        {
+            return new List<SRFieldInfoDTO>
+            {
+                Field(1, "Date", 1100, ALIGN_LEFT, TYPE_DATE),
+                Field(2, "Vch. Type", 1200, ALIGN_LEFT, TYPE_TEXT),
+                Field(3, "Vch. No.", 1100, ALIGN_LEFT, TYPE_TEXT),
+            };
+        }
+
         public static SRRepDataDTO Row(List<object> values, int specialEffects = 0)
         {
             return new SRRepDataDTO { RepFields = values, SpecialEffects = specialEffects };
+        }
+
+        /// <summary>
+        /// An output row that opens its voucher (the code in vchCodeField) on Enter.
+        /// </summary>
+        public static SRRepDataDTO VchRow(object recordset, string vchCodeField, List<object> values, int specialEffects = 0)
+        {
+            SRRepDataDTO row = Row(values, specialEffects);
+            row.OnEnterInfo = new SROnEnterInfoDTO { VchCode = Lng(recordset, vchCodeField) };
+            return row;
         }
 
         /// <summary>
@@ -106,6 +202,23 @@ namespace Controller.Reports.ReportClass
             {
                 return DEFAULT_AGEING_SLABS;
             }
+        }
+
+        /// <summary>
+        /// One amount column per ageing slab ("0-30 Days", "31-60 Days", ...) and one for the age
+        /// above the last limit, numbered from firstId on.
+        /// </summary>
+        public static List<SRFieldInfoDTO> AgeingSlabFields(int firstId, int[] limits)
+        {
+            List<SRFieldInfoDTO> fields = new List<SRFieldInfoDTO>();
+            int from = 0;
+            for (int i = 0; i < limits.Length; i++)
+            {
+                fields.Add(Amount(firstId + i, from + "-" + limits[i] + " Days", 1300));
+                from = limits[i] + 1;
+            }
+            fields.Add(Amount(firstId + limits.Length, "Above " + limits[limits.Length - 1] + " Days", 1300));
+            return fields;
         }
 
         public static List<ReportColumnInfo> Columns(List<SRFieldInfoDTO> fields)
