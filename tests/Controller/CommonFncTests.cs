@@ -217,5 +217,15 @@ namespace Tests.Controller
             using (DbContextLifecycle.openFormLoadScope()) { }
             Assert.False(DbContextLifecycle.financialYearAvailable(2024));
         }
+
+        [Fact]
+        public void MsmeTypesMapBothWaysAndUnknownTextIsNone()
+        {
+            foreach (int code in CommonFnc.getMSMETypeCol())
+                Assert.Equal(code, CommonFnc.getMSMETypeStr2Int(CommonFnc.getMSMETypeInt2Str(code)));
+            Assert.Equal(2, CommonFnc.getMSMETypeStr2Int("small"));
+            Assert.Equal(0, CommonFnc.getMSMETypeStr2Int("Large"));
+            Assert.Equal("None", CommonFnc.getMSMETypeInt2Str(7));
+        }
     }
 }

@@ -54,6 +54,15 @@ namespace Tests.Controller
                         foreach (var kv in names)
                             if (string.Equals(kv.Value, (string)call.InArgs[0], StringComparison.OrdinalIgnoreCase)) result = (int)kv.Key;
                         break;
+                    case "getAllVchSeriesCodes":
+                        result = (int)call.InArgs[0] == 9 ? new List<int> { 1, 2, 3 } : new List<int>();
+                        break;
+                    case "getVchSeriesCodesInGroup":
+                        result = new List<int> { 2, 3, 40 };
+                        break;
+                    case "getVchSeriesNameByCodeMap":
+                        result = new Dictionary<int, string> { { 1, "Main" }, { 2, "Retail" }, { 3, "Export" }, { 40, "Other type" } };
+                        break;
                     default:
                         throw new NotSupportedException(call.MethodName);
                 }
@@ -99,6 +108,13 @@ namespace Tests.Controller
             Assert.Equal("Cash", MasterHelper.masterCode2NameIfExist(300));
             Assert.Equal("", MasterHelper.masterCode2NameIfExist(0));
             Assert.Equal("", MasterHelper.masterCode2NameIfExist(999));
+        }
+
+        [Fact]
+        public void SeriesOfAGroupAreOnlyThoseOfTheVoucherTypeAndGroupZeroGivesAll()
+        {
+            Assert.Equal(new List<string> { "Retail", "Export" }, OtherServices.getVchSeriesNamesInGroup(9, 5));
+            Assert.Equal(new List<string> { "Main", "Retail", "Export" }, OtherServices.getVchSeriesNamesInGroup(9, 0));
         }
     }
 }

@@ -22,8 +22,8 @@ namespace Controller.DTOs
         public string BrokerName { get; set; }
         public double Brokerage { get; set; }
         public int BrokerageMode { get; set; }
-        public object ChequesDepositedDetails { get; set; }
-        public object ChequesIssuedDetails { get; set; }
+        public List<OpDetailDTO> ChequesDepositedDetails { get; set; }
+        public List<OpDetailDTO> ChequesIssuedDetails { get; set; }
         public int Code { get; set; }
         public bool CostCenterApplicable { get; set; }
         public int CreditDaysForPurc { get; set; }
@@ -40,13 +40,13 @@ namespace Controller.DTOs
         public object DepForIstHalf { get; set; }
         public bool FreezeBroker { get; set; }
         public bool FreezeBrokerage { get; set; }
-        public object FreezeDefPT { get; set; }
-        public object FreezeDefST { get; set; }
+        public bool FreezeDefPT { get; set; }
+        public bool FreezeDefST { get; set; }
         public string GLName { get; set; }
         public int GSTReturnFilingPeriod { get; set; }
         public int GSTType { get; set; }
         public string HSNCode { get; set; }
-        public object ITReturnNotFiled { get; set; }
+        public bool ITReturnNotFiled { get; set; }
         public string ImagePath { get; set; }
         public int InputType { get; set; }
         public int MSMEType { get; set; }
@@ -62,7 +62,7 @@ namespace Controller.DTOs
         public string Name { get; set; }
         public double OPBal { get; set; }
         public object OPBalITAct { get; set; }
-        public object OpBalsBranchwise { get; set; }
+        public List<AccOpBalMultiCurrDTO> OpBalsBranchwise { get; set; }
         public string PLScheduleIIIAc { get; set; }
         public double PYBal { get; set; }
         public string ParentGroup { get; set; }
@@ -78,7 +78,7 @@ namespace Controller.DTOs
         public int TDSDeducteeCatCode { get; set; }
         public string TaxCategoryName { get; set; }
         public short TaxType { get; set; }
-        public object TxnApplicable115BAC { get; set; }
+        public bool TxnApplicable115BAC { get; set; }
         public int TypeOfDealer { get; set; }
         public string TypeOfDealerGST { get; set; }
         public int TypeOfLedger { get; set; }

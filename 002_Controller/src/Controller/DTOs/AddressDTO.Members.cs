@@ -26,7 +26,7 @@ namespace Controller.DTOs
         public string C7 { get; set; }
         public string C8 { get; set; }
         public string C9 { get; set; }
-        public object CST { get; set; }
+        public string CST { get; set; }
         public string Contact { get; set; }
         public string CountryName { get; set; }
         public string DLNo { get; set; }
@@ -38,8 +38,8 @@ namespace Controller.DTOs
         public string GSTNo { get { return _gstNo; } set { _gstNo = value; } }
         public int IECode { get; set; }
         public string ITPAN { get; set; }
-        public object ITWard { get; set; }
-        public object LST { get; set; }
+        public string ITWard { get; set; }
+        public string LST { get; set; }
         public string Mobile { get { return _mobile; } set { _mobile = value; } }
         public OptionalFieldsDTO OF { get; set; }
         public string PINCode { get; set; }

@@ -8,31 +8,31 @@ namespace Controller.DTOs
     /// </summary>
     public partial class BSMastDTO
     {
-        public object AddPBS { get; set; }
+        public bool AddPBS { get; set; }
         public double AdjustInPurcAmt { get; set; }
         public double AdjustInSaleAmt { get; set; }
         public double AdjustPurcInPartyAmt { get; set; }
         public double AdjustSaleInPartyAmt { get; set; }
-        public object AffactMatIss { get; set; }
-        public object AffactMatRec { get; set; }
-        public object AffactPurc { get; set; }
-        public object AffactSale { get; set; }
-        public object AffactStkTfr { get; set; }
-        public object AffectAccInMI { get; set; }
+        public bool AffactMatIss { get; set; }
+        public bool AffactMatRec { get; set; }
+        public bool AffactPurc { get; set; }
+        public bool AffactSale { get; set; }
+        public bool AffactStkTfr { get; set; }
+        public bool AffectAccInMI { get; set; }
         public bool AffectAccInMR { get; set; }
         public bool AffectAccInStk { get; set; }
-        public object AffectAccountingInPurc { get; set; }
-        public object AffectAccountingInSale { get; set; }
+        public bool AffectAccountingInPurc { get; set; }
+        public bool AffectAccountingInSale { get; set; }
         public string Alias { get; set; }
         public int AmountBasis { get; set; }
         public object ApprovalDetails { get; set; }
         public string BSNature { get; set; }
         public object BSNatureInt { get; set; }
         public double DefaultValue { get; set; }
-        public object IfSelectiveCalc { get; set; }
+        public bool IfSelectiveCalc { get; set; }
         public object IfSelectiveCalcOfBS { get; set; }
-        public object ImpactZeroTaxPurc { get; set; }
-        public object ImpactZeroTaxSale { get; set; }
+        public bool ImpactZeroTaxPurc { get; set; }
+        public bool ImpactZeroTaxSale { get; set; }
         public bool IncludeAddCessAmt { get; set; }
         public bool IncludeDiscAmt1 { get; set; }
         public bool IncludeDiscAmt2 { get; set; }
@@ -50,23 +50,23 @@ namespace Controller.DTOs
         public bool IncludeTaxAmt { get; set; }
         public string ItemDescFormula { get; set; }
         public string MIAccName { get; set; }
-        public object MIAccSpecifiedInVch { get; set; }
-        public object MIAdjustInParty { get; set; }
-        public object MIOverNAbove { get; set; }
+        public bool MIAccSpecifiedInVch { get; set; }
+        public bool MIAdjustInParty { get; set; }
+        public bool MIOverNAbove { get; set; }
         public string MIPartyAccName { get; set; }
-        public object MIPartyAccSpecifiedInVch { get; set; }
+        public bool MIPartyAccSpecifiedInVch { get; set; }
         public string MRAccName { get; set; }
-        public object MRAccSpecifiedInVch { get; set; }
-        public object MRAdjustInParty { get; set; }
-        public object MROverNAbove { get; set; }
+        public bool MRAccSpecifiedInVch { get; set; }
+        public bool MRAdjustInParty { get; set; }
+        public bool MROverNAbove { get; set; }
         public bool MRPOverNAbove { get; set; }
         public string MRPartyAccName { get; set; }
-        public object MRPartyAccSpecifiedInVch { get; set; }
+        public bool MRPartyAccSpecifiedInVch { get; set; }
         public bool MasterBlocked { get; set; }
         public bool MasterDeactive { get; set; }
         public string MasterSeriesGroup { get; set; }
         public string Name { get; set; }
-        public object NoOfPBS { get; set; }
+        public int NoOfPBS { get; set; }
         public string OtherBSName { get; set; }
         public string OtherBSNameCol { get; set; }
         public string PartyPurcAccName { get; set; }
@@ -74,9 +74,9 @@ namespace Controller.DTOs
         public bool PartySaleAccToBeSpecifiedInVch { get; set; }
         public string PartySalesAccName { get; set; }
         public double PercentOfAmount { get; set; }
-        public object PointOfCalculation { get; set; }
-        public object PostOverNAbovepurc { get; set; }
-        public object PostOverNAbovesale { get; set; }
+        public int PointOfCalculation { get; set; }
+        public bool PostOverNAbovepurc { get; set; }
+        public bool PostOverNAbovesale { get; set; }
         public bool PrintName { get; set; }
         public string PurcAccName { get; set; }
         public bool PurcAccToBeSpecifiedInVch { get; set; }
@@ -85,11 +85,11 @@ namespace Controller.DTOs
         public bool SaleAccToBeSpecifiedInVch { get; set; }
         public string SalesAccName { get; set; }
         public string StkAccName { get; set; }
-        public object StkAccSpecifiedInVch { get; set; }
-        public object StkAdjustInParty { get; set; }
-        public object StkOverNAbove { get; set; }
+        public bool StkAccSpecifiedInVch { get; set; }
+        public bool StkAdjustInParty { get; set; }
+        public bool StkOverNAbove { get; set; }
         public string StkPartyAccName { get; set; }
-        public object StkPartyAccSpecifiedInVch { get; set; }
+        public bool StkPartyAccSpecifiedInVch { get; set; }
         public string SubTotalDesc { get; set; }
         public int Type { get; set; }
         public int tmpCode { get; set; }

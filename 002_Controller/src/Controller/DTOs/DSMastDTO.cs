@@ -39,6 +39,13 @@ namespace Controller.DTOs
             public string MALLKEY { get; set; }
             public bool NATUREACTIVE { get; set; }
             public int DiscountBasis { get; set; }
+            public int DiscountPerBasis { get; set; }
+            public string DiscountCaption { get; set; }
+            public bool PostInAccount { get; set; }
+            public string AccHeadToPost { get; set; }
+            public bool PostInPartyAccount { get; set; }
+            public string PartyAccHeadToPost { get; set; }
+            public bool AffectCostOfGoods { get; set; }
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Controller.DTOs
         public bool BatchByBatch { get; set; }
         public bool BatchByBatchDetails { get; set; }
         public DateTime BatchSpecifyDate { get; set; }
-        public object BrokerAssigned { get; set; }
+        public bool BrokerAssigned { get; set; }
         public string BrokerName { get; set; }
         public double Brokerage { get; set; }
         public int BrokerageMode { get; set; }
@@ -39,7 +39,7 @@ namespace Controller.DTOs
         public double ConversionFactor { get; set; }
         public bool CriticalLevels { get; set; }
         public List<DateWiseHSN> DateWiseHSNInfo { get { return _dateWiseHSNInfo; } set { _dateWiseHSNInfo = value; } }
-        public object DefaultBrokerage { get; set; }
+        public bool DefaultBrokerage { get; set; }
         public string DefaultMCName { get; set; }
         public int DefaultPricesAppliedOnPurc { get; set; }
         public int DefaultPricesAppliedOnSales { get; set; }
@@ -51,7 +51,7 @@ namespace Controller.DTOs
         public bool EnableMRPWiseStock { get; set; }
         public bool EnableMultiParamStock { get; set; }
         public bool FreezeBroker { get; set; }
-        public object FreezeBrokerage { get; set; }
+        public bool FreezeBrokerage { get; set; }
         public bool FreezeDefaultMC { get; set; }
         public string HSNCode { get { return _hsnCode; } set { _hsnCode = value; } }
         public string HSNCodeGST { get; set; }
@@ -151,9 +151,9 @@ namespace Controller.DTOs
         public double TaxInclPurcPrice { get; set; }
         public double TaxInclSalePrice { get; set; }
         public double TaxOnMRP { get; set; }
-        public string TaxRateCentral { get; set; }
-        public string TaxRateLocal { get; set; }
-        public string TaxRateLocal1 { get; set; }
+        public double TaxRateCentral { get; set; }
+        public double TaxRateLocal { get; set; }
+        public double TaxRateLocal1 { get; set; }
         public bool TrackInstallWarranty { get; set; }
         public bool TrackPurcWarranty { get; set; }
         public bool TrackSaleWarranty { get; set; }

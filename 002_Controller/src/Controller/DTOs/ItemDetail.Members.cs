@@ -25,6 +25,7 @@ namespace Controller.DTOs
         public string ItemMCName { get; set; }
         public double ItemMRP { get; set; }
         public double ItemMRPAltCur { get; set; }
+        public double PriceAltCur { get; set; }
         public string ItemName { get; set; }
         public List<ItemSerialNoDataDTO> ItemSerialNoDet { get; set; }
         public string JobID { get; set; }

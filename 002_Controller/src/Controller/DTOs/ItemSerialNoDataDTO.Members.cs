@@ -18,8 +18,8 @@ namespace Controller.DTOs
         public long ItemCode { get { return itemCode; } set { itemCode = value; } }
         public int MCCode { get { return mcCode; } set { mcCode = value; } }
         public double MRP { get { return mrp; } set { mrp = value; } }
-        public int MainQty { get; set; }
-        public string MainUnitPrice { get; set; }
+        public double MainQty { get; set; }
+        public double MainUnitPrice { get; set; }
         public object Remark { get; set; }
         public double SalesPrice { get; set; }
         public string SerialNo { get { return serialNo; } set { serialNo = value; } }

@@ -12,10 +12,10 @@ namespace Controller.DTOs
         public int tmpMCCode { get; set; }
         public double AltQty { get; set; }
         public string AltUnitPrice { get; set; }
-        public int AutoSrNo { get; set; }
+        public bool AutoSrNo { get; set; }
         public DateTime Date { get; set; }
         public Descriptions Descriptions { get { return descriptions; } set { descriptions = value; } }
-        public object GridSN { get; set; }
+        public int GridSN { get; set; }
         public int ItemCode { get { return itemCode; } set { itemCode = value; } }
         public int MCCode { get { return mcCode; } set { mcCode = value; } }
         public double MRP { get { return mrp; } set { mrp = value; } }
@@ -24,7 +24,7 @@ namespace Controller.DTOs
         public object Remark { get; set; }
         public double SalesPrice { get; set; }
         public string SerialNo { get { return serialNo; } set { serialNo = value; } }
-        public object VchItemSN { get; set; }
+        public int VchItemSN { get; set; }
         public string VchNo { get { return vchNo; } set { vchNo = value; } }
         public int VchType { get { return vchType; } set { vchType = value; } }
         public int WarrantyMonth { get; set; }

@@ -18,7 +18,7 @@ namespace Controller.DTOs
         public int StateCessAccCode { get; set; }
         public string StateCessAccName { get; set; }
         public int TaxAccCode { get; set; }
-        public object TaxAccCode1 { get; set; }
+        public int TaxAccCode1 { get; set; }
         public string TaxAccName { get; set; }
         public string TaxAccName1 { get; set; }
         public double TaxRate { get { return taxRate; } set { taxRate = value; } }

@@ -122,10 +122,10 @@ namespace Controller.DTOs
         public List<string> GSTCategoryCol { get; set; }
         public string GSTReturnCategory { get; set; }
         public bool GenListIncludesCol { get; set; }
-        public List<string> GeneralList1Col { get; set; }
+        public List<object> GeneralList1Col { get; set; }
         public List<object> GeneralList1ColObj { get; set; }
         public List<string> GeneralList2Col { get; set; }
-        public List<string> GeneralListCol { get; set; }
+        public List<object> GeneralListCol { get; set; }
         public string GlobalSearchString { get; set; }
         public int GraceDays { get; set; }
         public string HSNCode { get; set; }

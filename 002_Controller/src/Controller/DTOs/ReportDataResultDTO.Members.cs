@@ -8,9 +8,9 @@ namespace Controller.DTOs
     /// </summary>
     public partial class ReportDataResultDTO
     {
-        public List<object> FieldsInfo { get; set; }
-        public List<object> OnEnterData { get; set; }
-        public List<object> OtherInfo1Data { get; set; }
-        public List<object> Rows { get; set; }
+        public List<SRFieldInfoDTO> FieldsInfo { get; set; }
+        public List<SROnEnterInfoDTO> OnEnterData { get; set; }
+        public List<List<object>> OtherInfo1Data { get; set; }
+        public List<List<object>> Rows { get; set; }
     }
 }

@@ -25,5 +25,29 @@ namespace Controller.DTOs
         public string Str5 { get; set; }
         public string Str6 { get; set; }
         public string Str7 { get; set; }
+        public object Var1 { get; set; }
+        public object Var2 { get; set; }
+        public bool Bool2 { get; set; }
+        public bool Bool3 { get; set; }
+        public double D2 { get; set; }
+        public double D3 { get; set; }
+        public DateTime Date2 { get; set; }
+        public DateTime EntryDate { get; set; }
+        public long Long5 { get; set; }
+        public long ControlCode { get; set; }
+        public long RecordNo { get; set; }
+        public bool IsParent { get; set; }
+        public long MasterCode { get; set; }
+        public int MasterType { get; set; }
+        public bool MasterSrNoFlag { get; set; }
+        public int MasterSrNo { get; set; }
+        public string SeekKey { get; set; }
+        public string PicID { get; set; }
+        public long ColorCode { get; set; }
+        public int SEConst { get; set; }
+        public int LeftSEConst { get; set; }
+        public int RightSEConst { get; set; }
+        public bool ExcludeFromTotal { get; set; }
+        public bool MaintainDoubleDeckerTotals { get; set; }
     }
 }

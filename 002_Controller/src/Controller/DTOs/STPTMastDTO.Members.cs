@@ -10,9 +10,9 @@ namespace Controller.DTOs
     {
         public string AddSchgAccName { get; set; }
         public double AddSchgPercent { get; set; }
-        public string AdjustTaxInSalesAcc { get; set; }
-        public object AppForECommSuppliesUnderSec9_5 { get; set; }
-        public object ApplicableForECommerce { get; set; }
+        public bool AdjustTaxInSalesAcc { get; set; }
+        public bool AppForECommSuppliesUnderSec9_5 { get; set; }
+        public bool ApplicableForECommerce { get; set; }
         public object ApprovalDetails { get; set; }
         public long Code { get; set; }
         public bool DeemedExport { get; set; }
@@ -22,8 +22,8 @@ namespace Controller.DTOs
         public bool ExportHighSeaSalePurc { get; set; }
         public bool ExportSalePurchase { get; set; }
         public bool FirstPointTaxPaid { get; set; }
-        public object FreezeTaxInSRPR { get; set; }
-        public object FreezeTaxInSalePurchase { get; set; }
+        public bool FreezeTaxInSRPR { get; set; }
+        public bool FreezeTaxInSalePurchase { get; set; }
         public string InvoiceHeading { get; set; }
         public bool IssueForm { get; set; }
         public bool LocalStkTransfer { get; set; }
@@ -56,7 +56,7 @@ namespace Controller.DTOs
         public string TaxAccName { get; set; }
         public string TaxAccName1 { get; set; }
         public bool TaxFree { get; set; }
-        public object TaxInclusive { get; set; }
+        public bool TaxInclusive { get; set; }
         public double TaxOnMRP { get; set; }
         public double TaxPercent { get; set; }
         public int TaxPercent1 { get; set; }

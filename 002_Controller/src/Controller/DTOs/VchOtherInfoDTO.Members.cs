@@ -8,11 +8,15 @@ namespace Controller.DTOs
     /// </summary>
     public partial class VchOtherInfoDTO
     {
+        /// <summary>
+        /// The voucher notes (Notes), under the name the voucher screens use.
+        /// </summary>
+        public string VchNotes { get { return Notes; } set { Notes = value; } }
         public bool CombinedEwayBillEInvoice { get; set; }
-        public double DispatchAddr1 { get; set; }
-        public object DispatchAddr2 { get; set; }
-        public object DispatchAddr3 { get; set; }
-        public object DispatchAddr4 { get; set; }
+        public string DispatchAddr1 { get; set; }
+        public string DispatchAddr2 { get; set; }
+        public string DispatchAddr3 { get; set; }
+        public string DispatchAddr4 { get; set; }
         public bool DispatchDetReq { get; set; }
         public string DispatchGSTIN { get; set; }
         public string DispatchPIN { get; set; }

@@ -379,5 +379,24 @@ namespace Controller.Helpers
             }
             return status;
         }
+
+        /// <summary>
+        /// MSME (Udyam) types in the order the pickers list them: Micro 1, Small 2, Medium 3,
+        /// None 0 (CustomerMast, CreateCompany and CompConfigAccounts use these codes).
+        /// </summary>
+        private static readonly string[] MSMETypeNames = { "None", "Micro", "Small", "Medium" };
+
+        public static List<int> getMSMETypeCol() => new List<int> { 1, 2, 3, 0 };
+
+        public static string getMSMETypeInt2Str(int msmeType)
+        {
+            return msmeType > 0 && msmeType < MSMETypeNames.Length ? MSMETypeNames[msmeType] : MSMETypeNames[0];
+        }
+
+        public static int getMSMETypeStr2Int(string msmeType)
+        {
+            int i = Array.FindIndex(MSMETypeNames, n => string.Equals(n, msmeType?.Trim(), StringComparison.OrdinalIgnoreCase));
+            return i > 0 ? i : 0;
+        }
     }
 }

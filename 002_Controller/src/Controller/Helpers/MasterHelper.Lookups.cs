@@ -113,6 +113,8 @@ namespace Controller.Helpers
         /// </summary>
         public static bool IfSingleMC() => repository().IfSingleMC();
 
+        public static string getFirstMCName() => repository().getFirstMCName();
+
         public static string masterCode2Alias(int mastCode, int mastType) => repository().masterCode2Alias(mastCode, mastType);
 
         public static int getMasterTypeFromCode(long mastCode) => repository().getMasterTypeFromCode(mastCode);
@@ -197,6 +199,22 @@ namespace Controller.Helpers
             }
             msg = string.Empty;
             return true;
+        }
+
+        /// <summary>
+        /// GST state code (TIN digits) of a state master.
+        /// </summary>
+        public static string stateCode2TinDigit(long stateCode) => repository().stateCode2TinDigit((int)stateCode);
+
+        /// <summary>
+        /// Code of the branch the current user is tied to (user rights: specify branch, branch
+        /// name), or 0 when the user is tied to none.
+        /// </summary>
+        public static long getBranchCodeForCurUser()
+        {
+            if (!Domain.Users.Policies.GeneralPermissionPolicy.isBranchTagged()()) return 0;
+            string branchName = Domain.Users.Core.UserSession.userContext?.general?.branchName;
+            return MasterName2CodeIfExist(branchName, MasterConstants.BRANCH_MAST);
         }
 
         /// <summary>

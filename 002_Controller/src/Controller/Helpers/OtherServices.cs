@@ -53,6 +53,47 @@ namespace Controller.Helpers
             return (int)Controller.BusyObjects.BusyObj.os.Name2MasterRange(name ?? string.Empty);
         }
 
+        /// <summary>
+        /// Names of the voucher series groups, in the order the repository lists them.
+        /// </summary>
+        public static List<string> getVchSeriesGroupNames()
+        {
+            var names = new List<string>();
+            foreach (VchSeriesGroupDTO grp in masterRepository().getVchSeriesGroupList() ?? new List<VchSeriesGroupDTO>())
+                names.Add(grp.Name);
+            return names;
+        }
+
+        /// <summary>
+        /// Code of the voucher series group with this name (case ignored), or 0 when there is none.
+        /// </summary>
+        public static int getVchSeriesGroupCodeByName(string grpName)
+        {
+            foreach (VchSeriesGroupDTO grp in masterRepository().getVchSeriesGroupList() ?? new List<VchSeriesGroupDTO>())
+                if (string.Equals(grp.Name?.Trim(), grpName?.Trim(), StringComparison.OrdinalIgnoreCase))
+                    return grp.VchSerGrp;
+            return 0;
+        }
+
+        /// <summary>
+        /// Names of the current user's series of a voucher type that belong to the series group
+        /// grpCode; every such series when grpCode is 0.
+        /// </summary>
+        public static List<string> getVchSeriesNamesInGroup(int vchType, int grpCode)
+        {
+            IMasterServiceRepository repo = masterRepository();
+            Dictionary<int, string> seriesNames = repo.getVchSeriesNameByCodeMap() ?? new Dictionary<int, string>();
+            List<int> inGroup = grpCode != 0 ? repo.getVchSeriesCodesInGroup(grpCode) ?? new List<int>() : null;
+            var names = new List<string>();
+            foreach (int code in repo.getAllVchSeriesCodes(vchType, Controller.Constants.GlobalVars.currUser) ?? new List<int>())
+            {
+                if (inGroup != null && !inGroup.Contains(code)) continue;
+                if (seriesNames.TryGetValue(code, out string name) && !string.IsNullOrEmpty(name))
+                    names.Add(name);
+            }
+            return names;
+        }
+
         public static long getAccCodeFromTaxType(int taxType, ref string accName, int vchType)
         {
             return masterRepository().getAccCodeFromTaxType(taxType, ref accName, vchType);

@@ -1,0 +1,15 @@
+namespace Controller.Constants
+{
+    /// <summary>
+    /// Master kinds under the names the master screens use (MasterConstants numbering: 2 accounts,
+    /// 5 item groups, 8 units, 23 parties, 32 schemes).
+    /// </summary>
+    public enum MasterType
+    {
+        ACCOUNT_MASTER = MasterConstants.ACC_MAST,
+        ITEM_GROUPS = MasterConstants.IGRP_MAST,
+        UnitMeasurements = MasterConstants.UNIT_MAST,
+        PARTY = MasterConstants.PARTY_MAST,
+        SCHEME_MAST = MasterConstants.SCHEME_MAST
+    }
+}
