@@ -212,13 +212,6 @@ namespace Tests.Controller
         }
 
         [Fact]
-        public void FormLoadScopeWithoutADataLayerIsANoOpAndNoOtherYearIsAvailable()
-        {
-            using (DbContextLifecycle.openFormLoadScope()) { }
-            Assert.False(DbContextLifecycle.financialYearAvailable(2024));
-        }
-
-        [Fact]
         public void MsmeTypesMapBothWaysAndUnknownTextIsNone()
         {
             foreach (int code in CommonFnc.getMSMETypeCol())
@@ -226,6 +219,20 @@ namespace Tests.Controller
             Assert.Equal(2, CommonFnc.getMSMETypeStr2Int("small"));
             Assert.Equal(0, CommonFnc.getMSMETypeStr2Int("Large"));
             Assert.Equal("None", CommonFnc.getMSMETypeInt2Str(7));
+        }
+    }
+
+    [Collection("ContextFactory")]
+    public class DbContextLifecycleTests
+    {
+        [Fact]
+        public void FormLoadScopeWithoutADataLayerIsANoOpAndNoOtherYearIsAvailable()
+        {
+            DbContextLifecycle.OpenFormLoadScopeFactory = null;
+            DbContextLifecycle.OpenFinancialYearScopeFactory = null;
+            DbContextLifecycle.FinancialYearAvailableCheck = null;
+            using (DbContextLifecycle.openFormLoadScope()) { }
+            Assert.False(DbContextLifecycle.financialYearAvailable(2024));
         }
     }
 }
