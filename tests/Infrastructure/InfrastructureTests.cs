@@ -55,6 +55,11 @@ namespace Tests.Infrastructure
             Assert.NotNull(ServiceRegistry.Resolve<IBackupLogRepository>());
             Assert.NotNull(ServiceRegistry.Resolve<IBSMastRepository>());
             Assert.NotNull(ServiceRegistry.Resolve<IDbContextBatchController>());
+            Assert.IsType<SchemeMastRepository>(ServiceRegistry.Resolve<ISchemeMastRepository>());
+            Assert.IsType<TDSMastRepository>(ServiceRegistry.Resolve<ITDSMastRepository>());
+            Assert.IsType<BranchSyncRepository>(ServiceRegistry.Resolve<IBranchSyncRepository>());
+            Assert.IsType<BankFeedRepository>(ServiceRegistry.Resolve<IBankFeedRepository>());
+            Assert.IsType<BarCodeRepository>(ServiceRegistry.Resolve<global::Controller.Printing.Barcode_Printing.Interfaces.IBarCodeRepository>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);
             Assert.Contains("T001_2025", conn.GetCurrentFyConnectionString());

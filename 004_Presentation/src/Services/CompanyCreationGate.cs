@@ -38,7 +38,7 @@ namespace Presentation.Services
             {
                 // DataPath mode reads the raw data-path file, so the MASTER mode taken from it is
                 // not masked.
-                DataPathInfoDTO d = CommonFnc.getDataPathInfoDirect();   // raw file — mode is never masked
+                DataPathDTO d = CommonFnc.getDataPathInfoDirect();   // raw file — mode is never masked
                 mode = (int)(d?.mode ?? 0);
                 scode = GlobalVars.dataPathCompCodeStr ?? "";
             }

@@ -224,7 +224,7 @@ namespace Presentation.Services
                 case 11: return new Views.Mast_MC(1);
                 case 25: return new Views.CreateTaxCategory(1);
                 case 19: return new Views.CreateSalesman(1);
-                case 22: return new Views.frmTDSMast(1);
+                case 22: return new Views.frmTDSMast(1, "");
                 case 70: return new Views.FrmShortMaster((short)70, 0, 1);
                 case 69: return new Views.FrmShortMaster((short)69, 0, 1);
                 case 55: return new Views.FrmShortMaster((short)55, 0, 1);

@@ -10,6 +10,7 @@ using Domain.DTOs;
 using Domain.Enums;
 using Domain.Models;
 using Controller.Printing.Barcode_Printing.Services;
+using TextAlignment = System.Windows.TextAlignment;
 
 namespace Presentation.ViewModels
 {

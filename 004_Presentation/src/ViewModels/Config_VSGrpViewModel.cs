@@ -5,7 +5,6 @@ using Controller.Registry;
 using Controller.Services;
 using Presentation.Commands;
 using Presentation.Services;
-using Heimdall.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,7 +13,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SearchBar = Heimdall.Controls.SearchBar;
 
 namespace Presentation.ViewModels
 {

@@ -8,7 +8,6 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
 using Domain.Entities;
-using Heimdall.Helpers;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;

@@ -10,7 +10,6 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
-using CrossCutting.ExtensionMethods;
 using Domain.Entities;
 using Domain.Enums;
 using Domain.Users.Core;

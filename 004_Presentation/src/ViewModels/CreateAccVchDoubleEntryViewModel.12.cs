@@ -6,7 +6,6 @@ using Controller;
 using Controller.Services;
 using Controller.Registry;
 using Newtonsoft.Json.Linq;
-using OfficeOpenXml.Style.XmlAccess;
 using Presentation.Services;
 using Presentation.Views;
 using SkiaSharp;
@@ -25,11 +24,7 @@ using Presentation.Helpers;
 using System.Windows.Controls;
 using static Controller.Helpers.VchHelper;
 using static System.Net.Mime.MediaTypeNames;
-using static Presentation.Services.KeyboardConfiguration;
-using static Presentation.VModels.ConsoleVMs.Structures.AccVchModeConfig;
-using static Presentation.VModels.VchBaseVM;
 using Application = System.Windows.Application;
-using ListItem = Presentation.VModels.ConsoleVMs.Structures.ListItem;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 
 namespace Presentation.ViewModels

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using Heimdall.Controllers;
 using Controller.Services;
 using Controller.Helpers;
 using Controller.Constants;

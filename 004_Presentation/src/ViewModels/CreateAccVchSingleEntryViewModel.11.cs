@@ -12,7 +12,6 @@ using System.Transactions;
 using Controller.DTOs;
 using Controller.Constants;
 using Controller.Services;
-using Heimdall.Services;
 using Presentation.Helpers;
 using Presentation.Models;
 using Presentation.Services;

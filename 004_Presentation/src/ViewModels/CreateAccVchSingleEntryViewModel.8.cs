@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static Controller.DTOs.MastListingDTO;
 
 namespace Presentation.ViewModels
 {

@@ -15,22 +15,8 @@ using Controller.Services;
 using Controller.DTOs;
 using Presentation.Services;
 using Presentation.Views;
-using static Controller.Constants.ConstantsVch;
 using static Controller.Helpers.CommonFnc;
-using static Controller.Helpers.ConstantsHelper;
-using static Controller.Helpers.DateHelper;
 using static Controller.Helpers.MasterHelper;
-using static Controller.Helpers.NetworkHelper;
-using static Controller.Helpers.NumericHelper;
-using static Controller.Helpers.PrintHelper;
-using static Controller.Helpers.StringHelper;
-using static Controller.Helpers.VchDetailsHelper;
-using static Controller.Helpers.ExceptionHelper;
-using static Controller.Helpers.VchAddFieldHelper;
-using static Presentation.Services.GSTPanelHelper;
-using static Presentation.Services.MasterCreationHelper;
-using static Presentation.Services.StatusBarHelper;
-using static Presentation.Services.VouchersOpenPopupHelper;
 
 
 using ClosedXML.Excel;

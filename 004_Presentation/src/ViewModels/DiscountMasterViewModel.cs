@@ -1103,7 +1103,7 @@ namespace Presentation.ViewModels
             }
 
             PopupService.Instance.ShowMessageWithResult(
-                Presentation.Services.MessageBoxType.Attention,
+                Presentation.ViewModels.MessageBoxType.Attention,
                 "Delete ?",
                 "Delete this master ?",
                 "Yes",

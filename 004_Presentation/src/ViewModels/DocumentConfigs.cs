@@ -16,10 +16,10 @@ namespace Presentation.ViewModels
         private string selectedDocumentType;
         private string selectedFormatName;
 
-        private Models.TopBarMenuMasterViewModel topMenu;
+        private TopBarMenuMasterViewModel topMenu;
         public Config_InvoiceDocumentViewModel()
         {
-            topMenu = new Models.TopBarMenuMasterViewModel
+            topMenu = new TopBarMenuMasterViewModel
             {
                 TitleText = "Invoice/Document Configuration",
                 UsedForListing = false,
@@ -76,7 +76,7 @@ namespace Presentation.ViewModels
         /// on the document type.
         /// </summary>
         private bool CanExecuteFormatAction() => !string.IsNullOrEmpty(SelectedFormatName);
-        public Models.TopBarMenuMasterViewModel TopMenu
+        public TopBarMenuMasterViewModel TopMenu
         {
             get => topMenu;
             set => SetProperty(ref topMenu, value);
@@ -426,7 +426,7 @@ namespace Presentation.ViewModels
         /// same name. Code that reaches this object through a ViewModelBase reference sees the base
         /// members instead.
         /// </summary>
-        public new System.Collections.ObjectModel.ObservableCollection<Models.TopBarMenuMasterViewModel> TopMenu { get; set; }
+        public new System.Collections.ObjectModel.ObservableCollection<TopBarMenuMasterViewModel> TopMenu { get; set; }
 
         public event EventHandler RequestClose;
 
@@ -460,9 +460,9 @@ namespace Presentation.ViewModels
             LoadDefaultConfigCommand = new Commands.RelayCommand(parameter => loadDefaultConfig());
 
             // Initialize TopBarMenu
-            TopMenu = new System.Collections.ObjectModel.ObservableCollection<Models.TopBarMenuMasterViewModel>
+            TopMenu = new System.Collections.ObjectModel.ObservableCollection<TopBarMenuMasterViewModel>
             {
-                new Models.TopBarMenuMasterViewModel
+                new TopBarMenuMasterViewModel
                 {
                     TitleText = "Voucher Master Captions",
                     UsedForListing = false,

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Threading;
 using Controller;
 using Controller.Constants;
+using Controller.Caching.DashboardRefresher;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;

@@ -3,7 +3,6 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
-using CrossCutting.Utilities;
 using Domain.Users.Core;
 using Presentation.Controls;
 using Presentation.Helpers;

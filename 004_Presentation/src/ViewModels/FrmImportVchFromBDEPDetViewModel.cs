@@ -5,7 +5,6 @@ using Presentation.Commands;
 using Domain.Common;
 using Presentation.Helpers;
 using Presentation.ViewModels;
-using Domain.Interfaces;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using System.Windows.Navigation;

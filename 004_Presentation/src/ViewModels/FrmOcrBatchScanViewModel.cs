@@ -15,7 +15,6 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.OCR;
 using Controller.Registry;
-using CrossCutting.EnumCore;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;

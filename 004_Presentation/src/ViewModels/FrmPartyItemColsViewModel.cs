@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using SyteRia;
 using Controller.Constants;
 using Controller.Helpers;
 using Controller.Services;

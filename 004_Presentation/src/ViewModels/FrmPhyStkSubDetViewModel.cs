@@ -272,7 +272,7 @@ namespace Presentation.ViewModels
             if (obj is DependencyObject element)
             {
                 // Navigate back if this is in a navigation context
-                NavigationService navigationService = NavigationService.GetNavigationService(element);
+                System.Windows.Navigation.NavigationService navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(element);
                 // Navigates back when hosted in a navigation frame with history, otherwise closes
                 // the window that holds the element.
                 if (navigationService != null && navigationService.CanGoBack)

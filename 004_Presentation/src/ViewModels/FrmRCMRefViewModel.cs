@@ -2,7 +2,6 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
-using CrossCutting.Common;
 using Presentation.Commands;
 using Presentation.Services;
 using System;

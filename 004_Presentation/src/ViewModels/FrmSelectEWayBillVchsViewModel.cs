@@ -29,7 +29,6 @@ using Presentation.Services;
 using Presentation.Views;
 using Presentation.Views.Reports;
 using Presentation.ViewModels.Reports;
-using static Presentation.ViewModels.BackupOptionVm;
 using System.Globalization;
 using System.Net.WebSockets;
 using Newtonsoft.Json;

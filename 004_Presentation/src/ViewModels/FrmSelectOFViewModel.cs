@@ -209,7 +209,7 @@ namespace Presentation.ViewModels
             }
             if (obj is DependencyObject depObj)
             {
-                NavigationService? navService = NavigationService.GetNavigationService(depObj);
+                System.Windows.Navigation.NavigationService? navService = System.Windows.Navigation.NavigationService.GetNavigationService(depObj);
                 if (navService != null && navService.CanGoBack)
                 {
                     navService.GoBack();

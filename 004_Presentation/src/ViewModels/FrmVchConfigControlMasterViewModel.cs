@@ -6,7 +6,6 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
-using CrossCutting.AppLifecycle;
 using Domain.Entities;
 using Domain.Enums;
 using Microsoft.Win32;
@@ -164,7 +163,7 @@ namespace Presentation.ViewModels
 
             if (parameter is DependencyObject dependencyObject)
             {
-                var navigationService = NavigationService.GetNavigationService(dependencyObject);
+                var navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(dependencyObject);
                 if (navigationService != null && navigationService.CanGoBack)
                 {
                     navigationService.GoBack();

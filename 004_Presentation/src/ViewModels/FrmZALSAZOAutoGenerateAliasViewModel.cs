@@ -1,7 +1,6 @@
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
-using CrossCutting.Common;
 using CrossCutting.Constants;
 using Presentation.Helpers;
 using Presentation.Services;

@@ -561,7 +561,7 @@ namespace Presentation.ViewModels
             // Try navigation service first
             if (obj is DependencyObject depObj)
             {
-                var navigationService = NavigationService.GetNavigationService(depObj);
+                var navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(depObj);
                 if (navigationService != null && navigationService.CanGoBack)
                 {
                     navigationService.GoBack();
@@ -605,7 +605,7 @@ namespace Presentation.ViewModels
             // popup mode.
             if (obj is DependencyObject depObj)
             {
-                var navigationService = NavigationService.GetNavigationService(depObj);
+                var navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(depObj);
                 if (navigationService != null && navigationService.CanGoBack)
                 {
                     navigationService.GoBack();

@@ -17,7 +17,6 @@ using Controller.Services;
 using Presentation.Helpers;
 using Presentation.Views;
 using Domain.Entities;
-using Heimdall.Services;
 using Microsoft.Win32;
 using Controller.Constants;
 

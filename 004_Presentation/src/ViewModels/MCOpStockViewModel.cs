@@ -185,7 +185,7 @@ namespace Presentation.ViewModels
             // no back history.
             if (element != null)
             {
-                NavigationService nav = NavigationService.GetNavigationService(element);
+                System.Windows.Navigation.NavigationService nav = System.Windows.Navigation.NavigationService.GetNavigationService(element);
                 if (nav != null && nav.CanGoBack) { nav.GoBack(); return; }
                 Window win = Window.GetWindow(element);
                 if (win != null) win.Close();
@@ -327,7 +327,7 @@ namespace Presentation.ViewModels
             var element = obj as DependencyObject;
             if (element != null)
             {
-                NavigationService nav = NavigationService.GetNavigationService(element);
+                System.Windows.Navigation.NavigationService nav = System.Windows.Navigation.NavigationService.GetNavigationService(element);
                 if (nav != null && nav.CanGoBack) { nav.GoBack(); return; }
                 Window win = Window.GetWindow(element);
                 if (win != null) win.Close();
@@ -359,7 +359,7 @@ namespace Presentation.ViewModels
             var element = obj as DependencyObject;
             if (element != null)
             {
-                NavigationService nav = NavigationService.GetNavigationService(element);
+                System.Windows.Navigation.NavigationService nav = System.Windows.Navigation.NavigationService.GetNavigationService(element);
                 if (nav != null && nav.CanGoBack) { nav.GoBack(); return; }
                 Window win = Window.GetWindow(element);
                 if (win != null) win.Close();

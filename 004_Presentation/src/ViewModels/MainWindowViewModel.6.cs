@@ -189,7 +189,7 @@ namespace Presentation.ViewModels
 
             // Passes the current financial year, so the rebuild page works on the year that is
             // open now.
-            this.navigationService.NavigateTo(new FrmRebuild(GlobalVars.curFy, true));
+            this.navigationService.NavigateTo(new FrmRebuild(GlobalVars.curFy, true, null));
         }
 
         /// <summary>
@@ -275,102 +275,102 @@ namespace Presentation.ViewModels
 
         private void OpenItemSNPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigItemSN_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ItemSrNoDocuments));
         }
 
         private void OpenItemSNPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigItemSN_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ItemSrNoReports));
         }
 
         private void OpenBillRefPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigBillRef_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.BillReferenceDocuments));
         }
 
         private void OpenBillRefPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigBillRef_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.BillReferenceReports));
         }
 
         private void OpenBatchDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigBatchDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.BatchDetailsDocuments));
         }
 
         private void OpenBatchDetailsPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigBatchDetails_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.BatchDetailsReports));
         }
 
         private void OpenQuotationDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigQuotationDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.QuotationDetailsDocuments));
         }
 
         private void OpenQuotationDetailsPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigQuotationDetails_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.QuotationDetailsReports));
         }
 
         private void OpenOrderDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigOrderDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.OrderDetailsDocuments));
         }
 
         private void OpenOrderDetailsPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigOrderDetails_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.OrderDetailsReports));
         }
 
         private void OpenChallanDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigChallanDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ChallanDetailsDocuments));
         }
 
         private void OpenChallanDetailsPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigChallanDetails_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ChallanDetailsReports));
         }
 
         private void OpenParamStockDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigParamStockDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ParamStockDetailsDocuments));
         }
 
         private void OpenParamStockDetailsPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigParamStockDetails_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ParamStockDetailsReports));
         }
 
         private void OpenCostCentreDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigCostCentreDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.CostCentreDetailsDocuments));
         }
 
         private void OpenSubLedgerDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigSLEDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.SubLedgerDetailsDocuments));
         }
 
         private void OpenJobWorkDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigJobWorkDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.JobWorkDetailsDocuments));
         }
 
         private void OpenJobWorkDetailsPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigJobWorkDetails_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.JobWorkDetailsReports));
         }
 
         private void OpenItemGroupSummaryDetailsPrintDetDocuments()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigItemGroupSummaryDetails_Docs));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ItemGroupSummaryDetailsDocuments));
         }
 
         private void OpenItemGroupSummaryDetailsPrintDetReports()
         {
-            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.PrintConfigItemGroupSummaryDetails_Reports));
+            this.navigationService.NavigateTo(new frmItemSNPrintDet(PrintConfigMode.ItemGroupSummaryDetailsReports));
         }
 
         private void OpenGSTINAddDet()
@@ -625,8 +625,8 @@ namespace Presentation.ViewModels
         /// <summary>Import Data menu rights gate (Item master create/modify).</summary>
         private bool checkItemImportRightsGate()
         {
-            var canCreateItem = MasterPolicy.canCreate(MasterEnums.FormConfigMasters.ItemMaster)();
-            var canModifyItem = MasterPolicy.canModify(MasterEnums.FormConfigMasters.ItemMaster)();
+            var canCreateItem = MasterPolicy.canCreate(Domain._utils.MasterType.STOCK_ITEM)();
+            var canModifyItem = MasterPolicy.canModify(Domain._utils.MasterType.STOCK_ITEM)();
             if (!canCreateItem && !canModifyItem)
             {
                 PopupService.Instance.ShowWarning(
@@ -649,8 +649,8 @@ namespace Presentation.ViewModels
                 PopupService.Instance.ShowWarning("Data Import !", "This utility can only be used in beginning Financial Year.");
                 return;
             }
-            if (!MasterPolicy.canCreate(MasterEnums.FormConfigMasters.ItemMaster)()
-                && !MasterPolicy.canModify(MasterEnums.FormConfigMasters.ItemMaster)())
+            if (!MasterPolicy.canCreate(Domain._utils.MasterType.STOCK_ITEM)()
+                && !MasterPolicy.canModify(Domain._utils.MasterType.STOCK_ITEM)())
             {
                 PopupService.Instance.ShowWarning(
                     "Data Import !",
@@ -672,8 +672,8 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            if (!MasterPolicy.canCreate(MasterEnums.FormConfigMasters.ItemMaster)()
-                && !MasterPolicy.canModify(MasterEnums.FormConfigMasters.ItemMaster)())
+            if (!MasterPolicy.canCreate(Domain._utils.MasterType.STOCK_ITEM)()
+                && !MasterPolicy.canModify(Domain._utils.MasterType.STOCK_ITEM)())
             {
                 PopupService.Instance.ShowWarning(
                     "Data Import !",
@@ -694,8 +694,8 @@ namespace Presentation.ViewModels
             if (!this.checkBegFinYrGate())
                 return;
             UIExecutionGuard.run<bool>(
-                () => MasterPolicy.canCreate(MasterEnums.FormConfigMasters.ItemMaster)()
-                    || MasterPolicy.canModify(MasterEnums.FormConfigMasters.ItemMaster)(),
+                () => MasterPolicy.canCreate(Domain._utils.MasterType.STOCK_ITEM)()
+                    || MasterPolicy.canModify(Domain._utils.MasterType.STOCK_ITEM)(),
                 () => this.navigationService.NavigateTo(new frmImportWarehouseOpStock()),
                 false);
         }
@@ -789,8 +789,8 @@ namespace Presentation.ViewModels
             if (!this.checkBegFinYrGate())
                 return;
             UIExecutionGuard.run<bool>(
-                () => MasterPolicy.canCreate(MasterEnums.FormConfigMasters.ItemMaster)()
-                    || MasterPolicy.canModify(MasterEnums.FormConfigMasters.ItemMaster)(),
+                () => MasterPolicy.canCreate(Domain._utils.MasterType.STOCK_ITEM)()
+                    || MasterPolicy.canModify(Domain._utils.MasterType.STOCK_ITEM)(),
                 () => this.navigationService.NavigateTo(new frmImportWarehouseOpStock()),
                 false);
         }

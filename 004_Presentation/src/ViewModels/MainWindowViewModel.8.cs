@@ -331,7 +331,7 @@ namespace Presentation.ViewModels
                     return;
 
                 bool currUserIsSuperUser = selectedUser.isSuperUser;
-                var permissions = userRepo.getUserGeneralPermissionsByUserId(selectedUser.userId, ref errMess);
+                var permissions = userRepo.getUserGeneralPermissionsByUserId(selectedUser.userId, out errMess);
                 // A missing permission record is treated as "do not prompt at startup".
                 bool approveAtStartup = permissions != null && permissions.approveEntriesAtStartup;
                 // As written this flag is always false, so the rejected-entry paths below are

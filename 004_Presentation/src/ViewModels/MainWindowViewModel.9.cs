@@ -255,7 +255,7 @@ namespace Presentation.ViewModels
 		{
 			// Switching is blocked while a sync or exclusive operation runs, so the user is not
 			// changed partway through it.
-			if (TopBarViewModel.isSyteRiaSyncBlocking())
+			if (TopBarViewModel.isBusyMagicSyncBlocking())
 				return;
 
 			if (TopBarViewModel.exclusiveOperationInProgress())

@@ -23,6 +23,7 @@ using Presentation.Services;
 using Presentation.ViewModels.Reports;
 using Presentation.Views;
 using Presentation.Views.Reports;
+using Enums = Domain.Enums;
 
 namespace Presentation.ViewModels
 {

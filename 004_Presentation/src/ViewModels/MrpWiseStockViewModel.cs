@@ -1,4 +1,5 @@
 using Controller;
+using Constants = Controller.Constants;
 using Controller.DTOs;
 using Domain.Users.UserPermissions;
 using Presentation.Commands;

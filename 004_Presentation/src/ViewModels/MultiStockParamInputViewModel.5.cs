@@ -16,9 +16,6 @@ using Controller.Helpers;
 using Controller.Services;
 using Domain.Users.Core;
 using Presentation.Services;
-using static Controller.Services.ACC_Data;
-using static Controller.Services.INV_Data;
-using WpfDataGrid;
 
 #endregion
 

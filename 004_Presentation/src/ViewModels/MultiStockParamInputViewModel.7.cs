@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Controller.Registry;
 using Controller.Interfaces;
 using Controller.DTOs;
-using static Domain.Constants.Enumerations;
 using Controller.Constants;
 
 using Controller.Helpers;

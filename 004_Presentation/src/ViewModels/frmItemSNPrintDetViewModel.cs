@@ -46,52 +46,52 @@ namespace Presentation.ViewModels
         /// True when the screen is for the Reports section (modes *_R1).
         /// </summary>
         public bool IsReportsMode =>
-            _mode == PrintConfigMode.ItemSerialNo_R1 ||
-            _mode == PrintConfigMode.BillReference_R1 ||
-            _mode == PrintConfigMode.BatchDetails_R1 ||
-            _mode == PrintConfigMode.QuotationReference_R1 ||
-            _mode == PrintConfigMode.OrderReference_R1 ||
-            _mode == PrintConfigMode.ChallanReference_R1 ||
-            _mode == PrintConfigMode.ParameterizedStockDetails_R1 ||
-            _mode == PrintConfigMode.JobWorkDetails_R1 ||
-            _mode == PrintConfigMode.ItemGroupSummaryDetails_R1;
+            _mode == PrintConfigMode.ItemSrNoReports ||
+            _mode == PrintConfigMode.BillReferenceReports ||
+            _mode == PrintConfigMode.BatchDetailsReports ||
+            _mode == PrintConfigMode.QuotationDetailsReports ||
+            _mode == PrintConfigMode.OrderDetailsReports ||
+            _mode == PrintConfigMode.ChallanDetailsReports ||
+            _mode == PrintConfigMode.ParamStockDetailsReports ||
+            _mode == PrintConfigMode.JobWorkDetailsReports ||
+            _mode == PrintConfigMode.ItemGroupSummaryDetailsReports;
 
         public bool IsDocumentsMode =>
-            _mode == PrintConfigMode.ItemSerialNo_D1 ||
-            _mode == PrintConfigMode.BillReference_D1 ||
-            _mode == PrintConfigMode.BatchDetails_D1 ||
-            _mode == PrintConfigMode.QuotationReference_D1 ||
-            _mode == PrintConfigMode.OrderReference_D1 ||
-            _mode == PrintConfigMode.ChallanReference_D1 ||
-            _mode == PrintConfigMode.ParameterizedStockDetails_D1 ||
-            _mode == PrintConfigMode.CostCentreDetails_D1 ||
-            _mode == PrintConfigMode.SubLedgerReference_D1 ||
-            _mode == PrintConfigMode.JobWorkDetails_D1 ||
-            _mode == PrintConfigMode.ItemGroupSummaryDetails_D1;
+            _mode == PrintConfigMode.ItemSrNoDocuments ||
+            _mode == PrintConfigMode.BillReferenceDocuments ||
+            _mode == PrintConfigMode.BatchDetailsDocuments ||
+            _mode == PrintConfigMode.QuotationDetailsDocuments ||
+            _mode == PrintConfigMode.OrderDetailsDocuments ||
+            _mode == PrintConfigMode.ChallanDetailsDocuments ||
+            _mode == PrintConfigMode.ParamStockDetailsDocuments ||
+            _mode == PrintConfigMode.CostCentreDetailsDocuments ||
+            _mode == PrintConfigMode.SubLedgerDetailsDocuments ||
+            _mode == PrintConfigMode.JobWorkDetailsDocuments ||
+            _mode == PrintConfigMode.ItemGroupSummaryDetailsDocuments;
 
 
         // Document mode flags are kept separate so each screen can show its own fields.
-        public bool IsItemSNMode => _mode == PrintConfigMode.ItemSerialNo_D1 || _mode == PrintConfigMode.ItemSerialNo_R1;
+        public bool IsItemSNMode => _mode == PrintConfigMode.ItemSrNoDocuments || _mode == PrintConfigMode.ItemSrNoReports;
         /// <summary>
         /// Each mode flag matches both the Documents and Reports forms where both exist. Cost
         /// Centre and Sub Ledger exist only as Documents modes.
         /// </summary>
-        public bool IsBillReferenceMode => _mode == PrintConfigMode.BillReference_D1 || _mode == PrintConfigMode.BillReference_R1;
-        public bool IsBatchDetailsMode => _mode == PrintConfigMode.BatchDetails_D1 || _mode == PrintConfigMode.BatchDetails_R1;
-        public bool IsQuotationDetailsMode => _mode == PrintConfigMode.QuotationReference_D1 || _mode == PrintConfigMode.QuotationReference_R1;
-        public bool IsOrderDetailsMode => _mode == PrintConfigMode.OrderReference_D1 || _mode == PrintConfigMode.OrderReference_R1;
-        public bool IsChallanDetailsMode => _mode == PrintConfigMode.ChallanReference_D1 || _mode == PrintConfigMode.ChallanReference_R1;
+        public bool IsBillReferenceMode => _mode == PrintConfigMode.BillReferenceDocuments || _mode == PrintConfigMode.BillReferenceReports;
+        public bool IsBatchDetailsMode => _mode == PrintConfigMode.BatchDetailsDocuments || _mode == PrintConfigMode.BatchDetailsReports;
+        public bool IsQuotationDetailsMode => _mode == PrintConfigMode.QuotationDetailsDocuments || _mode == PrintConfigMode.QuotationDetailsReports;
+        public bool IsOrderDetailsMode => _mode == PrintConfigMode.OrderDetailsDocuments || _mode == PrintConfigMode.OrderDetailsReports;
+        public bool IsChallanDetailsMode => _mode == PrintConfigMode.ChallanDetailsDocuments || _mode == PrintConfigMode.ChallanDetailsReports;
         public bool IsParamStockDetailsMode =>
-            _mode == PrintConfigMode.ParameterizedStockDetails_D1 ||
-            _mode == PrintConfigMode.ParameterizedStockDetails_R1;
+            _mode == PrintConfigMode.ParamStockDetailsDocuments ||
+            _mode == PrintConfigMode.ParamStockDetailsReports;
         public bool IsCostCentreDetailsMode =>
-            _mode == PrintConfigMode.CostCentreDetails_D1;
+            _mode == PrintConfigMode.CostCentreDetailsDocuments;
         public bool IsSubLedgerDetailsMode =>
-            _mode == PrintConfigMode.SubLedgerReference_D1;
+            _mode == PrintConfigMode.SubLedgerDetailsDocuments;
         public bool IsJobWorkDetailsMode =>
-            _mode == PrintConfigMode.JobWorkDetails_R1 || _mode == PrintConfigMode.JobWorkDetails_D1;
+            _mode == PrintConfigMode.JobWorkDetailsReports || _mode == PrintConfigMode.JobWorkDetailsDocuments;
         public bool IsItemGroupSummaryDetailsMode =>
-            _mode == PrintConfigMode.ItemGroupSummaryDetails_R1 || _mode == PrintConfigMode.ItemGroupSummaryDetails_D1;
+            _mode == PrintConfigMode.ItemGroupSummaryDetailsReports || _mode == PrintConfigMode.ItemGroupSummaryDetailsDocuments;
 
         /// <summary>
         /// A mode not listed here falls through to the Item - Serial No. header.
@@ -1425,26 +1425,26 @@ namespace Presentation.ViewModels
             // Modes that have no case here, if any are ever added, get the generic title.
             string pageTitle = mode switch
             {
-                PrintConfigMode.ItemSerialNo_R1 => "Item Serial No. Details Printing Configuration (For Reports)",
-                PrintConfigMode.ItemSerialNo_D1 => "Item Serial No. Details Printing Configuration",
-                PrintConfigMode.BillReference_R1 => "Bill Details Printing Configuration (For Reports)",
-                PrintConfigMode.BillReference_D1 => "Bill Details Printing Configuration",
-                PrintConfigMode.BatchDetails_R1 => "Batch Details Printing Configuration (For Reports)",
-                PrintConfigMode.BatchDetails_D1 => "Batch Details Printing Configuration",
-                PrintConfigMode.QuotationReference_R1 => "Quotation Details Printing Configuration (For Reports)",
-                PrintConfigMode.QuotationReference_D1 => "Quotation Details Printing Configuration",
-                PrintConfigMode.OrderReference_R1 => "Order Details Printing Configuration (For Reports)",
-                PrintConfigMode.OrderReference_D1 => "Order Details Printing Configuration",
-                PrintConfigMode.ChallanReference_R1 => "Challan Details Printing Configuration (For Reports)",
-                PrintConfigMode.ChallanReference_D1 => "Challan Details Printing Configuration",
-                PrintConfigMode.ParameterizedStockDetails_R1 => "Parameterized Stock Details Printing Configuration (For Reports)",
-                PrintConfigMode.ParameterizedStockDetails_D1 => "Parameterized Stock Details Printing Configuration",
-                PrintConfigMode.CostCentreDetails_D1 => "Cost Centre Printing Configuration",
-                PrintConfigMode.SubLedgerReference_D1 => "Sub Ledger Printing Configuration",
-                PrintConfigMode.JobWorkDetails_R1 => "Job Work Details Printing Configuration (For Reports)",
-                PrintConfigMode.JobWorkDetails_D1 => "Job Work Details Printing Configuration",
-                PrintConfigMode.ItemGroupSummaryDetails_R1 => "Item Group Summary Details Printing Configuration (For Reports)",
-                PrintConfigMode.ItemGroupSummaryDetails_D1 => "Item Group Summary Details Printing Configuration",
+                PrintConfigMode.ItemSrNoReports => "Item Serial No. Details Printing Configuration (For Reports)",
+                PrintConfigMode.ItemSrNoDocuments => "Item Serial No. Details Printing Configuration",
+                PrintConfigMode.BillReferenceReports => "Bill Details Printing Configuration (For Reports)",
+                PrintConfigMode.BillReferenceDocuments => "Bill Details Printing Configuration",
+                PrintConfigMode.BatchDetailsReports => "Batch Details Printing Configuration (For Reports)",
+                PrintConfigMode.BatchDetailsDocuments => "Batch Details Printing Configuration",
+                PrintConfigMode.QuotationDetailsReports => "Quotation Details Printing Configuration (For Reports)",
+                PrintConfigMode.QuotationDetailsDocuments => "Quotation Details Printing Configuration",
+                PrintConfigMode.OrderDetailsReports => "Order Details Printing Configuration (For Reports)",
+                PrintConfigMode.OrderDetailsDocuments => "Order Details Printing Configuration",
+                PrintConfigMode.ChallanDetailsReports => "Challan Details Printing Configuration (For Reports)",
+                PrintConfigMode.ChallanDetailsDocuments => "Challan Details Printing Configuration",
+                PrintConfigMode.ParamStockDetailsReports => "Parameterized Stock Details Printing Configuration (For Reports)",
+                PrintConfigMode.ParamStockDetailsDocuments => "Parameterized Stock Details Printing Configuration",
+                PrintConfigMode.CostCentreDetailsDocuments => "Cost Centre Printing Configuration",
+                PrintConfigMode.SubLedgerDetailsDocuments => "Sub Ledger Printing Configuration",
+                PrintConfigMode.JobWorkDetailsReports => "Job Work Details Printing Configuration (For Reports)",
+                PrintConfigMode.JobWorkDetailsDocuments => "Job Work Details Printing Configuration",
+                PrintConfigMode.ItemGroupSummaryDetailsReports => "Item Group Summary Details Printing Configuration (For Reports)",
+                PrintConfigMode.ItemGroupSummaryDetailsDocuments => "Item Group Summary Details Printing Configuration",
                 _ => "Printing Configuration"
             };
 
@@ -1842,15 +1842,15 @@ namespace Presentation.ViewModels
         /// </summary>
         private static string? menuNodeCode(PrintConfigMode mode) => mode switch
         {
-            PrintConfigMode.BillReference_D1 => "M11-10-10-01",
-            PrintConfigMode.ItemSerialNo_D1 => "M11-10-10-02",
-            PrintConfigMode.BatchDetails_D1 => "M11-10-10-03",
-            PrintConfigMode.ParameterizedStockDetails_D1 => "M11-10-10-04",
-            PrintConfigMode.CostCentreDetails_D1 => "M11-10-10-05",
-            PrintConfigMode.SubLedgerReference_D1 => "M11-10-10-06",
-            PrintConfigMode.QuotationReference_D1 => "M11-10-10-07",
-            PrintConfigMode.OrderReference_D1 => "M11-10-10-08",
-            PrintConfigMode.ChallanReference_D1 => "M11-10-10-09",
+            PrintConfigMode.BillReferenceDocuments => "M11-10-10-01",
+            PrintConfigMode.ItemSrNoDocuments => "M11-10-10-02",
+            PrintConfigMode.BatchDetailsDocuments => "M11-10-10-03",
+            PrintConfigMode.ParamStockDetailsDocuments => "M11-10-10-04",
+            PrintConfigMode.CostCentreDetailsDocuments => "M11-10-10-05",
+            PrintConfigMode.SubLedgerDetailsDocuments => "M11-10-10-06",
+            PrintConfigMode.QuotationDetailsDocuments => "M11-10-10-07",
+            PrintConfigMode.OrderDetailsDocuments => "M11-10-10-08",
+            PrintConfigMode.ChallanDetailsDocuments => "M11-10-10-09",
             _ => null
         };
 
@@ -1867,15 +1867,15 @@ namespace Presentation.ViewModels
         /// </summary>
         private static string screenName(PrintConfigMode mode) => mode switch
         {
-            PrintConfigMode.BillReference_D1 => "Bill Reference",
-            PrintConfigMode.ItemSerialNo_D1 => "Serial No.",
-            PrintConfigMode.BatchDetails_D1 => "Batch",
-            PrintConfigMode.ParameterizedStockDetails_D1 => "Parameter",
-            PrintConfigMode.CostCentreDetails_D1 => "Cost Centre",
-            PrintConfigMode.SubLedgerReference_D1 => "Sub Ledger",
-            PrintConfigMode.QuotationReference_D1 => "Quotation",
-            PrintConfigMode.OrderReference_D1 => "Order",
-            PrintConfigMode.ChallanReference_D1 => "Challan",
+            PrintConfigMode.BillReferenceDocuments => "Bill Reference",
+            PrintConfigMode.ItemSrNoDocuments => "Serial No.",
+            PrintConfigMode.BatchDetailsDocuments => "Batch",
+            PrintConfigMode.ParamStockDetailsDocuments => "Parameter",
+            PrintConfigMode.CostCentreDetailsDocuments => "Cost Centre",
+            PrintConfigMode.SubLedgerDetailsDocuments => "Sub Ledger",
+            PrintConfigMode.QuotationDetailsDocuments => "Quotation",
+            PrintConfigMode.OrderDetailsDocuments => "Order",
+            PrintConfigMode.ChallanDetailsDocuments => "Challan",
             _ => ""
         };
 
@@ -1885,15 +1885,15 @@ namespace Presentation.ViewModels
         /// them.
         /// </summary>
         private static bool isPersisted(PrintConfigMode mode) =>
-            mode == PrintConfigMode.BillReference_D1
-            || mode == PrintConfigMode.ItemSerialNo_D1
-            || mode == PrintConfigMode.BatchDetails_D1
-            || mode == PrintConfigMode.ParameterizedStockDetails_D1
-            || mode == PrintConfigMode.CostCentreDetails_D1
-            || mode == PrintConfigMode.SubLedgerReference_D1
-            || mode == PrintConfigMode.QuotationReference_D1
-            || mode == PrintConfigMode.OrderReference_D1
-            || mode == PrintConfigMode.ChallanReference_D1;
+            mode == PrintConfigMode.BillReferenceDocuments
+            || mode == PrintConfigMode.ItemSrNoDocuments
+            || mode == PrintConfigMode.BatchDetailsDocuments
+            || mode == PrintConfigMode.ParamStockDetailsDocuments
+            || mode == PrintConfigMode.CostCentreDetailsDocuments
+            || mode == PrintConfigMode.SubLedgerDetailsDocuments
+            || mode == PrintConfigMode.QuotationDetailsDocuments
+            || mode == PrintConfigMode.OrderDetailsDocuments
+            || mode == PrintConfigMode.ChallanDetailsDocuments;
 
         /// <summary>
         /// The match is on the leading word only. It ignores case and leading spaces, so "
@@ -2406,27 +2406,27 @@ namespace Presentation.ViewModels
             // suffix.
             return _mode switch
             {
-                PrintConfigMode.ItemSerialNo_D1 or PrintConfigMode.ItemSerialNo_R1 =>
+                PrintConfigMode.ItemSrNoDocuments or PrintConfigMode.ItemSrNoReports =>
                     $"Item - Serial Number details printing configuration{reportLabel}",
-                PrintConfigMode.BillReference_D1 or PrintConfigMode.BillReference_R1 =>
+                PrintConfigMode.BillReferenceDocuments or PrintConfigMode.BillReferenceReports =>
                     $"Bill details printing configuration{reportLabel}",
-                PrintConfigMode.BatchDetails_D1 or PrintConfigMode.BatchDetails_R1 =>
+                PrintConfigMode.BatchDetailsDocuments or PrintConfigMode.BatchDetailsReports =>
                     $"Batch details printing configuration{reportLabel}",
-                PrintConfigMode.QuotationReference_D1 or PrintConfigMode.QuotationReference_R1 =>
+                PrintConfigMode.QuotationDetailsDocuments or PrintConfigMode.QuotationDetailsReports =>
                     $"Quotation details printing configuration{reportLabel}",
-                PrintConfigMode.OrderReference_D1 or PrintConfigMode.OrderReference_R1 =>
+                PrintConfigMode.OrderDetailsDocuments or PrintConfigMode.OrderDetailsReports =>
                     $"Order details printing configuration{reportLabel}",
-                PrintConfigMode.ChallanReference_D1 or PrintConfigMode.ChallanReference_R1 =>
+                PrintConfigMode.ChallanDetailsDocuments or PrintConfigMode.ChallanDetailsReports =>
                     $"Challan details printing configuration{reportLabel}",
-                PrintConfigMode.ParameterizedStockDetails_D1 or PrintConfigMode.ParameterizedStockDetails_R1 =>
+                PrintConfigMode.ParamStockDetailsDocuments or PrintConfigMode.ParamStockDetailsReports =>
                     $"Parameterized Stock details printing configuration{reportLabel}",
-                PrintConfigMode.CostCentreDetails_D1 =>
+                PrintConfigMode.CostCentreDetailsDocuments =>
                     "Cost Centre details printing configuration",
-                PrintConfigMode.SubLedgerReference_D1 =>
+                PrintConfigMode.SubLedgerDetailsDocuments =>
                     "Sub Ledger details printing configuration",
-                PrintConfigMode.JobWorkDetails_D1 or PrintConfigMode.JobWorkDetails_R1 =>
+                PrintConfigMode.JobWorkDetailsDocuments or PrintConfigMode.JobWorkDetailsReports =>
                     $"Job Work details printing configuration{reportLabel}",
-                PrintConfigMode.ItemGroupSummaryDetails_D1 or PrintConfigMode.ItemGroupSummaryDetails_R1 =>
+                PrintConfigMode.ItemGroupSummaryDetailsDocuments or PrintConfigMode.ItemGroupSummaryDetailsReports =>
                     "Item Groupwise details printing configuration",
                 _ => $"Printing configuration{reportLabel}"
             };

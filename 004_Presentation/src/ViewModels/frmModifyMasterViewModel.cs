@@ -8,7 +8,6 @@ using Presentation.Services;
 using Presentation.Views;
 using Controller.Helpers;
 using Controller.Constants;
-using CrossCutting.DBObjectModel;
 
 namespace Presentation.ViewModels
 {

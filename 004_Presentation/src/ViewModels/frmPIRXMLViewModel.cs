@@ -25,7 +25,7 @@ namespace Presentation.ViewModels
     public class frmPIRXMLViewModel : INotifyPropertyChanged
     {
         // ---- State ----
-        private readonly Controller.Services.OtherServices _otherServices = new Controller.Services.OtherServices();
+        private readonly Controller.Helpers.OtherServices _otherServices = new Controller.Helpers.OtherServices();
         private readonly MasterService _masterService = new MasterService();
 
         // ---- Mode ----

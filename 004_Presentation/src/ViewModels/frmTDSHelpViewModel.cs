@@ -3,7 +3,6 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
-using CrossCutting.Enums;
 using Domain.Enums;
 using Presentation.Commands;
 using Presentation.Helpers;

@@ -1,5 +1,4 @@
 using Controller.DTOs;
-using Heimdall.Secure;
 using Presentation.Models;
 using Presentation.Services;
 using Presentation.ViewModels;
@@ -8,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using static Domain.UIEnums;
 
 namespace Presentation.Views
 {
@@ -42,7 +40,7 @@ namespace Presentation.Views
             if (e.Key == Key.Escape)
             {
                 // Returns null when the page isn't hosted by a navigating container.
-                var nav = NavigationService.GetNavigationService(this);
+                var nav = System.Windows.Navigation.NavigationService.GetNavigationService(this);
 
                 // --- If hosted with navigation history ---
                 if (nav != null && nav.CanGoBack)

@@ -77,7 +77,7 @@ namespace Presentation.Views
         {
             if (e.Key == Key.Escape)
             {
-                var navService = NavigationService.GetNavigationService(this);
+                var navService = System.Windows.Navigation.NavigationService.GetNavigationService(this);
                 if (navService != null && navService.CanGoBack)
                 {
                     navService.GoBack();

@@ -1,5 +1,4 @@
 using Domain;
-using E_Invoice;
 using Presentation.Controls;
 using Presentation.Services;
 using Presentation.ViewModels;

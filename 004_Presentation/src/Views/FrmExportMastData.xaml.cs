@@ -4,7 +4,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Heimdall.Modules.CRD_Book;
 using Presentation.Controls;
 using Presentation.ViewModels;
 

@@ -67,7 +67,7 @@ namespace Presentation.Views
             {
                 // Escape goes back when the page is hosted with navigation history, otherwise
                 // closes the hosting window; with neither, the key is only swallowed.
-                var nav = NavigationService.GetNavigationService(this);
+                var nav = System.Windows.Navigation.NavigationService.GetNavigationService(this);
                 if (nav != null && nav.CanGoBack)
                     nav.GoBack();
                 else

@@ -200,7 +200,7 @@ namespace Presentation.Views
             {
                 // Hosted in a frame with history, Esc goes back. Otherwise it closes the host
                 // window.
-                var nav = NavigationService.GetNavigationService(this);
+                var nav = System.Windows.Navigation.NavigationService.GetNavigationService(this);
                 if (nav != null && nav.CanGoBack)
                 {
                     nav.GoBack();

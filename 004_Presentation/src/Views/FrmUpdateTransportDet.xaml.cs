@@ -53,7 +53,7 @@ namespace Presentation.Views
             // Wire close (when opened with a popup Frame, NavigationService is null — defer to UI)
             vm.RequestClose += (s, e) => Dispatcher.BeginInvoke((Action)(() =>
             {
-                var nav = NavigationService.GetNavigationService(this);
+                var nav = System.Windows.Navigation.NavigationService.GetNavigationService(this);
                 if (nav != null && nav.CanGoBack)
                     nav.GoBack();
             }), System.Windows.Threading.DispatcherPriority.Background);

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Controller.Services;
 using CrossCutting.Constants;
-using CrossCutting.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
 

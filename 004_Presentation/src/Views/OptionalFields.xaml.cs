@@ -17,7 +17,7 @@ namespace Presentation.Views
     {
         private OptionalFieldsViewModel _vm;
         public OptionalFieldsViewModel ViewModel => _vm;
-        private NavigationService _navService;
+        private System.Windows.Navigation.NavigationService _navService;
         private bool _initialFocusDone;
         private int _initialFocusAttempts;
         private QuaraNex _currentQuaraNex;
@@ -99,7 +99,7 @@ namespace Presentation.Views
             // Capture frame navigation once when possible (window frame may not be ready at ctor)
             if (_navService == null)
             {
-                _navService = NavigationService.GetNavigationService(this);
+                _navService = System.Windows.Navigation.NavigationService.GetNavigationService(this);
                 if (_navService != null)
                     _navService.Navigated += Nav_Navigated;
             }

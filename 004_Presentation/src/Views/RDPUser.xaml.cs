@@ -1,4 +1,3 @@
-using Heimdall.Services;
 using Presentation.Controls;
 using Presentation.Data;
 using Presentation.ViewModels;

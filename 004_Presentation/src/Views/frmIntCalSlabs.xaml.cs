@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Controller.Constants;
+using Controller.DTOs;
 using Controller.Services;
 using Presentation.Controls;
 using Presentation.Data;

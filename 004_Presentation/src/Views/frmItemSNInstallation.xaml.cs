@@ -1,6 +1,5 @@
 using Presentation.Controls;
 using Presentation.ViewModels;
-using Service;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -10,8 +10,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Heimdall;
-using Heimdall.Domain;
-using Domain.Interfaces;
 using System.Linq;
 using Presentation.Services;
 using Presentation.ViewModels;

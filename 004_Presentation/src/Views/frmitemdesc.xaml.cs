@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Controller;
 using Controller.DTOs;
-using Heimdall.ModelLayer.CustomModel.CompanySettings;
 using Presentation.ViewModels;
 
 namespace Presentation.Views

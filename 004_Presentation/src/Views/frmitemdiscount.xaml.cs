@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Presentation.ViewModels;
 using Controller;
 using Controller.DTOs;
-using Heimdall.ModelLayer.CustomModel.CompanySettings;
 
 namespace Presentation.Views
 {

@@ -263,7 +263,7 @@ namespace Controller.Constants
         public static string InvalidHDDCompErrStr;
         public static string ItemCategoryCaption;
         public static string ItemMastImageFolderPath;
-        public static string ItemSNDesc;
+        public static string[] ItemSNDesc;
         public static int ItemSNDescLines;
         public static string ItemSNDescWidth;
         public static int ItemWiseDiscountType;
@@ -397,7 +397,7 @@ namespace Controller.Constants
         public static bool SaveAccVchImageOnGoogleDrive;
         public static bool ScheduleIIIAccounts;
         public static bool SepSVMForItems;
-        public static string SerialNoImageNameType;
+        public static int SerialNoImageNameType;
         public static string SerialNoImagePath;
         public static int SeriesType;
         public static bool ShowAccCurBal;

@@ -18,8 +18,8 @@ namespace Controller.DTOs
         public List<MRPDetails> MRPStockArr { get; set; }
         public string MainCurUnitName { get; set; }
         public double OpAmount { get; set; }
-        public string OpQtyInAltUnit { get; set; }
-        public string OpQtyInMainUnit { get; set; }
+        public double OpQtyInAltUnit { get; set; }
+        public double OpQtyInMainUnit { get; set; }
         public int RecType { get; set; }
         public long tmpItemCode { get; set; }
         public long tmpMCCode { get; set; }

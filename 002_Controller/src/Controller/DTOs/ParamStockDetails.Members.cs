@@ -26,7 +26,7 @@ namespace Controller.DTOs
         public double ListPriceMain { get; set; }
         public long MCCode { get; set; }
         public double MainUnitPrice { get; set; }
-        public decimal Markup { get; set; }
+        public double Markup { get; set; }
         public string MarkupStr { get; set; }
         public double Mkp { get; set; }
         public double NettAmount { get; set; }

@@ -77,16 +77,16 @@ namespace Controller.DTOs
         public bool CustomAction { get; set; }
         public List<string> CustomAction1Items { get; set; }
         public int CustomAction1Value { get; set; }
-        public int CustomAction1Values { get; set; }
+        public List<int> CustomAction1Values { get; set; }
         public List<string> CustomAction2Items { get; set; }
         public int CustomAction2Value { get; set; }
-        public int CustomAction2Values { get; set; }
+        public List<int> CustomAction2Values { get; set; }
         public List<string> CustomAction3Items { get; set; }
         public int CustomAction3Value { get; set; }
-        public int CustomAction3Values { get; set; }
+        public List<int> CustomAction3Values { get; set; }
         public List<string> CustomAction4Items { get; set; }
         public int CustomAction4Value { get; set; }
-        public int CustomAction4Values { get; set; }
+        public List<int> CustomAction4Values { get; set; }
         public int CustomActionType { get; set; }
         public string DLLName { get; set; }
         public int DaysInYear { get; set; }
@@ -158,7 +158,7 @@ namespace Controller.DTOs
         public string ItemName { get; set; }
         public int ItemRange { get; set; }
         public List<string> ItemRangeItems { get; set; }
-        public int ItemRangeValues { get; set; }
+        public List<int> ItemRangeValues { get; set; }
         public string JobID { get; set; }
         public bool LargeProportionalFont { get; set; }
         public int LedgerType { get; set; }
@@ -211,7 +211,7 @@ namespace Controller.DTOs
         public bool PrintReportItemWise { get; set; }
         public bool PrintSTNo { get; set; }
         public bool PrintShortNar { get; set; }
-        public int PrintStartPageNoFrom { get; set; }
+        public long PrintStartPageNoFrom { get; set; }
         public bool PrintVchNo { get; set; }
         public string ProjectName { get; set; }
         public bool ProportionalFont { get; set; }
@@ -452,11 +452,11 @@ namespace Controller.DTOs
         public string strVchPurcBillDateChs { get; set; }
         public string strVchSeries { get; set; }
         public string strVchSeriesGrp { get; set; }
-        public int tmpAGRPCode { get; set; }
+        public long tmpAGRPCode { get; set; }
         public int tmpAccCategoryCode { get; set; }
-        public int tmpAccCode { get; set; }
+        public long tmpAccCode { get; set; }
         public int tmpAmtType { get; set; }
-        public int tmpBranchCode { get; set; }
+        public long tmpBranchCode { get; set; }
         public int tmpCCCode { get; set; }
         public int tmpCCGRPCode { get; set; }
         public string tmpChsList { get; set; }
@@ -473,14 +473,14 @@ namespace Controller.DTOs
         public int tmpItemCategoryCode { get; set; }
         public int tmpItemCode { get; set; }
         public int tmpMCCode { get; set; }
-        public int tmpMastSeriesGrpCode { get; set; }
+        public long tmpMastSeriesGrpCode { get; set; }
         public List<int> tmpMastTypeCol { get; set; }
-        public int tmpMasterCode1 { get; set; }
-        public int tmpMasterCode2 { get; set; }
-        public int tmpMasterCode3 { get; set; }
-        public int tmpMasterCode4 { get; set; }
-        public int tmpMasterCode5 { get; set; }
-        public int tmpMasterCode6 { get; set; }
+        public long tmpMasterCode1 { get; set; }
+        public long tmpMasterCode2 { get; set; }
+        public long tmpMasterCode3 { get; set; }
+        public long tmpMasterCode4 { get; set; }
+        public long tmpMasterCode5 { get; set; }
+        public long tmpMasterCode6 { get; set; }
         public int tmpMasterType { get; set; }
         public int tmpMasterType1 { get; set; }
         public int tmpMasterType2 { get; set; }
@@ -497,9 +497,9 @@ namespace Controller.DTOs
         public int tmpRecType3 { get; set; }
         public int tmpRecType4 { get; set; }
         public int tmpRefGroupCode { get; set; }
-        public int tmpSchemeCode { get; set; }
+        public long tmpSchemeCode { get; set; }
         public int tmpVchSeriesCode { get; set; }
-        public int tmpVchSeriesGrpCode { get; set; }
+        public long tmpVchSeriesGrpCode { get; set; }
         public int tmpVchType { get; set; }
         public List<long> tmpVchTypeCol { get; set; }
 

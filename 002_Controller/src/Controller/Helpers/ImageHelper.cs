@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 
 namespace Controller.Helpers
 {
-    public static class ImageHelper
+    public static partial class ImageHelper
     {
         /// <summary>
         /// Matches whole groups of four with optional = or == padding. Unpadded input fails.

@@ -14,7 +14,7 @@ namespace Controller.Helpers
     /// <summary>
     /// Holds repositories in static fields, so every instance shares the same ones.
     /// </summary>
-    public class OtherServices
+    public partial class OtherServices
     {
         private static IMasterServiceRepository busyWSObj;
         private static IMastListingRepository objML;

@@ -85,6 +85,11 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IAILogInfoRepository>(new AILogInfoRepository(context));
             ServiceRegistry.Register<IItemRepository>(new ItemRepository(context));
             ServiceRegistry.Register<IAccountRepository>(new AccountRepository(context));
+            ServiceRegistry.Register<ISchemeMastRepository>(new SchemeMastRepository(context));
+            ServiceRegistry.Register<ITDSMastRepository>(new TDSMastRepository(context));
+            ServiceRegistry.Register<IBranchSyncRepository>(new BranchSyncRepository(context));
+            ServiceRegistry.Register<IBankFeedRepository>(new BankFeedRepository(context));
+            ServiceRegistry.Register<Controller.Printing.Barcode_Printing.Interfaces.IBarCodeRepository>(new BarCodeRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }
     }

@@ -1184,7 +1184,7 @@ namespace Presentation.ViewModels.Reports
                 if (m_Repopt.CustomAction1Value > 0)
                 {
                     m_Repopt.ReportDateMode = (m_Repopt.CustomAction1Value == 1) ? 1 : 2;
-                    var repSvc = new Controller.Services.OtherServices();
+                    var repSvc = new Controller.Helpers.OtherServices();
                     // Month mode: apply StartMonth/EndMonth to StartDate/EndDate
                     if (m_Repopt.ReportDateMode == 1)
                     {

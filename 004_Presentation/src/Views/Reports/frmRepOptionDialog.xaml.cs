@@ -10,7 +10,6 @@ using Controller.Constants;
 using Domain.Users.Core;
 using Presentation.ViewModels.Reports;
 using Presentation.Controls;
-using CBrHelp1 = Controller.OtherTables.fnc_BrHelp_cl.CBrHelp1;
 using UserControl = System.Windows.Controls.UserControl;
 using TextBox = System.Windows.Controls.TextBox;
 

@@ -316,7 +316,7 @@ namespace Presentation.Views.Reports
                 Controller.Helpers.CommonFnc.GetFinMonthStartDateEndDate(_repOptionsVM.RepOpt.EndMonth, Controller.Constants.CompSettings.CurFY, out _, out DateTime endDate);
                 _repOptionsVM.RepOpt.StartDate = startDate;
                 _repOptionsVM.RepOpt.EndDate = endDate;
-                var otherServices = new Controller.Services.OtherServices();
+                var otherServices = new Controller.Helpers.OtherServices();
                 _repOptionsVM.RepOpt.StartMonthName = otherServices.GetFullMonthStr(Controller.Helpers.CommonFnc.Fin2ActualMonth(_repOptionsVM.RepOpt.StartMonth, Controller.Constants.CompSettings.BegDate, 0), 0);
                 _repOptionsVM.RepOpt.EndMonthName = otherServices.GetFullMonthStr(Controller.Helpers.CommonFnc.Fin2ActualMonth(_repOptionsVM.RepOpt.EndMonth, Controller.Constants.CompSettings.BegDate, 0), 0);
             }
@@ -334,7 +334,7 @@ namespace Presentation.Views.Reports
                 Controller.Helpers.CommonFnc.GetFinMonthStartDateEndDate(endMonth, Controller.Constants.CompSettings.CurFY, out _, out DateTime endDate);
                 _repOptionsVM.RepOpt.StartDate = startDate;
                 _repOptionsVM.RepOpt.EndDate = endDate;
-                var otherServices = new Controller.Services.OtherServices();
+                var otherServices = new Controller.Helpers.OtherServices();
                 _repOptionsVM.RepOpt.StartMonthName = otherServices.GetFullMonthStr(Controller.Helpers.CommonFnc.Fin2ActualMonth(startMonth, Controller.Constants.CompSettings.BegDate, 0), 0);
                 _repOptionsVM.RepOpt.EndMonthName = otherServices.GetFullMonthStr(Controller.Helpers.CommonFnc.Fin2ActualMonth(endMonth, Controller.Constants.CompSettings.BegDate, 0), 0);
                 // The label uses the raw quarter numbers, not the values clamped above.

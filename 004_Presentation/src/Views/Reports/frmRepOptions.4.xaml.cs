@@ -3,7 +3,6 @@ using Controller;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Reports;
-using CrossCutting.CustomEvents;
 using Domain.Entity;
 using Heimdall;
 using Microsoft.Web.WebView2.Wpf;
@@ -17,22 +16,14 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
-using WPF.JoshSmith.ServiceProviders.UI;
 using Presentation.Services;
 
 
+using Constants = Controller.Constants;
 namespace Presentation.Views.Reports
 {
     public partial class frmRepOptions : UserControl
     {
-        private RepOptionsViewModel _repOptionsVM;
-        private QuaraNex _masterName1QuaraNex;
-        private CBrHelp1 _masterName1BrHelp;
-        private QuaraNex _mcNameQuaraNex;
-        private CBrHelp1 _mcNameBrHelp;
-        private QuaraNex _masterName2QuaraNex;
-        private CBrHelp1 _masterName2BrHelp;
-
         private void handleItemRangeChange(int itemRange, bool isInit = false)
         {
             if (_repOptionsVM == null) return;

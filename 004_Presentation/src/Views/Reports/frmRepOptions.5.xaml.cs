@@ -11,7 +11,6 @@ using Controller.Reports;
 using Controller;
 using Domain;
 
-using Utilities;
 using CrossCutting;
 
 namespace Presentation.Views.Reports

@@ -9,6 +9,7 @@ using Controller.Reports;
 using Controller;
 using Controller.Helpers;
 
+using Constants = Controller.Constants;
 namespace Presentation.Views.Reports
 {
     public partial class frmRepOptions : UserControl

@@ -19,7 +19,7 @@ namespace Presentation.Views.Reports
                 // A fresh browse helper is built for each rebind and kept in _masterName1BrHelp,
                 // so later lookups use the current RecType rather than the one from the first
                 // load.
-                Presentation.Views.Reports.CBrHelp1 cBrHelp = new Presentation.Views.Reports.CBrHelp1();
+                global::CBrHelp1 cBrHelp = new global::CBrHelp1();
                 cBrHelp.MaxElmt = 10;
                 cBrHelp.ShowAllMasters = false;
                 cBrHelp.RecType = masterName1Control.RecType;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using Presentation.Controls;
 using Presentation.ViewModels.Reports;
+using Presentation.ViewModels;
 
 namespace Presentation.Views.Reports
 {

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Presentation.ViewModels.Reports;
+using Presentation.ViewModels;
 using Controller.DTOs;
 using Presentation.Services;
 using Microsoft.VisualBasic;
@@ -380,7 +381,7 @@ namespace Presentation.Views.Reports
             bt.MasterType = control.MasterType;
             bt.AutoResizeList = true;
 
-            var localBrHelp = new CBrHelp();
+            var localBrHelp = new CBrHelp1();
             // The helper's element limit matches the box's MaxElmt of 10 so both sides page the
             // same number of entries.
             localBrHelp.MaxElmt = 10;

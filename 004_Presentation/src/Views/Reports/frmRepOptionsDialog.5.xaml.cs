@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Documents;
 using Controller.DTOs;
-using Heimdall.ObjFinder;
 using Presentation.Controls;
 using Presentation.ViewModels;
 using Presentation.ViewModels.Reports;

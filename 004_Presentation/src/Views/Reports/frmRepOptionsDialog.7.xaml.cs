@@ -8,7 +8,6 @@ using Presentation.ViewModels;
 using Presentation.ViewModels.Reports;
 using Presentation.Controls;
 using Controller.Constants;
-using static Controller.Constants.Enumerations;
 using static Controller.Helpers.CommonFnc;
 
 namespace Presentation.Views.Reports
@@ -186,7 +185,7 @@ namespace Presentation.Views.Reports
                 _viewModel.RepOpt.EndDate = endDate;
                 
                 // VB6: StartMonthName.Caption = objOtherServices.GetFullMonthStr(Fin2ActualMonth(StartMonth, CompSetting.BegDate), 0)
-                var otherServices = new Controller.Services.OtherServices();
+                var otherServices = new Controller.Helpers.OtherServices();
                 // Month numbers here are financial-year positions. Fin2ActualMonth maps them
                 // through CompSettings.BegDate before asking for the calendar month name.
                 _viewModel.RepOpt.StartMonthName = otherServices.GetFullMonthStr(Fin2ActualMonth(_viewModel.RepOpt.StartMonth, CompSettings.BegDate), 0);
@@ -220,7 +219,7 @@ namespace Presentation.Views.Reports
                 _viewModel.RepOpt.EndDate = endDate;
                 
                 // Set month names
-                var otherServices = new Controller.Services.OtherServices();
+                var otherServices = new Controller.Helpers.OtherServices();
                 _viewModel.RepOpt.StartMonthName = otherServices.GetFullMonthStr(Fin2ActualMonth(convertedStartMonth, CompSettings.BegDate), 0);
                 _viewModel.RepOpt.EndMonthName = otherServices.GetFullMonthStr(Fin2ActualMonth(convertedEndMonth, CompSettings.BegDate), 0);
                 

@@ -3,6 +3,7 @@ using System.Windows;
 using Controller;
 using Presentation.ViewModels.Reports;
 
+using Constants = Controller.Constants;
 namespace Presentation.Views.Reports
 {
     public partial class frmRepOptionsDialog : Window

@@ -8,7 +8,7 @@ namespace Controller.Authorization.AuthServices
     /// <summary>
     /// Handles sign-in using the user repository and the shared user service.
     /// </summary>
-    public class LoginService
+    public partial class LoginService
     {
         private readonly IUserRepository _userRepository;
         private UserService _userService;

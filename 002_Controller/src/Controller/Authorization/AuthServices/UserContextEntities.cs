@@ -10,7 +10,7 @@ namespace Controller.Authorization.AuthServices
     /// <summary>
     /// Gathers every permission record set for one user so they can be read together.
     /// </summary>
-    public class UserContextEntities
+    public partial class UserContextEntities
     {
         private UserProfileEntity _profileEntity;
         private UserGeneralRightsEntity _generalEntity;

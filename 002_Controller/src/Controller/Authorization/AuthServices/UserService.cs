@@ -12,7 +12,7 @@ namespace Controller.Authorization.AuthServices
     /// Holds the user repository and a map from database column names to entity names, and
     /// describes user tables as a tree of nodes.
     /// </summary>
-    public class UserService
+    public partial class UserService
     {
         private readonly IUserRepository _userRepository;
         private Dictionary<string, string> DbtoEntityColumns;

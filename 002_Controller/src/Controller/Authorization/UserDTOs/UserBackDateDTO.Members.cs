@@ -9,8 +9,8 @@ namespace Controller.Authorization.UserDTOs
     public partial class UserBackDateDTO
     {
         public bool allowBackDateEntry { get; set; }
-        public DateTime checkWithSystemDate { get; set; }
-        public int dateBasis { get; set; }
+        public bool checkWithSystemDate { get; set; }
+        public string dateBasis { get; set; }
         public int defaultDays { get; set; }
         public int financialYear { get; set; }
         public int maxBackDateDays { get; set; }

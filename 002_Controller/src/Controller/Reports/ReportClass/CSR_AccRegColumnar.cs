@@ -1,3 +1,5 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
+using System;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
@@ -76,5 +78,59 @@ namespace Controller.Reports.ReportClass
         private static readonly HashSet<int> HSNQtyWsFields;
         private static readonly HashSet<int> MiscFields;
         private static readonly HashSet<int> MiscFields2;
+
+        public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public bool generateReport() { return repOptions != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of a voucher: Date1 date, C1 voucher type, C2 voucher no., C3 party,
+        /// D1 net amount, then D2 on: its amount under each column chosen (names in the options'
+        /// GeneralList2Col, in order), L1 voucher code.
+        /// </summary>
+        private static readonly string[] SRC_VCH = { "Date1", "C1", "C2", "C3", "D1" };
+
+        public void init(RepOptionsDTO p_RepOpt)
+        {
+            repOptions = p_RepOpt;
+            srFields = null;
+            dynamicColCount = 0;
+            amt = amtRnd = amtNet = 0;
+            templateColXValCache = new Dictionary<int, double>();
+            if (p_RepOpt != null && p_RepOpt.GeneralList2Col != null)
+                dynamicColCount = Math.Min(MAX_DYNAMIC_COLUMNS, Math.Min(DEF_MAX_COLUMNS, p_RepOpt.GeneralList2Col.Count));
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (srFields != null) return srFields;
+            srFields = SR.Layout("@Date", "Vch. Type", "Vch. No.", "Party", "#Amount");
+            for (int i = 0; i < dynamicColCount; i++)
+                srFields.Add(SR.Amount(6 + i, Convert.ToString(repOptions.GeneralList2Col[i]), 1300));
+            srFields.Add(SR.Amount(6 + dynamicColCount, "Others", 1300));
+            return srFields;
+        }
+
+        /// <summary>
+        /// What the chosen columns do not account for of the voucher's amount goes to Others.
+        /// </summary>
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            List<object> v = SR.Values(recordset, getFieldsInfo(), SRC_VCH);
+            amt = (double)v[4];
+            double inCols = 0;
+            for (int i = 0; i < dynamicColCount; i++)
+            {
+                double x = SR.Dbl(recordset, "D" + (2 + i));
+                templateColXValCache[i] = x;
+                inCols += x;
+                v[5 + i] = x;
+            }
+            amtRnd = Math.Round(amt, 2);
+            amtNet = Math.Round(amt - inCols, 2);
+            v[5 + dynamicColCount] = amtNet;
+            recGrp++;
+            return SR.VchRow(recordset, "L1", v);
+        }
     }
 }

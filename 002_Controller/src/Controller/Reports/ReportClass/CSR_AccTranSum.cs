@@ -1,3 +1,5 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
+using System;
 using System.Collections.Generic;
 using Domain.Enums;
 using Domain.Entities;
@@ -26,5 +28,28 @@ namespace Controller.Reports.ReportClass
         /// Field ids that this report uses.
         /// </summary>
         private readonly int[] flds;
+
+        public RepOptionsDTO RepOpt { get { return rO; } set { rO = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public void init(RepOptionsDTO p_RepOpt) { rO = p_RepOpt; srFields = null; }
+        public bool generateReport() { return rO != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of an account: C1 account, L1 number of vouchers, D1 debits, D2
+        /// credits of the period.
+        /// </summary>
+        private static readonly string[] SRC = { "C1", "L1", "D1", "D2" };
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            return srFields ?? (srFields = SR.Layout("Account", "!Vouchers", "#Debit", "#Credit", "Net"));
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            List<object> vals = SR.Values(recordset, getFieldsInfo(), SRC);
+            vals[4] = SR.BalanceText(Math.Round((double)vals[2] - (double)vals[3], 2));
+            return SR.Row(vals);
+        }
     }
 }

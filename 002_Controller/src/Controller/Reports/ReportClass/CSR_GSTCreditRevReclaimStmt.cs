@@ -1,3 +1,4 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
 using Controller.DTOs;
 using Domain;
 using Heimdall;
@@ -63,6 +64,43 @@ namespace Controller.Reports.ReportClass
             private double _balanceCess;
             private bool _isGroupRow;
             private long _recNo;
+        }
+
+        public RepOptionsDTO RepOpt { get { return _repOptions; } set { _repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
+        public bool generateReport() { return _repOptions != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of a line: I2 line kind (heading, detail, group total), Date1 date,
+        /// C1 particulars, D1 taxable value, D2 tax, D3 tax reversed, D4 tax reclaimed, L1 record
+        /// no.
+        /// </summary>
+        private static readonly string[] SRC = { "Date1", "C1", "D1", "D2", "D3", "D4", null };
+
+        private void reset() { _groupTotals = new double[5]; _grandTotals = new double[5]; _resultList = new List<SRRepDataDTO>(); _entries = new List<ReclaimEntry>(); }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            return _fieldInfos ?? (_fieldInfos = SR.Layout("@Date", "Particulars", "#Taxable Value", "#Tax", "#Reversed", "#Reclaimed", "#To Reclaim"));
+        }
+
+        /// <summary>
+        /// What is still to be reclaimed is what was reversed less what was reclaimed; group totals
+        /// add up the details since the last group total, grand totals all of them.
+        /// </summary>
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            bool detail = SR.Lng(recordset, "I2") == SR.LINE_DETAIL;
+            double toReclaim = Math.Round(SR.Dbl(recordset, "D3") - SR.Dbl(recordset, "D4"), 2);
+            if (detail) { _groupTotals[4] += toReclaim; _grandTotals[4] += toReclaim; for (int i = 0; i < 4; i++) _grandTotals[i] += SR.Dbl(recordset, "D" + (i + 1)); }
+            double pending = _groupTotals[4];
+            SRRepDataDTO row = SR.SectionLine(recordset, getFieldsInfo(), SRC, 2, _groupTotals);
+            if (detail) row.RepFields[6] = toReclaim;
+            else if (row.SpecialEffects == SpecialEffectsConstants.SPECIAL_EFFECTS_TOTALS) row.RepFields[6] = Math.Round(pending, 2);
+            ml_recNo = SR.Lng(recordset, "L1");
+            _resultList.Add(row);
+            return row;
         }
     }
 }

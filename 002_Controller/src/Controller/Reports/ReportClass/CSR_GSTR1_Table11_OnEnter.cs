@@ -1,3 +1,5 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
+using System;
 using Controller.DTOs;
 using Heimdall;
 using System.Collections.Generic;
@@ -12,5 +14,31 @@ namespace Controller.Reports.ReportClass
         private RepOptionsDTO _repOptions;
         private int _numOfRecords;
         private List<SRFieldInfoDTO> _fieldInfos;
+
+        public RepOptionsDTO RepOpt { get { return _repOptions; } set { _repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
+        public bool generateReport() { return _repOptions != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of an advance line: C1 place of supply, D10 tax rate, D1 gross
+        /// advance received (or adjusted), D2 to D5 IGST, CGST, SGST/UTGST and cess on it.
+        /// </summary>
+        private static readonly string[] SRC = SR.Join(new[] { "C1", "D10" }, SR.GstSources(1));
+
+        private void reset() { _numOfRecords = 0; }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            return _fieldInfos ?? (_fieldInfos = SR.Layout("Place of Supply", "%Rate", "#Gross Advance", "#IGST", "#CGST", "#SGST/UTGST", "#Cess", "#Total Tax"));
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            List<object> vals = SR.Values(recordset, getFieldsInfo(), SRC);
+            SR.GstTotal(vals, 2);
+            _numOfRecords++;
+            return SR.Row(vals);
+        }
     }
 }

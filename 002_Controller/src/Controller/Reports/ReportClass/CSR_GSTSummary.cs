@@ -1,3 +1,5 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
+using System;
 using Controller.DTOs;
 using Domain;
 using Heimdall;
@@ -42,5 +44,46 @@ namespace Controller.Reports.ReportClass
         private RepOptionsDTO _repOptions;
         private int _numOfRecords;
         private List<SRFieldInfoDTO> _fieldInfos;
+
+        public RepOptionsDTO RepOpt { get { return _repOptions; } set { _repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
+        public bool generateReport() { return _repOptions != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of a line: I1 section (1 to 11), I2 line kind (heading, detail,
+        /// section total), C1 particulars, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess,
+        /// D6 invoice value, D7 other amount, L1 number of vouchers, C2 remarks.
+        /// </summary>
+        private static readonly string[] SRC = SR.Join(new[] { "C1" }, SR.GstSources(1), new[] { "D6", "D7", "L1", "C2" });
+        private double[] _sectionTotals;
+
+        private void reset()
+        {
+            _sectionTotals = new double[AmountColumnCount];
+            _showDetails = _repOptions.FullDet;
+            _numOfRecords = 0;
+            _isQuarterly = _repOptions.QuarterNo > 0;
+            _fromMonth = _repOptions.StartMonth;
+            _toMonth = _repOptions.EndMonth;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            return _fieldInfos ?? (_fieldInfos = SR.Layout(SR.Join(new[] { "Particulars" }, SR.GST_HEADINGS, new[] { "#Invoice Value", "#Other Amount", "!Vouchers", "Remarks" })));
+        }
+
+        /// <summary>
+        /// Details add to their section's totals, shown on the section's total line; without the
+        /// details option only headings and totals are shown.
+        /// </summary>
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            SRRepDataDTO row = SR.SectionLine(recordset, getFieldsInfo(), SRC, AmountStartColumn - 1, _sectionTotals, AmountStartColumn - 1);
+            _recNo = SR.Lng(recordset, "I1");
+            if (row.SpecialEffects == 0 && !_showDetails) return null;
+            _numOfRecords++;
+            return row;
+        }
     }
 }

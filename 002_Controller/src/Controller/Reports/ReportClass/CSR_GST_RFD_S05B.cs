@@ -1,3 +1,5 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
+using System;
 using Controller.DTOs;
 using Domain;
 using Heimdall;
@@ -13,5 +15,33 @@ namespace Controller.Reports.ReportClass
         private RepOptionsDTO _repOptions;
         private int _numOfRecords;
         private List<SRFieldInfoDTO> _fieldInfos;
+
+        public RepOptionsDTO RepOpt { get { return _repOptions; } set { _repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
+        public bool generateReport() { return _repOptions != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of an inward supply a deemed-export refund rests on: C1 supplier's
+        /// GSTIN, C2 invoice no., Date1 invoice date, D1 to D5 taxable value, IGST, CGST,
+        /// SGST/UTGST and cess, D6 the part of the tax claimed as refund.
+        /// </summary>
+        private static readonly string[] SRC = SR.Join(new[] { "C1", "C2", "Date1" }, SR.GstSources(1), new[] { "D6", null });
+
+        private void reset() { _numOfRecords = 0; }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            return _fieldInfos ?? (_fieldInfos = SR.Layout(SR.Join(new[] { "Supplier GSTIN", "Invoice No.", "@Date" }, SR.GST_HEADINGS, new[] { "#Refund Claimed", "#Not Claimed" })));
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            List<object> vals = SR.Values(recordset, getFieldsInfo(), SRC);
+            SR.GstTotal(vals, 3);
+            vals[10] = Math.Round((double)vals[8] - (double)vals[9], 2);
+            _numOfRecords++;
+            return SR.Row(vals);
+        }
     }
 }

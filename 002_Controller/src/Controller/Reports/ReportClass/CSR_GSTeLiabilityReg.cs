@@ -1,3 +1,4 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
 using System;
 using System.Collections.Generic;
 using Heimdall;
@@ -65,5 +66,42 @@ namespace Controller.Reports.ReportClass
 			bool isSelected;
 			long id;
 		}
+
+        public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
+        public bool generateReport() { return repOptions != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of a liability document: Date1 date, C1 document no., C2 party, C3
+        /// GSTIN, C4 state code, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, D6 paid,
+        /// D7 interest, D8 late fee, L1 id, L2 flags.
+        /// </summary>
+        static readonly string[] SRC = SR.Join(new[] { "Date1", "C1", "C2", "C3", "C4" }, SR.GstSources(1), new[] { "D6", null, "D7", "D8" });
+
+        void reset() { repData = new List<SRRepDataDTO>(); rows = new List<LiabilityRow>(); isDetailed = repOptions.FullDet; gstin = repOptions.Text2; reportTitle = repOptions.RepTitle; }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            return fieldInfos ?? (fieldInfos = SR.Layout(SR.Join(new[] { "@Date", "Doc. No.", "Party", "GSTIN", "State" }, SR.GST_HEADINGS, new[] { "#Paid", "#Balance", "#Interest", "#Late Fee" })));
+        }
+
+        /// <summary>
+        /// The balance is the tax less what was paid; a document flagged with the 2^15 bit
+        /// (reversed) shows no balance. Without details paid documents are left out.
+        /// </summary>
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            List<object> v = SR.Values(recordset, getFieldsInfo(), SRC);
+            SR.GstTotal(v, 5);
+            flags = SR.Lng(recordset, "L2");
+            bool reversed = (flags & flagMask) != 0;
+            double bal = reversed ? 0d : Math.Round((double)v[10] - (double)v[11], 2);
+            if (bal <= 0 && !isDetailed) return null;
+            v[12] = bal;
+            SRRepDataDTO row = SR.Row(v, bal > 0 ? SpecialEffectsConstants.SPECIAL_EFFECTS_SUB_DETAILS : 0);
+            repData.Add(row);
+            return row;
+        }
 	}
 }

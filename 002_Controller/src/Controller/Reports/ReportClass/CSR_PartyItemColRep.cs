@@ -1,3 +1,5 @@
+using SR = Controller.Reports.ReportClass.ScreenReportData;
+using System;
 using System.Collections.Generic;
 using Heimdall;
 using Controller.DTOs;
@@ -24,5 +26,46 @@ namespace Controller.Reports.ReportClass
         int repMode;
         string partyName;
 
+
+        public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
+        public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
+        public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
+        public bool generateReport() { return repOptions != null; }
+        public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+        /// <summary>
+        /// Recordset columns of a party: C1 party, then D1 on: its quantity (or amount) of each
+        /// item chosen, names in the options' GeneralList2Col in order (at most maxColumns).
+        /// </summary>
+        int itemCount;
+
+        void reset()
+        {
+            itemCount = repOptions.GeneralList2Col == null ? 0 : Math.Min(maxColumns, repOptions.GeneralList2Col.Count);
+            partyName = null;
+        }
+
+        public List<SRFieldInfoDTO> getFieldsInfo()
+        {
+            if (fieldInfos != null) return fieldInfos;
+            fieldInfos = new List<SRFieldInfoDTO> { SR.TextCol(1, "Party", nameWidth * 60) };
+            for (int i = 0; i < itemCount; i++) fieldInfos.Add(SR.Amount(2 + i, Convert.ToString(repOptions.GeneralList2Col[i]), columnWidth * 60));
+            fieldInfos.Add(SR.Amount(2 + itemCount, "Total", columnWidth * 60));
+            return fieldInfos;
+        }
+
+        public SRRepDataDTO getSRRepData(object recordset)
+        {
+            partyName = SR.Text(recordset, "C1");
+            List<object> v = new List<object> { partyName };
+            double total = 0;
+            for (int i = 1; i <= itemCount; i++)
+            {
+                double x = SR.Dbl(recordset, "D" + i);
+                total += x;
+                v.Add(x);
+            }
+            v.Add(Math.Round(total, 2));
+            return SR.Row(v);
+        }
 	}
 }

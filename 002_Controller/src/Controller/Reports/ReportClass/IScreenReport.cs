@@ -53,6 +53,11 @@ namespace Controller.Reports.ReportClass
         /// once, guarded by the flag and lock below.
         /// </summary>
         static Dictionary<string, Func<IScreenReport>> map;
+        /// <summary>
+        /// The same constructors keyed by the class name without underscores, for the names the
+        /// screens spell with them in other places (CSR_BillsRecPay_FIFO for CSR_BillsRecPayFIFO).
+        /// </summary>
+        static Dictionary<string, Func<IScreenReport>> looseMap;
         static bool m_init = false;
         private static readonly object _initLock = new object();
 
@@ -69,6 +74,7 @@ namespace Controller.Reports.ReportClass
                     if (!m_init)
                     {
                         map = new Dictionary<string, Func<IScreenReport>>(StringComparer.OrdinalIgnoreCase);
+                        looseMap = new Dictionary<string, Func<IScreenReport>>(StringComparer.OrdinalIgnoreCase);
                         Type[] types;
                         try { types = typeof(IScreenReport).Assembly.GetTypes(); }
                         catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types; }
@@ -79,6 +85,7 @@ namespace Controller.Reports.ReportClass
                             {
                                 Type rt = t;
                                 map[rt.Name] = () => (IScreenReport)Activator.CreateInstance(rt);
+                                looseMap[rt.Name.Replace("_", "")] = map[rt.Name];
                             }
                         }
                         m_init = true;
@@ -86,7 +93,8 @@ namespace Controller.Reports.ReportClass
                 }
             }
             Func<IScreenReport> ctor;
-            return csrName != null && map.TryGetValue(csrName, out ctor) ? ctor() : null;
+            if (csrName == null) return null;
+            return map.TryGetValue(csrName, out ctor) || looseMap.TryGetValue(csrName.Replace("_", ""), out ctor) ? ctor() : null;
         }
     }
     /// <summary>

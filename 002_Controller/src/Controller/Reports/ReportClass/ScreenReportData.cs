@@ -221,6 +221,188 @@ namespace Controller.Reports.ReportClass
             return fields;
         }
 
+        /// <summary>
+        /// A recordset field read in the type of the output column showing it: text, amount, date
+        /// or number.
+        /// </summary>
+        public static object Read(object recordset, string field, int dataType)
+        {
+            switch (dataType)
+            {
+                case TYPE_DOUBLE: return Dbl(recordset, field);
+                case TYPE_DATE: return Date(recordset, field);
+                case TYPE_LONG: return Lng(recordset, field);
+                default: return Text(recordset, field);
+            }
+        }
+
+        /// <summary>
+        /// The values of a row whose columns show recordset fields as they are: sources[i] feeds
+        /// fields[i]; a column with no source (null) stays empty.
+        /// </summary>
+        public static List<object> Values(object recordset, List<SRFieldInfoDTO> fields, string[] sources)
+        {
+            List<object> vals = new List<object>(fields.Count);
+            for (int i = 0; i < fields.Count; i++)
+                vals.Add(i < sources.Length && sources[i] != null ? Read(recordset, sources[i], fields[i].DataType) : null);
+            return vals;
+        }
+
+        public static SRFieldInfoDTO TextCol(int id, string heading, int width)
+        {
+            return Field(id, heading, width, ALIGN_LEFT, TYPE_TEXT);
+        }
+
+        public static SRFieldInfoDTO DateCol(int id, string heading)
+        {
+            return Field(id, heading, 1100, ALIGN_LEFT, TYPE_DATE);
+        }
+
+        public static SRFieldInfoDTO NumCol(int id, string heading, int width)
+        {
+            return Field(id, heading, width, ALIGN_RIGHT, TYPE_LONG);
+        }
+
+        /// <summary>
+        /// An amount column whose total is not shown (rates, balances, percentages).
+        /// </summary>
+        public static SRFieldInfoDTO RateCol(int id, string heading, int width)
+        {
+            return Field(id, heading, width, ALIGN_RIGHT, TYPE_DOUBLE);
+        }
+
+        /// <summary>
+        /// Columns from headings: "#" starts an amount column whose total is shown, "%" an amount
+        /// column without total, "@" a date column, "!" a number column; any other heading is a
+        /// text column. Columns are numbered from 1 and sized by kind.
+        /// </summary>
+        public static List<SRFieldInfoDTO> Layout(params string[] headings)
+        {
+            List<SRFieldInfoDTO> fields = new List<SRFieldInfoDTO>(headings.Length);
+            for (int i = 0; i < headings.Length; i++)
+            {
+                string h = headings[i];
+                char k = h.Length > 1 ? h[0] : ' ';
+                string name = "#%@!".IndexOf(k) >= 0 ? h.Substring(1) : h;
+                fields.Add(k == '#' ? Amount(i + 1, name, 1400) : k == '%' ? RateCol(i + 1, name, 1200)
+                    : k == '@' ? DateCol(i + 1, name) : k == '!' ? NumCol(i + 1, name, 900) : TextCol(i + 1, name, 2200));
+            }
+            return fields;
+        }
+
+        /// <summary>
+        /// Adds each amount of values (from index first on) to the same slot of totals.
+        /// </summary>
+        public static void AddTo(double[] totals, List<object> values, int first)
+        {
+            for (int i = first; i < values.Count && i - first < totals.Length; i++)
+                if (values[i] is double d) totals[i - first] += d;
+        }
+
+        /// <summary>
+        /// A totals row: the caption in column captionAt and the rounded totals from index first
+        /// on; other columns stay empty.
+        /// </summary>
+        public static SRRepDataDTO TotalRow(int count, int captionAt, string caption, double[] totals, int first)
+        {
+            List<object> vals = new List<object>(new object[count]);
+            vals[captionAt] = caption;
+            for (int i = 0; i < totals.Length && first + i < count; i++) vals[first + i] = Math.Round(totals[i], 2);
+            return Row(vals, SpecialEffectsConstants.SPECIAL_EFFECTS_TOTALS);
+        }
+
+        /// <summary>
+        /// The date a report ages or counts to: the report date when set, else the period's end.
+        /// </summary>
+        public static DateTime AsOn(RepOptionsDTO opt)
+        {
+            return opt.RepDate != DateTime.MinValue ? opt.RepDate : opt.EndDate;
+        }
+
+        /// <summary>
+        /// Whole days from date to asOn; 0 when there is no date.
+        /// </summary>
+        public static long Days(DateTime asOn, DateTime? date)
+        {
+            return date.HasValue ? (long)(asOn.Date - date.Value.Date).TotalDays : 0;
+        }
+
+        /// <summary>
+        /// The ageing slab (0-based) that an age in days falls in; limits.Length for ages above the
+        /// last limit.
+        /// </summary>
+        public static int Slab(int[] limits, long days)
+        {
+            int slab = 0;
+            while (slab < limits.Length && days > limits[slab]) slab++;
+            return slab;
+        }
+
+        /// <summary>
+        /// Headings of the GST amount columns that GstAmounts fills.
+        /// </summary>
+        public static readonly string[] GST_HEADINGS = { "#Taxable Value", "#IGST", "#CGST", "#SGST/UTGST", "#Cess", "#Total Tax" };
+
+        /// <summary>
+        /// Field names of the GST amounts of a line starting at D(first): taxable value, IGST,
+        /// CGST, SGST/UTGST, cess; the total tax (no source) is worked out by GstAmounts.
+        /// </summary>
+        public static string[] GstSources(int first)
+        {
+            return new[] { "D" + first, "D" + (first + 1), "D" + (first + 2), "D" + (first + 3), "D" + (first + 4), null };
+        }
+
+        /// <summary>
+        /// Puts the total tax (IGST + CGST + SGST + cess) into the slot after the four taxes of
+        /// the GST amounts that start at index at.
+        /// </summary>
+        public static void GstTotal(List<object> values, int at)
+        {
+            values[at + 5] = TaxTotal(Convert.ToDouble(values[at + 1] ?? 0d), Convert.ToDouble(values[at + 2] ?? 0d),
+                Convert.ToDouble(values[at + 3] ?? 0d), Convert.ToDouble(values[at + 4] ?? 0d));
+        }
+
+        /// <summary>
+        /// Row kinds of a sectioned report line (field I2 by default): a section heading, a detail
+        /// and the section's total.
+        /// </summary>
+        public const int LINE_HEADING = 0, LINE_DETAIL = 1, LINE_TOTAL = 2;
+
+        /// <summary>
+        /// A line of a sectioned report read through sources: a detail adds its amounts (from index
+        /// firstAmount on) to totals; a total line shows the totals summed since the last total
+        /// line and starts them again; a heading is styled as such. gstAt, when not -1, is where
+        /// GST amounts (GstSources) start, so their total tax is worked out.
+        /// </summary>
+        public static SRRepDataDTO SectionLine(object recordset, List<SRFieldInfoDTO> fields, string[] sources, int firstAmount, double[] totals, int gstAt = -1, string kindField = "I2")
+        {
+            List<object> vals = Values(recordset, fields, sources);
+            if (gstAt >= 0) GstTotal(vals, gstAt);
+            switch ((int)Lng(recordset, kindField))
+            {
+                case LINE_HEADING:
+                    return Row(vals, SpecialEffectsConstants.SPECIAL_EFFECTS_HEADING);
+                case LINE_TOTAL:
+                    for (int i = 0; i < totals.Length && firstAmount + i < vals.Count; i++)
+                        if (fields[firstAmount + i].DataType == TYPE_DOUBLE) vals[firstAmount + i] = Math.Round(totals[i], 2);
+                    Array.Clear(totals, 0, totals.Length);
+                    return Row(vals, SpecialEffectsConstants.SPECIAL_EFFECTS_TOTALS);
+                default:
+                    AddTo(totals, vals, firstAmount);
+                    return Row(vals);
+            }
+        }
+
+        /// <summary>
+        /// The given lists of headings or field names one after another.
+        /// </summary>
+        public static string[] Join(params string[][] parts)
+        {
+            List<string> all = new List<string>();
+            foreach (string[] p in parts) all.AddRange(p);
+            return all.ToArray();
+        }
+
         public static List<ReportColumnInfo> Columns(List<SRFieldInfoDTO> fields)
         {
             List<ReportColumnInfo> cols = new List<ReportColumnInfo>();

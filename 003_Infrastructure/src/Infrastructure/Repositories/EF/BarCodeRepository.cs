@@ -2,7 +2,6 @@ using ADODB;
 using Controller;
 using Controller.Interfaces;
 using Controller.Printing.Barcode_Printing.Interfaces;
-using controller.HelperClasses;
 using Domain;
 using Domain.Helpers;
 using Domain.ViewModels;
@@ -14,6 +13,11 @@ using Infrastructure.Database.DatabaseContext;
 using Infrastructure.Constants;
 using Domain.DTO;
 using System.Drawing;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controller.Printing.DTOs;
+using Infrastructure.Repositories.EF.Helpers;
 
 namespace Infrastructure.Repositories.EF
 {
@@ -50,5 +54,197 @@ namespace Infrastructure.Repositories.EF
             public string CustomDetails3 { get; set; } = "";
             public string CustomDetails4 { get; set; } = "";
         }
+
+        private readonly IMasterDbContext oDbcontext;
+
+        public BarCodeRepository(IMasterDbContext dbContext)
+        {
+            oDbcontext = dbContext;
+        }
+
+        private static short itemType => Controller.Constants.MasterConstants.ITEM_MAST;
+
+        private Master1Entity masterOf(int code) => oDbcontext.Master1Set.FirstOrDefault(m => m.Code == code);
+
+        #region Bulding Barcode Data
+
+        /// <summary>
+        /// The item's label data: its names, category and unit from the masters, and its MRP and
+        /// price from its latest sale row (ItemSerialNo).
+        /// </summary>
+        public BCDataDTO getBCData(int ItemId)
+        {
+            var item = ShortMasterStore.FindByCode(oDbcontext, itemType, ItemId);
+            if (item == null) return null;
+            var lastSale = latestSaleRow(ItemId);
+            return new BCDataDTO
+            {
+                ItemId = item.Code,
+                ItemName = item.PrintName ?? item.Name,
+                CategoryId = item.ParentGroupCode ?? 0,
+                CategoryName = getItemCategoryName(item.ParentGroupCode ?? 0),
+                MRP = lastSale?.Mrp ?? 0,
+                Mrp_r = lastSale?.Mrp ?? 0,
+                P1_Rate = lastSale?.Price ?? 0,
+                BarCode = item.Alias,
+                BatchName = lastSale?.BatchNo,
+                SrlNo = lastSale?.ItemSrNo ?? 0
+            };
+        }
+
+        private ItemSerialNoEntity latestSaleRow(int itemId)
+        {
+            short sale = (short)Controller.Constants.VoucherConstants.SALE;
+            return oDbcontext.ItemSerialNoSet.Where(r => r.ItemCode == itemId && r.VoucherType == sale)
+                .OrderByDescending(r => r.Date).ThenByDescending(r => r.VoucherCode).FirstOrDefault();
+        }
+
+        #endregion
+
+        #region Layout Management Section
+
+        /// <summary>
+        /// Saves the layout under its name: a layout of the same name is replaced, a new one gets
+        /// the next guid.
+        /// </summary>
+        public void saveFormat(BarcodePrintFormatEntity printFormat)
+        {
+            oDbcontext.ensureBarcodePrintFormatTableExists();
+            var existing = findFormat(printFormat.Formatname);
+            if (existing == null)
+            {
+                printFormat.Guid = (oDbcontext.BarcodePrintFormatSet.Select(f => (int?)f.Guid).Max() ?? 0) + 1;
+                printFormat.Createdon = DateTime.Now;
+                printFormat.Updatedon = DateTime.Now;
+                oDbcontext.BarcodePrintFormatSet.Add(printFormat);
+            }
+            else
+            {
+                existing.Formatstring = printFormat.Formatstring;
+                existing.Masteridno = printFormat.Masteridno;
+                existing.Issystemdefined = printFormat.Issystemdefined;
+                existing.Updatedon = DateTime.Now;
+            }
+            oDbcontext.SaveChanges();
+        }
+
+        private BarcodePrintFormatEntity findFormat(string name)
+        {
+            string key = (name ?? string.Empty).Trim().ToUpperInvariant();
+            return oDbcontext.BarcodePrintFormatSet.ToList().FirstOrDefault(f => (f.Formatname ?? string.Empty).Trim().ToUpperInvariant() == key);
+        }
+
+        public BarcodePrintFormatEntity loadFormat(string LayoutName)
+        {
+            oDbcontext.ensureBarcodePrintFormatTableExists();
+            return findFormat(LayoutName);
+        }
+
+        public bool formatExists(string formatName) => loadFormat(formatName) != null;
+
+        public void renameFormat(string OldName, string NewName)
+        {
+            var format = loadFormat(OldName);
+            if (format == null) return;
+            format.Formatname = NewName;
+            format.Updatedon = DateTime.Now;
+            oDbcontext.SaveChanges();
+        }
+
+        public void deleteFormat(string layoutName)
+        {
+            var format = loadFormat(layoutName);
+            if (format == null) return;
+            oDbcontext.BarcodePrintFormatSet.Remove(format);
+            oDbcontext.SaveChanges();
+        }
+
+        public List<string> getAllFormatNames()
+        {
+            oDbcontext.ensureBarcodePrintFormatTableExists();
+            return oDbcontext.BarcodePrintFormatSet.Select(f => f.Formatname).ToList().OrderBy(n => n).ToList();
+        }
+
+        #endregion
+
+        #region Barcode Printing
+
+        public List<BCItemDetDTO> getItemList()
+        {
+            var items = oDbcontext.Master1Set.Where(m => m.MasterType == itemType).OrderBy(m => m.Name).ToList();
+            return items.Select(m => new BCItemDetDTO
+            {
+                Item_ID = m.Code,
+                Item_Name = m.Name,
+                Alias = m.Alias,
+                Print_Name = m.PrintName,
+                BarCode = m.Alias,
+                Category_Name = getItemCategoryName(m.ParentGroupCode ?? 0)
+            }).ToList();
+        }
+
+        public bool isAnyItemExists() => oDbcontext.Master1Set.Any(m => m.MasterType == itemType);
+
+        public bool isAnyVchExists(List<int> VchIds)
+        {
+            if (VchIds == null || VchIds.Count == 0) return false;
+            return oDbcontext.Tran1Set.Any(t => VchIds.Contains(t.VchCode));
+        }
+
+        #endregion
+
+        #region  General functions
+
+        /// <summary>
+        /// The price of the item's latest sale (per main unit; uomName names the unit the label
+        /// shows, and the sale rows keep the main-unit price).
+        /// </summary>
+        public double getBCNLatestSalesPrice(int itemId, string uomName) => latestSaleRow(itemId)?.Price ?? 0;
+
+        public string getItemCategoryName(int itemcatID) => itemcatID <= 0 ? "" : masterOf(itemcatID)?.Name ?? "";
+
+        /// <summary>
+        /// The account's name, GSTIN and city (from its address row, CMASTERID = the code as text).
+        /// </summary>
+        public (string partyNAme, string partyGST, string partyPlace) getMasterSLNames(int accId)
+        {
+            var acc = masterOf(accId);
+            if (acc == null) return ("", "", "");
+            string key = accId.ToString();
+            var address = oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == key).OrderBy(a => a.ID).FirstOrDefault();
+            return (acc.Name ?? "", address?.CTXREGCODE ?? "", address?.CCITYNAME ?? "");
+        }
+
+        public string getMasterAlias(int MasterId, short MasterType)
+            => oDbcontext.Master1Set.Where(m => m.Code == MasterId && m.MasterType == MasterType).Select(m => m.Alias).FirstOrDefault() ?? "";
+
+        public string getMasterPrintName(int MasterId) => masterOf(MasterId)?.PrintName ?? "";
+
+        public string getAccNotesStr(int AccId)
+        {
+            var acc = masterOf(AccId);
+            if (acc == null) return "";
+            return string.Join(" ", new[] { acc.Notes1, acc.Notes2, acc.Notes3 }.Where(n => !string.IsNullOrWhiteSpace(n)).Select(n => n.Trim()));
+        }
+
+        /// <summary>
+        /// The two narration lines of the item line iSrNo of voucher iTranId.
+        /// </summary>
+        public string[] getItemDescByVchAndSrNo(int iTranId, int iSrNo)
+        {
+            var row = oDbcontext.ItemSerialNoSet.FirstOrDefault(r => r.VoucherCode == iTranId && r.ItemSrNo == iSrNo);
+            return new[] { row?.Narration1 ?? "", row?.Narration2 ?? "" };
+        }
+
+        /// <summary>
+        /// The category (parent group) name of the item.
+        /// </summary>
+        public string getItemCategoryStr(int ActId)
+        {
+            var item = masterOf(ActId);
+            return item == null ? "" : getItemCategoryName(item.ParentGroupCode ?? 0);
+        }
+
+        #endregion
     }
 }

@@ -6,7 +6,7 @@ namespace Controller.Printing.Barcode_Printing.Services
     /// Guesses from a printer's name whether it is a thermal label printer, and its command
     /// language.
     /// </summary>
-    public static class PrinterClassifier
+    public static partial class PrinterClassifier
     {
 
 

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace Controller.Services
+{
+    public partial class DataSyncBOScreenService
+    {
+    }
+}

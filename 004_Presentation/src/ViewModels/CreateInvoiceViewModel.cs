@@ -1,0 +1,149 @@
+// CreateInvoiceViewModel is missing from the first commit. This main part (written) holds the
+// invoice's header and item rows and the members the other screens call on it: the menus and the
+// voucher listings open it through CreateInvoice, DuplicateVchHelper and the cloud-sync import
+// preload a voucher with loadPreDefinedVchData, the OCR batch scan queues its result with
+// SetPendingOcr/ApplyPendingOcr, MainWindowViewModel reads VchType and IsPrevFyView.
+// A voucher opened for modification is read through InvoiceService.getInvoiceByCode (Load.cs).
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.OCR;
+
+namespace Presentation.ViewModels
+{
+    public partial class CreateInvoiceViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private InvoiceDTO _pendingOcrDto;
+        private OcrUnmappedDataDTO _pendingOcrUnmapped;
+        private OcrValidationDTO _pendingOcrValidation;
+        private int _batchOcrLogId;
+
+        /// <param name="vchType">voucher type (9 sale, 2 purchase, 3 sale return, 4 purchase return, 11/12 material, ...)</param>
+        /// <param name="mode">1 = add, 2 = modify</param>
+        /// <param name="asChallan">the screen is the challan (delivery challan / GRN) form of the type</param>
+        public CreateInvoiceViewModel(short vchType, int mode, long vchCode = 0, bool asChallan = false, bool isPrevFyView = false, int prevFyYear = 0)
+        {
+            VchType = vchType;
+            InputMode = mode;
+            VchCode = vchCode;
+            AsChallan = asChallan;
+            IsPrevFyView = isPrevFyView;
+            PrevFyYear = prevFyYear;
+            Items = new ObservableCollection<ItemViewModel>();
+            Date = DateTime.Today;
+            if (mode == 2 && vchCode > 0) loadVoucher(vchCode);
+        }
+
+        public short VchType { get; }
+        /// <summary>1 = add, 2 = modify.</summary>
+        public int InputMode { get; }
+        public long VchCode { get; private set; }
+        public bool AsChallan { get; }
+        public bool IsPrevFyView { get; }
+        public int PrevFyYear { get; }
+
+        /// <summary>Leave the screen once the voucher is saved (duplicate and imported vouchers).</summary>
+        public bool QuitAfterSaving { get; set; }
+        public bool UsedForDuplicateVch { get; set; }
+        public bool LoadDataFromCSMobileApp { get; set; }
+        private bool _isViewOnlyMode;
+        public bool IsViewOnlyMode { get => _isViewOnlyMode; set => set(ref _isViewOnlyMode, value); }
+
+        private string _seriesName;
+        public string SeriesName { get => _seriesName; set => set(ref _seriesName, value); }
+        private DateTime? _date;
+        public DateTime? Date { get => _date; set => set(ref _date, value); }
+        private string _invoiceNumber;
+        public string InvoiceNumber { get => _invoiceNumber; set => set(ref _invoiceNumber, value); }
+        private string _party;
+        public string Party { get => _party; set => set(ref _party, value); }
+        private string _salePurcAccount;
+        public string SalePurcAccount { get => _salePurcAccount; set => set(ref _salePurcAccount, value); }
+        private string _selectedWarehouse;
+        public string SelectedWarehouse { get => _selectedWarehouse; set => set(ref _selectedWarehouse, value); }
+        private string _narration;
+        public string Narration { get => _narration; set => set(ref _narration, value); }
+        private short _tranType;
+        public short TranType { get => _tranType; set => set(ref _tranType, value); }
+
+        public ObservableCollection<ItemViewModel> Items { get; private set; }
+
+        /// <summary>Sum of the item amounts.</summary>
+        public double GrandTotal => Items.Sum(i => i.Amount);
+
+        /// <summary>
+        /// Fills the form from a voucher given by the caller (a duplicate, or a voucher from the
+        /// cloud-sync import): header, party, account, warehouse and item rows.
+        /// </summary>
+        public void loadPreDefinedVchData(InvoiceDTO dto)
+        {
+            if (dto == null) return;
+            SeriesName = dto.VchSeriesName;
+            if (dto.Date != default(DateTime)) Date = dto.Date;
+            InvoiceNumber = dto.VchNo;
+            Party = dto.MasterName1;
+            SalePurcAccount = dto.MasterName2;
+            SelectedWarehouse = dto.ConMCName;
+            Narration = dto.ShortNar;
+            TranType = dto.TranType;
+            Items.Clear();
+            int srNo = 0;
+            foreach (var d in dto.ItemEntries ?? new List<ItemDetail>())
+            {
+                Items.Add(new ItemViewModel
+                {
+                    SrNo = ++srNo,
+                    ItemName = d.ItemName,
+                    Unit = d.UnitName,
+                    Qty = d.Qty,
+                    Price = d.Price,
+                    Amount = d.Amt
+                });
+            }
+            OnPropertyChanged(nameof(GrandTotal));
+        }
+
+        /// <summary>Queues an OCR batch result until the form has loaded.</summary>
+        public void SetPendingOcr(InvoiceDTO dto, OcrUnmappedDataDTO unmapped, OcrValidationDTO validation, int logId = 0)
+        {
+            _pendingOcrDto = dto;
+            _pendingOcrUnmapped = unmapped;
+            _pendingOcrValidation = validation;
+            _batchOcrLogId = logId;
+        }
+
+        public bool HasPendingOcr => _pendingOcrDto != null;
+
+        /// <summary>Applies the queued OCR result once, then clears the queue.</summary>
+        public void ApplyPendingOcr()
+        {
+            if (_pendingOcrDto == null) return;
+            var dto = _pendingOcrDto;
+            _pendingOcrDto = null;
+            loadPreDefinedVchData(dto);
+        }
+
+        /// <summary>
+        /// Reads the voucher opened for modification (CreateInvoiceViewModel.Load.cs, which joins
+        /// the build once InvoiceService returns the voucher as its other callers use it).
+        /// </summary>
+        partial void loadVoucher(long vchCode);
+
+        protected void OnPropertyChanged([CallerMemberName] string name = null)
+            => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+
+        private void set<T>(ref T field, T value, [CallerMemberName] string name = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value)) return;
+            field = value;
+            OnPropertyChanged(name);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    /// <summary>
+    /// Batch-wise opening stock popup (written: the first commit has only BatchAtItemEntryViewModel).
+    /// The caller seeds the view model with SetData and takes the result on RequestClose.
+    /// </summary>
+    public partial class BatchAtItemEntry : Page
+    {
+        public BatchAtItemEntry()
+        {
+            InitializeComponent();
+            DataContext = new BatchAtItemEntryViewModel();
+        }
+    }
+}

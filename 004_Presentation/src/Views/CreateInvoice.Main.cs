@@ -1,0 +1,36 @@
+using System.Windows.Controls;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    /// <summary>
+    /// Main part of the invoice page (written with CreateInvoice.xaml: the first commit has only
+    /// the other pieces of this class). The constructor takes the forms the menus, listings and
+    /// helpers call: (vchType, mode[, vchCode, asChallan, prevYear, prevFyYear, usedForDuplicate,
+    /// tag]). The view model holds the voucher.
+    /// </summary>
+    public partial class CreateInvoice : Page
+    {
+        private readonly CreateInvoiceViewModel viewModel;
+        private readonly short _vchType;
+        private readonly int _inputMode;
+        private readonly long _vchCode;
+
+        public CreateInvoice(short vchType, int mode, long vchCode = 0, bool asChallan = false, bool isPrevFyView = false,
+            int prevFyYear = 0, bool usedForDuplicateVch = false, object tag = null)
+        {
+            InitializeComponent();
+            _vchType = vchType;
+            _inputMode = mode;
+            _vchCode = vchCode;
+            viewModel = new CreateInvoiceViewModel(vchType, mode, vchCode, asChallan, isPrevFyView, prevFyYear)
+            {
+                UsedForDuplicateVch = usedForDuplicateVch
+            };
+            DataContext = viewModel;
+            Tag = tag;
+        }
+
+        public CreateInvoiceViewModel ViewModel => viewModel;
+    }
+}

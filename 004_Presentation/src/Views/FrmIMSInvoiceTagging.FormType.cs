@@ -1,0 +1,12 @@
+namespace Presentation.Views
+{
+    /// <summary>
+    /// How the IMS invoice tagging screen is opened from the menu (MainWindowViewModel.7.cs): party-wise
+    /// or date-wise.
+    /// </summary>
+    public enum IMSInvoiceTaggingFormType
+    {
+        PartyWise,
+        DateWise
+    }
+}

@@ -1,0 +1,55 @@
+// Plain view over frmGSTInDrCrNoteViewModel: the first commit has the view model (opened as a
+// popup by the voucher screens and from the GST menu) but no view.
+using System.Windows.Controls;
+using System.Windows.Input;
+using Controller.DTOs;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    public partial class frmGSTInDrCrNote : Page
+    {
+        public frmGSTInDrCrNoteViewModel ViewModel { get; }
+
+        public frmGSTInDrCrNote()
+        {
+            InitializeComponent();
+            Presentation.Services.ThemeManager.Attach(this);
+            ViewModel = new frmGSTInDrCrNoteViewModel();
+            DataContext = ViewModel;
+            PreviewKeyDown += page_PreviewKeyDown;
+            // Opened from the menu it is the main page: closing goes back.
+            ViewModel.CloseRequested += (s, e) => goBackIfMainPage();
+            ViewModel.RequestClose += (s, e) => goBackIfMainPage();
+        }
+
+        /// <summary>Fills the screen from the voucher's GST summary.</summary>
+        public void setData(VchGstSumDTO dto, int inputMode, int recType)
+        {
+            ViewModel.setData(dto, inputMode, recType);
+            RefreshGrid();
+        }
+
+        /// <summary>Shows the adjustment rows again after the view model changed them.</summary>
+        public void RefreshGrid()
+        {
+            ViewModel.CalculateTotals();
+            GrdAdjustment.Items.Refresh();
+        }
+
+        private void goBackIfMainPage()
+        {
+            if (Presentation.Services.NavigationService.Instance.CurrentContent == this)
+                Presentation.Services.NavigationService.Instance.GoBack();
+        }
+
+        private void page_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.F2)
+            {
+                if (ViewModel.SaveCommand.CanExecute(null)) ViewModel.SaveCommand.Execute(null);
+                e.Handled = true;
+            }
+        }
+    }
+}
