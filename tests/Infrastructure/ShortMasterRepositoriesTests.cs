@@ -29,6 +29,23 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
+        public void DSMast_ModifyToAnotherMastersNameIsRefused()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new DSMastRepository(db);
+            string err = "";
+            Assert.True(repo.createDSMast(30, "Structure A", ref err));
+            Assert.True(repo.createDSMast(30, "Structure B", ref err));
+
+            // The renamed record is the first of the type, so it is found first by its new name too.
+            Assert.False(repo.modifyDSMast(30, "Structure A", "{\"Name\":\"structure b\",\"Alias\":\"SA\"}", ref err));
+            Assert.Contains("already exists", err);
+            // A refused change leaves the record untouched (the context is shared, a later save would write it).
+            Assert.Null(JsonConvert.DeserializeObject<Master1Entity>(repo.getDSMastByName(30, "Structure A")).Alias);
+            Assert.True(repo.modifyDSMast(30, "Structure A", "{\"Name\":\"Structure C\"}", ref err));
+        }
+
+        [Fact]
         public void TDSMast_UniqueNames_RatesByDate()
         {
             var db = new InMemoryMasterDbContext();

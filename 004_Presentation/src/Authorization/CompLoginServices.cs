@@ -291,7 +291,7 @@ namespace Presentation.Authorization
                         {
                             try
                             {
-                                _ = Services.PopupService.Instance.ShowError("Login Error",
+                                Services.PopupService.Instance.ShowError("Login Error",
                                     "An error occurred during post-login setup. Logging you out.");
                                 if (Application.Current?.MainWindow?.DataContext is MainWindowViewModel mainVm)
                                     mainVm.topBarViewModel?.logOut();

@@ -867,7 +867,7 @@ namespace Presentation.Helpers
                     result.PriceDU = 0;
                 }
 
-                result.PricePU = itemMast.SalePricePU;
+                result.PricePU = CommonFnc.Text2Dbl(itemMast.SalePricePU);
                 result.MRP = itemMast.MRP;
                 result.DiscPercentage = itemMast.SalesDiscount;
                 // The compound discount is cleared when its stages add up to zero. The compound
@@ -898,7 +898,7 @@ namespace Presentation.Helpers
                     result.PriceDU = 0;
                 }
 
-                result.PricePU = itemMast.PurcPricePU;
+                result.PricePU = CommonFnc.Text2Dbl(itemMast.PurcPricePU);
                 result.MRP = itemMast.MRP;
                 result.DiscPercentage = itemMast.PurcDiscount;
                 result.CompoundDisc = BlankCompDiscStr(itemMast.CompoundPurcDisc) ? "" : itemMast.CompoundPurcDisc;
@@ -1552,7 +1552,7 @@ namespace Presentation.Helpers
         public static bool GetSelectedMasters(int masterType, int nameOrAliasType, List<long> selectedCodes)
         {
             // Create SelectMast view with parameters (revType = 0, nameType = nameOrAliasType)
-            var selectMastView = new Views.SelectMast(masterType, selectedCodes, revType: 0, nameType: nameOrAliasType, hideAsAccountFlag: false, hideAsAccGroupCodes: "");
+            var selectMastView = new Views.SelectMast(masterType, selectedCodes, 0, nameOrAliasType);
             // The view model is taken before the dialog opens so the close handler can be attached
             // to it.
             var viewModel = selectMastView.ViewModel;

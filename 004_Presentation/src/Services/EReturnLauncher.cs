@@ -18,6 +18,7 @@ using Presentation.ViewModels;
 using Presentation.ViewModels.Reports;
 using Presentation.Views;
 using Presentation.Views.Reports;
+using Enums = Domain.Enums;
 
 namespace Presentation.Services
 {

@@ -1,5 +1,6 @@
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Reports;
 using Presentation.Services;
 
 namespace Presentation.Services
@@ -25,7 +26,7 @@ namespace Presentation.Services
             repOpts.tmpVchCode = vchCode;
             repOpts.Int1 = 2;
             repOpts.tmpVchType = vchType;
-            repOpts.tmpVchSeriesCode = vchSeriesCode;
+            repOpts.tmpVchSeriesCode = (int)vchSeriesCode;
             repOpts.VchNo = vchNo ?? "";
             repOpts.StartDate = vchDate;
             repOpts.AllowAllUsers = true;

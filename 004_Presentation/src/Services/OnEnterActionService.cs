@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Controller.DTOs;
+using Controller.Reports;
 using Controller.Reports.OnEnterHandlers;
 
 namespace Presentation.Services

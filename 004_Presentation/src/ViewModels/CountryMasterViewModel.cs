@@ -273,11 +273,11 @@ namespace Presentation.ViewModels
 
             if (_mode == 2)
             {
-                success = _countryService.createCountry(dto, ref message);
+                success = _countryService.createCountry(dto, out message);
             }
             else
             {
-                success = _countryService.createCountry(dto, ref message);
+                success = _countryService.createCountry(dto, out message);
             }
 
             if (success)
@@ -317,11 +317,11 @@ namespace Presentation.ViewModels
 
             if (_mode == 2)
             {
-                success = _countryService.createCountry(dto, ref message);
+                success = _countryService.createCountry(dto, out message);
             }
             else
             {
-                success = _countryService.createCountry(dto, ref message);
+                success = _countryService.createCountry(dto, out message);
             }
 
             if (success)

@@ -253,7 +253,7 @@ namespace Presentation.ViewModels
                 }
             }
 
-            void OnSeriesPopupRequestClose(System.Object s, Presentation.Events.TagMasterSeriesResultEventArgs e)
+            void OnSeriesPopupRequestClose(System.Object s, TagMasterSeriesResultEventArgs e)
             {
                 // The displayed group changes only on a confirmed result that carries a series; a
                 // cancel leaves MasterSeriesGroupCol as it was.
@@ -487,6 +487,26 @@ namespace Presentation.ViewModels
             try { Dispatcher.PushFrame(masterBBWaitFrame); }
             finally { PropertyChanged -= OnParentPropertyChanged; }
             return isConfirmed;
+
+            // Local helpers (written: the first commit's method uses them without declaring them),
+            // in the pattern of the series popup above.
+            void OnParentPropertyChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(IsPopupOpen) && !IsPopupOpen)
+                    masterBBWaitFrame.Continue = false;
+            }
+
+            void OnRequestClose(object s, BBDetailResultEventArgs e)
+            {
+                if (e.IsSaved)
+                {
+                    SetBBDetailsData(e.BBDetails);
+                    ConfirmBBDetails();
+                }
+                isConfirmed = e.IsSaved;
+                ClosePopup();
+                masterBBWaitFrame.Continue = false;
+            }
         }
         /// <summary>
         /// Validates whether branch-wise balances are enabled for this master.
@@ -571,6 +591,22 @@ namespace Presentation.ViewModels
             // if the popup was closed without entry, 0 and false are returned.
             p_OpBal = opBalFromPopup;
             return entryDone;
+
+            // Local helpers (written, as above).
+            void OnParentPropertyChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(IsPopupOpen) && !IsPopupOpen)
+                    waitFrame.Continue = false;
+            }
+
+            void OnCloseRequested(object s, System.EventArgs e)
+            {
+                entryDone = pageVm.EntryDone;
+                if (entryDone)
+                    _opBalsBranchwise = pageVm.GetData(out opBalFromPopup);
+                ClosePopup();
+                waitFrame.Continue = false;
+            }
         }
         private void deleteBranchIfBranchDoesNotExist()
         {
@@ -650,6 +686,25 @@ namespace Presentation.ViewModels
             try { Dispatcher.PushFrame(waitFrame); }
             finally { PropertyChanged -= OnParentPropertyChanged; }
             return entryDone;
+
+            // Local helpers (written, as above): a saved popup replaces this branch's references.
+            void OnParentPropertyChanged(object sender, PropertyChangedEventArgs e)
+            {
+                if (e.PropertyName == nameof(IsPopupOpen) && !IsPopupOpen)
+                    waitFrame.Continue = false;
+            }
+
+            void OnRequestClose(object s, BBDetailResultEventArgs e)
+            {
+                entryDone = e.IsSaved;
+                if (e.IsSaved && p_Col != null)
+                {
+                    p_Col.RemoveAll(udtRef => udtRef.tmpBranchCode == p_BranchCode);
+                    if (e.BBDetails != null) p_Col.AddRange(e.BBDetails);
+                }
+                ClosePopup();
+                waitFrame.Continue = false;
+            }
         }
 
         /// <summary>

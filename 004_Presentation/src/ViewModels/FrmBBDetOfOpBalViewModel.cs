@@ -395,7 +395,7 @@ namespace Presentation.ViewModels
                 {
                     var item = new BillByBillDetDto
                     {
-                        SrNo = list.Count + 1, // Renumber
+                        SrNo = (list.Count + 1).ToString(), // Renumber
                         Method = 1, // New Ref
                         RefNo = row.Ref,
                         Date = row.Dated ?? DateTime.MinValue,

@@ -72,7 +72,7 @@ namespace Presentation.ViewModels
             var view = obj as DependencyObject;
             if (view != null)
             {
-                var navigationService = NavigationService.GetNavigationService(view);
+                var navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(view);
                 if (navigationService != null && navigationService.CanGoBack)
                 {
                     navigationService.GoBack();
@@ -115,7 +115,7 @@ namespace Presentation.ViewModels
                 var view = obj as DependencyObject;
                 if (view != null)
                 {
-                    var navigationService = NavigationService.GetNavigationService(view);
+                    var navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(view);
                     if (navigationService != null && navigationService.CanGoBack)
                     {
                         navigationService.GoBack();

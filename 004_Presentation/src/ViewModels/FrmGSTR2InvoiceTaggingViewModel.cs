@@ -485,7 +485,7 @@ namespace Presentation.ViewModels
                         statusInt, base1Month,
                         isSameMon, gstr2bStatusInt, base1Gstr2bMonth,
                         gstr2bPeriodYear,
-                        ref errExec);
+                        out errExec);
                     if (!string.IsNullOrEmpty(errExec))
                     {
                         PopupService.Instance.ShowError("Error", errExec);

@@ -327,7 +327,7 @@ namespace Presentation.ViewModels
                     IMSStatusStr = repOpt.tmpGeneralList ?? "All",
                     SectionStr = section,
                     FilterOnParty = repOpt.IncludeMaster1,
-                    PartyCode = repOpt.tmpMasterCode1
+                    PartyCode = (int)repOpt.tmpMasterCode1
                 };
 
                 // The company GST number is the buyer id, and an empty string is sent when it is

@@ -1121,7 +1121,7 @@ namespace Presentation.ViewModels
                 for (int i = 0; i < _dateWiseBillingRows.Count; i++)
                 {
                     var inv = _dateWiseBillingRows[i];
-                    var bd = inv.BillingDetails;
+                    var bd = inv.BDet;
                     string addr = bd != null
                         ? string.Join("\n", new[] { bd.Address1, bd.Address2, bd.Address3, bd.Address4 }.Where(a => !string.IsNullOrEmpty(a)))
                         : "";
@@ -1302,10 +1302,10 @@ namespace Presentation.ViewModels
                 var row = BillingDetails[i];
                 var inv = _dateWiseBillingRows[i];
 
-                if (inv.BillingDetails == null)
-                    inv.BillingDetails = new BillingDetDTO();
+                if (inv.BDet == null)
+                    inv.BDet = new BillingDetDTO();
 
-                var bd = inv.BillingDetails;
+                var bd = inv.BDet;
                 bd.PartyName = row.PartyName ?? "";
 
                 // Decompose the multi-line Address into the DTO's 4-line structure

@@ -1101,17 +1101,17 @@ namespace Presentation.ViewModels
 
         private IEnumerable<(bool enabled, string mode, int vchType)> voucherToggles()
         {
-            yield return (SalesEnabled,             SalesSeries,             (int)VchType.SALE);
-            yield return (PurchaseEnabled,          PurchaseSeries,          (int)VchType.PURCHASE);
-            yield return (SalesOrderEnabled,        SalesOrderSeries,        (int)VchType.SALE_ORDER);
-            yield return (SalesQuotationEnabled,    SalesQuotationSeries,    (int)VchType.SALE_QUOT);
-            yield return (MaterialIssueEnabled,     MaterialIssueSeries,     (int)VchType.MATERIAL_ISSUE);
-            yield return (SalesReturnEnabled,       SalesReturnSeries,       (int)VchType.SALE_RETURN);
-            yield return (PurchaseReturnEnabled,    PurchaseReturnSeries,    (int)VchType.PURCHASE_RETURN);
-            yield return (PurchaseOrderEnabled,     PurchaseOrderSeries,     (int)VchType.PURCHASE_ORDER);
-            yield return (PurchaseQuotationEnabled, PurchaseQuotationSeries, (int)VchType.PURCHASE_QUOT);
-            yield return (MaterialReceiptEnabled,   MaterialReceiptSeries,   (int)VchType.MATERIAL_RECEIPT);
-            yield return (StockTransferEnabled,     StockTransferSeries,     (int)VchType.STOCK_TRANSFER);
+            yield return (SalesEnabled,             SalesSeries,             (int)VoucherConstants.SALE);
+            yield return (PurchaseEnabled,          PurchaseSeries,          (int)VoucherConstants.PURCHASE);
+            yield return (SalesOrderEnabled,        SalesOrderSeries,        (int)VoucherConstants.SALE_ORDER);
+            yield return (SalesQuotationEnabled,    SalesQuotationSeries,    (int)VoucherConstants.SALE_QUOTATION);
+            yield return (MaterialIssueEnabled,     MaterialIssueSeries,     (int)VoucherConstants.MATERIAL_ISSUE);
+            yield return (SalesReturnEnabled,       SalesReturnSeries,       (int)VoucherConstants.SALE_RETURN);
+            yield return (PurchaseReturnEnabled,    PurchaseReturnSeries,    (int)VoucherConstants.PURCHASE_RETURN);
+            yield return (PurchaseOrderEnabled,     PurchaseOrderSeries,     (int)VoucherConstants.PURCHASE_ORDER);
+            yield return (PurchaseQuotationEnabled, PurchaseQuotationSeries, (int)VoucherConstants.PURCHASE_QUOTATION);
+            yield return (MaterialReceiptEnabled,   MaterialReceiptSeries,   (int)VoucherConstants.MATERIAL_RECEIPT);
+            yield return (StockTransferEnabled,     StockTransferSeries,     (int)VoucherConstants.STOCK_TRANSFER);
         }
 
         // ==================== Validation ====================
@@ -1832,17 +1832,17 @@ namespace Presentation.ViewModels
             {
                 switch (vd.VchType)
                 {
-                    case (int)VchType.SALE:          SalesEnabled             = true; break;
-                    case (int)VchType.PURCHASE:      PurchaseEnabled          = true; break;
-                    case (int)VchType.SALE_ORDER:    SalesOrderEnabled        = true; break;
-                    case (int)VchType.SALE_QUOT:     SalesQuotationEnabled    = true; break;
-                    case (int)VchType.MATERIAL_ISSUE:MaterialIssueEnabled     = true; break;
-                    case (int)VchType.SALE_RETURN:   SalesReturnEnabled       = true; break;
-                    case (int)VchType.PURCHASE_RETURN: PurchaseReturnEnabled  = true; break;
-                    case (int)VchType.PURCHASE_ORDER:PurchaseOrderEnabled     = true; break;
-                    case (int)VchType.PURCHASE_QUOT: PurchaseQuotationEnabled = true; break;
-                    case (int)VchType.MATERIAL_RECEIPT: MaterialReceiptEnabled = true; break;
-                    case (int)VchType.STOCK_TRANSFER: StockTransferEnabled    = true; break;
+                    case (int)VoucherConstants.SALE:          SalesEnabled             = true; break;
+                    case (int)VoucherConstants.PURCHASE:      PurchaseEnabled          = true; break;
+                    case (int)VoucherConstants.SALE_ORDER:    SalesOrderEnabled        = true; break;
+                    case (int)VoucherConstants.SALE_QUOTATION:     SalesQuotationEnabled    = true; break;
+                    case (int)VoucherConstants.MATERIAL_ISSUE:MaterialIssueEnabled     = true; break;
+                    case (int)VoucherConstants.SALE_RETURN:   SalesReturnEnabled       = true; break;
+                    case (int)VoucherConstants.PURCHASE_RETURN: PurchaseReturnEnabled  = true; break;
+                    case (int)VoucherConstants.PURCHASE_ORDER:PurchaseOrderEnabled     = true; break;
+                    case (int)VoucherConstants.PURCHASE_QUOTATION: PurchaseQuotationEnabled = true; break;
+                    case (int)VoucherConstants.MATERIAL_RECEIPT: MaterialReceiptEnabled = true; break;
+                    case (int)VoucherConstants.STOCK_TRANSFER: StockTransferEnabled    = true; break;
                 }
                 if (vd.VchSeries != null && vd.VchSeries.Count > 0)
                 {
@@ -1857,17 +1857,17 @@ namespace Presentation.ViewModels
         {
             switch (vchType)
             {
-                case (int)VchType.SALE:             SalesSeries             = text; break;
-                case (int)VchType.PURCHASE:         PurchaseSeries          = text; break;
-                case (int)VchType.SALE_ORDER:       SalesOrderSeries        = text; break;
-                case (int)VchType.SALE_QUOT:        SalesQuotationSeries    = text; break;
-                case (int)VchType.MATERIAL_ISSUE:   MaterialIssueSeries     = text; break;
-                case (int)VchType.SALE_RETURN:      SalesReturnSeries       = text; break;
-                case (int)VchType.PURCHASE_RETURN:  PurchaseReturnSeries    = text; break;
-                case (int)VchType.PURCHASE_ORDER:   PurchaseOrderSeries     = text; break;
-                case (int)VchType.PURCHASE_QUOT:    PurchaseQuotationSeries = text; break;
-                case (int)VchType.MATERIAL_RECEIPT: MaterialReceiptSeries   = text; break;
-                case (int)VchType.STOCK_TRANSFER:   StockTransferSeries     = text; break;
+                case (int)VoucherConstants.SALE:             SalesSeries             = text; break;
+                case (int)VoucherConstants.PURCHASE:         PurchaseSeries          = text; break;
+                case (int)VoucherConstants.SALE_ORDER:       SalesOrderSeries        = text; break;
+                case (int)VoucherConstants.SALE_QUOTATION:        SalesQuotationSeries    = text; break;
+                case (int)VoucherConstants.MATERIAL_ISSUE:   MaterialIssueSeries     = text; break;
+                case (int)VoucherConstants.SALE_RETURN:      SalesReturnSeries       = text; break;
+                case (int)VoucherConstants.PURCHASE_RETURN:  PurchaseReturnSeries    = text; break;
+                case (int)VoucherConstants.PURCHASE_ORDER:   PurchaseOrderSeries     = text; break;
+                case (int)VoucherConstants.PURCHASE_QUOTATION:    PurchaseQuotationSeries = text; break;
+                case (int)VoucherConstants.MATERIAL_RECEIPT: MaterialReceiptSeries   = text; break;
+                case (int)VoucherConstants.STOCK_TRANSFER:   StockTransferSeries     = text; break;
             }
         }
     }

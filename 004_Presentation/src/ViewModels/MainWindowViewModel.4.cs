@@ -1,6 +1,7 @@
 using Controller;
 using Controller.Constants;
 using Controller.Helpers;
+using Controller.Reports;
 using Controller.Registry;
 using CrossCutting.Constants;
 using Domain.Users;

@@ -1,7 +1,7 @@
 namespace Presentation.ViewModels
 {
     /// <summary>Kind of selective-approval condition.</summary>
-    public enum SaConditionKind { Vouchers = 0, Bills = 1, ItemsBrands = 2, Values = 3, Others = 4 }
+    public enum SaConditionKind { None = 0, Numeric, List, Blank, Vouchers, Bills, ItemsBrands, Values, Others }
 
     /// <summary>Static definition of one selective-approval condition.</summary>
     public class SaConditionDef

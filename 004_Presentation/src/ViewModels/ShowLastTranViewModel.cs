@@ -372,7 +372,7 @@ namespace Presentation.ViewModels
                 // The codes are cast from long to int. A value outside the int range would be cut
                 // to the wrong code.
                 double priceByMC = _dashboardRepository.getItemMCPrice(
-                    (int)_itemCode, (int)MCCode, StockUpdationDate, SVM, SVP);
+                    (int)_itemCode, (int)MCCode, StockUpdationDate, SVM, SVP, 0.0);
 
                 string stockValMethodStr;
                 // With separate valuation per item, the item's own method (SVM) is named.

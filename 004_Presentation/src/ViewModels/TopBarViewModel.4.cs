@@ -138,11 +138,11 @@ namespace Presentation.ViewModels
                                 if (cancel == 1)
                                 {
                                     getMastersOrJvfs = PopupService.Instance.GetOption2(
-                                        msg: "Balances to be carried for",
-                                        opt1: "All Masters",
-                                        opt2: "New & Changed Masters",
+                                        message: "Balances to be carried for",
+                                        option1: "All Masters",
+                                        option2: "New & Changed Masters",
                                         title: "Carry Balances !",
-                                        toggleButtons: false);
+                                        defaultToSecondary: false);
                                     // Zero means the options dialog was dismissed, which abandons
                                     // the whole change, not just the carry.
                                     if (getMastersOrJvfs == 0)

@@ -1,6 +1,7 @@
 using Controller.Authorization.AuthServices;
 using Controller.BusyObjects;
 using Controller.Constants;
+using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
 using Domain.DTOs;

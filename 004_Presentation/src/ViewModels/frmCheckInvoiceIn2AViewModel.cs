@@ -196,7 +196,8 @@ public class frmCheckInvoiceIn2AViewModel : INotifyPropertyChanged
                 flag,
                 out bool isDataFound,
                 out string errMsg,
-                isAlteration
+                isAlteration,
+                new System.Collections.Generic.List<object>()
             );
 
             if (results.Count == 0)
@@ -276,7 +277,8 @@ public class frmCheckInvoiceIn2AViewModel : INotifyPropertyChanged
                 flag,
                 out bool isDataFound,
                 out string errMsg,
-                isAlteration
+                isAlteration,
+                new System.Collections.Generic.List<object>()
             );
 
             if (results.Count == 0)

@@ -320,7 +320,7 @@ namespace Presentation.Views
                                                   System.Globalization.DateTimeStyles.None, out wef))
                 {
                     // SrNo is the grid position, not the position in the result.
-                    result.Add(new DateWiseHSN { SrNo = i + 1, wef = wef, HSN = hsnText });
+                    result.Add(new DateWiseHSN { SrNo = (i + 1).ToString(), wef = wef, HSN = hsnText });
                 }
             }
 

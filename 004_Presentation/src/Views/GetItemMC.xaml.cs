@@ -169,7 +169,7 @@ namespace Presentation.Views
             _closing = true;
             PopupWarehouse.IsOpen = false;
 
-            var navService = NavigationService.GetNavigationService(this);
+            var navService = System.Windows.Navigation.NavigationService.GetNavigationService(this);
             if (navService != null && navService.CanGoBack)
             {
                 navService.GoBack();

@@ -204,7 +204,7 @@ namespace Presentation.Views
             double totalWidth = 0;
             foreach (var c in cols) totalWidth += c.Width;
             // Without multi-currency this is 60 + 240 + 70 + 150 = 520, so the grid width is 540.
-            GrdOpBal.GridWidth = totalWidth + 20; // extra padding for vertical scrollbar
+            GrdOpBal.GridWidth = (int)totalWidth + 20; // extra padding for vertical scrollbar
 
             // Load columns (skipping S.N. col at index 0)
             GrdOpBal.LoadColumns(cols.GetRange(1, cols.Count - 1));

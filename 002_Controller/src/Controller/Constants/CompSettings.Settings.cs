@@ -13,7 +13,7 @@ namespace Controller.Constants
         public static string AccCategoryCaption;
         public static string AccImageDir;
         public static string AccMastImageFolderPath;
-        public static string AccountWiseInterestRate;
+        public static bool AccountWiseInterestRate;
         public static bool AccountingInMatIssue;
         public static bool AccountingInMatRcpt;
         public static bool AccountingInStkTransfer;
@@ -72,7 +72,7 @@ namespace Controller.Constants
         public static DateTime BooksStart;
         public static bool BrokerInAllAccounts;
         public static string BrokerRepStr;
-        public static bool Brokerage;
+        public static double Brokerage;
         public static bool BrokerageEnableInSales;
         public static bool BrokerageEnableInpurchase;
         public static bool BrokerageInPayment;
@@ -136,7 +136,7 @@ namespace Controller.Constants
         public static bool DigitalSignature;
         public static bool DisallowCarryNegStockBatch;
         public static int DoNotMaintainStkBal;
-        public static DateTime DontCarryExpiredItemToNextFY;
+        public static bool DontCarryExpiredItemToNextFY;
         public static bool DontShowExpiredBatches;
         public static bool DoubleEntry;
         public static string EInvoiceFromPINCode;
@@ -265,7 +265,7 @@ namespace Controller.Constants
         public static string ItemMastImageFolderPath;
         public static string[] ItemSNDesc;
         public static int ItemSNDescLines;
-        public static string ItemSNDescWidth;
+        public static float[] ItemSNDescWidth;
         public static int ItemWiseDiscountType;
         public static int ItemWiseMarkupType;
         public static int ItemwiseDiscDecimal;
@@ -415,7 +415,7 @@ namespace Controller.Constants
         public static bool ShowOriginalAsDuplicateCopy;
         public static bool ShowPartyLastPriceUnitWise;
         public static bool ShowPartyLastPriceUnitWiseForPurc;
-        public static DateTime ShowPendRefsTillDate;
+        public static bool ShowPendRefsTillDate;
         public static bool ShowPendingBatchesTillDate;
         public static bool ShowPurcQtnRefsTillVchDate;
         public static bool ShowSPFromPPAtVchSaving;
@@ -440,7 +440,7 @@ namespace Controller.Constants
         public static bool StateCess;
         public static string StateCessCaption;
         public static int StockAccWith;
-        public static List<string> StockParamCol;
+        public static List<StockParamDetail> StockParamCol;
         public static bool StockValMCWise;
         public static int StockValMethod;
         public static string SurchargeAddCessCaption;
@@ -476,7 +476,7 @@ namespace Controller.Constants
         public static string TDSStdCode;
         public static bool TDSUpdateNarration;
         public static bool Targets;
-        public static int TaxCategory;
+        public static string TaxCategory;
         public static bool TaxOnFreeQty;
         public static int TaxRateDecimal;
         public static string TelNo;

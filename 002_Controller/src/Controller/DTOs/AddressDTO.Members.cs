@@ -30,13 +30,13 @@ namespace Controller.DTOs
         public string Contact { get; set; }
         public string CountryName { get; set; }
         public string DLNo { get; set; }
-        public int DLNo2 { get; set; }
+        public string DLNo2 { get; set; }
         public double Distance { get; set; }
         public string Email { get { return _eMail; } set { _eMail = value; } }
         public string Fax { get; set; }
         public string FormattedAddress { get; set; }
         public string GSTNo { get { return _gstNo; } set { _gstNo = value; } }
-        public int IECode { get; set; }
+        public string IECode { get; set; }
         public string ITPAN { get; set; }
         public string ITWard { get; set; }
         public string LST { get; set; }

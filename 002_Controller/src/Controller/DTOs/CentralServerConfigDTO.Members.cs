@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class CentralServerConfigDTO
     {
-        public bool AskForSyncHOData { get; set; }
+        public Domain.Enums.AskForSyncMode AskForSyncHOData { get; set; }
         public string BranchCode { get; set; }
         public string CentralSvrIP { get; set; }
         public string CompanyCode { get; set; }

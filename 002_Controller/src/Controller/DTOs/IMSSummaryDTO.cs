@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Matched, Unmatched and Today are separate ints, and nothing here ties them to one another.
     /// </summary>
-    public class IMSSummaryDTO
+    public partial class IMSSummaryDTO
     {
         public int CompId { get; set; }
         public int PrefixId { get; set; }

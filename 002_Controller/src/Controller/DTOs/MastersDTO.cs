@@ -132,7 +132,7 @@ namespace Controller.DTOs
         #endregion
     }
 
-    public class TDSRefBalanceDTO
+    public partial class TDSRefBalanceDTO
     {
         #region Declaration Section
 

@@ -25,14 +25,14 @@ namespace Controller.DTOs
         public int InputMode { get; set; }
         public string ItemAlias { get; set; }
         public double ItemMRP { get; set; }
-        public object ItemSerialNoEntries { get; set; }
+        public List<ItemSerialNoDetail> ItemSerialNoEntries { get; set; }
         public double ListPrice { get; set; }
         public string MCName { get; set; }
-        public object MRPOpStockDet { get; set; }
+        public List<MRPDetails> MRPOpStockDet { get; set; }
         public string MainCurUnitName { get; set; }
         public double OPStockAltUnit { get; set; }
         public double OPStockMainUnit { get; set; }
-        public object ParamStockEntries { get; set; }
+        public List<ParamStockDetails> ParamStockEntries { get; set; }
         public List<BatchReference> PendingBatches { get; set; }
         public double SalesPrice { get; set; }
         public int SrNo { get { return srNo; } set { srNo = value; } }

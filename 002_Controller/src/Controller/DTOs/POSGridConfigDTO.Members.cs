@@ -8,11 +8,11 @@ namespace Controller.DTOs
     /// </summary>
     public partial class POSGridConfigDTO
     {
-        public object AltQtyConFactorWidth { get; set; }
+        public double AltQtyConFactorWidth { get; set; }
         public int AltQtyWidth { get; set; }
         public string AltUnitWidth { get; set; }
-        public object BCNWidth { get; set; }
-        public object BatchNoWidth { get; set; }
+        public double BCNWidth { get; set; }
+        public double BatchNoWidth { get; set; }
         public int CGSTAmtWidth { get; set; }
         public int CGSTPercentWidth { get; set; }
         public string CaptionAltQty { get; set; }
@@ -42,54 +42,54 @@ namespace Controller.DTOs
         public string CaptionUnit { get; set; }
         public int CessAmtWidth { get; set; }
         public int CessPercentWidth { get; set; }
-        public object DiscAmtWidth { get; set; }
-        public object DiscountWidth { get; set; }
-        public object ExpiryWidth { get; set; }
+        public double DiscAmtWidth { get; set; }
+        public double DiscountWidth { get; set; }
+        public double ExpiryWidth { get; set; }
         public double FTAltQty { get; set; }
         public double FTAltQtyConFactor { get; set; }
         public string FTAltUnit { get; set; }
-        public object FTBCN { get; set; }
+        public int FTBCN { get; set; }
         public string FTBatchNo { get; set; }
         public double FTDiscAmt { get; set; }
         public double FTDiscount { get; set; }
-        public object FTExpiry { get; set; }
+        public int FTExpiry { get; set; }
         public double FTFreeQty { get; set; }
         public string FTItemAlias { get; set; }
         public string FTItemHSN { get; set; }
         public double FTItemMRP { get; set; }
         public string FTItemName { get; set; }
-        public object FTMargin { get; set; }
+        public int FTMargin { get; set; }
         public double FTMarkup { get; set; }
         public double FTMarkupAmt { get; set; }
         public double FTNettAmt { get; set; }
         public double FTNettPrice { get; set; }
         public double FTPrice { get; set; }
-        public object FTQuantity { get; set; }
+        public int FTQuantity { get; set; }
         public string FTSerialNo { get; set; }
         public double FTTaxAmt { get; set; }
         public double FTTaxPercent { get; set; }
         public double FTTaxableAmt { get; set; }
         public string FTUnit { get; set; }
-        public object FreeQtyWidth { get; set; }
+        public double FreeQtyWidth { get; set; }
         public int IGSTAmtWidth { get; set; }
         public int IGSTPercentWidth { get; set; }
         public string ItemAliasWidth { get; set; }
         public string ItemHSNWidth { get; set; }
-        public object ItemMRPWidth { get; set; }
+        public double ItemMRPWidth { get; set; }
         public string ItemNameWidth { get; set; }
-        public object ListPriceWidth { get; set; }
-        public object MarginWidth { get; set; }
-        public object MarkupAmtWidth { get; set; }
-        public object MarkupWidth { get; set; }
-        public object NettAmtWidth { get; set; }
-        public object NettPriceWidth { get; set; }
-        public object QtyWidth { get; set; }
+        public double ListPriceWidth { get; set; }
+        public double MarginWidth { get; set; }
+        public double MarkupAmtWidth { get; set; }
+        public double MarkupWidth { get; set; }
+        public double NettAmtWidth { get; set; }
+        public double NettPriceWidth { get; set; }
+        public double QtyWidth { get; set; }
         public int SGSTAmtWidth { get; set; }
         public int SGSTPercentWidth { get; set; }
-        public object SerialNoWidth { get; set; }
-        public object TaxAmtWidth { get; set; }
-        public object TaxPercentWidth { get; set; }
-        public object TaxableAmtWidth { get; set; }
+        public double SerialNoWidth { get; set; }
+        public double TaxAmtWidth { get; set; }
+        public double TaxPercentWidth { get; set; }
+        public double TaxableAmtWidth { get; set; }
         public string UnitWidth { get; set; }
         public int ValQuantity { get; set; }
         public string ValUnit { get; set; }

@@ -9,11 +9,11 @@ namespace Controller.DTOs
     public partial class POSVchConfigDTO
     {
         public bool AllowSettlement { get; set; }
-        public object BarCodeReading { get; set; }
+        public bool BarCodeReading { get; set; }
         public bool BrokerNameReqd { get; set; }
         public string FTBrokerName { get; set; }
         public DateTime FTDate { get; set; }
-        public object FTMC { get; set; }
+        public int FTMC { get; set; }
         public string FTNarration { get; set; }
         public int FTParty { get; set; }
         public int FTSaleType { get; set; }

@@ -17,5 +17,7 @@ namespace Controller.DTOs
         /// </summary>
         SingleDate = ApplyToAll,
         MultipleDate = ApplyOnSeries,
+        DateWise = ApplyToAll,
+        SeriesWise = ApplyOnSeries,
     }
 }

@@ -286,7 +286,7 @@ namespace Controller.DTOs
         public string TemplateFilePath { get; set; }
         public string Text1 { get; set; }
         public string Text10 { get; set; }
-        public string Text10Len { get; set; }
+        public int Text10Len { get; set; }
         public int Text1Len { get; set; }
         public string Text2 { get; set; }
         public int Text2Len { get; set; }

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One voucher row to send; VchDate is nullable, so consumers must handle a row with no date.
     /// </summary>
-    public class SendVchRowDTO
+    public partial class SendVchRowDTO
     {
         public int AcConfigID { get; set; }
         public string Code { get; set; }

@@ -35,7 +35,7 @@ namespace Controller.DTOs
         public string FreezeNotificationFormat { get; set; }
         public bool FreezePrintFormat { get; set; }
         public bool FreezeSmsFormat { get; set; }
-        public object GenerateEInv { get; set; }
+        public bool GenerateEInv { get; set; }
         public bool GenerateEWayBill { get; set; }
         public string InputMrp { get; set; }
         public string InvVchFormatName { get; set; }
@@ -77,8 +77,8 @@ namespace Controller.DTOs
         public bool PrintSms { get; set; }
         public bool PromptToPrintDoc { get; set; }
         public bool PromptToPrintEmail { get; set; }
-        public object PromptToPrintFaVch { get; set; }
-        public object PromptToPrintInvVch { get; set; }
+        public bool PromptToPrintFaVch { get; set; }
+        public bool PromptToPrintInvVch { get; set; }
         public bool PromptToPrintSms { get; set; }
         public bool PromptToSendNotification { get; set; }
         public long RoundOffBsCodeLower { get; set; }
@@ -87,7 +87,7 @@ namespace Controller.DTOs
         public int RoundOffNearestVal { get; set; }
         public bool SaveInvOnGd { get; set; }
         public int SaveToBdepAfterSaving { get; set; }
-        public object SchemeConsideredAt { get; set; }
+        public int SchemeConsideredAt { get; set; }
         public string SelfEmailId { get; set; }
         public string SelfNotificationNo { get; set; }
         public string SelfSmsNo { get; set; }
@@ -125,7 +125,7 @@ namespace Controller.DTOs
         public List<object> TdPrintInVch { get; set; }
         public int TmpDsCode { get; set; }
         public int TmpMsCode { get; set; }
-        public object TranTypeModeInVch { get; set; }
+        public int TranTypeModeInVch { get; set; }
         public bool TransportDetails { get; set; }
         public bool UploadPdfToBdep { get; set; }
         public string VchImageFolderPath { get; set; }

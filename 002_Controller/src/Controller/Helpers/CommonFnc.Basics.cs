@@ -33,7 +33,7 @@ namespace Controller.Helpers
         /// <summary>
         /// Null, empty or only spaces.
         /// </summary>
-        public static bool BlankStr(string str)
+        public static bool BlankStr(this string str)
         {
             return string.IsNullOrEmpty(str?.Trim());
         }
@@ -86,7 +86,7 @@ namespace Controller.Helpers
 
         // ---------------------------------------------------------------- numbers
 
-        public static bool IfZero(double num)
+        public static bool IfZero(this double num)
         {
             return Math.Abs(num) < ZERO_TOLERANCE;
         }
@@ -97,7 +97,7 @@ namespace Controller.Helpers
 
         public static bool ifNotZero(double num) => !IfZero(num);
 
-        public static bool EqualNums(double num1, double num2)
+        public static bool EqualNums(this double num1, double num2)
         {
             return IfZero(num1 - num2);
         }
@@ -184,7 +184,7 @@ namespace Controller.Helpers
         /// The amount's magnitude followed by " Dr" (negative) or " Cr" (positive); zero has no
         /// suffix. forceNegative shows it as a debit; onlyShowAbsAmt leaves the suffix out.
         /// </summary>
-        public static string formatAmountWithDC(double amount, int numWidth, int decimalPrecision, bool forceNegative = false, bool formatInCurrency = true, bool onlyShowAbsAmt = false)
+        public static string formatAmountWithDC(this double amount, int numWidth, int decimalPrecision, bool forceNegative = false, bool formatInCurrency = true, bool onlyShowAbsAmt = false)
         {
             if (forceNegative) amount = -Math.Abs(amount);
             string text = FormatNum(Math.Abs(amount), numWidth, decimalPrecision, formatInCurrency);
@@ -208,14 +208,14 @@ namespace Controller.Helpers
 
         // ---------------------------------------------------------------- dates
 
-        public static bool ifZeroDate(DateTime date) => date <= ZeroDate;
+        public static bool ifZeroDate(this DateTime date) => date <= ZeroDate;
 
         /// <summary>
         /// The date as day, month and four-digit year in the company's order (DateFormat 2 puts
         /// the month first) and separator (default "/"). putLeadingZeros writes 05 for 5. An
         /// empty date gives ten spaces.
         /// </summary>
-        public static string formatDate(DateTime date, bool putLeadingZeros = true)
+        public static string formatDate(this DateTime date, bool putLeadingZeros = true)
         {
             if (ifZeroDate(date)) return "          ";
             string sep = CompSettings.DateSeperator ?? "/";

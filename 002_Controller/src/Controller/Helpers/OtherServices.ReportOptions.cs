@@ -36,7 +36,7 @@ namespace Controller.Helpers
         }
 
         /// <summary>Full name of a calendar month (1-12); the second argument is the date type the callers pass (0).</summary>
-        public string GetFullMonthStr(int month, int dateType) => CommonFnc.GetFullMonthStr(month);
+        public string GetFullMonthStr(int month, int dateType = 0) => CommonFnc.GetFullMonthStr(month);
 
         /// <summary>Names of the current user's series of a voucher type.</summary>
         public static List<string> getVchSeriesNames(int vchType) => getVchSeriesNamesInGroup(vchType, 0);

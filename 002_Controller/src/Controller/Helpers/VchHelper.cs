@@ -7,7 +7,7 @@ namespace Controller.Helpers
     /// <summary>
     /// Voucher lookups shared by the voucher screens.
     /// </summary>
-    public static class VchHelper
+    public static partial class VchHelper
     {
         /// <summary>
         /// Standard name of a voucher type ("" when the type has none).

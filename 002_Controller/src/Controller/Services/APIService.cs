@@ -7,7 +7,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class APIService
+    public partial class APIService
     {
         private readonly IApiRepository _apiRepo;
         /// <summary>

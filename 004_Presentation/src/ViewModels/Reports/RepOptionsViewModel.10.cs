@@ -1129,7 +1129,7 @@ namespace Presentation.ViewModels.Reports
                             {
                                 foreach (var branch in branches)
                                 {
-                                    info.DropdownItems.Add(branch.Name);
+                                    info.DropdownItems.Add(branch.BranchName);
                                 }
                             }
                         }

@@ -247,10 +247,10 @@ namespace Presentation.ViewModels.Reports
                         // case, the branch code itself is not written to tmpBranchCode.
                         if (branchVchSeriesGroup1 == 0)
                         {
-                            var branchCode = MasterHelper.getBranchCodeForCurUser();
-                            if (branchCode != 0)
+                            var userBranchCode = MasterHelper.getBranchCodeForCurUser();
+                            if (userBranchCode != 0)
                             {
-                                branchVchSeriesGroup1 = MasterHelper.getVchSeriesGrpCodeForBranch(branchCode);
+                                branchVchSeriesGroup1 = MasterHelper.getVchSeriesGrpCodeForBranch(userBranchCode);
                             }
                         }
                         // If no group was resolved, the option stays so the user can pick one.
@@ -357,10 +357,10 @@ namespace Presentation.ViewModels.Reports
                         // permission-specified name resolved.
                         if (branchMasterSeriesGroup1 == 0)
                         {
-                            var branchCode = MasterHelper.getBranchCodeForCurUser();
-                            if (branchCode != 0)
+                            var userBranchCode = MasterHelper.getBranchCodeForCurUser();
+                            if (userBranchCode != 0)
                             {
-                                branchMasterSeriesGroup1 = MasterHelper.getMastSeriesGrpCodeForBranch(branchCode);
+                                branchMasterSeriesGroup1 = MasterHelper.getMastSeriesGrpCodeForBranch(userBranchCode);
                             }
                         }
                         if (branchMasterSeriesGroup1 == 0)

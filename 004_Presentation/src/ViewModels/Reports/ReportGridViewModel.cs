@@ -221,9 +221,28 @@ namespace Presentation.ViewModels.Reports
             setRows(data);
         }
 
+        /// <summary>
+        /// Runs the report of the options (as LoadDataAsync does) and returns its field layout,
+        /// rows (DataTable), on-enter data and title, for callers that show the rows themselves.
+        /// </summary>
+        public static ReportDataResultDTO RunReport(RepOptionsDTO repOpt)
+        {
+            runReport(repOpt, out List<SRFieldInfoDTO> fields, out List<SRRepDataDTO> rows);
+            DataTable dt = makeTable(fields, rows, out List<ReportColumnDefinition> defs, out List<SROnEnterInfoDTO> onEnter);
+            return new ReportDataResultDTO { FieldsInfo = fields, OnEnterData = onEnter, DataTable = dt, ReportTitle = repOpt.RepTitle ?? repOpt.Caption };
+        }
+
         private void buildTable(List<SRFieldInfoDTO> fields, List<SRRepDataDTO> rows)
         {
-            List<ReportColumnDefinition> defs = toDefinitions(fields);
+            DataTable dt = makeTable(fields, rows, out List<ReportColumnDefinition> defs, out List<SROnEnterInfoDTO> onEnter);
+            ColumnDefinitions = defs;
+            OnEnterData = onEnter;
+            setRows(dt);
+        }
+
+        private static DataTable makeTable(List<SRFieldInfoDTO> fields, List<SRRepDataDTO> rows, out List<ReportColumnDefinition> defs, out List<SROnEnterInfoDTO> onEnter)
+        {
+            defs = toDefinitions(fields);
             DataTable dt = new DataTable();
             foreach (ReportColumnDefinition d in defs)
                 dt.Columns.Add(d.ColumnName, d.DataType == ScreenReportData.TYPE_TEXT ? typeof(string) : typeof(object));
@@ -240,7 +259,7 @@ namespace Presentation.ViewModels.Reports
             dt.Columns.Add("_D1", typeof(double));
             for (int s = 1; s <= 7; s++) dt.Columns.Add("_Str" + s, typeof(string));
 
-            List<SROnEnterInfoDTO> onEnter = new List<SROnEnterInfoDTO>();
+            onEnter = new List<SROnEnterInfoDTO>();
             foreach (SRRepDataDTO row in rows ?? new List<SRRepDataDTO>())
             {
                 DataRow r = dt.NewRow();
@@ -256,9 +275,7 @@ namespace Presentation.ViewModels.Reports
                 dt.Rows.Add(r);
                 onEnter.Add(oe);
             }
-            ColumnDefinitions = defs;
-            OnEnterData = onEnter;
-            setRows(dt);
+            return dt;
         }
 
         private static List<ReportColumnDefinition> toDefinitions(List<SRFieldInfoDTO> fields)

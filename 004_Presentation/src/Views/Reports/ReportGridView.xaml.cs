@@ -132,7 +132,7 @@ namespace Presentation.Views.Reports
                     // is the reversal date of the last dated row in selection order.
                     System.DateTime mMaxDate = anyMultiNoDate ? System.DateTime.MinValue : maxMultiDate;
 
-                    var multiDlg = new Presentation.PopupForms.FrmClrDate();
+                    var multiDlg = new Presentation.Views.FrmClrDate();
                     multiDlg.SetPopupMode();
                     multiDlg.SetData(multiLedgers, multiTransCodes, multiLongs, multiInt1s, multiDate1s,
                                      multiRemarks, multiBools, multiLong5s, multiFallbackBankCode, mMaxDate);
@@ -213,7 +213,7 @@ namespace Presentation.Views.Reports
                 }
                 catch { }
 
-                var clrDateWindow = new Presentation.PopupForms.FrmClrDate();
+                var clrDateWindow = new Presentation.Views.FrmClrDate();
                 clrDateWindow.SetPopupMode();
                 clrDateWindow.SetData(vchCode, ledger, trnsCode, vchType, fallbackBankCode, int3, long5, narr, vchDate, revDate, long4);
 
@@ -631,7 +631,7 @@ namespace Presentation.Views.Reports
 
                 if (pairs.Count == 0) return false;
 
-                var recoWin = new Presentation.PopupForms.FrmLedgerReconcile();
+                var recoWin = new Presentation.Views.FrmLedgerReconcile();
                 // The dialog is seeded with the first row's narration only. One answer is then
                 // applied to every row.
                 recoWin.SetData(true, pairs[0].Narration ?? "");

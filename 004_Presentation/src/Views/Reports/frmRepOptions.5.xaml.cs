@@ -165,7 +165,7 @@ namespace Presentation.Views.Reports
                             _masterName1BrHelp.RecType = masterName1Option.RecType;
                             // forceUpdate makes the browse list use the new RecType even though
                             // the helper object is the same one.
-                            _masterName1QuaraNex.UpdateBrowse(_masterName1BrHelp, forceUpdate:true);
+                            _masterName1QuaraNex.UpdateBrowse(_masterName1BrHelp, true);
                         }
 
                         _masterName1QuaraNex.Text = "";
@@ -185,7 +185,7 @@ namespace Presentation.Views.Reports
                         if (_masterName1BrHelp != null)
                         {
                             _masterName1BrHelp.RecType = masterName1Option.RecType;
-                            _masterName1QuaraNex.UpdateBrowse(_masterName1BrHelp,forceUpdate: true);
+                            _masterName1QuaraNex.UpdateBrowse(_masterName1BrHelp, true);
                         }
 
                         _masterName1QuaraNex.Text = repOpt.MasterName1 ?? "";
@@ -355,7 +355,7 @@ namespace Presentation.Views.Reports
                         if (_masterName3BrHelp != null)
                         {
                             _masterName3BrHelp.RecType = masterName3Option.RecType;
-                            _masterName3QuaraNex.UpdateBrowse(_masterName3BrHelp, forceUpdate: true);
+                            _masterName3QuaraNex.UpdateBrowse(_masterName3BrHelp, true);
                         }
 
                         _masterName3QuaraNex.Text = "";
@@ -374,7 +374,7 @@ namespace Presentation.Views.Reports
                         if (_masterName3BrHelp != null)
                         {
                             _masterName3BrHelp.RecType = masterName3Option.RecType;
-                            _masterName3QuaraNex.UpdateBrowse(_masterName3BrHelp, forceUpdate: true);
+                            _masterName3QuaraNex.UpdateBrowse(_masterName3BrHelp, true);
                         }
 
                         _masterName3QuaraNex.Text = repOpt.MasterName3 ?? "";

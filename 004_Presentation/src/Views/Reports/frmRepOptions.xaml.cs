@@ -203,10 +203,10 @@ namespace Presentation.Views.Reports
                 // A control with no date yet opens the dialog on today's date.
                 var initialDate = ctrl.DateValue ?? DateTime.Today;
                 var dialog = new Controls.CustomDateRangeDialog(
-                    fromDate: initialDate,
-                    toDate: initialDate,
-                    isForSingleDate: true,
-                    label: !string.IsNullOrEmpty(ctrl.Label) ? ctrl.Label : (ctrl.OptionId == 2 ? "Select End Date" : "Select Start Date")
+                    initialFrom: initialDate,
+                    initialTo: initialDate,
+                    singleDateMode: true,
+                    title: !string.IsNullOrEmpty(ctrl.Label) ? ctrl.Label : (ctrl.OptionId == 2 ? "Select End Date" : "Select Start Date")
                 );
 
                 bool? result = dialog.ShowDialog(button);

@@ -91,7 +91,7 @@ namespace Presentation.Views.Reports
                         int mcRange = _viewModel.RepOpt.MCRange > 0 ? _viewModel.RepOpt.MCRange : 3;
                         
                         // Refresh MC controls using MCRange
-                        handleMCRangeChange(mcRange, initializeOnly: true);
+                        handleMCRangeChange(mcRange, isInit: true);
                     }
 
                     var ccRangeControls = _viewModel.OptionControls.Where(c => c.OptionId == 557).ToList();
@@ -461,7 +461,7 @@ namespace Presentation.Views.Reports
 
             // The same date is passed as both ends of the range because only a single date is
             // picked.
-            var dialog = new Presentation.Controls.CustomDateRangeDialog(initialDate, initialDate, selectSingleDateOnly: true, title: prompt);
+            var dialog = new Presentation.Controls.CustomDateRangeDialog(initialDate, initialDate, singleDateMode: true, title: prompt);
 
             var ok = dialog.ShowDialog(button);
             if (ok == true)

@@ -28,6 +28,7 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { rO = p_RepOpt; srFields = null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a bill, oldest first within each party: C1 party, C2 bill no.,
         /// Date1 bill date, D1 bill amount, D2 the party's total unadjusted receipts.

@@ -35,6 +35,7 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an entry: Date1 date, C1 voucher type, C2 voucher no., D1 debit,
         /// D2 credit, then D3 on: the entry's amount under each chosen contra account, in the

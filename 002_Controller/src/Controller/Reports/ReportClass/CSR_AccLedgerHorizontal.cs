@@ -29,6 +29,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rOpt = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rOpt != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: Date1, C1 and D1 a debit entry; Date2, C2 and D2 a credit
         /// entry beside it (either may be empty).

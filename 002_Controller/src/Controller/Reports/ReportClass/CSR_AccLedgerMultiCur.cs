@@ -27,6 +27,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rOpt = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rOpt != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns: I1 = 0 the opening line (D1 - D2, D3 - D4 in foreign currency);
         /// other lines Date1 date, C1 voucher type, C2 voucher no., C3 particulars, C4 currency,
@@ -57,8 +58,8 @@ namespace Controller.Reports.ReportClass
             bal = Math.Round((opening ? 0 : bal) + dr - cr, 2);
             balFC = Math.Round((opening ? 0 : balFC) + fdr - fcr, 2);
             List<object> vals = SR.Values(recordset, getFieldsInfo(), SRC_VCH);
-            vals[10] = SR.BalanceText(balFC) + " " + SR.Text(recordset, SRC_CUR);
-            vals[11] = SR.BalanceText(bal);
+            vals[9] = SR.BalanceText(balFC) + " " + SR.Text(recordset, SRC_CUR);
+            vals[10] = SR.BalanceText(bal);
             if (opening) { vals[3] = "Opening Balance"; return SR.Row(vals, SpecialEffectsConstants.SPECIAL_EFFECTS_STATIC_DETAILS); }
             return SR.VchRow(recordset, SRC_VCHCODE, vals);
         }

@@ -40,6 +40,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rOpt = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rOpt != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns: I1 = 0 opens an account (C3 its name, D1 - D2 its opening balance);
         /// other lines are its entries with Date1 date, C1 voucher type, C2 voucher no., C3

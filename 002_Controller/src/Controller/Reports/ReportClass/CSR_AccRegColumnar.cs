@@ -83,6 +83,7 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher: Date1 date, C1 voucher type, C2 voucher no., C3 party,
         /// D1 net amount, then D2 on: its amount under each column chosen (names in the options'

@@ -33,6 +33,7 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public bool generateReport() { return rOpt != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher: Date1 date, C1 voucher type, C2 voucher no., C3 party,
         /// D1 amount, D2 tax, D3 GST cess, C4 narration, C5 passed by, L1 voucher code.

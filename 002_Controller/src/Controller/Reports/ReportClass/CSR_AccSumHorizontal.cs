@@ -34,6 +34,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rOpt = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rOpt != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: C1 and D1 the account and balance on the debit side, C2
         /// and D2 those on the credit side; a line whose particulars read "Total" closes the report.

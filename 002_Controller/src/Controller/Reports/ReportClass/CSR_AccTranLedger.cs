@@ -29,6 +29,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { repOption = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOption != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher line: Date1 date, C1 voucher type, C2 voucher no., C3
         /// account, D1 debit, D2 credit, L1 voucher code.

@@ -34,6 +34,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rO = p_RepOpt; srFields = null; }
         public bool generateReport() { return rO != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an account: C1 account, L1 number of vouchers, D1 debits, D2
         /// credits of the period.

@@ -25,6 +25,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rO = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rO != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a bill of the party opened from the ageing: C1 bill no., Date1
         /// bill date, D1 bill amount, D2 amount pending, L1 voucher code.

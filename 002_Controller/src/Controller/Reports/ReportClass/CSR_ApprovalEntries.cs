@@ -33,6 +33,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rO = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rO != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher awaiting or given approval: Date1 date, C1 voucher type,
         /// C2 voucher no., C3 party, D1 amount, C4 entered by, I1 status (0 pending, 1 approved,

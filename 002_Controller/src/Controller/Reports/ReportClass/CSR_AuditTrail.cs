@@ -33,6 +33,7 @@ namespace Controller.Reports.ReportClass
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOpt = p_RepOpt; srFields = null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a logged operation: Date1 when, C1 user, I1 operation (1 add, 2
         /// modify, 3 delete), C2 voucher type, C3 voucher no., D1 amount, C4 machine, L1 voucher

@@ -28,6 +28,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; srFields = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a changed field: C1 field, C2 value before, C3 value after.
         /// </summary>

@@ -22,6 +22,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rOpt = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rOpt != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a sync run: C1 branch, Date1 started, Date2 finished (empty while
         /// running), L1 records sent, C2 result.

@@ -36,6 +36,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { rOpt = p_RepOpt; srFields = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return rOpt != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: I1 its level below the balance sheet head (0 the head), I2
         /// = 1 for a group and 0 for an account, C1 name, D1 closing balance (debit positive), L1

@@ -29,6 +29,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an account under the balance sheet head opened: C1 account, D1
         /// opening balance (debit positive), D2 debits, D3 credits.

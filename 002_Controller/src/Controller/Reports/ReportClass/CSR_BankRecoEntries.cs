@@ -30,6 +30,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a bank entry: Date1 date, C1 voucher type, C2 voucher no., C3
         /// account, D1 deposit (debit), D2 withdrawal (credit), C4 cheque no., Date2 date the bank

@@ -24,12 +24,12 @@ namespace Controller.Reports.ReportClass
         int mOptValue;
         private List<SRFieldInfoDTO> mFieldList;
 
-
         public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: I1 = 0 the balance as per books (D1, debit positive), 1 a
         /// cheque issued but not presented, 2 a deposit not yet cleared; C1 particulars, Date1

@@ -32,6 +32,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an entry against the bill: Date1 date, C1 voucher type, C2
         /// voucher no., D1 amount billed, D2 amount received (or paid) against it, L1 voucher code.

@@ -30,6 +30,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a pending bill, party by party: C1 party, C2 bill no., Date1 bill
         /// date, Date2 due date, D1 bill amount, D2 amount pending, L1 voucher code.

@@ -29,6 +29,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a party: C1 party, L1 number of bills, D1 total of its bills, D2
         /// its total receipts (or payments).

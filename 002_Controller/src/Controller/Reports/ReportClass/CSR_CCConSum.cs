@@ -32,6 +32,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a cost centre: C1 cost centre, C2 its group, D1 debits, D2
         /// credits of the period.

@@ -24,12 +24,12 @@ namespace Controller.Reports.ReportClass
         private List<SRFieldInfoDTO> mFieldList;
         int iRPad;
 
-
         public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: C1 and D1 the cost centre and amount on the expense
         /// (debit) side, C2 and D2 those on the income (credit) side.

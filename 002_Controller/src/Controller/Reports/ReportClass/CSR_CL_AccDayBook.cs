@@ -36,6 +36,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher line: Date1 date, C1 voucher type, C2 voucher no., C3
         /// account, D1 debit, D2 credit, C4 user, I1 entry kind (1 normal, 2 purchase, 3 expense,

@@ -37,6 +37,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a master: I1 kind (1 account, 2 item, 3 van, 4 employee), C1
         /// name, C2 alias, C3 group, C4 created by, Date1 created on, L1 master code.

@@ -27,6 +27,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher left incomplete: Date1 date, C1 voucher type, C2 voucher
         /// no., C3 party, D1 total debits, D2 total credits, C4 what is missing, L1 voucher code.

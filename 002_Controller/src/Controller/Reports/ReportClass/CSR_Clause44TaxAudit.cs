@@ -22,12 +22,12 @@ namespace Controller.Reports.ReportClass
         RepOptionsDTO mRepOptions;
         private List<SRFieldInfoDTO> mFieldList;
 
-
         public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an expense head (Form 3CD clause 44): C1 head, D1 total
         /// expenditure, D2 on exempt or non-GST goods and services, D3 with composition dealers,

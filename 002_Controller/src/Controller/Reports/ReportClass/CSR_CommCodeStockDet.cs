@@ -23,12 +23,12 @@ namespace Controller.Reports.ReportClass
         int mOptValue;
         private List<SRFieldInfoDTO> mFieldList;
 
-
         public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an item: C1 commodity code, C2 item, D1 opening quantity, D2
         /// received, D3 issued, D4 closing value.

@@ -23,12 +23,12 @@ namespace Controller.Reports.ReportClass
         int mOptValue;
         private List<SRFieldInfoDTO> mFieldList;
 
-
         public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a commodity code: C1 code, C2 description, D1 closing quantity, D2
         /// closing value.

@@ -27,6 +27,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an invoice: Date1 date, C1 voucher no., C2 party, C3 GSTIN, D1
         /// invoice value, C4 IRN, C5 acknowledgement no., Date2 acknowledgement date, Date3 date

@@ -32,7 +32,6 @@ namespace Controller.Reports.ReportClass
         {
             private readonly object mItem;
 
-
             public ErrorItemHolder(object item) { mItem = item; }
 
             /// <summary>
@@ -47,7 +46,6 @@ namespace Controller.Reports.ReportClass
         private class ErrorRowHolder
         {
             private readonly ErrorLookup mLookup;
-
 
             public ErrorRowHolder(ErrorLookup lookup) { mLookup = lookup; }
 
@@ -66,7 +64,6 @@ namespace Controller.Reports.ReportClass
         private class ErrorLookup
         {
             private readonly Dictionary<string, object> mValues;
-
 
             public ErrorLookup(string[] names, string[] values)
             {

@@ -27,6 +27,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher behind a GSTR-3B figure: Date1 date, C1 voucher type,
         /// C2 voucher no., C3 party, C4 GSTIN, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and

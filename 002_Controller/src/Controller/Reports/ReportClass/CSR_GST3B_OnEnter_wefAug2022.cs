@@ -29,12 +29,12 @@ namespace Controller.Reports.ReportClass
         double[] GSTR3BPattern = { 3, 3.1, 3.11, 3.12, 4, 4.1, 4.2, 4.3,
             4.30, 4.31, 4.32, 4.4, 4.5, 5, 5.1, 5.2, 5.3, 5.4, 5.5, 6, 6.1, 6.2, 6.3, 6.4, 7 };
 
-
         public RepOptionsDTO RepOpt { get { return mRepOptions; } set { mRepOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: D10 the GSTR-3B section number it belongs to (3.1, 4.2,
         /// ...), C1 particulars, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess.

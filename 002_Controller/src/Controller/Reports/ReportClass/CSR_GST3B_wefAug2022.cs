@@ -46,6 +46,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: C1 section and particulars, I2 line kind (heading, detail,
         /// section total), I3 its part in the ITC table (1 ITC available, 2 ITC reversed, 3 net

@@ -24,6 +24,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an advance reference: Date1 date, C1 voucher no., C2 party, C3
         /// reference, D1 advance received, D2 adjusted against invoices since, D3 tax rate, L1
@@ -44,10 +45,8 @@ namespace Controller.Reports.ReportClass
         {
             List<object> v = SR.Values(recordset, getFieldsInfo(), SRC);
             double bal = Math.Round((double)v[4] - (double)v[5], 2), rate = SR.Dbl(recordset, "D3");
-            v.Add(null); v.Add(null);
             v[6] = bal;
             v[7] = Math.Round(bal - bal * 100 / (100 + rate), 2);
-            v.RemoveRange(8, v.Count - 8);
             return SR.VchRow(recordset, "L1", v);
         }
     } // end class CSR_GSTAdvanceRefDet 

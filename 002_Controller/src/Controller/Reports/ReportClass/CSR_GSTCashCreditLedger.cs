@@ -73,6 +73,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an entry of the electronic cash or credit ledger: Date1 date, C1
         /// particulars, C2 reference no., D1 to D4 IGST, CGST, SGST/UTGST and cess, I1 = 1 for a

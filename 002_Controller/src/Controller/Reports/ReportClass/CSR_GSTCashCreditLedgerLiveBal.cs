@@ -53,6 +53,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { mRepOptions = p_RepOpt; mFieldList = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return mRepOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a tax head: C1 head (IGST, CGST, SGST/UTGST, cess), D1 balance in
         /// the cash ledger, D2 in the credit ledger, D3 liability not yet paid.

@@ -71,6 +71,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: I2 line kind (heading, detail, group total), Date1 date,
         /// C1 particulars, D1 taxable value, D2 tax, D3 tax reversed, D4 tax reclaimed, L1 record

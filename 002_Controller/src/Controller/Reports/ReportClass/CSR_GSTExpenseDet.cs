@@ -21,6 +21,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an expense entry: Date1 date, C1 voucher type, C2 voucher no., C3
         /// expense account, C4 party, C5 GSTIN, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and

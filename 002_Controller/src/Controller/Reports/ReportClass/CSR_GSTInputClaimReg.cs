@@ -23,6 +23,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a purchase: Date1 date, C1 voucher no., C2 supplier, C3 GSTIN, D1
         /// to D5 taxable value, IGST, CGST, SGST/UTGST and cess, D6 input tax claimed so far, L1

@@ -37,6 +37,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: I1 GST type of the purchases (3, 5, 6, 10), C1 particulars,
         /// D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, D6 eligible ITC, D7 ineligible,

@@ -17,6 +17,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a purchase: Date1 date, C1 voucher no., C2 supplier's bill no.,
         /// Date2 bill date, C3 supplier, C4 GSTIN, D1 to D5 taxable value, IGST, CGST, SGST/UTGST

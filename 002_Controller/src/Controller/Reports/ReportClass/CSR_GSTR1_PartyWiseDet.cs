@@ -22,6 +22,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an invoice: C1 party, C2 GSTIN, Date1 date, C3 invoice no., I1 = 1
         /// for an amendment, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, L1 voucher

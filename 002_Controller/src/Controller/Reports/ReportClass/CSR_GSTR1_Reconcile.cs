@@ -27,6 +27,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an invoice: Date1 date, C1 invoice no., C2 party, C3 GSTIN, D1
         /// invoice value in the books, D2 as uploaded, I1 = 1 when it has been uploaded, L1
@@ -53,9 +54,7 @@ namespace Controller.Reports.ReportClass
             string status = !uploaded ? "Not Uploaded" : Math.Abs(diff) < 1 ? "Matched" : "Mismatch";
             if (uploaded && !_showUploaded && status == "Matched") return null;
             if (status == "Matched" && _showMismatchOnly) return null;
-            vals.Add(null); vals.Add(null);
             vals[6] = diff; vals[7] = status;
-            vals.RemoveRange(8, vals.Count - 8);
             return SR.VchRow(recordset, "L1", vals, status == "Matched" ? 0 : SpecialEffectsConstants.SPECIAL_EFFECTS_SUB_DETAILS);
         }
     }

@@ -20,6 +20,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an advance line: C1 place of supply, D10 tax rate, D1 gross
         /// advance received (or adjusted), D2 to D5 IGST, CGST, SGST/UTGST and cess on it.

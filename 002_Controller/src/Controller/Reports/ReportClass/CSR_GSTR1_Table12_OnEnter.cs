@@ -20,6 +20,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an HSN line: C1 HSN code, C2 description, C3 unit (UQC), D10
         /// quantity, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess.

@@ -20,6 +20,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line of supplies through an e-commerce operator: C1 operator's
         /// GSTIN, C2 operator's name, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess.

@@ -22,6 +22,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: C1 description (inter or intra state, registered or not),
         /// D1 nil rated, D2 exempted, D3 non-GST supplies, L1 voucher code (0 on a summary line).

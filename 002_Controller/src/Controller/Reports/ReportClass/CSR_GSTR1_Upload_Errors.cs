@@ -36,6 +36,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an invoice the portal reported: Date1 date, C1 invoice no., C2
         /// party, C3 GSTIN, C4 error, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess in the

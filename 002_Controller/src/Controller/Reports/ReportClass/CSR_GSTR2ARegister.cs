@@ -26,6 +26,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a supplier invoice in GSTR-2A: C1 supplier, C2 GSTIN, C3 invoice
         /// no., Date1 invoice date, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, I1 = 1

@@ -26,6 +26,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a month: C1 month, L1 invoices in the books, D1 their tax, L2
         /// invoices on the portal, D2 their tax, L3 invoices matched, L4 mismatched.

@@ -20,6 +20,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line of the ISD return: I2 line kind (heading, detail, section
         /// total), C1 particulars (recipient or supplier), C2 GSTIN, D1 to D5 taxable value, IGST,

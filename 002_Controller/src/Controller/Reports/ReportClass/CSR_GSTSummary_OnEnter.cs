@@ -23,6 +23,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher: C1 party, D1 taxable value, D2 tax, D3 cess, D4 invoice
         /// value, Date1 date, C2 voucher type, C3 voucher no., C4 GSTIN, C5 place of supply, C6

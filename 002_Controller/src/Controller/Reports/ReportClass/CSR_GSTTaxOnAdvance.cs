@@ -23,6 +23,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an advance: Date1 date, C1 voucher no., C2 party, D1 amount
         /// received (tax included), D2 tax rate, I1 = 1 when the supply is inter-state, L1 voucher

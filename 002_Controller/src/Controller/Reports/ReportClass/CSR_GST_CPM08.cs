@@ -19,6 +19,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line of the CMP-08 statement: I2 line kind (heading, detail,
         /// total), C1 description, D1 value, D2 to D5 IGST, CGST, SGST/UTGST and cess.

@@ -21,6 +21,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher found with a mistake: C1 the mistake, Date1 date, C2
         /// voucher type, C3 voucher no., C4 party, C5 what is wrong in it, L1 voucher code.

@@ -23,6 +23,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line of the refund statement: I1 section (1 the refund claimed,
         /// 2 the invoices it rests on), I2 line kind (heading, detail, section total), C1 GSTIN or

@@ -47,6 +47,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { _repOptions = p_RepOpt; _fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return _repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a register line: Date1 date, C1 voucher no., C2 party, C3 GSTIN,
         /// C4 GST category code, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, I1 flags

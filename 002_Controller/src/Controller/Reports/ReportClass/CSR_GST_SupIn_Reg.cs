@@ -22,12 +22,12 @@ namespace Controller.Reports.ReportClass
         /// </summary>
         const int highlightColor = 5592515;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an inward supply: Date1 date, C1 voucher no., C2 supplier, C3
         /// GSTIN, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, L1 voucher code.

@@ -26,12 +26,12 @@ namespace Controller.Reports.ReportClass
         /// </summary>
         const int totalRowFlag = 1;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: I1 flags (64 heading, 1 total), Date1 date, C1 voucher
         /// no., C2 party, C3 GSTIN, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, L1

@@ -15,12 +15,12 @@ namespace Controller.Reports.ReportClass
         RepOptionsDTO repOptions;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a voucher: Date1 date, C1 voucher no., C2 party, D1 value, C3
         /// e-way bill no., Date2 its date, Date3 valid up to, L1 voucher code.

@@ -14,12 +14,12 @@ namespace Controller.Reports.ReportClass
         RepOptionsDTO repOptions;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a goods voucher: Date1 date, C1 voucher type, C2 voucher no., C3
         /// party, D1 invoice value, C4 e-way bill no., L1 voucher code.

@@ -72,6 +72,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a liability document: Date1 date, C1 document no., C2 party, C3
         /// GSTIN, C4 state code, D1 to D5 taxable value, IGST, CGST, SGST/UTGST and cess, D6 paid,

@@ -19,12 +19,12 @@ namespace Controller.Reports.ReportClass
         int repMode;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a group or account: I1 its level (0 the group asked for), C1 name,
         /// D1 to D12 its net amount in each month of the period in order.

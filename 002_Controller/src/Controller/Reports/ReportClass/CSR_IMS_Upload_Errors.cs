@@ -34,7 +34,6 @@ namespace Controller.Reports.ReportClass
 			bool isWarning;
 			int errorCode;
 
-
             public UploadError(string fileName, string sheetName, int rowNo, string fieldName, string value, string message, long recordId, bool isWarning, int errorCode)
             {
                 this.fileName = fileName; this.sheetName = sheetName; this.rowNo = rowNo; this.fieldName = fieldName; this.value = value;
@@ -57,6 +56,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an upload error: C1 file, C2 sheet, I1 row no., C3 field, C4 value,
         /// C5 message, I2 = 1 for a warning, I3 error code, L1 record id.

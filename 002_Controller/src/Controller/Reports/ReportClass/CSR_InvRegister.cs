@@ -17,12 +17,12 @@ namespace Controller.Reports.ReportClass
         bool showItems;
         bool showTax;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a line: I1 kind (0 the voucher, 1 an item of it, 2 a tax of it),
         /// Date1 date, C1 voucher type, C2 voucher no., C3 party, item or tax, D1 quantity, D2

@@ -20,12 +20,12 @@ namespace Controller.Reports.ReportClass
         int repMode;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns: I1 = 0 the opening line (D1 quantity); other lines Date1 date, C1
         /// voucher type, C2 voucher no., C3 barcode, D1 quantity in, D2 quantity out, L1 voucher
@@ -52,7 +52,7 @@ namespace Controller.Reports.ReportClass
                 return SR.Row(new List<object> { null, "", "", "Opening" + (string.IsNullOrEmpty(itemName) ? "" : " - " + itemName), null, null, openingQty }, SpecialEffectsConstants.SPECIAL_EFFECTS_STATIC_DETAILS);
             }
             closingQty = Math.Round(closingQty + (double)v[4] - (double)v[5], 3);
-            v.Add(closingQty);
+            v[6] = closingQty;
             return SR.VchRow(recordset, "L1", v);
         }
 	}

@@ -16,12 +16,12 @@ namespace Controller.Reports.ReportClass
         int repMode;
         long itemId;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a change: C1 item, Date1 effective from, C2 old tax category, D1
         /// its rate, C3 new tax category, D2 its rate, C4 changed by.

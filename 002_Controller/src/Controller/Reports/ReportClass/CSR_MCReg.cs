@@ -20,6 +20,7 @@ namespace Controller.Reports.ReportClass
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a stock movement of a material centre: Date1 date, C1 voucher
         /// type, C2 voucher no., C3 material centre, C4 item, D1 quantity in, D2 quantity out, L1
@@ -44,7 +45,7 @@ namespace Controller.Reports.ReportClass
             List<object> v = SR.Values(recordset, getFieldsInfo(), SRC);
             if ((string)v[3] == curMC) v[3] = ""; else { curMC = (string)v[3]; mcBal = 0; }
             mcBal = Math.Round(mcBal + (double)v[5] - (double)v[6], 3);
-            v.Add(mcBal);
+            v[7] = mcBal;
             return SR.VchRow(recordset, "L1", v);
         }
 	}

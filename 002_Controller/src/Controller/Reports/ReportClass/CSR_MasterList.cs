@@ -20,12 +20,12 @@ namespace Controller.Reports.ReportClass
         List<SRFieldInfoDTO> fieldInfos;
         readonly MastConfigService mastConfigService;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a master: C1 name, C2 alias, C3 group, D1 opening balance (debit
         /// positive), L1 master code.

@@ -17,12 +17,12 @@ namespace Controller.Reports.ReportClass
         readonly MastConfigService mastConfigService;
         bool showInactive;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a master: C1 name, C2 alias, C3 group, C4 print name, I1 = 1 when
         /// inactive, L1 master code.

@@ -14,12 +14,12 @@ namespace Controller.Reports.ReportClass
         RepOptionsDTO repOptions;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a field the logged action changed: C1 field, C2 value before, C3
         /// value after.

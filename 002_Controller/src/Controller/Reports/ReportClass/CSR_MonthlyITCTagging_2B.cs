@@ -18,12 +18,12 @@ namespace Controller.Reports.ReportClass
         RepOptionsDTO repOptions;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a supplier invoice in GSTR-2B: C1 month, C2 supplier, C3 GSTIN, C4
         /// invoice no., Date1 invoice date, D1 ITC available, D2 ITC tagged (claimed) for the month.

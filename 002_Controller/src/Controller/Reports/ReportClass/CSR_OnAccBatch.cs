@@ -18,12 +18,12 @@ namespace Controller.Reports.ReportClass
         List<SRFieldInfoDTO> fieldInfos;
         readonly TranServices tranServices;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of an on-account entry of a batch: C1 batch, Date1 date, C2 voucher
         /// no., C3 party, D1 amount, D2 amount adjusted, L1 voucher code.

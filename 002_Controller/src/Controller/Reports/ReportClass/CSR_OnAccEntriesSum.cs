@@ -15,12 +15,12 @@ namespace Controller.Reports.ReportClass
         int repMode;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a party: C1 party, L1 number of on-account entries, D1 their
         /// amount, D2 the part adjusted against bills since.

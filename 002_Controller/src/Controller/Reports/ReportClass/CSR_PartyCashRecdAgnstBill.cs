@@ -15,12 +15,12 @@ namespace Controller.Reports.ReportClass
         int repMode;
         List<SRFieldInfoDTO> fieldInfos;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a cash receipt against a bill: C1 party, C2 bill no., Date1 bill
         /// date, D1 bill amount, Date2 date received, D2 cash received, L1 voucher code.

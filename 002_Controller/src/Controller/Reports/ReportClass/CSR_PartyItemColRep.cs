@@ -26,12 +26,12 @@ namespace Controller.Reports.ReportClass
         int repMode;
         string partyName;
 
-
         public RepOptionsDTO RepOpt { get { return repOptions; } set { repOptions = value; } }
         public List<SRFieldInfoDTO> FieldsInfo { get { return getFieldsInfo(); } }
         public void init(RepOptionsDTO p_RepOpt) { repOptions = p_RepOpt; fieldInfos = null; if (p_RepOpt != null) reset(); }
         public bool generateReport() { return repOptions != null; }
         public List<ReportColumnInfo> getColumns() { return SR.Columns(getFieldsInfo()); }
+
         /// <summary>
         /// Recordset columns of a party: C1 party, then D1 on: its quantity (or amount) of each
         /// item chosen, names in the options' GeneralList2Col in order (at most maxColumns).

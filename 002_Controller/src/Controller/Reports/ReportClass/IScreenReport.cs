@@ -58,6 +58,17 @@ namespace Controller.Reports.ReportClass
         /// screens spell with them in other places (CSR_BillsRecPay_FIFO for CSR_BillsRecPayFIFO).
         /// </summary>
         static Dictionary<string, Func<IScreenReport>> looseMap;
+        /// <summary>
+        /// Names the screens open some reports by (the engine's report names, or misspelt) and the
+        /// class that lays out each.
+        /// </summary>
+        static readonly Dictionary<string, string> aliases = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "CSR_Brockerage", "CSR_Brokerage" }, { "CSR_BrockerageSum", "CSR_BrokerageSum" },
+            { "CSR_GSTR1A", "CSR_GST_RFD_S01A" }, { "CSR_GSTRefund_S04", "CSR_GST_RFD_S04" },
+            { "CSR_GSTRefund_S05", "CSR_GST_RFD_S05" }, { "CSR_GSTRefund_S05B", "CSR_GST_RFD_S05B" },
+            { "CSR_GST_R1_wefAug2020", "CSR_GSTR1" },
+        };
         static bool m_init = false;
         private static readonly object _initLock = new object();
 
@@ -94,6 +105,8 @@ namespace Controller.Reports.ReportClass
             }
             Func<IScreenReport> ctor;
             if (csrName == null) return null;
+            string real;
+            if (aliases.TryGetValue(csrName, out real)) csrName = real;
             return map.TryGetValue(csrName, out ctor) || looseMap.TryGetValue(csrName.Replace("_", ""), out ctor) ? ctor() : null;
         }
     }

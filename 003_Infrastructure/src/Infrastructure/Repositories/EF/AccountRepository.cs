@@ -66,15 +66,14 @@ namespace Infrastructure.Repositories.EF
                 msg = "Account not found.";
                 return false;
             }
-            var beforeName = acc.Name;
-            ShortMasterStore.ApplyJson(acc, filldata, fieldnames);
-            var clash = ShortMasterStore.FindByName(oDbcontext, accType, acc.Name);
-            if (string.IsNullOrWhiteSpace(acc.Name) || (clash != null && clash.Code != acc.Code))
+            string newName = ShortMasterStore.NameAfterApply(acc, filldata, fieldnames);
+            bool clash = ShortMasterStore.NameUsedByOther(oDbcontext, accType, newName, acc.Code);
+            if (string.IsNullOrWhiteSpace(newName) || clash)
             {
-                msg = string.IsNullOrWhiteSpace(acc.Name) ? "Name cannot be blank." : "'" + acc.Name + "' already exists.";
-                acc.Name = beforeName;
+                msg = string.IsNullOrWhiteSpace(newName) ? "Name cannot be blank." : "'" + newName + "' already exists.";
                 return false;
             }
+            ShortMasterStore.ApplyJson(acc, filldata, fieldnames);
             acc.ModifiedOn = DateTime.Now;
             oDbcontext.SaveChanges();
             return true;

@@ -64,15 +64,14 @@ namespace Infrastructure.Repositories.EF
                 msg = "Bill sundry not found.";
                 return false;
             }
-            var beforeName = bs.Name;
-            ShortMasterStore.ApplyJson(bs, filldata, fieldnames);
-            var clash = ShortMasterStore.FindByName(oDbcontext, bsType, bs.Name);
-            if (string.IsNullOrWhiteSpace(bs.Name) || (clash != null && clash.Code != bs.Code))
+            string newName = ShortMasterStore.NameAfterApply(bs, filldata, fieldnames);
+            bool clash = ShortMasterStore.NameUsedByOther(oDbcontext, bsType, newName, bs.Code);
+            if (string.IsNullOrWhiteSpace(newName) || clash)
             {
-                msg = string.IsNullOrWhiteSpace(bs.Name) ? "Name cannot be blank." : "'" + bs.Name + "' already exists.";
-                bs.Name = beforeName;
+                msg = string.IsNullOrWhiteSpace(newName) ? "Name cannot be blank." : "'" + newName + "' already exists.";
                 return false;
             }
+            ShortMasterStore.ApplyJson(bs, filldata, fieldnames);
             bs.ModifiedOn = DateTime.Now;
             oDbcontext.SaveChanges();
             return true;

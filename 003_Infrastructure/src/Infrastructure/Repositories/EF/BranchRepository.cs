@@ -59,15 +59,14 @@ namespace Infrastructure.Repositories.EF
 					msg = "Branch not found.";
 					return false;
 				}
-				string before = branch.Name;
-				ShortMasterStore.ApplyJson(branch, filldata, fieldnames);
-				var clash = ShortMasterStore.FindByName(oDbcontext, branchType, branch.Name);
-				if (string.IsNullOrWhiteSpace(branch.Name) || (clash != null && clash.Code != branch.Code))
+				string newName = ShortMasterStore.NameAfterApply(branch, filldata, fieldnames);
+				bool clash = ShortMasterStore.NameUsedByOther(oDbcontext, branchType, newName, branch.Code);
+				if (string.IsNullOrWhiteSpace(newName) || clash)
 				{
-					msg = string.IsNullOrWhiteSpace(branch.Name) ? "Name cannot be blank." : "'" + branch.Name + "' already exists.";
-					branch.Name = before;
+					msg = string.IsNullOrWhiteSpace(newName) ? "Name cannot be blank." : "'" + newName + "' already exists.";
 					return false;
 				}
+				ShortMasterStore.ApplyJson(branch, filldata, fieldnames);
 				branch.ModifiedOn = DateTime.Now;
 				oDbcontext.SaveChanges();
 				return true;

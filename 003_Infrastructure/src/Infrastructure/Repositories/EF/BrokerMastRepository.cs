@@ -60,15 +60,14 @@ namespace Infrastructure.Repositories.EF
                 msg = "Broker not found.";
                 return false;
             }
-            var beforeName = broker.Name;
-            ShortMasterStore.ApplyJson(broker, filldata, fieldnames);
-            var clash = ShortMasterStore.FindByName(oDbcontext, brokerType, broker.Name);
-            if (string.IsNullOrWhiteSpace(broker.Name) || (clash != null && clash.Code != broker.Code))
+            string newName = ShortMasterStore.NameAfterApply(broker, filldata, fieldnames);
+            bool clash = ShortMasterStore.NameUsedByOther(oDbcontext, brokerType, newName, broker.Code);
+            if (string.IsNullOrWhiteSpace(newName) || clash)
             {
-                msg = string.IsNullOrWhiteSpace(broker.Name) ? "Name cannot be blank." : "'" + broker.Name + "' already exists.";
-                broker.Name = beforeName;
+                msg = string.IsNullOrWhiteSpace(newName) ? "Name cannot be blank." : "'" + newName + "' already exists.";
                 return false;
             }
+            ShortMasterStore.ApplyJson(broker, filldata, fieldnames);
             broker.ModifiedOn = DateTime.Now;
             oDbcontext.SaveChanges();
             return true;

@@ -50,15 +50,14 @@ namespace Infrastructure.Repositories.EF
                 msg = "'" + Name + "' not found.";
                 return false;
             }
-            string before = master.Name;
-            ShortMasterStore.ApplyJson(master, fieldnames);
-            var clash = ShortMasterStore.FindByName(oDbcontext, GType, master.Name);
-            if (string.IsNullOrWhiteSpace(master.Name) || (clash != null && clash.Code != master.Code))
+            string newName = ShortMasterStore.NameAfterApply(master, fieldnames);
+            bool clash = ShortMasterStore.NameUsedByOther(oDbcontext, GType, newName, master.Code);
+            if (string.IsNullOrWhiteSpace(newName) || clash)
             {
-                msg = string.IsNullOrWhiteSpace(master.Name) ? "Name cannot be blank." : "'" + master.Name + "' already exists.";
-                master.Name = before;
+                msg = string.IsNullOrWhiteSpace(newName) ? "Name cannot be blank." : "'" + newName + "' already exists.";
                 return false;
             }
+            ShortMasterStore.ApplyJson(master, fieldnames);
             master.ModifiedOn = DateTime.Now;
             oDbcontext.SaveChanges();
             return true;

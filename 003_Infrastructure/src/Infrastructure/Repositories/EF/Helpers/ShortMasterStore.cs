@@ -22,6 +22,28 @@ namespace Infrastructure.Repositories.EF.Helpers
                 .FirstOrDefault(m => (m.Name ?? string.Empty).Trim().ToUpperInvariant() == key);
         }
 
+        /// <summary>
+        /// True when a master of the type other than code already has the name (case and
+        /// surrounding spaces ignored). Safe after the record itself was renamed in memory.
+        /// </summary>
+        public static bool NameUsedByOther(IMasterDbContext db, short masterType, string name, long code)
+        {
+            string key = (name ?? string.Empty).Trim().ToUpperInvariant();
+            return db.Master1Set.Where(m => m.MasterType == masterType && m.Code != code).ToList()
+                .Any(m => (m.Name ?? string.Empty).Trim().ToUpperInvariant() == key);
+        }
+
+        /// <summary>
+        /// The name target would have after ApplyJson(target, json, fieldnames), worked out on a copy
+        /// so the tracked record stays as it is until the change is accepted.
+        /// </summary>
+        public static string NameAfterApply(Master1Entity target, string json, string fieldnames = null)
+        {
+            var probe = JsonConvert.DeserializeObject<Master1Entity>(JsonConvert.SerializeObject(target));
+            ApplyJson(probe, json, fieldnames);
+            return probe.Name;
+        }
+
         public static Master1Entity FindByCode(IMasterDbContext db, short masterType, long code)
             => db.Master1Set.FirstOrDefault(m => m.MasterType == masterType && m.Code == code);
 
