@@ -34,6 +34,8 @@ namespace Presentation
         {
             InitializeComponent();
             NavigationService.Instance.Initialize(MainFrame);
+            // Reports open through ReportLauncher, which hands them to the report presenter.
+            Views.Reports.ReportPresenter.Install();
             viewModel = new MainWindowViewModel(NavigationService.Instance);
             DataContext = viewModel;
             PreviewKeyDown += MainWindow_PreviewKeyDown;

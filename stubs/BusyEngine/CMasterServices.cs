@@ -26,5 +26,9 @@ namespace BusyEngine.BM2L
         public object TagMasterSeriesGrpCodeForCurUser() { return null; }
         public bool ValidMasterName(object p1, object p2, object p3, object p4, object p5, ref string p6) { return false; }
         public object getallmc(object p1, object p2) { return null; }
+        /// <summary>Closing stock of an item in a material centre (main unit; alternate unit in altQty). The stand-in keeps no stock: 0.</summary>
+        public double GetItemMCClosingBals(object itemCode, object mcCode, object date, out double altQty, object vchCode) { altQty = 0; return 0; }
+        /// <summary>Closing balance of an account. The stand-in keeps no books: 0.</summary>
+        public double GetAccClosingBals(object accCode, object date, out double altBal, object vchCode) { altBal = 0; return 0; }
     }
 }

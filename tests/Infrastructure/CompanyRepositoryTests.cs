@@ -143,6 +143,12 @@ namespace Tests.Infrastructure
                 Assert.Equal("2023-24, 2025-26", c.CompFYStr);
                 Assert.Equal(new[] { "2023", "2025" }, repo.getAllFinYears("", "1001"));
                 Assert.Empty(repo.getAllFinYears("", "Backup"));
+
+                Assert.False(repo.deleteCompanyYear("1001", 2024, out err));
+                Assert.True(repo.deleteCompanyYear("1001", 2023, out err));
+                Assert.Equal(new[] { "2025" }, repo.getAllFinYears("", "1001"));
+                Assert.False(repo.deleteCompanyYear("1001", 2025, out err));
+                Assert.Contains("only", err);
                 Assert.False(repo.isCompanyDatabaseInUse("1001"));
 
                 // A Jet lock file entry of this computer is the program itself; another computer's is another user.

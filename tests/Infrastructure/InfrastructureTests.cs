@@ -59,6 +59,9 @@ namespace Tests.Infrastructure
             Assert.IsType<TDSMastRepository>(ServiceRegistry.Resolve<ITDSMastRepository>());
             Assert.IsType<BranchSyncRepository>(ServiceRegistry.Resolve<IBranchSyncRepository>());
             Assert.IsType<BankFeedRepository>(ServiceRegistry.Resolve<IBankFeedRepository>());
+            Assert.IsType<ShortMasterRepository>(ServiceRegistry.Resolve<IShortMasterRepository>());
+            Assert.IsType<UserPref1Repository>(ServiceRegistry.Resolve<IUserPref1Repository>());
+            Assert.IsType<MastListingRepository>(ServiceRegistry.Resolve<IMastListingRepository>());
             Assert.IsType<BarCodeRepository>(ServiceRegistry.Resolve<global::Controller.Printing.Barcode_Printing.Interfaces.IBarCodeRepository>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);

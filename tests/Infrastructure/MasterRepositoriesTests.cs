@@ -225,6 +225,10 @@ namespace Tests.Infrastructure
 
             Assert.True(repo.modifyBSMast("{\"Name\":\"Freight\",\"Option1\":4}", "Option1", ref msg));
             Assert.Equal(4, repo.getBSNatureByName("Freight"));
+            var dto = repo.getBSMastDTOByName("freight");
+            Assert.Equal(4, dto.BSNatureInt);
+            Assert.True(dto.MRPOverNAbove);
+            Assert.Null(repo.getBSMastDTOByName("Discount"));
         }
 
         [Fact]

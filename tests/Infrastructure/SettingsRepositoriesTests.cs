@@ -55,12 +55,12 @@ namespace Tests.Infrastructure
             string msg = "";
             Assert.False(repo.HasOptionalFields(2));
             Assert.False(repo.SaveConfig(new MastConfigDTO { MasterType = 2, NoOfFld = -1 }, ref msg));
-            Assert.True(repo.SaveConfig(new MastConfigDTO { MasterType = 2, NoOfFld = 3, OF = "Size,Colour,Fit" }, ref msg));
+            Assert.True(repo.SaveConfig(new MastConfigDTO { MasterType = 2, NoOfFld = 3, OF = new[] { "Size", "Colour", "Fit" } }, ref msg));
             repo.SaveActionData(2, true);
 
             Assert.True(repo.HasOptionalFields(2));
             Assert.Equal(3, repo.GetOptionalFieldCount(2));
-            Assert.Equal("Size,Colour,Fit", repo.LoadConfig(2).OF);
+            Assert.Equal(new[] { "Size", "Colour", "Fit" }, repo.LoadConfig(2).OF);
             Assert.Equal(0, repo.GetOptionalFieldCount(6));
         }
 

@@ -44,6 +44,31 @@ namespace Tests.Reports
         }
 
         [Fact]
+        public void MenuCodeFromTheCatalogueOpensItsReport()
+        {
+            var shown = new List<(RepOptionsDTO opt, List<int> options, bool showOptions)>();
+            ReportLauncher.Presenter = (o, ids, show) => { shown.Add((o, ids, show)); return true; };
+            try
+            {
+                Assert.True(ReportLauncher.LaunchByMenuCode("M09-02-06"));      // Account Books > Purchase Register
+                RepOptionsDTO opt = shown[0].opt;
+                Assert.Equal(21, opt.RepID);
+                Assert.Equal("CSR_AccRegister", opt.CsrName);
+                Assert.Equal(2, opt.tmpVchType);                                 // purchase vouchers
+                Assert.Equal("Purchase Register", opt.Caption);
+                Assert.NotNull(global::Controller.Reports.ReportClass.ScreenReportFactory.Create(opt.CsrName));
+
+                Assert.True(ReportLauncher.LaunchByRepID(4035));                 // E-Invoice Audit, as the dashboard opens it
+                Assert.Equal("CSR_EInvoiceAudit", shown[1].opt.CsrName);
+                Assert.Equal(new List<int> { 275, 1, 2 }, shown[1].options);
+
+                Assert.False(ReportLauncher.LaunchByMenuCode("M09-99-99"));
+                Assert.Equal(2, shown.Count);
+            }
+            finally { ReportLauncher.Presenter = null; }
+        }
+
+        [Fact]
         public void NothingOpensWithoutAPresenter()
         {
             ReportLauncher.Presenter = null;

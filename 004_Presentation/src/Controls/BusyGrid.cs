@@ -88,6 +88,8 @@ namespace Presentation.Controls
         {
             public int RowNo { get; }
             public bool Cancel { get; set; }
+            /// <summary>Why the row may not be deleted; shown to the user when Cancel is set.</summary>
+            public string strError { get; set; }
             public MyCanDeleteRowEventArgs(int row) { RowNo = row; }
         }
 
@@ -246,15 +248,15 @@ namespace Presentation.Controls
             set { fixedCols = value; dg.FrozenColumnCount = Math.Min(value, dg.Columns.Count); }
         }
 
-        public int GridWidth
+        public double GridWidth
         {
-            get { return double.IsNaN(Width) ? (int)ActualWidth : (int)Width; }
+            get { return double.IsNaN(Width) ? ActualWidth : Width; }
             set { Width = value; }
         }
 
-        public int GridHeight
+        public double GridHeight
         {
-            get { return double.IsNaN(Height) ? (int)ActualHeight : (int)Height; }
+            get { return double.IsNaN(Height) ? ActualHeight : Height; }
             set { Height = value; }
         }
 
@@ -676,7 +678,12 @@ namespace Presentation.Controls
             if (row < 0) return;
             var ask = new MyCanDeleteRowEventArgs(row);
             MyCanDeleteRow?.Invoke(this, ask);
-            if (ask.Cancel) return;
+            if (ask.Cancel)
+            {
+                if (!string.IsNullOrEmpty(ask.strError))
+                    Presentation.Services.PopupService.Instance.ShowError("Can't Delete !", ask.strError);
+                return;
+            }
             dg.CancelEdit();
             rows.RemoveAt(row);
             rows.Add(new GridRow(dg.Columns.Count));

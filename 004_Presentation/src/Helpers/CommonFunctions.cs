@@ -21,7 +21,7 @@ using Controller.Services;
 using Domain.Users.Core;
 namespace Presentation.Helpers
 {
-    public static class CommonFunctions
+    public static partial class CommonFunctions
     {
         /// <summary>True when keyboard focus is inside a QuaraNex that has a master attached (MasterType &gt; 0), e.g. item name — excludes free-text QuaraNex (MasterType = 0).</summary>
         public static bool focusedQuaraNexHasMaster()
@@ -867,7 +867,7 @@ namespace Presentation.Helpers
                     result.PriceDU = 0;
                 }
 
-                result.PricePU = CommonFnc.Text2Dbl(itemMast.SalePricePU);
+                result.PricePU = itemMast.SalePricePU;
                 result.MRP = itemMast.MRP;
                 result.DiscPercentage = itemMast.SalesDiscount;
                 // The compound discount is cleared when its stages add up to zero. The compound
@@ -898,7 +898,7 @@ namespace Presentation.Helpers
                     result.PriceDU = 0;
                 }
 
-                result.PricePU = CommonFnc.Text2Dbl(itemMast.PurcPricePU);
+                result.PricePU = itemMast.PurcPricePU;
                 result.MRP = itemMast.MRP;
                 result.DiscPercentage = itemMast.PurcDiscount;
                 result.CompoundDisc = BlankCompDiscStr(itemMast.CompoundPurcDisc) ? "" : itemMast.CompoundPurcDisc;

@@ -92,7 +92,7 @@ namespace Presentation.Helpers
         // Returns null if the resource can't be resolved (bad path / not packaged),
         // so callers can fall back gracefully instead of throwing.
         // =====================================================
-        public static ImageSource LoadImage(string relativePath)
+        public static ImageSource LoadImage(this string relativePath)
         {
             if (string.IsNullOrEmpty(relativePath)) return null;
 

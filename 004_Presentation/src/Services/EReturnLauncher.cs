@@ -11,6 +11,7 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
+using Controller.Reports;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Presentation.Commands;

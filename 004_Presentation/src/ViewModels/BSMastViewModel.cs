@@ -1664,7 +1664,7 @@ namespace Presentation.ViewModels
                 return;
             }
             // This check shows its own messages, so it returns here without a popup.
-            if (_mode == FormOpenType.MODIFY && !HoBoMasterRights.canSaveModify(MastTag.BILLSUNDRY, _oldAccName))
+            if (_mode == FormOpenType.MODIFY && !HoBoMasterRights.canSaveModify((int)MastTag.BILLSUNDRY, _oldAccName))
                 return;
             if (string.IsNullOrWhiteSpace(BillSundry?.Name))
             {
@@ -2379,7 +2379,7 @@ namespace Presentation.ViewModels
                     "You are not allowed to delete this master.");
                 return;
             }
-            if (!HoBoMasterRights.canDelete(MastTag.BILLSUNDRY, _oldAccName))
+            if (!HoBoMasterRights.canDelete((int)MastTag.BILLSUNDRY, _oldAccName))
                 return;
 
             // Delete works only on a record that has been loaded and saved. It refuses when

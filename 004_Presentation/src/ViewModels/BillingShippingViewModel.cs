@@ -1435,7 +1435,7 @@ namespace Presentation.ViewModels
 
                         // Show confirmation using centralized PopupService with callback handlers
                         Presentation.Services.PopupService.Instance.ShowMessage(
-                            Presentation.Services.MessageBoxType.Information,
+                            Presentation.ViewModels.MessageBoxType.Information,
                             "Confirm Change",
                             "Changing to 'As Per Party Master' will disable editing of billing details.\n" +
                             "The current data will be retained but you'll need to pick a party.\n\n" +

@@ -824,7 +824,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private void ExecuteConfigureCreditLimit()
         {
-            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.CreditLimitOptions, isModal: true);
+            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.CreditLimitOptions, isPopupMode: true);
             var vm = CurrentPopupPage.DataContext as ConfigSettingsPopupViewModel;
             if (vm != null)
             {
@@ -850,7 +850,7 @@ namespace Presentation.ViewModels
 
         private void OpenCostCentres()
         {
-            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.CostCentres, isModal: true);
+            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.CostCentres, isPopupMode: true);
             var vm = CurrentPopupPage.DataContext as ConfigSettingsPopupViewModel;
             if (vm != null)
             {
@@ -877,7 +877,7 @@ namespace Presentation.ViewModels
 
         private void OpenMultipleAliases()
         {
-            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.MultipleAccountAliases, isModal: true);
+            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.MultipleAccountAliases, isPopupMode: true);
             var vm = CurrentPopupPage.DataContext as ConfigSettingsPopupViewModel;
             if (vm != null)
             {
@@ -903,7 +903,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private void OpenBillByBill()
         {
-            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.BillReferenceGroup, isModal: true);
+            CurrentPopupPage = new ConfigSettingsPopup(ConfigSettingsFormType.BillReferenceGroup, isPopupMode: true);
             var vm = CurrentPopupPage.DataContext as ConfigSettingsPopupViewModel;
             if (vm != null)
             {

@@ -69,8 +69,8 @@ namespace Presentation.ViewModels
 
             // A null can-execute delegate is passed, so both commands are treated as always
             // enabled.
-            SaveCommand = new RelayCommand(parameter => save(), (Func<object, bool>)null);
-            DefaultCommand = new RelayCommand(parameter => setDefaults(), (Func<object, bool>)null);
+            SaveCommand = new RelayCommand(parameter => save(), (Predicate<object>)null);
+            DefaultCommand = new RelayCommand(parameter => setDefaults(), (Predicate<object>)null);
 
             // Initialize default captions
             setDefaults();

@@ -432,7 +432,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private void onCancelCommand()
         {
-            RequestClose?.Invoke(this, new ItemDescConfigResultEventArgs(isSelected: false));
+            RequestClose?.Invoke(this, new ItemDescConfigResultEventArgs(saved: false));
             OnCloseRequested?.Invoke();
         }
 
@@ -795,7 +795,7 @@ namespace Presentation.ViewModels
             }
 
             // Result arrays are 1-based: entry n holds line n, and index 0 is left unused.
-            var result = new ItemDescConfigResultEventArgs(isSelected: true)
+            var result = new ItemDescConfigResultEventArgs(saved: true)
             {
                 NoOfLines = noOfLines
             };
@@ -889,7 +889,7 @@ namespace Presentation.ViewModels
                 }
             }
 
-            var result = new ItemDescConfigResultEventArgs(isSelected: true)
+            var result = new ItemDescConfigResultEventArgs(saved: true)
             {
                 NoOfLines = noOfLines
             };

@@ -1232,7 +1232,7 @@ namespace Presentation.ViewModels
                     // the user confirms that popup.
                     Saved?.Invoke(this, _invoiceCompInfoDTO);
                     PopupService.Instance.ShowSuccess("Success", "Body configuration saved successfully!",
-                        onOk: () => NavigationService.Instance.GoBack());
+                        onClose: () => NavigationService.Instance.GoBack());
                     break;
                 default:
                     PopupService.Instance.ShowError("Validation Error", $"Total Characters must be 80 / 96 / 136 (got {uiSum})");

@@ -388,9 +388,9 @@ namespace Presentation.ViewModels
                 long groupCode = _masterService.getMasterCode(selectedVoucherSeriesGroup, 51);
                 _currentConfig = new VchSeriesGrpConfigDTO
                 {
-                    TmpVchSerGrpCode = groupCode,
-                    VchSeriesCodeCol = new System.Collections.ObjectModel.Collection<object>(),
-                    VatAccCol = new System.Collections.ObjectModel.Collection<object>()
+                    TmpVchSerGrpCode = (int)groupCode,
+                    VchSeriesCodeCol = new System.Collections.Generic.List<object>(),
+                    VatAccCol = new System.Collections.Generic.List<object>()
                 };
             }
             else

@@ -10,6 +10,7 @@ using Controller.DTOs;
 using Controller.Registry;
 using Domain.DTOs;
 using Presentation.Services;
+using Constants = Controller.Constants;
 
 namespace Presentation.ViewModels
 {

@@ -265,7 +265,7 @@ namespace Presentation.ViewModels
                                           + " Connect internet to review.";
                                     PopupService.Instance
                                         .ShowMessageWithResultSync(
-                                            Presentation.Services.MessageBoxType.Warning,
+                                            Presentation.ViewModels.MessageBoxType.Warning,
                                             title, msg, "OK");
                                 }
                                 else if (string.Compare(InvoiceNumber, dtoVch.VchNo,

@@ -257,11 +257,11 @@ namespace Presentation.ViewModels
             {
                 // The displayed group changes only on a confirmed result that carries a series; a
                 // cancel leaves MasterSeriesGroupCol as it was.
-                if (e.IsConfirmed && e.ConfirmedSeries != null)
+                if (e.IsSaved && e.TagSeriesName != null)
                 {
-                    MasterSeriesGroupCol = e.ConfirmedSeries.Name;
+                    MasterSeriesGroupCol = e.TagSeriesName;
                 }
-                isConfirmed                    = e.IsConfirmed;
+                isConfirmed                    = e.IsSaved;
                 masterSeriesWaitFrame.Continue  = false;
             }
         }

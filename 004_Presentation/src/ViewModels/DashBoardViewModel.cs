@@ -201,7 +201,7 @@ namespace Presentation.ViewModels
 
                 if (!File.Exists(setupPath))
                 {
-                    PopupService.Instance.ShowBusyOverlay("Downloading " + toolName + "...", "Please wait", isDeterminate: false, showProgressBar: false);
+                    PopupService.Instance.ShowBusyOverlay("Downloading " + toolName + "...", "Please wait", showProgressBar: false);
                     downloading = true;
                     using (var client = new WebClient())
                     {

@@ -236,11 +236,15 @@ namespace Presentation.ViewModels
             }
         }
 
+        /// <summary>True once OK has been chosen (the page reads it through FrmItemDiscount.IsSaved).</summary>
+        public bool IsSaved { get; private set; }
+
         private void OkCommandExecute(object? obj)
         {
-            // Looks up the main window and discards the result, so OK currently changes nothing
+            // Looks up the main window and discards the result; OK only marks the entry as saved
             // and closes nothing.
             _ = Application.Current.MainWindow as MainWindow;
+            IsSaved = true;
         }
 
         /// <summary>

@@ -121,7 +121,7 @@ namespace Presentation.ViewModels
            {
                if (obj is DependencyObject d)
                {
-                   var nav = NavigationService.GetNavigationService(d);
+                   var nav = System.Windows.Navigation.NavigationService.GetNavigationService(d);
                    if (nav != null && nav.CanGoBack)
                    {
                        nav.GoBack();

@@ -284,7 +284,7 @@ namespace Presentation.ViewModels
 
                 // Each row handler is attached once here; Rows.Clear does not detach handlers from
                 // rows built by an earlier call.
-                foreach (var pending in _data.Pending)
+                foreach (var pending in _data.MissingMasters)
                 {
                     var row = new OcrMasterRowViewModel(pending, _data);
                     row.RowChanged += onRowChanged;
@@ -366,7 +366,7 @@ namespace Presentation.ViewModels
                 if (_data == null) { return null; }
                 // Rebuilds Pending from the rows so the operator's edits replace the pass's input
                 // list.
-                _data.Pending = Rows.Select(r => r.ToDto()).ToList();
+                _data.MissingMasters = Rows.Select(r => r.ToDto()).ToList();
                 return _data;
             }
             catch (Exception ex)

@@ -686,13 +686,13 @@ namespace Presentation.ViewModels
                           MessageBoxType.Warning,
                           "Warning",
                           result.ErrorMessage,
-                          okText: "Yes",
-                          cancelText: "No",
-                          onOk: () =>
+                          primaryButtonText: "Yes",
+                          secondaryButtonText: "No",
+                          onPrimary: () =>
                           {
                               validateStep2_CrNoteDate();
                           },
-                          onCancel: () =>
+                          onSecondary: () =>
                           {
                               // keep user on screen
                           });
@@ -749,13 +749,13 @@ namespace Presentation.ViewModels
                           MessageBoxType.Warning,
                           "Warning",
                           "Port Address details are blank. Do you want to continue?",
-                          okText: "Yes",
-                          cancelText: "No",
-                          onOk: () =>
+                          primaryButtonText: "Yes",
+                          secondaryButtonText: "No",
+                          onPrimary: () =>
                           {
                               validateStep4_FinalValidation();
                           },
-                          onCancel: () =>
+                          onSecondary: () =>
                           {
                               // keep user on screen
                           });

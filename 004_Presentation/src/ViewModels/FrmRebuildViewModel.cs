@@ -121,8 +121,7 @@ namespace Presentation.ViewModels
             System.Windows.Input.Mouse.OverrideCursor = Cursors.Wait;
 
             PopupService.Instance.ShowBusyOverlay(
-              "Reindex Databases process is running. Please wait...", "",
-              allowGlobalInput: false, centerInTile: false);
+              "Reindex Databases process is running. Please wait...", "");
 
             Message = "Please wait, reindexing databases for the company '" + _compName + "', " + _yearStr + ".";
             string strError = "";

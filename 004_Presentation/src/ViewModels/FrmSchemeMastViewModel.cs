@@ -915,7 +915,7 @@ namespace Presentation.ViewModels
             {
                 dto.PartyRange = 2;
                 dto.PartyGrpName = SelectParty?.Trim();
-                dto.tmpPartyGrpCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(dto.PartyGrpName, (int)MasterType.GRP_OF_PARTIES);
+                dto.tmpPartyGrpCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(dto.PartyGrpName, Controller.Constants.MasterConstants.AGRP_MAST);
             }
             else // "All Parties"
             {
@@ -1188,7 +1188,7 @@ namespace Presentation.ViewModels
 
             if (Party == "Group of Party")
             {
-                var grpCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectParty?.Trim(), (int)MasterType.GRP_OF_PARTIES);
+                var grpCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectParty?.Trim(), Controller.Constants.MasterConstants.AGRP_MAST);
                 if (grpCode == 0) return fail(SchemeField.SelectParty, "Invalid Party group name.");
             }
 

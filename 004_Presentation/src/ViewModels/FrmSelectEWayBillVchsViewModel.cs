@@ -918,12 +918,12 @@ namespace Presentation.ViewModels
                 // Get VchSeriesGroup code
                 long vchSeriesGrpCode = 0;
                 if (!string.IsNullOrEmpty(_selectedVchSeriesGroup) && _selectedVchSeriesGroup != "<<-ALL->>")
-                    vchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(_selectedVchSeriesGroup, (int)MasterType.VchSeriesGrp);
+                    vchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(_selectedVchSeriesGroup, Controller.Constants.MasterConstants.VCH_SERIES_GRP_MAST);
 
                 // Get warehouse code
                 long godownCode = 0;
                 if (_filterOnWH && !string.IsNullOrEmpty(_selectedWarehouse))
-                    godownCode = MasterHelper.MasterName2CodeIfExist(_selectedWarehouse, (int)MasterType.MultiGodown);
+                    godownCode = MasterHelper.MasterName2CodeIfExist(_selectedWarehouse, Controller.Constants.MasterConstants.MC_MAST);
 
                 bool excludeEWB = _excludeVoucherWithEWayBill;
 
@@ -1155,13 +1155,13 @@ namespace Presentation.ViewModels
                 // Unlike LoadList, "<<-ALL->>" is not excluded here and is passed to the
                 // name-to-code lookup.
                 if (!string.IsNullOrEmpty(_selectedVchSeriesGroup))
-                    vchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(_selectedVchSeriesGroup, (int)MasterType.VchSeriesGrp);
+                    vchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(_selectedVchSeriesGroup, Controller.Constants.MasterConstants.VCH_SERIES_GRP_MAST);
 
                 // Get warehouse code
                 bool filterOnWH = _filterOnWH;
                 long godownCode = 0;
                 if (filterOnWH && !string.IsNullOrEmpty(_selectedWarehouse))
-                    godownCode = MasterHelper.MasterName2CodeIfExist(_selectedWarehouse, (int)MasterType.MultiGodown);
+                    godownCode = MasterHelper.MasterName2CodeIfExist(_selectedWarehouse, Controller.Constants.MasterConstants.MC_MAST);
 
                 // Build RepOptionsDTO
                 RepOptionsDTO repOpt = null;
@@ -1552,12 +1552,12 @@ namespace Presentation.ViewModels
                     // Get filter values
                     long vchSeriesGrpCode = 0;
                     if (!string.IsNullOrEmpty(_selectedVchSeriesGroup))
-                        vchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(_selectedVchSeriesGroup, (int)MasterType.VchSeriesGrp);
+                        vchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(_selectedVchSeriesGroup, Controller.Constants.MasterConstants.VCH_SERIES_GRP_MAST);
 
                     bool filterOnWH = _filterOnWH;
                     long godownCode = 0;
                     if (filterOnWH && !string.IsNullOrEmpty(_selectedWarehouse))
-                        godownCode = MasterHelper.MasterName2CodeIfExist(_selectedWarehouse, (int)MasterType.MultiGodown);
+                        godownCode = MasterHelper.MasterName2CodeIfExist(_selectedWarehouse, Controller.Constants.MasterConstants.MC_MAST);
 
                     // Copy the collected voucher codes (1-based collection) into a list
                     List<long> vchCodeList = new List<long>();

@@ -200,7 +200,7 @@ namespace Presentation.ViewModels
                 // B2C transactions cannot have E-Invoice
                 if (value && _eInvB2CTran)
                 {
-                    PopupService.Instance.ShowWarning("E-Invoice", "E-Invoice can not be generated for B2C Transaction.", owner: null);
+                    PopupService.Instance.ShowWarning("E-Invoice", "E-Invoice can not be generated for B2C Transaction.");
                     onPropertyChanged(nameof(IsEInvoice));
                     return;
                 }
@@ -724,7 +724,7 @@ namespace Presentation.ViewModels
             string blsMsg = "";
             if (Controller.Helpers.CommonFnc.BLSExpired4BasicOnwardEditionInGSTIndia(ref blsMsg))
             {
-                PopupService.Instance.ShowError("Can't Proceed !", blsMsg, owner: null);
+                PopupService.Instance.ShowError("Can't Proceed !", blsMsg);
                 return;
             }
 
@@ -783,7 +783,7 @@ namespace Presentation.ViewModels
                         }
                         if (!string.IsNullOrWhiteSpace(errMsg))
                         {
-                            PopupService.Instance.ShowError("GSTIN Validate !!", errMsg, owner: null);
+                            PopupService.Instance.ShowError("GSTIN Validate !!", errMsg);
                             return;
                         }
                         view.UpdateFromDb = false;
@@ -792,7 +792,7 @@ namespace Presentation.ViewModels
                     {
                         if (!string.IsNullOrWhiteSpace(errMsg))
                         {
-                            PopupService.Instance.ShowError("GSTIN Validate !!", errMsg, owner: null);
+                            PopupService.Instance.ShowError("GSTIN Validate !!", errMsg);
                         }
                         return;
                     }
@@ -899,7 +899,7 @@ namespace Presentation.ViewModels
             }
             catch (Exception ex)
             {
-                PopupService.Instance.ShowError("GSTIN Validation Error", ex.Message, owner: null);
+                PopupService.Instance.ShowError("GSTIN Validation Error", ex.Message);
             }
         }
 
@@ -921,7 +921,7 @@ namespace Presentation.ViewModels
             {
                 if (string.IsNullOrWhiteSpace(Mode))
                 {
-                    PopupService.Instance.ShowWarning("Validation", "Please select Mode.", owner: null);
+                    PopupService.Instance.ShowWarning("Validation", "Please select Mode.");
                     return;
                 }
                 processAtSavingStep1();
@@ -1098,7 +1098,7 @@ namespace Presentation.ViewModels
                 var isPartyFromPricelevel = false;
                 // An unknown state name is passed through to the master lookup; the resulting code
                 // is stored as returned, while the name itself is kept separately in tmpStateName.
-                dto.DispatchStateCode = MasterHelper.masterName2CodeIfExist(State, (int)MasterType.STATE_UT, ref isPartyFromPricelevel);
+                dto.DispatchStateCode = MasterHelper.masterName2CodeIfExist(State, Controller.Constants.MasterConstants.STATE_MAST, ref isPartyFromPricelevel);
             }
             else
                 dto.DispatchStateCode = 0;
@@ -1154,7 +1154,7 @@ namespace Presentation.ViewModels
 
         private void extendValidityExecute(object? obj)
         {
-            PopupService.Instance.ShowInfo("Extend Validity", "E-Way Bill Validity Extension logic to be implemented.", owner: null);
+            PopupService.Instance.ShowInfo("Extend Validity", "E-Way Bill Validity Extension logic to be implemented.");
         }
 
         /// <summary>
@@ -1169,7 +1169,7 @@ namespace Presentation.ViewModels
                 long stateCode = 0;
                 if (!string.IsNullOrWhiteSpace(State))
                 {
-                    stateCode = MasterHelper.masterName2CodeIfExist(State, (short)MasterType.STATE_UT);
+                    stateCode = MasterHelper.masterName2CodeIfExist(State, Controller.Constants.MasterConstants.STATE_MAST);
                 }
 
                 if (!MasterHelper.GSTINValidation(Gstin.Trim(), stateCode, out errmsg) && !string.IsNullOrWhiteSpace(errmsg))
@@ -1475,7 +1475,7 @@ namespace Presentation.ViewModels
             }
             else if (!long.TryParse(pin, out _) || pin.Trim().Length != 6)
             {
-                PopupService.Instance.ShowError("Can't proceed !", $"The entered {fieldName}: {pin} must be a 6-digit and numeric value only.", owner: null);
+                PopupService.Instance.ShowError("Can't proceed !", $"The entered {fieldName}: {pin} must be a 6-digit and numeric value only.");
             }
             else
             {
@@ -1572,7 +1572,7 @@ private async Task checkDistanceAsync()
     (bool isAuthorized, string? authorizationError) = gwsService.AuthorizeToUseGSTService();
     if (!isAuthorized)
     {
-        PopupService.Instance.ShowError("Can't proceed !!", authorizationError ?? "Not authorized to use GST service.", owner: null);
+        PopupService.Instance.ShowError("Can't proceed !!", authorizationError ?? "Not authorized to use GST service.");
         return;
     }
 
@@ -1580,7 +1580,7 @@ private async Task checkDistanceAsync()
     bool isInternetConnected = await bwsService.isInternetAvailable();
     if (!isInternetConnected)
     {
-        PopupService.Instance.ShowError("Internet Connection Error !", "Internet Connection is not available. Please connect your machine to the internet.", owner: null);
+        PopupService.Instance.ShowError("Internet Connection Error !", "Internet Connection is not available. Please connect your machine to the internet.");
         return;
     }
 
@@ -1632,13 +1632,13 @@ private async Task checkDistanceWithDispatch(GWSService gwsService)
     if (success)
     {
         string msg = $"Approximate Distance\nfrom {fromPlace ?? ""} ({fromPincode}) to {toPlace ?? ""} ({toPincode})\nis {distance} Kms.";
-        var result = PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Information, "Check and Update Distance!", msg, "Update Distance", "Cancel", isAlreadyOnMainThread: false);
+        var result = PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Information, "Check and Update Distance!", msg, "Update Distance", "Cancel");
         // Distance changes only when the user picks the first button.
         if (result == 1) Distance = distance; // Update Distance
     }
     else if (!isPlacesNotFound && !string.IsNullOrWhiteSpace(error))
     {
-        PopupService.Instance.ShowError("Check Distance!", error, owner: null);
+        PopupService.Instance.ShowError("Check Distance!", error);
     }
 }
 
@@ -1698,7 +1698,7 @@ private async Task checkDistanceWithMCAndCompany(GWSService gwsService, string m
 
     if (!string.IsNullOrWhiteSpace(errStr))
     {
-        PopupService.Instance.ShowError("Check Distance!", errStr, owner: null);
+        PopupService.Instance.ShowError("Check Distance!", errStr);
     }
     else
     {
@@ -1760,12 +1760,12 @@ private async Task checkDistanceWithSingleSource(GWSService gwsService, string m
     if (success)
     {
         string msg = $"Approximate Distance\nfrom {finalFromPlace ?? ""} ({finalFromPincode}) to {finalToPlace ?? ""} ({finalToPincode})\nis {distance} Kms.";
-        var result = PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Information, "Check and Update Distance!", msg, "Update Distance", "Cancel", isAlreadyOnMainThread: false);
+        var result = PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Information, "Check and Update Distance!", msg, "Update Distance", "Cancel");
         if (result == 1) Distance = distance; // Update Distance
     }
     else if (!isPlacesNotFound && !string.IsNullOrWhiteSpace(error))
     {
-        PopupService.Instance.ShowError("Check Distance!", error, owner: null);
+        PopupService.Instance.ShowError("Check Distance!", error);
     }
 }
 

@@ -171,9 +171,7 @@ namespace Presentation.ViewModels
                         promptRAY = PopupService.Instance.GetOption3(
                             $"Proceeding to update Balance Sheet Stock\r\n at the end of {monthStr}",
                             "OK", "Skip", "All",
-                            "Update Balance Sheet Stock !",
-                            popUpIconType: 1,
-                            focusOnCancel: false);
+                            "Update Balance Sheet Stock !");
 
                         // Restore wait cursor
                         Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;

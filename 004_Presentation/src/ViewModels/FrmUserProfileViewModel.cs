@@ -950,7 +950,7 @@ namespace Presentation.ViewModels
 
         void openPriceChangeConfig(object obj)
         {
-            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PriceChangeConfig, allowToggleEditing: true, _mode);
+            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PriceChangeConfig, isPopupMode: true, _mode);
 
             if (popup.DataContext is ConfigSettingsPopupViewModel viewModel)
             {
@@ -981,7 +981,7 @@ namespace Presentation.ViewModels
         void openPrintDocumentConfig(object obj)
         {
             // Create popup with the correct form type for Printing of Documents
-            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PrintingOfDocuments, allowToggleEditing: true, _mode);
+            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PrintingOfDocuments, isPopupMode: true, _mode);
 
             // Set the popup page and open it
             if (popup.DataContext is ConfigSettingsPopupViewModel viewModel)
@@ -1010,7 +1010,7 @@ namespace Presentation.ViewModels
         void openDiscountChangeConfig(object obj)
         {
             // Create popup with the correct form type for Discount Change Config
-            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PriceChangeConfig, allowToggleEditing: true, _mode);
+            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PriceChangeConfig, isPopupMode: true, _mode);
 
             // Set the popup page and open it
             if (popup.DataContext is ConfigSettingsPopupViewModel viewModel)
@@ -1041,7 +1041,7 @@ namespace Presentation.ViewModels
         void openLastTransInSalesConfig(object obj)
         {
             // Create popup with the correct form type for Last Trans In Sales Config
-            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.ShowLastTransactions, allowToggleEditing: true, _mode);
+            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.ShowLastTransactions, isPopupMode: true, _mode);
 
             // Set the popup page and open it
             if (popup.DataContext is ConfigSettingsPopupViewModel viewModel)
@@ -1071,7 +1071,7 @@ namespace Presentation.ViewModels
         void openLastTransInPurcConfig(object obj)
         {
             // Create popup with the correct form type for Last Trans In Purc Config
-            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.ShowLastTransactions, allowToggleEditing: true, _mode);
+            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.ShowLastTransactions, isPopupMode: true, _mode);
 
             // Set the popup page and open it
             if (popup.DataContext is ConfigSettingsPopupViewModel viewModel)
@@ -1118,7 +1118,7 @@ namespace Presentation.ViewModels
         void openMarkupChangeConfig(object obj)
         {
             // Create popup with the correct form type for Markup Change Config
-            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PriceChangeConfig, allowToggleEditing: true, _mode);
+            ConfigSettingsPopup popup = new ConfigSettingsPopup(ConfigSettingsFormType.PriceChangeConfig, isPopupMode: true, _mode);
 
             // Set the popup page and open it
             if (popup.DataContext is ConfigSettingsPopupViewModel viewModel)

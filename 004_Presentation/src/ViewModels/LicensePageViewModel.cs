@@ -102,8 +102,8 @@ namespace Presentation.ViewModels
         {
             _popupHistory.Clear();
             var page = new frmDemoActivation(
-                onSoftLockRedirect: () => OpenSoftLockOTPRegPopup(),
-                onLockedRedirect: () => OpenDemoActivationOTPPopup());
+                onActivateLicense: () => OpenSoftLockOTPRegPopup(),
+                onActivateTrial: () => OpenDemoActivationOTPPopup());
 
             CurrentPopupPage = page;
             IsPopupOpen = true;
@@ -122,7 +122,7 @@ namespace Presentation.ViewModels
             // The verified callback pushes this page too, so a full chain is demo → OTP reg → reg,
             // and three closes are needed to leave it.
             CurrentPopupPage = new frmSoftLockOTPReg(
-                onVerified: () => OpenSoftLockRegPopup());
+                onValidateOtp: () => OpenSoftLockRegPopup());
         }
 
         private void OpenSoftLockRegPopup()

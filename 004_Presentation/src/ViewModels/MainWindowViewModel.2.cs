@@ -339,10 +339,10 @@ namespace Presentation.ViewModels
                 #region Masters module
 
                 case "M04-01":
-                    openAccountMasterList(group: (int)SystemPredefAcGroups.sundryDebtors);
+                    openAccountMasterList(groupCode: (int)SystemPredefAcGroups.sundryDebtors);
                     break;
                 case "M04-02":
-                    openAccountMasterList(group: (int)SystemPredefAcGroups.sundryCreditors);
+                    openAccountMasterList(groupCode: (int)SystemPredefAcGroups.sundryCreditors);
                     break;
                 case "M04-03":
                     openLocationMaster();

@@ -494,7 +494,7 @@ namespace Presentation.ViewModels
         void openBulkAcc()
         {
             // Bulk account creation is gated by the right to modify Item Master.
-            if (!MasterPolicy.canModify(MasterType.ItemMaster)())
+            if (!MasterPolicy.canModify(Domain._utils.MasterType.STOCK_ITEM)())
             {
                 PopupService.Instance.ShowWarning("Can't proceed !","You cannot create/modify master as you don't have rights to modify Item Master.");
                 return;
@@ -808,7 +808,7 @@ namespace Presentation.ViewModels
         void openDataSyncHO()
         {
             var orchestrator = new Presentation.Services.ReceiveDataFromBoOrchestrator();
-            orchestrator.ReceiveDataFromBo();
+            orchestrator.ReceiveDataFromBo(false);
         }
 
         void openDataSyncExplorer()
@@ -882,7 +882,7 @@ namespace Presentation.ViewModels
             if (isBusyFormOpen()) return;
             if (!userMayDataSync()) return;
             var orchestrator = new Presentation.Services.ReceiveDataFromBoOrchestrator();
-            orchestrator.ReceiveDataFromBo(silent: true);
+            orchestrator.ReceiveDataFromBo(automate: true);
         }
 
         static bool companyIsBranchOffice()

@@ -906,7 +906,7 @@ namespace Presentation.ViewModels
                 PopupService.Instance.ShowMessageWithResultSync(
                     MessageBoxType.Information, "Already Downloaded !!",
                     $"{m_reportName} for the month of '{MonthNames[monthNo]}' has already been downloaded. To re-download, click on the saved label.",
-                    "OK", "", showCancel: false);
+                    "OK", "");
                 return;
             }
 
@@ -1257,7 +1257,7 @@ namespace Presentation.ViewModels
                 PopupService.Instance.ShowMessageWithResultSync(
                     MessageBoxType.Information, "Already Downloaded !!",
                     $"{m_reportName} for the '{qNames[index]}' Quarter has already been downloaded. To re-download, click on the saved label.",
-                    "OK", "", showCancel: false);
+                    "OK", "");
                 return;
             }
             await cmdDownloadQtr_ClickAsync(index);
@@ -1511,7 +1511,7 @@ namespace Presentation.ViewModels
                     PopupService.Instance.ShowMessageWithResultSync(
                         MessageBoxType.Success, "Saved !!",
                         $"{m_reportName} saved successfully.",
-                        "OK", "", showCancel: false);
+                        "OK", "");
                 }
             }
 
@@ -1589,7 +1589,7 @@ namespace Presentation.ViewModels
                 PopupService.Instance.ShowMessageWithResultSync(
                     MessageBoxType.Success, "Saved !!",
                     $"{m_reportName} saved successfully.",
-                    "OK", "", showCancel: false);
+                    "OK", "");
                 // After a successful manual save the screen is closed instead of refreshed.
                 CloseRequested?.Invoke(this, EventArgs.Empty);
             }
@@ -3198,7 +3198,7 @@ namespace Presentation.ViewModels
                         {
                             PopupService.Instance.ShowMessageWithResultSync(
                                 MessageBoxType.Success, "Saved !!",
-                                getAutoSaveSuccessMsg(monthNo), "OK", "", showCancel: false);
+                                getAutoSaveSuccessMsg(monthNo), "OK", "");
                         }
                         m_downloaded = true;
                     }
@@ -3298,7 +3298,7 @@ namespace Presentation.ViewModels
                         {
                             PopupService.Instance.ShowMessageWithResultSync(
                                 MessageBoxType.Success, "Saved !!",
-                                getAutoSaveSuccessMsg(monthNo), "OK", "", showCancel: false);
+                                getAutoSaveSuccessMsg(monthNo), "OK", "");
                         }
                         m_downloaded = true;
                     }

@@ -204,7 +204,7 @@ namespace Presentation.ViewModels
                 CommonFnc.setBusyEnv();
 
                 // Resolve the data path before the list is read
-                if (GlobalVars.provider == (int)Basic.Enum.BackendProvider.Access)
+                if (GlobalVars.provider == Controller.Constants.Provider.access)
                 {
                     GlobalVars.dataPath = CommonFnc.getAccessDataPath();
                     DataPathSuffix = "(Data Path: " + GlobalVars.dataPath + ")";
@@ -332,7 +332,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            bool isAccess = GlobalVars.provider == (int)Basic.Enum.BackendProvider.Access;
+            bool isAccess = GlobalVars.provider == Controller.Constants.Provider.access;
             if (isAccess && !CommonFnc.hasFullAccessOnDataPath(GlobalVars.dataPath))
             {
                 PopupService.Instance.ShowError("Access Denied !", "You do not have 'Full Access' on specified data directory.", null);
@@ -460,7 +460,7 @@ namespace Presentation.ViewModels
 
             ObservableCollection<Company> companies = new ObservableCollection<Company>();
 
-            if (GlobalVars.provider == (int)Basic.Enum.BackendProvider.Access)
+            if (GlobalVars.provider == Controller.Constants.Provider.access)
             {
                 GlobalVars.dataPath = CommonFnc.getAccessDataPath();
                 DataPathSuffix = "(Data Path: " + GlobalVars.dataPath + ")";
@@ -612,7 +612,7 @@ namespace Presentation.ViewModels
                 if (curFy == 0)
                 {
                     // Clear any leaked multi-user flag from a previous session
-                    if (GlobalVars.provider == (int)Basic.Enum.BackendProvider.SqlServer)
+                    if (GlobalVars.provider == Controller.Constants.Provider.sqlserver)
                         companyService.restoreMultiUserMode(selected.Code);
 
                     // Ignore the saved FY and fall back to the latest existing year
@@ -763,7 +763,7 @@ namespace Presentation.ViewModels
                 if (curFy == 0)
                 {
                     // Clear any leaked multi-user flag from a previous session
-                    if (GlobalVars.provider == (int)Basic.Enum.BackendProvider.SqlServer)
+                    if (GlobalVars.provider == Controller.Constants.Provider.sqlserver)
                         companyService.restoreMultiUserMode(selected.Code);
 
                     // Ignore the saved FY and fall back to the latest existing year
@@ -1404,7 +1404,7 @@ namespace Presentation.ViewModels
                     try
                     {
                         // Multi-user mode is used only with the SQL Server backend.
-                        bool isMultiUser = Controller.Constants.GlobalVars.provider == (int)Basic.Enum.BackendProvider.SqlServer;
+                        bool isMultiUser = Controller.Constants.GlobalVars.provider == Controller.Constants.Provider.sqlserver;
                         Controller.BusyObjects.BusyObj.fi1.InitLayerWithoutDB(isMultiUser);
                     }
                     catch (Exception ex)

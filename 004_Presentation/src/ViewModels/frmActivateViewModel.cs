@@ -84,7 +84,7 @@ namespace Presentation.ViewModels
                     isReactivation:   false,
                     registeredMobile: null,
                     registeredEmail:  null,
-                    isDemoTrial:      true));
+                    isDemo:           true));
             }
             finally
             {
@@ -159,7 +159,7 @@ namespace Presentation.ViewModels
                     isReactivation:   checkResult.IsReactivation,
                     registeredMobile: checkResult.RegisteredMobile,
                     registeredEmail:  checkResult.RegisteredEmail,
-                    isDemoTrial:      false));
+                    isDemo:           false));
             }
             finally
             {

@@ -438,7 +438,7 @@ namespace Presentation.ViewModels
             {
                 PopupService.Instance.ShowError("License Not Active",
                     "No active license found. Please activate the product first.",
-                    onOk: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
+                    onClose: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
                 return;
             }
 
@@ -454,7 +454,7 @@ namespace Presentation.ViewModels
                 {
                     PopupService.Instance.ShowError("Connection Error",
                         dateResponse.ErrorMessage ?? "Could not reach the server. Please check your internet connection.",
-                        onOk: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
+                        onClose: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
                     return;
                 }
                 // The server date must match exactly the form "dd-MMM-yyyy" under the invariant
@@ -463,7 +463,7 @@ namespace Presentation.ViewModels
                     System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out serverDate))
                 {
                     PopupService.Instance.ShowError("Server Error", "Could not read server date.",
-                        onOk: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
+                        onClose: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
                     return;
                 }
 
@@ -473,13 +473,13 @@ namespace Presentation.ViewModels
                 if (contactsResponse.IsNetworkError)
                 {
                     PopupService.Instance.ShowError("Connection Error", "Could not reach the server. Please check your internet connection.",
-                        onOk: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
+                        onClose: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
                     return;
                 }
                 if (!contactsResponse.Success)
                 {
                     PopupService.Instance.ShowError("Could not load contacts", contactsResponse.ErrorMessage ?? "Please try again in a moment.",
-                        onOk: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
+                        onClose: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
                     return;
                 }
 
@@ -491,7 +491,7 @@ namespace Presentation.ViewModels
                 {
                     PopupService.Instance.ShowError("Email Not Registered",
                         "No SoftLock email is registered for this serial number.",
-                        onOk: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
+                        onClose: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
                     return;
                 }
 
@@ -570,7 +570,7 @@ namespace Presentation.ViewModels
             if (!Regex.IsMatch(email_otp, @"^\d{4}$"))
             {
                 PopupService.Instance.ShowError("Invalid OTP", "Please enter the 4-digit Email OTP.",
-                    onOk: () => RequestFocusField?.Invoke("TxtEmailOtp"));
+                    onClose: () => RequestFocusField?.Invoke("TxtEmailOtp"));
                 return;
             }
             // currentTokenId stays null if the automatic send at load failed. In that case
@@ -595,7 +595,7 @@ namespace Presentation.ViewModels
                 if (!response.Success)
                 {
                     PopupService.Instance.ShowError("Invalid OTP", response.ErrorMessage ?? "OTP is incorrect or has expired.",
-                        onOk: () => RequestFocusField?.Invoke("TxtEmailOtp"));
+                        onClose: () => RequestFocusField?.Invoke("TxtEmailOtp"));
                     return;
                 }
 
@@ -609,7 +609,7 @@ namespace Presentation.ViewModels
                 currentCooldownTimer.Stop();
                 CurrentCooldownSeconds = 0;
                 PopupService.Instance.ShowSuccess("OTP Validated", "Email OTP validated. You may now enter new details.",
-                    onOk: () => RequestFocusField?.Invoke("TxtNewEmail"));
+                    onClose: () => RequestFocusField?.Invoke("TxtNewEmail"));
             }
             finally
             {
@@ -692,13 +692,13 @@ namespace Presentation.ViewModels
             if (!string.IsNullOrWhiteSpace(NewEmail) && !Regex.IsMatch(email_otp, @"^\d{4}$"))
             {
                 PopupService.Instance.ShowError("Invalid OTP", "Please enter the 4-digit New Email OTP.",
-                    onOk: () => RequestFocusField?.Invoke("TxtNewEmailOtp"));
+                    onClose: () => RequestFocusField?.Invoke("TxtNewEmailOtp"));
                 return;
             }
             if (!string.IsNullOrWhiteSpace(NewMobile) && !Regex.IsMatch(mobile_otp, @"^\d{4}$"))
             {
                 PopupService.Instance.ShowError("Invalid OTP", "Please enter the 4-digit New Mobile OTP.",
-                    onOk: () => RequestFocusField?.Invoke("TxtNewMobileOtp"));
+                    onClose: () => RequestFocusField?.Invoke("TxtNewMobileOtp"));
                 return;
             }
 
@@ -725,7 +725,7 @@ namespace Presentation.ViewModels
                     // entered.
                     PopupService.Instance.ShowError("Invalid OTP",
                         verifyResponse.ErrorMessage ?? "OTP is incorrect or has expired.",
-                        onOk: () => RequestFocusField?.Invoke("TxtNewEmailOtp"));
+                        onClose: () => RequestFocusField?.Invoke("TxtNewEmailOtp"));
                     return;
                 }
 
@@ -746,7 +746,7 @@ namespace Presentation.ViewModels
                 }
 
                 PopupService.Instance.ShowSuccess("Updated", "The SoftLock email/mobile details have been updated successfully.",
-                    onOk: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
+                    onClose: () => RequestClose?.Invoke(this, System.EventArgs.Empty));
                 // The dialog stays open until the user presses OK, and closing is deferred to that
                 // callback. The finally block still clears IsBusy after this return.
                 return;

@@ -330,7 +330,7 @@ namespace Presentation.ViewModels
                return;
 
             // Master code 0 is excluded, and each party is looked up once.
-            var masterCodes = tran2.Select(t2 => t2.MasterCode1).Distinct().Where(code => code != 0).ToList();
+            var masterCodes = tran2.Select(t2 => t2.MasterCode1 ?? 0).Distinct().Where(code => code != 0).ToList();
             if (masterCodes.Count == 0)
                return;
 

@@ -629,7 +629,7 @@ namespace Presentation.ViewModels
                 // last-validated date shows "NA", but a missing cancellation date shows blank,
                 // since an active GSTIN has none.
                 RegistrationDt = details.RegistrationDate != DateTime.MinValue ? CommonFnc.formatDate(details.RegistrationDate, true) : "NA";
-                CancellationDt = details.CancellationDate != DateTime.MinValue ? CommonFnc.formatDate(details.CancellationDate, true) : "";
+                CancellationDt = details.CxDt != DateTime.MinValue ? CommonFnc.formatDate(details.CxDt, true) : "";
                 LastValidatedOn = details.LastValidatedOn != DateTime.MinValue ? CommonFnc.formatDate(details.LastValidatedOn, true) : "NA";
                 FilingMode = details.FilingMode;
                 DealerType1 = details.DealerType;

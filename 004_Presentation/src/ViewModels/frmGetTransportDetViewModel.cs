@@ -13,6 +13,7 @@ using Commands = Presentation.Commands;
 
 using Controller.Interfaces;
 using Newtonsoft.Json;
+using EnumVchType = Controller.Constants.EnumVchType;
 using Newtonsoft.Json.Linq;
 
 
@@ -303,7 +304,7 @@ namespace Presentation.ViewModels
             if (CommonFnc.ifZeroDate(grDate)) grDate = _vchDate;
             GRDate = grDate.ToString("dd-MM-yyyy");
 
-            int mode = vchOtherInfo.TransportMode;
+            int mode = vchOtherInfo.TransportModeCode;
             // The stored mode is an index into ModeOfTransportList, so 0 is Road, 1 Air, 2 Rail
             // and 3 Ship. Reordering that list changes the meaning of saved data. An out-of-range
             // value leaves ModeOfTransport unset.

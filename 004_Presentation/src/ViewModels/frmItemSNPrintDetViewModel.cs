@@ -1,4 +1,5 @@
 using Controller;
+using Constants = Controller.Constants;
 using Controller.BusyObjects;
 using Controller.Enum;
 using Controller.Registry;
@@ -2389,7 +2390,7 @@ namespace Presentation.ViewModels
                 Presentation.Services.PopupService.Instance.ShowSuccess(
                     "Saved !",
                     $"{getSavedConfigDescription()} has been saved successfully.",
-                    onClosed: () => executeBackCommand());
+                    onClose: () => executeBackCommand());
             }
             finally
             {

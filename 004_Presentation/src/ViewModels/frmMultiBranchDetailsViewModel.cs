@@ -19,7 +19,7 @@ using Controller.DTOs;
 
 namespace Presentation.ViewModels
 {
-    public class frmMultiBranchDetailsViewModel : INotifyPropertyChanged, IDataErrorInfo
+    public partial class frmMultiBranchDetailsViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         /// <summary>
         /// Appends a timestamped line to a trace file. Write failures are ignored so that tracing

@@ -15,6 +15,7 @@ using Controller.Reports.OnEnterHandlers;
 using Controller.Reports.OnEnterHandlers.Handlers;
 using Controller.Helpers;
 using Controller.Constants;
+using VchType = Domain.Enums.VchType;
 using Application = System.Windows.Application;
 
 namespace Presentation.ViewModels
@@ -632,20 +633,20 @@ namespace Presentation.ViewModels
             Page page;
             if (chkVchType == (int)VchType.Journal)
             {
-                page = new CreateAccVchDoubleEntry((short)chkVchType, frmNavigation.MODIFY_REC, p_VchCode);
+                page = new CreateAccVchDoubleEntry((short)chkVchType, FormOpenType.MODIFY, p_VchCode);
             }
             else if (chkVchType == (int)VchType.Indent || chkVchType == (int)VchType.SaleQuot)
             {
                 // Indent and sale quotation follow the company's entry mode; every other type
                 // opens double-entry.
                 if (CompSettings.DoubleEntry)
-                    page = new CreateAccVchDoubleEntry((short)chkVchType, frmNavigation.MODIFY_REC, p_VchCode);
+                    page = new CreateAccVchDoubleEntry((short)chkVchType, FormOpenType.MODIFY, p_VchCode);
                 else
-                    page = new CreateAccVchSingleEntry((short)chkVchType, frmNavigation.MODIFY_REC, p_VchCode);
+                    page = new CreateAccVchSingleEntry((short)chkVchType, FormOpenType.MODIFY, p_VchCode);
             }
             else
             {
-                page = new CreateAccVchDoubleEntry((short)chkVchType, frmNavigation.MODIFY_REC, p_VchCode);
+                page = new CreateAccVchDoubleEntry((short)chkVchType, FormOpenType.MODIFY, p_VchCode);
             }
 
             NavigationService.Instance.NavigateTo(page);

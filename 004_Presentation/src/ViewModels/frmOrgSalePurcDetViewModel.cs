@@ -277,8 +277,8 @@ namespace Presentation.ViewModels
             if (!_tmpFound)
             {
                 bool setAppliesToReturns =
-                    (_vchType == (int)VchTypes.SALE_RETURN    && CompSettings.SalesBillDetInSalesRet) ||
-                    (_vchType == (int)VchTypes.PURCHASE_RETURN && CompSettings.PurcBillDetInPurcRet);
+                    (_vchType == (int)VoucherConstants.SALE_RETURN    && CompSettings.SalesBillDetInSalesRet) ||
+                    (_vchType == (int)VoucherConstants.PURCHASE_RETURN && CompSettings.PurcBillDetInPurcRet);
 
                 // If a voucher number was typed but not yet validated, validate now.
                 if (setAppliesToReturns && !string.IsNullOrWhiteSpace(VchNo))
@@ -419,7 +419,7 @@ namespace Presentation.ViewModels
             // Step 4: Temporary-voucher intercept.
             // Catches temp vouchers found by checkVchNo4SalePurcRetValidation as well as
             // typed "Temp-…" values. Skipped for sale vouchers.
-            if (_vchType != (int)VchTypes.SALE && handleTemporaryVoucher())
+            if (_vchType != (int)VoucherConstants.SALE && handleTemporaryVoucher())
                 return true;
 
             // Step 5: Handle result
@@ -432,15 +432,15 @@ namespace Presentation.ViewModels
             // Voucher was NOT found — decide whether the
             // SalesBillDetInSalesRet / PurcBillDetInPurcRet setting is in effect.
             bool setAppliesToReturns =
-                (_vchType == (int)VchTypes.SALE_RETURN    && CompSettings.SalesBillDetInSalesRet) ||
-                (_vchType == (int)VchTypes.PURCHASE_RETURN && CompSettings.PurcBillDetInPurcRet);
+                (_vchType == (int)VoucherConstants.SALE_RETURN    && CompSettings.SalesBillDetInSalesRet) ||
+                (_vchType == (int)VoucherConstants.PURCHASE_RETURN && CompSettings.PurcBillDetInPurcRet);
 
             if (setAppliesToReturns)
             {
                 // Asks "Would you like to continue?" — Yes keeps the typed VchNo;
                 // No clears the box.
                 PopupService.Instance.ShowMessage(
-                    Controller.Enums.MessageBoxType.Warning,
+                    MessageBoxType.Warning,
                     "Voucher Not Found!",
                     "Voucher No. does not exist. Would you like to continue?",
                     "Yes",
@@ -461,10 +461,10 @@ namespace Presentation.ViewModels
             }
 
             // Setting not in effect: for GST returns ask whether to continue.
-            if (CompSettings.ApplicableGSTIndia && (_vchType == (int)VchTypes.SALE_RETURN || _vchType == (int)VchTypes.PURCHASE_RETURN))
+            if (CompSettings.ApplicableGSTIndia && (_vchType == (int)VoucherConstants.SALE_RETURN || _vchType == (int)VoucherConstants.PURCHASE_RETURN))
             {
                 PopupService.Instance.ShowMessage(
-                    Controller.Enums.MessageBoxType.Warning,
+                    MessageBoxType.Warning,
                     "Original Voucher No. Not Found!",
                     "Original Vch. No. does not exist. Do you want to continue?",
                     "Yes",
@@ -604,7 +604,7 @@ namespace Presentation.ViewModels
             double cessAmtVal = 0;
             // grpUnder goes in as 14 for purchase returns or 13 otherwise. It is passed by ref,
             // and the value that comes back picks the GST layout below.
-            int grpUnder = (_vchType == (int)VchTypes.PURCHASE_RETURN)
+            int grpUnder = (_vchType == (int)VoucherConstants.PURCHASE_RETURN)
                 ? 14
                 : 13;
 
@@ -676,7 +676,7 @@ namespace Presentation.ViewModels
         {
             _vchType = vchType;
             
-            if (vchType == (int)VchTypes.PURCHASE_RETURN)
+            if (vchType == (int)VoucherConstants.PURCHASE_RETURN)
             {
                 TitleText = "Original Purchase Details";
                 TaxableAmtCaption = "Purchase Amt.";
@@ -842,7 +842,7 @@ namespace Presentation.ViewModels
         /// </summary>
         public int getOriginalVchType()
         {
-            return _vchType == (int)VchTypes.PURCHASE_RETURN ? (int)VchTypes.PURCHASE : (int)VchTypes.SALE;
+            return _vchType == (int)VoucherConstants.PURCHASE_RETURN ? (int)VoucherConstants.PURCHASE : (int)VoucherConstants.SALE;
         }
 
         /// <summary>

@@ -460,7 +460,7 @@ namespace Presentation.ViewModels
                 {
                     PIRWEF = parseDate(reqNode.Element("Date")?.Value),
                     MasterCode = itemCode,
-                    BranchCode = MasterHelper.masterName2CodeIfExist(reqNode.Element("Branch")?.Value ?? "", (int)MasterType.Branch),
+                    BranchCode = MasterHelper.masterName2CodeIfExist(reqNode.Element("Branch")?.Value ?? "", Controller.Constants.MasterConstants.BRANCH_MAST),
                     MRP = parseDouble(reqNode.Element("MRP")?.Value),
                     Price = parseDouble(reqNode.Element("Price")?.Value),
                     PriceDU = parseDouble(reqNode.Element("PriceDU")?.Value),
@@ -591,7 +591,7 @@ namespace Presentation.ViewModels
                             // "No Data found" message.
                             foreach (var branchName in selectedBranches)
                             {
-                                var branchCode = MasterHelper.masterName2CodeIfExist(branchName, (int)MasterType.Branch);
+                                var branchCode = MasterHelper.masterName2CodeIfExist(branchName, Controller.Constants.MasterConstants.BRANCH_MAST);
                                 cDataSync.RecType = getDataSyncRectype(recType, true);
                                 bool fileFound = false;
                                 // The fourth argument is true only in the multi-branch loop, which
@@ -899,12 +899,12 @@ namespace Presentation.ViewModels
         private long resolvePartyCode()
         {
             if (IsOneParty && !IsGroupMode)
-                return MasterHelper.masterName2CodeIfExist(PartyText, (int)MasterType.PartyAcc);
+                return MasterHelper.masterName2CodeIfExist(PartyText, Controller.Constants.MasterConstants.ACC_MAST);
             if (IsGroupOfParties && !IsGroupMode)
-                return MasterHelper.masterName2CodeIfExist(PartyGroupText, (int)MasterType.PartyAccGroup);
+                return MasterHelper.masterName2CodeIfExist(PartyGroupText, Controller.Constants.MasterConstants.AGRP_MAST);
             // Group mode radio "group of parties" -> account-group name in PartyGroupText
             if (IsGroupOfParties && IsGroupMode)
-                return MasterHelper.masterName2CodeIfExist(PartyGroupText, (int)MasterType.PartyAccGroup);
+                return MasterHelper.masterName2CodeIfExist(PartyGroupText, Controller.Constants.MasterConstants.AGRP_MAST);
             return 0; // IsAllParties
         }
 
@@ -948,7 +948,7 @@ namespace Presentation.ViewModels
 
                 // recType 4/3: partyCode could be a party group
                 if (Controller.Helpers.OtherServices.getMasterTypeFromCode(partyCode) == 1) // PartyAccGroup
-                    return _masterService.getAllMasterCode((int)MasterType.PartyAcc, partyCode);
+                    return _masterService.getAllMasterCode(Controller.Constants.MasterConstants.ACC_MAST, partyCode);
                 else
                     return new List<long> { partyCode };
             }
@@ -961,7 +961,7 @@ namespace Presentation.ViewModels
 
         private List<long> getAllPartyGroupCodes()
         {
-            return _masterService.getAllMasterCode((int)MasterType.PartyAccGroup, 0);
+            return _masterService.getAllMasterCode(Controller.Constants.MasterConstants.AGRP_MAST, 0);
         }
 
         /// <summary>
@@ -1225,7 +1225,7 @@ namespace Presentation.ViewModels
             // The list is filled only on a head-office node (BranchCode 0) sending with branch
             // sync enabled; otherwise it stays empty.
             if (!ShowBranchList) return;
-            foreach (var branch in _masterService.getMastersNameList((int)MasterType.Branch))
+            foreach (var branch in _masterService.getMastersNameList(Controller.Constants.MasterConstants.BRANCH_MAST, 0))
             {
                 var branchName = MasterHelper.masterCode2NameIfExist(branch.Item2);
                 if (!string.IsNullOrEmpty(branchName))

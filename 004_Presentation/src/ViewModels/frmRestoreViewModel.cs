@@ -317,7 +317,7 @@ namespace Presentation.ViewModels
                     {
                         var companyService   = new CompanyService();
                         var existingCompanies = companyService.getCompanyList(
-                            Controller.Constants.GlobalVars.dataPath, showAll: true);
+                            Controller.Constants.GlobalVars.dataPath, true);
 
                         // The name is compared trimmed and case-insensitively. When a specific
                         // year is given, the company's CompFYStr must also contain it.
@@ -344,13 +344,7 @@ namespace Presentation.ViewModels
                 message = "This will overwrite current data with the selected backup.\nAre you sure you want to proceed?";
             }
 
-            var restoreResult = PopupService.Instance.ShowMessageWithResultSync(
-                MessageBoxType.Warning,
-                title,
-                message,
-                positiveButtonText: "Yes",
-                negativeButtonText: "No",
-                hideCancelButton: false);
+            var restoreResult = PopupService.Instance.AskYesNoCancel(message, title);
 
             bool changeName = false;
             string overwriteCompCode = null;
@@ -475,16 +469,10 @@ namespace Presentation.ViewModels
                         // does an equal or newer backup.
                         if (backupMajor > 0 && installedMajor > 0 && backupMajor < installedMajor)
                         {
-                            var proceed = PopupService.Instance.ShowMessageWithResultSync(
-                                MessageBoxType.Warning,
-                                "SQL Version Upgrade Warning",
-                                $"The backup belongs to SQL Server {metadata.SqlVersion}.\n" +
+                            var proceed = PopupService.Instance.AskYesNoCancel($"The backup belongs to SQL Server {metadata.SqlVersion}.\n" +
                                 $"You are restoring it to SQL Server {installedSqlVersion}.\n\n" +
                                 $"This will upgrade the database to a higher SQL version.\n" +
-                                $"Do you want to proceed?",
-                                positiveButtonText: "Yes",
-                                negativeButtonText: "No",
-                                hideCancelButton: false);
+                                $"Do you want to proceed?", "SQL Version Upgrade Warning");
 
                             if (proceed != NewDialogResult.Yes)
                                 return;

@@ -45,7 +45,7 @@ namespace Presentation.ViewModels
         public frmSelectMaster1ViewModel()
         {
             // The parameterless constructor defaults to account masters.
-            masterType = (int)MasterType.Account; // Default to Account
+            masterType = Controller.Constants.MasterConstants.ACC_MAST; // Default to Account
             SelectedAccounts = new ObservableCollection<string>();
             
             initializeTopMenu();
@@ -128,7 +128,7 @@ namespace Presentation.ViewModels
         {
             if (obj is DependencyObject element)
             {
-                NavigationService navigationService = NavigationService.GetNavigationService(element);
+                System.Windows.Navigation.NavigationService navigationService = System.Windows.Navigation.NavigationService.GetNavigationService(element);
                 if (navigationService != null && navigationService.CanGoBack)
                 {
                     navigationService.GoBack();
@@ -181,13 +181,13 @@ namespace Presentation.ViewModels
         {
             switch (masterType)
             {
-                case (int)MasterType.Account:
+                case Controller.Constants.MasterConstants.ACC_MAST:
                     return "Select Accounts";
-                case (int)MasterType.Item:
+                case Controller.Constants.MasterConstants.ITEM_MAST:
                     return "Select Items";
-                case (int)MasterType.Broker:
+                case Controller.Constants.MasterConstants.BROKER_MAST:
                     return "Select Brokers";
-                case (int)MasterType.AccountGroup:
+                case Controller.Constants.MasterConstants.AGRP_MAST:
                     return "Select Account Groups";
                 default:
                     return "Select Masters";
@@ -198,13 +198,13 @@ namespace Presentation.ViewModels
         {
             switch (masterType)
             {
-                case (int)MasterType.Account:
+                case Controller.Constants.MasterConstants.ACC_MAST:
                     return "Account";
-                case (int)MasterType.Item:
+                case Controller.Constants.MasterConstants.ITEM_MAST:
                     return "Item";
-                case (int)MasterType.Broker:
+                case Controller.Constants.MasterConstants.BROKER_MAST:
                     return "Broker";
-                case (int)MasterType.AccountGroup:
+                case Controller.Constants.MasterConstants.AGRP_MAST:
                     return "Account Group";
                 default:
                     return "Master";

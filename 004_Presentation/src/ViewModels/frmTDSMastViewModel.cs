@@ -15,6 +15,7 @@ using Controller.Services;
 using Controller.DTOs;
 using Domain.Users.Policies;
 using Controller.Constants;
+using Controller.Helpers;
 
 
 namespace Presentation.ViewModels
@@ -346,7 +347,7 @@ namespace Presentation.ViewModels
                     // Prevents stacked popups; the flag is cleared only in the OK callback, so a
                     // popup that never calls back leaves all later messages silenced.
                     _isShowingMessage = true;
-                    PopupService.Instance.ShowWarning("Validation", "Master name is blank.", onOkAction: () => { _isShowingMessage = false; });
+                    PopupService.Instance.ShowWarning("Validation", "Master name is blank.", onClose: () => { _isShowingMessage = false; });
                 }
                 return false;
             }
@@ -356,7 +357,7 @@ namespace Presentation.ViewModels
                 if (showExistMessage && !_isShowingMessage)
                 {
                     _isShowingMessage = true;
-                    PopupService.Instance.ShowWarning("Validation", "Master already exists.", onOkAction: () => { _isShowingMessage = false; });
+                    PopupService.Instance.ShowWarning("Validation", "Master already exists.", onClose: () => { _isShowingMessage = false; });
                 }
                 return false;
             }
@@ -488,7 +489,7 @@ namespace Presentation.ViewModels
             if (!_isShowingMessage)
             {
                 _isShowingMessage = true;
-                PopupService.Instance.ShowWarning("Validation Error", message, onOkAction: () => { _isShowingMessage = false; });
+                PopupService.Instance.ShowWarning("Validation Error", message, onClose: () => { _isShowingMessage = false; });
             }
         }
 
@@ -656,7 +657,7 @@ namespace Presentation.ViewModels
                         {
                             // Keeps setters quiet while the screen closes after the success popup.
                             _suppressValidation = true;
-                            PopupService.Instance.ShowSuccess("Success", "TDS Category modified successfully!", onOkAction: () => { _isShowingMessage = false; backCmdExecute(obj); });
+                            PopupService.Instance.ShowSuccess("Success", "TDS Category modified successfully!", onClose: () => { _isShowingMessage = false; backCmdExecute(obj); });
                         }
                         else
                         {
@@ -670,19 +671,19 @@ namespace Presentation.ViewModels
                             else
                             {
                                 _isShowingMessage = true;
-                                PopupService.Instance.ShowSuccess("Success", "TDS Category saved successfully!", onOkAction: () => { _isShowingMessage = false; clearFields(); });
+                                PopupService.Instance.ShowSuccess("Success", "TDS Category saved successfully!", onClose: () => { _isShowingMessage = false; clearFields(); });
                             }
                         }
                     }
                 }
                 else
                 {
-                    if (!_isShowingMessage) { _isShowingMessage = true; PopupService.Instance.ShowError("Error", "Failed to save TDS Category: " + err, onOkAction: () => { _isShowingMessage = false; }); }
+                    if (!_isShowingMessage) { _isShowingMessage = true; PopupService.Instance.ShowError("Error", "Failed to save TDS Category: " + err, onClose: () => { _isShowingMessage = false; }); }
                 }
             }
             catch (Exception ex)
             {
-                if (!_isShowingMessage) { _isShowingMessage = true; PopupService.Instance.ShowError("Error", "Error saving TDS Category: " + ex.Message, onOkAction: () => { _isShowingMessage = false; }); }
+                if (!_isShowingMessage) { _isShowingMessage = true; PopupService.Instance.ShowError("Error", "Error saving TDS Category: " + ex.Message, onClose: () => { _isShowingMessage = false; }); }
             }
         }
 
@@ -771,7 +772,7 @@ namespace Presentation.ViewModels
                             // The result of the per-date removal is not checked before the success
                             // message.
                             _tdsService.removeTDSCatDetForDate(_code, DateWEF.Value);
-                            PopupService.Instance.ShowSuccess("Deleted", $"TDS details for {dateStr} deleted successfully.", onOkAction: () =>
+                            PopupService.Instance.ShowSuccess("Deleted", $"TDS details for {dateStr} deleted successfully.", onClose: () =>
                             {
                                 backCmdExecute(null);
                             });
@@ -781,7 +782,7 @@ namespace Presentation.ViewModels
                             string msg = "";
                             if (new MasterService().deleteMasterByCode(_code, ref msg))
                             {
-                                PopupService.Instance.ShowSuccess("Deleted", "TDS Category deleted successfully.", onOkAction: () =>
+                                PopupService.Instance.ShowSuccess("Deleted", "TDS Category deleted successfully.", onClose: () =>
                                 {
                                     backCmdExecute(null);
                                 });
@@ -808,7 +809,7 @@ namespace Presentation.ViewModels
                             string msg = "";
                             if (new MasterService().deleteMasterByCode(_code, ref msg))
                             {
-                                PopupService.Instance.ShowSuccess("Deleted", "TDS Category deleted successfully.", onOkAction: () =>
+                                PopupService.Instance.ShowSuccess("Deleted", "TDS Category deleted successfully.", onClose: () =>
                                 {
                                     backCmdExecute(null);
                                 });

@@ -879,9 +879,9 @@ namespace Presentation.ViewModels
             errMsg = string.Empty;
 
             long categoryCode = MasterHelper.MasterName2CodeIfExist(
-                (TDSCategory ?? string.Empty).Trim(), (short)MasterType.TDS);
+                (TDSCategory ?? string.Empty).Trim(), Controller.Constants.MasterConstants.TDS_MAST);
             long accCode = MasterHelper.MasterName2CodeIfExist(
-                (_accName ?? string.Empty).Trim(), (short)MasterType.Accounts);
+                (_accName ?? string.Empty).Trim(), Controller.Constants.MasterConstants.ACC_MAST);
 
             bool contentsStarted = false;
             // Rows are walked from the bottom so trailing blank rows are skipped silently. A blank
@@ -939,11 +939,11 @@ namespace Presentation.ViewModels
                 {
                     /* Validate & insert at front (reverse-iteration preserves order) */
                     long catCode = MasterHelper.MasterName2CodeIfExist(
-                        TDSCategory, (short)MasterType.TDS);
+                        TDSCategory, Controller.Constants.MasterConstants.TDS_MAST);
                     long vchCode = _input?.TmpVchCode ?? 0;
                     string vErr = string.Empty;
 
-                    if (_tdsRepo != null && !_tdsRepo.isValidNewTDSRef(udt.RefNo, catCode, vchCode, ref vErr))
+                    if (_tdsRepo != null && !_tdsRepo.isValidNewTDSRef(udt.RefNo, catCode, vchCode, out vErr))
                     {
                         errMsg = vErr;
                         col.Clear();
@@ -1007,7 +1007,7 @@ namespace Presentation.ViewModels
                 long vchCode = _input?.TmpVchCode ?? 0;
                 string refErr = string.Empty;
                 if (_tdsRepo != null && !_tdsRepo.isValidNewTDSRef(
-                        udt.RefNo, udt.TmpCategoryCode, vchCode, ref refErr))
+                        udt.RefNo, udt.TmpCategoryCode, vchCode, out refErr))
                 {
                     ok = false; errMsg = refErr;
                 }
@@ -1390,8 +1390,8 @@ namespace Presentation.ViewModels
                     && CommonFnc.ifZero(row.SurchargeAmt))
                 {
                     /* Fetch TDS details for this payee + category */
-                    long accCode = MasterHelper.MasterName2CodeIfExist(_accName, (short)MasterType.Accounts);
-                    long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, (short)MasterType.TDS);
+                    long accCode = MasterHelper.MasterName2CodeIfExist(_accName, Controller.Constants.MasterConstants.ACC_MAST);
+                    long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, Controller.Constants.MasterConstants.TDS_MAST);
 
                     if (_tdsRepo != null && accCode > 0 && catCode > 0)
                     {
@@ -1591,10 +1591,10 @@ namespace Presentation.ViewModels
                 // A blank reference passes here; blank rows are judged when the grid is collected
                 // on save.
                 if (CommonFnc.BlankStr(currentText)) return true;
-                long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, (short)MasterType.TDS);
+                long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, Controller.Constants.MasterConstants.TDS_MAST);
                 long vchCode = _input?.TmpVchCode ?? 0;
                 if (_tdsRepo != null)
-                    return _tdsRepo.isValidNewTDSRef(currentText!, catCode, vchCode, ref errMsg);
+                    return _tdsRepo.isValidNewTDSRef(currentText!, catCode, vchCode, out errMsg);
             }
             else if (col == (int)GridColEnum.entryDate || col == (int)GridColEnum.dateOfCredit)
             {
@@ -1615,7 +1615,7 @@ namespace Presentation.ViewModels
             _doCalculation = false;
             var captionType = CompSettings.TDSCaption;
 
-            long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, (short)MasterType.TDS);
+            long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, Controller.Constants.MasterConstants.TDS_MAST);
 
             if (catCode == 0)
             {
@@ -1696,10 +1696,10 @@ namespace Presentation.ViewModels
             errMsg = string.Empty;
             if (rowIdx < 0 || rowIdx >= DeductionRows.Count) return true;
 
-            long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, (short)MasterType.TDS);
+            long catCode = MasterHelper.MasterName2CodeIfExist(TDSCategory, Controller.Constants.MasterConstants.TDS_MAST);
             long vchCode = _input?.TmpVchCode ?? 0;
             return _tdsRepo == null || _tdsRepo.isValidNewTDSRef(
-                DeductionRows[rowIdx].RefNo, catCode, vchCode, ref errMsg);
+                DeductionRows[rowIdx].RefNo, catCode, vchCode, out errMsg);
         }
 
         /* ---------------------------------------------------------------

@@ -9,10 +9,13 @@ namespace Presentation.Views
     /// </summary>
     public partial class BatchAtItemEntry : Page
     {
+        public BatchAtItemEntryViewModel ViewModel { get; }
+
         public BatchAtItemEntry()
         {
             InitializeComponent();
-            DataContext = new BatchAtItemEntryViewModel();
+            ViewModel = new BatchAtItemEntryViewModel();
+            DataContext = ViewModel;
         }
     }
 }

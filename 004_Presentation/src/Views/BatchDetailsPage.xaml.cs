@@ -1,4 +1,5 @@
 using Controller;
+using Constants = Controller.Constants;
 using Presentation.ViewModels;
 using Presentation.Controls;
 using System;

@@ -91,11 +91,11 @@ namespace Presentation.Views
             LstDueBillsOfParty.ItemsSource = vm.WarningOptionsList;
 
             // Set up QuaraNex controls with popup lists
-            TxtNegativeStock.BoxType = ControlTypes.ComboBoxType.List;
-            TxtMinimumSalesPrice.BoxType = ControlTypes.ComboBoxType.List;
-            TxtSalesPriceGreaterThanMRP.BoxType = ControlTypes.ComboBoxType.List;
-            TxtCreditLimit.BoxType = ControlTypes.ComboBoxType.List;
-            TxtDueBillsOfParty.BoxType = ControlTypes.ComboBoxType.List;
+            TxtNegativeStock.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
+            TxtMinimumSalesPrice.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
+            TxtSalesPriceGreaterThanMRP.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
+            TxtCreditLimit.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
+            TxtDueBillsOfParty.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
 
             // Update list box containers
             TxtNegativeStock.UpdateListBox(LstNegativeStock);

@@ -1,3 +1,4 @@
+using ConfigSettingsFormType = Presentation.ViewModels.ConfigSettingsPopupViewModel.ConfigSettingsFormType;
 using Presentation.ViewModels;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -26,12 +27,14 @@ namespace Presentation.Views
         }
 
         // Constructor to receive form type and open specific form directly
-        public ConfigSettingsPopup(ConfigSettingsFormType formType, bool isPopupMode = false, int mode = 0)
+        // The callers name the form with Presentation.ViewModels.ConfigSettingsFormType; the view model
+        // takes its own nested enum of the same members, so the form is passed on by name.
+        public ConfigSettingsPopup(Presentation.ViewModels.ConfigSettingsFormType formType, bool isPopupMode = false, int mode = 0)
         {
             InitializeComponent();
             Services.ThemeManager.Attach(this);
             // formType picks which panel's focus target and F2 command are used later.
-            viewModel = new ConfigSettingsPopupViewModel(formType, isPopupMode, mode);
+            viewModel = new ConfigSettingsPopupViewModel((ConfigSettingsFormType)System.Enum.Parse(typeof(ConfigSettingsFormType), formType.ToString()), isPopupMode, mode);
             DataContext = viewModel;
             InitializePopups();
 

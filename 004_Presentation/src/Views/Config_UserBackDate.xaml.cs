@@ -64,7 +64,7 @@ namespace Presentation.Views
             LstDateBasis.Visibility = Visibility.Visible;
             LstDateBasis.Items.Clear();
             // MaxElmt follows the option count, so every date-basis option fits in the list.
-            TxtDateBasis.BoxType = CtrlType.COMBOBOX;
+            TxtDateBasis.BoxType = Controls.QuaraNex.BoxTypes.Comb_Box;
             TxtDateBasis.MaxChar = 20;
             TxtDateBasis.MaxElmt = viewModel.DateBasisOptions.Count;
             LstDateBasis.ItemsSource = viewModel.DateBasisOptions;
@@ -73,7 +73,7 @@ namespace Presentation.Views
             TxtDateBasis.Text = viewModel.SelectedDateBasis;
             LstDefaultDays.Visibility = Visibility.Visible;
             LstDefaultDays.Items.Clear();
-            TxtDefaultDays.BoxType = CtrlType.COMBOBOX;
+            TxtDefaultDays.BoxType = Controls.QuaraNex.BoxTypes.Comb_Box;
             TxtDefaultDays.MaxChar = 30;
             TxtDefaultDays.MaxElmt = viewModel.DefaultDaysOptions.Count;
             LstDefaultDays.ItemsSource = viewModel.DefaultDaysOptions;
@@ -100,7 +100,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select Voucher Type",
                     HasList = true,
-                    BoxType = CtrlType.COMBOBOX,
+                    BoxType = Controls.QuaraNex.BoxTypes.Comb_Box,
                     ShowListAtStartup = false,
                     FixedListItems = voucherTypeOptions
                 },
@@ -111,7 +111,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select Series",
                     HasList = true,
-                    BoxType = CtrlType.COMBOBOX,
+                    BoxType = Controls.QuaraNex.BoxTypes.Comb_Box,
                     ShowListAtStartup = false,
                     FixedListItems = voucherSeriesOptions
                 },
@@ -122,7 +122,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Enter Days",
                     HasList = false,
-                    BoxType = CtrlType.NUMERIC,
+                    BoxType = Controls.QuaraNex.BoxTypes.Num,
                     MaxDecimal = 0
                 }
             };
@@ -448,7 +448,7 @@ namespace Presentation.Views
         /// </summary>
         private void closeForm()
         {
-            NavigationService navService = NavigationService.GetNavigationService(this);
+            System.Windows.Navigation.NavigationService navService = System.Windows.Navigation.NavigationService.GetNavigationService(this);
             if (navService != null && navService.CanGoBack)
             {
                 navService.GoBack();

@@ -207,7 +207,7 @@ namespace Presentation.Views
                     (int)e.InputMode,
                     e.Code,
                     e.MasterType,
-                    popupCloseAction: () => vm.ClosePopup());
+                    () => vm.ClosePopup());
 
                 if (popupPage.DataContext is SeriesMasterViewModel seriesVm)
                 {
@@ -241,7 +241,7 @@ namespace Presentation.Views
         {
             LstVoucherSeriesGroup.Visibility = Visibility.Visible;
 
-            TxtVoucherSeriesGroup.BoxType = (int)TxtData.DataType.CsList;
+            TxtVoucherSeriesGroup.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtVoucherSeriesGroup.MaxChar = 40;
             TxtVoucherSeriesGroup.MaxElmt = 5; // show 5 items dropdown
             TxtVoucherSeriesGroup.ShowListAtStartup = true;

@@ -88,7 +88,7 @@ namespace Presentation.Views
                     Width = 180,
                     EditorType = "QuaraNex",
                     Hint = "Enter Full Name",
-                    BoxType = (int)TxtData.DataType.CsString,
+                    BoxType = Controls.QuaraNex.BoxTypes.Text,
                     MaxChar = 20,
                     HasList = false
                 },
@@ -98,7 +98,7 @@ namespace Presentation.Views
                     Width = 100,
                     EditorType = "QuaraNex",
                     Hint = "Enter Short Name",
-                    BoxType = (int)TxtData.DataType.CsString,
+                    BoxType = Controls.QuaraNex.BoxTypes.Text,
                     MaxChar = 4,
                     HasList = false
                 }

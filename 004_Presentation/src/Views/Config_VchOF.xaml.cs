@@ -60,10 +60,10 @@ namespace Presentation.Views
             var cols = new List<GridColDef>
             {
                 new GridColDef { Name = "#",               Width = 40  },
-                new GridColDef { Name = "Field Name",      Width = 120, EditorType = "QuaraNex", BoxType = (int)TxtData.DataType.CsString, MaxChar = 20 },
-                new GridColDef { Name = "Type",            Width = 100, EditorType = "QuaraNex", HasList = true, BoxType = (int)TxtData.DataType.CsList, ShowListAtStartup = true, FixedListItems = new List<string> { "Text", "Numeric", "Date", "Y/N" } },
-                new GridColDef { Name = "Decimal Places",  Width = 100, EditorType = "QuaraNex", BoxType = (int)TxtData.DataType.CsString, MaxChar = 1 },
-                new GridColDef { Name = "Maintain Master Database", Width = 180, EditorType = "QuaraNex", HasList = true, BoxType = (int)TxtData.DataType.CsList, ShowListAtStartup = true, FixedListItems = new List<string> { "Y", "N" } }
+                new GridColDef { Name = "Field Name",      Width = 120, EditorType = "QuaraNex", BoxType = Controls.QuaraNex.BoxTypes.Text, MaxChar = 20 },
+                new GridColDef { Name = "Type",            Width = 100, EditorType = "QuaraNex", HasList = true, BoxType = Controls.QuaraNex.BoxTypes.LISTBOX, ShowListAtStartup = true, FixedListItems = new List<string> { "Text", "Numeric", "Date", "Y/N" } },
+                new GridColDef { Name = "Decimal Places",  Width = 100, EditorType = "QuaraNex", BoxType = Controls.QuaraNex.BoxTypes.Text, MaxChar = 1 },
+                new GridColDef { Name = "Maintain Master Database", Width = 180, EditorType = "QuaraNex", HasList = true, BoxType = Controls.QuaraNex.BoxTypes.LISTBOX, ShowListAtStartup = true, FixedListItems = new List<string> { "Y", "N" } }
             };
 
             GrdVoucherOpFields.AddRows(14);

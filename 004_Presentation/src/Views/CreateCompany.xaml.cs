@@ -57,7 +57,7 @@ namespace Presentation.Views
             LstCountry.Visibility = Visibility.Visible;
             // WPF requires Items to be empty before ItemsSource is assigned.
             LstCountry.Items.Clear();
-            TxtCountry.BoxType = BoxType.LookupBox;
+            TxtCountry.BoxType = Controls.QuaraNex.BoxTypes.LookUpBox;
             TxtCountry.MaxChar = 40;
             TxtCountry.MaxElmt = 3;
             LstCountry.ItemsSource = _vm.Countries;
@@ -67,7 +67,7 @@ namespace Presentation.Views
             // States
             LstState.Visibility = Visibility.Visible;
             LstState.Items.Clear();
-            TxtState.BoxType = BoxType.LookupBox;
+            TxtState.BoxType = Controls.QuaraNex.BoxTypes.LookUpBox;
             TxtState.MaxChar = 40;
             TxtState.MaxElmt = 3;
             LstState.ItemsSource = _vm.States;
@@ -90,7 +90,7 @@ namespace Presentation.Views
             };
 
             // Financial Year picker
-            TxtFY.BoxType = BoxType.DateBox;
+            TxtFY.BoxType = Controls.QuaraNex.BoxTypes.Date;
             
             // 5. Handle Mode-specific logic
 
@@ -138,7 +138,7 @@ namespace Presentation.Views
             // MSME Type Lookup
             LstMsmeType.Visibility = Visibility.Visible;
             LstMsmeType.Items.Clear();
-            TxtMsmeType.BoxType = BoxType.LookupBox;
+            TxtMsmeType.BoxType = Controls.QuaraNex.BoxTypes.LookUpBox;
             TxtMsmeType.MaxChar = 40;
             TxtMsmeType.MaxElmt = 3;
             LstMsmeType.ItemsSource = _vm.MsmeTypes;
@@ -157,12 +157,12 @@ namespace Presentation.Views
             TxtBooksFy.LostFocus += TxtBooksFy_LostFocus;
             TxtBooksFy.GotFocus += TxtBooksFy_GotFocus;
             // Books F.Y. box type - date
-            TxtBooksFy.BoxType = BoxType.DateBox;
+            TxtBooksFy.BoxType = Controls.QuaraNex.BoxTypes.Date;
 
-            TxtGstin.BoxType = BoxType.SimpleBox;
+            TxtGstin.BoxType = Controls.QuaraNex.BoxTypes.Simple;
             TxtGstin.MakeTextAllCaps = true;
 
-            TxtCompanyName.BoxType = BoxType.SimpleBox;
+            TxtCompanyName.BoxType = Controls.QuaraNex.BoxTypes.Simple;
 
             // Focus on GSTIN after page is fully loaded
             Loaded += (s, e) =>
@@ -185,7 +185,7 @@ namespace Presentation.Views
             TxtPinCode.MaxChar = 10;
 
             // City letters only
-            TxtCity.BoxType = BoxType.SimpleBox;
+            TxtCity.BoxType = Controls.QuaraNex.BoxTypes.Simple;
             TxtCity.PreviewTextInput += TxtCity_PreviewTextInput;
             DataObject.AddPastingHandler(TxtCity, TxtCity_Pasting);
                         

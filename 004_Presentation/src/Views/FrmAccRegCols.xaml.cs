@@ -79,12 +79,12 @@ namespace Presentation.Views
 
         private void initializeControls()
         {
-            TxtSearch.BoxType = enums.InputBoxType.bxstAlphaNumeric;
+            TxtSearch.BoxType = Controls.QuaraNex.BoxTypes.Text;
             TxtSearch.MaxChar = 50;
-            TxtMainQty.BoxType = enums.InputBoxType.bxstFloat;
-            TxtAltQty.BoxType = enums.InputBoxType.bxstFloat;
-            TxtPrice.BoxType = enums.InputBoxType.bxstFloat;
-            TxtAmount.BoxType = enums.InputBoxType.bxstFloat;
+            TxtMainQty.BoxType = Controls.QuaraNex.BoxTypes.Num;
+            TxtAltQty.BoxType = Controls.QuaraNex.BoxTypes.Num;
+            TxtPrice.BoxType = Controls.QuaraNex.BoxTypes.Num;
+            TxtAmount.BoxType = Controls.QuaraNex.BoxTypes.Num;
         }
 
 

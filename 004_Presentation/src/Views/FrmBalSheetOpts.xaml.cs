@@ -44,70 +44,70 @@ namespace Presentation.Views
         /// </summary>
         private void InitializeControls()
         {
-            TxtVchSeriesGroup.BoxType = BoxTypeCtrl.CharX;
+            TxtVchSeriesGroup.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtVchSeriesGroup.MaxChar = 40;
             TxtVchSeriesGroup.MaxElmt = 5;
             TxtVchSeriesGroup.ShowListAtStartup = true;
             LstVchSeriesGroup.ItemsSource = vm.VchSeriesGroupList;
             TxtVchSeriesGroup.UpdateListBox(LstVchSeriesGroup);
 
-            TxtStartingDate.BoxType = BoxTypeCtrl.CharDT;
+            TxtStartingDate.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Date;
             TxtStartingDate.MaxChar = 10;
 
-            TxtEndingDate.BoxType = BoxTypeCtrl.CharDT;
+            TxtEndingDate.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Date;
             TxtEndingDate.MaxChar = 10;
 
-            TxtScaleFactor.BoxType = BoxTypeCtrl.CharI;
+            TxtScaleFactor.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtScaleFactor.MaxChar = 10;
 
-            TxtCurString.BoxType = BoxTypeCtrl.CharC;
+            TxtCurString.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtCurString.MaxChar = 10;
 
-            TxtFormatReportHeader.BoxType = BoxTypeCtrl.CharX;
+            TxtFormatReportHeader.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtFormatReportHeader.MaxChar = 40;
             TxtFormatReportHeader.MaxElmt = 5;
             TxtFormatReportHeader.ShowListAtStartup = true;
             LstFormatReportHeader.ItemsSource = vm.FormatReportHeaderList;
             TxtFormatReportHeader.UpdateListBox(LstFormatReportHeader);
 
-            TxtPrinterDriver.BoxType = BoxTypeCtrl.CharX;
+            TxtPrinterDriver.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtPrinterDriver.MaxChar = 40;
             TxtPrinterDriver.MaxElmt = 5;
             TxtPrinterDriver.ShowListAtStartup = true;
             LstPrinterDriver.ItemsSource = vm.PrinterDriverList;
             TxtPrinterDriver.UpdateListBox(LstPrinterDriver);
 
-            TxtPrintStyle.BoxType = BoxTypeCtrl.CharX;
+            TxtPrintStyle.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtPrintStyle.MaxChar = 20;
             TxtPrintStyle.MaxElmt = 5;
             TxtPrintStyle.ShowListAtStartup = true;
             LstPrintStyle.ItemsSource = vm.PrintStyleList;
             TxtPrintStyle.UpdateListBox(LstPrintStyle);
 
-            TxtDOSEmulation.BoxType = BoxTypeCtrl.CharX;
+            TxtDOSEmulation.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtDOSEmulation.MaxChar = 20;
             TxtDOSEmulation.MaxElmt = 5;
             TxtDOSEmulation.ShowListAtStartup = true;
             LstDOSEmulation.ItemsSource = vm.DOSEmulationList;
             TxtDOSEmulation.UpdateListBox(LstDOSEmulation);
 
-            TxtSpoolFileName.BoxType = BoxTypeCtrl.CharC;
+            TxtSpoolFileName.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtSpoolFileName.MaxChar = 100;
 
-            TxtPageRange.BoxType = BoxTypeCtrl.CharX;
+            TxtPageRange.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtPageRange.MaxChar = 20;
             TxtPageRange.MaxElmt = 5;
             TxtPageRange.ShowListAtStartup = true;
             LstPageRange.ItemsSource = vm.PageRangeList;
             TxtPageRange.UpdateListBox(LstPageRange);
 
-            TxtStartingPageNo.BoxType = BoxTypeCtrl.CharI;
+            TxtStartingPageNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtStartingPageNo.MaxChar = 5;
 
-            TxtEndingPageNo.BoxType = BoxTypeCtrl.CharI;
+            TxtEndingPageNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtEndingPageNo.MaxChar = 5;
 
-            TxtPageNumberingStartsFrom.BoxType = BoxTypeCtrl.CharI;
+            TxtPageNumberingStartsFrom.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtPageNumberingStartsFrom.MaxChar = 5;
         }
 

@@ -93,7 +93,7 @@ namespace Presentation.Views
             LstAppliedAt.Visibility = Visibility.Visible;
             // WPF throws if Items is not empty when ItemsSource is set.
             LstAppliedAt.Items.Clear();
-            TxtAppliedAt.BoxType = ListType.ListBox;
+            TxtAppliedAt.BoxType = QuaraNex.BoxTypes.LISTBOX;
             TxtAppliedAt.MaxElmt = 3;
             LstAppliedAt.ItemsSource = vm.AppliedAtOptions;
             // Called after ItemsSource is set, so the box is handed a list that already holds its
@@ -104,7 +104,7 @@ namespace Presentation.Views
             // Default Picked From ListBox
             LstDefaultPickedFrom.Visibility = Visibility.Visible;
             LstDefaultPickedFrom.Items.Clear();
-            TxtDefaultPickedFrom.BoxType = ListType.ListBox;
+            TxtDefaultPickedFrom.BoxType = QuaraNex.BoxTypes.LISTBOX;
             TxtDefaultPickedFrom.MaxElmt = 3;
             LstDefaultPickedFrom.ItemsSource = vm.DefaultPickedFromOptions;
             TxtDefaultPickedFrom.UpdateListBox(LstDefaultPickedFrom);
@@ -113,7 +113,7 @@ namespace Presentation.Views
             // Commission Mode ListBox
             LstCommissionMode.Visibility = Visibility.Visible;
             LstCommissionMode.Items.Clear();
-            TxtCommissionMode.BoxType = ListType.ListBox;
+            TxtCommissionMode.BoxType = QuaraNex.BoxTypes.LISTBOX;
             TxtCommissionMode.MaxElmt = 3;
             LstCommissionMode.ItemsSource = vm.CommissionModeOptions;
             TxtCommissionMode.UpdateListBox(LstCommissionMode);

@@ -65,43 +65,43 @@ namespace Presentation.Views
         /// </summary>
         private void initializeControls()
         {
-            TxtAnnualBudget.BoxType = VBControlType.AmountBox;
+            TxtAnnualBudget.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtAnnualBudget.MaxChar = 15;
             TxtAnnualBudget.MaxDecimal = 2;
-            TxtApril.BoxType = VBControlType.AmountBox;
+            TxtApril.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtApril.MaxChar = 15;
             TxtApril.MaxDecimal = 2;
-            TxtMay.BoxType = VBControlType.AmountBox;
+            TxtMay.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtMay.MaxChar = 15;
             TxtMay.MaxDecimal = 2;
-            TxtJune.BoxType = VBControlType.AmountBox;
+            TxtJune.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtJune.MaxChar = 15;
             TxtJune.MaxDecimal = 2;
-            TxtJuly.BoxType = VBControlType.AmountBox;
+            TxtJuly.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtJuly.MaxChar = 15;
             TxtJuly.MaxDecimal = 2;
-            TxtAugust.BoxType = VBControlType.AmountBox;
+            TxtAugust.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtAugust.MaxChar = 15;
             TxtAugust.MaxDecimal = 2;
-            TxtSeptember.BoxType = VBControlType.AmountBox;
+            TxtSeptember.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtSeptember.MaxChar = 15;
             TxtSeptember.MaxDecimal = 2;
-            TxtOctober.BoxType = VBControlType.AmountBox;
+            TxtOctober.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtOctober.MaxChar = 15;
             TxtOctober.MaxDecimal = 2;
-            TxtNovember.BoxType = VBControlType.AmountBox;
+            TxtNovember.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtNovember.MaxChar = 15;
             TxtNovember.MaxDecimal = 2;
-            TxtDecember.BoxType = VBControlType.AmountBox;
+            TxtDecember.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtDecember.MaxChar = 15;
             TxtDecember.MaxDecimal = 2;
-            TxtJanuary.BoxType = VBControlType.AmountBox;
+            TxtJanuary.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtJanuary.MaxChar = 15;
             TxtJanuary.MaxDecimal = 2;
-            TxtFebruary.BoxType = VBControlType.AmountBox;
+            TxtFebruary.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtFebruary.MaxChar = 15;
             TxtFebruary.MaxDecimal = 2;
-            TxtMarch.BoxType = VBControlType.AmountBox;
+            TxtMarch.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtMarch.MaxChar = 15;
             TxtMarch.MaxDecimal = 2;
         }

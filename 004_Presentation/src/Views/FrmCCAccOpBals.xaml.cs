@@ -103,7 +103,7 @@ namespace Presentation.Views
                 new GridColDef { Name = "Op Bal.",       Width = 150, Hint = "0.00",               BoxType = 1 },
             };
 
-            grdCCOpBal.GridHeight = GRID_HEIGHT;
+            grdCCOpBal.GridHeight = (int)GRID_HEIGHT;
             int initRows = _vm.resolveMaxRows(0);
             grdCCOpBal.AddRows(initRows);
             // The "#" definition is skipped; column 0 gets its header and width directly below.

@@ -57,15 +57,15 @@ namespace Presentation.Views
 		private void InitializeControls()
 		{
 			// EWayBill No
-			txtEWayBillNo.BoxType = PType.Text;
+			txtEWayBillNo.BoxType = QuaraNex.BoxTypes.Text;
 			txtEWayBillNo.MaxChar = 20;
 
 			// Remarks — any text
-			txtRemarks.BoxType = PType.Text;
+			txtRemarks.BoxType = QuaraNex.BoxTypes.Text;
 			txtRemarks.MaxChar = 40;
 
 			// Reason — dropdown, auto-show popup on focus
-			txtReason.BoxType         = PType.AutoComplete;
+			txtReason.BoxType         = QuaraNex.BoxTypes.LISTBOX;
 			txtReason.MaxChar         = 40;
 			txtReason.MaxElmt         = 4;
 			txtReason.ShowListAtStartup = true;

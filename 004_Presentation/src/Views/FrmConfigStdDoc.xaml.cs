@@ -107,7 +107,7 @@ namespace Presentation.Views
             // Items must be empty before ItemsSource is set, or WPF throws
             // InvalidOperationException.
             LstInvoiceHeading.Items.Clear();
-            TxtInvoiceHeading.BoxType = FieldType.ListBox;
+            TxtInvoiceHeading.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtInvoiceHeading.MaxElmt = 3;
             TxtInvoiceHeading.MaxChar = 100;
             LstInvoiceHeading.ItemsSource = vm.InvoiceHeadingOptions;
@@ -116,7 +116,7 @@ namespace Presentation.Views
 
             LstBody.Visibility = Visibility.Visible;
             LstBody.Items.Clear();
-            TxtBody.BoxType = FieldType.ListBox;
+            TxtBody.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtBody.MaxElmt = 3;
             LstBody.ItemsSource = vm.BodyOptions;
             TxtBody.UpdateListBox(LstBody);
@@ -124,7 +124,7 @@ namespace Presentation.Views
 
             LstPrintTaxSummary.Visibility = Visibility.Visible;
             LstPrintTaxSummary.Items.Clear();
-            TxtPrintTaxSummary.BoxType = FieldType.ListBox;
+            TxtPrintTaxSummary.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtPrintTaxSummary.MaxElmt = 3;
             LstPrintTaxSummary.ItemsSource = vm.PrintTaxSummaryOptions;
             TxtPrintTaxSummary.UpdateListBox(LstPrintTaxSummary);
@@ -132,7 +132,7 @@ namespace Presentation.Views
 
             LstPosition2.Visibility = Visibility.Visible;
             LstPosition2.Items.Clear();
-            TxtPosition2.BoxType = FieldType.ListBox;
+            TxtPosition2.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtPosition2.MaxElmt = 3;
             LstPosition2.ItemsSource = vm.PositionOptions;
             TxtPosition2.UpdateListBox(LstPosition2);
@@ -140,17 +140,17 @@ namespace Presentation.Views
 
             LstPrintType.Visibility = Visibility.Visible;
             LstPrintType.Items.Clear();
-            TxtPrintType.BoxType = FieldType.ListBox;
+            TxtPrintType.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtPrintType.MaxElmt = 3;
             LstPrintType.ItemsSource = vm.PrintTypeOptions;
             TxtPrintType.UpdateListBox(LstPrintType);
             TxtPrintType.ShowListAtStartup = true;
 
-            TxtHeight.BoxType = FieldType.Number;
+            TxtHeight.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtHeight.MaxChar = 5;
-            TxtWidth.BoxType = FieldType.Number;
+            TxtWidth.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtWidth.MaxChar = 5;
-            TxtLinesToSkip.BoxType = FieldType.Number;
+            TxtLinesToSkip.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtLinesToSkip.MaxChar = 3;
             // Whole numbers only, with up to three characters.
             TxtLinesToSkip.MaxDecimal = 0;

@@ -143,5 +143,47 @@ namespace Presentation.Views
                 TxtHelpGuide.FontWeight = FontWeights.Normal;
             }
         }
+
+        /// <summary>
+        /// Writes the help page's shortcut lists to a PDF (written for the build): the title and
+        /// release version on top, then the left list and the right list in two columns of
+        /// action / key rows, continued on further pages as needed.
+        /// </summary>
+        private static class HelpShortcutPdfExporter
+        {
+            public static void Export(string path, string title, string version,
+                IEnumerable<ShortcutItem> left, IEnumerable<ShortcutItem> right)
+            {
+                var doc = new PdfSharp.Pdf.PdfDocument();
+                var titleFont = new PdfSharp.Drawing.XFont("Arial", 14, PdfSharp.Drawing.XFontStyleEx.Bold);
+                var font = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
+                const double margin = 40, rowH = 16;
+                List<ShortcutItem> l = left == null ? new List<ShortcutItem>() : new List<ShortcutItem>(left);
+                List<ShortcutItem> r = right == null ? new List<ShortcutItem>() : new List<ShortcutItem>(right);
+                int rows = System.Math.Max(l.Count, r.Count), i = 0;
+                do
+                {
+                    PdfSharp.Pdf.PdfPage page = doc.AddPage();
+                    using (PdfSharp.Drawing.XGraphics g = PdfSharp.Drawing.XGraphics.FromPdfPage(page))
+                    {
+                        double colW = (page.Width.Point - 2 * margin) / 2, y = margin;
+                        g.DrawString((title ?? "") + "   " + (version ?? ""), titleFont, PdfSharp.Drawing.XBrushes.Black, new PdfSharp.Drawing.XPoint(margin, y));
+                        y += 2 * rowH;
+                        for (; i < rows && y < page.Height.Point - margin; i++, y += rowH)
+                        {
+                            if (i < l.Count) drawRow(g, font, l[i], margin, y, colW);
+                            if (i < r.Count) drawRow(g, font, r[i], margin + colW, y, colW);
+                        }
+                    }
+                } while (i < rows);
+                doc.Save(path);
+            }
+
+            private static void drawRow(PdfSharp.Drawing.XGraphics g, PdfSharp.Drawing.XFont font, ShortcutItem item, double x, double y, double colW)
+            {
+                g.DrawString(item?.Action ?? "", font, PdfSharp.Drawing.XBrushes.Black, new PdfSharp.Drawing.XPoint(x, y));
+                g.DrawString(item?.Key ?? "", font, PdfSharp.Drawing.XBrushes.Black, new PdfSharp.Drawing.XPoint(x + colW * 0.65, y));
+            }
+        }
     }
 }

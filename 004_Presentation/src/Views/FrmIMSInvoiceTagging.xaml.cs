@@ -57,7 +57,7 @@ namespace Presentation.Views
         private void InitializeControls()
         {
             LstStatus.Visibility = Visibility.Visible;
-            TxtStatus.BoxType = ListType.ListBox;
+            TxtStatus.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtStatus.MaxChar = 20;
             TxtStatus.ShowListAtStartup = true;
             LstStatus.Items.Clear();

@@ -23,20 +23,20 @@ namespace Presentation.Views
 
         private void initializeControls()
         {
-            TxtVoucherToBeSavedAs.BoxType = CtrlType.TEXTBOX;
+            TxtVoucherToBeSavedAs.BoxType = Presentation.Controls.QuaraNex.InputBoxType.TextBox;
             TxtVoucherToBeSavedAs.MaxChar = 100;
             LstSelectTheSeries.Visibility = Visibility.Visible;
             LstSelectTheSeries.Items.Clear();
-            TxtSelectTheSeries.BoxType = CtrlType.COMBOBOX;
+            TxtSelectTheSeries.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtSelectTheSeries.MaxChar = 100;
             TxtSelectTheSeries.MaxElmt = 10;
             // The series list comes from the view model through ItemsSource.
             LstSelectTheSeries.ItemsSource = vm.SeriesList;
             TxtSelectTheSeries.UpdateListBox(LstSelectTheSeries);
             TxtSelectTheSeries.ShowListAtStartup = true;
-            TxtSpecifyPath.BoxType = CtrlType.TEXTBOX;
+            TxtSpecifyPath.BoxType = Presentation.Controls.QuaraNex.InputBoxType.TextBox;
             TxtSpecifyPath.MaxChar = 40;
-            TxtSpecifyReasonForRejection.BoxType = CtrlType.TEXTBOX;
+            TxtSpecifyReasonForRejection.BoxType = Presentation.Controls.QuaraNex.InputBoxType.TextBox;
             TxtSpecifyReasonForRejection.MaxChar = 250;
         }
 

@@ -283,7 +283,7 @@ namespace Presentation.Views
             // The total includes the "#" column plus a 20 margin. For example, "Different MRP"
             // gives 50+220+140+120+20 = 550, "Different Qty., Unit, Price" gives 720, and "None"
             // gives 290.
-            GrdItemAlias.GridWidth = totalWidth + 20;
+            GrdItemAlias.GridWidth = (int)(totalWidth + 20);
 
             // Column 0 is the fixed "#" column, so it is left out of LoadColumns and given its
             // header and width separately. Every later list built from cols therefore starts at

@@ -179,7 +179,7 @@ namespace Presentation.Views
         private void initializeControls()
         {
             // Warranty months: numeric only
-            TxtWarrantyMonths.BoxType = EnumEditType.Numeric;
+            TxtWarrantyMonths.BoxType = Presentation.Controls.QuaraNex.Types.Numeric;
             // Three digits limit warranty to at most 999 months.
             TxtWarrantyMonths.MaxChar = 3;
         }
@@ -207,13 +207,13 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "Enter serial number",
                 HasList = false,
-                BoxType = EnumEditType.Alphanumeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Alphanum,
                 MaxChar = 50
             });
             editors.Add(new QuaraNex
             {
                 Hint = "Enter serial number",
-                BoxType = EnumEditType.Alphanumeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Alphanum,
                 MaxChar = 50
             });
 
@@ -226,13 +226,13 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "0",
                 HasList = false,
-                BoxType = EnumEditType.Numeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Numeric,
                 MaxChar = 10
             });
             editors.Add(new QuaraNex
             {
                 Hint = "0",
-                BoxType = EnumEditType.Numeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Numeric,
                 MaxChar = 10
             });
 
@@ -245,13 +245,13 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "0.00",
                 HasList = false,
-                BoxType = EnumEditType.Numeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Numeric,
                 MaxChar = 15
             });
             editors.Add(new QuaraNex
             {
                 Hint = "0.00",
-                BoxType = EnumEditType.Numeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Numeric,
                 MaxChar = 15
             });
 
@@ -264,13 +264,13 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "0.00",
                 HasList = false,
-                BoxType = EnumEditType.Numeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Numeric,
                 MaxChar = 15
             });
             editors.Add(new QuaraNex
             {
                 Hint = "0.00",
-                BoxType = EnumEditType.Numeric,
+                BoxType = Presentation.Controls.QuaraNex.Types.Numeric,
                 MaxChar = 15
             });
 
@@ -304,13 +304,13 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "",
                     HasList = false,
-                    BoxType = EnumEditType.Alphanumeric,
+                    BoxType = Presentation.Controls.QuaraNex.Types.Alphanum,
                     MaxChar = 50
                 });
                 editors.Add(new QuaraNex
                 {
                     Hint = "",
-                    BoxType = EnumEditType.Alphanumeric,
+                    BoxType = Presentation.Controls.QuaraNex.Types.Alphanum,
                     MaxChar = 50
                 });
             }
@@ -450,9 +450,9 @@ namespace Presentation.Views
             if (colIndex == 1) // Serial No column
             {
                 var validationResult = _vm.ValidateRow(rowIndex);
-                if (!validationResult.IsValid)
+                if (!validationResult.Success)
                 {
-                    PopupService.Instance.ShowWarning("Validation Error", validationResult.ErrorMessage, null);
+                    PopupService.Instance.ShowWarning("Validation Error", validationResult.Message, null);
                 }
             }
 
@@ -496,9 +496,9 @@ namespace Presentation.Views
 
             // Setting Cancel keeps the user on the invalid row.
             var result = _vm.ValidateRow(rowIndex);
-            if (!result.IsValid)
+            if (!result.Success)
             {
-                PopupService.Instance.ShowWarning("Validation Error", result.ErrorMessage, null);
+                PopupService.Instance.ShowWarning("Validation Error", result.Message, null);
                 e.Cancel = true;
             }
         }

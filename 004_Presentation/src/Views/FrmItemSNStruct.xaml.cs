@@ -233,7 +233,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select component",
                     HasList = true,
-                    BoxType = (int)BoxTypeEnum.PopupListbox,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List,
                     MaxChar = 30,
                     MaxElmt = vm.UsedForBatchAutoNum ? 12 : 9,  // Set MaxElmt to match number of items
                     ShowListAtStartup = true,
@@ -246,7 +246,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Enter width",
                     HasList = false,
-                    BoxType = (int)BoxTypeEnum.Integer,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer,
                     MaxChar = 5,
                     MaxDecimal = 0
                 },
@@ -257,7 +257,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Enter pad char",
                     HasList = false,
-                    BoxType = (int)BoxTypeEnum.CharacterString,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypes.Str,
                     MaxChar = 1
                 },
                 new GridColDef
@@ -267,7 +267,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select alignment",
                     HasList = true,
-                    BoxType = (int)BoxTypeEnum.PopupListbox,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List,
                     MaxChar = 10,
                     MaxElmt = 3,  // LEFT, RIGHT
                     ShowListAtStartup = true,
@@ -289,10 +289,10 @@ namespace Presentation.Views
             
             // Update Autocomplete Sources
             var textEditors = new List<QuaraNex> {
-                new QuaraNex() { Hint = "Select component", BoxType = (int)BoxTypeEnum.PopupListbox, MaxChar = 30, MaxElmt = vm.UsedForBatchAutoNum ? 12 : 9, ShowListAtStartup = true },
-                new QuaraNex() { Hint = "Enter width", BoxType = (int)BoxTypeEnum.Integer, MaxChar = 5 },
-                new QuaraNex() { Hint = "Enter pad char", BoxType = (int)BoxTypeEnum.CharacterString, MaxChar = 1 },
-                new QuaraNex() { Hint = "Select alignment", BoxType = (int)BoxTypeEnum.PopupListbox, MaxChar = 10, MaxElmt = 3, ShowListAtStartup = true }
+                new QuaraNex() { Hint = "Select component", BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List, MaxChar = 30, MaxElmt = vm.UsedForBatchAutoNum ? 12 : 9, ShowListAtStartup = true },
+                new QuaraNex() { Hint = "Enter width", BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer, MaxChar = 5 },
+                new QuaraNex() { Hint = "Enter pad char", BoxType = Presentation.Controls.QuaraNex.BoxTypes.Str, MaxChar = 1 },
+                new QuaraNex() { Hint = "Select alignment", BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List, MaxChar = 10, MaxElmt = 3, ShowListAtStartup = true }
             };
             
             // The editor list follows the column order, one editor for each data column.
@@ -307,7 +307,7 @@ namespace Presentation.Views
             LstNumberingStructure.Visibility = Visibility.Visible;
             
             // Configure QuaraNex for structure name dropdown
-            TxtNumberingStructure.BoxType = (int)BoxTypeEnum.PopupListbox;
+            TxtNumberingStructure.BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List;
             TxtNumberingStructure.MaxChar = 30;
             TxtNumberingStructure.MaxElmt = 10;
             TxtNumberingStructure.ShowListAtStartup = true;
@@ -335,7 +335,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select component",
                     HasList = true,
-                    BoxType = (int)BoxTypeEnum.PopupListbox,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List,
                     MaxChar = 30,
                     MaxElmt = vm.UsedForBatchAutoNum ? 12 : 9,  // Set MaxElmt to match number of items
                     ShowListAtStartup = true,
@@ -348,7 +348,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Enter width",
                     HasList = false,
-                    BoxType = (int)BoxTypeEnum.Integer,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer,
                     MaxChar = 5,
                     MaxDecimal = 0
                 },
@@ -359,7 +359,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Enter pad char",
                     HasList = false,
-                    BoxType = (int)BoxTypeEnum.CharacterString,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypes.Str,
                     MaxChar = 1
                 },
                 new GridColDef
@@ -369,7 +369,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select alignment",
                     HasList = true,
-                    BoxType = (int)BoxTypeEnum.PopupListbox,
+                    BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List,
                     MaxChar = 10,
                     MaxElmt = 3,  // LEFT, RIGHT
                     ShowListAtStartup = true,
@@ -385,7 +385,7 @@ namespace Presentation.Views
             {
                 totalWidth += col.Width;
             }
-            GrdStructure.GridWidth = totalWidth + 20; // Add padding
+            GrdStructure.GridWidth = (int)(totalWidth + 20); // Add padding
             
             // Load columns into grid
             GrdStructure.LoadColumns(columns);
@@ -403,10 +403,10 @@ namespace Presentation.Views
             
             // Create and assign text editors for all cells
             var textEditors = new List<QuaraNex> {
-                new QuaraNex() { Hint = "Select component", BoxType = (int)BoxTypeEnum.PopupListbox, MaxChar = 30, MaxElmt = vm.UsedForBatchAutoNum ? 12 : 9, ShowListAtStartup = true },
-                new QuaraNex() { Hint = "Enter width", BoxType = (int)BoxTypeEnum.Integer, MaxChar = 5 },
-                new QuaraNex() { Hint = "Enter pad char", BoxType = (int)BoxTypeEnum.CharacterString, MaxChar = 1 },
-                new QuaraNex() { Hint = "Select alignment", BoxType = (int)BoxTypeEnum.PopupListbox, MaxChar = 10, MaxElmt = 3, ShowListAtStartup = true }
+                new QuaraNex() { Hint = "Select component", BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List, MaxChar = 30, MaxElmt = vm.UsedForBatchAutoNum ? 12 : 9, ShowListAtStartup = true },
+                new QuaraNex() { Hint = "Enter width", BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer, MaxChar = 5 },
+                new QuaraNex() { Hint = "Enter pad char", BoxType = Presentation.Controls.QuaraNex.BoxTypes.Str, MaxChar = 1 },
+                new QuaraNex() { Hint = "Select alignment", BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.List, MaxChar = 10, MaxElmt = 3, ShowListAtStartup = true }
             };
             
             GrdStructure.AssignEditors(textEditors);

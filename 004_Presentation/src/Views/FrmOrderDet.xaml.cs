@@ -190,18 +190,18 @@ namespace Presentation.Views
             var colDefs = new List<GridColDef>
             {
                 new GridColDef { Name = COL_SRNO,      Width = 80 },
-                new GridColDef { Name = COL_TXTREFNO,  Width = 270,  BoxType = isRefEditable ? (int)BusyBox.BusyBoxType.BTYPE_ICE : (int)BusyBox.BusyBoxType.BTYPE_LABEL,
+                new GridColDef { Name = COL_TXTREFNO,  Width = 270,  BoxType = isRefEditable ? Presentation.Controls.QuaraNex.InputBoxType.ListBox : Presentation.Controls.QuaraNex.InputBoxType.Text,
                                  HasList = isRefEditable,
                                  ShowListAtStartup = isRefEditable,
                                  FixedListItems = isRefEditable ? fixedRefList : null },
-                new GridColDef { Name = COL_TXTQTY,   Width = 160, BoxType = (int)BusyBox.BusyBoxType.BTYPE_NUMBER },
+                new GridColDef { Name = COL_TXTQTY,   Width = 160, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric },
             };
-            if (altRequired) colDefs.Add(new GridColDef { Name = COL_TXTALTQTY, Width = 160, BoxType = (int)BusyBox.BusyBoxType.BTYPE_NUMBER });
-            if (hasDue) colDefs.Add(new GridColDef { Name = COL_TXTDUEDATE, Width = 198, BoxType = (int)BusyBox.BusyBoxType.BTYPE_DATE });
+            if (altRequired) colDefs.Add(new GridColDef { Name = COL_TXTALTQTY, Width = 160, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric });
+            if (hasDue) colDefs.Add(new GridColDef { Name = COL_TXTDUEDATE, Width = 198, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Date });
 
             // The width includes the 80 set for SrNo, although column 0 is then set to 50. With
             // both optional columns: 80+270+160+160+198 = 868.
-            grdPB.GridWidth = colDefs.Sum(c => c.Width);
+            grdPB.GridWidth = (int)colDefs.Sum(c => c.Width);
             // SrNo is passed as the fixed column (FixedCols = 1), so only the data columns are
             // loaded. A colDefs index therefore equals its grid column index.
             grdPB.LoadColumns(colDefs.GetRange(1, colDefs.Count - 1));

@@ -42,9 +42,9 @@ namespace Presentation.Views
 			List<GridColDef> columns = new List<GridColDef>()
 			{
 				new GridColDef() { Name = "#", Width = 60 },
-				new GridColDef() { Name = "Item", Width = 350, EditorType = "QuaraNex", Hint = "Enter Item Name", HasList = true, BoxType = PType.AccountNamesWithOp, MaxChar = 100, ShowAllMasters = false, ShowListAtStartup = true },
-				new GridColDef() { Name = "Qty (Main Unit)", Width = 150, Hint = "Enter Quantity", HasList = false, BoxType = PType.Numeric },
-				new GridColDef() { Name = "Amount", Width = 150, Hint = "Enter Amount", HasList = false, BoxType = PType.Numeric }
+				new GridColDef() { Name = "Item", Width = 350, EditorType = "QuaraNex", Hint = "Enter Item Name", HasList = true, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters, MaxChar = 100, ShowAllMasters = false, ShowListAtStartup = true },
+				new GridColDef() { Name = "Qty (Main Unit)", Width = 150, Hint = "Enter Quantity", HasList = false, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric },
+				new GridColDef() { Name = "Amount", Width = 150, Hint = "Enter Amount", HasList = false, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric }
 			};
 			
 			// Add rows

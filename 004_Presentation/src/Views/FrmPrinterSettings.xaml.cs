@@ -30,7 +30,7 @@ namespace Presentation.Views
             // emptied first.
             LstPrinterDriver.Items.Clear();
 
-            TxtPrinterDriver.BoxType = (int)Presentation.Controls.QuaraNexMode.Type4_ComboBox;
+            TxtPrinterDriver.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtPrinterDriver.MaxElmt = 5;
 
             LstPrinterDriver.ItemsSource = viewModel.PrinterDriverList;
@@ -43,7 +43,7 @@ namespace Presentation.Views
             LstPrinterStyle.Visibility = Visibility.Visible;
             LstPrinterStyle.Items.Clear();
 
-            TxtPrinterStyle.BoxType = (int)Presentation.Controls.QuaraNexMode.Type4_ComboBox;
+            TxtPrinterStyle.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtPrinterStyle.MaxElmt = 3;
 
             LstPrinterStyle.ItemsSource = viewModel.PrinterStyleList;
@@ -51,7 +51,7 @@ namespace Presentation.Views
             TxtPrinterStyle.ShowListAtStartup = true;
 
             //================ NoOfCopies ================
-            TxtNoOfCopies.BoxType = (int)Presentation.Controls.QuaraNexMode.Type1_NormalBox;
+            TxtNoOfCopies.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             // Three characters cap the copy count at three digits, so the highest is 999.
             TxtNoOfCopies.MaxChar = 3;
 
@@ -59,7 +59,7 @@ namespace Presentation.Views
             LstDOS.Visibility = Visibility.Visible;
             LstDOS.Items.Clear();
 
-            TxtDOS.BoxType = (int)Presentation.Controls.QuaraNexMode.Type4_ComboBox;
+            TxtDOS.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtDOS.MaxElmt = 2;
 
             LstDOS.ItemsSource = viewModel.DOSList;
@@ -67,7 +67,7 @@ namespace Presentation.Views
             TxtDOS.ShowListAtStartup = true;
 
             //================ SpoolFile ================
-            TxtSpoolFile.BoxType = (int)Presentation.Controls.QuaraNexMode.Type0_NormalBox;
+            TxtSpoolFile.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtSpoolFile.MaxChar = 255;
         }
 

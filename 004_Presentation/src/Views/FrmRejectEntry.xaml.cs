@@ -80,7 +80,7 @@ namespace Presentation.Views
 
         void initializeControls()
         {
-            TxtRejectionReason.BoxType = Presentation.Models.BoxType.Text;
+            TxtRejectionReason.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             // The rejection reason is limited to 40 characters.
             TxtRejectionReason.MaxChar = 40;
             TglReject.TabIndex = 0;

@@ -235,12 +235,12 @@ namespace Presentation.Views
         {
             var cols = new System.Collections.Generic.List<GridColDef>
             {
-                new GridColDef { Name = "Found In",   Width = 130, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true },
-                new GridColDef { Name = "Party",      Width = 260, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true },
-                new GridColDef { Name = "Mobile No.", Width = 110, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true },
-                new GridColDef { Name = "Address",    Width = 245, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true },
-                new GridColDef { Name = "Taxation Info",    Width = 205, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true },
-                new GridColDef { Name = "Aadhaar No.",    Width = 140, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true }
+                new GridColDef { Name = "Found In",   Width = 130, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true },
+                new GridColDef { Name = "Party",      Width = 260, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true },
+                new GridColDef { Name = "Mobile No.", Width = 110, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true },
+                new GridColDef { Name = "Address",    Width = 245, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true },
+                new GridColDef { Name = "Taxation Info",    Width = 205, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true },
+                new GridColDef { Name = "Aadhaar No.",    Width = 140, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true }
             };
 
             BusyGridResults.AddRows(minGridRows);
@@ -253,11 +253,11 @@ namespace Presentation.Views
         {
             var cols = new System.Collections.Generic.List<GridColDef>
             {
-                new GridColDef { Name = "Date",            Width = 95,  EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Center },
-                new GridColDef { Name = "Type",            Width = 100,  EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Center },
-                new GridColDef { Name = "Bill No.",            Width = 205, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Center },
-                new GridColDef { Name = "Sale / Pur Amt.", Width = 250, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Right },
-                new GridColDef { Name = "Sale / Pur Bill Amt.",    Width = 250, EditorType = "QuaraNex", BoxType = Presentation.Models.BoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Right }
+                new GridColDef { Name = "Date",            Width = 95,  EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Center },
+                new GridColDef { Name = "Type",            Width = 100,  EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Center },
+                new GridColDef { Name = "Bill No.",            Width = 205, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Center },
+                new GridColDef { Name = "Sale / Pur Amt.", Width = 250, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Right },
+                new GridColDef { Name = "Sale / Pur Bill Amt.",    Width = 250, EditorType = "QuaraNex", BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text, IsReadOnly = true, Alignment = TextAlignment.Right }
             };
 
             BusyGridTransactions.AddRows(minGridRows);

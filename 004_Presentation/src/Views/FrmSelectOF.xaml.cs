@@ -83,7 +83,7 @@ namespace Presentation.Views
         {
             // Values of zero or below fall back to defaults: record type 107, master type 2, 40
             // characters.
-            var obj = new Presentation.Views.CBrHelp1
+            var obj = new global::CBrHelp1
             {
                 MaxElmt = vm.MaxElmt,
                 ShowAllMasters = false

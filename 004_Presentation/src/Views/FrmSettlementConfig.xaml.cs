@@ -107,7 +107,7 @@ namespace Presentation.Views
 			listBox.Visibility = Visibility.Visible;
 
 			// Configure QuaraNex
-			textBox.BoxType           = PType.AccountNamesWithOp;
+			textBox.BoxType           = Presentation.Controls.QuaraNex.InputBoxType.Masters;
 			textBox.MaxChar           = 40;
 			textBox.MaxElmt           = 100;
 			textBox.ShowListAtStartup = true;

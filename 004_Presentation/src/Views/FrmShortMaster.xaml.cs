@@ -48,7 +48,7 @@ namespace Presentation.Views
             bool _isExportAll = (masterType == 0 && recType == 33);
 
             // Ensure user has rights to use this master based on InputMode
-            if (inputMode == (int)InputMode.Insert && !_isExportAll && !Domain.Users.Policies.MasterPolicy.canCreate(masterType)())
+            if (inputMode == INPUT_MODE.CREATE && !_isExportAll && !Domain.Users.Policies.MasterPolicy.canCreate(masterType)())
             {
                 PopupService.Instance.ShowError("Can't Proceed !!", "You don't have rights to create this master.");
                 // Page.NavigationService is null until the page has been navigated to, so going
@@ -60,7 +60,7 @@ namespace Presentation.Views
                 }), System.Windows.Threading.DispatcherPriority.Background);
                 return;
             }
-            else if (inputMode == (int)InputMode.View && !_isExportAll && !Domain.Users.Policies.MasterPolicy.canView(masterType)())
+            else if (inputMode == INPUT_MODE.MODIFY && !_isExportAll && !Domain.Users.Policies.MasterPolicy.canView(masterType)())
             {
                 PopupService.Instance.ShowError("Can't Proceed !!", "You don't have rights to view this master.");
                 Dispatcher.BeginInvoke(new Action(() =>

@@ -61,7 +61,7 @@ namespace Presentation.Views
                 return;
             }
 
-            if (FreezingService.IsDateFrozen((int)vm.VchType, vm.VchSeriesCode, selectedDate, out string frozenError))
+            if (FreezingService.IsDateFrozen((int)vm.VchType, (int)vm.VchSeriesCode, selectedDate, out string frozenError))
             {
                 PopupService.Instance.FieldInvalidMsg(frozenError, "Invalid Data !!");
                 return;
@@ -160,7 +160,7 @@ namespace Presentation.Views
                 }
             }
 
-            if (FreezingService.IsDateFrozen((int)vm.VchType, vm.VchSeriesCode, vchDate, out string frozenError))
+            if (FreezingService.IsDateFrozen((int)vm.VchType, (int)vm.VchSeriesCode, vchDate, out string frozenError))
             {
                 PopupService.Instance.FieldInvalidMsg(frozenError, "Invalid Data !!");
                 e.IsValid = false;

@@ -148,20 +148,20 @@ namespace Presentation.Views
         private void initializeControls()
         {
             //================ User Name ================
-            TxtUserName.BoxType = (int)Controls.QuaraNexMode.Type0_NormalBox;
+            TxtUserName.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtUserName.MaxChar = 20;
             // Only characters from 0x20 to 0x7E, space through tilde, are accepted. Control and
             // non-ASCII characters are rejected.
             TxtUserName.PreviewTextInput += AsciiPrintableOnly_PreviewTextInput;
 
             //================ Password ================
-            TxtPassword.BoxType = (int)Controls.QuaraNexMode.Type0_NormalBox;
+            TxtPassword.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtPassword.MaxChar = 20;
             TxtPassword.IsPassword = true;
             TxtPassword.PreviewTextInput += AsciiPrintableOnly_PreviewTextInput;
 
             //================ Re-Check Password ================
-            TxtRecheckPassword.BoxType = (int)Controls.QuaraNexMode.Type0_NormalBox;
+            TxtRecheckPassword.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtRecheckPassword.MaxChar = 20;
             TxtRecheckPassword.IsPassword = true;
             TxtRecheckPassword.PreviewTextInput += AsciiPrintableOnly_PreviewTextInput;
@@ -176,7 +176,7 @@ namespace Presentation.Views
             LstExecutive.Visibility = Visibility.Visible;
             LstExecutive.Items.Clear();
 
-            TxtExecutive.BoxType = (int)Controls.QuaraNexMode.Type5_BrowsePopup;
+            TxtExecutive.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters;
             TxtExecutive.MaxChar = 40;
             TxtExecutive.MaxElmt = 5;
             TxtExecutive.UpdateBrowse(oHelp, false);
@@ -184,13 +184,13 @@ namespace Presentation.Views
             TxtExecutive.ShowListAtStartup = true;
 
             //================ PurchasePrice ================
-            TxtPriceCategory.BoxType = (int)Controls.QuaraNexMode.Type0_NormalBox;
+            TxtPriceCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtPriceCategory.Text = "";
             TxtPriceCategory.MaxChar = 1;
             TxtPriceCategory.PreviewTextInput += AlphabetOnly_PreviewTextInput;
 
             //================ PurchasePrice Access ================
-            TxtPurc.BoxType = (int)Controls.QuaraNexMode.Type0_NormalBox;
+            TxtPurc.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtPurc.Text = "";
             TxtPurc.MaxChar = 1;
             TxtPurc.PreviewTextInput += AlphabetOnly_PreviewTextInput;

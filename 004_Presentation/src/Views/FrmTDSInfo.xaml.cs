@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Controller;
+using Constants = Controller.Constants;
 using Presentation.ViewModels;
 
 namespace Presentation.Views
@@ -81,7 +82,7 @@ namespace Presentation.Views
         {
             LstPayeeCategory.Visibility = Visibility.Visible;
 
-            TxtPayeeCategory.BoxType = TextBoxType.BoxShort;
+            TxtPayeeCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtPayeeCategory.MaxChar = 80;
             TxtPayeeCategory.MaxElmt = 4;
             TxtPayeeCategory.ShowListAtStartup = false;
@@ -150,7 +151,7 @@ namespace Presentation.Views
         {
             LstTDSCategory.Visibility = Visibility.Visible;
 
-            TxtTDSCategory.BoxType = TextBoxType.Picker;
+            TxtTDSCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtTDSCategory.MasterType = 22;
             TxtTDSCategory.MaxChar = 40;
             TxtTDSCategory.MaxElmt = 5;

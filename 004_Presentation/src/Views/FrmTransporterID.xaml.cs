@@ -224,7 +224,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Enter Transporter Name",
                     HasList = true,
-                    BoxType = (int)BoxStyle.BoxType.TEXT_DISPLAY,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 30,
                     MaxElmt = 6,
                     ShowListAtStartup = true
@@ -235,7 +235,7 @@ namespace Presentation.Views
                     Width = 150,
                     Hint = "Enter GSTIN/ID",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 15
                 },
                 new GridColDef
@@ -244,7 +244,7 @@ namespace Presentation.Views
                     Width = 180,
                     Hint = "Enter Address1",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 40
                 },
                 new GridColDef
@@ -253,7 +253,7 @@ namespace Presentation.Views
                     Width = 180,
                     Hint = "Enter Address2",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 40
                 },
                 new GridColDef
@@ -262,7 +262,7 @@ namespace Presentation.Views
                     Width = 120,
                     Hint = "Enter Place",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 30
                 },
                 new GridColDef
@@ -271,7 +271,7 @@ namespace Presentation.Views
                     Width = 80,
                     Hint = "Enter Pincode",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 6
                 },
                 new GridColDef
@@ -281,7 +281,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select State",
                     HasList = true,
-                    BoxType = (int)BoxStyle.BoxType.TEXT_DISPLAY,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     RecType = 56,
                     MasterType = 56,
                     MaxElmt = 50,
@@ -293,7 +293,7 @@ namespace Presentation.Views
                     Width = 120,
                     Hint = "Enter Mobile No.",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 80
                 },
                 new GridColDef
@@ -302,7 +302,7 @@ namespace Presentation.Views
                     Width = 180,
                     Hint = "Enter Email ID",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 80
                 }
             };
@@ -376,7 +376,7 @@ namespace Presentation.Views
                     Width = 250,
                     Hint = "Enter Port Code",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 20
                 },
                 new GridColDef
@@ -385,7 +385,7 @@ namespace Presentation.Views
                     Width = 350,
                     Hint = "Enter Address1",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 40
                 },
                 new GridColDef
@@ -394,7 +394,7 @@ namespace Presentation.Views
                     Width = 350,
                     Hint = "Enter Address2",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 40
                 },
                 new GridColDef
@@ -403,7 +403,7 @@ namespace Presentation.Views
                     Width = 300,
                     Hint = "Enter Place",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 30
                 },
                 new GridColDef
@@ -412,7 +412,7 @@ namespace Presentation.Views
                     Width = 200,
                     Hint = "Enter Pincode",
                     HasList = false,
-                    BoxType = (int)BoxStyle.BoxType.NORMAL,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     MaxChar = 6
                 },
                 new GridColDef
@@ -422,7 +422,7 @@ namespace Presentation.Views
                     EditorType = "QuaraNex",
                     Hint = "Select State",
                     HasList = true,
-                    BoxType = (int)BoxStyle.BoxType.TEXT_DISPLAY,
+                    BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text,
                     RecType = 56,
                     MasterType = 56,
                     MaxElmt = 50,

@@ -52,7 +52,7 @@ namespace Presentation.Views
             ThemeManager.Attach(this);
             
             _viewModel = new GSTAdvanceRefAdjustViewModel(
-                isPopupMode: true,
+                isPopup: true,
                 gstAdvanceService: gstAdvanceService);
             DataContext = _viewModel;
             

@@ -17,7 +17,7 @@ namespace Presentation.Views
             vm = new UpdateItemSalesPriceFromPurchasePriceViewModel();
             this.DataContext = vm;
 
-            vm.RequestClose = () =>
+            vm.RequestClose += () =>
             {
                 // RequestClose may be raised from any thread, but removing the page from its panel
                 // must happen on the UI thread, so Invoke runs it there and waits.

@@ -25,7 +25,7 @@ namespace Presentation.Views
             LstType.Visibility = Visibility.Visible;
             // Items must be empty before ItemsSource is assigned, otherwise WPF throws.
             LstType.Items.Clear();
-            TxtType.BoxType = TypeTextBox.CustomType;
+            TxtType.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtType.MaxChar = 40;
             TxtType.MaxElmt = 3;
             LstType.ItemsSource = _vm.TypeOptions;
@@ -34,7 +34,7 @@ namespace Presentation.Views
             TxtType.ShowListAtStartup = true;
             TxtPassword.IsPassword = true;
 
-            TxtLocation.BoxType = TypeTextBox.OpenOption;
+            TxtLocation.BoxType = Controls.QuaraNex.BoxTypes.Text;
             TxtLocation.MaxChar = 250;
             TxtFileName.MaxChar = 255;
             TxtSecurityFile.MaxChar = 255;

@@ -31,7 +31,7 @@ namespace Presentation.Views
                 LstState.Visibility = Visibility.Visible;
                 // Items must be empty before ItemsSource is set; WPF throws if both hold content.
                 LstState.Items.Clear();
-                TxtState.BoxType = StateBoxType.StateList;
+                TxtState.BoxType = Controls.QuaraNex.BoxTypes.LISTBOX;
                 TxtState.MaxElmt = 3;
                 LstState.ItemsSource = _vm.States;
                 TxtState.UpdateListBox(LstState);

@@ -174,7 +174,7 @@ namespace Presentation.Views
         private void InitializeControls()
         {
             // BDEP ID (Caption: 25)
-            TxtBDEPID.BoxType = BoxType.NormalText;
+            TxtBDEPID.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             // The validator has no length check, so this cap is the only limit on the ID's length.
             TxtBDEPID.MaxChar = 75;
             TxtBDEPID.MakeTextAllCaps = true;
@@ -186,57 +186,57 @@ namespace Presentation.Views
             }
 
             // Password (Caption: 26) - max 75 chars
-            TxtPassword.BoxType = BoxType.NormalText;
+            TxtPassword.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             // As with the ID, the password validator checks only for blank, so this cap is the
             // only length limit.
             TxtPassword.MaxChar = 75;
             TxtPassword.PasswordChar = '*';
 
             // Recheck Password (Caption: 27) - max 75 chars
-            TxtRecheckPassword.BoxType = BoxType.NormalText;
+            TxtRecheckPassword.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtRecheckPassword.MaxChar = 75;
             TxtRecheckPassword.PasswordChar = '*';
 
             // Company Name (Caption: 28)
-            TxtCompanyName.BoxType = BoxType.NormalText;
+            TxtCompanyName.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtCompanyName.MaxChar = 75;
 
             // Address (Caption: 29) - Multiline
             TxtAddress.MaxLength = 500;
 
             // Mobile No. (Caption: 30)
-            TxtMobile.BoxType = BoxType.NormalText;
+            TxtMobile.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtMobile.MaxChar = 40;
 
             // WhatsApp No. (Caption: 31) - Defaults to mobile number
-            TxtWhatsAppNo.BoxType = BoxType.NormalText;
+            TxtWhatsAppNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtWhatsAppNo.MaxChar = 40;
 
             // Email (Caption: 32) - Auto-lowercase
-            TxtEmail.BoxType = BoxType.NormalText;
+            TxtEmail.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtEmail.MaxChar = 40;
             // Email is lowercased as it is typed, while the BDEP ID, GSTIN and IT-PAN are
             // upper-cased.
             TxtEmail.MakeTextAllSmall = true;
 
             // Contact Person (Caption: 33)
-            TxtContactPerson.BoxType = BoxType.NormalText;
+            TxtContactPerson.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtContactPerson.MaxChar = 40;
 
             // Type of Trade (Caption: 34)
-            TxtTypeOfTrade.BoxType = BoxType.NormalText;
+            TxtTypeOfTrade.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtTypeOfTrade.MaxChar = 40;
 
             // GSTIN (Caption: 35)
-            TxtGSTIN.BoxType = BoxType.NormalText;
+            TxtGSTIN.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtGSTIN.MakeTextAllCaps = true;
 
             // IT-PAN (Caption: 36)
-            TxtITPAN.BoxType = BoxType.NormalText;
+            TxtITPAN.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtITPAN.MakeTextAllCaps = true;
 
             // BDEP Logo File (Caption: 37)
-            TxtBDEPLogo.BoxType = BoxType.NormalText;
+            TxtBDEPLogo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
 
             // === Wire up local validation events ===
 

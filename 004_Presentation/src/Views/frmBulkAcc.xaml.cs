@@ -49,7 +49,7 @@ namespace Presentation.Views
             vm.StartLoadingProgress += (duration) =>
             {
                 DataLoadPG.Visibility = Visibility.Visible;
-                DataLoadPG.Start(duration, preserveOnComplete: true);
+                DataLoadPG.Start(duration, true);
                 // Start UI at "Fetching..." stage (10%)
                 DataLoadPG.SetStageProgress(10);
             };

@@ -50,14 +50,14 @@ namespace Presentation.Views
             LblEduSHECess.Text = "Enable Edu./SHE Cess on " + strCaption;
             LblSkipTDSReferences.Text = "Skip " + strCaption + " Reference Creation";
 
-            TxtTDSCaption.BoxType = enmBoxType.BoxTextText;
+            TxtTDSCaption.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtTDSCaption.MaxChar = 3;
 
-            TxtTANNo.BoxType = enmBoxType.BoxTextText;
+            TxtTANNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtTANNo.MaxChar = 15;
             TxtTANNo.MakeTextAllCaps = true;
 
-            TxtCircle.BoxType = enmBoxType.BoxTextText;
+            TxtCircle.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtCircle.MaxChar = 10;
 
             LstPayerCategory.Visibility = Visibility.Visible;
@@ -65,7 +65,7 @@ namespace Presentation.Views
             // entries, so Items is cleared first.
             LstPayerCategory.Items.Clear();
 
-            TxtPayerCategory.BoxType = enmBoxType.BoxListList;
+            TxtPayerCategory.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtPayerCategory.MaxChar = 80;
             TxtPayerCategory.MaxElmt = 5;
             // The list box shows the view model's list directly, so changes to that list appear
@@ -73,51 +73,51 @@ namespace Presentation.Views
             LstPayerCategory.ItemsSource = vm.PayerCategoryList;
             TxtPayerCategory.UpdateListBox(LstPayerCategory);
             TxtPayerCategory.ShowListAtStartup = true;
-            TxtFlatNo.BoxType = enmBoxType.BoxTextText;
+            TxtFlatNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtFlatNo.MaxChar = 25;
 
-            TxtPremisesBuilding.BoxType = enmBoxType.BoxTextText;
+            TxtPremisesBuilding.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtPremisesBuilding.MaxChar = 25;
 
-            TxtRoadStreetLane.BoxType = enmBoxType.BoxTextText;
+            TxtRoadStreetLane.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtRoadStreetLane.MaxChar = 25;
 
-            TxtAreaLocation.BoxType = enmBoxType.BoxTextText;
+            TxtAreaLocation.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAreaLocation.MaxChar = 25;
 
-            TxtTownCityDistrict.BoxType = enmBoxType.BoxTextText;
+            TxtTownCityDistrict.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtTownCityDistrict.MaxChar = 25;
 
             LstState.Visibility = Visibility.Visible;
             LstState.Items.Clear();
 
-            TxtState.BoxType = enmBoxType.BoxListList;
+            TxtState.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtState.MaxChar = 50;
             TxtState.MaxElmt = 5;
             LstState.ItemsSource = vm.StateList;
             TxtState.UpdateListBox(LstState);
             TxtState.ShowListAtStartup = true;
 
-            TxtPinCode.BoxType = enmBoxType.BoxTextText;
+            TxtPinCode.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtPinCode.MaxChar = 10;
 
-            TxtSTDCode.BoxType = enmBoxType.BoxTextText;
+            TxtSTDCode.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtSTDCode.MaxChar = 10;
 
-            TxtTelNo.BoxType = enmBoxType.BoxTextText;
+            TxtTelNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtTelNo.MaxChar = 40;
 
-            TxtAlternateSTDCode.BoxType = enmBoxType.BoxTextText;
+            TxtAlternateSTDCode.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAlternateSTDCode.MaxChar = 10;
 
-            TxtAlternateTelNo.BoxType = enmBoxType.BoxTextText;
+            TxtAlternateTelNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAlternateTelNo.MaxChar = 40;
 
-            TxtEmail.BoxType = enmBoxType.BoxTextText;
+            TxtEmail.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtEmail.MaxChar = 40;
             TxtEmail.MakeTextAllSmall = true;
 
-            TxtAlternateEmail.BoxType = enmBoxType.BoxTextText;
+            TxtAlternateEmail.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAlternateEmail.MaxChar = 40;
             TxtAlternateEmail.MakeTextAllSmall = true;
         }

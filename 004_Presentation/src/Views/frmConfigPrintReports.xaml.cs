@@ -60,18 +60,18 @@ namespace Presentation.Views
         private void InitializeControls()
         {
             // Integer only (max 3 chars for Lines per page)
-            TxtLinesFirstPagePortrait.BoxType = TxtType.IntNo;
+            TxtLinesFirstPagePortrait.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             // Three integer digits cap each line count at 999.
             TxtLinesFirstPagePortrait.MaxChar = 3;
-            TxtLinesFirstPageLandscape.BoxType = TxtType.IntNo;
+            TxtLinesFirstPageLandscape.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtLinesFirstPageLandscape.MaxChar = 3;
-            TxtLinesContinuousPagePortrait.BoxType = TxtType.IntNo;
+            TxtLinesContinuousPagePortrait.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtLinesContinuousPagePortrait.MaxChar = 3;
-            TxtLinesContinuousPageLandscape.BoxType = TxtType.IntNo;
+            TxtLinesContinuousPageLandscape.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtLinesContinuousPageLandscape.MaxChar = 3;
 
             // Color Code (max 3 chars)
-            TxtColorCode.BoxType = TxtType.IntNo;
+            TxtColorCode.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
             // The color code is likewise limited to at most three digits, 0 to 999.
             TxtColorCode.MaxChar = 3;
         }

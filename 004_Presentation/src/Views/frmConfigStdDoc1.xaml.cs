@@ -70,18 +70,18 @@ namespace Presentation.Views
         private void InitializeControls()
         {
             // ── Header fields ──
-        TxtHeader.BoxType = (int)BusyEntryBoxType.Text;
+        TxtHeader.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtHeader.MaxChar = 50;
- TxtAddressLeft.BoxType = (int)BusyEntryBoxType.Text;
+ TxtAddressLeft.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
    TxtAddressLeft.MaxChar = 100;
 
-            TxtChequeSubject.BoxType = (int)BusyEntryBoxType.Text;
+            TxtChequeSubject.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
      TxtChequeSubject.MaxChar = 60;
-       TxtEnterTAndC.BoxType = (int)BusyEntryBoxType.Text;
+       TxtEnterTAndC.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
           TxtEnterTAndC.MaxChar = 60;
 
             // ── Logo Position (Intellisense4, popup list with Enter to select) ──
-        TxtPosition.BoxType           = (int)BusyEntryBoxType.Intellisense4;
+        TxtPosition.BoxType           = (int)Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
        TxtPosition.MaxChar           = 20;
  TxtPosition.MaxElmt           = 5;
   TxtPosition.ShowListAtStartup = true;
@@ -90,7 +90,7 @@ LstPosition.ItemsSource       = vm.PositionList;
      TxtPosition.UpdateListBox(LstPosition);
 
          // ── Logo Type (Intellisense4, popup list with Enter to select) ──
-            TxtType.BoxType               = (int)BusyEntryBoxType.Intellisense4;
+            TxtType.BoxType               = (int)Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
 TxtType.MaxChar               = 20;
             TxtType.MaxElmt               = 5;
           TxtType.ShowListAtStartup     = true;
@@ -98,23 +98,23 @@ TxtType.MaxChar               = 20;
       TxtType.UpdateListBox(LstType);
 
        // ── Numeric Height field, Company and right-hand Address ──
-        TxtHeight.BoxType = (int)BusyEntryBoxType.Integer;
+        TxtHeight.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Integer;
             TxtHeight.MaxChar = 5;
-      TxtCompany.BoxType = (int)BusyEntryBoxType.Text;
+      TxtCompany.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
       TxtCompany.MaxChar = 60;
-  TxtAddressRight.BoxType = (int)BusyEntryBoxType.Text;
+  TxtAddressRight.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAddressRight.MaxChar = 100;
 
             // ── Signatory Info ──
-            TxtForCompanyName.BoxType = (int)BusyEntryBoxType.Text;
+            TxtForCompanyName.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtForCompanyName.MaxChar = 60;
-       TxtAuthorisedSignatory.BoxType = (int)BusyEntryBoxType.Text;
+       TxtAuthorisedSignatory.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAuthorisedSignatory.MaxChar = 100;
 
    // ── Logo Path + Width ──
-TxtLogoPath.BoxType = (int)BusyEntryBoxType.Text;
+TxtLogoPath.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Text;
            TxtLogoPath.MaxChar = 255;
-       TxtWidth.BoxType = (int)BusyEntryBoxType.Integer;
+       TxtWidth.BoxType = (int)Presentation.Controls.QuaraNex.BoxTypes.Integer;
        TxtWidth.MaxChar = 5;
 
           // ── TabIndex order ──

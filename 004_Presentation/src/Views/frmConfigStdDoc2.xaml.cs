@@ -116,42 +116,42 @@ namespace Presentation.Views
         private void initializeControls()
         {
             // Text boxes with ListView suggestions
-            TxtHeader.BoxType = AppEnums.BoxType.Header;
+            TxtHeader.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtHeader.MaxChar = 50;
 
-            TxtFooter.BoxType = AppEnums.BoxType.Header;
+            TxtFooter.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtFooter.MaxChar = 100;
 
-            TxtCompany.BoxType = AppEnums.BoxType.Header;
+            TxtCompany.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtCompany.MaxChar = 60;
 
-            TxtAddress1.BoxType = AppEnums.BoxType.Header;
+            TxtAddress1.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAddress1.MaxChar = 100;
 
-            TxtAddress2.BoxType = AppEnums.BoxType.Header;
+            TxtAddress2.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtAddress2.MaxChar = 100;
 
-            TxtPosition.BoxType = AppEnums.BoxType.OPPattern;
+            TxtPosition.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtPosition.MaxChar = 20;
             TxtPosition.MaxElmt = 5;
             TxtPosition.ShowListAtStartup = true;
             LstPosition.ItemsSource = vm.PositionList;
             TxtPosition.UpdateListBox(LstPosition);
 
-            TxtType.BoxType = AppEnums.BoxType.OPPattern;
+            TxtType.BoxType = Presentation.Controls.QuaraNex.BoxTypes.LISTBOX;
             TxtType.MaxChar = 20;
             TxtType.MaxElmt = 5;
             TxtType.ShowListAtStartup = true;
             LstType.ItemsSource = vm.TypeList;
             TxtType.UpdateListBox(LstType);
 
-            TxtLogoPath.BoxType = AppEnums.BoxType.Header;
+            TxtLogoPath.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
             TxtLogoPath.MaxChar = 255;
 
-            TxtHeight.BoxType = AppEnums.BoxType.Quantity;
+            TxtHeight.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtHeight.MaxChar = 5;
 
-            TxtWidth.BoxType = AppEnums.BoxType.Quantity;
+            TxtWidth.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Num;
             TxtWidth.MaxChar = 5;
 
             // Set tab indices for navigation

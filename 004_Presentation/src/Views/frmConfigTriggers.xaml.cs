@@ -65,13 +65,13 @@ namespace Presentation.Views {
 
             //  Value boxes – typed numeric, up to 18 chars
             foreach (var box in new[] { TxtVal_M1, TxtVal_S1, TxtVal_M2, TxtVal_S2 }) {
-                box.BoxType = GeneralTypes.DecimalBox;
+                box.BoxType = QuaraNex.BoxTypes.Num;
                 box.MaxChar = 18;
             }
 
             //  Side boxes – Dr / Cr dropdown
             foreach (var box in new[] { TxtDrCr_M1, TxtDrCr_S1, TxtDrCr_M2, TxtDrCr_S2 }) {
-                box.BoxType = GeneralTypes.DrCrType;
+                box.BoxType = (int)CConstants.quaraNexBoxType.BoxCreditDebit;
             }
 
             //  Having pickers
@@ -103,7 +103,7 @@ namespace Presentation.Views {
         private static void setupListBox(QuaraNex box, ListBox list,
                                          IEnumerable items, int maxElmt = 5) {
             list.ItemsSource = items;
-            box.BoxType = GeneralTypes.SelectMenu;
+            box.BoxType = QuaraNex.BoxTypes.LISTBOX;
             box.MaxChar = 50;
             box.MaxElmt = maxElmt;
             box.UpdateListBox(list);

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Presentation.Controls;
 using Presentation.Services;
 using Presentation.ViewModels;
+using VchType = Domain.Enums.VchType;
 
 namespace Presentation.Views;
 

@@ -254,10 +254,10 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "Enter Warehouse",
                 HasList = true,
-                BoxType=BoxType.MasterType,
+                BoxType=Presentation.Controls.QuaraNex.InputBoxType.Masters,
                 MaxChar=40,
-                MasterType=MasterType.ProductionCentre,
-                RecType=RecType.ProductionCentreList,
+                MasterType=Controller.Constants.MasterConstants.MC_MAST,
+                RecType=10, // warehouse browse list (record type 10, as FrmItemParameterCriticalLevels uses)
                 MaxElmt=10,
                 ShowAllMasters=false,
                 ShowListAtStartup=true
@@ -269,7 +269,7 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "",
                 HasList = false,
-                BoxType=BoxType.Qty,
+                BoxType=Presentation.Controls.QuaraNex.InputBoxType.Numeric,
                 MaxChar=16,
                 MaxDecimal=CompSettings.QtyDecimal
             },
@@ -280,7 +280,7 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "",
                 HasList = false,
-                BoxType=BoxType.Qty,
+                BoxType=Presentation.Controls.QuaraNex.InputBoxType.Numeric,
                 MaxChar=16,
                 MaxDecimal=CompSettings.QtyDecimal
             },
@@ -291,7 +291,7 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "",
                 HasList = false,
-                BoxType=BoxType.Qty,
+                BoxType=Presentation.Controls.QuaraNex.InputBoxType.Numeric,
                 MaxChar=16,
                 MaxDecimal=CompSettings.QtyDecimal
             },
@@ -302,7 +302,7 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "",
                 HasList = false,
-                BoxType=BoxType.Qty,
+                BoxType=Presentation.Controls.QuaraNex.InputBoxType.Numeric,
                 MaxChar=3,
                 MaxDecimal=0
             },
@@ -313,7 +313,7 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "",
                 HasList = false,
-                BoxType=BoxType.Qty,
+                BoxType=Presentation.Controls.QuaraNex.InputBoxType.Numeric,
                 MaxChar=3,
                 MaxDecimal=0
             },
@@ -324,7 +324,7 @@ namespace Presentation.Views
                 EditorType = "QuaraNex",
                 Hint = "",
                 HasList = false,
-                BoxType=BoxType.Qty,
+                BoxType=Presentation.Controls.QuaraNex.InputBoxType.Numeric,
                 MaxChar=3,
                 MaxDecimal=0
             }
@@ -359,45 +359,45 @@ namespace Presentation.Views
             // These editors repeat the settings of the column definitions; both must be changed
             // together.
             QuaraNex txtMCNameCL = new QuaraNex { Hint = "Enter Warehouse" };
-            txtMCNameCL.BoxType = BoxType.MasterType;
+            txtMCNameCL.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters;
             txtMCNameCL.MaxChar = 40;
             txtMCNameCL.MaxElmt = 10;
             txtMCNameCL.ShowListAtStartup = true;
-            txtMCNameCL.MasterType = MasterType.ProductionCentre;
+            txtMCNameCL.MasterType = Controller.Constants.MasterConstants.MC_MAST;
             CBrHelp1 hlpWareHouse = new CBrHelp1();
             hlpWareHouse.MaxElmt = 10;
             hlpWareHouse.ShowAllMasters = false;
-            hlpWareHouse.RecType = RecType.ProductionCentreList;
+            hlpWareHouse.RecType = 10; // warehouse browse list
             // Attaches the warehouse list to the editor so entries can be picked from the master.
             txtMCNameCL.UpdateBrowse(hlpWareHouse, false);
 
             QuaraNex txtMinLevelQtyMC = new QuaraNex { Hint = "" };
             txtMinLevelQtyMC.MaxChar = 16;
-            txtMinLevelQtyMC.BoxType = BoxType.Qty;
+            txtMinLevelQtyMC.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             txtMinLevelQtyMC.MaxDecimal = CompSettings.QtyDecimal;
 
             QuaraNex txtReorderLevelQtyMC = new QuaraNex { Hint = "" };
             txtReorderLevelQtyMC.MaxChar = 16;
-            txtReorderLevelQtyMC.BoxType = BoxType.Qty;
+            txtReorderLevelQtyMC.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             txtReorderLevelQtyMC.MaxDecimal = CompSettings.QtyDecimal;
 
             QuaraNex txtMaxLevelQtyMC = new QuaraNex { Hint = "" };
             txtMaxLevelQtyMC.MaxChar = 16;
-            txtMaxLevelQtyMC.BoxType = BoxType.Qty;
+            txtMaxLevelQtyMC.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             txtMaxLevelQtyMC.MaxDecimal = CompSettings.QtyDecimal;
 
             QuaraNex txtMinLevelDaysMC = new QuaraNex { Hint = "" };
-            txtMinLevelDaysMC.BoxType = BoxType.Qty;
+            txtMinLevelDaysMC.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             txtMinLevelDaysMC.MaxChar = 3;
             txtMinLevelDaysMC.MaxDecimal = 0;
 
             QuaraNex txtReorderLevelDaysMC = new QuaraNex { Hint = "" };
-            txtReorderLevelDaysMC.BoxType = BoxType.Qty;
+            txtReorderLevelDaysMC.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             txtReorderLevelDaysMC.MaxChar = 3;
             txtReorderLevelDaysMC.MaxDecimal = 0;
 
             QuaraNex txtMaxLevelDaysMC = new QuaraNex { Hint = "" };
-            txtMaxLevelDaysMC.BoxType = BoxType.Qty;
+            txtMaxLevelDaysMC.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             txtMaxLevelDaysMC.MaxChar = 3;
             txtMaxLevelDaysMC.MaxDecimal = 0;
 
@@ -440,7 +440,7 @@ namespace Presentation.Views
                     record.MCNameCL = contents?.Trim() ?? "";
                     // tmpMCCode is resolved on every warehouse edit because the duplicate checks
                     // compare it along with the name.
-                    record.tmpMCCode = MasterHelper.masterName2CodeIfExist(record.MCNameCL, MasterType.ProductionCentre);
+                    record.tmpMCCode = MasterHelper.masterName2CodeIfExist(record.MCNameCL, Controller.Constants.MasterConstants.MC_MAST);
                     break;
                 case 2: // Minimum Level(Qty.)
                     record.MinimumLevelMCWise = double.TryParse(contents, out double minLevel) ? minLevel : 0;
@@ -643,7 +643,7 @@ namespace Presentation.Views
                 else if (!CommonFnc.BlankStr(prodCenter))
                 {
                     // Validate Warehouse exists in master
-                    long tmpProdCenterCode = MasterHelper.masterName2CodeIfExist(prodCenter, MasterType.ProductionCentre);
+                    long tmpProdCenterCode = MasterHelper.masterName2CodeIfExist(prodCenter, Controller.Constants.MasterConstants.MC_MAST);
                     // The warehouse must survive a name-to-code-to-name round trip; a code of 0 or
                     // an empty name back means it is not in the master.
                     string prodCenterName = MasterHelper.masterCode2NameIfExist(tmpProdCenterCode);

@@ -106,11 +106,11 @@ namespace Presentation.Views
         private void initializeControls()
         {
             // QuaraNex configurations
-            TxtWarrantyMonths.BoxType = ControlBox.Numeric;
+            TxtWarrantyMonths.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             // Three numeric characters allow warranty values up to 999 months.
             TxtWarrantyMonths.MaxChar = 3;
 
-            TxtItemSerialNumber.BoxType = ControlBox.General;
+            TxtItemSerialNumber.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtItemSerialNumber.MaxChar = 50;
         }
 

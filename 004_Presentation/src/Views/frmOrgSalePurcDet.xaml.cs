@@ -1,4 +1,5 @@
 using Controller;
+using Constants = Controller.Constants;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;

@@ -66,7 +66,7 @@ namespace Presentation.Views
 
         private void initializeControls()
         {
-            TxtFormatName.BoxType = enums.InputBoxType.bxstAlphaNumeric;
+            TxtFormatName.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             // Format names are limited to 35 characters.
             TxtFormatName.MaxChar = 35;
 

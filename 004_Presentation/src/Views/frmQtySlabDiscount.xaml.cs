@@ -186,8 +186,8 @@ namespace Presentation.Views
             DateTime? initialDate = vm.WEFDate;
 
             var dlg = new Presentation.Controls.CustomDateRangeDialog(
-                initialFromDate: initialDate,
-                initialToDate: initialDate,
+                initialFrom: initialDate,
+                initialTo: initialDate,
                 singleDateMode: true,
                 minDate: null,
                 maxDate: null,

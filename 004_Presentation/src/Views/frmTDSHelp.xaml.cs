@@ -1,5 +1,6 @@
 #nullable disable
 using Controller;
+using Constants = Controller.Constants;
 using Presentation.Data;
 using Presentation.Services;
 using Presentation.ViewModels;

@@ -462,7 +462,7 @@ namespace Presentation.Views
 
             if (vm != null)
             {
-                e.IsValid = vm.validateName(keyIsEnter: true, showErrorMsg: true);
+                e.IsValid = vm.validateName(showBlankMessage: true, showExistMessage: true);
             }
         }
 

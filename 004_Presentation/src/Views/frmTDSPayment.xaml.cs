@@ -128,7 +128,7 @@ namespace Presentation.Views
             objBrowse.MaxElmt = 4; objBrowse.RecType = (int)ERecType.Bank;
 
             LstBankWhereTaxDeposited.Visibility = Visibility.Visible;
-            TxtBankWhereTaxDeposited.BoxType = (Int32)EBoxType.TextBR;
+            TxtBankWhereTaxDeposited.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters;
             TxtBankWhereTaxDeposited.MaxChar = 40;
             TxtBankWhereTaxDeposited.MasterType = (Int32)EMasterType.BankMaster;
             TxtBankWhereTaxDeposited.RecType = (Int32)ERecType.Bank;
@@ -137,25 +137,25 @@ namespace Presentation.Views
             TxtBankWhereTaxDeposited.ShowListAtStartup = true;
             TxtBankWhereTaxDeposited.AutoResizeList = true;
 
-            TxtInterest.BoxType = (Int32)EBoxType.Numeric;
+            TxtInterest.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             TxtInterest.MaxChar = 16;
 
-            TxtPenalty.BoxType = (Int32)EBoxType.Numeric;
+            TxtPenalty.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             TxtPenalty.MaxChar = 16;
 
-            TxtDateOfTaxDeposited.BoxType = (Int32)EBoxType.Date;
+            TxtDateOfTaxDeposited.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Date;
             TxtDateOfTaxDeposited.MaxChar = 10;
 
-            TxtChallanNo.BoxType = (Int32)EBoxType.Text;
+            TxtChallanNo.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtChallanNo.MaxChar = 20;
 
-            TxtChequeNo.BoxType = (Int32)EBoxType.Text;
+            TxtChequeNo.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtChequeNo.MaxChar = 20;
 
-            TxtDated.BoxType = (Int32)EBoxType.Date;
+            TxtDated.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Date;
             TxtDated.MaxChar = 10;
 
-            TxtBSRCode.BoxType = (Int32)EBoxType.Text;
+            TxtBSRCode.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtBSRCode.MaxChar = 7;
 
             // The labels are built from the company's tax caption. For a caption of "TDS", this

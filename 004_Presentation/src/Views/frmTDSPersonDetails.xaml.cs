@@ -86,55 +86,55 @@ namespace Presentation.Views
         private void initializeControls()
         {
             //--- Business Details ---
-            TxtName.BoxType = KeyBoardType.SmallAlpha;
+            TxtName.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtName.MaxChar = 40;
-            TxtSonOf.BoxType = KeyBoardType.SmallAlpha;
+            TxtSonOf.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtSonOf.MaxChar = 40;
-            TxtDesignation.BoxType = KeyBoardType.SmallAlpha;
+            TxtDesignation.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtDesignation.MaxChar = 20;
-            TxtPAN.BoxType = KeyBoardType.SmallAlpha;
+            TxtPAN.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtPAN.MaxChar = 20;
             // PAN entry is forced to upper case.
             TxtPAN.MakeTextAllCaps = true;
 
             //--- Address Information ---
-            TxtFlatNo.BoxType = KeyBoardType.SmallAlpha;
+            TxtFlatNo.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtFlatNo.MaxChar = 25;
-            TxtPremisesBuilding.BoxType = KeyBoardType.SmallAlpha;
+            TxtPremisesBuilding.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtPremisesBuilding.MaxChar = 25;
-            TxtRoadStreetLane.BoxType = KeyBoardType.SmallAlpha;
+            TxtRoadStreetLane.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtRoadStreetLane.MaxChar = 25;
-            TxtAreaLocation.BoxType = KeyBoardType.SmallAlpha;
+            TxtAreaLocation.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtAreaLocation.MaxChar = 25;
-            TxtTownCityDistrict.BoxType = KeyBoardType.SmallAlpha;
+            TxtTownCityDistrict.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtTownCityDistrict.MaxChar = 25;
             LstState.Visibility = Visibility.Visible;
             // WPF throws if Items is non-empty when ItemsSource is set, so the list is cleared
             // first.
             LstState.Items.Clear();
-            TxtState.BoxType = KeyBoardType.CustomAlpha;
+            TxtState.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtState.MaxChar = 50;
             TxtState.MaxElmt = 5;
             LstState.ItemsSource = ViewModel.StateList;
             TxtState.UpdateListBox(LstState);
             TxtState.ShowListAtStartup = true;
-            TxtPinCode.BoxType = KeyBoardType.SmallAlpha;
+            TxtPinCode.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtPinCode.MaxChar = 10;
-            TxtSTDCode.BoxType = KeyBoardType.SmallAlpha;
+            TxtSTDCode.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtSTDCode.MaxChar = 10;
-            TxtTelNo.BoxType = KeyBoardType.SmallAlpha;
+            TxtTelNo.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtTelNo.MaxChar = 40;
-            TxtMobileNo.BoxType = KeyBoardType.SmallAlpha;
+            TxtMobileNo.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtMobileNo.MaxChar = 40;
-            TxtAlternateSTDCode.BoxType = KeyBoardType.SmallAlpha;
+            TxtAlternateSTDCode.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtAlternateSTDCode.MaxChar = 10;
-            TxtAlternateTelNo.BoxType = KeyBoardType.SmallAlpha;
+            TxtAlternateTelNo.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtAlternateTelNo.MaxChar = 40;
-            TxtEmail.BoxType = KeyBoardType.SmallAlpha;
+            TxtEmail.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtEmail.MaxChar = 40;
             // Both email fields are forced to lower case.
             TxtEmail.MakeTextAllSmall = true;
-            TxtAlternateEmail.BoxType = KeyBoardType.SmallAlpha;
+            TxtAlternateEmail.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtAlternateEmail.MaxChar = 40;
             TxtAlternateEmail.MakeTextAllSmall = true;
         }

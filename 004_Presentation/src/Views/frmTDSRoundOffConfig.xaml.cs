@@ -46,7 +46,7 @@ namespace Presentation.Views
             // Items must be empty before ItemsSource is set, or WPF throws.
             LstBasis.Items.Clear();
             
-            TxtBasis.BoxType = enmBoxType.BoxListList;
+            TxtBasis.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtBasis.MaxChar = 50;
             TxtBasis.MaxElmt = 5;
             LstBasis.ItemsSource = ViewModel.BasisList;

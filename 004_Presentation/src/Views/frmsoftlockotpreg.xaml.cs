@@ -34,18 +34,18 @@ namespace Presentation.Views
 
         private void initializeControls()
         {
-            TxtMobile.BoxType = eFieldType.StringType;
+            TxtMobile.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtMobile.MaxChar = 15;
 
-            TxtEmail.BoxType = eFieldType.StringType;
+            TxtEmail.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtEmail.MaxChar = 100;
 
             // The OTP boxes are numeric and capped at 6 characters. The mobile box is capped at 15
             // and the email box at 100.
-            TxtMobileOtp.BoxType = eFieldType.NumberType;
+            TxtMobileOtp.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             TxtMobileOtp.MaxChar = 6;
 
-            TxtEmailOtp.BoxType = eFieldType.NumberType;
+            TxtEmailOtp.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric;
             TxtEmailOtp.MaxChar = 6;
         }
     }

@@ -35,10 +35,10 @@ namespace Presentation.Views
         }
         private void initializeControls()
         {
-            TxtGstin.BoxType = eFieldType.StringType;
+            TxtGstin.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             Helpers.CommonFunctions.AttachGSTINInputFilter(TxtGstin);
 
-            TxtCompanyName.BoxType = eFieldType.StringType;
+            TxtCompanyName.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtCompanyName.MaxChar = 100;
 
             TxtPincode.MaxChar = 10;
@@ -47,7 +47,7 @@ namespace Presentation.Views
             // Items must be empty before ItemsSource is set, or WPF throws
             // InvalidOperationException.
             LstCountry.Items.Clear();
-            TxtCountry.BoxType = eFieldType.BusyLookUpEdit;
+            TxtCountry.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtCountry.MaxChar = 50;
             TxtCountry.MaxElmt = 10;
             LstCountry.ItemsSource = vm.CountryList;
@@ -56,14 +56,14 @@ namespace Presentation.Views
 
             LstState.Visibility = Visibility.Visible;
             LstState.Items.Clear();
-            TxtState.BoxType = eFieldType.BusyLookUpEdit;
+            TxtState.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtState.MaxChar = 50;
             TxtState.MaxElmt = 10;
             LstState.ItemsSource = vm.StateList;
             TxtState.UpdateListBox(LstState);
             TxtState.ShowListAtStartup = true;
 
-            TxtCity.BoxType = eFieldType.StringType;
+            TxtCity.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
             TxtCity.MaxChar = 50;
         }
 

@@ -417,11 +417,13 @@ namespace Controller.Constants
         /// Name and value list start as null; a new detail defaults to an open, unassigned
         /// parameter with sequence number 0.
         /// </summary>
-        private string ParamName = null;
-        private StockParamType Type = StockParamType.Open;
+        public string ParamName { get; set; } = null;
+        public StockParamType ParamType { get; set; } = StockParamType.Open;
         private bool IsAssigned = false;
         private int ParamSequenceNo = 0;
-        private List<StockParamValue> ParamValues = null;
+        public List<StockParamValue> ParamValues { get; set; } = null;
+        public int ParamMaxChar { get; set; }
+        public bool TreatPValueAsCF { get; set; }
         
     }
 
@@ -435,13 +437,13 @@ namespace Controller.Constants
     }
 
     /// <summary>
-    /// Quantity starts at 0.0 and both strings start as null.
+    /// ConFactor starts at 0.0 and both strings start as null.
     /// </summary>
     public class StockParamValue
     {
-        private string Value = null;
-        private string DisplayValue = null;
-        private double Quantity = 0.0;
+        public string Value { get; set; } = null;
+        public string Alias { get; set; } = null;
+        public double ConFactor { get; set; } = 0.0;
         
     }
 }

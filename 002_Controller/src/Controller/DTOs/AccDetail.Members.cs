@@ -29,7 +29,7 @@ namespace Controller.DTOs
         public int VchSeriesCode { get; set; }
         public int VchType { get; set; }
         public int tmpAccCode { get; set; }
-        public object tmpAccMast { get; set; }
+        public AccountDTO tmpAccMast { get; set; }
         public bool tmpIfCashBank { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class BCNStructComponentDTO
     {
-        public string Component { get; set; }
+        public int Component { get; set; }
         public int PadAlign { get; set; }
         public string PadChar { get; set; }
         public int Width { get; set; }

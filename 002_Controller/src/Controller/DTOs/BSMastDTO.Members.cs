@@ -9,10 +9,10 @@ namespace Controller.DTOs
     public partial class BSMastDTO
     {
         public bool AddPBS { get; set; }
-        public double AdjustInPurcAmt { get; set; }
-        public double AdjustInSaleAmt { get; set; }
-        public double AdjustPurcInPartyAmt { get; set; }
-        public double AdjustSaleInPartyAmt { get; set; }
+        public bool AdjustInPurcAmt { get; set; }
+        public bool AdjustInSaleAmt { get; set; }
+        public bool AdjustPurcInPartyAmt { get; set; }
+        public bool AdjustSaleInPartyAmt { get; set; }
         public bool AffactMatIss { get; set; }
         public bool AffactMatRec { get; set; }
         public bool AffactPurc { get; set; }
@@ -25,9 +25,9 @@ namespace Controller.DTOs
         public bool AffectAccountingInSale { get; set; }
         public string Alias { get; set; }
         public int AmountBasis { get; set; }
-        public object ApprovalDetails { get; set; }
+        public ApprovalDetailsDTO ApprovalDetails { get; set; }
         public string BSNature { get; set; }
-        public object BSNatureInt { get; set; }
+        public int BSNatureInt { get; set; }
         public double DefaultValue { get; set; }
         public bool IfSelectiveCalc { get; set; }
         public object IfSelectiveCalcOfBS { get; set; }
@@ -68,7 +68,7 @@ namespace Controller.DTOs
         public string Name { get; set; }
         public int NoOfPBS { get; set; }
         public string OtherBSName { get; set; }
-        public string OtherBSNameCol { get; set; }
+        public List<string> OtherBSNameCol { get; set; }
         public string PartyPurcAccName { get; set; }
         public bool PartyPurcAccToBeSpecifiedInVch { get; set; }
         public bool PartySaleAccToBeSpecifiedInVch { get; set; }
@@ -77,7 +77,7 @@ namespace Controller.DTOs
         public int PointOfCalculation { get; set; }
         public bool PostOverNAbovepurc { get; set; }
         public bool PostOverNAbovesale { get; set; }
-        public bool PrintName { get; set; }
+        public string PrintName { get; set; }
         public string PurcAccName { get; set; }
         public bool PurcAccToBeSpecifiedInVch { get; set; }
         public double RoundOffNearestVal { get; set; }

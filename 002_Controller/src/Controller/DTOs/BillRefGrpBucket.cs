@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Value still remaining on a reference within a named bucket.
     /// </summary>
-    public class BillRefGrpBucket
+    public partial class BillRefGrpBucket
     {
         private long _Ref;
         private string _Bucket;

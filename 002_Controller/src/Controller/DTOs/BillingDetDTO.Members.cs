@@ -25,7 +25,7 @@ namespace Controller.DTOs
         public string MobileNo { get; set; }
         public string PartyName { get; set; }
         public string STNo { get; set; }
-        public int StateCode { get; set; }
+        public long StateCode { get; set; }
         public short TypeOfDealer { get; set; }
         public string UdyamNo { get; set; }
         public bool tmpFound { get; set; }

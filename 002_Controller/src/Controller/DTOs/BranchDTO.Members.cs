@@ -52,7 +52,7 @@ namespace Controller.DTOs
         public string ITWard { get; set; }
         public List<object> MCNameCol { get; set; }
         public string MastSeriesGrpName { get; set; }
-        public string MasterSeriesGrpCode { get; set; }
+        public long MasterSeriesGrpCode { get; set; }
         public short MasterType { get; set; }
         public int MinHSNCodeDigits { get; set; }
         public string Pincode { get { return pinCode; } set { pinCode = value; } }
@@ -69,7 +69,7 @@ namespace Controller.DTOs
         public bool SpecifyVchSeriesGrp { get; set; }
         public bool StateCess { get; set; }
         public string StateCessCaption { get; set; }
-        public string StateCode { get { return stateCode; } set { stateCode = value; } }
+        public int StateCode { get { int c; return int.TryParse(stateCode, out c) ? c : 0; } set { stateCode = value.ToString(); } }
         public string TANBasedGSTIN { get; set; }
         public string TelNo { get; set; }
         public bool TransDetInLocalSales { get; set; }

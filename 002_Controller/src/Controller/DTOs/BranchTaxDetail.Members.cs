@@ -8,6 +8,7 @@ namespace Controller.DTOs
         public partial class BranchTaxDetail
         {
             public string BranchName { get { return branchName; } set { branchName = value; } }
+            public List<DateWiseTaxInfo> DateWiseInfo { get { return dateWiseTaxInfo; } set { dateWiseTaxInfo = value; } }
         }
     }
 }

@@ -14,15 +14,15 @@ namespace Controller.DTOs
         public string CompoundSaleMarkup { get; set; }
         public double MRP { get; set; }
         public double MinSalePrice { get; set; }
-        public string MinSalePriceDU { get; set; }
+        public double MinSalePriceDU { get; set; }
         public double PurcDiscount { get; set; }
         public double PurcMarkup { get; set; }
         public object PurcPriceDU { get; set; }
         public string PurcPricePU { get; set; }
         public double PurchasePrice { get; set; }
         public double SalePrice { get; set; }
-        public string SalePriceDU { get; set; }
-        public string SalePricePU { get; set; }
+        public double SalePriceDU { get; set; }
+        public double SalePricePU { get; set; }
         public double SalesDiscount { get; set; }
         public double SalesMarkup { get; set; }
         public double SelfValPrice { get; set; }

@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public string AccName { get; set; }
         public double CCOpBal { get; set; }
-        public int DCType { get; set; }
+        public string DCType { get; set; }
         public string Length { get; set; }
         public string SrNo { get; set; }
         public int tmpAccCode { get; set; }

@@ -10,24 +10,24 @@ namespace Controller.DTOs
     {
         public bool AccDayBook { get; set; }
         public bool AccountLedger { get; set; }
-        public object BackDateEntry { get; set; }
+        public bool BackDateEntry { get; set; }
         public bool CrLimitForClrCheq { get; set; }
         public int CreditLimit { get; set; }
         public bool DashboardAmountPayable { get; set; }
         public bool DashboardAmountReceivable { get; set; }
-        public double DashboardBankBalance { get; set; }
+        public bool DashboardBankBalance { get; set; }
         public bool DashboardBillPayable { get; set; }
         public bool DashboardBillReceivable { get; set; }
-        public double DashboardCashBalance { get; set; }
+        public bool DashboardCashBalance { get; set; }
         public bool DashboardPayment { get; set; }
         public bool DashboardPurchaseTurnover { get; set; }
         public bool DashboardReceipt { get; set; }
         public bool DashboardSalesTurnover { get; set; }
-        public object DiscChange { get; set; }
+        public bool DiscChange { get; set; }
         public bool DueBillsForOrder { get; set; }
         public bool InactiveCustomers { get; set; }
         public bool InactiveItems { get; set; }
-        public double MinSalePrice { get; set; }
+        public int MinSalePrice { get; set; }
         public int NegativeStock { get; set; }
         public bool OrderProcess { get; set; }
         public bool PDCForCrLimit { get; set; }
@@ -39,20 +39,20 @@ namespace Controller.DTOs
         public bool PurcListingRights { get; set; }
         public bool ReceiptListingRights { get; set; }
         public bool SOListingRights { get; set; }
-        public double SPGreaterThanMRP { get; set; }
+        public int SPGreaterThanMRP { get; set; }
         public bool SQListingRights { get; set; }
         public bool SRListingRights { get; set; }
         public bool SalesListingRights { get; set; }
-        public object ShareInv { get; set; }
-        public object ShareReport { get; set; }
+        public bool ShareInv { get; set; }
+        public bool ShareReport { get; set; }
         public bool StockLedger { get; set; }
-        public string StockStatus { get; set; }
+        public bool StockStatus { get; set; }
         public bool TopCustomerlist { get; set; }
-        public double TopItemPurchasebyQty { get; set; }
-        public double TopItemPurchasebyValue { get; set; }
-        public double TopItemSoldbyQty { get; set; }
-        public double TopItemSoldbyValue { get; set; }
+        public bool TopItemPurchasebyQty { get; set; }
+        public bool TopItemPurchasebyValue { get; set; }
+        public bool TopItemSoldbyQty { get; set; }
+        public bool TopItemSoldbyValue { get; set; }
         public bool TopSupplierlist { get; set; }
-        public double TrialBalance { get; set; }
+        public bool TrialBalance { get; set; }
     }
 }

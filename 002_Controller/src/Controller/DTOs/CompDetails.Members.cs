@@ -9,7 +9,7 @@ namespace Controller.DTOs
     public partial class CompDetails
     {
         public int Component { get; set; }
-        public double CustomVal { get; set; }
+        public string CustomVal { get; set; }
         public int PadAling { get; set; }
         public string PadChar { get; set; }
         public int Width { get; set; }

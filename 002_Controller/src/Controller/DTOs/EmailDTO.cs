@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// SMTP send settings together with one message's content and recipient lists.
     /// </summary>
-    public class EmailDTO
+    public partial class EmailDTO
     {
         public short CompId { get; set; }
         public string Host { get; set; }

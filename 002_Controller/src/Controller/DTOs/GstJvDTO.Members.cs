@@ -9,15 +9,15 @@ namespace Controller.DTOs
     public partial class GstJvDTO
     {
         public decimal ACessAmt { get; set; }
-        public object ACessPrcnt { get; set; }
-        public double Amount { get; set; }
+        public decimal ACessPrcnt { get; set; }
+        public decimal Amount { get; set; }
         public string BankAcNo { get; set; }
         public string BankAcType { get; set; }
         public string BankCode { get; set; }
         public string BankName { get; set; }
         public decimal CGSTAmt { get; set; }
-        public object CGSTPrcnt { get; set; }
-        public object CessPrcnt { get; set; }
+        public decimal CGSTPrcnt { get; set; }
+        public decimal CessPrcnt { get; set; }
         public DateTime ChallanDate { get; set; }
         public string ChallanNo { get; set; }
         public DateTime ChequeDate { get; set; }
@@ -25,28 +25,28 @@ namespace Controller.DTOs
         public string Description { get; set; }
         public short I1 { get; set; }
         public decimal IGSTAmt { get; set; }
-        public object IGSTPrcnt { get; set; }
-        public bool Interest { get; set; }
-        public object InterestAcess { get; set; }
-        public string InterestCGST { get; set; }
-        public double InterestCess { get; set; }
-        public string InterestIGST { get; set; }
-        public string InterestSGST { get; set; }
-        public bool LateFee { get; set; }
-        public object LateFeeAcess { get; set; }
-        public string LateFeeCGST { get; set; }
-        public double LateFeeCess { get; set; }
-        public string LateFeeIGST { get; set; }
-        public string LateFeeSGST { get; set; }
-        public bool Penalty { get; set; }
-        public object PenaltyAcess { get; set; }
-        public string PenaltyCGST { get; set; }
-        public double PenaltyCess { get; set; }
-        public string PenaltyIGST { get; set; }
-        public string PenaltySGST { get; set; }
+        public decimal IGSTPrcnt { get; set; }
+        public decimal Interest { get; set; }
+        public decimal InterestAcess { get; set; }
+        public decimal InterestCGST { get; set; }
+        public decimal InterestCess { get; set; }
+        public decimal InterestIGST { get; set; }
+        public decimal InterestSGST { get; set; }
+        public decimal LateFee { get; set; }
+        public decimal LateFeeAcess { get; set; }
+        public decimal LateFeeCGST { get; set; }
+        public decimal LateFeeCess { get; set; }
+        public decimal LateFeeIGST { get; set; }
+        public decimal LateFeeSGST { get; set; }
+        public decimal Penalty { get; set; }
+        public decimal PenaltyAcess { get; set; }
+        public decimal PenaltyCGST { get; set; }
+        public decimal PenaltyCess { get; set; }
+        public decimal PenaltyIGST { get; set; }
+        public decimal PenaltySGST { get; set; }
         public short RecType { get; set; }
         public decimal SGSTAmt { get; set; }
-        public object SGSTPrcnt { get; set; }
+        public decimal SGSTPrcnt { get; set; }
         public long SrNo { get; set; }
         public short Type { get; set; }
         public long tmpVchCode { get; set; }

@@ -9,7 +9,7 @@ namespace Controller.DTOs
     public partial class IMSVoucherInfoDTO
     {
         public string BusyVchNum { get; set; }
-        public int VchCode { get; set; }
+        public long VchCode { get; set; }
         public string VchNum { get; set; }
         public int VchType { get; set; }
     }

@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public int AltUnit { get; set; }
         public short CFMode { get; set; }
-        public List<object> ConnectedStrings { get; set; }
+        public List<string> ConnectedStrings { get; set; }
         public string DocName { get; set; }
         public int EmpSalaryMode { get; set; }
         public int EndingRow { get; set; }

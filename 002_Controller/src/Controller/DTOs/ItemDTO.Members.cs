@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public double AddCess { get; set; }
         public int AddCessBasis { get; set; }
-        public string Address { get; set; }
+        public AddressDTO Address { get; set; }
         public string Alias { get; set; }
         public string AltUnit { get; set; }
         public string AltUnitName { get; set; }
@@ -19,7 +19,7 @@ namespace Controller.DTOs
         public bool AssignDefaultMC { get; set; }
         public bool BatchByBatch { get; set; }
         public bool BatchByBatchDetails { get; set; }
-        public DateTime BatchSpecifyDate { get; set; }
+        public int BatchSpecifyDate { get; set; }
         public bool BrokerAssigned { get; set; }
         public string BrokerName { get; set; }
         public double Brokerage { get; set; }
@@ -41,8 +41,8 @@ namespace Controller.DTOs
         public List<DateWiseHSN> DateWiseHSNInfo { get { return _dateWiseHSNInfo; } set { _dateWiseHSNInfo = value; } }
         public bool DefaultBrokerage { get; set; }
         public string DefaultMCName { get; set; }
-        public int DefaultPricesAppliedOnPurc { get; set; }
-        public int DefaultPricesAppliedOnSales { get; set; }
+        public short DefaultPricesAppliedOnPurc { get; set; }
+        public short DefaultPricesAppliedOnSales { get; set; }
         public short DefaultUnitPurc { get; set; }
         public short DefaultUnitSales { get; set; }
         public bool DoNotMaintainStkBal { get; set; }
@@ -57,8 +57,8 @@ namespace Controller.DTOs
         public string HSNCodeGST { get; set; }
         public string ImagePath { get { return _imagePath; } set { _imagePath = value; } }
         public int InstallWarrMonth { get; set; }
-        public long ItemAutoBatchNum { get; set; }
-        public string ItemAutoSrNum { get; set; }
+        public int ItemAutoBatchNum { get; set; }
+        public int ItemAutoSrNum { get; set; }
         public int ItemBatchNoFrequency { get; set; }
         public string ItemBatchNoStructure { get; set; }
         public short ItemBatchNoType { get; set; }
@@ -80,14 +80,14 @@ namespace Controller.DTOs
         public string MasterSeriesGroup { get; set; }
         public int MasterType { get; set; }
         public int MaximumDays { get; set; }
-        public int MaximumLevel { get; set; }
+        public double MaximumLevel { get; set; }
         public double MinSalePrice { get; set; }
         public double MinSalePriceDU { get; set; }
         public int MinimumDays { get; set; }
-        public int MinimumLevel { get; set; }
+        public double MinimumLevel { get; set; }
         public string ModifyRemarks { get; set; }
         public List<ParamStockDetails> MultiParamStockOpDet { get; set; }
-        public string MultipleItemAliases { get; set; }
+        public List<MultipleAlias> MultipleItemAliases { get; set; }
         public bool MultiplePriceListForSale { get; set; }
         public string Name { get; set; }
         public object OFInfo { get; set; }
@@ -101,12 +101,12 @@ namespace Controller.DTOs
         public string ParentGrpName { get; set; }
         public double PercentOfAmount { get; set; }
         public string PrintName { get; set; }
-        public string PurcDiscStructTagging { get; set; }
+        public List<PurcDiscStructTaggingInfo> PurcDiscStructTagging { get; set; }
         public double PurcDiscount { get; set; }
         public double PurcMarkup { get; set; }
-        public string PurcMarkupStructTagging { get; set; }
+        public List<PurcMarkupStructTaggingInfo> PurcMarkupStructTagging { get; set; }
         public List<object> PurcMultiPrices { get; set; }
-        public string PurcPricePU { get; set; }
+        public double PurcPricePU { get; set; }
         public int PurcWarrMonth { get; set; }
         public string PurchaseAccount { get; set; }
         public double PurchasePrice { get; set; }
@@ -119,17 +119,17 @@ namespace Controller.DTOs
         public int SPFromPPRoundOffLimit { get; set; }
         public int SPFromPPRoundOffNearestTo { get; set; }
         public double SPFromPPValue { get; set; }
-        public string SaleDiscStructTagging { get; set; }
+        public List<SaleDiscStructTaggingInfo> SaleDiscStructTagging { get; set; }
         public double SaleMarkup { get; set; }
-        public string SaleMarkupStructTagging { get; set; }
+        public List<SaleMarkupStructTaggingInfo> SaleMarkupStructTagging { get; set; }
         public List<object> SaleMultiPrices { get; set; }
         public double SalePrice { get; set; }
         public double SalePriceDU { get; set; }
-        public string SalePricePU { get; set; }
+        public double SalePricePU { get; set; }
         public int SaleWarrMonth { get; set; }
         public string SalesAccount { get; set; }
         public double SalesDiscount { get; set; }
-        public int SavedBatchExpDays { get; set; }
+        public double SavedBatchExpDays { get; set; }
         public object SchgRateCentral { get; set; }
         public object SchgRateLocal { get; set; }
         public short SizingInfoAppliedOn { get; set; }
@@ -148,8 +148,8 @@ namespace Controller.DTOs
         public int StockValMethod { get; set; }
         public double StockValPrice { get; set; }
         public string TaxCategory { get; set; }
-        public double TaxInclPurcPrice { get; set; }
-        public double TaxInclSalePrice { get; set; }
+        public bool TaxInclPurcPrice { get; set; }
+        public bool TaxInclSalePrice { get; set; }
         public double TaxOnMRP { get; set; }
         public double TaxRateCentral { get; set; }
         public double TaxRateLocal { get; set; }

@@ -13,6 +13,6 @@ namespace Controller.DTOs
         public int NoOfLines { get; set; }
         public bool SpecifyFormulaForItemSizingInfo { get; set; }
         public int StartLineForItemSizingInfo { get; set; }
-        public string Titles { get; set; }
+        public string[] Titles { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace Controller.DTOs
         public bool ItemSerialNoDescRequired { get; set; }
         public bool ItemSizingChanged { get; set; }
         public bool ItemSizingRequired { get; set; }
-        public int ItemSizingValue { get; set; }
+        public double ItemSizingValue { get; set; }
         public bool ItemWiseAF { get; set; }
         public bool ItemWiseDesc { get; set; }
         public bool PickDescFromItemMast { get; set; }

@@ -10,9 +10,9 @@ namespace Controller.DTOs
     {
         public double AltQty { get; set; }
         public string AltUnitPrice { get; set; }
-        public bool AutoSrNo { get; set; }
+        public long AutoSrNo { get; set; }
         public DateTime Date { get; set; }
-        public string Desc { get; set; }
+        public string[] Desc { get; set; }
         public Descriptions Descriptions { get { return descriptions; } set { descriptions = value; } }
         public int GridSN { get; set; }
         public long ItemCode { get { return itemCode; } set { itemCode = value; } }
@@ -28,8 +28,8 @@ namespace Controller.DTOs
         public int VchType { get { return vchType; } set { vchType = value; } }
         public DateTime WarrantyExpDate { get; set; }
         public short WarrantyMonth { get; set; }
-        public int tmpItemCode { get; set; }
+        public long tmpItemCode { get; set; }
         public long tmpMCCode { get; set; }
-        public int tmpVchCode { get; set; }
+        public long tmpVchCode { get; set; }
     }
 }

@@ -8,17 +8,17 @@ namespace Controller.DTOs
     /// </summary>
     public partial class MastConfigDTO
     {
-        public object AddnInfo { get; set; }
-        public int AddnInfoBtLines { get; set; }
+        public int[] AddnInfo { get; set; }
+        public string[] AddnInfoBtLines { get; set; }
         public bool AddnInfoBtReq { get; set; }
-        public int AddnInfoLen { get; set; }
+        public int[] AddnInfoLen { get; set; }
         public bool AutoGeneratePrintName { get; set; }
-        public string FreezePrintName { get; set; }
-        public string MastSubDetails { get; set; }
+        public bool FreezePrintName { get; set; }
+        public int[] MastSubDetails { get; set; }
         public int MasterType { get { return masterType; } set { masterType = value; } }
         public int NAType { get; set; }
         public int NoOfFld { get; set; }
-        public string OF { get; set; }
-        public string OFType { get; set; }
+        public string[] OF { get; set; }
+        public int[] OFType { get; set; }
     }
 }

@@ -39,7 +39,7 @@ namespace Controller.DTOs
         public double MainPrice { get { return mainPrice; } set { mainPrice = value; } }
         public double MainQty { get; set; }
         public bool ManualMode { get; set; }
-        public object MultiParamStockArr { get; set; }
+        public List<ParamStockDetails> MultiParamStockArr { get; set; }
         public List<List<ParamStockDetails>> OtherItemsParamStockArr { get; set; }
         public bool PackingUnitReq { get; set; }
         public bool PickFromBarCode { get; set; }
@@ -50,7 +50,7 @@ namespace Controller.DTOs
         public string SaleDiscStructName { get; set; }
         public string SaleMarkupStructName { get; set; }
         public double SalesPrice { get; set; }
-        public object StockParamCol { get; set; }
+        public List<Controller.Constants.StockParamDetail> StockParamCol { get; set; }
         public int TranType { get; set; }
         public DateTime VchDate { get; set; }
         public int VchItemGridSN { get; set; }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
 	/// <summary>
 	/// Holds one alias of an item together with the prices and conversion factor for that alias.
 	/// </summary>
-	public class MultipleAlias
+	public partial class MultipleAlias
 	{
 		private string alias;
 

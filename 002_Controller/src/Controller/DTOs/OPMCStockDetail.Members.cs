@@ -39,6 +39,6 @@ namespace Controller.DTOs
         public DateTime VchDate { get; set; }
         public int tmpBatchDataEntryMode { get; set; }
         public long tmpIGRPCode { get; set; }
-        public int tmpMCCode { get; set; }
+        public long tmpMCCode { get; set; }
     }
 }

@@ -12,15 +12,15 @@ namespace Controller.DTOs
         public string CompoundDiscount { get; set; }
         public string CompoundMarkup { get; set; }
         public int Count { get; set; }
-        public int DiscAmt { get; set; }
-        public int DiscPerc { get; set; }
-        public int MRP { get; set; }
-        public int MarkUpPerc { get; set; }
+        public double DiscAmt { get; set; }
+        public double DiscPerc { get; set; }
+        public double MRP { get; set; }
+        public double MarkUpPerc { get; set; }
         public double MarkupAmt { get; set; }
-        public int MasterCode { get; set; }
+        public long MasterCode { get; set; }
         public DateTime PIRWEF { get; set; }
         public double Price { get { return price; } set { price = value; } }
-        public int PriceDU { get; set; }
-        public int PricePU { get; set; }
+        public double PriceDU { get; set; }
+        public double PricePU { get; set; }
     }
 }

@@ -9,12 +9,12 @@ namespace Controller.DTOs
     public partial class POSGridConfigDTO
     {
         public double AltQtyConFactorWidth { get; set; }
-        public int AltQtyWidth { get; set; }
-        public string AltUnitWidth { get; set; }
+        public double AltQtyWidth { get; set; }
+        public double AltUnitWidth { get; set; }
         public double BCNWidth { get; set; }
         public double BatchNoWidth { get; set; }
-        public int CGSTAmtWidth { get; set; }
-        public int CGSTPercentWidth { get; set; }
+        public double CGSTAmtWidth { get; set; }
+        public double CGSTPercentWidth { get; set; }
         public string CaptionAltQty { get; set; }
         public string CaptionAltQtyConFactor { get; set; }
         public string CaptionAltUnit { get; set; }
@@ -40,43 +40,43 @@ namespace Controller.DTOs
         public string CaptionTaxPercent { get; set; }
         public string CaptionTaxableAmt { get; set; }
         public string CaptionUnit { get; set; }
-        public int CessAmtWidth { get; set; }
-        public int CessPercentWidth { get; set; }
+        public double CessAmtWidth { get; set; }
+        public double CessPercentWidth { get; set; }
         public double DiscAmtWidth { get; set; }
         public double DiscountWidth { get; set; }
         public double ExpiryWidth { get; set; }
-        public double FTAltQty { get; set; }
-        public double FTAltQtyConFactor { get; set; }
-        public string FTAltUnit { get; set; }
+        public int FTAltQty { get; set; }
+        public int FTAltQtyConFactor { get; set; }
+        public int FTAltUnit { get; set; }
         public int FTBCN { get; set; }
-        public string FTBatchNo { get; set; }
-        public double FTDiscAmt { get; set; }
-        public double FTDiscount { get; set; }
+        public int FTBatchNo { get; set; }
+        public int FTDiscAmt { get; set; }
+        public int FTDiscount { get; set; }
         public int FTExpiry { get; set; }
-        public double FTFreeQty { get; set; }
-        public string FTItemAlias { get; set; }
-        public string FTItemHSN { get; set; }
-        public double FTItemMRP { get; set; }
-        public string FTItemName { get; set; }
+        public int FTFreeQty { get; set; }
+        public int FTItemAlias { get; set; }
+        public int FTItemHSN { get; set; }
+        public int FTItemMRP { get; set; }
+        public int FTItemName { get; set; }
         public int FTMargin { get; set; }
-        public double FTMarkup { get; set; }
-        public double FTMarkupAmt { get; set; }
-        public double FTNettAmt { get; set; }
-        public double FTNettPrice { get; set; }
-        public double FTPrice { get; set; }
+        public int FTMarkup { get; set; }
+        public int FTMarkupAmt { get; set; }
+        public int FTNettAmt { get; set; }
+        public int FTNettPrice { get; set; }
+        public int FTPrice { get; set; }
         public int FTQuantity { get; set; }
-        public string FTSerialNo { get; set; }
-        public double FTTaxAmt { get; set; }
-        public double FTTaxPercent { get; set; }
-        public double FTTaxableAmt { get; set; }
-        public string FTUnit { get; set; }
+        public int FTSerialNo { get; set; }
+        public int FTTaxAmt { get; set; }
+        public int FTTaxPercent { get; set; }
+        public int FTTaxableAmt { get; set; }
+        public int FTUnit { get; set; }
         public double FreeQtyWidth { get; set; }
-        public int IGSTAmtWidth { get; set; }
-        public int IGSTPercentWidth { get; set; }
-        public string ItemAliasWidth { get; set; }
-        public string ItemHSNWidth { get; set; }
+        public double IGSTAmtWidth { get; set; }
+        public double IGSTPercentWidth { get; set; }
+        public double ItemAliasWidth { get; set; }
+        public double ItemHSNWidth { get; set; }
         public double ItemMRPWidth { get; set; }
-        public string ItemNameWidth { get; set; }
+        public double ItemNameWidth { get; set; }
         public double ListPriceWidth { get; set; }
         public double MarginWidth { get; set; }
         public double MarkupAmtWidth { get; set; }
@@ -84,14 +84,14 @@ namespace Controller.DTOs
         public double NettAmtWidth { get; set; }
         public double NettPriceWidth { get; set; }
         public double QtyWidth { get; set; }
-        public int SGSTAmtWidth { get; set; }
-        public int SGSTPercentWidth { get; set; }
+        public double SGSTAmtWidth { get; set; }
+        public double SGSTPercentWidth { get; set; }
         public double SerialNoWidth { get; set; }
         public double TaxAmtWidth { get; set; }
         public double TaxPercentWidth { get; set; }
         public double TaxableAmtWidth { get; set; }
-        public string UnitWidth { get; set; }
-        public int ValQuantity { get; set; }
-        public string ValUnit { get; set; }
+        public double UnitWidth { get; set; }
+        public double ValQuantity { get; set; }
+        public int ValUnit { get; set; }
     }
 }

@@ -11,10 +11,10 @@ namespace Controller.DTOs
         public bool AllowSettlement { get; set; }
         public bool BarCodeReading { get; set; }
         public bool BrokerNameReqd { get; set; }
-        public string FTBrokerName { get; set; }
-        public DateTime FTDate { get; set; }
+        public int FTBrokerName { get; set; }
+        public int FTDate { get; set; }
         public int FTMC { get; set; }
-        public string FTNarration { get; set; }
+        public int FTNarration { get; set; }
         public int FTParty { get; set; }
         public int FTSaleType { get; set; }
         public int FTTranType { get; set; }

@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public bool AltCurUnitReq { get; set; }
         public int AmtType { get; set; }
-        public object BillRefGrpBuckets { get; set; }
+        public List<BillRefGrpBucket> BillRefGrpBuckets { get; set; }
         public double ConFactor { get; set; }
         public int CreditDays { get; set; }
         public int InputMode { get; set; }
@@ -30,7 +30,7 @@ namespace Controller.DTOs
         public long tmpBranchCode { get; set; }
         public long tmpMasterCode1 { get; set; }
         public long tmpMasterCode2 { get; set; }
-        public List<object> tmpPrevRefArr { get; set; }
+        public List<ReferenceDTO> tmpPrevRefArr { get; set; }
         public long tmpVchCode { get; set; }
         public int tmpVchtype { get; set; }
     }

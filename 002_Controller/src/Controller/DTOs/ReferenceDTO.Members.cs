@@ -23,8 +23,8 @@ namespace Controller.DTOs
         public double Value1 { get; set; }
         public double Value2 { get; set; }
         public int VchType { get; set; }
-        public object tmpBalance1 { get; set; }
-        public object tmpBalance2 { get; set; }
+        public double tmpBalance1 { get; set; }
+        public double tmpBalance2 { get; set; }
         public int tmpMCCode { get; set; }
         public long tmpMasterCode1 { get; set; }
         public long tmpMasterCode2 { get; set; }

@@ -501,7 +501,7 @@ namespace Controller.DTOs
         /// A scheme can have several validity ranges and detail lines. These lists are null until
         /// they are assigned.
         /// </summary>
-        private List<DateRangeDTO> DateRanges;
+        public List<DateRangeDTO> DateRanges { get; set; }
         private List<SchemeDetailDTO> SchemeDetailInfo;
         private List<VchDetDTO> VchDetInfo;
         private string presentationSchemeKey;
@@ -517,20 +517,20 @@ namespace Controller.DTOs
         private bool HasUserDefineField;
     }
 
-    public class SearchPartyResultDTO
+    public partial class SearchPartyResultDTO
     {
-        private string Name;
+        public string Name { get; set; }
         private string AgentName;
         private string policyno;
         private string policydate;
-        private string Code;
+        public long Code { get; set; }
         private string BillName;
         private string City;
         private string Address;
         private string Place;
         private string Phone;
         private string Pincode;
-        private string Email;
+        public string Email { get; set; }
         private string tptcstclenquirystateandtype;
         private string tptcstclenquirynumber;
         private int IsMail;
@@ -546,7 +546,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One transaction line from a party lookup, with its amount and running balance.
     /// </summary>
-    public class SearchPartyTranDTO
+    public partial class SearchPartyTranDTO
     {
         private DateTime Date;
         private int Doctype;

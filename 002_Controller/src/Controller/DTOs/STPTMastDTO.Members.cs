@@ -13,7 +13,7 @@ namespace Controller.DTOs
         public bool AdjustTaxInSalesAcc { get; set; }
         public bool AppForECommSuppliesUnderSec9_5 { get; set; }
         public bool ApplicableForECommerce { get; set; }
-        public object ApprovalDetails { get; set; }
+        public ApprovalDetailsDTO ApprovalDetails { get; set; }
         public long Code { get; set; }
         public bool DeemedExport { get; set; }
         public string DocumentDescription { get; set; }
@@ -48,7 +48,7 @@ namespace Controller.DTOs
         public double SchgPercent { get; set; }
         public string ServiceAccName { get; set; }
         public bool ShowDeemedTax { get; set; }
-        public double SingleBSForMultiRate { get; set; }
+        public bool SingleBSForMultiRate { get; set; }
         public bool SkipInVAT { get; set; }
         public int SpecifySalePurcAccType { get; set; }
         public string StateCessAccName { get; set; }
@@ -57,9 +57,9 @@ namespace Controller.DTOs
         public string TaxAccName1 { get; set; }
         public bool TaxFree { get; set; }
         public bool TaxInclusive { get; set; }
-        public double TaxOnMRP { get; set; }
+        public bool TaxOnMRP { get; set; }
         public double TaxPercent { get; set; }
-        public int TaxPercent1 { get; set; }
+        public double TaxPercent1 { get; set; }
         public bool Taxable { get; set; }
         public int Type { get; set; }
         public bool UnRegDealer { get; set; }

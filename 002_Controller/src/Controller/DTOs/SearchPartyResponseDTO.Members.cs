@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class SearchPartyResponseDTO
     {
-        public List<object> Rows { get; set; }
+        public List<SearchPartyResultDTO> Rows { get; set; }
         public bool ShowAll { get; set; }
     }
 }

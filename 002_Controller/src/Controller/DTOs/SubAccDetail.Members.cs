@@ -22,6 +22,6 @@ namespace Controller.DTOs
         public int TranType { get; set; }
         public string VchNo { get; set; }
         public int VchType { get; set; }
-        public object tmpAccMast { get; set; }
+        public AccountDTO tmpAccMast { get; set; }
     }
 }

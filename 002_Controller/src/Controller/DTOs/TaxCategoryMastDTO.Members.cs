@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class TaxCategoryMastDTO
     {
-        public List<object> BranchEntries { get; set; }
+        public List<BranchTaxDetail> BranchEntries { get { return branchTaxDetails; } set { branchTaxDetails = value; } }
         public int GSType { get; set; }
         public short MasterType { get; set; }
         public string Name { get; set; }

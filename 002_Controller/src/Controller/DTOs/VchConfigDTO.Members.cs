@@ -13,10 +13,10 @@ namespace Controller.DTOs
         public bool AskForRoundOff { get; set; }
         public bool AskToCopyVchAfterSaving { get; set; }
         public bool AutoRoundOff { get; set; }
-        public bool BillingDetailApplicable { get; set; }
+        public int BillingDetailApplicable { get; set; }
         public int BillingDetailKeyField { get; set; }
         public int BillingDetailRepBasis { get; set; }
-        public bool CanChangeNoOfCopyDoc { get; set; }
+        public bool[] CanChangeNoOfCopyDoc { get; set; }
         public bool CanChangeNoOfCopyForFaVch { get; set; }
         public bool CanChangeNoOfCopyForInvVch { get; set; }
         public int ConsignmentType { get; set; }
@@ -28,29 +28,29 @@ namespace Controller.DTOs
         public string DiscStructName { get; set; }
         public string DocFormatName { get; set; }
         public string[] DocFormatNames { get { return docFormatNames; } set { docFormatNames = value; } }
-        public string EmailFormatName { get; set; }
+        public string[] EmailFormatName { get; set; }
         public bool EnablePackingDetails { get; set; }
         public string FaVchFormatName { get; set; }
         public bool FreezeEmailFormat { get; set; }
-        public string FreezeNotificationFormat { get; set; }
+        public bool FreezeNotificationFormat { get; set; }
         public bool FreezePrintFormat { get; set; }
         public bool FreezeSmsFormat { get; set; }
         public bool GenerateEInv { get; set; }
         public bool GenerateEWayBill { get; set; }
-        public string InputMrp { get; set; }
+        public bool InputMrp { get; set; }
         public string InvVchFormatName { get; set; }
         public ItemDescConfigDTO ItemDescConfig { get { return itemDescConfig; } set { itemDescConfig = value; } }
         public string ItemFilterStr { get; set; }
-        public string ItemWiseAf { get; set; }
-        public string ItemWiseDesc { get; set; }
-        public double ItemwiseDiscount { get; set; }
-        public double ItemwiseMarkup { get; set; }
+        public bool ItemWiseAf { get; set; }
+        public bool ItemWiseDesc { get; set; }
+        public bool ItemwiseDiscount { get; set; }
+        public bool ItemwiseMarkup { get; set; }
         public bool MaintainInstrumentDetails { get; set; }
         public bool MaintainItemsInCallRcptVch { get; set; }
         public bool MaintainReportingTimeInCallRptVch { get; set; }
         public bool MaintainVchImageForSeries { get; set; }
         public string MarkupStructName { get; set; }
-        public int NoOfCopyDoc { get; set; }
+        public int[] NoOfCopyDoc { get; set; }
         public int NoOfCopyForFaVch { get; set; }
         public int NoOfCopyForInvVch { get; set; }
         public int NoOfEmailFormats { get; set; }
@@ -58,7 +58,7 @@ namespace Controller.DTOs
         public int NoOfFormats { get; set; }
         public int NoOfNotificationFormat { get; set; }
         public int NoOfSmsFormats { get; set; }
-        public string NotificationFormatName { get; set; }
+        public string[] NotificationFormatName { get; set; }
         public List<VchOFDetDTO> OfDet { get; set; }
         public string PackageWeightUnit { get; set; }
         public string PartyFilterStr { get; set; }
@@ -70,17 +70,17 @@ namespace Controller.DTOs
         public bool PrintEWayBill { get; set; }
         public bool PrintEmail { get; set; }
         public bool PrintFaVch { get; set; }
-        public List<object> PrintInDoc { get; set; }
-        public List<object> PrintInRep { get; set; }
-        public List<object> PrintInVch { get; set; }
+        public List<bool> PrintInDoc { get; set; }
+        public List<bool> PrintInRep { get; set; }
+        public List<bool> PrintInVch { get; set; }
         public bool PrintInvVch { get; set; }
         public bool PrintSms { get; set; }
-        public bool PromptToPrintDoc { get; set; }
-        public bool PromptToPrintEmail { get; set; }
+        public bool[] PromptToPrintDoc { get; set; }
+        public bool[] PromptToPrintEmail { get; set; }
         public bool PromptToPrintFaVch { get; set; }
         public bool PromptToPrintInvVch { get; set; }
-        public bool PromptToPrintSms { get; set; }
-        public bool PromptToSendNotification { get; set; }
+        public bool[] PromptToPrintSms { get; set; }
+        public bool[] PromptToSendNotification { get; set; }
         public long RoundOffBsCodeLower { get; set; }
         public long RoundOffBsCodeUpper { get; set; }
         public double RoundOffLimit { get { return roundOffLimit; } set { roundOffLimit = value; } }
@@ -88,41 +88,41 @@ namespace Controller.DTOs
         public bool SaveInvOnGd { get; set; }
         public int SaveToBdepAfterSaving { get; set; }
         public int SchemeConsideredAt { get; set; }
-        public string SelfEmailId { get; set; }
-        public string SelfNotificationNo { get; set; }
-        public string SelfSmsNo { get; set; }
-        public bool SendEmailToBroker { get; set; }
-        public bool SendEmailToSelf { get; set; }
-        public bool SendMailToParty { get; set; }
-        public string SendNotification { get; set; }
-        public bool SendNotificationToBroker { get; set; }
-        public bool SendNotificationToParty { get; set; }
-        public bool SendNotificationToSelf { get; set; }
-        public bool SendSmsToBroker { get; set; }
-        public bool SendSmsToParty { get; set; }
-        public bool SendSmsToSelf { get; set; }
+        public string[] SelfEmailId { get; set; }
+        public string[] SelfNotificationNo { get; set; }
+        public string[] SelfSmsNo { get; set; }
+        public bool[] SendEmailToBroker { get; set; }
+        public bool[] SendEmailToSelf { get; set; }
+        public bool[] SendMailToParty { get; set; }
+        public bool SendNotification { get; set; }
+        public bool[] SendNotificationToBroker { get; set; }
+        public bool[] SendNotificationToParty { get; set; }
+        public bool[] SendNotificationToSelf { get; set; }
+        public bool[] SendSmsToBroker { get; set; }
+        public bool[] SendSmsToParty { get; set; }
+        public bool[] SendSmsToSelf { get; set; }
         public bool SeperateBillingDetails { get; set; }
         public SettlementConfigDTO SettlementConfig { get { return settlementConfig; } set { settlementConfig = value; } }
-        public bool ShowOptionToSendNotification { get; set; }
-        public bool ShowPrintOptionsForDoc { get; set; }
-        public bool ShowPrintOptionsForEmail { get; set; }
+        public bool[] ShowOptionToSendNotification { get; set; }
+        public bool[] ShowPrintOptionsForDoc { get; set; }
+        public bool[] ShowPrintOptionsForEmail { get; set; }
         public bool ShowPrintOptionsForFaVch { get; set; }
         public bool ShowPrintOptionsForInvVch { get; set; }
-        public bool ShowPrintOptionsForSms { get; set; }
+        public bool[] ShowPrintOptionsForSms { get; set; }
         public bool ShowTaxSummary { get; set; }
         public bool SkipItemQtyUnitPrice { get; set; }
         public bool SkipShortNarration { get; set; }
-        public string SmsFormatName { get; set; }
+        public string[] SmsFormatName { get; set; }
         public int SortedType { get; set; }
         public bool SpecifyItemFilter { get; set; }
-        public bool SpecifyNoOfCopyDoc { get; set; }
+        public bool[] SpecifyNoOfCopyDoc { get; set; }
         public bool SpecifyNoOfCopyForFaVch { get; set; }
         public bool SpecifyNoOfCopyForInvVch { get; set; }
         public bool SpecifyPartyFilter { get; set; }
         public bool SpecifyVchTypeName { get; set; }
-        public List<object> TdPrintInDoc { get; set; }
-        public List<object> TdPrintInRep { get; set; }
-        public List<object> TdPrintInVch { get; set; }
+        public List<bool> TdPrintInDoc { get; set; }
+        public List<bool> TdPrintInRep { get; set; }
+        public List<bool> TdPrintInVch { get; set; }
         public int TmpDsCode { get; set; }
         public int TmpMsCode { get; set; }
         public int TranTypeModeInVch { get; set; }

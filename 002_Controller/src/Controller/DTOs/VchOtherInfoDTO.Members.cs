@@ -41,7 +41,7 @@ namespace Controller.DTOs
         public DateTime GrDate { get; set; }
         public bool IsPartyInSEZUnitForEWB { get; set; }
         public string ItemDesc { get; set; }
-        public List<object> OFValues { get; set; }
+        public List<string> OFValues { get; set; }
         public string PINCode { get; set; }
         public string PurchaseBillDate { get; set; }
         public string PurchaseBillNo { get; set; }

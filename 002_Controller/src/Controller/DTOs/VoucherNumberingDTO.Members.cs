@@ -8,13 +8,13 @@ namespace Controller.DTOs
     /// </summary>
     public partial class VoucherNumberingDTO
     {
-        public bool AutoEmbedFormat { get; set; }
+        public int AutoEmbedFormat { get; set; }
         public string BlankBillNo { get; set; }
         public int BookSize { get; set; }
         public string BookStartingNo { get; set; }
         public string DuplicateBillNo { get; set; }
         public string EmbbededDateSeparator { get; set; }
-        public string EmbedDateAsPrefixSuffix { get; set; }
+        public int EmbedDateAsPrefixSuffix { get; set; }
         public string EndingNo { get; set; }
         public bool FixNumLen { get; set; }
         public bool MaintainBookNo { get; set; }
@@ -25,7 +25,7 @@ namespace Controller.DTOs
         public int ReNumFrequency { get; set; }
         public bool RenumFlag { get; set; }
         public bool SpecifyEndingNo { get; set; }
-        public int StartingNo { get; set; }
+        public long StartingNo { get; set; }
         public string Suffix { get; set; }
         public int VSCode { get; set; }
         public int WarningBeforeNoOfVchLeft { get; set; }

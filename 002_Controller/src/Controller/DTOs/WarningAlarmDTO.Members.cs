@@ -8,24 +8,24 @@ namespace Controller.DTOs
     /// </summary>
     public partial class WarningAlarmDTO
     {
-        public bool AutoVchNumVchs { get; set; }
+        public int AutoVchNumVchs { get; set; }
         public int BackDateEntry { get; set; }
-        public DateTime BeforeAfterGSTAppDate { get; set; }
-        public string BlankHSNinItem { get; set; }
-        public double BudgetLimit { get; set; }
+        public int BeforeAfterGSTAppDate { get; set; }
+        public int BlankHSNinItem { get; set; }
+        public int BudgetLimit { get; set; }
         public double CashAmt { get; set; }
-        public double CashTranGreaterThanSpecifiedAmt { get; set; }
-        public double CreditLimit { get; set; }
+        public int CashTranGreaterThanSpecifiedAmt { get; set; }
+        public int CreditLimit { get; set; }
         public bool CreditLimitForClearedCheque { get; set; }
-        public string DrugLiceNo { get; set; }
+        public int DrugLiceNo { get; set; }
         public bool DueBillWarningForOrder { get; set; }
         public bool ExcludePDCDueBills { get; set; }
         public bool IncludePDC { get; set; }
-        public double InvalidTaxRate { get; set; }
+        public int InvalidTaxRate { get; set; }
         public int MaximumLevel { get; set; }
-        public double MinSalePrice { get; set; }
+        public int MinSalePrice { get; set; }
         public int MinimumLevel { get; set; }
-        public string NegStockUnit { get; set; }
+        public int NegStockUnit { get; set; }
         public int NegativeCash { get; set; }
         public int NegativeCashStartup { get; set; }
         public int NegativeStock { get; set; }
@@ -35,8 +35,8 @@ namespace Controller.DTOs
         public int ReorderLevel { get; set; }
         public int RetInvoice2RD { get; set; }
         public double SRAmt { get; set; }
-        public double SalePriceGreaterThanMRP { get; set; }
-        public string SaleReceiptPAN { get; set; }
+        public int SalePriceGreaterThanMRP { get; set; }
+        public int SaleReceiptPAN { get; set; }
         public int TaxInvoice2URD { get; set; }
         public bool TreatDontAllowAsAllowWithWarnForSuperUser { get; set; }
         public bool TreatPurcPriceAsMSP { get; set; }

@@ -61,6 +61,15 @@ namespace Controller.Helpers
             return fy.Month == 1 ? $"F.Y. {fy.Year}" : $"F.Y. {fy.Year}-{fy.Year + 1}";
         }
 
+        /// <summary>
+        /// True for the print ids of accounting vouchers: the receipt, debit / credit note and payment
+        /// documents the print options screen handles as vouchers (RepoptionViewModel), and the
+        /// accounting voucher prints RepIDs.PRID_FAVCH_SALE .. PRID_FAVCH_ALL.
+        /// </summary>
+        public static bool checkFaVchByRepId(int repId) =>
+            repId == RepIDs.PRID_RECEIPT || repId == RepIDs.PRID_DR_NOTE || repId == RepIDs.PRID_CR_NOTE || repId == RepIDs.PRID_PAYMENT
+            || (repId >= RepIDs.PRID_FAVCH_SALE && repId <= RepIDs.PRID_FAVCH_ALL);
+
         // Commission mode: percentage 0, lump sum 1, per main qty 2, per alternate qty 3.
         private static readonly string[] BrokerageTypeNames = { "Percentage", "Lumpsum Amt", "Per Main Qty.", "Per Alt. Qty." };
 

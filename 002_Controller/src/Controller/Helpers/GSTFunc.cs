@@ -3,7 +3,7 @@ using Controller.Services;
 
 namespace Controller.Helpers
 {
-    public class GSTFunc
+    public partial class GSTFunc
     {
         /// <summary>
         /// Both dependencies are null until set.

@@ -22,6 +22,11 @@ namespace Controller.Interfaces
         string getBSMastByName(string strName);
 
         /// <summary>
+        /// The bill sundry master of the name as a BSMastDTO; null when the name is no bill sundry.
+        /// </summary>
+        Controller.DTOs.BSMastDTO getBSMastDTOByName(string name);
+
+        /// <summary>
         /// Returns the nature code of the named bill sundry.
         /// </summary>
         int getBSNatureByName(string strName);

@@ -97,6 +97,13 @@ namespace Controller.Interfaces
         /// The company's database year path is given back through the out value.
         /// </summary>
         bool deleteCompany(string databaseName, int intCompanyLocCode, out string strCompDBFinYrPath);
+
+        /// <summary>
+        /// Deletes one financial year of the company (Access: the year's file; SQL Server: the year's
+        /// database); refused (false, reason in errorMsg) when the company or year is not found or the
+        /// year is the company's only one.
+        /// </summary>
+        bool deleteCompanyYear(string databaseName, int fyStartYear, out string errorMsg);
         
         /// <summary>
         /// Checked before restore or delete, which need the database free.

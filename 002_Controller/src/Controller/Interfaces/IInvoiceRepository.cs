@@ -469,9 +469,9 @@ public interface IInvoiceRepository
 	bool getLastVchInSeries4AutomaticNum(long seriesCode, int vchType, DateTime vchDate, out long vchCode);
 
 	/// <summary>
-	/// Each tuple pairs a voucher amount with a voucher code.
+	/// Each tuple pairs the voucher's order group (vouchers numbered automatically first) with its code, latest first.
 	/// </summary>
-	List<(long vchAmt, long vchCode)> orderByAutoVchNoDesc(List<long> vchCodes);
+	List<(long order, long vchCode)> orderByAutoVchNoDesc(List<long> vchCodes);
 
 	/// <summary>
 	/// Checks whether order adjustments exist against the voucher.
@@ -881,4 +881,10 @@ public interface IInvoiceRepository
 	/// found reports whether a tagged default exists, and defaultValue is valid only when it does.
 	/// </summary>
 	bool getBSDefValTaggedWithParty(long partyCode, long accCode, long itemCode, out double defaultValue, out bool found, int vchType, int fyCode);
+
+	/// <summary>
+	/// The sales price of the item's latest sale line on or before upToDate whose MRP equals mrp
+	/// (in material centre mcCode when mcCode > 0); 0 when there is none.
+	/// </summary>
+	double getItemLastSalePrice(int itemCode, int mcCode, DateTime upToDate, double mrp);
 }

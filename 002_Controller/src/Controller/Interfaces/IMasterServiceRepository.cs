@@ -474,9 +474,9 @@ namespace Controller.Interfaces
         bool ifMasterSeriesTaggingEnableInMasterType(int mastType);
         List<long> getAllMSGrpTaggedWithBranchCodeCol(long branchCode);
         List<int> GetMSGrpQryStr(int mastType, long branchCode);
-        List<(int, bool, int)> getAccountsForAutoAdjust(long grpCode);
-        List<(int, int)> getAccountsForOrderAutoAdjust();
-        List<(int, bool)> getItemsForAutoAdjust();
+        List<(int Code, bool Auto, int GrpCode)> getAccountsForAutoAdjust(long grpCode);
+        List<(int Code, int GrpCode)> getAccountsForOrderAutoAdjust();
+        List<(int Code, bool Auto)> getItemsForAutoAdjust();
         int getFilingFrequencyFromPartyCode(long partyCode);
         FolioSumDTO getFolioSum(int mastCode);
         void updateClosingStock(int mastCode, double[] closingStock);
@@ -527,5 +527,18 @@ namespace Controller.Interfaces
         /// errorMsg is always assigned because it is out.
         /// </summary>
         bool saveInterestSlabs(List<IntSlabDTO> slabs, int mastCode, out string errorMsg);
+    
+        /// <summary>
+        /// Sets the reconciled flag and remarks of the voucher's ledger line (ledType = the line kind,
+        /// revDate = its clearing/review date); tableNo 1 for the voucher table (report 19), 17 for
+        /// the other reports. Throws on failure.
+        /// </summary>
+        void updateReconStatusInLedger(bool reconciled, string remarks, long vchCode, int ledType, int tableNo, DateTime revDate);
+
+        /// <summary>
+        /// The column widths saved for the report ("header=width;header=width;..."), "" when none.
+        /// </summary>
+        string getReportColumnWidths(int repID);
+        void saveReportColumnWidths(int repID, string widths);
     }
 }

@@ -18,7 +18,7 @@ namespace Controller.Interfaces
         /// <summary>
         /// getOriginalBal selects between the original balance and the current one.
         /// </summary>
-        TDSRefBalanceDTO getTDSRefBalanceAmount(long tdsRefCode, bool getOriginalBal);
+        TDSRefBalanceDTO getTDSRefBalanceAmount(long tdsRefCode, bool getOriginalBal = false);
         long getExpTDSCategoryCode(long expCode);
         string getTDSSectionCode(long cateCode);
         bool checkforTDSTaxType(long expCode);

@@ -1,3 +1,4 @@
+using Controller.DTOs;
 namespace Controller.Interfaces
 {
     /// <summary>
@@ -9,6 +10,18 @@ namespace Controller.Interfaces
         bool modifyTaxCategory(short taxCat, string oldName, string newName, ref string errorMessage);
         string getTaxCategoryByName(short taxCat, string name);
         string getTaxCategoryByCode(short taxCat, long masterCode);
+
+        /// <summary>
+        /// The category of tax type taxCat named name with the details its last save stored; null
+        /// when there is none.
+        /// </summary>
+        TaxCategoryMastDTO getTaxCategoryDTOByName(short taxCat, string name);
+
+        /// <summary>
+        /// Creates the category dto.Name under tax type dto.MasterType (oldName blank), or updates
+        /// (and may rename) the category named oldName; keeps GSType, StockAccName and BranchEntries.
+        /// </summary>
+        bool saveTaxCategoryDTO(TaxCategoryMastDTO dto, string oldName, ref string errorMessage);
         /// <summary>
         /// Returns all rates and options for a tax category through the out parameters, so a caller
         /// reads them in one call.

@@ -5,7 +5,7 @@ using System.Transactions;
 
 namespace Controller.Services
 {
-    public class BillReferenceService
+    public partial class BillReferenceService
     {
         /// <summary>
         /// Repository injected so the service stays free of storage details.

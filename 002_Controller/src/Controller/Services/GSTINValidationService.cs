@@ -9,7 +9,7 @@ namespace Controller.Services
     /// GSTIN checks for the party and company screens: the status the GST portal last gave for a
     /// GSTIN is kept through the master repository (saveGSTINStatusDet / getGSTStatusDet).
     /// </summary>
-    public class GSTINValidationService
+    public partial class GSTINValidationService
     {
         private IMasterServiceRepository masterServiceRepository;
 

@@ -9,7 +9,7 @@ namespace Controller.Services
     /// <summary>
     /// Client of the GST web service (GWS); its address comes from ApiConfig (ApiServiceType.GWS).
     /// </summary>
-    public class GWSService
+    public partial class GWSService
     {
         private readonly ApiClient apiClient;
 

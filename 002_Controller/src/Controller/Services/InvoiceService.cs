@@ -38,7 +38,7 @@ namespace Controller.Services
         public short getAuditStatus(long vchCode) => Repo.getAuditStatus(vchCode);
         public short getITCClaimedStatus(long vchCode) => Repo.getITCClaimedStatus(vchCode);
         public bool getLastVchInSeries4AutomaticNum(long seriesCode, int vchType, DateTime vchDate, out long vchCode) => Repo.getLastVchInSeries4AutomaticNum(seriesCode, vchType, vchDate, out vchCode);
-        public List<(long vchAmt, long vchCode)> orderByAutoVchNoDesc(List<long> vchCodes) => Repo.orderByAutoVchNoDesc(vchCodes);
+        public List<(long order, long vchCode)> orderByAutoVchNoDesc(List<long> vchCodes) => Repo.orderByAutoVchNoDesc(vchCodes);
         public int getVchClearingStatus(long vchCode) => Repo.getVchClearingStatus(vchCode);
         public bool isVchCancelled(long vchCode) => Repo.isVchCancelled(vchCode);
         public (string ackNo, DateTime? ackDate, string irnNo, DateTime? vehUpdDateTime) getEInvoiceEWayBillDetsFromVchCode(long vchCode) => Repo.getEInvoiceEWayBillDetsFromVchCode(vchCode);

@@ -7,7 +7,7 @@ namespace Controller.Services
     /// E-mail settings kept with the user preferences: the CC addresses and the PDF folder the mail
     /// screens remember, through the user preference repository registered in ServiceRegistry.
     /// </summary>
-    public class MailService
+    public partial class MailService
     {
         private IUserPref1Repository repository;
 

@@ -114,9 +114,9 @@ namespace Controller.Services
         public List<StockParamDetail> loadStockParamConfig(int configType, int itemCode) => Repo.loadStockParamConfig(configType, itemCode);
         public List<string> loadSTPTMast4CSUser(int taxType, int userCode) => Repo.loadSTPTMast4CSUser(taxType, userCode);
         public long getMastSeriesGrpCodeForBranch(long branchCode) => Repo.getMastSeriesGrpCodeForBranch(branchCode);
-        public List<(int, bool, int)> getAccountsForAutoAdjust(long grpCode) => Repo.getAccountsForAutoAdjust(grpCode);
-        public List<(int, int)> getAccountsForOrderAutoAdjust() => Repo.getAccountsForOrderAutoAdjust();
-        public List<(int, bool)> getItemsForAutoAdjust() => Repo.getItemsForAutoAdjust();
+        public List<(int Code, bool Auto, int GrpCode)> getAccountsForAutoAdjust(long grpCode) => Repo.getAccountsForAutoAdjust(grpCode);
+        public List<(int Code, int GrpCode)> getAccountsForOrderAutoAdjust() => Repo.getAccountsForOrderAutoAdjust();
+        public List<(int Code, bool Auto)> getItemsForAutoAdjust() => Repo.getItemsForAutoAdjust();
         public FolioSumDTO getFolioSum(int mastCode) => Repo.getFolioSum(mastCode);
         public void updateClosingStock(int mastCode, double[] closingStock) => Repo.updateClosingStock(mastCode, closingStock);
         public int getStockAccountForGroup(int grpCode) => Repo.getStockAccountForGroup(grpCode);

@@ -4,7 +4,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class WarningAlarmService
+    public partial class WarningAlarmService
     {
         /// <summary>
         /// ThreadStatic, so each thread has its own cache. A static initializer would run only on

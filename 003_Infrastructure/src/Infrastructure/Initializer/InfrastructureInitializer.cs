@@ -89,6 +89,9 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<ITDSMastRepository>(new TDSMastRepository(context));
             ServiceRegistry.Register<IBranchSyncRepository>(new BranchSyncRepository(context));
             ServiceRegistry.Register<IBankFeedRepository>(new BankFeedRepository(context));
+            ServiceRegistry.Register<IShortMasterRepository>(new ShortMasterRepository(context));
+            ServiceRegistry.Register<IUserPref1Repository>(new UserPref1Repository(context));
+            ServiceRegistry.Register<IMastListingRepository>(new MastListingRepository(context));
             ServiceRegistry.Register<Controller.Printing.Barcode_Printing.Interfaces.IBarCodeRepository>(new BarCodeRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }

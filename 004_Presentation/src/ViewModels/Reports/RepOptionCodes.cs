@@ -220,4 +220,13 @@ namespace Presentation.ViewModels.Reports
         public const int OptMemTypeCC_AccGrp = MasterConstants.H1_CCGRP;
         public const int OptMemTypeCC_Acc = MasterConstants.H1_CC;
     }
+
+    /// <summary>
+    /// Level brokerage is worked at (CompSettings.BrokerageLevel: 0 voucher level, 1 item level, as
+    /// the broker configuration screen stores it).
+    /// </summary>
+    public static class AcFunc
+    {
+        public const int Voucher = 0;
+    }
 }

@@ -23,6 +23,7 @@ using System.Security.RightsManagement;
 using System.Security.Policy;
 using System.CodeDom;
 using PdfSharp;
+using SreeGSTR2.Views;
 using System.Security.Principal;
 
 namespace Presentation.ViewModels.Reports
@@ -461,9 +462,9 @@ namespace Presentation.ViewModels.Reports
                 ReportGridViewModel gridVmRef = null;
                 Func<System.Threading.Tasks.Task> onProceed = null;
                 if (isEWayBill)
-                    onProceed = async () => { await ((EWayBillViewModel3)NavigationService.Instance.CurrentPage.DataContext).SaveBillEwbDetails(m_Repopt); };
+                    onProceed = async () => { await ((EWayBillViewModel3)((System.Windows.FrameworkElement)NavigationService.Instance.CurrentContent).DataContext).SaveBillEwbDetails(m_Repopt); };
                 else
-                    onProceed = async () => { await ((EInvViewModel)NavigationService.Instance.CurrentPage.DataContext).SaveBillEwbDetails(m_Repopt); };
+                    onProceed = async () => { await ((EInvViewModel)((System.Windows.FrameworkElement)NavigationService.Instance.CurrentContent).DataContext).SaveBillEwbDetails(m_Repopt); };
 
                 // These captures keep the options object that produced the errors. The callbacks
                 // run later, after m_Repopt may have been replaced.

@@ -99,18 +99,27 @@ namespace Presentation.Views.Reports
                     ReportDataGrid.Columns.Add(new DataGridTextColumn
                     {
                         Header = d.Header ?? d.ColumnName,
-                        Binding = new Binding("[" + d.ColumnName + "]"),
+                        Binding = new Binding(bindingPath(d.ColumnName)),
                         Width = d.Width > 0 ? new DataGridLength(d.Width) : DataGridLength.Auto
                     });
                 }
+                ApplyColumnWidths();
                 return;
             }
             foreach (DataColumn c in table.Columns)
             {
                 if (c.ColumnName.StartsWith("_")) continue;
-                ReportDataGrid.Columns.Add(new DataGridTextColumn { Header = c.Caption, Binding = new Binding("[" + c.ColumnName + "]") });
+                ReportDataGrid.Columns.Add(new DataGridTextColumn { Header = c.Caption, Binding = new Binding(bindingPath(c.ColumnName)) });
             }
+            ApplyColumnWidths();
         }
+
+        /// <summary>
+        /// Binding path of a data column: the plain column name (the exports read the cell by it), or
+        /// the indexer form for names a property path cannot hold.
+        /// </summary>
+        private static string bindingPath(string columnName) =>
+            System.Text.RegularExpressions.Regex.IsMatch(columnName, "^[A-Za-z_][A-Za-z0-9_]*$") ? columnName : "[" + columnName + "]";
 
         private string reportTitle()
         {

@@ -5,7 +5,7 @@ namespace Domain.Entities
     /// <summary>
     /// Scanned sale item record. None of its fields are nullable.
     /// </summary>
-    public class Tran3Entity
+    public partial class Tran3Entity
     {
         /// <summary>
         /// This key field also appears in the Tran4, Tran5, Tran6, Tran8 and Tran9 records.

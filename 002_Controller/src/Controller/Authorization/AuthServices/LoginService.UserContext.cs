@@ -8,10 +8,10 @@ namespace Controller.Authorization.AuthServices
     public partial class LoginService
     {
         /// <summary>
-        /// Reads every rights record stored for the user. With sign-in not enabled the records are empty
-        /// and marked as belonging to no stored user; a user that sign-in does not find gets empty
-        /// records (no rights). With initializeSession the user session is started with the context
-        /// built from them.
+        /// Reads every rights record stored for the user. With sign-in not enabled, or no user stored in
+        /// the company, the records are empty and marked as belonging to no stored user; a name the
+        /// company's users do not include gets empty records (no rights). With initializeSession the
+        /// user session is started with the context built from them.
         /// </summary>
         public UserContextEntities loadUserContextWithEntities(string userName, bool authEnabled, bool initializeSession = true)
         {
@@ -19,11 +19,9 @@ namespace Controller.Authorization.AuthServices
             UserProfileEntity profile = null;
             if (authEnabled && !string.IsNullOrEmpty(userName))
             {
-                profile = _userRepository.getUserProfileByUserName(userName, out string err);
-                if (profile == null && !string.IsNullOrEmpty(err))
-                    throw new InvalidOperationException(err);
+                profile = _userRepository.getUserProfileByUserName(userName, out _);
             }
-            entities.UserProfileExists = !authEnabled || profile != null;
+            entities.UserProfileExists = authEnabled && (profile != null || _userRepository.checkIfUserExists());
             if (profile != null)
             {
                 int id = profile.userId;

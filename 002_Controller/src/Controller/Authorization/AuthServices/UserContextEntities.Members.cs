@@ -18,7 +18,8 @@ namespace Controller.Authorization.AuthServices
         public bool IsLoaded { get => _isLoaded; set => _isLoaded = value; }
 
         /// <summary>
-        /// False when the records belong to no stored user (sign-in not enabled, or no such user).
+        /// False when the records belong to no stored user (sign-in not enabled, or no user stored in
+        /// the company); the session then has the no-user context.
         /// </summary>
         public bool UserProfileExists { get; set; } = true;
 

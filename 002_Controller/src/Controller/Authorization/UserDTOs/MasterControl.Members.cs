@@ -9,9 +9,9 @@ namespace Controller.Authorization.UserDTOs
     public partial class MasterControl
     {
         public bool applyControlsOnMasters { get; set; }
-        public bool masterAllowed { get; set; }
+        public Domain.Enums.MasterControlType masterAllowed { get; set; }
         public int masterCode { get; set; }
-        public bool masterGroupAllowed { get; set; }
+        public Domain.Enums.MasterControlType masterGroupAllowed { get; set; }
         public int masterGrpCode { get; set; }
         public int masterType { get; set; }
         public object orderOfEntity { get; set; }

@@ -8,8 +8,8 @@ namespace Controller.Authorization.UserDTOs
     /// </summary>
     public partial class UserLoginScheduleDTO
     {
-        public int dayType { get; set; }
-        public DateTime fromTime { get; set; }
-        public DateTime toTime { get; set; }
+        public Domain.Enums.DayType dayType { get; set; }
+        public TimeSpan fromTime { get; set; }
+        public TimeSpan toTime { get; set; }
     }
 }

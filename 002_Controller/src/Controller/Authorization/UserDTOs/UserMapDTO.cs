@@ -3,7 +3,7 @@ namespace Controller.Authorization.UserDTOs
     /// <summary>
     /// Outcome of mapping existing users into the company's user store.
     /// </summary>
-    public class UserMapDTO
+    public partial class UserMapDTO
     {
         public bool userSaved { get; set; }
     }

@@ -1,3 +1,4 @@
+using Controller.Constants;
 using Controller.DTOs;
 using Controller.Reports.ReportClass;
 using Controller.Services;
@@ -71,11 +72,36 @@ namespace Controller.Reports.ReportRegistry
         private const int VCH_BASIS_OPT4               = 4;
         private const int VCH_BASIS_OPT6               = 6;
         private const int VCH_BASIS_ORDER              = 1;
+
+        /// <summary>
+        /// Registers the cost-centre report headings of the Reports menu (M09-16); the account and
+        /// voucher-type summaries share one report class that the options screen turns between
+        /// summary and detailed form.
+        /// </summary>
+        public static void Register()
+        {
+            ReportRegistry.Register(Heading("M09-16-01", RepIDs.RID_CC_TRIAL_ALPHA, "Cost Centre Trial", "CSR_CCTrialBal", null));
+            ReportRegistry.Register(Heading("M09-16-02", RepIDs.RID_CC_LEDGER, "Cost Centre Ledger", "CSR_CCLedger", null));
+            ReportDefinition monthly = Heading("M09-16-03", RepIDs.RID_CC_MONSUM_VERTICAL, "Cost Centre Monthly Summary", "CSR_CCSumVer", "BMBR1");
+            monthly.AllowSorting = false;
+            ReportRegistry.Register(monthly);
+            ReportRegistry.Register(Heading("M09-16-04", SPEC_REPORT_156, "Cost Centre Account Summary", "CSR_CCSummaries", "BMBR1"));
+            ReportRegistry.Register(Heading("M09-16-05", SPEC_REPORT_158, "Cost Centre Voucher Type Summary", "CSR_CCSummaries", "BMBR1"));
+        }
+
+        private static ReportDefinition Heading(string menuCode, int repID, string caption, string csrName, string projectName)
+        {
+            return new ReportDefinition
+            {
+                MenuCode = menuCode, RepID = repID, Caption = caption, CsrName = csrName, ProjectName = projectName,
+                ShowOnLV = true, AllowSorting = true, UsedForScrRepOnly = true,
+            };
+        }
     }
     // ===========================================================================
     //  Format Option — one sub-category under a report heading
     // ===========================================================================
-    public class ReportFormatOption
+    public partial class ReportFormatOption
     {
         private int m_FormatOpt;
         private string m_SubHeading;
@@ -173,7 +199,7 @@ namespace Controller.Reports.ReportRegistry
     // ===========================================================================
     //  Report Registry — catalogue of the cost-centre report headings.
     // ===========================================================================
-    public static class ReportRegistry
+    public static partial class ReportRegistry
     {
         /// <summary>
         /// Two lookups over the same definitions, by heading id and by display name. Display names
@@ -199,6 +225,8 @@ namespace Controller.Reports.ReportRegistry
                 m_byDisplayName = new Dictionary<string, ReportDefinition>(System.StringComparer.OrdinalIgnoreCase);
                 m_byMenuCode = new Dictionary<string, ReportDefinition>(System.StringComparer.OrdinalIgnoreCase);
                 m_init = true;
+                // Still under the lock, so no other caller reads the maps before they are full.
+                RegisterCatalogue();
             }
         }
 

@@ -151,6 +151,9 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(UserProfileEntity), new[] { "userId" } },
             { typeof(UserControlEntity), new[] { "Name" } },
             { typeof(MobileUserEntity), new[] { "CUSERID" } },
+            // Layouts are renamed and rewritten in place, so their key is the guid alone.
+            { typeof(BarcodePrintFormatEntity), new[] { "Guid" } },
+            { typeof(UserPreferences1Entity), new[] { "Setting1", "Setting2", "Setting3", "Setting4", "Setting5", "Setting6" } },
         };
 
         private static bool HasConventionKey(Type type)
@@ -284,9 +287,11 @@ namespace Infrastructure.Database.DatabaseContext
         public string CreateTableScript(Type entityType)
         {
             var columns = new List<string>();
+            var aliases = new HashSet<string>(AliasProperties(entityType));
             foreach (var p in entityType.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!p.CanRead || !p.CanWrite) continue;
+                // A property differing from another only in case reads the same field: one column serves both.
+                if (!p.CanRead || !p.CanWrite || aliases.Contains(p.Name)) continue;
                 if (p.GetCustomAttribute<System.ComponentModel.DataAnnotations.Schema.NotMappedAttribute>() != null) continue;
                 Type t = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
                 if (!(t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(DateTime) || t == typeof(TimeSpan) || t == typeof(decimal) || t == typeof(byte[]) || t == typeof(Guid)))

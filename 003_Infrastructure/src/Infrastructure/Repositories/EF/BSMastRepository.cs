@@ -33,7 +33,8 @@ namespace Infrastructure.Repositories.EF
         private static short bsType => Controller.Constants.MasterConstants.BS_MAST;
 
         /// <summary>
-        /// A bill sundry keeps its nature in Option1 and its "MRP over and above" option in Flag1.
+        /// A bill sundry keeps its nature in Option1, its type (additive or subtractive) in Option2
+        /// and its "MRP over and above" option in Flag1.
         /// </summary>
         private static int natureOf(Master1Entity m) => m?.Option1 ?? 0;
 
@@ -85,6 +86,25 @@ namespace Infrastructure.Repositories.EF
         }
 
         public string getBSMastByName(string strName) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, bsType, strName));
+
+        /// <summary>
+        /// The bill sundry as a BSMastDTO from its Master1 row: code, name and alias, nature
+        /// (Option1), type (Option2: additive or subtractive) and "MRP over and above" (Flag1).
+        /// </summary>
+        public Controller.DTOs.BSMastDTO getBSMastDTOByName(string name)
+        {
+            var bs = ShortMasterStore.FindByName(oDbcontext, bsType, name);
+            if (bs == null) return null;
+            return new Controller.DTOs.BSMastDTO
+            {
+                tmpCode = bs.Code,
+                Name = bs.Name,
+                Alias = bs.Alias,
+                BSNatureInt = natureOf(bs),
+                Type = bs.Option2 ?? 0,
+                MRPOverNAbove = bs.Flag1 == true
+            };
+        }
 
         public int getBSNatureByName(string strName) => natureOf(ShortMasterStore.FindByName(oDbcontext, bsType, strName));
 

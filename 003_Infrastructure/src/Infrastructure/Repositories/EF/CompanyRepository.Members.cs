@@ -595,6 +595,38 @@ namespace Infrastructure.Repositories.EF
             return true;
         }
 
+        public bool deleteCompanyYear(string databaseName, int fyStartYear, out string errorMsg)
+        {
+            errorMsg = "";
+            CompanyYears c = findCompany(databaseName);
+            if (c == null)
+            {
+                errorMsg = "Company '" + databaseName + "' not found.";
+                return false;
+            }
+            if (!c.Years.Contains(fyStartYear))
+            {
+                errorMsg = "Financial year " + fyStartYear + " not found for the company.";
+                return false;
+            }
+            if (c.Years.Count == 1)
+            {
+                errorMsg = "It is the only financial year of the company; delete the company instead.";
+                return false;
+            }
+            if (string.Equals(c.Code, ContextFactory.compCode, StringComparison.OrdinalIgnoreCase) && ContextFactory.fy == fyStartYear)
+                closeCompany();
+            if (c.Folder != null)
+            {
+                System.IO.File.Delete(Path.Combine(c.Folder, string.Format(ContextFactory.AccessYearFileFormat, fyStartYear)));
+                return true;
+            }
+            string name = ContextFactory.GetSqlDatabaseName(c.Code, fyStartYear);
+            execMaster("ALTER DATABASE " + quoteName(name) + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE");
+            execMaster("DROP DATABASE " + quoteName(name));
+            return true;
+        }
+
         /// <summary>
         /// True when another program uses one of the company's databases: sessions of other processes
         /// on SQL Server; on Access, another computer listed in a Jet lock file (.ldb) beside a year file

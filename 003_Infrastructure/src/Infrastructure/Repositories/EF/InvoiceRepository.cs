@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using Controller.Interfaces;
 using Domain.Entities;
@@ -50,6 +51,28 @@ namespace Infrastructure.Repositories.EF
         /// Untyped progress object; it may be null when no progress is reported.
         /// </summary>
         private object oProgress = null;
+
+        private readonly Infrastructure.Database.DatabaseContext.IMasterDbContext oDbcontext;
+
+        public InvoiceRepository(Infrastructure.Database.DatabaseContext.IMasterDbContext dbContext)
+        {
+            oDbcontext = dbContext;
+        }
+
+        /// <summary>
+        /// The sale lines of an item are its ItemSerialNo rows of sale vouchers (Mrp, Price per main
+        /// unit, MaterialCentreCode).
+        /// </summary>
+        public double getItemLastSalePrice(int itemCode, int mcCode, DateTime upToDate, double mrp)
+        {
+            short sale = (short)Controller.Constants.VoucherConstants.SALE;
+            DateTime dayAfter = upToDate.Date.AddDays(1);
+            var rows = oDbcontext.ItemSerialNoSet.Where(r => r.ItemCode == itemCode && r.VoucherType == sale && r.Date < dayAfter
+                && (mcCode <= 0 || r.MaterialCentreCode == mcCode)).ToList();
+            var last = rows.Where(r => Math.Abs((r.Mrp ?? 0) - mrp) < 0.005)
+                .OrderByDescending(r => r.Date).ThenByDescending(r => r.VoucherCode).FirstOrDefault();
+            return last?.Price ?? 0;
+        }
 
         /// <summary>
         /// Nullable members let a raw SQL row map when a column holds NULL; callers must handle

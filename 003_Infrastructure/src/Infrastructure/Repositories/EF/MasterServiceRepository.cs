@@ -4,6 +4,8 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Domain.Entities;
 using Infrastructure.DBContext;
+using Infrastructure.Database.DatabaseContext;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace Infrastructure.Repositories.EF;
@@ -30,6 +32,32 @@ public class MasterServiceRepository : IMasterServiceRepository
     private static MaxElmtInGridDTO _maxElmtInGridDTO;
 
     #endregion Private Fields
+
+    private readonly IMasterDbContext oDbcontext;
+
+    public MasterServiceRepository(IMasterDbContext dbContext)
+    {
+        oDbcontext = dbContext;
+    }
+
+    /// <summary>
+    /// Help2 RecordType of a report's saved column widths (Code = the report id, Value = the widths).
+    /// </summary>
+    public const short HELP2_REPORT_COLUMN_WIDTHS = 42;
+
+    public string getReportColumnWidths(int repID)
+        => oDbcontext.Help2Set.Where(h => h.RecordType == HELP2_REPORT_COLUMN_WIDTHS && h.MasterType == 0 && h.Code == repID)
+            .Select(h => h.Value).FirstOrDefault() ?? "";
+
+    public void saveReportColumnWidths(int repID, string widths)
+    {
+        var row = oDbcontext.Help2Set.FirstOrDefault(h => h.RecordType == HELP2_REPORT_COLUMN_WIDTHS && h.MasterType == 0 && h.Code == repID);
+        if (row == null)
+            oDbcontext.Help2Set.Add(new Help2Entity { RecordType = HELP2_REPORT_COLUMN_WIDTHS, MasterType = 0, Code = repID, Value = widths ?? "" });
+        else
+            row.Value = widths ?? "";
+        oDbcontext.SaveChanges();
+    }
 
     /// <summary>
     /// The row is private and sealed, so only this repository creates or reads these cache entries.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Linq;
 using Infrastructure.Database.DatabaseContext;
@@ -127,5 +128,60 @@ public class TaxCategoryRepository : ITaxCategoryRepository
         calcInExcOption = m?.Option2 ?? 0;
         taxApplOn = m?.Option3 ?? 0;
     }
-}
 
+    /// <summary>
+    /// Config.RecType of a category's details beyond its name (Code = the category's master code,
+    /// Value = JSON of TaxCategoryDetails).
+    /// </summary>
+    public const short RECTYPE_TAX_CATEGORY_DET = 110;
+
+    public sealed class TaxCategoryDetails
+    {
+        public int GSType;
+        public string StockAccName;
+        public List<TaxCategoryMastDTO.BranchTaxDetail> BranchEntries;
+    }
+
+    public TaxCategoryMastDTO getTaxCategoryDTOByName(short taxCat, string name)
+    {
+        lock (_loadSyncRoot)
+        {
+            var master = byName(taxCat, name);
+            if (master == null) return null;
+            var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_TAX_CATEGORY_DET && c.Code == master.Code);
+            var det = row == null || string.IsNullOrEmpty(row.Value) ? new TaxCategoryDetails() : JsonConvert.DeserializeObject<TaxCategoryDetails>(row.Value);
+            return new TaxCategoryMastDTO
+            {
+                tmpCode = master.Code,
+                Name = master.Name,
+                MasterType = taxCat,
+                GSType = det.GSType,
+                StockAccName = det.StockAccName,
+                BranchEntries = det.BranchEntries ?? new List<TaxCategoryMastDTO.BranchTaxDetail>()
+            };
+        }
+    }
+
+    public bool saveTaxCategoryDTO(TaxCategoryMastDTO dto, string oldName, ref string errorMessage)
+    {
+        if (dto == null)
+        {
+            errorMessage = "No tax category data.";
+            return false;
+        }
+        bool saved = string.IsNullOrWhiteSpace(oldName)
+            ? createTaxCategory(dto.MasterType, dto.Name, ref errorMessage)
+            : modifyTaxCategory(dto.MasterType, oldName, dto.Name, ref errorMessage);
+        if (!saved) return false;
+        lock (_saveSyncRoot)
+        {
+            int code = byName(dto.MasterType, dto.Name).Code;
+            string json = JsonConvert.SerializeObject(new TaxCategoryDetails { GSType = dto.GSType, StockAccName = dto.StockAccName, BranchEntries = dto.BranchEntries });
+            var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_TAX_CATEGORY_DET && c.Code == code);
+            if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_TAX_CATEGORY_DET, Code = code, Value = json });
+            else row.Value = json;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+    }
+}

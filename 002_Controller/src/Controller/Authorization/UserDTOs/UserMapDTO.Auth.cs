@@ -1,0 +1,12 @@
+namespace Controller.Authorization.UserDTOs
+{
+    public partial class UserMapDTO
+    {
+        /// <summary>
+        /// Set when the password given for a user already in the store does not match.
+        /// </summary>
+        public bool authFailed { get; set; }
+
+        public string errorMessage { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+// Box-type names this screen assigns to QuaraNex.BoxType (an int code: 0 plain text, 1 number,
+// 2 date, 4 list, 5 master browse - the codes QuaraNex.ValidateKey switches on). Written for the build.
+namespace Presentation.Views
+{
+    public partial class FrmEventNotiConfigDet
+    {
+        private static class CtrlType
+        {
+            public const int TEXTBOX = 0, COMBOBOX = 4;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Box-type names this screen assigns to QuaraNex.BoxType (an int code: 0 plain text, 1 number,
+// 2 date, 4 list, 5 master browse - the codes QuaraNex.ValidateKey switches on). Written for the build.
+namespace Presentation.Views
+{
+    public partial class FrmExportMastData
+    {
+        private static class CustomTextBoxType
+        {
+            public const int ComboBox = 4, Master = 5;
+        }
+    }
+}

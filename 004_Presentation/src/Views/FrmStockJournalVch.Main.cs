@@ -1,0 +1,88 @@
+// The rest of the stock journal page that the first commit lacks beside its FrmStockJournalVch.xaml.cs and the
+// committed generated part (FrmStockJournalVch.g.cs): the constructors the menus, the voucher listing, the
+// duplicate-voucher helper and the cloud import call, the view model field, the previous-year view flag and
+// the small helpers FrmStockJournalVch.xaml.cs calls.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows;
+using Controller.DTOs;
+using Presentation.Controls;
+using Presentation.ViewModels;
+
+namespace Presentation.Views
+{
+    public partial class frmStockJournalVch
+    {
+        private readonly frmStockJournalVchViewModel vm;
+        private readonly bool _isPrevFyView;
+
+        public frmStockJournalVch() : this(1, 0)
+        {
+        }
+
+        /// <param name="inputMode">1 add, 2 modify (as the voucher listing passes it).</param>
+        public frmStockJournalVch(int inputMode, long vchCode = 0, bool isPrevFyView = false, int prevFyYear = 0)
+        {
+            InitializeComponent();
+            Presentation.Services.ThemeManager.Attach(this);
+            _isPrevFyView = isPrevFyView;
+            vm = new frmStockJournalVchViewModel(inputMode, vchCode, isPrevFyView, prevFyYear);
+            DataContext = vm;
+            vm.RequestClose += (s, e) =>
+            {
+                if (Presentation.Services.NavigationService.Instance.CanGoBack)
+                    Presentation.Services.NavigationService.Instance.GoBack();
+            };
+        }
+
+        /// <summary>
+        /// A previous-year voucher is only viewed, and a click on the top bar or window buttons leaves the
+        /// page: in both cases a field's validation is skipped and the entry accepted.
+        /// </summary>
+        private bool skipValidationForPrevFyView(ValidateEntryEventArgs e)
+        {
+            if (!_isPrevFyView && !isNavigationBypass()) return false;
+            e.IsValid = true;
+            return true;
+        }
+
+        /// <summary>The voucher date as entered (dd-MM-yyyy first), else the selected date, else today.</summary>
+        private DateTime parseVchDate()
+        {
+            string text = vm?.VchDate;
+            if (!string.IsNullOrWhiteSpace(text))
+            {
+                if (DateTime.TryParseExact(text, "dd-MM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d)
+                    || DateTime.TryParse(text, out d))
+                    return d;
+            }
+            return vm?.SelectedDate ?? DateTime.Today;
+        }
+
+        /// <summary>
+        /// Shows the prices the view model worked out for the warehouse (vm.updateItemsPricesFromMC) in the
+        /// rows of the given side's grid: each row takes its item line's price and amount; row -1 means
+        /// every row.
+        /// </summary>
+        private void updateItemsPricesFromMC(BusyGrid grid, List<ItemDetail> items, int row)
+        {
+            if (vm == null || items == null) return;
+            var rows = grid == BusyGridItemsCon ? vm.ItemsConsumed : vm.ItemsGenerated;
+            if (rows == null) return;
+            int from = row < 0 ? 0 : row;
+            int to = row < 0 ? Math.Min(items.Count, rows.Count) - 1 : row;
+            for (int i = from; i <= to && i < items.Count && i < rows.Count; i++)
+            {
+                if (items[i] == null || rows[i] == null) continue;
+                rows[i].Price = items[i].Price;
+                rows[i].Amount = items[i].Amt;
+            }
+        }
+
+        private void BtnClosePopup_Click(object sender, RoutedEventArgs e)
+        {
+            vm?.ClosePopup();
+        }
+    }
+}
