@@ -1,7 +1,8 @@
 // Stand-in for the legacy accounting engine's CCommonLibrary object (ProgID BM2L.CCommonLibrary), a host program that is not
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.cl. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
-// licence/expiry question answers "expired", and nothing is computed except plain date handling.
+// licence/expiry question answers "expired", and nothing is computed except plain date handling and the string helpers of the master browse
+// list (padding, SQL quoting, number formatting, Mid-replacement, collection lookup).
 using System;
 using System.Runtime.InteropServices;
 
@@ -26,5 +27,46 @@ namespace BusyEngine.BM2L
         public object GetStartDateEndDateFromYearMonth(object p1, object p2, ref DateTime p3, ref DateTime p4, object p5) { return null; }
         public bool UserHaveAccess2Voucher(object p1) { return false; }
         public bool UserHaveAccess2VoucherAction(object p1, object p2) { return false; }
+        // String helpers of the master browse list (004 CBrHelp1).
+        public string PadLeft(object text, object length) { return Convert.ToString(text).PadLeft(Convert.ToInt32(length)); }
+        public string PadRight(object text, object length) { return Convert.ToString(text).PadRight(Convert.ToInt32(length)); }
+        /// <summary>Compares two strings ignoring case: 0 when equal, as string.Compare.</summary>
+        public int CompareStr(object a, object b) { return string.Compare(Convert.ToString(a), Convert.ToString(b), StringComparison.OrdinalIgnoreCase); }
+        /// <summary>A string as a quoted SQL literal (single quotes doubled).</summary>
+        public string MakeQueryStr(object text) { return "'" + Convert.ToString(text).Replace("'", "''") + "'"; }
+        /// <summary>The last line of a browse list.</summary>
+        public string GetEndOfListStr() { return "End of List"; }
+        /// <summary>The number with the given decimals (the width is the caller's padding).</summary>
+        public string FormatNum(object number, object width, object decimals, object p4 = null, object p5 = null)
+        {
+            return Convert.ToDouble(number).ToString("F" + Convert.ToInt32(decimals), System.Globalization.CultureInfo.InvariantCulture);
+        }
+        /// <summary>The amount without sign, with the given decimals, followed by Dr (not below zero) or Cr.</summary>
+        public string FormatNumWithDC(object number, object width, object decimals, object p4 = null, object p5 = null, object p6 = null)
+        {
+            double n = Convert.ToDouble(number);
+            return FormatNum(Math.Abs(n), width, decimals) + (n < 0 ? " Cr" : " Dr");
+        }
+        /// <summary>Mid-statement replacement: the text from the 1-based start, length characters long, is replaced by the new text.</summary>
+        public string ReplaceMid(object text, object start, object length, object replacement)
+        {
+            string s = Convert.ToString(text);
+            int from = Math.Max(Convert.ToInt32(start) - 1, 0);
+            int len = Math.Max(Convert.ToInt32(length), 0);
+            if (s.Length < from + len) s = s.PadRight(from + len);
+            string r = Convert.ToString(replacement);
+            r = r.Length > len ? r.Substring(0, len) : r.PadRight(len);
+            return s.Substring(0, from) + r + s.Substring(from + len);
+        }
+        /// <summary>Whether the collection holds the item (compared as text).</summary>
+        public bool CheckItemInColIfExists(object collection, object item, object flag, ref string err)
+        {
+            var items = collection as System.Collections.IEnumerable;
+            if (items == null) return false;
+            string key = Convert.ToString(item);
+            foreach (object o in items)
+                if (Convert.ToString(o) == key) return true;
+            return false;
+        }
     }
 }

@@ -3,6 +3,8 @@
 // members the BusyMagicRealProcessor service calls: CFixedInterface opens and closes a company's year
 // (openDB for a data folder, OpenCSDBForYear for a database server) and CFixedInterface1 takes a message that an
 // XMPP user sent (and, for the Controller's reports, gives a screen report's recordset: none, as it keeps no data).
+// The other members the Controller and the WPF program call late-bound (company/year housekeeping, user logs,
+// mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false.
 // The stand-in keeps no accounting data: it records each received message as one line
 // "CompCode|FinYear|Flag|Message" in XMPPMessages.txt in the engine folder (BusyMagicPath) of the open company.
 // As in the engine, the open company belongs to the calling thread; a missing data folder or a message with no
@@ -36,6 +38,9 @@ namespace BusyEngine.BM2L
         {
             OpenCompany.Close();
         }
+
+        /// <summary>Voucher series of a master name; the stand-in keeps no masters: null.</summary>
+        public string MasterName2Series(object masterName) { return null; }
     }
 
     [ComVisible(true)]
@@ -51,6 +56,65 @@ namespace BusyEngine.BM2L
         public object GetScreenReportRecordset4SyteRia(string projectName, string csrName, string optionsXml)
         {
             return null;
+        }
+
+        // Company and financial years: the stand-in keeps none.
+        public void InitLayerWithoutDB(object multiUser) { }
+        public void ChangeDB(object finYearStr) { }
+        public void SaveCurrentDB(ref object curData, ref object extra) { }
+        public void RestoreCurrentDB(ref object curData, ref object extra) { }
+        public bool FinYrExist(object finYear) { return false; }
+        public object GetAllFinYears() { return new System.Collections.Generic.List<object>(); }
+        public object GetAllFinYearsOfSpecificCompCode(object compCode) { return new System.Collections.Generic.List<object>(); }
+        public string GetFYStrWithoutCaption(object date) { return ""; }
+        public DateTime GetFirstVchDate { get { return DateTime.MinValue; } }
+        public string GetAppPathForExport() { return ""; }
+        public string GetMastJSON(object masterCode) { return null; }
+        public object ShowBusyForms(object formId, object args) { return null; }
+        public void RepPendingQtyForGenBCN() { }
+        public void SaveVchSeriesForMultiSeriesCreation(object seriesName, object vchType) { }
+        public void ConfigMobileAppSeries(object seriesCode) { }
+
+        /// <summary>A date written in the universal "yyyy-MM-dd" form (time allowed); DateTime.MinValue when it is not one.</summary>
+        public DateTime GetDateFromUnivFormatDateStr(object dateStr)
+        {
+            DateTime d;
+            return DateTime.TryParse(Convert.ToString(dateStr), System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.None, out d) ? d : DateTime.MinValue;
+        }
+
+        // Users, rights and logs: no users are kept, no right is granted, logs are not written.
+        public string GetSuperUserName() { return ""; }
+        public bool UserExistInCompany(object companyPath, object userCode) { return false; }
+        public void setBusyUserProfile(object userName) { }
+        public bool ChkUserRightsForGSTConfiguration { get { return false; } }
+        public bool CheckCLNetSecurityFile { get { return false; } }
+        public void SaveConfigUserLog(object menuCode, object caption, object p3, object p4) { }
+        public void SaveUtilitesUserLog(object menuCode, object p2, object p3, object p4, object p5, object p6) { }
+
+        // Exclusive use of a company: no other user is ever in it here.
+        public bool ExclusiveOperationInCompany(object companyPath, object flag) { return false; }
+        public void SetExclusiveMode(object companyPath) { }
+        public void ResetExclusiveMode() { }
+
+        // Mobile app / cloud sync through the engine: not available in the stand-in.
+        public bool InputBDEPPwdForCloudSync(object bdepId, ref string password) { return false; }
+        public bool SaveCloudSyncUID(object uid, object serviceUrl, object whereCond) { return false; }
+        public bool DownloadMobileData(object process, object uid, object serviceUrl, ref bool uploadedAtLeastOne, ref string err, ref bool isLocalHostUrl)
+        {
+            err = "The accounting engine is not available.";
+            return false;
+        }
+        public bool StartApprovalEntriesSync(object process, object uid, object serviceUrl, ref bool uploadedAtLeastOne, ref string err, ref bool isLocalHostUrl)
+        {
+            err = "The accounting engine is not available.";
+            return false;
+        }
+
+        /// <summary>Stores downloaded GST return files; the stand-in stores nothing: { false }.</summary>
+        public object[] SaveGSTReturnFiles(object fileTypes, object fileNames, object recType, object autoDownloaded, object p5, object p6)
+        {
+            return new object[] { false };
         }
     }
 

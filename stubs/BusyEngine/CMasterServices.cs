@@ -30,5 +30,8 @@ namespace BusyEngine.BM2L
         public double GetItemMCClosingBals(object itemCode, object mcCode, object date, out double altQty, object vchCode) { altQty = 0; return 0; }
         /// <summary>Closing balance of an account. The stand-in keeps no books: 0.</summary>
         public double GetAccClosingBals(object accCode, object date, out double altBal, object vchCode) { altBal = 0; return 0; }
+        /// <summary>Material centres of a branch; the stand-in keeps no masters: an empty collection.</summary>
+        public Microsoft.VisualBasic.Collection GetMCCodesForBranch(object branchCode) { return new Microsoft.VisualBasic.Collection(); }
+        public string MasterCode2Alias(object code, object masterType) { return ""; }
     }
 }

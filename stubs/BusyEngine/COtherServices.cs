@@ -45,5 +45,10 @@ namespace BusyEngine.BMExt
         public string VchType2FullName(object p1) { return null; }
         public string VchType2ShortName(object p1, object p2, object p3) { return null; }
         public bool WorkingOnServer { get { return false; } }
+        /// <summary>Width of an additional-information column in a master list; none is configured here: 0 (position 0).</summary>
+        public int GetAddnInfoLength(object mastConfig, object info, out int position) { position = 0; return 0; }
+        public int GetMasterTypeFromRecType(object recType) { return 0; }
+        /// <summary>Whether the query finds a record; the stand-in keeps no data: false.</summary>
+        public bool RecordExist(object query) { return false; }
     }
 }

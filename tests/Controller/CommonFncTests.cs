@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Tests.Controller
 {
+    [Collection("ContextFactory")]
     public class CommonFncTests
     {
         [Theory]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Linq;
 using Controller.DTOs;
@@ -119,6 +120,31 @@ namespace Tests.Infrastructure
             Assert.Equal(9, sale);
             Assert.Equal(1, calc);
             Assert.Null(repo.getTaxCategoryByCode(2, cat.Code));
+        }
+
+        [Fact]
+        public void TaxCategory_DtoSaveKeepsDetails_RenameRefusesUsedName()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new TaxCategoryRepository(db);
+            string err = "";
+            var dto = new TaxCategoryMastDTO { MasterType = 1, Name = "GST 5%", GSType = 2, StockAccName = "Stock",
+                BranchEntries = new List<TaxCategoryMastDTO.BranchTaxDetail> { new TaxCategoryMastDTO.BranchTaxDetail { BranchName = "Main",
+                    DateWiseInfo = new List<TaxCategoryMastDTO.DateWiseTaxInfo> { new TaxCategoryMastDTO.DateWiseTaxInfo { TaxRateLocal = 2.5 } } } } };
+            Assert.True(repo.saveTaxCategoryDTO(dto, null, ref err));
+            Assert.True(repo.createTaxCategory(1, "GST 12%", ref err));
+
+            dto.Name = "GST 12%";
+            Assert.False(repo.saveTaxCategoryDTO(dto, "GST 5%", ref err));
+            dto.Name = "GST 5% (Goods)";
+            dto.GSType = 3;
+            Assert.True(repo.saveTaxCategoryDTO(dto, "gst 5%", ref err));
+
+            var read = repo.getTaxCategoryDTOByName(1, "gst 5% (goods)");
+            Assert.Equal(3, read.GSType);
+            Assert.Equal(2.5, read.BranchEntries.Single().DateWiseInfo.Single().TaxRateLocal);
+            Assert.Empty(repo.getTaxCategoryDTOByName(1, "GST 12%").BranchEntries);
+            Assert.Null(repo.getTaxCategoryDTOByName(2, "GST 5% (Goods)"));
         }
 
         [Fact]

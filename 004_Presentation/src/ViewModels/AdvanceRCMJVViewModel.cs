@@ -1333,7 +1333,7 @@ namespace Presentation.ViewModels
             _udtGen.S12 = MasterHelper.masterCode2NameIfExist(udtAdvAdjCon.L12);
             // L13 holds the voucher type chosen when the config was saved.
             // detectGSTPaymentVchTypeName reads it back.
-            _udtGen.L1 = udtAdvAdjCon.L13; // PaymentRcpSeries
+            _udtGen.L1 = (int)udtAdvAdjCon.L13; // PaymentRcpSeries
 
             // On ITC Claim Summary only the series is applied here. Its accounts are copied from
             // _udtGen in autoFillAccountDefaultsForITCClaimSummary, after the zero-amount flags
@@ -2898,7 +2898,7 @@ namespace Presentation.ViewModels
                     if (item is Controller.DTOs.ItemGstDetDTO det)
                     {
                         // LocType = ZeroTaxType keeps the bill/ledger tag intact.
-                        det.LocType = det.ZeroTaxType;
+                        det.LocType = (short)det.ZeroTaxType;
                         dto.VchGstSumAcc.ItemGstDet.Add(det);
                     }
                 }

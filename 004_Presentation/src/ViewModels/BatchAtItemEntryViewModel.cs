@@ -17,7 +17,7 @@ using Controller.Interfaces;
 using Domain.Users.Policies;
 
 namespace Presentation.ViewModels {
-    public class BatchAtItemEntryViewModel : INotifyPropertyChanged {
+    public partial class BatchAtItemEntryViewModel : INotifyPropertyChanged {
         public event PropertyChangedEventHandler? PropertyChanged;
         protected void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string? propName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propName));
 

@@ -324,7 +324,7 @@ namespace Presentation.ViewModels
         /// this window only after the user dismisses the popup.</summary>
         private void showErrorThenClose(string title, string message)
         {
-            PopupService.Instance.ShowError(title, message, closeWindow: () =>
+            PopupService.Instance.ShowError(title, message, onClose: () =>
             {
                 EntryDone = false;
                 RequestClose?.Invoke(this, EventArgs.Empty);

@@ -678,7 +678,7 @@ namespace Presentation.ViewModels
                 return;
 
             // Check for Payment and Receipt vouchers
-            var vchTypeCodes = new List<int> { Vch.PaymentVchType, Vch.ReceiptVchType };
+            var vchTypeCodes = new List<int> { VoucherConstants.PAYMENT, VoucherConstants.RECEIPT };
             string errStr = "";
             var service = new TranServices();
             bool vchesExist = service.tranExistForVchTypes(vchTypeCodes, out errStr);
@@ -775,7 +775,7 @@ namespace Presentation.ViewModels
 
         private void ExecuteConfigureSalesmanReporting()
         {
-            CurrentPopupPage = new FrmBrokerConfig(isModal: true);
+            CurrentPopupPage = new FrmBrokerConfig(isPopupMode: true);
             if (CurrentPopupPage.DataContext is FrmBrokerConfigViewModel vm)
             {
                 vm.RequestClose += (s, e) =>

@@ -554,7 +554,7 @@ namespace Presentation.ViewModels
             frmBranchwiseOpBal page;
             try
             {
-                page = new frmBranchwiseOpBal(forceEntryIfBCZero: true);
+                page = new frmBranchwiseOpBal(asPopup: true);
             }
             catch (System.Exception)
             {

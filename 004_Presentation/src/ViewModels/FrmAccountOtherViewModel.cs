@@ -4004,7 +4004,7 @@ namespace Presentation.ViewModels
                 _opBalsBranchwise = dto.OpBalsBranchwise ?? new List<AccOpBalMultiCurrDTO>();
                 foreach (var obw in _opBalsBranchwise)
                 {
-                    obw.tmpBranchCode = (long)MasterHelper.MasterName2CodeIfExist(obw.BranchName, 24);
+                    obw.tmpBranchCode = (int)MasterHelper.MasterName2CodeIfExist(obw.BranchName, 24);
                 }
             }
             else

@@ -767,7 +767,7 @@ namespace Presentation.ViewModels
 
         private void configureBindHDD()
         {
-            var page = new FrmConfigHDDBinding(isPopupMode: true, isComputerConfig: true);
+            var page = new FrmConfigHDDBinding(compLevel: false, isPopupMode: true);
             // Set initial values for the HDD binding view model
             if (page.DataContext is FrmConfigHDDBindingViewModel hddVm)
             {

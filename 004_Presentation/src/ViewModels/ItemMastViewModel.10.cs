@@ -290,7 +290,7 @@ namespace Presentation.ViewModels
                     Amount = mcStock.Amount,
                     RecType = 6,
                     MCName = mcStock.MCName,
-                    tmpMCCode = mcStock.tmpMCCode,
+                    tmpMCCode = (int)mcStock.tmpMCCode,
                     ItemName = Name,
                     tmpItemCode = _code
                 }
@@ -718,7 +718,7 @@ namespace Presentation.ViewModels
         /// Show multiple item prices popup for Sale or Purchase.
         /// saleOrPurc: 9 = Sales, otherwise Purchase.
         /// </summary>
-        private void ShowItemPricesPopupIfNeeded(ItemDTO dto, int saleOrPurc, Action onClose)
+        private void ShowItemPricesPopupIfNeeded(ItemDTO dto, int saleOrPurc, Action onClose = null)
         {
             bool multiPriceListEnabled = false;
             bool isSale = saleOrPurc == 9;

@@ -62,7 +62,7 @@ namespace Presentation.ViewModels
                     var imageRepository = ServiceRegistry.Resolve<IImageRepository>();
                     // The image is looked up by _code. Any failure in the lookup leaves an empty
                     // path instead of stopping the load.
-                    ImagePath = imageRepository?.loadImageToTempFile(_code, (short)Controller.Constants.Enums.ItemMastImageType.ITEMIMAGE, dto.Name) ?? "";
+                    ImagePath = imageRepository?.loadImageToTempFile(_code, (short)ItemMastImageType.ITEMIMAGE, dto.Name) ?? "";
                 }
                 catch
                 {
@@ -474,7 +474,7 @@ namespace Presentation.ViewModels
                 {
                     var taxCatService = new Controller.Services.TaxCategoryService();
                     // The category is looked up as a sale-tax category by name.
-                    var taxCategory = taxCatService.getTaxCategoryByName((short)Controller.Constants.Enums.TaxType.SaleTax, _selectedTaxCategory);
+                    var taxCategory = taxCatService.getTaxCategoryByName((short)TaxType.SaleTax, _selectedTaxCategory);
                     if (taxCategory != null)
                     {
                         // Any lookup failure, missing category or blank name leaves _gsType at 0.

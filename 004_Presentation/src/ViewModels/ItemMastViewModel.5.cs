@@ -211,7 +211,7 @@ namespace Presentation.ViewModels
         }
 
         public bool IsCompoundDiscVisible =>
-            CompSettings.ItemWiseDiscountType == (int)Controller.Enums.ItemWiseMarkupDiscountType.CompoundDiscConOneLine;
+            CompSettings.ItemWiseDiscountType == (int)ItemWiseMarkupDiscountType.CompoundDiscConOneLine;
 
         /// <summary>
         /// Compound markup fields show only when the company's item-wise markup type is the
@@ -219,7 +219,7 @@ namespace Presentation.ViewModels
         /// directly and raises no change notification.
         /// </summary>
         public bool IsCompoundMarkupVisible =>
-            CompSettings.ItemWiseMarkupType == (int)Controller.Enums.ItemWiseMarkupDiscountType.CompoundDiscConOneLine;
+            CompSettings.ItemWiseMarkupType == (int)ItemWiseMarkupDiscountType.CompoundDiscConOneLine;
 
         public bool SpecifyDiscStructureTaggingForSale
         {
@@ -801,16 +801,16 @@ namespace Presentation.ViewModels
             int nMainMastCode = MasterHelper.MasterName2CodeIfExist(SelectedUnit, (short)MasterType.Unit);
             int nAltMastCode = MasterHelper.MasterName2CodeIfExist(SelectedAltUnit, (short)MasterType.Unit);
 
-            if (nMainMastCode != (int)Controller.Enums.Master_NotApplicable_Codes.NotApplicable_Unit
-                && nAltMastCode == (int)Controller.Enums.Master_NotApplicable_Codes.NotApplicable_Unit)
+            if (nMainMastCode != (int)Master_NotApplicable_Codes.NotApplicable_Unit
+                && nAltMastCode == (int)Master_NotApplicable_Codes.NotApplicable_Unit)
             {
                 PopupService.Instance.FieldInvalidMsg(
                     $"Alternate Unit cannot be set to '{SelectedAltUnit?.Trim()}'.", "Invalid Data !!");
                 return false;
             }
 
-            if (nMainMastCode == (int)Controller.Enums.Master_NotApplicable_Codes.NotApplicable_Unit
-                && nAltMastCode != (int)Controller.Enums.Master_NotApplicable_Codes.NotApplicable_Unit)
+            if (nMainMastCode == (int)Master_NotApplicable_Codes.NotApplicable_Unit
+                && nAltMastCode != (int)Master_NotApplicable_Codes.NotApplicable_Unit)
             {
                 PopupService.Instance.FieldInvalidMsg(
                     "Alternate Unit cannot be set when Main Unit is 'N.A.'.", "Invalid Data !!");
@@ -834,7 +834,7 @@ namespace Presentation.ViewModels
                     // The label keeps the direction already chosen. For main unit "Box" and
                     // alternate unit "Pcs", UnitToAltUnit gives "Box/Pcs", and otherwise the
                     // result is "Pcs/Box".
-                    if (GetCFMode(SelectedConFactType) == (short)Controller.Enums.UOMWiseConFactorTypes.UnitToAltUnit)
+                    if (GetCFMode(SelectedConFactType) == (short)UOMWiseConFactorTypes.UnitToAltUnit)
                         SelectedConFactType = SelectedUnit + "/" + SelectedAltUnit;
                     else
                         SelectedConFactType = SelectedAltUnit + "/" + SelectedUnit;

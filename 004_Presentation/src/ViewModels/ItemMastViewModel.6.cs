@@ -423,17 +423,17 @@ namespace Presentation.ViewModels
 
             if (!IsUnitEditable && differs(_lockedUnitOnLoad, SelectedUnit))
             {
-                PopupService.Instance.Warning("Can't Proceed !!", msg);
+                PopupService.Instance.ShowWarning("Can't Proceed !!", msg);
                 return false;
             }
             if (!IsAltUnitEditable && differs(_lockedAltUnitOnLoad, SelectedAltUnit))
             {
-                PopupService.Instance.Warning("Can't Proceed !!", msg);
+                PopupService.Instance.ShowWarning("Can't Proceed !!", msg);
                 return false;
             }
             if (!IsPackagingUnitEditable && differs(_lockedPackagingUnitOnLoad, PackagingUnit))
             {
-                PopupService.Instance.Warning("Can't Proceed !!", msg);
+                PopupService.Instance.ShowWarning("Can't Proceed !!", msg);
                 return false;
             }
             return true;

@@ -48,7 +48,7 @@ namespace Presentation.ViewModels
             bool isConfirmed = false;
 
             var snTypePage = new frmItemSNType();
-            snTypePage.SetItemDTO(dto, isBatchNo: false, mode: _mode);
+            snTypePage.SetItemDTO(dto, usedForBatch: false, inputMode: _mode);
 
             if (snTypePage.ViewModel != null)
             {
@@ -379,7 +379,7 @@ namespace Presentation.ViewModels
             bool isConfirmed = false;
 
             var snTypePage = new frmItemSNType();
-            snTypePage.SetItemDTO(dto, isBatchNo: true, mode: _mode);
+            snTypePage.SetItemDTO(dto, usedForBatch: true, inputMode: _mode);
 
             if (snTypePage.ViewModel != null)
             {

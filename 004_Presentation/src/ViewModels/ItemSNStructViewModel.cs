@@ -777,9 +777,9 @@ namespace Presentation.ViewModels
                     MessageBoxType.Information,
                     "Renumber All Item - Serial Numbers",
                     "Automatic Numbering Structure configuration has been changed. Do you want to renumber all the Items Serial Numbers?",
-                    primaryButton: "Yes",
-                    secondaryButton: "No",
-                    callback: (result) =>
+                    primaryButtonText: "Yes",
+                    secondaryButtonText: "No",
+                    onResult: (result) =>
                     {
                         // Result 1 is the primary "Yes" button. Any other result skips renumbering
                         // but still completes.
@@ -809,7 +809,7 @@ namespace Presentation.ViewModels
                 PopupService.Instance.ShowInfo(
                     "Renumber All Item - Batch Numbers",
                     "Automatic Numbering Structure configuration has been changed. But renumbering will not be done for old batches.",
-                    onOk: () =>
+                    onClose: () =>
                     {
                         onComplete?.Invoke();
                     });
@@ -1214,9 +1214,9 @@ namespace Presentation.ViewModels
                 MessageBoxType.Warning,
                 "Confirm Delete",
                 $"Are you sure you want to delete structure '{structToDelete}'?",
-                primaryButton: "Yes",
-                secondaryButton: "No",
-                callback: (result) =>
+                primaryButtonText: "Yes",
+                secondaryButtonText: "No",
+                onResult: (result) =>
                 {
                     // Only the primary "Yes" result deletes. Anything else cancels.
                     if (result != 1) return; // 1 = Yes

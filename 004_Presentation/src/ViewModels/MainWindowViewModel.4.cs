@@ -901,7 +901,7 @@ namespace Presentation.ViewModels
                 if (_boLoginSyncPending)
                 {
                     _boLoginSyncPending = false;
-                    if (cfg.DataSyncAtCompLogin) { BoAutoDataSyncService.RunViaScreen(cfg, showPopups: true); return; }
+                    if (cfg.DataSyncAtCompLogin) { BoAutoDataSyncService.RunViaScreen(cfg, openWhenNotRequired: true); return; }
                 }
                 // A periodic sync runs only when it is enabled and SyncTimer is positive, counted
                 // in minutes from the last run. For example, SyncTimer 15 with the last run at
@@ -912,7 +912,7 @@ namespace Presentation.ViewModels
                     // The timestamp is stamped before the sync starts, so a sync that throws still
                     // waits a full interval before the next try instead of retrying on every tick.
                     _boLastPeriodicSync = DateTime.Now;
-                    BoAutoDataSyncService.RunViaScreen(cfg, showPopups: false);
+                    BoAutoDataSyncService.RunViaScreen(cfg, openWhenNotRequired: false);
                 }
             }
             catch (Exception) { }

@@ -18,6 +18,7 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using ReportClass = Controller.Reports.ReportClass;
 
 namespace Presentation.ViewModels;
 

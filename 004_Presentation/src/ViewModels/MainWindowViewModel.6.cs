@@ -200,7 +200,7 @@ namespace Presentation.ViewModels
         {
             if (this.anotherUserWorkingInCompany(" Can't check vouchers !", "Some other user is working in this company. Can't proceed for Checking of Incomplete Vouchers."))
                 return;
-            CommonFunctions.showUpdateMasterBalances(MasterEnums.FormConfigDocuments.QuotationMaster, MasterEnums.Updation.Checked);
+            CommonFunctions.showUpdateMasterBalances(7 /* 7 = Check Incomplete Vouchers (FrmUpdateMasterBalancesViewModel) */);
         }
 
         private void openRegenDualVch()

@@ -16,7 +16,7 @@ using Presentation.Services;
 using Presentation.Views;
 namespace Presentation.ViewModels
 {
-    public class Mast_MCViewModel : ViewModelBase, IKeyHandler
+    public partial class Mast_MCViewModel : ViewModelBase, IKeyHandler
     {
         public event EventHandler RequestClose;
         public event EventHandler RequestFocusName;
@@ -267,7 +267,7 @@ namespace Presentation.ViewModels
         /// From place, pin and state are shown for India with GST when e-way bill or e-invoice is
         /// required, and always for the UAE.
         /// </summary>
-        public bool IsFromPlacePinVisible => (CompSettings.ApplicableGSTIndia && (CompSettings.EWayBillReqd || CompSettings.EInvoiceReq)) || CompSettings.Country == (int)Controller.LogFile.Countries.UAE;
+        public bool IsFromPlacePinVisible => (CompSettings.ApplicableGSTIndia && (CompSettings.EWayBillReqd || CompSettings.EInvoiceReq)) || CompSettings.Country == (int)Countries.UAE;
         public bool IsStateVisible => IsFromPlacePinVisible;
 
         // FreezePrintName check
@@ -344,11 +344,11 @@ namespace Presentation.ViewModels
                 // those fields are visible.
                 if (IsSalesAccVisible)
                 {
-                    SalesAccount = CommonFnc.masterCode2Name((int)Controller.LogFile.DefaultMasters.SalesAccount);
+                    SalesAccount = CommonFnc.masterCode2Name((int)DefaultMasters.SalesAccount);
                 }
                 if (IsPurchaseAccVisible)
                 {
-                    PurchaseAccount = CommonFnc.masterCode2Name((int)Controller.LogFile.DefaultMasters.PurchaseAccount);
+                    PurchaseAccount = CommonFnc.masterCode2Name((int)DefaultMasters.PurchaseAccount);
                 }
             }
         }
@@ -963,8 +963,8 @@ namespace Presentation.ViewModels
             PrintName = string.Empty;
             GroupName = null;
             StockAccount = null;
-            SalesAccount = IsSalesAccVisible ? CommonFnc.masterCode2Name((int)Controller.LogFile.DefaultMasters.SalesAccount) : null;
-            PurchaseAccount = IsPurchaseAccVisible ? CommonFnc.masterCode2Name((int)Controller.LogFile.DefaultMasters.PurchaseAccount) : null;
+            SalesAccount = IsSalesAccVisible ? CommonFnc.masterCode2Name((int)DefaultMasters.SalesAccount) : null;
+            PurchaseAccount = IsPurchaseAccVisible ? CommonFnc.masterCode2Name((int)DefaultMasters.PurchaseAccount) : null;
             StockTransferFlag = false;
             StockTransferAccount = string.Empty;
             Address = string.Empty;

@@ -728,7 +728,7 @@ namespace Presentation.ViewModels
                 if (_paramStockInput?.AltCurUnitReq ?? false)
                 {
                     UpdateConFactorInRow(row, col: 7);
-                    UpdateAltQtyInRow(row, force: false);
+                    UpdateAltQtyInRow(row, paramChanged: false);
                 }
 
                 // When MRP stands in for the sale price, the new MRP is copied into the list-price

@@ -839,7 +839,7 @@ namespace Presentation.ViewModels
                 frmOF.CloseRequested?.Invoke(frmOF, EventArgs.Empty);
             };
 
-            return new OptionalFields(isPopup: true) { DataContext = frmOF };
+            return new OptionalFields(isPopupMode: true) { DataContext = frmOF };
         }
 
         private static void setState1(OptionalFieldsViewModel frmOF, AddressDTO dto, MastConfigDTO config)

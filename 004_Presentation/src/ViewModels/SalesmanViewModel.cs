@@ -5,6 +5,7 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Services;
+using Domain.Enums;
 using Domain.Helper;
 using Domain.Users.Policies;
 using Presentation.Commands;

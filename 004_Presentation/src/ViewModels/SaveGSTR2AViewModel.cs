@@ -754,7 +754,7 @@ namespace Presentation.ViewModels
             try
             {
                 // A null repository or a null result is treated as "nothing saved".
-                loadData = gstRepository?.loadGSTR2AFile(m_mode, m_recType, withMessage: true) ?? new List<GeneralDTO>();
+                loadData = gstRepository?.loadGSTR2AFile(m_mode, m_recType, true) ?? new List<GeneralDTO>();
             }
             catch (Exception)
             {

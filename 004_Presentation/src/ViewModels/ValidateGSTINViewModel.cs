@@ -1202,7 +1202,7 @@ namespace Presentation.ViewModels
         {
             if (!string.IsNullOrWhiteSpace(accountName))
             {
-                long accountCode = MasterHelper.MasterName2CodeIfExist(accountName.Trim(), MasterType.Account);
+                long accountCode = MasterHelper.MasterName2CodeIfExist(accountName.Trim(), (int)Controller.Constants.EnumMasterType.Account);
                 // A code of 0 means no account by that name, so nothing opens. Parties and other
                 // accounts open in different master forms.
                 if (accountCode != 0)
@@ -1210,11 +1210,11 @@ namespace Presentation.ViewModels
                     var nav = NavigationService.Instance;
                     if (MasterHelper.ifParty(accountCode))
                     {
-                        nav.NavigateTo(new CustomerMast("Account", (int)MasterType.Account, accountName.Trim()));
+                        nav.NavigateTo(new CustomerMast("Account", (int)Controller.Constants.EnumMasterType.Account, accountName.Trim()));
                     }
                     else
                     {
-                        nav.NavigateTo(new FrmAccountOther("Account", (int)MasterType.Account, accountName.Trim()));
+                        nav.NavigateTo(new FrmAccountOther("Account", (int)Controller.Constants.EnumMasterType.Account, accountName.Trim()));
                     }
                 }
             }

@@ -264,7 +264,7 @@ namespace Presentation.ViewModels
             }
             string msg = "";
             var tran = new Controller.Services.TranServices();
-            bool yes = tran.tranExistForVchTypes(vTypes, ref msg);
+            bool yes = tran.tranExistForVchTypes(vTypes, out msg);
             if(!string.IsNullOrEmpty(msg))
             {
                 PopupService.Instance.ShowError("Error", msg, null);

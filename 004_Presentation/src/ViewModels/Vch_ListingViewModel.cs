@@ -1912,7 +1912,7 @@ namespace Presentation.ViewModels
             try
             {
                 ServiceRegistry.Resolve<IImageRepository>()
-                    ?.deleteImageFromDatabase((int)vchCode, (short)ImageType.VchAttachment);
+                    ?.deleteImageFromDatabase((int)vchCode, Controller.Constants.MasterConstants.VOUCHER_IMAGE);
             }
             catch { }
         }

@@ -1729,7 +1729,7 @@ namespace Presentation.ViewModels
             // Deletion runs only in the Yes callback. The dialog closes only after a successful
             // delete; on No or on an error it stays open.
             PopupService.Instance.ShowMessage(
-                Views.CustomPopups.MessageBoxType.Information,
+                MessageBoxType.Information,
                 "Confirm Delete",
                 $"Do you want to Delete User Activity Log till '{deleteTillDate}'?",
                 "Yes",
@@ -1795,7 +1795,7 @@ namespace Presentation.ViewModels
             if (string.IsNullOrEmpty(patchNo))
             {
                 PopupService.Instance.ShowMessageWithResultSync(
-                    Views.CustomPopups.MessageBoxType.Attention,
+                    MessageBoxType.Attention,
                     "Invalid Data!!",
                     "Specify Patch No.!",
                     "OK", "");
@@ -1806,7 +1806,7 @@ namespace Presentation.ViewModels
             if (_deprecatedPatches.Contains(patchNo))
             {
                 PopupService.Instance.ShowMessageWithResultSync(
-                    Views.CustomPopups.MessageBoxType.Attention,
+                    MessageBoxType.Attention,
                     "Patch Not Applicable",
                     $"The patch '{patchNo}' is no longer applicable in the current version.",
                     "OK", "");
@@ -1819,7 +1819,7 @@ namespace Presentation.ViewModels
             if (success)
             {
                 PopupService.Instance.ShowMessageWithResultSync(
-                    Views.CustomPopups.MessageBoxType.Success,
+                    MessageBoxType.Success,
                     "Applied Data Patch!!",
                     "Data Patch applied Successfully.",
                     "OK", "");
@@ -1829,7 +1829,7 @@ namespace Presentation.ViewModels
             else
             {
                 PopupService.Instance.ShowMessageWithResultSync(
-                    Views.CustomPopups.MessageBoxType.Attention,
+                    MessageBoxType.Attention,
                     "Invalid Data!!",
                     "Invalid Patch No.!",
                     "OK", "");

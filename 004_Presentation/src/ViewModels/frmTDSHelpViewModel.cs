@@ -981,8 +981,8 @@ namespace Presentation.ViewModels
                     _input.VchDate,
                     _input.VchCode,
                     _input.PayeeITPAN ?? string.Empty,
-                    ref alreadyDeducted,
-                    ref payeeTranAmt);
+                    out alreadyDeducted,
+                    out payeeTranAmt);
                 _prevVchGeneralCol = cols ?? new List<GeneralDTO>();
 
                 short srNo = 2;

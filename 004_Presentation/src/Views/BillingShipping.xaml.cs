@@ -452,7 +452,7 @@ namespace Presentation.Views
                         // cursor. The finally block clears it again.
                         Mouse.OverrideCursor = null;
                         if (!string.IsNullOrWhiteSpace(errMsg))
-                            Presentation.Services.PopupService.Instance.ShowWarning("GSTIN Validate !!", errMsg, parentWindow: null);
+                            Presentation.Services.PopupService.Instance.ShowWarning("GSTIN Validate !!", errMsg);
                         return;
                     }
 
@@ -476,7 +476,7 @@ namespace Presentation.Views
                     if (!string.IsNullOrWhiteSpace(errMsg))
                     {
                         Mouse.OverrideCursor = null;
-                        Presentation.Services.PopupService.Instance.ShowWarning("GSTIN Validate !!", errMsg, parentWindow: null);
+                        Presentation.Services.PopupService.Instance.ShowWarning("GSTIN Validate !!", errMsg);
                         return;
                     }
 
@@ -498,7 +498,7 @@ namespace Presentation.Views
                     else
                     {
                         Mouse.OverrideCursor = null;
-                        Presentation.Services.PopupService.Instance.ShowWarning("Internet Connection Error !", "Internet Connection is not available. Please connect your machine to the internet.", parentWindow: null);
+                        Presentation.Services.PopupService.Instance.ShowWarning("Internet Connection Error !", "Internet Connection is not available. Please connect your machine to the internet.");
                     }
                 }
             }
@@ -602,8 +602,7 @@ namespace Presentation.Views
             {
                 Services.PopupService.Instance.ShowError(
                     "Error",
-                    "Error opening GSTIN form: " + ex.Message,
-                    parentWindow: null);
+                    "Error opening GSTIN form: " + ex.Message);
             }
         }
 

@@ -16,6 +16,10 @@ namespace Presentation.Views
 {
 	public partial class FrmSettlementConfig : Page
 	{
+		// MasterFormHelper.AddAccountFormMode codes (MasterFormHelper.OpenAddMasterForm: 1 voucher Alt+M, 2 any grid,
+		// 3 voucher grid); the settlement screen adds accounts through the plain add form, as frmTDSHelp's 0 does.
+		private static class AccountFormType { public const int SettlementDll = 0; }
+
 		private FrmSettlementConfigViewModel viewModel;
 
 		public event Action OnSaveCompleted;

@@ -25,5 +25,12 @@ namespace Presentation.Views
             vm.FocusRequested += (s, e) => TxtName.Focus();
             Loaded += (s, e) => TxtName.Focus();
         }
+
+        /// <summary>Prefills the form from an item of the cloud-sync import (frmImportVchFromCloudSync).</summary>
+        public void LoadFromCloudSyncDTO(Controller.DTOs.ItemDTO dto, string originalJson, int autoCode, int masterCode, int selectedIndex)
+            => vm.LoadFromCloudSyncDTO(dto, originalJson, autoCode, masterCode, selectedIndex);
+
+        /// <summary>Calls onSaved(autoCode, masterCode, selectedIndex) when the view model saves a cloud-sync item.</summary>
+        public void SubscribeToCloudSyncSaveEvent(System.Action<int, int, int> onSaved) => vm.OnCloudSyncMasterSaved += onSaved;
     }
 }

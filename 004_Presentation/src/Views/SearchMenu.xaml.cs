@@ -29,7 +29,7 @@ namespace Presentation.Views
         #region Initialize Controls
         private void initializeControls()
         {
-            TxtBasis.BoxType = KeyBoardType.CustomAlpha;
+            TxtBasis.BoxType = QuaraNex.BoxTypes.LISTBOX;
             // No ItemsSource is set here, so the list starts empty.
             LstBasis.Items.Clear();
             TxtBasis.UpdateListBox(LstBasis); // mandatory

@@ -29,7 +29,7 @@ namespace Presentation.Views
         #region Initialize Controls
         private void initializeControls()
         {
-            TxtWouldYouLikeTo.BoxType = KeyBoardType.CustomAlpha;
+            TxtWouldYouLikeTo.BoxType = QuaraNex.BoxTypes.LISTBOX;
             TxtWouldYouLikeTo.MaxChar = 40;
             TxtWouldYouLikeTo.MaxElmt = 5;
             LstWouldYouLikeTo.Visibility = Visibility.Visible;
@@ -39,7 +39,7 @@ namespace Presentation.Views
             TxtWouldYouLikeTo.UpdateListBox(LstWouldYouLikeTo);
             TxtWouldYouLikeTo.ShowListAtStartup = true;
 
-            TxtSelectRefNoToAdjust.BoxType = KeyBoardType.CustomAlpha;
+            TxtSelectRefNoToAdjust.BoxType = QuaraNex.BoxTypes.LISTBOX;
             TxtSelectRefNoToAdjust.MaxChar = 40;
             TxtSelectRefNoToAdjust.MaxElmt = 5;
             LstSelectRefNoToAdjust.Visibility = Visibility.Visible;
@@ -48,11 +48,11 @@ namespace Presentation.Views
             TxtSelectRefNoToAdjust.UpdateListBox(LstSelectRefNoToAdjust);
             TxtSelectRefNoToAdjust.ShowListAtStartup = true;
 
-            TxtReferenceNo.BoxType = KeyBoardType.SmallAlpha;
+            TxtReferenceNo.BoxType = QuaraNex.BoxTypes.Text;
             TxtReferenceNo.MaxChar = 40;
-            TxtDueDate.BoxType = KeyBoardType.TodayK2;
+            TxtDueDate.BoxType = QuaraNex.BoxTypes.Date;
             TxtDueDate.MaxChar = 10;
-            TxtAmount.BoxType = KeyBoardType.Numeric;
+            TxtAmount.BoxType = QuaraNex.BoxTypes.Num;
             TxtAmount.MaxChar = 15;
             // Amount allows up to 15 characters, with at most 2 after the decimal point.
             TxtAmount.MaxDecimal = 2;

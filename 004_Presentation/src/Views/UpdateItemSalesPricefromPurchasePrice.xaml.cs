@@ -292,7 +292,7 @@ namespace Presentation.Views
 
         private static DataGridCell findCell(DataGridRow row, int columnIndex)
         {
-            DataGridCellsPresenter presenter = findVisualChild<DataGridCellsPresenter>(row);
+            System.Windows.Controls.Primitives.DataGridCellsPresenter presenter = findVisualChild<System.Windows.Controls.Primitives.DataGridCellsPresenter>(row);
             if (presenter == null) return null;
             return presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
         }

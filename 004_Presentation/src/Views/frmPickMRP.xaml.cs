@@ -237,7 +237,7 @@ namespace Presentation.Views
             // For example, "Box" gives "Item MRP(Box)".
             string piecesUnitName = itemData[currentRow].tmpItemMast?.MainUnitName;
             if (string.IsNullOrWhiteSpace(piecesUnitName))
-                piecesUnitName = itemData[currentRow].tmpMainUnitName;
+                piecesUnitName = itemData[currentRow].UnitName;
             if (string.IsNullOrWhiteSpace(piecesUnitName))
                 piecesUnitName = "Pcs";
 

@@ -14,6 +14,15 @@ namespace Presentation.Views
 {
     public partial class frmTDSPayment
     {
+        // Master and browse codes under the names this page uses: the TDS category master, the bank
+        // (an account master) and the bank-accounts browse (MasterConstants).
+        private static class EMasterType
+        {
+            public const int TDSCategory = Controller.Constants.MasterConstants.TDS_MAST;
+            public const int BankMaster = Controller.Constants.MasterConstants.ACC_MAST;
+        }
+        private static class ERecType { public const int Bank = Controller.Constants.MasterConstants.H1_BANK; }
+
         public frmTDSPaymentViewModel vm
         {
             get; set;

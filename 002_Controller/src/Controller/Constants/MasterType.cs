@@ -10,6 +10,12 @@ namespace Controller.Constants
         ITEM_GROUPS = MasterConstants.IGRP_MAST,
         UnitMeasurements = MasterConstants.UNIT_MAST,
         PARTY = MasterConstants.PARTY_MAST,
-        SCHEME_MAST = MasterConstants.SCHEME_MAST
+        SCHEME_MAST = MasterConstants.SCHEME_MAST,
+        // The same kinds under the short names other screens use (FrmAccountOther, ItemMast...).
+        Group = MasterConstants.AGRP_MAST,
+        Account = MasterConstants.ACC_MAST,
+        ItemGroup = MasterConstants.IGRP_MAST,
+        Item = MasterConstants.ITEM_MAST,
+        Unit = MasterConstants.UNIT_MAST
     }
 }

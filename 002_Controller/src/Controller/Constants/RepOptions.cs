@@ -433,7 +433,13 @@ namespace Controller.Constants
     public enum StockParamType
     {
         Open,
-        Predefined
+        Predefined,
+        // The names the parameter entry screens use: a restricted (fixed, value-list) parameter is the
+        // predefined one, an open-config parameter the open one.
+        Restricted = Predefined,
+        FixedConfig = Predefined,
+        Value = Predefined,
+        OpenConfig = Open
     }
 
     /// <summary>

@@ -31,5 +31,7 @@ namespace Controller.DTOs
         public int tmpAccCode { get; set; }
         public AccountDTO tmpAccMast { get; set; }
         public bool tmpIfCashBank { get; set; }
+        public DateTime ClrDate { get; set; }
+        public long tmpVchCode { get; set; }
     }
 }

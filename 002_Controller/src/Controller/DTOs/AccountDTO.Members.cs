@@ -11,7 +11,7 @@ namespace Controller.DTOs
         public string AccCatCol { get; set; }
         public AddressDTO Address { get { return _address; } set { _address = value; } }
         public string Alias { get; set; }
-        public object ApprovalDetails { get; set; }
+        public ApprovalDetailsDTO ApprovalDetails { get; set; }
         public string BDEPID { get; set; }
         public string BSScheduleIIIAc { get; set; }
         public bool BillByBillBalancing { get; set; }
@@ -29,15 +29,15 @@ namespace Controller.DTOs
         public int CreditDaysForPurc { get; set; }
         public int CreditDaysForSale { get; set; }
         public double CreditInterestRate { get; set; }
-        public string DateWiseHSNInfo { get; set; }
+        public List<DateWiseHSN> DateWiseHSNInfo { get => _dateWiseHSNList; set => _dateWiseHSNList = value; }
         public double DebitInterestRate { get; set; }
         public bool DefaultBrokerage { get; set; }
         public string DefaultPTName { get; set; }
         public string DefaultSTName { get; set; }
         public bool DefineCreditLimit { get; set; }
-        public object DepAccordToCompAct { get; set; }
-        public object DepForIIndHalf { get; set; }
-        public object DepForIstHalf { get; set; }
+        public double DepAccordToCompAct { get; set; }
+        public double DepForIIndHalf { get; set; }
+        public double DepForIstHalf { get; set; }
         public bool FreezeBroker { get; set; }
         public bool FreezeBrokerage { get; set; }
         public bool FreezeDefPT { get; set; }
@@ -58,10 +58,10 @@ namespace Controller.DTOs
         public int MasterType { get; set; }
         public double MaxCrdtLmt { get; set; }
         public string ModifyRemarks { get; set; }
-        public List<object> MultipleAccAlias { get; set; }
+        public List<MultipleAlias> MultipleAccAlias { get => _multipleAlias; set => _multipleAlias = value; }
         public string Name { get; set; }
         public double OPBal { get; set; }
-        public object OPBalITAct { get; set; }
+        public double OPBalITAct { get; set; }
         public List<AccOpBalMultiCurrDTO> OpBalsBranchwise { get; set; }
         public string PLScheduleIIIAc { get; set; }
         public double PYBal { get; set; }

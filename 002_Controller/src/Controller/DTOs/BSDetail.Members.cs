@@ -14,5 +14,8 @@ namespace Controller.DTOs
         public double PercentVal { get; set; }
         public object tmpBSMast { get; set; }
         public object tmpSchemeInfo { get; set; }
+        public int SrNo { get; set; }
+        public string AccName1 { get; set; }
+        public string AccName2 { get; set; }
     }
 }

@@ -27,7 +27,7 @@ namespace Controller.DTOs
         public string MainCurUnitName { get; set; }
         public string MasterName1 { get; set; }
         public string MasterName2 { get; set; }
-        public object References { get; set; }
+        public List<BatchReference> References { get; set; }
         public double SalesPrice { get; set; }
         public double TotalAmt { get; set; }
         public int TranType { get; set; }

@@ -50,7 +50,7 @@ namespace Controller.DTOs
         public bool ITCTaggingReq { get; set; }
         public string ITPAN { get; set; }
         public string ITWard { get; set; }
-        public List<object> MCNameCol { get; set; }
+        public List<string> MCNameCol { get; set; }
         public string MastSeriesGrpName { get; set; }
         public long MasterSeriesGrpCode { get; set; }
         public short MasterType { get; set; }
@@ -74,7 +74,7 @@ namespace Controller.DTOs
         public string TelNo { get; set; }
         public bool TransDetInLocalSales { get; set; }
         public bool TreatSaleAmtAsTaxableAmt { get; set; }
-        public string TypeOfDealer { get; set; }
+        public int TypeOfDealer { get; set; }
         public string UPIBankAccNo { get; set; }
         public string UPIBankIFSC { get; set; }
         public string UPIId { get; set; }

@@ -17,8 +17,8 @@ namespace Controller.DTOs
         public double MinSalePriceDU { get; set; }
         public double PurcDiscount { get; set; }
         public double PurcMarkup { get; set; }
-        public object PurcPriceDU { get; set; }
-        public string PurcPricePU { get; set; }
+        public double PurcPriceDU { get; set; }
+        public double PurcPricePU { get; set; }
         public double PurchasePrice { get; set; }
         public double SalePrice { get; set; }
         public double SalePriceDU { get; set; }
@@ -27,7 +27,7 @@ namespace Controller.DTOs
         public double SalesMarkup { get; set; }
         public double SelfValPrice { get; set; }
         public DateTime WEFDate { get; set; }
-        public int tmpBranchCode { get; set; }
+        public long tmpBranchCode { get; set; }
         public int tmpItemCode { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public AddressDTO Address { get { return address; } set { address = value; } }
         public string Alias { get; set; }
-        public object ApprovalDetails { get; set; }
+        public ApprovalDetailsDTO ApprovalDetails { get; set; }
         public string BrokerCrAccName { get; set; }
         public double Brokerage { get; set; }
         public bool BrokerageConfigured { get; set; }

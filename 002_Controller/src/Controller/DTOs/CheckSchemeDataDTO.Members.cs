@@ -12,7 +12,7 @@ namespace Controller.DTOs
         public bool EntryDone { get; set; }
         public List<ItemDetail> ItemEntries { get; set; }
         public List<object> SchemeDataCol { get; set; }
-        public object TaxInclusive { get; set; }
+        public bool TaxInclusive { get; set; }
         public double TaxableAmt { get; set; }
         public VchConfigDTO VchConfig { get; set; }
         public List<object> VchSchemeDataCol { get; set; }

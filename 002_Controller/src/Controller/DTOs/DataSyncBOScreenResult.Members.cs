@@ -11,17 +11,17 @@ namespace Controller.DTOs
         public string ErrMsg { get; set; }
         public bool HasDataToReceive { get; set; }
         public bool HasDataToSend { get; set; }
-        public object MasterReceive { get; set; }
-        public object MasterSend { get; set; }
-        public object RecvBankReco { get; set; }
-        public object RecvClearedIndts { get; set; }
-        public object RecvClearedOrders { get; set; }
-        public object RecvClearedQtns { get; set; }
+        public Dictionary<int, int> MasterReceive { get; set; }
+        public Dictionary<int, int> MasterSend { get; set; }
+        public int RecvBankReco { get; set; }
+        public int RecvClearedIndts { get; set; }
+        public int RecvClearedOrders { get; set; }
+        public int RecvClearedQtns { get; set; }
         public List<RejectedRowDTO> Rejected { get; set; }
-        public object SendBankReco { get; set; }
-        public object SendClearedIndts { get; set; }
-        public object SendClearedOrders { get; set; }
-        public object SendClearedQtns { get; set; }
+        public int SendBankReco { get; set; }
+        public int SendClearedIndts { get; set; }
+        public int SendClearedOrders { get; set; }
+        public int SendClearedQtns { get; set; }
         public List<object> SendDeletedVouchers { get; set; }
         public List<object> SendMasterCodesByType { get; set; }
         public List<object> SendVoucherRowsByType { get; set; }

@@ -8,6 +8,9 @@ namespace Controller.DTOs
     /// </summary>
     public partial class FolioSumDTO
     {
-        public object StockVals { get; set; }
+        /// <summary>Closing stock value per financial month, read at 1..12 (negative = debit).</summary>
+        public double[] StockVals { get; set; }
+        /// <summary>Per financial month (1..12): non-zero when that month's stock value is frozen.</summary>
+        public int[] FreezeStockVals { get; set; }
     }
 }

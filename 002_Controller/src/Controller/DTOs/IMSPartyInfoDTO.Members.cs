@@ -8,6 +8,6 @@ namespace Controller.DTOs
     /// </summary>
     public partial class IMSPartyInfoDTO
     {
-        public object Section { get; set; }
+        public string Section { get; set; }
     }
 }

@@ -10,8 +10,8 @@ namespace Controller.DTOs
     {
         public double AbsDiscAmt { get; set; }
         public double AbsMarkUpAmt { get; set; }
-        public double CompoundDiscount { get; set; }
-        public double CompoundMarkup { get; set; }
+        public string CompoundDiscount { get; set; }
+        public string CompoundMarkup { get; set; }
         public int DiscBasis { get; set; }
         public double DiscPerc { get; set; }
         public object IQDWEF { get; set; }

@@ -105,7 +105,7 @@ namespace Controller.DTOs
         public double PurcDiscount { get; set; }
         public double PurcMarkup { get; set; }
         public List<PurcMarkupStructTaggingInfo> PurcMarkupStructTagging { get; set; }
-        public List<object> PurcMultiPrices { get; set; }
+        public List<PurcMultiPricesInfo> PurcMultiPrices { get; set; }
         public double PurcPricePU { get; set; }
         public int PurcWarrMonth { get; set; }
         public string PurchaseAccount { get; set; }
@@ -122,7 +122,7 @@ namespace Controller.DTOs
         public List<SaleDiscStructTaggingInfo> SaleDiscStructTagging { get; set; }
         public double SaleMarkup { get; set; }
         public List<SaleMarkupStructTaggingInfo> SaleMarkupStructTagging { get; set; }
-        public List<object> SaleMultiPrices { get; set; }
+        public List<SaleMultiPricesInfo> SaleMultiPrices { get; set; }
         public double SalePrice { get; set; }
         public double SalePriceDU { get; set; }
         public double SalePricePU { get; set; }
@@ -130,8 +130,8 @@ namespace Controller.DTOs
         public string SalesAccount { get; set; }
         public double SalesDiscount { get; set; }
         public double SavedBatchExpDays { get; set; }
-        public object SchgRateCentral { get; set; }
-        public object SchgRateLocal { get; set; }
+        public double SchgRateCentral { get; set; }
+        public double SchgRateLocal { get; set; }
         public short SizingInfoAppliedOn { get; set; }
         public bool SkipInGST { get; set; }
         public bool SkipWindowForBatchQtyIn { get; set; }
@@ -165,5 +165,7 @@ namespace Controller.DTOs
         public long tmpGroupCode { get; set; }
         public long tmpMainUnitCode { get; set; }
         public int tmpTaxCategoryCode { get; set; }
+        /// <summary>Voucher types the item is blocked in (empty/null: none).</summary>
+        public List<int> BlockedVchTypeCol { get; set; }
     }
 }

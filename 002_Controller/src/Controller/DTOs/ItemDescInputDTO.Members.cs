@@ -21,7 +21,7 @@ namespace Controller.DTOs
         public bool ItemWiseAF { get; set; }
         public bool ItemWiseDesc { get; set; }
         public bool PickDescFromItemMast { get; set; }
-        public string SrNo { get; set; }
+        public int SrNo { get; set; }
         public int VchType { get; set; }
         public long tmpVSCode { get; set; }
     }

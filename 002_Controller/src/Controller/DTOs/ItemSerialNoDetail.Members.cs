@@ -12,7 +12,7 @@ namespace Controller.DTOs
         public int tmpMCCode { get; set; }
         public double AltQty { get; set; }
         public string AltUnitPrice { get; set; }
-        public bool AutoSrNo { get; set; }
+        public long AutoSrNo { get; set; }
         public DateTime Date { get; set; }
         public Descriptions Descriptions { get { return descriptions; } set { descriptions = value; } }
         public int GridSN { get; set; }
@@ -28,5 +28,7 @@ namespace Controller.DTOs
         public string VchNo { get { return vchNo; } set { vchNo = value; } }
         public int VchType { get { return vchType; } set { vchType = value; } }
         public int WarrantyMonth { get; set; }
+        public DateTime WarrantyExpDate { get; set; }
+        public long tmpVchCode { get; set; }
     }
 }

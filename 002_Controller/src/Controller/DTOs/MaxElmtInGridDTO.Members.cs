@@ -8,12 +8,12 @@ namespace Controller.DTOs
     /// </summary>
     public partial class MaxElmtInGridDTO
     {
-        public object MaxAcc { get; set; }
-        public object MaxBS { get; set; }
-        public object MaxBatch { get; set; }
+        public int MaxAcc { get; set; }
+        public int MaxBS { get; set; }
+        public int MaxBatch { get; set; }
         public int MaxBill { get; set; }
         public int MaxCC { get; set; }
-        public object MaxForm { get; set; }
+        public int MaxForm { get; set; }
         public int MaxItem { get; set; }
         public int MaxOrder { get; set; }
     }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Twenty-six nullable MRP slots; null means unset, not zero.
     /// </summary>
-    public class MultiMRPDateWise
+    public partial class MultiMRPDateWise
     {
 		private double? mrp1;
 

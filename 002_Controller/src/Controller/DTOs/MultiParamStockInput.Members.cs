@@ -51,7 +51,7 @@ namespace Controller.DTOs
         public string SaleMarkupStructName { get; set; }
         public double SalesPrice { get; set; }
         public List<Controller.Constants.StockParamDetail> StockParamCol { get; set; }
-        public int TranType { get; set; }
+        public short TranType { get; set; }
         public DateTime VchDate { get; set; }
         public int VchItemGridSN { get; set; }
         public string VchNo { get; set; }
@@ -63,5 +63,7 @@ namespace Controller.DTOs
         public int tmpPartyCode { get; set; }
         public long tmpVchCode { get; set; }
         public int tranType { get; set; }
+        public string PackingUnitName { get; set; }
+        public double SalePriceDU { get; set; }
     }
 }

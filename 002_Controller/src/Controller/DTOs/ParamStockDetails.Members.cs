@@ -49,7 +49,7 @@ namespace Controller.DTOs
         public double tmpBalance2 { get; set; }
         public double tmpConFactor { get; set; }
         public bool tmpDiscOnAmtUsed { get; set; }
-        public int tmpItemCode { get; set; }
+        public long tmpItemCode { get; set; }
         public string tmpItemName { get; set; }
         public long tmpMCCode { get; set; }
         public bool tmpMkpOnAmtUsed { get; set; }

@@ -4,7 +4,7 @@ namespace Controller.DTOs
     /// Groups the date-wise price, MRP, discount and markup holders for one purchase line;
     /// EffectivePrice is kept as text, not a number.
     /// </summary>
-    public class PurcMultiPricesInfo
+    public partial class PurcMultiPricesInfo
     {
         public MultiPricesDateWise MultiPric;
         public MultiPricesDateWiseDU MultiPricAvgD;

@@ -392,7 +392,7 @@ namespace Controller.DTOs
     /// Groups the date-wise price, MRP, discount and markup sets for one sale line. Each member is
     /// its own type, so the sets cannot be swapped for one another.
     /// </summary>
-    public class SaleMultiPricesInfo
+    public partial class SaleMultiPricesInfo
     {
         /// <summary>
         /// The field named PU holds MultiPricesDateWise, while multiPricesDefault holds the PU

@@ -26,6 +26,6 @@ namespace Controller.DTOs
         public string senderId { get; set; }
         public long uid { get; set; }
         public int uploadFileToServer { get; set; }
-        public object usingProxy { get; set; }
+        public bool usingProxy { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace Controller.DTOs
         public DateTime Date { get; set; }
         public int GridSrNo { get; set; }
         public object SettlementAcc { get; set; }
-        public object ShortNar { get; set; }
+        public string ShortNar { get; set; }
         public string SrNo { get; set; }
         public int TranType { get; set; }
         public string VchNo { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// <summary>
     /// One record exchanged with the mobile app.
     /// </summary>
-    public class SyncRecordDTO
+    public partial class SyncRecordDTO
     {
         public long I_AccID { get; set; }
         public long I_ParentID { get; set; }

@@ -9,7 +9,7 @@ namespace Controller.DTOs
     public partial class TDSCatDetDTO
     {
         public double TDSNormalRate { get; set; }
-        public string TDSNormalRateWithoutPAN { get; set; }
+        public double TDSNormalRateWithoutPAN { get; set; }
         public double TDSRateofCess { get; set; }
         public double TDSRateofSHECess { get; set; }
         public double TDSRateofSurcharg { get; set; }

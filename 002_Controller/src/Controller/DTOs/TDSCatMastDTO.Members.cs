@@ -17,6 +17,6 @@ namespace Controller.DTOs
         public List<TDSCatMastDTO.TDSCategoryDet> TDSCategoryDetails { get; set; }
         public long TDSCode { get; set; }
         public string TDSSecCode { get; set; }
-        public DateTime wefDate { get; set; }
+        public DateTime? wefDate { get; set; }
     }
 }

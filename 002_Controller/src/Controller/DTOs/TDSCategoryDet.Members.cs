@@ -8,14 +8,14 @@ namespace Controller.DTOs
         public partial class TDSCategoryDet
         {
             public int PayeeCatCode { get; set; }
-            public string SrNo { get; set; }
+            public int SrNo { get; set; }
             public double TDSNormalRate { get; set; }
-            public string TDSNormalRateWithoutPAN { get; set; }
+            public double TDSNormalRateWithoutPAN { get; set; }
             public double TDSRateOfCess { get; set; }
             public double TDSRateOfSurcharge { get; set; }
             public double TDSRateofSHECess { get; set; }
             public double ThresholdLimit { get; set; }
-            public DateTime wefDate { get; set; }
+            public DateTime? wefDate { get; set; }
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Controller.DTOs
         public string BDStateTinDigit { get; set; }
         public string GSTIN { get; set; }
         public int GSTRepBasis { get; set; }
-        public List<ItemGstDetDTO> ItemGstDet { get; set; }
+        public List<ItemGstDetDTO> ItemGstDet { get; set; } = new List<ItemGstDetDTO>();
         public int LocType { get; set; }
         public long PartyCode { get; set; }
         public string PartyName { get; set; }
@@ -27,5 +27,12 @@ namespace Controller.DTOs
         public string SeriesName { get; set; }
         public string State { get; set; }
         public short TypeOfDealer { get; set; }
+        // The voucher the summary belongs to and its place of supply, as the accounting vouchers set them.
+        public long VchCode { get; set; }
+        public string VchNo { get; set; }
+        public long VchSeriesCode { get; set; }
+        public long POSStateCode { get; set; }
+        public string POSStateTinDigit { get; set; }
+        public List<ItemGstDetDTO> ItemGSTDetCol { get; set; }
     }
 }

@@ -13,6 +13,8 @@ namespace Controller.DTOs
         /// </summary>
         public string VchNotes { get { return Notes; } set { Notes = value; } }
         public bool CombinedEwayBillEInvoice { get; set; }
+        /// <summary>Set on a voucher saved as a temporary voucher of a same-series (cloud sync) series.</summary>
+        public bool SameSeriesTempVchFlag { get; set; }
         public string DispatchAddr1 { get; set; }
         public string DispatchAddr2 { get; set; }
         public string DispatchAddr3 { get; set; }

@@ -9,13 +9,13 @@ namespace Controller.DTOs
     public partial class VoucherNumberingDTO
     {
         public int AutoEmbedFormat { get; set; }
-        public string BlankBillNo { get; set; }
+        public int BlankBillNo { get; set; }
         public int BookSize { get; set; }
         public string BookStartingNo { get; set; }
-        public string DuplicateBillNo { get; set; }
+        public int DuplicateBillNo { get; set; }
         public string EmbbededDateSeparator { get; set; }
         public int EmbedDateAsPrefixSuffix { get; set; }
-        public string EndingNo { get; set; }
+        public long EndingNo { get; set; }
         public bool FixNumLen { get; set; }
         public bool MaintainBookNo { get; set; }
         public int NoOfDigits { get; set; }

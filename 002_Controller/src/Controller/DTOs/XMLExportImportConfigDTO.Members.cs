@@ -13,6 +13,6 @@ namespace Controller.DTOs
         public bool ExportRelevantMaster { get; set; }
         public string FileName { get; set; }
         public DateTime StartDate { get; set; }
-        public List<object> VchDetail { get; set; }
+        public List<VchDet2ExportDTO> VchDetail { get; set; }
     }
 }

@@ -10,5 +10,6 @@ namespace Controller.DTOs
     {
         public int I1 { get; set; }
         public string S1 { get; set; }
+        public bool B1 { get; set; }
     }
 }

@@ -69,5 +69,17 @@ namespace Controller.Interfaces
         /// Zero sCenCode and siteCode are the defaults when no centre or site is passed.
         /// </summary>
         string getGSTINForPartyCode(long accCode, long sCenCode = 0, int siteCode = 0);
+
+        /// <summary>
+        /// Creates the account dto.Name under the group dto.ParentGroup (or tmpParentGrpCode) when
+        /// oldName is blank, else updates (and may rename) the account named oldName; keeps the whole DTO.
+        /// </summary>
+        bool saveAccountDTO(Controller.DTOs.AccountDTO dto, string oldName, ref string errorMessage);
+
+        /// <summary>
+        /// The DTO the last saveAccountDTO stored (Code from the row), or for an account never saved
+        /// that way its Code/Name/Alias/PrintName/MasterType/parent group; null when absent.
+        /// </summary>
+        Controller.DTOs.AccountDTO getAccountDTOByName(string name);
     }
 }

@@ -39,6 +39,17 @@ public interface IGroupRepository
 	bool createGroup(Master1Entity group);
 
 	/// <summary>
+	/// Adds the group (of its MasterType: 1 account group, 5 item group) with every column of group.
+	/// </summary>
+	bool createGroup(Master1Entity group, ref string errorMessage);
+
+	/// <summary>
+	/// Updates every column of the group of group.MasterType named oldName, refusing a name another
+	/// group of the type has.
+	/// </summary>
+	bool modifyGroup(string oldName, Master1Entity group, ref string errorMessage);
+
+	/// <summary>
 	/// To get group name of group for the given group alias name.
 	/// </summary>
 	/// <param name="groupCode">The code of the group in which the given name belongs to.</param>

@@ -15,6 +15,12 @@ namespace Controller.Interfaces
         Boolean modifyItem(string p1, string xmlData, ref string barcodeQRValue);
         bool createItem(Master1Entity item);
         string getItemByName(string name);
+
+        /// <summary>
+        /// The XML record stored with the item of the name by createItem/modifyItem; null when there
+        /// is no such item or record.
+        /// </summary>
+        string getItemXmlByName(string name);
         string getItemByCode(long code);
         string getItemHSNAsOfDate(string itemCode, DateTime asOfDate);
         /// <summary>

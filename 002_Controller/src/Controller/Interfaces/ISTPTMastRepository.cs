@@ -12,5 +12,16 @@ namespace Controller.Interfaces
         bool modifyStPtMaster(short mastType, string oldName, string newName, ref string errorMessage);
         string getStPtMasterByName(short stPtMastType, string name);
         string getStPtMasterByCode(short stPtMastType, long masterCode);
+
+        /// <summary>
+        /// The sale/purchase type of the name with every member its last save stored; null when absent.
+        /// </summary>
+        Controller.DTOs.STPTMastDTO getStPtMasterDTOByName(short mastType, string name);
+
+        /// <summary>
+        /// Creates dto.Name under dto.MasterType (oldName blank) or updates (and may rename) the one
+        /// named oldName, keeping the whole DTO.
+        /// </summary>
+        bool saveStPtMasterDTO(Controller.DTOs.STPTMastDTO dto, string oldName, ref string errorMessage);
     }
 }

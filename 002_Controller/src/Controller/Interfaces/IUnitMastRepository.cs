@@ -13,6 +13,17 @@ namespace Controller.Interfaces
         /// An overload that creates a unit from a full entity rather than a name.
         /// </summary>
         bool createUnitMaster(Master1Entity entity);
+
+        /// <summary>
+        /// Adds the unit with every column of unit; the reason of a refusal goes to errorMessage.
+        /// </summary>
+        bool createUnitMaster(Master1Entity unit, ref string errorMessage);
+
+        /// <summary>
+        /// Updates every column of the unit named oldName from unit (code and type kept), refusing a
+        /// name another unit has.
+        /// </summary>
+        bool modifyUnitMaster(string oldName, Master1Entity unit, ref string errorMessage);
         string getUnitMasterByName(string unitName);
         /// <summary>
         /// A separate lookup for OCR input.

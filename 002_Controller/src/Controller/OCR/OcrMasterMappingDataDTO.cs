@@ -6,7 +6,7 @@ namespace Controller.OCR
     /// Everything the mapping screen needs for one invoice: names not yet matched, suggestions, and
     /// the full lists to pick from.
     /// </summary>
-    public class OcrMasterMappingDataDTO
+    public partial class OcrMasterMappingDataDTO
     {
         /// <summary>
         /// Initialised to empty lists so callers can add or enumerate without a null check.

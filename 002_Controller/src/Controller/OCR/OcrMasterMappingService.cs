@@ -9,7 +9,7 @@ namespace Controller.OCR
     /// Match thresholds for each kind of record; items and accounts need a higher score than units
     /// and charges.
     /// </summary>
-    public static class OcrMasterMappingService
+    public static partial class OcrMasterMappingService
     {
 
       

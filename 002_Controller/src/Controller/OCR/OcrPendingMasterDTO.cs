@@ -7,7 +7,7 @@ namespace Controller.OCR
     /// A name the scan found with no matching record, plus the details needed to create it if
     /// Action is Create.
     /// </summary>
-    public class OcrPendingMasterDTO
+    public partial class OcrPendingMasterDTO
     {
         public OcrMasterKind MasterType { get; set; }
 

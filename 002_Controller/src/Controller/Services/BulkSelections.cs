@@ -14,7 +14,7 @@ namespace Controller.Services
     }
 
     /// <summary>Result of the bank reconciliation part of a bulk voucher sync.</summary>
-    public class BulkBankRecoResult
+    public partial class BulkBankRecoResult
     {
     }
 }

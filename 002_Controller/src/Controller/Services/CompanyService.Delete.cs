@@ -18,5 +18,20 @@ namespace Controller.Services
         /// </summary>
         public DateTime getCompBegFYFromDatabase(string compCode, int fyNo)
             => Repo.getCompBegFYFromDatabase(compCode, fyNo, "", GlobalVars.dataPath);
+
+        /// <summary>
+        /// Deletes the company's year fyStartYear, or every year when fyStartYear is -1; false with
+        /// the reason in error when nothing was deleted.
+        /// </summary>
+        public bool deleteCompany(string compCode, int fyStartYear, out string error)
+        {
+            error = "";
+            if (fyStartYear != -1)
+                return Repo.deleteCompanyYear(compCode, fyStartYear, out error);
+            if (Repo.deleteCompany(compCode, 0, out string _))
+                return true;
+            error = "Company not found";
+            return false;
+        }
     }
 }

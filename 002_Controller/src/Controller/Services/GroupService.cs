@@ -7,7 +7,7 @@ namespace Controller.Services
     /// <summary>
     /// Account and item groups for the group screens, read through the master repository.
     /// </summary>
-    public class GroupService
+    public partial class GroupService
     {
         private IMasterServiceRepository masterServiceRepository;
 

@@ -28,7 +28,6 @@ namespace Controller.Services
 
         public Boolean createItem(string xmlData, ref string barcodeQRValue) => Repo.createItem(xmlData, ref barcodeQRValue);
         public Boolean modifyItem(string p1, string xmlData, ref string barcodeQRValue) => Repo.modifyItem(p1, xmlData, ref barcodeQRValue);
-        public string getItemByName(string name) => Repo.getItemByName(name);
         public string getItemHSNAsOfDate(string itemCode, DateTime asOfDate) => Repo.getItemHSNAsOfDate(itemCode, asOfDate);
     }
 }

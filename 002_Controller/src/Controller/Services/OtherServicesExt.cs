@@ -28,7 +28,7 @@ namespace Controller.Services
         /// Describes one column of the voucher import format: its index, field id, name and
         /// caption.
         /// </summary>
-        public class ImportVchFormatField
+        public partial class ImportVchFormatField
         {
             private int columnIndex;
             private int fieldId;
@@ -40,7 +40,7 @@ namespace Controller.Services
         /// Same shape as the voucher import field, plus a format string for the bank statement
         /// column.
         /// </summary>
-        public class ImportBankStatementFormatField
+        public partial class ImportBankStatementFormatField
         {
             private int columnIndex;
             private int fieldId;

@@ -17,7 +17,7 @@ namespace Controller.Services
     /// <summary>
     /// Details shown to the user when an imported voucher would overwrite an existing one.
     /// </summary>
-    public class OverwritePromptContext
+    public partial class OverwritePromptContext
     {
         private int vchType;
         private string seriesName;

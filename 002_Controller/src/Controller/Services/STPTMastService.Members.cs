@@ -18,6 +18,6 @@ namespace Controller.Services
         }
 
         public bool modifyStPtMaster(short mastType, string oldName, string newName, ref string errorMessage) => stptMastRepository.modifyStPtMaster(mastType, oldName, newName, ref errorMessage);
-        public string getStPtMasterByName(short stPtMastType, string name) => stptMastRepository.getStPtMasterByName(stPtMastType, name);
+        public Controller.DTOs.STPTMastDTO getStPtMasterByName(short stPtMastType, string name) => stptMastRepository.getStPtMasterDTOByName(stPtMastType, name);
     }
 }

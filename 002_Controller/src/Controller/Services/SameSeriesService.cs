@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 
 namespace Controller.Services
 {
-    public class SameSeriesService
+    public partial class SameSeriesService
     {
         private const string ProcessorName = "BusyMagicRealProcessor";
 

@@ -17,6 +17,6 @@ namespace Controller.Services
             taxCategoryRepository = repository;
         }
 
-        public string getTaxCategoryByName(short taxCat, string name) => taxCategoryRepository.getTaxCategoryByName(taxCat, name);
+        public Controller.DTOs.TaxCategoryMastDTO getTaxCategoryByName(short taxCat, string name) => taxCategoryRepository.getTaxCategoryDTOByName(taxCat, name);
     }
 }

@@ -6,7 +6,7 @@ namespace Controller.Services
     /// <summary>
     /// Voucher transaction helpers built on the series config, master and transaction repositories.
     /// </summary>
-    public class TranServices
+    public partial class TranServices
     {
         private readonly IVchSeriesConfigRepository vchSeriesConfigRepository;
         private readonly IMasterServiceRepository masterServiceRepository;

@@ -65,6 +65,9 @@ namespace Controller.Services
             return true;
         }
 
+        /// <summary>Makes the repository read masters afresh (after series or groups were added elsewhere).</summary>
+        public void RefreshMasterContext() => vchSeriesConfigRepository.refreshMasterContext();
+
         private static int currentCompCode()
         {
             int c;

@@ -7,16 +7,37 @@ namespace Domain.Enums
     /// </summary>
     public enum RepOptions
     {
+        /// <summary>
+        /// The e-return launcher adds this flag first; its code is not in the tree, so it carries 0, a code no
+        /// option screen case handles (option codes start at 1): it adds nothing to the options screen.
+        /// </summary>
+        UseStringDates = 0,
         StartDate = 1,
         EndDate = 2,
         Amt1 = 201,
         Amt2 = 202,
         Rate = 203,
         DoubleWoZero = 211,
+        /// <summary>
+        /// Month picker (with the financial year) shown in date mode 1; the option screens' case 253 (MonthName).
+        /// </summary>
+        MonthAndFYear = 253,
+        /// <summary>
+        /// Quantity unit choice (labelled by strIUT; in the GST returns the HSN summary's UQC); case 258 (IUT).
+        /// </summary>
+        IUTUQC = 258,
+        /// <summary>
+        /// Quarter picker (with the financial year) shown in date mode 2; case 265 (QuarterNo).
+        /// </summary>
+        QuarterAndFYear = 265,
         GeneralList = 277,
         FilePath1 = 317,
         TemplateFilePath = 319,
         SpecialCharacter = 320,
+        /// <summary>
+        /// The e-return launcher's name for the special-characters option (case 320).
+        /// </summary>
+        SpecialChrAndForce = SpecialCharacter,
         Bool1 = 400,
         Bool2 = 401,
         Bool3 = 402,

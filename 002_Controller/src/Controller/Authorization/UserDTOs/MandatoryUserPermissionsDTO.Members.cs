@@ -21,7 +21,7 @@ namespace Controller.Authorization.UserDTOs
         public string masterSeriesGrpName { get; set; }
         public bool readCtrlFromOtherUser { get; set; }
         public bool specifyBranch { get; set; }
-        public object specifyExecutive { get; set; }
+        public bool specifyExecutive { get; set; }
         public bool specifyMasterSeriesGrp { get; set; }
         public bool specifyVchSeriesGrp { get; set; }
         public string stateName { get; set; }

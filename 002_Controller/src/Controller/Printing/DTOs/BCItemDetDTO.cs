@@ -6,7 +6,7 @@ namespace Controller.Printing.DTOs
     /// <summary>
     /// One row of the list of items to print, with stock, unit, prices and barcodes.
     /// </summary>
-    public class BCItemDetDTO
+    public partial class BCItemDetDTO
     {
         public int Item_ID { get; set; }
 

@@ -8,7 +8,7 @@ using Controller.DTOs;
 
 namespace Controller.Reports.ReportClass
 {
-    public static class ScrReps
+    public static partial class ScrReps
     {
         private const string NotAvailable = " data checks are not available in this build (no GST portal client).";
 

@@ -125,6 +125,88 @@ namespace Infrastructure.Repositories.EF
 
         #region Lookups
 
+        /// <summary>
+        /// Config.RecType of an account's whole DTO as the account screen saved it (Code = the
+        /// account code, Value = JSON).
+        /// </summary>
+        public const short RECTYPE_ACCOUNT_DTO = 112;
+
+        private int parentCodeOf(Controller.DTOs.AccountDTO dto)
+        {
+            if (!string.IsNullOrWhiteSpace(dto.ParentGroup))
+            {
+                var grp = ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.AGRP_MAST, dto.ParentGroup);
+                if (grp != null) return grp.Code;
+            }
+            return dto.tmpParentGrpCode;
+        }
+
+        public bool saveAccountDTO(Controller.DTOs.AccountDTO dto, string oldName, ref string errorMessage)
+        {
+            if (dto == null)
+            {
+                errorMessage = "No account data.";
+                return false;
+            }
+            int parent = parentCodeOf(dto);
+            Master1Entity acc;
+            if (string.IsNullOrWhiteSpace(oldName))
+            {
+                acc = ShortMasterStore.Create(oDbcontext, accType, dto.Name, ref errorMessage, m =>
+                {
+                    m.Alias = dto.Alias;
+                    if (!string.IsNullOrWhiteSpace(dto.PrintName)) m.PrintName = dto.PrintName;
+                    if (parent > 0) m.ParentGroupCode = parent;
+                });
+                if (acc == null) return false;
+            }
+            else
+            {
+                acc = ShortMasterStore.FindByName(oDbcontext, accType, oldName);
+                if (acc == null)
+                {
+                    errorMessage = "'" + oldName + "' not found.";
+                    return false;
+                }
+                if (string.IsNullOrWhiteSpace(dto.Name) || ShortMasterStore.NameUsedByOther(oDbcontext, accType, dto.Name, acc.Code))
+                {
+                    errorMessage = string.IsNullOrWhiteSpace(dto.Name) ? "Name cannot be blank." : "'" + dto.Name.Trim() + "' already exists.";
+                    return false;
+                }
+                acc.Name = dto.Name.Trim();
+                acc.Alias = dto.Alias;
+                acc.PrintName = string.IsNullOrWhiteSpace(dto.PrintName) ? acc.Name : dto.PrintName;
+                if (parent > 0) acc.ParentGroupCode = parent;
+                acc.ModifiedOn = DateTime.Now;
+            }
+            dto.Code = acc.Code;
+            dto.tmpCode = acc.Code;
+            string json = JsonConvert.SerializeObject(dto);
+            var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_ACCOUNT_DTO && c.Code == acc.Code);
+            if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_ACCOUNT_DTO, Code = acc.Code, Value = json });
+            else row.Value = json;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public Controller.DTOs.AccountDTO getAccountDTOByName(string name)
+        {
+            var acc = ShortMasterStore.FindByName(oDbcontext, accType, name);
+            if (acc == null) return null;
+            string json = oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_ACCOUNT_DTO && c.Code == acc.Code).Select(c => c.Value).FirstOrDefault();
+            var dto = string.IsNullOrEmpty(json) ? new Controller.DTOs.AccountDTO() : JsonConvert.DeserializeObject<Controller.DTOs.AccountDTO>(json);
+            dto.Code = acc.Code;
+            dto.tmpCode = acc.Code;
+            dto.Name = acc.Name;
+            dto.Alias = acc.Alias;
+            dto.PrintName = acc.PrintName;
+            dto.MasterType = acc.MasterType;
+            dto.tmpParentGrpCode = acc.ParentGroupCode ?? 0;
+            if (acc.ParentGroupCode.HasValue)
+                dto.ParentGroup = oDbcontext.Master1Set.Where(m => m.Code == acc.ParentGroupCode.Value).Select(m => m.Name).FirstOrDefault();
+            return dto;
+        }
+
         public string getAccountByNamne(string strName) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, accType, strName));
 
         /// <summary>

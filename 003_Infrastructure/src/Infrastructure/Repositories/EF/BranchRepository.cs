@@ -67,16 +67,49 @@ namespace Infrastructure.Repositories.EF
 					return false;
 				}
 				ShortMasterStore.ApplyJson(branch, filldata, fieldnames);
+				if (record.AddressInfo != null) applyAddress(branch.Code, record.AddressInfo);
 				branch.ModifiedOn = DateTime.Now;
 				oDbcontext.SaveChanges();
 				return true;
 			}
 		}
 
+		/// <summary>
+		/// A branch's address, phone, e-mail and tax numbers are kept in its MasterAddressInfo row
+		/// (CMASTERID = the branch code as text); the columns the given row sets are taken.
+		/// </summary>
+		private void applyAddress(int code, MasterAddressInfoEntity given)
+		{
+			string key = code.ToString();
+			var row = oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == key).OrderBy(a => a.ID).FirstOrDefault();
+			if (row == null)
+			{
+				int id = (oDbcontext.MasterAddressInfoSet.Select(a => (int?)a.ID).Max() ?? 0) + 1;
+				row = new MasterAddressInfoEntity { ID = id, CMASTERID = key, CMASTERTYPE = branchType.ToString() };
+				oDbcontext.MasterAddressInfoSet.Add(row);
+			}
+			foreach (var prop in typeof(MasterAddressInfoEntity).GetProperties())
+			{
+				if (!prop.CanRead || !prop.CanWrite || prop.Name == nameof(MasterAddressInfoEntity.ID) || prop.Name == nameof(MasterAddressInfoEntity.CMASTERID)) continue;
+				if (prop.PropertyType == typeof(Master1Entity)) continue;
+				object value = prop.GetValue(given);
+				if (value != null) prop.SetValue(row, value);
+			}
+		}
+
+		/// <summary>
+		/// The branch's Master1 record as JSON, with its address row in AddressInfo.
+		/// </summary>
 		public string getBranchByName(string strName)
 		{
 			lock (syncLock)
-				return ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, branchType, strName));
+			{
+				var branch = ShortMasterStore.FindByName(oDbcontext, branchType, strName);
+				if (branch == null) return null;
+				string key = branch.Code.ToString();
+				branch.AddressInfo = oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == key).OrderBy(a => a.ID).FirstOrDefault();
+				return ShortMasterStore.ToJson(branch);
+			}
 		}
 
 		public bool checkIfBranchExists(string strName)

@@ -80,6 +80,19 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// The group of type groupCode whose name or alias is aliasName, as JSON.
         /// </summary>
+        public bool createGroup(Master1Entity group, ref string errorMessage)
+            => group != null && ShortMasterStore.CreateFromEntity(oDbcontext, group.MasterType, group, ref errorMessage) != null;
+
+        public bool modifyGroup(string oldName, Master1Entity group, ref string errorMessage)
+        {
+            if (group == null)
+            {
+                errorMessage = "No group data.";
+                return false;
+            }
+            return ShortMasterStore.ModifyFromEntity(oDbcontext, group.MasterType, oldName, group, ref errorMessage) != null;
+        }
+
         public string getGroupByName(short groupCode, string aliasName)
             => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, groupCode, aliasName) ?? byAlias(groupCode, aliasName));
 

@@ -117,6 +117,13 @@ namespace Infrastructure.Repositories.EF
 
         public string getItemByName(string name) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, itemType, name));
 
+        public string getItemXmlByName(string name)
+        {
+            var item = ShortMasterStore.FindByName(oDbcontext, itemType, name);
+            if (item == null) return null;
+            return oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_ITEM_XML && c.Code == item.Code).Select(c => c.Value).FirstOrDefault();
+        }
+
         public string getItemByCode(long code) => ShortMasterStore.ToJson(ShortMasterStore.FindByCode(oDbcontext, itemType, code));
 
         /// <summary>

@@ -62,6 +62,18 @@ public class UnitMastRepository : IUnitMastRepository
         }
     }
 
+    public bool createUnitMaster(Master1Entity unit, ref string errorMessage)
+    {
+        lock (_unitMastSaveSyncRoot)
+            return ShortMasterStore.CreateFromEntity(oDbcontext, unitType, unit, ref errorMessage) != null;
+    }
+
+    public bool modifyUnitMaster(string oldName, Master1Entity unit, ref string errorMessage)
+    {
+        lock (_unitMastSaveSyncRoot)
+            return ShortMasterStore.ModifyFromEntity(oDbcontext, unitType, oldName, unit, ref errorMessage) != null;
+    }
+
     public string getUnitMasterByName(string unitName)
     {
         lock (_unitMastLoadSyncRoot)

@@ -44,6 +44,71 @@ namespace Infrastructure.Repositories.EF.Helpers
             return probe.Name;
         }
 
+        /// <summary>
+        /// Copies every column of source (scalar read/write properties, Code and MasterType excepted)
+        /// into target, nulls included.
+        /// </summary>
+        public static void CopyColumns(Master1Entity target, Master1Entity source)
+        {
+            foreach (var prop in typeof(Master1Entity).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!prop.CanRead || !prop.CanWrite || prop.Name == nameof(Master1Entity.Code) || prop.Name == nameof(Master1Entity.MasterType)) continue;
+                Type t = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                if (!(t.IsPrimitive || t == typeof(string) || t == typeof(DateTime))) continue;
+                prop.SetValue(target, prop.GetValue(source));
+            }
+        }
+
+        /// <summary>
+        /// Adds a master of the type with every column of entity.
+        /// </summary>
+        public static Master1Entity CreateFromEntity(IMasterDbContext db, short masterType, Master1Entity entity, ref string errorMessage)
+        {
+            if (entity == null)
+            {
+                errorMessage = "No master data.";
+                return null;
+            }
+            return Create(db, masterType, entity.Name, ref errorMessage, m =>
+            {
+                string name = m.Name;
+                CopyColumns(m, entity);
+                m.Name = name;
+                if (string.IsNullOrWhiteSpace(m.PrintName)) m.PrintName = name;
+                m.CreatedOn = m.CreatedOn ?? DateTime.Now;
+            });
+        }
+
+        /// <summary>
+        /// Updates every column of the master of the type named oldName from entity (its code and
+        /// type kept); a blank name or one another master of the type has is refused.
+        /// </summary>
+        public static Master1Entity ModifyFromEntity(IMasterDbContext db, short masterType, string oldName, Master1Entity entity, ref string errorMessage)
+        {
+            var master = FindByName(db, masterType, oldName);
+            if (master == null)
+            {
+                errorMessage = "'" + oldName + "' not found.";
+                return null;
+            }
+            if (entity == null || string.IsNullOrWhiteSpace(entity.Name))
+            {
+                errorMessage = "Name cannot be blank.";
+                return null;
+            }
+            if (NameUsedByOther(db, masterType, entity.Name, master.Code))
+            {
+                errorMessage = "'" + entity.Name.Trim() + "' already exists.";
+                return null;
+            }
+            CopyColumns(master, entity);
+            master.Name = entity.Name.Trim();
+            if (string.IsNullOrWhiteSpace(master.PrintName)) master.PrintName = master.Name;
+            master.ModifiedOn = DateTime.Now;
+            db.SaveChanges();
+            return master;
+        }
+
         public static Master1Entity FindByCode(IMasterDbContext db, short masterType, long code)
             => db.Master1Set.FirstOrDefault(m => m.MasterType == masterType && m.Code == code);
 

@@ -14,7 +14,7 @@ using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.pB2
+namespace Tests.Services
 {
     /// <summary>
     /// Rules below the pB2 screens: the e-mail screen's saved configuration and sending, the cloud
@@ -22,7 +22,7 @@ namespace Tests.pB2
     /// screen, the PDF move of the export/e-mail screens and the Google Sheet link of the imports.
     /// </summary>
     [Collection("Controller.ServiceRegistry")]
-    public class PB2ControllerRulesTests
+    public class MailSyncAndPrintingTests
     {
         /// <summary>An SMTP server on 127.0.0.1 taking `messages` connections, one dialogue each.</summary>
         private static (int port, Task<List<string>> dialogues) StartSmtpStandIn(int messages)

@@ -11,10 +11,10 @@ using Newtonsoft.Json.Linq;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.Repview
+namespace Tests.Services
 {
     /// <summary>Controller pieces the report screens (options, report grid) call.</summary>
-    public class RepviewTests
+    public class BranchAndSheetExportTests
     {
         [Fact]
         public void GetBranch_ReadsTheBranchRecordByName()

@@ -5,7 +5,7 @@ using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.pA
+namespace Tests.Services
 {
     public class DSMastServiceTests
     {

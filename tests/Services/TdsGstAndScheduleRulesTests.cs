@@ -3,14 +3,14 @@ using Controller.Helpers;
 using Controller.Services;
 using Xunit;
 
-namespace Tests.pC
+namespace Tests.Services
 {
     /// <summary>
     /// Rules added for the pC screens (TDS master/help/reversal, RCM reference, price and MRP popups):
     /// TDS amount rounding by company setting, deductee categories, the GST voucher-number symbol check and
     /// typed-number parsing.
     /// </summary>
-    public class PCControllerRulesTests
+    public class TdsGstAndScheduleRulesTests
     {
         private static void setRounding(bool on, bool tds, bool sur, int type)
         {
@@ -71,6 +71,38 @@ namespace Tests.pC
             Assert.Equal(0, ConvertHelper.string2Double("  "));
             Assert.Equal("12", ConvertHelper.Index2Actual("  12     ", 25));
             Assert.Equal("  ab  ", ConvertHelper.PadCentreWithChar("ab", 6, " "));
+        }
+            [Fact]
+        public void FinancialYearOfADateTurnsInTheBooksBeginningMonth()
+        {
+            var saved = CompSettings.BegDate;
+            try
+            {
+                CompSettings.BegDate = new System.DateTime(2024, 4, 1);
+                Assert.Equal(2023, VchHelper.getFyFromDate(new System.DateTime(2024, 3, 31)));
+                Assert.Equal(2024, VchHelper.getFyFromDate(new System.DateTime(2024, 4, 1)));
+                Assert.Equal(2024, VchHelper.getFyFromDate(new System.DateTime(2025, 1, 15)));
+            }
+            finally { CompSettings.BegDate = saved; }
+        }
+
+        [Fact]
+        public void ScheduleIIITaggingCodesRoundTripWithTheirSheetSide()
+        {
+            int side;
+            int code = OtherServices.convertBSScheduleIIIAcStrToInt("trade payables", out side);
+            Assert.Equal("Trade Payables", OtherServices.convertBSScheduleIIIAcIntToStr(code, out int back));
+            Assert.Equal(1, side);                                     // equity and liabilities
+            Assert.Equal(1, back);
+            OtherServices.convertBSScheduleIIIAcStrToInt("Inventories", out side);
+            Assert.Equal(2, side);                                     // assets
+            Assert.Equal(0, OtherServices.convertBSScheduleIIIAcStrToInt("", out side));   // untagged
+            Assert.Equal("", OtherServices.convertPLScheduleIIIAcIntToStr(0, out side));
+            int pl = 0;
+            OtherServices.convertPLScheduleIIIAcStrToInt("Other Income", ref pl);
+            Assert.Equal(1, pl);                                       // income
+            OtherServices.convertPLScheduleIIIAcStrToInt("Finance Costs", ref pl);
+            Assert.Equal(2, pl);                                       // expenses
         }
     }
 }

@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+using System.Xml.Linq;
+using Controller.Constants;
+using Controller.DTOs;
+using Domain.Entities;
+using Newtonsoft.Json;
+
+namespace Controller.Services
+{
+    public partial class MCMastService
+    {
+        /// <summary>
+        /// Creates the material centre of the DTO (master type dto.MasterType, else warehouses) from its XML
+        /// record; false with errorMessage when the name is blank or already used. dto.Code gets the new code.
+        /// </summary>
+        public bool saveMCMaster(MCMastDTO dto, ref string errorMessage)
+        {
+            short type = dto.MasterType != 0 ? dto.MasterType : (short)MastType.Warehouses;
+            string code = null;
+            if (!Repo.createMCMaster(type, toXml(dto), ref code))
+            {
+                errorMessage = string.IsNullOrWhiteSpace(dto.Name) ? "Name cannot be blank." : "'" + dto.Name.Trim() + "' already exists.";
+                return false;
+            }
+            int c;
+            if (int.TryParse(code, out c)) dto.Code = c;
+            return true;
+        }
+
+        /// <summary>
+        /// Replaces the material centre named oldName with the DTO's values; false with errorMessage when it is
+        /// missing or another centre has the new name.
+        /// </summary>
+        public bool modifyMCMaster(short masterType, string oldName, MCMastDTO dto, ref string errorMessage)
+        {
+            string json = Repo.getMCMasterByName(masterType, oldName);
+            var existing = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<Master1Entity>(json);
+            if (existing == null)
+            {
+                errorMessage = "'" + oldName + "' not found.";
+                return false;
+            }
+            string code = existing.Code.ToString(CultureInfo.InvariantCulture);
+            if (!Repo.modifyMCMaster(masterType, code, toXml(dto), ref code))
+            {
+                errorMessage = "'" + (dto.Name ?? "").Trim() + "' already exists.";
+                return false;
+            }
+            dto.Code = existing.Code;
+            return true;
+        }
+
+        /// <summary>
+        /// The XML record the repository reads: one child element per plain (text, number, flag, date) member
+        /// of the DTO, named as the member.
+        /// </summary>
+        private static string toXml(MCMastDTO dto)
+        {
+            var root = new XElement("Master");
+            foreach (var p in typeof(MCMastDTO).GetProperties())
+            {
+                if (!p.CanRead || p.GetIndexParameters().Length > 0) continue;
+                Type t = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+                if (!(t.IsPrimitive || t == typeof(string) || t == typeof(DateTime))) continue;
+                object v = p.GetValue(dto);
+                if (v == null) continue;
+                root.Add(new XElement(p.Name, Convert.ToString(v, CultureInfo.InvariantCulture)));
+            }
+            return root.ToString(SaveOptions.DisableFormatting);
+        }
+    }
+}
