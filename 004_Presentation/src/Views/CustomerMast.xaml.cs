@@ -25,5 +25,12 @@ namespace Presentation.Views
 
             Loaded += (s, e) => TxtName.Focus();
         }
+
+        /// <summary>Fills a new account form from a cloud-sync master (frmImportVchFromCloudSync).</summary>
+        public void LoadFromCloudSyncDTO(Controller.DTOs.AccountDTO dto, string originalJson, int autoCode, int masterCode, int selectedIndex)
+            => vm.LoadFromCloudSyncDTO(dto, originalJson, autoCode, masterCode, selectedIndex);
+
+        /// <summary>Calls onSaved(autoCode, masterCode, selectedIndex) when the view model saves a cloud-sync master.</summary>
+        public void SubscribeToCloudSyncSaveEvent(System.Action<int, int, int> onSaved) => vm.OnCloudSyncMasterSaved += onSaved;
     }
 }
