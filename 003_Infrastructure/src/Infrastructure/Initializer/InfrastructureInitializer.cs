@@ -60,6 +60,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IUserLogRepository>(new UserLogRepository(context));
             ServiceRegistry.Register<IUserRepository>(new UserRepository(context));
             ServiceRegistry.Register<IDashboardCacheRepository>(new DashboardCacheRepository(context));
+            ServiceRegistry.Register<IDashboardRepository>(new DashboardRepository(context));
             ServiceRegistry.Register<ICountryRepository>(new CountryRepository(context));
             ServiceRegistry.Register<IImportExcelConfigRepository>(new ImportExcelConfigRepository(context));
             ServiceRegistry.Register<ISmsApiConfigRepository>(new SmsApiConfigRepository(context));

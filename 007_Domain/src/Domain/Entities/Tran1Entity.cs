@@ -6,7 +6,7 @@ namespace Domain.Entities
     /// Bill line item record. Almost every field is nullable, so a row can leave any detail unset;
     /// only the branch number is required.
     /// </summary>
-    public class Tran1Entity
+    public partial class Tran1Entity
     {
         /// <summary>
         /// Only non-nullable field, so it is always present and defaults to zero when never

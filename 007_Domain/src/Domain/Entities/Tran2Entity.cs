@@ -6,7 +6,7 @@ namespace Domain.Entities
     /// Bill header record. Every value-type field is non-nullable, so an unassigned amount reads as
     /// zero and an unassigned date as DateTime.MinValue.
     /// </summary>
-    public class Tran2Entity
+    public partial class Tran2Entity
     {
         /// <summary>
         /// The 2024 suffix is on every field in this class.

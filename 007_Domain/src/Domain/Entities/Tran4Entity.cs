@@ -3,7 +3,7 @@ namespace Domain.Entities
     /// <summary>
     /// Offer or discount line for a transaction, keyed by the shared key field.
     /// </summary>
-    public class Tran4Entity
+    public partial class Tran4Entity
     {
         private int YYYYCCCCCCRRRRRRRRRR;
         private int PD_No;

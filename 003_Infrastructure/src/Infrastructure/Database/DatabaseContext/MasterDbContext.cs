@@ -143,6 +143,7 @@ namespace Infrastructure.Database.DatabaseContext
         {
             { typeof(Master1Entity), new[] { "Code" } },
             { typeof(Tran1Entity), new[] { "VchCode" } },
+            { typeof(Tran2Entity), new[] { "VchCode", "RecType", "SrNo" } },
             { typeof(ConfigEntity), new[] { "RecType", "Code" } },
             { typeof(FAQGroupEntity), new[] { "Code" } },
             { typeof(Folio1Entity), new[] { "Number" } },

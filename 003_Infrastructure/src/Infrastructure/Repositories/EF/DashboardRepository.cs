@@ -10,7 +10,6 @@ using Domain.Constants;
 using Domain.DTO;
 using Domain.Enums;
 using Domain.Extensions;
-using Domain.FunctionClasses;
 using Domain.ViewModels;
 using Infrastructure.Constants;
 using Infrastructure.Database.DatabaseContext;
@@ -22,7 +21,7 @@ namespace Infrastructure.Repositories.EF
     /// In-memory snapshot of voucher, master and balance rows from which dashboard totals are
     /// computed, so repeated refreshes avoid re-querying the database.
     /// </summary>
-    public class DashboardDataStore
+    public partial class DashboardDataStore
     {
         private List<Tran1Row> oTran1;
         private List<Tran1Row> oTSaleOrder;
@@ -316,7 +315,7 @@ namespace Infrastructure.Repositories.EF
     /// Dashboard queries; instance fields hold the connection and the running balances, while user
     /// restrictions and the data store are static and shared by every instance.
     /// </summary>
-    public class DashboardRepository : IDisposable, IDashboardRepository
+    public partial class DashboardRepository : IDisposable, IDashboardRepository
     {
         private IMasterDbContext oDbContext;
         private DbConnection conn;
