@@ -3,7 +3,7 @@ using Domain.DTOs;
 
 namespace Controller.Services
 {
-    public class VchListingService
+    public partial class VchListingService
     {
         /// <summary>
         /// Status text that marks a voucher as held. It must match what the hold voucher service

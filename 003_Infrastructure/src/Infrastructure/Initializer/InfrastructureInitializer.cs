@@ -93,6 +93,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IShortMasterRepository>(new ShortMasterRepository(context));
             ServiceRegistry.Register<IUserPref1Repository>(new UserPref1Repository(context));
             ServiceRegistry.Register<IMastListingRepository>(new MastListingRepository(context));
+            ServiceRegistry.Register<IVchListingRepository>(new VchListingRepository(context));
             ServiceRegistry.Register<Controller.Printing.Barcode_Printing.Interfaces.IBarCodeRepository>(new BarCodeRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }

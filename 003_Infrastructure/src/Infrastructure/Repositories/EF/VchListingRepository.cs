@@ -6,7 +6,7 @@ using Infrastructure.Repositories.EF.Helpers;
 
 namespace Infrastructure.Repositories.EF;
 
-public class VchListingRepository : IVchListingRepository
+public partial class VchListingRepository : IVchListingRepository
 {
     #region Private Fields
 
