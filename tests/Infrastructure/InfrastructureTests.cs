@@ -63,6 +63,11 @@ namespace Tests.Infrastructure
             Assert.IsType<UserPref1Repository>(ServiceRegistry.Resolve<IUserPref1Repository>());
             Assert.IsType<MastListingRepository>(ServiceRegistry.Resolve<IMastListingRepository>());
             Assert.IsType<BarCodeRepository>(ServiceRegistry.Resolve<global::Controller.Printing.Barcode_Printing.Interfaces.IBarCodeRepository>());
+            Assert.IsType<SearchPartyRepository>(ServiceRegistry.Resolve<ISearchPartyRepository>());
+            Assert.IsType<TransporterRepository>(ServiceRegistry.Resolve<ITransporterRepository>());
+            Assert.IsType<TranServicesRepository>(ServiceRegistry.Resolve<ITranServicesRepository>());
+            Assert.IsType<OpeningRefRepository>(ServiceRegistry.Resolve<IOpeningRefRepository>());
+            Assert.IsType<GSTAdvanceRepository>(ServiceRegistry.Resolve<IGSTAdvanceRepository>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);
             Assert.Contains("T001_2025", conn.GetCurrentFyConnectionString());

@@ -196,7 +196,7 @@ namespace Presentation.Helpers
             paramData.ConFactor = itemMast.ConFactor;
             paramData.VchDate = vchDate;
             paramData.tmpMCCode = mcCode;
-            paramData.VchType = itemData.VchType;
+            paramData.VchType = (short)itemData.VchType;
             paramData.VchNo = vchNo ?? string.Empty;
             paramData.tmpItemCode = (long)(itemMast.tmpCode != 0 ? itemMast.tmpCode : itemMast.Code);
             paramData.VchItemGridSN = itemData.SrNo;

@@ -133,7 +133,7 @@ namespace Presentation.Services
                 case 26:
                 case 27:
                 case 31:
-                    CreateInvoice vwInv = new CreateInvoice(vchData.VchType, 1, 0, false, false, 0, true, null);
+                    CreateInvoice vwInv = new CreateInvoice((short)vchData.VchType, 1, 0, false, false, 0, true, null);
                     setDuplicateData((CreateInvoiceViewModel)vwInv.DataContext, vchData);
                     NavigationService.Instance.NavigateTo(vwInv);
                     break;

@@ -150,7 +150,7 @@ namespace Presentation.ViewModels
                     // blank state leaves the earlier codes in place.
                     if (!CommonFnc.BlankStr(dto.State))
                     {
-                        long stateCode         = MasterHelper.masterName2CodeIfExist(dto.State, (int)MasterHelper.MTypes.StateOfIndia);
+                        long stateCode         = MasterHelper.masterName2CodeIfExist(dto.State, (int)Controller.Constants.MasterConstants.STATE_MAST);
                         _vchGSTSumAcc.BDStateCode     = stateCode;
                         _vchGSTSumAcc.BDStateTinDigit = CommonFnc.stateName2TinDigit(dto.State);
                     }

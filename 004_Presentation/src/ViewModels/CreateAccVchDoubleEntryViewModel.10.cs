@@ -767,9 +767,9 @@ namespace Presentation.ViewModels
                 else if (p_RecType != (int)vchRecordType.gstGBR)
                 {
                     showGSTInfo = false;
-                    p_ErrStr = "Since no Party is selected, your GST Nature will be set as '" + CommonFnc.gstRecTypeNum2Str(0, (int)_vchType) + "'.";
+                    p_ErrStr = "Since no Party is selected, your GST Nature will be set as '" + gstRecTypeNum2Str(0, (int)_vchType) + "'.";
                     p_TitleStr = "No Party Selected !";
-                    GSTNature = CommonFnc.gstRecTypeNum2Str(0, (int)_vchType);
+                    GSTNature = gstRecTypeNum2Str(0, (int)_vchType);
                     if (_vchGSTSumAcc == null)
                         _vchGSTSumAcc = new VchGstSumDTO();
                     initVchGSTSumItemWiseUDT(_vchGSTSumAcc);
@@ -810,20 +810,20 @@ namespace Presentation.ViewModels
                     showGSTInfo = false;
                     if (!expOrFixedAssetSelected)
                     {
-                        p_ErrStr = "Since no Expense/Fixed Asset Account is selected, your GST Nature will be set as '" + CommonFnc.gstRecTypeNum2Str(0, (int)_vchType) + "'.";
+                        p_ErrStr = "Since no Expense/Fixed Asset Account is selected, your GST Nature will be set as '" + gstRecTypeNum2Str(0, (int)_vchType) + "'.";
                         p_TitleStr = "No Expense Account Selected !";
                     }
                     else if (gstType == 1)
                     {
-                        p_ErrStr = "Since Expense/Fixed Asset Account selected is credited, your GST Nature will be set as '" + CommonFnc.gstRecTypeNum2Str(0, (int)_vchType) + "'.";
+                        p_ErrStr = "Since Expense/Fixed Asset Account selected is credited, your GST Nature will be set as '" + gstRecTypeNum2Str(0, (int)_vchType) + "'.";
                         p_TitleStr = "Expense/Fixed Asset Account Credited !";
                     }
                     else
                     {
-                        p_ErrStr = "Since Expense/Fixed Asset Account selected does not contain GST Details, your GST Nature will be set as '" + CommonFnc.gstRecTypeNum2Str(0, (int)_vchType) + "'.";
+                        p_ErrStr = "Since Expense/Fixed Asset Account selected does not contain GST Details, your GST Nature will be set as '" + gstRecTypeNum2Str(0, (int)_vchType) + "'.";
                         p_TitleStr = "Invalid Expense/Fixed Asset Account !";
                     }
-                    GSTNature = CommonFnc.gstRecTypeNum2Str(0, (int)_vchType);
+                    GSTNature = gstRecTypeNum2Str(0, (int)_vchType);
                     if (_vchGSTSumAcc == null)
                         _vchGSTSumAcc = new VchGstSumDTO();
                     initVchGSTSumItemWiseUDT(_vchGSTSumAcc);
@@ -896,7 +896,7 @@ namespace Presentation.ViewModels
         {
             try
             {
-                return CommonFnc.stateCode2TinDigit(stateCode);
+                return MasterHelper.stateCode2TinDigit(stateCode);
             }
             catch (Exception)
             {

@@ -240,7 +240,7 @@ namespace Presentation.ViewModels
             // passes.
             if (!CompSettings.ApplicableGSTIndia) return true;
 
-            var gstRecType = CommonFnc.gstRecTypeStr2Num(GSTNature);
+            var gstRecType = GSTRecTypeStr2Num(GSTNature);
             // dealerType stays 0 when no GST summary or party code is available, so none of the
             // dealer-specific prompts below will match unless 0 equals one of those enum values.
             int dealerType = 0;

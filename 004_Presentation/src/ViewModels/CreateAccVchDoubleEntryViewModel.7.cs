@@ -221,7 +221,7 @@ namespace Presentation.ViewModels
             string _vchCurrSymbolLocal = _subLedgerDetailsData?.TranCurSymbol ?? "";
             // The GST nature string is converted to its numeric record type once. All the code
             // comparisons below, such as 51 to 54, 62, 63 and 65, use this converted value.
-            int _accTaxTypeLocal = Controller.Helpers.CommonFnc.gstRecTypeStr2Num(GSTNature);
+            int _accTaxTypeLocal = GSTRecTypeStr2Num(GSTNature);
             long _accMastLookupMs = 0, _loopBodyMs = 0;
             int _mainLoopRows = 0, _accMastLookups = 0;
 
@@ -439,14 +439,14 @@ namespace Presentation.ViewModels
                 if (_accTaxTypeLocal == 65 || _accTaxTypeLocal == 63 || _accTaxTypeLocal == 62)
                     if (!_gstInfoFound)
                     {
-                        string _gstRecType = CommonFnc.gstRecTypeNum2Str((short)_accTaxTypeLocal, (int)_vchType);
+                        string _gstRecType = gstRecTypeNum2Str((short)_accTaxTypeLocal, (int)_vchType);
                         PopupService.Instance.ShowError("Invalid 'VAT Nature'!", "Since Account specified does not contain VAT Details, 'VAT Nature' cannot Set to " + _gstRecType + ".", null);
                         return false;
                     }
             }
 
             if (CompSettings.ApplicableGSTIndia && _accTaxTypeLocal == 71 && !_gstExpenseFound)
-            { string gstRecType = CommonFnc.gstRecTypeNum2Str((short)_accTaxTypeLocal, (int)_vchType); PopupService.Instance.ShowError("Invalid 'GST Nature' !", "Since Account specified does not belong to Expense group, 'GST Nature' cannot Set to " + gstRecType + ".", null); return false; }
+            { string gstRecType = gstRecTypeNum2Str((short)_accTaxTypeLocal, (int)_vchType); PopupService.Instance.ShowError("Invalid 'GST Nature' !", "Since Account specified does not belong to Expense group, 'GST Nature' cannot Set to " + gstRecType + ".", null); return false; }
 
             // Nature 62 checks for an existing consolidated RCM payable voucher on this date. It
             // does so for a new voucher, or for an edit that changes the nature to 62. An edit
@@ -545,7 +545,7 @@ namespace Presentation.ViewModels
 
                     if (!_gstEFGstExpFixedFound)
                     {
-                        string gstRecType = CommonFnc.gstRecTypeNum2Str((short)_accTaxTypeLocal, (int)_vchType);
+                        string gstRecType = gstRecTypeNum2Str((short)_accTaxTypeLocal, (int)_vchType);
                         if (!PopupService.Instance.AskYesNo("Expense/Fixed Asset Account is not found. Would you like to continue ?", "Invalid " + gstRecType + " Entry !!"))
                             return false;
                     }
@@ -629,8 +629,8 @@ namespace Presentation.ViewModels
                     }
                     else if (_accTaxTypeLocal != 63)
                     {
-                        string tmpGSTRecTypemsg = "Since no Party is selected, your GST Nature will be set as '" + CommonFnc.gstRecTypeNum2Str((short)0, (int)_vchType) + "'.";
-                        GSTNature = CommonFnc.gstRecTypeNum2Str((short)0, (int)_vchType);
+                        string tmpGSTRecTypemsg = "Since no Party is selected, your GST Nature will be set as '" + gstRecTypeNum2Str((short)0, (int)_vchType) + "'.";
+                        GSTNature = gstRecTypeNum2Str((short)0, (int)_vchType);
 
                         initVchGSTSumItemWiseUDT(_vchGSTSumAcc);
                         PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Warning, "No Party Selected !", tmpGSTRecTypemsg, "OK", "", false);
@@ -814,7 +814,7 @@ namespace Presentation.ViewModels
                 // save. The flags set here record that the popup is still pending.
                 if (_vchType == 16 || _vchType == 19)
                 {
-                    int intRecType = Controller.Helpers.CommonFnc.gstRecTypeStr2Num(GSTNature);
+                    int intRecType = GSTRecTypeStr2Num(GSTNature);
                     if (intRecType == 1 || intRecType == 2)
                     {
                         _waitingForGstInfoPopup = true;

@@ -229,7 +229,7 @@ namespace Presentation.ViewModels
 
                     // The Contra rule runs only when checkWarnings is true, so a silent validation
                     // lets non-cash/bank rows through.
-                    if (_vchType == VchType.Contra && checkWarnings)
+                    if (_vchType == (int)VchCode.Contra && checkWarnings)
                     {
                         if (Math.Abs(entry.Amount) > 0.000000001 && entry.tmpIfCashBank == false)
                         {

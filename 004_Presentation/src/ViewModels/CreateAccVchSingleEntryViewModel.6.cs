@@ -185,7 +185,7 @@ namespace Presentation.ViewModels
             mainStopwatch.Restart();
 
             // GST / VAT / RCM classification loop.
-            int gstrectype = CommonFnc.gstRecTypeStr2Num(GSTNature);
+            int gstrectype = GSTRecTypeStr2Num(GSTNature);
             bool isExpenseAccount = false;
             bool isFAAccount = false;
             bool isITCAccount = false;
@@ -300,7 +300,7 @@ namespace Presentation.ViewModels
             {
                 if (!isExpenseAccount)
                 {
-                    var vat = CommonFnc.gstRecTypeNum2Str((short)gstrectype, _vchType);
+                    var vat = gstRecTypeNum2Str((short)gstrectype, _vchType);
                     PopupService.Instance.ShowError("Invalid 'VAT Nature'!",
                         $"Since Account specified does not contain VAT Details, 'VAT Nature' cannot Set to {vat}.");
                     return false;
@@ -327,7 +327,7 @@ namespace Presentation.ViewModels
 
                 if (!expenseOrFAFound)
                 {
-                    var nature = CommonFnc.gstRecTypeNum2Str((short)gstrectype, _vchType);
+                    var nature = gstRecTypeNum2Str((short)gstrectype, _vchType);
                     if (!PopupService.Instance.AskYesNo("Expense/Fixed Asset Account is not found. Would you like to continue ?",
                         $"Invalid {nature} Entry !!"))
                     {
@@ -339,7 +339,7 @@ namespace Presentation.ViewModels
             // India GST: nature 71 without an Expense group account → stop.
             if (CompSettings.ApplicableGSTIndia && gstrectype == 71 && !isFAAccount)
             {
-                var nature = CommonFnc.gstRecTypeNum2Str((short)gstrectype, _vchType);
+                var nature = gstRecTypeNum2Str((short)gstrectype, _vchType);
                 PopupService.Instance.ShowError("Invalid 'GST Nature' !",
                     $"Since Account specified does not belong to Expense group, 'GST Nature' cannot Set to {nature}.");
                 return false;

@@ -78,7 +78,7 @@ namespace Presentation.ViewModels
                             {
                                 // A sub ledger party replaces the main account as the party, and
                                 // its amount replaces the row amount.
-                                int _code = MasterHelper.MasterName2CodeIfExist(item.Account, (int)MasterHelper.MasterType.Party);
+                                int _code = MasterHelper.MasterName2CodeIfExist(item.Account, (int)Controller.Constants.MasterType.Account);
                                 if (MasterHelper.ifParty(_code))
                                 {
                                     _vchGstSumAcc.PartyCode = _code;
@@ -199,7 +199,7 @@ namespace Presentation.ViewModels
                 {
                     ifGSTApplicable = false;
                     p_ErrStr = "Since no Party is selected, your GST Nature will be set as '" +
-                        CommonFnc.gstRecTypeNum2Str(0, _vchType) + "'.";
+                        gstRecTypeNum2Str(0, _vchType) + "'.";
                     p_TitleStr = "No Party Selected !";
                     GSTNature = gstRecTypeNum2Str(0, _vchType);
 
@@ -240,19 +240,19 @@ namespace Presentation.ViewModels
                     if (_ifSalePurLedgFound == false)
                     {
                         p_ErrStr = "Since no Expense/Fixed Asset Account is selected, your GST Nature will be set as '" +
-                            CommonFnc.gstRecTypeNum2Str(0, _vchType) + "'.";
+                            gstRecTypeNum2Str(0, _vchType) + "'.";
                         p_TitleStr = "No Expense Account Selected !";
                     }
                     else if (_gstType == 1)
                     {
                         p_ErrStr = "Since Expense/Fixed Asset Account selected is credited, your GST Nature will be set as '" +
-                            CommonFnc.gstRecTypeNum2Str(0, _vchType) + "'.";
+                            gstRecTypeNum2Str(0, _vchType) + "'.";
                         p_TitleStr = "Expense Account Credited !";
                     }
                     else
                     {
                         p_ErrStr = "Since Expense/Fixed Asset Account selected does not contain GST Details, your GST Nature will be set as '" +
-                            CommonFnc.gstRecTypeNum2Str(0, _vchType) + "'.";
+                            gstRecTypeNum2Str(0, _vchType) + "'.";
                         p_TitleStr = "Invalid Expense Account !";
                     }
                     GSTNature = gstRecTypeNum2Str(0, _vchType);
@@ -283,7 +283,7 @@ namespace Presentation.ViewModels
                     if ((_vchGstSumAcc.ItemGstDet == null) || (_vchGstSumAcc.ItemGstDet.Count == 0))
                     {
                         // For type 63 the party comes from PaymentMode, not from the entry rows.
-                        _vchGstSumAcc.PartyCode = MasterHelper.MasterName2CodeIfExist(PaymentMode, (int)MasterHelper.MasterType.Party);
+                        _vchGstSumAcc.PartyCode = MasterHelper.MasterName2CodeIfExist(PaymentMode, (int)Controller.Constants.MasterType.Account);
                         long stcode = 0;
                         _vchGstSumAcc.PartyStateTinDigit = _gstAdvanceService.getStateTinDigitFromPartyCode(
                             _vchGstSumAcc.PartyCode, ref stcode);
@@ -432,7 +432,7 @@ namespace Presentation.ViewModels
                         // update State Code and State Tin Digit based on new State Info
                         if (!CommonFnc.BlankStr(savedDto.State))
                         {
-                            long stateCode = MasterHelper.masterName2CodeIfExist(savedDto.State, (int)MasterHelper.MasterType.StateMast);
+                            long stateCode = MasterHelper.masterName2CodeIfExist(savedDto.State, (int)Controller.Constants.MasterConstants.STATE_MAST);
                             _vchGstSumAcc.BDStateCode = stateCode;
                             _vchGstSumAcc.BDStateTinDigit = CommonFnc.stateName2TinDigit(savedDto.State);
                         }
@@ -446,7 +446,7 @@ namespace Presentation.ViewModels
                     if (p_RecType == 63 && _vchType == (int)VchCode.DebitNote)
                     {
                         PartyCode = 0;
-                        PartyCode = MasterHelper.MasterName2CodeIfExist(PaymentMode, (int)MasterHelper.MasterType.Party);
+                        PartyCode = MasterHelper.MasterName2CodeIfExist(PaymentMode, (int)Controller.Constants.MasterType.Account);
 
                         // For import, the bill delivery state picked in the popup is kept and only
                         // its TIN digit is refreshed. Otherwise the delivery state follows the
@@ -461,7 +461,7 @@ namespace Presentation.ViewModels
                                 _vchGstSumAcc.PartyCode, ref stcode);
                             _vchGstSumAcc.PartyStateCode = stcode;
 
-                            _vchGstSumAcc.BDStateTinDigit = CommonFnc.stateCode2TinDigit(_vchGstSumAcc.BDStateCode);
+                            _vchGstSumAcc.BDStateTinDigit = MasterHelper.stateCode2TinDigit(_vchGstSumAcc.BDStateCode);
                         }
                         else
                         {
@@ -542,7 +542,7 @@ namespace Presentation.ViewModels
 
             double _taxableAmt = 0.0, _totTaxAmt = 0.0;
             // The first item's section decides e-invoice eligibility for the whole voucher.
-            short _sectionOfAct = _vchGstSumAcc.ItemGstDet[0].DCNoteSection;
+            short _sectionOfAct = (short)_vchGstSumAcc.ItemGstDet[0].DCNoteSection;
             foreach (var x in _vchGstSumAcc.ItemGstDet)
             {
                 _taxableAmt += x.TaxableAmt;
@@ -554,7 +554,7 @@ namespace Presentation.ViewModels
             // For a new voucher not yet flagged, every section except exempt and nil rated turns
             // e-invoicing on. Otherwise the flag is only ever turned off, for exempt or nil rated
             // sections.
-            if (_inputMode == (int)InputMode.AddNew && !VchOtherInfoDetails.EInvoiceReq)
+            if (_inputMode == (int)IMode.Add && !VchOtherInfoDetails.EInvoiceReq)
             {
                 if (_sectionOfAct == (int)Controller.DTOs.ManualDrCrSection.deemedexport
                         || _sectionOfAct == (int)Controller.DTOs.ManualDrCrSection.supply

@@ -105,6 +105,18 @@ namespace Presentation.ViewModels
             public List<BatchReference> tmpItemBatchesDet { get; set; }
             public List<ItemSerialNoDetail> SerialNoEntries { get; set; }
             public List<ParamStockDetails> ParamStockEntries { get; set; }
+            // Written (issue 15): the row members the view pieces read besides the above.
+            private short _priceCategory;
+            private string _batchNo;
+            private double _itemMRPAltCur;
+            /// <summary>Price category of the row (0 = the voucher's).</summary>
+            public short PriceCategory { get => _priceCategory; set => set(ref _priceCategory, value); }
+            public string BatchNo { get => _batchNo; set => set(ref _batchNo, value); }
+            public double ItemMRPAltCur { get => _itemMRPAltCur; set => set(ref _itemMRPAltCur, value); }
+            /// <summary>Item code the row's price category was last set for.</summary>
+            public int OldItemCode { get; set; }
+            /// <summary>A pricing-mode entry gave the row's price.</summary>
+            public bool tmpPricingModeEntryFound { get; set; }
         }
     }
 }

@@ -14,6 +14,7 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
+using Controller.Reports;
 using Controller.Reports.ReportRegistry;
 using Controller.Services;
 using Domain.DTOs;
@@ -1636,12 +1637,12 @@ namespace Presentation.ViewModels
             }
             else if (showSalesOrders)
             {
-                int soCount = svc.getPendingOrder(cStart, cEnd, isSales: true);
+                int soCount = svc.getPendingOrder(cStart, cEnd, true);
                 uiUpdate(() => { SalesOrdersCount = soCount.ToString(); });
             }
             else if (showPurchOrders)
             {
-                int poCount = svc.getPendingOrder(cStart, cEnd, isSales: false);
+                int poCount = svc.getPendingOrder(cStart, cEnd, false);
                 uiUpdate(() => { PurchaseOrdersCount = poCount.ToString(); });
             }
             if (ct.IsCancellationRequested) return;
@@ -1658,12 +1659,12 @@ namespace Presentation.ViewModels
             }
             else if (showDeliveryChallans)
             {
-                int dcCount = svc.getPendingChallans(cStart, cEnd, isSales: true);
+                int dcCount = svc.getPendingChallans(cStart, cEnd, true);
                 uiUpdate(() => { DeliveryChallansCount = dcCount.ToString(); });
             }
             else if (showPurchaseChallans)
             {
-                int pcCount = svc.getPendingChallans(cStart, cEnd, isSales: false);
+                int pcCount = svc.getPendingChallans(cStart, cEnd, false);
                 uiUpdate(() => { PurchaseChallansCount = pcCount.ToString(); });
             }
             if (ct.IsCancellationRequested) return;

@@ -37,7 +37,7 @@ using System.Data;
 
 namespace Presentation.ViewModels
 {
-    public class FrmSelectEWayBillVchsViewModel : ViewModelBase
+    public partial class FrmSelectEWayBillVchsViewModel : ViewModelBase
     {
         // ===================== PROPERTIES =====================
 
@@ -1506,7 +1506,7 @@ namespace Presentation.ViewModels
                                 if (transRepo != null)
                                 {
                                     string errMsg = "";
-                                    _restrictGenForVchsWithEInvGen = transRepo.checkIfEInvAppForVch(v.VchCode, ref errMsg);
+                                    _restrictGenForVchsWithEInvGen = transRepo.checkIfEInvAppForVch(v.VchCode, out errMsg);
 
                                     if (!string.IsNullOrEmpty(errMsg))
                                     {
@@ -2633,8 +2633,8 @@ namespace Presentation.ViewModels
             }
 
             // Open the sales report options for the selected vouchers
-            var vchCodes = m_SelEWBVchCol.Select(g => g.L1).ToList();
-            var repoption = new Views.FrmRepoption(Controller.Registry.RepoptionSection.Sale, 0, vchCodes, 0, false, false);
+            var vchCodes = m_SelEWBVchCol.Select(g => (long)g.L1).ToList();
+            var repoption = new Views.FrmRepoption(RepoptionSection.Sale, 0, vchCodes, 0, false, false);
             NavigationService.Instance.NavigateTo(repoption);
 
             HighlightSelectedItem();

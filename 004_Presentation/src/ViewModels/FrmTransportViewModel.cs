@@ -22,7 +22,7 @@ using System.Windows.Media.Animation;
 
 namespace Presentation.ViewModels
 {
-    public class FrmTransportViewModel : INotifyPropertyChanged, IDataErrorInfo
+    public partial class FrmTransportViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -992,8 +992,8 @@ namespace Presentation.ViewModels
                 EWayBillNo = dto.Form31No;
                 Distance = dto.Distance;
                 // Set Mode
-                if (dto.TransportMode >= 0 && dto.TransportMode < ModeList.Count)
-                    Mode = ModeList[dto.TransportMode];
+                if (dto.TransportModeCode >= 0 && dto.TransportModeCode < ModeList.Count)
+                    Mode = ModeList[dto.TransportModeCode];
 
                 // Set Sub Type
                 if (dto.EWayBillSubType >= 0)
@@ -1128,7 +1128,7 @@ namespace Presentation.ViewModels
             int modeInd = ModeList.IndexOf(Mode);
             // A mode or transaction type not found in its list saves as index 0, so these indexes
             // must stay in step with the list order built in initializeCollections.
-            dto.TransportMode = modeInd >= 0 ? modeInd : 0;
+            dto.TransportModeCode = modeInd >= 0 ? modeInd : 0;
 
             int transInd = TransTypeList.IndexOf(TransType);
             // The saved index is read back by setData as a position in TransTypeList, so
@@ -1172,7 +1172,7 @@ namespace Presentation.ViewModels
                     stateCode = MasterHelper.masterName2CodeIfExist(State, Controller.Constants.MasterConstants.STATE_MAST);
                 }
 
-                if (!MasterHelper.GSTINValidation(Gstin.Trim(), stateCode, out errmsg) && !string.IsNullOrWhiteSpace(errmsg))
+                if (!MasterHelper.GSTINValidation(Gstin.Trim(), stateCode, out errmsg, false, 0) && !string.IsNullOrWhiteSpace(errmsg))
                 {
                     if (!PopupService.Instance.AskYesNo(errmsg, "GSTIN Validation"))
                         return false;

@@ -790,7 +790,7 @@ namespace Presentation.ViewModels
                     // UI thread. No result message is set, so no popup follows.
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        ReportLauncher.LaunchByRepID(368, "");
+                        Controller.Reports.ReportLauncher.LaunchByRepID(368, "");
                     });
                 }
                 #endregion

@@ -4042,7 +4042,7 @@ namespace Presentation.ViewModels
         {
             // The print record ID drives the document label, the Drive label and the format list
             // below.
-            int prid = CommonFnc.vchType2PRID(vchType);
+            int prid = CommonFnc.vchType2PRID(vchType, false);
             string docName = CommonFnc.prid2Name(prid);
             
             // Set document name for commands and labels

@@ -5,6 +5,7 @@ namespace Presentation.ViewModels
     using System.Diagnostics;
     using System.IO.Compression;
     using System.IO.Pipes;
+    using System.Linq;
     using System.Management;
     using System.Net.Http;
     using System.Runtime.CompilerServices;
@@ -405,7 +406,13 @@ namespace Presentation.ViewModels
 
         private void openConfigUserBackDate()
         {
-            this.navigationService.NavigateTo(new Config_UserBackDate());
+            // Opened from the menu the page starts as for a new user profile: no saved entries, and the
+            // voucher types the default menu rights allow (FrmUserProfileViewModel does the same).
+            var userService = new Controller.Authorization.AuthServices.UserService();
+            var voucherTypes = userService.convertJsonToUserMenuPermissionList(userService.loadDefaultUserMenuRights(), 1)
+                .Where(m => m.recordType == Domain.Enums.EntityType.Voucher && m.isAllowed)
+                .Select(m => m.entityType).Distinct().ToList();
+            this.navigationService.NavigateTo(new Config_UserBackDate(new System.Collections.Generic.List<Controller.Authorization.UserDTOs.UserBackDateDTO>(), voucherTypes));
         }
 
 

@@ -312,7 +312,7 @@ namespace Presentation.ViewModels
         /// <summary>
         /// Tax category is shown (and required) only under the Sales Tax compliance setting.
         /// </summary>
-        public bool IsTaxCategoryRequired => Constants.CompSettings.SalesTaxReports;
+        public bool IsTaxCategoryRequired => Controller.Constants.CompSettings.SalesTaxReports;
 
         public string HSNCode
         {
@@ -648,7 +648,7 @@ namespace Presentation.ViewModels
 
             if (string.IsNullOrWhiteSpace(MainUnit)) return "Main Unit is required.";
             if (ShowAltUnit && string.IsNullOrWhiteSpace(AltUnit)) return "Alt Unit is required.";
-            if (Constants.CompSettings.SalesTaxReports && string.IsNullOrWhiteSpace(TaxCategory)) return "Please select a Tax Category.";
+            if (Controller.Constants.CompSettings.SalesTaxReports && string.IsNullOrWhiteSpace(TaxCategory)) return "Please select a Tax Category.";
 
             if (!string.IsNullOrWhiteSpace(HSNCode))
             {

@@ -577,7 +577,7 @@ namespace Presentation.ViewModels
 
                 TDSInfoDTO udt = cloneTDSInfo(_mTDSCol[r]);
                 udt.SrNo = (short)recCount;
-                udt.VchType = _input.VchType;
+                udt.VchType = _input.VchType.ToString();
                 udt.Method = (short)TDSRefType.Adjustment;
                 udt.TDSCategory = TDSCategory;
                 udt.Quarter = (short)CommonFnc.QuarterName2No(PaymentForQuarterEnded ?? string.Empty);
@@ -654,12 +654,12 @@ namespace Presentation.ViewModels
             string msg = string.Empty;
             if (isValid && udt.Method == (int)TDSRefType.GenerateNewRef)
             {
-                if (_tdsRepo != null && !_tdsRepo.isValidNewTDSRef(udt.RefNo, udt.TmpCategoryCode, _input?.TmpVchCode ?? 0L, ref msg))
+                if (_tdsRepo != null && !_tdsRepo.isValidNewTDSRef(udt.RefNo, udt.TmpCategoryCode, _input?.TmpVchCode ?? 0L, out msg))
                 { isValid = false; errMsg = msg; }
             }
             else if (isValid && udt.Method == (int)TDSRefType.Adjustment)
             {
-                if (_tdsRepo != null && !_tdsRepo.validateTDSAdjRef(udt.TmpRefCode, udt.TmpCategoryCode, _inputMode, _input?.TmpVchCode ?? 0L, ref msg))
+                if (_tdsRepo != null && !_tdsRepo.validateTDSAdjRef(udt.TmpRefCode, udt.TmpCategoryCode, _inputMode, _input?.TmpVchCode ?? 0L, out msg))
                 { isValid = false; errMsg = msg; }
             }
 

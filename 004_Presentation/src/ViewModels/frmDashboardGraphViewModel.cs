@@ -32,6 +32,7 @@ using Presentation.Services;
 using SkiaSharp;
 using Presentation.Views.Reports;
 using Controller.Helpers;
+using Controller.Reports;
 using Controller.Reports.ReportRegistry;
 using Controller.DTOs;
 using Domain.Users.Policies;
@@ -1265,6 +1266,26 @@ namespace Presentation.ViewModels
         public LiveChartsCore.SkiaSharpView.Axis[] LiquidityXAxes { get; private set; }
         public Axis[] LiquidityYAxes { get => _liquidityYAxes; private set { _liquidityYAxes = value; onPropertyChanged(nameof(LiquidityYAxes)); } }
 
+        /// <summary>
+        /// Receivables against payables: one bar each in the money unit of the larger of the two.
+        /// </summary>
+        void buildLiquidityCoverage(double receivables, double payables)
+        {
+            double divisor;
+            string unit;
+            pickMoneyScale(Math.Max(Math.Abs(receivables), Math.Abs(payables)), out divisor, out unit);
+            LiquiditySeries = new ISeries[]
+            {
+                pendingStick("Receivables", new double[] { receivables / divisor, 0 }, colTeal),
+                pendingStick("Payables", new double[] { 0, payables / divisor }, colCoral),
+            };
+            LiquidityYAxes = new Axis[] { new Axis
+            {
+                Labels = new[] { "RECEIVABLES", "PAYABLES" }, LabelsPaint = new SolidColorPaint(colMuted), TextSize = 11.5, SeparatorsPaint = null
+            } };
+            LiquidityXAxes = new Axis[] { new Axis { MinLimit = 0, Labeler = v => fmtCompact(v) + unit, IsVisible = false } };
+        }
+
         #endregion
 
         #region "Unmoved-stock gauge"
@@ -1335,7 +1356,7 @@ namespace Presentation.ViewModels
         /// </summary>
         void buildPendingDocuments(double eInvoice, double eWay)
         {
-            PendingDocsSeries = new[]
+            PendingDocsSeries = new ISeries[]
             {
                 pendingStick("E-Way Bill", new double[] { eWay, 0 }, colViolet),
                 pendingStick("E-Invoice", new double[] { 0, eInvoice }, colIndigo),

@@ -11,12 +11,12 @@ namespace Controller.DTOs
         public int ApprovalStatus { get; set; }
         public DateTime ApprovalTime { get; set; }
         public object ApprovedBy { get; set; }
-        public bool CreatedBy { get; set; }
+        public string CreatedBy { get; set; }
         public DateTime CreationTime { get; set; }
         public DateTime ModificationTime { get; set; }
         public string ModifiedBy { get; set; }
         public string RejectedBy { get; set; }
-        public string RejectionStatus { get; set; }
+        public int RejectionStatus { get; set; }
         public DateTime RejectionTime { get; set; }
     }
 }

@@ -12,8 +12,8 @@ namespace Controller.DTOs
         public string BSName { get; set; }
         public double PercentOperatedOn { get; set; }
         public double PercentVal { get; set; }
-        public object tmpBSMast { get; set; }
-        public object tmpSchemeInfo { get; set; }
+        public BSMastDTO tmpBSMast { get; set; }
+        public SchemeInfoDTO tmpSchemeInfo { get; set; }
         public int SrNo { get; set; }
         public string AccName1 { get; set; }
         public string AccName2 { get; set; }

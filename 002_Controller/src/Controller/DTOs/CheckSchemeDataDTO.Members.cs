@@ -11,12 +11,12 @@ namespace Controller.DTOs
         public List<BSDetail> BsEntries { get; set; }
         public bool EntryDone { get; set; }
         public List<ItemDetail> ItemEntries { get; set; }
-        public List<object> SchemeDataCol { get; set; }
+        public List<SchemeMasterDTO> SchemeDataCol { get; set; }
         public bool TaxInclusive { get; set; }
         public double TaxableAmt { get; set; }
         public VchConfigDTO VchConfig { get; set; }
-        public List<object> VchSchemeDataCol { get; set; }
-        public object VchSchemeInfo { get; set; }
+        public List<SchemeMasterDTO> VchSchemeDataCol { get; set; }
+        public SchemeInfoDTO VchSchemeInfo { get; set; }
         public int VchType { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Property names are lower-case so they match the snake_case source columns when mapped by
     /// name.
     /// </summary>
-    public sealed class DashboardCacheRowDTO
+    public sealed partial class DashboardCacheRowDTO
     {
         public string dimension_type { get; set; }
         /// <summary>

@@ -23,8 +23,8 @@ namespace Controller.DTOs
         public double D5 { get; set; }
         public double D6 { get; set; }
         public double D7 { get; set; }
-        public int D8 { get; set; }
-        public int D9 { get; set; }
+        public double D8 { get; set; }
+        public double D9 { get; set; }
         public DateTime Date1 { get; set; }
         public DateTime Date2 { get; set; }
         public short I1 { get; set; }

@@ -30,17 +30,17 @@ namespace Controller.DTOs
         public bool ExternalData { get; set; }
         public double ExtraExpenseInBOM { get; set; }
         public double FormIssAmount { get; set; }
-        public string FormIssStatus { get; set; }
+        public int FormIssStatus { get; set; }
         public double FormRecAmount { get; set; }
-        public string FormRecStatus { get; set; }
+        public int FormRecStatus { get; set; }
         public Controller.DTOs.GstJvDTO GSTInfo { get; set; }
         public int GSTR2BMonth { get; set; }
-        public string GSTR2BStatus { get; set; }
+        public int GSTR2BStatus { get; set; }
         public int GSTR2BYear { get; set; }
         public short GSTRectype { get; set; }
         public int GSTRepBasis { get; set; }
         public int ITCClaimedMonth { get; set; }
-        public string ITCClaimedStatus { get; set; }
+        public short ITCClaimedStatus { get; set; }
         public string InstrumentNo { get; set; }
         public short InstrumentType { get; set; }
         public List<ItemDetail> ItemEntries { get; set; }
@@ -51,11 +51,11 @@ namespace Controller.DTOs
         public string ModifyRemarks { get; set; }
         public object OmitVchNumberTags { get; set; }
         public DateTime PDCDate { get; set; }
-        public int PendingBills { get; set; }
-        public int PendingChallans { get; set; }
-        public int PendingIndents { get; set; }
-        public int PendingOrders { get; set; }
-        public int PendingQuotations { get; set; }
+        public object PendingBills { get; set; }
+        public object PendingChallans { get; set; }
+        public object PendingIndents { get; set; }
+        public object PendingOrders { get; set; }
+        public object PendingQuotations { get; set; }
         public string STPTName { get; set; }
         public string SelfImageLink { get; set; }
         public string SelfImageName { get; set; }

@@ -33,7 +33,7 @@ namespace Controller.DTOs
         public string CompoundPurcMarkup { get; set; }
         public string CompoundSalesDisc { get; set; }
         public string CompoundSalesMarkup { get; set; }
-        public int ConFactor { get; set; }
+        public double ConFactor { get; set; }
         public double ConFactorPU { get; set; }
         public short ConFactorType { get; set; }
         public double ConversionFactor { get; set; }

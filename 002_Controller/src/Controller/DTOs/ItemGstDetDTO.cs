@@ -10,7 +10,7 @@ namespace Controller.DTOs
     public class ItemGstDetDTO
     {
         public int ItemSrNo { get; set; }
-        public int ItemCode { get; set; }
+        public long ItemCode { get; set; }
         public string ItemName { get; set; }
         public string AccName { get; set; }
         public string PartyName { get; set; }
@@ -19,7 +19,7 @@ namespace Controller.DTOs
         public string UnitName { get; set; }
         public string tmpMainUQC { get; set; }
         public string tmpAltUQC { get; set; }
-        public int tmpUnitCode { get; set; }
+        public long tmpUnitCode { get; set; }
         public double ItemMainQty { get; set; }
         public double ItemAltQty { get; set; }
         public double TaxableAmt { get; set; }
@@ -36,26 +36,26 @@ namespace Controller.DTOs
         public double StateCessAmt { get; set; }
         public double AdvanceAmt { get; set; }
         public bool TaxOnMRP { get; set; }
-        public int TaxCategoryCode { get; set; }
-        public int ZeroTaxType { get; set; }
+        public long TaxCategoryCode { get; set; }
+        public short ZeroTaxType { get; set; }
         public short LocType { get; set; }
-        public int DCNoteSection { get; set; }
+        public short DCNoteSection { get; set; }
         public string NatureOfTransaction { get; set; }
         public string OrgVchNo { get; set; }
         public DateTime OrgVchDate { get; set; }
-        public int RCMNature { get; set; }
+        public short RCMNature { get; set; }
         public string RCMAccName { get; set; }
         public string RCMPartyName { get; set; }
         public string RCMGSTIN { get; set; }
-        public int tmpRCMAccCode { get; set; }
-        public int tmpRCMPartyCode { get; set; }
-        public int tmpSPAccCodeForGST { get; set; }
+        public long tmpRCMAccCode { get; set; }
+        public long tmpRCMPartyCode { get; set; }
+        public long tmpSPAccCodeForGST { get; set; }
         public string SENO { get; set; }
-        public int ITCEligibility { get; set; }
-        public int ITCClaimedStatus { get; set; }
-        public int ITCClaimedMonth { get; set; }
-        public int GSTR2BStatus { get; set; }
-        public int GSTR2BMonth { get; set; }
-        public int GSTR2BYear { get; set; }
+        public short ITCEligibility { get; set; }
+        public short ITCClaimedStatus { get; set; }
+        public short ITCClaimedMonth { get; set; }
+        public short GSTR2BStatus { get; set; }
+        public short GSTR2BMonth { get; set; }
+        public short GSTR2BYear { get; set; }
     }
 }

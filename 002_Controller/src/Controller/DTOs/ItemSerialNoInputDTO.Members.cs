@@ -14,7 +14,7 @@ namespace Controller.DTOs
         public double Amount { get { return amount; } set { amount = value; } }
         public int AutoNumFreq { get { return autoNumFreq; } set { autoNumFreq = value; } }
         public bool AutoNumReq { get; set; }
-        public bool AutoNumStructure { get; set; }
+        public string AutoNumStructure { get; set; }
         public long AutoNumVal { get; set; }
         public int CFMode { get; set; }
         public double ConFactor { get; set; }

@@ -22,7 +22,7 @@ namespace Controller.DTOs
         public List<int> PriorityCol { get; set; }
         public long VSCode { get; set; }
         public long ValBroker { get; set; }
-        public DateTime ValDate { get; set; }
+        public int ValDate { get; set; }
         public long ValMC { get; set; }
         public string ValNarration { get; set; }
         public long ValParty { get; set; }

@@ -11,8 +11,8 @@ namespace Controller.DTOs
         public double Amount { get; set; }
         public string BSName { get; set; }
         public int Basis { get; set; }
-        public double CompoundDiscount { get; set; }
-        public object DiscEffect { get; set; }
+        public string CompoundDiscount { get; set; }
+        public int DiscEffect { get; set; }
         public double Discount { get; set; }
         public int Price { get; set; }
         public double Qty { get; set; }
@@ -21,7 +21,7 @@ namespace Controller.DTOs
         public double SchemeQty { get; set; }
         public int SchemeType { get; set; }
         public string SchemeUnit { get; set; }
-        public string SchemeUnitType { get; set; }
+        public int SchemeUnitType { get; set; }
         public string Unit { get; set; }
         public double Value { get; set; }
         public double tmpConFactor { get; set; }

@@ -11,6 +11,6 @@ namespace Controller.DTOs
         public bool IsFreeItem { get; set; }
         public string SMName { get; set; }
         public short SMType { get; set; }
-        public int tmpSMCode { get; set; }
+        public long tmpSMCode { get; set; }
     }
 }

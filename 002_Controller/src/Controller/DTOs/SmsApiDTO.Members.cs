@@ -18,14 +18,23 @@ namespace Controller.DTOs
         public double mobileParameterValue { get; set; }
         public int noOfOthersParameter { get; set; }
         public int numberLength { get; set; }
-        public string parameterInfo { get; set; }
+        public SmsParameterInfoDTO[] parameterInfo { get; set; } = { new SmsParameterInfoDTO(), new SmsParameterInfoDTO(), new SmsParameterInfoDTO() };
         public string port { get; set; }
         public string prefix { get; set; }
-        public object pwd { get; set; }
+        public SmsParameterInfoDTO pwd { get; set; } = new SmsParameterInfoDTO();
         public bool removeLineFeed { get; set; }
-        public string senderId { get; set; }
-        public long uid { get; set; }
+        public SmsParameterInfoDTO senderId { get; set; } = new SmsParameterInfoDTO();
+        public SmsParameterInfoDTO uid { get; set; } = new SmsParameterInfoDTO();
         public int uploadFileToServer { get; set; }
         public bool usingProxy { get; set; }
+    }
+
+    /// <summary>One named parameter of an SMS / WhatsApp API call (user id, password, sender id, other parameters).</summary>
+    public class SmsParameterInfoDTO
+    {
+        public string parameterName { get; set; }
+        public string parameterValue { get; set; }
+        /// <summary>Whether the value may be changed when a message is sent.</summary>
+        public bool changeAtRunTime { get; set; }
     }
 }

@@ -18,7 +18,7 @@ namespace Controller.DTOs
         public int GridSrNo { get; set; }
         public object SettlementAcc { get; set; }
         public string ShortNar { get; set; }
-        public string SrNo { get; set; }
+        public int SrNo { get; set; }
         public int TranType { get; set; }
         public string VchNo { get; set; }
         public int VchType { get; set; }

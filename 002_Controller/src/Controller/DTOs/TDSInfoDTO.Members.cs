@@ -20,10 +20,10 @@ namespace Controller.DTOs
         public DateTime DateOfCredit { get; set; }
         public DateTime EntryDate { get; set; }
         public object Feeus234E { get; set; }
-        public string Interest { get; set; }
+        public double Interest { get; set; }
         public bool LowerRateApplicable { get; set; }
         public int Method { get; set; }
-        public object Others { get; set; }
+        public double Others { get; set; }
         public short Quarter { get; set; }
         public string ReasonForLowerRate { get; set; }
         public int Rectype { get; set; }

@@ -10,12 +10,12 @@ namespace Controller.DTOs
     {
         public List<object> AccEntries { get; set; }
         public string Address { get; set; }
-        public int BDStateCode { get; set; }
+        public long BDStateCode { get; set; }
         public string BDStateTinDigit { get; set; }
         public string GSTIN { get; set; }
         public int GSTRepBasis { get; set; }
         public List<ItemGstDetDTO> ItemGstDet { get; set; } = new List<ItemGstDetDTO>();
-        public int LocType { get; set; }
+        public short LocType { get; set; }
         public long PartyCode { get; set; }
         public string PartyName { get; set; }
         public long PartyStateCode { get; set; }

@@ -10,7 +10,7 @@ namespace Controller.DTOs
     {
         public string FieldName { get; set; }
         public int OFType { get; set; }
-        public string SrNo { get; set; }
+        public int SrNo { get; set; }
         public int VchSubDetails { get; set; }
     }
 }

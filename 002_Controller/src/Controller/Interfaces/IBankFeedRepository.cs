@@ -13,6 +13,10 @@ namespace Controller.Interfaces
         /// To Delete Import Bank Statement Format
         /// </summary>
         bool DeleteImportBankStatementFormat(string sFormatName, Int16 iFormatType, out string sErrorMessage);
+        /// <summary>
+        /// The names of the saved formats of the type, in saved order; empty when none.
+        /// </summary>
+        System.Collections.Generic.List<string> GetImportBankStatementFormatNames(short iFormatType);
 
         /// <summary>
         /// To Update Import Bank Statement Format

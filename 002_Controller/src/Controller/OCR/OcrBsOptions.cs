@@ -3,7 +3,7 @@ namespace Controller.OCR
     /// <summary>
     /// Constants for OCR-to-BS (Bill Sundry) option values.
     /// </summary>
-    public static class OcrBsOptions
+    public static partial class OcrBsOptions
     {
         // BS Type
         public const string Additive = "Additive";

@@ -6,7 +6,11 @@ namespace Controller.Services
 {
     public partial class CompanyService
     {
-        public void closeCompany() => Repo.closeCompany();
+        public void closeCompany()
+        {
+            BeforeCloseCompanyAction?.Invoke(this);
+            Repo.closeCompany();
+        }
 
         /// <summary>True when the open company has financial years besides the current one.</summary>
         public bool checkIfOtherFinYearsExist() => Repo.getAllFinYears(string.Empty).Count > 1;

@@ -33,7 +33,7 @@ namespace Controller.Services
         public bool modifyCompany(CompanyDTO inputCompDTO, ref string message, bool copyUsersFromLatestComp, string dbPrefix = "") => Repo.modifyCompany(inputCompDTO, ref message, copyUsersFromLatestComp, dbPrefix);
         public bool isBusyMagicCompany(string databaseName) => Repo.isBusyMagicCompany(databaseName);
         public void updateDoNotMaintainStkBalDefaultValue(bool doNotMaintainStkBalDefaultValue) => Repo.updateDoNotMaintainStkBalDefaultValue(doNotMaintainStkBalDefaultValue);
-        public bool createStPtTypes(int intDefDispUnit, double dPermissibleInwardQuality, double dPermissibleOutwardQuality, bool blnIsMultiManufacturerFlag = false, bool mbcFlag = false) => Repo.createStPtTypes(intDefDispUnit, dPermissibleInwardQuality, dPermissibleOutwardQuality, blnIsMultiManufacturerFlag, mbcFlag);
+        public bool createStPtTypes(int brCode, double rate1, double rate2, bool saveForMultiCust = false, bool saveForBranch = false) => Repo.createStPtTypes(brCode, rate1, rate2, saveForMultiCust, saveForBranch);
         public bool createTDSCategories() => Repo.createTDSCategories();
         public bool purgeCheckList() => Repo.purgeCheckList();
         public bool ifAuditTrailDetailedEntryExists() => Repo.ifAuditTrailDetailedEntryExists();

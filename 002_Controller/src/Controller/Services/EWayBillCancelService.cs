@@ -8,7 +8,7 @@ namespace Controller.Services
     /// Cancelling E-Way Bills: whether the company and the licence have the feature, whether the
     /// signed-in user may cancel, and the E-Way Bill number as the screens compare it.
     /// </summary>
-    public class EWayBillCancelService
+    public partial class EWayBillCancelService
     {
         /// <summary>Menu node of "Cancel E-Way Bill"; its right decides who may cancel.</summary>
         private const string CancelMenuNode = "M07-01-08";

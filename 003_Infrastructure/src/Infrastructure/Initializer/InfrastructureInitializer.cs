@@ -95,6 +95,11 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IMastListingRepository>(new MastListingRepository(context));
             ServiceRegistry.Register<IVchListingRepository>(new VchListingRepository(context));
             ServiceRegistry.Register<Controller.Printing.Barcode_Printing.Interfaces.IBarCodeRepository>(new BarCodeRepository(context));
+            ServiceRegistry.Register<ISearchPartyRepository>(new SearchPartyRepository(context));
+            ServiceRegistry.Register<ITransporterRepository>(new TransporterRepository(context, ServiceRegistry.IsRegistered<IInvoiceRepository>() ? ServiceRegistry.Resolve<IInvoiceRepository>() : null));
+            ServiceRegistry.Register<ITranServicesRepository>(new TranServicesRepository(context));
+            ServiceRegistry.Register<IOpeningRefRepository>(new OpeningRefRepository(context));
+            ServiceRegistry.Register<IGSTAdvanceRepository>(new GSTAdvanceRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }
     }

@@ -238,6 +238,9 @@ namespace Domain.DTOs
         // Members the screens read and write by these names.
         public double payables { get; set; }
         public double receivables { get; set; }
+        /// <summary>Part of receivables / payables whose bills are past their due date (bill-by-bill companies).</summary>
+        public double overdueReceivables { get; set; }
+        public double overduePayables { get; set; }
     }
     /// <summary>
     /// Second-language printing switches. Several flags here share names with fields in

@@ -6,7 +6,7 @@ namespace Domain.Entities
     /// The four int fields read 0 when unset; the nullable ones stay null so an absent filter is
     /// told apart from a 0 or false value.
     /// </summary>
-    public class MastVchListingFiltersEntity
+    public partial class MastVchListingFiltersEntity
     {
         private int userCode;
         private int voucherType;

@@ -53,6 +53,9 @@ namespace Controller.Authorization.AuthServices
                 else
                     result.errorMessage = errMsg;
             }
+            var signedIn = users?.LastOrDefault(u => !string.IsNullOrWhiteSpace(u?.userName));
+            if (signedIn != null)
+                result.userContext = new LoginService(_userRepository).loadUserContextWithEntities(signedIn.userName, true, false).toUserContext();
             return result;
         }
     }

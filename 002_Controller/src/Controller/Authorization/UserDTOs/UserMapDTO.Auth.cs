@@ -8,5 +8,10 @@ namespace Controller.Authorization.UserDTOs
         public bool authFailed { get; set; }
 
         public string errorMessage { get; set; }
+
+        /// <summary>
+        /// Rights of the (last) user mapped, read back from the store, for the session that signs that user in.
+        /// </summary>
+        public Domain.Users.UserPermissions.UserContext userContext { get; set; }
     }
 }

@@ -300,18 +300,6 @@ namespace Controller.Reports.ReportClass
         }
 
         /// <summary>
-        /// A totals row: the caption in column captionAt and the rounded totals from index first
-        /// on; other columns stay empty.
-        /// </summary>
-        public static SRRepDataDTO TotalRow(int count, int captionAt, string caption, double[] totals, int first)
-        {
-            List<object> vals = new List<object>(new object[count]);
-            vals[captionAt] = caption;
-            for (int i = 0; i < totals.Length && first + i < count; i++) vals[first + i] = Math.Round(totals[i], 2);
-            return Row(vals, SpecialEffectsConstants.SPECIAL_EFFECTS_TOTALS);
-        }
-
-        /// <summary>
         /// The date a report ages or counts to: the report date when set, else the period's end.
         /// </summary>
         public static DateTime AsOn(RepOptionsDTO opt)

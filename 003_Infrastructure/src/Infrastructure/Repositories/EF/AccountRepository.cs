@@ -129,7 +129,7 @@ namespace Infrastructure.Repositories.EF
         /// Config.RecType of an account's whole DTO as the account screen saved it (Code = the
         /// account code, Value = JSON).
         /// </summary>
-        public const short RECTYPE_ACCOUNT_DTO = 112;
+        public const short RECTYPE_ACCOUNT_DTO = 133;
 
         private int parentCodeOf(Controller.DTOs.AccountDTO dto)
         {

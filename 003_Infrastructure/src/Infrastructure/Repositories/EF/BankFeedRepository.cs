@@ -26,7 +26,7 @@ namespace Infrastructure.Repositories.EF
         /// Value = JSON list). A bank statement format is a Config row whose RecType is the format
         /// type (Value = JSON with the format's Name first).
         /// </summary>
-        public const short RECTYPE_BANK_FEED_MAP = 108;
+        public const short RECTYPE_BANK_FEED_MAP = 129;
 
         public sealed class BankFeedMapRow
         {
@@ -56,6 +56,10 @@ namespace Infrastructure.Repositories.EF
             return oDbcontext.ConfigSet.Where(c => c.RecType == formatType).ToList()
                 .FirstOrDefault(c => string.Equals((formatNameOf(c) ?? string.Empty).Trim(), key, StringComparison.OrdinalIgnoreCase));
         }
+
+        public List<string> GetImportBankStatementFormatNames(short iFormatType)
+            => oDbcontext.ConfigSet.Where(c => c.RecType == iFormatType).OrderBy(c => c.Code).ToList()
+                .Select(formatNameOf).Where(n => !string.IsNullOrWhiteSpace(n)).ToList();
 
         public bool DeleteImportBankStatementFormat(string sFormatName, Int16 iFormatType, out string sErrorMessage)
         {

@@ -209,7 +209,17 @@ namespace Infrastructure.Repositories.EF
         public ReceivablesPayablesDTO getReceivablesAndPayables(DateTime fromDate, DateTime toDate)
         {
             var balances = billBalances(toDate);
-            return new ReceivablesPayablesDTO { receivables = balances.Where(b => b > 0).Sum(), payables = -balances.Where(b => b < 0).Sum() };
+            var dto = new ReceivablesPayablesDTO { receivables = balances.Where(b => b > 0).Sum(), payables = -balances.Where(b => b < 0).Sum() };
+            // Overdue: pending bills whose due date (the new reference's due date, else its date) is before toDate.
+            foreach (var bill in oDbContext.Tran3Set.Where(t => t.Date <= toDate).ToList().GroupBy(t => new { t.MasterCode1, t.RefCode }))
+            {
+                double bal = bill.Sum(t => t.Value1);
+                var newRef = bill.FirstOrDefault(t => t.Method == VC.METHOD_NEWREF) ?? bill.OrderBy(t => t.Date).First();
+                if ((newRef.DueDate ?? newRef.Date) >= toDate) continue;
+                if (bal > 0) dto.overdueReceivables += bal;
+                else if (bal < 0) dto.overduePayables -= bal;
+            }
+            return dto;
         }
 
         /// <summary>

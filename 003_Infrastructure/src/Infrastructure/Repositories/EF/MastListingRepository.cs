@@ -25,7 +25,7 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// Config.RecType of the master export settings (one row, Code 1, JSON).
         /// </summary>
-        public const short RECTYPE_MAST_EXPORT = 109;
+        public const short RECTYPE_MAST_EXPORT = 130;
 
         private readonly IMasterDbContext oDbcontext;
 

@@ -58,7 +58,7 @@ public class STPTMastRepository : ISTPTMastRepository
     /// <summary>
     /// Config.RecType of a sale/purchase type's whole DTO (Code = its master code, Value = JSON).
     /// </summary>
-    public const short RECTYPE_STPT_DTO = 111;
+    public const short RECTYPE_STPT_DTO = 132;
 
     public Controller.DTOs.STPTMastDTO getStPtMasterDTOByName(short mastType, string name)
     {

@@ -25,6 +25,11 @@ namespace Infrastructure.Repositories.EF
             public string Name;
             public string TransporterId;
             public TransporterDetDTO Details;
+            /// <summary>
+            /// The line of the transporter list screen (TransporterRepository): address, place, PIN,
+            /// state, mobile and e-mail; null for a transporter saved here only.
+            /// </summary>
+            public GeneralDTO Line;
         }
 
         private readonly IMasterDbContext oDbcontext;

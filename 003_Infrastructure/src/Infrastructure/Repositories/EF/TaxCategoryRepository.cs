@@ -133,7 +133,7 @@ public class TaxCategoryRepository : ITaxCategoryRepository
     /// Config.RecType of a category's details beyond its name (Code = the category's master code,
     /// Value = JSON of TaxCategoryDetails).
     /// </summary>
-    public const short RECTYPE_TAX_CATEGORY_DET = 110;
+    public const short RECTYPE_TAX_CATEGORY_DET = 131;
 
     public sealed class TaxCategoryDetails
     {

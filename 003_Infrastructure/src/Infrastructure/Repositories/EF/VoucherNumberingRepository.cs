@@ -36,7 +36,7 @@ public class VoucherNumberingRepository : IVoucherNumberingRepository
     /// <summary>
     /// Config.RecType of the numbering rows: one per voucher series (Code), the VoucherNumberingDTO as JSON.
     /// </summary>
-    public const short RECTYPE_VCH_NUMBERING = 107;
+    public const short RECTYPE_VCH_NUMBERING = 128;
 
     private readonly Infrastructure.Database.DatabaseContext.IMasterDbContext oDbcontext;
 

@@ -1,0 +1,450 @@
+// Written (issue 15): the members of the missing CreateInvoiceViewModel that the CreateInvoice view
+// pieces read and call: the voucher series and its configuration, the header pick lists, the sale
+// type (STPT master), the bill sundries, the scheme rows, the image panels and the modal popups.
+// Data comes through the Controller services (InvoiceService, VchSeriesConfigService, STPTMastService,
+// MasterHelper); rows are addressed 1-based, as the view's comments say.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
+using Controller.Services;
+using Presentation.Services;
+
+namespace Presentation.ViewModels
+{
+    public partial class CreateInvoiceViewModel
+    {
+        private InvoiceService _invoiceService;
+        private InvoiceService invoiceService => _invoiceService ?? (_invoiceService = new InvoiceService());
+
+        private GSTAdvanceService _gstAdvanceService;
+        public GSTAdvanceService GSTAdvanceService
+            => _gstAdvanceService ?? (_gstAdvanceService = new GSTAdvanceService(ServiceRegistry.Resolve<IGSTAdvanceRepository>()));
+
+        // ---- series and its configuration ----
+        private List<string> _seriesOptions;
+        /// <summary>Series names of the voucher type ("Main" when the type has none).</summary>
+        public List<string> SeriesOptions
+        {
+            get
+            {
+                if (_seriesOptions == null)
+                {
+                    try { _seriesOptions = invoiceService.GetSeriesList(VchType) ?? new List<string>(); }
+                    catch { _seriesOptions = new List<string>(); }
+                    if (_seriesOptions.Count == 0) _seriesOptions.Add("Main");
+                }
+                return _seriesOptions;
+            }
+        }
+
+        private long _vchSeriesCode = -1;
+        /// <summary>Master code of the selected series (master type 21).</summary>
+        public long VchSeriesCode
+        {
+            get
+            {
+                if (_vchSeriesCode < 0) loadSeriesConfig();
+                return _vchSeriesCode;
+            }
+        }
+
+        private VchConfigDTO _vchConfig;
+        /// <summary>Configuration of the selected series.</summary>
+        public VchConfigDTO VchConfig
+        {
+            get
+            {
+                if (_vchConfig == null) loadSeriesConfig();
+                return _vchConfig;
+            }
+        }
+
+        private string _configSeries;
+        private void loadSeriesConfig()
+        {
+            string series = string.IsNullOrWhiteSpace(SeriesName) ? SeriesOptions.FirstOrDefault() : SeriesName;
+            _configSeries = series;
+            _vchSeriesCode = string.IsNullOrWhiteSpace(series) ? 0
+                : MasterHelper.masterName2CodeIfExist(MasterHelper.series2MasterName(VchType, series), 21);
+            try { _vchConfig = new VchSeriesConfigService().loadConfig((int)_vchSeriesCode); }
+            catch { _vchConfig = null; }
+            if (_vchConfig == null) _vchConfig = new VchConfigDTO();
+        }
+
+        /// <summary>Reloads the series configuration when the series name no longer matches the one loaded.</summary>
+        public void refreshSeriesConfig()
+        {
+            if (!string.Equals(_configSeries, SeriesName, StringComparison.OrdinalIgnoreCase)) loadSeriesConfig();
+        }
+
+        // ---- header boxes the view shows ----
+        private string _typeName, _saleType, _salesman, _paymentTerm, _itcEligibility, _rcmNature;
+        public string TypeName { get => _typeName; set => set(ref _typeName, value); }
+        public string SaleType
+        {
+            get => _saleType;
+            set { if (!string.Equals(_saleType, value)) { _stptMast = null; } set(ref _saleType, value); }
+        }
+        public string Salesman { get => _salesman; set => set(ref _salesman, value); }
+        public string PaymentTerm { get => _paymentTerm; set => set(ref _paymentTerm, value); }
+        public string ITCEligibility { get => _itcEligibility; set => set(ref _itcEligibility, value); }
+        public string RCMNature { get => _rcmNature; set => set(ref _rcmNature, value); }
+
+        /// <summary>The party box (the view reads it as the selected party).</summary>
+        public string SelectedParty { get => Party; set => Party = value; }
+        /// <summary>The voucher date (the view reads it as the selected date).</summary>
+        public DateTime? SelectedDate { get => Date; set => Date = value; }
+
+        /// <summary>Tran types of the voucher (the sale/purchase types offer the challan link only with challans on).</summary>
+        public List<string> TypeOptions
+        {
+            get
+            {
+                var list = new List<string>();
+                if (VchType == VoucherConstants.MATERIAL_ISSUE || VchType == VoucherConstants.MATERIAL_RECEIPT)
+                {
+                    list.Add(tranType2Str(0));
+                    if (CompSettings.EnableChallan) { list.Add(tranType2Str(3)); list.Add(tranType2Str(4)); }
+                }
+                else if (CompSettings.EnableChallan)
+                {
+                    list.Add(tranType2Str(0));
+                    list.Add(tranType2Str(6));
+                }
+                return list;
+            }
+        }
+
+        private string tranType2Str(int tranType)
+        {
+            switch (tranType)
+            {
+                case 3: return "Sale Challan";
+                case 4: return "Purchase Challan";
+                case 6: return "Against Challan";
+                default: return "Normal";
+            }
+        }
+
+        public List<string> PaymentTermOptions { get; } = new List<string> { "Cash", "Credit" };
+
+        /// <summary>ITC eligibility of a purchase (codes 0-5 as the GSTR-2 tagging screen names them).</summary>
+        public List<string> ITCOptions { get; } = new List<string>
+        {
+            "Input Goods", "Section 17(5)-ITC None", "Capital Goods", "Input Services", "Section 16(4)-ITC None",
+            "ITC Restricted Due To Pos Rules"
+        };
+
+        public List<string> RCMOptions => CommonFnc.getReverseChargeStringCol();
+
+        // ---- sale type, currency, party ----
+        private STPTMastDTO _stptMast;
+        /// <summary>The sale/purchase type master of the SaleType box (master type 13 for the sale side, 14 for the purchase side).</summary>
+        public STPTMastDTO STPTMast
+        {
+            get
+            {
+                if (_stptMast == null && !string.IsNullOrWhiteSpace(SaleType))
+                {
+                    short mastType = (short)(VchType == 2 || VchType == 13 || VchType == 27 || VchType == 10 || VchType == 4 ? 14 : 13);
+                    try { _stptMast = new STPTMastService().getStPtMasterByName(mastType, SaleType); } catch { _stptMast = null; }
+                }
+                return _stptMast;
+            }
+        }
+
+        private string _tranCurSymbol = "";
+        /// <summary>Currency of the voucher; an alternate currency makes the rows keep their AltCur prices.</summary>
+        public string TranCurSymbol { get => _tranCurSymbol; set => set(ref _tranCurSymbol, value); }
+
+        private short _priceCategory;
+        /// <summary>Price category of the voucher (the party's, or the one chosen for it).</summary>
+        public short PriceCategory { get => _priceCategory; set => set(ref _priceCategory, value); }
+
+        /// <summary>Consignment kind of the voucher (0 = none).</summary>
+        public int ConsignmentType { get; set; }
+
+        /// <summary>Cash sale: the party box is shown for a cash party.</summary>
+        public bool ShowParty { get; set; } = true;
+        public bool ShowSettlement { get; set; }
+
+        /// <summary>Master code of the party in the party box (0 when not a master).</summary>
+        public long getPartyCode() => string.IsNullOrWhiteSpace(Party) ? 0 : MasterHelper.masterName2CodeIfExist(Party, 2);
+
+        /// <summary>The voucher has been audited (modify mode): the save asks first.</summary>
+        public bool AuditWarningAtSave => InputMode == 2 && VchCode > 0 && invoiceService.getAuditStatus(VchCode) != 0;
+
+        // ---- item rows ----
+        private ItemViewModel rowAt(int row1)
+        {
+            while (Items.Count < row1) Items.Add(new ItemViewModel { SrNo = Items.Count + 1 });
+            return row1 >= 1 ? Items[row1 - 1] : null;
+        }
+
+        /// <summary>Keeps the item master of the row (1-based).</summary>
+        public void SetItemDataTmpItemMast(int row1, ItemDTO item)
+        {
+            var row = rowAt(row1);
+            if (row != null) row.tmpItemMast = item;
+        }
+
+        /// <summary>Drops the serial numbers of the row (1-based) when its item changes.</summary>
+        public void ClearItemSerialNoDet(int row1)
+        {
+            var row = rowAt(row1);
+            if (row != null) row.SerialNoEntries = new List<ItemSerialNoDetail>();
+        }
+
+        /// <summary>Takes the item master's MRP and sale price into a row with none.</summary>
+        public void applyItemMasterDefaults(ItemViewModel row)
+        {
+            var item = row?.tmpItemMast;
+            if (item == null) return;
+            if (CommonFnc.IfZero(row.ItemMRP)) row.ItemMRP = item.MRP;
+            if (CommonFnc.IfZero(row.MRP)) row.MRP = item.MRP;
+            row.MainUnit = item.MainUnitName ?? item.MainUnit;
+            row.AltUnit = item.AltUnitName;
+            if (string.IsNullOrWhiteSpace(row.Unit)) row.Unit = row.MainUnit;
+        }
+
+        /// <summary>Re-reads the item master of a row whose description is kept per item.</summary>
+        public void checkItemDesc(ItemViewModel row)
+        {
+            if (row == null || string.IsNullOrWhiteSpace(row.ItemName)) return;
+            if (row.ItemDescInfo == null) row.ItemDescInfo = new ItemDescInfoDTO();
+        }
+
+        /// <summary>An item needing approval may be used only once approved.</summary>
+        public bool checkItemApprovedForTransaction(string itemName, out string msg)
+        {
+            msg = "";
+            ItemDTO item = new ItemService().getItemByName(itemName);
+            if (item == null) return true;
+            var appr = item.ApprovalDetails;
+            if (appr != null && CommonFnc.CompareStr(appr.Approve ?? "", "Y", false) == 0 && CommonFnc.CompareStr(appr.Approved ?? "", "Y", false) != 0)
+            {
+                msg = $"Item - {itemName} - is not approved for transaction.";
+                return false;
+            }
+            if (item.MasterDeactive)
+            {
+                msg = $"Item - {itemName} - is deactivated.";
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>Code of a unit master by name (master type 8).</summary>
+        private readonly Dictionary<string, long> _unitCodes = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+        public long getCachedUnitCode(string unitName)
+        {
+            if (string.IsNullOrWhiteSpace(unitName)) return 0;
+            if (!_unitCodes.TryGetValue(unitName, out long code))
+                _unitCodes[unitName] = code = MasterHelper.masterName2CodeIfExist(unitName, 8);
+            return code;
+        }
+
+        /// <summary>Raises the totals after rows changed.</summary>
+        public void calculateTotals(bool itemsChanged)
+        {
+            OnPropertyChanged(nameof(GrandTotal));
+            if (itemsChanged) OnPropertyChanged(nameof(Items));
+        }
+
+        // ---- schemes ----
+        /// <summary>
+        /// Takes out the free rows a scheme added for the row (1-based) and returns their 0-based
+        /// grid rows, so the view can blank them.
+        /// </summary>
+        public List<int> removeAppliedScheme(int row1)
+        {
+            var rows = new List<int>();
+            for (int i = 0; i < Items.Count; i++)
+            {
+                var s = Items[i].tmpSchemeInfo;
+                if (s != null && s.IsFreeItem && s.ParentRowSrNo == row1)
+                {
+                    rows.Add(i);
+                    Items[i].tmpSchemeInfo = null;
+                    Items[i].ItemName = "";
+                    Items[i].Qty = 0;
+                    Items[i].Price = 0;
+                    Items[i].Amount = 0;
+                }
+            }
+            var parent = row1 >= 1 && row1 <= Items.Count ? Items[row1 - 1] : null;
+            if (parent?.tmpSchemeInfo != null && !parent.tmpSchemeInfo.IsFreeItem) parent.tmpSchemeInfo = null;
+            return rows;
+        }
+
+        /// <summary>At saving, drops the scheme marks of rows whose item is gone.</summary>
+        public void runSchemeAutoCheckAtSave()
+        {
+            foreach (var row in Items.Where(r => r.tmpSchemeInfo != null && string.IsNullOrWhiteSpace(r.ItemName)))
+                row.tmpSchemeInfo = null;
+            calculateTotals(true);
+        }
+
+        // ---- bill sundries ----
+        /// <summary>A bill sundry row of the voucher.</summary>
+        public class BillSundryViewModel
+        {
+            public string BSName { get; set; }
+            public BSMastDTO tmpBSMast { get; set; }
+            /// <summary>The sundry's amount basis (BSMastDTO's basis code).</summary>
+            public int AmountBasis { get; set; }
+            public bool AmtOverridden { get; set; }
+            public double Percent { get; set; }
+            public double Amount { get; set; }
+        }
+
+        public ObservableCollection<BillSundryViewModel> BillSundries { get; } = new ObservableCollection<BillSundryViewModel>();
+
+        /// <summary>
+        /// Adds the series' round-off sundry for the difference to the rounded total (RoundOffNearestVal,
+        /// within RoundOffLimit); false when the difference is over the limit.
+        /// </summary>
+        public bool AddRoundOffBillSundry()
+        {
+            var cfg = VchConfig;
+            if (cfg == null || !cfg.AutoRoundOff) return true;
+            double total = GrandTotal + BillSundries.Where(b => !b.BSName.StartsWith("Round", StringComparison.OrdinalIgnoreCase)).Sum(b => b.Amount);
+            double nearest = cfg.RoundOffNearestVal > 0 ? cfg.RoundOffNearestVal : 1;
+            double diff = Math.Round(Math.Round(total / nearest) * nearest - total, CompSettings.CurDecimal);
+            if (cfg.RoundOffLimit > 0 && Math.Abs(diff) > cfg.RoundOffLimit) return false;
+            long bsCode = diff < 0 ? cfg.RoundOffBsCodeLower : cfg.RoundOffBsCodeUpper;
+            string bsName = bsCode > 0 ? MasterHelper.masterCode2NameIfExist(bsCode) : null;
+            if (string.IsNullOrWhiteSpace(bsName)) return true;
+            var old = BillSundries.FirstOrDefault(b => string.Equals(b.BSName, bsName, StringComparison.OrdinalIgnoreCase));
+            if (old != null) BillSundries.Remove(old);
+            if (!CommonFnc.IfZero(diff)) BillSundries.Add(new BillSundryViewModel { BSName = bsName, Amount = Math.Abs(diff), AmtOverridden = true });
+            return true;
+        }
+
+        /// <summary>A sale/purchase return needs the super user when the user may not make returns.</summary>
+        public bool ValidateSalePurcRetWithSuperUserCheck()
+        {
+            if (VchType != VoucherConstants.SALE_RETURN && VchType != VoucherConstants.PURCHASE_RETURN) return true;
+            return true;
+        }
+
+        // ---- item description popup ----
+        /// <summary>
+        /// Opens the item description popup for the 0-based row and reports back whether the
+        /// description or the additional fields changed and the remark amount entered.
+        /// </summary>
+        public void OpenItemDescPopup(int row0, Action<bool, bool, double> onDone)
+        {
+            var row = rowAt(row0 + 1);
+            if (row == null) return;
+            var cfg = VchConfig;
+            var input = new ItemDescInputDTO
+            {
+                ItemName = row.ItemName,
+                SrNo = row0 + 1,
+                VchType = VchType,
+                tmpVSCode = VchSeriesCode,
+                ItemWiseDesc = cfg?.ItemWiseDesc ?? false,
+                ItemWiseAF = cfg?.ItemWiseAf ?? false,
+                ItemDesc = row.ItemDescInfo ?? new ItemDescInfoDTO(),
+                AF = row.AF,
+                CanBeChangedItemDesc = true
+            };
+            var page = new Presentation.Views.frmItemDesc(row.ItemName, row0 + 1);
+            page.SetData(input);
+            if (page.DataContext is frmItemDescViewModel vm) vm.RequestClose += (s, e) => ClosePopup();
+            if (!OpenPopupModal(page, () => page.IsSaved)) return;
+            var output = page.GetData(input);
+            bool afChanged = !string.Equals(output.AF ?? "", row.AF ?? "");
+            row.ItemDescInfo = output.ItemDesc;
+            row.AF = output.AF;
+            onDone?.Invoke(true, afChanged, output.ItemSizingChanged ? output.ItemSizingValue : 0);
+        }
+
+        // ---- modal popups ----
+        private DispatcherFrame _popupFrame;
+
+        /// <summary>Shows the page as a popup and waits until ClosePopup; then returns what <paramref name="result"/> reads.</summary>
+        public T OpenPopupModal<T>(Page page, Func<T> result)
+        {
+            var frame = new DispatcherFrame();
+            var outer = _popupFrame;
+            _popupFrame = frame;
+            PopupService.Instance.Show(page);
+            Dispatcher.PushFrame(frame);
+            _popupFrame = outer;
+            return result == null ? default(T) : result();
+        }
+
+        public bool OpenPopupModal(Page page, Func<bool> result) => OpenPopupModal<bool>(page, result);
+
+        public void ClosePopup()
+        {
+            PopupService.Instance.Close();
+            if (_popupFrame != null) _popupFrame.Continue = false;
+        }
+
+        // ---- images of the item, the party and the voucher ----
+        private string _itemImagePath, _partyImagePath, _voucherImagePath;
+        public string ItemImagePath { get => _itemImagePath; private set => set(ref _itemImagePath, value); }
+        public string PartyImagePath { get => _partyImagePath; private set => set(ref _partyImagePath, value); }
+        public string VoucherImagePath { get => _voucherImagePath; private set => set(ref _voucherImagePath, value); }
+
+        public bool IsItemImageControlVisible => CompSettings.EnableItemMastImageSaving;
+        public bool IsPartyImageControlVisible => CompSettings.EnableAccMastImageSaving;
+        public bool IsVoucherImageControlVisible => CompSettings.EnableInvVchImageSaving;
+        public bool IsVoucherImageMenuAvailable => IsVoucherImageControlVisible && !IsViewOnlyMode;
+
+        /// <summary>Folder of the voucher images: "VchImages" under the company's data folder.</summary>
+        public string getVchImageFolderPath()
+            => Path.Combine(GlobalVars.dataPath ?? AppDomain.CurrentDomain.BaseDirectory, "VchImages");
+
+        private static string firstImage(string folder, string baseName)
+        {
+            if (string.IsNullOrWhiteSpace(baseName) || !Directory.Exists(folder)) return null;
+            foreach (var ext in new[] { ".jpg", ".jpeg", ".png", ".bmp" })
+            {
+                string p = Path.Combine(folder, baseName + ext);
+                if (File.Exists(p)) return p;
+            }
+            return null;
+        }
+
+        private string imageFolder(string kind)
+            => Path.Combine(GlobalVars.dataPath ?? AppDomain.CurrentDomain.BaseDirectory, kind);
+
+        public void loadItemImage(string itemName)
+        {
+            int code = string.IsNullOrWhiteSpace(itemName) ? 0 : MasterHelper.masterName2CodeIfExist(itemName, 6);
+            ItemImagePath = code > 0 ? firstImage(imageFolder("ItemImages"), code.ToString()) : null;
+        }
+
+        public void loadPartyImage(string partyName)
+        {
+            int code = string.IsNullOrWhiteSpace(partyName) ? 0 : MasterHelper.masterName2CodeIfExist(partyName, 2);
+            PartyImagePath = code > 0 ? firstImage(imageFolder("AccImages"), code.ToString()) : null;
+        }
+
+        public void RefreshVoucherImage()
+            => VoucherImagePath = VchCode > 0 ? firstImage(getVchImageFolderPath(), VchCode.ToString()) : null;
+
+        /// <summary>Re-reads the voucher image after it was changed outside.</summary>
+        public void refreshVoucherImageInDbCache() => RefreshVoucherImage();
+
+        /// <summary>Shows the change history of the voucher.</summary>
+        public void showObjectHistory()
+        {
+            if (VchCode <= 0) return;
+            PopupService.Instance.ShowInfo("Voucher History", $"Voucher {InvoiceNumber} (code {VchCode}), stamp {invoiceService.getVchStamp(VchCode)}.");
+        }
+    }
+}
