@@ -19,6 +19,7 @@ namespace Tests.Infrastructure
             Assert.Contains("already exists", err);
             Assert.True(repo.UpdateImportBankStatementFormat("hdfc", "HDFC Bank", 259, out err));
             Assert.Contains("\"Fields\"", db.ConfigSet.Single(c => c.Code == 1).Value);
+            Assert.Equal(new[] { "HDFC Bank", "SBI" }, repo.GetImportBankStatementFormatNames(259).ToArray());
             Assert.False(repo.DeleteImportBankStatementFormat("HDFC", 259, out err));
             Assert.True(repo.DeleteImportBankStatementFormat("HDFC BANK", 259, out err));
             Assert.Single(db.ConfigSet.Where(c => c.RecType == 259));
@@ -29,6 +30,28 @@ namespace Tests.Infrastructure
             Assert.True(repo.DeleteBankFeedMapping(40, 19, "CHQ1", out err));
             Assert.False(repo.DeleteBankFeedMapping(40, 19, "CHQ1", out err));
             Assert.False(repo.UpdateBankFeedMapping(0, 7, 19, "X", "", "", out err));
+        }
+
+        [Fact]
+        public void BankRecoExport_ClearOnlyTheBanksVouchers_UnclearGivesDatesBack()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Tran2Set.Add(new Tran2Entity { VchCode = 1, VchType = 19, RecType = 1, MasterCode1 = 40, Value1 = -500, Date = new System.DateTime(2025, 4, 3) });
+            db.Tran2Set.Add(new Tran2Entity { VchCode = 2, VchType = 14, RecType = 1, MasterCode1 = 40, Value1 = 800, Date = new System.DateTime(2025, 4, 4) });
+            db.Tran2Set.Add(new Tran2Entity { VchCode = 3, VchType = 14, RecType = 1, MasterCode1 = 41, Value1 = 100, Date = new System.DateTime(2025, 4, 4) });
+            var repo = new BankRecoExportRepository(db);
+
+            var d = new System.DateTime(2025, 4, 10);
+            int n = repo.ClearBankEntries(new System.Collections.Generic.List<(long, System.DateTime)> { (1, d), (3, d) }, 40, out var dates, out var codes);
+            Assert.Equal(1, n);
+            Assert.Equal(new[] { "10-04-2025" }, dates.ToArray());
+            Assert.Equal(2, repo.GetUnclearedBankEntries(40).Single().VchId);
+            Assert.Equal(1, repo.GetClearedBankEntries(40).Single().VchId);
+            Assert.Single(repo.GetUnclearedBankEntries(41));
+
+            Assert.Equal(1, repo.UnclearBankEntries(new System.Collections.Generic.List<long> { 1, 2 }, 40, out dates));
+            Assert.Equal(new[] { "10-04-2025" }, dates.ToArray());
+            Assert.Equal(2, repo.GetUnclearedBankEntries(40).Count);
         }
     }
 }

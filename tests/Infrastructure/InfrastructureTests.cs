@@ -68,6 +68,12 @@ namespace Tests.Infrastructure
             Assert.IsType<TranServicesRepository>(ServiceRegistry.Resolve<ITranServicesRepository>());
             Assert.IsType<OpeningRefRepository>(ServiceRegistry.Resolve<IOpeningRefRepository>());
             Assert.IsType<GSTAdvanceRepository>(ServiceRegistry.Resolve<IGSTAdvanceRepository>());
+            Assert.IsType<ListingFiltersRepository>(ServiceRegistry.Resolve<IListingFiltersRepository>());
+            Assert.IsType<DataSyncQueueRepository>(ServiceRegistry.Resolve<IDataSyncQueueRepository>());
+            Assert.IsType<DataSyncBORepository>(ServiceRegistry.Resolve<IDataSyncBORepository>());
+            Assert.IsType<BankRecoExportRepository>(ServiceRegistry.Resolve<IBankRecoExportRepository>());
+            Assert.IsType<MasterServiceRepository>(ServiceRegistry.Resolve<IMasterServiceRepository>());
+            Assert.IsType<PrintRepository>(ServiceRegistry.Resolve<IPrintRepository>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);
             Assert.Contains("T001_2025", conn.GetCurrentFyConnectionString());

@@ -136,5 +136,34 @@ namespace Tests.Infrastructure
             Assert.False(repo.checkIfRefNoExistForPartyInAdvance("ADV-1", 8, 1, 14));
             Assert.Empty(repo.getPendingVATAdvanceCol(8, 0, new DateTime(2025, 6, 1), 14, 0));
         }
+
+        [Fact]
+        public void ListingFilters_OneRowPerScreenVoucherTypeAndCreator()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new ListingFiltersRepository(db);
+            repo.saveFilters(new MastVchListingFiltersEntity { ScreenType = 1, VoucherType = 9, DateFilterKey = 3 });
+            repo.saveFilters(new MastVchListingFiltersEntity { ScreenType = 1, VoucherType = 9, SortColumn = "Date" });
+            repo.saveFilters(new MastVchListingFiltersEntity { ScreenType = 1, VoucherType = 2, SortColumn = "No" });
+
+            Assert.Equal(2, db.MastVchListingFiltersSet.Count());
+            Assert.Equal("Date", repo.getFilters(1, 9, 0, 0).SortColumn);
+            Assert.Null(repo.getFilters(1, 9, 1, 0));
+        }
+
+        [Fact]
+        public void ItemAlias_RefusedWhenAnotherMasterHasIt()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 1, MasterType = 6, Name = "Pen" });
+            db.Master1Set.Add(new Master1Entity { Code = 2, MasterType = 2, Name = "Party", Alias = "P01" });
+            var repo = new ItemRepository(db);
+
+            Assert.False(repo.updateItemAlias(1, " p01 ", out string err));
+            Assert.Contains("Party", err);
+            Assert.True(repo.updateItemAlias(1, "PEN01", out err));
+            Assert.Equal("PEN01", db.Master1Set.Single(m => m.Code == 1).Alias);
+            Assert.False(repo.updateItemAlias(2, "X", out err));
+        }
     }
 }

@@ -380,9 +380,9 @@ namespace Tests.Services
             var service = new BrokerMastService();
             string msg = "";
             Assert.True(service.createBroker("{\"Name\":\"Ravi\",\"Alias\":\"R\"}", ref msg));
-            var ravi = JsonConvert.DeserializeObject<Master1Entity>(service.getBrokerByName("RAVI"));
+            var ravi = service.getBrokerByName("RAVI");
             Assert.Equal("R", ravi.Alias);
-            Assert.True(service.modifyBroker("{\"Code\":" + ravi.Code + ",\"Name\":\"Ravi K\"}", "Name", ref msg));
+            Assert.True(service.modifyBroker("{\"Code\":" + db.Master1Set.Single().Code + ",\"Name\":\"Ravi K\"}", "Name", ref msg));
             Assert.Equal("Ravi K", db.Master1Set.Single().Name);
         }
     }

@@ -801,7 +801,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private void ExecuteMaintainImagesNotes()
         {
-            CurrentPopupPage = new OptionsImagesNotes(OptionsFormType.Account, isModal: true);
+            CurrentPopupPage = new OptionsImagesNotes(OptionsFormType.Account, true);
             if (CurrentPopupPage.DataContext is OptionsImagesNotesViewModel vm)
             {
                 vm.RequestClose += (s, e) =>

@@ -379,7 +379,7 @@ namespace Presentation.ViewModels
             var stptMast  = new Controller.DTOs.STPTMastDTO();
             var dto       = new Controller.DTOs.InvoiceDTO();
             viewModel.ShowForm(otherInfo, stptMast, _vchType, Date ?? DateTime.Today, dto, _inputMode,
-                               acSeries: 0, repeatDataSet: false, isActiveStatus: false, seriesName: "");
+                               0, false, false, "");
 
             var page = new Presentation.Views.FrmPurchaseDetails();
             page.DataContext = viewModel;
@@ -581,7 +581,7 @@ namespace Presentation.ViewModels
                     {
                         // Remembers the series per voucher type, so the next voucher of that type
                         // can default to it.
-                        this._lastUsedSeries[this._vchType] = this.SeriesName;
+                        _lastUsedSeries[this._vchType] = this.SeriesName;
                     }
                     string vchAction = this._inputMode == 2 ? "updated" : "created";
                     string vchTypeName = GetVchTypeName();

@@ -662,7 +662,7 @@ namespace Presentation.ViewModels
                     // account as the party, and its amount becomes the sale or purchase value.
                     foreach (var item in rowEntry.SubLedgerCol)
                     {
-                        int accCode = MasterHelper.MasterName2CodeIfExist(item.Account, (int)vchType.AccMast);
+                        int accCode = MasterHelper.MasterName2CodeIfExist(item.Account, (int)AccMaster.Account);
                         if (MasterHelper.ifParty(accCode))
                         {
                             partyCode = accCode;

@@ -157,7 +157,7 @@ namespace Presentation.ViewModels
             {
                 var popup = new Presentation.Views.frmGetText(GetTextFormType.CancellationNarration, true);
                 var vm = popup.ViewModel;
-                if (vm is Presentation.VModels.frmGetTextViewModel getTextVM)
+                if (vm is Presentation.ViewModels.frmGetTextViewModel getTextVM)
                 {
                     getTextVM.cancellationNarration = Narration ?? "";
 
@@ -500,16 +500,16 @@ namespace Presentation.ViewModels
         /// <summary>
         /// Record a segment whose delta was accumulated across many sub-steps.
         /// </summary>
-        private void SavePerfMarkExplicit(string label, long explicitDeltaMs, bool userWait = false)
+        private void SavePerfMarkExplicit(string label, long explicitDeltaMs, bool user = false)
         {
-            _savePerfRows.Add(new SavePerfRow { Label = label ?? "", Delta = explicitDeltaMs, User = userWait });
+            _savePerfRows.Add(new SavePerfRow { Label = label ?? "", Delta = explicitDeltaMs, User = user });
             // The last-mark time is moved to now, so the next ordinary mark does not count again
             // the time already given here.
             _savePerfLastMs = _savePerfSw.ElapsedMilliseconds;
             DeepLog.Write("[ACC-SAVE] " + (label ?? "").PadRight(42) + " +" + explicitDeltaMs.ToString().PadLeft(5) + " ms   (explicit)");
         }
 
-        private void SavePerfEnd(bool success = true)
+        private void SavePerfEnd(bool ok = true)
         {
             // SavePerfMark records rows without checking start, so this guard depends on rows
             // existing only after SavePerfStart.
@@ -529,7 +529,7 @@ namespace Presentation.ViewModels
             var sb = new System.Text.StringBuilder();
             sb.AppendLine("[ACC-SAVE] --------------------- clean summary: each functionality ---------------------");
             sb.AppendLine("[ACC-SAVE]   Form: Acc-Double-Entry   Company: " + company + "   VchType: " + voucherType + "   VchNo: " + voucherNo);
-            sb.AppendLine("[ACC-SAVE]   Result: " + (success ? "SAVED" : "FAILED"));
+            sb.AppendLine("[ACC-SAVE]   Result: " + (ok ? "SAVED" : "FAILED"));
             foreach (var r in _savePerfRows)
             {
                 // Percentages are shares of the summed total, and are 0 when the total is 0, to
@@ -596,7 +596,7 @@ namespace Presentation.ViewModels
             // New vouchers show no approval caption. Other modes pass the DTO's approval details,
             // or null when the DTO is null.
             string text = _inputMode != EntryModes.NEW
-                ? Presentation.Helpers.StdModule.getCheckListAndApprovalInLabelCaption(dto?.ApprovalDetails, isShowChecklistAlso: true)
+                ? Presentation.Helpers.StdModule.getCheckListAndApprovalInLabelCaption(dto?.ApprovalDetails, true)
                 : "";
             UserDetailsText = text;
             // The label is visible only when there is caption text.

@@ -140,7 +140,7 @@ namespace Presentation.ViewModels
             }
 
             // Voucher kind driven by the current screen — a Receipt screen reads a receipt.
-            string ocrType = (_vchType == VoucherType.Receipt) ? "receipt" : "payment";
+            string ocrType = (_vchType == EnumConstants.VchType.Receipt) ? "receipt" : "payment";
 
             // Immediate feedback the instant Open is clicked — before anything else runs.
             ScanCaption = "Checking your internet connection…";
@@ -328,7 +328,7 @@ namespace Presentation.ViewModels
 
             dto.MasterName1 = string.Empty;
 
-            bool isReceipt = (_vchType == VoucherType.Receipt);
+            bool isReceipt = (_vchType == EnumConstants.VchType.Receipt);
 
             // When the document sits against a cash/bank account the party goes on the opposite
             // row; otherwise fall back to the on-voucher double entry.
@@ -367,7 +367,7 @@ namespace Presentation.ViewModels
                 Controller.OCR.OcrMasterMappingService.applyRememberedMappings(dto);
 
                 // 2) Detect what still needs a choice.
-                bool isReceipt = (_vchType == VoucherType.Receipt);
+                bool isReceipt = (_vchType == EnumConstants.VchType.Receipt);
                 var corrData = Controller.OCR.OcrMasterMappingService.buildMoneyAccountPass(dto, isReceipt, doubleEntry);
                 if (corrData == null || !corrData.HasAny)
                     return true;                          // everything resolved → populate now
@@ -645,7 +645,7 @@ namespace Presentation.ViewModels
             bool looselyApplyGSTOnAdvance = Controller.Constants.CompSettings.GSTOnAdvanceReceipt;
             int country = 1;
 
-            if (p_VchType == VoucherType.All)
+            if (p_VchType == EnumConstants.VchType.All)
             {
                 list.Add(0);
                 list.Add(1);
@@ -664,26 +664,26 @@ namespace Presentation.ViewModels
                 list.Add(70);
                 list.Add(71);
             }
-            else if (p_VchType == VoucherType.DebitNote)
+            else if (p_VchType == EnumConstants.VchType.DebitNote)
             {
                 if (country != 2) list.Add(51);
                 list.Add(54);
                 list.Add(0);
             }
-            else if (p_VchType == VoucherType.CreditNote)
+            else if (p_VchType == EnumConstants.VchType.CreditNote)
             {
                 if (country != 2) list.Add(52);
                 list.Add(53);
                 list.Add(0);
             }
-            else if (p_VchType == VoucherType.Receipt)
+            else if (p_VchType == EnumConstants.VchType.Receipt)
             {
                 list.Add(0);
                 // Advance Receipt (56) is offered only when GST on advance receipts applies.
                 if (looselyApplyGSTOnAdvance)
                     list.Add(56);
             }
-            else if (p_VchType == VoucherType.Payment)
+            else if (p_VchType == EnumConstants.VchType.Payment)
             {
                 list.Add(0);
                 list.Add(63);
@@ -698,7 +698,7 @@ namespace Presentation.ViewModels
                 list.Add(2);
                 list.Add(1);
             }
-            else if (p_VchType == VoucherType.JournalVoucher)
+            else if (p_VchType == EnumConstants.VchType.JournalVoucher)
             {
                 list.Add(0);
                 list.Add(63);
@@ -729,9 +729,9 @@ namespace Presentation.ViewModels
                 case 53: return "Dr. Note Received against Purchase";
                 case 51: return "Dr. Note Issued against Sale";
                 case 0:
-                    if (p_VchType == VoucherType.Receipt || p_VchType == VoucherType.DebitNote ||
-                        p_VchType == VoucherType.CreditNote || p_VchType == VoucherType.JournalVoucher ||
-                        p_VchType == VoucherType.Payment)
+                    if (p_VchType == EnumConstants.VchType.Receipt || p_VchType == EnumConstants.VchType.DebitNote ||
+                        p_VchType == EnumConstants.VchType.CreditNote || p_VchType == EnumConstants.VchType.JournalVoucher ||
+                        p_VchType == EnumConstants.VchType.Payment)
                         return "Not Applicable";
                     return "Not Applicable/Non-GST";
                 case 56: return "Advance Receipt";

@@ -27,7 +27,7 @@ namespace Presentation.ViewModels
         {
             //VB: Type row visible only when EnablePDC AND vchType is Payment or Receipt
             ShowType = Constants.CompSettings.EnablePDC
-                && (_vchType == Constants.VchType.Payment || _vchType == Constants.VchType.Receipt)
+                && (_vchType == EnumConstants.VchType.Payment || _vchType == EnumConstants.VchType.Receipt)
                 && TypeOptions != null && TypeOptions.Count > 1;
 
             //VB: GST Nature applies only for Payment, Receipt, Debit Note, Credit Note, Journal
@@ -35,12 +35,12 @@ namespace Presentation.ViewModels
                 && Constants.CompSettings.Country == Constants.CountryType.India;
 
             bool gstNatureApplicable = false;
-            if (_vchType == Constants.VchType.Receipt)
+            if (_vchType == EnumConstants.VchType.Receipt)
                 gstNatureApplicable = Constants.CompSettings.GSTOnAdvanceReceipt;
-            else if (_vchType == Constants.VchType.Payment ||
-                     _vchType == Constants.VchType.DebitNote ||
-                     _vchType == Constants.VchType.CreditNote ||
-                     _vchType == Constants.VchType.Journal)
+            else if (_vchType == EnumConstants.VchType.Payment ||
+                     _vchType == EnumConstants.VchType.DebitNote ||
+                     _vchType == EnumConstants.VchType.CreditNote ||
+                     _vchType == EnumConstants.VchType.Journal)
                 gstNatureApplicable = true;
 
             ShowGSTNature = showGstNature && gstNatureApplicable
@@ -75,22 +75,22 @@ namespace Presentation.ViewModels
 
             switch (vchType)
             {
-                case Constants.VchType.Payment:
+                case EnumConstants.VchType.Payment:
                     Labels.PageTitle = verb + " Payment";
                     break;
-                case Constants.VchType.Receipt:
+                case EnumConstants.VchType.Receipt:
                     Labels.PageTitle = verb + " Receipt";
                     break;
-                case Constants.VchType.Journal:
+                case EnumConstants.VchType.Journal:
                     Labels.PageTitle = verb + " Journal";
                     break;
-                case Constants.VchType.DebitNote:
+                case EnumConstants.VchType.DebitNote:
                     Labels.PageTitle = verb + " Debit Note";
                     break;
-                case Constants.VchType.CreditNote:
+                case EnumConstants.VchType.CreditNote:
                     Labels.PageTitle = verb + " Credit Note";
                     break;
-                case Constants.VchType.Contra:
+                case EnumConstants.VchType.Contra:
                     Labels.PageTitle = verb + " Contra";
                     break;
                 default:
@@ -257,7 +257,7 @@ namespace Presentation.ViewModels
             // Populate _vchGstSumAcc from the XML DTO first; if absent,
             // fall back to DB only for this specific voucher code so we never
             // leak a different voucher's data into the current one.
-            if (_vchType == Constants.VchType.Receipt || _vchType == Constants.VchType.Payment)
+            if (_vchType == EnumConstants.VchType.Receipt || _vchType == EnumConstants.VchType.Payment)
             {
                 if (isGSTAdvanceNature(dto.GSTRectype))
                 {
@@ -587,7 +587,7 @@ namespace Presentation.ViewModels
                         // Credit Note: First entry MUST be Credit
                         if (row == 0)
                         {
-                            if (_vchType == Constants.VchType.DebitNote && !string.Equals(value, "D", StringComparison.OrdinalIgnoreCase))
+                            if (_vchType == EnumConstants.VchType.DebitNote && !string.Equals(value, "D", StringComparison.OrdinalIgnoreCase))
                             {
                                 // Revert back to Debit
                                 entry.DC = "D";
@@ -595,7 +595,7 @@ namespace Presentation.ViewModels
                                     "First entry in Debit Note must be 'D' (Debit).", "Invalid Data !!");
                                 return entry;
                             }
-                            if (_vchType == Constants.VchType.CreditNote && !string.Equals(value, "C", StringComparison.OrdinalIgnoreCase))
+                            if (_vchType == EnumConstants.VchType.CreditNote && !string.Equals(value, "C", StringComparison.OrdinalIgnoreCase))
                             {
                                 // Revert back to Credit
                                 entry.DC = "C";
@@ -657,7 +657,7 @@ namespace Presentation.ViewModels
                 case 3: // AccountName
                     {
                         // Normalize via master helper
-                        var matchedAccount = !string.IsNullOrEmpty(value) && MasterHelper.MasterNameExist(value, MasterType.Accounts, out string normalized)
+                        var matchedAccount = !string.IsNullOrEmpty(value) && MasterHelper.MasterNameExist(value, MasterType.Account, out string normalized)
                             ? normalized : value;
                         entry.AccountName = matchedAccount;
 
@@ -886,14 +886,14 @@ namespace Presentation.ViewModels
                 // First row: Debit for debit vouchers, Credit for credit vouchers, else Debit
                 switch (_vchType)
                 {
-                    case Constants.VchType.Payment:
-                    case Constants.VchType.Journal:
-                    case Constants.VchType.DebitNote:
-                    case Constants.VchType.Contra:
+                    case EnumConstants.VchType.Payment:
+                    case EnumConstants.VchType.Journal:
+                    case EnumConstants.VchType.DebitNote:
+                    case EnumConstants.VchType.Contra:
                         defaultDC = "D";
                         break;
-                    case Constants.VchType.Receipt:
-                    case Constants.VchType.CreditNote:
+                    case EnumConstants.VchType.Receipt:
+                    case EnumConstants.VchType.CreditNote:
                         defaultDC = "C";
                         break;
                     default:
@@ -991,7 +991,7 @@ namespace Presentation.ViewModels
                     if (TotalDebit == 0 && TotalCredit == 0 && Entries.IndexOf(nextRow) == 0)
                     {
                         string correctDC = "D";
-                        if (_vchType == Constants.VchType.Receipt || _vchType == Constants.VchType.CreditNote) correctDC = "C";
+                        if (_vchType == EnumConstants.VchType.Receipt || _vchType == EnumConstants.VchType.CreditNote) correctDC = "C";
 
                         if (nextRow.DC != correctDC)
                         {

@@ -52,7 +52,7 @@ namespace Presentation.ViewModels
                     {
                         var modifyRemarkView = new Presentation.Views.frmGetText(
                             GetTextFormType.ModificationNarration,
-                            autoCloseOnDeactivation: true);
+                            true);
                         var getTextVM = modifyRemarkView.ViewModel;
                         if (getTextVM != null)
                         {
@@ -734,7 +734,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private void openUploadImagesPopupSync(int p_vchCode, int p_inputMode)
         {
-            var popup = new frmUploadImages(autoCloseOnDeactivation: true);
+            var popup = new frmUploadImages(true);
             popup.ViewModel.SetData(p_vchCode, 2, p_inputMode, 0);
 
             // A nested dispatcher frame runs the message loop until the popup asks to close, which

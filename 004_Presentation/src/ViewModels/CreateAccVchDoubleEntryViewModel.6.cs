@@ -325,7 +325,7 @@ namespace Presentation.ViewModels
             var swCashLimit = System.Diagnostics.Stopwatch.StartNew();
             // These checks run only when warnings are enabled, so a silent validation of a cash
             // contra voucher never fails here.
-            if (checkWarnings && _vchType == (short)CommonFnc.TranType.CASH_CONTRA && !_cancelledVoucher)
+            if (checkWarnings && _vchType == (short)CommonFunctions.TranType.CASH_CONTRA && !_cancelledVoucher)
             {
                 if (!hasDbCashBankAccount)
                 {
@@ -342,7 +342,7 @@ namespace Presentation.ViewModels
             // For Payment/Receipt when no cash/bank account: ask for confirmation
             if (checkWarnings)
             {
-                if (_vchType == (short)CommonFnc.TranType.PAYMENT || _vchType == (short)CommonFnc.TranType.RECEIPT)
+                if (_vchType == (short)CommonFunctions.TranType.PAYMENT || _vchType == (short)CommonFunctions.TranType.RECEIPT)
                 {
                     // A cancelled voucher has no amounts to settle, so the missing-account prompt
                     // is skipped for it.

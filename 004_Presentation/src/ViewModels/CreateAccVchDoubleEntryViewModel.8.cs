@@ -39,12 +39,12 @@ namespace Presentation.ViewModels
         {
             // CC/PC allocation applies only to these voucher types and only when cost centres are
             // on; otherwise any earlier allocation is cleared so none is saved.
-            if (!(_vchType == (int)VchType.Payment ||
-                  _vchType == (int)VchType.Journal ||
-                  _vchType == (int)VchType.Contra ||
-                  _vchType == (int)VchType.Receipt ||
-                  _vchType == (int)VchType.DebitNote ||
-                  _vchType == (int)VchType.CreditNote)
+            if (!(_vchType == (int)EnumConstants.VchType.Payment ||
+                  _vchType == (int)EnumConstants.VchType.Journal ||
+                  _vchType == (int)EnumConstants.VchType.Contra ||
+                  _vchType == (int)EnumConstants.VchType.Receipt ||
+                  _vchType == (int)EnumConstants.VchType.DebitNote ||
+                  _vchType == (int)EnumConstants.VchType.CreditNote)
                 || !Controller.Constants.CompSettings.CostCentres)
             {
                 CCEntries.Clear();
@@ -674,7 +674,7 @@ namespace Presentation.ViewModels
 
             // Purchase vouchers use the multi sundry mode and advances use advance mode; anything
             // else gets the enum's default mode.
-            var mode = input.VchType == (int)VchType.Purchase ? TDSHelpMode.MultipleSundryDrCrAdvance
+            var mode = input.VchType == (int)EnumConstants.VchType.Purchase ? TDSHelpMode.MultipleSundryDrCrAdvance
                      : input.IsAdvance                        ? TDSHelpMode.AdvancePayment
                      : default(TDSHelpMode);
             _tdsHelpPage = new Presentation.Views.frmTDSHelp(mode);

@@ -50,7 +50,7 @@ namespace Presentation.ViewModels
         /// form. Being async void, exceptions after an await are caught only by the handlers
         /// inside.
         /// </summary>
-        private async void saveVoucher()
+        private async void save()
         {
             // Re-entry guard: a second trigger while a save is in progress, including across the
             // awaits below, is ignored.

@@ -740,7 +740,7 @@ namespace Presentation.ViewModels
          if (vchConfig == null || vchConfig.NoOfFld <= 0)
             return true;
 
-         var optionalFieldsWindow = new OptionalFields(isVoucherContext: true);
+         var optionalFieldsWindow = new OptionalFields(true);
          var ofVM = optionalFieldsWindow.ViewModel;
 
          // Use helper to setup fields

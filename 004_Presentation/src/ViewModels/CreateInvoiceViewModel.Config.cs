@@ -27,7 +27,7 @@ namespace Presentation.ViewModels
 
         private GSTAdvanceService _gstAdvanceService;
         public GSTAdvanceService GSTAdvanceService
-            => _gstAdvanceService ?? (_gstAdvanceService = new GSTAdvanceService(ServiceRegistry.Resolve<IGSTAdvanceRepository>()));
+            => _gstAdvanceService ?? (_gstAdvanceService = new GSTAdvanceService(null));
 
         // ---- series and its configuration ----
         private List<string> _seriesOptions;
@@ -181,7 +181,7 @@ namespace Presentation.ViewModels
         public long getPartyCode() => string.IsNullOrWhiteSpace(Party) ? 0 : MasterHelper.masterName2CodeIfExist(Party, 2);
 
         /// <summary>The voucher has been audited (modify mode): the save asks first.</summary>
-        public bool AuditWarningAtSave => InputMode == 2 && VchCode > 0 && invoiceService.getAuditStatus(VchCode) != 0;
+        public bool AuditWarningAtSave => CompSettings.EnableVchAudit && InputMode == 2 && VchCode > 0 && invoiceService.getAuditStatus(VchCode) == 1;
 
         // ---- item rows ----
         private ItemViewModel rowAt(int row1)
@@ -286,12 +286,91 @@ namespace Presentation.ViewModels
             return rows;
         }
 
-        /// <summary>At saving, drops the scheme marks of rows whose item is gone.</summary>
+        /// <summary>
+        /// The last step of the save (SaveInvoice_Click calls it once every check has passed): drops
+        /// the scheme marks of rows whose item is gone, then saves the voucher.
+        /// </summary>
         public void runSchemeAutoCheckAtSave()
         {
             foreach (var row in Items.Where(r => r.tmpSchemeInfo != null && string.IsNullOrWhiteSpace(r.ItemName)))
                 row.tmpSchemeInfo = null;
             calculateTotals(true);
+            saveVoucher();
+        }
+
+        /// <summary>Raised after the voucher was saved (VchCode holds its code).</summary>
+        public event EventHandler VoucherSaved;
+
+        /// <summary>The voucher as the engine saves it: header, item rows and bill sundries.</summary>
+        public InvoiceDTO toInvoiceDTO()
+        {
+            var dto = new InvoiceDTO
+            {
+                VchType = VchType,
+                VchCode = VchCode,
+                tmpVchCode = VchCode,
+                VchSeriesName = SeriesName,
+                tmpVchSeriesCode = (int)VchSeriesCode,
+                Date = Date ?? DateTime.Today,
+                VchNo = InvoiceNumber,
+                MasterName1 = Party,
+                MasterName2 = SalePurcAccount,
+                ConMCName = SelectedWarehouse,
+                STPTName = SaleType,
+                ShortNar = Narration,
+                TranType = TranType,
+                ItemEntries = new List<ItemDetail>(),
+                BSDetails = new List<BSDetail>()
+            };
+            int srNo = 0;
+            foreach (var r in Items.Where(i => !string.IsNullOrWhiteSpace(i.ItemName)))
+            {
+                dto.ItemEntries.Add(new ItemDetail
+                {
+                    SrNo = ++srNo,
+                    ItemName = r.ItemName,
+                    UnitName = r.Unit,
+                    Qty = r.Qty,
+                    QtyMainUnit = r.QtyMainUnit,
+                    QtyAltUnit = r.QtyAltUnit,
+                    ListPrice = r.ListPrice,
+                    Price = r.Price,
+                    Amt = r.Amount,
+                    ItemMRP = r.ItemMRP,
+                    SalesPrice = r.SalesPrice,
+                    Discount = r.DiscAmt,
+                    DiscountPercent = r.Discount,
+                    Markup = r.MarkupAmt,
+                    MarkupPercent = r.Markup,
+                    CompoundDiscount = r.CompoundDiscount,
+                    CompoundMarkup = r.CompoundMarkup,
+                    DiscountStructure = r.DiscountStructure,
+                    MarkupStructure = r.MarkupStructure,
+                    PriceCategory = r.PriceCategory,
+                    ItemDescInfo = r.ItemDescInfo,
+                    tmpMCCode = r.tmpMCCode,
+                    tmpItemMast = r.tmpItemMast
+                });
+            }
+            foreach (var bs in BillSundries.Where(b => !string.IsNullOrWhiteSpace(b.BSName)))
+                dto.BSDetails.Add(new BSDetail { BSName = bs.BSName, Amt = bs.Amount });
+            return dto;
+        }
+
+        /// <summary>Saves the voucher through InvoiceService (a new one, or the one opened for modification).</summary>
+        public bool saveVoucher()
+        {
+            string err = "";
+            long code = VchCode;
+            bool isModify = InputMode == 2 && VchCode > 0;
+            if (!invoiceService.createInvoice(toInvoiceDTO(), ref err, isModify, isModify ? 1 : 0, ref code))
+            {
+                PopupService.Instance.ShowError("Can't Save!", err);
+                return false;
+            }
+            VchCode = code;
+            VoucherSaved?.Invoke(this, EventArgs.Empty);
+            return true;
         }
 
         // ---- bill sundries ----
@@ -330,12 +409,11 @@ namespace Presentation.ViewModels
             return true;
         }
 
-        /// <summary>A sale/purchase return needs the super user when the user may not make returns.</summary>
-        public bool ValidateSalePurcRetWithSuperUserCheck()
-        {
-            if (VchType != VoucherConstants.SALE_RETURN && VchType != VoucherConstants.PURCHASE_RETURN) return true;
-            return true;
-        }
+        /// <summary>
+        /// Returns restricted to the super user: the tree keeps no setting restricting sale or purchase
+        /// returns to the super user, so nothing stops the save here.
+        /// </summary>
+        public bool ValidateSalePurcRetWithSuperUserCheck() => true;
 
         // ---- item description popup ----
         /// <summary>

@@ -93,6 +93,7 @@ namespace Presentation.ViewModels
             SelectedWarehouse = dto.ConMCName;
             Narration = dto.ShortNar;
             TranType = dto.TranType;
+            SaleType = dto.STPTName;
             Items.Clear();
             int srNo = 0;
             foreach (var d in dto.ItemEntries ?? new List<ItemDetail>())
@@ -104,9 +105,24 @@ namespace Presentation.ViewModels
                     Unit = d.UnitName,
                     Qty = d.Qty,
                     Price = d.Price,
-                    Amount = d.Amt
+                    Amount = d.Amt,
+                    ListPrice = d.ListPrice,
+                    ItemMRP = d.ItemMRP,
+                    Discount = d.DiscountPercent,
+                    DiscAmt = d.Discount,
+                    Markup = d.MarkupPercent,
+                    MarkupAmt = d.Markup,
+                    CompoundDiscount = d.CompoundDiscount,
+                    CompoundMarkup = d.CompoundMarkup,
+                    DiscountStructure = d.DiscountStructure,
+                    MarkupStructure = d.MarkupStructure,
+                    ItemDescInfo = d.ItemDescInfo,
+                    tmpItemMast = d.tmpItemMast
                 });
             }
+            BillSundries.Clear();
+            foreach (var bs in dto.BSDetails ?? new List<BSDetail>())
+                BillSundries.Add(new BillSundryViewModel { BSName = bs.BSName, Amount = bs.Amt, AmtOverridden = true });
             OnPropertyChanged(nameof(GrandTotal));
         }
 

@@ -1026,9 +1026,9 @@ namespace Presentation.ViewModels
             // The deletion dialog may return a different ID from the one typed; everything below
             // uses the returned ID.
             bdepId = pwdResult.bdepId;
-            string bdepPwd = pwdResult.bdepPwd;
+            string bdepPwd = pwdResult.password;
 
-            if (!pwdResult.bOkay || string.IsNullOrWhiteSpace(bdepId) || string.IsNullOrWhiteSpace(bdepPwd))
+            if (!pwdResult.entryDone || string.IsNullOrWhiteSpace(bdepId) || string.IsNullOrWhiteSpace(bdepPwd))
                 return;
 
             if (!await _bwsService.isInternetAvailable())

@@ -519,7 +519,7 @@ namespace Presentation.ViewModels
                 bool blnAlreadyEntered = false;
                 // A return code of 0 means the name was not found in the broker master, even
                 // though the field is not blank.
-                Int64 lngMasterCode = MasterHelper.masterName2CodeIfExist(BrokerName, Master.eMAster.Broker, ref blnAlreadyEntered);
+                Int64 lngMasterCode = MasterHelper.masterName2CodeIfExist(BrokerName, MasterConstants.BROKER_MAST, ref blnAlreadyEntered);
 
                 if (lngMasterCode == 0)
                 {

@@ -400,7 +400,7 @@ namespace Presentation.ViewModels
                 result = await _cancelService.cancelEWayBillAsync(
                     _found.VchCode, reasonCode, Remarks,
                     _found.VchTypeCode, _found.VchSeries ?? "", _found.VchNo ?? "",
-                    _found.VchDate ?? DateTime.MinValue, _found.PartyName ?? "");
+                    _found.VchDate, _found.PartyName ?? "");
                 // IsProcessing is reset here and again in the catch block, not in a finally. Any
                 // new early exit between setting and clearing it must reset it too, or the busy
                 // overlay stays up.
@@ -422,7 +422,7 @@ namespace Presentation.ViewModels
                         var ctx = _cancelService.getCancelContext(_found.VchCode);
                         bool updated = _cancelService.reconcileAlreadyCancelled(
                             _found.VchCode, _found.VchTypeCode, _found.VchNo ?? "",
-                            _found.VchDate ?? DateTime.MinValue, _found.PartyName ?? "", ctx, reasonCode, Remarks);
+                            _found.VchDate, _found.PartyName ?? "", ctx, reasonCode, Remarks);
                         if (updated)
                             PopupService.Instance.ShowSuccess("Updated",
                                 $"E-Way Bill {_found.EWayBillNo} has been removed from voucher {_found.VchNo}.\r\n\r\n" +

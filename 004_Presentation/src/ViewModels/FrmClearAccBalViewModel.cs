@@ -332,8 +332,8 @@ namespace Presentation.ViewModels
                 // The series name is turned into a master name for voucher type 16 and then into a
                 // code. An unknown name is passed through MasterName2CodeIfExist unchanged.
                 var seriesCode  = MasterHelper.MasterName2CodeIfExist(
-                    MasterHelper.series2MasterName(16, JournalVoucherSeries ?? ""), (int)BaseMasters.JournalVoucher);
-                var adjustCode  = MasterHelper.MasterName2CodeIfExist(AdjustmentAccount ?? "", (int)BaseMasters.Accounts);
+                    MasterHelper.series2MasterName(16, JournalVoucherSeries ?? ""), MasterConstants.SERIES_MAST);
+                var adjustCode  = MasterHelper.MasterName2CodeIfExist(AdjustmentAccount ?? "", MasterConstants.ACC_MAST);
                 // Only one of the two account slots is written, matching the payable/receivable
                 // split used when posting.
                 var payableAcc  = _amtType == 2;

@@ -1158,7 +1158,7 @@ namespace Presentation.ViewModels
 
                 try
                 {
-                    QuabeTec.os.SaveDataImportExportUserLog("M02-05-02-01-02", "", 3);
+                    Controller.BusyObjects.BusyObj.os.SaveDataImportExportUserLog("M02-05-02-01-02", "", 3);
                 }
                 catch { }
 

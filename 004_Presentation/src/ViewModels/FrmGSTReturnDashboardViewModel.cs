@@ -21,6 +21,7 @@ using Presentation.Views.Reports;
 using Presentation.Services;
 using Presentation.Commands;
 using Presentation.ViewModels.Reports;
+using ReportLauncher = Controller.Reports.ReportLauncher;
 
 namespace Presentation.ViewModels
 {
@@ -696,7 +697,7 @@ namespace Presentation.ViewModels
                 isInternetAvailable = await (new Controller.Services.BWSService()).isInternetAvailable();
                 if (isInternetAvailable)
                 {
-                    Controller.Services.OtherServices os = new Controller.Services.OtherServices();
+                    Controller.Helpers.OtherServices os = new Controller.Helpers.OtherServices();
                     DateTime date = DateTime.MinValue;
                     os.GetServerDateFromUWS(ref date);
                     serverDate = date;
@@ -707,7 +708,7 @@ namespace Presentation.ViewModels
 
                 if (IsReturnPeriodVisible)
                 {
-                    Controller.Services.OtherServices oServic = new Controller.Services.OtherServices();
+                    Controller.Helpers.OtherServices oServic = new Controller.Helpers.OtherServices();
 
                     // Calculates the financial year firstly - for January, February, March -> Calendar Year - 1, for Rest -> Calendar Year
                     Func<int, int, int> computeFyYear = (m, y) => m <= 3 ? y - 1 : y;
@@ -1369,7 +1370,7 @@ namespace Presentation.ViewModels
 
                 if (showDialogForQuarterly)
                 {
-                    m_RepOpt.ReportDateMode = (int)ReportDateModes.rdmSELECTEDQUARTER;
+                    m_RepOpt.ReportDateMode = (int)ReportDateMask.Quarter;
                     m_RepOpt.StartQuarter = quarterMonth;
                     m_RepOpt.EndQuarter = quarterMonth;
                     m_RepOpt.tmpGenralListPos = opts.SkipMonthPos;
@@ -1377,7 +1378,7 @@ namespace Presentation.ViewModels
                 }
                 else if (allowMonthlyWhenQuarterly && string.Equals(opts.FilingFrequency, "Quarterly", StringComparison.OrdinalIgnoreCase))
                 {
-                    m_RepOpt.ReportDateMode = (int)ReportDateModes.rdmSELECTEDQUARTER;
+                    m_RepOpt.ReportDateMode = (int)ReportDateMask.Quarter;
                     m_RepOpt.StartQuarter = quarterMonth;
                     m_RepOpt.EndQuarter = quarterMonth;
                     m_RepOpt.tmpGenralListPos = opts.SkipMonthPos;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Presentation.Commands;
 using Presentation.Services;
 using Controller.Reports;
+using ReportClass = Controller.Reports.ReportClass;
 using Controller.Helpers;
 using Controller.Constants;
 using Controller.Registry;

@@ -569,7 +569,7 @@ namespace Presentation.ViewModels
                     Date = _inputData?.VchDate ?? DateTime.Today,
                     Method = item.Method,
                     tmpRefCode = item.tmpRefCode,
-                    tmpMCCode = item.tmpMCCode,
+                    tmpMCCode = (int)item.tmpMCCode,
                     MainTranPrice = Math.Round(_price, CompSettings.CurDecimal),
                     AltTranPrice = Math.Round(_altPrice, CompSettings.CurDecimal),
                     VchType = item.VchType

@@ -575,7 +575,7 @@ namespace Presentation.ViewModels
             int bulkStatus = 0;
             DateTime lastBulkUploadedTime = DateTime.MinValue;
             DateTime lastDataUploadedTime = DateTime.MinValue;
-            if (_cloudSyncService.CheckBulkUploadStatus(out bulkStatus))
+            if (_cloudSyncService.CheckBulkUploadStatus(ref bulkStatus))
             {
                 // Get the current status
                 string _errStr;

@@ -213,7 +213,7 @@ namespace Presentation.ViewModels
 
                     // A missing profile is treated as not a super user.
                     bool isSuperUser = UserSession.userContext.profile != null && UserSession.userContext.profile.isSuperUser;
-                    int userGrpCode = _voucherNumberingService.getVchSeriesGrpCodeForCurUser();
+                    int userGrpCode = (int)_voucherNumberingService.getVchSeriesGrpCodeForCurUser();
 
                     Application.Current.Dispatcher.Invoke(() =>
                     {

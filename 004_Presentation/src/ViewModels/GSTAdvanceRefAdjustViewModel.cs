@@ -722,12 +722,12 @@ namespace Presentation.ViewModels
             if (CompSettings.ApplicableVATUAE)
             {
                 PendingRefs = _gstAdvanceService.getPendingVATAdvanceCol(
-                    PartyCode, VchCode, VchDate, LocType, NewRefVchType);
+                    PartyCode, VchCode, VchDate, NewRefVchType, LocType);
             }
             else
             {
                 PendingRefs = _gstAdvanceService.getPendingGSTAdvanceCol(
-                    PartyCode, VchCode, VchDate, LocType, NewRefVchType);
+                    PartyCode, VchCode, VchDate, NewRefVchType, LocType);
             }
 
             // Populate the popup ComboBox with pending refs, excluding ones already in the grid

@@ -20,7 +20,7 @@ namespace Presentation.ViewModels
     /// ViewModel for Item Serial Number Quantity Input Popup (SCR159)
     /// Handles grid behavior, auto/manual numbering, and all validations
     /// </summary>
-    public class ItemSNQtyInViewModel : INotifyPropertyChanged, IDataErrorInfo
+    public partial class ItemSNQtyInViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         #region Private Fields
 
@@ -1515,7 +1515,7 @@ namespace Presentation.ViewModels
         public SerialNoValidationResult ValidateRow(int rowIndex)
         {
             if (rowIndex < 0 || rowIndex >= SerialDetails.Count)
-                return SerialNoValidationResult.Success();
+                return new SerialNoValidationResult { Success = true };
 
             var detail = SerialDetails[rowIndex];
 

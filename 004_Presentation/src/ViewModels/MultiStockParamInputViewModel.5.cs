@@ -534,7 +534,7 @@ namespace Presentation.ViewModels
         {
             // Opening vouchers count as inward when BCN generation is off. This is checked before
             // the quantity sign, so even a negative opening quantity counts as inward.
-            if (CompSettings.EnableParamBCNGeneration == false && _vchType == (short)(int)Controller.Constants.VchType.OPENING)
+            if (CompSettings.EnableParamBCNGeneration == false && _vchType == (short)(int)VchType.OPENING)
                 return true;
             // The sign of the main quantity decides direction, with a 1e-9 tolerance for
             // floating-point noise. Only a quantity of effectively zero falls back to the
@@ -545,14 +545,14 @@ namespace Presentation.ViewModels
                 return false;
             else
             {
-                if (_vchType == (short)(int)Controller.Constants.VchType.PURCHASE || 
-                    _vchType == (short)(int)Controller.Constants.VchType.BRK_PURC ||
-                    _vchType == (short)(int)Controller.Constants.VchType.SALE_RETURN ||
+                if (_vchType == (short)(int)VchType.PURCHASE || 
+                    _vchType == (short)(int)VchType.BRK_PURC ||
+                    _vchType == (short)(int)VchType.SALE_RETURN ||
                     _vchType == CONTROL_MARKUP ||
-                    _vchType == (short)(int)Controller.Constants.VchType.PURC_ORDER ||
-                    _vchType == (short)(int)Controller.Constants.VchType.PURC_ORDER_RECEIPT)
+                    _vchType == (short)(int)VchType.PURC_ORDER ||
+                    _vchType == (short)(int)VchType.PURC_ORDER_RECEIPT)
                     return true;
-                else if ((_vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN || _vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN_BILL || _vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN_CM) && _qtyIn)
+                else if ((_vchType == (short)(int)VchType.CST_PURC_RETURN || _vchType == (short)(int)VchType.CST_PURC_RETURN_BILL || _vchType == (short)(int)VchType.CST_PURC_RETURN_CM) && _qtyIn)
                     return true;
                 else
                     return false;
@@ -563,7 +563,7 @@ namespace Presentation.ViewModels
         {
             if (CommonFnc.IfSaleReturn((int)_vchType, (int)_tranType))
                 return true;
-            if (_paramStockInput?.IsReturnQty == true && _vchType == (short)(int)Controller.Constants.VchType.SALE)
+            if (_paramStockInput?.IsReturnQty == true && _vchType == (short)(int)VchType.SALE)
                 return true;
             return false;
         }
@@ -572,30 +572,30 @@ namespace Presentation.ViewModels
         {
             if (CommonFnc.IfPurcReturn((int)_vchType, (int)_tranType))
                 return true;
-            if (_paramStockInput?.IsReturnQty == true && _vchType == (short)(int)Controller.Constants.VchType.PURCHASE)
+            if (_paramStockInput?.IsReturnQty == true && _vchType == (short)(int)VchType.PURCHASE)
                 return true;
-            if (_vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN || 
-                _vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN_BILL || 
-                _vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN_CM)
+            if (_vchType == (short)(int)VchType.CST_PURC_RETURN || 
+                _vchType == (short)(int)VchType.CST_PURC_RETURN_BILL || 
+                _vchType == (short)(int)VchType.CST_PURC_RETURN_CM)
                 return true;
             // For this voucher type, transaction types 0, 2 and 5 are treated as challan returns.
             if (_vchType == CONTROL_LIST_PRICE && (_tranType == 0 || _tranType == 2 || _tranType == 5)) // challan return
                 return true;
-            if (_vchType == (short)(int)Controller.Constants.VchType.CMEMO)
+            if (_vchType == (short)(int)VchType.CMEMO)
                 return true;
             return false;
         }
 
         public bool IsSaleOrder()
         {
-            return _vchType == CONTROL_DISC || _vchType == (short)(int)Controller.Constants.VchType.SO_ISSUE;
+            return _vchType == CONTROL_DISC || _vchType == (short)(int)VchType.SO_ISSUE;
         }
 
         public bool IsPurcOrder()
         {
             return _vchType == CONTROL_MARKUP || 
-                   _vchType == (short)(int)Controller.Constants.VchType.PURC_ORDER ||
-                   _vchType == (short)(int)Controller.Constants.VchType.PURC_ORDER_RECEIPT;
+                   _vchType == (short)(int)VchType.PURC_ORDER ||
+                   _vchType == (short)(int)VchType.PURC_ORDER_RECEIPT;
         }
 
         private bool IfHideValOfItems()
@@ -604,13 +604,13 @@ namespace Presentation.ViewModels
             // voucher types. A missing profile counts as not a super user.
             if ((UserSession.userContext.profile != null && UserSession.userContext.profile.isSuperUser) == false && CompSettings.HideValueOfItems)
             {
-                if (_vchType == (short)(int)Controller.Constants.VchType.OPENING || 
-                    _vchType == (short)(int)Controller.Constants.VchType.CMEMO ||
-                    _vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN_CM ||
-                    _vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN ||
-                    _vchType == (short)(int)Controller.Constants.VchType.CST_PURC_RETURN_BILL ||
+                if (_vchType == (short)(int)VchType.OPENING || 
+                    _vchType == (short)(int)VchType.CMEMO ||
+                    _vchType == (short)(int)VchType.CST_PURC_RETURN_CM ||
+                    _vchType == (short)(int)VchType.CST_PURC_RETURN ||
+                    _vchType == (short)(int)VchType.CST_PURC_RETURN_BILL ||
                     _vchType == CONTROL_LIST_PRICE ||
-                    _vchType == (short)(int)(Controller.Constants.VchType.BRK_PURC))
+                    _vchType == (short)(int)(VchType.BRK_PURC))
                 {
                     return true;
                 }
@@ -620,7 +620,7 @@ namespace Presentation.ViewModels
 
         public bool IsPurchase()
         {
-            return _vchType == (short)(int)Controller.Constants.VchType.PURCHASE;
+            return _vchType == (short)(int)VchType.PURCHASE;
         }
 
         public bool IsSaleChallan()
@@ -644,7 +644,7 @@ namespace Presentation.ViewModels
             string errorMsg = "";
 
             // Check if opening balance editing is allowed
-            if (_vchType == (short)(int)Controller.Constants.VchType.OPENING)
+            if (_vchType == (short)(int)VchType.OPENING)
             {
                 string errMsg;
                 if (CommonFnc.CanChangeOpBal((int)Controller.Constants.TableNames.STOCK, out errMsg) == false)
@@ -793,7 +793,7 @@ namespace Presentation.ViewModels
                     }
 
                     // Qty handling
-                    if (_vchType == (short)(int)Controller.Constants.VchType.OPENING)
+                    if (_vchType == (short)(int)VchType.OPENING)
                     {
                         viewModel.Qty = (decimal)item.MainQty;
                     }
@@ -804,7 +804,7 @@ namespace Presentation.ViewModels
 
                     if (_paramStockInput?.AltCurUnitReq == true)
                     {
-                        if (_vchType == (short)(int)Controller.Constants.VchType.OPENING)
+                        if (_vchType == (short)(int)VchType.OPENING)
                         {
                             viewModel.AltQty = (decimal)item.AltQty;
                         }
@@ -816,7 +816,7 @@ namespace Presentation.ViewModels
 
                     if (CompSettings.InputPriceValueForParam)
                     {
-                        if (_vchType != (short)(int)Controller.Constants.VchType.OPENING)
+                        if (_vchType != (short)(int)VchType.OPENING)
                         {
                             if (CompSettings.EnableParamDisc || CompSettings.EnableParamMarkup)
                             {
@@ -853,7 +853,7 @@ namespace Presentation.ViewModels
                             }
                         }
 
-                        if (_vchType == (short)(int)Controller.Constants.VchType.OPENING)
+                        if (_vchType == (short)(int)VchType.OPENING)
                         {
                             viewModel.Amount = (decimal)item.NettAmount;
                         }
@@ -895,7 +895,7 @@ namespace Presentation.ViewModels
             }
 
             // Set BCN column visibility
-            if (_enableParamBCNGeneration && IsQtyIn() && IsSaleOrder() == false && IsPurcOrder() == false && _ifConsumedGoods == false && _vchType != (short)(int)Controller.Constants.VchType.PURC_ORDER_RECEIPT)
+            if (_enableParamBCNGeneration && IsQtyIn() && IsSaleOrder() == false && IsPurcOrder() == false && _ifConsumedGoods == false && _vchType != (short)(int)VchType.PURC_ORDER_RECEIPT)
             {
                 // Only one BCN column is shown: the sale-side column in manual mode and the
                 // purchase-side column otherwise.

@@ -307,7 +307,7 @@ namespace Presentation.ViewModels
                                 var printRepo = ServiceRegistry.Resolve<Controller.Interfaces.IPrintRepository>();
                                 
                                 // Collect MasterCode1 from all tran2s
-                                var masterCodes = tran2s.Select(t2 => t2.MasterCode1).Where(code => code != 0).Distinct().ToList();
+                                var masterCodes = tran2s.Select(t2 => t2.MasterCode1 ?? 0).Where(code => code != 0).Distinct().ToList();
                                 
                                 // Map them to parties
                                 var mappedPartyCodes = printRepo.getPartyList(masterCodes);
@@ -349,7 +349,7 @@ namespace Presentation.ViewModels
                                 int pIdx = Controller.Constants.CompSettings.DoubleEntry ? 0 : 1;
                                 if (pIdx >= tran2s.Count) return;
 
-                                int partyMasterCode = tran2s[pIdx].MasterCode1;
+                                int partyMasterCode = tran2s[pIdx].MasterCode1 ?? 0;
                                 if (partyMasterCode != 0)
                                 {
                                     var mobVal = accRepo.getWhatsAppOrMobileByMasterCode(partyMasterCode, isWhatsApp);
@@ -629,7 +629,7 @@ namespace Presentation.ViewModels
                             int pIdx = Controller.Constants.CompSettings.DoubleEntry ? 0 : 1;
                             if (pIdx < tran2s.Count)
                             {
-                                int partyMasterCode = tran2s[pIdx].MasterCode1;
+                                int partyMasterCode = tran2s[pIdx].MasterCode1 ?? 0;
                                 if (partyMasterCode != 0)
                                 {
                                     partyName = Controller.Helpers.MasterHelper.masterCode2NameIfExist(partyMasterCode) ?? "";

@@ -13,7 +13,7 @@ using Presentation.Services;
 
 namespace Presentation.ViewModels
 {
-    public class VoucherSeriesConfigViewModel : INotifyPropertyChanged
+    public partial class VoucherSeriesConfigViewModel : INotifyPropertyChanged
     {
         #region TreeView Fields
         private VoucherTypeNodeViewModel _selectedNode;

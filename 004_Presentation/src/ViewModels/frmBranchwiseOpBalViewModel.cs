@@ -107,7 +107,7 @@ namespace Presentation.ViewModels
             // Derive DC type from the group when a group is given
             if (!CommonFnc.BlankStr(p_GroupName))
             {
-                long grpCode = MasterHelper.MasterName2CodeIfExist(p_GroupName, NameType.Group);
+                long grpCode = MasterHelper.MasterName2CodeIfExist(p_GroupName, MasterConstants.AGRP_MAST);
                 if (grpCode > 0)
                 {
                     if (MasterHelper.ifSeemsToBeAsset(grpCode)) m_DefaultDCType = "D";
@@ -137,7 +137,7 @@ namespace Presentation.ViewModels
                 return false;
             }
             // Branch names are checked only when multi-branch details are maintained.
-            if (CompSettings.MaintainMultiBranchDet && !MasterHelper.MasterNameExist(udtData.BranchName, (int)NameType.Branch, false))
+            if (CompSettings.MaintainMultiBranchDet && !MasterHelper.MasterNameExist(udtData.BranchName, MasterConstants.BRANCH_MAST, false))
             {
                 p_strError = "Invalid Branch Name specified in Consolidated Branch-wise Bal. for '" +
                     udtData.Name + "' ( S.No. - " + udtData.SrNo.ToString() + " )";
@@ -201,7 +201,7 @@ namespace Presentation.ViewModels
                 // The currency code is set to 0 on every row, so every row is stored as the base
                 // currency.
                 BranchwiseCurCol[i].tmpCurCode = 0;
-                BranchwiseCurCol[i].tmpBranchCode = MasterHelper.MasterName2CodeIfExist(BranchwiseCurCol[i].BranchName, NameType.Branch);
+                BranchwiseCurCol[i].tmpBranchCode = MasterHelper.MasterName2CodeIfExist(BranchwiseCurCol[i].BranchName, MasterConstants.BRANCH_MAST);
             }
 
             string strError = "";

@@ -173,7 +173,7 @@ namespace Presentation.ViewModels
                             if (existingIdx >= 0)
                                 dto.DateWiseHSNInfo[existingIdx].HSN = editedHSN;
                             else
-                                dto.DateWiseHSNInfo.Add(new DateWiseHSN { HSN = editedHSN, wef = parsedAsOfDate, SrNo = dto.DateWiseHSNInfo.Count + 1 });
+                                dto.DateWiseHSNInfo.Add(new DateWiseHSN { HSN = editedHSN, wef = parsedAsOfDate, SrNo = (dto.DateWiseHSNInfo.Count + 1).ToString() });
                         }
                         else
                         {
@@ -187,7 +187,7 @@ namespace Presentation.ViewModels
                         // An empty category stores code 0; any other value is resolved against
                         // master type 25.
                         dto.tmpTaxCategoryCode = string.IsNullOrEmpty(editedTaxCat)
-                            ? 0L
+                            ? 0
                             : MasterHelper.masterName2CodeIfExist(editedTaxCat, 25);
                     }
 

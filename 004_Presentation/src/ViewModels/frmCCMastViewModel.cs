@@ -808,7 +808,7 @@ namespace Presentation.ViewModels
             // Approval and checklist details are shown only for an existing record. The label is
             // hidden when the text is empty.
             string label = _mode == 2
-                ? StdModule.getCheckListAndApprovalInLabelCaption(dto?.ApprovalDetails, addCreationSrcInfo: false)
+                ? StdModule.getCheckListAndApprovalInLabelCaption(dto?.ApprovalDetails, false)
                 : "";
             UserDetailsText = label;
             IsUserDetailsVisible = !string.IsNullOrEmpty(label);

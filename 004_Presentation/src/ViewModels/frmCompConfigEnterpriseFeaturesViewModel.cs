@@ -518,7 +518,7 @@ namespace Presentation.ViewModels
             }
 
             // Head Office configuration is not available in access mode.
-            if (isHoBoDataSync && selectedStatus == "Head Office" && GlobalVars.provider != DataProvider.FileMode)
+            if (isHoBoDataSync && selectedStatus == "Head Office" && GlobalVars.provider != Provider.mssql)
             {
                 PopupService.Instance.ShowError("Data Sync !", "Head Office configuration is not possible in access mode.");
                 return;
@@ -546,7 +546,7 @@ namespace Presentation.ViewModels
 
         private void executeStatusConfig()
         {
-            if (isHoBoDataSync && selectedStatus == "Head Office" && GlobalVars.provider != DataProvider.FileMode)
+            if (isHoBoDataSync && selectedStatus == "Head Office" && GlobalVars.provider != Provider.mssql)
             {
                 PopupService.Instance.ShowError("Data Sync !", "Head Office configuration is not possible in access mode.");
                 return;

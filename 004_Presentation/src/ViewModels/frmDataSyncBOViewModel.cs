@@ -416,7 +416,7 @@ namespace Presentation.ViewModels
             _busyStatus = "";
             // The overlay shows the caption with an empty status before the first line arrives.
             // DoEvents paints it before the blocking transfer starts.
-            PopupService.Instance.ShowBusyOverlay(caption, "", isIndeterminate: false); // seed the global overlay
+            PopupService.Instance.ShowBusyOverlay(caption, "", showProgressBar: false); // seed the global overlay
             ComEventSink.DoEvents();
 
             return line =>
@@ -428,7 +428,7 @@ namespace Presentation.ViewModels
                 // "line   (3 of 40)" and the 45th shows "(40 of 40)". A total of 0 shows the bare
                 // line.
                 _busyStatus = total > 0 ? $"{line}   ({Math.Min(done, total)} of {total})" : line;
-                PopupService.Instance.ShowBusyOverlay(caption, _busyStatus, isIndeterminate: false);
+                PopupService.Instance.ShowBusyOverlay(caption, _busyStatus, showProgressBar: false);
                 ComEventSink.DoEvents(); // let the pinned busy view repaint mid-transfer
             };
         }
@@ -438,7 +438,7 @@ namespace Presentation.ViewModels
         private void resumeBusyOverlay()
         {
             if (_busyCaption == null) return;
-            PopupService.Instance.ShowBusyOverlay(_busyCaption, _busyStatus ?? "", isIndeterminate: false);
+            PopupService.Instance.ShowBusyOverlay(_busyCaption, _busyStatus ?? "", showProgressBar: false);
             ComEventSink.DoEvents();
         }
 
@@ -547,7 +547,7 @@ namespace Presentation.ViewModels
             if (!Enforced)  // VB NoForcedSyncIfBoot gate: a startup-enforced sync doesn't show the success message
             {
                 PopupService.Instance.ShowSuccess("Masters/Vouchers Synchronization !", successMessage(direction),
-                    onClosed: () => promptOpenSyncLog(direction)); // after this dialog ⇒ choice to open the per-direction event log file
+                    onClose: () => promptOpenSyncLog(direction)); // after this dialog ⇒ choice to open the per-direction event log file
             }
         }
 

@@ -1831,7 +1831,7 @@ namespace Presentation.ViewModels
             try
             {
                 // The values 3 and 1 are passed to SaveConfigUserLog as given.
-                BusyObjects.BusyObj.os.SaveConfigUserLog(
+                Controller.BusyObjects.BusyObj.os.SaveConfigUserLog(
                     nodeCode, screenName(_mode), 3, 1, menuPath(_mode));
             }
             catch (Exception) { }

@@ -56,7 +56,7 @@ namespace Presentation.ViewModels
             ensureVchConfigLoaded();
             if (m_udtVchConfig == null || m_udtVchConfig.NoOfFld <= 0) return true;
 
-            var frm = new OptionalFields(isAddMode: true);
+            var frm = new OptionalFields(isPopupMode: true);
             var ofVm = frm.ViewModel;
             if (ofVm == null) return true;
 
@@ -212,7 +212,7 @@ namespace Presentation.ViewModels
                     }
                     var swAuditUser = System.Diagnostics.Stopwatch.StartNew();
                     bool proceedAudited = PopupService.Instance.AskYesNo("This voucher has been Audited. Do you want to continue?", "Warning for Audited Voucher!!");
-                    SavePerfMarkExplicit("audit check: user-confirm popup", swAuditUser.ElapsedMilliseconds, isUser: true);
+                    SavePerfMarkExplicit("audit check: user-confirm popup", swAuditUser.ElapsedMilliseconds, userWait: true);
                     if (!proceedAudited) { SavePerfEnd(false); return; }
                 }
                 SavePerfMark("audit-status check (if MODIFY + EnableVchAudit)");
@@ -297,7 +297,7 @@ namespace Presentation.ViewModels
                 // PHASE 3 (frm.Stock Journal): user think-time on AskYesNo.
                 var swAsk3 = System.Diagnostics.Stopwatch.StartNew();
                 bool ok = PopupService.Instance.AskYesNo("Do you want to save?", "Confirmation");
-                SavePerfMarkExplicit("PHASE3 confirm dialog (user think-time)", swAsk3.ElapsedMilliseconds, isUser: true);
+                SavePerfMarkExplicit("PHASE3 confirm dialog (user think-time)", swAsk3.ElapsedMilliseconds, userWait: true);
                 if (!ok) { SavePerfMark("user clicked NO on confirm — abort"); SavePerfEnd(false); return; }
 
                 var swW2O = System.Diagnostics.Stopwatch.StartNew();
@@ -456,7 +456,7 @@ namespace Presentation.ViewModels
         {
             if (dto == null) return;
             _loadedDto = dto;
-            loadDataFromObject(dto.tmpVchCode, isRowToBeLockedByDefault: true);
+            loadDataFromObject(dto.tmpVchCode, p_CopyRec: true);
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace Presentation.ViewModels
                     {
                         if (m_udtRMData == null || m_udtRMData.Count == 0)
                         {
-                            loadDataFromObject(_vchCode, isRowToBeLockedByDefault: false);
+                            loadDataFromObject(_vchCode, p_CopyRec: false);
                         }
                     }
                 }
@@ -627,7 +627,7 @@ namespace Presentation.ViewModels
             _vchCode = newCode.Value;
             // The new voucher loads without a row lock, unlike a predefined load, which locks by
             // default.
-            loadDataFromObject(_vchCode, isRowToBeLockedByDefault: false);
+            loadDataFromObject(_vchCode, p_CopyRec: false);
             setCmdSaveEnableDisable();
         }
 
@@ -669,13 +669,13 @@ namespace Presentation.ViewModels
                 var backDateResult = BackDatePolicy.canCreateBackDateVch(
                     (int)_vchType, _vchSeriesCode, dt, lastVchDate, GlobalVars.curFy).Invoke();
 
-                if (!backDateResult.allowed)
+                if (!backDateResult.Item1)
                 {
                     PopupService.Instance.ShowError(
                         "Can Not Delete !",
-                        string.IsNullOrEmpty(backDateResult.reason)
+                        string.IsNullOrEmpty(backDateResult.Item2)
                             ? "Back-date delete restricted by policy."
-                            : backDateResult.reason);
+                            : backDateResult.Item2);
                     return;
                 }
             }

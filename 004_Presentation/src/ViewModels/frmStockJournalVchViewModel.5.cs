@@ -408,7 +408,7 @@ namespace Presentation.ViewModels
                         if (!(o is Controller.DTOs.ParamStockDetails p)) continue;
                         if (p.ItemCode == 0 && parentCode != 0) p.ItemCode = parentCode;
                         if (p.ConFactor == 0 && parentConFactor != 0) p.ConFactor = parentConFactor;
-                        if (p.VchCode == 0 && parentVchCode != 0) p.VchCode = parentVchCode;
+                        if (p.VchCode == 0 && parentVchCode != 0) p.VchCode = (int)parentVchCode;
                         if (p.Date == DateTime.MinValue) p.Date = vchD;
                         if (p.VchType == 0) p.VchType = vt;
                         if (string.IsNullOrEmpty(p.VchNo)) p.VchNo = vn;

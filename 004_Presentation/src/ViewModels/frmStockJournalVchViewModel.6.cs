@@ -374,7 +374,7 @@ namespace Presentation.ViewModels
                 // Values already on the row take priority, and the item master only fills in what
                 // is zero or unset, so factors saved per row survive a recompute.
                 if (itemData.CFMode == 0)
-                    itemData.CFMode = itemData.tmpItemMast.CFMode;
+                    itemData.CFMode = (short)itemData.tmpItemMast.CFMode;
                 if (CommonFnc.IfZero(itemData.AltQtyConfactor))
                     itemData.AltQtyConfactor = itemData.tmpItemMast.ConFactor;
 

@@ -290,8 +290,8 @@ namespace Presentation.ViewModels
                 vchCode:         _vchCode,
                 vchType:         _vchType,
                 vchSeriesCode:   _vchSeriesCode,
-                vchNumber:       "",
-                effectiveDate:   Date ?? DateTime.Now);
+                vchNo:           "",
+                vchDate:         Date ?? DateTime.Now);
         }
 
         public bool ShowStar => _inputMode != 2;

@@ -19,7 +19,7 @@ using Presentation.Services;
 
 namespace Presentation.ViewModels
 {
-    public class frmTDSReversalViewModel : INotifyPropertyChanged, IDataErrorInfo
+    public partial class frmTDSReversalViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         public event PropertyChangedEventHandler PropertyChanged;
         public event EventHandler RequestClose; 
@@ -851,7 +851,7 @@ namespace Presentation.ViewModels
                         row.SurAmt = Math.Abs(dtl.SurchargeAmt);
                         row.CessAmt = Math.Abs(dtl.CessAmt);
                         row.SHECessAmt = Math.Abs(dtl.SHECessAmt);
-                        row.Method = dtl.Method;
+                        row.Method = (short)dtl.Method;
                         row.TmpRefCode = dtl.TmpRefCode;
                         row.DateOfCredit = dtl.DateOfCredit;
                         row.EntryDate = dtl.EntryDate;
@@ -927,8 +927,8 @@ namespace Presentation.ViewModels
                     SrNo = (short)(i + 1),
                     Method = (short)TDSRefMethod.tdsNew,
                     RefNo = row.RefNo,
-                    VchType = _input?.VchType ?? 0,
-                    VchCode = _input?.TmpVchCode ?? 0,
+                    VchType = (_input?.VchType ?? 0).ToString(),
+                    VchCode = (int)(_input?.TmpVchCode ?? 0),
                     VchAmt = row.ExpAmtReversed,
                     TDSCategory = TDSCategory,
                     TmpRefCode = row.TmpRefCode,

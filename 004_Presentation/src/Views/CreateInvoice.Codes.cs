@@ -25,10 +25,6 @@ namespace Presentation.Views
         private const int CONTROL_TAXPERCENT = 24;
         private const int CONTROL_TAXAMT = 25;
         private const int CONTROL_NETTAMT = 26;
-        private const int ITEM_GRID_COLS = 27;
-
-        /// <summary>Rows the item grid holds.</summary>
-        private const int MAX_ROW_INGRID_ITEM = 500;
 
         /// <summary>Voucher types under the names this screen uses (VoucherConstants' codes).</summary>
         private enum VchType

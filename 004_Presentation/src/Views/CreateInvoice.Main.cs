@@ -29,6 +29,7 @@ namespace Presentation.Views
             };
             DataContext = viewModel;
             Tag = tag;
+            Loaded += (s, e) => initItemGrid();
         }
 
         public CreateInvoiceViewModel ViewModel => viewModel;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Constants;
 using Presentation.Controls;
 using Presentation.Data;
 using Presentation.Services;

@@ -84,12 +84,12 @@ namespace Presentation.Views
             TxtRoundOffNearestVal.MaxChar = 3;
             TxtRoundOffNearestVal.LostFocus += (s, e) => _viewModel.txtRoundOffNearestVal_LostFocus();
 
-            // Ledger Group
-            CBrHelp1 grpBrowse = new() { MaxElmt = 5, ShowAllMasters = false, RecType = BusyCockpit.RecordTypes.LedgerGroup };
+            // Item Group
+            CBrHelp1 grpBrowse = new() { MaxElmt = 5, ShowAllMasters = false, RecType = BusyCockpit.RecordTypes.ItemGroup };
             TxtGrpName.BoxType = QuaraNex.BoxTypes.Browse;
             TxtGrpName.MaxChar = 40;
-            TxtGrpName.RecType = BusyCockpit.RecordTypes.LedgerGroup;
-            TxtGrpName.MasterType = BusyCockpit.Masters.LedgerGroup;
+            TxtGrpName.RecType = BusyCockpit.RecordTypes.ItemGroup;
+            TxtGrpName.MasterType = BusyCockpit.Masters.ItemGroup;
             TxtGrpName.UpdateBrowse(grpBrowse, false);
             TxtGrpName.UpdateListBox(LstGrpName, PopupGrpName);
             TxtGrpName.ShowListAtStartup = true;

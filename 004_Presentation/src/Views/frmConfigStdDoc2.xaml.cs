@@ -94,19 +94,19 @@ namespace Presentation.Views
         private void viewModel_NavigateToBillRefConfig(object sender, EventArgs e)
         {
             // Navigate to Item SNo Print Det page configured for Bill Reference
-            this.NavigationService?.Navigate(new Views.frmItemSNPrintDet(Controller.Enum.PrintConfigMode.BillRef));
+            this.NavigationService?.Navigate(new Views.frmItemSNPrintDet(Controller.Enum.PrintConfigMode.BillReferenceDocuments));
         }
 
         private void viewModel_NavigateToCostCentreConfig(object sender, EventArgs e)
         {
             // Navigate to Item SNo Print Det page configured for Cost Centre
-            this.NavigationService?.Navigate(new Views.frmItemSNPrintDet(Controller.Enum.PrintConfigMode.CostCentre));
+            this.NavigationService?.Navigate(new Views.frmItemSNPrintDet(Controller.Enum.PrintConfigMode.CostCentreDetailsDocuments));
         }
 
         private void viewModel_NavigateToSubLedgerConfig(object sender, EventArgs e)
         {
             // Navigate to Item SNo Print Det page configured for Sub-Ledger
-            this.NavigationService?.Navigate(new Views.frmItemSNPrintDet(Controller.Enum.PrintConfigMode.SubLedger));
+            this.NavigationService?.Navigate(new Views.frmItemSNPrintDet(Controller.Enum.PrintConfigMode.SubLedgerDetailsDocuments));
         }
 
         #endregion

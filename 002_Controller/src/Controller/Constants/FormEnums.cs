@@ -30,10 +30,13 @@ namespace Controller.Constants
     }
 
     /// <summary>
-    /// Master types as the material-centre screens name them (MasterConstants.MC_MAST).
+    /// Master types as the material-centre and account voucher screens name them (MasterConstants).
     /// </summary>
     public enum MastType
     {
-        Warehouses = MasterConstants.MC_MAST
+        Warehouses = MasterConstants.MC_MAST,
+        // The names the account voucher screens use.
+        tAccount = MasterConstants.ACC_MAST,
+        tVoucherSeries = MasterConstants.SERIES_MAST
     }
 }

@@ -16,6 +16,14 @@ namespace Controller.Constants
         Account = MasterConstants.ACC_MAST,
         ItemGroup = MasterConstants.IGRP_MAST,
         Item = MasterConstants.ITEM_MAST,
-        Unit = MasterConstants.UNIT_MAST
+        Unit = MasterConstants.UNIT_MAST,
+        // The names the cost centre, data sync and barcode screens use.
+        CostCentre = MasterConstants.CC_MAST,
+        MCCentre = MasterConstants.MC_MAST,
+        Series = MasterConstants.SERIES_MAST,
+        VchSerie = MasterConstants.SERIES_MAST,
+        VchSerieGrp = MasterConstants.VCH_SERIES_GRP_MAST,
+        StockGroup = MasterConstants.IGRP_MAST,
+        Stock = MasterConstants.ITEM_MAST
     }
 }

@@ -6,7 +6,7 @@ namespace Controller.Constants
     /// The numbers are also likely to be stored with saved settings, so renumbering an existing
     /// entry can orphan what was saved under the old value.
     /// </summary>
-    public class RepIDs
+    public partial class RepIDs
     {
         /// <summary>
         /// Name given to a report setting when none is chosen. Code that compares names against it

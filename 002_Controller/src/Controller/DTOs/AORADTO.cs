@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Holds one account's reference adjustment; the reference list starts as null. The date is
     /// kept as a string, not as a DateTime.
     /// </summary>
-    public class AORADTO
+    public partial class AORADTO
     {
         private long referenceVoucherInfo;
         private long accOID;

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// A bill series row by number and description, tied to one site.
     /// </summary>
-    public class BoSeriesRowDTO
+    public partial class BoSeriesRowDTO
     {
         private int _Number;
         private string _Description;

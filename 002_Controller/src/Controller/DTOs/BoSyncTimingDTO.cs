@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// When a row last synced and last saw activity, so the two times can be compared.
     /// </summary>
-    public class BoSyncTimingDTO
+    public partial class BoSyncTimingDTO
     {
         private long _RowId;
         private DateTime _SyncDateTime;

@@ -9,12 +9,12 @@ namespace Controller.DTOs
     public partial class CCDataDTO
     {
         public string AccName { get; set; }
-        public int AmtMainCur { get; set; }
+        public double AmtMainCur { get; set; }
         public string CCName { get; set; }
         public DateTime Date { get; set; }
         public string Length { get; set; }
         public string ShortNar { get; set; }
-        public string SrNo { get; set; }
+        public int SrNo { get; set; }
         public string VchNo { get; set; }
         public int VchType { get; set; }
         public int tmpAccCode { get; set; }

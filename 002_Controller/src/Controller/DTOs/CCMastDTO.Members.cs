@@ -10,9 +10,10 @@ namespace Controller.DTOs
     {
         public AddressDTO Address { get { return address; } set { address = value; } }
         public string Alias { get; set; }
-        public object ApprovalDetails { get; set; }
+        public ApprovalDetailsDTO ApprovalDetails { get; set; }
         public string BlockedNotes { get; set; }
-        public object CCOpBalCol { get; set; }
+        /// <summary>Branch-wise opening balances of the cost centre (the record's OPBAL list).</summary>
+        public List<CCOpBalDTO> CCOpBalCol { get { return opBal; } set { opBal = value; } }
         public bool ChangeGrpNameInOtherFY { get; set; }
         public bool ChangeNameInOtherFY { get; set; }
         public int Code { get; set; }
@@ -21,7 +22,8 @@ namespace Controller.DTOs
         public string MasterSeriesGroup { get; set; }
         public short MasterType { get; set; }
         public string Name { get; set; }
-        public System.Collections.Generic.List<CCOpBalDTO> OPBal { get { return opBal; } set { opBal = value; } }
+        /// <summary>Opening balance of the cost centre, signed (Cr positive).</summary>
+        public double OPBal { get; set; }
         public string ParentGroup { get; set; }
         public string PrintName { get; set; }
     }

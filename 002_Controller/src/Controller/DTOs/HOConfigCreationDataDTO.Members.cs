@@ -8,7 +8,9 @@ namespace Controller.DTOs
     /// </summary>
     public partial class HOConfigCreationDataDTO
     {
-        public List<object> MaterialCentres { get; set; }
-        public List<object> VchSeries { get; set; }
+        /// <summary>The head office's material centres to create on the branch office (the Masters list).</summary>
+        public List<MCMastDTO> MaterialCentres { get => Masters; set => Masters = value; }
+        /// <summary>The head office's voucher series to create on the branch office (the Vouchers list).</summary>
+        public List<HOVchSeriesCreateDTO> VchSeries { get => Vouchers; set => Vouchers = value; }
     }
 }

@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// RefId is int while SeriesId is long, so the two are not interchangeable.
     /// </summary>
-    public class HOVchSeriesCreateDTO
+    public partial class HOVchSeriesCreateDTO
     {
         public int RefId { get; set; }
         public string SeriesName { get; set; }

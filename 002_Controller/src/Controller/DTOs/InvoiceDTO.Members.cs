@@ -27,7 +27,7 @@ namespace Controller.DTOs
         public string EInvSignedQRCode { get; set; }
         public double EntryTaxAmount { get; set; }
         public bool External { get; set; }
-        public bool ExternalData { get; set; }
+        public ExternalDataDTO ExternalData { get; set; }
         public double ExtraExpenseInBOM { get; set; }
         public double FormIssAmount { get; set; }
         public int FormIssStatus { get; set; }

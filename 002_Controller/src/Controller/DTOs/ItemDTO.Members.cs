@@ -90,7 +90,7 @@ namespace Controller.DTOs
         public List<MultipleAlias> MultipleItemAliases { get; set; }
         public bool MultiplePriceListForSale { get; set; }
         public string Name { get; set; }
-        public object OFInfo { get; set; }
+        public AddressDTO OFInfo { get; set; }
         public double OPAmount { get; set; }
         public List<OPMCStockDetail> OPStockDetails { get; set; }
         public string OPStockInAltUnit { get; set; }
@@ -150,7 +150,7 @@ namespace Controller.DTOs
         public string TaxCategory { get; set; }
         public bool TaxInclPurcPrice { get; set; }
         public bool TaxInclSalePrice { get; set; }
-        public double TaxOnMRP { get; set; }
+        public bool TaxOnMRP { get; set; }
         public double TaxRateCentral { get; set; }
         public double TaxRateLocal { get; set; }
         public double TaxRateLocal1 { get; set; }

@@ -20,7 +20,7 @@ namespace Controller.DTOs
         public double MRP { get { return mrp; } set { mrp = value; } }
         public double MainQty { get; set; }
         public double MainUnitPrice { get; set; }
-        public object Remark { get; set; }
+        public string Remark { get; set; }
         public double SalesPrice { get; set; }
         public string SerialNo { get { return serialNo; } set { serialNo = value; } }
         public int VchItemSN { get; set; }

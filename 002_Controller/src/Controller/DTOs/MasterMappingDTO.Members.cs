@@ -12,6 +12,6 @@ namespace Controller.DTOs
         public string MappedWithName { get; set; }
         public int MasterType { get { return masterType; } set { masterType = value; } }
         public string Name { get; set; }
-        public string SrNo { get; set; }
+        public int SrNo { get; set; }
     }
 }

@@ -9,12 +9,12 @@ namespace Controller.DTOs
     public partial class OpDetailDTO
     {
         public string C1 { get; set; }
-        public string EntryDate { get; set; }
+        public DateTime? EntryDate { get; set; }
         public int I1 { get; set; }
         public string MasterName1 { get; set; }
         public string MasterName2 { get; set; }
         public double OpAmount { get; set; }
-        public object ShortNar { get; set; }
+        public string ShortNar { get; set; }
         public int SrNo { get { return srNo; } set { srNo = value; } }
         public int Type { get; set; }
         public string VchNo { get; set; }

@@ -41,7 +41,7 @@ namespace Controller.DTOs
         public double SaleDisc { get; set; }
         public double SaleMarkup { get; set; }
         public double SalesPrice { get; set; }
-        public string SrNo { get; set; }
+        public int SrNo { get; set; }
         public int VchCode { get; set; }
         public string VchNo { get; set; }
         public short VchType { get; set; }

@@ -11,7 +11,7 @@ namespace Controller.DTOs
         public double AltTranPrice { get; set; }
         public DateTime Date { get; set; }
         public DateTime DueDate { get; set; }
-        public string ItemSrNo { get; set; }
+        public int ItemSrNo { get; set; }
         public double MainTranPrice { get; set; }
         public int Method { get; set; }
         public double NewRefAmount { get; set; }

@@ -31,8 +31,8 @@ namespace Controller.DTOs
         public string C8 { get; set; }
         public string C9 { get; set; }
         public bool IsTempVoucher { get; set; }
-        public int L1 { get; set; }
-        public short L2 { get; set; }
+        public long L1 { get; set; }
+        public int L2 { get; set; }
         public string VchSeriesName { get; set; }
     }
 }

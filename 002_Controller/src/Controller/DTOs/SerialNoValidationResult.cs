@@ -3,7 +3,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Result of a serial number check; Success and Type can be set independently, so read both.
     /// </summary>
-    public class SerialNoValidationResult
+    public partial class SerialNoValidationResult
     {
         public bool Success { get; set; }
         public string Message { get; set; }
@@ -16,13 +16,15 @@ namespace Controller.DTOs
     }
 
     /// <summary>
-    /// Underlying values are fixed at 0, 1 and 2; reordering them changes what stored or compared
+    /// Underlying values are fixed at 0 to 3; reordering them changes what stored or compared
     /// values mean.
     /// </summary>
     public enum SerialNoValidationType
     {
         Success = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        // The same serial number twice in the entry grid.
+        DuplicateInGrid = 3
     }
 }

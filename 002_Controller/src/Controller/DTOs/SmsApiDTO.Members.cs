@@ -13,9 +13,9 @@ namespace Controller.DTOs
         public string ipAddress { get; set; }
         public bool makeSeperateCall { get; set; }
         public string messageParameter { get; set; }
-        public double messageParameterValue { get; set; }
+        public string messageParameterValue { get; set; }
         public string mobileParameter { get; set; }
-        public double mobileParameterValue { get; set; }
+        public string mobileParameterValue { get; set; }
         public int noOfOthersParameter { get; set; }
         public int numberLength { get; set; }
         public SmsParameterInfoDTO[] parameterInfo { get; set; } = { new SmsParameterInfoDTO(), new SmsParameterInfoDTO(), new SmsParameterInfoDTO() };

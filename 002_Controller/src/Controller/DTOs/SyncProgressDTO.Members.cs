@@ -9,11 +9,11 @@ namespace Controller.DTOs
     public partial class SyncProgressDTO
     {
         public bool Done { get; set; }
-        public object Phase { get; set; }
+        public Domain.Enums.SyncPhase Phase { get; set; }
         public SyncRecordDTO Record { get; set; }
-        public int RejCount { get; set; }
-        public bool SaveCount { get; set; }
+        public long RejCount { get; set; }
+        public long SaveCount { get; set; }
         public bool Saved { get; set; }
-        public double Total { get; set; }
+        public long Total { get; set; }
     }
 }

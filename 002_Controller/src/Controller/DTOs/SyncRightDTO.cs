@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Mobile user rights for one entity kind; each All flag covers the whole kind.
     /// </summary>
-    public class SyncRightDTO
+    public partial class SyncRightDTO
     {
         public SyncEntityKind EntityKind { get; set; }
         public int P_SrNo { get; set; }

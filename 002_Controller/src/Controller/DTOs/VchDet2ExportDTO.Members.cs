@@ -11,6 +11,6 @@ namespace Controller.DTOs
         public long MCCode { get; set; }
         public int MCMasterRange { get; set; }
         public bool VchApplicable { get; set; }
-        public string VchSeriesCode { get; set; }
+        public int VchSeriesCode { get; set; }
     }
 }

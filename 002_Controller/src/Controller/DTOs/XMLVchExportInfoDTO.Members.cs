@@ -16,9 +16,11 @@ namespace Controller.DTOs
         public string FileName { get; set; }
         public bool IncludeVchsCreated { get; set; }
         public bool IncludeVchsModified { get; set; }
-        public object ProgressReport { get; set; }
+        /// <summary>Called as records are exported: (total, done, detail text).</summary>
+        public Action<int, int, string> ProgressReport { get; set; }
         public int RecordErrorCount { get; set; }
-        public object RecordErrorPrompt { get; set; }
+        /// <summary>Asked for each record that fails: the message; returns the option chosen (1 skip, 2 skip all, 3 abort).</summary>
+        public Func<string, int> RecordErrorPrompt { get; set; }
         public DateTime StartDate { get; set; }
         public long StkTfrMCCode { get; set; }
         public int StkTfrMasterRange { get; set; }

@@ -42,6 +42,20 @@ namespace Controller.Helpers
         public static bool ifPANApplicable(long grpCode) => scoped("PAN", grpCode, ifParty);
 
         /// <summary>
+        /// True when a master of the type has this name; exactName gets the name as the master
+        /// spells it (the given text when there is none).
+        /// </summary>
+        public static bool MasterNameExist(string name, int masterType, out string exactName)
+        {
+            int code = MasterName2CodeIfExist(name, masterType);
+            exactName = code != 0 ? masterCode2NameIfExist(code) : name;
+            return code != 0;
+        }
+
+        public static bool MasterNameExist(string name, MasterType masterType, out string exactName)
+            => MasterNameExist(name, (int)masterType, out exactName);
+
+        /// <summary>
         /// False, with the message in error, when a non-blank account name of the voucher's rows is
         /// no account master.
         /// </summary>

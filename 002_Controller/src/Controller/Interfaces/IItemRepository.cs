@@ -21,6 +21,11 @@ namespace Controller.Interfaces
         /// is no such item or record.
         /// </summary>
         string getItemXmlByName(string name);
+        /// <summary>
+        /// Sets the item's alias (blank clears it); false with the reason when the item is missing or
+        /// another master already has the alias.
+        /// </summary>
+        bool updateItemAlias(long itemCode, string alias, out string errorMsg);
         string getItemByCode(long code);
         string getItemHSNAsOfDate(string itemCode, DateTime asOfDate);
         /// <summary>

@@ -5,7 +5,7 @@ namespace Controller.OCR
     /// <summary>
     /// Raw JSON kept so fields the models do not cover still go through.
     /// </summary>
-    public class OcrUnmappedDataDTO
+    public partial class OcrUnmappedDataDTO
     {
         public JObject OriginalPayload { get; set; } = new();
 

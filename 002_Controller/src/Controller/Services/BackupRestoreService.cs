@@ -3,7 +3,7 @@ using System.Web.UI;
 
 namespace Controller.Services
 {
-    public class BackupMetadata
+    public partial class BackupMetadata
     {
         private bool m_IsValid;
         private string m_AppVersion;

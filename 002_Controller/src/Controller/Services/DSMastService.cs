@@ -14,7 +14,7 @@ namespace Controller.Services
     /// discounts, Flag1 calculate on amount, Flag2-4 affect accounts in material issue, material
     /// receipt and stock transfer, Notes1 the natures as JSON.
     /// </summary>
-    public class DSMastService
+    public partial class DSMastService
     {
         private readonly IDSMastRepository _repository;
 

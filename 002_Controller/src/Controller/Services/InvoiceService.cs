@@ -26,7 +26,7 @@ namespace Controller.Services
 
         private IInvoiceRepository Repo => repository ?? (repository = ServiceRegistry.Resolve<IInvoiceRepository>());
 
-        public string getInvoiceByCode(long code, int fyCode) => Repo.getInvoiceByCode(code, fyCode);
+        public InvoiceDTO getInvoiceByCode(long code, int vchType) => invoiceFromJson(Repo.getInvoiceByCode(code), vchType);
         public int getAccountCode(string accountName) => (int)Repo.getAccountCode(accountName);
         public double getAccountBalance(long accCode, DateTime balDate, long exclVchCode = 0L, bool doZero = false) => Repo.getAccountBalance(accCode, balDate, exclVchCode, doZero);
         public List<CCDataDTO> getCCEntriesByVchCode(long vchCode) => Repo.getCCEntriesByVchCode(vchCode);

@@ -8,7 +8,7 @@ namespace Controller.Services
     /// Item serial numbers of the serial-number entry screens; stored serials go through the master
     /// repository.
     /// </summary>
-    public class ItemSerialNoService
+    public partial class ItemSerialNoService
     {
         private readonly IMasterServiceRepository masterServiceRepository;
 

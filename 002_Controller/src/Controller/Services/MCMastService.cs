@@ -1,3 +1,4 @@
+using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Registry;
 using System.Collections.Generic;
@@ -25,6 +26,6 @@ namespace Controller.Services
         private IMCMastRepository Repo => repository ?? (repository = ServiceRegistry.Resolve<IMCMastRepository>());
 
         public bool modifyMCMaster(Int16 codeMstType, string code, string xmlData, ref string barcodeQRValue) => Repo.modifyMCMaster(codeMstType, code, xmlData, ref barcodeQRValue);
-        public string getMCMasterByName(Int16 codeMstType, string name) => Repo.getMCMasterByName(codeMstType, name);
+        public MCMastDTO getMCMasterByName(Int16 codeMstType, string name) => mcMasterDto(Repo.getMCMasterByName(codeMstType, name));
     }
 }

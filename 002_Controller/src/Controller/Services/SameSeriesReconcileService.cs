@@ -6,7 +6,7 @@ namespace Controller.Services
     /// <summary>
     /// Reconciles same-series data through the API client.
     /// </summary>
-    public class SameSeriesReconcileService
+    public partial class SameSeriesReconcileService
     {
         private readonly ApiClient apiClient;
     }

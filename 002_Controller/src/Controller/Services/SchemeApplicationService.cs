@@ -4,7 +4,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public class SchemeApplicationService
+    public partial class SchemeApplicationService
     {
         private readonly ISchemeMastRepository schemeMastRepository;
 

@@ -6,7 +6,7 @@ using CrossCutting.API.Http.Classes;
 
 namespace Controller.Services
 {
-    public class SmsService
+    public partial class SmsService
     {
         private bool isEnabled;
 

@@ -7,7 +7,7 @@ namespace Controller.Services
     /// <summary>
     /// Validates transporters using the GWS and GSTIN validation services.
     /// </summary>
-    public class TransporterValidationService
+    public partial class TransporterValidationService
     {
         private readonly GWSService gwsService;
         private readonly GSTINValidationService gstinValidationService;

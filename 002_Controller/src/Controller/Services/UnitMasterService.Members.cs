@@ -20,6 +20,5 @@ namespace Controller.Services
 
         public bool createUnitMaster(string unitName, ref string errorMessage) => unitMastRepository.createUnitMaster(unitName, ref errorMessage);
         public bool modifyUnitMaster(string oldName, string newName, ref string errorMessage) => unitMastRepository.modifyUnitMaster(oldName, newName, ref errorMessage);
-        public string getUnitMasterByName(string unitName) => unitMastRepository.getUnitMasterByName(unitName);
     }
 }

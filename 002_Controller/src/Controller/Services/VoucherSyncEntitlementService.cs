@@ -3,7 +3,7 @@ using Controller.DTOs;
 
 namespace Controller.Services
 {
-    public sealed class VoucherSyncEntitlementService
+    public sealed partial class VoucherSyncEntitlementService
     {
         /// <summary>
         /// Sync rights for one series: whether it takes part in sync, may add, may modify or may

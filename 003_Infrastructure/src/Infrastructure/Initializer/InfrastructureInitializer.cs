@@ -55,6 +55,11 @@ namespace Infrastructure.Initializer
         {
             ServiceRegistry.Register<IConnectionInfoProvider>(new ConnectionInfoProvider());
             ServiceRegistry.Register<IDbContextBatchController>(new DbContextBatchController(context));
+            // Its members not written yet refuse with NotSupportedException (MasterServiceRepository.Pending.cs).
+            var masterServiceRepository = new MasterServiceRepository(context);
+            ServiceRegistry.Register<IMasterServiceRepository>(masterServiceRepository);
+            // Likewise PrintRepository.Pending.cs.
+            ServiceRegistry.Register<IPrintRepository>(new PrintRepository(context, masterServiceRepository));
             ServiceRegistry.Register<IImageRepository>(new ImageRepository(context));
             ServiceRegistry.Register<IUserControlRepository>(new UserControlRepository(context));
             ServiceRegistry.Register<IUserLogRepository>(new UserLogRepository(context));
@@ -100,6 +105,10 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<ITranServicesRepository>(new TranServicesRepository(context));
             ServiceRegistry.Register<IOpeningRefRepository>(new OpeningRefRepository(context));
             ServiceRegistry.Register<IGSTAdvanceRepository>(new GSTAdvanceRepository(context));
+            ServiceRegistry.Register<IListingFiltersRepository>(new ListingFiltersRepository(context));
+            ServiceRegistry.Register<IDataSyncQueueRepository>(new DataSyncQueueRepository(context));
+            ServiceRegistry.Register<IDataSyncBORepository>(new DataSyncBORepository(context));
+            ServiceRegistry.Register<IBankRecoExportRepository>(new BankRecoExportRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }
     }

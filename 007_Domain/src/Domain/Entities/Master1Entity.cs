@@ -6,7 +6,7 @@ namespace Domain.Entities
     /// Numbered slots (linkCode, value, option, flag, text, customField) carry meaning by position
     /// alone; renumbering or reordering them changes which data each holds.
     /// </summary>
-    public class Master1Entity
+    public partial class Master1Entity
     {
         /// <summary>
         /// code and masterType are the only non-nullable scalars; every other scalar field is

@@ -154,6 +154,8 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(MobileUserEntity), new[] { "CUSERID" } },
             // Layouts are renamed and rewritten in place, so their key is the guid alone.
             { typeof(BarcodePrintFormatEntity), new[] { "Guid" } },
+            // Saved listing filters: one row per screen, voucher type and creator.
+            { typeof(MastVchListingFiltersEntity), new[] { "ScreenType", "VoucherType", "CreatedByType", "UserCode" } },
             { typeof(UserPreferences1Entity), new[] { "Setting1", "Setting2", "Setting3", "Setting4", "Setting5", "Setting6" } },
         };
 

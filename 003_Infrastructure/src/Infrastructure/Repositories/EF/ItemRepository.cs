@@ -117,6 +117,32 @@ namespace Infrastructure.Repositories.EF
 
         public string getItemByName(string name) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, itemType, name));
 
+        public bool updateItemAlias(long itemCode, string alias, out string errorMsg)
+        {
+            errorMsg = "";
+            var item = ShortMasterStore.FindByCode(oDbcontext, itemType, itemCode);
+            if (item == null)
+            {
+                errorMsg = "Item not found.";
+                return false;
+            }
+            string key = (alias ?? "").Trim();
+            if (key.Length > 0)
+            {
+                string upper = key.ToUpperInvariant();
+                var other = oDbcontext.Master1Set.Where(m => m.Code != item.Code && m.Alias != null).ToList()
+                    .FirstOrDefault(m => m.Alias.Trim().ToUpperInvariant() == upper);
+                if (other != null)
+                {
+                    errorMsg = "Alias '" + key + "' already exists for '" + other.Name + "'.";
+                    return false;
+                }
+            }
+            item.Alias = key.Length == 0 ? null : key;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
         public string getItemXmlByName(string name)
         {
             var item = ShortMasterStore.FindByName(oDbcontext, itemType, name);

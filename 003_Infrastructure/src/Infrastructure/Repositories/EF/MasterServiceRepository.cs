@@ -10,7 +10,7 @@ using Newtonsoft.Json;
 
 namespace Infrastructure.Repositories.EF;
 
-public class MasterServiceRepository : IMasterServiceRepository
+public partial class MasterServiceRepository : IMasterServiceRepository
 {
     #region Private Fields
     /// <summary>

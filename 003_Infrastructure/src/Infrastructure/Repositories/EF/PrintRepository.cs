@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace Infrastructure.Repositories.EF;
 
-public class PrintRepository : IPrintRepository
+public partial class PrintRepository : IPrintRepository
 {
     #region Private Fields
 

@@ -25,7 +25,7 @@ namespace Controller.Printing.Barcode_Printing.Services
 
         private IBarCodeRepository Repo => repository ?? (repository = ServiceRegistry.Resolve<IBarCodeRepository>());
 
-        public BarcodePrintFormatEntity loadFormat(string layoutName) => Repo.loadFormat(layoutName);
+        public Domain.DTOs.BCPrintFormatDTO loadFormat(string layoutName) => toFormatDto(Repo.loadFormat(layoutName));
         public void deleteFormat(string layoutName) => Repo.deleteFormat(layoutName);
         public List<string> getAllFormatNames() => Repo.getAllFormatNames();
         public List<BCItemDetDTO> getItemList() => Repo.getItemList();

@@ -1,0 +1,753 @@
+using System;
+using System.Collections.Generic;
+using Controller.DTOs;
+using Controller.Constants;
+using Controller.Services;
+using Domain;
+using Newtonsoft.Json.Linq;
+
+namespace Infrastructure.Repositories.EF;
+
+/// <summary>
+/// The IMasterServiceRepository members not written yet: each reads or writes data the company model
+/// does not hold yet (approval check lists, folio and daily balances by branch and currency, item
+/// serial numbers and parameters, optional fields, silent and authorisation configuration, ...), so
+/// it refuses with NotSupportedException instead of giving an answer. The written members are in
+/// MasterServiceRepository.Lookups.cs.
+/// </summary>
+public partial class MasterServiceRepository
+{
+    private static string notInModel(string member) => "IMasterServiceRepository." + member + " is not written yet: the company model does not hold its data.";
+
+    public List<ApprovalMasterRowDTO> getPendingApprovalMasters(bool isAdmin, string userName, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getPendingApprovalMasters)));
+
+    public List<ApprovalVoucherRowDTO> getPendingApprovalVouchers(int vchType, int seriesCode, DateTime fromDate, DateTime toDate, bool isAdmin, string userName, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getPendingApprovalVouchers)));
+
+    public List<ApprovalMasterRowDTO> getRejectedForUserMasters(string userName, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getRejectedForUserMasters)));
+
+    public List<ApprovalVoucherRowDTO> getRejectedForUserVouchers(int vchType, int seriesCode, bool applyDate, DateTime fromDate, DateTime toDate, string userName, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getRejectedForUserVouchers)));
+
+    public bool isUserAuthorisedForVoucher(int vchType, int seriesCode, string userName, bool isAdmin)
+        => throw new NotSupportedException(notInModel(nameof(isUserAuthorisedForVoucher)));
+
+    public bool isUserAuthorisedForMaster(int mastType, string userName, bool isAdmin)
+        => throw new NotSupportedException(notInModel(nameof(isUserAuthorisedForMaster)));
+
+    public bool isUserAuthorisedForAnyApproval(string userName)
+        => throw new NotSupportedException(notInModel(nameof(isUserAuthorisedForAnyApproval)));
+
+    public bool checkIfAnyRejectedVchExistForUser(string userName, bool isAdmin)
+        => throw new NotSupportedException(notInModel(nameof(checkIfAnyRejectedVchExistForUser)));
+
+    public bool maintainCheckList()
+        => throw new NotSupportedException(notInModel(nameof(maintainCheckList)));
+
+    public ApprovalDetailsDTO loadCheckListDet(bool isMaster, long code)
+        => throw new NotSupportedException(notInModel(nameof(loadCheckListDet)));
+
+    public int approveMasters(IEnumerable<int> codes, string userName, string notes)
+        => throw new NotSupportedException(notInModel(nameof(approveMasters)));
+
+    public int rejectMasters(IEnumerable<int> codes, string userName, string reason)
+        => throw new NotSupportedException(notInModel(nameof(rejectMasters)));
+
+    public int approveVouchers(IEnumerable<int> codes, string userName, string notes)
+        => throw new NotSupportedException(notInModel(nameof(approveVouchers)));
+
+    public int rejectVouchers(IEnumerable<int> codes, string userName, string reason)
+        => throw new NotSupportedException(notInModel(nameof(rejectVouchers)));
+
+    public int unrejectMasters(IEnumerable<int> codes)
+        => throw new NotSupportedException(notInModel(nameof(unrejectMasters)));
+
+    public int unrejectVouchers(IEnumerable<int> codes)
+        => throw new NotSupportedException(notInModel(nameof(unrejectVouchers)));
+
+    public int getApprovalStatus(long code, bool isMaster)
+        => throw new NotSupportedException(notInModel(nameof(getApprovalStatus)));
+
+    public int getRejectionStatus(long code, bool isMaster)
+        => throw new NotSupportedException(notInModel(nameof(getRejectionStatus)));
+
+    public string getRejectionReason(long code, bool isMaster)
+        => throw new NotSupportedException(notInModel(nameof(getRejectionReason)));
+
+    public void patchVoucherCheckListNotes(IEnumerable<int> codes, string notes)
+        => throw new NotSupportedException(notInModel(nameof(patchVoucherCheckListNotes)));
+
+    public bool isMasterSynced(string name, int mastType)
+        => throw new NotSupportedException(notInModel(nameof(isMasterSynced)));
+
+    public bool ifTranExistForSL(int mastCode, out string message)
+        => throw new NotSupportedException(notInModel(nameof(ifTranExistForSL)));
+
+    public (double?, double?, double?) getOpBalsFromFolio(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(getOpBalsFromFolio)));
+
+    public (double, double) getCurrentBalofVch(int mastCode, int vchType, int seriesCode, long vchCode)
+        => throw new NotSupportedException(notInModel(nameof(getCurrentBalofVch)));
+
+    public (double, double, double, double) getDailySumTotals(int mastCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getDailySumTotals)));
+
+    public (double, double) getPDCBalance(int mastCode, int vchType, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getPDCBalance)));
+
+    public bool checkMultiBranchOpBals(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(checkMultiBranchOpBals)));
+
+    public bool checkMultiCurrency(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(checkMultiCurrency)));
+
+    public (double, double)? getBranchOpBalTran4(int mastCode, int branchCode)
+        => throw new NotSupportedException(notInModel(nameof(getBranchOpBalTran4)));
+
+    public (double, double)? getBranchAndCurOpBalTran4(int mastCode, int branchCode, int currencyCode)
+        => throw new NotSupportedException(notInModel(nameof(getBranchAndCurOpBalTran4)));
+
+    public (double, double) getAccClosingBalForBranchAndCurTransBal(int mastCode, DateTime date, long vchCode, List<int> branchCodes, bool includeAll, int currencyCode)
+        => throw new NotSupportedException(notInModel(nameof(getAccClosingBalForBranchAndCurTransBal)));
+
+    public double getCurOpBalFromTran4(int mastCode, int currencyCode, out double curBal)
+        => throw new NotSupportedException(notInModel(nameof(getCurOpBalFromTran4)));
+
+    public double getAccClosingBalForBranchTransBal(int mastCode, DateTime date, bool includeAll, long vchCode, List<int> branchCodes)
+        => throw new NotSupportedException(notInModel(nameof(getAccClosingBalForBranchTransBal)));
+
+    public double getCCOpBalD1FromTran4(long ccCode, long accCode)
+        => throw new NotSupportedException(notInModel(nameof(getCCOpBalD1FromTran4)));
+
+    public double getTran5SumForCC(int ccCode, DateTime date, int accCode = 0)
+        => throw new NotSupportedException(notInModel(nameof(getTran5SumForCC)));
+
+    public double getSubAccClosingBalForBranchTransBal(int mastCode, DateTime date, bool includeAll, List<int> branchCodes)
+        => throw new NotSupportedException(notInModel(nameof(getSubAccClosingBalForBranchTransBal)));
+
+    public string getItemCodeOfItemForParticularParty(int itemCode, int partyCode)
+        => throw new NotSupportedException(notInModel(nameof(getItemCodeOfItemForParticularParty)));
+
+    public (double, double) getAccClosingBalForCurTransBal(int mastCode, int currencyCode, DateTime date, long vchCode)
+        => throw new NotSupportedException(notInModel(nameof(getAccClosingBalForCurTransBal)));
+
+    public double getAccReconcileBal(int mastCode, DateTime fromDate, DateTime toDate, bool reconciled, int branchCode = 0)
+        => throw new NotSupportedException(notInModel(nameof(getAccReconcileBal)));
+
+    public List<BankRecoChequeDTO> getUnclearedEntries(int mastCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getUnclearedEntries)));
+
+    public (double, double, double, double, double, double) getMasterSumFromDailySum(int mastType, int mastCode, int mcCode, DateTime fromDate, DateTime toDate)
+        => throw new NotSupportedException(notInModel(nameof(getMasterSumFromDailySum)));
+
+    public string getPartyNameByUdyamNo(string udyamNo, int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(getPartyNameByUdyamNo)));
+
+    public bool checkIfMultipleAliasExistsForGivenAcc(long mastCode, string alias)
+        => throw new NotSupportedException(notInModel(nameof(checkIfMultipleAliasExistsForGivenAcc)));
+
+    public List<int> getAllVchSeriesCodes(int vchType, string userName)
+        => throw new NotSupportedException(notInModel(nameof(getAllVchSeriesCodes)));
+
+    public List<(long, string, string)> getMastersForBulkImageUpload(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(getMastersForBulkImageUpload)));
+
+    public List<(long, string, string)> getItemsForAliasGeneration(bool onlyWithoutAlias)
+        => throw new NotSupportedException(notInModel(nameof(getItemsForAliasGeneration)));
+
+    public VchSeriesGrpConfigDTO loadVchSeriesGrpConfig(int groupCode, ref string groupName)
+        => throw new NotSupportedException(notInModel(nameof(loadVchSeriesGrpConfig)));
+
+    public List<VchSeriesIDDTO> getGSTINDIAAccList()
+        => throw new NotSupportedException(notInModel(nameof(getGSTINDIAAccList)));
+
+    public void deleteMasterRecord(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(deleteMasterRecord)));
+
+    public void deleteFromTran10(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(deleteFromTran10)));
+
+    public void deleteCaptionDetailsOfSeriesFromConfig(int seriesCode)
+        => throw new NotSupportedException(notInModel(nameof(deleteCaptionDetailsOfSeriesFromConfig)));
+
+    public void addRec2Help1Db(int mastCode, string name, string alias, int mastType, int parentGrp, int stateCode, string printName, int taxType, int seriesGrpCode, int deactiveFlag, string gstin, List<MultiAliasDTO> multiAliases = null)
+        => throw new NotSupportedException(notInModel(nameof(addRec2Help1Db)));
+
+    public bool isMasterTaggedInJobWorkConfig(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(isMasterTaggedInJobWorkConfig)));
+
+    public bool isMasterTaggedInTriggerOrSelectiveApproval(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(isMasterTaggedInTriggerOrSelectiveApproval)));
+
+    public SilentConfigDTO getSilentConfig(int configType = 0)
+        => throw new NotSupportedException(notInModel(nameof(getSilentConfig)));
+
+    public List<VchReconcileDTO> loadReconcileVouchers(out string errorMsg)
+        => throw new NotSupportedException(notInModel(nameof(loadReconcileVouchers)));
+
+    public bool isTempVoucher(long vchCode)
+        => throw new NotSupportedException(notInModel(nameof(isTempVoucher)));
+
+    public void saveGSTINStatusDet(GSTStatusDetDTO statusDet)
+        => throw new NotSupportedException(notInModel(nameof(saveGSTINStatusDet)));
+
+    public GSTStatusDetDTO getGSTStatusDet(string gstin)
+        => throw new NotSupportedException(notInModel(nameof(getGSTStatusDet)));
+
+    public int chkToValidateGSTIN_HSNInDemoMode()
+        => throw new NotSupportedException(notInModel(nameof(chkToValidateGSTIN_HSNInDemoMode)));
+
+    public void updateValidateGstinHsnDemoCtr()
+        => throw new NotSupportedException(notInModel(nameof(updateValidateGstinHsnDemoCtr)));
+
+    public bool isSeriesUsedInVoucherSeriesGroup(int seriesCode)
+        => throw new NotSupportedException(notInModel(nameof(isSeriesUsedInVoucherSeriesGroup)));
+
+    public bool checkControlMaster(int mastCode, ref string name, ref string message)
+        => throw new NotSupportedException(notInModel(nameof(checkControlMaster)));
+
+    public List<int> getGroupCodeList(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(getGroupCodeList)));
+
+    public void deleteFromHelp2(int mastType, int vchType, long code, string name)
+        => throw new NotSupportedException(notInModel(nameof(deleteFromHelp2)));
+
+    public List<string> getNonPartyGroupNames(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(getNonPartyGroupNames)));
+
+    public List<string> getAllItemSrAutoNumFormats()
+        => throw new NotSupportedException(notInModel(nameof(getAllItemSrAutoNumFormats)));
+
+    public List<string> getAllItemBatchAutoNumFormats()
+        => throw new NotSupportedException(notInModel(nameof(getAllItemBatchAutoNumFormats)));
+
+    public ItemSrAutoNumStructDTO loadItemSrAutoNumConfig(string structName)
+        => throw new NotSupportedException(notInModel(nameof(loadItemSrAutoNumConfig)));
+
+    public ItemSrAutoNumStructDTO loadItemBatchAutoNumConfig(string structName)
+        => throw new NotSupportedException(notInModel(nameof(loadItemBatchAutoNumConfig)));
+
+    public bool saveItemSrAutoNumConfig(ItemSrAutoNumStructDTO config, ref string errorMsg)
+        => throw new NotSupportedException(notInModel(nameof(saveItemSrAutoNumConfig)));
+
+    public bool saveItemBatchAutoNumConfig(ItemSrAutoNumStructDTO config, ref string errorMsg)
+        => throw new NotSupportedException(notInModel(nameof(saveItemBatchAutoNumConfig)));
+
+    public bool deleteItemSrAutoNumConfig(string structName)
+        => throw new NotSupportedException(notInModel(nameof(deleteItemSrAutoNumConfig)));
+
+    public bool deleteItemBatchAutoNumConfig(string structName)
+        => throw new NotSupportedException(notInModel(nameof(deleteItemBatchAutoNumConfig)));
+
+    public bool isItemSrAutoNumStructureExists(string structName)
+        => throw new NotSupportedException(notInModel(nameof(isItemSrAutoNumStructureExists)));
+
+    public bool isItemBatchAutoNumStructureExists(string structName)
+        => throw new NotSupportedException(notInModel(nameof(isItemBatchAutoNumStructureExists)));
+
+    public bool isStructureExistInItemMaster(string structName)
+        => throw new NotSupportedException(notInModel(nameof(isStructureExistInItemMaster)));
+
+    public bool isStructureExistInItemMasterForBatch(string structName)
+        => throw new NotSupportedException(notInModel(nameof(isStructureExistInItemMasterForBatch)));
+
+    public bool updateItemSrAutoNumStructure(string oldName, string newName)
+        => throw new NotSupportedException(notInModel(nameof(updateItemSrAutoNumStructure)));
+
+    public bool updateItemBatchAutoNumStructure(string oldName, string newName)
+        => throw new NotSupportedException(notInModel(nameof(updateItemBatchAutoNumStructure)));
+
+    public bool renumberAllItemSerialNumbers(string structName, int itemCode, ref string errorMsg)
+        => throw new NotSupportedException(notInModel(nameof(renumberAllItemSerialNumbers)));
+
+    public ItemSerialNoDetail getLastItemAutoSerialNumber(int itemCode, DateTime date, int vchType, int seriesCode)
+        => throw new NotSupportedException(notInModel(nameof(getLastItemAutoSerialNumber)));
+
+    public ItemSerialNoDetail getLastItemSerialNumberDet(int itemCode, bool isBatch)
+        => throw new NotSupportedException(notInModel(nameof(getLastItemSerialNumberDet)));
+
+    public void renumberAutomatic2Manual(int itemCode)
+        => throw new NotSupportedException(notInModel(nameof(renumberAutomatic2Manual)));
+
+    public bool renumberManual2Automatic(int itemCode, int startNo, string structName, int seriesCode = 0, bool isBatch = false, bool renumberAll = false)
+        => throw new NotSupportedException(notInModel(nameof(renumberManual2Automatic)));
+
+    public List<ItemSerialNoDetail> getAutoGeneratedItemSerialNumbers(ItemSerialNoInput input)
+        => throw new NotSupportedException(notInModel(nameof(getAutoGeneratedItemSerialNumbers)));
+
+    public bool isItemSerialNumberExists(int itemCode, int vchCode, List<ItemSerialNoDetail> serialNos, int mcCode, bool isBatch, bool isIssue, bool checkPending, out string errorMsg)
+        => throw new NotSupportedException(notInModel(nameof(isItemSerialNumberExists)));
+
+    public List<ItemSerialNoDetail> getPendingItemSerialNumbers(int itemCode, int mcCode, int vchCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getPendingItemSerialNumbers)));
+
+    public (short?, double?, double?, double?) getItemPurcPriceDetails(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(getItemPurcPriceDetails)));
+
+    public double getItemConversionFactor(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(getItemConversionFactor)));
+
+    public (string, string) getItemUnitNames(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(getItemUnitNames)));
+
+    public (double, double) getItemMRPOpBal(long itemCode, DateTime date, double mrp, double qty, long mcCode, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getItemMRPOpBal)));
+
+    public (double, double, double)? getItemDailySumDetails(long itemCode, long mcCode, DateTime date, bool upToDate)
+        => throw new NotSupportedException(notInModel(nameof(getItemDailySumDetails)));
+
+    public (double, double, double) getOpBalsFromMCOpStock(long itemCode, long mcCode)
+        => throw new NotSupportedException(notInModel(nameof(getOpBalsFromMCOpStock)));
+
+    public (double, double) getItemClosingBals(long itemCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getItemClosingBals)));
+
+    public (double, double)? getItemMCClosingBalsFromDailySum(long itemCode, long mcCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getItemMCClosingBalsFromDailySum)));
+
+    public DateTime? getStockUpdationDate(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(getStockUpdationDate)));
+
+    public (double, double) getCurrentBalofVchForItem(int vchType, long itemCode, long mcCode, long vchCode)
+        => throw new NotSupportedException(notInModel(nameof(getCurrentBalofVchForItem)));
+
+    public List<Tran2ItemDataDTO> getTran2ItemDataRecords(long itemCode, long mcCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getTran2ItemDataRecords)));
+
+    public bool dailySumExists(long itemCode, long mcCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(dailySumExists)));
+
+    public void upsertDailySum(long itemCode, long mcCode, DateTime date, double qtyIn, double qtyOut, double altQtyIn, double altQtyOut, double amountIn, double amountOut, double closingQty, double closingAltQty, double closingAmount, double closingValue)
+        => throw new NotSupportedException(notInModel(nameof(upsertDailySum)));
+
+    public void deleteOrphanDailySums(long itemCode, long mcCode, DateTime fromDate, List<DateTime> validDates)
+        => throw new NotSupportedException(notInModel(nameof(deleteOrphanDailySums)));
+
+    public List<long> getAllMCForItemTran(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(getAllMCForItemTran)));
+
+    public void updateGrpMasterForCrossLoop(long mastCode)
+        => throw new NotSupportedException(notInModel(nameof(updateGrpMasterForCrossLoop)));
+
+    public void updateFolioSummaryInParentGrps(long mastCode, List<long> parentGrps, bool subtract)
+        => throw new NotSupportedException(notInModel(nameof(updateFolioSummaryInParentGrps)));
+
+    public double[] getMasterSumFromDailySum(short mastType, long mastCode, long mcCode, DateTime fromDate, DateTime toDate)
+        => throw new NotSupportedException(notInModel(nameof(getMasterSumFromDailySum)));
+
+    public void getMasterMonthlySumFromDailySum(short mastType, long mastCode, long mcCode, out double[] debit, out double[] credit, out double[] qtyIn, out double[] qtyOut, out double[] altQtyIn, out double[] altQtyOut)
+        => throw new NotSupportedException(notInModel(nameof(getMasterMonthlySumFromDailySum)));
+
+    public double[] getAccSumFromTrans(long mastCode, DateTime fromDate, DateTime toDate, long branchCode, long currencyCode, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getAccSumFromTrans)));
+
+    public double[] getCcSumFromTrans(long ccCode, DateTime fromDate, DateTime toDate)
+        => throw new NotSupportedException(notInModel(nameof(getCcSumFromTrans)));
+
+    public void updateFolioFromTran(long mastCode, short mastType, int monthCount, double[] debit, double[] credit, double[] qtyIn, double[] qtyOut, double[] altQtyIn, double[] altQtyOut)
+        => throw new NotSupportedException(notInModel(nameof(updateFolioFromTran)));
+
+    public void updateMastDailySum(short mastType, long mastCode, long mcCode, long vchCode, DateTime? oldDate, DateTime? newDate, double oldDebit, double oldCredit, double oldQty, double newDebit, double newCredit, double newQty)
+        => throw new NotSupportedException(notInModel(nameof(updateMastDailySum)));
+
+    public bool checkForGeneralLedgerByCode(long mastCode)
+        => throw new NotSupportedException(notInModel(nameof(checkForGeneralLedgerByCode)));
+
+    public bool getItemMCCriticalLevelVal(long itemCode, long mcCode, out double value, int levelType)
+        => throw new NotSupportedException(notInModel(nameof(getItemMCCriticalLevelVal)));
+
+    public void updateMastDailySumForYear(long mastCode, long mcCode, short mastType)
+        => throw new NotSupportedException(notInModel(nameof(updateMastDailySumForYear)));
+
+    public void initFolio()
+        => throw new NotSupportedException(notInModel(nameof(initFolio)));
+
+    public List<string> updateGrpList(short mastType)
+        => throw new NotSupportedException(notInModel(nameof(updateGrpList)));
+
+    public (List<string>, List<string>, List<string>, List<string>, List<string>, List<string>) updateAllGrpList()
+        => throw new NotSupportedException(notInModel(nameof(updateAllGrpList)));
+
+    public void deleteAllDailySum()
+        => throw new NotSupportedException(notInModel(nameof(deleteAllDailySum)));
+
+    public List<(int, short, string, int, int, bool)> getMastersForBalanceUpdate()
+        => throw new NotSupportedException(notInModel(nameof(getMastersForBalanceUpdate)));
+
+    public List<VchSeriesGroupDTO> getMasterSeriesGroupList()
+        => throw new NotSupportedException(notInModel(nameof(getMasterSeriesGroupList)));
+
+    public List<string> getAllMCNames()
+        => throw new NotSupportedException(notInModel(nameof(getAllMCNames)));
+
+    public bool updateMasterBalances(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(updateMasterBalances)));
+
+    public int getVchSeriesGrpCodeForUser(string userName)
+        => throw new NotSupportedException(notInModel(nameof(getVchSeriesGrpCodeForUser)));
+
+    public bool checkIfVchConfigExistsForVOF(long mastCode)
+        => throw new NotSupportedException(notInModel(nameof(checkIfVchConfigExistsForVOF)));
+
+    public bool checkIfRecordExistsForVOI(int vchType, long mastCode)
+        => throw new NotSupportedException(notInModel(nameof(checkIfRecordExistsForVOI)));
+
+    public bool tranExistForSettlementMode(long mastCode, int vchType, bool isSettlement)
+        => throw new NotSupportedException(notInModel(nameof(tranExistForSettlementMode)));
+
+    public List<DSMastDTO> loadDiscStructures(int discType)
+        => throw new NotSupportedException(notInModel(nameof(loadDiscStructures)));
+
+    public DSMastDTO getDiscStructure(long structCode)
+        => throw new NotSupportedException(notInModel(nameof(getDiscStructure)));
+
+    public List<string> GetAllPRFormats(int formatType, int vchType = 0)
+        => throw new NotSupportedException(notInModel(nameof(GetAllPRFormats)));
+
+    public (long, string) GetItemTaxDetails(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(GetItemTaxDetails)));
+
+    public long getBillRefGrpInItemGrp(long itemCode, out int refType, out int refGrpType)
+        => throw new NotSupportedException(notInModel(nameof(getBillRefGrpInItemGrp)));
+
+    public long getBillRefGrpInMC(long mcCode, out int refType, out int refGrpType)
+        => throw new NotSupportedException(notInModel(nameof(getBillRefGrpInMC)));
+
+    public bool updateSchedule3TaggingToAllChilds(int mastType, long grpCode, int headCode, int subHeadCode, bool overwriteExisting = false, bool clearTagging = false)
+        => throw new NotSupportedException(notInModel(nameof(updateSchedule3TaggingToAllChilds)));
+
+    public string genQryInStrForParentGrps(long mastCode, int mastType)
+        => throw new NotSupportedException(notInModel(nameof(genQryInStrForParentGrps)));
+
+    public string genQryInStrFromCol(List<long> codes, bool quote = false)
+        => throw new NotSupportedException(notInModel(nameof(genQryInStrFromCol)));
+
+    public List<long> getAllChildsInGrpCol(long grpCode, bool includeGroups, List<string> grpList)
+        => throw new NotSupportedException(notInModel(nameof(getAllChildsInGrpCol)));
+
+    public List<long> getAllChildsFromDataBase(long grpCode, bool includeGroups, int mastType)
+        => throw new NotSupportedException(notInModel(nameof(getAllChildsFromDataBase)));
+
+    public void setDeactiveMaster(long mastCode, bool deactive)
+        => throw new NotSupportedException(notInModel(nameof(setDeactiveMaster)));
+
+    public bool getMasterDeactiveStatus(long mastCode)
+        => throw new NotSupportedException(notInModel(nameof(getMasterDeactiveStatus)));
+
+    public List<string> updateGrpList(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(updateGrpList)));
+
+    public List<string> getGrpList(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(getGrpList)));
+
+    public long masterMultipleAlias2CodeIfExist(string alias, int mastType, out string name)
+        => throw new NotSupportedException(notInModel(nameof(masterMultipleAlias2CodeIfExist)));
+
+    public List<int> getAllItemCodesforMultipleAliases()
+        => throw new NotSupportedException(notInModel(nameof(getAllItemCodesforMultipleAliases)));
+
+    public bool multipleAccAliasExist()
+        => throw new NotSupportedException(notInModel(nameof(multipleAccAliasExist)));
+
+    public void deleteAllMasterMultipleAccAlias()
+        => throw new NotSupportedException(notInModel(nameof(deleteAllMasterMultipleAccAlias)));
+
+    public List<int> getAllAccCodesforMultipleAliases()
+        => throw new NotSupportedException(notInModel(nameof(getAllAccCodesforMultipleAliases)));
+
+    public void writeAccMultiAliasMasterSupport(int mastCode, List<AddressDTO> addresses)
+        => throw new NotSupportedException(notInModel(nameof(writeAccMultiAliasMasterSupport)));
+
+    public GroupMastDTO getGrpMastData(int grpCode)
+        => throw new NotSupportedException(notInModel(nameof(getGrpMastData)));
+
+    public void deleteMastFootPrintForMastType(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(deleteMastFootPrintForMastType)));
+
+    public void deleteAllItemMastDescWithFootPrint()
+        => throw new NotSupportedException(notInModel(nameof(deleteAllItemMastDescWithFootPrint)));
+
+    public void getScheduleIIITagLinkedInAcGrp(int grpCode, out int headCode, out int subHeadCode)
+        => throw new NotSupportedException(notInModel(nameof(getScheduleIIITagLinkedInAcGrp)));
+
+    public udtGeneral getDetailsFromMultipleAliasofItem(long itemCode, string alias)
+        => throw new NotSupportedException(notInModel(nameof(getDetailsFromMultipleAliasofItem)));
+
+    public AddressDTO getDetailsFromMultipleAliasofAccount(long accCode, string alias)
+        => throw new NotSupportedException(notInModel(nameof(getDetailsFromMultipleAliasofAccount)));
+
+    public bool ifUnitConExist(long itemCode, long unitCode, int conType)
+        => throw new NotSupportedException(notInModel(nameof(ifUnitConExist)));
+
+    public bool getShowMobileAppConfigPopup()
+        => throw new NotSupportedException(notInModel(nameof(getShowMobileAppConfigPopup)));
+
+    public void updateShowMobileAppConfigPopup(bool show)
+        => throw new NotSupportedException(notInModel(nameof(updateShowMobileAppConfigPopup)));
+
+    public short getSilentConfigExportType()
+        => throw new NotSupportedException(notInModel(nameof(getSilentConfigExportType)));
+
+    public void updateSilentConfigExportType(short exportType)
+        => throw new NotSupportedException(notInModel(nameof(updateSilentConfigExportType)));
+
+    public void updateSilentConfigIncludeRejected(int includeRejected)
+        => throw new NotSupportedException(notInModel(nameof(updateSilentConfigIncludeRejected)));
+
+    public void updateSilentConfigSPFromPPConfig(string path)
+        => throw new NotSupportedException(notInModel(nameof(updateSilentConfigSPFromPPConfig)));
+
+    public bool tryAcquireVchReconcileLock()
+        => throw new NotSupportedException(notInModel(nameof(tryAcquireVchReconcileLock)));
+
+    public bool getVchReviewFlag()
+        => throw new NotSupportedException(notInModel(nameof(getVchReviewFlag)));
+
+    public long getLastParamAutoBCN()
+        => throw new NotSupportedException(notInModel(nameof(getLastParamAutoBCN)));
+
+    public (bool, string) checkIfParamDetExistsForAnItem(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(checkIfParamDetExistsForAnItem)));
+
+    public ItemParamPriceDTO getItemBCNPriceFromUtility(long itemCode, string bcn, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getItemBCNPriceFromUtility)));
+
+    public ItemParamPriceDTO getItemParamPrice(long itemCode, DateTime date, string param1, string param2, string param3, string param4 = "", string param5 = "")
+        => throw new NotSupportedException(notInModel(nameof(getItemParamPrice)));
+
+    public bool infoSavedOrNotForParticularParams(long itemCode, int priceType, DateTime date, string bcn, string param1, string param2, string param3 = "", string param4 = "", string param5 = "")
+        => throw new NotSupportedException(notInModel(nameof(infoSavedOrNotForParticularParams)));
+
+    public (DateTime, double) getLastPurcDateOfBCN(string bcn, long itemCode, DateTime date, double mrp = 0d)
+        => throw new NotSupportedException(notInModel(nameof(getLastPurcDateOfBCN)));
+
+    public (DateTime, double) getLastPurcDateOfParam(string param1, string param2, string param3, string param4, string param5, long itemCode, int vchType, DateTime date, double mrp)
+        => throw new NotSupportedException(notInModel(nameof(getLastPurcDateOfParam)));
+
+    public double calSalesPrice4Grouping(long itemCode, List<string> paramValues, double purcPrice)
+        => throw new NotSupportedException(notInModel(nameof(calSalesPrice4Grouping)));
+
+    public (bool, double, double) getParamNewRefPrice(long itemCode, long mcCode, string param1, string param2, string param3, string param4, string param5, double purcPrice, double mrp)
+        => throw new NotSupportedException(notInModel(nameof(getParamNewRefPrice)));
+
+    public (double, double, double, double, double) getParamClosingStock(long itemCode, long mcCode, DateTime date, string param1, string param2, string param3, string param4, string param5, double mrp, double qty, long vchCode, bool includeAll, double price = 0d, int stockType = 0)
+        => throw new NotSupportedException(notInModel(nameof(getParamClosingStock)));
+
+    public (double, double, double, double) getBCNClosingStock(string bcn, long itemCode, DateTime date, double mrp, double qty, long vchCode, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getBCNClosingStock)));
+
+    public (double, double) getMRPClosingStock(long itemCode, long mcCode, DateTime date, double mrp, double qty, bool includeAll, long vchCode)
+        => throw new NotSupportedException(notInModel(nameof(getMRPClosingStock)));
+
+    public double getCurrStockForUnit(string unitName, ItemDTO item, double mainQty, double altQty)
+        => throw new NotSupportedException(notInModel(nameof(getCurrStockForUnit)));
+
+    public List<ParamStockDetails> getAllMRPForBCN(string bcn, long itemCode, DateTime date, long mcCode, bool includeAll)
+        => throw new NotSupportedException(notInModel(nameof(getAllMRPForBCN)));
+
+    public (bool, ParamStockDetails) getParamDetailsFromBCN(string bcn, long itemCode, long mcCode, double mrp = 0d, DateTime? date = null)
+        => throw new NotSupportedException(notInModel(nameof(getParamDetailsFromBCN)));
+
+    public (bool, ParamStockDetails, bool) getParamDetailsFromBCNAtDate(string bcn, long itemCode, long mcCode, DateTime date)
+        => throw new NotSupportedException(notInModel(nameof(getParamDetailsFromBCNAtDate)));
+
+    public (bool, ParamStockDetails) getBCNLastQtyOutDet(string bcn, long itemCode, DateTime date, double mrp = 0d)
+        => throw new NotSupportedException(notInModel(nameof(getBCNLastQtyOutDet)));
+
+    public List<ParamStockDetails> getPendingItemParamStockForVch(long itemCode, long mcCode, long vchCode, DateTime date, int vchType, int seriesCode, int stockType, bool onlyPending = true, bool includeZero = false)
+        => throw new NotSupportedException(notInModel(nameof(getPendingItemParamStockForVch)));
+
+    public List<ParamStockDetails> getPendingItemParamBCNStock(long itemCode, long mcCode, string param1, string param2, string param3, string param4, string param5, long vchCode, DateTime date, int vchType, double mrp = 0d)
+        => throw new NotSupportedException(notInModel(nameof(getPendingItemParamBCNStock)));
+
+    public List<ParamStockDetails> getPendingItemParamStockForJobWorkVch(long itemCode, long mcCode, long vchCode, DateTime date, int vchType, int seriesCode, int stockType, long partyCode)
+        => throw new NotSupportedException(notInModel(nameof(getPendingItemParamStockForJobWorkVch)));
+
+    public bool infoExistsForItemBCNPriceUtility(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(infoExistsForItemBCNPriceUtility)));
+
+    public bool infoExistsForItemParamPriceUtility(long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(infoExistsForItemParamPriceUtility)));
+
+    public string IsTin_GSTAlreadyExist(string tinOrGstin, bool isGstin, long mastCode)
+        => throw new NotSupportedException(notInModel(nameof(IsTin_GSTAlreadyExist)));
+
+    public int getTaxTypeFromAccCode(int accCode)
+        => throw new NotSupportedException(notInModel(nameof(getTaxTypeFromAccCode)));
+
+    public (bool, long, long, long) ifBCNExists(string bcn, long itemCode)
+        => throw new NotSupportedException(notInModel(nameof(ifBCNExists)));
+
+    public (bool, long, long, long) ifBCNExistsInQtyOut(string bcn, long itemCode, long vchCode)
+        => throw new NotSupportedException(notInModel(nameof(ifBCNExistsInQtyOut)));
+
+    public List<(string, int)> getMastersNameList(int mastType, int grpCode, int seriesGrpCode = 0, int branchCode = 0)
+        => throw new NotSupportedException(notInModel(nameof(getMastersNameList)));
+
+    public List<(string, int)> getBankAccountsUnderGroup(int grpCode)
+        => throw new NotSupportedException(notInModel(nameof(getBankAccountsUnderGroup)));
+
+    public List<long> getPartyCashBankCol()
+        => throw new NotSupportedException(notInModel(nameof(getPartyCashBankCol)));
+
+    public List<long> getAllMasterCode(int mastType, long grpCode, long seriesGrpCode = 0L, bool includeGroups = false)
+        => throw new NotSupportedException(notInModel(nameof(getAllMasterCode)));
+
+    public long getAccCodeFromTaxType(int taxType, ref string accName, int vchType)
+        => throw new NotSupportedException(notInModel(nameof(getAccCodeFromTaxType)));
+
+    public DateTime? getLastPDCVchDate()
+        => throw new NotSupportedException(notInModel(nameof(getLastPDCVchDate)));
+
+    public void getRepOptValues(RepOptionsDTO options, int repCode, int userCode, List<int> codes, out string errorMsg)
+        => throw new NotSupportedException(notInModel(nameof(getRepOptValues)));
+
+    public void saveRepOptionValues(RepOptionsDTO options, int repCode, int userCode, List<int> codes, string formatName = "")
+        => throw new NotSupportedException(notInModel(nameof(saveRepOptionValues)));
+
+    public string GetStateNameFromTINDigit(string tinDigit)
+        => throw new NotSupportedException(notInModel(nameof(GetStateNameFromTINDigit)));
+
+    public void UpdateFilingFreqOfGSTIN(string gstin, int filingFreq, bool updateAll = false)
+        => throw new NotSupportedException(notInModel(nameof(UpdateFilingFreqOfGSTIN)));
+
+    public void UpdateTypeOfDealerInAccMast(string gstin, int dealerType)
+        => throw new NotSupportedException(notInModel(nameof(UpdateTypeOfDealerInAccMast)));
+
+    public DateTime getRefsBegDate(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(getRefsBegDate)));
+
+    public bool saveStockParamConfig(int configType, List<StockParamDetail> details)
+        => throw new NotSupportedException(notInModel(nameof(saveStockParamConfig)));
+
+    public List<StockParamDetail> loadStockParamConfig(int configType, int itemCode)
+        => throw new NotSupportedException(notInModel(nameof(loadStockParamConfig)));
+
+    public bool saveDigitalSignConfig(short signType, string certPath, string reason, string location, string contact)
+        => throw new NotSupportedException(notInModel(nameof(saveDigitalSignConfig)));
+
+    public bool loadDigitalSignConfig(out short signType, out string certPath, out string reason, out string location, out string contact)
+        => throw new NotSupportedException(notInModel(nameof(loadDigitalSignConfig)));
+
+    public bool saveXMLImportConfig(string filePath, short importType, bool overwriteExisting, bool createMissingMasters, bool skipErrors, bool autoImport, bool deleteAfterImport, out string errorMsg)
+        => throw new NotSupportedException(notInModel(nameof(saveXMLImportConfig)));
+
+    public string getXMLImportFilePath()
+        => throw new NotSupportedException(notInModel(nameof(getXMLImportFilePath)));
+
+    public void getXMLImportConfig(out short importType, out bool overwriteExisting, out bool createMissingMasters, out bool skipErrors, out bool autoImport, out bool deleteAfterImport)
+        => throw new NotSupportedException(notInModel(nameof(getXMLImportConfig)));
+
+    public SLDataDTO getSLDataOfParty(long partyCode)
+        => throw new NotSupportedException(notInModel(nameof(getSLDataOfParty)));
+
+    public List<PartyDTO> GetPartiesWithInvalidGSTIN(int mastType = 3, long partyCode = 0L)
+        => throw new NotSupportedException(notInModel(nameof(GetPartiesWithInvalidGSTIN)));
+
+    public List<string> loadSTPTMast4CSUser(int taxType, int userCode)
+        => throw new NotSupportedException(notInModel(nameof(loadSTPTMast4CSUser)));
+
+    public long getMastSeriesGrpCodeForBranch(long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(getMastSeriesGrpCodeForBranch)));
+
+    public long getVchSeriesGrpCodeForBranch(long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(getVchSeriesGrpCodeForBranch)));
+
+    public BranchSeriesGrpTagDTO getBranchSeriesGrpTagging(long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(getBranchSeriesGrpTagging)));
+
+    public List<int> getVchSeriesGrpCodesForBranch(long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(getVchSeriesGrpCodesForBranch)));
+
+    public bool ifMasterSeriesTaggingEnableInMasterType(int mastType)
+        => throw new NotSupportedException(notInModel(nameof(ifMasterSeriesTaggingEnableInMasterType)));
+
+    public List<long> getAllMSGrpTaggedWithBranchCodeCol(long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(getAllMSGrpTaggedWithBranchCodeCol)));
+
+    public List<int> GetMSGrpQryStr(int mastType, long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(GetMSGrpQryStr)));
+
+    public List<(int Code, bool Auto, int GrpCode)> getAccountsForAutoAdjust(long grpCode)
+        => throw new NotSupportedException(notInModel(nameof(getAccountsForAutoAdjust)));
+
+    public List<(int Code, int GrpCode)> getAccountsForOrderAutoAdjust()
+        => throw new NotSupportedException(notInModel(nameof(getAccountsForOrderAutoAdjust)));
+
+    public List<(int Code, bool Auto)> getItemsForAutoAdjust()
+        => throw new NotSupportedException(notInModel(nameof(getItemsForAutoAdjust)));
+
+    public int getFilingFrequencyFromPartyCode(long partyCode)
+        => throw new NotSupportedException(notInModel(nameof(getFilingFrequencyFromPartyCode)));
+
+    public FolioSumDTO getFolioSum(int mastCode)
+        => throw new NotSupportedException(notInModel(nameof(getFolioSum)));
+
+    public void updateClosingStock(int mastCode, double[] closingStock)
+        => throw new NotSupportedException(notInModel(nameof(updateClosingStock)));
+
+    public void saveClosingStockWithFreeze(int mastCode, double[] closingStock, bool[] freeze)
+        => throw new NotSupportedException(notInModel(nameof(saveClosingStockWithFreeze)));
+
+    public int getStockAccountForGroup(int grpCode)
+        => throw new NotSupportedException(notInModel(nameof(getStockAccountForGroup)));
+
+    public (double, double, double, double) getTrialBalanceTotals()
+        => throw new NotSupportedException(notInModel(nameof(getTrialBalanceTotals)));
+
+    public bool saveAuthorisationData(List<AuthorisationRowDTO> rows, int authType)
+        => throw new NotSupportedException(notInModel(nameof(saveAuthorisationData)));
+
+    public List<AuthorisationRowDTO> loadAuthorisationData(int authType)
+        => throw new NotSupportedException(notInModel(nameof(loadAuthorisationData)));
+
+    public bool masterLeftForApproval(int mastType = 0)
+        => throw new NotSupportedException(notInModel(nameof(masterLeftForApproval)));
+
+    public bool vchLeftForApproval(int vchType = 0, long vchCode = 0L)
+        => throw new NotSupportedException(notInModel(nameof(vchLeftForApproval)));
+
+    public (int, bool) resolveVoucherApproval(long vchCode, int vchType, long seriesCode, string userName, Action<string, string> onMessage = null)
+        => throw new NotSupportedException(notInModel(nameof(resolveVoucherApproval)));
+
+    public List<MasterRef> getMissingMasters(IEnumerable<MasterRef> masters)
+        => throw new NotSupportedException(notInModel(nameof(getMissingMasters)));
+
+    public bool getIQDPrice(int vchType, long itemCode, long partyCode, double qty, DateTime date, ref PricingInfo pricingInfo)
+        => throw new NotSupportedException(notInModel(nameof(getIQDPrice)));
+
+    public List<PIRData> loadPIR(int pirType, long code, int vchType, DateTime? date = null, long mcCode = -1L, bool allDates = false, long branchCode = 0L, DateTime? toDate = null, bool onlyLatest = false, List<long> itemCodes = null, long partyCode = 0L)
+        => throw new NotSupportedException(notInModel(nameof(loadPIR)));
+
+    public void savePIR(int pirType, long code, long grpCode, List<PIRData> pirData, int vchType, long branchCode, List<long> itemCodes, int saveMode, DateTime? date = null, long mcCode = -1L)
+        => throw new NotSupportedException(notInModel(nameof(savePIR)));
+
+    public void savePIRForItem(int pirType, long itemCode, PIRData pirData, int vchType, DateTime date, long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(savePIRForItem)));
+
+    public bool checkPIRCombinationExist(int pirType, long code, long itemCode, int vchType, DateTime date, long branchCode)
+        => throw new NotSupportedException(notInModel(nameof(checkPIRCombinationExist)));
+
+    public long createDefaultMaster(int mastType, string name, int parentGrp, long mastCode = 0L, string alias = "", int subType = 0)
+        => throw new NotSupportedException(notInModel(nameof(createDefaultMaster)));
+
+    public bool getPIRPrice1(int vchType, long itemCode, long partyCode, long mcCode, long branchCode, ref PricingInfo pricingInfo, DateTime? date = null, bool ignoreDate = false)
+        => throw new NotSupportedException(notInModel(nameof(getPIRPrice1)));
+
+    public List<PIRData> getItemsDefaultPriceDisc(int vchType, long partyCode, long mcCode, List<long> itemCodes)
+        => throw new NotSupportedException(notInModel(nameof(getItemsDefaultPriceDisc)));
+
+    public List<PIRData> getItemsDefaultPriceDiscForBranch(long branchCode, int vchType, long partyCode, DateTime date, List<long> itemCodes)
+        => throw new NotSupportedException(notInModel(nameof(getItemsDefaultPriceDiscForBranch)));
+
+    public long getMappedMasterCode(string externalName, int mastType)
+        => throw new NotSupportedException(notInModel(nameof(getMappedMasterCode)));
+
+    public void saveMasterMapping(string externalName, long mastCode, string mastName, int mastType)
+        => throw new NotSupportedException(notInModel(nameof(saveMasterMapping)));
+
+    public void updateReconStatusInLedger(bool reconciled, string remarks, long vchCode, int ledType, int tableNo, DateTime revDate)
+        => throw new NotSupportedException(notInModel(nameof(updateReconStatusInLedger)));
+}

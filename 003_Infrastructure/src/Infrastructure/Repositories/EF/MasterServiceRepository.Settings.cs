@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using System.Linq;
+using Controller.DTOs;
+using Domain.Entities;
+using Newtonsoft.Json;
+using MC = Controller.Constants.MasterConstants;
+
+namespace Infrastructure.Repositories.EF;
+
+/// <summary>
+/// Company settings of IMasterServiceRepository kept as Config rows: RECTYPE_MASTER_SERVICE_SETTINGS
+/// (Code = the SETTING_* number; Value = the setting, JSON for a DTO), the data export/import
+/// configurations (RECTYPE_DATA_EXPORT_IMPORT, Code = the configuration type) and the interest slabs
+/// of an account (RECTYPE_INTEREST_SLABS, Code = the account code).
+/// </summary>
+public partial class MasterServiceRepository
+{
+    public const short RECTYPE_MASTER_SERVICE_SETTINGS = 148;
+    public const short RECTYPE_DATA_EXPORT_IMPORT = 149;
+    public const short RECTYPE_INTEREST_SLABS = 150;
+    public const short RECTYPE_MASTER_MAPPING = 151;
+
+    private const int SETTING_MAX_ELMT_IN_GRID = 1;
+    private const int SETTING_VCH_REVIEW = 2;
+    private const int SETTING_VCH_RECONCILE = 3;
+    private const int SETTING_BARCODE_MULTI_ALIAS = 4;
+    private const int SETTING_SILENT_SHARED_FOLDER = 5;
+
+    private string setting(short recType, int code)
+        => oDbcontext.ConfigSet.Where(c => c.RecType == recType && c.Code == code).Select(c => c.Value).FirstOrDefault();
+
+    private void setSetting(short recType, int code, string value)
+    {
+        var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == recType && c.Code == code);
+        if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = recType, Code = code, Value = value });
+        else row.Value = value;
+        oDbcontext.SaveChanges();
+    }
+
+    private bool flag(int code) => setting(RECTYPE_MASTER_SERVICE_SETTINGS, code) == "1";
+
+    private void setFlag(int code, bool value) => setSetting(RECTYPE_MASTER_SERVICE_SETTINGS, code, value ? "1" : "0");
+
+    /// <summary>
+    /// The saved grid limits, read once per process (the static _maxElmtInGridDTO under _syncRoot);
+    /// a blank DTO when none is saved.
+    /// </summary>
+    public MaxElmtInGridDTO getMaxElmtInGrid()
+    {
+        lock (_syncRoot)
+        {
+            if (_maxElmtInGridDTO == null)
+            {
+                string json = setting(RECTYPE_MASTER_SERVICE_SETTINGS, SETTING_MAX_ELMT_IN_GRID);
+                _maxElmtInGridDTO = (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<MaxElmtInGridDTO>(json)) ?? new MaxElmtInGridDTO();
+            }
+            return _maxElmtInGridDTO;
+        }
+    }
+
+    public bool saveMaxElmtInGrid(MaxElmtInGridDTO config)
+    {
+        if (config == null) return false;
+        lock (_syncRoot)
+        {
+            setSetting(RECTYPE_MASTER_SERVICE_SETTINGS, SETTING_MAX_ELMT_IN_GRID, JsonConvert.SerializeObject(config));
+            _maxElmtInGridDTO = config;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Voucher review is skipped unless the review flag is on.
+    /// </summary>
+    public bool isVchReviewSkipped() => !flag(SETTING_VCH_REVIEW);
+
+    public bool updateVchReviewFlag(bool value)
+    {
+        setFlag(SETTING_VCH_REVIEW, value);
+        return true;
+    }
+
+    public bool updateVchReconcileFlag(bool value)
+    {
+        setFlag(SETTING_VCH_RECONCILE, value);
+        return true;
+    }
+
+    public bool getVchReconcileFlag() => flag(SETTING_VCH_RECONCILE);
+
+    public void getVchReviewAndReconcileFlags(out bool reviewFlag, out bool reconcileFlag)
+    {
+        reviewFlag = flag(SETTING_VCH_REVIEW);
+        reconcileFlag = flag(SETTING_VCH_RECONCILE);
+    }
+
+    public bool getEnableBarcodeReadingForMultipleAlias() => flag(SETTING_BARCODE_MULTI_ALIAS);
+
+    public void updateEnableBarcodeReadingForMultipleAlias(bool enable) => setFlag(SETTING_BARCODE_MULTI_ALIAS, enable);
+
+    public string getSilentConfigSharedFolderPath() => setting(RECTYPE_MASTER_SERVICE_SETTINGS, SETTING_SILENT_SHARED_FOLDER) ?? "";
+
+    public void updateSilentConfigSharedFolderPath(string path) => setSetting(RECTYPE_MASTER_SERVICE_SETTINGS, SETTING_SILENT_SHARED_FOLDER, path ?? "");
+
+    /// <summary>
+    /// The saved configuration of the type; a blank one when none is saved.
+    /// </summary>
+    public XMLExportImportConfigDTO loadDataExportImportConfig(short configType)
+    {
+        string json = setting(RECTYPE_DATA_EXPORT_IMPORT, configType);
+        return (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<XMLExportImportConfigDTO>(json)) ?? new XMLExportImportConfigDTO();
+    }
+
+    public void saveDataExportImportConfig(short configType, XMLExportImportConfigDTO config)
+    {
+        if (config == null) return;
+        setSetting(RECTYPE_DATA_EXPORT_IMPORT, configType, JsonConvert.SerializeObject(config));
+    }
+
+    public List<IntSlabDTO> loadInterestSlabs(int mastCode)
+    {
+        string json = setting(RECTYPE_INTEREST_SLABS, mastCode);
+        return (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<List<IntSlabDTO>>(json)) ?? new List<IntSlabDTO>();
+    }
+
+    /// <summary>
+    /// Replaces the account's slabs; refused when the account does not exist.
+    /// </summary>
+    public bool saveInterestSlabs(List<IntSlabDTO> slabs, int mastCode, out string errorMsg)
+    {
+        errorMsg = "";
+        if (byCode(mastCode) == null)
+        {
+            errorMsg = "Account not found.";
+            return false;
+        }
+        setSetting(RECTYPE_INTEREST_SLABS, mastCode, JsonConvert.SerializeObject(slabs ?? new List<IntSlabDTO>()));
+        return true;
+    }
+
+    /// <summary>
+    /// The voucher series groups (VCH_SERIES_GRP_MAST masters), by code.
+    /// </summary>
+    public List<VchSeriesGroupDTO> getVchSeriesGroupList()
+        => oDbcontext.Master1Set.Where(m => m.MasterType == MC.VCH_SERIES_GRP_MAST).OrderBy(m => m.Code).ToList()
+            .Select(m => new VchSeriesGroupDTO { VchSerGrp = m.Code, VchSerGrpName = m.Name }).ToList();
+
+    /// <summary>
+    /// The external names mapped to masters of the type (Config RECTYPE_MASTER_MAPPING, Code = the
+    /// master type), in serial order; the mapped name is read from the master when it still exists.
+    /// </summary>
+    public List<MasterMappingDTO> loadMappingDet(int mastType)
+    {
+        string json = setting(RECTYPE_MASTER_MAPPING, mastType);
+        var rows = (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<List<MasterMappingDTO>>(json)) ?? new List<MasterMappingDTO>();
+        foreach (var r in rows)
+        {
+            var m = byCode(r.MappedWithCode);
+            if (m != null) r.MappedWithName = m.Name;
+            r.MasterType = mastType;
+        }
+        return rows.OrderBy(r => r.SrNo).ToList();
+    }
+
+    /// <summary>
+    /// Replaces the type's mappings by the rows with an external name, numbered 1.. in the given order.
+    /// </summary>
+    public bool saveMappingDet(int mastType, IList<MasterMappingDTO> mappings)
+    {
+        var rows = (mappings ?? new List<MasterMappingDTO>()).Where(r => r != null && !string.IsNullOrWhiteSpace(r.Name)).ToList();
+        int srNo = 0;
+        foreach (var r in rows)
+        {
+            r.SrNo = ++srNo;
+            r.MasterType = mastType;
+        }
+        setSetting(RECTYPE_MASTER_MAPPING, mastType, JsonConvert.SerializeObject(rows));
+        return true;
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
+using Controller.Services;
+using CrossCutting.Configuration;
+using Domain.Entities;
+using Xunit;
+
+namespace Tests.PB2
+{
+    /// <summary>The listings' saved preferences (date filter, sort) through ListingFiltersService.</summary>
+    [Collection("Controller.ServiceRegistry")]
+    public class ListingFiltersTests
+    {
+        private sealed class ListingFiltersStore : IListingFiltersRepository
+        {
+            public readonly List<MastVchListingFiltersEntity> Rows = new List<MastVchListingFiltersEntity>();
+
+            public MastVchListingFiltersEntity getFilters(int menuCode, int vchType, int createdByType, int createdById)
+                => Rows.Find(r => r.ScreenType == menuCode && r.VoucherType == vchType && r.CreatedByType == createdByType && r.UserCode == createdById);
+
+            public void saveFilters(MastVchListingFiltersEntity filters)
+            {
+                if (!Rows.Contains(filters)) Rows.Add(filters);
+            }
+        }
+
+        [Fact]
+        public void ASortSavedLaterKeepsTheDateFilterSavedBeforeAndListingsStayApart()
+        {
+            var store = new ListingFiltersStore();
+            ServiceRegistry.Register<IListingFiltersRepository>(store);
+
+            ListingFiltersService.saveFilters(screenType: 2, voucherType: 9, userId: 0, dateFilterKey: 5,
+                customDateFrom: new DateTime(2026, 4, 1), customDateTo: new DateTime(2026, 4, 30));
+            ListingFiltersService.saveFilters(2, 9, dateRangeTypeCode: 0, sortColumn: "VchNo", sortAscending: false);
+
+            var saved = ListingFiltersService.loadFilters(2, 9, userId: 0);
+            Assert.Single(store.Rows);
+            Assert.Equal(5, saved.DateFilterKey);
+            Assert.Equal(new DateTime(2026, 4, 30), saved.CustomDateTo);
+            Assert.Equal("VchNo", saved.SortColumn);
+            Assert.False(saved.SortAscending);
+
+            // Another voucher type of the same listing has nothing saved.
+            Assert.Null(ListingFiltersService.loadFilters(2, 2, 0));
+        }
+    }
+
+    /// <summary>Quantities a voucher holds and the tax type names the voucher screens show.</summary>
+    public class VoucherItemRulesTests
+    {
+        [Fact]
+        public void QuantityInVoucherCountsOnlyTheItemInTheChosenUnit()
+        {
+            var entries = new List<ItemDetail>
+            {
+                new ItemDetail { tmpItemCode = 7, QtyMainUnit = 10, QtyAltUnit = 1 },
+                new ItemDetail { tmpItemCode = 8, QtyMainUnit = 99, QtyAltUnit = 9 },
+                null,
+                new ItemDetail { tmpItemCode = 7, QtyMainUnit = -4, QtyAltUnit = 2 },
+            };
+            var services = new OtherServices();
+            Assert.Equal(6, services.getItemQtyInVch(7, entries, true));
+            Assert.Equal(3, services.getItemQtyInVch(7, entries, false));
+            Assert.Equal(0, services.getItemQtyInVch(7, null, true));
+        }
+
+        [Fact]
+        public void SalesTaxTypeNamesFollowTheCompanySettingCodes()
+        {
+            var services = new OtherServices();
+            Assert.Equal("VAT", services.getSalesTaxTypeNo2Str(VAT_GST_TYPE.VAT_TYPE));
+            Assert.Equal("GST", services.getSalesTaxTypeNo2Str(VAT_GST_TYPE.GST_TYPE));
+            Assert.Equal("CST", services.getSalesTaxTypeNo2Str(VAT_GST_TYPE.CST_TYPE));
+            Assert.Equal("", services.getSalesTaxTypeNo2Str(9));
+        }
+    }
+
+    /// <summary>The cloud-sync login service's answer on whether the application server is online (stand-in on 127.0.0.1).</summary>
+    [Collection("ApiBaseUrl")]
+    public class XmppOnlineTests
+    {
+        [Fact]
+        public async Task OnlineIsWhatTheServiceAnswersAndAnUnreachableServiceCountsAsOffline()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string url = "http://127.0.0.1:" + port + "/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            string posted = null;
+            var server = Task.Run(async () =>
+            {
+                var ctx = await listener.GetContextAsync();
+                posted = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                byte[] body = Encoding.UTF8.GetBytes("{\"Online\":true}");
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            });
+            try
+            {
+                Environment.SetEnvironmentVariable("API_BASE_URL", url);
+                ApiConfig.initialize();
+                Assert.True(await CSLoginService.Instance.IsXmppUserOnlineAsync(4711));
+                await server;
+                Assert.Contains("1036", posted);
+                Assert.Contains("4711", posted);
+
+                listener.Close();
+                Assert.False(await CSLoginService.Instance.IsXmppUserOnlineAsync(4711));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("API_BASE_URL", null);
+                ApiConfig.initialize();
+                listener.Close();
+            }
+        }
+    }
+}

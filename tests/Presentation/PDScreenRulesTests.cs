@@ -1,0 +1,143 @@
+// Rules below the pD screens: the voucher configuration's stored codes (FrmVchConfigChild), the inward serial-number
+// entry (ItemSNQtyIn), the advance-reference adjustment (GSTAdvanceRefAdjust), the import screens' master lists and
+// the OCR bill sundry defaults.
+using System.Collections.Generic;
+using System.Linq;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.OCR;
+using Controller.Registry;
+using Controller.Services;
+using Domain.Entities;
+using Infrastructure.Repositories.EF;
+using Tests.Infrastructure;
+using Xunit;
+
+namespace Tests.Presentation
+{
+    public class PDScreenRulesTests
+    {
+        [Fact]
+        public void VchConfig_OptionTextsGoBackToTheStoredCodes()
+        {
+            // The series configuration stores the screen's option positions; text it does not know is the first.
+            Assert.Equal(1, CommonFnc.keyFieldStr2Type(CommonFnc.keyFieldType2Str(1)));
+            Assert.Equal(1, CommonFnc.smConsiderStr2Type("Consolidate"));
+            Assert.Equal(0, CommonFnc.dateStr2Type("nonsense"));
+            Assert.Equal((int)ModMain.fieldType.semiVariableType, CommonFnc.tranTypeStr2Mode("Semi-Variable"));
+            Assert.Equal((int)ModMain.fieldType.variableType, CommonFnc.tranTypeStr2Mode(""));
+            // Material issue and receipt name the same codes differently; a name alone still gives its code back.
+            Assert.Equal(4, CommonFnc.mimrTranStr2Type(CommonFnc.mimrTranType2Str(4, VoucherConstants.MATERIAL_RECEIPT)));
+            Assert.Equal(4, CommonFnc.mimrTranStr2Type(CommonFnc.mimrTranType2Str(4, VoucherConstants.MATERIAL_ISSUE)));
+            Assert.Equal(6, CommonFnc.spsrprTranStr2Type(CommonFnc.spsrprTranType2Str(6)));
+        }
+
+        private static ItemSerialNoDataDTO sn(string no, int gridSn) => new ItemSerialNoDataDTO { SerialNo = no, GridSN = gridSn };
+
+        [Fact]
+        public void SerialEntry_ChecksDuplicatesQuantityAndGaps()
+        {
+            var svc = new ItemSerialNoService();
+            var input = new ItemSerialNoInputDTO { MainQty = 3 };
+
+            var dup = svc.ValidateSerialNumbers(new List<ItemSerialNoDataDTO> { sn("A1", 1), sn("a1", 2) }, input);
+            Assert.False(dup.IsValid);
+            Assert.Contains("Row No. 1 - 2", dup.ErrorMessage);
+            Assert.False(svc.ValidateSerialNumbers(new List<ItemSerialNoDataDTO> { sn("A1", 1), sn("A2", 2), sn("A3", 3), sn("A4", 4) }, input).IsValid);
+            var fewer = svc.ValidateSerialNumbers(new List<ItemSerialNoDataDTO> { sn("A1", 1) }, input);
+            Assert.True(fewer.IsValid && fewer.RequiresUserConfirmation);
+
+            Assert.True(svc.ValidateNoBlankRowsInBetween(new List<ItemSerialNoDataDTO> { sn("A1", 1), sn("A2", 2) }).IsValid);
+            Assert.Contains("Row No. 2", svc.ValidateNoBlankRowsInBetween(new List<ItemSerialNoDataDTO> { sn("A1", 1), sn("A3", 3) }).ErrorMessage);
+            Assert.False(svc.ValidateSingleRow(sn("A1\tA2", 1), 1, true).Success);
+            Assert.True(svc.ValidateSingleRow(sn("A1\tA2", 1), 1, false).Success);
+        }
+
+        [Fact]
+        public void AdvanceAdjust_SplitsTaxInclusiveAmounts()
+        {
+            CompSettings.CurDecimal = 2;
+            var det = new GSTAdvanceService(null).calculateTaxAmtsFromTotalAmt(1180, 0, 9, 9, 0, 0);
+            Assert.Equal(1000, det.TaxableAmt);
+            Assert.Equal(90, det.TaxAmt);
+            Assert.Equal(90, det.TaxAmt1);
+
+            // The taxable value takes the rounding remainder, so the parts add up to the amount.
+            var odd = new GSTAdvanceService(null).calculateTaxAmtsFromTotalAmt(100, 1, 18, 0, 1, 0);
+            Assert.Equal(100, odd.TaxableAmt + odd.TaxAmt + odd.SchgAmt, 6);
+        }
+
+        private static ItemGstDetDTO adv(string refNo, double amt, int row, double rate = 18)
+            => new ItemGstDetDTO { ItemSrNo = row, OrgVchNo = refNo, AdvanceAmt = amt, TaxPercent = rate, TaxPercent1 = 0 };
+
+        [Fact]
+        public void AdvanceAdjust_GridLimits()
+        {
+            CompSettings.CurDecimal = 2;
+            var svc = new GSTAdvanceService(null);
+            var invoice = new VchGstSumDTO { ItemGstDet = new List<ItemGstDetDTO> { new ItemGstDetDTO { TaxPercent = 18, TaxableAmt = 1000, TaxAmt = 180 } } };
+            var pending = new List<ItemGstDetDTO> { adv("R1", 500, 0), adv("R2", 2000, 0) };
+
+            Assert.True(svc.validateGridData(new List<ItemGstDetDTO> { adv("R1", 500, 1) }, 60, 1180, 1, 0, invoice, pending, null).IsValid);
+
+            var overRef = svc.validateGridData(new List<ItemGstDetDTO> { adv("R1", 300, 1), adv("R1", 300, 2) }, 60, 1180, 1, 0, invoice, pending, null);
+            Assert.Equal(2, overRef.FailedRowNo);
+            // What this voucher adjusted on the reference before counts as pending again.
+            Assert.True(svc.validateGridData(new List<ItemGstDetDTO> { adv("R1", 600, 1) }, 60, 1180, 1, 0, invoice, pending,
+                new List<ItemGstDetDTO> { adv("R1", 100, 1) }).IsValid);
+
+            Assert.Contains("Tax Rate", svc.validateGridData(new List<ItemGstDetDTO> { adv("R2", 100, 1, 12) }, 60, 1180, 1, 0, invoice, pending, null).ErrorMessage);
+            Assert.Equal(1, svc.validateGridData(new List<ItemGstDetDTO> { adv("R2", 1200, 1) }, 60, 1180, 1, 0, invoice, pending, null).FailedRowNo);
+            Assert.Equal(0, svc.validateGridData(new List<ItemGstDetDTO> { adv("R2", 1200, 1) }, 61, 1000, 1, 0, invoice, pending, null).FailedRowNo);
+        }
+
+        [Fact]
+        public void ImportScreens_MasterListGivesNamesAndTotal()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 5, MasterType = 5, Name = "Spares" });
+            db.Master1Set.Add(new Master1Entity { Code = 6, MasterType = 5, Name = "Cables" });
+            db.Master1Set.Add(new Master1Entity { Code = 7, MasterType = 8, Name = "Pcs." });
+
+            var page = new MastListingService(new MastListingRepository(db)).getMastListPaged(5, 0, 1, null, null, null, null, "Name", true);
+
+            Assert.Equal(new[] { "Cables" }, page.Item1.Select(r => r.C1));
+            Assert.Equal(2, page.Item2);
+        }
+
+        [Fact]
+        public void OcrBillSundry_AppliedOnFollowsBasisAndNature()
+        {
+            Assert.Equal(OcrBsOptions.AppliedOnTaxable, OcrBsOptions.DefaultAppliedOn(OcrBsOptions.NatureIGST, OcrBsOptions.BasisPercentage));
+            Assert.Equal(OcrBsOptions.AppliedOnNettBill, OcrBsOptions.DefaultAppliedOn(OcrBsOptions.NatureDiscount, OcrBsOptions.BasisPercentage));
+            Assert.Equal("", OcrBsOptions.DefaultAppliedOn(OcrBsOptions.NatureIGST, OcrBsOptions.BasisAbsolute));
+        }
+    }
+
+    [Collection("Controller.ServiceRegistry")]
+    public class PDItemAliasTests
+    {
+        [Fact]
+        public void AutoAliases_NumberItemsOfTheGroupInNameOrder_KeepingExistingOnes()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 50, MasterType = 5, Name = "Cables" });
+            db.Master1Set.Add(new Master1Entity { Code = 51, MasterType = 5, Name = "Copper", ParentGroupCode = 50 });
+            db.Master1Set.Add(new Master1Entity { Code = 60, MasterType = 6, Name = "Wire 2mm", ParentGroupCode = 51 });
+            db.Master1Set.Add(new Master1Entity { Code = 61, MasterType = 6, Name = "Wire 1mm", ParentGroupCode = 50, Alias = "W1" });
+            db.Master1Set.Add(new Master1Entity { Code = 62, MasterType = 6, Name = "Bulb", Alias = "B" });
+            ServiceRegistry.Register<IMastListingRepository>(new MastListingRepository(db));
+            var svc = new ItemService(new ItemRepository(db));
+
+            var (updated, total, err) = svc.autoGenerateItemAliases(false, 50, "C-", "", 7, false, null);
+
+            Assert.Equal((1, 2, ""), (updated, total, err));
+            Assert.Equal("C-7", db.Master1Set.Single(m => m.Code == 60).Alias);
+            Assert.Equal("W1", db.Master1Set.Single(m => m.Code == 61).Alias);
+            Assert.Equal(3, svc.autoGenerateItemAliases(true, 0, "", "X", 1, true, null).updated);
+            Assert.Equal("1X", db.Master1Set.Single(m => m.Code == 62).Alias);
+        }
+    }
+}
