@@ -33,5 +33,7 @@ namespace BusyEngine.BM2L
         /// <summary>Material centres of a branch; the stand-in keeps no masters: an empty collection.</summary>
         public Microsoft.VisualBasic.Collection GetMCCodesForBranch(object branchCode) { return new Microsoft.VisualBasic.Collection(); }
         public string MasterCode2Alias(object code, object masterType) { return ""; }
+        /// <summary>Stock price of a quantity of the item at a material centre; no stock kept: zero.</summary>
+        public double GetItemMCPriceForQty(object itemCode, object mcCode, object date, object stockValMethod, object mcQty, object qty, object vchCode) { return 0; }
     }
 }

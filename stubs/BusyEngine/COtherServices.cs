@@ -50,5 +50,7 @@ namespace BusyEngine.BMExt
         public int GetMasterTypeFromRecType(object recType) { return 0; }
         /// <summary>Whether the query finds a record; the stand-in keeps no data: false.</summary>
         public bool RecordExist(object query) { return false; }
+        /// <summary>A quantity as the item's packing units read it; no item data kept: null.</summary>
+        public string GetPackagingUnitStr(object itemCode, object qty, object mainUnit, object packingUnit) { return null; }
     }
 }

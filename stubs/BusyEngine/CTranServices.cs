@@ -12,5 +12,9 @@ namespace BusyEngine.BMExt
     public class CTranServices
     {
         public DateTime GetFirstVchDate() { return DateTime.MinValue; }
+        /// <summary>Receipts from the parties of a PAN in the year (sales in p5, previous-year flag in p6); no data: zero.</summary>
+        public double GetTotalSaleAndRcptDependingUponPAN(object accCode, object pan, object exclVchCode, object date, ref double totalSale, ref bool isPrevYr, object flag) { totalSale = 0; isPrevYr = false; return 0; }
+        /// <summary>Payments to the parties of a PAN in the year (purchases in p5, previous-year flag in p6); no data: zero.</summary>
+        public double GetTotalPurcAndPymtDependingUponPAN(object accCode, object pan, object exclVchCode, object date, ref double totalPurc, ref bool isPrevYr, object flag) { totalPurc = 0; isPrevYr = false; return 0; }
     }
 }

@@ -53,5 +53,31 @@ namespace Tests.Infrastructure
             Assert.Equal(new[] { "10-04-2025" }, dates.ToArray());
             Assert.Equal(2, repo.GetUnclearedBankEntries(40).Count);
         }
+
+        [Fact]
+        public void BankFeed_FormatConfigAndNameMappings()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 40, MasterType = 2, Name = "HDFC Bank" });
+            db.Master1Set.Add(new Master1Entity { Code = 41, MasterType = 2, Name = "Rent" });
+            db.Master1Set.Add(new Master1Entity { Code = 42, MasterType = 2, Name = "Power" });
+            var repo = new BankFeedRepository(db);
+
+            Assert.True(repo.SaveImportBankStatementFormatName("HDFC", 259, out string err));
+            Assert.False(repo.SaveImportBankStatementFormatName("hdfc", 259, out err));
+            var fields = new System.Collections.Generic.List<global::Controller.Services.OtherServicesExt.ImportBankStatementFormatField>
+                { new global::Controller.Services.OtherServicesExt.ImportBankStatementFormatField { SrNo = 1, FldName = "Date", ExcelColValue = "A" } };
+            Assert.True(repo.SaveImportBankStatementFormatConfig("HDFC", 259, fields, 3, out err));
+            Assert.True(repo.LoadImportBankStatementFormatConfig("hdfc", 259, out var back, out int start, out err));
+            Assert.Equal(3, start);
+            Assert.Equal("A", back.Single().ExcelColValue);
+            Assert.Equal(new[] { "HDFC" }, repo.GetImportBankStatementFormatNames(259).ToArray());
+
+            Assert.True(repo.SaveBankFeedMapping("HDFC Bank", "Rent", "NEFT RENT", out err));
+            Assert.False(repo.SaveBankFeedMapping("HDFC Bank", "Power", "neft rent", out err));
+            Assert.True(repo.UpdateBankFeedMapping("HDFC Bank", "Rent", "Power", "NEFT RENT", "NEFT POWER", out err));
+            Assert.False(repo.DeleteBankFeedMapping("HDFC Bank", "Rent", "NEFT POWER", out err));
+            Assert.True(repo.DeleteBankFeedMapping("HDFC Bank", "Power", "neft power", out err));
+        }
     }
 }

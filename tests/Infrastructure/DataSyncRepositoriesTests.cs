@@ -71,5 +71,27 @@ namespace Tests.Infrastructure
             repo.SaveCentralServerConfig(new CentralServerConfigDTO { CentralSvrIP = "127.0.0.1", SyncTimer = 15 });
             Assert.Equal(15, repo.LoadCentralServerConfig().SyncTimer);
         }
+
+        [Fact]
+        public void BranchOfficeSend_UnsyncedOnly_MarkAndReArmByType()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 1, MasterType = 2, Name = "A" });
+            db.Master1Set.Add(new Master1Entity { Code = 2, MasterType = 2, Name = "B" });
+            db.Master1Set.Add(new Master1Entity { Code = 3, MasterType = 6, Name = "Pen" });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 7, VchType = 9, VchNo = "S7", Date = new DateTime(2025, 4, 2), MasterCode1 = 1 });
+            var repo = new DataSyncBOCountRepository(db);
+
+            repo.MarkMastersSynced(new long[] { 1, 3 });
+            Assert.Equal(new short[] { 2 }, repo.GetSendMasterCandidateTypes().ToArray());
+            Assert.Equal(new long[] { 2 }, repo.GetSendMasterCodes(2).ToArray());
+            Assert.Equal("A", repo.GetSendVoucherCandidates(0).Single().PartyName);
+            repo.MarkVouchersSynced(new long[] { 7 });
+            Assert.Empty(repo.GetSendVoucherCandidates(0));
+            Assert.Null(repo.GetMaxUnsyncedVchDate());
+            Assert.Equal(1, repo.ReArmMastersByType(0, 2));
+            Assert.Equal(new long[] { 1, 2 }, repo.GetSendMasterCodes(2).ToArray());
+            Assert.True(new DataSyncBORepository(db).IsVoucherSynced(7));
+        }
     }
 }

@@ -74,6 +74,10 @@ namespace Tests.Infrastructure
             Assert.IsType<BankRecoExportRepository>(ServiceRegistry.Resolve<IBankRecoExportRepository>());
             Assert.IsType<MasterServiceRepository>(ServiceRegistry.Resolve<IMasterServiceRepository>());
             Assert.IsType<PrintRepository>(ServiceRegistry.Resolve<IPrintRepository>());
+            Assert.IsType<GSTRepository>(ServiceRegistry.Resolve<IGSTRepository>());
+            Assert.IsType<InvoiceRepository>(ServiceRegistry.Resolve<IInvoiceRepository>());
+            Assert.IsType<TDSRepository>(ServiceRegistry.Resolve<ITDSRepository>());
+            Assert.IsType<DataSyncBOCountRepository>(ServiceRegistry.Resolve<IDataSyncBOCountRepository>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);
             Assert.Contains("T001_2025", conn.GetCurrentFyConnectionString());

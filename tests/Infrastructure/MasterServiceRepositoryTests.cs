@@ -105,5 +105,22 @@ namespace Tests.Infrastructure
             Assert.Null(repo.getCCMasterDTOByName(4, "Site A"));
             Assert.Equal(100, repo.getCCOpBalFromFolio1(repo.getCCMasterDTOByName(4, "Site B").Code));
         }
+
+        [Fact]
+        public void VoucherReview_TempVouchersRenumberedOnceTheNumberIsFree()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 9, VchSeriesCode = 3, VchNo = "5", AutoVchNo = 5 });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 9, VchSeriesCode = 3, VchNo = "T-1", AutoVchNo = 9 });
+            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 2, B2 = true });
+            var repo = new MasterServiceRepository(db);
+
+            Assert.Equal(2, repo.loadVchsToReview(out string err).Single().VchCode);
+            Assert.Equal(5, repo.getLastPermanentAutoVchNo(3, 9));
+            Assert.False(repo.renumberReviewedVch(2, "5", 5, out err));
+            Assert.True(repo.renumberReviewedVch(2, "6", 6, out err));
+            Assert.Empty(repo.loadVchsToReview(out err));
+            Assert.Equal(6, repo.getLastPermanentAutoVchNo(3, 9));
+        }
     }
 }

@@ -45,5 +45,23 @@ namespace Tests.Infrastructure
             Assert.Equal("[\"Original\"]", repo.getCopyTitleConfig(2).Value);
             Assert.Null(repo.getPrintDetConfig(1));
         }
+
+        [Fact]
+        public void StdConfigPerFormatSize_AdditionalFieldsRoundTrip()
+        {
+            var repo = new PrintRepository(new InMemoryMasterDbContext());
+            repo.saveStdConfigJson(9, false, "{\"small\":1}");
+            repo.saveStdConfigJson(9, true, "{\"large\":1}");
+            Assert.Equal("{\"small\":1}", repo.getStdConfigJson(9, false));
+            Assert.Equal("{\"large\":1}", repo.getStdConfigJson(9, true));
+            Assert.Null(repo.getStdConfigJson(8, false));
+
+            Assert.False(repo.getAdditionalFldsForBusyMagic(9).PrintHeaderOnEveryPage);
+            repo.saveAdditionalFldsForBusyMagic(9, true, false, true);
+            var f = repo.getAdditionalFldsForBusyMagic(9);
+            Assert.True(f.PrintHeaderOnEveryPage);
+            Assert.False(f.PrintFooterOnEveryPage);
+            Assert.True(f.PrintPartyBalance);
+        }
     }
 }

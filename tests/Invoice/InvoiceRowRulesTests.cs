@@ -119,6 +119,25 @@ namespace Tests.Invoice
         }
 
         [Fact]
+        public void APickedMRPWiseStockRowIsCopiedToTheRowAndNoDialogFollows()
+        {
+            var svc = new InvoiceService(null);
+            var d = new ItemDetail { ItemName = "Soap", ItemMRP = 40, SalesPrice = 35 };
+            bool stillShow = svc.ShowItemMRPWiseStock(0, false, d, new VchConfigDTO(), VoucherConstants.SALE, 0, System.DateTime.Today,
+                "", 0, 1, 0, "", out int added, input => { input.ItemMRP = 45; input.SalePrice = 42; return true; });
+            Assert.False(stillShow);
+            Assert.Equal(1, added);
+            Assert.Equal(45, d.ItemMRP);
+            Assert.Equal(42, d.SalesPrice);
+
+            stillShow = svc.ShowItemMRPWiseStock(0, false, d, new VchConfigDTO(), VoucherConstants.SALE, 0, System.DateTime.Today,
+                "", 0, 1, 0, "", out added, input => false);
+            Assert.True(stillShow);          // nothing picked: the MRP dialog opens
+            Assert.Equal(0, added);
+            Assert.Equal(45, d.ItemMRP);
+        }
+
+        [Fact]
         public void AnItemIsEnteredInItsMainAlternateOrPackingUnitOnly()
         {
             var item = new ItemDTO { MainUnitName = "Pcs", AltUnitName = "Box", PackingUnitReq = false, PackingUnitName = "Ctn" };

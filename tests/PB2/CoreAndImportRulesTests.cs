@@ -130,4 +130,24 @@ namespace Tests.PB2
             }
         }
     }
+    /// <summary>The file of entries the branch office rejected, as the head-office sync screen opens it.</summary>
+    public class DataSyncReportTests
+    {
+        [Fact]
+        public void RejectedEntriesAreListedMastersByNameAndVouchersBySeriesDateAndNumber()
+        {
+            var rejected = new List<SyncRecordDTO>
+            {
+                new SyncRecordDTO { Kind = global::Domain.Enums.SyncEntityKind.Master, VmType = 2, MasterName = "Ram Traders" },
+                new SyncRecordDTO { Kind = global::Domain.Enums.SyncEntityKind.Voucher, VmType = 9, VchSrName = "Main", Date = new DateTime(2026, 4, 5), VchNo = "17" },
+            };
+            string path = new DataSyncReportWriter().ShowDetailsOfRejectDataSync(rejected, t => "Account" + t, t => "Sales" + t);
+            string[] lines = File.ReadAllLines(path);
+            Assert.Equal(2, lines.Length);
+            Assert.Equal("Account2 : 'Ram Traders'", lines[0]);
+            Assert.StartsWith("Sales9 :  Series-'Main', Date-'", lines[1]);
+            Assert.EndsWith("and Voucher No.-'17'", lines[1]);
+        }
+    }
 }
+

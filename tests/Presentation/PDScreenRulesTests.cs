@@ -3,11 +3,14 @@
 // the OCR bill sundry defaults.
 using System.Collections.Generic;
 using System.Linq;
+using Controller.Authorization.AuthServices;
+using Controller.Authorization.UserDTOs;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.OCR;
+using Controller.Printing.Barcode_Printing.Services;
 using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
@@ -138,6 +141,87 @@ namespace Tests.Presentation
             Assert.Equal("W1", db.Master1Set.Single(m => m.Code == 61).Alias);
             Assert.Equal(3, svc.autoGenerateItemAliases(true, 0, "", "X", 1, true, null).updated);
             Assert.Equal("1X", db.Master1Set.Single(m => m.Code == 62).Alias);
+        }
+    }
+
+    public class PDSubUserTests
+    {
+        [Fact]
+        public void SubUser_SavedRightsLoadBack_WithCreditSlotsAndHashedPassword()
+        {
+            var db = new InMemoryMasterDbContext();
+            var svc = new UserService(new UserRepository(db));
+            var controls = new Dictionary<int, Dictionary<int, UserMasterControlsDTO>>
+            {
+                [9] = new Dictionary<int, UserMasterControlsDTO>
+                {
+                    [0] = new UserMasterControlsDTO
+                    {
+                        account = new MasterControl { masterType = 2, masterCode = 40, applyControlsOnMasters = true },
+                        accountCr = new MasterControl { masterType = 1, masterGrpCode = 117 },
+                    }
+                }
+            };
+            string msg = "";
+            bool ok = svc.createSubUser(new UserProfileDTO { userName = "BR1", password = "br1" }, new UserGeneralPermissionsDTO { allowExport = true, branchName = "BR1" },
+                new List<UserVchPermissionsDTO> { new UserVchPermissionsDTO { entityType = 9, canCreate = true } }, new List<UserMasterPermissionsDTO>(),
+                new List<UserReportPermissionsDTO>(), new List<UserConfigPermissionsDTO>(), new List<UserMenuPermissionsDTO>(), new List<UserLoginScheduleDTO>(),
+                new Dictionary<int, Dictionary<int, UserBackDateDTO>> { [9] = new Dictionary<int, UserBackDateDTO> { [2] = new UserBackDateDTO { maxBackDateDays = 3 } } },
+                controls, true, 1, null, "BR1", true, ref msg);
+            Assert.True(ok, msg);
+
+            string pwd = null;
+            var cfg = svc.loadSubUserConfiguration("BR1", ref pwd);
+            Assert.True(cfg.userProfile.userId > 0);
+            Assert.NotEqual("BR1", pwd);
+            Assert.True(cfg.generalPermissions.allowExport);
+            Assert.Equal("BR1", cfg.generalPermissions.branchName);
+            Assert.True(cfg.voucherPermissions.Single().canCreate);
+            Assert.Equal(3, cfg.backDatePermissions[9][2].maxBackDateDays);
+            Assert.Equal(40, cfg.masterControlPermisssions[9][0].account.masterCode);
+            Assert.Equal(117, cfg.masterControlPermisssions[9][0].accountCr.masterGrpCode);
+
+            // A second user of the same name is refused.
+            Assert.False(svc.createSubUser(new UserProfileDTO { userName = "br1" }, null, null, null, null, null, null, null, null, null, true, 1, null, "X", true, ref msg));
+            Assert.Equal(0, svc.loadSubUserConfiguration("Nobody", ref pwd).userProfile.userId);
+        }
+    }
+
+    public class PDBarcodeFormatTests
+    {
+        [Fact]
+        public void Formats_SaveRenameExportImport()
+        {
+            var db = new InMemoryMasterDbContext();
+            var svc = new BarCodeService(new BarCodeRepository(db));
+            string msg;
+
+            var fmt = svc.getDefaultFormat("Shelf");
+            fmt.DataSetName = "Items";
+            Assert.True(svc.saveFormat(fmt, 1, null, out msg), msg);
+            Assert.False(svc.saveFormat(svc.getDefaultFormat("shelf"), 1, null, out msg));
+            Assert.True(svc.saveFormat(svc.getDefaultFormat("Rack"), 1, null, out msg), msg);
+
+            // Renaming onto another format's name is refused; a free name renames the stored format.
+            var loaded = svc.loadFormat("Shelf");
+            Assert.Equal("Items", loaded.DataSetName);
+            loaded.FormatName = "Rack";
+            Assert.False(svc.saveFormat(loaded, 2, "Shelf", out msg));
+            loaded.FormatName = "Shelf 2";
+            Assert.True(svc.saveFormat(loaded, 2, "Shelf", out msg), msg);
+            Assert.False(svc.formatExists("Shelf"));
+            Assert.Equal("Items", svc.loadFormat("Shelf 2").DataSetName);
+
+            string file = System.IO.Path.GetTempFileName();
+            try
+            {
+                Assert.True(svc.exportFormatToFile("Shelf 2", file, out msg), msg);
+                var read = svc.readFormatFromFile(file, out msg);
+                Assert.Equal("Shelf 2", read.FormatName);
+                System.IO.File.WriteAllText(file, "not a format");
+                Assert.Null(svc.readFormatFromFile(file, out msg));
+            }
+            finally { System.IO.File.Delete(file); }
         }
     }
 }

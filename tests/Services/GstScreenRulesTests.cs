@@ -90,5 +90,33 @@ namespace Tests.Services
             Assert.Single(Directory.GetFiles(ewb));
             Directory.Delete(root, true);
         }
+        [Fact]
+        public void StockJournalNumberLimitMergedBatchesAndInventoryCostCentres()
+        {
+            var os = new OtherServices();
+            var numbering = new VoucherNumberingDTO { NumberingType = (int)enuNumType.Automatic, SpecifyEndingNo = true, EndingNo = 100, WarningBeforeNoOfVchLeft = 5 };
+            Assert.False(os.checkLimitationForAutomaticVchNo(new InvoiceDTO { AutoVchNo = 101 }, numbering, out string msg, out bool ask, System.DateTime.Today));
+            Assert.True(os.checkLimitationForAutomaticVchNo(new InvoiceDTO { AutoVchNo = 97 }, numbering, out msg, out ask, System.DateTime.Today));
+            Assert.True(ask);
+            Assert.True(os.checkLimitationForAutomaticVchNo(new InvoiceDTO { AutoVchNo = 50 }, numbering, out msg, out ask, System.DateTime.Today));
+            Assert.False(ask);
+            numbering.NumberingType = (int)enuNumType.Manual;
+            Assert.True(os.checkLimitationForAutomaticVchNo(new InvoiceDTO { AutoVchNo = 101 }, numbering, out msg, out ask, System.DateTime.Today));
+
+            var kept = new ItemDetail { tmpItemBatchesDet = new List<BatchReference> { new BatchReference { BatchNo = "B1", Qty = 2 } } };
+            var removed = new ItemDetail { tmpItemBatchesDet = new List<BatchReference> { new BatchReference { BatchNo = " b1 ", Qty = 3 }, new BatchReference { BatchNo = "B2", Qty = 1 } } };
+            var merged = OtherServices.consolidateBatch(removed, kept);
+            Assert.Equal(2, merged.Count);
+            Assert.Equal(5, merged[0].Qty);
+            Assert.Equal(2, merged[1].SrNo);
+
+            var cc = new List<CCDataDTO> { new CCDataDTO() };
+            Assert.True(CostCentreService.GetCCInputForInvVch(cc, 0, 0, VoucherConstants.STOCK_JOURNAL, (a, b, c, d, e, f) => throw new System.Exception("no popup")));
+            Assert.False(CostCentreService.GetCCInputForInvVch(cc, 10, 10, VoucherConstants.STOCK_JOURNAL, (a, b, c, d, e, f) => (false, null)));
+            Assert.True(CostCentreService.GetCCInputForInvVch(cc, 10, 10, VoucherConstants.STOCK_JOURNAL,
+                (a, b, c, d, e, f) => (true, new List<CCDataDTO> { new CCDataDTO(), new CCDataDTO() })));
+            Assert.Equal(2, cc.Count);
+            Assert.All(cc, c => Assert.Equal(VoucherConstants.STOCK_JOURNAL, c.VchType));
+        }
     }
 }

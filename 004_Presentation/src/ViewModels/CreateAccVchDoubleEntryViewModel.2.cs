@@ -186,7 +186,7 @@ namespace Presentation.ViewModels
             try
             {
                 var ocr = new Controller.OCR.OCRService();
-                var scanTask = System.Threading.Tasks.Task.Run(() => OcrScanWorker.ScanFile(file, ocrType));
+                var scanTask = System.Threading.Tasks.Task.Run(() => OcrScanWorker.ScanFile(ocr, file, ocrType));
 
                 // No fixed deadline for the scan itself, but if the internet drops
                 // we say so right away rather than waiting out the hang-up.

@@ -975,7 +975,7 @@ namespace Presentation.ViewModels
                                 if (!landscapeNotFound)
                                     printingService.saveLandscapeMode(reportId, landscape, false, false);
                                 if (additionalFields != null)
-                                    printingService.saveAdditionalFldsForSyteRia(reportId, additionalFields.printHeaderOnEveryPage, additionalFields.printFooterOnEveryPage, additionalFields.printPartyBalance, null, null);
+                                    printingService.saveAdditionalFldsForSyteRia(reportId, additionalFields.PrintHeaderOnEveryPage, additionalFields.PrintFooterOnEveryPage, additionalFields.PrintPartyBalance, null, null);
                             }
                             catch (Exception ex)
                             {

@@ -46,44 +46,39 @@ namespace Presentation.ViewModels
             }
         }
 
-        private long _vchSeriesCode = -1;
+        private long _vchSeriesCode;
         /// <summary>Master code of the selected series (master type 21).</summary>
         public long VchSeriesCode
         {
             get
             {
-                if (_vchSeriesCode < 0) loadSeriesConfig();
+                ensureSeriesConfig();
                 return _vchSeriesCode;
             }
         }
 
         private VchConfigDTO _vchConfig;
-        /// <summary>Configuration of the selected series.</summary>
+        /// <summary>Configuration of the selected series (read again when the series changes).</summary>
         public VchConfigDTO VchConfig
         {
             get
             {
-                if (_vchConfig == null) loadSeriesConfig();
+                ensureSeriesConfig();
                 return _vchConfig;
             }
         }
 
         private string _configSeries;
-        private void loadSeriesConfig()
+        private void ensureSeriesConfig()
         {
             string series = string.IsNullOrWhiteSpace(SeriesName) ? SeriesOptions.FirstOrDefault() : SeriesName;
+            if (_vchConfig != null && string.Equals(_configSeries, series, StringComparison.OrdinalIgnoreCase)) return;
             _configSeries = series;
             _vchSeriesCode = string.IsNullOrWhiteSpace(series) ? 0
                 : MasterHelper.masterName2CodeIfExist(MasterHelper.series2MasterName(VchType, series), 21);
             try { _vchConfig = new VchSeriesConfigService().loadConfig((int)_vchSeriesCode); }
             catch { _vchConfig = null; }
             if (_vchConfig == null) _vchConfig = new VchConfigDTO();
-        }
-
-        /// <summary>Reloads the series configuration when the series name no longer matches the one loaded.</summary>
-        public void refreshSeriesConfig()
-        {
-            if (!string.Equals(_configSeries, SeriesName, StringComparison.OrdinalIgnoreCase)) loadSeriesConfig();
         }
 
         // ---- header boxes the view shows ----

@@ -1038,13 +1038,13 @@ namespace Presentation.ViewModels
                     PopupService.Instance.ShowMessage(
                         MessageBoxType.Warning, "Mobile App !",
                         message: err,
-                        primaryLabel: "Update Now",
-                        primaryAction: () =>
+                        primaryButtonText: "Update Now",
+                        onPrimary: () =>
                         {
                             try { System.Diagnostics.Process.Start("https://download.example/"); }
                             catch { }
                         },
-                        secondaryLabel: "Close"
+                        secondaryButtonText: "Close"
                     );
                 }
             }
@@ -1185,13 +1185,13 @@ namespace Presentation.ViewModels
                             PopupService.Instance.ShowMessage(
                                 MessageBoxType.Warning, "Mobile App !",
                                 message: err,
-                                primaryLabel: "Update Now",
-                                primaryAction: () =>
+                                primaryButtonText: "Update Now",
+                                onPrimary: () =>
                                 {
                                     try { System.Diagnostics.Process.Start("https://download.example/"); }
                                     catch { }
                                 },
-                                secondaryLabel: "Close"
+                                secondaryButtonText: "Close"
                             );
                         }
                         else

@@ -1892,7 +1892,7 @@ namespace Presentation.ViewModels
         {
             // All commands share this predicate, so they are disabled together while
             // ImportInProgress is true.
-            Func<object, bool> canUseWhenIdle = _ => !ImportInProgress;
+            Predicate<object> canUseWhenIdle = _ => !ImportInProgress;
             ConfigureCommand    = new RelayCommand(cmdConfigure_Click, canUseWhenIdle);
             DownloadSampleCommand      = new RelayCommand(cmdSample_Click, canUseWhenIdle);
             ImportCommand = new RelayCommand(cmdImport_Click, canUseWhenIdle);
@@ -2637,7 +2637,7 @@ namespace Presentation.ViewModels
                     // BS2_AMOUNT.
                     i++;
                     if (r == null || CommonFnc.BlankStr(r.BSName)) continue;
-                    ctx.PredefinedBillSundries.Add(new Controller.DTOs.PredefinedBSEntry
+                    ctx.PredefinedBSList.Add(new Controller.DTOs.PredefinedBSEntry
                     {
                         BSName    = r.BSName.Trim(),
                         Basis     = r.Basis ?? string.Empty,
@@ -3416,7 +3416,7 @@ namespace Presentation.ViewModels
                     return Controller.Services.OverwriteChoice.OverwriteAll;
                 case 3:
                     // Skip All Remaining.
-                    return Controller.Services.OverwriteChoice.SkipAll;
+                    return Controller.Services.OverwriteChoice.SkipAllRemaining;
                 // A closed popup, or any other value, counts as skipping this duplicate only.
                 case 2:
                 default:

@@ -515,7 +515,7 @@ namespace Presentation.ViewModels
                         _dbAccessGate.Wait();
                         try
                         {
-                            return _service.getMastListPaged(
+                            return _service.getMastListPage(
                                 mtype, skip, psize, search, filter, gcode, excl, sortCol, sortAsc, msgCode);
                         }
                         finally { _dbAccessGate.Release(); }
@@ -963,7 +963,7 @@ namespace Presentation.ViewModels
                     _dbAccessGate.Wait();
                     try
                     {
-                        return _service.getMastListPaged(
+                        return _service.getMastListPage(
                             mtype, skip, psize, search, filter, gcode, excl, sortCol, sortAsc, msgCode);
                     }
                     finally { _dbAccessGate.Release(); }

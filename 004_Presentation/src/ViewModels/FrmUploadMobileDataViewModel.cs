@@ -578,17 +578,17 @@ namespace Presentation.ViewModels
             if (_cloudSyncService.CheckBulkUploadStatus(ref bulkStatus))
             {
                 // Get the current status
-                string _errStr;
-                int bulkStatus1;
-                string computerName;
-                string localIP;
-                string localExtIP;
-                bool stillInProgress;
+                string _errStr = "";
+                int bulkStatus1 = 0;
+                string computerName = "";
+                string localIP = "";
+                string localExtIP = "";
+                bool stillInProgress = false;
 
 
                 // This overwrites bulkStatus with the server's value. The later of the two times
                 // is shown as the last sync.
-                _csLoginService.CheckBulkUploadStatusFromCSLoginServer(_uid, out bulkStatus, out _errStr, out computerName, out localIP, out bulkStatus1, out stillInProgress, out localExtIP, out lastBulkUploadedTime, out lastDataUploadedTime);
+                _csLoginService.CheckBulkUploadStatusFromCSLoginServer(_uid, ref bulkStatus, ref _errStr, ref computerName, ref localIP, ref bulkStatus1, ref stillInProgress, ref localExtIP, ref lastBulkUploadedTime, ref lastDataUploadedTime);
 
             }
 
@@ -708,7 +708,8 @@ namespace Presentation.ViewModels
                     // stillInProgress asks whether to restart, and ToBeUploaded without it blocks
                     // the upload. ErrorBulkUpload asks to retry, and any other status lets it
                     // continue. A true return blocks only on status 4.
-                    if (!_csLoginService.CheckBulkUploadStatusFromCSLoginServer(_uid, out bulkUploadStatus, out string errStr, out string computerNameStr, out string localIPStr, out int busyInitialized, out bool stillInProgress, out string localExtIP, out lastBulkUploadedTime, out lastDataUploadedTime))
+                    string errStr = "", computerNameStr = "", localIPStr = "", localExtIP = ""; int busyInitialized = 0; bool stillInProgress = false;
+                    if (!_csLoginService.CheckBulkUploadStatusFromCSLoginServer(_uid, ref bulkUploadStatus, ref errStr, ref computerNameStr, ref localIPStr, ref busyInitialized, ref stillInProgress, ref localExtIP, ref lastBulkUploadedTime, ref lastDataUploadedTime))
                     {
                         okToContinue = false;
                         if (bulkUploadStatus == (int)CloudSyncService.BulkUploadStatus.ToBeUploaded)
@@ -899,7 +900,8 @@ namespace Presentation.ViewModels
                     // stillInProgress asks whether to restart, and ToBeUploaded without it blocks
                     // the upload. ErrorBulkUpload asks to retry, and any other status lets it
                     // continue. A true return blocks only on status 4.
-                    if (!_csLoginService.CheckBulkUploadStatusFromCSLoginServer(_uid, out bulkUploadStatus, out string errStr, out string computerNameStr, out string localIPStr, out int busyInitialized, out bool stillInProgress, out string localExtIP, out lastBulkUploadedTime, out lastDataUploadedTime))
+                    string errStr = "", computerNameStr = "", localIPStr = "", localExtIP = ""; int busyInitialized = 0; bool stillInProgress = false;
+                    if (!_csLoginService.CheckBulkUploadStatusFromCSLoginServer(_uid, ref bulkUploadStatus, ref errStr, ref computerNameStr, ref localIPStr, ref busyInitialized, ref stillInProgress, ref localExtIP, ref lastBulkUploadedTime, ref lastDataUploadedTime))
                     {
                         okToContinue = false;
                         if (bulkUploadStatus == (int)CloudSyncService.BulkUploadStatus.ToBeUploaded)

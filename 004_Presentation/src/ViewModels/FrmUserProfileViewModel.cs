@@ -926,7 +926,7 @@ namespace Presentation.ViewModels
         void openBindUserWithHDDConfig(object obj)
         {
             // --- Create and Configure Popup ---
-            FrmConfigHDDBinding page = new FrmConfigHDDBinding(creatingCompany: false, disableToggle: false);
+            FrmConfigHDDBinding page = new FrmConfigHDDBinding(compLevel: false, isPopupMode: true);
             if (page.DataContext is FrmConfigHDDBindingViewModel viewModel)
             {
                 viewModel.RequestClose += onHDDBindingPopupClosed;

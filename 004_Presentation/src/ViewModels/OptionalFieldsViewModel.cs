@@ -187,7 +187,7 @@ namespace Presentation.ViewModels
     /// Backs the optional-fields screen, either as a page or as a popup. In popup mode, saving and
     /// going back raise events for the host instead of navigating.
     /// </summary>
-    public class OptionalFieldsViewModel : INotifyPropertyChanged
+    public partial class OptionalFieldsViewModel : INotifyPropertyChanged
     {
         private readonly bool isPopupMode;
         private bool _isMaster;

@@ -38,7 +38,7 @@ using System.Windows.Controls.Primitives;
 
 namespace Presentation.ViewModels
 {
-    public class RepoptionViewModel : ViewModelBase
+    public partial class RepoptionViewModel : ViewModelBase
     {
         // Report ids (PRID) this form branches on.
         private const int RepSale = 1;
@@ -2089,10 +2089,10 @@ namespace Presentation.ViewModels
 
                 PrinterClassifier.ClassificationResult resolution = Controller.Printing.Barcode_Printing.Services.PrinterClassifier.classify(driverWinApi);
 
-                PrinterClassifier.LabelLanguage? lang = resolution.LanguageHint;
+                PrinterClassifier.LabelLanguage? lang = resolution.SuggestedLanguage;
                 if (!lang.HasValue)
                 {
-                    bcPrintDbg($"executeCalibratePrinter: LanguageHint={resolution.LanguageHint} → no calibration, silent no-op");
+                    bcPrintDbg($"executeCalibratePrinter: LanguageHint={resolution.SuggestedLanguage} → no calibration, silent no-op");
                     return;
                 }
                 PrinterClassifier.LabelLanguage lang2 = lang.Value;
@@ -2108,7 +2108,7 @@ namespace Presentation.ViewModels
                         bcPrintDbg($"executeCalibratePrinter: DPL printer → no host-side calibration command available, silent no-op");
                         return;
                     default:
-                        bcPrintDbg($"executeCalibratePrinter: LanguageHint={resolution.LanguageHint} → no calibration, silent no-op");
+                        bcPrintDbg($"executeCalibratePrinter: LanguageHint={resolution.SuggestedLanguage} → no calibration, silent no-op");
                         return;
                 }
 
@@ -2365,7 +2365,7 @@ namespace Presentation.ViewModels
             // Check if email config exists
             string dbFilePath;
             MailService mailService = new MailService();
-            EmailConfigDTO emlCfgDTO = mailService.getEmailConfig(out dbFilePath);
+            EmailDTO emlCfgDTO = mailService.getEmailConfig(out dbFilePath);
 
             if (emlCfgDTO == null)
             {
@@ -2396,7 +2396,7 @@ namespace Presentation.ViewModels
         {
             string dbFilePath;
             MailService mailService = new MailService();
-            EmailConfigDTO emlCfgDTO = mailService.getEmailConfig(out dbFilePath);
+            EmailDTO emlCfgDTO = mailService.getEmailConfig(out dbFilePath);
 
             if (emlCfgDTO == null)
                 return;

@@ -27,7 +27,7 @@ namespace Presentation.ViewModels
     /// window is loaded, the final numbers are validated, then each voucher is reconciled in grid
     /// order while a shared lock keeps other systems out.
     /// </summary>
-    public class frmXMPPVchReviewViewModel : INotifyPropertyChanged, IDataErrorInfo
+    public partial class frmXMPPVchReviewViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         #region private fields
 
@@ -430,7 +430,7 @@ namespace Presentation.ViewModels
 
                 // Another system may already have finalized everything. ReviewSuccess is set so
                 // navigating away does not prompt.
-                if (!new OtherServicesExt().IsAnyVchToReconcile(venNo: 0))
+                if (!new OtherServicesExt().IsAnyVchToReconcile(0))
                 {
                     ReviewSuccess = true; // prevent close prompt on window navigation
                     IsBusy = false;

@@ -530,8 +530,8 @@ namespace Presentation.ViewModels
         {
             int position = PopupService.Instance.GetOption3(
                 "Existing Data to be sent to HO?",
-                clm2op: "Yes", clm3op: "No", clm4op: "Cancel",
-                caption: "Status of Existing Data !", initBtn: 3, smallDialog: true);
+                "Yes", "No", "Cancel",
+                "Status of Existing Data !", 3);
 
             // Position 1 is Yes and 2 is No. Cancel, the initial button (3), does nothing.
             if (position == 1 || position == 2)

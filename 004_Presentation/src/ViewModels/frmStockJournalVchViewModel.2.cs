@@ -415,7 +415,7 @@ namespace Presentation.ViewModels
                         SalesPrice = r.SalePrice,
                         BatchNarration = r.RefNarration ?? string.Empty,
                         VchType = (short)r.VchType,
-                        VchCode = r.tmpVchCode,
+                        VchCode = (int)r.tmpVchCode,
                         ItemCode = r.tmpMasterCode1,
                         MCCode = r.tmpMCCode,
                         MasterCode1 = r.tmpMasterCode1,

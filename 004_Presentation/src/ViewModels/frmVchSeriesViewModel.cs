@@ -165,14 +165,14 @@ namespace Presentation.ViewModels
                         StateCode = CompSettings.State,
                         ITCTaggingReq = true
                     };
-                    ok = _branchService.createBranch(dto, out msg);
+                    ok = _branchService.createBranch(dto, ref msg);
                 }
                 else
                 {
                     var existing = _branchService.getBranch(_originalBranchName) ?? new BranchDTO();
                     existing.MasterType = 24;
                     existing.BranchName = branchName;
-                    ok = _branchService.modifyBranch(_originalBranchName, existing, out msg);
+                    ok = _branchService.modifyBranch(_originalBranchName, existing, ref msg);
                 }
 
                 if (!ok)
@@ -260,7 +260,8 @@ namespace Presentation.ViewModels
             }
 
             Func<string, string, (bool, bool)> askYesNo = (msg, title) => (false, false);
-            new VchSeriesConfigService().SaveSeriesForMultipleVouchers(dto, askYesNo, out _, out _);
+            string err = "", doneMsg = "";
+            new VchSeriesConfigService().SaveSeriesForMultipleVouchers(dto, askYesNo, ref err, ref doneMsg);
         }
 
         private void createUser(string branchName)
@@ -269,7 +270,7 @@ namespace Presentation.ViewModels
 
             // Load existing sub-user record if it exists; otherwise start from default rights template
             string err = "";
-            var userData = userService.loadSubUserConfiguration(branchName, out err);
+            var userData = userService.loadSubUserConfiguration(branchName, ref err);
             bool isExisting = userData?.userProfile != null && userData.userProfile.userId > 0;
 
             if (!isExisting)
@@ -330,7 +331,7 @@ namespace Presentation.ViewModels
                 userData,
                 branchName.ToUpper(),
                 true,
-                out err);
+                ref err);
         }
 
         private void createMC(string branchName)
@@ -360,11 +361,11 @@ namespace Presentation.ViewModels
             };
 
             string err = "";
-            if (new MCMastService().saveMCMaster(mcDto, out err))
+            if (new MCMastService().saveMCMaster(mcDto, ref err))
             {
                 CompSettings.MultiGodown = true;
                 string msg = "";
-                new CompanyService().saveCompSettings(out msg);
+                new CompanyService().saveCompSettings(ref msg);
             }
         }
 
@@ -391,7 +392,7 @@ namespace Presentation.ViewModels
             }
 
             string msg = "";
-            _branchService.modifyBranch(branchName, branch, out msg);
+            _branchService.modifyBranch(branchName, branch, ref msg);
         }
 
         private bool validBranchName(string name, ref string errMsg)

@@ -100,6 +100,9 @@ namespace Presentation.Views
             grdItem.FixedCols = 1;                 // column 0: S.N.; the named columns are 1 to 26
             grdItem.LoadColumns(defs);
             grdItem.SetColumnHeader(0, "S.N.");
+            if (string.IsNullOrWhiteSpace(viewModel.SeriesName)) viewModel.SeriesName = viewModel.SeriesOptions.FirstOrDefault();
+            // A new voucher starts with the series' default tran type.
+            if (_inputMode == 1 && viewModel.Items.Count == 0) viewModel.TranType = (short)viewModel.VchConfig.DefaultTranType;
             grdItem.AddRows(Math.Max(viewModel.Items.Count + 1, 10));
             grdItem.SetColumnVisibility(2, false);
             grdItem.SetColumnVisibility(4, false);
@@ -258,16 +261,18 @@ namespace Presentation.Views
             txtParty.UpdateListBox(lstParty);
         }
 
-        /// <summary>Warns when the party has bills due; false when the user stops.</summary>
+        /// <summary>On a sale, a party with a debit balance due (PendingBills setting); false when the save stops.</summary>
         private bool checkDueBillsWarning()
         {
+            int setting = warningAlarms.PendingBills;
+            if (setting != WARN_ONLY && setting != DONT_ALLOW) return true;
             long partyCode = viewModel?.getPartyCode() ?? 0;
             if (partyCode <= 0 || !isSaleTypeVoucher()) return true;
             var acc = MasterHelper.getAccountDTO(partyCode);
             if (acc == null) return true;
             double bal = m_InvoiceService.getAccountBalance(partyCode, viewModel.Date ?? DateTime.Today, viewModel.VchCode);
             if (bal <= 0) return true;
-            return PopupService.Instance.AskYesNo($"Party {acc.Name} has a balance of {CommonFnc.FormatNum(bal, 16, CompSettings.CurDecimal, true).Trim()} due. Continue?", "Due Bills");
+            return warnOrStop(setting, $"Party {acc.Name} has a balance of {CommonFnc.FormatNum(bal, 16, CompSettings.CurDecimal, true).Trim()} due.", "Due Bills");
         }
 
         // ---- row references ----

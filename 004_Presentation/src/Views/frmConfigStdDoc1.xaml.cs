@@ -64,7 +64,7 @@ namespace Presentation.Views
         {
        // Uses the page's own NavigationService, which is null when the page has no navigation
        // host; in that case nothing opens.
-       NavigationService?.Navigate(new frmItemSNPrintDet(Controller.Enum.PrintConfigMode.BillReference));
+       NavigationService?.Navigate(new frmItemSNPrintDet(Controller.Enum.PrintConfigMode.BillReferenceDocuments));
         }
 
         private void InitializeControls()

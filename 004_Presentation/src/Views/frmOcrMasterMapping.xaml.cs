@@ -19,6 +19,19 @@ namespace Presentation.Views
     {
         public FrmOcrMasterMappingViewModel ViewModel { get; }
 
+        /// <summary>The outcome when the page is hosted as a dialog: false cancelled, true closed after the mapping was committed.</summary>
+        public bool? DialogResult { get; set; }
+
+        /// <summary>Raised by Close, so the popup host can close the page.</summary>
+        public event EventHandler Closed;
+
+        /// <summary>Ends the dialog: DialogResult becomes true unless it was set false, and Closed is raised.</summary>
+        public void Close()
+        {
+            if (DialogResult != false) DialogResult = true;
+            Closed?.Invoke(this, EventArgs.Empty);
+        }
+
         public FrmOcrMasterMapping()
         {
             InitializeComponent();

@@ -7,7 +7,7 @@ namespace Controller.DTOs
 /// BRANCHGGNO, EMPSTAMP, ISLOCK, HOTOTALSTAMP, HOTOTALTAG, SELECTEDBrGroupId and CCEMPNAMES match
 /// members of BranchDTO.
 /// </summary>
-public class BranchHOConfigDTO
+public partial class BranchHOConfigDTO
 {
 /// <summary>
 /// This is a long, where BranchDTO.BRANCHGID is a double. Moving a value between the two classes

@@ -10,6 +10,6 @@ namespace Controller.DTOs
     {
         public string ExcelColLetter { get; set; }
         public int FldType { get; set; }
-        public string SrNo { get; set; }
+        public int SrNo { get; set; }
     }
 }

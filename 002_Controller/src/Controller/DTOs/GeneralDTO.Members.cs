@@ -36,15 +36,15 @@ namespace Controller.DTOs
         public short I7 { get; set; }
         public short I8 { get; set; }
         public int L1 { get; set; }
-        public string L10 { get; set; }
+        public int L10 { get; set; }
         public int L2 { get; set; }
-        public string L3 { get; set; }
-        public string L4 { get; set; }
-        public string L5 { get; set; }
-        public string L6 { get; set; }
-        public string L7 { get; set; }
-        public string L8 { get; set; }
-        public string L9 { get; set; }
+        public int L3 { get; set; }
+        public int L4 { get; set; }
+        public int L5 { get; set; }
+        public int L6 { get; set; }
+        public int L7 { get; set; }
+        public int L8 { get; set; }
+        public int L9 { get; set; }
         public int NumberingType { get; set; }
         public string S1 { get; set; }
         public string S10 { get; set; }

@@ -6,7 +6,7 @@ namespace Controller.DTOs
     /// Sync rights are kept in two separate lists, one for masters and one for vouchers. Each list
     /// is null until assigned.
     /// </summary>
-    public class HoBoSyncConfigDTO
+    public partial class HoBoSyncConfigDTO
     {
         public bool UseHOBOSync { get; set; }
         public List<SyncRightDTO> MasterSyncRights { get; set; }

@@ -32,11 +32,11 @@ namespace Controller.DTOs
         public int DefaultTaxCategoryCode { get; set; }
         public string DefaultTaxCategoryName { get; set; }
         public string DefaultTranTypeStr { get; set; }
-        public string DefaultUnitCode { get; set; }
+        public int DefaultUnitCode { get; set; }
         public string DefaultUnitName { get; set; }
         public int EndRow { get; set; }
         public string FilePath { get; set; }
-        public int GSTReportBasis { get; set; }
+        public string GSTReportBasis { get; set; }
         public string HSNCode { get; set; }
         public bool IsGoogleSheet { get; set; }
         public object ItemConfig { get; set; }
@@ -53,7 +53,7 @@ namespace Controller.DTOs
         public int RepID { get; set; }
         public int SPAccCode { get; set; }
         public int SaleOrPurcTypeCode { get; set; }
-        public string SeriesCode { get; set; }
+        public int SeriesCode { get; set; }
         public int SheetNo { get; set; }
         public bool SilentImport { get; set; }
         public bool SkipItemsWithZeroQty { get; set; }
@@ -61,5 +61,13 @@ namespace Controller.DTOs
         public int TranType { get; set; }
         public string VchSeriesName { get; set; }
         public int VchType { get; set; }
+        /// <summary>Voucher date used for rows whose date column is blank or unreadable.</summary>
+        public DateTime DefaultDate { get; set; }
+        /// <summary>Excel columns mapped to header (voucher-level) fields.</summary>
+        public List<FormatFieldMapping> HeaderFields { get; set; } = new List<FormatFieldMapping>();
+        /// <summary>Excel columns mapped to body (item / account row) fields.</summary>
+        public List<FormatFieldMapping> BodyFields { get; set; } = new List<FormatFieldMapping>();
+        /// <summary>Excel columns mapped to bill-sundry fields.</summary>
+        public List<FormatFieldMapping> BSFields { get; set; } = new List<FormatFieldMapping>();
     }
 }

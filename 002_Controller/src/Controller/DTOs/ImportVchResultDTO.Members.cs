@@ -9,8 +9,8 @@ namespace Controller.DTOs
     public partial class ImportVchResultDTO
     {
         public string ErrorLogPath { get; set; }
-        public object FatalError { get; set; }
-        public string IsClean { get; set; }
+        public string FatalError { get; set; }
+        public bool IsClean { get; set; }
         public int RowsFailed { get; set; }
         public int RowsRead { get; set; }
         public int VouchersAdded { get; set; }

@@ -10,6 +10,6 @@ namespace Controller.DTOs
     {
         public string AmtColLetter { get; set; }
         public string BSName { get; set; }
-        public int Basis { get; set; }
+        public string Basis { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace Controller.Interfaces
     /// <summary>
     /// Logo and QR printing settings for headers and footers.
     /// </summary>
-    public class HeaderFooterDTO
+    public partial class HeaderFooterDTO
     {
         private bool printLogo;
 

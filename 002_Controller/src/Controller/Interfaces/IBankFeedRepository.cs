@@ -19,6 +19,26 @@ namespace Controller.Interfaces
         System.Collections.Generic.List<string> GetImportBankStatementFormatNames(short iFormatType);
 
         /// <summary>
+        /// Adds a new, empty format of the type; false with the reason when the name is blank or used.
+        /// </summary>
+        bool SaveImportBankStatementFormatName(string formatName, short formatType, out string err);
+
+        /// <summary>
+        /// The format's columns and the statement row its data starts at; false when the format is missing.
+        /// </summary>
+        bool LoadImportBankStatementFormatConfig(string formatName, short formatType, out System.Collections.Generic.List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField> fields, out int startingRow, out string err);
+
+        bool SaveImportBankStatementFormatConfig(string formatName, short formatType, System.Collections.Generic.List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField> fields, int startingRow, out string err);
+
+        /// <summary>
+        /// Mappings by names: statement rows whose narration is narrationToMap go to the account, for the
+        /// bank account (both accounts by name); false with the reason.
+        /// </summary>
+        bool SaveBankFeedMapping(string bankAccName, string accountName, string narrationToMap, out string err);
+        bool UpdateBankFeedMapping(string bankAccName, string oldAccountName, string newAccountName, string oldNarration, string newNarration, out string err);
+        bool DeleteBankFeedMapping(string bankAccName, string accountName, string narration, out string err);
+
+        /// <summary>
         /// To Update Import Bank Statement Format
         /// </summary>
         bool UpdateImportBankStatementFormat(string sFormatName, string sNewFormatName, Int16 iFormatType, out string sErrorMessage);

@@ -540,5 +540,20 @@ namespace Controller.Interfaces
         /// </summary>
         string getReportColumnWidths(int repID);
         void saveReportColumnWidths(int repID, string widths);
+
+        /// <summary>
+        /// The vouchers saved with a temporary number (VchOtherInfo.B2 set), in voucher code order, for
+        /// the voucher review screen; empty when none.
+        /// </summary>
+        List<VchReconDTO> loadVchsToReview(out string errorMsg);
+        /// <summary>
+        /// The highest AutoVchNo of the series and type among vouchers not flagged temporary; 0 when none.
+        /// </summary>
+        long getLastPermanentAutoVchNo(long vchSeriesCode, int vchType);
+        /// <summary>
+        /// Gives the reviewed voucher its number and automatic number and clears its temporary flag;
+        /// false with the reason when it is missing or another voucher of its type and series has the number.
+        /// </summary>
+        bool renumberReviewedVch(long vchCode, string newVchNo, long autoVchNo, out string errorMsg);
     }
 }

@@ -218,5 +218,12 @@ namespace Controller.Interfaces
             bool? hwDetFlag = null, double? hwChargeAmt = null, double? upgAmt = null);
         HeaderFooterDTO getAdditionalFldsForBusyMagic(int repId);
 
+        /// <summary>
+        /// The report's standard format settings as stored (JSON of the StdConfigDTO), of its large
+        /// format with isLargeFormat; null when none is saved.
+        /// </summary>
+        string getStdConfigJson(int repId, bool isLargeFormat);
+        void saveStdConfigJson(int repId, bool isLargeFormat, string json);
+
     }
 }

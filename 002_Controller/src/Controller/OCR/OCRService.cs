@@ -37,8 +37,8 @@ namespace Controller.OCR
         /// </summary>
         private static class OcrSyncHolder
         {
-            private static readonly object SyncRoot = new object();
-            private static string CachedToken;
+            internal static readonly object SyncRoot = new object();
+            internal static string CachedToken;
         }
 
         /// <summary>

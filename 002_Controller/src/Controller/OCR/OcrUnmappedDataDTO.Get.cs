@@ -8,7 +8,7 @@ namespace Controller.OCR
         /// The text at the path of property names in the raw payload (e.g. voucher_details / notes);
         /// null when a step is missing or the value is an object or array.
         /// </summary>
-        public string Get(string[] path)
+        public string Get(params string[] path)
         {
             JToken token = OriginalPayload;
             foreach (string name in path ?? new string[0])

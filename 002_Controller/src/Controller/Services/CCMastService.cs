@@ -26,18 +26,7 @@ namespace Controller.Services
         private ICCMastRepository Repo => repository ?? (repository = ServiceRegistry.Resolve<ICCMastRepository>());
 
         public bool modifyCCMaster(short ccMastCode, string costCategoryName, string currCostCategoryName, ref string message) => Repo.modifyCCMaster(ccMastCode, costCategoryName, currCostCategoryName, ref message);
-        /// <summary>
-        /// The cost centre / category of the name as its master screen reads it (the stored master record's
-        /// fields by name, its opening balance from Folio1); null when there is none.
-        /// </summary>
-        public Controller.DTOs.CCMastDTO getCCMasterByName(short ccMastCode, string costCategoryName)
-        {
-            string json = Repo.getCCMasterByName(ccMastCode, costCategoryName);
-            if (string.IsNullOrEmpty(json)) return null;
-            var dto = Newtonsoft.Json.JsonConvert.DeserializeObject<Controller.DTOs.CCMastDTO>(json);
-            dto.MasterType = ccMastCode;
-            dto.OPBal = Repo.getCCOpBalFromFolio1(dto.Code) ?? 0;
-            return dto;
-        }
+        /// <summary>The cost centre / category of the name as its master screen reads it; null when there is none.</summary>
+        public Controller.DTOs.CCMastDTO getCCMasterByName(short ccMastCode, string costCategoryName) => Repo.getCCMasterDTOByName(ccMastCode, costCategoryName);
     }
 }

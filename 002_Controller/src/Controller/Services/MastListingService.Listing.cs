@@ -54,5 +54,21 @@ namespace Controller.Services
                 rows.Add(toListingRow(m));
             return rows;
         }
+        /// <summary>
+        /// One page of the master listing (FrmMastListing) as rows (see toListingRow), with the number of masters
+        /// the filters match on the status tab, and how many of them (any status) are active and inactive. The
+        /// arguments are those of IMastListingRepository.getMastListPaged as the listing passes them: search,
+        /// status tab, group, groups left out, sort column, ascending, master series group.
+        /// </summary>
+        public (List<ReportRowsDTO> rows, int totalCount, int activeCount, int inactiveCount) getMastListPage(int masterType, int offset, int limit,
+            string searchTerm, string statusFilter, int? groupCode, List<int> excludingGroups, string sortColumn, bool ascending, long? mastSeriesGrpCode)
+        {
+            var rows = new List<ReportRowsDTO>();
+            foreach (Master1Entity m in Repo.getMastListPaged(masterType, offset, limit, searchTerm, statusFilter, groupCode, excludingGroups,
+                sortColumn, ascending, mastSeriesGrpCode))
+                rows.Add(toListingRow(m));
+            int total = Repo.getMastListCount(masterType, searchTerm, statusFilter, groupCode, excludingGroups, out int all, out int active, mastSeriesGrpCode);
+            return (rows, total, active, all - active);
+        }
     }
 }

@@ -60,6 +60,10 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IMasterServiceRepository>(masterServiceRepository);
             // Likewise PrintRepository.Pending.cs.
             ServiceRegistry.Register<IPrintRepository>(new PrintRepository(context, masterServiceRepository));
+            // Likewise InvoiceRepository.Pending.cs.
+            ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(context));
+            // Likewise GSTRepository.Pending.cs.
+            ServiceRegistry.Register<IGSTRepository>(new GSTRepository(context, masterServiceRepository, new AccountRepository(context)));
             ServiceRegistry.Register<IImageRepository>(new ImageRepository(context));
             ServiceRegistry.Register<IUserControlRepository>(new UserControlRepository(context));
             ServiceRegistry.Register<IUserLogRepository>(new UserLogRepository(context));
@@ -108,7 +112,11 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IListingFiltersRepository>(new ListingFiltersRepository(context));
             ServiceRegistry.Register<IDataSyncQueueRepository>(new DataSyncQueueRepository(context));
             ServiceRegistry.Register<IDataSyncBORepository>(new DataSyncBORepository(context));
+            // Likewise DataSyncBOCountRepository.Pending.cs.
+            ServiceRegistry.Register<IDataSyncBOCountRepository>(new DataSyncBOCountRepository(context));
             ServiceRegistry.Register<IBankRecoExportRepository>(new BankRecoExportRepository(context));
+            // Likewise TDSRepository.Pending.cs.
+            ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
         }
     }

@@ -68,11 +68,11 @@ this.vm.CloseRequested += delegate(object s, System.EventArgs e)
 // close goes back.
 if (this.vm.EntryDone && this.vm.BCPrintRequest != null && !this.vm.MasterMode)
 {
-NavigationService.Instance.NavigateTo(new FrmRepoption(this.vm.BCPrintRequest, this.vm.MasterMode));
+Presentation.Services.NavigationService.Instance.NavigateTo(new FrmRepoption(this.vm.BCPrintRequest, this.vm.MasterMode));
 }
 else
 {
-NavigationService.Instance.GoBack();
+Presentation.Services.NavigationService.Instance.GoBack();
 }
 };
 this.vm.PropertyChanged += this.vm_PropertyChanged;

@@ -27,7 +27,7 @@ namespace Domain.DTOs
         public string title3 { get; set; }
         public string title4 { get; set; }
         public string title5 { get; set; }
-        public string titleForNoOfCopies { get; set; }
+        public int titleForNoOfCopies { get; set; }
         public short type { get; set; }
     }
 }

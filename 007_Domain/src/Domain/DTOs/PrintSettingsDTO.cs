@@ -272,7 +272,7 @@ namespace Domain.DTOs
     /// Standard invoice options. Most fields are show-or-hide switches that start false, so a new
     /// instance shows none of those optional parts.
     /// </summary>
-    public class StdConfigDTO
+    public partial class StdConfigDTO
     {
         private string CurrencySymbol;
         private string CurrencySymbolsP;

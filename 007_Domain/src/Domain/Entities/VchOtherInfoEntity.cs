@@ -6,7 +6,7 @@ namespace Domain.Entities
 	/// Every field is private and no member reads or writes them, so this class holds no data
 	/// reachable from outside as shown.
 	/// </summary>
-	public class VchOtherInfoEntity
+	public partial class VchOtherInfoEntity
 	{
 		/// <summary>
 		/// The one non-nullable field, so an unset instance still holds 0 here while every other

@@ -7,7 +7,7 @@ namespace Controller.Printing.DTOs
     /// <summary>
     /// All the values a label layout can show for one item; the layout picks which it prints.
     /// </summary>
-    public class BCDataDTO
+    public partial class BCDataDTO
     {
         public int ItemId { get; set; }
 

@@ -11,6 +11,7 @@ using Domain.Extensions;
 using System.Data.Entity;
 using Domain.Entities;
 using Infrastructure.Database.DatabaseContext;
+using Infrastructure.Repositories.EF.Helpers;
 using Infrastructure.Constants;
 
 namespace Infrastructure.Repositories.EF
@@ -159,5 +160,146 @@ namespace Infrastructure.Repositories.EF
             saveMappings(iMasterCode, row, rows);
             return true;
         }
+
+        #region Format configuration and mappings by name
+
+        /// <summary>
+        /// A format's Value: {"Name": ..., "Fields": [...], "StartingRow": n}.
+        /// </summary>
+        private sealed class FormatConfig
+        {
+            public string Name;
+            public List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField> Fields = new List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField>();
+            public int StartingRow;
+        }
+
+        public bool SaveImportBankStatementFormatName(string formatName, short formatType, out string err)
+        {
+            err = "";
+            if (string.IsNullOrWhiteSpace(formatName))
+            {
+                err = "Format name cannot be blank.";
+                return false;
+            }
+            if (findFormat(formatName, formatType) != null)
+            {
+                err = "Format '" + formatName.Trim() + "' already exists.";
+                return false;
+            }
+            int code = (oDbcontext.ConfigSet.Where(c => c.RecType == formatType).Select(c => (int?)c.Code).Max() ?? 0) + 1;
+            oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = formatType, Code = code, Value = Newtonsoft.Json.JsonConvert.SerializeObject(new FormatConfig { Name = formatName.Trim() }) });
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public bool LoadImportBankStatementFormatConfig(string formatName, short formatType, out List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField> fields, out int startingRow, out string err)
+        {
+            err = "";
+            fields = new List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField>();
+            startingRow = 0;
+            var row = findFormat(formatName, formatType);
+            if (row == null)
+            {
+                err = "Format '" + formatName + "' not found.";
+                return false;
+            }
+            var cfg = Newtonsoft.Json.JsonConvert.DeserializeObject<FormatConfig>(row.Value ?? "{}") ?? new FormatConfig();
+            fields = cfg.Fields ?? fields;
+            startingRow = cfg.StartingRow;
+            return true;
+        }
+
+        /// <summary>
+        /// Replaces the format's columns and starting row (its name and any other saved data stay).
+        /// </summary>
+        public bool SaveImportBankStatementFormatConfig(string formatName, short formatType, List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField> fields, int startingRow, out string err)
+        {
+            err = "";
+            var row = findFormat(formatName, formatType);
+            if (row == null)
+            {
+                err = "Format '" + formatName + "' not found.";
+                return false;
+            }
+            var json = Newtonsoft.Json.Linq.JObject.Parse(string.IsNullOrEmpty(row.Value) ? "{}" : row.Value);
+            json["Fields"] = Newtonsoft.Json.Linq.JToken.FromObject(fields ?? new List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField>());
+            json["StartingRow"] = startingRow;
+            row.Value = json.ToString(Newtonsoft.Json.Formatting.None);
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        private int accountCode(string name)
+            => string.IsNullOrWhiteSpace(name) ? 0 : ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.ACC_MAST, name)?.Code ?? 0;
+
+        private static bool sameText(string a, string b) => string.Equals((a ?? "").Trim(), (b ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Name-based mappings are rows of the bank account's list with no voucher type (RecVType 0):
+        /// Map = the narration, RecACode = the account.
+        /// </summary>
+        public bool SaveBankFeedMapping(string bankAccName, string accountName, string narrationToMap, out string err)
+        {
+            err = "";
+            int bank = accountCode(bankAccName), acc = accountCode(accountName);
+            if (bank == 0 || acc == 0 || string.IsNullOrWhiteSpace(narrationToMap))
+            {
+                err = bank == 0 ? "Bank account not found." : acc == 0 ? "Account not found." : "Narration cannot be blank.";
+                return false;
+            }
+            var rows = mappingsOf(bank, out ConfigEntity row);
+            if (rows.Any(r => r.RecVType == 0 && sameText(r.Map, narrationToMap)))
+            {
+                err = "Narration '" + narrationToMap.Trim() + "' is already mapped.";
+                return false;
+            }
+            rows.Add(new BankFeedMapRow { RecACode = acc, RecVType = 0, Map = narrationToMap.Trim() });
+            saveMappings(bank, row, rows);
+            return true;
+        }
+
+        public bool UpdateBankFeedMapping(string bankAccName, string oldAccountName, string newAccountName, string oldNarration, string newNarration, out string err)
+        {
+            err = "";
+            int bank = accountCode(bankAccName), oldAcc = accountCode(oldAccountName), newAcc = accountCode(newAccountName);
+            if (bank == 0 || newAcc == 0 || string.IsNullOrWhiteSpace(newNarration))
+            {
+                err = bank == 0 ? "Bank account not found." : newAcc == 0 ? "Account not found." : "Narration cannot be blank.";
+                return false;
+            }
+            var rows = mappingsOf(bank, out ConfigEntity row);
+            var map = rows.FirstOrDefault(r => r.RecVType == 0 && r.RecACode == oldAcc && sameText(r.Map, oldNarration));
+            if (map == null)
+            {
+                err = "No mapping of '" + oldNarration + "' found.";
+                return false;
+            }
+            if (rows.Any(r => r != map && r.RecVType == 0 && sameText(r.Map, newNarration)))
+            {
+                err = "Narration '" + newNarration.Trim() + "' is already mapped.";
+                return false;
+            }
+            map.RecACode = newAcc;
+            map.Map = newNarration.Trim();
+            saveMappings(bank, row, rows);
+            return true;
+        }
+
+        public bool DeleteBankFeedMapping(string bankAccName, string accountName, string narration, out string err)
+        {
+            err = "";
+            int bank = accountCode(bankAccName), acc = accountCode(accountName);
+            var rows = mappingsOf(bank, out ConfigEntity row);
+            int removed = rows.RemoveAll(r => r.RecVType == 0 && r.RecACode == acc && sameText(r.Map, narration));
+            if (bank == 0 || removed == 0)
+            {
+                err = "No mapping of '" + narration + "' found.";
+                return false;
+            }
+            saveMappings(bank, row, rows);
+            return true;
+        }
+
+        #endregion
     }
 }

@@ -5,7 +5,7 @@ using Domain;
 using System.Data.Entity;
 namespace Infrastructure.Repositories.EF
 {
-	public class DataSyncBOCountRepository : IDataSyncBOCountRepository
+	public partial class DataSyncBOCountRepository : IDataSyncBOCountRepository
 	{
 		private class BoCountItem
 		{

@@ -12,7 +12,7 @@ namespace Infrastructure.Repositories.EF
     /// <summary>
     /// Reads through other repositories instead of using a context directly.
     /// </summary>
-    public class GSTRepository : IGSTRepository
+    public partial class GSTRepository : IGSTRepository
     {
         private readonly IMasterServiceRepository oMastRepo;
         private readonly IAccountRepository oAccRepo;

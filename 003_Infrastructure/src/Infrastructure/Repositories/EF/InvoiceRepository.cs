@@ -17,20 +17,10 @@ using Domain.Enums;
 using System.Xml.Schema;
 using System.Data.Entity.Validation;
 using JetEntityFrameworkProvider;
-using Domain.EInvoice.Portal;
 using System.Data.Entity;
-using Domain.Controller;
 using System.Windows.Forms;
 using Controller.Constants;
-using Domain.FunctionClasses.Common;
 using Infrastructure.Database.DatabaseContext;
-using Domain.FunctionClasses;
-using Domain.WebApi.EInvoice;
-using Domain.Ewb.WebApi;
-using Domain.ViewModels.Common;
-using Domain.Entities.Tray;
-using Cms.BusinessLayer.BusinessMaster;
-using Domain.Common.ECommerce;
 using EntityState = System.Data.Entity.EntityState;
 using Infrastructure.Constants;
 using System.Xml.XPath;
@@ -45,7 +35,7 @@ namespace Infrastructure.Repositories.EF
     /// Builds and reads invoice, e-invoice and e-way bill data; the private row classes below
     /// receive raw SQL results by property name.
     /// </summary>
-    public class InvoiceRepository : IInvoiceRepository
+    public partial class InvoiceRepository : IInvoiceRepository
     {
         /// <summary>
         /// Untyped progress object; it may be null when no progress is reported.

@@ -190,12 +190,6 @@ public partial class MasterServiceRepository
     public bool isTempVoucher(long vchCode)
         => throw new NotSupportedException(notInModel(nameof(isTempVoucher)));
 
-    public void saveGSTINStatusDet(GSTStatusDetDTO statusDet)
-        => throw new NotSupportedException(notInModel(nameof(saveGSTINStatusDet)));
-
-    public GSTStatusDetDTO getGSTStatusDet(string gstin)
-        => throw new NotSupportedException(notInModel(nameof(getGSTStatusDet)));
-
     public int chkToValidateGSTIN_HSNInDemoMode()
         => throw new NotSupportedException(notInModel(nameof(chkToValidateGSTIN_HSNInDemoMode)));
 

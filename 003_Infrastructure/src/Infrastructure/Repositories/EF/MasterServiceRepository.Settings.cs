@@ -19,6 +19,7 @@ public partial class MasterServiceRepository
     public const short RECTYPE_DATA_EXPORT_IMPORT = 149;
     public const short RECTYPE_INTEREST_SLABS = 150;
     public const short RECTYPE_MASTER_MAPPING = 151;
+    public const short RECTYPE_GSTIN_STATUS = 163;
 
     private const int SETTING_MAX_ELMT_IN_GRID = 1;
     private const int SETTING_VCH_REVIEW = 2;
@@ -177,4 +178,85 @@ public partial class MasterServiceRepository
         setSetting(RECTYPE_MASTER_MAPPING, mastType, JsonConvert.SerializeObject(rows));
         return true;
     }
+
+    /// <summary>
+    /// The GSTIN statuses last fetched from the portal: one Config row (RECTYPE_GSTIN_STATUS) holding
+    /// the JSON of a dictionary GSTIN (upper case) -> GSTStatusDetDTO.
+    /// </summary>
+    private Dictionary<string, GSTStatusDetDTO> gstinStatuses()
+    {
+        string json = setting(RECTYPE_GSTIN_STATUS, 0);
+        return (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<Dictionary<string, GSTStatusDetDTO>>(json)) ?? new Dictionary<string, GSTStatusDetDTO>();
+    }
+
+    public void saveGSTINStatusDet(GSTStatusDetDTO statusDet)
+    {
+        if (statusDet == null || string.IsNullOrWhiteSpace(statusDet.GstinNo)) return;
+        var all = gstinStatuses();
+        all[statusDet.GstinNo.Trim().ToUpperInvariant()] = statusDet;
+        setSetting(RECTYPE_GSTIN_STATUS, 0, JsonConvert.SerializeObject(all));
+    }
+
+    /// <summary>
+    /// The status saved for the GSTIN; null when none is saved.
+    /// </summary>
+    public GSTStatusDetDTO getGSTStatusDet(string gstin)
+        => string.IsNullOrWhiteSpace(gstin) ? null : gstinStatuses().TryGetValue(gstin.Trim().ToUpperInvariant(), out var d) ? d : null;
+
+    #region Review of vouchers saved with temporary numbers
+
+    private HashSet<int> tempVchCodes()
+        => new HashSet<int>(oDbcontext.VchOtherInfoSet.Where(v => v.B2 == true).Select(v => v.IntValue1).ToList());
+
+    /// <summary>
+    /// VchOtherInfo rows link to their voucher by IntValue1. The voucher tables keep no creation time
+    /// nor source device, so CreationDateTime and SourceDet are "".
+    /// </summary>
+    public List<VchReconDTO> loadVchsToReview(out string errorMsg)
+    {
+        errorMsg = "";
+        var temp = tempVchCodes();
+        var numbering = new VoucherNumberingRepository(oDbcontext);
+        return oDbcontext.Tran1Set.ToList().Where(t => temp.Contains(t.VchCode)).OrderBy(t => t.VchCode).Select(t => new VchReconDTO
+        {
+            VchCode = t.VchCode, VchType = t.VchType ?? 0, VchSeriesCode = t.VchSeriesCode ?? 0, Vchno = t.VchNo, OldVchNo = t.VchNo,
+            PartyCode = t.MasterCode1 ?? 0, TotalAmt = t.VchAmtBaseCur ?? 0, CreationDateTime = "", AutoVchNo = t.AutoVchNo,
+            NumberingType = t.VchSeriesCode.HasValue ? numbering.GetVchNumberingType(t.VchSeriesCode.Value) : 0, SourceDet = ""
+        }).ToList();
+    }
+
+    public long getLastPermanentAutoVchNo(long vchSeriesCode, int vchType)
+    {
+        var temp = tempVchCodes();
+        int series = (int)vchSeriesCode;
+        return oDbcontext.Tran1Set.Where(t => t.VchSeriesCode == series && t.VchType == vchType).ToList()
+            .Where(t => !temp.Contains(t.VchCode)).Select(t => (long)t.AutoVchNo).DefaultIfEmpty(0).Max();
+    }
+
+    public bool renumberReviewedVch(long vchCode, string newVchNo, long autoVchNo, out string errorMsg)
+    {
+        errorMsg = "";
+        int code = (int)vchCode;
+        var vch = oDbcontext.Tran1Set.FirstOrDefault(t => t.VchCode == code);
+        if (vch == null)
+        {
+            errorMsg = "Voucher not found.";
+            return false;
+        }
+        string no = (newVchNo ?? "").Trim();
+        bool used = oDbcontext.Tran1Set.Where(t => t.VchCode != code && t.VchType == vch.VchType && t.VchSeriesCode == vch.VchSeriesCode).ToList()
+            .Any(t => string.Equals((t.VchNo ?? "").Trim(), no, System.StringComparison.OrdinalIgnoreCase));
+        if (used)
+        {
+            errorMsg = "Voucher No. '" + no + "' already exists in the series.";
+            return false;
+        }
+        vch.VchNo = no;
+        vch.AutoVchNo = (int)autoVchNo;
+        foreach (var info in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code && v.B2 == true).ToList()) info.B2 = false;
+        oDbcontext.SaveChanges();
+        return true;
+    }
+
+    #endregion
 }

@@ -22,6 +22,9 @@ public partial class PrintRepository
     public const short COPY_TITLE_RECTYPE = 22;
     public const short RECTYPE_PRINT_DET = 153;
     public const short RECTYPE_DOC_PRINT_FLAG = 154;
+    public const short RECTYPE_STD_CONFIG = 160;
+    public const short RECTYPE_STD_CONFIG_LARGE = 161;
+    public const short RECTYPE_ADDITIONAL_FIELDS = 162;
 
     private readonly IMasterDbContext oDbcontext;
 
@@ -184,6 +187,37 @@ public partial class PrintRepository
     public void saveDocPrintFlag(int flag) => upsert(RECTYPE_DOC_PRINT_FLAG, flag, "1");
 
     public bool getDocPrintFlag(int flag) => config(RECTYPE_DOC_PRINT_FLAG, flag)?.Value == "1";
+
+    /// <summary>
+    /// Config RECTYPE_STD_CONFIG (RECTYPE_STD_CONFIG_LARGE for the large format), Code = report id.
+    /// </summary>
+    public string getStdConfigJson(int repId, bool isLargeFormat) => config(isLargeFormat ? RECTYPE_STD_CONFIG_LARGE : RECTYPE_STD_CONFIG, repId)?.Value;
+
+    public void saveStdConfigJson(int repId, bool isLargeFormat, string json) => upsert(isLargeFormat ? RECTYPE_STD_CONFIG_LARGE : RECTYPE_STD_CONFIG, repId, json);
+
+    /// <summary>
+    /// Keeps the report's additional fields (Config RECTYPE_ADDITIONAL_FIELDS, Code = report id): the
+    /// two flags are header / footer on every page, hwDetFlag the party balance, the amounts as given.
+    /// </summary>
+    public void saveAdditionalFldsForBusyMagic(int printingRepId, bool isPrintBarcode, bool isRejMemo, bool? hwDetFlag = null, double? hwChargeAmt = null, double? upgAmt = null)
+    {
+        var dto = getAdditionalFldsForBusyMagic(printingRepId);
+        dto.PrintHeaderOnEveryPage = isPrintBarcode;
+        dto.PrintFooterOnEveryPage = isRejMemo;
+        dto.PrintPartyBalance = hwDetFlag;
+        dto.Amount1 = hwChargeAmt;
+        dto.Amount2 = upgAmt;
+        upsert(RECTYPE_ADDITIONAL_FIELDS, printingRepId, Newtonsoft.Json.JsonConvert.SerializeObject(dto));
+    }
+
+    /// <summary>
+    /// The saved additional fields; all off when none are saved.
+    /// </summary>
+    public Controller.Interfaces.HeaderFooterDTO getAdditionalFldsForBusyMagic(int repId)
+    {
+        string json = config(RECTYPE_ADDITIONAL_FIELDS, repId)?.Value;
+        return (string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Controller.Interfaces.HeaderFooterDTO>(json)) ?? new Controller.Interfaces.HeaderFooterDTO();
+    }
 
     #endregion
 

@@ -140,9 +140,4 @@ public partial class PrintRepository
     public Dictionary<int, string> getItemOptionalFields(int vchCode)
         => throw new NotSupportedException(notInModel(nameof(getItemOptionalFields)));
 
-    public void saveAdditionalFldsForBusyMagic(int printingRepId, bool isPrintBarcode, bool isRejMemo, bool? hwDetFlag = null, double? hwChargeAmt = null, double? upgAmt = null)
-        => throw new NotSupportedException(notInModel(nameof(saveAdditionalFldsForBusyMagic)));
-
-    public HeaderFooterDTO getAdditionalFldsForBusyMagic(int repId)
-        => throw new NotSupportedException(notInModel(nameof(getAdditionalFldsForBusyMagic)));
 }

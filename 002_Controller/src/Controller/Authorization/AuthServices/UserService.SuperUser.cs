@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using Controller.Authorization.UserDTOs;
+using Domain.Entities;
+
+namespace Controller.Authorization.AuthServices
+{
+    public partial class UserService
+    {
+        /// <summary>
+        /// The stored super user's profile and general permissions (as loadSubUserConfiguration reads a user), with
+        /// the stored (hashed) password in password; null when no user of the name is stored.
+        /// </summary>
+        public UserConfigurationDTO loadSuperUser(string userName, out string password)
+        {
+            password = null;
+            string stored = null;
+            var cfg = loadSubUserConfiguration(userName, ref stored);
+            if (cfg?.userProfile == null || cfg.userProfile.userId <= 0) return null;
+            password = stored;
+            return cfg;
+        }
+
+        /// <summary>
+        /// Creates (mode 1) or modifies (mode 2) the super user: its profile, marked super user, and its general
+        /// permissions (a super user has every other right). A new user's password, or a modified user's when
+        /// updatePassword is set, is stored hashed from busyPassword (else the profile's), as for sub-users. False
+        /// with the reason in responseMsg.
+        /// </summary>
+        public bool createSuperUser(UserConfigurationDTO configuration, int mode, bool updatePassword, string busyPassword, bool commit, ref string responseMsg)
+        {
+            var profile = configuration?.userProfile;
+            if (profile == null || string.IsNullOrWhiteSpace(profile.userName))
+            {
+                responseMsg = "User name cannot be blank.";
+                return false;
+            }
+            bool asNew = mode != 2;
+            var stored = asNew ? null : _userRepository.getUserProfileByUserName(profile.userName, out _);
+            var entity = copied<UserProfileEntity>(profile);
+            entity.isSuperUser = true;
+            string plain = string.IsNullOrEmpty(busyPassword) ? profile.password : busyPassword;
+            entity.password = asNew || updatePassword || stored == null
+                ? (string.IsNullOrEmpty(plain) ? plain : new PasswordService().hashPassword(plain.ToUpper()))
+                : stored.password;
+
+            var saved = _userRepository.saveUserProfile(entity, asNew, asNew ? 0 : (stored?.userId ?? profile.userId), out string err, commit, configuration, stored?.userName ?? "");
+            if (saved == null)
+            {
+                responseMsg = err;
+                return false;
+            }
+            var general = copied<UserGeneralRightsEntity>(configuration.generalPermissions ?? new UserGeneralPermissionsDTO());
+            general.UserId = saved.userId;
+            if (!_userRepository.saveUserGeneralPermissions(saved.userId, general, out err))
+            {
+                responseMsg = err;
+                return false;
+            }
+            responseMsg = asNew ? "Super User created successfully." : "Super User modified successfully.";
+            return true;
+        }
+    }
+}

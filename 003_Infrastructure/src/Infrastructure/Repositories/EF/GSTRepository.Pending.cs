@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using Controller.DTOs;
+using Controller.Interfaces;
+using Domain.Entities;
+
+namespace Infrastructure.Repositories.EF
+{
+    /// <summary>
+    /// The IGSTRepository members not written yet: each reads or writes GST portal data (GSTR-1/2A/2B
+    /// downloads, IMS, ITC claims, filing status, generated e-way bills, HSN portal rates, ...) the
+    /// company model does not hold yet, so it refuses with NotSupportedException instead of giving an
+    /// answer. The written members are in GSTRepository.Members.cs.
+    /// </summary>
+    public partial class GSTRepository
+    {
+        private static string notInModel(string member) => "IGSTRepository." + member + " is not written yet: the company model does not hold its data.";
+
+        public bool checkHSNDetPortalWiseInBusyDB(string hsnCode, out GeneralDTO hsnDet)
+            => throw new NotSupportedException(notInModel(nameof(checkHSNDetPortalWiseInBusyDB)));
+
+        public void saveHSNDetPortalWiseInDB(GeneralDTO hsnDet)
+            => throw new NotSupportedException(notInModel(nameof(saveHSNDetPortalWiseInDB)));
+
+        public (string Pin, string VehNo) getFromPlacePINFromMCMast(long mcCode)
+            => throw new NotSupportedException(notInModel(nameof(getFromPlacePINFromMCMast)));
+
+        public VchOtherInfoDTO loadVchOtherInfoWithOF(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(loadVchOtherInfoWithOF)));
+
+        public bool saveVchOptionalFields(long vchCode, VchOtherInfoDTO otherInfo)
+            => throw new NotSupportedException(notInModel(nameof(saveVchOptionalFields)));
+
+        public List<InvoiceDTO> loadVouchersForDateWiseOF(DateTime fromDate, DateTime toDate, int vchType, long seriesCode, int status, long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(loadVouchersForDateWiseOF)));
+
+        public List<GeneralDTO> getHSNDataForBulk(long groupCode)
+            => throw new NotSupportedException(notInModel(nameof(getHSNDataForBulk)));
+
+        public List<GeneralDTO> getDistinctHSNAndUnitCodes()
+            => throw new NotSupportedException(notInModel(nameof(getDistinctHSNAndUnitCodes)));
+
+        public List<GeneralDTO> loadGSTR2AFile(int month, int year, bool includeAll = false)
+            => throw new NotSupportedException(notInModel(nameof(loadGSTR2AFile)));
+
+        public List<GeneralDTO> loadGSTR2AFileNew(int fromMonth, int fromYear, int toMonth, int toYear, bool includeAll)
+            => throw new NotSupportedException(notInModel(nameof(loadGSTR2AFileNew)));
+
+        public bool hasGSTR2ADataForMonthRange(int fromMonth, int fromYear, int toMonth, int toYear)
+            => throw new NotSupportedException(notInModel(nameof(hasGSTR2ADataForMonthRange)));
+
+        public void checkIfGSTR2AOldJSONFileExist(int month, int year)
+            => throw new NotSupportedException(notInModel(nameof(checkIfGSTR2AOldJSONFileExist)));
+
+        public void deleteGSTR2AFile(int month, int year, int fileType)
+            => throw new NotSupportedException(notInModel(nameof(deleteGSTR2AFile)));
+
+        public int getGeneratedEWayBillDetCount(DateTime date, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getGeneratedEWayBillDetCount)));
+
+        public void deleteGeneratedEWayBillDet(DateTime date, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(deleteGeneratedEWayBillDet)));
+
+        public void saveGeneratedEWayBillDetList(List<GeneralDTO> eWayBills)
+            => throw new NotSupportedException(notInModel(nameof(saveGeneratedEWayBillDetList)));
+
+        public DateTime getLastGeneratedEWayBillDate(int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getLastGeneratedEWayBillDate)));
+
+        public bool checkIfCessProvidedInGSTR2AData(string gstin, RepOptionsDTO repOptions, bool isGSTR2B)
+            => throw new NotSupportedException(notInModel(nameof(checkIfCessProvidedInGSTR2AData)));
+
+        public bool checkIfGSTR1Saved(string gstin, List<int> months, bool isAmendment)
+            => throw new NotSupportedException(notInModel(nameof(checkIfGSTR1Saved)));
+
+        public void updateITCClaimedStatusInTable(bool claimed, int vchType, long vchCode, string gstin, DateTime invoiceDate, string invoiceNo, DateTime claimDate, int month, int year, bool isGSTR2B, int itcType, int returnType, int status, out string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(updateITCClaimedStatusInTable)));
+
+        public List<GeneralDTO> getGSTR2BDet4VchCode(long vchCode, out bool found, out string errorMessage, bool isAmendment, List<object> matchedRows)
+            => throw new NotSupportedException(notInModel(nameof(getGSTR2BDet4VchCode)));
+
+        public List<GeneralDTO> getGSTR2ADet4VchCode(long vchCode, out bool found, out string errorMessage, bool isAmendment, List<object> matchedRows)
+            => throw new NotSupportedException(notInModel(nameof(getGSTR2ADet4VchCode)));
+
+        public DateTime getVchDate4GSTR2A(int month, int year, long vchCode, string gstin, out string vchNo, bool useInvoiceDate = true)
+            => throw new NotSupportedException(notInModel(nameof(getVchDate4GSTR2A)));
+
+        public bool isVchApplicableForGSTR2A(long vchCode, out string gstin)
+            => throw new NotSupportedException(notInModel(nameof(isVchApplicableForGSTR2A)));
+
+        public DateTime? getIMSActionDate(int actionType, string gstin)
+            => throw new NotSupportedException(notInModel(nameof(getIMSActionDate)));
+
+        public bool chkIfIMSLastActionDownload(string gstin)
+            => throw new NotSupportedException(notInModel(nameof(chkIfIMSLastActionDownload)));
+
+        public bool checkIMSDataForUpload(string gstin)
+            => throw new NotSupportedException(notInModel(nameof(checkIMSDataForUpload)));
+
+        public void saveIMSActionDate(int actionType, string gstin)
+            => throw new NotSupportedException(notInModel(nameof(saveIMSActionDate)));
+
+        public List<IMSInfoEntity> getIMSDataForUpload(int month, int year, string gstin)
+            => throw new NotSupportedException(notInModel(nameof(getIMSDataForUpload)));
+
+        public bool canSaveGSTActivityLog(int activityType, string gstin)
+            => throw new NotSupportedException(notInModel(nameof(canSaveGSTActivityLog)));
+
+        public void saveGSTUserActivityLog(string userName, int activityType, string gstin, string returnType, string period, string status, string message, string details = "")
+            => throw new NotSupportedException(notInModel(nameof(saveGSTUserActivityLog)));
+
+        public void updateIMSStatusInTable(string invoiceKey, string status, string gstin, int month)
+            => throw new NotSupportedException(notInModel(nameof(updateIMSStatusInTable)));
+
+        public List<IMSSummaryDTO> getIMSSummaryData(IMSSummaryInputDTO input, string gstin)
+            => throw new NotSupportedException(notInModel(nameof(getIMSSummaryData)));
+
+        public void updateITCStatusMonthInTable(bool claimed, int vchType, string gstin, int month, int year, long vchCode, string invoiceNo = null, DateTime? claimDate = default)
+            => throw new NotSupportedException(notInModel(nameof(updateITCStatusMonthInTable)));
+
+        public int getInputTypeFromVchCode(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getInputTypeFromVchCode)));
+
+        public void saveGSTFilingStatusDetInDB(List<GeneralDTO> filingStatus, string gstin, string financialYear)
+            => throw new NotSupportedException(notInModel(nameof(saveGSTFilingStatusDetInDB)));
+
+        public List<GstJvDTO> getGSTPaymentInfo(DateTime fromDate, DateTime toDate, long accCode, bool includeAll = false, int paymentType = 0)
+            => throw new NotSupportedException(notInModel(nameof(getGSTPaymentInfo)));
+
+        public void getGSTCrossAdjustedAmt(long accCode, int taxType, int vchType, DateTime fromDate, DateTime toDate, ref double igst, ref double cgst, ref double sgst, ref double cess, ref double total, ref long vchCode, int adjustmentType = 0)
+            => throw new NotSupportedException(notInModel(nameof(getGSTCrossAdjustedAmt)));
+    }
+}

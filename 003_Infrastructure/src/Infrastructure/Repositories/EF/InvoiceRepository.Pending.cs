@@ -1,0 +1,438 @@
+using System;
+using System.Collections.Generic;
+using Controller.DTOs;
+using Controller.Interfaces;
+using Domain.DTOs;
+using Domain.Entities;
+using Domain.Enums;
+
+namespace Infrastructure.Repositories.EF
+{
+    /// <summary>
+    /// The IInvoiceRepository members not written yet: each reads or writes voucher data the company
+    /// model does not hold yet (item lines with batches, taxes and schemes, billing details, XML
+    /// export/import, e-invoice JSON, documents, ...), so it refuses with NotSupportedException
+    /// instead of giving an answer. The written members are in InvoiceRepository.Members.cs.
+    /// </summary>
+    public partial class InvoiceRepository
+    {
+        private static string notInModel(string member) => "IInvoiceRepository." + member + " is not written yet: the company model does not hold its data.";
+
+        public bool createInvoice(string invoiceXml, int code, ref string errorMessage, bool modify, int seriesCode, ref long vchCode, int fyCode = 0)
+            => throw new NotSupportedException(notInModel(nameof(createInvoice)));
+
+        public string getInvoiceByNo(string invoiceNo)
+            => throw new NotSupportedException(notInModel(nameof(getInvoiceByNo)));
+
+        public bool checkIfInvoiceExists(string invoiceNo)
+            => throw new NotSupportedException(notInModel(nameof(checkIfInvoiceExists)));
+
+        public int getVchStamp(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchStamp)));
+
+        public string getInvoiceByCode(long code)
+            => throw new NotSupportedException(notInModel(nameof(getInvoiceByCode)));
+
+        public string getInvoiceByCode(long code, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getInvoiceByCode)));
+
+        public bool exportVchData2XML(XMLVchExportInfoDTO exportInfo, out string xmlData)
+            => throw new NotSupportedException(notInModel(nameof(exportVchData2XML)));
+
+        public List<ItemSchemeTranInfo> getItemSchemeInfoForVch(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getItemSchemeInfoForVch)));
+
+        public string getInvoiceByCodeForYear(long code, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getInvoiceByCodeForYear)));
+
+        public string getInvoiceXmlFromOtherFY(long vchCode, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getInvoiceXmlFromOtherFY)));
+
+        public string getItemHSNForYear(string itemName, DateTime date, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getItemHSNForYear)));
+
+        public bool getItemWiseDiscMarkupTypeForYear(int fyCode, out int discountType, out int markupType)
+            => throw new NotSupportedException(notInModel(nameof(getItemWiseDiscMarkupTypeForYear)));
+
+        public double getVchAmountForYear(long vchCode, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchAmountForYear)));
+
+        public bool getVchTypeAndDateForYear(long vchCode, int fyCode, out int vchType, out DateTime vchDate)
+            => throw new NotSupportedException(notInModel(nameof(getVchTypeAndDateForYear)));
+
+        public List<int> loadVchSeriesCodes(int vchType)
+            => throw new NotSupportedException(notInModel(nameof(loadVchSeriesCodes)));
+
+        public void refreshContext()
+            => throw new NotSupportedException(notInModel(nameof(refreshContext)));
+
+        public long getAccountCode(string accountName)
+            => throw new NotSupportedException(notInModel(nameof(getAccountCode)));
+
+        public bool checkDuplicateVoucher(string eventName, string vchNo, int vchType, long exclVchCode = 0L)
+            => throw new NotSupportedException(notInModel(nameof(checkDuplicateVoucher)));
+
+        public bool checkDuplicateVoucherBySeriesCode(int seriesCode, string vchNo, int vchType, long exclVchCode = 0L)
+            => throw new NotSupportedException(notInModel(nameof(checkDuplicateVoucherBySeriesCode)));
+
+        public bool checkIfVchExist4CSData(short vchType, string vchNo, int seriesCode, out long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(checkIfVchExist4CSData)));
+
+        public List<ExistingVchSummaryDTO> loadExistingVouchersForImport(int vchType)
+            => throw new NotSupportedException(notInModel(nameof(loadExistingVouchersForImport)));
+
+        public string getLastManualVchNo(long seriesCode)
+            => throw new NotSupportedException(notInModel(nameof(getLastManualVchNo)));
+
+        public List<CCDataDTO> getCCEntriesByVchCode(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getCCEntriesByVchCode)));
+
+        public bool isVchSeriesUsedInSync(int vchType, long seriesCode)
+            => throw new NotSupportedException(notInModel(nameof(isVchSeriesUsedInSync)));
+
+        public int getPartyTypeOfDealerGST(long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(getPartyTypeOfDealerGST)));
+
+        public int getDrCrNoteSectionFromVoucher(string vchNo, DateTime vchDate, int vchType)
+            => throw new NotSupportedException(notInModel(nameof(getDrCrNoteSectionFromVoucher)));
+
+        public bool purcBillNoExistInSeries(long seriesCode, string billNo, out DateTime billDate, out long vchCode, out long refCode, long exclVchCode = 0L, long partyCode = 0L)
+            => throw new NotSupportedException(notInModel(nameof(purcBillNoExistInSeries)));
+
+        public bool ifBlankPortAddressExist(string cacheKey)
+            => throw new NotSupportedException(notInModel(nameof(ifBlankPortAddressExist)));
+
+        public InvoiceDTO getLastVchInSeriesCol(List<long> seriesCodes, bool includeCashBills)
+            => throw new NotSupportedException(notInModel(nameof(getLastVchInSeriesCol)));
+
+        public DateTime GetLastVchDate()
+            => throw new NotSupportedException(notInModel(nameof(GetLastVchDate)));
+
+        public PendingVchItemResult getPenOrderItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "")
+            => throw new NotSupportedException(notInModel(nameof(getPenOrderItemsInVch)));
+
+        public PendingVchItemResult getPenChallanItemsInVch(long partyCode, int vchType, long vchCode = 0L, string refNo = "", DateTime? vchDate = default, string filterText = "", string sortField = "")
+            => throw new NotSupportedException(notInModel(nameof(getPenChallanItemsInVch)));
+
+        public PendingVchItemResult getPenQtnItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "")
+            => throw new NotSupportedException(notInModel(nameof(getPenQtnItemsInVch)));
+
+        public string getTran3RefNo(int vchType, long vchCode, long itemCode, long refCode)
+            => throw new NotSupportedException(notInModel(nameof(getTran3RefNo)));
+
+        public string getItemDataArrXML(long vchCode, int vchType)
+            => throw new NotSupportedException(notInModel(nameof(getItemDataArrXML)));
+
+        public List<ReferenceDTO> getPendingRefs(int refType, int vchType, long partyCode, long itemCode, long exclVchCode = 0L, DateTime? tillDate = default, long mcCode = 0L, long refCode = 0L)
+            => throw new NotSupportedException(notInModel(nameof(getPendingRefs)));
+
+        public long getMaxRefCode(int refType, long partyCode, long itemCode)
+            => throw new NotSupportedException(notInModel(nameof(getMaxRefCode)));
+
+        public double getRefPrice(long refCode, int vchType, long itemCode, long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(getRefPrice)));
+
+        public void getRefBalances(long refCode, int vchType, long itemCode, long exclVchCode, ref double qty, ref double altQty, ref double amount)
+            => throw new NotSupportedException(notInModel(nameof(getRefBalances)));
+
+        public void getRefBalancesByRefCode(long refCode, ref double qty, ref double altQty, ref double amount, long exclVchCode = 0L)
+            => throw new NotSupportedException(notInModel(nameof(getRefBalancesByRefCode)));
+
+        public double getItemTaxCategoryforSaletype(long itemCode, DateTime date, ref double taxRate, ref double addTaxRate, ref double cessRate, ref double surcharge)
+            => throw new NotSupportedException(notInModel(nameof(getItemTaxCategoryforSaletype)));
+
+        public List<MRPDetails> GetMRPPendingStock(long itemCode, long mcCode, DateTime date, long exclVchCode = 0L, bool includeZero = false, bool allMC = false)
+            => throw new NotSupportedException(notInModel(nameof(GetMRPPendingStock)));
+
+        public List<ItemLastTransactions> getItemLastTransactionsForSalePurc(string itemName, string partyName, int vchType, int count, DateTime date, long exclVchCode, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getItemLastTransactionsForSalePurc)));
+
+        public VchGstSumDTO getVchGSTSumItemWiseByVchCode(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchGSTSumItemWiseByVchCode)));
+
+        public int getStptCodeForVch(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getStptCodeForVch)));
+
+        public int getSTPTVATGSTType(long stptCode)
+            => throw new NotSupportedException(notInModel(nameof(getSTPTVATGSTType)));
+
+        public InvoiceDTO getVchRefData(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchRefData)));
+
+        public bool checkIfVchRefsAdjustmentExist(int vchType, long vchCode, string refNo, long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(checkIfVchRefsAdjustmentExist)));
+
+        public List<ReferenceDTO> GetPendingReferences(long accCode, double amount, DateTime? tillDate = default, long exclVchCode = 0L, long refCode = 0L, long groupCode = 0L, bool includeAll = false)
+            => throw new NotSupportedException(notInModel(nameof(GetPendingReferences)));
+
+        public bool NewRefExist(int refType, long accCode, long exclVchCode, string refNo, out long refCode, out int vchType, out DateTime refDate, out string narration)
+            => throw new NotSupportedException(notInModel(nameof(NewRefExist)));
+
+        public long GetNewRefCodeFromRefNo(int refType, long accCode, long exclVchCode, string refNo)
+            => throw new NotSupportedException(notInModel(nameof(GetNewRefCodeFromRefNo)));
+
+        public void GetNewRefValuesFromRefcode(long refCode, out double debit, out double credit)
+            => throw new NotSupportedException(notInModel(nameof(GetNewRefValuesFromRefcode)));
+
+        public DateTime GetNewRefDueDate(long refCode)
+            => throw new NotSupportedException(notInModel(nameof(GetNewRefDueDate)));
+
+        public void GetRefGrpNarrationFromRefcode(long refCode, out long groupCode, out string narration)
+            => throw new NotSupportedException(notInModel(nameof(GetRefGrpNarrationFromRefcode)));
+
+        public void AddToHelp2(long code, int helpType, string text)
+            => throw new NotSupportedException(notInModel(nameof(AddToHelp2)));
+
+        public bool delete(long vchCode, int vchType, ref string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(delete)));
+
+        public bool deleteVch(int vchType, string vchNo, DateTime vchDate, string seriesName, ref string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(deleteVch)));
+
+        public bool canBeDeleted(long vchCode, int vchType, ref string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(canBeDeleted)));
+
+        public bool canDeleteVch(long vchCode, DateTime vchDate, long seriesCode, ref string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(canDeleteVch)));
+
+        public short getAuditStatus(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getAuditStatus)));
+
+        public short getITCClaimedStatus(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getITCClaimedStatus)));
+
+        public long? getPrevVch(long vchCode, long seriesCode, DateTime vchDate, string vchNo)
+            => throw new NotSupportedException(notInModel(nameof(getPrevVch)));
+
+        public long? getNextVch(long vchCode, long seriesCode, DateTime vchDate, string vchNo)
+            => throw new NotSupportedException(notInModel(nameof(getNextVch)));
+
+        public (long vchCode, DateTime vchDate, long seriesCode)? lookupVchByVchNo(string vchNo, int vchType, long seriesCode, DateTime vchDate)
+            => throw new NotSupportedException(notInModel(nameof(lookupVchByVchNo)));
+
+        public bool getLastVchInSeries4AutomaticNum(long seriesCode, int vchType, DateTime vchDate, out long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getLastVchInSeries4AutomaticNum)));
+
+        public List<(long order, long vchCode)> orderByAutoVchNoDesc(List<long> vchCodes)
+            => throw new NotSupportedException(notInModel(nameof(orderByAutoVchNoDesc)));
+
+        public bool checkIfOrderAdjustmentExist(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(checkIfOrderAdjustmentExist)));
+
+        public bool checkIfOrderAdjustmentExistInNextFY(List<string> refNos)
+            => throw new NotSupportedException(notInModel(nameof(checkIfOrderAdjustmentExistInNextFY)));
+
+        public bool checkIfChallanAdjustmentExist(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(checkIfChallanAdjustmentExist)));
+
+        public bool checkIfChallanAdjustmentExistInNextFY(List<string> refNos, long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(checkIfChallanAdjustmentExistInNextFY)));
+
+        public bool checkIfConsignmentOrderIsAdjusted(string refNo, ref string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(checkIfConsignmentOrderIsAdjusted)));
+
+        public bool cancelInvoice(long vchCode, string reason, ref string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(cancelInvoice)));
+
+        public int getVchClearingStatus(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchClearingStatus)));
+
+        public bool isVchCancelled(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(isVchCancelled)));
+
+        public bool checkForExpenseAccountUsedInRCMLiability(long accCode, DateTime date, out string vchNo, out int vchType)
+            => throw new NotSupportedException(notInModel(nameof(checkForExpenseAccountUsedInRCMLiability)));
+
+        public bool checkIfRCMLiabilityVchExistOnGivenDate(DateTime date, out string vchNo, out int vchType)
+            => throw new NotSupportedException(notInModel(nameof(checkIfRCMLiabilityVchExistOnGivenDate)));
+
+        public void updateVchOtherInfoForEWayBill(long vchCode, string eWayBillNo, DateTime eWayBillDate, DateTime validUpto, bool generatedByIrn)
+            => throw new NotSupportedException(notInModel(nameof(updateVchOtherInfoForEWayBill)));
+
+        public bool chkIfGenEwbByIrn(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(chkIfGenEwbByIrn)));
+
+        public bool checkIfEInvAppForVch(long vchCode, out string message)
+            => throw new NotSupportedException(notInModel(nameof(checkIfEInvAppForVch)));
+
+        public void updateDistance4Ewaybill(double distance, long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(updateDistance4Ewaybill)));
+
+        public (string ackNo, DateTime? ackDate, string irnNo, DateTime? vehUpdDateTime) getEInvoiceEWayBillDetsFromVchCode(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getEInvoiceEWayBillDetsFromVchCode)));
+
+        public PricingInfo getLastPartyItemPriceFromTran2(long partyCode, long itemCode, int vchType, DateTime date, long mcCode, long exclVchCode, bool inclTax, bool sameParty = true)
+            => throw new NotSupportedException(notInModel(nameof(getLastPartyItemPriceFromTran2)));
+
+        public List<(long vchCode, string vchNo)> getVchCodesByTypeAndSeriesForBulkImage(int vchType, long seriesCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchCodesByTypeAndSeriesForBulkImage)));
+
+        public List<EWayBillVchDTO> getVouchersForPurchaseBillDet(DateTime fromDate, DateTime toDate, string vchNo = "", int seriesCode = 0, long partyCode = 0L, bool pendingOnly = true, string billNo = "", string partyName = "")
+            => throw new NotSupportedException(notInModel(nameof(getVouchersForPurchaseBillDet)));
+
+        public List<EWayBillVchDTO> getEWayBillVchList(int vchType, long seriesCode, DateTime fromDate, DateTime toDate, bool pendingOnly, long partyCode, int status, List<long> vchCodes = null)
+            => throw new NotSupportedException(notInModel(nameof(getEWayBillVchList)));
+
+        public List<long> GetAllMC(long mcCode, bool includeSelf, long groupCode, long exclCode = 0L)
+            => throw new NotSupportedException(notInModel(nameof(GetAllMC)));
+
+        public Dictionary<int, List<ItemSerialNoDataDTO>> getSerialNumbersByVchCode(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getSerialNumbersByVchCode)));
+
+        public double getDrCrAmtIn1DayWithCash(long accCode, DateTime date, int vchType, long exclVchCode, out double cashAmount)
+            => throw new NotSupportedException(notInModel(nameof(getDrCrAmtIn1DayWithCash)));
+
+        public bool checkVchNo4SalePurcRetValidation(long partyCode, string vchNo, int vchType, long exclVchCode, ref long vchCode, ref DateTime vchDate, ref string seriesName, ref string errorMessage)
+            => throw new NotSupportedException(notInModel(nameof(checkVchNo4SalePurcRetValidation)));
+
+        public bool purchaseVchnoExistInB2b(string vchNo, long partyCode, string gstin, ref string invoiceNo, ref string message, ref DateTime invoiceDate)
+            => throw new NotSupportedException(notInModel(nameof(purchaseVchnoExistInB2b)));
+
+        public List<VchVATSumData> getVchVATSumRst(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchVATSumRst)));
+
+        public void getSaleAndTaxAmt(long vchCode, ref double saleAmount, ref double taxAmount, ref double totalAmount, bool exclusive = false)
+            => throw new NotSupportedException(notInModel(nameof(getSaleAndTaxAmt)));
+
+        public void getSaleAndTaxAmt4GSTINDIA(long vchCode, ref double saleAmount, ref double igst, ref double cgst, ref double sgst, ref int taxType, ref double cess, ref double totalAmount)
+            => throw new NotSupportedException(notInModel(nameof(getSaleAndTaxAmt4GSTINDIA)));
+
+        public bool getVchNoDateFromDB(int vchType, ref string vchNo, ref DateTime vchDate)
+            => throw new NotSupportedException(notInModel(nameof(getVchNoDateFromDB)));
+
+        public bool advanceTaxAccVchExist(ref long vchCode, DateTime date, int vchType, long accCode)
+            => throw new NotSupportedException(notInModel(nameof(advanceTaxAccVchExist)));
+
+        public bool interestVchExist(ref long vchCode, DateTime date, int vchType, int seriesCode, long accCode, long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(interestVchExist)));
+
+        public bool interestVchExist(ref long vchCode, DateTime date, int vchType, int seriesCode, int interestType, long accCode, long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(interestVchExist)));
+
+        public void tagInterestVch(long vchCode, int interestType)
+            => throw new NotSupportedException(notInModel(nameof(tagInterestVch)));
+
+        public bool differentialITCAdjVchExist(ref long vchCode, DateTime fromDate, DateTime toDate, int vchType, int seriesCode)
+            => throw new NotSupportedException(notInModel(nameof(differentialITCAdjVchExist)));
+
+        public bool gstSummaryVchExist(ref long vchCode, DateTime fromDate, DateTime toDate, int vchType, long accCode, int summaryType = -1)
+            => throw new NotSupportedException(notInModel(nameof(gstSummaryVchExist)));
+
+        public AdvanceVchConfigDTO loadConfigDataForAdvanceVchPosting(int vchType, long accCode)
+            => throw new NotSupportedException(notInModel(nameof(loadConfigDataForAdvanceVchPosting)));
+
+        public void saveConfigDataForAdvanceVchPosting(int vchType, long accCode, AdvanceVchConfigDTO config)
+            => throw new NotSupportedException(notInModel(nameof(saveConfigDataForAdvanceVchPosting)));
+
+        public void saveClearAccBalConfig(int vchType, int seriesCode, int clearType, bool includeDebit, bool includeCredit, double limit)
+            => throw new NotSupportedException(notInModel(nameof(saveClearAccBalConfig)));
+
+        public bool loadClearAccBalConfig(out int vchType, out int seriesCode, out int clearType, out bool includeDebit, out bool includeCredit, out double limit)
+            => throw new NotSupportedException(notInModel(nameof(loadClearAccBalConfig)));
+
+        public short getVchSourceFromVchCode(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchSourceFromVchCode)));
+
+        public void setVchSource(long vchCode, short source)
+            => throw new NotSupportedException(notInModel(nameof(setVchSource)));
+
+        public bool checkForDuplicateRCMInvoiceNo(string invoiceNo, long exclVchCode)
+            => throw new NotSupportedException(notInModel(nameof(checkForDuplicateRCMInvoiceNo)));
+
+        public InvoiceSubjectDTO getInvoiceSubject(int vchType)
+            => throw new NotSupportedException(notInModel(nameof(getInvoiceSubject)));
+
+        public void updateGoogleDriveDocLink(long vchCode, string docLink)
+            => throw new NotSupportedException(notInModel(nameof(updateGoogleDriveDocLink)));
+
+        public void updateGoogleDriveDocName(long vchCode, string docName)
+            => throw new NotSupportedException(notInModel(nameof(updateGoogleDriveDocName)));
+
+        public BillingDetDTO loadBillingDet(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(loadBillingDet)));
+
+        public bool saveBillingDet(long vchCode, BillingDetDTO billingDet)
+            => throw new NotSupportedException(notInModel(nameof(saveBillingDet)));
+
+        public List<InvoiceDTO> loadVouchersForDateWiseBilling(DateTime fromDate, DateTime toDate, int vchType, long seriesCode, int status, long partyCode)
+            => throw new NotSupportedException(notInModel(nameof(loadVouchersForDateWiseBilling)));
+
+        public bool saveBulkBillingDet(List<InvoiceDTO> invoices)
+            => throw new NotSupportedException(notInModel(nameof(saveBulkBillingDet)));
+
+        public bool checkIfPDCExistsTillDate(DateTime tillDate)
+            => throw new NotSupportedException(notInModel(nameof(checkIfPDCExistsTillDate)));
+
+        public bool hasDueBills(long partyCode, DateTime date, bool includeAll)
+            => throw new NotSupportedException(notInModel(nameof(hasDueBills)));
+
+        public BillingDetDTO getDataAccToBillingKeyField(int keyField, string keyValue, long partyCode = 0L, long itemCode = 0L, long exclVchCode = 0L)
+            => throw new NotSupportedException(notInModel(nameof(getDataAccToBillingKeyField)));
+
+        public List<GeneralDTO> loadLV(DateTime fromDate, DateTime toDate, int vchType, long seriesCode, string filter)
+            => throw new NotSupportedException(notInModel(nameof(loadLV)));
+
+        public string getParty(long vchCode)
+            => throw new NotSupportedException(notInModel(nameof(getParty)));
+
+        public string formatName(long masterCode)
+            => throw new NotSupportedException(notInModel(nameof(formatName)));
+
+        public bool docEnabled(long docCode)
+            => throw new NotSupportedException(notInModel(nameof(docEnabled)));
+
+        public List<ReferenceDTO> getPendingOrderRefCol(DateTime date, int seriesCode, int vchType, long partyCode, long itemCode, int orderType, int salesType, long exclVchCode, int consignOption, int status)
+            => throw new NotSupportedException(notInModel(nameof(getPendingOrderRefCol)));
+
+        public bool ifCancelRefExist(long vchCode, ref double salesAmount, ref double taxAmount)
+            => throw new NotSupportedException(notInModel(nameof(ifCancelRefExist)));
+
+        public bool getCancelRefDateNarration(long vchCode, out DateTime opDate, out string narration)
+            => throw new NotSupportedException(notInModel(nameof(getCancelRefDateNarration)));
+
+        public bool saveCanceledRef(ReferenceDTO cancelRef)
+            => throw new NotSupportedException(notInModel(nameof(saveCanceledRef)));
+
+        public long getMCCodePriceForNewRefs(long refCode, ref double salesAmount, ref double taxAmount)
+            => throw new NotSupportedException(notInModel(nameof(getMCCodePriceForNewRefs)));
+
+        public DateTime getRefLastDate(long refCode)
+            => throw new NotSupportedException(notInModel(nameof(getRefLastDate)));
+
+        public int getVchTypeFromRefCode(long refCode)
+            => throw new NotSupportedException(notInModel(nameof(getVchTypeFromRefCode)));
+
+        public void getNewRefNoDate(long refCode, out string refNo, out DateTime opDate)
+            => throw new NotSupportedException(notInModel(nameof(getNewRefNoDate)));
+
+        public double getCancelRefQtyForRefCode(long refCode, ref double qty)
+            => throw new NotSupportedException(notInModel(nameof(getCancelRefQtyForRefCode)));
+
+        public bool checkIfParameterExistForReference(long refCode)
+            => throw new NotSupportedException(notInModel(nameof(checkIfParameterExistForReference)));
+
+        public double getParamRefBalances(long refCode, long itemCode, string param1, string param2, string param3, string param4, string param5, ref double qty, double price)
+            => throw new NotSupportedException(notInModel(nameof(getParamRefBalances)));
+
+        public int getParamVchTypeFromVchCode(long vchCode, int vchType, string param1, string param2, string param3, string param4, string param5)
+            => throw new NotSupportedException(notInModel(nameof(getParamVchTypeFromVchCode)));
+
+        public MultiParamStockDataDTO getCanceledParamRefDetails(long refCode, int vchType, string param1, string param2, string param3, string param4, string param5, double qty)
+            => throw new NotSupportedException(notInModel(nameof(getCanceledParamRefDetails)));
+
+        public MultiParamStockDataDTO getParamRefDets(long refCode, int vchType, string param1, string param2, string param3, string param4, string param5, int index, double qty)
+            => throw new NotSupportedException(notInModel(nameof(getParamRefDets)));
+
+        public bool saveCanceledParamRef(MultiParamStockDataDTO cancelRef)
+            => throw new NotSupportedException(notInModel(nameof(saveCanceledParamRef)));
+
+        public bool saveCanceledRefCom(ReferenceDTO cancelRef)
+            => throw new NotSupportedException(notInModel(nameof(saveCanceledRefCom)));
+
+        public bool saveCanceledParamRefCom(MultiParamStockDataDTO cancelRef)
+            => throw new NotSupportedException(notInModel(nameof(saveCanceledParamRefCom)));
+
+        public bool getBSDefValTaggedWithParty(long partyCode, long accCode, long itemCode, out double defaultValue, out bool found, int vchType, int fyCode)
+            => throw new NotSupportedException(notInModel(nameof(getBSDefValTaggedWithParty)));
+    }
+}
