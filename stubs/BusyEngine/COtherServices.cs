@@ -52,5 +52,6 @@ namespace BusyEngine.BMExt
         public bool RecordExist(object query) { return false; }
         /// <summary>A quantity as the item's packing units read it; no item data kept: null.</summary>
         public string GetPackagingUnitStr(object itemCode, object qty, object mainUnit, object packingUnit) { return null; }
+        public bool SaveDigitalSignConfig(object provider, object name, object srNo, object pwd, object searchText) { return false; }
     }
 }

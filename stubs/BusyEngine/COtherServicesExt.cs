@@ -12,5 +12,11 @@ namespace BusyEngine.BMExt
     public class COtherServicesExt
     {
         public string ArrayToJSON(object p1) { return null; }
+        /// <summary>Vouchers (recType 1) / masters (2) downloaded from the mobile app and kept for import; none kept: false.</summary>
+        public bool LoadMobileAppVchEntries(ref object entries, object recType, ref string err) { return false; }
+        public bool UpdateDownloadStatusInBusy(object autoCode, object status, object recType, object savedDet, object err) { return false; }
+        public bool DeleteMobileAppVchFromBusy(object autoCode, object recType, object err) { return false; }
+        public int GetDownloadSyncStatus(object autoCode) { return 0; }
+        public bool DeleteSyncedDataFromBusy(ref string err) { return false; }
     }
 }

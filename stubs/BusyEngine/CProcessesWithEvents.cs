@@ -24,5 +24,8 @@ namespace BusyEngine.BMExt
         public object UpdateMasterBalances(object p1) { return null; }
         public object UpdatePriceForReferences(object p1) { return null; }
         public object UpdateVoucherVATGSTSum(object p1, object p2 = null, object p3 = null, object p4 = null) { return null; }
+        /// <summary>Bulk upload of the company's data to the cloud-sync storage; the stand-in holds no data to upload: false.</summary>
+        public bool CloudSyncBulkUpload(object uid, object serviceUrl, object uploadMode, ref string err, object fy, object bucket, object accessKey, object secretKey, object region) { return false; }
+        public object ReIndexingDB() { return null; }
     }
 }

@@ -72,6 +72,12 @@ namespace Tests.Infrastructure
             Assert.Equal(3, start);
             Assert.Equal("A", back.Single().ExcelColValue);
             Assert.Equal(new[] { "HDFC" }, repo.GetImportBankStatementFormatNames(259).ToArray());
+            Assert.Null(repo.LoadImportVchKeyField("HDFC", 259));
+            Assert.True(repo.SaveImportVchKeyField("hdfc", 259, new global::Controller.DTOs.GeneralDTO { S1 = "Main", L1 = 7 }, out err));
+            Assert.Equal("Main", repo.LoadImportVchKeyField("HDFC", 259).S1);
+            Assert.True(repo.LoadImportBankStatementFormatConfig("HDFC", 259, out back, out start, out err));
+            Assert.Equal(3, start);
+            Assert.False(repo.SaveImportVchKeyField("SBI", 259, null, out err));
 
             Assert.True(repo.SaveBankFeedMapping("HDFC Bank", "Rent", "NEFT RENT", out err));
             Assert.False(repo.SaveBankFeedMapping("HDFC Bank", "Power", "neft rent", out err));

@@ -122,5 +122,42 @@ namespace Tests.Infrastructure
             Assert.Empty(repo.loadVchsToReview(out err));
             Assert.Equal(6, repo.getLastPermanentAutoVchNo(3, 9));
         }
+
+        [Fact]
+        public void GroupCodes_AndAccountAttributesByGstin()
+        {
+            var db = company();
+            db.MasterAddressInfoSet.Add(new MasterAddressInfoEntity { ID = 1, CMASTERID = "3", CTXREGCODE = "07ABCDE1234F1Z5" });
+            db.ConfigSet.Add(new ConfigEntity { RecType = AccountRepository.RECTYPE_ACCOUNT_DTO, Code = 3, Value = "{\"GSTReturnFilingPeriod\":1}" });
+            var repo = new MasterServiceRepository(db);
+
+            Assert.Equal(new[] { 1, 2 }, repo.getGroupCodeList(1).ToArray());
+            Assert.Equal(new[] { "Delhi Debtors", "Sundry Debtors" }, repo.updateGrpList(1).ToArray());
+            repo.UpdateFilingFreqOfGSTIN("07abcde1234f1z5", 2);
+            Assert.Equal(2, repo.getFilingFrequencyFromPartyCode(3));
+            db.ConfigSet.Add(new ConfigEntity { RecType = AccountRepository.RECTYPE_ACCOUNT_DTO, Code = 4, Value = "{\"TaxType\":7}" });
+            string name = "";
+            Assert.Equal(4, repo.getAccCodeFromTaxType(7, ref name, 1));
+            Assert.Equal("Shyam & Co", name);
+            Assert.Equal(0, repo.getAccCodeFromTaxType(8, ref name, 1));
+            Assert.Equal(new[] { ("Ram Traders", 3) }, repo.getMastersNameList(2, 2).ToArray());
+        }
+
+        [Fact]
+        public void ItemSerialAutoNumStructures_SaveRenameDelete_SerialAndBatchApart()
+        {
+            var repo = new MasterServiceRepository(new InMemoryMasterDbContext());
+            string err = "";
+            Assert.False(repo.saveItemSrAutoNumConfig(new global::Controller.DTOs.ItemSrAutoNumStructDTO { StructureName = " " }, ref err));
+            Assert.True(repo.saveItemSrAutoNumConfig(new global::Controller.DTOs.ItemSrAutoNumStructDTO { StructureName = "SN-A" }, ref err));
+            Assert.True(repo.saveItemSrAutoNumConfig(new global::Controller.DTOs.ItemSrAutoNumStructDTO { StructureName = "SN-B" }, ref err));
+            Assert.False(repo.isItemBatchAutoNumStructureExists("SN-A"));
+
+            Assert.False(repo.updateItemSrAutoNumStructure("sn-a", "SN-B"));
+            Assert.True(repo.updateItemSrAutoNumStructure("sn-a", "SN-C"));
+            Assert.Equal(new[] { "SN-C", "SN-B" }, repo.getAllItemSrAutoNumFormats().ToArray());
+            Assert.True(repo.deleteItemSrAutoNumConfig("SN-B"));
+            Assert.False(repo.isItemSrAutoNumStructureExists("SN-B"));
+        }
     }
 }

@@ -62,6 +62,9 @@ namespace Tests.Infrastructure
             Assert.True(f.PrintHeaderOnEveryPage);
             Assert.False(f.PrintFooterOnEveryPage);
             Assert.True(f.PrintPartyBalance);
+            Assert.Null(repo.getHardwareConfig().dosDrvName);
+            Assert.True(repo.saveHardwareConfig(new global::Domain.DTOs.PrinterConfigDTO { dosDrvName = "LPT1", fileNameBasis = 2 }));
+            Assert.Equal("LPT1", repo.getHardwareConfig().dosDrvName);
         }
     }
 }

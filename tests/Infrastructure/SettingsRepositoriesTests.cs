@@ -145,6 +145,11 @@ namespace Tests.Infrastructure
             Assert.Equal(a, active.LogID);
             Assert.Equal(AILogInfoDTO.ST_PENDING, active.Status);
             Assert.Equal(@"C:\scan\a.pdf", active.FilePath);
+            Assert.Null(active.StandardJson);
+            repo.SaveStandardJson(a, "{\"VchNo\":\"S1\"}");
+            repo.SaveStandardJson(99, "{}");
+            Assert.Equal("{\"VchNo\":\"S1\"}", repo.GetById(a).StandardJson);
+            Assert.Equal("{\"VchNo\":\"S1\"}", repo.GetActive().Single().StandardJson);
             Assert.Equal("HDFC Bank A/c 2", repo.GetBankRecoStatementBank("NEFT HDFC"));
             Assert.Single(repo.GetAllBankRecoStatementBanks());
         }

@@ -99,6 +99,12 @@ namespace Tests.Infrastructure
             Assert.False(repo.DeleteReference(5, 7, dto.RefCode, 100, 1, ref err));
             Assert.True(repo.LoadReferences(5, 100, 1, 12).Single().HasAdjustments);
             Assert.Equal(dto.RefCode + 1, repo.GetNextRefCode());
+
+            var item = new OpeningRefDTO { RefNo = "ORD-9" };
+            Assert.True(repo.SaveNewReference(5, 0, 0, 7, 12, item, ref err));
+            Assert.Equal("ORD-9", repo.LoadItemReferences(5, 7, 12).Single().RefNo);
+            Assert.True(repo.ItemRefNoExists(5, 7, 12, " ord-9 ", 0));
+            Assert.False(repo.ItemRefNoExists(5, 7, 12, "ORD-9", item.RefCode));
         }
 
         [Fact]

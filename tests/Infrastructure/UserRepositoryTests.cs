@@ -56,5 +56,25 @@ namespace Tests.Infrastructure
             Assert.Equal(10, parent);
             Assert.False(repo.ifGroup(100, ref parent));
         }
+
+        [Fact]
+        public void MobileUsers_SaveRenameWithSettings_DeleteDropsSettings()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new UserRepository(db);
+            Assert.True(repo.saveMobileUser(null, "ravi", "p1", 1, "{\"a\":1}", out string err));
+            Assert.True(repo.saveMobileUser(null, "Amit", "p2", 0, null, out err));
+            Assert.False(repo.saveMobileUser("amit", " RAVI ", "p2", 0, null, out err));
+            Assert.True(repo.saveMobileUser("ravi", "Ravi K", "p3", 1, "{\"a\":2}", out err));
+
+            Assert.Equal(new[] { "Amit", "Ravi K" }, repo.getMobileUsers().Select(u => u.UserName).ToArray());
+            Assert.True(repo.getMobileUser("ravi k", out string pwd, out int type, out string json));
+            Assert.Equal("p3", pwd);
+            Assert.Equal(1, type);
+            Assert.Equal("{\"a\":2}", json);
+            Assert.True(repo.deleteMobileUser("Ravi K", out err));
+            Assert.False(repo.getMobileUser("Ravi K", out pwd, out type, out json));
+            Assert.Empty(db.ConfigSet.Where(c => c.RecType == UserRepository.RECTYPE_MOBILE_USER_SETTINGS));
+        }
     }
 }

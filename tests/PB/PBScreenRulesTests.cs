@@ -4,6 +4,8 @@ using System.IO;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
 using Controller.Services;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
@@ -117,6 +119,71 @@ namespace Tests.PB
                 GlobalVars.provider = savedProvider;
                 GlobalVars.currUser = savedUser;
                 try { Directory.Delete(root, true); } catch { }
+            }
+        }
+    
+        /// <summary>A format store in memory: formats by type and name with their fields.</summary>
+        private sealed class FormatStore : IBankFeedRepository
+        {
+            public readonly Dictionary<string, List<OtherServicesExt.ImportBankStatementFormatField>> Formats = new Dictionary<string, List<OtherServicesExt.ImportBankStatementFormatField>>();
+            private static string key(string name, short type) => type + "|" + name;
+            public bool DeleteImportBankStatementFormat(string n, short t, out string e) { e = ""; return Formats.Remove(key(n, t)); }
+            public List<string> GetImportBankStatementFormatNames(short t)
+            {
+                var names = new List<string>();
+                foreach (var k in Formats.Keys) if (k.StartsWith(t + "|")) names.Add(k.Substring(k.IndexOf('|') + 1));
+                return names;
+            }
+            public bool SaveImportBankStatementFormatName(string n, short t, out string e) { e = ""; Formats[key(n, t)] = new List<OtherServicesExt.ImportBankStatementFormatField>(); return true; }
+            public bool LoadImportBankStatementFormatConfig(string n, short t, out List<OtherServicesExt.ImportBankStatementFormatField> f, out int row, out string e)
+            { e = ""; row = 1; return Formats.TryGetValue(key(n, t), out f); }
+            public bool SaveImportBankStatementFormatConfig(string n, short t, List<OtherServicesExt.ImportBankStatementFormatField> f, int row, out string e)
+            { e = ""; if (!Formats.ContainsKey(key(n, t))) { e = "no format"; return false; } Formats[key(n, t)] = f; return true; }
+            public bool SaveBankFeedMapping(string b, string a, string n, out string e) { e = ""; return true; }
+            public bool UpdateBankFeedMapping(string b, string oa, string na, string on, string nn, out string e) { e = ""; return true; }
+            public bool DeleteBankFeedMapping(string b, string a, string n, out string e) { e = ""; return true; }
+            public bool UpdateImportBankStatementFormat(string n, string nn, short t, out string e) { e = ""; return false; }
+            public bool UpdateBankFeedMapping(int m, int a, int v, string r, string u, string d, out string e) { e = ""; return false; }
+            public bool DeleteBankFeedMapping(int m, int v, string r, out string e) { e = ""; return false; }
+            public GeneralDTO LoadImportVchKeyField(string n, short t) => null;
+            public bool SaveImportVchKeyField(string n, short t, GeneralDTO k, out string e) { e = ""; return true; }
+        }
+
+        [Fact]
+        public void VoucherImportFormatSurvivesACopyToDiskAndBack()
+        {
+            var saved = ServiceRegistry.IsRegistered<IBankFeedRepository>() ? ServiceRegistry.Resolve<IBankFeedRepository>() : null;
+            var store = new FormatStore();
+            ServiceRegistry.Register<IBankFeedRepository>(store);
+            try
+            {
+                int prid = RepIDs.PRID_IMPORT_SALE_VOUCHER_FROM_EXCEL;
+                var svc = new OtherServicesExt();
+                string err = "";
+                Assert.True(svc.SaveImportVchFromExcelFormatName("Fmt A", prid, out err));
+                Assert.True(svc.SaveImportVchFromExcelFormatConfig("Fmt A", prid, new List<OtherServicesExt.ImportVchFormatField>
+                {
+                    new OtherServicesExt.ImportVchFormatField { SrNo = 1, FldType = 2, FldName = "VchNo", FldCaption = "Invoice No", ExcelColValue = "A" },
+                    new OtherServicesExt.ImportVchFormatField { SrNo = 2, FldType = 3, FldName = "Item", FldCaption = "Item Name", ExcelColValue = "C" },
+                }, ref err));
+
+                var lines = svc.CopyImportVchFromExcelFormat2Disk(prid, "Fmt A", out err);
+                Assert.Equal(3, lines.Count);
+                Assert.Equal("Fmt A", lines[0].Split('\u00FF')[1]);
+
+                Assert.True(svc.CopyImportVchFromExcelFormatFromDisk("Fmt B", prid, lines, out err));
+                var copied = svc.LoadImportVchFromExcelFormatConfig("Fmt B", prid);
+                Assert.Equal(2, copied.Count);
+                Assert.Equal("Item Name", copied[1].FldCaption);
+                Assert.Equal("C", copied[1].ExcelColValue);
+
+                Assert.False(svc.CopyImportVchFromExcelFormatFromDisk("Fmt C", prid, new List<string> { lines[0], "garbage" }, out err));
+                Assert.Equal("", OtherServicesExt.RepID2ImportFormatFileName(RepIDs.PRID_JOURNAL_REG));
+                Assert.Equal("IMPVCH240.FMT", OtherServicesExt.RepID2ImportFormatFileName(prid));
+            }
+            finally
+            {
+                if (saved != null) ServiceRegistry.Register(saved);
             }
         }
     }

@@ -109,8 +109,10 @@ namespace Tests.PD2
                 PrintingService.SignPdfIfRequested(path, null);
                 Assert.Equal(before, File.ReadAllBytes(path));
 
-                var ex = Assert.ThrowsAny<Exception>(() =>
-                    PrintingService.SignPdfIfRequested(path, new DSCRequestDTO { printDSC = true, dscCertName = "No Such DSC " + Guid.NewGuid() }));
+                string name = "No Such DSC " + Guid.NewGuid();
+                var ex = Assert.Throws<InvalidOperationException>(() =>
+                    PrintingService.SignPdfIfRequested(path, new DSCRequestDTO { printDSC = true, dscCertName = name }));
+                Assert.Contains(name, ex.Message);
                 Assert.Equal(before, File.ReadAllBytes(path));
             }
             finally { Directory.Delete(dir, true); }

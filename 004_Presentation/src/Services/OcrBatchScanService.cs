@@ -17,9 +17,8 @@ namespace Presentation.Services
     /// can be handed over to it when it takes too long. Every status change of a log row is
     /// announced through RowChanged (with the row's LogID). The service starts with the AI Scan
     /// page or after login, and stops whenever the company's database context goes away.
-    /// The scan of a logged file itself (scanLoggedFile) and keeping its result (keepScanResult)
-    /// belong beside the OCR call, which this tree does not have yet: without them a logged file
-    /// ends as an error row.
+    /// A finished scan's data (its payload in standard form) is kept with its log row for the AI Scan
+    /// page to open.
     /// </summary>
     public static partial class OcrBatchScanService
     {
@@ -193,11 +192,21 @@ namespace Presentation.Services
             RowChanged?.Invoke(logId);
         }
 
-        /// <summary>Scans a logged file into outcome (left null when there is no scanner).</summary>
-        static partial void scanLoggedFile(AILogInfoDTO row, ref OcrScanOutcome outcome);
+        /// <summary>An inline scan a voucher screen runs (and may hand over with AdoptRunningScan).</summary>
+        public static OcrScanOutcome RunScan(Controller.OCR.OCRService ocr, string filePath, string ocrType)
+            => OcrScanWorker.ScanFile(ocr, filePath, ocrType);
+
+        /// <summary>Scans a logged file as the document type its row names.</summary>
+        private static void scanLoggedFile(AILogInfoDTO row, ref OcrScanOutcome outcome)
+        {
+            if (!Presentation.ViewModels.FrmOcrBatchScanViewModel.TryMapType(row.DocType, out short _, out string ocrType))
+                throw new InvalidOperationException("Please pick a document type.");
+            outcome = OcrScanWorker.ScanFile(new Controller.OCR.OCRService(), row.FilePath, ocrType);
+        }
 
         /// <summary>Keeps a ready scan's result with its log row, for the AI Scan page to open.</summary>
-        static partial void keepScanResult(IAILogInfoRepository repo, int logId, OcrScanOutcome outcome);
+        private static void keepScanResult(IAILogInfoRepository repo, int logId, OcrScanOutcome outcome)
+            => repo.SaveStandardJson(logId, outcome.StandardJson);
 
         private static IAILogInfoRepository repository()
             => ServiceRegistry.IsRegistered<IAILogInfoRepository>() ? ServiceRegistry.Resolve<IAILogInfoRepository>() : null;

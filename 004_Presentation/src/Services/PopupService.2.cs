@@ -848,7 +848,7 @@ namespace Presentation.Services
         /// Shows GST API OTP input dialog with specific open/close popup handlers
         /// This allows the dialog to use the correct page's PopupOverlayController
         /// </summary>
-        public (string otp, bool entryDone) GetGSTR2AOTP(int recType, Action<Page> openPopup, Action closePopup, bool isEVCOTP = false)
+        public (string otp, bool entryDone) GetGSTR2AOTP(int recType, Action<Page> onShowOtpPage, Action onCloseOtpPage, bool isEVCOTP = false)
         {
             // The EVC prefix only appears in the GSTR-3B, CMP-08 and default GSTR-1 titles, e.g.
             // 138 with isEVCOTP gives "Specify GSTR-3B EVC OTP".
@@ -932,8 +932,8 @@ namespace Presentation.Services
                 }
                 
                 // Close popup using provided handler
-                if (closePopup != null)
-                    closePopup();
+                if (onCloseOtpPage != null)
+                    onCloseOtpPage();
                 else
                     Close();
                     
@@ -941,8 +941,8 @@ namespace Presentation.Services
             };
 
             // Open popup using provided handler or default Show()
-            if (openPopup != null)
-                openPopup(popup);
+            if (onShowOtpPage != null)
+                onShowOtpPage(popup);
             else
                 Show(popup);
 

@@ -80,7 +80,7 @@ namespace Presentation.Services
         {
             // The view model resolves its own queue repository from the registry rather than
             // reusing the injected one.
-            var engine = new DataSyncEngine();
+            var engine = ServiceRegistry.Resolve<IDataSyncEngine>();
             var vm     = new frmDataSyncHOViewModel(
                              engine,
                              ServiceRegistry.Resolve<IDataSyncQueueRepository>(),

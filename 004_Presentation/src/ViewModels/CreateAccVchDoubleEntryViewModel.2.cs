@@ -17,7 +17,7 @@ using System.Windows;
 
 namespace Presentation.ViewModels
 {
-    public partial class CreateAccVchDoubleEntryViewModel : INotifyPropertyChanged, IKeyHandler
+    public partial class CreateAccVchDoubleEntryViewModel : INotifyPropertyChanged, IKeyHandler, Presentation.Helpers.IVchPopupHost
     {
         // Completes once the network has been reported unavailable on several consecutive checks.
         private async System.Threading.Tasks.Task waitForNetworkDrop(System.Threading.CancellationToken token)
@@ -381,6 +381,7 @@ namespace Presentation.ViewModels
                 IsWidePopup = true;                       // widen the modal card for this popup
                 string commitErr = null;
                 bool committed = false;
+                window.Closed += (s, a) => ClosePopup();
                 vm.CloseRequested += (s, a) => { window.DialogResult = false; window.Close(); };
                 vm.ProceedRequested += (s, a) =>
                 {

@@ -22,7 +22,7 @@ using Presentation.Views;
 
 namespace Presentation.ViewModels;
 
-public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, IKeyHandler
+public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, IKeyHandler, IVchPopupHost
 {
     private async void scanFromOcr()
     {
@@ -352,7 +352,19 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             bool committed = false;
 
             EventHandler onClose = (_, _) => VchFormCommonFn.closeCandidateResearchForm();
-            EventHandler onProceed = (_, _) => committed = true;
+            EventHandler onProceed = (_, _) =>
+            {
+                try
+                {
+                    OcrMasterMappingService.commitMappings(dto, data);
+                    committed = true;
+                }
+                catch (Exception exCommit)
+                {
+                    commitErr = exCommit.Message;
+                }
+                vm.Finish();
+            };
             vm.CloseRequested   += onClose;
             vm.ProceedRequested += onProceed;
             // The non-short-circuit & evaluates committed after the modal returns, so a proceed
@@ -360,8 +372,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             // required.
             if (OpenPopupModal(win, () => committed) & committed)
                 return true;
-            // commitErr is never assigned in the code shown, so this branch does not currently
-            // run.
+            // A failed commit closes the popup too; its reason is shown here.
             if (!string.IsNullOrEmpty(commitErr))
                 PopupService.Instance.ShowError("Scan & Create", commitErr);
 

@@ -1059,7 +1059,7 @@ namespace Presentation.ViewModels
             int extProvider = 0;
             DateTime dbDate = DateTime.MinValue;
             int parentUID = 0;
-            if (_csLoginService.ValidateBDEPIDForCloudSync(ref uid, ref serviceURL, ref errCode, ref isDifferentCompany, ref compUsed, ref extProvider, ref dbDate, ref parentUID, ""))
+            if (_csLoginService.ValidateBDEPIDForCloudSync(out uid, out serviceURL, out errCode, out isDifferentCompany, out compUsed, out extProvider, out dbDate, out parentUID, ""))
             {
                 bool isCompActive = false;
                 // The UID is saved locally only when the company is active on the server, and the
@@ -1212,8 +1212,8 @@ namespace Presentation.ViewModels
                             int csExtProvider = 0;
                             DateTime dbDate = default;
                             int parentUID = 0;
-                            if (_csLoginService.ValidateBDEPIDForCloudSync(ref CsUID, ref csServiceUrl, ref errCode,
-                                ref isBDEPIdAssignedForDiffSC, ref compUsed, ref csExtProvider, ref dbDate, ref parentUID, fy))
+                            if (_csLoginService.ValidateBDEPIDForCloudSync(out CsUID, out csServiceUrl, out errCode,
+                                out isBDEPIdAssignedForDiffSC, out compUsed, out csExtProvider, out dbDate, out parentUID, fy))
                             {
                                 bool isComActive = false;
                                 if (_csLoginService.CheckUID(ref CsUID, ref csServiceUrl, ref errCode, ref isComActive, ref csExtProvider, ref parentUID))

@@ -21,7 +21,7 @@ using System.Windows.Input;
 
 namespace Presentation.ViewModels
 {
-    public class FrmMobileAppOnboardingViewModel : ViewModelBase
+    public partial class FrmMobileAppOnboardingViewModel : ViewModelBase
     {
         long _uid = 0;
         int _extProvider = 0;

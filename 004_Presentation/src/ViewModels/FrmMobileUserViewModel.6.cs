@@ -198,7 +198,7 @@ namespace Presentation.ViewModels
             catch (Exception ex)
             {
                 m_DataSyncUser.SignatureImageLink = m_DataSyncUser.SignatureImageLink ?? "";
-                _ = PopupService.Instance.ShowError("Signature Error", "Signature operation failed: " + ex.Message);
+                PopupService.Instance.ShowError("Signature Error", "Signature operation failed: " + ex.Message);
             }
 
             // Sale Return
@@ -308,7 +308,7 @@ namespace Presentation.ViewModels
 
                 if (!flag)
                 {
-                    _ = PopupService.Instance.ShowWarning("Save !!", invalidMsg);
+                    PopupService.Instance.ShowWarning("Save !!", invalidMsg);
                 }
                 else
                 {
@@ -321,7 +321,7 @@ namespace Presentation.ViewModels
                     if (m_InputMode != 2 && !m_QuitAfterSaving)
                         initVars();
                     // The window closes only once the success popup is dismissed.
-                    _ = PopupService.Instance.ShowSuccess("Save", "Saved successfully.", () =>
+                    PopupService.Instance.ShowSuccess("Save", "Saved successfully.", () =>
                     {
                         RequestClose?.Invoke(this, EventArgs.Empty);
                     });
@@ -331,7 +331,7 @@ namespace Presentation.ViewModels
             {
                 // Focus moves to the invalid field only after the warning is dismissed. An empty
                 // field name moves no focus.
-                _ = PopupService.Instance.ShowWarning("Invalid Data !!", invalidMsg, () =>
+                PopupService.Instance.ShowWarning("Invalid Data !!", invalidMsg, () =>
                 {
                     if (!string.IsNullOrEmpty(focusField))
                     {
@@ -368,7 +368,7 @@ namespace Presentation.ViewModels
 
             if (!deleted)
             {
-                _ = PopupService.Instance.ShowWarning("Could Not Delete !!", m_InvalidMsg);
+                PopupService.Instance.ShowWarning("Could Not Delete !!", m_InvalidMsg);
             }
             else
             {
@@ -392,7 +392,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                _ = PopupService.Instance.ShowInfo("Mobile User", "No more previous records.");
+                PopupService.Instance.ShowInfo("Mobile User", "No more previous records.");
             }
         }
 
@@ -408,7 +408,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                _ = PopupService.Instance.ShowInfo("Mobile User", "No more next records.");
+                PopupService.Instance.ShowInfo("Mobile User", "No more next records.");
             }
         }
         

@@ -641,7 +641,7 @@ namespace Presentation.ViewModels
                 // by the save differs from it, the series is counted as newly created; an equal
                 // code means it already existed.
                 int existingCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(vchType.VchType, seriesName), 21);
-                long savedCode = VchHelper.SaveVchSeriesForMultiSeriesCreation(seriesName, vchType.VchType, 0, 0L, 0);
+                long savedCode = VchHelper.SaveVchSeriesForMultiSeriesCreation(seriesName, vchType.VchType);
                 if (existingCode != savedCode)
                     createdCol.Add(vchType.Caption);
             }

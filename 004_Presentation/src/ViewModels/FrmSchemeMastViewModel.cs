@@ -17,7 +17,7 @@ using Presentation.Services;
 
 namespace Presentation.ViewModels
 {
-    public class FrmSchemeMastViewModel : INotifyPropertyChanged, IKeyHandler
+    public partial class FrmSchemeMastViewModel : INotifyPropertyChanged, IKeyHandler
     {
         private int _mode = 1;
         public int Mode => _mode;

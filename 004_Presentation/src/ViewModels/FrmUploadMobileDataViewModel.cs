@@ -421,8 +421,8 @@ namespace Presentation.ViewModels
             // Perform ValidateBDEPID for Mobile App
             bool bdepIdLinkedToOtherComp;
             string bdepIdAssocLinkedCompName;
-            int csProvider;
-            int extProvider;
+            int csProvider = 0;
+            int extProvider = 0;
             DateTime lastExportTime;
             int lastExportResult;
             if (_csLoginService.ValidateBDEPIDForCloudSync(out uid, out serviceUrl, out errMsg, out bdepIdLinkedToOtherComp, out bdepIdAssocLinkedCompName, out csProvider, out lastExportTime, out lastExportResult, msgToUser: ""))
@@ -430,7 +430,7 @@ namespace Presentation.ViewModels
                 bool needDataDeletion = false;
                 // CheckUID may change uid and serviceUrl, and the changed values are the ones
                 // stored below. extProvider is assigned only on this path.
-                if (_csLoginService.CheckUID(ref uid, ref serviceUrl, ref errMsg, out needDataDeletion, out csProvider, out extProvider))
+                if (_csLoginService.CheckUID(ref uid, ref serviceUrl, ref errMsg, ref needDataDeletion, ref csProvider, ref extProvider))
                 {
                     // When deletion is needed, the UID is saved locally and the company is
                     // reloaded. A failed save is ignored.
@@ -508,7 +508,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                string errMessage;
+                string errMessage = "";
                 if (bdepIdLinkedToOtherComp)
                 {
                     string msg = "Configured BDEP ID - '" + cfgBdepId + "' is already associated with different Company '" + bdepIdAssocLinkedCompName +
@@ -532,7 +532,7 @@ namespace Presentation.ViewModels
                         // through to return true with upload left disabled.
                         if (bdepPwdOK)
                         {
-                            if (_csLoginService.DeleteCloudSyncDataByBDEPID(cfgBdepId,_errStrMesg, out errMessage))
+                            if (_csLoginService.DeleteCloudSyncDataByBDEPID(cfgBdepId,_errStrMesg, ref errMessage))
                             {
                                 PopupService.Instance.ShowInfo("Deleted !",
                                     "Mobile App data associated with BDEP ID - '" + cfgBdepId + "' has been deleted successfully from the server.");
@@ -640,7 +640,7 @@ namespace Presentation.ViewModels
             try
             {
                 string _errStr = "";
-                DateTime _currSrv;
+                DateTime _currSrv = DateTime.MinValue;
 
                 bool blsExpired = false;
                 // If the BLSExpired read fails, it counts as not expired and the upload is
@@ -659,7 +659,7 @@ namespace Presentation.ViewModels
 
                 if (okToContinue && CompSettings.Country == 1)
                 {
-                    okToContinue = _csLoginService.GetCSLoginServerDate(out _errStr, out _currSrv);
+                    okToContinue = _csLoginService.GetCSLoginServerDate(ref _errStr, ref _currSrv);
                     if (!okToContinue)
                     {
                         PopupService.Instance.ShowInfo("Invalid Date !", _errStr);
@@ -786,7 +786,7 @@ namespace Presentation.ViewModels
                                 }
                             }
 
-                            CloudSyncService.RaiseCloudSyncError(ref uploadErrMsg, out string superMsg, 1);
+                            string superMsg = ""; CloudSyncService.RaiseCloudSyncError(ref uploadErrMsg, ref superMsg, 1);
 
                             string errTitle = !isLocalhost ? "Data Syncing Failed!" : "Data Not Uploaded !";
                             PopupService.Instance.ShowError(errTitle, superMsg);
@@ -832,7 +832,7 @@ namespace Presentation.ViewModels
             try
             {
                 string _errStr = "";
-                DateTime _currSrv;
+                DateTime _currSrv = DateTime.MinValue;
 
                 bool blsExpired = false;
                 // If the BLSExpired read fails, it counts as not expired and the upload is
@@ -851,7 +851,7 @@ namespace Presentation.ViewModels
 
                 if (okToContinue && CompSettings.Country == 1)
                 {
-                    okToContinue = _csLoginService.GetCSLoginServerDate(out _errStr, out _currSrv);
+                    okToContinue = _csLoginService.GetCSLoginServerDate(ref _errStr, ref _currSrv);
                     if (!okToContinue)
                     {
                         PopupService.Instance.ShowInfo("Invalid Date !", _errStr);
@@ -1017,7 +1017,7 @@ namespace Presentation.ViewModels
                                 }
                             }
 
-                            CloudSyncService.RaiseCloudSyncError(ref uploadErrMsg, out string superMsg,0);
+                            string superMsg = ""; CloudSyncService.RaiseCloudSyncError(ref uploadErrMsg, ref superMsg,0);
 
                             PopupService.Instance.ShowError("Data Not Uploaded !", superMsg);
                         }

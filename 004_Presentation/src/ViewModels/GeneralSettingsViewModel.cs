@@ -908,7 +908,7 @@ namespace Presentation.ViewModels
                 CompSettings.DSCPwd = _dscPwd ?? "";
                 CompSettings.DSCSearchText = _dscSearchText ?? "";
                 CompSettings.DSCSrNo = _dscSrNo ?? "";
-                var otherSvc = new OtherServices();
+                var otherSvc = new Controller.Helpers.OtherServices();
                 
                 // Digital signature values are written both to CompSettings and through
                 // OtherServices before the database save. A later failure of saveCompSettings does

@@ -855,11 +855,11 @@ namespace Presentation.ViewModels
                 dto.AutoVchNo = autovchno;
                 dto.Source = 12;
 
-                if (dto.CancelledVoucher)
+                if (dto.Cancelled)
                 {
                     dto.AccEntries.Clear();
                     dto.ItemEntries.Clear();
-                    dto.BillSundries.Clear();
+                    dto.BSDetails.Clear();
                     dto.BrokerInvolved = false;
                 }
 

@@ -552,7 +552,7 @@ namespace Presentation.ViewModels
                     // A missing or failed numbering lookup only skips the warning and does not
                     // block the upload.
                     try { vchNumInfo = VchHelper.getVchNumInfoData((int)vchSeriesCode); } catch (Exception) { }
-                    if (vchNumInfo != null && vchNumInfo.NumberingType == (int)VoucherNumberingType.Others)
+                    if (vchNumInfo != null && vchNumInfo.NumberingType == (int)enuNumType.NotRequired)
                     {
                         PopupService.Instance.ShowInfo("Warning !",
                             "Voucher Numbering is essential to maintain uniqueness of Invoice/ Document. Please enable Voucher Numbering in Voucher Series.");

@@ -15,7 +15,7 @@ using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
-    public class frmPDCViewModel : INotifyPropertyChanged, IDataErrorInfo
+    public partial class frmPDCViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         private readonly AccountService _accountService = new AccountService();
 

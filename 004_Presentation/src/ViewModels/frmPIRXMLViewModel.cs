@@ -22,7 +22,7 @@ namespace Presentation.ViewModels
     using Microsoft.CSharp.RuntimeBinder;
     using Microsoft.VisualBasic;
 
-    public class frmPIRXMLViewModel : INotifyPropertyChanged
+    public partial class frmPIRXMLViewModel : INotifyPropertyChanged
     {
         // ---- State ----
         private readonly Controller.Helpers.OtherServices _otherServices = new Controller.Helpers.OtherServices();
@@ -453,7 +453,7 @@ namespace Presentation.ViewModels
                 if (itemCode == 0 && !string.IsNullOrEmpty(itemName))
                 {
                     var mainUnit = mastType2 == 6 ? reqNode.Element("MainUnit")?.Value ?? "" : "";
-                    itemCode = _masterService.createDefaultMaster(mastType2, itemName, (int)MasterCodes.ItemParent1, 0, mainUnit);
+                    itemCode = (int)_masterService.createDefaultMaster(mastType2, itemName, (int)MasterCodes.ItemParent1, 0, mainUnit);
                 }
 
                 var pirData = new PIRData

@@ -541,9 +541,9 @@ namespace Presentation.Views
                 current = dt;
 
             var dialog = new Presentation.Controls.CustomDateRangeDialog(
+                initialFrom: current,
+                singleDateMode: true,
                 minDate: current,
-                refDate: current,
-                isRefTwoYears: true,
                 title: "Select Date");
 
             // Only the from-date of the dialog is used. Cancelling leaves the field unchanged.

@@ -23,6 +23,7 @@ namespace Controller.Constants
         Series = MasterConstants.SERIES_MAST,
         VchSerie = MasterConstants.SERIES_MAST,
         VchSerieGrp = MasterConstants.VCH_SERIES_GRP_MAST,
+        MB_SERIES = MasterConstants.SERIES_MAST,
         StockGroup = MasterConstants.IGRP_MAST,
         Stock = MasterConstants.ITEM_MAST
     }

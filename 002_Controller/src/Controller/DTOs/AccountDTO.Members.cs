@@ -16,7 +16,7 @@ namespace Controller.DTOs
         public string BSScheduleIIIAc { get; set; }
         public bool BillByBillBalancing { get; set; }
         public List<BillByBillDetDto> BillByBillDetail { get; set; }
-        public int BlockedVchType { get; set; }
+        public string BlockedVchType { get; set; }
         public bool BranchwiseBalReq { get; set; }
         public bool BrokerAssigned { get; set; }
         public string BrokerName { get; set; }

@@ -5,7 +5,7 @@ namespace Controller.DTOs
 /// Outcome of checking whether a bulk upload may start. LastSessionId and InProgressByLogin stay
 /// null unless set.
 /// </summary>
-public class BulkUploadPreCheckResult
+public partial class BulkUploadPreCheckResult
 {
 /// <summary>
 /// A new instance holds ReadyToUpload, because that status has the value 0.
@@ -27,6 +27,13 @@ ReadyToUpload = 0,
 MultipleUsersLoggedIn = 1,
 DateCheckFailed = 2,
 NeedsRestartConfirmation = 3,
-AlreadyInProgressElsewhere = 4
+AlreadyInProgressElsewhere = 4,
+// The names the mobile app configuration reads the outcome by; DateInvalid (this computer's date differs from
+// the server's, or the server's date can not be read) is a state of its own.
+Ok = ReadyToUpload,
+DateIsBehind = DateCheckFailed,
+ServerError = NeedsRestartConfirmation,
+AlreadyInProgress = AlreadyInProgressElsewhere,
+DateInvalid = 5
 }
 }

@@ -22,14 +22,14 @@ namespace Controller.DTOs
         public int SendClearedIndts { get; set; }
         public int SendClearedOrders { get; set; }
         public int SendClearedQtns { get; set; }
-        public List<object> SendDeletedVouchers { get; set; }
-        public List<object> SendMasterCodesByType { get; set; }
-        public List<object> SendVoucherRowsByType { get; set; }
-        public List<object> UnApproved { get; set; }
-        public List<object> UnNumbered { get; set; }
-        public List<object> UnTagged { get; set; }
+        public List<DeletedVchRowDTO> SendDeletedVouchers { get; set; }
+        public Dictionary<int, List<long>> SendMasterCodesByType { get; set; }
+        public Dictionary<int, List<SendVchRowDTO>> SendVoucherRowsByType { get; set; }
+        public List<SeriesCountRowDTO> UnApproved { get; set; }
+        public List<SendVchRowDTO> UnNumbered { get; set; }
+        public List<SeriesCountRowDTO> UnTagged { get; set; }
         public bool Validated { get; set; }
-        public object VoucherReceive { get; set; }
-        public object VoucherSend { get; set; }
+        public Dictionary<int, VoucherSyncCountDTO> VoucherReceive { get; set; }
+        public Dictionary<int, VoucherSyncCountDTO> VoucherSend { get; set; }
     }
 }

@@ -81,7 +81,7 @@ namespace Controller.DTOs
         public double tmpTotalAmt { get; set; }
         public long tmpVchCode { get; set; }
         public VchConfigDTO tmpVchConfig { get; set; }
-        public object tmpVchNumData { get; set; }
+        public VoucherNumberingDTO tmpVchNumData { get; set; }
         public int tmpVchSeriesCode { get; set; }
     }
 }

@@ -8,5 +8,11 @@ namespace Controller.DTOs
         /// <summary>The PAN and the GST state digits taken from tmpPartyGstin once it passed its check (OCRService.applyGstinDerivedFields).</summary>
         public string tmpPartyPan { get; set; }
         public string tmpPartyStateTin { get; set; }
+
+        /// <summary>The party's state, address, e-mail and phone as the scanned document printed them (for creating its account).</summary>
+        public string tmpPartyState { get; set; }
+        public string tmpPartyAddress { get; set; }
+        public string tmpPartyEmail { get; set; }
+        public string tmpPartyPhone { get; set; }
     }
 }

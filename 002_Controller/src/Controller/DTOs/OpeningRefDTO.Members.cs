@@ -9,7 +9,7 @@ namespace Controller.DTOs
     public partial class OpeningRefDTO
     {
         public double Amount { get { return amount; } set { amount = value; } }
-        public DateTime Date { get; set; }
+        public DateTime? Date { get { return refDate; } set { refDate = value; } }
         public DateTime? DueDate { get { return dueDate; } set { dueDate = value; } }
         public bool HasAdjustments { get; set; }
         public double Price { get; set; }

@@ -8,7 +8,7 @@ namespace Controller.DTOs
     /// </summary>
     public partial class PRFieldInfoDTO
     {
-        public int Category { get; set; }
+        public string Category { get; set; }
         public int FldCode { get; set; }
         public int FldTypeCode { get; set; }
         public int MaxChar { get; set; }

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// A row turned away during remote sync, with the reason shown to the user.
     /// </summary>
-    public class RejectedRowDTO
+    public partial class RejectedRowDTO
     {
         public long   UserID;
         public int    StockitemID;

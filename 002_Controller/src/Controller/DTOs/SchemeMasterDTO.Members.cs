@@ -9,7 +9,7 @@ namespace Controller.DTOs
     public partial class SchemeMasterDTO
     {
         public string Alias { get; set; }
-        public bool ApplyScheme { get; set; }
+        public int ApplyScheme { get; set; }
         public int Basis { get; set; }
         public bool ChangeNameInOtherFY { get; set; }
         public int ClubbedOn { get; set; }
@@ -19,7 +19,7 @@ namespace Controller.DTOs
         public bool ItemWise { get; set; }
         public string MasterSeriesGroup { get; set; }
         public string Name { get; set; }
-        public string OFNo { get; set; }
+        public int OFNo { get; set; }
         public string PartyGrpName { get; set; }
         public string PartyName { get; set; }
         public int PartyRange { get; set; }

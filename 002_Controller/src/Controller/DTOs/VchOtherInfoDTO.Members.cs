@@ -47,7 +47,7 @@ namespace Controller.DTOs
         public string PINCode { get; set; }
         public string PurchaseBillDate { get; set; }
         public string PurchaseBillNo { get; set; }
-        public string Purpose { get; set; }
+        public int Purpose { get; set; }
         public int ReasonCode { get; set; }
         public string ReasonRem { get; set; }
         public string Station { get; set; }

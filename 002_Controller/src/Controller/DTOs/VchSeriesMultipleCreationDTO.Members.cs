@@ -16,6 +16,6 @@ namespace Controller.DTOs
         public string SeriesGroupName { get; set; }
         public string TaxPrefix { get; set; }
         public string TaxSuffix { get; set; }
-        public List<object> VchTypes { get; set; }
+        public List<object> VchTypes { get; set; } = new List<object>();
     }
 }

@@ -26,11 +26,12 @@ namespace Controller.Helpers
         }
 
         /// <summary>
-        /// Has the accounting engine create a voucher series of this name for a voucher type.
+        /// Has the accounting engine create a voucher series of this name for a voucher type; the series' code
+        /// (the existing one when the type already has it).
         /// </summary>
-        public static void SaveVchSeriesForMultiSeriesCreation(string seriesName, int vchType)
+        public static long SaveVchSeriesForMultiSeriesCreation(string seriesName, int vchType)
         {
-            Controller.BusyObjects.BusyObj.fi1.SaveVchSeriesForMultiSeriesCreation(seriesName, vchType);
+            return System.Convert.ToInt64(Controller.BusyObjects.BusyObj.fi1.SaveVchSeriesForMultiSeriesCreation(seriesName, vchType));
         }
     }
 }

@@ -20,6 +20,11 @@ namespace Controller.Interfaces
         void Dismiss(int id);
         void UpdateDocType(int id, string docType);
         /// <summary>
+        /// Keeps a finished scan's data in the standard JSON form with its log row; GetById and GetActive
+        /// give it back in AILogInfoDTO.StandardJson.
+        /// </summary>
+        void SaveStandardJson(int id, string standardJson);
+        /// <summary>
         /// Resets rows left in scanning state.
         /// </summary>
         void ResetStaleScanning();

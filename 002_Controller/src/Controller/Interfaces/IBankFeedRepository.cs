@@ -31,6 +31,13 @@ namespace Controller.Interfaces
         bool SaveImportBankStatementFormatConfig(string formatName, short formatType, System.Collections.Generic.List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField> fields, int startingRow, out string err);
 
         /// <summary>
+        /// The key-field defaults saved with a voucher import format; null when the format is missing or
+        /// has none. Save keeps them on the format row beside its columns; false when the format is missing.
+        /// </summary>
+        Controller.DTOs.GeneralDTO LoadImportVchKeyField(string formatName, short formatType);
+        bool SaveImportVchKeyField(string formatName, short formatType, Controller.DTOs.GeneralDTO keyField, out string err);
+
+        /// <summary>
         /// Mappings by names: statement rows whose narration is narrationToMap go to the account, for the
         /// bank account (both accounts by name); false with the reason.
         /// </summary>

@@ -27,5 +27,13 @@ namespace Controller.Interfaces
         /// voucher and stock type.
         /// </summary>
         bool NewRefNoExists(int vchType, int partyCode, int vchCode, string refNo, int stockType);
+        /// <summary>
+        /// The opening references of a party's item (no voucher: vchCode 0), in reference code order.
+        /// </summary>
+        List<OpeningRefDTO> LoadItemReferences(int partyCode, int itemCode, int stockType);
+        /// <summary>
+        /// Another opening reference of the party, item and stock type (not excludeRefCode) has the number.
+        /// </summary>
+        bool ItemRefNoExists(int partyCode, int itemCode, int stockType, string refNo, int excludeRefCode);
     }
 }

@@ -224,6 +224,10 @@ namespace Controller.Interfaces
         /// </summary>
         string getStdConfigJson(int repId, bool isLargeFormat);
         void saveStdConfigJson(int repId, bool isLargeFormat, string json);
+        /// <summary>
+        /// Keeps the printer / hardware configuration of the company; getHardwareConfig gives it back.
+        /// </summary>
+        bool saveHardwareConfig(PrinterConfigDTO config);
 
     }
 }

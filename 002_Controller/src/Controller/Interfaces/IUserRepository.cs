@@ -67,6 +67,14 @@ namespace Controller.Interfaces
         bool isCloudSyncUserNameExists(string paramUserID);
         bool isMobileUserNameExists(string username);
         /// <summary>
+        /// Mobile app users (MobileUser rows; user type NUSERLEVEL: 0 mobile user, 1 cloud-sync user), by name;
+        /// their settings JSON kept beside each row.
+        /// </summary>
+        System.Collections.Generic.List<(string UserName, int UserType)> getMobileUsers();
+        bool getMobileUser(string userName, out string password, out int userType, out string settingsJson);
+        bool saveMobileUser(string oldUserName, string userName, string password, int userType, string settingsJson, out string errMsg);
+        bool deleteMobileUser(string userName, out string errMsg);
+        /// <summary>
         /// Goes through mobile users of the given userType, with getNextMobileUser moving the other
         /// way.
         /// </summary>

@@ -52,6 +52,18 @@ namespace Controller.OCR
             dto.MasterName1 = partyName ?? string.Empty;
             dto.PartyName = dto.MasterName1;
             dto.tmpPartyGstin = ((sale ? data.buyer?.Gstin ?? data.seller?.Gstin : data.seller?.Gstin ?? data.buyer?.Gstin) ?? string.Empty).Trim().ToUpperInvariant();
+            if (sale ? data.buyer == null : data.seller != null)
+            {
+                dto.tmpPartyState = data.seller.State;
+                dto.tmpPartyAddress = string.Join(", ", new[] { data.seller.AddressLine1, data.seller.AddressLine2, data.seller.City, data.seller.Pincode }.Where(x => !string.IsNullOrWhiteSpace(x)));
+                dto.tmpPartyEmail = data.seller.Email;
+                dto.tmpPartyPhone = data.seller.Phone;
+            }
+            else if (data.buyer != null)
+            {
+                dto.tmpPartyAddress = string.Join(", ", new[] { data.buyer.AddressLine1, data.buyer.AddressLine2 }.Where(x => !string.IsNullOrWhiteSpace(x)));
+                dto.tmpPartyEmail = data.buyer.Email;
+            }
             dto.VchOtherInfoDetails.PurchaseBillNo = data.invoiceNo;
             if (data.eInvoice != null)
             {

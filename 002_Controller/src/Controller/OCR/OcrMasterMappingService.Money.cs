@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
@@ -14,7 +13,7 @@ namespace Controller.OCR
 {
     /// <summary>
     /// The accounts of a scanned receipt or payment matched to the account masters: a name the user
-    /// mapped or created before is taken again (remembered per company in a file beside its data), a name
+    /// mapped or created before is taken again (kept in the company's masters mapping), a name
     /// or alias that exists is used as it is, and the rest go to the mapping screen with the closest
     /// existing names as suggestions. commitMappings carries out the screen's choices.
     /// </summary>
@@ -26,11 +25,13 @@ namespace Controller.OCR
         public static void applyRememberedMappings(InvoiceDTO dto)
         {
             if (dto?.AccEntries == null) return;
-            Dictionary<string, string> remembered = loadRemembered();
+            Dictionary<string, string> remembered = loadRemembered()
+                .Where(m => !string.IsNullOrWhiteSpace(m.MappedWithName))
+                .GroupBy(m => plain(m.Name)).ToDictionary(g => g.Key, g => g.First().MappedWithName);
             foreach (AccDetail row in dto.AccEntries)
             {
                 if (string.IsNullOrWhiteSpace(row?.AccountName)) continue;
-                if (remembered.TryGetValue(rememberKey(OcrMasterKind.Account, row.AccountName), out string name)
+                if (remembered.TryGetValue(plain(row.AccountName), out string name)
                     && MasterHelper.MasterNameExist(name, MasterConstants.ACC_MAST))
                     row.AccountName = name;
             }
@@ -72,6 +73,11 @@ namespace Controller.OCR
                     Action = OcrMasterAction.Create,
                     ParentGroup = receipt ? "Sundry Debtors" : "Sundry Creditors",
                     GSTNo = party ? dto.tmpPartyGstin : null,
+                    TypeOfDealer = party && !string.IsNullOrEmpty(dto.tmpPartyGstin) ? 1 : 0,
+                    StateName = party ? dto.tmpPartyState : null,
+                    Address = party ? dto.tmpPartyAddress : null,
+                    Email = party ? dto.tmpPartyEmail : null,
+                    Mobile = party ? dto.tmpPartyPhone : null,
                     SuggestedMasters = string.Join(",", suggested)
                 });
                 foreach (string s in suggested)
@@ -81,6 +87,9 @@ namespace Controller.OCR
             {
                 data.AvailableAccounts = accounts;
                 data.NeedsAccountMapping = true;
+                data.AccountGroups = OtherServices.getMasterNamesList(MasterConstants.AGRP_MAST, 0);
+                data.StateList = OtherServices.getMasterNamesList(MasterConstants.STATE_MAST, 0);
+                data.DealerTypes = Enumerable.Range(0, 6).Select(CommonFnc.getDealerStr).ToList();
             }
             return data;
         }
@@ -117,7 +126,16 @@ namespace Controller.OCR
                             PrintName = string.IsNullOrWhiteSpace(m.PrintName) ? name : m.PrintName,
                             ParentGroup = m.ParentGroup,
                             MasterType = MasterConstants.ACC_MAST,
-                            TypeOfDealer = m.TypeOfDealer
+                            TypeOfDealer = m.TypeOfDealer,
+                            Address = new AddressDTO
+                            {
+                                Address1 = m.Address,
+                                StateName = m.StateName,
+                                StateCode = CommonFnc.stateName2Code(m.StateName),
+                                GSTNo = m.GSTNo,
+                                Email = m.Email,
+                                Mobile = m.Mobile
+                            }
                         };
                         if (!service.createAccount(account, ref msg))
                             throw new InvalidOperationException(string.IsNullOrEmpty(msg) ? "Could not create the account '" + name + "'." : msg);
@@ -157,36 +175,29 @@ namespace Controller.OCR
             return 100 - d[a.Length, b.Length] * 100 / max;
         }
 
-        private static string rememberKey(OcrMasterKind kind, string ocrName) => kind + "|" + plain(ocrName);
+        /// <summary>The company's account-name mappings (the masters mapping of frmMappingofMasters).</summary>
+        private static List<MasterMappingDTO> loadRemembered()
+            => new OtherServices().LoadMappingDet(MasterConstants.ACC_MAST) ?? new List<MasterMappingDTO>();
 
-        private static string rememberFile()
-        {
-            string folder = string.IsNullOrEmpty(GlobalVars.dataPath)
-                ? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)
-                : GlobalVars.dataPath;
-            return Path.Combine(folder, "OcrMasterMappings" + GlobalVars.compCode + ".json");
-        }
-
-        private static Dictionary<string, string> loadRemembered()
-        {
-            lock (rememberLock)
-            {
-                string file = rememberFile();
-                if (!File.Exists(file)) return new Dictionary<string, string>();
-                return JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)) ?? new Dictionary<string, string>();
-            }
-        }
-
+        /// <summary>Adds (or replaces) the scanned names' mappings in the company's account-name mappings.</summary>
         private static void remember(Dictionary<string, string> chosen)
         {
             if (chosen.Count == 0) return;
             lock (rememberLock)
             {
-                Dictionary<string, string> all = loadRemembered();
-                foreach (var pair in chosen) all[rememberKey(OcrMasterKind.Account, pair.Key)] = pair.Value;
-                string file = rememberFile();
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, JsonConvert.SerializeObject(all));
+                List<MasterMappingDTO> all = loadRemembered();
+                foreach (var pair in chosen)
+                {
+                    all.RemoveAll(m => plain(m.Name) == plain(pair.Key));
+                    all.Add(new MasterMappingDTO
+                    {
+                        MasterType = MasterConstants.ACC_MAST,
+                        Name = pair.Key,
+                        MappedWithName = pair.Value,
+                        MappedWithCode = MasterHelper.MasterName2CodeIfExist(pair.Value, MasterConstants.ACC_MAST)
+                    });
+                }
+                new OtherServices().SaveMappingDet(MasterConstants.ACC_MAST, all);
             }
         }
     }

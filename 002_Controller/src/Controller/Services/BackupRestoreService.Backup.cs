@@ -62,7 +62,7 @@ namespace Controller.Services
                 IsValid = values.Count > 0,
                 CompanyCode = get("CompanyCode"), CompanyName = get("CompanyName"), FinYear = get("FinYear"),
                 BackupDate = get("BackupDate"), MachineName = get("MachineName"), UserName = get("UserName"),
-                AppVersion = get("AppVersion"), DbVersion = get("DbVersion"), Remarks = get("Remarks")
+                AppVersion = get("AppVersion"), DbVersion = get("DbVersion"), Remarks = get("Remarks"), SqlVersion = get("SqlVersion")
             };
         }
 
@@ -113,6 +113,7 @@ namespace Controller.Services
                 "BackupDate=" + DateTime.Now.ToString("dd-MM-yyyy HH:mm"),
                 "MachineName=" + Environment.MachineName,
                 "UserName=" + (GlobalVars.currUser ?? ""),
+                "SqlVersion=" + (sql ? GetInstalledSqlVersion() : ""),
             });
             progress?.Report("Backup complete.");
         }

@@ -16,8 +16,8 @@ namespace Controller.Services
     /// <summary>
     /// Exports masters to an XML data file (Export Masters screen): the screen's saved choices are kept through
     /// IMastListingRepository (loadMastExportConfig / saveMastExportConfig); the masters of each chosen type (under
-    /// the chosen group, when one is given) are read through IMasterServiceRepository.getAllMasterCode and
-    /// IMastListingRepository.getMastersByCodes and written one &lt;Master&gt; element each.
+    /// the chosen group, when one is given) are read through IMastListingRepository.getExportMasterCodes and
+    /// getMastersByCodes and written one &lt;Master&gt; element each.
     /// </summary>
     public class DataExchangeXMLService
     {
@@ -41,7 +41,6 @@ namespace Controller.Services
         public event Action<int, int, string> ExportProgress;
 
         private static IMastListingRepository ListingRepo => ServiceRegistry.Resolve<IMastListingRepository>();
-        private static IMasterServiceRepository MasterRepo => ServiceRegistry.Resolve<IMasterServiceRepository>();
 
         public XMLExportImportConfigDTO LoadExportConfig() => ListingRepo.loadMastExportConfig();
 
@@ -59,7 +58,9 @@ namespace Controller.Services
             for (int i = 0; i < types.Count; i++)
             {
                 XmlMastDetDTO det = types[i];
-                List<int> codes = MasterRepo.getAllMasterCode(det.MasterType, det.GrpCode).Select(c => (int)c).ToList();
+                List<int> codes = ListingRepo.getExportMasterCodes(det.MasterType, det.GrpCode > 0 ? (int?)det.GrpCode : null,
+                    info.EntryDateSelected ? info.StartDate : (DateTime?)null, info.EntryDateSelected ? info.EndDate : (DateTime?)null)
+                    ?? new List<int>();
                 List<Master1Entity> masters = codes.Count == 0 ? new List<Master1Entity>()
                     : (ListingRepo.getMastersByCodes(det.MasterType, codes) ?? new List<Master1Entity>());
                 if (info.EntryDateSelected)
@@ -93,6 +94,9 @@ namespace Controller.Services
                 {
                     w.WriteStartDocument();
                     w.WriteStartElement("Masters");
+                    // Revenue account balances left out: the year's nett profit (+) / loss (-) as the P&L report gave it.
+                    if (info.ExportMastersClosingBal && !info.ExportRevenueAccounts)
+                        w.WriteAttributeString("NettProfitLoss", info.NettProfitLoss.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     foreach (MasterBatch batch in batches)
                     {
                         foreach (Master1Entity m in batch.Masters)

@@ -6,7 +6,7 @@ namespace Controller.Services
     /// <summary>
     /// Service for opening references, working through its repository.
     /// </summary>
-    public class OpeningRefService
+    public partial class OpeningRefService
     {
         private readonly IOpeningRefRepository openingRefRepository;
     }

@@ -116,12 +116,19 @@ namespace Controller.Printing.Services
         /// PDFsharp's fonts: the installed Windows fonts under Windows, and the fonts PDFsharp ships (Segoe WP) for a
         /// family that cannot be found there (or anywhere, off Windows).
         /// </summary>
-        private static void ensureFonts()
+        internal static void ensureFonts()
         {
             lock (fontLock)
             {
                 if (GlobalFontSettings.FontResolver != null || GlobalFontSettings.FallbackFontResolver != null) return;
-                if (Environment.OSVersion.Platform == PlatformID.Win32NT) GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+                try
+                {
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT) GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+                }
+                catch (InvalidOperationException)
+                {
+                    // PDFsharp refuses the switch once it has resolved a font; the fonts it found then stay in use.
+                }
                 GlobalFontSettings.FallbackFontResolver = new FailsafeFontResolver();
             }
         }
@@ -192,7 +199,7 @@ namespace Controller.Printing.Services
             var bold = new XFont("Arial", 9, XFontStyleEx.Bold);
             var body = new XFont("Arial", 9, XFontStyleEx.Regular);
             const double left = 40, right = 555, line = 14;
-            double[] colX = { left, left + 30, left + 300, left + 350, left + 400, right };
+            double[] colX = { left, left + 30, left + 280, left + 340, left + 390, left + 460, right }; // column edges
             string[] heads = { "S.N.", "Description", "Qty.", "Unit", "Price", "Amount" };
 
             using (var doc = new PdfDocument())
@@ -229,9 +236,7 @@ namespace Controller.Printing.Services
 
                 void drawCell(XGraphics gr, string text, XFont font, int c, double top)
                 {
-                    double x0 = colX[c], x1 = c + 1 < colX.Length ? colX[c + 1] : right;
-                    if (c == colX.Length - 1) x0 = colX[c - 1];
-                    var rect = new XRect(x0 + 2, top + 1, (c == colX.Length - 1 ? right : x1) - x0 - 4, line);
+                    var rect = new XRect(colX[c] + 2, top + 1, colX[c + 1] - colX[c] - 4, line);
                     gr.DrawString(text ?? "", font, XBrushes.Black, rect, c >= 2 && c != 3 ? XStringFormats.TopRight : XStringFormats.TopLeft);
                 }
 
@@ -239,37 +244,37 @@ namespace Controller.Printing.Services
 
                 foreach (string t in copyTitles == null || copyTitles.Count == 0 ? new List<string> { get("INVOICE_COPY_TYPE") } : copyTitles)
                 {
-                copyTitle = t ?? "";
-                newPage();
-                for (int n = 1; d.ContainsKey("ITEM_" + n + "_PRINT_NAME"); n++)
-                {
-                    ensureRoom(line);
-                    string p = "ITEM_" + n + "_";
-                    string[] cells = { get(p + "SR_NO"), get(p + "PRINT_NAME"), get(p + "QUANTITY"), get(p + "UNIT"), get(p + "PRICE"), get(p + "AMOUNT") };
-                    for (int c = 0; c < cells.Length; c++) drawCell(g, cells[c], body, c, y);
+                    copyTitle = t ?? "";
+                    newPage();
+                    for (int n = 1; d.ContainsKey("ITEM_" + n + "_PRINT_NAME"); n++)
+                    {
+                        ensureRoom(line);
+                        string p = "ITEM_" + n + "_";
+                        string[] cells = { get(p + "SR_NO"), get(p + "PRINT_NAME"), get(p + "QUANTITY"), get(p + "UNIT"), get(p + "PRICE"), get(p + "AMOUNT") };
+                        for (int c = 0; c < cells.Length; c++) drawCell(g, cells[c], body, c, y);
+                        y += line;
+                    }
+                    ensureRoom(line * 3);
+                    g.DrawLine(XPens.Black, left, y, right, y);
+                    y += 2;
+                    for (int b = 1; d.ContainsKey("BS_" + b + "_NAME"); b++)
+                    {
+                        ensureRoom(line);
+                        drawCell(g, get("BS_" + b + "_NAME"), body, 1, y);
+                        drawCell(g, get("BS_" + b + "_AMOUNT"), body, 5, y);
+                        y += line;
+                    }
+                    ensureRoom(line * 2);
+                    drawCell(g, "Grand Total", bold, 1, y);
+                    drawCell(g, get("AMOUNT_GRAND_TOTAL"), bold, 5, y);
                     y += line;
-                }
-                ensureRoom(line * 3);
-                g.DrawLine(XPens.Black, left, y, right, y);
-                y += 2;
-                for (int b = 1; d.ContainsKey("BS_" + b + "_NAME"); b++)
-                {
-                    ensureRoom(line);
-                    drawCell(g, get("BS_" + b + "_NAME"), body, 1, y);
-                    drawCell(g, get("BS_" + b + "_AMOUNT"), body, 5, y);
-                    y += line;
-                }
-                ensureRoom(line * 2);
-                drawCell(g, "Grand Total", bold, 1, y);
-                drawCell(g, get("AMOUNT_GRAND_TOTAL"), bold, 5, y);
-                y += line;
-                g.DrawLine(XPens.Black, left, y, right, y);
-                y += 6;
-                if (get("NARRATION").Length > 0)
-                {
-                    ensureRoom(line);
-                    g.DrawString("Narration : " + get("NARRATION"), body, XBrushes.Black, left, y + 9);
-                }
+                    g.DrawLine(XPens.Black, left, y, right, y);
+                    y += 6;
+                    if (get("NARRATION").Length > 0)
+                    {
+                        ensureRoom(line);
+                        g.DrawString("Narration : " + get("NARRATION"), body, XBrushes.Black, left, y + 9);
+                    }
                 }
                 g.Dispose();
                 doc.Save(path);

@@ -54,12 +54,19 @@ namespace Controller.Printing.Services
         {
             if (request == null || !request.printDSC || string.IsNullOrWhiteSpace(pdfPath)) return;
 
-            X509Certificate2 cert;
+            X509Certificate2 cert = null;
             using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
             {
-                store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
-                cert = store.Certificates.Cast<X509Certificate2>().FirstOrDefault(c => c.HasPrivateKey &&
-                    string.Equals(c.GetNameInfo(X509NameType.SimpleName, false), request.dscCertName, StringComparison.OrdinalIgnoreCase));
+                try
+                {
+                    store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
+                    cert = store.Certificates.Cast<X509Certificate2>().FirstOrDefault(c => c.HasPrivateKey &&
+                        string.Equals(c.GetNameInfo(X509NameType.SimpleName, false), request.dscCertName, StringComparison.OrdinalIgnoreCase));
+                }
+                catch (CryptographicException)
+                {
+                    // No personal certificate store for this user: so no such certificate either.
+                }
             }
             if (cert == null)
                 throw new InvalidOperationException("Digital signature certificate '" + request.dscCertName + "' was not found.");

@@ -26,6 +26,10 @@ namespace Infrastructure.Repositories.EF
 		/// FileMd5 = the statement file's MD5, FileName = the line).
 		/// </summary>
 		public const short RECTYPE_AI_LOG = 124;
+		/// <summary>
+		/// A scan's standard JSON, apart from its log row so the lists stay light (Code = the LogID).
+		/// </summary>
+		public const short RECTYPE_AI_STANDARD_JSON = 164;
 
 		private sealed class StoredLog
 		{
@@ -115,9 +119,25 @@ namespace Infrastructure.Repositories.EF
 		public List<AILogInfoDTO> GetActive()
 			=> all(AILogInfoDTO.OCR_TYPE).Select(x => x.log)
 				.Where(l => l.Status != AILogInfoDTO.ST_PROCESSED && l.Status != AILogInfoDTO.ST_DISMISSED)
-				.OrderByDescending(l => l.ScanDateTime).ThenByDescending(l => l.LogID).Take(MaxRecords).Select(toDto).ToList();
+				.OrderByDescending(l => l.ScanDateTime).ThenByDescending(l => l.LogID).Take(MaxRecords).Select(toDto).Select(withStandardJson).ToList();
 
-		public AILogInfoDTO GetById(int id) => toDto(byId(id).log);
+		public AILogInfoDTO GetById(int id) => withStandardJson(toDto(byId(id).log));
+
+		private AILogInfoDTO withStandardJson(AILogInfoDTO dto)
+		{
+			if (dto != null)
+				dto.StandardJson = oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_AI_STANDARD_JSON && c.Code == dto.LogID).Select(c => c.Value).FirstOrDefault();
+			return dto;
+		}
+
+		public void SaveStandardJson(int id, string standardJson)
+		{
+			if (byId(id).row == null) return;
+			var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_AI_STANDARD_JSON && c.Code == id);
+			if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_AI_STANDARD_JSON, Code = id, Value = standardJson });
+			else row.Value = standardJson;
+			oDbcontext.SaveChanges();
+		}
 
 		public void MarkProcessed(int id) => change(id, l => l.Status = AILogInfoDTO.ST_PROCESSED);
 

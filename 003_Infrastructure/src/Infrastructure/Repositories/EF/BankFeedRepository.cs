@@ -229,6 +229,33 @@ namespace Infrastructure.Repositories.EF
             return true;
         }
 
+        /// <summary>
+        /// The "KeyField" member of the format row.
+        /// </summary>
+        public Controller.DTOs.GeneralDTO LoadImportVchKeyField(string formatName, short formatType)
+        {
+            var row = findFormat(formatName, formatType);
+            if (row == null || string.IsNullOrEmpty(row.Value)) return null;
+            var token = Newtonsoft.Json.Linq.JObject.Parse(row.Value)["KeyField"];
+            return token == null || token.Type == Newtonsoft.Json.Linq.JTokenType.Null ? null : token.ToObject<Controller.DTOs.GeneralDTO>();
+        }
+
+        public bool SaveImportVchKeyField(string formatName, short formatType, Controller.DTOs.GeneralDTO keyField, out string err)
+        {
+            err = "";
+            var row = findFormat(formatName, formatType);
+            if (row == null)
+            {
+                err = "Format '" + formatName + "' not found.";
+                return false;
+            }
+            var json = Newtonsoft.Json.Linq.JObject.Parse(string.IsNullOrEmpty(row.Value) ? "{}" : row.Value);
+            json["KeyField"] = keyField == null ? null : Newtonsoft.Json.Linq.JToken.FromObject(keyField);
+            row.Value = json.ToString(Newtonsoft.Json.Formatting.None);
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
         private int accountCode(string name)
             => string.IsNullOrWhiteSpace(name) ? 0 : ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.ACC_MAST, name)?.Code ?? 0;
 

@@ -185,6 +185,8 @@ namespace Infrastructure.Repositories.EF
 
         public bool isAnyItemExists() => oDbcontext.Master1Set.Any(m => m.MasterType == itemType);
 
+        public bool isAnyVchExists() => oDbcontext.Tran1Set.Any();
+
         public bool isAnyVchExists(List<int> VchIds)
         {
             if (VchIds == null || VchIds.Count == 0) return false;

@@ -204,5 +204,232 @@ namespace Infrastructure.Repositories.EF
             vchCode = hit?.VchCode ?? 0;
             return hit != null;
         }
+
+        public long getAccountCode(string accountName)
+            => Helpers.ShortMasterStore.FindByName(oDbcontext, MC.ACC_MAST, accountName)?.Code ?? 0;
+
+        /// <summary>
+        /// A cancelled voucher keeps its lines under the cancelled record types.
+        /// </summary>
+        public bool isVchCancelled(long vchCode)
+        {
+            int code = (int)vchCode;
+            return oDbcontext.Tran2Set.Any(t => t.VchCode == code && (t.RecType == VC.T2_ACC_DATA_CANCELLED || t.RecType == VC.T2_ITEM_DATA_CANCELLED
+                || t.RecType == VC.T2_BS_DATA_CANCELLED || t.RecType == VC.T2_ITEM_ORDER_CANCELLED));
+        }
+
+        /// <summary>
+        /// The voucher of the series just before (after) the given one, in date and code order; null
+        /// when it is the first (last).
+        /// </summary>
+        public long? getPrevVch(long vchCode, long seriesCode, DateTime vchDate, string vchNo)
+            => neighbour(vchCode, seriesCode, vchDate, false);
+
+        public long? getNextVch(long vchCode, long seriesCode, DateTime vchDate, string vchNo)
+            => neighbour(vchCode, seriesCode, vchDate, true);
+
+        private long? neighbour(long vchCode, long seriesCode, DateTime vchDate, bool next)
+        {
+            int series = (int)seriesCode;
+            var list = oDbcontext.Tran1Set.Where(t => t.VchSeriesCode == series && t.VchCode != vchCode).ToList()
+                .Select(t => new { t.VchCode, Date = t.Date ?? DateTime.MinValue }).ToList();
+            var hit = next
+                ? list.Where(t => t.Date > vchDate || (t.Date == vchDate && t.VchCode > vchCode)).OrderBy(t => t.Date).ThenBy(t => t.VchCode).FirstOrDefault()
+                : list.Where(t => t.Date < vchDate || (t.Date == vchDate && t.VchCode < vchCode)).OrderByDescending(t => t.Date).ThenByDescending(t => t.VchCode).FirstOrDefault();
+            return hit == null ? (long?)null : hit.VchCode;
+        }
+
+        /// <summary>
+        /// The voucher of the type, number (trimmed, case ignored) and series; vchCode its code (0 when none).
+        /// </summary>
+        public bool checkIfVchExist4CSData(short vchType, string vchNo, int seriesCode, out long vchCode)
+        {
+            string key = vchKey(vchNo);
+            var hit = oDbcontext.Tran1Set.Where(t => t.VchType == vchType && t.VchSeriesCode == seriesCode).ToList().FirstOrDefault(t => vchKey(t.VchNo) == key);
+            vchCode = hit?.VchCode ?? 0;
+            return hit != null;
+        }
+
+        /// <summary>
+        /// The voucher may go when it exists (of the type given) and no other voucher adjusts a bill
+        /// reference it created.
+        /// </summary>
+        public bool canBeDeleted(long vchCode, int vchType, ref string errorMessage)
+        {
+            var vch = header(vchCode);
+            if (vch == null || (vchType != 0 && vch.VchType != vchType))
+            {
+                errorMessage = "Voucher not found.";
+                return false;
+            }
+            int code = vch.VchCode;
+            var created = oDbcontext.Tran3Set.Where(t => t.VchCode == code && t.Method == VC.METHOD_NEWREF).Select(t => t.RefCode).ToList();
+            if (created.Count > 0 && oDbcontext.Tran3Set.Any(t => t.VchCode != code && created.Contains(t.RefCode)))
+            {
+                errorMessage = "References of this voucher are adjusted in other vouchers.";
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Deletes the voucher with its lines, bill references, other info and kept details (see
+        /// canBeDeleted).
+        /// </summary>
+        public bool delete(long vchCode, int vchType, ref string errorMessage)
+        {
+            if (!canBeDeleted(vchCode, vchType, ref errorMessage)) return false;
+            int code = (int)vchCode;
+            foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran2Set.Remove(t);
+            foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
+            foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
+            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV };
+            foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
+            oDbcontext.Tran1Set.Remove(header(code));
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        /// <summary>
+        /// The latest voucher of the series and type dated on or before vchDate (by date, then automatic
+        /// number, then code); false when none.
+        /// </summary>
+        public bool getLastVchInSeries4AutomaticNum(long seriesCode, int vchType, DateTime vchDate, out long vchCode)
+        {
+            int series = (int)seriesCode;
+            var hit = oDbcontext.Tran1Set.Where(t => t.VchSeriesCode == series && t.VchType == vchType && t.Date <= vchDate)
+                .OrderByDescending(t => t.Date).ThenByDescending(t => t.AutoVchNo).ThenByDescending(t => t.VchCode).FirstOrDefault();
+            vchCode = hit?.VchCode ?? 0;
+            return hit != null;
+        }
+
+        public bool checkIfInvoiceExists(string invoiceNo)
+        {
+            string key = vchKey(invoiceNo);
+            return key.Length > 0 && oDbcontext.Tran1Set.Select(t => t.VchNo).ToList().Any(n => vchKey(n) == key);
+        }
+
+        public List<int> loadVchSeriesCodes(int vchType)
+            => oDbcontext.Master1Set.Where(m => m.MasterType == MC.SERIES_MAST && m.Option1 == vchType).OrderBy(m => m.Code).Select(m => m.Code).ToList();
+
+        /// <summary>
+        /// Another voucher of the type (eventName names the caller's action only) has the number.
+        /// </summary>
+        public bool checkDuplicateVoucher(string eventName, string vchNo, int vchType, long exclVchCode = 0L)
+        {
+            string key = vchKey(vchNo);
+            return oDbcontext.Tran1Set.Where(t => t.VchType == vchType && t.VchCode != exclVchCode).ToList().Any(t => vchKey(t.VchNo) == key);
+        }
+
+        public bool checkDuplicateVoucherBySeriesCode(int seriesCode, string vchNo, int vchType, long exclVchCode = 0L)
+        {
+            string key = vchKey(vchNo);
+            return oDbcontext.Tran1Set.Where(t => t.VchType == vchType && t.VchSeriesCode == seriesCode && t.VchCode != exclVchCode).ToList()
+                .Any(t => vchKey(t.VchNo) == key);
+        }
+
+        public InvoiceDTO getLastVchInSeriesCol(List<long> seriesCodes, bool includeCashBills) => getLastVchForFixSeriesCol(seriesCodes, includeCashBills, true);
+
+        /// <summary>
+        /// The date of the latest voucher; DateTime.MinValue when there is none.
+        /// </summary>
+        public DateTime GetLastVchDate() => oDbcontext.Tran1Set.Select(t => t.Date).Max() ?? DateTime.MinValue;
+
+        /// <summary>
+        /// Another voucher adjusts a bill reference the voucher created (of the party when given, of the
+        /// reference no. when it is numeric and given).
+        /// </summary>
+        public bool checkIfVchRefsAdjustmentExist(int vchType, long vchCode, string refNo, long partyCode)
+        {
+            int code = (int)vchCode, party = (int)partyCode;
+            bool byNo = int.TryParse((refNo ?? "").Trim(), out int no);
+            var created = oDbcontext.Tran3Set.Where(t => t.VchCode == code && t.Method == VC.METHOD_NEWREF && (party == 0 || t.MasterCode1 == party)).ToList()
+                .Where(t => !byNo || t.No == no).Select(t => t.RefCode).ToList();
+            return created.Count > 0 && oDbcontext.Tran3Set.Any(t => t.VchCode != code && created.Contains(t.RefCode));
+        }
+
+        private Tran3Entity newRef(long refCode)
+        {
+            int rc = (int)refCode;
+            return oDbcontext.Tran3Set.FirstOrDefault(t => t.RefCode == rc && t.Method == VC.METHOD_NEWREF);
+        }
+
+        /// <summary>
+        /// The new reference's amount on its side (Value1, debit positive); both 0 when there is none.
+        /// </summary>
+        public void GetNewRefValuesFromRefcode(long refCode, out double debit, out double credit)
+        {
+            double v = newRef(refCode)?.Value1 ?? 0;
+            debit = v > 0 ? v : 0;
+            credit = v < 0 ? -v : 0;
+        }
+
+        /// <summary>
+        /// The new reference's due date, else its date; DateTime.MinValue when there is none.
+        /// </summary>
+        public DateTime GetNewRefDueDate(long refCode)
+        {
+            var r = newRef(refCode);
+            return r == null ? DateTime.MinValue : r.DueDate ?? r.Date;
+        }
+
+        /// <summary>
+        /// The voucher of the type and series with the number (on vchDate when one is given).
+        /// </summary>
+        public (long vchCode, DateTime vchDate, long seriesCode)? lookupVchByVchNo(string vchNo, int vchType, long seriesCode, DateTime vchDate)
+        {
+            string key = vchKey(vchNo);
+            int series = (int)seriesCode;
+            var hit = oDbcontext.Tran1Set.Where(t => t.VchType == vchType && (series == 0 || t.VchSeriesCode == series)).ToList()
+                .Where(t => vchKey(t.VchNo) == key && (vchDate == DateTime.MinValue || (t.Date.HasValue && t.Date.Value.Date == vchDate.Date)))
+                .OrderBy(t => t.VchCode).FirstOrDefault();
+            return hit == null ? ((long, DateTime, long)?)null : (hit.VchCode, hit.Date ?? DateTime.MinValue, (long)(hit.VchSeriesCode ?? 0));
+        }
+
+        /// <summary>
+        /// The vouchers with their automatic numbers, highest number first.
+        /// </summary>
+        public List<(long order, long vchCode)> orderByAutoVchNoDesc(List<long> vchCodes)
+        {
+            var codes = (vchCodes ?? new List<long>()).Select(c => (int)c).ToList();
+            return oDbcontext.Tran1Set.Where(t => codes.Contains(t.VchCode)).Select(t => new { t.AutoVchNo, t.VchCode }).ToList()
+                .OrderByDescending(t => t.AutoVchNo).ThenByDescending(t => t.VchCode).Select(t => ((long)t.AutoVchNo, (long)t.VchCode)).ToList();
+        }
+
+        public void updateVchOtherInfoForEWayBill(long vchCode, string eWayBillNo, DateTime eWayBillDate, DateTime validUpto, bool generatedByIrn)
+        {
+            var gst = new GSTRepository(oDbcontext);
+            var info = gst.loadVchOtherInfo(vchCode);
+            gst.saveVchOtherInfo(vchCode, info.TransportName ?? info.Transport, info.GRNo, info.GrDate, info.TransportModeCode, info.Distance,
+                info.VehicleNo, info.Station, eWayBillNo, info.PortCode, eWayBillDate, info.CombinedEwayBillEInvoice, generatedByIrn);
+            var saved = gst.loadVchOtherInfo(vchCode);
+            saved.EWayBillValidDate = validUpto;
+            var row = oDbcontext.ConfigSet.First(c => c.RecType == GSTRepository.RECTYPE_VCH_OTHER_INFO && c.Code == (int)vchCode);
+            row.Value = Newtonsoft.Json.JsonConvert.SerializeObject(saved);
+            oDbcontext.SaveChanges();
+        }
+
+        /// <summary>
+        /// The voucher as the JSON of an InvoiceDTO (null when there is none): header from Tran1, item
+        /// rows (T2_ITEM_DATA: quantity Value1, price Value2, amount Value3), account rows (T2_ACC_DATA:
+        /// amount Value1) and bill sundry rows (T2_BS_DATA: amount Value1) in row order. Units and the
+        /// narration are not kept in the voucher tables.
+        /// </summary>
+        public string getInvoiceByCode(long code)
+        {
+            var t = header(code);
+            if (t == null) return null;
+            var dto = dtoOf(t);
+            dto.Date = t.Date ?? DateTime.MinValue;
+            dto.NetAmt = t.VchAmtBaseCur ?? 0;
+            var lines = oDbcontext.Tran2Set.Where(l => l.VchCode == t.VchCode).ToList().OrderBy(l => l.SrNo).ToList();
+            foreach (var l in lines.Where(l => l.RecType == VC.T2_ITEM_DATA))
+                dto.ItemDets.Add(new ItemDetail { SrNo = l.SrNo, ItemName = getMasterNameByCode(l.MasterCode1 ?? 0), Qty = Math.Abs(l.Value1), Price = l.Value2, Amt = Math.Abs(l.Value3), UnitName = "" });
+            foreach (var l in lines.Where(l => l.RecType == VC.T2_ACC_DATA))
+                dto.AccDets.Add(new AccDetail { SrNo = l.SrNo, AccountName = getMasterNameByCode(l.MasterCode1 ?? 0), AmtMainCur = l.Value1 });
+            foreach (var l in lines.Where(l => l.RecType == VC.T2_BS_DATA))
+                dto.BSDetails.Add(new BSDetail { SrNo = l.SrNo, BSName = getMasterNameByCode(l.MasterCode1 ?? 0), Amt = l.Value1 });
+            return JsonConvert.SerializeObject(dto);
+        }
     }
 }

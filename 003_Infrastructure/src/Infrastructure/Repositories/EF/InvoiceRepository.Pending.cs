@@ -24,14 +24,8 @@ namespace Infrastructure.Repositories.EF
         public string getInvoiceByNo(string invoiceNo)
             => throw new NotSupportedException(notInModel(nameof(getInvoiceByNo)));
 
-        public bool checkIfInvoiceExists(string invoiceNo)
-            => throw new NotSupportedException(notInModel(nameof(checkIfInvoiceExists)));
-
         public int getVchStamp(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getVchStamp)));
-
-        public string getInvoiceByCode(long code)
-            => throw new NotSupportedException(notInModel(nameof(getInvoiceByCode)));
 
         public string getInvoiceByCode(long code, int fyCode)
             => throw new NotSupportedException(notInModel(nameof(getInvoiceByCode)));
@@ -60,23 +54,8 @@ namespace Infrastructure.Repositories.EF
         public bool getVchTypeAndDateForYear(long vchCode, int fyCode, out int vchType, out DateTime vchDate)
             => throw new NotSupportedException(notInModel(nameof(getVchTypeAndDateForYear)));
 
-        public List<int> loadVchSeriesCodes(int vchType)
-            => throw new NotSupportedException(notInModel(nameof(loadVchSeriesCodes)));
-
         public void refreshContext()
             => throw new NotSupportedException(notInModel(nameof(refreshContext)));
-
-        public long getAccountCode(string accountName)
-            => throw new NotSupportedException(notInModel(nameof(getAccountCode)));
-
-        public bool checkDuplicateVoucher(string eventName, string vchNo, int vchType, long exclVchCode = 0L)
-            => throw new NotSupportedException(notInModel(nameof(checkDuplicateVoucher)));
-
-        public bool checkDuplicateVoucherBySeriesCode(int seriesCode, string vchNo, int vchType, long exclVchCode = 0L)
-            => throw new NotSupportedException(notInModel(nameof(checkDuplicateVoucherBySeriesCode)));
-
-        public bool checkIfVchExist4CSData(short vchType, string vchNo, int seriesCode, out long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(checkIfVchExist4CSData)));
 
         public List<ExistingVchSummaryDTO> loadExistingVouchersForImport(int vchType)
             => throw new NotSupportedException(notInModel(nameof(loadExistingVouchersForImport)));
@@ -101,12 +80,6 @@ namespace Infrastructure.Repositories.EF
 
         public bool ifBlankPortAddressExist(string cacheKey)
             => throw new NotSupportedException(notInModel(nameof(ifBlankPortAddressExist)));
-
-        public InvoiceDTO getLastVchInSeriesCol(List<long> seriesCodes, bool includeCashBills)
-            => throw new NotSupportedException(notInModel(nameof(getLastVchInSeriesCol)));
-
-        public DateTime GetLastVchDate()
-            => throw new NotSupportedException(notInModel(nameof(GetLastVchDate)));
 
         public PendingVchItemResult getPenOrderItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "")
             => throw new NotSupportedException(notInModel(nameof(getPenOrderItemsInVch)));
@@ -159,9 +132,6 @@ namespace Infrastructure.Repositories.EF
         public InvoiceDTO getVchRefData(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getVchRefData)));
 
-        public bool checkIfVchRefsAdjustmentExist(int vchType, long vchCode, string refNo, long partyCode)
-            => throw new NotSupportedException(notInModel(nameof(checkIfVchRefsAdjustmentExist)));
-
         public List<ReferenceDTO> GetPendingReferences(long accCode, double amount, DateTime? tillDate = default, long exclVchCode = 0L, long refCode = 0L, long groupCode = 0L, bool includeAll = false)
             => throw new NotSupportedException(notInModel(nameof(GetPendingReferences)));
 
@@ -171,26 +141,14 @@ namespace Infrastructure.Repositories.EF
         public long GetNewRefCodeFromRefNo(int refType, long accCode, long exclVchCode, string refNo)
             => throw new NotSupportedException(notInModel(nameof(GetNewRefCodeFromRefNo)));
 
-        public void GetNewRefValuesFromRefcode(long refCode, out double debit, out double credit)
-            => throw new NotSupportedException(notInModel(nameof(GetNewRefValuesFromRefcode)));
-
-        public DateTime GetNewRefDueDate(long refCode)
-            => throw new NotSupportedException(notInModel(nameof(GetNewRefDueDate)));
-
         public void GetRefGrpNarrationFromRefcode(long refCode, out long groupCode, out string narration)
             => throw new NotSupportedException(notInModel(nameof(GetRefGrpNarrationFromRefcode)));
 
         public void AddToHelp2(long code, int helpType, string text)
             => throw new NotSupportedException(notInModel(nameof(AddToHelp2)));
 
-        public bool delete(long vchCode, int vchType, ref string errorMessage)
-            => throw new NotSupportedException(notInModel(nameof(delete)));
-
         public bool deleteVch(int vchType, string vchNo, DateTime vchDate, string seriesName, ref string errorMessage)
             => throw new NotSupportedException(notInModel(nameof(deleteVch)));
-
-        public bool canBeDeleted(long vchCode, int vchType, ref string errorMessage)
-            => throw new NotSupportedException(notInModel(nameof(canBeDeleted)));
 
         public bool canDeleteVch(long vchCode, DateTime vchDate, long seriesCode, ref string errorMessage)
             => throw new NotSupportedException(notInModel(nameof(canDeleteVch)));
@@ -200,21 +158,6 @@ namespace Infrastructure.Repositories.EF
 
         public short getITCClaimedStatus(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getITCClaimedStatus)));
-
-        public long? getPrevVch(long vchCode, long seriesCode, DateTime vchDate, string vchNo)
-            => throw new NotSupportedException(notInModel(nameof(getPrevVch)));
-
-        public long? getNextVch(long vchCode, long seriesCode, DateTime vchDate, string vchNo)
-            => throw new NotSupportedException(notInModel(nameof(getNextVch)));
-
-        public (long vchCode, DateTime vchDate, long seriesCode)? lookupVchByVchNo(string vchNo, int vchType, long seriesCode, DateTime vchDate)
-            => throw new NotSupportedException(notInModel(nameof(lookupVchByVchNo)));
-
-        public bool getLastVchInSeries4AutomaticNum(long seriesCode, int vchType, DateTime vchDate, out long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getLastVchInSeries4AutomaticNum)));
-
-        public List<(long order, long vchCode)> orderByAutoVchNoDesc(List<long> vchCodes)
-            => throw new NotSupportedException(notInModel(nameof(orderByAutoVchNoDesc)));
 
         public bool checkIfOrderAdjustmentExist(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(checkIfOrderAdjustmentExist)));
@@ -237,17 +180,11 @@ namespace Infrastructure.Repositories.EF
         public int getVchClearingStatus(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getVchClearingStatus)));
 
-        public bool isVchCancelled(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(isVchCancelled)));
-
         public bool checkForExpenseAccountUsedInRCMLiability(long accCode, DateTime date, out string vchNo, out int vchType)
             => throw new NotSupportedException(notInModel(nameof(checkForExpenseAccountUsedInRCMLiability)));
 
         public bool checkIfRCMLiabilityVchExistOnGivenDate(DateTime date, out string vchNo, out int vchType)
             => throw new NotSupportedException(notInModel(nameof(checkIfRCMLiabilityVchExistOnGivenDate)));
-
-        public void updateVchOtherInfoForEWayBill(long vchCode, string eWayBillNo, DateTime eWayBillDate, DateTime validUpto, bool generatedByIrn)
-            => throw new NotSupportedException(notInModel(nameof(updateVchOtherInfoForEWayBill)));
 
         public bool chkIfGenEwbByIrn(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(chkIfGenEwbByIrn)));

@@ -287,4 +287,99 @@ public partial class MasterServiceRepository
     }
 
     #endregion
+
+    #region Groups and account attributes
+
+    /// <summary>
+    /// The names of the masters of the (group) master type, e.g. 1 = account groups.
+    /// </summary>
+    public List<string> updateGrpList(short mastType) => getMasterList(mastType);
+
+    public List<string> updateGrpList(int mastType) => getMasterList(mastType);
+
+    /// <summary>
+    /// The group its callers pass (the parameter carries a group code) and every group under it.
+    /// </summary>
+    public List<int> getGroupCodeList(int mastType)
+    {
+        var root = byCode(mastType);
+        if (root == null) return new List<int>();
+        return new List<int> { root.Code }.Concat(getAllChildArr(root.Code, root.MasterType, -1, true)
+            .Select(c => (int)c).Where(c => byCode(c)?.MasterType == root.MasterType)).ToList();
+    }
+
+    private (ConfigEntity Row, AccountDTO Dto) accountDTO(int code)
+    {
+        var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == AccountRepository.RECTYPE_ACCOUNT_DTO && c.Code == code);
+        return (row, row == null || string.IsNullOrEmpty(row.Value) ? null : JsonConvert.DeserializeObject<AccountDTO>(row.Value));
+    }
+
+    /// <summary>
+    /// The tax type of the saved account master (AccountDTO.TaxType); 0 when none.
+    /// </summary>
+    public int getTaxTypeFromAccCode(int accCode) => accountDTO(accCode).Dto?.TaxType ?? 0;
+
+    public int getFilingFrequencyFromPartyCode(long partyCode) => accountDTO((int)partyCode).Dto?.GSTReturnFilingPeriod ?? 0;
+
+    /// <summary>
+    /// The saved account masters of the accounts with the GSTIN (the first only unless all).
+    /// </summary>
+    private void updateAccountsByGstin(string gstin, bool all, System.Action<AccountDTO> change)
+    {
+        string wanted = key(gstin);
+        if (wanted.Length == 0) return;
+        var codes = oDbcontext.MasterAddressInfoSet.Where(a => a.CTXREGCODE != null).ToList().Where(a => key(a.CTXREGCODE) == wanted)
+            .Select(a => int.TryParse(a.CMASTERID, out int c) ? c : 0).Where(c => c > 0).Distinct().OrderBy(c => c).ToList();
+        foreach (int code in all ? codes : codes.Take(1))
+        {
+            var (row, dto) = accountDTO(code);
+            if (row == null || dto == null) continue;
+            change(dto);
+            row.Value = JsonConvert.SerializeObject(dto);
+        }
+        oDbcontext.SaveChanges();
+    }
+
+    public void UpdateFilingFreqOfGSTIN(string gstin, int filingFreq, bool updateAll = false)
+        => updateAccountsByGstin(gstin, updateAll, d => d.GSTReturnFilingPeriod = filingFreq);
+
+    public void UpdateTypeOfDealerInAccMast(string gstin, int dealerType)
+        => updateAccountsByGstin(gstin, true, d => d.TypeOfDealer = dealerType);
+
+    #endregion
+
+    #region More lookups
+
+    /// <summary>
+    /// The first account (by code) whose saved account master has the tax type; accName gets its
+    /// name; 0 when none. The voucher side does not change which account it is.
+    /// </summary>
+    public long getAccCodeFromTaxType(int taxType, ref string accName, int vchType)
+    {
+        foreach (var row in oDbcontext.ConfigSet.Where(c => c.RecType == AccountRepository.RECTYPE_ACCOUNT_DTO).OrderBy(c => c.Code).ToList())
+        {
+            var dto = string.IsNullOrEmpty(row.Value) ? null : JsonConvert.DeserializeObject<AccountDTO>(row.Value);
+            var m = dto?.TaxType == taxType ? byCode(row.Code) : null;
+            if (m == null || m.MasterType != MC.ACC_MAST) continue;
+            accName = m.Name;
+            return m.Code;
+        }
+        return 0;
+    }
+
+    public List<long> getAllChildsFromDataBase(long grpCode, bool includeGroups, int mastType) => getAllChildArr(grpCode, (short)mastType, -1, includeGroups);
+
+    /// <summary>
+    /// (name, code) of the masters of the type, under grpCode when given and of branch branchCode when
+    /// given, by name. The master series group is kept with the masters' saved DTOs, not in Master1, so
+    /// seriesGrpCode does not narrow the list.
+    /// </summary>
+    public List<(string, int)> getMastersNameList(int mastType, int grpCode, int seriesGrpCode = 0, int branchCode = 0)
+    {
+        var under = grpCode > 0 ? new HashSet<long>(getAllChildArr(grpCode, (short)mastType)) : null;
+        return ofType(mastType).Where(m => (under == null || under.Contains(m.Code)) && (branchCode <= 0 || m.BranchCode == branchCode))
+            .OrderBy(m => m.Name, StringComparer.OrdinalIgnoreCase).Select(m => (m.Name, m.Code)).ToList();
+    }
+
+    #endregion
 }

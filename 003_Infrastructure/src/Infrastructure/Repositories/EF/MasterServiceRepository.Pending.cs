@@ -202,56 +202,17 @@ public partial class MasterServiceRepository
     public bool checkControlMaster(int mastCode, ref string name, ref string message)
         => throw new NotSupportedException(notInModel(nameof(checkControlMaster)));
 
-    public List<int> getGroupCodeList(int mastType)
-        => throw new NotSupportedException(notInModel(nameof(getGroupCodeList)));
-
     public void deleteFromHelp2(int mastType, int vchType, long code, string name)
         => throw new NotSupportedException(notInModel(nameof(deleteFromHelp2)));
 
     public List<string> getNonPartyGroupNames(int mastType)
         => throw new NotSupportedException(notInModel(nameof(getNonPartyGroupNames)));
 
-    public List<string> getAllItemSrAutoNumFormats()
-        => throw new NotSupportedException(notInModel(nameof(getAllItemSrAutoNumFormats)));
-
-    public List<string> getAllItemBatchAutoNumFormats()
-        => throw new NotSupportedException(notInModel(nameof(getAllItemBatchAutoNumFormats)));
-
-    public ItemSrAutoNumStructDTO loadItemSrAutoNumConfig(string structName)
-        => throw new NotSupportedException(notInModel(nameof(loadItemSrAutoNumConfig)));
-
-    public ItemSrAutoNumStructDTO loadItemBatchAutoNumConfig(string structName)
-        => throw new NotSupportedException(notInModel(nameof(loadItemBatchAutoNumConfig)));
-
-    public bool saveItemSrAutoNumConfig(ItemSrAutoNumStructDTO config, ref string errorMsg)
-        => throw new NotSupportedException(notInModel(nameof(saveItemSrAutoNumConfig)));
-
-    public bool saveItemBatchAutoNumConfig(ItemSrAutoNumStructDTO config, ref string errorMsg)
-        => throw new NotSupportedException(notInModel(nameof(saveItemBatchAutoNumConfig)));
-
-    public bool deleteItemSrAutoNumConfig(string structName)
-        => throw new NotSupportedException(notInModel(nameof(deleteItemSrAutoNumConfig)));
-
-    public bool deleteItemBatchAutoNumConfig(string structName)
-        => throw new NotSupportedException(notInModel(nameof(deleteItemBatchAutoNumConfig)));
-
-    public bool isItemSrAutoNumStructureExists(string structName)
-        => throw new NotSupportedException(notInModel(nameof(isItemSrAutoNumStructureExists)));
-
-    public bool isItemBatchAutoNumStructureExists(string structName)
-        => throw new NotSupportedException(notInModel(nameof(isItemBatchAutoNumStructureExists)));
-
     public bool isStructureExistInItemMaster(string structName)
         => throw new NotSupportedException(notInModel(nameof(isStructureExistInItemMaster)));
 
     public bool isStructureExistInItemMasterForBatch(string structName)
         => throw new NotSupportedException(notInModel(nameof(isStructureExistInItemMasterForBatch)));
-
-    public bool updateItemSrAutoNumStructure(string oldName, string newName)
-        => throw new NotSupportedException(notInModel(nameof(updateItemSrAutoNumStructure)));
-
-    public bool updateItemBatchAutoNumStructure(string oldName, string newName)
-        => throw new NotSupportedException(notInModel(nameof(updateItemBatchAutoNumStructure)));
 
     public bool renumberAllItemSerialNumbers(string structName, int itemCode, ref string errorMsg)
         => throw new NotSupportedException(notInModel(nameof(renumberAllItemSerialNumbers)));
@@ -358,9 +319,6 @@ public partial class MasterServiceRepository
     public void initFolio()
         => throw new NotSupportedException(notInModel(nameof(initFolio)));
 
-    public List<string> updateGrpList(short mastType)
-        => throw new NotSupportedException(notInModel(nameof(updateGrpList)));
-
     public (List<string>, List<string>, List<string>, List<string>, List<string>, List<string>) updateAllGrpList()
         => throw new NotSupportedException(notInModel(nameof(updateAllGrpList)));
 
@@ -421,17 +379,11 @@ public partial class MasterServiceRepository
     public List<long> getAllChildsInGrpCol(long grpCode, bool includeGroups, List<string> grpList)
         => throw new NotSupportedException(notInModel(nameof(getAllChildsInGrpCol)));
 
-    public List<long> getAllChildsFromDataBase(long grpCode, bool includeGroups, int mastType)
-        => throw new NotSupportedException(notInModel(nameof(getAllChildsFromDataBase)));
-
     public void setDeactiveMaster(long mastCode, bool deactive)
         => throw new NotSupportedException(notInModel(nameof(setDeactiveMaster)));
 
     public bool getMasterDeactiveStatus(long mastCode)
         => throw new NotSupportedException(notInModel(nameof(getMasterDeactiveStatus)));
-
-    public List<string> updateGrpList(int mastType)
-        => throw new NotSupportedException(notInModel(nameof(updateGrpList)));
 
     public List<string> getGrpList(int mastType)
         => throw new NotSupportedException(notInModel(nameof(getGrpList)));
@@ -568,17 +520,11 @@ public partial class MasterServiceRepository
     public string IsTin_GSTAlreadyExist(string tinOrGstin, bool isGstin, long mastCode)
         => throw new NotSupportedException(notInModel(nameof(IsTin_GSTAlreadyExist)));
 
-    public int getTaxTypeFromAccCode(int accCode)
-        => throw new NotSupportedException(notInModel(nameof(getTaxTypeFromAccCode)));
-
     public (bool, long, long, long) ifBCNExists(string bcn, long itemCode)
         => throw new NotSupportedException(notInModel(nameof(ifBCNExists)));
 
     public (bool, long, long, long) ifBCNExistsInQtyOut(string bcn, long itemCode, long vchCode)
         => throw new NotSupportedException(notInModel(nameof(ifBCNExistsInQtyOut)));
-
-    public List<(string, int)> getMastersNameList(int mastType, int grpCode, int seriesGrpCode = 0, int branchCode = 0)
-        => throw new NotSupportedException(notInModel(nameof(getMastersNameList)));
 
     public List<(string, int)> getBankAccountsUnderGroup(int grpCode)
         => throw new NotSupportedException(notInModel(nameof(getBankAccountsUnderGroup)));
@@ -588,9 +534,6 @@ public partial class MasterServiceRepository
 
     public List<long> getAllMasterCode(int mastType, long grpCode, long seriesGrpCode = 0L, bool includeGroups = false)
         => throw new NotSupportedException(notInModel(nameof(getAllMasterCode)));
-
-    public long getAccCodeFromTaxType(int taxType, ref string accName, int vchType)
-        => throw new NotSupportedException(notInModel(nameof(getAccCodeFromTaxType)));
 
     public DateTime? getLastPDCVchDate()
         => throw new NotSupportedException(notInModel(nameof(getLastPDCVchDate)));
@@ -603,12 +546,6 @@ public partial class MasterServiceRepository
 
     public string GetStateNameFromTINDigit(string tinDigit)
         => throw new NotSupportedException(notInModel(nameof(GetStateNameFromTINDigit)));
-
-    public void UpdateFilingFreqOfGSTIN(string gstin, int filingFreq, bool updateAll = false)
-        => throw new NotSupportedException(notInModel(nameof(UpdateFilingFreqOfGSTIN)));
-
-    public void UpdateTypeOfDealerInAccMast(string gstin, int dealerType)
-        => throw new NotSupportedException(notInModel(nameof(UpdateTypeOfDealerInAccMast)));
 
     public DateTime getRefsBegDate(int mastCode)
         => throw new NotSupportedException(notInModel(nameof(getRefsBegDate)));
@@ -672,9 +609,6 @@ public partial class MasterServiceRepository
 
     public List<(int Code, bool Auto)> getItemsForAutoAdjust()
         => throw new NotSupportedException(notInModel(nameof(getItemsForAutoAdjust)));
-
-    public int getFilingFrequencyFromPartyCode(long partyCode)
-        => throw new NotSupportedException(notInModel(nameof(getFilingFrequencyFromPartyCode)));
 
     public FolioSumDTO getFolioSum(int mastCode)
         => throw new NotSupportedException(notInModel(nameof(getFolioSum)));

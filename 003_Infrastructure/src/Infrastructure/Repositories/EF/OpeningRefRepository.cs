@@ -126,5 +126,15 @@ namespace Infrastructure.Repositories.EF
         public bool NewRefNoExists(int vchType, int partyCode, int vchCode, string refNo, int stockType)
             => rows().Any(r => r.Row.PartyCode == partyCode && r.Row.VchCode == vchCode && r.Row.StockType == stockType
                 && string.Equals((r.Row.Ref.RefNo ?? "").Trim(), (refNo ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
+
+        public List<OpeningRefDTO> LoadItemReferences(int partyCode, int itemCode, int stockType)
+            => rows().Where(r => r.Row.PartyCode == partyCode && r.Row.ItemCode == itemCode && r.Row.StockType == stockType && r.Row.VchCode == 0)
+                .OrderBy(r => r.Row.Ref.RefCode)
+                .Select(r => { r.Row.Ref.HasAdjustments = HasAdjustments(partyCode, r.Row.Ref.RefCode); return r.Row.Ref; }).ToList();
+
+        public bool ItemRefNoExists(int partyCode, int itemCode, int stockType, string refNo, int excludeRefCode)
+            => rows().Any(r => r.Row.PartyCode == partyCode && r.Row.ItemCode == itemCode && r.Row.StockType == stockType
+                && r.Row.Ref.RefCode != excludeRefCode
+                && string.Equals((r.Row.Ref.RefNo ?? "").Trim(), (refNo ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
     }
 }

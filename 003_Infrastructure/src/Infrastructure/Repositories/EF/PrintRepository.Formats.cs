@@ -25,6 +25,7 @@ public partial class PrintRepository
     public const short RECTYPE_STD_CONFIG = 160;
     public const short RECTYPE_STD_CONFIG_LARGE = 161;
     public const short RECTYPE_ADDITIONAL_FIELDS = 162;
+    public const short RECTYPE_HARDWARE_CONFIG = 165;
 
     private readonly IMasterDbContext oDbcontext;
 
@@ -217,6 +218,29 @@ public partial class PrintRepository
     {
         string json = config(RECTYPE_ADDITIONAL_FIELDS, repId)?.Value;
         return (string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Controller.Interfaces.HeaderFooterDTO>(json)) ?? new Controller.Interfaces.HeaderFooterDTO();
+    }
+
+    #endregion
+
+    #region Hardware configuration
+
+    /// <summary>
+    /// Config RECTYPE_HARDWARE_CONFIG, Code 0, the JSON of the PrinterConfigDTO.
+    /// </summary>
+    public bool saveHardwareConfig(PrinterConfigDTO config)
+    {
+        if (config == null) return false;
+        upsert(RECTYPE_HARDWARE_CONFIG, 0, Newtonsoft.Json.JsonConvert.SerializeObject(config));
+        return true;
+    }
+
+    /// <summary>
+    /// The saved configuration; a new one when nothing is saved.
+    /// </summary>
+    public PrinterConfigDTO getHardwareConfig()
+    {
+        string json = config(RECTYPE_HARDWARE_CONFIG, 0)?.Value;
+        return (string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<PrinterConfigDTO>(json)) ?? new PrinterConfigDTO();
     }
 
     #endregion

@@ -89,9 +89,6 @@ public partial class PrintRepository
     public bool saveHardwareConfig(UserPreferencesEntity up, UserPreferences1Entity userPreferences1Entity)
         => throw new NotSupportedException(notInModel(nameof(saveHardwareConfig)));
 
-    public PrinterConfigDTO getHardwareConfig()
-        => throw new NotSupportedException(notInModel(nameof(getHardwareConfig)));
-
     public double getListPriceForItem(int vchCode, int itemCode)
         => throw new NotSupportedException(notInModel(nameof(getListPriceForItem)));
 

@@ -322,6 +322,79 @@ namespace Infrastructure.Repositories.EF
         public bool isMobileUserNameExists(string username)
             => oDbcontext.MobileUserSet.ToList().Any(m => sameName(m.CUSERNAME, username));
 
+        /// <summary>
+        /// Config RecType of a mobile user's settings JSON (Code = its CUSERID).
+        /// </summary>
+        public const short RECTYPE_MOBILE_USER_SETTINGS = 168;
+
+        private MobileUserEntity mobileUser(string userName) => oDbcontext.MobileUserSet.ToList().FirstOrDefault(m => sameName(m.CUSERNAME, userName));
+
+        private ConfigEntity mobileSettings(int userId) => oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_MOBILE_USER_SETTINGS && c.Code == userId);
+
+        public List<(string UserName, int UserType)> getMobileUsers()
+            => oDbcontext.MobileUserSet.ToList().OrderBy(m => m.CUSERNAME, StringComparer.OrdinalIgnoreCase)
+                .Select(m => (m.CUSERNAME, m.NUSERLEVEL ?? 0)).ToList();
+
+        public bool getMobileUser(string userName, out string password, out int userType, out string settingsJson)
+        {
+            var m = mobileUser(userName);
+            password = m?.CPASSWORD;
+            userType = m?.NUSERLEVEL ?? 0;
+            settingsJson = m == null ? null : mobileSettings(m.CUSERID)?.Value;
+            return m != null;
+        }
+
+        /// <summary>
+        /// Updates (renaming) the user oldUserName when it exists, else adds one under the next CUSERID;
+        /// refused when the name is blank or another user has it. settingsJson null keeps no settings.
+        /// </summary>
+        public bool saveMobileUser(string oldUserName, string userName, string password, int userType, string settingsJson, out string errMsg)
+        {
+            errMsg = "";
+            if (string.IsNullOrWhiteSpace(userName))
+            {
+                errMsg = "User name cannot be blank.";
+                return false;
+            }
+            var m = string.IsNullOrWhiteSpace(oldUserName) ? null : mobileUser(oldUserName);
+            var other = mobileUser(userName);
+            if (other != null && other != m)
+            {
+                errMsg = "User '" + userName.Trim() + "' already exists.";
+                return false;
+            }
+            if (m == null)
+            {
+                m = new MobileUserEntity { CUSERID = (oDbcontext.MobileUserSet.Select(u => (int?)u.CUSERID).Max() ?? 0) + 1 };
+                oDbcontext.MobileUserSet.Add(m);
+            }
+            m.CUSERNAME = userName.Trim();
+            m.CPASSWORD = password;
+            m.NUSERLEVEL = userType;
+            var row = mobileSettings(m.CUSERID);
+            if (settingsJson == null) { if (row != null) oDbcontext.ConfigSet.Remove(row); }
+            else if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_MOBILE_USER_SETTINGS, Code = m.CUSERID, Value = settingsJson });
+            else row.Value = settingsJson;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
+        public bool deleteMobileUser(string userName, out string errMsg)
+        {
+            errMsg = "";
+            var m = mobileUser(userName);
+            if (m == null)
+            {
+                errMsg = "User '" + userName + "' not found.";
+                return false;
+            }
+            var row = mobileSettings(m.CUSERID);
+            if (row != null) oDbcontext.ConfigSet.Remove(row);
+            oDbcontext.MobileUserSet.Remove(m);
+            oDbcontext.SaveChanges();
+            return true;
+        }
+
         private List<string> mobileUsersOfType(int userType)
             => oDbcontext.MobileUserSet.ToList().Where(m => (m.NUSERLEVEL ?? 0) == userType).Select(m => m.CUSERNAME)
                 .OrderBy(n => n, StringComparer.OrdinalIgnoreCase).ToList();

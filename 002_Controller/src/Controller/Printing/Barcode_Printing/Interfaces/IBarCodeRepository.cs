@@ -81,6 +81,10 @@ namespace Controller.Printing.Barcode_Printing.Interfaces
         /// <param name="VchIds">List of Voucher ITitle Ids</param>
         /// <returns>True if any record exists; otherwise, false.</returns>
         public bool isAnyVchExists(List<int> VchIds);
+        /// <summary>
+        /// True when the company holds any voucher at all.
+        /// </summary>
+        public bool isAnyVchExists();
         #endregion
 
         #region  General functions

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Interfaces;
+using Controller.Registry;
+using Domain.Enums;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Moves data between this branch office and its head office through DataSyncBOEngine. Send: the masters
+    /// and vouchers the screen data lists as not yet synced go to the head office, type by type, and are marked
+    /// synced once the head office has taken them. Receive: the records the head office holds for the branch are
+    /// queued in the branch's DataSync queue (IDataSyncQueueRepository), from where they are applied, and then
+    /// acknowledged to the head office. Each step is written to the log callback; ToQuit stops between steps.
+    /// </summary>
+    public partial class DataSyncBOTransferService
+    {
+        /// <summary>Asked between steps; true stops the transfer (the user pressed Esc).</summary>
+        public Func<bool> ToQuit { get; set; }
+
+        /// <summary>How many records the last call sent and received.</summary>
+        public int SentCount { get; private set; }
+        public int ReceivedCount { get; private set; }
+
+        private readonly DataSyncBOEngine engine = new DataSyncBOEngine();
+
+        private bool quit(ref string err)
+        {
+            if (ToQuit == null || !ToQuit()) return false;
+            err = "Data synchronization aborted by user.";
+            return true;
+        }
+
+        public bool SendToHO(CentralServerConfigDTO cfg, DataSyncBOScreenResult data, ref string err, Action<string> log = null)
+        {
+            SentCount = 0;
+            if (data == null) return true;
+            var countRepo = ServiceRegistry.Resolve<IDataSyncBOCountRepository>();
+            var queueRepo = ServiceRegistry.Resolve<IDataSyncQueueRepository>();
+            foreach (var kv in data.SendMasterCodesByType ?? new Dictionary<int, List<long>>())
+            {
+                if (quit(ref err)) return false;
+                if (kv.Value.Count == 0) continue;
+                var names = queueRepo.GetMasterCodeNameMap((short)kv.Key);
+                var records = kv.Value.Select(code => new SyncRecordDTO
+                {
+                    RecordType = SyncRecordType.BoToHo, Kind = SyncEntityKind.Master, VmType = kv.Key, I_Objectid = code,
+                    MasterName = names != null && names.TryGetValue((int)code, out var n) ? n : ""
+                }).ToList();
+                if (engine.Call(cfg, DataSyncConstants.SC_DS_SEND_DATA, out string e, records) == null) { err = e; log?.Invoke(e); return false; }
+                countRepo.MarkMastersSynced(kv.Value);
+                SentCount += records.Count;
+                log?.Invoke("Sent " + records.Count + " master(s) of type " + kv.Key);
+            }
+            foreach (var kv in data.SendVoucherRowsByType ?? new Dictionary<int, List<SendVchRowDTO>>())
+            {
+                if (quit(ref err)) return false;
+                if (kv.Value.Count == 0) continue;
+                var records = kv.Value.Select(v => new SyncRecordDTO
+                {
+                    RecordType = SyncRecordType.BoToHo, Kind = SyncEntityKind.Voucher, VmType = v.VchType, I_Objectid = v.VchCode,
+                    VchNo = v.VoucherNo, Date = v.Date, VchSrName = v.SeriesName
+                }).ToList();
+                if (engine.Call(cfg, DataSyncConstants.SC_DS_SEND_DATA, out string e, records) == null) { err = e; log?.Invoke(e); return false; }
+                countRepo.MarkVouchersSynced(kv.Value.Select(v => v.VchCode).ToList());
+                SentCount += records.Count;
+                log?.Invoke("Sent " + records.Count + " voucher(s) of type " + kv.Key);
+            }
+            log?.Invoke("Data sent to Head Office: " + SentCount + " record(s).");
+            return true;
+        }
+
+        public bool ReceiveFromHO(CentralServerConfigDTO cfg, ref string err, Action<string> log = null)
+        {
+            ReceivedCount = 0;
+            if (quit(ref err)) return false;
+            var reply = engine.Call(cfg, DataSyncConstants.SC_DS_RECEIVE_DATA, out string e);
+            if (reply == null) { err = e; log?.Invoke(e); return false; }
+            var queueRepo = ServiceRegistry.Resolve<IDataSyncQueueRepository>();
+            long.TryParse(cfg.BranchCode, out long branchCode);
+            var taken = new List<string>();
+            bool aborted = false;
+            foreach (var rec in reply.Records ?? new List<SyncRecordDTO>())
+            {
+                if (quit(ref err)) { aborted = true; break; }
+                DateTime now = DateTime.Now;
+                if (rec.Kind == SyncEntityKind.Master)
+                {
+                    queueRepo.InsertHoToBoMasterRow((int)rec.I_Objectid, (short)rec.VmType, rec.MasterName, rec.Payload, null, now, null);
+                    log?.Invoke("Received master '" + rec.MasterName + "'");
+                }
+                else
+                {
+                    queueRepo.InsertHoToBoVoucherRow((int)rec.I_Objectid, (int)SyncRecordType.HoToBo, rec.VchNo, branchCode, rec.Payload,
+                        rec.Date == DateTime.MinValue ? (DateTime?)null : rec.Date, null, null, now, "HO");
+                    log?.Invoke("Received voucher '" + rec.VchNo + "'");
+                }
+                ReceivedCount++;
+                if (!string.IsNullOrEmpty(rec.I_GuidNo)) taken.Add(rec.I_GuidNo);
+            }
+            // The head office drops what the branch has taken, also when the user stopped half way.
+            if (taken.Count > 0 && engine.Call(cfg, DataSyncConstants.SC_DS_ACK_RECEIVED, out e, uids: taken) == null)
+            {
+                err = e; log?.Invoke(e); return false;
+            }
+            log?.Invoke("Data received from Head Office: " + ReceivedCount + " record(s).");
+            return !aborted;
+        }
+
+        /// <summary>
+        /// Send, then receive. beforeTransfer (the screen's last checks) runs first; false from it cancels.
+        /// </summary>
+        public bool SendReceive(CentralServerConfigDTO cfg, DataSyncBOScreenResult data, ref string err, Action<string> log = null, Func<bool> beforeTransfer = null)
+        {
+            if (beforeTransfer != null && !beforeTransfer()) return false;
+            return SendToHO(cfg, data, ref err, log) && ReceiveFromHO(cfg, ref err, log);
+        }
+    }
+}

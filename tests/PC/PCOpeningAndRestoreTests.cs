@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Interfaces;
+using Controller.Registry;
+using Controller.Services;
+using Domain.Entities;
+using ICSharpCode.SharpZipLib.Zip;
+using Infrastructure.Repositories.EF;
+using Tests.Infrastructure;
+using Xunit;
+
+namespace Tests.PC
+{
+    /// <summary>
+    /// Opening information of parties (frmOrderOpDet), the purchase bill number check (FrmPurchaseDetails) and
+    /// the restore of an Access backup (frmRestore).
+    /// </summary>
+    [Collection("Controller.ServiceRegistry")]
+    public class PCOpeningAndRestoreTests
+    {
+        private static InMemoryMasterDbContext dbWithItems()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 60, MasterType = 6, Name = "Wire" });
+            db.Master1Set.Add(new Master1Entity { Code = 61, MasterType = 6, Name = "Bulb" });
+            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            return db;
+        }
+
+        [Fact]
+        public void PartyOpeningStock_SaveReplacesTheLoadedItemsAndRefusesARepeatedItem()
+        {
+            var db = dbWithItems();
+            var svc = new PartyOpStockService(new PartyOpStockRepository(db));
+            int type = PartyOpStockService.GetStockType(VoucherConstants.MATERIAL_ISSUE);
+            string err = "";
+            var first = new List<Tran6Entity> { new Tran6Entity { MasterCode2 = 60, SrNo = 1, D1 = 5, D3 = 50 } };
+            Assert.True(svc.SaveEntries(7, type, new List<Tran6Entity>(), first, ref err));
+
+            var loaded = svc.LoadByParty(7, type);
+            var second = new List<Tran6Entity>
+            {
+                new Tran6Entity { MasterCode2 = 61, SrNo = 1, D1 = 2, D3 = 20 },
+                new Tran6Entity { MasterCode2 = 60, SrNo = 2, D1 = 3, D3 = 30 },
+            };
+            Assert.True(svc.ValidateEntries(second, ref err));
+            Assert.True(svc.SaveEntries(7, type, loaded, second, ref err));
+            Assert.Equal(new[] { (60, 3.0), (61, 2.0) }, svc.LoadByParty(7, type).Select(t => (t.MasterCode2, t.D1)));
+
+            second.Add(new Tran6Entity { MasterCode2 = 61, SrNo = 3, D1 = 1 });
+            Assert.False(svc.ValidateEntries(second, ref err));
+            Assert.Contains("Bulb", err);
+        }
+
+        [Fact]
+        public void OpeningReferences_OutwardTypesAreSavedNegativeAndDroppedRowsAreDeleted()
+        {
+            var db = dbWithItems();
+            var repo = new OpeningRefRepository(db);
+            var svc = new OpeningRefService(repo);
+            int type = OpeningRefService.GetRecType(VoucherConstants.SALE_ORDER);
+            string err = "";
+            var rows = new List<OpeningRefDTO>
+            {
+                new OpeningRefDTO { SrNo = 1, RefNo = "SO-1", Qty1 = 4, Price = 10, Amount = 40, Date = new DateTime(2026, 4, 1) },
+                new OpeningRefDTO { SrNo = 2, RefNo = "SO-2", Qty1 = 1, Price = 10, Amount = 10 },
+            };
+            Assert.True(svc.ValidateReferences(rows, VoucherConstants.SALE_ORDER, 60, 7, ref err, false, false));
+            Assert.True(svc.SaveReferences(VoucherConstants.SALE_ORDER, 60, 7, new List<OpeningRefDTO>(), rows, ref err));
+            var saved = svc.LoadReferences(VoucherConstants.SALE_ORDER, 60, 7);
+            Assert.Equal(new[] { -4.0, -1.0 }, saved.Select(r => r.Qty1));
+            Assert.Equal(-40.0, saved[0].Amount);
+
+            var keep = new List<OpeningRefDTO> { saved[0] };
+            Assert.True(svc.SaveReferences(VoucherConstants.SALE_ORDER, 60, 7, saved, keep, ref err));
+            Assert.Equal(new[] { "SO-1" }, svc.LoadReferences(VoucherConstants.SALE_ORDER, 60, 7).Select(r => r.RefNo));
+            Assert.True(svc.CheckRefNoExists(type, 60, 7, "so-1", 0));
+            Assert.False(svc.CheckRefNoExists(type, 60, 7, "SO-1", saved[0].RefCode));
+            Assert.Empty(svc.LoadReferences(VoucherConstants.SALE_ORDER, 61, 7));
+
+            Assert.True(OpeningRefService.IsQtyNegative(VoucherConstants.SALE_ORDER));
+            Assert.False(OpeningRefService.IsQtyNegative(VoucherConstants.PURCHASE_ORDER));
+            Assert.Equal(0, OpeningRefService.GetRecType(VoucherConstants.MATERIAL_ISSUE));
+        }
+
+        [Fact]
+        public void OpeningReferences_NeedANumberUsedOnceAndAQuantity()
+        {
+            var svc = new OpeningRefService((IOpeningRefRepository)null);
+            string err = "";
+            Assert.False(svc.ValidateReferences(new List<OpeningRefDTO> { new OpeningRefDTO { SrNo = 1, RefNo = " ", Qty1 = 1 } }, 12, 60, 7, ref err, false, false));
+            Assert.False(svc.ValidateReferences(new List<OpeningRefDTO>
+            {
+                new OpeningRefDTO { SrNo = 1, RefNo = "A", Qty1 = 1 }, new OpeningRefDTO { SrNo = 2, RefNo = "a ", Qty1 = 1 }
+            }, 12, 60, 7, ref err, false, false));
+            Assert.Contains("repeated", err);
+            Assert.False(svc.ValidateReferences(new List<OpeningRefDTO> { new OpeningRefDTO { SrNo = 1, RefNo = "A" } }, 12, 60, 7, ref err, false, false));
+            Assert.True(svc.ValidateReferences(new List<OpeningRefDTO> { new OpeningRefDTO { SrNo = 1, RefNo = "A", Qty2 = 2 } }, 12, 60, 7, ref err, false, true));
+            Assert.False(svc.ValidateReferences(new List<OpeningRefDTO> { new OpeningRefDTO { SrNo = 1, RefNo = "A", Qty1 = 2 } }, 12, 60, 7, ref err, true, false));
+        }
+
+        [Fact]
+        public void AccessRestore_UnpacksIntoTheNextFreeCodeWhenANewNameIsAsked()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "pcrestore" + Guid.NewGuid().ToString("N"));
+            string backup = Path.Combine(root, "bkp");
+            string src = Path.Combine(root, "src");
+            Directory.CreateDirectory(backup);
+            Directory.CreateDirectory(src);
+            Directory.CreateDirectory(Path.Combine(root, "data", "Comp0007"));
+            File.WriteAllText(Path.Combine(src, "db.bds"), "data");
+            new FastZip().CreateZip(Path.Combine(backup, "DATA.ZIP"), src, false, null);
+            File.WriteAllLines(Path.Combine(backup, "DISK1.DB"), new[] { "CompanyCode=Comp0007", "CompanyName=Acme" });
+            string oldPath = GlobalVars.dataPath;
+            int oldProvider = GlobalVars.provider;
+            try
+            {
+                GlobalVars.dataPath = Path.Combine(root, "data") + Path.DirectorySeparatorChar;
+                GlobalVars.provider = Provider.access;
+                new BackupRestoreService().RestoreDatabase(backup, null, true, null);
+                Assert.Equal("data", File.ReadAllText(Path.Combine(root, "data", "Comp0008", "db.bds")));
+                Assert.Throws<FileNotFoundException>(() => new BackupRestoreService().RestoreDatabase(src, null, false, "Comp0007"));
+            }
+            finally
+            {
+                GlobalVars.dataPath = oldPath;
+                GlobalVars.provider = oldProvider;
+                Directory.Delete(root, true);
+            }
+        }
+    }
+}
