@@ -78,6 +78,7 @@ namespace Tests.Infrastructure
             Assert.IsType<InvoiceRepository>(ServiceRegistry.Resolve<IInvoiceRepository>());
             Assert.IsType<TDSRepository>(ServiceRegistry.Resolve<ITDSRepository>());
             Assert.IsType<DataSyncBOCountRepository>(ServiceRegistry.Resolve<IDataSyncBOCountRepository>());
+            Assert.IsType<global::Controller.Services.HoDataSyncEngine>(ServiceRegistry.Resolve<IDataSyncEngine>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);
             Assert.Contains("T001_2025", conn.GetCurrentFyConnectionString());

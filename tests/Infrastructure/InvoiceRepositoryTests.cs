@@ -135,5 +135,20 @@ namespace Tests.Infrastructure
             Assert.Equal(590, dto.AccDets.Single().AmtMainCur);
             Assert.Null(repo.getInvoiceByCode(2));
         }
+
+        [Fact]
+        public void PurchaseBillNo_FoundInOtherPurchaseOfTheSeriesAndParty()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 2, VchSeriesCode = 3, MasterCode1 = 5, Date = new DateTime(2025, 4, 5) });
+            new GSTRepository(db).savePurcBillDet(1, "INV/77", new DateTime(2025, 4, 3));
+            var repo = new InvoiceRepository(db);
+
+            Assert.True(repo.purcBillNoExistInSeries(3, " inv/77 ", out DateTime billDate, out long vch, out long rc, 0, 5));
+            Assert.Equal(new DateTime(2025, 4, 3), billDate);
+            Assert.Equal(1, vch);
+            Assert.False(repo.purcBillNoExistInSeries(3, "INV/77", out billDate, out vch, out rc, 1));
+            Assert.False(repo.purcBillNoExistInSeries(0, "INV/77", out billDate, out vch, out rc, 0, 6));
+        }
     }
 }

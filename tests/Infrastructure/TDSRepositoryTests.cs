@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Domain.Entities;
 using Infrastructure.Repositories.EF;
 using Xunit;
@@ -30,6 +31,44 @@ namespace Tests.Infrastructure
             var det = repo.getPayeeTDSCategroyDetails(30, 10, new DateTime(2025, 6, 1));
             Assert.Equal(2, det.TDSNormalRate);
             Assert.Null(repo.getPayeeTDSCategroyDetails(30, 10, new DateTime(2025, 3, 1)));
+        }
+
+        [Fact]
+        public void TDSCategoryMaster_RatesPerDate_LatestNotAfterAsOn()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new TDSMastRepository(db);
+            string err = "";
+            var dto = new global::Controller.DTOs.TDSCatMastDTO { TDSCatName = "194J", MasterType = 1, TDSSecCode = "94J",
+                TDSCategoryDetails = new System.Collections.Generic.List<global::Controller.DTOs.TDSCatMastDTO.TDSCategoryDet>
+                { new global::Controller.DTOs.TDSCatMastDTO.TDSCategoryDet { TDSNormalRate = 10, TDSNormalRateWithoutPAN = 20 } } };
+            Assert.True(repo.saveTDSCatMast(dto, null, new DateTime(2025, 4, 1), ref err));
+            dto.TDSCategoryDetails[0].TDSNormalRate = 2;
+            Assert.True(repo.saveTDSCatMast(dto, "194J", new DateTime(2025, 10, 1), ref err));
+
+            var april = repo.getTDSCatMastDTO(1, "194j", new DateTime(2025, 6, 1));
+            Assert.Equal("94J", april.TDSSecCode);
+            Assert.Equal(10, april.TDSCategoryDetails.Single().TDSNormalRate);
+            Assert.Equal(20, april.TDSCategoryDetails.Single().TDSNormalRateWithoutPAN);
+            Assert.Equal(2, repo.getTDSCatMastDTO(1, "194J", new DateTime(2025, 12, 1)).TDSCategoryDetails.Single().TDSNormalRate);
+            long code = db.Master1Set.Single().Code;
+            Assert.True(repo.multipleDateExistInTDSCatDet(code));
+            Assert.True(repo.removeTDSCatDetForDate(code, new DateTime(2025, 10, 1)));
+            Assert.False(repo.multipleDateExistInTDSCatDet(code));
+            Assert.Equal(10, repo.getTDSCatMastDTO(1, "194J", new DateTime(2025, 12, 1)).TDSCategoryDetails.Single().TDSNormalRate);
+        }
+
+        [Fact]
+        public void SchemeMaster_DtoKeptBesideTheMaster()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new SchemeMastRepository(db);
+            string err = "";
+            Assert.True(repo.saveSchemeMastDTO(new global::Controller.DTOs.SchemeMasterDTO { Name = "Diwali", Alias = "DW" }, null, ref err));
+            Assert.False(repo.saveSchemeMastDTO(new global::Controller.DTOs.SchemeMasterDTO { Name = "diwali" }, null, ref err));
+            Assert.True(repo.saveSchemeMastDTO(new global::Controller.DTOs.SchemeMasterDTO { Name = "Holi", Alias = "HL" }, "Diwali", ref err));
+            Assert.Null(repo.getSchemeMastDTOByName("Diwali"));
+            Assert.Equal("HL", repo.getSchemeMastDTOByName("holi").Alias);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
+using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
@@ -131,6 +132,52 @@ namespace Tests.PC
                 GlobalVars.provider = oldProvider;
                 Directory.Delete(root, true);
             }
+        }
+
+        [Fact]
+        public void MobileUsers_CloudSyncSettingsComeBackAndBrowsingStaysWithinTheUserType()
+        {
+            var db = new InMemoryMasterDbContext();
+            ServiceRegistry.Register<IUserRepository>(new UserRepository(db));
+            string err = "";
+            var cs = new CloudSyncUserDTO { UserName = "ravi", Password = "p1", AccRange = 2, SelectedAccCol = new List<long> { 5, 9 }, CancelSale = true };
+            Assert.True(MobileUserHelper.SaveCloudSyncUser(1, "ravi", cs, ref err));
+            Assert.True(MobileUserHelper.SaveMobileUser(1, "amit", new GeneralDTO { S1 = "amit", S2 = "p2" }, ref err));
+            Assert.True(MobileUserHelper.SaveCloudSyncUser(1, "zoya", new CloudSyncUserDTO { UserName = "zoya", Password = "p3" }, ref err));
+
+            var loaded = MobileUserHelper.LoadCloudSyncUser("RAVI", ref err);
+            Assert.Equal((2, true, "p1"), (loaded.AccRange, loaded.CancelSale, loaded.Password));
+            Assert.Equal(new long[] { 5, 9 }, loaded.SelectedAccCol);
+            Assert.Equal(new[] { ("amit", 0), ("ravi", 1), ("zoya", 1) },
+                MobileUserHelper.GetAllMobileUsers(ref err).Select(u => (u.UserName, u.RecType)));
+            Assert.Equal("zoya", MobileUserHelper.GetNextMobileUser("ravi"));
+            Assert.Equal("", MobileUserHelper.GetPrevMobileUser("ravi"));
+            Assert.True(MobileUserHelper.ChkCloudSyncUserExist("Zoya", ref err));
+
+            loaded.UserName = "ravi2";
+            Assert.True(MobileUserHelper.SaveCloudSyncUser(2, "ravi", loaded, ref err));
+            Assert.False(MobileUserHelper.ChkMobileUserExist("ravi", ref err));
+            Assert.True(MobileUserHelper.DeleteCloudSyncUser("ravi2", ref err));
+            err = "";
+            MobileUserHelper.LoadCloudSyncUser("ravi2", ref err);
+            Assert.NotEqual("", err);
+        }
+
+        [Fact]
+        public void SchemeMaster_SavedSettingsComeBackUnderTheNewNameAfterARename()
+        {
+            var db = dbWithItems();
+            var svc = new SchemeMastService(new SchemeMastRepository(db));
+            string msg = "";
+            Assert.True(svc.createSchemeMast(new SchemeMasterDTO { Name = "Diwali", Basis = 2, ItemWise = true, OFNo = 3 }, ref msg), msg);
+            var dto = svc.getSchemeMastByName("Diwali");
+            Assert.Equal((2, true, 3), (dto.Basis, dto.ItemWise, dto.OFNo));
+
+            dto.Name = "Diwali 2026";
+            dto.Basis = 1;
+            Assert.True(svc.modifySchemeMast("Diwali", dto, ref msg), msg);
+            Assert.Null(svc.getSchemeMastByName("Diwali"));
+            Assert.Equal(1, svc.getSchemeMastByName("Diwali 2026").Basis);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Presentation.ViewModels;
 ///
 /// Rows beyond <see cref="MaxRowInGrid"/> are clipped.
 /// </summary>
-public class FrmCCDetailsViewModel : ViewModelBase
+public partial class FrmCCDetailsViewModel : ViewModelBase
 {
     public const int DEFAULT_MAX_ROW_INGRID = 64;
 
@@ -361,7 +361,7 @@ public class FrmCCDetailsViewModel : ViewModelBase
         // The second validation runs only when controlling-master info was supplied. It may fill
         // error itself, and that text is returned unchanged.
         if (ControlMasters is not null
-            && !new Controller.Services.OtherServices().checkMasterControlValidation(ControlMasters, ccName,
+            && !new Controller.Helpers.OtherServices().checkMasterControlValidation(ControlMasters, ccName,
                 (int)DBConstants.MasterType.CreditCardCompany, 4, rowNo, ref error, false))
             return false;
 

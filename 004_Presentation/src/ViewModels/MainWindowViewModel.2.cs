@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Controller.Constants;
 using Domain.Enums;
+using VchType = Domain.Enums.VchType;
 using Domain.Users.Policies;
 using Presentation.Authorization;
 using Presentation.Services;

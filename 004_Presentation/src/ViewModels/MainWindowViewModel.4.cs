@@ -20,6 +20,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Domain.Entities;
 using Domain.Enums;
+using VchType = Domain.Enums.VchType;
 using ClosedXML.Excel;
 using System.Linq;
 using System.Drawing.Printing;

@@ -24,6 +24,9 @@ namespace Presentation.ViewModels
             PAYMENT = VoucherConstants.PAYMENT,
             CONTRA = VoucherConstants.CONTRA,
             JOURNAL = VoucherConstants.JOURNAL,
+            /// <summary>No voucher type of this name is in the tree (VoucherConstants, the voucher names): 0, which
+            /// names no voucher type, so its node has no name and no series.</summary>
+            FINALREPORT = 0,
             STOCKTRANSFER = VoucherConstants.STOCK_TRANSFER,
             PHYSICALSTOCK = VoucherConstants.PHYSICAL_STOCK,
             DEBITNOTEADJ = VoucherConstants.DR_NOTE,

@@ -21,5 +21,7 @@ namespace Controller.Constants
         public const int SC_DS_ACK_RECEIVED = 6;
         /// <summary>Drops rows the head office rejected (by their head office queue id).</summary>
         public const int SC_DS_DELETE_REJECTED = 7;
+        /// <summary>The head office's branch settings, material centres and voucher series a new branch creates.</summary>
+        public const int SC_DS_GET_CREATION_DATA = 8;
     }
 }

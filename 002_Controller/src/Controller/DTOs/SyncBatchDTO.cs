@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// Batch of sync records grouped by kind.
     /// </summary>
-    public class SyncBatchDTO
+    public partial class SyncBatchDTO
     {
         /// <summary>
         /// The lists are readonly and private with no constructor shown, so they stay null.

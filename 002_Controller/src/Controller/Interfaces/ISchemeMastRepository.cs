@@ -19,5 +19,16 @@ namespace Controller.Interfaces
         List<long> GetVchSchemeCodes(int vchCode);
         List<long> GetItemSchemeCodes(int vchCode);
         SchemeMasterDTO GetSchemeMastDataByCode(long schemeCode);
+        /// <summary>
+        /// The scheme as the last saveSchemeMastDTO kept it (code, name, alias and print name from the
+        /// master); null when there is no scheme of the name.
+        /// </summary>
+        SchemeMasterDTO getSchemeMastDTOByName(string name);
+        /// <summary>
+        /// oldName null/blank: creates dto.Name; else updates the scheme oldName (rename allowed when the
+        /// name is free). Name, alias and print name go to the master, the whole DTO is kept; false with
+        /// the reason.
+        /// </summary>
+        bool saveSchemeMastDTO(SchemeMasterDTO dto, string oldName, ref string errorMessage);
     }
 }

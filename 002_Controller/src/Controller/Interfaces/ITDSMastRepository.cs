@@ -18,5 +18,17 @@ namespace Controller.Interfaces
         /// Loads category details for a master starting from fromDate.
         /// </summary>
         List<TDSCatDetDTO> loadDataFromMasterSupport(long masterCode, System.DateTime fromDate);
+        /// <summary>
+        /// The TDS category with its rates in force on asOn (those of the latest date not after it); null
+        /// when there is no category of the name.
+        /// </summary>
+        TDSCatMastDTO getTDSCatMastDTO(short tdsCatNo, string name, System.DateTime asOn);
+        /// <summary>
+        /// oldName null/blank: creates dto.TDSCatName under tdsCatNo dto.MasterType; else updates the category
+        /// oldName (rename allowed when free). The rates become those of date wef (that date's rates replaced).
+        /// </summary>
+        bool saveTDSCatMast(TDSCatMastDTO dto, string oldName, System.DateTime wef, ref string err);
+        bool multipleDateExistInTDSCatDet(long code);
+        bool removeTDSCatDetForDate(long code, System.DateTime date);
     }
 }

@@ -4,7 +4,7 @@ using Controller.Interfaces;
 
 namespace Controller.Services
 {
-    public static class BOOfflineConfigCodec
+    public static partial class BOOfflineConfigCodec
     {
         /// <summary>
         /// Read-only marker characters assigned once at type initialisation and used to delimit

@@ -42,6 +42,7 @@ namespace Controller.Services
             public Dictionary<int, VoucherSyncCountDTO> VoucherCounts { get; set; }
             public List<RejectedRowDTO> Rejected { get; set; }
             public HOCompConfigDTO Config { get; set; }
+            public HOConfigCreationDataDTO CreationData { get; set; }
         }
 
         private static readonly ApiClient client = new ApiClient();
@@ -124,6 +125,23 @@ namespace Controller.Services
             var r = Call(cfg, DataSyncConstants.SC_DS_GET_HO_CONFIG, out message);
             if (r != null && r.Config == null) message = "Head Office sent no configuration.";
             return r?.Config;
+        }
+
+        /// <summary>
+        /// What the branch creates from the head office (its branch settings, material centres, voucher series);
+        /// false with the reason when the head office cannot give it.
+        /// </summary>
+        public bool LoadHOCreationData(CentralServerConfigDTO cfg, out HOConfigCreationDataDTO data, out string message)
+        {
+            data = Call(cfg, DataSyncConstants.SC_DS_GET_CREATION_DATA, out message)?.CreationData;
+            if (data == null)
+            {
+                if (string.IsNullOrEmpty(message)) message = "Head Office sent no configuration to create.";
+                return false;
+            }
+            if (data.Masters == null) data.Masters = new List<MCMastDTO>();
+            if (data.Vouchers == null) data.Vouchers = new List<HOVchSeriesCreateDTO>();
+            return true;
         }
 
         public bool DeleteRejectedOnHO(CentralServerConfigDTO cfg, List<string> uids, out string message)

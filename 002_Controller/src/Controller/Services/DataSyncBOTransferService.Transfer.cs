@@ -11,7 +11,7 @@ namespace Controller.Services
 {
     /// <summary>
     /// Moves data between this branch office and its head office through DataSyncBOEngine. Send: the masters
-    /// and vouchers the screen data lists as not yet synced go to the head office, type by type, and are marked
+    /// (type, code, name) and vouchers (with the voucher's JSON) the screen data lists as not yet synced go to the head office, type by type, and are marked
     /// synced once the head office has taken them. Receive: the records the head office holds for the branch are
     /// queued in the branch's DataSync queue (IDataSyncQueueRepository), from where they are applied, and then
     /// acknowledged to the head office. Each step is written to the log callback; ToQuit stops between steps.
@@ -40,6 +40,7 @@ namespace Controller.Services
             if (data == null) return true;
             var countRepo = ServiceRegistry.Resolve<IDataSyncBOCountRepository>();
             var queueRepo = ServiceRegistry.Resolve<IDataSyncQueueRepository>();
+            var invoiceRepo = ServiceRegistry.Resolve<IInvoiceRepository>();
             foreach (var kv in data.SendMasterCodesByType ?? new Dictionary<int, List<long>>())
             {
                 if (quit(ref err)) return false;
@@ -62,7 +63,8 @@ namespace Controller.Services
                 var records = kv.Value.Select(v => new SyncRecordDTO
                 {
                     RecordType = SyncRecordType.BoToHo, Kind = SyncEntityKind.Voucher, VmType = v.VchType, I_Objectid = v.VchCode,
-                    VchNo = v.VoucherNo, Date = v.Date, VchSrName = v.SeriesName
+                    VchNo = v.VoucherNo, Date = v.Date, VchSrName = v.SeriesName,
+                    Payload = invoiceRepo.getInvoiceByCode(v.VchCode)   // the voucher as JSON, saved as such at the head office
                 }).ToList();
                 if (engine.Call(cfg, DataSyncConstants.SC_DS_SEND_DATA, out string e, records) == null) { err = e; log?.Invoke(e); return false; }
                 countRepo.MarkVouchersSynced(kv.Value.Select(v => v.VchCode).ToList());

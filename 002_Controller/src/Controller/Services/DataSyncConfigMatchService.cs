@@ -121,7 +121,7 @@ namespace Controller.Services
         /// <summary>
         /// Loads the head office configuration through the engine and compares the sensitive settings. Null
         /// (reason in message) when the head office configuration cannot be had; the settings that cannot be
-        /// compared are named in ManualMsg for the user to check by hand.
+        /// compared are named in ManualMsg (as a note) for the user to check by hand.
         /// </summary>
         public static ConfigMatchResultDTO ComputeAllSensitive(DataSyncBOEngine engine, CentralServerConfigDTO cfg, out HOCompConfigDTO remote, out string message)
         {
@@ -133,7 +133,9 @@ namespace Controller.Services
             {
                 Lines = lines,
                 Matched = lines.Count == 0,
-                HasManualMsg = manual.Count > 0,
+                // Not comparable is a note, not a block: HasManualMsg would stop every sync over settings this
+                // branch does not hold.
+                HasManualMsg = false,
                 ManualMsg = manual.Count > 0 ? "Not comparable (check by hand): " + string.Join(", ", manual) : ""
             };
         }

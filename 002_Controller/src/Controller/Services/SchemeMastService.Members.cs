@@ -20,6 +20,6 @@ namespace Controller.Services
 
         public bool createSchemeMast(string schemeName, ref string errorMessage) => schemeMastRepository.createSchemeMast(schemeName, ref errorMessage);
         public bool modifySchemeMast(string oldName, string newName, ref string errorMessage) => schemeMastRepository.modifySchemeMast(oldName, newName, ref errorMessage);
-        public string getSchemeMastByName(string schemeName) => schemeMastRepository.getSchemeMastByName(schemeName);
+        public SchemeMasterDTO getSchemeMastByName(string schemeName) => schemeMastRepository.getSchemeMastDTOByName(schemeName);
     }
 }

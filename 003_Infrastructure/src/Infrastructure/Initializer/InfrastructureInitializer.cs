@@ -112,6 +112,8 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IListingFiltersRepository>(new ListingFiltersRepository(context));
             ServiceRegistry.Register<IDataSyncQueueRepository>(new DataSyncQueueRepository(context));
             ServiceRegistry.Register<IDataSyncBORepository>(new DataSyncBORepository(context));
+            // The head office sync engine reads the DataSync queue repository above from the registry.
+            ServiceRegistry.Register<IDataSyncEngine>(new Controller.Services.HoDataSyncEngine());
             // Likewise DataSyncBOCountRepository.Pending.cs.
             ServiceRegistry.Register<IDataSyncBOCountRepository>(new DataSyncBOCountRepository(context));
             ServiceRegistry.Register<IBankRecoExportRepository>(new BankRecoExportRepository(context));

@@ -187,6 +187,8 @@ namespace Infrastructure.Repositories.EF
 
         public bool isAnyVchExists() => oDbcontext.Tran1Set.Any();
 
+        public bool isAnyItemVchExists() => oDbcontext.Tran2Set.Any(t => t.RecType == Controller.Constants.VoucherConstants.T2_ITEM_DATA);
+
         public bool isAnyVchExists(List<int> VchIds)
         {
             if (VchIds == null || VchIds.Count == 0) return false;

@@ -431,5 +431,32 @@ namespace Infrastructure.Repositories.EF
                 dto.BSDetails.Add(new BSDetail { SrNo = l.SrNo, BSName = getMasterNameByCode(l.MasterCode1 ?? 0), Amt = l.Value1 });
             return JsonConvert.SerializeObject(dto);
         }
+
+        /// <summary>
+        /// Another purchase voucher (not exclVchCode) of the series (any when 0) and party (any when 0)
+        /// carries the supplier's bill no. (the PurchaseBillNo its other info keeps; trimmed, case
+        /// ignored); billDate its bill date (else the voucher date), refCode 0.
+        /// </summary>
+        public bool purcBillNoExistInSeries(long seriesCode, string billNo, out DateTime billDate, out long vchCode, out long refCode, long exclVchCode = 0L, long partyCode = 0L)
+        {
+            billDate = DateTime.MinValue;
+            vchCode = 0;
+            refCode = 0;
+            string key = vchKey(billNo);
+            if (key.Length == 0) return false;
+            var gst = new GSTRepository(oDbcontext);
+            foreach (var t in oDbcontext.Tran1Set.Where(t => t.VchType == VC.PURCHASE && t.VchCode != exclVchCode).ToList().OrderBy(t => t.VchCode))
+            {
+                if (seriesCode > 0 && t.VchSeriesCode != seriesCode) continue;
+                if (partyCode > 0 && t.MasterCode1 != partyCode) continue;
+                var info = gst.loadVchOtherInfo(t.VchCode);
+                if (vchKey(info.PurchaseBillNo) != key) continue;
+                billDate = DateTime.TryParseExact(info.PurchaseBillDate ?? "", "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture,
+                    System.Globalization.DateTimeStyles.None, out DateTime d) ? d : t.Date ?? DateTime.MinValue;
+                vchCode = t.VchCode;
+                return true;
+            }
+            return false;
+        }
     }
 }

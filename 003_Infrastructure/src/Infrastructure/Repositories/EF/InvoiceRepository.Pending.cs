@@ -75,9 +75,6 @@ namespace Infrastructure.Repositories.EF
         public int getDrCrNoteSectionFromVoucher(string vchNo, DateTime vchDate, int vchType)
             => throw new NotSupportedException(notInModel(nameof(getDrCrNoteSectionFromVoucher)));
 
-        public bool purcBillNoExistInSeries(long seriesCode, string billNo, out DateTime billDate, out long vchCode, out long refCode, long exclVchCode = 0L, long partyCode = 0L)
-            => throw new NotSupportedException(notInModel(nameof(purcBillNoExistInSeries)));
-
         public bool ifBlankPortAddressExist(string cacheKey)
             => throw new NotSupportedException(notInModel(nameof(ifBlankPortAddressExist)));
 

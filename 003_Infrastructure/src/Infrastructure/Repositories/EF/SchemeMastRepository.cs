@@ -70,6 +70,66 @@ namespace Infrastructure.Repositories.EF
 			return master == null ? null : toDTO(master);
 		}
 
+		/// <summary>
+		/// Config RecType of a scheme's whole SchemeMasterDTO (Code = the scheme's master code).
+		/// </summary>
+		public const short RECTYPE_SCHEME_DTO = 169;
+
+		public SchemeMasterDTO getSchemeMastDTOByName(string name)
+		{
+			var m = ShortMasterStore.FindByName(oDbcontext, schemeType, name);
+			if (m == null) return null;
+			string json = oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_SCHEME_DTO && c.Code == m.Code).Select(c => c.Value).FirstOrDefault();
+			var dto = (string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<SchemeMasterDTO>(json)) ?? new SchemeMasterDTO();
+			dto.tmpCode = m.Code;
+			dto.Name = m.Name;
+			dto.Alias = m.Alias;
+			dto.PrintName = m.PrintName;
+			return dto;
+		}
+
+		public bool saveSchemeMastDTO(SchemeMasterDTO dto, string oldName, ref string errorMessage)
+		{
+			if (dto == null || string.IsNullOrWhiteSpace(dto.Name))
+			{
+				errorMessage = "Name cannot be blank.";
+				return false;
+			}
+			lock (syncLock)
+			{
+				Master1Entity m;
+				if (string.IsNullOrWhiteSpace(oldName))
+				{
+					m = ShortMasterStore.Create(oDbcontext, schemeType, dto.Name, ref errorMessage);
+					if (m == null) return false;
+				}
+				else
+				{
+					m = ShortMasterStore.FindByName(oDbcontext, schemeType, oldName);
+					if (m == null)
+					{
+						errorMessage = "'" + oldName.Trim() + "' not found.";
+						return false;
+					}
+					if (ShortMasterStore.NameUsedByOther(oDbcontext, schemeType, dto.Name, m.Code))
+					{
+						errorMessage = "'" + dto.Name.Trim() + "' already exists.";
+						return false;
+					}
+					m.Name = dto.Name.Trim();
+				}
+				m.Alias = string.IsNullOrWhiteSpace(dto.Alias) ? null : dto.Alias.Trim();
+				m.PrintName = string.IsNullOrWhiteSpace(dto.PrintName) ? m.Name : dto.PrintName.Trim();
+				dto.tmpCode = m.Code;
+				string json = Newtonsoft.Json.JsonConvert.SerializeObject(dto);
+				var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_SCHEME_DTO && c.Code == m.Code);
+				if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_SCHEME_DTO, Code = m.Code, Value = json });
+				else row.Value = json;
+				oDbcontext.SaveChanges();
+				return true;
+			}
+		}
+
 		private static SchemeMasterDTO toDTO(Master1Entity m) => new SchemeMasterDTO
 		{
 			tmpCode = m.Code,

@@ -120,4 +120,102 @@ public class TDSMastRepository : ITDSMastRepository
             }).ToList();
         }
     }
+
+    /// <summary>
+    /// Config RecType of a TDS category's saved DTO (Code = its master code): the header and, per date
+    /// (yyyyMMdd), the full rate rows; the Tran6 rows keep rate with PAN, threshold and surcharge as
+    /// loadDataFromMasterSupport reads them.
+    /// </summary>
+    public const short RECTYPE_TDS_CAT_DTO = 170;
+
+    private sealed class CatStore
+    {
+        public TDSCatMastDTO Header;
+        public Dictionary<int, List<TDSCatMastDTO.TDSCategoryDet>> Rates = new Dictionary<int, List<TDSCatMastDTO.TDSCategoryDet>>();
+    }
+
+    private (ConfigEntity Row, CatStore Store) catStore(int code)
+    {
+        var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_TDS_CAT_DTO && c.Code == code);
+        var store = row == null || string.IsNullOrEmpty(row.Value) ? null : JsonConvert.DeserializeObject<CatStore>(row.Value);
+        return (row, store ?? new CatStore());
+    }
+
+    private static int dateKey(DateTime d) => int.Parse(d.ToString("yyyyMMdd"));
+
+    public TDSCatMastDTO getTDSCatMastDTO(short tdsCatNo, string name, DateTime asOn)
+    {
+        lock (_loadSyncRoot)
+        {
+            var m = byName(tdsCatNo, name);
+            if (m == null) return null;
+            var (_, store) = catStore(m.Code);
+            var dto = store.Header ?? new TDSCatMastDTO();
+            dto.TDSCatName = m.Name;
+            dto.MasterType = tdsCatNo;
+            int upTo = dateKey(asOn);
+            var dates = oDbcontext.Tran6Set.Where(t => t.MasterCode1 == m.Code && t.MasterCode2 <= upTo).Select(t => t.MasterCode2).Distinct().ToList();
+            if (dates.Count == 0)
+            {
+                dto.TDSCategoryDetails = new List<TDSCatMastDTO.TDSCategoryDet>();
+                return dto;
+            }
+            int wef = dates.Max();
+            dto.wefDate = DateTime.ParseExact(wef.ToString(), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+            dto.TDSCategoryDetails = store.Rates.TryGetValue(wef, out var kept) ? kept
+                : oDbcontext.Tran6Set.Where(t => t.MasterCode1 == m.Code && t.MasterCode2 == wef).OrderBy(t => t.SrNo).ToList()
+                    .Select(t => new TDSCatMastDTO.TDSCategoryDet { SrNo = t.SrNo, TDSNormalRate = t.D1, ThresholdLimit = t.D2, TDSRateOfSurcharge = t.D3, wefDate = dto.wefDate }).ToList();
+            return dto;
+        }
+    }
+
+    public bool saveTDSCatMast(TDSCatMastDTO dto, string oldName, DateTime wef, ref string err)
+    {
+        if (dto == null || string.IsNullOrWhiteSpace(dto.TDSCatName))
+        {
+            err = "Name cannot be blank.";
+            return false;
+        }
+        short tdsCatNo = dto.MasterType;
+        bool ok = string.IsNullOrWhiteSpace(oldName)
+            ? createTDSMast(tdsCatNo, dto.TDSCatName, ref err)
+            : modifyTDSMast(tdsCatNo, oldName, dto.TDSCatName, wef, ref err);
+        if (!ok) return false;
+        lock (_saveSyncRoot)
+        {
+            var m = byName(tdsCatNo, dto.TDSCatName);
+            int day = dateKey(wef);
+            foreach (var t in oDbcontext.Tran6Set.Where(t => t.MasterCode1 == m.Code && t.MasterCode2 == day).ToList()) oDbcontext.Tran6Set.Remove(t);
+            var rates = dto.TDSCategoryDetails ?? new List<TDSCatMastDTO.TDSCategoryDet>();
+            for (int i = 0; i < rates.Count; i++)
+                oDbcontext.Tran6Set.Add(new Tran6Entity { MasterCode1 = m.Code, MasterCode2 = day, SrNo = i + 1, D1 = rates[i].TDSNormalRate, D2 = rates[i].ThresholdLimit, D3 = rates[i].TDSRateOfSurcharge });
+            var (row, store) = catStore(m.Code);
+            dto.wefDate = wef;
+            store.Header = dto;
+            store.Rates[day] = rates;
+            string json = JsonConvert.SerializeObject(store);
+            if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_TDS_CAT_DTO, Code = m.Code, Value = json });
+            else row.Value = json;
+            oDbcontext.SaveChanges();
+            return true;
+        }
+    }
+
+    public bool multipleDateExistInTDSCatDet(long code)
+    {
+        int c = (int)code;
+        return oDbcontext.Tran6Set.Where(t => t.MasterCode1 == c).Select(t => t.MasterCode2).Distinct().Count() > 1;
+    }
+
+    public bool removeTDSCatDetForDate(long code, DateTime date)
+    {
+        int c = (int)code, day = dateKey(date);
+        var rows = oDbcontext.Tran6Set.Where(t => t.MasterCode1 == c && t.MasterCode2 == day).ToList();
+        if (rows.Count == 0) return false;
+        foreach (var t in rows) oDbcontext.Tran6Set.Remove(t);
+        var (row, store) = catStore(c);
+        if (row != null && store.Rates.Remove(day)) row.Value = JsonConvert.SerializeObject(store);
+        oDbcontext.SaveChanges();
+        return true;
+    }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Domain.Users.Policies
 {
-	public sealed class MasterControlPolicy
+	public sealed partial class MasterControlPolicy
 	{
 		/// <summary>
 		/// Static and unset until assigned, so any call before assignment meets null.

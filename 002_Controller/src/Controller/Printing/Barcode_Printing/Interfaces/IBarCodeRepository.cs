@@ -85,6 +85,10 @@ namespace Controller.Printing.Barcode_Printing.Interfaces
         /// True when the company holds any voucher at all.
         /// </summary>
         public bool isAnyVchExists();
+        /// <summary>
+        /// True when the company holds any voucher with item lines.
+        /// </summary>
+        public bool isAnyItemVchExists();
         #endregion
 
         #region  General functions
