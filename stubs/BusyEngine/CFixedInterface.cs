@@ -72,7 +72,7 @@ namespace BusyEngine.BM2L
         public string GetMastJSON(object masterCode) { return null; }
         public object ShowBusyForms(object formId, object args) { return null; }
         public void RepPendingQtyForGenBCN() { }
-        public void SaveVchSeriesForMultiSeriesCreation(object seriesName, object vchType) { }
+        public int SaveVchSeriesForMultiSeriesCreation(object seriesName, object vchType) { return 0; }
         public void ConfigMobileAppSeries(object seriesCode) { }
 
         /// <summary>A date written in the universal "yyyy-MM-dd" form (time allowed); DateTime.MinValue when it is not one.</summary>

@@ -92,6 +92,27 @@ namespace Tests.Infrastructure
             Assert.Equal(1, repo.ReArmMastersByType(0, 2));
             Assert.Equal(new long[] { 1, 2 }, repo.GetSendMasterCodes(2).ToArray());
             Assert.True(new DataSyncBORepository(db).IsVoucherSynced(7));
+            repo.MarkMastersSynced(new long[] { 1, 2, 3 });
+            repo.ReArmMasterSync(0, "3, 1");
+            Assert.Equal(new long[] { 1 }, repo.GetSendMasterCodes(2).ToArray());
+        }
+
+        [Fact]
+        public void HeadOfficeBranchConfig_StampRefusesStaleSave_SeriesGroupTagReadBack()
+        {
+            var db = new InMemoryMasterDbContext();
+            var repo = new HeadOfficeSyncConfigRepository(db);
+            Assert.False(repo.LoadBranchHOConfig(4, out var cfg, out var masters, out var vouchers, out long stamp));
+            Assert.Equal(0, stamp);
+            Assert.True(repo.SaveBranchHOConfig(4, new HoBoSyncConfigDTO(), new List<MasterSyncGridRow>(), new List<VoucherSyncGridRow>(), 0, out long s1, out string err));
+            Assert.Equal(1, s1);
+            Assert.False(repo.SaveBranchHOConfig(4, new HoBoSyncConfigDTO(), null, null, 0, out long s2, out err));
+            Assert.Equal(1, s2);
+            Assert.True(repo.LoadBranchHOConfig(4, out cfg, out masters, out vouchers, out stamp));
+            Assert.Equal(1, stamp);
+
+            repo.TagBranchVchSeriesGrp(4, 51);
+            Assert.Equal(51, new MasterServiceRepository(db).getVchSeriesGrpCodeForBranch(4));
         }
     }
 }

@@ -79,6 +79,8 @@ namespace Tests.Infrastructure
             Assert.IsType<TDSRepository>(ServiceRegistry.Resolve<ITDSRepository>());
             Assert.IsType<DataSyncBOCountRepository>(ServiceRegistry.Resolve<IDataSyncBOCountRepository>());
             Assert.IsType<global::Controller.Services.HoDataSyncEngine>(ServiceRegistry.Resolve<IDataSyncEngine>());
+            Assert.IsType<global::Controller.Services.ReceiveDataFromBoServices>(ServiceRegistry.Resolve<IReceiveDataFromBoServices>());
+            Assert.IsType<HeadOfficeSyncConfigRepository>(ServiceRegistry.Resolve<IHeadOfficeSyncConfigRepository>());
             var conn = ServiceRegistry.Resolve<IConnectionInfoProvider>();
             Assert.False(conn.IsAccess);
             Assert.Contains("T001_2025", conn.GetCurrentFyConnectionString());

@@ -179,5 +179,28 @@ namespace Tests.PC
             Assert.Null(svc.getSchemeMastByName("Diwali"));
             Assert.Equal(1, svc.getSchemeMastByName("Diwali 2026").Basis);
         }
+
+        [Fact]
+        public void TdsCategory_RatesAreKeptPerDateAndTheLatestSetIsShown()
+        {
+            var db = dbWithItems();
+            var svc = new TDSMastService(new TDSMastRepository(db));
+            string err = "";
+            var apr = new DateTime(2026, 4, 1);
+            var oct = new DateTime(2026, 10, 1);
+            var dto = new TDSCatMastDTO { TDSCatName = "Contractors", MasterType = 22, TDSSecCode = "194C", wefDate = apr,
+                TDSCategoryDetails = new List<TDSCatMastDTO.TDSCategoryDet> { new TDSCatMastDTO.TDSCategoryDet { SrNo = 1, PayeeCatCode = 1, TDSNormalRate = 1 } } };
+            Assert.True(svc.saveTDSMast(dto, ref err), err);
+            long code = MasterHelper.masterName2CodeIfExist("Contractors", 22);
+            Assert.False(svc.multipleDateExistInTDSCatDet(code));
+
+            dto.TDSCategoryDetails[0].TDSNormalRate = 2;
+            Assert.True(svc.modifyTDSMast("Contractors", dto, oct, ref err), err);
+            Assert.True(svc.multipleDateExistInTDSCatDet(code));
+            Assert.Equal(2, svc.getTDSMastByName(22, "Contractors").TDSCategoryDetails.Single().TDSNormalRate);
+
+            Assert.True(svc.removeTDSCatDetForDate(code, oct));
+            Assert.Equal(1, svc.getTDSMastByName(22, "Contractors").TDSCategoryDetails.Single().TDSNormalRate);
+        }
     }
 }

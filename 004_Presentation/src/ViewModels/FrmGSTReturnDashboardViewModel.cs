@@ -1092,7 +1092,7 @@ namespace Presentation.ViewModels
                             () => NavigationService.Instance.NavigateToAndOnReturn(
                                 new CreateVATGSTPage(),
                                 onReturn: () => updatePAN()),
-                            recType => PopupService.Instance.GetGSTR2AOTP(recType, isForXMLUpload: true));
+                            recType => PopupService.Instance.GetGSTR2AOTP(recType, isEVCOTP: true));
 
                     // Reset for IFF and for GSTR-1 share the same routine; the action code in
                     // Text1 tells them apart.

@@ -5,7 +5,7 @@ namespace Controller.DTOs
     /// <summary>
     /// A balance row offered for sending in reconciliation, placed by year and period.
     /// </summary>
-    public class BankRecoSendRowDTO
+    public partial class BankRecoSendRowDTO
     {
         private int _BalID;
         private short _BalYear;

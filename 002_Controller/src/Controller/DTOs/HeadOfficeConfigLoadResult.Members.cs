@@ -11,11 +11,11 @@ namespace Controller.DTOs
         public bool EnableDataSync { get; set; }
         public string Error { get; set; }
         public object ExistingBlob { get; set; }
-        public object FullConfig { get; set; }
-        public object Masters { get; set; }
+        public HoBoSyncConfigDTO FullConfig { get => HoBoSyncConfig; set => HoBoSyncConfig = value; }
+        public List<MasterSyncGridRow> Masters { get => MasterSyncRows; set => MasterSyncRows = value; }
         public long Stamp { get; set; }
         public bool Success { get; set; }
         public int VchSeriesGrpCode { get; set; }
-        public object Vouchers { get; set; }
+        public List<VoucherSyncGridRow> Vouchers { get => VoucherSyncRows; set => VoucherSyncRows = value; }
     }
 }

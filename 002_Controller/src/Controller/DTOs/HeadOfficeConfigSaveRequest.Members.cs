@@ -18,10 +18,16 @@ namespace Controller.DTOs
         public object ExistingBlob { get; set; }
         public bool ItemOpBalBO { get; set; }
         public bool ItemOpBalHO { get; set; }
-        public object LoadedConfig { get; set; }
+        public HoBoSyncConfigDTO LoadedConfig { get => HoBoSyncConfig; set => HoBoSyncConfig = value; }
         public long Stamp { get; set; }
-        public string VchSeriesGrpCode { get; set; }
-        public object VisibleMasters { get; set; }
-        public object VisibleVouchers { get; set; }
+        public int VchSeriesGrpCode { get; set; }
+        public List<MasterSyncGridRow> VisibleMasters { get => MasterSyncRows; set => MasterSyncRows = value; }
+        public List<VoucherSyncGridRow> VisibleVouchers { get => VoucherSyncRows; set => VoucherSyncRows = value; }
+    }
+
+    public partial class HeadOfficeConfigSaveResult
+    {
+        public bool Success { get => Saved; set => Saved = value; }
+        public string Error { get => Message; set => Message = value; }
     }
 }

@@ -37,7 +37,7 @@ namespace Controller.DTOs
     /// Saved defaults to false, so a result that is never filled in reads as a failure. Message may
     /// be null.
     /// </summary>
-    public class HeadOfficeConfigSaveResult
+    public partial class HeadOfficeConfigSaveResult
     {
         public bool Saved { get; set; }
         public string Message { get; set; }

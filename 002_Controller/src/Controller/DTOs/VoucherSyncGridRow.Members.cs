@@ -12,7 +12,7 @@ namespace Controller.DTOs
         public bool AllowModifyInBO { get; set; }
         public bool SendHoCreationToBO { get; set; }
         public bool SendHoModificationToBO { get; set; }
-        public string SeriesCode { get; set; }
+        public long SeriesCode { get; set; }
         public string SeriesName { get; set; }
         public int VMType { get; set; }
         public string VoucherTypeName { get; set; }

@@ -37,12 +37,12 @@ namespace Controller.Helpers
 
         /// <summary>
         /// Files the return with EVC. Delegates as ProceedToFile4GSTR1, plus the opener of the GST setup page and the
-        /// OTP prompt of the XML upload step. True when the return was filed.
+        /// OTP prompt of the EVC step. True when the return was filed.
         /// </summary>
         public Task<bool> FileGSTRtn(RepOptionsDTO repOpt, Action<string, string> showError,
             Action<string, string> showWarning, Action<string, string> showSuccess, Func<string, string, bool> askYesNo,
             Func<int, (string otp, bool entryDone)> getOtp, Action openGSTSetup,
-            Func<int, (string otp, bool entryDone)> getXmlUploadOtp)
+            Func<int, (string otp, bool entryDone)> getEvcOtp)
         {
             showError?.Invoke("GSTR-1", "Filing with EVC " + NotAvailable);
             return Task.FromResult(false);

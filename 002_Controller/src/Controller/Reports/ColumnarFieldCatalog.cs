@@ -6,7 +6,7 @@ namespace Controller.Reports
     /// <summary>
     /// Per-report cache of field metadata, keyed by an int.
     /// </summary>
-    public static class ColumnarFieldCatalog
+    public static partial class ColumnarFieldCatalog
     {
         private static readonly Dictionary<int, List<PRFieldInfoDTO>> fieldCache;
         /// <summary>

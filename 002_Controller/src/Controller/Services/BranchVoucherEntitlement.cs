@@ -6,7 +6,7 @@ using Domain.Helpers;
 
 namespace Controller.Services
 {
-    public sealed class BranchVoucherEntitlement
+    public sealed partial class BranchVoucherEntitlement
     {
         private long childBranches;
         /// <summary>

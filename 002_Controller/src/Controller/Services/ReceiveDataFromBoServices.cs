@@ -7,7 +7,7 @@ namespace Controller.Services
     /// <summary>
     /// Applies data received from another branch through the sync repositories.
     /// </summary>
-    public sealed class ReceiveDataFromBoServices : IReceiveDataFromBoServices
+    public sealed partial class ReceiveDataFromBoServices : IReceiveDataFromBoServices
     {
         private readonly IInvoiceRepository invoiceRepository;
         private readonly IBranchSyncRepository branchSyncRepository;

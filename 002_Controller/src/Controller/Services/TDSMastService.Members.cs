@@ -18,7 +18,7 @@ namespace Controller.Services
             tdsMastRepository = repository;
         }
 
-        public string getTDSMastByName(short tdsCatNo, string name) => tdsMastRepository.getTDSMastByName(tdsCatNo, name);
+        public TDSCatMastDTO getTDSMastByName(short tdsCatNo, string name) => tdsMastRepository.getTDSCatMastDTO(tdsCatNo, name, DateTime.MaxValue);
         public List<TDSCatDetDTO> loadDataFromMasterSupport(long masterCode, System.DateTime fromDate) => tdsMastRepository.loadDataFromMasterSupport(masterCode, fromDate);
     }
 }

@@ -112,6 +112,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IListingFiltersRepository>(new ListingFiltersRepository(context));
             ServiceRegistry.Register<IDataSyncQueueRepository>(new DataSyncQueueRepository(context));
             ServiceRegistry.Register<IDataSyncBORepository>(new DataSyncBORepository(context));
+            ServiceRegistry.Register<IHeadOfficeSyncConfigRepository>(new HeadOfficeSyncConfigRepository(context));
             // The head office sync engine reads the DataSync queue repository above from the registry.
             ServiceRegistry.Register<IDataSyncEngine>(new Controller.Services.HoDataSyncEngine());
             // Likewise DataSyncBOCountRepository.Pending.cs.
@@ -120,6 +121,8 @@ namespace Infrastructure.Initializer
             // Likewise TDSRepository.Pending.cs.
             ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
+            // Resolves the invoice, branch sync, DataSync queue and voucher numbering repositories above.
+            ServiceRegistry.Register<IReceiveDataFromBoServices>(new Controller.Services.ReceiveDataFromBoServices());
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Controller.Reports.OnEnterHandlers
     /// Outcome of an Enter action: whether it was handled, what should be opened or refreshed next,
     /// and any choices to show.
     /// </summary>
-    public class OnEnterActionResult
+    public partial class OnEnterActionResult
     {
         /// <summary>
         /// When set, the caller skips its default handling.

@@ -148,5 +148,12 @@ namespace Infrastructure.Repositories.EF
         }
 
         public DateTime? GetMaxUnsyncedVchDate() => unsyncedVouchers().Select(t => t.Date).Max();
+
+        /// <summary>
+        /// Marks the masters named in mastersMasterCodeFrom (comma-separated codes) as not sent.
+        /// </summary>
+        public void ReArmMasterSync(int tranSyncBOMaxCode, string mastersMasterCodeFrom)
+            => unmark(DataSyncBORepository.RECTYPE_SYNCED_MASTER, (mastersMasterCodeFrom ?? "").Split(',')
+                .Select(x => int.TryParse(x.Trim(), out int c) ? c : 0).Where(c => c > 0));
     }
 }

@@ -32,9 +32,6 @@ namespace Infrastructure.Repositories.EF
         public List<CancelRefSendRowDTO> GetCancelSendRows(int vsGrpCode)
             => throw new NotSupportedException(notInModel(nameof(GetCancelSendRows)));
 
-        public void ReArmMasterSync(int tranSyncBOMaxCode, string mastersMasterCodeFrom)
-            => throw new NotSupportedException(notInModel(nameof(ReArmMasterSync)));
-
         public void UpdateUnadjustedReferences()
             => throw new NotSupportedException(notInModel(nameof(UpdateUnadjustedReferences)));
 

@@ -458,5 +458,15 @@ namespace Infrastructure.Repositories.EF
             }
             return false;
         }
+
+        /// <summary>
+        /// (code, number) of the vouchers of the type in the series (all series when 0), by code.
+        /// </summary>
+        public List<(long vchCode, string vchNo)> getVchCodesByTypeAndSeriesForBulkImage(int vchType, long seriesCode)
+        {
+            int series = (int)seriesCode;
+            return oDbcontext.Tran1Set.Where(t => t.VchType == vchType && (series == 0 || t.VchSeriesCode == series)).OrderBy(t => t.VchCode)
+                .Select(t => new { t.VchCode, t.VchNo }).ToList().Select(t => ((long)t.VchCode, t.VchNo)).ToList();
+        }
     }
 }

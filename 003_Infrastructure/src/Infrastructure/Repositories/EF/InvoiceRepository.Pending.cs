@@ -198,9 +198,6 @@ namespace Infrastructure.Repositories.EF
         public PricingInfo getLastPartyItemPriceFromTran2(long partyCode, long itemCode, int vchType, DateTime date, long mcCode, long exclVchCode, bool inclTax, bool sameParty = true)
             => throw new NotSupportedException(notInModel(nameof(getLastPartyItemPriceFromTran2)));
 
-        public List<(long vchCode, string vchNo)> getVchCodesByTypeAndSeriesForBulkImage(int vchType, long seriesCode)
-            => throw new NotSupportedException(notInModel(nameof(getVchCodesByTypeAndSeriesForBulkImage)));
-
         public List<EWayBillVchDTO> getVouchersForPurchaseBillDet(DateTime fromDate, DateTime toDate, string vchNo = "", int seriesCode = 0, long partyCode = 0L, bool pendingOnly = true, string billNo = "", string partyName = "")
             => throw new NotSupportedException(notInModel(nameof(getVouchersForPurchaseBillDet)));
 

@@ -157,9 +157,6 @@ public partial class MasterServiceRepository
     public List<(long, string, string)> getItemsForAliasGeneration(bool onlyWithoutAlias)
         => throw new NotSupportedException(notInModel(nameof(getItemsForAliasGeneration)));
 
-    public VchSeriesGrpConfigDTO loadVchSeriesGrpConfig(int groupCode, ref string groupName)
-        => throw new NotSupportedException(notInModel(nameof(loadVchSeriesGrpConfig)));
-
     public List<VchSeriesIDDTO> getGSTINDIAAccList()
         => throw new NotSupportedException(notInModel(nameof(getGSTINDIAAccList)));
 
@@ -582,9 +579,6 @@ public partial class MasterServiceRepository
 
     public long getMastSeriesGrpCodeForBranch(long branchCode)
         => throw new NotSupportedException(notInModel(nameof(getMastSeriesGrpCodeForBranch)));
-
-    public long getVchSeriesGrpCodeForBranch(long branchCode)
-        => throw new NotSupportedException(notInModel(nameof(getVchSeriesGrpCodeForBranch)));
 
     public BranchSeriesGrpTagDTO getBranchSeriesGrpTagging(long branchCode)
         => throw new NotSupportedException(notInModel(nameof(getBranchSeriesGrpTagging)));

@@ -259,4 +259,20 @@ public partial class MasterServiceRepository
     }
 
     #endregion
+
+    /// <summary>
+    /// The voucher series group the branch is tagged with (HeadOfficeSyncConfigRepository.TagBranchVchSeriesGrp); 0 when none.
+    /// </summary>
+    public long getVchSeriesGrpCodeForBranch(long branchCode)
+        => long.TryParse(setting(HeadOfficeSyncConfigRepository.RECTYPE_BRANCH_VCH_SERIES_GRP, (int)branchCode), out long g) ? g : 0;
+
+    /// <summary>
+    /// The series group's configuration: VchSeriesCodeCol = the codes of its series; groupName its name.
+    /// </summary>
+    public VchSeriesGrpConfigDTO loadVchSeriesGrpConfig(int groupCode, ref string groupName)
+    {
+        var grp = byCode(groupCode);
+        if (grp != null) groupName = grp.Name;
+        return new VchSeriesGrpConfigDTO { VchSeriesCodeCol = getVchSeriesCodesInGroup(groupCode).Cast<object>().ToList() };
+    }
 }

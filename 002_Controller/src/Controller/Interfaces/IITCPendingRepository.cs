@@ -1,0 +1,21 @@
+namespace Controller.Interfaces;
+
+using System.Collections.Generic;
+using Controller.DTOs;
+
+/// <summary>
+/// Pending GST ITC entries (table GSTITCPendingVchDet) that are carried into the next financial
+/// year. Rows travel as GeneralDTO: L1 voucher code, I1 voucher type, S1 party name, S2 voucher
+/// number, Date1 voucher date, D1 ITC amount pending.
+/// </summary>
+public interface IITCPendingRepository
+{
+    /// <summary>The pending ITC entries of the open year.</summary>
+    List<GeneralDTO> getITCPendingVchDet();
+
+    /// <summary>True when every master (party, series) the rows use exists in the next year's data.</summary>
+    bool mastersExistInNextFY(List<GeneralDTO> rows);
+
+    /// <summary>Writes the rows of the financial year fyKey into the database the engine has open now, replacing earlier carried rows of that year.</summary>
+    void saveITCPendingVchs(string fyKey, List<GeneralDTO> rows);
+}

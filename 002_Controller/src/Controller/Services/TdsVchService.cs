@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
+
+namespace Controller.Services
+{
+    /// <summary>
+    /// Posts the TDS / TCS vouchers the "Generate TCS/TDS Vouchers" screen generates from the deduction rows of
+    /// the interest form, saved like the other auto-generated journals through InvoiceService.createInvoice.
+    /// </summary>
+    public class TdsVchService
+    {
+        /// <summary>
+        /// One voucher per row of dataCol (party by L1 / S1, D1 the TDS/TCS amount: positive debits the party
+        /// and credits the TDS/TCS account, negative the other way round). args: S1 series, S2 TDS/TCS account,
+        /// S8 narration, I2 voucher type (16 Journal, 17 Dr. Note), Date1 voucher date. A voucher already
+        /// generated for the party on that date is overwritten or skipped as resolveDuplicate answers.
+        /// Returns true when at least one voucher was saved; totalGenerated counts them.
+        /// </summary>
+        public bool postTdsVch(List<GeneralDTO> dataCol, GeneralDTO args,
+            Func<string, InterestVoucherService.DuplicateChoice> resolveDuplicate, Action<string, string> onError,
+            Action<int, int, string> onProgress, Func<bool> isAborted, out int totalGenerated, out string errorMsg)
+        {
+            totalGenerated = 0;
+            errorMsg = "";
+            if (dataCol == null || dataCol.Count == 0 || args == null) { errorMsg = "No voucher found for saving."; return false; }
+            if (string.IsNullOrWhiteSpace(args.S2)) { errorMsg = "Please specify TDS/TCS Account."; return false; }
+            var repo = ServiceRegistry.Resolve<IInvoiceRepository>();
+            int vchType = args.I2 != 0 ? args.I2 : VoucherConstants.JOURNAL;
+            int seriesCode = MasterHelper.MasterName2CodeIfExist(args.S1 ?? "", (int)MasterType.Series);
+            long accCode = MasterHelper.MasterName2CodeIfExist(args.S2, (int)MasterType.Account);
+            InterestVoucherService.DuplicateChoice? always = null;
+            var invoiceService = new InvoiceService();
+            for (int i = 0; i < dataCol.Count; i++)
+            {
+                if (isAborted != null && isAborted()) break;
+                GeneralDTO row = dataCol[i];
+                double amt = Math.Round(row.D1, 2);
+                string party = AutoJournalVch.rowAccName(row);
+                onProgress?.Invoke(i + 1, dataCol.Count, party);
+                if (amt == 0 || string.IsNullOrEmpty(party)) continue;
+                long vchCode = 0;
+                bool modify = false;
+                if (repo != null && repo.interestVchExist(ref vchCode, args.Date1, vchType, seriesCode, accCode, AutoJournalVch.rowAccCode(row)))
+                {
+                    var choice = always ?? (resolveDuplicate != null ? resolveDuplicate(party) : InterestVoucherService.DuplicateChoice.Skip);
+                    if (choice == InterestVoucherService.DuplicateChoice.OverwriteAll || choice == InterestVoucherService.DuplicateChoice.SkipAll) always = choice;
+                    if (choice == InterestVoucherService.DuplicateChoice.Skip || choice == InterestVoucherService.DuplicateChoice.SkipAll) continue;
+                    modify = true;
+                }
+                bool partyDr = amt > 0;
+                amt = Math.Abs(amt);
+                InvoiceDTO vch = AutoJournalVch.journal(args.S1, args.Date1, args.S8,
+                    (party, partyDr ? AutoJournalVch.DR : AutoJournalVch.CR, amt),
+                    (args.S2, partyDr ? AutoJournalVch.CR : AutoJournalVch.DR, amt));
+                vch.VchType = vchType;
+                string err = "";
+                if (!invoiceService.createInvoice(vch, ref err, modify, modify ? 1 : 0, ref vchCode))
+                {
+                    onError?.Invoke(party + ": " + err, "TDS/TCS Voucher");
+                    if (string.IsNullOrEmpty(errorMsg)) errorMsg = err;
+                    continue;
+                }
+                totalGenerated++;
+            }
+            return totalGenerated > 0;
+        }
+    }
+}
