@@ -498,6 +498,7 @@ namespace Presentation.Controls
             // so the focused control responds to keyboard activation like a native button.
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
+                RaiseEvent(new RoutedEventArgs(ButtonClickEvent, this));
                 // The control itself is passed as the parameter here and when clicking. The
                 // enabled state in OnMainCommandChanged and OnCanExecuteChanged is computed with a
                 // null parameter instead.
@@ -519,6 +520,7 @@ namespace Presentation.Controls
         {
             // Give the whole control keyboard focus
             Focus();
+            RaiseEvent(new RoutedEventArgs(ButtonClickEvent, this));
 
             // Only execute the command if one is assigned and enabled.
             if (MainCommand != null && MainCommand.CanExecute(this))

@@ -161,7 +161,7 @@ namespace Presentation.Controls
 
         private static object CreateObject(string progId)
         {
-            Type type = Type.GetTypeFromProgID(progId);
+            Type type = System.Type.GetTypeFromProgID(progId);
             return Activator.CreateInstance(type);
         }
 

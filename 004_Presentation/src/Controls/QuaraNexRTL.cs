@@ -53,16 +53,16 @@ namespace Presentation.Controls
             ControlTemplate template = new ControlTemplate(typeof(TextBox));
 
             var border = new FrameworkElementFactory(typeof(Border)) { Name = "Border" };
-            border.SetValue(Border.CornerRadiusProperty, new CornerRadius(4));
+            border.SetValue(System.Windows.Controls.Border.CornerRadiusProperty, new CornerRadius(4));
             // ProvideValue(null) yields a template binding that the factory accepts, linking the
             // border to the TextBox's own brush and thickness.
-            border.SetValue(Border.BackgroundProperty,
+            border.SetValue(System.Windows.Controls.Border.BackgroundProperty,
                 new TemplateBindingExtension(Control.BackgroundProperty)
                     .ProvideValue(null));
-            border.SetValue(Border.BorderBrushProperty,
+            border.SetValue(System.Windows.Controls.Border.BorderBrushProperty,
                 new TemplateBindingExtension(Control.BorderBrushProperty)
                     .ProvideValue(null));
-            border.SetValue(Border.BorderThicknessProperty,
+            border.SetValue(System.Windows.Controls.Border.BorderThicknessProperty,
                 new TemplateBindingExtension(Control.BorderThicknessProperty)
                     .ProvideValue(null));
 
@@ -101,9 +101,9 @@ namespace Presentation.Controls
             // Focus changes only the border colour. The thickness stays 1 so the layout does not
             // shift.
             Trigger focusTrigger = new Trigger { Property = UIElement.IsKeyboardFocusedProperty, Value = true };
-            focusTrigger.Setters.Add(new Setter(Border.BorderBrushProperty,
+            focusTrigger.Setters.Add(new Setter(System.Windows.Controls.Border.BorderBrushProperty,
                 new System.Windows.Media.BrushConverter().ConvertFrom("#2563EB") as System.Windows.Media.Brush, "Border"));
-            focusTrigger.Setters.Add(new Setter(Border.BorderThicknessProperty, new Thickness(1), "Border"));
+            focusTrigger.Setters.Add(new Setter(System.Windows.Controls.Border.BorderThicknessProperty, new Thickness(1), "Border"));
             template.Triggers.Add(focusTrigger);
 
             Trigger disabledTrigger = new Trigger { Property = UIElement.IsEnabledProperty, Value = false };

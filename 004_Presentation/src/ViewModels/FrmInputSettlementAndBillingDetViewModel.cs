@@ -1424,7 +1424,7 @@ namespace Presentation.ViewModels
                 typeInts.Add(3);
                 typeInts.Add(10);
                 typeInts.Add(5);
-                if (Controller.Constants.CompSettings.PRODUCTION)
+                if (Controller.Constants.CompanyConfig.production)
                 {
                     typeInts.Add(6);
                     typeInts.Add(7);

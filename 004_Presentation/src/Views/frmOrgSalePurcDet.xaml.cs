@@ -20,6 +20,10 @@ namespace Presentation.Views
 {
     public partial class frmOrgSalePurcDet : Page
     {
+        /// <summary>The XAML's ButtonClick handler of its buttons (written: declared nowhere): the clicked button
+        /// takes the keyboard focus, so its focus stroke shows.</summary>
+        private void BtnFocusStroke(object sender, RoutedEventArgs e) => (sender as UIElement)?.Focus();
+
         /// <summary>
         /// The view model only requests the list; this page resolves the party name and hosts the
         /// list in the nested popup.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Controller.Helpers
 {
-    public static class AccountFieldCatalog
+    public static partial class AccountFieldCatalog
     {
         /// <summary>
         /// Gate is the lock object for this shared static map.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Controller.Helpers
 {
-    public static class AccountFieldDefinitions
+    public static partial class AccountFieldDefinitions
     {
         /// <summary>
         /// Each entry holds a name, a code and a default flag. readonly only stops the field from

@@ -1,6 +1,6 @@
 namespace Controller.Helpers
 {
-    public static class ImportFieldMapper
+    public static partial class ImportFieldMapper
     {
         /// <summary>
         /// Each group reuses the indices 0 to 3, so a constant is only meaningful within its own

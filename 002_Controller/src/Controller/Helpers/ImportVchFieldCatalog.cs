@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Controller.Helpers
 {
-    public static class ImportVchFieldCatalog
+    public static partial class ImportVchFieldCatalog
     {
         /// <summary>
         /// Field kind labels. Matching uses the exact text.

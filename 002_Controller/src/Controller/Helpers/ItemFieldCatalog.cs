@@ -5,7 +5,7 @@ namespace Controller.Helpers
     /// <summary>
     /// Maps item field names to numbers, shared by all threads.
     /// </summary>
-    public static class ItemFieldCatalog
+    public static partial class ItemFieldCatalog
     {
         private static Dictionary<string, int>? cache;
         /// <summary>

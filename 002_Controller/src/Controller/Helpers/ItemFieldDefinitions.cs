@@ -5,7 +5,7 @@ namespace Controller.Helpers
     /// <summary>
     /// Static list of item fields with their number and whether they are shown.
     /// </summary>
-    public static class ItemFieldDefinitions
+    public static partial class ItemFieldDefinitions
     {
         public static readonly IReadOnlyList<(string Name, int Number, bool Visible)> All;
         /// <summary>

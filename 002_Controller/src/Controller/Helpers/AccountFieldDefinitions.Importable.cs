@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Controller.DTOs;
+
+namespace Controller.Helpers
+{
+    /// <summary>
+    /// The importable account fields: the settable plain members of AccountDTO (what AccountService.createAccount saves),
+    /// named ACC_ + the member in UPPER_SNAKE (Name -> ACC_NAME); Code is the member's place. IsDefault marks the name.
+    /// </summary>
+    public static partial class AccountFieldDefinitions
+    {
+        internal static readonly IReadOnlyList<PropertyInfo> Members = ItemFieldDefinitions.ImportableMembers(typeof(AccountDTO));
+
+        static AccountFieldDefinitions()
+        {
+            All = Members.Select((p, i) => ("ACC_" + ImportVchFieldCatalog.ToUpperSnake(p.Name), i, p.Name == "Name")).ToList();
+        }
+
+        public static IReadOnlyList<string> ImportableNames
+        {
+            get { return _names ?? (_names = All.Select(f => f.Name).ToList()); }
+        }
+
+        /// <summary>The AccountDTO member a field name is written to; null for an unknown name.</summary>
+        public static PropertyInfo MemberOf(string fieldName)
+        {
+            if (_aliasMap == null) _aliasMap = All.ToDictionary(f => f.Name, f => f.Code, StringComparer.OrdinalIgnoreCase);
+            return fieldName != null && _aliasMap.TryGetValue(fieldName.Trim(), out int n) ? Members[n] : null;
+        }
+    }
+}

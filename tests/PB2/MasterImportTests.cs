@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.IO;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
+using Controller.Services;
+using Infrastructure.Repositories.EF;
+using NPOI.XSSF.UserModel;
+using Tests.Infrastructure;
+using Xunit;
+
+namespace Tests.PB2
+{
+    /// <summary>Master import from a sheet (frmImportExcel): mapped columns fill the item DTO that ItemService saves.</summary>
+    [Collection("Controller.ServiceRegistry")]
+    public class MasterImportTests
+    {
+        internal static string writeSheet(params string[][] rows)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "pb2-import-" + Path.GetRandomFileName() + ".xlsx");
+            var wb = new XSSFWorkbook();
+            var sh = wb.CreateSheet("Items");
+            for (int r = 0; r < rows.Length; r++)
+            {
+                var row = sh.CreateRow(r);
+                for (int c = 0; c < rows[r].Length; c++) row.CreateCell(c).SetCellValue(rows[r][c]);
+            }
+            using (var fs = File.Create(path)) wb.Write(fs);
+            return path;
+        }
+
+        [Fact]
+        public void TwoItemRowsAreCreatedThenAnExistingOneIsModifiedAndAnUnknownOneRejected()
+        {
+            var db = new InMemoryMasterDbContext();
+            ServiceRegistry.Register<IItemRepository>(new ItemRepository(db));
+            var map = new List<ImportExcelProcessor.Mapping>
+            {
+                new ImportExcelProcessor.Mapping { FieldName = "ITEM_NAME", ExcelColumn = 1 },
+                new ImportExcelProcessor.Mapping { FieldName = "ITEM_SALE_PRICE", ExcelColumn = 2 },
+            };
+            Assert.Contains("ITEM_SALE_PRICE", ItemFieldDefinitions.ImportableNames);
+            var proc = new ImportExcelProcessor();
+
+            string first = writeSheet(new[] { "Name", "Price" }, new[] { "Pen", "12.5" }, new[] { "Ink", "40" });
+            var r1 = proc.Run(6, first, 1, 2, 0, true, false, map, null, "Pcs", null, null, null, null, new ImportExcelProcessor.ImportOptions());
+            Assert.Equal((2, 2, 0), (r1.Processed, r1.Succeeded, r1.Failed));
+            var items = new ItemService();
+            Assert.Equal(12.5, items.getItemByName("Pen").SalePrice);
+            Assert.Equal("Pcs", items.getItemByName("Ink").MainUnit);
+
+            string second = writeSheet(new[] { "Name", "Price" }, new[] { "Pen", "13" }, new[] { "Ruler", "5" });
+            var r2 = proc.Run(6, second, 1, 2, 0, false, true, map, null, null, null, null, null, null, new ImportExcelProcessor.ImportOptions());
+            Assert.Equal((1, 1), (r2.Succeeded, r2.Failed));
+            Assert.Equal(13, items.getItemByName("Pen").SalePrice);
+            Assert.Null(items.getItemByName("Ruler"));
+            Assert.Contains("Row 3", File.ReadAllText(r2.ErrorLogPath));
+        }
+    
+    }
+
+    /// <summary>Voucher import format rules (frmPartyItemCols): field kinds per voucher type, their stored numbers, valid names.</summary>
+    public class ImportVchFormatCatalogTests
+    {
+        [Fact]
+        public void InventoryAndAccountingFormatsOfferTheirOwnKindsAndDefaultsPassTheirOwnValidation()
+        {
+            Assert.True(ImportVchFieldCatalog.IsInventoryPrid(240));     // sales
+            Assert.False(ImportVchFieldCatalog.IsInventoryPrid(247));    // payment
+            Assert.DoesNotContain(ImportVchFieldCatalog.TYPE_ITEM, ImportVchFieldCatalog.AvailableTypes(247));
+            Assert.Equal(10, ImportVchFieldCatalog.TypeToPrsubId("Body Field", false));
+            Assert.Equal("Body Field", ImportVchFieldCatalog.PrsubIdToType(10, false));
+            Assert.Equal("Item Field", ImportVchFieldCatalog.PrsubIdToType(3, true));
+            Assert.True(ImportVchFieldCatalog.IsValidComponentFor(240, "Item Field", "item_name"));
+            Assert.False(ImportVchFieldCatalog.IsValidComponentFor(247, "Item Field", "ITEM_NAME"));
+            Assert.False(ImportVchFieldCatalog.IsValidComponentFor(240, "Item Field", "NO_SUCH_FIELD"));
+            foreach (int prid in new[] { 240, 247 })
+                foreach (var d in ImportVchFieldCatalog.BuildDefaultRows(prid, 0, false, true))
+                    Assert.True(ImportVchFieldCatalog.IsValidComponentFor(prid,
+                        ImportVchFieldCatalog.PrsubIdToType(d.FldType, ImportVchFieldCatalog.IsInventoryPrid(prid)), d.FldName), d.FldName);
+            Assert.Equal(1, ImportFieldMapper.ConversionTypeStr2Num("Main/Alt."));
+        }
+    }
+
+    /// <summary>Voucher import (FrmImportInvVch): rows grouped into vouchers by VCH_NO; a bad row is logged and the user's choice decides.</summary>
+    public class ImportVchEngineTests
+    {
+        [Fact]
+        public void RowsWithABlankVchNoJoinTheVoucherAboveAndAbortStopsAtTheFirstBadVoucher()
+        {
+            string path = MasterImportTests.writeSheet(new[] { "No", "Item", "Qty" }, new[] { "1", "Pen", "two" }, new[] { "", "Ink", "1" }, new[] { "2", "Pad", "x" });
+            global::Controller.DTOs.ImportVchContextDTO ctx() => new global::Controller.DTOs.ImportVchContextDTO
+            {
+                FilePath = path, SheetNo = 1, StartRow = 2, VchType = 9, AddVouchers = true,
+                HeaderFields = { new global::Controller.DTOs.FormatFieldMapping { FieldName = "VCH_NO", ExcelColLetter = "A" } },
+                BodyFields = { new global::Controller.DTOs.FormatFieldMapping { FieldName = "ITEM_NAME", ExcelColLetter = "B" },
+                               new global::Controller.DTOs.FormatFieldMapping { FieldName = "QTY", ExcelColLetter = "C" } },
+            };
+            var skip = new ImportVchEngine(null, null, null, p => ErrorChoice.Skip).Run(ctx());
+            Assert.Equal((3, 2, 2, 3), (skip.RowsRead, skip.ProcessedCount, skip.ErrorCount, skip.RowsFailed));
+            Assert.Contains("Row 4", skip.ErrorLogEntries[1]);
+            Assert.Contains("QTY", skip.ErrorLogEntries[1]);
+
+            var abort = new ImportVchEngine(null, null, null, p => ErrorChoice.AbortImport).Run(ctx());
+            Assert.Equal((1, 1), (abort.ProcessedCount, abort.ErrorCount));
+        }
+    }
+}
