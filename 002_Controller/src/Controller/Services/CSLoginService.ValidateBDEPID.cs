@@ -41,36 +41,49 @@ namespace Controller.Services
         {
             uid = 0; serviceUrl = ""; errMsg = ""; linkedToOtherComp = false; linkedCompName = ""; csProvider = 0;
             lastExportTime = DateTime.MinValue; lastExportResult = 0;
+            var r = requestBDEPIDCheck<ValidateBDEPIDResponse>(msgToUser, out errMsg);
+            if (r == null) return false;
+            uid = r.UID;
+            serviceUrl = r.ServiceURL ?? "";
+            linkedToOtherComp = r.LinkedToOtherCompany;
+            linkedCompName = r.LinkedCompanyName ?? "";
+            csProvider = r.CSProvider;
+            lastExportTime = r.LastExportTime;
+            lastExportResult = r.LastExportResult;
+            return true;
+        }
+
+        /// <summary>
+        /// Asks the cloud-sync login service (ApiConfig, ApiServiceType.CSLogin) to check the company's BDEP ID and
+        /// password (CompSettings.BdepID / BdepPwd); the answer when it accepts them, else null with the reason in
+        /// errMsg (led by msgToUser when given): no BDEP ID, the service refused it, or it could not be reached.
+        /// </summary>
+        private T requestBDEPIDCheck<T>(string msgToUser, out string errMsg) where T : ValidateBDEPIDResponse
+        {
+            errMsg = "";
             string lead = string.IsNullOrWhiteSpace(msgToUser) ? "" : msgToUser.Trim() + " ";
             if (string.IsNullOrWhiteSpace(CompSettings.BdepID))
             {
                 errMsg = lead + "BDEP ID is not configured for the company.";
-                return false;
+                return null;
             }
             try
             {
                 var body = new { SC = BDEPConstants.SC_CS_VALIDATE_BDEP_ID, BDEPID = CompSettings.BdepID.Trim(), Pwd = CompSettings.BdepPwd ?? "" };
-                var response = Task.Run(() => ValidateClient.PostAsync<ValidateBDEPIDResponse>(
+                var response = Task.Run(() => ValidateClient.PostAsync<T>(
                     ApiConfig.getUrl(ApiServiceType.CSLogin), ApiServiceType.CSLogin, body)).GetAwaiter().GetResult();
                 var r = response?.body;
                 if (response == null || response.statusCode != HttpStatusCode.OK || r == null || !r.Valid)
                 {
                     errMsg = lead + (string.IsNullOrWhiteSpace(r?.Message) ? "Invalid BDEP ID for Cloud Sync." : r.Message);
-                    return false;
+                    return null;
                 }
-                uid = r.UID;
-                serviceUrl = r.ServiceURL ?? "";
-                linkedToOtherComp = r.LinkedToOtherCompany;
-                linkedCompName = r.LinkedCompanyName ?? "";
-                csProvider = r.CSProvider;
-                lastExportTime = r.LastExportTime;
-                lastExportResult = r.LastExportResult;
-                return true;
+                return r;
             }
             catch (Exception ex)
             {
                 errMsg = lead + "Cloud Sync login service could not be reached: " + ex.Message;
-                return false;
+                return null;
             }
         }
     }

@@ -25,39 +25,22 @@ namespace Controller.Services
             ref string linkedCompName, ref int csProvider, ref DateTime lastExportTime, ref DateTime lastIncrUploadTime,
             ref int extProvider, string msgToUser)
         {
-            string lead = string.IsNullOrWhiteSpace(msgToUser) ? "" : msgToUser.Trim() + " ";
-            if (string.IsNullOrWhiteSpace(CompSettings.BdepID))
+            var r = requestBDEPIDCheck<ValidateBDEPIDIncrResponse>(msgToUser, out string err);
+            if (r == null)
             {
-                errMsg = lead + "BDEP ID is not configured for the company.";
+                errMsg = err;
                 return false;
             }
-            try
-            {
-                var body = new { SC = BDEPConstants.SC_CS_VALIDATE_BDEP_ID, BDEPID = CompSettings.BdepID.Trim(), Pwd = CompSettings.BdepPwd ?? "" };
-                var response = Task.Run(() => ValidateClient.PostAsync<ValidateBDEPIDIncrResponse>(
-                    ApiConfig.getUrl(ApiServiceType.CSLogin), ApiServiceType.CSLogin, body)).GetAwaiter().GetResult();
-                var r = response?.body;
-                if (response == null || response.statusCode != HttpStatusCode.OK || r == null || !r.Valid)
-                {
-                    errMsg = lead + (string.IsNullOrWhiteSpace(r?.Message) ? "Invalid BDEP ID for Cloud Sync." : r.Message);
-                    return false;
-                }
-                uid = r.UID;
-                serviceUrl = r.ServiceURL ?? "";
-                linkedToOtherComp = r.LinkedToOtherCompany;
-                linkedCompName = r.LinkedCompanyName ?? "";
-                csProvider = r.CSProvider;
-                lastExportTime = r.LastExportTime;
-                lastIncrUploadTime = r.LastIncrUploadTime;
-                extProvider = r.ExtProvider;
-                errMsg = "";
-                return true;
-            }
-            catch (Exception ex)
-            {
-                errMsg = lead + "Cloud Sync login service could not be reached: " + ex.Message;
-                return false;
-            }
+            uid = r.UID;
+            serviceUrl = r.ServiceURL ?? "";
+            linkedToOtherComp = r.LinkedToOtherCompany;
+            linkedCompName = r.LinkedCompanyName ?? "";
+            csProvider = r.CSProvider;
+            lastExportTime = r.LastExportTime;
+            lastIncrUploadTime = r.LastIncrUploadTime;
+            extProvider = r.ExtProvider;
+            errMsg = "";
+            return true;
         }
     }
 }
