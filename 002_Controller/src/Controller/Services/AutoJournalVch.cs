@@ -4,6 +4,7 @@ using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Interfaces;
 
 namespace Controller.Services
 {
@@ -42,6 +43,25 @@ namespace Controller.Services
                 dto.AccEntries.Add(new AccDetail { SrNo = ++sr, AccountName = l.acc, AmountType = l.drCr, AmtMainCur = Math.Round(l.amt, 2), Date = date, ShortNar = narration });
             dto.Amount = dto.AccEntries.Where(a => a.AmountType == DR).Sum(a => a.AmtMainCur);
             return dto;
+        }
+
+        /// <summary>
+        /// Whether to save the row's voucher. When a voucher of the type, series and date between the two accounts
+        /// was already made, the user's answer (resolveDuplicate, or the "all" answer kept in always) decides: skip
+        /// it (false) or save over it (true, with modify set and vchCode that voucher's code); no answer skips.
+        /// </summary>
+        internal static bool saveOverExisting(IInvoiceRepository repo, DateTime date, int vchType, int seriesCode, long accCode,
+            long rowAccCode, string name, Func<string, InterestVoucherService.DuplicateChoice> resolveDuplicate,
+            ref InterestVoucherService.DuplicateChoice? always, out long vchCode, out bool modify)
+        {
+            vchCode = 0;
+            modify = false;
+            if (repo == null || !repo.interestVchExist(ref vchCode, date, vchType, seriesCode, accCode, rowAccCode)) return true;
+            var choice = always ?? (resolveDuplicate != null ? resolveDuplicate(name) : InterestVoucherService.DuplicateChoice.Skip);
+            if (choice == InterestVoucherService.DuplicateChoice.OverwriteAll || choice == InterestVoucherService.DuplicateChoice.SkipAll) always = choice;
+            if (choice == InterestVoucherService.DuplicateChoice.Skip || choice == InterestVoucherService.DuplicateChoice.SkipAll) return false;
+            modify = true;
+            return true;
         }
     }
 }

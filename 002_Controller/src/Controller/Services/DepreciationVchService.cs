@@ -41,15 +41,8 @@ namespace Controller.Services
                 onProgress?.Invoke(i + 1, dataCol.Count, asset);
                 if (amt == 0 || string.IsNullOrEmpty(asset)) continue;
                 posMaster = asset;
-                long vchCode = 0;
-                bool modify = false;
-                if (repo != null && repo.interestVchExist(ref vchCode, header.Date1, VoucherConstants.JOURNAL, seriesCode, depAccCode, AutoJournalVch.rowAccCode(row)))
-                {
-                    var choice = always ?? (resolveDuplicate != null ? resolveDuplicate(asset) : InterestVoucherService.DuplicateChoice.Skip);
-                    if (choice == InterestVoucherService.DuplicateChoice.OverwriteAll || choice == InterestVoucherService.DuplicateChoice.SkipAll) always = choice;
-                    if (choice == InterestVoucherService.DuplicateChoice.Skip || choice == InterestVoucherService.DuplicateChoice.SkipAll) continue;
-                    modify = true;
-                }
+                if (!AutoJournalVch.saveOverExisting(repo, header.Date1, VoucherConstants.JOURNAL, seriesCode, depAccCode, AutoJournalVch.rowAccCode(row), asset, resolveDuplicate, ref always,
+                    out long vchCode, out bool modify)) continue;
                 InvoiceDTO vch = AutoJournalVch.journal(header.S1, header.Date1, header.S8,
                     (header.S2, AutoJournalVch.DR, amt), (asset, AutoJournalVch.CR, amt));
                 string err = "";

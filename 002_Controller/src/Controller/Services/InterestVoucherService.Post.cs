@@ -42,15 +42,8 @@ namespace Controller.Services
                 bool receivable = amt > 0;
                 string intAcc = receivable ? header.S2 : header.S3;
                 long intAccCode = MasterHelper.MasterName2CodeIfExist(intAcc ?? "", (int)MasterType.Account);
-                long vchCode = 0;
-                bool modify = false;
-                if (repo != null && repo.interestVchExist(ref vchCode, header.Date1, VoucherConstants.JOURNAL, seriesCode, intAccCode, AutoJournalVch.rowAccCode(row)))
-                {
-                    DuplicateChoice choice = always ?? (resolveDuplicate != null ? resolveDuplicate(party) : DuplicateChoice.Skip);
-                    if (choice == DuplicateChoice.OverwriteAll || choice == DuplicateChoice.SkipAll) always = choice;
-                    if (choice == DuplicateChoice.Skip || choice == DuplicateChoice.SkipAll) continue;
-                    modify = true;
-                }
+                if (!AutoJournalVch.saveOverExisting(repo, header.Date1, VoucherConstants.JOURNAL, seriesCode, intAccCode, AutoJournalVch.rowAccCode(row), party, resolveDuplicate, ref always,
+                    out long vchCode, out bool modify)) continue;
                 amt = Math.Abs(amt);
                 InvoiceDTO vch;
                 if (receivable)

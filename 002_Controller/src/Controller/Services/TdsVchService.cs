@@ -43,15 +43,8 @@ namespace Controller.Services
                 string party = AutoJournalVch.rowAccName(row);
                 onProgress?.Invoke(i + 1, dataCol.Count, party);
                 if (amt == 0 || string.IsNullOrEmpty(party)) continue;
-                long vchCode = 0;
-                bool modify = false;
-                if (repo != null && repo.interestVchExist(ref vchCode, args.Date1, vchType, seriesCode, accCode, AutoJournalVch.rowAccCode(row)))
-                {
-                    var choice = always ?? (resolveDuplicate != null ? resolveDuplicate(party) : InterestVoucherService.DuplicateChoice.Skip);
-                    if (choice == InterestVoucherService.DuplicateChoice.OverwriteAll || choice == InterestVoucherService.DuplicateChoice.SkipAll) always = choice;
-                    if (choice == InterestVoucherService.DuplicateChoice.Skip || choice == InterestVoucherService.DuplicateChoice.SkipAll) continue;
-                    modify = true;
-                }
+                if (!AutoJournalVch.saveOverExisting(repo, args.Date1, vchType, seriesCode, accCode, AutoJournalVch.rowAccCode(row), party, resolveDuplicate, ref always,
+                    out long vchCode, out bool modify)) continue;
                 bool partyDr = amt > 0;
                 amt = Math.Abs(amt);
                 InvoiceDTO vch = AutoJournalVch.journal(args.S1, args.Date1, args.S8,
