@@ -237,26 +237,10 @@ namespace Controller.Authorization.AuthServices
             Dictionary<int, Dictionary<int, UserBackDateDTO>> backDatePermissions, Dictionary<int, Dictionary<int, UserMasterControlsDTO>> masterControls,
             bool updatePassword, int mode, UserConfigurationDTO configuration, string busyPassword, bool commit, ref string responseMsg)
         {
-            if (profile == null || string.IsNullOrWhiteSpace(profile.userName))
-            {
-                responseMsg = "User name cannot be blank.";
-                return false;
-            }
+            var saved = saveUserProfile(profile, false, mode, updatePassword, busyPassword, true, configuration, ref responseMsg);
+            if (saved == null) return false;
             bool asNew = mode != 2;
-            var stored = asNew ? null : _userRepository.getUserProfileByUserName(profile.userName, out _);
-            var entity = copied<UserProfileEntity>(profile);
-            entity.isSuperUser = false;
-            string plain = string.IsNullOrEmpty(busyPassword) ? profile.password : busyPassword;
-            entity.password = asNew || updatePassword || stored == null
-                ? (string.IsNullOrEmpty(plain) ? plain : new PasswordService().hashPassword(plain.ToUpper()))
-                : stored.password;
-
-            var saved = _userRepository.saveUserProfile(entity, asNew, asNew ? 0 : (stored?.userId ?? profile.userId), out string err, true, configuration, stored?.userName ?? "");
-            if (saved == null)
-            {
-                responseMsg = err;
-                return false;
-            }
+            string err;
             int id = saved.userId;
 
             var generalRow = copied<UserGeneralRightsEntity>(general ?? new UserGeneralPermissionsDTO());

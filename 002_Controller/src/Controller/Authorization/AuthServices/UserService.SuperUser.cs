@@ -29,26 +29,10 @@ namespace Controller.Authorization.AuthServices
         public bool createSuperUser(UserConfigurationDTO configuration, int mode, bool updatePassword, string busyPassword, bool commit, ref string responseMsg)
         {
             var profile = configuration?.userProfile;
-            if (profile == null || string.IsNullOrWhiteSpace(profile.userName))
-            {
-                responseMsg = "User name cannot be blank.";
-                return false;
-            }
+            var saved = saveUserProfile(profile, true, mode, updatePassword, busyPassword, commit, configuration, ref responseMsg);
+            if (saved == null) return false;
             bool asNew = mode != 2;
-            var stored = asNew ? null : _userRepository.getUserProfileByUserName(profile.userName, out _);
-            var entity = copied<UserProfileEntity>(profile);
-            entity.isSuperUser = true;
-            string plain = string.IsNullOrEmpty(busyPassword) ? profile.password : busyPassword;
-            entity.password = asNew || updatePassword || stored == null
-                ? (string.IsNullOrEmpty(plain) ? plain : new PasswordService().hashPassword(plain.ToUpper()))
-                : stored.password;
-
-            var saved = _userRepository.saveUserProfile(entity, asNew, asNew ? 0 : (stored?.userId ?? profile.userId), out string err, commit, configuration, stored?.userName ?? "");
-            if (saved == null)
-            {
-                responseMsg = err;
-                return false;
-            }
+            string err;
             var general = copied<UserGeneralRightsEntity>(configuration.generalPermissions ?? new UserGeneralPermissionsDTO());
             general.UserId = saved.userId;
             if (!_userRepository.saveUserGeneralPermissions(saved.userId, general, out err))
@@ -58,6 +42,33 @@ namespace Controller.Authorization.AuthServices
             }
             responseMsg = asNew ? "Super User created successfully." : "Super User modified successfully.";
             return true;
+        }
+
+        /// <summary>
+        /// Saves a user's profile for createSubUser / createSuperUser: new (mode 1) or over the stored one (mode 2),
+        /// marked super user or not. A new user's password, or a modified user's when updatePassword is set, is
+        /// stored hashed from busyPassword (else the profile's). Null with the reason in responseMsg.
+        /// </summary>
+        private UserProfileEntity saveUserProfile(UserProfileDTO profile, bool superUser, int mode, bool updatePassword, string busyPassword,
+            bool commit, UserConfigurationDTO configuration, ref string responseMsg)
+        {
+            if (profile == null || string.IsNullOrWhiteSpace(profile.userName))
+            {
+                responseMsg = "User name cannot be blank.";
+                return null;
+            }
+            bool asNew = mode != 2;
+            var stored = asNew ? null : _userRepository.getUserProfileByUserName(profile.userName, out _);
+            var entity = copied<UserProfileEntity>(profile);
+            entity.isSuperUser = superUser;
+            string plain = string.IsNullOrEmpty(busyPassword) ? profile.password : busyPassword;
+            entity.password = asNew || updatePassword || stored == null
+                ? (string.IsNullOrEmpty(plain) ? plain : new PasswordService().hashPassword(plain.ToUpper()))
+                : stored.password;
+
+            var saved = _userRepository.saveUserProfile(entity, asNew, asNew ? 0 : (stored?.userId ?? profile.userId), out string err, commit, configuration, stored?.userName ?? "");
+            if (saved == null) responseMsg = err;
+            return saved;
         }
     }
 }
