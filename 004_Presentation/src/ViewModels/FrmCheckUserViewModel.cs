@@ -240,8 +240,10 @@ namespace Presentation.ViewModels
                 if (user != null)
                 {
                     // The list entry is removed once the service reports it saved, whether or not
-                    // authentication failed.
-                    UserMapDTO authResult = new UserService().mapUsers(new List<UserProfileDTO> { user }, true);
+                    // authentication failed. The typed password goes with the user: the service checks
+                    // it, or stores its hash at the user's first login.
+                    var typed = new UserProfileDTO { userId = user.userId, userName = user.userName, password = Password, isSuperUser = user.isSuperUser };
+                    UserMapDTO authResult = new UserService().mapUsers(new List<UserProfileDTO> { typed }, true);
 
                     if (authResult.userSaved)
                     {

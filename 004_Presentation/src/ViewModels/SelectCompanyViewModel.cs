@@ -674,11 +674,10 @@ namespace Presentation.ViewModels
 
                 if (_authEnabled)
                 {
-                    // In the sync path users are mapped and _userList is cleared, so the login
-                    // request and the CompanySelected event carry an empty list; the login prompt
-                    // depends on getUserList returning any names.
+                    // In the sync path users are mapped first, so the login prompt depends on
+                    // getUserList returning any names; the login request still carries the engine's
+                    // users, whose first login stores the password typed (the engine gives none).
                     userService.mapUsers(_userList);
-                    _userList.Clear();
                     existingusers = userService.getUserList();
                 }
 

@@ -18,8 +18,11 @@ namespace Controller.Authorization.AuthServices
 
         /// <summary>
         /// Adds to the company's user store each given user it does not hold yet (the password is
-        /// stored hashed). With verifyPassword, a user already in the store must give its password
-        /// (compared upper-cased, as at login); a mismatch sets authFailed and stops the mapping.
+        /// stored hashed). With verifyPassword the users carry the password typed at login: a user
+        /// already in the store must give its password (compared upper-cased, as at login), and a
+        /// mismatch sets authFailed and stops the mapping; at a user's first login (not stored yet, or
+        /// stored without a password, as the engine's users are mapped: the engine does not give their
+        /// passwords) the typed password becomes the user's password.
         /// </summary>
         public UserMapDTO mapUsers(List<UserProfileDTO> users, bool verifyPassword = false)
         {
@@ -34,7 +37,13 @@ namespace Controller.Authorization.AuthServices
                     if (!verifyPassword)
                         continue;
                     UserProfileEntity stored = _userRepository.getUserProfileByUserName(user.userName, out string _);
-                    if (stored != null && !passService.verifyPassword((user.password ?? "").ToUpper(), stored.password))
+                    if (stored != null && string.IsNullOrEmpty(stored.password) && !string.IsNullOrEmpty(user.password))
+                    {
+                        stored.password = passService.hashPassword(user.password.ToUpper());
+                        _userRepository.updateUserPassword(stored);
+                        result.userSaved = true;
+                    }
+                    else if (stored != null && !passService.verifyPassword((user.password ?? "").ToUpper(), stored.password))
                     {
                         result.authFailed = true;
                         result.errorMessage = "Invalid Password.";

@@ -47,7 +47,9 @@ namespace Controller.Authorization.AuthServices
         /// <summary>
         /// Saves a user's profile for createSubUser / createSuperUser: new (mode 1) or over the stored one (mode 2),
         /// marked super user or not. A new user's password, or a modified user's when updatePassword is set, is
-        /// stored hashed from busyPassword (else the profile's). Null with the reason in responseMsg.
+        /// stored hashed from busyPassword (else the profile's); a modified user keeps its stored password
+        /// otherwise, renamed or not (it is found by its id, under its old name). Null with the reason in
+        /// responseMsg.
         /// </summary>
         private UserProfileEntity saveUserProfile(UserProfileDTO profile, bool superUser, int mode, bool updatePassword, string busyPassword,
             bool commit, UserConfigurationDTO configuration, ref string responseMsg)
@@ -58,7 +60,7 @@ namespace Controller.Authorization.AuthServices
                 return null;
             }
             bool asNew = mode != 2;
-            var stored = asNew ? null : _userRepository.getUserProfileByUserName(profile.userName, out _);
+            var stored = asNew ? null : storedProfile(profile);
             var entity = copied<UserProfileEntity>(profile);
             entity.isSuperUser = superUser;
             string plain = string.IsNullOrEmpty(busyPassword) ? profile.password : busyPassword;
@@ -69,6 +71,21 @@ namespace Controller.Authorization.AuthServices
             var saved = _userRepository.saveUserProfile(entity, asNew, asNew ? 0 : (stored?.userId ?? profile.userId), out string err, commit, configuration, stored?.userName ?? "");
             if (saved == null) responseMsg = err;
             return saved;
+        }
+
+        /// <summary>
+        /// The stored profile a modified user is saved over: the one with its id (under the old name when
+        /// the user is being renamed), else the one of its name.
+        /// </summary>
+        private UserProfileEntity storedProfile(UserProfileDTO profile)
+        {
+            if (profile.userId <= 0) return _userRepository.getUserProfileByUserName(profile.userName, out _);
+            foreach (string name in _userRepository.getUserList())
+            {
+                var user = _userRepository.getUserProfileByUserName(name, out _);
+                if (user != null && user.userId == profile.userId) return user;
+            }
+            return null;
         }
     }
 }

@@ -59,6 +59,7 @@ namespace Controller.Authorization.AuthServices
             }
             profile.password = new PasswordService().hashPassword(newPassword);
             _userRepository.updateUserPassword(profile);
+            message = "Password changed successfully.";
             return true;
         }
 
