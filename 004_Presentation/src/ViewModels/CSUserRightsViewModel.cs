@@ -7,6 +7,8 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Controller.DTOs;
 using Controller.Constants;
+using Controller.Helpers;
+using Presentation.Services;
 
 namespace Presentation.ViewModels
 {
@@ -505,12 +507,38 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Values are not checked or copied here; the caller reads EntryDone and then GetData.
+        /// In a popup, values are not checked or copied here; the caller reads EntryDone and then
+        /// GetData. Opened from the menu, the rights are saved to the cloud-sync user loaded by
+        /// loadOwnUser, through the same user repository the mobile user form saves with.
         /// </summary>
         private void save(object obj)
         {
+            if (!IsPopupMode)
+            {
+                string errMsg = _ownUserError ?? "";
+                if (_ownUserError != null || !MobileUserHelper.SaveCloudSyncUser(2, _originalDto?.UserName, GetData(), ref errMsg))
+                {
+                    PopupService.Instance.ShowError("Failure", string.IsNullOrEmpty(errMsg) ? "User rights could not be saved." : errMsg);
+                    return;
+                }
+                PopupService.Instance.ShowSuccess("Success", "User rights saved successfully.");
+            }
             EntryDone = true;
             CloseAction?.Invoke();
+        }
+
+        private string _ownUserError;
+
+        /// <summary>
+        /// Opened from the menu: loads the rights of the cloud-sync user of the logged-in user's name;
+        /// when there is none, save reports it and writes nothing.
+        /// </summary>
+        public void loadOwnUser()
+        {
+            string errMsg = "";
+            CloudSyncUserDTO dto = MobileUserHelper.LoadCloudSyncUser(GlobalVars.currUser ?? "", ref errMsg);
+            if (!string.IsNullOrEmpty(errMsg)) { _ownUserError = errMsg; return; }
+            SetData(dto);
         }
 
         /// <summary>

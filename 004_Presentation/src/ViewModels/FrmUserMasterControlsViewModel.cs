@@ -178,9 +178,9 @@ namespace Presentation.ViewModels
     };
 
             // A dictionary passed in is used directly, not copied, so changes show up in the
-            // caller's instance.
-            MasterControlDictionary = existingDictionary ??
-                                     new Dictionary<int, Dictionary<int, UserMasterControlsDTO>>();
+            // caller's instance. Opened from the menu (no dictionary), the screen edits the
+            // logged-in user's stored master controls, and Save writes them back.
+            MasterControlDictionary = existingDictionary ?? loadOwnUserControls();
             // Nodes must exist before loadTreeView fills in their series and removes types that
             // have none.
             initializeVoucherTypeNodes(voucherTypeList);
@@ -347,8 +347,30 @@ namespace Presentation.ViewModels
 
         private void saveExecute(object obj)
         {
+            if (_ownUserName != null)
+            {
+                var userService = new Controller.Authorization.AuthServices.UserService();
+                if (!userService.saveUserMasterControls(_ownUserName, MasterControlDictionary, out string errMsg))
+                {
+                    PopupService.Instance.ShowError("Failure", string.IsNullOrEmpty(errMsg) ? "Master controls could not be saved." : errMsg);
+                    return;
+                }
+                // The running session reads the saved controls at once.
+                new Controller.Authorization.AuthServices.LoginService().switchUserContext(_ownUserName, userService.checkIfAuthEnabledInBusy());
+                PopupService.Instance.ShowSuccess("Success", "Master controls saved successfully.");
+            }
                RequestClose?.Invoke(this, EventArgs.Empty);
 
+        }
+
+        /// <summary>The logged-in user whose controls the screen edits when opened from the menu.</summary>
+        private string _ownUserName;
+
+        private Dictionary<int, Dictionary<int, UserMasterControlsDTO>> loadOwnUserControls()
+        {
+            _ownUserName = Controller.Constants.GlobalVars.currUser ?? "";
+            string password = null;
+            return new Controller.Authorization.AuthServices.UserService().loadSubUserConfiguration(_ownUserName, ref password).masterControlPermisssions;
         }
 
 

@@ -21,6 +21,7 @@ namespace Presentation.Views
             attachTheme();
 
             vm = new CSUserRightsViewModel();
+            vm.loadOwnUser();
             this.DataContext = vm;
 
             InitializeControls();

@@ -227,6 +227,18 @@ namespace Controller.Authorization.AuthServices
         }
 
         /// <summary>
+        /// Replaces the master controls of a stored user (the master-control screen opened from the menu);
+        /// false with the reason in errMsg when the user is not stored or the store refuses.
+        /// </summary>
+        public bool saveUserMasterControls(string userName, Dictionary<int, Dictionary<int, UserMasterControlsDTO>> masterControls, out string errMsg)
+        {
+            UserProfileEntity profile = _userRepository.getUserProfileByUserName(userName, out errMsg);
+            if (profile == null) return false;
+            return _userRepository.saveUserPermissions(null, profile.userId, null, null, null, null, null, null,
+                masterControlRows(profile.userId, masterControls).ToList(), out errMsg);
+        }
+
+        /// <summary>
         /// Creates (mode 1) or modifies (mode 2) a sub-user with all its rights. A new user's password, or a
         /// modified user's when updatePassword is set, is stored hashed from busyPassword (else the profile's).
         /// False with the reason in responseMsg.
