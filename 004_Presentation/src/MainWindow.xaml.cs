@@ -2,6 +2,8 @@
 // hands its frame to NavigationService, lets MainWindowViewModel open the first page, and holds the
 // licence state the activation screens and the licence page publish.
 using System;
+using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -67,7 +69,7 @@ namespace Presentation
 
         #region Licence state
 
-        /// <summary>Checks this machine's licence with the licence server and publishes it; a demo registration counts when there is none.</summary>
+        /// <summary>Checks this machine's licence with the licence server and publishes it; a demo whose day is still running counts when there is none.</summary>
         private static async System.Threading.Tasks.Task loadLicenseStateAsync()
         {
             try
@@ -87,7 +89,7 @@ namespace Presentation
 
             if (GlobalVars.LicenseInfo == null || !GlobalVars.LicenseInfo.IsValid)
             {
-                try { GlobalVars.DEMO_COPY = DemoRegistryMarker.IsRegistered(); } catch { GlobalVars.DEMO_COPY = false; }
+                try { GlobalVars.DEMO_COPY = DemoRegistryMarker.IsDemoRunning(); } catch { GlobalVars.DEMO_COPY = false; }
             }
         }
 
@@ -119,17 +121,33 @@ namespace Presentation
                 Status = valid ? "Active" : "Expired"
             };
             GlobalVars.DEMO_COPY = demoMode;
+            // The licence-gated menus and options follow the features of a licence in force; none otherwise.
+            if (valid && !demoMode)
+                FeatureGate.Load(cache.Features?.Select(f => new FeatureInfoDTO
+                {
+                    Feature_Str = f.Code,
+                    Feature_Nm = f.Name,
+                    Activate = f.Enabled && !(DateTime.TryParseExact(f.ValidUntil, "dd-MMM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime until) && until.Date < DateTime.Today)
+                }));
+            else
+                FeatureGate.Clear();
         }
 
+        /// <summary>
+        /// The licence is no longer in force: it is dropped with its features, and the program runs as a demo
+        /// only while a registered demo's day is still running.
+        /// </summary>
         public static void ClearLicenseGlobalsToDemo()
         {
             GlobalVars.LicenseInfo = null;
-            GlobalVars.DEMO_COPY = true;
+            FeatureGate.Clear();
+            try { GlobalVars.DEMO_COPY = DemoRegistryMarker.IsDemoRunning(); } catch { GlobalVars.DEMO_COPY = false; }
         }
 
         /// <summary>
         /// Reads the licence row the store now holds into the context, publishes it, and rechecks it with
-        /// the licence server every hour; a refusal drops the program back to demo.
+        /// the licence server every hour; a refusal drops the licence and, unless a demo's day is still
+        /// running, locks the program behind the activation page.
         /// </summary>
         public static void AdoptLicenseStateForHeartbeat(LicenseContext ctx, string appPath, CompInfoBackend backend, string connectionString)
         {
@@ -148,7 +166,15 @@ namespace Presentation
                     if (result == ManualRevalidateResult.Success && ctx.Cache != null)
                         PublishLicenseToGlobalVars(ctx.Cache, demoMode: false);
                     else if (result == ManualRevalidateResult.ServerRefused || result == ManualRevalidateResult.InvalidLicenseFile)
+                    {
                         ClearLicenseGlobalsToDemo();
+                        if (RequiresActivation())
+                        {
+                            heartbeatTimer?.Stop();
+                            ActivationOpenedInApp = false;
+                            ShowActivationPage(new frmActivate());
+                        }
+                    }
                 }
                 catch { }
             };
