@@ -1,5 +1,8 @@
+using Heimdall.Licensing;
 using Presentation.Commands;
 using Presentation.Helpers;
+using PopupService = Presentation.Services.PopupService;
+using DemoRegistryMarker = Presentation.Services.DemoRegistryMarker;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -11,7 +14,8 @@ namespace Presentation.ViewModels
 {
     /// <summary>
     /// OTP step of trial activation. Mobile and PinCode repeat the activation form's fields but are
-    /// separate copies, and nothing in this class fills them in.
+    /// separate copies (the demo activation form fills them in when it opens this step). The OTP is
+    /// sent and checked by the licence server; only a confirmed OTP registers the demo.
     /// </summary>
     public class FrmDemoActivationOTPViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
@@ -36,14 +40,66 @@ namespace Presentation.ViewModels
             };
         }
 
-        private void executeResendOTP()
+        private readonly LicenseApiClient _api = new LicenseApiClient();
+        private string _tokenId;
+
+        /// <summary>Asks the licence server to send the demo OTP to Mobile; its refusal is shown.</summary>
+        private async void executeResendOTP()
         {
-            MessageBox.Show("Resend OTP clicked");
+            if (!string.IsNullOrEmpty(this[nameof(Mobile)] ?? this[nameof(PinCode)]))
+            {
+                PopupService.Instance.ShowError("Invalid Data", this[nameof(Mobile)] ?? this[nameof(PinCode)]);
+                return;
+            }
+            ApiResponse response = await _api.SendOtpAsync(Mobile.Trim(), "", false);
+            if (response.IsNetworkError)
+            {
+                PopupService.Instance.ShowError("Connection Error", "Could not reach the server. Please check your internet connection.");
+                return;
+            }
+            if (!response.Success)
+            {
+                PopupService.Instance.ShowError("Could not send OTP", response.ErrorMessage ?? "Please try again in a moment.");
+                return;
+            }
+            _tokenId = response.GetString("tokenId");
+            ResendTimerText = "OTP sent to " + Mobile.Trim() + ".";
         }
 
-        private void executeValidateOTP()
+        /// <summary>
+        /// Has the licence server check the OTP; once it confirms, the demo is registered on this
+        /// machine, as the start-up activation's demo is.
+        /// </summary>
+        private async void executeValidateOTP()
         {
-            MessageBox.Show("Validate OTP clicked");
+            string error = this[nameof(Mobile)] ?? this[nameof(PinCode)] ?? this[nameof(MobileOTP)];
+            if (error != null)
+            {
+                PopupService.Instance.ShowError("Invalid Data", error);
+                return;
+            }
+            ApiResponse response = await _api.VerifyOtpAsync(_tokenId, MobileOTP.Trim(), "");
+            if (response.IsNetworkError)
+            {
+                PopupService.Instance.ShowError("Connection Error", "Could not reach the server. Please check your internet connection.");
+                return;
+            }
+            if (!response.Success)
+            {
+                PopupService.Instance.ShowError("Invalid OTP", response.ErrorMessage ?? "OTP is incorrect or has expired.");
+                return;
+            }
+            try
+            {
+                DemoRegistryMarker.Write(Mobile.Trim(), PinCode.Trim());
+            }
+            catch (System.Exception ex)
+            {
+                PopupService.Instance.ShowError("Demo Activation Failed", "Could not save demo registration: " + ex.Message);
+                return;
+            }
+            Controller.Constants.GlobalVars.DEMO_COPY = true;
+            PopupService.Instance.ShowSuccess("Demo Activated", "The demo runs on this machine for one day.");
         }
 
         /// <summary>

@@ -104,9 +104,31 @@ namespace Presentation.ViewModels
             navigationService.NavigateTo(new frmComCodeDesc());
         }
 
+        /// <summary>
+        /// The key goes through the activation screens (key check with the licence server, then its OTP);
+        /// the trial opens the demo's OTP step with the mobile and pin code, and sends the OTP.
+        /// </summary>
         private void openDemoActivation()
         {
-            navigationService.NavigateTo(new frmDemoActivation(null, null));
+            frmDemoActivation page = null;
+            page = new frmDemoActivation(
+                onActivateLicense: () =>
+                {
+                    MainWindow.ActivationOpenedInApp = true;
+                    new frmActivateViewModel { LicenseKey = (page.DataContext as frmDemoActivationViewModel)?.ActivationKey }
+                        .ActivateLicenseCommand.Execute(null);
+                },
+                onActivateTrial: () =>
+                {
+                    var form = (frmDemoActivationViewModel)page.DataContext;
+                    var otpPage = new FrmDemoActivationOTP();
+                    var otp = (FrmDemoActivationOTPViewModel)otpPage.DataContext;
+                    otp.Mobile = form.Mobile;
+                    otp.PinCode = form.PinCode;
+                    navigationService.NavigateTo(otpPage);
+                    otp.ResendOTPCommand.Execute(null);
+                });
+            navigationService.NavigateTo(page);
         }
 
         private void openDemoActivationOTP()

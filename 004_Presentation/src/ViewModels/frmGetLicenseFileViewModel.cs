@@ -1,5 +1,7 @@
+using Heimdall.Licensing;
 using Presentation.Commands;
 using Presentation.Helpers;
+using Presentation.Services;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -9,7 +11,8 @@ namespace Presentation.ViewModels
 {
     /// <summary>
     /// View model for requesting a license file with serial number, email and OTP; validation goes
-    /// through IDataErrorInfo.
+    /// through IDataErrorInfo. The OTP is sent to the e-mail and checked by the licence server, which
+    /// then has to confirm the serial number's licence for this machine before its file is written.
     /// </summary>
     public class frmGetLicenseFileViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
@@ -104,12 +107,28 @@ namespace Presentation.ViewModels
             }
         }
 
+        private readonly LicenseApiClient _api = new LicenseApiClient();
+        private string _tokenId;
+
         /// <summary>
-        /// Only shows a confirmation message; no OTP request is made here.
+        /// Asks the licence server to send the OTP to the e-mail; its refusal is shown.
         /// </summary>
-        private void resendOTPExecute(object obj)
+        private async void resendOTPExecute(object obj)
         {
-            MessageBox.Show("OTP has been resent.", "Resend OTP", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (!string.IsNullOrEmpty(this["Email"]))
+            {
+                MessageBox.Show(this["Email"], "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            ApiResponse response = await _api.SendOtpAsync("", Email.Trim(), false);
+            if (!response.Success)
+            {
+                MessageBox.Show(response.IsNetworkError ? "Could not reach the licence server. Please check your internet connection." : response.ErrorMessage ?? "The OTP could not be sent.",
+                    "Resend OTP", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            _tokenId = response.GetString("tokenId");
+            MessageBox.Show("OTP has been sent.", "Resend OTP", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         /// <summary>
@@ -123,14 +142,36 @@ namespace Presentation.ViewModels
                 && !string.IsNullOrWhiteSpace(OTP);
         }
 
-        private void getLicenseFileExecute(object obj)
+        /// <summary>
+        /// The licence server checks the OTP, then confirms the serial number's licence for this machine;
+        /// only then is the licence file written and the licence put in force. Every refusal is shown.
+        /// </summary>
+        private async void getLicenseFileExecute(object obj)
         {
             if (!validateAll())
             {
                 MessageBox.Show("Please fill all required fields.", "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            // Shows success without retrieving anything once validation passes.
+            ApiResponse otp = await _api.VerifyOtpAsync(_tokenId, "", OTP.Trim());
+            if (!otp.Success)
+            {
+                MessageBox.Show(otp.IsNetworkError ? "Could not reach the licence server. Please check your internet connection." : otp.ErrorMessage ?? "OTP is incorrect or has expired.",
+                    "Get License File", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            string appPath = System.AppDomain.CurrentDomain.BaseDirectory;
+            var (backend, source) = CompInfoConnectionResolver.Resolve();
+            var ctx = MainWindow.GetOrCreateLicenseContext();
+            var result = await new LicenseValidationService(ctx, _api, appPath, new CompInfoLicenseStore(backend, source))
+                .RetrieveLicenseFileAsync(SerialNo);
+            if (result != ManualRevalidateResult.Success)
+            {
+                MessageBox.Show(result == ManualRevalidateResult.NetworkError ? "Could not reach the licence server. Please check your internet connection." : ctx.StateReason ?? "The licence server refused this licence.",
+                    "Get License File", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            MainWindow.AdoptLicenseStateForHeartbeat(ctx, appPath, backend, source);
             MessageBox.Show("License file retrieved successfully.", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 

@@ -74,7 +74,26 @@ namespace Heimdall.Licensing
                 _context.StateReason = "No valid licence file was found on this machine.";
                 return ManualRevalidateResult.InvalidLicenseFile;
             }
+            return await revalidateAsync(file.SerialNo, machineId, writeFile: false);
+        }
 
+        /// <summary>
+        /// Fetches the licence of serialNo onto this machine (its licence file lost, or the licence moved
+        /// here): only when the server confirms the licence for this machine's user, as ManualRevalidateAsync
+        /// requires, are the licence file written and the cache refreshed.
+        /// </summary>
+        public async Task<ManualRevalidateResult> RetrieveLicenseFileAsync(string serialNo)
+        {
+            if (string.IsNullOrWhiteSpace(serialNo))
+            {
+                _context.StateReason = "No serial number was given.";
+                return ManualRevalidateResult.InvalidLicenseFile;
+            }
+            return await revalidateAsync(serialNo.Trim(), _machine.GetMachineIDNew(), writeFile: true);
+        }
+
+        private async Task<ManualRevalidateResult> revalidateAsync(string serialNo, string machineId, bool writeFile)
+        {
             ApiResponse date = await _api.GetServerDateAsync();
             if (date.IsNetworkError)
                 return ManualRevalidateResult.NetworkError;
@@ -85,7 +104,7 @@ namespace Heimdall.Licensing
                 return ManualRevalidateResult.ServerRefused;
             }
 
-            ApiResponse resp = await _api.ValidateUserIdentityAsync(file.SerialNo, identity(machineId), serverDate);
+            ApiResponse resp = await _api.ValidateUserIdentityAsync(serialNo, identity(machineId), serverDate);
             if (resp.IsNetworkError)
                 return ManualRevalidateResult.NetworkError;
             SubuserValidationResult validation = resp.Data?.ToObject<SubuserValidationResult>();
@@ -104,7 +123,7 @@ namespace Heimdall.Licensing
 
             var cache = new LicenseCacheDTO
             {
-                SerialNo = file.SerialNo,
+                SerialNo = serialNo,
                 ValidUpto = validUpto,
                 MachineId = machineId,
                 LastValidatedOn = serverDate,
@@ -113,6 +132,8 @@ namespace Heimdall.Licensing
                 Companies = validation.Companys ?? Array.Empty<CompanyEntry>(),
                 UsersInfo = validation.UsersInfo ?? Array.Empty<UserSlotIdentity>(),
             };
+            if (writeFile)
+                LicenseFile.Write(_appPath, new LicenseFile.Content { SerialNo = serialNo, MachineId = machineId });
             _store.Save(cache);
             publish(cache);
             return ManualRevalidateResult.Success;
