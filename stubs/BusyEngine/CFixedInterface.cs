@@ -4,7 +4,8 @@
 // (openDB for a data folder, OpenCSDBForYear for a database server) and CFixedInterface1 takes a message that an
 // XMPP user sent (and, for the Controller's reports, gives a screen report's recordset: none, as it keeps no data).
 // The other members the Controller and the WPF program call late-bound (company/year housekeeping, user logs,
-// mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false.
+// mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false; only
+// DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore).
 // The stand-in keeps no accounting data: it records each received message as one line
 // "CompCode|FinYear|Flag|Message" in XMPPMessages.txt in the engine folder (BusyMagicPath) of the open company.
 // As in the engine, the open company belongs to the calling thread; a missing data folder or a message with no
@@ -97,13 +98,13 @@ namespace BusyEngine.BM2L
         public void SetExclusiveMode(object companyPath) { }
         public void ResetExclusiveMode() { }
 
-        // Mobile app / cloud sync through the engine: not available in the stand-in.
+        // Mobile app / cloud sync through the engine.
         public bool InputBDEPPwdForCloudSync(object bdepId, ref string password) { return false; }
         public bool SaveCloudSyncUID(object uid, object serviceUrl, object whereCond) { return false; }
+        /// <summary>Downloads the mobile app's entries into the engine folder, as CProcesses.DownloadMobileData.</summary>
         public bool DownloadMobileData(object process, object uid, object serviceUrl, ref bool uploadedAtLeastOne, ref string err, ref bool isLocalHostUrl)
         {
-            err = "The accounting engine is not available.";
-            return false;
+            return EngineStore.Download(Convert.ToString(uid), Convert.ToString(serviceUrl), ref uploadedAtLeastOne, ref err, ref isLocalHostUrl);
         }
         public bool StartApprovalEntriesSync(object process, object uid, object serviceUrl, ref bool uploadedAtLeastOne, ref string err, ref bool isLocalHostUrl)
         {
@@ -125,6 +126,9 @@ namespace BusyEngine.BM2L
         [ThreadStatic] static string compCode;
         [ThreadStatic] static int finYear;
         static readonly object fileLock = new object();
+
+        /// <summary>The engine folder of the company open on this thread; null when none is open.</summary>
+        public static string EnginePath { get { return string.IsNullOrWhiteSpace(enginePath) ? null : enginePath; } }
 
         public static void Open(string busyMagicPath, string code, int year)
         {

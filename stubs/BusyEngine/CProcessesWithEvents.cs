@@ -1,7 +1,8 @@
 // Stand-in for the legacy accounting engine's CProcessesWithEvents object (ProgID BMExt.CProcessesWithEvents), a host program that is not
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.cPWE. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
-// licence/expiry question answers "expired", and nothing is computed except plain date handling.
+// licence/expiry question answers "expired", and nothing is computed except plain date handling. Only the bulk upload
+// does the host's part plainly (EngineStore.BulkUpload).
 using System;
 using System.Runtime.InteropServices;
 
@@ -24,8 +25,16 @@ namespace BusyEngine.BMExt
         public object UpdateMasterBalances(object p1) { return null; }
         public object UpdatePriceForReferences(object p1) { return null; }
         public object UpdateVoucherVATGSTSum(object p1, object p2 = null, object p3 = null, object p4 = null) { return null; }
-        /// <summary>Bulk upload of the company's data to the cloud-sync storage; the stand-in holds no data to upload: false.</summary>
-        public bool CloudSyncBulkUpload(object uid, object serviceUrl, object uploadMode, ref string err, object fy, object bucket, object accessKey, object secretKey, object region) { return false; }
+        /// <summary>
+        /// Bulk upload of the company's data to the cloud-sync data service: the request is recorded in the engine folder
+        /// and the service is told the upload of uid was transferred (the stand-in holds no data to dump); false with
+        /// the reason in err when the service cannot be reached.
+        /// </summary>
+        public bool CloudSyncBulkUpload(object uid, object serviceUrl, object uploadMode, ref string err, object fy, object bucket, object accessKey, object secretKey, object region)
+        {
+            return EngineStore.BulkUpload(Convert.ToString(uid), Convert.ToString(serviceUrl), Convert.ToInt32(uploadMode), Convert.ToString(fy),
+                Convert.ToString(bucket), Convert.ToString(region), ref err);
+        }
         public object ReIndexingDB() { return null; }
     }
 }
