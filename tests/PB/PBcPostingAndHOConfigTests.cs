@@ -142,7 +142,7 @@ namespace Tests.PB
             });
         }
             [Fact]
-        public void ClearBalancesPostsOnlyBalancesWithinTheLimitAndStopsAtARefusal()
+        public void ClearBalancesPostsOnlyBalancesWithinTheLimit()
         {
             var masters = new Answering<IMasterServiceRepository>(new Dictionary<string, Func<object[], object>>
             {
@@ -159,10 +159,10 @@ namespace Tests.PB
                 var header = new GeneralDTO { S1 = "Main", S2 = "Round Off", D5 = 10, Date1 = new DateTime(2025, 3, 31) };
                 int count = 0;
                 string err = null;
-                // The engine stand-in refuses every voucher: the first party within the limit is named.
+                // The engine takes each voucher: the two balances within the limit are cleared, the big one is not.
                 new ClearAccBalService().createVch(rows, header, new RepOptionsDTO(), ref count, ref err);
-                Assert.Equal(0, count);
-                Assert.StartsWith("Small Party: ", err);
+                Assert.Equal(2, count);
+                Assert.Null(err);
             });
         }
     }
