@@ -13,7 +13,8 @@
 //   POST (no SC)         the program's incremental upload ({uid, record, details}) is kept;
 //   GET  (no SC)         the mobile app's side gets those uploads back; "F" for none.
 //   POST SC 5010         the engine's bulk upload was transferred: the UID's bulk upload is live from then on.
-//   POST SC 5014         the program's download status is noted.
+//   POST SC 5014         the program reports a download: once completed, the entries handed out since the last one
+//                        are taken and no longer handed out (the engine keeps those it has not saved yet).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +41,8 @@ namespace WebServices
         public List<JObject> Vouchers = new List<JObject>();
         public List<JObject> Masters = new List<JObject>();
         public List<JObject> Uploads = new List<JObject>();
+        /// <summary>AutoCodes of the entries handed out since the last completed download.</summary>
+        public List<long> HandedOut = new List<long>();
     }
 
     static class CloudSync
@@ -51,6 +54,7 @@ namespace WebServices
             SC_UPDATE_DOWNLOAD_STATUS = 5014, SC_HANDSHAKE_FOR_DOWNLOAD = 5015, SC_GET_VOUCHERS = 2030, SC_UPDATE_VCH_STATUS = 2036,
             SC_GET_MASTERS = 4011, SC_UPDATE_MASTER_STATUS = 4012, SC_UPDATE_UPLOAD_STATUS = 5010;
         const int STATUS_LIVE = 2;   // CloudSyncService.DataUploadStatus.Live
+        const int DOWNLOAD_COMPLETED = 2, DOWNLOADED = 3;   // CS_STATUS_DOWNLOAD_COMPLETED, MOBILE_APP_DATA_DOWNLOADED
 
         static string serviceUrl => Program.Prefix + "CloudSync/";
 
@@ -192,8 +196,9 @@ namespace WebServices
                 List<JObject> list = sc == SC_GET_VOUCHERS ? d.Vouchers.Where(e => ((int?)e["Status"] ?? 0) == 0).ToList()
                     : sc == SC_GET_MASTERS ? d.Masters.Where(e => ((int?)e["Status"] ?? 0) == 0).ToList()
                     : sc == 0 ? d.Uploads : null;
-                if (list == null) Program.answer(ctx, 404, "text/plain", "Service code " + sc + " is not served by the stand-in.");
-                else Program.answer(ctx, 200, "application/json", list.Count == 0 ? "F" : new JArray(list).ToString());
+                if (list == null) { Program.answer(ctx, 404, "text/plain", "Service code " + sc + " is not served by the stand-in."); return; }
+                Program.answer(ctx, 200, "application/json", list.Count == 0 ? "F" : new JArray(list.Select(e => e.DeepClone())).ToString());
+                if (sc != 0) d.HandedOut.AddRange(list.Select(e => (long)e["AutoCode"]));
                 return;
             }
             JToken posted = string.IsNullOrWhiteSpace(body) ? new JObject() : JToken.Parse(body);
@@ -229,6 +234,13 @@ namespace WebServices
                     Program.json(ctx, new JObject { ["Result"] = true });
                     return;
                 case SC_UPDATE_DOWNLOAD_STATUS:
+                    // A completed download: the entries handed out are taken (the engine keeps the ones not saved yet).
+                    if ((int?)req["Status"] == DOWNLOAD_COMPLETED)
+                    {
+                        foreach (JObject e in d.Vouchers.Concat(d.Masters).Where(e => d.HandedOut.Contains((long)e["AutoCode"]) && (int?)e["Status"] == 0))
+                            e["Status"] = DOWNLOADED;
+                        d.HandedOut.Clear();
+                    }
                     Program.json(ctx, new JObject { ["Result"] = true, ["SyncStatus"] = req["Status"] });
                     return;
                 case 0:
