@@ -746,13 +746,22 @@ namespace Presentation.ViewModels
                                 string fyDate = getBegFY(_selectedFinancialYear).ToString("dd-MM-yyyy");
                                 int newFy = getFY(fyDate);
 
+                                // The registry year, database config and globals are switched to
+                                // the new company before its config and settings are loaded, since
+                                // those loads read the current company.
+                                CommonFunctions.SetCurYearToReg(newComp.Name, newFy);
+                                dbConfigSetter.setDbConfig(newComp.Code, newFy, GlobalVars.dataPath);
+                                GlobalVars.compName = newComp.Name;
+                                GlobalVars.curFy = newFy;
+                                GlobalVars.compCode = newComp.Code;
+
                                 // Copy from the selected existing company, best-effort.
                                 if (!string.IsNullOrEmpty(CopySourceCompCode))
                                 {
                                     OverlayText = "Copying configuration from existing company...";
                                     string copyErr = "";
-                                    // The copy runs before the session switches to the new
-                                    // company; the user copy below must run after the switch.
+                                    // The copy runs after the switch, so its rows land in the
+                                    // new company's database, before its config is loaded.
                                     bool copied = await Task.Run(() =>
                                         companyService.copyFromExistingCompany(CopySourceCompCode, CopyUsers, CopyOnlyConfig, ref copyErr));
                                     if (!copied)
@@ -763,14 +772,6 @@ namespace Presentation.ViewModels
                                     }
                                 }
 
-                                // The registry year, database config and globals are switched to
-                                // the new company before its config and settings are loaded, since
-                                // those loads read the current company.
-                                CommonFunctions.SetCurYearToReg(newComp.Name, newFy);
-                                dbConfigSetter.setDbConfig(newComp.Code, newFy, GlobalVars.dataPath);
-                                GlobalVars.compName = newComp.Name;
-                                GlobalVars.curFy = newFy;
-                                GlobalVars.compCode = newComp.Code;
                                 companyService.loadCompanyConfig();
                                 companyService.loadCompSettings();
 

@@ -119,6 +119,10 @@ namespace Presentation.ViewModels
                 {
                     openDataManagement(); return;
                 }
+                // On Access the list is read from the data path, which the company screens set the
+                // same way.
+                if (GlobalVars.provider == Controller.Constants.Provider.access && CommonFnc.blankStr(GlobalVars.dataPath))
+                    GlobalVars.dataPath = CommonFnc.getAccessDataPath();
                 var compSvc = new Controller.Services.CompanyService();
                 var list = compSvc.getCompanyList(GlobalVars.dataPath);
                 if (list == null || list.Count == 0)

@@ -27,10 +27,21 @@ namespace Controller.Services
 
         private ICompanyRepository Repo => repository ?? (repository = ServiceRegistry.Resolve<ICompanyRepository>());
 
-        public List<string> getAllFinYears(string sqlServerName, string databaseName = "") => Repo.getAllFinYears(sqlServerName, databaseName);
+        /// <summary>The years of the company compCode (the screens pass the company code alone).</summary>
+        public List<string> getAllFinYears(string compCode) => Repo.getAllFinYears(string.Empty, compCode);
         public long getCompanyDataSizeBytes(string serverName, string databaseName) => Repo.getCompanyDataSizeBytes(serverName, databaseName);
         public bool saveCompany(string databaseName, ref string message, bool createUsingTemplate, int fyStartYear, string dbPrefix = "") => Repo.saveCompany(databaseName, ref message, createUsingTemplate, fyStartYear, dbPrefix);
-        public bool modifyCompany(CompanyDTO inputCompDTO, ref string message, bool copyUsersFromLatestComp, string dbPrefix = "") => Repo.modifyCompany(inputCompDTO, ref message, copyUsersFromLatestComp, dbPrefix);
+        /// <summary>
+        /// Stores the company form's details; CompanyConfig and CompSettings are then read again, as the
+        /// form compares the saved address with the one it opened with.
+        /// </summary>
+        public bool modifyCompany(CompanyDTO inputCompDTO, ref string message, bool copyUsersFromLatestComp, string dbPrefix = "")
+        {
+            if (!Repo.modifyCompany(inputCompDTO, ref message, copyUsersFromLatestComp, dbPrefix)) return false;
+            loadCompanyConfig();
+            loadCompSettings();
+            return true;
+        }
         public bool isBusyMagicCompany(string databaseName) => Repo.isBusyMagicCompany(databaseName);
         public void updateDoNotMaintainStkBalDefaultValue(bool doNotMaintainStkBalDefaultValue) => Repo.updateDoNotMaintainStkBalDefaultValue(doNotMaintainStkBalDefaultValue);
         public bool createStPtTypes(int brCode, double rate1, double rate2, bool saveForMultiCust = false, bool saveForBranch = false) => Repo.createStPtTypes(brCode, rate1, rate2, saveForMultiCust, saveForBranch);

@@ -47,7 +47,8 @@ namespace Infrastructure.Database.DatabaseContext
 
         /// <summary>
         /// SQL Server connection string of a company database; {0} is the company code, {1} the financial year.
-        /// Taken from the "BusySql" connection string of the application configuration when present.
+        /// Taken from the "BusySql" connection string of the application configuration when present; the
+        /// server and login of the SQL settings file (Server.txt) replace its own (GetSqlConnectionString).
         /// </summary>
         public static string sqlConnectionTemplate =
             System.Configuration.ConfigurationManager.ConnectionStrings["BusySql"]?.ConnectionString
@@ -152,7 +153,7 @@ namespace Infrastructure.Database.DatabaseContext
             {
                 if (isSqlDb)
                     return sqlServerDbContext ?? (sqlServerDbContext = new SqlServerDbContext(GetSqlConnectionString(fy)));
-                return accessDbContext ?? (accessDbContext = new AccessDbContext(GetAccessFilePath(compCode, fy)));
+                return accessDbContext ?? (accessDbContext = openAccessFile(GetAccessFilePath(compCode, fy)));
             }
         }
 
@@ -162,8 +163,33 @@ namespace Infrastructure.Database.DatabaseContext
         public static IMasterDbContext CreateContext(string company, int year)
         {
             return isSqlDb ? (IMasterDbContext)new SqlServerDbContext(GetSqlConnectionString(company, year))
-                           : new AccessDbContext(GetAccessFilePath(company, year));
+                           : openAccessFile(GetAccessFilePath(company, year));
         }
+
+        /// <summary>
+        /// Opens the context of an Access company file (the tests hand in their in-memory store here).
+        /// </summary>
+        public static Func<string, IMasterDbContext> openAccessFile = path => new AccessDbContext(path);
+
+        /// <summary>
+        /// Makes an empty Access company file through the Jet provider's ADOX catalog (the tests hand in
+        /// a plain file here).
+        /// </summary>
+        public static Action<string> createAccessFile = path =>
+        {
+            Type catalogType = Type.GetTypeFromProgID("ADOX.Catalog")
+                ?? throw new InvalidOperationException("The Jet provider (ADOX.Catalog) is not installed.");
+            dynamic catalog = Activator.CreateInstance(catalogType);
+            try
+            {
+                catalog.Create(JetEntityFrameworkProvider.JetConnection.BuildConnectionString(path));
+                catalog.ActiveConnection.Close();
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(catalog);
+            }
+        };
 
         /// <summary>
         /// Drops the shared contexts; the next GetDbContext builds them again.
@@ -182,9 +208,8 @@ namespace Infrastructure.Database.DatabaseContext
         }
 
         /// <summary>
-        /// An Access company keeps one file per financial year in its folder, which is the data path
-        /// joined directly to the company code (as 004 builds it: GlobalVars.dataPath + compCode).
-        /// {0} is the year.
+        /// An Access company keeps one file per financial year in its folder, the folder named by the
+        /// company code under the data path. {0} is the year.
         /// </summary>
         public const string AccessYearFileFormat = "DB{0}.bds";
 
@@ -199,7 +224,7 @@ namespace Infrastructure.Database.DatabaseContext
             return System.IO.Path.Combine(GetAccessCompanyFolder(accessDbPath, company), string.Format(AccessYearFileFormat, year));
         }
 
-        public static string GetAccessCompanyFolder(string dataPath, string company) => (dataPath ?? "") + company;
+        public static string GetAccessCompanyFolder(string dataPath, string company) => System.IO.Path.Combine(dataPath ?? "", company ?? "");
 
         /// <summary>
         /// Gives the calling thread its own context (null returns it to the shared one).
@@ -216,7 +241,19 @@ namespace Infrastructure.Database.DatabaseContext
         /// </summary>
         public static string GetSqlConnectionString(int year) => GetSqlConnectionString(compCode, year);
 
-        public static string GetSqlConnectionString(string company, int year) => string.Format(sqlConnectionTemplate, company, year);
+        public static string GetSqlConnectionString(string company, int year)
+        {
+            var b = new SqlConnectionStringBuilder(string.Format(sqlConnectionTemplate, company, year));
+            Controller.DTOs.SqlDTO server = Controller.Helpers.FileReader.getSqlCredentials();
+            if (!string.IsNullOrWhiteSpace(server?.serverName)) b.DataSource = server.serverName;
+            if (!string.IsNullOrWhiteSpace(server?.sqlUserName))
+            {
+                b.IntegratedSecurity = false;
+                b.UserID = server.sqlUserName;
+                b.Password = server.sqlPassword ?? "";
+            }
+            return b.ConnectionString;
+        }
 
         /// <summary>
         /// Name of the SQL Server database of a company and year.

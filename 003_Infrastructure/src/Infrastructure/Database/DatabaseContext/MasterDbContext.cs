@@ -243,6 +243,17 @@ namespace Infrastructure.Database.DatabaseContext
 
         public void ensureRepOptValuesTableExists() => ensureTablesExist(typeof(RepOptValuesEntity));
 
+        /// <summary>
+        /// Makes every table of the company model that the database lacks (the database of a new company).
+        /// </summary>
+        public void ensureModelTablesExist()
+        {
+            ensureTablesExist(typeof(IMasterDbContext).GetProperties()
+                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>))
+                .Select(p => p.PropertyType.GetGenericArguments()[0]).ToArray());
+            ensureDashboardTableExists();
+        }
+
         public void ensureBarcodePrintFormatTableExists() => ensureTablesExist(typeof(BarcodePrintFormatEntity));
 
         /// <summary>

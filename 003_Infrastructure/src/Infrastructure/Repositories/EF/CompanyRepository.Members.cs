@@ -167,7 +167,7 @@ namespace Infrastructure.Repositories.EF
             int y = year > 0 ? year : c.Years.Last();
             IMasterDbContext ctx;
             if (c.Folder != null)
-                ctx = new AccessDbContext(Path.Combine(c.Folder, string.Format(ContextFactory.AccessYearFileFormat, y)));
+                ctx = ContextFactory.openAccessFile(Path.Combine(c.Folder, string.Format(ContextFactory.AccessYearFileFormat, y)));
             else
                 ctx = new SqlServerDbContext(companyConnectionString(masterConnection, c.Code, y));
             using (ctx)
@@ -177,13 +177,13 @@ namespace Infrastructure.Repositories.EF
         private static string fyLabel(int year) => year + "-" + ((year + 1) % 100).ToString("00");
 
         /// <summary>
-        /// The list entry of a company: code, name and GSTIN from its details record, its years and last
-        /// login. A company whose database cannot be read is listed under its code.
+        /// The list entry of a company: code, name and GSTIN from its details record, the GUID from its
+        /// configuration, its years and last login. A company whose database cannot be read is listed under its code.
         /// </summary>
         private static CompanyInfoDTO toCompanyInfo(CompanyYears c, string masterConnection)
         {
             var info = new CompanyInfoDTO();
-            string name = c.Code, gst = "", lastLogin = "";
+            string name = c.Code, gst = "", lastLogin = "", guid = "";
             try
             {
                 withCompanyContext(c, masterConnection, ctx =>
@@ -192,6 +192,8 @@ namespace Infrastructure.Repositories.EF
                     if (!string.IsNullOrWhiteSpace(det?.COMPNAME)) name = det.COMPNAME;
                     gst = det?.GSTNO ?? "";
                     lastLogin = getConfigValue(ctx, RECTYPE_COMP_FLAGS, FLAG_LAST_LOGIN) ?? "";
+                    string config = getConfigValue(ctx, RECTYPE_COMPANY_CONFIG, 0);
+                    guid = string.IsNullOrWhiteSpace(config) ? "" : (string)XElement.Parse(config).Element("compGUID") ?? "";
                     return true;
                 });
             }
@@ -205,6 +207,7 @@ namespace Infrastructure.Repositories.EF
             info.GSTNo = gst;
             info.LastLogin = lastLogin;
             info.dataFilePath = c.Folder ?? "";
+            info.GUID = guid;
             return info;
         }
 
@@ -343,71 +346,20 @@ namespace Infrastructure.Repositories.EF
         #region Create, modify, copy, rename, delete
 
         /// <summary>
-        /// Creates the database of a new company (code databaseName, with dbPrefix before it) for the year
-        /// fyStartYear with every table of the company model. With createUsingTemplate the new database
-        /// takes the settings, configuration and masters of the latest company.
-        /// </summary>
-        public bool saveCompany(string databaseName, ref string message, bool createUsingTemplate, int fyStartYear, string dbPrefix = "")
-        {
-            string code = (dbPrefix ?? "") + databaseName;
-            try
-            {
-                if (isAccessProvider)
-                {
-                    message = "An Access company database is created by the accounting engine.";
-                    return false;
-                }
-                if (findCompany(code)?.Years.Contains(fyStartYear) == true)
-                {
-                    message = "Company " + code + " already has a database for " + fyLabel(fyStartYear) + ".";
-                    return false;
-                }
-                var b = new SqlConnectionStringBuilder(masterConnectionString("", "")) { InitialCatalog = ContextFactory.GetSqlDatabaseName(code, fyStartYear) };
-                using (var ctx = new SqlServerDbContext(b.ConnectionString))
-                {
-                    ctx.Database.Create();
-                    if (createUsingTemplate)
-                    {
-                        CompanyYears template = scanCompanies(false, null, masterConnectionString("", ""), false)
-                            .Where(c => !string.Equals(c.Code, code, StringComparison.OrdinalIgnoreCase))
-                            .OrderByDescending(c => c.Years.Last()).FirstOrDefault();
-                        if (template != null)
-                            withCompanyContext(template, masterConnectionString("", ""), src => { copyRows(src, ctx, true, true); return true; });
-                    }
-                }
-                message = "Company " + code + " created.";
-                return true;
-            }
-            catch (Exception ex) when (ex is SqlException || ex is InvalidOperationException || ex is System.Data.Entity.Core.EntityException)
-            {
-                message = ex.Message;
-                return false;
-            }
-        }
-
-        /// <summary>
-        /// Saves the company's details; with copyUsersFromLatestComp the users of the latest other company
-        /// are copied in too.
+        /// Stores the details the company form edits (name, print and short name, address, contact, tax
+        /// numbers, books start) in the open company: its details record, settings and configuration.
+        /// copyUsersFromLatestComp (004 passes the provider) and dbPrefix (the data path) change nothing
+        /// else: no other company is read and the company's users stay as they are.
         /// </summary>
         public bool modifyCompany(CompanyDTO inputCompDTO, ref string message, bool copyUsersFromLatestComp, string dbPrefix = "")
         {
             try
             {
-                setConfigValue(db, RECTYPE_COMP_INFO, 0, JsonConvert.SerializeObject(inputCompDTO));
-                if (copyUsersFromLatestComp)
-                {
-                    string master = isAccessProvider ? null : masterConnectionString("", "");
-                    CompanyYears latest = scanCompanies(isAccessProvider, GlobalVars.dataPath, master, false)
-                        .Where(c => !string.Equals(c.Code, ContextFactory.compCode, StringComparison.OrdinalIgnoreCase)
-                                    && (string.IsNullOrEmpty(dbPrefix) || c.Code.StartsWith(dbPrefix, StringComparison.OrdinalIgnoreCase)))
-                        .OrderByDescending(c => c.Years.Last()).FirstOrDefault();
-                    if (latest != null && !copyUsersFromCompany(latest.Code, ref message))
-                        return false;
-                }
+                storeDetails(db, inputCompDTO);
                 message = "Company modified.";
                 return true;
             }
-            catch (Exception ex) when (ex is InvalidOperationException || ex is System.Data.Entity.Infrastructure.DbUpdateException || ex is SqlException)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is System.Data.Entity.Infrastructure.DbUpdateException || ex is SqlException || ex is System.Xml.XmlException)
             {
                 message = ex.Message;
                 return false;
@@ -438,7 +390,8 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Copies rows of one company database into another: configuration (Config rows other than the
-        /// company's details and flags) and/or masters (Master1, their addresses and support rows).
+        /// company's details and flags; the settings and configuration keep the target company's own
+        /// name, address, years and GUID) and/or masters (Master1, their addresses and support rows).
         /// Rows of the same key in the target are replaced.
         /// </summary>
         private static void copyRows(IMasterDbContext src, IMasterDbContext dst, bool copyConfig, bool copyMasters)
@@ -449,6 +402,8 @@ namespace Infrastructure.Repositories.EF
                 foreach (ConfigEntity c in src.ConfigSet.AsNoTracking().Where(c => !own.Contains(c.RecType)).ToList())
                 {
                     var old = dst.ConfigSet.FirstOrDefault(x => x.RecType == c.RecType && x.Code == c.Code);
+                    if (c.RecType == RECTYPE_COMP_SETTINGS || c.RecType == RECTYPE_COMPANY_CONFIG)
+                        c.Value = keepOwnElements(c.Value, old?.Value);
                     if (old != null) dst.ConfigSet.Remove(old);
                     dst.ConfigSet.Add(c);
                 }
@@ -965,7 +920,7 @@ namespace Infrastructure.Repositories.EF
             string from = null;
             if (!string.IsNullOrWhiteSpace(companyConfigXml))
                 from = XElement.Parse(companyConfigXml).Element("fyBeginningFrom")?.Value;
-            if (DateTime.TryParse(from, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime d))
+            if (DateTime.TryParseExact(from, new[] { "dd-MM-yyyy", "yyyy-MM-dd" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime d))
                 return new DateTime(year, d.Month, d.Day);
             return new DateTime(year, 4, 1);
         }
@@ -1065,19 +1020,6 @@ namespace Infrastructure.Repositories.EF
                 return new RecreateContextsOutcome { Ok = false, Log = log.ToString() };
             }
         }
-
-        #endregion
-
-        #region Default masters of a new company
-
-        // The default sale/purchase types and TDS categories of a new company are lists the accounting
-        // engine carries; this code holds no such list, so nothing is created here and the callers
-        // report that the creation did not happen.
-
-        public bool createStPtTypes(int intDefDispUnit, double dPermissibleInwardQuality, double dPermissibleOutwardQuality, bool blnIsMultiManufacturerFlag = false, bool mbcFlag = false)
-            => false;
-
-        public bool createTDSCategories() => false;
 
         #endregion
 
