@@ -127,10 +127,9 @@ namespace Tests.Infrastructure
         [Fact]
         public void CopyFromExistingCompany_KeepsTheNewCompanysOwnDetails()
         {
-            createAndOpen("Alpha Traders");
-            companyDb("0001").ConfigSet.Single(c => c.RecType == 112).Value = companyDb("0001").ConfigSet.Single(c => c.RecType == 112).Value
-                .Replace("</CompSettings>", "<QtyDecimal>3</QtyDecimal></CompSettings>");
-            createAndOpen("Beta Stores");
+            createAndOpen("Alpha Traders", "Beta Stores");
+            var alphaSettings = companyDb("0001").ConfigSet.Single(c => c.RecType == 112);
+            alphaSettings.Value = alphaSettings.Value.Replace("</CompSettings>", "<QtyDecimal>3</QtyDecimal></CompSettings>");
             new DbConfigSetter().setDbConfig("0002", 2025, dataPath);
             string guid = service.getCompanyList(dataPath)[1].GUID;
 
@@ -143,6 +142,7 @@ namespace Tests.Infrastructure
             Assert.Equal("Beta Stores", CompSettings.CompanyName);
             Assert.Equal(guid, CompanyConfig.compGUID);
             Assert.Equal(new[] { "Alpha Traders", "Beta Stores" }, service.getCompanyList(dataPath).Select(c => c.Name));
+            Assert.Contains("<CompanyName>Alpha Traders</CompanyName>", companyDb("0001").ConfigSet.Single(c => c.RecType == 112).Value);
         }
 
         [Fact]

@@ -402,10 +402,9 @@ namespace Infrastructure.Repositories.EF
                 foreach (ConfigEntity c in src.ConfigSet.AsNoTracking().Where(c => !own.Contains(c.RecType)).ToList())
                 {
                     var old = dst.ConfigSet.FirstOrDefault(x => x.RecType == c.RecType && x.Code == c.Code);
-                    if (c.RecType == RECTYPE_COMP_SETTINGS || c.RecType == RECTYPE_COMPANY_CONFIG)
-                        c.Value = keepOwnElements(c.Value, old?.Value);
                     if (old != null) dst.ConfigSet.Remove(old);
-                    dst.ConfigSet.Add(c);
+                    bool merge = c.RecType == RECTYPE_COMP_SETTINGS || c.RecType == RECTYPE_COMPANY_CONFIG;
+                    dst.ConfigSet.Add(merge ? new ConfigEntity { RecType = c.RecType, Code = c.Code, Value = keepOwnElements(c.Value, old?.Value) } : c);
                 }
             }
             if (copyMasters)
