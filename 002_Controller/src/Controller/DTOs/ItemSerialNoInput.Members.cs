@@ -37,6 +37,7 @@ namespace Controller.DTOs
         public int tmpIGRPCode { get; set; }
         public int tmpItemCode { get; set; }
         public int tmpMCCode { get; set; }
+        public int tmpPartyCode { get { return partyCode; } set { partyCode = value; } }
         public int tmpVchCode { get; set; }
     }
 }

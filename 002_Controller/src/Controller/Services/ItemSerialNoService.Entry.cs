@@ -55,6 +55,7 @@ namespace Controller.Services
                 tmpMCCode = (int)input.tmpMCCode,
                 tmpVchCode = (int)input.tmpVchCode,
                 tmpIGRPCode = (int)input.tmpIGRPCode,
+                tmpPartyCode = (int)input.tmpPartyCode,
                 LastSerialNo = (input.LastSerialNo ?? new List<ItemSerialNoDataDTO>()).Select(s => new ItemSerialNoDetail
                 {
                     SerialNo = s.SerialNo,

@@ -5,7 +5,7 @@ namespace Domain.Entities
     /// <summary>
     /// Quantities and amounts are nullable, while codes and itemSrNo are not and read 0 when unset.
     /// </summary>
-    public class ItemSerialNoEntity
+    public partial class ItemSerialNoEntity
     {
         private short recordType;
         private string serialNo;
