@@ -13,7 +13,7 @@ namespace Infrastructure.Repositories.EF;
 /// </summary>
 public partial class MasterServiceRepository
 {
-    private const int CLOSING_STOCK_SLOT = 153;
+    private const int CLOSING_STOCK_SLOT = 138;
     private const int MONTHS = 12;
 
     private static System.Reflection.PropertyInfo folioProperty(string name) => typeof(Folio1Entity).GetProperty(name);
