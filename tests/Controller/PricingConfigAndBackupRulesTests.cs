@@ -10,11 +10,11 @@ using Controller.Services;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
-namespace Tests.PB
+namespace Tests.Controller
 {
-    /// <summary>The Controller rules the pB screens (scheme check, bill sundry, broker, configuration, backup) rest on.</summary>
+    /// <summary>The Controller rules the screens (scheme check, bill sundry, broker, configuration, backup) rest on.</summary>
     [Collection("Controller.ServiceRegistry")]
-    public class PBScreenRulesTests
+    public class PricingConfigAndBackupRulesTests
     {
         [Fact]
         public void CompoundDiscountResolvesToOneSimpleValue()

@@ -1,4 +1,4 @@
-// Rules below the pD screens: the voucher configuration's stored codes (FrmVchConfigChild), the inward serial-number
+// Rules below the screens: the voucher configuration's stored codes (FrmVchConfigChild), the inward serial-number
 // entry (ItemSNQtyIn), the advance-reference adjustment (GSTAdvanceRefAdjust), the import screens' master lists and
 // the OCR bill sundry defaults.
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Tests.Presentation
 {
-    public class PDScreenRulesTests
+    public class MasterAndVoucherScreenRulesTests
     {
         [Fact]
         public void VchConfig_OptionTextsGoBackToTheStoredCodes()
@@ -120,7 +120,7 @@ namespace Tests.Presentation
     }
 
     [Collection("Controller.ServiceRegistry")]
-    public class PDItemAliasTests
+    public class ItemAliasTests
     {
         [Fact]
         public void AutoAliases_NumberItemsOfTheGroupInNameOrder_KeepingExistingOnes()
@@ -144,7 +144,7 @@ namespace Tests.Presentation
         }
     }
 
-    public class PDSubUserTests
+    public class SubUserTests
     {
         [Fact]
         public void SubUser_SavedRightsLoadBack_WithCreditSlotsAndHashedPassword()
@@ -187,7 +187,7 @@ namespace Tests.Presentation
         }
     }
 
-    public class PDBarcodeFormatTests
+    public class BarcodeFormatTests
     {
         [Fact]
         public void Formats_SaveRenameExportImport()

@@ -9,7 +9,7 @@ using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Xunit;
 
-namespace Tests.PD2
+namespace Tests.Printing
 {
     /// <summary>Barcode labels laid out on the label format's sheets (BarCodeService.writeLabels).</summary>
     public class LabelPdfTests

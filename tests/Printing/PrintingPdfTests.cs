@@ -9,7 +9,7 @@ using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Xunit;
 
-namespace Tests.PD2
+namespace Tests.Printing
 {
     /// <summary>The report options' document output: the voucher laid out as print tags, the standard PDF layout,
     /// merging the copies and the digital-signature step.</summary>

@@ -14,7 +14,7 @@ using PdfSharp.Pdf.IO;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.PD2
+namespace Tests.Printing
 {
     /// <summary>A saved voucher printed to a file as the report options do it (PrintingService.generatePdf over the repositories).</summary>
     [Collection("Controller.ServiceRegistry")]

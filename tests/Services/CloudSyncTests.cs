@@ -14,10 +14,10 @@ using Controller.Services;
 using CrossCutting.Configuration;
 using Xunit;
 
-namespace Tests.PD
+namespace Tests.Services
 {
     [Collection("ApiBaseUrl")]
-    public class PDCloudSyncTests
+    public class CloudSyncTests
     {
         private static HttpListener listen(out string url)
         {

@@ -13,7 +13,7 @@ using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.PB2
+namespace Tests.Services
 {
     /// <summary>The GST debit/credit note sections and the voucher import's date reading.</summary>
     public class GstNoteAndImportDateTests

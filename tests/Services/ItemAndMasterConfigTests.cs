@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.Services
 {
     /// <summary>
-    /// Rules under the pD master screens: the item master saves and loads whole items (ItemService over the item
+    /// Rules under the master screens: the item master saves and loads whole items (ItemService over the item
     /// repository), item prices in force on a date, and the master configuration's codes.
     /// </summary>
     public class ItemAndMasterConfigTests

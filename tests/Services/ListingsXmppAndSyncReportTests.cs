@@ -15,7 +15,7 @@ using CrossCutting.Configuration;
 using Domain.Entities;
 using Xunit;
 
-namespace Tests.PB2
+namespace Tests.Services
 {
     /// <summary>The listings' saved preferences (date filter, sort) through ListingFiltersService.</summary>
     [Collection("Controller.ServiceRegistry")]

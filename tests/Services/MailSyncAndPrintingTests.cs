@@ -17,7 +17,7 @@ using Xunit;
 namespace Tests.Services
 {
     /// <summary>
-    /// Rules below the pB2 screens: the e-mail screen's saved configuration and sending, the cloud
+    /// Rules below the screens: the e-mail screen's saved configuration and sending, the cloud
     /// sync queue the transport/e-way screens write to, the SGST/UTGST caption of the GST info
     /// screen, the PDF move of the export/e-mail screens and the Google Sheet link of the imports.
     /// </summary>

@@ -9,7 +9,7 @@ using NPOI.XSSF.UserModel;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.PB2
+namespace Tests.Services
 {
     /// <summary>Master import from a sheet (frmImportExcel): mapped columns fill the item DTO that ItemService saves.</summary>
     [Collection("Controller.ServiceRegistry")]

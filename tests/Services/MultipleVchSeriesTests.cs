@@ -9,10 +9,10 @@ using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.PD
+namespace Tests.Services
 {
     [Collection("Controller.ServiceRegistry")]
-    public class PDVchSeriesTests
+    public class MultipleVchSeriesTests
     {
         [Fact]
         public void MultipleSeries_RetailAndTaxPerType_InOneGroup_ExistingOnesAskFirst()

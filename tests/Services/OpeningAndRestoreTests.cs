@@ -14,14 +14,14 @@ using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.PC
+namespace Tests.Services
 {
     /// <summary>
     /// Opening information of parties (frmOrderOpDet), the purchase bill number check (FrmPurchaseDetails) and
     /// the restore of an Access backup (frmRestore).
     /// </summary>
     [Collection("Controller.ServiceRegistry")]
-    public class PCOpeningAndRestoreTests
+    public class OpeningAndRestoreTests
     {
         private static InMemoryMasterDbContext dbWithItems()
         {

@@ -8,14 +8,14 @@ using Controller.Registry;
 using Controller.Services;
 using Xunit;
 
-namespace Tests.PB
+namespace Tests.Services
 {
     /// <summary>
     /// Report-driven journal posting (clear balances) and the carry / head-office sync config
-    /// rules of the pB screens (FrmClearAccBal, FrmCarryITCEntriesToBeTagged, frmConfigDataSyncHO).
+    /// rules of their screens (FrmClearAccBal, FrmCarryITCEntriesToBeTagged, frmConfigDataSyncHO).
     /// </summary>
     [Collection("Controller.ServiceRegistry")]
-    public class PBcPostingAndHOConfigTests
+    public class PostingAndHeadOfficeConfigTests
     {
         /// <summary>An interface whose named methods answer through the given functions (args may be set for out/ref).</summary>
         private sealed class Answering<T> : RealProxy

@@ -5,7 +5,7 @@ using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.PD2
+namespace Tests.Services
 {
     /// <summary>Controller rules the "update sales price from purchase price" and unit master screens rest on.</summary>
     public class SalePriceAndUnitMasterTests

@@ -9,14 +9,14 @@ using Controller.Interfaces;
 using Controller.Registry;
 using Xunit;
 
-namespace Tests.PB
+namespace Tests.Services
 {
     /// <summary>
     /// The voucher series' control on cost centres, as the cost-centre details screen checks each row
     /// (FrmCCDetails -> OtherServices.checkMasterControlValidation), over a small master tree.
     /// </summary>
     [Collection("Controller.ServiceRegistry")]
-    public class PBbMasterControlTests
+    public class SeriesMasterControlTests
     {
         /// <summary>Masters by name and their parent groups; only the lookups used answer.</summary>
         private sealed class Masters : RealProxy

@@ -10,7 +10,7 @@ using Controller.Helpers;
 using Controller.Services;
 using Xunit;
 
-namespace Tests.PD2
+namespace Tests.Services
 {
     /// <summary>The send-SMS screen's sending rules, against an SMS gateway stand-in on 127.0.0.1.</summary>
     public class SmsSendingTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests.Services
 {
     /// <summary>
-    /// Rules added for the pC screens (TDS master/help/reversal, RCM reference, price and MRP popups):
+    /// Rules added for the screens (TDS master/help/reversal, RCM reference, price and MRP popups):
     /// TDS amount rounding by company setting, deductee categories, the GST voucher-number symbol check and
     /// typed-number parsing.
     /// </summary>

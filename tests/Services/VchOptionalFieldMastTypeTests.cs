@@ -5,7 +5,7 @@ using Controller.Helpers;
 using Controller.Services;
 using Xunit;
 
-namespace Tests.PC
+namespace Tests.Services
 {
     /// <summary>
     /// Voucher optional fields kept as master lists (OptionalFieldsViewModel, FrmInputSettlementAndBillingDet,

@@ -9,7 +9,7 @@ using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
 
-namespace Tests.PD2
+namespace Tests.Services
 {
     /// <summary>The review of vouchers saved with temporary numbers (frmXMPPVchReview) through SameSeriesReconcileService.</summary>
     [Collection("Controller.ServiceRegistry")]
