@@ -3,46 +3,20 @@
 // report to the company's cloud-sync data service, and reading a mobile-app voucher; services are HTTP stand-ins on
 // 127.0.0.1 started here.
 using System;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using Controller.Constants;
 using Controller.Helpers;
 using Controller.Services;
 using CrossCutting.Configuration;
 using Xunit;
+using static Tests.Services.LoopbackHttp;
 
 namespace Tests.Services
 {
     [Collection("ApiBaseUrl")]
     public class CloudSyncTests
     {
-        private static HttpListener listen(out string url)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            url = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            return listener;
-        }
-
-        private static async Task<string> answer(HttpListener listener, Func<HttpListenerRequest, string, string> reply)
-        {
-            var ctx = await listener.GetContextAsync();
-            string sent;
-            using (var r = new StreamReader(ctx.Request.InputStream)) sent = r.ReadToEnd();
-            byte[] body = Encoding.UTF8.GetBytes(reply(ctx.Request, sent));
-            ctx.Response.OutputStream.Write(body, 0, body.Length);
-            ctx.Response.Close();
-            return sent;
-        }
-
         // Runs work against a login-service stand-in at API_BASE_URL, with the company's BDEP ID set.
         private static async Task withLoginService(Func<HttpListener, Task> work)
         {
