@@ -54,7 +54,6 @@ namespace Tests.Infrastructure
             Assert.Contains("under", err);
             Assert.True(repo.deleteMasterByCode(4, ref err));
             Assert.Null(db.Master1Set.FirstOrDefault(m => m.Code == 4));
-            Assert.Throws<NotSupportedException>(() => repo.getPendingApprovalMasters(true, "", true));
         }
 
         [Fact]

@@ -19,47 +19,14 @@ public partial class MasterServiceRepository
 {
     private static string notInModel(string member) => "IMasterServiceRepository." + member + " is not written yet: the company model does not hold its data.";
 
-    public List<ApprovalMasterRowDTO> getPendingApprovalMasters(bool isAdmin, string userName, bool includeAll)
-        => throw new NotSupportedException(notInModel(nameof(getPendingApprovalMasters)));
-
-    public List<ApprovalVoucherRowDTO> getPendingApprovalVouchers(int vchType, int seriesCode, DateTime fromDate, DateTime toDate, bool isAdmin, string userName, bool includeAll)
-        => throw new NotSupportedException(notInModel(nameof(getPendingApprovalVouchers)));
-
-    public List<ApprovalMasterRowDTO> getRejectedForUserMasters(string userName, bool includeAll)
-        => throw new NotSupportedException(notInModel(nameof(getRejectedForUserMasters)));
-
-    public List<ApprovalVoucherRowDTO> getRejectedForUserVouchers(int vchType, int seriesCode, bool applyDate, DateTime fromDate, DateTime toDate, string userName, bool includeAll)
-        => throw new NotSupportedException(notInModel(nameof(getRejectedForUserVouchers)));
-
-    public bool isUserAuthorisedForVoucher(int vchType, int seriesCode, string userName, bool isAdmin)
-        => throw new NotSupportedException(notInModel(nameof(isUserAuthorisedForVoucher)));
-
-    public bool isUserAuthorisedForMaster(int mastType, string userName, bool isAdmin)
-        => throw new NotSupportedException(notInModel(nameof(isUserAuthorisedForMaster)));
-
     public bool isUserAuthorisedForAnyApproval(string userName)
         => throw new NotSupportedException(notInModel(nameof(isUserAuthorisedForAnyApproval)));
 
     public bool checkIfAnyRejectedVchExistForUser(string userName, bool isAdmin)
         => throw new NotSupportedException(notInModel(nameof(checkIfAnyRejectedVchExistForUser)));
 
-    public bool maintainCheckList()
-        => throw new NotSupportedException(notInModel(nameof(maintainCheckList)));
-
     public ApprovalDetailsDTO loadCheckListDet(bool isMaster, long code)
         => throw new NotSupportedException(notInModel(nameof(loadCheckListDet)));
-
-    public int approveMasters(IEnumerable<int> codes, string userName, string notes)
-        => throw new NotSupportedException(notInModel(nameof(approveMasters)));
-
-    public int rejectMasters(IEnumerable<int> codes, string userName, string reason)
-        => throw new NotSupportedException(notInModel(nameof(rejectMasters)));
-
-    public int approveVouchers(IEnumerable<int> codes, string userName, string notes)
-        => throw new NotSupportedException(notInModel(nameof(approveVouchers)));
-
-    public int rejectVouchers(IEnumerable<int> codes, string userName, string reason)
-        => throw new NotSupportedException(notInModel(nameof(rejectVouchers)));
 
     public int unrejectMasters(IEnumerable<int> codes)
         => throw new NotSupportedException(notInModel(nameof(unrejectMasters)));
@@ -178,26 +145,11 @@ public partial class MasterServiceRepository
     public bool isMasterTaggedInTriggerOrSelectiveApproval(int mastCode)
         => throw new NotSupportedException(notInModel(nameof(isMasterTaggedInTriggerOrSelectiveApproval)));
 
-    public SilentConfigDTO getSilentConfig(int configType = 0)
-        => throw new NotSupportedException(notInModel(nameof(getSilentConfig)));
-
     public List<VchReconcileDTO> loadReconcileVouchers(out string errorMsg)
         => throw new NotSupportedException(notInModel(nameof(loadReconcileVouchers)));
 
-    public bool isTempVoucher(long vchCode)
-        => throw new NotSupportedException(notInModel(nameof(isTempVoucher)));
-
-    public int chkToValidateGSTIN_HSNInDemoMode()
-        => throw new NotSupportedException(notInModel(nameof(chkToValidateGSTIN_HSNInDemoMode)));
-
-    public void updateValidateGstinHsnDemoCtr()
-        => throw new NotSupportedException(notInModel(nameof(updateValidateGstinHsnDemoCtr)));
-
     public bool isSeriesUsedInVoucherSeriesGroup(int seriesCode)
         => throw new NotSupportedException(notInModel(nameof(isSeriesUsedInVoucherSeriesGroup)));
-
-    public bool checkControlMaster(int mastCode, ref string name, ref string message)
-        => throw new NotSupportedException(notInModel(nameof(checkControlMaster)));
 
     public void deleteFromHelp2(int mastType, int vchType, long code, string name)
         => throw new NotSupportedException(notInModel(nameof(deleteFromHelp2)));
@@ -352,9 +304,6 @@ public partial class MasterServiceRepository
     public DSMastDTO getDiscStructure(long structCode)
         => throw new NotSupportedException(notInModel(nameof(getDiscStructure)));
 
-    public List<string> GetAllPRFormats(int formatType, int vchType = 0)
-        => throw new NotSupportedException(notInModel(nameof(GetAllPRFormats)));
-
     public (long, string) GetItemTaxDetails(long itemCode)
         => throw new NotSupportedException(notInModel(nameof(GetItemTaxDetails)));
 
@@ -424,26 +373,8 @@ public partial class MasterServiceRepository
     public bool ifUnitConExist(long itemCode, long unitCode, int conType)
         => throw new NotSupportedException(notInModel(nameof(ifUnitConExist)));
 
-    public bool getShowMobileAppConfigPopup()
-        => throw new NotSupportedException(notInModel(nameof(getShowMobileAppConfigPopup)));
-
-    public void updateShowMobileAppConfigPopup(bool show)
-        => throw new NotSupportedException(notInModel(nameof(updateShowMobileAppConfigPopup)));
-
-    public short getSilentConfigExportType()
-        => throw new NotSupportedException(notInModel(nameof(getSilentConfigExportType)));
-
-    public void updateSilentConfigExportType(short exportType)
-        => throw new NotSupportedException(notInModel(nameof(updateSilentConfigExportType)));
-
-    public void updateSilentConfigIncludeRejected(int includeRejected)
-        => throw new NotSupportedException(notInModel(nameof(updateSilentConfigIncludeRejected)));
-
     public void updateSilentConfigSPFromPPConfig(string path)
         => throw new NotSupportedException(notInModel(nameof(updateSilentConfigSPFromPPConfig)));
-
-    public bool tryAcquireVchReconcileLock()
-        => throw new NotSupportedException(notInModel(nameof(tryAcquireVchReconcileLock)));
 
     public bool getVchReviewFlag()
         => throw new NotSupportedException(notInModel(nameof(getVchReviewFlag)));
@@ -559,23 +490,11 @@ public partial class MasterServiceRepository
     public bool loadDigitalSignConfig(out short signType, out string certPath, out string reason, out string location, out string contact)
         => throw new NotSupportedException(notInModel(nameof(loadDigitalSignConfig)));
 
-    public bool saveXMLImportConfig(string filePath, short importType, bool overwriteExisting, bool createMissingMasters, bool skipErrors, bool autoImport, bool deleteAfterImport, out string errorMsg)
-        => throw new NotSupportedException(notInModel(nameof(saveXMLImportConfig)));
-
-    public string getXMLImportFilePath()
-        => throw new NotSupportedException(notInModel(nameof(getXMLImportFilePath)));
-
-    public void getXMLImportConfig(out short importType, out bool overwriteExisting, out bool createMissingMasters, out bool skipErrors, out bool autoImport, out bool deleteAfterImport)
-        => throw new NotSupportedException(notInModel(nameof(getXMLImportConfig)));
-
     public SLDataDTO getSLDataOfParty(long partyCode)
         => throw new NotSupportedException(notInModel(nameof(getSLDataOfParty)));
 
     public List<PartyDTO> GetPartiesWithInvalidGSTIN(int mastType = 3, long partyCode = 0L)
         => throw new NotSupportedException(notInModel(nameof(GetPartiesWithInvalidGSTIN)));
-
-    public List<string> loadSTPTMast4CSUser(int taxType, int userCode)
-        => throw new NotSupportedException(notInModel(nameof(loadSTPTMast4CSUser)));
 
     public long getMastSeriesGrpCodeForBranch(long branchCode)
         => throw new NotSupportedException(notInModel(nameof(getMastSeriesGrpCodeForBranch)));
@@ -619,18 +538,6 @@ public partial class MasterServiceRepository
     public (double, double, double, double) getTrialBalanceTotals()
         => throw new NotSupportedException(notInModel(nameof(getTrialBalanceTotals)));
 
-    public bool saveAuthorisationData(List<AuthorisationRowDTO> rows, int authType)
-        => throw new NotSupportedException(notInModel(nameof(saveAuthorisationData)));
-
-    public List<AuthorisationRowDTO> loadAuthorisationData(int authType)
-        => throw new NotSupportedException(notInModel(nameof(loadAuthorisationData)));
-
-    public bool masterLeftForApproval(int mastType = 0)
-        => throw new NotSupportedException(notInModel(nameof(masterLeftForApproval)));
-
-    public bool vchLeftForApproval(int vchType = 0, long vchCode = 0L)
-        => throw new NotSupportedException(notInModel(nameof(vchLeftForApproval)));
-
     public (int, bool) resolveVoucherApproval(long vchCode, int vchType, long seriesCode, string userName, Action<string, string> onMessage = null)
         => throw new NotSupportedException(notInModel(nameof(resolveVoucherApproval)));
 
@@ -640,29 +547,8 @@ public partial class MasterServiceRepository
     public bool getIQDPrice(int vchType, long itemCode, long partyCode, double qty, DateTime date, ref PricingInfo pricingInfo)
         => throw new NotSupportedException(notInModel(nameof(getIQDPrice)));
 
-    public List<PIRData> loadPIR(int pirType, long code, int vchType, DateTime? date = null, long mcCode = -1L, bool allDates = false, long branchCode = 0L, DateTime? toDate = null, bool onlyLatest = false, List<long> itemCodes = null, long partyCode = 0L)
-        => throw new NotSupportedException(notInModel(nameof(loadPIR)));
-
-    public void savePIR(int pirType, long code, long grpCode, List<PIRData> pirData, int vchType, long branchCode, List<long> itemCodes, int saveMode, DateTime? date = null, long mcCode = -1L)
-        => throw new NotSupportedException(notInModel(nameof(savePIR)));
-
-    public void savePIRForItem(int pirType, long itemCode, PIRData pirData, int vchType, DateTime date, long branchCode)
-        => throw new NotSupportedException(notInModel(nameof(savePIRForItem)));
-
-    public bool checkPIRCombinationExist(int pirType, long code, long itemCode, int vchType, DateTime date, long branchCode)
-        => throw new NotSupportedException(notInModel(nameof(checkPIRCombinationExist)));
-
-    public long createDefaultMaster(int mastType, string name, int parentGrp, long mastCode = 0L, string alias = "", int subType = 0)
-        => throw new NotSupportedException(notInModel(nameof(createDefaultMaster)));
-
     public bool getPIRPrice1(int vchType, long itemCode, long partyCode, long mcCode, long branchCode, ref PricingInfo pricingInfo, DateTime? date = null, bool ignoreDate = false)
         => throw new NotSupportedException(notInModel(nameof(getPIRPrice1)));
-
-    public List<PIRData> getItemsDefaultPriceDisc(int vchType, long partyCode, long mcCode, List<long> itemCodes)
-        => throw new NotSupportedException(notInModel(nameof(getItemsDefaultPriceDisc)));
-
-    public List<PIRData> getItemsDefaultPriceDiscForBranch(long branchCode, int vchType, long partyCode, DateTime date, List<long> itemCodes)
-        => throw new NotSupportedException(notInModel(nameof(getItemsDefaultPriceDiscForBranch)));
 
     public long getMappedMasterCode(string externalName, int mastType)
         => throw new NotSupportedException(notInModel(nameof(getMappedMasterCode)));
