@@ -80,6 +80,8 @@ namespace Tests.Infrastructure
             Assert.Empty(svc.LoadAuthorisationData(0));
             Assert.True(repo.isUserAuthorisedForVoucher(9, 21, "anil", false));
             Assert.False(repo.isUserAuthorisedForVoucher(9, 22, "anil", false));
+            Assert.True(repo.isUserAuthorisedForAnyApproval("Anil"));
+            Assert.False(repo.isUserAuthorisedForAnyApproval("RITA"));
 
             repo.updateSilentConfigIncludeRejected(2);
             Assert.Equal(2, new OtherServicesExt().getSilentConfig().IncludeRejectedOptForApproval);

@@ -77,6 +77,10 @@ public partial class MasterServiceRepository
     public bool isUserAuthorisedForVoucher(int vchType, int seriesCode, string userName, bool isAdmin)
         => isAdmin || loadAuthorisationData(AUTH_VOUCHERS).Any(r => r.Type == vchType && (r.VchSeriesCode == 0 || r.VchSeriesCode == seriesCode) && listsUser(r, userName));
 
+    /// <summary>Whether any row of the authorisation configuration (masters or vouchers) names the user as an approver.</summary>
+    public bool isUserAuthorisedForAnyApproval(string userName)
+        => loadAuthorisationData(AUTH_MASTERS).Concat(loadAuthorisationData(AUTH_VOUCHERS)).Any(r => listsUser(r, userName));
+
     /// <summary>Whether the company keeps the check list (audit trail) of who added and changed entries.</summary>
     public bool maintainCheckList() => CompSettings.MaintainCheckList;
 

@@ -19,9 +19,6 @@ public partial class MasterServiceRepository
 {
     private static string notInModel(string member) => "IMasterServiceRepository." + member + " is not written yet: the company model does not hold its data.";
 
-    public bool isUserAuthorisedForAnyApproval(string userName)
-        => throw new NotSupportedException(notInModel(nameof(isUserAuthorisedForAnyApproval)));
-
     public bool checkIfAnyRejectedVchExistForUser(string userName, bool isAdmin)
         => throw new NotSupportedException(notInModel(nameof(checkIfAnyRejectedVchExistForUser)));
 
