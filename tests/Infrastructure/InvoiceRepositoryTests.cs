@@ -128,11 +128,11 @@ namespace Tests.Infrastructure
             var repo = new InvoiceRepository(db);
 
             var dto = Newtonsoft.Json.JsonConvert.DeserializeObject<global::Controller.DTOs.InvoiceDTO>(repo.getInvoiceByCode(1));
-            Assert.Equal("Ravi Traders", dto.PartyName);
+            Assert.Equal("Ravi Traders", dto.MasterName1);
             Assert.Equal(590, dto.NetAmt);
-            Assert.Equal(new[] { "Pen", "Ink" }, dto.ItemDets.Select(i => i.ItemName).ToArray());
-            Assert.Equal(10, dto.ItemDets[0].Qty);
-            Assert.Equal(590, dto.AccDets.Single().AmtMainCur);
+            Assert.Equal(new[] { "Pen", "Ink" }, dto.ItemEntries.Select(i => i.ItemName).ToArray());
+            Assert.Equal(10, dto.ItemEntries[0].Qty);
+            Assert.Equal(590, dto.AccEntries.Single().AmtMainCur);
             Assert.Null(repo.getInvoiceByCode(2));
         }
 

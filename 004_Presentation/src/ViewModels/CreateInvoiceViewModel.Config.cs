@@ -358,7 +358,7 @@ namespace Presentation.ViewModels
             string err = "";
             long code = VchCode;
             bool isModify = InputMode == 2 && VchCode > 0;
-            if (!invoiceService.createInvoice(toInvoiceDTO(), ref err, isModify, isModify ? 1 : 0, ref code))
+            if (!invoiceService.createInvoice(toInvoiceDTO(), ref err, isModify, isModify ? 5 : 0, ref code))
             {
                 PopupService.Instance.ShowError("Can't Save!", err);
                 return false;

@@ -14,7 +14,7 @@ namespace Controller.DTOs
         public int AmountType { get; set; }
         public int AmtAltCur { get; set; }
         public double AmtMainCur { get; set; }
-        public List<object> BillRefs { get; set; }
+        public List<object> BillRefs { get; set; } = new List<object>();
         public string Broker { get; set; }
         public bool BrokerInvolved { get; set; }
         public double Brokerage { get; set; }

@@ -43,8 +43,8 @@ namespace Controller.DTOs
         public short ITCClaimedStatus { get; set; }
         public string InstrumentNo { get; set; }
         public short InstrumentType { get; set; }
-        public List<ItemDetail> ItemEntries { get; set; }
-        public List<object> ItemEntries1 { get; set; }
+        public List<ItemDetail> ItemEntries { get; set; } = new List<ItemDetail>();
+        public List<object> ItemEntries1 { get; set; } = new List<object>();
         public bool MaintainAccWiseBillRef { get; set; }
         public string MasterName1 { get; set; }
         public string MasterName2 { get; set; }

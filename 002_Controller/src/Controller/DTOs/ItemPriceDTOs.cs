@@ -67,6 +67,10 @@ namespace Controller.DTOs
     /// </summary>
     public class ItemSchemeTranInfo
     {
+        public int ItemSrNo { get; set; }
+        public long ItemCode { get; set; }
+        public long SchemeCode { get; set; }
+        public string SchemeName { get; set; }
     }
 
     /// <summary>

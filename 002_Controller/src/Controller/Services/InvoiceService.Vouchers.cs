@@ -1,15 +1,19 @@
 using System;
-using Controller.BusyObjects;
+using System.Collections.Generic;
+using System.Linq;
 using Controller.DTOs;
 using Controller.Services;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Controller.Services
 {
     /// <summary>
-    /// Saving and reading whole vouchers. The engine saves a voucher from its JSON
-    /// (CProcesses.SaveVchFromJsonWrapper); the repository gives a saved voucher back as the same
-    /// JSON, which is read into an InvoiceDTO.
+    /// Saving and reading whole vouchers through IInvoiceRepository (its createInvoice and
+    /// getInvoiceByCode), which keep them in the company's voucher tables and pass them as the JSON
+    /// of an InvoiceDTO. The DTO names the same lines twice (ItemEntries / ItemDets, AccEntries /
+    /// AccDets, MasterName1 / PartyName): the screens use the first names, the print and import
+    /// code the second, so both are made to name the same data here.
     /// </summary>
     public partial class InvoiceService
     {
@@ -26,8 +30,25 @@ namespace Controller.Services
         {
             if (string.IsNullOrWhiteSpace(json)) return null;
             var dto = JsonConvert.DeserializeObject<InvoiceDTO>(json);
-            if (dto != null && dto.VchType == 0) dto.VchType = vchType;
+            if (dto == null) return null;
+            if (dto.VchType == 0) dto.VchType = vchType;
+            // The untyped lists come back as JSON objects: the screens look for their own types.
+            dto.ItemEntries1 = (dto.ItemEntries1 ?? new List<object>()).Select(o => o is JObject j ? j.ToObject<ItemDetail>() : o).ToList<object>();
+            foreach (var a in dto.AccEntries ?? new List<AccDetail>())
+                if (a.BillRefs != null) a.BillRefs = a.BillRefs.Select(o => o is JObject j ? j.ToObject<ReferenceDTO>() : o).ToList();
+            sameLines(dto);
             return dto;
+        }
+
+        /// <summary>Makes the DTO's two names for its party, item lines and account lines name the same data.</summary>
+        private static void sameLines(InvoiceDTO dto)
+        {
+            if ((dto.ItemEntries == null || dto.ItemEntries.Count == 0) && dto.ItemDets?.Count > 0) dto.ItemEntries = dto.ItemDets;
+            else dto.ItemDets = dto.ItemEntries ?? new List<ItemDetail>();
+            if ((dto.AccEntries == null || dto.AccEntries.Count == 0) && dto.AccDets?.Count > 0) dto.AccEntries = dto.AccDets;
+            else dto.AccDets = dto.AccEntries ?? new List<AccDetail>();
+            if (string.IsNullOrWhiteSpace(dto.MasterName1)) dto.MasterName1 = dto.PartyName;
+            else dto.PartyName = dto.MasterName1;
         }
 
         /// <summary>A voucher of an earlier financial year (fyYear), read from that year's data.</summary>
@@ -35,22 +56,21 @@ namespace Controller.Services
             => invoiceFromJson(Repo.getInvoiceXmlFromOtherFY(vchCode, fyYear), vchType);
 
         /// <summary>
-        /// Saves the voucher through the engine: a new one (vchCode gets its code) or, with
-        /// isModify, the voucher vchCode; modifyMode tells the engine how the saved voucher is
-        /// replaced. False with the engine's message in errorMessage when it refuses.
+        /// Saves the voucher through IInvoiceRepository.createInvoice: a new one (vchCode gets its
+        /// code) or, with isModify, the voucher vchCode, which is replaced as a whole. modifyMode is
+        /// the voucher screens' modify mode (5, the whole voucher); the repository has no other, so
+        /// every modify replaces the voucher. False with the reason in errorMessage when it is refused.
         /// </summary>
         public bool createInvoice(InvoiceDTO dto, ref string errorMessage, bool isModify, int modifyMode, ref long vchCode)
         {
             if (dto == null) { errorMessage = "No voucher to save."; return false; }
-            string json = JsonConvert.SerializeObject(dto);
-            string engineMessage = "";
-            bool alreadyExist = false;
+            sameLines(dto);
+            string json = JsonConvert.SerializeObject(dto, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
             long code = isModify ? vchCode : 0L;
             errorMessage = errorMessage ?? "";
-            bool saved = (bool)BusyObj.cProcess.SaveVchFromJsonWrapper(dto.VchType, json, ref errorMessage, ref code, isModify, "", false, true, modifyMode, 0L, ref alreadyExist, ref engineMessage);
-            if (!saved)
+            if (!Repo.createInvoice(json, dto.VchType, ref errorMessage, isModify, dto.tmpVchSeriesCode, ref code))
             {
-                if (string.IsNullOrEmpty(errorMessage)) errorMessage = string.IsNullOrEmpty(engineMessage) ? "The voucher could not be saved." : engineMessage;
+                if (string.IsNullOrEmpty(errorMessage)) errorMessage = "The voucher could not be saved.";
                 return false;
             }
             vchCode = code;

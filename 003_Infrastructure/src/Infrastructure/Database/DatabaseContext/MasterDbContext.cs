@@ -144,6 +144,8 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(Master1Entity), new[] { "Code" } },
             { typeof(Tran1Entity), new[] { "VchCode" } },
             { typeof(Tran2Entity), new[] { "VchCode", "RecType", "SrNo" } },
+            // A reference row: its voucher (0 for an opening one), kind, account and serial number.
+            { typeof(Tran3Entity), new[] { "VchCode", "RecType", "MasterCode1", "No" } },
             { typeof(ConfigEntity), new[] { "RecType", "Code" } },
             { typeof(FAQGroupEntity), new[] { "Code" } },
             { typeof(Folio1Entity), new[] { "Number" } },

@@ -15,7 +15,8 @@ namespace Infrastructure.Repositories.EF
     /// (VchNo, VchType, Date, VchSeriesCode, party MasterCode1, amount VchAmtBaseCur), account lines
     /// Tran2 RecType T2_ACC_DATA (account MasterCode1, amount Value1, debit positive), bill references
     /// Tran3 (RefCode, Method new ref / adjustment, amount Value1); the transport details of a voucher
-    /// are those GSTRepository keeps. Voucher numbers compare trimmed and case-insensitively.
+    /// are those GSTRepository keeps (the whole layout: InvoiceRepository.Vouchers.cs). Voucher numbers
+    /// compare trimmed and case-insensitively.
     /// </summary>
     public partial class InvoiceRepository
     {
@@ -68,6 +69,7 @@ namespace Infrastructure.Repositories.EF
             {
                 VchCode = t.VchCode, tmpVchCode = t.VchCode, VchNo = t.VchNo, VchType = t.VchType ?? 0, tmpVchSeriesCode = t.VchSeriesCode ?? 0,
                 VchSeriesName = series ?? "", tmpPartyCode = t.MasterCode1 ?? 0, PartyName = t.MasterCode1.HasValue ? getMasterNameByCode(t.MasterCode1.Value) : "",
+                MasterName1 = t.MasterCode1.HasValue ? getMasterNameByCode(t.MasterCode1.Value) : "",
                 Amount = t.VchAmtBaseCur ?? 0
             };
         }
@@ -140,7 +142,7 @@ namespace Infrastructure.Repositories.EF
                 .Select(t => new ReferenceDTO
                 {
                     tmpRefCode = t.RefCode, Method = t.Method, Date = t.Date, DueDate = t.DueDate ?? t.Date, Value1 = t.Value1, Value2 = t.Value2,
-                    VchType = t.VchType, No = t.No.ToString(), tmpMasterCode1 = t.MasterCode1, ApprovalStatus = t.ApprovalStatus, TranType = t.TranType
+                    VchType = t.VchType, No = t.RefNo ?? t.No.ToString(), tmpMasterCode1 = t.MasterCode1, ApprovalStatus = t.ApprovalStatus, TranType = t.TranType
                 }).ToList();
         }
 
@@ -283,7 +285,7 @@ namespace Infrastructure.Repositories.EF
             foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran2Set.Remove(t);
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
             foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
-            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV };
+            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM };
             foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
             oDbcontext.Tran1Set.Remove(header(code));
             oDbcontext.SaveChanges();
@@ -337,14 +339,14 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Another voucher adjusts a bill reference the voucher created (of the party when given, of the
-        /// reference no. when it is numeric and given).
+        /// reference no. when given, trimmed and case ignored).
         /// </summary>
         public bool checkIfVchRefsAdjustmentExist(int vchType, long vchCode, string refNo, long partyCode)
         {
             int code = (int)vchCode, party = (int)partyCode;
-            bool byNo = int.TryParse((refNo ?? "").Trim(), out int no);
+            string no = vchKey(refNo);
             var created = oDbcontext.Tran3Set.Where(t => t.VchCode == code && t.Method == VC.METHOD_NEWREF && (party == 0 || t.MasterCode1 == party)).ToList()
-                .Where(t => !byNo || t.No == no).Select(t => t.RefCode).ToList();
+                .Where(t => no.Length == 0 || vchKey(t.RefNo) == no).Select(t => t.RefCode).ToList();
             return created.Count > 0 && oDbcontext.Tran3Set.Any(t => t.VchCode != code && created.Contains(t.RefCode));
         }
 
@@ -407,29 +409,6 @@ namespace Infrastructure.Repositories.EF
             var row = oDbcontext.ConfigSet.First(c => c.RecType == GSTRepository.RECTYPE_VCH_OTHER_INFO && c.Code == (int)vchCode);
             row.Value = Newtonsoft.Json.JsonConvert.SerializeObject(saved);
             oDbcontext.SaveChanges();
-        }
-
-        /// <summary>
-        /// The voucher as the JSON of an InvoiceDTO (null when there is none): header from Tran1, item
-        /// rows (T2_ITEM_DATA: quantity Value1, price Value2, amount Value3), account rows (T2_ACC_DATA:
-        /// amount Value1) and bill sundry rows (T2_BS_DATA: amount Value1) in row order. Units and the
-        /// narration are not kept in the voucher tables.
-        /// </summary>
-        public string getInvoiceByCode(long code)
-        {
-            var t = header(code);
-            if (t == null) return null;
-            var dto = dtoOf(t);
-            dto.Date = t.Date ?? DateTime.MinValue;
-            dto.NetAmt = t.VchAmtBaseCur ?? 0;
-            var lines = oDbcontext.Tran2Set.Where(l => l.VchCode == t.VchCode).ToList().OrderBy(l => l.SrNo).ToList();
-            foreach (var l in lines.Where(l => l.RecType == VC.T2_ITEM_DATA))
-                dto.ItemDets.Add(new ItemDetail { SrNo = l.SrNo, ItemName = getMasterNameByCode(l.MasterCode1 ?? 0), Qty = Math.Abs(l.Value1), Price = l.Value2, Amt = Math.Abs(l.Value3), UnitName = "" });
-            foreach (var l in lines.Where(l => l.RecType == VC.T2_ACC_DATA))
-                dto.AccDets.Add(new AccDetail { SrNo = l.SrNo, AccountName = getMasterNameByCode(l.MasterCode1 ?? 0), AmtMainCur = l.Value1 });
-            foreach (var l in lines.Where(l => l.RecType == VC.T2_BS_DATA))
-                dto.BSDetails.Add(new BSDetail { SrNo = l.SrNo, BSName = getMasterNameByCode(l.MasterCode1 ?? 0), Amt = l.Value1 });
-            return JsonConvert.SerializeObject(dto);
         }
 
         /// <summary>

@@ -18,29 +18,8 @@ namespace Infrastructure.Repositories.EF
     {
         private static string notInModel(string member) => "IInvoiceRepository." + member + " is not written yet: the company model does not hold its data.";
 
-        public bool createInvoice(string invoiceXml, int code, ref string errorMessage, bool modify, int seriesCode, ref long vchCode, int fyCode = 0)
-            => throw new NotSupportedException(notInModel(nameof(createInvoice)));
-
-        public string getInvoiceByNo(string invoiceNo)
-            => throw new NotSupportedException(notInModel(nameof(getInvoiceByNo)));
-
-        public int getVchStamp(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getVchStamp)));
-
-        public string getInvoiceByCode(long code, int fyCode)
-            => throw new NotSupportedException(notInModel(nameof(getInvoiceByCode)));
-
-        public bool exportVchData2XML(XMLVchExportInfoDTO exportInfo, out string xmlData)
-            => throw new NotSupportedException(notInModel(nameof(exportVchData2XML)));
-
-        public List<ItemSchemeTranInfo> getItemSchemeInfoForVch(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getItemSchemeInfoForVch)));
-
         public string getInvoiceByCodeForYear(long code, int fyCode)
             => throw new NotSupportedException(notInModel(nameof(getInvoiceByCodeForYear)));
-
-        public string getInvoiceXmlFromOtherFY(long vchCode, int fyCode)
-            => throw new NotSupportedException(notInModel(nameof(getInvoiceXmlFromOtherFY)));
 
         public string getItemHSNForYear(string itemName, DateTime date, int fyCode)
             => throw new NotSupportedException(notInModel(nameof(getItemHSNForYear)));
@@ -59,12 +38,6 @@ namespace Infrastructure.Repositories.EF
 
         public List<ExistingVchSummaryDTO> loadExistingVouchersForImport(int vchType)
             => throw new NotSupportedException(notInModel(nameof(loadExistingVouchersForImport)));
-
-        public string getLastManualVchNo(long seriesCode)
-            => throw new NotSupportedException(notInModel(nameof(getLastManualVchNo)));
-
-        public List<CCDataDTO> getCCEntriesByVchCode(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getCCEntriesByVchCode)));
 
         public bool isVchSeriesUsedInSync(int vchType, long seriesCode)
             => throw new NotSupportedException(notInModel(nameof(isVchSeriesUsedInSync)));
@@ -117,9 +90,6 @@ namespace Infrastructure.Repositories.EF
         public List<ItemLastTransactions> getItemLastTransactionsForSalePurc(string itemName, string partyName, int vchType, int count, DateTime date, long exclVchCode, int fyCode)
             => throw new NotSupportedException(notInModel(nameof(getItemLastTransactionsForSalePurc)));
 
-        public VchGstSumDTO getVchGSTSumItemWiseByVchCode(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getVchGSTSumItemWiseByVchCode)));
-
         public int getStptCodeForVch(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getStptCodeForVch)));
 
@@ -144,15 +114,6 @@ namespace Infrastructure.Repositories.EF
         public void AddToHelp2(long code, int helpType, string text)
             => throw new NotSupportedException(notInModel(nameof(AddToHelp2)));
 
-        public bool deleteVch(int vchType, string vchNo, DateTime vchDate, string seriesName, ref string errorMessage)
-            => throw new NotSupportedException(notInModel(nameof(deleteVch)));
-
-        public bool canDeleteVch(long vchCode, DateTime vchDate, long seriesCode, ref string errorMessage)
-            => throw new NotSupportedException(notInModel(nameof(canDeleteVch)));
-
-        public short getAuditStatus(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getAuditStatus)));
-
         public short getITCClaimedStatus(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getITCClaimedStatus)));
 
@@ -171,17 +132,8 @@ namespace Infrastructure.Repositories.EF
         public bool checkIfConsignmentOrderIsAdjusted(string refNo, ref string errorMessage)
             => throw new NotSupportedException(notInModel(nameof(checkIfConsignmentOrderIsAdjusted)));
 
-        public bool cancelInvoice(long vchCode, string reason, ref string errorMessage)
-            => throw new NotSupportedException(notInModel(nameof(cancelInvoice)));
-
-        public int getVchClearingStatus(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getVchClearingStatus)));
-
         public bool checkForExpenseAccountUsedInRCMLiability(long accCode, DateTime date, out string vchNo, out int vchType)
             => throw new NotSupportedException(notInModel(nameof(checkForExpenseAccountUsedInRCMLiability)));
-
-        public bool checkIfRCMLiabilityVchExistOnGivenDate(DateTime date, out string vchNo, out int vchType)
-            => throw new NotSupportedException(notInModel(nameof(checkIfRCMLiabilityVchExistOnGivenDate)));
 
         public bool chkIfGenEwbByIrn(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(chkIfGenEwbByIrn)));
@@ -209,9 +161,6 @@ namespace Infrastructure.Repositories.EF
 
         public Dictionary<int, List<ItemSerialNoDataDTO>> getSerialNumbersByVchCode(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getSerialNumbersByVchCode)));
-
-        public double getDrCrAmtIn1DayWithCash(long accCode, DateTime date, int vchType, long exclVchCode, out double cashAmount)
-            => throw new NotSupportedException(notInModel(nameof(getDrCrAmtIn1DayWithCash)));
 
         public bool checkVchNo4SalePurcRetValidation(long partyCode, string vchNo, int vchType, long exclVchCode, ref long vchCode, ref DateTime vchDate, ref string seriesName, ref string errorMessage)
             => throw new NotSupportedException(notInModel(nameof(checkVchNo4SalePurcRetValidation)));

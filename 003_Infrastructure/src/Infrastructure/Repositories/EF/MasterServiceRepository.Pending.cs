@@ -148,9 +148,6 @@ public partial class MasterServiceRepository
     public bool checkIfMultipleAliasExistsForGivenAcc(long mastCode, string alias)
         => throw new NotSupportedException(notInModel(nameof(checkIfMultipleAliasExistsForGivenAcc)));
 
-    public List<int> getAllVchSeriesCodes(int vchType, string userName)
-        => throw new NotSupportedException(notInModel(nameof(getAllVchSeriesCodes)));
-
     public List<(long, string, string)> getMastersForBulkImageUpload(int mastType)
         => throw new NotSupportedException(notInModel(nameof(getMastersForBulkImageUpload)));
 
