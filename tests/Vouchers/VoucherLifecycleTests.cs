@@ -76,7 +76,7 @@ namespace Tests.Vouchers
         {
             // As CreateInvoiceViewModel.toInvoiceDTO gives it.
             var sale = new InvoiceDTO { VchType = 9, VchSeriesName = "Main", VchNo = "S-1", Date = day, MasterName1 = "Ravi Traders", MasterName2 = "Sales", ConMCName = "Main Store", ShortNar = "Counter sale" };
-            sale.ItemEntries.Add(new ItemDetail { ItemName = "Pen", UnitName = "Pcs", Qty = 10, Price = 50, Amt = 500, STPercent = 18, STAmount = 90, tmpItemBatchesDet = new List<BatchReference> { new BatchReference { BatchNo = "B7" } } });
+            sale.ItemEntries.Add(new ItemDetail { tmpItemMast = new ItemDTO(), ItemName = "Pen", UnitName = "Pcs", Qty = 10, Price = 50, Amt = 500, STPercent = 18, STAmount = 90, tmpItemBatchesDet = new List<BatchReference> { new BatchReference { BatchNo = "B7" } } });
             sale.ItemEntries.Add(new ItemDetail { ItemName = "Ink", UnitName = "Btl", Qty = 2, Price = 45, Amt = 90 });
             sale.BSDetails.Add(new BSDetail { BSName = "Freight", Amt = 10 });
             long code = save(sale);
@@ -110,8 +110,8 @@ namespace Tests.Vouchers
             // As CreateAccVchDoubleEntryViewModel.populateDTO gives it (bill reference: debit negative).
             InvoiceDTO receipt(double amount, long refCode = 0)
             {
-                var dto = new InvoiceDTO { VchType = 14, VchSeriesName = "Main", VchNo = "R-1", Date = day, VchOtherInfoDetails = new VchOtherInfoDTO { Narration1 = "Paid by Ravi" } };
-                dto.AccEntries.Add(new AccDetail { AccountName = "Cash", AmountType = 1, AmtMainCur = amount });
+                var dto = new InvoiceDTO { VchType = 14, VchSeriesName = "Main", VchNo = "R-1", Date = day, VchOtherInfoDetails = new VchOtherInfoDTO { Narration1 = "Paid by Ravi" }, tmpVchConfig = new VchConfigDTO() };
+                dto.AccEntries.Add(new AccDetail { AccountName = "Cash", tmpAccMast = new AccountDTO(), AmountType = 1, AmtMainCur = amount });
                 var party = new AccDetail { AccountName = "Ravi Traders", AmountType = 2, AmtMainCur = amount, ShortNar = "Bill 7" };
                 party.BillRefs.Add(new ReferenceDTO { Method = 1, No = "INV-7", Value1 = amount, tmpRefCode = refCode, tmpRecType = 1 });
                 dto.AccEntries.Add(party);

@@ -2,6 +2,9 @@
 // but lacks it; written in its plainest working form around Vch_ListingViewModel.
 using Controller.Constants;
 using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Printing.Services;
+using Domain.Enums;
 using Presentation.Services;
 using Presentation.ViewModels;
 using System;
@@ -30,6 +33,11 @@ namespace Presentation.Views
             ViewModel.RequestNavigateBack += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             ViewModel.HighlightVoucherRequested += highlightVoucher;
             ViewModel.FocusFirstRowRequested += focusFirstRow;
+            // The row actions: print / PDF / e-mail through the voucher's PDF, duplicate, e-way bill and e-invoice.
+            ViewModel.PrintRequested += printVoucher;
+            ViewModel.DuplicateRequested += (vchCode, vchType) => DuplicateVchHelper.duplicateVch(vchCode, vchType, NavigationService);
+            ViewModel.EWayBillRequested += vchCode => openGSTDocs(GSTFormMode.EWay);
+            ViewModel.EInvoiceRequested += vchCode => openGSTDocs(GSTFormMode.EInvoice);
             // The column set follows the view (voucher-wise / item-wise).
             ViewModel.PropertyChanged += (s, e) =>
             {
@@ -137,6 +145,48 @@ namespace Presentation.Views
             dgVouchers.SelectedIndex = 0;
             dgVouchers.ScrollIntoView(dgVouchers.SelectedItem);
             dgVouchers.Focus();
+        }
+
+        // The voucher's PDF as the print module writes it (PrintingService); mode 62 sends it by e-mail,
+        // otherwise it opens in the print preview, from where it is printed.
+        private void printVoucher(RepoptionSection section, int repId, long vchCode, int mode)
+        {
+            var printing = new PrintingService();
+            var config = printing.getHardwareConfig();
+            var request = new PrintingRequestDTO
+            {
+                repId = (short)repId,
+                vchRequest = new VchRequestDTO { vchCode = (int)vchCode },
+                formatName = "STANDARD",
+                outputFilePath = System.IO.Path.Combine(CommonFnc.getTempPdfGenerationPath(), GlobalVars.compCode + "_Vch" + vchCode + ".pdf"),
+                printerConfig = config
+            };
+            bool noFormat = false;
+            string err = "";
+            if (!printing.generatePdf(ref request, PrintOutputType.Pdf, ref noFormat, ref err))
+            {
+                PopupService.Instance.ShowError("Could not Print", err);
+                return;
+            }
+            if (mode == 62) Presentation.Services.NavigationService.Instance.NavigateTo(new frmEmail(vchCode, request.outputFilePath, repId));
+            else PrintPreviewPage.openPreviewWithPdf(request.outputFilePath, config, false, false);
+        }
+
+        // The e-way bill and e-invoice of a voucher are made on the screens their menus open (MainWindowViewModel).
+        private async void openGSTDocs(GSTFormMode mode)
+        {
+            Func<string, string, bool> ask = (title, msg) => PopupService.Instance.AskYesNo(title, msg);
+            Func<int, string, System.Collections.Generic.List<string>, string, int> options = (repId, msg, list, title) => PopupService.Instance.showOptionsGST(repId, msg, list, title);
+            Action<System.Collections.Generic.List<object>, bool> open = (rows, show) =>
+            {
+                var page = new FrmSelectEWayBillVchs(mode);
+                if (mode == GSTFormMode.EWay) (page.DataContext as FrmSelectEWayBillVchsViewModel)?.setData4EWayBillDet(rows);
+                else (page.DataContext as FrmSelectEWayBillVchsViewModel)?.setData4EInvoiceDet(rows);
+                Presentation.Services.NavigationService.Instance.NavigateTo(page);
+            };
+            Action<string, string> error = (title, msg) => PopupService.Instance.ShowError(title, msg);
+            if (mode == GSTFormMode.EWay) await GSTFunc.OpenEWayBillFromSidebar(ask, options, open, error);
+            else await GSTFunc.OpenEInvoiceFromSidebar(ask, options, open, error);
         }
 
         // Mode 1 adds a voucher, mode 2 modifies vchCode; the page follows the voucher type as in
