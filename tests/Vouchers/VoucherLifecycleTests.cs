@@ -24,12 +24,14 @@ namespace Tests.Vouchers
         private readonly InvoiceService service = new InvoiceService();
         private readonly IInvoiceRepository oldInvoiceRepo = ServiceRegistry.IsRegistered<IInvoiceRepository>() ? ServiceRegistry.Resolve<IInvoiceRepository>() : null;
         private readonly IVchListingRepository oldListingRepo = ServiceRegistry.IsRegistered<IVchListingRepository>() ? ServiceRegistry.Resolve<IVchListingRepository>() : null;
+        private readonly IMasterServiceRepository oldMasterRepo = ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null;
         private static readonly DateTime day = new DateTime(2025, 6, 10);
 
         public VoucherLifecycleTests()
         {
             ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(db));
             ServiceRegistry.Register<IVchListingRepository>(new VchListingRepository(db));
+            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
             void master(int code, short type, string name, int parent = 0, short option1 = 0, short option2 = 0)
                 => db.Master1Set.Add(new Master1Entity { Code = code, MasterType = type, Name = name, ParentGroupCode = parent, Option1 = option1, Option2 = option2 });
             master(111, 1, "Cash-in-hand");
@@ -53,6 +55,7 @@ namespace Tests.Vouchers
         {
             if (oldInvoiceRepo != null) ServiceRegistry.Register(oldInvoiceRepo);
             if (oldListingRepo != null) ServiceRegistry.Register(oldListingRepo);
+            if (oldMasterRepo != null) ServiceRegistry.Register(oldMasterRepo);
         }
 
         private long save(InvoiceDTO dto, long vchCode = 0)
@@ -158,6 +161,8 @@ namespace Tests.Vouchers
                 dto.CCEntries = new List<CCDataDTO> { new CCDataDTO { CCName = "Office", AccName = "Bank Charges", AmtMainCur = 5 } };
                 return dto;
             }
+            // The screen's series list: the series masters of the type.
+            Assert.Equal(new[] { "Main" }, service.GetSeriesList(8));
             long code = save(journal(3));
 
             var open = service.getInvoiceByCode(code, 8);

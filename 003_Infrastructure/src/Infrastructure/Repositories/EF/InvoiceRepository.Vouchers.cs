@@ -300,7 +300,6 @@ namespace Infrastructure.Repositories.EF
                     oDbcontext.Tran3Set.Remove(t);
                 }
                 foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == old).ToList()) oDbcontext.Tran2Set.Remove(t);
-                oDbcontext.SaveChanges();
             }
             else
             {
@@ -327,6 +326,8 @@ namespace Infrastructure.Repositories.EF
             string narration = string.Join("\n", new[] { info?.Narration1, info?.Narration2 }.Where(n => !string.IsNullOrEmpty(n)));
             head.Narration = narration.Length > 0 ? narration : !string.IsNullOrEmpty(dto.Narration) ? dto.Narration : dto.ShortNar;
             head.VchStamp++;
+            // The header (and the removals) first: the lines take the code it was stored under.
+            oDbcontext.SaveChanges();
 
             foreach (var l in lines)
             {
@@ -337,7 +338,7 @@ namespace Infrastructure.Repositories.EF
                 l.VchSeriesCode = seriesCode;
                 oDbcontext.Tran2Set.Add(l);
             }
-            int nextRef = refs.Count == 0 ? 0 : new OpeningRefRepository(oDbcontext).GetNextRefCode();
+            int nextRef = refs.Count == 0 ? 0 : Math.Max(new OpeningRefRepository(oDbcontext).GetNextRefCode(), ownNewRefs.DefaultIfEmpty(0).Max() + 1);
             int refNo = 0;
             foreach (var (r, acc, accSrNo) in refs)
             {
