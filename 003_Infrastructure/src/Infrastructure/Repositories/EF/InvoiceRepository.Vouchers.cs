@@ -184,11 +184,11 @@ namespace Infrastructure.Repositories.EF
 
             // The number: the next automatic one when blank, refused when the series forbids a repeat.
             string vchNo = (dto.VchNo ?? "").Trim();
-            var numbering = seriesCode > 0 ? new VoucherNumberingRepository(oDbcontext).load(seriesCode) : null;
+            var numRepo = new VoucherNumberingRepository(oDbcontext);
+            var numbering = seriesCode > 0 ? numRepo.load(seriesCode) : null;
             int autoNo = dto.AutoVchNo;
             if (vchNo.Length == 0 && numbering != null && numbering.NumberingType == (int)enuNumType.Automatic)
             {
-                var numRepo = new VoucherNumberingRepository(oDbcontext);
                 autoNo = (int)Math.Max(numRepo.getLastAutoVchNo(seriesCode, 0, dto.Date) + 1, Math.Max(1, numbering.StartingNo));
                 vchNo = (numbering.Prefix ?? "") + autoNo.ToString().PadLeft(Math.Max(0, numbering.NoOfDigits), '0') + (numbering.Suffix ?? "");
             }
@@ -246,7 +246,8 @@ namespace Infrastructure.Repositories.EF
                     RecType = accRecType, SrNo = ++accSr, MasterCode1 = acc, Value1 = amount, ShortNar = a.ShortNar,
                     InstrumentNo = a.InstrumentNo, InstrumentType = (short)a.InstrumentType
                 });
-                foreach (var r in (a.BillRefs ?? new List<object>()).Select(asDto<ReferenceDTO>).Where(r => r != null))
+                // A cancelled voucher carries no bill references (as cancelInvoice leaves it).
+                foreach (var r in (a.BillRefs ?? new List<object>()).Select(asDto<ReferenceDTO>).Where(r => r != null && !cancelled))
                     refs.Add((r, acc, accSr));
             }
 
