@@ -98,8 +98,6 @@ public partial class MasterServiceRepository
     public string getPartyNameByUdyamNo(string udyamNo, int mastCode)
         => throw new NotSupportedException(notInModel(nameof(getPartyNameByUdyamNo)));
 
-    public List<int> getAllVchSeriesCodes(int vchType, string userName)
-        => throw new NotSupportedException(notInModel(nameof(getAllVchSeriesCodes)));
 
     public List<(long, string, string)> getMastersForBulkImageUpload(int mastType)
         => throw new NotSupportedException(notInModel(nameof(getMastersForBulkImageUpload)));
