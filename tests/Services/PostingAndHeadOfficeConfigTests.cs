@@ -141,14 +141,15 @@ namespace Tests.Services
                 Assert.Contains("South", err);
             });
         }
-            [Fact]
+        [Fact]
         public void ClearBalancesPostsOnlyBalancesWithinTheLimit()
         {
-            var masters = new Answering<IMasterServiceRepository>(new Dictionary<string, Func<object[], object>>
-            {
-                ["getMasterCode"] = a => 0,
-            });
-            withRegistered(masters.Object, () =>
+            var db = new Tests.Infrastructure.InMemoryMasterDbContext();
+            int code = 100;
+            foreach (string name in new[] { "Big Party", "Small Party", "Other Party", "Round Off" })
+                db.Master1Set.Add(new global::Domain.Entities.Master1Entity { Code = ++code, MasterType = 2, Name = name });
+            withRegistered<IMasterServiceRepository>(new global::Infrastructure.Repositories.EF.MasterServiceRepository(db), () =>
+            withRegistered<IInvoiceRepository>(new global::Infrastructure.Repositories.EF.InvoiceRepository(db), () =>
             {
                 var rows = new List<GeneralDTO>
                 {
@@ -159,11 +160,12 @@ namespace Tests.Services
                 var header = new GeneralDTO { S1 = "Main", S2 = "Round Off", D5 = 10, Date1 = new DateTime(2025, 3, 31) };
                 int count = 0;
                 string err = null;
-                // The engine takes each voucher: the two balances within the limit are cleared, the big one is not.
+                // The two balances within the limit are cleared by a journal each, the big one is not.
                 new ClearAccBalService().createVch(rows, header, new RepOptionsDTO(), ref count, ref err);
-                Assert.Equal(2, count);
                 Assert.Null(err);
-            });
+                Assert.Equal(2, count);
+                Assert.Equal(2, System.Linq.Enumerable.Count(db.Tran1Set));
+            }));
         }
     }
 }
