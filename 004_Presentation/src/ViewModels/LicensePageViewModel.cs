@@ -120,15 +120,24 @@ namespace Presentation.ViewModels
         {
             _popupHistory.Push(CurrentPopupPage); // ← Save current page
             // The verified callback pushes this page too, so a full chain is demo → OTP reg → reg,
-            // and three closes are needed to leave it.
-            CurrentPopupPage = new frmSoftLockOTPReg(
-                onValidateOtp: () => OpenSoftLockRegPopup());
+            // and three closes are needed to leave it. The demo form's key and the verified mobile
+            // and e-mail go on to the registration, which activates the key with them.
+            string key = ((CurrentPopupPage as frmDemoActivation)?.DataContext as frmDemoActivationViewModel)?.ActivationKey;
+            frmSoftLockOTPReg otpPage = null;
+            otpPage = new frmSoftLockOTPReg(
+                onValidateOtp: () => OpenSoftLockRegPopup(key, (frmSoftLockOTPRegViewModel)otpPage.DataContext));
+            CurrentPopupPage = otpPage;
         }
 
-        private void OpenSoftLockRegPopup()
+        private void OpenSoftLockRegPopup(string key, frmSoftLockOTPRegViewModel otp)
         {
             _popupHistory.Push(CurrentPopupPage); // ← Save current page
-            CurrentPopupPage = new frmSoftLockReg();
+            var page = new frmSoftLockReg();
+            var reg = (frmSoftLockRegViewModel)page.DataContext;
+            reg.ActivationKey = key;
+            reg.Mobile = otp.Mobile;
+            reg.Email = otp.Email;
+            CurrentPopupPage = page;
         }
         #endregion
 

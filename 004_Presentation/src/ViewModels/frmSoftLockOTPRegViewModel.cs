@@ -2,14 +2,17 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
+using System.Threading.Tasks;
 using System.Windows.Input;
+using Heimdall.Licensing;
 using Presentation.Commands;
 
 namespace Presentation.ViewModels
 {
     /// <summary>
     /// View model for licence activation: collects a mobile number and e-mail, sends and resends
-    /// one-time codes, then checks the two codes entered. It also implements IDataErrorInfo so
+    /// one-time codes, then checks the two codes entered, all through the licence server (its refusal is
+    /// shown; only its confirmation counts as validated). It also implements IDataErrorInfo so
     /// bindings can show per-field messages.
     /// </summary>
     public class frmSoftLockOTPRegViewModel : INotifyPropertyChanged, IDataErrorInfo
@@ -84,30 +87,57 @@ namespace Presentation.ViewModels
         public ICommand ResendOtpCommand { get; private set; }
         public ICommand ValidateOtpCommand { get; private set; }
         private bool canExecuteSendOtp() => !string.IsNullOrWhiteSpace(Mobile) && !string.IsNullOrWhiteSpace(Email);
-        private void executeSendOtp()
+        private readonly LicenseApiClient _api = new LicenseApiClient();
+        private string _tokenId;
+        /// <summary>
+        /// Has the licence server send the OTPs to Mobile and Email (a fresh activation's send); a refusal
+        /// is shown and false returned. The token of the last send is the one the codes are checked against.
+        /// </summary>
+        private async Task<bool> sendOtpAsync()
+        {
+            ApiResponse response = await _api.SendOtpAsync(Mobile.Trim(), Email.Trim(), true);
+            if (!response.Success)
+            {
+                MessageBox.Show(response.IsNetworkError ? "Could not reach the licence server. Please check your internet connection." : response.ErrorMessage ?? "The OTP could not be sent.",
+                    "Send OTP", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
+            _tokenId = response.GetString("tokenId");
+            return true;
+        }
+        private async void executeSendOtp()
         {
             if (!validateOtpInputs(out string error))
             {
                 MessageBox.Show(error, "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            MessageBox.Show("OTP sent successfully to your mobile and email.", "Success",MessageBoxButton.OK, MessageBoxImage.Information);
+            if (await sendOtpAsync())
+                MessageBox.Show("OTP sent successfully to your mobile and email.", "Success",MessageBoxButton.OK, MessageBoxImage.Information);
         }
-        private void executeResendOtp()
+        private async void executeResendOtp()
         {
             if (!validateOtpInputs(out string error))
             {
                 MessageBox.Show(error, "Validation Error",MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            MessageBox.Show("OTP resent successfully.", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (await sendOtpAsync())
+                MessageBox.Show("OTP resent successfully.", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
         }
         private bool canExecuteValidateOtp() => !string.IsNullOrWhiteSpace(MobileOtp) && !string.IsNullOrWhiteSpace(EmailOtp);
-        private void executeValidateOtp()
+        private async void executeValidateOtp()
         {
             if (!validateOtpVerification(out string error))
             {
                 MessageBox.Show(error, "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            ApiResponse response = await _api.VerifyOtpAsync(_tokenId, MobileOtp.Trim(), EmailOtp.Trim());
+            if (!response.Success)
+            {
+                MessageBox.Show(response.IsNetworkError ? "Could not reach the licence server. Please check your internet connection." : response.ErrorMessage ?? "OTP is incorrect or has expired.",
+                    "Validate OTP", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             MessageBox.Show("OTP validated successfully.", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -164,8 +194,8 @@ namespace Presentation.ViewModels
             return true;
         }
         /// <summary>
-        /// Only presence is checked here; the code values themselves are not compared against
-        /// anything in this class.
+        /// Only presence is checked here; the code values themselves are checked by the licence
+        /// server in executeValidateOtp.
         /// </summary>
         private bool validateOtpVerification(out string error)
         {

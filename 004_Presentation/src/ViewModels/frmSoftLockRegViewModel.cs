@@ -1,5 +1,9 @@
+using Heimdall.Licensing;
 using Presentation.Commands;
 using Presentation.Helpers;
+using CompInfoConnectionResolver = Presentation.Services.CompInfoConnectionResolver;
+using System;
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -9,7 +13,8 @@ namespace Presentation.ViewModels
 {
     /// <summary>
     /// Licence-registration form: checks that the company details are filled and validates GSTIN
-    /// length through IDataErrorInfo.
+    /// length through IDataErrorInfo. Register activates the key with these details through the
+    /// licence server; only its confirmation puts the licence in force.
     /// </summary>
     public class frmSoftLockRegViewModel : ViewModelBase, IDataErrorInfo
     {
@@ -122,9 +127,16 @@ namespace Presentation.ViewModels
             set { _city = value; OnPropertyChanged(nameof(City)); }
         }
 
+        /// <summary>Handed on by the activation chain: the key of the demo activation form, the verified mobile and e-mail of the OTP step.</summary>
+        public string ActivationKey { get; set; }
+        public string Mobile { get; set; }
+        public string Email { get; set; }
+
+        private readonly LicenseApiClient _api = new LicenseApiClient();
+
         public System.Windows.Input.ICommand RegisterCommand { get; private set; }
 
-        private void executeRegister(object obj)
+        private async void executeRegister(object obj)
         {
             // Only checks that the fields are non-blank; the 15-character GSTIN rule from the
             // indexer is not applied here.
@@ -135,7 +147,28 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            // Nothing is stored or sent; success is only reported to the user.
+            ApiResponse date = await _api.GetServerDateAsync();
+            if (!date.Success)
+            {
+                MessageBox.Show(date.IsNetworkError ? "Could not reach the licence server. Please check your internet connection." : date.ErrorMessage ?? "The licence server did not give its date.",
+                    "Registration Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            if (!DateTime.TryParseExact(date.GetString("date"), "dd-MMM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime serverDate))
+                serverDate = DateTime.Today;
+            string appPath = AppDomain.CurrentDomain.BaseDirectory;
+            var (backend, source) = CompInfoConnectionResolver.Resolve();
+            var ctx = MainWindow.GetOrCreateLicenseContext();
+            ActivationResult result = await new LicenseValidationService(ctx, _api, appPath, new CompInfoLicenseStore(backend, source))
+                .ActivateAsync(ActivationKey?.Trim(), Email?.Trim(), Mobile?.Trim(), Gstin.Trim(), CompanyName, Address, Pincode, State, City, Country, "", serverDate);
+            // A licence barred over Remote Desktop is not activated (no licence file or cache is written).
+            if (!result.Success || result.BlockedByRdpPolicy)
+            {
+                MessageBox.Show(result.ErrorMessage ?? "The licence server refused the registration.", "Registration Failed",
+                    MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            MainWindow.AdoptLicenseStateForHeartbeat(ctx, appPath, backend, source);
             MessageBox.Show("Registration successful!", "Success",
                 MessageBoxButton.OK, MessageBoxImage.Information);
         }
