@@ -50,8 +50,8 @@ namespace Presentation.Views
 
         private void buildColumns()
         {
-            // The first column (selection) stays; the others follow the configuration.
-            while (GrdMasters.Columns.Count > 1) GrdMasters.Columns.RemoveAt(1);
+            // The first two columns (selection, delete) stay; the others follow the configuration.
+            while (GrdMasters.Columns.Count > 2) GrdMasters.Columns.RemoveAt(2);
             if (vm.ColumnHeaders == null) return;
             foreach (var h in vm.ColumnHeaders.OrderBy(c => c.DisplayOrder))
             {

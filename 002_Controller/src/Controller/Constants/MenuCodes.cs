@@ -1,13 +1,13 @@
 namespace Controller.Constants
 {
     /// <summary>
-    /// Codes of the predefined account groups the menus open account lists under (as the account
-    /// master screen reads them: Sundry Creditors 116, Sundry Debtors 117).
+    /// Codes of the predefined account groups the menus open account lists under, as the customer and
+    /// supplier menus pass them: Sundry Debtors (customers) 116, Sundry Creditors (suppliers) 117.
     /// </summary>
     public static class SystemPredefAcGroups
     {
-        public const int sundryCreditors = 116;
-        public const int sundryDebtors = 117;
+        public const int sundryDebtors = 116;
+        public const int sundryCreditors = 117;
     }
 
     /// <summary>

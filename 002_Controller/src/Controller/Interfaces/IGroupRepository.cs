@@ -50,6 +50,12 @@ public interface IGroupRepository
 	bool modifyGroup(string oldName, Master1Entity group, ref string errorMessage);
 
 	/// <summary>
+	/// Keeps the whole group master as the group screen saved it, for the group of that code (read back by
+	/// IMasterServiceRepository.getGrpMastData).
+	/// </summary>
+	void saveGroupDTO(int code, Controller.DTOs.GroupMastDTO dto);
+
+	/// <summary>
 	/// To get group name of group for the given group alias name.
 	/// </summary>
 	/// <param name="groupCode">The code of the group in which the given name belongs to.</param>

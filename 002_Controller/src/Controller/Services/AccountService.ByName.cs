@@ -12,17 +12,15 @@ namespace Controller.Services
     public partial class AccountService
     {
         /// <summary>
-        /// The account with the name as an AccountDTO (code, name, alias, print name, master type and parent
-        /// group); null when there is none. The repository gives the master row as JSON of Master1Entity.
+        /// The account with the name as the whole AccountDTO the account screens saved (address, GSTIN, PAN ...
+        /// with the code, name, alias, print name, master type and parent group of its master row), so a form
+        /// loaded for modifying saves every detail back; null when there is none.
         /// </summary>
         public AccountDTO getAccountByName(string name)
         {
             if (string.IsNullOrWhiteSpace(name))
                 return null;
-            string json = _repository.getAccountByNamne(name.Trim());
-            if (string.IsNullOrEmpty(json))
-                return null;
-            return toAccountDTO(JsonConvert.DeserializeObject<Master1Entity>(json));
+            return _repository.getAccountDTOByName(name.Trim());
         }
 
         /// <summary>The columns of a master row that AccountDTO names; the parent group's name comes from its row.</summary>

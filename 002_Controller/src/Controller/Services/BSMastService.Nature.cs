@@ -9,7 +9,8 @@ namespace Controller.Services
     /// The bill sundry master screen's (BSMast) members: nature codes to their option texts and
     /// back, reading a bill sundry as a BSMastDTO, and saving one from a BSMastDTO. A bill sundry
     /// keeps its nature in Option1, its type in Option2 and "MRP over and above" in Flag1 (the
-    /// repository's Master1 layout).
+    /// repository's Master1 layout); the whole DTO (accounting, basis, percent, default value ...)
+    /// goes with the record as Dto and is kept beside it.
     /// </summary>
     public partial class BSMastService
     {
@@ -66,6 +67,7 @@ namespace Controller.Services
                 ["Option1"] = dto?.BSNatureInt ?? 0,
                 ["Option2"] = dto?.Type ?? 0,
                 ["Flag1"] = dto?.MRPOverNAbove ?? false,
+                ["Dto"] = dto == null ? null : Newtonsoft.Json.JsonConvert.SerializeObject(dto),
             };
             if (code != 0) record["Code"] = code;
             return record.ToString(Newtonsoft.Json.Formatting.None);

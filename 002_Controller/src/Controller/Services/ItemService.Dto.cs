@@ -11,7 +11,7 @@ namespace Controller.Services
     /// <summary>
     /// The item master screens (ItemMast, the item imports, bulk item updates) save and load whole ItemDTOs; the
     /// repository keeps an item as its master row plus the XML record it was saved with. The record carries the
-    /// master columns (Name, Alias, PrintName), the HSN code and date-wise HSNs (read by getItemHSNAsOfDate) as elements and the whole DTO as JSON in a Dto element, so the DTO
+    /// master columns (Name, Alias, PrintName), the item group's name (the row's parent group), the HSN code and date-wise HSNs (read by getItemHSNAsOfDate) as elements and the whole DTO as JSON in a Dto element, so the DTO
     /// saved is the DTO loaded.
     /// </summary>
     public partial class ItemService
@@ -55,7 +55,11 @@ namespace Controller.Services
                 string dtoJson = XElement.Parse(xml).Element("Dto")?.Value;
                 if (!string.IsNullOrEmpty(dtoJson)) dto = JsonConvert.DeserializeObject<ItemDTO>(dtoJson);
             }
-            if (dto == null) dto = new ItemDTO { Name = master.Name, Alias = master.Alias, PrintName = master.PrintName };
+            if (dto == null) dto = new ItemDTO();
+            // The master row's columns win over the saved record: others (the alias generator) change them.
+            dto.Name = master.Name;
+            dto.Alias = master.Alias;
+            dto.PrintName = master.PrintName;
             dto.Code = master.Code;
             return dto;
         }
@@ -66,6 +70,7 @@ namespace Controller.Services
                 new XElement("Name", dto?.Name ?? ""),
                 new XElement("Alias", dto?.Alias ?? ""),
                 new XElement("PrintName", dto?.PrintName ?? ""),
+                new XElement("ParentGroup", dto?.ParentGroup ?? dto?.ParentGrpName ?? ""),
                 new XElement("HSNCode", dto?.HSNCode ?? ""),
                 new XElement("DateWiseHSNInfo", (dto?.DateWiseHSNInfo ?? new List<DateWiseHSN>()).Select(h =>
                     new XElement("DateWiseHSN", new XElement("HSN", h.HSN ?? ""), new XElement("wef", h.wef.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture))))),

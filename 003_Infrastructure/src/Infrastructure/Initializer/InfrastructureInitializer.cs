@@ -58,6 +58,8 @@ namespace Infrastructure.Initializer
             // Its members not written yet refuse with NotSupportedException (MasterServiceRepository.Pending.cs).
             var masterServiceRepository = new MasterServiceRepository(context);
             ServiceRegistry.Register<IMasterServiceRepository>(masterServiceRepository);
+            // The short-master and bill-by-bill screens ask the registry for the service itself.
+            ServiceRegistry.Register<Controller.Services.MasterService>(new Controller.Services.MasterService(masterServiceRepository));
             // Likewise PrintRepository.Pending.cs.
             ServiceRegistry.Register<IPrintRepository>(new PrintRepository(context, masterServiceRepository));
             // Likewise InvoiceRepository.Pending.cs.

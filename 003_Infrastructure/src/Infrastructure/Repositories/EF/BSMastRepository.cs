@@ -39,12 +39,31 @@ namespace Infrastructure.Repositories.EF
         private static int natureOf(Master1Entity m) => m?.Option1 ?? 0;
 
         /// <summary>
-        /// items is the JSON of the new bill sundry's Master1Entity record.
+        /// Config.RecType of a bill sundry's whole BSMastDTO as the bill sundry screen saved it (Code = the
+        /// bill sundry code, Value = JSON): the Dto member of the record JSON the service passes.
+        /// </summary>
+        public const short RECTYPE_BS_DTO = 187;
+
+        private void keepDto(int code, string recordJson)
+        {
+            string dto = (string)Newtonsoft.Json.Linq.JObject.Parse(recordJson)["Dto"];
+            if (string.IsNullOrEmpty(dto)) return;
+            var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_BS_DTO && c.Code == code);
+            if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_BS_DTO, Code = code, Value = dto });
+            else row.Value = dto;
+            oDbcontext.SaveChanges();
+        }
+
+        /// <summary>
+        /// items is the JSON of the new bill sundry's Master1Entity record (with its whole BSMastDTO as Dto).
         /// </summary>
         public bool createBSMast(string items, ref string msg)
         {
             Master1Entity record = string.IsNullOrWhiteSpace(items) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(items);
-            return ShortMasterStore.Create(oDbcontext, bsType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items)) != null;
+            var bs = ShortMasterStore.Create(oDbcontext, bsType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items));
+            if (bs == null) return false;
+            keepDto(bs.Code, items);
+            return true;
         }
 
         /// <summary>
@@ -75,6 +94,7 @@ namespace Infrastructure.Repositories.EF
             ShortMasterStore.ApplyJson(bs, filldata, fieldnames);
             bs.ModifiedOn = DateTime.Now;
             oDbcontext.SaveChanges();
+            keepDto(bs.Code, filldata);
             return true;
         }
 
@@ -88,22 +108,24 @@ namespace Infrastructure.Repositories.EF
         public string getBSMastByName(string strName) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, bsType, strName));
 
         /// <summary>
-        /// The bill sundry as a BSMastDTO from its Master1 row: code, name and alias, nature
-        /// (Option1), type (Option2: additive or subtractive) and "MRP over and above" (Flag1).
+        /// The bill sundry as the BSMastDTO the screen saved, with its Master1 row's code, name, alias,
+        /// print name, nature (Option1), type (Option2: additive or subtractive) and "MRP over and above"
+        /// (Flag1).
         /// </summary>
         public Controller.DTOs.BSMastDTO getBSMastDTOByName(string name)
         {
             var bs = ShortMasterStore.FindByName(oDbcontext, bsType, name);
             if (bs == null) return null;
-            return new Controller.DTOs.BSMastDTO
-            {
-                tmpCode = bs.Code,
-                Name = bs.Name,
-                Alias = bs.Alias,
-                BSNatureInt = natureOf(bs),
-                Type = bs.Option2 ?? 0,
-                MRPOverNAbove = bs.Flag1 == true
-            };
+            string json = oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_BS_DTO && c.Code == bs.Code).Select(c => c.Value).FirstOrDefault();
+            var dto = string.IsNullOrEmpty(json) ? new Controller.DTOs.BSMastDTO() : Newtonsoft.Json.JsonConvert.DeserializeObject<Controller.DTOs.BSMastDTO>(json);
+            dto.tmpCode = bs.Code;
+            dto.Name = bs.Name;
+            dto.Alias = bs.Alias;
+            dto.PrintName = bs.PrintName;
+            dto.BSNatureInt = natureOf(bs);
+            dto.Type = bs.Option2 ?? 0;
+            dto.MRPOverNAbove = bs.Flag1 == true;
+            return dto;
         }
 
         public int getBSNatureByName(string strName) => natureOf(ShortMasterStore.FindByName(oDbcontext, bsType, strName));

@@ -7,6 +7,7 @@ using Domain.Extensions;
 using Domain.ViewModels;
 using System.Data.Entity;
 using Domain.Constants;
+using Infrastructure.Repositories.EF.Helpers;
 
 namespace Infrastructure.Repositories.EF
 {
@@ -50,7 +51,7 @@ namespace Infrastructure.Repositories.EF
                 var existing = inputEntity.Code > 0 ? oDbcontext.Master1Set.FirstOrDefault(m => m.Code == inputEntity.Code && m.MasterType == countryType) : null;
                 if (existing == null)
                 {
-                    inputEntity.Code = (oDbcontext.Master1Set.Select(m => (int?)m.Code).Max() ?? 0) + 1;
+                    inputEntity.Code = ShortMasterStore.NextCode(oDbcontext);
                     inputEntity.CreatedOn = DateTime.Now;
                     oDbcontext.Master1Set.Add(inputEntity);
                 }

@@ -93,6 +93,22 @@ namespace Infrastructure.Repositories.EF
             return ShortMasterStore.ModifyFromEntity(oDbcontext, group.MasterType, oldName, group, ref errorMessage) != null;
         }
 
+        /// <summary>
+        /// Config.RecType of a group's whole GroupMastDTO as the group screen saved it (Code = the group
+        /// code, Value = JSON).
+        /// </summary>
+        public const short RECTYPE_GROUP_DTO = 186;
+
+        public void saveGroupDTO(int code, Controller.DTOs.GroupMastDTO dto)
+        {
+            if (code <= 0 || dto == null) return;
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(dto);
+            var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_GROUP_DTO && c.Code == code);
+            if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_GROUP_DTO, Code = code, Value = json });
+            else row.Value = json;
+            oDbcontext.SaveChanges();
+        }
+
         public string getGroupByName(short groupCode, string aliasName)
             => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, groupCode, aliasName) ?? byAlias(groupCode, aliasName));
 

@@ -69,13 +69,28 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
+        /// The item group named in the record's ParentGroup element becomes the item's parent group (the
+        /// listing's group column; a group with items cannot be deleted); a record naming none leaves it.
+        /// </summary>
+        private void applyGroup(Master1Entity item, string xmlData)
+        {
+            string group = XElement.Parse(xmlData).Elements().FirstOrDefault(e => e.Name.LocalName == "ParentGroup")?.Value;
+            var grp = string.IsNullOrWhiteSpace(group) ? null : ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.IGRP_MAST, group);
+            if (grp != null) item.ParentGroupCode = grp.Code;
+        }
+
+        /// <summary>
         /// xmlData is the item's record (&lt;Item&gt;&lt;Name&gt;..&lt;/Name&gt;..&lt;/Item&gt;); elements named as
         /// Master1 columns fill the master, and the whole record is kept with it. The ref value carries
         /// the error message back.
         /// </summary>
         public Boolean createItem(string xmlData, ref string barcodeQRValue)
         {
-            var item = ShortMasterStore.Create(oDbcontext, itemType, xmlName(xmlData), ref barcodeQRValue, m => ShortMasterStore.FillFromXml(m, xmlData));
+            var item = ShortMasterStore.Create(oDbcontext, itemType, xmlName(xmlData), ref barcodeQRValue, m =>
+            {
+                ShortMasterStore.FillFromXml(m, xmlData);
+                applyGroup(m, xmlData);
+            });
             if (item == null) return false;
             saveXml(item.Code, xmlData);
             return true;
@@ -103,6 +118,7 @@ namespace Infrastructure.Repositories.EF
                 }
             }
             ShortMasterStore.FillFromXml(item, xmlData);
+            applyGroup(item, xmlData);
             item.ModifiedOn = DateTime.Now;
             saveXml(item.Code, xmlData);
             return true;

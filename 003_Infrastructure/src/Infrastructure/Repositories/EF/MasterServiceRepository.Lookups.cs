@@ -260,8 +260,8 @@ public partial class MasterServiceRepository
     public void deleteMastFootPrint(long mastCode) => deleteMastFootPrint((int)mastCode);
 
     /// <summary>
-    /// Deletes the master with its help, foot-print and address rows; refused when vouchers name it or
-    /// other masters hang under it.
+    /// Deletes the master with its help, foot-print and address rows and the whole record its screen kept
+    /// (account, item, group, bill sundry); refused when vouchers name it or other masters hang under it.
     /// </summary>
     public bool deleteMasterByCode(int mastCode, ref string errorMsg)
     {
@@ -281,6 +281,8 @@ public partial class MasterServiceRepository
         foreach (var a in oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == id).ToList()) oDbcontext.MasterAddressInfoSet.Remove(a);
         foreach (var h in oDbcontext.Help1Set.Where(h => h.Code == mastCode).ToList()) oDbcontext.Help1Set.Remove(h);
         foreach (var f in oDbcontext.MastFootPrintSet.Where(f => f.MasterCode == mastCode).ToList()) oDbcontext.MastFootPrintSet.Remove(f);
+        var kept = new short[] { AccountRepository.RECTYPE_ACCOUNT_DTO, ItemRepository.RECTYPE_ITEM_XML, GroupRepository.RECTYPE_GROUP_DTO, BSMastRepository.RECTYPE_BS_DTO };
+        foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == mastCode && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
         oDbcontext.Master1Set.Remove(m);
         oDbcontext.SaveChanges();
         return true;

@@ -403,9 +403,6 @@ public partial class MasterServiceRepository
     public void writeAccMultiAliasMasterSupport(int mastCode, List<AddressDTO> addresses)
         => throw new NotSupportedException(notInModel(nameof(writeAccMultiAliasMasterSupport)));
 
-    public GroupMastDTO getGrpMastData(int grpCode)
-        => throw new NotSupportedException(notInModel(nameof(getGrpMastData)));
-
     public void deleteMastFootPrintForMastType(int mastType)
         => throw new NotSupportedException(notInModel(nameof(deleteMastFootPrintForMastType)));
 

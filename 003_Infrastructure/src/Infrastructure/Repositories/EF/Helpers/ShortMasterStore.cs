@@ -112,7 +112,11 @@ namespace Infrastructure.Repositories.EF.Helpers
         public static Master1Entity FindByCode(IMasterDbContext db, short masterType, long code)
             => db.Master1Set.FirstOrDefault(m => m.MasterType == masterType && m.Code == code);
 
-        public static int NextCode(IMasterDbContext db) => (db.Master1Set.Select(m => (int?)m.Code).Max() ?? 0) + 1;
+        /// <summary>
+        /// The code of a new master: after the highest in use, and never below 1001, since the screens take
+        /// codes 1 to 999 for pre-defined masters (which they refuse to delete or copy).
+        /// </summary>
+        public static int NextCode(IMasterDbContext db) => Math.Max((db.Master1Set.Select(m => (int?)m.Code).Max() ?? 0) + 1, 1001);
 
         public static string ToJson(Master1Entity master) => master == null ? null : JsonConvert.SerializeObject(master);
 
