@@ -20,7 +20,7 @@ namespace Tests.Infrastructure
 
             Assert.True(repo.createCountry(new Master1Entity { Name = " India " }, out _));
             var dto = repo.getCountryByName("India");
-            Assert.Equal(8, dto.COUNTRYID);
+            Assert.Equal(1001, dto.COUNTRYID);   // user masters from 1001
 
             Assert.False(repo.createCountry(new Master1Entity { Name = "India" }, out string msg));
             Assert.Contains("already exists", msg);
@@ -84,8 +84,8 @@ namespace Tests.Infrastructure
             var kgs = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(units.getUnitMasterByName("kgs"));
             Assert.Equal(8, kgs.MasterType);
             Assert.Null(units.getUnitMasterByName("Kg"));
-            Assert.NotNull(stpt.getStPtMasterByCode(13, 2));
-            Assert.Null(stpt.getStPtMasterByCode(14, 2));
+            Assert.NotNull(stpt.getStPtMasterByCode(13, 1002));
+            Assert.Null(stpt.getStPtMasterByCode(14, 1002));
         }
 
         [Fact]
@@ -95,9 +95,9 @@ namespace Tests.Infrastructure
             var repo = new MCMastRepository(db);
             string code = "";
             Assert.True(repo.createMCMaster(11, "<Master><Name>Main Store</Name><Alias>MS</Alias><ParentGroupCode>3</ParentGroupCode></Master>", ref code));
-            Assert.Equal("1", code);
+            Assert.Equal("1001", code);
             Assert.False(repo.createMCMaster(11, "<Master><Name>main store</Name></Master>", ref code));
-            Assert.True(repo.modifyMCMaster(11, "1", "<Master><Alias>M1</Alias></Master>", ref code));
+            Assert.True(repo.modifyMCMaster(11, "1001", "<Master><Alias>M1</Alias></Master>", ref code));
             var mc = Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(repo.getMCMasterByName(11, "Main Store"));
             Assert.Equal("M1", mc.Alias);
             Assert.Equal(3, mc.ParentGroupCode);
@@ -212,7 +212,7 @@ namespace Tests.Infrastructure
             Assert.False(repo.validBranchAlias("BR###", "BR001", ref no));
             Assert.False(repo.validBranchAlias("BR###", "BRX02", ref no));
             Assert.False(repo.validBranchAlias("BR###", "BR02", ref no));
-            Assert.True(repo.deleteBranch(1));
+            Assert.True(repo.deleteBranch(1001));
             Assert.Empty(repo.getBranchList());
         }
 
