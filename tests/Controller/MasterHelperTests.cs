@@ -72,7 +72,7 @@ namespace Tests.Controller
 
         public MasterHelperTests()
         {
-            // 109 > 20 > 300 (a ledger), 116 > 501 (a creditor), and a loop 7 <-> 8 that must not hang the walk.
+            // 109 > 20 > 300 (a ledger), 116 > 501 (a debtor), and a loop 7 <-> 8 that must not hang the walk.
             var parents = new Dictionary<long, long> { { 20, 109 }, { 300, 20 }, { 7, 8 }, { 8, 7 }, { 501, 116 } };
             var names = new Dictionary<long, string> { { 300, "Cash" }, { 20, "Current Assets" } };
             ServiceRegistry.Register((IMasterServiceRepository)new MasterTree(parents, names).GetTransparentProxy());

@@ -84,10 +84,11 @@ namespace Controller.Helpers
         }
 
         /// <summary>
-        /// Reserved groups of parties: Sundry Creditors and Sundry Debtors.
+        /// Reserved groups of parties: Sundry Debtors (customers, 116) and Sundry Creditors (suppliers, 117),
+        /// as the customer and supplier menus pass them.
         /// </summary>
-        public const int GRP_SUNDRY_CREDITORS = 116;
-        public const int GRP_SUNDRY_DEBTORS = 117;
+        public const int GRP_SUNDRY_CREDITORS = 117;
+        public const int GRP_SUNDRY_DEBTORS = 116;
 
         /// <summary>
         /// Whether a master is groupCode or lies under it, directly or through its parent groups.
