@@ -2,7 +2,6 @@ using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Registry;
 using Domain.Entities;
-using Newtonsoft.Json;
 
 namespace Controller.Services
 {
