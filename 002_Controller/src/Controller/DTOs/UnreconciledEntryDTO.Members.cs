@@ -16,5 +16,7 @@ namespace Controller.DTOs
         public int VchId { get; set; }
         public string VchType { get { return vchType; } set { vchType = value; } }
         public string VchTypeName { get; set; }
+        /// <summary>The day the bank cleared the entry; default when it is not cleared.</summary>
+        public DateTime ClearingDate { get; set; }
     }
 }

@@ -118,6 +118,7 @@ namespace Infrastructure.Initializer
             // Likewise DataSyncBOCountRepository.Pending.cs.
             ServiceRegistry.Register<IDataSyncBOCountRepository>(new DataSyncBOCountRepository(context));
             ServiceRegistry.Register<IBankRecoExportRepository>(new BankRecoExportRepository(context));
+            ServiceRegistry.Register<IBankRecoLineRepository>(new BankRecoLineRepository(context));
             // Likewise TDSRepository.Pending.cs.
             ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));

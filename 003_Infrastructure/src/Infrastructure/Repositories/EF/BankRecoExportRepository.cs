@@ -100,7 +100,7 @@ namespace Infrastructure.Repositories.EF
 			else row.Value = json;
 		}
 
-		private List<UnreconciledEntryDTO> entries(IEnumerable<Tran2Entity> lines)
+		private List<UnreconciledEntryDTO> entries(IEnumerable<Tran2Entity> lines, Dictionary<int, DateTime> cleared)
 		{
 			var list = lines.ToList();
 			var codes = list.Select(t => t.VchCode).Distinct().ToList();
@@ -113,8 +113,9 @@ namespace Infrastructure.Repositories.EF
 				string party = h?.MasterCode1 != null && names.TryGetValue(h.MasterCode1.Value, out var n) ? n : "";
 				return new UnreconciledEntryDTO
 				{
-					VchId = t.VchCode, VchDate = t.Date, VchType = t.VchType.ToString(), VchTypeName = Controller.Helpers.CommonFnc.vchType2FullName(t.VchType),
-					ReferenceNo = t.VchNo ?? h?.VchNo ?? "", Amount = t.Value1, PartyName = party, Narration = ""
+					VchId = t.VchCode, VchDate = t.Date, VchType = Controller.Services.BankRecoVoucherPoster.VchTypeApiName(t.VchType), VchTypeName = Controller.Helpers.CommonFnc.vchType2FullName(t.VchType),
+					ReferenceNo = t.VchNo ?? h?.VchNo ?? "", Amount = t.Value1, PartyName = party, Narration = "",
+					ClearingDate = cleared.TryGetValue(t.VchCode, out var cd) ? cd : default(DateTime)
 				};
 			}).ToList();
 		}
@@ -122,13 +123,13 @@ namespace Infrastructure.Repositories.EF
 		public List<UnreconciledEntryDTO> GetUnclearedBankEntries(int bankAccountCode)
 		{
 			var cleared = clearingDates(bankAccountCode);
-			return entries(bankLines(bankAccountCode).Where(t => !cleared.ContainsKey(t.VchCode)));
+			return entries(bankLines(bankAccountCode).Where(t => !cleared.ContainsKey(t.VchCode)), cleared);
 		}
 
 		public List<UnreconciledEntryDTO> GetClearedBankEntries(int bankAccountCode)
 		{
 			var cleared = clearingDates(bankAccountCode);
-			return entries(bankLines(bankAccountCode).Where(t => cleared.ContainsKey(t.VchCode)));
+			return entries(bankLines(bankAccountCode).Where(t => cleared.ContainsKey(t.VchCode)), cleared);
 		}
 
 		public int ClearBankEntries(List<(long VchCode, DateTime ChqClearingDate)> entries, int bankAccountCode, out List<string> clearedDates)
@@ -195,7 +196,7 @@ namespace Infrastructure.Repositories.EF
 		{
 			var wanted = new HashSet<long>(vchCodes ?? new long[0]);
 			var result = new Dictionary<long, UnreconciledEntryDTO>();
-			foreach (var e in entries(bankLines(bankAccountCode).Where(t => wanted.Contains(t.VchCode))))
+			foreach (var e in entries(bankLines(bankAccountCode).Where(t => wanted.Contains(t.VchCode)), clearingDates(bankAccountCode)))
 				if (!result.ContainsKey(e.VchId)) result[e.VchId] = e;
 			return result;
 		}
