@@ -9,6 +9,7 @@
 //   POST /CSLoginServices.ashx          cloud-sync login (CSLoginService and the download status calls), CloudSync.cs.
 //   *    /CloudSync/                    cloud-sync data service, the ServiceURL the login hands out, CloudSync.cs.
 //   POST /DataSync, /DataSync/HO        head-office data sync (DataSyncBOEngine), HeadOfficeSync.cs.
+//   POST /bankreco/...                  AI bank reconciliation (BankRecoService): vouchers and matches kept, BankReco.cs.
 // Any other path answers 404. Requests are served one at a time; what is stored is kept in state.json in the data
 // folder (so it outlives a restart), the cloud-sync accounts are read from accounts.txt there (see CloudSync.cs).
 // Usage: mono WebServices.exe http://127.0.0.1:8790/ [data folder, default webservices-data beside the program]
@@ -33,6 +34,8 @@ namespace WebServices
         public Dictionary<string, CloudData> Cloud = new Dictionary<string, CloudData>();
         /// <summary>Head-office sync queues by "company|toHO|branch" / "company|toBO|branch".</summary>
         public Dictionary<string, List<JObject>> SyncQueues = new Dictionary<string, List<JObject>>();
+        /// <summary>AI bank-reconciliation statements by statement id.</summary>
+        public Dictionary<string, BankRecoStatement> BankReco = new Dictionary<string, BankRecoStatement>();
     }
 
     static class Program
@@ -94,6 +97,8 @@ namespace WebServices
                 CloudSync.Data(ctx, body);
             else if (path == "/datasync" || path == "/datasync/ho")
                 json(ctx, HeadOfficeSync.Serve(parse(body), path.EndsWith("/ho")));
+            else if (path.StartsWith("/bankreco/"))
+                json(ctx, BankReco.Serve(path.Substring("/bankreco/".Length), parse(body)));
             else
                 answer(ctx, 404, "text/plain", "Not served by the stand-in: " + path);
         }
