@@ -303,7 +303,7 @@ namespace Presentation.ViewModels
                 {
                     var repo = ServiceRegistry.Resolve<IMasterServiceRepository>();
                     if (repo != null && _inputData != null)
-                        serial = repo.getLastItemSerialNumberDet(_inputData.tmpItemCode, true);
+                        serial = repo.getLastItemSerialNumberDet((int)_inputData.tmpItemCode, true);
                 }
             }
             else

@@ -1,43 +1,31 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Controller.DTOs
 {
     /// <summary>
-    /// The ItemSerialNoInput members the program reads and sets.
+    /// ItemSerialNoInput is the first commit's other name for an ItemSerialNoInputDTO: it carries the same members,
+    /// but its serial lists hold ItemSerialNoDetail rows, as the screens and the master repository that take it expect.
     /// </summary>
-    public partial class ItemSerialNoInput
+    public partial class ItemSerialNoInput : ItemSerialNoInputDTO
     {
-        public string AltCurUnitName { get; set; }
-        public bool AltCurUnitReq { get; set; }
-        public double AltQty { get; set; }
-        public double Amount { get { return amount; } set { amount = value; } }
-        public int AutoNumFreq { get { return autoNumFreq; } set { autoNumFreq = value; } }
-        public bool AutoNumReq { get; set; }
-        public string AutoNumStructure { get; set; }
-        public long AutoNumVal { get; set; }
-        public int CFMode { get; set; }
-        public double ConFactor { get; set; }
-        public int InputMode { get; set; }
-        public string ItemAlias { get; set; }
-        public double ItemMRP { get; set; }
-        public string ItemName { get { return itemName; } set { itemName = value; } }
-        public List<ItemSerialNoDetail> ItemSerialNoArr { get; set; }
-        public List<ItemSerialNoDetail> LastSerialNo { get; set; }
-        public string MCName { get { return mcName; } set { mcName = value; } }
-        public string MainCurUnitName { get; set; }
-        public double MainQty { get; set; }
-        public bool PickFromBarCode { get; set; }
-        public double SalesPrice { get; set; }
-        public DateTime VchDate { get { return vchDate; } set { vchDate = value; } }
-        public string VchNo { get { return vchNo; } set { vchNo = value; } }
-        public int VchType { get { return vchType; } set { vchType = value; } }
-        public int WarrantyMonths { get; set; }
-        public bool WarrantyRequired { get; set; }
-        public int tmpIGRPCode { get; set; }
-        public int tmpItemCode { get; set; }
-        public int tmpMCCode { get; set; }
-        public int tmpPartyCode { get { return partyCode; } set { partyCode = value; } }
-        public int tmpVchCode { get; set; }
+        public new List<ItemSerialNoDetail> ItemSerialNoArr { get { return serialNoDetails; } set { serialNoDetails = value; } }
+        public new List<ItemSerialNoDetail> LastSerialNo { get; set; }
+
+        /// <summary>An input holding the values of the given one, for the members that take an ItemSerialNoInput.</summary>
+        public static ItemSerialNoInput From(ItemSerialNoInputDTO dto)
+        {
+            var input = copyOf<ItemSerialNoInput, ItemSerialNoInputDTO>(dto);
+            input.ItemSerialNoArr = dto.ItemSerialNoArr?.Select(copyOf<ItemSerialNoDetail, ItemSerialNoDataDTO>).ToList();
+            input.LastSerialNo = dto.LastSerialNo?.Select(copyOf<ItemSerialNoDetail, ItemSerialNoDataDTO>).ToList();
+            return input;
+        }
+
+        private static T copyOf<T, TBase>(TBase source) where T : TBase, new()
+        {
+            var copy = new T();
+            foreach (var p in typeof(TBase).GetProperties()) p.SetValue(copy, p.GetValue(source));
+            return copy;
+        }
     }
 }

@@ -34,7 +34,7 @@ public partial class MasterServiceRepository
         return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ItemDTO>(json);
     }
 
-    private List<ItemSerialNoEntity> serialRows(int itemCode, short recordType)
+    private List<ItemSerialNoEntity> serialRows(long itemCode, short recordType)
         => oDbcontext.ItemSerialNoSet.Where(r => r.RecordType == recordType && r.ItemCode == itemCode).ToList();
 
     private static IEnumerable<ItemSerialNoEntity> inDateOrder(IEnumerable<ItemSerialNoEntity> rows)
@@ -45,7 +45,7 @@ public partial class MasterServiceRepository
         SerialNo = r.SerialNo, AutoSrNo = r.AutoSrNo ?? 0, Date = r.Date, ItemCode = r.ItemCode, MCCode = r.MaterialCentreCode,
         MainQty = Math.Abs(r.Quantity ?? 0), AltQty = Math.Abs(r.AltQuantity ?? 0), MRP = r.Mrp ?? 0, SalesPrice = r.Price ?? 0,
         MainUnitPrice = r.Price ?? 0, VchType = r.VoucherType, VchNo = r.VoucherNo, tmpVchCode = r.VoucherCode, VchItemSN = r.ItemSrNo,
-        WarrantyMonth = int.TryParse(r.Warranty, out int w) ? w : 0, Remark = r.Remarks
+        WarrantyMonth = short.TryParse(r.Warranty, out short w) ? w : (short)0, Remark = r.Remarks
     };
 
     private static DateTime numberingPeriod(DateTime date, int frequency)
@@ -57,8 +57,8 @@ public partial class MasterServiceRepository
     /// The serial or batch number the structure gives: each component's text cut or padded to its
     /// width with its pad character (PAD_LEFT pads on the left; numbers keep their last digits).
     /// </summary>
-    private string composeNumber(ItemSrAutoNumStructDTO structure, bool batch, long autoNo, DateTime date, int itemCode, int mcCode,
-        int partyCode, int itemGroupCode, string vchNo, double qty, double price)
+    private string composeNumber(ItemSrAutoNumStructDTO structure, bool batch, long autoNo, DateTime date, long itemCode, long mcCode,
+        long partyCode, long itemGroupCode, string vchNo, double qty, double price)
     {
         if (itemGroupCode <= 0) itemGroupCode = byCode(itemCode)?.ParentGroupCode ?? 0;
         var text = new System.Text.StringBuilder();
@@ -93,7 +93,7 @@ public partial class MasterServiceRepository
         return text.ToString();
     }
 
-    private long lastAutoSrNo(int itemCode, DateTime date, int frequency, int exclVchCode)
+    private long lastAutoSrNo(long itemCode, DateTime date, int frequency, long exclVchCode)
     {
         DateTime period = numberingPeriod(date, frequency);
         return serialRows(itemCode, ItemRepository.RECORD_SERIAL)
@@ -125,7 +125,7 @@ public partial class MasterServiceRepository
                 result.Add(new ItemSerialNoDetail
                 {
                     SerialNo = serial, AutoSrNo = next, Date = input.VchDate, MainQty = 1, MRP = input.ItemMRP, SalesPrice = input.SalesPrice,
-                    WarrantyMonth = input.WarrantyMonths, ItemCode = input.tmpItemCode, MCCode = input.tmpMCCode
+                    WarrantyMonth = (short)input.WarrantyMonths, ItemCode = input.tmpItemCode, MCCode = (int)input.tmpMCCode
                 });
             else if (string.IsNullOrEmpty(serial)) break;
             next++;
