@@ -139,6 +139,7 @@ namespace Presentation.ViewModels
             SaveCommand = new RelayCommand(_ => onSave());
 
             initializeDefaults();
+            loadSettings();
         }
 
         
@@ -235,12 +236,40 @@ namespace Presentation.ViewModels
 
         // ── Save ──────────────────────────────────────────────────────────────
 
+        // The configuration is kept in the user's settings (RegistrySettings, section BackupConfig), one value each.
+        private const string SETTINGS_SECTION = "BackupConfig";
+
+        private string[] dayPaths() => new[] { MondayPath, TuesdayPath, WednesdayPath, ThursdayPath, FridayPath, SaturdayPath, SundayPath };
+
+        private void loadSettings()
+        {
+            string get(string key) => Controller.Helpers.RegistrySettings.GetSetting(SETTINGS_SECTION, key);
+            if (get("PathForBackup").Length == 0) return;
+            PathForBackup = get("PathForBackup");
+            DayWiseBackup = get("DayWiseBackup") == "1";
+            PromptAtLogout = get("PromptAtLogout") == "1";
+            MondayPath = get("Day1"); TuesdayPath = get("Day2"); WednesdayPath = get("Day3"); ThursdayPath = get("Day4");
+            FridayPath = get("Day5"); SaturdayPath = get("Day6"); SundayPath = get("Day7");
+        }
+
         private void onSave()
         {
-            // This message appears on every Save click, before validation runs.
-            System.Windows.MessageBox.Show("Ok is clicked", "Info", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
             if (!validate())
                 return;
+            try
+            {
+                void put(string key, string value) => Controller.Helpers.RegistrySettings.SaveSetting(SETTINGS_SECTION, key, value);
+                put("PathForBackup", PathForBackup.Trim());
+                put("DayWiseBackup", DayWiseBackup ? "1" : "0");
+                put("PromptAtLogout", PromptAtLogout ? "1" : "0");
+                string[] days = dayPaths();
+                for (int i = 0; i < days.Length; i++) put("Day" + (i + 1), days[i] ?? "");
+            }
+            catch (Exception ex)
+            {
+                Services.PopupService.Instance.ShowError("Error", "Backup configuration not saved:\n" + ex.Message);
+                return;
+            }
 
             // Close is requested only after validation passes; a failed check keeps the page open.
             CloseRequested?.Invoke(this, EventArgs.Empty);

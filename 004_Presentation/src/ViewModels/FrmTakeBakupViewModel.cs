@@ -67,8 +67,8 @@ namespace Presentation.ViewModels
 
 		private void confirmSelection()
 		{
-			if (CancelOperation) { }
-			else if (ProceedWithBackup) { }
+			if (CancelOperation) { CloseRequested?.Invoke(this, EventArgs.Empty); }
+			else if (ProceedWithBackup) { Services.NavigationService.Instance.NavigateTo(new Views.frmBackupMaster()); }
 		}
 	}
 }

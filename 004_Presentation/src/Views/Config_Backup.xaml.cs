@@ -15,6 +15,7 @@ namespace Presentation.Views
             InitializeComponent();
             vm = new Config_BackupViewModel();
             DataContext = vm;
+            vm.CloseRequested += (s, e) => { if (NavigationService != null && NavigationService.CanGoBack) NavigationService.GoBack(); };
             Loaded += Config_Backup_Loaded;
         }
 

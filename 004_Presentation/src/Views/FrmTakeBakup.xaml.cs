@@ -14,6 +14,7 @@ namespace Presentation.Views
             // Each page gets its own view model, used as the DataContext.
             vm = new FrmTakeBakupViewModel();
             DataContext = vm;
+            vm.CloseRequested += (s, e) => { if (NavigationService != null && NavigationService.CanGoBack) NavigationService.GoBack(); };
         }
     }
 }

@@ -39,5 +39,12 @@ namespace Controller.Interfaces
         /// Tells whether the given financial year number exists.
         /// </summary>
         bool finYrExist(int inputFinYrNo);
+
+        /// <summary>
+        /// Restores a SQL Server backup file on the server's master connection: over the database of the
+        /// company compCode and year when compCode is given (its files named for that database), else into
+        /// the database named in the backup.
+        /// </summary>
+        void restoreSqlBackup(string bakFile, string compCode, int year);
     }
 }

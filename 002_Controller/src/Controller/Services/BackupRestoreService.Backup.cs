@@ -4,6 +4,8 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using Controller.Constants;
+using Controller.Interfaces;
+using Controller.Registry;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace Controller.Services
@@ -74,6 +76,25 @@ namespace Controller.Services
         /// are copied along.
         /// </summary>
         public void BackupDatabase(string backupPath, string compCode, string fyLabel, IProgress<string> progress, string compName, string sharedFolder)
+        {
+            // Each run is logged under the company code (the key the start-up backup reminder reads): its start, then
+            // whether it succeeded and the size of what was written.
+            IBackupLogRepository log = ServiceRegistry.IsRegistered<IBackupLogRepository>() ? ServiceRegistry.Resolve<IBackupLogRepository>() : null;
+            log?.InsertBackupLogStart("Manual", Environment.MachineName, GlobalVars.productReleaseVersion ?? "", compCode, false, DateTime.Now);
+            bool done = false;
+            try
+            {
+                writeBackup(backupPath, compCode, fyLabel, progress, compName, sharedFolder);
+                done = true;
+            }
+            finally
+            {
+                long size = done ? new DirectoryInfo(backupPath).GetFiles().Sum(f => f.Length) : 0;
+                log?.UpdateBackupLogStatus(compCode, done, DateTime.Now, 0, GlobalVars.currUser ?? "", size);
+            }
+        }
+
+        private void writeBackup(string backupPath, string compCode, string fyLabel, IProgress<string> progress, string compName, string sharedFolder)
         {
             Directory.CreateDirectory(backupPath);
             string dataFolder = (GlobalVars.dataPath ?? "") + compCode;

@@ -32,7 +32,8 @@ namespace Controller.Services
         /// Restores the backup in backupPath. Access: DATA.ZIP is unpacked into the company folder (GlobalVars.dataPath +
         /// code) - the company overwriteCompCode when given, else the backup's own code, or (changeName, or that folder
         /// taken) the next free code of the same form. SQL Server: DATACS.ZIP is unpacked into the CSRestore folder and
-        /// the database it holds is restored under its own name, replacing it only when overwriting. A missing backup
+        /// the database it holds is restored over the database of overwriteCompCode (the backup's year) when given,
+        /// else under its own name. A missing backup
         /// file raises FileNotFoundException; a damaged archive InvalidDataException.
         /// </summary>
         public void RestoreDatabase(string backupPath, IProgress<string> progress, bool changeName, string overwriteCompCode)
@@ -54,11 +55,9 @@ namespace Controller.Services
                     progress?.Report("Extracting backup ...");
                     zip.ExtractZip(zipFile, restoreFolder, null);
                     string bakFile = Path.Combine(restoreFolder, "DATACS.BKP");
-                    DataTable header = Repo.getDataTable("RESTORE HEADERONLY FROM DISK = @p0", bakFile);
-                    string dbName = header.Rows.Count == 0 ? "" : Convert.ToString(header.Rows[0]["DatabaseName"]);
-                    progress?.Report("Restoring database '" + dbName + "' ...");
-                    Repo.getDataTable("RESTORE DATABASE [" + dbName.Replace("]", "]]") + "] FROM DISK = @p0" +
-                        (string.IsNullOrWhiteSpace(overwriteCompCode) ? "" : " WITH REPLACE"), bakFile);
+                    progress?.Report("Restoring database of company '" + (string.IsNullOrWhiteSpace(overwriteCompCode) ? metadata.CompanyName : overwriteCompCode) + "' ...");
+                    int.TryParse(metadata.FinYear, out int year);
+                    Repo.restoreSqlBackup(bakFile, overwriteCompCode, year);
                     File.Delete(bakFile);
                 }
                 else

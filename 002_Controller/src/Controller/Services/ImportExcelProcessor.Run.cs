@@ -38,29 +38,52 @@ namespace Controller.Services
                     rows.Add(cells);
                 }
             }
-            return ImportRows(masterType, rows, startRow, addNew, modifyExisting, mappings, parentGroup, mainUnit, altUnit, options);
+            return ImportRows(masterType, rows, startRow, addNew, modifyExisting, mappings, parentGroup, mainUnit, altUnit, options,
+                packagingUnit, masterSeriesGrp, conType);
         }
 
         /// <summary>
-        /// Google Sheets: GoogleDriveService has no call that reads a sheet's cell values (it only creates, writes and
-        /// uploads), so a Google sheet cannot be read here; the run reports that as its one failure.
+        /// Google Sheets: the sheet of the link (sheetId) is read through GoogleSheetHelpers.FetchAsMemoryReader (askYesNo
+        /// offers a retry when it cannot be reached) and its rows imported as a workbook's; a sheet that cannot be read
+        /// is the run's one failure, with the reason in the log.
         /// </summary>
         public ImportResult RunFromGoogleSheet(int masterType, string sheetId, int startRow, int endRow, bool addNew,
             bool modifyExisting, List<Mapping> mappings, string parentGroup, string mainUnit, string altUnit,
             string packagingUnit, string masterSeriesGrp, string conType, ImportOptions options, Func<string, string, bool> askYesNo)
         {
-            using (var log = new ImportErrorLogger())
+            string error = null;
+            startRow = Math.Max(1, startRow);
+            using (MemoryExcelReader sheet = GoogleSheetHelpers.FetchAsMemoryReader(sheetId, startRow, ref endRow, ref error, askYesNo))
             {
-                log.Begin();
-                log.WriteLine("Google sheet '" + sheetId + "': reading Google sheet values is not available.");
-                log.End(true);
-                return new ImportResult { Processed = 0, Failed = 1, ErrorLogPath = log.FilePath };
+                if (sheet == null)
+                {
+                    using (var log = new ImportErrorLogger())
+                    {
+                        log.Begin();
+                        log.WriteLine("Google sheet '" + sheetId + "': " + error);
+                        log.End(true);
+                        return new ImportResult { Processed = 0, Failed = 1, ErrorLogPath = log.FilePath };
+                    }
+                }
+                int width = mappings.Count == 0 ? 0 : mappings.Max(m => m.ExcelColumn);
+                var rows = new List<string[]>();
+                for (int r = startRow; r <= endRow; r++)
+                    rows.Add(Enumerable.Range(1, width).Select(c => sheet.GetCell(r, c)).ToArray());
+                return ImportRows(masterType, rows, startRow, addNew, modifyExisting, mappings, parentGroup, mainUnit, altUnit, options,
+                    packagingUnit, masterSeriesGrp, conType);
             }
         }
 
-        /// <summary>Imports the given sheet rows (row i is sheet row firstRowNo + i).</summary>
+        /// <summary>
+        /// Imports the given sheet rows (row i is sheet row firstRowNo + i). Existing masters are found by the options'
+        /// KeyField ("Alias" / "Code": the alias column, else the name); a new master takes the group, units, packaging
+        /// unit, master series group and conversion type picked on the screen unless its columns give them; an existing
+        /// one keeps its master series group with RetainMSGCode. With a date-wise pricing date an item's prices are also
+        /// kept as its price row from that date, and with SaveHSNOnDate the HSN code as the one in force from its date.
+        /// </summary>
         public ImportResult ImportRows(int masterType, IList<string[]> rows, int firstRowNo, bool addNew, bool modifyExisting,
-            List<Mapping> mappings, string parentGroup, string mainUnit, string altUnit, ImportOptions options)
+            List<Mapping> mappings, string parentGroup, string mainUnit, string altUnit, ImportOptions options,
+            string packagingUnit = null, string masterSeriesGrp = null, string conType = null)
         {
             var result = new ImportResult();
             bool isItem = masterType == 6;
@@ -69,6 +92,8 @@ namespace Controller.Services
             var itemSvc = isItem ? new ItemService() : null;
             var accSvc = isItem ? null : new AccountService();
             string nameField = isItem ? "ITEM_NAME" : "ACC_NAME";
+            bool byAlias = options?.KeyField == "Alias" || options?.KeyField == "Code";
+            string keyField = byAlias ? (isItem ? "ITEM_ALIAS" : "ACC_ALIAS") : nameField;
 
             using (var log = new ImportErrorLogger())
             {
@@ -83,9 +108,11 @@ namespace Controller.Services
                     options?.OnProgress?.Invoke("Importing row " + rowNo, rows.Count == 0 ? 100 : (i + 1) * 100 / rows.Count);
                     try
                     {
-                        string name = cellOf(cells, mappings.FirstOrDefault(m => string.Equals(m.FieldName, nameField, StringComparison.OrdinalIgnoreCase)));
-                        if (string.IsNullOrWhiteSpace(name)) throw new InvalidOperationException("Name is blank.");
-                        object existing = isItem ? (object)itemSvc.getItemByName(name.Trim()) : accSvc.getAccountByName(name.Trim());
+                        string key = cellOf(cells, mappings.FirstOrDefault(m => string.Equals(m.FieldName, keyField, StringComparison.OrdinalIgnoreCase)));
+                        if (string.IsNullOrWhiteSpace(key)) throw new InvalidOperationException(byAlias ? "Alias is blank." : "Name is blank.");
+                        string name = byAlias ? MasterHelper.masterCode2NameIfExist(MasterHelper.masterAlias2Code(key.Trim(), masterType)) : key;
+                        object existing = string.IsNullOrEmpty(name) ? null : isItem ? (object)itemSvc.getItemByName(name.Trim()) : accSvc.getAccountByName(name.Trim());
+                        if (string.IsNullOrEmpty(name)) name = key;
                         if (existing != null && !modifyExisting) throw new InvalidOperationException("'" + name.Trim() + "' already exists.");
                         if (existing == null && !addNew) throw new InvalidOperationException("'" + name.Trim() + "' does not exist.");
                         object dto = existing ?? (isItem ? (object)new ItemDTO() : new AccountDTO());
@@ -94,6 +121,9 @@ namespace Controller.Services
                         {
                             setIfEmpty(dto, "ParentGroup", parentGroup);
                             if (isItem) { setIfEmpty(dto, "MainUnit", mainUnit); setIfEmpty(dto, "AltUnit", altUnit); }
+                            if (isItem) setIfEmpty(dto, "PackingUnitName", packagingUnit);
+                            setIfEmpty(dto, "MasterSeriesGroup", masterSeriesGrp);
+                            if (isItem && ImportFieldMapper.ConversionTypeStr2Num(conType) >= 0) ((ItemDTO)dto).ConFactorType = (short)ImportFieldMapper.ConversionTypeStr2Num(conType);
                         }
                         foreach (var m in mappings)
                         {
@@ -101,8 +131,10 @@ namespace Controller.Services
                             if (p == null) throw new InvalidOperationException("Unknown field '" + m.FieldName + "'.");
                             string text = cellOf(cells, m);
                             if (string.IsNullOrWhiteSpace(text)) continue;
+                            if (existing != null && options?.RetainMSGCode == true && p.Name == "MasterSeriesGroup") continue;
                             p.SetValue(dto, convert(text.Trim(), p.PropertyType, m.FieldName));
                         }
+                        applyDateWise(dto, options);
                         string err = null;
                         bool ok = isItem
                             ? (existing == null ? itemSvc.createItem((ItemDTO)dto, ref err) : itemSvc.modifyItem(name.Trim(), (ItemDTO)dto, ref err))
@@ -121,6 +153,26 @@ namespace Controller.Services
                 result.ErrorLogPath = hasErrors ? log.FilePath : null;
             }
             return result;
+        }
+
+        // The date-wise options: the item's prices as its head-office price row from the pricing date, the HSN code as
+        // the one in force from the HSN date (an entry of the same date is replaced).
+        private static void applyDateWise(object dto, ImportOptions options)
+        {
+            if (options == null) return;
+            if (dto is ItemDTO item && options.DateWisePricingDate != DateTime.MinValue)
+            {
+                BranchWisePriceInfo row = new MasterService().buildPriceInfoFromItemDTO(item, 0);
+                row.WEFDate = options.DateWisePricingDate;
+                item.MaintainMultiBranchDet = (item.MaintainMultiBranchDet ?? new List<BranchWisePriceInfo>())
+                    .Where(r => r.tmpBranchCode != 0 || r.WEFDate != row.WEFDate).Concat(new[] { row }).ToList();
+            }
+            string hsn = (dto as ItemDTO)?.HSNCode ?? (dto as AccountDTO)?.HSNCode;
+            if (!options.SaveHSNOnDate || options.DateWiseHSNDate == DateTime.MinValue || string.IsNullOrWhiteSpace(hsn)) return;
+            var list = (dto as ItemDTO)?.DateWiseHSNInfo ?? (dto as AccountDTO)?.DateWiseHSNInfo ?? new List<DateWiseHSN>();
+            list.RemoveAll(h => h.wef == options.DateWiseHSNDate);
+            list.Add(new DateWiseHSN { HSN = hsn.Trim(), wef = options.DateWiseHSNDate, SrNo = (list.Count + 1).ToString() });
+            if (dto is ItemDTO i2) i2.DateWiseHSNInfo = list; else ((AccountDTO)dto).DateWiseHSNInfo = list;
         }
 
         private static string cellOf(string[] cells, Mapping m)

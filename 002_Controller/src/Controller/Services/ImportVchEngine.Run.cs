@@ -46,11 +46,14 @@ namespace Controller.Services
         {
             var result = new ImportVchResultDTO { ErrorLogEntries = new List<string>() };
             if (ctx == null) { result.FatalError = "No import settings."; return result; }
+            // A Google sheet (ctx.FilePath is its link) is read into memory first; one that cannot be read ends the run.
+            MemoryExcelReader google = null;
+            int googleEnd = ctx.EndRow;
             if (ctx.IsGoogleSheet)
             {
-                // GoogleDriveService has no call that reads a sheet's cell values, so a Google sheet cannot be read.
-                result.FatalError = "Reading Google sheet values is not available.";
-                return result;
+                string error = null;
+                google = GoogleSheetHelpers.FetchAsMemoryReader(ctx.FilePath, Math.Max(1, ctx.StartRow), ref googleEnd, ref error, null);
+                if (google == null) { result.FatalError = error; return result; }
             }
             bool inv = CommonFnc.invVch(ctx.VchType);
             var all = ctx.HeaderFields.Concat(ctx.BodyFields).Concat(ctx.BSFields).ToList();
@@ -60,11 +63,19 @@ namespace Controller.Services
             var log = new ImportErrorLogger();
             var svc = new InvoiceService();
             bool overwriteAll = false, skipAllOverwrite = false, skipAllErrors = false;
-            using (var sheet = new NpoiExcelReader())
+            using (google)
+            using (var npoi = google == null ? new NpoiExcelReader() : null)
             {
-                sheet.Open(ctx.FilePath, ctx.SheetNo <= 0 ? 1 : ctx.SheetNo);
                 int start = Math.Max(1, ctx.StartRow);
-                int end = ctx.EndRow > 0 ? ctx.EndRow : sheet.DetectEndRow(start, maxCol);
+                int end = googleEnd;
+                Func<int, int, string> cell;
+                if (google != null) cell = google.GetCell;
+                else
+                {
+                    npoi.Open(ctx.FilePath, ctx.SheetNo <= 0 ? 1 : ctx.SheetNo);
+                    cell = npoi.GetCell;
+                    end = ctx.EndRow > 0 ? ctx.EndRow : npoi.DetectEndRow(start, maxCol);
+                }
 
                 // Group the rows into vouchers by VCH_NO.
                 var vno = ctx.HeaderFields.FirstOrDefault(f => string.Equals(f.FieldName, "VCH_NO", StringComparison.OrdinalIgnoreCase));
@@ -73,7 +84,7 @@ namespace Controller.Services
                 for (int r = start; r <= end; r++)
                 {
                     result.RowsRead++;
-                    string no = vno == null ? null : sheet.GetCell(r, col(vno));
+                    string no = vno == null ? null : cell(r, col(vno));
                     if (groups.Count == 0 || (!string.IsNullOrEmpty(no) && no != lastNo)) groups.Add(new List<int>());
                     groups[groups.Count - 1].Add(r);
                     if (!string.IsNullOrEmpty(no)) lastNo = no;
@@ -86,15 +97,15 @@ namespace Controller.Services
                     var dto = new InvoiceDTO { VchType = ctx.VchType, VchSeriesName = ctx.VchSeriesName, Date = ctx.DefaultDate, PartyName = ctx.DefaultPartyName };
                     try
                     {
-                        foreach (var f in ctx.HeaderFields) set(dto, f.FieldName, sheet.GetCell(rows[0], col(f)), HeaderAliases);
+                        foreach (var f in ctx.HeaderFields) set(dto, f.FieldName, cell(rows[0], col(f)), HeaderAliases);
                         foreach (int r in rows)
                         {
-                            if (ctx.BodyFields.Count > 0 && ctx.BodyFields.Any(f => sheet.GetCell(r, col(f)).Length > 0))
+                            if (ctx.BodyFields.Count > 0 && ctx.BodyFields.Any(f => cell(r, col(f)).Length > 0))
                             {
                                 if (inv)
                                 {
                                     var it = new ItemDetail();
-                                    foreach (var f in ctx.BodyFields) set(it, f.FieldName, sheet.GetCell(r, col(f)), ItemAliases);
+                                    foreach (var f in ctx.BodyFields) set(it, f.FieldName, cell(r, col(f)), ItemAliases);
                                     if (ctx.SkipItemsWithZeroQty && it.Qty == 0) continue;
                                     dto.ItemDets.Add(it);
                                 }
@@ -103,7 +114,7 @@ namespace Controller.Services
                                     var ad = new AccDetail();
                                     foreach (var f in ctx.BodyFields)
                                     {
-                                        string text = sheet.GetCell(r, col(f));
+                                        string text = cell(r, col(f));
                                         // AMOUNT_DR / AMOUNT_CR give the amount and its side (AmountType 1 debit, 2 credit, as the screens use it).
                                         if (string.Equals(f.FieldName, "AMOUNT_DR", StringComparison.OrdinalIgnoreCase) && text.Length > 0) { ad.AmtMainCur = toDouble(text, f.FieldName); ad.AmountType = 1; }
                                         else if (string.Equals(f.FieldName, "AMOUNT_CR", StringComparison.OrdinalIgnoreCase) && text.Length > 0) { ad.AmtMainCur = toDouble(text, f.FieldName); ad.AmountType = 2; }
@@ -112,10 +123,10 @@ namespace Controller.Services
                                     dto.AccDets.Add(ad);
                                 }
                             }
-                            if (ctx.BSFields.Any(f => sheet.GetCell(r, col(f)).Length > 0))
+                            if (ctx.BSFields.Any(f => cell(r, col(f)).Length > 0))
                             {
                                 var bs = new BSDetail();
-                                foreach (var f in ctx.BSFields) set(bs, f.FieldName, sheet.GetCell(r, col(f)), BsAliases);
+                                foreach (var f in ctx.BSFields) set(bs, f.FieldName, cell(r, col(f)), BsAliases);
                                 dto.BSDetails.Add(bs);
                             }
                         }

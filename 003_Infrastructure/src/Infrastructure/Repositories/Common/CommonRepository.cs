@@ -155,5 +155,63 @@ namespace Infrastructure.Repositories.Common
         }
 
         public bool finYrExist(int inputFinYrNo) => ContextFactory.FinancialYearAvailable(inputFinYrNo);
+
+        /// <summary>
+        /// Over a chosen company the backup's files are moved to files named for its database (in the
+        /// server's default data and log folders, else beside the backup's own) and its users are put
+        /// out first; the year is the open one when none is given.
+        /// </summary>
+        public void restoreSqlBackup(string bakFile, string compCode, int year)
+        {
+            using (var conn = new SqlConnection(ContextFactory.GetSqlMasterConnectionString()))
+            {
+                conn.Open();
+                DataTable run(string sql, params object[] args)
+                {
+                    using (var cmd = new SqlCommand(sql, conn) { CommandTimeout = 0 })
+                    {
+                        for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
+                        var table = new DataTable();
+                        using (var reader = cmd.ExecuteReader()) table.Load(reader);
+                        return table;
+                    }
+                }
+                if (string.IsNullOrWhiteSpace(compCode))
+                {
+                    string own = Convert.ToString(run("RESTORE HEADERONLY FROM DISK = @p0", bakFile).Rows[0]["DatabaseName"]);
+                    run("RESTORE DATABASE @p0 FROM DISK = @p1", own, bakFile);
+                    return;
+                }
+                string dbName = ContextFactory.GetSqlDatabaseName(compCode.Trim(), year > 0 ? year : ContextFactory.fy);
+                DataTable paths = run("SELECT CAST(SERVERPROPERTY('InstanceDefaultDataPath') AS nvarchar(400)), CAST(SERVERPROPERTY('InstanceDefaultLogPath') AS nvarchar(400))");
+                var sql = new System.Text.StringBuilder("RESTORE DATABASE @p0 FROM DISK = @p1 WITH REPLACE");
+                var args = new System.Collections.Generic.List<object> { dbName, bakFile };
+                int n = 0;
+                foreach (DataRow f in run("RESTORE FILELISTONLY FROM DISK = @p0", bakFile).Rows)
+                {
+                    bool log = Convert.ToString(f["Type"]) == "L";
+                    string folder = Convert.ToString(paths.Rows[0][log ? 1 : 0]);
+                    if (string.IsNullOrEmpty(folder)) folder = Path.GetDirectoryName(Convert.ToString(f["PhysicalName"]));
+                    string file = n == 0 ? dbName + ".mdf" : dbName + "_" + n + (log ? ".ldf" : ".ndf");
+                    sql.Append(", MOVE @p" + args.Count + " TO @p" + (args.Count + 1));
+                    args.Add(Convert.ToString(f["LogicalName"]));
+                    args.Add(Path.Combine(folder, file));
+                    n++;
+                }
+                string quoted = "[" + dbName.Replace("]", "]]") + "]";
+                SqlConnection.ClearAllPools();
+                if (run("SELECT DB_ID(@p0)", dbName).Rows[0][0] != DBNull.Value)
+                    run("ALTER DATABASE " + quoted + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE");
+                try
+                {
+                    run(sql.ToString(), args.ToArray());
+                }
+                finally
+                {
+                    if (run("SELECT DB_ID(@p0)", dbName).Rows[0][0] != DBNull.Value)
+                        run("ALTER DATABASE " + quoted + " SET MULTI_USER");
+                }
+            }
+        }
     }
 }

@@ -76,15 +76,16 @@ namespace Infrastructure.Repositories.EF
         public bool IsNewCompany(string strCompanyName) => runsOf(strCompanyName).Count == 0;
 
         /// <summary>
-        /// End time and kind of the company's last successful backup (DateTime.MinValue when there
-        /// is none), and the time of the lookup.
+        /// As the start-up backup reminder reads it: the end of the company's last successful backup
+        /// (DateTime.MinValue when there is none), whether its latest finished run failed, and when
+        /// that run ended (now when none has finished).
         /// </summary>
         public (DateTime dtLastBackupDate, bool blnIsBackgroundBackup, DateTime dtBackLogDateAsNow) GetLastBackupInfo(string strCompanyName)
         {
-            var last = runsOf(strCompanyName).Where(x => x.run.Success == true).OrderBy(x => x.run.End).LastOrDefault();
-            return last.row == null
-                ? (DateTime.MinValue, false, DateTime.Now)
-                : (last.run.End ?? last.run.Start, last.run.Background, DateTime.Now);
+            var finished = runsOf(strCompanyName).Where(x => x.run.End != null).OrderBy(x => x.run.End).ToList();
+            var lastOk = finished.LastOrDefault(x => x.run.Success == true);
+            var latest = finished.LastOrDefault();
+            return (lastOk.run?.End ?? DateTime.MinValue, latest.run?.Success == false, latest.run?.End ?? DateTime.Now);
         }
     }
 }
