@@ -421,12 +421,12 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// The parameters are not used, and this method always returns false, so the modify block
-        /// above never rejects a change.
+        /// Whether the value is used in vouchers or masters (TranServices), so the modify block above
+        /// rejects the change.
         /// </summary>
         private bool isTranExistForParamValue(string paramValue, long grpCode, bool chkGrp, int pNo)
         {
-            return false;
+            return new Controller.Services.TranServices().isTranExistForParamValue(paramValue, grpCode, chkGrp, pNo);
         }
 
         private void save(object obj)

@@ -229,5 +229,11 @@ namespace Controller.Interfaces
         /// </summary>
         bool saveHardwareConfig(PrinterConfigDTO config);
 
+        /// <summary>
+        /// The page setup a print page-settings screen keeps for the report (its values as JSON); null when none is saved.
+        /// </summary>
+        string getPageSetupJson(int repId);
+        void savePageSetupJson(int repId, string json);
+
     }
 }

@@ -44,5 +44,11 @@ namespace Controller.Interfaces
         /// it.
         /// </summary>
         double getTran2AccDataSum(int mastCode, DateTime stDt, long vchCode, short[] vchTyes, bool fromBankReco);
+
+        /// <summary>
+        /// Whether a stock parameter value (parameter pNo) is used in vouchers or masters; with chkGrp only for items
+        /// of the group grpCode.
+        /// </summary>
+        bool isTranExistForParamValue(string paramValue, long grpCode, bool chkGrp, int pNo);
     }
 }

@@ -25,6 +25,7 @@ namespace Controller.Services
         public bool ifPurcReturnQtyTranExist() => tranServicesRepository.ifPurcReturnQtyTranExist();
         public bool ifMultipleItemAliasExist() => tranServicesRepository.ifMultipleItemAliasExist();
         public bool tranExistForPDC() => tranServicesRepository.tranExistForPDC();
+        public bool isTranExistForParamValue(string paramValue, long grpCode, bool chkGrp, int pNo) => tranServicesRepository.isTranExistForParamValue(paramValue, grpCode, chkGrp, pNo);
 
         /// <summary>
         /// Whether vouchers of any of these types exist; a failed lookup gives false with its

@@ -158,5 +158,26 @@ namespace Infrastructure.Repositories.EF
             if (types.Count > 0) q = q.Where(t => types.Contains(t.VchType));
             return q.Select(t => (double?)t.Value1).Sum() ?? 0;
         }
+
+        /// <summary>
+        /// Whether the value is used as parameter pNo (ParamText1..13) in the item parameter details of vouchers or
+        /// masters; with chkGrp, of the items of the group grpCode only.
+        /// </summary>
+        public bool isTranExistForParamValue(string paramValue, long grpCode, bool chkGrp, int pNo)
+        {
+            string value = (paramValue ?? "").Trim();
+            if (value.Length == 0 || pNo < 1 || pNo > 13) return false;
+            var row = System.Linq.Expressions.Expression.Parameter(typeof(ItemParamDetEntity), "r");
+            var uses = System.Linq.Expressions.Expression.Lambda<Func<ItemParamDetEntity, bool>>(System.Linq.Expressions.Expression.Equal(
+                System.Linq.Expressions.Expression.Property(row, "ParamText" + pNo), System.Linq.Expressions.Expression.Constant(value)), row);
+            var q = oDbcontext.ItemParamDetSet.Where(uses);
+            if (chkGrp)
+            {
+                int grp = (int)grpCode;
+                var items = oDbcontext.Master1Set.Where(m => m.MasterType == MC.ITEM_MAST && m.ParentGroupCode == grp).Select(m => m.Code);
+                q = q.Where(r => items.Contains(r.ItemCode));
+            }
+            return q.Any();
+        }
     }
 }
