@@ -8,7 +8,7 @@ using Presentation.Helpers;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// Barcode label menu: seven command entries that each just show an information box for now.
+    /// Barcode label menu: seven command entries, each opening the screen that does it.
     /// </summary>
     public class BCFormatViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
@@ -115,61 +115,22 @@ namespace Presentation.ViewModels
         #endregion
 
         #region Command Methods
-        /// <summary>
-        /// Executes the action to design barcode labels.
-        /// </summary>
-        private void executeDesignBarCodeLabels(object obj)
-        {
-            MessageBox.Show("Design Bar-Code Labels", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
-        }
+        // Each entry opens the screen that does it (as the barcode printing menu opens them).
+        private static void open(System.Windows.Controls.Page page) => Services.NavigationService.Instance.NavigateTo(page);
 
-        /// <summary>
-        /// Executes the action to print barcode from item master.
-        /// </summary>
-        private void executePrintBarCodeFromItemMaster(object obj)
-        {
-            MessageBox.Show("Print Bar-Code from Item Master", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
-        }
+        private void executeDesignBarCodeLabels(object obj) => open(new Views.FrmZALSAZOFormat());
 
-        /// <summary>
-        /// Executes the action to print barcode from voucher.
-        /// </summary>
-        private void executePrintBarCodeFromVoucher(object obj)
-        {
-            MessageBox.Show("Print Bar-Code from voucher", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
-        }
+        private void executePrintBarCodeFromItemMaster(object obj) => open(new Views.FrmRepoption(new Domain.DTOs.BCPrintRequestDTO(), true));
 
-        /// <summary>
-        /// Executes the action to print barcode from current stock.
-        /// </summary>
-        private void executePrintBarCodeFromCurrentStock(object obj)
-        {
-            MessageBox.Show("Print Bar-Code from Current Stock", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
-        }
+        private void executePrintBarCodeFromVoucher(object obj) => open(new Views.frmBCPrintfromVch());
 
-        /// <summary>
-        /// Executes the action to print barcode from Excel.
-        /// </summary>
-        private void executePrintBarCodeFromExcel(object obj)
-        {
-            MessageBox.Show("Print Bar-Code from Excel", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
-        }
+        private void executePrintBarCodeFromCurrentStock(object obj) => open(new Views.BCPrintFromStockStatus());
 
-        /// <summary>
-        /// Executes the action to print barcode from BCN/Batch/SrNo.
-        /// </summary>
-        private void executePrintBarCodeFromBCN(object obj)
-        {
-            MessageBox.Show("Print Bar-Code from BCN/Batch/Sr.No.", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
-        }
+        private void executePrintBarCodeFromExcel(object obj) => open(new Views.frmZALSAZOInputPrintOpt());
 
-        /// <summary>
-        /// Executes the action to generate item alias.
-        /// </summary>
-        private void executeGenerateItemAlias(object obj)
-        {
-            MessageBox.Show("Generate Item Alias", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
-        }
+        private void executePrintBarCodeFromBCN(object obj) => open(new Views.frmBCPrintSingle());
+
+        private void executeGenerateItemAlias(object obj) => open(new Views.FrmZALSAZOAutoGenerateAlias());
 
         /// <summary>
         /// Executes the action to navigate back.

@@ -55,11 +55,11 @@ namespace Presentation.ViewModels
 
         private void backCommandExecute(object obj)
         {
+            if (Services.NavigationService.Instance.CanGoBack) Services.NavigationService.Instance.GoBack();
         }
 
         /// <summary>
-        /// Returns true unconditionally, so all five label commands can always run. They only show
-        /// the info boxes below.
+        /// Returns true unconditionally, so all five label commands can always run.
         /// </summary>
         private bool canExecute(object obj)
         {
@@ -67,56 +67,45 @@ namespace Presentation.ViewModels
             return true;
         }
 
+        // The label formats (item and account labels alike) are designed on the barcode format screen.
         private void configureItemLabels(object obj)
         {
-            // Uses System.Windows.MessageBox directly rather than PopupService, so this message is
-            // modal and blocks until dismissed.
-            System.Windows.MessageBox.Show(
-                "Configure Item Labels clicked",
-                "Info",
-                System.Windows.MessageBoxButton.OK,
-                System.Windows.MessageBoxImage.Information
-            );
+            Services.NavigationService.Instance.NavigateTo(new Views.FrmZALSAZOFormat());
         }
 
         private void configureAccountLabels(object obj)
         {
-            System.Windows.MessageBox.Show(
-                "Configure Account Labels clicked",
-                "Info",
-                System.Windows.MessageBoxButton.OK,
-                System.Windows.MessageBoxImage.Information
-            );
+            Services.NavigationService.Instance.NavigateTo(new Views.FrmZALSAZOFormat());
         }
 
+        // Item labels print from the item masters, as the barcode menu prints them.
         private void printItemLabels(object obj)
         {
-            System.Windows.MessageBox.Show(
-                "Print Item Labels clicked",
-                "Info",
-                System.Windows.MessageBoxButton.OK,
-                System.Windows.MessageBoxImage.Information
-            );
+            if (!new Controller.Printing.Barcode_Printing.Services.BarCodeService().isAnyItemExists())
+            {
+                Services.PopupService.Instance.ShowError("No Items", "You do not have any item created in your company.");
+                return;
+            }
+            Services.NavigationService.Instance.NavigateTo(new Views.FrmRepoption(new Domain.DTOs.BCPrintRequestDTO(), true));
         }
 
+        // Account labels: one label row per account (its name and alias), printed on the chosen format.
         private void printAccountLabels(object obj)
         {
-            System.Windows.MessageBox.Show(
-                "Print Account Labels clicked",
-                "Info",
-                System.Windows.MessageBoxButton.OK,
-                System.Windows.MessageBoxImage.Information
-            );
+            var rows = new System.Collections.Generic.List<Controller.Printing.DTOs.BCDataDTO>();
+            foreach (var acc in new Controller.Services.AccountService().getAccountList() ?? new System.Collections.Generic.List<Controller.DTOs.AccountDTO>())
+                rows.Add(new Controller.Printing.DTOs.BCDataDTO { PartyName = acc.Name, ItemName = acc.PrintName ?? acc.Name, BarCode = acc.Alias, barcodeQty = 1 });
+            if (rows.Count == 0)
+            {
+                Services.PopupService.Instance.ShowError("No Accounts", "You do not have any account created in your company.");
+                return;
+            }
+            Services.NavigationService.Instance.NavigateTo(new Views.FrmRepoption(new Domain.DTOs.BCPrintRequestDTO { BCDataDtoList = rows }));
         }
 
         private void printAccountLabelsFromVoucher(object obj)
         {
-            System.Windows.MessageBox.Show(
-                "Print Account Labels from Voucher clicked",
-                "Info",
-                System.Windows.MessageBoxButton.OK,
-                System.Windows.MessageBoxImage.Information
-            );
+            Services.NavigationService.Instance.NavigateTo(new Views.frmBCPrintfromVch());
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Presentation.ViewModels
         public string SelectStructureForReading
         {
             get => _selectStructureForReading;
-            set => SetProperty(ref _selectStructureForReading, value);
+            set { if (SetProperty(ref _selectStructureForReading, value)) loadStructure(); }
         }
 
         /// <summary>
@@ -231,17 +231,40 @@ namespace Presentation.ViewModels
         }
 
         // ── Methods ───────────────────────────────────────────────────────
-        private void addStructure()
-        {
+        // The structure's values (every settable text property but its name) are kept under its name
+        // through BarCodeService; picking a saved name shows them again.
+        private System.Collections.Generic.IEnumerable<System.Reflection.PropertyInfo> structureFields()
+            => System.Linq.Enumerable.Where(GetType().GetProperties(), p => p.PropertyType == typeof(string) && p.CanWrite && p.Name != nameof(SelectStructureForReading));
 
+        private void loadStructure()
+        {
+            if (string.IsNullOrWhiteSpace(SelectStructureForReading)) return;
+            var saved = new Controller.Printing.Barcode_Printing.Services.BarCodeService().loadStructure(SelectStructureForReading);
+            foreach (var p in structureFields())
+                if (saved.TryGetValue(p.Name, out string value)) p.SetValue(this, value);
         }
 
-        /// <summary>
-        /// addStructure and save have empty bodies, so both commands do nothing when run.
-        /// </summary>
+        /// <summary>Starts a new structure: the name and components are cleared to the defaults.</summary>
+        private void addStructure()
+        {
+            foreach (var p in structureFields()) p.SetValue(this, null);
+            SelectStructureForReading = "";
+            NoOfComponentReq = "1";
+            ComponentName1 = "Item Name / Alias";
+            Width1 = "1";
+            TotalWidth = "1";
+        }
+
         private void save()
         {
-
+            if (string.IsNullOrWhiteSpace(SelectStructureForReading))
+            {
+                Services.PopupService.Instance.ShowWarning("Validation", "Please specify the structure name.");
+                return;
+            }
+            new Controller.Printing.Barcode_Printing.Services.BarCodeService().saveStructure(SelectStructureForReading,
+                System.Linq.Enumerable.ToDictionary(structureFields(), p => p.Name, p => (string)p.GetValue(this)));
+            Services.PopupService.Instance.ShowSuccess("Success", "Barcode structure saved successfully.");
         }
     }
 }

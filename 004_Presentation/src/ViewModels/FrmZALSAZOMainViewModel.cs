@@ -177,19 +177,20 @@ namespace Presentation.ViewModels
             }
         }
 
+        // The other print routes open their screens, each of which prints on a saved format.
         private void printBarCodeFromStockStatus(object obj)
         {
-            MessageBox.Show("Print Bar-Code from Stock Status clicked", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (ensureBarcodeFormatExists()) NavigationService.Instance.NavigateTo(new BCPrintFromStockStatus());
         }
 
         private void printBarCodeFromExcelSheet(object obj)
         {
-            MessageBox.Show("Print Bar-Code from Excel Sheet clicked", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (ensureBarcodeFormatExists()) NavigationService.Instance.NavigateTo(new frmZALSAZOInputPrintOpt());
         }
 
         private void printBarCodeFromBCN(object obj)
         {
-            MessageBox.Show("Print Bar-Code from BCN/Serial No./Batch No. clicked", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (ensureBarcodeFormatExists()) NavigationService.Instance.NavigateTo(new frmBCPrintSingle());
         }
 
         private void autoGenerateItemCode(object obj)

@@ -43,6 +43,7 @@ namespace Presentation.ViewModels
             {
                 _structureForPrinting = value;
                 onPropertyChanged();
+                loadStructure();
             }
         }
 
@@ -267,14 +268,34 @@ namespace Presentation.ViewModels
         // ============================================
         // COMMAND IMPLEMENTATIONS
         // ============================================
+        /// <summary>
+        /// Adds the component being edited to the composite structure ("Name(width, alignment)" joined by "+"),
+        /// counting it in the components required and the total width.
+        /// </summary>
         private void executeAddStructure(object obj)
         {
-            MessageBox.Show(
-                "Add Structure clicked",
-                "Info",
-                MessageBoxButton.OK,
-                MessageBoxImage.Information
-            );
+            if (string.IsNullOrWhiteSpace(ComponentName) || ComponentName == "Select" || !int.TryParse(ComponentWidth, out int width) || width <= 0)
+            {
+                MessageBox.Show("Please select the component and its width.", "Validation", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            string part = ComponentName + "(" + width + (ComponentAlignment == "Select" || string.IsNullOrEmpty(ComponentAlignment) ? "" : ", " + ComponentAlignment) + ")";
+            CompositeBarCodeStructure = string.IsNullOrEmpty(CompositeBarCodeStructure) ? part : CompositeBarCodeStructure + "+" + part;
+            ComponentsRequired = ((int.TryParse(ComponentsRequired, out int n) ? n : 0) + 1).ToString();
+            TotalWidth = ((int.TryParse(TotalWidth, out int total) ? total : 0) + width).ToString();
+        }
+
+        // The structure's values (every settable text property but its name) are kept under its name through
+        // BarCodeService, and shown again when that name is picked.
+        private System.Collections.Generic.IEnumerable<System.Reflection.PropertyInfo> structureFields()
+            => System.Linq.Enumerable.Where(GetType().GetProperties(), p => p.PropertyType == typeof(string) && p.CanWrite && p.Name != nameof(StructureForPrinting));
+
+        private void loadStructure()
+        {
+            if (string.IsNullOrWhiteSpace(StructureForPrinting)) return;
+            var saved = new Controller.Printing.Barcode_Printing.Services.BarCodeService().loadStructure(StructureForPrinting);
+            foreach (var p in structureFields())
+                if (saved.TryGetValue(p.Name, out string value)) p.SetValue(this, value);
         }
 
         /// <summary>
@@ -286,6 +307,8 @@ namespace Presentation.ViewModels
             if (!validateForm())
                 return;
 
+            new Controller.Printing.Barcode_Printing.Services.BarCodeService().saveStructure(StructureForPrinting,
+                System.Linq.Enumerable.ToDictionary(structureFields(), p => p.Name, p => (string)p.GetValue(this)));
             MessageBox.Show(
                 "Barcode structure saved successfully.",
                 "Success",

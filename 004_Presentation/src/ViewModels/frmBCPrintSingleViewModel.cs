@@ -131,13 +131,8 @@ namespace Presentation.ViewModels
                 "Batch"
             };
 
-            // Format For Printing List
-            FormatForPrintingList = new ObservableCollection<string>
-            {
-                "Format 1",
-                "Format 2",
-                "Format 3"
-            };
+            // Format For Printing List: the saved barcode formats
+            FormatForPrintingList = new ObservableCollection<string>(new Controller.Printing.Barcode_Printing.Services.BarCodeService().getAllFormatNames() ?? new List<string>());
         }
 
         // Initialize Default Values
@@ -188,18 +183,33 @@ namespace Presentation.ViewModels
             }
 
             // Process barcode printing
-            ProcessBarcodePrint();
+            ProcessBarcodePrint(labels);
         }
 
         // Back Button Command Execute
         private void BackCommandExecute(object obj)
         {
+            if (Services.NavigationService.Instance.CanGoBack) Services.NavigationService.Instance.GoBack();
         }
 
-        // Process Barcode Print
-        private void ProcessBarcodePrint()
+        // Process Barcode Print: the label of the item the BCN / serial no. / batch names, the given number of
+        // times, goes to the print options of the barcode printing (printer, copies) on the chosen format.
+        private void ProcessBarcodePrint(int labels)
         {
-            MessageBox.Show("Barcode print initiated successfully!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+            int type = GenerateBarcodeFor == "Batch" ? Domain.Constants.BCConstants.BC_TYPE_BATCH
+                : GenerateBarcodeFor == "Serial No." ? Domain.Constants.BCConstants.BC_TYPE_SR_NO : Domain.Constants.BCConstants.BC_TYPE_BCN;
+            var row = new Controller.Printing.Barcode_Printing.Services.BarCodeService().getBCDataForCode(type, EnterBCN);
+            if (row == null)
+            {
+                MessageBox.Show($"{GenerateBarcodeFor} '{EnterBCN.Trim()}' not found!", "Validation", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            row.barcodeQty = labels;
+            Services.NavigationService.Instance.NavigateTo(new Views.FrmRepoption(new Domain.DTOs.BCPrintRequestDTO
+            {
+                FormatName = FormatForPrinting,
+                BCDataDtoList = new List<Controller.Printing.DTOs.BCDataDTO> { row }
+            }));
         }
     }
 }

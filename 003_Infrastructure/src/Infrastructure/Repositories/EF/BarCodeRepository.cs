@@ -169,6 +169,59 @@ namespace Infrastructure.Repositories.EF
 
         #region Barcode Printing
 
+        public BCDataDTO getBCDataForCode(int codeType, string code)
+        {
+            string key = (code ?? "").Trim();
+            if (key.Length == 0) return null;
+            if (codeType == BCConstants.BC_TYPE_BCN)
+            {
+                var item = oDbcontext.Master1Set.Where(m => m.MasterType == itemType && m.Alias == key).OrderBy(m => m.Code).FirstOrDefault();
+                return item == null ? null : getBCData(item.Code);
+            }
+            bool batch = codeType == BCConstants.BC_TYPE_BATCH;
+            var row = oDbcontext.ItemSerialNoSet.Where(r => batch ? r.BatchNo == key : r.SerialNo == key)
+                .OrderByDescending(r => r.Date).ThenByDescending(r => r.VoucherCode).FirstOrDefault();
+            var data = row == null ? null : getBCData(row.ItemCode);
+            if (data == null) return null;
+            data.BarCode = key;
+            if (batch) data.BatchName = key;
+            else data.SrlNo = int.TryParse(key, out int no) ? no : 0;
+            if (row.Mrp.HasValue) data.MRP = data.Mrp_r = row.Mrp.Value;
+            return data;
+        }
+
+        /// <summary>Barcode structures: one Config row each (RECTYPE_BARCODE_STRUCTURE), {"Name", "Values"} as JSON.</summary>
+        public const short RECTYPE_BARCODE_STRUCTURE = 186;
+
+        private sealed class StructureRow
+        {
+            public string Name { get; set; }
+            public string Values { get; set; }
+        }
+
+        private (ConfigEntity row, StructureRow data) findStructure(string name)
+        {
+            string key = (name ?? "").Trim().ToUpperInvariant();
+            return oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_BARCODE_STRUCTURE).ToList()
+                .Select(c => (c, Newtonsoft.Json.JsonConvert.DeserializeObject<StructureRow>(c.Value ?? "{}")))
+                .FirstOrDefault(x => (x.Item2?.Name ?? "").Trim().ToUpperInvariant() == key);
+        }
+
+        public string loadBarcodeStructure(string name) => findStructure(name).data?.Values;
+
+        public void saveBarcodeStructure(string name, string json)
+        {
+            string value = Newtonsoft.Json.JsonConvert.SerializeObject(new StructureRow { Name = (name ?? "").Trim(), Values = json });
+            var found = findStructure(name);
+            if (found.row != null) found.row.Value = value;
+            else
+            {
+                int code = (oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_BARCODE_STRUCTURE).Select(c => (int?)c.Code).Max() ?? 0) + 1;
+                oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_BARCODE_STRUCTURE, Code = code, Value = value });
+            }
+            oDbcontext.SaveChanges();
+        }
+
         public List<BCItemDetDTO> getItemList()
         {
             var items = oDbcontext.Master1Set.Where(m => m.MasterType == itemType).OrderBy(m => m.Name).ToList();

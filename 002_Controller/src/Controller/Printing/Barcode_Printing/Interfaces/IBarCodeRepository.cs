@@ -59,6 +59,18 @@ namespace Controller.Printing.Barcode_Printing.Interfaces
         /// <returns>Returns List of Strings</returns>
         List<string> getAllFormatNames();
 
+        /// <summary>
+        /// The label data of the item a code names: codeType BC_TYPE_BCN (the item's barcode, its alias),
+        /// BC_TYPE_SR_NO (a serial no.) or BC_TYPE_BATCH (a batch no.) of the item serial rows; null when none.
+        /// </summary>
+        BCDataDTO getBCDataForCode(int codeType, string code);
+
+        /// <summary>
+        /// A named barcode structure (the structure screens' values as JSON); null when none is saved.
+        /// </summary>
+        string loadBarcodeStructure(string name);
+        void saveBarcodeStructure(string name, string json);
+
         #endregion
 
         #region Barcode Printing

@@ -28,6 +28,17 @@ namespace Controller.Printing.Barcode_Printing.Services
         public Domain.DTOs.BCPrintFormatDTO loadFormat(string layoutName) => toFormatDto(Repo.loadFormat(layoutName));
         public void deleteFormat(string layoutName) => Repo.deleteFormat(layoutName);
         public List<string> getAllFormatNames() => Repo.getAllFormatNames();
+        public BCDataDTO getBCDataForCode(int codeType, string code) => Repo.getBCDataForCode(codeType, code);
+
+        /// <summary>The saved values of a barcode structure screen by field name; empty when none is saved.</summary>
+        public Dictionary<string, string> loadStructure(string name)
+        {
+            string json = Repo.loadBarcodeStructure(name);
+            return (string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(json)) ?? new Dictionary<string, string>();
+        }
+
+        public void saveStructure(string name, Dictionary<string, string> values)
+            => Repo.saveBarcodeStructure(name, Newtonsoft.Json.JsonConvert.SerializeObject(values ?? new Dictionary<string, string>()));
         public List<BCItemDetDTO> getItemList() => Repo.getItemList();
         public bool isAnyItemExists() => Repo.isAnyItemExists();
     }
