@@ -107,4 +107,39 @@ namespace Tests.Services
             Assert.Equal(("9608", wef), (pen.DateWiseHSNInfo.Single().HSN, pen.DateWiseHSNInfo.Single().wef));
         }
     }
+
+    /// <summary>An invoice scan (CreateInvoiceViewModel.ApplyPendingOcr) asks for its unknown items as receipts and payments do for accounts.</summary>
+    [Collection("Controller.ServiceRegistry")]
+    public class OcrInvoiceItemPassTests
+    {
+        [Fact]
+        public void KnownItemsTakeTheMasterNameAndAnUnknownOneIsCreatedWhenTheScreenSaysSo()
+        {
+            var db = new InMemoryMasterDbContext();
+            ServiceRegistry.Register<IItemRepository>(new ItemRepository(db));
+            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            string err = null;
+            Assert.True(new ItemService().createItem(new global::Controller.DTOs.ItemDTO { Name = "Pen", Alias = "P1" }, ref err));
+            var dto = new global::Controller.DTOs.InvoiceDTO
+            {
+                ItemEntries = new List<global::Controller.DTOs.ItemDetail>
+                {
+                    new global::Controller.DTOs.ItemDetail { ItemName = "p1" },
+                    new global::Controller.DTOs.ItemDetail { ItemName = "Stapler" },
+                }
+            };
+
+            var pass = global::Controller.OCR.OcrMasterMappingService.buildInvoiceItemPass(dto);
+            Assert.True(pass.NeedsItemMapping);
+            Assert.Equal("Pen", dto.ItemEntries[0].ItemName);
+            var missing = Assert.Single(pass.MissingMasters);
+            Assert.Equal("Stapler", missing.OcrName);
+
+            missing.Name = "Stapler Big";
+            global::Controller.OCR.OcrMasterMappingService.commitItemMappings(dto, pass);
+            Assert.Equal("Stapler Big", dto.ItemEntries[1].ItemName);
+            Assert.NotNull(new ItemService().getItemByName("Stapler Big"));
+            Assert.False(global::Controller.OCR.OcrMasterMappingService.buildInvoiceItemPass(dto).HasAny);
+        }
+    }
 }

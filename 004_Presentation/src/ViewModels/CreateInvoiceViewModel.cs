@@ -137,13 +137,68 @@ namespace Presentation.ViewModels
 
         public bool HasPendingOcr => _pendingOcrDto != null;
 
-        /// <summary>Applies the queued OCR result once, then clears the queue.</summary>
+        /// <summary>
+        /// Applies the queued OCR result once, then clears the queue: the scan's units and items that have no master
+        /// are mapped or created first (the mapping screen, a pass each, as receipts and payments map their
+        /// accounts), the form is filled with the scan's notes as narration, its checks are shown, and the batch
+        /// entry (log id) is marked processed once the new voucher is saved.
+        /// </summary>
         public void ApplyPendingOcr()
         {
             if (_pendingOcrDto == null) return;
             var dto = _pendingOcrDto;
             _pendingOcrDto = null;
+            try
+            {
+                if (!resolveOcrMasters(dto, OcrMasterMappingService.buildInvoiceUnitPass) || !resolveOcrMasters(dto, OcrMasterMappingService.buildInvoiceItemPass))
+                    return;
+            }
+            catch (Exception ex)
+            {
+                Controller.Helpers.CommonFnc.logErrorToFile("ApplyPendingOcr", "Batch OCR apply failed", ex);
+                Services.PopupService.Instance.ShowError("Scan & Create", "Could not create or map the items. Please try again.");
+                return;
+            }
             loadPreDefinedVchData(dto);
+            string notes = _pendingOcrUnmapped?.Get("voucher_details", "notes");
+            if (!string.IsNullOrEmpty(notes)) Narration = notes;
+            Helpers.OcrValidationPresenter.ShowIfAny(_pendingOcrValidation);
+            if (_batchOcrLogId > 0 && InputMode != 2)
+            {
+                int logId = _batchOcrLogId;
+                EventHandler saved = null;
+                saved = (s, e) => { VoucherSaved -= saved; _batchOcrLogId = 0; Services.OcrBatchScanService.MarkProcessed(logId); };
+                VoucherSaved += saved;
+            }
+        }
+
+        /// <summary>Opens the mapping screen for the pass when it has masters to map; true when none or committed.</summary>
+        private bool resolveOcrMasters(InvoiceDTO dto, Func<InvoiceDTO, OcrMasterMappingDataDTO> pass)
+        {
+            OcrMasterMappingDataDTO data = pass(dto);
+            if (data == null || !data.HasAny) return true;
+            var page = new Views.FrmOcrMasterMapping();
+            page.ViewModel.SetData(data);
+            string commitErr = null;
+            bool committed = false;
+            page.ViewModel.CloseRequested += (s, e) => ClosePopup();
+            page.ViewModel.ProceedRequested += (s, e) =>
+            {
+                try
+                {
+                    OcrMasterMappingService.commitItemMappings(dto, data);
+                    committed = true;
+                }
+                catch (Exception exCommit)
+                {
+                    commitErr = exCommit.Message;
+                }
+                page.ViewModel.Finish();
+            };
+            OpenPopupModal(page, () => committed);
+            if (!committed && !string.IsNullOrEmpty(commitErr))
+                Services.PopupService.Instance.ShowError("Scan & Create", commitErr);
+            return committed;
         }
 
         /// <summary>
