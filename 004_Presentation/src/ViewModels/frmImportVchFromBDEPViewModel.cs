@@ -9,8 +9,8 @@ using System.Windows.Input;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// View-model for the screen of vouchers received through BDEP; each action only shows a
-    /// confirmation message box and changes no voucher data.
+    /// View-model for the screen of vouchers received through BDEP: Save stores the received vouchers through
+    /// InvoiceService; reject and block only show a confirmation message box.
     /// </summary>
     public class frmImportVchFromBDEPViewModel : System.ComponentModel.INotifyPropertyChanged
     {
@@ -120,16 +120,42 @@ namespace Presentation.ViewModels
             SeriesList = new ObservableCollection<string>();
         }
 
+        /// <summary>
+        /// The vouchers received via BDEP that the screen lists. Nothing in the tree downloads them yet (no client of
+        /// SC_BDEP_GET_LIST_OF_DATA_AS_RECEIPIENT / SC_BDEP_LOAD_VCH_DATA), so it stays empty until one does.
+        /// </summary>
+        public ObservableCollection<Controller.DTOs.InvoiceDTO> ReceivedVouchers { get; } = new ObservableCollection<Controller.DTOs.InvoiceDTO>();
+
+        /// <summary>
+        /// Saves each received voucher through InvoiceService as a new voucher (as the voucher screens save), as the
+        /// chosen voucher type and in the chosen series when given; the saved ones leave the list.
+        /// </summary>
         private void save(object obj)
         {
-            // The try block only wraps the message box, so the catch is reached only if showing
-            // the message itself throws.
             try
             {
-                MessageBox.Show("Vouchers saved successfully!",
-                    "Success",
+                if (ReceivedVouchers.Count == 0)
+                {
+                    MessageBox.Show("There is no voucher received via BDEP to save.", "Save", MessageBoxButton.OK, MessageBoxImage.Information);
+                    return;
+                }
+                var service = new Controller.Services.InvoiceService();
+                int asType = string.IsNullOrWhiteSpace(VoucherToBeSavedAs) ? 0 : Controller.Helpers.CommonFnc.fullName2VchType(VoucherToBeSavedAs.Trim());
+                var errors = new System.Collections.Generic.List<string>();
+                int saved = 0;
+                foreach (var dto in new System.Collections.Generic.List<Controller.DTOs.InvoiceDTO>(ReceivedVouchers))
+                {
+                    if (asType > 0) dto.VchType = asType;
+                    if (!string.IsNullOrWhiteSpace(SelectedSeries)) dto.VchSeriesName = SelectedSeries.Trim();
+                    string err = "";
+                    long code = 0;
+                    if (service.createInvoice(dto, ref err, false, 0, ref code)) { saved++; ReceivedVouchers.Remove(dto); }
+                    else errors.Add("Vch No. " + dto.VchNo + ": " + err);
+                }
+                MessageBox.Show(saved + " voucher(s) saved." + (errors.Count == 0 ? "" : "\n" + string.Join("\n", errors)),
+                    errors.Count == 0 ? "Success" : "Save",
                     MessageBoxButton.OK,
-                    MessageBoxImage.Information);
+                    errors.Count == 0 ? MessageBoxImage.Information : MessageBoxImage.Warning);
             }
             catch (Exception ex)
             {
