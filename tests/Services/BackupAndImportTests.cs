@@ -18,19 +18,20 @@ namespace Tests.Services
     public class BackupLoggingTests
     {
         [Fact]
-        public void EachBackupIsLoggedAndAFailedOneIsTheLatestRunOfItsCompany()
+        public void EachBackupOfTheOpenCompanyIsLoggedAndAFailedOneIsItsLatestRun()
         {
             string root = Path.Combine(Path.GetTempPath(), "bkplog" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "data", "0001"));
             File.WriteAllText(Path.Combine(root, "data", "0001", "db2024.bds"), "data");
             var log = new BackupLogRepository(new InMemoryMasterDbContext());
             ServiceRegistry.Register<IBackupLogRepository>(log);
-            string oldPath = GlobalVars.dataPath;
+            string oldPath = GlobalVars.dataPath, oldComp = GlobalVars.compCode;
             int oldProvider = GlobalVars.provider;
             try
             {
                 GlobalVars.dataPath = Path.Combine(root, "data") + Path.DirectorySeparatorChar;
                 GlobalVars.provider = Provider.access;
+                GlobalVars.compCode = "0001";
                 var svc = new BackupRestoreService();
                 Assert.True(log.IsNewCompany("0001"));
 
@@ -40,15 +41,21 @@ namespace Tests.Services
                 Assert.False(failed);
                 Assert.True(last > DateTime.Now.AddMinutes(-5));
 
-                // Company 0002 has no data folder: the run fails, and is logged as failed.
-                Assert.ThrowsAny<Exception>(() => svc.BackupDatabase(Path.Combine(root, "bkp2"), "0002", "2024-25", null, "Beta", null));
-                var beta = log.GetLastBackupInfo("0002");
-                Assert.False(log.IsNewCompany("0002"));
-                Assert.True(beta.blnIsBackgroundBackup);
-                Assert.Equal(DateTime.MinValue, beta.dtLastBackupDate);
+                // A company that is not the open one is backed up unlogged (its log is in its own database).
+                Directory.CreateDirectory(Path.Combine(root, "data", "0002"));
+                svc.BackupDatabase(Path.Combine(root, "bkp2"), "0002", "2024-25", null, "Beta", null);
+                Assert.True(log.IsNewCompany("0002"));
+
+                // The open company's data folder is gone: the run fails, and is logged as failed.
+                Directory.Delete(Path.Combine(root, "data", "0001"), true);
+                Assert.ThrowsAny<Exception>(() => svc.BackupDatabase(Path.Combine(root, "bkp3"), "0001", "2024-25", null, "Acme", null));
+                var after = log.GetLastBackupInfo("0001");
+                Assert.True(after.blnIsBackgroundBackup);
+                Assert.Equal(last, after.dtLastBackupDate);
             }
             finally
             {
+                GlobalVars.compCode = oldComp;
                 GlobalVars.dataPath = oldPath;
                 GlobalVars.provider = oldProvider;
                 Directory.Delete(root, true);

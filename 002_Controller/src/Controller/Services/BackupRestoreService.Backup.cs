@@ -77,10 +77,13 @@ namespace Controller.Services
         /// </summary>
         public void BackupDatabase(string backupPath, string compCode, string fyLabel, IProgress<string> progress, string compName, string sharedFolder)
         {
-            // Each run is logged under the company code (the key the start-up backup reminder reads): its start, then
-            // whether it succeeded and the size of what was written.
-            IBackupLogRepository log = ServiceRegistry.IsRegistered<IBackupLogRepository>() ? ServiceRegistry.Resolve<IBackupLogRepository>() : null;
-            log?.InsertBackupLogStart("Manual", Environment.MachineName, GlobalVars.productReleaseVersion ?? "", compCode, false, DateTime.Now);
+            // A backup of the open company is logged in its database under the company code (the key the start-up
+            // backup reminder reads): its start, then whether it succeeded and the size of what was written. A log
+            // that cannot be written leaves the backup itself to go on.
+            IBackupLogRepository log = ServiceRegistry.IsRegistered<IBackupLogRepository>() && string.Equals(compCode, GlobalVars.compCode, StringComparison.OrdinalIgnoreCase)
+                ? ServiceRegistry.Resolve<IBackupLogRepository>() : null;
+            try { log?.InsertBackupLogStart("Manual", Environment.MachineName, GlobalVars.productReleaseVersion ?? "", compCode, false, DateTime.Now); }
+            catch (Exception) { log = null; }
             bool done = false;
             try
             {
