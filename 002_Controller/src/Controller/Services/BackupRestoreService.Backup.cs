@@ -4,6 +4,8 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using Controller.Constants;
+using Controller.Interfaces;
+using Controller.Registry;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace Controller.Services
@@ -74,6 +76,28 @@ namespace Controller.Services
         /// are copied along.
         /// </summary>
         public void BackupDatabase(string backupPath, string compCode, string fyLabel, IProgress<string> progress, string compName, string sharedFolder)
+        {
+            // A backup of the open company is logged in its database under the company code (the key the start-up
+            // backup reminder reads): its start, then whether it succeeded and the size of what was written. A log
+            // that cannot be written leaves the backup itself to go on.
+            IBackupLogRepository log = ServiceRegistry.IsRegistered<IBackupLogRepository>() && string.Equals(compCode, GlobalVars.compCode, StringComparison.OrdinalIgnoreCase)
+                ? ServiceRegistry.Resolve<IBackupLogRepository>() : null;
+            try { log?.InsertBackupLogStart("Manual", Environment.MachineName, GlobalVars.productReleaseVersion ?? "", compCode, false, DateTime.Now); }
+            catch (Exception) { log = null; }
+            bool done = false;
+            try
+            {
+                writeBackup(backupPath, compCode, fyLabel, progress, compName, sharedFolder);
+                done = true;
+            }
+            finally
+            {
+                long size = done ? new DirectoryInfo(backupPath).GetFiles().Sum(f => f.Length) : 0;
+                log?.UpdateBackupLogStatus(compCode, done, DateTime.Now, 0, GlobalVars.currUser ?? "", size);
+            }
+        }
+
+        private void writeBackup(string backupPath, string compCode, string fyLabel, IProgress<string> progress, string compName, string sharedFolder)
         {
             Directory.CreateDirectory(backupPath);
             string dataFolder = (GlobalVars.dataPath ?? "") + compCode;
