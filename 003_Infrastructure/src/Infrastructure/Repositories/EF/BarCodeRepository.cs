@@ -191,7 +191,7 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>Barcode structures: one Config row each (RECTYPE_BARCODE_STRUCTURE), {"Name", "Values"} as JSON.</summary>
-        public const short RECTYPE_BARCODE_STRUCTURE = 186;
+        public const short RECTYPE_BARCODE_STRUCTURE = 188;
 
         private sealed class StructureRow
         {
