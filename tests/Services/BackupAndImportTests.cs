@@ -8,7 +8,6 @@ using Controller.Registry;
 using Controller.Services;
 using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
-using Tests.PB2;
 using Xunit;
 
 namespace Tests.Services
