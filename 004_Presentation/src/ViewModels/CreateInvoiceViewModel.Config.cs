@@ -344,7 +344,8 @@ namespace Presentation.ViewModels
                     PriceCategory = r.PriceCategory,
                     ItemDescInfo = r.ItemDescInfo,
                     tmpMCCode = r.tmpMCCode,
-                    tmpItemMast = r.tmpItemMast
+                    tmpItemMast = r.tmpItemMast,
+                    ParamStockEntries = r.ParamStockEntries
                 });
             }
             foreach (var bs in BillSundries.Where(b => !string.IsNullOrWhiteSpace(b.BSName)))

@@ -117,7 +117,8 @@ namespace Presentation.ViewModels
                     DiscountStructure = d.DiscountStructure,
                     MarkupStructure = d.MarkupStructure,
                     ItemDescInfo = d.ItemDescInfo,
-                    tmpItemMast = d.tmpItemMast
+                    tmpItemMast = d.tmpItemMast,
+                    ParamStockEntries = d.ParamStockEntries
                 });
             }
             BillSundries.Clear();

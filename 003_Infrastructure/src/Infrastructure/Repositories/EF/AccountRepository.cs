@@ -178,6 +178,7 @@ namespace Infrastructure.Repositories.EF
                 acc.PrintName = string.IsNullOrWhiteSpace(dto.PrintName) ? acc.Name : dto.PrintName;
                 if (parent > 0) acc.ParentGroupCode = parent;
                 acc.ModifiedOn = DateTime.Now;
+                new MasterServiceRepository(oDbcontext).setApprovalOnSave(acc);
             }
             dto.Code = acc.Code;
             dto.tmpCode = acc.Code;

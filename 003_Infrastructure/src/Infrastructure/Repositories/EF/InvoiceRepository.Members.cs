@@ -275,8 +275,8 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// Deletes the voucher with its lines, bill references, other info and kept details (see
-        /// canBeDeleted).
+        /// Deletes the voucher with its lines, bill references, serial numbers, parameter rows, other
+        /// info and kept details (see canBeDeleted).
         /// </summary>
         public bool delete(long vchCode, int vchType, ref string errorMessage)
         {
@@ -284,8 +284,9 @@ namespace Infrastructure.Repositories.EF
             int code = (int)vchCode;
             foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran2Set.Remove(t);
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
+            removeItemStockDetails(code);
             foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
-            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM };
+            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM, MasterServiceRepository.RECTYPE_APPROVAL_VOUCHER };
             foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
             oDbcontext.Tran1Set.Remove(header(code));
             oDbcontext.SaveChanges();

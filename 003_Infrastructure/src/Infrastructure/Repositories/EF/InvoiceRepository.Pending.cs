@@ -159,9 +159,6 @@ namespace Infrastructure.Repositories.EF
         public List<long> GetAllMC(long mcCode, bool includeSelf, long groupCode, long exclCode = 0L)
             => throw new NotSupportedException(notInModel(nameof(GetAllMC)));
 
-        public Dictionary<int, List<ItemSerialNoDataDTO>> getSerialNumbersByVchCode(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getSerialNumbersByVchCode)));
-
         public bool checkVchNo4SalePurcRetValidation(long partyCode, string vchNo, int vchType, long exclVchCode, ref long vchCode, ref DateTime vchDate, ref string seriesName, ref string errorMessage)
             => throw new NotSupportedException(notInModel(nameof(checkVchNo4SalePurcRetValidation)));
 

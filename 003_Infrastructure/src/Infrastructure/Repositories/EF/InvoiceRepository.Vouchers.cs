@@ -9,7 +9,8 @@
 //   sale/purchase type (STPTName), VchAmtBaseCur = the voucher amount (items plus bill sundries, or
 //   the total debit of an accounting voucher), VchSalePurcAmt = the items' total, TranType (1 = post-
 //   dated, with PDCDate), GSTRectype, EInvAckNo, Narration (Narration1/2 of the other info, else the
-//   DTO's Narration or ShortNar), VchStamp (raised on every save), AuditStatus.
+//   DTO's Narration or ShortNar), VchStamp (raised on every save), AuditStatus, ApprovalStatus (set
+//   on every save by MasterServiceRepository.setApprovalOnSave).
 // - Tran2, the lines, key (VchCode, RecType, SrNo), each with the header's Date, VchType, VchNo and
 //   VchSeriesCode:
 //   item lines RecType T2_ITEM_DATA (T2_ITEM_ORDER for orders, T2_QUOTATION_DATA, T2_INDENT_DATA):
@@ -29,6 +30,8 @@
 //   VchType, Date, DueDate, MasterCode1 account, AccSrNo its account line, RecType the reference
 //   kind, Method, No the serial within the voucher, RefNo the reference number, Value1/Value2 the
 //   amounts debit positive (ReferenceDTO keeps debit negative).
+// - ItemSerialNo / ItemParamDet rows, the serial numbers (ItemSerialNoDet) and parameter rows
+//   (ParamStockEntries) of the item lines, ItemSrNo = the line's SrNo (InvoiceRepository.SerialNos.cs).
 // - Config rows (Code = the voucher code): RECTYPE_VCH_OTHER_INFO the VchOtherInfoDTO as JSON,
 //   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO).
 using System;
@@ -208,6 +211,7 @@ namespace Infrastructure.Repositories.EF
             // Lines first, so a name that is no master refuses the save before anything is written.
             var lines = new List<Tran2Entity>();
             var refs = new List<(ReferenceDTO r, int acc, int accSrNo)>();
+            var itemLines = new List<(Tran2Entity line, ItemDetail d, double sign)>();
             double itemTotal = 0;
             string missing = null;
             void addItems(IEnumerable<ItemDetail> rows, bool consumed)
@@ -229,6 +233,7 @@ namespace Infrastructure.Repositories.EF
                         BatchNo = d.tmpItemBatchesDet?.FirstOrDefault(b => b != null && !string.IsNullOrWhiteSpace(b.BatchNo))?.BatchNo,
                         SchemeCode = (int)(d.tmpSchemeInfo?.tmpSMCode ?? 0), Balance1 = pendingQty(vchType) && !cancelled ? Math.Abs(d.Qty) : 0
                     });
+                    itemLines.Add((lines[lines.Count - 1], d, sign));
                 }
             }
             addItems(dto.ItemEntries ?? new List<ItemDetail>(), false);
@@ -301,6 +306,7 @@ namespace Infrastructure.Repositories.EF
                     oDbcontext.Tran3Set.Remove(t);
                 }
                 foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == old).ToList()) oDbcontext.Tran2Set.Remove(t);
+                removeItemStockDetails(old);
             }
             else
             {
@@ -327,6 +333,7 @@ namespace Infrastructure.Repositories.EF
             string narration = string.Join("\n", new[] { info?.Narration1, info?.Narration2 }.Where(n => !string.IsNullOrEmpty(n)));
             head.Narration = narration.Length > 0 ? narration : !string.IsNullOrEmpty(dto.Narration) ? dto.Narration : dto.ShortNar;
             head.VchStamp++;
+            new MasterServiceRepository(oDbcontext).setApprovalOnSave(head);
             // The header (and the removals) first: the lines take the code it was stored under.
             oDbcontext.SaveChanges();
 
@@ -339,6 +346,7 @@ namespace Infrastructure.Repositories.EF
                 l.VchSeriesCode = seriesCode;
                 oDbcontext.Tran2Set.Add(l);
             }
+            if (!cancelled) addItemStockDetails(head, itemLines);
             int nextRef = refs.Count == 0 ? 0 : Math.Max(new OpeningRefRepository(oDbcontext).GetNextRefCode(), ownNewRefs.DefaultIfEmpty(0).Max() + 1);
             int refNo = 0;
             foreach (var (r, acc, accSrNo) in refs)
@@ -364,7 +372,8 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// The voucher as an InvoiceDTO in the names its screens read: header, ItemEntries (the
         /// consumed lines of a stock journal in ItemEntries1), AccEntries with their bill references,
-        /// BSDetails, CCEntries, the other info, GST JV and GST summary.
+        /// BSDetails, CCEntries, the other info, GST JV and GST summary, the approval status (with who
+        /// approved it) and the lines' serial numbers and parameter rows.
         /// </summary>
         private InvoiceDTO voucherOf(Tran1Entity t)
         {
@@ -385,8 +394,12 @@ namespace Infrastructure.Repositories.EF
             dto.VchOtherInfoDetails = configOf<VchOtherInfoDTO>(GSTRepository.RECTYPE_VCH_OTHER_INFO, t.VchCode) ?? new VchOtherInfoDTO();
             dto.GSTInfo = configOf<GstJvDTO>(GSTRepository.RECTYPE_GST_JV, t.VchCode);
             dto.VchGstSumAcc = configOf<VchGstSumDTO>(RECTYPE_VCH_GST_SUM, t.VchCode);
+            var approval = configOf<JObject>(MasterServiceRepository.RECTYPE_APPROVAL_VOUCHER, t.VchCode);
+            dto.ApprovalDetails = new ApprovalDetailsDTO { ApprovalStatus = t.ApprovalStatus, ApprovedBy = (string)approval?["ApprovedBy"], ApprovalTime = (DateTime?)approval?["ApprovedOn"] ?? DateTime.MinValue };
 
             var lines = oDbcontext.Tran2Set.Where(l => l.VchCode == t.VchCode).ToList().OrderBy(l => l.SrNo).ToList();
+            var serials = getSerialNumbersByVchCode(t.VchCode);
+            var paramRows = paramEntriesOf(t.VchCode);
             dto.Cancelled = lines.Any(l => l.RecType == VC.T2_ACC_DATA_CANCELLED || l.RecType == VC.T2_ITEM_DATA_CANCELLED || l.RecType == VC.T2_BS_DATA_CANCELLED || l.RecType == VC.T2_ITEM_ORDER_CANCELLED);
             foreach (var l in lines.Where(l => itemRecTypes.Contains(l.RecType)))
             {
@@ -400,7 +413,9 @@ namespace Infrastructure.Repositories.EF
                     Date = l.Date, VchType = l.VchType, VchNo = l.VchNo, tmpVchCode = l.VchCode, RecType = l.RecType,
                     tmpItemBatchesDet = string.IsNullOrEmpty(l.BatchNo) ? new List<BatchReference>()
                         : new List<BatchReference> { new BatchReference { BatchNo = l.BatchNo, Qty = Math.Abs(l.Value1), ItemSrNo = l.SrNo, ItemCode = l.MasterCode1 ?? 0, MCCode = l.MasterCode2, VchCode = l.VchCode } },
-                    tmpSchemeInfo = l.SchemeCode > 0 ? new SchemeInfoDTO { tmpSMCode = l.SchemeCode, SMName = getMasterNameByCode(l.SchemeCode) } : null
+                    tmpSchemeInfo = l.SchemeCode > 0 ? new SchemeInfoDTO { tmpSMCode = l.SchemeCode, SMName = getMasterNameByCode(l.SchemeCode) } : null,
+                    ItemSerialNoDet = serials.TryGetValue(l.SrNo, out var sn) ? sn : new List<ItemSerialNoDataDTO>(),
+                    ParamStockEntries = paramRows.TryGetValue(l.SrNo, out var ps) ? ps : new List<ParamStockDetails>()
                 };
                 if (consumed) dto.ItemEntries1.Add(d);
                 else dto.ItemEntries.Add(d);
@@ -524,7 +539,7 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Cancels the voucher: its lines move to the cancelled record types (out of balances and
-        /// stock), its bill references go, and the reason becomes its narration. Refused when it is
+        /// stock), its bill references, serial numbers and parameter rows go, and the reason becomes its narration. Refused when it is
         /// cancelled already or another voucher adjusts a reference it created.
         /// </summary>
         public bool cancelInvoice(long vchCode, string reason, ref string errorMessage)
@@ -544,6 +559,7 @@ namespace Infrastructure.Repositories.EF
             var rows = oDbcontext.Tran2Set.Where(t => t.VchCode == head.VchCode).ToList();
             foreach (var r in rows) oDbcontext.Tran2Set.Remove(r);
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == head.VchCode).ToList()) oDbcontext.Tran3Set.Remove(t);
+            removeItemStockDetails(head.VchCode);
             oDbcontext.SaveChanges();
             foreach (var r in rows)
             {

@@ -18,7 +18,8 @@ namespace Infrastructure.Repositories.EF;
 /// JSON); a rejected entry stays ToBeApproved. The authorisation configuration (frmConfigAuthorisation)
 /// is one Config row per kind (RECTYPE_AUTHORISATION, Code = 0 masters, 1 vouchers, Value = the rows
 /// as JSON); a row's Users are the users who may approve entries of its master type, or of its
-/// voucher type and series (series 0 = every series).
+/// voucher type and series (series 0 = every series). The master and voucher saves set the status
+/// through setApprovalOnSave.
 /// </summary>
 public partial class MasterServiceRepository
 {
@@ -80,6 +81,71 @@ public partial class MasterServiceRepository
     /// <summary>Whether any row of the authorisation configuration (masters or vouchers) names the user as an approver.</summary>
     public bool isUserAuthorisedForAnyApproval(string userName)
         => loadAuthorisationData(AUTH_MASTERS).Concat(loadAuthorisationData(AUTH_VOUCHERS)).Any(r => listsUser(r, userName));
+
+    private List<AuthorisationRowDTO> voucherRows(int vchType, long seriesCode)
+        => loadAuthorisationData(AUTH_VOUCHERS).Where(r => r.Type == vchType && (r.VchSeriesCode == 0 || r.VchSeriesCode == seriesCode)).ToList();
+
+    /// <summary>
+    /// The status an entry gets when the signed-in user (GlobalVars.currUser) saves it: with the
+    /// approval feature on (CompSettings.EnableAuthorisation) and a row of the authorisation
+    /// configuration for it, Approved when the user is one of the row's approvers or the super user
+    /// (a user with no profile counts as one, as on the approval screen), else ToBeApproved; 0
+    /// (approval not required) otherwise.
+    /// </summary>
+    private short statusOnSave(Func<List<AuthorisationRowDTO>> rowsFor)
+    {
+        var rows = CompSettings.EnableAuthorisation ? rowsFor() : new List<AuthorisationRowDTO>();
+        if (rows.Count == 0) return 0;
+        return superUser(GlobalVars.currUser) || rows.Any(r => listsUser(r, GlobalVars.currUser)) ? APPROVED : TO_BE_APPROVED;
+    }
+
+    /// <summary>The super user, or a user with no profile (as the approval screen counts him).</summary>
+    private bool superUser(string userName)
+    {
+        var profile = oDbcontext.UserProfileSet.ToList().FirstOrDefault(u => string.Equals((u.userName ?? "").Trim(), (userName ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
+        return profile == null || profile.isSuperUser;
+    }
+
+    /// <summary>
+    /// Gives the master being saved the status of the signed-in user's save (see statusOnSave); an
+    /// approval or rejection recorded before was of the master as it was, and goes.
+    /// </summary>
+    public void setApprovalOnSave(Master1Entity master)
+    {
+        master.ApprovalStatus = statusOnSave(() => loadAuthorisationData(AUTH_MASTERS).Where(r => r.MasterType == master.MasterType).ToList());
+        dropApprovalRecord(RECTYPE_APPROVAL_MASTER, master.Code);
+    }
+
+    /// <summary>As setApprovalOnSave of a master, for the voucher being saved (its type and series set).</summary>
+    public void setApprovalOnSave(Tran1Entity vch)
+    {
+        vch.ApprovalStatus = statusOnSave(() => voucherRows(vch.VchType ?? 0, vch.VchSeriesCode ?? 0));
+        dropApprovalRecord(RECTYPE_APPROVAL_VOUCHER, vch.VchCode);
+    }
+
+    private void dropApprovalRecord(short recType, int code)
+    {
+        var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == recType && c.Code == code);
+        if (row != null) oDbcontext.ConfigSet.Remove(row);
+    }
+
+    /// <summary>
+    /// The voucher's approval status (0 not required, 1 approved, 2 left for approval) and whether
+    /// it may be printed, e-mailed or sent by SMS: always, unless it is left for approval, a row of
+    /// the authorisation configuration for its type and series restricts that
+    /// (RestrictPrintEmailSMS), and the user is not one of its approvers or the super user;
+    /// onMessage then hears why.
+    /// </summary>
+    public (int, bool) resolveVoucherApproval(long vchCode, int vchType, long seriesCode, string userName, Action<string, string> onMessage = null)
+    {
+        int code = (int)vchCode;
+        int status = oDbcontext.Tran1Set.Where(t => t.VchCode == code).Select(t => (int?)t.ApprovalStatus).FirstOrDefault() ?? 0;
+        if (status != TO_BE_APPROVED || !voucherRows(vchType, seriesCode).Any(r => r.RestrictPrintEmailSMS)
+            || isUserAuthorisedForVoucher(vchType, (int)seriesCode, userName, superUser(userName)))
+            return (status, true);
+        onMessage?.Invoke("Voucher Approval", "This voucher is pending approval. Printing / Email / SMS is not allowed for unapproved vouchers.");
+        return (status, false);
+    }
 
     /// <summary>Whether the company keeps the check list (audit trail) of who added and changed entries.</summary>
     public bool maintainCheckList() => CompSettings.MaintainCheckList;

@@ -44,7 +44,7 @@ public partial class MasterServiceRepository
     /// One stock line per group of rows: the details of its latest receipt (else its latest row) and
     /// its balance (tmpBalance1, tmpBalance2 in the alternate unit).
     /// </summary>
-    private static ParamStockDetails paramStock(IEnumerable<ItemParamDetEntity> rows)
+    internal static ParamStockDetails paramStock(IEnumerable<ItemParamDetEntity> rows)
     {
         var list = rows.OrderBy(r => r.Date).ThenBy(r => r.VoucherCode).ThenBy(r => r.ItemSrNo).ThenBy(r => r.SerialNo).ToList();
         var r = list.LastOrDefault(x => (x.ParamValue1 ?? 0) > 0) ?? list.Last();

@@ -400,9 +400,6 @@ public partial class MasterServiceRepository
     public (double, double, double, double) getTrialBalanceTotals()
         => throw new NotSupportedException(notInModel(nameof(getTrialBalanceTotals)));
 
-    public (int, bool) resolveVoucherApproval(long vchCode, int vchType, long seriesCode, string userName, Action<string, string> onMessage = null)
-        => throw new NotSupportedException(notInModel(nameof(resolveVoucherApproval)));
-
     public List<MasterRef> getMissingMasters(IEnumerable<MasterRef> masters)
         => throw new NotSupportedException(notInModel(nameof(getMissingMasters)));
 

@@ -40,7 +40,7 @@ public partial class MasterServiceRepository
     private static IEnumerable<ItemSerialNoEntity> inDateOrder(IEnumerable<ItemSerialNoEntity> rows)
         => rows.OrderBy(r => r.Date).ThenBy(r => r.VoucherCode).ThenBy(r => r.ItemSrNo);
 
-    private static ItemSerialNoDetail serialDetail(ItemSerialNoEntity r) => new ItemSerialNoDetail
+    internal static ItemSerialNoDetail serialDetail(ItemSerialNoEntity r) => new ItemSerialNoDetail
     {
         SerialNo = r.SerialNo, AutoSrNo = r.AutoSrNo ?? 0, Date = r.Date, ItemCode = r.ItemCode, MCCode = r.MaterialCentreCode,
         MainQty = Math.Abs(r.Quantity ?? 0), AltQty = Math.Abs(r.AltQuantity ?? 0), MRP = r.Mrp ?? 0, SalesPrice = r.Price ?? 0,

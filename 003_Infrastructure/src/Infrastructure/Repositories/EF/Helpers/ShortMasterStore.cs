@@ -105,6 +105,7 @@ namespace Infrastructure.Repositories.EF.Helpers
             master.Name = entity.Name.Trim();
             if (string.IsNullOrWhiteSpace(master.PrintName)) master.PrintName = master.Name;
             master.ModifiedOn = DateTime.Now;
+            new MasterServiceRepository(db).setApprovalOnSave(master);
             db.SaveChanges();
             return master;
         }
@@ -140,6 +141,7 @@ namespace Infrastructure.Repositories.EF.Helpers
             fill?.Invoke(master);
             master.MasterType = masterType;
             master.Code = NextCode(db);
+            new MasterServiceRepository(db).setApprovalOnSave(master);
             db.Master1Set.Add(master);
             db.SaveChanges();
             return master;
