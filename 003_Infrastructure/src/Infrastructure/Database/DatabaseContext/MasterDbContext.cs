@@ -158,6 +158,10 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(BarcodePrintFormatEntity), new[] { "Guid" } },
             // Saved listing filters: one row per screen, voucher type and creator.
             { typeof(MastVchListingFiltersEntity), new[] { "ScreenType", "VoucherType", "CreatedByType", "UserCode" } },
+            // Serial-number rows: kind, voucher (0 for an opening one), item, item line and the serial itself.
+            { typeof(ItemSerialNoEntity), new[] { "RecordType", "VoucherCode", "ItemCode", "ItemSrNo", "SerialNo" } },
+            // Parameter rows: voucher and their serial within it.
+            { typeof(ItemParamDetEntity), new[] { "VoucherCode", "SerialNo" } },
             { typeof(UserPreferences1Entity), new[] { "Setting1", "Setting2", "Setting3", "Setting4", "Setting5", "Setting6" } },
         };
 

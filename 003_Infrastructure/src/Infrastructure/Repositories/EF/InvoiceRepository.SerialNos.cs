@@ -20,6 +20,7 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         private void addItemStockDetails(Tran1Entity head, List<(Tran2Entity line, ItemDetail d, double sign)> itemLines)
         {
+            short row = 0;
             foreach (var (l, d, sign) in itemLines)
             {
                 foreach (var s in (d.ItemSerialNoDet ?? new List<ItemSerialNoDataDTO>()).Where(s => !string.IsNullOrWhiteSpace(s?.SerialNo)))
@@ -32,7 +33,6 @@ namespace Infrastructure.Repositories.EF
                         AutoSrNo = s.AutoSrNo > 0 ? s.AutoSrNo : (long?)null
                     });
                 var entries = d.ParamStockEntries?.Count > 0 ? d.ParamStockEntries : (d.MultiParamStockDet ?? new List<object>()).Select(asDto<ParamStockDetails>).ToList();
-                short row = 0;
                 foreach (var p in entries.Where(p => p != null))
                     oDbcontext.ItemParamDetSet.Add(new ItemParamDetEntity
                     {

@@ -12,7 +12,7 @@ namespace Infrastructure.Repositories.EF;
 /// Item parameters (the stock-parameter entry of a voucher line, MultiStockParamInput) over
 /// ItemParamDet: one row (RecordType RECORD_PARAM_STOCK) per parameter row of a voucher line, with
 /// the voucher (VoucherCode, VoucherType, Date, AccountCode = party), the item, the material centre,
-/// the line (ItemSrNo) and the row (SerialNo); ParamText1..5 the five parameters, BatchNo the barcode
+/// the line (ItemSrNo) and the row within the voucher (SerialNo); ParamText1..5 the five parameters, BatchNo the barcode
 /// (BCN), ParamValue1 the quantity (inward positive, outward negative), ParamValue2 the quantity in
 /// the alternate unit, ParamValue3 the MRP, ParamValue4 the sale price, ParamValue5 the unit price and
 /// ParamValue6 the automatic barcode number. A parameter combination (or barcode) is in stock while
