@@ -4,12 +4,14 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Windows;
 using Presentation.Helpers;
+using System.Linq;
+using Controller.Printing.Barcode_Printing.Services;
 
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// Backs the barcode-from-stock screen. The warehouse, item and format lists and the item rows
-    /// are filled with fixed values in the constructor.
+    /// Backs the barcode-from-stock screen: the material centres, items and saved label formats, and
+    /// the item rows (the items in stock, each with its number of labels).
     /// </summary>
     public class BCPrintFromStockStatusViewModel : ViewModelBase
     {
@@ -59,7 +61,12 @@ namespace Presentation.ViewModels
         public ObservableCollection<string> warehouseList { get; set; }
         public ObservableCollection<string> itemsList { get; set; }
         public ObservableCollection<string> formatList { get; set; }
-        public ObservableCollection<ItemModel> itemList { get; set; }
+        private ObservableCollection<ItemModel> _itemList;
+        public ObservableCollection<ItemModel> itemList
+        {
+            get => _itemList;
+            set => SetProperty(ref _itemList, value);
+        }
         public ObservableCollection<TopBarMenuMasterViewModel> TopMenu { get; set; }
 
         public ICommand printQtyCommand { get; }
@@ -87,61 +94,20 @@ namespace Presentation.ViewModels
                 }
             };
 
-            // The copy count is held as a string with no check that it is numeric, so "abc" or
-            // "-3" reaches the summary unchanged.
+            // The copy count is held as a string; Proceed asks for a whole number of 1 or more.
             noOfCopies = "1";
-            // Uses the local time at construction, including the time of day. The summary shows
-            // that time as well, not only the date.
+            // Uses the local time at construction; the stock counts the whole of that day.
             date = DateTime.Now;
 
-            warehouseList = new ObservableCollection<string>
-            {
-                "Main Warehouse",
-                "Secondary Warehouse",
-                "Storage Warehouse",
-                "Retail Store 1",
-                "Retail Store 2"
-            };
+            warehouseList = new ObservableCollection<string>(Controller.Helpers.OtherServices.getMasterNamesList(Controller.Constants.MasterConstants.MC_MAST, 0) ?? new System.Collections.Generic.List<string>());
 
-            itemsList = new ObservableCollection<string>
-            {
-                "Item A - Product 001",
-                "Item B - Product 002",
-                "Item C - Product 003",
-                "Item D - Product 004",
-                "Item E - Product 005"
-            };
+            itemsList = new ObservableCollection<string>((new BarCodeService().getItemList() ?? new System.Collections.Generic.List<Controller.Printing.DTOs.BCItemDetDTO>()).Select(i => i.Item_Name));
 
-            formatList = new ObservableCollection<string>
-            {
-                "Format 1 - 40x20mm",
-                "Format 2 - 50x25mm",
-                "Format 3 - 60x30mm",
-                "Format 4 - Custom"
-            };
+            formatList = new ObservableCollection<string>(new BarCodeService().getAllFormatNames() ?? new System.Collections.Generic.List<string>());
 
-            // Row quantities start at 0, the same value the reset command writes.
-            itemList = new ObservableCollection<ItemModel>
-            {
-                new ItemModel
-                {
-                    sn = 1,
-                    name = "Sample Item 1",
-                    qty = 0,
-                },
-                new ItemModel
-                {
-                    sn = 2,
-                    name = "Sample Item 2",
-                    qty = 0,
-                },
-                new ItemModel()
-                {
-                    sn = 3,
-                    name = "Sample Item 3",
-                    qty = 0,
-                },
-            };
+            // The rows start as the items in stock in every material centre today, each with its stock as its
+            // number of labels.
+            OnPrintQty();
 
             printQtyCommand = new RelayCommand(parameter =>
             {
@@ -167,10 +133,26 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Bound to printQtyCommand. It is empty, so invoking the command has no effect.
+        /// Bound to printQtyCommand: the rows become the items in stock at the chosen material centre
+        /// (every centre when none is chosen) on the date, the chosen item only when one is chosen, each
+        /// to print as many labels as it has in stock (rounded up).
         /// </summary>
         private void OnPrintQty()
         {
+            var stock = new BarCodeService().getItemStockList(warehouse, item, date);
+            if (stock == null)
+            {
+                Services.PopupService.Instance.ShowError("Not Found", "The material centre or item chosen does not exist.");
+                return;
+            }
+            itemList = new ObservableCollection<ItemModel>(stock.Select((s, i) => new ItemModel { sn = i + 1, name = s.Item_Name, qty = (int)Math.Ceiling(s.PhyStock) }));
+        }
+
+        /// <summary>The row at index (0-based); rows are added up to it when the grid is filled past the list.</summary>
+        public ItemModel rowAt(int index)
+        {
+            while (itemList.Count <= index) itemList.Add(new ItemModel { sn = itemList.Count + 1 });
+            return itemList[index];
         }
 
 
@@ -198,14 +180,25 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Shows only the header choices. Per-row quantities are not included. Selections that were
-        /// never made appear as blank text, because a null string interpolates as empty.
+        /// Each row with an item and a quantity prints that many labels times the number of copies: the
+        /// rows go to the print options of the barcode printing on the chosen format.
         /// </summary>
         private void OnProceed()
         {
-            MessageBox.Show(
-                $"Proceeding with:\nWarehouse: {warehouse}\nItem: {item}\nFormat: {format}\nDate: {date}\nCopies: {noOfCopies}",
-                "Proceed", MessageBoxButton.OK, MessageBoxImage.Information);
+            int copies = 0;
+            string error = !formatList.Contains(format) ? "Select the label format to print on."
+                : !int.TryParse(noOfCopies, out copies) || copies <= 0 ? "Enter the number of copies (1 or more)." : null;
+            string missing = null;
+            var rows = error != null ? null : new BarCodeService().getBCDataForItems(
+                itemList.Where(r => r.qty > 0 && !string.IsNullOrWhiteSpace(r.name)).Select(r => (r.name, r.qty * copies)).ToList(), out missing);
+            if (error == null && rows == null) error = $"Item '{missing}' not found.";
+            else if (error == null && rows.Count == 0) error = "No row has an item with labels to print.";
+            if (error != null)
+            {
+                Services.PopupService.Instance.ShowError("Print Barcode", error);
+                return;
+            }
+            Services.NavigationService.Instance.NavigateTo(new Views.FrmRepoption(new Domain.DTOs.BCPrintRequestDTO { FormatName = format, BCDataDtoList = rows }));
         }
     }
 

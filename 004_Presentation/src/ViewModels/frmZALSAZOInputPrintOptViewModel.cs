@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
+using Controller.Printing.Barcode_Printing.Services;
 using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
@@ -56,14 +58,12 @@ namespace Presentation.ViewModels
             Format = "";
             ExcelColumn = "";
 
-            // Dropdown Items
-            FormatList = new ObservableCollection<string>
-            { "Select", "Format 1", "Format 2", "Format 3" };
+            // Dropdown Items: the saved label formats; the sheet's columns once a sheet is chosen
+            FormatList = new ObservableCollection<string>(new[] { "Select" }.Concat(new BarCodeService().getAllFormatNames() ?? new List<string>()));
 
             // The first entry of each dropdown list is the text "Select" and is an ordinary list
             // item, not an empty choice.
-            ExcelColumnList = new ObservableCollection<string>
-            { "Select", "Column A", "Column B", "Column C", "Column D" };
+            ExcelColumnList = new ObservableCollection<string> { "Select" };
 
             // -------------------------
             // Commands
@@ -223,11 +223,72 @@ namespace Presentation.ViewModels
             if (dialog.ShowDialog() == true)
             {
                 ExcelSheetPath = dialog.FileName;
+                loadExcelColumns();
             }
         }
 
+        // The columns of the chosen sheet ("Column A", "Column B", ...); a sheet that cannot be read leaves none, and OK
+        // then says why.
+        private void loadExcelColumns()
+        {
+            while (ExcelColumnList.Count > 1) ExcelColumnList.RemoveAt(1);
+            try
+            {
+                using (var reader = new Controller.Helpers.NpoiExcelReader())
+                {
+                    reader.Open(ExcelSheetPath, int.TryParse(SheetNo, out int sheet) ? sheet : 1);
+                    foreach (string col in Controller.Helpers.ImportVchFieldCatalog.ExcelColumns().Take(reader.ColumnCount))
+                        ExcelColumnList.Add("Column " + col);
+                }
+            }
+            catch (Exception) { }
+        }
+
+        // OK: each row of the sheet from the starting row to the ending row (0: the last filled row) names an item in
+        // its first column (the item's name or barcode) and prints the number of copies of its label, or the number in
+        // the chosen column; the labels go to the print options of the barcode printing on the chosen format.
         private void ok()
         {
+            int copies = 0, sheet = 0, start = 0, end = 0;
+            int copiesCol = PickCopiesFromExcel ? Controller.Services.ImportExcelProcessor.ExcelColumnNameToNumber((ExcelColumn ?? "").Replace("Column", "")) : 0;
+            string error = Format == "Select" || !FormatList.Contains(Format) ? "Select the label format to print on."
+                : !File.Exists(ExcelSheetPath) ? "Select the Excel sheet to print from."
+                : !int.TryParse(SheetNo, out sheet) || sheet < 1 ? "Enter the sheet number (1 or more)."
+                : !int.TryParse(StartingRow, out start) || start < 1 || !int.TryParse(EndingRow, out end) || end < 0 || (end > 0 && end < start)
+                    ? "Enter the starting row (1 or more) and an ending row not before it (0: up to the last filled row)."
+                : PickCopiesFromExcel ? (copiesCol <= 0 ? "Select the column that holds the number of copies." : null)
+                : !int.TryParse(NoOfCopies, out copies) || copies <= 0 ? "Enter the number of copies (1 or more)." : null;
+            var rows = new List<(string item, int qty)>();
+            if (error == null)
+            {
+                try
+                {
+                    using (var reader = new Controller.Helpers.NpoiExcelReader())
+                    {
+                        reader.Open(ExcelSheetPath, sheet);
+                        if (sheet > reader.SheetCount) error = "The workbook has no sheet " + sheet + ".";
+                        int last = end > 0 ? end : reader.DetectEndRow(start, Math.Max(1, copiesCol));
+                        for (int r = start; error == null && r <= last; r++)
+                        {
+                            string item = reader.GetCell(r, 1);
+                            double n = copies;
+                            if (copiesCol > 0) double.TryParse(reader.GetCell(r, copiesCol), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out n);
+                            if (item.Length > 0 && n > 0) rows.Add((item, (int)Math.Ceiling(n)));
+                        }
+                    }
+                }
+                catch (Exception ex) { error = "Could not read the Excel sheet (" + ex.GetBaseException().Message + ")."; }
+            }
+            string missing = null;
+            var labels = error == null ? new BarCodeService().getBCDataForItems(rows, out missing) : null;
+            if (error == null && labels == null) error = $"Item '{missing}' of the sheet not found.";
+            else if (error == null && labels.Count == 0) error = "The rows of the sheet name no item with labels to print.";
+            if (error != null)
+            {
+                Presentation.Services.PopupService.Instance.ShowError("Print Barcode from Excel Sheet", error);
+                return;
+            }
+            Presentation.Services.NavigationService.Instance.NavigateTo(new Views.FrmRepoption(new Domain.DTOs.BCPrintRequestDTO { FormatName = Format, BCDataDtoList = labels }));
         }
         //-------------------------
 

@@ -20,6 +20,40 @@ namespace Presentation.Views
 
             // Setup grid
             SetupItemGrid();
+
+            // The grid shows the view model's rows (item, labels to print); what is typed in it goes back to them.
+            var vm = (BCPrintFromStockStatusViewModel)DataContext;
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(vm.itemList)) showRows(); };
+            grdItem.MyGridTextChanged += (s, e) =>
+            {
+                var row = vm.rowAt(e.p_Row);
+                row.PropertyChanged -= showRow;
+                row.PropertyChanged += showRow;
+                if (e.p_Col == 1) row.name = e.p_Contents;
+                else if (e.p_Col == 2) row.qty = int.TryParse(e.p_Contents, out int qty) && qty > 0 ? qty : 0;
+            };
+            showRows();
+        }
+
+        private void showRows()
+        {
+            var rows = ((BCPrintFromStockStatusViewModel)DataContext).itemList;
+            grdItem.AddRows(System.Math.Max(30, rows.Count));
+            for (int i = 0; i < grdItem.RowCount; i++) grdItem.SetGridText(i, 0, (i + 1).ToString());
+            foreach (var row in rows)
+            {
+                row.PropertyChanged += showRow;
+                showRow(row, null);
+            }
+        }
+
+        private void showRow(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            var row = (ItemModel)sender;
+            int i = ((BCPrintFromStockStatusViewModel)DataContext).itemList.IndexOf(row);
+            if (i < 0) return;
+            grdItem.SetGridText(i, 1, row.name);
+            grdItem.SetGridText(i, 2, row.qty.ToString());
         }
 
         private void TxtWarehouse_GotFocus(object sender, RoutedEventArgs e)

@@ -37,6 +37,20 @@ namespace Controller.Helpers
         public int SheetCount => _wb?.NumberOfSheets ?? 0;
 
         /// <summary>
+        /// The number of columns of the sheet's widest row (0 when no sheet is selected).
+        /// </summary>
+        public int ColumnCount
+        {
+            get
+            {
+                int n = 0;
+                for (int r = _sheet?.FirstRowNum ?? 0; _sheet != null && r <= _sheet.LastRowNum; r++)
+                    n = Math.Max(n, (int)(_sheet.GetRow(r)?.LastCellNum ?? 0));
+                return n;
+            }
+        }
+
+        /// <summary>
         /// The shown text of a cell (1-based row and column), formulas evaluated; "" when empty.
         /// </summary>
         public string GetCell(int row, int col)

@@ -238,6 +238,18 @@ namespace Infrastructure.Repositories.EF
 
         public bool isAnyItemExists() => oDbcontext.Master1Set.Any(m => m.MasterType == itemType);
 
+        public List<BCItemDetDTO> getItemStockList(int mcCode, int itemCode, DateTime date)
+        {
+            DateTime dayAfter = date.Date.AddDays(1);
+            var stock = oDbcontext.Tran2Set.Where(t => t.RecType == Controller.Constants.VoucherConstants.T2_ITEM_DATA && t.Date < dayAfter
+                    && (mcCode == 0 || t.MasterCode2 == mcCode) && (itemCode == 0 || t.MasterCode1 == itemCode))
+                .GroupBy(t => t.MasterCode1 ?? 0).Select(g => new { Code = g.Key, Qty = g.Sum(t => t.Value1) }).ToList()
+                .Where(s => Math.Round(s.Qty, 3) > 0).ToDictionary(s => s.Code, s => Math.Round(s.Qty, 3));
+            var items = getItemList().Where(i => stock.ContainsKey(i.Item_ID)).ToList();
+            foreach (var i in items) i.PhyStock = i.Curr_Stk = stock[i.Item_ID];
+            return items;
+        }
+
         public bool isAnyVchExists() => oDbcontext.Tran1Set.Any();
 
         public bool isAnyItemVchExists() => oDbcontext.Tran2Set.Any(t => t.RecType == Controller.Constants.VoucherConstants.T2_ITEM_DATA);

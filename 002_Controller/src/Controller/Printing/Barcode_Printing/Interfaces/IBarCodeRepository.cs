@@ -86,6 +86,12 @@ namespace Controller.Printing.Barcode_Printing.Interfaces
         /// </summary>
         public bool isAnyItemExists();
 
+        /// <summary>
+        /// The items in stock (itemCode only when not 0) at material centre mcCode (every centre when 0) on date,
+        /// PhyStock their stock: the sum of their item lines' quantities (inward positive) dated up to date.
+        /// </summary>
+        List<BCItemDetDTO> getItemStockList(int mcCode, int itemCode, System.DateTime date);
+
 
         /// <summary>
         /// Checks if any VoucherBasedDetail record exists for the given IDs.
