@@ -3230,7 +3230,7 @@ namespace Presentation.ViewModels
             System.DateTime startDate = RepOptions?.StartDate ?? vchDate;
             System.DateTime endDate = RepOptions?.EndDate ?? vchDate;
             bool vchExists = _repository != null && _repository.differentialITCAdjVchExist(
-                ref existingVchCode, startDate, endDate, vchSeriesCode, autoGenType);
+                ref existingVchCode, startDate, endDate, autoGenType, vchSeriesCode);
 
             if (vchExists)
             {

@@ -518,10 +518,10 @@ namespace Presentation.ViewModels
         private async Task<bool> cancelEWayEInvoiceOnPortal(long vchCode, VoucherRowItem item)
         {
             var invoiceService = new InvoiceService();
-            var (ewbNo, ewbDate, eInvIRN, eInvDate) = invoiceService.getEInvoiceEWayBillDetsFromVchCode(vchCode);
+            var (eInvAckNo, eInvDate, ewbNo, ewbDate) = invoiceService.getEInvoiceEWayBillDetsFromVchCode(vchCode);
             string ewbNoStr = ewbNo ?? "";
             DateTime ewbDateVal = ewbDate ?? DateTime.MinValue;
-            string eInvIRNStr = eInvIRN ?? "";
+            string eInvIRNStr = string.IsNullOrEmpty(eInvAckNo) ? "" : ServiceRegistry.Resolve<IGSTRepository>()?.loadEInvDetails(vchCode).IrnNo ?? "";
             DateTime eInvDateVal = eInvDate ?? DateTime.MinValue;
 
             bool hasEWayBill = !string.IsNullOrEmpty(ewbNoStr);

@@ -125,5 +125,29 @@ namespace Domain.Entities
         public string Proxyenable { get => _proxyenable; set => _proxyenable = value; }
         public string Proxyport { get => _proxyport; set => _proxyport = value; }
         public short? Galist { get => _galist; set => _galist = value; }
+
+        // The billing details of a voucher (the customer named on it, as the billing details screen
+        // saves them): one row per voucher, keyed by its code.
+        public int VchCode { get; set; }
+        public string PartyName { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string Address3 { get; set; }
+        public string Address4 { get; set; }
+        public string MobileNo { get; set; }
+        public string Email { get; set; }
+        public string GSTNo { get; set; }
+        public string STNo { get; set; }
+        public string CSTNo { get; set; }
+        public string ITPAN { get; set; }
+        public string AdharNo { get; set; }
+        public int StateCode { get; set; }
+        public string DrugLicenceNo1 { get; set; }
+        public string DrugLicenceNo2 { get; set; }
+        public string FSSAINo { get; set; }
+        public string UdyamNo { get; set; }
+        public short MSMEType { get; set; }
+        public short TypeOfDealer { get; set; }
+        public int GSTRepBasis { get; set; }
     }
 }

@@ -151,6 +151,8 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(Folio1Entity), new[] { "Number" } },
             { typeof(Help1Entity), new[] { "RecordType", "Code" } },
             { typeof(Help2Entity), new[] { "RecordType", "MasterType", "Code" } },
+            // The billing details of a voucher (InvoiceRepository.Billing.cs): one row per voucher.
+            { typeof(BillingDetEntity), new[] { "VchCode" } },
             { typeof(UserProfileEntity), new[] { "userId" } },
             { typeof(UserControlEntity), new[] { "Name" } },
             { typeof(MobileUserEntity), new[] { "CUSERID" } },

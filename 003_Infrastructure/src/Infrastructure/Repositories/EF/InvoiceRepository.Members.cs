@@ -275,8 +275,8 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// Deletes the voucher with its lines, bill references, other info and kept details (see
-        /// canBeDeleted).
+        /// Deletes the voucher with its lines, bill references, other info, kept details and billing
+        /// details (see canBeDeleted).
         /// </summary>
         public bool delete(long vchCode, int vchType, ref string errorMessage)
         {
@@ -287,6 +287,7 @@ namespace Infrastructure.Repositories.EF
             foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
             var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM };
             foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
+            foreach (var b in oDbcontext.BillingDetSet.Where(b => b.VchCode == code).ToList()) oDbcontext.BillingDetSet.Remove(b);
             oDbcontext.Tran1Set.Remove(header(code));
             oDbcontext.SaveChanges();
             return true;

@@ -124,7 +124,12 @@ namespace Infrastructure.Repositories.EF
 
         public VchOtherInfoEntity getVchOtherInfoByVchCode(int vchCode) => throw noColumn("Voucher other information by voucher");
 
-        public int getNoOfConsolidatedRCMVch(DateTime transDate) => throw noColumn("Consolidated RCM vouchers");
+        /// <summary>The number of "Consolidated RCM Payable" vouchers (GST nature 61) dated on the day.</summary>
+        public int getNoOfConsolidatedRCMVch(DateTime transDate)
+        {
+            DateTime day = transDate.Date, next = day.AddDays(1);
+            return oDbContext.Tran1Set.Count(t => t.GSTRectype == InvoiceRepository.GST_NATURE_RCM_PAYABLE && t.Date >= day && t.Date < next);
+        }
 
         public string getHelp1NameAlias(int vchcode)
         {
