@@ -31,7 +31,7 @@ namespace Controller.Services
         public double getAccountBalance(long accCode, DateTime balDate, long exclVchCode = 0L, bool doZero = false) => Repo.getAccountBalance(accCode, balDate, exclVchCode, doZero);
         public List<CCDataDTO> getCCEntriesByVchCode(long vchCode) => Repo.getCCEntriesByVchCode(vchCode);
         public bool ifBlankPortAddressExist(string cacheKey) => Repo.ifBlankPortAddressExist(cacheKey);
-        public List<ItemLastTransactions> getItemLastTransactionsForSalePurc(string itemName, string partyName, int vchType, int count, DateTime date, long exclVchCode, int fyCode) => Repo.getItemLastTransactionsForSalePurc(itemName, partyName, vchType, count, date, exclVchCode, fyCode);
+        public List<ItemLastTransactions> getItemLastTransactionsForSalePurc(string partyName, string itemName, int vchType, int count, DateTime date, long exclVchCode, int inputMode) => Repo.getItemLastTransactionsForSalePurc(partyName, itemName, vchType, count, date, exclVchCode, inputMode);
         public VchGstSumDTO getVchGSTSumItemWiseByVchCode(long vchCode) => Repo.getVchGSTSumItemWiseByVchCode(vchCode);
         public bool delete(long vchCode, int vchType, ref string errorMessage) => Repo.delete(vchCode, vchType, ref errorMessage);
         public bool canBeDeleted(long vchCode, int vchType, ref string errorMessage) => Repo.canBeDeleted(vchCode, vchType, ref errorMessage);
