@@ -112,6 +112,21 @@ namespace BusyEngine.BM2L
             return false;
         }
 
+        /// <summary>Makes a GST e-return file from the report options; the stand-in keeps no data: no file, the reason in errorMsg.</summary>
+        public void ProcessGSTeReturn4SyteRia(string projectName, string csrName, string optionsXml, ref string outputPath, ref string errorMsg,
+                                              ref bool gstReturnErrorFound, bool isDirectPrint)
+        {
+            outputPath = "";
+            errorMsg = "The accounting engine is not available.";
+        }
+
+        /// <summary>Regularises post-dated vouchers; the stand-in keeps no data: nothing done, the reason in errorMsg.</summary>
+        public void UpdatePDCDetailsForSyteRia(object vchCodes, object vchTypes, ref string errorMsg, object bankName, object savePdcDate,
+                                               object saveChqRcvdDate, object retainVchDate)
+        {
+            errorMsg = "The accounting engine is not available.";
+        }
+
         /// <summary>Stores downloaded GST return files; the stand-in stores nothing: { false }.</summary>
         public object[] SaveGSTReturnFiles(object fileTypes, object fileNames, object recType, object autoDownloaded, object p5, object p6)
         {

@@ -939,10 +939,12 @@ namespace Presentation.ViewModels
                 // Build for service
                 int mode = UseForEInvoiceEWayBill ? 2 : (UseForEInvoice ? 1 : 0);
 
+                // The repository takes one party a call (0 = any) and the document as its status;
+                // the warehouse filter is the voucher's material centre.
                 var repo = ServiceRegistry.Resolve<IInvoiceRepository>();
-                var list = repo.getEWayBillVchList(mode, vchSeriesGrpCode, sDate, eDate,
-                                                     excludeEWB, godownCode, vchTypeCode,
-                                                     _selectedAccCodes);  // null = no account filter
+                var list = (_selectedAccCodes ?? new List<long> { 0 })
+                    .SelectMany(party => repo.getEWayBillVchList(vchTypeCode, vchSeriesGrpCode, sDate, eDate, excludeEWB, party, mode))
+                    .Where(v => godownCode == 0 || v.MCCode == godownCode).OrderBy(v => v.VchDate).ToList();
 
                 // An empty result shows an error and leaves the grid empty, since it was cleared
                 // above.

@@ -647,11 +647,11 @@ namespace Presentation.ViewModels
             // too.
             if (_tdsRepo == null || _input == null) { _payeeTranAmtCache = 0.0; return 0.0; }
             double amt = _tdsRepo.checkPayeeTansactions(
-                _input.PayeeCode,
+                expCatCode,
                 _input.ExpAccountCode,
                 _input.VchDate,
                 _input.VchCode,
-                expCatCode);
+                _input.PayeeCode);
             _payeeTranAmtCache = amt;
             return amt;
         }
@@ -976,8 +976,8 @@ namespace Presentation.ViewModels
 
                 double payeeTranAmt = 0;
                 var cols = _tdsRepo.getAllPrevPaymentVchToCalTDS(
-                    _input.PayeeCode,
                     expCatCode,
+                    _input.PayeeCode,
                     _input.VchDate,
                     _input.VchCode,
                     _input.PayeeITPAN ?? string.Empty,

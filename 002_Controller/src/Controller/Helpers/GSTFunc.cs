@@ -32,12 +32,13 @@ namespace Controller.Helpers
         }
 
         /// <summary>
-        /// Date of the latest downloaded e-way bill of the history recType picks (self or
-        /// others), DateTime.MinValue when none.
+        /// Date of the latest e-way bill downloaded for the open financial year (the screens of both
+        /// histories, self and others, pass their recType; the year's table keeps the downloads of
+        /// both), DateTime.MinValue when none.
         /// </summary>
         public System.DateTime GetLastGeneratedEWayBill(int recType)
         {
-            return gstRepository().getLastGeneratedEWayBillDate(recType);
+            return gstRepository().getLastGeneratedEWayBillDate(Controller.Constants.GlobalVars.curFy);
         }
 
         /// <summary>

@@ -338,6 +338,8 @@ namespace Presentation.Views.Reports
                     _isProcessingOk = false;
                     return;
                 }
+                // The options confirmed here are kept for the next opening of the report.
+                _viewModel.SaveCurrentOptions();
                 
                 // Execute the report action
                 try

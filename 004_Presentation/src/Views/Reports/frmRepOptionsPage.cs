@@ -148,6 +148,7 @@ namespace Presentation.Views.Reports
                         PopupService.Instance.ShowMessage(MessageBoxType.Warning, "Validation Error", err);
                     return;
                 }
+                _repOptionsVM?.SaveCurrentOptions();
 
                 if (_repOptionsVM?.RepOpt?.CustomAction == true)
                 {

@@ -159,6 +159,8 @@ namespace Infrastructure.Database.DatabaseContext
             // Saved listing filters: one row per screen, voucher type and creator.
             { typeof(MastVchListingFiltersEntity), new[] { "ScreenType", "VoucherType", "CreatedByType", "UserCode" } },
             { typeof(UserPreferences1Entity), new[] { "Setting1", "Setting2", "Setting3", "Setting4", "Setting5", "Setting6" } },
+            // A saved report option: its report, option and serial number.
+            { typeof(RepOptValuesEntity), new[] { "CompanyId", "ReportId", "OptionId", "SequenceNo" } },
         };
 
         private static bool HasConventionKey(Type type)

@@ -64,9 +64,6 @@ namespace Infrastructure.Repositories.EF
         public void saveGeneratedEWayBillDetList(List<GeneralDTO> eWayBills)
             => throw new NotSupportedException(notInModel(nameof(saveGeneratedEWayBillDetList)));
 
-        public DateTime getLastGeneratedEWayBillDate(int fyCode)
-            => throw new NotSupportedException(notInModel(nameof(getLastGeneratedEWayBillDate)));
-
         public bool checkIfCessProvidedInGSTR2AData(string gstin, RepOptionsDTO repOptions, bool isGSTR2B)
             => throw new NotSupportedException(notInModel(nameof(checkIfCessProvidedInGSTR2AData)));
 

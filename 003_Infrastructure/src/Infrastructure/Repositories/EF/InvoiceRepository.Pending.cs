@@ -153,9 +153,6 @@ namespace Infrastructure.Repositories.EF
         public List<EWayBillVchDTO> getVouchersForPurchaseBillDet(DateTime fromDate, DateTime toDate, string vchNo = "", int seriesCode = 0, long partyCode = 0L, bool pendingOnly = true, string billNo = "", string partyName = "")
             => throw new NotSupportedException(notInModel(nameof(getVouchersForPurchaseBillDet)));
 
-        public List<EWayBillVchDTO> getEWayBillVchList(int vchType, long seriesCode, DateTime fromDate, DateTime toDate, bool pendingOnly, long partyCode, int status, List<long> vchCodes = null)
-            => throw new NotSupportedException(notInModel(nameof(getEWayBillVchList)));
-
         public List<long> GetAllMC(long mcCode, bool includeSelf, long groupCode, long exclCode = 0L)
             => throw new NotSupportedException(notInModel(nameof(GetAllMC)));
 

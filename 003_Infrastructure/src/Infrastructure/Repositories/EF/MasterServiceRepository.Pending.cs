@@ -123,9 +123,6 @@ public partial class MasterServiceRepository
     public bool isMasterTaggedInTriggerOrSelectiveApproval(int mastCode)
         => throw new NotSupportedException(notInModel(nameof(isMasterTaggedInTriggerOrSelectiveApproval)));
 
-    public List<VchReconcileDTO> loadReconcileVouchers(out string errorMsg)
-        => throw new NotSupportedException(notInModel(nameof(loadReconcileVouchers)));
-
     public bool isSeriesUsedInVoucherSeriesGroup(int seriesCode)
         => throw new NotSupportedException(notInModel(nameof(isSeriesUsedInVoucherSeriesGroup)));
 
@@ -347,12 +344,6 @@ public partial class MasterServiceRepository
 
     public List<(string, int)> getBankAccountsUnderGroup(int grpCode)
         => throw new NotSupportedException(notInModel(nameof(getBankAccountsUnderGroup)));
-
-    public void getRepOptValues(RepOptionsDTO options, int repCode, int userCode, List<int> codes, out string errorMsg)
-        => throw new NotSupportedException(notInModel(nameof(getRepOptValues)));
-
-    public void saveRepOptionValues(RepOptionsDTO options, int repCode, int userCode, List<int> codes, string formatName = "")
-        => throw new NotSupportedException(notInModel(nameof(saveRepOptionValues)));
 
     public string GetStateNameFromTINDigit(string tinDigit)
         => throw new NotSupportedException(notInModel(nameof(GetStateNameFromTINDigit)));

@@ -27,29 +27,11 @@ namespace Infrastructure.Repositories.EF
         public string getTDSSectionCode(long cateCode)
             => throw new NotSupportedException(notInModel(nameof(getTDSSectionCode)));
 
-        public string getTDSAccountFromTDSCatCode(long TDSCatCode)
-            => throw new NotSupportedException(notInModel(nameof(getTDSAccountFromTDSCatCode)));
-
         public bool ifNewTDSRefHasZeroBalance(long refCode, bool getOriginalBalance)
             => throw new NotSupportedException(notInModel(nameof(ifNewTDSRefHasZeroBalance)));
 
-        public List<string> getTDSNonSalaryAccounts()
-            => throw new NotSupportedException(notInModel(nameof(getTDSNonSalaryAccounts)));
-
-        public string selectTDSBS()
-            => throw new NotSupportedException(notInModel(nameof(selectTDSBS)));
-
-        public List<string> getTDSApplicableBSList()
-            => throw new NotSupportedException(notInModel(nameof(getTDSApplicableBSList)));
-
-        public double checkPayeeTansactions(long expCode, long mCode, DateTime txnDate, long vchCode, long payeeCode)
-            => throw new NotSupportedException(notInModel(nameof(checkPayeeTansactions)));
-
         public int getTDSCountForVoucher(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getTDSCountForVoucher)));
-
-        public List<GeneralDTO> getAllPrevPaymentVchToCalTDS(long expCode, long mCode, DateTime txnDate, long vchCode, string itPAN, out bool tdsApplicable, out double tdsThresholdAmt)
-            => throw new NotSupportedException(notInModel(nameof(getAllPrevPaymentVchToCalTDS)));
 
         public List<TDSInfoDTO> loadTDSDetForVoucher(long expCode)
             => throw new NotSupportedException(notInModel(nameof(loadTDSDetForVoucher)));

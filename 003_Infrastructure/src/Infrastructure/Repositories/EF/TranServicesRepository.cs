@@ -135,15 +135,20 @@ namespace Infrastructure.Repositories.EF
         public bool isSchemeTranExistBetweenDateRange(long schemeCode, DateTime stDt, DateTime edDt, ref string itemDetails) => false;
 
         /// <summary>
-        /// Accounts whose GSTIN carries the PAN (characters 3 to 12 of a GSTIN).
+        /// Accounts whose GSTIN carries the PAN (characters 3 to 12 of a GSTIN), and those whose
+        /// master names the PAN (the AccountDTO it saved).
         /// </summary>
         public List<int> getMasterCodesByITPAN(string itPAN)
         {
             string pan = (itPAN ?? "").Trim().ToUpperInvariant();
             if (pan.Length == 0) return new List<int>();
-            return oDbcontext.MasterAddressInfoSet.Where(a => a.CTXREGCODE != null).ToList()
+            var byGSTIN = oDbcontext.MasterAddressInfoSet.Where(a => a.CTXREGCODE != null).ToList()
                 .Where(a => a.CTXREGCODE.Trim().Length >= 12 && a.CTXREGCODE.Trim().Substring(2, 10).ToUpperInvariant() == pan)
-                .Select(a => int.TryParse(a.CMASTERID, out int c) ? c : 0).Where(c => c > 0).Distinct().ToList();
+                .Select(a => int.TryParse(a.CMASTERID, out int c) ? c : 0).Where(c => c > 0);
+            var byPAN = oDbcontext.ConfigSet.Where(c => c.RecType == AccountRepository.RECTYPE_ACCOUNT_DTO).ToList()
+                .Where(c => (Newtonsoft.Json.JsonConvert.DeserializeObject<Controller.DTOs.AccountDTO>(c.Value ?? "{}")?.Address?.ITPAN ?? "").Trim().ToUpperInvariant() == pan)
+                .Select(c => c.Code);
+            return byGSTIN.Concat(byPAN).Distinct().ToList();
         }
 
         /// <summary>
