@@ -140,5 +140,33 @@ namespace Tests.Reports
             var round = ServiceRegistry.Resolve<ITDSService>();
             Assert.Equal(new[] { 400.0, 300.0 }, earlier.Select(r => round.getTDSAmtRoundedOff(r.D1 * rate / 100, 1)).ToArray());
         }
+
+        [Fact]
+        public void GenerateTDSVouchers_TakesThePurchasesOfTheMonthBeyondTheYearsThreshold()
+        {
+            var db = company();
+            string err = "";
+            Assert.True(new TDSMastRepository(db).saveTDSCatMast(new TDSCatMastDTO
+            {
+                MasterType = MasterConstants.TDS_MAST, TDSCatName = "Purchase of Goods", TDSSecCode = "194Q",
+                TDSCategoryDetails = new List<TDSCatMastDTO.TDSCategoryDet> { new TDSCatMastDTO.TDSCategoryDet { TDSNormalRate = 0.1, ThresholdLimit = 5000000 } }
+            }, null, new DateTime(2025, 4, 1), ref err), err);
+            Assert.True(new AccountService().createAccount(new AccountDTO { Name = "Steel Mills", ParentGroup = "Sundry Creditors", Address = new AddressDTO { ITPAN = "ABCDE1234F" } }, ref err), err);
+            db.Master1Set.Add(new Master1Entity { Code = 12, MasterType = MasterConstants.ACC_MAST, Name = "Purchase" });
+            db.Master1Set.Add(new Master1Entity { Code = 20, MasterType = MasterConstants.ITEM_MAST, Name = "Steel" });
+            void purchase(string no, DateTime date, double amount)
+            {
+                var dto = new InvoiceDTO { VchType = VoucherConstants.PURCHASE, VchNo = no, Date = date, MasterName1 = "Steel Mills", MasterName2 = "Purchase" };
+                dto.ItemEntries.Add(new ItemDetail { ItemName = "Steel", Qty = 1, Price = amount, Amt = amount });
+                save(dto);
+            }
+            purchase("P-1", new DateTime(2025, 5, 10), 4000000);
+            purchase("P-2", new DateTime(2025, 6, 5), 2000000);
+
+            // As the menu hands the screen its rows for June: 0.1% of the 10 lakh beyond the threshold.
+            var row = new TdsVchService().getTDSOnPurchaseRows(new DateTime(2025, 6, 1), new DateTime(2025, 6, 30)).Single();
+            Assert.Equal(("Steel Mills", 1000.0), (row.S1, row.D1));
+            Assert.Empty(new TdsVchService().getTDSOnPurchaseRows(new DateTime(2025, 5, 1), new DateTime(2025, 5, 31)));
+        }
     }
 }

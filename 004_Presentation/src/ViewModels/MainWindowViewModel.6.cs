@@ -219,9 +219,17 @@ namespace Presentation.ViewModels
             this.navigationService.NavigateTo(new frmHSNDet());
         }
 
+        /// <summary>
+        /// The screen posts the TDS on purchases of goods of the month so far (within the open year), which
+        /// TdsVchService works out from the vouchers.
+        /// </summary>
         private void openFrmGenTCSVouchers()
         {
-            this.navigationService.NavigateTo(new frmGenTCSVouchers());
+            DateTime to = DateTime.Today > CommonFnc.getFinancialYearEndDate() ? CommonFnc.getFinancialYearEndDate()
+                        : DateTime.Today < CompSettings.CurFY ? CompSettings.CurFY : DateTime.Today;
+            DateTime from = new DateTime(to.Year, to.Month, 1) < CompSettings.CurFY ? CompSettings.CurFY : new DateTime(to.Year, to.Month, 1);
+            var repOpt = new Controller.DTOs.RepOptionsDTO { AnyStartDate = from, AnyEndDate = to };
+            frmGenTCSVouchers.ShowForPosting(repOpt, new TdsVchService().getTDSOnPurchaseRows(from, to), "");
         }
 
         private void openFrmOrgSalePurcDet()

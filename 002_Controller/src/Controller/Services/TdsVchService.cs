@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
@@ -61,6 +62,41 @@ namespace Controller.Services
                 totalGenerated++;
             }
             return totalGenerated > 0;
+        }
+
+        /// <summary>
+        /// The rows the screen posts for the period from..to: the TDS on purchases of goods (the TDS category of
+        /// section 194Q), per supplier (an account under Sundry Creditors) the category's rate on its purchases of
+        /// the period beyond the category's threshold for the year, the purchases of all the accounts with its PAN
+        /// counted together (TranServices PAN totals, each PAN once). L1 the supplier, S1 its name, D1 the TDS
+        /// (positive: the supplier is debited, the TDS account credited). None when no category has section 194Q.
+        /// </summary>
+        public List<GeneralDTO> getTDSOnPurchaseRows(DateTime from, DateTime to)
+        {
+            var rows = new List<GeneralDTO>();
+            var tds = ServiceRegistry.Resolve<ITDSRepository>();
+            var cats = ServiceRegistry.Resolve<ITDSMastRepository>();
+            string cat = tds.getTDSMasterList().FirstOrDefault(n => (cats.getTDSCatMastDTO(MasterConstants.TDS_MAST, n, to)?.TDSSecCode ?? "").Trim() == "194Q");
+            if (cat == null) return rows;
+            long catCode = MasterHelper.MasterName2CodeIfExist(cat, MasterConstants.TDS_MAST);
+            var tran = new TranServices();
+            var rounding = ServiceRegistry.IsRegistered<ITDSService>() ? ServiceRegistry.Resolve<ITDSService>() : null;
+            var pans = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            foreach (long party in OtherServices.getAllChildsFromDataBase(MasterHelper.GRP_SUNDRY_CREDITORS, false, MasterConstants.ACC_MAST))
+            {
+                string pan = (tds.getITPANForMastercode(party) ?? "").Trim();
+                var det = tds.getPayeeTDSCategroyDetails(party, catCode, to);
+                if (det == null || (pan.Length > 0 && !pans.Add(pan))) continue;
+                double upTo = 0, before = 0;
+                bool prevYr = false;
+                tran.getTotalPurcAndPymtDependingUponPAN(party, pan, 0, to, ref upTo, ref prevYr, false);
+                tran.getTotalPurcAndPymtDependingUponPAN(party, pan, 0, from.AddDays(-1), ref before, ref prevYr, false);
+                double rate = pan.Length == 0 && det.TDSNormalRateWithoutPAN > 0 ? det.TDSNormalRateWithoutPAN : det.TDSNormalRate;
+                double amt = Math.Round(Math.Max(0, upTo - Math.Max(det.ThresholdLimit, before)) * rate / 100, 2);
+                if (rounding != null) amt = rounding.getTDSAmtRoundedOff(amt, 1);
+                if (amt > 0) rows.Add(new GeneralDTO { L1 = (int)party, S1 = MasterHelper.masterCode2NameIfExist(party), D1 = amt });
+            }
+            return rows;
         }
     }
 }
