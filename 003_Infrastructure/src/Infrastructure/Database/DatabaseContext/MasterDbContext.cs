@@ -165,6 +165,8 @@ namespace Infrastructure.Database.DatabaseContext
             // Parameter rows: voucher and their serial within it.
             { typeof(ItemParamDetEntity), new[] { "VoucherCode", "SerialNo" } },
             { typeof(UserPreferences1Entity), new[] { "Setting1", "Setting2", "Setting3", "Setting4", "Setting5", "Setting6" } },
+            // A saved report option: its report, option and serial number.
+            { typeof(RepOptValuesEntity), new[] { "CompanyId", "ReportId", "OptionId", "SequenceNo" } },
         };
 
         private static bool HasConventionKey(Type type)
