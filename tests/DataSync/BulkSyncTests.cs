@@ -22,9 +22,8 @@ namespace Tests.DataSync
             db.Master1Set.Add(new Master1Entity { Code = 101, MasterType = 2, Name = "Party A" });
             db.Master1Set.Add(new Master1Entity { Code = 102, MasterType = 2, Name = "Party B" });
             db.Master1Set.Add(new Master1Entity { Code = 201, MasterType = 6, Name = "Pen" });
-            var queue = new DataSyncQueueRepository(db);
-            ServiceRegistry.Register<IDataSyncQueueRepository>(queue);
-            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            global::Infrastructure.Initializer.InfrastructureInitializer.RegisterRepositories(db);
+            var queue = ServiceRegistry.Resolve<IDataSyncQueueRepository>();
 
             var result = new DataSyncBulkMasterWriter().WriteMastersToBranches(
                 new List<BulkMasterSelection> { new BulkMasterSelection { MasterType = 2, Name = "Account" } },

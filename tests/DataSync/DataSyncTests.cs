@@ -69,9 +69,7 @@ namespace Tests.DataSync
             db.Master1Set.Add(new Master1Entity { Code = 101, MasterType = 2, Name = "Party A" });
             db.Master1Set.Add(new Master1Entity { Code = 102, MasterType = 2, Name = "Party B" });
             db.Tran1Set.Add(new Tran1Entity { VchCode = 9, VchType = 9, VchNo = "S-1", Date = new DateTime(2026, 4, 5) });
-            ServiceRegistry.Register<IDataSyncBOCountRepository>(new DataSyncBOCountRepository(db));
-            ServiceRegistry.Register<IDataSyncQueueRepository>(new DataSyncQueueRepository(db));
-            ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(db));
+            global::Infrastructure.Initializer.InfrastructureInitializer.RegisterRepositories(db);
             return db;
         }
 
@@ -86,7 +84,7 @@ namespace Tests.DataSync
                 switch (sc(sent))
                 {
                     case "3": return "{\"Ok\":true,\"MasterCounts\":{\"2\":1},\"VoucherCounts\":{}}";
-                    case "5": return "{\"Ok\":true,\"Records\":[{\"I_LedgerType\":1,\"I_Objectid\":50,\"I_Type\":2,\"I_Name\":\"HO Party\",\"I_GuidNo\":\"g1\"}]}";
+                    case "5": return "{\"Ok\":true,\"Records\":[{\"RecordType\":3,\"I_LedgerType\":1,\"I_Objectid\":50,\"I_Type\":2,\"I_Name\":\"HO Party\",\"I_GuidNo\":\"g1\"}]}";
                     default: return "{\"Ok\":true}";
                 }
             }))

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Threading;
 using Controller.Constants;
 using Controller.DTOs;
+using Controller.Helpers;
 using Controller.Services;
 using Domain.Users.Core;
 using Presentation.Services;
@@ -85,18 +86,21 @@ namespace Presentation.Services
 
                 var engine = new DataSyncBOTransferService();
                 string msg = null;
+                bool ok;
                 // Both directions go through SendReceive in one call, not through two separate
                 // calls.
                 if (hasReceive && hasSend)
-                    engine.SendReceive(cfg, transferData, ref msg);
+                    ok = engine.SendReceive(cfg, transferData, ref msg);
                 else if (hasReceive)
-                    engine.ReceiveFromHO(cfg, ref msg);
+                    ok = engine.ReceiveFromHO(cfg, ref msg);
                 else
-                    engine.SendToHO(cfg, transferData, ref msg);
+                    ok = engine.SendToHO(cfg, transferData, ref msg);
+                if (!ok) CommonFnc.logErrorToFile("BoAutoDataSyncService.RunAtExit", msg, null, "DataSync");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any failure in the auto-sync path must not block the exit flow.
+                // Any failure in the auto-sync path must not block the exit flow; it goes to the error log.
+                CommonFnc.logErrorToFile("BoAutoDataSyncService.RunAtExit", ex.Message, ex, "DataSync");
             }
         }
 

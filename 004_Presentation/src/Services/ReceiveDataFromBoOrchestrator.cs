@@ -34,6 +34,11 @@ namespace Presentation.Services
         /// </summary>
         public void ReceiveDataFromBo(bool automate)
         {
+            // What the branches sent through the data-sync service is queued first (and what was queued for
+            // them goes); a failure is logged and what is already queued is still saved.
+            if (!new HoDataSyncEngine().ExchangeWithBranches(DataSyncBOConfigService.LoadCentralServerConfig(), out string exchangeErr))
+                Controller.Helpers.CommonFnc.logErrorToFile("ReceiveDataFromBoOrchestrator.ReceiveDataFromBo", exchangeErr, null, "DataSync");
+
             // ── 1. Check whether sync is required at all ──────────────────────────────
             long branchCode = _queue.GetBranchCodeIfSyncRequired();
 

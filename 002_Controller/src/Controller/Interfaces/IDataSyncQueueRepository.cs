@@ -131,4 +131,31 @@ public interface IDataSyncQueueRepository
 	/// scoped to a single BO.
 	/// </summary>
 	void PurgeBoSyncAcks(DateTime cutoff, long? branchCode);
+
+	// ===========================================================
+	// Exchange through the data-sync service
+	// ===========================================================
+
+	/// <summary>
+	/// The queued rows this company sends through the data-sync service: the head office (toBranch) those
+	/// queued for the branch and the masters queued for every branch, its refusals with their reason in
+	/// I_Narration; a branch those it queued for the head office. I_SeqOrder carries each row's sync no.
+	/// </summary>
+	IReadOnlyList<SyncRecordDTO> ReadRowsToSend(long branchCode, bool toBranch);
+
+	/// <summary>
+	/// Queues a record received through the data-sync service, as sent, under the branch code.
+	/// </summary>
+	void InsertReceivedRow(long branchCode, SyncRecordDTO record);
+
+	/// <summary>
+	/// The voucher here saved from the voucher remoteVchCode of the other side (branchCode, 0 for the head
+	/// office); 0 when none.
+	/// </summary>
+	long GetSyncedVchCode(long branchCode, long remoteVchCode);
+
+	/// <summary>
+	/// Keeps which voucher here was saved from the voucher remoteVchCode of the other side; vchCode 0 forgets it.
+	/// </summary>
+	void SetSyncedVchCode(long branchCode, long remoteVchCode, long vchCode);
 }

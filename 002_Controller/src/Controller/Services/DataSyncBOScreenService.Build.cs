@@ -10,8 +10,9 @@ namespace Controller.Services
 {
     /// <summary>
     /// The Data Sync BO screen's figures in one pass: what this branch still has to send (masters not yet
-    /// synced, by master type; vouchers not yet synced, by voucher type, and those without a number) from
-    /// IDataSyncBOCountRepository, and what the head office holds for the branch (counts and rejected rows)
+    /// synced, by master type; vouchers not yet synced and those deleted since they were sent, by voucher type,
+    /// and those without a number) from IDataSyncBOCountRepository, the bank reconciliation entries queued for
+    /// the head office, and what the head office holds for the branch (counts and rejected rows)
     /// from the head office through DataSyncBOEngine.
     /// </summary>
     public partial class DataSyncBOScreenService
@@ -45,7 +46,14 @@ namespace Controller.Services
                 if (!r.VoucherSend.TryGetValue(v.VchType, out var c)) r.VoucherSend[v.VchType] = c = new VoucherSyncCountDTO();
                 c.Count++;
             }
-            r.HasDataToSend = r.MasterSend.Values.Any(c => c > 0) || r.VoucherSend.Values.Any(v => v.Count > 0 || v.DeletionCount > 0);
+            foreach (var d in repo.GetDeletedVoucherRows(0))
+            {
+                r.SendDeletedVouchers.Add(d);
+                if (!r.VoucherSend.TryGetValue(d.DELVOUCHERTYPE, out var c)) r.VoucherSend[d.DELVOUCHERTYPE] = c = new VoucherSyncCountDTO();
+                c.DeletionCount++;
+            }
+            r.SendBankReco = ServiceRegistry.Resolve<IDataSyncQueueRepository>().ReadRowsToSend(0, false).Count(q => q.RecordType == Domain.Enums.SyncRecordType.BoToHoBankReco);
+            r.HasDataToSend = r.MasterSend.Values.Any(c => c > 0) || r.VoucherSend.Values.Any(v => v.Count > 0 || v.DeletionCount > 0) || r.SendBankReco > 0;
 
             var reply = new DataSyncBOEngine().Call(cfg, DataSyncConstants.SC_DS_GET_RECEIVE_COUNTS, out string err);
             if (reply == null)

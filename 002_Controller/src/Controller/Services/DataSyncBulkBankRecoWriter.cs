@@ -23,7 +23,7 @@ namespace Controller.Services
         /// <summary>Branch: queues the entries for the head office under this branch's code.</summary>
         public BulkBankRecoResult ReQueueToHeadOffice(DateTime fromDate, DateTime toDate, IProgress<BulkSyncProgress> progress)
         {
-            long own = ServiceRegistry.Resolve<IDataSyncQueueRepository>().GetBranchCodeIfSyncRequired();
+            long.TryParse(DataSyncBOConfigService.LoadCentralServerConfig()?.BranchCode, out long own);
             if (own == 0) return new BulkBankRecoResult { ErrMsg = "This company does not synchronize data with a Head Office." };
             return queueEntries(new List<long> { own }, SyncRecordType.BoToHoBankReco, "BO", fromDate, toDate, progress);
         }

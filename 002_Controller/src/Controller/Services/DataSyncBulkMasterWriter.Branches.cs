@@ -4,13 +4,12 @@ using System.IO;
 using System.Linq;
 using Controller.Interfaces;
 using Controller.Registry;
-using Newtonsoft.Json;
 
 namespace Controller.Services
 {
     /// <summary>
     /// Head office side of the bulk master sync: the masters of the chosen types / groups are queued, each with
-    /// its data as JSON, in the data-sync queue (IDataSyncQueueRepository.InsertHoToBoMasterRow) from which the
+    /// its whole record as JSON (DataSyncBOTransferService.masterRecord), in the data-sync queue (IDataSyncQueueRepository.InsertHoToBoMasterRow) from which the
     /// branch offices take them on their next "Exchange Data with Head Office".
     /// </summary>
     public partial class DataSyncBulkMasterWriter
@@ -72,7 +71,7 @@ namespace Controller.Services
                     foreach (int code in codes.ToList())
                     {
                         if (!done.Add((sel.MasterType, code))) continue;
-                        string data = JsonConvert.SerializeObject(new { Code = code, MasterType = sel.MasterType, Name = names[code] });
+                        string data = DataSyncBOTransferService.masterRecord(sel.MasterType, names[code]);
                         queue.InsertHoToBoMasterRow(code, (short)sel.MasterType, names[code], data, null, DateTime.Now, null);
                         n++;
                     }

@@ -15,8 +15,13 @@ namespace Controller.Services
     /// The head office's side of the data sync (IDataSyncEngine, used by the HO data-sync screen): takes the
     /// records a branch queued in the DataSync queue (IDataSyncQueueRepository), applies them one by one,
     /// drops each applied record from the queue and marks each refused one with the reason (a rejection the
-    /// branch sees). Vouchers are saved from their JSON through InvoiceService (the engine's voucher save);
-    /// a master is taken as applied when the head office already holds a master of that type and name.
+    /// branch sees). A master is created or modified from its record through its service
+    /// (DataSyncBOTransferService.applyMaster); a voucher is saved from its JSON through InvoiceService, the
+    /// voucher saved from an earlier sending of it modified (IDataSyncQueueRepository.GetSyncedVchCode);
+    /// deletions go through InvoiceService.delete, bank reconciliation through the ledger's reconcile
+    /// (IMasterServiceRepository.updateReconStatusInLedger), order, quotation and indent cancellations through
+    /// InvoiceService.cancelInvoice. A branch applies what it receives from the head office the same way.
+    /// With a central server setting, ExchangeWithBranches first moves the records through the data-sync service.
     /// </summary>
     public class HoDataSyncEngine : IDataSyncEngine
     {
@@ -97,9 +102,10 @@ namespace Controller.Services
             progress?.Report(new SyncProgressDTO { Done = true, SaveCount = saved, RejCount = rejected, Total = total });
         }
 
-        private bool apply(SyncRecordDTO rec, out string error)
+        internal bool apply(SyncRecordDTO rec, out string error)
         {
             if (rec.Kind == SyncEntityKind.Master) return SyncHoBoMastInBoHo(rec, out error);
+            if (rec.ActionType == SyncAction.Delete) return DeleteHoBoVchInBoHo(rec, out error);
             switch (rec.RecordType)
             {
                 case SyncRecordType.BoDeleted:
@@ -117,37 +123,110 @@ namespace Controller.Services
         }
 
         public bool SyncHoBoMastInBoHo(SyncRecordDTO rec, out string error)
-        {
-            error = "";
-            if (new MasterService().masterNameExists(rec.VmType, rec.MasterName ?? "")) return true;
-            error = "Master does not exist in Head Office.";
-            return false;
-        }
+            => DataSyncBOTransferService.applyMaster(rec.VmType, rec.MasterName ?? "", rec.Payload, out error);
 
         public bool SyncHoBoVchInBoHo(SyncRecordDTO rec, out string error)
         {
             error = "";
-            var dto = string.IsNullOrWhiteSpace(rec.Payload) ? null : JsonConvert.DeserializeObject<InvoiceDTO>(rec.Payload);
+            var dto = string.IsNullOrWhiteSpace(rec.Payload) ? null : JsonConvert.DeserializeObject<InvoiceDTO>(DataSyncBOTransferService.withoutLocalCodes(rec.Payload));
             if (dto == null) { error = "Voucher data is missing."; return false; }
             if (dto.VchType == 0) dto.VchType = rec.VmType;
-            long code = 0;
-            return new InvoiceService().createInvoice(dto, ref error, false, 0, ref code);
+            long code = syncedVchCode(rec);
+            if (!new InvoiceService().createInvoice(dto, ref error, code > 0, code > 0 ? 5 : 0, ref code)) return false;
+            queue.SetSyncedVchCode(branchCode, rec.I_Objectid, code);
+            return true;
         }
 
-        private static bool notApplied(string what, out string error)
+        /// <summary>The voucher here saved from the record's voucher; 0 when none (or it is gone).</summary>
+        private long syncedVchCode(SyncRecordDTO rec)
         {
-            error = what + " can not be applied in Head Office by this version.";
-            return false;
+            long code = queue.GetSyncedVchCode(branchCode, rec.I_Objectid);
+            return code > 0 && ServiceRegistry.Resolve<IInvoiceRepository>().vchCodeExist(code) ? code : 0;
         }
 
-        public bool DeleteHoBoVchInBoHo(SyncRecordDTO rec, out string error) => notApplied("Voucher deletion", out error);
+        private long syncedVchCode(SyncRecordDTO rec, out string error)
+        {
+            long code = syncedVchCode(rec);
+            error = code > 0 ? "" : "Voucher not found.";
+            return code;
+        }
 
-        public bool UpdateHoBoBankRecoEntriesInBoHo(SyncRecordDTO rec, out string error) => notApplied("Bank reconciliation", out error);
+        public bool DeleteHoBoVchInBoHo(SyncRecordDTO rec, out string error)
+        {
+            long code = syncedVchCode(rec, out error);
+            if (code == 0 || !new InvoiceService().delete(code, rec.VmType, ref error)) return false;
+            queue.SetSyncedVchCode(branchCode, rec.I_Objectid, 0);
+            return true;
+        }
 
-        public bool UpdateHoBoCancelOrderEntriesInBoHo(SyncRecordDTO rec, out string error) => notApplied("Order clearance", out error);
+        /// <summary>The record carries a BankRecoSendRowDTO (IDataSyncBOCountRepository.GetBankRecoSendRows).</summary>
+        public bool UpdateHoBoBankRecoEntriesInBoHo(SyncRecordDTO rec, out string error)
+        {
+            long code = syncedVchCode(rec, out error);
+            if (code == 0) return false;
+            var row = string.IsNullOrWhiteSpace(rec.Payload) ? new BankRecoSendRowDTO() : JsonConvert.DeserializeObject<BankRecoSendRowDTO>(rec.Payload);
+            try
+            {
+                ServiceRegistry.Resolve<IMasterServiceRepository>().updateReconStatusInLedger(true, "", code, VoucherConstants.T2_ACC_DATA, 17,
+                    row.BalPaidInDate ?? rec.Date);
+                return true;
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+                return false;
+            }
+        }
 
-        public bool UpdateHoBoCancelQuotationEntriesInBoHo(SyncRecordDTO rec, out string error) => notApplied("Quotation clearance", out error);
+        /// <summary>The voucher is cancelled, its reason (I_Narration) kept as the narration.</summary>
+        private bool cancel(SyncRecordDTO rec, out string error)
+        {
+            long code = syncedVchCode(rec, out error);
+            return code > 0 && new InvoiceService().cancelInvoice(code, rec.I_Narration ?? "", rec.VmType, ref error);
+        }
 
-        public bool UpdateHoBoCancelIndentEntriesInBoHo(SyncRecordDTO rec, out string error) => notApplied("Indent clearance", out error);
+        public bool UpdateHoBoCancelOrderEntriesInBoHo(SyncRecordDTO rec, out string error) => cancel(rec, out error);
+
+        public bool UpdateHoBoCancelQuotationEntriesInBoHo(SyncRecordDTO rec, out string error) => cancel(rec, out error);
+
+        public bool UpdateHoBoCancelIndentEntriesInBoHo(SyncRecordDTO rec, out string error) => cancel(rec, out error);
+
+        /// <summary>
+        /// The head office's exchange with the data-sync service its central server setting names (WebIIS to the
+        /// service's head-office address): for each branch, the rows queued for it are sent
+        /// (IDataSyncQueueRepository.ReadRowsToSend), and the records the branch sent are queued under its code and
+        /// acknowledged; the rows sent leave the queue once every branch has had them. Without a server setting the
+        /// branches' records reach the queue directly and there is nothing to exchange. False with the reason when
+        /// the service can not be reached or refuses.
+        /// </summary>
+        public bool ExchangeWithBranches(CentralServerConfigDTO cfg, out string err)
+        {
+            err = "";
+            if (DataSyncBOEngine.ServerUrl(cfg) == null) return true;
+            var engine = new DataSyncBOEngine();
+            var sent = new HashSet<long>();
+            foreach (var b in ServiceRegistry.Resolve<IBranchRepository>().getBranchList())
+            {
+                var branch = new CentralServerConfigDTO
+                {
+                    WebIIS = cfg.WebIIS, CentralSvrIP = cfg.CentralSvrIP, WebService = cfg.WebService, CompanyCode = cfg.CompanyCode,
+                    SvrUserName = cfg.SvrUserName, UserName = cfg.UserName, SvrPassword = cfg.SvrPassword, BranchCode = b.Code.ToString()
+                };
+                var rows = queue.ReadRowsToSend(b.Code, true);
+                if (rows.Count > 0 && engine.Call(branch, DataSyncConstants.SC_DS_SEND_DATA, out err, rows.ToList()) == null) return false;
+                sent.UnionWith(rows.Select(r => (long)r.I_SeqOrder));
+                var reply = engine.Call(branch, DataSyncConstants.SC_DS_RECEIVE_DATA, out err);
+                if (reply == null) return false;
+                var taken = new List<string>();
+                foreach (var rec in reply.Records ?? new List<SyncRecordDTO>())
+                {
+                    queue.InsertReceivedRow(b.Code, rec);
+                    if (!string.IsNullOrEmpty(rec.I_GuidNo)) taken.Add(rec.I_GuidNo);
+                }
+                if (taken.Count > 0 && engine.Call(branch, DataSyncConstants.SC_DS_ACK_RECEIVED, out err, uids: taken) == null) return false;
+            }
+            foreach (long syncNo in sent) queue.DeleteSyncRecordFromDataSync(syncNo);
+            return true;
+        }
     }
 }

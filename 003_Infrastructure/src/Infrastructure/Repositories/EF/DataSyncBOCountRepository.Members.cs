@@ -27,11 +27,11 @@ namespace Infrastructure.Repositories.EF
 
         private HashSet<int> synced(short recType) => new HashSet<int>(oDbcontext.ConfigSet.Where(c => c.RecType == recType).Select(c => c.Code).ToList());
 
-        private void mark(short recType, IEnumerable<long> codes)
+        private void mark(short recType, IEnumerable<long> codes, Func<int, string> valueOf = null)
         {
             var done = synced(recType);
             foreach (int code in (codes ?? new long[0]).Select(c => (int)c).Distinct())
-                if (done.Add(code)) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = recType, Code = code, Value = "" });
+                if (done.Add(code)) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = recType, Code = code, Value = valueOf?.Invoke(code) ?? "" });
             oDbcontext.SaveChanges();
         }
 
@@ -101,7 +101,18 @@ namespace Infrastructure.Repositories.EF
 
         public void MarkMastersSynced(IReadOnlyCollection<long> msCodes) => mark(DataSyncBORepository.RECTYPE_SYNCED_MASTER, msCodes);
 
-        public void MarkVouchersSynced(IReadOnlyCollection<long> vchCodes) => mark(DataSyncBORepository.RECTYPE_SYNCED_VCH, vchCodes);
+        /// <summary>
+        /// Each mark keeps the voucher's code, type and date (the JSON of a DeletedVchRowDTO): a voucher deleted
+        /// after it was sent goes to the head office as a deletion (GetDeletedVoucherRows).
+        /// </summary>
+        public void MarkVouchersSynced(IReadOnlyCollection<long> vchCodes)
+        {
+            var codes = (vchCodes ?? new long[0]).Select(c => (int)c).ToList();
+            var heads = oDbcontext.Tran1Set.Where(t => codes.Contains(t.VchCode)).ToList().ToDictionary(t => t.VchCode);
+            mark(DataSyncBORepository.RECTYPE_SYNCED_VCH, vchCodes, code => heads.TryGetValue(code, out var t)
+                ? Newtonsoft.Json.JsonConvert.SerializeObject(new DeletedVchRowDTO { DELRECORDID = code, DELVOUCHERTYPE = (short)(t.VchType ?? 0), DELVOUCHERDATE = t.Date })
+                : "");
+        }
 
         public short GetVoucherApprovalStatus(long vchCode)
         {

@@ -17,14 +17,8 @@ namespace Infrastructure.Repositories.EF
         public List<SendVchRowDTO> GetUnApprovedVouchers(int vsGrpCode)
             => throw new NotSupportedException(notInModel(nameof(GetUnApprovedVouchers)));
 
-        public List<DeletedVchRowDTO> GetDeletedVoucherRows(int bankAccountCode)
-            => throw new NotSupportedException(notInModel(nameof(GetDeletedVoucherRows)));
-
         public DataSyncApprovalDTO GetApprovalDetails(int vsCode, long vchCode)
             => throw new NotSupportedException(notInModel(nameof(GetApprovalDetails)));
-
-        public List<BankRecoSendRowDTO> GetBankRecoSendRows()
-            => throw new NotSupportedException(notInModel(nameof(GetBankRecoSendRows)));
 
         public List<BankRecoClearRowDTO> GetBankRecoClearRows(long bankAccountCode, System.DateTime fromDate, System.DateTime toDate)
             => throw new NotSupportedException(notInModel(nameof(GetBankRecoClearRows)));

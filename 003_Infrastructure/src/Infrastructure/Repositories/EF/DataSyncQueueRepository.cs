@@ -15,7 +15,8 @@ namespace Infrastructure.Repositories.EF
 	/// <summary>
 	/// The DataSync queue (DataSyncStore) as the head office reads and keeps it: entries received
 	/// from a branch are RecordType BoToHo, entries the head office sends HoToBo, entries a branch
-	/// sent back as rejected BoRejected, deleted entries BoDeleted / HoDeleted. Branch sync
+	/// sent back as rejected BoRejected, deleted entries BoDeleted / HoDeleted. A branch keeps its
+	/// entries for the head office as BoToHo... rows too. Branch sync
 	/// acknowledgements are Config rows RECTYPE_BO_SYNC_ACK (Code = row id, Value = the JSON of a
 	/// BoSyncTimingDTO with its branch).
 	/// </summary>
@@ -25,10 +26,20 @@ namespace Infrastructure.Repositories.EF
 		/// Static readonly fixes only the array references; their elements can still be
 		/// overwritten.
 		/// </summary>
-		private static readonly short[] pendingStatuses = { (short)SyncRecordType.BoToHo, (short)SyncRecordType.BoToHoBankReco, (short)SyncRecordType.BoToHoCancelOrder, (short)SyncRecordType.BoToHoCancelQuotation, (short)SyncRecordType.BoToHoCancelIndent };
+		private static readonly short[] pendingStatuses = { (short)SyncRecordType.BoToHo, (short)SyncRecordType.BoDeleted, (short)SyncRecordType.BoToHoBankReco, (short)SyncRecordType.BoToHoCancelOrder, (short)SyncRecordType.BoToHoCancelQuotation, (short)SyncRecordType.BoToHoCancelIndent };
 		private static readonly short[] completedStatuses = { (short)SyncRecordType.HoRejected, (short)SyncRecordType.BoDeleted };
+		/// <summary>
+		/// The rows the head office sends its branches.
+		/// </summary>
+		private static readonly short[] toBranchStatuses = { (short)SyncRecordType.HoToBo, (short)SyncRecordType.HoRejected, (short)SyncRecordType.HoDeleted, (short)SyncRecordType.HoToBoBankReco, (short)SyncRecordType.HoToBoCancelOrder, (short)SyncRecordType.HoToBoCancelQuotation, (short)SyncRecordType.HoToBoCancelIndent };
 
 		public const short RECTYPE_BO_SYNC_ACK = 140;
+
+		/// <summary>
+		/// Vouchers saved from the other side's records: Code = the voucher's code here, Value = "branch
+		/// code:the voucher's code on the side that sent it" (branch code 0 = the head office).
+		/// </summary>
+		public const short RECTYPE_SYNCED_VCH_CODE = 176;
 
 		private readonly IMasterDbContext oDbcontext;
 
@@ -229,6 +240,47 @@ namespace Infrastructure.Repositories.EF
 		{
 			foreach (var a in acks().Where(a => a.Ack.Timing.SyncDateTime < cutoff && (!branchCode.HasValue || a.Ack.BranchCode == branchCode.Value)))
 				oDbcontext.ConfigSet.Remove(a.Config);
+			oDbcontext.SaveChanges();
+		}
+
+		#endregion
+
+		#region Exchange through the data-sync service
+
+		public IReadOnlyList<SyncRecordDTO> ReadRowsToSend(long branchCode, bool toBranch)
+			=> rows().Where(r => toBranch
+					? toBranchStatuses.Contains((short)r.Row.Record.RecordType) && (r.Row.BranchCode == branchCode || (r.Row.BranchCode == 0 && r.Row.Record.Kind == SyncEntityKind.Master))
+					: pending(r.Row))
+				.Select(r =>
+				{
+					if (!string.IsNullOrEmpty(r.Row.ErrorMessage)) r.Row.Record.I_Narration = r.Row.ErrorMessage;
+					return recordOf(r.Row);
+				}).ToList();
+
+		/// <summary>
+		/// A refusal's reason (I_Narration) is kept as the row's error.
+		/// </summary>
+		public void InsertReceivedRow(long branchCode, SyncRecordDTO record)
+		{
+			if (record == null) return;
+			DateTime now = DateTime.Now;
+			DataSyncStore.Add(oDbcontext, new DataSyncStore.Row { BranchCode = branchCode, SyncDate = now, ErrorMessage = record.I_Narration, Record = record });
+			oDbcontext.SaveChanges();
+		}
+
+		public long GetSyncedVchCode(long branchCode, long remoteVchCode)
+		{
+			string key = branchCode + ":" + remoteVchCode;
+			return oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_SYNCED_VCH_CODE && c.Value == key).Select(c => (int?)c.Code).FirstOrDefault() ?? 0;
+		}
+
+		public void SetSyncedVchCode(long branchCode, long remoteVchCode, long vchCode)
+		{
+			string key = branchCode + ":" + remoteVchCode;
+			int code = (int)vchCode;
+			foreach (var c in oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_SYNCED_VCH_CODE && (c.Value == key || c.Code == code)).ToList())
+				oDbcontext.ConfigSet.Remove(c);
+			if (code > 0) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_SYNCED_VCH_CODE, Code = code, Value = key });
 			oDbcontext.SaveChanges();
 		}
 
