@@ -79,13 +79,13 @@ namespace Controller.Services
 
         private static readonly int[] wholeRecordTypes = { MC.ACC_MAST, MC.AGRP_MAST, MC.IGRP_MAST, MC.ITEM_MAST, MC.UNIT_MAST, MC.BS_MAST, MC.MC_MAST };
 
-        /// <summary>The record without its numeric Code and tmp...Code members (codes of the sending company).</summary>
+        /// <summary>The record without its numeric Code and tmp...Code... members (codes of the sending company).</summary>
         internal static string withoutLocalCodes(string json)
         {
             var root = JToken.Parse(json) as JContainer;
             if (root == null) return json;
             foreach (var p in root.Descendants().OfType<JProperty>()
-                .Where(p => p.Value.Type == JTokenType.Integer && (p.Name == "Code" || (p.Name.StartsWith("tmp") && p.Name.EndsWith("Code")))).ToList())
+                .Where(p => p.Value.Type == JTokenType.Integer && (p.Name == "Code" || (p.Name.StartsWith("tmp") && p.Name.Contains("Code")))).ToList())
                 p.Remove();
             return root.ToString(Formatting.None);
         }

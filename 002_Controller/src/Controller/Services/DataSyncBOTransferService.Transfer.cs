@@ -97,7 +97,7 @@ namespace Controller.Services
                 if (engine.Call(cfg, DataSyncConstants.SC_DS_SEND_DATA, out string e, queued.ToList()) == null) { err = e; log?.Invoke(e); return false; }
                 foreach (var q in queued) queueRepo.DeleteSyncRecordFromDataSync(q.I_SeqOrder);
                 SentCount += queued.Count;
-                log?.Invoke("Sent " + queued.Count + " queued entr(ies)");
+                log?.Invoke("Sent " + queued.Count + " queued entries");
             }
             log?.Invoke("Data sent to Head Office: " + SentCount + " record(s).");
             return true;

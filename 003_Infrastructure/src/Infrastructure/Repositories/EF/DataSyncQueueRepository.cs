@@ -263,8 +263,7 @@ namespace Infrastructure.Repositories.EF
 		public void InsertReceivedRow(long branchCode, SyncRecordDTO record)
 		{
 			if (record == null) return;
-			DateTime now = DateTime.Now;
-			DataSyncStore.Add(oDbcontext, new DataSyncStore.Row { BranchCode = branchCode, SyncDate = now, ErrorMessage = record.I_Narration, Record = record });
+			DataSyncStore.Add(oDbcontext, new DataSyncStore.Row { BranchCode = branchCode, SyncDate = DateTime.Now, ErrorMessage = record.I_Narration, Record = record });
 			oDbcontext.SaveChanges();
 		}
 
