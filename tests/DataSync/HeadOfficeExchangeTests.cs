@@ -11,6 +11,7 @@ using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
+using Domain.Enums;
 using Tests.Infrastructure;
 using Xunit;
 using Initializer = global::Infrastructure.Initializer.InfrastructureInitializer;
@@ -121,6 +122,37 @@ namespace Tests.DataSync
             applyAtHeadOffice(ho, 1001);
             Assert.Null(ServiceRegistry.Resolve<IInvoiceRepository>().lookupVchByVchNo("S-1", VoucherConstants.SALE, 0, day));
             Assert.Empty(ho.Db.Tran1Set);
+        }
+
+        [Fact]
+        public void BankEntryClearedAtBranch_BulkSyncQueuesIt_AndTheExchangeBringsItToTheHeadOffice()
+        {
+            var ho = new Side("C33C", "DataSync/HO", null);
+            ho.Db.Master1Set.Add(new Master1Entity { Code = 1001, MasterType = MasterConstants.BRANCH_MAST, Name = "Pune" });
+            ho.Db.SaveChanges();
+            var bo = new Side("C33C", "DataSync", "1001").Open();
+            DataSyncBOConfigService.SaveCentralServerConfig(bo.Cfg);   // as the branch's data-sync configuration saves it
+            bo.Db.Master1Set.Add(new Master1Entity { Code = 10, MasterType = MasterConstants.ACC_MAST, Name = "HDFC Bank" });
+            bo.Db.Master1Set.Add(new Master1Entity { Code = 11, MasterType = MasterConstants.ACC_MAST, Name = "Rent" });
+            bo.Db.SaveChanges();
+            string err = "";
+            var payment = new InvoiceDTO { VchType = VoucherConstants.PAYMENT, VchNo = "P-1", Date = day };
+            payment.AccEntries.Add(new AccDetail { AccountName = "Rent", AmountType = VoucherConstants.DEBIT, AmtMainCur = 900 });
+            payment.AccEntries.Add(new AccDetail { AccountName = "HDFC Bank", AmountType = VoucherConstants.CREDIT, AmtMainCur = 900 });
+            long code = 0;
+            Assert.True(new InvoiceService().createInvoice(payment, ref err, false, 0, ref code), err);
+            ServiceRegistry.Resolve<IBankRecoExportRepository>().ClearBankEntries(new System.Collections.Generic.List<(long, DateTime)> { (code, day.AddDays(2)) }, 10, out _);
+
+            Assert.Equal(1, new DataSyncBulkBankRecoWriter().ReQueueToHeadOffice(day, day, null).EntriesQueued);
+            Assert.Equal(1, new DataSyncBOScreenService().BuildScreenData(bo.Cfg).SendBankReco);
+            sendFromBranch(bo);
+            Assert.Empty(ServiceRegistry.Resolve<IDataSyncQueueRepository>().ReadRowsToSend(0, false));
+
+            Assert.True(new HoDataSyncEngine().ExchangeWithBranches(ho.Open().Cfg, out err), err);
+            var received = ServiceRegistry.Resolve<IDataSyncQueueRepository>().ReadPendingRows(1001)
+                .Single(r => r.RecordType == SyncRecordType.BoToHoBankReco);
+            Assert.Equal(code, received.I_Objectid);
+            Assert.Equal(day.AddDays(2), Newtonsoft.Json.JsonConvert.DeserializeObject<BankRecoSendRowDTO>(received.Payload).BalPaidInDate);
         }
 
         [Fact]
