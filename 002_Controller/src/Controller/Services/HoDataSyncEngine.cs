@@ -105,7 +105,6 @@ namespace Controller.Services
         internal bool apply(SyncRecordDTO rec, out string error)
         {
             if (rec.Kind == SyncEntityKind.Master) return SyncHoBoMastInBoHo(rec, out error);
-            if (rec.ActionType == SyncAction.Delete) return DeleteHoBoVchInBoHo(rec, out error);
             switch (rec.RecordType)
             {
                 case SyncRecordType.BoDeleted:

@@ -14,16 +14,15 @@ namespace Infrastructure.Repositories.EF
     {
         /// <summary>
         /// The vouchers sent to the head office and deleted since: their synced mark is left while the voucher
-        /// is gone; the mark gives the code, type and date (MarkVouchersSynced). A deleted voucher has no lines
-        /// left, so bankAccountCode can not narrow them.
+        /// is gone; the mark gives the code, type and date (MarkVouchersSynced; a voucher only marked, never
+        /// sent, has an empty mark). A deleted voucher has no lines left, so bankAccountCode can not narrow them.
         /// </summary>
         public List<DeletedVchRowDTO> GetDeletedVoucherRows(int bankAccountCode)
         {
             var live = new HashSet<int>(oDbcontext.Tran1Set.Select(t => t.VchCode).ToList());
             return oDbcontext.ConfigSet.Where(c => c.RecType == DataSyncBORepository.RECTYPE_SYNCED_VCH).OrderBy(c => c.Code).ToList()
-                .Where(c => !live.Contains(c.Code))
-                .Select(c => (string.IsNullOrEmpty(c.Value) ? null : JsonConvert.DeserializeObject<DeletedVchRowDTO>(c.Value)) ?? new DeletedVchRowDTO { DELRECORDID = c.Code })
-                .ToList();
+                .Where(c => !live.Contains(c.Code) && !string.IsNullOrEmpty(c.Value))
+                .Select(c => JsonConvert.DeserializeObject<DeletedVchRowDTO>(c.Value)).ToList();
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Infrastructure.Repositories.EF
 		/// overwritten.
 		/// </summary>
 		private static readonly short[] pendingStatuses = { (short)SyncRecordType.BoToHo, (short)SyncRecordType.BoDeleted, (short)SyncRecordType.BoToHoBankReco, (short)SyncRecordType.BoToHoCancelOrder, (short)SyncRecordType.BoToHoCancelQuotation, (short)SyncRecordType.BoToHoCancelIndent };
-		private static readonly short[] completedStatuses = { (short)SyncRecordType.HoRejected, (short)SyncRecordType.BoDeleted };
+		private static readonly short[] completedStatuses = { (short)SyncRecordType.HoRejected };
 		/// <summary>
 		/// The rows the head office sends its branches.
 		/// </summary>
