@@ -755,6 +755,7 @@ namespace Presentation.ViewModels
                 { 
                     if (ClearRef)
                     {
+                        bool cleared = true;
                         // Batch clearing walks every Auto item, filters it by the selected group
                         // or single item, and clears it in each chosen store. Items without Auto
                         // set are never cleared.
@@ -788,25 +789,26 @@ namespace Presentation.ViewModels
 
                                     foreach (var mc in mcCodeList)
                                     {
-                                        BusyObj.cPWE.ClearMastRef(refCol.Code, mc, _refType, 0, _branchCode);
+                                        cleared &= succeeded(BusyObj.cPWE.ClearMastRef(refCol.Code, mc, _refType, 0, _branchCode));
                                     }
                                 }
                             }
                         }
                         else if (rangeIndex == 2) // One
                         {
-                            BusyObj.cPWE.ClearMastRef(mastCode, mcCode, _refType, 0, _branchCode);
+                            cleared = succeeded(BusyObj.cPWE.ClearMastRef(mastCode, mcCode, _refType, 0, _branchCode));
                         }
                         else if (rangeIndex == 1) // Group
                         {
-                            BusyObj.cPWE.ClearGrpRefs(mastCode, _refType, mcCode, true, _branchCode);  
+                            cleared = succeeded(BusyObj.cPWE.ClearGrpRefs(mastCode, _refType, mcCode, true, _branchCode));
                         }
                         else // All
                         {
-                            BusyObj.cPWE.ClearAllRef(mcCode, _refType, _branchCode);
+                            cleared = succeeded(BusyObj.cPWE.ClearAllRef(mcCode, _refType, _branchCode));
                         }
 
-                        PopupService.Instance.ShowSuccess("References Cleared !", "References cleared successfully.");
+                        if (cleared) PopupService.Instance.ShowSuccess("References Cleared !", "References cleared successfully.");
+                        else PopupService.Instance.ShowError("Could Not Clear", "The references could not be cleared.");
                     }
                     else // Auto Adjust
                     {
@@ -883,6 +885,13 @@ namespace Presentation.ViewModels
             }
         }
 
+        /// <summary>What the engine's clearing returned: true when it reports success.</summary>
+        private static bool succeeded(object result)
+        {
+            try { return result != null && Convert.ToBoolean(result); }
+            catch { return false; }
+        }
+
         /// <summary>
         /// Loads the pending references up to asonDate for the current reference, order and tran
         /// type into _tempRefDataCol. saveRec reads from that list afterwards.
@@ -890,7 +899,9 @@ namespace Presentation.ViewModels
         private void getRefDetails(long accCode, long itemCode, int accRange, int itemRange, long mcCode, int mcRange, DateTime asonDate)
         {
             var repo = ServiceRegistry.Resolve<IInvoiceRepository>();
-            _tempRefDataCol = repo.getPendingOrderRefCol(asonDate, _orderType, _refType, accCode, itemCode, accRange, itemRange, mcCode, mcRange, _tranType );
+            // The repository takes the account or item group itself (a group code selects what is under it).
+            _tempRefDataCol = repo.getPendingOrderRefCol(asonDate, 0, _orderType, accCode, itemCode, _refType, _tranType, 0L, 0, 0);
+            if (mcRange == 1) _tempRefDataCol = _tempRefDataCol.Where(r => r.tmpMCCode == mcCode).ToList();
         }
 
         /// <summary>

@@ -10,14 +10,15 @@ namespace Controller.Helpers
     public static partial class VchHelper
     {
         /// <summary>
-        /// Pending quotation / order / challan references (recType) of the voucher's side (direction 1 issued, 2
-        /// received) for its item and party, leaving out the voucher itself, up to tillDate when given
-        /// (IInvoiceRepository.getPendingRefs, the arguments as given).
+        /// Pending quotation / order / challan references (recType) of the voucher's side (direction as the
+        /// reference entry gives it) for its party and item, leaving out the voucher itself, up to tillDate
+        /// when given (IInvoiceRepository.getPendingRefs). The reference entry passes its branch last;
+        /// references are not kept per branch, so every reference is taken.
         /// </summary>
         public static List<ReferenceDTO> getPendingRefs(int recType, int direction, long mainCode, long altCode, long exclVchCode,
-            DateTime? tillDate, long mcCode, long refCode)
+            DateTime? tillDate, long mcCode, long branchCode)
         {
-            return ServiceRegistry.Resolve<IInvoiceRepository>().getPendingRefs(recType, direction, mainCode, altCode, exclVchCode, tillDate, mcCode, refCode)
+            return ServiceRegistry.Resolve<IInvoiceRepository>().getPendingRefs(recType, direction, mainCode, altCode, exclVchCode, tillDate, mcCode, 0L)
                 ?? new List<ReferenceDTO>();
         }
 

@@ -26,7 +26,9 @@ namespace Controller.Services
         public List<(ReferenceDTO reference, string displayText)> GetAddReferencesForDisplay(long accCode, double amount,
             long refGrpCode, long branchCode, bool isMultiBranch)
         {
-            return withDisplay(_repo.GetPendingReferences(accCode, amount, null, 0L, 0L, refGrpCode, false));
+            // The repository lists the references that adjust a line of the sign it is given: those on
+            // the line's own side are the ones that adjust the opposite sign.
+            return withDisplay(_repo.GetPendingReferences(accCode, -amount, null, 0L, 0L, refGrpCode, false));
         }
 
         /// <summary>

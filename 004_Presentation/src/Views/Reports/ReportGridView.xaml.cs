@@ -664,14 +664,15 @@ namespace Presentation.Views.Reports
                 // Apply saved values to all selected rows
                 foreach (var p in pairs)
                 {
-                    // A failure on one row is swallowed, so the other rows are still updated and
-                    // the report still refreshes.
+                    // A failure on one row is shown, and the other rows are still updated and the
+                    // report still refreshes.
                     try
                     {
                         updateReconStatusInLedger(newRecon, newRemarks, p.VchCode, p.LedType, repTable, p.RevDate);
                     }
-                    catch (System.Exception)
+                    catch (System.Exception ex)
                     {
+                        Presentation.Services.PopupService.Instance.ShowError("Reconcile Entry", ex.Message, null);
                     }
                 }
 

@@ -195,9 +195,9 @@ namespace Infrastructure.Repositories.EF
             nonPartyMasterCodeList = subGroups;
         }
 
-        /// <summary>Balance of each bill (account and reference) up to toDate.</summary>
+        /// <summary>Balance of each bill (account and reference) up to toDate; item references are no bills.</summary>
         private List<double> billBalances(DateTime toDate)
-            => oDbContext.Tran3Set.Where(t => t.Date <= toDate).GroupBy(t => new { t.MasterCode1, t.RefCode })
+            => oDbContext.Tran3Set.Where(t => t.Date <= toDate && t.RecType < InvoiceRepository.REF_CHALLAN).GroupBy(t => new { t.MasterCode1, t.RefCode })
                 .Select(g => g.Sum(t => t.Value1)).ToList();
 
         public double getTotalReceivables(DateTime fromDate, DateTime toDate, bool charts = false)
@@ -211,7 +211,7 @@ namespace Infrastructure.Repositories.EF
             var balances = billBalances(toDate);
             var dto = new ReceivablesPayablesDTO { receivables = balances.Where(b => b > 0).Sum(), payables = -balances.Where(b => b < 0).Sum() };
             // Overdue: pending bills whose due date (the new reference's due date, else its date) is before toDate.
-            foreach (var bill in oDbContext.Tran3Set.Where(t => t.Date <= toDate).ToList().GroupBy(t => new { t.MasterCode1, t.RefCode }))
+            foreach (var bill in oDbContext.Tran3Set.Where(t => t.Date <= toDate && t.RecType < InvoiceRepository.REF_CHALLAN).ToList().GroupBy(t => new { t.MasterCode1, t.RefCode }))
             {
                 double bal = bill.Sum(t => t.Value1);
                 var newRef = bill.FirstOrDefault(t => t.Method == VC.METHOD_NEWREF) ?? bill.OrderBy(t => t.Date).First();
@@ -230,7 +230,7 @@ namespace Infrastructure.Repositories.EF
         {
             var limits = ageingLimits ?? new int[0];
             var amounts = new double[limits.Length + 1];
-            foreach (var bill in oDbContext.Tran3Set.Where(t => t.Date <= toDate).ToList().GroupBy(t => new { t.MasterCode1, t.RefCode }))
+            foreach (var bill in oDbContext.Tran3Set.Where(t => t.Date <= toDate && t.RecType < InvoiceRepository.REF_CHALLAN).ToList().GroupBy(t => new { t.MasterCode1, t.RefCode }))
             {
                 double bal = bill.Sum(t => t.Value1);
                 if (areReceivables ? bal <= 0 : bal >= 0) continue;

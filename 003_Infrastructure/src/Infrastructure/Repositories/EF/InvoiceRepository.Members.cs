@@ -276,12 +276,13 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Deletes the voucher with its lines, bill references, other info and kept details (see
-        /// canBeDeleted).
+        /// canBeDeleted); what it took of orders, quotations and challans is pending again.
         /// </summary>
         public bool delete(long vchCode, int vchType, ref string errorMessage)
         {
             if (!canBeDeleted(vchCode, vchType, ref errorMessage)) return false;
             int code = (int)vchCode;
+            var taken = itemRefsOf(code).Select(t => t.RefCode).ToList();
             foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran2Set.Remove(t);
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
             foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
@@ -289,6 +290,7 @@ namespace Infrastructure.Repositories.EF
             foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
             oDbcontext.Tran1Set.Remove(header(code));
             oDbcontext.SaveChanges();
+            syncPendingQty(taken);
             return true;
         }
 

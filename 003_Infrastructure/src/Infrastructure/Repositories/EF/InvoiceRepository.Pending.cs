@@ -51,35 +51,11 @@ namespace Infrastructure.Repositories.EF
         public bool ifBlankPortAddressExist(string cacheKey)
             => throw new NotSupportedException(notInModel(nameof(ifBlankPortAddressExist)));
 
-        public PendingVchItemResult getPenOrderItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "")
-            => throw new NotSupportedException(notInModel(nameof(getPenOrderItemsInVch)));
-
-        public PendingVchItemResult getPenChallanItemsInVch(long partyCode, int vchType, long vchCode = 0L, string refNo = "", DateTime? vchDate = default, string filterText = "", string sortField = "")
-            => throw new NotSupportedException(notInModel(nameof(getPenChallanItemsInVch)));
-
-        public PendingVchItemResult getPenQtnItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "")
-            => throw new NotSupportedException(notInModel(nameof(getPenQtnItemsInVch)));
-
         public string getTran3RefNo(int vchType, long vchCode, long itemCode, long refCode)
             => throw new NotSupportedException(notInModel(nameof(getTran3RefNo)));
 
         public string getItemDataArrXML(long vchCode, int vchType)
             => throw new NotSupportedException(notInModel(nameof(getItemDataArrXML)));
-
-        public List<ReferenceDTO> getPendingRefs(int refType, int vchType, long partyCode, long itemCode, long exclVchCode = 0L, DateTime? tillDate = default, long mcCode = 0L, long refCode = 0L)
-            => throw new NotSupportedException(notInModel(nameof(getPendingRefs)));
-
-        public long getMaxRefCode(int refType, long partyCode, long itemCode)
-            => throw new NotSupportedException(notInModel(nameof(getMaxRefCode)));
-
-        public double getRefPrice(long refCode, int vchType, long itemCode, long partyCode)
-            => throw new NotSupportedException(notInModel(nameof(getRefPrice)));
-
-        public void getRefBalances(long refCode, int vchType, long itemCode, long exclVchCode, ref double qty, ref double altQty, ref double amount)
-            => throw new NotSupportedException(notInModel(nameof(getRefBalances)));
-
-        public void getRefBalancesByRefCode(long refCode, ref double qty, ref double altQty, ref double amount, long exclVchCode = 0L)
-            => throw new NotSupportedException(notInModel(nameof(getRefBalancesByRefCode)));
 
         public double getItemTaxCategoryforSaletype(long itemCode, DateTime date, ref double taxRate, ref double addTaxRate, ref double cessRate, ref double surcharge)
             => throw new NotSupportedException(notInModel(nameof(getItemTaxCategoryforSaletype)));
@@ -99,32 +75,14 @@ namespace Infrastructure.Repositories.EF
         public InvoiceDTO getVchRefData(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getVchRefData)));
 
-        public List<ReferenceDTO> GetPendingReferences(long accCode, double amount, DateTime? tillDate = default, long exclVchCode = 0L, long refCode = 0L, long groupCode = 0L, bool includeAll = false)
-            => throw new NotSupportedException(notInModel(nameof(GetPendingReferences)));
-
-        public bool NewRefExist(int refType, long accCode, long exclVchCode, string refNo, out long refCode, out int vchType, out DateTime refDate, out string narration)
-            => throw new NotSupportedException(notInModel(nameof(NewRefExist)));
-
-        public long GetNewRefCodeFromRefNo(int refType, long accCode, long exclVchCode, string refNo)
-            => throw new NotSupportedException(notInModel(nameof(GetNewRefCodeFromRefNo)));
-
-        public void GetRefGrpNarrationFromRefcode(long refCode, out long groupCode, out string narration)
-            => throw new NotSupportedException(notInModel(nameof(GetRefGrpNarrationFromRefcode)));
-
         public void AddToHelp2(long code, int helpType, string text)
             => throw new NotSupportedException(notInModel(nameof(AddToHelp2)));
 
         public short getITCClaimedStatus(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getITCClaimedStatus)));
 
-        public bool checkIfOrderAdjustmentExist(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(checkIfOrderAdjustmentExist)));
-
         public bool checkIfOrderAdjustmentExistInNextFY(List<string> refNos)
             => throw new NotSupportedException(notInModel(nameof(checkIfOrderAdjustmentExistInNextFY)));
-
-        public bool checkIfChallanAdjustmentExist(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(checkIfChallanAdjustmentExist)));
 
         public bool checkIfChallanAdjustmentExistInNextFY(List<string> refNos, long partyCode)
             => throw new NotSupportedException(notInModel(nameof(checkIfChallanAdjustmentExistInNextFY)));
@@ -261,56 +219,14 @@ namespace Infrastructure.Repositories.EF
         public bool docEnabled(long docCode)
             => throw new NotSupportedException(notInModel(nameof(docEnabled)));
 
-        public List<ReferenceDTO> getPendingOrderRefCol(DateTime date, int seriesCode, int vchType, long partyCode, long itemCode, int orderType, int salesType, long exclVchCode, int consignOption, int status)
-            => throw new NotSupportedException(notInModel(nameof(getPendingOrderRefCol)));
-
-        public bool ifCancelRefExist(long vchCode, ref double salesAmount, ref double taxAmount)
-            => throw new NotSupportedException(notInModel(nameof(ifCancelRefExist)));
-
-        public bool getCancelRefDateNarration(long vchCode, out DateTime opDate, out string narration)
-            => throw new NotSupportedException(notInModel(nameof(getCancelRefDateNarration)));
-
-        public bool saveCanceledRef(ReferenceDTO cancelRef)
-            => throw new NotSupportedException(notInModel(nameof(saveCanceledRef)));
-
         public long getMCCodePriceForNewRefs(long refCode, ref double salesAmount, ref double taxAmount)
             => throw new NotSupportedException(notInModel(nameof(getMCCodePriceForNewRefs)));
-
-        public DateTime getRefLastDate(long refCode)
-            => throw new NotSupportedException(notInModel(nameof(getRefLastDate)));
-
-        public int getVchTypeFromRefCode(long refCode)
-            => throw new NotSupportedException(notInModel(nameof(getVchTypeFromRefCode)));
-
-        public void getNewRefNoDate(long refCode, out string refNo, out DateTime opDate)
-            => throw new NotSupportedException(notInModel(nameof(getNewRefNoDate)));
-
-        public double getCancelRefQtyForRefCode(long refCode, ref double qty)
-            => throw new NotSupportedException(notInModel(nameof(getCancelRefQtyForRefCode)));
 
         public bool checkIfParameterExistForReference(long refCode)
             => throw new NotSupportedException(notInModel(nameof(checkIfParameterExistForReference)));
 
-        public double getParamRefBalances(long refCode, long itemCode, string param1, string param2, string param3, string param4, string param5, ref double qty, double price)
-            => throw new NotSupportedException(notInModel(nameof(getParamRefBalances)));
-
-        public int getParamVchTypeFromVchCode(long vchCode, int vchType, string param1, string param2, string param3, string param4, string param5)
-            => throw new NotSupportedException(notInModel(nameof(getParamVchTypeFromVchCode)));
-
-        public MultiParamStockDataDTO getCanceledParamRefDetails(long refCode, int vchType, string param1, string param2, string param3, string param4, string param5, double qty)
-            => throw new NotSupportedException(notInModel(nameof(getCanceledParamRefDetails)));
-
-        public MultiParamStockDataDTO getParamRefDets(long refCode, int vchType, string param1, string param2, string param3, string param4, string param5, int index, double qty)
-            => throw new NotSupportedException(notInModel(nameof(getParamRefDets)));
-
         public bool saveCanceledParamRef(MultiParamStockDataDTO cancelRef)
             => throw new NotSupportedException(notInModel(nameof(saveCanceledParamRef)));
-
-        public bool saveCanceledRefCom(ReferenceDTO cancelRef)
-            => throw new NotSupportedException(notInModel(nameof(saveCanceledRefCom)));
-
-        public bool saveCanceledParamRefCom(MultiParamStockDataDTO cancelRef)
-            => throw new NotSupportedException(notInModel(nameof(saveCanceledParamRefCom)));
 
         public bool getBSDefValTaggedWithParty(long partyCode, long accCode, long itemCode, out double defaultValue, out bool found, int vchType, int fyCode)
             => throw new NotSupportedException(notInModel(nameof(getBSDefValTaggedWithParty)));

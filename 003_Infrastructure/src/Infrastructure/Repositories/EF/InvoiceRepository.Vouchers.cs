@@ -28,7 +28,10 @@
 //   keeps it when the voucher is modified; an adjustment carries the code it adjusts), VchCode,
 //   VchType, Date, DueDate, MasterCode1 account, AccSrNo its account line, RecType the reference
 //   kind, Method, No the serial within the voucher, RefNo the reference number, Value1/Value2 the
-//   amounts debit positive (ReferenceDTO keeps debit negative).
+//   amounts debit positive (ReferenceDTO keeps debit negative), MasterCode2 the reference group,
+//   RefNarration; an adjustment given without its code takes the code of its number. The item
+//   references of orders, quotations, indents and challans (and what takes them, InvoiceDTO.AO)
+//   are Tran3 rows too: InvoiceRepository.Refs.cs.
 // - Config rows (Code = the voucher code): RECTYPE_VCH_OTHER_INFO the VchOtherInfoDTO as JSON,
 //   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO).
 using System;
@@ -273,6 +276,7 @@ namespace Infrastructure.Repositories.EF
                     Value1 = c.AmtMainCur, ShortNar = c.ShortNar
                 });
             }
+            missing = missing ?? itemRefsMissing(dto);
             if (missing != null)
             {
                 errorMessage = missing;
@@ -292,6 +296,7 @@ namespace Infrastructure.Repositories.EF
 
             // Now the store: the old lines and references of a modified voucher go first.
             var ownNewRefs = new HashSet<int>();
+            var oldItemRefs = modify ? itemRefsOf(head.VchCode) : new List<Tran3Entity>();
             if (modify)
             {
                 int old = head.VchCode;
@@ -345,18 +350,21 @@ namespace Infrastructure.Repositories.EF
             {
                 int refCode = (int)r.tmpRefCode;
                 if (r.Method == VC.METHOD_NEWREF && !ownNewRefs.Contains(refCode)) refCode = nextRef++;
+                else if (r.Method != VC.METHOD_NEWREF && refCode == 0) refCode = (int)GetNewRefCodeFromRefNo(REF_BILL, acc, 0, r.No);
                 oDbcontext.Tran3Set.Add(new Tran3Entity
                 {
                     RefCode = refCode, VchCode = head.VchCode, VchType = (short)vchType, Date = r.Date == DateTime.MinValue ? dto.Date : r.Date,
                     DueDate = r.DueDate == DateTime.MinValue ? (DateTime?)null : r.DueDate, MasterCode1 = acc, AccSrNo = accSrNo,
                     RecType = (short)(r.tmpRecType != 0 ? r.tmpRecType : 1), TranType = dto.TranType, Method = (short)r.Method, No = ++refNo,
-                    RefNo = r.No, Value1 = -r.Value1, Value2 = -r.Value2
+                    RefNo = r.No, Value1 = -r.Value1, Value2 = -r.Value2, MasterCode2 = (int)r.tmpRefGrpCode, RefNarration = r.RefNarration
                 });
             }
+            var itemRefs = writeItemRefs(head, dto, lines, oldItemRefs, ownNewRefs, ref nextRef, ref refNo);
             if (info != null) putConfig(GSTRepository.RECTYPE_VCH_OTHER_INFO, head.VchCode, info);
             putConfig(GSTRepository.RECTYPE_GST_JV, head.VchCode, dto.GSTInfo);
             putConfig(RECTYPE_VCH_GST_SUM, head.VchCode, dto.VchGstSumAcc);
             oDbcontext.SaveChanges();
+            syncPendingQty(itemRefs.Concat(oldItemRefs.Select(t => t.RefCode)));
             vchCode = head.VchCode;
             return true;
         }
@@ -420,13 +428,14 @@ namespace Infrastructure.Repositories.EF
                     {
                         tmpRefCode = r.RefCode, Method = r.Method, No = r.RefNo ?? "", Date = r.Date, DueDate = r.DueDate ?? r.Date, Value1 = -r.Value1,
                         Value2 = -r.Value2, VchType = r.VchType, SrNo = r.No, tmpRecType = r.RecType, tmpMasterCode1 = r.MasterCode1, tmpVchCode = r.VchCode,
-                        ApprovalStatus = r.ApprovalStatus, TranType = r.TranType
+                        ApprovalStatus = r.ApprovalStatus, TranType = r.TranType, tmpRefGrpCode = r.MasterCode2, RefNarration = r.RefNarration
                     });
                 dto.AccEntries.Add(a);
             }
             foreach (var l in lines.Where(l => bsRecTypes.Contains(l.RecType)))
                 dto.BSDetails.Add(new BSDetail { SrNo = l.SrNo, BSName = getMasterNameByCode(l.MasterCode1 ?? 0), Amt = l.Value1, PercentVal = l.Value2 });
             dto.CCEntries = ccOf(lines.Where(l => l.RecType == T2_CC_DATA));
+            dto.AO = itemRefsDto(t.VchCode);
             return dto;
         }
 
@@ -524,8 +533,9 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Cancels the voucher: its lines move to the cancelled record types (out of balances and
-        /// stock), its bill references go, and the reason becomes its narration. Refused when it is
-        /// cancelled already or another voucher adjusts a reference it created.
+        /// stock), its bill references go (what it took of orders and challans is pending again), and
+        /// the reason becomes its narration. Refused when it is cancelled already or another voucher
+        /// adjusts a reference it created.
         /// </summary>
         public bool cancelInvoice(long vchCode, string reason, ref string errorMessage)
         {
@@ -542,6 +552,7 @@ namespace Infrastructure.Repositories.EF
                 return false;
             }
             var rows = oDbcontext.Tran2Set.Where(t => t.VchCode == head.VchCode).ToList();
+            var taken = itemRefsOf(head.VchCode).Select(t => t.RefCode).ToList();
             foreach (var r in rows) oDbcontext.Tran2Set.Remove(r);
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == head.VchCode).ToList()) oDbcontext.Tran3Set.Remove(t);
             oDbcontext.SaveChanges();
@@ -554,6 +565,7 @@ namespace Infrastructure.Repositories.EF
             head.Narration = reason ?? "";
             head.VchStamp++;
             oDbcontext.SaveChanges();
+            syncPendingQty(taken);
             return true;
         }
 

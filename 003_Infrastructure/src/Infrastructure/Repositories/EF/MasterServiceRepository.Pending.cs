@@ -417,7 +417,4 @@ public partial class MasterServiceRepository
 
     public void saveMasterMapping(string externalName, long mastCode, string mastName, int mastType)
         => throw new NotSupportedException(notInModel(nameof(saveMasterMapping)));
-
-    public void updateReconStatusInLedger(bool reconciled, string remarks, long vchCode, int ledType, int tableNo, DateTime revDate)
-        => throw new NotSupportedException(notInModel(nameof(updateReconStatusInLedger)));
 }
