@@ -137,6 +137,18 @@ namespace Tests.Vouchers
         }
 
         [Fact]
+        public void PdcRetainOptions_ReadBackWhereTheyAreSaved()
+        {
+            // frmPDC saves Save PDC Date, Chq Rcvd Date and Retain Voucher Date, and reads them back on opening.
+            var config = new MastConfigService(new MastConfigRepository(db));
+            config.LoadRetainPDCDateForVch(out bool pdcDate, out bool rcvdDate, out bool vchDate);
+            Assert.Equal((false, false, false), (pdcDate, rcvdDate, vchDate));
+            config.SaveRetainPDCDateForVch(true, false, true);
+            config.LoadRetainPDCDateForVch(out pdcDate, out rcvdDate, out vchDate);
+            Assert.Equal((true, false, true), (pdcDate, rcvdDate, vchDate));
+        }
+
+        [Fact]
         public void ReconciledBankLine_KeepsItsDate_UntilUnreconciled()
         {
             long code = save(vch(14, "R-2", ("State Bank", 1, 500, null), ("Ravi Traders", 2, 500, null)));

@@ -849,27 +849,17 @@ namespace Presentation.ViewModels
         {
             try
             {
-                // Call BusyObj.LoadRetainPDCDateForVch with two ByRef arguments
-                var methodArgs = new object[] { 0, 0 };
-                var param = new System.Reflection.ParameterModifier(2);
-                // Both slots must be ByRef or the values written back are lost and the last two
-                // options would read as "N".
-                param[0] = true; // mark first two (0 and 1) as ByRef
-                param[1] = true;
-                object obj = Controller.BusyObjects.BusyObj.os1;
-                // The return value maps to Save PDC Date, and the two ByRef slots map to Chq Rcvd
-                // Date and Retain Voucher Date. Non-zero means "Y".
-                int res = Convert.ToInt32(obj.GetType().InvokeMember("LoadRetainPDCDateForVch", System.Reflection.BindingFlags.InvokeMethod, null, obj, methodArgs, new[] { param }, null, null));
-                int d1 = Convert.ToInt32(methodArgs[0]);
-                int d2 = Convert.ToInt32(methodArgs[1]);
+                // Read where saveRetainPDCDateForVch saves them: Save PDC Date, Chq Rcvd Date and
+                // Retain Voucher Date, in that order.
+                new MastConfigService().LoadRetainPDCDateForVch(out bool res, out bool d1, out bool d2);
 
-                SavePdcDateInNarration = (res != 0) ? "Y" : "N";
-                SaveChqRcvdDateInNarration = (d1 != 0) ? "Y" : "N";
-                RetainVoucherDate = (d2 != 0) ? "Y" : "N";
+                SavePdcDateInNarration = res ? "Y" : "N";
+                SaveChqRcvdDateInNarration = d1 ? "Y" : "N";
+                RetainVoucherDate = d2 ? "Y" : "N";
             }
             catch
             {
-                // If method not available, default to N
+                // If they cannot be read, default to N
             }
         }
 

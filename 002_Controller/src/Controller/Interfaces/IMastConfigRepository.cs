@@ -29,5 +29,10 @@ namespace Controller.Interfaces
         /// voucher.
         /// </summary>
         void SaveRetainPDCDateForVch(bool maintainPDC, bool reIssue, bool IsDefault);
+
+        /// <summary>
+        /// The three flags as SaveRetainPDCDateForVch last saved them (all false when never saved).
+        /// </summary>
+        void LoadRetainPDCDateForVch(out bool maintainPDC, out bool reIssue, out bool IsDefault);
     }
 }

@@ -85,5 +85,6 @@ namespace Controller.Services
         public bool HasOptionalFields(int vchType) => Repo.HasOptionalFields(vchType);
         public void SaveActionData(int vchType, bool actionData) => Repo.SaveActionData(vchType, actionData);
         public void SaveRetainPDCDateForVch(bool maintainPDC, bool reIssue, bool IsDefault) => Repo.SaveRetainPDCDateForVch(maintainPDC, reIssue, IsDefault);
+        public void LoadRetainPDCDateForVch(out bool maintainPDC, out bool reIssue, out bool IsDefault) => Repo.LoadRetainPDCDateForVch(out maintainPDC, out reIssue, out IsDefault);
     }
 }

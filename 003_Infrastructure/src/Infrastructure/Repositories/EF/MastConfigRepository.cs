@@ -125,4 +125,12 @@ public class MastConfigRepository : IMastConfigRepository
         else r.Value = json;
         oDbcontext.SaveChanges();
     }
+
+    public void LoadRetainPDCDateForVch(out bool maintainPDC, out bool reIssue, out bool IsDefault)
+    {
+        var flags = Newtonsoft.Json.Linq.JObject.Parse(row(RECTYPE_PDC_FLAGS, 0)?.Value ?? "{}");
+        maintainPDC = (bool?)flags["maintainPDC"] ?? false;
+        reIssue = (bool?)flags["reIssue"] ?? false;
+        IsDefault = (bool?)flags["IsDefault"] ?? false;
+    }
 }
