@@ -72,31 +72,40 @@ namespace Tests.Vouchers
         public void SaleWithNewReference_ReceiptAdjustsIt_NoLongerPending()
         {
             var refs = new BillReferenceService(ServiceRegistry.Resolve<IInvoiceRepository>());
-            // The bill-by-bill popup gives the debit of the sale negative.
-            var sale = vch(9, "S-1", ("Ravi Traders", 1, 1180, new ReferenceDTO { Method = 1, No = "S-1", Value1 = -1180, tmpRecType = 1, DueDate = day.AddDays(30) }),
-                ("Sales", 2, 1180, null));
+            // The sale as the invoice screen gives it (no account lines), its party kept bill by bill: the
+            // invoice makes its default reference under its number.
+            db.ConfigSet.Add(new ConfigEntity { RecType = AccountRepository.RECTYPE_ACCOUNT_DTO, Code = 11, Value = "{\"BillByBillBalancing\":true}" });
+            var sale = vch(9, "S-1");
             sale.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 10, Price = 118, Amt = 1180 });
-            long saleCode = save(sale);
+            bool billByBill = CompSettings.BillByBill;
+            CompSettings.BillByBill = true;
+            try
+            {
+                long saleCode = save(sale);
 
-            // A receipt's credit line is offered the party's debit bills, not its credit ones.
-            var pending = refs.GetPendingReferencesForDisplay(11, 1, null, 0, 0, 0, false);
-            var bill = pending.Single().reference;
-            Assert.Equal(("S-1", -1180.0, day.AddDays(30)), (bill.No, bill.tmpBalance1, bill.DueDate));
-            Assert.EndsWith(" Dr, Due on " + day.AddDays(30).ToString("dd-MM-yyyy"), pending.Single().displayText);
-            Assert.Empty(refs.GetPendingReferencesForDisplay(11, -1, null, 0, 0, 0, false));
-            Assert.True(refs.NewRefExist(1, 11, 0, " s-1 ", out long madeBy, out int type, out _, out string vchNo));
-            Assert.Equal((saleCode, 9, "S-1"), (madeBy, type, vchNo));
+                // A receipt's credit line is offered the party's debit bills, not its credit ones.
+                var pending = refs.GetPendingReferencesForDisplay(11, 1, null, 0, 0, 0, false);
+                var bill = pending.Single().reference;
+                Assert.Equal(("S-1", -1180.0, day), (bill.No, bill.tmpBalance1, bill.DueDate));
+                Assert.EndsWith(" Dr, Due on " + day.ToString("dd-MM-yyyy"), pending.Single().displayText);
+                Assert.Empty(refs.GetPendingReferencesForDisplay(11, -1, null, 0, 0, 0, false));
+                Assert.True(refs.NewRefExist(1, 11, 0, " s-1 ", out long madeBy, out int type, out _, out string vchNo));
+                Assert.Equal((saleCode, 9, "S-1"), (madeBy, type, vchNo));
 
-            // The popup's adjustment names the bill by its number only.
-            save(vch(14, "R-1", ("Cash", 1, 1180, null), ("Ravi Traders", 2, 1180, new ReferenceDTO { Method = 2, No = "S-1", Value1 = 1180, tmpRecType = 1 })));
+                // The popup's adjustment names the bill by its number only.
+                save(vch(14, "R-1", ("Cash", 1, 1180, null), ("Ravi Traders", 2, 1180, new ReferenceDTO { Method = 2, No = "S-1", Value1 = 1180, tmpRecType = 1 })));
 
-            Assert.Empty(refs.GetPendingReferencesForDisplay(11, 1, null, 0, 0, 0, false));
-            double qty = 0, alt = 0, amount = 0;
-            ServiceRegistry.Resolve<IInvoiceRepository>().getRefBalancesByRefCode(bill.tmpRefCode, ref qty, ref alt, ref amount);
-            Assert.Equal(0, qty);
-            // The sale can no longer go while the receipt adjusts its bill.
-            string err = "";
-            Assert.False(service.delete(saleCode, 9, ref err));
+                Assert.Empty(refs.GetPendingReferencesForDisplay(11, 1, null, 0, 0, 0, false));
+                double qty = 0, alt = 0, amount = 0;
+                ServiceRegistry.Resolve<IInvoiceRepository>().getRefBalancesByRefCode(bill.tmpRefCode, ref qty, ref alt, ref amount);
+                Assert.Equal(0, qty);
+                // Modified, the sale keeps its bill (and the receipt's adjustment of it); it can no longer go.
+                string err = "";
+                Assert.True(service.createInvoice(sale, ref err, true, 5, ref saleCode), err);
+                Assert.Empty(refs.GetPendingReferencesForDisplay(11, 1, null, 0, 0, 0, false));
+                Assert.False(service.delete(saleCode, 9, ref err));
+            }
+            finally { CompSettings.BillByBill = billByBill; }
         }
 
         [Fact]

@@ -133,7 +133,8 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// The bill references of the voucher for the account (all accounts when 0; only refCode when given).
+        /// The bill references of the voucher for the account (all accounts when 0; only refCode when given),
+        /// amounts in ReferenceDTO's sign (debit negative), as the bill-by-bill popup sets them against its balances.
         /// </summary>
         public List<ReferenceDTO> getVoucherAccRefs(long vchCode, long accCode, long refCode)
         {
@@ -141,7 +142,7 @@ namespace Infrastructure.Repositories.EF
             return oDbcontext.Tran3Set.Where(t => t.VchCode == vch && (acc == 0 || t.MasterCode1 == acc) && (rc == 0 || t.RefCode == rc)).ToList()
                 .Select(t => new ReferenceDTO
                 {
-                    tmpRefCode = t.RefCode, Method = t.Method, Date = t.Date, DueDate = t.DueDate ?? t.Date, Value1 = t.Value1, Value2 = t.Value2,
+                    tmpRefCode = t.RefCode, Method = t.Method, Date = t.Date, DueDate = t.DueDate ?? t.Date, Value1 = -t.Value1, Value2 = -t.Value2,
                     VchType = t.VchType, No = t.RefNo ?? t.No.ToString(), tmpMasterCode1 = t.MasterCode1, ApprovalStatus = t.ApprovalStatus, TranType = t.TranType
                 }).ToList();
         }

@@ -302,6 +302,18 @@ namespace Infrastructure.Repositories.EF
         public PendingVchItemResult getPenQtnItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "")
             => pendingItems(REF_QUOTATION, partyCode, vchCode, refNo, seriesCode, vchType, vchDate, filterText, sortField);
 
+        /// <summary>Whether the account's record (as the account screen saved it) keeps its balance bill by bill.</summary>
+        private bool keptBillByBill(int accCode)
+        {
+            string json = configRow(AccountRepository.RECTYPE_ACCOUNT_DTO, accCode)?.Value;
+            return !string.IsNullOrEmpty(json) && ((bool?)Newtonsoft.Json.Linq.JObject.Parse(json)["BillByBillBalancing"] ?? false);
+        }
+
+        /// <summary>The code of the new bill reference the voucher made for the account; 0 when none.</summary>
+        private int defaultRefOf(int vchCode, int accCode)
+            => oDbcontext.Tran3Set.Where(t => t.VchCode == vchCode && t.Method == VC.METHOD_NEWREF && t.RecType == REF_BILL && t.MasterCode1 == accCode)
+                .Select(t => t.RefCode).FirstOrDefault();
+
         /// <summary>The item references the voucher made or took (before it is changed or removed).</summary>
         private List<Tran3Entity> itemRefsOf(int vchCode)
             => oDbcontext.Tran3Set.Where(t => t.VchCode == vchCode && t.RecType >= REF_CHALLAN).ToList();

@@ -290,6 +290,11 @@ namespace Infrastructure.Repositories.EF
             {
                 double partySide = vchType == VC.SALE || vchType == VC.PURCHASE_RETURN ? 1 : -1;
                 lines.Add(new Tran2Entity { RecType = accRecType, SrNo = ++accSr, MasterCode1 = party, Value1 = partySide * amountOfVch });
+                // A party kept bill by bill gets the invoice's default reference: a new one under its number
+                // (the code it had when the invoice is modified).
+                if (!cancelled && Controller.Constants.CompSettings.BillByBill && keptBillByBill(party))
+                    refs.Add((new ReferenceDTO { Method = VC.METHOD_NEWREF, No = vchNo, Date = dto.Date, Value1 = -partySide * amountOfVch, tmpRecType = REF_BILL,
+                        tmpRefCode = modify ? defaultRefOf(head.VchCode, party) : 0 }, party, accSr));
                 if (second > 0) lines.Add(new Tran2Entity { RecType = accRecType, SrNo = ++accSr, MasterCode1 = second, Value1 = -partySide * amountOfVch });
             }
             if (party == 0) party = lines.Where(l => l.RecType == accRecType).Select(l => l.MasterCode1 ?? 0).FirstOrDefault();
