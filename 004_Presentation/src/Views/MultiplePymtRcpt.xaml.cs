@@ -20,7 +20,8 @@ namespace Presentation.Views
     /// moves down to the data stage (▼) and is opened again with ▲; Browse picks the statement file. Load reads
     /// the statement (Excel or Google sheet) through the chosen bank format's columns into the grid, where each
     /// row's account can be typed or mapped (Mapped Accounts); Save makes a receipt for each deposit and a
-    /// payment for each withdrawal against the bank, in the chosen series; Configure Format opens the formats.
+    /// payment for each withdrawal against the bank, in the chosen series (with Bill Ref. FIFO adjusting the
+    /// account's oldest bills); Configure Format opens the formats.
     /// </summary>
     public partial class MultiplePymtRcpt : Page
     {
@@ -173,6 +174,23 @@ namespace Presentation.Views
             PopupService.Instance.Show(page);
         }
 
+        /// <summary>
+        /// Bill Ref. FIFO: the account's line adjusts its pending bills oldest first (a receipt's credit its
+        /// debit bills, side 1; a payment's debit its credit bills, side -1); what is left stays on account.
+        /// </summary>
+        private static void adjustOldestBills(AccDetail line, int side, DateTime date)
+        {
+            double left = line.AmtMainCur;
+            var refs = new BillReferenceService(Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IInvoiceRepository>());
+            foreach (var (bill, _) in refs.GetPendingReferencesForDisplay(CommonFnc.masterName2Code(line.AccountName, 2), side, null, 0, 0, 0, false))
+            {
+                if (left <= VoucherConstants.ZERO_VAL) break;
+                double take = Math.Min(left, Math.Abs(bill.tmpBalance1));
+                line.BillRefs.Add(new ReferenceDTO { Method = VoucherConstants.METHOD_ADJUSTMENT, No = bill.No, tmpRefCode = bill.tmpRefCode, Date = date, Value1 = side * take, tmpRecType = 1 });
+                left -= take;
+            }
+        }
+
         /// <summary>A receipt for each deposit, a payment for each withdrawal, against the bank; the rows saved leave the grid.</summary>
         private void save()
         {
@@ -197,7 +215,9 @@ namespace Presentation.Views
                     VchNo = row.VchNo ?? "", Date = row.Date, ShortNar = row.Narration
                 };
                 dto.AccEntries.Add(new AccDetail { AccountName = vm.SelectedBank, AmountType = receipt ? VoucherConstants.DEBIT : VoucherConstants.CREDIT, AmtMainCur = value, ShortNar = row.Narration, InstrumentNo = row.InstrumentNo });
-                dto.AccEntries.Add(new AccDetail { AccountName = row.Account.Trim(), AmountType = receipt ? VoucherConstants.CREDIT : VoucherConstants.DEBIT, AmtMainCur = value, ShortNar = row.Narration });
+                var party = new AccDetail { AccountName = row.Account.Trim(), AmountType = receipt ? VoucherConstants.CREDIT : VoucherConstants.DEBIT, AmtMainCur = value, ShortNar = row.Narration };
+                if (vm.BillRefFIFO) adjustOldestBills(party, receipt ? 1 : -1, row.Date);
+                dto.AccEntries.Add(party);
                 string err = "";
                 long code = 0;
                 if (invoices.createInvoice(dto, ref err, false, 0, ref code))
