@@ -133,7 +133,8 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// The bill references of the voucher for the account (all accounts when 0; only refCode when given).
+        /// The bill references of the voucher for the account (all accounts when 0; only refCode when given),
+        /// amounts in ReferenceDTO's sign (debit negative), as the bill-by-bill popup sets them against its balances.
         /// </summary>
         public List<ReferenceDTO> getVoucherAccRefs(long vchCode, long accCode, long refCode)
         {
@@ -141,7 +142,7 @@ namespace Infrastructure.Repositories.EF
             return oDbcontext.Tran3Set.Where(t => t.VchCode == vch && (acc == 0 || t.MasterCode1 == acc) && (rc == 0 || t.RefCode == rc)).ToList()
                 .Select(t => new ReferenceDTO
                 {
-                    tmpRefCode = t.RefCode, Method = t.Method, Date = t.Date, DueDate = t.DueDate ?? t.Date, Value1 = t.Value1, Value2 = t.Value2,
+                    tmpRefCode = t.RefCode, Method = t.Method, Date = t.Date, DueDate = t.DueDate ?? t.Date, Value1 = -t.Value1, Value2 = -t.Value2,
                     VchType = t.VchType, No = t.RefNo ?? t.No.ToString(), tmpMasterCode1 = t.MasterCode1, ApprovalStatus = t.ApprovalStatus, TranType = t.TranType
                 }).ToList();
         }
@@ -276,12 +277,14 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Deletes the voucher with its lines, bill references, serial numbers, parameter rows, other
-        /// info, kept details and billing details (see canBeDeleted).
+        /// info, kept details and billing details (see canBeDeleted); what it took of orders,
+        /// quotations and challans is pending again.
         /// </summary>
         public bool delete(long vchCode, int vchType, ref string errorMessage)
         {
             if (!canBeDeleted(vchCode, vchType, ref errorMessage)) return false;
             int code = (int)vchCode;
+            var taken = itemRefsOf(code).Select(t => t.RefCode).ToList();
             foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran2Set.Remove(t);
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
             removeItemStockDetails(code);
@@ -291,6 +294,7 @@ namespace Infrastructure.Repositories.EF
             foreach (var b in oDbcontext.BillingDetSet.Where(b => b.VchCode == code).ToList()) oDbcontext.BillingDetSet.Remove(b);
             oDbcontext.Tran1Set.Remove(header(code));
             oDbcontext.SaveChanges();
+            syncPendingQty(taken);
             return true;
         }
 
