@@ -5,7 +5,8 @@
 // XMPP user sent (and, for the Controller's reports, gives a screen report's recordset: none, as it keeps no data).
 // The other members the Controller and the WPF program call late-bound (company/year housekeeping, user logs,
 // mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false; only
-// DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore).
+// DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore),
+// and SaveGSTReturnFiles hands the GST return files it is given to the store the program set (GSTReturnFileStore).
 // The stand-in keeps no accounting data: it records each received message as one line
 // "CompCode|FinYear|Flag|Message" in XMPPMessages.txt in the engine folder (BusyMagicPath) of the open company.
 // As in the engine, the open company belongs to the calling thread; a missing data folder or a message with no
@@ -112,10 +113,31 @@ namespace BusyEngine.BM2L
             return false;
         }
 
-        /// <summary>Stores downloaded GST return files; the stand-in stores nothing: { false }.</summary>
-        public object[] SaveGSTReturnFiles(object fileTypes, object fileNames, object recType, object autoDownloaded, object p5, object p6)
+        /// <summary>
+        /// Where the GST return files handed to SaveGSTReturnFiles are kept: the engine writes them into the open
+        /// company's data, so the program that opens a company hands in its store (record type, financial month,
+        /// downloaded automatically, file text; true when kept). None set: nothing is kept.
+        /// </summary>
+        public static Func<int, int, bool, string, bool> GSTReturnFileStore;
+
+        /// <summary>
+        /// Keeps GST return files: finMonths[i] is the financial month of files[i], the portal's JSON itself or
+        /// (a file the user saved) the path of a JSON file. { kept, 0, 0 }: the return's figures the engine
+        /// works out from a file are not worked out here.
+        /// </summary>
+        public object[] SaveGSTReturnFiles(object finMonths, object files, object recType, object autoDownloaded, object quarterly, object gspCode, object b2bSection = null)
         {
-            return new object[] { false };
+            var store = GSTReturnFileStore;
+            var months = finMonths as System.Collections.IList;
+            var texts = files as System.Collections.IList;
+            bool kept = store != null && months != null && texts != null && months.Count > 0 && months.Count == texts.Count;
+            for (int i = 0; kept && i < months.Count; i++)
+            {
+                string text = Convert.ToString(texts[i]) ?? "";
+                if (!text.TrimStart().StartsWith("{") && !text.TrimStart().StartsWith("[") && File.Exists(text)) text = File.ReadAllText(text);
+                kept = store(Convert.ToInt32(recType), Convert.ToInt32(months[i]), Convert.ToBoolean(autoDownloaded), text);
+            }
+            return new object[] { kept, 0.0, 0.0 };
         }
     }
 

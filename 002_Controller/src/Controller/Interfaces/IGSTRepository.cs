@@ -184,7 +184,7 @@ public interface IGSTRepository
 	bool checkIfGSTR1Saved(string gstin, List<int> months, bool isAmendment);
 
 	/// <summary>
-	/// Returns the voucher type and gives out the voucher number.
+	/// Returns the voucher type and gives out why it cannot (empty when the voucher exists).
 	/// </summary>
 	int getVchTypeFromVchCode(long vchCode, out string vchNo);
 

@@ -65,7 +65,10 @@ namespace Infrastructure.Initializer
             // Likewise InvoiceRepository.Pending.cs.
             ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(context));
             // Likewise GSTRepository.Pending.cs.
-            ServiceRegistry.Register<IGSTRepository>(new GSTRepository(context, masterServiceRepository, new AccountRepository(context)));
+            var gstRepository = new GSTRepository(context, masterServiceRepository, new AccountRepository(context));
+            ServiceRegistry.Register<IGSTRepository>(gstRepository);
+            // The GST return files the engine is handed go into this company's data (the engine's stand-in hands them on).
+            BusyEngine.BM2L.CFixedInterface1.GSTReturnFileStore = gstRepository.saveGSTReturnFile;
             ServiceRegistry.Register<IImageRepository>(new ImageRepository(context));
             ServiceRegistry.Register<IUserControlRepository>(new UserControlRepository(context));
             ServiceRegistry.Register<IUserLogRepository>(new UserLogRepository(context));

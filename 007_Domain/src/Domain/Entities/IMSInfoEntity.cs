@@ -102,5 +102,16 @@ namespace Domain.Entities
         public DateTime CreatedOn { get => createdOn; set => createdOn = value; }
         public DateTime ModifiedOn { get => modifiedOn; set => modifiedOn = value; }
         public string Notes { get => notes; set => notes = value; }
+
+
+        // The IMS action taken on one invoice of the company (GSTRepository.ITC.cs): the buyer (the company's
+        // GSTIN), the supplier's GSTIN, the invoice or note number, its IMS section (1 B2B .. 8 ECOMA), the
+        // action code (A, P, R, N) and the financial month of its return period (0 when not known).
+        public string BuyerGstin { get; set; }
+        public string PartyGstin { get; set; }
+        public string InvoiceNo { get; set; }
+        public short Section { get; set; }
+        public string Action { get; set; }
+        public short ReturnMonth { get; set; }
     }
 }

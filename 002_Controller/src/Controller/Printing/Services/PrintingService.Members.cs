@@ -24,7 +24,16 @@ namespace Controller.Printing.Services
         public bool checkIfStdFormatExisits(int repId) => printRepository.checkIfStdFormatExisits(repId);
         public bool checkIfAnyStdFormatExist() => printRepository.checkIfAnyStdFormatExist();
         public void saveDocCopyConfiguration(ConfigEntity configEntity) => printRepository.saveDocCopyConfiguration(configEntity);
-        public bool getLandscapeMode(int vchCode, ref bool isLandscape) => printRepository.getLandscapeMode(vchCode, ref isLandscape);
+        /// <summary>
+        /// The landscape mode saved for the print report (false when none); notFound is true when none is saved.
+        /// </summary>
+        public bool getLandscapeMode(int repId, ref bool notFound)
+        {
+            bool isLandscape = false;
+            notFound = !printRepository.getLandscapeMode(repId, ref isLandscape);
+            return isLandscape;
+        }
+
         public void saveLandscapeMode(int repId, bool isLandscape, bool isNewConfigSet = false, bool isReset = false) => printRepository.saveLandscapeMode(isLandscape, repId, isNewConfigSet, isReset);
     }
 }

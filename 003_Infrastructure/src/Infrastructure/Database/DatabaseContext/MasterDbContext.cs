@@ -159,6 +159,10 @@ namespace Infrastructure.Database.DatabaseContext
             // Saved listing filters: one row per screen, voucher type and creator.
             { typeof(MastVchListingFiltersEntity), new[] { "ScreenType", "VoucherType", "CreatedByType", "UserCode" } },
             { typeof(UserPreferences1Entity), new[] { "Setting1", "Setting2", "Setting3", "Setting4", "Setting5", "Setting6" } },
+            // A saved GST return file: its return, source and financial month (GSTRepository.Returns.cs).
+            { typeof(GSTR2AInfoEntity), new[] { "EntryType", "SourceType", "ExtTransId" } },
+            // An invoice's IMS action: the buyer, supplier, invoice and section (GSTRepository.ITC.cs).
+            { typeof(IMSInfoEntity), new[] { "BuyerGstin", "PartyGstin", "InvoiceNo", "Section" } },
         };
 
         private static bool HasConventionKey(Type type)

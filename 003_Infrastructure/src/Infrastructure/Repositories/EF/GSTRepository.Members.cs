@@ -131,10 +131,11 @@ namespace Infrastructure.Repositories.EF
 
         public int getVchAccCode(long vchCode) => header(vchCode)?.MasterCode1 ?? 0;
 
-        public int getVchTypeFromVchCode(long vchCode, out string vchNo)
+        /// <summary>The voucher's type; errorMessage is "" when the voucher exists, else why there is none.</summary>
+        public int getVchTypeFromVchCode(long vchCode, out string errorMessage)
         {
             var vch = header(vchCode);
-            vchNo = vch?.VchNo ?? "";
+            errorMessage = vch == null ? "Voucher not found." : "";
             return vch?.VchType ?? 0;
         }
 

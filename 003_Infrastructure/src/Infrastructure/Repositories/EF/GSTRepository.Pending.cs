@@ -34,26 +34,11 @@ namespace Infrastructure.Repositories.EF
         public List<InvoiceDTO> loadVouchersForDateWiseOF(DateTime fromDate, DateTime toDate, int vchType, long seriesCode, int status, long partyCode)
             => throw new NotSupportedException(notInModel(nameof(loadVouchersForDateWiseOF)));
 
-        public List<GeneralDTO> getHSNDataForBulk(long groupCode)
-            => throw new NotSupportedException(notInModel(nameof(getHSNDataForBulk)));
-
-        public List<GeneralDTO> getDistinctHSNAndUnitCodes()
-            => throw new NotSupportedException(notInModel(nameof(getDistinctHSNAndUnitCodes)));
-
-        public List<GeneralDTO> loadGSTR2AFile(int month, int year, bool includeAll = false)
-            => throw new NotSupportedException(notInModel(nameof(loadGSTR2AFile)));
-
-        public List<GeneralDTO> loadGSTR2AFileNew(int fromMonth, int fromYear, int toMonth, int toYear, bool includeAll)
-            => throw new NotSupportedException(notInModel(nameof(loadGSTR2AFileNew)));
-
         public bool hasGSTR2ADataForMonthRange(int fromMonth, int fromYear, int toMonth, int toYear)
             => throw new NotSupportedException(notInModel(nameof(hasGSTR2ADataForMonthRange)));
 
         public void checkIfGSTR2AOldJSONFileExist(int month, int year)
             => throw new NotSupportedException(notInModel(nameof(checkIfGSTR2AOldJSONFileExist)));
-
-        public void deleteGSTR2AFile(int month, int year, int fileType)
-            => throw new NotSupportedException(notInModel(nameof(deleteGSTR2AFile)));
 
         public int getGeneratedEWayBillDetCount(DateTime date, int fyCode)
             => throw new NotSupportedException(notInModel(nameof(getGeneratedEWayBillDetCount)));
@@ -72,9 +57,6 @@ namespace Infrastructure.Repositories.EF
 
         public bool checkIfGSTR1Saved(string gstin, List<int> months, bool isAmendment)
             => throw new NotSupportedException(notInModel(nameof(checkIfGSTR1Saved)));
-
-        public void updateITCClaimedStatusInTable(bool claimed, int vchType, long vchCode, string gstin, DateTime invoiceDate, string invoiceNo, DateTime claimDate, int month, int year, bool isGSTR2B, int itcType, int returnType, int status, out string errorMessage)
-            => throw new NotSupportedException(notInModel(nameof(updateITCClaimedStatusInTable)));
 
         public List<GeneralDTO> getGSTR2BDet4VchCode(long vchCode, out bool found, out string errorMessage, bool isAmendment, List<object> matchedRows)
             => throw new NotSupportedException(notInModel(nameof(getGSTR2BDet4VchCode)));
@@ -108,18 +90,6 @@ namespace Infrastructure.Repositories.EF
 
         public void saveGSTUserActivityLog(string userName, int activityType, string gstin, string returnType, string period, string status, string message, string details = "")
             => throw new NotSupportedException(notInModel(nameof(saveGSTUserActivityLog)));
-
-        public void updateIMSStatusInTable(string invoiceKey, string status, string gstin, int month)
-            => throw new NotSupportedException(notInModel(nameof(updateIMSStatusInTable)));
-
-        public List<IMSSummaryDTO> getIMSSummaryData(IMSSummaryInputDTO input, string gstin)
-            => throw new NotSupportedException(notInModel(nameof(getIMSSummaryData)));
-
-        public void updateITCStatusMonthInTable(bool claimed, int vchType, string gstin, int month, int year, long vchCode, string invoiceNo = null, DateTime? claimDate = default)
-            => throw new NotSupportedException(notInModel(nameof(updateITCStatusMonthInTable)));
-
-        public int getInputTypeFromVchCode(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(getInputTypeFromVchCode)));
 
         public void saveGSTFilingStatusDetInDB(List<GeneralDTO> filingStatus, string gstin, string financialYear)
             => throw new NotSupportedException(notInModel(nameof(saveGSTFilingStatusDetInDB)));

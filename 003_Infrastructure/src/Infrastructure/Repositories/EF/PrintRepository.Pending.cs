@@ -110,12 +110,6 @@ public partial class PrintRepository
     public double getDiscAmt(int vchCode, int txnSrNo, int adjSrNo)
         => throw new NotSupportedException(notInModel(nameof(getDiscAmt)));
 
-    public bool getLandscapeMode(int vchCode, ref bool isLandscape)
-        => throw new NotSupportedException(notInModel(nameof(getLandscapeMode)));
-
-    public void saveLandscapeMode(bool isLandscape, int repId, bool isNewConfigSet = false, bool isReset = false)
-        => throw new NotSupportedException(notInModel(nameof(saveLandscapeMode)));
-
     public bool getOptionalFieldToPrintMode(int reprot, ref bool mode)
         => throw new NotSupportedException(notInModel(nameof(getOptionalFieldToPrintMode)));
 
