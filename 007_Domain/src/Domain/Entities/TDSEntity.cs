@@ -197,5 +197,13 @@ namespace Domain.Entities
             get;
             set;
         }
+
+        // The TDS reference of the line (TDSRepository.Refs.cs): its code (a new reference's own; an
+        // adjustment's: the reference it adjusts), its method (1 new, 2 adjustment), its number, and the
+        // details the voucher's TDS screen gave (JSON).
+        public int RefCode { get; set; }
+        public short Method { get; set; }
+        public string RefNo { get; set; }
+        public string Details { get; set; }
     }
 }

@@ -163,6 +163,8 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(GSTR2AInfoEntity), new[] { "EntryType", "SourceType", "ExtTransId" } },
             // An invoice's IMS action: the buyer, supplier, invoice and section (GSTRepository.ITC.cs).
             { typeof(IMSInfoEntity), new[] { "BuyerGstin", "PartyGstin", "InvoiceNo", "Section" } },
+            // A voucher's TDS line (TDSRepository.Refs.cs).
+            { typeof(TDSEntity), new[] { "CompanyId", "VoucherType", "VoucherNo", "LineNo" } },
         };
 
         private static bool HasConventionKey(Type type)

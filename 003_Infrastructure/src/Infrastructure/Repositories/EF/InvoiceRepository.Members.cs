@@ -285,8 +285,9 @@ namespace Infrastructure.Repositories.EF
             foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran2Set.Remove(t);
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
             foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
-            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM };
+            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM, GSTRepository.RECTYPE_VCH_ITC_TAG };
             foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
+            new TDSRepository(oDbcontext).deleteVchTDSDets(code);
             oDbcontext.Tran1Set.Remove(header(code));
             oDbcontext.SaveChanges();
             return true;

@@ -31,6 +31,7 @@
 //   amounts debit positive (ReferenceDTO keeps debit negative).
 // - Config rows (Code = the voucher code): RECTYPE_VCH_OTHER_INFO the VchOtherInfoDTO as JSON,
 //   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO).
+// - TDS rows, the voucher's TDS details (TDSRepository.Refs.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -356,6 +357,7 @@ namespace Infrastructure.Repositories.EF
             if (info != null) putConfig(GSTRepository.RECTYPE_VCH_OTHER_INFO, head.VchCode, info);
             putConfig(GSTRepository.RECTYPE_GST_JV, head.VchCode, dto.GSTInfo);
             putConfig(RECTYPE_VCH_GST_SUM, head.VchCode, dto.VchGstSumAcc);
+            new TDSRepository(oDbcontext).saveVchTDSDets(head.VchCode, vchType, dto.Date, dto.TDSDets);
             oDbcontext.SaveChanges();
             vchCode = head.VchCode;
             return true;

@@ -16,7 +16,7 @@ namespace Infrastructure.Repositories.EF
     /// TDS category (by name) and deductee category come from the AccountDTO its master saved
     /// (AccountRepository, Config RECTYPE_ACCOUNT_DTO), the PAN else from its GSTIN; TDS categories are
     /// TDS_MAST masters with their rates as TDSMastRepository keeps them. The TDS references of vouchers
-    /// are not in the company model yet: those members are in TDSRepository.Pending.cs.
+    /// are in TDSRepository.Refs.cs.
     /// </summary>
     public partial class TDSRepository : ITDSRepository
     {
