@@ -10,12 +10,12 @@ using Controller.DTOs;
 /// </summary>
 public interface IITCPendingRepository
 {
-    /// <summary>The pending ITC entries of the open year.</summary>
+    /// <summary>The pending ITC entries of the open year (its own and those carried into it).</summary>
     List<GeneralDTO> getITCPendingVchDet();
 
     /// <summary>True when every master (party, series) the rows use exists in the next year's data.</summary>
     bool mastersExistInNextFY(List<GeneralDTO> rows);
 
-    /// <summary>Writes the rows of the financial year fyKey into the database the engine has open now, replacing earlier carried rows of that year.</summary>
+    /// <summary>Writes the rows of the financial year fyKey into the next year's data, replacing earlier carried rows of that year.</summary>
     void saveITCPendingVchs(string fyKey, List<GeneralDTO> rows);
 }

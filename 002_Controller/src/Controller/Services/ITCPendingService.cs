@@ -8,8 +8,7 @@ using Controller.Registry;
 namespace Controller.Services
 {
     /// <summary>
-    /// Carries the pending GST ITC entries of the open year into the next year's data (the
-    /// screen switches the engine's database in between).
+    /// Carries the pending GST ITC entries of the open year into the next year's data.
     /// </summary>
     public class ITCPendingService
     {

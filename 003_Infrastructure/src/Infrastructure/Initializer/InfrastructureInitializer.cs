@@ -125,6 +125,7 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IBankRecoExportRepository>(new BankRecoExportRepository(context));
             // Likewise TDSRepository.Pending.cs.
             ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));
+            ServiceRegistry.Register<IITCPendingRepository>(new ITCPendingRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
             // Resolves the invoice, branch sync, DataSync queue and voucher numbering repositories above.
             ServiceRegistry.Register<IReceiveDataFromBoServices>(new Controller.Services.ReceiveDataFromBoServices());

@@ -165,6 +165,8 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(IMSInfoEntity), new[] { "BuyerGstin", "PartyGstin", "InvoiceNo", "Section" } },
             // A voucher's TDS line (TDSRepository.Refs.cs).
             { typeof(TDSEntity), new[] { "CompanyId", "VoucherType", "VoucherNo", "LineNo" } },
+            // A carried pending ITC entry: its voucher code, financial year and voucher type (ITCPendingRepository).
+            { typeof(GSTITCPendingVchDetEntity), new[] { "Number1", "Number2", "ShortValue" } },
         };
 
         private static bool HasConventionKey(Type type)
