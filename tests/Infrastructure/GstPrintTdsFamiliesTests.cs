@@ -81,7 +81,13 @@ namespace Tests.Infrastructure
             Assert.Equal(3, file.I1);
             Assert.Equal(file.S1, gst.loadGSTR2AFileNew(1, 3, 0, 135, false).Single().S1);
             Assert.Empty(gst.loadGSTR2AFileNew(4, 12, 0, 135, false));
-            Assert.Empty(gst.loadGSTR2AFile(1, 135, true));   // nothing saved from a file
+            Assert.Empty(gst.loadGSTR2AFile(1, 135, true));   // nothing saved from a file yet
+            // As the save screen hands the engine a JSON file the user browsed to.
+            string path = Path.Combine(Path.GetTempPath(), "gstr2a-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, json);
+            try { Assert.True((bool)BusyObj.fi1.SaveGSTReturnFiles(new object[] { 3 }, new object[] { path }, 135, false, false, 0)[0]); }
+            finally { File.Delete(path); }
+            Assert.Equal(json, gst.loadGSTR2AFile(1, 135, true).Single().S1);
             Assert.Empty(gst.loadGSTR2AFile(0, 143, true));   // nor a GSTR-2B
 
             // The supplier's invoice in the file is the purchase; the GSTR-2 invoice tagging marks its ITC claimed in June.
