@@ -13,7 +13,7 @@ public interface IITCPendingRepository
     /// <summary>The pending ITC entries of the open year (its own and those carried into it).</summary>
     List<GeneralDTO> getITCPendingVchDet();
 
-    /// <summary>True when every master (party, series) the rows use exists in the next year's data.</summary>
+    /// <summary>True when every party the rows name exists in the next year's data (false when there is none).</summary>
     bool mastersExistInNextFY(List<GeneralDTO> rows);
 
     /// <summary>Writes the rows of the financial year fyKey into the next year's data, replacing earlier carried rows of that year.</summary>

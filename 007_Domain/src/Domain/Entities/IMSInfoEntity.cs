@@ -103,7 +103,6 @@ namespace Domain.Entities
         public DateTime ModifiedOn { get => modifiedOn; set => modifiedOn = value; }
         public string Notes { get => notes; set => notes = value; }
 
-
         // The IMS action taken on one invoice of the company (GSTRepository.ITC.cs): the buyer (the company's
         // GSTIN), the supplier's GSTIN, the invoice or note number, its IMS section (1 B2B .. 8 ECOMA), the
         // action code (A, P, R, N) and the financial month of its return period (0 when not known).
