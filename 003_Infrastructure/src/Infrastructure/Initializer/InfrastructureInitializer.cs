@@ -65,7 +65,10 @@ namespace Infrastructure.Initializer
             // Likewise InvoiceRepository.Pending.cs.
             ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(context));
             // Likewise GSTRepository.Pending.cs.
-            ServiceRegistry.Register<IGSTRepository>(new GSTRepository(context, masterServiceRepository, new AccountRepository(context)));
+            var gstRepository = new GSTRepository(context, masterServiceRepository, new AccountRepository(context));
+            ServiceRegistry.Register<IGSTRepository>(gstRepository);
+            // The GST return files the engine is handed go into this company's data (the engine's stand-in hands them on).
+            BusyEngine.BM2L.CFixedInterface1.GSTReturnFileStore = gstRepository.saveGSTReturnFile;
             ServiceRegistry.Register<IImageRepository>(new ImageRepository(context));
             ServiceRegistry.Register<IUserControlRepository>(new UserControlRepository(context));
             ServiceRegistry.Register<IUserLogRepository>(new UserLogRepository(context));
@@ -124,6 +127,7 @@ namespace Infrastructure.Initializer
             // Likewise TDSRepository.Pending.cs.
             ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));
             ServiceRegistry.Register<ITDSService>(new Controller.Services.TDSService());
+            ServiceRegistry.Register<IITCPendingRepository>(new ITCPendingRepository(context));
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
             // Resolves the invoice, branch sync, DataSync queue and voucher numbering repositories above.
             ServiceRegistry.Register<IReceiveDataFromBoServices>(new Controller.Services.ReceiveDataFromBoServices());

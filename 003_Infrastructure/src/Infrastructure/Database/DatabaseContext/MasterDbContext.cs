@@ -167,6 +167,14 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(UserPreferences1Entity), new[] { "Setting1", "Setting2", "Setting3", "Setting4", "Setting5", "Setting6" } },
             // A saved report option: its report, option and serial number.
             { typeof(RepOptValuesEntity), new[] { "CompanyId", "ReportId", "OptionId", "SequenceNo" } },
+            // A saved GST return file: its return, source and financial month (GSTRepository.Returns.cs).
+            { typeof(GSTR2AInfoEntity), new[] { "EntryType", "SourceType", "ExtTransId" } },
+            // An invoice's IMS action: the buyer, supplier, invoice and section (GSTRepository.ITC.cs).
+            { typeof(IMSInfoEntity), new[] { "BuyerGstin", "PartyGstin", "InvoiceNo", "Section" } },
+            // A voucher's TDS line (TDSRepository.Refs.cs).
+            { typeof(TDSEntity), new[] { "CompanyId", "VoucherType", "VoucherNo", "LineNo" } },
+            // A carried pending ITC entry: its voucher code, financial year and voucher type (ITCPendingRepository).
+            { typeof(GSTITCPendingVchDetEntity), new[] { "Number1", "Number2", "ShortValue" } },
         };
 
         private static bool HasConventionKey(Type type)

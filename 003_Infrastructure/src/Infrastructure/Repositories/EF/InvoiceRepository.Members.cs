@@ -289,9 +289,10 @@ namespace Infrastructure.Repositories.EF
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
             removeItemStockDetails(code);
             foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
-            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM, MasterServiceRepository.RECTYPE_APPROVAL_VOUCHER };
+            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM, MasterServiceRepository.RECTYPE_APPROVAL_VOUCHER, GSTRepository.RECTYPE_VCH_ITC_TAG };
             foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
             foreach (var b in oDbcontext.BillingDetSet.Where(b => b.VchCode == code).ToList()) oDbcontext.BillingDetSet.Remove(b);
+            new TDSRepository(oDbcontext).deleteVchTDSDets(code);
             oDbcontext.Tran1Set.Remove(header(code));
             oDbcontext.SaveChanges();
             syncPendingQty(taken);

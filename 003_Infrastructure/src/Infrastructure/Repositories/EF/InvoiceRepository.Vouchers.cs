@@ -41,6 +41,7 @@
 //   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO).
 // - BillingDet, the billing details the billing details screen saves for a voucher (one row per
 //   voucher, InvoiceRepository.Billing.cs).
+// - TDS rows, the voucher's TDS details (TDSRepository.Refs.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -381,6 +382,7 @@ namespace Infrastructure.Repositories.EF
             if (info != null) putConfig(GSTRepository.RECTYPE_VCH_OTHER_INFO, head.VchCode, info);
             putConfig(GSTRepository.RECTYPE_GST_JV, head.VchCode, dto.GSTInfo);
             putConfig(RECTYPE_VCH_GST_SUM, head.VchCode, dto.VchGstSumAcc);
+            new TDSRepository(oDbcontext).saveVchTDSDets(head.VchCode, vchType, dto.Date, dto.TDSDets);
             oDbcontext.SaveChanges();
             syncPendingQty(itemRefs.Concat(oldItemRefs.Select(t => t.RefCode)));
             vchCode = head.VchCode;
