@@ -114,17 +114,11 @@ namespace Infrastructure.Repositories.EF
         public bool chkIfGenEwbByIrn(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(chkIfGenEwbByIrn)));
 
-        public bool checkIfEInvAppForVch(long vchCode, out string message)
-            => throw new NotSupportedException(notInModel(nameof(checkIfEInvAppForVch)));
-
         public void updateDistance4Ewaybill(double distance, long vchCode)
             => throw new NotSupportedException(notInModel(nameof(updateDistance4Ewaybill)));
 
         public PricingInfo getLastPartyItemPriceFromTran2(long partyCode, long itemCode, int vchType, DateTime date, long mcCode, long exclVchCode, bool inclTax, bool sameParty = true)
             => throw new NotSupportedException(notInModel(nameof(getLastPartyItemPriceFromTran2)));
-
-        public List<EWayBillVchDTO> getVouchersForPurchaseBillDet(DateTime fromDate, DateTime toDate, string vchNo = "", int seriesCode = 0, long partyCode = 0L, bool pendingOnly = true, string billNo = "", string partyName = "")
-            => throw new NotSupportedException(notInModel(nameof(getVouchersForPurchaseBillDet)));
 
 
         public bool purchaseVchnoExistInB2b(string vchNo, long partyCode, string gstin, ref string invoiceNo, ref string message, ref DateTime invoiceDate)

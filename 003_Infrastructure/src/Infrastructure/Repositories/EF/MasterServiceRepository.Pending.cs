@@ -99,9 +99,6 @@ public partial class MasterServiceRepository
         => throw new NotSupportedException(notInModel(nameof(getPartyNameByUdyamNo)));
 
 
-    public List<(long, string, string)> getMastersForBulkImageUpload(int mastType)
-        => throw new NotSupportedException(notInModel(nameof(getMastersForBulkImageUpload)));
-
     public List<(long, string, string)> getItemsForAliasGeneration(bool onlyWithoutAlias)
         => throw new NotSupportedException(notInModel(nameof(getItemsForAliasGeneration)));
 
@@ -132,9 +129,6 @@ public partial class MasterServiceRepository
 
     public (short?, double?, double?, double?) getItemPurcPriceDetails(long itemCode)
         => throw new NotSupportedException(notInModel(nameof(getItemPurcPriceDetails)));
-
-    public (string, string) getItemUnitNames(long itemCode)
-        => throw new NotSupportedException(notInModel(nameof(getItemUnitNames)));
 
     public (double, double) getItemMRPOpBal(long itemCode, DateTime date, double mrp, double qty, long mcCode, bool includeAll)
         => throw new NotSupportedException(notInModel(nameof(getItemMRPOpBal)));
@@ -239,9 +233,6 @@ public partial class MasterServiceRepository
         => throw new NotSupportedException(notInModel(nameof(loadDiscStructures)));
 
 
-    public (long, string) GetItemTaxDetails(long itemCode)
-        => throw new NotSupportedException(notInModel(nameof(GetItemTaxDetails)));
-
     public long getBillRefGrpInItemGrp(long itemCode, out int refType, out int refGrpType)
         => throw new NotSupportedException(notInModel(nameof(getBillRefGrpInItemGrp)));
 
@@ -291,26 +282,11 @@ public partial class MasterServiceRepository
     public bool getVchReviewFlag()
         => throw new NotSupportedException(notInModel(nameof(getVchReviewFlag)));
 
-    public (bool, string) checkIfParamDetExistsForAnItem(long itemCode)
-        => throw new NotSupportedException(notInModel(nameof(checkIfParamDetExistsForAnItem)));
-
-    public (DateTime, double) getLastPurcDateOfBCN(string bcn, long itemCode, DateTime date, double mrp = 0d)
-        => throw new NotSupportedException(notInModel(nameof(getLastPurcDateOfBCN)));
-
     public (DateTime, double) getLastPurcDateOfParam(string param1, string param2, string param3, string param4, string param5, long itemCode, int vchType, DateTime date, double mrp)
         => throw new NotSupportedException(notInModel(nameof(getLastPurcDateOfParam)));
 
     public double calSalesPrice4Grouping(long itemCode, List<string> paramValues, double purcPrice)
         => throw new NotSupportedException(notInModel(nameof(calSalesPrice4Grouping)));
-
-    public (bool, double, double) getParamNewRefPrice(long itemCode, long mcCode, string param1, string param2, string param3, string param4, string param5, double purcPrice, double mrp)
-        => throw new NotSupportedException(notInModel(nameof(getParamNewRefPrice)));
-
-    public (double, double, double, double, double) getParamClosingStock(long itemCode, long mcCode, DateTime date, string param1, string param2, string param3, string param4, string param5, double mrp, double qty, long vchCode, bool includeAll, double price = 0d, int stockType = 0)
-        => throw new NotSupportedException(notInModel(nameof(getParamClosingStock)));
-
-    public (double, double, double, double) getBCNClosingStock(string bcn, long itemCode, DateTime date, double mrp, double qty, long vchCode, bool includeAll)
-        => throw new NotSupportedException(notInModel(nameof(getBCNClosingStock)));
 
     public (double, double) getMRPClosingStock(long itemCode, long mcCode, DateTime date, double mrp, double qty, bool includeAll, long vchCode)
         => throw new NotSupportedException(notInModel(nameof(getMRPClosingStock)));
@@ -318,14 +294,8 @@ public partial class MasterServiceRepository
     public double getCurrStockForUnit(string unitName, ItemDTO item, double mainQty, double altQty)
         => throw new NotSupportedException(notInModel(nameof(getCurrStockForUnit)));
 
-    public (bool, ParamStockDetails) getParamDetailsFromBCN(string bcn, long itemCode, long mcCode, double mrp = 0d, DateTime? date = null)
-        => throw new NotSupportedException(notInModel(nameof(getParamDetailsFromBCN)));
-
     public (bool, ParamStockDetails, bool) getParamDetailsFromBCNAtDate(string bcn, long itemCode, long mcCode, DateTime date)
         => throw new NotSupportedException(notInModel(nameof(getParamDetailsFromBCNAtDate)));
-
-    public (bool, ParamStockDetails) getBCNLastQtyOutDet(string bcn, long itemCode, DateTime date, double mrp = 0d)
-        => throw new NotSupportedException(notInModel(nameof(getBCNLastQtyOutDet)));
 
     public List<ParamStockDetails> getPendingItemParamStockForJobWorkVch(long itemCode, long mcCode, long vchCode, DateTime date, int vchType, int seriesCode, int stockType, long partyCode)
         => throw new NotSupportedException(notInModel(nameof(getPendingItemParamStockForJobWorkVch)));
@@ -378,18 +348,6 @@ public partial class MasterServiceRepository
 
     public List<int> GetMSGrpQryStr(int mastType, long branchCode)
         => throw new NotSupportedException(notInModel(nameof(GetMSGrpQryStr)));
-
-    public List<(int Code, bool Auto, int GrpCode)> getAccountsForAutoAdjust(long grpCode)
-        => throw new NotSupportedException(notInModel(nameof(getAccountsForAutoAdjust)));
-
-    public List<(int Code, int GrpCode)> getAccountsForOrderAutoAdjust()
-        => throw new NotSupportedException(notInModel(nameof(getAccountsForOrderAutoAdjust)));
-
-    public List<(int Code, bool Auto)> getItemsForAutoAdjust()
-        => throw new NotSupportedException(notInModel(nameof(getItemsForAutoAdjust)));
-
-    public (double, double, double, double) getTrialBalanceTotals()
-        => throw new NotSupportedException(notInModel(nameof(getTrialBalanceTotals)));
 
     public List<MasterRef> getMissingMasters(IEnumerable<MasterRef> masters)
         => throw new NotSupportedException(notInModel(nameof(getMissingMasters)));
