@@ -296,7 +296,7 @@ namespace Presentation.ViewModels
         /// <summary>Raised after the voucher was saved (VchCode holds its code).</summary>
         public event EventHandler VoucherSaved;
 
-        /// <summary>The voucher as the engine saves it: header, item rows and bill sundries.</summary>
+        /// <summary>The voucher as the engine saves it: header, item rows (with the orders they take) and bill sundries.</summary>
         public InvoiceDTO toInvoiceDTO()
         {
             var dto = new InvoiceDTO
@@ -347,6 +347,8 @@ namespace Presentation.ViewModels
                     tmpItemMast = r.tmpItemMast,
                     ParamStockEntries = r.ParamStockEntries
                 });
+                if (r.OrderRefs?.Count > 0)
+                    dto.AO.Add(new AORADTO { MasterCode1 = MasterHelper.masterName2CodeIfExist(r.ItemName, 6), RefArr = r.OrderRefs.Select(o => { o.ItemSrNo = srNo; return o; }).ToList() });
             }
             foreach (var bs in BillSundries.Where(b => !string.IsNullOrWhiteSpace(b.BSName)))
                 dto.BSDetails.Add(new BSDetail { BSName = bs.BSName, Amt = bs.Amount });

@@ -105,6 +105,8 @@ namespace Presentation.ViewModels
             public List<BatchReference> tmpItemBatchesDet { get; set; }
             public List<ItemSerialNoDetail> SerialNoEntries { get; set; }
             public List<ParamStockDetails> ParamStockEntries { get; set; }
+            /// <summary>The orders the row takes (Adjustment Against Orders, FrmOrderDet), saved in InvoiceDTO.AO.</summary>
+            public List<ReferenceDTO> OrderRefs { get; set; }
             // Written (issue 15): the row members the view pieces read besides the above.
             private short _priceCategory;
             private string _batchNo;

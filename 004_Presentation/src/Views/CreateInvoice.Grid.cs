@@ -1,7 +1,8 @@
 // Written (issue 15): the state and the item-grid members of CreateInvoice that its first-commit
 // pieces call and no piece declares: the loading flags, the services, the grid's columns and its
 // text-changed dispatch (column 1 item, 5 quantity, 7 unit, as the pieces' handlers are named), and
-// the row updates (units, quantities, MRP, HSN, tax rate, discount and markup structures, totals).
+// the row updates (units, quantities, MRP, HSN, tax rate, discount and markup structures, totals) and
+// the orders a row takes (takeOrderRefs, after its quantity).
 // Rows of the grid are the view model's Items (0-based here, 1-based in the view model's calls).
 using System;
 using System.Collections.Generic;
@@ -107,6 +108,10 @@ namespace Presentation.Views
             grdItem.SetColumnVisibility(2, false);
             grdItem.SetColumnVisibility(4, false);
             grdItem.MyGridTextChanged += (s, e) => onItemGridTextChanged(e.p_Row, e.p_Col, e.p_Contents);
+            grdItem.MyColEntryDone += (s, e) =>
+            {
+                if (e.p_Col == 5) Dispatcher.BeginInvoke(new Action(() => takeOrderRefs(e.p_Row)), System.Windows.Threading.DispatcherPriority.Background);
+            };
             viewModel.VoucherSaved += onVoucherSaved;
             // A voucher loaded into the view model later (OCR result, duplicate) clears the rows
             // first: the grid is redrawn once the rows are in.
@@ -127,7 +132,10 @@ namespace Presentation.Views
             var itemVm = viewModel.Items[row];
             switch (col)
             {
-                case 1: GrdItem_TextChanged_Case1_ItemName(row, contents, itemVm); break;
+                case 1:
+                    itemVm.OrderRefs = null;   // the orders taken were the old item's
+                    GrdItem_TextChanged_Case1_ItemName(row, contents, itemVm);
+                    break;
                 case 4:
                 case 5: GrdItem_TextChanged_Case2_Qty(row, contents, itemVm); break;
                 case 7: GrdItem_TextChanged_Case3_Unit(row, contents, itemVm); break;
@@ -143,6 +151,28 @@ namespace Presentation.Views
                     }
                     break;
             }
+        }
+
+        /// <summary>
+        /// Once the quantity of a sale or purchase row is entered (order processing on) and orders of its
+        /// party and item are pending, the order adjustment popup (FrmOrderDet) asks which of them the row
+        /// takes, offering what the row took before; its references become the row's OrderRefs.
+        /// </summary>
+        private void takeOrderRefs(int row)
+        {
+            if (!CompSettings.OrderProcessing || (_vchType != VoucherConstants.SALE && _vchType != VoucherConstants.PURCHASE) || row < 0 || row >= viewModel.Items.Count) return;
+            var itemVm = viewModel.Items[row];
+            long item = MasterHelper.masterName2CodeIfExist(itemVm.ItemName, 6), party = viewModel.getPartyCode();
+            if (item <= 0 || party <= 0 || CommonFnc.IfZero(itemVm.Qty)) return;
+            var page = new FrmOrderDet(new RefInputData
+            {
+                tmpMasterCode1 = item, tmpMasterCode2 = party, MasterName1 = itemVm.ItemName, Value1 = Math.Abs(itemVm.Qty), Value2 = Math.Abs(itemVm.Qty),
+                TotalAmt = Math.Abs(itemVm.Amount), MainCurUnitName = itemVm.Unit, VchDate = viewModel.Date ?? DateTime.Today, VchNo = viewModel.InvoiceNumber,
+                RecType = 4, InputMode = _inputMode, tmpVchCode = viewModel.VchCode, References = itemVm.OrderRefs ?? new List<ReferenceDTO>()
+            }, _vchType, false);
+            if (!page._vm.HasPendingRefs) { itemVm.OrderRefs = null; return; }
+            page._vm.RequestClose += (s, e) => viewModel.ClosePopup();
+            if (viewModel.OpenPopupModal(page, () => page.EntryDone)) itemVm.OrderRefs = page.GetReferences();
         }
 
         /// <summary>The grid's DataGrid (the cursor is placed on its cells).</summary>
