@@ -2,6 +2,7 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Registry;
+using Controller.Services;
 using Presentation.Commands;
 using Presentation.Services;
 using System;
@@ -16,9 +17,10 @@ using System.Windows.Input;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// Select Pending Orders (FrmSelectOrderVch): lists the orders still pending from before the current
-    /// financial year, one row per order (or per order item when the orders carry item details); the user ticks
-    /// the orders to take over and proceeds (F2), opens one for modification (Enter) or cancels (Esc).
+    /// Select Pending Orders (FrmSelectOrderVch): lists the orders still pending in the previous financial
+    /// year's data, one row per order (or per order item when the orders carry item details); the user ticks
+    /// the orders to take over and proceeds (F2: each becomes an order of this year with what is pending of
+    /// it, InvoiceService.carryForwardOrder), opens one for modification (Enter) or cancels (Esc).
     /// </summary>
     public class SelectOrderVchViewModel : INotifyPropertyChanged
     {
@@ -28,8 +30,8 @@ namespace Presentation.ViewModels
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>Raised by Proceed with the ticked orders.</summary>
-        public event EventHandler<SelectionCompletedEventArgs> SelectionCompleted;
+        /// <summary>The previous financial year (its start year), whose pending orders are listed.</summary>
+        private static int prevFy => CompSettings.CurFY.Year - 1;
 
         public ObservableCollection<PendingOrderViewModel> PendingOrders { get; } = new ObservableCollection<PendingOrderViewModel>();
 
@@ -57,15 +59,16 @@ namespace Presentation.ViewModels
             set { _showItemWiseColumns = value; onPropertyChanged(); }
         }
 
-        /// <summary>Orders pending as on the day before the current financial year starts, all parties.</summary>
+        /// <summary>Orders pending at the end of the previous financial year, all parties.</summary>
         private void loadPendingOrders()
         {
             PendingOrders.Clear();
             try
             {
                 var repo = ServiceRegistry.Resolve<IInvoiceRepository>();
-                DateTime asOn = CompSettings.CurFY.AddDays(-1);
-                PendingVchItemResult result = repo.getPenOrderItemsInVch(0L, 0L, "", 0, 0, asOn);
+                if (!DbContextLifecycle.financialYearAvailable(prevFy))
+                    throw new InvalidOperationException(string.Format("Data for financial year {0}-{1:00} is not available.", prevFy, (prevFy + 1) % 100));
+                PendingVchItemResult result = repo.getPenOrderItemsInVchForYear(prevFy);
                 _items = (result?.Items ?? new Dictionary<int, Controller.DTOs.PendingVchItem>())
                     .OrderBy(k => k.Key).Select(k => k.Value)
                     .Select(p => new PendingVchItem
@@ -105,16 +108,14 @@ namespace Presentation.ViewModels
 
         private void proceed()
         {
-            var selected = PendingOrders.Where(p => p.IsSelected).ToList();
-            var args = new SelectionCompletedEventArgs
+            var service = new InvoiceService();
+            var failed = new List<string>();
+            foreach (var order in PendingOrders.Where(p => p.IsSelected && p.VchCode > 0).GroupBy(p => p.VchCode).Select(g => g.First()))
             {
-                SelectedVchCodes = selected.Where(p => !p.IsOpeningBalance).Select(p => p.VchCode).Distinct().ToList(),
-                SelectedOpRefs = selected.Where(p => p.IsOpeningBalance).Select(p => p.OrderNo).Distinct().ToList(),
-                HasItemDetails = ShowItemWiseColumns,
-                ItemCol = _items.Where(i => selected.Any(p => p.VchCode == i.VchCode && p.OrderNo == i.VchNo)).ToList(),
-                RefDataCol = _items.Where(i => i.IsOpeningBalance && selected.Any(p => p.OrderNo == i.VchNo)).ToList()
-            };
-            SelectionCompleted?.Invoke(this, args);
+                string err = "";
+                if (!service.carryForwardOrder(order.VchCode, prevFy, ref err)) failed.Add(order.OrderNo + ": " + err);
+            }
+            if (failed.Count > 0) PopupService.Instance.ShowError("Pending Orders", string.Join("\n", failed));
             NavigationService.Instance.GoBack();
         }
 

@@ -301,6 +301,11 @@ public interface IInvoiceRepository
 	PendingVchItemResult getPenQtnItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "");
 
 	/// <summary>
+	/// The pending order items in another financial year's data (fyCode), of the voucher when given.
+	/// </summary>
+	PendingVchItemResult getPenOrderItemsInVchForYear(int fyCode, long vchCode = 0L);
+
+	/// <summary>
 	/// Returns the reference number for one item line of a voucher.
 	/// </summary>
 	string getTran3RefNo(int vchType, long vchCode, long itemCode, long refCode);

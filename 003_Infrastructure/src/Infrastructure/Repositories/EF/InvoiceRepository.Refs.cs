@@ -296,6 +296,8 @@ namespace Infrastructure.Repositories.EF
         public PendingVchItemResult getPenOrderItemsInVch(long partyCode, long vchCode = 0L, string refNo = "", int seriesCode = 0, int vchType = 0, DateTime? vchDate = default, string filterText = "", string sortField = "")
             => pendingItems(REF_ORDER, partyCode, vchCode, refNo, seriesCode, vchType, vchDate, filterText, sortField);
 
+        public PendingVchItemResult getPenOrderItemsInVchForYear(int fyCode, long vchCode = 0L) => inYear(fyCode, r => r.getPenOrderItemsInVch(0L, vchCode));
+
         public PendingVchItemResult getPenChallanItemsInVch(long partyCode, int vchType, long vchCode = 0L, string refNo = "", DateTime? vchDate = default, string filterText = "", string sortField = "")
             => pendingItems(REF_CHALLAN, partyCode, vchCode, refNo, 0, vchType, vchDate, filterText, sortField);
 
