@@ -54,7 +54,10 @@ public interface IGSTRepository
 
 	(string AckNo, DateTime? AckDate, string IrnNo) loadEInvDetails(long vchCode);
 
-	(string Pin, string VehNo) getFromPlacePINFromMCMast(long mcCode);
+	/// <summary>
+	/// The material centre's from place (its address's station) and PIN, as the transport details screen reads them.
+	/// </summary>
+	(string Place, string Pin) getFromPlacePINFromMCMast(long mcCode);
 
 	/// <summary>
 	/// This repeats the voucher-existence check also found on the invoice repository.

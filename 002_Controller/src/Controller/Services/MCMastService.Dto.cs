@@ -53,7 +53,7 @@ namespace Controller.Services
 
         /// <summary>
         /// The XML record the repository reads: one child element per plain (text, number, flag, date) member
-        /// of the DTO, named as the member.
+        /// of the DTO, named as the member, and the address as an Address element holding its JSON.
         /// </summary>
         private static string toXml(MCMastDTO dto)
         {
@@ -67,6 +67,7 @@ namespace Controller.Services
                 if (v == null) continue;
                 root.Add(new XElement(p.Name, Convert.ToString(v, CultureInfo.InvariantCulture)));
             }
+            if (dto.Address != null) root.Add(new XElement("Address", JsonConvert.SerializeObject(dto.Address)));
             return root.ToString(SaveOptions.DisableFormatting);
         }
     }

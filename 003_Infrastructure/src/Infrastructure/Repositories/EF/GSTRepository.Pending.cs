@@ -22,18 +22,6 @@ namespace Infrastructure.Repositories.EF
         public void saveHSNDetPortalWiseInDB(GeneralDTO hsnDet)
             => throw new NotSupportedException(notInModel(nameof(saveHSNDetPortalWiseInDB)));
 
-        public (string Pin, string VehNo) getFromPlacePINFromMCMast(long mcCode)
-            => throw new NotSupportedException(notInModel(nameof(getFromPlacePINFromMCMast)));
-
-        public VchOtherInfoDTO loadVchOtherInfoWithOF(long vchCode)
-            => throw new NotSupportedException(notInModel(nameof(loadVchOtherInfoWithOF)));
-
-        public bool saveVchOptionalFields(long vchCode, VchOtherInfoDTO otherInfo)
-            => throw new NotSupportedException(notInModel(nameof(saveVchOptionalFields)));
-
-        public List<InvoiceDTO> loadVouchersForDateWiseOF(DateTime fromDate, DateTime toDate, int vchType, long seriesCode, int status, long partyCode)
-            => throw new NotSupportedException(notInModel(nameof(loadVouchersForDateWiseOF)));
-
         public bool hasGSTR2ADataForMonthRange(int fromMonth, int fromYear, int toMonth, int toYear)
             => throw new NotSupportedException(notInModel(nameof(hasGSTR2ADataForMonthRange)));
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Infrastructure.Database.DatabaseContext;
 using Infrastructure.Repositories.EF.Helpers;
 using Controller.DTOs;
@@ -31,6 +32,22 @@ public class MCMastRepository : IMCMastRepository
     }
 
     /// <summary>
+    /// Config RecType of a material centre's address (Code = its code, Value = the JSON of its AddressDTO,
+    /// the Address element of its XML record): Station is its from place, PINCode its PIN.
+    /// </summary>
+    public const short RECTYPE_MC_ADDRESS = 261;
+
+    private void saveAddress(int code, string xmlData)
+    {
+        string json = System.Xml.Linq.XElement.Parse(xmlData).Element("Address")?.Value;
+        if (string.IsNullOrWhiteSpace(json)) return;
+        var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_MC_ADDRESS && c.Code == code);
+        if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_MC_ADDRESS, Code = code, Value = json });
+        else row.Value = json;
+        oDbcontext.SaveChanges();
+    }
+
+    /// <summary>
     /// Adds a material centre from its XML record (child elements named as the Master1 columns);
     /// barcodeQRValue gets the new master's code.
     /// </summary>
@@ -43,6 +60,7 @@ public class MCMastRepository : IMCMastRepository
             string error = null;
             var created = ShortMasterStore.Create(oDbcontext, codeMstType, record.Name, ref error, m => ShortMasterStore.FillFromXml(m, xmlData));
             if (created == null) return false;
+            saveAddress(created.Code, xmlData);
             barcodeQRValue = created.Code.ToString();
             return true;
         }
@@ -65,6 +83,7 @@ public class MCMastRepository : IMCMastRepository
             ShortMasterStore.FillFromXml(master, xmlData);
             master.ModifiedOn = DateTime.Now;
             oDbcontext.SaveChanges();
+            saveAddress(master.Code, xmlData);
             barcodeQRValue = master.Code.ToString();
             return true;
         }
@@ -73,7 +92,14 @@ public class MCMastRepository : IMCMastRepository
     public string getMCMasterByName(Int16 codeMstType, string name)
     {
         lock (_loadSyncRoot)
-            return ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, codeMstType, name));
+        {
+            var master = ShortMasterStore.FindByName(oDbcontext, codeMstType, name);
+            string address = master == null ? null : oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_MC_ADDRESS && c.Code == master.Code).Select(c => c.Value).FirstOrDefault();
+            if (address == null) return ShortMasterStore.ToJson(master);
+            var record = Newtonsoft.Json.Linq.JObject.FromObject(master);
+            record["Address"] = Newtonsoft.Json.Linq.JToken.Parse(address);
+            return record.ToString(Formatting.None);
+        }
     }
 }
 
