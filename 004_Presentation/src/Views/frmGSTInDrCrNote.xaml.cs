@@ -37,6 +37,16 @@ namespace Presentation.Views
             GrdAdjustment.Items.Refresh();
         }
 
+        /// <summary>
+        /// An original invoice no. committed in a row is checked against the books (and a purchase's against
+        /// the GSTR-2A B2B invoices) and fills the row's date, HSN/SAC and unit; refused, the edit stays open.
+        /// </summary>
+        private void grdAdjustment_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
+        {
+            if (e.EditAction != DataGridEditAction.Commit || e.Column.DisplayIndex != 0 || !(e.EditingElement is TextBox box)) return;
+            if (!ViewModel.ValidateOrgInvNo(e.Row.GetIndex(), box.Text, (row, column, text) => { })) e.Cancel = true;
+        }
+
         private void goBackIfMainPage()
         {
             if (Presentation.Services.NavigationService.Instance.CurrentContent == this)

@@ -596,9 +596,9 @@ public interface IInvoiceRepository
 	bool checkVchNo4SalePurcRetValidation(long partyCode, string vchNo, int vchType, long exclVchCode, ref long vchCode, ref DateTime vchDate, ref string seriesName, ref string errorMessage);
 
 	/// <summary>
-	/// On a match, the ref values give the invoice number and date.
+	/// On a match, the ref values give the invoice's HSN/SAC, unit and date.
 	/// </summary>
-	bool purchaseVchnoExistInB2b(string vchNo, long partyCode, string gstin, ref string invoiceNo, ref string message, ref DateTime invoiceDate);
+	bool purchaseVchnoExistInB2b(string seriesName, long partyCode, string invoiceNo, ref string hsnCode, ref string unitName, ref DateTime invoiceDate);
 
 	/// <summary>
 	/// Returns the VAT summary of the voucher.

@@ -87,9 +87,6 @@ namespace Infrastructure.Repositories.EF
             => throw new NotSupportedException(notInModel(nameof(getVouchersForPurchaseBillDet)));
 
 
-        public bool purchaseVchnoExistInB2b(string vchNo, long partyCode, string gstin, ref string invoiceNo, ref string message, ref DateTime invoiceDate)
-            => throw new NotSupportedException(notInModel(nameof(purchaseVchnoExistInB2b)));
-
         public List<VchVATSumData> getVchVATSumRst(long vchCode)
             => throw new NotSupportedException(notInModel(nameof(getVchVATSumRst)));
 
