@@ -102,5 +102,27 @@ namespace Tests.Vouchers
             Assert.False(service.carryForwardOrder(orderCode, 2024, ref err));
             Assert.Equal("Order SO-7 is in this year already.", err);
         }
+
+        [Fact]
+        public void OrderOfLastYear_ModifiedInItsYear_SavedThereNotOverThisYearsVoucherOfTheSameCode()
+        {
+            long orderCode = save(openYear(prevDb), vch(12, "SO-7", new DateTime(2025, 3, 10), 10));
+            var service = openYear(curDb);
+            Assert.Equal(orderCode, save(service, vch(12, "SO-1", new DateTime(2025, 4, 5), 3)));
+
+            // As Enter on the listed order does: its type from its year, the invoice screen reads and saves it there.
+            Assert.True(ServiceRegistry.Resolve<IInvoiceRepository>().getVchTypeAndDateForYear(orderCode, 2024, out int vchType, out DateTime date));
+            Assert.Equal((12, new DateTime(2025, 3, 10)), (vchType, date));
+            var order = service.getInvoiceFromOtherFY(orderCode, vchType, 2024);
+            order.ItemEntries[0].Qty = 8;
+            string err = "";
+            long code = orderCode;
+            Assert.True(service.createInvoice(order, ref err, true, 5, ref code, 2024), err);
+
+            var there = service.getInvoiceFromOtherFY(orderCode, 12, 2024);
+            var here = service.getInvoiceByCode(orderCode, 12);
+            Assert.Equal(("SO-7", 8.0), (there.VchNo, there.ItemEntries.Single().Qty));
+            Assert.Equal(("SO-1", 3.0), (here.VchNo, here.ItemEntries.Single().Qty));
+        }
     }
 }

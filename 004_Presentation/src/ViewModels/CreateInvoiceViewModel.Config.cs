@@ -355,13 +355,13 @@ namespace Presentation.ViewModels
             return dto;
         }
 
-        /// <summary>Saves the voucher through InvoiceService (a new one, or the one opened for modification).</summary>
+        /// <summary>Saves the voucher through InvoiceService (a new one, or the one opened for modification, a previous-year one into its year).</summary>
         public bool saveVoucher()
         {
             string err = "";
             long code = VchCode;
             bool isModify = InputMode == 2 && VchCode > 0;
-            if (!invoiceService.createInvoice(toInvoiceDTO(), ref err, isModify, isModify ? 5 : 0, ref code))
+            if (!invoiceService.createInvoice(toInvoiceDTO(), ref err, isModify, isModify ? 5 : 0, ref code, IsPrevFyView ? PrevFyYear : 0))
             {
                 PopupService.Instance.ShowError("Can't Save!", err);
                 return false;

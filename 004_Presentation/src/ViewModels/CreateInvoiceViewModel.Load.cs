@@ -1,6 +1,7 @@
 // Written: reads a voucher opened for modification, through InvoiceService.getInvoiceByCode in the
 // form its other callers (CreateAccVch*EntryViewModel, frmStockJournalVchViewModel,
-// DuplicateVchHelper) use: (vchCode, vchType) -> InvoiceDTO. The orders its rows take (AO) go back
+// DuplicateVchHelper) use: (vchCode, vchType) -> InvoiceDTO; a previous-year voucher
+// (IsPrevFyView) through getInvoiceFromOtherFY from its year's data (PrevFyYear). The orders its rows take (AO) go back
 // to the rows, so a save keeps them.
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,7 @@ namespace Presentation.ViewModels
     {
         partial void loadVoucher(long vchCode)
         {
-            InvoiceDTO dto = new InvoiceService().getInvoiceByCode(vchCode, VchType);
+            InvoiceDTO dto = IsPrevFyView ? new InvoiceService().getInvoiceFromOtherFY(vchCode, VchType, PrevFyYear) : new InvoiceService().getInvoiceByCode(vchCode, VchType);
             if (dto != null) VchCode = dto.VchCode > 0 ? dto.VchCode : vchCode;
             loadPreDefinedVchData(dto);
             foreach (var r in (dto?.AO ?? new List<AORADTO>()).Where(a => a.RefArr != null).SelectMany(a => a.RefArr)

@@ -122,10 +122,9 @@ namespace Presentation.ViewModels
         private void modifyVoucher(PendingOrderViewModel order)
         {
             if (order == null || order.VchCode <= 0) return;
-            // Orders come from the previous financial year; the invoice screen opens them there.
-            int vchType = ServiceRegistry.Resolve<IVchListingRepository>().getTran1ByVchCode((int)order.VchCode)?.VchType ?? 0;
-            if (vchType == 0) return;
-            NavigationService.Instance.NavigateTo(new Views.CreateInvoice((short)vchType, 2, order.VchCode, false, true, CompSettings.CurFY.Year - 1, false, null));
+            // Orders come from the previous financial year: their type is read there, and the invoice screen opens them there.
+            if (!ServiceRegistry.Resolve<IInvoiceRepository>().getVchTypeAndDateForYear(order.VchCode, prevFy, out int vchType, out DateTime _) || vchType == 0) return;
+            NavigationService.Instance.NavigateTo(new Views.CreateInvoice((short)vchType, 2, order.VchCode, false, true, prevFy, false, null));
         }
 
         private void onPropertyChanged([CallerMemberName] string name = "")

@@ -59,16 +59,17 @@ namespace Controller.Services
         /// Saves the voucher through IInvoiceRepository.createInvoice: a new one (vchCode gets its
         /// code) or, with isModify, the voucher vchCode, which is replaced as a whole. modifyMode is
         /// the voucher screens' modify mode (5, the whole voucher); the repository has no other, so
-        /// every modify replaces the voucher. False with the reason in errorMessage when it is refused.
+        /// every modify replaces the voucher. fyCode (0: the open year) is the financial year whose data
+        /// it is saved in. False with the reason in errorMessage when it is refused.
         /// </summary>
-        public bool createInvoice(InvoiceDTO dto, ref string errorMessage, bool isModify, int modifyMode, ref long vchCode)
+        public bool createInvoice(InvoiceDTO dto, ref string errorMessage, bool isModify, int modifyMode, ref long vchCode, int fyCode = 0)
         {
             if (dto == null) { errorMessage = "No voucher to save."; return false; }
             sameLines(dto);
             string json = JsonConvert.SerializeObject(dto, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
             long code = isModify ? vchCode : 0L;
             errorMessage = errorMessage ?? "";
-            if (!Repo.createInvoice(json, dto.VchType, ref errorMessage, isModify, dto.tmpVchSeriesCode, ref code))
+            if (!Repo.createInvoice(json, dto.VchType, ref errorMessage, isModify, dto.tmpVchSeriesCode, ref code, fyCode))
             {
                 if (string.IsNullOrEmpty(errorMessage)) errorMessage = "The voucher could not be saved.";
                 return false;
