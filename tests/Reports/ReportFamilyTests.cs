@@ -267,7 +267,7 @@ namespace Tests.Reports
             Assert.Equal("Invalid GSTIN", dt.Rows[0][3]);
             Assert.Equal("", dt.Rows[1][3]);
             var cols = CSR_Ewb_Einv_ErrList.GetReportColumns();
-            Assert.Equal(dt.Columns.Count, cols.Count);
+            Assert.Equal(dt.Columns.Count - 2, cols.Count); // + the hidden _Series and _VchCode
             Assert.Equal(dt.Columns[3].ColumnName, cols[3].SourceColumn);
         }
     }

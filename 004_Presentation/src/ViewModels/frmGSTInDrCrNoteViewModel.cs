@@ -1644,7 +1644,7 @@ namespace Presentation.ViewModels
                 // Without a repository the duplicate check is skipped and the entry is accepted.
                 if (_invoiceRepository == null ||
                     _invoiceRepository.check4BlankDuplicateVchNo(
-                        nLocType, _vchGstSumData?.VchType ?? 0, orgNo, ref strResp,
+                        _vchGstSumData?.VchType ?? 0, nLocType, orgNo, ref strResp,
                         _vchGstSumData?.VchDate.ToString("dd-MM-yyyy") ?? "",
                         _vchGstSumData?.PartyCode ?? 0))
                 {

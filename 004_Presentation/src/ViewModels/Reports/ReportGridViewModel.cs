@@ -146,6 +146,8 @@ namespace Presentation.ViewModels.Reports
         public bool SuppressAutoCloseAfterProceed { get; set; }
 
         // ── Callbacks set by callers ──────────────────────────────────────
+        // The grid runs them: Esc closes it going back (OnBackNavigation, then PostCloseAction), Enter on a row
+        // runs OnModifyReturnCallback, F4 OnUpdateIMSStatus, and the IMS buttons the other IMS callbacks.
         public Action PostCloseAction { get; set; }
         public Action OnModifyReturnCallback { get; set; }
         public Action OnBackNavigation { get; set; }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
 using Presentation.Controls;
 using Presentation.Interfaces;
 using Presentation.Services;
@@ -31,8 +32,9 @@ namespace Presentation.Views.Reports
 
         /// <summary>The date filter the next opened report starts on (set by the dashboard).</summary>
         private static DateFilterKey? s_savedDateFilterKey;
-        /// <summary>Set when an IMS upload is under way; the next load of an open grid then refreshes.</summary>
+        /// <summary>Set when an IMS upload opened its error list; the grid shown again next (the IMS report) then reloads.</summary>
         private static bool s_pendingIMSRefresh;
+        private bool _shownBefore;
 
         public ReportGridView(ReportGridViewModel viewModel)
         {
@@ -44,7 +46,14 @@ namespace Presentation.Views.Reports
             {
                 viewModel.PropertyChanged += viewModel_PropertyChanged;
                 viewModel.RequestClose += (s, e) => { if (Presentation.Services.NavigationService.Instance.CanGoBack) Presentation.Services.NavigationService.Instance.GoBack(); };
+                btnUploadIMS.Visibility = shownIf(viewModel.OnUploadIMS);
+                btnDownloadIMS.Visibility = shownIf(viewModel.OnDownloadIMS);
+                btnGenerateGSTR2B.Visibility = shownIf(viewModel.OnGenerateGSTR2B);
+                btnIMSSummary.Visibility = shownIf(viewModel.OnIMSSummary);
             }
+            PreviewKeyDown += reportGridView_PreviewKeyDown;
+            // Esc goes back: the caller's OnBackNavigation runs, then RequestClose and PostCloseAction.
+            KeyDown += (s, e) => { if (e.Key == Key.Escape && _viewModel != null) { e.Handled = true; _viewModel.Close(true); } };
             ReportDataGrid.SelectionChanged += (s, e) =>
             {
                 if (_viewModel == null) return;
@@ -59,7 +68,66 @@ namespace Presentation.Views.Reports
                 if (parent != null && parent != this && parent._viewModel?.RepOptionsVM != null && !parent._viewModel.DataSuppliedByCaller)
                     _ = parent._viewModel.LoadDataAsync(parent._viewModel.RepOptionsVM);
             };
-            Loaded += (s, e) => { if (s_pendingIMSRefresh) { s_pendingIMSRefresh = false; } restoreFocusToGrid(); };
+            Loaded += (s, e) =>
+            {
+                if (s_pendingIMSRefresh && _shownBefore && _viewModel?.RepOptionsVM != null && !_viewModel.DataSuppliedByCaller)
+                {
+                    s_pendingIMSRefresh = false;
+                    _ = _viewModel.LoadDataAsync(_viewModel.RepOptionsVM);
+                }
+                _shownBefore = true;
+                restoreFocusToGrid();
+            };
+        }
+
+        private static Visibility shownIf(Action callback) => callback != null ? Visibility.Visible : Visibility.Collapsed;
+
+        private void uploadIMS_Click(object sender, RoutedEventArgs e) => _viewModel?.OnUploadIMS?.Invoke();
+        private void downloadIMS_Click(object sender, RoutedEventArgs e) => _viewModel?.OnDownloadIMS?.Invoke();
+        private void generateGSTR2B_Click(object sender, RoutedEventArgs e) => _viewModel?.OnGenerateGSTR2B?.Invoke();
+        private void imsSummary_Click(object sender, RoutedEventArgs e) => _viewModel?.OnIMSSummary?.Invoke();
+
+        /// <summary>F4 updates the IMS status of the selected rows; Enter on a row of an error list modifies its voucher.</summary>
+        private void reportGridView_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (_viewModel == null || Keyboard.Modifiers != ModifierKeys.None) return;
+            if (e.Key == Key.F4 && _viewModel.OnUpdateIMSStatus != null)
+            {
+                e.Handled = true;
+                _viewModel.OnUpdateIMSStatus();
+            }
+            else if (e.Key == Key.Enter && _viewModel.OnModifyReturnCallback != null && ReportDataGrid.IsKeyboardFocusWithin)
+            {
+                e.Handled = true;
+                modifyRowVoucher();
+            }
+        }
+
+        /// <summary>
+        /// A row with a voucher code opens that voucher for modification; back on the grid the code is kept as
+        /// LastModifiedVchCode and the caller's OnModifyReturnCallback rechecks it. A row without one (an error
+        /// list of the voucher being entered) leaves the modification to OnModifyReturnCallback.
+        /// </summary>
+        private void modifyRowVoucher()
+        {
+            var row = (ReportDataGrid.SelectedItem ?? ReportDataGrid.CurrentItem) as DataRowView;
+            if (row == null) return;
+            long vchCode = getHiddenLong(row, row.Row.Table, "_VchCode");
+            if (vchCode <= 0)
+            {
+                _viewModel.OnModifyReturnCallback();
+                return;
+            }
+            int vchType = 0;
+            string vchNo = "";
+            DateTime vchDate = DateTime.MinValue;
+            if (!Controller.Helpers.VchHelper.getVchTypeNoDateFromVchCode(vchCode, ref vchType, ref vchNo, ref vchDate) || !Controller.Helpers.CommonFnc.invVch(vchType))
+                return;
+            Presentation.Services.NavigationService.Instance.NavigateToAndOnReturn(new CreateInvoice((short)vchType, 2, vchCode), () =>
+            {
+                _viewModel.LastModifiedVchCode = vchCode;
+                _viewModel.OnModifyReturnCallback?.Invoke();
+            });
         }
 
         public static void SaveDateFilterKey(DateFilterKey key)
@@ -239,6 +307,7 @@ namespace Presentation.Views.Reports
         {
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), safeFileName(reportTitle()) + ".pdf");
             writePdf(file);
+            if (_viewModel != null) _viewModel.IsEmailed = true;
             var mail = new frmDirectMail();
             if (mail.DataContext is frmDirectMailViewModel mvm)
             {

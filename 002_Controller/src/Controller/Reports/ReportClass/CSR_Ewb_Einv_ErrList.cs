@@ -50,11 +50,15 @@ namespace Controller.Reports.ReportClass
             public ErrorRowHolder(ErrorLookup lookup) { mLookup = lookup; }
 
             /// <summary>
-            /// Copies the error's values into the row's columns of the same names.
+            /// Copies the error's values into the row's columns of the same names (a missing voucher code stays empty).
             /// </summary>
             public void Fill(DataRow row)
             {
-                foreach (DataColumn c in row.Table.Columns) row[c] = mLookup[c.ColumnName];
+                foreach (DataColumn c in row.Table.Columns)
+                {
+                    object v = mLookup[c.ColumnName];
+                    row[c] = c.DataType != typeof(string) && "".Equals(v) ? DBNull.Value : v;
+                }
             }
         }
 
@@ -96,13 +100,17 @@ namespace Controller.Reports.ReportClass
         }
 
         /// <summary>
-        /// An empty table with one text column per report field, named as the fields are.
+        /// An empty table with one text column per report field, named as the fields are, then the
+        /// hidden series and voucher code of the row (error fields 6 and 7), which the grid opens
+        /// and rechecks the voucher by.
         /// </summary>
         public static DataTable CreateErrorDataTable()
         {
             DataTable dt = new DataTable("EwbEinvErrors");
             foreach (SRFieldInfoDTO f in new CSR_Ewb_Einv_ErrList().getFieldsInfo())
                 dt.Columns.Add(f.Name, typeof(string));
+            dt.Columns.Add("_Series", typeof(string));
+            dt.Columns.Add("_VchCode", typeof(long));
             return dt;
         }
 
