@@ -6,10 +6,13 @@ using System.Linq;
 using Controller.Authorization.AuthServices;
 using Controller.Authorization.UserDTOs;
 using Controller.Constants;
+using Controller.Registry;
+using Domain.DTOs;
 using Domain.Entities;
 using Domain.Enums;
 using Domain.Users.Core;
 using Domain.Users.Policies;
+using Infrastructure.Initializer;
 using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
@@ -116,6 +119,32 @@ namespace Tests.Services
             new LoginService(repo).loadUserContext("clerk", true);
             Assert.True(MasterControlPolicy.canUseMaster(6, 42, 9, 0, false, 0).Invoke());
             Assert.False(MasterControlPolicy.canUseMaster(6, 43, 9, 0, false, 0).Invoke());
+            UserSession.clear();
+        }
+
+        [Fact]
+        public void LoginRegistersTheUsersProfile_SuperUser_AndTheBranchABranchBoundUserIsLockedTo()
+        {
+            // The import screen lets only a super user make masters; the price-list screen locks a branch-bound user's branch.
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new Master1Entity { Code = 301, MasterType = MasterConstants.BRANCH_MAST, Name = "North" });
+            db.SaveChanges();
+            InfrastructureInitializer.RegisterRepositories(db);
+            var repo = new UserRepository(db);
+            Assert.True(repo.saveUserPermissions(new UserProfileEntity { userName = "ADMIN", password = "x", isSuperUser = true }, 0,
+                new UserGeneralRightsEntity(), null, null, null, null, null, null, out string err), err);
+            Assert.True(repo.saveUserPermissions(new UserProfileEntity { userName = "CLERK", password = "x" }, 0,
+                new UserGeneralRightsEntity { specifyBranch = true, branchName = "North" }, null, null, null, null, null, null, out err), err);
+            var login = new LoginService();
+
+            login.loadUserContext("CLERK", true);
+            BusyUserProfileDTO clerk = ServiceRegistry.Resolve<BusyUserProfileDTO>();
+            Assert.Equal(("CLERK", false, 301L), (clerk.USerName, clerk.SuperUser, clerk.BranchCode));
+
+            // The login from the user-context cache replaces it.
+            login.initializeUserSessionFromCache(login.loadUserContextWithEntities("ADMIN", true, false));
+            BusyUserProfileDTO admin = ServiceRegistry.Resolve<BusyUserProfileDTO>();
+            Assert.Equal(("ADMIN", true, 0L), (admin.USerName, admin.SuperUser, admin.BranchCode));
             UserSession.clear();
         }
     }

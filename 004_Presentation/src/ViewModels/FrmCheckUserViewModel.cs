@@ -280,6 +280,7 @@ namespace Presentation.ViewModels
                     // The session must be initialized before the globals are set and
                     // LoginSuccessful fires.
                     UserSession.initialize(authResult.userContext);
+                    LoginService.registerUserProfile();
 
                     GlobalVars.currUser = UserName;
                     GlobalVars.userLoggedIn = true;

@@ -163,6 +163,7 @@ namespace Presentation.ViewModels
             companyService?.closeCompany();
             GlobalVars.compName = string.Empty;
             GlobalVars.currUser = string.Empty;
+            ServiceRegistry.Register<BusyUserProfileDTO>(null);
             GlobalVars.compCode = string.Empty;
             // userLoggedOut and userLoggedIn are set together, and MainWindowViewModel.logout runs
             // only after the session state has been reset.

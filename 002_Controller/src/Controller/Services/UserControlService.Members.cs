@@ -15,8 +15,11 @@ namespace Controller.Services
     /// </summary>
     public partial class UserControlService
     {
+        /// <summary>
+        /// Each call uses the repository registered for the open company: the favourites holder keeps
+        /// one service across company switches.
+        /// </summary>
         public UserControlService()
-            : this(ServiceRegistry.Resolve<IUserControlRepository>())
         {
         }
 
@@ -24,6 +27,8 @@ namespace Controller.Services
         {
             userControlRepository = repository;
         }
+
+        private IUserControlRepository repository() => userControlRepository ?? ServiceRegistry.Resolve<IUserControlRepository>();
 
         public bool AddToFavorites(UserControlDTO dto, out string message)
         {
@@ -34,23 +39,23 @@ namespace Controller.Services
                 Description = dto.NodeCaption,
                 Value1 = dto.Rectype
             };
-            return userControlRepository.Save(entity, out message);
+            return repository().Save(entity, out message);
         }
 
         public bool RemoveFromFavorites(string nodeKey, out string message)
         {
-            return userControlRepository.Delete(nodeKey, out message);
+            return repository().Delete(nodeKey, out message);
         }
 
         public bool UpdateFavoriteCaption(string nodeKey, string newCaption, out string message)
         {
-            return userControlRepository.UpdateCaption(nodeKey, newCaption, out message);
+            return repository().UpdateCaption(nodeKey, newCaption, out message);
         }
 
         public List<UserControlDTO> GetFavorites()
         {
             string user = GlobalVars.currUser;
-            return userControlRepository.GetAll()
+            return repository().GetAll()
                 .Where(e => string.IsNullOrEmpty(user) || string.Equals(e.UserCode, user, StringComparison.OrdinalIgnoreCase))
                 .Select(e => new UserControlDTO
                 {

@@ -62,6 +62,8 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<Controller.Services.MasterService>(new Controller.Services.MasterService(masterServiceRepository));
             // Likewise PrintRepository.Pending.cs.
             ServiceRegistry.Register<IPrintRepository>(new PrintRepository(context, masterServiceRepository));
+            // The serial-no. print settings screen asks the registry for the printing service itself.
+            ServiceRegistry.Register<Controller.Printing.Services.PrintingService>(new Controller.Printing.Services.PrintingService());
             // Likewise InvoiceRepository.Pending.cs.
             ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(context));
             // Likewise GSTRepository.Pending.cs.
@@ -71,6 +73,8 @@ namespace Infrastructure.Initializer
             BusyEngine.BM2L.CFixedInterface1.GSTReturnFileStore = gstRepository.saveGSTReturnFile;
             ServiceRegistry.Register<IImageRepository>(new ImageRepository(context));
             ServiceRegistry.Register<IUserControlRepository>(new UserControlRepository(context));
+            // The favourites (FavoritesService) are kept through it.
+            ServiceRegistry.Register<IUserControlService>(new Controller.Services.UserControlService());
             ServiceRegistry.Register<IUserLogRepository>(new UserLogRepository(context));
             ServiceRegistry.Register<IUserRepository>(new UserRepository(context));
             ServiceRegistry.Register<IDashboardCacheRepository>(new DashboardCacheRepository(context));

@@ -1,4 +1,7 @@
 using System;
+using Controller.Helpers;
+using Controller.Registry;
+using Domain.DTOs;
 using Domain.Entities;
 using Domain.Users.Core;
 using Domain.Users.UserPermissions;
@@ -40,7 +43,10 @@ namespace Controller.Authorization.AuthServices
             }
             entities.IsLoaded = true;
             if (initializeSession)
+            {
                 UserSession.initialize(entities.toUserContext());
+                registerUserProfile();
+            }
             return entities;
         }
 
@@ -62,6 +68,24 @@ namespace Controller.Authorization.AuthServices
             if (cached?.UserProfile == null)
                 throw new InvalidOperationException("The cached user context holds no user profile.");
             UserSession.initialize(cached.toUserContext());
+            registerUserProfile();
+        }
+
+        /// <summary>
+        /// Registers the signed-in user's profile (BusyUserProfileDTO), which screens ask the registry
+        /// for, from the user session just started: a super user (or anyone in a company without users,
+        /// who holds every right) and the branch the user is bound to (user rights: specify branch).
+        /// Called wherever a login starts the user session.
+        /// </summary>
+        public static void registerUserProfile()
+        {
+            UserProfile profile = UserSession.userContext?.profile;
+            ServiceRegistry.Register(profile == null ? null : new BusyUserProfileDTO
+            {
+                USerName = profile.userName,
+                SuperUser = profile.isSuperUser || profile.noUserExists,
+                BranchCode = MasterHelper.getBranchCodeForCurUser()
+            });
         }
     }
 }
