@@ -6,7 +6,8 @@
 // The other members the Controller and the WPF program call late-bound (company/year housekeeping, user logs,
 // mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false; only
 // DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore),
-// and SaveGSTReturnFiles hands the GST return files it is given to the store the program set (GSTReturnFileStore).
+// SaveGSTReturnFiles hands the GST return files it is given to the store the program set (GSTReturnFileStore), and
+// UpdateClearingDate the clearing date of a bank entry to the store the program set (ClearingDateStore).
 // The stand-in keeps no accounting data: it records each received message as one line
 // "CompCode|FinYear|Flag|Message" in XMPPMessages.txt in the engine folder (BusyMagicPath) of the open company.
 // As in the engine, the open company belongs to the calling thread; a missing data folder or a message with no
@@ -126,6 +127,26 @@ namespace BusyEngine.BM2L
                                                object saveChqRcvdDate, object retainVchDate)
         {
             errorMsg = "The accounting engine is not available.";
+        }
+
+        /// <summary>
+        /// Where the clearing dates handed to UpdateClearingDate are kept: the engine writes them into the open company's
+        /// data, so the program that opens a company hands in its store (voucher code, bank account, the date or null to
+        /// take it off; false when the voucher has no entry of that account). None set: nothing is kept.
+        /// </summary>
+        public static Func<int, int, DateTime?, bool> ClearingDateStore;
+
+        /// <summary>
+        /// Sets the date the bank cleared a voucher's entry of the account accCode (bankCode when none), or takes it off
+        /// when clearDate is no date (0, or the zero date 30-12-1899). Fails with a COMException when it is not kept.
+        /// </summary>
+        public void UpdateClearingDate(object clearDate, int vchCode, int accCode, int srNo, short type, int bankCode, bool clearFullVoucher,
+                                       int oldVchCode, string vchNo)
+        {
+            DateTime? date = clearDate is DateTime d && d > new DateTime(1899, 12, 30) ? d.Date : (DateTime?)null;
+            var store = ClearingDateStore;
+            if (store == null || !store(vchCode, accCode != 0 ? accCode : bankCode, date))
+                throw new COMException("The clearing date of voucher " + vchCode + " was not kept: it has no entry of the bank account.");
         }
 
         /// <summary>

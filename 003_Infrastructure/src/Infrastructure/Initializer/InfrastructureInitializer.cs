@@ -122,7 +122,10 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IDataSyncEngine>(new Controller.Services.HoDataSyncEngine());
             // Likewise DataSyncBOCountRepository.Pending.cs.
             ServiceRegistry.Register<IDataSyncBOCountRepository>(new DataSyncBOCountRepository(context));
-            ServiceRegistry.Register<IBankRecoExportRepository>(new BankRecoExportRepository(context));
+            var bankRecoExportRepository = new BankRecoExportRepository(context);
+            ServiceRegistry.Register<IBankRecoExportRepository>(bankRecoExportRepository);
+            // The clearing dates of bank entries the engine is handed (FrmClrDate) go into this company's data the same way.
+            BusyEngine.BM2L.CFixedInterface1.ClearingDateStore = bankRecoExportRepository.updateClearingDate;
             ServiceRegistry.Register<IBankRecoLineRepository>(new BankRecoLineRepository(context));
             // Likewise TDSRepository.Pending.cs.
             ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));

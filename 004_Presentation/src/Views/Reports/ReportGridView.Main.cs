@@ -87,7 +87,10 @@ namespace Presentation.Views.Reports
         private void generateGSTR2B_Click(object sender, RoutedEventArgs e) => _viewModel?.OnGenerateGSTR2B?.Invoke();
         private void imsSummary_Click(object sender, RoutedEventArgs e) => _viewModel?.OnIMSSummary?.Invoke();
 
-        /// <summary>F4 updates the IMS status of the selected rows; Enter on a row of an error list modifies its voucher.</summary>
+        /// <summary>
+        /// F4 updates the IMS status of the selected rows, else reconciles a ledger entry, sets a bank entry's clearing date or
+        /// clears a pending reference (each only on its own reports); Enter on a row of an error list modifies its voucher.
+        /// </summary>
         private void reportGridView_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (_viewModel == null || Keyboard.Modifiers != ModifierKeys.None) return;
@@ -96,6 +99,8 @@ namespace Presentation.Views.Reports
                 e.Handled = true;
                 _viewModel.OnUpdateIMSStatus();
             }
+            else if (e.Key == Key.F4)
+                e.Handled = actionOnKeyDownLedgerReconcile() || actionOnKeyDownBankRecoClearEntry() || actionOnKeyDownClearPendingRef();
             else if (e.Key == Key.Enter && _viewModel.OnModifyReturnCallback != null && ReportDataGrid.IsKeyboardFocusWithin)
             {
                 e.Handled = true;

@@ -31,12 +31,13 @@ namespace Presentation.Views.Reports
         /// <summary>
         /// F4 on a bank reconciliation report. With several rows selected it opens the clear-date
         /// dialog in batch mode, otherwise for one row. Returns false only when there is nothing to
-        /// act on.
+        /// act on or the report is not the bank reconciliation register.
         /// </summary>
         private bool actionOnKeyDownBankRecoClearEntry()
         {
             try
             {
+                if ((_viewModel?.RepOptionsVM?.RepID ?? 0) != RepIDs.RID_BANK_RECO_ENTRIES) return false;
                 // Multi-select: open FrmClrDate in batch mode
                 long multiFallbackBankCode = _viewModel?.RepOptionsVM?.RepOpt?.tmpMasterCode1 ?? 0;
                 var multiSelBanks = ReportDataGrid.SelectedItems;
@@ -257,6 +258,13 @@ namespace Presentation.Views.Reports
             }
         }
 
+        /// <summary>The pending order, quotation, indent and challan reports whose references F4 clears (the cases below).</summary>
+        private static readonly int[] pendingRefRepIDs =
+        {
+            RepIDs.RID_PENORDERS, RepIDs.RID_PENQUOTATIONS, RepIDs.RID_PENINDENTS, RepIDs.RID_PENCHALLAN,
+            RepIDs.RID_PENORDERS_DOCWISE, RepIDs.RID_PENQUOTATION_DOCWISE, RepIDs.RID_PENCHALLAN_DOCWISE, RepIDs.RID_PENINDENT_DOCWISE
+        };
+
         /// <summary>
         /// F4 on the pending order, quotation or indent reports. It checks the row against rules
         /// for each report, then checks the user's rights, then opens the clear-reference dialog.
@@ -266,6 +274,7 @@ namespace Presentation.Views.Reports
             try
             {
                 int repID = _viewModel?.RepOptionsVM?.RepID ?? 0;
+                if (!pendingRefRepIDs.Contains(repID)) return false;
                 System.Data.DataRowView row = (ReportDataGrid.SelectedItem ?? ReportDataGrid.CurrentItem) as System.Data.DataRowView;
                 if (row == null) return false;
 

@@ -158,6 +158,18 @@ namespace Infrastructure.Repositories.EF
 		}
 
 		/// <summary>
+		/// Sets (date given) or removes (null) one voucher's clearing date for the bank account, as the engine is handed
+		/// it by the clearing-date dialog (FrmClrDate, F4 in the bank reconciliation register); false when the voucher has
+		/// no entry of the account.
+		/// </summary>
+		public bool updateClearingDate(int vchCode, int bankAccountCode, DateTime? date)
+		{
+			if (date.HasValue) return ClearBankEntries(new List<(long, DateTime)> { (vchCode, date.Value) }, bankAccountCode, out _) > 0;
+			UnclearBankEntries(new List<long> { vchCode }, bankAccountCode, out _);
+			return true;
+		}
+
+		/// <summary>
 		/// Removes the clearing date of the vouchers that have one; clearedDates gets the dates removed.
 		/// </summary>
 		public int UnclearBankEntries(List<long> vchCodes, int bankAccountCode, out List<string> clearedDates)
