@@ -2516,13 +2516,15 @@ namespace Presentation.ViewModels
             m_udtGen.B1 = ImportWoErrorMsg;
             m_udtGen.B4 = Skip0QtyItem;
 
+            m_keyFieldSaveError = null;
             try
             {
-                // A failed save is swallowed, and the import continues with the context built
-                // below.
-                new Controller.Services.OtherServicesExt().SaveImportVchFromExcelKeyField(SelectFormat, rid, m_udtGen, out _);
+                // A failed save does not stop the import, which continues with the context built
+                // below; Save reports it.
+                if (!new Controller.Services.OtherServicesExt().SaveImportVchFromExcelKeyField(SelectFormat, rid, m_udtGen, out string saveError))
+                    m_keyFieldSaveError = saveError;
             }
-            catch (Exception) { }
+            catch (Exception ex) { m_keyFieldSaveError = ex.Message; }
 
             // --- Construct ImportVchContextDTO; the ImportVchEngine reads straight off this DTO ---
             var ctx = new Controller.DTOs.ImportVchContextDTO
@@ -3472,10 +3474,18 @@ namespace Presentation.ViewModels
             }
         }
 
+        /// <summary>Why the last save of the key-field defaults failed; null when it was saved.</summary>
+        private string m_keyFieldSaveError;
+
+        /// <summary>Saves the form's defaults on the selected format, as an import does before it starts.</summary>
         private void save(object obj)
         {
-            System.Windows.MessageBox.Show("Save clicked", "Info",
-                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+            if (!validateData()) return;
+            setKeyFieldData();
+            if (m_keyFieldSaveError == null)
+                PopupService.Instance.ShowSuccess("Saved", "The import settings are saved with the format " + SelectFormat.Trim() + ".");
+            else
+                PopupService.Instance.ShowError("Not Saved", m_keyFieldSaveError);
         }
 
         /// <summary>Field ids of the bill-sundry and item-toggle payload strings.</summary>
