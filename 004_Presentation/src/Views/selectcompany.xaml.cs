@@ -165,7 +165,8 @@ namespace Presentation.Views
 
         private void CreateCompany_Click(object sender, RoutedEventArgs e)
         {
-            MessageBox.Show("Create Company clicked!");
+            // The same path as "Create New Company" when no company is found (licence gate, then CreateCompany).
+            viewModel.CreateCompanyCommand?.Execute(null);
         }
         private void MenuBtn_Click(object sender, RoutedEventArgs e)
         {
