@@ -148,6 +148,19 @@ namespace Presentation.ViewModels
             InitializeTopMenu();
             InitializeDefaults();
             InitializeCommands();
+            loadReportHeader();
+        }
+
+        // The screen's values (its settable text and yes/no properties), kept for the format's section through
+        // PrintingService and read back when the screen opens.
+        private System.Collections.Generic.IEnumerable<System.Reflection.PropertyInfo> headerFields()
+            => System.Linq.Enumerable.Where(GetType().GetProperties(), p => (p.PropertyType == typeof(string) || p.PropertyType == typeof(bool)) && p.CanWrite);
+
+        private void loadReportHeader()
+        {
+            var saved = new Controller.Printing.Services.PrintingService().loadReportHeader(_repId, _repSubId, _formatName);
+            foreach (var p in headerFields())
+                if (saved.TryGetValue(p.Name, out string value)) p.SetValue(this, p.PropertyType == typeof(bool) ? (object)(value == bool.TrueString) : value);
         }
         #endregion
 
@@ -248,6 +261,8 @@ namespace Presentation.ViewModels
 
             try
             {
+                new Controller.Printing.Services.PrintingService().saveReportHeader(_repId, _repSubId, _formatName,
+                    System.Linq.Enumerable.ToDictionary(headerFields(), p => p.Name, p => System.Convert.ToString(p.GetValue(this))));
                 System.Windows.MessageBox.Show("Report header configuration saved successfully!", "Save", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
             }
             catch (Exception ex)

@@ -235,5 +235,11 @@ namespace Controller.Interfaces
         string getPageSetupJson(int repId);
         void savePageSetupJson(int repId, string json);
 
+        /// <summary>
+        /// The header / footer settings the report header screen keeps for the report's formats (JSON); null when none is saved.
+        /// </summary>
+        string getReportHeaderJson(int repId);
+        void saveReportHeaderJson(int repId, string json);
+
     }
 }
