@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Input;
 using Microsoft.Win32;
 using Presentation.Commands;
@@ -203,8 +206,27 @@ namespace Presentation.ViewModels
             }
         }
 
+        /// <summary>
+        /// Sends the mail through MailService with the company's e-mail configuration: To / CC / BCC (';' or ','
+        /// separated), the subject, header, body and footer, and the attachment; the reason is shown when it fails.
+        /// </summary>
         private void sendCommandExecute(object obj)
         {
+            List<string> addresses(string text) => (text ?? "").Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
+            var mail = new Controller.DTOs.EmailDTO
+            {
+                recipientEmailList = addresses(To), ccAddressList = addresses(CC), bccAddressList = addresses(BCC),
+                subject = Subject ?? "", emailHeader = Header ?? "", emailBody = Body ?? "", emailFooter = Footer ?? "",
+                pdfAttachmentList = string.IsNullOrWhiteSpace(ExternalAttachment) ? new List<string>() : new List<string> { ExternalAttachment }
+            };
+            string error = "";
+            new Controller.Services.MailService().sendMail(mail, ref error);
+            if (!string.IsNullOrEmpty(error))
+            {
+                MessageBox.Show(error, "Direct Mail", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             MessageBox.Show("Email sent successfully!", "Direct Mail", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
