@@ -256,8 +256,22 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            // The success message is shown once validation passes; nothing in this method writes
-            // the mapping anywhere.
+            // The mapped rows (caption, Excel column and component all filled) and the starting row are kept as the
+            // bank statement format of that name (made first when it is not there yet), as FrmConfigBankFeed keeps them.
+            var service = new Controller.Services.OtherServicesExt();
+            short formatType = (short)Controller.Constants.RepIDs.PRID_IMPORT_BANK_STATEMENT_FROM_EXCEL;
+            service.SaveImportBankFeedStatementFromExcelFormatName(SelectedFormat, formatType, out _); // refused when it exists
+            var fields = new System.Collections.Generic.List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField>();
+            foreach (var m in MappingItems)
+                if (!string.IsNullOrWhiteSpace(m.Caption) && !string.IsNullOrWhiteSpace(m.ExcelColumn) && !string.IsNullOrWhiteSpace(m.Component))
+                    fields.Add(new Controller.Services.OtherServicesExt.ImportBankStatementFormatField
+                        { SrNo = m.SN, FldType = 2, FldName = m.Component.Trim(), ExcelColValue = m.ExcelColumn.Trim(), FldCaption = m.Caption.Trim() });
+            if (!service.SaveImportBankStatementFromExcelFormatConfig(SelectedFormat, formatType, fields,
+                    int.TryParse(StartingRow, out int row) && row > 0 ? row : 1, out string error))
+            {
+                MessageBox.Show(error, "Save", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             MessageBox.Show("Configuration saved successfully!", "Save", MessageBoxButton.OK, MessageBoxImage.Information);
         }
         #endregion
