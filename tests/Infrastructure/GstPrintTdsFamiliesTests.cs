@@ -14,7 +14,9 @@ using Infrastructure.Database.DatabaseContext;
 using Infrastructure.Initializer;
 using Infrastructure.Repositories.EF;
 using Newtonsoft.Json.Linq;
+using Tests.Vouchers;
 using Xunit;
+using static Tests.Vouchers.VoucherTestData;
 
 namespace Tests.Infrastructure
 {
@@ -33,25 +35,17 @@ namespace Tests.Infrastructure
         private static InMemoryMasterDbContext company()
         {
             var db = new InMemoryMasterDbContext();
-            void master(int code, short type, string name, int parent = 0) => db.Master1Set.Add(new Master1Entity { Code = code, MasterType = type, Name = name, ParentGroupCode = parent });
-            master(117, 1, "Sundry Creditors");
-            master(10, 2, "Cash");
-            master(11, 2, "Ravi Traders", 117);
-            master(12, 2, "Purchase");
-            master(13, 2, "Contract Exp");
-            master(14, 2, "TDS Payable");
-            master(20, 6, "Pen");
-            master(60, 22, "194C Contractors");
+            db.master(117, 1, "Sundry Creditors");
+            db.master(10, 2, "Cash");
+            db.master(11, 2, "Ravi Traders", 117);
+            db.master(12, 2, "Purchase");
+            db.master(13, 2, "Contract Exp");
+            db.master(14, 2, "TDS Payable");
+            db.master(20, 6, "Pen");
+            db.master(60, 22, "194C Contractors");
             db.MasterAddressInfoSet.Add(new MasterAddressInfoEntity { ID = 1, CMASTERID = "11", CTXREGCODE = SupplierGstin });
             InfrastructureInitializer.RegisterRepositories(db);
             return db;
-        }
-
-        private static long save(InvoiceDTO dto, long vchCode = 0)
-        {
-            string err = "";
-            Assert.True(new InvoiceService().createInvoice(dto, ref err, vchCode > 0, 0, ref vchCode), err);
-            return vchCode;
         }
 
         /// <summary>A purchase of 10 pens from Ravi Traders with 90 of input tax, as the invoice screen gives it.</summary>

@@ -9,7 +9,9 @@ using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Initializer;
+using Tests.Vouchers;
 using Xunit;
+using static Tests.Vouchers.VoucherTestData;
 
 namespace Tests.Infrastructure
 {
@@ -28,25 +30,18 @@ namespace Tests.Infrastructure
         private static InMemoryMasterDbContext company()
         {
             var db = new InMemoryMasterDbContext();
-            void master(int code, short type, string name, int parent = 0, short option1 = 0) => db.Master1Set.Add(new Master1Entity { Code = code, MasterType = type, Name = name, ParentGroupCode = parent, Option1 = option1 });
-            master(116, 1, "Sundry Debtors");
-            master(11, 2, "Ravi Traders", 116);
-            master(12, 2, "Sales");
-            master(13, 2, "Mohan Stores", 116);
-            master(50, MasterConstants.SERIES_MAST, "Main", 0, (short)VoucherConstants.SALE);
+            db.master(116, 1, "Sundry Debtors");
+            db.master(11, 2, "Ravi Traders", 116);
+            db.master(12, 2, "Sales");
+            db.master(13, 2, "Mohan Stores", 116);
+            db.master(50, MasterConstants.SERIES_MAST, "Main", 0, (short)VoucherConstants.SALE);
             db.MasterAddressInfoSet.Add(new MasterAddressInfoEntity { ID = 1, CMASTERID = "11", CTXREGCODE = SupplierGstin });
             InfrastructureInitializer.RegisterRepositories(db);
             return db;
         }
 
         private static long sale(string vchNo, string party, VchOtherInfoDTO info)
-        {
-            var dto = new InvoiceDTO { VchType = VoucherConstants.SALE, VchSeriesName = "Main", VchNo = vchNo, Date = day, MasterName1 = party, MasterName2 = "Sales", VchOtherInfoDetails = info };
-            string err = "";
-            long code = 0;
-            Assert.True(new InvoiceService().createInvoice(dto, ref err, false, 0, ref code), err);
-            return code;
-        }
+            => save(new InvoiceDTO { VchType = VoucherConstants.SALE, VchSeriesName = "Main", VchNo = vchNo, Date = day, MasterName1 = party, MasterName2 = "Sales", VchOtherInfoDetails = info });
 
         [Fact]
         public void VoucherOptionalFields_ListedByPeriodSavedAndReadBack()

@@ -9,6 +9,7 @@ using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Initializer;
 using Xunit;
+using static Tests.Vouchers.VoucherTestData;
 
 namespace Tests.Infrastructure
 {
@@ -33,14 +34,6 @@ namespace Tests.Infrastructure
             db.Master1Set.Add(new Master1Entity { Code = 30, MasterType = MasterConstants.MC_MAST, Name = "Main Store" });
             InfrastructureInitializer.RegisterRepositories(db);
             repo = ServiceRegistry.Resolve<IMasterServiceRepository>();
-        }
-
-        private static long save(InvoiceDTO dto)
-        {
-            string err = "";
-            long code = 0;
-            Assert.True(new InvoiceService().createInvoice(dto, ref err, false, 0, ref code), err);
-            return code;
         }
 
         private static InvoiceDTO voucher(int vchType, string no, DateTime date, params ItemDetail[] items)

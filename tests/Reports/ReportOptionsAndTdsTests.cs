@@ -12,6 +12,7 @@ using Infrastructure.Initializer;
 using Infrastructure.Repositories.EF;
 using Tests.Infrastructure;
 using Xunit;
+using static Tests.Vouchers.VoucherTestData;
 
 namespace Tests.Reports
 {
@@ -34,14 +35,6 @@ namespace Tests.Reports
             db.Master1Set.Add(new Master1Entity { Code = 125, MasterType = MasterConstants.AGRP_MAST, Name = "Expenses (Indirect)" });
             InfrastructureInitializer.RegisterRepositories(db);
             return db;
-        }
-
-        private static long save(InvoiceDTO dto)
-        {
-            string err = "";
-            long code = 0;
-            Assert.True(new InvoiceService().createInvoice(dto, ref err, false, 0, ref code), err);
-            return code;
         }
 
         [Fact]

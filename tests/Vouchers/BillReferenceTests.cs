@@ -9,7 +9,6 @@ using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Repositories.EF;
-using Tests.Infrastructure;
 using Xunit;
 
 namespace Tests.Vouchers
@@ -20,40 +19,21 @@ namespace Tests.Vouchers
     /// over the test data layer.
     /// </summary>
     [Collection("ContextFactory")]
-    public class BillReferenceTests : IDisposable
+    public class BillReferenceTests : VoucherTestData
     {
-        private readonly InMemoryMasterDbContext db = new InMemoryMasterDbContext();
         private readonly InvoiceService service = new InvoiceService();
-        private readonly IInvoiceRepository oldInvoiceRepo = ServiceRegistry.IsRegistered<IInvoiceRepository>() ? ServiceRegistry.Resolve<IInvoiceRepository>() : null;
-        private readonly IMasterServiceRepository oldMasterRepo = ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null;
         private static readonly DateTime day = new DateTime(2025, 6, 10);
 
         public BillReferenceTests()
         {
-            ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(db));
-            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
-            void master(int code, short type, string name, int parent = 0)
-                => db.Master1Set.Add(new Master1Entity { Code = code, MasterType = type, Name = name, ParentGroupCode = parent });
-            master(10, 2, "Cash", 111);
-            master(11, 2, "Ravi Traders", 116);
-            master(12, 2, "Sales");
-            master(14, 2, "State Bank", 112);
-            master(20, 6, "Pen");
-            master(30, 11, "Main Store");
-        }
-
-        public void Dispose()
-        {
-            if (oldInvoiceRepo != null) ServiceRegistry.Register(oldInvoiceRepo);
-            if (oldMasterRepo != null) ServiceRegistry.Register(oldMasterRepo);
-        }
-
-        private long save(InvoiceDTO dto)
-        {
-            string err = "";
-            long code = 0;
-            Assert.True(service.createInvoice(dto, ref err, false, 0, ref code), err);
-            return code;
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            db.master(10, 2, "Cash", 111);
+            db.master(11, 2, "Ravi Traders", 116);
+            db.master(12, 2, "Sales");
+            db.master(14, 2, "State Bank", 112);
+            db.master(20, 6, "Pen");
+            db.master(30, 11, "Main Store");
         }
 
         private static InvoiceDTO vch(int vchType, string vchNo, params (string acc, int side, double amount, ReferenceDTO bill)[] lines)

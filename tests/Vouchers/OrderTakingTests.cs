@@ -21,11 +21,9 @@ namespace Tests.Vouchers
     /// Each year is its own data (ContextFactory), here the test data layer.
     /// </summary>
     [Collection("ContextFactory")]
-    public class OrderTakingTests : IDisposable
+    public class OrderTakingTests : VoucherTestData
     {
         private readonly InMemoryMasterDbContext prevDb = new InMemoryMasterDbContext(), curDb = new InMemoryMasterDbContext();
-        private readonly IInvoiceRepository oldInvoiceRepo = ServiceRegistry.IsRegistered<IInvoiceRepository>() ? ServiceRegistry.Resolve<IInvoiceRepository>() : null;
-        private readonly IMasterServiceRepository oldMasterRepo = ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null;
         private readonly (string comp, int fy, string path, bool sql, Func<string, IMasterDbContext> open) saved
             = (ContextFactory.compCode, ContextFactory.fy, ContextFactory.accessDbPath, ContextFactory.isSqlDb, ContextFactory.openAccessFile);
 
@@ -46,25 +44,17 @@ namespace Tests.Vouchers
             }
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             (ContextFactory.compCode, ContextFactory.fy, ContextFactory.accessDbPath, ContextFactory.isSqlDb, ContextFactory.openAccessFile) = saved;
-            if (oldInvoiceRepo != null) ServiceRegistry.Register(oldInvoiceRepo);
-            if (oldMasterRepo != null) ServiceRegistry.Register(oldMasterRepo);
+            base.Dispose();
         }
 
-        private static InvoiceService openYear(InMemoryMasterDbContext db)
+        private InvoiceService openYear(InMemoryMasterDbContext db)
         {
-            ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(db));
-            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
             return new InvoiceService();
-        }
-
-        private static long save(InvoiceService service, InvoiceDTO dto, bool modify = false, long code = 0)
-        {
-            string err = "";
-            Assert.True(service.createInvoice(dto, ref err, modify, modify ? 5 : 0, ref code), err);
-            return code;
         }
 
         private static InvoiceDTO vch(int vchType, string vchNo, DateTime date, double qty, long takes = 0)
@@ -80,9 +70,9 @@ namespace Tests.Vouchers
         public void PendingOrderOfLastYear_CarriedForward_PendingHereUntilAnInvoiceTakesIt()
         {
             // Last year: an order of 10, of which a sale took 4.
-            var last = openYear(prevDb);
-            long orderCode = save(last, vch(12, "SO-7", new DateTime(2025, 3, 10), 10));
-            save(last, vch(9, "S-90", new DateTime(2025, 3, 20), 4, VchHelper.getPendingRefs(4, 1, 11, 20, 0, null, 0, 0).Single().tmpRefCode));
+            openYear(prevDb);
+            long orderCode = save(vch(12, "SO-7", new DateTime(2025, 3, 10), 10));
+            save(vch(9, "S-90", new DateTime(2025, 3, 20), 4, VchHelper.getPendingRefs(4, 1, 11, 20, 0, null, 0, 0).Single().tmpRefCode));
 
             var service = openYear(curDb);
             var listed = ServiceRegistry.Resolve<IInvoiceRepository>().getPenOrderItemsInVchForYear(2024).Items.Values.Single();
@@ -93,10 +83,10 @@ namespace Tests.Vouchers
             // Here the order is pending for what was left of it, under its number, at its price.
             var pending = VchHelper.getPendingRefs(4, 1, 41, 50, 0, null, 0, 0).Single();
             Assert.Equal(("SO-7", 6.0, 50.0), (pending.RefNo, pending.tmpBalance1, pending.NewRefPrice));
-            long saleCode = save(service, vch(9, "S-1", new DateTime(2025, 4, 15), 6, pending.tmpRefCode));
+            long saleCode = save(vch(9, "S-1", new DateTime(2025, 4, 15), 6, pending.tmpRefCode));
             Assert.Empty(VchHelper.getPendingRefs(4, 1, 41, 50, 0, null, 0, 0));
             // The invoice opened for modification hands back the orders it took (AO): saved again, it still takes them.
-            save(service, service.getInvoiceByCode(saleCode, 9), true, saleCode);
+            save(service.getInvoiceByCode(saleCode, 9), saleCode);
             Assert.Empty(VchHelper.getPendingRefs(4, 1, 41, 50, 0, null, 0, 0));
 
             Assert.False(service.carryForwardOrder(orderCode, 2024, ref err));
@@ -106,9 +96,10 @@ namespace Tests.Vouchers
         [Fact]
         public void OrderOfLastYear_ModifiedInItsYear_SavedThereNotOverThisYearsVoucherOfTheSameCode()
         {
-            long orderCode = save(openYear(prevDb), vch(12, "SO-7", new DateTime(2025, 3, 10), 10));
+            openYear(prevDb);
+            long orderCode = save(vch(12, "SO-7", new DateTime(2025, 3, 10), 10));
             var service = openYear(curDb);
-            Assert.Equal(orderCode, save(service, vch(12, "SO-1", new DateTime(2025, 4, 5), 3)));
+            Assert.Equal(orderCode, save(vch(12, "SO-1", new DateTime(2025, 4, 5), 3)));
 
             // As Enter on the listed order does: its type from its year, the invoice screen reads and saves it there.
             Assert.True(ServiceRegistry.Resolve<IInvoiceRepository>().getVchTypeAndDateForYear(orderCode, 2024, out int vchType, out DateTime date));

@@ -8,7 +8,6 @@ using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Repositories.EF;
-using Tests.Infrastructure;
 using Xunit;
 
 namespace Tests.Vouchers
@@ -18,20 +17,17 @@ namespace Tests.Vouchers
     /// and for the serial-number and parameter entries, on the repositories over the test data layer.
     /// </summary>
     [Collection("ContextFactory")]
-    public class VoucherApprovalAndSerialTests : IDisposable
+    public class VoucherApprovalAndSerialTests : VoucherTestData
     {
-        private readonly InMemoryMasterDbContext db = new InMemoryMasterDbContext();
         private readonly InvoiceService service = new InvoiceService();
-        private readonly IInvoiceRepository oldInvoiceRepo = ServiceRegistry.IsRegistered<IInvoiceRepository>() ? ServiceRegistry.Resolve<IInvoiceRepository>() : null;
-        private readonly IMasterServiceRepository oldMasterRepo = ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null;
         private readonly string oldUser = GlobalVars.currUser;
         private readonly bool oldApproval = CompSettings.EnableAuthorisation;
         private static readonly DateTime day = new DateTime(2025, 6, 10);
 
         public VoucherApprovalAndSerialTests()
         {
-            ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(db));
-            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
             db.Master1Set.Add(new Master1Entity { Code = 116, MasterType = 1, Name = "Sundry Debtors" });
             db.Master1Set.Add(new Master1Entity { Code = 11, MasterType = 2, Name = "Ravi Traders", ParentGroupCode = 116 });
             db.Master1Set.Add(new Master1Entity { Code = 12, MasterType = 2, Name = "Sales" });
@@ -42,19 +38,11 @@ namespace Tests.Vouchers
             db.UserProfileSet.Add(new UserProfileEntity { userId = 2, userName = "RITA" });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             GlobalVars.currUser = oldUser;
             CompSettings.EnableAuthorisation = oldApproval;
-            if (oldInvoiceRepo != null) ServiceRegistry.Register(oldInvoiceRepo);
-            if (oldMasterRepo != null) ServiceRegistry.Register(oldMasterRepo);
-        }
-
-        private long save(InvoiceDTO dto, long vchCode = 0)
-        {
-            string err = "";
-            Assert.True(service.createInvoice(dto, ref err, vchCode > 0, vchCode > 0 ? 5 : 0, ref vchCode), err);
-            return vchCode;
+            base.Dispose();
         }
 
         private static InvoiceDTO sale(string no, params ItemDetail[] items)

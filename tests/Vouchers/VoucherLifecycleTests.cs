@@ -4,11 +4,8 @@ using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Registry;
 using Controller.Services;
-using Domain.Entities;
 using Infrastructure.Repositories.EF;
-using Tests.Infrastructure;
 using Xunit;
 
 namespace Tests.Vouchers
@@ -18,51 +15,31 @@ namespace Tests.Vouchers
     /// screens call it, on the repositories over the test data layer.
     /// </summary>
     [Collection("ContextFactory")]
-    public class VoucherLifecycleTests : IDisposable
+    public class VoucherLifecycleTests : VoucherTestData
     {
-        private readonly InMemoryMasterDbContext db = new InMemoryMasterDbContext();
         private readonly InvoiceService service = new InvoiceService();
-        private readonly IInvoiceRepository oldInvoiceRepo = ServiceRegistry.IsRegistered<IInvoiceRepository>() ? ServiceRegistry.Resolve<IInvoiceRepository>() : null;
-        private readonly IVchListingRepository oldListingRepo = ServiceRegistry.IsRegistered<IVchListingRepository>() ? ServiceRegistry.Resolve<IVchListingRepository>() : null;
-        private readonly IMasterServiceRepository oldMasterRepo = ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null;
         private static readonly DateTime day = new DateTime(2025, 6, 10);
 
         public VoucherLifecycleTests()
         {
-            ServiceRegistry.Register<IInvoiceRepository>(new InvoiceRepository(db));
-            ServiceRegistry.Register<IVchListingRepository>(new VchListingRepository(db));
-            ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
-            void master(int code, short type, string name, int parent = 0, short option1 = 0, short option2 = 0)
-                => db.Master1Set.Add(new Master1Entity { Code = code, MasterType = type, Name = name, ParentGroupCode = parent, Option1 = option1, Option2 = option2 });
-            master(111, 1, "Cash-in-hand");
-            master(10, 2, "Cash", 111);
-            master(11, 2, "Ravi Traders", 116);
-            master(12, 2, "Sales");
-            master(13, 2, "Bank Charges");
-            master(20, 6, "Pen");
-            master(21, 6, "Ink");
-            master(22, 6, "Ink Pen");
-            master(30, 11, "Main Store");
-            master(31, 11, "Shop");
-            master(40, 9, "Freight", option2: 1);
-            master(41, 4, "Office");
-            master(50, 21, "Main", option1: 9);
-            master(51, 21, "Main", option1: 14);
-            master(52, 21, "Main", option1: 8);
-        }
-
-        public void Dispose()
-        {
-            if (oldInvoiceRepo != null) ServiceRegistry.Register(oldInvoiceRepo);
-            if (oldListingRepo != null) ServiceRegistry.Register(oldListingRepo);
-            if (oldMasterRepo != null) ServiceRegistry.Register(oldMasterRepo);
-        }
-
-        private long save(InvoiceDTO dto, long vchCode = 0)
-        {
-            string err = "";
-            Assert.True(service.createInvoice(dto, ref err, vchCode > 0, vchCode > 0 ? 5 : 0, ref vchCode), err);
-            return vchCode;
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            register<IVchListingRepository>(new VchListingRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            db.master(111, 1, "Cash-in-hand");
+            db.master(10, 2, "Cash", 111);
+            db.master(11, 2, "Ravi Traders", 116);
+            db.master(12, 2, "Sales");
+            db.master(13, 2, "Bank Charges");
+            db.master(20, 6, "Pen");
+            db.master(21, 6, "Ink");
+            db.master(22, 6, "Ink Pen");
+            db.master(30, 11, "Main Store");
+            db.master(31, 11, "Shop");
+            db.master(40, 9, "Freight", option2: 1);
+            db.master(41, 4, "Office");
+            db.master(50, 21, "Main", option1: 9);
+            db.master(51, 21, "Main", option1: 14);
+            db.master(52, 21, "Main", option1: 8);
         }
 
         private void delete(long vchCode, int vchType)

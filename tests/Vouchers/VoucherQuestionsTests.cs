@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Controller.DTOs;
 using Controller.Interfaces;
-using Controller.Registry;
 using Controller.Services;
-using Domain.Entities;
 using Infrastructure.Repositories.EF;
-using Tests.Infrastructure;
 using Xunit;
 
 namespace Tests.Vouchers
@@ -18,42 +15,25 @@ namespace Tests.Vouchers
     /// reach them, on the test data layer.
     /// </summary>
     [Collection("ContextFactory")]
-    public class VoucherQuestionsTests : IDisposable
+    public class VoucherQuestionsTests : VoucherTestData
     {
-        private readonly InMemoryMasterDbContext db = new InMemoryMasterDbContext();
         private readonly InvoiceService service = new InvoiceService();
-        private readonly IInvoiceRepository oldInvoiceRepo = ServiceRegistry.IsRegistered<IInvoiceRepository>() ? ServiceRegistry.Resolve<IInvoiceRepository>() : null;
         private readonly IInvoiceRepository repo;
         private static readonly DateTime day = new DateTime(2025, 6, 10);
 
         public VoucherQuestionsTests()
         {
             repo = new InvoiceRepository(db);
-            ServiceRegistry.Register(repo);
-            void master(int code, short type, string name, int parent = 0, short option1 = 0)
-                => db.Master1Set.Add(new Master1Entity { Code = code, MasterType = type, Name = name, ParentGroupCode = parent, Option1 = option1 });
-            master(111, 1, "Cash-in-hand");
-            master(10, 2, "Cash", 111);
-            master(11, 2, "Ravi Traders", 116);
-            master(12, 2, "Sales");
-            master(13, 2, "IGST Payable");
-            master(20, 6, "Pen");
-            master(21, 6, "Ink");
-            master(50, 21, "Main", option1: 9);
-            master(51, 21, "Main", option1: 16);
-        }
-
-        public void Dispose()
-        {
-            if (oldInvoiceRepo != null) ServiceRegistry.Register(oldInvoiceRepo);
-        }
-
-        private long save(InvoiceDTO dto)
-        {
-            string err = "";
-            long code = 0;
-            Assert.True(service.createInvoice(dto, ref err, false, 0, ref code), err);
-            return code;
+            register(repo);
+            db.master(111, 1, "Cash-in-hand");
+            db.master(10, 2, "Cash", 111);
+            db.master(11, 2, "Ravi Traders", 116);
+            db.master(12, 2, "Sales");
+            db.master(13, 2, "IGST Payable");
+            db.master(20, 6, "Pen");
+            db.master(21, 6, "Ink");
+            db.master(50, 21, "Main", option1: 9);
+            db.master(51, 21, "Main", option1: 16);
         }
 
         private long sale(string no, DateTime date, double penQty, double price)
