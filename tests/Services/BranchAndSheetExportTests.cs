@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Controller.Services;
@@ -10,6 +9,7 @@ using Infrastructure.Repositories.EF;
 using Newtonsoft.Json.Linq;
 using Tests.Infrastructure;
 using Xunit;
+using static Tests.Services.LoopbackHttp;
 
 namespace Tests.Services
 {
@@ -34,14 +34,8 @@ namespace Tests.Services
         [Fact]
         public void GoogleSheetExport_FindsFoldersAndWritesRows_AndRejectedCallsFail()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port;
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url + "/");
-            listener.Start();
+            var listener = listen(out string url);
+            url = url.TrimEnd('/');
             var seen = new List<string>();
             string putBody = null;
             var server = Task.Run(async () =>

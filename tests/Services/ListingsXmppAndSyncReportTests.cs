@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using Controller.Constants;
 using Controller.DTOs;
@@ -14,6 +11,7 @@ using Controller.Services;
 using CrossCutting.Configuration;
 using Domain.Entities;
 using Xunit;
+using static Tests.Services.LoopbackHttp;
 
 namespace Tests.Services
 {
@@ -93,29 +91,14 @@ namespace Tests.Services
         [Fact]
         public async Task OnlineIsWhatTheServiceAnswersAndAnUnreachableServiceCountsAsOffline()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            string posted = null;
-            var server = Task.Run(async () =>
-            {
-                var ctx = await listener.GetContextAsync();
-                posted = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                byte[] body = Encoding.UTF8.GetBytes("{\"Online\":true}");
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            });
+            var listener = listen(out string url);
+            var server = answer(listener, (req, sent) => "{\"Online\":true}");
             try
             {
                 Environment.SetEnvironmentVariable("API_BASE_URL", url);
                 ApiConfig.initialize();
                 Assert.True(await CSLoginService.Instance.IsXmppUserOnlineAsync(4711));
-                await server;
+                string posted = await server;
                 Assert.Contains("1036", posted);
                 Assert.Contains("4711", posted);
 

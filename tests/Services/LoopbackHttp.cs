@@ -1,4 +1,4 @@
-// An HTTP stand-in on 127.0.0.1 for the cloud-sync tests: a listener on a free port, answering one request at a time.
+// An HTTP stand-in on 127.0.0.1 for the tests of the web-service clients: a listener on a free port, answering one request at a time.
 using System;
 using System.IO;
 using System.Net;

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
-using System.Text;
 using System.Threading.Tasks;
 using Controller.Constants;
 using Controller.DTOs;
@@ -19,6 +16,7 @@ using Infrastructure.Repositories.EF;
 using Newtonsoft.Json;
 using Tests.Infrastructure;
 using Xunit;
+using static Tests.Services.LoopbackHttp;
 
 namespace Tests.Services
 {
@@ -151,23 +149,12 @@ namespace Tests.Services
         [Fact]
         public async Task GstinDetailsAreAskedOfGwsAndReadFromItsAnswer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
+            var listener = listen(out string url);
             string seen = null;
-            var server = Task.Run(async () =>
+            var server = answer(listener, (req, sent) =>
             {
-                var ctx = await listener.GetContextAsync();
-                seen = ctx.Request.Url.PathAndQuery;
-                string gstin = ctx.Request.QueryString["GSTIN"];
-                byte[] body = Encoding.UTF8.GetBytes("{\"lgnm\":\"Legal " + gstin + "\",\"tradeNam\":\"Trade\"}");
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
+                seen = req.Url.PathAndQuery;
+                return "{\"lgnm\":\"Legal " + req.QueryString["GSTIN"] + "\",\"tradeNam\":\"Trade\"}";
             });
             try
             {
@@ -194,21 +181,8 @@ namespace Tests.Services
         [Fact]
         public async Task InternetIsAvailableOnlyWhenTheUtilityServiceAnswers()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            var server = Task.Run(async () =>
-            {
-                var ctx = await listener.GetContextAsync();
-                byte[] body = Encoding.UTF8.GetBytes(ctx.Request.Url.AbsolutePath == "/GetMyIP.aspx" ? ctx.Request.RemoteEndPoint.Address.ToString() : "");
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
-            });
+            var listener = listen(out string url);
+            var server = answer(listener, (req, sent) => req.Url.AbsolutePath == "/GetMyIP.aspx" ? req.RemoteEndPoint.Address.ToString() : "");
             try
             {
                 Environment.SetEnvironmentVariable("API_BASE_URL", url);

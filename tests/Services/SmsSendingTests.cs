@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
 using Xunit;
+using static Tests.Services.LoopbackHttp;
 
 namespace Tests.Services
 {
@@ -30,14 +30,7 @@ namespace Tests.Services
         [Fact]
         public void GatewayCalls_SendTheFilledRequestAndReportRefusals()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
+            var listener = listen(out string url);
             var seen = new List<string>();
             var server = Task.Run(async () =>
             {
