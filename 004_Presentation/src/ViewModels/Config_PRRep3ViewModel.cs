@@ -757,26 +757,10 @@ namespace Presentation.ViewModels
             initializeCollections();
             initializeCommands();
             initializeDefaults();
-            loadPageSetup();
+            PageSetupValues.Load(this, PAGE_SETUP_REP_ID);
         }
 
         private const int PAGE_SETUP_REP_ID = Controller.Constants.RepIDs.PRID_SALE_INVOICE;
-
-        // The screen's text values (every settable text property), kept as the report's page setup through
-        // PrintingService and read back when the screen opens.
-        private System.Collections.Generic.IEnumerable<System.Reflection.PropertyInfo> pageSetupFields()
-            => System.Linq.Enumerable.Where(GetType().GetProperties(), p => p.PropertyType == typeof(string) && p.CanWrite && p.GetIndexParameters().Length == 0);
-
-        private void loadPageSetup()
-        {
-            var saved = new Controller.Printing.Services.PrintingService().loadPageSetup(PAGE_SETUP_REP_ID);
-            foreach (var p in pageSetupFields())
-                if (saved.TryGetValue(p.Name, out string value)) p.SetValue(this, value);
-        }
-
-        private void savePageSetup()
-            => new Controller.Printing.Services.PrintingService().savePageSetup(PAGE_SETUP_REP_ID,
-                System.Linq.Enumerable.ToDictionary(pageSetupFields(), p => p.Name, p => (string)p.GetValue(this)));
 
         #region Methods
         private void initializeTopMenu()
@@ -939,7 +923,7 @@ namespace Presentation.ViewModels
             if (!validateForm())
                 return;
 
-            savePageSetup();
+            PageSetupValues.Save(this, PAGE_SETUP_REP_ID);
             MessageBox.Show("Settings saved successfully!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 

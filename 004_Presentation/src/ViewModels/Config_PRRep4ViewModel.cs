@@ -118,27 +118,11 @@ namespace Presentation.ViewModels
             initializeTopMenu();
             initializeCommands();
             initializeData();
-            loadPageSetup();
+            PageSetupValues.Load(this, PAGE_SETUP_REP_ID);
         }
 
         // The label page setup is kept as that of the item labels.
         private const int PAGE_SETUP_REP_ID = Controller.Constants.RepIDs.PRID_ITEM_LABEL;
-
-        // The screen's text values (every settable text property), kept as the report's page setup through
-        // PrintingService and read back when the screen opens.
-        private System.Collections.Generic.IEnumerable<System.Reflection.PropertyInfo> pageSetupFields()
-            => System.Linq.Enumerable.Where(GetType().GetProperties(), p => p.PropertyType == typeof(string) && p.CanWrite && p.GetIndexParameters().Length == 0);
-
-        private void loadPageSetup()
-        {
-            var saved = new Controller.Printing.Services.PrintingService().loadPageSetup(PAGE_SETUP_REP_ID);
-            foreach (var p in pageSetupFields())
-                if (saved.TryGetValue(p.Name, out string value)) p.SetValue(this, value);
-        }
-
-        private void savePageSetup()
-            => new Controller.Printing.Services.PrintingService().savePageSetup(PAGE_SETUP_REP_ID,
-                System.Linq.Enumerable.ToDictionary(pageSetupFields(), p => p.Name, p => (string)p.GetValue(this)));
         /* ===================== INIT ===================== */
 
         private void initializeTopMenu()
@@ -199,7 +183,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private void executeSaveCommand(object obj)
         {
-            savePageSetup();
+            PageSetupValues.Save(this, PAGE_SETUP_REP_ID);
             MessageBox.Show("Settings saved successfully!", "Success",
                 MessageBoxButton.OK, MessageBoxImage.Information);
         }

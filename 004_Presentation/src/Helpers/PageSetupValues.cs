@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Controller.Printing.Services;
+
+namespace Presentation.Helpers
+{
+    /// <summary>
+    /// The text values of a page settings screen (every settable text property of its view model), kept as
+    /// the report's page setup through PrintingService and read back when the screen opens.
+    /// </summary>
+    public static class PageSetupValues
+    {
+        private static IEnumerable<PropertyInfo> fieldsOf(object screen)
+            => screen.GetType().GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite && p.GetIndexParameters().Length == 0);
+
+        public static void Load(object screen, int repId)
+        {
+            var saved = new PrintingService().loadPageSetup(repId);
+            foreach (var p in fieldsOf(screen))
+                if (saved.TryGetValue(p.Name, out string value)) p.SetValue(screen, value);
+        }
+
+        public static void Save(object screen, int repId)
+            => new PrintingService().savePageSetup(repId, fieldsOf(screen).ToDictionary(p => p.Name, p => (string)p.GetValue(screen)));
+    }
+}
