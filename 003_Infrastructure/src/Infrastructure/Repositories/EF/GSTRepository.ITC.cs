@@ -125,7 +125,7 @@ namespace Infrastructure.Repositories.EF
 
         private AccountDTO accountDto(int code)
         {
-            string json = oDbcontext.ConfigSet.Where(c => c.RecType == AccountRepository.RECTYPE_ACCOUNT_DTO && c.Code == code).Select(c => c.Value).FirstOrDefault();
+            string json = config(AccountRepository.RECTYPE_ACCOUNT_DTO, code)?.Value;
             return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<AccountDTO>(json);
         }
 

@@ -21,8 +21,7 @@ namespace Infrastructure.Repositories.EF
         public bool checkIfEInvAppForVch(long vchCode, out string message)
         {
             message = "";
-            int code = (int)vchCode;
-            if (!oDbcontext.Tran1Set.Any(t => t.VchCode == code))
+            if (!vchCodeExist(vchCode))
             {
                 message = "Voucher not found.";
                 return false;

@@ -102,7 +102,7 @@ public partial class MasterServiceRepository
     /// <summary>The super user, or a user with no profile (as the approval screen counts him).</summary>
     private bool superUser(string userName)
     {
-        var profile = oDbcontext.UserProfileSet.ToList().FirstOrDefault(u => string.Equals((u.userName ?? "").Trim(), (userName ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
+        var profile = new UserRepository(oDbcontext).getUserProfileByUserName(userName, out _);
         return profile == null || profile.isSuperUser;
     }
 

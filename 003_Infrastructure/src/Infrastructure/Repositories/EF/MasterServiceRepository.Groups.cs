@@ -18,8 +18,7 @@ public partial class MasterServiceRepository
     {
         var g = byCode(grpCode);
         if (g == null) return null;
-        string json = oDbcontext.ConfigSet.Where(c => c.RecType == GroupRepository.RECTYPE_GROUP_DTO && c.Code == grpCode)
-            .Select(c => c.Value).FirstOrDefault();
+        string json = setting(GroupRepository.RECTYPE_GROUP_DTO, grpCode);
         var dto = string.IsNullOrEmpty(json) ? new GroupMastDTO() : JsonConvert.DeserializeObject<GroupMastDTO>(json);
         var parent = g.ParentGroupCode.HasValue && g.ParentGroupCode.Value > 0 ? byCode(g.ParentGroupCode.Value) : null;
         dto.Code = g.Code;

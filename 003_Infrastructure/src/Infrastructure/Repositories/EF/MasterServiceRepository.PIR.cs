@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Linq;
 using Controller.DTOs;
 using Domain.Entities;
 using Infrastructure.Repositories.EF.Helpers;
@@ -131,12 +130,7 @@ public partial class MasterServiceRepository
     }
 
     /// <summary>The item's DTO as the item master saved it (ItemService's record, its Dto element); null when none.</summary>
-    private ItemDTO savedItem(long itemCode)
-    {
-        string xml = oDbcontext.ConfigSet.Where(c => c.RecType == ItemRepository.RECTYPE_ITEM_XML && c.Code == itemCode).Select(c => c.Value).FirstOrDefault();
-        string json = string.IsNullOrWhiteSpace(xml) ? null : XElement.Parse(xml).Element("Dto")?.Value;
-        return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ItemDTO>(json);
-    }
+    private ItemDTO savedItem(long itemCode) => itemDtoOf(setting(ItemRepository.RECTYPE_ITEM_XML, (int)itemCode));
 
     private List<long> defaultItems(long grpCode, List<long> itemCodes)
         => itemCodes != null && itemCodes.Count > 0 ? itemCodes

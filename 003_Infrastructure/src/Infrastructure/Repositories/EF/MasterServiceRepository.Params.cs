@@ -94,11 +94,7 @@ public partial class MasterServiceRepository
         => (long)(oDbcontext.ItemParamDetSet.Where(r => r.RecordType == RECORD_PARAM_STOCK).Select(r => r.ParamValue6).ToList().Max() ?? 0);
 
     /// <summary>The conversion factor of the item's packing unit; 0 when it has none.</summary>
-    public double getItemConversionFactor(long itemCode)
-    {
-        int code = (int)itemCode;
-        return itemDtoOf(oDbcontext.ConfigSet.Where(c => c.RecType == ItemRepository.RECTYPE_ITEM_XML && c.Code == code).Select(c => c.Value).FirstOrDefault())?.ConFactorPU ?? 0;
-    }
+    public double getItemConversionFactor(long itemCode) => savedItem(itemCode)?.ConFactorPU ?? 0;
 
     public bool saveStockParamConfig(int groupCode, List<StockParamDetail> details)
     {

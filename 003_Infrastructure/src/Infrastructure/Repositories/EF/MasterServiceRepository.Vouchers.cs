@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using MC = Controller.Constants.MasterConstants;
@@ -15,9 +14,9 @@ public partial class MasterServiceRepository
     public List<int> getAllVchSeriesCodes(int vchType, string userName)
     {
         var codes = series.Where(m => m.Option1 == vchType).OrderBy(m => m.Code).Select(m => m.Code).ToList();
-        var user = string.IsNullOrWhiteSpace(userName) ? null
-            : oDbcontext.UserProfileSet.ToList().FirstOrDefault(u => string.Equals((u.userName ?? "").Trim(), userName.Trim(), StringComparison.OrdinalIgnoreCase));
-        var rights = user == null ? null : oDbcontext.UserGeneralRightsSet.FirstOrDefault(r => r.UserId == user.userId);
+        var users = new UserRepository(oDbcontext);
+        var user = string.IsNullOrWhiteSpace(userName) ? null : users.getUserProfileByUserName(userName, out _);
+        var rights = user == null ? null : users.getUserGeneralPermissionsByUserId(user.userId, out _);
         if (rights == null || !rights.specifyVchSeriesGrp) return codes;
         int group = Helpers.ShortMasterStore.FindByName(oDbcontext, MC.VCH_SERIES_GRP_MAST, rights.vchSeriesGrpName)?.Code ?? 0;
         var allowed = new HashSet<int>(getVchSeriesCodesInGroup(group));
