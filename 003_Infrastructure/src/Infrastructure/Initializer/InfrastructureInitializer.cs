@@ -124,7 +124,6 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IDataSyncBOCountRepository>(new DataSyncBOCountRepository(context));
             ServiceRegistry.Register<IBankRecoExportRepository>(new BankRecoExportRepository(context));
             ServiceRegistry.Register<IBankRecoLineRepository>(new BankRecoLineRepository(context));
-            // Likewise TDSRepository.Pending.cs.
             ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));
             ServiceRegistry.Register<ITDSService>(new Controller.Services.TDSService());
             ServiceRegistry.Register<IITCPendingRepository>(new ITCPendingRepository(context));
