@@ -43,25 +43,30 @@ namespace Presentation.ViewModels
         private readonly LicenseApiClient _api = new LicenseApiClient();
         private string _tokenId;
 
+        /// <summary>
+        /// Shows why the licence server's answer is no success: it could not be reached, or it refused
+        /// (its message, else fallback, under title). True when it is no success.
+        /// </summary>
+        private static bool refused(ApiResponse response, string title, string fallback)
+        {
+            if (response.IsNetworkError)
+                PopupService.Instance.ShowError("Connection Error", "Could not reach the server. Please check your internet connection.");
+            else if (!response.Success)
+                PopupService.Instance.ShowError(title, response.ErrorMessage ?? fallback);
+            return response.IsNetworkError || !response.Success;
+        }
+
         /// <summary>Asks the licence server to send the demo OTP to Mobile; its refusal is shown.</summary>
         private async void executeResendOTP()
         {
-            if (!string.IsNullOrEmpty(this[nameof(Mobile)] ?? this[nameof(PinCode)]))
+            string error = this[nameof(Mobile)] ?? this[nameof(PinCode)];
+            if (error != null)
             {
-                PopupService.Instance.ShowError("Invalid Data", this[nameof(Mobile)] ?? this[nameof(PinCode)]);
+                PopupService.Instance.ShowError("Invalid Data", error);
                 return;
             }
             ApiResponse response = await _api.SendOtpAsync(Mobile.Trim(), "", false);
-            if (response.IsNetworkError)
-            {
-                PopupService.Instance.ShowError("Connection Error", "Could not reach the server. Please check your internet connection.");
-                return;
-            }
-            if (!response.Success)
-            {
-                PopupService.Instance.ShowError("Could not send OTP", response.ErrorMessage ?? "Please try again in a moment.");
-                return;
-            }
+            if (refused(response, "Could not send OTP", "Please try again in a moment.")) return;
             _tokenId = response.GetString("tokenId");
             ResendTimerText = "OTP sent to " + Mobile.Trim() + ".";
         }
@@ -79,16 +84,7 @@ namespace Presentation.ViewModels
                 return;
             }
             ApiResponse response = await _api.VerifyOtpAsync(_tokenId, MobileOTP.Trim(), "");
-            if (response.IsNetworkError)
-            {
-                PopupService.Instance.ShowError("Connection Error", "Could not reach the server. Please check your internet connection.");
-                return;
-            }
-            if (!response.Success)
-            {
-                PopupService.Instance.ShowError("Invalid OTP", response.ErrorMessage ?? "OTP is incorrect or has expired.");
-                return;
-            }
+            if (refused(response, "Invalid OTP", "OTP is incorrect or has expired.")) return;
             try
             {
                 DemoRegistryMarker.Write(Mobile.Trim(), PinCode.Trim());
