@@ -131,7 +131,6 @@ namespace Infrastructure.Initializer
             // The clearing dates of bank entries the engine is handed (FrmClrDate) go into this company's data the same way.
             BusyEngine.BM2L.CFixedInterface1.ClearingDateStore = bankRecoExportRepository.updateClearingDate;
             ServiceRegistry.Register<IBankRecoLineRepository>(new BankRecoLineRepository(context));
-            // Likewise TDSRepository.Pending.cs.
             ServiceRegistry.Register<ITDSRepository>(new TDSRepository(context));
             ServiceRegistry.Register<ITDSService>(new Controller.Services.TDSService());
             ServiceRegistry.Register<IITCPendingRepository>(new ITCPendingRepository(context));
