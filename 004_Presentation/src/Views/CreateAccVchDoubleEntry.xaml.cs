@@ -19,6 +19,18 @@ namespace Presentation.Views
             ViewModel = new CreateAccVchDoubleEntryViewModel((short)vchType, mode, vchCode, isPrevFyView, prevFyYear);
             DataContext = ViewModel;
             Tag = tag;
+            // The view model closes the page after a modified voucher is saved, after a delete and on quit.
+            ViewModel.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            // A committed cell goes to the view model under its grid column (0 Dr/Cr, 3 account, 4 debit,
+            // 5 credit, 6 short narration) once the binding has taken it: the account balance, amounts and
+            // bill-by-bill details follow from it.
+            grdEntries.CellEditEnding += (s, e) =>
+            {
+                if (e.EditAction != DataGridEditAction.Commit) return;
+                int row = e.Row.GetIndex(), col = new[] { 0, 3, 4, 5, 6 }[grdEntries.Columns.IndexOf(e.Column)];
+                string text = (e.EditingElement as TextBox)?.Text ?? "";
+                Dispatcher.BeginInvoke(new System.Action(() => ViewModel.HandleColEntryDone(row, col, text)), System.Windows.Threading.DispatcherPriority.Background);
+            };
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))

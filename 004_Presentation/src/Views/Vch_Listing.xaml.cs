@@ -54,8 +54,10 @@ namespace Presentation.Views
         {
             if (_loadedOnce)
             {
-                // Back from a voucher page: reload when a voucher was saved meanwhile.
-                if (Vch_ListingViewModel.CheckAndClearNeedsRefresh()) ViewModel.refreshData();
+                // Back from a voucher page: reload, so a voucher saved, modified or deleted there shows as it now is
+                // (only the stock journal raises the refresh flag).
+                Vch_ListingViewModel.CheckAndClearNeedsRefresh();
+                ViewModel.refreshData();
                 return;
             }
             _loadedOnce = true;
