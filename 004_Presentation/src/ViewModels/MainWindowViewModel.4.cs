@@ -112,6 +112,9 @@ namespace Presentation.ViewModels
         {
             try
             {
+                // The provider (Access or SQL Server edition) is set first, as the company screens set
+                // it before they read the list: the security file and the company list depend on it.
+                CommonFnc.setBusyEnv();
                 // A missing App instance counts as not primed and sends the user to data
                 // management.
                 bool primed = (System.Windows.Application.Current as App)?.primeSecurityCompCodeStr() ?? false;

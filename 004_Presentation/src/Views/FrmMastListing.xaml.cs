@@ -38,7 +38,8 @@ namespace Presentation.Views
             Loaded += (s, e) =>
             {
                 vm.applyInitialSubUserFilter();
-                if (vm.ViewList.Count == 0) vm.RefreshData();
+                // Also when shown again after a master form: a master saved or deleted there shows as it now is.
+                vm.RefreshData();
             };
         }
 
