@@ -380,7 +380,8 @@ namespace Presentation.ViewModels
         private async Task<BWSResponseBodyDTO> getVideoLinksForDashboard()
         {
             BWSService bWService = new BWSService();
-            return await bWService.getVideoLinksForDashboard();
+            // Not back on the UI thread: the constructor waits for this task there (.Result).
+            return await bWService.getVideoLinksForDashboard().ConfigureAwait(false);
 
         }
     }
