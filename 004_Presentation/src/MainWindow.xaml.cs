@@ -42,6 +42,18 @@ namespace Presentation
             DataContext = viewModel;
             PreviewKeyDown += MainWindow_PreviewKeyDown;
             Loaded += MainWindow_Loaded;
+            // The screens' popups (messages, questions, entry popups) that PopupService shows over this window, the
+            // last one shown on top; PopupService.Close closes the top one.
+            PopupService.Instance.PopupRequested += (s, e) => { popups.Push(e.PopupPage); showTopPopup(); };
+            PopupService.Instance.PopupCloseRequested += (s, e) => { if (popups.Count > 0) popups.Pop(); showTopPopup(); };
+        }
+
+        private readonly System.Collections.Generic.Stack<Page> popups = new System.Collections.Generic.Stack<Page>();
+
+        private void showTopPopup()
+        {
+            PopupFrame.Content = popups.Count > 0 ? popups.Peek() : null;
+            PopupOverlay.Visibility = popups.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
@@ -60,7 +72,7 @@ namespace Presentation
 
         private void MainWindow_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (ActivationOverlay.Visibility == Visibility.Visible) return;
+            if (ActivationOverlay.Visibility == Visibility.Visible || PopupOverlay.Visibility == Visibility.Visible) return;
             var keyHandler = (MainFrame.Content as FrameworkElement)?.DataContext as IKeyHandler;
             var key = e.Key == Key.System ? e.SystemKey : e.Key;
             if (viewModel.formKeyDownHandler(key, Keyboard.Modifiers, keyHandler))
