@@ -43,17 +43,18 @@ namespace Presentation
             PreviewKeyDown += MainWindow_PreviewKeyDown;
             Loaded += MainWindow_Loaded;
             // The screens' popups (messages, questions, entry popups) that PopupService shows over this window, the
-            // last one shown on top; PopupService.Close closes the top one.
-            PopupService.Instance.PopupRequested += (s, e) => { popups.Push(e.PopupPage); showTopPopup(); };
-            PopupService.Instance.PopupCloseRequested += (s, e) => { if (popups.Count > 0) popups.Pop(); showTopPopup(); };
-        }
-
-        private readonly System.Collections.Generic.Stack<Page> popups = new System.Collections.Generic.Stack<Page>();
-
-        private void showTopPopup()
-        {
-            PopupFrame.Content = popups.Count > 0 ? popups.Peek() : null;
-            PopupOverlay.Visibility = popups.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            // last one shown on top of the others; PopupService.Close closes the top one.
+            PopupService.Instance.PopupRequested += (s, e) =>
+            {
+                PopupOverlay.Children.Add(new Frame { Content = e.PopupPage, NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden,
+                    HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center });
+                PopupOverlay.Visibility = Visibility.Visible;
+            };
+            PopupService.Instance.PopupCloseRequested += (s, e) => Dispatcher.Invoke(() =>
+            {
+                if (PopupOverlay.Children.Count > 0) PopupOverlay.Children.RemoveAt(PopupOverlay.Children.Count - 1);
+                if (PopupOverlay.Children.Count == 0) PopupOverlay.Visibility = Visibility.Collapsed;
+            });
         }
 
         private async void MainWindow_Loaded(object sender, RoutedEventArgs e)
