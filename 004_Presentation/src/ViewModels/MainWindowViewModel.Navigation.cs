@@ -535,6 +535,10 @@ namespace Presentation.ViewModels
             // Launch the report with user-selected parameters
             ReportLauncher.LaunchByMenuCode(LEDGER_MENU_CODE, "", (repOpt) =>
             {
+                // The saved options first, then the account chosen above over them (the options
+                // screen would otherwise load the saved account over the chosen one).
+                OtherServices.getRepOptValues(repOpt, reportDef.RepID, 1, new List<int>(reportDef.DefaultOptions), out _);
+                repOpt.DoNotLoadSavedRepopt = true;
                 repOpt.AccRange = popup.AccRange;
                 repOpt.MasterRange = popup.AccRange;
                 repOpt.MasterName1 = popup.MasterName;

@@ -219,7 +219,8 @@ namespace Presentation.ViewModels.Reports
             if (fromDate.HasValue) FilterFromDate = fromDate.Value;
             if (toDate.HasValue) FilterToDate = toDate.Value;
             ColumnDefinitions = toDefinitions(fieldsInfo);
-            OnEnterData = new List<SROnEnterInfoDTO>();
+            // the rows' on-enter info, which RunReport keeps with its table (for Enter on a row)
+            OnEnterData = data?.ExtendedProperties["OnEnterData"] as List<SROnEnterInfoDTO> ?? new List<SROnEnterInfoDTO>();
             setRows(data);
         }
 
@@ -277,6 +278,7 @@ namespace Presentation.ViewModels.Reports
                 dt.Rows.Add(r);
                 onEnter.Add(oe);
             }
+            dt.ExtendedProperties["OnEnterData"] = onEnter;
             return dt;
         }
 
