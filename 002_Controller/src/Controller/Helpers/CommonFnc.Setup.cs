@@ -55,7 +55,9 @@ namespace Controller.Helpers
         /// </summary>
         public static string getAccessDataPathDirect()
         {
-            return getDataPathInfoDirect()?.dataPath ?? string.Empty;
+            // with its trailing separator, as App.OnStartup sets GlobalVars.dataPath: the callers append the company code
+            string path = getDataPathInfoDirect()?.dataPath ?? string.Empty;
+            return path.Length == 0 || path.EndsWith("\\") ? path : path + "\\";
         }
 
         /// <summary>

@@ -128,7 +128,9 @@ namespace Controller.Services
                 string src = Path.Combine(dataFolder, cfg);
                 if (File.Exists(src)) File.Copy(src, Path.Combine(backupPath, cfg), true);
             }
-            string year = new string((fyLabel ?? "").TakeWhile(char.IsDigit).ToArray());
+            // the screen's label "F.Y. : 2024-25" (or "2024-25") gives its first year; "All F.Y." none
+            string fy = fyLabel ?? "";
+            string year = new string(fy.Substring(fy.IndexOf(':') + 1).Trim().TakeWhile(char.IsDigit).ToArray());
             File.WriteAllLines(Path.Combine(backupPath, sql ? m_backUpPath2023 : m_backUpPath), new[]
             {
                 "CompanyCode=" + compCode,
