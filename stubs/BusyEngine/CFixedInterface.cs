@@ -97,8 +97,9 @@ namespace BusyEngine.BM2L
 
         // Exclusive use of a company: no other user is ever in it here.
         public bool ExclusiveOperationInCompany(object companyPath, object flag) { return false; }
-        public void SetExclusiveMode(object companyPath) { }
-        public void ResetExclusiveMode() { }
+        // Called with and without the flag (Receive Data from BO passes it and reads the answer).
+        public bool SetExclusiveMode(object companyPath, object flag = null) { return true; }
+        public void ResetExclusiveMode(object flag = null) { }
 
         // Mobile app / cloud sync through the engine.
         public bool InputBDEPPwdForCloudSync(object bdepId, ref string password) { return false; }
