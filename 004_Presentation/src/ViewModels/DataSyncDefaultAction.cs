@@ -7,8 +7,9 @@ namespace Presentation.ViewModels
         Send,
         Receive,
         SendReceive,
-        SendAndReceive,
-        SendToHO,
-        ReceiveFromHO
+        // the view model's names for the same actions (the view reads the ones above)
+        SendAndReceive = SendReceive,
+        SendToHO = Send,
+        ReceiveFromHO = Receive
     }
 }
