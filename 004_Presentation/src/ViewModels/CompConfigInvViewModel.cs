@@ -2675,8 +2675,8 @@ namespace Presentation.ViewModels
                         _srNoItemSNDescWidth[i] = CompSettings.ItemSNDescWidth[i];
 
                 // AlternateUnits VchSettings
-                AltUnitHideDetailsVch = false;
-                AltUnitAllowQtyChangeVch = true;
+                AltUnitHideDetailsVch = CompSettings.HideAltQtyDet;
+                AltUnitAllowQtyChangeVch = CompSettings.ChangeAltQtyInVch;
                 AltUnitInputConFactorVch = CompSettings.ChangeAltCFInVch;
 
                 // MultiWarehouse Settings

@@ -246,10 +246,7 @@ namespace Presentation.ViewModels
             // Round-off: stored in separate fields; the popup view-model is built fresh each
             // time the popup is opened.
             _roundOffAmts      = CompSettings.TDSRoundOffAmts;
-            // The stored round-off type is not read back. Each load starts at "Automatic", and
-            // save() writes whatever basis is current, so the stored type becomes "Automatic"
-            // unless the popup changed it.
-            _roundOffType      = "Automatic";   // Default on open
+            _roundOffType      = CommonFnc.tdsRoundOffTypeCode2Name(CompSettings.TDSRoundOffType);   // "Automatic" when none is saved
             _roundOffTDSAmt    = CompSettings.TDSRoundOffTDSAmt;
             _roundOffSurAmt    = CompSettings.TDSRoundOffSurAmt;
             _roundOffCessAmt   = CompSettings.TDSRoundOffCessAmt;

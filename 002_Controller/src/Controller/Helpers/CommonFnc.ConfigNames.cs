@@ -48,6 +48,7 @@ namespace Controller.Helpers
 
         /// <summary>TDS round-off basis as TDSService.getTDSAmtRoundedOff reads it: 1 upper, 2 lower, 3 automatic (nearest).</summary>
         public static int tdsRoundOffTypeName2Code(string name) => name2Code(TdsRoundOffTypeNames, string.IsNullOrWhiteSpace(name) ? "Automatic" : name, 1);
+        public static string tdsRoundOffTypeCode2Name(int code) => code == 0 ? "Automatic" : code2Name(TdsRoundOffTypeNames, code, 1);
 
         /// <summary>Where the default commission is picked from: 0 broker master, 1 party (voucher level) or item (item level) master, 2 as specified.</summary>
         public static string defaultBrokerageSpecifiedAtCode2Name(int code)
