@@ -34,10 +34,14 @@ namespace Controller.Constants
             refreshImageFolderExistCache();
         }
 
+        /// <summary>An array or list setting, kept as JSON.</summary>
+        public static bool isListSetting(Type type) => type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+
         private static object convert(string text, Type type)
         {
             string s = (text ?? string.Empty).Trim();
             if (type == typeof(string)) return text ?? string.Empty;
+            if (isListSetting(type)) return s.Length == 0 ? null : Newtonsoft.Json.JsonConvert.DeserializeObject(s, type);
             if (type == typeof(bool))
                 return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase) || s.Equals("Y", StringComparison.OrdinalIgnoreCase);
             if (type == typeof(DateTime))

@@ -34,9 +34,11 @@ namespace Controller.Services
             foreach (FieldInfo f in typeof(CompSettings).GetFields(BindingFlags.Public | BindingFlags.Static))
             {
                 if (f.IsLiteral || f.IsInitOnly) continue;
-                if (f.FieldType != typeof(string) && f.FieldType != typeof(bool) && f.FieldType != typeof(DateTime)
+                // lists (serial-no descriptions and widths, stock parameters) are kept as JSON
+                bool list = CompSettings.isListSetting(f.FieldType);
+                if (!list && f.FieldType != typeof(string) && f.FieldType != typeof(bool) && f.FieldType != typeof(DateTime)
                     && !f.FieldType.IsEnum && !f.FieldType.IsPrimitive && f.FieldType != typeof(decimal)) continue;
-                root.Add(new XElement(f.Name, settingText(f.GetValue(null))));
+                root.Add(new XElement(f.Name, list ? Newtonsoft.Json.JsonConvert.SerializeObject(f.GetValue(null)) : settingText(f.GetValue(null))));
             }
             bool saved = Repo.saveCompSettings(root.ToString(SaveOptions.DisableFormatting), ref result);
             if (saved) CompSettingsSaved?.Invoke();
