@@ -176,5 +176,19 @@ namespace Tests.Vouchers
             // The voucher itself may keep its number when modified.
             Assert.Equal(first, save(sale("Main"), first));
         }
+
+        [Fact]
+        public void AutoNumberedVoucher_DeleteIsQuestionedButAllowed()
+        {
+            string err = "";
+            Assert.True(new VoucherNumberingRepository(db).modify(new VoucherNumberingDTO { VSCode = 50, NumberingType = (int)enuNumType.Automatic, StartingNo = 1 }, ref err), err);
+            var sale = new InvoiceDTO { VchType = 9, VchSeriesName = "Main", Date = day, MasterName1 = "Ravi Traders" };
+            sale.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 1, Price = 50, Amt = 50 });
+            long code = save(sale);
+            // The screens ask before deleting an automatically numbered voucher (cancelling keeps the sequence).
+            Assert.False(service.canBeDeleted(code, 9, ref err));
+            Assert.Equal(InvoiceRepository.AUTO_VCH_NUM_WARN_DELETE, err);
+            delete(code, 9);
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Controller.DTOs;
 using Controller.Interfaces;
+using Controller.Services;
 using Domain.Entities;
 using Newtonsoft.Json;
 using VC = Controller.Constants.VoucherConstants;
@@ -272,8 +273,19 @@ namespace Infrastructure.Repositories.EF
                 errorMessage = "References of this voucher are adjusted in other vouchers.";
                 return false;
             }
+            // Deleting an automatically numbered voucher is allowed but leaves a gap in the numbering:
+            // the screens ask before deleting when they get this answer.
+            if (vch.AutoVchNo > 0 && vch.VchSeriesCode > 0
+                && new VoucherNumberingRepository(oDbcontext).GetVchNumberingType(vch.VchSeriesCode.Value) == (int)enuNumType.Automatic)
+            {
+                errorMessage = AUTO_VCH_NUM_WARN_DELETE;
+                return false;
+            }
             return true;
         }
+
+        /// <summary>canBeDeleted's answer for a voucher that may be deleted but is automatically numbered.</summary>
+        public const string AUTO_VCH_NUM_WARN_DELETE = "__AUTO_VCH_NUM_WARN_DELETE__";
 
         /// <summary>
         /// Deletes the voucher with its lines, bill references, serial numbers, parameter rows, other
@@ -282,7 +294,8 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         public bool delete(long vchCode, int vchType, ref string errorMessage)
         {
-            if (!canBeDeleted(vchCode, vchType, ref errorMessage)) return false;
+            if (!canBeDeleted(vchCode, vchType, ref errorMessage) && errorMessage != AUTO_VCH_NUM_WARN_DELETE) return false;
+            errorMessage = "";
             int code = (int)vchCode;
             var taken = itemRefsOf(code).Select(t => t.RefCode).ToList();
             foreach (var t in oDbcontext.Tran2Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran2Set.Remove(t);

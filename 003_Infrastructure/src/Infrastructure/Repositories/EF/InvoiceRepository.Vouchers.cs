@@ -549,7 +549,7 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         public bool canDeleteVch(long vchCode, DateTime vchDate, long seriesCode, ref string errorMessage)
         {
-            if (!canBeDeleted(vchCode, 0, ref errorMessage)) return false;
+            if (!canBeDeleted(vchCode, 0, ref errorMessage) && errorMessage != AUTO_VCH_NUM_WARN_DELETE) return false;
             int code = (int)vchCode;
             var created = oDbcontext.Tran3Set.Where(t => t.VchCode == code && t.Method == VC.METHOD_NEWREF).Select(t => t.RefCode).ToList();
             int next = ContextFactory.fy + 1;
@@ -572,7 +572,7 @@ namespace Infrastructure.Repositories.EF
         {
             var head = header(vchCode);
             string err = "";
-            if (head == null || !canBeDeleted(vchCode, 0, ref err))
+            if (head == null || (!canBeDeleted(vchCode, 0, ref err) && err != AUTO_VCH_NUM_WARN_DELETE))
             {
                 errorMessage = head == null ? "Voucher not found." : err;
                 return false;
