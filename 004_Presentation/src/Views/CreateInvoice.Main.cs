@@ -28,6 +28,7 @@ namespace Presentation.Views
                 UsedForDuplicateVch = usedForDuplicateVch
             };
             DataContext = viewModel;
+            viewModel.SaveRequested += (s, e) => SaveInvoice_Click(s, null);
             Tag = tag;
             Loaded += (s, e) => initItemGrid();
         }
