@@ -325,7 +325,7 @@ public partial class CBrHelp1
     public CBrHelp1()
     {
         Controller.Services.CommonServices commonServices = new Controller.Services.CommonServices();
-        g_GC = Interaction.CreateObject("BMDDC.CGC", "");
+        g_GC = Controller.BusyObjects.BusyObj.createObject("BMDDC.CGC");
         g_MS = commonServices.getBusyObjMS();
         g_CC = commonServices.getBusyObjComp();
         g_OS = commonServices.getBusyObjOS();

@@ -2,7 +2,7 @@
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.cl. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
 // licence/expiry question answers "expired", and nothing is computed except plain date handling and the string helpers of the master browse
-// list (padding, SQL quoting, number formatting, Mid-replacement, collection lookup).
+// list (padding, SQL quoting, number formatting, Mid-replacement, collection lookup); the user's voucher rights are the program's (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -24,9 +24,20 @@ namespace BusyEngine.BM2L
         public string DateQryStr(object p1) { return null; }
         public string DateStr(object p1) { return null; }
         public object FlushCol(ref object p1) { return null; }
-        public object GetStartDateEndDateFromYearMonth(object p1, object p2, ref DateTime p3, ref DateTime p4, object p5) { return null; }
-        public bool UserHaveAccess2Voucher(object p1) { return false; }
-        public bool UserHaveAccess2VoucherAction(object p1, object p2) { return false; }
+        /// <summary>The financial year that starts on the 1st of the month of the year and ends the day before a year later (Gregorian calendar).</summary>
+        public object GetStartDateEndDateFromYearMonth(object year, object month, ref DateTime startDate, ref DateTime endDate, object calType)
+        {
+            startDate = new DateTime(Convert.ToInt32(year), Convert.ToInt32(month), 1);
+            endDate = startDate.AddYears(1).AddDays(-1);
+            return null;
+        }
+        /// <summary>Whether the user may list vouchers of the type, from the rights the program keeps for him.</summary>
+        public bool UserHaveAccess2Voucher(object vchType) { return UserHaveAccess2VoucherAction(vchType, 0); }
+        /// <summary>Whether the user may do the action (1 add, 2 modify, 3 delete) on vouchers of the type.</summary>
+        public bool UserHaveAccess2VoucherAction(object vchType, object action)
+        {
+            return ProgramData.VoucherRight != null && ProgramData.VoucherRight(Convert.ToInt32(vchType), Convert.ToInt32(action));
+        }
         // String helpers of the master browse list (004 CBrHelp1).
         public string PadLeft(object text, object length) { return Convert.ToString(text).PadLeft(Convert.ToInt32(length)); }
         public string PadRight(object text, object length) { return Convert.ToString(text).PadRight(Convert.ToInt32(length)); }
@@ -37,7 +48,7 @@ namespace BusyEngine.BM2L
         /// <summary>The last line of a browse list.</summary>
         public string GetEndOfListStr() { return "End of List"; }
         /// <summary>The number with the given decimals (the width is the caller's padding).</summary>
-        public string FormatNum(object number, object width, object decimals, object p4 = null, object p5 = null)
+        public string FormatNum(object number, object width, object decimals, object missing = null, object WithComma = null)
         {
             return Convert.ToDouble(number).ToString("F" + Convert.ToInt32(decimals), System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -4,7 +4,8 @@
 // (openDB for a data folder, OpenCSDBForYear for a database server) and CFixedInterface1 takes a message that an
 // XMPP user sent (and, for the Controller's reports, gives a screen report's recordset: none, as it keeps no data).
 // The other members the Controller and the WPF program call late-bound (company/year housekeeping, user logs,
-// mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false; only
+// mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false, or read
+// what the program keeps (ProgramData: financial years, master names, the user's GST configuration right); only
 // DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore),
 // SaveGSTReturnFiles hands the GST return files it is given to the store the program set (GSTReturnFileStore), and
 // UpdateClearingDate the clearing date of a bank entry to the store the program set (ClearingDateStore).
@@ -44,6 +45,9 @@ namespace BusyEngine.BM2L
 
         /// <summary>Voucher series of a master name; the stand-in keeps no masters: null.</summary>
         public string MasterName2Series(object masterName) { return null; }
+
+        /// <summary>The name of the master of the code, from the masters the program keeps; empty when there is none.</summary>
+        public string MasterCode2Name(object masterCode, object masterType) { return ProgramData.MasterName?.Invoke(Convert.ToInt64(masterCode)) ?? ""; }
     }
 
     [ComVisible(true)]
@@ -61,14 +65,16 @@ namespace BusyEngine.BM2L
             return null;
         }
 
-        // Company and financial years: the stand-in keeps none.
+        // Company and financial years: the stand-in keeps none; the years are the program's (ProgramData).
         public void InitLayerWithoutDB(object multiUser) { }
         public void ChangeDB(object finYearStr) { }
         public void SaveCurrentDB(ref object curData, ref object extra) { }
         public void RestoreCurrentDB(ref object curData, ref object extra) { }
-        public bool FinYrExist(object finYear) { return false; }
-        public object GetAllFinYears() { return new System.Collections.Generic.List<object>(); }
-        public object GetAllFinYearsOfSpecificCompCode(object compCode) { return new System.Collections.Generic.List<object>(); }
+        /// <summary>Whether the open company has the financial year starting in the year (the program's year check).</summary>
+        public bool FinYrExist(object finYear) { return ProgramData.FinancialYearExists != null && ProgramData.FinancialYearExists(Convert.ToInt32(finYear)); }
+        /// <summary>The financial years of the open company, or of the company of the code: a 1-based collection.</summary>
+        public object GetAllFinYears() { return ProgramData.Years(""); }
+        public object GetAllFinYearsOfSpecificCompCode(object compCode) { return ProgramData.Years(Convert.ToString(compCode)); }
         public string GetFYStrWithoutCaption(object date) { return ""; }
         public DateTime GetFirstVchDate { get { return DateTime.MinValue; } }
         public string GetAppPathForExport() { return ""; }
@@ -90,7 +96,8 @@ namespace BusyEngine.BM2L
         public string GetSuperUserName() { return ""; }
         public bool UserExistInCompany(object companyPath, object userCode) { return false; }
         public void setBusyUserProfile(object userName) { }
-        public bool ChkUserRightsForGSTConfiguration { get { return false; } }
+        /// <summary>Whether the user may open the GST configuration, from the rights the program keeps for him.</summary>
+        public bool ChkUserRightsForGSTConfiguration { get { return ProgramData.CanConfigureGST != null && ProgramData.CanConfigureGST(); } }
         public bool CheckCLNetSecurityFile { get { return false; } }
         public void SaveConfigUserLog(object menuCode, object caption, object p3, object p4) { }
         public void SaveUtilitesUserLog(object menuCode, object p2, object p3, object p4, object p5, object p6) { }

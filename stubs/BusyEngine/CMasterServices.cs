@@ -1,7 +1,8 @@
 // Stand-in for the legacy accounting engine's CMasterServices object (ProgID BM2L.CMasterServices), a host program that is not
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.ms. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
-// licence/expiry question answers "expired", and nothing is computed except plain date handling.
+// licence/expiry question answers "expired", and nothing is computed except plain date handling; a master name is
+// checked against the masters the program keeps (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -24,7 +25,21 @@ namespace BusyEngine.BM2L
         public string MasterCode2NameIfExist(object p1) { return null; }
         public int MasterName2CodeIfExist(object p1, object p2) { return 0; }
         public object TagMasterSeriesGrpCodeForCurUser() { return null; }
-        public bool ValidMasterName(object p1, object p2, object p3, object p4, object p5, ref string p6) { return false; }
+        /// <summary>
+        /// Whether the name (and the alias, when one is given) may be given to a master of the type: not blank and not
+        /// the name or alias of another master of the type the company holds (masterCode: the one being modified, 0 for
+        /// a new one). False with the reason in err.
+        /// </summary>
+        public bool ValidMasterName(object masterType, object name, object alias, object mode, object masterCode, ref string err)
+        {
+            string n = Convert.ToString(name).Trim(), a = Convert.ToString(alias).Trim();
+            var exists = ProgramData.MasterNameOrAliasExists;
+            err = n.Length == 0 ? "Name can not be blank." : exists == null ? "The company's masters can not be read." : "";
+            foreach (string text in a.Length == 0 ? new[] { n } : new[] { n, a })
+                if (err.Length == 0 && exists(Convert.ToInt32(masterType), text, Convert.ToInt64(masterCode)))
+                    err = "'" + text + "' already exists.";
+            return err.Length == 0;
+        }
         public object getallmc(object p1, object p2) { return null; }
         /// <summary>Closing stock of an item in a material centre (main unit; alternate unit in altQty). The stand-in keeps no stock: 0.</summary>
         public double GetItemMCClosingBals(object itemCode, object mcCode, object date, out double altQty, object vchCode) { altQty = 0; return 0; }

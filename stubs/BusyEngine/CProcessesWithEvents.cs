@@ -2,7 +2,7 @@
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.cPWE. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
 // licence/expiry question answers "expired", and nothing is computed except plain date handling. Only the bulk upload
-// does the host's part plainly (EngineStore.BulkUpload).
+// does the host's part plainly (EngineStore.BulkUpload); the counts of masters and vouchers are the program's (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -36,5 +36,8 @@ namespace BusyEngine.BMExt
                 Convert.ToString(bucket), Convert.ToString(region), ref err);
         }
         public object ReIndexingDB() { return null; }
+        /// <summary>How many masters and vouchers the open company holds, counted from the program's data.</summary>
+        public long GetTotalMastersCount() { return ProgramData.MastersCount != null ? ProgramData.MastersCount() : 0; }
+        public long GetTotalVchCount() { return ProgramData.VouchersCount != null ? ProgramData.VouchersCount() : 0; }
     }
 }

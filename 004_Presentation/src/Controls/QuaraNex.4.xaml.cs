@@ -161,8 +161,7 @@ namespace Presentation.Controls
 
         private static object CreateObject(string progId)
         {
-            Type type = System.Type.GetTypeFromProgID(progId);
-            return Activator.CreateInstance(type);
+            return Controller.BusyObjects.BusyObj.createObject(progId);
         }
 
         /// <summary>

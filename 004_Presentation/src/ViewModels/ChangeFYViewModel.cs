@@ -817,7 +817,7 @@ namespace Presentation.ViewModels
             {
                 // On failure the error is shown and m_ChangeFY stays null; the constructor carries
                 // on and Save tries again.
-                m_ChangeFY = Activator.CreateInstance(Type.GetTypeFromProgID("BM2L.CFinYr"));
+                m_ChangeFY = BusyObj.createObject("BM2L.CFinYr");
                 attachCOMEvents();
             }
             catch (COMException comEx)

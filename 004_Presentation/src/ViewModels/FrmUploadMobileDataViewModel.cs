@@ -224,7 +224,7 @@ namespace Presentation.ViewModels
             {
                 // If the ProgID is not registered or the object cannot be created, _cProcess stays
                 // null. SetInputControls then falls back to zero counts through its catch.
-                _cProcess = Activator.CreateInstance(Type.GetTypeFromProgID("BMExt.CProcessesWithEvents"));
+                _cProcess = BusyObj.createObject("BMExt.CProcessesWithEvents");
             }
             catch
             {
@@ -303,7 +303,7 @@ namespace Presentation.ViewModels
             dynamic compObj = null;
             try
             {
-                compObj = Activator.CreateInstance(Type.GetTypeFromProgID("BMExt.COtherServices1"));
+                compObj = BusyObj.createObject("BMExt.COtherServices1");
                 var list = compObj.GetTableColForBulkTableDump();
                 TablesToSyncText = ((int)list.Count).ToString();
                 // companySizeInBytes
@@ -325,8 +325,7 @@ namespace Presentation.ViewModels
                 // throws.
                 if (compObj != null)
                 {
-                    Marshal.ReleaseComObject(compObj);
-                    compObj = null;
+                    BusyObj.releaseCom(ref compObj);
                 }
             }
 
@@ -967,7 +966,7 @@ namespace Presentation.ViewModels
                             // reusing _cProcess, which was created on the UI thread. Any exception
                             // here, including a failed creation, becomes uploadErrMsg and a false
                             // result.
-                            dynamic dynComp = Activator.CreateInstance(Type.GetTypeFromProgID("BMExt.CProcessesWithEvents"));
+                            dynamic dynComp = BusyObj.createObject("BMExt.CProcessesWithEvents");
 
                             bool isSuccess = dynComp.CloudSyncBulkUpload(_uid, _serviceUrl, capturedBulkUploadMode, ref uploadErrMsg, "", _bucketName, _awsAccessKey, _awsSecretKey, _region);
 

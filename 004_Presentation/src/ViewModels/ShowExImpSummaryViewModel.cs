@@ -682,7 +682,7 @@ namespace Presentation.ViewModels
             var vchTypes = selectedVchTypes();
 
             // The import object is late-bound; it is released in the finally block.
-            dynamic cImport = Activator.CreateInstance(Type.GetTypeFromProgID("BM2L.CDataExchangeXML"));
+            dynamic cImport = Controller.BusyObjects.BusyObj.createObject("BM2L.CDataExchangeXML");
 
             // Show busy state
             IsImporting = true;
@@ -721,7 +721,7 @@ namespace Presentation.ViewModels
             finally
             {
                 // Always release COM object
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cImport);
+                Controller.BusyObjects.BusyObj.releaseCom(ref cImport);
                 IsImporting = false;
                 ImportStatusText = null;
                 PopupService.Instance.HideBusyOverlay();

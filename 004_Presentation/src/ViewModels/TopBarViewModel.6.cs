@@ -49,7 +49,7 @@ namespace Presentation.ViewModels
                         // This is late-bound, so a missing or unregistered ProgID throws here and
                         // the outer catch swallows it, leaving balances uncarried without any
                         // message.
-                        balanceProcess = Activator.CreateInstance(Type.GetTypeFromProgID("BM2L.CFinYr"));
+                        balanceProcess = BusyObj.createObject("BM2L.CFinYr");
                         try
                         {
                             balanceProcess.GetType().InvokeMember("ReadBals", System.Reflection.BindingFlags.InvokeMethod, null, balanceProcess, args, byRefModifier, null, null);
@@ -58,7 +58,7 @@ namespace Presentation.ViewModels
                         {
                             // Released in finally so that the COM reference is dropped even when
                             // ReadBals throws.
-                            Marshal.ReleaseComObject(balanceProcess);
+                            BusyObj.releaseCom(ref balanceProcess);
                         }
                     }
                 }

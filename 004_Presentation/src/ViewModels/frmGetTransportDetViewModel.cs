@@ -456,8 +456,7 @@ namespace Presentation.ViewModels
                         // The COM component is resolved late-bound by ProgID. If it is not
                         // registered, the failure is caught, logged and skipped, and the dialog
                         // still closes.
-                        Type srvType2 = Type.GetTypeFromProgID("BMExt.CTranServices");
-                        dynamic comService2 = Activator.CreateInstance(srvType2);
+                        dynamic comService2 = Controller.BusyObjects.BusyObj.createObject("BMExt.CTranServices");
 
                         // The voucher code is narrowed to int for the COM call.
                         string jsonEWayUpdate = (string)comService2.GetEWayBillJSON((int)_vchCode, EWayBillNo, rwnDate);
@@ -484,8 +483,7 @@ namespace Presentation.ViewModels
                 {
                     try
                     {
-                        Type srvType3 = Type.GetTypeFromProgID("BMExt.CTranServices");
-                        dynamic comService3 = Activator.CreateInstance(srvType3);
+                        dynamic comService3 = Controller.BusyObjects.BusyObj.createObject("BMExt.CTranServices");
 
                         string jsonEInvoiceUpdate = (string)comService3.GetEInvJSON((int)_vchCode, (EInvoiceIRN ?? ""), (EInvoiceAckNo ?? ""), InvAckdt, "", "", (EWayBillNo ?? ""), rwnDate, false);
                         string eTagEInvoice = "";

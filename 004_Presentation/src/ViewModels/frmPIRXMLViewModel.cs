@@ -516,7 +516,7 @@ namespace Presentation.ViewModels
             {
                 // The sync component is a COM object created by ProgID and called late-bound
                 // through dynamic; the calls and results below are resolved only at runtime.
-                cDataSync = Activator.CreateInstance(Type.GetTypeFromProgID("BM2L.CDataSyncNew"));
+                cDataSync = BusyObj.createObject("BM2L.CDataSyncNew");
 
                 var recTypeCollection = getRecTypeCollection();
                 bool dataFileFound = false;
@@ -628,7 +628,7 @@ namespace Presentation.ViewModels
             dynamic cDataSync = null;
             try
             {
-                cDataSync = Activator.CreateInstance(Type.GetTypeFromProgID("BM2L.CDataSyncNew"));
+                cDataSync = BusyObj.createObject("BM2L.CDataSyncNew");
 
                 var recTypeCollection = getRecTypeCollection();
                 bool dataFileFound = false;

@@ -3,6 +3,10 @@ using Controller.Interfaces;
 using Controller.Registry;
 using Infrastructure.Repositories.EF;
 using Infrastructure.Repositories.Common;
+using System.Linq;
+using Domain.Enums;
+using Domain.Users.Core;
+using Domain.Users.Policies;
 
 namespace Infrastructure.Initializer
 {
@@ -58,6 +62,7 @@ namespace Infrastructure.Initializer
             // Its members not written yet refuse with NotSupportedException (MasterServiceRepository.Pending.cs).
             var masterServiceRepository = new MasterServiceRepository(context);
             ServiceRegistry.Register<IMasterServiceRepository>(masterServiceRepository);
+            handEngineProgramData(context, masterServiceRepository);
             // The short-master and bill-by-bill screens ask the registry for the service itself.
             ServiceRegistry.Register<Controller.Services.MasterService>(new Controller.Services.MasterService(masterServiceRepository));
             // Likewise PrintRepository.Pending.cs.
@@ -137,6 +142,36 @@ namespace Infrastructure.Initializer
             ServiceRegistry.Register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(context, ServiceRegistry.IsRegistered<IMasterServiceRepository>() ? ServiceRegistry.Resolve<IMasterServiceRepository>() : null));
             // Resolves the invoice, branch sync, DataSync queue and voucher numbering repositories above.
             ServiceRegistry.Register<IReceiveDataFromBoServices>(new Controller.Services.ReceiveDataFromBoServices());
+        }
+
+        /// <summary>
+        /// Hands the engine's stand-in the readers of what the program keeps for this company and its user (the engine
+        /// reads them from the open company's data): settings, years, masters, counts and the user's rights.
+        /// </summary>
+        private static void handEngineProgramData(IMasterDbContext context, MasterServiceRepository masters)
+        {
+            BusyEngine.ProgramData.CompanySetting = name => name switch
+            {
+                "IntelliSenseType" => Controller.Constants.CompanyConfig.intelliSenseType,
+                "CurDecimal" => Controller.Constants.CompSettings.CurDecimal,
+                "QtyDecimal" => Controller.Constants.CompSettings.QtyDecimal,
+                "MCAtItemLevel" => (object)Controller.Constants.CompSettings.MCAtItemLevel,
+                _ => null
+            };
+            BusyEngine.ProgramData.FinancialYearExists = ContextFactory.FinancialYearAvailable;
+            BusyEngine.ProgramData.OpenFinancialYear = () => ContextFactory.fy;
+            BusyEngine.ProgramData.CompanyYears = code => new CompanyRepository().getAllFinYears("", code).Select(int.Parse);
+            BusyEngine.ProgramData.MasterNameOrAliasExists = (type, name, code) => masters.nameOrAliasExists(type, name, code);
+            BusyEngine.ProgramData.MasterName = masters.getMasterName;
+            BusyEngine.ProgramData.MastersCount = () => context.Master1Set.LongCount();
+            BusyEngine.ProgramData.VouchersCount = () => context.Tran1Set.LongCount();
+            BusyEngine.ProgramData.VoucherRight = (vchType, action) => (action == 1 ? VoucherPolicy.canCreate(vchType) : action == 2 ? VoucherPolicy.canModify(vchType)
+                : action == 3 ? VoucherPolicy.canDelete(vchType) : VoucherPolicy.canList(vchType))();
+            // Master/voucher approval binds only a user who is not one of its approvers while the company keeps approvals.
+            BusyEngine.ProgramData.CanChangeFYForApproval = () => !Controller.Constants.CompSettings.EnableAuthorisation || UserPolicy.isSuperUser()()
+                || UserPolicy.isNoUserExists()() || masters.isUserAuthorisedForAnyApproval(Controller.Constants.GlobalVars.currUser);
+            BusyEngine.ProgramData.CanConfigureGST = () => UserPolicy.isSuperUser()() || UserPolicy.isNoUserExists()()
+                || UserSession.userContext?.configs?.get((int)ConfigurationItem.FEATURE_OPTION_GST_VAT).canView == true;
         }
     }
 }
