@@ -20,7 +20,7 @@ namespace Tests.Services
     public class MasterLifecycleTests
     {
         /// <summary>A new company with its two party groups, its repositories registered.</summary>
-        private static InMemoryMasterDbContext company()
+        internal static InMemoryMasterDbContext company()
         {
             var db = new InMemoryMasterDbContext();
             db.Master1Set.Add(new Master1Entity { Code = 116, MasterType = 1, Name = "Sundry Debtors" });

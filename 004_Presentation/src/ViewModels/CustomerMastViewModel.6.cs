@@ -161,6 +161,7 @@ namespace Presentation.ViewModels
                 Address4 = address[3],
                 CountryName = this.SelectedCountry,
                 StateName = this.SelectedState,
+                StateCode = CommonFnc.stateName2Code(this.SelectedState),
                 GSTNo = this.Gstin_Pan,
                 Station = this.Station,
                 Transport = this.Transport,

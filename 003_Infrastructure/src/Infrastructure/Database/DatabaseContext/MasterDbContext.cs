@@ -131,17 +131,24 @@ namespace Infrastructure.Database.DatabaseContext
                              .Where(p => entityTypes.Contains(p.PropertyType)
                                          || (p.PropertyType.IsGenericType && p.PropertyType.GetGenericArguments().Any(entityTypes.Contains))))
                     c.Ignore(nav.Name);
-                if (!HasConventionKey(c.ClrType)) c.HasKey(KeyOf(c.ClrType));
+                if (HasConventionKey(c.ClrType)) return;
+                c.HasKey(KeyOf(c.ClrType));
+                // The program numbers these keys itself (master and voucher codes, user ids, ...): the
+                // database stores them as given and numbers none of them.
+                foreach (var key in KeyOf(c.ClrType))
+                    c.Property(key).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
             });
         }
 
         /// <summary>
-        /// Key columns of the tables whose entity names no Id: the master, voucher and user keys,
+        /// Key columns of the tables whose entity names no Id (or the program numbers it): the master, voucher and user keys,
         /// else every non-nullable scalar column together.
         /// </summary>
         private static readonly Dictionary<Type, string[]> knownKeys = new Dictionary<Type, string[]>
         {
             { typeof(Master1Entity), new[] { "Code" } },
+            // An address row: numbered by the program (AccountRepository.addressOf, BranchRepository).
+            { typeof(MasterAddressInfoEntity), new[] { "ID" } },
             { typeof(Tran1Entity), new[] { "VchCode" } },
             { typeof(Tran2Entity), new[] { "VchCode", "RecType", "SrNo" } },
             // A reference row: its voucher (0 for an opening one), kind, account and serial number.

@@ -186,6 +186,7 @@ namespace Infrastructure.Repositories.EF
             var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_ACCOUNT_DTO && c.Code == acc.Code);
             if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_ACCOUNT_DTO, Code = acc.Code, Value = json });
             else row.Value = json;
+            if (dto.Address != null) writeAddress(acc.Code, dto.Address);
             oDbcontext.SaveChanges();
             return true;
         }
@@ -262,6 +263,34 @@ namespace Infrastructure.Repositories.EF
                 oDbcontext.MasterAddressInfoSet.Add(row);
             }
             return row;
+        }
+
+        /// <summary>
+        /// The account screen's address, contact and tax numbers into the account's address row (made on the
+        /// first save, rewritten on each later one), with the state's master code in CSTATECODE.
+        /// </summary>
+        private void writeAddress(long code, Controller.DTOs.AddressDTO a)
+        {
+            long state = a.StateCode > 0 ? a.StateCode
+                : ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.STATE_MAST, a.StateName)?.Code ?? 0;
+            var row = addressOf(code, true);
+            row.CADDRESS1 = a.Address1; row.CADDRESS2 = a.Address2; row.CADDRESS3 = a.Address3; row.CADDRESS4 = a.Address4;
+            row.CSTATECODE = state > 0 ? state.ToString() : null;
+            row.CSTATENAME = a.StateName;
+            row.CCOUNTRYCODE = a.CountryCode > 0 ? a.CountryCode.ToString() : null;
+            row.CCOUNTRYNAME = a.CountryName;
+            row.CCITYNAME = a.Station;
+            row.CPOSTCODE = a.PINCode;
+            row.CPHONE1 = a.TelNo;
+            row.CHP = a.Mobile;
+            row.CPHONE2 = a.WhatsAppNo;
+            row.CFAX1 = a.Fax;
+            row.CEMAILADDRESS = a.Email;
+            row.CCONTACTPERSON = a.Contact;
+            row.CTXREGCODE = a.GSTNo;
+            row.CTAXID = a.TINNo;
+            row.COTHER1 = a.AadharNo;
+            row.CBANKACCOUNTNO = a.AccNo;
         }
 
         /// <summary>
