@@ -180,6 +180,7 @@ namespace Domain.Entities
         public bool disableMasterSeriesGrpFilterOnReports { get; set; }
         public bool bindExecutiveWithUser { get; set; }
         public bool readCtrlFromOtherUser { get; set; }
+        public string userNameForCtrl { get; set; }
         public bool allowCompModification { get; set; }
         public bool allowPrintingOfDocs { get; set; }
         public bool allowRePrintingOfDocs { get; set; }

@@ -38,12 +38,21 @@ namespace Controller.Authorization.AuthServices
             => _userRepository.getUserList(includeActiveFlag, defaultFirstRecord);
 
         /// <summary>
-        /// Deletes a user; false with the reason in message when the store refuses.
+        /// Deletes a user with its rights and its engine user row, so the next login does not map it back;
+        /// refused while another user reads its rights. The message says what was done, or why not.
         /// </summary>
         public bool deleteUser(string userName, out string message)
         {
+            if (_userRepository.checkIfUserRightsAreUsedInOtherUser(userName))
+            {
+                message = "User '" + userName + "' cannot be deleted: its rights are used by " + string.Join(", ", _userRepository.getUserIdsWhoHaveRightsOfThisUser(userName)) + ".";
+                return false;
+            }
             _userRepository.deleteUser(userName, out message);
-            return string.IsNullOrEmpty(message);
+            if (!string.IsNullOrEmpty(message)) return false;
+            _userRepository.deleteUserInBusy(userName);
+            message = "User '" + userName + "' deleted successfully.";
+            return true;
         }
 
         /// <summary>

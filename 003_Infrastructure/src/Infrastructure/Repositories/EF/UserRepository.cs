@@ -524,12 +524,12 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Users whose general rights read their controls from user p0 (readCtrlFromOtherUser, with
-        /// the other user's name in Text01).
+        /// the other user's name in userNameForCtrl).
         /// </summary>
         public List<string> getUserIdsWhoHaveRightsOfThisUser(string p0)
         {
             var ids = oDbcontext.UserGeneralRightsSet.Where(r => r.readCtrlFromOtherUser).ToList()
-                .Where(r => sameName(r.Text01, p0)).Select(r => r.UserId).ToList();
+                .Where(r => sameName(r.userNameForCtrl, p0)).Select(r => r.UserId).ToList();
             return oDbcontext.UserProfileSet.Where(u => ids.Contains(u.userId)).Select(u => u.userName).ToList();
         }
     }
