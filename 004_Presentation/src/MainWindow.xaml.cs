@@ -181,7 +181,9 @@ namespace Presentation
                     else if (result == ManualRevalidateResult.ServerRefused || result == ManualRevalidateResult.InvalidLicenseFile)
                     {
                         ClearLicenseGlobalsToDemo();
-                        if (RequiresActivation())
+                        // As at a start without a licence: the open company is closed and its user logged out before
+                        // the activation page shows; a log-out refused (an operation still running) is retried at the next check.
+                        if (RequiresActivation() && logOutForRefusedLicence())
                         {
                             heartbeatTimer?.Stop();
                             ActivationOpenedInApp = false;
@@ -193,6 +195,13 @@ namespace Presentation
             };
             heartbeatTimer.Start();
         }
+
+        /// <summary>
+        /// Closes the open company and logs its user out through the top bar's log-out (which ends in
+        /// MainWindowViewModel.logout); true when no company is open or the log-out ran.
+        /// </summary>
+        private static bool logOutForRefusedLicence()
+            => string.IsNullOrEmpty(GlobalVars.compCode) || current?.viewModel.topBarViewModel?.logOut() != false;
 
         #endregion
 

@@ -108,9 +108,6 @@ namespace Presentation.ViewModels
                     // cannot attach it twice.
                     isPostLogin = true;
                     
-                    // Navigate to the company selection screen
-                    openSelectCompany();
-                    
                     // Subscribe to settings save event to refresh menu after select company
                     CompanyService.CompSettingsSaved -= RefreshAfterUserSwitch;
                     CompanyService.CompSettingsSaved += RefreshAfterUserSwitch;
@@ -121,9 +118,13 @@ namespace Presentation.ViewModels
 
                     // Clear navigation history and content stack 
                     navigationService.ClearHistory();
-                    // History and content are cleared last, so Back cannot return to the finished
-                    // create page.
+                    // History and content are cleared before the company selection screen opens, so
+                    // Back cannot return to the finished create page and the list stays shown.
                     navigationService.ClearContent();
+
+                    // Navigate to the company selection screen; choosing the new company there runs
+                    // the login pipeline (OnCompanySelected) as from any company list.
+                    openSelectCompany();
                 };
                 createCompanyVM2.RequestClose += () =>
                 {
