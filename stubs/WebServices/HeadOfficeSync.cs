@@ -3,7 +3,8 @@
 // {SC, CompanyCode, BranchCode, UserName, Password, Records, Uids}; the answer {Ok, Message, Records, MasterCounts,
 // VoucherCounts, Rejected}). The branch posts to /DataSync (the address its CentralSvrIP / WebService or WebIIS
 // setting gives), the head office to /DataSync/HO with the same requests, naming the branch it deals with in
-// BranchCode. Each side's sends (SC 4) wait in the other side's queue, each record given an I_GuidNo; a side's
+// BranchCode (the branch's name or alias, matched without regard to case, as the program matches names). Each side's
+// sends (SC 4) wait in the other side's queue, each record given an I_GuidNo; a side's
 // receive (SC 5) gets its queue back, its counts (SC 3) count it, and its acknowledgement (SC 6, the I_GuidNo's in
 // Uids) drops what it took. A record the head office sends with RecordType HoRejected (2) reaches the branch as a
 // rejected row (the reason taken from I_Narration) until the branch drops it (SC 7). The head office's configuration
@@ -23,7 +24,7 @@ namespace WebServices
 
         static List<JObject> queue(string company, string to, string branch)
         {
-            string key = company + "|" + to + "|" + branch;
+            string key = company + "|" + to + "|" + branch.ToUpperInvariant();
             if (!Program.State.SyncQueues.TryGetValue(key, out var q)) Program.State.SyncQueues[key] = q = new List<JObject>();
             return q;
         }

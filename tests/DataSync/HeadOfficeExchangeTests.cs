@@ -27,7 +27,9 @@ namespace Tests.DataSync
     [Collection("ContextFactory")]
     public class HeadOfficeExchangeTests
     {
-        private static readonly Lazy<string> server = new Lazy<string>(startStandIn);
+        internal static readonly Lazy<string> server = new Lazy<string>(startStandIn);
+        /// <summary>The stand-in's data folder (its accounts.txt names the cloud-sync logins it accepts).</summary>
+        internal static readonly string standInData = Path.Combine(Path.GetTempPath(), "ho-exchange-" + Guid.NewGuid().ToString("N"));
         private static readonly DateTime day = new DateTime(2025, 6, 10);
 
         /// <summary>Runs the stand-in's Main on a free port of 127.0.0.1; its address.</summary>
@@ -41,8 +43,7 @@ namespace Tests.DataSync
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             string url = "http://127.0.0.1:" + port + "/";
-            string data = Path.Combine(Path.GetTempPath(), "ho-exchange-" + Guid.NewGuid().ToString("N"));
-            new Thread(() => main.Invoke(null, new object[] { new[] { url, data } })) { IsBackground = true }.Start();
+            new Thread(() => main.Invoke(null, new object[] { new[] { url, standInData } })) { IsBackground = true }.Start();
             for (int i = 0; i < 100; i++)
             {
                 try { using (new TcpClient("127.0.0.1", port)) return url; }
@@ -95,7 +96,7 @@ namespace Tests.DataSync
             var ho = new Side("C33A", "DataSync/HO", null);
             ho.Db.Master1Set.Add(new Master1Entity { Code = 1001, MasterType = MasterConstants.BRANCH_MAST, Name = "Pune" });
             ho.Db.SaveChanges();
-            var bo = new Side("C33A", "DataSync", "1001").Open();
+            var bo = new Side("C33A", "DataSync", "Pune").Open();   // the branch's data-sync configuration names it
             string err = "";
             Assert.True(new AccountService().createAccount(new AccountDTO { Name = "Ravi Traders", ParentGroup = "Sundry Debtors",
                 Address = new AddressDTO { Address1 = "MG Road", GSTNo = "27AAAAA0000A1Z5" } }, ref err), err);
@@ -128,9 +129,9 @@ namespace Tests.DataSync
         public void BankEntryClearedAtBranch_BulkSyncQueuesIt_AndTheExchangeBringsItToTheHeadOffice()
         {
             var ho = new Side("C33C", "DataSync/HO", null);
-            ho.Db.Master1Set.Add(new Master1Entity { Code = 1001, MasterType = MasterConstants.BRANCH_MAST, Name = "Pune" });
+            ho.Db.Master1Set.Add(new Master1Entity { Code = 1001, MasterType = MasterConstants.BRANCH_MAST, Name = "Pune", Alias = "PN" });
             ho.Db.SaveChanges();
-            var bo = new Side("C33C", "DataSync", "1001").Open();
+            var bo = new Side("C33C", "DataSync", "pn").Open();   // by its alias
             DataSyncBOConfigService.SaveCentralServerConfig(bo.Cfg);   // as the branch's data-sync configuration saves it
             bo.Db.Master1Set.Add(new Master1Entity { Code = 10, MasterType = MasterConstants.ACC_MAST, Name = "HDFC Bank" });
             bo.Db.Master1Set.Add(new Master1Entity { Code = 11, MasterType = MasterConstants.ACC_MAST, Name = "Rent" });
@@ -161,7 +162,7 @@ namespace Tests.DataSync
             var ho = new Side("C33B", "DataSync/HO", null);
             ho.Db.Master1Set.Add(new Master1Entity { Code = 1001, MasterType = MasterConstants.BRANCH_MAST, Name = "Pune" });
             ho.Db.SaveChanges();
-            var bo = new Side("C33B", "DataSync", "1001");
+            var bo = new Side("C33B", "DataSync", "Pune");
             string err = "";
             foreach (var side in new[] { bo, ho })
             {

@@ -111,7 +111,6 @@ namespace Controller.Services
             if (reply == null) { err = e; log?.Invoke(e); return false; }
             var queueRepo = ServiceRegistry.Resolve<IDataSyncQueueRepository>();
             var countRepo = ServiceRegistry.Resolve<IDataSyncBOCountRepository>();
-            long.TryParse(cfg.BranchCode, out long branchCode);
             var applier = new HoDataSyncEngine();
             var taken = new List<string>();
             var refused = new List<SyncRecordDTO>();
@@ -132,7 +131,7 @@ namespace Controller.Services
                     continue;
                 }
                 rec.I_Narration = why;
-                queueRepo.InsertReceivedRow(branchCode, rec);
+                queueRepo.InsertReceivedRow(0, rec);   // kept as from the head office (0): the branch is known by name, not by a code here
                 rec.RecordType = SyncRecordType.BoRejected;
                 rec.I_GuidNo = null;
                 refused.Add(rec);

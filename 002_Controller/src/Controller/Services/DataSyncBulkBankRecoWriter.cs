@@ -20,12 +20,15 @@ namespace Controller.Services
         public BulkBankRecoResult PushToBranches(List<int> branchCodes, DateTime fromDate, DateTime toDate, IProgress<BulkSyncProgress> progress)
             => queueEntries((branchCodes ?? new List<int>()).Select(b => (long)b).ToList(), SyncRecordType.HoToBoBankReco, "HO", fromDate, toDate, progress);
 
-        /// <summary>Branch: queues the entries for the head office under this branch's code.</summary>
+        /// <summary>
+        /// Branch: queues the entries for the head office (0; the branch is known to it by the name or alias its
+        /// data-sync configuration gives, not by a code here).
+        /// </summary>
         public BulkBankRecoResult ReQueueToHeadOffice(DateTime fromDate, DateTime toDate, IProgress<BulkSyncProgress> progress)
         {
-            long.TryParse(DataSyncBOConfigService.LoadCentralServerConfig()?.BranchCode, out long own);
-            if (own == 0) return new BulkBankRecoResult { ErrMsg = "This company does not synchronize data with a Head Office." };
-            return queueEntries(new List<long> { own }, SyncRecordType.BoToHoBankReco, "BO", fromDate, toDate, progress);
+            if (string.IsNullOrWhiteSpace(DataSyncBOConfigService.LoadCentralServerConfig()?.BranchCode))
+                return new BulkBankRecoResult { ErrMsg = "This company does not synchronize data with a Head Office." };
+            return queueEntries(new List<long> { 0 }, SyncRecordType.BoToHoBankReco, "BO", fromDate, toDate, progress);
         }
 
         private static BulkBankRecoResult queueEntries(List<long> branchCodes, SyncRecordType recordType, string source,

@@ -192,7 +192,8 @@ namespace Controller.Services
 
         /// <summary>
         /// The head office's exchange with the data-sync service its central server setting names (WebIIS to the
-        /// service's head-office address): for each branch, the rows queued for it are sent
+        /// service's head-office address): for each branch, under its name and under its alias (the service knows a
+        /// branch by the one its data-sync configuration names), the rows queued for it are sent
         /// (IDataSyncQueueRepository.ReadRowsToSend), and the records the branch sent are queued under its code and
         /// acknowledged; the rows sent leave the queue once every branch has had them. Without a server setting the
         /// branches' records reach the queue directly and there is nothing to exchange. False with the reason when
@@ -205,11 +206,12 @@ namespace Controller.Services
             var engine = new DataSyncBOEngine();
             var sent = new HashSet<long>();
             foreach (var b in ServiceRegistry.Resolve<IBranchRepository>().getBranchList())
+            foreach (string key in new[] { b.Name, b.Alias }.Where(k => !string.IsNullOrWhiteSpace(k)).Select(k => k.Trim()).Distinct(StringComparer.OrdinalIgnoreCase))
             {
                 var branch = new CentralServerConfigDTO
                 {
                     WebIIS = cfg.WebIIS, CentralSvrIP = cfg.CentralSvrIP, WebService = cfg.WebService, CompanyCode = cfg.CompanyCode,
-                    SvrUserName = cfg.SvrUserName, UserName = cfg.UserName, SvrPassword = cfg.SvrPassword, BranchCode = b.Code.ToString()
+                    SvrUserName = cfg.SvrUserName, UserName = cfg.UserName, SvrPassword = cfg.SvrPassword, BranchCode = key
                 };
                 var rows = queue.ReadRowsToSend(b.Code, true);
                 if (rows.Count > 0 && engine.Call(branch, DataSyncConstants.SC_DS_SEND_DATA, out err, rows.ToList()) == null) return false;
