@@ -21,6 +21,19 @@ namespace Tests.Services
         private static async Task withLoginService(Func<HttpListener, Task> work)
         {
             var listener = listen(out string url);
+            try
+            {
+                await withCloudLogin(url, () => work(listener));
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+
+        // Runs work with API_BASE_URL at url and the company's BDEP ID BD01 (password pw).
+        internal static async Task withCloudLogin(string url, Func<Task> work)
+        {
             string oldId = CompSettings.BdepID, oldPwd = CompSettings.BdepPwd;
             try
             {
@@ -28,7 +41,7 @@ namespace Tests.Services
                 ApiConfig.initialize();
                 CompSettings.BdepID = "BD01";
                 CompSettings.BdepPwd = "pw";
-                await work(listener);
+                await work();
             }
             finally
             {
@@ -36,7 +49,6 @@ namespace Tests.Services
                 CompSettings.BdepPwd = oldPwd;
                 Environment.SetEnvironmentVariable("API_BASE_URL", null);
                 ApiConfig.initialize();
-                listener.Close();
             }
         }
 

@@ -792,7 +792,13 @@ namespace Presentation.ViewModels
 
         private void openImportVchFromCloud()
         {
-            this.navigationService.NavigateTo(new frmImportVchFromCloudSync());
+            // The save reports to the company's cloud-sync user and service, got as the other paths to this screen get them.
+            long uid = 0;
+            string serviceURL = "";
+            OtherServicesExt.ValidateBDEPService_I(ref uid, ref serviceURL);
+            var page = new frmImportVchFromCloudSync();
+            page.SetUIDAndServiceURL(uid.ToString(), serviceURL);
+            this.navigationService.NavigateTo(page);
         }
         
         /// <summary>

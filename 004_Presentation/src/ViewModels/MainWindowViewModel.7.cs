@@ -619,7 +619,7 @@ namespace Presentation.ViewModels
 
         private void openImportVchFromCloudSyncPage()
         {
-            navigationService.NavigateTo(new frmImportVchFromCloudSync());
+            openImportVchFromCloud();
         }
 
         private void openImportItemMCOpStockPage()
