@@ -30,6 +30,8 @@ namespace Presentation.ViewModels
 			};
 			ImportCommand = new RelayCommand(import);
 			DownloadSampleCommand = new RelayCommand(downloadSample);
+			AddFieldCommand = new RelayCommand(addField);
+			RemoveFieldCommand = new RelayCommand(removeField);
 
 			Controller.BusyObjects.BusyObj.initCom(ref _cPRScripts, "BM2L.CPRScripts");
 			initializeCollections();
@@ -40,6 +42,33 @@ namespace Presentation.ViewModels
 
 			updateVisibilityBasedOnImportFrom();
 			applyBusyOnlineMode();
+			refreshDefaultFieldVisibility();
+		}
+
+		public System.Windows.Input.ICommand AddFieldCommand { get; }
+		public System.Windows.Input.ICommand RemoveFieldCommand { get; }
+
+		/// <summary>
+		/// Maps the field in the Field box to the column in the Excel Column box: both leave their lists (each is
+		/// mapped once), the boxes clear and the default inputs the mapping supplies hide.
+		/// </summary>
+		public void addField(object obj)
+		{
+			string field = resolveItemFieldCanonical(SelectedItemField), col = resolveExcelFieldCanonical(ExcelField);
+			if (field.Length == 0 || col.Length == 0) return;
+			PickedFields.Add(new PickedFieldItem { PickedField = field, Col = col });
+			ItemFieldsOptions.Remove(field);
+			ExcelFieldOptions.Remove(col);
+			SelectedItemField = ExcelField = null;
+			refreshDefaultFieldVisibility();
+		}
+
+		/// <summary>Takes a mapping (the picked row) off again: its field and column return to the lists.</summary>
+		public void removeField(object obj)
+		{
+			if (!(obj is PickedFieldItem item) || !PickedFields.Remove(item)) return;
+			ItemFieldsOptions.Add(item.PickedField);
+			ExcelFieldOptions.Add(item.Col);
 			refreshDefaultFieldVisibility();
 		}
 	}

@@ -1766,8 +1766,10 @@ namespace Presentation.ViewModels
 				Controller.Services.ImportExcelProcessor.ImportResult result;
 				if (IsGoogleSheetSelected)
 				{
-					Func<string, string, bool> askYesNo = (msg, title) =>
-						Presentation.Services.PopupService.Instance.AskYesNo(msg, title);
+					// The processor asks from the worker thread; the popup is a window, so it is asked on the UI thread.
+					Func<string, string, bool> askYesNo = (msg, title) => uiDispatcher == null || uiDispatcher.CheckAccess()
+						? Presentation.Services.PopupService.Instance.AskYesNo(msg, title)
+						: uiDispatcher.Invoke(() => Presentation.Services.PopupService.Instance.AskYesNo(msg, title));
 					result = await System.Threading.Tasks.Task.Run(() =>
 						proc.RunFromGoogleSheet(
 							MasterType, ExcelFilePath, startRow, endRow,

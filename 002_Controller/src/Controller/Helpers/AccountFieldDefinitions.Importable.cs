@@ -8,7 +8,8 @@ namespace Controller.Helpers
 {
     /// <summary>
     /// The importable account fields: the settable plain members of AccountDTO (what AccountService.createAccount saves),
-    /// named ACC_ + the member in UPPER_SNAKE (Name -> ACC_NAME); Code is the member's place. IsDefault marks the name.
+    /// named as ItemFieldDefinitions.FieldName gives with ACC_ (Name -> ACC_NAME, ParentGroup -> ACC_GROUP); Code is the
+    /// member's place. IsDefault marks the name.
     /// </summary>
     public static partial class AccountFieldDefinitions
     {
@@ -16,7 +17,7 @@ namespace Controller.Helpers
 
         static AccountFieldDefinitions()
         {
-            All = Members.Select((p, i) => ("ACC_" + ImportVchFieldCatalog.ToUpperSnake(p.Name), i, p.Name == "Name")).ToList();
+            All = Members.Select((p, i) => (ItemFieldDefinitions.FieldName("ACC_", p.Name), i, p.Name == "Name")).ToList();
         }
 
         public static IReadOnlyList<string> ImportableNames

@@ -8,7 +8,8 @@ namespace Controller.Helpers
 {
     /// <summary>
     /// The importable item fields: the settable plain members of ItemDTO (what ItemService.createItem saves), named
-    /// ITEM_ + the member in UPPER_SNAKE (Name -> ITEM_NAME, MainUnit -> ITEM_MAIN_UNIT); Number is the member's place.
+    /// ITEM_ + the member in UPPER_SNAKE (Name -> ITEM_NAME, MainUnit -> ITEM_MAIN_UNIT), except the members the import
+    /// screen checks under its own names (FieldName); Number is the member's place.
     /// </summary>
     public static partial class ItemFieldDefinitions
     {
@@ -16,7 +17,7 @@ namespace Controller.Helpers
 
         static ItemFieldDefinitions()
         {
-            All = Members.Select((p, i) => ("ITEM_" + ImportVchFieldCatalog.ToUpperSnake(p.Name), i, true)).ToList();
+            All = Members.Select((p, i) => (FieldName("ITEM_", p.Name), i, true)).ToList();
         }
 
         public static IReadOnlyList<string> ImportableNames
@@ -29,6 +30,23 @@ namespace Controller.Helpers
         {
             if (_byName == null) _byName = All.ToDictionary(f => f.Name, f => f.Number, StringComparer.OrdinalIgnoreCase);
             return fieldName != null && _byName.TryGetValue(fieldName.Trim(), out int n) ? Members[n] : null;
+        }
+
+        /// <summary>
+        /// The field name of a member: the names frmImportExcelViewModel checks (ITEM_GROUP / ACC_GROUP, CON_FACTOR_TYPE,
+        /// MASTER_SERIES_GROUP, ITEM_OP_STOCK_MAIN_UNIT / _ALT_UNIT) for their members, else prefix + UPPER_SNAKE.
+        /// </summary>
+        internal static string FieldName(string prefix, string member)
+        {
+            switch (member)
+            {
+                case "ParentGroup": return prefix + "GROUP";
+                case "ConFactorType": return "CON_FACTOR_TYPE";
+                case "MasterSeriesGroup": return "MASTER_SERIES_GROUP";
+                case "OpStockInMainUnit": return prefix + "OP_STOCK_MAIN_UNIT";
+                case "OpStockInAltUnit": return prefix + "OP_STOCK_ALT_UNIT";
+                default: return prefix + ImportVchFieldCatalog.ToUpperSnake(member);
+            }
         }
 
         /// <summary>Settable, non-indexed members of plain value types (text, numbers, dates, flags).</summary>

@@ -17,7 +17,7 @@ namespace Controller.Services
     /// Exports masters to an XML data file (Export Masters screen): the screen's saved choices are kept through
     /// IMastListingRepository (loadMastExportConfig / saveMastExportConfig); the masters of each chosen type (under
     /// the chosen group, when one is given) are read through IMastListingRepository.getExportMasterCodes and
-    /// getMastersByCodes and written one &lt;Master&gt; element each.
+    /// getMastersByCodes and written one &lt;Master&gt; element each, then their count per type (MastersSummary).
     /// </summary>
     public class DataExchangeXMLService
     {
@@ -86,6 +86,7 @@ namespace Controller.Services
         {
             _errors.Clear();
             int total = batches.Sum(b => b.Masters.Count), done = 0;
+            var written = new SortedDictionary<int, int>();
             bool skipAll = false;
             string tmp = info.FileName + ".tmp";
             try
@@ -105,6 +106,7 @@ namespace Controller.Services
                             try
                             {
                                 writeMaster(w, m, info);
+                                written[m.MasterType] = (written.TryGetValue(m.MasterType, out int n) ? n : 0) + 1;
                             }
                             catch (Exception ex)
                             {
@@ -118,6 +120,16 @@ namespace Controller.Services
                             ExportProgress?.Invoke(done, total, "Exporting " + (m.Name ?? ""));
                         }
                     }
+                    // The summary the Import Data screen counts the file by: masters written per master type.
+                    w.WriteStartElement("MastersSummary");
+                    foreach (var kv in written)
+                    {
+                        w.WriteStartElement("MastersDet");
+                        w.WriteElementString("MasterType", kv.Key.ToString());
+                        w.WriteElementString("NoOfMasters", kv.Value.ToString());
+                        w.WriteEndElement();
+                    }
+                    w.WriteEndElement();
                     w.WriteEndElement();
                     w.WriteEndDocument();
                 }

@@ -136,7 +136,7 @@ namespace Infrastructure.Repositories.EF
             if (!string.IsNullOrWhiteSpace(dto.ParentGroup))
             {
                 var grp = ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.AGRP_MAST, dto.ParentGroup);
-                if (grp != null) return grp.Code;
+                return grp?.Code ?? -1;
             }
             return dto.tmpParentGrpCode;
         }
@@ -149,6 +149,11 @@ namespace Infrastructure.Repositories.EF
                 return false;
             }
             int parent = parentCodeOf(dto);
+            if (parent < 0)
+            {
+                errorMessage = "Group '" + dto.ParentGroup.Trim() + "' does not exist.";
+                return false;
+            }
             Master1Entity acc;
             if (string.IsNullOrWhiteSpace(oldName))
             {

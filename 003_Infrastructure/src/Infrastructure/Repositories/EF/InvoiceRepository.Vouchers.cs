@@ -651,7 +651,7 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// The vouchers of the chosen types and series (VchDetCol; series 0 = all) dated StartDate..
         /// EndDate as XML: one Voucher element each with its header, items, accounts (with their bill
-        /// references) and bill sundries. The voucher tables keep no entry or change dates, so the
+        /// references) and bill sundries, then their count per type (VchsSummary). The voucher tables keep no entry or change dates, so the
         /// created / modified choices select nothing more. False with the reason in xmlData when no
         /// voucher is selected or the export is stopped.
         /// </summary>
@@ -691,6 +691,9 @@ namespace Infrastructure.Repositories.EF
                     v.BSDetails.Select(b => new XElement("BillSundry", new XAttribute("Name", b.BSName ?? ""), new XAttribute("Amount", b.Amt)))));
                 exportInfo.ProgressReport?.Invoke(heads.Count, i + 1, "Exporting " + (v.VchNo ?? v.VchCode.ToString()));
             }
+            // The summary the Import Data screen counts the file by: vouchers per voucher type.
+            root.Add(new XElement("VchsSummary", heads.GroupBy(h => h.VchType).Select(g =>
+                new XElement("VchDet", new XElement("VchType", g.Key), new XElement("NoOfVch", g.Count())))));
             xmlData = new XDocument(root).ToString();
             return true;
         }
