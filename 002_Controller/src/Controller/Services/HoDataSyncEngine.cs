@@ -192,7 +192,7 @@ namespace Controller.Services
 
         /// <summary>
         /// The head office's exchange with the data-sync service its central server setting names (WebIIS to the
-        /// service's head-office address): for each branch, under its name and under its alias (the service knows a
+        /// service's head-office address): for each branch, under its name, its alias and its code (the service knows a
         /// branch by the one its data-sync configuration names), the rows queued for it are sent
         /// (IDataSyncQueueRepository.ReadRowsToSend), and the records the branch sent are queued under its code and
         /// acknowledged; the rows sent leave the queue once every branch has had them. Without a server setting the
@@ -206,7 +206,7 @@ namespace Controller.Services
             var engine = new DataSyncBOEngine();
             var sent = new HashSet<long>();
             foreach (var b in ServiceRegistry.Resolve<IBranchRepository>().getBranchList())
-            foreach (string key in new[] { b.Name, b.Alias }.Where(k => !string.IsNullOrWhiteSpace(k)).Select(k => k.Trim()).Distinct(StringComparer.OrdinalIgnoreCase))
+            foreach (string key in new[] { b.Name, b.Alias, b.Code.ToString() }.Where(k => !string.IsNullOrWhiteSpace(k)).Select(k => k.Trim()).Distinct(StringComparer.OrdinalIgnoreCase))
             {
                 var branch = new CentralServerConfigDTO
                 {
