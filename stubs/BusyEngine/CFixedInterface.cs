@@ -8,7 +8,8 @@
 // what the program keeps (ProgramData: financial years, master names, the user's GST configuration right); only
 // DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore),
 // SaveGSTReturnFiles hands the GST return files it is given to the store the program set (GSTReturnFileStore), and
-// UpdateClearingDate the clearing date of a bank entry to the store the program set (ClearingDateStore).
+// UpdateClearingDate the clearing date of a bank entry to the store the program set (ClearingDateStore), and the
+// clearing dates a branch or head office syncs go into the program's data-sync queue (ProgramData.QueueBankReco).
 // The stand-in keeps no accounting data: it records each received message as one line
 // "CompCode|FinYear|Flag|Message" in XMPPMessages.txt in the engine folder (BusyMagicPath) of the open company.
 // As in the engine, the open company belongs to the calling thread; a missing data folder or a message with no
@@ -78,6 +79,8 @@ namespace BusyEngine.BM2L
         public string GetFYStrWithoutCaption(object date) { return ""; }
         public DateTime GetFirstVchDate { get { return DateTime.MinValue; } }
         public string GetAppPathForExport() { return ""; }
+        /// <summary>The folder under which the online (hosted) mode shows image paths (the program's setting).</summary>
+        public string GetImagePathToBeShownInBONL() { return ProgramData.ImagePathShownOnline?.Invoke() ?? ""; }
         public string GetMastJSON(object masterCode) { return null; }
         public object ShowBusyForms(object formId, object args) { return null; }
         public void RepPendingQtyForGenBCN() { }
@@ -155,6 +158,38 @@ namespace BusyEngine.BM2L
             var store = ClearingDateStore;
             if (store == null || !store(vchCode, accCode != 0 ? accCode : bankCode, date))
                 throw new COMException("The clearing date of voucher " + vchCode + " was not kept: it has no entry of the bank account.");
+        }
+
+        // A clearing date set on a branch or a head office (FrmClrDate) goes over the data sync as the program keeps it.
+        /// <summary>Whether the head office has this branch's clearing dates sent to it (the configuration the branch keeps).</summary>
+        public bool CheckFromBOControlsForBankRecoInHOFlag { get { return ProgramData.BankRecoSynced != null && ProgramData.BankRecoSynced(0); } }
+
+        /// <summary>The branch the voucher series belongs to; 0 when none.</summary>
+        public long GetBranchForVSCode(object vchSeriesCode) { return ProgramData.SeriesBranch?.Invoke(Convert.ToInt64(vchSeriesCode)) ?? 0; }
+
+        /// <summary>
+        /// Queues, from a branch for its head office, the clearing date kept for the voucher's entry of the bank account
+        /// (accCode, bankCode when none); the voucher is found by its type, series and number. False when none is kept
+        /// (an entry taken off is not sent: the other side applies clearing dates only).
+        /// </summary>
+        public bool SaveBankRecoEntriesInDataSync(object recType, object vchType, object type, object vchSeriesCode, object vchDate, object vchNo,
+                                                  object srNo, object accCode, object bankCode, object clearFullVoucher, object clearDate)
+        {
+            return queueBankReco(recType, 0, vchType, vchSeriesCode, vchNo, accCode, bankCode);
+        }
+
+        /// <summary>As SaveBankRecoEntriesInDataSync, from the head office for the branch of the code.</summary>
+        public bool SendBankRecoEntries2BO(object recType, object vchType, object type, object vchSeriesCode, object vchDate, object vchNo,
+                                           object srNo, object accCode, object bankCode, object clearFullVoucher, object clearDate, object branchCode)
+        {
+            return queueBankReco(recType, Convert.ToInt64(branchCode), vchType, vchSeriesCode, vchNo, accCode, bankCode);
+        }
+
+        private static bool queueBankReco(object recType, long branch, object vchType, object vchSeriesCode, object vchNo, object accCode, object bankCode)
+        {
+            int account = Convert.ToInt32(accCode) != 0 ? Convert.ToInt32(accCode) : Convert.ToInt32(bankCode);
+            return ProgramData.QueueBankReco != null && ProgramData.QueueBankReco(Convert.ToInt32(recType), branch, Convert.ToInt32(vchType),
+                Convert.ToInt32(vchSeriesCode), Convert.ToString(vchNo), account);
         }
 
         /// <summary>

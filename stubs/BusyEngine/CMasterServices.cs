@@ -2,7 +2,7 @@
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.ms. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
 // licence/expiry question answers "expired", and nothing is computed except plain date handling; a master name is
-// checked against the masters the program keeps (ProgramData).
+// checked against the masters the program keeps, and a branch's sync of clearing dates read from it (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -16,7 +16,12 @@ namespace BusyEngine.BM2L
         /// <summary>Called by reflection with the mail text by reference; no books are frozen here.</summary>
         public object CheckForFrozenStockAcc(object finMonth, ref string emailBody) { return null; }
         public object GetAllMasterSeriesGrpColByMasterCode(object p1, object p2) { return null; }
-        public object GetBranchMastData(object p1) { return null; }
+        /// <summary>The branch of the code as the head office syncs with it (FrmClrDate): its code, whether it takes clearing dates.</summary>
+        public BranchMastData GetBranchMastData(object branchCode)
+        {
+            long code = Convert.ToInt64(branchCode);
+            return new BranchMastData { TmpCode = code, UpdateBankRecoInBO = ProgramData.BankRecoSynced != null && ProgramData.BankRecoSynced(code) };
+        }
         public string GetItemMainUnitName(object p1) { return null; }
         public int GetMasterSeriesGrpCodeForCurUser() { return 0; }
         public bool IfBranchTaggedInAnyUser(object p1, ref string p2) { return false; }
@@ -50,5 +55,12 @@ namespace BusyEngine.BM2L
         public string MasterCode2Alias(object code, object masterType) { return ""; }
         /// <summary>Stock price of a quantity of the item at a material centre; no stock kept: zero.</summary>
         public double GetItemMCPriceForQty(object itemCode, object mcCode, object date, object stockValMethod, object mcQty, object qty, object vchCode) { return 0; }
+    }
+
+    [ComVisible(true)]
+    public class BranchMastData
+    {
+        public long TmpCode { get; set; }
+        public bool UpdateBankRecoInBO { get; set; }
     }
 }

@@ -30,6 +30,26 @@ namespace BusyEngine
         public static Func<bool> CanChangeFYForApproval;
         /// <summary>Whether the user may open the GST configuration.</summary>
         public static Func<bool> CanConfigureGST;
+        /// <summary>The branch a voucher series belongs to (the series' code); 0 when none.</summary>
+        public static Func<long, long> SeriesBranch;
+        /// <summary>
+        /// Whether clearing dates go over the data sync: from this branch to its head office (branch 0: the configuration
+        /// the branch keeps from its head office), or from the head office to the branch of the code (the head office's
+        /// configuration of that branch).
+        /// </summary>
+        public static Func<long, bool> BankRecoSynced;
+        /// <summary>
+        /// Queues the clearing date kept for a voucher's entry of a bank account in the data-sync queue: record type (7 for
+        /// the branch, 8 from this branch for its head office), branch, voucher type, series, voucher number, bank account;
+        /// false when the voucher is not found or no clearing date of the account is kept.
+        /// </summary>
+        public static Func<int, long, int, int, string, int, bool> QueueBankReco;
+        /// <summary>The folder under which the online (hosted) mode shows image paths.</summary>
+        public static Func<string> ImagePathShownOnline;
+        /// <summary>The tables of the company's data model.</summary>
+        public static Func<IEnumerable<string>> CompanyTables;
+        /// <summary>The size in bytes of a company's database of a financial year (its code, the starting year).</summary>
+        public static Func<string, int, long> YearDataSize;
 
         /// <summary>The years of a company as the engine hands them: a 1-based collection.</summary>
         internal static Microsoft.VisualBasic.Collection Years(string compCode)

@@ -162,6 +162,114 @@ namespace Tests.Controller
         }
 
         [Fact]
+        public void ClearingDate_SyncedFromHeadOfficeToTheSeriesBranch_AndFromBranchToHeadOffice()
+        {
+            // A receipt of series 501 (Delhi Branch's) with an entry of bank 14, cleared as FrmClrDateViewModel.okExecute does.
+            DateTime day = new DateTime(2025, 6, 10);
+            db.Master1Set.Add(new Master1Entity { Code = 501, MasterType = MasterConstants.SERIES_MAST, Name = "Delhi", BranchCode = 301 });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 14, VchSeriesCode = 501, VchNo = "R-1", Date = day });
+            db.Tran2Set.Add(new Tran2Entity { VchCode = 1, RecType = VoucherConstants.T2_ACC_DATA, SrNo = 1, MasterCode1 = 14, Date = day });
+            dynamic fi = BusyObj.fi1;
+            fi.UpdateClearingDate(day.AddDays(3), 1, 14, 1, (short)14, 14, false, 0, "R-1");
+            var queue = ServiceRegistry.Resolve<IDataSyncQueueRepository>();
+
+            // Head office: the series' branch takes the date once its configuration says so.
+            int brCode = (int)(long)fi.GetBranchForVSCode(501);
+            Assert.Equal(301, brCode);
+            Assert.False((bool)BusyObj.ms.GetBranchMastData(brCode).UpdateBankRecoInBO);
+            var config = new HoBoSyncConfigDTO();
+            config.BankReconciliation.UpdateInBO = true;
+            ServiceRegistry.Resolve<IHeadOfficeSyncConfigRepository>().SaveBranchHOConfig(301, config, null, null, 0, out _, out _);
+            dynamic boObj = BusyObj.ms.GetBranchMastData(brCode);
+            Assert.True((bool)boObj.UpdateBankRecoInBO);
+            Assert.True((bool)fi.SendBankRecoEntries2BO((short)7, (short)14, (short)14, 501, day, "R-1", 1, 14, 14, false, day.AddDays(3), (int)(long)boObj.TmpCode));
+            var sent = queue.GetDataSyncDetail(301, SyncEntityKind.Voucher, 1, SyncRecordType.HoToBoBankReco);
+            Assert.Equal(day.AddDays(3), Newtonsoft.Json.JsonConvert.DeserializeObject<BankRecoSendRowDTO>(sent[0].Payload).BalPaidInDate);
+
+            // Branch 301: sent to its head office under its own code when the configuration it keeps says so.
+            Assert.False((bool)fi.CheckFromBOControlsForBankRecoInHOFlag);
+            config.BankReconciliation.UpdateInHO = true;
+            DataSyncBOConfigService.SaveSilentHOOfflineConfig(true, BOOfflineConfigCodec.Serialize(config));
+            DataSyncBOConfigService.SaveCentralServerConfig(new CentralServerConfigDTO { BranchCode = "301" });
+            Assert.True((bool)fi.CheckFromBOControlsForBankRecoInHOFlag);
+            Assert.True((bool)fi.SaveBankRecoEntriesInDataSync((short)8, (short)14, (short)14, 501, day, "R-1", 1, 14, 14, false, day.AddDays(3)));
+            Assert.Single(queue.GetDataSyncDetail(301, SyncEntityKind.Voucher, 1, SyncRecordType.BoToHoBankReco));
+
+            // An entry taken off, or of an account the voucher has none of, is not sent.
+            fi.UpdateClearingDate(0d, 1, 14, 1, (short)14, 14, false, 0, "R-1");
+            Assert.False((bool)fi.SaveBankRecoEntriesInDataSync((short)8, (short)14, (short)14, 501, day, "R-1", 1, 14, 14, false, 0d));
+            Assert.False((bool)fi.SendBankRecoEntries2BO((short)7, (short)14, (short)14, 501, day, "R-1", 1, 10, 14, false, day, 301));
+        }
+
+        [Fact]
+        public void UploadMobileData_TablesAndSizeOfTheYear_OnlineLogoPath()
+        {
+            // FrmUploadMobileDataViewModel.SetInputControls: the tables to dump and the open year's data size.
+            dynamic os1 = BusyObj.createObject("BMExt.COtherServices1");
+            Assert.Equal(MasterDbContext.ModelTables().Count, (int)os1.GetTableColForBulkTableDump().Count);
+            Assert.Contains("Master1", (IEnumerable<object>)System.Linq.Enumerable.Cast<object>(os1.GetTableColForBulkTableDump()));
+            string dataPath = Path.Combine(Path.GetTempPath(), "size-" + Guid.NewGuid().ToString("N"));
+            var savedOpen = ContextFactory.openAccessFile;
+            int savedProvider = GlobalVars.provider;
+            try
+            {
+                GlobalVars.provider = Provider.access;
+                ContextFactory.openAccessFile = path => db;
+                InfrastructureInitializer.Initialize(false, false, "0001", 2025, dataPath, false);
+                Directory.CreateDirectory(ContextFactory.GetAccessCompanyFolder(dataPath, "0001"));
+                File.WriteAllBytes(ContextFactory.GetAccessFilePath("0001", 2025), new byte[3 << 20]);
+                File.WriteAllBytes(ContextFactory.GetAccessFilePath("0001", 2024), new byte[5 << 20]);
+                Assert.Equal(3.0, (double)os1.GetCompanySizeforCurYr("0001") / 1048576);
+            }
+            finally
+            {
+                ContextFactory.openAccessFile = savedOpen;
+                GlobalVars.provider = savedProvider;
+                Directory.Delete(dataPath, true);
+            }
+
+            // frmBDEPChangeForCSViewModel (online mode): the logo shown under the start path is the file under the program's folder.
+            bool savedOnline = GlobalVars.BusyOnline;
+            string savedShown = GlobalVars.ImagePathToBeShownInBONL;
+            try
+            {
+                GlobalVars.BusyOnline = true;
+                GlobalVars.ImagePathToBeShownInBONL = "/BusyOnline";
+                string shown = Path.Combine((string)BusyObj.fi1.GetImagePathToBeShownInBONL(), "logo.png");
+                Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.png"), CommonFnc.GetActualImageFileNameBONL(shown));
+            }
+            finally
+            {
+                GlobalVars.BusyOnline = savedOnline;
+                GlobalVars.ImagePathToBeShownInBONL = savedShown;
+            }
+        }
+
+        [Fact]
+        public void EngineOwnWork_EWayBillAndEInvoiceJSON_PIRDataSync_ImportFieldLists_SayTheEngineIsNotAvailable()
+        {
+            // frmGetTransportDetViewModel logs it; frmPIRXMLViewModel and the import screens show or skip it.
+            dynamic ts = BusyObj.createObject("BMExt.CTranServices");
+            dynamic sync = BusyObj.createObject("BM2L.CDataSyncNew");
+            object pr = null;
+            Assert.True(BusyObj.initCom(ref pr, "BM2L.CPRScripts"));
+            bool found = false;
+            string err = "";
+            var calls = new List<Action>
+            {
+                () => ts.GetEWayBillJSON(1, "EWB-1", DateTime.Today),
+                () => ts.GetEInvJSON(1, "IRN", "ACK", DateTime.Today, "", "", "EWB-1", DateTime.Today, false),
+                () => { sync.SyncStart = false; sync.Connect2Server(); },
+                () => { sync.RecType = 51; sync.ExportPIRData2XML(1, 9, 0L, false, ref found); },
+                () => sync.GetSyncPIRXMLColFromHO(9, 51, ref err),
+                () => ((dynamic)pr).GetPRFieldNamesForImport(206, 2, true),
+                () => ((dynamic)pr).GenPRFieldsArr(259, 2)
+            };
+            foreach (var call in calls)
+                Assert.Equal("The accounting engine is not available.", Assert.Throws<System.Runtime.InteropServices.COMException>(call).Message);
+        }
+
+        [Fact]
         public void CompanyReload_AfterSync_BindsAndReturnsNoMessage()
         {
             // frmDataSyncBOViewModel / frmConfigDataSyncBOViewModel reload the company after a sync.

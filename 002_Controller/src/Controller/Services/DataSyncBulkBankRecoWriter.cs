@@ -12,37 +12,57 @@ namespace Controller.Services
     /// <summary>
     /// The bank reconciliation part of the bulk voucher sync: the reconciliation entries dated from..to
     /// (IDataSyncBOCountRepository.GetBankRecoSendRows) are queued, each as JSON, in the data-sync queue -
-    /// from the head office for the chosen branches, or from a branch for its head office.
+    /// from the head office for the chosen branches, or from a branch for its head office; QueueEntry queues one voucher's.
     /// </summary>
     public class DataSyncBulkBankRecoWriter
     {
         /// <summary>Head office: queues the entries for each branch.</summary>
         public BulkBankRecoResult PushToBranches(List<int> branchCodes, DateTime fromDate, DateTime toDate, IProgress<BulkSyncProgress> progress)
-            => queueEntries((branchCodes ?? new List<int>()).Select(b => (long)b).ToList(), SyncRecordType.HoToBoBankReco, "HO", fromDate, toDate, progress);
+            => queueEntries((branchCodes ?? new List<int>()).Select(b => (long)b).ToList(), SyncRecordType.HoToBoBankReco, fromDate, toDate, progress);
 
         /// <summary>Branch: queues the entries for the head office under this branch's code.</summary>
         public BulkBankRecoResult ReQueueToHeadOffice(DateTime fromDate, DateTime toDate, IProgress<BulkSyncProgress> progress)
         {
             long.TryParse(DataSyncBOConfigService.LoadCentralServerConfig()?.BranchCode, out long own);
             if (own == 0) return new BulkBankRecoResult { ErrMsg = "This company does not synchronize data with a Head Office." };
-            return queueEntries(new List<long> { own }, SyncRecordType.BoToHoBankReco, "BO", fromDate, toDate, progress);
+            return queueEntries(new List<long> { own }, SyncRecordType.BoToHoBankReco, fromDate, toDate, progress);
         }
 
-        private static BulkBankRecoResult queueEntries(List<long> branchCodes, SyncRecordType recordType, string source,
+        /// <summary>
+        /// One voucher's clearing date of a bank account, as the clearing-date dialog (FrmClrDate) hands it on through the
+        /// engine: queued from the head office for the branch (HoToBoBankReco), or from a branch for its head office under
+        /// its own code (BoToHoBankReco). The voucher is found by its type, series and number. False when it is not found
+        /// or no clearing date of the account is kept for it.
+        /// </summary>
+        public bool QueueEntry(SyncRecordType recordType, long branchCode, int vchType, int seriesCode, string vchNo, int bankCode)
+        {
+            if (recordType == SyncRecordType.BoToHoBankReco) long.TryParse(DataSyncBOConfigService.LoadCentralServerConfig()?.BranchCode, out branchCode);
+            var vch = ServiceRegistry.Resolve<IInvoiceRepository>().lookupVchByVchNo(vchNo ?? "", vchType, seriesCode, DateTime.MinValue);
+            if (branchCode == 0 || vch == null) return false;
+            var rows = sendRows().Where(r => r.BalID == vch.Value.vchCode && r.BalBillNo == bankCode).ToList();
+            foreach (var r in rows) queueRow(r, recordType, branchCode);
+            return rows.Count > 0;
+        }
+
+        private static List<BankRecoSendRowDTO> sendRows()
+            => ServiceRegistry.Resolve<IDataSyncBOCountRepository>().GetBankRecoSendRows() ?? new List<BankRecoSendRowDTO>();
+
+        private static void queueRow(BankRecoSendRowDTO r, SyncRecordType recordType, long branch)
+            => ServiceRegistry.Resolve<IDataSyncQueueRepository>().InsertHoToBoVoucherRow(r.BalID, (int)recordType, r.BalRef, branch,
+                JsonConvert.SerializeObject(r), r.BalDate, null, null, DateTime.Now, recordType == SyncRecordType.HoToBoBankReco ? "HO" : "BO");
+
+        private static BulkBankRecoResult queueEntries(List<long> branchCodes, SyncRecordType recordType,
             DateTime fromDate, DateTime toDate, IProgress<BulkSyncProgress> progress)
         {
             var result = new BulkBankRecoResult();
             if (branchCodes.Count == 0) { result.ErrMsg = "No branch selected."; return result; }
-            var queue = ServiceRegistry.Resolve<IDataSyncQueueRepository>();
-            var rows = (ServiceRegistry.Resolve<IDataSyncBOCountRepository>().GetBankRecoSendRows() ?? new List<BankRecoSendRowDTO>())
-                .Where(r => r.BalDate.HasValue && r.BalDate.Value.Date >= fromDate.Date && r.BalDate.Value.Date <= toDate.Date).ToList();
+            var rows = sendRows().Where(r => r.BalDate.HasValue && r.BalDate.Value.Date >= fromDate.Date && r.BalDate.Value.Date <= toDate.Date).ToList();
             for (int i = 0; i < rows.Count; i++)
             {
                 var r = rows[i];
                 progress?.Report(new BulkSyncProgress { Message = "Bank Reco. entry " + (i + 1) + " of " + rows.Count });
-                string json = JsonConvert.SerializeObject(r);
                 foreach (long branch in branchCodes)
-                    queue.InsertHoToBoVoucherRow(r.BalID, (int)recordType, r.BalRef, branch, json, r.BalDate, null, null, DateTime.Now, source);
+                    queueRow(r, recordType, branch);
                 result.EntriesQueued++;
             }
             result.Success = true;

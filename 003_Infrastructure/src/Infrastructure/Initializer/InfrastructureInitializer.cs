@@ -146,7 +146,8 @@ namespace Infrastructure.Initializer
 
         /// <summary>
         /// Hands the engine's stand-in the readers of what the program keeps for this company and its user (the engine
-        /// reads them from the open company's data): settings, years, masters, counts and the user's rights.
+        /// reads them from the open company's data): settings, years, masters, counts, the user's rights, the data sync of
+        /// clearing dates, and the company's tables and size.
         /// </summary>
         private static void handEngineProgramData(IMasterDbContext context, MasterServiceRepository masters)
         {
@@ -172,6 +173,18 @@ namespace Infrastructure.Initializer
                 || UserPolicy.isNoUserExists()() || masters.isUserAuthorisedForAnyApproval(Controller.Constants.GlobalVars.currUser);
             BusyEngine.ProgramData.CanConfigureGST = () => UserPolicy.isSuperUser()() || UserPolicy.isNoUserExists()()
                 || UserSession.userContext?.configs?.get((int)ConfigurationItem.FEATURE_OPTION_GST_VAT).canView == true;
+            // A voucher series belongs to the branch its master names; the data sync of clearing dates follows the
+            // configuration the branch keeps from its head office (branch 0) or the head office's of the branch.
+            BusyEngine.ProgramData.SeriesBranch = code => context.Master1Set.Where(m => m.MasterType == Controller.Constants.MasterConstants.SERIES_MAST && m.Code == code)
+                .Select(m => m.BranchCode).FirstOrDefault() ?? 0;
+            BusyEngine.ProgramData.BankRecoSynced = branch => branch == 0
+                ? ServiceRegistry.Resolve<IReceiveDataFromBoServices>().GetBranchSyncConfig(0)?.BankReconciliation?.UpdateInHO == true
+                : new HeadOfficeSyncConfigRepository(context).LoadBranchHOConfig(branch, out var config, out _, out _, out _) && config?.BankReconciliation?.UpdateInBO == true;
+            BusyEngine.ProgramData.QueueBankReco = (recType, branch, vchType, series, vchNo, bank)
+                => new Controller.Services.DataSyncBulkBankRecoWriter().QueueEntry((SyncRecordType)recType, branch, vchType, series, vchNo, bank);
+            BusyEngine.ProgramData.ImagePathShownOnline = () => Controller.Constants.GlobalVars.ImagePathToBeShownInBONL;
+            BusyEngine.ProgramData.CompanyTables = MasterDbContext.ModelTables;
+            BusyEngine.ProgramData.YearDataSize = new CompanyRepository().getYearDataSizeBytes;
         }
     }
 }

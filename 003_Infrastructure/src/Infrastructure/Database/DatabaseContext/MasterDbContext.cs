@@ -106,9 +106,7 @@ namespace Infrastructure.Database.DatabaseContext
         /// </summary>
         public static void ConfigureModel(DbModelBuilder modelBuilder)
         {
-            var entityTypes = typeof(IMasterDbContext).GetProperties()
-                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>))
-                .Select(p => p.PropertyType.GetGenericArguments()[0]).ToList();
+            var entityTypes = entityTypesOfSets();
             var unmappable = new List<Type>();
             foreach (var type in entityTypes)
             {
@@ -134,6 +132,16 @@ namespace Infrastructure.Database.DatabaseContext
                 if (!HasConventionKey(c.ClrType)) c.HasKey(KeyOf(c.ClrType));
             });
         }
+
+        private static List<Type> entityTypesOfSets()
+            => typeof(IMasterDbContext).GetProperties()
+                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>))
+                .Select(p => p.PropertyType.GetGenericArguments()[0]).ToList();
+
+        /// <summary>
+        /// The tables of the company model (those of the mapped entities).
+        /// </summary>
+        public static List<string> ModelTables() => entityTypesOfSets().Where(t => KeyOf(t).Count > 0).Select(TableNameOf).ToList();
 
         /// <summary>
         /// Key columns of the tables whose entity names no Id: the master, voucher and user keys,

@@ -302,18 +302,28 @@ namespace Infrastructure.Repositories.EF
                 string folder = ContextFactory.GetAccessCompanyFolder(GlobalVars.dataPath, databaseName);
                 return Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length) : 0;
             }
-            long pages = 0;
-            foreach (string dbName in companyDatabaseNames(databaseName))
+            return companyDatabaseNames(databaseName).Sum(sqlDataSizeBytes);
+        }
+
+        /// <summary>
+        /// Size of the company's database of one financial year: its file on Access, its data and log files on SQL Server.
+        /// </summary>
+        public long getYearDataSizeBytes(string compCode, int year)
+        {
+            if (!isAccessProvider) return sqlDataSizeBytes(ContextFactory.GetSqlDatabaseName(compCode, year));
+            string file = ContextFactory.GetAccessFilePath(compCode, year);
+            return File.Exists(file) ? new FileInfo(file).Length : 0;
+        }
+
+        private static long sqlDataSizeBytes(string dbName)
+        {
+            using (var conn = new SqlConnection(masterConnectionString("", "")))
+            using (var cmd = new SqlCommand("SELECT ISNULL(SUM(CAST(size AS BIGINT)), 0) FROM sys.master_files WHERE database_id = DB_ID(@p0)", conn))
             {
-                using (var conn = new SqlConnection(masterConnectionString("", "")))
-                using (var cmd = new SqlCommand("SELECT ISNULL(SUM(CAST(size AS BIGINT)), 0) FROM sys.master_files WHERE database_id = DB_ID(@p0)", conn))
-                {
-                    cmd.Parameters.AddWithValue("@p0", dbName);
-                    conn.Open();
-                    pages += Convert.ToInt64(cmd.ExecuteScalar());
-                }
+                cmd.Parameters.AddWithValue("@p0", dbName);
+                conn.Open();
+                return Convert.ToInt64(cmd.ExecuteScalar()) * 8192;
             }
-            return pages * 8192;
         }
 
         /// <summary>
