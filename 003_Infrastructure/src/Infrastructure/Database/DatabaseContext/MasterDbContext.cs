@@ -106,9 +106,7 @@ namespace Infrastructure.Database.DatabaseContext
         /// </summary>
         public static void ConfigureModel(DbModelBuilder modelBuilder)
         {
-            var entityTypes = typeof(IMasterDbContext).GetProperties()
-                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>))
-                .Select(p => p.PropertyType.GetGenericArguments()[0]).ToList();
+            var entityTypes = entityTypesOfSets();
             var unmappable = new List<Type>();
             foreach (var type in entityTypes)
             {
@@ -139,6 +137,16 @@ namespace Infrastructure.Database.DatabaseContext
                     c.Property(key).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
             });
         }
+
+        private static List<Type> entityTypesOfSets()
+            => typeof(IMasterDbContext).GetProperties()
+                .Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>))
+                .Select(p => p.PropertyType.GetGenericArguments()[0]).ToList();
+
+        /// <summary>
+        /// The tables of the company model (those of the mapped entities).
+        /// </summary>
+        public static List<string> ModelTables() => entityTypesOfSets().Where(t => KeyOf(t).Count > 0).Select(TableNameOf).ToList();
 
         /// <summary>
         /// Key columns of the tables whose entity names no Id (or the program numbers it): the master, voucher and user keys,
