@@ -186,14 +186,14 @@ namespace Tests.Controller
             var sent = queue.GetDataSyncDetail(301, SyncEntityKind.Voucher, 1, SyncRecordType.HoToBoBankReco);
             Assert.Equal(day.AddDays(3), Newtonsoft.Json.JsonConvert.DeserializeObject<BankRecoSendRowDTO>(sent[0].Payload).BalPaidInDate);
 
-            // Branch 301: sent to its head office under its own code when the configuration it keeps says so.
+            // Branch 301: sent to its head office (queued under 0, as the bulk re-queue does) when the configuration it keeps says so.
             Assert.False((bool)fi.CheckFromBOControlsForBankRecoInHOFlag);
             config.BankReconciliation.UpdateInHO = true;
             DataSyncBOConfigService.SaveSilentHOOfflineConfig(true, BOOfflineConfigCodec.Serialize(config));
-            DataSyncBOConfigService.SaveCentralServerConfig(new CentralServerConfigDTO { BranchCode = "301" });
+            DataSyncBOConfigService.SaveCentralServerConfig(new CentralServerConfigDTO { BranchCode = "Delhi Branch" });
             Assert.True((bool)fi.CheckFromBOControlsForBankRecoInHOFlag);
             Assert.True((bool)fi.SaveBankRecoEntriesInDataSync((short)8, (short)14, (short)14, 501, day, "R-1", 1, 14, 14, false, day.AddDays(3)));
-            Assert.Single(queue.GetDataSyncDetail(301, SyncEntityKind.Voucher, 1, SyncRecordType.BoToHoBankReco));
+            Assert.Single(queue.GetDataSyncDetail(0, SyncEntityKind.Voucher, 1, SyncRecordType.BoToHoBankReco));
 
             // An entry taken off, or of an account the voucher has none of, is not sent.
             fi.UpdateClearingDate(0d, 1, 14, 1, (short)14, 14, false, 0, "R-1");
