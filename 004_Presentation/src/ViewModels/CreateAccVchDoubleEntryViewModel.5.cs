@@ -318,10 +318,8 @@ namespace Presentation.ViewModels
 
       // TDS data — from GST Info "Has TDS?" toggle and TDS button popups
       dto.TDSApplicable = _tdsApplicableForSave;
-      // The TDS list is only replaced when entries exist; with none, dto.TDSDets keeps its default
-      // value.
-      if (_savedTDSDets != null && _savedTDSDets.Count > 0)
-        dto.TDSDets = _savedTDSDets.Cast<object>().ToList();
+      // The voucher keeps the TDS lines of this save only; with TDS not applicable it keeps none.
+      dto.TDSDets = (_tdsApplicableForSave ? _savedTDSDets : null)?.Cast<object>().ToList() ?? new List<object>();
       // -- Populate CC data from independently captured CCEntries --
       // Include CC data if cost centres are enabled and entries were captured
       if (CompSettings.CostCentres && CCEntries != null && CCEntries.Count > 0)

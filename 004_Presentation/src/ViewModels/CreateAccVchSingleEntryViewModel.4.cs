@@ -690,10 +690,7 @@ namespace Presentation.ViewModels
 
             // TDS
             dto.TDSApplicable = _tdsApplicableForSave;
-            if (_savedTDSDets != null && _savedTDSDets.Count > 0)
-            {
-                dto.TDSDets = _savedTDSDets.Cast<object>().ToList();
-            }
+            dto.TDSDets = (_tdsApplicableForSave ? _savedTDSDets : null)?.Cast<object>().ToList() ?? new List<object>();
 
             // Cost Centres
             if (CompSettings.CostCentres && CCEntries != null && CCEntries.Count > 0)

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using Controller.Interfaces;
 using Controller.Printing.Services;
 using Domain.DTOs;
 using Presentation.Commands;
@@ -52,7 +53,30 @@ namespace Presentation.ViewModels
             set { if (_isPopupOpen == value) return; _isPopupOpen = value; onPropertyChanged(); }
         }
 
+        /// <summary>"Yes" when the tax summary is printed (StdDocConfig.ShowTaxSummary).</summary>
+        public string PrintTaxSummary
+        {
+            get => StdDocConfig.ShowTaxSummary ? "Yes" : "No";
+            set => StdDocConfig.ShowTaxSummary = value == "Yes";
+        }
+
+        /// <summary>Header and footer on every page and the party balance are the report's additional print fields.</summary>
+        private readonly HeaderFooterDTO _additional;
+        public bool HeaderOnEveryPage { get => _additional.PrintHeaderOnEveryPage; set => _additional.PrintHeaderOnEveryPage = value; }
+        public bool FooterOnEveryPage { get => _additional.PrintFooterOnEveryPage; set => _additional.PrintFooterOnEveryPage = value; }
+        public bool PartyBalance { get => _additional.PrintPartyBalance == true; set => _additional.PrintPartyBalance = value; }
+
         public ICommand SaveCommand { get; }
+        public ICommand BrowseImageCommand { get; }
+        public ICommand BodyConfigCommand { get; }
+        public ICommand QuotationConfigCommand { get; }
+        public ICommand PartyDetailsConfigCommand { get; }
+        public ICommand BillSundryConfigCommand { get; }
+        public ICommand OptionalFieldsCommand { get; }
+
+        /// <summary>A Configure button's switches, for the view to show in its overlay.</summary>
+        public event EventHandler<StdDocOptionsViewModel> OpenOptions;
+        public event EventHandler NavigateToOptionalFieldPrint;
 
         public FrmConfigStdDocViewModel() : this(0) { }
 
@@ -60,16 +84,50 @@ namespace Presentation.ViewModels
         {
             _repId = repId;
             bool notFound = false;
-            StdDocConfig = new PrintingService().loadStdConfigDTO(repId, ref notFound, false);
+            var printing = new PrintingService();
+            StdDocConfig = printing.loadStdConfigDTO(repId, ref notFound, false);
             IsNewFormat = notFound;
+            _additional = printing.getAdditionalFldsForSyteRia(repId) ?? new HeaderFooterDTO();
             SaveCommand = new RelayCommand(_ => save());
+            BrowseImageCommand = new RelayCommand(() => { if (browseLogo(StdDocConfig)) onPropertyChanged(nameof(StdDocConfig)); });
+            var c = StdDocConfig;
+            BodyConfigCommand = options("Body", new StdDocOption("Multiple Tax Rates in Items", () => c.MultiTaxRI, v => c.MultiTaxRI = v));
+            QuotationConfigCommand = options("Quotation / Order / Challan",
+                new StdDocOption("Quotation No.", () => c.PrintQuotationNoCont, v => c.PrintQuotationNoCont = v),
+                new StdDocOption("Order No.", () => c.PrintOrderNoCont, v => c.PrintOrderNoCont = v),
+                new StdDocOption("Challan No.", () => c.PrintChallanNoCont, v => c.PrintChallanNoCont = v));
+            PartyDetailsConfigCommand = options("Party Details",
+                new StdDocOption("PAN No.", () => c.PrintPartyPANNO, v => c.PrintPartyPANNO = v),
+                new StdDocOption("E-Mail ID", () => c.PrintPartyEMailID, v => c.PrintPartyEMailID = v),
+                new StdDocOption("Mobile No.", () => c.PrintPartyMobileNo, v => c.PrintPartyMobileNo = v),
+                new StdDocOption("Aadhaar No.", () => c.PrintPartyAadhaarNo, v => c.PrintPartyAadhaarNo = v),
+                new StdDocOption("State Separately", () => c.PrintPartyStateSep, v => c.PrintPartyStateSep = v));
+            BillSundryConfigCommand = options("Bill Sundry Details",
+                new StdDocOption("Zero Value Bill Sundries", () => c.PrintZeroBS, v => c.PrintZeroBS = v),
+                new StdDocOption("Non-Impact Bill Sundries", () => c.PrintNonImpactBS, v => c.PrintNonImpactBS = v),
+                new StdDocOption("Skip Sub-Totals", () => c.SkipBSSubTotals, v => c.SkipBSSubTotals = v));
+            OptionalFieldsCommand = new RelayCommand(() => NavigateToOptionalFieldPrint?.Invoke(this, EventArgs.Empty));
+        }
+
+        private ICommand options(string title, params StdDocOption[] switches)
+            => new RelayCommand(() => OpenOptions?.Invoke(this, new StdDocOptionsViewModel(title, switches)));
+
+        /// <summary>Asks for the logo image file; true when one was chosen (config.LogoPath then names it).</summary>
+        internal static bool browseLogo(StdConfigDTO config)
+        {
+            var dlg = new Microsoft.Win32.OpenFileDialog { Title = "Select Logo", Filter = "Image files (*.bmp;*.jpg;*.jpeg;*.png;*.gif)|*.bmp;*.jpg;*.jpeg;*.png;*.gif|All files (*.*)|*.*" };
+            if (dlg.ShowDialog() != true) return false;
+            config.LogoPath = dlg.FileName;
+            return true;
         }
 
         public void ClosePopup() => IsPopupOpen = false;
 
         private void save()
         {
-            new PrintingService().saveStdConfigDTO(StdDocConfig, _repId, false);
+            var printing = new PrintingService();
+            printing.saveStdConfigDTO(StdDocConfig, _repId, false);
+            printing.saveAdditionalFldsForSyteRia(_repId, HeaderOnEveryPage, FooterOnEveryPage, _additional.PrintPartyBalance, _additional.Amount1, _additional.Amount2);
             RequestClose?.Invoke(this, EventArgs.Empty);
         }
     }

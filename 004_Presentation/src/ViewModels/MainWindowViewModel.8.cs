@@ -259,10 +259,13 @@ namespace Presentation.ViewModels
             navigationService.NavigateTo(new FrmImportVchFromBDEPDet());
         }
 
-        // GSTR Management: GSTR-2B Invoice Tagging
+        // GSTR Management: GSTR-2B Invoice Tagging, of the purchases whose ITC is still pending (no report
+        // hands it selected vouchers)
         private void openGSTR2InvoiceTagging()
         {
-            navigationService.NavigateTo(new FrmGSTR2InvoiceTagging());
+            var page = new FrmGSTR2InvoiceTagging();
+            page.SetData(GSTR2InvoiceTaggingInput.of(null, ServiceRegistry.Resolve<Controller.Interfaces.IITCPendingRepository>().getITCPendingVchDet()));
+            navigationService.NavigateTo(page);
         }
 
         // Initial Config: Schemes Setup

@@ -41,6 +41,7 @@ namespace Presentation.ViewModels
         public ICommand QuitCommand { get; }
         public ICommand OptionalFieldPrintCommand { get; }
         public ICommand BillRefConfigCommand { get; }
+        public ICommand BrowseLogoCommand { get; }
 
         public frmConfigStdDoc1ViewModel() : this(0) { }
 
@@ -54,6 +55,7 @@ namespace Presentation.ViewModels
             QuitCommand = new RelayCommand(_ => RequestClose?.Invoke(this, EventArgs.Empty));
             OptionalFieldPrintCommand = new RelayCommand(_ => NavigateToOptionalFieldPrint?.Invoke(this, EventArgs.Empty));
             BillRefConfigCommand = new RelayCommand(_ => NavigateToBillRefConfig?.Invoke(this, EventArgs.Empty));
+            BrowseLogoCommand = new RelayCommand(() => { if (FrmConfigStdDocViewModel.browseLogo(StdDocConfig)) onPropertyChanged(nameof(StdDocConfig)); });
         }
 
         private void save()

@@ -44,6 +44,7 @@ namespace Presentation.ViewModels
         public ICommand QuitCommand { get; }
         public ICommand OptionalFieldPrintCommand { get; }
         public ICommand BillRefConfigCommand { get; }
+        public ICommand BrowseLogoCommand { get; }
         public ICommand CostCentreConfigCommand { get; }
         public ICommand SubLedgerConfigCommand { get; }
 
@@ -67,6 +68,7 @@ namespace Presentation.ViewModels
             QuitCommand = new RelayCommand(_ => RequestClose?.Invoke(this, EventArgs.Empty));
             OptionalFieldPrintCommand = new RelayCommand(_ => NavigateToOptionalFieldPrint?.Invoke(this, EventArgs.Empty));
             BillRefConfigCommand = new RelayCommand(_ => NavigateToBillRefConfig?.Invoke(this, EventArgs.Empty));
+            BrowseLogoCommand = new RelayCommand(() => { if (FrmConfigStdDocViewModel.browseLogo(StdDocConfig)) onPropertyChanged(nameof(StdDocConfig)); });
             CostCentreConfigCommand = new RelayCommand(_ => NavigateToCostCentreConfig?.Invoke(this, EventArgs.Empty));
             SubLedgerConfigCommand = new RelayCommand(_ => NavigateToSubLedgerConfig?.Invoke(this, EventArgs.Empty));
         }

@@ -1774,7 +1774,10 @@ namespace Presentation.ViewModels
         else
         {
             if (_input != null)
+            {
                 _input.TDSApplicable = TDSApplicable;
+                _input.TDSDets = new List<TDSInfoDTO>();
+            }
             Done = true;
             fireClose();
         }

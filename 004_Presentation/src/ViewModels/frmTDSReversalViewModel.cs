@@ -1166,9 +1166,12 @@ namespace Presentation.ViewModels
             }
             else
             {
-                // Set TDS Applicable to false
+                // Set TDS Applicable to false; the voucher then keeps no TDS lines
                 if (_input != null)
+                {
                     _input.TDSApplicable = false;
+                    _input.TDSDets = new List<TDSInfoDTO>();
+                }
 
                 Done = true;
                 fireClose();

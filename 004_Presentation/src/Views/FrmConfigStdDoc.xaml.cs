@@ -32,6 +32,13 @@ namespace Presentation.Views
             this.DataContext = vm;
             vm.RequestClose += ViewModel_RequestClose;
             vm.PropertyChanged += Vm_PropertyChanged;
+            vm.OpenOptions += (s, options) =>
+            {
+                options.RequestClose += (o, e) => vm.ClosePopup();
+                PopupFrame.Navigate(new StdDocOptions(options));
+                vm.IsPopupOpen = true;
+            };
+            vm.NavigateToOptionalFieldPrint += (s, e) => Services.NavigationService.Instance.NavigateTo(new FrmOFPrinting(vchType, 0L, true, vm.StdDocConfig, null));
 
             initializeControls();
 

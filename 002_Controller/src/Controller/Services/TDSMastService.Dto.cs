@@ -1,6 +1,7 @@
 using System;
 using Controller.Constants;
 using Controller.DTOs;
+using Controller.Helpers;
 
 namespace Controller.Services
 {
@@ -10,11 +11,15 @@ namespace Controller.Services
     {
         /// <summary>Creates the category of dto with its rates from dto.wefDate (the year start when none).</summary>
         public bool saveTDSMast(TDSCatMastDTO dto, ref string err)
-            => tdsMastRepository.saveTDSCatMast(dto, null, dto.wefDate ?? CompSettings.CurFY, ref err);
+            => tdsMastRepository.saveTDSCatMast(dto, null, yearStartIfZero(dto.wefDate), ref err);
 
         /// <summary>Saves dto over the category oldName (renaming it); its rates become those from wef.</summary>
         public bool modifyTDSMast(string oldName, TDSCatMastDTO dto, DateTime wef, ref string err)
-            => tdsMastRepository.saveTDSCatMast(dto, oldName, wef, ref err);
+            => tdsMastRepository.saveTDSCatMast(dto, oldName, yearStartIfZero(wef), ref err);
+
+        /// <summary>The screen gives the year start as the zero date (or none): the rates are kept from the year start.</summary>
+        private static DateTime yearStartIfZero(DateTime? wef)
+            => wef == null || wef == ConvertHelper.GetZeroDate() ? CompSettings.CurFY : wef.Value;
 
         /// <summary>Whether the category keeps rates for more than one date.</summary>
         public bool multipleDateExistInTDSCatDet(long code) => tdsMastRepository.multipleDateExistInTDSCatDet(code);

@@ -1,4 +1,6 @@
+using Controller.Constants;
 using Controller.DTOs;
+using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using System.Collections.Generic;
@@ -18,7 +20,13 @@ namespace Controller.Services
             tdsMastRepository = repository;
         }
 
-        public TDSCatMastDTO getTDSMastByName(short tdsCatNo, string name) => tdsMastRepository.getTDSCatMastDTO(tdsCatNo, name, DateTime.MaxValue);
+        public TDSCatMastDTO getTDSMastByName(short tdsCatNo, string name)
+        {
+            var dto = tdsMastRepository.getTDSCatMastDTO(tdsCatNo, name, DateTime.MaxValue);
+            // Rates kept under the zero date are those from the year start.
+            if (dto != null && dto.wefDate == ConvertHelper.GetZeroDate()) dto.wefDate = CompSettings.CurFY;
+            return dto;
+        }
         public List<TDSCatDetDTO> loadDataFromMasterSupport(long masterCode, System.DateTime fromDate) => tdsMastRepository.loadDataFromMasterSupport(masterCode, fromDate);
     }
 }

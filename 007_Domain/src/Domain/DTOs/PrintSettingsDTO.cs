@@ -277,7 +277,7 @@ namespace Domain.DTOs
         private string CurrencySymbol;
         private string CurrencySymbolsP;
         private string CurrHashDefinePath;
-        private string LogoPath;
+        public string LogoPath { get; set; }
         private string LogoCaption;
         private string LogoAddressHeading;
         private string LogoAddress1;
@@ -296,7 +296,7 @@ namespace Domain.DTOs
         private bool ShowUnderCondensedModeChk;
         private bool ForceIndentForOneLineTextDescr;
         private string StorageLocationName;
-        private bool ShowNarration;
+        public bool ShowNarration { get; set; }
         private bool ShowHiddenComp;
         private bool ShowOnlyHiddenComp;
         private bool ShowNormalCompAtFirst;
@@ -321,19 +321,19 @@ namespace Domain.DTOs
         private int CompNameFontSize;
         private bool forceChgInPrevPage;
         private bool ShowAmtInWords;
-        private bool ShowTaxSummary;
+        public bool ShowTaxSummary { get; set; }
         private bool ShowHSNSummary;
         private bool ShowBankDetail;
         private bool ShowTermsAndCond;
         private bool ShowDeclaration;
         private bool ShowRoundOff;
-        private bool ShowTotalQty;
+        public bool ShowTotalQty { get; set; }
         private bool ShowItemSrNo;
         private bool ShowItemUnit;
-        private bool ShowBatchNo;
+        public bool ShowBatchNo { get; set; }
         private bool ShowExpiryDate;
         private bool ShowMRP;
-        private bool ShowPageNo;
+        public bool ShowPageNo { get; set; }
         private bool ShowPrintDateTime;
         private bool ShowReceiverSign;
         private string secondLanguageInHeading;
@@ -346,20 +346,20 @@ namespace Domain.DTOs
         private bool ShowEWayBillNo;
         private bool ShowPartyPAN;
         private int NoOfDecimalsInQty;
-        private bool ShowCompPAN;
+        public bool ShowCompPAN { get; set; }
         private string AmtInWordsPrefix;
         private string AmtInWordsSuffix;
         private bool ShowCompCIN;
         private bool ShowJurisdiction;
-        private bool ShowCopyCaption;
+        public bool ShowCopyCaption { get; set; }
         private bool ShowSubTotal;
         private bool ShowItemDiscount;
         /// <summary>
         /// Logo size in inches, held as doubles so fractional sizes are kept.
         /// </summary>
-        private double LogoWidthInInch;
-        private double LogoHeightInInch;
-        private bool ShowQRCode;
+        public double LogoWidthInInch { get; set; }
+        public double LogoHeightInInch { get; set; }
+        public bool ShowQRCode { get; set; }
         private bool ShowCompLogo;
         /// <summary>
         /// The three nested objects below start null until assigned.

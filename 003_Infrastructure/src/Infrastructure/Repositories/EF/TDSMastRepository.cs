@@ -101,7 +101,8 @@ public class TDSMastRepository : ITDSMastRepository
     /// The category's rates per deductee category, as in force on fromDate: the rows of Tran6 under
     /// the master (MasterCode1) kept for the latest date on or before fromDate (MasterCode2 holds
     /// that date as yyyyMMdd, SrNo orders the deductee categories, D1..D3 hold the rate with PAN,
-    /// the threshold and the surcharge).
+    /// the threshold and the surcharge); the whole rows saved for that date when the category's
+    /// saved DTO keeps them.
     /// </summary>
     public List<TDSCatDetDTO> loadDataFromMasterSupport(long masterCode, DateTime fromDate)
     {
@@ -112,6 +113,9 @@ public class TDSMastRepository : ITDSMastRepository
             var rows = oDbcontext.Tran6Set.Where(t => t.MasterCode1 == code && t.MasterCode2 <= upTo).ToList();
             if (rows.Count == 0) return new List<TDSCatDetDTO>();
             int wef = rows.Max(t => t.MasterCode2);
+            if (catStore(code).Store.Rates.TryGetValue(wef, out var kept))
+                return kept.Select(d => new TDSCatDetDTO { PayeeCatCode = d.PayeeCatCode, TDSNormalRate = d.TDSNormalRate, TDSNormalRateWithoutPAN = d.TDSNormalRateWithoutPAN,
+                    ThresholdLimit = d.ThresholdLimit, TDSRateofSurcharg = d.TDSRateOfSurcharge, TDSRateofCess = d.TDSRateOfCess, TDSRateofSHECess = d.TDSRateofSHECess }).ToList();
             return rows.Where(t => t.MasterCode2 == wef).OrderBy(t => t.SrNo).Select(t => new TDSCatDetDTO
             {
                 TDSNormalRate = t.D1,

@@ -66,8 +66,8 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// Keeps the voucher's TDS lines in place of those it had; null keeps them as they are (the voucher
-        /// screens give none when the TDS details were not opened).
+        /// Keeps the voucher's TDS lines in place of those it had (an empty list: none); null keeps them as
+        /// they are (the screens without TDS details give none; the accounting vouchers always give a list).
         /// </summary>
         public void saveVchTDSDets(int vchCode, int vchType, DateTime vchDate, object tdsDets)
         {
