@@ -318,6 +318,7 @@ namespace Presentation.ViewModels
                 BSDetails = new List<BSDetail>()
             };
             int srNo = 0;
+            var gstRows = new List<ItemGstDetDTO>();
             foreach (var r in Items.Where(i => !string.IsNullOrWhiteSpace(i.ItemName)))
             {
                 dto.ItemEntries.Add(new ItemDetail
@@ -342,17 +343,46 @@ namespace Presentation.ViewModels
                     DiscountStructure = r.DiscountStructure,
                     MarkupStructure = r.MarkupStructure,
                     PriceCategory = r.PriceCategory,
+                    STPercent = r.TaxPercent + r.TaxPercent1,
+                    STAmount = r.TaxAmt,
+                    tmpItemBatchesDet = r.tmpItemBatchesDet?.Count > 0 || string.IsNullOrWhiteSpace(r.BatchNo) ? r.tmpItemBatchesDet
+                        : new List<BatchReference> { new BatchReference { BatchNo = r.BatchNo, Qty = r.QtyMainUnit } },
+                    ItemSerialNoDet = r.SerialNoEntries?.Cast<ItemSerialNoDataDTO>().ToList(),
                     ItemDescInfo = r.ItemDescInfo,
                     tmpMCCode = r.tmpMCCode,
                     tmpItemMast = r.tmpItemMast,
                     ParamStockEntries = r.ParamStockEntries
                 });
+                if (!CommonFnc.IfZero(r.TaxAmt + r.SchgAmt + r.AddSchgAmt)) gstRows.Add(gstRowOf(r, srNo));
                 if (r.OrderRefs?.Count > 0)
                     dto.AO.Add(new AORADTO { MasterCode1 = MasterHelper.masterName2CodeIfExist(r.ItemName, 6), RefArr = r.OrderRefs.Select(o => { o.ItemSrNo = srNo; return o; }).ToList() });
             }
             foreach (var bs in BillSundries.Where(b => !string.IsNullOrWhiteSpace(b.BSName)))
-                dto.BSDetails.Add(new BSDetail { BSName = bs.BSName, Amt = bs.Amount });
+                dto.BSDetails.Add(new BSDetail { BSName = bs.BSName, Amt = bs.Amount, PercentVal = bs.Percent });
+            // The item-wise GST summary: a line for each taxed row (none when no row is taxed).
+            if (gstRows.Count > 0)
+                dto.VchGstSumAcc = new VchGstSumDTO
+                {
+                    VchType = VchType, VchNo = InvoiceNumber, VchDate = dto.Date, VchSeriesCode = VchSeriesCode, PartyName = Party,
+                    PartyCode = getPartyCode(), LocType = (short)(STPTMast?.Type ?? 0), ItemGstDet = gstRows
+                };
             return dto;
+        }
+
+        /// <summary>
+        /// The GST summary line of a taxed row (its 1-based srNo): its taxable amount and rates, the tax split into
+        /// the two parts of a local rate (each on the taxable amount, the first taking the rounding) and the cesses.
+        /// </summary>
+        private static ItemGstDetDTO gstRowOf(ItemViewModel r, int srNo)
+        {
+            double tax1 = CommonFnc.IfZero(r.TaxPercent1) ? 0 : Math.Round(r.TaxableAmt * r.TaxPercent1 / 100, CompSettings.CurDecimal);
+            return new ItemGstDetDTO
+            {
+                ItemSrNo = srNo, ItemName = r.ItemName, ItemCode = r.tmpItemMast?.Code ?? 0, HSNCode = r.tmpItemMast?.HSNCodeGST ?? r.tmpItemMast?.HSNCode,
+                UnitName = r.Unit, ItemMainQty = r.QtyMainUnit, ItemAltQty = r.QtyAltUnit, TaxableAmt = r.TaxableAmt, ActualSaleAmt = r.Amount,
+                TaxPercent = r.TaxPercent, TaxPercent1 = r.TaxPercent1, TaxAmt = r.TaxAmt - tax1, TaxAmt1 = tax1,
+                SchgPercent = r.SchgPercent, SchgAmt = r.SchgAmt, AddSchgPercent = r.AddSchgPercent, AddSchgAmt = r.AddSchgAmt
+            };
         }
 
         /// <summary>Saves the voucher through InvoiceService (a new one, or the one opened for modification, a previous-year one into its year).</summary>
@@ -373,15 +403,22 @@ namespace Presentation.ViewModels
 
         // ---- bill sundries ----
         /// <summary>A bill sundry row of the voucher.</summary>
-        public class BillSundryViewModel
+        public class BillSundryViewModel : System.ComponentModel.INotifyPropertyChanged
         {
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
             public string BSName { get; set; }
             public BSMastDTO tmpBSMast { get; set; }
             /// <summary>The sundry's amount basis (BSMastDTO's basis code).</summary>
             public int AmountBasis { get; set; }
             public bool AmtOverridden { get; set; }
             public double Percent { get; set; }
-            public double Amount { get; set; }
+            private double _amount;
+            /// <summary>The amount (the sundries' grid shows it again when a percentage recomputes it).</summary>
+            public double Amount
+            {
+                get => _amount;
+                set { _amount = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Amount))); }
+            }
         }
 
         public ObservableCollection<BillSundryViewModel> BillSundries { get; } = new ObservableCollection<BillSundryViewModel>();

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Controller.Constants;
 using Controller.DTOs;
+using Controller.Helpers;
 using Controller.OCR;
 
 namespace Presentation.ViewModels
@@ -98,6 +99,8 @@ namespace Presentation.ViewModels
             int srNo = 0;
             foreach (var d in dto.ItemEntries ?? new List<ItemDetail>())
             {
+                // The row's GST summary line gives its rates and taxable amount; without one the line's tax stands alone.
+                var gst = dto.VchGstSumAcc?.ItemGstDet?.FirstOrDefault(g => g.ItemSrNo == srNo + 1);
                 Items.Add(new ItemViewModel
                 {
                     SrNo = ++srNo,
@@ -118,12 +121,25 @@ namespace Presentation.ViewModels
                     MarkupStructure = d.MarkupStructure,
                     ItemDescInfo = d.ItemDescInfo,
                     tmpItemMast = d.tmpItemMast,
-                    ParamStockEntries = d.ParamStockEntries
+                    ParamStockEntries = d.ParamStockEntries,
+                    TaxPercent = gst?.TaxPercent ?? d.STPercent,
+                    TaxPercent1 = gst?.TaxPercent1 ?? 0,
+                    TaxAmt = d.STAmount,
+                    TaxableAmt = gst?.TaxableAmt ?? d.Amt - d.STAmount,
+                    SchgPercent = gst?.SchgPercent ?? 0,
+                    SchgAmt = gst?.SchgAmt ?? 0,
+                    AddSchgPercent = gst?.AddSchgPercent ?? 0,
+                    AddSchgAmt = gst?.AddSchgAmt ?? 0,
+                    tmpItemBatchesDet = d.tmpItemBatchesDet,
+                    BatchNo = d.tmpItemBatchesDet?.FirstOrDefault()?.BatchNo,
+                    SerialNoEntries = d.ItemSerialNoDet?.Select(s => s as ItemSerialNoDetail
+                        ?? Newtonsoft.Json.JsonConvert.DeserializeObject<ItemSerialNoDetail>(Newtonsoft.Json.JsonConvert.SerializeObject(s))).ToList()
                 });
             }
             BillSundries.Clear();
+            // A percentage sundry follows the items again; one without a percentage keeps its amount.
             foreach (var bs in dto.BSDetails ?? new List<BSDetail>())
-                BillSundries.Add(new BillSundryViewModel { BSName = bs.BSName, Amount = bs.Amt, AmtOverridden = true });
+                BillSundries.Add(new BillSundryViewModel { BSName = bs.BSName, Percent = bs.PercentVal, Amount = bs.Amt, AmtOverridden = CommonFnc.IfZero(bs.PercentVal) });
             OnPropertyChanged(nameof(GrandTotal));
         }
 

@@ -31,6 +31,13 @@ namespace Presentation.Views
             viewModel.SaveRequested += (s, e) => SaveInvoice_Click(s, null);
             Tag = tag;
             Loaded += (s, e) => initItemGrid();
+            // A typed percentage of a bill sundry gives its amount from the items' total; a typed amount stands.
+            grdBillSundries.CellEditEnding += (s, e) =>
+            {
+                int col = grdBillSundries.Columns.IndexOf(e.Column);
+                if (e.EditAction != DataGridEditAction.Commit || col == 0 || !(e.Row.Item is CreateInvoiceViewModel.BillSundryViewModel bs)) return;
+                Dispatcher.BeginInvoke(new System.Action(() => { bs.AmtOverridden = col == 2; UpdateBSAmtsBasedOnAmt(); }), System.Windows.Threading.DispatcherPriority.Background);
+            };
         }
 
         public CreateInvoiceViewModel ViewModel => viewModel;
