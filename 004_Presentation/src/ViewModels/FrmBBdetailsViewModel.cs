@@ -44,6 +44,13 @@ namespace Presentation.ViewModels
         public ObservableCollection<ReferenceDTO> References { get; set; }
         public ObservableCollection<(ReferenceDTO reference, string displayText)> PendingReferences { get; set; }
         public ObservableCollection<(ReferenceDTO reference, string displayText)> AddReferences { get; set; }
+        /// <summary>The pending bills as the list beside the grid shows them, in PendingReferences' order.</summary>
+        public List<string> PendingReferenceTexts => PendingReferences.Select(p => p.displayText).ToList();
+        /// <summary>The methods a row may take (the grid's Method column).</summary>
+        public static List<KeyValuePair<int, string>> MethodNames { get; } = new List<KeyValuePair<int, string>>
+        {
+            new KeyValuePair<int, string>(MethodAddNew, "New Ref."), new KeyValuePair<int, string>(MethodAdjust, "Agst. Ref."), new KeyValuePair<int, string>(MethodAppend, "Append")
+        };
         private List<ReferenceDTO> _originalPendingRefs = new List<ReferenceDTO>();
         private List<ReferenceDTO> _originalAddRefs = new List<ReferenceDTO>();
         
@@ -222,6 +229,7 @@ namespace Presentation.ViewModels
             // Initialize collections
             References = new ObservableCollection<ReferenceDTO>();
             PendingReferences = new ObservableCollection<(ReferenceDTO, string)>();
+            PendingReferences.CollectionChanged += (s, e) => OnPropertyChanged(nameof(PendingReferenceTexts));
             AddReferences = new ObservableCollection<(ReferenceDTO, string)>();
 
             // Initialize commands
@@ -728,6 +736,21 @@ namespace Presentation.ViewModels
                     AddReferences.Add((addRef, displayText));
                 }
             }
+        }
+
+        /// <summary>
+        /// Adds a row adjusting the pending bill listed at the index (BillReferenceService.adjustmentAgainst), then
+        /// shows the total and the bills still offered.
+        /// </summary>
+        public void adjustAgainstPending(int index)
+        {
+            if (index < 0 || index >= PendingReferences.Count) return;
+            var refService = new Controller.Services.BillReferenceService(Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IInvoiceRepository>());
+            var row = refService.adjustmentAgainst(PendingReferences[index].reference, _inputData?.Value1 ?? 0, References);
+            if (Math.Abs(row.Value1) < 0.000000001) return;
+            References.Add(row);
+            UpdateReferenceTotal();
+            RefreshPendingReferencesDisplay();
         }
 
         private string FormatAmountWithDC(double amount)

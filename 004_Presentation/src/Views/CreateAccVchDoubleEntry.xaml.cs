@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.ViewModels;
@@ -22,15 +23,25 @@ namespace Presentation.Views
             // The view model closes the page after a modified voucher is saved, after a delete and on quit.
             ViewModel.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             // A committed cell goes to the view model under its grid column (0 Dr/Cr, 3 account, 4 debit,
-            // 5 credit, 6 short narration) once the binding has taken it: the account balance, amounts and
+            // 5 credit, 6 instrument type, 7 instrument no. and 8 short narration; short narration is 6 where
+            // the instrument columns are hidden) once the binding has taken it: the account balance, amounts and
             // bill-by-bill details follow from it.
             grdEntries.CellEditEnding += (s, e) =>
             {
                 if (e.EditAction != DataGridEditAction.Commit) return;
-                int row = e.Row.GetIndex(), col = new[] { 0, 3, 4, 5, 6 }[grdEntries.Columns.IndexOf(e.Column)];
+                int[] cols = ViewModel.ShowInstrumentColumns ? new[] { 0, 3, 4, 5, 6, 7, 8 } : new[] { 0, 3, 4, 5, -1, -1, 6 };
+                int row = e.Row.GetIndex(), col = cols[grdEntries.Columns.IndexOf(e.Column)];
                 string text = (e.EditingElement as TextBox)?.Text ?? "";
                 Dispatcher.BeginInvoke(new System.Action(() => ViewModel.HandleColEntryDone(row, col, text)), System.Windows.Threading.DispatcherPriority.Background);
             };
+            // The instrument columns show where the voucher keeps instrument details, the short narration unless the series skips it.
+            void showColumns()
+            {
+                grdEntries.Columns[4].Visibility = grdEntries.Columns[5].Visibility = ViewModel.ShowInstrumentColumns ? Visibility.Visible : Visibility.Collapsed;
+                grdEntries.Columns[6].Visibility = ViewModel.ShowShortNarrationColumn ? Visibility.Visible : Visibility.Collapsed;
+            }
+            showColumns();
+            ViewModel.PropertyChanged += (s, e) => showColumns();
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.ViewModels;
@@ -30,6 +31,14 @@ namespace Presentation.Views
                 string text = (e.EditingElement as TextBox)?.Text ?? "";
                 Dispatcher.BeginInvoke(new System.Action(() => ViewModel.HandleColEntryDone(row, col, text)), System.Windows.Threading.DispatcherPriority.Background);
             };
+            // The instrument columns show where the voucher keeps instrument details, the short narration unless the series skips it.
+            void showColumns()
+            {
+                grdEntries.Columns[2].Visibility = grdEntries.Columns[3].Visibility = ViewModel.ShowInstrumentColumns ? Visibility.Visible : Visibility.Collapsed;
+                grdEntries.Columns[4].Visibility = ViewModel.ShowShortNarrationColumn ? Visibility.Visible : Visibility.Collapsed;
+            }
+            showColumns();
+            ViewModel.PropertyChanged += (s, e) => showColumns();
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))

@@ -22,6 +22,10 @@ namespace Presentation.Views
             ViewModel = new FrmBBdetailsViewModel(isPopup);
             DataContext = ViewModel;
             PreviewKeyDown += page_PreviewKeyDown;
+            LstPending.MouseDoubleClick += (s, e) => ViewModel.adjustAgainstPending(LstPending.SelectedIndex);
+            LstPending.KeyDown += (s, e) => { if (e.Key == Key.Enter) { ViewModel.adjustAgainstPending(LstPending.SelectedIndex); e.Handled = true; } };
+            // A committed row counts in the total at once.
+            GrdReferences.RowEditEnding += (s, e) => Dispatcher.BeginInvoke(new System.Action(ViewModel.UpdateReferenceTotal), System.Windows.Threading.DispatcherPriority.Background);
             // Opened from the menu it is the main page: closing goes back.
             ViewModel.CloseRequested += (s, e) =>
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
 
@@ -47,6 +48,22 @@ namespace Controller.Services
             if (sameSide)
                 return contains(addRefs, refNo) ? "Append" : "No Action";
             return contains(pendingRefs, refNo) ? "Adjust" : "No Action";
+        }
+
+        /// <summary>
+        /// The popup's row that adjusts a pending bill: against its number and code, on the side opposite to
+        /// its balance, for what is left of the line's amount (lineValue less the rows already entered) up to
+        /// the bill's balance; a line with no amount yet takes the whole balance.
+        /// </summary>
+        public ReferenceDTO adjustmentAgainst(ReferenceDTO bill, double lineValue, IEnumerable<ReferenceDTO> rows)
+        {
+            double pending = Math.Abs(bill.tmpBalance1), left = Math.Abs(lineValue) - Math.Abs(rows.Sum(r => r.Value1));
+            double amt = Math.Abs(lineValue) < 0.000000001 ? pending : Math.Max(0, Math.Min(left, pending));
+            return new ReferenceDTO
+            {
+                Method = VoucherConstants.METHOD_ADJUSTMENT, No = bill.No, tmpRefCode = bill.tmpRefCode, Date = bill.Date, DueDate = bill.DueDate,
+                Value1 = bill.tmpBalance1 > 0 ? -amt : amt
+            };
         }
 
         private static bool contains(List<(ReferenceDTO reference, string displayText)> refs, string refNo)
