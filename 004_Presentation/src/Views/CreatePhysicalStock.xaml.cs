@@ -25,6 +25,16 @@ namespace Presentation.Views
             // RequestClose closes the page by navigating back. When the page has no
             // NavigationService or no back history, nothing happens.
             ViewModel.RequestClose += ViewModel_RequestClose;
+            // A typed cell goes to the view model, which gives the row's book stock and difference back; the
+            // rows it changes itself (moved, loaded, merged, saved) are written again, the cursor on the current one.
+            GrdPhysicalStock.MyGridTextChanged += (s, e) => { ViewModel.setCell(e.p_Row, e.p_Col, e.p_Contents); writeRow(e.p_Row); };
+            GrdPhysicalStock.MyRowChanged += (s, e) => ViewModel.CurrentRow = e.NewRowNo;
+            ViewModel.RowsChanged += (s, e) =>
+            {
+                if (GrdPhysicalStock.RowCount < ViewModel.Rows.Count) GrdPhysicalStock.AppendRows(ViewModel.Rows.Count - GrdPhysicalStock.RowCount);
+                for (int r = 0; r < GrdPhysicalStock.RowCount; r++) writeRow(r);
+                GrdPhysicalStock.PositionCursorOnCell(ViewModel.CurrentRow, 1);
+            };
             this.Loaded += CreatePhysicalStock_Loaded;
         }
 
@@ -96,6 +106,16 @@ namespace Presentation.Views
 
             GrdPhysicalStock.AssignEditors(editors);
 
+        }
+
+        private void writeRow(int r)
+        {
+            var row = r < ViewModel.Rows.Count ? ViewModel.Rows[r] : null;
+            string qty(double v) => row == null || string.IsNullOrEmpty(row.ItemName) ? "" : v.ToString("0.###");
+            GrdPhysicalStock.SetGridText(r, 0, (r + 1).ToString());
+            GrdPhysicalStock.SetGridText(r, 1, row?.ItemName ?? "");
+            double[] values = row == null ? new double[6] : new[] { row.PhysicalMain, row.PhysicalAlt, row.BookMain, row.BookAlt, row.DiffMain, row.DiffAlt };
+            for (int c = 0; c < 6; c++) GrdPhysicalStock.SetGridText(r, c + 2, qty(values[c]));
         }
 
         private void TxtSub_GotFocus(object sender, RoutedEventArgs e)

@@ -20,7 +20,8 @@
 //   negative), Value2 price, Value3 amount (signed as the quantity), UnitName, AltQty, Discount,
 //   DiscountPercent, TaxPercent, TaxAmt, MRP, BatchNo (the line's first batch), SchemeCode,
 //   Balance1 the pending quantity of an order, quotation, indent or challan; the consumed lines of a
-//   stock journal (ItemEntries1) follow with SrNo raised by 1000;
+//   stock journal (ItemEntries1) follow with SrNo raised by 1000; the counted items of a physical stock
+//   voucher are T2_PHYSICAL_STOCK_DATA lines (the quantity found, positive), out of the book stock;
 //   account lines T2_ACC_DATA (T2_ACC_DATA_PDC when post-dated): MasterCode1 account, Value1 amount
 //   (debit positive), ShortNar, InstrumentNo/Type; an invoice given no account lines gets two: the
 //   party for the voucher amount and the sale/purchase account against it;
@@ -62,6 +63,9 @@ namespace Infrastructure.Repositories.EF
         /// <summary>Tran2 RecType of a voucher's cost-centre allocations (no VoucherConstants code names one).</summary>
         public const short T2_CC_DATA = 40;
 
+        /// <summary>Tran2 RecType of a physical stock voucher's counted items, kept out of the book stock (no VoucherConstants code names one).</summary>
+        public const short T2_PHYSICAL_STOCK_DATA = 41;
+
         /// <summary>Config RecType of a voucher's item-wise GST summary (JSON of its VchGstSumDTO).</summary>
         public const short RECTYPE_VCH_GST_SUM = 233;
 
@@ -71,7 +75,7 @@ namespace Infrastructure.Repositories.EF
         /// <summary>"Consolidated RCM Payable", the GST nature the voucher screens look for once a day (62 is "RCM Expense").</summary>
         internal const short GST_NATURE_RCM_PAYABLE = 61;
 
-        private static readonly short[] itemRecTypes = { VC.T2_ITEM_DATA, VC.T2_ITEM_ORDER, VC.T2_QUOTATION_DATA, VC.T2_INDENT_DATA, VC.T2_ITEM_DATA_CANCELLED, VC.T2_ITEM_ORDER_CANCELLED };
+        private static readonly short[] itemRecTypes = { VC.T2_ITEM_DATA, VC.T2_ITEM_ORDER, VC.T2_QUOTATION_DATA, VC.T2_INDENT_DATA, VC.T2_ITEM_DATA_CANCELLED, VC.T2_ITEM_ORDER_CANCELLED, T2_PHYSICAL_STOCK_DATA };
         private static readonly short[] accRecTypes = { VC.T2_ACC_DATA, VC.T2_ACC_DATA_PDC, VC.T2_ACC_DATA_CANCELLED };
         private static readonly short[] bsRecTypes = { VC.T2_BS_DATA, VC.T2_BS_DATA_CANCELLED };
 
@@ -91,7 +95,7 @@ namespace Infrastructure.Repositories.EF
         private static bool inward(int vchType)
             => vchType == VC.PURCHASE || vchType == VC.SALE_RETURN || vchType == VC.MATERIAL_RECEIPT || vchType == VC.PRODUCTION
                || vchType == VC.PURCHASE_ORDER || vchType == VC.PURCHASE_QUOTATION || vchType == VC.PURCHASE_INDENT
-               || vchType == VC.STOCK_JOURNAL || vchType == VC.STOCK_TRANSFER;
+               || vchType == VC.STOCK_JOURNAL || vchType == VC.STOCK_TRANSFER || vchType == VC.PHYSICAL_STOCK;
 
         private static bool purchaseSide(int vchType)
             => vchType == VC.PURCHASE || vchType == VC.PURCHASE_RETURN || vchType == VC.PURCHASE_ORDER || vchType == VC.PURCHASE_QUOTATION
@@ -105,6 +109,7 @@ namespace Infrastructure.Repositories.EF
             if (vchType == VC.SALE_ORDER || vchType == VC.PURCHASE_ORDER) return (short)(cancelled ? VC.T2_ITEM_ORDER_CANCELLED : VC.T2_ITEM_ORDER);
             if (cancelled) return VC.T2_ITEM_DATA_CANCELLED;
             if (vchType == VC.SALE_QUOTATION || vchType == VC.PURCHASE_QUOTATION) return VC.T2_QUOTATION_DATA;
+            if (vchType == VC.PHYSICAL_STOCK) return T2_PHYSICAL_STOCK_DATA;
             return (short)(vchType == VC.PURCHASE_INDENT ? VC.T2_INDENT_DATA : VC.T2_ITEM_DATA);
         }
 
@@ -122,7 +127,8 @@ namespace Infrastructure.Repositories.EF
                 case VC.T2_ITEM_ORDER: return VC.T2_ITEM_ORDER_CANCELLED;
                 case VC.T2_ITEM_DATA:
                 case VC.T2_QUOTATION_DATA:
-                case VC.T2_INDENT_DATA: return VC.T2_ITEM_DATA_CANCELLED;
+                case VC.T2_INDENT_DATA:
+                case T2_PHYSICAL_STOCK_DATA: return VC.T2_ITEM_DATA_CANCELLED;
                 case VC.T2_BS_DATA: return VC.T2_BS_DATA_CANCELLED;
                 default: return recType;
             }
