@@ -130,6 +130,9 @@ namespace Presentation.ViewModels
             set { _pan = value; OnPropertyChanged(nameof(Pan)); }
         }
 
+        /// <summary>A BDEP ID is configured for the company, so it can be modified (its password changed).</summary>
+        public bool AllowToModify => !string.IsNullOrWhiteSpace(CompSettings.BdepID);
+
         // ==================== BUTTON TEXT ÉTATS ====================
         private string _saveBtn = "Save";
         /// <summary>
@@ -567,8 +570,46 @@ namespace Presentation.ViewModels
             }
         }
 
-        private void executeSave(object obj)
+        /// <summary>
+        /// Registers the BDEP ID on screen with its details on the BDEP service (after NEW BEP), else saves the changed
+        /// details of it; then keeps it as the company's BDEP ID, as the change-BDEP screen does.
+        /// </summary>
+        private async void executeSave(object obj)
         {
+            if (string.IsNullOrWhiteSpace(BdepId) || string.IsNullOrWhiteSpace(Password))
+            {
+                PopupService.Instance.FieldInvalidMsg("Please specify the BDEP ID and its password.", "BDEP ID");
+                return;
+            }
+            string[] lines = (Address ?? "").Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
+            string line(int i) => i < lines.Length ? lines[i].Trim() : "";
+            var config = new BDEPConfigDTO
+            {
+                BDEPID = BdepId.Trim(), Pwd = Password.Trim(), Name = CompanyName?.Trim() ?? "", Mobile = Mobile?.Trim() ?? "",
+                EMail = Email?.Trim() ?? "", ContactPerson = ContactPerson?.Trim() ?? "", TypeOfTrade = TypeOfTrade?.Trim() ?? "",
+                PAN = Pan?.Trim() ?? "", Add1 = line(0), Add2 = line(1), Add3 = line(2), Add4 = line(3)
+            };
+            if (CompSettings.SalesTaxType == 1) config.GSTNo = Gstin?.Trim() ?? ""; else config.TIN = Gstin?.Trim() ?? "";
+            string errMsg;
+            if (SaveBtn == "Create New")
+            {
+                var (code, err) = await _bdepService.GenerateBDEPIDAsync(config);
+                config.BDEPCode = code;
+                errMsg = code != 0 ? null : err;
+            }
+            else
+            {
+                var (success, err) = await _bdepService.ModifyBDEPDetailsAsync(config);
+                errMsg = success ? null : err;
+            }
+            if (errMsg != null)
+            {
+                PopupService.Instance.ShowError("BDEP Error !", string.IsNullOrWhiteSpace(errMsg) ? "Service not available." : errMsg);
+                return;
+            }
+            _bdepService.SaveBDEPConfig(config);
+            OnPropertyChanged(nameof(AllowToModify));
+            PopupService.Instance.ShowSuccess("BDEP ID Saved !", $"BDEP ID '{config.BDEPID}' saved successfully.");
         }
     }
 }

@@ -2679,6 +2679,13 @@ namespace Presentation.ViewModels
         // ==================== COMMAND IMPLEMENTATIONS ====================
         private void openScanningPriority()
         {
+            var page = new Presentation.Views.ScanningPriorityPopup(GetPriorityCol());
+            page.OnSave += priorityCol =>
+            {
+                SetPriorityCol(priorityCol);
+                ClosePopup();
+            };
+            OpenPopup(page);
         }
 
         private void openOptionalFieldsConfig()

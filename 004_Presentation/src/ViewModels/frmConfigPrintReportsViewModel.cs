@@ -244,7 +244,7 @@ namespace Presentation.ViewModels
             if (colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 var selectedColor = colorDialog.Color;
-                ColorCode = selectedColor.R.ToString();
+                ColorCode = ColorCodes.colorCode(selectedColor.R, selectedColor.G, selectedColor.B).ToString();
                 SelectedColorBrush = new SolidColorBrush(Color.FromRgb(selectedColor.R, selectedColor.G, selectedColor.B));
             }
         }
@@ -303,14 +303,22 @@ namespace Presentation.ViewModels
             return true;
         }
 
+        /// <summary>A colour as ColorCode keeps it: red in the low byte, then green, then blue (255, the default, is red).</summary>
+        public static class ColorCodes
+        {
+            public static int colorCode(byte r, byte g, byte b) => r | g << 8 | b << 16;
+
+            public static (byte r, byte g, byte b) colorParts(int code) => ((byte)(code & 0xFF), (byte)(code >> 8 & 0xFF), (byte)(code >> 16 & 0xFF));
+        }
+
         private void UpdateSelectedColor()
         {
             try
             {
                 if (int.TryParse(ColorCode, out int colorValue))
                 {
-                    byte intValue = (byte)Math.Min(255, Math.Max(0, colorValue));
-                    SelectedColorBrush = new SolidColorBrush(Color.FromRgb(intValue, 0, 0));
+                    var (r, g, b) = ColorCodes.colorParts(colorValue);
+                    SelectedColorBrush = new SolidColorBrush(Color.FromRgb(r, g, b));
                 }
                 else
                 {

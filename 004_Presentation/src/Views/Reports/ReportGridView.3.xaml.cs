@@ -48,6 +48,8 @@ using System.Linq.Expressions;
 using Task = System.Threading.Tasks.Task;
 using System.Windows.Input;
 using System.Windows.Data;
+using Controller.Reports.OnEnterHandlers;
+using Presentation.Services;
 
 
 namespace Presentation.Views.Reports;
@@ -297,6 +299,49 @@ public partial class ReportGridView : IExportable
 
     #endregion
     #region OnEnterRow (Direct Report Navigation)
+
+    /// <summary>
+    /// Enter or double-click on a report row: the row and its on-enter info (OnEnterData, same index as FullData's rows)
+    /// go to the report's OnEnter handler. Choices it offers are listed and the chosen one runs; a sub-report opens in
+    /// ProcessResult, a voucher in its modify screen, a master in its modify form (the choice list opens those of a known type).
+    /// </summary>
+    private void drillDownRow()
+    {
+        var row = (ReportDataGrid.SelectedItem ?? ReportDataGrid.CurrentItem) as DataRowView;
+        if (row == null) return;
+        int index = _viewModel.FullData?.Rows.IndexOf(row.Row) ?? -1;
+        SROnEnterInfoDTO? info = index >= 0 && index < _viewModel.OnEnterData.Count ? _viewModel.OnEnterData[index] : null;
+        var service = OnEnterActionService.Instance;
+        var result = service.HandleRowEnter(_viewModel.RepID, _viewModel.RepOpt, info, row, ReportDataGrid.CurrentColumn?.DisplayIndex ?? 0);
+        bool chosen = result.Choices != null && result.Choices.Count > 0;
+        if (chosen)
+        {
+            int choice = PopupService.Instance.ShowOnEnterChs(result.Choices, _viewModel.RepID, info, _viewModel.RepOpt).choice;
+            if (choice <= 0) return;
+            result = service.HandleRowEnterWithChoice(_viewModel.RepID, _viewModel.RepOpt, info, row, choice);
+        }
+        var action = result.SubReportOptions != null ? OnEnterActionType.SubReport
+            : result.VchCode > 0 ? OnEnterActionType.VoucherEdit : OnEnterActionType.MasterEntry;
+        if (!service.ProcessResult(result, action)) return;
+        if (action == OnEnterActionType.VoucherEdit)
+            openRowVoucher(result.VchCode);
+        else if (action == OnEnterActionType.MasterEntry && !(chosen && result.MasterType > 0))
+            MasterFormHelper.OpenModifyMasterForm(result.MasterType > 0 ? result.MasterType : MasterHelper.getMasterTypeFromCode(result.MasterCode),
+                MasterHelper.masterCode2NameIfExist(result.MasterCode));
+    }
+
+    /// <summary>Opens voucher vchCode in its modify screen (as the party search does); back on the grid it is LastModifiedVchCode.</summary>
+    private void openRowVoucher(long vchCode)
+    {
+        int vchType = 0;
+        string vchNo = "";
+        DateTime vchDate = DateTime.MinValue;
+        if (!VchHelper.getVchTypeNoDateFromVchCode(vchCode, ref vchType, ref vchNo, ref vchDate) || vchType == 0) return;
+        Page page = vchType == 19 || vchType == 14 || vchType == 16 || vchType == 15 || vchType == 17 || vchType == 18
+            ? (!CompSettings.DoubleEntry && (vchType == 19 || vchType == 14) ? new CreateAccVchSingleEntry((short)vchType, 2, vchCode) : new CreateAccVchDoubleEntry((short)vchType, 2, vchCode))
+            : vchType == 8 ? new frmStockJournalVch(2, vchCode) : new CreateInvoice((short)vchType, 2, vchCode);
+        Presentation.Services.NavigationService.Instance.NavigateToAndOnReturn(page, () => _viewModel.LastModifiedVchCode = vchCode);
+    }
 
     private static readonly System.Windows.Media.SolidColorBrush _summarySubDetailBrush
     = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(139, 69, 19));  // SaddleBrown

@@ -89,7 +89,8 @@ namespace Presentation.Views.Reports
 
         /// <summary>
         /// F4 updates the IMS status of the selected rows, else reconciles a ledger entry, sets a bank entry's clearing date or
-        /// clears a pending reference (each only on its own reports); Enter on a row of an error list modifies its voucher.
+        /// clears a pending reference (each only on its own reports); Enter on a row of an error list modifies its voucher,
+        /// on a row of another report hands the row to the report's OnEnter handler (enterRow).
         /// </summary>
         private void reportGridView_PreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -101,11 +102,24 @@ namespace Presentation.Views.Reports
             }
             else if (e.Key == Key.F4)
                 e.Handled = actionOnKeyDownLedgerReconcile() || actionOnKeyDownBankRecoClearEntry() || actionOnKeyDownClearPendingRef();
-            else if (e.Key == Key.Enter && _viewModel.OnModifyReturnCallback != null && ReportDataGrid.IsKeyboardFocusWithin)
+            else if (e.Key == Key.Enter && ReportDataGrid.IsKeyboardFocusWithin)
             {
                 e.Handled = true;
-                modifyRowVoucher();
+                enterRow();
             }
+        }
+
+        private void enterRow()
+        {
+            if (_viewModel.OnModifyReturnCallback != null) modifyRowVoucher();
+            else drillDownRow();
+        }
+
+        /// <summary>A double-click on a row does what Enter on it does.</summary>
+        private void reportDataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (_viewModel != null && ItemsControl.ContainerFromElement(ReportDataGrid, e.OriginalSource as DependencyObject) is DataGridRow)
+                enterRow();
         }
 
         /// <summary>

@@ -58,9 +58,6 @@ namespace Infrastructure.Repositories.EF
         public DateTime? getIMSActionDate(int actionType, string gstin)
             => throw new NotSupportedException(notInModel(nameof(getIMSActionDate)));
 
-        public bool chkIfIMSLastActionDownload(string gstin)
-            => throw new NotSupportedException(notInModel(nameof(chkIfIMSLastActionDownload)));
-
         public bool checkIMSDataForUpload(string gstin)
             => throw new NotSupportedException(notInModel(nameof(checkIMSDataForUpload)));
 
