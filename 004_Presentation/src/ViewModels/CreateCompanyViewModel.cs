@@ -827,8 +827,13 @@ namespace Presentation.ViewModels
                                     CommonFnc.logErrorToFile("DEFAULT WHATSAPP SMS CONFIG", "FAILED: " + ex.Message, ex);
                                 }
 
-                                NavigationService.Instance.NavigateTo(new frmDashBoard());
-                                MainWindow.FocusSidebarOnInvoice();
+                                // At start the callback leaves the company list for the user to choose the new
+                                // company from (its login pipeline then runs); from the list it has already run.
+                                if (!NavigationService.Instance.IsCurrentPage(typeof(SelectCompany)))
+                                {
+                                    NavigationService.Instance.NavigateTo(new frmDashBoard());
+                                    MainWindow.FocusSidebarOnInvoice();
+                                }
                             }
                             else
                             {

@@ -250,6 +250,7 @@ namespace Presentation.ViewModels.Reports
             foreach (ReportColumnDefinition d in defs)
                 dt.Columns.Add(d.ColumnName, d.DataType == ScreenReportData.TYPE_TEXT ? typeof(string) : typeof(object));
             dt.Columns.Add("_VchCode", typeof(long));
+            dt.Columns.Add("_ControlCode", typeof(long));
             dt.Columns.Add("_Long1", typeof(long));
             dt.Columns.Add("_Long2", typeof(long));
             dt.Columns.Add("_Long3", typeof(long));
@@ -270,6 +271,7 @@ namespace Presentation.ViewModels.Reports
                     r[i] = row.RepFields[i] ?? (object)DBNull.Value;
                 SROnEnterInfoDTO oe = row.OnEnterInfo ?? new SROnEnterInfoDTO();
                 r["_VchCode"] = oe.VchCode;
+                r["_ControlCode"] = oe.ControlCode;
                 r["_Long1"] = oe.Long1; r["_Long2"] = oe.Long2; r["_Long3"] = oe.Long3; r["_Long4"] = oe.Long4;
                 r["_Int1"] = oe.Int1; r["_Int2"] = oe.Int2; r["_Int3"] = oe.Int3;
                 r["_Date1"] = oe.Date1; r["_Bool1"] = oe.Bool1; r["_D1"] = oe.D1;
