@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
 
@@ -44,7 +45,8 @@ namespace Presentation.ViewModels
         {
             _isPopupMode = isPopupMode;
             TitleText = "Event Notification Configuration";
-            MobileNumber = "";
+            // The mobile number of the saved event notification configuration (MasterService.loadEventNotiConfig).
+            MobileNumber = new MasterService().loadEventNotiConfig().MobileNo ?? "";
 
             SaveCommand = new RelayCommand(parameter => save());
 
@@ -83,8 +85,15 @@ namespace Presentation.ViewModels
             RequestClose?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Keeps the mobile number in the saved event notification configuration, its events as they are.
+        /// </summary>
         private void save()
         {
+            var service = new MasterService();
+            var config = service.loadEventNotiConfig();
+            config.MobileNo = MobileNumber;
+            service.saveEventNotiConfig(config);
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
+using Controller.DTOs;
+using Controller.Services;
 using System.Windows;
 using System.Windows.Input;
 using Presentation.Commands;
@@ -67,7 +70,13 @@ namespace Presentation.ViewModels
             // This is set after SaveCommand, so the BDEP check in EnableEventNotification sees
             // true from the start.
             IsBDEPEnabled = true;
+            // The saved configuration (MasterService.saveEventNotiConfig); its rows fill InitializeRows.
+            saved = new MasterService().loadEventNotiConfig();
+            EnableEventNotification = saved.EnableEventNotification;
+            MobileNo = saved.MobileNo;
         }
+
+        private readonly EventNotiConfigDTO saved;
 
         private void initializeTopMenu()
         {
@@ -124,20 +133,21 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Clears and rebuilds the grid with count blank rows numbered from 1. Zero or a negative
-        /// count leaves it empty.
+        /// Clears and rebuilds the grid with count rows numbered from 1, the saved rows first and blank
+        /// ones after. Zero or a negative count leaves it empty.
         /// </summary>
         public void InitializeRows(int count)
         {
             Rows.Clear();
             for (int i = 0; i < count; i++)
             {
+                EventNotiRowDTO row = i < saved.Rows.Count ? saved.Rows[i] : null;
                 Rows.Add(new EventNotiConfigRowModel
                 {
                     SN = i + 1,
-                    Event = string.Empty,
-                    Condition = string.Empty,
-                    Users = string.Empty
+                    Event = row?.Event ?? string.Empty,
+                    Condition = row?.Condition ?? string.Empty,
+                    Users = row?.Users ?? string.Empty
                 });
             }
         }
@@ -246,8 +256,18 @@ namespace Presentation.ViewModels
                    eventName == "Add Voucher" || eventName == "Modify Voucher" || eventName == "Delete Voucher";
         }
 
+        /// <summary>
+        /// Keeps the switch, the mobile number and the rows holding an event, a condition or users.
+        /// </summary>
         private void saveConfiguration()
         {
+            new MasterService().saveEventNotiConfig(new EventNotiConfigDTO
+            {
+                EnableEventNotification = EnableEventNotification,
+                MobileNo = MobileNo,
+                Rows = Rows.Where(r => !string.IsNullOrWhiteSpace(r.Event) || !string.IsNullOrWhiteSpace(r.Condition) || !string.IsNullOrWhiteSpace(r.Users))
+                    .Select(r => new EventNotiRowDTO { Event = r.Event, Condition = r.Condition, Users = r.Users }).ToList()
+            });
         }
 
         public string Error => string.Empty;

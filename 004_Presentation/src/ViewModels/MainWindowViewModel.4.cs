@@ -188,6 +188,9 @@ namespace Presentation.ViewModels
 
             NavigationService.Instance.ClearContent();
             NavigationService.Instance.NavigateTo(NavigationService.landingPage());
+            // The user's "Approval Entries On Log" right: offered once the landing page is shown, so opening
+            // the approval screen is not replaced by it.
+            checkApprovalEntriesAtStartup();
 
             // The same-series text files are written before the reconcile form opens. This only
             // happens for cloud sync with SeriesType 1.
@@ -255,6 +258,7 @@ namespace Presentation.ViewModels
 
             NavigationService.Instance.ClearContent();
             NavigationService.Instance.NavigateTo(NavigationService.landingPage());
+            checkApprovalEntriesAtStartup();
 
             if (Controller.Constants.CompSettings.EnableCloudSync && Controller.Constants.CompSettings.SeriesType == 1)
             {

@@ -1,7 +1,10 @@
+using Controller.DTOs;
+using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -76,6 +79,8 @@ namespace Presentation.ViewModels
 
             // Set default values
             initializeDefaults();
+
+            loadSaved();
         }
 
         /// <summary>
@@ -153,6 +158,22 @@ namespace Presentation.ViewModels
             SecondWeeklyOff = "<<--None-->>";
         }
 
+        /// <summary>
+        /// The saved weekly offs and holidays (kept by MasterService.saveHolidays), the holidays from the first
+        /// row on; the defaults stay where none is saved.
+        /// </summary>
+        private void loadSaved()
+        {
+            HolidaysDTO saved = new MasterService().loadHolidays();
+            if (!string.IsNullOrEmpty(saved.FirstWeeklyOff)) FirstWeeklyOff = saved.FirstWeeklyOff;
+            if (!string.IsNullOrEmpty(saved.SecondWeeklyOff)) SecondWeeklyOff = saved.SecondWeeklyOff;
+            for (int i = 0; i < saved.Holidays.Count && i < Holidays.Count; i++)
+            {
+                Holidays[i].Date = saved.Holidays[i].Date;
+                Holidays[i].Description = saved.Holidays[i].Description;
+            }
+        }
+
         // Grid cell value changed
         public HolidayViewModel updateHolidayFromGrid(int row, int col, string value)
         {
@@ -187,8 +208,14 @@ namespace Presentation.ViewModels
 
             try
             {
-                // Saving only shows the success message; nothing is written, so the error branch
-                // is reached only if showing the message throws.
+                // The weekly offs and the rows holding a date or a description are kept.
+                new MasterService().saveHolidays(new HolidaysDTO
+                {
+                    FirstWeeklyOff = FirstWeeklyOff,
+                    SecondWeeklyOff = SecondWeeklyOff,
+                    Holidays = Holidays.Where(h => !string.IsNullOrWhiteSpace(h.Date) || !string.IsNullOrWhiteSpace(h.Description))
+                        .Select(h => new HolidayDTO { Date = h.Date, Description = h.Description }).ToList()
+                });
                 MessageBox.Show("Holidays saved successfully!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)

@@ -118,6 +118,14 @@ namespace Presentation.Views
             };
             GrdEventNotiConfig.AssignEditors(allEditors);
             vm.InitializeRows(16);
+            // The saved rows the view model loaded, then every edit goes back to vm.Rows.
+            for (int i = 0; i < 16; i++)
+            {
+                GrdEventNotiConfig.SetGridText(i, 1, vm.Rows[i].Event);
+                GrdEventNotiConfig.SetGridText(i, 2, vm.Rows[i].Condition);
+                GrdEventNotiConfig.SetGridText(i, 3, vm.Rows[i].Users);
+            }
+            GrdEventNotiConfig.MyGridTextChanged += GrdEventNotiConfig_MyGridTextChanged;
         }
 
         private void GrdEventNotiConfig_MyGridTextChanged(object sender, BusyGrid.MyGridTextChangedEventArgs e)

@@ -87,6 +87,9 @@ namespace Presentation.Views
             for (int r = 0; r < 98; r++)
             {
                 GrdHolidays.SetGridText(r, 0, (r + 1).ToString());
+                // The saved holidays the view model loaded.
+                GrdHolidays.SetGridText(r, 1, vm.Holidays[r].Date);
+                GrdHolidays.SetGridText(r, 2, vm.Holidays[r].Description);
             }
 
             // Keep this list in the same order as the columns passed to LoadColumns (Date, then

@@ -12,7 +12,7 @@ namespace Controller.Authorization
         public static class UserMenuPermissionMapper
         {
             /// <summary>
-            /// One entity per menu row: node code, allowed flag, record type and entity type.
+            /// One entity per menu row: node code, caption, parent node code, order, allowed flag, record type and entity type.
             /// </summary>
             public static List<UserMenuPermissionsEntity> toEntitites(List<UserMenuPermissionsDTO> permissions)
             {
@@ -23,6 +23,9 @@ namespace Controller.Authorization
                     entities.Add(new UserMenuPermissionsEntity
                     {
                         nodeCode = p.nodeCode,
+                        nodeName = p.nodeName,
+                        parentNodeCode = p.parentNodeCode,
+                        orderOfEntity = p.orderOfEntity,
                         isEnabled = p.isAllowed,
                         EntityType = p.recordType,
                         EntityId = p.entityType

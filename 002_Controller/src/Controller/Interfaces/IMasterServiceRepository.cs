@@ -522,6 +522,10 @@ namespace Controller.Interfaces
         bool saveMappingDet(int mastType, IList<MasterMappingDTO> mappings);
         XMLExportImportConfigDTO loadDataExportImportConfig(short configType);
         void saveDataExportImportConfig(short configType, XMLExportImportConfigDTO config);
+        HolidaysDTO loadHolidays();
+        void saveHolidays(HolidaysDTO holidays);
+        EventNotiConfigDTO loadEventNotiConfig();
+        void saveEventNotiConfig(EventNotiConfigDTO config);
         List<IntSlabDTO> loadInterestSlabs(int mastCode);
         /// <summary>
         /// errorMsg is always assigned because it is out.

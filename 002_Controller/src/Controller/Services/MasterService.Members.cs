@@ -129,6 +129,10 @@ namespace Controller.Services
         public List<PIRData> getItemsDefaultPriceDiscForBranch(long branchCode, int vchType, long partyCode, DateTime date, List<long> itemCodes) => Repo.getItemsDefaultPriceDiscForBranch(branchCode, vchType, partyCode, date, itemCodes);
         public XMLExportImportConfigDTO loadDataExportImportConfig(short configType) => Repo.loadDataExportImportConfig(configType);
         public void saveDataExportImportConfig(short configType, XMLExportImportConfigDTO config) => Repo.saveDataExportImportConfig(configType, config);
+        public HolidaysDTO loadHolidays() => Repo.loadHolidays();
+        public void saveHolidays(HolidaysDTO holidays) => Repo.saveHolidays(holidays);
+        public EventNotiConfigDTO loadEventNotiConfig() => Repo.loadEventNotiConfig();
+        public void saveEventNotiConfig(EventNotiConfigDTO config) => Repo.saveEventNotiConfig(config);
 
     }
 }

@@ -185,6 +185,7 @@ namespace Domain.Entities
         public bool allowPrintingOfDocs { get; set; }
         public bool allowRePrintingOfDocs { get; set; }
         public bool allowPrintingOfVch { get; set; }
+        public bool allowCreateVchWithAI { get; set; }
         public bool allowEmail { get; set; }
         public bool allowSms { get; set; }
         public bool allowNotification { get; set; }

@@ -23,9 +23,12 @@ namespace Domain.Entities
 
         public string Text3 { get; set; }
 
-        // The names MenuPermissionsMapper reads; they stand for the columns above.
+        // The names MenuPermissionsMapper and the user screens' menu-rights tree read; they stand for the columns above.
         [NotMapped] public string nodeCode { get => Text1; set => Text1 = value; }
         [NotMapped] public bool isEnabled { get => Allowed; set => Allowed = value; }
+        [NotMapped] public string nodeName { get => Text2; set => Text2 = value; }
+        [NotMapped] public string parentNodeCode { get => Text3; set => Text3 = value; }
+        [NotMapped] public int orderOfEntity { get => Number; set => Number = value; }
 
 
         /// <summary>

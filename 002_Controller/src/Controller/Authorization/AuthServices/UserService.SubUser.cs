@@ -76,10 +76,12 @@ namespace Controller.Authorization.AuthServices
                 else if (row.recordType == EntityType.CONFIGURATION) cfg.configPermissions.Add(copied<UserConfigPermissionsDTO>(row));
             }
             int order = 1;
-            foreach (var row in _userRepository.getUserMenuPermissionsByUserId(id, out _) ?? new List<UserMenuPermissionsEntity>())
+            foreach (var row in (_userRepository.getUserMenuPermissionsByUserId(id, out _) ?? new List<UserMenuPermissionsEntity>()).OrderBy(r => r.orderOfEntity))
                 cfg.menuPermissions.Add(new UserMenuPermissionsDTO
                 {
                     nodeCode = row.nodeCode,
+                    nodeName = row.nodeName,
+                    parentNodeCode = row.parentNodeCode,
                     isAllowed = row.isEnabled,
                     recordType = row.EntityType,
                     entityType = row.EntityId,
