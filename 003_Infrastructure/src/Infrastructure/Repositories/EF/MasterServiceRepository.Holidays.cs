@@ -12,29 +12,24 @@ public partial class MasterServiceRepository
     public const short RECTYPE_HOLIDAYS = 193;
     public const short RECTYPE_EVENT_NOTI_CONFIG = 194;
 
-    /// <summary>The saved holidays; a blank list when none is saved.</summary>
-    public HolidaysDTO loadHolidays()
+    /// <summary>The saved DTO of the record type; a blank one when none is saved.</summary>
+    private T savedDto<T>(short recType) where T : class, new()
     {
-        string json = setting(RECTYPE_HOLIDAYS, 0);
-        return (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<HolidaysDTO>(json)) ?? new HolidaysDTO();
+        string json = setting(recType, 0);
+        return (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<T>(json)) ?? new T();
     }
 
-    public void saveHolidays(HolidaysDTO holidays)
+    private void saveDto(short recType, object dto)
     {
-        if (holidays == null) return;
-        setSetting(RECTYPE_HOLIDAYS, 0, JsonConvert.SerializeObject(holidays));
+        if (dto != null) setSetting(recType, 0, JsonConvert.SerializeObject(dto));
     }
 
-    /// <summary>The saved event notification configuration; a blank one (off) when none is saved.</summary>
-    public EventNotiConfigDTO loadEventNotiConfig()
-    {
-        string json = setting(RECTYPE_EVENT_NOTI_CONFIG, 0);
-        return (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<EventNotiConfigDTO>(json)) ?? new EventNotiConfigDTO();
-    }
+    public HolidaysDTO loadHolidays() => savedDto<HolidaysDTO>(RECTYPE_HOLIDAYS);
 
-    public void saveEventNotiConfig(EventNotiConfigDTO config)
-    {
-        if (config == null) return;
-        setSetting(RECTYPE_EVENT_NOTI_CONFIG, 0, JsonConvert.SerializeObject(config));
-    }
+    public void saveHolidays(HolidaysDTO holidays) => saveDto(RECTYPE_HOLIDAYS, holidays);
+
+    /// <summary>Off ("N") with no events when none is saved.</summary>
+    public EventNotiConfigDTO loadEventNotiConfig() => savedDto<EventNotiConfigDTO>(RECTYPE_EVENT_NOTI_CONFIG);
+
+    public void saveEventNotiConfig(EventNotiConfigDTO config) => saveDto(RECTYPE_EVENT_NOTI_CONFIG, config);
 }
