@@ -6,10 +6,12 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
+using Controller.Reports;
 using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Initializer;
 using Infrastructure.Repositories.EF;
+using Presentation.ViewModels.Reports;
 using Tests.Infrastructure;
 using Xunit;
 using static Tests.Vouchers.VoucherTestData;
@@ -25,7 +27,8 @@ namespace Tests.Reports
     public class ReportOptionsAndTdsTests
     {
         private static readonly DateTime day = new DateTime(2025, 6, 10);
-        private static readonly List<int> ledgerOptions = new List<int> { RepOptions.OPT_START_DATE, RepOptions.OPT_END_DATE };
+        private static readonly List<int> ledgerOptions = new List<int>
+            { RepOptions.OPT_START_DATE, RepOptions.OPT_END_DATE, RepOptions.OPT_BOOL1, RepOptions.OPT_MASTER_NAME1, RepOptions.OPT_ACC_RANGE };
 
         private static InMemoryMasterDbContext company()
         {
@@ -58,10 +61,64 @@ namespace Tests.Reports
             Assert.Equal((fyStart.AddMonths(1), fyStart.AddMonths(2)), (opened.StartDate, opened.EndDate));
             Assert.Equal(VoucherConstants.PURCHASE, opened.tmpVchType);   // the register's own voucher type stays
 
+            // Only the options asked for come back.
+            var periodOnly = new RepOptionsDTO();
+            OtherServices.getRepOptValues(periodOnly, RepIDs.RID_ACC_REGISTER, 1, ledgerOptions.GetRange(0, 2), out formatName);
+            Assert.Equal((fyStart.AddMonths(1), false, null, 0), (periodOnly.StartDate, periodOnly.Bool1, periodOnly.MasterName1, periodOnly.AccRange));
+
             // A report never confirmed opens on the financial year's first day, with nothing else filled in.
             var other = new RepOptionsDTO();
             OtherServices.getRepOptValues(other, RepIDs.RID_BAL_SHEET, 1, ledgerOptions, out formatName);
             Assert.Equal((fyStart, false, null, ""), (other.StartDate, other.Bool1, other.MasterName1, formatName));
+        }
+
+        /// <summary>Opens the menu's report as the program does: the launcher hands it to the options screen's view model.</summary>
+        private static RepOptionsViewModel openOptions(string menuCode, Action<RepOptionsDTO> configure = null)
+        {
+            RepOptionsViewModel vm = null;
+            ReportLauncher.Presenter = (o, ids, show) => { vm = new RepOptionsViewModel(); vm.showFormScrRep(ids, o, o.RepID); return true; };
+            try { Assert.True(ReportLauncher.LaunchByMenuCode(menuCode, "", configure)); }
+            finally { ReportLauncher.Presenter = null; }
+            return vm;
+        }
+
+        [Fact]
+        public void ReportOptionsScreen_OffersThePeriod_AndRunsWithThePeriodTypedLastTime()
+        {
+            company();
+            foreach (string menu in new[] { "M09-02-02", "M09-01-03", "M09-07-01" })   // ledger, trial balance, stock status
+                Assert.Subset(new HashSet<int>(openOptions(menu).OptionControls.Select(c => c.OptionId)), new HashSet<int> { 1, 2 });
+            Assert.Contains(openOptions("M09-02-02").OptionControls, c => c.OptionId == RepOptions.OPT_MASTER_NAME1);
+
+            // The dialog's OK copies the typed dates into the options (copyData), saves them and runs the report on them.
+            DateTime from = CommonFnc.getFinancialYearStartDate().AddMonths(2), to = from.AddMonths(1);
+            RepOptionsViewModel typed = openOptions("M09-01-03");
+            typed.RepOpt.StartDate = from;
+            typed.RepOpt.EndDate = to;
+            typed.SaveCurrentOptions();
+
+            RepOptionsViewModel again = openOptions("M09-01-03");
+            Assert.Equal((from, to), (again.RepOpt.StartDate, again.RepOpt.EndDate));
+            Assert.Equal(new DateTime?[] { from, to }, again.OptionControls.Where(c => c.OptionId <= 2).Select(c => c.DateValue).ToArray());
+        }
+
+        [Fact]
+        public void ReportPeriodPopup_PeriodPicked_IsRunAlthoughAnotherWasSaved()
+        {
+            company();
+            // As openReconcileReport hands the months picked in its popup (fiscal months 1-based from April) to the launch.
+            Action<RepOptionsDTO> months(int start, int end) => o =>
+            {
+                o.ReportDateMode = 1;
+                o.StartMonth = start;
+                o.EndMonth = end;
+                o.StartDate = CommonFnc.GetMonthStartDate(start);
+                o.EndDate = CommonFnc.GetMonthLastDate(end);
+            };
+            openOptions("M07-11-02", months(1, 1)).SaveCurrentOptions();   // an April run
+
+            RepOptionsDTO run = openOptions("M07-11-02", months(2, 3)).RepOpt;
+            Assert.Equal((2, 3, CommonFnc.GetMonthStartDate(2), CommonFnc.GetMonthLastDate(3)), (run.StartMonth, run.EndMonth, run.StartDate, run.EndDate));
         }
 
         [Fact]
