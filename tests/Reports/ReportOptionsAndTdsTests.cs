@@ -27,8 +27,7 @@ namespace Tests.Reports
     public class ReportOptionsAndTdsTests
     {
         private static readonly DateTime day = new DateTime(2025, 6, 10);
-        private static readonly List<int> ledgerOptions = new List<int>
-            { RepOptions.OPT_START_DATE, RepOptions.OPT_END_DATE, RepOptions.OPT_BOOL1, RepOptions.OPT_MASTER_NAME1, RepOptions.OPT_ACC_RANGE };
+        private static readonly List<int> ledgerOptions = new List<int> { RepOptions.OPT_START_DATE, RepOptions.OPT_END_DATE };
 
         private static InMemoryMasterDbContext company()
         {
@@ -60,11 +59,6 @@ namespace Tests.Reports
             Assert.Equal(new long[] { 5, 6 }, opened.AccRangeSelectedCol);
             Assert.Equal((fyStart.AddMonths(1), fyStart.AddMonths(2)), (opened.StartDate, opened.EndDate));
             Assert.Equal(VoucherConstants.PURCHASE, opened.tmpVchType);   // the register's own voucher type stays
-
-            // Only the options asked for come back.
-            var periodOnly = new RepOptionsDTO();
-            OtherServices.getRepOptValues(periodOnly, RepIDs.RID_ACC_REGISTER, 1, ledgerOptions.GetRange(0, 2), out formatName);
-            Assert.Equal((fyStart.AddMonths(1), false, null, 0), (periodOnly.StartDate, periodOnly.Bool1, periodOnly.MasterName1, periodOnly.AccRange));
 
             // A report never confirmed opens on the financial year's first day, with nothing else filled in.
             var other = new RepOptionsDTO();

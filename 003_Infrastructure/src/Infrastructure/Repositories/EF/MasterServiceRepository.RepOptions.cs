@@ -39,52 +39,6 @@ public partial class MasterServiceRepository
         => typeof(RepOptionsDTO).GetProperties(BindingFlags.Public | BindingFlags.Instance)
             .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && !repIdentity.Contains(p.Name) && keptType(p.PropertyType));
 
-    /// <summary>
-    /// The members each option id's box on the option screen shows and sets (as
-    /// RepOptionsViewModel.createControlInfo builds the box: its PropertyName, or the member its
-    /// label is read from).
-    /// </summary>
-    private static readonly Dictionary<int, string> optionMembers = new Dictionary<int, string>
-    {
-        [1] = "StartDate", [2] = "EndDate", [3] = "RepDate", [4] = "AnyStartDate", [5] = "AnyEndDate", [6] = "AnyRepDate",
-        [51] = "DaysInYear", [55] = "NoCopies", [56] = "GraceDays", [57] = "Int1", [58] = "Int2", [59] = "Int3",
-        [61] = "BrokerageMode", [104] = "PrintNar", [105] = "PrintAF", [106] = "PrintOF", [109] = "ShowVal",
-        [110] = "IncludeZero", [111] = "ItemDetails", [112] = "BatchDetails", [114] = "PrintAddress", [116] = "FullDet",
-        [117] = "ShowBifurcation", [119] = "IncludeMaster1", [120] = "IncludeMaster2", [121] = "PrintMC",
-        [124] = "IncludeMaster3", [125] = "IncludeMaster4", [128] = "BillDetails", [134] = "IncludeOrder", [135] = "IncludePDC",
-        [137] = "ShowFreeQtyBifurcation", [139] = "PrintMobileNo", [140] = "PrintItemSerialNoDet", [141] = "ApplyFilter",
-        [142] = "PrintBatchDet", [143] = "PrintParamDet", [144] = "IncludeMaster5", [145] = "IncludeMaster6",
-        [147] = "ShowLastYearValues", [149] = "ApplyTaxRateFilter", [154] = "PrintBillRefNar", [156] = "ReconcileLedger",
-        [160] = "ShowCompoundUnit", [161] = "UpdateStock", [163] = "ShowPackingUnit", [164] = "IncludeHSNCode",
-        [165] = "ShowReportNotesInCol", [166] = "PrintPaymentQRCode", [201] = "Amt1", [202] = "Amt2", [203] = "Rate",
-        [204] = "BrokerageRate", [205] = "TaxRate1", [211] = "DoubleWoZero", [251] = "MasterName1", [252] = "MasterName2",
-        [253] = "MonthName", [254] = "DocFormatName", [257] = "strVchSeries", [258] = "IUT", [259] = "EntryStatus",
-        [260] = "MasterName3", [261] = "MasterName4", [262] = "StartMonthName", [264] = "InterestCalType", [265] = "QuarterNo",
-        [266] = "EndMonthName", [268] = "ItemInfoChoice", [269] = "AccountInfoChoice", [272] = "tmpVchType",
-        [275] = "VchSeriesGrpName", [276] = "BalancingMode", [277] = "tmpGeneralList", [278] = "UserName",
-        [279] = "PDCEntryType", [281] = "RefGroup", [282] = "SummaryType", [290] = "PendingDocChoice",
-        [292] = "MastSeriesGrpName", [293] = "LedgerType", [294] = "BranchName", [295] = "SVMType", [297] = "BatchEntryStatus",
-        [298] = "StartQuarterName", [299] = "EndQuarterName", [300] = "BatchStatusFor", [302] = "VchNo", [306] = "Text1",
-        [307] = "Text2", [308] = "Text3", [317] = "FilePath1", [319] = "TemplateFilePath", [320] = "SpecialCharacter",
-        [332] = "InterestType", [335] = "ReportPeriod", [336] = "tmpGeneralList1Pos", [337] = "tmpGeneralList2Pos",
-        [351] = "Chs1", [400] = "Bool1", [401] = "Bool2", [402] = "Bool3", [403] = "Bool4", [404] = "Bool5", [405] = "Bool6",
-        [406] = "Bool7", [407] = "Bool8", [408] = "Bool9", [409] = "Bool10", [410] = "Bool11", [411] = "Bool12",
-        [412] = "Bool13", [551] = "AccRange", [553] = "ItemRange Int2 Int1", [555] = "MCRange", [557] = "CCRange",
-        [559] = "AccName", [560] = "AGRPName", [561] = "ItemName", [562] = "IGRPName", [563] = "MCName MCGRPName",
-        [564] = "MCGRPName", [565] = "CCName", [566] = "CCGRPName", [569] = "STName", [572] = "BrokerName",
-        [583] = "strItemCategoryName", [584] = "strAccCategoryName", [610] = "ReconEntriesToBeShown",
-        [612] = "RoundingOffChoice", [614] = "ExcludeStkTfrSTPT", [616] = "FormatType", [617] = "BalanceType",
-        [620] = "BrokerRange", [622] = "GSTReturnCategory", [627] = "VchPurcBillDateChs", [628] = "SeparateTaxableZero",
-        [658] = "AccDayBookType", [659] = "RoundOffUptoAmt", [660] = "SchemeName", [663] = "HSNCode", [665] = "PrintInstDet",
-        [671] = "QuotationType", [672] = "POType", [673] = "PrimaryMasterRange", [674] = "SecondaryMasterRange",
-        [675] = "ShowDeficiency", [676] = "OrderType", [677] = "ChallanType", [680] = "Int2", [681] = "Int3",
-        [690] = "Int1", [691] = "Int1", [692] = "ItemRange",
-        [700] = "CustomAction1Value", [701] = "CustomAction2Value", [702] = "CustomAction3Value", [703] = "CustomAction4Value"
-    };
-
-    private static readonly ILookup<string, int> memberOptions =
-        optionMembers.SelectMany(o => o.Value.Split(' '), (o, member) => (member, o.Key)).ToLookup(m => m.member, m => m.Key);
-
     /// <summary>A value the caller has not filled in: its type's default, or an empty text or list.</summary>
     private static bool unset(object value)
         => value == null || value is string s && s.Length == 0 || value is System.Collections.ICollection c && c.Count == 0
@@ -92,9 +46,8 @@ public partial class MasterServiceRepository
 
     /// <summary>
     /// Loads the options saved for report repCode into options; errorMsg gives back the saved
-    /// format name (the screens keep it to save it again). A member that an option box shows comes
-    /// back only when one of its options is among codes (the options asked for), and no saved value
-    /// replaces one the caller has filled in. Dates still unset, and report dates outside the open
+    /// format name (the screens keep it to save it again). No saved value replaces one the caller
+    /// has filled in (a period picked in the report-period popup stays the one run). Dates still unset, and report dates outside the open
     /// financial year, get the year's: start dates its first day, the others today or, outside the
     /// year, its last day.
     /// </summary>
@@ -108,7 +61,6 @@ public partial class MasterServiceRepository
         foreach (var row in rows)
         {
             if (row.Caption == null || !props.TryGetValue(row.Caption, out var p)) continue;
-            if (memberOptions.Contains(p.Name) && (codes == null || !memberOptions[p.Name].Any(codes.Contains))) continue;
             if (!unset(p.GetValue(options))) continue;
             try { p.SetValue(options, JsonConvert.DeserializeObject(row.OptionValue ?? "null", p.PropertyType)); }
             catch (JsonException) { }
