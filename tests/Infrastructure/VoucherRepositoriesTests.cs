@@ -34,8 +34,11 @@ namespace Tests.Infrastructure
             Assert.Equal(3, digits);
             Assert.True(repo.getVchSeriesStampFromCode(5) > 0);
 
-            Assert.Equal(12, repo.getLastAutoVchNo(5, 0, new DateTime(2025, 4, 30)));
-            Assert.Equal(30, repo.getLastAutoVchNo(5, 1, new DateTime(2025, 5, 31)));
+            // Later vouchers' numbers count too; renumbered, only the month's (the day's when daily).
+            Assert.Equal(30, repo.getLastAutoVchNo(5, 0, new DateTime(2025, 4, 30)));
+            Assert.Equal(12, repo.getLastAutoVchNo(5, 1, new DateTime(2025, 4, 30)));
+            Assert.True(repo.modify(new VoucherNumberingDTO { VSCode = 5, Prefix = "S/", NoOfDigits = 3, StartingNo = 1, NumberingType = 1, ReNumFrequency = 1 }, ref err));
+            Assert.Equal(7, repo.getLastAutoVchNo(5, 1, new DateTime(2025, 4, 2)));
 
             Assert.True(repo.renumVchNos(5, new DateTime(2025, 4, 1), new DateTime(2025, 4, 30), 0, 9, null, "S/", true, 3, "", false, 0, 0, null, false));
             Assert.Equal("S/001", db.Tran1Set.Single(t => t.VchCode == 3).VchNo);

@@ -25,7 +25,7 @@ namespace Tests.Services
     public class MailSyncAndPrintingTests
     {
         /// <summary>An SMTP server on 127.0.0.1 taking `messages` connections, one dialogue each.</summary>
-        private static (int port, Task<List<string>> dialogues) StartSmtpStandIn(int messages)
+        internal static (int port, Task<List<string>> dialogues) StartSmtpStandIn(int messages)
         {
             TcpListener listener = null;
             for (int p = 20000 + new System.Random().Next(12000); listener == null; p++)

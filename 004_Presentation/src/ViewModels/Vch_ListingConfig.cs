@@ -1152,6 +1152,9 @@ namespace Presentation.ViewModels
                     break;
             }
 
+            // Every list e-mails a voucher's PDF beside its PDF export.
+            config?.AvailableActions?.Insert(config.AvailableActions.IndexOf("ExportPDF") + 1, "SendEmail");
+
             // Remove E-Invoice/EWB create actions for DEMO_COPY or when subscription doesn't have the feature.
             if (config?.AvailableActions != null)
             {

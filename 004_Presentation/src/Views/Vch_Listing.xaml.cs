@@ -36,8 +36,8 @@ namespace Presentation.Views
             // The row actions: print / PDF / e-mail through the voucher's PDF, duplicate, e-way bill and e-invoice.
             ViewModel.PrintRequested += printVoucher;
             ViewModel.DuplicateRequested += (vchCode, vchType) => DuplicateVchHelper.duplicateVch(vchCode, vchType, NavigationService);
-            ViewModel.EWayBillRequested += vchCode => openGSTDocs(GSTFormMode.EWay);
-            ViewModel.EInvoiceRequested += vchCode => openGSTDocs(GSTFormMode.EInvoice);
+            ViewModel.EWayBillRequested += vchCode => openGSTDocs(GSTFormMode.EWay, vchCode);
+            ViewModel.EInvoiceRequested += vchCode => openGSTDocs(GSTFormMode.EInvoice, vchCode);
             // The column set follows the view (voucher-wise / item-wise).
             ViewModel.PropertyChanged += (s, e) =>
             {
@@ -66,10 +66,15 @@ namespace Presentation.Views
             txtSearch.Focus();
         }
 
-        // One column per visible header of the listing config, bound to the row's Cn property.
+        // A check box column (its header checks or clears every row), then one column per visible
+        // header of the listing config, bound to the row's Cn property.
         private void buildColumns()
         {
             dgVouchers.Columns.Clear();
+            var all = new CheckBox();
+            all.SetBinding(CheckBox.IsCheckedProperty, new Binding(nameof(Vch_ListingViewModel.IsAllSelected)) { Source = ViewModel, Mode = BindingMode.OneWay });
+            all.Click += (s, e) => ViewModel.selectAllInvoices(all.IsChecked == true);
+            dgVouchers.Columns.Add(new DataGridTemplateColumn { Header = all, CellTemplate = (DataTemplate)FindResource("RowCheck") });
             foreach (ReportHeaderDTO h in ViewModel.ColumnHeaders)
             {
                 if (string.Equals(h.Visibility, "Collapsed", StringComparison.OrdinalIgnoreCase)
@@ -174,8 +179,9 @@ namespace Presentation.Views
             else PrintPreviewPage.openPreviewWithPdf(request.outputFilePath, config, false, false);
         }
 
-        // The e-way bill and e-invoice of a voucher are made on the screens their menus open (MainWindowViewModel).
-        private async void openGSTDocs(GSTFormMode mode)
+        // The e-way bill and e-invoice of a voucher are made on the screens their menus open (MainWindowViewModel),
+        // here opened on the voucher's day with the voucher checked.
+        private async void openGSTDocs(GSTFormMode mode, long vchCode)
         {
             Func<string, string, bool> ask = (title, msg) => PopupService.Instance.AskYesNo(title, msg);
             Func<int, string, System.Collections.Generic.List<string>, string, int> options = (repId, msg, list, title) => PopupService.Instance.showOptionsGST(repId, msg, list, title);
@@ -184,6 +190,15 @@ namespace Presentation.Views
                 var page = new FrmSelectEWayBillVchs(mode);
                 if (mode == GSTFormMode.EWay) (page.DataContext as FrmSelectEWayBillVchsViewModel)?.setData4EWayBillDet(rows);
                 else (page.DataContext as FrmSelectEWayBillVchsViewModel)?.setData4EInvoiceDet(rows);
+                int vchType = 0;
+                string vchNo = "";
+                DateTime vchDate = DateTime.Today;
+                if (page.DataContext is FrmSelectEWayBillVchsViewModel vm && VchHelper.getVchTypeNoDateFromVchCode(vchCode, ref vchType, ref vchNo, ref vchDate))
+                {
+                    vm.StartingDate = vm.EndingDate = vchDate;
+                    vm.LoadListCommand.Execute(null);
+                    foreach (var v in vm.VoucherList) v.IsSelected = v.VchCode == vchCode;
+                }
                 Presentation.Services.NavigationService.Instance.NavigateTo(page);
             };
             Action<string, string> error = (title, msg) => PopupService.Instance.ShowError(title, msg);

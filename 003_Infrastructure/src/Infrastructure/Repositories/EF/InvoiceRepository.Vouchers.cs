@@ -26,7 +26,10 @@
 //   (debit positive), ShortNar, InstrumentNo/Type; an invoice given no account lines gets two: the
 //   party for the voucher amount and the sale/purchase account against it;
 //   bill sundry lines T2_BS_DATA: MasterCode1 bill sundry, Value1 amount, Value2 percent;
-//   cost-centre allocations T2_CC_DATA: MasterCode1 cost centre, MasterCode2 account, Value1, ShortNar.
+//   cost-centre allocations T2_CC_DATA: MasterCode1 cost centre, MasterCode2 account, Value1, ShortNar;
+//   the sub-ledger split of an account line T2_SUB_ACC_DATA (T2_SUB_ACC_DATA_PDC when post-dated): MasterCode1
+//   the sub-ledger account, MasterCode2 the account of the line it splits, Value1 amount (debit positive),
+//   ShortNar, SrNo see SUB_ACC_SRNO_OFFSET.
 //   A cancelled voucher keeps its lines under the cancelled record types.
 // - Tran3, the bill references of the account lines: RefCode (a new reference gets the next code and
 //   keeps it when the voucher is modified; an adjustment carries the code it adjusts), VchCode,
@@ -71,6 +74,9 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>The consumed lines of a stock journal follow the generated ones, their SrNo raised by this (as its screen reads them).</summary>
         private const int CONSUMED_SRNO_OFFSET = 1000;
+
+        /// <summary>A sub-ledger line's SrNo: the SrNo of the account line it splits times this, plus its place in the split.</summary>
+        private const int SUB_ACC_SRNO_OFFSET = 1000;
 
         /// <summary>"Consolidated RCM Payable", the GST nature the voucher screens look for once a day (62 is "RCM Expense").</summary>
         internal const short GST_NATURE_RCM_PAYABLE = 61;
@@ -206,7 +212,8 @@ namespace Infrastructure.Repositories.EF
             int autoNo = dto.AutoVchNo;
             if (vchNo.Length == 0 && numbering != null && numbering.NumberingType == (int)enuNumType.Automatic)
             {
-                autoNo = (int)Math.Max(numRepo.getLastAutoVchNo(seriesCode, 0, dto.Date) + 1, Math.Max(1, numbering.StartingNo));
+                int setNumber = numbering.ReNumFrequency == (int)enuNumFreqType.Monthly || numbering.ReNumFrequency == (int)enuNumFreqType.Daily ? 1 : 0;
+                autoNo = (int)Math.Max(numRepo.getLastAutoVchNo(seriesCode, setNumber, dto.Date) + 1, Math.Max(1, numbering.StartingNo));
                 vchNo = (numbering.Prefix ?? "") + autoNo.ToString().PadLeft(Math.Max(0, numbering.NoOfDigits), '0') + (numbering.Suffix ?? "");
             }
             if (vchNo.Length > 0 && numbering != null && numbering.DuplicateBillNo == (int)enuDuplicateActionType.NotAllowed
@@ -268,6 +275,21 @@ namespace Infrastructure.Repositories.EF
                 // A cancelled voucher carries no bill references (as cancelInvoice leaves it).
                 foreach (var r in (a.BillRefs ?? new List<object>()).Select(asDto<ReferenceDTO>).Where(r => r != null && !cancelled))
                     refs.Add((r, acc, accSr));
+            }
+
+            // The sub-ledger split: each line under the account line it splits (GridSrNo), with that line's account.
+            var subSr = new Dictionary<int, int>();
+            foreach (var s in (dto.SubAccEntries ?? new List<SubAccDetail>()).Where(s => s != null && !string.IsNullOrWhiteSpace(s.AccountName)))
+            {
+                int sub = masterCode(s.AccountName, MC.ACC_MAST);
+                if (sub == 0) { missing = missing ?? "Account '" + s.AccountName + "' does not exist."; continue; }
+                subSr[s.GridSrNo] = subSr.TryGetValue(s.GridSrNo, out int n) ? n + 1 : 1;
+                lines.Add(new Tran2Entity
+                {
+                    RecType = pdc ? (short)VC.T2_SUB_ACC_DATA_PDC : (short)VC.T2_SUB_ACC_DATA, SrNo = s.GridSrNo * SUB_ACC_SRNO_OFFSET + subSr[s.GridSrNo], MasterCode1 = sub,
+                    MasterCode2 = lines.Where(l => l.RecType == accRecType && l.SrNo == s.GridSrNo).Select(l => l.MasterCode1 ?? 0).FirstOrDefault(),
+                    Value1 = s.AmountType == VC.CREDIT ? -Math.Abs(s.AmtMainCur) : s.AmountType == VC.DEBIT ? Math.Abs(s.AmtMainCur) : s.AmtMainCur, ShortNar = s.ShortNar
+                });
             }
 
             double bsTotal = 0;
@@ -472,6 +494,11 @@ namespace Infrastructure.Repositories.EF
             foreach (var l in lines.Where(l => bsRecTypes.Contains(l.RecType)))
                 dto.BSDetails.Add(new BSDetail { SrNo = l.SrNo, BSName = getMasterNameByCode(l.MasterCode1 ?? 0), Amt = l.Value1, PercentVal = l.Value2 });
             dto.CCEntries = ccOf(lines.Where(l => l.RecType == T2_CC_DATA));
+            dto.SubAccEntries = lines.Where(l => l.RecType == VC.T2_SUB_ACC_DATA || l.RecType == VC.T2_SUB_ACC_DATA_PDC).Select(l => new SubAccDetail
+            {
+                SrNo = l.SrNo % SUB_ACC_SRNO_OFFSET, GridSrNo = l.SrNo / SUB_ACC_SRNO_OFFSET, AccountName = getMasterNameByCode(l.MasterCode1 ?? 0), ShortNar = l.ShortNar,
+                AmountType = l.Value1 < 0 ? VC.CREDIT : VC.DEBIT, AmtMainCur = Math.Abs(l.Value1), Date = l.Date, VchType = l.VchType, VchNo = l.VchNo
+            }).ToList();
             dto.AO = itemRefsDto(t.VchCode);
             return dto;
         }

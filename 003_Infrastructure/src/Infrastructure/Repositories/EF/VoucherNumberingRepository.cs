@@ -121,15 +121,17 @@ public class VoucherNumberingRepository : IVoucherNumberingRepository
     }
 
     /// <summary>
-    /// Highest automatic number used in the series by vouchers dated up to vchDate; with a
-    /// renumbering frequency (setNumber > 0) only vouchers of vchDate's month count.
+    /// Highest automatic number the series holds, whatever its voucher's date, so a back-dated
+    /// voucher never takes a number already given; with a renumbering frequency (setNumber > 0)
+    /// only vouchers of vchDate's month count (of its day where the series renumbers daily).
     /// </summary>
     public long getLastAutoVchNo(int vchSeriesCode, int setNumber, DateTime vchDate)
     {
         var cfg = load(vchSeriesCode);
-        var vouchers = vouchersOf(vchSeriesCode).Where(t => t.Date <= vchDate).ToList();
+        var vouchers = vouchersOf(vchSeriesCode).ToList();
         if (setNumber > 0)
-            vouchers = vouchers.Where(t => t.Date.HasValue && t.Date.Value.Year == vchDate.Year && t.Date.Value.Month == vchDate.Month).ToList();
+            vouchers = vouchers.Where(t => t.Date.HasValue && t.Date.Value.Year == vchDate.Year && t.Date.Value.Month == vchDate.Month
+                && (cfg.ReNumFrequency != (int)Controller.Services.enuNumFreqType.Daily || t.Date.Value.Day == vchDate.Day)).ToList();
         return vouchers.Select(t => numberPart(t.VchNo, cfg.Prefix, cfg.Suffix)).Where(n => n.HasValue).Select(n => n.Value).DefaultIfEmpty(0).Max();
     }
 
