@@ -10,8 +10,9 @@
 //                        the import screen reads: VchDataJson or MasterJson, UserName, ...); each gets an AutoCode.
 //   GET  SC 2030 / 4011  the program's download gets back the entries not yet marked, as a JSON array; "F" for none.
 //   POST SC 2036 / 4012  the program marks a voucher / master entry ({Status, AutoCode}); it is no longer handed out.
-//   POST (no SC)         the program's incremental upload ({uid, record, details}) is kept;
-//   GET  (no SC)         the mobile app's side gets those uploads back; "F" for none.
+//   POST (no SC)         the program's incremental upload ({uid, record, details}: its uid in the body, where
+//                        IncrementalSyncService puts it) is kept for that uid;
+//   GET  (no SC)         the mobile app's side gets those uploads back (asking with its UID header); "F" for none.
 //   POST SC 5010         the engine's bulk upload was transferred: the UID's bulk upload is live from then on.
 //   POST SC 5014         the program reports a download: once completed, the entries handed out since the last one
 //                        are taken and no longer handed out (the engine keeps those it has not saved yet).
@@ -186,7 +187,7 @@ namespace WebServices
         /// <summary>The data service: see the top of the file.</summary>
         public static void Data(HttpListenerContext ctx, string body)
         {
-            string uid = ctx.Request.Headers["UID"] ?? "";
+            string uid = ctx.Request.Headers["UID"] ?? (ctx.Request.HttpMethod == "POST" ? (string)Program.parse(body)["uid"] : null) ?? "";
             int.TryParse(ctx.Request.Headers["SC"], out int sc);
             CloudData d = data(uid);
             long.TryParse(uid, out long uidNo);

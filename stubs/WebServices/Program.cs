@@ -10,6 +10,7 @@
 //   *    /CloudSync/                    cloud-sync data service, the ServiceURL the login hands out, CloudSync.cs.
 //   POST /DataSync, /DataSync/HO        head-office data sync (DataSyncBOEngine), HeadOfficeSync.cs.
 //   POST /bankreco/...                  AI bank reconciliation (BankRecoService): vouchers and matches kept, BankReco.cs.
+//   POST /BDEPServices.ashx             BDEP service (BDEPService): vouchers kept per recipient BDEP ID, BDEP.cs.
 // Any other path answers 404. Requests are served one at a time; what is stored is kept in state.json in the data
 // folder (so it outlives a restart), the cloud-sync accounts are read from accounts.txt there (see CloudSync.cs).
 // Usage: mono WebServices.exe http://127.0.0.1:8790/ [data folder, default webservices-data beside the program]
@@ -36,6 +37,8 @@ namespace WebServices
         public Dictionary<string, List<JObject>> SyncQueues = new Dictionary<string, List<JObject>>();
         /// <summary>AI bank-reconciliation statements by statement id.</summary>
         public Dictionary<string, BankRecoStatement> BankReco = new Dictionary<string, BankRecoStatement>();
+        /// <summary>Vouchers uploaded through BDEP, each kept for its recipient's BDEP ID.</summary>
+        public List<JObject> BDEP = new List<JObject>();
     }
 
     static class Program
@@ -97,6 +100,8 @@ namespace WebServices
                 CloudSync.Data(ctx, body);
             else if (path == "/datasync" || path == "/datasync/ho")
                 json(ctx, HeadOfficeSync.Serve(parse(body), path.EndsWith("/ho")));
+            else if (path.EndsWith("bdepservices.ashx"))
+                json(ctx, BDEP.Serve(parse(body)));
             else if (path.StartsWith("/bankreco/"))
                 json(ctx, BankReco.Serve(path.Substring("/bankreco/".Length), parse(body)));
             else

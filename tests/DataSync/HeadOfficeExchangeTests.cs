@@ -30,7 +30,7 @@ namespace Tests.DataSync
         internal static readonly Lazy<string> server = new Lazy<string>(startStandIn);
         /// <summary>The stand-in's data folder (its accounts.txt names the cloud-sync logins it accepts).</summary>
         internal static readonly string standInData = Path.Combine(Path.GetTempPath(), "ho-exchange-" + Guid.NewGuid().ToString("N"));
-        private static readonly DateTime day = new DateTime(2025, 6, 10);
+        internal static readonly DateTime day = new DateTime(2025, 6, 10);
 
         /// <summary>Runs the stand-in's Main on a free port of 127.0.0.1; its address.</summary>
         private static string startStandIn()
@@ -52,7 +52,7 @@ namespace Tests.DataSync
             throw new InvalidOperationException("The web services stand-in did not start.");
         }
 
-        private sealed class Side
+        internal sealed class Side
         {
             public readonly InMemoryMasterDbContext Db = new InMemoryMasterDbContext();
             public CentralServerConfigDTO Cfg;
@@ -73,7 +73,7 @@ namespace Tests.DataSync
             }
         }
 
-        private static void applyAtHeadOffice(Side ho, long branch)
+        internal static void applyAtHeadOffice(Side ho, long branch)
         {
             var engine = new HoDataSyncEngine();
             Assert.True(engine.ExchangeWithBranches(ho.Open().Cfg, out string err), err);
@@ -82,7 +82,7 @@ namespace Tests.DataSync
             Assert.False(engine.RejFound, string.Join("\n", engine.ErrorFileLines));
         }
 
-        private static void sendFromBranch(Side bo)
+        internal static void sendFromBranch(Side bo)
         {
             string err = "";
             var screen = new DataSyncBOScreenService().BuildScreenData(bo.Open().Cfg);

@@ -1,3 +1,4 @@
+using Controller.Constants;
 using Controller.DTOs;
 using Controller.Services;
 using Presentation.Commands;
@@ -23,6 +24,7 @@ namespace Presentation.ViewModels
 
         private string _selectedBranch;
         private bool _enableDataSync;
+        private string _serverName;
 
         private bool _updateAccountOpBalInHO;
         private bool _updateItemOpBalInHO;
@@ -58,6 +60,7 @@ namespace Presentation.ViewModels
             VoucherConfigRows = new ObservableCollection<VoucherConfigRow>();
 
             loadBranches();
+            try { _serverName = DataSyncBOConfigService.LoadCentralServerConfig()?.CentralSvrIP; } catch { }
 
             SaveCommand = new RelayCommand(save);
             QuitCommand = new RelayCommand(quit);
@@ -81,6 +84,16 @@ namespace Presentation.ViewModels
         public event EventHandler RequestClose;
 
         public ObservableCollection<string> BranchList { get; set; }
+
+        /// <summary>
+        /// The Central Server IP of the data-sync service the branches send to (as a branch's configuration names it);
+        /// the head office exchanges with that service's head-office side.
+        /// </summary>
+        public string ServerName
+        {
+            get { return _serverName; }
+            set { _serverName = value; OnPropertyChanged(nameof(ServerName)); }
+        }
 
         public string SelectedBranch
         {
@@ -613,6 +626,11 @@ namespace Presentation.ViewModels
                 showError(result.Error);
                 return;
             }
+            // The head office's server setting, under its own company code (the Company Code its branches name).
+            var server = DataSyncBOConfigService.LoadCentralServerConfig();
+            server.CentralSvrIP = (ServerName ?? "").Trim();
+            server.CompanyCode = GlobalVars.compCode;
+            DataSyncBOConfigService.SaveCentralServerConfig(server);
 
             PopupService.Instance.ShowSuccess("Saved", "Head office data sync configuration saved successfully.",
                 onClose: resetAfterSave);

@@ -37,8 +37,10 @@ namespace Presentation.ViewModels
             get => _showDownloadedRejected;
             set
             {
+                bool reload = _showDownloadedRejected != value;
                 _showDownloadedRejected = value;
                 onPropertyChanged(nameof(ShowDownloadedRejected));
+                if (reload) LoadReceivedVouchers();
             }
         }
 
@@ -121,14 +123,27 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// The vouchers received via BDEP that the screen lists. Nothing in the tree downloads them yet (no client of
-        /// SC_BDEP_GET_LIST_OF_DATA_AS_RECEIPIENT / SC_BDEP_LOAD_VCH_DATA), so it stays empty until one does.
+        /// The vouchers the BDEP service keeps for the company's BDEP ID (those already loaded too with
+        /// ShowDownloadedRejected), which the screen lists.
         /// </summary>
-        public ObservableCollection<Controller.DTOs.InvoiceDTO> ReceivedVouchers { get; } = new ObservableCollection<Controller.DTOs.InvoiceDTO>();
+        public ObservableCollection<Controller.Services.BDEPService.BDEPVoucher> ReceivedVouchers { get; } = new ObservableCollection<Controller.Services.BDEPService.BDEPVoucher>();
+
+        /// <summary>Lists what the BDEP service keeps for the company (BDEPService.GetListOfDataAsRecipient).</summary>
+        public void LoadReceivedVouchers()
+        {
+            ReceivedVouchers.Clear();
+            if (!Controller.Services.BDEPService.Instance.GetListOfDataAsRecipient(ShowDownloadedRejected, out var list, out string err))
+            {
+                MessageBox.Show(err, "Voucher Received via BDEP", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            foreach (var v in list) ReceivedVouchers.Add(v);
+        }
 
         /// <summary>
-        /// Saves each received voucher through InvoiceService as a new voucher (as the voucher screens save), as the
-        /// chosen voucher type and in the chosen series when given; the saved ones leave the list.
+        /// Loads each listed voucher from the BDEP service and saves it through InvoiceService as a new voucher (as the
+        /// voucher screens save), as the chosen voucher type and in the chosen series when given; the saved ones leave
+        /// the list.
         /// </summary>
         private void save(object obj)
         {
@@ -143,13 +158,14 @@ namespace Presentation.ViewModels
                 int asType = string.IsNullOrWhiteSpace(VoucherToBeSavedAs) ? 0 : Controller.Helpers.CommonFnc.fullName2VchType(VoucherToBeSavedAs.Trim());
                 var errors = new System.Collections.Generic.List<string>();
                 int saved = 0;
-                foreach (var dto in new System.Collections.Generic.List<Controller.DTOs.InvoiceDTO>(ReceivedVouchers))
+                foreach (var entry in new System.Collections.Generic.List<Controller.Services.BDEPService.BDEPVoucher>(ReceivedVouchers))
                 {
+                    string err = "";
+                    if (!Controller.Services.BDEPService.Instance.LoadVchData(entry, out var dto, out err)) { errors.Add("Vch No. " + entry.VchNo + ": " + err); continue; }
                     if (asType > 0) dto.VchType = asType;
                     if (!string.IsNullOrWhiteSpace(SelectedSeries)) dto.VchSeriesName = SelectedSeries.Trim();
-                    string err = "";
                     long code = 0;
-                    if (service.createInvoice(dto, ref err, false, 0, ref code)) { saved++; ReceivedVouchers.Remove(dto); }
+                    if (service.createInvoice(dto, ref err, false, 0, ref code)) { saved++; ReceivedVouchers.Remove(entry); }
                     else errors.Add("Vch No. " + dto.VchNo + ": " + err);
                 }
                 MessageBox.Show(saved + " voucher(s) saved." + (errors.Count == 0 ? "" : "\n" + string.Join("\n", errors)),

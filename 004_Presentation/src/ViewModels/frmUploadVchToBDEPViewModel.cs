@@ -1,3 +1,5 @@
+using Controller.Helpers;
+using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
 using System;
@@ -5,6 +7,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -48,6 +51,9 @@ namespace Presentation.ViewModels
         public string vchDate { get { return _vchDate; } set { _vchDate = value; OnPropertyChanged("vchDate"); } }
 
         public string billAmount { get { return _billAmount; } set { _billAmount = value; OnPropertyChanged("billAmount"); } }
+
+        /// <summary>The voucher's code, which the upload sends.</summary>
+        public long vchCode { get; set; }
     }
 
 
@@ -95,14 +101,13 @@ namespace Presentation.ViewModels
                 {
                     _voucherType = value;
                     onPropertyChanged(nameof(VoucherType));
+                    loadVouchers();
                 }
             }
         }
 
-        public List<string> VchSeriesOptions { get; } = new List<string>
-        {
-            "Primary", "Secondary"
-        };
+        /// <summary>The series of the listed voucher types that the user may use.</summary>
+        public List<string> VchSeriesOptions { get; }
 
         public string VchSeries
         {
@@ -113,6 +118,7 @@ namespace Presentation.ViewModels
                 {
                     _vchSeries = value;
                     onPropertyChanged(nameof(VchSeries));
+                    loadVouchers();
                 }
             }
         }
@@ -126,6 +132,7 @@ namespace Presentation.ViewModels
                 {
                     _startDate = value;
                     onPropertyChanged(nameof(StartDate));
+                    loadVouchers();
                 }
             }
         }
@@ -139,6 +146,7 @@ namespace Presentation.ViewModels
                 {
                     _endDate = value;
                     onPropertyChanged(nameof(EndDate));
+                    loadVouchers();
                 }
             }
         }
@@ -161,6 +169,7 @@ namespace Presentation.ViewModels
                     // follow each real change of the filter. Setting the same value again skips
                     // both.
                     updatePartyFieldState();
+                    loadVouchers();
                 }
             }
         }
@@ -207,6 +216,7 @@ namespace Presentation.ViewModels
                 {
                     _party = value;
                     onPropertyChanged(nameof(Party));
+                    loadVouchers();
                 }
             }
         }
@@ -316,30 +326,33 @@ namespace Presentation.ViewModels
                     BackCommand = BackCommand
                 }
             };
-            // The list must exist before loadSampleData adds rows to it.
+            var invoices = new InvoiceService();
+            VchSeriesOptions = VoucherTypeOptions.SelectMany(t => invoices.GetSeriesList(CommonFnc.fullName2VchType(t))).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+            // The list must exist before loadVouchers adds rows to it.
             VoucherDataList = new ObservableCollection<VoucherDataItem>();
-            loadSampleData();
+            loadVouchers();
         }
 
         /// <summary>
-        /// Adds eight empty rows as placeholders. NoOfRecords stays 0 because none of them are real
-        /// records.
+        /// Lists the company's vouchers of the chosen type, series, period and party filter, each with its party's BDEP
+        /// ID; none until every field is filled in correctly.
         /// </summary>
-        private void loadSampleData()
+        private void loadVouchers()
         {
-            for (int i = 0; i < 8; i++)
+            if (VoucherDataList == null) return;
+            VoucherDataList.Clear();
+            if (validateAll())
             {
-                VoucherDataList.Add(new VoucherDataItem
-                {
-                    isSelected = false,
-                    bdepId = "",
-                    partyName = "",
-                    vchNo = "",
-                    vchDate = "",
-                    billAmount = ""
-                });
+                int accRange = _filterOnParty == "One" ? 1 : _filterOnParty == "Group" ? 2 : 0;
+                foreach (var (vch, bdepId) in BDEPService.Instance.GetVchsForUpload(CommonFnc.fullName2VchType(VoucherType), VchSeries,
+                    DateTime.ParseExact(StartDate, "dd-MM-yyyy", CultureInfo.InvariantCulture), DateTime.ParseExact(EndDate, "dd-MM-yyyy", CultureInfo.InvariantCulture), accRange, Party))
+                    VoucherDataList.Add(new VoucherDataItem
+                    {
+                        vchCode = vch.VchCode, bdepId = bdepId, partyName = vch.MasterName1, vchNo = vch.VchNo,
+                        vchDate = vch.Date.ToString("dd-MM-yyyy"), billAmount = vch.Amount.ToString("0.00")
+                    });
             }
-            NoOfRecords = 0;
+            NoOfRecords = VoucherDataList.Count;
         }
 
         // ====================================================
@@ -367,8 +380,18 @@ namespace Presentation.ViewModels
                     "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-          
-                MessageBox.Show("Upload functionality will be implemented.", "Upload", MessageBoxButton.OK, MessageBoxImage.Information);
+            // Each selected voucher goes to the BDEP ID of its party.
+            var selected = VoucherDataList.Where(v => v.isSelected).ToList();
+            if (selected.Count == 0)
+            {
+                MessageBox.Show("Please select the vouchers to upload.", "Upload", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+            var errors = new List<string>();
+            foreach (var v in selected)
+                if (!BDEPService.Instance.UploadVch(v.vchCode, v.bdepId, out string err)) errors.Add("Vch No. " + v.vchNo + ": " + err);
+            MessageBox.Show((selected.Count - errors.Count) + " voucher(s) uploaded to BDEP." + (errors.Count == 0 ? "" : "\n" + string.Join("\n", errors)),
+                "Upload", MessageBoxButton.OK, errors.Count == 0 ? MessageBoxImage.Information : MessageBoxImage.Warning);
         }
 
         private void executeBack(object obj)

@@ -25,12 +25,32 @@ namespace Presentation.Views
             ViewModel = new frmImportVchFromBDEPViewModel();
             this.DataContext = ViewModel;
             this.Loaded += frmImportVchFromBDEP_Loaded;
+            ViewModel.ReceivedVouchers.CollectionChanged += (s, args) => fillGrid();
         }
 
         private void frmImportVchFromBDEP_Loaded(object sender, RoutedEventArgs e)
         {
             InitializeGrid();
             InitializeControls();
+            ViewModel.LoadReceivedVouchers();
+        }
+
+        /// <summary>One row per received voucher (at least the 6 blank rows the grid starts with).</summary>
+        private void fillGrid()
+        {
+            var list = ViewModel.ReceivedVouchers;
+            int count = Math.Max(6, list.Count);
+            GrdVouchers.AddRows(count);
+            for (int r = 0; r < count; r++)
+            {
+                GrdVouchers.SetGridText(r, 0, (r + 1).ToString());
+                if (r >= list.Count) continue;
+                var v = list[r];
+                string[] cells = { v.SenderBDEPID, v.CompName, Controller.Helpers.CommonFnc.vchType2FullName(v.VchType), v.VchNo, v.Date.ToString("dd-MM-yyyy"),
+                    v.Amount.ToString("0.00"), v.SaveDate.ToString("dd-MM-yyyy"), v.Status == 0 ? "Pending" : "Downloaded" };
+                for (int c = 0; c < cells.Length; c++) GrdVouchers.SetGridText(r, c + 1, cells[c]);
+            }
+            GrdVouchers.RefreshView();
         }
 
         private void InitializeControls()

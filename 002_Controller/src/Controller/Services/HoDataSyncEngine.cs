@@ -191,9 +191,10 @@ namespace Controller.Services
         public bool UpdateHoBoCancelIndentEntriesInBoHo(SyncRecordDTO rec, out string error) => cancel(rec, out error);
 
         /// <summary>
-        /// The head office's exchange with the data-sync service its central server setting names (WebIIS to the
-        /// service's head-office address): for each branch, under its name and under its alias (the service knows a
-        /// branch by the one its data-sync configuration names), the rows queued for it are sent
+        /// The head office's exchange with the data-sync service its central server setting names (WebIIS: the
+        /// service's head-office address; a Central Server IP: that service's /HO side): for each branch, under its
+        /// name and under its alias (the service knows a branch by the one its data-sync configuration names), the
+        /// rows queued for it are sent
         /// (IDataSyncQueueRepository.ReadRowsToSend), and the records the branch sent are queued under its code and
         /// acknowledged; the rows sent leave the queue once every branch has had them. Without a server setting the
         /// branches' records reach the queue directly and there is nothing to exchange. False with the reason when
@@ -202,7 +203,10 @@ namespace Controller.Services
         public bool ExchangeWithBranches(CentralServerConfigDTO cfg, out string err)
         {
             err = "";
-            if (DataSyncBOEngine.ServerUrl(cfg) == null) return true;
+            string url = DataSyncBOEngine.ServerUrl(cfg);
+            if (url == null) return true;
+            // A Central Server IP names the service the branches post to; the head office's side is its /HO.
+            if (!(cfg.WebIIS ?? "").Trim().StartsWith("http", StringComparison.OrdinalIgnoreCase)) url += "/HO";
             var engine = new DataSyncBOEngine();
             var sent = new HashSet<long>();
             foreach (var b in ServiceRegistry.Resolve<IBranchRepository>().getBranchList())
@@ -210,7 +214,7 @@ namespace Controller.Services
             {
                 var branch = new CentralServerConfigDTO
                 {
-                    WebIIS = cfg.WebIIS, CentralSvrIP = cfg.CentralSvrIP, WebService = cfg.WebService, CompanyCode = cfg.CompanyCode,
+                    WebIIS = url, CentralSvrIP = cfg.CentralSvrIP, WebService = cfg.WebService, CompanyCode = cfg.CompanyCode,
                     SvrUserName = cfg.SvrUserName, UserName = cfg.UserName, SvrPassword = cfg.SvrPassword, BranchCode = key
                 };
                 var rows = queue.ReadRowsToSend(b.Code, true);
