@@ -29,7 +29,7 @@ namespace Tests.Services
             return db;
         }
 
-        private static ReportRowsDTO[] listing(int masterType, int? groupCode = null)
+        internal static ReportRowsDTO[] listing(int masterType, int? groupCode = null)
             => new MastListingService().getMastListPage(masterType, 0, 30, null, "All", groupCode, null, "Name", true, null).rows.ToArray();
 
         private static bool delete(int code, ref string err) => ServiceRegistry.Resolve<MasterService>().deleteMasterByCode(code, ref err);

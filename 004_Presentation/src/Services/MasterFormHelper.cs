@@ -263,6 +263,7 @@ namespace Presentation.Services
                         ? (Page)new Views.CustomerMast("Account", 2, masterName)
                         : new Views.FrmAccountOther("Account", 2, masterName);
                 case 6: return new Views.ItemMast(2, masterName);
+                case 4: return new Views.frmCCMast(2, masterName);
                 case 1: return new Views.GroupMast(1, 2, masterName);
                 case 5: return new Views.GroupMast(5, 2, masterName);
                 case 3: return new Views.GroupMast(3, 2, masterName);

@@ -954,7 +954,7 @@ namespace Presentation.ViewModels
             foreach (var (enabled, mode, vchType) in voucherToggles())
             {
                 if (!enabled) continue;
-                var vd = new VchDetDTO { VchType = vchType };
+                var vd = new VchDetDTO { VchType = vchType, VchSeries = new List<VchSeriesDTO>() };
                 if (mode == "Selected")
                 {
                     // Series names come from the view, looked up by voucher type; a missing

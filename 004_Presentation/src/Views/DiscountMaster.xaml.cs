@@ -23,6 +23,7 @@ namespace Presentation.Views
             DataContext = vm;
             vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             vm.FocusNameRequested += (s, e) => TxtName.Focus();
+            vm.SyncGridData = () => GridRows.CommitEdit(DataGridEditingUnit.Row, true);
             Loaded += (s, e) => TxtName.Focus();
         }
     }

@@ -65,10 +65,7 @@ namespace Infrastructure.Repositories.EF
 		}
 
 		public SchemeMasterDTO GetSchemeMastDataByCode(long schemeCode)
-		{
-			var master = ShortMasterStore.FindByCode(oDbcontext, schemeType, schemeCode);
-			return master == null ? null : toDTO(master);
-		}
+			=> withStoredDto(ShortMasterStore.FindByCode(oDbcontext, schemeType, schemeCode));
 
 		/// <summary>
 		/// Config RecType of a scheme's whole SchemeMasterDTO (Code = the scheme's master code).
@@ -76,8 +73,11 @@ namespace Infrastructure.Repositories.EF
 		public const short RECTYPE_SCHEME_DTO = 169;
 
 		public SchemeMasterDTO getSchemeMastDTOByName(string name)
+			=> withStoredDto(ShortMasterStore.FindByName(oDbcontext, schemeType, name));
+
+		/// <summary>The scheme's stored SchemeMasterDTO (Config 169) under the master's code and names; null without a master.</summary>
+		private SchemeMasterDTO withStoredDto(Master1Entity m)
 		{
-			var m = ShortMasterStore.FindByName(oDbcontext, schemeType, name);
 			if (m == null) return null;
 			string json = oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_SCHEME_DTO && c.Code == m.Code).Select(c => c.Value).FirstOrDefault();
 			var dto = (string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<SchemeMasterDTO>(json)) ?? new SchemeMasterDTO();
