@@ -4,7 +4,9 @@ using System.Linq;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Services;
+using Domain.Entities;
 using Infrastructure.Repositories.EF;
+using Newtonsoft.Json;
 using Presentation.ViewModels;
 using Tests.Vouchers;
 using Xunit;
@@ -79,6 +81,38 @@ namespace Tests.Invoice
             var freight = open.BillSundries.First();
             Assert.Equal(("Freight", 2.0, 11.8, false), (freight.BSName, freight.Percent, freight.Amount, freight.AmtOverridden));
             Assert.Equal(("Discount", 1.8, true), (open.BillSundries[1].BSName, open.BillSundries[1].Amount, open.BillSundries[1].AmtOverridden));
+        }
+
+        [Fact]
+        public void TaxAndFreight_PostedToTheirAccounts_VoucherBalances_ModifyAndDeleteFollow()
+        {
+            register<ISTPTMastRepository>(new STPTMastRepository(db));
+            register<IBSMastRepository>(new BSMastRepository(db));
+            db.master(13, 2, "CGST Output");
+            db.master(14, 2, "SGST Output");
+            db.master(15, 2, "Freight Charges");
+            string err = "";
+            Assert.True(new STPTMastRepository(db).saveStPtMasterDTO(new STPTMastDTO { MasterType = 13, Name = "Local", MultiTax = true, TaxAccName = "CGST Output", TaxAccName1 = "SGST Output" }, null, ref err), err);
+            // Freight posted to its own account, the party taking it.
+            db.ConfigSet.Add(new ConfigEntity { RecType = BSMastRepository.RECTYPE_BS_DTO, Code = 40,
+                Value = JsonConvert.SerializeObject(new BSMastDTO { AffectAccountingInSale = true, AdjustSaleInPartyAmt = true, SalesAccName = "Freight Charges" }) });
+            var vm = sale();
+            vm.SaleType = "Local";
+            vm.BillSundries.Add(new CreateInvoiceViewModel.BillSundryViewModel { BSName = "Freight", Amount = 10, AmtOverridden = true });
+            Assert.Equal(600, vm.BillTotal);
+            var open = saved(vm);
+            (double, double, double, double, double, double) posted()
+            {
+                double bal(int acc) => new InvoiceService().getAccountBalance(acc, day);
+                return (bal(11), bal(12), bal(13), bal(14), bal(15), bal(11) + bal(12) + bal(13) + bal(14) + bal(15));
+            }
+            Assert.Equal((600.0, -500.0, -45.0, -45.0, -10.0, 0.0), posted());
+
+            open.BillSundries.Single().Amount = 20;
+            Assert.True(open.saveVoucher());
+            Assert.Equal((610.0, -500.0, -45.0, -45.0, -20.0, 0.0), posted());
+            Assert.True(new InvoiceService().delete(vm.VchCode, 9, ref err), err);
+            Assert.Equal((0.0, 0.0, 0.0, 0.0, 0.0, 0.0), posted());
         }
     }
 }

@@ -252,6 +252,7 @@ namespace Presentation.ViewModels
         public void calculateTotals(bool itemsChanged)
         {
             OnPropertyChanged(nameof(GrandTotal));
+            OnPropertyChanged(nameof(BillTotal));
             if (itemsChanged) OnPropertyChanged(nameof(Items));
         }
 

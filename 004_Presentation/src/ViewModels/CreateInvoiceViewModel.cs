@@ -79,6 +79,10 @@ namespace Presentation.ViewModels
         /// <summary>Sum of the item amounts.</summary>
         public double GrandTotal => Items.Sum(i => i.Amount);
 
+        /// <summary>The footer's total, the bill's as it is saved: the items with the bill sundries (a subtractive one taken off).</summary>
+        public double BillTotal => GrandTotal + BillSundries.Where(b => !string.IsNullOrWhiteSpace(b.BSName))
+            .Sum(b => (b.tmpBSMast ?? new Controller.Services.BSMastService().getBsMastByName(b.BSName))?.Type == 0 ? -b.Amount : b.Amount);
+
         /// <summary>
         /// Fills the form from a voucher given by the caller (a duplicate, or a voucher from the
         /// cloud-sync import): header, party, account, warehouse and item rows.
@@ -141,6 +145,7 @@ namespace Presentation.ViewModels
             foreach (var bs in dto.BSDetails ?? new List<BSDetail>())
                 BillSundries.Add(new BillSundryViewModel { BSName = bs.BSName, Percent = bs.PercentVal, Amount = bs.Amt, AmtOverridden = CommonFnc.IfZero(bs.PercentVal) });
             OnPropertyChanged(nameof(GrandTotal));
+            OnPropertyChanged(nameof(BillTotal));
         }
 
         /// <summary>Queues an OCR batch result until the form has loaded.</summary>

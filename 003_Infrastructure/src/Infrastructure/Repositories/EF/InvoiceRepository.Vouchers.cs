@@ -23,8 +23,8 @@
 //   stock journal (ItemEntries1) follow with SrNo raised by 1000; the counted items of a physical stock
 //   voucher are T2_PHYSICAL_STOCK_DATA lines (the quantity found, positive), out of the book stock;
 //   account lines T2_ACC_DATA (T2_ACC_DATA_PDC when post-dated): MasterCode1 account, Value1 amount
-//   (debit positive), ShortNar, InstrumentNo/Type; an invoice given no account lines gets two: the
-//   party for the voucher amount and the sale/purchase account against it;
+//   (debit positive), ShortNar, InstrumentNo/Type; an invoice given no account lines gets the party,
+//   the sale/purchase account, its tax heads' and its bill sundries' accounts (postingOf);
 //   bill sundry lines T2_BS_DATA: MasterCode1 bill sundry, Value1 amount, Value2 percent;
 //   cost-centre allocations T2_CC_DATA: MasterCode1 cost centre, MasterCode2 account, Value1, ShortNar.
 //   A cancelled voucher keeps its lines under the cancelled record types.
@@ -165,6 +165,61 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
+        /// The account lines of an invoice given none, as amounts on the party's side (a sale's debit), the
+        /// same accounts joined: the party for the items (with their taxes) against the sale/purchase
+        /// account (second); each tax head of the GST summary taken out of that account to the account the
+        /// sale/purchase type names for it (its multi-tax row of the line's rates, else its own), unless the
+        /// type adjusts its tax in the sale account or names no account; and each bill sundry, signed by its
+        /// type, between the party (or the party-side account its master posts it to instead) and its
+        /// account (the voucher's, else its master's), or the sale account where its master adjusts it
+        /// there. A sundry whose master affects no accounting on the voucher's side posts nothing.
+        /// </summary>
+        private List<(int acc, double amt)> postingOf(InvoiceDTO dto, int vchType, int party, int second, double itemTotal,
+            List<(BSDetail b, Master1Entity bs, double amt)> sundries)
+        {
+            bool sale = !purchaseSide(vchType);
+            var posting = new List<(int acc, double amt)>();
+            void add(int acc, double amt)
+            {
+                int i = posting.FindIndex(p => p.acc == acc);
+                if (i < 0) posting.Add((acc, amt));
+                else posting[i] = (acc, posting[i].amt + amt);
+            }
+            int accOf(string name, int otherwise)
+            {
+                int code = masterCode(name, MC.ACC_MAST);
+                return code > 0 ? code : otherwise;
+            }
+            string pick(string given, string other) => string.IsNullOrWhiteSpace(given) ? other : given;
+            add(party, itemTotal);
+            add(second, -itemTotal);
+
+            var stpt = configOf<STPTMastDTO>(STPTMastRepository.RECTYPE_STPT_DTO, masterCode(dto.STPTName, sale ? MC.ST_MAST : MC.PT_MAST));
+            foreach (var g in stpt == null || stpt.AdjustTaxInSalesAcc ? new List<ItemGstDetDTO>() : dto.VchGstSumAcc?.ItemGstDet ?? new List<ItemGstDetDTO>())
+            {
+                var mt = stpt.MultiTax ? stpt.MultiTaxAccConfig?.FirstOrDefault(r => r.TaxRate == g.TaxPercent && r.TaxRate1 == g.TaxPercent1) : null;
+                foreach (var (name, amt) in new[] { (pick(mt?.TaxAccName, stpt.TaxAccName), g.TaxAmt), (pick(mt?.TaxAccName1, stpt.TaxAccName1), g.TaxAmt1),
+                    (pick(mt?.SchgAccName, stpt.SchgAccName), g.SchgAmt), (pick(mt?.AddSchgAccName, stpt.AddSchgAccName), g.AddSchgAmt),
+                    (pick(mt?.StateCessAccName, stpt.StateCessAccName), g.StateCessAmt) })
+                {
+                    int acc = accOf(name, 0);
+                    if (acc == 0) continue;
+                    add(second, amt);
+                    add(acc, -amt);
+                }
+            }
+
+            foreach (var (b, bs, amt) in sundries)
+            {
+                var m = configOf<BSMastDTO>(BSMastRepository.RECTYPE_BS_DTO, bs.Code) ?? new BSMastDTO { AffectAccountingInSale = true, AffectAccountingInPurc = true };
+                if (!(sale ? m.AffectAccountingInSale : m.AffectAccountingInPurc)) continue;
+                add((sale ? m.AdjustSaleInPartyAmt : m.AdjustPurcInPartyAmt) ? party : accOf(pick(b.AccName2, sale ? m.PartySalesAccName : m.PartyPurcAccName), party), amt);
+                add((sale ? m.AdjustInSaleAmt : m.AdjustInPurcAmt) ? second : accOf(pick(b.AccName1, sale ? m.SalesAccName : m.PurcAccName), second), -amt);
+            }
+            return posting;
+        }
+
+        /// <summary>
         /// Saves the voucher given as the JSON of an InvoiceDTO (code: its voucher type when the DTO
         /// names none): a new one (vchCode gets its code) or, with modify, the voucher vchCode, whose
         /// header keeps its code and whose lines and references are replaced. The series is seriesCode,
@@ -272,12 +327,14 @@ namespace Infrastructure.Repositories.EF
 
             double bsTotal = 0;
             int bsSr = 0;
+            var sundries = new List<(BSDetail b, Master1Entity bs, double amt)>();
             foreach (var b in (dto.BSDetails ?? new List<BSDetail>()).Where(b => b != null && !string.IsNullOrWhiteSpace(b.BSName)))
             {
                 var bs = Helpers.ShortMasterStore.FindByName(oDbcontext, MC.BS_MAST, b.BSName);
                 if (bs == null) { missing = missing ?? "Bill Sundry '" + b.BSName + "' does not exist."; continue; }
                 // A bill sundry master keeps its type in Option2: 1 additive, 0 subtractive.
                 bsTotal += (bs.Option2 ?? 0) == 1 ? b.Amt : -b.Amt;
+                sundries.Add((b, bs, (bs.Option2 ?? 0) == 1 ? b.Amt : -b.Amt));
                 lines.Add(new Tran2Entity { RecType = cancelled ? (short)VC.T2_BS_DATA_CANCELLED : (short)VC.T2_BS_DATA, SrNo = ++bsSr, MasterCode1 = bs.Code, Value1 = b.Amt, Value2 = b.PercentVal });
             }
 
@@ -301,17 +358,20 @@ namespace Infrastructure.Repositories.EF
 
             bool itemVch = lines.Any(l => itemRecTypes.Contains(l.RecType));
             double amountOfVch = itemVch ? itemTotal + bsTotal : lines.Where(l => l.RecType == accRecType && l.Value1 > 0).Sum(l => l.Value1);
-            // An invoice given no account lines posts the party against the sale/purchase account.
+            // An invoice given no account lines posts the party against the sale/purchase account, its taxes
+            // and its bill sundries (postingOf).
             if (accSr == 0 && party > 0 && (vchType == VC.SALE || vchType == VC.PURCHASE || vchType == VC.SALE_RETURN || vchType == VC.PURCHASE_RETURN))
             {
                 double partySide = vchType == VC.SALE || vchType == VC.PURCHASE_RETURN ? 1 : -1;
-                lines.Add(new Tran2Entity { RecType = accRecType, SrNo = ++accSr, MasterCode1 = party, Value1 = partySide * amountOfVch });
+                var posting = postingOf(dto, vchType, party, second, itemTotal, sundries);
+                double partyAmt = posting.Where(p => p.acc == party).Sum(p => p.amt);
                 // A party kept bill by bill gets the invoice's default reference: a new one under its number
                 // (the code it had when the invoice is modified).
-                if (!cancelled && Controller.Constants.CompSettings.BillByBill && keptBillByBill(party))
-                    refs.Add((new ReferenceDTO { Method = VC.METHOD_NEWREF, No = vchNo, Date = dto.Date, Value1 = -partySide * amountOfVch, tmpRecType = REF_BILL,
-                        tmpRefCode = modify ? defaultRefOf(head.VchCode, party) : 0 }, party, accSr));
-                if (second > 0) lines.Add(new Tran2Entity { RecType = accRecType, SrNo = ++accSr, MasterCode1 = second, Value1 = -partySide * amountOfVch });
+                if (!cancelled && !Controller.Helpers.CommonFnc.IfZero(partyAmt) && Controller.Constants.CompSettings.BillByBill && keptBillByBill(party))
+                    refs.Add((new ReferenceDTO { Method = VC.METHOD_NEWREF, No = vchNo, Date = dto.Date, Value1 = -partySide * partyAmt, tmpRecType = REF_BILL,
+                        tmpRefCode = modify ? defaultRefOf(head.VchCode, party) : 0 }, party, accSr + 1));
+                foreach (var (acc, amt) in posting.Where(p => p.acc > 0 && !Controller.Helpers.CommonFnc.IfZero(p.amt)))
+                    lines.Add(new Tran2Entity { RecType = accRecType, SrNo = ++accSr, MasterCode1 = acc, Value1 = partySide * amt });
             }
             if (party == 0) party = lines.Where(l => l.RecType == accRecType).Select(l => l.MasterCode1 ?? 0).FirstOrDefault();
 
