@@ -1,5 +1,7 @@
+using Controller.Printing.Barcode_Printing.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -210,8 +212,9 @@ namespace Presentation.ViewModels
 
             OkCommand = new RelayCommand(okCommandExecute);
 
-            // Initialize default values
+            // Initialize default values, then show the saved codes
             initializeDefaults();
+            loadCodes();
         }
 
         /// <summary>
@@ -237,6 +240,7 @@ namespace Presentation.ViewModels
 
         private void backCommandExecute(object obj)
         {
+            Presentation.Services.NavigationService.Instance.GoBack();
         }
 
         /// <summary>
@@ -292,8 +296,22 @@ namespace Presentation.ViewModels
             }
         }
 
+        /// <summary>Keeps the codes (digits 0-9, then the decimal point) for the label printing to encode with.</summary>
         private void saveCodes()
         {
+            new BarCodeService().saveEncodingCodes(new List<string> { Code0, Code1, Code2, Code3, Code4, Code5, Code6, Code7, Code8, Code9, CodeDecimal });
+        }
+
+        /// <summary>
+        /// Shows the saved codes as they were kept, past the order check (a code cleared after later ones were set).
+        /// </summary>
+        private void loadCodes()
+        {
+            List<string> codes = new BarCodeService().loadEncodingCodes();
+            _code0 = codes[0]; _code1 = codes[1]; _code2 = codes[2]; _code3 = codes[3]; _code4 = codes[4];
+            _code5 = codes[5]; _code6 = codes[6]; _code7 = codes[7]; _code8 = codes[8]; _code9 = codes[9];
+            _codeDecimal = codes[10];
+            onPropertyChanged(string.Empty);
         }
     }
 }

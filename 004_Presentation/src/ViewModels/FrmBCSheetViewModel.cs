@@ -1093,9 +1093,10 @@ namespace Presentation.ViewModels
 
         #region Actions
 
+        // The barcode structure screen, where the structure the labels print is set.
         private void onBrowseStructure()
         {
-            PopupService.Instance.ShowInfo("Info", "Browse Structure clicked");
+            NavigationService.Instance.NavigateTo(new ZALSAZOBarcodeStructure());
         }
 
         private void onConfigureLabel()

@@ -222,6 +222,20 @@ namespace Infrastructure.Repositories.EF
             oDbcontext.SaveChanges();
         }
 
+        /// <summary>The number-encoding codes (digits 0-9, then the decimal point): one Config row (RECTYPE_BC_ENCODE_NUM), Code 0, as JSON.</summary>
+        public const short RECTYPE_BC_ENCODE_NUM = 189;
+
+        public string loadEncodingCodes()
+            => oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_BC_ENCODE_NUM && c.Code == 0).Select(c => c.Value).FirstOrDefault();
+
+        public void saveEncodingCodes(string json)
+        {
+            var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_BC_ENCODE_NUM && c.Code == 0);
+            if (row != null) row.Value = json;
+            else oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_BC_ENCODE_NUM, Code = 0, Value = json });
+            oDbcontext.SaveChanges();
+        }
+
         public List<BCItemDetDTO> getItemList()
         {
             var items = oDbcontext.Master1Set.Where(m => m.MasterType == itemType).OrderBy(m => m.Name).ToList();

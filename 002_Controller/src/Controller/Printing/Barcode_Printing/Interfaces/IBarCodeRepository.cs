@@ -71,6 +71,12 @@ namespace Controller.Printing.Barcode_Printing.Interfaces
         string loadBarcodeStructure(string name);
         void saveBarcodeStructure(string name, string json);
 
+        /// <summary>
+        /// The number-encoding codes (digits 0-9, then the decimal point) as JSON; null when none are saved.
+        /// </summary>
+        string loadEncodingCodes();
+        void saveEncodingCodes(string json);
+
         #endregion
 
         #region Barcode Printing

@@ -39,6 +39,17 @@ namespace Controller.Printing.Barcode_Printing.Services
 
         public void saveStructure(string name, Dictionary<string, string> values)
             => Repo.saveBarcodeStructure(name, Newtonsoft.Json.JsonConvert.SerializeObject(values ?? new Dictionary<string, string>()));
+        /// <summary>The saved number-encoding codes: digits 0-9, then the decimal point (11 entries, blank when unset).</summary>
+        public List<string> loadEncodingCodes()
+        {
+            string json = Repo.loadEncodingCodes();
+            var codes = (string.IsNullOrEmpty(json) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(json)) ?? new List<string>();
+            while (codes.Count < 11) codes.Add("");
+            return codes;
+        }
+
+        public void saveEncodingCodes(List<string> codes)
+            => Repo.saveEncodingCodes(Newtonsoft.Json.JsonConvert.SerializeObject(codes ?? new List<string>()));
         public List<BCItemDetDTO> getItemList() => Repo.getItemList();
         public bool isAnyItemExists() => Repo.isAnyItemExists();
     }
