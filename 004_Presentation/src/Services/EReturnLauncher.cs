@@ -597,8 +597,7 @@ namespace Presentation.Services
             // Validate file path
             if (!ValidateExportFilePath(repOpt.FilePath1, "GSTR-6 eReturn"))
             {
-                // Unlike the other processors, this path returns without invoking
-                // OnProcessingComplete.
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             
@@ -816,9 +815,10 @@ namespace Presentation.Services
                 }
                 
                 // When the custom action reports false, nothing is generated and the options page
-                // is left as is.
+                // is left open for another try.
                 if (!repOptionsVM.CustomActionNew())
                 {
+                    repOptionsVM.OnProcessingComplete?.Invoke();
                     return;
                 }
                 
@@ -866,6 +866,7 @@ namespace Presentation.Services
             // …".
             if (result == 0) // Cancel
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             else if (result == 1) // Check Errors
@@ -928,6 +929,7 @@ namespace Presentation.Services
         {
             if (!ValidateExportFilePath(repOpt.FilePath1, "GST Refund S04 eReturn"))
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             
@@ -1263,6 +1265,7 @@ namespace Presentation.Services
                 
                 if (!repOptionsVM.CustomActionNew())
                 {
+                    repOptionsVM.OnProcessingComplete?.Invoke();
                     return;
                 }
                 
@@ -1398,6 +1401,7 @@ namespace Presentation.Services
             // For JSON (int2 == 4) and other formats - validate export path
             if (!ValidateExportFilePath(repOpt.FilePath1, "IFF eReturn"))
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             
@@ -1922,6 +1926,7 @@ namespace Presentation.Services
                 
                 if (!repOptionsVM.CustomActionNew())
                 {
+                    repOptionsVM.OnProcessingComplete?.Invoke();
                     return;
                 }
                 
@@ -2052,6 +2057,7 @@ namespace Presentation.Services
             // For JSON (int2 == 4) and other formats - validate export path
             if (!ValidateExportFilePath(repOpt.FilePath1, "GSTR-1 eReturn"))
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             
@@ -3029,6 +3035,7 @@ namespace Presentation.Services
         {
             if (!ValidateExportFilePath(repOpt.FilePath1, "GST Refund S05 eReturn"))
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             
@@ -3383,6 +3390,7 @@ namespace Presentation.Services
         {
             if (!ValidateExportFilePath(repOpt.FilePath1, "GST Refund S05B eReturn"))
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             
@@ -3779,6 +3787,7 @@ namespace Presentation.Services
         {
             if (!ValidateExportFilePath(repOpt.FilePath1, "GST Refund Statement-1A eReturn"))
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             
@@ -4045,6 +4054,7 @@ namespace Presentation.Services
         {
             if (!ValidateExportFilePath(repOpt.FilePath1, "Purchase Register eReturn"))
             {
+                repOptionsVM.OnProcessingComplete?.Invoke();
                 return;
             }
             

@@ -1,12 +1,13 @@
 namespace Controller
 {
     /// <summary>
-    /// Voucher types by the codes the screens use (MultiplePymtRcptViewModel: receipt 14, payment
-    /// 19; journal 16, AdvanceRCMJVViewModel.createAccEntry's default).
+    /// Voucher types of the Advance/RCM/GST journal (AdvanceRCMJVViewModel, the only user): it posts,
+    /// lists series for and saves (config L13) its journals as Receipt, and detectGSTPaymentVchTypeName
+    /// reads 16 back as Journal, so Receipt is the journal type 16 (createAccEntry's default); payment 19.
     /// </summary>
     public static class TVchType
     {
-        public const int Receipt = 14;
+        public const int Receipt = 16;
         public const int Journal = 16;
         public const int Payment = 19;
     }
