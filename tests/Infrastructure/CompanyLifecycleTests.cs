@@ -19,7 +19,7 @@ using Xunit;
 namespace Tests.Infrastructure
 {
     [Collection("ContextFactory")]
-    public class CompanyLifecycleTests : IDisposable
+    public partial class CompanyLifecycleTests : IDisposable
     {
         private readonly int savedProvider = GlobalVars.provider;
         private readonly string savedDataPath = GlobalVars.dataPath;

@@ -40,6 +40,7 @@ namespace Infrastructure.Repositories.EF
         public const int FLAG_SHOW_SP_FROM_PP = 2;
         public const int FLAG_DO_NOT_MAINTAIN_STK_BAL = 3;
         public const int FLAG_LAST_LOGIN = 4;
+        public const int FLAG_BUSYMAGIC = 5;
 
         private static IMasterDbContext db => ContextFactory.GetDbContext();
 
@@ -293,16 +294,16 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Size of all the company's year databases: the files of its folder on Access, the data and log
-        /// files on SQL Server.
+        /// files on SQL Server. Called as the company list calls it: the company's code, then its folder (empty on SQL Server).
         /// </summary>
-        public long getCompanyDataSizeBytes(string serverName, string databaseName)
+        public long getCompanyDataSizeBytes(string compCode, string dataFilePath)
         {
             if (isAccessProvider)
             {
-                string folder = ContextFactory.GetAccessCompanyFolder(GlobalVars.dataPath, databaseName);
+                string folder = string.IsNullOrEmpty(dataFilePath) ? ContextFactory.GetAccessCompanyFolder(GlobalVars.dataPath, compCode) : dataFilePath;
                 return Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length) : 0;
             }
-            return companyDatabaseNames(databaseName).Sum(sqlDataSizeBytes);
+            return companyDatabaseNames(compCode).Sum(sqlDataSizeBytes);
         }
 
         /// <summary>
@@ -492,18 +493,12 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// True when the company takes part in the voucher relay of the BusyMagic service (its settings
-        /// carry a BusyMagic element set to true).
+        /// True when the company was created by this program (its flag that storeNewCompany sets), not by another edition.
         /// </summary>
         public bool isBusyMagicCompany(string databaseName)
         {
             CompanyYears c = findCompany(databaseName);
-            if (c == null) return false;
-            string xml = withCompanyContext(c, isAccessProvider ? null : masterConnectionString("", ""), ctx => getConfigValue(ctx, RECTYPE_COMP_SETTINGS, 0));
-            if (string.IsNullOrWhiteSpace(xml)) return false;
-            XElement flag = XElement.Parse(xml).Elements().FirstOrDefault(e => e.Name.LocalName.IndexOf("BusyMagic", StringComparison.OrdinalIgnoreCase) >= 0);
-            string v = flag?.Value.Trim() ?? "";
-            return v == "1" || v.Equals("true", StringComparison.OrdinalIgnoreCase) || v.Equals("Y", StringComparison.OrdinalIgnoreCase);
+            return c != null && withCompanyContext(c, isAccessProvider ? null : masterConnectionString("", ""), ctx => getConfigValue(ctx, RECTYPE_COMP_FLAGS, FLAG_BUSYMAGIC)) == "1";
         }
 
         /// <summary>
@@ -856,8 +851,9 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// Moves the open company's year database from the old start year to the new one (renaming the
-        /// database on SQL Server, the year file on Access); the company is then opened in the new year.
+        /// Carries the open company's year database from the old start year to the new one, the old year staying: a new
+        /// year without a database gets a copy of the old year's (on SQL Server its backup restored under the new year's
+        /// name, in the server's backup folder; on Access a copy of the year file); the company is then opened in the new year.
         /// </summary>
         public bool runPostChangeFYMigration(int oldFYStartYear, int newFYStartYear, out string errorMessage)
         {
@@ -866,18 +862,18 @@ namespace Infrastructure.Repositories.EF
             string code = ContextFactory.compCode;
             try
             {
-                ContextFactory.SetThreadDbContext(null);
-                ContextFactory.DisposeContexts();
-                if (ContextFactory.isSqlDb)
+                if (!ContextFactory.FinancialYearAvailable(newFYStartYear))
                 {
-                    string oldName = ContextFactory.GetSqlDatabaseName(code, oldFYStartYear);
-                    execMaster("ALTER DATABASE " + quoteName(oldName) + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE");
-                    execMaster("ALTER DATABASE " + quoteName(oldName) + " MODIFY NAME = " + quoteName(ContextFactory.GetSqlDatabaseName(code, newFYStartYear)));
-                    execMaster("ALTER DATABASE " + quoteName(ContextFactory.GetSqlDatabaseName(code, newFYStartYear)) + " SET MULTI_USER");
-                }
-                else
-                {
-                    System.IO.File.Move(ContextFactory.GetAccessFilePath(code, oldFYStartYear), ContextFactory.GetAccessFilePath(code, newFYStartYear));
+                    ContextFactory.SetThreadDbContext(null);
+                    ContextFactory.DisposeContexts();
+                    if (ContextFactory.isSqlDb)
+                    {
+                        string bak = ContextFactory.GetSqlDatabaseName(code, newFYStartYear) + ".bak";
+                        execMaster("BACKUP DATABASE " + quoteName(ContextFactory.GetSqlDatabaseName(code, oldFYStartYear)) + " TO DISK = @p0 WITH COPY_ONLY, INIT", bak);
+                        new Common.CommonRepository().restoreSqlBackup(bak, code, newFYStartYear);
+                    }
+                    else
+                        File.Copy(ContextFactory.GetAccessFilePath(code, oldFYStartYear), ContextFactory.GetAccessFilePath(code, newFYStartYear));
                 }
                 refreshDbContextForFY(newFYStartYear);
                 return true;

@@ -134,6 +134,7 @@ namespace Infrastructure.Repositories.EF
                 { "compGUID", Guid.NewGuid().ToString().ToUpperInvariant() }, { "fyBeginningFrom", ddMMyyyy(begFy) }, { "curFY", ddMMyyyy(curFy) },
                 { "applicableGSTIndia", gst && country == 1 }
             });
+            setConfigValue(ctx, RECTYPE_COMP_FLAGS, FLAG_BUSYMAGIC, "1");
         }
 
         /// <summary>
