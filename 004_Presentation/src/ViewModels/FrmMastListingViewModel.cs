@@ -354,7 +354,7 @@ namespace Presentation.ViewModels
 
         // Maps the view's column binding paths (C1..C28) to the sort keys in MastListingService.
         // C1 is always the Name column. C2 sorts by "C1" for State, Country and TDS listings and by Alias otherwise.
-        // Unknown columns fall back to Name.
+        // The layout's status column sorts by Status. Unknown columns fall back to Name.
         private string mapBindingPathToSortColumn(string bindingPath)
         {
             switch (bindingPath)
@@ -364,12 +364,9 @@ namespace Presentation.ViewModels
                     return (_currentMasterType == 56
                         || _currentMasterType == 55
                         || _currentMasterType == 22) ? "C1" : "Alias";
-                // C7 and C24 both map to Status; other columns the service cannot sort by map to
-                // Name.
-                case "C7":  // legacy
-                case "C24": // Status for most masters
-                    return "Status";
-                default: return "Name";
+                // Other columns the service cannot sort by map to Name.
+                default:
+                    return _config?.ColumnHeaders?.Any(h => h.BindingPath == bindingPath && h.ColumnType == "Status") == true ? "Status" : "Name";
             }
         }
 

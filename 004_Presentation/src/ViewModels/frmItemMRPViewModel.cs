@@ -224,19 +224,19 @@ namespace Presentation.ViewModels
 
         /// <summary>
         /// Writes the parsed values back into the input object the caller passed in, so GetResult
-        /// returns that same instance with the changes applied.
+        /// returns that same instance with the changes applied; a locked value (CanChangeMrp,
+        /// CanChangeSalesPrice) stays as it came in.
         /// </summary>
         private void executeSave()
         {
             if (m_udtInput != null)
             {
-                m_udtInput.ItemMRP = ConvertHelper.string2Double(MRP, 0);
-                // SalesPriceReq is forced to true, so the sales price is always copied and the
-                // else branch never runs.
+                if (CanChangeMrp) m_udtInput.ItemMRP = ConvertHelper.string2Double(MRP, 0);
+                // SalesPriceReq is forced to true, so the else branch never runs.
                 m_udtInput.SalesPriceReq = true;
                 if (m_udtInput.SalesPriceReq)
                 {
-                    m_udtInput.SalePrice = ConvertHelper.string2Double(SalesPrice, 0);
+                    if (CanChangeSalesPrice) m_udtInput.SalePrice = ConvertHelper.string2Double(SalesPrice, 0);
                 }
                 else
                 {

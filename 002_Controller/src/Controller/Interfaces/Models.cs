@@ -45,6 +45,10 @@ namespace Controller.Interfaces
         public Dictionary<int, string> GstNumbers { get; set; }
         public Dictionary<int, string> PanNumbers { get; set; }
         public Dictionary<int, double> ClosingBalances { get; set; }
+        /// <summary>The items', accounts' and sale/purchase types' records as their screens saved them, keyed by master code.</summary>
+        public Dictionary<int, Controller.DTOs.ItemDTO> Items { get; set; }
+        public Dictionary<int, Controller.DTOs.AccountDTO> Accounts { get; set; }
+        public Dictionary<int, Controller.DTOs.STPTMastDTO> SalePurcTypes { get; set; }
     }
 
     /// <summary>

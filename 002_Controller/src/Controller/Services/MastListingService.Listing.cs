@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Interfaces;
 using Domain.Entities;
 
 namespace Controller.Services
@@ -23,22 +26,67 @@ namespace Controller.Services
         }
 
         /// <summary>
-        /// A master as a listing row: L1 its code, C1 name, C2 alias, C3 its group's name, C7 and C24 its status
-        /// ("Active" / "Deactive", the listing's status column), C17 its print name.
+        /// A master as a listing row, in the columns the listing layout of its type (004 Mast_ListingConfig) names:
+        /// L1 its code, C1 its name, C2 its alias (a state's or country's code), the group's name, and the status
+        /// ("Active" / "Deactive") in the type's status column. data is the page's IMastListingRepository.loadBulkLookupData:
+        /// group names, opening balances (a cost centre's, debit positive) and the items', accounts' and sale/purchase
+        /// types' saved records, whose details fill the other columns of those layouts. Amounts show with the company's decimals, blank when 0.
         /// </summary>
-        public static ReportRowsDTO toListingRow(Master1Entity m)
+        public static ReportRowsDTO toListingRow(Master1Entity m, MastListingBulkLookupData data)
         {
             string status = m.RecordStatus == MasterConstants.DEACTIVATE_MASTER ? "Deactive" : "Active";
-            return new ReportRowsDTO
+            string group = data.GroupNames.TryGetValue(m.Code, out string g) ? g : "";
+            var row = new ReportRowsDTO { L1 = m.Code, C1 = m.Name, C2 = m.Alias };
+            switch (m.MasterType)
             {
-                L1 = m.Code,
-                C1 = m.Name,
-                C2 = m.Alias,
-                C3 = m.ParentGroupCode.HasValue && m.ParentGroupCode.Value > 0 ? MasterHelper.masterCode2NameIfExist(m.ParentGroupCode.Value) : "",
-                C7 = status,
-                C17 = m.PrintName,
-                C24 = status,
-            };
+                case MasterConstants.ACC_MAST:
+                    data.Accounts.TryGetValue(m.Code, out AccountDTO a);
+                    AddressDTO ad = a?.Address ?? new AddressDTO();
+                    row.C3 = group; row.C4 = a?.TypeOfDealerGST; row.C5 = ad.GSTNo; row.C6 = amount(a?.OPBal ?? 0); row.C7 = status;
+                    row.C9 = ad.Email; row.C11 = ad.AccNo; row.C14 = ad.CountryName; row.C15 = amount(ad.Distance); row.C16 = ad.ITPAN;
+                    row.C17 = m.PrintName; row.C18 = ad.StateName; row.C19 = ad.Transport; row.C20 = a?.AccCatCol;
+                    row.C25 = days(a?.CreditDaysForSale ?? 0); row.C26 = days(a?.CreditDaysForPurc ?? 0); row.C27 = ad.DLNo; row.C28 = ad.DLNo2;
+                    break;
+                case MasterConstants.ITEM_MAST:
+                    ItemDTO i = data.Items.TryGetValue(m.Code, out ItemDTO saved) && saved != null ? saved : new ItemDTO();
+                    row.C3 = group; row.C4 = i.MainUnit ?? i.MainUnitName; row.C5 = amount(i.SalePrice); row.C6 = i.OPStockInMainUnit;
+                    row.C7 = i.TaxCategory; row.C8 = i.HSNCode; row.C11 = m.PrintName; row.C12 = i.CompoundPurcDisc; row.C13 = i.CompoundSalesDisc;
+                    row.C14 = amount(i.MinSalePrice); row.C15 = amount(i.MRP); row.C17 = amount(i.PurchasePrice); row.C18 = i.ItemCatCol;
+                    row.C19 = i.AltUnit ?? i.AltUnitName; row.C20 = i.ConFactor == 0 ? "" : i.ConFactor.ToString(CultureInfo.CurrentCulture);
+                    row.C22 = amount(i.SalesDiscount); row.C23 = amount(i.PurcDiscount); row.C24 = status;
+                    break;
+                case MasterConstants.AGRP_MAST: case MasterConstants.CCGRP_MAST: case MasterConstants.IGRP_MAST: case MasterConstants.MCGRP_MAST:
+                    row.C3 = group; row.C4 = (m.ParentGroupCode ?? 0) > 0 ? "No" : "Yes"; row.C5 = status;
+                    break;
+                case MasterConstants.UNIT_MAST:
+                    row.C3 = m.PrintName; row.C4 = m.Text1; row.C5 = m.Text3; row.C6 = m.Text2;   // UQC (GST), (e-way bill), (e-invoice)
+                    break;
+                case MasterConstants.CC_MAST:
+                    double bal = data.OpeningBalances.TryGetValue(m.Code, out double b) ? b : 0;
+                    row.C3 = group; row.C4 = bal > 0 ? amount(bal) : ""; row.C5 = bal < 0 ? amount(-bal) : "";
+                    break;
+                case MasterConstants.BS_MAST: row.C3 = status; break;
+                case MasterConstants.ST_MAST: case MasterConstants.PT_MAST:
+                    data.SalePurcTypes.TryGetValue(m.Code, out STPTMastDTO t);
+                    row.C2 = t == null ? "" : t.Type == 1 ? "Inter-State" : "Local"; row.C3 = status;   // Type 1: the central (inter-state) region
+                    break;
+                case MasterConstants.MC_MAST: row.C3 = group; row.C4 = status; break;
+                case MasterConstants.BROKER_MAST: row.C6 = status; break;
+            }
+            return row;
+        }
+
+        private static string amount(double value) => value == 0 ? "" : ConvertHelper.double2String(value, "N" + CompSettings.CurDecimal);
+
+        private static string days(int value) => value == 0 ? "" : value.ToString(CultureInfo.CurrentCulture);
+
+        /// <summary>The masters as listing rows (toListingRow), with the page's names, balances and saved records looked up at once.</summary>
+        private List<ReportRowsDTO> toListingRows(int masterType, List<Master1Entity> masters)
+        {
+            var rateIN = new Dictionary<long, double?>();
+            var vchType = new Dictionary<long, int?>();
+            MastListingBulkLookupData data = Repo.loadBulkLookupData(masters, masterType, ref rateIN, ref vchType);
+            return masters.Select(m => toListingRow(m, data)).ToList();
         }
 
         /// <summary>
@@ -48,11 +96,8 @@ namespace Controller.Services
         public List<ReportRowsDTO> getAllMastList(int masterType, string searchTerm, string statusFilter, int? groupCode,
             List<int> excludingGroups, string sortColumn, bool ascending, long? mastSeriesGrpCode)
         {
-            var rows = new List<ReportRowsDTO>();
-            foreach (Master1Entity m in Repo.getMastListPaged(masterType, 0, 0, searchTerm, statusFilter, groupCode, excludingGroups,
-                sortColumn, ascending, mastSeriesGrpCode))
-                rows.Add(toListingRow(m));
-            return rows;
+            return toListingRows(masterType, Repo.getMastListPaged(masterType, 0, 0, searchTerm, statusFilter, groupCode, excludingGroups,
+                sortColumn, ascending, mastSeriesGrpCode));
         }
         /// <summary>
         /// One page of the master listing (FrmMastListing) as rows (see toListingRow), with the number of masters
@@ -63,10 +108,8 @@ namespace Controller.Services
         public (List<ReportRowsDTO> rows, int totalCount, int activeCount, int inactiveCount) getMastListPage(int masterType, int offset, int limit,
             string searchTerm, string statusFilter, int? groupCode, List<int> excludingGroups, string sortColumn, bool ascending, long? mastSeriesGrpCode)
         {
-            var rows = new List<ReportRowsDTO>();
-            foreach (Master1Entity m in Repo.getMastListPaged(masterType, offset, limit, searchTerm, statusFilter, groupCode, excludingGroups,
-                sortColumn, ascending, mastSeriesGrpCode))
-                rows.Add(toListingRow(m));
+            var rows = toListingRows(masterType, Repo.getMastListPaged(masterType, offset, limit, searchTerm, statusFilter, groupCode, excludingGroups,
+                sortColumn, ascending, mastSeriesGrpCode));
             int total = Repo.getMastListCount(masterType, searchTerm, statusFilter, groupCode, excludingGroups, out int all, out int active, mastSeriesGrpCode);
             return (rows, total, active, all - active);
         }

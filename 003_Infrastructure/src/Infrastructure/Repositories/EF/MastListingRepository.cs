@@ -95,8 +95,13 @@ namespace Infrastructure.Repositories.EF
             return masters;
         }
 
+        /// <summary>
+        /// "Status" (the listing's status column) orders active masters before deactivated ones.
+        /// </summary>
         private static IEnumerable<Master1Entity> sorted(IEnumerable<Master1Entity> masters, string sortColumn, bool ascending)
         {
+            if (string.Equals(sortColumn?.Trim(), "Status", StringComparison.OrdinalIgnoreCase))
+                return ascending ? masters.OrderBy(isInactive).ThenBy(m => m.Code) : masters.OrderByDescending(isInactive).ThenByDescending(m => m.Code);
             var prop = typeof(Master1Entity).GetProperty(string.IsNullOrWhiteSpace(sortColumn) ? "Name" : sortColumn.Trim(),
                 System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase)
                 ?? typeof(Master1Entity).GetProperty("Name");
@@ -173,9 +178,12 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Names and address details the listing shows beside the masters: group (parent) names,
-        /// aliases, print names, address rows with their GSTIN and state and country names. The
-        /// balances, units, categories and stations are not looked up here; rateIN and vchType are
-        /// left as passed.
+        /// aliases, print names, address rows with their GSTIN and state and country names, opening
+        /// balances (Amount1 of the master's Folio1 row), and the items', accounts' and sale/purchase types'
+        /// records as their screens saved them (ItemRepository.RECTYPE_ITEM_XML, AccountRepository.RECTYPE_ACCOUNT_DTO,
+        /// STPTMastRepository.RECTYPE_STPT_DTO).
+        /// The units, categories and stations are read from those records, not looked up here;
+        /// rateIN and vchType are left as passed.
         /// </summary>
         public MastListingBulkLookupData loadBulkLookupData(List<Master1Entity> masters, int maValuesType, ref Dictionary<long, double?> rateIN, ref Dictionary<long, int?> vchType)
         {
@@ -185,9 +193,21 @@ namespace Infrastructure.Repositories.EF
                 OpeningBalances = new Dictionary<int, double>(), AddressInfos = new Dictionary<int, MasterAddressInfoEntity>(),
                 StateNames = new Dictionary<string, string>(), CountryNames = new Dictionary<string, string>(), UnitNames = new Dictionary<int, string>(),
                 ParentNames = new Dictionary<int, string>(), CategoryNames = new Dictionary<int, string>(), StationNames = new Dictionary<int, string>(),
-                GstNumbers = new Dictionary<int, string>(), PanNumbers = new Dictionary<int, string>(), ClosingBalances = new Dictionary<int, double>()
+                GstNumbers = new Dictionary<int, string>(), PanNumbers = new Dictionary<int, string>(), ClosingBalances = new Dictionary<int, double>(),
+                Items = new Dictionary<int, ItemDTO>(), Accounts = new Dictionary<int, AccountDTO>(), SalePurcTypes = new Dictionary<int, STPTMastDTO>()
             };
             if (masters == null || masters.Count == 0) return data;
+            var codes = masters.Select(m => m.Code).ToList();
+            foreach (var f in oDbcontext.Folio1Set.Where(f => codes.Contains(f.Number)).ToList())
+                if (f.Amount1.HasValue) data.OpeningBalances[f.Number] = f.Amount1.Value;
+            var recTypes = new[] { ItemRepository.RECTYPE_ITEM_XML, AccountRepository.RECTYPE_ACCOUNT_DTO, STPTMastRepository.RECTYPE_STPT_DTO };
+            foreach (var c in oDbcontext.ConfigSet.Where(c => recTypes.Contains(c.RecType) && codes.Contains(c.Code)).ToList())
+            {
+                if (string.IsNullOrEmpty(c.Value)) continue;
+                if (c.RecType == ItemRepository.RECTYPE_ITEM_XML) data.Items[c.Code] = MasterServiceRepository.itemDtoOf(c.Value);
+                else if (c.RecType == AccountRepository.RECTYPE_ACCOUNT_DTO) data.Accounts[c.Code] = JsonConvert.DeserializeObject<AccountDTO>(c.Value);
+                else data.SalePurcTypes[c.Code] = JsonConvert.DeserializeObject<STPTMastDTO>(c.Value);
+            }
             var parentCodes = masters.Where(m => m.ParentGroupCode.HasValue).Select(m => m.ParentGroupCode.Value).Distinct().ToList();
             var parents = oDbcontext.Master1Set.Where(m => parentCodes.Contains(m.Code)).ToList().ToDictionary(m => m.Code, m => m.Name);
             var keys = masters.Select(m => m.Code.ToString()).ToList();

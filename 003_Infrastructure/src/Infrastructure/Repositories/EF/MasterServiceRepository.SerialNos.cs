@@ -27,7 +27,7 @@ public partial class MasterServiceRepository
         => oDbcontext.ConfigSet.Where(c => c.RecType == ItemRepository.RECTYPE_ITEM_XML).ToList()
             .Select(c => (c.Code, itemDtoOf(c.Value))).Where(x => x.Item2 != null).ToList();
 
-    private static ItemDTO itemDtoOf(string xml)
+    internal static ItemDTO itemDtoOf(string xml)
     {
         if (string.IsNullOrWhiteSpace(xml)) return null;
         string json = XElement.Parse(xml).Element("Dto")?.Value;
