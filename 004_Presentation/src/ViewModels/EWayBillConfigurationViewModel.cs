@@ -251,8 +251,10 @@ namespace Presentation.ViewModels
             };
         }
 
+        /// <summary>Opened straight from the menu: the e-way bill settings the company keeps (FormType starts as EWayBill).</summary>
         private void LoadDataFromCompSettings()
         {
+            LoadFormTypeSpecificData();
         }
 
         public void LoadFormTypeSpecificData()
