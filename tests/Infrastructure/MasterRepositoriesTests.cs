@@ -201,17 +201,15 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
-        public void BranchAlias_FollowsFormatAndIsUnique()
+        public void BranchAlias_NotAnotherBranchs()
         {
             var db = new InMemoryMasterDbContext();
             var repo = new BranchRepository(db);
-            string msg = "", no = "";
+            string msg = "", err = "";
             Assert.True(repo.createBranch("{\"Name\":\"Pune\",\"Alias\":\"BR001\"}", ref msg));
-            Assert.True(repo.validBranchAlias("BR###", "br002", ref no));
-            Assert.Equal("002", no);
-            Assert.False(repo.validBranchAlias("BR###", "BR001", ref no));
-            Assert.False(repo.validBranchAlias("BR###", "BRX02", ref no));
-            Assert.False(repo.validBranchAlias("BR###", "BR02", ref no));
+            Assert.True(repo.validBranchAlias("Pune", "br001", ref err));
+            Assert.False(repo.validBranchAlias("Nagpur", "BR001", ref err));
+            Assert.Equal("Alias 'BR001' already exists.", err);
             Assert.True(repo.deleteBranch(1001));
             Assert.Empty(repo.getBranchList());
         }

@@ -63,6 +63,7 @@ namespace Presentation.ViewModels
         private DateTime _vchDate;
         private int _vchType;
         private string _vchNo;
+        private string _portCode;
 
         private readonly IInvoiceRepository _repository;
         private readonly IGSTRepository _gstRepository;
@@ -330,7 +331,8 @@ namespace Presentation.ViewModels
             PINCode = pinCode;
 
 
-            EWayBillNo = vchOtherInfo.Form31No;
+            EWayBillNo = vchOtherInfo.EWayBillNo;
+            _portCode = vchOtherInfo.PortCode;
             // With no e-way bill number the date is blanked. With a number but a zero date, the
             // voucher date is shown.
             if (String.IsNullOrWhiteSpace(EWayBillNo)) EWayBillDate = "";
@@ -413,7 +415,7 @@ namespace Presentation.ViewModels
 
             // The local save always happens first. The cloud sync steps that follow cannot undo
             // it, and their exceptions are caught and logged.
-            _gstRepository.saveVchOtherInfo(_vchCode, Transporter, GRNo, grDate, mode, d, VehicleNo, Station, PINCode, EWayBillNo, rwnDate, false, false);
+            _gstRepository.saveVchOtherInfo(_vchCode, Transporter, GRNo, grDate, mode, d, VehicleNo, Station, EWayBillNo, _portCode, rwnDate, false, false, PINCode ?? "");
 
             _repository.AddToHelp2(0, 11, Transporter);
 

@@ -31,6 +31,6 @@ namespace Controller.Interfaces
         bool deleteBranch(long lngBranchCode);
 
         /// <summary> Checks if a branch alias is valid or needs changes. </summary>
-        bool validBranchAlias(string aliasFormat, string newAlias, ref string aliasNo);
+        bool validBranchAlias(string branchName, string newAlias, ref string errorMessage);
     }
 }

@@ -27,9 +27,10 @@ public interface IGSTRepository
 
 	/// <summary>
 	/// The GR date and the e-way bill date are plain DateTime values, so callers must pass a value
-	/// even when none applies. The isCombined and generatedByIrn flags default to false.
+	/// even when none applies. The isCombined and generatedByIrn flags default to false; a null pinCode
+	/// keeps the PIN stored.
 	/// </summary>
-	void saveVchOtherInfo(long vchCode, string transport, string grNo, DateTime grDate, int transportMode, double distance, string vehicleNo, string station, string eWayBillNo, string portCode, DateTime eWayBillDate, bool isCombined = false, bool generatedByIrn = false);
+	void saveVchOtherInfo(long vchCode, string transport, string grNo, DateTime grDate, int transportMode, double distance, string vehicleNo, string station, string eWayBillNo, string portCode, DateTime eWayBillDate, bool isCombined = false, bool generatedByIrn = false, string pinCode = null);
 
 	/// <summary>
 	/// Stores the supplier bill number and bill date against a purchase voucher.

@@ -20,6 +20,6 @@ namespace Controller.Services
 
         public List<Master1Entity> getBranchList() => _repository.getBranchList();
         public bool deleteBranch(long lngBranchCode) => _repository.deleteBranch(lngBranchCode);
-        public bool validBranchAlias(string aliasFormat, string newAlias, ref string aliasNo) => _repository.validBranchAlias(aliasFormat, newAlias, ref aliasNo);
+        public bool validBranchAlias(string branchName, string newAlias, ref string errorMessage) => _repository.validBranchAlias(branchName, newAlias, ref errorMessage);
     }
 }

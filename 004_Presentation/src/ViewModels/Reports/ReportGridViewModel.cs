@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -103,8 +104,36 @@ namespace Presentation.ViewModels.Reports
         /// <summary>Per row (same index as FullData's rows) the on-enter info of the report class.</summary>
         public List<SROnEnterInfoDTO> OnEnterData { get; private set; }
         public DataTable FullData { get { return m_FullData; } }
-        public DataView ReportData { get { return m_ReportData; } private set { m_ReportData = value; OnPropertyChanged(); OnPropertyChanged(nameof(RecordCount)); } }
+        public DataView ReportData { get { return m_ReportData; } private set { m_ReportData = value; OnPropertyChanged(); OnPropertyChanged(nameof(RecordCount)); OnPropertyChanged(nameof(TotalsText)); } }
         public int RecordCount { get { return m_ReportData?.Count ?? 0; } }
+
+        /// <summary>
+        /// The totals row the grid, its CSV and its PDF end with: for each shown column (its data column name), the
+        /// sum over the rows shown of a column whose definition has ShowTotal, else "" ("Total" in the first column);
+        /// null when none of them is totalled.
+        /// </summary>
+        public string[] TotalRow(IList<string> columnNames) => TotalRow(m_ReportData, ColumnDefinitions, columnNames);
+
+        public static string[] TotalRow(DataView rows, IEnumerable<ReportColumnDefinition> definitions, IList<string> columnNames)
+        {
+            var totalled = new HashSet<string>(definitions.Where(d => d.ShowTotal && rows != null && rows.Table.Columns.Contains(d.ColumnName)).Select(d => d.ColumnName));
+            if (!columnNames.Any(totalled.Contains)) return null;
+            return columnNames.Select((name, i) => totalled.Contains(name)
+                ? rows.Cast<DataRowView>().Sum(r => double.TryParse(Convert.ToString(r[name]), out double v) ? v : 0).ToString()
+                : i == 0 ? "Total" : "").ToArray();
+        }
+
+        /// <summary>The totals of the columns marked ShowTotal, shown under the grid ("Amount: 350").</summary>
+        public string TotalsText
+        {
+            get
+            {
+                var names = ColumnDefinitions.Select(d => d.ColumnName).ToList();
+                string[] totals = TotalRow(names);
+                if (totals == null) return "";
+                return string.Join("   ", ColumnDefinitions.Select((d, i) => d.ShowTotal && totals[i] != "" ? (d.Header ?? d.ColumnName) + ": " + totals[i] : null).Where(t => t != null));
+            }
+        }
         public object SelectedItem { get; set; }
         public IList SelectedItems { get; set; }
         public bool DataSuppliedByCaller { get; set; }
@@ -316,6 +345,7 @@ namespace Presentation.ViewModels.Reports
         {
             OnPropertyChanged(nameof(ReportData));
             OnPropertyChanged(nameof(RecordCount));
+            OnPropertyChanged(nameof(TotalsText));
         }
 
         /// <summary>Drops the rows when the grid's page leaves the navigation history.</summary>

@@ -140,6 +140,10 @@ namespace Presentation.Views.Reports
                         writer.WriteLine(string.Join(",", rowValues));
                     }
                 }
+
+                // Totals row of the columns marked ShowTotal
+                string[] totals = _viewModel.TotalRow(visibleColumns.Select(columnName).ToList());
+                if (totals != null) writer.WriteLine(string.Join(",", totals.Select(t => t.Contains(",") ? "\"" + t + "\"" : t)));
             }
         }
 

@@ -227,6 +227,9 @@ namespace Presentation.Views.Reports
             return ReportDataGrid.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).ToList();
         }
 
+        /// <summary>The data column a grid column shows ("" for one bound to none).</summary>
+        private static string columnName(DataGridColumn col) => ((col as DataGridBoundColumn)?.Binding as Binding)?.Path?.Path?.Trim('[', ']') ?? "";
+
         private static string cellText(DataRowView row, DataGridColumn col)
         {
             var bound = col as DataGridBoundColumn;
@@ -259,7 +262,7 @@ namespace Presentation.Views.Reports
 
         /// <summary>
         /// Writes the shown rows as a PDF table (landscape A4): the title lines, then a header row on
-        /// every page and one row per grid row, columns scaled to the page width.
+        /// every page and one row per grid row, then the totals row (TotalRow) in bold, columns scaled to the page width.
         /// </summary>
         private void writePdf(string filePath)
         {
@@ -281,6 +284,7 @@ namespace Presentation.Views.Reports
             };
             p.colAlignments = cols.Select(c => XStringFormats.TopLeft).ToArray();
             var rows = ReportDataGrid.Items.OfType<DataRowView>().ToList();
+            string[] totals = _viewModel?.TotalRow(cols.Select(columnName).ToList());
             int rowIdx = 0;
             do
             {
@@ -309,8 +313,14 @@ namespace Presentation.Views.Reports
                             p.colAlignments, null, 14, false, ref p);
                         rowIdx++;
                     }
+                    if (rowIdx == rows.Count && totals != null && p.yPosition < page.Height.Point - 40)
+                    {
+                        DrawPdfRow(totals, Enumerable.Repeat(p.dataBoldFont, cols.Count).ToArray(), Enumerable.Repeat(3.0, cols.Count).ToArray(),
+                            p.colAlignments, null, 14, false, ref p);
+                        totals = null;
+                    }
                 }
-            } while (rowIdx < rows.Count);
+            } while (rowIdx < rows.Count || totals != null);
             doc.Save(filePath);
         }
 

@@ -28,15 +28,36 @@ namespace Infrastructure.Repositories.EF
 		private static short branchType => Controller.Constants.MasterConstants.BRANCH_MAST;
 
 		/// <summary>
-		/// items is the JSON of the new branch's Master1Entity record.
+		/// The whole branch (the BranchDTO its screen fills, handed under "Branch" in the record's JSON),
+		/// kept as a Config row: Code = the branch code, Value = its JSON.
+		/// </summary>
+		public const short RECTYPE_BRANCH_DTO = 198;
+
+		/// <summary>
+		/// items is the JSON of the new branch's Master1Entity record, with the whole branch under "Branch".
 		/// </summary>
 		public bool createBranch(string items, ref string msg)
 		{
 			lock (syncLock)
 			{
 				var record = string.IsNullOrWhiteSpace(items) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(items);
-				return ShortMasterStore.Create(oDbcontext, branchType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items)) != null;
+				var branch = ShortMasterStore.Create(oDbcontext, branchType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items));
+				if (branch != null) keepDetails(branch.Code, items);
+				return branch != null;
 			}
+		}
+
+		/// <summary>
+		/// Keeps the "Branch" part of the record's JSON, when it has one, in the branch's Config row.
+		/// </summary>
+		private void keepDetails(int code, string json)
+		{
+			var details = Newtonsoft.Json.Linq.JObject.Parse(json)["Branch"];
+			if (details == null || details.Type == Newtonsoft.Json.Linq.JTokenType.Null) return;
+			var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_BRANCH_DTO && c.Code == code);
+			if (row == null) oDbcontext.ConfigSet.Add(row = new ConfigEntity { RecType = RECTYPE_BRANCH_DTO, Code = code });
+			row.Value = details.ToString(Newtonsoft.Json.Formatting.None);
+			oDbcontext.SaveChanges();
 		}
 
 		/// <summary>
@@ -70,6 +91,7 @@ namespace Infrastructure.Repositories.EF
 				if (record.AddressInfo != null) applyAddress(branch.Code, record.AddressInfo);
 				branch.ModifiedOn = DateTime.Now;
 				oDbcontext.SaveChanges();
+				keepDetails(branch.Code, filldata);
 				return true;
 			}
 		}
@@ -98,7 +120,8 @@ namespace Infrastructure.Repositories.EF
 		}
 
 		/// <summary>
-		/// The branch's Master1 record as JSON, with its address row in AddressInfo.
+		/// The branch's Master1 record as JSON, with its address row in AddressInfo and the whole branch
+		/// kept with it under "Branch".
 		/// </summary>
 		public string getBranchByName(string strName)
 		{
@@ -108,7 +131,10 @@ namespace Infrastructure.Repositories.EF
 				if (branch == null) return null;
 				string key = branch.Code.ToString();
 				branch.AddressInfo = oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == key).OrderBy(a => a.ID).FirstOrDefault();
-				return ShortMasterStore.ToJson(branch);
+				var json = Newtonsoft.Json.Linq.JObject.Parse(ShortMasterStore.ToJson(branch));
+				string details = oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_BRANCH_DTO && c.Code == branch.Code).Select(c => c.Value).FirstOrDefault();
+				if (!string.IsNullOrEmpty(details)) json["Branch"] = Newtonsoft.Json.Linq.JToken.Parse(details);
+				return json.ToString(Newtonsoft.Json.Formatting.None);
 			}
 		}
 
@@ -137,30 +163,21 @@ namespace Infrastructure.Repositories.EF
 		}
 
 		/// <summary>
-		/// newAlias must follow aliasFormat, where each '#' stands for a digit and every other
-		/// character for itself, and must not be another branch's alias; aliasNo gets its digits.
+		/// The branch branchName (the branch master's screen hands its name) may take newAlias unless
+		/// another branch already has it as its alias; errorMessage then says so.
 		/// </summary>
-		public bool validBranchAlias(string aliasFormat, string newAlias, ref string aliasNo)
+		public bool validBranchAlias(string branchName, string newAlias, ref string errorMessage)
 		{
 			lock (syncLock)
 			{
-				string format = (aliasFormat ?? string.Empty).Trim();
 				string alias = (newAlias ?? string.Empty).Trim();
-				if (alias.Length == 0 || alias.Length != format.Length) return false;
-				var digits = new System.Text.StringBuilder();
-				for (int i = 0; i < format.Length; i++)
-				{
-					if (format[i] == '#')
-					{
-						if (!char.IsDigit(alias[i])) return false;
-						digits.Append(alias[i]);
-					}
-					else if (char.ToUpperInvariant(format[i]) != char.ToUpperInvariant(alias[i])) return false;
-				}
+				var self = ShortMasterStore.FindByName(oDbcontext, branchType, branchName);
 				string key = alias.ToUpperInvariant();
-				if (oDbcontext.Master1Set.Where(m => m.MasterType == branchType).ToList().Any(m => (m.Alias ?? string.Empty).Trim().ToUpperInvariant() == key))
+				if (oDbcontext.Master1Set.Where(m => m.MasterType == branchType).ToList().Any(m => m != self && (m.Alias ?? string.Empty).Trim().ToUpperInvariant() == key))
+				{
+					errorMessage = "Alias '" + alias + "' already exists.";
 					return false;
-				aliasNo = digits.ToString();
+				}
 				return true;
 			}
 		}

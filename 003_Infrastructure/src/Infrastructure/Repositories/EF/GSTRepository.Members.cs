@@ -70,7 +70,7 @@ namespace Infrastructure.Repositories.EF
             upsert(RECTYPE_VCH_OTHER_INFO, (int)vchCode, JsonConvert.SerializeObject(dto));
         }
 
-        public void saveVchOtherInfo(long vchCode, string transport, string grNo, DateTime grDate, int transportMode, double distance, string vehicleNo, string station, string eWayBillNo, string portCode, DateTime eWayBillDate, bool isCombined = false, bool generatedByIrn = false)
+        public void saveVchOtherInfo(long vchCode, string transport, string grNo, DateTime grDate, int transportMode, double distance, string vehicleNo, string station, string eWayBillNo, string portCode, DateTime eWayBillDate, bool isCombined = false, bool generatedByIrn = false, string pinCode = null)
             => saveOtherInfo(vchCode, d =>
             {
                 d.Transport = transport;
@@ -85,6 +85,7 @@ namespace Infrastructure.Repositories.EF
                 d.PortCode = portCode;
                 d.EWayBillDate = eWayBillDate;
                 d.CombinedEwayBillEInvoice = isCombined;
+                if (pinCode != null) d.PINCode = pinCode;
             });
 
         public void savePurcBillDet(long vchCode, string billNo, DateTime billDate)

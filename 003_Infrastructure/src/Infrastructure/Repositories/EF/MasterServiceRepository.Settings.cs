@@ -43,17 +43,18 @@ public partial class MasterServiceRepository
     private void setFlag(int code, bool value) => setSetting(RECTYPE_MASTER_SERVICE_SETTINGS, code, value ? "1" : "0");
 
     /// <summary>
-    /// The saved grid limits, read once per process (the static _maxElmtInGridDTO under _syncRoot);
-    /// a blank DTO when none is saved.
+    /// The saved grid limits, read once per company database (the static _maxElmtInGridDTO under
+    /// _syncRoot, read anew when another company is open); a blank DTO when none is saved.
     /// </summary>
     public MaxElmtInGridDTO getMaxElmtInGrid()
     {
         lock (_syncRoot)
         {
-            if (_maxElmtInGridDTO == null)
+            if (_maxElmtInGridDTO == null || _maxElmtInGridOf != oDbcontext)
             {
                 string json = setting(RECTYPE_MASTER_SERVICE_SETTINGS, SETTING_MAX_ELMT_IN_GRID);
                 _maxElmtInGridDTO = (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<MaxElmtInGridDTO>(json)) ?? new MaxElmtInGridDTO();
+                _maxElmtInGridOf = oDbcontext;
             }
             return _maxElmtInGridDTO;
         }
@@ -66,6 +67,7 @@ public partial class MasterServiceRepository
         {
             setSetting(RECTYPE_MASTER_SERVICE_SETTINGS, SETTING_MAX_ELMT_IN_GRID, JsonConvert.SerializeObject(config));
             _maxElmtInGridDTO = config;
+            _maxElmtInGridOf = oDbcontext;
         }
         return true;
     }

@@ -30,6 +30,10 @@ public partial class MasterServiceRepository : IMasterServiceRepository
     /// This value is static and shared by all instances. It stays null until first assigned.
     /// </summary>
     private static MaxElmtInGridDTO _maxElmtInGridDTO;
+    /// <summary>
+    /// The company database _maxElmtInGridDTO was read from or saved to; another company's reads it anew.
+    /// </summary>
+    private static IMasterDbContext _maxElmtInGridOf;
 
     #endregion Private Fields
 
