@@ -23,8 +23,8 @@ namespace Tests.AccVch
         public void AutoNumberFollowsTheLastNumberOfTheSeriesWithPrefixPaddingAndSuffix()
         {
             var db = new InMemoryMasterDbContext();
-            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 19, VchSeriesCode = 5, Date = new DateTime(2025, 4, 2), VchNo = "P/007" });
-            db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 19, VchSeriesCode = 5, Date = new DateTime(2025, 4, 3), VchNo = "P/012" });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 19, VchSeriesCode = 5, Date = new DateTime(2025, 4, 2), VchNo = "P/007", AutoVchNo = 7 });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 19, VchSeriesCode = 5, Date = new DateTime(2025, 4, 3), VchNo = "P/012", AutoVchNo = 12 });
             bool had = ServiceRegistry.IsRegistered<IVoucherNumberingRepository>();
             var old = had ? ServiceRegistry.Resolve<IVoucherNumberingRepository>() : null;
             var repo = new VoucherNumberingRepository(db);

@@ -47,8 +47,8 @@ namespace Tests.Infrastructure
             db.Tran2Set.Add(new Tran2Entity { VchCode = 3, RecType = 1, MasterCode1 = 40, Value1 = 50, Date = new DateTime(2025, 4, 7) });
             var repo = new InvoiceRepository(db);
 
-            Assert.Equal(900, repo.getAccountBalance(40, new DateTime(2025, 4, 6)));
-            Assert.Equal(1200, repo.getAccountBalance(40, new DateTime(2025, 4, 6), 1));
+            Assert.Equal(1100, repo.getAccountBalance(40, new DateTime(2025, 4, 6)));
+            Assert.Equal(800, repo.getAccountBalance(40, new DateTime(2025, 4, 6), 1));
         }
 
         [Fact]

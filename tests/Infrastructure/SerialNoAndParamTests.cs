@@ -172,10 +172,10 @@ namespace Tests.Infrastructure
             db.Tran2Set.Add(new Tran2Entity { VchCode = 3, VchSeriesCode = 51, RecType = VoucherConstants.T2_ACC_DATA_UNAPPROVED, MasterCode1 = 40, Value1 = -20, Date = Apr1 });
             var repo = new MasterServiceRepository(db);
 
-            Assert.Equal(-300, repo.getAccClosingBalForBranchTransBal(40, Apr1, false, 0, new List<int> { 7 }));
-            Assert.Equal(-320, repo.getSubAccClosingBalForBranchTransBal(40, Apr1, true, new List<int> { 7 }));
+            Assert.Equal(300, repo.getAccClosingBalForBranchTransBal(40, Apr1, false, 0, new List<int> { 7 }));
+            Assert.Equal(320, repo.getSubAccClosingBalForBranchTransBal(40, Apr1, true, new List<int> { 7 }));
             Assert.Equal(0, repo.getAccClosingBalForBranchTransBal(40, Apr1, false, 1, new List<int> { 7 }));
-            Assert.Equal(650, repo.getAccClosingBalForBranchTransBal(40, Apr1, false, 0, new List<int> { 0 }));
+            Assert.Equal(1350, repo.getAccClosingBalForBranchTransBal(40, Apr1, false, 0, new List<int> { 0 }));
         }
     }
 

@@ -12,10 +12,10 @@ namespace Tests.Infrastructure
         private static InMemoryMasterDbContext withVouchers()
         {
             var db = new InMemoryMasterDbContext();
-            db.Tran1Set.Add(new Tran1Entity { VchCode = 3, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 4, 2), VchNo = "S/7" });
-            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 4, 3), VchNo = "S/12" });
-            db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 5, 1), VchNo = "S/30" });
-            db.Tran1Set.Add(new Tran1Entity { VchCode = 4, VchType = 9, VchSeriesCode = 6, Date = new DateTime(2025, 4, 1), VchNo = "99" });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 3, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 4, 2), VchNo = "S/7", AutoVchNo = 7 });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 4, 3), VchNo = "S/12", AutoVchNo = 12 });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 9, VchSeriesCode = 5, Date = new DateTime(2025, 5, 1), VchNo = "S/30", AutoVchNo = 30 });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 4, VchType = 9, VchSeriesCode = 6, Date = new DateTime(2025, 4, 1), VchNo = "99", AutoVchNo = 99 });
             return db;
         }
 
@@ -42,7 +42,8 @@ namespace Tests.Infrastructure
 
             Assert.True(repo.renumVchNos(5, new DateTime(2025, 4, 1), new DateTime(2025, 4, 30), 0, 9, null, "S/", true, 3, "", false, 0, 0, null, false));
             Assert.Equal("S/001", db.Tran1Set.Single(t => t.VchCode == 3).VchNo);
-            Assert.Equal("S/002", db.Tran1Set.Single(t => t.VchCode == 1).VchNo);
+            // Renumbered daily, each day's vouchers start again.
+            Assert.Equal(("S/001", 1), (db.Tran1Set.Single(t => t.VchCode == 1).VchNo, db.Tran1Set.Single(t => t.VchCode == 1).AutoVchNo));
             Assert.Equal("S/30", db.Tran1Set.Single(t => t.VchCode == 2).VchNo);
             Assert.Equal("99", db.Tran1Set.Single(t => t.VchCode == 4).VchNo);
         }

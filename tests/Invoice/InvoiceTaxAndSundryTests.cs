@@ -76,7 +76,7 @@ namespace Tests.Invoice
             var open = saved(vm);
             // The items with their tax, the freight added, the discount taken off.
             Assert.Equal(600, new InvoiceService().getInvoiceByCode(vm.VchCode, 9).NetAmt);
-            Assert.Equal(600, new InvoiceService().getAccountBalance(11, day));
+            Assert.Equal(-600, new InvoiceService().getAccountBalance(11, day));
 
             var freight = open.BillSundries.First();
             Assert.Equal(("Freight", 2.0, 11.8, false), (freight.BSName, freight.Percent, freight.Amount, freight.AmtOverridden));
@@ -103,7 +103,7 @@ namespace Tests.Invoice
             var open = saved(vm);
             (double, double, double, double, double, double) posted()
             {
-                double bal(int acc) => new InvoiceService().getAccountBalance(acc, day);
+                double bal(int acc) => -new InvoiceService().getAccountBalance(acc, day); // debit positive
                 return (bal(11), bal(12), bal(13), bal(14), bal(15), bal(11) + bal(12) + bal(13) + bal(14) + bal(15));
             }
             Assert.Equal((600.0, -500.0, -45.0, -45.0, -10.0, 0.0), posted());

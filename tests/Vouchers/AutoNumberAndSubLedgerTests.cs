@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Controller.DTOs;
+using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Services;
 using Infrastructure.Repositories.EF;
@@ -10,7 +11,8 @@ namespace Tests.Vouchers
 {
     /// <summary>
     /// Journals saved through InvoiceService as CreateAccVchDoubleEntryViewModel saves them: the number an
-    /// automatic series gives a voucher left blank, and the sub-ledger split of an account line kept and reopened.
+    /// automatic series gives a voucher left blank or the screen numbered, the series renumbered as its numbering
+    /// screen saves it, and the sub-ledger split of an account line kept and reopened.
     /// </summary>
     [Collection("ContextFactory")]
     public class AutoNumberAndSubLedgerTests : VoucherTestData
@@ -26,11 +28,12 @@ namespace Tests.Vouchers
             db.master(12, 2, "Ravi Traders");
             db.master(13, 2, "Mohan Stores");
             db.master(60, 21, "Main", option1: 16);
+            db.master(61, 21, "Dated", option1: 16);
         }
 
-        private static InvoiceDTO journal(DateTime date, double amount = 300)
+        private static InvoiceDTO journal(DateTime date, double amount = 300, string series = "Main")
         {
-            var dto = new InvoiceDTO { VchType = 16, VchSeriesName = "Main", Date = date };
+            var dto = new InvoiceDTO { VchType = 16, VchSeriesName = series, Date = date };
             dto.AccEntries.Add(new AccDetail { SrNo = 1, AccountName = "Sundry Debtors", AmtMainCur = amount, AmountType = 1 });
             dto.AccEntries.Add(new AccDetail { SrNo = 2, AccountName = "Cash", AmtMainCur = amount, AmountType = 2 });
             return dto;
@@ -38,10 +41,50 @@ namespace Tests.Vouchers
 
         private string numberOf(long vchCode) => service.getInvoiceByCode(vchCode, 16).VchNo;
 
-        private void automatic(int reNumFrequency = 0)
+        private VoucherNumberingDTO automatic(int reNumFrequency = 0, Action<VoucherNumberingDTO> set = null)
         {
             string err = "";
-            Assert.True(new VoucherNumberingRepository(db).modify(new VoucherNumberingDTO { VSCode = 60, NumberingType = (int)enuNumType.Automatic, StartingNo = 1, ReNumFrequency = reNumFrequency }, ref err), err);
+            var numbering = new VoucherNumberingDTO { VSCode = 60, NumberingType = (int)enuNumType.Automatic, StartingNo = 1, ReNumFrequency = reNumFrequency };
+            set?.Invoke(numbering);
+            Assert.True(new VoucherNumberingRepository(db).modify(numbering, ref err), err);
+            return numbering;
+        }
+
+        /// <summary>As the voucher screens number a new voucher (VchHelper.GenerateAutoVchNumber) and save it with its number.</summary>
+        private string numbered(VoucherNumberingDTO numbering, string series)
+        {
+            var dto = journal(new DateTime(2025, 4, 10), series: series);
+            string vchNo = "";
+            dto.AutoVchNo = (int)VchHelper.GenerateAutoVchNumber(numbering, ref vchNo, dto.Date);
+            dto.VchNo = vchNo;
+            return numberOf(save(dto));
+        }
+
+        [Fact]
+        public void PaddedAndDateEmbeddingSeries_NumberOneTwoThree()
+        {
+            register<IVoucherNumberingRepository>(new VoucherNumberingRepository(db));
+            var padded = automatic(0, n => { n.Prefix = "S/"; n.NoOfDigits = 4; n.PadChar = "*"; });
+            Assert.Equal(new[] { "S/***1", "S/***2", "S/***3" }, Enumerable.Range(0, 3).Select(_ => numbered(padded, "Main")).ToArray());
+            var dated = automatic(0, n => { n.VSCode = 61; n.Prefix = "S/"; n.NoOfDigits = 4; n.EmbedDateAsPrefixSuffix = (int)enuEmbedDateType.BeforeNo; n.AutoEmbedFormat = (int)enuEmbedFormatType.EveryMonth; n.EmbbededDateSeparator = "-"; });
+            Assert.Equal(new[] { "S/0425-0001", "S/0425-0002", "S/0425-0003" }, Enumerable.Range(0, 3).Select(_ => numbered(dated, "Dated")).ToArray());
+        }
+
+        [Fact]
+        public void MonthlyHashPaddedSeries_RenumberedFromOneEachMonth()
+        {
+            var codes = new[] { new DateTime(2025, 4, 1), new DateTime(2025, 4, 5), new DateTime(2025, 5, 2) }
+                .Select((d, i) => { var dto = journal(d); dto.VchNo = "M" + i; return save(dto); }).ToList();
+            // As VoucherNumberingViewModel saves the series' numbering and offers the renumbering.
+            var numberingService = new VoucherNumberingService(new VoucherNumberingRepository(db));
+            var numbering = new VoucherNumberingDTO { VSCode = 60, NumberingType = (int)enuNumType.Automatic, StartingNo = 1, ReNumFrequency = (int)enuNumFreqType.Monthly,
+                Prefix = "S/", NoOfDigits = 4, PadChar = "#", RenumFlag = true };
+            numberingService.SetState(numbering, false);
+            string err = "";
+            Assert.True(numberingService.Save(numbering, ref err, true), err);
+            numberingService.UpdateDependentVchNumTypeConfig((m, t) => true, (t, m) => { }, (t, m) => { });
+            Assert.Equal(new[] { ("S/###1", 1), ("S/###2", 2), ("S/###1", 1) },
+                codes.Select(c => service.getInvoiceByCode(c, 16)).Select(v => (v.VchNo, v.AutoVchNo)).ToArray());
         }
 
         [Fact]

@@ -81,7 +81,7 @@ namespace Tests.Vouchers
 
                 var left = refs.GetPendingReferencesForDisplay(11, -1, null, 0, 0, 0, false).Single();
                 Assert.Equal(("P-1", 600.0), (left.reference.No, left.reference.tmpBalance1));
-                Assert.Equal(-600, service.getAccountBalance(11, day));
+                Assert.Equal(600, service.getAccountBalance(11, day));
             }
             finally { CompSettings.BillByBill = billByBill; }
         }

@@ -70,7 +70,7 @@ namespace Tests.Vouchers
             Assert.Equal(600, open.NetAmt);
             // The sale goes out of stock and the party owes its amount.
             Assert.Equal(-12, db.Tran2Set.Where(l => l.RecType == VoucherConstants.T2_ITEM_DATA).Sum(l => l.Value1));
-            Assert.Equal(600, service.getAccountBalance(11, day));
+            Assert.Equal(-600, service.getAccountBalance(11, day));
 
             int stamp = service.getVchStamp(code);
             var modified = new InvoiceDTO { VchType = 9, VchSeriesName = "Main", VchNo = "S-1", Date = day, MasterName1 = "Ravi Traders", MasterName2 = "Sales", ConMCName = "Main Store" };
@@ -78,7 +78,7 @@ namespace Tests.Vouchers
             Assert.Equal(code, save(modified, code));
             Assert.Equal(("Pen", 4.0), (service.getInvoiceByCode(code, 9).ItemEntries.Single().ItemName, service.getInvoiceByCode(code, 9).ItemEntries.Single().Qty));
             Assert.True(service.getVchStamp(code) > stamp);
-            Assert.Equal(200, service.getAccountBalance(11, day));
+            Assert.Equal(-200, service.getAccountBalance(11, day));
 
             delete(code, 9);
             Assert.Equal(0, service.getAccountBalance(11, day));
@@ -105,7 +105,7 @@ namespace Tests.Vouchers
             Assert.Equal("Paid by Ravi", open.VchOtherInfoDetails.Narration1);
             var bill = Assert.IsType<ReferenceDTO>(open.AccEntries[1].BillRefs.Single());
             Assert.Equal(("INV-7", 1000.0), (bill.No, bill.Value1));
-            Assert.Equal(-1000, service.getAccountBalance(11, day));
+            Assert.Equal(1000, service.getAccountBalance(11, day));
             // The party's credit of the day, all of it in cash.
             double cash = 0;
             Assert.Equal(-1000, service.getDrCrAmtIn1DayWithCash(11, day, 2, 0, ref cash));
@@ -114,7 +114,7 @@ namespace Tests.Vouchers
             Assert.Equal(code, save(receipt(1200, bill.tmpRefCode), code));
             Assert.Equal(1200, service.getInvoiceByCode(code, 14).AccEntries[1].AmtMainCur);
             Assert.Equal(bill.tmpRefCode, db.Tran3Set.Single().RefCode);
-            Assert.Equal(-1200, service.getAccountBalance(11, day));
+            Assert.Equal(1200, service.getAccountBalance(11, day));
 
             string err = "";
             Assert.True(service.cancelInvoice(code, "Cheque returned", 14, ref err), err);

@@ -609,7 +609,9 @@ namespace Presentation.ViewModels
                 WarningBeforeNoOfVchLeft = 0,
                 VchType = _vchType,
                 DuplicateBillNo = _service.duplicateActionStr2Num(SelectedDuplicateVoucherNo),
-                BlankBillNo = _service.blankActionStr2Num(SelectedBlankVoucherNo)
+                BlankBillNo = _service.blankActionStr2Num(SelectedBlankVoucherNo),
+                // As the bulk numbering screen: the existing vouchers are offered for renumbering after the save.
+                RenumFlag = true
             };
 
             _service.SetState(obj_dto, false);

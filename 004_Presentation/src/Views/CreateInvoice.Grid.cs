@@ -300,7 +300,7 @@ namespace Presentation.Views
             if (partyCode <= 0 || !isSaleTypeVoucher()) return true;
             var acc = MasterHelper.getAccountDTO(partyCode);
             if (acc == null) return true;
-            double bal = m_InvoiceService.getAccountBalance(partyCode, viewModel.Date ?? DateTime.Today, viewModel.VchCode);
+            double bal = -m_InvoiceService.getAccountBalance(partyCode, viewModel.Date ?? DateTime.Today, viewModel.VchCode); // what the party owes (the balance is credit positive)
             if (bal <= 0) return true;
             return warnOrStop(setting, $"Party {acc.Name} has a balance of {CommonFnc.FormatNum(bal, 16, CompSettings.CurDecimal, true).Trim()} due.", "Due Bills");
         }

@@ -119,7 +119,7 @@ namespace Presentation.Views
             if (partyCode <= 0 || !isSaleTypeVoucher()) return true;
             var acc = MasterHelper.getAccountDTO(partyCode);
             if (acc == null || !acc.DefineCreditLimit) return true;
-            double bal = m_InvoiceService.getAccountBalance(partyCode, viewModel.Date ?? DateTime.Today, viewModel.VchCode);
+            double bal = -m_InvoiceService.getAccountBalance(partyCode, viewModel.Date ?? DateTime.Today, viewModel.VchCode); // what the party owes (the balance is credit positive)
             if (bal + viewModel.GrandTotal <= 0) return true;
             return warnOrStop(warningAlarms.CreditLimit,
                 $"Credit limit of {acc.Name} is defined and its balance will be {CommonFnc.FormatNum(bal + viewModel.GrandTotal, 16, CompSettings.CurDecimal, true).Trim()}.",

@@ -25,8 +25,17 @@ namespace Controller.Helpers
             long last = ServiceRegistry.Resolve<IVoucherNumberingRepository>().getLastAutoVchNo(seriesCode, setNumber, vchDate);
             long next = Math.Max(last + 1, numbering.StartingNo > 0 ? numbering.StartingNo : 1);
             if (autoVchNo >= next) next = autoVchNo;
+            vchNo = FormatAutoVchNo(numbering, next, vchDate);
+            return next;
+        }
 
-            string number = next.ToString();
+        /// <summary>
+        /// The voucher number the series gives the automatic number on the date: prefix, the date embedded
+        /// before or after the number, the number padded to the digit count with the pad character, suffix.
+        /// </summary>
+        public static string FormatAutoVchNo(VoucherNumberingDTO numbering, long autoVchNo, DateTime vchDate)
+        {
+            string number = autoVchNo.ToString();
             if (numbering.NoOfDigits > number.Length)
             {
                 char pad = string.IsNullOrEmpty(numbering.PadChar) ? '0' : numbering.PadChar[0];
@@ -37,8 +46,7 @@ namespace Controller.Helpers
             if (numbering.EmbedDateAsPrefixSuffix == (int)enuEmbedDateType.BeforeNo) number = date + sep + number;
             else if (numbering.EmbedDateAsPrefixSuffix == (int)enuEmbedDateType.AfterNo) number = number + sep + date;
 
-            vchNo = (numbering.Prefix ?? "") + number + (numbering.Suffix ?? "");
-            return next;
+            return (numbering.Prefix ?? "") + number + (numbering.Suffix ?? "");
         }
 
         /// <summary>The voucher date as the series embeds it (enuEmbedFormatType).</summary>

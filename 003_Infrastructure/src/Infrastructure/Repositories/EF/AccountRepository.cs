@@ -127,7 +127,8 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Config.RecType of an account's whole DTO as the account screen saved it (Code = the
-        /// account code, Value = JSON).
+        /// account code, Value = JSON). Its opening balance is kept in Folio1 (Number = the account
+        /// code, Amount1 = OPBal, credit positive), where InvoiceRepository.getAccountBalance reads it.
         /// </summary>
         public const short RECTYPE_ACCOUNT_DTO = 133;
 
@@ -187,13 +188,42 @@ namespace Infrastructure.Repositories.EF
             }
             dto.Code = acc.Code;
             dto.tmpCode = acc.Code;
+            var folio = oDbcontext.Folio1Set.FirstOrDefault(f => f.Number == acc.Code);
+            if (folio == null) oDbcontext.Folio1Set.Add(new Folio1Entity { Number = acc.Code, Amount1 = dto.OPBal });
+            else folio.Amount1 = dto.OPBal;
             string json = JsonConvert.SerializeObject(dto);
             var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_ACCOUNT_DTO && c.Code == acc.Code);
             if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_ACCOUNT_DTO, Code = acc.Code, Value = json });
             else row.Value = json;
             if (dto.Address != null) writeAddress(acc.Code, dto.Address);
             oDbcontext.SaveChanges();
+            writeOpeningBills(acc.Code, dto.BillByBillDetail);
             return true;
+        }
+
+        /// <summary>
+        /// The account's opening bills as its opening references (Tran3 rows of voucher code 0, new
+        /// references, amounts debit positive), so the bill-by-bill popups offer them; a bill kept from
+        /// the last save keeps its reference code, which the vouchers that adjust it carry.
+        /// </summary>
+        private void writeOpeningBills(int code, List<Controller.DTOs.BillByBillDetDto> bills)
+        {
+            var listing = new MastListingRepository(oDbcontext);
+            var old = listing.getTran3BBDetails(code);
+            int next = new OpeningRefRepository(oDbcontext).GetNextRefCode();
+            var rows = new List<Tran3Entity>();
+            foreach (var b in (bills ?? new List<Controller.DTOs.BillByBillDetDto>()).Where(b => !string.IsNullOrWhiteSpace(b.RefNo)))
+            {
+                var kept = old.FirstOrDefault(o => string.Equals((o.RefNo ?? "").Trim(), b.RefNo.Trim(), StringComparison.OrdinalIgnoreCase) && rows.All(r => r.RefCode != o.RefCode));
+                rows.Add(new Tran3Entity
+                {
+                    RefCode = kept?.RefCode ?? next++, RecType = InvoiceRepository.REF_BILL, Method = (short)Controller.Constants.VoucherConstants.METHOD_NEWREF,
+                    VchType = (short)b.VchType, RefNo = b.RefNo.Trim(), Date = b.Date > DateTime.MinValue ? b.Date : Controller.Constants.CompSettings.BooksStart,
+                    DueDate = b.DueDate > DateTime.MinValue ? b.DueDate : (DateTime?)null, Value1 = -b.Value1, RefNarration = b.RefNarration,
+                    MasterCode2 = ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.BILL_REFGRP_MAST, b.RefGroup)?.Code ?? 0
+                });
+            }
+            listing.saveTran3BBDetails(code, rows);
         }
 
         public Controller.DTOs.AccountDTO getAccountDTOByName(string name)
@@ -209,6 +239,7 @@ namespace Infrastructure.Repositories.EF
             dto.PrintName = acc.PrintName;
             dto.MasterType = acc.MasterType;
             dto.tmpParentGrpCode = acc.ParentGroupCode ?? 0;
+            dto.OPBal = oDbcontext.Folio1Set.Where(f => f.Number == acc.Code).Select(f => f.Amount1).FirstOrDefault() ?? 0;
             if (acc.ParentGroupCode.HasValue)
                 dto.ParentGroup = oDbcontext.Master1Set.Where(m => m.Code == acc.ParentGroupCode.Value).Select(m => m.Name).FirstOrDefault();
             return dto;

@@ -48,8 +48,9 @@ namespace Infrastructure.Repositories.EF
             => oDbcontext.Master1Set.Where(m => m.MasterType == MC.SERIES_MAST && m.Option1 == VchType).OrderBy(m => m.Code).Select(m => m.Name).ToList();
 
         /// <summary>
-        /// The account's balance up to balDate (its Folio1 opening, Amount1, plus its account lines),
-        /// voucher exclVchCode left out; with doZero a balance within ZERO_VAL of 0 is 0.
+        /// The account's balance up to balDate, credit positive (negative = debit) as the voucher screens
+        /// show it: its opening (Folio1 Amount1, the account master's OPBal) less its account lines
+        /// (debit positive), voucher exclVchCode left out; with doZero a balance within ZERO_VAL of 0 is 0.
         /// </summary>
         public double getAccountBalance(long accCode, DateTime balDate, long exclVchCode = 0L, bool doZero = false)
         {
@@ -58,7 +59,7 @@ namespace Infrastructure.Repositories.EF
             double opening = oDbcontext.Folio1Set.Where(f => f.Number == acc).Select(f => f.Amount1).FirstOrDefault() ?? 0;
             double lines = oDbcontext.Tran2Set.Where(t => t.RecType == VC.T2_ACC_DATA && t.MasterCode1 == acc && t.Date < dayAfter && t.VchCode != excl)
                 .Select(t => (double?)t.Value1).Sum() ?? 0;
-            double bal = opening + lines;
+            double bal = opening - lines;
             return doZero && Math.Abs(bal) < VC.ZERO_VAL ? 0 : bal;
         }
 

@@ -119,7 +119,7 @@ public partial class MasterServiceRepository
         var series = new HashSet<int>(branches.Select(b => (int)getVchSeriesGrpCodeForBranch(b)).Where(g => g > 0).SelectMany(getVchSeriesCodesInGroup));
         int excl = (int)vchCode;
         DateTime dayAfter = date.Date.AddDays(1);
-        return oDbcontext.Tran2Set.Where(t => (t.RecType == VC.T2_ACC_DATA || includeAll && t.RecType == VC.T2_ACC_DATA_UNAPPROVED)
+        return -oDbcontext.Tran2Set.Where(t => (t.RecType == VC.T2_ACC_DATA || includeAll && t.RecType == VC.T2_ACC_DATA_UNAPPROVED)
                 && t.MasterCode1 == mastCode && t.Date < dayAfter && t.VchCode != excl).ToList()
             .Where(t => series.Contains(t.VchSeriesCode)).Sum(t => t.Value1);
     }

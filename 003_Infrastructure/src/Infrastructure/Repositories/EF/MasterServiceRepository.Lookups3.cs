@@ -9,7 +9,7 @@ namespace Infrastructure.Repositories.EF;
 
 /// <summary>
 /// Lists and totals the utility screens read from the masters as their screens saved them (the
-/// AccountDTO of an account, Config AccountRepository.RECTYPE_ACCOUNT_DTO, its OPBal credit positive;
+/// AccountDTO of an account, Config AccountRepository.RECTYPE_ACCOUNT_DTO, its opening in Folio1 credit positive;
 /// the ItemDTO of an item; the GroupMastDTO of a group) and from the vouchers' account lines (Tran2
 /// T2_ACC_DATA, Value1 debit positive).
 /// </summary>
@@ -82,7 +82,7 @@ public partial class MasterServiceRepository
     /// </summary>
     public (double, double, double, double) getTrialBalanceTotals()
     {
-        var openings = accountDtos().GroupBy(x => x.Code).ToDictionary(g => g.Key, g => -g.First().Dto.OPBal);
+        var openings = oDbcontext.Folio1Set.Select(f => new { f.Number, f.Amount1 }).ToList().ToDictionary(f => f.Number, f => -(f.Amount1 ?? 0));
         var lines = oDbcontext.Tran2Set.Where(t => t.RecType == VC.T2_ACC_DATA && t.MasterCode1 != null).ToList()
             .GroupBy(t => t.MasterCode1.Value).ToDictionary(g => g.Key, g => g.Sum(t => t.Value1));
         double crOb = 0, drOb = 0, drCb = 0, crCb = 0;

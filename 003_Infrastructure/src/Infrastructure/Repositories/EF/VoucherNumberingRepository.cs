@@ -110,35 +110,33 @@ public class VoucherNumberingRepository : IVoucherNumberingRepository
     private IQueryable<Tran1Entity> vouchersOf(int seriesCode) => oDbcontext.Tran1Set.Where(t => t.VchSeriesCode == seriesCode);
 
     /// <summary>
-    /// The number part of a voucher number: what lies between the series' prefix and suffix, when numeric.
+    /// The period within which the series' automatic numbers run: the month, or the day, of the date when
+    /// the series renumbers monthly or daily (setNumber > 0); else the whole series.
     /// </summary>
-    private static long? numberPart(string vchNo, string prefix, string suffix)
+    private static string period(Controller.DTOs.VoucherNumberingDTO cfg, int setNumber, DateTime? date)
     {
-        string s = (vchNo ?? string.Empty).Trim();
-        if (!string.IsNullOrEmpty(prefix) && s.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) s = s.Substring(prefix.Length);
-        if (!string.IsNullOrEmpty(suffix) && s.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) s = s.Substring(0, s.Length - suffix.Length);
-        return long.TryParse(s, out long n) ? n : (long?)null;
+        if (setNumber <= 0 || !date.HasValue) return "";
+        return date.Value.ToString(cfg.ReNumFrequency == (int)Controller.Services.enuNumFreqType.Daily ? "yyyyMMdd" : "yyyyMM");
     }
 
     /// <summary>
-    /// Highest automatic number the series holds, whatever its voucher's date, so a back-dated
-    /// voucher never takes a number already given; with a renumbering frequency (setNumber > 0)
+    /// Highest automatic number (Tran1.AutoVchNo) the series holds, whatever its voucher's date, so a
+    /// back-dated voucher never takes a number already given; with a renumbering frequency (setNumber > 0)
     /// only vouchers of vchDate's month count (of its day where the series renumbers daily).
     /// </summary>
     public long getLastAutoVchNo(int vchSeriesCode, int setNumber, DateTime vchDate)
     {
         var cfg = load(vchSeriesCode);
-        var vouchers = vouchersOf(vchSeriesCode).ToList();
-        if (setNumber > 0)
-            vouchers = vouchers.Where(t => t.Date.HasValue && t.Date.Value.Year == vchDate.Year && t.Date.Value.Month == vchDate.Month
-                && (cfg.ReNumFrequency != (int)Controller.Services.enuNumFreqType.Daily || t.Date.Value.Day == vchDate.Day)).ToList();
-        return vouchers.Select(t => numberPart(t.VchNo, cfg.Prefix, cfg.Suffix)).Where(n => n.HasValue).Select(n => n.Value).DefaultIfEmpty(0).Max();
+        string wanted = period(cfg, setNumber, vchDate);
+        return vouchersOf(vchSeriesCode).ToList().Where(t => period(cfg, setNumber, t.Date) == wanted)
+            .Select(t => (long)t.AutoVchNo).DefaultIfEmpty(0).Max();
     }
 
     /// <summary>
-    /// Gives the series' vouchers of vchType dated minDate..maxDate, from minVchCode on, new numbers
-    /// prefix + number (zero-padded to noOfDigits) + suffix, counting from the series' starting
-    /// number in date order (isDatewise) or voucher order.
+    /// Gives the series' vouchers of vchType dated minDate..maxDate, from minVchCode on, new automatic
+    /// numbers counting from the series' starting number in date order (isDatewise) or voucher order,
+    /// again from it each month (each day) where the series renumbers monthly (daily), and their numbers
+    /// as the series forms them with the prefix, digits and suffix given (VchHelper.FormatAutoVchNo).
     /// </summary>
     public bool renumVchNos(int vchSeriesCode, DateTime minDate, DateTime maxDate, long minVchCode, int vchType,
         string vchNoType, string prefix, bool isDatewise, int noOfDigits, string suffix,
@@ -147,9 +145,20 @@ public class VoucherNumberingRepository : IVoucherNumberingRepository
         var vouchers = vouchersOf(vchSeriesCode)
             .Where(t => t.VchType == vchType && t.Date >= minDate && t.Date <= maxDate && t.VchCode >= minVchCode).ToList();
         vouchers = (isDatewise && !isVchwise ? vouchers.OrderBy(t => t.Date).ThenBy(t => t.VchCode) : vouchers.OrderBy(t => t.VchCode)).ToList();
-        long next = Math.Max(1, load(vchSeriesCode).StartingNo);
+        var cfg = load(vchSeriesCode);
+        cfg.Prefix = prefix;
+        cfg.NoOfDigits = noOfDigits;
+        cfg.Suffix = suffix;
+        int setNumber = cfg.ReNumFrequency == (int)Controller.Services.enuNumFreqType.Monthly || cfg.ReNumFrequency == (int)Controller.Services.enuNumFreqType.Daily ? 1 : 0;
+        var last = new Dictionary<string, long>();
         foreach (var v in vouchers)
-            v.VchNo = (prefix ?? string.Empty) + next++.ToString().PadLeft(Math.Max(0, noOfDigits), '0') + (suffix ?? string.Empty);
+        {
+            string p = period(cfg, setNumber, v.Date);
+            long next = last.TryGetValue(p, out long n) ? n + 1 : Math.Max(1, cfg.StartingNo);
+            last[p] = next;
+            v.AutoVchNo = (int)next;
+            v.VchNo = Controller.Helpers.VchHelper.FormatAutoVchNo(cfg, next, v.Date ?? DateTime.Today);
+        }
         oDbcontext.SaveChanges();
         return true;
     }
