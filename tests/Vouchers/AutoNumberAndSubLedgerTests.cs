@@ -66,6 +66,8 @@ namespace Tests.Vouchers
             register<IVoucherNumberingRepository>(new VoucherNumberingRepository(db));
             var padded = automatic(0, n => { n.Prefix = "S/"; n.NoOfDigits = 4; n.PadChar = "*"; });
             Assert.Equal(new[] { "S/***1", "S/***2", "S/***3" }, Enumerable.Range(0, 3).Select(_ => numbered(padded, "Main")).ToArray());
+            // A voucher saved with its number left blank takes the series' next one in the same form.
+            Assert.Equal("S/***4", numberOf(save(journal(new DateTime(2025, 4, 10)))));
             var dated = automatic(0, n => { n.VSCode = 61; n.Prefix = "S/"; n.NoOfDigits = 4; n.EmbedDateAsPrefixSuffix = (int)enuEmbedDateType.BeforeNo; n.AutoEmbedFormat = (int)enuEmbedFormatType.EveryMonth; n.EmbbededDateSeparator = "-"; });
             Assert.Equal(new[] { "S/0425-0001", "S/0425-0002", "S/0425-0003" }, Enumerable.Range(0, 3).Select(_ => numbered(dated, "Dated")).ToArray());
         }

@@ -269,7 +269,7 @@ namespace Infrastructure.Repositories.EF
             {
                 int setNumber = numbering.ReNumFrequency == (int)enuNumFreqType.Monthly || numbering.ReNumFrequency == (int)enuNumFreqType.Daily ? 1 : 0;
                 autoNo = (int)Math.Max(numRepo.getLastAutoVchNo(seriesCode, setNumber, dto.Date) + 1, Math.Max(1, numbering.StartingNo));
-                vchNo = (numbering.Prefix ?? "") + autoNo.ToString().PadLeft(Math.Max(0, numbering.NoOfDigits), '0') + (numbering.Suffix ?? "");
+                vchNo = Controller.Helpers.VchHelper.FormatAutoVchNo(numbering, autoNo, dto.Date);
             }
             if (vchNo.Length > 0 && numbering != null && numbering.DuplicateBillNo == (int)enuDuplicateActionType.NotAllowed
                 && checkDuplicateVoucherBySeriesCode(seriesCode, vchNo, vchType, excl))
