@@ -275,7 +275,8 @@ namespace Presentation.ViewModels
                             var _swB = System.Diagnostics.Stopwatch.StartNew();
                             // The current voucher code is passed so the balance can be computed
                             // without this voucher's own stored amounts.
-                            double cashBal = _invoiceService.getAccountBalance(cashAcCode, Date.Value, _vchCode, false);
+                            // Negated: the store keeps debits positive.
+                            double cashBal = -_invoiceService.getAccountBalance(cashAcCode, Date.Value, _vchCode, false);
                             swGetAccBal += _swB.ElapsedMilliseconds;
                             getAccBalCalls++;
                             // Cash balances here are signed so that a positive value is a credit

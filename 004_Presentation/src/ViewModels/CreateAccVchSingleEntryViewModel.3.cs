@@ -139,7 +139,8 @@ namespace Presentation.ViewModels
 
             // The balance is read as of the voucher date, falling back to today, and the current
             // voucher code is passed along with it.
-            double balance = _invoiceService.getAccountBalance(_paymentMode, Date ?? DateTime.Today, _vchCode, false);
+            // Negated: the store keeps debits positive, and the check reads a credit balance as positive.
+            double balance = -_invoiceService.getAccountBalance(_paymentMode, Date ?? DateTime.Today, _vchCode, false);
             // The check fires when the balance is positive or within 1e-09 of zero, not when it is
             // negative; a balance of 0.5 triggers it, a balance of -100 does not.
             if (balance > 1e-09 || Math.Abs(balance) <= 1e-09)

@@ -433,7 +433,8 @@ namespace Presentation.ViewModels
                 {
                     // The current voucher's code is passed in, presumably so a voucher being
                     // edited does not count its own old amounts twice.
-                    double bal = _invoiceService.getAccountBalance(PaymentMode, Date.Value, _vchCode, false);
+                    // Negated: the store keeps debits positive, and the check reads a credit balance as positive.
+                    double bal = -_invoiceService.getAccountBalance(PaymentMode, Date.Value, _vchCode, false);
                     // The sign is checked as positive here. Example: a balance of -1000 plus a
                     // total of 1500 gives 500, which triggers the warning. The absolute value is
                     // what gets shown.

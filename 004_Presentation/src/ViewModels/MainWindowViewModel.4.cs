@@ -324,9 +324,9 @@ namespace Presentation.ViewModels
                 var companyService = new Controller.Services.CompanyService();
                 var warningAlarm = companyService.loadWarningAlarm(Controller.Constants.CompSettings.Country);
 
-                // A missing alarm setup skips the check. This check stops on Yes, while the PDC
-                // and trial checks stop on No.
-                if (warningAlarm == null || warningAlarm.NegativeCashStartup == YesNo.Yes)
+                // A missing alarm setup skips the check, and so does the switch off (stored as 0,
+                // on as 1, while the PDC and trial switches keep 1 for off).
+                if (warningAlarm == null || warningAlarm.NegativeCashStartup == 0)
                     return;
 
                 var invoiceService = new Controller.Services.InvoiceService();
@@ -334,7 +334,8 @@ namespace Presentation.ViewModels
                 // unset, today is used.
                 DateTime dateTime = Controller.Constants.CompanyConfig.curFYEndDate != default ? Controller.Constants.CompanyConfig.curFYEndDate : DateTime.Today;
 
-                double cashBalance = invoiceService.getAccountBalance("Cash", dateTime, 0);
+                // The store keeps debits positive; the check reads a credit (overdrawn) balance as positive.
+                double cashBalance = -invoiceService.getAccountBalance("Cash", dateTime, 0);
 
                 if (cashBalance > 0)
                 {

@@ -307,12 +307,11 @@ namespace Presentation.ViewModels
             _localExportFolder = svc.getPdfFolderPathFromHelp2();
             FileName = Path.Combine(_localExportFolder, defaultFileName);
 
-            // Fills DataFormatOptions with every format. It is replaced below only when an Excel
-            // or CSV generator was supplied.
+            // Fills DataFormatOptions with every format. It is replaced below by the formats this
+            // screen can produce: PDF, and those whose generator was supplied.
             initializeCollections();
 
             bool isDemoCopy = GlobalVars.DEMO_COPY;
-            if (_excelGenerator != null || _csvGenerator != null)
             {
                 DataFormatOptions = new ObservableCollection<string>();
                 // In a demo copy Excel is not offered, even when a generator exists.
@@ -342,7 +341,7 @@ namespace Presentation.ViewModels
             if (fileType == ExportFileType.Excel)
                 DataFormat = loadSavedExportFormat();
             else if (fileType == ExportFileType.Pdf)
-                DataFormat = isDemoCopy ? "PDF" : "Microsoft Excel";
+                DataFormat = DataFormatOptions.Contains("Microsoft Excel") ? "Microsoft Excel" : "PDF";
             else if (fileType == ExportFileType.Csv)
                 DataFormat = "CSV";
             else if (fileType == ExportFileType.Html)

@@ -531,8 +531,8 @@ namespace Presentation.ViewModels
                     // The current financial year, not the date the user typed, decides the note's
                     // year and so whether it can be edited later.
                     repo.insertReportNote(
-                        _repID, _subRepID, _noteRepID, (int)_masterCode,
-                        getCurrentUserName(), parsedDate, NotesContent.Trim(), CompSettings.CurFY);
+                        repo.getNewReportNoteID(), _noteRepID, parsedDate.Month, CompSettings.CurFY.Year,
+                        NotesContent.Trim(), parsedDate, getCurrentUserName(), DateTime.Now);
                 }
                 // The reload happens inside the try block. On failure the grid may already be
                 // cleared and the method returns without firing NotesChanged.
@@ -774,7 +774,7 @@ namespace Presentation.ViewModels
             try
             {
                 var repo  = ServiceRegistry.Resolve<IGSTRepository>();
-                var notes = repo.loadReportNotes(_noteRepID, (int)_masterCode);
+                var notes = repo.loadReportNotes(_noteRepID, CompSettings.CurFY.Year);
 
                 foreach (var n in notes)
                 {

@@ -96,6 +96,9 @@ namespace Presentation.Views
 
             Loaded += FrmMasterRepNotes_Loaded;
             PreviewKeyDown += Page_PreviewKeyDown;
+
+            // Opened from the menu the page holds the notes kept with no report; SetPopupMode reloads them for its report.
+            _vm.LoadNotes(0, 0, 0, 0, DateTime.Today);
         }
 
         /// <summary>

@@ -265,6 +265,8 @@ namespace Presentation.Views.Reports
         {
             List<DataGridColumn> cols = shownColumns();
             if (cols.Count == 0) return;
+            Controller.Printing.Services.PrintingService.ensureFonts();
+            var reportHeader = new Controller.Printing.Services.PrintingService();
             var doc = new PdfDocument();
             doc.Info.Title = reportTitle();
             var titleFont = new XFont("Arial", 12, XFontStyleEx.Bold);
@@ -292,7 +294,8 @@ namespace Presentation.Views.Reports
                     p.gfx = gfx;
                     if (p.columnWidths == null)
                         p.columnWidths = CalculateColumnWidths(cols, page.Width.Point - 40, null, null, gfx, p.headerFont, p.dataFont);
-                    p.yPosition = 20;
+                    // The report header saved for the reports (first or continued page) stands above the title.
+                    p.yPosition = reportHeader.drawReportHeader(gfx, p.dataFont, 20, 20, page.Width.Point - 40, doc.PageCount == 1, true);
                     gfx.DrawString(reportTitle(), titleFont, XBrushes.Black, new XRect(20, p.yPosition, page.Width.Point - 40, 16), XStringFormats.TopCenter);
                     p.yPosition += 18;
                     foreach (string line in new[] { _viewModel?.ReportHeaderLine2, _viewModel?.ReportHeaderLine3 }.Where(l => !string.IsNullOrEmpty(l)))
@@ -318,7 +321,16 @@ namespace Presentation.Views.Reports
         {
             var dlg = new PrintDialog();
             if (dlg.ShowDialog() != true) return;
-            dlg.PrintVisual(ReportDataGrid, reportTitle());
+            // The saved report header's lines in its colour, then the grid as shown.
+            var printed = new StackPanel();
+            var header = new Controller.Printing.Services.PrintingService().reportHeaderLines(true, dlg.PrintableAreaWidth > dlg.PrintableAreaHeight, out int colour);
+            var (r, g, b) = frmConfigPrintReportsViewModel.ColorCodes.colorParts(colour);
+            foreach (string line in header)
+                printed.Children.Add(new TextBlock { Text = line, HorizontalAlignment = HorizontalAlignment.Center, Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(r, g, b)) });
+            printed.Children.Add(new System.Windows.Shapes.Rectangle { Width = ReportDataGrid.ActualWidth, Height = ReportDataGrid.ActualHeight, Fill = new System.Windows.Media.VisualBrush(ReportDataGrid) });
+            printed.Measure(new Size(dlg.PrintableAreaWidth, dlg.PrintableAreaHeight));
+            printed.Arrange(new Rect(printed.DesiredSize));
+            dlg.PrintVisual(printed, reportTitle());
         }
 
         /// <summary>Writes the report as a PDF in the temp folder and opens the mail page with it attached.</summary>

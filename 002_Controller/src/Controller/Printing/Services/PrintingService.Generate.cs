@@ -116,7 +116,7 @@ namespace Controller.Printing.Services
         /// PDFsharp's fonts: the installed Windows fonts under Windows, and the fonts PDFsharp ships (Segoe WP) for a
         /// family that cannot be found there (or anywhere, off Windows).
         /// </summary>
-        internal static void ensureFonts()
+        public static void ensureFonts()
         {
             lock (fontLock)
             {
