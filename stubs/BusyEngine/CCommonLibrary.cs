@@ -1,7 +1,8 @@
 // Stand-in for the legacy accounting engine's CCommonLibrary object (ProgID BM2L.CCommonLibrary), a host program that is not
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.cl. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
-// licence/expiry question answers "expired", and nothing is computed except plain date handling and the string helpers of the master browse
+// licence/expiry question answers "expired", and nothing is computed except plain date handling (the Nepali-date check of a
+// financial year's beginning passes a Gregorian date) and the string helpers of the master browse
 // list (padding, SQL quoting, number formatting, Mid-replacement, collection lookup); the user's voucher rights are the program's (ProgramData).
 using System;
 using System.Runtime.InteropServices;
@@ -17,7 +18,16 @@ namespace BusyEngine.BM2L
         /// <summary>Formats a date as day-month-year; the second argument asks for the long month name.</summary>
         public string FormatDate(object date, object longFormat) { return Convert.ToDateTime(date).ToString(Convert.ToBoolean(longFormat) ? "dd-MMM-yyyy" : "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture); }
         public bool CheckCLNetSecurityFile { get { return false; } }
-        public bool CheckNepaliDateAsBegFY(object p1, object p2, ref string p3) { return false; }
+        /// <summary>
+        /// Whether the financial year beginning on the date (an OLE date) passes the Nepali-date check: a Gregorian calendar's
+        /// date has nothing to check; Nepali dates (calendar type 2) are the engine's, which is not here, and are refused.
+        /// </summary>
+        public bool CheckNepaliDateAsBegFY(object begDate, object calType, ref string msg)
+        {
+            if (Convert.ToInt32(calType) != 2) return true;
+            msg = "Nepali dates need the accounting engine, which is not available.";
+            return false;
+        }
         public string ComputerName { get { return Environment.MachineName; } }
         public string ConversionTypeNum2Str(object p1) { return null; }
         public DateTime ConvertDateRoman2Nepali(object p1, object p2, object p3 = null) { return DateTime.MinValue; }

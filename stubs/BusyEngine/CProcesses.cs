@@ -2,8 +2,8 @@
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.cProcess. It keeps no
 // accounting data. The saves from JSON and the mobile-app download do the host's part plainly (EngineStore): the
 // voucher or master JSON is recorded in the engine folder and taken under the next code; the download keeps the
-// cloud-sync data service's entries there. Nothing reads or writes the company database from here. The other
-// members give back an empty or default result (false, null).
+// cloud-sync data service's entries there. Nothing reads or writes the company database from here. SplitCompany
+// answers that the engine is not available. The other members give back an empty or default result (false, null).
 using System;
 using System.Runtime.InteropServices;
 
@@ -54,6 +54,12 @@ namespace BusyEngine.BMExt
             bool ok = SaveVchFromJsonWrapper(vchType, json, ref msg, ref code, isModify, p6, p7, p8, p9, p10, ref alreadyExist, ref err);
             vchCode = (int)code;
             return ok;
+        }
+        /// <summary>Splitting a company into a new one is the engine's work: not done (false, with the reason in err).</summary>
+        public bool SplitCompany(object compCode, object compName, object finYear, object deleteAfterSplitting, ref string newCode, ref string err)
+        {
+            err = "The accounting engine is not available: the company is not split.";
+            return false;
         }
         public bool StartApprovalEntriesSync(object p1, object p2, ref bool p3, ref string p4, ref bool p5) { return false; }
     }

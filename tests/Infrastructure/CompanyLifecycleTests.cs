@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Controller.BusyObjects;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
@@ -143,6 +144,26 @@ namespace Tests.Infrastructure
             Assert.Equal(guid, CompanyConfig.compGUID);
             Assert.Equal(new[] { "Alpha Traders", "Beta Stores" }, service.getCompanyList(dataPath).Select(c => c.Name));
             Assert.Contains("<CompanyName>Alpha Traders</CompanyName>", companyDb("0001").ConfigSet.Single(c => c.RecType == 112).Value);
+        }
+
+        [Fact]
+        public void ChangeFY_OpensTheOtherYearsDatabase()
+        {
+            createAndOpen("Alpha Traders");
+            service.loadCompanyConfig();
+            File.WriteAllText(ContextFactory.GetAccessFilePath("0001", 2026), "");
+
+            // As the top bar's adminChangeFY switches to a year without carrying balances.
+            string msg = "";
+            double begFY = DateTime.ParseExact(CompanyConfig.curFY, "dd-MM-yyyy", System.Globalization.CultureInfo.InvariantCulture).ToOADate();
+            Assert.True((bool)BusyObj.cl.CheckNepaliDateAsBegFY(begFY, CompanyConfig.dateType, ref msg), msg);
+            Assert.True((bool)BusyObj.dataManager.NextYearExist);
+            BusyObj.dataManager.ChangeFY((short)2026);
+            service.refreshDbContextForFY(2026);
+
+            Assert.Equal(2026, ContextFactory.fy);
+            Assert.Same(fileDb(ContextFactory.GetAccessFilePath("0001", 2026)), ContextFactory.GetDbContext());
+            Assert.False((bool)BusyObj.dataManager.NextYearExist);
         }
 
         [Fact]

@@ -169,7 +169,8 @@ namespace Infrastructure.Database.DatabaseContext
             // The billing details of a voucher (InvoiceRepository.Billing.cs): one row per voucher.
             { typeof(BillingDetEntity), new[] { "VchCode" } },
             { typeof(UserProfileEntity), new[] { "userId" } },
-            { typeof(UserControlEntity), new[] { "Name" } },
+            // A favourite: its user and node key (each user keeps his own, UserControlRepository).
+            { typeof(UserControlEntity), new[] { "UserCode", "Name" } },
             { typeof(MobileUserEntity), new[] { "CUSERID" } },
             // Layouts are renamed and rewritten in place, so their key is the guid alone.
             { typeof(BarcodePrintFormatEntity), new[] { "Guid" } },

@@ -132,8 +132,8 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// Per cent change of amount against the period of the same length just before fromDate
-        /// (0 when that period has none); isTrendUP tells whether it rose.
+        /// Per cent change of amount against the comparison period fromDate..toDate that the screen
+        /// gives (0 when that period has none); isTrendUP tells whether it rose.
         /// </summary>
         private static double trend(double prevAmt, double amt, ref bool isTrendUP)
         {
@@ -141,22 +141,26 @@ namespace Infrastructure.Repositories.EF
             return prevAmt == 0 ? 0 : (amt - prevAmt) / prevAmt * 100;
         }
 
-        private static DateTime prevFrom(DateTime fromDate, DateTime toDate) => fromDate.AddDays(-1).AddDays(-(toDate - fromDate).Days);
-
         public double getSaleAmtTrendComparison(DateTime fromDate, DateTime toDate, ref bool isTrendUP, double saleAmt)
-            => trend(getTotalSalesAmt(prevFrom(fromDate, toDate), fromDate.AddDays(-1)), saleAmt, ref isTrendUP);
+            => trend(getTotalSalesAmt(fromDate, toDate), saleAmt, ref isTrendUP);
 
         public double getPurchaseAmtTrendComparison(DateTime fromDate, DateTime toDate, ref bool isTrendUP, double purchaseAmt)
-            => trend(getTotalPurchaseAmt(prevFrom(fromDate, toDate), fromDate.AddDays(-1)), purchaseAmt, ref isTrendUP);
+            => trend(getTotalPurchaseAmt(fromDate, toDate), purchaseAmt, ref isTrendUP);
 
         /// <summary>Group 111 Cash-in-Hand and 112 Bank Accounts (as MasterHelper names them).</summary>
         private const int GRP_CASH = 111;
         private const int GRP_BANK = 112;
 
-        /// <summary>Debit less credit of the daily sums of the accounts up to asAtDate.</summary>
+        /// <summary>
+        /// The accounts' balance up to asAtDate, each as InvoiceRepository.getAccountBalance gives it (the
+        /// opening plus the account lines, debit positive), credit positive as the dashboards read it
+        /// (they show it negated).
+        /// </summary>
         private double balanceOf(List<int> accCodes, DateTime asAtDate)
-            => oDbContext.DailySumSet.Where(d => accCodes.Contains(d.MasterCode1) && d.Date <= asAtDate)
-                .Sum(d => (double?)(d.Dr1 - d.Cr1)) ?? 0;
+        {
+            var balances = new InvoiceRepository(oDbContext);
+            return -accCodes.Sum(acc => balances.getAccountBalance(acc, asAtDate));
+        }
 
         public double getClosingBalanceOfCashAccounts(DateTime asAtDate)
         {
@@ -315,33 +319,30 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>Vouchers of vchType in the period with a line of recType still pending.</summary>
-        private int pendingVouchers(int vchType, int recType, DateTime fromDate, DateTime toDate, bool presentYear)
+        private int pendingVouchers(int vchType, int recType, DateTime fromDate, DateTime toDate)
         {
-            if (!presentYear)
-            {
-                fromDate = fromDate.AddYears(-1);
-                toDate = toDate.AddYears(-1);
-            }
             return oDbContext.Tran2Set.Where(t => t.VchType == vchType && t.RecType == recType && t.Date >= fromDate && t.Date <= toDate && t.Balance1 > 0)
                 .Select(t => t.VchCode).Distinct().Count();
         }
 
-        public int getPendingOrder(DateTime fromDate, DateTime toDate, bool presentYear)
-            => pendingVouchers(VC.SALE_ORDER, VC.T2_ITEM_ORDER, fromDate, toDate, presentYear);
+        /// <summary>Pending sale orders (isSales), else pending purchase orders, as the dashboard's tiles ask.</summary>
+        public int getPendingOrder(DateTime fromDate, DateTime toDate, bool isSales)
+            => pendingVouchers(isSales ? VC.SALE_ORDER : VC.PURCHASE_ORDER, VC.T2_ITEM_ORDER, fromDate, toDate);
 
-        public void getPendingOrdersBoth(DateTime fromDate, DateTime toDate, out int presentCount, out int prevCount)
+        public void getPendingOrdersBoth(DateTime fromDate, DateTime toDate, out int saleCount, out int purchaseCount)
         {
-            presentCount = getPendingOrder(fromDate, toDate, true);
-            prevCount = getPendingOrder(fromDate, toDate, false);
+            saleCount = getPendingOrder(fromDate, toDate, true);
+            purchaseCount = getPendingOrder(fromDate, toDate, false);
         }
 
-        public int getPendingChallans(DateTime fromDate, DateTime toDate, bool presentYear)
-            => pendingVouchers(VC.MATERIAL_ISSUE, VC.T2_ITEM_DATA, fromDate, toDate, presentYear);
+        /// <summary>Pending delivery challans (material issue, isSales), else pending purchase challans (material receipt).</summary>
+        public int getPendingChallans(DateTime fromDate, DateTime toDate, bool isSales)
+            => pendingVouchers(isSales ? VC.MATERIAL_ISSUE : VC.MATERIAL_RECEIPT, VC.T2_ITEM_DATA, fromDate, toDate);
 
-        public void getPendingChallansBoth(DateTime fromDate, DateTime toDate, out int presentCount, out int prevCount)
+        public void getPendingChallansBoth(DateTime fromDate, DateTime toDate, out int deliveryCount, out int purchaseCount)
         {
-            presentCount = getPendingChallans(fromDate, toDate, true);
-            prevCount = getPendingChallans(fromDate, toDate, false);
+            deliveryCount = getPendingChallans(fromDate, toDate, true);
+            purchaseCount = getPendingChallans(fromDate, toDate, false);
         }
 
         public List<int> getVchSeriesCodeListBasedOnVsGrp(int vsGrpCode)

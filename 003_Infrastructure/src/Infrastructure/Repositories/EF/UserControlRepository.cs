@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Controller.Constants;
 using Controller.Interfaces;
 using Domain.Entities;
 using Infrastructure.Database.DatabaseContext;
@@ -9,7 +10,8 @@ namespace Infrastructure.Repositories.EF
 {
     /// <summary>
     /// Favourite menu entries of the user control table. A row is found by its node key, kept in
-    /// Name; its caption is kept in Description.
+    /// Name, and its user, kept in UserCode (the signed-in user's rows, as GetFavorites lists them);
+    /// its caption is kept in Description.
     /// </summary>
     public class UserControlRepository : IUserControlRepository
     {
@@ -30,8 +32,7 @@ namespace Infrastructure.Repositories.EF
                     errorMessage = "Node key is required.";
                     return false;
                 }
-                var existing = oDbcontext.UserControlSet.FirstOrDefault(u => u.Name == entity.Name);
-                if (existing != null)
+                if (rowsOf(entity.Name, entity.UserCode).Count > 0)
                 {
                     errorMessage = "Already exists.";
                     return false;
@@ -52,7 +53,7 @@ namespace Infrastructure.Repositories.EF
             errorMessage = string.Empty;
             try
             {
-                var rows = oDbcontext.UserControlSet.Where(u => u.Name == nodeKey).ToList();
+                var rows = rowsOf(nodeKey, GlobalVars.currUser);
                 if (rows.Count == 0)
                 {
                     errorMessage = "Not found.";
@@ -74,7 +75,7 @@ namespace Infrastructure.Repositories.EF
             errorMessage = string.Empty;
             try
             {
-                var row = oDbcontext.UserControlSet.FirstOrDefault(u => u.Name == nodeKey);
+                var row = rowsOf(nodeKey, GlobalVars.currUser).FirstOrDefault();
                 if (row == null)
                 {
                     errorMessage = "Not found.";
@@ -92,5 +93,10 @@ namespace Infrastructure.Repositories.EF
         }
 
         public List<UserControlEntity> GetAll() => oDbcontext.UserControlSet.ToList();
+
+        /// <summary>The rows of the node key kept for the user (every user's when none is named).</summary>
+        private List<UserControlEntity> rowsOf(string nodeKey, string user)
+            => oDbcontext.UserControlSet.Where(u => u.Name == nodeKey).ToList()
+                .Where(u => string.IsNullOrEmpty(user) || string.Equals(u.UserCode, user, StringComparison.OrdinalIgnoreCase)).ToList();
     }
 }
