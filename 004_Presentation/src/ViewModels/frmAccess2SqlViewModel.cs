@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Registry;
@@ -17,8 +18,8 @@ namespace Presentation.ViewModels
     /// View model of the data conversion page (frmAccess2Sql; menus M01-08 from SQL Server, M10-30
     /// from Access). Proceed checks the SQL Server login and lists the companies of the source
     /// (the data path for Access, the server for SQL Server); Select takes the chosen company and
-    /// asks for its user; Import checks that user's entries. The copy of the data between the two
-    /// database kinds has no engine in this build, so Import says so instead of converting.
+    /// asks for its user; Import checks that user's entries and converts the company into the local
+    /// SQL Server through IDataConversionService.
     /// </summary>
     public class frmAccess2SqlViewModel : INotifyPropertyChanged
     {
@@ -33,8 +34,13 @@ namespace Presentation.ViewModels
         /// <summary>True when the destination is Access (conversion from SQL Server).</summary>
         public bool DestIsAccess => !IsAccessMode;
 
-        public ObservableCollection<CompanyInfoDTO> Companies { get; } = new ObservableCollection<CompanyInfoDTO>();
+        public ObservableCollection<SourceCompanyInfo> Companies { get; } = new ObservableCollection<SourceCompanyInfo>();
 
+        private IDataConversionService conversion => ServiceRegistry.Resolve<IDataConversionService>();
+        /// <summary>Whether the chosen Access company has users, one of whom must sign in for the import.</summary>
+        private bool loginRequired;
+
+        public ICommand BrowseCommand { get; }
         public ICommand ProceedCommand { get; }
         public ICommand SelectCommand { get; }
         public ICommand ImportCommand { get; }
@@ -43,6 +49,7 @@ namespace Presentation.ViewModels
         public frmAccess2SqlViewModel(bool accessSource = false)
         {
             IsAccessMode = accessSource;
+            BrowseCommand = new RelayCommand(_ => browse());
             ProceedCommand = new RelayCommand(_ => proceed());
             SelectCommand = new RelayCommand(_ => select(), _ => SelectedCompanyRow != null);
             ImportCommand = new RelayCommand(_ => import(), _ => SelectedCompany != null);
@@ -63,10 +70,10 @@ namespace Presentation.ViewModels
         public string ServerPassword { get => _serverPassword; set => set(ref _serverPassword, value); }
         private string _portNo = "";
         public string PortNo { get => _portNo; set => set(ref _portNo, value); }
-        private CompanyInfoDTO _selectedCompanyRow;
-        public CompanyInfoDTO SelectedCompanyRow { get => _selectedCompanyRow; set => set(ref _selectedCompanyRow, value); }
-        private CompanyInfoDTO _selectedCompany;
-        public CompanyInfoDTO SelectedCompany { get => _selectedCompany; private set => set(ref _selectedCompany, value); }
+        private SourceCompanyInfo _selectedCompanyRow;
+        public SourceCompanyInfo SelectedCompanyRow { get => _selectedCompanyRow; set => set(ref _selectedCompanyRow, value); }
+        private SourceCompanyInfo _selectedCompany;
+        public SourceCompanyInfo SelectedCompany { get => _selectedCompany; private set => set(ref _selectedCompany, value); }
         private string _importUserName = "";
         public string ImportUserName { get => _importUserName; set => set(ref _importUserName, value); }
         private string _importPassword = "";
@@ -84,7 +91,8 @@ namespace Presentation.ViewModels
                 }
             }
 
-            List<CompanyInfoDTO> list;
+            List<SourceCompanyInfo> list;
+            string listError = "";
             if (IsAccessMode)
             {
                 if (string.IsNullOrWhiteSpace(BusyDataPath))
@@ -92,20 +100,18 @@ namespace Presentation.ViewModels
                     PopupService.Instance.ShowWarning("Validation", "Please select the data path.");
                     return;
                 }
-                list = new CompanyService().getCompanyList(BusyDataPath.Trim());
+                list = conversion.GetSourceAccessCompanies(BusyDataPath.Trim(), ref listError);
             }
             else
+                list = conversion.GetSourceSqlCompanies(ServerName ?? "", UserId ?? "", ServerPassword ?? "", !string.IsNullOrWhiteSpace(UserId), ref listError);
+            if (!string.IsNullOrEmpty(listError))
             {
-                list = ServiceRegistry.Resolve<ICompanyRepository>().getCompanyList(out string envError, ServerName ?? "", UserId ?? "");
-                if (!string.IsNullOrEmpty(envError))
-                {
-                    PopupService.Instance.ShowWarning("Data Conversion", envError);
-                    return;
-                }
+                PopupService.Instance.ShowWarning("Data Conversion", listError);
+                return;
             }
 
             Companies.Clear();
-            foreach (var c in list ?? new List<CompanyInfoDTO>()) Companies.Add(c);
+            foreach (var c in list ?? new List<SourceCompanyInfo>()) Companies.Add(c);
             if (Companies.Count == 0)
             {
                 PopupService.Instance.ShowWarning("Data Conversion", "No company found.");
@@ -115,22 +121,67 @@ namespace Presentation.ViewModels
             FocusCompanyListRequested?.Invoke(this, EventArgs.Empty);
         }
 
+        private void browse()
+        {
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog { Description = "Select data folder", SelectedPath = BusyDataPath ?? "" })
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) BusyDataPath = dialog.SelectedPath;
+        }
+
         private void select()
         {
             SelectedCompany = SelectedCompanyRow;
-            FocusUserNameRequested?.Invoke(this, EventArgs.Empty);
+            string err = "", dbPass = "";
+            loginRequired = IsAccessMode && conversion.IsSourceAccessLoginRequired(BusyDataPath.Trim(), SelectedCompany.CompanyName, ref err, ref dbPass);
+            if (loginRequired) FocusUserNameRequested?.Invoke(this, EventArgs.Empty);
+            else FocusImportRequested?.Invoke(this, EventArgs.Empty);
         }
 
-        private void import()
+        /// <summary>
+        /// Checks the chosen company (and, for an Access company with users, the user's entries) and converts it into
+        /// the local SQL Server, the page held as an exclusive operation meanwhile.
+        /// </summary>
+        private async void import()
         {
-            if (string.IsNullOrWhiteSpace(ImportUserName))
+            if (loginRequired && string.IsNullOrWhiteSpace(ImportUserName))
             {
                 PopupService.Instance.ShowWarning("Validation", "Please enter the user name.");
                 FocusUserNameRequested?.Invoke(this, EventArgs.Empty);
                 return;
             }
-            FocusImportRequested?.Invoke(this, EventArgs.Empty);
-            PopupService.Instance.ShowWarning("Data Conversion", "Converting data between Access and SQL Server is not available in this build.");
+            var service = conversion;
+            if (service.IsDestinationInUse())
+            {
+                PopupService.Instance.ShowWarning("Data Conversion", "Another conversion is in progress.");
+                return;
+            }
+            string path = (BusyDataPath ?? "").Trim(), name = SelectedCompany.CompanyName, code = SelectedCompany.DatabaseName;
+            string server = ServerName ?? "", login = UserId ?? "", password = ServerPassword ?? "", user = ImportUserName ?? "", userPassword = ImportPassword ?? "";
+            string err = "";
+            bool ok = IsAccessMode
+                ? service.CheckReadyForImportFromAccess(path, name, loginRequired, user, userPassword, ref err)
+                : service.CheckReadyForImport(server, login, password, code, !string.IsNullOrWhiteSpace(login), "", "", false, ref err);
+            if (!ok)
+            {
+                PopupService.Instance.ShowWarning("Data Conversion", err);
+                return;
+            }
+            service.AcquireDestinationLock();
+            GlobalVars.exclusiveOperationInProgress = true;
+            PopupService.Instance.ShowBusyOverlay("Converting data of " + name + "...", "");
+            try
+            {
+                ok = await System.Threading.Tasks.Task.Run(() => IsAccessMode
+                    ? service.ConvertCompanyFromAccess(path, name, ref err)
+                    : service.ConvertCompany(server, login, password, code, false, ref err));
+            }
+            finally
+            {
+                PopupService.Instance.HideBusyOverlay();
+                GlobalVars.exclusiveOperationInProgress = false;
+                service.ReleaseDestinationLock();
+            }
+            if (ok) PopupService.Instance.ShowSuccess("Data Conversion", err);
+            else PopupService.Instance.ShowError("Data Conversion", err);
         }
 
         private void set<T>(ref T field, T value, [CallerMemberName] string name = null)

@@ -34,6 +34,7 @@ namespace Infrastructure.Initializer
             lock (_lockObject)
             {
                 ServiceRegistry.Register<ICommonRepository>(new CommonRepository());
+                ServiceRegistry.Register<IDataConversionService>(new DataConversionService());
                 if (registerCompReg)
                     ServiceRegistry.Register<ICompanyRepository>(new CompanyRepository());
                 if (registerCompReg || commonRepOnly)

@@ -79,7 +79,7 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// One company found in the store: its code and the years it has a database for, ascending.
         /// </summary>
-        private sealed class CompanyYears
+        internal sealed class CompanyYears
         {
             public string Code;
             public List<int> Years = new List<int>();
@@ -119,7 +119,7 @@ namespace Infrastructure.Repositories.EF
         /// names them (only online ones unless includeOffline). Access: the folders of the data path that
         /// hold year files.
         /// </summary>
-        private static List<CompanyYears> scanCompanies(bool access, string dataPath, string masterConnection, bool includeOffline)
+        internal static List<CompanyYears> scanCompanies(bool access, string dataPath, string masterConnection, bool includeOffline)
         {
             var found = new Dictionary<string, CompanyYears>(StringComparer.OrdinalIgnoreCase);
             if (access)
@@ -162,7 +162,7 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// Runs work on a context of another company's database (its latest year unless year is given).
         /// </summary>
-        private static T withCompanyContext<T>(CompanyYears c, string masterConnection, Func<IMasterDbContext, T> work, int year = 0)
+        internal static T withCompanyContext<T>(CompanyYears c, string masterConnection, Func<IMasterDbContext, T> work, int year = 0)
         {
             int y = year > 0 ? year : c.Years.Last();
             IMasterDbContext ctx;
@@ -180,7 +180,7 @@ namespace Infrastructure.Repositories.EF
         /// The list entry of a company: code, name and GSTIN from its details record, the GUID from its
         /// configuration, its years and last login. A company whose database cannot be read is listed under its code.
         /// </summary>
-        private static CompanyInfoDTO toCompanyInfo(CompanyYears c, string masterConnection)
+        internal static CompanyInfoDTO toCompanyInfo(CompanyYears c, string masterConnection)
         {
             var info = new CompanyInfoDTO();
             string name = c.Code, gst = "", lastLogin = "", guid = "";
@@ -472,7 +472,7 @@ namespace Infrastructure.Repositories.EF
             }
         }
 
-        private static void copySet<T>(System.Data.Entity.DbSet<T> from, System.Data.Entity.DbSet<T> to) where T : class
+        internal static void copySet<T>(System.Data.Entity.DbSet<T> from, System.Data.Entity.DbSet<T> to) where T : class
         {
             to.RemoveRange(to.ToList());
             to.AddRange(from.AsNoTracking().ToList());
