@@ -69,7 +69,7 @@ namespace Presentation.ViewModels {
 
             SqlDTO sqlDTO = FileReader.getSqlCredentials();
             ServerName = sqlDTO.serverName;
-            UserId = "sa";
+            UserId = sqlDTO.sqlUserName;
             Password = sqlDTO.sqlPassword;
             Location = CommonFnc.getAccessDataPath();
 

@@ -46,5 +46,8 @@ namespace Controller.Interfaces
         /// the database named in the backup.
         /// </summary>
         void restoreSqlBackup(string bakFile, string compCode, int year);
+
+        /// <summary>The SQL Server database of the company compCode for the year.</summary>
+        string getSqlDatabaseName(string compCode, int year);
     }
 }

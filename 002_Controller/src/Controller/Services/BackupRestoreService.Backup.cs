@@ -102,11 +102,15 @@ namespace Controller.Services
             Directory.CreateDirectory(backupPath);
             string dataFolder = (GlobalVars.dataPath ?? "") + compCode;
             bool sql = GlobalVars.provider != Provider.access;
+            // the screen's label "F.Y. : 2024-25" (or "2024-25") gives its first year; "All F.Y." none
+            string fy = fyLabel ?? "";
+            string year = new string(fy.Substring(fy.IndexOf(':') + 1).Trim().TakeWhile(char.IsDigit).ToArray());
             var zip = new FastZip();
             if (sql)
             {
-                DataTable db = Repo.getDataTable("SELECT DB_NAME()");
-                string dbName = db.Rows.Count == 0 ? "" : Convert.ToString(db.Rows[0][0]);
+                // The chosen company's database of that year (its latest year for all years): one database per backup.
+                if (year.Length != 4) year = new CompanyService().getAllFinYears(compCode).Select(int.Parse).DefaultIfEmpty(GlobalVars.curFy).Max().ToString();
+                string dbName = Repo.getSqlDatabaseName(compCode, int.Parse(year));
                 string bakFolder = string.IsNullOrWhiteSpace(sharedFolder) ? backupPath : sharedFolder;
                 string bakFile = Path.Combine(bakFolder, "DATACS.BKP");
                 progress?.Report("Backing up database '" + dbName + "' ...");
@@ -128,9 +132,6 @@ namespace Controller.Services
                 string src = Path.Combine(dataFolder, cfg);
                 if (File.Exists(src)) File.Copy(src, Path.Combine(backupPath, cfg), true);
             }
-            // the screen's label "F.Y. : 2024-25" (or "2024-25") gives its first year; "All F.Y." none
-            string fy = fyLabel ?? "";
-            string year = new string(fy.Substring(fy.IndexOf(':') + 1).Trim().TakeWhile(char.IsDigit).ToArray());
             File.WriteAllLines(Path.Combine(backupPath, sql ? m_backUpPath2023 : m_backUpPath), new[]
             {
                 "CompanyCode=" + compCode,

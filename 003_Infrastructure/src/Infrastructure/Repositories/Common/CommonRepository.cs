@@ -156,6 +156,8 @@ namespace Infrastructure.Repositories.Common
 
         public bool finYrExist(int inputFinYrNo) => ContextFactory.FinancialYearAvailable(inputFinYrNo);
 
+        public string getSqlDatabaseName(string compCode, int year) => ContextFactory.GetSqlDatabaseName(compCode, year);
+
         /// <summary>
         /// Over a chosen company the backup's files are moved to files named for its database (in the
         /// server's default data and log folders, else beside the backup's own) and its users are put
