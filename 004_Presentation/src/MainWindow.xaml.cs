@@ -42,6 +42,7 @@ namespace Presentation
             DataContext = viewModel;
             PreviewKeyDown += MainWindow_PreviewKeyDown;
             Loaded += MainWindow_Loaded;
+            Closing += MainWindow_Closing;
             // The screens' popups (messages, questions, entry popups) that PopupService shows over this window, the
             // last one shown on top of the others; PopupService.Close closes the top one.
             PopupService.Instance.PopupRequested += (s, e) =>
@@ -69,6 +70,15 @@ namespace Presentation
                 return;
             }
             viewModel.OpenInitialPage();
+        }
+
+        /// <summary>
+        /// Closing with a company open runs the log-out path (the sync at company close, the log-out entries); a log-out
+        /// that is refused (an operation still running, vouchers on hold kept) keeps the window open.
+        /// </summary>
+        private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (!logOutForRefusedLicence()) e.Cancel = true;
         }
 
         private void MainWindow_PreviewKeyDown(object sender, KeyEventArgs e)
