@@ -22,10 +22,10 @@ namespace BusyEngine.BM2L
         /// <summary>Reads the balances still to be carried from the previous year: the stand-in keeps none.</summary>
         public object ReadBals(object p1, object p2, object p3, object p4, ref object p5) { return null; }
 
-        /// <summary>Carries the balances into the year newYear: not done without the engine (false, with the reason in err).</summary>
+        /// <summary>Carries the balances into the year newYear (or only makes that year): not done without the engine (false, with the reason in err).</summary>
         public bool ChangeFY(object newYear, ref string err, object carryBalType, object createNewYearOnly, object carryAccStaticInfo, object carryItemStaticInfo, object carryVatMasters)
         {
-            err = "The accounting engine is not available: balances are not carried to the new year.";
+            err = "The accounting engine is not available: the financial year is not changed.";
             return false;
         }
     }

@@ -61,16 +61,16 @@ namespace Controller.Interfaces
         int getTotalItemBelowMinQty(DateTime asAtDate);
 
         /// <summary>
-        /// presentYear chooses the current or the previous year.
+        /// presentYear (the screens pass isSales) chooses sale or purchase orders.
         /// </summary>
         int getPendingOrder(DateTime fromDate, DateTime toDate, bool presentYear);
 
-        /// <summary>Get Pending Order count for both present and previous year</summary>
+        /// <summary>Get Pending Order count for both sale and purchase orders</summary>
         void getPendingOrdersBoth(DateTime fromDate, DateTime toDate, out int presentCount, out int prevCount);
 
         int getPendingChallans(DateTime fromDate, DateTime toDate, bool presentYear);
 
-        /// <summary>Get Pending Challan count for both present and previous year</summary>
+        /// <summary>Get Pending Challan count for both delivery and purchase challans</summary>
         void getPendingChallansBoth(DateTime fromDate, DateTime toDate, out int presentCount, out int prevCount);
 
         List<int> getVchSeriesCodeListBasedOnVsGrp(int vsGrpCode);
