@@ -1,3 +1,6 @@
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Models;
@@ -5,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -14,8 +18,9 @@ using System.Windows.Input;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// Backs the form that clears pending references, narrowed by warehouse, account and item, each
-    /// of which can reveal a second name picker.
+    /// Backs the form that clears pending references of one kind (the voucher type, reference type and
+    /// transaction type it is opened with), narrowed by warehouse, account and item, each of which can
+    /// reveal a second name picker.
     /// </summary>
     public class PendingRefViewModel : INotifyPropertyChanged
     {
@@ -34,6 +39,7 @@ namespace Presentation.ViewModels
         private string _selectedAccountName = "";
         private string _selectedItem = "";
         private string _selectedItemName = "";
+        private readonly int _vchType, _refType, _tranType;
 
         #region Properties
 
@@ -180,6 +186,9 @@ namespace Presentation.ViewModels
         /// </summary>
         public PendingRefViewModel(int vchtype = 0, int reftype = 0, int trantype = 0)
         {
+            _vchType = vchtype;
+            _refType = reftype;
+            _tranType = trantype;
             // Initialize unified top-bar menu
             TopBarMenu = new ObservableCollection<TopBarMenuMasterViewModel>
             {
@@ -242,9 +251,7 @@ namespace Presentation.ViewModels
 
             try
             {
-                WarehouseNameList.Add("Main Warehouse");
-                WarehouseNameList.Add("Branch Warehouse");
-                WarehouseNameList.Add("Storage Warehouse");
+                addMasterNames(WarehouseNameList, Controller.Constants.MasterConstants.MC_MAST);
             }
             catch (Exception ex)
             {
@@ -273,11 +280,7 @@ namespace Presentation.ViewModels
                 // Entries are added only when one of the two queries was chosen, which the
                 // visibility check above already guarantees.
                 if (!string.IsNullOrWhiteSpace(query))
-                {
-                    AccountNameList.Add("Test Account 1");
-                    AccountNameList.Add("Test Account 2");
-                    AccountNameList.Add("Test Account 3");
-                }
+                    addMasterNames(AccountNameList, accountMasterType());
             }
             catch (Exception ex)
             {
@@ -303,11 +306,7 @@ namespace Presentation.ViewModels
                     query = "SELECT NAME FROM ITEM ORDER BY NAME";
 
                 if (!string.IsNullOrWhiteSpace(query))
-                {
-                    ItemNameList.Add("Test Item 1");
-                    ItemNameList.Add("Test Item 2");
-                    ItemNameList.Add("Test Item 3");
-                }
+                    addMasterNames(ItemNameList, itemMasterType());
             }
             catch (Exception ex)
             {
@@ -316,6 +315,18 @@ namespace Presentation.ViewModels
             }
         }
         
+
+        private static void addMasterNames(ObservableCollection<string> list, int masterType)
+        {
+            foreach (var name in ServiceRegistry.Resolve<IMasterServiceRepository>().getMasterList(masterType) ?? new List<string>())
+                list.Add(name);
+        }
+
+        /// <summary>The master type the account and item pickers list: account / item groups for "Group", else accounts / items.</summary>
+        private int accountMasterType() => string.Equals(SelectedAccount, "Group", StringComparison.OrdinalIgnoreCase) ? Controller.Constants.MasterConstants.AGRP_MAST : Controller.Constants.MasterConstants.ACC_MAST;
+
+        private int itemMasterType() => string.Equals(SelectedItem, "Group", StringComparison.OrdinalIgnoreCase) ? Controller.Constants.MasterConstants.IGRP_MAST : Controller.Constants.MasterConstants.ITEM_MAST;
+
         #endregion Methods to load data from Databases
 
         /// <summary>
@@ -389,11 +400,24 @@ namespace Presentation.ViewModels
             }
         }
 
+        private static DateTime? parseDate(string text)
+            => DateTime.TryParseExact((text ?? "").Trim(), "dd-MM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) ? d : (DateTime?)null;
+
         private void processPendingReferences()
         {
             try
             {
-                MessageBox.Show("Pending references cleared successfully.", "Success", 
+                // A chosen name that is no master would narrow nothing, so it clears nothing.
+                int mcCode = IsWarehouseNameVisible ? MasterHelper.MasterName2CodeIfExist(SelectedWarehouseName, Controller.Constants.MasterConstants.MC_MAST) : 0;
+                int accCode = IsAccountNameVisible ? MasterHelper.MasterName2CodeIfExist(SelectedAccountName, accountMasterType()) : 0;
+                int itemCode = IsItemNameVisible ? MasterHelper.MasterName2CodeIfExist(SelectedItemName, itemMasterType()) : 0;
+                if ((IsWarehouseNameVisible && mcCode == 0) || (IsAccountNameVisible && accCode == 0) || (IsItemNameVisible && itemCode == 0))
+                {
+                    MessageBox.Show("The chosen name does not exist.", "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
+                int cleared = clearPendingReferences(_vchType, _refType, _tranType, parseDate(ReferenceDate), parseDate(ClearingDate) ?? DateTime.MinValue, Remarks, mcCode, accCode, itemCode);
+                MessageBox.Show(cleared > 0 ? "Pending references cleared successfully." : "No pending references found.", "Success", 
                               MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
@@ -402,6 +426,32 @@ namespace Presentation.ViewModels
                               MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
+        /// <summary>
+        /// Clears each reference of the kind (refType) pending on refDate (all when null), made by the
+        /// vouchers of vchType (a return: the challans it takes) and tranType, at the warehouse, of the
+        /// party (or the accounts under the group) and of the item (or the items under the group), each
+        /// 0 for any: its clearing, dated clearDate (today when none) with the remarks, takes all that
+        /// is pending of it. Returns how many it cleared.
+        /// </summary>
+        public static int clearPendingReferences(int vchType, int refType, int tranType, DateTime? refDate, DateTime clearDate, string remarks, long mcCode, long accCode, long itemCode)
+        {
+            var repo = ServiceRegistry.Resolve<IInvoiceRepository>();
+            var pending = repo.getPendingOrderRefCol(refDate ?? DateTime.MaxValue, 0, vchType, accCode, itemCode, refType, tranType, 0L, 0, 0)
+                .Where(r => mcCode == 0 || r.tmpMCCode == mcCode).ToList();
+            foreach (var r in pending)
+            {
+                double clearedQty = 0, clearedAltQty = 0;
+                repo.ifCancelRefExist(r.tmpRefCode, ref clearedQty, ref clearedAltQty);
+                // The clearing holds all that is cleared of the reference: what was before and the rest now.
+                r.Value1 = clearedQty - r.tmpBalance1;
+                r.Value2 = clearedAltQty - r.tmpBalance2;
+                r.Date = clearDate;
+                r.RefNarration = remarks ?? "";
+                repo.saveCanceledRef(r);
+            }
+            return pending.Count;
+        }
+
         /// <summary>
         /// Maps the three codes to a heading; reference type 3 needs both vchtype and trantype, 4
         /// and 5 look only at vchtype, and 6 ignores both.

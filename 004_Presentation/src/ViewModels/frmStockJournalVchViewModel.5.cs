@@ -286,7 +286,7 @@ namespace Presentation.ViewModels
 
             // Stamp MC on every item row from the voucher header (MasterName1 for
             // generated items, ConMCName for consumed items).
-            stampItemMCName(dto);
+            stampItemMCName(dto, m_MCAtItemLevel);
 
             // Stamp every item row + every MultiParamStockDet with the parent
             // voucher&#39;s Date / VchType / VchNo / ItemCode / VchCode.
@@ -417,7 +417,11 @@ namespace Presentation.ViewModels
             }
         }
 
-        private void stampItemMCName(Controller.DTOs.InvoiceDTO dto)
+        /// <summary>
+        /// With the warehouse chosen per voucher (not mcAtItemLevel) every row takes its side's header
+        /// warehouse, so a warehouse changed on a modified voucher moves its rows; else only blank rows.
+        /// </summary>
+        public static void stampItemMCName(Controller.DTOs.InvoiceDTO dto, bool mcAtItemLevel)
         {
             string genMC = dto.MasterName1 ?? string.Empty;
             string conMC = dto.ConMCName ?? string.Empty;
@@ -426,6 +430,7 @@ namespace Presentation.ViewModels
                 foreach (var d in dto.ItemEntries)
                 {
                     if (d == null) continue;
+                    if (!mcAtItemLevel) { d.ItemMCName = genMC; d.tmpMCCode = dto.tmpMasterCode1; }
                     // A blank centre name takes the header centre: generated rows use MasterName1
                     // and consumed rows use ConMCName. A zero code is then resolved from the name
                     // and may stay 0 if the name is unknown.
@@ -440,6 +445,7 @@ namespace Presentation.ViewModels
                 {
                     if (!(o is Controller.DTOs.ItemDetail d)) continue;
                     if (d == null) continue;
+                    if (!mcAtItemLevel) { d.ItemMCName = conMC; d.tmpMCCode = dto.tmpOtherMCCode; }
                     if (string.IsNullOrEmpty(d.ItemMCName)) d.ItemMCName = conMC;
                     if (d.tmpMCCode == 0 && !string.IsNullOrEmpty(d.ItemMCName))
                         d.tmpMCCode = MasterHelper.masterName2CodeIfExist(d.ItemMCName, eMasters.MaterialCentre);

@@ -110,7 +110,8 @@ namespace Presentation.Views
             TxtQtyAltUnit.UpdateTextBoxVals();
             TxtRemarks.UpdateTextBoxVals();
 
-            vm.ClearingDate = TxtClearingDate.Text;
+            // The date box shows the company's date separator; the view model reads dd-MM-yyyy.
+            vm.ClearingDate = string.IsNullOrWhiteSpace(TxtClearingDate.Text) ? "" : TxtClearingDate.DateVal.ToString("dd-MM-yyyy");
             vm.QtyMainUnit  = TxtQtyMainUnit.Text;
             vm.QtyAltUnit   = TxtQtyAltUnit.Text;
             vm.Remarks      = TxtRemarks.Text;

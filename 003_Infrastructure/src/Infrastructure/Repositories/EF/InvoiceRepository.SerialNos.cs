@@ -7,16 +7,18 @@ using Domain.Entities;
 namespace Infrastructure.Repositories.EF
 {
     /// <summary>
-    /// The serial numbers and parameter rows of a voucher's item lines, kept as ItemSerialNo /
-    /// ItemParamDet rows in the layouts MasterServiceRepository.SerialNos.cs / .Params.cs read (the
-    /// pending serials and parameter stock), each with ItemSrNo = its item line's SrNo. createInvoice
+    /// The serial numbers, batches and parameter rows of a voucher's item lines, kept as ItemSerialNo /
+    /// ItemParamDet rows in the layouts MasterServiceRepository.SerialNos.cs / .Params.cs and
+    /// ItemRepository read (the pending serials, batches and parameter stock), each with ItemSrNo = its
+    /// item line's SrNo; a batch row's SerialNo is its batch number. createInvoice
     /// writes them, and replaces them on modify; delete and cancel take them away.
     /// </summary>
     public partial class InvoiceRepository
     {
         /// <summary>
-        /// Writes each line's ItemSerialNoDet and ParamStockEntries (else MultiParamStockDet, as the
-        /// stock journal holds them) signed as the line's quantity: inward positive, outward negative.
+        /// Writes each line's ItemSerialNoDet, tmpItemBatchesDet (a line's only batch given no quantity
+        /// has the line's) and ParamStockEntries (else MultiParamStockDet, as the stock journal holds
+        /// them) signed as the line's quantity: inward positive, outward negative.
         /// </summary>
         private void addItemStockDetails(Tran1Entity head, List<(Tran2Entity line, ItemDetail d, double sign)> itemLines)
         {
@@ -31,6 +33,16 @@ namespace Infrastructure.Repositories.EF
                         Quantity = sign * (s.MainQty == 0 ? 1 : Math.Abs(s.MainQty)), AltQuantity = sign * Math.Abs(s.AltQty), Mrp = s.MRP,
                         Price = s.MainUnitPrice != 0 ? s.MainUnitPrice : l.Value2, Warranty = s.WarrantyMonth.ToString(), Remarks = s.Remark,
                         AutoSrNo = s.AutoSrNo > 0 ? s.AutoSrNo : (long?)null
+                    });
+                var batches = (d.tmpItemBatchesDet ?? new List<BatchReference>()).Where(b => !string.IsNullOrWhiteSpace(b?.BatchNo)).ToList();
+                foreach (var b in batches)
+                    oDbcontext.ItemSerialNoSet.Add(new ItemSerialNoEntity
+                    {
+                        RecordType = ItemRepository.RECORD_BATCH, SerialNo = b.BatchNo.Trim(), BatchNo = b.BatchNo.Trim(), VoucherType = l.VchType, Date = l.Date,
+                        VoucherCode = head.VchCode, VoucherNo = l.VchNo, ItemCode = l.MasterCode1 ?? 0, MaterialCentreCode = l.MasterCode2, AccountCode = head.MasterCode1 ?? 0,
+                        ItemSrNo = (short)l.SrNo, Quantity = sign * Math.Abs(b.Qty == 0 && batches.Count == 1 ? l.Value1 : b.Qty), AltQuantity = sign * Math.Abs(b.QtyAltUnit),
+                        Mrp = b.ItemMRP, Price = b.MainUnitPrice != 0 ? b.MainUnitPrice : l.Value2, Narration1 = b.BatchNarration,
+                        MfgDate = b.MfgDate == DateTime.MinValue ? null : b.MfgDate.ToString("yyyy-MM-dd"), ExpiryDate = b.ExpiryDate == DateTime.MinValue ? null : b.ExpiryDate.ToString("yyyy-MM-dd")
                     });
                 var entries = d.ParamStockEntries?.Count > 0 ? d.ParamStockEntries : (d.MultiParamStockDet ?? new List<object>()).Select(asDto<ParamStockDetails>).ToList();
                 foreach (var p in entries.Where(p => p != null))
@@ -59,6 +71,16 @@ namespace Infrastructure.Repositories.EF
             return oDbcontext.ItemSerialNoSet.Where(r => r.VoucherCode == code && r.RecordType == ItemRepository.RECORD_SERIAL).ToList()
                 .GroupBy(r => (int)r.ItemSrNo).ToDictionary(g => g.Key, g => g.Select(r => (ItemSerialNoDataDTO)MasterServiceRepository.serialDetail(r)).ToList());
         }
+
+        /// <summary>The voucher's batches by item line (its SrNo), quantities unsigned.</summary>
+        private Dictionary<int, List<BatchReference>> batchesOf(int vchCode)
+            => oDbcontext.ItemSerialNoSet.Where(r => r.VoucherCode == vchCode && r.RecordType == ItemRepository.RECORD_BATCH).ToList()
+                .GroupBy(r => (int)r.ItemSrNo).ToDictionary(g => g.Key, g => g.Select(r =>
+                {
+                    var b = ItemRepository.toBatchRef(r, Math.Abs(r.Quantity ?? 0));
+                    b.QtyAltUnit = Math.Abs(r.AltQuantity ?? 0);
+                    return b;
+                }).ToList());
 
         /// <summary>The voucher's parameter rows by item line (its SrNo), in entry order, quantities unsigned.</summary>
         private Dictionary<int, List<ParamStockDetails>> paramEntriesOf(int vchCode)

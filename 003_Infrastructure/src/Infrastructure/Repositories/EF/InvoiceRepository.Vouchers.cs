@@ -39,8 +39,9 @@
 //   RefNarration; an adjustment given without its code takes the code of its number. The item
 //   references of orders, quotations, indents and challans (and what takes them, InvoiceDTO.AO)
 //   are Tran3 rows too: InvoiceRepository.Refs.cs.
-// - ItemSerialNo / ItemParamDet rows, the serial numbers (ItemSerialNoDet) and parameter rows
-//   (ParamStockEntries) of the item lines, ItemSrNo = the line's SrNo (InvoiceRepository.SerialNos.cs).
+// - ItemSerialNo / ItemParamDet rows, the serial numbers (ItemSerialNoDet), batches (tmpItemBatchesDet)
+//   and parameter rows (ParamStockEntries) of the item lines, ItemSrNo = the line's SrNo
+//   (InvoiceRepository.SerialNos.cs).
 // - Config rows (Code = the voucher code): RECTYPE_VCH_OTHER_INFO the VchOtherInfoDTO as JSON,
 //   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO).
 // - BillingDet, the billing details the billing details screen saves for a voucher (one row per
@@ -481,7 +482,7 @@ namespace Infrastructure.Repositories.EF
         /// The voucher as an InvoiceDTO in the names its screens read: header, ItemEntries (the
         /// consumed lines of a stock journal in ItemEntries1), AccEntries with their bill references,
         /// BSDetails, CCEntries, the other info, GST JV and GST summary, the approval status (with who
-        /// approved it) and the lines' serial numbers and parameter rows.
+        /// approved it) and the lines' serial numbers, batches and parameter rows.
         /// </summary>
         private InvoiceDTO voucherOf(Tran1Entity t)
         {
@@ -512,6 +513,7 @@ namespace Infrastructure.Repositories.EF
             var lines = oDbcontext.Tran2Set.Where(l => l.VchCode == t.VchCode).ToList().OrderBy(l => l.SrNo).ToList();
             var serials = getSerialNumbersByVchCode(t.VchCode);
             var paramRows = paramEntriesOf(t.VchCode);
+            var batches = batchesOf(t.VchCode);
             dto.Cancelled = lines.Any(l => l.RecType == VC.T2_ACC_DATA_CANCELLED || l.RecType == VC.T2_ITEM_DATA_CANCELLED || l.RecType == VC.T2_BS_DATA_CANCELLED || l.RecType == VC.T2_ITEM_ORDER_CANCELLED);
             foreach (var l in lines.Where(l => itemRecTypes.Contains(l.RecType)))
             {
@@ -523,7 +525,7 @@ namespace Infrastructure.Repositories.EF
                     Amt = Math.Abs(l.Value3), NettAmount = Math.Abs(l.Value3), Discount = l.Discount, DiscountPercent = l.DiscountPercent,
                     STPercent = l.TaxPercent, STAmount = l.TaxAmt, ItemMRP = l.MRP, tmpMCCode = l.MasterCode2, ItemMCName = getMasterNameByCode(l.MasterCode2),
                     Date = l.Date, VchType = l.VchType, VchNo = l.VchNo, tmpVchCode = l.VchCode, RecType = l.RecType,
-                    tmpItemBatchesDet = string.IsNullOrEmpty(l.BatchNo) ? new List<BatchReference>()
+                    tmpItemBatchesDet = batches.TryGetValue(l.SrNo, out var bs) ? bs : string.IsNullOrEmpty(l.BatchNo) ? new List<BatchReference>()
                         : new List<BatchReference> { new BatchReference { BatchNo = l.BatchNo, Qty = Math.Abs(l.Value1), ItemSrNo = l.SrNo, ItemCode = l.MasterCode1 ?? 0, MCCode = l.MasterCode2, VchCode = l.VchCode } },
                     tmpSchemeInfo = l.SchemeCode > 0 ? new SchemeInfoDTO { tmpSMCode = l.SchemeCode, SMName = getMasterNameByCode(l.SchemeCode) } : null,
                     ItemSerialNoDet = serials.TryGetValue(l.SrNo, out var sn) ? sn : new List<ItemSerialNoDataDTO>(),

@@ -196,7 +196,7 @@ namespace Infrastructure.Repositories.EF
 
         #region Batches and serial numbers
 
-        private static BatchReference toBatchRef(ItemSerialNoEntity r, double qty) => new BatchReference
+        internal static BatchReference toBatchRef(ItemSerialNoEntity r, double qty) => new BatchReference
         {
             ItemCode = r.ItemCode,
             MCCode = r.MaterialCentreCode,

@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
+using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
+using Xunit;
+
+namespace Tests.Vouchers
+{
+    /// <summary>
+    /// Pending orders cleared as the screens clear them: all of a kind from Clear Pending References
+    /// (PendingRefViewModel), one from the report's cancel-reference dialog (FrmCancelRefViewModel).
+    /// </summary>
+    [Collection("ContextFactory")]
+    public class ClearPendingReferencesTests : VoucherTestData
+    {
+        private static readonly DateTime day = new DateTime(2025, 6, 10);
+        private readonly (DateTime fy, DateTime beg) saved = (CompSettings.CurFY, CompSettings.BegDate);
+
+        public ClearPendingReferencesTests()
+        {
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            db.master(11, 2, "Ravi Traders", 116);
+            db.master(14, 2, "Mohan Stores", 116);
+            db.master(20, 6, "Pen");
+            db.master(30, 11, "Main Store");
+            CompSettings.CurFY = CompSettings.BegDate = new DateTime(2025, 4, 1);
+        }
+
+        public override void Dispose()
+        {
+            (CompSettings.CurFY, CompSettings.BegDate) = saved;
+            base.Dispose();
+        }
+
+        private static long order(string vchNo, string party, double qty)
+        {
+            var dto = new InvoiceDTO { VchType = 12, VchNo = vchNo, Date = day, MasterName1 = party, ConMCName = "Main Store" };
+            dto.ItemEntries.Add(new ItemDetail { SrNo = 1, ItemName = "Pen", Qty = qty, Price = 50, Amt = qty * 50 });
+            return save(dto);
+        }
+
+        private static ReferenceDTO pending(long party) => VchHelper.getPendingRefs(4, 1, party, 20, 0, null, 0, 0).SingleOrDefault();
+
+        [Fact]
+        public void PendingRef_ClearsTheKindsPendingReferencesOfTheChosenParty_DatedWithTheRemarks()
+        {
+            order("SO-1", "Ravi Traders", 10);
+            order("SO-2", "Mohan Stores", 4);
+            long refCode = pending(11).tmpRefCode;
+
+            // Purchase orders: none of these.
+            Assert.Equal(0, PendingRefViewModel.clearPendingReferences(13, 4, 0, null, day, "", 0, 0, 0));
+            // Sales orders of the account Ravi Traders.
+            Assert.Equal(1, PendingRefViewModel.clearPendingReferences(12, 4, 0, null, day.AddDays(5), "Closed", 0, 11, 0));
+            Assert.Null(pending(11));
+            Assert.Equal("SO-2", pending(14).RefNo);
+            Assert.True(ServiceRegistry.Resolve<IInvoiceRepository>().getCancelRefDateNarration(refCode, out DateTime date, out string remarks));
+            Assert.Equal((day.AddDays(5), "Closed"), (date, remarks));
+        }
+
+        [Fact]
+        public void CancelRefDialog_ShowsTheReference_SavesTheClearedQuantity_ReopensIt()
+        {
+            long orderCode = order("SO-7", "Ravi Traders", 10);
+            long refCode = pending(11).tmpRefCode;
+            FrmCancelRefViewModel dialog() => new FrmCancelRefViewModel(1601, orderCode, 20, 11, refCode, 12, 0, day, "", "SO-7", 1, "", "", "", "", "", false, 0, 0);
+
+            var vm = dialog();
+            Assert.Equal(("Clear Pending Order", "Order No. - SO-7  :  Dated - 10-06-2025", "10-06-2025", "10"), (vm.HeadingText, vm.RefNoDisplay, vm.ClearingDate, vm.QtyMainUnit));
+            bool? closed = null;
+            vm.RequestClose += (s, ok) => closed = ok;
+            vm.QtyMainUnit = "4";
+            vm.Remarks = "Short supply";
+            vm.OkCommand.Execute(null);
+            Assert.True(closed);
+            Assert.Equal(6, pending(11).tmpBalance1);
+
+            var reopened = dialog();
+            Assert.Equal(("4", "Short supply"), (reopened.QtyMainUnit, reopened.Remarks));
+        }
+    }
+}
