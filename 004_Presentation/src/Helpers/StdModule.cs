@@ -394,17 +394,15 @@ namespace Presentation.Helpers
             batchParam.tmpPrevRefArr = prevRefArr;
 
             // UI Bridge
-            var ownerVm = popupOwner as frmStockJournalVchViewModel;
-            if (ownerVm == null) return;
+            if (!(popupOwner is frmStockJournalVchViewModel || popupOwner is CreateInvoiceViewModel)) return;
 
             var batchPage = new Presentation.Views.BatchAtItemEntry();
             batchPage.ViewModel.SetDataForVoucher(batchParam, qtyIn);
-            batchPage.ViewModel.RequestClose += (s, ev) => ownerVm.ClosePopup();
 
             List<BatchReference> capturedResult = null;
             batchPage.ViewModel.ResultConfirmed += (s, r) => { capturedResult = r; };
 
-            bool ok = ownerVm.OpenPopupModal(batchPage, () => batchPage.ViewModel.IsConfirmed);
+            bool ok = openInOwner(popupOwner, batchPage, close => batchPage.ViewModel.RequestClose += (s, ev) => close(), () => batchPage.ViewModel.IsConfirmed);
             if (!ok || capturedResult == null) return;
 
             // Data Capture
@@ -422,6 +420,22 @@ namespace Presentation.Helpers
             {
                 itemData.tmpConFactor = batchParam.ConFactor;
             }
+        }
+
+        /// <summary>
+        /// Shows an item popup modally in the voucher screen that owns it (the stock journal's or the
+        /// invoice's view model), closed when the page asks (onRequestClose hooks that); what result reads.
+        /// </summary>
+        private static bool openInOwner(object owner, System.Windows.Controls.Page page, Action<Action> onRequestClose, Func<bool> result)
+        {
+            if (owner is frmStockJournalVchViewModel journal)
+            {
+                onRequestClose(journal.ClosePopup);
+                return journal.OpenPopupModal(page, result);
+            }
+            var invoice = (CreateInvoiceViewModel)owner;
+            onRequestClose(invoice.ClosePopup);
+            return invoice.OpenPopupModal(page, result);
         }
 
         // Main orchestrator for Serial Number Inputs
@@ -560,8 +574,7 @@ namespace Presentation.Helpers
             serialData.ItemSerialNoArr = itemData.ItemSerialNoDet != null ? new List<ItemSerialNoDataDTO>(itemData.ItemSerialNoDet) : new List<ItemSerialNoDataDTO>();
 
             // 3. UI Orchestration
-            var ownerVm = popupOwner as frmStockJournalVchViewModel;
-            if (ownerVm == null) return;
+            if (!(popupOwner is frmStockJournalVchViewModel || popupOwner is CreateInvoiceViewModel)) return;
 
             var masterService = ServiceRegistry.Resolve<IMasterServiceRepository>();
             bool dialogOk = false;
@@ -575,8 +588,7 @@ namespace Presentation.Helpers
                 // and the method returns without any change.
                 if (frm.DataContext is Presentation.ViewModels.ItemSNQtyInViewModel snVm)
                 {
-                    snVm.RequestClose += (s, ev) => ownerVm.ClosePopup();
-                    dialogOk = ownerVm.OpenPopupModal(frm, () => snVm.EntryDone);
+                    dialogOk = openInOwner(popupOwner, frm, close => snVm.RequestClose += (s, ev) => close(), () => snVm.EntryDone);
                     if (dialogOk) capturedDetail = snVm.GetData(out capturedInput);
                 }
             }
@@ -585,8 +597,7 @@ namespace Presentation.Helpers
                 var frm = new Views.FrmItemSNQtyOut(serialData, itemMast, vchConfig, masterService);
                 if (frm.DataContext is Presentation.ViewModels.ItemSNQtyOutViewModel snVm)
                 {
-                    snVm.RequestClose += (s, ev) => ownerVm.ClosePopup();
-                    dialogOk = ownerVm.OpenPopupModal(frm, () => snVm.EntryDone);
+                    dialogOk = openInOwner(popupOwner, frm, close => snVm.RequestClose += (s, ev) => close(), () => snVm.EntryDone);
                     if (dialogOk) capturedDetail = snVm.GetData(out capturedInput);
                 }
             }

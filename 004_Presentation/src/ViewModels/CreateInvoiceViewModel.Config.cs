@@ -165,6 +165,66 @@ namespace Presentation.ViewModels
         /// <summary>Price category of the voucher (the party's, or the one chosen for it).</summary>
         public short PriceCategory { get => _priceCategory; set => set(ref _priceCategory, value); }
 
+        /// <summary>
+        /// Price category of a price level: its letter ("A" is 1 ... "Z" 26, as the party master and the price
+        /// category input keep it) or its number ("2", "Category 2"); 0 when none ("@").
+        /// </summary>
+        public static int parsePriceCategory(string text)
+        {
+            string s = (text ?? "").Trim().ToUpperInvariant();
+            if (s.Length == 1 && s[0] >= 'A' && s[0] <= 'Z') return s[0] - 'A' + 1;
+            string digits = new string(s.Where(char.IsDigit).ToArray());
+            return int.TryParse(digits, out int n) ? n : 0;
+        }
+
+        /// <summary>
+        /// The price of the item in a price category: of the item's date-wise price lists of the
+        /// voucher side, the latest one in effect on the voucher date gives the category's price (and
+        /// its alternate-unit price, MRP, discount and markup). Found only for a non-zero price unless
+        /// <paramref name="foundAll"/>.
+        /// </summary>
+        public void getItemCategoryPrice(short priceCategory, ItemDTO item, short vchType, int tranType, PricingInfo pinfo, bool foundAll)
+        {
+            if (item == null || pinfo == null || priceCategory <= 0) return;
+            DateTime onDate = Date ?? DateTime.Today;
+            int idx = priceCategory - 1;
+            double at(double[] arr) => arr != null && idx < arr.Length ? arr[idx] : 0;
+            double price, priceDU, mrp, disc, markup;
+            if (CommonFnc.isSaleSideVoucher(vchType, tranType))
+            {
+                var list = item.SaleMultiPrices?.Where(p => p != null && p.WEFDate <= onDate).OrderByDescending(p => p.WEFDate).FirstOrDefault();
+                if (list == null) return;
+                price = at(list.Prices); priceDU = at(list.PricesDU); mrp = at(list.MRP); disc = at(list.Discounts); markup = at(list.Markups);
+            }
+            else
+            {
+                var list = item.PurcMultiPrices?.Where(p => p != null && p.WEFDate <= onDate).OrderByDescending(p => p.WEFDate).FirstOrDefault();
+                if (list == null) return;
+                price = at(list.Prices); priceDU = at(list.PricesDU); mrp = at(list.MRP); disc = at(list.Discounts); markup = at(list.Markups);
+            }
+            if (CommonFnc.IfZero(price) && !foundAll) return;
+            pinfo.Price = price;
+            pinfo.PriceDU = priceDU;
+            if (!CommonFnc.IfZero(mrp)) pinfo.MRP = mrp;
+            pinfo.DiscPercentage = disc;
+            pinfo.MarkupPercentage = markup;
+            pinfo.tmpCategoryPriceFound = true;
+        }
+
+        /// <summary>
+        /// The amount of a row under item-wise discount or markup: the billed quantity (less the free
+        /// quantity) at the list price, less the discount, plus the markup. It is the row's taxable
+        /// amount, and its amount until the tax is added on it.
+        /// </summary>
+        public void updateAmtAfterDiscMarkup(ItemViewModel r)
+        {
+            double billed = r.Qty - (r.ItemDescInfo?.FreeQty ?? 0);
+            double list = r.ListPrice > 0 ? r.ListPrice : r.Price;
+            r.TaxableAmt = r.Amount = Math.Round(billed * list - r.DiscAmt + r.MarkupAmt, CompSettings.CurDecimal);
+            r.NettPrice = CommonFnc.IfZero(billed) ? list : r.Amount / billed;
+            if (CommonFnc.alternateCurrency(TranCurSymbol)) r.AmtAltCur = r.Amount;
+        }
+
         /// <summary>Consignment kind of the voucher (0 = none).</summary>
         public int ConsignmentType { get; set; }
 
@@ -283,14 +343,27 @@ namespace Presentation.ViewModels
 
         /// <summary>
         /// The last step of the save (SaveInvoice_Click calls it once every check has passed): drops
-        /// the scheme marks of rows whose item is gone, then saves the voucher.
+        /// the scheme marks of rows whose item is gone; with schemes on and a row under a scheme, the
+        /// scheme check (frmCheckScheme) shows what they give, and once applied its lines and bill
+        /// sundries are the ones saved; then saves the voucher.
         /// </summary>
         public void runSchemeAutoCheckAtSave()
         {
             foreach (var row in Items.Where(r => r.tmpSchemeInfo != null && string.IsNullOrWhiteSpace(r.ItemName)))
                 row.tmpSchemeInfo = null;
             calculateTotals(true);
-            saveVoucher();
+            var dto = toInvoiceDTO();
+            if (CompSettings.EnableScheme && dto.ItemEntries.Any(d => (d.tmpSchemeInfo?.tmpSMCode ?? 0) != 0))
+            {
+                var check = new CheckSchemeDataDTO
+                {
+                    ItemEntries = dto.ItemEntries, BsEntries = dto.BSDetails, VchConfig = VchConfig, VchType = VchType,
+                    TaxInclusive = STPTMast?.TaxInclusive ?? false, TaxableAmt = Items.Sum(i => i.TaxableAmt)
+                };
+                OpenPopupModal(new Presentation.Views.frmCheckScheme(check, ClosePopup), () => check.EntryDone);
+                if (check.EntryDone) { dto.ItemEntries = check.ItemEntries; dto.BSDetails = check.BsEntries; }
+            }
+            saveVoucher(dto);
         }
 
         /// <summary>Raised after the voucher was saved (VchCode holds its code).</summary>
@@ -321,38 +394,7 @@ namespace Presentation.ViewModels
             var gstRows = new List<ItemGstDetDTO>();
             foreach (var r in Items.Where(i => !string.IsNullOrWhiteSpace(i.ItemName)))
             {
-                dto.ItemEntries.Add(new ItemDetail
-                {
-                    SrNo = ++srNo,
-                    ItemName = r.ItemName,
-                    UnitName = r.Unit,
-                    Qty = r.Qty,
-                    QtyMainUnit = r.QtyMainUnit,
-                    QtyAltUnit = r.QtyAltUnit,
-                    ListPrice = r.ListPrice,
-                    Price = r.Price,
-                    Amt = r.Amount,
-                    ItemMRP = r.ItemMRP,
-                    SalesPrice = r.SalesPrice,
-                    Discount = r.DiscAmt,
-                    DiscountPercent = r.Discount,
-                    Markup = r.MarkupAmt,
-                    MarkupPercent = r.Markup,
-                    CompoundDiscount = r.CompoundDiscount,
-                    CompoundMarkup = r.CompoundMarkup,
-                    DiscountStructure = r.DiscountStructure,
-                    MarkupStructure = r.MarkupStructure,
-                    PriceCategory = r.PriceCategory,
-                    STPercent = r.TaxPercent + r.TaxPercent1,
-                    STAmount = r.TaxAmt,
-                    tmpItemBatchesDet = r.tmpItemBatchesDet?.Count > 0 || string.IsNullOrWhiteSpace(r.BatchNo) ? r.tmpItemBatchesDet
-                        : new List<BatchReference> { new BatchReference { BatchNo = r.BatchNo, Qty = r.QtyMainUnit } },
-                    ItemSerialNoDet = r.SerialNoEntries?.Cast<ItemSerialNoDataDTO>().ToList(),
-                    ItemDescInfo = r.ItemDescInfo,
-                    tmpMCCode = r.tmpMCCode,
-                    tmpItemMast = r.tmpItemMast,
-                    ParamStockEntries = r.ParamStockEntries
-                });
+                dto.ItemEntries.Add(itemDetailOf(r, ++srNo));
                 if (!CommonFnc.IfZero(r.TaxAmt + r.SchgAmt + r.AddSchgAmt)) gstRows.Add(gstRowOf(r, srNo));
                 if (r.OrderRefs?.Count > 0)
                     dto.AO.Add(new AORADTO { MasterCode1 = MasterHelper.masterName2CodeIfExist(r.ItemName, 6), RefArr = r.OrderRefs.Select(o => { o.ItemSrNo = srNo; return o; }).ToList() });
@@ -368,6 +410,43 @@ namespace Presentation.ViewModels
                 };
             return dto;
         }
+
+        /// <summary>The row (its 1-based srNo) as the voucher's item line: the batch entry, serial entry and scheme check take it too.</summary>
+        public ItemDetail itemDetailOf(ItemViewModel r, int srNo) => new ItemDetail
+        {
+            SrNo = srNo,
+            VchType = VchType,
+            ItemName = r.ItemName,
+            UnitName = r.Unit,
+            Qty = r.Qty,
+            QtyMainUnit = r.QtyMainUnit,
+            QtyAltUnit = r.QtyAltUnit,
+            ListPrice = r.ListPrice,
+            Price = r.Price,
+            Amt = r.Amount,
+            ItemMRP = r.ItemMRP,
+            SalesPrice = r.SalesPrice,
+            Discount = r.DiscAmt,
+            DiscountPercent = r.Discount,
+            Markup = r.MarkupAmt,
+            MarkupPercent = r.Markup,
+            CompoundDiscount = r.CompoundDiscount,
+            CompoundMarkup = r.CompoundMarkup,
+            DiscountStructure = r.DiscountStructure,
+            MarkupStructure = r.MarkupStructure,
+            PriceCategory = r.PriceCategory,
+            STPercent = r.TaxPercent + r.TaxPercent1,
+            STAmount = r.TaxAmt,
+            tmpItemBatchesDet = r.tmpItemBatchesDet?.Count > 0 || string.IsNullOrWhiteSpace(r.BatchNo) ? r.tmpItemBatchesDet
+                : new List<BatchReference> { new BatchReference { BatchNo = r.BatchNo, Qty = r.QtyMainUnit } },
+            ItemSerialNoDet = r.SerialNoEntries?.Cast<ItemSerialNoDataDTO>().ToList(),
+            tmpSchemeInfo = r.tmpSchemeInfo,
+            ItemDescInfo = r.ItemDescInfo,
+            tmpMCCode = r.tmpMCCode,
+            ItemMCName = r.ItemMCName,
+            tmpItemMast = r.tmpItemMast,
+            ParamStockEntries = r.ParamStockEntries
+        };
 
         /// <summary>
         /// The GST summary line of a taxed row (its 1-based srNo): its taxable amount and rates, the tax split into
@@ -385,13 +464,13 @@ namespace Presentation.ViewModels
             };
         }
 
-        /// <summary>Saves the voucher through InvoiceService (a new one, or the one opened for modification, a previous-year one into its year).</summary>
-        public bool saveVoucher()
+        /// <summary>Saves the voucher (the rows as toInvoiceDTO gives them unless given) through InvoiceService (a new one, or the one opened for modification, a previous-year one into its year).</summary>
+        public bool saveVoucher(InvoiceDTO dto = null)
         {
             string err = "";
             long code = VchCode;
             bool isModify = InputMode == 2 && VchCode > 0;
-            if (!invoiceService.createInvoice(toInvoiceDTO(), ref err, isModify, isModify ? 5 : 0, ref code, IsPrevFyView ? PrevFyYear : 0))
+            if (!invoiceService.createInvoice(dto ?? toInvoiceDTO(), ref err, isModify, isModify ? 5 : 0, ref code, IsPrevFyView ? PrevFyYear : 0))
             {
                 PopupService.Instance.ShowError("Can't Save!", err);
                 return false;
@@ -424,25 +503,37 @@ namespace Presentation.ViewModels
         public ObservableCollection<BillSundryViewModel> BillSundries { get; } = new ObservableCollection<BillSundryViewModel>();
 
         /// <summary>
-        /// Adds the series' round-off sundry for the difference to the rounded total (RoundOffNearestVal,
-        /// within RoundOffLimit); false when the difference is over the limit.
+        /// Adds the series' round-off sundry for the difference from the bill total (the items, plus the
+        /// additive sundries, less the subtractive ones) to the multiple of RoundOffNearestVal that
+        /// RoundOffLimit picks as the auto round-off configuration saves it (1 always up, 2 always down,
+        /// else the nearest): the upper sundry for a rise, the lower for a fall, its amount in the
+        /// sundry's direction. A round-off line of an earlier try goes first. With AskForRoundOff it is
+        /// added only when the user agrees; the save goes on either way.
         /// </summary>
         public bool AddRoundOffBillSundry()
         {
             var cfg = VchConfig;
             if (cfg == null || !cfg.AutoRoundOff) return true;
-            double total = GrandTotal + BillSundries.Where(b => !b.BSName.StartsWith("Round", StringComparison.OrdinalIgnoreCase)).Sum(b => b.Amount);
+            var roundOffs = new[] { cfg.RoundOffBsCodeUpper, cfg.RoundOffBsCodeLower }.Where(c => c > 0).Select(c => MasterHelper.masterCode2NameIfExist(c)).ToList();
+            foreach (var old in BillSundries.Where(b => roundOffs.Contains(b.BSName, StringComparer.OrdinalIgnoreCase)).ToList()) BillSundries.Remove(old);
+            double total = Items.Sum(i => i.Amount) + BillSundries.Where(b => !string.IsNullOrWhiteSpace(b.BSName)).Sum(b => bsSign(b) * b.Amount);
             double nearest = cfg.RoundOffNearestVal > 0 ? cfg.RoundOffNearestVal : 1;
-            double diff = Math.Round(Math.Round(total / nearest) * nearest - total, CompSettings.CurDecimal);
-            if (cfg.RoundOffLimit > 0 && Math.Abs(diff) > cfg.RoundOffLimit) return false;
-            long bsCode = diff < 0 ? cfg.RoundOffBsCodeLower : cfg.RoundOffBsCodeUpper;
+            double units = Math.Round(total / nearest, 6);
+            units = cfg.RoundOffLimit == 1 ? Math.Ceiling(units) : cfg.RoundOffLimit == 2 ? Math.Floor(units) : Math.Round(units, MidpointRounding.AwayFromZero);
+            double diff = Math.Round(units * nearest - total, CompSettings.CurDecimal);
+            long bsCode = diff > 0 ? cfg.RoundOffBsCodeUpper : cfg.RoundOffBsCodeLower;
             string bsName = bsCode > 0 ? MasterHelper.masterCode2NameIfExist(bsCode) : null;
-            if (string.IsNullOrWhiteSpace(bsName)) return true;
-            var old = BillSundries.FirstOrDefault(b => string.Equals(b.BSName, bsName, StringComparison.OrdinalIgnoreCase));
-            if (old != null) BillSundries.Remove(old);
-            if (!CommonFnc.IfZero(diff)) BillSundries.Add(new BillSundryViewModel { BSName = bsName, Amount = Math.Abs(diff), AmtOverridden = true });
+            if (CommonFnc.IfZero(diff) || string.IsNullOrWhiteSpace(bsName)) return true;
+            if (cfg.AskForRoundOff && !PopupService.Instance.AskYesNo($"Add {bsName} of {Math.Abs(diff)} to round off the bill ?", "Round Off")) return true;
+            var line = new BillSundryViewModel { BSName = bsName, AmtOverridden = true };
+            line.Amount = bsSign(line) * diff;
+            BillSundries.Add(line);
             return true;
         }
+
+        /// <summary>1 for an additive bill sundry, -1 for a subtractive one (its master's type, as the save counts it).</summary>
+        private static double bsSign(BillSundryViewModel b)
+            => (b.tmpBSMast ?? new BSMastService().getBsMastByName(b.BSName))?.Type == 1 ? 1 : -1;
 
         /// <summary>
         /// Returns restricted to the super user: the tree keeps no setting restricting sale or purchase

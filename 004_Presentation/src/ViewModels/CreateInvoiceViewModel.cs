@@ -35,6 +35,8 @@ namespace Presentation.ViewModels
             InputMode = mode;
             VchCode = vchCode;
             AsChallan = asChallan;
+            // A challan (the Delivery Challan and GRN menus, the challan list) is the issue's or receipt's challan type.
+            if (asChallan) TranType = CHALLAN_TRAN_TYPE;
             IsPrevFyView = isPrevFyView;
             PrevFyYear = prevFyYear;
             Items = new ObservableCollection<ItemViewModel>();
@@ -47,6 +49,8 @@ namespace Presentation.ViewModels
         public int InputMode { get; }
         public long VchCode { get; private set; }
         public bool AsChallan { get; }
+        /// <summary>Tran type of a challan: the sale challan of a material issue, the purchase challan of a receipt (VchHelper.ifSaleChallan, ifPurcChallan).</summary>
+        public const short CHALLAN_TRAN_TYPE = 3;
         public bool IsPrevFyView { get; }
         public int PrevFyYear { get; }
 
@@ -107,7 +111,15 @@ namespace Presentation.ViewModels
                     ItemName = d.ItemName,
                     Unit = d.UnitName,
                     Qty = d.Qty,
+                    QtyMainUnit = d.QtyMainUnit,
+                    QtyAltUnit = d.QtyAltUnit,
+                    AltQty = d.QtyAltUnit,
+                    // A line's own material centre is kept where the items take theirs (else they follow the header's).
+                    tmpMCCode = CompSettings.MCAtItemLevel ? d.tmpMCCode : 0,
+                    ItemMCName = CompSettings.MCAtItemLevel ? d.ItemMCName : null,
                     Price = d.Price,
+                    SalesPrice = d.SalesPrice,
+                    PriceCategory = (short)d.PriceCategory,
                     Amount = d.Amt,
                     ListPrice = d.ListPrice,
                     ItemMRP = d.ItemMRP,
@@ -131,9 +143,9 @@ namespace Presentation.ViewModels
                     AddSchgPercent = gst?.AddSchgPercent ?? 0,
                     AddSchgAmt = gst?.AddSchgAmt ?? 0,
                     tmpItemBatchesDet = d.tmpItemBatchesDet,
+                    tmpSchemeInfo = d.tmpSchemeInfo,
                     BatchNo = d.tmpItemBatchesDet?.FirstOrDefault()?.BatchNo,
-                    SerialNoEntries = d.ItemSerialNoDet?.Select(s => s as ItemSerialNoDetail
-                        ?? Newtonsoft.Json.JsonConvert.DeserializeObject<ItemSerialNoDetail>(Newtonsoft.Json.JsonConvert.SerializeObject(s))).ToList()
+                    SerialNoEntries = serialNosOf(d)
                 });
             }
             BillSundries.Clear();
@@ -142,6 +154,11 @@ namespace Presentation.ViewModels
                 BillSundries.Add(new BillSundryViewModel { BSName = bs.BSName, Percent = bs.PercentVal, Amount = bs.Amt, AmtOverridden = CommonFnc.IfZero(bs.PercentVal) });
             OnPropertyChanged(nameof(GrandTotal));
         }
+
+        /// <summary>A line's serial numbers as the rows keep them.</summary>
+        public static List<ItemSerialNoDetail> serialNosOf(ItemDetail d)
+            => d.ItemSerialNoDet?.Select(s => s as ItemSerialNoDetail
+                ?? Newtonsoft.Json.JsonConvert.DeserializeObject<ItemSerialNoDetail>(Newtonsoft.Json.JsonConvert.SerializeObject(s))).ToList();
 
         /// <summary>Queues an OCR batch result until the form has loaded.</summary>
         public void SetPendingOcr(InvoiceDTO dto, OcrUnmappedDataDTO unmapped, OcrValidationDTO validation, int logId = 0)

@@ -1,8 +1,10 @@
 // Written (issue 15): the state and the item-grid members of CreateInvoice that its first-commit
 // pieces call and no piece declares: the loading flags, the services, the grid's columns and its
-// text-changed dispatch (column 1 item, 5 quantity, 7 unit, as the pieces' handlers are named), and
-// the row updates (units, quantities, MRP, HSN, tax rate, discount and markup structures, totals) and
-// the orders a row takes (takeOrderRefs, after its quantity).
+// text-changed dispatch (column 1 item, 5 quantity, 7 unit, as the pieces' handlers are named; 11 batch,
+// 17 price, 18-21 discount and markup, 24 tax rate, 26 a service item's amount), and the row updates
+// (units, quantities, MRP, HSN, tax rate, discount and markup structures, totals), the item's price
+// category, batch and serial-number entries, and the quotations, orders and challans a row takes
+// (takeOrderRefs, after its quantity).
 // Rows of the grid are the view model's Items (0-based here, 1-based in the view model's calls).
 using System;
 using System.Collections.Generic;
@@ -102,8 +104,8 @@ namespace Presentation.Views
             grdItem.LoadColumns(defs);
             grdItem.SetColumnHeader(0, "S.N.");
             if (string.IsNullOrWhiteSpace(viewModel.SeriesName)) viewModel.SeriesName = viewModel.SeriesOptions.FirstOrDefault();
-            // A new voucher starts with the series' default tran type.
-            if (_inputMode == 1 && viewModel.Items.Count == 0) viewModel.TranType = (short)viewModel.VchConfig.DefaultTranType;
+            // A new voucher starts with the series' default tran type (a challan with the challan's).
+            if (_inputMode == 1 && viewModel.Items.Count == 0 && !viewModel.AsChallan) viewModel.TranType = (short)viewModel.VchConfig.DefaultTranType;
             grdItem.AddRows(Math.Max(viewModel.Items.Count + 1, 10));
             grdItem.SetColumnVisibility(2, false);
             grdItem.SetColumnVisibility(4, false);
@@ -113,6 +115,10 @@ namespace Presentation.Views
                 if (e.p_Col == 5) Dispatcher.BeginInvoke(new Action(() => takeOrderRefs(e.p_Row)), System.Windows.Threading.DispatcherPriority.Background);
             };
             viewModel.VoucherSaved += onVoucherSaved;
+            // A party of another price category, and another date, reprice the rows (their price lists).
+            _oldPartyCode = viewModel.getPartyCode();
+            txtParty.EntryDone += (s, e) => { if (viewModel.getPartyCode() != _oldPartyCode) setPartyPriceCategory(true); };
+            viewModel.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(viewModel.Date) && itemEntriesExist()) UpdateAllPriceForDateWise(); };
             // A voucher loaded into the view model later (OCR result, duplicate) clears the rows
             // first: the grid is redrawn once the rows are in.
             viewModel.Items.CollectionChanged += (s, e) =>
@@ -139,40 +145,129 @@ namespace Presentation.Views
                 case 4:
                 case 5: GrdItem_TextChanged_Case2_Qty(row, contents, itemVm); break;
                 case 7: GrdItem_TextChanged_Case3_Unit(row, contents, itemVm); break;
+                case CONTROL_BATCHNO:
+                    // A typed batch is the row's only batch, for its quantity.
+                    itemVm.BatchNo = (contents ?? "").Trim();
+                    itemVm.tmpItemBatchesDet = itemVm.BatchNo.Length == 0 ? new List<BatchReference>()
+                        : new List<BatchReference> { new BatchReference { BatchNo = itemVm.BatchNo, Qty = itemVm.QtyMainUnit } };
+                    break;
                 case CONTROL_PRICE:
                     if (double.TryParse(contents, NumberStyles.Any, CultureInfo.CurrentCulture, out double price))
                     {
                         if (CommonFnc.alternateCurrency(viewModel.TranCurSymbol)) { itemVm.ListPriceAltCur = price; itemVm.PriceAltCur = price; }
                         else { itemVm.ListPrice = price; itemVm.Price = price; }
-                        if (viewModel.VchConfig.ItemwiseDiscount || viewModel.VchConfig.ItemwiseMarkup) UpdateAmtAfterDiscMarkupChange(row, itemVm);
-                        else UpdateAmtInGrid(row, itemVm);
-                        UpdateTotalQty();
-                        UpdateBSAmtsBasedOnAmt();
+                        updateRowAfterDiscMarkupEntry(row, itemVm);
                     }
+                    break;
+                case CONTROL_DISCOUNT:
+                case CONTROL_DISCAMT:
+                case CONTROL_MARKUP:
+                case CONTROL_MARKUPAMT:
+                    if (readDiscMarkupCell(col, contents, itemVm)) updateRowAfterDiscMarkupEntry(row, itemVm);
+                    break;
+                case CONTROL_TAXPERCENT:
+                    // "9+9": the two parts of a local rate.
+                    string[] parts = (contents ?? "").Split('+');
+                    if (!double.TryParse(parts[0], NumberStyles.Any, CultureInfo.CurrentCulture, out double tax)) break;
+                    itemVm.TaxPercent = tax;
+                    itemVm.TaxPercent1 = parts.Length > 1 && double.TryParse(parts[1], NumberStyles.Any, CultureInfo.CurrentCulture, out double tax1) ? tax1 : 0;
+                    UpdateTaxAmtInGrid(row, itemVm);
+                    UpdateTotalQty();
+                    UpdateBSAmtsBasedOnAmt();
+                    break;
+                case CONTROL_NETTAMT:
+                    // The amount is typed only for a service item in the NONE unit: it is the amount before tax.
+                    if (!IfNoneUnit(row, itemVm) || !double.TryParse(contents, NumberStyles.Any, CultureInfo.CurrentCulture, out double amt)) break;
+                    itemVm.TaxableAmt = itemVm.Amount = Math.Round(amt, CompSettings.CurDecimal);
+                    UpdateTaxAmtInGrid(row, itemVm);
+                    UpdateTotalQty();
+                    UpdateBSAmtsBasedOnAmt();
                     break;
             }
         }
 
         /// <summary>
-        /// Once the quantity of a sale or purchase row is entered (order processing on) and orders of its
-        /// party and item are pending, the order adjustment popup (FrmOrderDet) asks which of them the row
-        /// takes, offering what the row took before; its references become the row's OrderRefs.
+        /// A typed discount or markup (percent, amount, or the compound text "10+5" of a compound structure)
+        /// replaces the row's; false when the text is no value.
+        /// </summary>
+        private bool readDiscMarkupCell(int col, string contents, CreateInvoiceViewModel.ItemViewModel itemVm)
+        {
+            bool disc = col == CONTROL_DISCOUNT || col == CONTROL_DISCAMT;
+            string text = (contents ?? "").Trim();
+            var ds = disc ? MasterHelper.GetDiscountStructDetails(itemVm.DiscountStructure) : MasterHelper.GetMarkupStructDetails(itemVm.MarkupStructure);
+            bool compound = (col == CONTROL_DISCOUNT || col == CONTROL_MARKUP) && ds != null && ds.DSType != 0;
+            double v = 0;
+            if (!compound && !double.TryParse(text.Length == 0 ? "0" : text, NumberStyles.Any, CultureInfo.CurrentCulture, out v)) return false;
+            // The percent column holds an amount under a structure of an amount basis.
+            bool pct = (col == CONTROL_DISCOUNT || col == CONTROL_MARKUP) && GetValidDiscountBasis(disc ? itemVm.DiscountStructure : itemVm.MarkupStructure, out _) != 0;
+            if (disc)
+            {
+                itemVm.CompoundDiscount = compound ? text : "";
+                itemVm.Discount = itemVm.DiscountPercent = pct ? v : 0;
+                itemVm.DiscAmt = pct || compound ? 0 : v;
+            }
+            else
+            {
+                itemVm.CompoundMarkup = compound ? text : "";
+                itemVm.Markup = itemVm.MarkupPercent = pct ? v : 0;
+                itemVm.MarkupAmt = pct || compound ? 0 : v;
+            }
+            return true;
+        }
+
+        /// <summary>A row's price, discount or markup typed: the discount and markup are worked out again on it, then its amount and the totals.</summary>
+        private void updateRowAfterDiscMarkupEntry(int row, CreateInvoiceViewModel.ItemViewModel itemVm)
+        {
+            if (viewModel.VchConfig.ItemwiseDiscount) UpdateDiscountValInGrid(row, itemVm);
+            if (viewModel.VchConfig.ItemwiseMarkup) UpdateMarkupValInGrid(row, itemVm);
+            if (viewModel.VchConfig.ItemwiseDiscount || viewModel.VchConfig.ItemwiseMarkup) UpdateAmtAfterDiscMarkupChange(row, itemVm);
+            else UpdateAmtInGrid(row, itemVm);
+            UpdateTotalQty();
+            UpdateBSAmtsBasedOnAmt();
+        }
+
+        /// <summary>
+        /// Once the quantity of a row is entered, each kind of reference the row may take (see
+        /// refKindsTaken) that has pending references of its party and item is asked for in the
+        /// adjustment popup (FrmOrderDet), offering what the row took of that kind before; its
+        /// references replace the row's OrderRefs of the kind.
         /// </summary>
         private void takeOrderRefs(int row)
         {
-            if (!CompSettings.OrderProcessing || (_vchType != VoucherConstants.SALE && _vchType != VoucherConstants.PURCHASE) || row < 0 || row >= viewModel.Items.Count) return;
+            if (row < 0 || row >= viewModel.Items.Count) return;
             var itemVm = viewModel.Items[row];
             long item = MasterHelper.masterName2CodeIfExist(itemVm.ItemName, 6), party = viewModel.getPartyCode();
             if (item <= 0 || party <= 0 || CommonFnc.IfZero(itemVm.Qty)) return;
-            var page = new FrmOrderDet(new RefInputData
+            foreach (int kind in refKindsTaken())
             {
-                tmpMasterCode1 = item, tmpMasterCode2 = party, MasterName1 = itemVm.ItemName, Value1 = Math.Abs(itemVm.Qty), Value2 = Math.Abs(itemVm.Qty),
-                TotalAmt = Math.Abs(itemVm.Amount), MainCurUnitName = itemVm.Unit, VchDate = viewModel.Date ?? DateTime.Today, VchNo = viewModel.InvoiceNumber,
-                RecType = 4, InputMode = _inputMode, tmpVchCode = viewModel.VchCode, References = itemVm.OrderRefs ?? new List<ReferenceDTO>()
-            }, _vchType, false);
-            if (!page._vm.HasPendingRefs) { itemVm.OrderRefs = null; return; }
-            page._vm.RequestClose += (s, e) => viewModel.ClosePopup();
-            if (viewModel.OpenPopupModal(page, () => page.EntryDone)) itemVm.OrderRefs = page.GetReferences();
+                var others = (itemVm.OrderRefs ?? new List<ReferenceDTO>()).Where(r => r.tmpRecType != kind).ToList();
+                var page = new FrmOrderDet(new RefInputData
+                {
+                    tmpMasterCode1 = item, tmpMasterCode2 = party, MasterName1 = itemVm.ItemName, Value1 = Math.Abs(itemVm.Qty), Value2 = Math.Abs(itemVm.Qty),
+                    TotalAmt = Math.Abs(itemVm.Amount), MainCurUnitName = itemVm.Unit, VchDate = viewModel.Date ?? DateTime.Today, VchNo = viewModel.InvoiceNumber,
+                    RecType = kind, InputMode = _inputMode, tmpVchCode = viewModel.VchCode, References = (itemVm.OrderRefs ?? new List<ReferenceDTO>()).Where(r => r.tmpRecType == kind).ToList()
+                }, _vchType, false);
+                if (!page._vm.HasPendingRefs) { itemVm.OrderRefs = others; continue; }
+                page._vm.RequestClose += (s, e) => viewModel.ClosePopup();
+                if (viewModel.OpenPopupModal(page, () => page.EntryDone))
+                    itemVm.OrderRefs = others.Concat(page.GetReferences().Select(r => { r.tmpRecType = kind; return r; })).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The kinds of reference (FrmOrderDet's RecType) a row of the voucher takes: quotations (5) into a
+        /// sale, purchase or order when the side's quotations are on; orders (4) into a sale or purchase with
+        /// order processing; challans (3) into a sale, purchase or return of the type Against Challan (6).
+        /// </summary>
+        private IEnumerable<int> refKindsTaken()
+        {
+            if ((_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.SALE_ORDER) && CompSettings.EnableSaleQuotation
+                || (_vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.PURCHASE_ORDER) && CompSettings.EnablePurchaseQuotation)
+                yield return 5;
+            if (CompSettings.OrderProcessing && (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE)) yield return 4;
+            if (CompSettings.EnableChallan && viewModel.TranType == 6 && (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE
+                || _vchType == VoucherConstants.SALE_RETURN || _vchType == VoucherConstants.PURCHASE_RETURN))
+                yield return 3;
         }
 
         /// <summary>The grid's DataGrid (the cursor is placed on its cells).</summary>
@@ -191,25 +286,42 @@ namespace Presentation.Views
         }
 
         /// <summary>
-        /// Once per row: the batch, serial-number and parameter entries of an item that keeps them
-        /// are asked for; the flag is reset when one was opened.
+        /// Once per row: the batch entry (BatchAtItemEntry) of a batch-wise item, else the serial-number
+        /// entry (FrmItemSNQtyIn / FrmItemSNQtyOut) of an item tracked by serial numbers, as StdModule opens
+        /// them for a voucher line at the row's material centre; the flag is reset when one was opened.
         /// </summary>
         private void TriggerItemColumnPopups(int row)
         {
             if (viewModel == null || row < 0 || row >= viewModel.Items.Count) return;
             if (m_ItemPopupsTriggeredForRow == row) return;
             m_ItemPopupsTriggeredForRow = row;
-            var item = viewModel.Items[row].tmpItemMast;
+            setItemPriceCategory(row);
+            var itemVm = viewModel.Items[row];
+            var item = itemVm.tmpItemMast;
             if (item == null) return;
-            if (item.BatchByBatchDetails && CompSettings.BatchByBatch)
+            bool batches = item.BatchByBatchDetails && CompSettings.BatchByBatch;
+            if (!batches && !(item.MaintainSerialNoTracking && CompSettings.EnableSerialNoTracking)) return;
+            m_ItemPopupsTriggeredForRow = -1;
+            var line = viewModel.itemDetailOf(itemVm, row + 1);
+            long mc = itemVm.tmpMCCode > 0 ? itemVm.tmpMCCode : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse, 11);
+            string mcName = MasterHelper.masterCode2NameIfExist(mc);
+            DateTime date = viewModel.Date ?? DateTime.Today;
+            bool qtyIn = IsQtyInVoucher(_vchType, viewModel.TranType);
+            if (batches)
             {
-                grdItem.PositionCursorOnCell(row, CONTROL_BATCHNO);
-                m_ItemPopupsTriggeredForRow = -1;
+                StdModule.getItemWiseMultipleBatchesInVch(line, _inputMode, date, viewModel.InvoiceNumber, viewModel.VchCode, mc, mcName, false, viewModel,
+                    null, qtyIn, out _, false, _vchType, viewModel.TranType, 0, viewModel.getPartyCode());
+                itemVm.tmpItemBatchesDet = line.tmpItemBatchesDet;
+                itemVm.BatchNo = line.tmpItemBatchesDet?.FirstOrDefault(b => !string.IsNullOrWhiteSpace(b?.BatchNo))?.BatchNo ?? "";
+                grdItem.SetGridText(row, CONTROL_BATCHNO, itemVm.BatchNo);
             }
-            else if (item.MaintainSerialNoTracking && CompSettings.EnableSerialNoTracking)
+            else
             {
-                grdItem.PositionCursorOnCell(row, CONTROL_SERIALNO);
-                m_ItemPopupsTriggeredForRow = -1;
+                var before = line.ItemSerialNoDet;
+                StdModule.getItemSerialNumberWiseDet(line, _inputMode, date, viewModel.InvoiceNumber, viewModel.VchCode, mcName, viewModel, viewModel.VchConfig,
+                    qtyIn, null, out _, mc, viewModel.getPartyCode(), false, viewModel.Party, viewModel.TranType);
+                // The entry hands its list back only when confirmed.
+                if (!ReferenceEquals(before, line.ItemSerialNoDet)) itemVm.SerialNoEntries = CreateInvoiceViewModel.serialNosOf(line);
             }
         }
 
@@ -274,13 +386,8 @@ namespace Presentation.Views
             grdItem.SetGridText(p_Row, CONTROL_PRICE, "");
         }
 
-        /// <summary>Price category of a text ("1".."n" or "Category n"); 0 when none.</summary>
-        private static int parsePriceCategory(string text)
-        {
-            if (string.IsNullOrWhiteSpace(text)) return 0;
-            string digits = new string(text.Where(char.IsDigit).ToArray());
-            return int.TryParse(digits, out int n) ? n : 0;
-        }
+        /// <summary>Price category of a price level (the view model's parsePriceCategory).</summary>
+        private static int parsePriceCategory(string text) => CreateInvoiceViewModel.parsePriceCategory(text);
 
         /// <summary>Sets the lists of the party box for the voucher type (sundry debtors/creditors side, master type 2).</summary>
         private void applyPartyMasterForVchType(short vchType)
@@ -556,16 +663,12 @@ namespace Presentation.Views
             grdItem.SetGridText(p_Row, CONTROL_DISCAMT, CommonFnc.FormatNum(itemVm.DiscAmt, CONTROL_COSTPRICE, CompSettings.CurDecimal, true));
         }
 
-        /// <summary>The amount after the row's discount and markup: list price less discount plus markup, on the billed quantity.</summary>
+        /// <summary>The amount after the row's discount and markup (the view model's updateAmtAfterDiscMarkup), shown, then its tax.</summary>
         private void UpdateAmtAfterDiscMarkupChange(int p_Row, CreateInvoiceViewModel.ItemViewModel itemVm)
         {
-            double billed = GetBilledQty(itemVm.Qty, itemVm.ItemDescInfo?.FreeQty ?? 0);
-            double list = itemVm.ListPrice > 0 ? itemVm.ListPrice : itemVm.Price;
-            double amt = billed * list - itemVm.DiscAmt + itemVm.MarkupAmt;
-            itemVm.Amount = Math.Round(amt, CompSettings.CurDecimal);
-            itemVm.NettPrice = CommonFnc.IfZero(billed) ? list : itemVm.Amount / billed;
-            if (CommonFnc.alternateCurrency(viewModel?.TranCurSymbol)) itemVm.AmtAltCur = itemVm.Amount;
+            viewModel.updateAmtAfterDiscMarkup(itemVm);
             grdItem.SetGridText(p_Row, CONTROL_NETTPRICE, CommonFnc.FormatNum(itemVm.NettPrice, CONTROL_COSTPRICE, CompSettings.CurDecimal, true));
+            grdItem.SetGridText(p_Row, CONTROL_TAXABLEAMT, CommonFnc.FormatNum(itemVm.TaxableAmt, CONTROL_COSTPRICE, CompSettings.CurDecimal, true));
             grdItem.SetGridText(p_Row, CONTROL_NETTAMT, CommonFnc.FormatNum(itemVm.Amount, CONTROL_COSTPRICE, CompSettings.CurDecimal, true));
             UpdateTaxAmtInGrid(p_Row, itemVm);
         }
@@ -625,39 +728,9 @@ namespace Presentation.Views
             UpdateItemPriceInGrid(p_Row, itemVm, pd, skipRowEnter: true, skipCalcAmt: true);
         }
 
-        /// <summary>
-        /// The price of the item in a price category: of the item's date-wise price lists of the
-        /// voucher side, the latest one in effect on the voucher date gives the category's price (and
-        /// its alternate-unit price, MRP, discount and markup). Found only for a non-zero price unless
-        /// <paramref name="foundAll"/>.
-        /// </summary>
+        /// <summary>The price of the item in a price category (the view model's getItemCategoryPrice).</summary>
         private void GetItemCategoryPrice(short priceCategory, ItemDTO item, short vchType, int tranType, PricingInfo pinfo, bool foundAll)
-        {
-            if (item == null || pinfo == null || priceCategory <= 0) return;
-            DateTime onDate = viewModel?.Date ?? DateTime.Today;
-            int idx = priceCategory - 1;
-            double at(double[] arr) => arr != null && idx < arr.Length ? arr[idx] : 0;
-            double price, priceDU, mrp, disc, markup;
-            if (CommonFnc.isSaleSideVoucher(vchType, tranType))
-            {
-                var list = item.SaleMultiPrices?.Where(p => p != null && p.WEFDate <= onDate).OrderByDescending(p => p.WEFDate).FirstOrDefault();
-                if (list == null) return;
-                price = at(list.Prices); priceDU = at(list.PricesDU); mrp = at(list.MRP); disc = at(list.Discounts); markup = at(list.Markups);
-            }
-            else
-            {
-                var list = item.PurcMultiPrices?.Where(p => p != null && p.WEFDate <= onDate).OrderByDescending(p => p.WEFDate).FirstOrDefault();
-                if (list == null) return;
-                price = at(list.Prices); priceDU = at(list.PricesDU); mrp = at(list.MRP); disc = at(list.Discounts); markup = at(list.Markups);
-            }
-            if (CommonFnc.IfZero(price) && !foundAll) return;
-            pinfo.Price = price;
-            pinfo.PriceDU = priceDU;
-            if (!CommonFnc.IfZero(mrp)) pinfo.MRP = mrp;
-            pinfo.DiscPercentage = disc;
-            pinfo.MarkupPercentage = markup;
-            pinfo.tmpCategoryPriceFound = true;
-        }
+            => viewModel?.getItemCategoryPrice(priceCategory, item, vchType, tranType, pinfo, foundAll);
 
         /// <summary>The row's price when pricing modes apply: the category price, else the item's default.</summary>
         private PricingInfo GetPriceFromPricingMode(CreateInvoiceViewModel.ItemViewModel row, long warehouse, string party, ref int rateBestMatchFor, string unit)

@@ -28,18 +28,25 @@ namespace Controller.Services
             List<int> tranTypeFilter = null, string searchTerm = null, bool includeTaxAmounts = false, bool iSRpt = false,
             string statusFilter = null, VchListingFilterCriteria filterCriteria = null, bool searchSeries = false)
         {
-            var page = vchListingRepository.getVchList4VchWisePaged(vchType, skip, take, fromDate, toDate, null, searchTerm, null, filterCriteria);
-            var rows = page.Select(t => row(t.VchCode, t.Date, t.VchNo, vchListingRepository.getMastNames(t.VchCode).partyName)).ToList();
-            return (rows, vchListingRepository.getVchList4VchWiseCount(vchType, fromDate, toDate, null, searchTerm, null, filterCriteria));
+            // A list of some tran types (the challan list's 3-5, the plain issues' and receipts' 0 and 2) pages over the vouchers of those.
+            var page = tranTypeFilter?.Count > 0
+                ? vchListingRepository.getVchList4VchWisePaged(vchType, 0, int.MaxValue, fromDate, toDate, null, searchTerm, null, filterCriteria).Where(t => tranTypeFilter.Contains(t.TranType)).ToList()
+                : vchListingRepository.getVchList4VchWisePaged(vchType, skip, take, fromDate, toDate, null, searchTerm, null, filterCriteria);
+            var rows = (tranTypeFilter?.Count > 0 ? page.Skip(skip).Take(take) : page).Select(t => row(t.VchCode, t.Date, t.VchNo, vchListingRepository.getMastNames(t.VchCode).partyName)).ToList();
+            return (rows, tranTypeFilter?.Count > 0 ? page.Count : vchListingRepository.getVchList4VchWiseCount(vchType, fromDate, toDate, null, searchTerm, null, filterCriteria));
         }
 
         public (List<ReportRowsDTO> rows, int totalCount) getVchList4ItemWisePaged(int vchType, int skip, int take, DateTime? fromDate, DateTime? toDate,
             List<int> tranTypeFilter = null, string searchTerm = null, bool includeTaxAmounts = false,
             VchListingFilterCriteria filterCriteria = null, bool searchSeries = false, bool searchHsn = false)
         {
-            var page = vchListingRepository.getVchList4ItemWisePaged(vchType, skip, take, fromDate, toDate, null, searchTerm, filterCriteria);
-            var rows = page.Select(t => row(t.VchCode, t.Date, t.VchNo, vchListingRepository.getMastNames(t.VchCode).partyName)).ToList();
-            return (rows, vchListingRepository.getVchList4ItemWiseCount(vchType, fromDate, toDate, null, searchTerm, filterCriteria));
+            // As the voucher-wise list: the lines of the vouchers of the tran types given.
+            var page = tranTypeFilter?.Count > 0
+                ? vchListingRepository.getVchList4ItemWisePaged(vchType, 0, int.MaxValue, fromDate, toDate, null, searchTerm, filterCriteria)
+                    .Where(l => tranTypeFilter.Contains(vchListingRepository.getTran1ByVchCode(l.VchCode)?.TranType ?? 0)).ToList()
+                : vchListingRepository.getVchList4ItemWisePaged(vchType, skip, take, fromDate, toDate, null, searchTerm, filterCriteria);
+            var rows = (tranTypeFilter?.Count > 0 ? page.Skip(skip).Take(take) : page).Select(t => row(t.VchCode, t.Date, t.VchNo, vchListingRepository.getMastNames(t.VchCode).partyName)).ToList();
+            return (rows, tranTypeFilter?.Count > 0 ? page.Count : vchListingRepository.getVchList4ItemWiseCount(vchType, fromDate, toDate, null, searchTerm, filterCriteria));
         }
 
         public (List<ReportRowsDTO> rows, int totalCount) getVchList4AccountingVchPaged(int vchType, int skip, int take, DateTime? fromDate, DateTime? toDate,

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Services;
+using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
+using Tests.Vouchers;
+using Xunit;
+using Row = Presentation.ViewModels.CreateInvoiceViewModel.ItemViewModel;
+
+namespace Tests.Invoice
+{
+    /// <summary>
+    /// Item rows of the invoice screen's view model as the grid and its popups leave them (batch, serial numbers,
+    /// alternate quantity, the line's material centre, the party's price category, the item-wise discount), saved
+    /// through its saveVoucher and opened again for modification; the round-off sundry the save adds.
+    /// </summary>
+    [Collection("ContextFactory")]
+    public class InvoiceRowEntryTests : VoucherTestData
+    {
+        private static readonly DateTime day = new DateTime(2025, 6, 10);
+
+        public InvoiceRowEntryTests()
+        {
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            db.master(11, 2, "Ravi Traders", 116);
+            db.master(12, 2, "Sales");
+            db.master(20, 6, "Pen");
+            db.master(21, 6, "Phone");
+            db.master(22, 6, "Syrup");
+            db.master(30, 11, "Main Store");
+            db.master(31, 11, "Godown 2");
+            db.master(41, 9, "Discount", option2: 0);
+            db.master(42, 9, "Round Up", option2: 1);
+            db.master(43, 9, "Round Down", option2: 0);
+            db.master(50, 21, "Main", option1: 9);
+        }
+
+        private static CreateInvoiceViewModel sale(params Row[] rows)
+        {
+            var vm = new CreateInvoiceViewModel(9, 1) { SeriesName = "Main", Date = day, InvoiceNumber = "S-1", Party = "Ravi Traders", SalePurcAccount = "Sales", SelectedWarehouse = "Main Store" };
+            foreach (var r in rows) vm.Items.Add(r);
+            return vm;
+        }
+
+        [Fact]
+        public void BatchAndSerialRows_SavedAndSavedAgainOnModify_KeepBatchSerialsAltQtyAndMaterialCentre()
+        {
+            bool oldMC = CompSettings.MCAtItemLevel;
+            CompSettings.MCAtItemLevel = true;
+            try
+            {
+                var vm = sale(
+                    new Row { ItemName = "Syrup", Unit = "Btl", Qty = 10, QtyMainUnit = 10, QtyAltUnit = 2, AltQty = 2, Price = 50, TaxableAmt = 500, Amount = 500,
+                        BatchNo = "B7", tmpItemBatchesDet = new List<BatchReference> { new BatchReference { BatchNo = "B7", Qty = 10 } }, tmpMCCode = 31, ItemMCName = "Godown 2" },
+                    new Row { ItemName = "Phone", Unit = "Pcs", Qty = 2, QtyMainUnit = 2, QtyAltUnit = 2, Price = 1000, TaxableAmt = 2000, Amount = 2000,
+                        SerialNoEntries = new List<ItemSerialNoDetail> { new ItemSerialNoDetail { SerialNo = "SN1", MainQty = 1 }, new ItemSerialNoDetail { SerialNo = "SN2", MainQty = 1 } } });
+                Assert.True(vm.saveVoucher());
+                Assert.True(new CreateInvoiceViewModel(9, 2, vm.VchCode).saveVoucher());
+
+                var lines = new InvoiceService().getInvoiceByCode(vm.VchCode, 9).ItemEntries;
+                Assert.Equal(("B7", 2.0, "Godown 2"), (lines[0].tmpItemBatchesDet.Single().BatchNo, lines[0].QtyAltUnit, lines[0].ItemMCName));
+                Assert.Equal(new[] { "SN1", "SN2" }, lines[1].ItemSerialNoDet.Select(s => s.SerialNo));
+                Assert.Equal(("Main Store", 2.0), (lines[1].ItemMCName, lines[1].QtyAltUnit));
+            }
+            finally { CompSettings.MCAtItemLevel = oldMC; }
+        }
+
+        [Fact]
+        public void PartyPriceCategory_GivesTheRowTheItemsPriceInThatCategory()
+        {
+            register<IAccountRepository>(new AccountRepository(db));
+            register<IItemRepository>(new ItemRepository(db));
+            register<IMastListingRepository>(new MastListingRepository(db));
+            string err = "";
+            Assert.True(new AccountService().createAccount(new AccountDTO { Name = "Sharma Stores", tmpParentGrpCode = 116, PriceLevel = "B" }, ref err), err);
+            var prices = new SaleMultiPricesInfo { WEFDate = new DateTime(2025, 4, 1), Prices = new[] { 110.0, 120.0 } };
+            Assert.True(new ItemService().createItem(new ItemDTO { Name = "Ink", SalePrice = 100, SaleMultiPrices = new List<SaleMultiPricesInfo> { prices } }, ref err), err);
+
+            // As the party box takes the party's category (setPartyPriceCategory) and a new row its price (UpdatePriceFromConfig).
+            var vm = new CreateInvoiceViewModel(9, 1) { Date = day, Party = "Sharma Stores" };
+            vm.PriceCategory = (short)CreateInvoiceViewModel.parsePriceCategory(MasterHelper.getAccountDTO(vm.getPartyCode()).PriceLevel);
+            var price = new PricingInfo();
+            vm.getItemCategoryPrice(vm.PriceCategory, new InvoiceService().getItemDetails("Ink", day), 9, 0, price, false);
+            Assert.Equal((2, 120.0, true), (vm.PriceCategory, price.Price, price.tmpCategoryPriceFound));
+        }
+
+        [Fact]
+        public void ItemwiseDiscount_WorkedOutAgainOnANewPrice_IsTheAmountBeforeTax()
+        {
+            var row = new Row { ItemName = "Pen", Unit = "Pcs", Qty = 10, QtyMainUnit = 10, ListPrice = 100, Price = 100, Discount = 10 };
+            var vm = sale(row);
+            // As the grid works a typed price out: the discount on it (DSMastService), then the amount.
+            void typed(double price)
+            {
+                row.ListPrice = row.Price = price;
+                new DSMastService(null).getSimpleDiscFromCompoundDiscount(1, vm.itemDetailOf(row, 1), 0, out double discAmt);
+                row.DiscAmt = discAmt;
+                vm.updateAmtAfterDiscMarkup(row);
+            }
+            typed(100);
+            typed(200);
+            Assert.Equal((200.0, 1800.0, 1800.0), (row.DiscAmt, row.TaxableAmt, row.Amount));
+            Assert.True(vm.saveVoucher());
+            var line = new InvoiceService().getInvoiceByCode(vm.VchCode, 9).ItemEntries.Single();
+            Assert.Equal((1800.0, 10.0, 200.0), (line.Amt, line.DiscountPercent, line.Discount));
+        }
+
+        /// <summary>The series configuration the screen reads, whatever series it names.</summary>
+        private class SeriesConfig : VchSeriesConfigRepository, IVchSeriesConfigRepository
+        {
+            private readonly VchConfigDTO config;
+            public SeriesConfig(global::Infrastructure.Database.DatabaseContext.IMasterDbContext db, VchConfigDTO config) : base(db) { this.config = config; }
+            VchConfigDTO IVchSeriesConfigRepository.loadConfig(int vchSeriesCode) => config;
+        }
+
+        [Fact]
+        public void RoundOff_CountsTheSubtractiveSundriesAndReplacesAnEarlierTry()
+        {
+            register<IBSMastRepository>(new BSMastRepository(db));
+            var config = new VchConfigDTO { AutoRoundOff = true, RoundOffLimit = 3, RoundOffNearestVal = 1, RoundOffBsCodeUpper = 42, RoundOffBsCodeLower = 43 };
+            register<IVchSeriesConfigRepository>(new SeriesConfig(db, config));
+            int oldCur = CompSettings.CurDecimal;
+            CompSettings.CurDecimal = 2;
+            try
+            {
+                var vm = sale(new Row { ItemName = "Pen", Unit = "Pcs", Qty = 10, QtyMainUnit = 10, Price = 100, TaxableAmt = 1000, Amount = 1000 });
+                vm.BillSundries.Add(new CreateInvoiceViewModel.BillSundryViewModel { BSName = "Discount", Amount = 10.40, AmtOverridden = true });
+                vm.BillSundries.Add(new CreateInvoiceViewModel.BillSundryViewModel { BSName = "Round Down", Amount = 0.40, AmtOverridden = true });
+
+                Assert.True(vm.AddRoundOffBillSundry());
+                Assert.Equal(new[] { ("Discount", 10.40), ("Round Up", 0.40) }, vm.BillSundries.Select(b => (b.BSName, b.Amount)));
+                Assert.True(vm.saveVoucher());
+                Assert.Equal(990, new InvoiceService().getInvoiceByCode(vm.VchCode, 9).NetAmt, 2);
+
+                // Always down (the configuration's limit 2): 989.60 less 0.60.
+                config.RoundOffLimit = 2;
+                Assert.True(vm.AddRoundOffBillSundry());
+                Assert.Equal(("Round Down", 0.60), (vm.BillSundries.Last().BSName, Math.Round(vm.BillSundries.Last().Amount, 2)));
+                Assert.Equal(2, vm.BillSundries.Count);
+            }
+            finally { CompSettings.CurDecimal = oldCur; }
+        }
+    }
+}
