@@ -443,7 +443,6 @@ namespace Presentation.ViewModels
             tmpSchemeInfo = r.tmpSchemeInfo,
             ItemDescInfo = r.ItemDescInfo,
             tmpMCCode = r.tmpMCCode,
-            ItemMCName = r.ItemMCName,
             tmpItemMast = r.tmpItemMast,
             ParamStockEntries = r.ParamStockEntries
         };

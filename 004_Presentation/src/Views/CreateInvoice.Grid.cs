@@ -115,10 +115,14 @@ namespace Presentation.Views
                 if (e.p_Col == 5) Dispatcher.BeginInvoke(new Action(() => takeOrderRefs(e.p_Row)), System.Windows.Threading.DispatcherPriority.Background);
             };
             viewModel.VoucherSaved += onVoucherSaved;
-            // A party of another price category, and another date, reprice the rows (their price lists).
+            // Another party takes its price category; with price lists, another date reprices the rows from the lists then in effect.
             _oldPartyCode = viewModel.getPartyCode();
             txtParty.EntryDone += (s, e) => { if (viewModel.getPartyCode() != _oldPartyCode) setPartyPriceCategory(true); };
-            viewModel.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(viewModel.Date) && itemEntriesExist()) UpdateAllPriceForDateWise(); };
+            viewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(viewModel.Date) && itemEntriesExist() && (isSaleTypeVoucher() ? CompSettings.MultiplePriceList : CompSettings.MultiplePriceListForPurc))
+                    UpdateAllPriceForDateWise();
+            };
             // A voucher loaded into the view model later (OCR result, duplicate) clears the rows
             // first: the grid is redrawn once the rows are in.
             viewModel.Items.CollectionChanged += (s, e) =>

@@ -17,17 +17,19 @@ namespace Tests.Invoice
     /// <summary>
     /// Item rows of the invoice screen's view model as the grid and its popups leave them (batch, serial numbers,
     /// alternate quantity, the line's material centre, the party's price category, the item-wise discount), saved
-    /// through its saveVoucher and opened again for modification; the round-off sundry the save adds.
+    /// through its saveVoucher and opened again for modification; the round-off sundry the save adds; a sale
+    /// quotation and a delivery challan taken by an invoice as the adjustment popup (FrmOrderDet) offers them.
     /// </summary>
     [Collection("ContextFactory")]
-    public class InvoiceRowEntryTests : VoucherTestData
+    public class InvoiceEntryTests : VoucherTestData
     {
         private static readonly DateTime day = new DateTime(2025, 6, 10);
 
-        public InvoiceRowEntryTests()
+        public InvoiceEntryTests()
         {
             register<IInvoiceRepository>(new InvoiceRepository(db));
             register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            register<IVchListingRepository>(new VchListingRepository(db));
             db.master(11, 2, "Ravi Traders", 116);
             db.master(12, 2, "Sales");
             db.master(20, 6, "Pen");
@@ -41,12 +43,20 @@ namespace Tests.Invoice
             db.master(50, 21, "Main", option1: 9);
         }
 
-        private static CreateInvoiceViewModel sale(params Row[] rows)
+        /// <summary>The voucher's header as entered (Ravi Traders, at the Main Store) and its rows.</summary>
+        private static CreateInvoiceViewModel entered(CreateInvoiceViewModel vm, string no, params Row[] rows)
         {
-            var vm = new CreateInvoiceViewModel(9, 1) { SeriesName = "Main", Date = day, InvoiceNumber = "S-1", Party = "Ravi Traders", SalePurcAccount = "Sales", SelectedWarehouse = "Main Store" };
+            vm.SeriesName = "Main";
+            vm.Date = day;
+            vm.InvoiceNumber = no;
+            vm.Party = "Ravi Traders";
+            vm.SalePurcAccount = "Sales";
+            vm.SelectedWarehouse = "Main Store";
             foreach (var r in rows) vm.Items.Add(r);
             return vm;
         }
+
+        private static CreateInvoiceViewModel sale(params Row[] rows) => entered(new CreateInvoiceViewModel(9, 1), "S-1", rows);
 
         [Fact]
         public void BatchAndSerialRows_SavedAndSavedAgainOnModify_KeepBatchSerialsAltQtyAndMaterialCentre()
@@ -145,6 +155,37 @@ namespace Tests.Invoice
                 Assert.Equal(2, vm.BillSundries.Count);
             }
             finally { CompSettings.CurDecimal = oldCur; }
+        }
+
+        private static Row pens(List<ReferenceDTO> takes = null) => new Row { ItemName = "Pen", Unit = "Pcs", Qty = 5, QtyMainUnit = 5, Price = 50, TaxableAmt = 250, Amount = 250, OrderRefs = takes };
+
+        /// <summary>What the adjustment popup lists for a sale's row of Pen: the pending sale quotations and sale challans of the party.</summary>
+        private static List<ReferenceDTO> offered()
+            => VchHelper.getPendingRefs(5, 1, 11, 20, 0, null, 0, 0)
+                .Concat(VchHelper.getPendingRefs(3, 2, 11, 20, 0, null, 0, 0).Where(r => VchHelper.ValidChallanRefData(9, r))).ToList();
+
+        [Fact]
+        public void QuotationAndChallan_TakenByAnInvoice_NoLongerPending_ChallanInTheChallanList()
+        {
+            Assert.True(entered(new CreateInvoiceViewModel(26, 1), "Q-1", pens()).saveVoucher());
+            var challan = entered(new CreateInvoiceViewModel(11, 1, asChallan: true), "DC-1", pens());
+            Assert.True(challan.saveVoucher());
+            var refs = offered();
+            Assert.Equal(new[] { "Q-1", "DC-1" }, refs.Select(r => r.RefNo));
+
+            var sale = entered(new CreateInvoiceViewModel(9, 1) { TranType = 6 }, "S-1",
+                pens(refs.Select(r => new ReferenceDTO { Method = 2, tmpRefCode = r.tmpRefCode, No = r.RefNo, Value1 = 5, Value2 = 5, tmpRecType = r.tmpRecType }).ToList()));
+            Assert.True(sale.saveVoucher());
+            Assert.Empty(offered());
+            // Opened for modification and saved again, it still takes them.
+            Assert.True(new CreateInvoiceViewModel(9, 2, sale.VchCode).saveVoucher());
+            Assert.Empty(offered());
+
+            // The challan list (tran types 3 to 5) has the challan, the material issues' list (0 and 2) not.
+            var list = new VchListingService();
+            Assert.Equal("DC-1", list.getVchList4VchWisePaged(11, 0, 10, null, null, new List<int> { 3, 4, 5 }).rows.Single().C2);
+            Assert.Empty(list.getVchList4VchWisePaged(11, 0, 10, null, null, new List<int> { 0, 2 }).rows);
+            Assert.Equal(CreateInvoiceViewModel.CHALLAN_TRAN_TYPE, new CreateInvoiceViewModel(11, 2, challan.VchCode).TranType);
         }
     }
 }
