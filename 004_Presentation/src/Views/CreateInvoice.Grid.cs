@@ -292,7 +292,8 @@ namespace Presentation.Views
         /// <summary>
         /// Once per row: the batch entry (BatchAtItemEntry) of a batch-wise item, else the serial-number
         /// entry (FrmItemSNQtyIn / FrmItemSNQtyOut) of an item tracked by serial numbers, as StdModule opens
-        /// them for a voucher line at the row's material centre; the flag is reset when one was opened.
+        /// them for a voucher line at the row's material centre; the flag is reset when one was opened, and
+        /// the cursor is left on its column.
         /// </summary>
         private void TriggerItemColumnPopups(int row)
         {
@@ -327,6 +328,7 @@ namespace Presentation.Views
                 // The entry hands its list back only when confirmed.
                 if (!ReferenceEquals(before, line.ItemSerialNoDet)) itemVm.SerialNoEntries = CreateInvoiceViewModel.serialNosOf(line);
             }
+            grdItem.PositionCursorOnCell(row, batches ? CONTROL_BATCHNO : CONTROL_SERIALNO);
         }
 
         /// <summary>Writes every row of the view model to the grid.</summary>
