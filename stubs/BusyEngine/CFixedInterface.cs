@@ -5,7 +5,8 @@
 // XMPP user sent (and, for the Controller's reports, gives a screen report's recordset: none, as it keeps no data).
 // The other members the Controller and the WPF program call late-bound (company/year housekeeping, user logs,
 // mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false, or read
-// what the program keeps (ProgramData: financial years, master names, the user's GST configuration right); only
+// what the program keeps (ProgramData: financial years, master names, the user's GST configuration right), and a
+// voucher series master's name gives back its series (MasterName2Series); only
 // DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore),
 // SaveGSTReturnFiles hands the GST return files it is given to the store the program set (GSTReturnFileStore), and
 // UpdateClearingDate the clearing date of a bank entry to the store the program set (ClearingDateStore), and the
@@ -44,8 +45,15 @@ namespace BusyEngine.BM2L
             OpenCompany.Close();
         }
 
-        /// <summary>Voucher series of a master name; the stand-in keeps no masters: null.</summary>
-        public string MasterName2Series(object masterName) { return null; }
+        /// <summary>
+        /// The series name held in a voucher series master's name (COtherServices.Series2MasterName): the name after its
+        /// two-digit voucher type; a name that does not start so is given back as it is.
+        /// </summary>
+        public string MasterName2Series(object masterName)
+        {
+            string name = Convert.ToString(masterName) ?? "";
+            return name.Length > 2 && char.IsDigit(name[0]) && char.IsDigit(name[1]) ? name.Substring(2) : name;
+        }
 
         /// <summary>The name of the master of the code, from the masters the program keeps; empty when there is none.</summary>
         public string MasterCode2Name(object masterCode, object masterType) { return ProgramData.MasterName?.Invoke(Convert.ToInt64(masterCode)) ?? ""; }

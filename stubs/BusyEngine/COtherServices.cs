@@ -2,7 +2,7 @@
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.os. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
 // licence/expiry question answers "expired", and nothing is computed except plain date handling and the naming of the
-// master ranges; the year check and the user's approval rights are the program's (ProgramData).
+// master ranges and of the voucher series masters; the year check and the user's approval rights are the program's (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -53,7 +53,14 @@ namespace BusyEngine.BMExt
         public object SaveConfigUserLog(object p1, object p2, object p3, object p4, object p5) { return null; }
         public object SaveDataImportExportUserLog(object p1, object p2, object p3, object p4 = null) { return null; }
         public object SaveUtilitesUserLog(object p1, object p2, object p3, object p4, object p5 = null, object p6 = null) { return null; }
-        public string Series2MasterName(object p1, object p2) { return null; }
+        /// <summary>
+        /// The master name under which a voucher series is kept: the voucher type in two digits before the series name
+        /// ("09Main" for the sale series Main), so a series name used by several voucher types names one master for each.
+        /// </summary>
+        public string Series2MasterName(object vchType, object seriesName)
+        {
+            return Convert.ToInt32(vchType).ToString("00") + Convert.ToString(seriesName).Trim();
+        }
         public object UpdateAgeingSlabs(object p1, object p2, object p3) { return null; }
         public string VchType2FullName(object p1) { return null; }
         public string VchType2ShortName(object p1, object p2, object p3) { return null; }

@@ -518,9 +518,8 @@ namespace Presentation.ViewModels
         public bool IsVoucherImageControlVisible => CompSettings.EnableInvVchImageSaving;
         public bool IsVoucherImageMenuAvailable => IsVoucherImageControlVisible && !IsViewOnlyMode;
 
-        /// <summary>Folder of the voucher images: "VchImages" under the company's data folder.</summary>
-        public string getVchImageFolderPath()
-            => Path.Combine(GlobalVars.dataPath ?? AppDomain.CurrentDomain.BaseDirectory, "VchImages");
+        /// <summary>Folder of the voucher images: the image folder of the series' configuration.</summary>
+        public string getVchImageFolderPath() => VchConfig?.VchImageFolderPath ?? "";
 
         private static string firstImage(string folder, string baseName)
         {
@@ -548,8 +547,12 @@ namespace Presentation.ViewModels
             PartyImagePath = code > 0 ? firstImage(imageFolder("AccImages"), code.ToString()) : null;
         }
 
+        /// <summary>The voucher's image: the file named after its voucher number, as it is attached.</summary>
         public void RefreshVoucherImage()
-            => VoucherImagePath = VchCode > 0 ? firstImage(getVchImageFolderPath(), VchCode.ToString()) : null;
+        {
+            string path = ImageHelper.getVoucherImagePath(getVchImageFolderPath(), InvoiceNumber);
+            VoucherImagePath = path.Length > 0 ? path : null;
+        }
 
         /// <summary>Re-reads the voucher image after it was changed outside.</summary>
         public void refreshVoucherImageInDbCache() => RefreshVoucherImage();

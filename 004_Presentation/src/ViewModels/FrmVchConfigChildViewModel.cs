@@ -611,12 +611,10 @@ namespace Presentation.ViewModels
                 SkipItemQtyUnitPrice = dto.SkipItemQtyUnitPrice ? "No" : "Yes";
             }
             
-            // The filters always load as off and blank. Whatever populateDTO saved for them is not
-            // read back here.
-            FilterOnParty = "No";
-            FilterOnPartyValue = "";
-            FilterOnItem = "No";
-            FilterOnItemValue = "";
+            FilterOnParty = dto.SpecifyPartyFilter ? "Yes" : "No";
+            FilterOnPartyValue = dto.PartyFilterStr ?? "";
+            FilterOnItem = dto.SpecifyItemFilter ? "Yes" : "No";
+            FilterOnItemValue = dto.ItemFilterStr ?? "";
             ItemSortingBasis = sortType2Str(dto.SortedType);
             ZeroValidationValue = dto.DisAllowZeroQtyAmt ? "Yes" : "No";
             

@@ -8,7 +8,8 @@ namespace Presentation.Views
     /// <summary>
     /// The first commit has no view for this screen: this is its plainest working form. It hosts
     /// FrmVchConfigChildViewModel (the configuration of one voucher series; code 0 = a new one), shows the view
-    /// model's popups, runs its progress bar and goes back when the view model asks to.
+    /// model's popups (the series' grid configuration among them), runs its progress bar and goes back when the view
+    /// model asks to.
     /// </summary>
     public partial class FrmVchConfigChild : Page
     {
@@ -23,6 +24,12 @@ namespace Presentation.Views
             vm.StartProgressRequested += duration => BusyPG.Start(duration, false);
             vm.CompleteProgressRequested += () => BusyPG.Complete();
             vm.BackRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            vm.OnGridConfigRequested += () =>
+            {
+                var grid = new GridConfigPopup(vm.Code);
+                grid.OnSave += vm.ClosePopup;
+                vm.OpenPopup(grid);
+            };
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && vm.SaveCommand.CanExecute(null)) { vm.SaveCommand.Execute(null); e.Handled = true; }

@@ -35,15 +35,15 @@ namespace Controller.Constants
         }
 
         /// <summary>
-        /// How a voucher field is filled. The screen lists the tran-type field types as codes 0, 3, 2
-        /// in the order of its FieldTypeList (Fixed, Variable, Semi-Variable), and the date field
-        /// types, which always carry a default date, as 0 and 2; -1 is a field not asked at all.
+        /// How a voucher field is filled, as the grid configuration (GridConfigPopup) codes it: 0 Variable
+        /// (a new configuration's fields, needing no default), 2 Semi-Variable, 3 Fixed; -1 is a field not
+        /// asked at all.
         /// </summary>
         public enum fieldType
         {
-            fixedType = 0,
+            fixedType = 3,
             semiVariableType = 2,
-            variableType = 3,
+            variableType = 0,
         }
 
         public enum masterType
@@ -51,7 +51,8 @@ namespace Controller.Constants
             SalesType_IC = MasterConstants.ST_MAST,
             PurchType_IC = MasterConstants.PT_MAST,
             Godown = MasterConstants.MC_MAST,
-            Sundries = MasterConstants.BS_MAST,
+            // The parties (sundry debtors and creditors) are accounts.
+            Sundries = MasterConstants.ACC_MAST,
             Broker = MasterConstants.BROKER_MAST,
             DiscountStructure = MasterConstants.DS_MAST,
             MarkupStructure = MasterConstants.MS_MAST,

@@ -40,7 +40,7 @@ namespace Controller.Services
         {
             var masters = ServiceRegistry.Resolve<IMasterServiceRepository>();
             long series = string.IsNullOrWhiteSpace(seriesName) ? 0 : masters.getAllVchSeriesCodes(vchType, GlobalVars.currUser)
-                .FirstOrDefault(c => string.Equals(masters.getMasterName(c), seriesName.Trim(), StringComparison.OrdinalIgnoreCase));
+                .FirstOrDefault(c => string.Equals(MasterHelper.MasterName2Series(masters.getMasterName(c)), seriesName.Trim(), StringComparison.OrdinalIgnoreCase));
             long party = accRange == 0 ? 0 : MasterHelper.MasterName2CodeIfExist(partyName, accRange == 1 ? MasterConstants.ACC_MAST : MasterConstants.AGRP_MAST);
             if ((series == 0 && !string.IsNullOrWhiteSpace(seriesName)) || (accRange != 0 && party == 0)) return new List<(InvoiceDTO, string)>();
             var accounts = new AccountService();

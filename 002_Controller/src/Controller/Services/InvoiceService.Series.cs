@@ -28,7 +28,7 @@ namespace Controller.Services
         public List<string> GetSeriesList(int vchType)
         {
             return MasterRepo.getAllVchSeriesCodes(vchType, GlobalVars.currUser)
-                .Select(code => MasterRepo.getMasterName(code))
+                .Select(code => Helpers.MasterHelper.MasterName2Series(MasterRepo.getMasterName(code)))
                 .Where(name => !string.IsNullOrEmpty(name))
                 .ToList();
         }

@@ -42,10 +42,11 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// The names of the voucher type's series, by code.
+        /// The names of the voucher type's series (MasterName2Series of their masters' names), by code.
         /// </summary>
         public List<string> loadVchSeries(int VchType)
-            => oDbcontext.Master1Set.Where(m => m.MasterType == MC.SERIES_MAST && m.Option1 == VchType).OrderBy(m => m.Code).Select(m => m.Name).ToList();
+            => oDbcontext.Master1Set.Where(m => m.MasterType == MC.SERIES_MAST && m.Option1 == VchType).OrderBy(m => m.Code).Select(m => m.Name).ToList()
+                .Select(Controller.Helpers.MasterHelper.MasterName2Series).ToList();
 
         /// <summary>
         /// The account's balance up to balDate (its Folio1 opening, Amount1, plus its account lines),
@@ -69,7 +70,7 @@ namespace Infrastructure.Repositories.EF
             return new InvoiceDTO
             {
                 VchCode = t.VchCode, tmpVchCode = t.VchCode, VchNo = t.VchNo, VchType = t.VchType ?? 0, tmpVchSeriesCode = t.VchSeriesCode ?? 0,
-                VchSeriesName = series ?? "", tmpPartyCode = t.MasterCode1 ?? 0, PartyName = t.MasterCode1.HasValue ? getMasterNameByCode(t.MasterCode1.Value) : "",
+                VchSeriesName = Controller.Helpers.MasterHelper.MasterName2Series(series), tmpPartyCode = t.MasterCode1 ?? 0, PartyName = t.MasterCode1.HasValue ? getMasterNameByCode(t.MasterCode1.Value) : "",
                 MasterName1 = t.MasterCode1.HasValue ? getMasterNameByCode(t.MasterCode1.Value) : "",
                 Amount = t.VchAmtBaseCur ?? 0
             };

@@ -95,7 +95,7 @@ namespace Infrastructure.Repositories.EF
             string key = vchKey(seriesName);
             if (key.Length == 0) return 0;
             return oDbcontext.Master1Set.Where(m => m.MasterType == MC.SERIES_MAST && m.Option1 == vchType).ToList()
-                .Where(m => vchKey(m.Name) == key).Select(m => m.Code).FirstOrDefault();
+                .Where(m => vchKey(m.Name) == key || vchKey(Controller.Helpers.MasterHelper.MasterName2Series(m.Name)) == key).Select(m => m.Code).FirstOrDefault();
         }
 
         private static bool inward(int vchType)

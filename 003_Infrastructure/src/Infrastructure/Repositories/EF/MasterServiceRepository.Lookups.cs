@@ -201,14 +201,17 @@ public partial class MasterServiceRepository
 
     private IQueryable<Master1Entity> series => oDbcontext.Master1Set.Where(m => m.MasterType == MC.SERIES_MAST);
 
+    /// <summary>The series of a voucher type (every type when null), each named by its series name (MasterName2Series).</summary>
     public List<VchSeriesIDDTO> loadAllVchSeries(int? vchType = null)
     {
         var repo = new VchSeriesConfigRepository(oDbcontext, this);
-        return series.Where(m => vchType == null || m.Option1 == vchType).OrderBy(m => m.Code).Select(m => m.Code).ToList()
+        var all = series.Where(m => vchType == null || m.Option1 == vchType).OrderBy(m => m.Code).Select(m => m.Code).ToList()
             .Select(c => repo.getVchSeriesByCode(c)).Where(d => d != null).ToList();
+        all.ForEach(d => d.SeriesName = Controller.Helpers.MasterHelper.MasterName2Series(d.SeriesName));
+        return all;
     }
 
-    public Dictionary<int, string> getVchSeriesNameByCodeMap() => series.ToList().ToDictionary(m => m.Code, m => m.Name);
+    public Dictionary<int, string> getVchSeriesNameByCodeMap() => series.ToList().ToDictionary(m => m.Code, m => Controller.Helpers.MasterHelper.MasterName2Series(m.Name));
 
     public List<int> getVchSeriesCodesInGroup(int groupCode) => series.Where(m => m.ParentGroupCode == groupCode).OrderBy(m => m.Code).Select(m => m.Code).ToList();
 

@@ -45,7 +45,8 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
     private static short seriesGroupType => Controller.Constants.MasterConstants.VCH_SERIES_GRP_MAST;
 
     /// <summary>
-    /// A voucher series is a Master1 row of SERIES_MAST: Name = series name, PrintName = display name,
+    /// A voucher series is a Master1 row of SERIES_MAST: Name = the series' master name (the engine's
+    /// MasterHelper.series2MasterName of its voucher type and series name), PrintName = display name,
     /// ParentGroupCode = series group, Option1 = voucher type, Text1 = prefix, LinkCode1 = starting number,
     /// LinkCode2 = destination number, LinkCode3 = source, LinkCode4 = temporary code, Flag1 = flip,
     /// Option2 = adjustment flag.
@@ -91,18 +92,19 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
 
     /// <summary>
     /// Adds the series (or updates it when dto.VchSeriesID names an existing one) for the voucher type
-    /// and stores its group configuration text; gives back the series code, 0 when another series of
-    /// the voucher type already has the name.
+    /// under its master name and stores its group configuration text; gives back the series code, 0 when
+    /// another series of the voucher type already has the name.
     /// </summary>
     public int saveVchSeries(VchSeriesIDDTO dto, int vchType, string vchGrpConfig, int compCode)
     {
         string name = (dto.SeriesName ?? dto.VchSeriesDisplayName ?? "").Trim();
+        string masterName = MasterHelper.series2MasterName(vchType, name);
         var existing = dto.VchSeriesID > 0 ? ShortMasterStore.FindByCode(oDbcontext, seriesType, dto.VchSeriesID) : null;
         var sameName = oDbcontext.Master1Set.Where(m => m.MasterType == seriesType && m.Option1 == vchType).ToList()
-            .FirstOrDefault(m => string.Equals((m.Name ?? "").Trim(), name, StringComparison.OrdinalIgnoreCase));
+            .FirstOrDefault(m => string.Equals((m.Name ?? "").Trim(), masterName, StringComparison.OrdinalIgnoreCase));
         if (name.Length == 0 || (sameName != null && sameName.Code != existing?.Code)) return 0;
         var m1 = existing ?? new Master1Entity { MasterType = seriesType, Code = ShortMasterStore.NextCode(oDbcontext), CreatedOn = DateTime.Now };
-        m1.Name = name;
+        m1.Name = masterName;
         m1.PrintName = string.IsNullOrWhiteSpace(dto.VchSeriesDisplayName) ? name : dto.VchSeriesDisplayName;
         m1.ParentGroupCode = dto.VchSeriesG;
         m1.Option1 = (short)vchType;
@@ -135,7 +137,7 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
             VchStNo = m.LinkCode1 ?? 0,
             VchDestNo = m.LinkCode2 ?? 0,
             Source = m.LinkCode3 ?? 0,
-            TmpCode = m.LinkCode4 ?? 0,
+            TmpCode = m.Code,
             VchFlip = m.Flag1 == true,
             VchAdjFlag = m.Option2 ?? 0
         };
@@ -225,10 +227,15 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
     }
 
     /// <summary>
-    /// The stored configuration of the series, or a new one for it when none is stored.
+    /// The stored configuration of the series, or a new one for it when none is stored, with the default
+    /// quantity of its grid configuration.
     /// </summary>
     public VchConfigDTO loadConfig(int vchSeriesCode)
-        => read<VchConfigDTO>(RECTYPE_VCH_CONFIG, vchSeriesCode) ?? new VchConfigDTO { VsCode = vchSeriesCode };
+    {
+        var cfg = read<VchConfigDTO>(RECTYPE_VCH_CONFIG, vchSeriesCode) ?? new VchConfigDTO { VsCode = vchSeriesCode };
+        cfg.DefaultQty = read<POSGridConfigDTO>(RECTYPE_POS_GRID_CONFIG, vchSeriesCode)?.ValQuantity ?? 0;
+        return cfg;
+    }
 
     public void deleteVchConfiguration(int vchSeriesCode) => remove(RECTYPE_VCH_CONFIG, vchSeriesCode);
 
@@ -245,19 +252,37 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
     public void savePOSGridConfig(long vchSeriesCode, POSGridConfigDTO configDTO) => write(RECTYPE_POS_GRID_CONFIG, (int)vchSeriesCode, configDTO);
 
     /// <summary>
-    /// isDirty is true when nothing is stored for the series yet and a new configuration is handed out.
+    /// isDirty is true when a configuration is stored for the series (GridConfigPopup reads it as the data
+    /// found); else a new configuration is handed out.
     /// </summary>
     public POSGridConfigDTO loadPOSGridConfig(long vchSeriesCode, out bool isDirty)
     {
         var cfg = read<POSGridConfigDTO>(RECTYPE_POS_GRID_CONFIG, (int)vchSeriesCode);
-        isDirty = cfg == null;
+        isDirty = cfg != null;
         return cfg ?? new POSGridConfigDTO();
     }
 
     public void savePOSVchConfig(long vchSeriesCode, POSVchConfigDTO configDTO) => write(RECTYPE_POS_VCH_CONFIG, (int)vchSeriesCode, configDTO);
 
+    /// <summary>
+    /// The series' POS configuration, its default party, sale type, material centre and broker named as
+    /// their masters are now.
+    /// </summary>
     public POSVchConfigDTO loadPOSVchConfig(long vchSeriesCode)
-        => read<POSVchConfigDTO>(RECTYPE_POS_VCH_CONFIG, (int)vchSeriesCode) ?? new POSVchConfigDTO();
+    {
+        var cfg = read<POSVchConfigDTO>(RECTYPE_POS_VCH_CONFIG, (int)vchSeriesCode) ?? new POSVchConfigDTO();
+        cfg.tmpPartyName = masterName(cfg.ValParty);
+        cfg.tmpStPtName = masterName(cfg.ValSaleType);
+        cfg.tmpMCName = masterName(cfg.ValMC);
+        cfg.tmpBrokerName = masterName(cfg.ValBroker);
+        return cfg;
+    }
+
+    private string masterName(long code)
+    {
+        int c = (int)code;
+        return c == 0 ? "" : oDbcontext.Master1Set.Where(m => m.Code == c).Select(m => m.Name).FirstOrDefault() ?? "";
+    }
 
     public bool deletePOSConfig(int vchSeriesCode)
     {
