@@ -119,7 +119,7 @@ namespace Controller.Interfaces
         double getDiscountPercent(int vchCode, int txnSrNo, int adjSrNo);
 
         /// <summary>
-        /// Takes a list of MC codes and returns a list of party codes.
+        /// Takes a voucher's account (master) codes and returns those that are parties.
         /// </summary>
         List<int> getPartyList(List<int> mcCodes);
 

@@ -46,7 +46,7 @@ public partial class MasterServiceRepository
     }
 
     /// <summary>Whether a master is one of the groups or lies under one of them.</summary>
-    private Func<int, bool> underAny(params int[] groups)
+    internal Func<int, bool> underAny(params int[] groups)
     {
         var parents = oDbcontext.Master1Set.Select(m => new { m.Code, m.ParentGroupCode }).ToList().ToDictionary(m => m.Code, m => m.ParentGroupCode);
         return code =>

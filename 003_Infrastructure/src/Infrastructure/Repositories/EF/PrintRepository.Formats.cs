@@ -277,13 +277,13 @@ public partial class PrintRepository
         => oDbcontext.Master1Set.Where(m => m.Code == mcCode && m.MasterType == Controller.Constants.MasterConstants.MC_MAST).Select(m => m.Name).FirstOrDefault() ?? "";
 
     /// <summary>
-    /// The parties of the vouchers made in the material centres (Tran1 MasterCode2), by code.
+    /// The parties (accounts under Sundry Debtors or Sundry Creditors) among the voucher's account codes, in their order.
     /// </summary>
     public List<int> getPartyList(List<int> mcCodes)
     {
-        var mcs = (mcCodes ?? new List<int>()).ToList();
-        return oDbcontext.Tran1Set.Where(t => mcs.Contains(t.MasterCode2) && t.MasterCode1 != null).Select(t => t.MasterCode1.Value)
-            .Distinct().ToList().OrderBy(c => c).ToList();
+        var party = (_masterServiceRepository ?? new MasterServiceRepository(oDbcontext))
+            .underAny(Controller.Helpers.MasterHelper.GRP_SUNDRY_DEBTORS, Controller.Helpers.MasterHelper.GRP_SUNDRY_CREDITORS);
+        return (mcCodes ?? new List<int>()).Distinct().Where(party).ToList();
     }
 
     #endregion
