@@ -51,10 +51,28 @@ namespace Presentation.Views
         public Action OnCloseCallback { get; set; }
 
         /// <summary>
-        /// After a save: a caller's close callback, or back for a voucher opened to be modified or to
-        /// quit after saving; a new voucher leaves the form empty for the next one.
+        /// After a save: the print, e-mail and SMS its series sets (runAfterSaveSteps), then a caller's close
+        /// callback, or back for a voucher opened to be modified or to quit after saving; a new voucher leaves
+        /// the form empty for the next one.
         /// </summary>
-        private void onVoucherSaved(object sender, EventArgs e)
+        private void onVoucherSaved(object sender, EventArgs e) => viewModel.runAfterSaveSteps(afterOutputs);
+
+        /// <summary>
+        /// The print options page for the saved voucher (FrmRepoption, which follows the series' format, copies and
+        /// print options): its document format slot, or sending it by e-mail (62) or SMS (63); next runs once the
+        /// user is back here.
+        /// </summary>
+        private void openOutput(CreateAccVchDoubleEntryViewModel.AfterSaveActionType step, int slot, Action next)
+        {
+            var cfg = Vch_ListingConfig.getConfig(viewModel.VchType);
+            int action = step == CreateAccVchDoubleEntryViewModel.AfterSaveActionType.Email ? CustomActionTypesEnum.WhatsAppPDF
+                : step == CreateAccVchDoubleEntryViewModel.AfterSaveActionType.SMS ? CustomActionTypesEnum.SMS : 0;
+            var page = new FrmRepoption(cfg.RepSection, cfg.RepId, viewModel.VchCode, action, false, false, slot, viewModel.IsPrevFyView ? viewModel.PrevFyYear : 0);
+            if (next == null) Presentation.Services.NavigationService.Instance.NavigateTo(page);
+            else Presentation.Services.NavigationService.Instance.NavigateToAndOnReturn(page, next);
+        }
+
+        private void afterOutputs()
         {
             if (OnCloseCallback != null) { OnCloseCallback(); return; }
             if (_inputMode == 2 || viewModel.QuitAfterSaving) { Presentation.Services.NavigationService.Instance.GoBack(); return; }
@@ -113,6 +131,7 @@ namespace Presentation.Views
                 if (e.p_Col == 5) Dispatcher.BeginInvoke(new Action(() => takeOrderRefs(e.p_Row)), System.Windows.Threading.DispatcherPriority.Background);
             };
             viewModel.VoucherSaved += onVoucherSaved;
+            viewModel.OutputRequested += openOutput;
             // A voucher loaded into the view model later (OCR result, duplicate) clears the rows
             // first: the grid is redrawn once the rows are in.
             viewModel.Items.CollectionChanged += (s, e) =>
