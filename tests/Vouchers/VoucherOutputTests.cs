@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Text.RegularExpressions;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
@@ -19,7 +21,8 @@ namespace Tests.Vouchers
 {
     /// <summary>
     /// A voucher's output: the e-mail and SMS screens' party look-ups (their view models without their WPF
-    /// constructors, which do not run under Mono) and the invoice's steps after a save.
+    /// constructors, which do not run under Mono), the invoice's steps after a save, and direct mail to the parties
+    /// its selection names.
     /// </summary>
     [Collection("ContextFactory")]
     public class VoucherOutputTests : VoucherTestData
@@ -130,6 +133,46 @@ namespace Tests.Vouchers
                 Assert.Contains("JVBERi0", dialogues.Result[0]);
             }
             finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
+        public void DirectMail_SendsOneMessageToEachPartyTheSelectionNames()
+        {
+            db.master(120, 1, "Delhi Parties", 116);
+            db.master(15, 2, "Sita Mart", 120);
+            db.master(16, 2, "Gita Mart", 120);
+            db.master(17, 2, "Hari Mart", 120);
+            accounts.updateEmailByMasterCode(11, "ravi@example.com");
+            accounts.updateEmailByMasterCode(15, "sita@example.com");
+            accounts.updateEmailByMasterCode(16, "gita@example.com");
+            var sale = new InvoiceDTO { VchType = 9, VchSeriesName = "Main", VchNo = "S-3", Date = day, MasterName1 = "Gita Mart", MasterName2 = "Sales", ConMCName = "Main Store" };
+            sale.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 1, Price = 50, Amt = 50 });
+            save(sale);
+            register<IUserPref1Repository>(new UserPref1Repository(new InMemoryMasterDbContext()));
+            var (port, dialogues) = MailSyncAndPrintingTests.StartSmtpStandIn(2);
+            string err = "";
+            new MailService().saveEmailConfig(new EmailDTO { emailSendMode = 1, smtpServer = "127.0.0.1", smtpPort = (short)port, senderEmail = "shop@example.com" }, ref err);
+
+            // The group's parties with an address (Hari Mart has none, Ravi Traders is outside the group), one message each.
+            var screen = screen<frmDirectMailViewModel>();
+            screen.SendEmailTo = "Account Group";
+            screen.SelectAccountGroup = "Delhi Parties";
+            screen.Subject = "Diwali offer";
+            Assert.Equal("", run(screen, "send"));
+            Assert.True(dialogues.Wait(10000), "the SMTP stand-in got fewer messages");
+            Assert.Equal(new[] { "gita@example.com", "sita@example.com" },
+                dialogues.Result.Select(d => string.Join(",", Regex.Matches(d, "RCPT TO:<([^>]+)>", RegexOptions.IgnoreCase).Cast<Match>().Select(m => m.Groups[1].Value))).OrderBy(a => a));
+
+            // A voucher type keeps the parties of its vouchers between the dates; "As Specified Below" only the typed To.
+            screen.VoucherType = "Sales";
+            screen.StartingDate = "1/6/2025";
+            screen.EndingDate = "30/6/2025";
+            Assert.Equal(new List<string> { "gita@example.com" }, run(screen, "partyAddresses"));
+            screen.EndingDate = "9/6/2025";
+            Assert.Empty((List<string>)run(screen, "partyAddresses"));
+            screen.SendEmailTo = "As Specified Below";
+            screen.EndingDate = "";
+            Assert.Empty((List<string>)run(screen, "partyAddresses"));
         }
     }
 }

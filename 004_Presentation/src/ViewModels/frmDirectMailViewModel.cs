@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using Controller.Constants;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
 using Microsoft.Win32;
 using Presentation.Commands;
 using Presentation.Helpers;
@@ -207,27 +211,79 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Sends the mail through MailService with the company's e-mail configuration: To / CC / BCC (';' or ','
-        /// separated), the subject, header, body and footer, and the attachment; the reason is shown when it fails.
+        /// Sends the mail through MailService with the company's e-mail configuration: one message to the typed To, and
+        /// one to each party the selection names (partyAddresses), each with the CC / BCC (';' or ',' separated), the
+        /// subject, header, body and footer, and the attachment; the reason is shown when one fails.
         /// </summary>
         private void sendCommandExecute(object obj)
         {
-            List<string> addresses(string text) => (text ?? "").Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
-            var mail = new Controller.DTOs.EmailDTO
-            {
-                recipientEmailList = addresses(To), ccAddressList = addresses(CC), bccAddressList = addresses(BCC),
-                subject = Subject ?? "", emailHeader = Header ?? "", emailBody = Body ?? "", emailFooter = Footer ?? "",
-                pdfAttachmentList = string.IsNullOrWhiteSpace(ExternalAttachment) ? new List<string>() : new List<string> { ExternalAttachment }
-            };
-            string error = "";
-            new Controller.Services.MailService().sendMail(mail, ref error);
+            string error = send();
             if (!string.IsNullOrEmpty(error))
             {
                 MessageBox.Show(error, "Direct Mail", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             MessageBox.Show("Email sent successfully!", "Direct Mail", MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+
+        private static List<string> addresses(string text) => (text ?? "").Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries)
+            .Select(a => a.Trim()).Where(a => a.Length > 0).ToList();
+
+        /// <summary>Sends the messages; the reasons of those that failed, one a line ("" when all went out).</summary>
+        private string send()
+        {
+            var recipients = partyAddresses().Select(addresses).ToList();
+            if (addresses(To).Count > 0 || recipients.Count == 0) recipients.Insert(0, addresses(To));
+            var errors = new List<string>();
+            foreach (var to in recipients)
+            {
+                var mail = new Controller.DTOs.EmailDTO
+                {
+                    recipientEmailList = to, ccAddressList = addresses(CC), bccAddressList = addresses(BCC),
+                    subject = Subject ?? "", emailHeader = Header ?? "", emailBody = Body ?? "", emailFooter = Footer ?? "",
+                    pdfAttachmentList = string.IsNullOrWhiteSpace(ExternalAttachment) ? new List<string>() : new List<string> { ExternalAttachment }
+                };
+                string error = "";
+                new Controller.Services.MailService().sendMail(mail, ref error);
+                if (!string.IsNullOrEmpty(error)) errors.Add((to.Count > 0 ? string.Join(", ", to) + ": " : "") + error);
+            }
+            return string.Join(Environment.NewLine, errors.Distinct());
+        }
+
+        /// <summary>
+        /// The addresses of the parties the selection names, one entry a party, none when "Send Email To" is blank or
+        /// "As Specified Below": the accounts under "Account Group" (every account when it is blank); with a voucher type,
+        /// only the parties of its vouchers of the series (when named) between the dates (when given). The address is the
+        /// account's, or with "Pick Email Id From" naming the billing details, the latest one its vouchers' billing
+        /// details hold. Parties without one, and a group or voucher type that is not found, give none.
+        /// </summary>
+        private List<string> partyAddresses()
+        {
+            bool same(string a, string b) => string.Equals((a ?? "").Trim(), (b ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
+            var result = new List<string>();
+            if (string.IsNullOrWhiteSpace(SendEmailTo) || same(SendEmailTo, "As Specified Below")) return result;
+            long group = string.IsNullOrWhiteSpace(SelectAccountGroup) ? 0 : MasterHelper.masterName2CodeIfExist(SelectAccountGroup.Trim(), MasterConstants.AGRP_MAST);
+            int vchType = string.IsNullOrWhiteSpace(VoucherType) ? 0 : Enumerable.Range(1, 99).FirstOrDefault(t => same(CommonFnc.vchType2FullName(t), VoucherType));
+            if ((group == 0 && !string.IsNullOrWhiteSpace(SelectAccountGroup)) || (vchType == 0 && !string.IsNullOrWhiteSpace(VoucherType))) return result;
+
+            // Each party with its vouchers (oldest first).
+            var parties = ServiceRegistry.Resolve<IMasterServiceRepository>().getAllMasterCode(MasterConstants.ACC_MAST, group).ToDictionary(c => c, c => new List<long>());
+            if (vchType > 0)
+            {
+                DateTime from = CommonFnc.str2Date(StartingDate), till = CommonFnc.str2Date(EndingDate);
+                parties = ServiceRegistry.Resolve<IVchListingRepository>().getVchList4VchWise(vchType, from == DateTime.MinValue ? (DateTime?)null : from, till == DateTime.MinValue ? (DateTime?)null : till)
+                    .Where(t => parties.ContainsKey(t.MasterCode1 ?? 0) && (string.IsNullOrWhiteSpace(VoucherSeries) || same(MasterHelper.masterCode2NameIfExist(t.VchSeriesCode ?? 0), VoucherSeries)))
+                    .OrderBy(t => t.Date).GroupBy(t => (long)t.MasterCode1.Value).ToDictionary(g => g.Key, g => g.Select(t => (long)t.VchCode).ToList());
+            }
+            bool fromBilling = vchType > 0 && (PickEmailIdFrom ?? "").IndexOf("Billing", StringComparison.OrdinalIgnoreCase) >= 0;
+            foreach (var party in parties)
+            {
+                string address = fromBilling
+                    ? party.Value.Select(v => ServiceRegistry.Resolve<IInvoiceRepository>().loadBillingDet(v)?.Email).LastOrDefault(e => !string.IsNullOrWhiteSpace(e))
+                    : ServiceRegistry.Resolve<IAccountRepository>().getEmailByMasterCode((int)party.Key);
+                if (!string.IsNullOrWhiteSpace(address)) result.Add(address.Trim());
+            }
+            return result;
         }
 
         private void browseCommandExecute(object obj)
