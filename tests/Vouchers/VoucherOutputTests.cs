@@ -22,7 +22,7 @@ namespace Tests.Vouchers
     /// <summary>
     /// A voucher's output: the e-mail and SMS screens' party look-ups (their view models without their WPF
     /// constructors, which do not run under Mono), the invoice's steps after a save, and direct mail to the parties
-    /// its selection names.
+    /// its selection names, and the voucher list's PDF actions.
     /// </summary>
     [Collection("ContextFactory")]
     public class VoucherOutputTests : VoucherTestData
@@ -173,6 +173,18 @@ namespace Tests.Vouchers
             screen.SendEmailTo = "As Specified Below";
             screen.EndingDate = "";
             Assert.Empty((List<string>)run(screen, "partyAddresses"));
+        }
+
+        [Fact]
+        public void VoucherList_ExportAndOpenPdf_AskTheViewForTheirOwnOutput()
+        {
+            // Vch_Listing.printVoucher writes the PDF, then hands it to the export page or opens it (followed for the view part).
+            var list = screen<Vch_ListingViewModel>(("_config", Vch_ListingConfig.getConfig(16)));
+            var modes = new List<int>();
+            list.PrintRequested += (section, repId, vchCode, mode) => modes.Add(mode);
+            var row = new VoucherRowItem(new ReportRowsDTO { L1 = 7 });
+            foreach (string action in new[] { "ExportPDF", "OpenPDF", "PrintPreview" }) run(list, "ExecuteMenuAction", Tuple.Create(action, (object)row));
+            Assert.Equal(new[] { Vch_ListingViewModel.ExportPdfMode, Vch_ListingViewModel.OpenPdfMode, 0 }, modes);
         }
     }
 }

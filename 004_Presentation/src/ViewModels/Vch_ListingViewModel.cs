@@ -273,6 +273,9 @@ namespace Presentation.ViewModels
                     case "ExportPDF":
                         ExportPDFVoucher(voucher);
                         break;
+                    case "OpenPDF":
+                        if (voucher.L1 > 0) PrintRequested?.Invoke(VchRepSection, VchRepId, voucher.L1, OpenPdfMode);
+                        break;
                     case "Duplicate":
                         DuplicateVoucher(voucher);
                         break;
@@ -965,11 +968,14 @@ namespace Presentation.ViewModels
 
         #region Other Actions (Print/Email/Duplicate/Bulk)
 
+        /// <summary>The PrintRequested modes of the PDF saved where the user picks (Export PDF) and of the PDF opened (Open PDF).</summary>
+        public const int ExportPdfMode = 1, OpenPdfMode = 2;
+
         /// <summary>
-        /// The last PrintRequested argument is 0 for print and PDF and 62 for email. Because of the
-        /// null-conditional, a null item returns early. PDF export currently raises the same event
-        /// as print.
+        /// The last PrintRequested argument is 0 for print, ExportPdfMode or OpenPdfMode for the PDF and 62 for email.
+        /// Because of the null-conditional, a null item returns early.
         /// </summary>
+
         private void PrintVoucher(VoucherRowItem item)
         {
             if (item?.L1 <= 0) return;
@@ -979,7 +985,7 @@ namespace Presentation.ViewModels
         private void ExportPDFVoucher(VoucherRowItem item)
         {
             if (item?.L1 <= 0) return;
-            PrintRequested?.Invoke(VchRepSection, VchRepId, item.L1, 0);
+            PrintRequested?.Invoke(VchRepSection, VchRepId, item.L1, ExportPdfMode);
         }
 
         private void SendEmailVoucher(VoucherRowItem item)

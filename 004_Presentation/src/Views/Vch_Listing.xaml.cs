@@ -154,8 +154,9 @@ namespace Presentation.Views
             dgVouchers.Focus();
         }
 
-        // The voucher's PDF as the print module writes it (PrintingService); mode 62 sends it by e-mail,
-        // otherwise it opens in the print preview, from where it is printed.
+        // The voucher's PDF as the print module writes it (PrintingService); mode 62 sends it by e-mail, Export PDF
+        // hands it to the export page (saved where the user picks), Open PDF opens it, otherwise it opens in the print
+        // preview, from where it is printed.
         private void printVoucher(RepoptionSection section, int repId, long vchCode, int mode)
         {
             var printing = new PrintingService();
@@ -176,6 +177,10 @@ namespace Presentation.Views
                 return;
             }
             if (mode == 62) Presentation.Services.NavigationService.Instance.NavigateTo(new frmEmail(vchCode, request.outputFilePath, repId));
+            else if (mode == Vch_ListingViewModel.ExportPdfMode)
+                Presentation.Services.NavigationService.Instance.NavigateTo(new frmExportRep(ExportFileType.PDF, (int)vchCode, request.outputFilePath, null, null, null, null, null, true));
+            else if (mode == Vch_ListingViewModel.OpenPdfMode)
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(request.outputFilePath) { UseShellExecute = true });
             else PrintPreviewPage.openPreviewWithPdf(request.outputFilePath, config, false, false);
         }
 
