@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using Controller.DTOs;
-using Controller.Helpers;
 using Controller.Interfaces;
-using Controller.Printing.Services;
 using Controller.Services;
-using Domain.Enums;
 using Infrastructure.Repositories.EF;
 using Presentation.ViewModels;
 using Tests.Infrastructure;
@@ -21,8 +17,8 @@ namespace Tests.Vouchers
 {
     /// <summary>
     /// A voucher's output: the e-mail and SMS screens' party look-ups (their view models without their WPF
-    /// constructors, which do not run under Mono), the invoice's steps after a save, and direct mail to the parties
-    /// its selection names, and the voucher list's PDF actions.
+    /// constructors, which do not run under Mono), the invoice's steps after a save, direct mail to the parties its
+    /// selection names, and the voucher list's PDF actions.
     /// </summary>
     [Collection("ContextFactory")]
     public class VoucherOutputTests : VoucherTestData
@@ -85,7 +81,7 @@ namespace Tests.Vouchers
         }
 
         [Fact]
-        public void InvoiceSavedWithEmailAfterSave_HandsItsPdfToTheMailService()
+        public void InvoiceAfterSave_RunsThePrintEmailAndSmsItsSeriesSets()
         {
             var masters = new MasterServiceRepository(db);
             register<IVchSeriesConfigRepository>(new VchSeriesConfigRepository(db, masters));
@@ -94,45 +90,17 @@ namespace Tests.Vouchers
             VchConfigDTO config = series.loadConfig(50);
             config.PrintEmail = true;
             Assert.True(series.saveVoucherConfiguration(config, ref err), err);
-            accounts.updateEmailByMasterCode(11, "ravi@example.com");
-            var sale = new InvoiceDTO { VchType = 9, VchSeriesName = "Main", VchNo = "S-2", Date = day, MasterName1 = "Ravi Traders", MasterName2 = "Sales", ConMCName = "Main Store" };
-            sale.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 2, Price = 50, Amt = 100 });
-            long code = save(sale);
 
             // The steps the screen runs after its save (CreateInvoiceViewModel.runAfterSaveSteps on its series' configuration):
-            // the e-mail alone, not asked first.
+            // the e-mail alone, not asked first. Followed for the view part: CreateInvoice.openOutput opens FrmRepoption(62),
+            // which writes the voucher's PDF and opens frmEmail on it, which sends it through MailService (the path
+            // VoucherListEmailTests runs).
             Assert.Equal(new[] { (CreateAccVchDoubleEntryViewModel.AfterSaveActionType.Email, 1, (string)null) },
-                CreateInvoiceViewModel.afterSaveSteps(new VchSeriesConfigService().loadConfig(50), "Sales Invoice"));
+                CreateInvoiceViewModel.afterSaveSteps(series.loadConfig(50), "Sales Invoice"));
             // Each document format printed first, one asked where its slot's prompt is set.
             config = new VchConfigDTO { PrintDocument = true, NoOfFormats = 2, PromptToPrintDoc = new[] { false, false, true }, DocFormatNames = new[] { "", "STANDARD", "A5" } };
             Assert.Equal(new[] { (CreateAccVchDoubleEntryViewModel.AfterSaveActionType.PrintDocument, 1, (string)null), (CreateAccVchDoubleEntryViewModel.AfterSaveActionType.PrintDocument, 2, "Print Sales Invoice (A5) ?") },
                 CreateInvoiceViewModel.afterSaveSteps(config, "Sales Invoice"));
-
-            // Followed for the view part: FrmRepoption(62) writes the voucher's PDF, frmEmail fills the party's address
-            // and sends it through MailService.
-            string dir = Path.Combine(Path.GetTempPath(), "inv-mail-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            try
-            {
-                var request = new PrintingRequestDTO { repId = (short)CommonFnc.vchType2PRID(9, false), vchRequest = new VchRequestDTO { vchCode = (int)code }, formatName = "STANDARD", outputFilePath = Path.Combine(dir, "C1_Vch" + code + ".pdf") };
-                bool noFormat = false;
-                Assert.True(new PrintingService(new PrintRepository(db)).generatePdf(ref request, PrintOutputType.Pdf, ref noFormat, ref err), err);
-                var screenMail = screen<frmEmailViewModel>();
-                run(screenMail, "loadPartyEmailsFromVoucher", code);
-
-                var (port, dialogues) = MailSyncAndPrintingTests.StartSmtpStandIn(1);
-                var mail = new MailService(new UserPref1Repository(new InMemoryMasterDbContext()));
-                mail.saveEmailConfig(new EmailDTO { emailSendMode = 1, smtpServer = "127.0.0.1", smtpPort = (short)port, senderEmail = "shop@example.com" }, ref err);
-                EmailDTO message = mail.getEmailConfig(out err);
-                message.recipientEmailList = new List<string> { screenMail.to };
-                message.pdfAttachmentList = new List<string> { request.outputFilePath };
-                mail.sendMail(message, ref err);
-                Assert.Equal("", err);
-                Assert.True(dialogues.Wait(10000), "the SMTP stand-in got no message");
-                Assert.Contains("ravi@example.com", dialogues.Result[0]);
-                Assert.Contains("JVBERi0", dialogues.Result[0]);
-            }
-            finally { Directory.Delete(dir, true); }
         }
 
         [Fact]
