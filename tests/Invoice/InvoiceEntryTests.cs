@@ -16,7 +16,7 @@ namespace Tests.Invoice
 {
     /// <summary>
     /// Item rows of the invoice screen's view model as the grid and its popups leave them (batch, serial numbers,
-    /// alternate quantity, the line's material centre, the party's price category, the item-wise discount), saved
+    /// alternate quantity, the line's material centre, prices, markup, description, the party's price category, the item-wise discount), saved
     /// through its saveVoucher and opened again for modification; the round-off sundry the save adds; a sale
     /// quotation and a delivery challan taken by an invoice as the adjustment popup (FrmOrderDet) offers them.
     /// </summary>
@@ -59,7 +59,7 @@ namespace Tests.Invoice
         private static CreateInvoiceViewModel sale(params Row[] rows) => entered(new CreateInvoiceViewModel(9, 1), "S-1", rows);
 
         [Fact]
-        public void BatchAndSerialRows_SavedAndSavedAgainOnModify_KeepBatchSerialsAltQtyAndMaterialCentre()
+        public void BatchAndSerialRows_SavedAndSavedAgainOnModify_KeepBatchSerialsAltQtyMaterialCentrePricesAndDescription()
         {
             bool oldMC = CompSettings.MCAtItemLevel;
             CompSettings.MCAtItemLevel = true;
@@ -67,7 +67,9 @@ namespace Tests.Invoice
             {
                 var vm = sale(
                     new Row { ItemName = "Syrup", Unit = "Btl", Qty = 10, QtyMainUnit = 10, QtyAltUnit = 2, AltQty = 2, Price = 50, TaxableAmt = 500, Amount = 500,
-                        BatchNo = "B7", tmpItemBatchesDet = new List<BatchReference> { new BatchReference { BatchNo = "B7", Qty = 10 } }, tmpMCCode = 31, ItemMCName = "Godown 2" },
+                        BatchNo = "B7", tmpItemBatchesDet = new List<BatchReference> { new BatchReference { BatchNo = "B7", Qty = 10 } }, tmpMCCode = 31, ItemMCName = "Godown 2",
+                        ListPrice = 50, SalesPrice = 65, PriceCategory = 2, ItemMRP = 75, Discount = 10, DiscAmt = 50, CompoundDiscount = "10", Markup = 2, MarkupAmt = 9,
+                        ItemDescInfo = new ItemDescInfoDTO { Description1 = "Red cap", FreeQty = 1 } },
                     new Row { ItemName = "Phone", Unit = "Pcs", Qty = 2, QtyMainUnit = 2, QtyAltUnit = 2, Price = 1000, TaxableAmt = 2000, Amount = 2000,
                         SerialNoEntries = new List<ItemSerialNoDetail> { new ItemSerialNoDetail { SerialNo = "SN1", MainQty = 1 }, new ItemSerialNoDetail { SerialNo = "SN2", MainQty = 1 } } });
                 Assert.True(vm.saveVoucher());
@@ -75,6 +77,9 @@ namespace Tests.Invoice
 
                 var lines = new InvoiceService().getInvoiceByCode(vm.VchCode, 9).ItemEntries;
                 Assert.Equal(("B7", 2.0, "Godown 2"), (lines[0].tmpItemBatchesDet.Single().BatchNo, lines[0].QtyAltUnit, lines[0].ItemMCName));
+                Assert.Equal((50.0, 65.0, 2, 75.0), (lines[0].ListPrice, lines[0].SalesPrice, lines[0].PriceCategory, lines[0].ItemMRP));
+                Assert.Equal((10.0, 50.0, "10", 2.0, 9.0), (lines[0].DiscountPercent, lines[0].Discount, lines[0].CompoundDiscount, lines[0].MarkupPercent, lines[0].Markup));
+                Assert.Equal(("Red cap", 1.0), (lines[0].ItemDescInfo.Description1, lines[0].ItemDescInfo.FreeQty));
                 Assert.Equal(new[] { "SN1", "SN2" }, lines[1].ItemSerialNoDet.Select(s => s.SerialNo));
                 Assert.Equal(("Main Store", 2.0), (lines[1].ItemMCName, lines[1].QtyAltUnit));
             }

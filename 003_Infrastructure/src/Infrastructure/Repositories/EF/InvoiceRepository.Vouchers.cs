@@ -18,7 +18,9 @@
 //   item lines RecType T2_ITEM_DATA (T2_ITEM_ORDER for orders, T2_QUOTATION_DATA, T2_INDENT_DATA):
 //   MasterCode1 item, MasterCode2 material centre, Value1 quantity (inward positive, outward
 //   negative), Value2 price, Value3 amount (signed as the quantity), UnitName, AltQty, Discount,
-//   DiscountPercent, TaxPercent, TaxAmt, MRP, BatchNo (the line's first batch), SchemeCode,
+//   DiscountPercent, TaxPercent, TaxAmt, MRP, BatchNo (the line's first batch), SchemeCode, ListPrice,
+//   SalesPrice, PriceCategory, Markup, MarkupPercent, CompoundDiscount, CompoundMarkup, DiscountStructure,
+//   MarkupStructure, ItemDesc (the JSON of its ItemDescInfoDTO: description lines, free quantity),
 //   Balance1 the pending quantity of an order, quotation, indent or challan; the consumed lines of a
 //   stock journal (ItemEntries1) follow with SrNo raised by 1000; the counted items of a physical stock
 //   voucher are T2_PHYSICAL_STOCK_DATA lines (the quantity found, positive), out of the book stock;
@@ -308,7 +310,10 @@ namespace Infrastructure.Repositories.EF
                         Value1 = sign * Math.Abs(d.Qty), Value2 = d.Price, Value3 = sign * Math.Abs(d.Amt), UnitName = d.UnitName, AltQty = d.QtyAltUnit,
                         Discount = d.Discount, DiscountPercent = d.DiscountPercent, TaxPercent = d.STPercent, TaxAmt = d.STAmount, MRP = d.ItemMRP,
                         BatchNo = d.tmpItemBatchesDet?.FirstOrDefault(b => b != null && !string.IsNullOrWhiteSpace(b.BatchNo))?.BatchNo,
-                        SchemeCode = (int)(d.tmpSchemeInfo?.tmpSMCode ?? 0), Balance1 = pendingQty(vchType) && !cancelled ? Math.Abs(d.Qty) : 0
+                        SchemeCode = (int)(d.tmpSchemeInfo?.tmpSMCode ?? 0), Balance1 = pendingQty(vchType) && !cancelled ? Math.Abs(d.Qty) : 0,
+                        ListPrice = d.ListPrice, SalesPrice = d.SalesPrice, PriceCategory = (short)d.PriceCategory, Markup = d.Markup, MarkupPercent = d.MarkupPercent,
+                        CompoundDiscount = d.CompoundDiscount, CompoundMarkup = d.CompoundMarkup, DiscountStructure = d.DiscountStructure, MarkupStructure = d.MarkupStructure,
+                        ItemDesc = d.ItemDescInfo == null ? null : JsonConvert.SerializeObject(d.ItemDescInfo)
                     });
                     itemLines.Add((lines[lines.Count - 1], d, sign));
                 }
@@ -524,6 +529,9 @@ namespace Infrastructure.Repositories.EF
                     Qty = Math.Abs(l.Value1), QtyMainUnit = Math.Abs(l.Value1), QtyAltUnit = l.AltQty, UnitName = l.UnitName ?? "", Price = l.Value2,
                     Amt = Math.Abs(l.Value3), NettAmount = Math.Abs(l.Value3), Discount = l.Discount, DiscountPercent = l.DiscountPercent,
                     STPercent = l.TaxPercent, STAmount = l.TaxAmt, ItemMRP = l.MRP, tmpMCCode = l.MasterCode2, ItemMCName = getMasterNameByCode(l.MasterCode2),
+                    ListPrice = l.ListPrice, SalesPrice = l.SalesPrice, PriceCategory = l.PriceCategory, Markup = l.Markup, MarkupPercent = l.MarkupPercent,
+                    CompoundDiscount = l.CompoundDiscount, CompoundMarkup = l.CompoundMarkup, DiscountStructure = l.DiscountStructure, MarkupStructure = l.MarkupStructure,
+                    ItemDescInfo = string.IsNullOrEmpty(l.ItemDesc) ? null : JsonConvert.DeserializeObject<ItemDescInfoDTO>(l.ItemDesc),
                     Date = l.Date, VchType = l.VchType, VchNo = l.VchNo, tmpVchCode = l.VchCode, RecType = l.RecType,
                     tmpItemBatchesDet = batches.TryGetValue(l.SrNo, out var bs) ? bs : string.IsNullOrEmpty(l.BatchNo) ? new List<BatchReference>()
                         : new List<BatchReference> { new BatchReference { BatchNo = l.BatchNo, Qty = Math.Abs(l.Value1), ItemSrNo = l.SrNo, ItemCode = l.MasterCode1 ?? 0, MCCode = l.MasterCode2, VchCode = l.VchCode } },
