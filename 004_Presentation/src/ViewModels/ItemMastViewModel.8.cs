@@ -138,11 +138,12 @@ namespace Presentation.ViewModels
                             ? new List<BranchWisePriceInfo>(dto.MaintainMultiBranchDet)
                             : new List<BranchWisePriceInfo>();
 
-                        // Take the latest head-office price as the primary one
+                        // Take the head-office price in force today as the primary one (a later
+                        // one applies to vouchers from its date)
                         BranchWisePriceInfo primary = null;
                         foreach (var p in _branchWisePriceInfo)
                         {
-                            if (p.tmpBranchCode == 0)
+                            if (p.tmpBranchCode == 0 && p.WEFDate.Date <= DateTime.Today)
                             {
                                 // Among head-office rows (branch code 0) the one with the latest
                                 // WEFDate wins. On equal dates the first one found is kept.

@@ -66,7 +66,7 @@ namespace Presentation.Views
                 else
                     warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(viewModel?.SelectedWarehouse ?? "", 11);
 
-                string party = row.ItemName;
+                string party = viewModel.Party;
                 int ratebestmatchfor = 0;
                 pinfo = GetPriceFromPricingMode(row, warehouse, party,ref ratebestmatchfor, row.Unit);
 

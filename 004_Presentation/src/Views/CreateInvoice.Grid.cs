@@ -716,17 +716,15 @@ namespace Presentation.Views
             return price;
         }
 
-        /// <summary>A new item's price: the party's category price when one is found, else the item's default price.</summary>
+        /// <summary>A new item's price as the pricing mode gives it (GetPriceFromPricingMode).</summary>
         private void UpdatePriceFromConfig(int p_Row, string oldName, CreateInvoiceViewModel.ItemViewModel itemVm, ref PricingInfo pd)
         {
             if (pd == null) pd = new PricingInfo();
             pd.Init();
             var item = itemVm.tmpItemMast;
             if (item == null || IfSkipPriceAmtDueToConsignment()) return;
-            short cat = itemVm.PriceCategory != 0 ? itemVm.PriceCategory : (viewModel?.PriceCategory ?? 0);
-            if (cat > 0) GetItemCategoryPrice(cat, item, _vchType, viewModel?.TranType ?? 0, pd, foundAll: false);
-            if (!pd.tmpCategoryPriceFound) pd.Price = defaultPrice(item, itemVm);
-            if (CommonFnc.IfZero(pd.MRP)) pd.MRP = item.MRP;
+            int best = 0;
+            pd = GetPriceFromPricingMode(itemVm, 0, viewModel?.Party ?? "", ref best, itemVm.Unit);
             bool tmpNewItem = string.IsNullOrWhiteSpace(oldName);
             double price = pd.Price;
             SplitPriceForItemTaxInclPrice(p_Row, itemVm, ref price, ref tmpNewItem);
@@ -738,7 +736,10 @@ namespace Presentation.Views
         private void GetItemCategoryPrice(short priceCategory, ItemDTO item, short vchType, int tranType, PricingInfo pinfo, bool foundAll)
             => viewModel?.getItemCategoryPrice(priceCategory, item, vchType, tranType, pinfo, foundAll);
 
-        /// <summary>The row's price when pricing modes apply: the category price, else the item's default.</summary>
+        /// <summary>
+        /// The row's price: the category price, else the item's default; over it, as the voucher side's
+        /// pricing mode says, the party's party-item structure (2) or the item's quantity slab (3).
+        /// </summary>
         private PricingInfo GetPriceFromPricingMode(CreateInvoiceViewModel.ItemViewModel row, long warehouse, string party, ref int rateBestMatchFor, string unit)
         {
             var pinfo = new PricingInfo();
@@ -754,6 +755,13 @@ namespace Presentation.Views
                 pinfo.PriceDU = isSaleTypeVoucher() ? item.SalePriceDU : item.PurchasePriceDU;
             }
             if (CommonFnc.IfZero(pinfo.MRP)) pinfo.MRP = item.MRP;
+            int mode = CommonFunctions.GetPricingMode(_vchType, viewModel?.TranType ?? 0, viewModel?.ConsignmentType ?? 0);
+            var repo = mode == 2 || mode == 3 ? Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceRepository>() : null;
+            int side = isSaleTypeVoucher() ? VoucherConstants.SALE : VoucherConstants.PURCHASE;
+            DateTime onDate = viewModel?.Date ?? DateTime.Today;
+            if (mode == 2 && repo.getPIRPrice1(side, item.tmpCode, MasterHelper.masterName2CodeIfExist(party ?? "", 2), warehouse, 0, ref pinfo, onDate, !CompSettings.EnableDatewisePricing)
+                || mode == 3 && repo.getIQDPrice(side, item.tmpCode, 0, row.Qty, onDate, ref pinfo))
+                rateBestMatchFor = mode;
             return pinfo;
         }
 
@@ -794,10 +802,11 @@ namespace Presentation.Views
             if (!skipCalcAmt && p_Row >= 0) UpdateAmtInGrid(p_Row, row);
         }
 
-        /// <summary>A quantity change may change the category (slab) price; the row is repriced when no price was typed.</summary>
+        /// <summary>A quantity change may change the category (slab) price; the row is repriced when no price was typed, and always under quantity slabs (pricing mode 3).</summary>
         private void UpdatePriceFromQty(int p_Row, CreateInvoiceViewModel.ItemViewModel itemVm)
         {
-            if (itemVm.tmpItemMast == null || !m_UpdatePriceFromSVM || !CommonFnc.IfZero(itemVm.Price)) return;
+            bool slabs = CommonFunctions.GetPricingMode(_vchType, viewModel?.TranType ?? 0, viewModel?.ConsignmentType ?? 0) == 3;
+            if (itemVm.tmpItemMast == null || !m_UpdatePriceFromSVM || !CommonFnc.IfZero(itemVm.Price) && !slabs) return;
             int best = 0;
             var pinfo = GetPriceFromPricingMode(itemVm, 0, viewModel?.Party ?? "", ref best, itemVm.Unit);
             UpdateItemPriceInGrid(p_Row, itemVm, pinfo, skipRowEnter: true, skipCalcAmt: false);

@@ -30,6 +30,8 @@ namespace Controller.Helpers
 
         public static int Name2DataType(string name)
         {
+            // The master configuration grid lists Y/N as "Yes/No".
+            if (string.Equals((name ?? "").Trim(), "Yes/No", StringComparison.OrdinalIgnoreCase)) return 7;
             foreach (var kv in OFTypeNames)
                 if (string.Equals(kv.Value, (name ?? "").Trim(), StringComparison.OrdinalIgnoreCase)) return kv.Key;
             return 1;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
 
@@ -17,15 +19,25 @@ namespace Controller.Helpers
         public List<IQDData> loadIQD(int recType, long masterCode, int vchType, DateTime? wefDate)
             => itemRepository().loadIQD(vchType, masterCode, recType, wefDate) ?? new List<IQDData>();
 
-        /// <summary>Saves the slabs (each carries its voucher type) as the master's structure with effect from the date.</summary>
+        /// <summary>
+        /// Saves the slabs of the voucher type as the master's structure with effect from the date; the set
+        /// of the date keeps the other side's (sale or purchase) slabs of that date.
+        /// </summary>
         public void saveIQD(List<IQDData> iqdList, long masterCode, int vchType, int recType, DateTime wefDate)
-            => itemRepository().saveIQD(iqdList, masterCode, recType, 0, wefDate);
+        {
+            int other = vchType == VoucherConstants.PURCHASE ? VoucherConstants.SALE : VoucherConstants.PURCHASE;
+            var kept = loadIQD(recType, masterCode, other, wefDate).Where(r => r.IQDWEF is DateTime d && d.Date == wefDate.Date);
+            itemRepository().saveIQD((iqdList ?? new List<IQDData>()).Concat(kept).ToList(), masterCode, recType, 0, wefDate);
+        }
 
         /// <summary>
-        /// Date of the master's latest saved structure for the voucher type; null when none. The sets keep
-        /// no branch, so branchCode does not narrow the search.
+        /// Date of the master's latest saved structure for the voucher type; null when none. Party-item
+        /// structures (record types 1 to 4) are looked up for the branch; quantity-discount sets keep no
+        /// branch.
         /// </summary>
         public DateTime? GetLastDateForIQDAndPIR(int recType, long masterCode, int vchType, long branchCode)
-            => itemRepository().GetLastDateForIQDAndPIR(vchType, masterCode, recType);
+            => recType >= 1 && recType <= 4
+                ? masterRepository().loadPIR(recType, masterCode, vchType, null, -1L, true, branchCode).Select(r => (DateTime?)r.PIRWEF).Max()
+                : itemRepository().GetLastDateForIQDAndPIR(vchType, masterCode, recType);
     }
 }

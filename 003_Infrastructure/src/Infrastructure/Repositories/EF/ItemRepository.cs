@@ -311,15 +311,15 @@ namespace Infrastructure.Repositories.EF
                 .Where(x => x.Item2.AccNo == accNo && x.Item2.HierarchyCount == hierarchyCount).ToList();
 
         /// <summary>
-        /// The rows of the voucher type in the party's set in force on fromDt (the latest set when no date
-        /// is given).
+        /// The rows of the voucher type in the party's latest set holding rows of it dated on or before
+        /// fromDt (any date when none is given), each with the set's date as its IQDWEF.
         /// </summary>
         public List<IQDData> loadIQD(int vchType, long AccNo, int hierarchyCount, DateTime? fromDt = null)
         {
             var set = iqdSets(AccNo, hierarchyCount).Select(x => x.set)
-                .Where(s => fromDt == null || s.EffectiveDate.Date <= fromDt.Value.Date)
+                .Where(s => s.Rows.Any(r => r.VchType == vchType) && (fromDt == null || s.EffectiveDate.Date <= fromDt.Value.Date))
                 .OrderByDescending(s => s.EffectiveDate).FirstOrDefault();
-            return set == null ? new List<IQDData>() : set.Rows.Where(r => r.VchType == vchType).ToList();
+            return set == null ? new List<IQDData>() : set.Rows.Where(r => r.VchType == vchType).Select(r => { r.IQDWEF = set.EffectiveDate; return r; }).ToList();
         }
 
         /// <summary>

@@ -65,12 +65,19 @@ public class MastConfigRepository : IMastConfigRepository
     }
 
     /// <summary>
-    /// The saved configuration of the type, or an empty one (no optional fields) for it.
+    /// The saved configuration of the type, or an empty one (no optional fields) for it, as the
+    /// screen's InitConfig makes it; lists a saved one lacks are taken from that.
     /// </summary>
     public MastConfigDTO LoadConfig(int vchType)
     {
+        var init = new Controller.Services.MastConfigService().InitConfig(vchType);
+        MastConfigDTO c;
         lock (_loadSyncRoot)
-            return stored(vchType)?.Config ?? new MastConfigDTO { MasterType = vchType };
+            c = stored(vchType)?.Config;
+        if (c == null) return init;
+        c.OF = c.OF ?? init.OF; c.OFType = c.OFType ?? init.OFType; c.MastSubDetails = c.MastSubDetails ?? init.MastSubDetails;
+        c.AddnInfo = c.AddnInfo ?? init.AddnInfo; c.AddnInfoLen = c.AddnInfoLen ?? init.AddnInfoLen; c.AddnInfoBtLines = c.AddnInfoBtLines ?? init.AddnInfoBtLines;
+        return c;
     }
 
     public bool SaveConfig(MastConfigDTO config, ref string statusMessage)

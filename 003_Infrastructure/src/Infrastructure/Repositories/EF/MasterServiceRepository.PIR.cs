@@ -112,6 +112,73 @@ public partial class MasterServiceRepository
     public bool checkPIRCombinationExist(int pirType, long code, long itemCode, int vchType, DateTime date, long branchCode)
         => loadPIR(pirType, code, vchType, date, -1L, false, branchCode, null, false, new List<long> { itemCode }).Count > 0;
 
+    /// <summary>The master and the groups above it, nearest first; empty for code 0.</summary>
+    private List<long> withParents(long code)
+    {
+        var chain = new List<long>();
+        for (int c = (int)code; c > 0 && !chain.Contains(c) && chain.Count < MAX_GROUP_DEPTH;)
+        {
+            chain.Add(c);
+            int cur = c;
+            c = oDbcontext.Master1Set.Where(m => m.Code == cur).Select(m => m.ParentGroupCode).FirstOrDefault() ?? 0;
+        }
+        return chain;
+    }
+
+    /// <summary>A structure's row priced: its non-zero prices and MRP (a blank one leaves the item master's), its discount and markup.</summary>
+    private static void takePrices(PricingInfo p, double price, double priceDU, double pricePU, double mrp, double disc, double discAmt, string compoundDisc, double markup, double markupAmt, string compoundMarkup)
+    {
+        if (price != 0) p.Price = price;
+        if (priceDU != 0) p.PriceDU = priceDU;
+        if (pricePU != 0) p.PricePU = pricePU;
+        if (mrp != 0) p.MRP = mrp;
+        p.DiscPercentage = disc; p.DiscAmt = discAmt; p.CompoundDisc = compoundDisc ?? "";
+        p.MarkupPercentage = markup; p.MarkupAmt = markupAmt; p.CompoundMarkup = compoundMarkup ?? "";
+    }
+
+    /// <summary>
+    /// The party's price of the item from the PIR rows in force on the date (the latest with ignoreDate
+    /// or no date): the party's row of the item, else of the item's groups, else its groups' rows of the
+    /// item, else of the item's groups, nearest group first. mcCode narrows nothing. False when none.
+    /// </summary>
+    public bool getPIRPrice1(int vchType, long itemCode, long partyCode, long mcCode, long branchCode, ref PricingInfo pricingInfo, DateTime? date = null, bool ignoreDate = false)
+    {
+        List<long> items = withParents(itemCode), parties = withParents(partyCode);
+        var tries = new[] { (4, parties.Take(1), items.Take(1)), (3, parties.Take(1), items.Skip(1)), (2, parties.Skip(1), items.Take(1)), (1, parties.Skip(1), items.Skip(1)) };
+        foreach (var (pirType, ps, its) in tries)
+            foreach (long party in ps)
+                foreach (long item in its)
+                {
+                    var row = loadPIR(pirType, party, vchType, ignoreDate ? null : date, branchCode: branchCode, itemCodes: new List<long> { item }).FirstOrDefault();
+                    if (row == null) continue;
+                    pricingInfo = pricingInfo ?? new PricingInfo();
+                    takePrices(pricingInfo, row.Price, row.PriceDU, row.PricePU, row.MRP, row.DiscPerc, row.DiscAmt, row.CompoundDiscount, row.MarkUpPerc, row.MarkupAmt, row.CompoundMarkup);
+                    return true;
+                }
+        return false;
+    }
+
+    /// <summary>
+    /// The slab of the quantity (the first "upto" slab it does not pass, else the "above" slab it passes)
+    /// in the quantity-discount structure of the voucher type in force on the date, of the item or else of
+    /// its nearest group that has one (the screen keeps them at level 5). partyCode narrows nothing.
+    /// </summary>
+    public bool getIQDPrice(int vchType, long itemCode, long partyCode, double qty, DateTime date, ref PricingInfo pricingInfo)
+    {
+        var itemRepository = new ItemRepository(oDbcontext);
+        foreach (long code in withParents(itemCode))
+        {
+            var slabs = itemRepository.loadIQD(vchType, code, 5, date);
+            if (slabs.Count == 0) continue;
+            var slab = slabs.OrderBy(r => r.SrNo).FirstOrDefault(r => r.DiscBasis == 1 ? qty <= r.Qty : r.DiscBasis == 2 && qty > r.Qty);
+            if (slab == null) return false;
+            pricingInfo = pricingInfo ?? new PricingInfo();
+            takePrices(pricingInfo, slab.Price, 0, 0, slab.MRP, slab.DiscPerc, slab.AbsDiscAmt, slab.CompoundDiscount, slab.MarkUpPerc, slab.AbsMarkUpAmt, slab.CompoundMarkup);
+            return true;
+        }
+        return false;
+    }
+
     /// <summary>
     /// The master of the type and name (made under parentGrp with the alias when there is none); its
     /// code, 0 for a blank name. mastCode and subType are not taken: codes are given out in order.

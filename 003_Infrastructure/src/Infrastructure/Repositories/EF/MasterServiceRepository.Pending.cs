@@ -352,12 +352,6 @@ public partial class MasterServiceRepository
     public List<MasterRef> getMissingMasters(IEnumerable<MasterRef> masters)
         => throw new NotSupportedException(notInModel(nameof(getMissingMasters)));
 
-    public bool getIQDPrice(int vchType, long itemCode, long partyCode, double qty, DateTime date, ref PricingInfo pricingInfo)
-        => throw new NotSupportedException(notInModel(nameof(getIQDPrice)));
-
-    public bool getPIRPrice1(int vchType, long itemCode, long partyCode, long mcCode, long branchCode, ref PricingInfo pricingInfo, DateTime? date = null, bool ignoreDate = false)
-        => throw new NotSupportedException(notInModel(nameof(getPIRPrice1)));
-
     public long getMappedMasterCode(string externalName, int mastType)
         => throw new NotSupportedException(notInModel(nameof(getMappedMasterCode)));
 
