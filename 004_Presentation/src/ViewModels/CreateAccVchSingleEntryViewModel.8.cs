@@ -617,9 +617,9 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Returns false only when e-invoicing does not apply to this voucher type or company. In
-        /// that case the caller still has to show the save message and handle closing. In every
-        /// other case this method does that itself and returns true.
+        /// Returns true only when the e-invoice step showed its error report, which ends the save
+        /// flow there. Otherwise (no e-invoice needed, or its answer shown and printed) the caller
+        /// goes on with the rest of the save: its message and closing.
         /// </summary>
         private async Task<bool> genEInvoiceAfterSave(long vchCode, InvoiceDTO dto)
         {
@@ -662,6 +662,7 @@ namespace Presentation.ViewModels
             );
 
             // Clear the e-invoice options page reference
+            bool pageOpened = _eInvOptionsPage != null;
             if (_eInvOptionsPage != null)
             {
                 _eInvOptionsPage.StatusMessage = null;
@@ -673,10 +674,10 @@ namespace Presentation.ViewModels
                 return true;
 
             // save is done, so come back to the transaction window here
-            if (!string.IsNullOrEmpty(arGMsg) || !string.IsNullOrEmpty(eInvMsg))
+            if (pageOpened && (!string.IsNullOrEmpty(arGMsg) || !string.IsNullOrEmpty(eInvMsg)))
             {
-                // Any e-invoice or related message means another page was navigated to, so the
-                // screen goes back to the entry window before messages are shown.
+                // The portal step opened its page, so the screen goes back to the entry window
+                // before messages are shown.
                 if (NavigationService.Instance.CanGoBack)
                     NavigationService.Instance.GoBack();
             }
@@ -688,24 +689,24 @@ namespace Presentation.ViewModels
                 if (arGMsg == "Success")
                     PopupService.Instance.ShowMessageWithResultSync(
                         MessageBoxType.Success,
-                        arGMsgBoxMsg,
                         arGMsgBoxTitle,
+                        arGMsgBoxMsg,
                         "OK",
                         "",
                         false);
                 else if (arGMsg == "Error")
                     PopupService.Instance.ShowMessageWithResultSync(
                         MessageBoxType.Attention,
-                        arGMsgBoxMsg,
                         arGMsgBoxTitle,
+                        arGMsgBoxMsg,
                         "OK",
                         "",
                         false);
                 else if (arGMsg == "Warning")
                     PopupService.Instance.ShowMessageWithResultSync(
                         MessageBoxType.Warning,
-                        arGMsgBoxMsg,
                         arGMsgBoxTitle,
+                        arGMsgBoxMsg,
                         "OK",
                         "",
                         false);
@@ -734,28 +735,7 @@ namespace Presentation.ViewModels
                 }
             }
 
-            // finally message for the save
-            var actionText = _inputMode == 2 ? "updated" : "created";
-
-            var vchName = this.GetVchTypeName();
-            PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Success, "Success", vchName + " " + actionText + " Successfully", "OK", "", false);
-
-            // Close window if QuitAfterSaving, else clear fields for next entry
-            if (QuitAfterSaving)
-            {
-                InvoiceService.LastSavedVchCode = vchCode;
-                NavigationService.Instance.GoBack();
-            }
-            else if (_inputMode != 2) // Not in edit mode
-            {
-                clearFields();
-            }
-            else
-            {
-                this.RequestClose?.Invoke(this, EventArgs.Empty);
-            }
-
-            return true;
+            return false;
         }
     }
 }

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Controller.Constants;
@@ -476,8 +477,51 @@ namespace Presentation.ViewModels
                 return false;
             }
             VchCode = code;
-            VoucherSaved?.Invoke(this, EventArgs.Empty);
+            eInvoiceThenSaved();
             return true;
+        }
+
+        /// <summary>
+        /// After the save, as the account vouchers: the e-invoice step (eInvoiceAfterSave), its answer shown as its
+        /// message, then VoucherSaved (the series' print, e-mail and SMS, the form cleared or closed), unless the step
+        /// showed the portal's error report, which ends the save there.
+        /// </summary>
+        private async void eInvoiceThenSaved()
+        {
+            try
+            {
+                bool reportShown = false;
+                var (status, msg, title) = await eInvoiceAfterSave((repOpt, options) => { CreateAccVchSingleEntryViewModel.showEInvErrorReport(repOpt, options); reportShown = true; });
+                if (reportShown) return;
+                if (status == "Success" || status == "Error" || status == "Warning")
+                    PopupService.Instance.ShowMessageWithResultSync(status == "Success" ? MessageBoxType.Success : status == "Error" ? MessageBoxType.Attention : MessageBoxType.Warning,
+                        title, msg, "OK", "", false);
+                VoucherSaved?.Invoke(this, EventArgs.Empty);
+            }
+            catch (Exception ex)
+            {
+                PopupService.Instance.ShowError("Error", "Error while saving invoice:\n\n" + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The e-invoice step of the saved voucher, as the account vouchers have it: for a sale, challan or debit note of
+        /// a GST company that makes e-invoices, GSTFunc.GenEInvoiceJSON4API, which generates one when the series says so
+        /// (VchConfig.GenerateEInv) and the voucher has no acknowledgement yet. Gives the answer's status ("Success",
+        /// "Error", "Warning"; "" when none) with its message and title; showErrorReport shows the portal's error report.
+        /// </summary>
+        public async Task<(string status, string msg, string title)> eInvoiceAfterSave(Action<RepOptionsDTO, List<int>> showErrorReport)
+        {
+            if (!CompSettings.ApplicableGSTIndia || !CompSettings.EInvoiceReq
+                || VchType != VoucherConstants.SALE && VchType != VoucherConstants.MATERIAL_ISSUE && VchType != VoucherConstants.DR_NOTE)
+                return ("", "", "");
+            string ackNo = InputMode == 2 ? ServiceRegistry.Resolve<IGSTRepository>().loadEInvDetails(VchCode).AckNo ?? "" : "";
+            var answer = await GSTFunc.GenEInvoiceJSON4API(VchCode, InvoiceNumber?.Trim() ?? "", SeriesName ?? "", Date ?? DateTime.Today, true, ackNo,
+                VchConfig?.GenerateEInv ?? false, STPTMast ?? new STPTMastDTO(), VchType, 0, false, false, InputMode,
+                (title, msg) => PopupService.Instance.AskYesNo(msg, title), showErrorReport,
+                showOptionsForEInvMsg: (repId, msg, options, title) => PopupService.Instance.showOptionsGST(repId, msg, options, title),
+                showErrorGSTMsg: (title, msg) => PopupService.Instance.ShowError(title, msg));
+            return (answer.arGMsg ?? "", answer.arGMsgBoxMsg, answer.arGMsgBoxTitle);
         }
 
         // ---- bill sundries ----

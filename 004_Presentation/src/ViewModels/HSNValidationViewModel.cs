@@ -16,8 +16,9 @@ namespace Presentation.ViewModels
 {
     /// <summary>
     /// HSN Validation (multiple HSN): loads the HSN/SAC codes of all items or of one item group through the GST
-    /// repository (optionally with the items that have no HSN), filters them by status and shows a code's
-    /// description. F2 loads, Esc goes back.
+    /// repository (optionally with the items that have no HSN), filters them by status, validates the ticked codes
+    /// on the portals (GSTFunc.ValidateHSNCodes), shows a code's description and looks codes up (frmSearchHSN).
+    /// F2 loads, Esc goes back.
     /// </summary>
     public class HSNValidationViewModel : INotifyPropertyChanged
     {
@@ -48,11 +49,23 @@ namespace Presentation.ViewModels
 
         public ICommand LoadDataCommand { get; }
         public ICommand ShowDescriptionCommand { get; }
+        public ICommand ValidateOnlineCommand { get; }
+        public ICommand SearchHSNSACCodeCommand { get; }
 
         public HSNValidationViewModel()
         {
             LoadDataCommand = new RelayCommand(_ => loadData());
             ShowDescriptionCommand = new RelayCommand(o => showDescription(o as HSNValidationItemViewModel));
+            ValidateOnlineCommand = new RelayCommand(_ => validateOnline());
+            SearchHSNSACCodeCommand = new RelayCommand(_ => searchHSNSACCode());
+        }
+
+        private bool _selectAll;
+        /// <summary>Ticks or clears every row shown.</summary>
+        public bool SelectAll
+        {
+            get => _selectAll;
+            set { _selectAll = value; onPropertyChanged(); foreach (var r in HSNItems) r.IsSelected = value; }
         }
 
         public string SelectedOptionToLoadHSN
@@ -145,6 +158,54 @@ namespace Presentation.ViewModels
             {
                 CompleteProgressRequested?.Invoke();
             }
+        }
+
+        /// <summary>
+        /// Validate Online: the ticked rows' codes go to the portals (GSTFunc.ValidateHSNCodes); a code the answer
+        /// holds is "Valid" when all three portals (GST I1, e-way bill I2, e-invoice I3) take it, else "Invalid";
+        /// a code it does not hold keeps its status, and an unfinished validation is told.
+        /// </summary>
+        private async void validateOnline()
+        {
+            var rows = HSNItems.Where(r => r.IsSelected && !string.IsNullOrWhiteSpace(r.HSNCode)).ToList();
+            if (rows.Count == 0)
+            {
+                PopupService.Instance.ShowWarning("Can't Proceed !!", "Please select HSN/SAC code(s) to validate.");
+                return;
+            }
+            var hsnDetCol = new Dictionary<string, GeneralDTO>();
+            StartProgressRequested?.Invoke(TimeSpan.FromSeconds(5));
+            try
+            {
+                bool done = await new GSTFunc().ValidateHSNCodes(rows.Select(r => r.HSNCode).Distinct().ToList(), 0, hsnDetCol, false);
+                foreach (var r in rows)
+                    if (hsnDetCol.TryGetValue(r.HSNCode, out GeneralDTO det))
+                        r.Status = det.I1 == 1 && det.I2 == 1 && det.I3 == 1 ? "Valid" : "Invalid";
+                if (!done)
+                    PopupService.Instance.ShowWarning("HSN Validation", "HSN/SAC code(s) could not be validated online. Kindly re-validate after sometime.");
+                applyStatusFilter();
+            }
+            catch (Exception ex)
+            {
+                PopupService.Instance.ShowError("HSN Validation", ex.Message);
+            }
+            finally
+            {
+                CompleteProgressRequested?.Invoke();
+            }
+        }
+
+        /// <summary>Search HSN/SAC Code: the search page in the overlay, to look a code up; choosing one or closing it shuts the overlay.</summary>
+        private void searchHSNSACCode()
+        {
+            var page = new Views.frmSearchHSN();
+            if (page.DataContext is frmSearchHSNViewModel search)
+            {
+                search.RequestClose += (s, e) => ClosePopup();
+                search.HSNSelected += (s, code) => ClosePopup();
+            }
+            CurrentPopupPage = page;
+            IsPopupOverlayOpen = true;
         }
 
         private void applyStatusFilter()
