@@ -61,12 +61,10 @@ namespace Tests.Presentation
         {
             register<IInvoiceRepository>(new InvoiceRepository(db));
             register<IMasterServiceRepository>(new MasterServiceRepository(db));
-            register<IVchListingRepository>(new VchListingRepository(db));
             db.master(11, 2, "Ravi Traders", 116);
             db.master(12, 2, "Sales");
             db.master(20, 6, "Pen");
             db.master(30, 11, "Main Store");
-            db.master(50, 21, "Main", option1: 9);
             var vm = new CreateInvoiceViewModel(9, 1) { SeriesName = "Main", Date = new DateTime(2025, 6, 10), InvoiceNumber = "S-7", Party = "Ravi Traders", SalePurcAccount = "Sales", SelectedWarehouse = "Main Store" };
             vm.Items.Add(new CreateInvoiceViewModel.ItemViewModel { ItemName = "Pen", Unit = "Pcs", Qty = 10, QtyMainUnit = 10, Price = 50, TaxableAmt = 500, Amount = 500 });
             // The series' configuration as the screen holds it, with Create E-Invoice on (the screen finds the series
