@@ -17,8 +17,8 @@ namespace Tests.Vouchers
 {
     /// <summary>
     /// A voucher's output: the e-mail and SMS screens' party look-ups (their view models without their WPF
-    /// constructors, which do not run under Mono), the invoice's steps after a save, direct mail to the parties its
-    /// selection names, and the voucher list's PDF actions.
+    /// constructors, which do not run under Mono), the invoice's and the stock journal's steps after a save, direct
+    /// mail to the parties its selection names, and the voucher list's PDF actions.
     /// </summary>
     [Collection("ContextFactory")]
     public class VoucherOutputTests : VoucherTestData
@@ -101,6 +101,27 @@ namespace Tests.Vouchers
             config = new VchConfigDTO { PrintDocument = true, NoOfFormats = 2, PromptToPrintDoc = new[] { false, false, true }, DocFormatNames = new[] { "", "STANDARD", "A5" } };
             Assert.Equal(new[] { (CreateAccVchDoubleEntryViewModel.AfterSaveActionType.PrintDocument, 1, (string)null), (CreateAccVchDoubleEntryViewModel.AfterSaveActionType.PrintDocument, 2, "Print Sales Invoice (A5) ?") },
                 CreateInvoiceViewModel.afterSaveSteps(config, "Sales Invoice"));
+        }
+
+        [Fact]
+        public void StockJournalAfterSave_HandsEachFormatToThePageAndGoesOnWhenTheUserIsBack()
+        {
+            // A stock journal printing two document formats: its save raises the first, the page opens that format's slot
+            // on the print options page (FrmStockJournalVch: VoucherOutputPages.openPrintOptions, slot index + 1) and runs
+            // the continuation it is handed once the user is back, which raises the next format, then lets the form clear
+            // or close. (The accounting vouchers' view models hold WPF fields and do not load under Mono.)
+            var journal = screen<frmStockJournalVchViewModel>();
+            journal.m_udtVchConfig = new VchConfigDTO { PrintDocument = true, NoOfFormats = 2 };
+            var steps = new List<(frmStockJournalVchViewModel.AfterSaveActionType, int)>();
+            Action next = null;
+            journal.AfterSaveActionRequested += (step, vchCode, index, continuation) => { steps.Add((step, index)); next = continuation; };
+            bool done = false;
+            run(journal, "afterSaveActions", 8L, (Action)(() => done = true));
+            next();
+            Assert.False(done);
+            next();
+            Assert.True(done);
+            Assert.Equal(new[] { (frmStockJournalVchViewModel.AfterSaveActionType.PrintDoc, 0), (frmStockJournalVchViewModel.AfterSaveActionType.PrintDoc, 1) }, steps);
         }
 
         [Fact]

@@ -8,7 +8,8 @@ namespace Presentation.Views
     /// <summary>
     /// Accounting voucher page (written: the first commit has only its view model). The page shows
     /// the view model's header, entry grid, totals and narration; the view model does the work
-    /// and opens its popups in CurrentPopupPage. F2 saves.
+    /// and opens its popups in CurrentPopupPage. F2 saves; the print, e-mail and SMS its series
+    /// sets follow a save.
     /// </summary>
     public partial class CreateAccVchDoubleEntry : Page
     {
@@ -22,6 +23,14 @@ namespace Presentation.Views
             Tag = tag;
             // The view model closes the page after a modified voucher is saved, after a delete and on quit.
             ViewModel.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            // After a save, each step the view model queued (buildPendingSteps) opens the print options page for the
+            // saved voucher, and the next one is asked for once the user is back. A modified voucher's page is closed
+            // before its first step, so the step waits for that navigation to finish.
+            ViewModel.AfterSaveActionRequested += (step, savedVchCode) => Dispatcher.BeginInvoke(new System.Action(() =>
+                VoucherOutputPages.openStep(vchType, savedVchCode, step, 1, isPrevFyView ? prevFyYear : 0, () =>
+                {
+                    if (ViewModel.HasPendingActions) ViewModel.dispatchNextPendingAction();
+                })), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
             // A committed cell goes to the view model under its grid column (0 Dr/Cr, 3 account, 4 debit,
             // 5 credit, 6 instrument type, 7 instrument no. and 8 short narration; short narration is 6 where
             // the instrument columns are hidden) once the binding has taken it: the account balance, amounts and

@@ -65,14 +65,7 @@ namespace Presentation.Views
         /// user is back here.
         /// </summary>
         private void openOutput(CreateAccVchDoubleEntryViewModel.AfterSaveActionType step, int slot, Action next)
-        {
-            var cfg = Vch_ListingConfig.getConfig(viewModel.VchType);
-            int action = step == CreateAccVchDoubleEntryViewModel.AfterSaveActionType.Email ? CustomActionTypesEnum.WhatsAppPDF
-                : step == CreateAccVchDoubleEntryViewModel.AfterSaveActionType.SMS ? CustomActionTypesEnum.SMS : 0;
-            var page = new FrmRepoption(cfg.RepSection, cfg.RepId, viewModel.VchCode, action, false, false, slot, viewModel.IsPrevFyView ? viewModel.PrevFyYear : 0);
-            if (next == null) Presentation.Services.NavigationService.Instance.NavigateTo(page);
-            else Presentation.Services.NavigationService.Instance.NavigateToAndOnReturn(page, next);
-        }
+            => VoucherOutputPages.openStep(viewModel.VchType, viewModel.VchCode, step, slot, viewModel.IsPrevFyView ? viewModel.PrevFyYear : 0, next);
 
         private void afterOutputs()
         {

@@ -1,7 +1,7 @@
 // The rest of the stock journal page that the first commit lacks beside its FrmStockJournalVch.xaml.cs and the
 // committed generated part (FrmStockJournalVch.g.cs): the constructors the menus, the voucher listing, the
-// duplicate-voucher helper and the cloud import call, the view model field, the previous-year view flag and
-// the small helpers FrmStockJournalVch.xaml.cs calls.
+// duplicate-voucher helper and the cloud import call, the view model field, the previous-year view flag, the
+// pages the after-save steps open and the small helpers FrmStockJournalVch.xaml.cs calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +33,28 @@ namespace Presentation.Views
             {
                 if (Presentation.Services.NavigationService.Instance.CanGoBack)
                     Presentation.Services.NavigationService.Instance.GoBack();
+            };
+            // After a save (afterSaveActions): each document format on the print options page, the voucher's item
+            // barcodes, a new barcode format or the Google Drive upload, then the view model's continuation once
+            // the user is back here.
+            vm.AfterSaveActionRequested += (step, savedVchCode, index, next) =>
+            {
+                switch (step)
+                {
+                    case frmStockJournalVchViewModel.AfterSaveActionType.PrintDoc:
+                        VoucherOutputPages.openPrintOptions(vm.VchType, savedVchCode, 0, false, index + 1, isPrevFyView ? prevFyYear : 0, next);
+                        break;
+                    case frmStockJournalVchViewModel.AfterSaveActionType.PrintItemBarcode:
+                        VoucherOutputPages.open(new Barcode_Printing.FrmBCGrid((int)savedVchCode), next);
+                        break;
+                    case frmStockJournalVchViewModel.AfterSaveActionType.CreateBarcodeFormat:
+                        VoucherOutputPages.open(new FrmZALSAZOFormat(true), next);
+                        break;
+                    case frmStockJournalVchViewModel.AfterSaveActionType.UploadToGoogleDrive:
+                        VoucherOutputPages.uploadToGoogleDrive(vm.VchType, savedVchCode, (int)vm.VchSeriesCode, vm.VchNumber, vm.m_udtVchConfig?.DocFormatName);
+                        next?.Invoke();
+                        break;
+                }
             };
         }
 
