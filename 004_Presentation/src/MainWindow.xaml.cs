@@ -78,7 +78,7 @@ namespace Presentation
         /// </summary>
         private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (!logOutForRefusedLicence()) e.Cancel = true;
+            if (!logOutOfOpenCompany()) e.Cancel = true;
         }
 
         private void MainWindow_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -193,7 +193,7 @@ namespace Presentation
                         ClearLicenseGlobalsToDemo();
                         // As at a start without a licence: the open company is closed and its user logged out before
                         // the activation page shows; a log-out refused (an operation still running) is retried at the next check.
-                        if (RequiresActivation() && logOutForRefusedLicence())
+                        if (RequiresActivation() && logOutOfOpenCompany())
                         {
                             heartbeatTimer?.Stop();
                             ActivationOpenedInApp = false;
@@ -210,7 +210,7 @@ namespace Presentation
         /// Closes the open company and logs its user out through the top bar's log-out (which ends in
         /// MainWindowViewModel.logout); true when no company is open or the log-out ran.
         /// </summary>
-        private static bool logOutForRefusedLicence()
+        private static bool logOutOfOpenCompany()
             => string.IsNullOrEmpty(GlobalVars.compCode) || current?.viewModel.topBarViewModel?.logOut() != false;
 
         #endregion
