@@ -11,8 +11,8 @@ namespace Tests.Infrastructure
         public void BankFeed_FormatRenameDelete_MappingsPerStatementRow()
         {
             var db = new InMemoryMasterDbContext();
-            db.ConfigSet.Add(new ConfigEntity { RecType = 259, Code = 1, Value = "{\"Name\":\"HDFC\",\"Fields\":[]}" });
-            db.ConfigSet.Add(new ConfigEntity { RecType = 259, Code = 2, Value = "{\"Name\":\"SBI\"}" });
+            db.ConfigSet.Add(new ConfigEntity { RecType = BankFeedRepository.RECTYPE_IMPORT_FORMAT, Code = 1, Value = "{\"Name\":\"HDFC\",\"Type\":259,\"Fields\":[]}" });
+            db.ConfigSet.Add(new ConfigEntity { RecType = BankFeedRepository.RECTYPE_IMPORT_FORMAT, Code = 2, Value = "{\"Name\":\"SBI\",\"Type\":259}" });
             var repo = new BankFeedRepository(db);
 
             Assert.False(repo.UpdateImportBankStatementFormat("hdfc", "SBI", 259, out string err));
@@ -22,7 +22,7 @@ namespace Tests.Infrastructure
             Assert.Equal(new[] { "HDFC Bank", "SBI" }, repo.GetImportBankStatementFormatNames(259).ToArray());
             Assert.False(repo.DeleteImportBankStatementFormat("HDFC", 259, out err));
             Assert.True(repo.DeleteImportBankStatementFormat("HDFC BANK", 259, out err));
-            Assert.Single(db.ConfigSet.Where(c => c.RecType == 259));
+            Assert.Single(db.ConfigSet.Where(c => c.RecType == BankFeedRepository.RECTYPE_IMPORT_FORMAT));
 
             Assert.True(repo.UpdateBankFeedMapping(40, 7, 19, "CHQ1", "Rent", "first", out err));
             Assert.True(repo.UpdateBankFeedMapping(40, 8, 19, "chq1", "Rent paid", "second", out err));

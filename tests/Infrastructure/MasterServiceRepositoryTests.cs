@@ -111,7 +111,7 @@ namespace Tests.Infrastructure
             var db = new InMemoryMasterDbContext();
             db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 9, VchSeriesCode = 3, VchNo = "5", AutoVchNo = 5 });
             db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 9, VchSeriesCode = 3, VchNo = "T-1", AutoVchNo = 9 });
-            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 2, B2 = true });
+            db.ConfigSet.Add(new ConfigEntity { RecType = 155, Code = 2, Value = "{\"SameSeriesTempVchFlag\":true}" });
             var repo = new MasterServiceRepository(db);
 
             Assert.Equal(2, repo.loadVchsToReview(out string err).Single().VchCode);

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Controller.DTOs;
+using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Repositories.EF;
 using Xunit;
@@ -110,13 +112,35 @@ namespace Tests.Infrastructure
         public void VchSeries_RemovedOptionalField_ClearedOnlyInItsSeries()
         {
             var db = withVouchers();
-            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 3, StringValue02 = "red" });
-            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 42, StringValue02 = "blue" });
+            var gst = new GSTRepository(db);
+            gst.saveVchOptionalFields(3, new VchOtherInfoDTO { OFValues = new List<string> { "a", "red" } });
+            gst.saveVchOptionalFields(4, new VchOtherInfoDTO { OFValues = new List<string> { "a", "blue" } });
 
             new VchSeriesConfigRepository(db).initAllTablesContainingOFMast(2, 9, 5);
 
-            Assert.Null(db.VchOtherInfoSet.Single(i => i.IntValue1 == 3).StringValue02);
-            Assert.Equal("blue", db.VchOtherInfoSet.Single(i => i.IntValue1 == 42).StringValue02);
+            Assert.Equal(new[] { "a", "" }, gst.loadVchOtherInfo(3).OFValues);
+            Assert.Equal("blue", gst.loadVchOtherInfo(4).OFValues[1]);
+        }
+
+        [Fact]
+        public void ImportFormats_KeepApartFromTheProgramsOwnRowsOfTheSameNumber()
+        {
+            var db = withVouchers();
+            var formats = new BankFeedRepository(db);
+            var field = new List<OtherServicesExt.ImportBankStatementFormatField> { new OtherServicesExt.ImportBankStatementFormatField() };
+            Assert.True(formats.SaveImportBankStatementFormatName("DN", 251, out _));
+            Assert.True(formats.SaveImportBankStatementFormatConfig("DN", 251, field, 3, out _));
+            Assert.True(formats.SaveImportBankStatementFormatName("CN", 252, out _));
+            new PrintRepository(db).saveLandscapeMode(true, 1);
+            new GSTRepository(db).updateITCClaimedStatusInTable(true, 9, 1, "", DateTime.Today, "", DateTime.Today, 2, 5, false, 0, 0, 0, out _);
+
+            Assert.Equal(new[] { "DN" }, formats.GetImportBankStatementFormatNames(251));
+            Assert.True(formats.LoadImportBankStatementFormatConfig("DN", 251, out var fields, out int row, out _));
+            Assert.Equal((1, 3), (fields.Count, row));
+            Assert.Equal(new[] { "CN" }, formats.GetImportBankStatementFormatNames(252));
+            bool landscape = false;
+            Assert.True(new PrintRepository(db).getLandscapeMode(1, ref landscape) && landscape);
+            Assert.Equal(5, new GSTRepository(db).getVchITCTag(1).Month);
         }
     }
 }

@@ -22,8 +22,8 @@ namespace Tests.Services
             db.Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 9, VchSeriesCode = 3, VchNo = "7", AutoVchNo = 7 });
             db.Tran1Set.Add(new Tran1Entity { VchCode = 2, VchType = 9, VchSeriesCode = 3, VchNo = "Temp-M/1", AutoVchNo = 0 });
             db.Tran1Set.Add(new Tran1Entity { VchCode = 3, VchType = 9, VchSeriesCode = 3, VchNo = "Temp-M/2", AutoVchNo = 0 });
-            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 2, B2 = true });
-            db.VchOtherInfoSet.Add(new VchOtherInfoEntity { IntValue1 = 3, B2 = true });
+            db.ConfigSet.Add(new ConfigEntity { RecType = 155, Code = 2, Value = "{\"SameSeriesTempVchFlag\":true}" });
+            db.ConfigSet.Add(new ConfigEntity { RecType = 155, Code = 3, Value = "{\"SameSeriesTempVchFlag\":true}" });
             ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
             var svc = new SameSeriesReconcileService();
 

@@ -63,6 +63,18 @@ namespace Tests.Vouchers
         }
 
         [Fact]
+        public void EWayBillTile_CountsTheSalesSavedWithEWayBillRequired()
+        {
+            var dto = new InvoiceDTO { VchType = 9, VchNo = "S-1", Date = day, MasterName1 = "Ravi Traders", ConMCName = "Main Store" };
+            dto.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 10, Price = 5, Amt = 50 });
+            dto.VchOtherInfoDetails.EWayBillReqd = true;
+            save(dto);
+            itemVch(9, "S-2");
+
+            Assert.Equal(1, dashboard.getEwayBillCount(day, day));
+        }
+
+        [Fact]
         public void OrderAndChallanTiles_CountSaleAndPurchaseApart()
         {
             itemVch(13, "PO-1");

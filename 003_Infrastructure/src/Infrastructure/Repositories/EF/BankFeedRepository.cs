@@ -24,10 +24,12 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Config.RecType of a bank account's feed mappings (Code = the bank account's master code,
-        /// Value = JSON list). A bank statement format is a Config row whose RecType is the format
-        /// type (Value = JSON with the format's Name first).
+        /// Value = JSON list). A bank statement or voucher import format is a Config row of
+        /// RECTYPE_IMPORT_FORMAT (Code numbers them all; Value = JSON with the format's Name first and
+        /// its format type, the import screen's report id, as Type).
         /// </summary>
         public const short RECTYPE_BANK_FEED_MAP = 129;
+        public const short RECTYPE_IMPORT_FORMAT = 270;
 
         public sealed class BankFeedMapRow
         {
@@ -51,16 +53,19 @@ namespace Infrastructure.Repositories.EF
             return (string)Newtonsoft.Json.Linq.JObject.Parse(row.Value)["Name"];
         }
 
+        private List<ConfigEntity> formats(short formatType)
+            => oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_IMPORT_FORMAT).OrderBy(c => c.Code).ToList()
+                .Where(c => !string.IsNullOrEmpty(c.Value) && (short?)Newtonsoft.Json.Linq.JObject.Parse(c.Value)["Type"] == formatType).ToList();
+
         private ConfigEntity findFormat(string name, short formatType)
         {
             string key = (name ?? string.Empty).Trim();
-            return oDbcontext.ConfigSet.Where(c => c.RecType == formatType).ToList()
+            return formats(formatType)
                 .FirstOrDefault(c => string.Equals((formatNameOf(c) ?? string.Empty).Trim(), key, StringComparison.OrdinalIgnoreCase));
         }
 
         public List<string> GetImportBankStatementFormatNames(short iFormatType)
-            => oDbcontext.ConfigSet.Where(c => c.RecType == iFormatType).OrderBy(c => c.Code).ToList()
-                .Select(formatNameOf).Where(n => !string.IsNullOrWhiteSpace(n)).ToList();
+            => formats(iFormatType).Select(formatNameOf).Where(n => !string.IsNullOrWhiteSpace(n)).ToList();
 
         public bool DeleteImportBankStatementFormat(string sFormatName, Int16 iFormatType, out string sErrorMessage)
         {
@@ -164,11 +169,12 @@ namespace Infrastructure.Repositories.EF
         #region Format configuration and mappings by name
 
         /// <summary>
-        /// A format's Value: {"Name": ..., "Fields": [...], "StartingRow": n}.
+        /// A format's Value: {"Name": ..., "Type": the format type, "Fields": [...], "StartingRow": n}.
         /// </summary>
         private sealed class FormatConfig
         {
             public string Name;
+            public short Type;
             public List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField> Fields = new List<Controller.Services.OtherServicesExt.ImportBankStatementFormatField>();
             public int StartingRow;
         }
@@ -186,8 +192,8 @@ namespace Infrastructure.Repositories.EF
                 err = "Format '" + formatName.Trim() + "' already exists.";
                 return false;
             }
-            int code = (oDbcontext.ConfigSet.Where(c => c.RecType == formatType).Select(c => (int?)c.Code).Max() ?? 0) + 1;
-            oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = formatType, Code = code, Value = Newtonsoft.Json.JsonConvert.SerializeObject(new FormatConfig { Name = formatName.Trim() }) });
+            int code = (oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_IMPORT_FORMAT).Select(c => (int?)c.Code).Max() ?? 0) + 1;
+            oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_IMPORT_FORMAT, Code = code, Value = Newtonsoft.Json.JsonConvert.SerializeObject(new FormatConfig { Name = formatName.Trim(), Type = formatType }) });
             oDbcontext.SaveChanges();
             return true;
         }

@@ -418,11 +418,11 @@ namespace Infrastructure.Repositories.EF
         /// <summary>Date of the oldest bill reference; today when there is none.</summary>
         public DateTime getOldestTran3Date() => oDbContext.Tran3Set.Min(t => (DateTime?)t.Date) ?? DateTime.Today;
 
-        /// <summary>Vouchers of the period whose other info marks an e-way bill as required (BoolValue1, the EWayBillReqd column).</summary>
+        /// <summary>Vouchers of the period whose other info (Config 155) marks an e-way bill as required.</summary>
         public int getEwayBillCount(DateTime fromDate, DateTime toDate)
         {
-            var codes = oDbContext.Tran1Set.Where(t => t.Date >= fromDate && t.Date <= toDate).Select(t => t.VchCode);
-            return oDbContext.VchOtherInfoSet.Count(i => i.BoolValue1 == true && codes.Contains(i.IntValue1));
+            var codes = new HashSet<int>(oDbContext.Tran1Set.Where(t => t.Date >= fromDate && t.Date <= toDate).Select(t => t.VchCode).ToList());
+            return new GSTRepository(oDbContext).otherInfos().Count(x => x.Info.EWayBillReqd && codes.Contains(x.Code));
         }
 
         /// <summary>Vouchers of the period with an e-invoice acknowledgement number.</summary>

@@ -63,7 +63,7 @@ namespace Infrastructure.Repositories.EF
             return dto;
         }
 
-        private void saveOtherInfo(long vchCode, Action<VchOtherInfoDTO> change)
+        internal void saveOtherInfo(long vchCode, Action<VchOtherInfoDTO> change)
         {
             var dto = loadVchOtherInfo(vchCode);
             change(dto);
@@ -144,7 +144,7 @@ namespace Infrastructure.Repositories.EF
 
         #region E-way bills
 
-        private List<(int Code, VchOtherInfoDTO Info)> otherInfos()
+        internal List<(int Code, VchOtherInfoDTO Info)> otherInfos()
             => oDbcontext.ConfigSet.Where(c => c.RecType == RECTYPE_VCH_OTHER_INFO).ToList()
                 .Select(c => (c.Code, JsonConvert.DeserializeObject<VchOtherInfoDTO>(c.Value ?? "{}"))).Where(x => x.Item2 != null).ToList();
 

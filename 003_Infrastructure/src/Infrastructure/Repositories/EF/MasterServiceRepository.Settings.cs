@@ -207,11 +207,12 @@ public partial class MasterServiceRepository
 
     #region Review of vouchers saved with temporary numbers
 
+    /// <summary>The vouchers whose other info (Config 155) carries the temporary-number flag.</summary>
     private HashSet<int> tempVchCodes()
-        => new HashSet<int>(oDbcontext.VchOtherInfoSet.Where(v => v.B2 == true).Select(v => v.IntValue1).ToList());
+        => new HashSet<int>(new GSTRepository(oDbcontext).otherInfos().Where(x => x.Info.SameSeriesTempVchFlag).Select(x => x.Code));
 
     /// <summary>
-    /// VchOtherInfo rows link to their voucher by IntValue1. The voucher tables keep no creation time
+    /// The voucher tables keep no creation time
     /// nor source device, so CreationDateTime and SourceDet are "".
     /// </summary>
     public List<VchReconDTO> loadVchsToReview(out string errorMsg)
@@ -255,8 +256,9 @@ public partial class MasterServiceRepository
         }
         vch.VchNo = no;
         vch.AutoVchNo = (int)autoVchNo;
-        foreach (var info in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code && v.B2 == true).ToList()) info.B2 = false;
         oDbcontext.SaveChanges();
+        var gst = new GSTRepository(oDbcontext);
+        if (gst.loadVchOtherInfo(code).SameSeriesTempVchFlag) gst.saveOtherInfo(code, d => d.SameSeriesTempVchFlag = false);
         return true;
     }
 

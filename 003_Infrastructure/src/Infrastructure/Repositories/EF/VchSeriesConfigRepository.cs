@@ -319,17 +319,16 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
     /// <summary>
     /// Clears the values entered in optional field number masterCode of the vouchers of voucher type
     /// defaultMaster in series compCode (as 004 calls it when an optional field is removed or changes
-    /// type). A voucher's optional field values are VchOtherInfo.StringValueNN of the row whose IntValue1
-    /// is the voucher code.
+    /// type). A voucher's optional field values are the OFValues of its other info (Config 155), field
+    /// number masterCode at index masterCode - 1.
     /// </summary>
     public void initAllTablesContainingOFMast(int masterCode, int defaultMaster, int compCode)
     {
-        var prop = typeof(VchOtherInfoEntity).GetProperty("StringValue" + masterCode.ToString("00"));
-        if (prop == null) return;
+        if (masterCode < 1) return;
         var vchCodes = new HashSet<int>(oDbcontext.Tran1Set.Where(t => t.VchType == defaultMaster && t.VchSeriesCode == compCode).Select(t => t.VchCode).ToList());
-        foreach (var info in oDbcontext.VchOtherInfoSet.ToList().Where(i => vchCodes.Contains(i.IntValue1)))
-            prop.SetValue(info, null);
-        oDbcontext.SaveChanges();
+        var gst = new GSTRepository(oDbcontext);
+        foreach (var x in gst.otherInfos().Where(x => vchCodes.Contains(x.Code) && x.Info.OFValues != null && x.Info.OFValues.Count >= masterCode))
+            gst.saveOtherInfo(x.Code, d => d.OFValues[masterCode - 1] = "");
     }
 
     /// <summary>
