@@ -3,7 +3,8 @@
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
 // licence/expiry question answers "expired", and nothing is computed except plain date handling (the Nepali-date check of a
 // financial year's beginning passes a Gregorian date) and the string helpers of the master browse
-// list (padding, SQL quoting, number formatting, Mid-replacement, collection lookup); the user's voucher rights are the program's (ProgramData).
+// list (padding, SQL quoting, number formatting, Mid-replacement, collection lookup); the user's voucher rights and the
+// names of the conversion factor types are the program's (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -29,7 +30,8 @@ namespace BusyEngine.BM2L
             return false;
         }
         public string ComputerName { get { return Environment.MachineName; } }
-        public string ConversionTypeNum2Str(object p1) { return null; }
+        /// <summary>The name of a conversion factor type by its number, as the program's Excel import names them.</summary>
+        public string ConversionTypeNum2Str(object conType) { return ProgramData.ConversionTypeName?.Invoke(Convert.ToInt32(conType)) ?? ""; }
         public DateTime ConvertDateRoman2Nepali(object p1, object p2, object p3 = null) { return DateTime.MinValue; }
         public string DateQryStr(object p1) { return null; }
         public string DateStr(object p1) { return null; }

@@ -5,7 +5,8 @@
 // XMPP user sent (and, for the Controller's reports, gives a screen report's recordset: none, as it keeps no data).
 // The other members the Controller and the WPF program call late-bound (company/year housekeeping, user logs,
 // mobile-app and cloud sync, exclusive mode) give plain empty answers: nothing found, nothing done, false, or read
-// what the program keeps (ProgramData: financial years, master names, the user's GST configuration right), and a
+// what the program keeps (ProgramData: financial years, master names, the user's GST configuration right, its super
+// user, the voucher series it makes for the mobile app), the financial year's text is the date's, and a
 // voucher series master's name gives back its series (MasterName2Series); only
 // DownloadMobileData does the host's part, keeping the mobile app's entries in the engine folder (EngineStore),
 // SaveGSTReturnFiles hands the GST return files it is given to the store the program set (GSTReturnFileStore), and
@@ -84,7 +85,12 @@ namespace BusyEngine.BM2L
         /// <summary>The financial years of the open company, or of the company of the code: a 1-based collection.</summary>
         public object GetAllFinYears() { return ProgramData.Years(""); }
         public object GetAllFinYearsOfSpecificCompCode(object compCode) { return ProgramData.Years(Convert.ToString(compCode)); }
-        public string GetFYStrWithoutCaption(object date) { return ""; }
+        /// <summary>The financial year starting on the date, without the "F.Y." caption: "2024" from January, else "2024-2025".</summary>
+        public string GetFYStrWithoutCaption(object date)
+        {
+            DateTime d = Convert.ToDateTime(date);
+            return d.Month == 1 ? d.Year.ToString() : d.Year + "-" + (d.Year + 1);
+        }
         public DateTime GetFirstVchDate { get { return DateTime.MinValue; } }
         public string GetAppPathForExport() { return ""; }
         /// <summary>The folder under which the online (hosted) mode shows image paths (the program's setting).</summary>
@@ -92,7 +98,11 @@ namespace BusyEngine.BM2L
         public string GetMastJSON(object masterCode) { return null; }
         public object ShowBusyForms(object formId, object args) { return null; }
         public void RepPendingQtyForGenBCN() { }
-        public int SaveVchSeriesForMultiSeriesCreation(object seriesName, object vchType) { return 0; }
+        /// <summary>The code of the voucher series of the name for the voucher type, made when the program keeps none (ProgramData).</summary>
+        public int SaveVchSeriesForMultiSeriesCreation(object seriesName, object vchType)
+        {
+            return ProgramData.SaveVchSeries?.Invoke(Convert.ToString(seriesName), Convert.ToInt32(vchType)) ?? 0;
+        }
         public void ConfigMobileAppSeries(object seriesCode) { }
 
         /// <summary>A date written in the universal "yyyy-MM-dd" form (time allowed); DateTime.MinValue when it is not one.</summary>
@@ -103,8 +113,9 @@ namespace BusyEngine.BM2L
                 System.Globalization.DateTimeStyles.None, out d) ? d : DateTime.MinValue;
         }
 
-        // Users, rights and logs: no users are kept, no right is granted, logs are not written.
-        public string GetSuperUserName() { return ""; }
+        // Users, rights and logs: the users and rights are the program's, logs are not written.
+        /// <summary>The company's super user, as the program keeps its users.</summary>
+        public string GetSuperUserName() { return ProgramData.SuperUserName?.Invoke() ?? ""; }
         public bool UserExistInCompany(object companyPath, object userCode) { return false; }
         public void setBusyUserProfile(object userName) { }
         /// <summary>Whether the user may open the GST configuration, from the rights the program keeps for him.</summary>

@@ -2,7 +2,8 @@
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.ms. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
 // licence/expiry question answers "expired", and nothing is computed except plain date handling; a master name is
-// checked against the masters the program keeps, and a branch's sync of clearing dates read from it (ProgramData).
+// checked against the masters the program keeps, and a branch's sync of clearing dates, an item's main unit and stock in a
+// material centre and the freeze of a month's closing stock read from it (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -22,10 +23,15 @@ namespace BusyEngine.BM2L
             long code = Convert.ToInt64(branchCode);
             return new BranchMastData { TmpCode = code, UpdateBankRecoInBO = ProgramData.BankRecoSynced != null && ProgramData.BankRecoSynced(code) };
         }
-        public string GetItemMainUnitName(object p1) { return null; }
+        /// <summary>The name of the main unit of the item of the name, as its master keeps it.</summary>
+        public string GetItemMainUnitName(object itemName) { return ProgramData.ItemMainUnitName?.Invoke(Convert.ToString(itemName)) ?? ""; }
         public int GetMasterSeriesGrpCodeForCurUser() { return 0; }
         public bool IfBranchTaggedInAnyUser(object p1, ref string p2) { return false; }
-        public bool IfClosingStockFreezed(object p1, object p2) { return false; }
+        /// <summary>Whether the closing stock of the stock account is frozen for the financial month, as the program keeps it.</summary>
+        public bool IfClosingStockFreezed(object stockAccCode, object finMonth)
+        {
+            return ProgramData.ClosingStockFrozen != null && ProgramData.ClosingStockFrozen(Convert.ToInt32(stockAccCode), Convert.ToInt32(finMonth));
+        }
         public string MasterCode2Name(object p1) { return null; }
         public string MasterCode2NameIfExist(object p1) { return null; }
         public int MasterName2CodeIfExist(object p1, object p2) { return 0; }
@@ -46,8 +52,16 @@ namespace BusyEngine.BM2L
             return err.Length == 0;
         }
         public object getallmc(object p1, object p2) { return null; }
-        /// <summary>Closing stock of an item in a material centre (main unit; alternate unit in altQty). The stand-in keeps no stock: 0.</summary>
-        public double GetItemMCClosingBals(object itemCode, object mcCode, object date, out double altQty, object vchCode) { altQty = 0; return 0; }
+        /// <summary>
+        /// Closing stock of an item in a material centre on the date (main unit; alternate unit in altQty), leaving out the
+        /// voucher of the code: from the item lines of the program's vouchers.
+        /// </summary>
+        public double GetItemMCClosingBals(object itemCode, object mcCode, object date, out double altQty, object vchCode)
+        {
+            var stock = ProgramData.ItemMCStock?.Invoke(Convert.ToInt64(itemCode), Convert.ToInt64(mcCode), Convert.ToDateTime(date), Convert.ToInt64(vchCode ?? 0)) ?? (0, 0);
+            altQty = stock.Alt;
+            return stock.Main;
+        }
         /// <summary>Closing balance of an account. The stand-in keeps no books: 0.</summary>
         public double GetAccClosingBals(object accCode, object date, out double altBal, object vchCode) { altBal = 0; return 0; }
         /// <summary>Material centres of a branch; the stand-in keeps no masters: an empty collection.</summary>

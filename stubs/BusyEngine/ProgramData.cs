@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace BusyEngine
 {
-    public static class ProgramData
+    public static partial class ProgramData
     {
         /// <summary>A company setting by the engine's member name (IntelliSenseType, CurDecimal, QtyDecimal, MCAtItemLevel).</summary>
         public static Func<string, object> CompanySetting;

@@ -15,5 +15,8 @@ namespace Controller.Helpers
                 default: return -1;
             }
         }
+
+        /// <summary>The conversion factor type's name by its number (ConversionTypeStr2Num's inverse); "" for any other number.</summary>
+        public static string ConversionTypeNum2Str(int conType) => conType == 0 ? "Alt./Main" : conType == 1 ? "Main/Alt." : "";
     }
 }

@@ -13,7 +13,7 @@ namespace Infrastructure.Initializer
     /// <summary>
     /// Runs one-time setup of the infrastructure layer under _lockObject.
     /// </summary>
-    public static class InfrastructureInitializer
+    public static partial class InfrastructureInitializer
     {
         private static readonly object _lockObject = new object();
         /// <summary>
@@ -64,6 +64,7 @@ namespace Infrastructure.Initializer
             var masterServiceRepository = new MasterServiceRepository(context);
             ServiceRegistry.Register<IMasterServiceRepository>(masterServiceRepository);
             handEngineProgramData(context, masterServiceRepository);
+            handEngineJobData(context, masterServiceRepository);
             // The short-master and bill-by-bill screens ask the registry for the service itself.
             ServiceRegistry.Register<Controller.Services.MasterService>(new Controller.Services.MasterService(masterServiceRepository));
             // Likewise PrintRepository.Pending.cs.
