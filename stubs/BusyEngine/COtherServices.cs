@@ -39,8 +39,8 @@ namespace BusyEngine.BMExt
         {
             return ProgramData.ClosingStockWithGPRatio?.Invoke(Convert.ToDouble(gpRatio), Convert.ToInt32(finMonth)) ?? 0;
         }
-        /// <summary>The code of the first master of the type (the program marks no reserved masters: reservedCode is not read); 0 for none.</summary>
-        public object GetFirstMasterCode(object masterType, object reservedCode = null) { return ProgramData.FirstMasterCode?.Invoke(Convert.ToInt32(masterType)) ?? 0L; }
+        /// <summary>The code of the first master of the type; 0 for none, and for a reserved master (reservedCode), which the program does not keep.</summary>
+        public object GetFirstMasterCode(object masterType, object reservedCode = null) { return reservedCode != null ? 0L : ProgramData.FirstMasterCode?.Invoke(Convert.ToInt32(masterType)) ?? 0L; }
         /// <summary>A field's value, a database NULL as null.</summary>
         public object GetFldVal(object value) { return value is DBNull ? null : value; }
         public string GetFullMonthStr(object month) { return ProgramData.MonthName?.Invoke(Convert.ToInt32(month)) ?? ""; }
