@@ -102,6 +102,7 @@ namespace Tests.Infrastructure
         public DbSet<ReportNotesEntity> ReportNotesSet { get; set; } = new ListDbSet<ReportNotesEntity>();
         public DbSet<MastVchListingFiltersEntity> MastVchListingFiltersSet { get; set; } = new ListDbSet<MastVchListingFiltersEntity>();
         public DbSet<BarcodePrintFormatEntity> BarcodePrintFormatSet { get; set; } = new ListDbSet<BarcodePrintFormatEntity>();
+        public DbSet<ImagesEntity> ImagesSet { get; set; } = new ListDbSet<ImagesEntity>();
         public DbSet<HSNDetPortalWiseEntity> HSNDetPortalWiseSet { get; set; } = new ListDbSet<HSNDetPortalWiseEntity>();
         public DbSet<GSTR1InfoEntity> GSTR1InfoSet { get; set; } = new ListDbSet<GSTR1InfoEntity>();
         public DbSet<GSTR2AInfoEntity> GSTR2AInfoSet { get; set; } = new ListDbSet<GSTR2AInfoEntity>();

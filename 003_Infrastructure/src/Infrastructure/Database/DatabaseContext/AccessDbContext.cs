@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Data.OleDb;
+using System.Linq;
 using System.Reflection;
 using JetEntityFrameworkProvider;
 
@@ -29,6 +30,9 @@ namespace Infrastructure.Database.DatabaseContext
             if (clrType == typeof(bool)) return "BIT";
             if (clrType == typeof(byte)) return "BYTE";
             if (clrType == typeof(short)) return "SHORT";
+            // A lone conventional Id key is numbered by the database, as SQL Server's IDENTITY: an auto-number.
+            if (property != null && (clrType == typeof(int) || clrType == typeof(long)) && HasConventionKey(property.ReflectedType)
+                && KeyOf(property.ReflectedType).SequenceEqual(new[] { property.Name })) return "COUNTER";
             if (clrType == typeof(int) || clrType == typeof(long)) return "LONG";
             if (clrType == typeof(float)) return "SINGLE";
             if (clrType == typeof(double)) return "DOUBLE";

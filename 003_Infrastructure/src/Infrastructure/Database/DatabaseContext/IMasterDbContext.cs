@@ -77,6 +77,7 @@ namespace Infrastructure.Database.DatabaseContext
         DbSet<ReportNotesEntity> ReportNotesSet { get; set; }
         DbSet<MastVchListingFiltersEntity> MastVchListingFiltersSet { get; set; }
         DbSet<BarcodePrintFormatEntity> BarcodePrintFormatSet { get; set; }
+        DbSet<ImagesEntity> ImagesSet { get; set; }
 
         // GST/Vat-related tables
         DbSet<HSNDetPortalWiseEntity> HSNDetPortalWiseSet { get; set; }

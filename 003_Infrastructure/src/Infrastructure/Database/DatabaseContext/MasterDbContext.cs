@@ -80,6 +80,7 @@ namespace Infrastructure.Database.DatabaseContext
         public DbSet<ReportNotesEntity> ReportNotesSet { get; set; }
         public DbSet<MastVchListingFiltersEntity> MastVchListingFiltersSet { get; set; }
         public DbSet<BarcodePrintFormatEntity> BarcodePrintFormatSet { get; set; }
+        public DbSet<ImagesEntity> ImagesSet { get; set; }
         public DbSet<HSNDetPortalWiseEntity> HSNDetPortalWiseSet { get; set; }
         public DbSet<GSTR1InfoEntity> GSTR1InfoSet { get; set; }
         public DbSet<GSTR2AInfoEntity> GSTR2AInfoSet { get; set; }
@@ -174,6 +175,8 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(MobileUserEntity), new[] { "CUSERID" } },
             // Layouts are renamed and rewritten in place, so their key is the guid alone.
             { typeof(BarcodePrintFormatEntity), new[] { "Guid" } },
+            // A kept image: its variant and master (ImageRepository keeps one per master and variant).
+            { typeof(ImagesEntity), new[] { "RecordType", "Code" } },
             // Saved listing filters: one row per screen, voucher type and creator.
             { typeof(MastVchListingFiltersEntity), new[] { "ScreenType", "VoucherType", "CreatedByType", "UserCode" } },
             // Serial-number rows: kind, voucher (0 for an opening one), item, item line and the serial itself.
@@ -193,7 +196,7 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(GSTITCPendingVchDetEntity), new[] { "Number1", "Number2", "ShortValue" } },
         };
 
-        private static bool HasConventionKey(Type type)
+        protected static bool HasConventionKey(Type type)
             => !knownKeys.ContainsKey(type) && mappedProperties(type).Any(p => p.Name == "Id" || p.Name == type.Name + "Id"
                    || p.Name == "ID" || p.GetCustomAttribute<System.ComponentModel.DataAnnotations.KeyAttribute>() != null);
 

@@ -237,13 +237,13 @@ public partial class MasterServiceRepository
 
     /// <summary>
     /// A voucher names the master (party or material centre of the header, master of a line, or party
-    /// of a bill reference); message says so.
+    /// of a bill reference; the master's own opening references, voucher code 0, are none); message says so.
     /// </summary>
     public bool isTranExistForMaster(int mastCode, int mastType, ref string message)
     {
         bool used = oDbcontext.Tran1Set.Any(t => t.MasterCode1 == mastCode || t.MasterCode2 == mastCode)
             || oDbcontext.Tran2Set.Any(t => t.MasterCode1 == mastCode || t.MasterCode2 == mastCode)
-            || oDbcontext.Tran3Set.Any(t => t.MasterCode1 == mastCode);
+            || oDbcontext.Tran3Set.Any(t => t.MasterCode1 == mastCode && t.VchCode != 0);
         if (used) message = "Transactions exist for '" + getMasterName(mastCode) + "'.";
         return used;
     }
@@ -263,8 +263,9 @@ public partial class MasterServiceRepository
     public void deleteMastFootPrint(long mastCode) => deleteMastFootPrint((int)mastCode);
 
     /// <summary>
-    /// Deletes the master with its help, foot-print and address rows and the whole record its screen kept
-    /// (account, item, group, bill sundry); refused when vouchers name it or other masters hang under it.
+    /// Deletes the master with its help, foot-print and address rows, its opening balance (Folio1) and opening
+    /// references and the whole record its screen kept (account, item, group, bill sundry); refused when vouchers
+    /// name it or other masters hang under it.
     /// </summary>
     public bool deleteMasterByCode(int mastCode, ref string errorMsg)
     {
@@ -284,6 +285,8 @@ public partial class MasterServiceRepository
         foreach (var a in oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == id).ToList()) oDbcontext.MasterAddressInfoSet.Remove(a);
         foreach (var h in oDbcontext.Help1Set.Where(h => h.Code == mastCode).ToList()) oDbcontext.Help1Set.Remove(h);
         foreach (var f in oDbcontext.MastFootPrintSet.Where(f => f.MasterCode == mastCode).ToList()) oDbcontext.MastFootPrintSet.Remove(f);
+        foreach (var f in oDbcontext.Folio1Set.Where(f => f.Number == mastCode).ToList()) oDbcontext.Folio1Set.Remove(f);
+        foreach (var t in oDbcontext.Tran3Set.Where(t => t.MasterCode1 == mastCode && t.VchCode == 0).ToList()) oDbcontext.Tran3Set.Remove(t);
         var kept = new short[] { AccountRepository.RECTYPE_ACCOUNT_DTO, ItemRepository.RECTYPE_ITEM_XML, GroupRepository.RECTYPE_GROUP_DTO, BSMastRepository.RECTYPE_BS_DTO };
         foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == mastCode && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
         oDbcontext.Master1Set.Remove(m);
