@@ -76,5 +76,20 @@ namespace Tests.Vouchers
             account("Ravi Traders", ob1);
             Assert.Empty(refs.GetPendingReferencesForDisplay(code, 1, null, 0, 0, 0, false));
         }
+
+        [Fact]
+        public void AccountWithOpeningBalanceAndBill_DeletedWithThem_OneInAVoucherRefused()
+        {
+            string err = "";
+            long code = account(null, new BillByBillDetDto { Method = 1, RefNo = "OB-1", Value1 = -1000 });
+            Assert.True(db.Folio1Set.Any(f => f.Number == code) && db.Tran3Set.Any(t => t.MasterCode1 == code));
+            Assert.True(new MasterService().deleteMasterByCode((int)code, ref err), err);
+            Assert.False(db.Folio1Set.Any(f => f.Number == code) || db.Tran3Set.Any(t => t.MasterCode1 == code));
+
+            code = account(null);
+            receipt(600);
+            Assert.False(new MasterService().deleteMasterByCode((int)code, ref err));
+            Assert.Equal("Transactions exist for 'Ravi Traders'.", err);
+        }
     }
 }

@@ -29,10 +29,10 @@ namespace Infrastructure.Database.DatabaseContext
             }
             if (clrType == typeof(bool)) return "BIT";
             if (clrType == typeof(byte)) return "BYTE";
-            if (clrType == typeof(short)) return "SHORT";
-            // A lone conventional Id key is numbered by the database, as SQL Server's IDENTITY: an auto-number.
-            if (property != null && (clrType == typeof(int) || clrType == typeof(long)) && HasConventionKey(property.ReflectedType)
+            // A lone conventional integer Id key is numbered by the database, as SQL Server's IDENTITY: an auto-number.
+            if (property != null && (clrType == typeof(short) || clrType == typeof(int) || clrType == typeof(long)) && HasConventionKey(property.ReflectedType)
                 && KeyOf(property.ReflectedType).SequenceEqual(new[] { property.Name })) return "COUNTER";
+            if (clrType == typeof(short)) return "SHORT";
             if (clrType == typeof(int) || clrType == typeof(long)) return "LONG";
             if (clrType == typeof(float)) return "SINGLE";
             if (clrType == typeof(double)) return "DOUBLE";
