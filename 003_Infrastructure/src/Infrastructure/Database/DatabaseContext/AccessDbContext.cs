@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Data.OleDb;
+using System.Linq;
 using System.Reflection;
 using JetEntityFrameworkProvider;
 
@@ -28,6 +29,9 @@ namespace Infrastructure.Database.DatabaseContext
             }
             if (clrType == typeof(bool)) return "BIT";
             if (clrType == typeof(byte)) return "BYTE";
+            // A lone conventional integer Id key is numbered by the database, as SQL Server's IDENTITY: an auto-number.
+            if (property != null && (clrType == typeof(short) || clrType == typeof(int) || clrType == typeof(long)) && HasConventionKey(property.ReflectedType)
+                && KeyOf(property.ReflectedType).SequenceEqual(new[] { property.Name })) return "COUNTER";
             if (clrType == typeof(short)) return "SHORT";
             if (clrType == typeof(int) || clrType == typeof(long)) return "LONG";
             if (clrType == typeof(float)) return "SINGLE";
