@@ -1,8 +1,17 @@
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Helpers;
+using Controller.Interfaces;
+using Controller.Registry;
+using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
+using Presentation.Services;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Windows.Markup.Localizer;
@@ -74,9 +83,9 @@ namespace Presentation.ViewModels
             set { _recordCount = value; Notify("RecordCount"); }
         }
 
-        public ICommand ClearPaidAmountCommand { get; }
-        public ICommand SettleAllCommand { get; }
-        public ICommand SaveCommand { get; }
+        public ICommand ClearPaidAmountCommand { get; private set; }
+        public ICommand SettleAllCommand { get; private set; }
+        public ICommand SaveCommand { get; private set; }
 
         public BulkPaymentViewModel()
         {
@@ -114,6 +123,14 @@ namespace Presentation.ViewModels
             // Keeps RecordCount in step when rows are added or removed; edits within a row do not
             // change it.
             PaymentRows.CollectionChanged += (s, e) => RecordCount = PaymentRows.Count;
+            initializeCommands();
+        }
+
+        private void initializeCommands()
+        {
+            ClearPaidAmountCommand = new RelayCommand(ClearPaidAmount);
+            SettleAllCommand = new RelayCommand(SettleAll);
+            SaveCommand = new RelayCommand(Save);
         }
 
         /// <summary>
@@ -134,9 +151,75 @@ namespace Presentation.ViewModels
                 row.PaidAmount = row.Balance;
         }
 
+        /// <summary>
+        /// Saves the rows with a party and a paid amount as payment vouchers through InvoiceService, as the payment
+        /// screens save theirs: on the page's series and date (a PDC with its date), the payment mode's credit line
+        /// and a debit line for each row with its narration; one voucher for each row when Post Separate Voucher is
+        /// on, else one for them all. Under bill-by-bill, a Bill row adjusts the party's pending bill of its Ref. No.
+        /// and an Advance row opens a new reference under it. Saved rows are emptied; when all are saved the page
+        /// closes, else the rows not saved are named with the reason.
+        /// </summary>
         private void Save()
         {
+            var paid = PaymentRows.Where(r => !string.IsNullOrWhiteSpace(r.Party) && r.PaidAmount > 0).ToList();
+            if (string.IsNullOrWhiteSpace(PaymentMode) || paid.Count == 0)
+            {
+                PopupService.Instance.ShowError("Bulk Payment", string.IsNullOrWhiteSpace(PaymentMode)
+                    ? "Select the payment mode (the cash or bank account paid from)." : "No row has a party and a paid amount.");
+                return;
+            }
+            DateTime date = VoucherDate ?? DateTime.Today;
+            var invoices = new InvoiceService();
+            var errors = new List<string>();
+            foreach (var rows in PostSeparateVoucher ? paid.Select(r => new List<BulkPaymentRowVM> { r }) : new[] { paid }.AsEnumerable())
+            {
+                var dto = new InvoiceDTO
+                {
+                    VchType = VoucherConstants.PAYMENT, VchSeriesName = Series ?? "", Date = date, MasterName1 = PaymentMode.Trim(),
+                    TranType = (short)(IsPDC ? 1 : 0), PDCDate = IsPDC ? PDCDate ?? date : DateTime.MinValue
+                };
+                dto.AccEntries.Add(new AccDetail { AccountName = PaymentMode.Trim(), AmountType = VoucherConstants.CREDIT, AmtMainCur = (double)rows.Sum(r => r.PaidAmount) });
+                foreach (var row in rows)
+                    dto.AccEntries.Add(paymentLine(row, date));
+                string err = "";
+                long code = 0;
+                if (invoices.createInvoice(dto, ref err, false, 0, ref code))
+                    rows.ForEach(r => { r.Party = null; r.PaidAmount = 0; });
+                else
+                    errors.Add(string.Join(", ", rows.Select(r => r.SerialNo + " " + r.Party)) + ": " + err);
+            }
+            if (errors.Count == 0)
+                RequestClose?.Invoke(this, EventArgs.Empty);
+            else
+                PopupService.Instance.ShowError("Bulk Payment", "Not saved:\n" + string.Join("\n", errors.Take(10)));
+        }
 
+        /// <summary>The row's debit line to its party, with its bill reference under bill-by-bill.</summary>
+        private static AccDetail paymentLine(BulkPaymentRowVM row, DateTime date)
+        {
+            var line = new AccDetail { AccountName = row.Party.Trim(), AmountType = VoucherConstants.DEBIT, AmtMainCur = (double)row.PaidAmount, ShortNar = row.Narration ?? "" };
+            if (!CompSettings.BillByBill || string.IsNullOrWhiteSpace(row.RefNo))
+                return line;
+            string type = (row.Type ?? "Bill").Trim();
+            if (type.Equals("Advance", StringComparison.OrdinalIgnoreCase))
+            {
+                line.BillRefs.Add(new ReferenceDTO { Method = VoucherConstants.METHOD_NEWREF, No = row.RefNo.Trim(), Date = row.RefDate ?? date,
+                    DueDate = row.DueDate ?? row.RefDate ?? date, Value1 = -(double)row.PaidAmount, tmpRecType = 1 });
+            }
+            else if (type.Equals("Bill", StringComparison.OrdinalIgnoreCase) || type.Length == 0)
+            {
+                // A payment's debit line adjusts the party's credit bills (side -1), as the bill-by-bill popup lists them.
+                var refs = new BillReferenceService(ServiceRegistry.Resolve<IInvoiceRepository>());
+                var bill = refs.GetPendingReferencesForDisplay(CommonFnc.masterName2Code(line.AccountName, 2), -1, null, 0, 0, 0, false)
+                    .Select(p => p.reference).FirstOrDefault(b => string.Equals(b.No?.Trim(), row.RefNo.Trim(), StringComparison.OrdinalIgnoreCase));
+                if (bill != null)
+                {
+                    var adjustment = refs.adjustmentAgainst(bill, -(double)row.PaidAmount, Enumerable.Empty<ReferenceDTO>());
+                    adjustment.tmpRecType = 1;
+                    line.BillRefs.Add(adjustment);
+                }
+            }
+            return line;
         }
 
         private void BackCommandExecute(object obj)

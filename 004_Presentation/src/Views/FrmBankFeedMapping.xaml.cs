@@ -50,6 +50,7 @@ namespace Presentation.Views
             InitializeComponent();
 
             SaveCommand = new RelayCommand(() => saveRec());
+            BtnSave.Command = SaveCommand;
             QuitCommand = new RelayCommand(() => RequestQuit());
         }
 

@@ -39,6 +39,7 @@ namespace Presentation.Views
             DataContext = this;
 
             SaveCommand = new RelayCommand(_ => saveRec());
+            BtnOK.Command = SaveCommand;
             QuitCommand = new RelayCommand(_ => RequestClose?.Invoke(false));
 
         // Radio-button visibility toggle. QuaraNex controls are hidden/shown here.

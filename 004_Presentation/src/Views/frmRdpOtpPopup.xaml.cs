@@ -54,6 +54,7 @@ namespace Presentation.Views
             LblInfo.Text = emailInfoText ?? string.Empty;
 
             OkCommand = new RelayCommand(_ => onOk());
+            BtnOk.Command = OkCommand;
 
             // Digits only - letters are swallowed as they are typed.
             TxtOtp.PreviewTextInput += TxtOtp_PreviewTextInput;
