@@ -400,8 +400,13 @@ namespace Presentation.ViewModels
             }
         }
 
-        private static DateTime? parseDate(string text)
-            => DateTime.TryParseExact((text ?? "").Trim(), "dd-MM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) ? d : (DateTime?)null;
+        /// <summary>A date of the screen's date boxes (BoxType 2: the company's separator, month first under DateFormat 2), or dd-MM-yyyy.</summary>
+        public static DateTime? parseDate(string text)
+        {
+            string sep = Controller.Constants.CompSettings.DateSeperator ?? "/";
+            string box = Controller.Constants.CompSettings.DateFormat == 2 ? $"MM'{sep}'dd'{sep}'yyyy" : $"dd'{sep}'MM'{sep}'yyyy";
+            return DateTime.TryParseExact((text ?? "").Trim(), new[] { box, "dd-MM-yyyy" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) ? d : (DateTime?)null;
+        }
 
         private void processPendingReferences()
         {
@@ -431,13 +436,15 @@ namespace Presentation.ViewModels
         /// vouchers of vchType (a return: the challans it takes) and tranType, at the warehouse, of the
         /// party (or the accounts under the group) and of the item (or the items under the group), each
         /// 0 for any: its clearing, dated clearDate (today when none) with the remarks, takes all that
-        /// is pending of it. Returns how many it cleared.
+        /// is pending of it now (a voucher after refDate may have taken some). Returns how many it cleared.
         /// </summary>
         public static int clearPendingReferences(int vchType, int refType, int tranType, DateTime? refDate, DateTime clearDate, string remarks, long mcCode, long accCode, long itemCode)
         {
             var repo = ServiceRegistry.Resolve<IInvoiceRepository>();
-            var pending = repo.getPendingOrderRefCol(refDate ?? DateTime.MaxValue, 0, vchType, accCode, itemCode, refType, tranType, 0L, 0, 0)
+            List<Controller.DTOs.ReferenceDTO> pendingOn(DateTime date) => repo.getPendingOrderRefCol(date, 0, vchType, accCode, itemCode, refType, tranType, 0L, 0, 0)
                 .Where(r => mcCode == 0 || r.tmpMCCode == mcCode).ToList();
+            var chosen = new HashSet<long>(pendingOn(refDate ?? DateTime.MaxValue).Select(r => r.tmpRefCode));
+            var pending = pendingOn(DateTime.MaxValue).Where(r => chosen.Contains(r.tmpRefCode)).ToList();
             foreach (var r in pending)
             {
                 double clearedQty = 0, clearedAltQty = 0;

@@ -1305,6 +1305,8 @@ namespace Presentation.ViewModels
         public string SearchPlaceholder => _config?.SearchPlaceholder ?? "Search...";
 
         public int VoucherType => _config?.VoucherType ?? 9;
+        /// <summary>The challan list (Delivery Challan, GRN) opens its vouchers as challans, as their menus do.</summary>
+        public bool IsChallanMode => _isChallanMode;
 
         /// <summary>
         /// Each listing-filter code setter reloads when its value changes and refreshes

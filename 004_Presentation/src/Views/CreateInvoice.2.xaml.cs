@@ -376,13 +376,13 @@ namespace Presentation.Views
                             if (CompSettings.MaintainSalesPriceAlso &&
                                 !CommonFnc.ifZero(itemDetail.SalesPrice))
                             {
-                                grdItem.SetGridText(p_Row, 17, CommonFnc.FormatNum(
+                                setGridTextAndApply(p_Row, 17, CommonFnc.FormatNum(
                                     itemDetail.SalesPrice * ucFactor, 15, CompSettings.CurDecimal, true, false));
                             }
                             else if (CompSettings.MakeMRPAsSalePrice &&
                                      !CommonFnc.ifZero(itemDetail.ItemMRP))
                             {
-                                grdItem.SetGridText(p_Row, 17, CommonFnc.FormatNum(
+                                setGridTextAndApply(p_Row, 17, CommonFnc.FormatNum(
                                     itemDetail.ItemMRP * ucFactor, 15, CompSettings.CurDecimal, true, false));
                             }
 
@@ -465,7 +465,7 @@ namespace Presentation.Views
                     if (_vchType != 2 && _vchType != 3 && _vchType != 4 &&
                         _vchType != 13 && _vchType != 27)
                     {
-                        grdItem.SetGridText(p_Row, 17,
+                        setGridTextAndApply(p_Row, 17,
                             itemDetail.SalesPrice.ToString(
                                 $"F{CompSettings.CurDecimal}"));
                         viewModel.calculateTotals(true);

@@ -56,11 +56,11 @@ namespace Presentation.Views
                 {
                     // The qty shown is the summed quantity minus the free quantity. Math.Abs lets
                     // negative param quantities still give a positive billed qty.
-                    grdItem.SetGridText(p_Row, 5, CommonFnc.FormatNum(Math.Abs(totalAltQty) - freeQtyAlt, CONTROL_COSTPRICE, CompSettings.QtyDecimal, true));
+                    setGridTextAndApply(p_Row, 5, CommonFnc.FormatNum(Math.Abs(totalAltQty) - freeQtyAlt, CONTROL_COSTPRICE, CompSettings.QtyDecimal, true));
                 }
                 else
                 {
-                    grdItem.SetGridText(p_Row, 5, CommonFnc.FormatNum(Math.Abs(totalMainQty) - freeQtyMain, CONTROL_COSTPRICE, CompSettings.QtyDecimal, true));
+                    setGridTextAndApply(p_Row, 5, CommonFnc.FormatNum(Math.Abs(totalMainQty) - freeQtyMain, CONTROL_COSTPRICE, CompSettings.QtyDecimal, true));
                     // AltQty is set only in the main-unit branch; in the alt-unit branch the grid
                     // cell itself carries the alt quantity.
                     item.AltQty = Math.Abs(totalAltQty) - freeQtyAlt;
@@ -295,7 +295,7 @@ namespace Presentation.Views
                             if (itemwiseDisc || itemwiseMarkup)
                                 item.ListPrice = itemPrice;
                             else
-                                grdItem.SetGridText(p_Row, CONTROL_PRICE, itemPrice.ToString($"F{CompSettings.CurDecimal}"));
+                                setGridTextAndApply(p_Row, CONTROL_PRICE, itemPrice.ToString($"F{CompSettings.CurDecimal}"));
                         }
                         else
                         {
@@ -642,7 +642,7 @@ namespace Presentation.Views
             _applyingAltUnitPrice = true;
             try
             {
-                grdItem.SetGridText(p_Row, CONTROL_PRICE, CommonFnc.FormatNum(mainUnitPrice, CONTROL_MARGIN, CompSettings.CurDecimal, true));
+                setGridTextAndApply(p_Row, CONTROL_PRICE, CommonFnc.FormatNum(mainUnitPrice, CONTROL_MARGIN, CompSettings.CurDecimal, true));
             }
             finally
             {
@@ -717,7 +717,7 @@ namespace Presentation.Views
                 p_SplitPrice *= ucFactor;
             }
 
-            grdItem.SetGridText(p_Row, CONTROL_PRICE, CommonFnc.FormatNum(p_SplitPrice, CONTROL_MARGIN, CompSettings.CurDecimal, true));
+            setGridTextAndApply(p_Row, CONTROL_PRICE, CommonFnc.FormatNum(p_SplitPrice, CONTROL_MARGIN, CompSettings.CurDecimal, true));
         }
 
         private bool ifSkipPriceAmtDueToConsignmentStub()

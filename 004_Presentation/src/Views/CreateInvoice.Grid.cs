@@ -146,6 +146,17 @@ namespace Presentation.Views
             RefreshItemGridFromViewModel();
         }
 
+        /// <summary>
+        /// Writes a value the row is to take into its cell: the grid raises its change only for a typed
+        /// entry, so the column's change handling runs here when the text changed (not while rows load).
+        /// </summary>
+        private void setGridTextAndApply(int row, int col, string text)
+        {
+            bool changed = (text ?? "") != (grdItem.GetGridText(row, col) ?? "");
+            grdItem.SetGridText(row, col, text);
+            if (changed && !m_LoadingDataFromDB && !m_LoadingItemGrid) onItemGridTextChanged(row, col, text ?? "");
+        }
+
         private void onItemGridTextChanged(int row, int col, string contents)
         {
             if (viewModel == null || row < 0) return;

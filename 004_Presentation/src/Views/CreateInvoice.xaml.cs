@@ -279,7 +279,7 @@ namespace Presentation.Views
                             if (!CommonFnc.IfZero(viewModel?.VchConfig?.DefaultQty ?? 0) && CommonFnc.IfZero(itemVm.Qty))
                             {
                                 var defaultQty = viewModel?.VchConfig?.DefaultQty ?? 0;
-                                grdItem.SetGridText(p_Row, 5, CommonFnc.FormatNum(defaultQty, CONTROL_COSTPRICE, Controller.Constants.CompSettings.QtyDecimal, true));
+                                setGridTextAndApply(p_Row, 5, CommonFnc.FormatNum(defaultQty, CONTROL_COSTPRICE, Controller.Constants.CompSettings.QtyDecimal, true));
                             }
                             else
                             {

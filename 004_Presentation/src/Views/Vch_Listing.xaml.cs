@@ -212,7 +212,7 @@ namespace Presentation.Views
         }
 
         // Mode 1 adds a voucher, mode 2 modifies vchCode; the page follows the voucher type as in
-        // frmSearchPartyViewModel.openVoucherByCode.
+        // frmSearchPartyViewModel.openVoucherByCode, a challan list's invoice page is the challan's.
         private void openVoucher(int mode, long vchCode)
         {
             int vchType = ViewModel.VoucherType;
@@ -224,7 +224,7 @@ namespace Presentation.Views
             else if (vchType == 8)
                 page = new frmStockJournalVch(mode, vchCode);
             else
-                page = new CreateInvoice((short)vchType, mode, vchCode);
+                page = new CreateInvoice((short)vchType, mode, vchCode, ViewModel.IsChallanMode);
             Presentation.Services.NavigationService.Instance.NavigateTo(page);
         }
     }
