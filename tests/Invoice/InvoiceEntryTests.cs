@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
@@ -191,6 +194,44 @@ namespace Tests.Invoice
             Assert.Equal("DC-1", list.getVchList4VchWisePaged(11, 0, 10, null, null, new List<int> { 3, 4, 5 }).rows.Single().C2);
             Assert.Empty(list.getVchList4VchWisePaged(11, 0, 10, null, null, new List<int> { 0, 2 }).rows);
             Assert.Equal(CreateInvoiceViewModel.CHALLAN_TRAN_TYPE, new CreateInvoiceViewModel(11, 2, challan.VchCode).TranType);
+        }
+
+        [Fact]
+        public void ChallanList_CreatesAChallan_ThatItLists()
+        {
+            // Vch_Listing.openVoucher opens the invoice page with the list's IsChallanMode (the page followed in code).
+            Vch_ListingViewModel list(bool challans)
+            {
+                var vm = (Vch_ListingViewModel)FormatterServices.GetUninitializedObject(typeof(Vch_ListingViewModel));
+                foreach (var (field, value) in new (string, object)[] { ("_isChallanMode", challans), ("_config", Vch_ListingConfig.getConfig(11)) })
+                    typeof(Vch_ListingViewModel).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, value);
+                return vm;
+            }
+            CreateInvoiceViewModel created(Vch_ListingViewModel from) => new CreateInvoiceViewModel((short)from.VoucherType, 1, 0, from.IsChallanMode);
+            Assert.True(entered(created(list(true)), "DC-2", pens()).saveVoucher());
+            Assert.True(entered(created(list(false)), "MI-2", pens()).saveVoucher());
+
+            var rows = new VchListingService();
+            Assert.Equal("DC-2", rows.getVchList4VchWisePaged(11, 0, 10, null, null, new List<int> { 3, 4, 5 }).rows.Single().C2);
+            Assert.Equal("MI-2", rows.getVchList4VchWisePaged(11, 0, 10, null, null, new List<int> { 0, 2 }).rows.Single().C2);
+        }
+
+        [Fact]
+        public void NewRow_OnASeriesWithDefaultQuantity_CountsItBeforeAnyTyping()
+        {
+            register<IVchSeriesConfigRepository>(new SeriesConfig(db, new VchConfigDTO { DefaultQty = 2 }));
+            var row = new Row { ItemName = "Pen", Unit = "Pcs", Price = 50 };
+            var vm = sale(row);
+            // The item's entry writes the series' quantity into the cell (CreateInvoice.xaml.cs, setGridTextAndApply)
+            // and the quantity column's handling takes it as typed (GrdItem_TextChanged_Case2_Qty: ReadQtyFromContents,
+            // then the amount), followed in code: the page does not run here.
+            string cell = CommonFnc.FormatNum(vm.VchConfig.DefaultQty, 15, CompSettings.QtyDecimal, true);
+            Assert.True(double.TryParse(cell.Trim(), NumberStyles.Any, CultureInfo.CurrentCulture, out double typed));
+            row.Qty = row.QtyMainUnit = typed;
+            vm.updateAmtAfterDiscMarkup(row);
+            Assert.True(vm.saveVoucher());
+            var line = new InvoiceService().getInvoiceByCode(vm.VchCode, 9).ItemEntries.Single();
+            Assert.Equal((2.0, 100.0), (line.Qty, line.Amt));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Controller.Constants;
 using Controller.DTOs;
@@ -62,6 +63,27 @@ namespace Tests.Vouchers
             Assert.Equal("SO-2", pending(14).RefNo);
             Assert.True(ServiceRegistry.Resolve<IInvoiceRepository>().getCancelRefDateNarration(refCode, out DateTime date, out string remarks));
             Assert.Equal((day.AddDays(5), "Closed"), (date, remarks));
+        }
+
+        [Fact]
+        public void PendingRef_ByReferenceDateTypedInItsDateBox_ClearsWhatIsPendingNow()
+        {
+            order("SO-1", "Ravi Traders", 10);
+            var sale = new InvoiceDTO { VchType = 9, VchNo = "S-1", Date = day.AddDays(10), MasterName1 = "Ravi Traders", MasterName2 = "Sales", ConMCName = "Main Store" };
+            sale.ItemEntries.Add(new ItemDetail { SrNo = 1, ItemName = "Pen", Qty = 4, Price = 50, Amt = 200 });
+            sale.AO.Add(new AORADTO { RefArr = new List<ReferenceDTO> { new ReferenceDTO { Method = 2, tmpRefCode = pending(11).tmpRefCode, No = "SO-1", Value1 = 4, ItemSrNo = 1 } } });
+            save(sale);
+            long refCode = pending(11).tmpRefCode;
+
+            // The Reference Date as the screen's date box (BoxType 2) leaves it, with the company's separator.
+            DateTime? refDate = PendingRefViewModel.parseDate("10/06/2025");
+            Assert.Equal(day, refDate);
+            Assert.Equal(1, PendingRefViewModel.clearPendingReferences(12, 4, 0, refDate, day.AddDays(15), "", 0, 0, 0));
+            Assert.Null(pending(11));
+            Assert.Empty(ServiceRegistry.Resolve<IInvoiceRepository>().getPendingOrderRefCol(DateTime.MaxValue, 0, 12, 0, 0, 4, 0, 0L, 0, 0));
+            double clearedQty = 0, clearedAltQty = 0;
+            ServiceRegistry.Resolve<IInvoiceRepository>().ifCancelRefExist(refCode, ref clearedQty, ref clearedAltQty);
+            Assert.Equal(6, Math.Abs(clearedQty));
         }
 
         [Fact]
