@@ -75,8 +75,11 @@ namespace Tests.Vouchers
             save(sale);
             long refCode = pending(11).tmpRefCode;
 
-            // The Reference Date as the screen's date box (BoxType 2) leaves it, with the company's separator.
+            // The Reference Date as the screen's date box (BoxType 2) leaves it, with the company's separator and order.
+            var (sep, format) = (CompSettings.DateSeperator, CompSettings.DateFormat);
+            (CompSettings.DateSeperator, CompSettings.DateFormat) = ("/", 1);
             DateTime? refDate = PendingRefViewModel.parseDate("10/06/2025");
+            (CompSettings.DateSeperator, CompSettings.DateFormat) = (sep, format);
             Assert.Equal(day, refDate);
             Assert.Equal(1, PendingRefViewModel.clearPendingReferences(12, 4, 0, refDate, day.AddDays(15), "", 0, 0, 0));
             Assert.Null(pending(11));
