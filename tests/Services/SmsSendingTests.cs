@@ -52,8 +52,9 @@ namespace Tests.Services
             {
                 string outPath = "", err = "";
                 bool terminate = false;
-                Assert.True(CommonFnc.sendSMSThroughInternet(new SmsApiDTO { smsApi = url + "send?to=919876543210&msg=Hi" }, ref outPath, ref err));
-                Assert.Contains("GET /send?to=919876543210&msg=Hi", seen[0]);
+                // The send screen fills the message in encoded, so "&" and "#" reach the gateway.
+                Assert.True(CommonFnc.sendSMSThroughInternet(new SmsApiDTO { smsApi = CommonFnc.fillSmsMessage(url + "send?to=919876543210&msg=#MSG#", "#MSG#", "Dear Ravi & Sons #1") }, ref outPath, ref err));
+                Assert.Contains("GET /send?to=919876543210&msg=Dear%20Ravi%20%26%20Sons%20%231", seen[0]);
                 Assert.Equal("reply", File.ReadAllText(outPath));
 
                 Assert.False(CommonFnc.sendSMSThroughInternet(new SmsApiDTO { smsApi = url + "down" }, ref outPath, ref err));

@@ -1199,7 +1199,7 @@ namespace Presentation.ViewModels
                 {
                     // Standard URL option — replace placeholders
                     smsInfo.smsApi = smsInfo.smsApi.Replace(smsInfo.mobileParameter ?? "", mob);
-                    smsInfo.smsApi = smsInfo.smsApi.Replace(smsInfo.messageParameter ?? "", sendSmsMsg);
+                    smsInfo.smsApi = Controller.Helpers.CommonFnc.fillSmsMessage(smsInfo.smsApi, smsInfo.messageParameter, sendSmsMsg);
                     if (smsInfo.parameterInfo != null)
                     {
                         for (int pi = 0; pi < smsInfo.parameterInfo.Length && pi < 3; pi++)

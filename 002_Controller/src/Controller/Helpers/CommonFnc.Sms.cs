@@ -74,6 +74,10 @@ namespace Controller.Helpers
             }
         }
 
+        /// <summary>The API's address with its message placeholder replaced by the message, encoded for the address.</summary>
+        public static string fillSmsMessage(string smsApi, string messageParameter, string message)
+            => string.IsNullOrEmpty(messageParameter) ? smsApi : (smsApi ?? "").Replace(messageParameter, Uri.EscapeDataString(message ?? ""));
+
         /// <summary>
         /// Sends the message with a file attached: the API's address, with its number and message placeholders
         /// filled in, is posted the file (when it exists) and the number and message as form fields. The reply and
@@ -90,7 +94,7 @@ namespace Controller.Helpers
             }
             string mobile = smsInfo.mobileParameterValue ?? "";
             if (!string.IsNullOrEmpty(smsInfo.mobileParameter)) url = url.Replace(smsInfo.mobileParameter, mobile);
-            if (!string.IsNullOrEmpty(smsInfo.messageParameter)) url = url.Replace(smsInfo.messageParameter, Uri.EscapeDataString(message ?? ""));
+            url = fillSmsMessage(url, smsInfo.messageParameter, message);
             try
             {
                 using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(120) })

@@ -91,14 +91,17 @@ namespace Controller.Printing.Services
                 formatFlagNotFound = !printRepository.checkIfStdFormatExisits(request.repId);
 
                 string docName = CommonFnc.vchType2FullName(invoice.VchType == 0 ? vchType : invoice.VchType);
-                Dictionary<string, string> data = voucherTags(invoice, titles.FirstOrDefault() ?? "");
+                bool ignored = false;
+                StdConfigDTO design = loadStdConfigDTO(request.repId, ref ignored, false);
+                int.TryParse(Convert.ToString((request.vchRequest ?? request.VchRequestDTO)?.sortOrderForAccEntries), out int accSortOrder);
+                Dictionary<string, string> data = voucherTags(invoice, titles.FirstOrDefault() ?? "", CommonFnc.checkFaVchByRepId(request.repId), accSortOrder);
                 string outDir = Path.GetDirectoryName(path);
                 if (!string.IsNullOrEmpty(outDir)) Directory.CreateDirectory(outDir);
 
                 if (outputType == PrintOutputType.Excel)
                     new ExcelRenderer { DocumentName = docName, CompanyName = data["COMPANY_NAME"] }.RenderToFile(data, path);
                 else
-                    writeStandardPdf(data, docName, path, titles);
+                    writeStandardPdf(data, docName, path, titles, design, request.formatName);
                 errorMsg = "";
                 return true;
             }
@@ -135,9 +138,11 @@ namespace Controller.Printing.Services
 
         private static string amt(double value) => value.ToString("0.00", CultureInfo.InvariantCulture);
 
-        /// <summary>The voucher as the print module's tags: items (or, for an accounting voucher, its accounts) as
-        /// ITEM_n_*, bill sundries as BS_n_*, and the header and totals.</summary>
-        public static Dictionary<string, string> voucherTags(InvoiceDTO inv, string copyTitle)
+        /// <summary>The voucher as the print module's tags: items (or, for an accounting voucher or the accounts
+        /// voucher of an invoice, accountsVoucher, its accounts with Dr/Cr, debits first for accSortOrder 1 and
+        /// credits first for 2) as ITEM_n_*, a stock journal's consumed items as CONSUMED_n_*, the taxable value and
+        /// taxes as AMOUNT_TAXABLE and TAX_n_*, bill sundries as BS_n_*, and the header and totals.</summary>
+        public static Dictionary<string, string> voucherTags(InvoiceDTO inv, string copyTitle, bool accountsVoucher = false, int accSortOrder = 0)
         {
             var d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
             {
@@ -152,29 +157,72 @@ namespace Controller.Printing.Services
 
             int n = 0;
             double itemTotal = 0;
-            foreach (ItemDetail item in inv.ItemDets ?? new List<ItemDetail>())
+            var items = inv.ItemDets ?? new List<ItemDetail>();
+            var consumed = (inv.ItemEntries1 ?? new List<object>()).OfType<ItemDetail>().ToList();
+            void itemRow(string prefix, int no, ItemDetail item)
             {
-                n++;
-                d["ITEM_" + n + "_SR_NO"] = n.ToString();
-                d["ITEM_" + n + "_PRINT_NAME"] = item.ItemName ?? "";
-                d["ITEM_" + n + "_QUANTITY"] = item.Qty.ToString("0.###", CultureInfo.InvariantCulture);
-                d["ITEM_" + n + "_UNIT"] = item.UnitName ?? "";
-                d["ITEM_" + n + "_PRICE"] = amt(item.Price);
-                d["ITEM_" + n + "_AMOUNT"] = amt(item.Amt);
-                itemTotal += item.Amt;
+                d[prefix + no + "_SR_NO"] = no.ToString();
+                d[prefix + no + "_PRINT_NAME"] = (item.ItemName ?? "") + (consumed.Count > 0 && !string.IsNullOrEmpty(item.ItemMCName) ? " [" + item.ItemMCName + "]" : "");
+                d[prefix + no + "_QUANTITY"] = item.Qty.ToString("0.###", CultureInfo.InvariantCulture);
+                d[prefix + no + "_UNIT"] = item.UnitName ?? "";
+                d[prefix + no + "_PRICE"] = amt(item.Price);
+                d[prefix + no + "_AMOUNT"] = amt(item.Amt);
+            }
+            if (!accountsVoucher || items.Count == 0)
+            {
+                foreach (ItemDetail item in items)
+                {
+                    itemRow("ITEM_", ++n, item);
+                    itemTotal += item.Amt;
+                }
+                for (int c = 0; c < consumed.Count; c++) itemRow("CONSUMED_", c + 1, consumed[c]);
             }
             if (n == 0)
             {
-                // An accounting voucher: its account rows stand in the body.
-                foreach (AccDetail acc in inv.AccDets ?? new List<AccDetail>())
+                // An accounting voucher (or the accounts voucher of an invoice): its account rows stand in the body.
+                d["BODY_ACCOUNTS"] = "1";
+                var accs = (inv.AccDets ?? new List<AccDetail>()).ToList();
+                if (accSortOrder == 1 || accSortOrder == 2)
+                    accs = accs.OrderBy(a => a.AmountType == (accSortOrder == 1 ? VoucherConstants.DEBIT : VoucherConstants.CREDIT) ? 0 : 1).ToList();
+                foreach (AccDetail acc in accs)
                 {
                     n++;
                     d["ITEM_" + n + "_SR_NO"] = n.ToString();
                     d["ITEM_" + n + "_PRINT_NAME"] = acc.AccountName ?? "";
+                    d["ITEM_" + n + "_UNIT"] = acc.AmountType == VoucherConstants.DEBIT ? "Dr" : acc.AmountType == VoucherConstants.CREDIT ? "Cr" : "";
                     d["ITEM_" + n + "_AMOUNT"] = amt(acc.AmtMainCur);
                 }
             }
             d["AMOUNT_SUB_TOTAL"] = amt(itemTotal);
+
+            if (d.ContainsKey("BODY_ACCOUNTS")) { d["AMOUNT_GRAND_TOTAL"] = amt(inv.NetAmt); return d; }
+            // The taxable value and each tax: from the voucher's GST summary, else from its lines' tax.
+            var gst = inv.VchGstSumAcc?.ItemGstDet ?? new List<ItemGstDetDTO>();
+            var taxes = new List<(string Name, double Amount)>();
+            double taxable;
+            if (gst.Count > 0)
+            {
+                taxable = gst.Sum(g => g.TaxableAmt);
+                double tax = gst.Sum(g => g.TaxAmt), tax1 = gst.Sum(g => g.TaxAmt1);
+                if (tax1 != 0) { taxes.Add(("CGST", tax)); taxes.Add(("SGST", tax1)); }
+                else taxes.Add(("IGST", tax));
+            }
+            else
+            {
+                taxable = items.Sum(i => i.Amt - i.STAmount);
+                taxes.Add(("Tax", items.Sum(i => i.STAmount)));
+            }
+            if (taxes.Any(t => t.Amount != 0))
+            {
+                d["AMOUNT_TAXABLE"] = amt(taxable);
+                int t = 0;
+                foreach (var tax in taxes.Where(x => x.Amount != 0))
+                {
+                    t++;
+                    d["TAX_" + t + "_NAME"] = tax.Name;
+                    d["TAX_" + t + "_AMOUNT"] = amt(tax.Amount);
+                }
+            }
 
             int b = 0;
             foreach (BSDetail bs in inv.BSDetails ?? new List<BSDetail>())
@@ -188,19 +236,27 @@ namespace Controller.Printing.Services
         }
 
         /// <summary>The standard PDF layout of the voucher tags: company and document name, copy title, number,
-        /// date and party, the body rows (S.N., description, qty, unit, price, amount; continued on new A4 pages),
-        /// bill sundries, the grand total and the narration; once per copy title, each copy from a new page.</summary>
-        public static void writeStandardPdf(Dictionary<string, string> d, string docName, string path, List<string> copyTitles)
+        /// date and party, the body rows (S.N., description, qty, unit, price, amount; an accounts body: account,
+        /// Dr/Cr, amount; a stock journal's consumed items before its produced ones; continued on new pages), the
+        /// taxable value and taxes, bill sundries, the grand total, the narration and the document design's
+        /// declarations, terms, bank details, footer and signatory; once per copy title, each copy from a new page.
+        /// The page is the format's (formatName): A5 for "A5 (Half Page)", 3 or 4 inches wide for the slips, else A4.</summary>
+        public static void writeStandardPdf(Dictionary<string, string> d, string docName, string path, List<string> copyTitles, StdConfigDTO design = null, string formatName = null)
         {
             ensureFonts();
             string copyTitle = "";
             string get(string key) => d.TryGetValue(key, out string v) ? v ?? "" : "";
-            var title = new XFont("Arial", 14, XFontStyleEx.Bold);
-            var bold = new XFont("Arial", 9, XFontStyleEx.Bold);
-            var body = new XFont("Arial", 9, XFontStyleEx.Regular);
-            const double left = 40, right = 555, line = 14;
-            double[] colX = { left, left + 30, left + 280, left + 340, left + 390, left + 460, right }; // column edges
-            string[] heads = { "S.N.", "Description", "Qty.", "Unit", "Price", "Amount" };
+            string format = formatName ?? "";
+            bool slip = format.IndexOf("3 inch", StringComparison.OrdinalIgnoreCase) >= 0 || format.IndexOf("4 inch", StringComparison.OrdinalIgnoreCase) >= 0;
+            double pageW = format.IndexOf("A5", StringComparison.OrdinalIgnoreCase) >= 0 ? 420 : !slip ? 595 : format.IndexOf("3 inch", StringComparison.OrdinalIgnoreCase) >= 0 ? 216 : 288;
+            double pageH = pageW == 420 ? 595 : 842;
+            var title = new XFont("Arial", slip ? 10 : 14, XFontStyleEx.Bold);
+            var bold = new XFont("Arial", slip ? 6 : 9, XFontStyleEx.Bold);
+            var body = new XFont("Arial", slip ? 6 : 9, XFontStyleEx.Regular);
+            double left = slip ? 8 : pageW == 420 ? 25 : 40, right = pageW - left, line = slip ? 10 : 14, bottom = pageH - 42;
+            double[] colX = new[] { 0, 30, 280, 340, 390, 460, 515 }.Select(x => left + x * (right - left) / 515).ToArray(); // column edges
+            bool accounts = get("BODY_ACCOUNTS") == "1";
+            string[] heads = accounts ? new[] { "S.N.", "Account", "", "Dr/Cr", "", "Amount" } : new[] { "S.N.", "Description", "Qty.", "Unit", "Price", "Amount" };
 
             using (var doc = new PdfDocument())
             {
@@ -213,8 +269,8 @@ namespace Controller.Printing.Services
                 {
                     g?.Dispose();
                     page = doc.AddPage();
-                    page.Width = XUnit.FromPoint(595);
-                    page.Height = XUnit.FromPoint(842);
+                    page.Width = XUnit.FromPoint(pageW);
+                    page.Height = XUnit.FromPoint(pageH);
                     g = XGraphics.FromPdfPage(page);
                     y = 40;
                     g.DrawString(get("COMPANY_PRINT_NAME"), title, XBrushes.Black, new XRect(left, y, right - left, 18), XStringFormats.TopCenter);
@@ -240,23 +296,54 @@ namespace Controller.Printing.Services
                     gr.DrawString(text ?? "", font, XBrushes.Black, rect, c >= 2 && c != 3 ? XStringFormats.TopRight : XStringFormats.TopLeft);
                 }
 
-                void ensureRoom(double need) { if (y + need > 800) newPage(); }
+                void ensureRoom(double need) { if (y + need > bottom) newPage(); }
+
+                void bodyRows(string prefix, string heading)
+                {
+                    if (!d.ContainsKey(prefix + "1_PRINT_NAME")) return;
+                    if (heading != null) { ensureRoom(line); drawCell(g, heading, bold, 1, y); y += line; }
+                    for (int n = 1; d.ContainsKey(prefix + n + "_PRINT_NAME"); n++)
+                    {
+                        ensureRoom(line);
+                        string p = prefix + n + "_";
+                        string[] cells = { get(p + "SR_NO"), get(p + "PRINT_NAME"), get(p + "QUANTITY"), get(p + "UNIT"), get(p + "PRICE"), get(p + "AMOUNT") };
+                        for (int c = 0; c < cells.Length; c++) drawCell(g, cells[c], body, c, y);
+                        y += line;
+                    }
+                }
+
+                void text(string value, XFont font)
+                {
+                    if (string.IsNullOrWhiteSpace(value)) return;
+                    ensureRoom(line);
+                    g.DrawString(value, font, XBrushes.Black, new XRect(left, y, right - left, line), XStringFormats.TopLeft);
+                    y += line;
+                }
 
                 foreach (string t in copyTitles == null || copyTitles.Count == 0 ? new List<string> { get("INVOICE_COPY_TYPE") } : copyTitles)
                 {
                     copyTitle = t ?? "";
                     newPage();
-                    for (int n = 1; d.ContainsKey("ITEM_" + n + "_PRINT_NAME"); n++)
-                    {
-                        ensureRoom(line);
-                        string p = "ITEM_" + n + "_";
-                        string[] cells = { get(p + "SR_NO"), get(p + "PRINT_NAME"), get(p + "QUANTITY"), get(p + "UNIT"), get(p + "PRICE"), get(p + "AMOUNT") };
-                        for (int c = 0; c < cells.Length; c++) drawCell(g, cells[c], body, c, y);
-                        y += line;
-                    }
+                    bool journal = d.ContainsKey("CONSUMED_1_PRINT_NAME");
+                    bodyRows("CONSUMED_", "Items Consumed");
+                    bodyRows("ITEM_", journal ? "Items Produced" : null);
                     ensureRoom(line * 3);
                     g.DrawLine(XPens.Black, left, y, right, y);
                     y += 2;
+                    if (d.ContainsKey("AMOUNT_TAXABLE"))
+                    {
+                        ensureRoom(line);
+                        drawCell(g, "Taxable Value", body, 1, y);
+                        drawCell(g, get("AMOUNT_TAXABLE"), body, 5, y);
+                        y += line;
+                    }
+                    for (int x = 1; d.ContainsKey("TAX_" + x + "_NAME"); x++)
+                    {
+                        ensureRoom(line);
+                        drawCell(g, get("TAX_" + x + "_NAME"), body, 1, y);
+                        drawCell(g, get("TAX_" + x + "_AMOUNT"), body, 5, y);
+                        y += line;
+                    }
                     for (int b = 1; d.ContainsKey("BS_" + b + "_NAME"); b++)
                     {
                         ensureRoom(line);
@@ -270,10 +357,23 @@ namespace Controller.Printing.Services
                     y += line;
                     g.DrawLine(XPens.Black, left, y, right, y);
                     y += 6;
-                    if (get("NARRATION").Length > 0)
+                    if (get("NARRATION").Length > 0) text("Narration : " + get("NARRATION"), body);
+                    if (design == null) continue;
+                    text(design.Declaration1, body);
+                    text(design.Declaration2, body);
+                    var terms = new[] { design.Terms1, design.Terms2, design.Terms3, design.Terms4, design.Terms5 }.Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
+                    if (terms.Count > 0) text("Terms & Conditions", bold);
+                    foreach (string term in terms) text(term, body);
+                    if (!string.IsNullOrWhiteSpace(design.BankDetails)) text("Bank Details : " + design.BankDetails, body);
+                    text(design.Footer, body);
+                    if (!string.IsNullOrWhiteSpace(design.SignatoryFor))
                     {
-                        ensureRoom(line);
-                        g.DrawString("Narration : " + get("NARRATION"), body, XBrushes.Black, left, y + 9);
+                        y += line;
+                        ensureRoom(line * 3);
+                        g.DrawString("for " + design.SignatoryFor, bold, XBrushes.Black, new XRect(left, y, right - left, line), XStringFormats.TopRight);
+                        y += line * 2;
+                        g.DrawString("Authorised Signatory", body, XBrushes.Black, new XRect(left, y, right - left, line), XStringFormats.TopRight);
+                        y += line;
                     }
                 }
                 g.Dispose();
