@@ -119,10 +119,6 @@ namespace Presentation.Views
 
         public void ExportAndEmail() => exportView().ExportAndEmail();
 
-        public void PrintReport()
-        {
-            var dlg = new PrintDialog();
-            if (dlg.ShowDialog() == true) dlg.PrintVisual(GrdMasters, vm.TitleText);
-        }
+        public void PrintReport() => exportView().PrintReport();
     }
 }

@@ -332,15 +332,30 @@ namespace Presentation.Views.Reports
             var dlg = new PrintDialog();
             if (dlg.ShowDialog() != true) return;
             // The saved report header's lines in its colour, then the grid as shown.
-            var printed = new StackPanel();
+            // The saved report header's lines in its colour, then every row of the report (not only those on screen)
+            // in the shown columns, over as many pages as they take.
             var header = new Controller.Printing.Services.PrintingService().reportHeaderLines(true, dlg.PrintableAreaWidth > dlg.PrintableAreaHeight, out int colour);
             var (r, g, b) = frmConfigPrintReportsViewModel.ColorCodes.colorParts(colour);
+            var printed = new System.Windows.Documents.FlowDocument { PageWidth = dlg.PrintableAreaWidth, PageHeight = dlg.PrintableAreaHeight, ColumnWidth = dlg.PrintableAreaWidth, FontSize = 10, PagePadding = new Thickness(30) };
             foreach (string line in header)
-                printed.Children.Add(new TextBlock { Text = line, HorizontalAlignment = HorizontalAlignment.Center, Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(r, g, b)) });
-            printed.Children.Add(new System.Windows.Shapes.Rectangle { Width = ReportDataGrid.ActualWidth, Height = ReportDataGrid.ActualHeight, Fill = new System.Windows.Media.VisualBrush(ReportDataGrid) });
-            printed.Measure(new Size(dlg.PrintableAreaWidth, dlg.PrintableAreaHeight));
-            printed.Arrange(new Rect(printed.DesiredSize));
-            dlg.PrintVisual(printed, reportTitle());
+                printed.Blocks.Add(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(line)) { TextAlignment = TextAlignment.Center, Margin = new Thickness(0), Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(r, g, b)) });
+            List<DataGridColumn> cols = shownColumns();
+            var table = new System.Windows.Documents.Table { CellSpacing = 0 };
+            var group = new System.Windows.Documents.TableRowGroup();
+            void addRow(IEnumerable<string> texts, bool bold)
+            {
+                var row = new System.Windows.Documents.TableRow();
+                foreach (string text in texts)
+                    row.Cells.Add(new System.Windows.Documents.TableCell(new System.Windows.Documents.Paragraph(new System.Windows.Documents.Run(text ?? "")) { Margin = new Thickness(2) }) { FontWeight = bold ? FontWeights.Bold : FontWeights.Normal });
+                group.Rows.Add(row);
+            }
+            addRow(cols.Select(c => Convert.ToString(c.Header)), true);
+            foreach (DataRowView row in ReportDataGrid.Items.OfType<DataRowView>()) addRow(cols.Select(c => cellText(row, c)), false);
+            string[] totals = _viewModel?.TotalRow(cols.Select(columnName).ToList());
+            if (totals != null) addRow(totals, true);
+            table.RowGroups.Add(group);
+            printed.Blocks.Add(table);
+            dlg.PrintDocument(((System.Windows.Documents.IDocumentPaginatorSource)printed).DocumentPaginator, reportTitle());
         }
 
         /// <summary>Writes the report as a PDF in the temp folder and opens the mail page with it attached.</summary>
