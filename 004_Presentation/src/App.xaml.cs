@@ -143,6 +143,7 @@ namespace Presentation
             this.ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown;
 
             CrossCutting.Configuration.ApiConfig.initialize();
+            GlobalVars.productReleaseVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
             // Wire up the cloud-sync delegates.
             Helpers.CloudSyncUIHelper.InitializeCloudSyncDelegates();

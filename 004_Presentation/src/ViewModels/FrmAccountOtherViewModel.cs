@@ -1419,7 +1419,7 @@ namespace Presentation.ViewModels
                 _validationPopupQueue.Enqueue(() => ShowTDSInfoForExpenseAcc());
             }
 
-            if (CompSettings.MaintainAccMastNotes)
+            if (CompSettings.EnableAccMastNotes)
             {
                 _validationPopupQueue.Enqueue(() => RequestShowNotes?.Invoke());
             }

@@ -345,14 +345,18 @@ namespace Presentation.ViewModels
             return new PrinterConfigDTO
             {
                 winDrvName = DefaultPrinterDriver,
-                pageLen = 0,
-                linesPerPage = 60,
-                linesPerPageLandscape = 60,
+                pageLen = int.TryParse(PageLength, out int vLen) ? vLen : 0,
+                linesPerPage = int.TryParse(LinePerPageNormal, out int vLines) ? vLines : 0,
+                linesPerPageLandscape = int.TryParse(LinePerPageLandscape, out int vLinesL) ? vLinesL : 0,
                 printType = CommonFnc.printTypeStr2Num(PrintingStyle),
                 topMargin = double.TryParse(PaperTopMargin, out double vTop) ? vTop : 0.0,
                 leftMargin = double.TryParse(PaperLeftMargin, out double vLeft) ? vLeft : 0.0,
                 multiplierNormal = spn,
                 multiplierLandscape = spl,
+                dosDrvName = DosEmulation,
+                alwaysCreateSpoolFile = AlwaysCreateSpoolFile?.ToUpper() == "Y",
+                filePath = FilePath,
+                fileNameBasis = CommonFnc.spoolFileStr2Num(FileNamePickedFrom),
             };
         }
         private void loadDataFromDTO(PrinterConfigDTO configDTO)

@@ -363,7 +363,7 @@ namespace Presentation.ViewModels
                 ImageFolder = Controller.Constants.CompSettings.AccImageDir;
                 SaveItemMasterImageGoogleDrive = Controller.Constants.CompSettings.SaveAccImageOnGoogleDrive;
                 
-                MaintainNotesItemMaster = Controller.Constants.CompSettings.MaintainAccMastNotes;
+                MaintainNotesItemMaster = Controller.Constants.CompSettings.EnableAccMastNotes;
                 MaxCharOneLineItem = Controller.Constants.CompSettings.MaxCharForAccMastNotes.ToString();
                 ShowItemNotesDataEntry = Controller.Constants.CompSettings.ShowAccNotesDuringDataEntry;
                 MaintainImageInventoryVouchers = Controller.Constants.CompSettings.MaintainAccVchImage;

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using Controller.DTOs;
+using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.ViewModels;
@@ -108,11 +111,13 @@ namespace Presentation.ViewModels
 
         private void initializeAuditItems()
         {
-            // Always starts with exactly five blank rows, each with every field null.
+            // The saved rows come first; blank rows make up at least five.
             AuditItems = new ObservableCollection<AuditItemViewModel>();
+            foreach (VchAuditConfigDTO row in new CompanyService().loadVchAuditConfig())
+                AuditItems.Add(new AuditItemViewModel { VoucherType = row.VoucherType, VoucherSeries = row.VoucherSeries, UsersWhoCanAudit = row.UsersWhoCanAudit });
 
             // Create 5 empty rows
-            for (int i = 0; i < 5; i++)
+            for (int i = AuditItems.Count; i < 5; i++)
             {
                 AuditItems.Add(new AuditItemViewModel
                 {
@@ -130,9 +135,12 @@ namespace Presentation.ViewModels
         {
             try
             {
-                
-                // The success message is shown without anything being stored.
-                MessageBox.Show("Voucher Audit Configuration Saved Successfully", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+                string error = "";
+                // The rows naming a voucher type are kept; voucher audit is on while any is.
+                if (new CompanyService().saveVchAuditConfig(AuditItems.Select(a => new VchAuditConfigDTO { VoucherType = a.VoucherType, VoucherSeries = a.VoucherSeries, UsersWhoCanAudit = a.UsersWhoCanAudit }), ref error))
+                    MessageBox.Show("Voucher Audit Configuration Saved Successfully", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+                else
+                    MessageBox.Show("Voucher Audit Configuration not saved: " + error, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             catch (Exception ex)
             {

@@ -20,7 +20,8 @@ namespace Controller.Constants
         /// named as the CompSettings field (e.g. &lt;QtyDecimal&gt;2&lt;/QtyDecimal&gt;). Booleans
         /// accept true/false, 1/0 and Y/N; dates are yyyy-MM-dd (or any invariant form); numbers
         /// use the invariant culture. Elements that match no field are skipped; a value that
-        /// cannot be converted throws, so a corrupt cache is noticed.
+        /// cannot be converted throws, so a corrupt cache is noticed. BegDate is the start of the
+        /// open year (CurFY).
         /// </summary>
         public static void loadConfiguration(string xml)
         {
@@ -31,6 +32,9 @@ namespace Controller.Constants
                 if (f == null || f.IsLiteral || f.IsInitOnly) continue;
                 f.SetValue(null, convert(e.Value, f.FieldType));
             }
+            // The open year begins on its CurFY; tax rates show with 2 decimals unless others are kept.
+            BegDate = CurFY;
+            if (TaxRateDecimal == 0) TaxRateDecimal = 2;
             refreshImageFolderExistCache();
         }
 

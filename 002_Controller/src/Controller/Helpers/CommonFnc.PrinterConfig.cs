@@ -15,6 +15,9 @@ namespace Controller.Helpers
         /// <summary>Text of a stored spool file name basis (1 "Document Name" .. 4 "Sequential"); "" for an unknown one.</summary>
         public static string spoolFileInt2Str(int basis) => basis >= 1 && basis <= spoolFileNames.Length ? spoolFileNames[basis - 1] : "";
 
+        /// <summary>Stored number of a spool file name basis ("Document Name" 1 .. "Sequential" 4; case ignored); 0 for an unknown one.</summary>
+        public static int spoolFileStr2Num(string basis) => name2Num(spoolFileNames, basis);
+
         private static int name2Num(string[] names, string name)
         {
             for (int i = 0; i < names.Length; i++)

@@ -66,6 +66,11 @@ namespace Controller.Interfaces
         /// </summary>
         string loadCompSettings();
         bool saveCompSettings(string compSettings, ref string result);
+        /// <summary>
+        /// The Voucher Audit Configuration page's rows, as one string ("" when none are saved).
+        /// </summary>
+        string loadVchAuditConfig();
+        bool saveVchAuditConfig(string json, ref string result);
         bool getPOSBillingFlag();
         bool setPOSBillingFlag(bool isPosBilling, ref string message);
         bool getShowSPFromPPAtVchSaving();

@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Controller.Constants;
+using Controller.DTOs;
+using Controller.Interfaces;
+using Controller.Registry;
+using Newtonsoft.Json;
 
 namespace Controller.Services
 {
@@ -16,12 +22,35 @@ namespace Controller.Services
         /// <summary>
         /// Reads the company settings stored in the company database into CompSettings (nothing
         /// changes when none are stored). They are always read from the database, whatever the flag.
+        /// The values kept apart follow: CompanyConfig's cloud-sync switch, voucher audit (on while
+        /// its page keeps a row) and the account freeze.
         /// </summary>
         public void loadCompSettings(bool fromDatabase = true)
         {
             string xml = Repo.loadCompSettings();
             if (!string.IsNullOrWhiteSpace(xml))
                 CompSettings.loadConfiguration(xml);
+            CompanyConfig.enableCloudSync = CompSettings.EnableCloudSync;
+            CompSettings.EnableVchAudit = loadVchAuditConfig().Count > 0;
+            if (ServiceRegistry.IsRegistered<IFreezingRepository>()) FreezingService.ReloadFreezeConfig();
+        }
+
+        /// <summary>The rows saved on the Voucher Audit Configuration page (none when nothing is saved).</summary>
+        public List<VchAuditConfigDTO> loadVchAuditConfig()
+        {
+            string json = Repo.loadVchAuditConfig();
+            return (string.IsNullOrWhiteSpace(json) ? null : JsonConvert.DeserializeObject<List<VchAuditConfigDTO>>(json)) ?? new List<VchAuditConfigDTO>();
+        }
+
+        /// <summary>
+        /// Keeps the page's rows that name a voucher type; voucher audit is on while any is kept.
+        /// </summary>
+        public bool saveVchAuditConfig(IEnumerable<VchAuditConfigDTO> rows, ref string result)
+        {
+            var kept = (rows ?? new List<VchAuditConfigDTO>()).Where(r => r != null && !string.IsNullOrWhiteSpace(r.VoucherType)).ToList();
+            if (!Repo.saveVchAuditConfig(JsonConvert.SerializeObject(kept), ref result)) return false;
+            CompSettings.EnableVchAudit = kept.Count > 0;
+            return true;
         }
 
         /// <summary>

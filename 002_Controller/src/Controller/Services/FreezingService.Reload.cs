@@ -8,7 +8,8 @@ namespace Controller.Services
     {
         /// <summary>
         /// Rereads the company's freeze configuration into the static fields the freeze checks read
-        /// (CompSettings.FREEZE_INFO / FreezConfig and FREEZE_STATUS, the account-balance freeze flag).
+        /// (CompSettings.FREEZE_INFO / FreezConfig, and DataFreezed4Account / FREEZE_STATUS, the
+        /// account-balance freeze flag); the account freeze rows are read again on their next use.
         /// </summary>
         public static void ReloadFreezeConfig()
         {
@@ -16,7 +17,8 @@ namespace Controller.Services
             var config = repo.LoadFreezeConfig();
             CompSettings.FREEZE_INFO = config;
             CompSettings.FreezConfig = config;
-            CompSettings.FREEZE_STATUS = repo.LoadDataFreezed4Account();
+            CompSettings.DataFreezed4Account = CompSettings.FREEZE_STATUS = repo.LoadDataFreezed4Account();
+            CompSettings.FREEZE_INFO_COLL = null;
         }
     }
 }

@@ -34,6 +34,8 @@ namespace Infrastructure.Repositories.EF
         public const short RECTYPE_BDEP_CONFIG = 115;
         public const short RECTYPE_COMP_FLAGS = 116;
         public const short RECTYPE_COMP_OPTIONS = 117;
+        /// <summary>The Voucher Audit Configuration page's rows (Code 0, JSON).</summary>
+        public const short RECTYPE_VCH_AUDIT_CONFIG = 273;
 
         /// <summary>Codes of the RECTYPE_COMP_FLAGS rows.</summary>
         public const int FLAG_POS_BILLING = 1;
@@ -694,6 +696,23 @@ namespace Infrastructure.Repositories.EF
                 return true;
             }
             catch (Exception ex) when (ex is System.Xml.XmlException || ex is ArgumentNullException || ex is InvalidOperationException || ex is System.Data.Entity.Infrastructure.DbUpdateException)
+            {
+                result = ex.Message;
+                return false;
+            }
+        }
+
+        public string loadVchAuditConfig() => getConfigValue(db, RECTYPE_VCH_AUDIT_CONFIG, 0) ?? "";
+
+        public bool saveVchAuditConfig(string json, ref string result)
+        {
+            try
+            {
+                setConfigValue(db, RECTYPE_VCH_AUDIT_CONFIG, 0, json ?? "");
+                result = "";
+                return true;
+            }
+            catch (Exception ex) when (ex is InvalidOperationException || ex is System.Data.Entity.Infrastructure.DbUpdateException)
             {
                 result = ex.Message;
                 return false;

@@ -126,7 +126,7 @@ namespace Infrastructure.Repositories.EF
             setElements(ctx, RECTYPE_COMP_SETTINGS, "CompSettings", new Dictionary<string, object>
             {
                 { "BegFY", begFy }, { "CurFY", curFy }, { "SalesTaxType", gst ? 1 : 0 }, { "SalesTaxReports", vatGstReports },
-                { "ApplicableGST", gst }, { "ApplicableGSTIndia", gst && country == 1 },
+                { "ApplicableGST", gst }, { "ApplicableGSTIndia", gst && country == 1 }, { "ApplicableVATUAE", gst && country == 13 },
                 { "TypeOfDealer", string.Equals((string)vatGst.Element("TypeOfDealer"), "Composition", StringComparison.OrdinalIgnoreCase) ? 1 : 0 }
             });
             setElements(ctx, RECTYPE_COMPANY_CONFIG, "CompanyConfig", new Dictionary<string, object>

@@ -269,12 +269,18 @@ public partial class MasterServiceRepository
         => long.TryParse(setting(HeadOfficeSyncConfigRepository.RECTYPE_BRANCH_VCH_SERIES_GRP, (int)branchCode), out long g) ? g : 0;
 
     /// <summary>
-    /// The series group's configuration: VchSeriesCodeCol = the codes of its series; groupName its name.
+    /// The series group's configuration as the series-group screen saved it (Config
+    /// VchSeriesConfigRepository.RECTYPE_VCH_SERIES_GRP_CONFIG, Code = the group): its ticked series and
+    /// GST accounts; unsaved, the series under the group. groupName is left as given (the screen
+    /// passes its error text there).
     /// </summary>
     public VchSeriesGrpConfigDTO loadVchSeriesGrpConfig(int groupCode, ref string groupName)
     {
-        var grp = byCode(groupCode);
-        if (grp != null) groupName = grp.Name;
-        return new VchSeriesGrpConfigDTO { VchSeriesCodeCol = getVchSeriesCodesInGroup(groupCode).Cast<object>().ToList() };
+        string json = setting(VchSeriesConfigRepository.RECTYPE_VCH_SERIES_GRP_CONFIG, groupCode);
+        var cfg = (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<VchSeriesGrpConfigDTO>(json)) ?? new VchSeriesGrpConfigDTO();
+        cfg.TmpVchSerGrpCode = groupCode;
+        cfg.VchSeriesCodeCol = cfg.VchSeriesCodeCol ?? getVchSeriesCodesInGroup(groupCode).Cast<object>().ToList();
+        cfg.VatAccCol = cfg.VatAccCol ?? new List<object>();
+        return cfg;
     }
 }
