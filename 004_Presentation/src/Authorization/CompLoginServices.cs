@@ -117,9 +117,8 @@ namespace Presentation.Authorization
                 companyService.loadCompSettings(true);
             }
 
-            // Reload freeze config after CompSettings are loaded from cache
+            // Reload freeze config after CompSettings are loaded (from cache or database)
             // so the static fields used by isEntryFrozen() are immediately correct.
-            if (loadedSuccessfully)
             {
                 try
                 {

@@ -6,8 +6,6 @@ using System.Reflection;
 using System.Xml.Linq;
 using Controller.Constants;
 using Controller.DTOs;
-using Controller.Interfaces;
-using Controller.Registry;
 using Newtonsoft.Json;
 
 namespace Controller.Services
@@ -22,17 +20,19 @@ namespace Controller.Services
         /// <summary>
         /// Reads the company settings stored in the company database into CompSettings (nothing
         /// changes when none are stored). They are always read from the database, whatever the flag.
-        /// The values kept apart follow: CompanyConfig's cloud-sync switch, voucher audit (on while
-        /// its page keeps a row) and the account freeze.
+        /// The values kept apart follow: CompanyConfig's cloud-sync switch and voucher audit (on while
+        /// its page keeps a row); the account freeze stays as FreezingService.ReloadFreezeConfig read it
+        /// from the freeze rows.
         /// </summary>
         public void loadCompSettings(bool fromDatabase = true)
         {
             string xml = Repo.loadCompSettings();
+            bool accountFreeze = CompSettings.DataFreezed4Account;
             if (!string.IsNullOrWhiteSpace(xml))
                 CompSettings.loadConfiguration(xml);
+            CompSettings.DataFreezed4Account = accountFreeze;
             CompanyConfig.enableCloudSync = CompSettings.EnableCloudSync;
             CompSettings.EnableVchAudit = loadVchAuditConfig().Count > 0;
-            if (ServiceRegistry.IsRegistered<IFreezingRepository>()) FreezingService.ReloadFreezeConfig();
         }
 
         /// <summary>The rows saved on the Voucher Audit Configuration page (none when nothing is saved).</summary>
