@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Controller.Constants;
 using Controller.DTOs;
-using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Printing.Services;
 using Controller.Services;
@@ -141,22 +140,6 @@ namespace Tests.Services
             typeof(HardwareConfigurationViewModel).GetMethod("loadDataFromDTO", priv).Invoke(shown, new object[] { new PrintingService().getHardwareConfig() });
             foreach (PropertyInfo p in typeof(HardwareConfigurationViewModel).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite))
                 Assert.Equal(p.Name + "=" + p.GetValue(typed), p.Name + "=" + p.GetValue(shown));
-        }
-
-        [Fact]
-        public void PartyItemMode_IsKeptWhereThePIRScreenSavesIt()
-        {
-            db.master(11, MasterConstants.ACC_MAST, "Ravi Traders", 116);
-            db.master(21, MasterConstants.ITEM_MAST, "Soap", 0);
-            register<IMasterServiceRepository>(new MasterServiceRepository(db));
-            CompSettings.PIRMode = 0;
-
-            // As frmPIRConfigViewModel.saveRec saves a party-item (4) structure for one item.
-            new OtherServices().savePIR(4, 11, 0, new List<PIRData> { new PIRData { MasterCode = 21, Price = 12 } }, 9, 21, null, 1, new DateTime(2025, 4, 1), 0);
-            CompSettings.PIRMode = 0;
-            company.loadCompSettings();
-            Assert.Equal(4, CompSettings.PIRMode);
-            CompSettings.PIRMode = 0;
         }
     }
 }

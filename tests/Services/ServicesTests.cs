@@ -209,7 +209,8 @@ namespace Tests.Services
             string stored = null;
             var repo = new RepoDouble<ICompanyRepository>()
                 .On("saveCompSettings", a => { stored = (string)a[0]; return true; })
-                .On("loadCompSettings", a => stored);
+                .On("loadCompSettings", a => stored)
+                .On("loadVchAuditConfig", a => "");
             var service = new CompanyService(repo.Instance);
             int qty = CompSettings.QtyDecimal; bool alt = CompSettings.AlternateUnit; string addr = CompSettings.Address1;
             try

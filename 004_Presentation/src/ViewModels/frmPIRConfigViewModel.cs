@@ -1417,6 +1417,14 @@ namespace Presentation.ViewModels
                     itemScope = 3;
 
                 _otherServices.savePIR(m_Rectype, m_MasterCode, itemGroupCode, pirRows, VchType, itemCode, itemCodes, itemScope, new Nullable<DateTime>(wefDate), branchCode);
+                // The mode saved in is the company's saved mode (kept with its settings), selected
+                // when the screen opens again.
+                if (CompSettings.PIRMode != m_Rectype)
+                {
+                    CompSettings.PIRMode = m_Rectype;
+                    string settingsErr = "";
+                    if (!new CompanyService().saveCompSettings(ref settingsErr)) PopupService.Instance.ShowError("Error", settingsErr);
+                }
                 // When ExportGridData is set the form stays on the grid after saving, so the
                 // export can read the rows still shown.
                 if (!ExportGridData)

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Controller.Constants;
 using Controller.DTOs;
-using Controller.Services;
 
 namespace Controller.Helpers
 {
@@ -29,8 +27,7 @@ namespace Controller.Helpers
         /// <summary>
         /// Saves the PIR rows of a party (or party group). saveMode is the item scope (1 one item,
         /// 2 item group, 3 all items, 4 selected items); for one item its code stands in for an
-        /// empty item list. The PIR type saved in becomes the company's saved mode (CompSettings.PIRMode,
-        /// kept with the settings), which the screen selects when it opens again.
+        /// empty item list.
         /// </summary>
         public void savePIR(int pirType, long code, long grpCode, List<PIRData> pirData, int vchType, long itemCode,
             List<long> itemCodes, int saveMode, DateTime? date, long branchCode)
@@ -38,10 +35,6 @@ namespace Controller.Helpers
             if ((itemCodes == null || itemCodes.Count == 0) && itemCode > 0)
                 itemCodes = new List<long> { itemCode };
             masterRepository().savePIR(pirType, code, grpCode, pirData, vchType, branchCode, itemCodes, saveMode, date);
-            if (CompSettings.PIRMode == pirType) return;
-            CompSettings.PIRMode = pirType;
-            string err = "";
-            if (!new CompanyService().saveCompSettings(ref err)) throw new InvalidOperationException(err);
         }
 
         /// <summary>Saves one item's PIR row of a party for a voucher type as on date.</summary>
