@@ -3,8 +3,8 @@
 // the import screens call. It keeps no accounting data and does not know the engine's export format beyond what the
 // program itself reads: a file is valid when it is a readable XML file; the financial year, closing date and counts
 // are not read here (the screen then counts the file's summary itself); no configuration is checked or fixed; the
-// import records the file and the choices it is given in DataImports.txt in the engine folder and answers that it
-// was taken ("1").
+// import itself is the engine's work: it answers that it is not available ("0", a tab, the reason), which the screen
+// shows as a failure.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -44,14 +44,9 @@ namespace BusyEngine.BM2L
         public string CheckImportConfigEx(object fileName, object vchSelStr, object addVch) { return "0"; }
         public string FixImportConfigEx(object gate, object fileName, object vchSelStr) { return "1"; }
 
-        /// <summary>Records the import asked for and answers "1" (taken).</summary>
+        /// <summary>The import is the engine's work: "0", a tab and the reason (nothing is imported).</summary>
         public string ImportXMLDataEx(object fileName, object vchSelStr, object mastSelStr, object addVch, object modifyVch, object vchConfigOpts,
             object updateOpBals, object updateOpBalsExisting, object updateOther, object pureTransaction, object callback)
-        {
-            Directory.CreateDirectory(EngineStore.Folder);
-            File.AppendAllText(Path.Combine(EngineStore.Folder, "DataImports.txt"), string.Join("|", DateTime.Now.ToString("s"), fileName,
-                vchSelStr, mastSelStr, addVch, modifyVch, vchConfigOpts, updateOpBals, updateOpBalsExisting, updateOther, pureTransaction) + Environment.NewLine);
-            return "1";
-        }
+            => "0\tImporting another company's data file is the accounting engine's work, which is not available here.";
     }
 }

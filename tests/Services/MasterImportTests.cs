@@ -105,4 +105,37 @@ namespace Tests.Services
             Assert.Equal((1, 1), (abort.ProcessedCount, abort.ErrorCount));
         }
     }
+
+    /// <summary>Voucher import (FrmImportInvVch): the screen's defaults stand for blank columns, saved through InvoiceService.</summary>
+    [Collection("ContextFactory")]
+    public class ImportVchDefaultsTests : Tests.Vouchers.VoucherTestData
+    {
+        [Fact]
+        public void ASalesSheetTakesTheScreensAccountWarehouseAndAmounts()
+        {
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            Tests.Vouchers.TestMasters.master(db, 11, 2, "Ravi Traders", 116);
+            Tests.Vouchers.TestMasters.master(db, 12, 2, "Sales");
+            Tests.Vouchers.TestMasters.master(db, 20, 6, "Pen");
+            Tests.Vouchers.TestMasters.master(db, 21, 6, "Ink");
+            Tests.Vouchers.TestMasters.master(db, 30, 11, "Main Store");
+            string path = MasterImportTests.writeSheet(new[] { "No", "Item", "Qty", "Price" }, new[] { "S-1", "Pen", "2", "10" }, new[] { "S-2", "Ink", "3", "20" }, new[] { "S-3", "Pen", "two", "10" });
+            var ctx = new global::Controller.DTOs.ImportVchContextDTO
+            {
+                FilePath = path, SheetNo = 1, StartRow = 2, VchType = 9, AddVouchers = true, SilentImport = true, DefaultDate = new System.DateTime(2025, 6, 10),
+                DefaultPartyName = "Ravi Traders", DefaultSPAccName = "Sales", DefaultMCName = "Main Store", AutoCalcItemAmount = true,
+                HeaderFields = { new global::Controller.DTOs.FormatFieldMapping { FieldName = "VCH_NO", ExcelColLetter = "A" } },
+                BodyFields = { new global::Controller.DTOs.FormatFieldMapping { FieldName = "ITEM_NAME", ExcelColLetter = "B" },
+                               new global::Controller.DTOs.FormatFieldMapping { FieldName = "QTY", ExcelColLetter = "C" },
+                               new global::Controller.DTOs.FormatFieldMapping { FieldName = "PRICE", ExcelColLetter = "D" } },
+            };
+            var result = new ImportVchEngine(null, null, null, null).Run(ctx);
+            Assert.Equal((3, 2, 1), (result.RowsRead, result.ImportedCount, result.ErrorCount));
+
+            var saved = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(db.Tran1Set, t => new InvoiceService().getInvoiceByCode(t.VchCode, 9)));
+            Assert.Equal(new[] { "S-1 Sales Main Store 20", "S-2 Sales Main Store 60" },
+                saved.ConvertAll(v => v.VchNo + " " + v.MasterName2 + " " + v.ConMCName + " " + v.ItemEntries[0].Amt).ToArray());
+        }
+    }
 }

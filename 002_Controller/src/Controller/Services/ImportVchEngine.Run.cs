@@ -95,6 +95,8 @@ namespace Controller.Services
                     result.ProcessedCount++;
                     _onStatus?.Invoke("Importing voucher " + result.ProcessedCount + " of " + groups.Count);
                     var dto = new InvoiceDTO { VchType = ctx.VchType, VchSeriesName = ctx.VchSeriesName, Date = ctx.DefaultDate, PartyName = ctx.DefaultPartyName };
+                    // The screen's defaults stand for a blank column: the sale/purchase account, warehouse and type.
+                    if (inv) { dto.MasterName2 = ctx.DefaultSPAccName; dto.ConMCName = ctx.DefaultMCName; dto.STPTName = ctx.DefaultSaleOrPurcTypeName; }
                     try
                     {
                         foreach (var f in ctx.HeaderFields) set(dto, f.FieldName, cell(rows[0], col(f)), HeaderAliases);
@@ -104,9 +106,10 @@ namespace Controller.Services
                             {
                                 if (inv)
                                 {
-                                    var it = new ItemDetail();
+                                    var it = new ItemDetail { UnitName = ctx.DefaultUnitName };
                                     foreach (var f in ctx.BodyFields) set(it, f.FieldName, cell(r, col(f)), ItemAliases);
                                     if (ctx.SkipItemsWithZeroQty && it.Qty == 0) continue;
+                                    if (ctx.AutoCalcItemAmount && it.Amt == 0) it.Amt = it.Qty * it.Price;
                                     dto.ItemDets.Add(it);
                                 }
                                 else
