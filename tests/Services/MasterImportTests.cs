@@ -138,4 +138,39 @@ namespace Tests.Services
                 saved.ConvertAll(v => v.VchNo + " " + v.MasterName2 + " " + v.ConMCName + " " + v.ItemEntries[0].Amt).ToArray());
         }
     }
+
+    /// <summary>Opening serials and batches, as the opening imports keep them in the item (ItemService), offered on a sale.</summary>
+    [Collection("ContextFactory")]
+    public class OpeningSerialsTests : Tests.Vouchers.VoucherTestData
+    {
+        [Fact]
+        public void AnItemsOpeningSerialsAndBatchAreOfferedOnASale_AndASerialIsNotSoldTwice()
+        {
+            register<IInvoiceRepository>(new InvoiceRepository(db));
+            var masters = new MasterServiceRepository(db);
+            register<IMasterServiceRepository>(masters);
+            var items = new ItemRepository(db);
+            register<IItemRepository>(items);
+            Tests.Vouchers.TestMasters.master(db, 11, 2, "Ravi Traders", 116);
+            Tests.Vouchers.TestMasters.master(db, 30, 11, "Main Store");
+            var opening = new global::Controller.DTOs.OPMCStockDetail { MCName = "Main Store", OPStockMainUnit = 3,
+                ItemSerialNoEntries = new List<global::Controller.DTOs.ItemSerialNoDetail> { new global::Controller.DTOs.ItemSerialNoDetail { SerialNo = "SN-1" }, new global::Controller.DTOs.ItemSerialNoDetail { SerialNo = "SN-2" } },
+                PendingBatches = new List<global::Controller.DTOs.BatchReference> { new global::Controller.DTOs.BatchReference { BatchNo = "B-1", Qty = 1 } } };
+            string err = null;
+            Assert.True(new ItemService().createItem(new global::Controller.DTOs.ItemDTO { Name = "Phone", OPStockDetails = new List<global::Controller.DTOs.OPMCStockDetail> { opening } }, ref err), err);
+            int item = new ItemService().getItemByName("Phone").Code;
+            var day = new System.DateTime(2025, 6, 10);
+
+            Assert.Equal(new[] { "SN-1", "SN-2" }, masters.getPendingItemSerialNumbers(item, 30, 0, day).ConvertAll(s => s.SerialNo).ToArray());
+            Assert.Equal("B-1", Assert.Single(items.GetItemBatchesPendingRefs(item, 30, 0, 9, day, day)).BatchNo);
+
+            var sale = new global::Controller.DTOs.InvoiceDTO { VchType = 9, VchNo = "S-1", Date = day, MasterName1 = "Ravi Traders", ConMCName = "Main Store" };
+            sale.ItemEntries.Add(new global::Controller.DTOs.ItemDetail { ItemName = "Phone", Qty = 1, Price = 100, Amt = 100,
+                ItemSerialNoDet = new List<global::Controller.DTOs.ItemSerialNoDataDTO> { new global::Controller.DTOs.ItemSerialNoDataDTO { SerialNo = "SN-1" } } });
+            save(sale);
+            var again = new List<global::Controller.DTOs.ItemSerialNoDetail> { new global::Controller.DTOs.ItemSerialNoDetail { SerialNo = "SN-1" } };
+            Assert.True(masters.isItemSerialNumberExists(item, 0, again, 30, false, true, false, out err));
+            Assert.Contains("SN-1", err);
+        }
+    }
 }

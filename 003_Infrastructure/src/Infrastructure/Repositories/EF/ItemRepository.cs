@@ -69,6 +69,40 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
+        /// The item's opening serials and batches (the ItemSerialNoEntries and PendingBatches of its record's opening
+        /// stock per material centre) kept as ItemSerialNo rows of voucher code 0 dated the books' start, as an
+        /// account's opening bills are its opening references, so the vouchers' pickers and checks find them;
+        /// rewritten with the item.
+        /// </summary>
+        private void writeOpeningSerials(int code, string xmlData)
+        {
+            foreach (var r in oDbcontext.ItemSerialNoSet.Where(r => r.ItemCode == code && r.VoucherCode == 0).ToList()) oDbcontext.ItemSerialNoSet.Remove(r);
+            string json = XElement.Parse(xmlData).Element("Dto")?.Value;
+            var details = (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<ItemDTO>(json))?.OPStockDetails ?? new List<OPMCStockDetail>();
+            for (int i = 0; i < details.Count; i++)
+            {
+                var d = details[i];
+                int mc = d.tmpMCCode > 0 ? (int)d.tmpMCCode : ShortMasterStore.FindByName(oDbcontext, Controller.Constants.MasterConstants.MC_MAST, d.MCName)?.Code ?? 0;
+                ItemSerialNoEntity row(short type, string no) => new ItemSerialNoEntity { RecordType = type, SerialNo = no.Trim(), Date = Controller.Constants.CompSettings.BooksStart, ItemCode = code, MaterialCentreCode = mc, ItemSrNo = (short)(i + 1) };
+                foreach (var s in (d.ItemSerialNoEntries ?? new List<ItemSerialNoDetail>()).Where(s => !string.IsNullOrWhiteSpace(s?.SerialNo)))
+                {
+                    var r = row(RECORD_SERIAL, s.SerialNo);
+                    r.Quantity = s.MainQty == 0 ? 1 : Math.Abs(s.MainQty); r.AltQuantity = Math.Abs(s.AltQty); r.Mrp = s.MRP; r.Price = s.MainUnitPrice; r.Remarks = s.Remark;
+                    oDbcontext.ItemSerialNoSet.Add(r);
+                }
+                foreach (var b in (d.PendingBatches ?? new List<BatchReference>()).Where(b => !string.IsNullOrWhiteSpace(b?.BatchNo)))
+                {
+                    var r = row(RECORD_BATCH, b.BatchNo);
+                    r.BatchNo = r.SerialNo; r.Quantity = Math.Abs(b.Qty); r.AltQuantity = Math.Abs(b.QtyAltUnit); r.Mrp = b.ItemMRP; r.Price = b.MainUnitPrice; r.Narration1 = b.BatchNarration;
+                    r.MfgDate = b.MfgDate == DateTime.MinValue ? null : b.MfgDate.ToString("yyyy-MM-dd");
+                    r.ExpiryDate = b.ExpiryDate == DateTime.MinValue ? null : b.ExpiryDate.ToString("yyyy-MM-dd");
+                    oDbcontext.ItemSerialNoSet.Add(r);
+                }
+            }
+            oDbcontext.SaveChanges();
+        }
+
+        /// <summary>
         /// The item group named in the record's ParentGroup element becomes the item's parent group (the
         /// listing's group column; a group with items cannot be deleted); a record naming none leaves it.
         /// </summary>
@@ -93,6 +127,7 @@ namespace Infrastructure.Repositories.EF
             });
             if (item == null) return false;
             saveXml(item.Code, xmlData);
+            writeOpeningSerials(item.Code, xmlData);
             return true;
         }
 
@@ -122,6 +157,7 @@ namespace Infrastructure.Repositories.EF
             item.ModifiedOn = DateTime.Now;
             new MasterServiceRepository(oDbcontext).setApprovalOnSave(item);
             saveXml(item.Code, xmlData);
+            writeOpeningSerials(item.Code, xmlData);
             return true;
         }
 
@@ -222,7 +258,7 @@ namespace Infrastructure.Repositories.EF
         /// </summary>
         public List<BatchReference> GetItemBatchesPendingRefs(long vchNo, long plBkgNo, long irBkgNo, int vchType, DateTime fromDate, DateTime toDate, bool onlyLR = false, bool onlyPL = false)
         {
-            var rows = oDbcontext.ItemSerialNoSet.Where(r => r.RecordType == RECORD_BATCH && r.ItemCode == vchNo && r.MaterialCentreCode == plBkgNo && r.VoucherCode != irBkgNo).ToList();
+            var rows = oDbcontext.ItemSerialNoSet.Where(r => r.RecordType == RECORD_BATCH && r.ItemCode == vchNo && r.MaterialCentreCode == plBkgNo && (irBkgNo == 0 || r.VoucherCode != irBkgNo)).ToList();
             if (fromDate != DateTime.MinValue) rows = rows.Where(r => r.Date.Date <= fromDate.Date).ToList();
             var result = new List<BatchReference>();
             foreach (var g in rows.GroupBy(r => (r.BatchNo ?? "").Trim(), StringComparer.OrdinalIgnoreCase))
@@ -244,7 +280,7 @@ namespace Infrastructure.Repositories.EF
         public int CheckIfBatchExist(long itemCode, List<string> batchNo, long irNo)
         {
             var existing = new HashSet<string>(oDbcontext.ItemSerialNoSet
-                .Where(r => r.RecordType == RECORD_BATCH && r.ItemCode == itemCode && r.VoucherCode != irNo)
+                .Where(r => r.RecordType == RECORD_BATCH && r.ItemCode == itemCode && (irNo == 0 || r.VoucherCode != irNo))
                 .Select(r => r.BatchNo).ToList().Where(b => b != null).Select(b => b.Trim()), StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < batchNo.Count; i++)
                 if (batchNo[i] != null && existing.Contains(batchNo[i].Trim())) return i + 1;

@@ -287,6 +287,7 @@ public partial class MasterServiceRepository
         foreach (var f in oDbcontext.MastFootPrintSet.Where(f => f.MasterCode == mastCode).ToList()) oDbcontext.MastFootPrintSet.Remove(f);
         foreach (var f in oDbcontext.Folio1Set.Where(f => f.Number == mastCode).ToList()) oDbcontext.Folio1Set.Remove(f);
         foreach (var t in oDbcontext.Tran3Set.Where(t => t.MasterCode1 == mastCode && t.VchCode == 0).ToList()) oDbcontext.Tran3Set.Remove(t);
+        foreach (var s in oDbcontext.ItemSerialNoSet.Where(s => s.ItemCode == mastCode && s.VoucherCode == 0).ToList()) oDbcontext.ItemSerialNoSet.Remove(s);
         var kept = new short[] { AccountRepository.RECTYPE_ACCOUNT_DTO, ItemRepository.RECTYPE_ITEM_XML, GroupRepository.RECTYPE_GROUP_DTO, BSMastRepository.RECTYPE_BS_DTO };
         foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == mastCode && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
         oDbcontext.Master1Set.Remove(m);

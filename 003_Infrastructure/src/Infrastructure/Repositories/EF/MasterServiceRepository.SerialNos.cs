@@ -151,7 +151,7 @@ public partial class MasterServiceRepository
     public List<ItemSerialNoDetail> getPendingItemSerialNumbers(int itemCode, int mcCode, int vchCode, DateTime date)
     {
         var rows = serialRows(itemCode, ItemRepository.RECORD_SERIAL)
-            .Where(r => r.VoucherCode != vchCode && r.Date.Date <= date.Date && (mcCode <= 0 || r.MaterialCentreCode == mcCode));
+            .Where(r => (vchCode == 0 || r.VoucherCode != vchCode) && r.Date.Date <= date.Date && (mcCode <= 0 || r.MaterialCentreCode == mcCode));
         var result = new List<ItemSerialNoDetail>();
         foreach (var g in rows.GroupBy(r => (key(r.SerialNo), r.MaterialCentreCode)))
         {
@@ -175,7 +175,7 @@ public partial class MasterServiceRepository
     {
         errorMsg = "";
         var rows = serialRows(itemCode, isBatch ? ItemRepository.RECORD_BATCH : ItemRepository.RECORD_SERIAL)
-            .Where(r => r.VoucherCode != vchCode && (mcCode <= 0 || r.MaterialCentreCode == mcCode)).ToList();
+            .Where(r => (vchCode == 0 || r.VoucherCode != vchCode) && (mcCode <= 0 || r.MaterialCentreCode == mcCode)).ToList();
         foreach (var s in serialNos ?? new List<ItemSerialNoDetail>())
         {
             if (string.IsNullOrWhiteSpace(s?.SerialNo)) continue;
