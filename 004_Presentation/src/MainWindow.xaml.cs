@@ -22,6 +22,7 @@ namespace Presentation
         private static LicenseContext licenseContext;
         private static DispatcherTimer heartbeatTimer;
         private static readonly TimeSpan HeartbeatInterval = TimeSpan.FromHours(1);
+        private static readonly TimeSpan LockRetryInterval = TimeSpan.FromSeconds(1);
 
         /// <summary>True when the activation page was opened from inside the program rather than at start.</summary>
         public static bool ActivationOpenedInApp { get; set; }
@@ -185,20 +186,18 @@ namespace Presentation
             {
                 try
                 {
+                    if (LicenceLock.Pending)
+                    {
+                        lockForRefusedLicence();
+                        return;
+                    }
                     var result = await new LicenseValidationService(ctx, new LicenseApiClient(), appPath, store).ManualRevalidateAsync();
                     if (result == ManualRevalidateResult.Success && ctx.Cache != null)
                         PublishLicenseToGlobalVars(ctx.Cache, demoMode: false);
                     else if (result == ManualRevalidateResult.ServerRefused || result == ManualRevalidateResult.InvalidLicenseFile)
                     {
                         ClearLicenseGlobalsToDemo();
-                        // As at a start without a licence: the open company is closed and its user logged out before
-                        // the activation page shows; a log-out refused (an operation still running) is retried at the next check.
-                        if (RequiresActivation() && logOutOfOpenCompany())
-                        {
-                            heartbeatTimer?.Stop();
-                            ActivationOpenedInApp = false;
-                            ShowActivationPage(new frmActivate());
-                        }
+                        if (RequiresActivation()) lockForRefusedLicence();
                     }
                 }
                 catch { }
@@ -207,11 +206,26 @@ namespace Presentation
         }
 
         /// <summary>
+        /// As at a start without a licence: the open company is closed and its user logged out (its vouchers on hold
+        /// kept, without asking) before the activation page shows. While an operation still runs, the log-out is
+        /// tried again each second until it has ended.
+        /// </summary>
+        private static void lockForRefusedLicence()
+        {
+            heartbeatTimer.Interval = LockRetryInterval;
+            if (!LicenceLock.closeCompany(logOutOfOpenCompany)) return;
+            heartbeatTimer.Stop();
+            heartbeatTimer.Interval = HeartbeatInterval;
+            ActivationOpenedInApp = false;
+            ShowActivationPage(new frmActivate());
+        }
+
+        /// <summary>
         /// Closes the open company and logs its user out through the top bar's log-out (which ends in
         /// MainWindowViewModel.logout); true when no company is open or the log-out ran.
         /// </summary>
-        private static bool logOutOfOpenCompany()
-            => string.IsNullOrEmpty(GlobalVars.compCode) || current?.viewModel.topBarViewModel?.logOut() != false;
+        private static bool logOutOfOpenCompany(bool licenceRefused = false)
+            => string.IsNullOrEmpty(GlobalVars.compCode) || current?.viewModel.topBarViewModel?.logOut(licenceRefused) != false;
 
         #endregion
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Controller.Authorization.AuthServices;
 using Controller.Constants;
+using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
@@ -22,6 +23,7 @@ namespace Tests.Infrastructure
     public class AccessToSqlConversionTests : IDisposable
     {
         private readonly int savedProvider = GlobalVars.provider;
+        private readonly string savedEdition = CommonFnc.readModelFromRegistry(), savedModel = GlobalVars.productModel;
         private readonly Func<string, IMasterDbContext> savedOpen = ContextFactory.openAccessFile;
         private readonly Action<string> savedCreate = ContextFactory.createAccessFile;
         private readonly Func<string, int, IMasterDbContext> savedSql = DataConversionService.createSqlDatabase;
@@ -51,11 +53,13 @@ namespace Tests.Infrastructure
             ContextFactory.createAccessFile = savedCreate;
             DataConversionService.createSqlDatabase = savedSql;
             GlobalVars.provider = savedProvider;
+            GlobalVars.productModel = savedModel;
+            CommonFnc.writeModelToRegistry(savedEdition);
             Directory.Delete(dataPath, true);
         }
 
         [Fact]
-        public void AccessCompany_MastersAndVouchersAreOnSqlServerUnderTheNextFreeCode()
+        public void AccessCompany_MastersAndVouchersAreOnSqlServerUnderTheNextFreeCode_AndTheDataSettingsNameSqlServer()
         {
             string err = "";
             var xml = new XElement("Company", new XElement("CompanyInfo", new XElement("CompanyName", "Alpha Traders"), new XElement("BegFY", "01-04-2025"),
@@ -81,6 +85,11 @@ namespace Tests.Infrastructure
             Assert.Equal(500, sql.Tran2Set.Single().Value1);
             Assert.Equal("ANIL", sql.UserProfileSet.Single().userName);
             Assert.Empty(sqlDatabases["0001_2025"].Master1Set);
+
+            // The data settings now name SQL Server: the start reads them so, and opens companies from there.
+            GlobalVars.provider = Provider.access;
+            CommonFnc.setBusyEnv();
+            Assert.Equal((Provider.sqlserver, "EC"), (GlobalVars.provider, GlobalVars.productModel));
         }
     }
 }

@@ -1,10 +1,13 @@
 // Company jobs beside its life (same set-up): a company made here chosen as the source of a copy (as the copy
 // dialog checks it and the company form copies it), the year change's own step, and the company list's data size.
+using System;
 using System.IO;
 using System.Linq;
 using Controller.BusyObjects;
+using Controller.Constants;
 using Controller.DTOs;
 using Controller.Services;
+using Domain.Entities;
 using Infrastructure.Database.DatabaseContext;
 using Infrastructure.Repositories.EF;
 using Presentation.DatabaseInitializer;
@@ -33,17 +36,28 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
-        public void YearChange_KeepsThePreviousYear_AndAnExistingYearIsOpenedAsItIs()
+        public void YearChange_StartsANewYearWithTheMastersAndNoVoucher_AndThePreviousYearKeepsItsSale()
         {
             createAndOpen("Alpha Traders");
+            companyDb("0001").Tran1Set.Add(new Tran1Entity { VchCode = 1, VchType = 9, VchNo = "S-1", Date = new DateTime(2025, 6, 10) });
+            companyDb("0001").Tran2Set.Add(new Tran2Entity { VchCode = 1, RecType = 1, SrNo = 1, MasterCode1 = 116, Value1 = 500 });
             string err;
             Assert.True(service.runPostChangeFYMigration(BusyObj.fy, 2026, out err), err);
             Assert.Equal(new[] { "2025", "2026" }, service.getAllFinYears("0001"));
             Assert.Equal(2026, BusyObj.fy);
+            service.loadCompanyConfig();
+            service.loadCompSettings();
+            Assert.Equal((new DateTime(2026, 4, 1), "01-04-2026"), (CompSettings.CurFY, CompanyConfig.curFY));
+            var year2026 = ContextFactory.GetDbContext();
+            Assert.Contains(year2026.Master1Set, m => m.Name == "Sundry Debtors");
+            Assert.Empty(year2026.Tran1Set);
+            Assert.Empty(year2026.Tran2Set);
 
             Assert.True(service.runPostChangeFYMigration(BusyObj.fy, 2025, out err), err);
             Assert.Equal(new[] { "2025", "2026" }, service.getAllFinYears("0001"));
-            Assert.Contains(companyDb("0001").Master1Set, m => m.Name == "Sundry Debtors");
+            service.loadCompSettings();
+            Assert.Equal(new DateTime(2025, 4, 1), CompSettings.CurFY);
+            Assert.Equal("S-1", ContextFactory.GetDbContext().Tran1Set.Single().VchNo);
         }
 
         [Fact]

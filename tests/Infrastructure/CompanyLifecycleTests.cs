@@ -1,10 +1,13 @@
 // A company's life from the start path: created through CompanyService as the company form saves it, listed,
 // opened as the company screen opens it (DbConfigSetter), given its first account and modified. Access store:
-// each year file of the data path is an in-memory database.
+// each year file of the data path is an in-memory database (a year file copied holds its source's path: a copy of it).
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using Controller.BusyObjects;
 using Controller.Constants;
@@ -35,7 +38,7 @@ namespace Tests.Infrastructure
             Directory.CreateDirectory(dataPath);
             GlobalVars.provider = Provider.access;
             GlobalVars.dataPath = dataPath;
-            ContextFactory.createAccessFile = path => File.WriteAllText(path, "");
+            ContextFactory.createAccessFile = path => File.WriteAllText(path, Path.GetFullPath(path));
             ContextFactory.openAccessFile = fileDb;
             new DbConfigSetter().loadCompRep();
         }
@@ -56,8 +59,21 @@ namespace Tests.Infrastructure
         private InMemoryMasterDbContext fileDb(string path)
         {
             path = Path.GetFullPath(path);
-            if (!files.TryGetValue(path, out var db)) files[path] = db = new InMemoryMasterDbContext();
+            if (!files.TryGetValue(path, out var db))
+                files[path] = db = File.Exists(path) && files.TryGetValue(File.ReadAllText(path), out var source) ? copyOf(source) : new InMemoryMasterDbContext();
             return db;
+        }
+
+        private static InMemoryMasterDbContext copyOf(InMemoryMasterDbContext source)
+        {
+            var copy = new InMemoryMasterDbContext();
+            var clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (var set in typeof(IMasterDbContext).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)))
+            {
+                var rows = (IList)set.PropertyType.GetProperty("Local").GetValue(set.GetValue(copy));
+                foreach (object row in (IEnumerable)set.GetValue(source)) rows.Add(clone.Invoke(row, null));
+            }
+            return copy;
         }
 
         private InMemoryMasterDbContext companyDb(string code) => fileDb(ContextFactory.GetAccessFilePath(code, 2025));

@@ -296,15 +296,11 @@ namespace Presentation.ViewModels
             // cancelled.
             if (topBarViewModel?.logOut() != true) return;
 
-            // Navigate to SelectCompany page
-            var selectCompany = new SelectCompany(navigationService);
-            var company = selectCompany.DataContext as SelectCompanyViewModel;
-            if (company != null)
-                company.CompanySelected += OnCompanySelected;
-            navigationService.NavigateTo(selectCompany);
+            // Navigate to SelectCompany page through the start's gate (activation first); a refused gate opens nothing
+            var selectCompany = openSelectCompany();
 
             // Fire the full login pipeline for the chosen company
-            if (company != null)
+            if (selectCompany?.DataContext is SelectCompanyViewModel company)
                 company.OpenCompanyByCode(targetCompany.Code);
         }
         // Shows warnings one at a time: closing the current popup opens the next one.

@@ -96,7 +96,12 @@ namespace Presentation.ViewModels
             }
             else NavigationService.Instance.NavigateTo(new frmLockBusy(true));
         }
-        public bool logOut()
+        /// <summary>
+        /// Closes the company and logs its user out; false when a running operation refuses or the user keeps the
+        /// company for its vouchers on hold. On a refused licence (licenceRefused) that question is not asked: the
+        /// company is closed and the held vouchers stay held.
+        /// </summary>
+        public bool logOut(bool licenceRefused = false)
         {
             // A second log-out request made during RunAtExit returns false here instead of
             // starting the shutdown again.
@@ -113,15 +118,7 @@ namespace Presentation.ViewModels
             if (!OcrBatchScanService.confirmLeaveWithScan()) return false;
 
             //Check if there are any Vouchers in hold for Closing company
-            IHoldVoucherService holdVoucherService = ServiceRegistry.Resolve<IHoldVoucherService>();
-            
-            if (holdVoucherService != null && holdVoucherService.HasAnyHolds())
-            {
-                if(!PopupService.Instance.AskYesNo("You have some vouchers put on hold. Would you still like to close the company ?", "Vouchers on Hold !"))
-                {
-                    return false;
-                }
-            }
+            if (!LicenceLock.heldVouchersLetClose(licenceRefused)) return false;
 
             //Stop sending keep-alive AppStatus pings — closeCompany below clears the
             //company string, and one more tick would refire BOOpenCoWatcher.

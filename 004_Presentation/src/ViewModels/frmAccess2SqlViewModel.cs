@@ -165,6 +165,8 @@ namespace Presentation.ViewModels
                 PopupService.Instance.ShowWarning("Data Conversion", err);
                 return;
             }
+            var (licenceBackend, licenceStore) = CompInfoConnectionResolver.Resolve();
+            string licenceDataPath = GlobalVars.dataPath;
             service.AcquireDestinationLock();
             GlobalVars.exclusiveOperationInProgress = true;
             PopupService.Instance.ShowBusyOverlay("Converting data of " + name + "...", "");
@@ -180,7 +182,14 @@ namespace Presentation.ViewModels
                 GlobalVars.exclusiveOperationInProgress = false;
                 service.ReleaseDestinationLock();
             }
-            if (ok) PopupService.Instance.ShowSuccess("Data Conversion", err);
+            if (ok)
+            {
+                // The conversion switched the data settings to SQL Server: the licence record goes with them, as on
+                // Data Management's save.
+                var (backend, store) = CompInfoConnectionResolver.Resolve();
+                CompInfoDataPathMigrator.HandleConfigChange(AppDomain.CurrentDomain.BaseDirectory, licenceBackend, licenceStore, licenceDataPath, backend, store);
+                PopupService.Instance.ShowSuccess("Data Conversion", err);
+            }
             else PopupService.Instance.ShowError("Data Conversion", err);
         }
 

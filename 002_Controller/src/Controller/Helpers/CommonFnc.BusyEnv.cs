@@ -19,6 +19,13 @@ namespace Controller.Helpers
                 return key?.GetValue("Edition", "")?.ToString() ?? "";
         }
 
+        /// <summary>Stores the edition as the Data Management screen does ("ec" SQL Server, "em" Access).</summary>
+        public static void writeModelToRegistry(string edition)
+        {
+            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(MODEL_REGISTRY_PATH))
+                key.SetValue("Edition", edition ?? "", RegistryValueKind.String);
+        }
+
         /// <summary>
         /// Sets the database provider of the session from the stored edition, as the Data Management
         /// screen saves it: "ec" is SQL Server, any other value MS Access.

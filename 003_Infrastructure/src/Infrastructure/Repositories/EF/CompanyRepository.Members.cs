@@ -853,7 +853,8 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// Carries the open company's year database from the old start year to the new one, the old year staying: a new
         /// year without a database gets a copy of the old year's (on SQL Server its backup restored under the new year's
-        /// name, in the server's backup folder; on Access a copy of the year file); the company is then opened in the new year.
+        /// name, in the server's backup folder; on Access a copy of the year file), which startNewYear makes a new year;
+        /// the company is then opened in the new year.
         /// </summary>
         public bool runPostChangeFYMigration(int oldFYStartYear, int newFYStartYear, out string errorMessage)
         {
@@ -862,7 +863,8 @@ namespace Infrastructure.Repositories.EF
             string code = ContextFactory.compCode;
             try
             {
-                if (!ContextFactory.FinancialYearAvailable(newFYStartYear))
+                bool newYear = !ContextFactory.FinancialYearAvailable(newFYStartYear);
+                if (newYear)
                 {
                     ContextFactory.SetThreadDbContext(null);
                     ContextFactory.DisposeContexts();
@@ -876,13 +878,42 @@ namespace Infrastructure.Repositories.EF
                         File.Copy(ContextFactory.GetAccessFilePath(code, oldFYStartYear), ContextFactory.GetAccessFilePath(code, newFYStartYear));
                 }
                 refreshDbContextForFY(newFYStartYear);
+                if (newYear) startNewYear(db, newFYStartYear);
                 return true;
             }
-            catch (Exception ex) when (ex is SqlException || ex is IOException || ex is UnauthorizedAccessException || ex is InvalidOperationException)
+            catch (Exception ex) when (ex is SqlException || ex is IOException || ex is UnauthorizedAccessException || ex is InvalidOperationException || ex is DataException)
             {
                 errorMessage = ex.Message;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// A copied year database becomes the new year: its settings and configuration name the new year (start on the
+        /// company's year-beginning day and month) and the old year's vouchers go, each with what InvoiceRepository.delete
+        /// removes with it (lines, references, serial numbers, parameter rows, other info, kept details, billing and TDS
+        /// details); the masters stay. Carrying balances is the engine's ChangeFY.
+        /// </summary>
+        private static void startNewYear(IMasterDbContext ctx, int year)
+        {
+            DateTime start = fyBeginning(year, getConfigValue(ctx, RECTYPE_COMPANY_CONFIG, 0));
+            setElements(ctx, RECTYPE_COMP_SETTINGS, "CompSettings", new Dictionary<string, object> { { "CurFY", start } });
+            setElements(ctx, RECTYPE_COMPANY_CONFIG, "CompanyConfig", new Dictionary<string, object>
+            {
+                { "curFY", ddMMyyyy(start) }, { "curFYEndDate", start.AddYears(1).AddDays(-1) }
+            });
+            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV,
+                InvoiceRepository.RECTYPE_VCH_GST_SUM, MasterServiceRepository.RECTYPE_APPROVAL_VOUCHER, GSTRepository.RECTYPE_VCH_ITC_TAG };
+            ctx.Tran2Set.RemoveRange(ctx.Tran2Set.Where(t => ctx.Tran1Set.Any(h => h.VchCode == t.VchCode)));
+            ctx.Tran3Set.RemoveRange(ctx.Tran3Set.Where(t => ctx.Tran1Set.Any(h => h.VchCode == t.VchCode)));
+            ctx.ItemSerialNoSet.RemoveRange(ctx.ItemSerialNoSet.Where(r => ctx.Tran1Set.Any(h => h.VchCode == r.VoucherCode)));
+            ctx.ItemParamDetSet.RemoveRange(ctx.ItemParamDetSet.Where(r => ctx.Tran1Set.Any(h => h.VchCode == r.VoucherCode)));
+            ctx.VchOtherInfoSet.RemoveRange(ctx.VchOtherInfoSet.Where(v => ctx.Tran1Set.Any(h => h.VchCode == v.IntValue1)));
+            ctx.ConfigSet.RemoveRange(ctx.ConfigSet.Where(c => kept.Contains(c.RecType) && ctx.Tran1Set.Any(h => h.VchCode == c.Code)));
+            ctx.BillingDetSet.RemoveRange(ctx.BillingDetSet.Where(b => ctx.Tran1Set.Any(h => h.VchCode == b.VchCode)));
+            ctx.TDSSet.RemoveRange(ctx.TDSSet.Where(t => ctx.Tran1Set.Any(h => h.VchCode == t.VoucherNo)));
+            ctx.Tran1Set.RemoveRange(ctx.Tran1Set.ToList());
+            ctx.SaveChanges();
         }
 
         /// <summary>

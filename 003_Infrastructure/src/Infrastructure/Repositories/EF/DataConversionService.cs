@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Controller.Authorization.AuthServices;
+using Controller.Constants;
 using Controller.Interfaces;
 using Infrastructure.Database.DatabaseContext;
 
@@ -16,7 +17,8 @@ namespace Infrastructure.Repositories.EF
     /// year) or of another SQL Server is brought into the local SQL Server (the server of the SQL settings): for each
     /// of its years a database is made from the company model and every table of the model is copied into it. The
     /// company keeps its code unless the local server has a company of that code; then it takes the next free one.
-    /// A source company with users is converted only for one of its users with his password.
+    /// A source company with users is converted only for one of its users with his password. After a conversion the
+    /// program's data settings name SQL Server.
     /// </summary>
     public class DataConversionService : IDataConversionService
     {
@@ -187,6 +189,11 @@ namespace Infrastructure.Repositories.EF
                             return target.SaveChanges();
                         }, year);
                 }
+                // The program's data settings now name SQL Server (as Data Management saves them), so the converted
+                // company opens from there.
+                Controller.Helpers.CommonFnc.writeModelToRegistry("ec");
+                GlobalVars.provider = Provider.sqlserver;
+                GlobalVars.productModel = "EC";
                 err = "Company converted with code " + code + ".";
                 return true;
             }
