@@ -198,7 +198,8 @@ namespace Infrastructure.Repositories.EF
                 return true;
             }
             catch (Exception ex) when (ex is SqlException || ex is IOException || ex is InvalidOperationException || ex is FormatException
-                                       || ex is TargetInvocationException || ex is System.Data.DataException)
+                                       || ex is TargetInvocationException || ex is System.Data.DataException
+                                       || ex is UnauthorizedAccessException || ex is System.Security.SecurityException)
             {
                 err = (ex as TargetInvocationException)?.InnerException?.Message ?? ex.Message;
                 return false;
