@@ -17,6 +17,7 @@ namespace Presentation.Views
             // ⭐ Initialize ViewModel
             vm = new Config_PRRep1ViewModel();
             this.DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             this.Loaded += Config_PRRep1_Loaded;
         }

@@ -21,6 +21,7 @@ namespace Presentation.Views
             // ⭐ Initialize ViewModel
             vm = new Config_PRRep2ViewModel();
             this.DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
 
     }

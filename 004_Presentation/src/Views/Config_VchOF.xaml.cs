@@ -19,6 +19,7 @@ namespace Presentation.Views
             InitializeComponent();
             _vm = new Config_VchOFViewModel();
             DataContext = _vm;
+            _vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             this.PreviewKeyDown += page_PreviewKeyDown;
             initializeGrid();

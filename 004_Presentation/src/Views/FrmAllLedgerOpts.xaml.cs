@@ -18,6 +18,7 @@ namespace Presentation.Views
             // The page's bindings resolve against this view model; the field keeps a typed
             // reference to it.
             DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 

@@ -24,6 +24,7 @@ namespace Presentation.Views
             // Initialize ViewModel
             vm = new FrmBCPrintFromVchDirectViewModel();
             this.DataContext = vm;
+            vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             // Initialize controls after DataContext is set
             initializeControls();

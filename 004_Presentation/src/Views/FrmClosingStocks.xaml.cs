@@ -24,6 +24,9 @@ namespace Presentation.Views
 
             viewModel = new ClosingStocksViewModel();
             this.DataContext = viewModel;
+            // Back, Esc and a completed save close the page.
+            viewModel.CloseRequested += () => Presentation.Services.NavigationService.Instance.GoBack();
+            viewModel.SaveCompleted += () => Presentation.Services.NavigationService.Instance.GoBack();
 
             // When the GP ratio popup opens, focus and select its box a tick later so typing
             // replaces the old ratio.

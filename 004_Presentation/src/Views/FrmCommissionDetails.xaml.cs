@@ -18,6 +18,7 @@ namespace Presentation.Views
             // The view model is created here and set as DataContext, so the page's bindings
             // resolve against it.
             DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
 
         private void TxtCommission_Loaded(object sender, RoutedEventArgs e)

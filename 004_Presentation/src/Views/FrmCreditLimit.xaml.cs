@@ -30,6 +30,7 @@ public partial class FrmCreditLimit : Page
 
         _vm = new FrmCreditLimitViewModel();
         this.DataContext = _vm;
+        _vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
         Loaded += FrmCreditLimit_Loaded;
         PreviewKeyDown += (s, ev) =>

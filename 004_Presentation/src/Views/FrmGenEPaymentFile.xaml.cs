@@ -17,6 +17,7 @@ namespace Presentation.Views
             // The view model is created per page instance and set as the binding source.
             vm = new FrmGenEPaymentFileViewModel();
             this.DataContext = vm;
+            vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 }

@@ -25,6 +25,7 @@ namespace Presentation.Views
 
             viewModel = new FrmIMSSummaryViewModel();
             DataContext = viewModel;
+            viewModel.RequestClose += (s, e) => goBack();
 
             // PreviewKeyDown on the window tunnels, so Escape is seen before any control in the
             // window can handle it.

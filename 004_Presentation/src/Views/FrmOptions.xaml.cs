@@ -16,6 +16,8 @@ namespace Presentation.Views
             Services.ThemeManager.Attach(this);
             vm = new FrmOptionsViewModel(isPopupMode);
             DataContext = vm;
+            // A popup host closes the popup itself (RequestClose); on a page, closing goes back.
+            if (!isPopupMode) vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             // Set focus to the first button after the page is fully loaded
             Loaded += (s, e) =>
@@ -41,6 +43,8 @@ namespace Presentation.Views
             vm.Option2Text = option2;
 
             DataContext = vm;
+            // A popup host closes the popup itself (RequestClose); on a page, closing goes back.
+            if (!isPopupMode) vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             // For two-option scenarios, center the two buttons at the center of the flyout
             BtnOption3.Visibility = System.Windows.Visibility.Collapsed;
@@ -85,6 +89,8 @@ namespace Presentation.Views
             vm.Option3Text = option3;
 
             DataContext = vm;
+            // A popup host closes the popup itself (RequestClose); on a page, closing goes back.
+            if (!isPopupMode) vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             // Set focus to the first button after the page is fully loaded
             Loaded += (s, e) =>

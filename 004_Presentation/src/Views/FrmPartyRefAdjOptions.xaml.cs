@@ -23,6 +23,7 @@ namespace Presentation.Views
             // The page has no code of its own beyond binding to this view model.
             vm = new FrmPartyRefAdjOptionsViewModel();
             DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 }

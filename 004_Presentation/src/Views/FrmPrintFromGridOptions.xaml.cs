@@ -16,6 +16,7 @@ namespace Presentation.Views
             InitializeComponent();
             vm = new FrmPrintFromGridOptionsViewModel();
             this.DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 }

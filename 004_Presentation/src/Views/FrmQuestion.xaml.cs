@@ -32,6 +32,8 @@ namespace Presentation.Views
             // uses as its binding source.
             vm = new FrmQuestionViewModel(title, message, isPopupMode);
             this.DataContext = vm;
+            // A popup host closes the popup itself; on a page, closing goes back.
+            if (!isPopupMode) vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 }

@@ -15,6 +15,7 @@ namespace Presentation.Views
             InitializeComponent();
             vm = new FrmQuestion3ViewModel();
             this.DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 }

@@ -19,6 +19,7 @@ namespace Presentation.Views
             InitializeComponent();
             _vm = new FrmRateOfDepreciationViewModel();
             DataContext = _vm;
+            _vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             Loaded += FrmRateOfDepreciation_Loaded;
         }
 

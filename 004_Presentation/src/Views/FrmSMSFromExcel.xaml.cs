@@ -14,6 +14,7 @@ namespace Presentation.Views
             // collections.
             vm = new FrmSMSFromExcelViewModel();
             this.DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             initializeControls();
         }
 

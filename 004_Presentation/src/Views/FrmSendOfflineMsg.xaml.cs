@@ -14,6 +14,7 @@ namespace Presentation.Views
             // Each page instance creates its own view model; no key or close handling is wired
             // here.
             this.DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 }

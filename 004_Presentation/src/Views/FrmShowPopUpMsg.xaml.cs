@@ -19,6 +19,7 @@ namespace Presentation.Views
             this.DataContext = new FrmShowPopUpMsgViewModel();
             // The cast always succeeds because DataContext was assigned on the line above.
             vm = (FrmShowPopUpMsgViewModel)this.DataContext;
+            vm.CloseAction = () => Presentation.Services.NavigationService.Instance.GoBack();
         }
     }
 }

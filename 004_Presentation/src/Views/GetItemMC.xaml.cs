@@ -60,6 +60,7 @@ namespace Presentation.Views
             ThemeManager.Attach(LstWarehouse);
             vm = new GetItemMCViewModel();
             this.DataContext = vm;
+            vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             // ToggleButton already defaults to false, so this raises no Unchecked event. The list
             // is loaded only by InitializeMCList or a later toggle.
             TglDoNotShowZeroStock.IsChecked = false;

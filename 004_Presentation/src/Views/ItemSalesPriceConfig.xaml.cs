@@ -13,7 +13,9 @@ namespace Presentation.Views
         public ItemSalesPriceConfig()
         {
             InitializeComponent();
-            this.DataContext = new ItemSalesPriceConfigViewModel();
+            var vm = new ItemSalesPriceConfigViewModel();
+            vm.RequestClose += () => Presentation.Services.NavigationService.Instance.GoBack();
+            this.DataContext = vm;
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace Presentation.Views
             InitializeComponent();
             vm = new Config_EPaymentViewModel();
             this.DataContext = vm;
+            vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             this.Loaded += config_EPayment_Loaded;
         }
 

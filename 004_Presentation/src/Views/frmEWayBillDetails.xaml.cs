@@ -22,6 +22,7 @@ public partial class frmEWayBillDetails : Page
 
         vm = new frmEWayBillDetailsViewModel(billType);
         DataContext = vm;
+        vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         // Initialize controls
         initializeControls();
 

@@ -22,6 +22,7 @@ namespace Presentation.Views
             InitializeComponent();
             viewModel = new FrmPhyStkSubDetViewModel();
             this.DataContext = viewModel;
+            if (!viewModel.IsPopupMode) viewModel.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             // Setup grids
             SetupAllGrids();
@@ -42,6 +43,7 @@ namespace Presentation.Views
             // SetupAllGrids builds all four grids whatever form type is passed.
             viewModel = new FrmPhyStkSubDetViewModel(formType, isPopupMode);
             this.DataContext = viewModel;
+            if (!viewModel.IsPopupMode) viewModel.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             // Setup grids
             SetupAllGrids();
@@ -60,6 +62,7 @@ namespace Presentation.Views
             InitializeComponent();
             viewModel = new FrmPhyStkSubDetViewModel(formType, snNo, itemName, warehouse, qtyAvailable, unit, isPopupMode);
             this.DataContext = viewModel;
+            if (!viewModel.IsPopupMode) viewModel.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             // Setup grids
             SetupAllGrids();

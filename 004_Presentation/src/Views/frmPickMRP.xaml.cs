@@ -42,6 +42,7 @@ namespace Presentation.Views
 
             viewModel = new frmPickMRPViewModel(itemName, warehouse);
             DataContext = viewModel;
+            viewModel.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             initializeControls();
 

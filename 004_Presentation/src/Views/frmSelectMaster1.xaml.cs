@@ -19,6 +19,7 @@ namespace Presentation.Views
             InitializeComponent();
             viewModel = new frmSelectMaster1ViewModel();
             DataContext = viewModel;
+            viewModel.RequestClose += (s, saved) => Presentation.Services.NavigationService.Instance.GoBack();
             initializeControls();
         }
 
@@ -31,6 +32,7 @@ namespace Presentation.Views
             InitializeComponent();
             viewModel = new frmSelectMaster1ViewModel(masterType);
             DataContext = viewModel;
+            viewModel.RequestClose += (s, saved) => Presentation.Services.NavigationService.Instance.GoBack();
             initializeControlsForMasterType(masterType);
             setLabelsForMasterType(masterType);
             viewModel.setExistingSelections(existingCodes);

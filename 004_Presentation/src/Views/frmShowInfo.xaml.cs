@@ -33,6 +33,7 @@ namespace Presentation.Views
             // Starts with an empty string; callers fill in the content through the properties.
             this.DataContext = new frmShowInfoViewModel("");
             vm = (frmShowInfoViewModel)this.DataContext;
+            vm.CloseAction = () => Presentation.Services.NavigationService.Instance.GoBack();
         }
 
     }

@@ -15,6 +15,7 @@ namespace Presentation.Views
 
             _vm = new frmZALSAZOInputPrintOptViewModel();
             this.DataContext = _vm;
+            _vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
 
             InitializeDropdowns();
         }
