@@ -33,6 +33,22 @@ namespace Presentation.ViewModels
         /// <summary>Raised when backend requires GSTIN update to be shown to user</summary>
         public event Action<udtGeneral> RequestApplyGSTINUpdate;
 
+        /// <summary>
+        /// Puts the GSTIN details fetched for the account into the form (the layout of the GSTIN
+        /// details record: S1 name, S2-S5 address, S6 state, S7 station, S8 PIN, I2 type of dealer).
+        /// A typed name is kept; blank details leave their fields as they are.
+        /// </summary>
+        public void ApplyGSTINUpdate(udtGeneral data)
+        {
+            if (data == null) return;
+            if (string.IsNullOrWhiteSpace(AccName) && !string.IsNullOrWhiteSpace(data.S1)) AccName = data.S1;
+            if (!string.IsNullOrWhiteSpace(data.S2)) Address = CommonFunctions.combineAddress(data.S2, data.S3, data.S4, data.S5);
+            if (!string.IsNullOrWhiteSpace(data.S6)) SelectedState = data.S6;
+            if (!string.IsNullOrWhiteSpace(data.S7)) Station = data.S7;
+            if (!string.IsNullOrWhiteSpace(data.S8)) PinCode = data.S8;
+            if (data.I2 != 0) SelectedDealerType = CommonFnc.getDealerStr(data.I2);
+        }
+
         public void ShowCostCentreInfo()
         {
             List<string> titles = new List<string> { "Allocate Amount to Cost Centres" };

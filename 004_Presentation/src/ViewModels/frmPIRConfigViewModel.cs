@@ -1201,6 +1201,23 @@ namespace Presentation.ViewModels
         #region grid cell defaults
         public Action<List<PIRData>> InsertDefaultValueIntoGrid { get; set; }
 
+        /// <summary>
+        /// Where the item master's defaults go (Load Default Price/Disc): each grid row whose item
+        /// (column 1) has one, with that default; rows of other items and blank rows are left.
+        /// </summary>
+        public List<(int row, PIRData values)> defaultRowsInGrid(List<PIRData> defaults)
+        {
+            var rows = new List<(int row, PIRData values)>();
+            int count = GridRowCount?.Invoke() ?? 0;
+            for (int r = 0; r < count; r++)
+            {
+                long code = MasterHelper.masterName2CodeIfExist(GridCellText(r, 1) ?? "", 6);
+                PIRData values = code == 0 ? null : defaults.Find(d => d.MasterCode == code);
+                if (values != null) rows.Add((r, values));
+            }
+            return rows;
+        }
+
         public bool Changed { get { return m_Changed; } set { m_Changed = value; } }
         /// <summary>
         /// True when the stored PIR mode preference no longer matches the mode resolved when the

@@ -23,6 +23,7 @@ namespace Presentation.Views
             DataContext = vm;
             vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             vm.FocusNameRequested += (s, e) => TxtName.Focus();
+            vm.RequestFocusField = field => FieldFocus.To(this, field, TxtName);
             Loaded += (s, e) => TxtName.Focus();
         }
     }

@@ -22,6 +22,17 @@ namespace Presentation.Views
             vm = new CustomerMastViewModel(title, mode, modifyAccName, groupCode ?? (AccountType != 0 ? AccountType : (int?)null));
             DataContext = vm;
             vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            vm.FocusRequested += (s, field) => TxtName.Focus();
+            vm.MultiAliasPopupClosed += (s, e) => TxtName.Focus();
+            // The popups of the group's validation chain open in the page's popup frame; closing
+            // one (ClosePopup) moves the chain on.
+            vm.RequestShowNotes += () => vm.OpenNotesPopup();
+            vm.RequestShowCostCentreInfo += (titles, values) => AccountMasterPopups.ShowOptions(titles, values, "Cost Centre",
+                v => { if (v.Count > 0 && v[0] is bool on) vm.CostCenterApplicable = on; }, p => vm.OpenPopup(p), vm.ClosePopup);
+            vm.RequestShowTagMasterSeries += () => AccountMasterPopups.ShowCategories(1, vm.AccCatCol,
+                col => { vm.AccCatCol = col; vm.ConfirmTagMasterSeries(); }, p => vm.OpenPopup(p), vm.ClosePopup);
+            vm.RequestApplyGSTINUpdate += data => vm.ApplyGSTINUpdate(data);
+            vm.RequestEnlargeImage += (s, path) => FrmImagePreview.OpenFor(path);
 
             Loaded += (s, e) => TxtName.Focus();
         }

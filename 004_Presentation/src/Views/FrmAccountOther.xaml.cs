@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
 
@@ -23,7 +24,63 @@ namespace Presentation.Views
             DataContext = vm;
             vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             vm.FocusRequested += (s, e) => TxtName.Focus();
+            vm.RequestFocusField = field => FieldFocus.To(this, field, TxtName);
+            // The popups of the group's validation chain open in the page's popup frame; closing
+            // one (ClosePopup) moves the chain on. The TDS popups the view model opens itself.
+            vm.RequestShowNotes += () => vm.OpenNotes();
+            vm.RequestShowDepreciation += () => vm.OpenDepreciation();
+            vm.RequestShowCostCentreInfo += (titles, values) => AccountMasterPopups.ShowOptions(titles, values, "Cost Centre",
+                v => { if (v.Count > 0 && v[0] is bool on) vm.CostCenterApplicable = on; }, vm.OpenPopup, vm.ClosePopup);
+            vm.RequestShowTagMasterSeries += () => AccountMasterPopups.ShowCategories(1, vm.AccCatCol,
+                col => { vm.AccCatCol = col; vm.ConfirmTagMasterSeries(); }, vm.OpenPopup, vm.ClosePopup);
+            vm.RequestShowDateWiseHSN += (s, e) => showDateWiseHSN();
+            vm.RequestOpenGSTINValidation += showGSTINDetails;
+            vm.RequestEnlargeImage += (s, path) => FrmImagePreview.OpenFor(path);
             Loaded += (s, e) => TxtName.Focus();
+        }
+
+        /// <summary>The HSN codes by date (HSN Browse): a confirmed, valid list replaces the account's.</summary>
+        private void showDateWiseHSN()
+        {
+            var page = new frmDateWiseHSN();
+            var pageVm = (frmDateWiseHSNViewModel)page.DataContext;
+            pageVm.IsPopupMode = true;
+            page.setData(vm.DateWiseHSNData, vm.HSNCode ?? "", vm.Name ?? "", 2);
+            pageVm.RequestClose += (s, e) =>
+            {
+                if (pageVm.IsConfirmed)
+                {
+                    if (!page.validateData()) return;
+                    vm.DateWiseHSNData = page.getData();
+                }
+                vm.ClosePopup();
+            };
+            vm.OpenPopup(page);
+        }
+
+        /// <summary>
+        /// The GSTIN's details (Validate GSTIN): info holds the account's values by position (1 name,
+        /// 2 GSTIN, ...). Update &amp; Back puts the details shown into the account (name when blank,
+        /// address, state, type of dealer).
+        /// </summary>
+        private void showGSTINDetails(int ledgerCode, int typeOfDealer, Microsoft.VisualBasic.Collection info)
+        {
+            var page = new frmGSTINDet { UsedFromAccMaster = true, AccDetCol = info, m_DealerType1 = typeOfDealer };
+            page.m_GSTIN = info != null && info.Count >= 2 ? info[2]?.ToString() ?? "" : vm.GSTIN ?? "";
+            page.ViewModel.RequestCloseWithoutData += () => vm.ClosePopup();
+            page.ViewModel.RequestClose += (s, e) =>
+            {
+                var col = page.GetDataCol();
+                if (col.Count > 0 && col[1] is Controller.DTOs.udtGeneral d)
+                {
+                    if (string.IsNullOrWhiteSpace(vm.Name) && !string.IsNullOrWhiteSpace(d.S1)) vm.Name = d.S1;
+                    if (!string.IsNullOrWhiteSpace(d.S2)) vm.Address = CommonFunctions.combineAddress(d.S2, d.S3, d.S4, d.S5);
+                    if (!string.IsNullOrWhiteSpace(d.S6)) vm.State = d.S6;
+                    if (d.I2 != 0) vm.GSTType = Controller.Helpers.CommonFnc.getDealerStr(d.I2);
+                }
+                vm.ClosePopup();
+            };
+            vm.OpenPopup(page);
         }
 
         /// <summary>Fills a new account form from a cloud-sync master (frmImportVchFromCloudSync).</summary>

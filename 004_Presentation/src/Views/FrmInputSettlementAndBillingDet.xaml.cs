@@ -34,6 +34,8 @@ namespace Presentation.Views
                 if (CmbVchType.SelectedItem is string name) vm.OnVchTypeSelected(name);
             };
             vm.RequestFocusVchNo += (s, e) => TxtVchNo.Focus();
+            // Update & Print: the print options page for the updated invoice (its first format slot).
+            vm.PrintInvoiceRequested += (vchCode, vchType, seriesCode) => VoucherOutputPages.openPrintOptions(vchType, vchCode, 0, false, 1, 0, null);
             vm.RequestClose += (s, e) =>
             {
                 if (Presentation.Services.NavigationService.Instance.CanGoBack) Presentation.Services.NavigationService.Instance.GoBack();

@@ -38,6 +38,18 @@ namespace Presentation.Views
             vm.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(vm.ColumnHeaders)) buildColumns(); };
             vm.ItemOpened += row => MasterFormHelper.OpenModifyMasterForm(this.masterType, row.C1);
             vm.CreateMasterRequested += () => MasterFormHelper.OpenAddMasterForm(this.masterType);
+            vm.FocusFirstRowRequested += () =>
+            {
+                if (GrdMasters.Items.Count == 0) return;
+                GrdMasters.SelectedIndex = 0;
+                GrdMasters.ScrollIntoView(GrdMasters.SelectedItem);
+                GrdMasters.Focus();
+            };
+            // The bulk actions count their masters.
+            var progress = new ListingProgress(Content as Panel);
+            vm.StartBulkProgress += progress.StartCount;
+            vm.UpdateBulkProgress += progress.Count;
+            vm.CompleteProgressRequested += progress.Complete;
 
             GrdMasters.Sorting += (s, e) =>
             {

@@ -30,6 +30,12 @@ namespace Presentation.Views
                 if (Presentation.Services.NavigationService.Instance.CanGoBack) Presentation.Services.NavigationService.Instance.GoBack();
             };
             ViewModel.FocusRequested += (s, name) => (FindName(name) as FrameworkElement)?.Focus();
+            // The masters' selection opens over the page: no dropdown stays open above it.
+            ViewModel.RequestCloseDropdowns += (s, e) =>
+            {
+                foreach (var box in new[] { CmbAccounts, CmbSelectAccount, CmbItems, CmbSelectItem, CmbSalesman, CmbSelectSalesman })
+                    box.IsDropDownOpen = false;
+            };
             Loaded += (s, e) => TxtUserName.Focus();
             PreviewKeyDown += (s, e) =>
             {

@@ -18,7 +18,8 @@ namespace Presentation.Views
             DataContext = ViewModel;
             ViewModel.CloseRequested += (s, e) =>
             {
-                if (Presentation.Services.NavigationService.Instance.CanGoBack) Presentation.Services.NavigationService.Instance.GoBack();
+                // Opened as a master's popup, the master closes it; only the page goes back.
+                if (Presentation.Services.NavigationService.Instance.CurrentContent == this && Presentation.Services.NavigationService.Instance.CanGoBack) Presentation.Services.NavigationService.Instance.GoBack();
             };
         }
     }

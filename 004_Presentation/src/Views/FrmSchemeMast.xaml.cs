@@ -34,6 +34,9 @@ namespace Presentation.Views
 
             GridDates.ItemsSource = dateRanges;
             GridDetails.ItemsSource = detailRows;
+            // A refused change of a scheme choice takes the focus back to its box.
+            vm.RequestRefocus += property => FieldFocus.To(this, property, TxtName);
+            vm.AddRowsConfirmed += (s, count) => { for (int i = 0; i < count; i++) detailRows.Add(new SchemeDetailDTO()); };
             var seriesBoxes = new Dictionary<int, TextBox>
             {
                 [(int)VoucherConstants.SALE] = TxtSalesSeries,

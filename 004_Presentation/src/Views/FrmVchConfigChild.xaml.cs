@@ -30,6 +30,8 @@ namespace Presentation.Views
                 grid.OnSave += vm.ClosePopup;
                 vm.OpenPopup(grid);
             };
+            // The scanning priority's configure button opens the same priority popup as its row.
+            vm.OnScanningPriorityConfigRequested += () => vm.ScanningPriorityCommand.Execute(null);
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && vm.SaveCommand.CanExecute(null)) { vm.SaveCommand.Execute(null); e.Handled = true; }

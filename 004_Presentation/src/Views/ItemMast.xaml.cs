@@ -23,6 +23,13 @@ namespace Presentation.Views
             DataContext = vm;
             vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             vm.FocusRequested += (s, e) => TxtName.Focus();
+            vm.RequestFocusField = field => FieldFocus.To(this, field, TxtName);
+            // After a save the form is cleared for the next item.
+            vm.SaveCompleted += (s, e) => TxtName.Focus();
+            // Item categories open in the page's popup frame; closing it moves the validation chain on.
+            vm.RequestGetTagMasterSeriesDet += () => AccountMasterPopups.ShowCategories(2, vm.ItemCatCol,
+                col => { vm.ItemCatCol = col; vm.ItemCatEntryDone = true; }, p => vm.OpenPopup(p), vm.ClosePopup);
+            vm.RequestEnlargeImage += (s, path) => FrmImagePreview.OpenFor(path);
             Loaded += (s, e) => TxtName.Focus();
         }
 

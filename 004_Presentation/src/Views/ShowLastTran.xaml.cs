@@ -129,6 +129,8 @@ namespace Presentation.Views
 
             // ViewModel events
             _viewModel.PropertyChanged += viewModel_PropertyChanged;
+            // The grid's columns are fixed; a new column set shows through their visibility.
+            _viewModel.OnColumnsChanged += updateColumnVisibility;
         }
         #endregion
 

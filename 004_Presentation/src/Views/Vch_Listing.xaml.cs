@@ -33,6 +33,16 @@ namespace Presentation.Views
             ViewModel.RequestNavigateBack += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             ViewModel.HighlightVoucherRequested += highlightVoucher;
             ViewModel.FocusFirstRowRequested += focusFirstRow;
+            ViewModel.ExportListRequested += exportList;
+            // Bulk delete counts its vouchers; a reload creeps over its expected time through the stages it reports.
+            var progress = new ListingProgress(Content as Panel);
+            ViewModel.StartBulkProgress += progress.StartCount;
+            ViewModel.UpdateBulkProgress += progress.Count;
+            ViewModel.CompleteProgressRequested += progress.Complete;
+            ViewModel.StartListLoadingProgress += progress.StartTimed;
+            ViewModel.UpdateListLoadingProgress += progress.Stage;
+            ViewModel.CompleteListLoadingProgress += progress.Complete;
+            ViewModel.ScrollFetchBusyChanged += busy => Dispatcher.BeginInvoke(new Action(() => Cursor = busy ? Cursors.AppStarting : null));
             // The row actions: print / PDF / e-mail through the voucher's PDF, duplicate, e-way bill and e-invoice.
             ViewModel.PrintRequested += printVoucher;
             ViewModel.DuplicateRequested += (vchCode, vchType) => DuplicateVchHelper.duplicateVch(vchCode, vchType, NavigationService);
@@ -144,6 +154,27 @@ namespace Presentation.Views
                     return;
                 }
             }
+        }
+
+        /// <summary>Export: the list's shown columns and rows as a CSV file that Excel opens, where the user saves it.</summary>
+        private void exportList()
+        {
+            var dlg = new Microsoft.Win32.SaveFileDialog { Filter = "CSV for Excel (*.csv)|*.csv", FileName = "Vouchers.csv" };
+            if (dlg.ShowDialog() != true) return;
+            var heads = new System.Collections.Generic.List<ReportHeaderDTO>();
+            foreach (ReportHeaderDTO h in ViewModel.ColumnHeaders)
+                if (!string.Equals(h.Visibility, "Collapsed", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(h.BindingPath)) heads.Add(h);
+            string csv(object v)
+            {
+                string t = v is DateTime d ? d.ToString("dd-MM-yyyy") : Convert.ToString(v) ?? "";
+                return "\"" + t.Replace("\"", "\"\"") + "\"";
+            }
+            var sb = new System.Text.StringBuilder();
+            sb.AppendLine(string.Join(",", heads.ConvertAll(h => csv(h.Caption))));
+            foreach (object row in dgVouchers.Items)
+                sb.AppendLine(string.Join(",", heads.ConvertAll(h => csv(row.GetType().GetProperty(h.BindingPath)?.GetValue(row)))));
+            System.IO.File.WriteAllText(dlg.FileName, sb.ToString(), System.Text.Encoding.UTF8);
+            PopupService.Instance.ShowInfo("Export", "List exported to " + dlg.FileName);
         }
 
         private void focusFirstRow()

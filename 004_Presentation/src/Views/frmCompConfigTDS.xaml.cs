@@ -31,6 +31,10 @@ namespace Presentation.Views
             // Closing from the view model uses the app-wide navigation service, not this page's
             // own NavigationService used for Esc below.
             vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
+            // The save's "Please Wait" progress.
+            var progress = new ListingProgress(Content as Panel);
+            vm.StartProgressRequested += progress.StartTimed;
+            vm.CompleteProgressRequested += progress.Complete;
             initializeControls();
             // Focus is queued at Input priority so it runs after the Loaded pass has finished,
             // rather than inside it.

@@ -67,6 +67,10 @@ namespace Presentation.Views
                 if (Presentation.Services.NavigationService.Instance.CurrentContent == this)
                     Presentation.Services.NavigationService.Instance.GoBack();
             };
+            ViewModel.RequestValidation += () => validateGSTIN(false);
+            ViewModel.RequestReValidation += () => validateGSTIN(true);
+            // The portal's taxpayer search shows the GSTIN's return filing table for the year.
+            ViewModel.RequestFilingStatus += fy => new Controller.Services.GSTINValidationService().SearchGSTINOnPortal(ViewModel.SpecifyGSTIN);
             PreviewKeyDown += page_PreviewKeyDown;
             Loaded += (s, e) =>
             {
@@ -118,6 +122,30 @@ namespace Presentation.Views
             d.I2 = ViewModel.DealerType;
             col.Add(d);
             return col;
+        }
+
+        /// <summary>
+        /// Validate shows the details kept for the GSTIN when there are any; Re-validate (and
+        /// Validate without kept details) asks the GST portal through the GSTIN check and shows what
+        /// it keeps after that, or the check's message.
+        /// </summary>
+        private void validateGSTIN(bool fromPortal)
+        {
+            string gstin = (ViewModel.SpecifyGSTIN ?? "").Trim();
+            var stored = new udtGeneral();
+            var masterService = new Controller.Services.MasterService();
+            if (!fromPortal && masterService.checkGSTINStatusDetInBusyDB(gstin, ref stored)) { SetData(stored, null); return; }
+            string err = "";
+            var details = new Collection();
+            if (!new Controller.Services.GSTINValidationService().CheckGSTIN(gstin, ref err, 0, details, new Collection(), false, false)
+                || !string.IsNullOrWhiteSpace(err))
+            {
+                Presentation.Services.PopupService.Instance.ShowWarning("GSTIN Validate !!", string.IsNullOrWhiteSpace(err) ? "Invalid GSTIN." : err);
+                return;
+            }
+            stored = new udtGeneral();
+            if (masterService.checkGSTINStatusDetInBusyDB(gstin, ref stored)) SetData(stored, null);
+            else Presentation.Services.PopupService.Instance.ShowInfo("GSTIN Validate !!", "The GSTIN is in the right form; no details of it came from the GST portal.");
         }
 
         private void page_PreviewKeyDown(object sender, KeyEventArgs e)

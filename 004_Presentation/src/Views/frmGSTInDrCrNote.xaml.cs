@@ -21,6 +21,34 @@ namespace Presentation.Views
             // Opened from the menu it is the main page: closing goes back.
             ViewModel.CloseRequested += (s, e) => goBackIfMainPage();
             ViewModel.RequestClose += (s, e) => goBackIfMainPage();
+            ViewModel.RequestShowGSTINStatus += showGSTINStatus;
+        }
+
+        /// <summary>
+        /// Validate GSTIN: the GSTIN's details (kept ones shown) in a dialog; Update &amp; Back puts them
+        /// into the party's name, address, state and type of dealer.
+        /// </summary>
+        private void showGSTINStatus(string gstin, int accCode, int acType, Microsoft.VisualBasic.Collection info)
+        {
+            var page = new frmGSTINDet { m_GSTIN = gstin, AccDetCol = info, GetDataOnQuit = true };
+            page.ViewModel.SpecifyGSTIN = gstin;
+            page.ViewModel.IsPopupMode = true;
+            var stored = new udtGeneral();
+            if (new Controller.Services.MasterService().checkGSTINStatusDetInBusyDB(gstin, ref stored)) page.SetData(stored, info);
+            var dialog = new System.Windows.Window
+            {
+                Title = "GSTIN Details", Content = page, SizeToContent = System.Windows.SizeToContent.WidthAndHeight,
+                Owner = System.Windows.Window.GetWindow(this) ?? System.Windows.Application.Current.MainWindow,
+                WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner
+            };
+            page.ViewModel.RequestCloseWithoutData += () => dialog.Close();
+            page.ViewModel.RequestClose += (s, e) =>
+            {
+                var details = page.GetDataCol();
+                if (details.Count > 0) ViewModel.ProcessGSTINValidationResult(details);
+                dialog.Close();
+            };
+            dialog.ShowDialog();
         }
 
         /// <summary>Fills the screen from the voucher's GST summary.</summary>

@@ -56,6 +56,9 @@ namespace Presentation.Views
 
             viewModel.RequestClose += ViewModel_RequestClose;
             viewModel.DataLoaded += ViewModel_DataLoaded;
+            // The wait cursor while the received masters and vouchers are saved.
+            viewModel.ProcessingStarted += (s, e) => Mouse.OverrideCursor = Cursors.Wait;
+            viewModel.ProcessingCompleted += (s, e) => Mouse.OverrideCursor = null;
             viewModel.RequestOpenAccountForm += ViewModel_RequestOpenAccountForm;
             viewModel.RequestOpenItemForm += ViewModel_RequestOpenItemForm;
             viewModel.RequestOpenVoucherForm += ViewModel_RequestOpenVoucherForm;

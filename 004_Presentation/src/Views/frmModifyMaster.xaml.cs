@@ -28,6 +28,8 @@ namespace Presentation.Views
             vm = new frmModifyMasterViewModel((short)masterType, masterName);
             this.DataContext = vm;
             vm.NavigateToConfig += ViewModel_NavigateToConfig;
+            // The one box of the page: the name asked for ("AccountName").
+            vm.FocusRequested += (s, field) => TxtMasterList.Focus();
             initializeControls(masterType);
             this.PreviewKeyDown += Page_PreviewKeyDown;
         }

@@ -32,6 +32,13 @@ namespace Presentation.Views
                 ColQty2.Visibility = vm.ShowAltQtyCol ? Visibility.Visible : Visibility.Collapsed;
             }
 
+            // The rows of the party / item chosen are in: the alternate quantity column follows the
+            // item's units, and the entry goes on in the grid.
+            vm.GridDataLoaded += () =>
+            {
+                if (!vm.IsPartyOpStockMode) ColQty2.Visibility = vm.ShowAltQtyCol ? Visibility.Visible : Visibility.Collapsed;
+                if (GrdRefs.Items.Count > 0) { GrdRefs.SelectedIndex = 0; GrdRefs.Focus(); }
+            };
             GrdRefs.CellEditEnding += GrdRefs_CellEditEnding;
             PreviewKeyDown += (s, e) =>
             {

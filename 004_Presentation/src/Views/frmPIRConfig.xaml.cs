@@ -50,6 +50,17 @@ namespace Presentation.Views
             {
                 if (Presentation.Services.NavigationService.Instance.CanGoBack) Presentation.Services.NavigationService.Instance.GoBack();
             };
+            vm.InsertDefaultValueIntoGrid = putDefaults;
+            vm.FocusImportExpDate = () => TxtWEF.Focus();
+            // Import / Export: the structure goes out to or comes in from an XML (DAT) file.
+            vm.ShowImportExportMenu = () =>
+            {
+                int option = Presentation.Services.PopupService.Instance.GetOption2("Price / Discount Structure", "Export to XML", "Import from XML", "Import / Export");
+                if (option == 1) vm.mnuExpXML_click();
+                else if (option == 2) vm.mnuImpXML_Click();
+            };
+            vm.ShowPIRExportImportXML = (type, recType, export, date, branchCode, dataSync) =>
+                Presentation.Services.NavigationService.Instance.NavigateTo(new frmPIRXML(type, recType, export, date, branchCode, dataSync));
             GrdItem.RowColChange += (s, e) => currentRow = e.NewRow;
 
             PreviewKeyDown += (s, e) =>
@@ -75,6 +86,17 @@ namespace Presentation.Views
                     GrdItem.SetGridText(r, c + 1, cellText(d, cols[c]));
             }
             currentRow = 0;
+        }
+
+        // Load Default Price/Disc: each grid row whose item has a default takes the default's
+        // values in its price, discount and mark-up cells.
+        private void putDefaults(List<PIRData> defaults)
+        {
+            if (cols.Count == 0) cols = vm.setgrdItem();
+            foreach (var (row, values) in vm.defaultRowsInGrid(defaults))
+                for (int c = 0; c < cols.Count; c++)
+                    if (cols[c].Kind != PirColKind.Item) GrdItem.SetGridText(row, c + 1, cellText(values, cols[c]));
+            vm.Changed = true;
         }
 
         // Zero amounts show as empty cells (the view model reads an empty cell as 0 and, for prices,

@@ -83,9 +83,12 @@ namespace Presentation.Views
                 return;
 
             // NavigationService is null when the page is not hosted in a navigation host, and
-            // there may be no history. In either case nothing happens.
+            // there may be no history.
             if (NavigationService != null && NavigationService.CanGoBack)
                 NavigationService.GoBack();
+            // Opened from the price structure page in the main frame, whose journal is kept empty.
+            else if (Presentation.Services.NavigationService.Instance.CurrentContent == this)
+                Presentation.Services.NavigationService.Instance.GoBack();
         }
 
         // ── Browse ────────────────────────────────────────────────────
