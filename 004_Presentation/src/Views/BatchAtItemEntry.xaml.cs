@@ -16,6 +16,12 @@ namespace Presentation.Views
             InitializeComponent();
             ViewModel = new BatchAtItemEntryViewModel();
             DataContext = ViewModel;
+            // OK reads the rows: a cell still being edited is committed first.
+            ViewModel.BeforeOk += (s, e) =>
+            {
+                foreach (var grid in System.Linq.Enumerable.OfType<DataGrid>(((Panel)Content).Children))
+                    grid.CommitEdit(DataGridEditingUnit.Row, true);
+            };
         }
     }
 }

@@ -51,6 +51,22 @@ namespace Presentation.Views
             }
             showColumns();
             ViewModel.PropertyChanged += (s, e) => showColumns();
+            // Where the entry goes next: a header box the view model names, the narration once the voucher
+            // balances (or after the last row), Save, a grid cell ((row, column) counted as the entry grid of
+            // the first commit counts them: row 1 is the first entry, column 2 the account), and the series
+            // again when the page is cleared for the next voucher. The grid follows Entries by its binding.
+            ViewModel.FocusRequested += (s, field) => FieldFocus.To(this, field == "Series" ? "SeriesName" : field == "VchNo" ? "InvoiceNumber" : field, grdEntries);
+            ViewModel.RequestFocusToNextRow += (s, row) => FieldFocus.To(this, "Narration", grdEntries);
+            ViewModel.RequestFocusToSave += (s, e) => FieldFocus.To(this, "SaveCommand", grdEntries);
+            ViewModel.RequestFocusToGridCell += (s, cell) =>
+            {
+                int row = cell.Item1 - 1;
+                if (row < 0 || row >= grdEntries.Items.Count) return;
+                grdEntries.Focus();
+                grdEntries.CurrentCell = new DataGridCellInfo(grdEntries.Items[row], grdEntries.Columns[1]);
+                grdEntries.BeginEdit();
+            };
+            ViewModel.RequestReset += (s, e) => FieldFocus.To(this, "SeriesName", grdEntries);
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))

@@ -48,6 +48,12 @@ namespace Presentation.Views
             }
             showColumns();
             ViewModel.PropertyChanged += (s, e) => showColumns();
+            // A header box the view model names (after the date with an automatic number, the cash/bank
+            // account), and the series again when the page is cleared for the next voucher. The grid follows
+            // Entries by its binding.
+            ViewModel.FocusRequested += (s, field) => FieldFocus.To(this, field == "Series" ? "SeriesName" : field == "VchNo" ? "InvoiceNumber"
+                : field == "NextAfterDate" ? "PaymentMode" : field, grdEntries);
+            ViewModel.RequestReset += (s, e) => FieldFocus.To(this, "SeriesName", grdEntries);
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))

@@ -26,6 +26,8 @@ namespace Presentation.Views
             LstPending.KeyDown += (s, e) => { if (e.Key == Key.Enter) { ViewModel.adjustAgainstPending(LstPending.SelectedIndex); e.Handled = true; } };
             // A committed row counts in the total at once.
             GrdReferences.RowEditEnding += (s, e) => Dispatcher.BeginInvoke(new System.Action(ViewModel.UpdateReferenceTotal), System.Windows.Threading.DispatcherPriority.Background);
+            // OK reads the rows: a cell still being edited is committed first.
+            ViewModel.BeforeValidate += (s, e) => { GrdReferences.CommitEdit(DataGridEditingUnit.Row, true); ViewModel.UpdateReferenceTotal(); };
             // Opened from the menu it is the main page: closing goes back.
             ViewModel.CloseRequested += (s, e) =>
             {

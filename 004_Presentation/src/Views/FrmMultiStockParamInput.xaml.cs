@@ -28,6 +28,30 @@ namespace Presentation.Views
             vm.OnInitGridRowRequested += row => fillRow(row);
             vm.OnUpdateRowInGridRequested += row => fillRow(row);
             vm.OnSetGridFocusRequested += (row, col) => GrdParams.Focus();
+            // A discount or mark-up entered in a row gives the row's price and amount.
+            vm.OnUpdateDiscountGridRequested += (row, col, disc, price, amount) => showWorkedOut(row, MultiStockParamInputViewModel.CONTROL_DISC, disc, price, amount);
+            vm.OnUpdateMarkupGridRequested += (row, col, markup, price, amount) => showWorkedOut(row, MultiStockParamInputViewModel.CONTROL_MARKUP, markup, price, amount);
+            // A row split per unit gets its own barcode (generated as the company's settings say) in the barcode column.
+            vm.OnUpdateBCNInGridRequested += (row, col) => { vm.GenerateBCNForRow(row); setText(row, col, vm.GetRowBCN(row)); };
+            // The barcode (1) and parameter (2-6) columns pick from the lists the view model keeps for them.
+            vm.OnDropdownModeChanged += (kind, on, unused, items) =>
+            {
+                int col = kind == 1 ? MultiStockParamInputViewModel.CONTROL_BCN_SALE : MultiStockParamInputViewModel.CONTROL_PARAM1 + kind - 2;
+                var def = GrdParams.GetColumnDef(col);
+                if (def != null) def.HasList = on;
+                GrdParams.UpdateColumnList(col, on ? items : null);
+            };
+            // A barcode kept at more than one MRP: the user picks the one meant.
+            vm.RequestBCNMRPPicker += (s, e) =>
+            {
+                var options = e.BCNMRPOptions.ConvertAll(o => "MRP " + o.MRP.ToString(CultureInfo.CurrentCulture) + ", Sale Price " + o.SalesPrice.ToString(CultureInfo.CurrentCulture));
+                int choice = Presentation.Services.PopupService.Instance.GetOptions("Barcode " + e.BCN + " of " + e.ItemName + " is kept at more than one MRP.", options, "Select MRP");
+                e.EntryDone = choice > 0 && choice <= e.BCNMRPOptions.Count;
+                if (e.EntryDone) e.SelectedParamData = e.BCNMRPOptions[choice - 1];
+            };
+            // OK reads the rows: a cell still being edited is committed first. Data set after loading refills the grid.
+            vm.BeforeSave += (s, e) => GrdParams.ForceCommitCurrentEditor();
+            vm.AfterSetData += (s, e) => { if (IsLoaded) setupGrid(); };
 
             GrdParams.MyGridTextChanged += (s, e) =>
             {
@@ -85,6 +109,14 @@ namespace Presentation.Views
             setText(row, MultiStockParamInputViewModel.CONTROL_PRICE, num(p.Price));
             setText(row, MultiStockParamInputViewModel.CONTROL_AMOUNT, num(p.Amount));
             setText(row, MultiStockParamInputViewModel.CONTROL_BCN_PURC, p.BCN);
+        }
+
+        private void showWorkedOut(int row, int col, string entered, string price, string amount)
+        {
+            setText(row, col, entered);
+            setText(row, MultiStockParamInputViewModel.CONTROL_PRICE, price);
+            setText(row, MultiStockParamInputViewModel.CONTROL_AMOUNT, amount);
+            vm.UpdateTotals();
         }
 
         // Zero shows as an empty cell.

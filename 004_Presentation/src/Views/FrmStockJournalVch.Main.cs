@@ -34,6 +34,14 @@ namespace Presentation.Views
                 if (Presentation.Services.NavigationService.Instance.CanGoBack)
                     Presentation.Services.NavigationService.Instance.GoBack();
             };
+            // The checks at saving: the header's (series, date in the year, frozen dates, back-date rights,
+            // voucher number and its numbering limit), then the series' refusal of zero quantities,
+            // prices or amounts on either side.
+            vm.ProcessAtVchSavingHandler = vm.checkHeaderEntries;
+            vm.BeforeSave += (s, e) => e.Cancel = !(vm.disAllowZeroQtyAmtChecks(vm.ItemsGenerated, false, vm.m_udtVchConfig)
+                && vm.disAllowZeroQtyAmtChecks(vm.ItemsConsumed, true, vm.m_udtVchConfig));
+            // Saved and cleared for the next voucher: the entry starts again at the series.
+            vm.RequestFormOpenFocus += (s, e) => Dispatcher.BeginInvoke(new Action(() => TxtSeriesName.Focus()), System.Windows.Threading.DispatcherPriority.Input);
             // After a save (afterSaveActions): each document format on the print options page, the voucher's item
             // barcodes, a new barcode format or the Google Drive upload, then the view model's continuation once
             // the user is back here.
