@@ -11,8 +11,8 @@ namespace Presentation.Views
         {
             InitializeComponent();
             vm = new FrmSendOfflineMsgViewModel();
-            // Each page instance creates its own view model; no key or close handling is wired
-            // here.
+            // Each page instance creates its own view model; no key handling is wired here, and
+            // closing goes back.
             this.DataContext = vm;
             vm.CloseRequested += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
         }
