@@ -1,8 +1,8 @@
 // Written (issue 15): the save-time checks ProcessAtVchSaving calls and no piece declares. Each
 // returns false to stop the save. They follow the company's warnings configuration
 // (WarningAlarmService, WarningConfigPage: 1 no action, 2 warning only, 3 don't allow) and work on
-// the data the tree keeps (the party master and its balance, item stock levels, MRP, tax rates);
-// where the tree keeps no data for a check, that is said at the check.
+// the data the tree keeps (the party master, its address and balance, item stock levels, the stock of
+// barcodes, parameters and MRPs, tax rates).
 using System;
 using System.Linq;
 using Controller.Constants;
@@ -73,11 +73,35 @@ namespace Presentation.Views
             return true;
         }
 
-        /// <summary>The party master keeps no drug licence number in this tree, so the DrugLiceNo setting has nothing to test.</summary>
-        private bool ValidateDrugLicenceNo() => true;
+        /// <summary>On a sale, a party whose address keeps no drug licence number (DrugLiceNo setting).</summary>
+        private bool ValidateDrugLicenceNo()
+        {
+            if (!isSaleTypeVoucher() || (warningAlarms.DrugLiceNo != WARN_ONLY && warningAlarms.DrugLiceNo != DONT_ALLOW)) return true;
+            var acc = MasterHelper.getAccountDTO(viewModel.getPartyCode());
+            if (acc == null || !MasterHelper.ifParty(acc.tmpParentGrpCode)) return true;
+            if (!CommonFnc.blankStr(acc.Address?.DLNo) || !CommonFnc.blankStr(acc.Address?.DLNo2)) return true;
+            return warnOrStop(warningAlarms.DrugLiceNo, $"Drug Licence No. of {acc.Name} is not specified.", "Sale without Drug Licence");
+        }
 
-        /// <summary>The party master keeps no PAN in this tree, so the SaleReceiptPAN setting has nothing to test.</summary>
-        private bool ValidateSaleReceiptPAN() => true;
+        /// <summary>
+        /// On a sale, a party without PAN for the amount SRAmt or more (SaleReceiptPAN setting), picked as the account
+        /// vouchers pick it (CreateAccVchSingleEntryViewModel.6.cs): a PAN-applicable group, dealer type 5 exempt, a party
+        /// of another country skipped.
+        /// </summary>
+        private bool ValidateSaleReceiptPAN()
+        {
+            var cfg = warningAlarms;
+            if (!isSaleTypeVoucher() || (cfg.SaleReceiptPAN != WARN_ONLY && cfg.SaleReceiptPAN != DONT_ALLOW)) return true;
+            var acc = MasterHelper.getAccountDTO(viewModel.getPartyCode());
+            if (acc == null || !MasterHelper.ifPANApplicable(acc.tmpParentGrpCode)) return true;
+            int.TryParse(acc.TypeOfDealerGST, out int dealerType);
+            if (dealerType == 5) return true;
+            if (CompSettings.Country == 1 && acc.Address != null && acc.Address.CountryCode != MasterHelper.masterName2CodeIfExist(CommonFnc.countryCode2Name(1), 55)) return true;
+            if (!CommonFnc.blankStr(acc.Address?.ITPAN) || Math.Abs(viewModel.GrandTotal) < cfg.SRAmt) return true;
+            return warnOrStop(cfg.SaleReceiptPAN,
+                $"You should not transact with Account - {acc.Name} for Amount >= {CommonFnc.formatNum(cfg.SRAmt, 15, CompSettings.CurDecimal, false, false)} , due to unavailability of PAN.",
+                "Party without PAN !!");
+        }
 
         /// <summary>A cash sale or purchase of the specified cash amount or more (CashTranGreaterThanSpecifiedAmt / CashAmt).</summary>
         private bool ValidateCashTransactionLimit()
@@ -126,20 +150,85 @@ namespace Presentation.Views
                 "Credit Limit");
         }
 
-        /// <summary>No barcode-wise stock is kept in this tree, so the NegativeStock setting has nothing to test per barcode.</summary>
-        private bool ValidateBCNNegativeStock() => true;
+        /// <summary>
+        /// On an outward voucher, what the lines take of each barcode, parameter combination or MRP (grouped by key) that
+        /// leaves its stock (stockOf, this voucher left out) below 0: setting 2 warns, 3 stops.
+        /// </summary>
+        private bool negativeStockCheck<TKey>(int setting, System.Collections.Generic.IEnumerable<(TKey key, string name, double qty)> taken, Func<TKey, double> stockOf, string title)
+        {
+            if ((setting != WARN_ONLY && setting != DONT_ALLOW) || !outwardVoucher()) return true;
+            foreach (var g in taken.GroupBy(t => t.key))
+            {
+                double after = stockOf(g.Key) - g.Sum(t => t.qty);
+                if (after < -0.0005 && !warnOrStop(setting, $"Stock of {g.First().name} will be {CommonFnc.FormatNum(after, 16, CompSettings.QtyDecimal, true).Trim()}.", title))
+                    return false;
+            }
+            return true;
+        }
 
-        /// <summary>No parameter-wise stock is kept in this tree, so the NegativeStock setting has nothing to test per parameter.</summary>
-        private bool ValidateNegativeParamStock() => true;
+        /// <summary>The barcode/parameter setting (BCNNegativeStock: 0 allow, 1 don't allow, 2 allow with warning) as a warning setting.</summary>
+        private static int bcnParamSetting() => CompSettings.BCNNegativeStock == 1 ? DONT_ALLOW : CompSettings.BCNNegativeStock == 2 ? WARN_ONLY : 0;
 
-        /// <summary>No MRP-wise stock is kept in this tree, so the NegativeStock setting has nothing to test per MRP.</summary>
-        private bool ValidateMRPNegativeStock() => true;
+        /// <summary>The lines' parameter rows (ParamStockEntries, as InvoiceRepository writes them) with their item, warehouse and quantity.</summary>
+        private System.Collections.Generic.IEnumerable<(long item, long mc, ParamStockDetails p, double qty)> paramRows()
+            => namedRows().Where(t => t.row.ParamStockEntries?.Count > 0).SelectMany(t => t.row.ParamStockEntries.Where(p => p != null)
+                .Select(p => (rowItemCode(t.row), rowMC(t.row), p, Math.Abs(p.MainQty != 0 ? p.MainQty : p.Qty))));
+
+        private static string bcnOf(ParamStockDetails p) => string.IsNullOrEmpty(p.BCN) ? p.BarcodeNo : p.BCN;
+
+        /// <summary>A barcode whose stock at the warehouse goes below 0 (barcode/parameter negative-stock setting).</summary>
+        private bool ValidateBCNNegativeStock()
+        {
+            var repo = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceRepository>();
+            DateTime date = viewModel.Date ?? DateTime.Today;
+            return negativeStockCheck(bcnParamSetting(),
+                paramRows().Where(r => !string.IsNullOrWhiteSpace(bcnOf(r.p))).Select(r =>
+                    ((bcnOf(r.p).Trim().ToUpperInvariant(), r.mc, CompSettings.MaintainMultipleMRPwithBCN ? r.p.MRP : 0), "Barcode " + bcnOf(r.p), r.qty)),
+                k => repo.getBCNClosingStock(k.Item1, k.mc, date, k.Item3, 0, viewModel.VchCode, false).Item1, "Negative Barcode Stock");
+        }
+
+        /// <summary>A parameter combination whose stock at the warehouse goes below 0 (barcode/parameter negative-stock setting).</summary>
+        private bool ValidateNegativeParamStock()
+        {
+            var repo = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceRepository>();
+            DateTime date = viewModel.Date ?? DateTime.Today;
+            string norm(string v) => (v ?? "").Trim().ToUpperInvariant();
+            return negativeStockCheck(bcnParamSetting(),
+                paramRows().Where(r => string.IsNullOrWhiteSpace(bcnOf(r.p))).Select(r =>
+                    ((r.item, r.mc, norm(r.p.Param1), norm(r.p.Param2), norm(r.p.Param3), norm(r.p.Param4), norm(r.p.Param5), CompSettings.MaintainMRPwithParam ? r.p.MRP : 0),
+                     string.Join(", ", new[] { r.p.Param1, r.p.Param2, r.p.Param3, r.p.Param4, r.p.Param5 }.Where(v => !string.IsNullOrWhiteSpace(v))), r.qty)),
+                k => repo.getParamClosingStock(k.item, k.mc, date, k.Item3, k.Item4, k.Item5, k.Item6, k.Item7, k.Item8, 0, viewModel.VchCode, false).Item1, "Negative Parameter Stock");
+        }
+
+        /// <summary>
+        /// An item kept MRP-wise whose stock at the line's MRP in the warehouse goes below 0 (MRPNegativeStock: 0 don't
+        /// allow, 1 allow, 2 allow with warning).
+        /// </summary>
+        private bool ValidateMRPNegativeStock()
+        {
+            if (!CompSettings.EnableMRPWiseStock) return true;
+            var repo = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceRepository>();
+            DateTime date = viewModel.Date ?? DateTime.Today;
+            int setting = CompSettings.MRPNegativeStock == 0 ? DONT_ALLOW : CompSettings.MRPNegativeStock == 2 ? WARN_ONLY : 0;
+            return negativeStockCheck(setting,
+                namedRows().Where(t => t.row.tmpItemMast?.EnableMRPWiseStock == true && !CommonFnc.IfZero(t.row.ItemMRP)).Select(t =>
+                    ((rowItemCode(t.row), rowMC(t.row), t.row.ItemMRP), $"{t.row.ItemName} (MRP {t.row.ItemMRP})", t.row.QtyMainUnit != 0 ? t.row.QtyMainUnit : t.row.Qty)),
+                k => repo.getMRPClosingStock(k.Item1, k.Item2, date, k.ItemMRP, 0, false, viewModel.VchCode).Item1, "Negative MRP Stock");
+        }
+
+        private static long rowItemCode(ViewModels.CreateInvoiceViewModel.ItemViewModel row)
+            => row.tmpItemMast == null ? MasterHelper.masterName2CodeIfExist(row.ItemName ?? "", 6)
+                : row.tmpItemMast.tmpCode > 0 ? row.tmpItemMast.tmpCode : row.tmpItemMast.Code;
+
+        /// <summary>The row's warehouse: its own with material centres at item level, else the voucher's.</summary>
+        private long rowMC(ViewModels.CreateInvoiceViewModel.ItemViewModel row)
+            => m_MCAtItemLevel ? MasterHelper.masterName2CodeIfExist(row.ItemMCName ?? "", 11)
+                               : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse ?? "", 11);
 
         /// <summary>The item's stock in the row's warehouse after this voucher.</summary>
         private double closingAfter(ViewModels.CreateInvoiceViewModel.ItemViewModel row)
         {
-            long mc = m_MCAtItemLevel ? MasterHelper.masterName2CodeIfExist(row.ItemMCName ?? "", 11)
-                                      : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse ?? "", 11);
+            long mc = rowMC(row);
             double alt = 0;
             double bal = CommonFnc.GetItemMCClosingBals(row.tmpItemMast.tmpCode > 0 ? row.tmpItemMast.tmpCode : row.tmpItemMast.Code, mc,
                 viewModel.Date ?? DateTime.Today, ref alt, viewModel.VchCode);

@@ -277,13 +277,14 @@ namespace Infrastructure.Repositories.EF
         /// given; codes fromCode..toCode when given): L1 code, S1 name, S2 GSTIN, S3 the saved portal
         /// status ("" when never validated), S4 "Yes" when validated, Date1 when, I2 the filing period
         /// (1 monthly, 2 quarterly), S5 the source, S17 the type of dealer of the saved account master.
-        /// Voucher billing details are not kept, so the billing-details source adds none.
+        /// The second flag (the screen's Billing Details source) adds, after them, the GSTINs of the
+        /// vouchers' billing details (BillingDet GSTNo) with their party name and type of dealer.
         /// </summary>
         public List<GeneralDTO> getGSTINDataForBulk(bool includeParties, bool portalOnly, long groupCode, long fromCode = 0L, long toCode = 0L)
         {
             var result = new List<GeneralDTO>();
-            if (!includeParties) return result;
             var master = oMastRepo as MasterServiceRepository ?? new MasterServiceRepository(oDbcontext);
+            if (!includeParties) return portalOnly ? billingGSTINs(master) : result;
             var accounts = groupCode > 0
                 ? new HashSet<long>(master.getAllChildArr(groupCode, Controller.Constants.MasterConstants.ACC_MAST))
                 : null;
@@ -303,8 +304,20 @@ namespace Infrastructure.Repositories.EF
                     S5 = "Account Master", S17 = acc?.TypeOfDealerGST ?? ""
                 });
             }
+            if (portalOnly) result.AddRange(billingGSTINs(master));
             return result;
         }
+
+        private List<GeneralDTO> billingGSTINs(MasterServiceRepository master)
+            => oDbcontext.BillingDetSet.Where(b => b.GSTNo != null && b.GSTNo != "").OrderBy(b => b.PartyName).ThenBy(b => b.VchCode).ToList().Select(b =>
+            {
+                var status = master.getGSTStatusDet(b.GSTNo.Trim());
+                return new GeneralDTO
+                {
+                    S1 = b.PartyName ?? "", S2 = b.GSTNo.Trim(), S3 = status?.Status ?? "", S4 = status != null ? "Yes" : "",
+                    Date1 = status?.LastUpdatedDate ?? DateTime.MinValue, S5 = "Billing Details", S17 = b.TypeOfDealer > 0 ? Controller.Helpers.CommonFnc.getDealerStr(b.TypeOfDealer) : ""
+                };
+            }).ToList();
 
         #endregion
     }

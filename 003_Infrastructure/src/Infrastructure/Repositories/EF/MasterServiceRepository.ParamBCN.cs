@@ -11,7 +11,7 @@ namespace Infrastructure.Repositories.EF;
 /// The stock, prices and last movements of a barcode (BCN) or parameter combination that the
 /// parameter entry of a voucher line (MultiStockParamInput) reads, over the ItemParamDet rows laid
 /// out in MasterServiceRepository.Params.cs. A barcode's rows are those whose BatchNo is the barcode;
-/// an MRP of 0 means any MRP.
+/// an MRP of 0 means any MRP. Also an item's stock at one MRP, over its voucher lines.
 /// </summary>
 public partial class MasterServiceRepository
 {
@@ -120,5 +120,21 @@ public partial class MasterServiceRepository
         d.AltQty = Math.Abs(d.AltQty);
         d.Amount = d.MainQty * d.MainUnitPrice;
         return (true, d);
+    }
+
+    /// <summary>
+    /// The item's stock at the MRP in the material centre (every one when 0) on the date, leaving out voucher vchCode:
+    /// the main and alternate quantity of the item lines that carry the MRP, summed as the item's stock is
+    /// (InfrastructureInitializer's ItemMCStock). The quantity the caller is about to take (qty) and includeAll
+    /// (lines keep no approval state here) leave the sum as it is.
+    /// </summary>
+    public (double, double) getMRPClosingStock(long itemCode, long mcCode, DateTime date, double mrp, double qty, bool includeAll, long vchCode)
+    {
+        DateTime dayAfter = date.Date.AddDays(1);
+        int item = (int)itemCode, mc = (int)mcCode, leftOut = (int)vchCode;
+        double low = mrp - 0.001, high = mrp + 0.001;
+        var lines = oDbcontext.Tran2Set.Where(t => t.RecType == VC.T2_ITEM_DATA && t.Date < dayAfter && t.MasterCode1 == item
+                && (mc == 0 || t.MasterCode2 == mc) && t.VchCode != leftOut && t.MRP > low && t.MRP < high).Select(t => new { t.Value1, t.AltQty }).ToList();
+        return (Math.Round(lines.Sum(l => l.Value1), 3), Math.Round(lines.Sum(l => Math.Sign(l.Value1) * Math.Abs(l.AltQty)), 3));
     }
 }

@@ -288,9 +288,6 @@ public partial class MasterServiceRepository
     public double calSalesPrice4Grouping(long itemCode, List<string> paramValues, double purcPrice)
         => throw new NotSupportedException(notInModel(nameof(calSalesPrice4Grouping)));
 
-    public (double, double) getMRPClosingStock(long itemCode, long mcCode, DateTime date, double mrp, double qty, bool includeAll, long vchCode)
-        => throw new NotSupportedException(notInModel(nameof(getMRPClosingStock)));
-
     public double getCurrStockForUnit(string unitName, ItemDTO item, double mainQty, double altQty)
         => throw new NotSupportedException(notInModel(nameof(getCurrStockForUnit)));
 

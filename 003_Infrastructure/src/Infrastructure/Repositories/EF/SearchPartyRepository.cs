@@ -28,7 +28,8 @@ namespace Infrastructure.Repositories.EF
 		/// masters, search in billing details, show all). Accounts whose address row (CHP mobile,
 		/// CPHONE1 phone, CEMAILADDRESS e-mail) and name/alias contain every given text are listed,
 		/// at most MaxResults unless the last flag asks for all; ShowAll tells that more were found.
-		/// Billing details of vouchers are not kept in the voucher tables, so only masters are searched.
+		/// In billing details, the vouchers' BillingDet rows whose party name, mobile and e-mail contain
+		/// the texts are listed after the masters, each with its voucher (Code = the voucher's code).
 		/// </summary>
 		public SearchPartyResponseDTO searchMobileNoAndParty(string EmailOrMobileNo, string GstinNo, string PAN,
 			bool shouldItMatchEmail, bool shouldItMatchMobile, bool shouldItmatchGstinNo)
@@ -68,6 +69,35 @@ namespace Infrastructure.Repositories.EF
 						FoundInTag = "Party Master"
 					});
 				}
+			}
+			if (shouldItMatchMobile)
+			{
+				var billed = oDbcontext.BillingDetSet.ToList().Where(b => (name.Length == 0 || contains(b.PartyName, name))
+					&& (mobile.Length == 0 || contains(b.MobileNo, mobile)) && (email.Length == 0 || contains(b.Email, email))).ToList();
+				var codes = billed.Select(b => b.VchCode).ToList();
+				var vouchers = oDbcontext.Tran1Set.Where(t => codes.Contains(t.VchCode)).ToList().ToDictionary(t => t.VchCode);
+				foreach (var b in billed.Where(b => vouchers.ContainsKey(b.VchCode)).OrderBy(b => b.PartyName).ThenBy(b => vouchers[b.VchCode].Date))
+					found.Add(new SearchPartyResultDTO
+					{
+						Code = b.VchCode,
+						Name = b.PartyName ?? "",
+						MobileNo = b.MobileNo ?? "",
+						Email = b.Email ?? "",
+						Address1 = b.Address1 ?? "",
+						Address2 = b.Address2 ?? "",
+						Address3 = b.Address3 ?? "",
+						Address4 = b.Address4 ?? "",
+						Address5 = "",
+						ITPan = b.ITPAN ?? "",
+						GstOrTin = b.GSTNo ?? "",
+						Cst = b.CSTNo ?? "",
+						Aadhaar = b.AdharNo ?? "",
+						VchType = vouchers[b.VchCode].VchType ?? 0,
+						VchNo = vouchers[b.VchCode].VchNo ?? "",
+						VchDate = vouchers[b.VchCode].Date ?? DateTime.MinValue,
+						IsBilling = true,
+						FoundInTag = "Billing Details"
+					});
 			}
 			bool more = !showAll && found.Count > MaxResults;
 			return new SearchPartyResponseDTO { Rows = more ? found.Take(MaxResults).ToList() : found, ShowAll = more };

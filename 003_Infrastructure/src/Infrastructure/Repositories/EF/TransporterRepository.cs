@@ -80,9 +80,11 @@ public class TransporterRepository : ITransporterRepository
     }
 
     /// <summary>
-    /// The voucher tables keep no port code, so no port comes from the vouchers.
+    /// Distinct port codes (S1) of the vouchers' other information (GSTRepository's Config rows), by voucher code.
     /// </summary>
-    public List<GeneralDTO> LoadPortsFromVouchers() => new List<GeneralDTO>();
+    public List<GeneralDTO> LoadPortsFromVouchers()
+        => new GSTRepository(oDbcontext).otherInfos().OrderBy(x => x.Code).Select(x => x.Info.PortCode?.Trim())
+            .Where(p => !string.IsNullOrEmpty(p)).Distinct().Select(p => new GeneralDTO { S1 = p }).ToList();
 
     /// <summary>
     /// The list becomes the given lines with a name: a transporter already kept keeps its row (and
