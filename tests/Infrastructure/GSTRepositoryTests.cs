@@ -49,7 +49,7 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
-        public void GstinBulk_AccountsOfTheGroupWithSavedStatusAndDealerType()
+        public void GstinBulk_AccountsOfTheGroupWithSavedStatusAndDealerType_AndBillingDetails()
         {
             var db = new InMemoryMasterDbContext();
             db.Master1Set.Add(new Master1Entity { Code = 1, MasterType = 1, Name = "Debtors" });
@@ -67,7 +67,8 @@ namespace Tests.Infrastructure
             Assert.Equal("Regular", row.S17);
             Assert.Equal(2, row.I2);
             Assert.Equal(2, repo.getGSTINDataForBulk(true, false, 0).Count);
-            Assert.Empty(repo.getGSTINDataForBulk(false, true, 0));
+            db.BillingDetSet.Add(new BillingDetEntity { VchCode = 9, PartyName = "Walk-in", GSTNo = "07WALKI1234F1Z5", TypeOfDealer = 1 });
+            Assert.Equal(("Walk-in", "Billing Details", "Regular"), repo.getGSTINDataForBulk(false, true, 0).Select(r => (r.S1, r.S5, r.S17)).Single());
         }
     }
 }

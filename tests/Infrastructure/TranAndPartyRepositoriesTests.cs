@@ -67,6 +67,31 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
+        public void PortCodes_SavedOnTwoVouchers_AreLoadedOnce()
+        {
+            var db = new InMemoryMasterDbContext();
+            var gst = new GSTRepository(db);
+            gst.saveVchOtherInfo(1, "", "", DateTime.MinValue, 0, 0, "", "", "", "INNSA1", DateTime.MinValue);
+            gst.saveVchOtherInfo(2, "", "", DateTime.MinValue, 0, 0, "", "", "", "INMAA1", DateTime.MinValue);
+            gst.saveVchOtherInfo(3, "", "", DateTime.MinValue, 0, 0, "", "", "", "INNSA1", DateTime.MinValue);
+            var ports = new global::Controller.Services.TransporterService(new TransporterRepository(db)).LoadPortsFromVouchers();
+            Assert.Equal(new[] { "INNSA1", "INMAA1" }, ports.Select(p => p.S1).ToArray());
+        }
+
+        [Fact]
+        public void SearchParty_FoundOnlyByItsBillingDetailsMobile()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 5, VchType = 9, VchNo = "S-5", Date = new DateTime(2025, 6, 10) });
+            Assert.True(new InvoiceRepository(db).saveBillingDet(5, new BillingDetDTO { PartyName = "Anil Kumar", MobileNo = "9812345678" }));
+            var repo = new SearchPartyRepository(db);
+
+            var row = repo.searchMobileNoAndParty("98123", "", "", false, true, false).Rows.Single();
+            Assert.Equal((5L, 9, "S-5", "Anil Kumar", true, "Billing Details"), (row.Code, row.VchType, row.VchNo, row.Name, row.IsBilling, row.FoundInTag));
+            Assert.Empty(repo.searchMobileNoAndParty("98123", "", "", true, false, false).Rows);
+        }
+
+        [Fact]
         public void TranServices_ChallanAdjustmentAndVchTypes()
         {
             var db = new InMemoryMasterDbContext();
