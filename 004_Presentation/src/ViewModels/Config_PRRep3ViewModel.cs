@@ -929,7 +929,7 @@ namespace Presentation.ViewModels
 
         private void printerConfigExecute(object obj)
         {
-            MessageBox.Show("Printer Configuration dialog would open here.", "Printer Config", MessageBoxButton.OK, MessageBoxImage.Information);
+            Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.FrmPrinterSettings());
         }
 
         private void browseExecute(object obj)

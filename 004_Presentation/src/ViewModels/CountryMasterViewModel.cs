@@ -357,6 +357,8 @@ namespace Presentation.ViewModels
 
         private void cancel()
         {
+            clearFields();
+            backCmdExectute(null);
         }
 
         private void backCmdExectute(object obj)

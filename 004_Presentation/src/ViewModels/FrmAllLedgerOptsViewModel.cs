@@ -7,8 +7,8 @@ using System.Windows.Input;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// Holds the choices for printing all ledgers. OK and Cancel do not close the popup; the caller
-    /// reads the bound properties and closes it itself.
+    /// Holds the choices for printing all ledgers. OK keeps them for the next opening and raises
+    /// CloseRequested; Cancel only raises CloseRequested.
     /// </summary>
     public class FrmAllLedgerOptsViewModel : ViewModelBase
     {
@@ -84,26 +84,36 @@ namespace Presentation.ViewModels
             PrintSalesAC = true;
             PrintBankAC = true;
             PrintPurcAC = true;
+            if (kept != null)
+            {
+                PrintingStartFromText = kept.PrintingStartFromText;
+                StartingAccountText = kept.StartingAccountText;
+                PrintCashAC = kept.PrintCashAC;
+                PrintSalesAC = kept.PrintSalesAC;
+                PrintBankAC = kept.PrintBankAC;
+                PrintPurcAC = kept.PrintPurcAC;
+            }
 
             OkCommand = new RelayCommand(_ => onOk());
             CancelCommand = new RelayCommand(_ => onCancel());
         }
         private void backCommandExecute(object obj)
         {
-            // Back closes the popup directly, unlike OK and Cancel, which leave closing to the
-            // caller.
             CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>The options OK last kept in this session; the page reopens with them.</summary>
+        public static FrmAllLedgerOptsViewModel kept { get; private set; }
+
         private void onOk()
         {
-            // Don't close the popup - let the caller handle it
-            // Values are already bound to this ViewModel
+            kept = this;
+            CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 
         private void onCancel()
         {
-            // Don't close the popup - let the caller handle it
+            CloseRequested?.Invoke(this, EventArgs.Empty);
         }
     }
 }

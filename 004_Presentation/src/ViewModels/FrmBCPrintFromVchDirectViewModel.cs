@@ -10,8 +10,8 @@ using System.Windows.Input;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// View-model for the print-barcode-from-voucher screen; option lists are fixed values and the
-    /// voucher grid starts with empty rows.
+    /// View-model for the print-barcode-from-voucher screen; the voucher grid starts with empty rows
+    /// and Proceed fills it with the vouchers it prints.
     /// </summary>
     public class FrmBCPrintFromVchDirectViewModel : INotifyPropertyChanged
     {
@@ -94,7 +94,7 @@ namespace Presentation.ViewModels
 
         public ObservableCollection<string> VoucherTypeOptions { get; } = new ObservableCollection<string>
         {
-            "Sale", "Purchase", "Sale Return", "Purchase Return"
+            "Sales", "Purchase", "Sales Return", "Purchase Return"
         };
 
         public ObservableCollection<string> VoucherSeriesOptions { get; } = new ObservableCollection<string>
@@ -104,23 +104,21 @@ namespace Presentation.ViewModels
 
         public ObservableCollection<string> UnitOptions { get; } = new ObservableCollection<string>
         {
-            "PCS", "KG", "MTR", "LTR"
+            "Main Unit", "Alt. Unit", "Tran. Unit"
         };
 
-        public ObservableCollection<string> FormatOptions { get; } = new ObservableCollection<string>
-        {
-            "Format 1", "Format 2", "Format 3"
-        };
+        /// <summary>The label formats kept by the bar code service.</summary>
+        public ObservableCollection<string> FormatOptions { get; } = new ObservableCollection<string>(
+            new Controller.Printing.Barcode_Printing.Services.BarCodeService().getAllFormatNames() ?? new System.Collections.Generic.List<string>());
 
         public ObservableCollection<string> ItemRangeOptions { get; } = new ObservableCollection<string>
         {
             "All Items", "Selected Items", "Item Group"
         };
 
-        public ObservableCollection<string> ItemOptions { get; } = new ObservableCollection<string>
-        {
-            "All", "Item 1", "Item 2"
-        };
+        /// <summary>The company's items (for Selected Items; an item group's name is typed for Item Group).</summary>
+        public ObservableCollection<string> ItemOptions { get; } = new ObservableCollection<string>(
+            Controller.Helpers.OtherServices.getMasterNamesList(6, 0) ?? new System.Collections.Generic.List<string>());
 
         public ICommand ProceedCommand { get; }
 
@@ -178,9 +176,65 @@ namespace Presentation.ViewModels
             RequestClose?.Invoke(this, EventArgs.Empty);
         }
 
+        private static void warn(string msg) => MessageBox.Show(msg, "Print Barcode from Voucher", MessageBoxButton.OK, MessageBoxImage.Warning);
+
+        /// <summary>
+        /// Prints the item labels of the chosen vouchers as frmBCPrintfromVch does: the vouchers of
+        /// the type and series dated between the two dates (only the ticked ones when any are
+        /// ticked), their items in the chosen range, in the chosen format and unit.
+        /// </summary>
         private void proceedExecute(object obj)
         {
-            MessageBox.Show("Proceed clicked", "Print Barcode from Voucher", MessageBoxButton.OK, MessageBoxImage.Information);
+            var fmtCulture = System.Globalization.CultureInfo.InvariantCulture;
+            int vchType = Controller.Helpers.CommonFnc.fullName2VchType(VoucherType);
+            bool dated = DateTime.TryParseExact(StartDateText, "dd-MM-yyyy", fmtCulture, System.Globalization.DateTimeStyles.None, out DateTime from)
+                & DateTime.TryParseExact(EndDateText, "dd-MM-yyyy", fmtCulture, System.Globalization.DateTimeStyles.None, out DateTime to);
+            if (vchType == 0) { warn("Kindly select a Voucher Type to proceed further."); return; }
+            if (!dated || to < from) { warn("Kindly enter the starting and ending dates (DD-MM-YYYY)."); return; }
+            if (string.IsNullOrWhiteSpace(Format)) { warn("Kindly select a Format Name to proceed further."); return; }
+            var barCodes = new Controller.Printing.Barcode_Printing.Services.BarCodeService();
+            var fmt = barCodes.loadFormat(Format);
+            if (fmt == null || fmt.FormatNotConfigured) { warn("The labels of format '" + Format + "' are not configured."); return; }
+
+            var req = new Controller.Printing.DTOs.BCVchReqDTO { allItems = string.IsNullOrWhiteSpace(SelectItemRange) || SelectItemRange == "All Items" };
+            if (!req.allItems)
+            {
+                bool group = SelectItemRange == "Item Group";
+                int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(SelectItem, group ? 5 : 6);
+                if (code == 0) { warn((group ? "Item Group '" : "Item '") + SelectItem + "' does not exist."); return; }
+                if (group)
+                {
+                    System.Collections.Generic.List<int> inGroup = null, codes;
+                    Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IDashboardRepository>()?
+                        .getMasterCodesUnderGroupFast(code, 6, 5, out inGroup, out codes, false);
+                    if (inGroup == null || inGroup.Count == 0) { warn("No items found under group '" + SelectItem + "'."); return; }
+                    req.itemCodes.AddRange(inGroup);
+                }
+                else req.itemCodes.Add(code);
+            }
+
+            // The vouchers of the type (and series) in the period, as frmBCPrintfromVch lists them.
+            var listing = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IVchListingRepository>();
+            var vouchers = listing?.getVchList4VchWise(vchType, from, to) ?? new System.Collections.Generic.List<Domain.Entities.Tran1Entity>();
+            if (!string.IsNullOrWhiteSpace(VoucherSeries) && VoucherSeries != "ALL")
+            {
+                int seriesCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(Controller.Helpers.MasterHelper.series2MasterName(vchType, VoucherSeries), 21);
+                if (seriesCode == 0) { warn("Series '" + VoucherSeries + "' does not exist."); return; }
+                vouchers = vouchers.Where(v => v.VchSeriesCode == seriesCode).ToList();
+            }
+            var ticked = VoucherList.Where(v => v.IsSelected && !string.IsNullOrEmpty(v.VoucherNo)).Select(v => v.VoucherNo).ToList();
+            var chosen = vouchers.Where(v => ticked.Count == 0 || ticked.Contains(v.VchNo?.Trim())).ToList();
+            VoucherList.Clear();
+            foreach (var v in vouchers)
+                VoucherList.Add(new VoucherDetailViewModel { IsSelected = chosen.Contains(v), VoucherNo = v.VchNo?.Trim(), Date = v.Date?.ToString("dd-MM-yyyy"), PartyName = listing.getMastNames(v.VchCode).partyName });
+            if (chosen.Count == 0) { warn("There is no voucher to print."); return; }
+
+            int unitCode = Unit == "Alt. Unit" ? 1 : Unit == "Tran. Unit" ? 3 : 0;
+            int barcodeType = fmt.PaperConfig != null && fmt.PaperConfig.BarcodeType > 0 ? fmt.PaperConfig.BarcodeType : 1;
+            var data = barCodes.getBCPrintDataForVch(chosen.Select(v => v.VchCode).ToList(), req, unitCode);
+            data = frmBCPrintfromVchViewModel.filterListForBarcodeType(data, barcodeType);
+            if (data.Count == 0) { warn("No barcode rows were generated for the selected vouchers."); return; }
+            Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.Barcode_Printing.FrmBCGrid(data, barcodeType, Format));
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

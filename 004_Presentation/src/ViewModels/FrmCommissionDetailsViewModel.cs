@@ -59,9 +59,9 @@ namespace Presentation.ViewModels
             };
 
             // init values
-            ModeText = "";
-            Commission = "";
-            CommissionAmt = "";
+            ModeText = kept?.ModeText ?? "";
+            Commission = kept?.Commission ?? "";
+            CommissionAmt = kept?.CommissionAmt ?? "";
 
             OkCommand = new RelayCommand(_ => onOk());
             CancelCommand = new RelayCommand(_ => onCancel());
@@ -72,14 +72,18 @@ namespace Presentation.ViewModels
             CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>The commission details OK last kept in this session; the page reopens with them.</summary>
+        public static FrmCommissionDetailsViewModel kept { get; private set; }
+
         private void onOk()
         {
-            // no logic now
+            kept = this;
+            CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 
         private void onCancel()
         {
-            // no logic now
+            CloseRequested?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -131,7 +135,8 @@ namespace Presentation.ViewModels
             VoucherTypeCaption = "(Voucher Type-Sales)";
             SelectSeriesLabel = "Select Series";
             SelectedSeries = "";
-            SeriesList = new ObservableCollection<string>();
+            // The Sales series, as the caption says (a caller's configure() may give another list).
+            SeriesList = new ObservableCollection<string>(Controller.Helpers.OtherServices.getVchSeriesNames(Controller.Constants.VoucherConstants.SALE));
             OkCommand = new RelayCommand(okCommandExecute);
         }
 

@@ -374,7 +374,11 @@ namespace Presentation.ViewModels
 
         private void pageSettings()
         {
-            System.Windows.MessageBox.Show("Page Settings clicked", "Info", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+            // The page setup screens the tree has: the label layout for item labels, the invoice page settings otherwise.
+            if (_selectedNode?.Prid == Controller.Constants.RepIDs.PRID_ITEM_LABEL)
+                Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.Config_PRRep4());
+            else
+                Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.Config_PRRep3());
         }
 
         /// <summary>Default page layout for a newly created format.</summary>

@@ -4,6 +4,14 @@ using Presentation.Helpers;
 using Presentation.ViewModels;
 using System.Collections.ObjectModel;
 using System.Windows;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Controller.DTOs;
+using Controller.Interfaces;
+using Controller.Registry;
+using FreezingService = Controller.Services.FreezingService;
 
 namespace Presentation.ViewModels
 {
@@ -47,13 +55,51 @@ namespace Presentation.ViewModels
 
         }
 
+        /// <summary>Voucher type of each row's properties (the property names' prefix).</summary>
+        private static readonly (string prefix, int vchType)[] vchRows =
+        {
+            ("Sale", 9), ("SaleReturn", 3), ("Purchase", 2), ("PurcReturn", 10), ("Payment", 19), ("Reciept", 14),
+            ("Journal", 16), ("Contra", 15), ("DrNote", 17), ("CrNote", 18), ("SQuotation", 26), ("PQuotation", 27),
+            ("SOrder", 12), ("POrder", 13), ("DeliveryChallan", 11), ("Indent", 31), ("StockTransfer", 5), ("StockJournal", 8)
+        };
+
+        private List<SeriesWiseFrzeDTO> _series = new List<SeriesWiseFrzeDTO>();
+
         private void loadSeriesList()
         {
-            // The same three series names are offered to every voucher type, so a stored series
-            // value is meant to be one of these strings.
-            SeriesList.Add("Series 1");
-            SeriesList.Add("Series 2");
-            SeriesList.Add("Series 3");
+            // The company's voucher series (names shared by the voucher types are offered once);
+            // a row's series is kept as that series of the row's voucher type.
+            var repo = ServiceRegistry.Resolve<IFreezingRepository>();
+            var masters = ServiceRegistry.Resolve<IMasterServiceRepository>();
+            if (repo == null || masters == null) return;
+            var names = masters.getVchSeriesNameByCodeMap() ?? new Dictionary<int, string>();
+            foreach (var (_, vchType) in vchRows)
+                foreach (int code in masters.getAllVchSeriesCodes(vchType, Controller.Constants.GlobalVars.currUser) ?? new List<int>())
+                    if (names.TryGetValue(code, out string name))
+                        _series.Add(new SeriesWiseFrzeDTO { VchSeriesCode = code, VchSeriesName = name, VchType = vchType });
+            foreach (string name in _series.Select(s => s.VchSeriesName).Distinct()) SeriesList.Add(name);
+            loadSaved(repo.LoadFreezeConfig());
+        }
+
+        private object get(string name) => GetType().GetProperty(name).GetValue(this);
+        private void set(string name, object value) => GetType().GetProperty(name).SetValue(this, value);
+
+        /// <summary>Shows the partial-freeze settings FreezingRepository keeps for the year.</summary>
+        private void loadSaved(FreezeConfigDTO cfg)
+        {
+            if (cfg == null || cfg.FreezeType != FreezeType.Partial) return;
+            foreach (var (prefix, vchType) in vchRows)
+            {
+                if (cfg.PartialFreezConfig == null || !cfg.PartialFreezConfig.TryGetValue(vchType, out FreezeVchConfigDTO row) || row == null) continue;
+                var ser = row.FrzeType == PartialFreezeMode.SeriesWise ? row.FrzeCol?.FirstOrDefault() : null;
+                set(prefix + "Enabled", row.Frze);
+                set(prefix + "Series", ser?.VchSeriesName);
+                DateTime d = ser?.FrzeDate ?? row.FrzeDate;
+                set(prefix + "Date", d == DateTime.MinValue ? "" : d.ToString("dd-MM-yyyy"));
+            }
+            AccountsOpBalEnabled = cfg.OpAccountBal;
+            CostCentresOpBalEnabled = cfg.OpCostCentreBal;
+            ItemOpBalEnabled = cfg.OpItemBal;
         }
 
         /// <summary>
@@ -549,17 +595,63 @@ namespace Presentation.ViewModels
         public ICommand SaveCommand { get; }
 
         /// <summary>
-        /// Shows a success message only. None of the flags, series or dates are written anywhere
-        /// from this method.
+        /// Keeps the flags, series and dates as the year's partial freeze in FreezingRepository's
+        /// store (the same settings the data freezing screen's partial option keeps).
         /// </summary>
         private void Save()
         {
-            System.Windows.MessageBox.Show(
-                  "Partial Data Freezing settings saved successfully!",
-                  "Success",
-                  System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Information
-              );
+            var repo = ServiceRegistry.Resolve<IFreezingRepository>();
+            if (repo == null)
+            {
+                MessageBox.Show("Freezing service is not available.", "Partial Data Freezing", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            FreezeConfigDTO cfg = repo.LoadFreezeConfig() ?? new FreezeConfigDTO();
+            bool fullyFrozen = cfg.DataFreezed && cfg.FreezeType == FreezeType.Full;
+            cfg.PartialFreezConfig = new Dictionary<int, FreezeVchConfigDTO>();
+            foreach (var (prefix, vchType) in vchRows)
+            {
+                bool on = (bool)get(prefix + "Enabled");
+                string series = ((string)get(prefix + "Series") ?? "").Trim();
+                string dateText = ((string)get(prefix + "Date") ?? "").Trim();
+                bool dated = DateTime.TryParseExact(dateText, "dd-MM-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date);
+                if (on && !dated)
+                {
+                    MessageBox.Show("Freezing date (DD-MM-YYYY) not specified for " + prefix + ".", "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
+                if (on && !FreezingService.ValidDateInCurFY(date, "Date", out string fyErr))
+                {
+                    MessageBox.Show(fyErr, "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
+                var col = _series.Where(x => x.VchType == vchType && string.Equals(x.VchSeriesName, series, StringComparison.OrdinalIgnoreCase))
+                    .Select(x => new SeriesWiseFrzeDTO { VchSeriesCode = x.VchSeriesCode, VchSeriesName = x.VchSeriesName, VchType = vchType, FrzeDate = date }).ToList();
+                if (on && series.Length > 0 && col.Count == 0)
+                {
+                    MessageBox.Show("Series '" + series + "' is not a series of " + prefix + ".", "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
+                cfg.PartialFreezConfig[vchType] = new FreezeVchConfigDTO
+                {
+                    VchType = vchType,
+                    Frze = on,
+                    FrzeType = col.Count > 0 ? PartialFreezeMode.SeriesWise : PartialFreezeMode.DateWise,
+                    FrzeDate = dated ? date : DateTime.MinValue,
+                    FrzeCol = col
+                };
+            }
+            cfg.OpAccountBal = AccountsOpBalEnabled;
+            cfg.OpCostCentreBal = CostCentresOpBalEnabled;
+            cfg.OpItemBal = ItemOpBalEnabled;
+            cfg.DataFreezed = cfg.PartialFreezConfig.Values.Any(v => v.Frze) || cfg.OpAccountBal || cfg.OpCostCentreBal || cfg.OpItemBal || cfg.CurrencyCon;
+            if (fullyFrozen && MessageBox.Show("The Data has already been frozen Fully. Do you want to change the Data freezing Level ?", "Continue ?",
+                    MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                return;
+            repo.UpdatePartialFreeze(cfg);
+            repo.FlushDbContextCache();
+            FreezingService.ReloadFreezeConfig();
+            MessageBox.Show("Partial Data Freezing settings saved.", "Partial Data Freezing", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
 

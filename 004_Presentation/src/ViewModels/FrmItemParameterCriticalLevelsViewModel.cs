@@ -124,12 +124,52 @@ namespace Presentation.ViewModels
                 CriticalLevelRows.Add(new CriticalLevelRowViewModel { SN = i });
         }
 
+        /// <summary>Raised when Show Parameters has put the kept levels into CriticalLevelRows.</summary>
+        public event System.EventHandler RowsLoaded;
+
+        /// <summary>The chosen item's and warehouse's codes (warehouse 0 when none is named).</summary>
+        private bool resolve(out long itemCode, out long mcCode)
+        {
+            mcCode = 0;
+            itemCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(SelectedItem, 6);
+            string error = itemCode == 0 ? "Item '" + SelectedItem + "' does not exist." : null;
+            if (error == null && !string.IsNullOrWhiteSpace(SelectedWarehouse))
+            {
+                mcCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(SelectedWarehouse, 11);
+                if (mcCode == 0) error = "Warehouse '" + SelectedWarehouse + "' does not exist.";
+            }
+            if (error != null)
+                System.Windows.MessageBox.Show(error, "Validation Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            return error == null;
+        }
+
+        /// <summary>Shows the critical levels kept for the chosen item (and warehouse).</summary>
         private void executeSelectParameter(object obj)
         {
+            if (!validate(out string errorMessage))
+            {
+                System.Windows.MessageBox.Show(errorMessage, "Validation Error",
+                    System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+                return;
+            }
+            if (!resolve(out long itemCode, out long mcCode)) return;
+            var repo = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IItemRepository>();
+            var kept = repo?.loadItemParamCriticalLevels(itemCode, mcCode) ?? new List<Controller.DTOs.ItemParamCriticalLevelDTO>();
+            initializeGridRows();
+            for (int i = 0; i < kept.Count; i++)
+            {
+                if (i >= CriticalLevelRows.Count) CriticalLevelRows.Add(new CriticalLevelRowViewModel { SN = i + 1 });
+                var r = CriticalLevelRows[i];
+                r.Param1 = kept[i].Param1; r.Param2 = kept[i].Param2; r.Param3 = kept[i].Param3; r.Param4 = kept[i].Param4; r.Param5 = kept[i].Param5;
+                r.MinimumLevelQty = kept[i].MinimumLevelQty; r.ReorderLevelQty = kept[i].ReorderLevelQty; r.MaximumLevelQty = kept[i].MaximumLevelQty;
+            }
+            onPropertyChanged(nameof(CriticalLevelRows));
+            RowsLoaded?.Invoke(this, System.EventArgs.Empty);
         }
 
         /// <summary>
-        /// Only the item selection is checked before the success message is shown.
+        /// Keeps the filled rows as the chosen item's (and warehouse's) parameter-wise critical
+        /// levels through the item repository.
         /// </summary>
         private void executeSave(object obj)
         {
@@ -140,8 +180,24 @@ namespace Presentation.ViewModels
                     System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
                 return;
             }
+            if (!resolve(out long itemCode, out long mcCode)) return;
+            var repo = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IItemRepository>();
+            if (repo == null) return;
 
-            System.Windows.MessageBox.Show("Saved successfully!", "Success",
+            var rows = new List<Controller.DTOs.ItemParamCriticalLevelDTO>();
+            foreach (var r in CriticalLevelRows)
+            {
+                bool any = !string.IsNullOrWhiteSpace(r.Param1 + r.Param2 + r.Param3 + r.Param4 + r.Param5)
+                    || r.MinimumLevelQty != 0 || r.ReorderLevelQty != 0 || r.MaximumLevelQty != 0;
+                if (!any) continue;
+                rows.Add(new Controller.DTOs.ItemParamCriticalLevelDTO
+                {
+                    Param1 = r.Param1, Param2 = r.Param2, Param3 = r.Param3, Param4 = r.Param4, Param5 = r.Param5,
+                    MinimumLevelQty = r.MinimumLevelQty, ReorderLevelQty = r.ReorderLevelQty, MaximumLevelQty = r.MaximumLevelQty
+                });
+            }
+            repo.saveItemParamCriticalLevels(itemCode, mcCode, rows);
+            System.Windows.MessageBox.Show(rows.Count + " critical level row(s) kept for " + SelectedItem + ".", "Critical Levels",
                 System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
         }
 

@@ -156,6 +156,12 @@ namespace Presentation.ViewModels
 
         private void browseFile()
         {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Excel files (*.xlsx;*.xls)|*.xlsx;*.xls|All files (*.*)|*.*" };
+            if (dialog.ShowDialog() == true)
+            {
+                FilePath = dialog.FileName;
+                CommandManager.InvalidateRequerySuggested();
+            }
         }
 
         private bool canProcessExcel()

@@ -126,12 +126,39 @@ namespace Presentation.ViewModels
             ProceedCommand = new RelayCommand(proceedExecute);
         }
 
+        /// <summary>
+        /// Lists the vouchers of the chosen series (the list names voucher types) dated between the
+        /// starting and ending dates, from the voucher listing repository.
+        /// </summary>
         private void showListExecute(object obj)
         {
-            // The dates are shown exactly as typed, as strings. Nothing here parses or orders
-            // them.
-            MessageBox.Show($"Loading vouchers...\nSeries: {SelectedVoucherSeries}\nFrom: {StartingDate}\nTo: {EndingDate}", 
-                "Show List", MessageBoxButton.OK, MessageBoxImage.Information);
+            int vchType = Controller.Helpers.CommonFnc.fullName2VchType(SelectedVoucherSeries);
+            System.DateTime from = Controller.Helpers.CommonFnc.str2Date(StartingDate);
+            System.DateTime to = Controller.Helpers.CommonFnc.str2Date(EndingDate);
+            string error = vchType == 0 ? "Please select a series."
+                : from == System.DateTime.MinValue || to == System.DateTime.MinValue || to < from ? "Please enter a valid starting and ending date." : null;
+            var listing = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IVchListingRepository>();
+            if (error == null && listing == null) error = "The voucher list is not available.";
+            if (error != null)
+            {
+                MessageBox.Show(error, "Show List", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            var seriesNames = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceRepository>()?.getVchSeriesNameByCodeMap()
+                ?? new System.Collections.Generic.Dictionary<int, string>();
+            VouchersList.Clear();
+            foreach (var t in listing.getVchList4VchWise(vchType, from, to) ?? new System.Collections.Generic.List<Domain.Entities.Tran1Entity>())
+            {
+                VouchersList.Add(new SelectVchItem
+                {
+                    Date = t.Date?.ToString("dd-MM-yyyy") ?? "",
+                    VoucherSeries = seriesNames.TryGetValue(t.VchSeriesCode ?? 0, out string sn) ? sn : "",
+                    VoucherNo = t.VchNo?.Trim() ?? "",
+                    PartyName = listing.getMastNames(t.VchCode).partyName ?? ""
+                });
+            }
+            if (VouchersList.Count == 0)
+                MessageBox.Show("No vouchers of " + SelectedVoucherSeries + " between these dates.", "Show List", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private void proceedExecute(object obj)

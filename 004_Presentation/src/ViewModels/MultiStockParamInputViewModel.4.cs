@@ -378,9 +378,36 @@ namespace Presentation.ViewModels
 			CalculateTotalMargins();
 		}
 
+		/// <summary>
+		/// Takes an image for the barcode shown (else the first row's barcode) and keeps it where
+		/// GetBCNImagePath looks for it: the item image folder, under the item's name, as the BCN.
+		/// </summary>
 		private void executeBCNImage(object parameter)
 		{
-			PopupService.Instance.ShowInfo("Info", "BCN Image clicked");
+			int row = -1;
+			for (int i = 0; i < ParamRows.Count && row < 0; i++)
+				if (!string.IsNullOrEmpty(ParamRows[i].BarcodeNo) && BCNLabelText == $"( {ParamRows[i].BarcodeNo} )") row = i;
+			for (int i = 0; i < ParamRows.Count && row < 0; i++)
+				if (!string.IsNullOrEmpty(ParamRows[i].BarcodeNo)) row = i;
+			if (row < 0)
+			{
+				PopupService.Instance.ShowWarning("Barcode Image", "No row has a barcode number.");
+				return;
+			}
+			if (string.IsNullOrEmpty(Controller.Constants.CompSettings.ItemMastImageFolderPath))
+			{
+				PopupService.Instance.ShowWarning("Barcode Image", "The item image folder is not set in the configuration.");
+				return;
+			}
+			var dialog = new Microsoft.Win32.OpenFileDialog { Filter = "Image files (*.jpg;*.jpeg;*.png;*.bmp;*.gif)|*.jpg;*.jpeg;*.png;*.bmp;*.gif" };
+			if (dialog.ShowDialog() != true) return;
+			string folder = System.IO.Path.Combine(Controller.Constants.CompSettings.ItemMastImageFolderPath, ItemName ?? "");
+			System.IO.Directory.CreateDirectory(folder);
+			string bcn = ParamRows[row].BarcodeNo;
+			string old = GetBCNImagePath(ItemName, ItemAlias, bcn);
+			if (!string.IsNullOrEmpty(old)) System.IO.File.Delete(old);
+			System.IO.File.Copy(dialog.FileName, System.IO.Path.Combine(folder, bcn + System.IO.Path.GetExtension(dialog.FileName).ToLowerInvariant()), true);
+			UpdateBCNImagePath(row);
 		}
 
 		/// <summary>

@@ -315,7 +315,7 @@ namespace Presentation.ViewModels
         /// need batches, 3 and 6 need serial numbers, and 4, 7 and 8 need parameters. Other types
         /// keep every row. A null list gives an empty list.
         /// </summary>
-        private static List<BCDataDTO> filterListForBarcodeType(List<BCDataDTO>? list, int barcodeType)
+        internal static List<BCDataDTO> filterListForBarcodeType(List<BCDataDTO>? list, int barcodeType)
         {
             if (list == null) return new List<BCDataDTO>();
 

@@ -445,6 +445,43 @@ namespace Presentation.ViewModels
 
             initializeDefaults();
             initializeCommands();
+            loadKept();
+        }
+
+        /// <summary>The controls added to the design, each as field name -> value.</summary>
+        public ObservableCollection<System.Collections.Generic.Dictionary<string, string>> Controls { get; } = new ObservableCollection<System.Collections.Generic.Dictionary<string, string>>();
+
+        private System.Collections.Generic.IEnumerable<System.Reflection.PropertyInfo> fields()
+        {
+            foreach (var p in GetType().GetProperties())
+                if ((p.PropertyType == typeof(string) || p.PropertyType == typeof(bool)) && p.CanWrite && p.GetIndexParameters().Length == 0)
+                    yield return p;
+        }
+
+        /// <summary>The element's fields as text (the colour as #AARRGGBB).</summary>
+        private System.Collections.Generic.Dictionary<string, string> values()
+        {
+            var d = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (var p in fields()) d[p.Name] = Convert.ToString(p.GetValue(this));
+            d[nameof(SelectedColour)] = (SelectedColour as SolidColorBrush)?.Color.ToString();
+            return d;
+        }
+
+        private void apply(System.Collections.Generic.Dictionary<string, string> d)
+        {
+            foreach (var p in fields())
+                if (d.TryGetValue(p.Name, out string v))
+                    p.SetValue(this, p.PropertyType == typeof(bool) ? (object)(v == bool.TrueString) : v);
+            if (d.TryGetValue(nameof(SelectedColour), out string c) && !string.IsNullOrEmpty(c))
+                SelectedColour = new SolidColorBrush((Color)ColorConverter.ConvertFromString(c));
+        }
+
+        /// <summary>Reopens the screen with the design PrintingService keeps.</summary>
+        private void loadKept()
+        {
+            var design = new Controller.Printing.Services.PrintingService().loadBarcodeDesign();
+            apply(design.Current);
+            foreach (var c in design.Controls) Controls.Add(c);
         }
 
         /// <summary>
@@ -523,14 +560,15 @@ namespace Presentation.ViewModels
 
         private void selectColourExecute(object obj)
         {
-            MessageBox.Show("Color picker will be implemented.", "Select Colour",
-                MessageBoxButton.OK, MessageBoxImage.Information);
+            var dialog = new System.Windows.Forms.ColorDialog();
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                SelectedColour = new SolidColorBrush(Color.FromRgb(dialog.Color.R, dialog.Color.G, dialog.Color.B));
         }
 
+        /// <summary>Opens the label page layout (the label's dimensions).</summary>
         private void configExecute(object obj)
         {
-            MessageBox.Show("Configuration dialog will be implemented.", "Config",
-                MessageBoxButton.OK, MessageBoxImage.Information);
+            Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.Config_PRRep4());
         }
 
         private void addControlExecute(object obj)
@@ -543,14 +581,17 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            MessageBox.Show("Control added successfully.", "Add Control",
+            Controls.Add(values());
+            MessageBox.Show("Control added to the design (" + Controls.Count + " controls). Save keeps the design.", "Add Control",
                 MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
+        /// <summary>Puts the element's fields back to their default values.</summary>
         private void setDefaultConfigurationExecute(object obj)
         {
-            MessageBox.Show("Default configuration set.", "Set Default Configuration",
-                MessageBoxButton.OK, MessageBoxImage.Information);
+            foreach (var p in fields()) p.SetValue(this, p.PropertyType == typeof(bool) ? (object)false : null);
+            initializeDefaults();
+            onPropertyChanged(string.Empty);
         }
 
         private bool canSave(object obj)
@@ -567,7 +608,9 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            MessageBox.Show("Bar code design saved successfully.", "Success",
+            new Controller.Printing.Services.PrintingService().saveBarcodeDesign(
+                new Controller.Printing.Services.BarcodeDesignDTO { Current = values(), Controls = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>>(Controls) });
+            MessageBox.Show("Bar code design saved (" + Controls.Count + " controls).", "Bar Code Design",
                 MessageBoxButton.OK, MessageBoxImage.Information);
         }
 

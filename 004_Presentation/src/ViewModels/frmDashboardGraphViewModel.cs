@@ -394,6 +394,8 @@ namespace Presentation.ViewModels
         }
         private void viewStockUnmoved()
         {
+            ReportGridView.SaveDateFilterKey(_currentDateFilterKey);
+            ReportLauncher.LaunchSubReport(1061, createRepoptions(1061, null));
         }
 
         private void viewLowStock()

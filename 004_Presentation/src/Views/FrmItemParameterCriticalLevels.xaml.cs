@@ -37,7 +37,22 @@ namespace Presentation.Views
             // Subscribed after setupCriticalLevelsGrid has set the 1100 x 400 starting size, so
             // each later border resize replaces that size.
             GridBorder.SizeChanged += GridBorder_SizeChanged;
+            vm.RowsLoaded += (s, e) => showRows();
         }
+
+        /// <summary>Writes the view model's rows (the kept levels Show Parameters loaded) into the grid.</summary>
+        private void showRows()
+        {
+            if (vm.CriticalLevelRows.Count > GrdCriticalLevels.RowCount) GrdCriticalLevels.AddRows(vm.CriticalLevelRows.Count - GrdCriticalLevels.RowCount);
+            for (int i = 0; i < vm.CriticalLevelRows.Count; i++)
+            {
+                var r = vm.CriticalLevelRows[i];
+                string[] cells = { r.Param1, r.Param2, r.Param3, r.Param4, r.Param5, qty(r.MinimumLevelQty), qty(r.ReorderLevelQty), qty(r.MaximumLevelQty) };
+                for (int c = 0; c < cells.Length; c++) GrdCriticalLevels.SetGridText(i, c + 1, cells[c] ?? "");
+            }
+        }
+
+        private static string qty(double v) => v == 0 ? "" : v.ToString();
 
         private void GridBorder_SizeChanged(object sender, SizeChangedEventArgs e)
         {

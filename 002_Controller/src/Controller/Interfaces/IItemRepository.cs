@@ -50,5 +50,11 @@ namespace Controller.Interfaces
         /// oldDetailCode defaults to 0 when no existing detail code is given.
         /// </summary>
         DateTime? GetLastDateForIQDAndPIR(int vchType, long accNo, int hierarchyCount, long oldDetailCode = 0);
+        /// <summary>
+        /// The parameter-wise critical levels kept for the item in a material centre (0 = no
+        /// material centre); empty when none are kept. Saving replaces that item's and centre's rows.
+        /// </summary>
+        List<ItemParamCriticalLevelDTO> loadItemParamCriticalLevels(long itemCode, long mcCode);
+        void saveItemParamCriticalLevels(long itemCode, long mcCode, List<ItemParamCriticalLevelDTO> rows);
     }
 }

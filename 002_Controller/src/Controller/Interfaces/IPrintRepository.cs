@@ -236,6 +236,12 @@ namespace Controller.Interfaces
         void savePageSetupJson(int repId, string json);
 
         /// <summary>
+        /// The bar code design the design screen keeps (JSON); null when none is saved.
+        /// </summary>
+        string getBarcodeDesignJson();
+        void saveBarcodeDesignJson(string json);
+
+        /// <summary>
         /// The header / footer settings the report header screen keeps for the report's formats (JSON); null when none is saved.
         /// </summary>
         string getReportHeaderJson(int repId);

@@ -46,6 +46,12 @@ namespace Infrastructure.Repositories.EF
         public const short RECTYPE_IQD = 127;
 
         /// <summary>
+        /// Config record type of the item parameter-wise critical levels: one row per item (Code = item
+        /// code), its rows per material centre code as JSON.
+        /// </summary>
+        public const short RECTYPE_ITEM_PARAM_CRITICAL = 300;
+
+        /// <summary>
         /// ItemSerialNo rows: RecordType 1 = a serial number, 2 = a batch. Quantity is positive for an
         /// inward row and negative for an outward one; MfgDate and ExpiryDate are yyyy-MM-dd text.
         /// </summary>
@@ -348,5 +354,25 @@ namespace Infrastructure.Repositories.EF
                 .Select(x => (DateTime?)x.set.EffectiveDate).Max();
 
         #endregion
+
+        private Dictionary<long, List<ItemParamCriticalLevelDTO>> paramCriticalLevels(int code, out ConfigEntity row)
+        {
+            row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_ITEM_PARAM_CRITICAL && c.Code == code);
+            return (row == null ? null : JsonConvert.DeserializeObject<Dictionary<long, List<ItemParamCriticalLevelDTO>>>(row.Value ?? "{}"))
+                ?? new Dictionary<long, List<ItemParamCriticalLevelDTO>>();
+        }
+
+        public List<ItemParamCriticalLevelDTO> loadItemParamCriticalLevels(long itemCode, long mcCode)
+            => paramCriticalLevels((int)itemCode, out _).TryGetValue(mcCode, out var rows) ? rows : new List<ItemParamCriticalLevelDTO>();
+
+        public void saveItemParamCriticalLevels(long itemCode, long mcCode, List<ItemParamCriticalLevelDTO> rows)
+        {
+            var all = paramCriticalLevels((int)itemCode, out ConfigEntity row);
+            all[mcCode] = rows ?? new List<ItemParamCriticalLevelDTO>();
+            string json = JsonConvert.SerializeObject(all);
+            if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_ITEM_PARAM_CRITICAL, Code = (int)itemCode, Value = json });
+            else row.Value = json;
+            oDbcontext.SaveChanges();
+        }
     }
 }
