@@ -141,8 +141,8 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Each cut-off date is held as free text. Nothing here parses or checks it, so any format
-        /// or an empty value is accepted.
+        /// Each cut-off date is held as free text; Save reads it as DD-MM-YYYY for an enabled type
+        /// and refuses an enabled type without one.
         /// </summary>
         private string _saleDate;
         public string SaleDate
