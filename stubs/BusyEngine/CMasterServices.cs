@@ -2,7 +2,7 @@
 // rebuilt here. It carries only the members the program calls, late-bound through BusyObj.ms. It keeps no
 // accounting data: each call gives back an empty or default result (no rows, false, zero, null), a
 // licence/expiry question answers "expired", and nothing is computed except plain date handling; a master name is
-// checked against the masters the program keeps, and a branch's sync of clearing dates read from it (ProgramData).
+// checked against the masters the program keeps, names and codes of masters are read from them, and a branch's sync of clearing dates read from it (ProgramData).
 using System;
 using System.Runtime.InteropServices;
 
@@ -26,9 +26,11 @@ namespace BusyEngine.BM2L
         public int GetMasterSeriesGrpCodeForCurUser() { return 0; }
         public bool IfBranchTaggedInAnyUser(object p1, ref string p2) { return false; }
         public bool IfClosingStockFreezed(object p1, object p2) { return false; }
-        public string MasterCode2Name(object p1) { return null; }
-        public string MasterCode2NameIfExist(object p1) { return null; }
-        public int MasterName2CodeIfExist(object p1, object p2) { return 0; }
+        /// <summary>The name of the master of the code, as the program keeps it (ProgramData); empty when there is none.</summary>
+        public string MasterCode2Name(object masterCode) { return ProgramData.MasterName?.Invoke(Convert.ToInt64(masterCode)) ?? ""; }
+        public string MasterCode2NameIfExist(object masterCode) { return MasterCode2Name(masterCode); }
+        /// <summary>The code of the master of the type with the name, as the program keeps it; 0 when there is none.</summary>
+        public int MasterName2CodeIfExist(object name, object masterType) { return ProgramData.MasterCode?.Invoke(Convert.ToString(name), Convert.ToInt32(masterType)) ?? 0; }
         public object TagMasterSeriesGrpCodeForCurUser() { return null; }
         /// <summary>
         /// Whether the name (and the alias, when one is given) may be given to a master of the type: not blank and not

@@ -22,6 +22,10 @@ namespace BusyEngine
         public static Func<int, string, long, bool> MasterNameOrAliasExists;
         /// <summary>The name of a master by its code; empty when there is none.</summary>
         public static Func<long, string> MasterName;
+        /// <summary>Rebuilds the master name lists (HELP1) of the master type (0: all masters).</summary>
+        public static Action<int> RegenHelp1;
+        /// <summary>The code of the master of the type (name, master type) with the name; 0 when there is none.</summary>
+        public static Func<string, int, int> MasterCode;
         /// <summary>How many masters and vouchers the open company holds.</summary>
         public static Func<long> MastersCount, VouchersCount;
         /// <summary>The user's right for a voucher type: action 0 to list it, 1 to add, 2 to modify, 3 to delete.</summary>

@@ -120,8 +120,8 @@ namespace Tests.Infrastructure
             int recType = 0, mastType = 0, h2Field3 = 0, h2Field4 = 0;
             master.getOFRecTypeMastType(9, 3, ref recType, ref mastType, ref h2Field3);
             master.getOFRecTypeMastType(9, 4, ref recType, ref mastType, ref h2Field4);
-            db.Help2Set.Add(new Help2Entity { RecordType = 1, MasterType = (short)h2Field3, Code = 301, Value = "Blue" });
-            db.Help2Set.Add(new Help2Entity { RecordType = 1, MasterType = (short)h2Field4, Code = 301, Value = "Blue" });
+            db.Help2Set.Add(new Help2Entity { RecordType = 1, MasterType = (short)h2Field3, Code = 1, RecType1 = 1, RecType2 = h2Field3, RecType3 = 301, Name = "Blue" });
+            db.Help2Set.Add(new Help2Entity { RecordType = 1, MasterType = (short)h2Field4, Code = 1, RecType1 = 1, RecType2 = h2Field4, RecType3 = 301, Name = "Blue" });
 
             master.deleteFromHelp2(1, h2Field3, 301, "Red");
             Assert.Equal(2, db.Help2Set.Count());

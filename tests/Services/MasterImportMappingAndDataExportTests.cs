@@ -56,6 +56,9 @@ namespace Tests.Services
             ServiceRegistry.Register<IMasterServiceRepository>(new MasterServiceRepository(db));
             var vm = screen(6);
             Assert.True(vm.IsGroupVisible);
+            // Opening stock is offered under the names canBeSaved refuses outside the beginning year.
+            Assert.Contains("ITEM_OP_STOCK_MAIN_UNIT", vm.ItemFieldsOptions);
+            Assert.Contains("ITEM_OP_STOCK_ALT_UNIT", vm.ItemFieldsOptions);
 
             map(vm, "item_name", "a");
             map(vm, "ITEM_GROUP", "B");

@@ -1,4 +1,5 @@
 using System.Linq;
+using Controller.BusyObjects;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
@@ -134,6 +135,40 @@ namespace Tests.Services
 
             Assert.True(delete((int)row.L1, ref err), err);
             Assert.Null(bs.getBsMastByName("Freight"));
+        }
+
+        // The engine's name/code answers as BSMastViewModel's other-bill-sundry picker turns the picked codes into names.
+        [Fact]
+        public void MasterNamesComeBackFromCodes_ABillSundryKeepsItsOtherBillSundry()
+        {
+            company();
+            Assert.Equal("Sundry Debtors", (string)BusyObj.ms.MasterCode2Name(116));
+            Assert.Equal(116, (int)BusyObj.ms.MasterName2CodeIfExist("Sundry Debtors", MasterConstants.AGRP_MAST));
+            Assert.Equal(0, (int)BusyObj.ms.MasterName2CodeIfExist("Nobody", MasterConstants.AGRP_MAST));
+            string err = "";
+            var bs = new BSMastService();
+            Assert.True(bs.createBSMast(new BSMastDTO { Name = "Freight" }, ref err), err);
+            string picked = BusyObj.ms.MasterCode2NameIfExist((long)MasterHelper.MasterName2CodeIfExist("Freight", MasterConstants.BS_MAST));
+            Assert.True(bs.createBSMast(new BSMastDTO { Name = "Insurance", OtherBSName = picked, OtherBSNameCol = new System.Collections.Generic.List<string> { picked } }, ref err), err);
+            Assert.Equal(new[] { "Freight" }, bs.getBsMastByName("Insurance").OtherBSNameCol);
+        }
+
+        // The broker (salesman) screen saves and reopens through BrokerMastService; the broker list (M10-15-07) shows the contacts.
+        [Fact]
+        public void Broker_KeepsItsContactDetails_WhichItsListShows()
+        {
+            company();
+            string err = "";
+            var brokers = new BrokerMastService();
+            var ravi = new BrokerMastDTO { Name = "Ravi", Address = new AddressDTO { Mobile = "9810000001", WhatsAppNo = "9810000002", Email = "ravi@example.com" } };
+            Assert.True(brokers.createBroker(ravi, ref err), err);
+            var opened = brokers.getBrokerByName("Ravi");
+            Assert.Equal(("9810000001", "9810000002", "ravi@example.com"), (opened.Address.Mobile, opened.Address.WhatsAppNo, opened.Address.Email));
+            opened.Address.Mobile = "9810000003";
+            Assert.True(brokers.modifyBroker("Ravi", opened, ref err), err);
+
+            var row = listing(MasterConstants.BROKER_MAST).Single();
+            Assert.Equal(("Ravi", "9810000003", "9810000002", "ravi@example.com"), (row.C1, row.C3, row.C4, row.C5));
         }
 
         [Fact]

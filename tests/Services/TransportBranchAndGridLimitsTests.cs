@@ -31,6 +31,22 @@ namespace Tests.Services
             Assert.Equal("411001", gst.loadVchOtherInfo(5).PINCode);
         }
 
+        // frmMultiBranchDetails' alias box (TxtAlias_ValidateEntry) while "Delhi" (DL01) is being renamed "New Delhi".
+        [Fact]
+        public void BranchRenamed_KeepsItsAlias_WhichAnotherBranchMayNotTake()
+        {
+            var branches = new BranchService(new BranchRepository(new InMemoryMasterDbContext()));
+            string err = "";
+            Assert.True(branches.createBranch(new BranchDTO { MasterType = 24, BranchName = "Delhi", BranchAlias = "DL01" }, ref err), err);
+            var vm = (global::Presentation.ViewModels.frmMultiBranchDetailsViewModel)System.Runtime.Serialization.FormatterServices
+                .GetUninitializedObject(typeof(global::Presentation.ViewModels.frmMultiBranchDetailsViewModel));
+            foreach (var (field, value) in new (string, object)[] { ("_branchService", branches), ("_branchCode", 1001), ("_originalBranchName", "Delhi"), ("_branchName", "New Delhi"), ("_alias", "DL01") })
+                vm.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(vm, value);
+
+            Assert.True(vm.txtBranchCode_ValidateEntry());
+            Assert.False(branches.validBranchAlias("Pune", "DL01", ref err));
+        }
+
         [Fact]
         public void Branch_SavesWithItsDetails_ReopensAndIsRenamed()
         {

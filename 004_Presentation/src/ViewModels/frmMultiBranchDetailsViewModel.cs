@@ -954,7 +954,9 @@ namespace Presentation.ViewModels
             // An empty alias is accepted without a service check.
             if (string.IsNullOrWhiteSpace(Alias)) return true;
             _strError = "";
-            if (!_branchService.validBranchAlias((BranchName ?? "").Trim(), (Alias ?? "").Trim(), ref _strError))
+            // A stored branch is asked about under its stored name, so a rename keeps its own alias.
+            string self = _branchCode != 0 && !string.IsNullOrEmpty(_originalBranchName) ? _originalBranchName : (BranchName ?? "").Trim();
+            if (!_branchService.validBranchAlias(self, (Alias ?? "").Trim(), ref _strError))
             {
                 PopupService.Instance.FieldInvalidMsg(_strError, "Invalid Data !!");
                 return false;

@@ -43,8 +43,8 @@ namespace Controller.Helpers
                 case "ParentGroup": return prefix + "GROUP";
                 case "ConFactorType": return "CON_FACTOR_TYPE";
                 case "MasterSeriesGroup": return "MASTER_SERIES_GROUP";
-                case "OpStockInMainUnit": return prefix + "OP_STOCK_MAIN_UNIT";
-                case "OpStockInAltUnit": return prefix + "OP_STOCK_ALT_UNIT";
+                case "OPStockInMainUnit": return prefix + "OP_STOCK_MAIN_UNIT";
+                case "OPStockInAltUnit": return prefix + "OP_STOCK_ALT_UNIT";
                 default: return prefix + ImportVchFieldCatalog.ToUpperSnake(member);
             }
         }

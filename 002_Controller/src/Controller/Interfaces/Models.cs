@@ -49,6 +49,8 @@ namespace Controller.Interfaces
         public Dictionary<int, Controller.DTOs.ItemDTO> Items { get; set; }
         public Dictionary<int, Controller.DTOs.AccountDTO> Accounts { get; set; }
         public Dictionary<int, Controller.DTOs.STPTMastDTO> SalePurcTypes { get; set; }
+        /// <summary>The brokers' details records (their contact details), keyed by master code.</summary>
+        public Dictionary<int, Controller.DTOs.BrokerMastDTO> Brokers { get; set; }
     }
 
     /// <summary>

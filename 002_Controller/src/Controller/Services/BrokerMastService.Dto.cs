@@ -9,12 +9,31 @@ namespace Controller.Services
 {
     public partial class BrokerMastService
     {
-        /// <summary>Creates the broker of the DTO (its master record takes the DTO's members of the same names).</summary>
+        /// <summary>
+        /// Creates the broker of the DTO (its master record takes the DTO's members of the same names, and its details
+        /// record the rest, see withDetails).
+        /// </summary>
         public bool createBroker(BrokerMastDTO dto, ref string msg)
         {
             var record = new Master1Entity();
             copySameNamed(dto, record);
-            return _repository.createBroker(JsonConvert.SerializeObject(record), ref msg);
+            return _repository.createBroker(withDetails(record, dto), ref msg);
+        }
+
+        /// <summary>
+        /// The master record's JSON with the broker's details record as its Details member: the BrokerMastDTO members
+        /// the master record has no columns for (its contact details: phone, mobile, WhatsApp, e-mail), which the
+        /// repository keeps beside the master and gives back with it.
+        /// </summary>
+        private static string withDetails(Master1Entity record, BrokerMastDTO dto)
+        {
+            var details = new BrokerMastDTO
+            {
+                Address = new AddressDTO { TelNo = dto.Address?.TelNo, Mobile = dto.Address?.Mobile, WhatsAppNo = dto.Address?.WhatsAppNo, Email = dto.Address?.Email }
+            };
+            var json = Newtonsoft.Json.Linq.JObject.FromObject(record);
+            json["Details"] = JsonConvert.SerializeObject(details, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, DefaultValueHandling = DefaultValueHandling.Ignore });
+            return json.ToString(Formatting.None);
         }
 
         /// <summary>
@@ -31,7 +50,7 @@ namespace Controller.Services
                 return false;
             }
             List<string> names = copySameNamed(dto, record);
-            return _repository.modifyBroker(JsonConvert.SerializeObject(record), string.Join(",", names), ref msg);
+            return _repository.modifyBroker(withDetails(record, dto), string.Join(",", names), ref msg);
         }
 
         /// <summary>

@@ -71,7 +71,11 @@ namespace Controller.Services
                     row.C2 = t == null ? "" : t.Type == 1 ? "Inter-State" : "Local"; row.C3 = status;   // Type 1: the central (inter-state) region
                     break;
                 case MasterConstants.MC_MAST: row.C3 = group; row.C4 = status; break;
-                case MasterConstants.BROKER_MAST: row.C6 = status; break;
+                case MasterConstants.BROKER_MAST:
+                    BrokerMastDTO broker = null;
+                    data.Brokers?.TryGetValue(m.Code, out broker);
+                    row.C3 = broker?.Address?.Mobile; row.C4 = broker?.Address?.WhatsAppNo; row.C5 = broker?.Address?.Email; row.C6 = status;
+                    break;
             }
             return row;
         }

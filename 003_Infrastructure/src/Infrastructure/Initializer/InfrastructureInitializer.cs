@@ -165,6 +165,8 @@ namespace Infrastructure.Initializer
             BusyEngine.ProgramData.CompanyYears = code => new CompanyRepository().getAllFinYears("", code).Select(int.Parse);
             BusyEngine.ProgramData.MasterNameOrAliasExists = (type, name, code) => masters.nameOrAliasExists(type, name, code);
             BusyEngine.ProgramData.MasterName = masters.getMasterName;
+            BusyEngine.ProgramData.MasterCode = masters.getMasterCode;
+            BusyEngine.ProgramData.RegenHelp1 = masterType => Infrastructure.Repositories.EF.Helpers.Help1Store.Regen(context, masterType);
             BusyEngine.ProgramData.MastersCount = () => context.Master1Set.LongCount();
             BusyEngine.ProgramData.VouchersCount = () => context.Tran1Set.LongCount();
             BusyEngine.ProgramData.VoucherRight = (vchType, action) => (action == 1 ? VoucherPolicy.canCreate(vchType) : action == 2 ? VoucherPolicy.canModify(vchType)

@@ -25,7 +25,10 @@ namespace Domain.Entities
         private string remarks;
         private string extraInfo;
 
-        // Public properties over the fields above, for EF and the repositories.
+        // Public properties over the fields above, for EF and the repositories. HELP1 is the name list the master
+        // browse (CBrHelp1) reads: a row per master's name (NameOrAlias 1) and alias (2) under its browse record
+        // type (RECTYPE, MasterConstants.H1_*) and master series, kept by Help1Store.
+        [System.ComponentModel.DataAnnotations.Schema.Column("RecType")]
         public short RecordType { get => recordType; set => recordType = value; }
         public string NameAlias { get => nameAlias; set => nameAlias = value; }
         public int Code { get => code; set => code = value; }
@@ -40,5 +43,10 @@ namespace Domain.Entities
         public string Alias { get => alias; set => alias = value; }
         public string Remarks { get => remarks; set => remarks = value; }
         public string ExtraInfo { get => extraInfo; set => extraInfo = value; }
+        public int MasterSeries { get; set; }
+        public short NameOrAlias { get; set; }
+        /// <summary>The text the browse shows after the name (balances are put in at their places); blank when none.</summary>
+        public string AdditionalInfo { get; set; }
+        public int? DefaultMCCode { get; set; }
     }
 }

@@ -18,5 +18,11 @@ namespace Domain.Entities
         public short MasterType { get => masterType; set => masterType = value; }
         public int Code { get => code; set => code = value; }
         public string Value { get => this.value; set => this.value = value; }
+        // A name of a browse list (CBrHelp1 with RecType1 > 0: transport texts, transporters, optional field
+        // values), which it reads by RECTYPE1..3; rows of no list leave them 0.
+        public int RecType1 { get; set; }
+        public int RecType2 { get; set; }
+        public long RecType3 { get; set; }
+        public string Name { get; set; }
     }
 }

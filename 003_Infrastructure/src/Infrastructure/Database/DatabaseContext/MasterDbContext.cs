@@ -164,7 +164,8 @@ namespace Infrastructure.Database.DatabaseContext
             { typeof(ConfigEntity), new[] { "RecType", "Code" } },
             { typeof(FAQGroupEntity), new[] { "Code" } },
             { typeof(Folio1Entity), new[] { "Number" } },
-            { typeof(Help1Entity), new[] { "RecordType", "Code" } },
+            // A master's name or alias row under a browse record type and master series (Help1Store).
+            { typeof(Help1Entity), new[] { "RecordType", "MasterSeries", "Code", "NameOrAlias" } },
             { typeof(Help2Entity), new[] { "RecordType", "MasterType", "Code" } },
             // The billing details of a voucher (InvoiceRepository.Billing.cs): one row per voucher.
             { typeof(BillingDetEntity), new[] { "VchCode" } },

@@ -75,6 +75,7 @@ namespace Infrastructure.Repositories.EF
             }
             ShortMasterStore.ApplyJson(acc, filldata, fieldnames);
             acc.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, acc);
             oDbcontext.SaveChanges();
             return true;
         }
@@ -184,6 +185,7 @@ namespace Infrastructure.Repositories.EF
                 acc.PrintName = string.IsNullOrWhiteSpace(dto.PrintName) ? acc.Name : dto.PrintName;
                 if (parent > 0) acc.ParentGroupCode = parent;
                 acc.ModifiedOn = DateTime.Now;
+                Help1Store.Keep(oDbcontext, acc);
                 new MasterServiceRepository(oDbcontext).setApprovalOnSave(acc);
             }
             dto.Code = acc.Code;
@@ -280,6 +282,7 @@ namespace Infrastructure.Repositories.EF
             acc.Option3 = mcType;
             acc.Option4 = iGroup;
             acc.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, acc);
             oDbcontext.SaveChanges();
             return true;
         }

@@ -93,6 +93,7 @@ namespace Infrastructure.Repositories.EF
             }
             ShortMasterStore.ApplyJson(bs, filldata, fieldnames);
             bs.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, bs);
             oDbcontext.SaveChanges();
             keepDto(bs.Code, filldata);
             return true;
@@ -138,6 +139,7 @@ namespace Infrastructure.Repositories.EF
             if (bs == null) return;
             bs.Flag1 = MRPAboveOver;
             bs.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, bs);
             oDbcontext.SaveChanges();
         }
 

@@ -90,6 +90,7 @@ namespace Infrastructure.Repositories.EF
 				ShortMasterStore.ApplyJson(branch, filldata, fieldnames);
 				if (record.AddressInfo != null) applyAddress(branch.Code, record.AddressInfo);
 				branch.ModifiedOn = DateTime.Now;
+				Help1Store.Keep(oDbcontext, branch);
 				oDbcontext.SaveChanges();
 				keepDetails(branch.Code, filldata);
 				return true;
@@ -157,6 +158,7 @@ namespace Infrastructure.Repositories.EF
 				var branch = ShortMasterStore.FindByCode(oDbcontext, branchType, lngBranchCode);
 				if (branch == null) return false;
 				oDbcontext.Master1Set.Remove(branch);
+				Help1Store.Drop(oDbcontext, branch.Code);
 				oDbcontext.SaveChanges();
 				return true;
 			}

@@ -39,7 +39,26 @@ namespace Infrastructure.Repositories.EF
         public bool createBroker(string items, ref string msg)
         {
             Master1Entity record = string.IsNullOrWhiteSpace(items) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<Master1Entity>(items);
-            return ShortMasterStore.Create(oDbcontext, brokerType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items)) != null;
+            var broker = ShortMasterStore.Create(oDbcontext, brokerType, record?.Name, ref msg, m => ShortMasterStore.ApplyJson(m, items));
+            if (broker != null) keepDetails(broker.Code, items);
+            return broker != null;
+        }
+
+        /// <summary>
+        /// Config.RecType of a broker's details record (Code = the broker code, Value = the JSON of a BrokerMastDTO
+        /// with the members its master record has no columns for: the contact details), the Details member of the
+        /// record JSON the service passes (BrokerMastService.withDetails); getBrokerByName gives it back with the master.
+        /// </summary>
+        public const short RECTYPE_BROKER_DETAILS = 195;
+
+        private void keepDetails(int code, string recordJson)
+        {
+            string details = (string)Newtonsoft.Json.Linq.JObject.Parse(recordJson)["Details"];
+            if (string.IsNullOrEmpty(details)) return;
+            var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_BROKER_DETAILS && c.Code == code);
+            if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_BROKER_DETAILS, Code = code, Value = details });
+            else row.Value = details;
+            oDbcontext.SaveChanges();
         }
 
         /// <summary>
@@ -69,7 +88,9 @@ namespace Infrastructure.Repositories.EF
             }
             ShortMasterStore.ApplyJson(broker, filldata, fieldnames);
             broker.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, broker);
             oDbcontext.SaveChanges();
+            keepDetails(broker.Code, filldata);
             return true;
         }
 
@@ -80,6 +101,15 @@ namespace Infrastructure.Repositories.EF
                 m => ShortMasterStore.ApplyJson(m, Newtonsoft.Json.JsonConvert.SerializeObject(masterObj))) != null;
         }
 
-        public string getBrokerByName(string strName) => ShortMasterStore.ToJson(ShortMasterStore.FindByName(oDbcontext, brokerType, strName));
+        /// <summary>The broker's master record as JSON with the members of its details record (RECTYPE_BROKER_DETAILS); null when there is none.</summary>
+        public string getBrokerByName(string strName)
+        {
+            var broker = ShortMasterStore.FindByName(oDbcontext, brokerType, strName);
+            if (broker == null) return null;
+            var json = Newtonsoft.Json.Linq.JObject.Parse(ShortMasterStore.ToJson(broker));
+            string details = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_BROKER_DETAILS && c.Code == broker.Code)?.Value;
+            if (!string.IsNullOrEmpty(details)) json.Merge(Newtonsoft.Json.Linq.JObject.Parse(details));
+            return json.ToString(Newtonsoft.Json.Formatting.None);
+        }
     }
 }

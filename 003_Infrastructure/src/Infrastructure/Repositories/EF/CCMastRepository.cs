@@ -113,6 +113,7 @@ namespace Infrastructure.Repositories.EF
 				m.Alias = string.IsNullOrWhiteSpace(dto.Alias) ? null : dto.Alias.Trim();
 				m.PrintName = string.IsNullOrWhiteSpace(dto.PrintName) ? m.Name : dto.PrintName.Trim();
 				m.ParentGroupCode = parent;
+				Help1Store.Keep(oDbcontext, m);
 				var folio = oDbcontext.Folio1Set.FirstOrDefault(f => f.Number == m.Code);
 				if (folio == null) oDbcontext.Folio1Set.Add(new Domain.Entities.Folio1Entity { Number = m.Code, Amount1 = dto.OPBal });
 				else folio.Amount1 = dto.OPBal;

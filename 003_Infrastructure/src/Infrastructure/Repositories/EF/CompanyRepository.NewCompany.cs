@@ -280,6 +280,7 @@ namespace Infrastructure.Repositories.EF
             var taken = new HashSet<int>(ctx.Master1Set.Select(m => m.Code).ToList());
             ctx.Master1Set.AddRange(masters.Where(m => !taken.Contains(m.Code)));
             ctx.SaveChanges();
+            Help1Store.Regen(ctx, 0);
         }
 
         /// <summary>

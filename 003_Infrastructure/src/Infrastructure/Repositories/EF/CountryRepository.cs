@@ -54,6 +54,7 @@ namespace Infrastructure.Repositories.EF
                     inputEntity.Code = ShortMasterStore.NextCode(oDbcontext);
                     inputEntity.CreatedOn = DateTime.Now;
                     oDbcontext.Master1Set.Add(inputEntity);
+                    Help1Store.Keep(oDbcontext, inputEntity);
                 }
                 else
                 {
@@ -61,6 +62,7 @@ namespace Infrastructure.Repositories.EF
                     existing.Alias = inputEntity.Alias;
                     existing.PrintName = inputEntity.PrintName;
                     existing.ModifiedOn = DateTime.Now;
+                    Help1Store.Keep(oDbcontext, existing);
                 }
                 oDbcontext.SaveChanges();
                 message = "Country saved.";

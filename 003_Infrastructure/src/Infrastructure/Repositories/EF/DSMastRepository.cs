@@ -59,6 +59,7 @@ namespace Infrastructure.Repositories.EF
             }
             ShortMasterStore.ApplyJson(master, fieldnames);
             master.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, master);
             oDbcontext.SaveChanges();
             return true;
         }

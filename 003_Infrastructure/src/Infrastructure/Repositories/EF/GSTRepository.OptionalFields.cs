@@ -22,6 +22,8 @@ namespace Infrastructure.Repositories.EF
         {
             if (otherInfo == null || header(vchCode) == null) return false;
             saveOtherInfo(vchCode, d => { d.OFValues = new List<string>(otherInfo.OFValues ?? new List<string>()); d.OFCount = otherInfo.OFCount; });
+            new InvoiceRepository(oDbcontext).rememberOFValues(header(vchCode).VchSeriesCode ?? 0, otherInfo.OFValues);
+            oDbcontext.SaveChanges();
             return true;
         }
 

@@ -64,6 +64,7 @@ namespace Infrastructure.Repositories.EF
             group.Name = name.Trim();
             group.PrintName = string.IsNullOrWhiteSpace(localName) ? group.Name : localName.Trim();
             group.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, group);
             oDbcontext.SaveChanges();
             return true;
         }

@@ -248,17 +248,41 @@ namespace Infrastructure.Repositories.EF
         /// <summary>
         /// Remembers a text typed in a field with a help list (the transport screen's transporter 11, GR
         /// no. 12, station 13, vehicle no. 14): a Help2 row of RecordType helpType (MasterType 0), numbered
-        /// in Code, once per text (case ignored). Every caller passes code 0 (no master), so the list is
-        /// the help type's.
+        /// in Code, once per text (case ignored), listed for the browse under RecType1 1, RecType2 helpType
+        /// and RecType3 code. Every caller passes code 0 (no master), so the list is the help type's.
         /// </summary>
         public void AddToHelp2(long code, int helpType, string text)
         {
             if (string.IsNullOrWhiteSpace(text)) return;
-            short type = (short)helpType;
-            var rows = oDbcontext.Help2Set.Where(h => h.RecordType == type && h.MasterType == 0).ToList();
-            if (rows.Any(h => string.Equals((h.Value ?? "").Trim(), text.Trim(), StringComparison.OrdinalIgnoreCase))) return;
-            oDbcontext.Help2Set.Add(new Help2Entity { RecordType = type, MasterType = 0, Code = (rows.Select(h => (int?)h.Code).Max() ?? 0) + 1, Value = text.Trim() });
+            rememberHelp2((short)helpType, 0, 1, helpType, code, text);
             oDbcontext.SaveChanges();
+        }
+
+        /// <summary>
+        /// Keeps a name of a browse list (CBrHelp1 reads HELP2's Name by RecType1..3) once (case ignored): a row
+        /// numbered in Code under recordType and masterType, the program's own kind of row.
+        /// </summary>
+        private void rememberHelp2(short recordType, short masterType, int recType1, int recType2, long recType3, string text)
+        {
+            var rows = oDbcontext.Help2Set.Where(h => h.RecordType == recordType && h.MasterType == masterType).ToList();
+            if (rows.Any(h => h.RecType1 == recType1 && h.RecType2 == recType2 && h.RecType3 == recType3
+                              && string.Equals((h.Name ?? "").Trim(), text.Trim(), StringComparison.OrdinalIgnoreCase))) return;
+            oDbcontext.Help2Set.Add(new Help2Entity { RecordType = recordType, MasterType = masterType, Code = (rows.Select(h => (int?)h.Code).Max() ?? 0) + 1,
+                Value = text.Trim(), RecType1 = recType1, RecType2 = recType2, RecType3 = recType3, Name = text.Trim() });
+        }
+
+        /// <summary>
+        /// The values a voucher of the series gives its optional fields, each kept for its field's "Select from
+        /// Database" list (FrmSelectOF on a voucher: RecType1 1, the field's h2RecType as MasterService.getOFRecTypeMastType
+        /// gives it, RecType3 the series), as rows of RecordType 1 and MasterType the h2RecType; saved with the caller's SaveChanges.
+        /// </summary>
+        internal void rememberOFValues(long seriesCode, List<string> values)
+        {
+            for (int i = 0; i < (values?.Count ?? 0); i++)
+            {
+                int ofNo = i + 1, h2RecType = ofNo <= 10 ? ofNo : 41 + (ofNo - 10 - 1);
+                if (!string.IsNullOrWhiteSpace(values[i])) rememberHelp2(1, (short)h2RecType, 1, h2RecType, seriesCode, values[i]);
+            }
         }
     }
 }

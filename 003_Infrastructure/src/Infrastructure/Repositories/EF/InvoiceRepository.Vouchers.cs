@@ -474,6 +474,7 @@ namespace Infrastructure.Repositories.EF
             }
             var itemRefs = writeItemRefs(head, dto, lines, oldItemRefs, ownNewRefs, ref nextRef, ref refNo);
             if (info != null) putConfig(GSTRepository.RECTYPE_VCH_OTHER_INFO, head.VchCode, info);
+            rememberOFValues(seriesCode, info?.OFValues);
             putConfig(GSTRepository.RECTYPE_GST_JV, head.VchCode, dto.GSTInfo);
             putConfig(RECTYPE_VCH_GST_SUM, head.VchCode, dto.VchGstSumAcc);
             new TDSRepository(oDbcontext).saveVchTDSDets(head.VchCode, vchType, dto.Date, dto.TDSDets);

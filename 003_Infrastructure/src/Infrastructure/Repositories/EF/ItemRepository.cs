@@ -120,6 +120,7 @@ namespace Infrastructure.Repositories.EF
             ShortMasterStore.FillFromXml(item, xmlData);
             applyGroup(item, xmlData);
             item.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, item);
             new MasterServiceRepository(oDbcontext).setApprovalOnSave(item);
             saveXml(item.Code, xmlData);
             return true;

@@ -82,6 +82,7 @@ public class MCMastRepository : IMCMastRepository
             }
             ShortMasterStore.FillFromXml(master, xmlData);
             master.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, master);
             oDbcontext.SaveChanges();
             saveAddress(master.Code, xmlData);
             barcodeQRValue = master.Code.ToString();

@@ -194,18 +194,20 @@ namespace Infrastructure.Repositories.EF
                 StateNames = new Dictionary<string, string>(), CountryNames = new Dictionary<string, string>(), UnitNames = new Dictionary<int, string>(),
                 ParentNames = new Dictionary<int, string>(), CategoryNames = new Dictionary<int, string>(), StationNames = new Dictionary<int, string>(),
                 GstNumbers = new Dictionary<int, string>(), PanNumbers = new Dictionary<int, string>(), ClosingBalances = new Dictionary<int, double>(),
-                Items = new Dictionary<int, ItemDTO>(), Accounts = new Dictionary<int, AccountDTO>(), SalePurcTypes = new Dictionary<int, STPTMastDTO>()
+                Items = new Dictionary<int, ItemDTO>(), Accounts = new Dictionary<int, AccountDTO>(), SalePurcTypes = new Dictionary<int, STPTMastDTO>(),
+                Brokers = new Dictionary<int, BrokerMastDTO>()
             };
             if (masters == null || masters.Count == 0) return data;
             var codes = masters.Select(m => m.Code).ToList();
             foreach (var f in oDbcontext.Folio1Set.Where(f => codes.Contains(f.Number)).ToList())
                 if (f.Amount1.HasValue) data.OpeningBalances[f.Number] = f.Amount1.Value;
-            var recTypes = new[] { ItemRepository.RECTYPE_ITEM_XML, AccountRepository.RECTYPE_ACCOUNT_DTO, STPTMastRepository.RECTYPE_STPT_DTO };
+            var recTypes = new[] { ItemRepository.RECTYPE_ITEM_XML, AccountRepository.RECTYPE_ACCOUNT_DTO, STPTMastRepository.RECTYPE_STPT_DTO, BrokerMastRepository.RECTYPE_BROKER_DETAILS };
             foreach (var c in oDbcontext.ConfigSet.Where(c => recTypes.Contains(c.RecType) && codes.Contains(c.Code)).ToList())
             {
                 if (string.IsNullOrEmpty(c.Value)) continue;
                 if (c.RecType == ItemRepository.RECTYPE_ITEM_XML) data.Items[c.Code] = MasterServiceRepository.itemDtoOf(c.Value);
                 else if (c.RecType == AccountRepository.RECTYPE_ACCOUNT_DTO) data.Accounts[c.Code] = JsonConvert.DeserializeObject<AccountDTO>(c.Value);
+                else if (c.RecType == BrokerMastRepository.RECTYPE_BROKER_DETAILS) data.Brokers[c.Code] = JsonConvert.DeserializeObject<BrokerMastDTO>(c.Value);
                 else data.SalePurcTypes[c.Code] = JsonConvert.DeserializeObject<STPTMastDTO>(c.Value);
             }
             var parentCodes = masters.Where(m => m.ParentGroupCode.HasValue).Select(m => m.ParentGroupCode.Value).Distinct().ToList();

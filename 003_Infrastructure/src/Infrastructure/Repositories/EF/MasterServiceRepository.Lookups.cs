@@ -284,7 +284,7 @@ public partial class MasterServiceRepository
         foreach (var a in oDbcontext.MasterAddressInfoSet.Where(a => a.CMASTERID == id).ToList()) oDbcontext.MasterAddressInfoSet.Remove(a);
         foreach (var h in oDbcontext.Help1Set.Where(h => h.Code == mastCode).ToList()) oDbcontext.Help1Set.Remove(h);
         foreach (var f in oDbcontext.MastFootPrintSet.Where(f => f.MasterCode == mastCode).ToList()) oDbcontext.MastFootPrintSet.Remove(f);
-        var kept = new short[] { AccountRepository.RECTYPE_ACCOUNT_DTO, ItemRepository.RECTYPE_ITEM_XML, GroupRepository.RECTYPE_GROUP_DTO, BSMastRepository.RECTYPE_BS_DTO };
+        var kept = new short[] { AccountRepository.RECTYPE_ACCOUNT_DTO, ItemRepository.RECTYPE_ITEM_XML, GroupRepository.RECTYPE_GROUP_DTO, BSMastRepository.RECTYPE_BS_DTO, BrokerMastRepository.RECTYPE_BROKER_DETAILS };
         foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == mastCode && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
         oDbcontext.Master1Set.Remove(m);
         oDbcontext.SaveChanges();

@@ -60,8 +60,8 @@ public partial class MasterServiceRepository
 
     public void deleteFromHelp2(int recType1, int recType2, long recType3, string name)
     {
-        foreach (var h in oDbcontext.Help2Set.Where(h => h.RecordType == recType1 && h.MasterType == recType2 && h.Code == recType3).ToList()
-                     .Where(h => key(h.Value) == key(name)).ToList())
+        foreach (var h in oDbcontext.Help2Set.Where(h => h.RecType1 == recType1 && h.RecType2 == recType2 && h.RecType3 == recType3).ToList()
+                     .Where(h => key(h.Name) == key(name)).ToList())
             oDbcontext.Help2Set.Remove(h);
         oDbcontext.SaveChanges();
     }
@@ -195,6 +195,7 @@ public partial class MasterServiceRepository
         var m = byCode(mastCode);
         if (m == null) return;
         m.RecordStatus = deactive ? (short?)MC.DEACTIVATE_MASTER : null;
+        Infrastructure.Repositories.EF.Helpers.Help1Store.Keep(oDbcontext, m);
         oDbcontext.SaveChanges();
     }
 

@@ -103,6 +103,7 @@ public class STPTMastRepository : ISTPTMastRepository
                 if (string.Equals(master.PrintName, master.Name, StringComparison.Ordinal)) master.PrintName = dto.Name.Trim();
                 master.Name = dto.Name.Trim();
                 master.ModifiedOn = DateTime.Now;
+                Help1Store.Keep(oDbcontext, master);
             }
             if (master == null) return false;
             dto.Code = master.Code;

@@ -120,6 +120,7 @@ namespace Infrastructure.Repositories.EF
 				}
 				m.Alias = string.IsNullOrWhiteSpace(dto.Alias) ? null : dto.Alias.Trim();
 				m.PrintName = string.IsNullOrWhiteSpace(dto.PrintName) ? m.Name : dto.PrintName.Trim();
+				Help1Store.Keep(oDbcontext, m);
 				dto.tmpCode = m.Code;
 				string json = Newtonsoft.Json.JsonConvert.SerializeObject(dto);
 				var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_SCHEME_DTO && c.Code == m.Code);

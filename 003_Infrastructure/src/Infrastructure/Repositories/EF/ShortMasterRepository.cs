@@ -87,6 +87,7 @@ namespace Infrastructure.Repositories.EF
                 master.Name = dto.Name.Trim();
                 fill(master, dto);
                 master.ModifiedOn = DateTime.Now;
+                Help1Store.Keep(oDbcontext, master);
                 oDbcontext.SaveChanges();
                 return true;
             }
@@ -135,6 +136,7 @@ namespace Infrastructure.Repositories.EF
             {
                 if (!canDeleteShortMaster(masterCode, mastType, ref errMsg)) return false;
                 oDbcontext.Master1Set.Remove(ShortMasterStore.FindByCode(oDbcontext, mastType, masterCode));
+                Help1Store.Drop(oDbcontext, (int)masterCode);
                 oDbcontext.SaveChanges();
                 return true;
             }
@@ -156,12 +158,24 @@ namespace Infrastructure.Repositories.EF
                 var row = rows.FirstOrDefault(h => string.Equals(nameOf(h), name.Trim(), StringComparison.OrdinalIgnoreCase));
                 string json = JsonConvert.SerializeObject(new TransporterRecord { Name = name.Trim(), TransporterId = gstinNo ?? "", Details = transporterDetDTO });
                 if (row == null)
-                    oDbcontext.Help2Set.Add(new Help2Entity { RecordType = HELP2_TRANSPORTER, MasterType = 0, Code = (rows.Select(h => (int?)h.Code).Max() ?? 0) + 1, Value = json });
-                else
-                    row.Value = json;
+                    oDbcontext.Help2Set.Add(row = new Help2Entity { RecordType = HELP2_TRANSPORTER, MasterType = 0, Code = (rows.Select(h => (int?)h.Code).Max() ?? 0) + 1 });
+                row.Value = json;
+                listTransporter(row, name.Trim());
                 oDbcontext.SaveChanges();
                 return true;
             }
+        }
+
+        /// <summary>
+        /// A transporter's row also names it in the transport name list (HELP2 RecType1 1, RecType2 11, as the transport
+        /// box and the transporter grid browse it, beside the names typed on vouchers).
+        /// </summary>
+        internal static void listTransporter(Help2Entity row, string name)
+        {
+            row.RecType1 = 1;
+            row.RecType2 = 11;
+            row.RecType3 = 0;
+            row.Name = name;
         }
 
         private static string nameOf(Help2Entity row)

@@ -86,6 +86,7 @@ public class TDSMastRepository : ITDSMastRepository
             if (string.Equals(master.PrintName, master.Name, StringComparison.Ordinal)) master.PrintName = newName.Trim();
             master.Name = newName.Trim();
             master.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, master);
             oDbcontext.SaveChanges();
             return true;
         }

@@ -74,6 +74,7 @@ public class TaxCategoryRepository : ITaxCategoryRepository
                 return false;
             }
             oDbcontext.Master1Set.Add(master);
+            Help1Store.Keep(oDbcontext, master);
             oDbcontext.SaveChanges();
             return true;
         }
@@ -97,6 +98,7 @@ public class TaxCategoryRepository : ITaxCategoryRepository
             }
             master.Name = newName.Trim();
             master.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(oDbcontext, master);
             oDbcontext.SaveChanges();
             return true;
         }

@@ -105,8 +105,10 @@ public class TransporterRepository : ITransporterRepository
             record.TransporterId = line.S11 ?? "";
             record.Line = line;
             string json = JsonConvert.SerializeObject(record);
-            if (old.Row != null) old.Row.Value = json;
-            else oDbcontext.Help2Set.Add(new Help2Entity { RecordType = ShortMasterRepository.HELP2_TRANSPORTER, MasterType = 0, Code = next++, Value = json });
+            var row = old.Row ?? new Help2Entity { RecordType = ShortMasterRepository.HELP2_TRANSPORTER, MasterType = 0, Code = next++ };
+            if (old.Row == null) oDbcontext.Help2Set.Add(row);
+            row.Value = json;
+            ShortMasterRepository.listTransporter(row, record.Name);
         }
         oDbcontext.SaveChanges();
         return true;

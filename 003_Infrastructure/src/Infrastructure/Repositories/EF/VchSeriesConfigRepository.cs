@@ -116,6 +116,7 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
         m1.Flag1 = dto.VchFlip;
         m1.Option2 = (short)dto.VchAdjFlag;
         m1.ModifiedOn = DateTime.Now;
+        Help1Store.Keep(oDbcontext, m1);
         if (existing == null) oDbcontext.Master1Set.Add(m1);
         oDbcontext.SaveChanges();
         if (vchGrpConfig != null) write(RECTYPE_VCH_SERIES_GRP_TEXT, m1.Code, vchGrpConfig);
@@ -148,6 +149,7 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
         var m = ShortMasterStore.FindByCode(oDbcontext, seriesType, code);
         if (m == null) return;
         oDbcontext.Master1Set.Remove(m);
+        Help1Store.Drop(oDbcontext, m.Code);
         oDbcontext.SaveChanges();
         remove(RECTYPE_VCH_SERIES_GRP_TEXT, code);
     }
@@ -168,6 +170,7 @@ public class VchSeriesConfigRepository : IVchSeriesConfigRepository
         m.LinkCode1 = dto.VchStNo;
         m.Option1 = (short)dto.VchType;
         m.ModifiedOn = DateTime.Now;
+        Help1Store.Keep(oDbcontext, m);
         if (existing == null) oDbcontext.Master1Set.Add(m);
         oDbcontext.SaveChanges();
         return m.Code;

@@ -106,6 +106,7 @@ namespace Infrastructure.Repositories.EF.Helpers
             if (string.IsNullOrWhiteSpace(master.PrintName)) master.PrintName = master.Name;
             master.ModifiedOn = DateTime.Now;
             new MasterServiceRepository(db).setApprovalOnSave(master);
+            Help1Store.Keep(db, master);
             db.SaveChanges();
             return master;
         }
@@ -143,6 +144,7 @@ namespace Infrastructure.Repositories.EF.Helpers
             master.Code = NextCode(db);
             new MasterServiceRepository(db).setApprovalOnSave(master);
             db.Master1Set.Add(master);
+            Help1Store.Keep(db, master);
             db.SaveChanges();
             return master;
         }
@@ -173,6 +175,7 @@ namespace Infrastructure.Repositories.EF.Helpers
             if (string.Equals(master.PrintName, master.Name, StringComparison.Ordinal)) master.PrintName = newName.Trim();
             master.Name = newName.Trim();
             master.ModifiedOn = DateTime.Now;
+            Help1Store.Keep(db, master);
             db.SaveChanges();
             return master;
         }
