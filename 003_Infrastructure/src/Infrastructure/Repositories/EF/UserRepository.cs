@@ -6,7 +6,6 @@ using Controller.Constants;
 using Controller.Interfaces;
 using Domain.Entities;
 using Infrastructure.Database.DatabaseContext;
-using Infrastructure.Repositories.EF.Helpers;
 
 namespace Infrastructure.Repositories.EF
 {
@@ -507,10 +506,7 @@ namespace Infrastructure.Repositories.EF
         public void deleteUserInBusy(string userId)
         {
             foreach (var m in busyUsers.ToList().Where(m => sameName(m.Name, userId)))
-            {
                 oDbcontext.Master1Set.Remove(m);
-                Help1Store.Drop(oDbcontext, m.Code);
-            }
             oDbcontext.SaveChanges();
         }
 
