@@ -70,7 +70,8 @@ namespace Tests.Infrastructure
                 CompanyConfig.intelliSenseType = 0;
                 // ItemMastViewModel.LoadDiscountStructureNames (item-wise discount type 1).
                 Assert.Equal(new[] { "Festive 5%", "Wholesale 10%" }, list(new CBrHelp1 { RecType = 24, MaxElmt = 100 }));
-                // FrmAccLedgerOptions, group range, and FrmExportMastData's account groups: names and aliases.
+                // FrmAccLedgerOptions' account range (107), its group range (2) and FrmExportMastData's account groups.
+                Assert.Equal(new[] { "Cash", "Purchase", "Sales" }, list(new CBrHelp1 { MaxElmt = 100, ShowAllMasters = false, RecType = 107 }));
                 var groups = list(new CBrHelp1 { MaxElmt = 100, ShowAllMasters = false, RecType = 2 });
                 Assert.Subset(new HashSet<string>(groups), new HashSet<string> { "Agents", "AGT", "Advances Given", "Sundry Debtors" });
                 Assert.Equal(new[] { "Advances Given", "Agents" }, list(new CBrHelp1 { MaxElmt = 10, RecType = 2 }).Take(2));

@@ -8,8 +8,8 @@ namespace Infrastructure.Repositories.EF.Helpers
 {
     /// <summary>
     /// HELP1, the name list the master browse (CBrHelp1) reads: for each master a row of its name (NameOrAlias 1) and
-    /// one of its alias (2) when it has one, under the browse record type of its master type (MasterConstants.H1_*) and
-    /// master series 0, with its status (Master1.RecordStatus: 0 active). The repositories keep a master's rows when
+    /// one of its alias (2) when it has one, under the browse record type of its master type (MasterConstants.H1_*; an
+    /// account also under 107) and master series 0, with its status (Master1.RecordStatus: 0 active). The repositories keep a master's rows when
     /// they save, rename or delete it (Keep, Drop, before their SaveChanges); Regen rebuilds them (the engine's
     /// RegenHelp1, and a new company's predefined masters).
     /// </summary>
@@ -50,7 +50,10 @@ namespace Infrastructure.Repositories.EF.Helpers
         private static List<Help1Entity> rowsOf(Master1Entity m)
         {
             var rows = new List<Help1Entity>();
-            if (m == null || !recTypes.TryGetValue(m.MasterType, out int recType)) return rows;
+            if (m == null || !recTypes.TryGetValue(m.MasterType, out int h1)) return rows;
+            // An account is also listed under 107 (H1_JRNL), the accounts browse of the ledger and report options
+            // (RepOptionViewCodes.RecType.Account).
+            foreach (int recType in m.MasterType == MasterConstants.ACC_MAST ? new[] { h1, MasterConstants.H1_JRNL } : new[] { h1 })
             foreach (var (text, nameOrAlias) in new[] { (m.Name, (short)1), (m.Alias, (short)2) })
                 if (!string.IsNullOrWhiteSpace(text))
                     rows.Add(new Help1Entity
