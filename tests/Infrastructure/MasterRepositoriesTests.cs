@@ -29,20 +29,27 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
-        public void ImportExcelConfig_WriteThenReadSameSlot()
+        public void ImportExcelConfig_WriteThenReadSameSlot_EachMasterTypeItsOwn()
         {
             var db = new InMemoryMasterDbContext();
             var repo = new ImportExcelConfigRepository(db);
             Assert.Null(repo.Read(6, 83));
 
-            repo.Write(new ImportExcelConfigDTO { VchDateFormat = "dd-MM-yyyy", Qty = 2 }, 83);
-            repo.Write(new ImportExcelConfigDTO { VchDateFormat = "yyyy-MM-dd", Qty = 3 }, 83);
+            repo.Write(new ImportExcelConfigDTO { MasterType = 6, VchDateFormat = "dd-MM-yyyy", Qty = 2 }, 83);
+            repo.Write(new ImportExcelConfigDTO { MasterType = 6, VchDateFormat = "yyyy-MM-dd", Qty = 3 }, 83);
 
             var read = repo.Read(6, 83);
             Assert.Equal("yyyy-MM-dd", read.VchDateFormat);
             Assert.Equal(3, read.Qty);
             Assert.Single(db.ConfigSet.ToList());
             Assert.Null(repo.Read(6, 20));
+
+            // The master import screen saves every master type in slot 20: accounts and items keep their own.
+            repo.Write(new ImportExcelConfigDTO { MasterType = 2, Qty = 4 }, 20);
+            repo.Write(new ImportExcelConfigDTO { MasterType = 6, Qty = 5 }, 20);
+            Assert.Equal(4, repo.Read(2, 20).Qty);
+            Assert.Equal(5, repo.Read(6, 20).Qty);
+            Assert.Null(repo.Read(5, 20));
         }
 
         [Fact]

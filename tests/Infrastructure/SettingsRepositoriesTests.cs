@@ -101,13 +101,9 @@ namespace Tests.Infrastructure
         }
     
         [Fact]
-        public void Freezing_FullFreezePerYear_AccountFreezes()
+        public void Freezing_FullFreezePerYear()
         {
             var db = new InMemoryMasterDbContext();
-            db.Master1Set.Add(new Master1Entity { Code = 1, MasterType = 2, Name = "Cash" });
-            db.Master1Set.Add(new Master1Entity { Code = 2, MasterType = 2, Name = "Bank" });
-            db.Folio1Set.Add(new Folio1Entity { Number = 1, Amount1 = 500 });
-            db.Folio1Set.Add(new Folio1Entity { Number = 2, Amount1 = 0 });
             var repo = new FreezingRepository(db);
 
             repo.UpdateFullFreeze(new DateTime(2025, 3, 31), false, 2024);
@@ -115,16 +111,6 @@ namespace Tests.Infrastructure
             Assert.Equal(2, db.ConfigSet.Count());
             repo.UpdateFullFreeze(new DateTime(2025, 6, 30), true, 2024);
             Assert.Equal(2, db.ConfigSet.Count());
-
-            var rows = repo.LoadAccountFreezeRows();
-            Assert.Equal("Cash", rows.Single().MasterName);
-            Assert.False(repo.LoadDataFreezed4Account());
-            rows[0].FrzeDate = new DateTime(2025, 4, 30);
-            repo.SaveAccountBalanceFreeze(rows);
-            Assert.True(repo.LoadDataFreezed4Account());
-            Assert.Equal(new DateTime(2025, 4, 30), repo.LoadAccountFreezeRows().Single().FrzeDate);
-            repo.DeleteData4AccountFreezing();
-            Assert.False(repo.LoadDataFreezed4Account());
         }
 
         [Fact]

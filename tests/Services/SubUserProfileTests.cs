@@ -81,5 +81,30 @@ namespace Tests.Services
             Assert.True(users.checkIfUserExists(opened.userNameForCtrl));
             Assert.Equal(new[] { "Vouchers", "Sales", "Create", "Delete", "Reports" }, reopen(users, "ANNA").menuPermissions.Select(r => r.nodeName));
         }
+
+        [Fact]
+        public void MasterControlsKeepTheirSlots_BackDateRightsTheirSeriesName()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.Master1Set.Add(new global::Domain.Entities.Master1Entity { Code = 77, MasterType = 21, Name = "09Main", Option1 = 9 });
+            var users = new UserService(new UserRepository(db));
+            string msg = "";
+            // As the master-control screen fills a series' credit account and target material centre only.
+            var cfg = new UserConfigurationDTO
+            {
+                generalPermissions = new UserGeneralPermissionsDTO(),
+                masterControlPermisssions = new Dictionary<int, Dictionary<int, UserMasterControlsDTO>> { [9] = new Dictionary<int, UserMasterControlsDTO> {
+                    [77] = new UserMasterControlsDTO { accountCr = new MasterControl { masterType = 2, masterCode = 11 }, targetMaterialCenter = new MasterControl { masterType = 11, masterCode = 31 } } } },
+                backDatePermissions = new Dictionary<int, Dictionary<int, UserBackDateDTO>> { [9] = new Dictionary<int, UserBackDateDTO> { [77] = new UserBackDateDTO { vchSeriesName = "Main", maxBackDateDays = 5 } } }
+            };
+            Assert.True(save(users, new UserProfileDTO { userName = "CLERK" }, cfg, 1, ref msg), msg);
+
+            UserConfigurationDTO opened = reopen(users, "CLERK");
+            UserMasterControlsDTO ctl = opened.masterControlPermisssions[9][77];
+            Assert.Null(ctl.account);
+            Assert.Null(ctl.materialCenter);
+            Assert.Equal((11, 31), (ctl.accountCr.masterCode, ctl.targetMaterialCenter.masterCode));
+            Assert.Equal(("Main", 5), (opened.backDatePermissions[9][77].vchSeriesName, opened.backDatePermissions[9][77].maxBackDateDays));
+        }
     }
 }

@@ -19,6 +19,6 @@ namespace Controller.DTOs
         /// <summary>
         /// Partial freeze settings keyed by voucher type.
         /// </summary>
-        public Dictionary<int, FreezeVchConfigDTO> PartialFreezConfig { get; set; }
+        public Dictionary<int, FreezeVchConfigDTO> PartialFreezConfig { get; set; } = new Dictionary<int, FreezeVchConfigDTO>();
     }
 }

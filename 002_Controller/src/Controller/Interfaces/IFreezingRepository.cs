@@ -52,7 +52,7 @@ public interface IFreezingRepository
 	void EnableFullFreezeWithCascade(DateTime freezeDate, int fyCode = 0);
 
 	/// <summary>
-	/// Returns the account rows whose balance is non-zero.
+	/// Returns the stored account and group freeze rows.
 	/// </summary>
 	IList<AccountFreezeEntryDTO> LoadAccountFreezeRows();
 

@@ -111,6 +111,9 @@ namespace Controller.Services
             if (masterCode <= 0 || !CompSettings.DataFreezed4Account) return null;
             foreach (AccountFreezeEntryDTO e in accountFreezeRows())
                 if (e != null && e.MasterCode == masterCode) return e;
+            // A frozen group freezes the accounts and groups under it.
+            foreach (AccountFreezeEntryDTO e in accountFreezeRows())
+                if (e != null && e.MasterType == MasterConstants.AGRP_MAST && MasterHelper.ifChild(masterCode, e.MasterCode)) return e;
             return null;
         }
 

@@ -23,6 +23,8 @@ namespace Domain.Entities
 
         public int vchtype { get; set; }
         public int vchSeriesCode { get; set; }
+        /// <summary>The series' name, not stored: the repository reads it from the series code.</summary>
+        [System.ComponentModel.DataAnnotations.Schema.NotMapped] public string vchSeriesName { get; set; }
         public bool allowBackDateEntry { get; set; }
         public int maxBackDateDays { get; set; }
         public bool checkWithSystemDate { get; set; }

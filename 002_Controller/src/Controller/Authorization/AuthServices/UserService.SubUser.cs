@@ -106,8 +106,9 @@ namespace Controller.Authorization.AuthServices
             return cfg;
         }
 
-        // A voucher series' master controls are one row per master kind; the second row of an account, item or
-        // material centre kind is the credit account, the generated items or the target material centre.
+        // A voucher series' master controls are one row per slot, the slot in Number1 (masterControlRows); a row
+        // kept without one goes by its master kind: the second row of an account, item or material centre kind is
+        // the credit account, the generated items or the target material centre.
         private static void placeMasterControl(UserMasterControlsDTO ctl, UserMasterControlRightsEntity row)
         {
             var mc = new MasterControl
@@ -119,6 +120,13 @@ namespace Controller.Authorization.AuthServices
                 masterGrpCode = row.masterGrpCode,
                 masterType = (int)row.mastertype
             };
+            var slots = new Action<MasterControl>[] { m => ctl.account = m, m => ctl.accountCr = m, m => ctl.item = m, m => ctl.itemsGenerated = m,
+                m => ctl.materialCenter = m, m => ctl.targetMaterialCenter = m, m => ctl.costcenter = m, m => ctl.saleType = m, m => ctl.billSundries = m };
+            if (row.Number1 > 0 && row.Number1 <= slots.Length)
+            {
+                slots[row.Number1 - 1](mc);
+                return;
+            }
             switch (row.mastertype)
             {
                 case MasterType.ACCOUNT:
@@ -217,10 +225,13 @@ namespace Controller.Authorization.AuthServices
                 {
                     var c = bySeries.Value;
                     if (c == null) continue;
-                    foreach (var mc in new[] { c.account, c.accountCr, c.item, c.itemsGenerated, c.materialCenter, c.targetMaterialCenter, c.costcenter, c.saleType, c.billSundries })
-                        if (mc != null)
+                    var slots = new[] { c.account, c.accountCr, c.item, c.itemsGenerated, c.materialCenter, c.targetMaterialCenter, c.costcenter, c.saleType, c.billSundries };
+                    for (int slot = 0; slot < slots.Length; slot++)
+                        if (slots[slot] is MasterControl mc)
                             yield return new UserMasterControlRightsEntity
                             {
+                                // Number1 keeps the row's slot (1-based, in the order above) for placeMasterControl.
+                                Number1 = slot + 1,
                                 UserId = userId, vchtype = byType.Key, vchSeriesCode = bySeries.Key,
                                 applyControlsOnMaster = mc.applyControlsOnMasters, masterAllowed = mc.masterAllowed, masterGroupAllowed = mc.masterGroupAllowed,
                                 masterCode = mc.masterCode, masterGrpCode = mc.masterGrpCode, mastertype = (MasterType)mc.masterType

@@ -57,7 +57,8 @@ namespace Infrastructure.Repositories.EF
         public void UpdateFullFreeze(DateTime freezeDate, bool resetExisting, int fyCode = 0)
         {
             var config = resetExisting ? new Controller.DTOs.FreezeConfigDTO() : load(fyCode);
-            config.DataFreezed = freezeDate > freezeBaseDate;
+            // The screen removes a full freeze by writing the day before the financial year.
+            config.DataFreezed = freezeDate >= Controller.Constants.CompSettings.BegFY;
             config.FreezeDate = freezeDate;
             config.ToFreezeDate = freezeDate;
             config.FreezenType = Controller.DTOs.FreezeType.Full;
@@ -103,21 +104,20 @@ namespace Infrastructure.Repositories.EF
         public void EnableFullFreezeWithCascade(DateTime freezeDate, int fyCode = 0) => UpdateFullFreeze(freezeDate, false, fyCode);
 
         /// <summary>
-        /// Accounts with a non-zero balance (Folio1 Amount1), with the date each is frozen up to.
+        /// The stored account / group freezes (Forms 1 group, 2 account), with their masters' names.
         /// </summary>
         public IList<Controller.DTOs.AccountFreezeEntryDTO> LoadAccountFreezeRows()
         {
-            short acc = Controller.Constants.MasterConstants.ACC_MAST;
-            var balances = oDbcontext.Folio1Set.Where(f => f.Amount1 != null && f.Amount1 != 0).Select(f => f.Number).ToList();
-            var frozen = oDbcontext.AccountFreezeConfigSet.ToList().GroupBy(f => f.Featureno).ToDictionary(g => g.Key, g => g.First().Allowedtill);
-            return oDbcontext.Master1Set.Where(m => m.MasterType == acc && balances.Contains(m.Code)).OrderBy(m => m.Name).ToList()
-                .Select(m => new Controller.DTOs.AccountFreezeEntryDTO
+            var rows = oDbcontext.AccountFreezeConfigSet.ToList();
+            var codes = rows.Select(r => r.Featureno).ToList();
+            var names = oDbcontext.Master1Set.Where(m => codes.Contains(m.Code)).ToList().GroupBy(m => m.Code).ToDictionary(g => g.Key, g => g.First().Name);
+            return rows.Select(f => new Controller.DTOs.AccountFreezeEntryDTO
                 {
-                    MasterCode = m.Code,
-                    MasterName = m.Name,
-                    MasterType = m.MasterType,
-                    FrzeDate = frozen.TryGetValue(m.Code, out DateTime? d) && d.HasValue ? d.Value : freezeBaseDate
-                }).ToList();
+                    MasterCode = f.Featureno,
+                    MasterName = names.TryGetValue(f.Featureno, out string n) ? n : "",
+                    MasterType = f.Forms,
+                    FrzeDate = f.Allowedtill ?? freezeBaseDate
+                }).OrderBy(e => e.MasterName).ToList();
         }
 
         /// <summary>

@@ -291,8 +291,8 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Deletes the voucher with its lines, bill references, serial numbers, parameter rows, other
-        /// info, kept details and billing details (see canBeDeleted); what it took of orders,
-        /// quotations and challans is pending again.
+        /// info, kept details (its GST advance lines among them) and billing details (see canBeDeleted);
+        /// what it took of orders, quotations and challans is pending again.
         /// </summary>
         public bool delete(long vchCode, int vchType, ref string errorMessage)
         {
@@ -304,7 +304,8 @@ namespace Infrastructure.Repositories.EF
             foreach (var t in oDbcontext.Tran3Set.Where(t => t.VchCode == code).ToList()) oDbcontext.Tran3Set.Remove(t);
             removeItemStockDetails(code);
             foreach (var v in oDbcontext.VchOtherInfoSet.Where(v => v.IntValue1 == code).ToList()) oDbcontext.VchOtherInfoSet.Remove(v);
-            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM, MasterServiceRepository.RECTYPE_APPROVAL_VOUCHER, GSTRepository.RECTYPE_VCH_ITC_TAG };
+            var kept = new[] { GSTRepository.RECTYPE_VCH_OTHER_INFO, GSTRepository.RECTYPE_VCH_OTHER_INFO_SIGNED, GSTRepository.RECTYPE_GST_JV, RECTYPE_VCH_GST_SUM, MasterServiceRepository.RECTYPE_APPROVAL_VOUCHER, GSTRepository.RECTYPE_VCH_ITC_TAG,
+                GSTAdvanceRepository.RECTYPE_GST_ADVANCE, GSTAdvanceRepository.RECTYPE_VAT_ADVANCE };
             foreach (var c in oDbcontext.ConfigSet.Where(c => c.Code == code && kept.Contains(c.RecType)).ToList()) oDbcontext.ConfigSet.Remove(c);
             foreach (var b in oDbcontext.BillingDetSet.Where(b => b.VchCode == code).ToList()) oDbcontext.BillingDetSet.Remove(b);
             new TDSRepository(oDbcontext).deleteVchTDSDets(code);

@@ -45,7 +45,8 @@
 //   and parameter rows (ParamStockEntries) of the item lines, ItemSrNo = the line's SrNo
 //   (InvoiceRepository.SerialNos.cs).
 // - Config rows (Code = the voucher code): RECTYPE_VCH_OTHER_INFO the VchOtherInfoDTO as JSON,
-//   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO).
+//   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO); its advance
+//   lines (those with a reference no.) also go to GSTAdvanceRepository's rows.
 // - BillingDet, the billing details the billing details screen saves for a voucher (one row per
 //   voucher, InvoiceRepository.Billing.cs).
 // - TDS rows, the voucher's TDS details (TDSRepository.Refs.cs).
@@ -476,6 +477,10 @@ namespace Infrastructure.Repositories.EF
             if (info != null) putConfig(GSTRepository.RECTYPE_VCH_OTHER_INFO, head.VchCode, info);
             putConfig(GSTRepository.RECTYPE_GST_JV, head.VchCode, dto.GSTInfo);
             putConfig(RECTYPE_VCH_GST_SUM, head.VchCode, dto.VchGstSumAcc);
+            // The summary's advance lines (an advance's references, or the advances a voucher adjusts) for the GST advance adjustment.
+            new GSTAdvanceRepository(oDbcontext).saveGSTAdvanceAdjustment(head.VchCode, dto.VchGstSumAcc?.PartyCode > 0 ? dto.VchGstSumAcc.PartyCode : party,
+                Controller.Constants.CompSettings.ApplicableVATUAE ? GSTAdvanceRepository.TAX_SYSTEM_VAT : 0,
+                (dto.VchGstSumAcc?.ItemGstDet ?? new List<ItemGstDetDTO>()).Where(i => i != null && !string.IsNullOrWhiteSpace(i.OrgVchNo)).ToList());
             new TDSRepository(oDbcontext).saveVchTDSDets(head.VchCode, vchType, dto.Date, dto.TDSDets);
             oDbcontext.SaveChanges();
             syncPendingQty(itemRefs.Concat(oldItemRefs.Select(t => t.RefCode)));

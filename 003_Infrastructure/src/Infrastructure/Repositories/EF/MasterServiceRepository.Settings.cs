@@ -11,7 +11,7 @@ namespace Infrastructure.Repositories.EF;
 /// Company settings of IMasterServiceRepository kept as Config rows: RECTYPE_MASTER_SERVICE_SETTINGS
 /// (Code = the SETTING_* number; Value = the setting, JSON for a DTO), the data export/import
 /// configurations (RECTYPE_DATA_EXPORT_IMPORT, Code = the configuration type) and the interest slabs
-/// of an account (RECTYPE_INTEREST_SLABS, Code = the account code).
+/// (RECTYPE_INTEREST_SLABS, Code = the slab screen's record type: 24 days basis, 25 amount basis).
 /// </summary>
 public partial class MasterServiceRepository
 {
@@ -127,16 +127,11 @@ public partial class MasterServiceRepository
     }
 
     /// <summary>
-    /// Replaces the account's slabs; refused when the account does not exist.
+    /// Replaces the slabs kept under the code (the slab screen's record type: 24 days basis, 25 amount basis).
     /// </summary>
     public bool saveInterestSlabs(List<IntSlabDTO> slabs, int mastCode, out string errorMsg)
     {
         errorMsg = "";
-        if (byCode(mastCode) == null)
-        {
-            errorMsg = "Account not found.";
-            return false;
-        }
         setSetting(RECTYPE_INTEREST_SLABS, mastCode, JsonConvert.SerializeObject(slabs ?? new List<IntSlabDTO>()));
         return true;
     }

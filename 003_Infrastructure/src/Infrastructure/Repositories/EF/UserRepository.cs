@@ -70,10 +70,17 @@ namespace Infrastructure.Repositories.EF
             return oDbcontext.UserLoginScheduleSet.Where(r => r.UserId == userId).ToList();
         }
 
+        /// <summary>The user's back-date rights, each with its series' name (vchSeriesName) from the series code.</summary>
         public List<UserBackDateRightsEntity> getUserBackDateRightsByUserId(int userId, out string ErrMsg)
         {
             ErrMsg = string.Empty;
-            return oDbcontext.UserBackDateRightsSet.Where(r => r.UserId == userId).ToList();
+            var rows = oDbcontext.UserBackDateRightsSet.Where(r => r.UserId == userId).ToList();
+            var codes = rows.Select(r => r.vchSeriesCode).ToList();
+            short seriesType = MasterConstants.SERIES_MAST;
+            var names = oDbcontext.Master1Set.Where(m => m.MasterType == seriesType && codes.Contains(m.Code)).ToList().GroupBy(m => m.Code).ToDictionary(g => g.Key, g => g.First().Name);
+            foreach (var r in rows)
+                if (names.TryGetValue(r.vchSeriesCode, out string name)) r.vchSeriesName = Controller.Helpers.MasterHelper.MasterName2Series(name);
+            return rows;
         }
 
         public List<UserMenuPermissionsEntity> getUserMenuPermissionsByUserId(int userId, out string ErrMsg)
