@@ -104,6 +104,10 @@ namespace Tests.Services
             Assert.Null(ctl.account);
             Assert.Null(ctl.materialCenter);
             Assert.Equal((11, 31), (ctl.accountCr.masterCode, ctl.targetMaterialCenter.masterCode));
+            // The signed-in user's session places them alike.
+            var session = new LoginService(new UserRepository(db)).loadUserContextWithEntities("CLERK", true, false).toUserContext().masterControls.get(9, 77);
+            Assert.Null(session.account);
+            Assert.Equal((11, 31), (session.accountCr.masterCode, session.targetMC.masterCode));
             Assert.Equal(("Main", 5), (opened.backDatePermissions[9][77].vchSeriesName, opened.backDatePermissions[9][77].maxBackDateDays));
         }
     }

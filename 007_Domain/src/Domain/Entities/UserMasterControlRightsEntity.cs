@@ -12,6 +12,7 @@ namespace Domain.Entities
     {
         public int Id { get; set; }
 
+        /// <summary>The control's slot, 1-based in the order of UserService.masterControlRows; 0 when kept without one.</summary>
         public int Number1 { get; set; }
 
         public int Number2 { get; set; }

@@ -46,7 +46,7 @@
 //   (InvoiceRepository.SerialNos.cs).
 // - Config rows (Code = the voucher code): RECTYPE_VCH_OTHER_INFO the VchOtherInfoDTO as JSON,
 //   RECTYPE_GST_JV the GstJvDTO, RECTYPE_VCH_GST_SUM the item-wise GST summary (VchGstSumDTO); its advance
-//   lines (those with a reference no.) also go to GSTAdvanceRepository's rows.
+//   lines (those with a reference no. and an advance amount) also go to GSTAdvanceRepository's rows.
 // - BillingDet, the billing details the billing details screen saves for a voucher (one row per
 //   voucher, InvoiceRepository.Billing.cs).
 // - TDS rows, the voucher's TDS details (TDSRepository.Refs.cs).
@@ -480,7 +480,7 @@ namespace Infrastructure.Repositories.EF
             // The summary's advance lines (an advance's references, or the advances a voucher adjusts) for the GST advance adjustment.
             new GSTAdvanceRepository(oDbcontext).saveGSTAdvanceAdjustment(head.VchCode, dto.VchGstSumAcc?.PartyCode > 0 ? dto.VchGstSumAcc.PartyCode : party,
                 Controller.Constants.CompSettings.ApplicableVATUAE ? GSTAdvanceRepository.TAX_SYSTEM_VAT : 0,
-                (dto.VchGstSumAcc?.ItemGstDet ?? new List<ItemGstDetDTO>()).Where(i => i != null && !string.IsNullOrWhiteSpace(i.OrgVchNo)).ToList());
+                (dto.VchGstSumAcc?.ItemGstDet ?? new List<ItemGstDetDTO>()).Where(i => i != null && i.AdvanceAmt != 0 && !string.IsNullOrWhiteSpace(i.OrgVchNo)).ToList());
             new TDSRepository(oDbcontext).saveVchTDSDets(head.VchCode, vchType, dto.Date, dto.TDSDets);
             oDbcontext.SaveChanges();
             syncPendingQty(itemRefs.Concat(oldItemRefs.Select(t => t.RefCode)));

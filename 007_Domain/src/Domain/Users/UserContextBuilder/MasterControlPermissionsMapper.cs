@@ -68,6 +68,7 @@ internal static class MasterControlPermissionsMapper
                     masterGrpCode = entities.ElementAt(i).masterGrpCode,
                     masterType = entities.ElementAt(i).mastertype,
                 };
+                if (!placeBySlot(masterCtrlPerm, mstCtrlPerm, entities.ElementAt(i).Number1))
                 switch (entities.ElementAt(i).mastertype) 
                 {
                     case MasterType.STOCK_ITEM:
@@ -126,5 +127,26 @@ internal static class MasterControlPermissionsMapper
         }
 
         return new(permissions);
+    }
+
+    /// <summary>
+    /// Puts the control in the slot its row was kept in (Number1, 1-based in the order of
+    /// UserService.masterControlRows); false for a row kept without one, which its master kind places.
+    /// </summary>
+    private static bool placeBySlot(UserMasterControlPermission perm, MasterTypeControlPermission ctl, int slot)
+    {
+        switch (slot)
+        {
+            case 1: perm.account = ctl; return true;
+            case 2: perm.accountCr = ctl; return true;
+            case 3: perm.item = ctl; return true;
+            case 4: perm.itemGenerated = ctl; return true;
+            case 5: perm.materialCenter = ctl; return true;
+            case 6: perm.targetMC = ctl; return true;
+            case 7: perm.costcenter = ctl; return true;
+            case 8: perm.saleType = ctl; return true;
+            case 9: perm.billSundries = ctl; return true;
+            default: return false;
+        }
     }
 }
