@@ -19,6 +19,7 @@ namespace Presentation.Views
             
             vm = new FrmGetVchSeriesViewModel();
             this.DataContext = vm;
+            vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             
             initializeControls();
         }
