@@ -82,13 +82,12 @@ namespace Tests.Infrastructure
         public void SearchParty_FoundOnlyByItsBillingDetailsMobile()
         {
             var db = new InMemoryMasterDbContext();
-            db.Tran1Set.Add(new Tran1Entity { VchCode = 5, VchType = 9, VchNo = "S-5", Date = new DateTime(2025, 6, 10), MasterCode1 = 11 });
+            db.Tran1Set.Add(new Tran1Entity { VchCode = 5, VchType = 9, VchNo = "S-5", Date = new DateTime(2025, 6, 10) });
             Assert.True(new InvoiceRepository(db).saveBillingDet(5, new BillingDetDTO { PartyName = "Anil Kumar", MobileNo = "9812345678" }));
             var repo = new SearchPartyRepository(db);
 
             var row = repo.searchMobileNoAndParty("98123", "", "", false, true, false).Rows.Single();
-            // The row names the voucher's party, whose transactions the screen lists.
-            Assert.Equal((11L, 9, "S-5", "Anil Kumar", true, "Billing Details"), (row.Code, row.VchType, row.VchNo, row.Name, row.IsBilling, row.FoundInTag));
+            Assert.Equal((5L, 9, "S-5", "Anil Kumar", true, "Billing Details"), (row.Code, row.VchType, row.VchNo, row.Name, row.IsBilling, row.FoundInTag));
             Assert.Empty(repo.searchMobileNoAndParty("98123", "", "", true, false, false).Rows);
         }
 

@@ -79,7 +79,7 @@ namespace Infrastructure.Repositories.EF
 				foreach (var b in billed.Where(b => vouchers.ContainsKey(b.VchCode)).OrderBy(b => b.PartyName).ThenBy(b => vouchers[b.VchCode].Date))
 					found.Add(new SearchPartyResultDTO
 					{
-						Code = vouchers[b.VchCode].MasterCode1 ?? 0,
+						Code = b.VchCode,
 						Name = b.PartyName ?? "",
 						MobileNo = b.MobileNo ?? "",
 						Email = b.Email ?? "",
