@@ -171,7 +171,7 @@ namespace Presentation.ViewModels
                     return;
                 }
                 var window = Window.GetWindow(d);
-                window?.Close();
+                if (window != Application.Current?.MainWindow) window?.Close();
             }
             RequestClose?.Invoke(this, EventArgs.Empty);
         }

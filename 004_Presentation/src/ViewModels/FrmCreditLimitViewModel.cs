@@ -82,7 +82,7 @@ namespace Presentation.ViewModels
                 }
 
                 var window = Window.GetWindow(view);
-                window?.Close();
+                if (window != Application.Current?.MainWindow) window?.Close();
             }
 
             // Reached after closing a window, or when no view was passed, so a listener may get
@@ -122,7 +122,7 @@ namespace Presentation.ViewModels
                         return;
                     }
                     var window = Window.GetWindow(view);
-                    window?.Close();
+                    if (window != Application.Current?.MainWindow) window?.Close();
                 }
                 CloseRequested?.Invoke(this, EventArgs.Empty);
             }

@@ -291,7 +291,7 @@ namespace Presentation.ViewModels
                 }
 
                 Window window = Window.GetWindow(dep);
-                window?.Close();
+                if (window != Application.Current?.MainWindow) window?.Close();
             }
             RequestClose?.Invoke(this, EventArgs.Empty);
         }

@@ -178,7 +178,9 @@ namespace Presentation.Views
             }
 
             var window = Window.GetWindow(this);
-            if (window != null) window.Close();
+            // A page of the main window goes back through the program's navigation instead of closing the program.
+            if (window == Application.Current?.MainWindow) Presentation.Services.NavigationService.Instance.GoBack();
+            else if (window != null) window.Close();
         }
 
         /// <summary>
