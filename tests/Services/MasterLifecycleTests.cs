@@ -174,5 +174,31 @@ namespace Tests.Services
             Assert.True(delete((int)row.L1, ref err), err);
             Assert.Empty(listing((int)DbTables.tposMast));
         }
+
+        [Fact]
+        public void Warehouse_KeepsEveryFieldOfItsScreenAndIsListedWithItsGroup()
+        {
+            var db = company();
+            db.Master1Set.Add(new Master1Entity { Code = 1501, MasterType = MasterConstants.MCGRP_MAST, Name = "North" });
+            db.Master1Set.Add(new Master1Entity { Code = 1502, MasterType = MasterConstants.MCGRP_MAST, Name = "South" });
+            string err = "";
+            var mcs = new MCMastService();
+            // As Mast_MCViewModel.populateDTO fills it.
+            var dto = new MCMastDTO { MasterType = MasterConstants.MC_MAST, Name = "East Store", ParentGroup = "North", StockBelongsToYou = true, StockAccount = "Stock A",
+                SalesAccount = "Sales A", PurchaseAccount = "Purc A", AccInSTkTfr = true, AccNameAffectedBYMC = "Transit", MasterSeriesGroup = "Retail",
+                Address = new AddressDTO { Address1 = "1 Mall Road", Station = "Delhi" } };
+            Assert.True(mcs.saveMCMaster(dto, ref err), err);
+            Assert.Equal(("East Store", "North"), (listing(MasterConstants.MC_MAST).Single().C1, listing(MasterConstants.MC_MAST).Single().C3));
+
+            var open = mcs.getMCMasterByName(MasterConstants.MC_MAST, "East Store");
+            Assert.Equal(("North", true, "Stock A", "Sales A", "Purc A", true, "Transit", "Retail", "1 Mall Road"), (open.ParentGroup, open.StockBelongsToYou,
+                open.StockAccount, open.SalesAccount, open.PurchaseAccount, open.AccInSTkTfr, open.AccNameAffectedBYMC, open.MasterSeriesGroup, open.Address.Address1));
+            (open.ParentGroup, open.StockBelongsToYou, open.StockAccount, open.AccNameAffectedBYMC) = ("South", false, "Stock B", "");
+            Assert.True(mcs.modifyMCMaster(MasterConstants.MC_MAST, "East Store", open, ref err), err);
+            open = mcs.getMCMasterByName(MasterConstants.MC_MAST, "East Store");
+            Assert.Equal(("South", false, "Stock B", "Sales A", "", "Delhi"), (open.ParentGroup, open.StockBelongsToYou, open.StockAccount, open.SalesAccount,
+                open.AccNameAffectedBYMC, open.Address.Station));
+            Assert.Equal("South", listing(MasterConstants.MC_MAST).Single().C3);
+        }
     }
 }

@@ -418,11 +418,17 @@ namespace Presentation.Views
         /// <summary>Price category of a price level (the view model's parsePriceCategory).</summary>
         private static int parsePriceCategory(string text) => CreateInvoiceViewModel.parsePriceCategory(text);
 
-        /// <summary>Sets the lists of the party box for the voucher type (sundry debtors/creditors side, master type 2).</summary>
+        /// <summary>Sets the lists of the party box for the voucher type (sundry debtors/creditors side, master type 2; a stock transfer's source, the material centres).</summary>
         private void applyPartyMasterForVchType(short vchType)
         {
             var help = new CBrHelp1 { MaxElmt = 10, ShowAllMasters = false, RecType = 1 };
             txtParty.MasterType = 2;
+            if (vchType == 5)
+            {
+                help.RecType = 10;
+                help.ShowAllMastForUser = true;
+                txtParty.MasterType = 11;
+            }
             txtParty.UpdateBrowse(help, false);
             txtParty.UpdateListBox(lstParty);
         }

@@ -10,8 +10,8 @@ namespace Controller.Services
     {
         /// <summary>
         /// The material centre of the name as a DTO (null when there is none): its master record's members of the
-        /// same names as the DTO's plain members (the record saveMCMaster writes), its address, its parent
-        /// group's name and whether it is deactivated.
+        /// same names as the DTO's plain members (the record saveMCMaster writes), its address with the members
+        /// kept beside it (keptWithAddress), its parent group's name and whether it is deactivated.
         /// </summary>
         private static MCMastDTO mcMasterDto(string json)
         {
@@ -29,7 +29,14 @@ namespace Controller.Services
                 Type st = Nullable.GetUnderlyingType(src.PropertyType) ?? src.PropertyType;
                 p.SetValue(dto, st == t ? v : Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture));
             }
-            dto.Address = Newtonsoft.Json.Linq.JObject.Parse(json)["Address"]?.ToObject<AddressDTO>();
+            var address = Newtonsoft.Json.Linq.JObject.Parse(json)["Address"];
+            dto.Address = address?.ToObject<AddressDTO>();
+            foreach (string name in keptWithAddress)
+            {
+                var p = typeof(MCMastDTO).GetProperty(name);
+                var v = address?[name];
+                if (v != null && v.Type != Newtonsoft.Json.Linq.JTokenType.Null) p.SetValue(dto, v.ToObject(p.PropertyType));
+            }
             if (m.ParentGroupCode.HasValue && m.ParentGroupCode.Value > 0)
                 dto.ParentGroup = MasterHelper.masterCode2NameIfExist(m.ParentGroupCode.Value);
             dto.MasterDeactive = m.RecordStatus == Controller.Constants.MasterConstants.DEACTIVATE_MASTER;

@@ -5,6 +5,7 @@ using Controller.Constants;
 using Controller.DTOs;
 using Domain.Entities;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Controller.Services
 {
@@ -51,9 +52,14 @@ namespace Controller.Services
             return true;
         }
 
+        /// <summary>The members of the screen no Master1 column holds: kept with the address record (Config 261), read back by mcMasterDto.</summary>
+        private static readonly string[] keptWithAddress = { nameof(MCMastDTO.StockBelongsToYou), nameof(MCMastDTO.StockAccount), nameof(MCMastDTO.SalesAccount),
+            nameof(MCMastDTO.PurchaseAccount), nameof(MCMastDTO.AccInSTkTfr), nameof(MCMastDTO.AccNameAffectedBYMC), nameof(MCMastDTO.MasterSeriesGroup) };
+
         /// <summary>
         /// The XML record the repository reads: one child element per plain (text, number, flag, date) member
-        /// of the DTO, named as the member, and the address as an Address element holding its JSON.
+        /// of the DTO, named as the member, the group as ParentGroupCode (its code), and the address as an
+        /// Address element holding its JSON with the members of keptWithAddress.
         /// </summary>
         private static string toXml(MCMastDTO dto)
         {
@@ -67,7 +73,11 @@ namespace Controller.Services
                 if (v == null) continue;
                 root.Add(new XElement(p.Name, Convert.ToString(v, CultureInfo.InvariantCulture)));
             }
-            if (dto.Address != null) root.Add(new XElement("Address", JsonConvert.SerializeObject(dto.Address)));
+            if (!string.IsNullOrWhiteSpace(dto.ParentGroup))
+                root.Add(new XElement("ParentGroupCode", Helpers.MasterHelper.masterName2CodeIfExist(dto.ParentGroup, MasterConstants.MCGRP_MAST)));
+            var address = dto.Address == null ? new JObject() : JObject.FromObject(dto.Address);
+            foreach (string name in keptWithAddress) address[name] = new JValue(typeof(MCMastDTO).GetProperty(name).GetValue(dto));
+            root.Add(new XElement("Address", address.ToString(Formatting.None)));
             return root.ToString(SaveOptions.DisableFormatting);
         }
     }

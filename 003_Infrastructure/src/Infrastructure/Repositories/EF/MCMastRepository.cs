@@ -33,7 +33,8 @@ public class MCMastRepository : IMCMastRepository
 
     /// <summary>
     /// Config RecType of a material centre's address (Code = its code, Value = the JSON of its AddressDTO,
-    /// the Address element of its XML record): Station is its from place, PINCode its PIN.
+    /// the Address element of its XML record, with the settings no Master1 column holds beside it):
+    /// Station is its from place, PINCode its PIN.
     /// </summary>
     public const short RECTYPE_MC_ADDRESS = 261;
 
@@ -43,7 +44,13 @@ public class MCMastRepository : IMCMastRepository
         if (string.IsNullOrWhiteSpace(json)) return;
         var row = oDbcontext.ConfigSet.FirstOrDefault(c => c.RecType == RECTYPE_MC_ADDRESS && c.Code == code);
         if (row == null) oDbcontext.ConfigSet.Add(new ConfigEntity { RecType = RECTYPE_MC_ADDRESS, Code = code, Value = json });
-        else row.Value = json;
+        else
+        {
+            // What the record does not name (the address, when only the settings beside it come) stays.
+            var kept = Newtonsoft.Json.Linq.JObject.Parse(row.Value);
+            kept.Merge(Newtonsoft.Json.Linq.JObject.Parse(json), new Newtonsoft.Json.Linq.JsonMergeSettings { MergeNullValueHandling = Newtonsoft.Json.Linq.MergeNullValueHandling.Merge });
+            row.Value = kept.ToString(Formatting.None);
+        }
         oDbcontext.SaveChanges();
     }
 
