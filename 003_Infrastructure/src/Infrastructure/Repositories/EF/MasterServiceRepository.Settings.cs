@@ -11,7 +11,7 @@ namespace Infrastructure.Repositories.EF;
 /// Company settings of IMasterServiceRepository kept as Config rows: RECTYPE_MASTER_SERVICE_SETTINGS
 /// (Code = the SETTING_* number; Value = the setting, JSON for a DTO), the data export/import
 /// configurations (RECTYPE_DATA_EXPORT_IMPORT, Code = the configuration type) and the interest slabs
-/// of an account (RECTYPE_INTEREST_SLABS, Code = the account code).
+/// (RECTYPE_INTEREST_SLABS, Code = the slab screen's record type: 24 days basis, 25 amount basis).
 /// </summary>
 public partial class MasterServiceRepository
 {
@@ -127,16 +127,11 @@ public partial class MasterServiceRepository
     }
 
     /// <summary>
-    /// Replaces the account's slabs; refused when the account does not exist.
+    /// Replaces the slabs kept under the code (the slab screen's record type: 24 days basis, 25 amount basis).
     /// </summary>
     public bool saveInterestSlabs(List<IntSlabDTO> slabs, int mastCode, out string errorMsg)
     {
         errorMsg = "";
-        if (byCode(mastCode) == null)
-        {
-            errorMsg = "Account not found.";
-            return false;
-        }
         setSetting(RECTYPE_INTEREST_SLABS, mastCode, JsonConvert.SerializeObject(slabs ?? new List<IntSlabDTO>()));
         return true;
     }
@@ -271,12 +266,18 @@ public partial class MasterServiceRepository
         => long.TryParse(setting(HeadOfficeSyncConfigRepository.RECTYPE_BRANCH_VCH_SERIES_GRP, (int)branchCode), out long g) ? g : 0;
 
     /// <summary>
-    /// The series group's configuration: VchSeriesCodeCol = the codes of its series; groupName its name.
+    /// The series group's configuration as the series-group screen saved it (Config
+    /// VchSeriesConfigRepository.RECTYPE_VCH_SERIES_GRP_CONFIG, Code = the group): its ticked series and
+    /// GST accounts; unsaved, the series under the group. groupName is left as given (the screen
+    /// passes its error text there).
     /// </summary>
     public VchSeriesGrpConfigDTO loadVchSeriesGrpConfig(int groupCode, ref string groupName)
     {
-        var grp = byCode(groupCode);
-        if (grp != null) groupName = grp.Name;
-        return new VchSeriesGrpConfigDTO { VchSeriesCodeCol = getVchSeriesCodesInGroup(groupCode).Cast<object>().ToList() };
+        string json = setting(VchSeriesConfigRepository.RECTYPE_VCH_SERIES_GRP_CONFIG, groupCode);
+        var cfg = (string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<VchSeriesGrpConfigDTO>(json)) ?? new VchSeriesGrpConfigDTO();
+        cfg.TmpVchSerGrpCode = groupCode;
+        cfg.VchSeriesCodeCol = cfg.VchSeriesCodeCol ?? getVchSeriesCodesInGroup(groupCode).Cast<object>().ToList();
+        cfg.VatAccCol = cfg.VatAccCol ?? new List<object>();
+        return cfg;
     }
 }

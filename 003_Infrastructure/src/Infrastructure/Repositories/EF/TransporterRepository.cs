@@ -80,9 +80,11 @@ public class TransporterRepository : ITransporterRepository
     }
 
     /// <summary>
-    /// The voucher tables keep no port code, so no port comes from the vouchers.
+    /// Distinct port codes (S1) of the vouchers' other information (GSTRepository's Config rows), by voucher code.
     /// </summary>
-    public List<GeneralDTO> LoadPortsFromVouchers() => new List<GeneralDTO>();
+    public List<GeneralDTO> LoadPortsFromVouchers()
+        => new GSTRepository(oDbcontext).otherInfos().OrderBy(x => x.Code).Select(x => x.Info.PortCode?.Trim())
+            .Where(p => !string.IsNullOrEmpty(p)).Distinct().Select(p => new GeneralDTO { S1 = p }).ToList();
 
     /// <summary>
     /// The list becomes the given lines with a name: a transporter already kept keeps its row (and
@@ -105,8 +107,10 @@ public class TransporterRepository : ITransporterRepository
             record.TransporterId = line.S11 ?? "";
             record.Line = line;
             string json = JsonConvert.SerializeObject(record);
-            if (old.Row != null) old.Row.Value = json;
-            else oDbcontext.Help2Set.Add(new Help2Entity { RecordType = ShortMasterRepository.HELP2_TRANSPORTER, MasterType = 0, Code = next++, Value = json });
+            var row = old.Row ?? new Help2Entity { RecordType = ShortMasterRepository.HELP2_TRANSPORTER, MasterType = 0, Code = next++ };
+            if (old.Row == null) oDbcontext.Help2Set.Add(row);
+            row.Value = json;
+            ShortMasterRepository.listTransporter(row, record.Name);
         }
         oDbcontext.SaveChanges();
         return true;
