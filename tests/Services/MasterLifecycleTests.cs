@@ -155,17 +155,24 @@ namespace Tests.Services
 
         // The broker (salesman) screen saves and reopens through BrokerMastService; the broker list (M10-15-07) shows the contacts.
         [Fact]
-        public void Broker_KeepsItsContactDetails_WhichItsListShows()
+        public void Broker_KeepsItsContactDetailsAndCommission_WhichItsListShows()
         {
             company();
             string err = "";
             var brokers = new BrokerMastService();
-            var ravi = new BrokerMastDTO { Name = "Ravi", Address = new AddressDTO { Mobile = "9810000001", WhatsAppNo = "9810000002", Email = "ravi@example.com" } };
+            var ravi = new BrokerMastDTO { Name = "Ravi", Address = new AddressDTO { Mobile = "9810000001", WhatsAppNo = "9810000002", Email = "ravi@example.com" },
+                BrokerageConfigured = true, BrokerageMode = 1, Brokerage = 2.5, FreezeBrokerage = true, SalesBrokerageDebitAccFrom = 1, PurcBrokerageDebitAccFrom = 2,
+                BrokerCrAccName = "Commission Payable" };
             Assert.True(brokers.createBroker(ravi, ref err), err);
             var opened = brokers.getBrokerByName("Ravi");
             Assert.Equal(("9810000001", "9810000002", "ravi@example.com"), (opened.Address.Mobile, opened.Address.WhatsAppNo, opened.Address.Email));
-            opened.Address.Mobile = "9810000003";
+            Assert.Equal((true, 1, 2.5, true, 1, 2, "Commission Payable"), (opened.BrokerageConfigured, opened.BrokerageMode, opened.Brokerage, opened.FreezeBrokerage,
+                opened.SalesBrokerageDebitAccFrom, opened.PurcBrokerageDebitAccFrom, opened.BrokerCrAccName));
+            (opened.Address.Mobile, opened.Brokerage, opened.FreezeBrokerage, opened.SalesBrokerageDebitAccFrom, opened.SalesBrokerageDebitAccName) = ("9810000003", 3, false, 0, "Commission");
             Assert.True(brokers.modifyBroker("Ravi", opened, ref err), err);
+            opened = brokers.getBrokerByName("Ravi");
+            Assert.Equal((true, 3.0, false, 0, "Commission", 2), (opened.BrokerageConfigured, opened.Brokerage, opened.FreezeBrokerage, opened.SalesBrokerageDebitAccFrom,
+                opened.SalesBrokerageDebitAccName, opened.PurcBrokerageDebitAccFrom));
 
             var row = listing(MasterConstants.BROKER_MAST).Single();
             Assert.Equal(("Ravi", "9810000003", "9810000002", "ravi@example.com"), (row.C1, row.C3, row.C4, row.C5));
