@@ -155,17 +155,24 @@ namespace Tests.Services
 
         // The broker (salesman) screen saves and reopens through BrokerMastService; the broker list (M10-15-07) shows the contacts.
         [Fact]
-        public void Broker_KeepsItsContactDetails_WhichItsListShows()
+        public void Broker_KeepsItsContactDetailsAndCommission_WhichItsListShows()
         {
             company();
             string err = "";
             var brokers = new BrokerMastService();
-            var ravi = new BrokerMastDTO { Name = "Ravi", Address = new AddressDTO { Mobile = "9810000001", WhatsAppNo = "9810000002", Email = "ravi@example.com" } };
+            var ravi = new BrokerMastDTO { Name = "Ravi", Address = new AddressDTO { Mobile = "9810000001", WhatsAppNo = "9810000002", Email = "ravi@example.com" },
+                BrokerageConfigured = true, BrokerageMode = 1, Brokerage = 2.5, FreezeBrokerage = true, SalesBrokerageDebitAccFrom = 1, PurcBrokerageDebitAccFrom = 2,
+                BrokerCrAccName = "Commission Payable" };
             Assert.True(brokers.createBroker(ravi, ref err), err);
             var opened = brokers.getBrokerByName("Ravi");
             Assert.Equal(("9810000001", "9810000002", "ravi@example.com"), (opened.Address.Mobile, opened.Address.WhatsAppNo, opened.Address.Email));
-            opened.Address.Mobile = "9810000003";
+            Assert.Equal((true, 1, 2.5, true, 1, 2, "Commission Payable"), (opened.BrokerageConfigured, opened.BrokerageMode, opened.Brokerage, opened.FreezeBrokerage,
+                opened.SalesBrokerageDebitAccFrom, opened.PurcBrokerageDebitAccFrom, opened.BrokerCrAccName));
+            (opened.Address.Mobile, opened.Brokerage, opened.FreezeBrokerage, opened.SalesBrokerageDebitAccFrom, opened.SalesBrokerageDebitAccName) = ("9810000003", 3, false, 0, "Commission");
             Assert.True(brokers.modifyBroker("Ravi", opened, ref err), err);
+            opened = brokers.getBrokerByName("Ravi");
+            Assert.Equal((true, 3.0, false, 0, "Commission", 2), (opened.BrokerageConfigured, opened.Brokerage, opened.FreezeBrokerage, opened.SalesBrokerageDebitAccFrom,
+                opened.SalesBrokerageDebitAccName, opened.PurcBrokerageDebitAccFrom));
 
             var row = listing(MasterConstants.BROKER_MAST).Single();
             Assert.Equal(("Ravi", "9810000003", "9810000002", "ravi@example.com"), (row.C1, row.C3, row.C4, row.C5));
@@ -208,6 +215,32 @@ namespace Tests.Services
             Assert.True(shortMasters.canDeleteShortMaster(row.L1, MasterConstants.STATE_MAST, ref err), err);
             Assert.True(delete((int)row.L1, ref err), err);
             Assert.Empty(listing((int)DbTables.tposMast));
+        }
+
+        [Fact]
+        public void Warehouse_KeepsEveryFieldOfItsScreenAndIsListedWithItsGroup()
+        {
+            var db = company();
+            db.Master1Set.Add(new Master1Entity { Code = 1501, MasterType = MasterConstants.MCGRP_MAST, Name = "North" });
+            db.Master1Set.Add(new Master1Entity { Code = 1502, MasterType = MasterConstants.MCGRP_MAST, Name = "South" });
+            string err = "";
+            var mcs = new MCMastService();
+            // As Mast_MCViewModel.populateDTO fills it.
+            var dto = new MCMastDTO { MasterType = MasterConstants.MC_MAST, Name = "East Store", ParentGroup = "North", StockBelongsToYou = true, StockAccount = "Stock A",
+                SalesAccount = "Sales A", PurchaseAccount = "Purc A", AccInSTkTfr = true, AccNameAffectedBYMC = "Transit", MasterSeriesGroup = "Retail",
+                Address = new AddressDTO { Address1 = "1 Mall Road", Station = "Delhi" } };
+            Assert.True(mcs.saveMCMaster(dto, ref err), err);
+            Assert.Equal(("East Store", "North"), (listing(MasterConstants.MC_MAST).Single().C1, listing(MasterConstants.MC_MAST).Single().C3));
+
+            var open = mcs.getMCMasterByName(MasterConstants.MC_MAST, "East Store");
+            Assert.Equal(("North", true, "Stock A", "Sales A", "Purc A", true, "Transit", "Retail", "1 Mall Road"), (open.ParentGroup, open.StockBelongsToYou,
+                open.StockAccount, open.SalesAccount, open.PurchaseAccount, open.AccInSTkTfr, open.AccNameAffectedBYMC, open.MasterSeriesGroup, open.Address.Address1));
+            (open.ParentGroup, open.StockBelongsToYou, open.StockAccount, open.AccNameAffectedBYMC) = ("South", false, "Stock B", "");
+            Assert.True(mcs.modifyMCMaster(MasterConstants.MC_MAST, "East Store", open, ref err), err);
+            open = mcs.getMCMasterByName(MasterConstants.MC_MAST, "East Store");
+            Assert.Equal(("South", false, "Stock B", "Sales A", "", "Delhi"), (open.ParentGroup, open.StockBelongsToYou, open.StockAccount, open.SalesAccount,
+                open.AccNameAffectedBYMC, open.Address.Station));
+            Assert.Equal("South", listing(MasterConstants.MC_MAST).Single().C3);
         }
     }
 }
