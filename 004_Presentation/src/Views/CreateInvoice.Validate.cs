@@ -220,9 +220,11 @@ namespace Presentation.Views
             => row.tmpItemMast == null ? MasterHelper.masterName2CodeIfExist(row.ItemName ?? "", 6)
                 : row.tmpItemMast.tmpCode > 0 ? row.tmpItemMast.tmpCode : row.tmpItemMast.Code;
 
-        /// <summary>The row's warehouse: its own with material centres at item level, else the voucher's.</summary>
+        /// <summary>The row's warehouse: a stock transfer's source (its Party box), else the row's own with material
+        /// centres at item level, else the voucher's.</summary>
         private long rowMC(ViewModels.CreateInvoiceViewModel.ItemViewModel row)
-            => m_MCAtItemLevel ? MasterHelper.masterName2CodeIfExist(row.ItemMCName ?? "", 11)
+            => _vchType == VoucherConstants.STOCK_TRANSFER ? MasterHelper.masterName2CodeIfExist(viewModel.Party ?? "", 11)
+             : m_MCAtItemLevel ? MasterHelper.masterName2CodeIfExist(row.ItemMCName ?? "", 11)
                                : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse ?? "", 11);
 
         /// <summary>The item's stock in the row's warehouse after this voucher.</summary>
