@@ -50,7 +50,7 @@ namespace Tests.Infrastructure
                 .On("getBusyObjMS", a => BusyObj.ms).On("getBusyObjComp", a => BusyObj.comp).On("getBusyObjOS", a => BusyObj.os).On("getBusyObjCL", a => BusyObj.cl);
             string err = "";
             var ds = new DSMastService();
-            Assert.True(ds.saveDSMast(MasterConstants.DS_MAST, new DSMastDTO { Name = "Festive 5%" }, ref err), err);
+            Assert.True(ds.saveDSMast(MasterConstants.DS_MAST, new DSMastDTO { Name = "Festive 5%", NoOfDisc = 1 }, ref err), err);
             Assert.True(ds.saveDSMast(MasterConstants.DS_MAST, new DSMastDTO { Name = "Wholesale" }, ref err), err);
             Assert.True(ds.modifyDSMast(MasterConstants.DS_MAST, "Wholesale", new DSMastDTO { Name = "Wholesale 10%" }, ref err), err);
             Assert.True(new GroupService().CreateGroup(MasterConstants.AGRP_MAST, new GroupMastDTO { Name = "Agents", Alias = "AGT", ParentGroupName = "Sundry Creditors" }, ref err), err);
@@ -70,6 +70,7 @@ namespace Tests.Infrastructure
                 CompanyConfig.intelliSenseType = 0;
                 // ItemMastViewModel.LoadDiscountStructureNames (item-wise discount type 1).
                 Assert.Equal(new[] { "Festive 5%", "Wholesale 10%" }, list(new CBrHelp1 { RecType = 24, MaxElmt = 100 }));
+                Assert.Equal(new[] { "Festive 5%" }, list(new CBrHelp1 { RecType = 501, MaxElmt = 100 }));
                 // FrmAccLedgerOptions' account range (107), its group range (2) and FrmExportMastData's account groups.
                 Assert.Equal(new[] { "Cash", "Purchase", "Sales" }, list(new CBrHelp1 { MaxElmt = 100, ShowAllMasters = false, RecType = 107 }));
                 var groups = list(new CBrHelp1 { MaxElmt = 100, ShowAllMasters = false, RecType = 2 });

@@ -52,8 +52,10 @@ namespace Infrastructure.Repositories.EF.Helpers
             var rows = new List<Help1Entity>();
             if (m == null || !recTypes.TryGetValue(m.MasterType, out int h1)) return rows;
             // An account is also listed under 107 (H1_JRNL), the accounts browse of the ledger and report options
-            // (RepOptionViewCodes.RecType.Account).
-            foreach (int recType in m.MasterType == MasterConstants.ACC_MAST ? new[] { h1, MasterConstants.H1_JRNL } : new[] { h1 })
+            // (RepOptionViewCodes.RecType.Account); a discount structure of one discount (Option2, its NoOfDisc) also
+            // under 501 (H1_DS_SINGLE), the item master's list when the item-wise discount type is 0.
+            foreach (int recType in m.MasterType == MasterConstants.ACC_MAST ? new[] { h1, MasterConstants.H1_JRNL }
+                : m.MasterType == MasterConstants.DS_MAST && m.Option2 == 1 ? new[] { h1, MasterConstants.H1_DS_SINGLE } : new[] { h1 })
             foreach (var (text, nameOrAlias) in new[] { (m.Name, (short)1), (m.Alias, (short)2) })
                 if (!string.IsNullOrWhiteSpace(text))
                     rows.Add(new Help1Entity
