@@ -89,6 +89,8 @@ namespace Tests.Infrastructure
             var row = repo.searchMobileNoAndParty("98123", "", "", false, true, false).Rows.Single();
             Assert.Equal((5L, 9, "S-5", "Anil Kumar", true, "Billing Details"), (row.Code, row.VchType, row.VchNo, row.Name, row.IsBilling, row.FoundInTag));
             Assert.Empty(repo.searchMobileNoAndParty("98123", "", "", true, false, false).Rows);
+            // Its transactions, as the screen asks for them: the vouchers billed to that name and mobile.
+            Assert.Equal(5, repo.getAllTran(row.Code, row.MasterType, 0, 1, row.Name, row.MobileNo, row.Email, true).Single().VchCode);
         }
 
         [Fact]

@@ -108,14 +108,20 @@ namespace Infrastructure.Repositories.EF
 
 		/// <summary>
 		/// The vouchers of party accCode (Tran1 MasterCode1), oldest first, with their sale/purchase
-		/// amount and bill amount. The screen passes the party's master type and the search field in the
-		/// other arguments; the party code alone picks the vouchers.
+		/// amount and bill amount. The screen passes the row's master type (FromDate), the search field and the
+		/// row's name, mobile and e-mail (Narration, chqDet, itmNarr): a row found in billing details (master
+		/// type 0) gives the vouchers whose billing details carry that name, mobile and e-mail.
 		/// </summary>
 		public List<SearchPartyTranDTO> getAllTran(long accCode, int FromDate, int ToDate,
 			int txnType, string Narration, string chqDet, string itmNarr, bool fromDespatchRegister)
 		{
 			int code = (int)accCode;
-			return oDbcontext.Tran1Set.Where(t => t.MasterCode1 == code).ToList()
+			bool same(string a, string b) => string.Equals((a ?? "").Trim(), (b ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
+			var billed = new HashSet<int>(FromDate != 0 ? new List<int>() : oDbcontext.BillingDetSet.ToList()
+				.Where(b => same(b.PartyName, Narration) && same(b.MobileNo, chqDet) && same(b.Email, itmNarr)).Select(b => b.VchCode).ToList());
+			var vouchers = FromDate != 0 ? oDbcontext.Tran1Set.Where(t => t.MasterCode1 == code).ToList()
+				: oDbcontext.Tran1Set.ToList().Where(t => billed.Contains(t.VchCode)).ToList();
+			return vouchers
 				.OrderBy(t => t.Date ?? DateTime.MinValue).ThenBy(t => t.VchCode)
 				.Select(t => new SearchPartyTranDTO
 				{
