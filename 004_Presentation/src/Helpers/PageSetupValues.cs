@@ -21,7 +21,14 @@ namespace Presentation.Helpers
                 if (saved.TryGetValue(p.Name, out string value)) p.SetValue(screen, value);
         }
 
+        /// <summary>The screen's values replace its own keys only: the page settings and the printer settings of a
+        /// format share its page setup.</summary>
         public static void Save(object screen, int repId)
-            => new PrintingService().savePageSetup(repId, fieldsOf(screen).ToDictionary(p => p.Name, p => (string)p.GetValue(screen)));
+        {
+            var service = new PrintingService();
+            var values = service.loadPageSetup(repId);
+            foreach (var p in fieldsOf(screen)) values[p.Name] = (string)p.GetValue(screen);
+            service.savePageSetup(repId, values);
+        }
     }
 }

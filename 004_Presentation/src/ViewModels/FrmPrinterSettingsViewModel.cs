@@ -23,12 +23,15 @@ namespace Presentation.ViewModels
         private string _noOfCopies;
         private string _dos;
         private string _spoolFile;
+        private readonly int _repId;
 
         // ====================================================
         // CONSTRUCTOR
         // ====================================================
-        public FrmPrinterSettingsViewModel()
+        /// <summary>The printer choice is kept in the page setup of the format repId.</summary>
+        public FrmPrinterSettingsViewModel(int repId)
         {
+            _repId = repId;
             // TopBar
             _topMenu = new TopBarMenuMasterViewModel
             {
@@ -48,6 +51,7 @@ namespace Presentation.ViewModels
 
             // Default values
             initializeDefaults();
+            PageSetupValues.Load(this, _repId);
         }
 
         // ====================================================
@@ -115,8 +119,9 @@ namespace Presentation.ViewModels
                 return;
             }
 
+            PageSetupValues.Save(this, _repId);
             MessageBox.Show(
-                "Print command executed successfully!",
+                "Printer settings saved successfully!",
                 "Print",
                 MessageBoxButton.OK,
                 MessageBoxImage.Information);

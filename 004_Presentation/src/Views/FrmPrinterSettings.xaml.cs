@@ -12,12 +12,17 @@ namespace Presentation.Views
     {
         private FrmPrinterSettingsViewModel viewModel;
 
-        public FrmPrinterSettings()
+        public FrmPrinterSettings() : this(Controller.Constants.RepIDs.PRID_SALE_INVOICE)
+        {
+        }
+
+        /// <summary>The printer settings of the format repId (its page setup).</summary>
+        public FrmPrinterSettings(int repId)
         {
             InitializeComponent();
             // The view model must exist before initializeControls runs, because every drop-down
             // list is filled from its collections.
-            viewModel = new FrmPrinterSettingsViewModel();
+            viewModel = new FrmPrinterSettingsViewModel(repId);
             DataContext = viewModel;
             initializeControls();
         }
