@@ -330,7 +330,7 @@ namespace Presentation.ViewModels
 
         private void configurePrinterCommands(object obj)
         {
-            MessageBox.Show("Configure Printer Commands");
+            NavigationService.Instance.NavigateTo(new Views.PrinterCommands());
         }
         private PrinterConfigDTO populateDTO()
         {

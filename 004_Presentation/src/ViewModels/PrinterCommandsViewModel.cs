@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
@@ -337,6 +340,12 @@ namespace Presentation.ViewModels
             Command2 = "";
             Command3 = "";
 
+            // The commands kept with the hardware configuration come back when the page opens again.
+            var saved = new Controller.Printing.Services.PrintingService().getHardwareConfig().printerCommands;
+            if (saved != null)
+                foreach (var p in commandFields)
+                    if (saved.TryGetValue(p.Name, out string value)) p.SetValue(this, value ?? "");
+
             // Initialize Top Menu
             initializeTopMenu();
 
@@ -436,9 +445,19 @@ namespace Presentation.ViewModels
         /// </summary>
         private void executeSave(object parameter)
         {
-            // Save only shows a message; the values are not saved anywhere yet.
-            MessageBox.Show("Save clicked");
+            // The commands are kept with the printer (hardware) configuration, its other values as they are saved.
+            var printingService = new Controller.Printing.Services.PrintingService();
+            var config = printingService.getHardwareConfig();
+            config.printerCommands = commandFields.ToDictionary(p => p.Name, p => (string)p.GetValue(this));
+            if (printingService.saveHardwareConfig(config))
+                Services.PopupService.Instance.ShowSuccess("Success", "Printer Commands saved successfully!");
+            else
+                Services.PopupService.Instance.ShowError("Error", "Failed to save Printer Commands.");
         }
+
+        /// <summary>The command fields of the page (Initialize .. Command3), kept under their names.</summary>
+        private static IEnumerable<PropertyInfo> commandFields
+            => typeof(PrinterCommandsViewModel).GetProperties().Where(p => p.PropertyType == typeof(string) && p.CanWrite);
         #endregion
 
         #region PropertyChanged Event

@@ -203,6 +203,8 @@ namespace Domain.DTOs
         public int printType { get; set; }
         public double topMargin { get; set; }
         public string winDrvName { get; set; }
+        /// <summary>The Printer Commands page's control sequences (field name -> comma-separated byte values); null when the saver does not carry them.</summary>
+        public Dictionary<string, string> printerCommands { get; set; }
     }
     /// <summary>
     /// Both arrays start null, and nothing here ties their lengths together.

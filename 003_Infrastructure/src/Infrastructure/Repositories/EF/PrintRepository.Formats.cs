@@ -225,11 +225,13 @@ public partial class PrintRepository
     #region Hardware configuration
 
     /// <summary>
-    /// Config RECTYPE_HARDWARE_CONFIG, Code 0, the JSON of the PrinterConfigDTO.
+    /// Config RECTYPE_HARDWARE_CONFIG, Code 0, the JSON of the PrinterConfigDTO. A configuration that carries no
+    /// printer commands (the HardwareConfiguration screen's) keeps the ones saved by the Printer Commands page.
     /// </summary>
     public bool saveHardwareConfig(PrinterConfigDTO config)
     {
         if (config == null) return false;
+        if (config.printerCommands == null) config.printerCommands = getHardwareConfig().printerCommands;
         upsert(RECTYPE_HARDWARE_CONFIG, 0, Newtonsoft.Json.JsonConvert.SerializeObject(config));
         return true;
     }
