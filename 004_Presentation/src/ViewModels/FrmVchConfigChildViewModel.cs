@@ -2849,8 +2849,27 @@ namespace Presentation.ViewModels
             OpenPopup(page);
         }
         
+        /// <summary>
+        /// The series' packing details flags (what the packing details show) on the yes/no options page; its values
+        /// are copied back into the configuration when it closes.
+        /// </summary>
         private void openPackagingDetailsConfig()
         {
+            var cfg = vchConfigDTO?.PackingDetailsConfig ?? new PackingDetailsConfigDTO();
+            var captions = new List<string> { "Show Rate", "Show MRP", "Show Qty.", "Show NN", "Show Stock", "Show Taxable Value",
+                "Show VAT Amount", "Show Sales Rate", "Show Line No." };
+            var values = new List<object> { cfg.ShowRate, cfg.ShowMRP, cfg.ShowQty, cfg.ShowNN, cfg.ShowStock, cfg.ShowTaxableValue,
+                cfg.ShowVatAmt, cfg.ShowSalesRate, cfg.ShowLineNo };
+            Presentation.Views.AccountMasterPopups.ShowOptions(captions, values, "Packaging Details", v =>
+            {
+                if (vchConfigDTO == null)
+                    vchConfigDTO = new Controller.DTOs.VchConfigDTO();
+                vchConfigDTO.PackingDetailsConfig = new PackingDetailsConfigDTO
+                {
+                    ShowRate = (bool)v[0], ShowMRP = (bool)v[1], ShowQty = (bool)v[2], ShowNN = (bool)v[3], ShowStock = (bool)v[4],
+                    ShowTaxableValue = (bool)v[5], ShowVatAmt = (bool)v[6], ShowSalesRate = (bool)v[7], ShowLineNo = (bool)v[8]
+                };
+            }, OpenPopup, ClosePopup);
         }
         
         private void openAccountsVchConfig()
@@ -2943,8 +2962,13 @@ namespace Presentation.ViewModels
             OpenPopup(page);
         }
         
+        /// <summary>
+        /// The barcode formats, which the barcode printing after saving offers (the company's, so nothing is copied
+        /// back). The format page goes back when it closes, so it is opened as a page, not in the popup.
+        /// </summary>
         private void openBarcodeConfig()
         {
+            NavigationService.Instance.NavigateTo(new Presentation.Views.FrmZALSAZOFormat());
         }
         
         private void openSendSMSConfig()
@@ -3011,8 +3035,15 @@ namespace Presentation.ViewModels
             OpenPopup(page);
         }
         
+        /// <summary>
+        /// The company's BDEP ID, the sender of the upload after saving (nothing of the series to copy back).
+        /// </summary>
         private void openUploadOnBDEPConfig()
         {
+            var page = new Presentation.Views.Config_BdepPage(isPopupMode: true);
+            if (page.DataContext is BdepConfigViewModel vm)
+                vm.RequestClose += (s, e) => ClosePopup();
+            OpenPopup(page);
         }
         
         private void openZeroValidationConfig()

@@ -61,6 +61,7 @@ namespace Controller.DTOs
         public string[] NotificationFormatName { get; set; }
         public List<VchOFDetDTO> OfDet { get; set; }
         public string PackageWeightUnit { get; set; }
+        public PackingDetailsConfigDTO PackingDetailsConfig { get { return packingDetailsConfig; } set { packingDetailsConfig = value; } }
         public string PartyFilterStr { get; set; }
         public string PdfFormatName { get; set; }
         public bool PrintBarCode { get; set; }
