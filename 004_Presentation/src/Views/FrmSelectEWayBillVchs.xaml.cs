@@ -199,8 +199,14 @@ namespace Presentation.Views
             }), System.Windows.Threading.DispatcherPriority.Background);
         }
 
+        // A double-click on a voucher row does what Enter on it does (not on the header or scroll bar).
         private void VoucherDataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            if (ItemsControl.ContainerFromElement((DataGrid)sender, e.OriginalSource as DependencyObject) is DataGridRow)
+            {
+                vm.ActionOnEnterCommand?.Execute(null);
+                e.Handled = true;
+            }
         }
 
         // Enter pressed on DataGrid row
