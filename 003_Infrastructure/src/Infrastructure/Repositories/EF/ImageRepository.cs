@@ -38,8 +38,8 @@ namespace Infrastructure.Repositories.EF
             try
             {
                 deleteImageFromDatabase(code, variant);
-                SqlExec(oDbcontext, "INSERT INTO " + ImagesTable + " (RecordType, Code, ImageData, ImageName) VALUES (" + Param(0) + ", " + Param(1) + ", " + Param(2) + ", " + Param(3) + ")",
-                    variant, code, image, fileName ?? string.Empty);
+                SqlExec(oDbcontext, "INSERT INTO " + ImagesTable + " (RecordType, Code, ImageData, ImageName, IsDefault) VALUES (" + Param(0) + ", " + Param(1) + ", " + Param(2) + ", " + Param(3) + ", " + Param(4) + ")",
+                    variant, code, image, fileName ?? string.Empty, true);
                 return true;
             }
             catch (Exception)
