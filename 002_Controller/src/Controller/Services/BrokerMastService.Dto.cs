@@ -22,14 +22,14 @@ namespace Controller.Services
 
         /// <summary>
         /// The master record's JSON with the broker's details record as its Details member: the BrokerMastDTO members
-        /// the master record has no columns for (its contact details: phone, mobile, WhatsApp, e-mail; its commission
+        /// the master record has no columns for (its contact details: address lines, phone, mobile, WhatsApp, e-mail; its commission
         /// settings and accounts), which the repository keeps beside the master and gives back with it.
         /// </summary>
         private static string withDetails(Master1Entity record, BrokerMastDTO dto)
         {
             var details = new BrokerMastDTO
             {
-                Address = new AddressDTO { TelNo = dto.Address?.TelNo, Mobile = dto.Address?.Mobile, WhatsAppNo = dto.Address?.WhatsAppNo, Email = dto.Address?.Email },
+                Address = new AddressDTO { Address1 = dto.Address?.Address1, Address2 = dto.Address?.Address2, Address3 = dto.Address?.Address3, Address4 = dto.Address?.Address4, TelNo = dto.Address?.TelNo, Mobile = dto.Address?.Mobile, WhatsAppNo = dto.Address?.WhatsAppNo, Email = dto.Address?.Email },
                 BrokerageConfigured = dto.BrokerageConfigured, BrokerageMode = dto.BrokerageMode, Brokerage = dto.Brokerage, FreezeBrokerage = dto.FreezeBrokerage,
                 SalesBrokerageDebitAccFrom = dto.SalesBrokerageDebitAccFrom, SalesBrokerageDebitAccName = dto.SalesBrokerageDebitAccName,
                 PurcBrokerageDebitAccFrom = dto.PurcBrokerageDebitAccFrom, PurcBrokerageDebitAccName = dto.PurcBrokerageDebitAccName, BrokerCrAccName = dto.BrokerCrAccName
