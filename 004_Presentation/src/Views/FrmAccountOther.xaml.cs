@@ -29,6 +29,9 @@ namespace Presentation.Views
             // one (ClosePopup) moves the chain on. The TDS popups the view model opens itself.
             vm.RequestShowNotes += () => vm.OpenNotes();
             vm.RequestShowDepreciation += () => vm.OpenDepreciation();
+            vm.RequestShowCreditLimits += showCreditLimits;
+            vm.RequestShowBBDetails += showBBDetails;
+            vm.RequestShowScheduleIIITagging += showScheduleIIITagging;
             vm.RequestShowCostCentreInfo += (titles, values) => AccountMasterPopups.ShowOptions(titles, values, "Cost Centre",
                 v => { if (v.Count > 0 && v[0] is bool on) vm.CostCenterApplicable = on; }, vm.OpenPopup, vm.ClosePopup);
             vm.RequestShowTagMasterSeries += () => AccountMasterPopups.ShowCategories(1, vm.AccCatCol,
@@ -36,7 +39,64 @@ namespace Presentation.Views
             vm.RequestShowDateWiseHSN += (s, e) => showDateWiseHSN();
             vm.RequestOpenGSTINValidation += showGSTINDetails;
             vm.RequestEnlargeImage += (s, path) => FrmImagePreview.OpenFor(path);
+            // Leaving the group box for another field of the page checks the group and runs its prompts.
+            CmbGroup.LostKeyboardFocus += (s, e) =>
+            {
+                if (!(e.NewFocus is System.Windows.Media.Visual to) || !IsAncestorOf(to) || CmbGroup.IsKeyboardFocusWithin || vm.IsPopupOpen) return;
+                if (vm.validateGroup(true)) vm.ValidateGroup();
+            };
             Loaded += (s, e) => TxtName.Focus();
+        }
+
+        /// <summary>The credit limit of a party or bank OD account (FrmCreditLimits); OK keeps it, either button goes on.</summary>
+        private void showCreditLimits()
+        {
+            var page = new FrmCreditLimits();
+            page.ViewModel.SetData(vm.DefineCreditLimit ? "Y" : "N", vm.MaxCrdtLmt.ToString("F2"));
+            page.ViewModel.SaveRequested += (s, d) =>
+            {
+                vm.DefineCreditLimit = d.WantToSetCreditLimit == "Y";
+                vm.MaxCrdtLmt = double.TryParse(d.MaximumCreditAllowed, out double max) ? max : 0;
+                vm.ClosePopup();
+            };
+            page.ViewModel.CloseRequested += (s, e) => vm.ClosePopup();
+            vm.OpenPopup(page);
+        }
+
+        /// <summary>The bills of the opening balance (FrmBBDetOfOpBal); a save replaces the account's, any close confirms.</summary>
+        private void showBBDetails()
+        {
+            var bills = vm.GetBBDetailsData();
+            int.TryParse(vm.DrCr == "D" ? vm.CreditDaysSale : vm.CreditDaysPurchase, out int creditDays);
+            var page = new FrmBBDetOfOpBal(bills != null && bills.Count > 0 ? bills : null, vm.GetConfigI30Name(), creditDays);
+            var pageVm = (FrmBBDetOfOpBalViewModel)page.DataContext;
+            pageVm.OriginalTotalAmount = vm.OpBal ?? "0.00";
+            pageVm.OriginalTotalDC = vm.DrCr == "D" ? "D" : "C";
+            pageVm.setHeaderInfo(vm.Name, (vm.DrCr == "D" ? -1 : 1) * (double.TryParse(vm.OpBal, out double opBal) ? opBal : 0), vm.BranchwiseBalReq == "Y", 0L);
+            pageVm.RequestClose += (s, e) =>
+            {
+                if (e.IsSaved && e.BBDetails != null) vm.SetBBDetailsData(e.BBDetails);
+                vm.ConfirmBBDetails();
+                vm.ClosePopup();
+            };
+            vm.OpenPopup(page);
+        }
+
+        /// <summary>The account's Schedule III heads (FrmTaggingScheduleIIIAccounts); closing keeps the tagging shown.</summary>
+        private void showScheduleIIITagging()
+        {
+            var page = new FrmTaggingScheduleIIIAccounts(0);
+            var pageVm = (FrmTaggingScheduleIIIAccountsViewModel)page.DataContext;
+            if (!string.IsNullOrEmpty(vm.SchIIIBalanceSheet) || !string.IsNullOrEmpty(vm.SchIIIProfitLoss))
+                pageVm.SetInitialValues(vm.SchIIIBalanceSheet, vm.SchIIIProfitLoss);
+            pageVm.CloseRequested += (s, e) =>
+            {
+                vm.SchIIIBalanceSheet = pageVm.GetBalanceSheetTaggingInt();
+                vm.SchIIIProfitLoss = pageVm.GetProfitLossTaggingInt();
+                vm.ConfirmScheduleIIITagging();
+                vm.ClosePopup();
+            };
+            vm.OpenPopup(page);
         }
 
         /// <summary>The HSN codes by date (HSN Browse): a confirmed, valid list replaces the account's.</summary>
