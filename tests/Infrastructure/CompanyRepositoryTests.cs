@@ -83,21 +83,22 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
-        public void Cache_UpsertReplaces_OldestByTypeAndFlag_ClearByType()
+        public void Cache_UpsertReplaces_OldestOfTheCompanyYear_ClearByType()
         {
             ICompanyRepository repo = new CompanyRepository();
-            repo.upsertCache("k1", "v1", "CompSettings", 1, null, "2025");
-            repo.upsertCache("k1", "v2", "CompSettings", 1, 20250401, "2025");
-            repo.upsertCache("k2", "u", "UserContext", 1, null, "2025");
-            db.CacheStoreSet.Single(c => c.cachekey == "k2").createdon = new DateTime(2020, 1, 1);
+            repo.upsertCache("CompSettings|C1|2025", "v1", "CompSettings", 2025, null, "2025");
+            repo.upsertCache("CompSettings|C1|2025", "v2", "CompSettings", 2025, 20250401, "2025");
+            repo.upsertCache("UserContext|C1|2025|ADMIN", "u", "UserContext", 2025, null, "2025");
+            db.CacheStoreSet.Single(c => c.cachekey == "UserContext|C1|2025|ADMIN").createdon = new DateTime(2020, 1, 1);
 
-            Assert.Equal("v2", repo.getCacheValue("k1"));
+            Assert.Equal("v2", repo.getCacheValue("CompSettings|C1|2025"));
             Assert.Equal(2, db.CacheStoreSet.Count());
-            Assert.Equal(new DateTime(2020, 1, 1), repo.getOldestCacheDate("UserContext", 1));
-            Assert.Null(repo.getOldestCacheDate("UserContext", 2));
+            Assert.Equal(new DateTime(2020, 1, 1), repo.getOldestCacheDate("C1", 2025));
+            Assert.Null(repo.getOldestCacheDate("C1", 2024));
+            Assert.Null(repo.getOldestCacheDate("C2", 2025));
 
             repo.clearCacheByType("UserContext");
-            Assert.Null(repo.getCacheValue("k2"));
+            Assert.Null(repo.getCacheValue("UserContext|C1|2025|ADMIN"));
             repo.clearAllCache();
             Assert.Empty(db.CacheStoreSet);
         }

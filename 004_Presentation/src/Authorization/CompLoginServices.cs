@@ -57,6 +57,10 @@ namespace Presentation.Authorization
             int curFy = GlobalVars.curFy;
             bool loadedSuccessfully = false;
 
+            // Settings saved while the company is open are written to the cache this open reads.
+            CompanyService.CompSettingsSaved -= saveCompSettingsCacheOnSave;
+            CompanyService.CompSettingsSaved += saveCompSettingsCacheOnSave;
+
             // Try loading CompanyConfig from cache
             if (CacheServices.tryLoadCompanyConfigCache(compCode, curFy, out string companyConfigXml))
             {
@@ -131,6 +135,21 @@ namespace Presentation.Authorization
             }
 
             return loadedSuccessfully;
+        }
+
+        /// <summary>
+        /// Keeps the settings just saved (CompanyService.CompSettingsSaved) as the company's cached
+        /// settings, so the next open, which applies the cache, shows them. A failure leaves the save
+        /// as it is.
+        /// </summary>
+        private static void saveCompSettingsCacheOnSave()
+        {
+            try
+            {
+                CompanyService companyService = new CompanyService();
+                CacheServices.saveCompSettingsCache(GlobalVars.compCode, GlobalVars.curFy, companyService.getCompSettingsXml(), companyService.getConfigOverlayData());
+            }
+            catch (Exception) { }
         }
 
         /// <summary>

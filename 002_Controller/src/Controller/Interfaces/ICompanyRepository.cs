@@ -173,9 +173,10 @@ namespace Controller.Interfaces
         void clearCacheByType(string cacheValueType);
         
         /// <summary>
-        /// Null when no entry matches the type and flag.
+        /// When the oldest entry of the company's login cache for the year was written, whatever its type
+        /// (CacheServices' rows: the key names the company, the flag is the year); null when none is cached.
         /// </summary>
-        DateTime? getOldestCacheDate(string cacheValueType, int cacheFlag);
+        DateTime? getOldestCacheDate(string compCode, int finYear);
 
         /// <summary>
         /// Set up and clear are called as a pair for each thread.

@@ -13,7 +13,7 @@ namespace Controller.Services
     public partial class CompanyService
     {
         /// <summary>
-        /// Raised after the company settings are stored, so open screens can reread them.
+        /// Raised after the company settings (or the voucher audit rows) are stored, so open screens and the login cache reread them.
         /// </summary>
         public static event Action CompSettingsSaved;
 
@@ -50,6 +50,7 @@ namespace Controller.Services
             var kept = (rows ?? new List<VchAuditConfigDTO>()).Where(r => r != null && !string.IsNullOrWhiteSpace(r.VoucherType)).ToList();
             if (!Repo.saveVchAuditConfig(JsonConvert.SerializeObject(kept), ref result)) return false;
             CompSettings.EnableVchAudit = kept.Count > 0;
+            CompSettingsSaved?.Invoke();
             return true;
         }
 

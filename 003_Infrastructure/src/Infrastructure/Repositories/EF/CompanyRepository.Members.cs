@@ -1118,9 +1118,12 @@ namespace Infrastructure.Repositories.EF
             db.SaveChanges();
         }
 
-        public DateTime? getOldestCacheDate(string cacheValueType, int cacheFlag)
-            => db.CacheStoreSet.Where(c => c.cachemasterid == cacheValueType && c.cacheuserid == cacheFlag)
-                 .Select(c => (DateTime?)c.createdon).Min();
+        public DateTime? getOldestCacheDate(string compCode, int finYear)
+        {
+            string company = "|" + compCode + "|";
+            return db.CacheStoreSet.Where(c => c.cacheuserid == finYear && c.cachekey.Contains(company))
+                .Select(c => (DateTime?)c.createdon).Min();
+        }
 
         #endregion
 
