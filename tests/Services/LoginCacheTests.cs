@@ -31,6 +31,7 @@ namespace Tests.Services
         {
             ContextFactory.SetThreadDbContext(db);
             register<ICompanyRepository>(new CompanyRepository());
+            register<IUserRepository>(new UserRepository(db));   // the refresh's LoginService
             GlobalVars.compCode = "C1";
             GlobalVars.curFy = 2025;
             GlobalVars.userLoggedOut = false;
