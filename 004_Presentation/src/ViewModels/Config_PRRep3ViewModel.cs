@@ -11,7 +11,8 @@ using System.Windows.Input;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// View model for the sales invoice page settings screen. Every field is held as a string,
+    /// View model for the page settings screen of the sales invoice, or of the format of a report the
+    /// format configuration screen opens it for. Every field is held as a string,
     /// toggles as "Y" or "N", so the view can bind text boxes and choice lists directly and
     /// validation decides what counts as a number.
     /// </summary>
@@ -751,16 +752,27 @@ namespace Presentation.ViewModels
         /// The order matters: TopMenu and the lists have to exist before the view reads them, and
         /// the commands must be set before defaults fire change notifications.
         /// </summary>
-        public Config_PRRep3ViewModel()
+        public Config_PRRep3ViewModel() : this(PAGE_SETUP_REP_ID, null, "Sales Invoice Page Settings")
         {
+        }
+
+        /// <summary>The page settings of the report's format (formatName), or of the report itself when it is null.</summary>
+        public Config_PRRep3ViewModel(int repId, string formatName, string titleText)
+        {
+            _repId = repId;
+            _formatName = formatName;
+            _titleText = titleText;
             initializeTopMenu();
             initializeCollections();
             initializeCommands();
             initializeDefaults();
-            PageSetupValues.Load(this, PAGE_SETUP_REP_ID);
+            PageSetupValues.Load(this, _repId, _formatName);
         }
 
         private const int PAGE_SETUP_REP_ID = Controller.Constants.RepIDs.PRID_SALE_INVOICE;
+        private readonly int _repId;
+        private readonly string _formatName;
+        private readonly string _titleText;
 
         #region Methods
         private void initializeTopMenu()
@@ -769,7 +781,7 @@ namespace Presentation.ViewModels
             // as a listing screen.
             TopMenu = new TopBarMenuMasterViewModel
             {
-                TitleText = "Sales Invoice Page Settings",
+                TitleText = _titleText,
                 UsedForListing = false,
                 StarSource = ImageLoader.LoadImage("Assets/Icons/Black_Color_Icons/star-empty.png"),
                 BackCommandSource = ImageLoader.LoadImage("Assets/Icons/Black_Color_Icons/arrow-left.png"),
@@ -923,7 +935,7 @@ namespace Presentation.ViewModels
             if (!validateForm())
                 return;
 
-            PageSetupValues.Save(this, PAGE_SETUP_REP_ID);
+            PageSetupValues.Save(this, _repId, _formatName);
             MessageBox.Show("Settings saved successfully!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 

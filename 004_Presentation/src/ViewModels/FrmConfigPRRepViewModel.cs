@@ -367,18 +367,35 @@ namespace Presentation.ViewModels
             BodyCommand?.RaiseCanExecuteChanged();
         }
 
+        /// <summary>
+        /// Shows the selected format as a PDF in the preview page, with the printer setup, as the print
+        /// options page previews what it prints. The parent root's Prid is the report, as for header and footer.
+        /// </summary>
         private void preview()
         {
-            System.Windows.MessageBox.Show("Preview clicked", "Info", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+            if (_selectedNode == null || _selectedNode.NodeType != FormatNodeType.FormatLeaf) return;
+            var voucherTypeNode = findParentNode(_selectedNode);
+            var printing = new Controller.Printing.Services.PrintingService();
+            string path = System.IO.Path.Combine(Controller.Helpers.CommonFnc.getTempPdfGenerationPath(), "fmt" + Controller.Helpers.CommonFnc.generateRandom4DigitNumber() + ".pdf");
+            string err = "";
+            if (!printing.generateFormatPreviewPdf(voucherTypeNode?.Prid ?? _selectedNode.Prid, _selectedNode.Name, (voucherTypeNode?.Name ?? "") + " - " + _selectedNode.Name, path, ref err))
+            {
+                PopupService.Instance.ShowError("Error", "Error in generating document: " + err);
+                return;
+            }
+            PrintPreviewPage.openPreviewWithPdf(path, printing.getHardwareConfig(), false, false);
         }
 
+        /// <summary>
+        /// Opens the page settings of the selected format (the parent root's Prid and the leaf's name, as
+        /// header and footer resolve them), the record its Add Format created.
+        /// </summary>
         private void pageSettings()
         {
-            // The page setup screens the tree has: the label layout for item labels, the invoice page settings otherwise.
-            if (_selectedNode?.Prid == Controller.Constants.RepIDs.PRID_ITEM_LABEL)
-                Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.Config_PRRep4());
-            else
-                Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.Config_PRRep3());
+            if (_selectedNode == null || _selectedNode.NodeType != FormatNodeType.FormatLeaf) return;
+            var voucherTypeNode = findParentNode(_selectedNode);
+            Presentation.Services.NavigationService.Instance.NavigateTo(new Presentation.Views.Config_PRRep3(new Config_PRRep3ViewModel(
+                voucherTypeNode?.Prid ?? _selectedNode.Prid, _selectedNode.Name ?? string.Empty, (voucherTypeNode?.Name ?? "") + " - " + _selectedNode.Name + " Page Settings")));
         }
 
         /// <summary>Default page layout for a newly created format.</summary>

@@ -9,16 +9,22 @@ namespace Presentation.Views
 {
     public partial class Config_PRRep3 : Page
     {
+        /// <summary>The sales invoice's page settings.</summary>
+        public Config_PRRep3() : this(new Config_PRRep3ViewModel())
+        {
+        }
+
         /// <summary>
+        /// The page settings the view model holds: the sales invoice's, or a report format's.
         /// initializeControls receives the view model read back from DataContext, so the assignment
         /// must come before that call.
         /// </summary>
-        public Config_PRRep3()
+        public Config_PRRep3(Config_PRRep3ViewModel viewModel)
         {
             InitializeComponent();
 
             // Set DataContext to ViewModel (create instance directly - no DI)
-            this.DataContext = new Config_PRRep3ViewModel();
+            this.DataContext = viewModel;
 
             // Cast DataContext to ViewModel
             var vm = (Config_PRRep3ViewModel)this.DataContext;
