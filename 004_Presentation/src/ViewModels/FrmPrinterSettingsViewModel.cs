@@ -24,14 +24,16 @@ namespace Presentation.ViewModels
         private string _dos;
         private string _spoolFile;
         private readonly int _repId;
+        private readonly string _formatName;
 
         // ====================================================
         // CONSTRUCTOR
         // ====================================================
-        /// <summary>The printer choice is kept in the page setup of the format repId.</summary>
-        public FrmPrinterSettingsViewModel(int repId)
+        /// <summary>The printer choice is kept in the page setup of the report repId (of its format formatName when given).</summary>
+        public FrmPrinterSettingsViewModel(int repId, string formatName = null)
         {
             _repId = repId;
+            _formatName = formatName;
             // TopBar
             _topMenu = new TopBarMenuMasterViewModel
             {
@@ -51,7 +53,7 @@ namespace Presentation.ViewModels
 
             // Default values
             initializeDefaults();
-            PageSetupValues.Load(this, _repId);
+            PageSetupValues.Load(this, _repId, _formatName);
         }
 
         // ====================================================
@@ -119,7 +121,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            PageSetupValues.Save(this, _repId);
+            PageSetupValues.Save(this, _repId, _formatName);
             MessageBox.Show(
                 "Printer settings saved successfully!",
                 "Print",

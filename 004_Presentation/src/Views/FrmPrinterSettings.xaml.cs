@@ -16,13 +16,13 @@ namespace Presentation.Views
         {
         }
 
-        /// <summary>The printer settings of the format repId (its page setup).</summary>
-        public FrmPrinterSettings(int repId)
+        /// <summary>The printer settings of the report repId (its format formatName's when given), kept in its page setup.</summary>
+        public FrmPrinterSettings(int repId, string formatName = null)
         {
             InitializeComponent();
             // The view model must exist before initializeControls runs, because every drop-down
             // list is filled from its collections.
-            viewModel = new FrmPrinterSettingsViewModel(repId);
+            viewModel = new FrmPrinterSettingsViewModel(repId, formatName);
             DataContext = viewModel;
             initializeControls();
         }
