@@ -720,7 +720,7 @@ namespace Presentation.ViewModels
                 // voucher type returns at once.
                 if (modeVchType > 0)
                 {
-                    navigationService.NavigateTo(new Vch_Listing(modeVchType));
+                    navigationService.NavigateTo(new Vch_Listing(modeVchType, keyHandler is CreateInvoiceViewModel { AsChallan: true }));
                     return true;
                 }
 
