@@ -252,11 +252,12 @@ namespace Infrastructure.Repositories.EF
 
         /// <summary>
         /// Stock quantity of each item up to asAtDate valued at its average inward rate; isBillOnly
-        /// leaves out challans (material issue and receipt).
+        /// leaves out challans (material issue and receipt). A stock transfer only moves stock between
+        /// stores: it changes neither the company's quantity nor its average rate, and is left out.
         /// </summary>
         public double getClosingStock(DateTime asAtDate, bool isBillOnly = false)
         {
-            var lines = itemLines().Where(t => t.Date <= asAtDate);
+            var lines = itemLines().Where(t => t.Date <= asAtDate && t.VchType != VC.STOCK_TRANSFER);
             if (isBillOnly) lines = lines.Where(t => t.VchType != VC.MATERIAL_ISSUE && t.VchType != VC.MATERIAL_RECEIPT);
             var perItem = lines.GroupBy(t => t.MasterCode1).Select(g => new
             {
