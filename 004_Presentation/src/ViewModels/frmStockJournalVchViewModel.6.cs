@@ -389,6 +389,106 @@ namespace Presentation.ViewModels
             }
         }
 
+        /// <summary>The columns of the page's two item grids (column 0 holds the row's number).</summary>
+        public const int COL_ITEM = 1, COL_QTY = 2, COL_UNIT = 3, COL_PRICE = 4, COL_AMOUNT = 5, COL_MC = 6;
+
+        /// <summary>
+        /// A cell typed in row (0-based) of one side's grid: the side's line takes it. An item brings its
+        /// master's units (and, with warehouses kept per item, its default warehouse); a quantity or price
+        /// works out the amount, an amount the price. The side's ItemDetail lines, which the save, the checks
+        /// and the stock steps read, follow the grid (prepareSaveItemDetails), and so do the totals.
+        /// </summary>
+        public void takeItemGridEntry(bool consumed, int row, int col, string text)
+        {
+            if (row < 0) return;
+            var lines = consumed ? ItemsConsumed : ItemsGenerated;
+            while (lines.Count <= row) lines.Add(new CreateInvoiceViewModel.ItemViewModel { SrNo = lines.Count + 1 });
+            var line = lines[row];
+            text = (text ?? "").Trim();
+            double.TryParse(text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture, out double value);
+            bool newItem = col == COL_ITEM && CommonFnc.CompareStr(line.ItemName ?? "", text) != 0;
+            switch (col)
+            {
+                case COL_ITEM:
+                    if (!newItem) break;
+                    ItemDTO mast = CommonFnc.BlankStr(text) ? null : _invoiceService.getItemDetails(text, Date ?? DateTime.Today);
+                    if (mast != null && mast.Code > 0 && mast.tmpCode == 0) mast.tmpCode = mast.Code;
+                    line.ItemName = text;
+                    line.tmpItemMast = mast;
+                    line.MainUnit = mast == null ? "" : mast.MainUnitName ?? mast.MainUnit ?? "";
+                    line.AltUnit = mast == null ? "" : mast.AltUnitName ?? mast.AltUnit ?? "";
+                    line.ConFactor = mast?.ConFactor ?? 0;
+                    if (text.Length == 0) line.Qty = line.Price = line.Amount = 0;
+                    // The old item's warehouse, batches, serial numbers and parameters are not the new one's.
+                    line.tmpMCCode = 0;
+                    line.ItemMCName = "";
+                    line.tmpItemBatchesDet = new List<BatchReference>();
+                    line.SerialNoEntries = new List<ItemSerialNoDetail>();
+                    line.ParamStockEntries = new List<ParamStockDetails>();
+                    break;
+                case COL_QTY:
+                    line.Qty = value;
+                    line.Amount = Math.Round(value * line.Price, CompSettings.CurDecimal);
+                    break;
+                case COL_UNIT:
+                    line.MainUnit = text;
+                    break;
+                case COL_PRICE:
+                    line.Price = value;
+                    line.Amount = Math.Round(line.Qty * value, CompSettings.CurDecimal);
+                    break;
+                case COL_AMOUNT:
+                    line.Amount = Math.Round(value, CompSettings.CurDecimal);
+                    if (!CommonFnc.IfZero(line.Qty)) line.Price = Math.Round(line.Amount / line.Qty, CompSettings.CurDecimal);
+                    break;
+                case COL_MC:
+                    line.ItemMCName = text;
+                    line.tmpMCCode = (int)MasterHelper.masterName2CodeIfExist(text, 11);
+                    break;
+            }
+            prepareSaveItemDetails();
+            var detail = (consumed ? m_udtRMData : m_udtItemData)[row];
+            detail.tmpItemMast = line.tmpItemMast;
+            if (newItem)
+            {
+                detail.tmpItemBatchesDet = new List<BatchReference>();
+                detail.ItemSerialNoDet = new List<ItemSerialNoDataDTO>();
+                detail.MultiParamStockDet = new List<object>();
+                applyItemMasterDefaults(detail);
+                line.tmpMCCode = (int)detail.tmpMCCode;
+                line.ItemMCName = detail.ItemMCName ?? "";
+            }
+            updateMainUnitQty(detail);
+            updateAltQty(detail, m_udtVchConfig);
+            line.QtyMainUnit = detail.QtyMainUnit;
+            line.AltQty = detail.QtyAltUnit;
+            updateTotals();
+            if (newItem) updateItemCurBal(line.tmpItemMast, line.tmpMCCode != 0 ? line.tmpMCCode : consumed ? m_ConMCCode : m_GenMCCode, Date ?? DateTime.Today, 0, _vchCode, 0, consumed);
+        }
+
+        /// <summary>
+        /// A row deleted (Ctrl+D) or inserted (Ctrl+I) in one side's grid: its line and its ItemDetail line go or
+        /// come with it, so the lines below keep their own details.
+        /// </summary>
+        public void itemGridRowDeletedOrInserted(bool consumed, int row, bool inserted)
+        {
+            var lines = consumed ? ItemsConsumed : ItemsGenerated;
+            var details = consumed ? m_udtRMData : m_udtItemData;
+            if (row < 0 || row >= lines.Count) return;
+            if (inserted)
+            {
+                var blank = new CreateInvoiceViewModel.ItemViewModel();
+                lines.Insert(row, blank);
+                if (row <= details.Count) details.Insert(row, toItemDetail(blank));
+            }
+            else
+            {
+                lines.RemoveAt(row);
+                if (row < details.Count) details.RemoveAt(row);
+            }
+            updateTotals();
+        }
+
         /// <summary>
         /// Map a loaded engine <see cref="ItemDetail"/> into the view-model's
         /// display <see cref="ItemViewModel"/>. Single source of truth for

@@ -29,6 +29,9 @@ namespace Presentation.Views
             _isPrevFyView = isPrevFyView;
             vm = new frmStockJournalVchViewModel(inputMode, vchCode, isPrevFyView, prevFyYear);
             DataContext = vm;
+            initItemGrids();
+            // A voucher opened to be modified or viewed: its lines are drawn in the grids (RequestRefreshItemGrid).
+            if (inputMode == 2 && vchCode > 0) vm.loadVars();
             vm.RequestClose += (s, e) =>
             {
                 if (Presentation.Services.NavigationService.Instance.CanGoBack)
