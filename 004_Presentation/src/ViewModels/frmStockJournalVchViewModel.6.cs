@@ -461,7 +461,7 @@ namespace Presentation.ViewModels
             updateMainUnitQty(detail);
             updateAltQty(detail, m_udtVchConfig);
             line.QtyMainUnit = detail.QtyMainUnit;
-            line.AltQty = detail.QtyAltUnit;
+            line.AltQty = line.QtyAltUnit = detail.QtyAltUnit;   // the zero alt. quantity check reads QtyAltUnit
             updateTotals();
             if (newItem) updateItemCurBal(line.tmpItemMast, line.tmpMCCode != 0 ? line.tmpMCCode : consumed ? m_ConMCCode : m_GenMCCode, Date ?? DateTime.Today, 0, _vchCode, 0, consumed);
         }
@@ -511,6 +511,7 @@ namespace Presentation.ViewModels
                 Qty          = d.Qty - itemFreeQty,
                 QtyMainUnit  = d.QtyMainUnit,
                 AltQty       = d.QtyAltUnit,
+                QtyAltUnit   = d.QtyAltUnit,   // read by disAllowZeroQtyAmtChecks
                 FreeQty      = itemFreeQty,
                 FreeQtyAlt   = itemFreeQtyAlt,
                 Price        = d.Price,
