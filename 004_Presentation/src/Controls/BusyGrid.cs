@@ -1,7 +1,8 @@
 // The editable entry grid of the screens (written for the build; the first commit used it from 59 code
 // files and 74 XAML elements without declaring it). It sits on WPF's own DataGrid: every cell holds text,
 // the first FixedCols columns are fixed (serial numbers and the like), and each of the other columns is
-// edited through the QuaraNex editor handed to it by AssignEditors. Only the members the screens use.
+// edited through the QuaraNex editor handed to it by AssignEditors (given what the column's GridColDef sets and
+// the editor leaves at its default), or one made from the GridColDef. Only the members the screens use.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -193,6 +194,8 @@ namespace Presentation.Controls
         private readonly ObservableCollection<GridRow> rows = new ObservableCollection<GridRow>();
         private List<GridColDef> colDefs = new List<GridColDef>();
         private List<QuaraNex> editors = new List<QuaraNex>();
+        private readonly Dictionary<int, QuaraNex> defaultEditors = new Dictionary<int, QuaraNex>();
+        private readonly HashSet<QuaraNex> configured = new HashSet<QuaraNex>();
         private readonly HashSet<int> noTabStop = new HashSet<int>();
         private readonly TextBox findBox;
         private int fixedCols;
@@ -277,6 +280,7 @@ namespace Presentation.Controls
         public void LoadColumns(List<GridColDef> defs)
         {
             colDefs = defs ?? new List<GridColDef>();
+            defaultEditors.Clear();
             dg.Columns.Clear();
             for (int i = 0; i < fixedCols; i++)
                 dg.Columns.Add(makeColumn(i, "", 40, TextAlignment.Left, true));
@@ -287,6 +291,7 @@ namespace Presentation.Controls
             }
             dg.FrozenColumnCount = Math.Min(fixedCols, dg.Columns.Count);
             foreach (var row in rows) row.Resize(dg.Columns.Count);
+            configureEditors();
         }
 
         private DataGridColumn makeColumn(int index, string header, double width, TextAlignment alignment, bool readOnly)
@@ -315,11 +320,51 @@ namespace Presentation.Controls
         public void AssignEditors(List<QuaraNex> editorList)
         {
             editors = editorList ?? new List<QuaraNex>();
+            configureEditors();
         }
 
-        /// <summary>The editor of the given non-fixed column (0 = first column after the fixed ones).</summary>
+        /// <summary>
+        /// The editor of the given non-fixed column (0 = first column after the fixed ones): the one AssignEditors
+        /// handed in, else a QuaraNex made once from the column's definition (EditorType "QuaraNex").
+        /// </summary>
         public QuaraNex GetEditor(int editorIndex)
-            => editorIndex >= 0 && editorIndex < editors.Count ? editors[editorIndex] : null;
+        {
+            if (editorIndex < 0) return null;
+            if (editorIndex < editors.Count && editors[editorIndex] != null) return editors[editorIndex];
+            var def = GetColumnDef(editorIndex);
+            if (def == null || def.IsReadOnly || def.EditorType != "QuaraNex") return null;
+            if (!defaultEditors.TryGetValue(editorIndex, out QuaraNex editor))
+            {
+                editor = new QuaraNex { UsedForGrid = true, MaxDecimal = def.MaxDecimal };
+                configureEditor(editor, def);
+                defaultEditors[editorIndex] = editor;
+            }
+            return editor;
+        }
+
+        /// <summary>
+        /// Gives an editor what its column's definition sets (box type, master list, limits, fixed list, hint) where the
+        /// editor itself leaves it at its default; a screen's own settings on the editor stay.
+        /// </summary>
+        private void configureEditor(QuaraNex editor, GridColDef def)
+        {
+            if (editor == null || def == null || !configured.Add(editor)) return;
+            if (editor.BoxType == 0) editor.BoxType = def.BoxType;
+            if (editor.MasterType == 0) editor.MasterType = def.MasterType;
+            if (editor.RecType == 0) editor.RecType = def.RecType;
+            if (editor.MaxElmt == 0) editor.MaxElmt = def.MaxElmt;
+            if (def.MaxChar > 0 && editor.MaxChar == 0) editor.MaxChar = def.MaxChar;
+            if (def.FieldType != 0 && editor.FieldType == 0) editor.FieldType = def.FieldType;
+            if (def.ShowListAtStartup) editor.ShowListAtStartup = true;
+            if (def.AllowNegative) editor.AllowNegative = true;
+            if (string.IsNullOrEmpty(editor.Hint)) editor.Hint = def.Hint;
+            foreach (string item in def.FixedListItems ?? new List<string>()) editor.AddListItem(item, null);
+        }
+
+        private void configureEditors()
+        {
+            for (int i = 0; i < editors.Count && i < colDefs.Count; i++) configureEditor(editors[i], colDefs[i]);
+        }
 
         /// <summary>The definition of the given non-fixed column.</summary>
         public GridColDef GetColumnDef(int editorIndex)

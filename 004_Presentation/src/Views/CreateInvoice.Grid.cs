@@ -111,6 +111,9 @@ namespace Presentation.Views
             if (grdItem.dg.Columns.Count > 0 || viewModel == null) return;
             var defs = new List<GridColDef>();
             foreach (string name in itemColNames) defs.Add(new GridColDef { Name = name });
+            // The item cell picks from the item masters as the physical stock grid's does (the grid makes each
+            // column's editor from its definition).
+            defs[0] = new GridColDef { Name = "Item", HasList = true, BoxType = 5, MaxChar = 40, MasterType = 6, RecType = 3, MaxElmt = 10, ShowListAtStartup = true };
             grdItem.FixedCols = 1;                 // column 0: S.N.; the named columns are 1 to 26
             grdItem.LoadColumns(defs);
             grdItem.SetColumnHeader(0, "S.N.");
