@@ -9,7 +9,7 @@
 //   POST /CSLoginServices.ashx          cloud-sync login (CSLoginService and the download status calls), CloudSync.cs.
 //   *    /CloudSync/                    cloud-sync data service, the ServiceURL the login hands out, CloudSync.cs.
 //   POST /DataSync, /DataSync/HO        head-office data sync (DataSyncBOEngine), HeadOfficeSync.cs.
-//   POST /bankreco/...                  AI bank reconciliation (BankRecoService): vouchers and matches kept, BankReco.cs.
+//   POST /bankreco/...                  AI bank reconciliation (BankRecoService): CSV statements read, paired with the vouchers sent, BankReco.cs.
 //   POST /BDEPServices.ashx             BDEP service (BDEPService): vouchers kept per recipient BDEP ID, BDEP.cs.
 // Any other path answers 404. Requests are served one at a time; what is stored is kept in state.json in the data
 // folder (so it outlives a restart), the cloud-sync accounts are read from accounts.txt there (see CloudSync.cs).

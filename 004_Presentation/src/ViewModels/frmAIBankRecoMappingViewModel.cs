@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Linq;
+using Controller.BankReco;
 using Controller.Helpers;
 using Controller.Constants;
 using Presentation.Commands;

@@ -53,11 +53,14 @@ namespace Controller.BankReco
         public string statement_name { get; set; }
         public object uncleared_amount { get; set; }
         public object reconciled_amount { get; set; }
+        /// <summary>The bank account of the books the statement was saved for (its master code).</summary>
+        public object bank_code { get; set; }
 
         public long StatementIdAny => LandingValue.Long(statement_id ?? id);
         public string BankAny => string.IsNullOrWhiteSpace(bank_name) ? bank : bank_name;
         public decimal UnclearedAmt => LandingValue.Dec(uncleared_amount);
         public decimal ReconciledAmt => LandingValue.Dec(reconciled_amount);
+        public int BankCodeAny => (int)LandingValue.Long(bank_code);
     }
 
     internal static class LandingValue

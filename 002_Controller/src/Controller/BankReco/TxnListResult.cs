@@ -35,6 +35,8 @@ namespace Controller.BankReco
         public long? vch_primary_key { get; set; }
         /// <summary>The voucher code in the books, as the vouchers were sent.</summary>
         public string vch_id { get; set; }
+        /// <summary>As the vouchers were sent: "receipt", "payment", ...</summary>
+        public string vch_type { get; set; }
         public string vch_date { get; set; }
         public string party_name { get; set; }
         public decimal? amount { get; set; }

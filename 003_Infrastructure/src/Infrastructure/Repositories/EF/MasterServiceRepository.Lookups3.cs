@@ -60,6 +60,12 @@ public partial class MasterServiceRepository
             .Select(m => (m.Code, billByBill.Contains(m.Code), m.ParentGroupCode ?? 0)).ToList();
     }
 
+    /// <summary>
+    /// (name, code) of the accounts under the bank group (Bank Accounts, Bank O/D) or its sub-groups, by name: the bank
+    /// accounts a bank statement can be reconciled against.
+    /// </summary>
+    public List<(string, int)> getBankAccountsUnderGroup(int grpCode) => getMastersNameList(MC.ACC_MAST, grpCode);
+
     /// <summary>The parties of the sale and purchase orders, with their groups, for the auto adjustment of order references.</summary>
     public List<(int Code, int GrpCode)> getAccountsForOrderAutoAdjust()
     {

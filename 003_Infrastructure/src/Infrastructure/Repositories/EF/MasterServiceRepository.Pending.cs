@@ -309,9 +309,6 @@ public partial class MasterServiceRepository
     public (bool, long, long, long) ifBCNExistsInQtyOut(string bcn, long itemCode, long vchCode)
         => throw new NotSupportedException(notInModel(nameof(ifBCNExistsInQtyOut)));
 
-    public List<(string, int)> getBankAccountsUnderGroup(int grpCode)
-        => throw new NotSupportedException(notInModel(nameof(getBankAccountsUnderGroup)));
-
     public string GetStateNameFromTINDigit(string tinDigit)
         => throw new NotSupportedException(notInModel(nameof(GetStateNameFromTINDigit)));
 

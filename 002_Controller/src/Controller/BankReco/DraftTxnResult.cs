@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Presentation.ViewModels
+namespace Controller.BankReco
 {
     /// <summary>
     /// The AI bank-reconciliation service's reading of an uploaded statement, before reconciliation (the column
     /// mapping screen's ApplyDraftTxn): the statement's columns, the field each column is taken for and the first
-    /// rows as read. Field names are those of the service's JSON (written for the build from the mapping screen's use).
+    /// rows as read. Field names are those of the service's JSON.
     /// </summary>
     public class DraftTxnResult
     {
