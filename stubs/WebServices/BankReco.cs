@@ -137,7 +137,7 @@ namespace WebServices
                     {
                         ["bank_columns"] = new JArray(s.Columns.Where(c => c.Length > 0)),
                         ["mappings"] = new JArray(mappings),
-                        ["draft_txns"] = new JArray(s.Rows.Select(r => read(r, cols)).Where(t => t["transaction_date"].Type != JTokenType.Null).Take(10))
+                        ["draft_txns"] = new JArray(s.Rows.Select(r => read(r, cols)).Where(t => (string)t["transaction_date"] != null).Take(10))
                     });
                 case "statement/mapping":
                     var given = (req["mappings"] as JArray ?? new JArray()).OfType<JObject>().ToList();
@@ -145,7 +145,7 @@ namespace WebServices
                     foreach (string need in new[] { "transaction_date", "deposit", "withdrawl" })
                         if (!byKey.ContainsKey(need)) return reply(false, "The " + need + " field is not mapped to a column of the statement.");
                     s.Mappings = given;
-                    s.Txns = s.Rows.Select(r => read(r, byKey)).Where(t => t["transaction_date"].Type != JTokenType.Null && amount(t) > 0).ToList();
+                    s.Txns = s.Rows.Select(r => read(r, byKey)).Where(t => (string)t["transaction_date"] != null && amount(t) > 0).ToList();
                     foreach (var t in s.Txns) t["txn_id"] = Program.NextId();
                     s.Matches.Clear();
                     s.Cleared.Clear();
