@@ -159,6 +159,8 @@ namespace Tests.BankReco
             BankTxn interest = list.txns[2];
             var post = new BankRecoVoucherPoster().Post((short)VoucherConstants.RECEIPT, "Bank Interest", "State Bank", 75, day.AddDays(10), "", interest.narration, true);
             Assert.True(post.Ok, post.Error);
+            var repo = ServiceRegistry.Resolve<IBankRecoExportRepository>();   // the party the listing checks the match against
+            Assert.Equal("Bank Interest", repo.GetCurrentBankEntries(new[] { post.VchCode }, Bank)[post.VchCode].PartyName);
             var created = new UnreconciledEntryDTO { VchId = (int)post.VchCode, VchType = "receipt", VchDate = day.AddDays(10), PartyName = "Bank Interest", Amount = 75 };
             svc.SyncVouchers(id, BankRecoExportService.WriteNdjsonGz(new[] { created }, "State Bank"), ref err, ref ok);
             long key = (long)svc.AddVoucher(id, post.VchCode.ToString(), "receipt", ref err, ref ok)["data"]["vch"]["vch_primary_key"];
@@ -168,7 +170,6 @@ namespace Tests.BankReco
             // Save: each matched voucher cleared on its statement line's date, reported back.
             list = svc.ListTxns(id, ref err, ref ok);
             Assert.All(list.txns, t => Assert.Equal("cleared", t.status));
-            var repo = ServiceRegistry.Resolve<IBankRecoExportRepository>();
             var lines = list.txns.Select(t => (long.Parse(t.matched_voucher.vch_id), DateTime.ParseExact(t.transaction_date, "dd-MMM-yy", CultureInfo.InvariantCulture))).ToList();
             Assert.Equal(3, repo.ClearBankEntries(lines, Bank, out _, out List<long> cleared));
             Assert.Equal(new[] { (receipt, day.AddDays(1)), (payment, day.AddDays(3)), (post.VchCode, day.AddDays(10)) },

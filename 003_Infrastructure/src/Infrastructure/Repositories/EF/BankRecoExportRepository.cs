@@ -60,7 +60,8 @@ namespace Infrastructure.Repositories.EF
 
 		/// <summary>
 		/// The bank entries are the account lines (Tran2, RecType T2_ACC_DATA) of the bank account:
-		/// amount in Value1 (debit positive); the party is the voucher's party (Tran1 MasterCode1).
+		/// amount in Value1 (debit positive); the party is the voucher's party (Tran1 MasterCode1), or where that is the
+		/// bank account itself (the cash/bank account of a single-entry voucher) the voucher's first other account.
 		/// </summary>
 		public BankRecoExportRepository(IMasterDbContext dbContext)
 		{
@@ -105,12 +106,17 @@ namespace Infrastructure.Repositories.EF
 			var list = lines.ToList();
 			var codes = list.Select(t => t.VchCode).Distinct().ToList();
 			var headers = oDbcontext.Tran1Set.Where(t => codes.Contains(t.VchCode)).ToList().ToDictionary(t => t.VchCode);
-			var partyCodes = headers.Values.Select(h => h.MasterCode1 ?? 0).Distinct().ToList();
+			var accountLines = oDbcontext.Tran2Set.Where(t => t.RecType == VC.T2_ACC_DATA && codes.Contains(t.VchCode)).ToList();
+			// The party of a bank line: the voucher's party, or (a single-entry voucher names the bank there) its first other account.
+			int partyOf(Tran2Entity line, Tran1Entity h)
+				=> h?.MasterCode1 != null && h.MasterCode1 != line.MasterCode1 ? h.MasterCode1.Value
+					: accountLines.Where(o => o.VchCode == line.VchCode && o.MasterCode1 != line.MasterCode1).OrderBy(o => o.SrNo).Select(o => o.MasterCode1 ?? 0).FirstOrDefault();
+			var partyCodes = list.Select(t => partyOf(t, headers.TryGetValue(t.VchCode, out var h) ? h : null)).Distinct().ToList();
 			var names = oDbcontext.Master1Set.Where(m => partyCodes.Contains(m.Code)).ToList().ToDictionary(m => m.Code, m => m.Name);
 			return list.Select(t =>
 			{
 				headers.TryGetValue(t.VchCode, out var h);
-				string party = h?.MasterCode1 != null && names.TryGetValue(h.MasterCode1.Value, out var n) ? n : "";
+				string party = names.TryGetValue(partyOf(t, h), out var n) ? n : "";
 				return new UnreconciledEntryDTO
 				{
 					VchId = t.VchCode, VchDate = t.Date, VchType = Controller.Services.BankRecoVoucherPoster.VchTypeApiName(t.VchType), VchTypeName = Controller.Helpers.CommonFnc.vchType2FullName(t.VchType),
