@@ -1,5 +1,8 @@
+using Controller.Printing.Services;
+using Newtonsoft.Json;
 using Presentation.Commands;
 using Presentation.Helpers;
+using Presentation.Services;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -13,6 +16,7 @@ namespace Presentation.ViewModels
     public class Config_GSTSumViewModel : INotifyPropertyChanged
     {
         TopBarMenuMasterViewModel _topMenu;
+        [JsonIgnore]
         public TopBarMenuMasterViewModel TopMenu
         {
             get { return _topMenu; }
@@ -53,7 +57,9 @@ namespace Presentation.ViewModels
         public string AddCessCaption { get; set; }
 
         // Commands
+        [JsonIgnore]
         public RelayCommand SaveCommand { get; }
+        [JsonIgnore]
         public RelayCommand DefaultCommand { get; }
 
         public Config_GSTSumViewModel()
@@ -74,13 +80,19 @@ namespace Presentation.ViewModels
 
             // Initialize default captions
             setDefaults();
+            // The kept configuration (its widths and captions, by these property names) comes back over the defaults.
+            string kept = new PrintingService().loadTaxSummaryConfig();
+            if (!string.IsNullOrEmpty(kept)) JsonConvert.PopulateObject(kept, this);
         }
 
         /// <summary>
-        /// Saving currently does nothing; the Save command runs but keeps no state.
+        /// Keeps every column's width and caption (the JSON of these properties), which the printed documents'
+        /// tax summary follows.
         /// </summary>
         private void save()
         {
+            new PrintingService().saveTaxSummaryConfig(JsonConvert.SerializeObject(this));
+            PopupService.Instance.ShowSuccess("Success", "Tax summary configuration saved successfully!", onClose: () => NavigationService.Instance.GoBack());
         }
 
         /// <summary>

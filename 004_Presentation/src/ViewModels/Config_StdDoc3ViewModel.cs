@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using Controller.Printing.Services;
 using Domain.DTOs;
 using Presentation.Commands;
 using Presentation.Helpers;
@@ -81,6 +82,15 @@ namespace Presentation.ViewModels
             // Defaults go last: their setters call calculateTotal and raise PropertyChanged, and
             // the commands and menu already exist by then.
             initializeDefaults();
+            // The layout kept with the report's document design comes back over the defaults.
+            LoadFromDto(loadDesign().InvoiceCompInfo);
+        }
+
+        /// <summary>The report's document design, which keeps the body layout (new defaults when none is saved).</summary>
+        private StdConfigDTO loadDesign()
+        {
+            bool notFound = false;
+            return new PrintingService().loadStdConfigDTO(_vchRepId, ref notFound, false);
         }
 
         /// <summary>
@@ -1228,6 +1238,10 @@ namespace Presentation.ViewModels
                     // the two can differ.
                     _invoiceCompInfoDTO.TotalLen = uiSum;
                     _invoiceCompInfoDTO.PrnStyle = ResolvePrnStyleFor(uiSum);
+                    // Kept with the report's document design, whose standard layout prints its body columns by it.
+                    StdConfigDTO design = loadDesign();
+                    design.InvoiceCompInfo = _invoiceCompInfoDTO;
+                    new PrintingService().saveStdConfigDTO(design, _vchRepId, false);
                     // Saved is raised before the success popup. Navigation back happens only when
                     // the user confirms that popup.
                     Saved?.Invoke(this, _invoiceCompInfoDTO);

@@ -247,5 +247,11 @@ namespace Controller.Interfaces
         string getReportHeaderJson(int repId);
         void saveReportHeaderJson(int repId, string json);
 
+        /// <summary>
+        /// The tax summary's columns the tax summary print configuration (Config_GSTSum) keeps (JSON); null when none is saved.
+        /// </summary>
+        string getTaxSummaryConfigJson();
+        void saveTaxSummaryConfigJson(string json);
+
     }
 }

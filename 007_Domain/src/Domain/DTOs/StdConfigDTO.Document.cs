@@ -53,5 +53,8 @@ namespace Domain.DTOs
         public bool PrintUserSignature { get; set; }
         public double SignHeight { get; set; }
         public double SignWidth { get; set; }
+
+        /// <summary>The body layout (each column's width and caption) the body configuration (Config_StdDoc3) enters.</summary>
+        public InvoiceCompInfoDTO InvoiceCompInfo { get => invoiceCompInfoDto; set => invoiceCompInfoDto = value; }
     }
 }

@@ -95,6 +95,7 @@ namespace Controller.Printing.Services
                 StdConfigDTO design = loadStdConfigDTO(request.repId, ref ignored, false);
                 int.TryParse(Convert.ToString((request.vchRequest ?? request.VchRequestDTO)?.sortOrderForAccEntries), out int accSortOrder);
                 Dictionary<string, string> data = voucherTags(invoice, titles.FirstOrDefault() ?? "", CommonFnc.checkFaVchByRepId(request.repId), accSortOrder);
+                if (design.ShowTaxSummary) addTaxSummary(data, invoice, loadTaxSummaryConfig());
                 string outDir = Path.GetDirectoryName(path);
                 if (!string.IsNullOrEmpty(outDir)) Directory.CreateDirectory(outDir);
 
@@ -236,9 +237,9 @@ namespace Controller.Printing.Services
         }
 
         /// <summary>The standard PDF layout of the voucher tags: company and document name, copy title, number,
-        /// date and party, the body rows (S.N., description, qty, unit, price, amount; an accounts body: account,
+        /// date and party, the body rows (S.N., description, qty, unit, price, amount, as the design's body layout sets them; an accounts body: account,
         /// Dr/Cr, amount; a stock journal's consumed items before its produced ones; continued on new pages), the
-        /// taxable value and taxes, bill sundries, the grand total, the narration and the document design's
+        /// taxable value and taxes, bill sundries, the grand total, the tax summary, the narration and the document design's
         /// declarations, terms, bank details, footer and signatory; once per copy title, each copy from a new page.
         /// The page is the format's (formatName): A5 for "A5 (Half Page)", 3 or 4 inches wide for the slips, else A4.</summary>
         public static void writeStandardPdf(Dictionary<string, string> d, string docName, string path, List<string> copyTitles, StdConfigDTO design = null, string formatName = null)
@@ -253,10 +254,21 @@ namespace Controller.Printing.Services
             var title = new XFont("Arial", slip ? 10 : 14, XFontStyleEx.Bold);
             var bold = new XFont("Arial", slip ? 6 : 9, XFontStyleEx.Bold);
             var body = new XFont("Arial", slip ? 6 : 9, XFontStyleEx.Regular);
+            var mono = new XFont("Courier New", slip ? 5 : 7, XFontStyleEx.Regular);
             double left = slip ? 8 : pageW == 420 ? 25 : 40, right = pageW - left, line = slip ? 10 : 14, bottom = pageH - 42;
-            double[] colX = new[] { 0, 30, 280, 340, 390, 460, 515 }.Select(x => left + x * (right - left) / 515).ToArray(); // column edges
             bool accounts = get("BODY_ACCOUNTS") == "1";
             string[] heads = accounts ? new[] { "S.N.", "Account", "", "Dr/Cr", "", "Amount" } : new[] { "S.N.", "Description", "Qty.", "Unit", "Price", "Amount" };
+            int[] widths = { 30, 250, 60, 50, 70, 55 };
+            // An item body takes the widths and captions of the design's body layout (Config_StdDoc3), a 0 width hiding its column.
+            InvoiceCompInfoDTO layout = accounts ? null : design?.InvoiceCompInfo;
+            if (layout != null && layout.SNLen + layout.ItemPrintNameLen + layout.ItemLen + layout.QtyLen + layout.UnitLen + layout.PriceLen + layout.AmountLen > 0)
+            {
+                bool printName = layout.ItemPrintNameLen > 0;
+                widths = new[] { layout.SNLen, printName ? layout.ItemPrintNameLen : layout.ItemLen, layout.QtyLen, layout.UnitLen, layout.PriceLen, layout.AmountLen };
+                heads = new[] { layout.SNStr, printName ? layout.ItemPrintNameStr : layout.ItemStr, layout.QtyStr, layout.UnitStr, layout.PriceStr, layout.AmountStr };
+            }
+            double total = widths.Sum(), edge = 0;
+            double[] colX = new[] { 0.0 }.Concat(widths.Select(w => edge += w)).Select(x => left + x * (right - left) / total).ToArray(); // column edges
 
             using (var doc = new PdfDocument())
             {
@@ -292,6 +304,7 @@ namespace Controller.Printing.Services
 
                 void drawCell(XGraphics gr, string text, XFont font, int c, double top)
                 {
+                    if (colX[c + 1] - colX[c] < 1) return;
                     var rect = new XRect(colX[c] + 2, top + 1, colX[c + 1] - colX[c] - 4, line);
                     gr.DrawString(text ?? "", font, XBrushes.Black, rect, c >= 2 && c != 3 ? XStringFormats.TopRight : XStringFormats.TopLeft);
                 }
@@ -357,6 +370,8 @@ namespace Controller.Printing.Services
                     y += line;
                     g.DrawLine(XPens.Black, left, y, right, y);
                     y += 6;
+                    foreach (string summaryLine in (get("TAX_SUMMARY_WITH_HSN") + get("TAX_SUMMARY_WITH_MAINQTY") + get("TAX_SUMMARY_WITHOUT_HSN")).Split('\n'))
+                        text(summaryLine, mono);
                     if (get("NARRATION").Length > 0) text("Narration : " + get("NARRATION"), body);
                     if (design == null) continue;
                     text(design.Declaration1, body);
