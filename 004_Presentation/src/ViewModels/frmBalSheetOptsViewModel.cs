@@ -1,6 +1,16 @@
+using Controller.Constants;
+using Controller.DTOs;
+using Controller.Reports;
+using Controller.Reports.ReportRegistry;
 using Presentation.Commands;
 using Presentation.Helpers;
+using Presentation.Interfaces;
+using Presentation.Services;
+using Presentation.ViewModels.Reports;
+using Presentation.Views;
+using Presentation.Views.Reports;
 using System;
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -285,7 +295,7 @@ namespace Presentation.ViewModels
             {
                 return;
             }
-            MessageBox.Show("Print executed!", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            showBalanceSheet(grid => grid.PrintReport());
         }
 
         private void PreviewExecute(object obj)
@@ -294,7 +304,7 @@ namespace Presentation.ViewModels
             {
                 return;
             }
-            MessageBox.Show("Preview executed!", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            showBalanceSheet(null);
         }
 
         private void ExportExecute(object obj)
@@ -303,7 +313,7 @@ namespace Presentation.ViewModels
             {
                 return;
             }
-            MessageBox.Show("Export executed!", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            showBalanceSheet(grid => grid.ExportToPdf());
         }
 
         private void EmailExecute(object obj)
@@ -312,7 +322,7 @@ namespace Presentation.ViewModels
             {
                 return;
             }
-            MessageBox.Show("Email executed!", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            showBalanceSheet(grid => grid.ExportAndEmail());
         }
 
         private void SMSExecute(object obj)
@@ -329,9 +339,31 @@ namespace Presentation.ViewModels
             MessageBox.Show("BusyBNS executed!", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
+        /// <summary>The report header, which the balance sheet's printed and exported pages carry.</summary>
         private void ConfigExecute(object obj)
         {
-            MessageBox.Show("Config executed!", "Info", MessageBoxButton.OK, MessageBoxImage.Information);
+            NavigationService.Instance.NavigateTo(new frmConfigPrintReports());
+        }
+
+        /// <summary>
+        /// Opens the balance sheet of the dates entered straight into its report grid, as the report's menu does
+        /// after its options (the grid's top bar prints, exports and e-mails it), and once its rows are in hands the
+        /// grid to output.
+        /// </summary>
+        private async void showBalanceSheet(Action<IExportable> output)
+        {
+            RepOptionsDTO repOpt = ReportLauncher.BuildOptions(ReportRegistry.GetByRepID(RepIDs.RID_BAL_SHEET));
+            string[] formats = { "dd-MM-yyyy", "dd/MM/yyyy" };
+            if (DateTime.TryParseExact(StartingDate, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime from)) repOpt.StartDate = from;
+            if (DateTime.TryParseExact(EndingDate, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime to)) repOpt.EndDate = to;
+            var options = new RepOptionsViewModel();
+            options.showFormScrRep(repOpt.RepOptions, repOpt, repOpt.RepID);
+            var grid = new ReportGridViewModel(options.RepOpt, options.RepID, options.Options) { RepOptionsVM = options };
+            var page = new ReportGridView(grid);
+            NavigationService.Instance.NavigateTo(page);
+            bool failed = false;
+            await grid.LoadDataAsync(options, onError: ex => { failed = true; PopupService.Instance.ShowError("Balance Sheet", ex.Message); });
+            if (!failed) output?.Invoke(page);
         }
 
         /// <summary>
