@@ -1,4 +1,3 @@
-using Controller.Constants;
 using Controller.DTOs;
 using Controller.Reports;
 using Controller.Reports.ReportRegistry;
@@ -352,7 +351,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private async void showBalanceSheet(Action<IExportable> output)
         {
-            RepOptionsDTO repOpt = ReportLauncher.BuildOptions(ReportRegistry.GetByRepID(RepIDs.RID_BAL_SHEET));
+            RepOptionsDTO repOpt = ReportLauncher.BuildOptions(ReportRegistry.GetByMenuCode("M09-01-01")); // Balance Sheet
             string[] formats = { "dd-MM-yyyy", "dd/MM/yyyy" };
             if (DateTime.TryParseExact(StartingDate, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime from)) repOpt.StartDate = from;
             if (DateTime.TryParseExact(EndingDate, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime to)) repOpt.EndDate = to;
