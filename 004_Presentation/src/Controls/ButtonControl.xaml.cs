@@ -618,14 +618,17 @@ namespace Presentation.Controls
             // This prevents memory leaks and stale event subscriptions
             // when commands are replaced dynamically.
             if (e.OldValue is ICommand oldCommand)
-                oldCommand.CanExecuteChanged -= control.OnCanExecuteChanged;
+                oldCommand.CanExecuteChanged -= control.canExecuteChangedHandler;
 
             // Subscribe to the new command's CanExecute updates.
             if (e.NewValue is ICommand newCommand)
             {
                 // Subscribe so enabled/disabled state can update automatically
                 //      when CanExecute() changes later, and set the initial UI state.
-                newCommand.CanExecuteChanged += control.OnCanExecuteChanged;
+                // The handler is kept in a field: a command may hold its subscribers weakly
+                // (CommandManager.RequerySuggested), and a handler nobody keeps would be collected.
+                control.canExecuteChangedHandler = control.canExecuteChangedHandler ?? control.OnCanExecuteChanged;
+                newCommand.CanExecuteChanged += control.canExecuteChangedHandler;
                 // CanExecute is evaluated once here to set the initial enabled state. Later
                 // changes arrive through CanExecuteChanged.
                 control.IsEnabled = newCommand.CanExecute(null);
@@ -637,6 +640,8 @@ namespace Presentation.Controls
                 control.IsEnabled = true;
             }
         }
+
+        private EventHandler canExecuteChangedHandler;
 
         // Invoked whenever command availability changes.
         private void OnCanExecuteChanged(object sender, EventArgs e)
