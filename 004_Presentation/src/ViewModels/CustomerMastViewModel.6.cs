@@ -515,7 +515,7 @@ namespace Presentation.ViewModels
                     {
                         if (result == 1)
                         {
-                            PopupService.Instance.ShowInfo("Info", "Redirection to Company Configuration is not yet implemented.", null);
+                            NavigationService.Instance.NavigateTo(new CompConfigAccounts());
                         }
                     });
                 return;

@@ -33,6 +33,8 @@ namespace Presentation.Views
                 col => { vm.AccCatCol = col; vm.ConfirmTagMasterSeries(); }, p => vm.OpenPopup(p), vm.ClosePopup);
             vm.RequestApplyGSTINUpdate += data => vm.ApplyGSTINUpdate(data);
             vm.RequestEnlargeImage += (s, path) => FrmImagePreview.OpenFor(path);
+            // The image menu opens only where the view model offers it, with the image's stored state read afresh.
+            BdrImage.ContextMenuOpening += (s, e) => { if (!vm.IsImageMenuAvailable) e.Handled = true; else vm.refreshImageInDbCache(); };
 
             Loaded += (s, e) => TxtName.Focus();
         }

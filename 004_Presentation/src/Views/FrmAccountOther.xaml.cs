@@ -39,6 +39,8 @@ namespace Presentation.Views
             vm.RequestShowDateWiseHSN += (s, e) => showDateWiseHSN();
             vm.RequestOpenGSTINValidation += showGSTINDetails;
             vm.RequestEnlargeImage += (s, path) => FrmImagePreview.OpenFor(path);
+            // The image menu opens only where the view model offers it, with the image's stored state read afresh.
+            BdrImage.ContextMenuOpening += (s, e) => { if (!vm.IsImageMenuAvailable) e.Handled = true; else vm.refreshImageInDbCache(); };
             // Leaving the group box for another field of the page checks the group and runs its prompts.
             CmbGroup.LostKeyboardFocus += (s, e) =>
             {

@@ -30,6 +30,8 @@ namespace Presentation.Views
             vm.RequestGetTagMasterSeriesDet += () => AccountMasterPopups.ShowCategories(2, vm.ItemCatCol,
                 col => { vm.ItemCatCol = col; vm.ItemCatEntryDone = true; }, p => vm.OpenPopup(p), vm.ClosePopup);
             vm.RequestEnlargeImage += (s, path) => FrmImagePreview.OpenFor(path);
+            // The image menu opens only where the view model offers it, with the image's stored state read afresh.
+            BdrImage.ContextMenuOpening += (s, e) => { if (!vm.IsImageMenuAvailable) e.Handled = true; else vm.refreshImageInDbCache(); };
             Loaded += (s, e) => TxtName.Focus();
         }
 
