@@ -67,6 +67,8 @@ namespace Presentation.Views
                 grdEntries.BeginEdit();
             };
             ViewModel.RequestReset += (s, e) => FieldFocus.To(this, "SeriesName", grdEntries);
+            // The voucher image menu opens only where the view model offers it, with the image's stored state read afresh.
+            BdrVchImage.ContextMenuOpening += (s, e) => { if (!ViewModel.IsVoucherImageMenuAvailable) e.Handled = true; else ViewModel.refreshVoucherImageInDbCache(); };
             PreviewKeyDown += (s, e) =>
             {
                 if (e.Key == Key.F2 && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))
