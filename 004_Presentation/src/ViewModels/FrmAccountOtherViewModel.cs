@@ -3709,6 +3709,7 @@ namespace Presentation.ViewModels
             {
                 vm.IsPopupMode = true;
                 vm.RequestClose += (s, e) => ClosePopup();
+                vm.HSNSelected += (s, hsn) => { HSNCode = hsn; ClosePopup(); };
             }
             OpenPopup(popup);
         }
