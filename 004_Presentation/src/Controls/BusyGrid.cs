@@ -244,11 +244,26 @@ namespace Presentation.Controls
 
         #region Layout and columns
 
-        /// <summary>The number of leading columns that stay fixed and are never edited.</summary>
+        /// <summary>
+        /// The number of leading columns that stay fixed and are never edited. Set after LoadColumns, the
+        /// columns are laid out again with the fixed ones first (keeping the header and width already given
+        /// to them), as LoadColumns makes them when FixedCols comes first.
+        /// </summary>
         public int FixedCols
         {
             get { return fixedCols; }
-            set { fixedCols = value; dg.FrozenColumnCount = Math.Min(value, dg.Columns.Count); }
+            set
+            {
+                bool relayout = value != fixedCols && colDefs.Count > 0 && dg.Columns.Count > 0;
+                var kept = dg.Columns.Take(value).Select(c => (c.Header, c.Width)).ToList();
+                fixedCols = value;
+                if (relayout)
+                {
+                    LoadColumns(colDefs);
+                    for (int i = 0; i < kept.Count; i++) { dg.Columns[i].Header = kept[i].Header; dg.Columns[i].Width = kept[i].Width; }
+                }
+                dg.FrozenColumnCount = Math.Min(value, dg.Columns.Count);
+            }
         }
 
         public double GridWidth
@@ -335,7 +350,7 @@ namespace Presentation.Controls
             if (def == null || def.IsReadOnly || def.EditorType != "QuaraNex") return null;
             if (!defaultEditors.TryGetValue(editorIndex, out QuaraNex editor))
             {
-                editor = new QuaraNex { UsedForGrid = true, MaxDecimal = def.MaxDecimal };
+                editor = new QuaraNex { UsedForGrid = true };
                 configureEditor(editor, def);
                 defaultEditors[editorIndex] = editor;
             }
@@ -343,13 +358,20 @@ namespace Presentation.Controls
         }
 
         /// <summary>
-        /// Gives an editor what its column's definition sets (box type, master list, limits, fixed list, hint) where the
-        /// editor itself leaves it at its default; a screen's own settings on the editor stay.
+        /// Gives an editor what its column's definition sets (box type, decimals, master list, limits, fixed list, hint)
+        /// where the editor itself leaves it at its default, and a list or browse box its list and browse source
+        /// (giveListAndBrowse); a screen's own settings on the editor stay.
         /// </summary>
         private void configureEditor(QuaraNex editor, GridColDef def)
         {
             if (editor == null || def == null || !configured.Add(editor)) return;
-            if (editor.BoxType == 0) editor.BoxType = def.BoxType;
+            if (editor.BoxType == 0 && def.BoxType != 0)
+            {
+                // Box type 1 resets the decimals (QuaraNex's OnBoxTypeChanged): the editor's own, else the column's, follow it.
+                int decimals = editor.MaxDecimal;
+                editor.BoxType = def.BoxType;
+                if (def.BoxType == 1) editor.MaxDecimal = decimals > 0 ? decimals : def.MaxDecimal;
+            }
             if (editor.MasterType == 0) editor.MasterType = def.MasterType;
             if (editor.RecType == 0) editor.RecType = def.RecType;
             if (editor.MaxElmt == 0) editor.MaxElmt = def.MaxElmt;
@@ -358,7 +380,46 @@ namespace Presentation.Controls
             if (def.ShowListAtStartup) editor.ShowListAtStartup = true;
             if (def.AllowNegative) editor.AllowNegative = true;
             if (string.IsNullOrEmpty(editor.Hint)) editor.Hint = def.Hint;
+            giveListAndBrowse(editor, def);
             foreach (string item in def.FixedListItems ?? new List<string>()) editor.AddListItem(item, null);
+        }
+
+        /// <summary>
+        /// A list (4) or browse (5) box takes its keys from a browse source and shows them in a list box, as the pages set up
+        /// a single box (UpdateBrowse with a CBrHelp1 of the master's record type, UpdateListBox): one the screen gave the
+        /// editor stays, else the grid gives it a list box in a popup under the cell and, for a browse box, a CBrHelp1 of the
+        /// editor's record type (the column's where the editor leaves it at 0, configureEditor).
+        /// </summary>
+        private static void giveListAndBrowse(QuaraNex editor, GridColDef def)
+        {
+            if (editor.BoxType != 4 && editor.BoxType != 5) return;
+            if (editor.GetListBox() == null)
+            {
+                var list = new ListBox { MaxHeight = 220 };
+                editor.UpdateListBox(list, new System.Windows.Controls.Primitives.Popup { Child = list, StaysOpen = true });
+            }
+            if (editor.BoxType != 5 || editor.Browse != null) return;
+            var browse = new CBrHelp1();
+            browse.MaxElmt = editor.MaxElmt > 0 ? editor.MaxElmt : 10;
+            browse.ShowAllMasters = def?.ShowAllMasters ?? false;
+            browse.RecType = editor.RecType;
+            editor.UpdateBrowse(browse, false);
+        }
+
+        /// <summary>
+        /// Enter or Tab in a list or browse box with its list open takes the highlighted row, as the box itself does
+        /// (QuaraNex's Enter: the row cut to the box's length, the full row its ListValue).
+        /// </summary>
+        private static void takeListPick(QuaraNex editor)
+        {
+            if (editor.BoxType != 4 && editor.BoxType != 5) return;
+            var list = editor.GetListBox();
+            if (list == null || !list.IsVisible || list.SelectedItem == null) return;
+            string item = list.SelectedItem.ToString();
+            int length = editor.MaxChar > 0 ? Math.Min(editor.MaxChar, item.Length) : item.Length;
+            editor.Text = item.Substring(0, length).TrimEnd();
+            editor.ListValue = item;
+            editor.SetListVisibility(false);
         }
 
         private void configureEditors()
@@ -378,6 +439,7 @@ namespace Presentation.Controls
             var editor = GetEditor(editorIndex);
             if (editor == null) return;
             editor.ClearList();
+            editor.ResetFilterCache();
             foreach (var item in items ?? new List<string>())
                 editor.AddListItem(item, null);
         }
@@ -528,12 +590,15 @@ namespace Presentation.Controls
             var host = findChild<ContentControl>(e.EditingElement);
             if (editor == null || host == null) return;
             if (editor.Parent is ContentControl oldHost) oldHost.Content = null;
+            giveListAndBrowse(editor, GetColumnDef(col - fixedCols));
             editor.Text = GetGridText(row, col) ?? "";
             host.Content = editor;
             activeEditor = editor;
             CurrentEditRow = row;
             CurrentEditCol = col;
-            editor.Focus();
+            // The typing goes to the box's inner text box (the QuaraNex itself takes no focus), once it is laid out.
+            if (!editor.innerTextBox.Focus())
+                Dispatcher.BeginInvoke(new Action(() => { if (activeEditor == editor) editor.innerTextBox.Focus(); }), System.Windows.Threading.DispatcherPriority.Loaded);
         }
 
         private void dg_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
@@ -567,6 +632,7 @@ namespace Presentation.Controls
 
         private void releaseEditor(QuaraNex editor)
         {
+            editor.SetListVisibility(false);
             if (editor.Parent is ContentControl host) host.Content = null;
             activeEditor = null;
             CurrentEditRow = -1;
@@ -668,6 +734,7 @@ namespace Presentation.Controls
             bool ctrl = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
             if ((key == Key.Enter || key == Key.Tab) && Keyboard.Modifiers == ModifierKeys.None)
             {
+                if (activeEditor != null) takeListPick(activeEditor);
                 if (activeEditor != null && !dg.CommitEdit(DataGridEditingUnit.Cell, true))
                 {
                     e.Handled = true;
