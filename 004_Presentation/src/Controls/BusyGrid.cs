@@ -23,12 +23,14 @@ namespace Presentation.Controls
     {
         #region Event arguments
 
+        /// <summary>FromEntry: the text was typed in the cell (or pasted), not written by SetGridText.</summary>
         public class MyGridTextChangedEventArgs : EventArgs
         {
             public int p_Row { get; }
             public int p_Col { get; }
             public string p_Contents { get; }
-            public MyGridTextChangedEventArgs(int row, int col, string contents) { p_Row = row; p_Col = col; p_Contents = contents; }
+            public bool FromEntry { get; }
+            public MyGridTextChangedEventArgs(int row, int col, string contents, bool fromEntry = false) { p_Row = row; p_Col = col; p_Contents = contents; FromEntry = fromEntry; }
         }
 
         public class MyColEntryDoneEventArgs : EventArgs
@@ -280,6 +282,8 @@ namespace Presentation.Controls
 
         public bool AutoSkipNonEditableOnEntry { get; set; } = true;
         public bool ExitOnLastRow { get; set; }
+        /// <summary>The rows the grid may grow to: Enter or Tab past the last row adds one while there are fewer (0: it never grows).</summary>
+        public int MaxRows { get; set; }
         public bool ActionAfterCopyPasteEnabled { get; set; }
 
         public int RowCount => rows.Count;
@@ -520,9 +524,19 @@ namespace Presentation.Controls
         public string GetGridText(int row, int col)
             => row >= 0 && row < rows.Count ? rows[row][col] : null;
 
+        /// <summary>Writes a cell; a changed text raises MyGridTextChanged, as the pages expect of it.</summary>
         public void SetGridText(int row, int col, string text)
         {
-            if (row >= 0 && row < rows.Count) rows[row][col] = text ?? "";
+            if (setCell(row, col, text)) MyGridTextChanged?.Invoke(this, new MyGridTextChangedEventArgs(row, col, text ?? ""));
+        }
+
+        /// <summary>Writes a cell without raising anything; true when its text changed.</summary>
+        private bool setCell(int row, int col, string text)
+        {
+            string old = GetGridText(row, col);
+            if (old == null) return false;
+            rows[row][col] = text ?? "";
+            return old != (text ?? "");
         }
 
         public void SetCellHighlight(int row, int col, bool highlight)
@@ -549,6 +563,9 @@ namespace Presentation.Controls
         {
             if (activeEditor != null) dg.CommitEdit(DataGridEditingUnit.Cell, true);
         }
+
+        /// <summary>Opens the given cell's editor from the keyboard (the pages reach it by reflection as ShowEditor(row, col, null, true)).</summary>
+        private void ShowEditor(int row, int col, MouseButtonEventArgs e, bool fromKeyboard) => PositionCursorOnCell(row, col);
 
         /// <summary>Moves to the given cell and starts editing it.</summary>
         public void PositionCursorOnCell(int row, int col)
@@ -610,20 +627,22 @@ namespace Presentation.Controls
 
             if (e.EditAction == DataGridEditAction.Commit)
             {
+                // The typed text is in the grid while ValidateCol runs (pages read it with GetGridText); a refused one is taken back.
+                string text = editor.Text ?? "";
+                string old = GetGridText(row, col) ?? "";
+                setCell(row, col, text);
                 var check = new ValidateColEventArgs(row, col);
                 ValidateCol?.Invoke(this, check);
                 if (check.Cancel)
                 {
+                    setCell(row, col, old);
                     e.Cancel = true;
                     if (!string.IsNullOrEmpty(check.ErrorMessage))
                         PopupService.Instance.ShowError("Invalid Entry !", check.ErrorMessage);
                     return;
                 }
-                string text = editor.Text ?? "";
-                bool changed = text != (GetGridText(row, col) ?? "");
-                SetGridText(row, col, text);
                 releaseEditor(editor);
-                if (changed) MyGridTextChanged?.Invoke(this, new MyGridTextChangedEventArgs(row, col, text));
+                if (text != old) MyGridTextChanged?.Invoke(this, new MyGridTextChangedEventArgs(row, col, text, true));
                 MyColEntryDone?.Invoke(this, new MyColEntryDoneEventArgs(row, col));
                 return;
             }
@@ -702,6 +721,7 @@ namespace Presentation.Controls
                 moveTo(row, next, true);
                 return;
             }
+            if (row + 1 >= rows.Count && rows.Count < MaxRows) AppendRows(1);
             if (row + 1 < rows.Count)
             {
                 moveTo(row + 1, firstTabbable(), true);
@@ -744,8 +764,9 @@ namespace Presentation.Controls
                 e.Handled = true;
                 moveNext();
             }
-            else if (ctrl && key == Key.D)
+            else if (key == Key.F9 && Keyboard.Modifiers == ModifierKeys.None)
             {
+                // F9 deletes the row (the first commit's key: "Delete Row = F9").
                 e.Handled = true;
                 deleteCurrentRow();
             }
@@ -781,7 +802,25 @@ namespace Presentation.Controls
             if (string.IsNullOrEmpty(e.Text)) return;
             var args = new KeyPressEventArgs(e.Text[0]);
             KeyPress?.Invoke(this, args);
-            if (args.Handled) e.Handled = true;
+            if (args.Handled)
+            {
+                e.Handled = true;
+                return;
+            }
+            // Typing on a selected cell starts its edit with that key, which takes the place of the cell's text (the cells
+            // are template columns, which start no edit on typing).
+            if (activeEditor != null || char.IsControl(e.Text[0]) || !dg.BeginEdit() || activeEditor == null) return;
+            e.Handled = true;
+            var editor = activeEditor;
+            string text = e.Text;
+            if (string.IsNullOrWhiteSpace(text)) return;
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (activeEditor != editor) return;
+                editor.innerTextBox.Focus();
+                editor.SelectAll();
+                editor.SendKeyToInnerTextBox(text);
+            }), System.Windows.Threading.DispatcherPriority.Loaded);
         }
 
         private void deleteCurrentRow()
@@ -829,8 +868,8 @@ namespace Presentation.Controls
                 {
                     int row = startRow + i, col = startCol + j;
                     if (col < fixedCols) continue;
-                    SetGridText(row, col, values[j]);
-                    MyGridTextChanged?.Invoke(this, new MyGridTextChangedEventArgs(row, col, values[j]));
+                    setCell(row, col, values[j]);
+                    MyGridTextChanged?.Invoke(this, new MyGridTextChangedEventArgs(row, col, values[j], true));
                     var after = new AfterCopyPasteEventArgs(row, col);
                     ActionAfterCopyPaste?.Invoke(this, after);
                     if (!after.Continue) return;

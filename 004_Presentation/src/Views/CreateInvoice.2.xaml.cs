@@ -604,6 +604,10 @@ namespace Presentation.Views
                     }
                 }
 
+                // The cell being typed is taken first (F2 saves from inside it); one its column refuses stops the save.
+                grdItem.ForceCommitCurrentEditor();
+                if (grdItem.GetActiveEditorText() != null) return;
+
                 // The audit confirmation comes first. The scheme auto-check runs only once every
                 // pre-save check has passed.
                 if (!ProcessAtVchSaving())

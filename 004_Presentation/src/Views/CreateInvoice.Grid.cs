@@ -83,7 +83,7 @@ namespace Presentation.Views
         private int _maxRowInGridItem;
         /// <summary>
         /// Item rows a voucher may hold: the company's "Maximum Entries in Vouchers" for items
-        /// (MasterService.getMaxElmtInGrid), else the rows the grid has.
+        /// (MasterService.getMaxElmtInGrid), else 128, the items' default of that setting (frmMaxItemsInGrid).
         /// </summary>
         private int MAX_ROW_INGRID_ITEM
         {
@@ -92,7 +92,7 @@ namespace Presentation.Views
                 if (_maxRowInGridItem <= 0)
                 {
                     try { _maxRowInGridItem = new MasterService().getMaxElmtInGrid()?.MaxItem ?? 0; } catch { _maxRowInGridItem = 0; }
-                    if (_maxRowInGridItem <= 0) return grdItem.RowCount;
+                    if (_maxRowInGridItem <= 0) return 128;
                 }
                 return _maxRowInGridItem;
             }
@@ -121,9 +121,27 @@ namespace Presentation.Views
             // A new voucher starts with the series' default tran type (a challan with the challan's).
             if (_inputMode == 1 && viewModel.Items.Count == 0 && !viewModel.AsChallan) viewModel.TranType = (short)viewModel.VchConfig.DefaultTranType;
             grdItem.AddRows(Math.Max(viewModel.Items.Count + 1, 10));
+            grdItem.MaxRows = MAX_ROW_INGRID_ITEM;   // Enter past the last row opens another, up to the maximum
             grdItem.SetColumnVisibility(2, false);
             grdItem.SetColumnVisibility(4, false);
-            grdItem.MyGridTextChanged += (s, e) => onItemGridTextChanged(e.p_Row, e.p_Col, e.p_Contents);
+            // SetGridText raises the change too (the first commit's grid); the page's own writes apply through
+            // setGridTextAndApply only, so the cells it shows (amounts, discounts, the row drawn) are not taken as typed.
+            grdItem.MyGridTextChanged += (s, e) =>
+            {
+                bool apply = _applyingCellText;
+                _applyingCellText = false;
+                if (e.FromEntry || apply && !m_LoadingDataFromDB && !m_LoadingItemGrid) onItemGridTextChanged(e.p_Row, e.p_Col, e.p_Contents);
+            };
+            // A row deleted in the grid (F9) leaves the voucher's items, and the rows below move up.
+            grdItem.MyRowDeleted += (s, e) =>
+            {
+                if (e.RowNo >= viewModel.Items.Count) return;
+                viewModel.Items.RemoveAt(e.RowNo);
+                for (int i = 0; i < viewModel.Items.Count; i++) viewModel.Items[i].SrNo = i + 1;
+                RefreshItemGridFromViewModel();
+                UpdateTotalQty();
+                UpdateBSAmtsBasedOnAmt();
+            };
             grdItem.MyColEntryDone += (s, e) =>
             {
                 if (e.p_Col == 5) Dispatcher.BeginInvoke(new Action(() => takeOrderRefs(e.p_Row)), System.Windows.Threading.DispatcherPriority.Background);
@@ -149,15 +167,17 @@ namespace Presentation.Views
             RefreshItemGridFromViewModel();
         }
 
+        private bool _applyingCellText;
+
         /// <summary>
-        /// Writes a value the row is to take into its cell: the grid raises its change only for a typed
-        /// entry, so the column's change handling runs here when the text changed (not while rows load).
+        /// Writes a value the row is to take into its cell: the change SetGridText raises for it runs the column's
+        /// change handling when the text changed (not while rows load).
         /// </summary>
         private void setGridTextAndApply(int row, int col, string text)
         {
-            bool changed = (text ?? "") != (grdItem.GetGridText(row, col) ?? "");
-            grdItem.SetGridText(row, col, text);
-            if (changed && !m_LoadingDataFromDB && !m_LoadingItemGrid) onItemGridTextChanged(row, col, text ?? "");
+            _applyingCellText = true;
+            try { grdItem.SetGridText(row, col, text); }
+            finally { _applyingCellText = false; }
         }
 
         private void onItemGridTextChanged(int row, int col, string contents)

@@ -42,8 +42,10 @@ namespace Presentation.Views
                 });
                 // A warehouse per item only where the company keeps them so; else each side has its own above the grid.
                 grid.SetColumnVisibility(SJ.COL_MC, CompSettings.MultiGodown && vm.m_MCAtItemLevel);
+                // SetGridText raises the change too; the rows drawn from the view model are not taken back into it.
                 grid.MyGridTextChanged += (s, e) =>
                 {
+                    if (drawingItemGrid) return;
                     vm.takeItemGridEntry(consumed, e.p_Row, e.p_Col, e.p_Contents);
                     drawItemGrid(grid);
                 };
@@ -70,8 +72,18 @@ namespace Presentation.Views
             drawItemGrid(BusyGridItemsCon);
         }
 
+        private bool drawingItemGrid;
+
         /// <summary>Writes every line of the grid's side into its rows, and blanks the rows below them.</summary>
         private void drawItemGrid(BusyGrid grid)
+        {
+            bool wasDrawing = drawingItemGrid;
+            drawingItemGrid = true;
+            try { drawItemRows(grid); }
+            finally { drawingItemGrid = wasDrawing; }
+        }
+
+        private void drawItemRows(BusyGrid grid)
         {
             var lines = grid == BusyGridItemsCon ? vm.ItemsConsumed : vm.ItemsGenerated;
             int need = Math.Max(lines.Count + 1, 10);

@@ -40,7 +40,13 @@ namespace Presentation.Views
             // The checks at saving: the header's (series, date in the year, frozen dates, back-date rights,
             // voucher number and its numbering limit), then the series' refusal of zero quantities,
             // prices or amounts on either side.
-            vm.ProcessAtVchSavingHandler = vm.checkHeaderEntries;
+            // The cells being typed are taken first (F2 saves from inside one); one its column refuses stops the save.
+            vm.ProcessAtVchSavingHandler = () =>
+            {
+                BusyGridItemsGen.ForceCommitCurrentEditor();
+                BusyGridItemsCon.ForceCommitCurrentEditor();
+                return BusyGridItemsGen.GetActiveEditorText() == null && BusyGridItemsCon.GetActiveEditorText() == null && vm.checkHeaderEntries();
+            };
             vm.BeforeSave += (s, e) => e.Cancel = !(vm.disAllowZeroQtyAmtChecks(vm.ItemsGenerated, false, vm.m_udtVchConfig)
                 && vm.disAllowZeroQtyAmtChecks(vm.ItemsConsumed, true, vm.m_udtVchConfig));
             // Saved and cleared for the next voucher: the entry starts again at the series.
