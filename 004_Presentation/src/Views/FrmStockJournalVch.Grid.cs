@@ -33,17 +33,19 @@ namespace Presentation.Views
                 grid.SetColumnHeader(0, "S.N.");
                 grid.AssignEditors(new List<QuaraNex>
                 {
-                    new QuaraNex { BoxType = 5, Hint = "Select Item", MaxChar = 40, MasterType = 6 },
+                    new QuaraNex { BoxType = 5, Hint = "Select Item", MaxChar = 40, MasterType = 6, RecType = MasterConstants.H1_ITEM },
                     new QuaraNex { BoxType = 1, MaxDecimal = CompSettings.QtyDecimal },
                     new QuaraNex { BoxType = 0, MaxChar = 40 },
                     new QuaraNex { BoxType = 1, MaxDecimal = CompSettings.CurDecimal },
                     new QuaraNex { BoxType = 1, MaxDecimal = CompSettings.CurDecimal },
-                    new QuaraNex { BoxType = 5, Hint = "Select Warehouse", MaxChar = 40, MasterType = 11 }
+                    new QuaraNex { BoxType = 5, Hint = "Select Warehouse", MaxChar = 40, MasterType = 11, RecType = MasterConstants.H1_MC }
                 });
                 // A warehouse per item only where the company keeps them so; else each side has its own above the grid.
                 grid.SetColumnVisibility(SJ.COL_MC, CompSettings.MultiGodown && vm.m_MCAtItemLevel);
+                // SetGridText raises the change too; the rows drawn from the view model are not taken back into it.
                 grid.MyGridTextChanged += (s, e) =>
                 {
+                    if (drawingItemGrid) return;
                     vm.takeItemGridEntry(consumed, e.p_Row, e.p_Col, e.p_Contents);
                     drawItemGrid(grid);
                 };
@@ -70,8 +72,18 @@ namespace Presentation.Views
             drawItemGrid(BusyGridItemsCon);
         }
 
+        private bool drawingItemGrid;
+
         /// <summary>Writes every line of the grid's side into its rows, and blanks the rows below them.</summary>
         private void drawItemGrid(BusyGrid grid)
+        {
+            bool wasDrawing = drawingItemGrid;
+            drawingItemGrid = true;
+            try { drawItemRows(grid); }
+            finally { drawingItemGrid = wasDrawing; }
+        }
+
+        private void drawItemRows(BusyGrid grid)
         {
             var lines = grid == BusyGridItemsCon ? vm.ItemsConsumed : vm.ItemsGenerated;
             int need = Math.Max(lines.Count + 1, 10);
