@@ -432,7 +432,15 @@ namespace Presentation.Views
                 frame.Continue = false;
             };
             _vm.OpenShortMasterPopup(frmSelectOF);
+            // The X button closes the overlay without the picker's RequestClose; the wait ends then too.
+            System.ComponentModel.PropertyChangedEventHandler overlayClosed = (s, ev) =>
+            {
+                if (ev.PropertyName == nameof(OptionalFieldsViewModel.IsShortMasterPopupOpen) && !_vm.IsShortMasterPopupOpen)
+                    frame.Continue = false;
+            };
+            _vm.PropertyChanged += overlayClosed;
             Dispatcher.PushFrame(frame);
+            _vm.PropertyChanged -= overlayClosed;
             // An empty or null selection, for example a cancelled picker, leaves the cell and the
             // box unchanged.
             if (!string.IsNullOrEmpty(selectedValue))
