@@ -23,29 +23,17 @@ namespace Presentation.Views
         private void InitializeDropdowns()
         {
             // Only format and Excel column get a box type; the other fields keep the control's
-            // default.
-            TxtFormat.BoxType = 5;
+            // default. Their entries are the saved label formats and the sheet's columns (the view
+            // model's lists, bound in the XAML), not masters of the help tables a browse source reads,
+            // so each box is a list box joined to its ListBox as BCPrintOpt joins its format box.
+            TxtFormat.BoxType = 4;
+            TxtFormat.MaxChar = 40;
+            TxtFormat.UpdateListBox(LstFormat);
+            TxtFormat.ShowListAtStartup = true;
 
-            TxtExcelColumn.BoxType = 5;
-
-            attachList(TxtFormat, PopupFormat, LstFormat);
-            attachList(TxtExcelColumn, PopupExcelColumn, LstExcelColumn);
-        }
-
-        // The list of a box opens while the box has the focus and an entry picked in it becomes the box's text.
-        private void attachList(Presentation.Controls.QuaraNex box, System.Windows.Controls.Primitives.Popup popup, ListBox list)
-        {
-            box.GotFocus += (s, e) => popup.IsOpen = true;
-            box.LostFocus += (s, e) => Dispatcher.BeginInvoke(new System.Action(() =>
-            {
-                if (!list.IsKeyboardFocusWithin) popup.IsOpen = false;
-            }), System.Windows.Threading.DispatcherPriority.Background);
-            list.SelectionChanged += (s, e) =>
-            {
-                if (list.SelectedItem == null) return;
-                box.Text = list.SelectedItem.ToString();
-                popup.IsOpen = false;
-            };
+            TxtExcelColumn.BoxType = 4;
+            TxtExcelColumn.UpdateListBox(LstExcelColumn);
+            TxtExcelColumn.ShowListAtStartup = true;
         }
     }
 }
