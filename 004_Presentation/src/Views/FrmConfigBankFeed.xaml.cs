@@ -90,6 +90,8 @@ namespace Presentation.Views
 
         private void Page_PreviewKeyDown(object sender, KeyEventArgs e)
         {
+            // While the format name box shows, the keys stay with it (its OK and Cancel close it).
+            if (vm?.ShowAddFormatOverlay == true) return;
             var modifiers = Keyboard.Modifiers;
             bool ctrl = (modifiers & ModifierKeys.Control) == ModifierKeys.Control;
             bool alt  = (modifiers & ModifierKeys.Alt)     == ModifierKeys.Alt;

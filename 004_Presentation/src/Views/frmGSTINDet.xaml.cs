@@ -150,7 +150,8 @@ namespace Presentation.Views
 
         private void page_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape)
+            // While Additional Details shows in the overlay, Escape is left to it (it closes itself).
+            if (e.Key == Key.Escape && !ViewModel.IsPopupOpen)
             {
                 if (ViewModel.HasCloseWithoutDataSubscribers())
                     ViewModel.RaiseRequestCloseWithoutData();
