@@ -1,11 +1,13 @@
 // The program's main window (written for the build; the first commit used it without its files). It
 // hands its frame to NavigationService, lets MainWindowViewModel open the first page, and holds the
-// licence state the activation screens and the licence page publish.
+// licence state the activation screens and the licence page publish. Keys go to the page, its popups and boxes first;
+// the window's key map acts on the keys they leave.
 using System;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using EditingCommands = System.Windows.Documents.EditingCommands;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Controller.Constants;
@@ -33,6 +35,21 @@ namespace Presentation
 
         private static MainWindow current => Application.Current?.MainWindow as MainWindow;
 
+        /// <summary>Commands of a plain text box on the window's Ctrl keys (B, I, U, L, E): such a box has no bold, italic, underline or alignment.</summary>
+        private static readonly ICommand[] plainBoxCommands =
+            { EditingCommands.ToggleBold, EditingCommands.ToggleItalic, EditingCommands.ToggleUnderline, EditingCommands.AlignLeft, EditingCommands.AlignCenter };
+
+        static MainWindow()
+        {
+            // A page's own scroll viewer (not one inside a box, list or grid) would take PgUp/PgDn to scroll the page: the
+            // window's map has them there, after the boxes, grids and lists inside it, so they still browse the records.
+            EventManager.RegisterClassHandler(typeof(ScrollViewer), Keyboard.KeyDownEvent, new KeyEventHandler((s, e) =>
+            {
+                if (!e.Handled && (e.Key == Key.PageUp || e.Key == Key.PageDown) && ((ScrollViewer)s).TemplatedParent == null)
+                    current?.actOnKey(e);
+            }));
+        }
+
         public MainWindow()
         {
             InitializeComponent();
@@ -41,7 +58,9 @@ namespace Presentation
             Views.Reports.ReportPresenter.Install();
             viewModel = new MainWindowViewModel(NavigationService.Instance);
             DataContext = viewModel;
-            PreviewKeyDown += MainWindow_PreviewKeyDown;
+            // Keys reach the page, its popups, grids and boxes first; the window acts on what they leave.
+            AddHandler(Keyboard.KeyDownEvent, new KeyEventHandler(MainWindow_KeyDown), true);
+            CommandManager.AddPreviewCanExecuteHandler(this, leaveKeyToPage);
             Loaded += MainWindow_Loaded;
             Closing += MainWindow_Closing;
             // The screens' popups (messages, questions, entry popups) that PopupService shows over this window, the
@@ -82,13 +101,57 @@ namespace Presentation
             if (!logOutOfOpenCompany()) e.Cancel = true;
         }
 
-        private void MainWindow_PreviewKeyDown(object sender, KeyEventArgs e)
+        private IKeyHandler pageKeyHandler => (MainFrame.Content as FrameworkElement)?.DataContext as IKeyHandler;
+
+        private bool overlayOpen => ActivationOverlay.Visibility == Visibility.Visible || PopupOverlay.Visibility == Visibility.Visible;
+
+        private void MainWindow_KeyDown(object sender, KeyEventArgs e)
         {
-            if (ActivationOverlay.Visibility == Visibility.Visible || PopupOverlay.Visibility == Visibility.Visible) return;
-            var keyHandler = (MainFrame.Content as FrameworkElement)?.DataContext as IKeyHandler;
+            if (!e.Handled)
+            {
+                actOnKey(e);
+                return;
+            }
+            // A key the page, a popup or a box took still marks the form as edited, as the map marks the keys it is given.
             var key = e.Key == Key.System ? e.SystemKey : e.Key;
-            if (viewModel.formKeyDownHandler(key, Keyboard.Modifiers, keyHandler))
+            var keyHandler = pageKeyHandler;
+            if (!overlayOpen && keyHandler != null && key != Key.Up && key != Key.Down && key != Key.PageUp && key != Key.PageDown
+                && key != Key.Home && key != Key.End && key != Key.Enter && key != Key.Escape)
+                keyHandler.KeyPressed = true;
+        }
+
+        /// <summary>The window's key map (MainWindowViewModel.formKeyDownHandler) for a key nothing on the page took.</summary>
+        private void actOnKey(KeyEventArgs e)
+        {
+            if (overlayOpen) return;
+            var key = e.Key == Key.System ? e.SystemKey : e.Key;
+            // An Alt+letter the page shows as an access key (its underlined letter) is left to it.
+            if (Keyboard.Modifiers == ModifierKeys.Alt && key >= Key.A && key <= Key.Z
+                && AccessKeyManager.IsKeyRegistered(PresentationSource.FromVisual(this), key.ToString()))
+                return;
+            if (viewModel.formKeyDownHandler(key, Keyboard.Modifiers, pageKeyHandler))
                 e.Handled = true;
+        }
+
+        /// <summary>
+        /// Built-in commands that would take one of the window's keys where the program has no use for them are declined
+        /// with the key routed on, so the page and then the window get it: a plain box's formatting keys and its page
+        /// moves (a single-line box has no pages), and on a master or voucher page a grid cell's F2 (begin edit; F2 saves)
+        /// and the frame's F5 (refresh; F5 opens the listing).
+        /// </summary>
+        private void leaveKeyToPage(object sender, CanExecuteRoutedEventArgs e)
+        {
+            var box = e.OriginalSource as TextBox;
+            bool formPage = !overlayOpen && pageKeyHandler != null;
+            if ((box != null && (plainBoxCommands.Contains(e.Command)
+                    || (!box.AcceptsReturn && (e.Command == EditingCommands.MoveUpByPage || e.Command == EditingCommands.MoveDownByPage))))
+                || (formPage && e.Command == DataGrid.BeginEditCommand && e.Parameter == null && Keyboard.IsKeyDown(Key.F2))
+                || (formPage && e.Command == NavigationCommands.Refresh && Keyboard.IsKeyDown(Key.F5)))
+            {
+                e.CanExecute = false;
+                e.ContinueRouting = true;
+                e.Handled = true;
+            }
         }
 
         #region Licence state

@@ -450,6 +450,16 @@ public partial class QuaraNex : UserControl
 				}
 			}
 			break;
+		case Key.Next:
+			// PgDn pages an open list forward by the same step PgUp pages it back, stopping at its last item.
+			if ((m_BoxType == 4 || m_BoxType == 5) && IsListVisible() && m_Listbox1.Items.Count > 0)
+			{
+				e.Handled = true;
+				int iStep = (m_BoxType == 5) ? m_Browse.MaxElmt : 6;
+				m_Listbox1.SelectedIndex = Math.Min(m_Listbox1.SelectedIndex + iStep, m_Listbox1.Items.Count - 1);
+				m_Listbox1.ScrollIntoView(m_Listbox1.SelectedItem);
+			}
+			break;
 		case Key.F2:
 			break;
 		}

@@ -287,6 +287,8 @@ namespace Presentation.ViewModels
 
         public void deleteRec()
         {
+            // F8 pressed in a popup of this page (credit limits, ...) is that popup's key, never a delete of the account.
+            if (IsPopupOpen) return;
 
             // The checks run in a fixed order: policy rights, HoBo rights, mode and code, existing
             // transactions, then freezing. Only after all of them pass is the user asked to

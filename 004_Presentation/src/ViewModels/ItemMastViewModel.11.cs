@@ -293,6 +293,8 @@ namespace Presentation.ViewModels
 
         public void deleteRec()
         {
+            // F8 pressed in a popup of this page (serial-number type, serial numbers, ...) is that popup's key, never a delete of the item.
+            if (IsPopupOpen) return;
             // The permission delegate is evaluated first; HO/BO rights are checked on the old name
             // after that. Delete then proceeds only in modify mode for a saved record with code
             // greater than 0.

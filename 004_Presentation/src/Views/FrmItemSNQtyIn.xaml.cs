@@ -833,8 +833,9 @@ namespace Presentation.Views
                         {
                             cmd.Execute(null);
                             RefreshRowFromViewModel(_currentRow);
-                            e.Handled = true;
                         }
+                        // Alt+F7 is this popup's key even when nothing can be generated (the window's Alt+F7 opens a journal voucher).
+                        e.Handled = true;
                     }
                     else
                     {
