@@ -138,15 +138,16 @@ namespace Presentation.Authorization
         }
 
         /// <summary>
-        /// Keeps the settings just saved (CompanyService.CompSettingsSaved) as the company's cached
-        /// settings, so the next open, which applies the cache, shows them. A failure leaves the save
-        /// as it is.
+        /// Keeps the settings and company details just saved (CompanyService.CompSettingsSaved) as the
+        /// company's cached configuration and settings, so the next open, which applies the cache, shows
+        /// them. A failure leaves the save as it is.
         /// </summary>
         private static void saveCompSettingsCacheOnSave()
         {
             try
             {
                 CompanyService companyService = new CompanyService();
+                CacheServices.saveCompanyConfigCache(GlobalVars.compCode, GlobalVars.curFy, companyService.getCompanyConfigXml());
                 CacheServices.saveCompSettingsCache(GlobalVars.compCode, GlobalVars.curFy, companyService.getCompSettingsXml(), companyService.getConfigOverlayData());
             }
             catch (Exception) { }

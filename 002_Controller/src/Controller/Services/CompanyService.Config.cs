@@ -72,7 +72,9 @@ namespace Controller.Services
         }
 
         /// <summary>
-        /// The current CompSettings in the XML form CompSettings.loadConfiguration reads (as saveCompSettings stores it).
+        /// The current CompSettings in the XML form CompSettings.loadConfiguration reads (as saveCompSettings stores it):
+        /// one element per setting, invariant values, booleans true/false, dates yyyy-MM-dd, lists (serial-no
+        /// descriptions and widths, stock parameters) as JSON.
         /// </summary>
         public string getCompSettingsXml()
         {
@@ -80,9 +82,10 @@ namespace Controller.Services
             foreach (FieldInfo f in typeof(CompSettings).GetFields(BindingFlags.Public | BindingFlags.Static))
             {
                 if (f.IsLiteral || f.IsInitOnly) continue;
-                if (f.FieldType != typeof(string) && f.FieldType != typeof(bool) && f.FieldType != typeof(DateTime)
+                bool list = CompSettings.isListSetting(f.FieldType);
+                if (!list && f.FieldType != typeof(string) && f.FieldType != typeof(bool) && f.FieldType != typeof(DateTime)
                     && !f.FieldType.IsEnum && !f.FieldType.IsPrimitive && f.FieldType != typeof(decimal)) continue;
-                root.Add(new XElement(f.Name, configText(f.GetValue(null))));
+                root.Add(new XElement(f.Name, list ? Newtonsoft.Json.JsonConvert.SerializeObject(f.GetValue(null)) : configText(f.GetValue(null))));
             }
             return root.ToString(SaveOptions.DisableFormatting);
         }
@@ -113,7 +116,7 @@ namespace Controller.Services
                 { "I28", CompSettings.SeriesType },
                 { "B68", CompSettings.EnableTransactionRights },
                 { "B7", CompSettings.EnableCloudSync },
-                { "SPFromPPAtVchSaving", Repo.getShowSPFromPPAtVchSaving() },
+                { "SPFromPPAtVchSaving", CompSettings.ShowSPFromPPAtVchSaving },
             };
         }
 

@@ -13,7 +13,7 @@ namespace Controller.Services
     public partial class CompanyService
     {
         /// <summary>
-        /// Raised after the company settings (or the voucher audit rows) are stored, so open screens and the login cache reread them.
+        /// Raised after the company settings (or the voucher audit rows, the company's details or its short name) are stored, so open screens and the login cache reread them.
         /// </summary>
         public static event Action CompSettingsSaved;
 
@@ -55,36 +55,13 @@ namespace Controller.Services
         }
 
         /// <summary>
-        /// Stores CompSettings in the company database, in the XML form loadConfiguration reads:
-        /// one element per setting, invariant values, booleans true/false, dates yyyy-MM-dd.
+        /// Stores CompSettings in the company database, in the XML form loadConfiguration reads (getCompSettingsXml).
         /// </summary>
         public bool saveCompSettings(ref string result)
         {
-            var root = new XElement("CompSettings");
-            foreach (FieldInfo f in typeof(CompSettings).GetFields(BindingFlags.Public | BindingFlags.Static))
-            {
-                if (f.IsLiteral || f.IsInitOnly) continue;
-                // lists (serial-no descriptions and widths, stock parameters) are kept as JSON
-                bool list = CompSettings.isListSetting(f.FieldType);
-                if (!list && f.FieldType != typeof(string) && f.FieldType != typeof(bool) && f.FieldType != typeof(DateTime)
-                    && !f.FieldType.IsEnum && !f.FieldType.IsPrimitive && f.FieldType != typeof(decimal)) continue;
-                root.Add(new XElement(f.Name, list ? Newtonsoft.Json.JsonConvert.SerializeObject(f.GetValue(null)) : settingText(f.GetValue(null))));
-            }
-            bool saved = Repo.saveCompSettings(root.ToString(SaveOptions.DisableFormatting), ref result);
+            bool saved = Repo.saveCompSettings(getCompSettingsXml(), ref result);
             if (saved) CompSettingsSaved?.Invoke();
             return saved;
-        }
-
-        private static string settingText(object value)
-        {
-            switch (value)
-            {
-                case null: return string.Empty;
-                case bool b: return b ? "true" : "false";
-                case DateTime d: return d == DateTime.MinValue ? string.Empty : d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-                case IFormattable n when !(value is System.Enum): return n.ToString(null, CultureInfo.InvariantCulture);
-                default: return value.ToString();
-            }
         }
     }
 }

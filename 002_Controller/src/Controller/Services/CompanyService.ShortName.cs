@@ -16,6 +16,7 @@ namespace Controller.Services
             if (!Repo.updateCompanyShortName(name, ref errorMessage)) return false;
             CompSettings.CompanyShortName = name;
             CompanyConfig.companyShortName = name;
+            CompSettingsSaved?.Invoke();
             return true;
         }
     }

@@ -33,13 +33,14 @@ namespace Controller.Services
         public bool saveCompany(string databaseName, ref string message, bool createUsingTemplate, int fyStartYear, string dbPrefix = "") => Repo.saveCompany(databaseName, ref message, createUsingTemplate, fyStartYear, dbPrefix);
         /// <summary>
         /// Stores the company form's details; CompanyConfig and CompSettings are then read again, as the
-        /// form compares the saved address with the one it opened with.
+        /// form compares the saved address with the one it opened with; CompSettingsSaved then tells the login cache.
         /// </summary>
         public bool modifyCompany(CompanyDTO inputCompDTO, ref string message, bool copyUsersFromLatestComp, string dbPrefix = "")
         {
             if (!Repo.modifyCompany(inputCompDTO, ref message, copyUsersFromLatestComp, dbPrefix)) return false;
             loadCompanyConfig();
             loadCompSettings();
+            CompSettingsSaved?.Invoke();
             return true;
         }
         public bool isBusyMagicCompany(string databaseName) => Repo.isBusyMagicCompany(databaseName);

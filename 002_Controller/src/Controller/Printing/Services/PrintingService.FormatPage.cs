@@ -33,9 +33,10 @@ namespace Controller.Printing.Services
         /// <summary>
         /// Writes a preview of the report's format to path (an A4 PDF): the report header lines the reports print,
         /// the title, and the format's columns (its report lines, each as wide as its saved width) over an empty body.
+        /// header, when given, is drawn in place of the saved header (a header being entered on the report header screen).
         /// False with the reason in errorMsg when it cannot be written.
         /// </summary>
-        public bool generateFormatPreviewPdf(int repId, string formatName, string title, string path, ref string errorMsg)
+        public bool generateFormatPreviewPdf(int repId, string formatName, string title, string path, ref string errorMsg, Dictionary<string, string> header = null)
         {
             try
             {
@@ -54,7 +55,7 @@ namespace Controller.Printing.Services
                     page.Height = XUnit.FromPoint(842);
                     using (XGraphics g = XGraphics.FromPdfPage(page))
                     {
-                        double y = drawReportHeader(g, body, left, 40, width, true, false);
+                        double y = drawReportHeader(g, body, left, 40, width, true, false, header);
                         g.DrawString(title ?? "", heading, XBrushes.Black, new XRect(left, y, width, 18), XStringFormats.TopCenter);
                         y += 26;
                         double x = left;

@@ -27,8 +27,11 @@ namespace Controller.Printing.Services
         /// the low byte, then green and blue).
         /// </summary>
         public List<string> reportHeaderLines(bool firstPage, bool landscape, out int colorCode)
+            => reportHeaderLines(loadReportHeader(0, 0, ""), firstPage, landscape, out colorCode);
+
+        /// <summary>The text lines and colour of a page of a header given by the report header screen's values (saved or being entered).</summary>
+        private static List<string> reportHeaderLines(Dictionary<string, string> saved, bool firstPage, bool landscape, out int colorCode)
         {
-            var saved = loadReportHeader(0, 0, "");
             string page = (firstPage ? "FirstPage" : "ContinuousPage") + (landscape ? "Landscape" : "Portrait");
             colorCode = saved.TryGetValue("ColorCode", out string colour) && int.TryParse(colour, out int code) ? code : 0;
             int count = saved.TryGetValue("Lines" + page, out string lines) && int.TryParse(lines, out int n) ? n : int.MaxValue;
@@ -36,10 +39,13 @@ namespace Controller.Printing.Services
             return text.Length == 0 ? new List<string>() : text.Replace("\r\n", "\n").Split('\n').Take(count).ToList();
         }
 
-        /// <summary>Draws the report header lines of the page centred across width from y down; gives the y below them.</summary>
-        public double drawReportHeader(XGraphics gfx, XFont font, double x, double y, double width, bool firstPage, bool landscape)
+        /// <summary>
+        /// Draws the report header lines of the page (the saved header's, or header's when given) centred across width
+        /// from y down; gives the y below them.
+        /// </summary>
+        public double drawReportHeader(XGraphics gfx, XFont font, double x, double y, double width, bool firstPage, bool landscape, Dictionary<string, string> header = null)
         {
-            List<string> lines = reportHeaderLines(firstPage, landscape, out int colorCode);
+            List<string> lines = reportHeaderLines(header ?? loadReportHeader(0, 0, ""), firstPage, landscape, out int colorCode);
             var brush = new XSolidBrush(XColor.FromArgb(colorCode & 0xFF, colorCode >> 8 & 0xFF, colorCode >> 16 & 0xFF));
             foreach (string line in lines)
             {

@@ -380,16 +380,15 @@ namespace Infrastructure.Repositories.EF
         }
 
         /// <summary>
-        /// Stores the short name in the company configuration (its companyShortName element).
+        /// Stores the short name in the company configuration and settings (their companyShortName and
+        /// CompanyShortName elements, as the company's details are stored).
         /// </summary>
         public bool updateCompanyShortName(string inputCompShortName, ref string message)
         {
             try
             {
-                string xml = getCompanyConfig();
-                XElement root = string.IsNullOrWhiteSpace(xml) ? new XElement("CompanyConfig") : XElement.Parse(xml);
-                root.SetElementValue("companyShortName", inputCompShortName ?? "");
-                setConfigValue(db, RECTYPE_COMPANY_CONFIG, 0, root.ToString(SaveOptions.DisableFormatting));
+                setElements(db, RECTYPE_COMPANY_CONFIG, "CompanyConfig", new Dictionary<string, object> { { "companyShortName", inputCompShortName ?? "" } });
+                setElements(db, RECTYPE_COMP_SETTINGS, "CompSettings", new Dictionary<string, object> { { "CompanyShortName", inputCompShortName ?? "" } });
                 CompanyConfig.companyShortName = inputCompShortName;
                 message = "";
                 return true;
