@@ -249,9 +249,19 @@ namespace Presentation.ViewModels
             }
         }
 
+        /// <summary>Shows the header being entered (its first portrait page) over the format's page in the preview page, as the format screen previews a format.</summary>
         private void Preview(object parameter)
         {
-            System.Windows.MessageBox.Show("Preview will be shown here.", "Preview", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
+            var printing = new Controller.Printing.Services.PrintingService();
+            string path = System.IO.Path.Combine(Controller.Helpers.CommonFnc.getTempPdfGenerationPath(), "hdr" + Controller.Helpers.CommonFnc.generateRandom4DigitNumber() + ".pdf");
+            string err = "";
+            if (!printing.generateFormatPreviewPdf(_repId, _formatName, _formatName, path, ref err,
+                System.Linq.Enumerable.ToDictionary(headerFields(), p => p.Name, p => System.Convert.ToString(p.GetValue(this)))))
+            {
+                System.Windows.MessageBox.Show("Error in generating document: " + err, "Preview", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                return;
+            }
+            Presentation.Views.PrintPreviewPage.openPreviewWithPdf(path, printing.getHardwareConfig(), false, false);
         }
 
         private void Save(object parameter)
