@@ -56,9 +56,10 @@ namespace Presentation.Views
             ViewModel.RequestReset += (s, e) => FieldFocus.To(this, "SeriesName", grdEntries);
             // The voucher image menu opens only where the view model offers it, with the image's stored state read afresh.
             BdrVchImage.ContextMenuOpening += (s, e) => { if (!ViewModel.IsVoucherImageMenuAvailable) e.Handled = true; else ViewModel.refreshVoucherImageInDbCache(); };
+            // F2 in a popup of the page (optional fields) is the popup's own.
             PreviewKeyDown += (s, e) =>
             {
-                if (e.Key == Key.F2 && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))
+                if (e.Key == Key.F2 && !ViewModel.IsPopupOpen && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))
                 {
                     ViewModel.SaveCommand.Execute(null);
                     e.Handled = true;
