@@ -190,6 +190,8 @@ namespace Presentation.ViewModels
         public void SetFormType(ConfigSettingsFormType formType)
         {
             FormType = formType;
+            // CostCentres is the field's default, so the setter sees no change for it; the sections are set here too.
+            UpdateVisibility();
             // The title switch reads _formType, so the form type must be set first.
             UpdateTitleText();
             // Load existing data from database
