@@ -18,14 +18,18 @@ namespace Tests.Services
     /// <summary>
     /// The login cache an open applies over the settings (CompLoginServices, as MainWindowViewModel's open runs
     /// it: loadFromCache, then the background setup's cache saves and stale refresh) gives the settings saved
-    /// since the first login (issue 88).
+    /// since the first login (issue 88), and the saves made while a company is open (Edit Company, the inventory
+    /// settings) come back at the next open (issue 94).
     /// </summary>
     [Collection("ContextFactory")]
     public class LoginCacheTests : VoucherTestData
     {
         private const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
-        private readonly string savedCompCode = GlobalVars.compCode;
+        private readonly string savedCompCode = GlobalVars.compCode, savedName = CompanyConfig.companyName, savedSettingsName = CompSettings.CompanyName, savedAddress1 = CompSettings.Address1;
         private readonly int savedFy = GlobalVars.curFy;
+        private readonly CompanyAddress savedAddress = CompanyConfig.companyAddress;
+        private readonly bool savedSPFromPP = CompSettings.ShowSPFromPPAtVchSaving;
+        private readonly string[] savedSNDesc = CompSettings.ItemSNDesc;
 
         public LoginCacheTests()
         {
@@ -42,6 +46,9 @@ namespace Tests.Services
         {
             CompanyService.CompSettingsSaved -= (Action)Delegate.CreateDelegate(typeof(Action), typeof(CompLoginServices).GetMethod("saveCompSettingsCacheOnSave", hidden));
             CompSettings.EnableVchAudit = false;
+            CompanyConfig.companyName = savedName; CompanyConfig.companyAddress = savedAddress;
+            CompSettings.CompanyName = savedSettingsName; CompSettings.Address1 = savedAddress1;
+            CompSettings.ShowSPFromPPAtVchSaving = savedSPFromPP; CompSettings.ItemSNDesc = savedSNDesc;
             GlobalVars.compCode = savedCompCode;
             GlobalVars.curFy = savedFy;
             ContextFactory.SetThreadDbContext(null);
@@ -87,6 +94,59 @@ namespace Tests.Services
             CompSettings.EnableVchAudit = false;
             Assert.True(open());
             Assert.True(CompSettings.EnableVchAudit);
+        }
+
+        private static CompanyDTO details(string name, string address)
+            => new CompanyDTO { CompanyName = name, PrintName = name, Address = address, Country = "India", BooksStart = new DateTime(2025, 4, 1), DateType = 1 };
+
+        private static void saveSettings()
+        {
+            string msg = "";
+            Assert.True(new CompanyService().saveCompSettings(ref msg), msg);
+        }
+
+        [Fact]
+        public void EditCompany_TheNextCachedOpenHasTheNewNameAndAddress()
+        {
+            string msg = "";
+            Assert.True(new CompanyRepository().modifyCompany(details("Old Co", "1 Old Street"), ref msg, false), msg);
+            firstOpen();
+            Assert.Equal("Old Co", CompanyConfig.companyName);
+
+            Assert.True(new CompanyService().modifyCompany(details("New Co", "7 New Road"), ref msg, false), msg);
+            CompanyConfig.companyName = CompSettings.CompanyName = CompSettings.Address1 = "";   // logged out
+            Assert.True(open());
+            Assert.Equal(("New Co", "7 New Road", "New Co", "7 New Road"),
+                (CompanyConfig.companyName, CompanyConfig.companyAddress.companyAddress1, CompSettings.CompanyName, CompSettings.Address1));
+        }
+
+        [Fact]
+        public void SalePriceFromPurchasePriceSavedOn_IsOnAtTheNextCachedOpen()
+        {
+            firstOpen();
+            CompSettings.ShowSPFromPPAtVchSaving = true;
+            saveSettings();
+
+            CompSettings.ShowSPFromPPAtVchSaving = false;
+            Assert.True(open());
+            Assert.True(CompSettings.ShowSPFromPPAtVchSaving);
+        }
+
+        [Fact]
+        public void SerialNoCaption_IsKeptByACachedOpenAndAnotherPagesSave()
+        {
+            firstOpen();
+            CompSettings.ItemSNDesc = new[] { "IMEI" };
+            saveSettings();
+
+            CompSettings.ItemSNDesc = null;
+            Assert.True(open());
+            Assert.Equal(new[] { "IMEI" }, CompSettings.ItemSNDesc);
+
+            saveSettings();   // another page's save writes the settings as they are
+            CompSettings.ItemSNDesc = null;
+            new CompanyService().loadCompSettings();
+            Assert.Equal(new[] { "IMEI" }, CompSettings.ItemSNDesc);
         }
     }
 }
