@@ -1,7 +1,8 @@
 // A payment voucher's optional fields (OptionalFields page): a series with a typed field and a field picked from its
 // own master; the page's view model does not load under Mono (its constructor and setupFieldsFromVchConfig reach WPF),
 // so the services it calls are followed as it calls them: the series' fields, the field's master type
-// (getOFRecTypeMastType), the master F3 creates (ShortMasterService), the check at Save (MasterNameExist) and the
+// (getOFRecTypeMastType), the master F3 creates (ShortMasterService) and its row in the box's list (HELP1 of the
+// field's record type), the check at Save (MasterNameExist) and the
 // voucher saved and opened with the values (InvoiceService).
 using System;
 using System.Collections.Generic;
@@ -48,6 +49,8 @@ namespace Tests.Presentation
             Assert.True(new ShortMasterService().createShortMaster(new ShortMasterDTO { Name = "Blue Dart", MasterType = (short)mastType, RecType = recType }, ref err), err);
             Assert.True(MasterHelper.MasterNameExist("Blue Dart", mastType, false));
             Assert.False(MasterHelper.MasterNameExist("Red Line", mastType, false));
+            // The box's list (CBrHelp1 of the cell's recType: HELP1 rows of that type, master series 0, active) offers it.
+            Assert.Contains(db.Help1Set, h => h.RecordType == recType && h.MasterSeries == 0 && h.Status == 0 && h.NameAlias == "Blue Dart");
 
             var info = new VchOtherInfoDTO { OFValues = new List<string> { "CHQ-42", "Blue Dart" } };
             var payment = new InvoiceDTO { VchType = VoucherConstants.PAYMENT, VchSeriesName = "Main", VchNo = "P-1", Date = new DateTime(2025, 6, 10), tmpVchConfig = config, VchOtherInfoDetails = info };

@@ -25,7 +25,7 @@ namespace Tests.Services
                     service.getOFRecTypeMastType(vchType, ofNo, ref recType, ref mastType, ref h2RecType);
                     Assert.InRange(mastType, 1000, 5000);
                     Assert.True(seen.Add(mastType));
-                    Assert.Equal(0, recType);
+                    Assert.Equal(mastType, recType);
                     Assert.Equal(ofNo <= 10 ? ofNo : 30 + ofNo, h2RecType);
                     Assert.True(MasterHelper.VchOFFromMastType(mastType, out int v, out int n));
                     Assert.Equal((vchType, ofNo), (v, n));

@@ -8,15 +8,16 @@ namespace Controller.Services
     {
         /// <summary>
         /// Record and master types of voucher optional field ofNo (1-based) of vchType: a field kept as a
-        /// master list gets the short master type MasterHelper.VchOFMastType gives (1000-5000) and record
-        /// type 0, as MasterFormHelper opens those masters; a free-entry field's previous-values help gets
+        /// master list gets the short master type MasterHelper.VchOFMastType gives (1000-5000) and, as its
+        /// list's record type, the same number (the HELP1 record type Help1Store lists those masters under;
+        /// 0 when outside the range); a free-entry field's previous-values help gets
         /// h2RecType 1-10 for fields 1-10 and 41 onward for field 11 onward, the rule the optional-fields
         /// screen uses for master fields.
         /// </summary>
         public void getOFRecTypeMastType(int vchType, int ofNo, ref int recType, ref int mastType, ref int h2RecType)
         {
             mastType = MasterHelper.VchOFMastType(vchType, ofNo);
-            recType = 0;
+            recType = mastType;
             h2RecType = ofNo <= 10 ? ofNo : 41 + (ofNo - 10 - 1);
         }
 

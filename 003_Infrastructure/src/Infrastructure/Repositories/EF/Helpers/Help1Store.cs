@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Controller.Constants;
+using Controller.Helpers;
 using Domain.Entities;
 using Infrastructure.Database.DatabaseContext;
 
@@ -9,7 +10,8 @@ namespace Infrastructure.Repositories.EF.Helpers
     /// <summary>
     /// HELP1, the name list the master browse (CBrHelp1) reads: for each master a row of its name (NameOrAlias 1) and
     /// one of its alias (2) when it has one, under the browse record type of its master type (MasterConstants.H1_*; an
-    /// account also under 107) and master series 0, with its status (Master1.RecordStatus: 0 active). The repositories keep a master's rows when
+    /// account also under 107; a voucher optional field's master under its master type) and master series 0, with its
+    /// status (Master1.RecordStatus: 0 active). The repositories keep a master's rows when
     /// they save, rename or delete it (Keep, Drop, before their SaveChanges); Regen rebuilds them (the engine's
     /// RegenHelp1, and a new company's predefined masters).
     /// </summary>
@@ -50,7 +52,10 @@ namespace Infrastructure.Repositories.EF.Helpers
         private static List<Help1Entity> rowsOf(Master1Entity m)
         {
             var rows = new List<Help1Entity>();
-            if (m == null || !recTypes.TryGetValue(m.MasterType, out int h1)) return rows;
+            if (m == null || !recTypes.TryGetValue(m.MasterType, out int h1) && !MasterHelper.VchOFFromMastType(m.MasterType, out _, out _)) return rows;
+            // A voucher optional field's master (1000-5000) is listed under its master type, the record type
+            // MasterService.getOFRecTypeMastType gives the field's list.
+            if (h1 == 0) h1 = m.MasterType;
             // An account is also listed under 107 (H1_JRNL), the accounts browse of the ledger and report options
             // (RepOptionViewCodes.RecType.Account); a discount structure of one discount (Option2, its NoOfDisc) also
             // under 501 (H1_DS_SINGLE), the item master's list when the item-wise discount type is 0.
