@@ -10,7 +10,7 @@ namespace Infrastructure.Repositories.EF.Helpers
     /// <summary>
     /// HELP1, the name list the master browse (CBrHelp1) reads: for each master a row of its name (NameOrAlias 1) and
     /// one of its alias (2) when it has one, under the browse record type of its master type (MasterConstants.H1_*; an
-    /// account also under 107; a voucher optional field's master under its master type) and master series 0, with its
+    /// account also under 107; an optional field's master under the record type of its field's list) and master series 0, with its
     /// status (Master1.RecordStatus: 0 active). The repositories keep a master's rows when
     /// they save, rename or delete it (Keep, Drop, before their SaveChanges); Regen rebuilds them (the engine's
     /// RegenHelp1, and a new company's predefined masters).
@@ -52,10 +52,7 @@ namespace Infrastructure.Repositories.EF.Helpers
         private static List<Help1Entity> rowsOf(Master1Entity m)
         {
             var rows = new List<Help1Entity>();
-            if (m == null || !recTypes.TryGetValue(m.MasterType, out int h1) && !MasterHelper.VchOFFromMastType(m.MasterType, out _, out _)) return rows;
-            // A voucher optional field's master (1000-5000) is listed under its master type, the record type
-            // MasterService.getOFRecTypeMastType gives the field's list.
-            if (h1 == 0) h1 = m.MasterType;
+            if (m == null || !recTypes.TryGetValue(m.MasterType, out int h1) && (h1 = ofRecType(m.MasterType)) == 0) return rows;
             // An account is also listed under 107 (H1_JRNL), the accounts browse of the ledger and report options
             // (RepOptionViewCodes.RecType.Account); a discount structure of one discount (Option2, its NoOfDisc) also
             // under 501 (H1_DS_SINGLE), the item master's list when the item-wise discount type is 0.
@@ -71,6 +68,16 @@ namespace Infrastructure.Repositories.EF.Helpers
                     });
             return rows;
         }
+
+        /// <summary>
+        /// The record type an optional field's master is listed under, the one the field's list reads: field n of an
+        /// item, account, material centre, employee, contact or cost centre (master types OF1_* + n-1, n 1-10) under
+        /// H1_OF1_* + n-1, as MasterFormHelper.getOFRecType and the master optional fields page pair them; a voucher
+        /// optional field's master (1000-5000) under its master type (MasterService.getOFRecTypeMastType). 0 for others.
+        /// </summary>
+        private static int ofRecType(int t)
+            => t >= MasterConstants.OF1_ITEM_MAST && t < MasterConstants.OF1_CC_MAST + 10 && (t - MasterConstants.OF1_ITEM_MAST) % 50 < 10
+                ? t + (t < MasterConstants.OF1_CONTACT_MAST ? 100 : 150) : MasterHelper.VchOFFromMastType(t, out _, out _) ? t : 0;
 
         /// <summary>Brings the master's rows in line with it (its rows kept in place where their key stays); saved with the caller's SaveChanges.</summary>
         public static void Keep(IMasterDbContext db, Master1Entity master)
