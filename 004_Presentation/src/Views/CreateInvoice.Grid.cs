@@ -142,6 +142,14 @@ namespace Presentation.Views
                 UpdateTotalQty();
                 UpdateBSAmtsBasedOnAmt();
             };
+            // A row inserted in the grid (Ctrl+I) is a blank item at that place, so the rows below stay on their items.
+            grdItem.MyCanInsertRow += (s, e) =>
+            {
+                if (e.RowNo >= viewModel.Items.Count) return;
+                viewModel.Items.Insert(e.RowNo, new CreateInvoiceViewModel.ItemViewModel());
+                for (int i = 0; i < viewModel.Items.Count; i++) viewModel.Items[i].SrNo = i + 1;
+                Dispatcher.BeginInvoke(new Action(RefreshItemGridFromViewModel));
+            };
             grdItem.MyColEntryDone += (s, e) =>
             {
                 if (e.p_Col == 5) Dispatcher.BeginInvoke(new Action(() => takeOrderRefs(e.p_Row)), System.Windows.Threading.DispatcherPriority.Background);
