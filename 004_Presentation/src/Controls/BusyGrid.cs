@@ -371,10 +371,11 @@ namespace Presentation.Controls
             if (editor == null || def == null || !configured.Add(editor)) return;
             if (editor.BoxType == 0 && def.BoxType != 0)
             {
-                // Box type 1 resets the decimals (QuaraNex's OnBoxTypeChanged): the editor's own, else the column's, follow it.
+                // Box type 1 resets the decimals (QuaraNex's OnBoxTypeChanged): the editor's own, else (left at QuaraNex's
+                // default of 3, QuaraNexRTL.InitializeFields, as every grid-made editor is) the column's, follow it.
                 int decimals = editor.MaxDecimal;
                 editor.BoxType = def.BoxType;
-                if (def.BoxType == 1) editor.MaxDecimal = decimals > 0 ? decimals : def.MaxDecimal;
+                if (def.BoxType == 1) editor.MaxDecimal = decimals != 3 ? decimals : def.MaxDecimal;
             }
             if (editor.MasterType == 0) editor.MasterType = def.MasterType;
             if (editor.RecType == 0) editor.RecType = def.RecType;
