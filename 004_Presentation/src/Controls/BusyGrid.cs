@@ -771,8 +771,9 @@ namespace Presentation.Controls
                 e.Handled = true;
                 deleteCurrentRow();
             }
-            else if (ctrl && key == Key.I)
+            else if (ctrl && key == Key.I && MyCanInsertRow != null)
             {
+                // Only a page that takes part in insertion (MyCanInsertRow) gets a row: the others keep their rows' data by index.
                 e.Handled = true;
                 insertRowAtCurrent();
             }
