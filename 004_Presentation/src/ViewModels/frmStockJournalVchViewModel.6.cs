@@ -467,7 +467,7 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// A row deleted (Ctrl+D) or inserted (Ctrl+I) in one side's grid: its line and its ItemDetail line go or
+        /// A row deleted (F9) or inserted (Ctrl+I) in one side's grid: its line and its ItemDetail line go or
         /// come with it, so the lines below keep their own details.
         /// </summary>
         public void itemGridRowDeletedOrInserted(bool consumed, int row, bool inserted)
