@@ -74,6 +74,7 @@ namespace Presentation.Views
             {
                 if (e.Key == Key.F2 && !ViewModel.IsPopupOpen && ViewModel.SaveCommand != null && ViewModel.SaveCommand.CanExecute(null))
                 {
+                    grdEntries.CommitEdit(DataGridEditingUnit.Row, true);   // the amount being typed counts
                     ViewModel.SaveCommand.Execute(null);
                     e.Handled = true;
                 }
