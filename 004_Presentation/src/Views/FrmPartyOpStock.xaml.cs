@@ -42,7 +42,7 @@ namespace Presentation.Views
 			List<GridColDef> columns = new List<GridColDef>()
 			{
 				new GridColDef() { Name = "#", Width = 60 },
-				new GridColDef() { Name = "Item", Width = 350, EditorType = "QuaraNex", Hint = "Enter Item Name", HasList = true, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters, MaxChar = 100, ShowAllMasters = false, ShowListAtStartup = true },
+				new GridColDef() { Name = "Item", Width = 350, EditorType = "QuaraNex", Hint = "Enter Item Name", HasList = true, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters, MasterType = Controller.Constants.MasterConstants.ITEM_MAST, RecType = Controller.Constants.MasterConstants.H1_ITEM, MaxChar = 100, ShowAllMasters = false, ShowListAtStartup = true },
 				new GridColDef() { Name = "Qty (Main Unit)", Width = 150, Hint = "Enter Quantity", HasList = false, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric },
 				new GridColDef() { Name = "Amount", Width = 150, Hint = "Enter Amount", HasList = false, BoxType = Presentation.Controls.QuaraNex.InputBoxType.Numeric }
 			};
