@@ -936,6 +936,18 @@ namespace Presentation.ViewModels
                     cell.masterType = (int)EntMastType.PureMastAccountOfText + (ofNo - 1);
                     cell.recType = (int)EntMastType.PureMastAccountOfRecName + (ofNo - 1);
                     break;
+                case (int)EntMastType.MastItem:
+                    cell.masterType = (int)EntMastType.PureMastItemOfText + (ofNo - 1);
+                    cell.recType = (int)EntMastType.PureMastItemOfRecName + (ofNo - 1);
+                    break;
+                case (int)EntMastType.MastMC:
+                    cell.masterType = (int)EntMastType.PureMastMCOfText + (ofNo - 1);
+                    cell.recType = (int)EntMastType.PureMastMCOfRecName + (ofNo - 1);
+                    break;
+                case (int)EntMastType.MastCC:
+                    cell.masterType = (int)EntMastType.PureMastCCOfText + (ofNo - 1);
+                    cell.recType = (int)EntMastType.PureMastCCOfRecName + (ofNo - 1);
+                    break;
                 case (int)EntMastType.MastBroker:
                     cell.masterType = (int)EntMastType.PureMastBrokOfText + (ofNo - 1);
                     cell.recType = (int)EntMastType.PureMastBrokOfRecName + (ofNo - 1);
