@@ -1,5 +1,5 @@
-// An optional field picked from its own master on the item, material centre and cost centre pages (each passes its
-// master type, 6, 11 or 4, to OptionalFieldsViewModel.getMastOFInfo): the page gives the field its master type and list
+// An optional field picked from its own master on the account, item, material centre and cost centre pages (each passes
+// its master type, 2, 6, 11 or 4, to OptionalFieldsViewModel.getMastOFInfo): the page gives the field its master type and list
 // record type (setMasterTypeForPureMaster; the popup itself does not load under Mono); the master F3 creates with them
 // (ShortMasterService, as FrmShortMaster) is in the box's list (HELP1 of that record type) and passes the check at Save.
 using System.Reflection;
@@ -18,12 +18,12 @@ namespace Tests.Presentation
     public class MasterOptionalFieldKindsTests
     {
         [Fact]
-        public void AMasterCreatedForAnItemMcOrCostCentresOptionalFieldIsListedInThatFieldsBox()
+        public void AMasterCreatedForAMastersOptionalFieldIsListedInThatFieldsBox()
         {
             var db = new InMemoryMasterDbContext();
             InfrastructureInitializer.RegisterRepositories(db);
             var map = typeof(OptionalFieldsViewModel).GetMethod("setMasterTypeForPureMaster", BindingFlags.NonPublic | BindingFlags.Static);
-            foreach (int page in new[] { MasterConstants.ITEM_MAST, MasterConstants.MC_MAST, MasterConstants.CC_MAST })
+            foreach (int page in new[] { MasterConstants.ACC_MAST, MasterConstants.ITEM_MAST, MasterConstants.MC_MAST, MasterConstants.CC_MAST })
             {
                 var cell = new FieldCell();
                 map.Invoke(null, new object[] { cell, page, 2 });
