@@ -204,6 +204,8 @@ namespace Presentation.Controls
         private int lastRow = -1;
         private int lastCol = -1;
         private QuaraNex activeEditor;
+        /// <summary>Set when a cell's box is opened: its first key takes the place of the old text (prepareKey).</summary>
+        private bool replaceOnKey;
 
         /// <summary>The DataGrid the cells are shown in.</summary>
         public DataGrid dg { get; }
@@ -235,6 +237,8 @@ namespace Presentation.Controls
             dg.CurrentCellChanged += dg_CurrentCellChanged;
             dg.PreviewKeyDown += dg_PreviewKeyDown;
             dg.PreviewTextInput += dg_PreviewTextInput;
+            // A click in the open box places the caret there, and the typing goes in at it (as QuaraNex's mouse-up keeps a box's text).
+            dg.PreviewMouseLeftButtonDown += (s, e) => { if (activeEditor != null && activeEditor.IsMouseOver) replaceOnKey = false; };
             findBox.TextChanged += (s, e) => findNext(false);
             findBox.PreviewKeyDown += findBox_PreviewKeyDown;
             IsKeyboardFocusWithinChanged += (s, e) =>
@@ -574,6 +578,13 @@ namespace Presentation.Controls
             if (row < 0 || row >= rows.Count || col < 0 || col >= dg.Columns.Count) return;
             dg.CurrentCell = new DataGridCellInfo(rows[row], dg.Columns[col]);
             dg.ScrollIntoView(rows[row], dg.Columns[col]);
+            if (activeEditor != null && row == CurrentEditRow && col == CurrentEditCol)
+            {
+                // The cell is open already (BeginEdit does nothing on it): its box keeps or takes back the caret, a box
+                // focused again taking its first key in place of its text as a box just opened does.
+                if (!activeEditor.innerTextBox.IsKeyboardFocused && activeEditor.innerTextBox.Focus()) replaceOnKey = true;
+                return;
+            }
             dg.Focus();
             dg.BeginEdit();
         }
@@ -612,6 +623,7 @@ namespace Presentation.Controls
             editor.Text = GetGridText(row, col) ?? "";
             host.Content = editor;
             activeEditor = editor;
+            replaceOnKey = true;
             CurrentEditRow = row;
             CurrentEditCol = col;
             // The typing goes to the box's inner text box (the QuaraNex itself takes no focus), once it is laid out.
@@ -753,6 +765,8 @@ namespace Presentation.Controls
             }
 
             bool ctrl = (Keyboard.Modifiers & ModifierKeys.Control) != 0;
+            // The caret moved or the text edited in place: the next key goes in at the caret (QuaraNex's own keys for this).
+            if (ctrl || key == Key.Left || key == Key.Right || key == Key.Home || key == Key.End || key == Key.Delete) replaceOnKey = false;
             if ((key == Key.Enter || key == Key.Tab) && Keyboard.Modifiers == ModifierKeys.None)
             {
                 if (activeEditor != null) takeListPick(activeEditor);
@@ -809,9 +823,14 @@ namespace Presentation.Controls
                 e.Handled = true;
                 return;
             }
+            if (activeEditor != null)
+            {
+                prepareKey(activeEditor, e.Text[0]);
+                return;
+            }
             // Typing on a selected cell starts its edit with that key, which takes the place of the cell's text (the cells
-            // are template columns, which start no edit on typing).
-            if (activeEditor != null || char.IsControl(e.Text[0]) || !dg.BeginEdit() || activeEditor == null) return;
+            // are template columns, which start no edit on typing; the key, sent to the box, goes through prepareKey).
+            if (char.IsControl(e.Text[0]) || !dg.BeginEdit() || activeEditor == null) return;
             e.Handled = true;
             var editor = activeEditor;
             string text = e.Text;
@@ -820,9 +839,33 @@ namespace Presentation.Controls
             {
                 if (activeEditor != editor) return;
                 editor.innerTextBox.Focus();
-                editor.SelectAll();
                 editor.SendKeyToInnerTextBox(text);
             }), System.Windows.Threading.DispatcherPriority.Loaded);
+        }
+
+        /// <summary>
+        /// Readies the open cell's box for a key typed into it, before the box's own handling (QuaraNex's PreviewTextInput runs
+        /// after the grid's). The first key in a box just opened takes the place of its text where the caret was left at the
+        /// start, as QuaraNex clears a box that is not used for a grid on its first key. A list or browse box with its list
+        /// closed opens it first: QuaraNex filters the list from the text with the key, then opens a closed list from the text
+        /// as it was before the key, which would leave the whole list showing with its first row highlighted.
+        /// </summary>
+        private void prepareKey(QuaraNex editor, char key)
+        {
+            var box = editor.innerTextBox;
+            if (char.IsControl(key) || !box.IsKeyboardFocused || !editor.CanBeChanged) return;
+            if (replaceOnKey && editor.BoxType != 6 && editor.BoxType != 7 && box.CaretIndex == 0 && box.SelectionLength == 0) box.Text = "";
+            replaceOnKey = false;
+            var list = editor.GetListBox();
+            if ((editor.BoxType == 4 || editor.BoxType == 5) && list != null && !listShown(list)) editor.ShowList(false);
+        }
+
+        /// <summary>Whether a box's list is open: the popup it is in, else the list itself (as QuaraNex tells it).</summary>
+        private static bool listShown(ListBox list)
+        {
+            for (DependencyObject p = list; p != null; p = LogicalTreeHelper.GetParent(p))
+                if (p is System.Windows.Controls.Primitives.Popup popup) return popup.IsOpen;
+            return list.Visibility == Visibility.Visible;
         }
 
         private void deleteCurrentRow()
