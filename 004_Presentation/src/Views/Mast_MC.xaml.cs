@@ -23,6 +23,8 @@ namespace Presentation.Views
             DataContext = vm;
             vm.RequestClose += (s, e) => Presentation.Services.NavigationService.Instance.GoBack();
             vm.RequestFocusName += (s, e) => TxtName.Focus();
+            vm.RequestFocusGroup += (s, e) => TxtGroup.Focus();
+            vm.RequestFocusStockAcc += (s, e) => TxtStockAccount.Focus();
             Loaded += (s, e) => TxtName.Focus();
         }
     }
