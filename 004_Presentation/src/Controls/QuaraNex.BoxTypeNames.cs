@@ -106,10 +106,10 @@ namespace Presentation.Controls
         }
     }
 
-    /// <summary>Box types some screens name at namespace level: text 0, number 1, list 4.</summary>
+    /// <summary>Box types some screens name at namespace level: number 1, list 4 (Strings: each box given it has a pick list).</summary>
     public static class BoxType
     {
-        public const int Strings = 0, Double = 1;
+        public const int Strings = 4, Double = 1;
     }
 
     public static class BusyBoxType

@@ -37,21 +37,25 @@ namespace Presentation.Views
             // Level's MaxElmt is left unset here and is set in setData, after the view model has
             // filled levelOptions.
             LstLevel.ItemsSource = _viewModel.levelOptions;
+            TxtLevel.BoxType = 4;
             TxtLevel.UpdateListBox(LstLevel, PopupLevel);
             TxtLevel.ShowListAtStartup = true;
             
             LstMode.ItemsSource = _viewModel.modeOptions;
             TxtMode.MaxElmt = _viewModel.modeOptions.Count;
+            TxtMode.BoxType = 4;
             TxtMode.UpdateListBox(LstMode, PopupMode);
             TxtMode.ShowListAtStartup = true;
 
             LstRoundOffMode.ItemsSource = _viewModel.roundOffOptions;
             TxtRoundOffMode.MaxElmt = _viewModel.roundOffOptions.Count;
+            TxtRoundOffMode.BoxType = 4;
             TxtRoundOffMode.UpdateListBox(LstRoundOffMode, PopupRoundOffMode);
             TxtRoundOffMode.ShowListAtStartup = true;
 
             LstPPBasis.ItemsSource = _viewModel.ppBasisOptions;
             TxtPPBasis.MaxElmt = _viewModel.ppBasisOptions.Count;
+            TxtPPBasis.BoxType = 4;
             TxtPPBasis.UpdateListBox(LstPPBasis, PopupPPBasis);
             TxtPPBasis.ShowListAtStartup = true;
 

@@ -428,6 +428,8 @@ namespace Presentation.Views
             TxtValueList?.ResetFilterCache();
             // Also push the current SelectedValue to the text without resetting the ListBox we just populated.
             if (TxtValueList != null) {
+                // A control with a value list picks from it; a text control (no list) types its literal value.
+                TxtValueList.BoxType = LstValueList.Items.Count > 0 ? 4 : 0;
                 var bind = System.Windows.Data.BindingOperations.GetBindingExpression(TxtValueList, QuaraNex.TextProperty);
                 // With no binding, the text falls back to the selected value, or to empty when
                 // nothing is selected.
@@ -440,6 +442,7 @@ namespace Presentation.Views
                 if (quaraNex == null || listBox == null) return;
                 // Only fill the static fields once; the ListBox is reused for whichever control is selected.
                 if (listBox.Items.Count == 0) foreach (var s in items) listBox.Items.Add(s);
+                quaraNex.BoxType = 4;
                 quaraNex.UpdateListBox(listBox);
             }
             catch (Exception ex) { logErrorToFile("FrmBCLabelConfig.fillDropdown", "error : " + ex.Message, ex); }

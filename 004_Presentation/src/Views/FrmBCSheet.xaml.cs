@@ -270,6 +270,7 @@ namespace Presentation.Views
                                 }
                             }
                         }
+                        quaraNex.BoxType = 4;
                         quaraNex.UpdateListBox(listBox);
                     }
                 }
@@ -306,6 +307,7 @@ namespace Presentation.Views
                                 listBox.Items.Add("Default Printer");
                             }
                         }
+                        quaraNex.BoxType = 4;
                         quaraNex.UpdateListBox(listBox);
                     }
                 }
@@ -335,6 +337,7 @@ namespace Presentation.Views
                                 }
                             }
                         }
+                        quaraNex.BoxType = 4;
                         quaraNex.UpdateListBox(listBox);
                     }
                 }
@@ -364,6 +367,7 @@ namespace Presentation.Views
                                 }
                             }
                         }
+                        quaraNex.BoxType = 4;
                         quaraNex.UpdateListBox(listBox);
                     }
                 }
@@ -393,6 +397,7 @@ namespace Presentation.Views
                                 }
                             }
                         }
+                        quaraNex.BoxType = 4;
                         quaraNex.UpdateListBox(listBox);
                     }
                 }
@@ -422,6 +427,7 @@ namespace Presentation.Views
                                 }
                             }
                         }
+                        quaraNex.BoxType = 4;
                         quaraNex.UpdateListBox(listBox);
                     }
                 }

@@ -96,6 +96,7 @@ namespace Presentation.Views
             {
                 LstJournalVoucherSeries.Items.Add(item);
             }
+            TxtJournalVoucherSeries.BoxType = 4;
             TxtJournalVoucherSeries.MaxChar = 10;
             TxtJournalVoucherSeries.MaxElmt = 5;
             TxtJournalVoucherSeries.UpdateListBox(LstJournalVoucherSeries);
@@ -109,6 +110,7 @@ namespace Presentation.Views
             //=================     initialize ControlsControl Adjustment Account ---------------
             CBrHelp1 cBrHelp1 = new CBrHelp1 { MaxElmt = 5, RecType = 102 };
             LstAdjustmentAccount.Visibility = Visibility.Visible;
+            TxtAdjustmentAccount.BoxType = 5;
             TxtAdjustmentAccount.MasterType = 2;
             TxtAdjustmentAccount.MaxChar = 40;
             TxtAdjustmentAccount.MaxElmt = 5;

@@ -122,6 +122,7 @@ namespace Presentation.Views
                 // The foreach variable is fresh on each pass, so each handler refreshes the list
                 // for its own box.
                 bt.PreviewGotKeyboardFocus += delegate { onSeriesGotFocus(bt); };
+                bt.BoxType = 4;
                 bt.UpdateListBox(LstSeriesName, SeriesPopup);
             }
         }

@@ -6,7 +6,7 @@ namespace Presentation.Views
     {
         private static class EleType
         {
-            public const int StringType = 0, TextType = 0, AmountType = 1, DateType = 2;
+            public const int StringType = 4, TextType = 0, AmountType = 1, DateType = 2;
         }
     }
 }

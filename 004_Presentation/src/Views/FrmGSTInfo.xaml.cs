@@ -130,6 +130,7 @@ namespace Presentation.Views
             // initializeControls if it was never refreshed.
             if (vm.GSTPaymentTypeOptions != null)
                 TxtGSTPaymentType.MaxElmt = vm.GSTPaymentTypeOptions.Count;
+            fillList(TxtGSTPaymentType, LstGSTPaymentType, vm.GSTPaymentTypeOptions);
             TxtGSTPaymentType.UpdateListBox(LstGSTPaymentType, PopupGSTPaymentType);
             TxtGSTAdjSubDet.UpdateListBox(LstGSTAdjSubDet, PopupGSTAdjSubDet);
             // Visibility is re-applied after the lists are rebuilt, because it depends on the
@@ -421,10 +422,23 @@ namespace Presentation.Views
         }
 
         /// <summary>
+        /// Copies a changed option list into a list box: once opened, a list box keeps its own copy of the
+        /// rows (QuaraNex.ShowList drops ItemsSource), so the copy and the box's cached rows are renewed.
+        /// </summary>
+        private static void fillList(Presentation.Controls.QuaraNex box, ListBox list, IEnumerable<string> items)
+        {
+            list.ItemsSource = null;
+            list.Items.Clear();
+            foreach (string item in items ?? new List<string>()) list.Items.Add(item);
+            box.ResetFilterCache();
+        }
+
+        /// <summary>
         /// Handles ViewModel AdjustmentTypeChanged: re-apply visibility.
         /// </summary>
         private void ViewModel_AdjustmentTypeChanged(object sender, System.EventArgs e)
         {
+            fillList(TxtGSTAdjSubDet, LstGSTAdjSubDet, vm.SubDetailTypeList);
             ApplyAdjustmentTypeVisibility();
 
             // The sub-detail box takes focus ahead of description. Loaded priority defers the

@@ -62,7 +62,7 @@ namespace Presentation.Views
             // Items must be empty before ItemsSource is assigned, or WPF throws
             // InvalidOperationException.
             LstPrintFieldsToBeShown.Items.Clear();
-            TxtPrintFieldsToBeShown.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Str;
+            TxtPrintFieldsToBeShown.BoxType = Presentation.Controls.BoxType.Strings;
             TxtPrintFieldsToBeShown.MaxChar = 50;
             TxtPrintFieldsToBeShown.MaxElmt = 10;
 

@@ -486,6 +486,7 @@ namespace Presentation.Views
                             listBox.Items.Add(frozenFormatName);
                         }
                     }
+                    quaraNex.BoxType = 4;
                     quaraNex.UpdateListBox(listBox);
                     // An empty field defaults to STANDARD, including when the list holds only a
                     // frozen format name.
@@ -563,6 +564,7 @@ namespace Presentation.Views
                         listBox.Items.Add("With Cash/Bank Amount");
                         listBox.Items.Add("for Individual Account");
                     }
+                    quaraNex.BoxType = 4;
                     quaraNex.UpdateListBox(listBox);
                     if (string.IsNullOrEmpty(quaraNex.Text))
                     {
@@ -590,6 +592,7 @@ namespace Presentation.Views
                         listBox.Items.Add("Debit First");
                         listBox.Items.Add("Credit First");
                     }
+                    quaraNex.BoxType = 4;
                     quaraNex.UpdateListBox(listBox);
                     if (string.IsNullOrEmpty(quaraNex.Text))
                     {
@@ -616,6 +619,7 @@ namespace Presentation.Views
                         listBox.Items.Add("Yes");
                         listBox.Items.Add("No");
                     }
+                    quaraNex.BoxType = 4;
                     quaraNex.UpdateListBox(listBox);
                     if (string.IsNullOrEmpty(quaraNex.Text))
                     {
@@ -675,6 +679,7 @@ namespace Presentation.Views
                     quaraNex.MaxElmt = 10;
                     quaraNex.ShowListAtStartup = true;
 
+                    quaraNex.BoxType = 4;
                     quaraNex.UpdateListBox(listBox);
                 }
             }
@@ -753,6 +758,7 @@ namespace Presentation.Views
 
                 quaraNex.MaxElmt = 10;
                 quaraNex.ShowListAtStartup = true;
+                quaraNex.BoxType = 4;
                 quaraNex.UpdateListBox(listBox);
             }
             catch (Exception ex)
@@ -788,6 +794,7 @@ namespace Presentation.Views
 
                 quaraNex.MaxElmt = 10;
                 quaraNex.ShowListAtStartup = true;
+                quaraNex.BoxType = 4;
                 quaraNex.UpdateListBox(listBox);
 
                 // Master Mode pickers are hidden until ItemRange resolves to 'One Item' /

@@ -82,7 +82,7 @@ namespace Presentation.Views
         {
             LstPayeeCategory.Visibility = Visibility.Visible;
 
-            TxtPayeeCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Text;
+            TxtPayeeCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
             TxtPayeeCategory.MaxChar = 80;
             TxtPayeeCategory.MaxElmt = 4;
             TxtPayeeCategory.ShowListAtStartup = false;
@@ -151,7 +151,7 @@ namespace Presentation.Views
         {
             LstTDSCategory.Visibility = Visibility.Visible;
 
-            TxtTDSCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
+            TxtTDSCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters;
             TxtTDSCategory.MasterType = 22;
             TxtTDSCategory.MaxChar = 40;
             TxtTDSCategory.MaxElmt = 5;

@@ -311,6 +311,7 @@ namespace Presentation.Views
             if (txt == null || lst == null) return;
             try
             {
+                txt.BoxType = 4;
                 updateListBoxOnce(txt, lst, pop);
             }
             catch (Exception ex)
@@ -329,6 +330,7 @@ namespace Presentation.Views
                 // The browse settings are reapplied on every call. The list box itself is wired
                 // only once.
                 lst.Visibility = Visibility.Visible;
+                txt.BoxType = 5;
                 txt.MasterType = masterType;
                 txt.MaxElmt = 10;
                 txt.ShowListAtStartup = false;
