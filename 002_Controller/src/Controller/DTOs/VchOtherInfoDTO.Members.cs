@@ -43,7 +43,8 @@ namespace Controller.DTOs
         public DateTime GrDate { get; set; }
         public bool IsPartyInSEZUnitForEWB { get; set; }
         public string ItemDesc { get; set; }
-        public List<string> OFValues { get; set; }
+        /// <summary>The optional field values by field index; a new voucher starts with none (the optional fields page pads them).</summary>
+        public List<string> OFValues { get; set; } = new List<string>();
         public string PINCode { get; set; }
         public string PurchaseBillDate { get; set; }
         public string PurchaseBillNo { get; set; }
