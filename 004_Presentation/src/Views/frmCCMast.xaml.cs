@@ -83,6 +83,7 @@ namespace Presentation.Views
             };
 
             PreviewKeyDown += Page_PreviewKeyDown;
+            KeyDown += Page_KeyDown;
 
             Unloaded += (s, e) =>
             {
@@ -187,6 +188,9 @@ namespace Presentation.Views
         {
             if (e.Key == Key.Escape)
             {
+                // While a popup shows in the overlay, Esc is left to it (the optional fields close
+                // themselves); one it leaves unhandled closes the popup in Page_KeyDown.
+                if (_vm != null && _vm.IsPopupOpen) return;
                 // The flag is set before GoBack, so it is already in place while the page is
                 // navigated away from.
                 if (_vm != null) _vm.SuppressValidation = true;
@@ -201,6 +205,17 @@ namespace Presentation.Views
                 Presentation.Services.NavigationService.Instance.NavigateTo(new FrmMastListing(4));
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// Esc that the open popup did not take closes it as its X does, which ends the popup's wait;
+        /// the cost centre being typed stays on the page.
+        /// </summary>
+        private void Page_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key != Key.Escape || _vm == null || !_vm.IsPopupOpen) return;
+            BtnClosePopup_Click(sender, e);
+            e.Handled = true;
         }
     }
 }
