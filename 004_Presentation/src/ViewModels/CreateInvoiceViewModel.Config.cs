@@ -655,31 +655,19 @@ namespace Presentation.ViewModels
         /// <summary>Folder of the voucher images: the image folder of the series' configuration.</summary>
         public string getVchImageFolderPath() => VchConfig?.VchImageFolderPath ?? "";
 
-        private static string firstImage(string folder, string baseName)
+        /// <summary>The master's image as the image areas attach it: the file named after the master's name (or
+        /// alias) in the image folder that Features &amp; Options configures for items (6) or accounts (2).</summary>
+        private static string masterImage(string name, int masterType)
         {
-            if (string.IsNullOrWhiteSpace(baseName) || !Directory.Exists(folder)) return null;
-            foreach (var ext in new[] { ".jpg", ".jpeg", ".png", ".bmp" })
-            {
-                string p = Path.Combine(folder, baseName + ext);
-                if (File.Exists(p)) return p;
-            }
-            return null;
+            int code = string.IsNullOrWhiteSpace(name) ? 0 : MasterHelper.masterName2CodeIfExist(name, masterType);
+            if (code <= 0) return null;
+            string path = ImageHelper.getMasterImagePath(masterType, name, MasterHelper.masterCode2Alias(code, masterType) ?? "");
+            return path.Length > 0 ? path : null;
         }
 
-        private string imageFolder(string kind)
-            => Path.Combine(GlobalVars.dataPath ?? AppDomain.CurrentDomain.BaseDirectory, kind);
+        public void loadItemImage(string itemName) => ItemImagePath = masterImage(itemName, 6);
 
-        public void loadItemImage(string itemName)
-        {
-            int code = string.IsNullOrWhiteSpace(itemName) ? 0 : MasterHelper.masterName2CodeIfExist(itemName, 6);
-            ItemImagePath = code > 0 ? firstImage(imageFolder("ItemImages"), code.ToString()) : null;
-        }
-
-        public void loadPartyImage(string partyName)
-        {
-            int code = string.IsNullOrWhiteSpace(partyName) ? 0 : MasterHelper.masterName2CodeIfExist(partyName, 2);
-            PartyImagePath = code > 0 ? firstImage(imageFolder("AccImages"), code.ToString()) : null;
-        }
+        public void loadPartyImage(string partyName) => PartyImagePath = masterImage(partyName, 2);
 
         /// <summary>The voucher's image: the file named after its voucher number, as it is attached.</summary>
         public void RefreshVoucherImage()

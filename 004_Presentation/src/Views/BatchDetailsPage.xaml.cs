@@ -13,8 +13,8 @@ namespace Presentation.Views
     public partial class BatchDetailsPage : Page
     {
         /// <summary>
-        /// isPopupMode is only passed on to the view model; the page builds the same controls
-        /// either way.
+        /// isPopupMode is passed on to the view model, and decides who closes the page; the page
+        /// builds the same controls either way.
         /// </summary>
         public BatchDetailsPage(bool isPopupMode = false)
         {
@@ -38,6 +38,9 @@ namespace Presentation.Views
 
             var vm = new BatchDetailsViewModel(isPopupMode);
             DataContext = vm;
+            // As a popup its opener closes it; as a page (opened from the menu) Back and Save go back.
+            if (!isPopupMode)
+                vm.RequestClose += ViewModel_RequestClose;
 
             // PreviewKeyDown tunnels down from the page, so F2 is seen even while a child text box
             // has focus.

@@ -82,6 +82,9 @@ namespace Presentation.Views
             LstTransType.PreviewKeyDown += PopupListBox_PreviewKeyDown;
             LstState.PreviewKeyDown += PopupListBox_PreviewKeyDown;
             LstTransport.PreviewKeyDown += PopupListBox_PreviewKeyDown;
+
+            // F3 in the Transport box adds a transporter
+            TxtTransport.PreviewKeyDown += TxtTransport_PreviewKeyDown;
         }
 
         private void PopupOverlay_IsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)

@@ -132,6 +132,9 @@ namespace Presentation.Views
 
             // ── WEF Date EntryDone → focus the first Basis cell
             txtWEFDate.EntryDone += txtWEFDate_EntryDone;
+
+            // ── A typed WEF Date is FY-checked and reloads that date's slabs
+            txtWEFDate.ValidateEntry += TxtWEFDate_ValidateEntry;
         }
         #region DATE
         private void TxtWEFDate_ValidateEntry(object sender, ValidateEntryEventArgs e)
