@@ -66,6 +66,10 @@ namespace Presentation.Views
                 SavingCaption.Text = caption;
             };
 
+            // The password box is masked as on the login page (FrmCheckUser).
+            TxtPassword.MaxChar = 100;
+            TxtPassword.IsPassword = true;
+
             this.Loaded += (s, e) => TxtUserName.Focus();
         }
     }
