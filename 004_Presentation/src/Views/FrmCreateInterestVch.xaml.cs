@@ -169,6 +169,11 @@ namespace Presentation.Views
             TxtIntRecAcc.RequestMasterAction     += onAccountFieldAddMaster;
 
             TxtTDSApplicable.BoxType = 6;
+            // The Y/N box carries TdsApplicable ("Y" is on): shown from the view model, which the
+            // saved posting configuration may change, and read back as typed.
+            TxtTDSApplicable.Text = vm.TdsApplicable ? "Y" : "N";
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(vm.TdsApplicable)) TxtTDSApplicable.Text = vm.TdsApplicable ? "Y" : "N"; };
+            TxtTDSApplicable.MyTextChanged += (s, e) => vm.TdsApplicable = TxtTDSApplicable.Text == "Y";
 
             CBrHelp1 cbrTds = new CBrHelp1
             {
