@@ -12,8 +12,8 @@ using System.Windows.Input;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// Lock screen or switch-user screen; the constructor flag picks captions, heading and whether
-    /// Unlock does anything.
+    /// Lock screen or switch-user screen; the constructor flag picks captions, heading and what
+    /// Unlock does: unlock for the user who locked, or switch to another user.
     /// </summary>
     public class frmLockBusyViewModel : ViewModelBase
     {
@@ -149,8 +149,32 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            // Case-insensitive match against the current user blocks switching to yourself in
-            // either mode.
+            // --- Lock path: the user who locked the program unlocks it with his password and
+            // goes back to where he was ---
+            if (!_isSwitchUser && UserName.Equals(GlobalVars.currUser, StringComparison.OrdinalIgnoreCase))
+            {
+                IsSaving = true;
+                StartSavingRequested?.Invoke();
+                try
+                {
+                    string responseMsg = "";
+                    bool res = await Task.Run(() => new LoginService().authenticate(
+                        UserName.ToUpper(), Password.ToUpper(), out responseMsg, false));
+                    CompleteSavingRequested?.Invoke();
+                    IsSaving = false;
+                    if (res) minimizeBusy();
+                    else PopupService.Instance.ShowWarning("Login Failed", responseMsg);
+                }
+                catch (Exception ex)
+                {
+                    CompleteSavingRequested?.Invoke();
+                    IsSaving = false;
+                    PopupService.Instance.ShowError("Error", ex.Message);
+                }
+                return;
+            }
+
+            // Case-insensitive match against the current user blocks switching to yourself.
             if (UserName.Equals(GlobalVars.currUser, StringComparison.OrdinalIgnoreCase))
             {
                 PopupService.Instance.ShowError("Error!", "You are already logged in as this user.");
