@@ -361,13 +361,13 @@ namespace Presentation.ViewModels
             ChequeCanChangeAcc = _settlementConfig.CanChangeChequeAcc;
             ChequeEnforceNarr = _settlementConfig.EnforceChequeNarr;
 
-            // These two flags always start unticked, whatever was saved. For the print flag, that
-            // means TagPrintFormat is false after saving unless the user ticks it again.
+            // Specify-details always starts unticked (it is saved as off); the print flag shows the
+            // saved TagPrintFormat.
             SpecifySettlementDetails = false;
             EnforceFullAdjustment = _settlementConfig.EnforceCompleteAmountAdjustment;
             DefaultSettlementMode = CommonFnc.posDefaultSettlementMode2Str(_settlementConfig.DefaultSettlementMode);
             PostSettlementWithParty = _settlementConfig.PostSettlementWithParty;
-            PrintInvoiceAfterSaving = false;
+            PrintInvoiceAfterSaving = _settlementConfig.TagPrintFormat;
 
             // Build list up to NoOfFormats
             PrintFormatList.Clear();

@@ -99,6 +99,19 @@ namespace Presentation.Views
 			configureAccountNameTextBox(TxtCreditCard2AccName, LstCreditCard2AccName, "CreditCard2AccName");
 			configureAccountNameTextBox(TxtCreditCard3AccName, LstCreditCard3AccName, "CreditCard3AccName");
 			configureAccountNameTextBox(TxtChequeAccName,      LstChequeAccName,      "ChequeAccName");
+
+			// The default mode and print format boxes pick from the view model's lists
+			configureListTextBox(TxtDefaultSettlementMode, LstDefaultSettlementMode, viewModel.DefaultSettlementModes);
+			configureListTextBox(TxtPrintFormat,           LstPrintFormat,           viewModel.PrintFormatList);
+		}
+
+		private void configureListTextBox(QuaraNex textBox, ListBox listBox, System.Collections.IEnumerable items)
+		{
+			listBox.Visibility = Visibility.Visible;
+			listBox.ItemsSource = items;
+			textBox.BoxType = Presentation.Controls.QuaraNex.InputBoxType.ListBox;
+			textBox.UpdateListBox(listBox);
+			textBox.ShowListAtStartup = true;
 		}
 
 		/// <summary>
