@@ -142,30 +142,45 @@ namespace Presentation.Views
             // WPF throws InvalidOperationException if ItemsSource is set while Items still holds
             // entries, hence the Clear above.
             LstQuotationPricePick.ItemsSource = viewModel.PricePickOptions;
+            TxtQuotationPricePick.BoxType = (int)Controls.CConstants.quaraNexBoxType.BoxList;
             TxtQuotationPricePick.UpdateListBox(LstQuotationPricePick);
             TxtQuotationPricePick.ShowListAtStartup = true;
+            TxtQuotationPricePick.GotFocus += TxtQuotationPricePick_GotFocus;
+            TxtQuotationPricePick.LostFocus += TxtQuotationPricePick_LostFocus;
 
             // Order Processing
             LstOrderPricePick.Items.Clear();
             LstOrderPricePick.ItemsSource = viewModel.OrderPricePickOptions;
+            TxtOrderPricePick.BoxType = (int)Controls.CConstants.quaraNexBoxType.BoxList;
             TxtOrderPricePick.UpdateListBox(LstOrderPricePick);
             TxtOrderPricePick.ShowListAtStartup = true;
+            TxtOrderPricePick.GotFocus += TxtOrderPricePick_GotFocus;
+            TxtOrderPricePick.LostFocus += TxtOrderPricePick_LostFocus;
 
             // Challan
             LstChallanPricePick.Items.Clear();
             LstChallanPricePick.ItemsSource = viewModel.OrderChallanPricePickOptions;
+            TxtChallanPricePick.BoxType = (int)Controls.CConstants.quaraNexBoxType.BoxList;
             TxtChallanPricePick.UpdateListBox(LstChallanPricePick);
             TxtChallanPricePick.ShowListAtStartup = true;
+            TxtChallanPricePick.GotFocus += TxtChallanPricePick_GotFocus;
+            TxtChallanPricePick.LostFocus += TxtChallanPricePick_LostFocus;
 
             // Adjustment WO Stock
             LstAdjustmentWoStock.ItemsSource = viewModel.AdjustmentWoStockOptions;
+            TxtAdjustmentWoStock.BoxType = (int)Controls.CConstants.quaraNexBoxType.BoxList;
             TxtAdjustmentWoStock.UpdateListBox(LstAdjustmentWoStock);
             TxtAdjustmentWoStock.ShowListAtStartup = true;
+            TxtAdjustmentWoStock.GotFocus += TxtAdjustmentWoStock_GotFocus;
+            TxtAdjustmentWoStock.LostFocus += TxtAdjustmentWoStock_LostFocus;
 
             // Bill Reference Group Tag
             LstBillRefGroupTag.ItemsSource = viewModel.BillRefGroupTagOptions;
+            TxtBillRefGroupTag.BoxType = (int)Controls.CConstants.quaraNexBoxType.BoxList;
             TxtBillRefGroupTag.UpdateListBox(LstBillRefGroupTag);
             TxtBillRefGroupTag.ShowListAtStartup = true;
+            TxtBillRefGroupTag.GotFocus += TxtBillRefGroupTag_GotFocus;
+            TxtBillRefGroupTag.LostFocus += TxtBillRefGroupTag_LostFocus;
         }
 
         // QuaraNex GotFocus/LostFocus handlers
