@@ -75,8 +75,10 @@ namespace Tests.Vouchers
             receipt.AccEntries.Add(new AccDetail { AccountName = "Ravi Traders", AmountType = 2, AmtMainCur = 200 });
             receipt.AccEntries.Add(new AccDetail { AccountName = "Mohan Stores", AmountType = 2, AmtMainCur = 100 });
             var sms = screen<SendSMSViewModel>(("_vchCode", save(receipt)), ("_repId", 3), ("_accPrintStyle", 2));
+            sms.SendSmsToList = new System.Collections.ObjectModel.ObservableCollection<string>();
             run(sms, "loadPartyMobileFromVoucher", false);
             Assert.Equal("9876543210", sms.WhatsappNo);
+            Assert.Equal(new[] { "9876543210" }, sms.SendSmsToList);   // the Send SMS To list
             Assert.Equal(new List<(int, string)> { (14, "Mohan Stores") }, (List<(int, string)>)typeof(SendSMSViewModel).GetField("_missingMobileMasters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sms));
         }
 

@@ -414,6 +414,11 @@ namespace Presentation.ViewModels
                     // appending numbers typed in the prompts.
                     WhatsappNo = string.Join(";", phoneNumbers);
                 }
+
+                // The Send SMS To list offers the numbers found for the voucher's parties.
+                SendSmsToList.Clear();
+                foreach (var num in phoneNumbers)
+                    SendSmsToList.Add(num);
             }
             catch (Exception)
             {

@@ -57,6 +57,7 @@ public partial class SendSMS : System.Windows.Controls.Page
         TxtSendSmsTo.BoxType = 4;
         TxtSendSmsTo.MaxChar = 50;
         TxtSendSmsTo.MaxElmt = 5;
+        LstSendSmsTo.ItemsSource = vm.SendSmsToList;
         TxtSendSmsTo.UpdateListBox(LstSendSmsTo);
         TxtSendSmsTo.ShowListAtStartup = true;
 
