@@ -64,6 +64,7 @@ namespace Presentation.Views
             grdMappingMasters.MyRowDeleted += grdMappingMasters_MyRowDeleted;
             grdMappingMasters.ValidateCol += grdMappingMasters_ValidateCol;
             grdMappingMasters.MyCanEditCol += grdMappingMasters_MyCanEditCol;
+            txtMasterType.EntryDone += txtMasterType_EntryDone;
 
             // This grid has no useful no-entry navigation: its first column (Name)
             // is plain free-text entry and the second column (Mapped with) is a

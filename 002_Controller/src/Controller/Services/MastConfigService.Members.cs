@@ -66,11 +66,17 @@ namespace Controller.Services
         private IMastConfigRepository Repo => repository ?? (repository = ServiceRegistry.Resolve<IMastConfigRepository>());
 
         /// <summary>
-        /// The master type of a name the configuration screen lists; 0 for any other text.
+        /// The master type of a name the configuration screen lists, else of a master type's name
+        /// (the mapping screen lists Bill Sundry and Unit too); 0 for any other text.
         /// </summary>
         public int MasterName2Type(string name)
         {
-            return name != null && configTypes.TryGetValue(name.Trim(), out int type) ? type : 0;
+            if (name != null && configTypes.TryGetValue(name.Trim(), out int type)) return type;
+            foreach (var pair in typeNames)
+            {
+                if (string.Equals(pair.Value, name?.Trim(), StringComparison.OrdinalIgnoreCase)) return pair.Key;
+            }
+            return 0;
         }
 
         public string MasterType2Name(int masterType)
