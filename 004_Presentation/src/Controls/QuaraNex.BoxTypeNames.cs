@@ -112,6 +112,12 @@ namespace Presentation.Controls
         public const int Strings = 4, Double = 1;
     }
 
+    /// <summary>The balance-sheet options' box types: characters 0, integer 1, date 2, X (a box with a pick list) 4.</summary>
+    public static class BoxTypeCtrl
+    {
+        public const int CharC = 0, CharI = 1, CharDT = 2, CharX = 4;
+    }
+
     public static class BusyBoxType
     {
         public const int CONTROLLED_LIST = 4;

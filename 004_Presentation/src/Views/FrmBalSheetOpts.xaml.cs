@@ -44,70 +44,70 @@ namespace Presentation.Views
         /// </summary>
         private void InitializeControls()
         {
-            TxtVchSeriesGroup.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtVchSeriesGroup.BoxType = BoxTypeCtrl.CharX;
             TxtVchSeriesGroup.MaxChar = 40;
             TxtVchSeriesGroup.MaxElmt = 5;
             TxtVchSeriesGroup.ShowListAtStartup = true;
             LstVchSeriesGroup.ItemsSource = vm.VchSeriesGroupList;
             TxtVchSeriesGroup.UpdateListBox(LstVchSeriesGroup);
 
-            TxtStartingDate.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Date;
+            TxtStartingDate.BoxType = BoxTypeCtrl.CharDT;
             TxtStartingDate.MaxChar = 10;
 
-            TxtEndingDate.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Date;
+            TxtEndingDate.BoxType = BoxTypeCtrl.CharDT;
             TxtEndingDate.MaxChar = 10;
 
-            TxtScaleFactor.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
+            TxtScaleFactor.BoxType = BoxTypeCtrl.CharI;
             TxtScaleFactor.MaxChar = 10;
 
-            TxtCurString.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtCurString.BoxType = BoxTypeCtrl.CharC;
             TxtCurString.MaxChar = 10;
 
-            TxtFormatReportHeader.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtFormatReportHeader.BoxType = BoxTypeCtrl.CharX;
             TxtFormatReportHeader.MaxChar = 40;
             TxtFormatReportHeader.MaxElmt = 5;
             TxtFormatReportHeader.ShowListAtStartup = true;
             LstFormatReportHeader.ItemsSource = vm.FormatReportHeaderList;
             TxtFormatReportHeader.UpdateListBox(LstFormatReportHeader);
 
-            TxtPrinterDriver.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtPrinterDriver.BoxType = BoxTypeCtrl.CharX;
             TxtPrinterDriver.MaxChar = 40;
             TxtPrinterDriver.MaxElmt = 5;
             TxtPrinterDriver.ShowListAtStartup = true;
             LstPrinterDriver.ItemsSource = vm.PrinterDriverList;
             TxtPrinterDriver.UpdateListBox(LstPrinterDriver);
 
-            TxtPrintStyle.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtPrintStyle.BoxType = BoxTypeCtrl.CharX;
             TxtPrintStyle.MaxChar = 20;
             TxtPrintStyle.MaxElmt = 5;
             TxtPrintStyle.ShowListAtStartup = true;
             LstPrintStyle.ItemsSource = vm.PrintStyleList;
             TxtPrintStyle.UpdateListBox(LstPrintStyle);
 
-            TxtDOSEmulation.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtDOSEmulation.BoxType = BoxTypeCtrl.CharX;
             TxtDOSEmulation.MaxChar = 20;
             TxtDOSEmulation.MaxElmt = 5;
             TxtDOSEmulation.ShowListAtStartup = true;
             LstDOSEmulation.ItemsSource = vm.DOSEmulationList;
             TxtDOSEmulation.UpdateListBox(LstDOSEmulation);
 
-            TxtSpoolFileName.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtSpoolFileName.BoxType = BoxTypeCtrl.CharC;
             TxtSpoolFileName.MaxChar = 100;
 
-            TxtPageRange.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Text;
+            TxtPageRange.BoxType = BoxTypeCtrl.CharX;
             TxtPageRange.MaxChar = 20;
             TxtPageRange.MaxElmt = 5;
             TxtPageRange.ShowListAtStartup = true;
             LstPageRange.ItemsSource = vm.PageRangeList;
             TxtPageRange.UpdateListBox(LstPageRange);
 
-            TxtStartingPageNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
+            TxtStartingPageNo.BoxType = BoxTypeCtrl.CharI;
             TxtStartingPageNo.MaxChar = 5;
 
-            TxtEndingPageNo.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
+            TxtEndingPageNo.BoxType = BoxTypeCtrl.CharI;
             TxtEndingPageNo.MaxChar = 5;
 
-            TxtPageNumberingStartsFrom.BoxType = Presentation.Controls.QuaraNex.BoxTypes.Integer;
+            TxtPageNumberingStartsFrom.BoxType = BoxTypeCtrl.CharI;
             TxtPageNumberingStartsFrom.MaxChar = 5;
         }
 
