@@ -24,6 +24,7 @@ namespace Presentation.Views
         
         // ===== Flags =====
         private bool _isResettingSelection = false;  // Flag to prevent selection changed re-entry
+        private bool _pickByEnter;                   // Set while Enter in the box picks the row it took
         /// <summary>
         /// While true, grdStructure_MyGridTextChanged returns at once, so cells written by
         /// fillGridFromStructureItems are not copied back into the ViewModel.
@@ -311,6 +312,15 @@ namespace Presentation.Views
             TxtNumberingStructure.MaxChar = 30;
             TxtNumberingStructure.MaxElmt = 10;
             TxtNumberingStructure.ShowListAtStartup = true;
+            // Enter in the box takes the row its list highlights; that structure is then picked as a row clicked in the list is.
+            TxtNumberingStructure.EntryDone += (s, e) =>
+            {
+                if (TxtNumberingStructure.Text == vm.SelectedNumberingStructure) return;
+                _pickByEnter = true;
+                LstNumberingStructure.SelectedItem = null;
+                LstNumberingStructure.SelectedItem = TxtNumberingStructure.Text;
+                _pickByEnter = false;
+            };
         }
         
         /// <summary>
@@ -846,6 +856,10 @@ namespace Presentation.Views
         {
             // Prevent re-entry when resetting selection
             if (_isResettingSelection)
+                return;
+            // The rows the box highlights itself (its list opening, filtering as a name is typed, the arrow keys) are no
+            // pick yet: a click in the list picks one, Enter in the box the one it took.
+            if (!_pickByEnter && !(LstNumberingStructure.IsMouseOver && Mouse.LeftButton == MouseButtonState.Pressed))
                 return;
 
             if (LstNumberingStructure.SelectedItem != null)
