@@ -131,6 +131,9 @@ namespace Presentation.Views
         {
             // Boxes whose Tag is not an int are left alone.
             if (!(bt.Tag is int vchType)) return;
+            // A list box keeps the click handlers of every box it is given (QuaraNex.UpdateListBox), each of which would
+            // take a series clicked in it: the box entered gets a list of its own in the popup.
+            SeriesPopup.Child = LstSeriesName = new ListBox();
 
             // One popup and list serve every series box, so the previous box's entries are cleared
             // first. With one series or none, no "--ALL--" row is added.
