@@ -207,11 +207,12 @@ namespace Presentation.Views
         /// <summary>
         /// SelectionChanged also fires when the selection is cleared or the source is reset, so a
         /// null item is ignored. Picking the entry that is already selected raises no event and
-        /// leaves the popup open.
+        /// leaves the popup open. A row the box highlights itself (its list opening, filtering as a key is typed, the
+        /// arrow keys) is no pick: only a click in the list is taken here (Enter in the box takes its highlighted row).
         /// </summary>
         private void LstTypeOfDetails_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (LstTypeOfDetails.SelectedItem != null)
+            if (LstTypeOfDetails.SelectedItem != null && LstTypeOfDetails.IsMouseOver && Mouse.LeftButton == MouseButtonState.Pressed)
             {
                 TxtTypeOfDetails.Text = LstTypeOfDetails.SelectedItem.ToString();
                 PopupTypeOfDetails.IsOpen = false;
@@ -237,7 +238,7 @@ namespace Presentation.Views
         /// </summary>
         private void LstFieldToBeUsed_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (LstFieldToBeUsed.SelectedItem != null)
+            if (LstFieldToBeUsed.SelectedItem != null && LstFieldToBeUsed.IsMouseOver && Mouse.LeftButton == MouseButtonState.Pressed)
             {
                 TxtFieldToBeUsed.Text = LstFieldToBeUsed.SelectedItem.ToString();
                 PopupFieldToBeUsed.IsOpen = false;
@@ -262,7 +263,7 @@ namespace Presentation.Views
         /// </summary>
         private void LstAmtBasis_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (LstAmtBasis.SelectedItem != null)
+            if (LstAmtBasis.SelectedItem != null && LstAmtBasis.IsMouseOver && Mouse.LeftButton == MouseButtonState.Pressed)
             {
                 TxtAmtBasis.Text = LstAmtBasis.SelectedItem.ToString();
                 PopupAmtBasis.IsOpen = false;
