@@ -331,6 +331,7 @@ namespace Presentation.ViewModels
             };
 
             FillingFreq = new ObservableCollection<string> { "Not Known", "Monthly", "Quarterly" };
+            CountryList = CommonFnc.getCountryList();
 
             MSMETypeItems = new ObservableCollection<string>();
             foreach (int msmeType in CommonFnc.getMSMETypeCol())

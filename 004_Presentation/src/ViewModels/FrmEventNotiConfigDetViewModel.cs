@@ -169,6 +169,7 @@ namespace Presentation.ViewModels
                 if (value == "Y" && !IsBDEPEnabled)
                 {
                     MessageBox.Show("Please enable BDEP option also.", "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    onPropertyChanged(nameof(EnableEventNotification));
                     return;
                 }
                 _enableEventNotification = value; 

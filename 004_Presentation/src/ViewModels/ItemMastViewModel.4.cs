@@ -438,8 +438,9 @@ namespace Presentation.ViewModels
                     PopupService.Instance.FieldInvalidMsg(
                              "MRP-wise Stock can not be maintained if Batch-wise/Parameterized/Serial No.-wise is enabled."
                              , "Can't Proceed!");
-                    // A rejected set leaves the backing field unchanged and raises no change
-                    // notification.
+                    // A rejected set leaves the backing field unchanged and re-notifies it, so a
+                    // box bound to it shows the kept value again.
+                    OnPropertyChanged(nameof(IsBatchEnabled));
                     return;
                 }
                 _isBatchEnabled = value;
@@ -535,6 +536,7 @@ namespace Presentation.ViewModels
                     PopupService.Instance.FieldInvalidMsg(
                              "MRP-wise Stock can not be maintained if Batch-wise/Parameterized/Serial No.-wise is enabled."
                              , "Can't Proceed!");
+                    OnPropertyChanged(nameof(IsParameterEnabled));
                     return;
                 }
                 _isParameterEnabled = value;
@@ -625,6 +627,7 @@ namespace Presentation.ViewModels
                     PopupService.Instance.FieldInvalidMsg(
                              "MRP-wise Stock can not be maintained if Batch-wise/Parameterized/Serial No.-wise is enabled."
                              , "Can't Proceed!");
+                    OnPropertyChanged(nameof(IsSerialNoEnabled));
                     return;
                 }
                 _isSerialNoEnabled = value;
@@ -650,6 +653,7 @@ namespace Presentation.ViewModels
                         PopupService.Instance.FieldInvalidMsg(
                                  "MRP-wise Stock can not be maintained if Batch-wise/Parameterized/Serial No.-wise is enabled."
                                  , "Can't Proceed!");
+                        OnPropertyChanged(nameof(IsMRPDetEnabled));
                         return;
                     }
                 }

@@ -410,7 +410,11 @@ namespace Presentation.ViewModels
                     bool confirmed = PopupService.Instance.AskYesNo(
                                         "Are you sure you want to maintain stock balance for this item?", "Confirm");
                     if (!confirmed)
+                    {
+                        // The kept value is re-notified so a box bound to it shows it again.
+                        OnPropertyChanged(nameof(DoNotMaintainStkBal));
                         return; // important – user clicked No or Cancel
+                    }
                 }
 
                 _doNotMaintainStkBal = value;

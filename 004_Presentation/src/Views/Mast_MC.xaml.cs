@@ -25,6 +25,8 @@ namespace Presentation.Views
             vm.RequestFocusName += (s, e) => TxtName.Focus();
             vm.RequestFocusGroup += (s, e) => TxtGroup.Focus();
             vm.RequestFocusStockAcc += (s, e) => TxtStockAccount.Focus();
+            // A print name frozen by the master configuration follows the name and is not typed.
+            TxtPrintName.IsEnabled = !vm.IsPrintNameReadOnly;
             Loaded += (s, e) => TxtName.Focus();
         }
     }
