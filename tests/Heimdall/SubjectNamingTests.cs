@@ -23,6 +23,7 @@ namespace Tests.Heimdall
                 new SubjectName("orig", "p=proj_step_taskkeyvalue=ABC_e=dev"),
                 new SubjectName("other", "p=proj_taskkeyvalue=XYZ"),
                 new SubjectName("no key", "p=proj"),
+                new SubjectName("two, no key", "p=proj_e=dev"),
             });
 
             Assert.Equal("orig", keeper.GetFromCache("ABC").Original);

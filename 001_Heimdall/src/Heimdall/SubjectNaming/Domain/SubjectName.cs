@@ -41,12 +41,12 @@ namespace Heimdall.SubjectNaming.Domain
             if (elements.Count < 2 && !(elements.Count == 1 && elements[0].Equals(SubjectNameElement.StepBegin)))
                 return SubjectNameElement.None;
 
-            // First throws if no element has type TaskKeyValue. All matches share one Position, so
+            // Gives None if no element has type TaskKeyValue. All matches share one Position, so
             // ordering does not pick among them.
             return (from elem in elements
                     where elem.ElementType == SubjectNameElementType.TaskKeyValue
                     orderby elem.Position descending 
-                    select elem).First();
+                    select elem).DefaultIfEmpty(SubjectNameElement.None).First();
         }
 
 
