@@ -24,6 +24,7 @@ namespace Controller.ProductionSequence
         {
             DataTable dt = new DataTable();
             SqlDataAdapter sqlDa = new SqlDataAdapter("SearchSurveyMeasurement", AppData.ConnectionString);
+            sqlDa.SelectCommand.CommandType = CommandType.StoredProcedure;
             sqlDa.SelectCommand.Parameters.AddWithValue("@PointId", id);
             // AddWithValue maps DateTime to SQL datetime, so dates before 1753, such as
             // DateTime.MinValue, throw when Fill runs.
@@ -37,6 +38,7 @@ namespace Controller.ProductionSequence
         {
             DataTable dt = new DataTable();
             SqlDataAdapter sqlDa = new SqlDataAdapter("SurveyMeasurementView", AppData.ConnectionString);
+            sqlDa.SelectCommand.CommandType = CommandType.StoredProcedure;
             sqlDa.SelectCommand.Parameters.AddWithValue("@MeasurementId", id);
             sqlDa.Fill(dt);
             return dt;
