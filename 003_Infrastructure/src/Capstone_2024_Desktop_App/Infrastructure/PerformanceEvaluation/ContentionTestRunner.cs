@@ -34,11 +34,9 @@ namespace Capstone_2024_Desktop_App.Infrastructure.PerformanceEvaluation
                 {
 				    var receipts = controller.GetAllReceipts();
 
-                    Interlocked.Increment(ref _operationCounter);
-
                     // The task whose increment brings the count to threadCount stops the clock and
                     // records the result.
-                    if (_operationCounter >= threadCount)
+                    if (Interlocked.Increment(ref _operationCounter) == threadCount)
                     {
                         _globalStopwatch.Stop();
                         string filePath = "ContentionTestResults.txt";

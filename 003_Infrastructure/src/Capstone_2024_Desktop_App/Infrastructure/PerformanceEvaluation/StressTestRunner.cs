@@ -28,15 +28,17 @@ namespace Capstone_2024_Desktop_App.Infrastructure.PerformanceEvaluation
             ReceiptController controller = new ReceiptController();
             Task[] tasks = new Task[threadCount];
 
-            // Integer division drops the remainder: 10 operations on 3 threads runs 3 per thread,
-            // 9 in all. A threadCount of zero throws DivideByZeroException.
+            // Integer division leaves a remainder, which is spread as one extra operation on each of
+            // the first tasks. A threadCount of zero throws DivideByZeroException.
             int operationsPerThread = totalOperations / threadCount;
+            int remainder = totalOperations % threadCount;
 
             for (int i = 0; i < threadCount; i++)
             {
+                int operationsForThisThread = operationsPerThread + (i < remainder ? 1 : 0);
                 tasks[i] = Task.Run(() =>
                 {
-                    for (int j = 0; j < operationsPerThread; j++)
+                    for (int j = 0; j < operationsForThisThread; j++)
                     {
                         var receipts = controller.GetAllReceipts();
 
@@ -45,9 +47,9 @@ namespace Capstone_2024_Desktop_App.Infrastructure.PerformanceEvaluation
                         
                     }
                     // Each task checks once, after its own loop. The line is written only when the
-                    // counter has reached totalOperations, so with a remainder (9 of 10) nothing
-                    // is written.
-                    if (_operationCounter >= totalOperations)
+                    // counter has reached totalOperations, and only by the one task that moves it
+                    // past that value.
+                    if (Interlocked.CompareExchange(ref _operationCounter, (long)totalOperations + 1, totalOperations) == totalOperations)
                     {
                         _globalStopwatch.Stop();
                         string filePath = "StressTestResults.txt";
