@@ -75,6 +75,7 @@ namespace Data
                 {
                     // Drops the link to the device. SaveChanges then writes a null foreign key and
                     // leaves the device itself in place.
+                    contexto.Entry(nodo).Reference(n => n.DispositivoConectado).Load();
                     nodo.DispositivoConectado = null;
                     contexto.SaveChanges();
                 }
