@@ -47,6 +47,16 @@ namespace Infrastructure.GoogleAzureHandler
             _termList2 = new EE_ArrayList(10);
             _fact = new QuestionFactory();
         }
+
+        //Replaces the contents of target with the entries of source
+        private static void CopyTerms(EE_ArrayList source, EE_ArrayList target)
+        {
+            target.Clear();
+            for (int j = 0; j < source.Count; j++)
+            {
+                target.Add(source[j]);
+            }
+        }
         //Generates a quiz using a Potential Question Queue of two different question types that are specified  
         public EE_LinkedQueue<Question> GenerateQuiz()
         {
@@ -134,10 +144,16 @@ namespace Infrastructure.GoogleAzureHandler
                 AssignTerms(item);
             }
             //Making as many questions as there are(2)
+            EE_ArrayList savedTerms1 = new EE_ArrayList(_termList1.Count);
+            EE_ArrayList savedTerms2 = new EE_ArrayList(_termList2.Count);
+            CopyTerms(_termList1, savedTerms1);
+            CopyTerms(_termList2, savedTerms2);
             for (int i = 0; i < 2; i++)
             {
-                // Each pass reads the chosen data from _termList1 and appends it to the same list,
-                // then copies the list and clears both.
+                // Each pass restores the product terms, reads the chosen data from _termList1 and
+                // appends it to the same list, then copies the list and clears both.
+                CopyTerms(savedTerms1, _termList1);
+                CopyTerms(savedTerms2, _termList2);
                 PotentialQuestions(_termList1, _termList2);
 
                 //Sets recently generated questions info into a list
@@ -171,7 +187,7 @@ namespace Infrastructure.GoogleAzureHandler
             }
             //iterates through the classified questions 
             //Making as many questions as there are(2)
-            newValue[0] = _termList1[position].ToString();
+            newValue[0] = _termList1[position % (_termList1.Count / 4) * 4].ToString();
             for (int i = 1; i < responseQuestionClassified.Count + 1; i++)
             {
                 newValue[i] = responseQuestionClassified[i - 1];
@@ -181,12 +197,18 @@ namespace Infrastructure.GoogleAzureHandler
             Array.Sort(newValue);
             var newValueList = new System.Collections.Generic.List<string>(newValue);
             var sortedQuestionClassified = _productSearch.SortByStore(newValueList);
+            EE_ArrayList savedTerms1 = new EE_ArrayList(_termList1.Count);
+            EE_ArrayList savedTerms2 = new EE_ArrayList(_termList2.Count);
+            CopyTerms(_termList1, savedTerms1);
+            CopyTerms(_termList2, savedTerms2);
 
             _termList1.Clear();
             _termList2.Clear();
 
             for (int i = 0; i < 2; i++)
             {
+                CopyTerms(savedTerms1, _termList1);
+                CopyTerms(savedTerms2, _termList2);
                 PotentialQuestions(_termList1, _termList2);
                 //Sets recently generated questions info into a list
                 EE_ArrayList quizInfo = new EE_ArrayList(_termList1.Count);
@@ -217,7 +239,7 @@ namespace Infrastructure.GoogleAzureHandler
             }
             //iterates through the classified questions 
             //Making as many questions as there are(2)
-            newValue[0] = _termList1[position].ToString();
+            newValue[0] = _termList1[position % (_termList1.Count / 4) * 4].ToString();
             for (int i = 1; i < responseQuestionClassified.Count + 1; i++)
             {
                 newValue[i] = responseQuestionClassified[i - 1];
@@ -226,12 +248,18 @@ namespace Infrastructure.GoogleAzureHandler
             Array.Sort(newValue);
             var newValueList = new System.Collections.Generic.List<string>(newValue);
             var sortedQuestionClassified = _productSearch.SortByPrice(newValueList);
+            EE_ArrayList savedTerms1 = new EE_ArrayList(_termList1.Count);
+            EE_ArrayList savedTerms2 = new EE_ArrayList(_termList2.Count);
+            CopyTerms(_termList1, savedTerms1);
+            CopyTerms(_termList2, savedTerms2);
 
             _termList1.Clear();
             _termList2.Clear();
 
             for (int i = 0; i < 2; i++)
             {
+                CopyTerms(savedTerms1, _termList1);
+                CopyTerms(savedTerms2, _termList2);
                 PotentialQuestions(_termList1, _termList2);
                 //Sets recently generated questions info into a list
                 EE_ArrayList quizInfo = new EE_ArrayList(_termList1.Count);
@@ -270,20 +298,16 @@ namespace Infrastructure.GoogleAzureHandler
         //Creates the data needed to make the questions
         private void PotentialQuestions(EE_ArrayList termList1, EE_ArrayList termList2)
         {
-            // rand1 and rand2 are distinct indices from 0 to 7; the loop redraws until they
-            // differ.
+            // rand1 and rand2 are product start indices in termList1 and termList2, which hold
+            // four entries per product.
             Random rand = new Random();
-            int rand1 = rand.Next(0, 8);
-            int rand2;
-            do
-            {
-                rand2 = rand.Next(0, 8);
-            } while (rand1 == rand2);
+            int rand1 = rand.Next(0, termList1.Count / 4) * 4;
+            int rand2 = rand.Next(0, termList2.Count / 4) * 4;
 
-            // Indices point into the flat list, so offsets +1 to +3 read the fields after the
-            // chosen entry: index 7 reads up to index 10.
+            // Indices point into the flat lists, so offsets +1 to +3 read the fields after the
+            // chosen entry.
             string term = (string)termList1[rand1];
-            string term2 = (string)termList1[rand2];
+            string term2 = (string)termList2[rand2];
             _termList1.Add(term);
 
             switch (_typeOfQuestion)
@@ -295,9 +319,9 @@ namespace Infrastructure.GoogleAzureHandler
                     string store1 = (string)termList1[rand1 + 2];
                     double price1 = (double)termList1[rand1 + 3];
 
-                    double productSales2 = (double)termList1[rand2 + 1];
-                    string store2 = (string)termList1[rand2 + 2];
-                    double price2 = (double)termList1[rand2 + 3];
+                    double productSales2 = (double)termList2[rand2 + 1];
+                    string store2 = (string)termList2[rand2 + 2];
+                    double price2 = (double)termList2[rand2 + 3];
 
                     _termList1.Add(productSales1);
                     _termList1.Add(store1);
@@ -312,12 +336,12 @@ namespace Infrastructure.GoogleAzureHandler
                 case "Price":
                     // Price and value questions append term, term2, then store and price for each
                     // pick, with no sales figures.
-                    string term5 = (string)termList1[rand2];
+                    string term5 = (string)termList2[rand2];
                     string store11 = (string)termList1[rand1 + 2];
                     double price11 = (double)termList1[rand1 + 3];
 
-                    string store22 = (string)termList1[rand2 + 2];
-                    double price22 = (double)termList1[rand2 + 3];
+                    string store22 = (string)termList2[rand2 + 2];
+                    double price22 = (double)termList2[rand2 + 3];
                     _termList1.Add(term5);
                     _termList1.Add(store11);
                     _termList1.Add(price11);
