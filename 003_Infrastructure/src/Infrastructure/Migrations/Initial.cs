@@ -40,10 +40,10 @@ namespace Infrastructure.Migrations
                         UserName = c.String(),
                         UserPhone = c.String(),
                         CreatedDate = c.DateTime(nullable: false),
-                        User_UserId = c.Int(nullable: false),
+                        User_UserId = c.Int(),
                     })
                 .PrimaryKey(t => t.UserId)
-                .ForeignKey("dbo.Users", t => t.User_UserId, cascadeDelete: true)
+                .ForeignKey("dbo.Users", t => t.User_UserId)
                 .Index(t => t.User_UserId);
             
         }
