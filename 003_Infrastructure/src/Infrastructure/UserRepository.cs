@@ -52,8 +52,7 @@ public class UserRepository : IUserRepository
     #region GET
     
     /// <summary>
-    /// Returns null when no user matches; any failure, including an unsupported predicate, surfaces
-    /// as DataException.
+    /// Returns null when no user matches; any failure surfaces as DataException.
     /// </summary>
     public IUser Get([NotNull] [ItemNotNull] Predicate<IUser> predicate)
     {
@@ -61,15 +60,8 @@ public class UserRepository : IUserRepository
         {
             using (var ctx = new CryptographyContext())
             {
-                // Dispatch depends on the predicate comparing equal to one built by CreatePred;
-                // anything else hits the throw below.
-                if (predicate == CreatePred("Id"))
-                    return ctx.Users.FirstOrDefault(x => x.Id == ((IUserPType)(object)predicate).Id);
-                if (predicate == CreatePred("UserName"))
-                    return ctx.Users.FirstOrDefault(x => x.UserName == ((IUserPType)(object)predicate).UserName);
-                
-                // Caught just below and rethrown as DataException, so the original error is lost.
-                throw new InvalidOperationException();
+                // The predicate is evaluated in memory against each user.
+                return ctx.Users.AsEnumerable().FirstOrDefault(x => predicate(x));
             }
         }
         catch (Exception)
