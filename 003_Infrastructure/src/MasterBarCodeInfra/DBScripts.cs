@@ -551,7 +551,7 @@ BEGIN
     DECLARE @ObjectUOMValue NVARCHAR(50);
 	DECLARE @ComponentParamCode VARCHAR(50)
 	DECLARE @CommonCompAttName  VARCHAR(MAX)
-	DECLARE @priority smallint = 4096
+	DECLARE @priority INT = 4096
 	DECLARE @CatgryID INT;
 
     BEGIN TRY
