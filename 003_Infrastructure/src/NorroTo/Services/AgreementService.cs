@@ -130,8 +130,8 @@ namespace NorroTo.Services
                 await dataBase.OpenConnection();
         
                 // FirstOrDefault gives null when no agreement matches, and the assignment that
-                // follows then throws. The catch below only prints that exception, so the caller
-                // sees the method complete normally.
+                // follows then throws. The catch below prints that exception and rethrows it to
+                // the caller.
                 var res = resultSql.FirstOrDefault();
                 res.StatusId = status;
                 res.Info = info;
@@ -148,6 +148,7 @@ namespace NorroTo.Services
             catch (Exception ex)
             {
                 Print.ExceptionMessage(ex);
+                throw;
             }
 
         }
@@ -184,6 +185,7 @@ namespace NorroTo.Services
             catch (Exception ex)
             {
                 Print.ExceptionMessage(ex);
+                throw;
             }
         }
 
@@ -218,6 +220,7 @@ namespace NorroTo.Services
             catch (Exception ex)
             {
                 Print.ExceptionMessage(ex);
+                throw;
             }
 
         }
@@ -225,7 +228,7 @@ namespace NorroTo.Services
         /// <summary>
         /// Steps in order: update or create the agreement's damage record, move the finish date and
         /// number, then set the client to Inactive. Each step writes on its own, so a failure
-        /// partway keeps the earlier writes, and the catch only prints the error.
+        /// partway keeps the earlier writes, and the catch prints the error and rethrows it.
         /// </summary>
         public async Task ExtendAgreement(int agreementId, DateTime dateUpdate, DateTime dateFinish, string numberAgreement, Damage damage)
         {
@@ -286,6 +289,7 @@ namespace NorroTo.Services
             catch (Exception ex)
             {
                 Print.ExceptionMessage(ex);
+                throw;
             }
         }
 
@@ -319,6 +323,7 @@ namespace NorroTo.Services
             catch (Exception ex)
             {
                 Print.ExceptionMessage(ex);
+                throw;
             }
         }
 
