@@ -26,8 +26,8 @@ namespace NorroTo.Services
         /// <summary>
         /// Two writes that are not atomic: the client's status goes to Archive through its own
         /// connection, then the archive record is created through the repository. If the second
-        /// write fails, the client stays archived with no TransferArchive row, and the catch only
-        /// prints the error.
+        /// write fails, the client stays archived with no TransferArchive row, and the catch prints
+        /// the error and rethrows it.
         /// </summary>
         public async Task TransferToArchive(int id, DateTime date, int reasonId, DateTime dateReason, 
                                             string info, DateTime datePasport, string personId)
@@ -72,6 +72,7 @@ namespace NorroTo.Services
             catch (Exception ex)
             {
                 Print.ExceptionMessage(ex);
+                throw;
             }
         }
 
