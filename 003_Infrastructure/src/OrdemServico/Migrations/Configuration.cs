@@ -2,6 +2,7 @@ namespace OrdemServico.Migrations
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Data.Entity.Migrations;
     using Chef.Domain;
 
@@ -20,11 +21,16 @@ namespace OrdemServico.Migrations
         }
 
         /// <summary>
-        /// Runs after every migration update and adds rows unconditionally, so each update inserts
-        /// two more default cycles and ten more steps.
+        /// Runs after every migration update and adds the two default cycles and ten steps only
+        /// when the default cycles are not already present.
         /// </summary>
         protected override void Seed(Infrastructure.Data.DefaultContext context)
         {
+            if (context.Cycles.Any(c => c.Description == "Ciclo Padrão 1" || c.Description == "Ciclo Padrão 2"))
+            {
+                base.Seed(context);
+                return;
+            }
             IList<Cycle> defaultCycles = new List<Cycle>();
             IList<Step> stepRegister = new List<Step>();
 
