@@ -399,8 +399,8 @@ namespace Presentation.Authorization
             DateTime currStart, currEnd, pastStart, pastEnd;
             // Inside the year, the current month so far is compared with the same number of days
             // in the previous month. For example, if today is 20 January 2025, the current range
-            // is 1–20 January and the past range is 1 December plus 19 days, which is 1–20
-            // December.
+            // is 1–20 January and the past range is 1–20 December. On 31 March the past range
+            // ends on the last day of February.
             if (today >= fyStart && today <= fyEnd)
             {
                 DateTime monthStart = new DateTime(today.Year, today.Month, 1);
@@ -408,7 +408,7 @@ namespace Presentation.Authorization
                 currEnd   = today;
                 DateTime prevMonthStart = monthStart.AddMonths(-1);
                 pastStart = prevMonthStart;
-                pastEnd   = prevMonthStart.AddDays((currEnd - currStart).TotalDays);
+                pastEnd   = currEnd.AddMonths(-1);
             }
             else
             {
