@@ -215,7 +215,7 @@ public partial class CBrHelp1
                         if (DBFunctions.g_Provider == 3)
                         {
                             SelectList = "Select * From Help1 Where MASTERSERIES = " + Conversions.ToString(m_MSCode) + " AND RECTYPE = " +
-                                      Conversions.ToString(m_nRecType) + qryStr + " And NameAlias like " + GetMultiWordQryStr(p_TextBoxStr, true) +
+                                      Conversions.ToString(m_nRecType) + qryStr + " And NameAlias ILike " + GetMultiWordQryStr(p_TextBoxStr, true) +
                                     " And NameAlias Not IN " + MakeInQryStrForExistingList(retCol);
                             SelectList = SelectList + MatchWdFullStr + " Order By NameAlias Fetch First " + currentCount + " Rows Only";
 
@@ -238,7 +238,7 @@ public partial class CBrHelp1
                         if (DBFunctions.g_Provider == 3)
                         {
                             SelectList = "Select * From Help1 Where MASTERSERIES = " + Conversions.ToString(m_MSCode) + " AND RECTYPE = " + Conversions.ToString(m_nRecType) + qryStr +
-                                            " And NameAlias like " + GetMultiWordQryStr(p_TextBoxStr, false) + " And NameAlias Not IN " + MakeInQryStrForExistingList(retCol);
+                                            " And NameAlias ILike " + GetMultiWordQryStr(p_TextBoxStr, false) + " And NameAlias Not IN " + MakeInQryStrForExistingList(retCol);
 
                             SelectList = SelectList + MatchWdFullStr + " Order By NameAlias Fetch First " + currentCount + " Rows Only";
                         }
@@ -263,7 +263,7 @@ public partial class CBrHelp1
 
                         {
                             SelectList = "Select * From Help1 Where MASTERSERIES = " + Conversions.ToString(m_MSCode) + " AND RECTYPE = " +
-                            Conversions.ToString(m_nRecType) + qryStr + " And NameAlias like " + GetMultiWordQryStr(p_TextBoxStr, true) +
+                            Conversions.ToString(m_nRecType) + qryStr + " And NameAlias ILike " + GetMultiWordQryStr(p_TextBoxStr, true) +
                         " And NameAlias Not IN " + MakeInQryStrForExistingList(retCol);
 
                             SelectList = SelectList + MatchWdFullStr + " Order By NameAlias Fetch First " + currentCount + " Rows Only";
@@ -286,7 +286,7 @@ public partial class CBrHelp1
                         {
 
                             SelectList = "Select * From Help1 Where MASTERSERIES = " + Conversions.ToString(m_MSCode) + " AND RECTYPE = " + Conversions.ToString(m_nRecType) + qryStr +
-                                         " And NameAlias like " + GetMultiWordQryStr(p_TextBoxStr, false) + " And NameAlias Not IN " + MakeInQryStrForExistingList(retCol);
+                                         " And NameAlias ILike " + GetMultiWordQryStr(p_TextBoxStr, false) + " And NameAlias Not IN " + MakeInQryStrForExistingList(retCol);
 
                             SelectList = SelectList + MatchWdFullStr + " Order By NameAlias Fetch First " + currentCount + " Rows Only";
                         }
@@ -318,7 +318,7 @@ public partial class CBrHelp1
                                 }
                                 for (int WordNum = 1; WordNum <= wordCol.Count; WordNum++)
                                 {
-                                    SelectList = SelectList + (WordNum == 1 ? "" : " OR ") + "NameAlias Like " + wordCol[WordNum]?.ToString();
+                                    SelectList = SelectList + (WordNum == 1 ? "" : " OR ") + "NameAlias" + l_Like + wordCol[WordNum]?.ToString();
                                 }
                                 SelectList = SelectList + ") And NameAlias Not IN " + MakeInQryStrForExistingList(retCol);
                                 SelectList = SelectList + MatchWdFullStr + " Order By NameAlias";
