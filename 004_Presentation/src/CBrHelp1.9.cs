@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Xml.Linq;
 using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic;
@@ -91,9 +92,9 @@ public partial class CBrHelp1
     {
         var nMastConfig = new GlobalConst.udtMastConfig();
         XDocument xDoc = XDocument.Parse(p_xmlstr);
-        string strVal = xDoc.Root.Value;
-        // The root's Value joins all descendant text, so this parse succeeds only when the child
-        // elements add no text of their own.
+        string strVal = string.Concat(xDoc.Root.Nodes().OfType<XText>().Select(t => t.Value));
+        // Only the root's own text nodes are read, so the child elements' text is not joined
+        // into the master type.
         nMastConfig.tmpMastType = int.Parse(strVal);
         for (int i = 0, loopTo = 2; i <= loopTo; i++)
             nMastConfig.AddnInfo[i] = int.Parse(xDoc.Root.Element("AddnInfoBtLines" + i.ToString())?.Value ?? string.Empty);
