@@ -110,6 +110,7 @@ namespace Presentation.Controls
         public void Complete()
         {
             _waitingForCompletion = true;
+            _timer.Start();
         }
 
         private async void OnTick(object sender, EventArgs e)
