@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -103,9 +104,18 @@ namespace Presentation.Controls
 
             int keyIndex = AccessKeyIndex;
             string buttonText = ButtonText ?? string.Empty;
-            // Only an index inside [0, ButtonText.Length) rebuilds the text. With -1, a negative
-            // value or one past the end, the method returns before touching the TextBlock.
-            if (keyIndex < 0 || keyIndex >= buttonText.Length) return;
+            // Only an index inside [0, ButtonText.Length) underlines a character. With -1, a negative
+            // value or one past the end, the XAML binding shows the text if it is still in place;
+            // otherwise the text is shown as a single plain run.
+            if (keyIndex < 0 || keyIndex >= buttonText.Length)
+            {
+                if (!BindingOperations.IsDataBound(ButtonTextBlock, TextBlock.TextProperty))
+                {
+                    ButtonTextBlock.Inlines.Clear();
+                    ButtonTextBlock.Inlines.Add(new Run(buttonText));
+                }
+                return;
+            }
 
             // Text and Inlines are two views of the same content, so the XAML Text binding is
             // cleared first. After this the runs built below are the only content of the
