@@ -61,8 +61,27 @@ namespace Presentation.Controls
             UpdateListBoxInternal(newListBox);
         }
 
+        private RoutedEventHandler m_ListLoadedHandler;
+        private System.Windows.Input.MouseButtonEventHandler m_ListMouseDownHandler;
+        private System.Windows.Input.KeyEventHandler m_ListKeyDownHandler;
+        private SizeChangedEventHandler m_TextSizeChangedHandler;
+
+        private void DetachListBoxHandlers()
+        {
+            if (m_Listbox1 != null)
+            {
+                m_Listbox1.Loaded -= m_ListLoadedHandler;
+                m_Listbox1.PreviewMouseLeftButtonDown -= m_ListMouseDownHandler;
+                m_Listbox1.PreviewMouseLeftButtonUp -= m_Listbox_MouseClick;
+                m_Listbox1.SelectionChanged -= m_Listbox1_SelectionChanged;
+                m_Listbox1.PreviewKeyDown -= m_ListKeyDownHandler;
+            }
+            innerTextBox.SizeChanged -= m_TextSizeChangedHandler;
+        }
+
         private void UpdateListBoxInternal(System.Windows.Controls.ListBox newListBox)
         {
+            DetachListBoxHandlers();
             m_Listbox1 = newListBox;
 
             // Try to auto-discover the parent Popup from the visual tree
@@ -76,20 +95,21 @@ namespace Presentation.Controls
             // Walk up the visual tree once the listbox is actually in the visual tree
             if (m_ParentPopup == null && m_Listbox1 != null)
             {
-                // The handler is never removed, so it runs on every Loaded. The null check keeps a
+                // The handler stays until a list box is attached again, so it runs on every Loaded. The null check keeps a
                 // popup that has already been found.
-                m_Listbox1.Loaded += (s, e) =>
+                m_ListLoadedHandler = (s, e) =>
                 {
                     if (m_ParentPopup == null)
                         m_ParentPopup = FindParentPopup(m_Listbox1);
                 };
+                m_Listbox1.Loaded += m_ListLoadedHandler;
             }
 
             // The list always starts closed after a new ListBox is attached.
             SetListVisibility(false);
 
             // Flag the click inside the list and apply the clicked item once the input has been processed
-            m_Listbox1.PreviewMouseLeftButtonDown += (s, e) => {
+            m_ListMouseDownHandler = (s, e) => {
                 // Ignore clicks on the ScrollBar — let it scroll, don't select items
                 if (e.OriginalSource is DependencyObject dep && IsInsideScrollBar(dep))
                 {
@@ -136,6 +156,7 @@ namespace Presentation.Controls
                     }
                 }), System.Windows.Threading.DispatcherPriority.Input);
             };
+            m_Listbox1.PreviewMouseLeftButtonDown += m_ListMouseDownHandler;
 
             if (m_ShowAddnInfo)
             {
@@ -151,7 +172,7 @@ namespace Presentation.Controls
             m_Listbox1.FontSize = innerTextBox.FontSize;
             m_Listbox1.PreviewMouseLeftButtonUp += m_Listbox_MouseClick;
             m_Listbox1.SelectionChanged += m_Listbox1_SelectionChanged;
-            m_Listbox1.PreviewKeyDown += (s, ev) =>
+            m_ListKeyDownHandler = (s, ev) =>
             {
                 if (ev.Key == System.Windows.Input.Key.Escape)
                 {
@@ -160,6 +181,7 @@ namespace Presentation.Controls
                     ev.Handled = true;
                 }
             };
+            m_Listbox1.PreviewKeyDown += m_ListKeyDownHandler;
 
             // Vertical scrolling only within the list
             System.Windows.Controls.ScrollViewer.SetVerticalScrollBarVisibility(m_Listbox1, System.Windows.Controls.ScrollBarVisibility.Auto);
@@ -168,7 +190,8 @@ namespace Presentation.Controls
             SyncListBoxWidth();
 
             // React to width changes when user resizes the parent window maximized/restored/dragged to a different monitor
-            innerTextBox.SizeChanged += (s, e) => SyncListBoxWidth();
+            m_TextSizeChangedHandler = (s, e) => SyncListBoxWidth();
+            innerTextBox.SizeChanged += m_TextSizeChangedHandler;
         }
         public void ClearList()
         {
