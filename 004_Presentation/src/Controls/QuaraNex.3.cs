@@ -61,6 +61,7 @@ namespace Presentation.Controls
         {
           if (FigureKeyExist()) ConvertFigureKey();
           DoubleVal = Text2Double(innerTextBox.Text, 0);
+          m_DoubleVal = DoubleVal;
           if (m_FormatWithoutZero)
             innerTextBox.Text = FormatNumWithoutZeros(m_DoubleVal, m_MaxChar, m_MaxDecimal, !m_SkipCurrencySeparator);
           else
