@@ -489,6 +489,29 @@ namespace Presentation.Controls
                     return;
                 }
 
+                if (e.Key == Key.Space)
+                {
+                    if (m_RealPassword == null) m_RealPassword = "";
+
+                    int caret = Math.Min(innerTextBox.CaretIndex, m_RealPassword.Length);
+                    int selLen = Math.Max(0,
+                        Math.Min(innerTextBox.SelectionLength, m_RealPassword.Length - caret));
+
+                    if (selLen > 0)
+                        m_RealPassword = m_RealPassword.Remove(caret, selLen);
+
+                    m_RealPassword = m_RealPassword.Insert(caret, " ");
+
+                    m_IsUpdatingPassword = true;
+                    innerTextBox.Text = new string(m_PasswordChar, m_RealPassword.Length);
+                    innerTextBox.CaretIndex = caret + 1;
+                    m_IsUpdatingPassword = false;
+
+                    SetCurrentValue(TextProperty, m_RealPassword);
+                    e.Handled = true;
+                    return;
+                }
+
                 if (e.Key == Key.Back)
                 {
                     if (m_RealPassword == null) m_RealPassword = "";
