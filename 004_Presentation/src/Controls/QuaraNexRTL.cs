@@ -78,7 +78,7 @@ namespace Presentation.Controls
             var watermark = new FrameworkElementFactory(typeof(TextBlock));
             watermark.Name = "Watermark";
             var hintBinding = new TemplateBindingExtension(FrameworkElement.TagProperty);
-            watermark.SetValue(TextBox.TextProperty, innerTextBox.Text);
+            watermark.SetValue(TextBlock.TextProperty, hintBinding.ProvideValue(null));
             var alignTemplate = new TemplateBindingExtension(Control.VerticalContentAlignmentProperty);
             watermark.SetValue(FrameworkElement.VerticalAlignmentProperty, alignTemplate.ProvideValue(null));
             watermark.SetValue(TextBlock.ForegroundProperty,
