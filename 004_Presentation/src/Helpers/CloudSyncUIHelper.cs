@@ -134,9 +134,10 @@ namespace Presentation.Helpers
                     if (serviceValid && statusOk && bulkUploadStatus != 4)
                     {
                         bool vchValid = OtherServicesExt.GetClodSyncVchJSON(uid.ToString(), serviceURLStr, ref cloudVchDataStr, ref jsonStatus);
-                        // Both calls write into the same cloudVchDataStr and jsonStatus, so
-                        // whatever the master call leaves there is what the form receives.
-                        bool masterValid = OtherServicesExt.GetClodSyncmasterJSON(uid.ToString(), serviceURLStr, ref cloudVchDataStr, ref jsonStatus);
+                        // The master call writes into its own strings, so the form receives the
+                        // voucher data and status.
+                        string cloudMasterDataStr = "", masterJsonStatus = "";
+                        bool masterValid = OtherServicesExt.GetClodSyncmasterJSON(uid.ToString(), serviceURLStr, ref cloudMasterDataStr, ref masterJsonStatus);
                         if (vchValid && masterValid && cloudVchDataStr != "")
                         {
                             ShowCSDownloadTranForm(uid, serviceURLStr, cloudVchDataStr, jsonStatus, false);
