@@ -470,6 +470,7 @@ namespace Presentation.Helpers
         {
             try
             {
+                var act = false;
                 // Show confirmation for Update Vouchers (recType = 4)
                 if (recType == 4)
                 {
@@ -479,10 +480,10 @@ namespace Presentation.Helpers
                         MessageBoxButton.YesNoCancel,
                         MessageBoxImage.Question);
 
-                    // Only Cancel stops here. Yes and No both continue in the same way, because
-                    // the answer is not passed on.
+                    // Only Cancel stops here. No selects a partial update, which sets act.
                     if (result == MessageBoxResult.Cancel)
                         return;
+                    act = (result == MessageBoxResult.No);
                 }
 
                 var updateView = new Presentation.Views.FrmUpdateMasterBalances();
@@ -490,7 +491,7 @@ namespace Presentation.Helpers
                 // model. Otherwise the page opens without it.
                 if (updateView.DataContext is Presentation.ViewModels.FrmUpdateMasterBalancesViewModel viewModel)
                 {
-                    viewModel.Initialize(recType, masterType, false);
+                    viewModel.Initialize(recType, masterType, act);
                 }
                 NavigationService.Instance.NavigateTo(updateView);
             }
@@ -1691,9 +1692,9 @@ namespace Presentation.Helpers
                 string filtered = GstinNonAlphanumeric.Replace(text, string.Empty);
 
                 // Truncate to the remaining capacity given the current content + filtered paste.
-                int currentLength = (quaraNex.Text ?? string.Empty).Length;
-                // The room left is measured against the whole current text, so any selected text
-                // the paste would replace still counts as used. Example: 12 characters already
+                int currentLength = (quaraNex.Text ?? string.Empty).Length - ((e.OriginalSource as System.Windows.Controls.TextBox)?.SelectionLength ?? 0);
+                // The room left is measured against the current text less any selected text
+                // the paste would replace. Example: 12 characters already
                 // typed leave 3, so pasting "27ab-cd12" becomes "27abcd12" and is cut to "27a".
                 int remaining = 15 - currentLength;
                 // If the text is already longer than the limit, the room is held at zero, so the
@@ -1754,7 +1755,7 @@ namespace Presentation.Helpers
                 string filtered = GstinNonAlphanumeric.Replace(text, string.Empty).ToUpper();
 
                 // Truncate to the remaining capacity given the current content + filtered paste.
-                int currentLength = (quaraNex.Text ?? string.Empty).Length;
+                int currentLength = (quaraNex.Text ?? string.Empty).Length - ((e.OriginalSource as System.Windows.Controls.TextBox)?.SelectionLength ?? 0);
                 // This uses the same remaining-room rule as the GSTIN filter, with a limit of 10.
                 // Example: 7 characters present leave room for 3.
                 int remaining = 10 - currentLength;
@@ -1810,7 +1811,7 @@ namespace Presentation.Helpers
                 string filtered = PincodeNonDigits.Replace(text, string.Empty);
 
                 // Truncate to the remaining capacity given the current content + filtered paste.
-                int currentLength = (quaraNex.Text ?? string.Empty).Length;
+                int currentLength = (quaraNex.Text ?? string.Empty).Length - ((e.OriginalSource as System.Windows.Controls.TextBox)?.SelectionLength ?? 0);
                 // This uses the same remaining-room rule, with a limit of 6. Example: "11" typed
                 // and "0 01-23" pasted gives the filtered "00123", which is cut to "0012".
                 int remaining = 6 - currentLength;
