@@ -77,6 +77,12 @@ namespace Presentation.Helpers
                 return false;
             }
 
+            if (new FileInfo(sourcePath).Length > MAX_FILE_SIZE_BYTES)
+            {
+                PopupService.Instance.ShowError("File Too Large", "The selected file exceeds the " + MAX_FILE_SIZE_DISPLAY + " limit.");
+                return false;
+            }
+
             var extension = Path.GetExtension(sourcePath);
             // The file is named after the entity, not the chosen file, so reattaching replaces the
             // previous file with the same extension.
