@@ -25,6 +25,7 @@ namespace Presentation.Helpers
                 var bitmap = new BitmapImage();
                 bitmap.BeginInit();
                 bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 bitmap.UriSource = new Uri(path, UriKind.Absolute);
                 // Only the width is given, so the picture keeps its proportions within the preview.
                 bitmap.DecodePixelWidth = width;

@@ -146,6 +146,7 @@ namespace Presentation.Helpers
                 // OnLoad releases the file after loading, so the same path can later be
                 // overwritten by File.Copy.
                 bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 bitmapImage.UriSource = new Uri(p_path, UriKind.Absolute);
                 bitmapImage.EndInit();
                 bitmapImage.Freeze();
@@ -197,6 +198,7 @@ namespace Presentation.Helpers
                 var bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
                 bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 bitmapImage.UriSource = new Uri(p_path, UriKind.Absolute);
                 bitmapImage.EndInit();
                 bitmapImage.Freeze();

@@ -567,6 +567,7 @@ namespace Presentation.ViewModels
                     // OnLoad reads the file fully at EndInit, so the source file is not held open.
                     // Freeze lets the bitmap be used anywhere.
                     src.CacheOption = BitmapCacheOption.OnLoad;
+                    src.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                     src.UriSource = new Uri(VoucherImagePath, UriKind.Absolute);
                     src.EndInit();
                     src.Freeze();

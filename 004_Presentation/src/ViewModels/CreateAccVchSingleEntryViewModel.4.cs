@@ -50,6 +50,7 @@ namespace Presentation.ViewModels
                 // OnLoad reads the whole file and then releases it, so the source is not kept
                 // locked. Freeze lets the bitmap be used from any thread.
                 src.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                src.CreateOptions = System.Windows.Media.Imaging.BitmapCreateOptions.IgnoreImageCache;
                 src.UriSource = new Uri(VoucherImagePath, UriKind.Absolute);
                 src.EndInit();
                 src.Freeze();

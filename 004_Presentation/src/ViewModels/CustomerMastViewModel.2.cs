@@ -375,6 +375,7 @@ namespace Presentation.ViewModels
                     // OnLoad reads the whole file during EndInit so the source file is not left
                     // open, and Freeze makes the bitmap read-only.
                     bitmap.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                    bitmap.CreateOptions = System.Windows.Media.Imaging.BitmapCreateOptions.IgnoreImageCache;
                     bitmap.UriSource = new Uri(ImagePath, UriKind.Absolute);
                     bitmap.EndInit();
                     bitmap.Freeze();

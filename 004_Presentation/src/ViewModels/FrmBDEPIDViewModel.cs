@@ -420,6 +420,7 @@ namespace Presentation.ViewModels
                         // OnLoad reads the file fully now so no handle stays open on the
                         // downloaded image; Freeze allows use from any thread.
                         bi.CacheOption = BitmapCacheOption.OnLoad;
+                        bi.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                         bi.EndInit();
                         bi.Freeze();
                         BdepLogoPreview = bi;

@@ -770,6 +770,7 @@ namespace Presentation.ViewModels
                     // after loading, and Freeze lets the image be shared across threads. Any
                     // decode error leaves no image instead of throwing.
                     bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                     bitmap.EndInit();
                     bitmap.Freeze();
                     SignatureImageSource = bitmap;

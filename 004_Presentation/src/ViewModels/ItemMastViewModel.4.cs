@@ -162,6 +162,7 @@ namespace Presentation.ViewModels
                     // open afterwards. Freeze makes the decoded bitmap read-only before it is
                     // handed to the encoder.
                     bmpImage.CacheOption = BitmapCacheOption.OnLoad;
+                    bmpImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                     bmpImage.UriSource = new Uri(ImagePath, UriKind.Absolute);
                     bmpImage.EndInit();
                     bmpImage.Freeze();

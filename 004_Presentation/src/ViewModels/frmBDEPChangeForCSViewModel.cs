@@ -1193,6 +1193,7 @@ namespace Presentation.ViewModels
                 // OnLoad reads the whole file during EndInit, so the file is not kept open. Freeze
                 // then allows the bitmap to be used from any thread.
                 bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 bitmapImage.EndInit();
                 bitmapImage.Freeze();
 

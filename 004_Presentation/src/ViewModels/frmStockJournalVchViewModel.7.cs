@@ -52,6 +52,7 @@ namespace Presentation.ViewModels
                     // OnLoad reads the whole file during EndInit, so the source file is not held
                     // open after decoding.
                     image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                    image.CreateOptions = System.Windows.Media.Imaging.BitmapCreateOptions.IgnoreImageCache;
                     image.UriSource = new Uri(VoucherImagePath, UriKind.Absolute);
                     image.EndInit();
                     // Freezing makes the bitmap read-only, so the encoder can use it without

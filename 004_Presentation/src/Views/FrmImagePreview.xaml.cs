@@ -141,6 +141,7 @@ namespace Presentation.Views
                 // OnLoad reads the whole file during EndInit, so the file is not kept open
                 // afterwards. Freeze makes the bitmap immutable.
                 bmp.CacheOption = BitmapCacheOption.OnLoad;
+                bmp.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 bmp.UriSource = new Uri(p_path, UriKind.Absolute);
                 bmp.EndInit();
                 bmp.Freeze();

@@ -48,6 +48,7 @@ namespace Presentation.Views
                     // OnLoad reads the whole image during EndInit, so the file is not held open
                     // after loading.
                     bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                     bitmap.EndInit();
                     
                     this.PreviewImage.Source = bitmap;
