@@ -273,15 +273,23 @@ namespace Presentation.Helpers
             var expandersWeOpened = new List<Expander>();
             // Collapsed expanders have no realized content, so they are opened before the tree is
             // searched.
-            foreach (var expander in EnumerateExpanders(root))
+            // Repeated until no new expander is opened, so nested ones realized by a pass are
+            // opened too.
+            bool openedAny;
+            do
             {
-                if (expander.IsExpanded) continue;
-                expander.IsExpanded = true;
-                expandersWeOpened.Add(expander);
-            }
-            // Forces layout so the newly expanded content exists in the visual tree before
-            // enumeration.
-            root.UpdateLayout();
+                openedAny = false;
+                foreach (var expander in EnumerateExpanders(root))
+                {
+                    if (expander.IsExpanded || expandersWeOpened.Contains(expander)) continue;
+                    expander.IsExpanded = true;
+                    expandersWeOpened.Add(expander);
+                    openedAny = true;
+                }
+                // Forces layout so the newly expanded content exists in the visual tree before
+                // enumeration.
+                root.UpdateLayout();
+            } while (openedAny);
 
             TextBlock firstMatch = null;
             var expandersOnMatchedPath = new HashSet<Expander>();
