@@ -185,9 +185,9 @@ namespace Presentation.Helpers
             // This replaces the amount set a few lines above. The value is main price times the
             // chargeable main quantity, with free quantity left out. Example: MainPrice 50,
             // MainQty 10, MainFreeQty 2 gives 50 * 8 = 400. For an outward entry MainQty is
-            // negative, so MainQty 10 becomes -10, and with MainFreeQty 2 this gives 50 * (-12) =
-            // -600.
-            paramData.Amount = paramData.MainPrice * (paramData.MainQty - paramData.MainFreeQty);
+            // negative, so MainQty 10 becomes -10, and with MainFreeQty 2 this gives 50 * (-8) =
+            // -400.
+            paramData.Amount = paramData.MainPrice * (paramData.MainQty - (qtyIn ? paramData.MainFreeQty : -paramData.MainFreeQty));
             paramData.IsReturnQty = itemData.IsReturnQty;
             paramData.PickFromBarCode = pickFromBarCode;
             paramData.ItemMRP = CommonFnc.IfZero(itemData.ItemMRP) ? itemMast.MRP : itemData.ItemMRP;
@@ -361,12 +361,13 @@ namespace Presentation.Helpers
             batchParam.Value2 = qtyIn ? altUnitAbs : -altUnitAbs;
             batchParam.TotalAmt = itemData.Amt;
 
-            // The conversion factor falls back in this order: ConversionFactor, then ConFactor,
-            // then 1. Only positive values are taken, so the dialog never gets zero or a negative
-            // factor.
-            batchParam.ConFactor = itemMast.ConversionFactor > 0
-                ? itemMast.ConversionFactor
-                : (itemMast.ConFactor > 0 ? itemMast.ConFactor : 1.0);
+            // A non-zero alt factor on the grid line takes priority. After that the conversion
+            // factor falls back in this order: ConversionFactor, then ConFactor, then 1.
+            batchParam.ConFactor = !itemData.AltQtyConfactor.IfZero()
+                ? itemData.AltQtyConfactor
+                : (itemMast.ConversionFactor > 0
+                    ? itemMast.ConversionFactor
+                    : (itemMast.ConFactor > 0 ? itemMast.ConFactor : 1.0));
 
             batchParam.ItemMRP = itemData.ItemMRP.IfZero() ? itemMast.MRP : itemData.ItemMRP;
             batchParam.SalesPrice = itemData.SalesPrice.IfZero() ? itemMast.SalePrice : itemData.SalesPrice;

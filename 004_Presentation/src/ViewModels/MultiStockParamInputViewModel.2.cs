@@ -516,10 +516,10 @@ namespace Presentation.ViewModels
             // keeps earlier prices from being overwritten with zero.
             if (!CommonFnc.IfZero(Math.Abs(input.Amount)))
             {
-                _mainPrice = (decimal)CommonFnc.DivideNum(Math.Abs(input.Amount), Math.Abs(input.MainQty - input.MainFreeQty), -1);
+                _mainPrice = (decimal)CommonFnc.DivideNum(Math.Abs(input.Amount), Math.Abs(Math.Abs(input.MainQty) - input.MainFreeQty), -1);
                 if (input.AltCurUnitReq)
                 {
-                    _altPrice = (decimal)CommonFnc.DivideNum(Math.Abs(input.Amount), Math.Abs(input.AltQty - input.AltFreeQty), -1);
+                    _altPrice = (decimal)CommonFnc.DivideNum(Math.Abs(input.Amount), Math.Abs(Math.Abs(input.AltQty) - input.AltFreeQty), -1);
                 }
                 else
                 {
