@@ -19,6 +19,7 @@ namespace Presentation.Helpers
         private HwndSource _source;
         private Func<int> _pending;
         private readonly object _gate = new object();
+        private readonly object _sendGate = new object();
 
         public UiThreadBridge()
         {
@@ -47,11 +48,14 @@ namespace Presentation.Helpers
             if (_hwnd == IntPtr.Zero) return 0;
             // Only one pending delegate is held; SendMessage blocks the caller until the window
             // procedure has taken and run it.
-            lock (_gate) { _pending = f; }
-            // SendMessage runs wndProc on the window's thread and returns its result, so the int
-            // travels back through the IntPtr return value.
-            var result = SendMessage(_hwnd, WM_RUN_ON_UI, IntPtr.Zero, IntPtr.Zero);
-            return result.ToInt32();
+            lock (_sendGate)
+            {
+                lock (_gate) { _pending = f; }
+                // SendMessage runs wndProc on the window's thread and returns its result, so the int
+                // travels back through the IntPtr return value.
+                var result = SendMessage(_hwnd, WM_RUN_ON_UI, IntPtr.Zero, IntPtr.Zero);
+                return result.ToInt32();
+            }
         }
 
         private IntPtr wndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
