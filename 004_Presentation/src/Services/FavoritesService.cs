@@ -121,7 +121,7 @@ namespace Presentation.Services
             {
                 UserName = Controller.Constants.GlobalVars.currUser,
                 NodeKey = item.NodeKey,
-                NodeCaption = item.OriginalTitle,
+                NodeCaption = item.Title,
                 OriginalCaption = item.OriginalTitle,
                 Rectype = item.Rectype,
                 FinYrs = Presentation.Helpers.CommonFunctions.GetZeroDate()
