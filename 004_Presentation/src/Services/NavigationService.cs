@@ -876,8 +876,8 @@ namespace Presentation.Services
             if (frame == null)
                 throw new InvalidOperationException("NavigationService has not been initialized. Call Initialize() first.");
 
-            // Report data is released before history is cleared, while the pages are still
-            // reachable.
+            // Report data of pages not on screen is released before history is cleared, while
+            // the pages are still reachable.
             disposeReportPages();
             _pageToSideBarCode.Clear();
             _pageHistory.Clear();
@@ -965,8 +965,9 @@ namespace Presentation.Services
         {
             foreach (var page in _pageHistory)
             {
-                // Null pages in history are skipped; only ReportGridViewModel contexts are
-                // released.
+                // Null pages in history and the page on screen are skipped; only
+                // ReportGridViewModel contexts are released.
+                if (page == null || ReferenceEquals(page, frame?.Content)) continue;
                 var viewModel = page?.DataContext as Presentation.ViewModels.Reports.ReportGridViewModel;
                 if (viewModel != null)
                 {
