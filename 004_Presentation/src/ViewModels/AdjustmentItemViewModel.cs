@@ -164,8 +164,7 @@ namespace Presentation.ViewModels
 
         /// <summary>
         /// Recomputes CGSTAmt and SGSTAmt from DiffAmt and GSTPercent. When the rate parses to zero
-        /// or less, or DiffAmt is zero, nothing is assigned, so the earlier tax amounts stay as
-        /// they were.
+        /// or less, or DiffAmt is zero, CGSTAmt and SGSTAmt are set to zero.
         /// </summary>
         public void CalculateTaxAmounts(bool isLocalType = true)
         {
@@ -195,11 +194,16 @@ namespace Presentation.ViewModels
                     SGSTAmt = 0;
                 }
             }
+            else
+            {
+                CGSTAmt = 0;
+                SGSTAmt = 0;
+            }
         }
 
         /// <summary>
         /// Accepts text such as "18%" or " 12 ". A null, empty or unparsable value gives 0, which
-        /// turns CalculateTaxAmounts into a no-op.
+        /// makes CalculateTaxAmounts set both tax amounts to zero.
         /// </summary>
         public double ParseGSTPercent()
         {
