@@ -1127,11 +1127,13 @@ namespace Presentation.ViewModels
                 // Visibility per page variant based on RegionType
                 if (RepOptions.RegionType == TLocalType.ltIntra)
                 {
+                    IsIGSTVisible = false;
                     IsTopIGSTRowVisible = false;
                     IsBottomIGSTRowVisible = false;
                 }
                 else if (RepOptions.RegionType == TLocalType.ltInter)
                 {
+                    IsCGSTSGSTVisible = false;
                     IsTopCGSTRowVisible = false;
                     IsTopSGSTRowVisible = false;
                     IsBottomCGSTRowVisible = false;
