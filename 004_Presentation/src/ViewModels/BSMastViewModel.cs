@@ -1168,6 +1168,7 @@ namespace Presentation.ViewModels
             BillSundry.SubTotalHeading = dto.SubTotalDesc;
 
             BillSundry.AccountingInSale = dto.AffectAccountingInSale;
+            OnPropertyChanged(nameof(AccountingInSale));
             // The amount counts as adjusted in the sale total only when no account is stored and
             // the account is not left to the voucher. Either stored value means a separate
             // account.
@@ -1177,6 +1178,7 @@ namespace Presentation.ViewModels
             BillSundry.SpecifyPartyAcc = dto.PartySaleAccToBeSpecifiedInVch ? getSpecifyTypeNo2Str(SPECIFY_TYPE_NARRATION) : getSpecifyTypeNo2Str(SPECIFY_TYPE_HERE);
 
             BillSundry.AccountingInPurc = dto.AffectAccountingInPurc;
+            OnPropertyChanged(nameof(AccountingInPurc));
             BillSundry.AdjustInPurcAmt = string.IsNullOrWhiteSpace(dto.PurcAccName) ? !dto.PurcAccToBeSpecifiedInVch : false;
             BillSundry.SpecifyPurcAcc = dto.PurcAccToBeSpecifiedInVch ? getSpecifyTypeNo2Str(SPECIFY_TYPE_NARRATION) : getSpecifyTypeNo2Str(SPECIFY_TYPE_HERE);
             BillSundry.AdjustInPartyAmtPurc = string.IsNullOrWhiteSpace(dto.PartyPurcAccName) ? !dto.PartyPurcAccToBeSpecifiedInVch : false;
@@ -1744,6 +1746,13 @@ namespace Presentation.ViewModels
             _otherBSName = "";
             _otherBSNameCol = new List<string>();
             MasterSeriesGroupCol = "";
+            _invAffectAcc = new bool[3];
+            _invOtherSide = new string[] { "Specify Acc. Here", "Specify Acc. Here", "Specify Acc. Here" };
+            _invAccName = new string[3];
+            _invAdjustInParty = new bool[3];
+            _invBasis = new string[] { "Specify Acc. Here", "Specify Acc. Here", "Specify Acc. Here" };
+            _invPartyAccName = new string[3];
+            _invPostOverAbove = new bool[3];
 
             if (InvAccountingOptions != null && InvAccountingOptions.Count > 0)
             {
