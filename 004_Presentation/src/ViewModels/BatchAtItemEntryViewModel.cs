@@ -882,9 +882,7 @@ namespace Presentation.ViewModels {
         private void PopulatePendingBatchList()
         {
             PendingBatchStrings.Clear();
-            if (_pendingBatches == null) return;
-
-            foreach (var batch in _pendingBatches)
+            foreach (var batch in GetBatchesForCurrentMode())
             {
                 string display = GetBatchDisplayString(batch);
                 PendingBatchStrings.Add(display);
@@ -1260,6 +1258,7 @@ namespace Presentation.ViewModels {
                         {
                             batchRow.Pcs = 0;
                             batchRow.Kgs = 0;
+                            CalculateTotals();
                         }
 
                         batchRow.BatchNo = newBatchNo;
