@@ -546,7 +546,10 @@ namespace Presentation.ViewModels
                     PopupService.Instance.ShowSuccess("BDEP ID Deleted !", "BDEP ID deleted successfully.");
 
                     // Delete the voucher data uploaded for the mobile app
-                    ServiceRegistry.Resolve<ICloudSyncRepository>().DeleteVchDataMobileApp();
+                    if (wasCurrent && CompSettings.EnableCloudSync)
+                    {
+                        ServiceRegistry.Resolve<ICloudSyncRepository>().DeleteVchDataMobileApp();
+                    }
 
                     // Refresh this view to show empty fields only if the
                     // BDEP that was deleted is the one currently configured.
