@@ -913,6 +913,16 @@ namespace Presentation.ViewModels
             ProgressValue = 0;
             ProgressText = "";
             ProgressMasterNameText = "";
+            SaveEnabled = true;
+            QuitEnabled = true;
+            CreateNewYearOnlyEnabled = true;
+            CarryVatMastersEnabled = true;
+            PartyDropdownEnabled = true;
+            ItemDropdownEnabled = true;
+            bool bRestricted = !UserPolicy.isSuperUser()() && !UserPolicy.isNoUserExists()() && m_FinYrExists;
+            CarryAccMastStaticInfoEnabled = !bRestricted;
+            CarryItemMastStaticInfoEnabled = !bRestricted;
+            SkipItemBalEnabled = !bRestricted && !m_CreateNewYearOnly;
         }
         #endregion
 
