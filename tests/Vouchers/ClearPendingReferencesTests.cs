@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
@@ -87,6 +89,36 @@ namespace Tests.Vouchers
             double clearedQty = 0, clearedAltQty = 0;
             ServiceRegistry.Resolve<IInvoiceRepository>().ifCancelRefExist(refCode, ref clearedQty, ref clearedAltQty);
             Assert.Equal(6, Math.Abs(clearedQty));
+        }
+
+        [Fact]
+        public void ClearBillRef_PartlyClearedPurchaseOrder_ClearsTheRestOfBothUnitsAgainstTheOrder()
+        {
+            var order = new InvoiceDTO { VchType = 13, VchNo = "PO-1", Date = day, MasterName1 = "Ravi Traders", ConMCName = "Main Store" };
+            order.ItemEntries.Add(new ItemDetail { SrNo = 1, ItemName = "Pen", Qty = 10, QtyMainUnit = 10, QtyAltUnit = 5, Price = 50, Amt = 500 });
+            save(order);
+            var repo = ServiceRegistry.Resolve<IInvoiceRepository>();
+            var pendingRef = repo.getPendingOrderRefCol(day, 0, 13, 0, 0, 4, 0, 0L, 0, 0).Single();
+            // 4 of 10 (2 of 5 in the alternate unit) already cleared, as the cancel-reference dialog leaves it.
+            Assert.True(repo.saveCanceledRef(new ReferenceDTO { tmpRefCode = pendingRef.tmpRefCode, Value1 = -4, Value2 = -2, Date = day }));
+
+            // Clear Pending References on the rest, as ClearBillRefViewModel.saveRec does (its constructor needs WPF).
+            bool alternateUnit = CompSettings.AlternateUnit;
+            CompSettings.AlternateUnit = true;
+            try
+            {
+                var vm = (ClearBillRefViewModel)FormatterServices.GetUninitializedObject(typeof(ClearBillRefViewModel));
+                var type = typeof(ClearBillRefViewModel);
+                type.GetField("_tempRefDataCol", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, repo.getPendingOrderRefCol(day, 0, 13, 0, 0, 4, 0, 0L, 0, 0));
+                Assert.True((bool)type.GetMethod("saveRec", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, new object[] { day.AddDays(5) }));
+            }
+            finally
+            {
+                CompSettings.AlternateUnit = alternateUnit;
+            }
+            double clearedQty = 0, clearedAltQty = 0;
+            Assert.True(repo.ifCancelRefExist(pendingRef.tmpRefCode, ref clearedQty, ref clearedAltQty));
+            Assert.Equal((-10.0, -5.0), (clearedQty, clearedAltQty));
         }
 
         [Fact]

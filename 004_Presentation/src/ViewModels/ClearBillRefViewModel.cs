@@ -151,9 +151,10 @@ namespace Presentation.ViewModels
         {
             get
             {
-                // The WH picker is never shown for batch references. Without multi-godown, it is
-                // hidden in every mode.
-                if (!Controller.Constants.CompSettings.MultiGodown || _refType == 2) return false;
+                // The WH picker is always shown for batch references with multi-godown. Without
+                // multi-godown, it is hidden in every mode.
+                if (!Controller.Constants.CompSettings.MultiGodown) return false;
+                if (_refType == 2) return true; // Always visible for batch
                 if (_refType == 4 && !IsAutoAdjust) return true; // Visible for Clear
                 if (_refType == 5) return true; // Always visible for quotation
                 if (_refType == 3) return true; // Always visible for challan
@@ -985,7 +986,7 @@ namespace Presentation.ViewModels
                             // saved.
                             temp.Value1 = CommonFnc.negative(tempRefAmount + CommonFnc.negative(tmpValue1));
                             if (CompSettings.AlternateUnit)
-                                temp.Value2 = temp.Value2 + CommonFnc.negative(tmpValue2);
+                                temp.Value2 = CommonFnc.negative(temp.Value2 + CommonFnc.negative(tmpValue2));
                         }
 
                         temp.tmpRefCode = tmpRefCode;
@@ -994,10 +995,9 @@ namespace Presentation.ViewModels
                     }
                 }
 
-                // flag stays true once any row has been saved. After that, every later row,
-                // including skipped zero-amount rows, is queued for sync with its current
-                // contents.
-                if (flag && CompSettings.EnableCloudSync)
+                // flag stays true once any row has been saved. Only rows saved in this pass,
+                // that is rows with a non-zero pending amount, are queued for sync.
+                if (flag && tempRefAmount != 0 && CompSettings.EnableCloudSync)
                 {
                     try
                     {
