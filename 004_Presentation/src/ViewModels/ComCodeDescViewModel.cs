@@ -136,8 +136,9 @@ namespace Presentation.ViewModels
 
                 DataLoaded?.Invoke(this, EventArgs.Empty);
             }
-            catch(Exception )
+            catch(Exception exp)
             {
+                PopupService.Instance.FieldInvalidMsg("Error loading data: " + exp.Message, "Invalid Data !!");
 
             }            
             finally
@@ -255,8 +256,8 @@ namespace Presentation.ViewModels
                 List<GeneralDTO> cols = (gridUDT2Col(true));
                 // The grid is cleared only after the current rows have been captured into cols.
                 // col2GridUDTItem then reuses those same row objects.
-                initGrdItem();
                 List<GeneralDTO> colHsnWSd = (_gstRepository.getDistinctHSNAndUnitCodes());
+                initGrdItem();
                 if (colHsnWSd.Count > 0)
                 {
                     if (cols.Count > 0)
@@ -285,8 +286,9 @@ namespace Presentation.ViewModels
                 col2GridUDTItem(cols);
                 DataLoaded?.Invoke(this, EventArgs.Empty);
             }
-            catch (Exception )
+            catch (Exception exp)
             {
+                PopupService.Instance.FieldInvalidMsg("Error loading data: " + exp.Message, "Invalid Data !!");
 
             }
         }
