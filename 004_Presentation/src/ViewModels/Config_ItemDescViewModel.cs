@@ -763,6 +763,7 @@ namespace Presentation.ViewModels
                     PopupService.Instance.FieldInvalidMsg(errorMsg, "Invalid Data");
                     return;
                 }
+                ItemDescTitles[i + 1] = DescriptionLines[i].Title;
             }
 
             for (int lineNo = 1; lineNo <= noOfLines; lineNo++)
@@ -872,6 +873,8 @@ namespace Presentation.ViewModels
                     PopupService.Instance.FieldInvalidMsg(errorMsg, "Invalid Data");
                     return;
                 }
+                SerialDescTitles[i + 1] = DescriptionLines[i].Title;
+                SerialDescWidths[i + 1] = DescriptionLines[i].Width;
             }
 
             for (int lineNo = 1; lineNo <= noOfLines; lineNo++)
