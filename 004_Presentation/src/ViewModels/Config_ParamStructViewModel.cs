@@ -321,11 +321,15 @@ namespace Presentation.ViewModels
 
             foreach (BCNStructureRow row in rows)
             {
-                // Only whole-number widths are counted here, unlike UpdateTotalWidth, so a width
-                // like "5.0" does not count toward the 20-character limit.
+                // Decimal widths are truncated here, as in UpdateTotalWidth, so a width like "5.0"
+                // counts as 5 toward the 20-character limit.
                 if (!string.IsNullOrWhiteSpace(row.Component) && int.TryParse(row.Width, out int w))
                 {
                     total += w;
+                }
+                else if (!string.IsNullOrWhiteSpace(row.Component) && double.TryParse(row.Width, out double dw))
+                {
+                    total += (int)dw;
                 }
             }
 
@@ -590,7 +594,7 @@ namespace Presentation.ViewModels
         // ===================================================================
         public void UpdateTotalWidth()
         {
-            // Unlike validateTotalWidth, this count also includes decimal widths, truncated.
+            // Like validateTotalWidth, this count also includes decimal widths, truncated.
             List<BCNStructureRow> rows = GetGridDataAction?.Invoke() ?? new List<BCNStructureRow>();
             int total = 0;
             foreach (BCNStructureRow row in rows)
