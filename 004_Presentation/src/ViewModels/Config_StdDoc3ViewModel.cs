@@ -1263,6 +1263,7 @@ namespace Presentation.ViewModels
             // Captions that are not assigned directly in initializeDefaults keep any text the user
             // typed. The loaded DTO instance is also kept, so a later save still writes into it.
             initializeDefaults();
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
 
         private void executeBackCommand(object obj)
