@@ -18,8 +18,8 @@ namespace Presentation.ViewModels
     public class Config_StockParamValuesViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
         /// <summary>
-        /// Nothing in this class ever sets this to true, so the indexer below returns no errors as
-        /// it stands; the checks in validateParamValue are what actually block a save.
+        /// Set to true on the first save attempt, so the indexer below flags fields only from then
+        /// on; the checks in validateParamValue are what actually block a save.
         /// </summary>
         private bool _hasUserInteracted = false;
 
@@ -371,8 +371,8 @@ namespace Presentation.ViewModels
 
         /// <summary>
         /// The checks run in a fixed order, and only the first failing one sets the message: blank,
-        /// then same as alias, then in use in modify mode, then length. Unlike the indexer, the
-        /// length check here covers both fields at once.
+        /// then same as alias, then in use in modify mode, then length, then conversion factor.
+        /// Unlike the indexer, the length check here covers both fields at once.
         /// </summary>
         private bool validateParamValue(out string errMsg)
         {
@@ -417,6 +417,12 @@ namespace Presentation.ViewModels
                 }
             }
 
+            if (isValid && !string.IsNullOrWhiteSpace(ConFactor) && !decimal.TryParse(ConFactor, out _))
+            {
+                isValid = false;
+                errMsg = "Con. Factor must be a valid number.";
+            }
+
             return isValid;
         }
 
@@ -433,6 +439,9 @@ namespace Presentation.ViewModels
         {
             try
             {
+                _hasUserInteracted = true;
+                onPropertyChanged(string.Empty);
+
                 // On failure, the warning is shown and the dialog stays open, and no event is
                 // raised.
                 if (!validateParamValue(out string errMsg))
