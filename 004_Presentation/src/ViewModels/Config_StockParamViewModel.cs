@@ -136,7 +136,7 @@ namespace Presentation.ViewModels
 
             ToggleP1 = false;
             ToggleP2 = false;
-            ToggleP3 = true;
+            ToggleP3 = false;
             ToggleP4 = false;
             ToggleP5 = false;
 
