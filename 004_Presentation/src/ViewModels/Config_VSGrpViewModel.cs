@@ -409,7 +409,7 @@ namespace Presentation.ViewModels
             }
 
             // Re-add the preserved codes that aren't in the Add Voucher Series grid,
-            // for series of type 6 or 7, which this view never lists.
+            // for series whose type company settings keep out of this view.
             if (preservedSeriesCodes.Count > 0)
             {
                 var inAddGrid = new HashSet<int>(voucherTypesList.Select(v => v.Code));
@@ -428,7 +428,7 @@ namespace Presentation.ViewModels
                     if (!vchTypeBySeriesCode.TryGetValue(code, out int vchType))
                         continue;
 
-                    if (vchType == 6 || vchType == 7)
+                    if (!isSeriesAllowedByCompSettings(vchType))
                         _currentConfig.VchSeriesCodeCol.Add(code);
                 }
             }
