@@ -245,7 +245,7 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Code 0 and master type 55 are always sent, whatever the screen's own master type is.
+        /// Code 0 is always sent, together with the screen's own master type.
         /// </summary>
         private CountryDTO populateDTO()
         {
@@ -253,7 +253,7 @@ namespace Presentation.ViewModels
             {
                 Name = CountryName,
                 Code = 0,
-                MasterType = 55,
+                MasterType = _mastType,
                 AddInfo = AddInfo,
                 TinDigit = TinDigit
             };
