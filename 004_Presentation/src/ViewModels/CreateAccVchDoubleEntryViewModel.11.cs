@@ -187,11 +187,11 @@ namespace Presentation.ViewModels
                 // result then becomes "0...01" padded to the run's length.
                 if (!CommonFunctions.BlankStr(lastRG23CNumberPart))
                     long.TryParse(lastRG23CNumberPart, out lastRG23CNumberPartVal);
-                string lastRG23CNumberPartStr = Convert.ToString(lastRG23CNumberPartVal).Trim();
+                string lastRG23CNumberPartStr = Convert.ToString(lastRG23CNumberPartVal + 1).Trim();
                 // This re-adds the zeros that parsing dropped. The count comes from the length of
-                // the last number, not the next one. For example, "0999" has run length 4 and
-                // parses to "999", so one zero is added and the result is "01000", which is one
-                // character longer than the input.
+                // the next number. For example, "0999" has run length 4 and the next number is
+                // "1000", so no zero is added and the result is "1000", the same length as the
+                // input.
                 if (lastRG23CNumberPartLen != lastRG23CNumberPartStr.Length)
                 {
                     for (int i = 0; i < (lastRG23CNumberPartLen - lastRG23CNumberPartStr.Length); i++)
