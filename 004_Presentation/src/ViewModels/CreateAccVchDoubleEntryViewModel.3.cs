@@ -443,9 +443,9 @@ namespace Presentation.ViewModels
             }
 
             // RCM Reference
-            var rcmGridItems2 = (dto.VchGstSumAcc != null && dto.VchGstSumAcc.ItemGstDet.Count > 0)
+            var rcmGridItems2 = (dto.VchGstSumAcc != null && dto.VchGstSumAcc.ItemGstDet?.Count > 0)
                 ? dto.VchGstSumAcc.ItemGstDet
-                : (dto.VchGstSumAcc != null && dto.VchGstSumAcc.ItemGSTDetCol.Count > 0)
+                : (dto.VchGstSumAcc != null && dto.VchGstSumAcc.ItemGSTDetCol?.Count > 0)
                     ? dto.VchGstSumAcc.ItemGSTDetCol
                     : null;
 
