@@ -662,9 +662,9 @@ namespace Presentation.ViewModels
                     var newNm = r.TDSAccountName.Trim();
                     var newAccDto = resolveAccountFull(newNm);
 
-                    // If a row already exists at that position, it is overwritten with the TDS
-                    // credit. It is not shifted down.
-                    if (insertAt < Entries.Count)
+                    // If a blank row already exists at that position, it is reused for the TDS
+                    // credit. A filled row is shifted down instead.
+                    if (insertAt < Entries.Count && string.IsNullOrWhiteSpace(Entries[insertAt].AccountName))
                     {
                         var existing = Entries[insertAt];
                         existing.DC = "C";
@@ -679,8 +679,8 @@ namespace Presentation.ViewModels
                         // New rows need this handler so that their edits raise change
                         // notifications like the other rows.
                         newEntry.PropertyChanged += Entry_PropertyChanged;
-                        Entries.Add(newEntry);
-                        newTdsRow = Entries.Count - 1;
+                        Entries.Insert(insertAt, newEntry);
+                        newTdsRow = insertAt;
                     }
 
                     calculateTotals();
