@@ -773,6 +773,7 @@ namespace Presentation.ViewModels
         public int GSTRecTypeStr2Num(string p_Str)
         {
             if (string.IsNullOrEmpty(p_Str)) return 0;
+            p_Str = GSTNatureOptions?.FirstOrDefault(opt => string.Equals(opt, p_Str, StringComparison.OrdinalIgnoreCase)) ?? p_Str;
             if (p_Str == "Cr. Note Received against Purchase") return 54;
             if (p_Str == "Cr. Note Issued against Sale") return 52;
             if (p_Str == "Dr. Note Received against Purchase") return 53;

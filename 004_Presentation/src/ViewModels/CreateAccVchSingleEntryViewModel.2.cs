@@ -847,12 +847,13 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
     }
 
     /// <summary>
-    /// This is the inverse of gstRecTypeNum2Str, so the text must match exactly (case-sensitive),
-    /// and any text not listed maps to 0.
+    /// This is the inverse of gstRecTypeNum2Str; text matching a GSTNatureOptions entry in any case
+    /// is read as that entry, and any text not listed maps to 0.
     /// </summary>
     public int GSTRecTypeStr2Num(string p_Str)
     {
         if (string.IsNullOrEmpty(p_Str)) return 0;
+        p_Str = GSTNatureOptions?.FirstOrDefault(opt => string.Equals(opt, p_Str, StringComparison.OrdinalIgnoreCase)) ?? p_Str;
         if (p_Str == "Cr. Note Received against Purchase") return 54;
         if (p_Str == "Cr. Note Issued against Sale") return 52;
         if (p_Str == "Dr. Note Received against Purchase") return 53;
