@@ -49,11 +49,12 @@ namespace Presentation.ViewModels
                     return false;
             }
 
-            if (!CostCentreService.GetCCDetInVch(otherEntries, CCEntries, (int)_vchType, showCCPopup))
+            if (!CostCentreService.GetCCDetInVch(otherEntries, combined, (int)_vchType, showCCPopup))
                 return false;
 
-            // The header rows are appended after the other entries' rows; if both lists hold the
-            // same row it appears twice until the orphan pass.
+            // The header rows and the other entries' rows are both held in combined, which then
+            // replaces the earlier allocation.
+            CCEntries.Clear();
             CCEntries.AddRange(combined);
             // Runs after the merge so that rows of accounts removed from the grid are pruned from
             // both popups' results together.
