@@ -1210,11 +1210,10 @@ namespace Presentation.ViewModels
 
         private DateTime getBegFY(string p_FYDate)
         {
-            // If parsing fails, the result is DateTime.MinValue (01-01-0001) with no error, so
+            // Read as CommonFnc.ifDateIsValid reads it, so every date the form accepts parses. If
+            // parsing fails, the result is DateTime.MinValue (01-01-0001) with no error, so
             // callers depend on the input having been validated first.
-            DateTime.TryParseExact(p_FYDate, new[] { "dd-MM-yyyy", "dd/MM/yyyy", "dd.MM.yyyy" },
-                CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime begFy);
-            return begFy;
+            return CommonFnc.str2Date(p_FYDate);
         }
 
         private int getFY(string fy)
