@@ -21,7 +21,7 @@ namespace Presentation.ViewModels
     /// commands that move, load, merge and save them; the save goes through InvoiceService as a physical
     /// stock voucher (type 61).
     /// </summary>
-    public class CreatePhysicalStockViewModel : System.ComponentModel.INotifyPropertyChanged
+    public partial class CreatePhysicalStockViewModel : System.ComponentModel.INotifyPropertyChanged
     {
         private string _titleText;
         private string _vchNo;
