@@ -994,7 +994,7 @@ namespace Presentation.ViewModels
                 TaxCalculationType = "Single Tax Rate";
             }
             // These lists are rebuilt after TaxCalculationType is set, so the loaded value stays
-            // selected if the new list allows it. Otherwise it falls back to "Single Tax Rate".
+            // selected if the new list allows it. Otherwise it falls back to the list's first entry.
             updateTaxCalculationTypeList();
             updateTagSalesAccountList();
 
@@ -1644,7 +1644,7 @@ namespace Presentation.ViewModels
             if (TaxCalculationTypeList.Contains(prevCalcType))
                 TaxCalculationType = prevCalcType;
             else
-                TaxCalculationType = "Single Tax Rate";
+                TaxCalculationType = TaxCalculationTypeList[0];
         }
 
         /// <summary>
@@ -2401,7 +2401,7 @@ namespace Presentation.ViewModels
             if (code != 0)
             {
                 string name = Controller.Helpers.CommonFnc.masterCode2Name((int)code);
-                if (!string.IsNullOrEmpty(name)) { loadFieldsFromDTO(name); _oldName = Name; }
+                if (!string.IsNullOrEmpty(name)) { loadFieldsFromDTO(name); _oldName = Name; refreshTranExistState(); }
             }
             else PopupService.Instance.ShowWarning("Navigation", "No more previous records.");
         }
@@ -2413,9 +2413,17 @@ namespace Presentation.ViewModels
             if (code != 0)
             {
                 string name = Controller.Helpers.CommonFnc.masterCode2Name((int)code);
-                if (!string.IsNullOrEmpty(name)) { loadFieldsFromDTO(name); _oldName = Name; }
+                if (!string.IsNullOrEmpty(name)) { loadFieldsFromDTO(name); _oldName = Name; refreshTranExistState(); }
             }
             else PopupService.Instance.ShowWarning("Navigation", "No more next records.");
+        }
+
+        private void refreshTranExistState()
+        {
+            string reason = "";
+            bool tranExists = _originalCode > 0 && new MasterService().isTranExistForMaster((int)_originalCode, _masterType, ref reason);
+            _tranExistMsg = tranExists ? (string.IsNullOrEmpty(reason) ? "Transactions exist for this master." : reason) : "";
+            AreOptionsEnabled = !tranExists;
         }
 
         public void printRec() { }
