@@ -604,6 +604,12 @@ namespace Presentation.ViewModels
             // Checks run in order and stop at the first failure, so only one message is shown.
             if (!validateType()) { showValidationMessage("Type is required."); return false; }
             if (!validateStockAccount()) { showValidationMessage("Stock Account is required."); return false; }
+            if (!string.IsNullOrEmpty(GSTRate) && !double.TryParse(GSTRate, out _)) { showValidationMessage("GST Rate must be numeric."); return false; }
+            if (!string.IsNullOrEmpty(CessRate) && !double.TryParse(CessRate, out _)) { showValidationMessage("Cess Rate must be numeric."); return false; }
+            if (!string.IsNullOrEmpty(CalculateOn) && !double.TryParse(CalculateOn, out _)) { showValidationMessage("Calculate On must be numeric."); return false; }
+            if (!string.IsNullOrEmpty(ACessRate) && !double.TryParse(ACessRate, out _)) { showValidationMessage("Addl. Cess Rate must be numeric."); return false; }
+            if (ChangeTaxRateOnBasisOfPrice && !string.IsNullOrEmpty(Price) && !double.TryParse(Price, out _)) { showValidationMessage("Price must be numeric."); return false; }
+            if (ChangeTaxRateOnBasisOfPrice && !string.IsNullOrEmpty(GSTRate1) && !double.TryParse(GSTRate1, out _)) { showValidationMessage("GST Rate above Price must be numeric."); return false; }
 
             if (!validateTaxRates()) return false;
 
