@@ -203,6 +203,9 @@ namespace Presentation.ViewModels
                         {
                             SelectedCountry = "India";
                             _countryDefaultSet = true;
+                            // The SelectedCountry setter has just re-run this method with India, so
+                            // this pass stops here; its flags were read with the blank country.
+                            return;
                         }
 
                         // The company's state is copied once, and is skipped while the F4 default
