@@ -50,6 +50,7 @@ namespace Presentation.ViewModels {
         private bool _showManualCards = true;
         private bool _showReadFromFileCard = false;
         private bool _isLocationVisible = false;
+        private bool _fileReadApplied = false;
         private DbConfigSetter dbConfigSetter;
         #endregion
 
@@ -185,9 +186,12 @@ namespace Presentation.ViewModels {
             if (!isAccess) {
                 if (IsReadFromFileSelected) {
                     edition = "ec";
-                    // In read-from-file mode the edition and registry are still updated below even
-                    // when reading fails, because the reader only shows an error and returns.
+                    // In read-from-file mode the save stops here when reading fails, because the
+                    // reader has already shown its error and nothing was applied.
+                    _fileReadApplied = false;
                     readAndApplySecurityFile();
+                    if (!_fileReadApplied)
+                        return;
                 } else if (IsSessionOnly) {
                     if (!SessionOverride.IsActive) {
                         // The original edition, SQL credentials and Access path are captured only
@@ -232,7 +236,10 @@ namespace Presentation.ViewModels {
             } else {
                 if (IsReadFromFileSelected) {
                     edition = "em";
+                    _fileReadApplied = false;
                     readAndApplyDataPathFile();
+                    if (!_fileReadApplied)
+                        return;
                 } else if (IsSessionOnly) {
                     if (!SessionOverride.IsActive) {
                         SessionOverride.OriginalEdition = readModelFromRegistryDirect();
@@ -581,6 +588,7 @@ namespace Presentation.ViewModels {
                 // Once a file has been read and applied, a later permanent manual save keeps
                 // pointing at this file.
                 _originalSecurityFilePath = SecurityFile ?? "";
+                _fileReadApplied = true;
 
                 PopupService.Instance.ShowSuccess("Success !", "Data Path File read successfully. Restart Application to take effect.");
             } else {
@@ -625,6 +633,7 @@ namespace Presentation.ViewModels {
                 GlobalVars.securityCompCodeStr = compCode ?? "";
                 GlobalVars.securityFileBlocked = false;
                 _originalSecurityFilePath = SecurityFile ?? "";
+                _fileReadApplied = true;
 
                 PopupService.Instance.ShowSuccess("Success !", "Security File read successfully. Restart Application to take effect.");
             } else {
