@@ -110,7 +110,12 @@ namespace Presentation.ViewModels
                     // entered under the previous type is lost when the count actually changes.
                     if (IsSimpleDiscount)
                     {
-                        NoOfDiscount = "1";
+                        if (_noOfDiscount != "1")
+                        {
+                            _noOfDiscount = "1";
+                            OnPropertyChanged(nameof(NoOfDiscount));
+                            updateRowsBasedOnCount();
+                        }
                         // "Item List Price" is offered only for compound types. Simple types drop
                         // it from the percentage-basis choices.
                         if (PercentageCalcOnList != null && PercentageCalcOnList.Contains("Item List Price"))
@@ -852,6 +857,7 @@ namespace Presentation.ViewModels
         public void loadFieldsFromDTO(DSMastDTO dto)
         {
             Name = dto.Name;
+            initializeRows(0);
             if (IsMarkupMode)
             {
                 if (dto.DSType == 0) SelectedDiscountType = "Simple Markup";
@@ -874,6 +880,8 @@ namespace Presentation.ViewModels
                     NoOfDisc = 1;
             }
             NoOfDiscount = NoOfDisc.ToString();
+            if (Rows.Count == 0)
+                updateRowsBasedOnCount();
 
             AffectAcinMI = dto.AccinMatIssue;
             AffectAcinMR = dto.AccInMatRcpt;
