@@ -554,13 +554,13 @@ namespace Presentation.ViewModels
                     return;
                 }
 
-                // Only the first saved line carries the bifurcation widths. Values of zero or
-                // below are ignored, so the field defaults (10 for main quantity, price and
+                // Only the first saved line carries the bifurcation widths. Negative values
+                // are ignored, so the field defaults (10 for main quantity, price and
                 // amount) stay in place.
                 PrinterRepsEntity headerEntity = savedLines[0];
                 bool foundBifurcationWidths = false;
 
-                if (headerEntity.I1.HasValue && headerEntity.I1.Value > 0)
+                if (headerEntity.I1.HasValue && headerEntity.I1.Value >= 0)
                 {
                     MainQtyWidth = headerEntity.I1.Value;
                     foundBifurcationWidths = true;
@@ -570,12 +570,12 @@ namespace Presentation.ViewModels
                     AltQtyWidth = headerEntity.I2.Value;
                     foundBifurcationWidths = true;
                 }
-                if (headerEntity.I3.HasValue && headerEntity.I3.Value > 0)
+                if (headerEntity.I3.HasValue && headerEntity.I3.Value >= 0)
                 {
                     PriceWidth = headerEntity.I3.Value;
                     foundBifurcationWidths = true;
                 }
-                if (headerEntity.I4.HasValue && headerEntity.I4.Value > 0)
+                if (headerEntity.I4.HasValue && headerEntity.I4.Value >= 0)
                 {
                     AmountWidth = headerEntity.I4.Value;
                     foundBifurcationWidths = true;
