@@ -986,6 +986,7 @@ namespace Presentation.ViewModels
                     // OnLoad reads the whole file into memory. The source file is therefore not
                     // left locked, and the bitmap can be frozen.
                     srcBmp.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                    srcBmp.CreateOptions = System.Windows.Media.Imaging.BitmapCreateOptions.IgnoreImageCache;
                     srcBmp.UriSource = new Uri(ImagePath, UriKind.Absolute);
                     srcBmp.EndInit();
                     srcBmp.Freeze();
@@ -3873,8 +3874,9 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Copies an existing account into a new create form. The opening balance, GSTIN and PAN
-        /// are cleared. Codes below 1000 are treated as predefined and cannot be copied.
+        /// Copies an existing account into a new create form. The opening balance with its bill,
+        /// branch and cheque details, GSTIN and PAN are cleared. Codes below 1000 are treated as
+        /// predefined and cannot be copied.
         /// </summary>
         public void copyRec()
         {
@@ -3896,6 +3898,10 @@ namespace Presentation.ViewModels
                 var vm = (FrmAccountOtherViewModel)page.DataContext;
 
                 dto.OPBal = 0;
+                dto.BillByBillDetail = new List<BillByBillDetDto>();
+                dto.OpBalsBranchwise = new List<AccOpBalMultiCurrDTO>();
+                dto.ChequesDepositedDetails = new List<OpDetailDTO>();
+                dto.ChequesIssuedDetails = new List<OpDetailDTO>();
                 if (dto.Address != null)
                 {
                     dto.Address.GSTNo = "";
@@ -3929,6 +3935,7 @@ namespace Presentation.ViewModels
                 _masterDeactive = dto.MasterDeactive;
                 UpdateBlockedStatusLabel(_masterBlocked, _masterDeactive);
                 updateUserDetailsLabel(dto);
+                InitVisibility();
             }
 
             Name = dto.Name;
