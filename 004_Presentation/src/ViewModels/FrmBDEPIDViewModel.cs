@@ -805,9 +805,10 @@ namespace Presentation.ViewModels
         // ── ExecuteSaveRec ────────────────────────────────────────
         public async void ExecuteSaveRec()
         {
-            // _processing is set only just before writing, so a second click during the earlier
-            // awaits can still enter; this check covers only the write phase.
+            // _processing is set on entry and cleared on every exit, so a second click during the
+            // awaits below cannot start another save.
             if (_processing) return;
+            _processing = true;
 
             Mouse.OverrideCursor = Cursors.Wait;
             try
@@ -874,8 +875,8 @@ namespace Presentation.ViewModels
 
                 if (bOkay)
                 {
-                    // From here, Quit and the Save command's CanExecute are disabled until the
-                    // close request.
+                    // Quit and the Save command's CanExecute stay disabled until the close
+                    // request.
                     _processing = true;
                     WriteBDEPDetails();
 
@@ -919,6 +920,7 @@ namespace Presentation.ViewModels
             }
             finally
             {
+                _processing = false;
                 Mouse.OverrideCursor = null;
             }
         }
@@ -1096,15 +1098,20 @@ namespace Presentation.ViewModels
                     }
 
                     PopupService.Instance.ShowSuccess("BDEP ID Deleted !", "BDEP ID deleted successfully.");
-                    // Local mobile-app vouchers are removed after any successful delete, even when
-                    // the deleted ID was not the current one.
-                    ServiceRegistry.Resolve<Controller.Interfaces.ICloudSyncRepository>().DeleteVchDataMobileApp();
+                    // Local mobile-app vouchers are removed only when the deleted ID was the
+                    // current one and the mobile app feature, whose warning was answered, is on.
+                    if (isCurrentBdep && CompSettings.EnableCloudSync)
+                    {
+                        ServiceRegistry.Resolve<Controller.Interfaces.ICloudSyncRepository>().DeleteVchDataMobileApp();
+                    }
 
                     // Closing with EntryDone true lets the caller see that the link was removed.
                     if (isCurrentBdep)
                     {
                         BdepId = string.Empty;
                         Password = string.Empty;
+                        _savedBdepId = string.Empty;
+                        _savedPwd = string.Empty;
                         ClearDetails();
 
                         EntryDone = true;
