@@ -223,16 +223,14 @@ namespace Presentation.ViewModels
                 currentSelection = partyMaster;
             }
 
-            // Clearing the list can reset the selection held by a bound combo box. The master
-            // choice is assigned again after the list is rebuilt, while other choices are not
-            // reassigned.
+            // Clearing the list can reset the selection held by a bound combo box. The current
+            // choice is assigned again after the list is rebuilt.
             DefaultPickedFromOptions.Clear();
             DefaultPickedFromOptions.Add("Broker Master");
             DefaultPickedFromOptions.Add(partyMaster);
             DefaultPickedFromOptions.Add("As Specified");
 
-            if (currentSelection == partyMaster)
-                DefaultPickedFrom = partyMaster;
+            DefaultPickedFrom = currentSelection;
         }
 
         private void LoadData()
