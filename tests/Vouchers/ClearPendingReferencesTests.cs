@@ -8,6 +8,7 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
+using Domain.Entities;
 using Infrastructure.Repositories.EF;
 using Presentation.ViewModels;
 using Xunit;
@@ -140,6 +141,36 @@ namespace Tests.Vouchers
 
             var reopened = dialog();
             Assert.Equal(("4", "Short supply"), (reopened.QtyMainUnit, reopened.Remarks));
+        }
+
+        [Fact]
+        public void CancelRefDialog_ParametrisedClearingChanged_ReferenceTotalFollowsTheChange()
+        {
+            long orderCode = order("SO-9", "Ravi Traders", 10);
+            long refCode = pending(11).tmpRefCode;
+            db.ItemParamDetSet.Add(new ItemParamDetEntity { RecordType = MasterServiceRepository.RECORD_PARAM_STOCK, VoucherCode = (int)orderCode, ItemCode = 20, ItemSrNo = 1, SerialNo = 1, Date = day, ParamText1 = "Red", ParamValue1 = 10 });
+            db.SaveChanges();
+            bool multiParam = CompSettings.EnableMultiParamStock;
+            CompSettings.EnableMultiParamStock = true;
+            try
+            {
+                FrmCancelRefViewModel dialog() => new FrmCancelRefViewModel(1601, orderCode, 20, 11, refCode, 12, 0, day, "", "SO-9", 1, "Red", "", "", "", "", true, 0, 0);
+
+                // Red cleared 4, then the clearing changed to 6: 4 of the order's 10 stay pending.
+                var vm = dialog();
+                vm.QtyMainUnit = "4";
+                vm.OkCommand.Execute(null);
+                Assert.Equal(6, pending(11).tmpBalance1);
+                vm = dialog();
+                Assert.Equal("4", vm.QtyMainUnit);
+                vm.QtyMainUnit = "6";
+                vm.OkCommand.Execute(null);
+                Assert.Equal(4, pending(11).tmpBalance1);
+            }
+            finally
+            {
+                CompSettings.EnableMultiParamStock = multiParam;
+            }
         }
     }
 }

@@ -53,6 +53,8 @@ namespace Presentation.ViewModels
         private bool _allowNeg4Sale;
         private bool _allowNeg4Purc;
         private bool _negativeParam;
+        private double _prevParamMainQty;
+        private double _prevParamAltQty;
 
         // ── Popup mode ────────────────────────────────────────────────────────
         private bool _isPopupMode = false;
@@ -430,6 +432,7 @@ namespace Presentation.ViewModels
                 // clearing that is saved next to the parametrised row.
                 _refData = new ReferenceDTO();
                 loadRefDetails();
+                _refMode = RefModeEnum.Add;
             }
             else
             {
@@ -437,6 +440,8 @@ namespace Presentation.ViewModels
                 // cleared for this parameter set before they add the new one.
                 _cancelRefExist = true;
                 _refMode = RefModeEnum.Modify;
+                _prevParamMainQty = _paramRefData.MainQty;
+                _prevParamAltQty  = _paramRefData.AltQty;
 
                 int paramVchType = _repo.getParamVchTypeFromVchCode(
                     _srVchCode, _srVchItemGridSN,
@@ -873,8 +878,8 @@ namespace Presentation.ViewModels
         {
             if (_cancelRefExist)
             {
-                _refData.Value1 = Math.Abs(mainQty) + Math.Abs(existCancelQty) - Math.Abs(_paramRefData.MainQty);
-                _refData.Value2 = Math.Abs(altQty)  + Math.Abs(existCancelAltQty) - Math.Abs(_paramRefData.AltQty);
+                _refData.Value1 = Math.Abs(mainQty) + Math.Abs(existCancelQty) - Math.Abs(_prevParamMainQty);
+                _refData.Value2 = Math.Abs(altQty)  + Math.Abs(existCancelAltQty) - Math.Abs(_prevParamAltQty);
             }
             else
             {
@@ -891,8 +896,8 @@ namespace Presentation.ViewModels
         {
             if (_cancelRefExist)
             {
-                _refData.Value1 = (Math.Abs(mainQty) + Math.Abs(existCancelQty) - Math.Abs(_paramRefData.MainQty)) * -1;
-                _refData.Value2 = (Math.Abs(altQty)  + Math.Abs(existCancelAltQty) - Math.Abs(_paramRefData.AltQty)) * -1;
+                _refData.Value1 = (Math.Abs(mainQty) + Math.Abs(existCancelQty) - Math.Abs(_prevParamMainQty)) * -1;
+                _refData.Value2 = (Math.Abs(altQty)  + Math.Abs(existCancelAltQty) - Math.Abs(_prevParamAltQty)) * -1;
             }
             else
             {
