@@ -161,11 +161,11 @@ namespace Presentation.ViewModels
                                 isolatedConnection != null ? new DispatchWrapper(isolatedConnection) : new DispatchWrapper(null),
                                 isolatedDictionary != null ? new DispatchWrapper(isolatedDictionary) : new DispatchWrapper(null)
                             };
-                            // A failing restore is swallowed so it cannot hide an exception from
-                            // the carry itself or skip resetting the cursor.
+                            // A failing restore is swallowed only when the carry itself failed, so
+                            // it cannot hide that exception; otherwise it is rethrown.
                             try
                             { objExecute.GetType().InvokeMember("RestoreCurrentDB", BindingFlags.InvokeMethod, null, objExecute, RestoreDb, pr, null, null); }
-                            catch { }
+                            catch { if (rslt.Length > 0) throw; }
                         }
                     }
                 }
