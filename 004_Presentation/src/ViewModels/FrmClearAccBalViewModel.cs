@@ -314,7 +314,7 @@ namespace Presentation.ViewModels
                 ClearBillRefsAlso = clearRef;
                 // A cutoff of 0 is not restored, because validation treats zero as invalid input.
                 if (amountCutoff > 0)
-                    AmountToBeConsidered = amountCutoff.ToString("0.####", CultureInfo.InvariantCulture);
+                    AmountToBeConsidered = amountCutoff.ToString("0.####", CultureInfo.CurrentCulture);
             }
             catch
             {
@@ -337,8 +337,7 @@ namespace Presentation.ViewModels
                 // Only one of the two account slots is written, matching the payable/receivable
                 // split used when posting.
                 var payableAcc  = _amtType == 2;
-                // This parse uses the current culture, while loadConfig formats with the invariant
-                // culture.
+                // This parse uses the current culture, as does loadConfig when it formats the value.
                 var amountCutoff = double.TryParse(AmountToBeConsidered, out var f) ? f : 0;
                 repo.saveClearAccBalConfig(seriesCode,
                     payableAcc ? 0 : adjustCode,
@@ -374,6 +373,11 @@ namespace Presentation.ViewModels
                 return new FieldError("Voucher series cannot be blank.!", "Invalid Series!");
             if (string.IsNullOrWhiteSpace(VoucherDate))
                 return new FieldError("Date cannot be blank.", "Invalid Date!");
+            if (!DateTime.TryParseExact(VoucherDate.Trim(),
+                    new[] { "dd-MM-yyyy", "d-M-yyyy", "dd/MM/yyyy", "d/M/yyyy" },
+                    CultureInfo.InvariantCulture, DateTimeStyles.None, out _)
+                && !DateTime.TryParse(VoucherDate, out _))
+                return new FieldError("Date is not a valid date.", "Invalid Date!");
             if (string.IsNullOrWhiteSpace(AdjustmentAccount))
                 return new FieldError("Adjustment Account account cannot be blank.", "Invalid Account!");
             if (string.IsNullOrWhiteSpace(AmountToBeConsidered))
