@@ -350,6 +350,34 @@ namespace Presentation.ViewModels
                    vmType == 26 || vmType == 27 || vmType == 31;
         }
 
+        private bool vchDatesValidForClearing()
+        {
+            if (_multiVchDates == null)
+                return true;
+            foreach (DateTime d in _multiVchDates)
+            {
+                if (d == DateTime.MinValue || d < CompSettings.BegDate)
+                    continue;
+                string msg;
+                if (!CommonFunctions.ValidDateInCurFY(d, "Clearing Date", out msg))
+                {
+                    PopupService.Instance.ShowInfo("Invalid Date", msg);
+                    return false;
+                }
+                try
+                {
+                    dynamic comp = BusyObj.comp;
+                    if ((bool)comp.FreezConfig.DataFreezed && d <= (DateTime)comp.FreezConfig.FreezeDate)
+                    {
+                        PopupService.Instance.ShowInfo("Invalid Clearing Date !", "Clearing date can not be same or before the freezing date.");
+                        return false;
+                    }
+                }
+                catch { }
+            }
+            return true;
+        }
+
         private void initializeTopMenu()
         {
             TopMenu = new System.Collections.ObjectModel.ObservableCollection<TopBarMenuMasterViewModel>
@@ -535,6 +563,8 @@ namespace Presentation.ViewModels
                 // Handle multiple items if IsMultipleSelection is true
                 if (IsMultipleSelection && _multiVchCodes != null && _multiVchCodes.Count > 0)
                 {
+                    if (!isUncleared && ClearAllEntriesOnVchDate && !vchDatesValidForClearing())
+                        return;
                     for (int i = 0; i < _multiVchCodes.Count; i++)
                     {
                         // Determine date to update based on ClearAllEntriesOnVchDate
@@ -572,6 +602,7 @@ namespace Presentation.ViewModels
                         string vchNo = _multiVchNos != null && i < _multiVchNos.Count ? (_multiVchNos[i] ?? "") : "";
                         int vmType = _multiVmTypes != null && i < _multiVmTypes.Count ? _multiVmTypes[i] : 0;
                         long vchSeriesCode = _multiVchSeriesCodes != null && i < _multiVchSeriesCodes.Count ? _multiVchSeriesCodes[i] : 0;
+                        DateTime entryDateForItem = _multiVchDates != null && i < _multiVchDates.Count ? _multiVchDates[i] : EntryDate;
 
                         // The codes are narrowed to int and the type to short with unchecked
                         // casts. A value outside that range wraps instead of failing, so every
@@ -593,7 +624,7 @@ namespace Presentation.ViewModels
                                 // HO System - save to SyncedDataLog for BO to process
                                 if ((bool)fi.CheckFromBOControlsForBankRecoInHOFlag)
                                 {
-                                    fi.SaveBankRecoEntriesInDataSync((short)8, (short)vmType, (short)type, (int)vchSeriesCode, EntryDate, vchNo, (int)srNo, (int)accCode, (int)BankCode, ClearFullVoucher, dateToUpdateForItem);
+                                    fi.SaveBankRecoEntriesInDataSync((short)8, (short)vmType, (short)type, (int)vchSeriesCode, entryDateForItem, vchNo, (int)srNo, (int)accCode, (int)BankCode, ClearFullVoucher, dateToUpdateForItem);
                                 }
                             }
                             else if (CompSettings.EnableDataSyncToBO && vchSeriesCode != 0)
@@ -618,7 +649,7 @@ namespace Presentation.ViewModels
                                         // unexpected type.
                                         try { tmpCode = (int)(long)boObj.TmpCode; }
                                         catch { }
-                                        fi.SendBankRecoEntries2BO((short)7, (short)vmType, (short)type, (int)vchSeriesCode, EntryDate, vchNo, (int)srNo, (int)accCode, (int)BankCode, ClearFullVoucher, dateToUpdateForItem, tmpCode);
+                                        fi.SendBankRecoEntries2BO((short)7, (short)vmType, (short)type, (int)vchSeriesCode, entryDateForItem, vchNo, (int)srNo, (int)accCode, (int)BankCode, ClearFullVoucher, dateToUpdateForItem, tmpCode);
                                     }
                                 }
                             }
