@@ -1123,6 +1123,7 @@ namespace Presentation.ViewModels
                         }
                     }
                 }
+                return false;
             }
             else
             {
@@ -1233,6 +1234,7 @@ namespace Presentation.ViewModels
                             }
                             else if (isBDEPIdAssignedForDiffSC)
                             {
+                                success = false;
                                 if (PopupService.Instance.AskYesNo(
                                     $"Configured BDEP ID - '{bdepId}' is already associated with different Company '{compUsed}'. Do you want to DELETE all previous uploaded data ?",
                                      "Delete Prev. Data ?"))
@@ -1248,8 +1250,8 @@ namespace Presentation.ViewModels
                                         {
                                             PopupService.Instance.ShowInfo("Deleted !", $"Previous BUSY data uploaded for BDEP ID - '{bdepId}' has been deleted successfully from the server.");
                                             // After deleting the old company's data, success is
-                                            // left true, but uid and serviceUrl are not updated by
-                                            // this branch.
+                                            // set back to true, but uid and serviceUrl are not
+                                            // updated by this branch.
                                             success = true;
                                         }
                                         else
@@ -2255,10 +2257,10 @@ namespace Presentation.ViewModels
                 }
             }
 
+            _processing = false;
+
             if (proceed)
                 ExecuteSave();
-
-            _processing = false;
         }
 
 
