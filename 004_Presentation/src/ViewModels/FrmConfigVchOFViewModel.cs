@@ -238,7 +238,7 @@ namespace Presentation.ViewModels
             // rows.
             VOFCount = collection.Count;
 
-            if (_originalDto != null && _originalDto.OfDet != null && NoOfOptionalFields > 0)
+            if (_originalDto != null && _originalDto.OfDet != null && (NoOfOptionalFields > 0 || OldNoOfFld > 0))
             {
                 var changedNames = new List<string>();
                 var deletedNames = new List<string>();
