@@ -314,8 +314,8 @@ namespace Presentation.ViewModels
             }
 
             string demoMessage;
-            // This runs after field validation, on the parsed date, so an unparseable date is
-            // checked as today's date.
+            // This runs after field validation, on the parsed date, so only a parseable date
+            // reaches this check.
             if (!CommonFunctions.ValidDemoVchDate(parseVchDate(), out demoMessage))
             {
                 PopupService.Instance.ShowWarning("Cannot Save", demoMessage, null);
@@ -534,7 +534,7 @@ namespace Presentation.ViewModels
             DateTime dt;
             // The date is tried against a fixed set of formats in the invariant culture, then a
             // culture-dependent TryParse. An unparseable date falls back to now, so a bad string
-            // never throws; validation only checks that the date is not blank.
+            // never throws; validation rejects a blank or unparseable date before posting.
             if (DateTime.TryParseExact((VchDate ?? "").Trim(), new[] { "dd-MM-yyyy", "d-M-yyyy", "dd/MM/yyyy", "d/M/yyyy" },
                 System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt))
                 return dt;
@@ -848,6 +848,10 @@ namespace Presentation.ViewModels
                 {
                     case nameof(VchDate):
                         if (string.IsNullOrWhiteSpace(VchDate)) msg = "Date cannot be blank.";
+                        else if (!DateTime.TryParseExact(VchDate.Trim(), new[] { "dd-MM-yyyy", "d-M-yyyy", "dd/MM/yyyy", "d/M/yyyy" },
+                                     System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _)
+                                 && !DateTime.TryParse(VchDate, out _))
+                            msg = "Date is not valid.";
                         break;
                     case nameof(IntPayableAcc):
                         // The account rules apply only when the field is visible for the current
