@@ -105,6 +105,8 @@ namespace Presentation.ViewModels
         // one so work started before the user changed the range gives up instead of
         // pushing stale results into the UI.
         private CancellationTokenSource _dashboardLoadCts;
+        // Token of the load that owns the current worker thread; default on other threads.
+        [ThreadStatic] private static CancellationToken _threadLoadToken;
         //--- New fields
 
         // Bumps the trailing dots through "Loading" → "." → ".." → "..." every 400 ms
@@ -1697,6 +1699,7 @@ namespace Presentation.ViewModels
             var thread = new System.Threading.Thread(() =>
             {
                 DashboardService? localSvc = null;
+                _threadLoadToken = ct;
                 try
                 {
                     if (ct.IsCancellationRequested) return;
@@ -1741,13 +1744,18 @@ namespace Presentation.ViewModels
         // Run an action on the UI thread, or no-op if the load was cancelled.
         private void uiUpdate(Action action)
         {
-            // The current source is read at call time. Once setDashBoardValues has cancelled and
-            // replaced it, posts from the older load are checked against the newer source.
+            // A worker thread checks its own load's token; other threads use the current source.
+            // The token is checked again when the queued update runs.
             var cts = _dashboardLoadCts;
             if (cts == null || cts.IsCancellationRequested) return;
+            var token = _threadLoadToken.CanBeCanceled ? _threadLoadToken : cts.Token;
+            if (token.IsCancellationRequested) return;
             // BeginInvoke does not wait. Updates are queued, so the tiles fill in the order the
             // worker posts them.
-            System.Windows.Application.Current?.Dispatcher?.BeginInvoke(action, DispatcherPriority.Normal);
+            System.Windows.Application.Current?.Dispatcher?.BeginInvoke(new System.Action(() =>
+            {
+                if (!token.IsCancellationRequested) action();
+            }), DispatcherPriority.Normal);
         }
 
         // ── Loading animation ─────────────────────────────────────────────────
