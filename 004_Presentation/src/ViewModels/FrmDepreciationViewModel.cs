@@ -190,6 +190,11 @@ namespace Presentation.ViewModels
                     showValidationMessage("Depreciation percentage cannot exceed 100%. Please enter a value between 1 and 100");
                     return false;
                 }
+                if (!string.IsNullOrWhiteSpace(openingBalance) && !decimal.TryParse(openingBalance, out _))
+                {
+                    showValidationMessage("Opening Balance must be a valid number.");
+                    return false;
+                }
             }
             return true;
         }
