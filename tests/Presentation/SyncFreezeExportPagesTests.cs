@@ -158,5 +158,35 @@ namespace Tests.Presentation
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void XmlExport_FileNameTypedWithoutExtension_InAFolderWithADot_GetsDAT()
+        {
+            companyWithTwoSalesSeries();
+            DateTime cur = CompSettings.CurFY, beg = CompSettings.BegDate;
+            // A random name has a dot, as "x1y2z3w4.abc".
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                CompSettings.CurFY = CompSettings.BegDate = new DateTime(2025, 4, 1);
+                var vm = (FrmExportDataViewModel)FormatterServices.GetUninitializedObject(typeof(FrmExportDataViewModel));
+                typeof(FrmExportDataViewModel).GetField("m_udtVchExport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, new XMLVchExportInfoDTO());
+                call<object>(vm, "buildVchRows");
+                vm.Sales = true;
+                vm.SalesSeries = "Main";
+                vm.VoucherDateEnabled = true;
+                vm.VoucherStartDate = vm.VoucherEndDate = day.ToString("dd-MM-yyyy");
+                vm.FilePath = dir + "\\Sales";
+                Assert.True(call<bool>(vm, "writeData2Object"));
+                Assert.Equal(dir + "\\Sales.DAT", vm.ExportInfo.FileName);
+            }
+            finally
+            {
+                CompSettings.CurFY = cur;
+                CompSettings.BegDate = beg;
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

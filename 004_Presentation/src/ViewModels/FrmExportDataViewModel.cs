@@ -762,8 +762,8 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Checks that FilePath is a complete path to an existing folder with a legal file name and
-        /// asks before overwriting. It then sets the extension to ZIP or DAT to match CompressFile.
+        /// Checks that FilePath is a complete path to an existing folder with a legal file name. It
+        /// then sets the extension to ZIP or DAT to match CompressFile and asks before overwriting.
         /// </summary>
         private bool validateFile(out string errMsg)
         {
@@ -785,25 +785,25 @@ namespace Presentation.ViewModels
                 string name = localStr.Substring(sep + 1);
                 if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0) { errMsg = "Bad file name or number"; return false; }
 
-                // Answering No counts as a validation failure carrying the "stopped by user"
-                // message.
-                if (File.Exists(localStr) && !PopupService.Instance.AskYesNo(
-                        "The specified file already exists. If you continue, the file will be overwritten. Would you like to continue?",
-                        "File Already Exists"))
-                { errMsg = "Data Export stopped by user."; return false; }
-
-                if (selfFile.IndexOf('.') >= 0)
+                if (Path.GetExtension(selfFile).Length > 0)
                 {
-                    // The extension is taken as the last three characters. For example, "a.txt"
+                    // The extension of the file name is replaced. For example, "a.txt"
                     // becomes "a.ZIP" or "a.DAT".
-                    string ext = selfFile.Length >= 3 ? selfFile.Substring(selfFile.Length - 3) : "";
-                    if (CompressFile && !string.Equals(ext, "ZIP", StringComparison.OrdinalIgnoreCase))
-                        FilePath = selfFile.Substring(0, selfFile.Length - 3) + "ZIP";
-                    else if (!CompressFile && !string.Equals(ext, "DAT", StringComparison.OrdinalIgnoreCase))
-                        FilePath = selfFile.Substring(0, selfFile.Length - 3) + "DAT";
+                    string ext = Path.GetExtension(selfFile);
+                    if (CompressFile && !string.Equals(ext, ".ZIP", StringComparison.OrdinalIgnoreCase))
+                        FilePath = Path.ChangeExtension(selfFile, ".ZIP");
+                    else if (!CompressFile && !string.Equals(ext, ".DAT", StringComparison.OrdinalIgnoreCase))
+                        FilePath = Path.ChangeExtension(selfFile, ".DAT");
                 }
                 else
                     FilePath = selfFile + (CompressFile ? ".ZIP" : ".DAT");
+
+                // Answering No counts as a validation failure carrying the "stopped by user"
+                // message.
+                if (File.Exists(getActualFileNameBONL(FilePath).Trim()) && !PopupService.Instance.AskYesNo(
+                        "The specified file already exists. If you continue, the file will be overwritten. Would you like to continue?",
+                        "File Already Exists"))
+                { errMsg = "Data Export stopped by user."; return false; }
 
                 return true;
             }
@@ -1149,7 +1149,8 @@ namespace Presentation.ViewModels
                         PopupService.Instance.ShowError("Could not Compress Exported File !", zipErr);
                     // The intermediate DAT is removed so the ZIP is the only output. A failed
                     // delete is ignored.
-                    try { File.Delete(m_udtVchExport.FileName); } catch { }
+                    else
+                        try { File.Delete(m_udtVchExport.FileName); } catch { }
                 }
 
                 PopupService.Instance.ShowSuccess("Data Exported !", "Data Exported Successfully !!!");
