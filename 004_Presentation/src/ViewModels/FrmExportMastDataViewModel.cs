@@ -1160,7 +1160,9 @@ namespace Presentation.ViewModels
                 return null;
             }
 
-            string folderPath = Path.GetDirectoryName(dto.FileName);
+            string folderPath;
+            try { folderPath = Path.GetDirectoryName(dto.FileName); }
+            catch { folderPath = null; } // unparsable path → reported as invalid below
             if (string.IsNullOrEmpty(folderPath) || !Directory.Exists(folderPath))
             {
                 PopupService.Instance.FieldInvalidMsg("Please specify a valid file path.", "Could Not Export !!");
