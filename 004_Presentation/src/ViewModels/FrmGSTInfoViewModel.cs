@@ -1320,11 +1320,15 @@ namespace Presentation.ViewModels
             if (dto.RecType == 1)
             {
                 GSTPaymentTypeList = new ObservableCollection<string>(GetPaymentTypeList());
+                onPropertyChanged(nameof(GSTPaymentTypeList));
+                onPropertyChanged(nameof(GSTPaymentTypeOptions));
                 GSTPaymentType = GSTPaymentTypeToString(dto.Type);
             }
             else
             {
                 GSTAdjustmentTypeList = new ObservableCollection<string>(GetAdjustmentTypeList());
+                onPropertyChanged(nameof(GSTAdjustmentTypeList));
+                onPropertyChanged(nameof(GSTPaymentTypeOptions));
                 GSTPaymentType = GSTAdjustmentTypeToString(dto.Type);
                 updateSubDetailList(dto.Type);
                 
@@ -1893,10 +1897,11 @@ namespace Presentation.ViewModels
                 updateSubDetailList(subRecType);
             }
 
-            // GSTPaymentTypeOptions is not re-notified here, so a view bound to it keeps the list
-            // it read before.
+            // GSTPaymentTypeOptions is re-notified here, so a view bound to it reads the current
+            // list.
             onPropertyChanged(nameof(GSTPaymentTypeList));
             onPropertyChanged(nameof(GSTAdjustmentTypeList));
+            onPropertyChanged(nameof(GSTPaymentTypeOptions));
         }
 
         /// <summary>
