@@ -76,5 +76,45 @@ namespace Tests.Services
                 CompSettings.CurFY = savedFY;
             }
         }
+
+        [Fact]
+        public void ItcTagging_BackToSelectedVouchers_SavesTheSelectedOnes()
+        {
+            DateTime savedFY = CompSettings.CurFY;
+            CompSettings.CurFY = new DateTime(2025, 4, 1);
+            try
+            {
+                var db = new InMemoryMasterDbContext();
+                db.master(11, 2, "Ravi Traders");
+                db.master(12, 2, "Purchase");
+                db.master(20, 6, "Pen");
+                InfrastructureInitializer.RegisterRepositories(db);
+                long purchase(string vchNo)
+                {
+                    var dto = new InvoiceDTO { VchType = VoucherConstants.PURCHASE, VchNo = vchNo, Date = new DateTime(2025, 5, 10), MasterName1 = "Ravi Traders", MasterName2 = "Purchase" };
+                    dto.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 10, Price = 50, Amt = 500, STPercent = 18, STAmount = 90 });
+                    return VoucherTestData.save(dto);
+                }
+                long chosen = purchase("P-1"), other = purchase("P-2");
+
+                // P-1 chosen; the user looks at all pending vouchers, goes back to the chosen one and saves it Claimed in May.
+                var pending = ServiceRegistry.Resolve<IITCPendingRepository>().getITCPendingVchDet();
+                var vm = (FrmGSTR2InvoiceTaggingViewModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(FrmGSTR2InvoiceTaggingViewModel));
+                typeof(FrmGSTR2InvoiceTaggingViewModel).GetField("_oCol", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(vm, new List<string>());
+                typeof(FrmGSTR2InvoiceTaggingViewModel).GetMethod("initializeLists", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(vm, null);
+                vm.SetData(GSTR2InvoiceTaggingInput.of(pending.Where(v => v.L1 == chosen).ToList(), pending));
+                vm.IsAllPendingVoucher = true;
+                vm.IsSelectedVoucher = true;
+                vm.SelectReturnPeriod = vm.SelectReturnPeriodList[1];
+                Assert.True(vm.SaveRec());
+
+                Assert.Equal(1, new GSTRepository(db).getVchITCTag(chosen).Status);
+                Assert.Equal(new[] { other }, ServiceRegistry.Resolve<IITCPendingRepository>().getITCPendingVchDet().Select(v => (long)v.L1));
+            }
+            finally
+            {
+                CompSettings.CurFY = savedFY;
+            }
+        }
     }
 }

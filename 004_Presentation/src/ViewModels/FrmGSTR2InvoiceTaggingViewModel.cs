@@ -33,6 +33,8 @@ namespace Presentation.ViewModels
         private List<string> _oCol = new List<string>();
         private List<long> _penCodeCol = new List<long>();
         private List<string> _penVchNumDateCol = new List<string>();
+        private List<long> _selCodeCol = new List<long>();
+        private List<string> _selVchNumDateCol = new List<string>();
         private System.DateTime _vchDate;
         private bool _isSelectedVoucher = true;
         private string _formTitle = "ITC Claimed Status";
@@ -231,6 +233,8 @@ namespace Presentation.ViewModels
             _vchNumDateCol = iCol[3] as List<string> ?? new List<string>();
             _penCodeCol = iCol[4] as List<long> ?? new List<long>();
             _penVchNumDateCol = iCol[5] as List<string> ?? new List<string>();
+            _selCodeCol = _codeCol;
+            _selVchNumDateCol = _vchNumDateCol;
             // In Alt+F4 mode the screen opens on all pending vouchers and not on the chosen ones,
             // because setData4Opt receives the negation.
             _isAltF4Mode = iCol[7] is bool b ? b : false;
@@ -256,6 +260,8 @@ namespace Presentation.ViewModels
 
             if (selectedVch)
             {
+                _codeCol = _selCodeCol;
+                _vchNumDateCol = _selVchNumDateCol;
                 // ── Selected vouchers mode ──────────────────────────────────
                 int statusInt = getStatusStr2Int(_defStatusStr);
                 // A stored status from 2 to 5 is kept as it stands. Pending, Claimed, All
@@ -327,9 +333,8 @@ namespace Presentation.ViewModels
             {
                 // ── Pending vouchers mode ────────────────────────────────────
                 _codeCol = _penCodeCol;
-                // The pending lists replace the selected ones for good. Switching back to selected
-                // mode does not restore the original codes, so a later SaveRec works on the
-                // pending vouchers.
+                // The pending lists replace the selected ones until selected mode is chosen
+                // again, which restores the original codes.
                 _vchNumDateCol = _penVchNumDateCol;
 
                 // Status 0 maps to an empty string and not to "<---Not Required--->", so the
