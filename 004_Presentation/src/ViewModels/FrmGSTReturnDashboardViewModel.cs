@@ -778,9 +778,6 @@ namespace Presentation.ViewModels
                 CommonFnc.GetActualMonthStartDateEndDate(stMonth, CompSettings.CurFY.Year, out fromDate, out toDate);
                 year = CompSettings.CurFY.Year;
             }
-            m_RepOpt.StartDate = fromDate;
-            m_RepOpt.EndDate = toDate;
-
             // Check Date
             int month, monthYear;
             // The future-month check only applies when the internet check succeeded; offline, any
@@ -796,7 +793,8 @@ namespace Presentation.ViewModels
                     othSer.GetServerDateFromUWS(ref date);
                     serverDate = date;
                 }
-                month = serverDate.Month; monthYear = serverDate.Year;
+                DateTime refDate = serverDate != DateTime.MinValue ? serverDate : DateTime.Now;
+                month = refDate.Month; monthYear = refDate.Year;
 
                 // A period is rejected only when it lies after the server's month; the current
                 // month itself is allowed.
@@ -810,8 +808,9 @@ namespace Presentation.ViewModels
                 }               
             }
             // These option fields are written only for a valid period, so a rejected month keeps
-            // whatever month numbers were set before, while StartDate and EndDate above already
-            // hold the rejected month's range.
+            // whatever dates and month numbers were set before.
+            m_RepOpt.StartDate = fromDate;
+            m_RepOpt.EndDate = toDate;
             m_RepOpt.Int1 = 1; m_RepOpt.MonthName = SelectedReturnPeriod;
             int finMntNo = CommonFnc.Actual2FinMonth(stMonth, CompSettings.CurFY, (int)OtherServices.FinDateTypes.dtCalenderMonth);
             m_RepOpt.StartMonth = finMntNo; m_RepOpt.EndMonth = finMntNo;
@@ -1015,20 +1014,26 @@ namespace Presentation.ViewModels
                 {
                     case "RET_V_R1":
                         // Apply the user's saved dateFilter so VchListing opens with the same period.
+                        var r1RtnStart = m_RepOpt.StartDate; var r1RtnEnd = m_RepOpt.EndDate;
                         applySavedDateFilterToRepOpt((int)EReports._OV_VchRegister_GSTR1);
+                        var r1VchStart = m_RepOpt.StartDate; var r1VchEnd = m_RepOpt.EndDate;
+                        m_RepOpt.StartDate = r1RtnStart; m_RepOpt.EndDate = r1RtnEnd;
                         ReportLauncher.LaunchByRepID((int)EReports._OV_VchRegister_GSTR1, "", (repOpt) =>
                         {
-                            repOpt.StartDate = m_RepOpt.StartDate;
-                            repOpt.EndDate = m_RepOpt.EndDate;
+                            repOpt.StartDate = r1VchStart;
+                            repOpt.EndDate = r1VchEnd;
                         });
                         return true;
 
                     case "RET_V_IFF":
+                        var iffRtnStart = m_RepOpt.StartDate; var iffRtnEnd = m_RepOpt.EndDate;
                         applySavedDateFilterToRepOpt((int)EReports._OV_VchRegister_IFF);
+                        var iffVchStart = m_RepOpt.StartDate; var iffVchEnd = m_RepOpt.EndDate;
+                        m_RepOpt.StartDate = iffRtnStart; m_RepOpt.EndDate = iffRtnEnd;
                         ReportLauncher.LaunchByRepID((int)EReports._OV_VchRegister_IFF, "", (repOpt) =>
                         {
-                            repOpt.StartDate = m_RepOpt.StartDate;
-                            repOpt.EndDate = m_RepOpt.EndDate;
+                            repOpt.StartDate = iffVchStart;
+                            repOpt.EndDate = iffVchEnd;
                         });
                         return true;
 
