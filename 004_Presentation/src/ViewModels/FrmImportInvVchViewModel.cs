@@ -2580,7 +2580,7 @@ namespace Presentation.ViewModels
 
                 // Default name strings the engine resolves via MasterHelper.MasterName2CodeIfExist
                 DefaultPartyName          = PartyName ?? string.Empty,
-                DefaultMCName             = (Warehouse ?? TargetWarehouse) ?? string.Empty,
+                DefaultMCName             = !string.IsNullOrWhiteSpace(Warehouse) ? Warehouse : (TargetWarehouse ?? string.Empty),
                 DefaultSaleOrPurcTypeName = SaleType ?? string.Empty,
                 DefaultSPAccName          = SaleAcc ?? string.Empty,
                 DefaultTranTypeStr        = TranType ?? string.Empty,
