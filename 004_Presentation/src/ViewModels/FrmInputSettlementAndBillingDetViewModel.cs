@@ -1728,7 +1728,7 @@ namespace Presentation.ViewModels
             }
 
             // 3. Clear any previously-selected voucher
-            _currentVchCode = 0;
+            if (!HeaderLocked) _currentVchCode = 0;
 
             // 4. Only look up the voucher if we have a valid series
             if (_vchSeriesCode <= 0)
