@@ -596,7 +596,8 @@ namespace Presentation.ViewModels
             }
 
             // Check AltUnitName
-            if (CommonFunctions.CompareStr(p_UnitName, _inputData?.AltUnitName, false) == 0)
+            if (!CommonFunctions.BlankStr(_inputData?.AltUnitName) &&
+                CommonFunctions.CompareStr(p_UnitName, _inputData.AltUnitName, false) == 0)
             {
                 blnValid = true;
             }
