@@ -169,9 +169,9 @@ namespace Presentation.ViewModels
             TitleText = "Item Price & Discount";
             Structure = "xxxxxxx";
             Price = 0.00m;
-            // Total starts at 100.00 while every other figure starts at zero, and nothing in this
+            // Total starts equal to the price, and nothing in this
             // class assigns it again afterwards.
-            Total = 100.00m;
+            Total = Price;
             Discount1Value = 0.00m;
             Discount2Value = 0.00m;
             Discount3Value = 0.00m;
