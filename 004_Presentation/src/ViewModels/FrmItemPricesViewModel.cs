@@ -310,6 +310,8 @@ namespace Presentation.ViewModels
             if (_inputData == null) return;
             // Update the price data with current WEF date
             _currentPriceData.WEFDate = WEFDate;
+            if (_inputData.MultiPricesDateWiseCol == null)
+                _inputData.MultiPricesDateWiseCol = new List<MultiPriceDateWiseUI>();
             // Find existing entry for this date
             var existingEntry = _inputData.MultiPricesDateWiseCol
                 .FirstOrDefault(p => p.WEFDate.Date == WEFDate.Date);
