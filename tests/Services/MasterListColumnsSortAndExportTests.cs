@@ -1,5 +1,10 @@
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Services;
@@ -101,6 +106,36 @@ namespace Tests.Services
             db.Master1Set.Single(m => m.Name == "Item 01").RecordStatus = MasterConstants.DEACTIVATE_MASTER;
             var byStatus = new MastListingService().getAllMastList(MasterConstants.ITEM_MAST, "", "All", null, null, "Status", true, null);
             Assert.Equal(("Item 01", "Deactive"), (byStatus.Last().C1, byStatus.Last().C24));
+        }
+
+        [Fact]
+        public async Task TabChangedWhileTheFirstPageLoads_ListsTheNewTabsRows()
+        {
+            var db = MasterLifecycleTests.company();
+            items(3);
+            db.Master1Set.Single(m => m.Name == "Item 01").RecordStatus = MasterConstants.DEACTIVATE_MASTER;
+
+            // The constructor builds the top bar (WPF images), so the page's list runs on an uninitialised instance.
+            var vm = (FrmMastListingViewModel)FormatterServices.GetUninitializedObject(typeof(FrmMastListingViewModel));
+            var type = typeof(FrmMastListingViewModel);
+            void set(string name, object value) => type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, value);
+            set("_service", new MastListingService());
+            set("_viewList", new ObservableCollection<FrmMastListingViewModel.MasterRowItem>());
+            set("_currentMasterType", MasterConstants.ITEM_MAST);
+            set("_activeFilter", "All");
+            set("_searchTerm", "");
+            set("_sortColumn", "Name");
+            set("_sortAscending", true);
+
+            // The first page's query is held, as a slow database holds it, while the Active tab is clicked.
+            var gate = (SemaphoreSlim)type.GetField("_dbAccessGate", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            gate.Wait();
+            vm.LoadNextPage();
+            vm.ActiveFilter = "Active";
+            gate.Release();
+
+            for (int i = 0; i < 200 && (vm.IsLoading || vm.ViewList.Count == 0); i++) await Task.Delay(50);
+            Assert.Equal(new[] { "Item 02", "Item 03" }, vm.ViewList.Select(r => r.RowData.C1));
         }
     }
 }

@@ -518,9 +518,8 @@ namespace Presentation.ViewModels
                         finally { _dbAccessGate.Release(); }
                     });
 
-                    // Returning here still runs the finally that clears IsLoading, so the
-                    // LoadNextPageAsync started by RefreshData can proceed once this stale call
-                    // unwinds.
+                    // Returning here still runs the finally, which clears IsLoading and loads the
+                    // first page of the new query.
                     if (currentEpoch != _loadEpoch) return; // query changed while awaiting
 
                     _totalCount = result.Item2;
@@ -551,6 +550,8 @@ namespace Presentation.ViewModels
             finally
             {
                 IsLoading = false;
+                // A RefreshData during the fetch was turned away by IsLoading; load its first page now.
+                if (currentEpoch != _loadEpoch) _ = LoadNextPageAsync();
             }
 
             if (_focusFirstRowAfterLoad && ViewList?.Count > 0)
@@ -836,12 +837,46 @@ namespace Presentation.ViewModels
                         {
                             string errMsg = "";
                             bool success;
+                            string masterXmlData = "";
+                            // Capture master data before deletion
+                            if (CompSettings.EnableCloudSync)
+                            {
+                                try
+                                {
+                                    masterXmlData = (string)BusyObj.fi1.GetMastJSON((int)target.Code);
+                                }
+                                catch { }
+                            }
                             if (isShortMaster)
                                 success = _shortMasterService.deleteShortMaster(target.Code, (short)masterType, ref errMsg);
                             else
                                 success = _masterService.deleteMasterByCode((int)target.Code, ref errMsg);
 
-                            if (success) successCount++;
+                            if (success)
+                            {
+                                successCount++;
+                                // After deletion: push master data as Deleted
+                                if (CompSettings.EnableCloudSync && !string.IsNullOrEmpty(masterXmlData))
+                                {
+                                    try
+                                    {
+                                        string errorMessage = "";
+                                        CommonFnc.SaveVchMastDataForCloudSync(
+                                            dataType: 3, // Master
+                                            vchType: masterType,
+                                            guid: (long)(int)target.Code,
+                                            operationType: 3, // Deleted
+                                            syncStatus: true,
+                                            ioXml: masterXmlData,
+                                            errorMessage: ref errorMessage,
+                                            2,
+                                            isApiCall: "",
+                                            isOfflineCache: true
+                                        );
+                                    }
+                                    catch { }
+                                }
+                            }
                             else failedItems.Add(errMsg);
 
                             processed++;
