@@ -911,7 +911,14 @@ namespace Presentation.ViewModels
                             // were deleted disappear.
                             RefreshData();
                         });
-                    });
+                    }).ContinueWith(t =>
+                    {
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            CompleteProgressRequested?.Invoke();
+                            PopupService.Instance.ShowError("Error", t.Exception?.GetBaseException().Message);
+                        });
+                    }, TaskContinuationOptions.OnlyOnFaulted);
                 });
         }
 

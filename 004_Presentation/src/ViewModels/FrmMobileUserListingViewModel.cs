@@ -241,7 +241,7 @@ namespace Presentation.ViewModels
                     ViewList.Add(rowItem);
                 }
 
-                UpdateSelectedCount();
+                UpdateHeaderSelectAllState();
             }
             catch (Exception ex)
             {
@@ -280,8 +280,9 @@ namespace Presentation.ViewModels
         {
             if (ViewList.Count == 0)
             {
-                // On an empty list the header is cleared without raising a change notification.
+                // On an empty list the header is cleared.
                 _isHeaderChecked = false;
+                OnPropertyChanged(nameof(IsHeaderChecked));
             }
             else
             {
@@ -295,11 +296,6 @@ namespace Presentation.ViewModels
 
             OnPropertyChanged(nameof(IsAllSelected));
             SelectedCount = ViewList.Count(x => x.IsSelected);
-        }
-
-        private void UpdateSelectedCount()
-        {
-            SelectedCount = ViewList.Count(i => i.IsSelected);
         }
 
         private void deleteUser(object obj)
@@ -392,7 +388,14 @@ namespace Presentation.ViewModels
                                     PopupService.Instance.ShowError("Error", $"Failed to delete: {string.Join(", ", failedItems)}");
                                 }
                             });
-                        });
+                        }).ContinueWith(t =>
+                        {
+                            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                            {
+                                CompleteProgressRequested?.Invoke();
+                                PopupService.Instance.ShowError("Error", t.Exception?.GetBaseException().Message);
+                            });
+                        }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
                     }
                 });
         }

@@ -787,7 +787,14 @@ namespace Presentation.ViewModels
                             PopupService.Instance.ShowInfo("Bulk Delete Result", resultMsg);
                     }
                 });
-            });
+            }).ContinueWith(t =>
+            {
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    CompleteProgressRequested?.Invoke();
+                    PopupService.Instance.ShowError("Error", t.Exception?.GetBaseException().Message);
+                });
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
