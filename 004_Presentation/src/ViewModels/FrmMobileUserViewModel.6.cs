@@ -342,7 +342,7 @@ namespace Presentation.ViewModels
         }
         
         /// <summary>
-        /// Deletes by the user name currently in UserName. Nothing happens unless the user
+        /// Deletes by the name the record was loaded under. Nothing happens unless the user
         /// confirms.
         /// </summary>
         private void deleteExecute(object parameter)
@@ -359,11 +359,11 @@ namespace Presentation.ViewModels
                     handleSignatureOnDelete();
                 }
                 catch { }
-                deleted = MobileUserHelper.DeleteCloudSyncUser(UserName, ref m_InvalidMsg);
+                deleted = MobileUserHelper.DeleteCloudSyncUser(m_RecordUserName, ref m_InvalidMsg);
             }
             else
             {
-                deleted = MobileUserHelper.DeleteMobileUser(UserName, ref m_InvalidMsg);
+                deleted = MobileUserHelper.DeleteMobileUser(m_RecordUserName, ref m_InvalidMsg);
             }
 
             if (!deleted)
