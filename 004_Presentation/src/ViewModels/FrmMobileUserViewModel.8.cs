@@ -78,13 +78,13 @@ namespace Presentation.ViewModels
                 this.m_UID = uid;
             }
 
-            // Reached after a change or removal, yet only an empty link is filled here, so a
-            // removal leaves the stored link untouched.
+            // Reached after a change or removal; the link is replaced by the selected path, or
+            // cleared when no path is selected.
             if (!isUIDExists || string.IsNullOrEmpty(existingCompanyCodeForCloud))
             {
                 // Cloud sync not enabled or user not on cloud - just save locally
                 // Store the latest selected signature image path in the sync user data transfer object
-                if (!string.IsNullOrEmpty(SignaturePath) && string.IsNullOrEmpty(m_DataSyncUser.SignatureImageLink))
+                if (!string.IsNullOrEmpty(SignaturePath))
                 {
                     int length = SignaturePath.IndexOf("UserSignature");
                     if (length > 0)
@@ -97,6 +97,10 @@ namespace Presentation.ViewModels
                     {
                         m_DataSyncUser.SignatureImageLink = SignaturePath;
                     }
+                }
+                else
+                {
+                    m_DataSyncUser.SignatureImageLink = "";
                 }
                 return;
             }
