@@ -137,39 +137,11 @@ namespace Presentation.ViewModels
                     if (input == maskedCurrent)
                         return;
 
-                    int oldLen = _realPassword.Length;
-                    int newLen = input.Length;
-
-                    // Only the length change is examined. A longer text means a character was
-                    // typed. It is the first non-'*' in the text, and it is inserted at that
-                    // position. For example, with "ab" stored and the box sending "*x*", 'x' goes
-                    // in at index 1, giving "axb".
-                    if (newLen > oldLen)
-                    {
-                        bool found = false;
-                        for (int i = 0; i < newLen; i++)
-                        {
-                            char c = input[i];
-                            if (c != '*')
-                            {
-                                // The index is clamped to the stored length so Insert cannot throw
-                                // when the first new character lies past the end of the old value.
-                                _realPassword = _realPassword.Insert(
-                                    Math.Min(i, _realPassword.Length),
-                                    c.ToString());
-                                found = true;
-                                break;
-                            }
-                        }
-                        // If every character is '*', the typed key must itself have been '*', so a
-                        // literal asterisk is appended at the end.
-                        if (!found)
-                            _realPassword += "*";
-                    }
-                    else if (newLen < oldLen)
-                    {
-                        _realPassword = _realPassword.Substring(0, Math.Max(0, newLen));
-                    }
+                    // The stars before the first and after the last non-'*' keep the stored
+                    // characters at those ends, and the text between them replaces the rest. For
+                    // example, with "ab" stored and the box sending "*x*", 'x' goes in at index 1,
+                    // giving "axb".
+                    _realPassword = ApplyMaskedEdit(_realPassword, input);
                 }
 
                 // The guard is raised around the notifications so the echo write-back returns at
@@ -210,33 +182,7 @@ namespace Presentation.ViewModels
                     if (input == maskedCurrent)
                         return;
 
-                    int oldLen = _realRePassword.Length;
-                    int newLen = input.Length;
-
-                    if (newLen > oldLen)
-                    {
-                        bool found = false;
-                        for (int i = 0; i < newLen; i++)
-                        {
-                            char c = input[i];
-                            if (c != '*')
-                            {
-                                // The insertion index is clamped in the same way as for Password,
-                                // for the same reason.
-                                _realRePassword = _realRePassword.Insert(
-                                    Math.Min(i, _realRePassword.Length),
-                                    c.ToString());
-                                found = true;
-                                break;
-                            }
-                        }
-                        if (!found)
-                            _realRePassword += "*";
-                    }
-                    else if (newLen < oldLen)
-                    {
-                        _realRePassword = _realRePassword.Substring(0, Math.Max(0, newLen));
-                    }
+                    _realRePassword = ApplyMaskedEdit(_realRePassword, input);
                 }
 
                 // Unlike Password, no AreCredentialsEntered notification is raised here, because
@@ -245,6 +191,26 @@ namespace Presentation.ViewModels
                 onPropertyChanged(nameof(RePassword));
                 _isUpdatingRePasswordMask = false;
             }
+        }
+
+        /// <summary>
+        /// Rebuilds a real value from the masked text sent back by the box. Text made only of
+        /// stars gives no position, so it is taken as an edit at the end.
+        /// </summary>
+        private static string ApplyMaskedEdit(string real, string input)
+        {
+            int first = -1, last = -1;
+            for (int i = 0; i < input.Length; i++)
+                if (input[i] != '*') { if (first < 0) first = i; last = i; }
+            if (first < 0)
+                return input.Length > real.Length
+                    ? real + new string('*', input.Length - real.Length)
+                    : real.Substring(0, input.Length);
+            int prefix = Math.Min(first, real.Length);
+            int suffix = Math.Min(input.Length - last - 1, real.Length - prefix);
+            return real.Substring(0, prefix)
+                + input.Substring(prefix, input.Length - prefix - suffix)
+                + real.Substring(real.Length - suffix);
         }
 
         private string _signaturePath = "";
