@@ -164,6 +164,7 @@ namespace Presentation.ViewModels
         public void validateGSTINProcess()
         {
             string jsonStr = "", respStr = "", gstin = "", errCode = "";
+            int stoppedRow = -1;
             int retStatus = 0, FilPeriod = 0;
             Microsoft.VisualBasic.Collection addrCol = new Microsoft.VisualBasic.Collection();
 
@@ -224,7 +225,7 @@ namespace Presentation.ViewModels
                     while (addrCol.Count > 0) addrCol.Remove(1);
 
                     if (!gstinService.CheckGSTIN(gstin, ref respStr, 0, addrCol, null, false, false))
-                        break;
+                    { stoppedRow = curRow; break; }
 
                     if (addrCol.Count > 0)
                     {
@@ -237,7 +238,7 @@ namespace Presentation.ViewModels
                     // Nothing came back at all, so the run stops. Note that jsonStr is not reset
                     // for each row, so this depends on addrCol filling it in again.
                     if (string.IsNullOrWhiteSpace(jsonStr) && string.IsNullOrWhiteSpace(respStr))
-                        break;
+                    { stoppedRow = curRow; break; }
 
                     if (!string.IsNullOrWhiteSpace(jsonStr))
                     {
@@ -350,6 +351,8 @@ namespace Presentation.ViewModels
                 // message reflects the last response seen.
                 if (errCode == "5")
                     PopupService.Instance.ShowWarning("GSTIN Validate !!", respStr);
+                else if (stoppedRow >= 0)
+                    PopupService.Instance.ShowWarning("GSTIN Validate !!", "GSTIN Validation could not be completed (Row No. - " + (stoppedRow + 1) + ").");
                 else if (m_Processing)
                     PopupService.Instance.ShowInfo("GSTIN Validated !!", "GSTIN(s) Validated Successfully");
                 else
@@ -465,7 +468,9 @@ namespace Presentation.ViewModels
                 }
                 catch { }
 
-                if (errCount == 0)
+                if (!m_Processing)
+                    PopupService.Instance.ShowInfo("Process Aborted", "Process Aborted by User.");
+                else if (errCount == 0)
                     PopupService.Instance.ShowInfo("Data Saved!!", "Account Master(s) Created Successfully", () =>
                     {
                         SaveCompleted?.Invoke(this, EventArgs.Empty);
