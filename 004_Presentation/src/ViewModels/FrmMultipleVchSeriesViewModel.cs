@@ -377,12 +377,12 @@ namespace Presentation.ViewModels
                         int result = PopupService.Instance.ShowMessage3WithResultSync(MessageBoxType.Attention,
                             title, msg, "Overwrite", "Skip", "Cancel");
 
-                        // A result of 3 or 0 both count as Overwrite, so a dialog dismissed
-                        // without a choice overwrites rather than cancels; only 2 skips and any
-                        // other value cancels the whole run. The first tuple item tells the
-                        // service whether to continue, the second whether to overwrite the
-                        // existing series.
-                        if (result == 3 || result == 0) return (true, true);    // Overwrite
+                        // Only a result of 1 (the Overwrite button) counts as Overwrite, so a
+                        // dialog dismissed without a choice cancels rather than overwrites; only
+                        // 2 skips and any other value (3 is Cancel) cancels the whole run. The
+                        // first tuple item tells the service whether to continue, the second
+                        // whether to overwrite the existing series.
+                        if (result == 1) return (true, true);                  // Overwrite
                         if (result == 2) return (true, false);                 // Skip
                         return (false, false);                                 // Cancel
                     };
