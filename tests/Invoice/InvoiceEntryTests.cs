@@ -234,4 +234,27 @@ namespace Tests.Invoice
             Assert.Equal((2.0, 100.0), (line.Qty, line.Amt));
         }
     }
+
+    public class OrderDetPopupTests
+    {
+        [Fact]
+        public void CancelledLine_NewRefLeftWithoutQty_TakesTheLinesNegativeQty()
+        {
+            // The adjustment popup (FrmOrderDet) of a cancelled line of -10: the user names a new reference and leaves
+            // its quantity for the popup to fill; the row then covers the line, with the line's sign.
+            var vm = (FrmOrderDetViewModel)FormatterServices.GetUninitializedObject(typeof(FrmOrderDetViewModel));
+            typeof(FrmOrderDetViewModel).GetField("_inputData", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(vm, new RefInputData { Value1 = -10, Value2 = -10, VchDate = new DateTime(2025, 6, 10) });
+            vm.OrderReferences = new System.Collections.ObjectModel.ObservableCollection<OrderReferenceItem>
+            {
+                new OrderReferenceItem { SrNo = 1, RefNo = "R1", Method = 1 }
+            };
+
+            vm.onColEntryDone(0, 1);
+
+            Assert.Equal(-10, vm.OrderReferences[0].Qty);
+            Assert.False(vm.ShowOnAccount);
+            Assert.Equal(-10, vm.getReferences().Single().Value1);
+        }
+    }
 }

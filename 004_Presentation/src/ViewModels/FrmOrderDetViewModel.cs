@@ -955,7 +955,10 @@ namespace Presentation.ViewModels
                     }
                 }
 
-                item.Qty = Math.Abs(balToFill);
+                if (_inputData?.Value1 < -0.000000001)
+                    item.Qty = -Math.Abs(balToFill);
+                else
+                    item.Qty = Math.Abs(balToFill);
 
                 if (_inputData?.AltCurUnitReq != true)
                 {
