@@ -815,8 +815,8 @@ namespace Presentation.ViewModels
 
             _vchOtherInfo.PurchaseBillNo = BillNo;
             _vchOtherInfo.Form31No = Form31No;
-            // A hidden quantity field is saved as empty, discarding any loaded value.
-            _vchOtherInfo.TotalQty = ShowTotalQty ? TotalQty : string.Empty;
+            // A hidden quantity field keeps the value loaded into it.
+            _vchOtherInfo.TotalQty = TotalQty;
             _vchOtherInfo.Purpose = getPurposeCode(Purpose);
             _vchOtherInfo.tmpEntryTaxAmount = EntryTaxAmount;
             _vchOtherInfo.PortCode = PortCode?.Trim();
