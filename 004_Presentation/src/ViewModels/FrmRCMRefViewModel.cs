@@ -504,6 +504,7 @@ namespace Presentation.ViewModels
             {
                 if (PopupService.Instance.AskYesNo($"Invoice No. at Row No.({rowNo}) already exist. Would you like to Regenerate Invoice No. ?", "Can't Proceed with Duplicate Invoice No."))
                 {
+                    item.OrgVchNo = null;
                     generateRCMInvoiceExecute(null);
                 }
                 return false;
@@ -654,9 +655,9 @@ namespace Presentation.ViewModels
         {
             if (item == null) return;
 
-            // Uses TaxPercent only, which under a CGST+SGST split is half the combined rate,
-            // followed by UpdateTaxAmounts with the stored rates.
-            decimal taxPerc = (decimal)item.TaxPercent;
+            // Uses the combined rate TaxPercent + TaxPercent1, followed by UpdateTaxAmounts with
+            // the stored rates.
+            decimal taxPerc = (decimal)(item.TaxPercent + item.TaxPercent1);
             decimal schgPerc = (decimal)item.SchgPercent;
 
             item.TaxableAmt = (double)CommonFnc.calculateTaxableFromTotal(totalAmt, taxPerc, schgPerc);
@@ -708,8 +709,8 @@ namespace Presentation.ViewModels
                 DateTime voucherDate = _vchDate ?? DateTime.Now;
                 string dayPrefix = voucherDate.Day.ToString("00");
                 string monthPrefix = voucherDate.ToString("MMM");
-                // The counter restarts at 1 on each run, but rows that already have a number are
-                // left alone. The database duplicate check in ValidateRow catches any clash.
+                // The counter restarts at 1 on each run and skips numbers already used in the grid
+                // or the database; rows that already have a number are left alone.
                 int counter = 1;
 
                 var dict = new Dictionary<string, string>();
@@ -725,11 +726,18 @@ namespace Presentation.ViewModels
                         if (dict.ContainsKey(key))
                         {
                             item.OrgVchNo = dict[key];
+                            item.OrgVchDate = voucherDate;
                         }
                         else
                         {
                             // The month name comes from the current culture.
                             string invNo = $"RCM/{dayPrefix}-{monthPrefix}/{counter:D2}";
+                            while (GridItems.Any(x => string.Equals(x.OrgVchNo?.Trim(), invNo, StringComparison.OrdinalIgnoreCase))
+                                || (_invoiceRepository != null && _invoiceRepository.checkForDuplicateRCMInvoiceNo(invNo, _vchCode)))
+                            {
+                                counter++;
+                                invNo = $"RCM/{dayPrefix}-{monthPrefix}/{counter:D2}";
+                            }
                             item.OrgVchNo = invNo;
                             item.OrgVchDate = voucherDate;
                             dict[key] = invNo;
