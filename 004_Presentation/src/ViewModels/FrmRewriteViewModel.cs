@@ -136,9 +136,18 @@ namespace Presentation.ViewModels
                 if (PopupService.Instance.AskYesNo("Since you have chosen to Rewrite your Data, Data must be uploaded on Mobile App Server again using the 'Bulk Upload' utility. Do you wish to continue ?", "Delete Uploaded Mobile App Data ?") == true)
                 {
                     var csService = new Controller.Services.CloudSyncService();
-                    csService.CleanCloudSyncIncrTables();
+                    try
+                    {
+                        csService.CleanCloudSyncIncrTables();
 
-                    csService.EnforceCloudSyncBulkUpload();
+                        csService.EnforceCloudSyncBulkUpload();
+                    }
+                    catch (Exception ex)
+                    {
+                        retval = false;
+                        Controller.Constants.GlobalVars.exclusiveOperationInProgress = false;
+                        PopupService.Instance.ShowError("Error", "Error during rewrite: " + ex.Message);
+                    }
                 }
                 else
                 {
