@@ -2789,7 +2789,7 @@ namespace Presentation.ViewModels
                             chkRecordForEWB = true;
                         }
                     }
-                    else if (UseForEInvoice)
+                    else if (UseForEInvoice || UseForEInvoiceEWayBill)
                     {
                         if (string.IsNullOrWhiteSpace(gridItem.EInvoiceAckNo))
                         {
