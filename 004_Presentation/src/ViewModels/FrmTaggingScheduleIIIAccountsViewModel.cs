@@ -58,14 +58,15 @@ namespace Presentation.ViewModels
         {
             _masterCode = masterCode;
 
-            // Any exception from creating the service is swallowed, so the dialog still opens;
-            // loadData checks for the null service.
+            // Any exception from creating the service is passed on to the caller, so the dialog
+            // does not open with empty taggings.
             try
             {
                 _mastListingService = new MastListingService();
             }
             catch (Exception)
             {
+                throw;
             }
 
             TopMenu = new ObservableCollection<TopBarMenuMasterViewModel>
@@ -102,8 +103,8 @@ namespace Presentation.ViewModels
         {
             try
             {
-                // The service stays null if its constructor threw above; loading then leaves both
-                // taggings at the empty strings set in the constructor.
+                // A null service leaves both taggings at the empty strings set in the
+                // constructor.
                 if (_mastListingService == null)
                     return;
 
@@ -131,6 +132,7 @@ namespace Presentation.ViewModels
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
