@@ -1023,7 +1023,9 @@ namespace Presentation.ViewModels
             IsDispatchRequired = dto.DispatchDetReq;
             Gstin = dto.DispatchGSTIN;
             Name = dto.DispatchPartyName;
-            Address = dto.DispatchAddr1 + (string.IsNullOrEmpty(dto.DispatchAddr2) ? "" : "\n" + dto.DispatchAddr2);
+            Address = dto.DispatchAddr1 + (string.IsNullOrEmpty(dto.DispatchAddr2) ? "" : "\n" + dto.DispatchAddr2)
+                + (string.IsNullOrEmpty(dto.DispatchAddr3) ? "" : "\n" + dto.DispatchAddr3)
+                + (string.IsNullOrEmpty(dto.DispatchAddr4) ? "" : "\n" + dto.DispatchAddr4);
             Place = dto.DispatchPlace;
             ToPinCode = dto.DispatchPIN;
 
@@ -1032,6 +1034,9 @@ namespace Presentation.ViewModels
             else
                 State = dto.tmpStateName;
 
+            FromPlace = dto.FromPlace;
+            FromState = dto.FromState;
+            ReasonCode = dto.ReasonCode;
             ReasonRem = dto.ReasonRem;
             EWayBillValidDate = dto.EWayBillValidDate == DateTime.MinValue ? null : dto.EWayBillValidDate;
 
