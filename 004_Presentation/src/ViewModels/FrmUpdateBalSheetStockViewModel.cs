@@ -146,6 +146,12 @@ namespace Presentation.ViewModels
             // otherwise start another run.
             if (IsProcessing) return;
 
+            if (SelectedStockUpdationBasis != "Books Stock" && !string.IsNullOrWhiteSpace(GPRatio) && !Double.TryParse(GPRatio, out _))
+            {
+                PopupService.Instance.ShowError("Update Balance Sheet Stock", "Please enter a valid G.P. Ratio.");
+                return;
+            }
+
             IsProcessing = true;
             Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
@@ -317,8 +323,8 @@ namespace Presentation.ViewModels
             if (isStockFreezed == false)
             {
                 double GPRatio = 0;
-                // An unparsable ratio leaves GPRatio at 0 and still updates the month with that
-                // value.
+                // The ratio text was checked in okExecute before the month loop started; a blank
+                // ratio counts as 0, as in the numeric box.
                 Double.TryParse(this.GPRatio, out GPRatio);
                 var masterService = new MasterService();
                 // Reads all monthly stock values so that only this month's slot changes and the
