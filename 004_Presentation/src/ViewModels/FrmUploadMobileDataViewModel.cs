@@ -742,8 +742,9 @@ namespace Presentation.ViewModels
                     }
                 }
                 // This runs whenever the user said yes to the start prompt, even if a later status
-                // check cancelled the upload. The value 4 then decides below whether the
-                // Access-only error rewrite applies.
+                // check cancelled the upload. The Access-only error rewrite below is decided from
+                // the provider read before this change.
+                int actualProvider = _csProvider;
                 if (bulkUploadFlagChnageFlag)
                 {
                     _csProvider = 4;
@@ -776,7 +777,7 @@ namespace Presentation.ViewModels
                         }
                         else
                         {
-                            if (_csProvider == (int)GlobalVars.CloudSyncProvider.Access)
+                            if (actualProvider == (int)GlobalVars.CloudSyncProvider.Access)
                             {
                                 // The rewrite of the message happens only in debug mode.
                                 if (GlobalVars.DEBUG_MODE && uploadErrMsg != null && uploadErrMsg.Contains("Cannot open database"))
@@ -933,8 +934,9 @@ namespace Presentation.ViewModels
                     }
                 }
                 // This runs whenever the user said yes to the start prompt, even if a later status
-                // check cancelled the upload. The value 4 then also decides which upload mode is
-                // picked below.
+                // check cancelled the upload. The upload mode below is picked from the provider
+                // read before this change.
+                int actualProvider = _csProvider;
                 if (bulkUploadFlagChnageFlag)
                 {
                     _csProvider = 4;
@@ -946,7 +948,7 @@ namespace Presentation.ViewModels
                     string uploadErrMsg = "";
                     // Only the Access provider uses BulkUploadModeStr2Type, which always returns
                     // 1. Every other provider sends FullDataDump.
-                    if (_csProvider == (int)GlobalVars.CloudSyncProvider.Access)
+                    if (actualProvider == (int)GlobalVars.CloudSyncProvider.Access)
                     {
                         capturedBulkUploadMode = BulkUploadModeStr2Type();
                     }
@@ -1006,7 +1008,7 @@ namespace Presentation.ViewModels
                         }
                         else
                         {
-                            if (_csProvider == (int)GlobalVars.CloudSyncProvider.Access)
+                            if (actualProvider == (int)GlobalVars.CloudSyncProvider.Access)
                             {
                                 // This checks a different debug flag (DevEnv) from the one
                                 // ExecuteUpload uses (GlobalVars).
