@@ -118,4 +118,23 @@ namespace Tests.Presentation
             Assert.True(shown.ShowPriceChangeSales && shown.ShowPriceChangePurchase);
         }
     }
+
+    public class LoginSchedulePopupTests
+    {
+        [Fact]
+        public void LoginTillTyped12_IsSavedAsNoon()
+        {
+            // The user profile's login schedule: Monday from 9 till 12, typed as plain hours.
+            var vm = Bare.bare<FrmUserLoginScheduleViewModel>();
+            vm.SpecifyWeekdays = true;
+            vm.LoginSchedules = new System.Collections.ObjectModel.ObservableCollection<LoginScheduleItem>
+            {
+                new LoginScheduleItem { SerialNo = 1, Weekday = "Monday", LoginFrom = "9", LoginTill = "12" }
+            };
+
+            var row = vm.convertToLoginScheduleDTOList().Single();
+            Assert.Equal(new System.TimeSpan(9, 0, 0), row.fromTime);
+            Assert.Equal(new System.TimeSpan(12, 0, 0), row.toTime);
+        }
+    }
 }

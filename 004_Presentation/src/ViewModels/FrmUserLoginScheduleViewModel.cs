@@ -382,6 +382,8 @@ namespace Presentation.ViewModels
                 if (dtoList[i].dayType == DayType.AllDays)
                 {
                     SpecifyWeekdays = false;
+                    WeekdayList.Clear();
+                    WeekdayList.Add("ALL");
                     break;
                 }
             }
@@ -562,7 +564,7 @@ namespace Presentation.ViewModels
                 return (-1, 0, false);
 
             // Handle 12-hour format conversion
-            if (hour > 12)
+            if (hour > 12 || (hour == 12 && !hasAMPM))
             {
                 // Definitely 24-hour format
                 isPM = hour >= 12;
