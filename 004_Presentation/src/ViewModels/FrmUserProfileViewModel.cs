@@ -602,11 +602,12 @@ namespace Presentation.ViewModels
                 Dictionary<int, Dictionary<int, UserBackDateDTO>> userBackDatePermissionsDTOs = new Dictionary<int, Dictionary<int, UserBackDateDTO>>();
                 Dictionary<int, Dictionary<int, UserMasterControlsDTO>> userMasterControlDTODict = new Dictionary<int, Dictionary<int, UserMasterControlsDTO>>();
 
-                // Copy path. Any ReadRights value other than empty or DEFAULT_USER_SELECT takes
-                // every permission list from that user, along with back-date entries, master
-                // controls and the login schedule. Only the MandatoryUserPermissionsDTO fields
-                // come from this form, mapped onto the source user's general permissions.
-                if (!string.IsNullOrEmpty(ReadRights) && !ReadRights.Equals(DEFAULT_USER_SELECT))
+                // Copy path. With ReadRightsEnabled on, any ReadRights value other than empty or
+                // DEFAULT_USER_SELECT takes every permission list from that user, along with
+                // back-date entries, master controls and the login schedule. Only the
+                // MandatoryUserPermissionsDTO fields come from this form, mapped onto the source
+                // user's general permissions.
+                if (ReadRightsEnabled && !string.IsNullOrEmpty(ReadRights) && !ReadRights.Equals(DEFAULT_USER_SELECT))
                 {
                     // Mandatory-permissions path: skip UDTs not in the mandatory DTO; load rest from source user
                     MandatoryUserPermissionsDTO mandatoryPermissions = buildMandatoryUserPermissionsDTO();
