@@ -293,6 +293,7 @@ namespace Presentation.ViewModels
 
             // Initialize rows based on vchType
             initializeRows();
+            InitializeTopMenu();
 
             // Load existing data if available
             load();
