@@ -560,9 +560,9 @@ namespace Presentation.ViewModels
 
         private bool canSave()
         {
-            // Enabled whenever rows exist, even if none can be modified. In that case saving
-            // writes nothing and still reports success.
-            return ConfigItems.Count > 0;
+            // Enabled whenever rows exist and no save is running, even if none can be modified.
+            // In that case saving writes nothing and still reports success.
+            return ConfigItems.Count > 0 && !IsSaving;
         }
 
         /// <summary>
@@ -570,6 +570,9 @@ namespace Presentation.ViewModels
         /// </summary>
         private async void save()
         {
+            if (IsSaving)
+                return;
+
             // Sync any pending grid edits back into ConfigItems before reading
             OnSyncGridToItemsRequested?.Invoke(this, EventArgs.Empty);
 
