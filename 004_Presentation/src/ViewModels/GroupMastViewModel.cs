@@ -381,10 +381,10 @@ namespace Presentation.ViewModels
                 IsTaxCategoryEnabled = _specifyTaxCategory?.ToUpper() == "Y";
                 if (!IsTaxCategoryEnabled)
                 {
-                    // Ignored for the same reason, because SelectedTaxCategory checks the same
-                    // _isUpdatingTax guard. The old category stays stored and is still sent by
-                    // populateDTO.
-                    SelectedTaxCategory = "";
+                    // SelectedTaxCategory checks the same _isUpdatingTax guard, so the backing
+                    // field is cleared directly.
+                    _selectedTaxCategory = "";
+                    OnPropertyChanged(nameof(SelectedTaxCategory));
                 }
 
                 _isUpdatingTax = false;
