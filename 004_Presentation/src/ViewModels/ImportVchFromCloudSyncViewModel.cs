@@ -481,6 +481,9 @@ namespace Presentation.ViewModels
 
                 if (!MasterItems[0].IsSelected)
                 {
+                    // The ticked rows are a block from the top (the view keeps them so), so an
+                    // unticked row ends the run; on the first pass nothing was saved to report.
+                    processAborted = i == 1;
                     break;
                 }
 
@@ -620,6 +623,9 @@ namespace Presentation.ViewModels
 
                 if (!TransactionItems[0].IsSelected)
                 {
+                    // The ticked rows are a block from the top (the view keeps them so), so an
+                    // unticked row ends the run; on the first pass nothing was saved to report.
+                    processAborted = i == 1;
                     break;
                 }
 
