@@ -109,7 +109,7 @@ namespace Presentation.ViewModels
                     AltCurUnitName = SelectedAltUnit,
                     AltCurUnitReq = Controller.Constants.CompSettings.AlternateUnit
                                     && !string.Equals(SelectedUnit, SelectedAltUnit, StringComparison.OrdinalIgnoreCase),
-                    ConFactor = GetConFactor(),
+                    ConFactor = GetCFMode(SelectedConFactType) == 2 ? Controller.Helpers.CommonFnc.DivideNum(1, GetConFactor(), -1) : GetConFactor(),
                     CFMode = GetCFMode(SelectedConFactType),
                     InputMode = _mode,
                     RecType = 6, // Closing stock
@@ -199,8 +199,8 @@ namespace Presentation.ViewModels
                 int cfMode = GetCFMode(SelectedConFactType);
                 double cfVal = GetConFactor();
                 // In mode 2 the entered factor runs the other way, so it is inverted before use.
-                // For example, an entered 12 becomes 1/12 ≈ 0.0833. The chained version passes
-                // GetConFactor() without this inversion.
+                // For example, an entered 12 becomes 1/12 ≈ 0.0833. The chained version applies
+                // the same inversion.
                 double conFactor = cfMode == 2 ? Controller.Helpers.CommonFnc.DivideNum(1, cfVal, -1) : cfVal;
 
                 var mrpInput = new MrpDetInput
