@@ -227,9 +227,9 @@ namespace Presentation.ViewModels
         /// <summary>
         /// Rebuilds the two conversion-factor choices, "Alt/Main" and "Main/Alt", whenever both
         /// units are set. It keeps the user's orientation: if the old choice began with the main
-        /// unit, the new "Main/Alt" entry is selected. Example: with units "Box" and "Pcs", a
-        /// selection "Pcs/Box" stays "Pcs/Box" after Pcs is renamed. Anything else falls back to
-        /// "Alt/Main".
+        /// unit or was the old "Main/Alt" entry, the new "Main/Alt" entry is selected. Example:
+        /// with units "Box" and "Pcs", a selection "Pcs/Box" stays "Pcs/Box" after Pcs is
+        /// renamed. Anything else falls back to "Alt/Main".
         /// </summary>
         private void UpdateConFactTypes()
         {
@@ -243,7 +243,8 @@ namespace Presentation.ViewModels
                     // The comparison trims spaces and ignores case, so "pcs / box" still counts as
                     // starting with the main unit "Pcs".
                     string firstPart = SelectedConFactType.Split('/')[0].Trim();
-                    if (string.Equals(firstPart, SelectedUnit?.Trim(), StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(firstPart, SelectedUnit?.Trim(), StringComparison.OrdinalIgnoreCase)
+                        || (ConFactTypes.Count > 1 && string.Equals(SelectedConFactType, ConFactTypes[1], StringComparison.OrdinalIgnoreCase)))
                     {
                         isSelecteFristValue = true;
                     }
