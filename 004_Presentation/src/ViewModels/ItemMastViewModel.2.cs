@@ -228,7 +228,8 @@ namespace Presentation.ViewModels
                 else
                 {
                     // An empty AddressDTO keeps _addressDTO non-null for later use. Description is
-                    // not changed on this path.
+                    // cleared on this path.
+                    Description = "";
                     _addressDTO = new AddressDTO();
                 }
 
