@@ -1079,7 +1079,7 @@ namespace Presentation.ViewModels
             if (!ValidateAccName())
                 return false;
 
-            if (!ValidateAlias())
+            if (!ValidateAlias(true))
                 return false;
 
             if (!ValidateUnit())
