@@ -371,6 +371,12 @@ namespace Presentation.ViewModels
                         }
                     }
 
+                    // The full list, without the user's own branch rows, is kept in
+                    // _branchWisePriceCol before _branchWisePriceInfo is narrowed to the editable
+                    // rows, because saving rebuilds the full list from it and adds the edited rows
+                    // back.
+                    _branchWisePriceCol = this._branchWisePriceInfo.Where(p => !datewisePricesToEdit.Any(e => object.ReferenceEquals(e, p))).ToList();
+
                     // When the user's branch has no dated rows yet, the existing head-office rows
                     // are used as the starting set instead.
                     if (datewisePricesToEdit.Count == 0)
@@ -384,10 +390,6 @@ namespace Presentation.ViewModels
                     // 🔥 Populate the DTO array properties from the list
                     _masterService.updateItemDataFromPriceDetDateWise(dto, datewisePricesToEdit, 0L);
 
-                    // The full list is kept in _branchWisePriceCol before _branchWisePriceInfo is
-                    // narrowed to the editable rows, because saving rebuilds the full list from
-                    // it.
-                    _branchWisePriceCol = new List<BranchWisePriceInfo>(this._branchWisePriceInfo);
                     this._branchWisePriceInfo = datewisePricesToEdit;
                 }
                 else
