@@ -549,13 +549,16 @@ namespace Presentation.ViewModels
                         long itemCode = MasterHelper.masterName2CodeIfExist(Name, (int)ADa.MasterType.Item);
                         foreach (var r in resultRefs)
                         {
-                            // Every returned batch is stamped with the warehouse's full quantity
-                            // and amount, whatever is already in the reference.
+                            // A single returned batch is stamped with the warehouse's full quantity
+                            // and amount. With several batches each keeps its own split.
                             r.MasterCode1 = itemCode;
                             r.MasterCode2 = mcCode;
-                            r.Value1 = mcStock.OPStockMainUnit;
-                            r.Value2 = mcStock.OPStockAltUnit;
-                            r.TotalAmt = mcStock.Amount;
+                            if (resultRefs.Count == 1)
+                            {
+                                r.Value1 = mcStock.OPStockMainUnit;
+                                r.Value2 = mcStock.OPStockAltUnit;
+                                r.TotalAmt = mcStock.Amount;
+                            }
 
                             r.VchType = (short)ADa.VchType.OpeningConfirmation;
 
@@ -844,8 +847,9 @@ namespace Presentation.ViewModels
                 var paramArr = dto.OPStockDetails?.FirstOrDefault()?.ParamStockEntries;
                 var srNoArr = dto.OPStockDetails?.FirstOrDefault()?.ItemSerialNoEntries;
                 var batchArr = dto.OPStockDetails?.FirstOrDefault()?.PendingBatches;
-                // Unlike the synchronous version, this rebuild does not carry MRPOpStockDet over
-                // to the new row.
+                // Like the synchronous version, this rebuild carries MRPOpStockDet over to the
+                // new row.
+                var multiMrpArr = dto.OPStockDetails?.FirstOrDefault()?.MRPOpStockDet;
                 dto.OPStockDetails = new List<OPMCStockDetail>();
                 if (isQtyChanged)
                 {
@@ -860,7 +864,8 @@ namespace Presentation.ViewModels
                         Amount = dto.OPAmount,
                         ParamStockEntries = paramArr,
                         ItemSerialNoEntries = srNoArr,
-                        PendingBatches = batchArr
+                        PendingBatches = batchArr,
+                        MRPOpStockDet = multiMrpArr
                     });
                 }
             }
