@@ -318,10 +318,11 @@ namespace Presentation.ViewModels
             {
                 // This changes the SerialNo of the shared object in place, so the preloaded list
                 // entry or the previous row's data also gets the new value.
-                serial.SerialNo = getIncrementedSerialNo(serial.SerialNo);
+                string nextSerialNo = getIncrementedSerialNo(serial.SerialNo);
                 // An empty result means the serial has no digits or too many digits; the form is
                 // left as it was.
-                if (CommonFnc.blankStr(serial.SerialNo)) return;
+                if (CommonFnc.blankStr(nextSerialNo)) return;
+                serial.SerialNo = nextSerialNo;
             }
 
             loadVars(serial);
@@ -472,6 +473,12 @@ namespace Presentation.ViewModels
             if (!int.TryParse(NoOfSerialNumbers, out int count) || count < 1)
             {
                 PopupService.Instance.FieldInvalidMsg("Main Quantity can not be less then 1.", "Invalid Data !!");
+                return false;
+            }
+
+            if (!string.IsNullOrWhiteSpace(AltQty) && !double.TryParse(AltQty, out _))
+            {
+                PopupService.Instance.FieldInvalidMsg("Please enter valid Alt Qty.", "Invalid Data !!");
                 return false;
             }
 
