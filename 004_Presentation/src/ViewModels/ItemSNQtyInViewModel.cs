@@ -1408,7 +1408,7 @@ namespace Presentation.ViewModels
             }
 
             // Check if quantity changed
-            if (!CommonFnc.ifZero(_totalAltQty - _oldTotalQty))
+            if (_inputData.SerialNoChanged || !CommonFnc.ifZero(_totalAltQty - _oldTotalQty))
             {
                 _inputData.SerialNoChanged = true;
             }
