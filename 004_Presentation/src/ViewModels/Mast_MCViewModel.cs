@@ -397,6 +397,18 @@ namespace Presentation.ViewModels
                 StateName = dto.Address.StateName;
                 _addressDTO = dto.Address;
             }
+            else
+            {
+                Address = string.Empty;
+                Address2 = string.Empty;
+                Address3 = string.Empty;
+                Address4 = string.Empty;
+                FullAddress = string.Empty;
+                FromPlace = string.Empty;
+                PinCode = string.Empty;
+                StateName = null;
+                _addressDTO = null;
+            }
             // Blocked status is taken over only when modifying. The deactivated flag is copied in
             // every mode, including copies.
             if (_mode == 2)
@@ -412,7 +424,10 @@ namespace Presentation.ViewModels
         {
             var dto = _mcService.getMCMasterByName(_masterType, name);
             if (dto != null)
+            {
+                _oldName = name;
                 loadFieldsFromDTO(dto);
+            }
         }
 
         private static bool IsDefaultAccountValue(string value)
@@ -1074,9 +1089,9 @@ namespace Presentation.ViewModels
             if (_mode != 2)
                 return;
 
-            // The code is looked up by the current name, not _oldName, so an unsaved rename can
-            // point at another master or at none.
-            long code = MasterHelper.masterName2CodeIfExist(Name, (int)_masterType);
+            // The code is looked up by _oldName, so an unsaved rename does not change which
+            // master is deleted.
+            long code = MasterHelper.masterName2CodeIfExist(_oldName, (int)_masterType);
 
             if (code <= 0)
                 return;
