@@ -780,8 +780,9 @@ namespace Presentation.ViewModels
                     double remAltQty = 0;
                     foreach (var p in ParamRows)
                     {
-                        // The sum includes this row's own current alternate quantity.
-                        remAltQty += (double)p.AltQty;
+                        // The sum leaves out this row's own current alternate quantity.
+                        if (!ReferenceEquals(p, paramRow))
+                            remAltQty += (double)p.AltQty;
                     }
 
                     // Example: 30 alternate in total and 22 already in the rows leaves 8.
