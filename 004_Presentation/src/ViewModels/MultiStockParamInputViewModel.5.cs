@@ -90,8 +90,8 @@ namespace Presentation.ViewModels
                             totalQty += row.Qty;
                         }
 
-                        // Expand grid rows: need (int)Ceiling(totalQty) rows
-                        int requiredRows = (int)Math.Ceiling((double)totalQty);
+                        // Expand grid rows: one per whole unit of each split row, and one per row of Qty <= 1
+                        int requiredRows = tempRows.Sum(t => t.Qty > 1 ? (int)Math.Floor((double)t.Qty) : 1);
                         if (requiredRows > ParamRows.Count)
                         {
                             int additionalRows = requiredRows - ParamRows.Count;
@@ -206,7 +206,7 @@ namespace Presentation.ViewModels
                                 for (int s = 0; s < splitCount; s++)
                                 {
                                     // Guards against running past the grid. The rows were grown to
-                                    // Ceiling(totalQty) earlier, so normally every unit has a row
+                                    // fit every placed row earlier, so normally every unit has a row
                                     // to go into.
                                     if (rowIndex < ParamRows.Count)
                                     {
