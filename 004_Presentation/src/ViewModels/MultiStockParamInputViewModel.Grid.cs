@@ -70,8 +70,8 @@ namespace Presentation.ViewModels
                 // leaves the row at zero.
                 if (IsQtyIn() && _manualMode)
                 {
-                    rowModel.Qty = (decimal)maxQty;
-                    OnSetGridTextRequested?.Invoke(row, 9, CommonFnc.FormatNum(maxQty, 16, CompSettings.QtyDecimal, true));
+                    rowModel.Qty = (decimal)Math.Max(0, maxQty);
+                    OnSetGridTextRequested?.Invoke(row, 9, CommonFnc.FormatNum(Math.Max(0, maxQty), 16, CompSettings.QtyDecimal, true));
                 }
                 else if (maxQty > 0)
                 {
