@@ -304,8 +304,8 @@ namespace Presentation.ViewModels
                         if (!CommonFnc.IfZero(paramRow.TmpConFactor) && CommonFnc.IfZero(tmpConFtr))
                         {
                             tmpConFtr = paramRow.TmpConFactor;
-                            shouldApplyCF = true;
                         }
+                        shouldApplyCF = !CommonFnc.IfZero(tmpConFtr);
                     }
                     else
                     {
@@ -797,8 +797,8 @@ namespace Presentation.ViewModels
                     if ((_paramStockInput?.AltCurUnitReq ?? false) && paramRow.AltQty == 0)
                     {
                         UpdateConFactorInRow(row, 9);
-                        UpdateTotalAltQty();
                         UpdateAltQtyInRow(row, false);
+                        UpdateTotalAltQty();
                     }
 
                     if (CompSettings.InputPriceValueForParam)
