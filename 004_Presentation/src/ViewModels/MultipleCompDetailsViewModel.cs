@@ -33,6 +33,7 @@ namespace Presentation.ViewModels
 
         public MultipleCompDetailsViewModel()
         {
+            SaveCommand = new RelayCommand(executeSave, canExecuteSave);
             initializeTopMenu();
         }
 
@@ -141,8 +142,7 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// This has no setter and the constructor never assigns it, so it stays null. Anything
-        /// bound to it gets no command.
+        /// This has no setter; the constructor assigns it to run executeSave.
         /// </summary>
         public ICommand SaveCommand { get; }
 
