@@ -574,15 +574,13 @@ namespace Presentation.ViewModels
         {
             _loading = true;
 
-            // Policy lookups that throw count as allowed, because safeCanCreate returns true from
+            // Policy lookups that throw count as denied, because safeCanCreate returns false from
             // its catch.
             var canCreatePayment = safeCanCreate(PaymentVchType);
             var canCreateReceipt = safeCanCreate(ReceiptVchType);
             EnablePymtVch = canCreatePayment;
-            // Receipt is only gated by its own policy when payment creation is allowed. If payment
-            // is denied, receipt is forced on so the screen always offers at least one voucher
-            // type.
-            EnableRcptVch = canCreatePayment ? canCreateReceipt : true;
+            // Receipt is gated by its own policy.
+            EnableRcptVch = canCreateReceipt;
 
             initializeTopMenu();
             initializeCollections();
@@ -1034,12 +1032,12 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Any failure in the policy check is treated as permission to create.
+        /// Any failure in the policy check is treated as denial of permission to create.
         /// </summary>
         private static bool safeCanCreate(int vchType)
         {
             try { return VoucherPolicy.canCreate(vchType)(); }
-            catch { return true; }
+            catch { return false; }
         }
 
         private List<string> safeGetSeries(int vchType)
