@@ -1,6 +1,6 @@
 // Rules below the screens: the voucher configuration's stored codes (FrmVchConfigChild), the inward serial-number
-// entry (ItemSNQtyIn), the advance-reference adjustment (GSTAdvanceRefAdjust), the import screens' master lists and
-// the OCR bill sundry defaults.
+// entry (ItemSNQtyIn), the advance-reference adjustment (GSTAdvanceRefAdjust), the import screens' master lists,
+// the OCR bill sundry defaults and a stock parameter row's price (MultiStockParamInput).
 using System.Collections.Generic;
 using System.Linq;
 using Controller.Authorization.AuthServices;
@@ -70,6 +70,24 @@ namespace Tests.Presentation
             // The taxable value takes the rounding remainder, so the parts add up to the amount.
             var odd = new GSTAdvanceService(null).calculateTaxAmtsFromTotalAmt(100, 1, 18, 0, 1, 0);
             Assert.Equal(100, odd.TaxableAmt + odd.TaxAmt + odd.SchgAmt, 6);
+        }
+
+        [Fact]
+        public void ParamRow_APriceTypedOverTheDiscountedListPriceIsKept()
+        {
+            CompSettings.CurDecimal = 2;
+            bool paramDisc = CompSettings.EnableParamDisc;
+            CompSettings.EnableParamDisc = true;
+            try
+            {
+                // A parameter row of 3 priced at its list price of 200 less 10 %, then 170 typed as its price.
+                var row = new global::Presentation.ViewModels.ParamRowViewModel { Qty = 3, ListPrice = 200, Disc = 10 };
+                Assert.Equal(180m, row.Price);
+                row.Price = 170;
+                Assert.Equal(170m, row.Price);
+                Assert.Equal(510m, row.Amount);
+            }
+            finally { CompSettings.EnableParamDisc = paramDisc; }
         }
 
         private static ItemGstDetDTO adv(string refNo, double amt, int row, double rate = 18)

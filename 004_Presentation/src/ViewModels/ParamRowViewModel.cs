@@ -197,7 +197,7 @@ namespace Presentation.ViewModels
 
             // Writes the field and raises the event by hand; going through the Price setter would
             // call calculateAmount again and recurse.
-            if (ListPrice > 0 && CompSettings.EnableParamDisc)
+            if (ListPrice > 0 && CompSettings.EnableParamDisc && _price <= 0)
             {
                 _price = Math.Round(discountedPrice, (int)CompSettings.CurDecimal);
                 onPropertyChanged(nameof(Price));
