@@ -434,7 +434,7 @@ namespace Presentation.ViewModels
             ItalicOFF = "";
             PaperCutFull = "27,105";
             PaperCutSemi = "27,109";
-            OpenCashDrawer = "27,120";
+            OpenCashDrawer = "27,112,0,25,250";
             Command1 = "";
             Command2 = "";
             Command3 = "";
