@@ -75,6 +75,32 @@ namespace Tests.Services
         }
 
         [Fact]
+        public void SelectedItemsCopies_DoNotCompoundOnTheNextPrint()
+        {
+            var svc = serviceOver(new InMemoryMasterDbContext());
+            Assert.True(svc.saveFormat(format("Roll", new BCControlDTO { Kind = BCControlKind.Barcode, WidthInches = 1.8, HeightInches = 0.5 }), 1, null, out _));
+            var picked = new List<BCItemDetDTO> { new BCItemDetDTO { itemCode = 7, Item_Name = "Pen", BarCode = "PEN01", barcodeQty = 4 } };
+            var section = new PrintingSectionViewModel { NoOfCopies = 3, BarcodeFormat = "Roll", ItemRange = "Selected Items", ConfiguredSelectedItems = picked };
+
+            // Master mode, Selected Items: the same options printed twice, 3 copies of an item picked 4 times.
+            var options = screen<RepoptionViewModel>();
+            typeof(RepoptionViewModel).GetField("_bcPrintRequest", Private).SetValue(options, new BCPrintRequestDTO { FormatName = "Roll" });
+            typeof(RepoptionViewModel).GetField("orgList", Private).SetValue(options, new List<BCDataDTO>());
+            typeof(RepoptionViewModel).GetField("_masterModeForBCPrinting", Private).SetValue(options, true);
+            for (int run = 0; run < 2; run++)
+            {
+                string path = (string)call(options, "getBarcodePdfOutputPath", section, false);
+                try
+                {
+                    using (PdfDocument doc = PdfReader.Open(path, PdfDocumentOpenMode.Import))
+                        Assert.Equal(12, doc.PageCount);
+                    Assert.Equal(4, picked[0].barcodeQty);
+                }
+                finally { File.Delete(path); }
+            }
+        }
+
+        [Fact]
         public void ASheetSetInMillimetres_PrintsOnAnA4Page()
         {
             var svc = serviceOver(new InMemoryMasterDbContext());

@@ -1116,7 +1116,7 @@ namespace Presentation.ViewModels
                 }
             }
             // Seed FormatForInvoicePrinting even when the format is not frozen.
-            section.FormatForInvoicePrinting = frozenName;
+            if (!string.IsNullOrWhiteSpace(frozenName)) section.FormatForInvoicePrinting = frozenName;
             if (!freeze) return;
 
             // A freeze with no name would leave an empty list, so the combo keeps its full list in
@@ -1829,6 +1829,7 @@ namespace Presentation.ViewModels
                 List<BCItemDetDTO> resolvedMaster = buildMasterModeItemList(section);
                 if (resolvedMaster == null || resolvedMaster.Count == 0)
                 {
+                    _bcPrintRequest.ItemList = null;
                     PopupService.Instance.ShowError("No Items", "You do not have any items to print.");
                     return;
                 }
@@ -1912,6 +1913,8 @@ namespace Presentation.ViewModels
 
             for (int i = 0; i < orgList.Count; i++) // Save original quantities
                 originalQty[i] = orgList[i]?.barcodeQty ?? 0;
+            List<BCItemDetDTO> selItems = _masterModeForBCPrinting ? section?.ConfiguredSelectedItems : null;
+            var selQty = selItems?.Select(x => x?.barcodeQty).ToList();
 
             prepareBcPrintRequest(section);
             // Both master-mode checks return before generation. They leave orgList untouched,
@@ -1948,6 +1951,9 @@ namespace Presentation.ViewModels
             // Restore orig qtys.
             for (int i = 0; i < orgList.Count; i++)
                 if (orgList[i] != null) orgList[i].barcodeQty = originalQty[i];
+            if (selItems != null)
+                for (int i = 0; i < selItems.Count; i++)
+                    if (selItems[i] != null) selItems[i].barcodeQty = selQty[i].Value;
 
             return generatedPdfPath;
 
