@@ -1961,9 +1961,11 @@ namespace Presentation.ViewModels.Reports
                     }
                     else
                     {
-                        // Without a values list, the first entry is always shown, whatever the
-                        // stored value.
-                        info.StringValue = m_Repopt.CustomAction1Items.Count > 0 ? m_Repopt.CustomAction1Items[0] : "";
+                        // Without a values list, the stored value is a one-based position. A
+                        // position outside the list shows the first entry.
+                        info.StringValue = (m_Repopt.CustomAction1Value > 0 && m_Repopt.CustomAction1Value <= m_Repopt.CustomAction1Items.Count)
+                            ? m_Repopt.CustomAction1Items[m_Repopt.CustomAction1Value - 1]
+                            : m_Repopt.CustomAction1Items[0];
                     }
                     info.PropertyName = "CustomAction1Value";
                     break;
@@ -1987,7 +1989,9 @@ namespace Presentation.ViewModels.Reports
                     }
                     else
                     {
-                        info.StringValue = m_Repopt.CustomAction2Items.Count > 0 ? m_Repopt.CustomAction2Items[0] : "";
+                        info.StringValue = (m_Repopt.CustomAction2Value > 0 && m_Repopt.CustomAction2Value <= m_Repopt.CustomAction2Items.Count)
+                            ? m_Repopt.CustomAction2Items[m_Repopt.CustomAction2Value - 1]
+                            : m_Repopt.CustomAction2Items[0];
                     }
                     info.PropertyName = "CustomAction2Value";
                     // VB: 1065/1066/1067, 3801, 3870, OrigRepID 1837, 1810 and CustomActionType 111/7 keep it visible
@@ -2022,7 +2026,9 @@ namespace Presentation.ViewModels.Reports
                     }
                     else
                     {
-                        info.StringValue = m_Repopt.CustomAction3Items.Count > 0 ? m_Repopt.CustomAction3Items[0] : "";
+                        info.StringValue = (m_Repopt.CustomAction3Value > 0 && m_Repopt.CustomAction3Value <= m_Repopt.CustomAction3Items.Count)
+                            ? m_Repopt.CustomAction3Items[m_Repopt.CustomAction3Value - 1]
+                            : m_Repopt.CustomAction3Items[0];
                     }
                     info.PropertyName = "CustomAction3Value";
                     break;
@@ -2046,7 +2052,9 @@ namespace Presentation.ViewModels.Reports
                     }
                     else
                     {
-                        info.StringValue = m_Repopt.CustomAction4Items.Count > 0 ? m_Repopt.CustomAction4Items[0] : "";
+                        info.StringValue = (m_Repopt.CustomAction4Value > 0 && m_Repopt.CustomAction4Value <= m_Repopt.CustomAction4Items.Count)
+                            ? m_Repopt.CustomAction4Items[m_Repopt.CustomAction4Value - 1]
+                            : m_Repopt.CustomAction4Items[0];
                     }
                     info.PropertyName = "CustomAction4Value";
                     break;
