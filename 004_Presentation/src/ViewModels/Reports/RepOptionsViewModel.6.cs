@@ -91,10 +91,11 @@ namespace Presentation.ViewModels.Reports
                 // A field with no name gets "Col" plus its ColumnID, so a nameless field with
                 // ColumnID 7 becomes "Col7".
                 string name = String.IsNullOrEmpty(fi.Name) ? $"Col{fi.ColumnID}" : fi.Name;
-                // A duplicate name is skipped without adding a column, which shifts every later
-                // field one position left of its FieldsInfo index; the positional copy below then
-                // puts later values under the wrong column.
-                if (dt.Columns.Contains(name)) continue;
+                // A duplicate name gets a numeric suffix so that every field keeps its FieldsInfo
+                // index as its column position for the positional copy below.
+                string baseName = name;
+                int dupNo = 1;
+                while (dt.Columns.Contains(name)) name = $"{baseName}_{dupNo++}";
                 Type colType;
                 switch (fi.DataType)
                 {
