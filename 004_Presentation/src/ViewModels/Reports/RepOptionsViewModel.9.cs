@@ -261,8 +261,8 @@ public partial class RepOptionsViewModel : ViewModelBase
         var masterName1Ctrl = m_OptionControls?.FirstOrDefault(c => c.OptionId == 251);
 
         // Nothing is applied when wiring, so the controls keep their initial state until the first
-        // StringValue change. The "All Items" branch leaves masterName1Ctrl as it was, while "One
-        // Item" hides it.
+        // StringValue change. "One Item" hides masterName1Ctrl, and the other branches show it again
+        // when Include Master is checked.
         filterCtrl.PropertyChanged += (sender, e) =>
         {
             if (e.PropertyName != nameof(RepOptionControlInfo.StringValue)) return;
@@ -278,6 +278,7 @@ public partial class RepOptionsViewModel : ViewModelBase
                 if (masterName2Ctrl != null) { masterName2Ctrl.IsVisible = true; masterName2Ctrl.Label = "Select Item Group"; masterName2Ctrl.MasterType = 5; masterName2Ctrl.RecType = 4; }
                 if (bool1Ctrl != null) bool1Ctrl.IsVisible = true;
                 if (includeMaster1Ctrl != null) includeMaster1Ctrl.IsVisible = true;
+                if (masterName1Ctrl != null) masterName1Ctrl.IsVisible = includeMaster1Ctrl?.BoolValue ?? true;
             }
             else if (selected == "One Item")
             {
@@ -291,6 +292,7 @@ public partial class RepOptionsViewModel : ViewModelBase
                 if (masterName2Ctrl != null) masterName2Ctrl.IsVisible = false;
                 if (bool1Ctrl != null) bool1Ctrl.IsVisible = true;
                 if (includeMaster1Ctrl != null) includeMaster1Ctrl.IsVisible = true;
+                if (masterName1Ctrl != null) masterName1Ctrl.IsVisible = includeMaster1Ctrl?.BoolValue ?? true;
             }
         };
     }
