@@ -475,7 +475,7 @@ namespace Presentation.ViewModels
             m_serverDate = DateTime.Now;
             m_quarterly = false;
 
-            if (m_recType == RECTYPE_GSTR4A || m_recType == RECTYPE_GSTR4ANNUAL)
+            if (m_recType == RECTYPE_GSTR4A)
                 m_quarterly = true;
 
             // Set mode from launch mode
@@ -1229,8 +1229,13 @@ namespace Presentation.ViewModels
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                m_downloaded = false;
+                m_errMsg = ex.Message;
+                PopupService.Instance.ShowError("Error !!", $"An error occurred while downloading {m_reportName} data: {ex.Message}");
+                m_processing = false;
+                enableDisableForm(true);
             }
 
             // An OTP refusal has already been reported to the user, so nothing is logged for it.
@@ -1276,6 +1281,8 @@ namespace Presentation.ViewModels
 
             int qtrMonth = 0;
             int gspCode = 0;
+            m_returnIsFiled = false;
+            m_b2bStr = "";
 
             // Last month of the quarter: index 0 -> 6, 1 -> 9, 2 -> 12, 3 -> 3
             if (index * 3 + 2 + 4 <= 12)
@@ -1307,7 +1314,7 @@ namespace Presentation.ViewModels
                                 var currQuarter = getQuarterNo(m_serverDate);
 
                                 if ((currQuarter == index + 1 || currQuarter == index + 2) &&
-                                    CompSettings.CurFY.Year >= m_serverDate.Year &&
+                                    (currQuarter == 4 || CompSettings.CurFY.Year >= m_serverDate.Year) &&
                                     (currQuarter != 4 || CompSettings.CurFY.Year + 1 >= m_serverDate.Year))
                                 {
                                     proceed = true;
@@ -3186,7 +3193,12 @@ namespace Presentation.ViewModels
                         taxableAmt = Convert.ToDouble(saveResult[1]);
                         taxAmt = Convert.ToDouble(saveResult[2]);
                     }
-                    catch (Exception) { }
+                    catch (Exception ex)
+                    {
+                        m_downloaded = false;
+                        m_errMsg = ex.Message;
+                        PopupService.Instance.FieldInvalidMsg(ex.Message, "Invalid Data !!");
+                    }
 
                     if (isSavedSuccess)
                     {
@@ -3288,7 +3300,12 @@ namespace Presentation.ViewModels
                         taxableAmt = Convert.ToDouble(saveResult[1]);
                         taxAmt = Convert.ToDouble(saveResult[2]);
                     }
-                    catch (Exception) { }
+                    catch (Exception ex)
+                    {
+                        m_downloaded = false;
+                        m_errMsg = ex.Message;
+                        PopupService.Instance.FieldInvalidMsg(ex.Message, "Invalid Data !!");
+                    }
 
                     if (isSavedSuccess)
                     {
