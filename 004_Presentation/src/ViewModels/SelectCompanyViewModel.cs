@@ -593,9 +593,8 @@ namespace Presentation.ViewModels
                     if (!arrFYNo.Contains(curFy.ToString()))
                     {
 
-                        // int.Parse throws on a non-numeric entry; in this sync path nothing here
-                        // catches it, so the exception leaves the method after the finally block
-                        // resets the flag.
+                        // int.Parse throws on a non-numeric entry; the outer catch shows it as an
+                        // error popup and the finally block resets the flag.
                         curFy = int.Parse(arrFYNo[arrFYNo.Count - 1]);
                         CommonFunctions.SetCurYearToReg(selected.Name, curFy);
                     }
@@ -703,6 +702,11 @@ namespace Presentation.ViewModels
                     this.CompanySelected?.Invoke(this, new CompanyLoginEventArgs(GlobalVars.currUser, _authEnabled, _userList, true));
                 }
             }
+            catch (Exception ex)
+            {
+                PopupService.Instance.ShowError("Error !", "An error occurred while opening the company: " + ex.Message);
+                IsOpeningCompany = false;
+            }
             finally
             {
                 // Every exit, including an exception, ends with the flag cleared, so the sidebar
@@ -746,7 +750,7 @@ namespace Presentation.ViewModels
                     curFy = CommonFunctions.GetCurYearFromReg(selected.Name);
                     if (!arrFYNo.Contains(curFy.ToString()))
                     {
-                        // Unlike the sync path, a parse failure here is caught by the outer catch
+                        // As in the sync path, a parse failure here is caught by the outer catch
                         // and shown as an error popup.
                         curFy = int.Parse(arrFYNo[arrFYNo.Count - 1]);
                         CommonFunctions.SetCurYearToReg(selected.Name, curFy);
@@ -1106,6 +1110,12 @@ namespace Presentation.ViewModels
                     this.IsPopupOpen = true;
                     RequestShowSplitAuth?.Invoke(this, EventArgs.Empty);
                 }
+            }
+            catch (Exception ex)
+            {
+                CommonFnc.logErrorToFile("splitCompanyWithAuth", ex.Message, ex);
+                PopupService.Instance.HideBusyOverlay();
+                PopupService.Instance.ShowError("Can't Split Data !", "An error occurred while preparing to split the company: " + ex.Message);
             }
             finally
             {
