@@ -474,10 +474,11 @@ namespace Presentation.ViewModels
                 isAllAccountsSelected = false;
                 _suppressSelectAll = false;
 
-                // Load pre-selected checked codes from calling popup
-                _checkedCodes.Clear();
+                // Load pre-selected checked codes from calling popup (first load only; later
+                // reloads keep the user's checks in _checkedCodes)
                 foreach (var code in _preSelectedCodes)
                     _checkedCodes.Add(code);
+                _preSelectedCodes = new List<long>();
 
                 _masterCollection.Clear();
                 _filteredCollection.Clear();
