@@ -200,6 +200,13 @@ namespace Presentation.ViewModels
                 return false;
             }
 
+            if (WouldYouLikeTo == "Adjust Existing Reference" &&
+                (string.IsNullOrWhiteSpace(SelectRefNoToAdjust) || SelectRefNoToAdjust == "Select Action"))
+            {
+                errorMessage = "Please select a reference number to adjust.";
+                return false;
+            }
+
             if (string.IsNullOrWhiteSpace(ReferenceNo))
             {
                 errorMessage = "Reference No. is required.";
