@@ -228,9 +228,9 @@ namespace Presentation.ViewModels
                 var dt = _vchSeriesConfigService.getVchSeriesByCode(SeriesCode);
                 if (dt != null)
                 {
-                    // Always goes through masterName2Series, unlike the constructor, which keeps
-                    // group names raw.
-                    SeriesName = CommonFnc.masterName2Series(dt.SeriesName);
+                    // As in the constructor, group names stay raw; series names go through
+                    // masterName2Series.
+                    SeriesName = MasterType == 51 ? dt.SeriesName : CommonFnc.masterName2Series(dt.SeriesName);
                     _oldSeriesName = SeriesName ?? "";
                 }
             }
@@ -251,7 +251,7 @@ namespace Presentation.ViewModels
                 var dt = _vchSeriesConfigService.getVchSeriesByCode(SeriesCode);
                 if (dt != null)
                 {
-                    SeriesName = CommonFnc.masterName2Series(dt.SeriesName);
+                    SeriesName = MasterType == 51 ? dt.SeriesName : CommonFnc.masterName2Series(dt.SeriesName);
                     _oldSeriesName = SeriesName ?? "";
                 }
             }
