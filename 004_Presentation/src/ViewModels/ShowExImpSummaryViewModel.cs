@@ -1079,6 +1079,14 @@ namespace Presentation.ViewModels
             add(CreditNote, 18);
             add(SaleQuotation, 26);
             add(PurcQuotation, 27);
+            add(Production, 6);
+            add(Unassemble, 7);
+            add(FormIss, 22);
+            add(FormsRecd, 21);
+            add(PurcIndent, 31);
+            add(CallReceipt, 29);
+            add(CallAllocation, 30);
+            add(CallReport, 32);
             return l;
         }
 
