@@ -480,8 +480,7 @@ namespace Presentation.ViewModels
             addColumn("Vch No.", 85, "Center", "VchNo");
 
             // This reads _changeCaption as it stands. executeShowParties rebuilds the columns
-            // before it flips the flag, so the party column follows the mode being left, not the
-            // one being entered.
+            // after it flips the flag, so the party column follows the mode being entered.
             double partyWidth = _changeCaption ? 0 : 150;
             addColumn("Party", partyWidth, "Left", "Party", partyWidth == 0 ? "Collapsed" : "Visible");
 
@@ -561,9 +560,6 @@ namespace Presentation.ViewModels
 
             clearGrid();
 
-            buildColumnHeaders();
-            OnColumnsChanged?.Invoke();
-
             if (_changeCaption)
             {
                 Party = "";
@@ -611,13 +607,13 @@ namespace Presentation.ViewModels
                     PartiesButtonText = "Show Current Party";
                     // An empty party name queries all parties. AccName is set only after the
                     // query, so it is not part of that call.
-                    getRecordForItemTransactions("", VoucherCode, VchType);
+                    getRecordForItemTransactions("", VoucherCode, VchType == 10 ? 2 : VchType == 3 ? 9 : VchType);
                     AccName = "";
                 }
                 else
                 {
                     PartiesButtonText = "Show All Parties";
-                    getRecordForItemTransactions(PartyName, VoucherCode, VchType);
+                    getRecordForItemTransactions(PartyName, VoucherCode, VchType == 10 ? 2 : VchType == 3 ? 9 : VchType);
                     AccName = PartyName;
                 }
             }
@@ -625,6 +621,9 @@ namespace Presentation.ViewModels
             // After flipping, PartyColumnVisible is true exactly while all parties are listed.
             _changeCaption = !_changeCaption;
             PartyColumnVisible = !_changeCaption;
+
+            buildColumnHeaders();
+            OnColumnsChanged?.Invoke();
         }
 
         /// <summary>
@@ -736,14 +735,14 @@ namespace Presentation.ViewModels
             }
             else
             {
-                if (_voucherType1 == 2 || _voucherType1 == 10)
+                if (_voucherType1 == 2 || _voucherType1 == 10 || _voucherType1 == 13 || _voucherType1 == 27)
                 {
                     if (bSales)
                     {
                         getRecordForItemTransactions(Party, VoucherCode, 9);
                     }
                 }
-                else if (_voucherType1 == 9 || _voucherType1 == 3)
+                else if (_voucherType1 == 9 || _voucherType1 == 3 || _voucherType1 == 12 || _voucherType1 == 26)
                 {
                     if (bPurc)
                     {
