@@ -1226,9 +1226,12 @@ namespace Presentation.ViewModels
         /// </summary>
         private void ClearAllSelections()
         {
-            // Only MenuItems are cleared; footer items keep IsSelected until another footer item
-            // is selected through the same path.
+            // Both MenuItems and FooterItems are cleared so only one item stays selected.
             foreach (var item in MenuItems)
+            {
+                ClearSelectionsRecursive(item);
+            }
+            foreach (var item in FooterItems)
             {
                 ClearSelectionsRecursive(item);
             }
