@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
@@ -9,6 +12,7 @@ using Controller.Registry;
 using Controller.Services;
 using Infrastructure.Initializer;
 using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
 using Tests.Infrastructure;
 using Tests.Vouchers;
 using Xunit;
@@ -17,8 +21,9 @@ using Det = Controller.DTOs.TDSCatMastDTO.TDSCategoryDet;
 namespace Tests.Services
 {
     /// <summary>
-    /// The TDS category master as frmTDSMastViewModel saves, reopens and reloads it through TDSMastService, and a
-    /// voucher's TDS lines as the accounting voucher screens save them through InvoiceService.
+    /// The TDS category master as frmTDSMastViewModel saves, reopens and reloads it through TDSMastService, a
+    /// voucher's TDS lines as the accounting voucher screens save them through InvoiceService, and the lines the TDS
+    /// payment form ticks for a quarter.
     /// </summary>
     [Collection("ContextFactory")]
     public class TdsMasterAndVoucherTdsTests
@@ -53,6 +58,34 @@ namespace Tests.Services
                 // A later date keyed on modify (onDateChanged) reloads every column of the rows in force.
                 var rates = svc.loadDataFromMasterSupport(code, new DateTime(2025, 10, 1)).Single();
                 Assert.Equal((2, 30000.0, 5.0, 20.0, 1.0, 4.0), (rates.PayeeCatCode, rates.ThresholdLimit, rates.TDSNormalRate, rates.TDSNormalRateWithoutPAN, rates.TDSRateofSurcharg, rates.TDSRateofCess));
+            }
+            finally
+            {
+                CompSettings.CurFY = savedFY;
+            }
+        }
+
+        [Fact]
+        public void TdsPayment_TheChosenQuarterTicksOnlyThatQuartersCredits()
+        {
+            DateTime savedFY = CompSettings.CurFY;
+            CompSettings.CurFY = yearStart;
+            try
+            {
+                // The payment form's pending lines: 100 credited in May, 70 in the February before the year; the first
+                // quarter is chosen. (The constructor builds the top bar's WPF images, so the form runs uninitialised.)
+                var form = (frmTDSPaymentViewModel)FormatterServices.GetUninitializedObject(typeof(frmTDSPaymentViewModel));
+                var field = BindingFlags.NonPublic | BindingFlags.Instance;
+                typeof(frmTDSPaymentViewModel).GetField("_input", field).SetValue(form, new TDSPaymentInputDTO());
+                typeof(frmTDSPaymentViewModel).GetField("_mTDSCol", field).SetValue(form, new List<TDSInfoDTO>
+                {
+                    new TDSInfoDTO { TdsAmt = 100, DateOfCredit = new DateTime(2025, 5, 10) },
+                    new TDSInfoDTO { TdsAmt = 70, DateOfCredit = new DateTime(2025, 2, 10) },
+                });
+                form.PaymentRows = new ObservableCollection<frmTDSPaymentViewModel.TDSPaymentRow> { new frmTDSPaymentViewModel.TDSPaymentRow(), new frmTDSPaymentViewModel.TDSPaymentRow() };
+                form.PaymentForQuarterEnded = CommonFnc.QuarterNo2Name(1);
+                Assert.Equal(new[] { true, false }, form.PaymentRows.Select(r => r.IsSelected));
+                Assert.Equal(100, form.NettAmt);
             }
             finally
             {

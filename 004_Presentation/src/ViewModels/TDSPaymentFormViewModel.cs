@@ -457,7 +457,7 @@ namespace Presentation.ViewModels
             {
                 DateTime qStart, qEnd;
                 CommonFnc.GetQuarterStartDateEndDate(iQtr, CompSettings.CurFY, out qStart, out qEnd);
-                if (qStart >= date || date <= qEnd)
+                if (date >= qStart && date <= qEnd)
                     return iQtr;
             }
             return 0;
