@@ -70,11 +70,11 @@ namespace Presentation.ViewModels
 
         private void openChangeUserForm()
         {
-            // When authentication is on but no user exists, the user is told to enable
+            // When authentication is off and no user exists, the user is told to enable
             // authentication and no form opens.
             if (exclusiveOperationInProgress()) return;
             Controller.Authorization.AuthServices.UserService userService = new Controller.Authorization.AuthServices.UserService();
-            if (userService.checkIfAuthEnabledInBusy() && Domain.Users.Policies.UserPolicy.isNoUserExists().Invoke())
+            if (!userService.checkIfAuthEnabledInBusy() && Domain.Users.Policies.UserPolicy.isNoUserExists().Invoke())
             {
                 PopupService.Instance.ShowError(
                     "Error",
