@@ -558,6 +558,14 @@ namespace Presentation.ViewModels
                 {
                     _isShowingMessage = false;
                     _suppressValidation = true;
+                    if (_mode == (short)ScreenMode.Modify)
+                    {
+                        _mode = (short)ScreenMode.Add;
+                        _code = 0;
+                        _oldUnitName = null;
+                        _oldAlias = null;
+                        TitleText = "Create Unit Master";
+                    }
                     clearFields();
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
