@@ -209,8 +209,8 @@ namespace Presentation.ViewModels
 
         /// <summary>
         /// Checks run in screen order and stop at the first failure, so the user sees one message
-        /// at a time. This checks only that values are present, not their format; format errors are
-        /// reported through the indexer.
+        /// at a time. Format errors are reported through the indexer and also stop the save here,
+        /// for the ticked levels and the dates.
         /// </summary>
         private bool validateForm()
         {
@@ -222,6 +222,8 @@ namespace Presentation.ViewModels
             // The dates are always required, whichever consumption pattern is selected.
             if (string.IsNullOrWhiteSpace(StartDate)) { System.Windows.MessageBox.Show("Please enter Start Date.", "Validation Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning); return false; }
             if (string.IsNullOrWhiteSpace(EndDate)) { System.Windows.MessageBox.Show("Please enter End Date.", "Validation Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning); return false; }
+            foreach (string name in new[] { UpdateMinimumLevel ? "UpdateMinimumLevelValue" : null, UpdateReOrderLevel ? "UpdateReOrderLevelValue" : null, UpdateMaximumLevel ? "UpdateMaximumLevelValue" : null, "StartDate", "EndDate" })
+                if (this[name] != null) { System.Windows.MessageBox.Show("Please correct the highlighted fields: " + this[name], "Validation Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning); return false; }
             return true;
         }
 
