@@ -949,6 +949,8 @@ namespace Presentation.ViewModels
                 IsLoading = false;
                 StatusMessage = "";
                 ProgressValue = 0;
+                CompleteProgressRequested?.Invoke();
+                PopupService.Instance.UnblockUI();
                 PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Attention, "Error", $"Error validating GSTIN: {ex.Message}", "OK", "");
             }
             finally
