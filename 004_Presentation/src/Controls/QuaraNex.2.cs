@@ -95,8 +95,8 @@ namespace Presentation.Controls
             // Walk up the visual tree once the listbox is actually in the visual tree
             if (m_ParentPopup == null && m_Listbox1 != null)
             {
-                // The handler stays until a list box is attached again, so it runs on every Loaded. The null check keeps a
-                // popup that has already been found.
+                // The handler stays until a list box is attached again, so it runs on every
+                // Loaded. The null check keeps a popup that has already been found.
                 m_ListLoadedHandler = (s, e) =>
                 {
                     if (m_ParentPopup == null)

@@ -491,23 +491,7 @@ namespace Presentation.Controls
 
                 if (e.Key == Key.Space)
                 {
-                    if (m_RealPassword == null) m_RealPassword = "";
-
-                    int caret = Math.Min(innerTextBox.CaretIndex, m_RealPassword.Length);
-                    int selLen = Math.Max(0,
-                        Math.Min(innerTextBox.SelectionLength, m_RealPassword.Length - caret));
-
-                    if (selLen > 0)
-                        m_RealPassword = m_RealPassword.Remove(caret, selLen);
-
-                    m_RealPassword = m_RealPassword.Insert(caret, " ");
-
-                    m_IsUpdatingPassword = true;
-                    innerTextBox.Text = new string(m_PasswordChar, m_RealPassword.Length);
-                    innerTextBox.CaretIndex = caret + 1;
-                    m_IsUpdatingPassword = false;
-
-                    SetCurrentValue(TextProperty, m_RealPassword);
+                    InsertIntoPassword(" ");
                     e.Handled = true;
                     return;
                 }
@@ -739,6 +723,34 @@ namespace Presentation.Controls
         }
         #endregion
 
+        /// <summary>
+        /// Typed text goes into the real password at the caret, replacing any selection; the box
+        /// shows the mask.
+        /// </summary>
+        private void InsertIntoPassword(string text)
+        {
+            // Insert new characters at the caret position instead of overwriting from 0
+            if (m_RealPassword == null) m_RealPassword = "";
+
+            int caret = Math.Min(innerTextBox.CaretIndex, m_RealPassword.Length);
+            int selLen = Math.Max(0,
+                Math.Min(innerTextBox.SelectionLength, m_RealPassword.Length - caret));
+
+            if (selLen > 0)
+                m_RealPassword = m_RealPassword.Remove(caret, selLen);
+
+            m_RealPassword = m_RealPassword.Insert(caret, text);
+
+            // Display masked version
+            m_IsUpdatingPassword = true;
+            innerTextBox.Text = new string(m_PasswordChar, m_RealPassword.Length);
+            innerTextBox.CaretIndex = caret + text.Length;
+            m_IsUpdatingPassword = false;
+
+            // Update the Text dependency property with unmasked value
+            SetCurrentValue(TextProperty, m_RealPassword);
+        }
+
         #region quaraNexBox PreviewTextInput
 
         private void InnerTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
@@ -757,26 +769,7 @@ namespace Presentation.Controls
                 if (e.Text == "\r" || e.Text == "\n" || e.Text == "\u001B")
                     return;
 
-                // Insert new characters at the caret position instead of overwriting from 0
-                if (m_RealPassword == null) m_RealPassword = "";
-
-                int caret = Math.Min(innerTextBox.CaretIndex, m_RealPassword.Length);
-                int selLen = Math.Max(0,
-                    Math.Min(innerTextBox.SelectionLength, m_RealPassword.Length - caret));
-
-                if (selLen > 0)
-                    m_RealPassword = m_RealPassword.Remove(caret, selLen);
-
-                m_RealPassword = m_RealPassword.Insert(caret, e.Text);
-
-                // Display masked version
-                m_IsUpdatingPassword = true;
-                innerTextBox.Text = new string(m_PasswordChar, m_RealPassword.Length);
-                innerTextBox.CaretIndex = caret + e.Text.Length;
-                m_IsUpdatingPassword = false;
-
-                // Update the Text dependency property with unmasked value
-                SetCurrentValue(TextProperty, m_RealPassword);
+                InsertIntoPassword(e.Text);
                 e.Handled = true;
                 return;
             }
