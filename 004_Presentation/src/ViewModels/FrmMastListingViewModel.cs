@@ -689,6 +689,46 @@ namespace Presentation.ViewModels
         }
 
 
+        /// <summary>
+        /// With cloud sync on, the master's data as read before it is deleted: it can no longer be
+        /// fetched once the record is gone. Empty when sync is off or the read fails.
+        /// </summary>
+        private static string masterDataForCloudSync(int code)
+        {
+            if (!CompSettings.EnableCloudSync) return "";
+            try
+            {
+                return (string)BusyObj.fi1.GetMastJSON(code);
+            }
+            catch { return ""; }
+        }
+
+        /// <summary>
+        /// Queues a deleted master's data, read before the delete, as Deleted for cloud sync; with
+        /// no data no sync record is written. A failure never reverses the delete.
+        /// </summary>
+        private static void queueDeletedMasterForCloudSync(int masterType, int code, string masterXmlData)
+        {
+            if (!CompSettings.EnableCloudSync || string.IsNullOrEmpty(masterXmlData)) return;
+            try
+            {
+                string errorMessage = "";
+                CommonFnc.SaveVchMastDataForCloudSync(
+                    dataType: 3, // Master
+                    vchType: masterType,
+                    guid: (long)code,
+                    operationType: 3, // Deleted
+                    syncStatus: true,
+                    ioXml: masterXmlData,
+                    errorMessage: ref errorMessage,
+                    2,
+                    isApiCall: "",
+                    isOfflineCache: true
+                );
+            }
+            catch { }
+        }
+
         private void deleteItem(object? obj)
         {
             if (!Domain.Users.Policies.MasterPolicy.canDelete(this._currentMasterType).Invoke())
@@ -703,18 +743,8 @@ namespace Presentation.ViewModels
                 // Both cloud-sync steps swallow errors, so a sync failure never blocks or reverses
                 // a delete that succeeded.
                 bool success = false;
-                string masterXmlData = "";
                 // Capture master data before deletion
-                if (CompSettings.EnableCloudSync)
-                {
-                    try
-                    {
-                        // The data is read before deletion because it can no longer be fetched
-                        // once the record is gone; if it is empty, no sync record is written.
-                        masterXmlData = (string)BusyObj.fi1.GetMastJSON((int)rowItem.L1);
-                    }
-                    catch { }
-                }
+                string masterXmlData = masterDataForCloudSync((int)rowItem.L1);
                 // Account Category, Item Category, Reference Group and Master Series Group are short masters
                 if (rowItem.L2 == 70L
                     || rowItem.L2 == 69L
@@ -731,26 +761,7 @@ namespace Presentation.ViewModels
                 if (success)
                 {
                     // After deletion: push master data as Deleted
-                    if (CompSettings.EnableCloudSync && !string.IsNullOrEmpty(masterXmlData))
-                    {
-                        try
-                        {
-                            string errorMessage = "";
-                            CommonFnc.SaveVchMastDataForCloudSync(
-                                dataType: 3, // Master
-                                vchType: (int)rowItem.L2,
-                                guid: (long)(int)rowItem.L1,
-                                operationType: 3, // Deleted
-                                syncStatus: true,
-                                ioXml: masterXmlData,
-                                errorMessage: ref errorMessage,
-                                2,
-                                isApiCall: "",
-                                isOfflineCache: true
-                            );
-                        }
-                        catch { }
-                    }
+                    queueDeletedMasterForCloudSync((int)rowItem.L2, (int)rowItem.L1, masterXmlData);
                     Services.PopupService.Instance.ShowSuccess("Success", $"{rowItem.C1} deleted successfully.");
                     RefreshData();
                 }
@@ -837,16 +848,8 @@ namespace Presentation.ViewModels
                         {
                             string errMsg = "";
                             bool success;
-                            string masterXmlData = "";
                             // Capture master data before deletion
-                            if (CompSettings.EnableCloudSync)
-                            {
-                                try
-                                {
-                                    masterXmlData = (string)BusyObj.fi1.GetMastJSON((int)target.Code);
-                                }
-                                catch { }
-                            }
+                            string masterXmlData = masterDataForCloudSync((int)target.Code);
                             if (isShortMaster)
                                 success = _shortMasterService.deleteShortMaster(target.Code, (short)masterType, ref errMsg);
                             else
@@ -856,26 +859,7 @@ namespace Presentation.ViewModels
                             {
                                 successCount++;
                                 // After deletion: push master data as Deleted
-                                if (CompSettings.EnableCloudSync && !string.IsNullOrEmpty(masterXmlData))
-                                {
-                                    try
-                                    {
-                                        string errorMessage = "";
-                                        CommonFnc.SaveVchMastDataForCloudSync(
-                                            dataType: 3, // Master
-                                            vchType: masterType,
-                                            guid: (long)(int)target.Code,
-                                            operationType: 3, // Deleted
-                                            syncStatus: true,
-                                            ioXml: masterXmlData,
-                                            errorMessage: ref errorMessage,
-                                            2,
-                                            isApiCall: "",
-                                            isOfflineCache: true
-                                        );
-                                    }
-                                    catch { }
-                                }
+                                queueDeletedMasterForCloudSync(masterType, (int)target.Code, masterXmlData);
                             }
                             else failedItems.Add(errMsg);
 
