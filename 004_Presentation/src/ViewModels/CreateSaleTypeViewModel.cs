@@ -211,15 +211,7 @@ namespace Presentation.ViewModels
 
             // Once a record has transactions, the options are disabled. _originalCode is known
             // only after loadFieldsFromDTO has run.
-            if (_mode == 2)
-            {
-                string reason = "";
-                if (_originalCode > 0 && new MasterService().isTranExistForMaster((int)_originalCode, _masterType, ref reason))
-                {
-                    _tranExistMsg = string.IsNullOrEmpty(reason) ? "Transactions exist for this master." : reason;
-                    AreOptionsEnabled = false;
-                }
-            }
+            if (_mode == 2) refreshTranExistState();
 
             // Labels depend only on company settings and the master type. They are computed once,
             // after the setters above have run.

@@ -398,17 +398,7 @@ namespace Presentation.ViewModels
                 _addressDTO = dto.Address;
             }
             else
-            {
-                Address = string.Empty;
-                Address2 = string.Empty;
-                Address3 = string.Empty;
-                Address4 = string.Empty;
-                FullAddress = string.Empty;
-                FromPlace = string.Empty;
-                PinCode = string.Empty;
-                StateName = null;
-                _addressDTO = null;
-            }
+                clearAddress();
             // Blocked status is taken over only when modifying. The deactivated flag is copied in
             // every mode, including copies.
             if (_mode == 2)
@@ -982,6 +972,12 @@ namespace Presentation.ViewModels
             PurchaseAccount = IsPurchaseAccVisible ? CommonFnc.masterCode2Name((int)DefaultMasters.PurchaseAccount) : null;
             StockTransferFlag = false;
             StockTransferAccount = string.Empty;
+            clearAddress();
+            _optionalFieldsConfirmed = false;  // reset OF confirmation
+        }
+
+        private void clearAddress()
+        {
             Address = string.Empty;
             Address2 = string.Empty;
             Address3 = string.Empty;
@@ -991,7 +987,6 @@ namespace Presentation.ViewModels
             PinCode = string.Empty;            // PINCODE field
             StateName = null;                  // STATENAME — null so combo resets
             _addressDTO = null;                // clear O.F. fields
-            _optionalFieldsConfirmed = false;  // reset OF confirmation
         }
 
 
