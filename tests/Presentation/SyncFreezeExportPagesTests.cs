@@ -42,6 +42,21 @@ namespace Tests.Presentation
         private static T call<T>(object vm, string method, params object[] args)
             => (T)vm.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, args);
 
+        // The export page's form without its constructor (WPF icons): Sales ticked with series Main on
+        // the day, to be written to filePath.
+        private static FrmExportDataViewModel salesExportForm(string filePath)
+        {
+            var vm = (FrmExportDataViewModel)FormatterServices.GetUninitializedObject(typeof(FrmExportDataViewModel));
+            typeof(FrmExportDataViewModel).GetField("m_udtVchExport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, new XMLVchExportInfoDTO());
+            call<object>(vm, "buildVchRows");
+            vm.Sales = true;
+            vm.SalesSeries = "Main";
+            vm.VoucherDateEnabled = true;
+            vm.VoucherStartDate = vm.VoucherEndDate = day.ToString("dd-MM-yyyy");
+            vm.FilePath = filePath;
+            return vm;
+        }
+
         [Fact]
         public void BulkTransactions_TheTickedTypeOfTheChosenSeriesIsQueuedForTheTickedBranch()
         {
@@ -134,15 +149,7 @@ namespace Tests.Presentation
             try
             {
                 CompSettings.CurFY = CompSettings.BegDate = new DateTime(2025, 4, 1);
-                // The page's form without its constructor (WPF icons): Sales ticked with series Main, a file in dir.
-                var vm = (FrmExportDataViewModel)FormatterServices.GetUninitializedObject(typeof(FrmExportDataViewModel));
-                typeof(FrmExportDataViewModel).GetField("m_udtVchExport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, new XMLVchExportInfoDTO());
-                call<object>(vm, "buildVchRows");
-                vm.Sales = true;
-                vm.SalesSeries = "Main";
-                vm.VoucherDateEnabled = true;
-                vm.VoucherStartDate = vm.VoucherEndDate = day.ToString("dd-MM-yyyy");
-                vm.FilePath = dir + "\\Sales.DAT";
+                var vm = salesExportForm(dir + "\\Sales.DAT");
                 Assert.True(call<bool>(vm, "writeData2Object"));
 
                 // What runExport then asks the service for.
@@ -170,14 +177,7 @@ namespace Tests.Presentation
             try
             {
                 CompSettings.CurFY = CompSettings.BegDate = new DateTime(2025, 4, 1);
-                var vm = (FrmExportDataViewModel)FormatterServices.GetUninitializedObject(typeof(FrmExportDataViewModel));
-                typeof(FrmExportDataViewModel).GetField("m_udtVchExport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, new XMLVchExportInfoDTO());
-                call<object>(vm, "buildVchRows");
-                vm.Sales = true;
-                vm.SalesSeries = "Main";
-                vm.VoucherDateEnabled = true;
-                vm.VoucherStartDate = vm.VoucherEndDate = day.ToString("dd-MM-yyyy");
-                vm.FilePath = dir + "\\Sales";
+                var vm = salesExportForm(dir + "\\Sales");
                 Assert.True(call<bool>(vm, "writeData2Object"));
                 Assert.Equal(dir + "\\Sales.DAT", vm.ExportInfo.FileName);
             }

@@ -41,8 +41,9 @@ namespace Tests.Services
             Assert.Equal((design.Terms1, design.BankDetails, design.LogoPath, "Right"), (again.Terms1, again.BankDetails, again.LogoPath, again.LogoPosition));
         }
 
-        [Fact]
-        public void ItcTagging_PendingPurchaseTaggedClaimed()
+        // A company in FY 2025-26 with a party, a purchase account and an item; purchase(vchNo) saves a
+        // purchase of 10 Pens at 50 plus 18% GST on 10-05-2025 and gives its code.
+        private static void inPurchaseCompany(Action<InMemoryMasterDbContext, Func<string, long>> test)
         {
             DateTime savedFY = CompSettings.CurFY;
             CompSettings.CurFY = new DateTime(2025, 4, 1);
@@ -53,9 +54,25 @@ namespace Tests.Services
                 db.master(12, 2, "Purchase");
                 db.master(20, 6, "Pen");
                 InfrastructureInitializer.RegisterRepositories(db);
-                var purchase = new InvoiceDTO { VchType = VoucherConstants.PURCHASE, VchNo = "P-1", Date = new DateTime(2025, 5, 10), MasterName1 = "Ravi Traders", MasterName2 = "Purchase" };
-                purchase.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 10, Price = 50, Amt = 500, STPercent = 18, STAmount = 90 });
-                long code = VoucherTestData.save(purchase);
+                test(db, vchNo =>
+                {
+                    var dto = new InvoiceDTO { VchType = VoucherConstants.PURCHASE, VchNo = vchNo, Date = new DateTime(2025, 5, 10), MasterName1 = "Ravi Traders", MasterName2 = "Purchase" };
+                    dto.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 10, Price = 50, Amt = 500, STPercent = 18, STAmount = 90 });
+                    return VoucherTestData.save(dto);
+                });
+            }
+            finally
+            {
+                CompSettings.CurFY = savedFY;
+            }
+        }
+
+        [Fact]
+        public void ItcTagging_PendingPurchaseTaggedClaimed()
+        {
+            inPurchaseCompany((db, purchase) =>
+            {
+                long code = purchase("P-1");
 
                 // As MainWindowViewModel.openGSTR2InvoiceTagging hands the screen its vouchers (all pending ones), and
                 // FrmGSTR2InvoiceTaggingViewModel.SaveRec stores "Claimed" in May (financial month 2) for each of them.
@@ -70,31 +87,14 @@ namespace Tests.Services
 
                 Assert.Equal(1, new GSTRepository(db).getVchITCTag(code).Status);
                 Assert.Empty(ServiceRegistry.Resolve<IITCPendingRepository>().getITCPendingVchDet());
-            }
-            finally
-            {
-                CompSettings.CurFY = savedFY;
-            }
+            });
         }
 
         [Fact]
         public void ItcTagging_BackToSelectedVouchers_SavesTheSelectedOnes()
         {
-            DateTime savedFY = CompSettings.CurFY;
-            CompSettings.CurFY = new DateTime(2025, 4, 1);
-            try
+            inPurchaseCompany((db, purchase) =>
             {
-                var db = new InMemoryMasterDbContext();
-                db.master(11, 2, "Ravi Traders");
-                db.master(12, 2, "Purchase");
-                db.master(20, 6, "Pen");
-                InfrastructureInitializer.RegisterRepositories(db);
-                long purchase(string vchNo)
-                {
-                    var dto = new InvoiceDTO { VchType = VoucherConstants.PURCHASE, VchNo = vchNo, Date = new DateTime(2025, 5, 10), MasterName1 = "Ravi Traders", MasterName2 = "Purchase" };
-                    dto.ItemEntries.Add(new ItemDetail { ItemName = "Pen", Qty = 10, Price = 50, Amt = 500, STPercent = 18, STAmount = 90 });
-                    return VoucherTestData.save(dto);
-                }
                 long chosen = purchase("P-1"), other = purchase("P-2");
 
                 // P-1 chosen; the user looks at all pending vouchers, goes back to the chosen one and saves it Claimed in May.
@@ -110,11 +110,7 @@ namespace Tests.Services
 
                 Assert.Equal(1, new GSTRepository(db).getVchITCTag(chosen).Status);
                 Assert.Equal(new[] { other }, ServiceRegistry.Resolve<IITCPendingRepository>().getITCPendingVchDet().Select(v => (long)v.L1));
-            }
-            finally
-            {
-                CompSettings.CurFY = savedFY;
-            }
+            });
         }
     }
 }
