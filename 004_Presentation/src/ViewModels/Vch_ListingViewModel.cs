@@ -265,7 +265,7 @@ namespace Presentation.ViewModels
                         DeleteVoucher(voucher);
                         break;
                     case "CancelInvoice":
-                        _ = CancelVoucher(voucher);//fire-and-forget
+                        _ = cancelVoucherReportingErrors(voucher);//fire-and-forget
                         break;
                     case "PrintPreview":
                         PrintVoucher(voucher);
@@ -292,6 +292,18 @@ namespace Presentation.ViewModels
                         CreateEInvoiceVoucher(voucher);
                         break;
                 }
+            }
+        }
+
+        private async Task cancelVoucherReportingErrors(VoucherRowItem item)
+        {
+            try
+            {
+                await CancelVoucher(item);
+            }
+            catch (Exception ex)
+            {
+                PopupService.Instance.ShowError("Error", $"Error cancelling voucher: {ex.Message}");
             }
         }
         #endregion
@@ -1021,7 +1033,7 @@ namespace Presentation.ViewModels
 
         private void BulkPrintVouchers()
         {
-            var selected = getSelectedInvoices();
+            var selected = getSelectedInvoices()?.GroupBy(i => i.L1).Select(g => g.First()).ToList();
             if (selected == null || selected.Count == 0)
             {
                 PopupService.Instance.ShowInfo("Bulk Print", "Please select at least one voucher to print.");
@@ -1039,7 +1051,7 @@ namespace Presentation.ViewModels
 
         private void BulkEmailVouchers()
         {
-            var selected = getSelectedInvoices();
+            var selected = getSelectedInvoices()?.GroupBy(i => i.L1).Select(g => g.First()).ToList();
             if (selected == null || selected.Count == 0)
             {
                 PopupService.Instance.ShowInfo("Bulk Email", "Please select at least one voucher to email.");
@@ -2058,6 +2070,7 @@ namespace Presentation.ViewModels
             if (!FilterFrom.HasValue || !FilterTo.HasValue) return;
 
             _isLoadingMore = true;
+            int loadVersion = _reloadVersion;
             var __swMore = System.Diagnostics.Stopwatch.StartNew();
             // A preloaded page is used only if it was fetched for the view now showing. A
             // voucher-wise page must never be appended to the item-wise list, or the other way
@@ -2104,6 +2117,7 @@ namespace Presentation.ViewModels
                             searchSeries:     _searchSeries,
                             searchHsn:        _searchHsn));
                         itemWisePage = result.rows;
+                        if (loadVersion != _reloadVersion) return;
                     }
                     if (itemWisePage != null && itemWisePage.Count > 0)
                     {
@@ -2196,6 +2210,7 @@ namespace Presentation.ViewModels
                                 filterCriteria:   buildFilterCriteria(),
                                 searchSeries:     _searchSeries));
                         page = result.rows?.Select(d => new VoucherRowItem(d)).ToList();
+                        if (loadVersion != _reloadVersion) return;
                     }
                     VchListingTimingLog.Write($"  SCROLL fetch ({(__preHit ? "preloaded HIT" : "DB MISS")}) rows={page?.Count ?? 0}", __swFetch.ElapsedMilliseconds);
                     if (page != null && page.Count > 0)
@@ -2236,12 +2251,16 @@ namespace Presentation.ViewModels
             }
             finally
             {
-                _isLoadingMore = false;
                 ScrollFetchBusyChanged?.Invoke(false);
                 VchListingTimingLog.Write($"SCROLL loadMore TOTAL loaded={_loadedCount}/{_totalCount}", __swMore.ElapsedMilliseconds);
                 // Starts the next background preload once the current fetch has finished and
-                // _isLoadingMore is clear again.
-                preloadNextPage();
+                // _isLoadingMore is clear again. A fetch overtaken by a reload leaves both to the
+                // reload, which resets _isLoadingMore and preloads after its own first page.
+                if (loadVersion == _reloadVersion)
+                {
+                    _isLoadingMore = false;
+                    preloadNextPage();
+                }
             }
         }
 
@@ -2589,6 +2608,7 @@ namespace Presentation.ViewModels
             }
             catch (Exception ex)
             {
+                clearListAfterLoadError(_allInvoices, ex);
             }
         }
 
@@ -2661,7 +2681,19 @@ namespace Presentation.ViewModels
             }
             catch (Exception ex)
             {
+                clearListAfterLoadError(_allInvoices, ex);
             }
+        }
+
+        // A failed first-page query empties the list and stops paging, so no old rows stay
+        // under reset counters, and tells the user why.
+        private void clearListAfterLoadError(ObservableCollection<VoucherRowItem> rows, Exception ex)
+        {
+            rows.Clear();
+            _loadedCount = 0;
+            _totalCount = 0;
+            _hasMoreData = false;
+            PopupService.Instance.ShowError("Error", $"Could not load vouchers.\n\n{ex.Message}");
         }
 
         /// <summary>
@@ -2689,8 +2721,11 @@ namespace Presentation.ViewModels
                 // task itself reads _loadedCount and the filter fields when it runs, so a reload
                 // that happens in the meantime can change what is fetched. loadMorePageAsync
                 // discards a page whose view does not match.
+                // A page fetched while a reload starts is dropped after the await by the version check.
                 int preStart = _loadedCount;
                 var preloadView = _currentViewType;
+                int preVersion = _reloadVersion;
+                List<VoucherRowItem>? prePage = null;
 
                 var __swPreload = System.Diagnostics.Stopwatch.StartNew();
                 await Task.Run(() =>
@@ -2710,7 +2745,7 @@ namespace Presentation.ViewModels
                             // Rows are built on the worker thread but not subscribed to
                             // Row_PropertyChanged. loadMorePageAsync subscribes them when it
                             // appends them.
-                            _preloadedNextPage = preResult.rows.Select(dto => new VoucherRowItem(dto)).ToList();
+                            prePage = preResult.rows.Select(dto => new VoucherRowItem(dto)).ToList();
                             _preloadedViewType = ViewType.ItemWise;
                         }
                     }
@@ -2734,11 +2769,12 @@ namespace Presentation.ViewModels
                                 searchSeries:     _searchSeries);
                         if (preResult.rows != null && preResult.rows.Count > 0)
                         {
-                            _preloadedNextPage = preResult.rows.Select(dto => new VoucherRowItem(dto)).ToList();
+                            prePage = preResult.rows.Select(dto => new VoucherRowItem(dto)).ToList();
                             _preloadedViewType = preloadView;
                         }
                     }
                 });
+                if (prePage != null && preVersion == _reloadVersion) _preloadedNextPage = prePage;
                 VchListingTimingLog.Write($"  SCROLL preload bg (skip={preStart}) ready={_preloadedNextPage?.Count ?? 0}", __swPreload.ElapsedMilliseconds);
             }
             catch (Exception ex)
@@ -2854,6 +2890,7 @@ namespace Presentation.ViewModels
             }
             catch (Exception ex)
             {
+                clearListAfterLoadError(_allItemWiseInvoices, ex);
             }
         }
 
