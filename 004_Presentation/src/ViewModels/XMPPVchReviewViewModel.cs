@@ -45,12 +45,13 @@ namespace Presentation.ViewModels
         /// </summary>
         private bool _autoDownloaded;
         /// <summary>
-        /// Cache key for getAutoProposedVchNo. The last number is re-read only when the series
-        /// changes between consecutive rows.
+        /// Cache key for getAutoProposedVchNo. The last number is re-read only the first time a
+        /// series is met in a load.
         /// </summary>
         private long _vchSeriesCode;
         private long _autoVchNo;
         private VoucherNumberingDTO _vchNumData;
+        private readonly Dictionary<long, long> _lastAutoVchNoBySeries = new Dictionary<long, long>();
         /// <summary>
         /// Set by RequestAbort. Phase 1 checks it before each row, and a set flag also skips phase
         /// 2.
@@ -291,6 +292,7 @@ namespace Presentation.ViewModels
                 _vchSeriesCode = 0;
                 _autoVchNo = 0;
                 _vchNumData = null;
+                _lastAutoVchNoBySeries.Clear();
 
 
                 List<VchReconDTO> list;
@@ -367,11 +369,11 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Proposes sequential numbers within a series. The last permanent number is fetched when
-        /// the series changes, and later rows of the same series increment it. Example: last
-        /// permanent 41 gives 42, 43, 44 for three consecutive rows. The sequence only holds while
-        /// rows of one series are adjacent: a series that reappears after another series re-reads
-        /// from the database. Any failure yields an empty proposal.
+        /// Proposes sequential numbers within a series. The last permanent number is fetched the
+        /// first time a series is met, and later rows of the same series increment it. Example: last
+        /// permanent 41 gives 42, 43, 44 for three consecutive rows. A series that reappears after
+        /// another series continues from its last proposed number. Any failure yields an empty
+        /// proposal.
         /// </summary>
         private string getAutoProposedVchNo(VchReconDTO row)
         {
@@ -381,13 +383,17 @@ namespace Presentation.ViewModels
                 {
                     _vchSeriesCode = row.VchSeriesCode;
                     // last permanent AutoVchNo for the series, +1
-                    _autoVchNo = _reconcileService.GetLastPermanentAutoVchNo(row.VchSeriesCode, row.VchType) + 1;
+                    if (_lastAutoVchNoBySeries.TryGetValue(row.VchSeriesCode, out long lastAutoNo))
+                        _autoVchNo = lastAutoNo + 1;
+                    else
+                        _autoVchNo = _reconcileService.GetLastPermanentAutoVchNo(row.VchSeriesCode, row.VchType) + 1;
                     _vchNumData = VchHelper.getVchNumInfoData((int)row.VchSeriesCode);
                 }
                 else
                 {
                     _autoVchNo++;
                 }
+                _lastAutoVchNoBySeries[row.VchSeriesCode] = _autoVchNo;
 
                 if (_vchNumData == null)
                     return string.Empty;
@@ -622,6 +628,9 @@ namespace Presentation.ViewModels
                     }
                 }
                 #endregion Phase 1 — Checking/Enter Final Voucher Numbers
+
+                if (_abortRequested && !phase2Done && processed > 0)
+                    removeProcessedRows(processed);
 
                 #region Phase 2 — Clear flags / upload / done
                 // An abort leaves the remaining rows pending and also skips the upload and the
