@@ -937,10 +937,12 @@ namespace Presentation.ViewModels
                 _isWorking = true;
                 try
                 {
+                    var rejected = applyApprovalRightsVeto(selected);
+                    if (rejected.Count == 0) { return; }//nothing rejected
                     string user = currentUser();
                     int count = IsMaster
-                        ? _repo.rejectMasters(selected.Select(r => r.MasterCode), user, reason)
-                        : _repo.rejectVouchers(selected.Select(r => r.VchCode), user, reason);
+                        ? _repo.rejectMasters(rejected.Select(r => r.MasterCode), user, reason)
+                        : _repo.rejectVouchers(rejected.Select(r => r.VchCode), user, reason);
                     persistIncludeRejected();
                     loadRows();
                     PopupService.Instance.ShowSuccess(EntityWord + " Rejection", string.Format("{0} {1}(s) rejected.", count, EntityWord.ToLower()));
