@@ -541,8 +541,8 @@ namespace Presentation.ViewModels
             try
             {
                 var probe = System.IO.Path.Combine(BackupPath, "__write_test_" + System.Guid.NewGuid().ToString("N") + ".tmp");
-                // Only UnauthorizedAccessException is handled here. Any other I/O error escapes
-                // this async void method.
+                // Access denial and other I/O errors are reported to the user, and the backup is
+                // not started.
                 System.IO.File.WriteAllBytes(probe, new byte[0]);
                 System.IO.File.Delete(probe);
             }
@@ -552,6 +552,11 @@ namespace Presentation.ViewModels
                     MessageBoxType.Warning, "Validation",
                     "You do not have FULL ACCESS on the specified directory.\nPlease choose a different folder or grant write permissions on:\n"
                     + BackupPath);
+                return;
+            }
+            catch (System.IO.IOException ex)
+            {
+                PopupService.Instance.ShowError("Error", $"Cannot write to the specified directory:\n{ex.Message}");
                 return;
             }
 
