@@ -746,7 +746,7 @@ namespace Presentation.ViewModels
             // Delete applies only to an existing record opened for modify.
             if (_mode != 2) return;
 
-            long code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(Name, (int)_masterType);
+            long code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(_oldName, (int)_masterType);
             if (code <= 0) return;
 
             // Codes below 1000 are predefined and can never be deleted.
