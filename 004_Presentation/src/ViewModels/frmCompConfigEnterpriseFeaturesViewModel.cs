@@ -74,8 +74,8 @@ namespace Presentation.ViewModels
         private readonly bool isCurrentUserSuperUser = UserPolicy.isNoUserExists().Invoke() || UserPolicy.isSuperUser().Invoke();
         private bool _isSuperUser;
         /// <summary>
-        /// Set from the session profile, separately from canChangeConfig; executeSave checks this
-        /// value, not canChangeConfig.
+        /// Set from the session profile, and also true whenever canChangeConfig is, so a form
+        /// opened before login can save; executeSave checks this value.
         /// </summary>
         public bool IsSuperUser { get => _isSuperUser; private set { if (_isSuperUser != value) { _isSuperUser = value; onPropertyChanged(nameof(IsSuperUser)); } } }
 
@@ -172,7 +172,7 @@ namespace Presentation.ViewModels
             // which means we're in "first setup" mode and everything is allowed.
             var profile = UserSession.userContext?.profile;
             bool noUserCreated = profile?.noUserExists == true;
-            IsSuperUser = profile?.isSuperUser == true || noUserCreated;
+            IsSuperUser = canChangeConfig || profile?.isSuperUser == true || noUserCreated;
 
             // CanExecute reads a value fixed above; raising now makes bound buttons re-query once
             // everything is set up.
