@@ -480,6 +480,12 @@ namespace Presentation.ViewModels
                 return;
             }
 
+            if (IsStateEnabled && string.IsNullOrWhiteSpace(State))
+            {
+                PopupService.Instance.ShowWarning("Validation", $"Please select a {StateLabel}.");
+                return;
+            }
+
             if (string.IsNullOrWhiteSpace(DateFormat))
             {
                 PopupService.Instance.ShowWarning("Validation", "Please select a Date Format.");
@@ -498,9 +504,13 @@ namespace Presentation.ViewModels
                 PopupService.Instance.FieldInvalidMsg("Blank Currency Symbol", "Invalid Data !");
                 return;
             }
-            // Only a change that parses as an int triggers the prompt; text that fails to parse
-            // skips it here and is then ignored at save time. For example, loading 2 and entering
-            // 3 asks for confirmation, while entering "abc" does not.
+            if (this[nameof(CurrDecimalPlaces)] != null)
+            {
+                PopupService.Instance.ShowWarning("Validation", this[nameof(CurrDecimalPlaces)]);
+                return;
+            }
+            // Only a change that parses as an int triggers the prompt; invalid text is rejected
+            // above. For example, loading 2 and entering 3 asks for confirmation.
             if (int.TryParse(CurrDecimalPlaces, out int curDecimal) && curDecimal != _originalCurDecimal)
             {
                 var result = PopupService.Instance.AskYesNo("Changing Currency Decimal Places may cause mismatches in reports. Do you still want to continue?", "Warning!!");
@@ -544,8 +554,8 @@ namespace Presentation.ViewModels
             {
                 try
                 {
-                    deleteUserLogTillDate(DeleteLogTillDate);
-                    PopupService.Instance.ShowSuccess("Success", "Log Successfully Deleted.");
+                    string result = deleteUserLogTillDate(DeleteLogTillDate);
+                    PopupService.Instance.ShowSuccess("Success", result);
                 }
                 catch (System.Exception ex)
                 {
@@ -554,15 +564,15 @@ namespace Presentation.ViewModels
             }
         }
         /// <summary>
-        /// The service error message is read into errorMsg but not surfaced. Only exceptions reach
-        /// the error popup in the caller, so a failure reported through errorMsg still shows "Log
-        /// Successfully Deleted."
+        /// Returns the service's outcome message: the number of entries deleted, or the error
+        /// that stopped the deletion. The caller shows it to the user.
         /// </summary>
-        private void deleteUserLogTillDate(DateTime tillDate)
+        private string deleteUserLogTillDate(DateTime tillDate)
         {
             string errorMsg;
             var svc = new UserLogService();
             svc.deleteUserLogTillDate(tillDate, out errorMsg);
+            return errorMsg;
         }
         #endregion
 
