@@ -516,9 +516,11 @@ namespace Presentation.ViewModels
                 showError("Data sync configuration service is not available.");
                 return;
             }
-            // _loaded is checked as well as the selected text, because resetAfterSave clears it
-            // and an unknown entry never sets it.
-            if (_loaded == null || string.IsNullOrWhiteSpace(SelectedBranch))
+            // The selected text must name the branch held in _loaded: resetAfterSave clears
+            // _loaded, and an unknown entry or a failed load leaves the previous branch in it.
+            if (_loaded == null || string.IsNullOrWhiteSpace(SelectedBranch)
+                || !_branchByNameAlias.TryGetValue(SelectedBranch.Trim(), out long selectedCode)
+                || selectedCode != _loaded.BranchRefId)
             {
                 showError("Please select a Branch.");
                 return;
