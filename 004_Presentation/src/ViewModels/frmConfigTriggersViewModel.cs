@@ -897,12 +897,12 @@ namespace Presentation.ViewModels
         };
 
         /// <summary>
-        /// The value is parsed with the current culture, but fromDouble formats with the invariant
-        /// culture. Under a culture with a comma decimal separator, a stored 1.5 is read back as
-        /// "1.5", which may not parse the same way again. Unparsable text is stored as 0.
+        /// The value is parsed with the invariant culture first, matching fromDouble, and then with
+        /// the current culture. Unparsable text is stored as 0.
         /// </summary>
         private static double toDouble(string s) =>
-            double.TryParse(s, out var d) ? d : 0;
+            double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d
+            : double.TryParse(s, out d) ? d : 0;
 
         /// <summary>
         /// A zero value reads back as an empty box, so an entered "0" and an empty value cannot be
