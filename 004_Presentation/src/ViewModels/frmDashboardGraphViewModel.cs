@@ -1094,7 +1094,7 @@ namespace Presentation.ViewModels
             int labelIndex = Array.FindIndex(values, x => x != 0);
             double amount = labelIndex >= 0 ? values[labelIndex] : 0;
             string label = amount == 0 ? string.Empty
-                : (name == "Payments" ? "−" : "+") + "₹" + fmtCompact(Math.Abs(amount)) + unit;
+                : (name == "Payments" || amount < 0 ? "−" : "+") + "₹" + fmtCompact(Math.Abs(amount)) + unit;
             return new StackedColumnSeries<double>
             {
                 Name = name, Values = values, Fill = new SolidColorPaint(colour),
