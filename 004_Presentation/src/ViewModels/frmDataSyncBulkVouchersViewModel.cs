@@ -300,6 +300,7 @@ namespace Presentation.ViewModels
             string msg = $"{result.VouchersQueued} vouchers have been queued successfully.";
             if (reco != null && reco.EntriesQueued > 0)
                 msg += $"\n{reco.EntriesQueued} bank reconciliation entries have been queued successfully.";
+            else msg += bankRecoSummary(reco, toBranches: true);
             msg += "\n\nNext Step:\n\nUsers at the respective Branch Offices must run Exchange Data with Head Office to receive these updates.";
             PopupService.Instance.ShowSuccess("Bulk Voucher Sync !", msg, () =>
             {
