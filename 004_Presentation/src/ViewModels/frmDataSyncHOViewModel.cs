@@ -246,6 +246,7 @@ namespace Presentation.ViewModels
             // during the run.
             if (IsProcessing) return;
             IsProcessing = true;
+            _stopSync = false;
             // Any earlier source is replaced without being disposed.
             _cts = new CancellationTokenSource();
             try
