@@ -1139,7 +1139,7 @@ namespace Presentation.ViewModels
             {
                 var data = JObject.Parse(jsonStr);
                 bool errWasFound = false;
-                // For GSTR-1, an error is reported only if every section tag present in the text
+                // For GSTR-1, an error is reported only if every section key present in the JSON
                 // has an error. A single section without an error means the data is valid and
                 // nothing is returned. The message is always taken from B2B.
                 string[] tags = { "B2B","B2BA","EXP","EXPA","B2CS","B2CSA","B2CL","B2CLA",
@@ -1147,9 +1147,10 @@ namespace Presentation.ViewModels
 
                 foreach (var token in tags)
                 {
-                    if (jsonStr.IndexOf(token, StringComparison.OrdinalIgnoreCase) >= 0)
+                    var section = data.GetValue(token, StringComparison.OrdinalIgnoreCase);
+                    if (section != null)
                     {
-                        if ((data[token]?.ToString() ?? "").IndexOf("error", StringComparison.OrdinalIgnoreCase) >= 0)
+                        if (section.ToString().IndexOf("error", StringComparison.OrdinalIgnoreCase) >= 0)
                             errWasFound = true;
                         else
                             return "";
@@ -1612,7 +1613,10 @@ namespace Presentation.ViewModels
         public void HandleKeyDown(int keyCode)
         {
             if (keyCode == 113) // F2
-                downloadClick(null);
+            {
+                if (DownloadCommand != null && DownloadCommand.CanExecute(null))
+                    DownloadCommand.Execute(null);
+            }
             else if (keyCode == 27) // Esc
                 quitClick(null);
         }
