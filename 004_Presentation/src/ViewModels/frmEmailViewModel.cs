@@ -619,9 +619,8 @@ namespace Presentation.ViewModels
             EmailDTO messageToSend;
             if (loadedEmailConfig != null)
             {
-               // The loaded config object is reused and mutated. Values from a previous send, such
-               // as attachment lists or CC/BCC when those fields are now empty, remain on it for
-               // later sends from this screen.
+               // The loaded config object is reused and mutated. CC/BCC and attachment lists are
+               // reset on each send from this screen.
                messageToSend = loadedEmailConfig;
             }
             else
@@ -657,6 +656,11 @@ namespace Presentation.ViewModels
                // above has no lasting effect.
                messageToSend.ccAddress = messageToSend.ccAddressList.First();
             }
+            else
+            {
+               messageToSend.ccAddressList = new List<string>();
+               messageToSend.ccAddress = "";
+            }
 
             if (!string.IsNullOrWhiteSpace(this.bcc))
             {
@@ -665,9 +669,16 @@ namespace Presentation.ViewModels
                messageToSend.bccAddressList = this.bcc.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(e => e.Trim()).Where(e => !string.IsNullOrWhiteSpace(e)).ToList();
                messageToSend.bccAddress = messageToSend.bccAddressList.First();
             }
+            else
+            {
+               messageToSend.bccAddressList = new List<string>();
+               messageToSend.bccAddress = "";
+            }
 
             if (messageToSend.pdfAttachmentList == null)
                messageToSend.pdfAttachmentList = new List<string>();
+            else
+               messageToSend.pdfAttachmentList.Clear();
             
             if (!string.IsNullOrWhiteSpace(this.fileName))
                messageToSend.pdfAttachmentList.Add(this.fileName);
