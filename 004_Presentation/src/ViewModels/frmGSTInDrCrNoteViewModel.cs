@@ -2141,16 +2141,12 @@ namespace Presentation.ViewModels
 
                 int nTempLocType = MasterHelper.GetStateLocType(stateCode);
 
-                int nLocType = MasterHelper.GetStateLocType(
-                    MasterHelper.MasterName2CodeIfExist(CommonFnc.statePDCode2Name(CompSettings.State, 1), 56));
-
                 // The region is updated even if nothing else changes below.
                 _locType = (byte)nTempLocType;
 
-                // The grid is cleared when the party's region differs from the company state's
-                // region, or when it differs from the last state checked. This means typed rows
-                // are lost whenever the state changes region.
-                if (nLocType != nTempLocType || (nLocType == nTempLocType && _oldStateLocType != nTempLocType))
+                // The grid is cleared when the party's region differs from the last state checked.
+                // This means typed rows are lost whenever the state changes region.
+                if (_oldStateLocType != nTempLocType)
                 {
                     ResetGridItems();
                     OnPropertyChanged(nameof(IsLocalType));
