@@ -332,14 +332,14 @@ namespace Presentation.ViewModels
         private void executeBackCommand(object obj)
         {
             // In popup mode the popup is closed through CloseRequested. Otherwise RequestClose is
-            // raised with true.
+            // raised with false.
             if (isPopupMode)
             {
                 CloseRequested?.Invoke(this, EventArgs.Empty);
             }
             else
             {
-                RequestClose?.Invoke(this, true);
+                RequestClose?.Invoke(this, false);
             }
         }
 
