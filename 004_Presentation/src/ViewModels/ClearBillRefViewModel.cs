@@ -1067,7 +1067,7 @@ namespace Presentation.ViewModels
         private static readonly DateTime VB6_DATE_ZERO = new DateTime(1899, 12, 30);
 
         private static string formatVB6Date(DateTime d)
-            => (d == DateTime.MinValue ? VB6_DATE_ZERO : d).ToString("MM/dd/yyyy");
+            => (d == DateTime.MinValue ? VB6_DATE_ZERO : d).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
         /// <summary>
         /// Numeric columns: whole values within the long range are emitted as integers,

@@ -953,7 +953,7 @@ namespace Presentation.ViewModels
         private static string formatVB6Date(DateTime d)
         {
             DateTime v = d == DateTime.MinValue ? VB6_DATE_ZERO : d;
-            return v.ToString("MM/dd/yyyy");
+            return v.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>

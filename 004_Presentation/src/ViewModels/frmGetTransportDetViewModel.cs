@@ -434,7 +434,7 @@ namespace Presentation.ViewModels
                     ["tmpVchCode"] = _vchCode,
                     ["Transport"] = Transporter ?? "",
                     ["GRNo"] = GRNo ?? "",
-                    ["GRDate"] = grDate.ToString("MM/dd/yyyy"),
+                    ["GRDate"] = grDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture),
                     ["VehicleNo"] = VehicleNo ?? "",
                     ["Station"] = Station ?? "",
                     ["PinCode"] = PINCode ?? "",
