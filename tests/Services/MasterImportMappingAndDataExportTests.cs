@@ -150,5 +150,39 @@ namespace Tests.Services
                 File.Delete(vouchers);
             }
         }
+
+        // The Import Data screen's zip step (frmImportDataViewModel.expandFiles) on a zip made by the export.
+        private static bool expand(string zipPath)
+        {
+            var vm = FormatterServices.GetUninitializedObject(typeof(frmImportDataViewModel));
+            return (bool)typeof(frmImportDataViewModel).GetMethod("expandFiles", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(vm, new object[] { zipPath });
+        }
+
+        [Fact]
+        public void AZipWithoutItsDataFileIsRefusedAndTheFileBesideItIsNotTakenForItsData()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "Other.DAT"), "<Other/>");
+                DataExchangeXMLService.CompressToZip(Path.Combine(dir, "Other.DAT"));
+                File.Move(Path.Combine(dir, "Other.ZIP"), Path.Combine(dir, "Data1.ZIP"));
+                File.WriteAllText(Path.Combine(dir, "Data1.DAT"), "<Own/>");
+
+                Assert.False(expand(Path.Combine(dir, "Data1.ZIP")));
+                Assert.Equal("<Own/>", File.ReadAllText(Path.Combine(dir, "Data1.DAT")));
+
+                File.WriteAllText(Path.Combine(dir, "Data2.DAT"), "<Data2/>");
+                DataExchangeXMLService.CompressToZip(Path.Combine(dir, "Data2.DAT"));
+                Assert.True(expand(Path.Combine(dir, "Data2.ZIP")));
+                Assert.Equal("<Data2/>", File.ReadAllText(Path.Combine(dir, "Data2.DAT")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

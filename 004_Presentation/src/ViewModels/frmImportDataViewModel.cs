@@ -545,6 +545,8 @@ namespace Presentation.ViewModels
             {
                 // Extract to the same folder that holds the selected zip
                 string destDir = Path.GetDirectoryName(zipPath) ?? string.Empty;
+                string expectedName = Path.GetFileNameWithoutExtension(zipPath) + ".DAT";
+                bool found = false;
                 using (ZipArchive archive = ZipFile.OpenRead(zipPath))
                 {
                     foreach (var entry in archive.Entries)
@@ -557,9 +559,12 @@ namespace Presentation.ViewModels
                         // overwritten.
                         string destPath = Path.Combine(destDir, entry.Name);
                         entry.ExtractToFile(destPath, overwrite: true);
+                        if (string.Equals(entry.Name, expectedName, StringComparison.OrdinalIgnoreCase))
+                            found = true;
                     }
                 }
-                return true;
+                // The zip counts as valid only when it holds the data file named after it.
+                return found;
             }
             catch
             {
