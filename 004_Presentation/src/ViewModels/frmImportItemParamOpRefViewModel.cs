@@ -1339,7 +1339,7 @@ namespace Presentation.ViewModels
 			// rows for "Main Store" (qty 2, 3, 5) and one for "Annex" (qty 4) give two groups with
 			// main totals 10 and 4.
 			var rowsByMc = rawRows
-				.GroupBy(r => r.MCName, StringComparer.OrdinalIgnoreCase)
+				.GroupBy(r => r.MCName ?? "", StringComparer.OrdinalIgnoreCase)
 				.ToDictionary(g => g.Key, g => g.ToList(), StringComparer.OrdinalIgnoreCase);
 
 			// Runs before the per-warehouse loop, so it only removes warehouses that have no rows
@@ -1509,10 +1509,10 @@ namespace Presentation.ViewModels
 				// the group or cloned from the company default.
 				List<StockParamDetail> paramCol;
 				int groupKeyUsed;
-				// Lookup order: the group's cached config, then the cached company-default copy
-				// (only for items with no group), then the group's stored config, then a fresh
-				// clone of the company default. A group with no config of its own shares key 0
-				// with the company-default clone.
+				// Lookup order: the group's cached config, then the group's stored config, then the
+				// company-default copy already cached under key 0, and only then a fresh clone of
+				// the company default. A group with no config of its own shares key 0 with the
+				// company-default clone.
 				if (groupCode > 0 && _paramConfigCache.TryGetValue(groupCode, out List<StockParamDetail> groupCfg))
 				{
 					paramCol = groupCfg;
@@ -1536,6 +1536,11 @@ namespace Presentation.ViewModels
 					{
 						paramCol = loaded;
 						groupKeyUsed = groupCode;
+					}
+					else if (_paramConfigCache.TryGetValue(0, out List<StockParamDetail> sharedCfg))
+					{
+						paramCol = sharedCfg;
+						groupKeyUsed = 0;
 					}
 					else
 					{
@@ -1732,7 +1737,7 @@ namespace Presentation.ViewModels
 		private static string canonicalizeMcName(string mcName)
 		{
 			// A blank name is returned unchanged, null included. Grouping then puts such rows
-			// under a null or blank key.
+			// under a blank key.
 			if (string.IsNullOrWhiteSpace(mcName)) return mcName;
 			string typed = mcName.Trim();
 			try
