@@ -5,6 +5,7 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
+using Domain.Users.Policies;
 using Presentation.Commands;
 using Presentation.Helpers;
 using System;
@@ -1366,6 +1367,11 @@ namespace Presentation.ViewModels
 
             if (isNew)
             {
+                if (!MasterPolicy.canCreate(6)())
+                {
+                    log.WriteLine(string.Format("Item -You are not allowed to create Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
+                    return;
+                }
                 bool created;
                 try
                 {
@@ -1390,6 +1396,11 @@ namespace Presentation.ViewModels
                 return;
             }
 
+            if (!MasterPolicy.canModify(6)())
+            {
+                log.WriteLine(string.Format("Item -You are not allowed to modify Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
+                return;
+            }
             bool modified;
             try
             {

@@ -19,6 +19,7 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
+using Domain.Users.Policies;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
@@ -1439,6 +1440,11 @@ namespace Presentation.ViewModels
 
 			if (isNew)
 			{
+				if (!MasterPolicy.canCreate(6)())
+				{
+					log.WriteLine(string.Format("Item -You are not allowed to create Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
+					return;
+				}
 				bool created;
 				try { created = _itemService.createItem(dto, ref errStr); }
 				catch (Exception)
@@ -1466,6 +1472,11 @@ namespace Presentation.ViewModels
 			}
 			else
 			{
+				if (!MasterPolicy.canModify(6)())
+				{
+					log.WriteLine(string.Format("Item -You are not allowed to modify Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
+					return;
+				}
 				bool modified;
 				try { modified = _itemService.modifyItem(itemName, dto, ref errStr); }
 				catch (Exception ex)

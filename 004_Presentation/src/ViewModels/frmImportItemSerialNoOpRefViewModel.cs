@@ -694,6 +694,12 @@ namespace Presentation.ViewModels
             {
                 var last = PickedFields[PickedFields.Count - 1];
                 FieldsInBusyOptions.Add(last.PickedField);
+                if (ExcelFieldOptions != null && !string.IsNullOrEmpty(last.Col) && !ExcelFieldOptions.Contains(last.Col))
+                {
+                    int colIdx = excelColumnToIndex(last.Col);
+                    int pos = ExcelFieldOptions.TakeWhile(o => excelColumnToIndex(o) < colIdx).Count();
+                    ExcelFieldOptions.Insert(pos, last.Col);
+                }
                 PickedFields.RemoveAt(PickedFields.Count - 1);
             }
         }
@@ -1902,6 +1908,11 @@ namespace Presentation.ViewModels
             // Create or modify.
             if (isNewItem)
             {
+                if (!MasterPolicy.canCreate(6).Invoke())
+                {
+                    logError($"Item -You are not allowed to create Item master( Row No.-{boundaryRow} Of {sourceLabel})");
+                    return;
+                }
                 bool created;
                 try
                 {
@@ -1922,6 +1933,11 @@ namespace Presentation.ViewModels
             }
             else
             {
+                if (!MasterPolicy.canModify(6).Invoke())
+                {
+                    logError($"Item -You are not allowed to modify Item master( Row No.-{boundaryRow} Of {sourceLabel})");
+                    return;
+                }
                 bool modified;
                 try
                 {

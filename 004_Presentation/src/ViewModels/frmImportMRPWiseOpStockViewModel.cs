@@ -1063,7 +1063,8 @@ namespace Presentation.ViewModels
             try
             {
                 // Importing needs create or modify rights on the item master, and either one is
-                // enough.
+                // enough to start; a new item then needs the create right, an existing one the
+                // modify right.
                 if (!MasterPolicy.canCreate(6)() && !MasterPolicy.canModify(6)())
                 {
                     PopupService.Instance.ShowWarning("Data Import !", "You are not allowed to import MRP-wise Stock (no create or modify rights on Item master).", null);
@@ -1672,6 +1673,11 @@ namespace Presentation.ViewModels
             // log the item's last data row.
             if (isNew)
             {
+                if (!MasterPolicy.canCreate(6)())
+                {
+                    logError(string.Format("Item -You are not allowed to create Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
+                    return;
+                }
                 bool created;
                 try
                 {
@@ -1691,6 +1697,11 @@ namespace Presentation.ViewModels
                 return;
             }
 
+            if (!MasterPolicy.canModify(6)())
+            {
+                logError(string.Format("Item -You are not allowed to modify Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
+                return;
+            }
             bool modified;
             try
             {
