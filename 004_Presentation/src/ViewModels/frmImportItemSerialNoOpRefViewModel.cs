@@ -356,7 +356,7 @@ namespace Presentation.ViewModels
 
         // Set by abortImport so processDataRows reports "Data Import Terminated"
         // instead of the success message; reset when an import starts.
-        private bool _wasAborted;
+        private volatile bool _wasAborted;
 
         // Status text
         private string _statusText = "";
@@ -1491,11 +1491,11 @@ namespace Presentation.ViewModels
                     // startRow 3, it updates on rows 3, 13, 23 and so on.
                     if (row <= endRow && (row - startRow) % 10 == 0)
                         StatusText = $"Importing Row Number : {row}";
-                    // This is the only point where an abort takes effect. abortImport sets
-                    // IsProcessing to false, and the loop stops at its next row. Items flushed
-                    // before the abort stay saved, while the current item's pending rows are
-                    // discarded, not flushed.
-                    if (!IsProcessing) break; // Tracks user abort intent: flipped false by abortImport()
+                    // This is the only point where an abort takes effect. abortImport marks the
+                    // run as aborted, and the loop stops at its next row. Items flushed before the
+                    // abort stay saved, while the current item's pending rows are discarded, not
+                    // flushed.
+                    if (!IsProcessing || _wasAborted) break;
                     string row_itemName = null;
                     if (row <= endRow)
                     {
@@ -2069,7 +2069,7 @@ namespace Presentation.ViewModels
         }
 
         // Esc-key abort semantics. Only effective while IsProcessing;
-        // otherwise no-op. After user confirms, flip IsProcessing to false — the
+        // otherwise no-op. After user confirms, the run is marked aborted — the
         // processing loop sees this at its next iteration and stops; items already
         // saved are kept and the end dialog reports the termination.
         public void abortImport()
@@ -2079,9 +2079,9 @@ namespace Presentation.ViewModels
             if (!IsProcessing) return;
             if (PopupService.Instance.AskYesNo("Do you want to abort the operation", "Abort confirmation !"))
             {
-                IsProcessing = false;
-                // The flag is read when the loop ends, to choose between the "Terminated" message
-                // and the success message.
+                // IsProcessing stays set until the worker ends, so neither a new import nor back
+                // navigation can start while it runs. The flag also chooses between the
+                // "Terminated" message and the success message.
                 _wasAborted = true;
             }
         }

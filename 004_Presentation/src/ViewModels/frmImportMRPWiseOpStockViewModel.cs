@@ -47,7 +47,7 @@ namespace Presentation.ViewModels
         private string _startRow = "1";
         private string _endRow = "0";
         private bool _isProcessing;
-        private bool _wasAborted;
+        private volatile bool _wasAborted;
         private string _statusText = "";
         private bool _isAltUnitVisible = true;
         private bool _isConTypeVisible = true;
@@ -1122,7 +1122,8 @@ namespace Presentation.ViewModels
                     sheetNo = parsedSheetNo;
 
                 int startRow = int.Parse(StartRow);
-                int endRow = int.Parse(EndRow);
+                if (!int.TryParse(EndRow, out int endRow) || endRow < 0)
+                    endRow = 0;
 
                 int maxColumn = 1;
                 foreach (PickedFieldItem item in PickedFields)
@@ -1185,7 +1186,8 @@ namespace Presentation.ViewModels
             try
             {
                 int startRow = int.Parse(StartRow);
-                int endRow = int.Parse(EndRow);
+                if (!int.TryParse(EndRow, out int endRow) || endRow < 0)
+                    endRow = 0;
                 Func<string, string, bool> askYesNo = (msg, title) =>
                 {
                     bool result = false;
@@ -1283,11 +1285,11 @@ namespace Presentation.ViewModels
                         currentRow = row;
                         if (row <= endRow && (row - startRow) % 10 == 0)
                             StatusText = string.Format("Importing Row Number : {0}", row);
-                        // abortImport clears IsProcessing from the UI thread, and this check is
-                        // the only point where the loop notices it. An abort therefore takes
+                        // abortImport marks the run as aborted from the UI thread, and this check
+                        // is the only point where the loop notices it. An abort therefore takes
                         // effect between rows, and the item being buffered at that moment is not
                         // saved.
-                        if (!IsProcessing)
+                        if (!IsProcessing || _wasAborted)
                             break;
 
                         string itemName = null;
@@ -1366,11 +1368,12 @@ namespace Presentation.ViewModels
                                     }
                                 }
                                 catch { }
-                                lastMcName = mcName;
                                 // A new warehouse name in the MC_NAME column restarts the serial
                                 // number, while a blank cell keeps the last named warehouse and
                                 // continues its numbering.
-                                srNo = 1;
+                                if (!string.Equals(mcName, lastMcName, StringComparison.OrdinalIgnoreCase))
+                                    srNo = 1;
+                                lastMcName = mcName;
                             }
                             else
                             {
@@ -1819,11 +1822,10 @@ namespace Presentation.ViewModels
         {
             if (!IsProcessing)
                 return;
-            // Aborting only clears IsProcessing and marks the run. The worker stops at its next
-            // row, and the final popup reports termination.
+            // Aborting only marks the run. The worker stops at its next row, and the final popup
+            // reports termination.
             if (PopupService.Instance.AskYesNo("Do you want to abort the operation", "Abort confirmation !"))
             {
-                IsProcessing = false;
                 _wasAborted = true;
             }
         }
