@@ -2625,9 +2625,10 @@ namespace Presentation.ViewModels
         /// </summary>
         private void validateWidthField(string propertyName, string? value)
         {
-            // Width checks run only in the Reports modes. In the Documents modes any text is
-            // accepted here and is later turned to 0 by width(string) if it is not a number.
-            if (!IsReportsMode)
+            // Width checks run in the Reports modes and the persisted Documents modes. In the other
+            // Documents modes any text is accepted here and is later turned to 0 by width(string)
+            // if it is not a number.
+            if (!IsReportsMode && !isPersisted(_mode))
                 return;
             // A blank width is not an error. It saves as 0.
             if (string.IsNullOrWhiteSpace(value))
