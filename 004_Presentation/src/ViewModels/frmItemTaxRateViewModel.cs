@@ -243,10 +243,9 @@ namespace Presentation.ViewModels
         private bool validateForm()
         {
             // Validate Specify Tax Category
-            if (string.IsNullOrWhiteSpace(SpecifyTaxCategory))
+            if (!IsHSNCodeMode && string.IsNullOrWhiteSpace(SpecifyTaxCategory))
             {
-                // This check applies in both modes, so an HSN-code update is also rejected while
-                // no tax category is entered.
+                // This check is skipped in HSN Code mode, where no tax category is entered.
                 MessageBox.Show("Invalid Tax Category", "Validation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
             }
