@@ -53,5 +53,18 @@ namespace Tests.Reports
             Assert.Equal(2, db.ReportNotesSet.Select(n => n.NoteId).Distinct().Count());
             Assert.Equal(5, db.ReportNotesSet.First().FinYear.Month);
         }
+
+        [Fact]
+        public void QuitWithATypedNewNote_AsksBeforeDiscardingIt()
+        {
+            ServiceRegistry.Register<IGSTRepository>(new GSTRepository(new InMemoryMasterDbContext()));
+            CompSettings.CurFY = new DateTime(2025, 4, 1);
+
+            var screen = notesScreen(7);
+            call(screen, "addNote");
+            screen.NotesContent = "Stock counted on the 10th";
+            call(screen, "quitNote");
+            Assert.True(screen.IsUnsavedConfirmVisible);
+        }
     }
 }

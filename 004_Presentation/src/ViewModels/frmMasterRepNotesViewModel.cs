@@ -700,7 +700,7 @@ namespace Presentation.ViewModels
                 _originalNotesContent = "";
                 // The date snapshot is "" while NoteDate shows today's date. In this state
                 // hasUnsavedChanges reports a date change, but quitNote only asks when a row is
-                // selected, so it does not prompt.
+                // selected or note text has been typed, so it does not prompt.
                 _originalNoteDate     = "";
             }
 
@@ -710,8 +710,8 @@ namespace Presentation.ViewModels
 
         private void quitNote()
         {
-            // When a note is selected and the user may edit, ask before discarding changes
-            if (SelectedRowIndex >= 0)
+            // When a note is selected or a new note has text, and the user may edit, ask before discarding changes
+            if (SelectedRowIndex >= 0 || !string.IsNullOrWhiteSpace(NotesContent))
             {
                 bool canAdd = isAddView() || isSuperUser();
                 if (canAdd)
