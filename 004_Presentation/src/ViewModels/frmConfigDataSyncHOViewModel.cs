@@ -461,19 +461,19 @@ namespace Presentation.ViewModels
                 // The branch is tagged and the config reloaded only when the series window reports
                 // that an entry was done. Either way the chain goes on to user tagging.
                 if (vm.EntryDone)
-                    tagBranchAfterSeriesCreation();
+                    tagBranchAfterSeriesCreation(vm.SpecifySeriesGroupName);
                 onReturn?.Invoke();
             });
         }
 
-        private void tagBranchAfterSeriesCreation()
+        private void tagBranchAfterSeriesCreation(string groupName)
         {
             if (_loaded == null || _service == null)
                 return;
 
             // After a successful tag, the config is reloaded so _loaded has the new series group
             // code. Both the follow-up check and the save request read that code.
-            string err = _service.TagBranchWithSeriesGroup(_loaded.BranchName, out long newGroupCode);
+            string err = _service.TagBranchWithSeriesGroup(_loaded.BranchName, groupName, out long newGroupCode);
             if (err != null)
             {
                 showError(err);

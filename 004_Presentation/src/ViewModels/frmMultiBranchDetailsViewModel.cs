@@ -486,11 +486,10 @@ namespace Presentation.ViewModels
                 if (vm.EntryDone)
                 {
                     TagVoucherSeriesGroup = "Y";
-                    // The tag is set to the full branch name, not the 10-character group name
-                    // typed into the page. The two differ only for branch names longer than 10
-                    // characters.
-                    VoucherSeriesGroup    = branchName;
-                    _seriesGrpName        = branchName;
+                    // The tag is set to the group name given on the page, which can differ from
+                    // the branch name when that name is longer than 10 characters or was edited.
+                    VoucherSeriesGroup    = vm.SpecifySeriesGroupName;
+                    _seriesGrpName        = vm.SpecifySeriesGroupName;
                     checkForVchSeriesGrp();
                 }
                 onReturn?.Invoke();
@@ -939,12 +938,12 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// An exception here also counts as not tagged, which allows canBeDeleted to return true.
+        /// An exception here counts as tagged, so canBeDeleted returns false and the message is kept.
         /// </summary>
         private bool ifBranchTagged(int branchCode, ref string err)
         {
             try { return BusyObj.os.IfBranchTagged(branchCode, ref err); }
-            catch { return false; }
+            catch (Exception ex) { err = ex.Message; return true; }
         }
 
         // ---- Direct ports for code-behind lost-focus / save / delete handlers ----

@@ -60,13 +60,13 @@ namespace Controller.Services
             => repo<IBranchSyncRepository>().IsBranchTaggedInAnyUser(long.Parse(branchCode));
 
         /// <summary>
-        /// Tags the branch with the voucher series group named after it (the group the series
-        /// creation screen just made); the error text, or null when tagged.
+        /// Tags the branch with the voucher series group the series creation screen just made,
+        /// under the group name given there; the error text, or null when tagged.
         /// </summary>
-        public string TagBranchWithSeriesGroup(string branchName, out long newGroupCode)
+        public string TagBranchWithSeriesGroup(string branchName, string groupName, out long newGroupCode)
         {
-            newGroupCode = MasterHelper.MasterName2CodeIfExist((branchName ?? "").Trim(), MasterConstants.VCH_SERIES_GRP_MAST);
-            if (newGroupCode == 0) return "Voucher series group '" + branchName + "' does not exist.";
+            newGroupCode = MasterHelper.MasterName2CodeIfExist((groupName ?? "").Trim(), MasterConstants.VCH_SERIES_GRP_MAST);
+            if (newGroupCode == 0) return "Voucher series group '" + groupName + "' does not exist.";
             long branchCode = MasterHelper.MasterName2CodeIfExist((branchName ?? "").Trim(), MasterConstants.BRANCH_MAST);
             if (branchCode == 0) return "Branch '" + branchName + "' does not exist.";
             repo<IHeadOfficeSyncConfigRepository>().TagBranchVchSeriesGrp(branchCode, newGroupCode);
