@@ -11,6 +11,7 @@ using Controller.Services;
 using Domain.Entities;
 using ICSharpCode.SharpZipLib.Zip;
 using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
 using Tests.Infrastructure;
 using Xunit;
 
@@ -55,6 +56,29 @@ namespace Tests.Services
             second.Add(new Tran6Entity { MasterCode2 = 61, SrNo = 3, D1 = 1 });
             Assert.False(svc.ValidateEntries(second, ref err));
             Assert.Contains("Bulb", err);
+        }
+
+        [Fact]
+        public void PartyOpeningStock_ARowWhoseItemNameIsChangedIsSavedWithTheNewItem()
+        {
+            dbWithItems();
+            var vm = (frmOrderOpDetViewModel)System.Runtime.Serialization.FormatterServices
+                .GetUninitializedObject(typeof(frmOrderOpDetViewModel));
+            var type = typeof(frmOrderOpDetViewModel);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            type.GetProperty("IsPartyOpStockMode").SetValue(vm, true);
+            type.GetField("_vchType", flags).SetValue(vm, VoucherConstants.MATERIAL_ISSUE);
+            type.GetField("_partyCode", flags).SetValue(vm, 7);
+            // A loaded row: the item name is shown in RefNo and the item code is carried in WarehouseCode.
+            vm.GridData = new System.Collections.ObjectModel.ObservableCollection<OrderOpDetGridRow>
+            {
+                new OrderOpDetGridRow { SN = "1", RefNo = "Wire", Qty1 = "5.00", Amount = "50.00", WarehouseCode = 60 }
+            };
+
+            vm.updateGridData(0, 1, "Bulb");
+            var rows = (List<Tran6Entity>)type.GetMethod("collectPartyOpStockData", flags).Invoke(vm, null);
+
+            Assert.Equal(61, Assert.Single(rows).MasterCode2);
         }
 
         [Fact]

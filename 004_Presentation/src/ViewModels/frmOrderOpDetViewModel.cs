@@ -494,12 +494,15 @@ namespace Presentation.ViewModels
 
                 calculateTotals();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _loadedTran6Entries.Clear();
                 GridData.Clear();
                 TotalGridRows = _maxGridRows;
                 for (int i = 0; i < TotalGridRows; i++)
                     AddEmptyRow();
+                HeaderLocked = false;
+                PopupService.Instance.ShowError("Load Error", "Error loading data: " + ex.Message);
             }
         }
 
@@ -517,7 +520,7 @@ namespace Presentation.ViewModels
                 switch (col)
                 {
                     case 0: r.SN = value; break;
-                    case 1: r.RefNo = value; break; // Item Name
+                    case 1: if (r.RefNo != value) r.WarehouseCode = 0; r.RefNo = value; break; // Item Name
                     case 2: r.Qty1 = value; break;  // Stock — Amount is entered directly, no auto-calc
                     case 3: r.Amount = value; break;
                 }
