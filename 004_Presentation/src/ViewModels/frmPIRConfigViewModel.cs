@@ -802,6 +802,8 @@ namespace Presentation.ViewModels
             // --- item-group validation ---
             if (IsItemsGroup && !MasterHelper.MasterNameExist(GroupText, 5, false))
             { PopupService.Instance.FieldInvalidMsg("Invalid Item Group Name.", "Invalid Data !!"); FocusGroup?.Invoke(IsItemsGroup); return; }
+            if (IsItemsOne && !MasterHelper.MasterNameExist(GroupText, 6, false))
+            { PopupService.Instance.FieldInvalidMsg("Invalid Item Name.", "Invalid Data !!"); FocusGroup?.Invoke(false); return; }
 
             m_Processing = true;
             PartyTextVisible = true;
