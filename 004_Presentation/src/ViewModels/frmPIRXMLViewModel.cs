@@ -319,8 +319,10 @@ namespace Presentation.ViewModels
                 node.Add(new XElement("PriceDU", dto.PriceDU));
                 node.Add(new XElement("PricePacking", dto.PricePU));
                 node.Add(new XElement("DiscountPercent", dto.DiscPerc));
+                node.Add(new XElement("DiscountAmount", dto.DiscAmt));
                 node.Add(new XElement("CompoundDiscount", dto.CompoundDiscount ?? ""));
                 node.Add(new XElement("MarkUpPercent", dto.MarkUpPerc));
+                node.Add(new XElement("MarkUpAmount", dto.MarkupAmt));
                 node.Add(new XElement("CompoundMarkUp", dto.CompoundMarkup ?? ""));
 
                 // Zero and empty values are stripped from each row; the importer treats a missing
@@ -1072,7 +1074,8 @@ namespace Presentation.ViewModels
 
         /// <summary>
         /// Extracts every named entry into the ZIP's own folder, overwriting files with the same
-        /// name, and returns the DAT whose base name matches the ZIP. Returns false on any error.
+        /// name, and returns the extracted DAT whose base name matches the ZIP, else the first
+        /// extracted DAT. Returns false when the archive holds no DAT, or on any error.
         /// </summary>
         private static bool expandZipFile(string zipPath, out string datPath)
         {
@@ -1080,6 +1083,7 @@ namespace Presentation.ViewModels
             try
             {
                 var dir = Path.GetDirectoryName(zipPath);
+                var extractedFiles = new List<string>();
                 using (var archive = ZipFile.OpenRead(zipPath))
                 {
                     foreach (var entry in archive.Entries)
@@ -1088,17 +1092,21 @@ namespace Presentation.ViewModels
                         // the file name is used, so the folder structure inside the archive is
                         // flattened.
                         if (!string.IsNullOrEmpty(entry.Name))
-                            entry.ExtractToFile(Path.Combine(dir, entry.Name), overwrite: true);
+                        {
+                            var target = Path.Combine(dir, entry.Name);
+                            entry.ExtractToFile(target, overwrite: true);
+                            extractedFiles.Add(target);
+                        }
                     }
                 }
 
                 var baseName = Path.GetFileNameWithoutExtension(zipPath);
                 datPath = Path.Combine(dir, baseName + ".DAT");
-                if (File.Exists(datPath))
+                if (extractedFiles.Contains(datPath, StringComparer.OrdinalIgnoreCase))
                     return true;
 
-                // Fall back to any DAT file in the folder.
-                var datFiles = Directory.GetFiles(dir, "*.DAT");
+                // Fall back to any DAT file extracted from the archive.
+                var datFiles = extractedFiles.Where(f => f.EndsWith(".DAT", StringComparison.OrdinalIgnoreCase)).ToArray();
                 if (datFiles.Length > 0)
                 {
                     datPath = datFiles[0];
