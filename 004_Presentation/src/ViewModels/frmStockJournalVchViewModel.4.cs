@@ -656,15 +656,17 @@ namespace Presentation.ViewModels
             if (!isSuper)
             {
                 DateTime dt;
-                if (!DateTime.TryParseExact(vchDate, "dd-MM-yyyy", CultureInfo.InvariantCulture,
+                if (_loadedDto != null && _loadedDto.Date != DateTime.MinValue)
+                    dt = _loadedDto.Date;
+                else if (!DateTime.TryParseExact(vchDate, "dd-MM-yyyy", CultureInfo.InvariantCulture,
                         DateTimeStyles.None, out dt) &&
                     !DateTime.TryParse(vchDate, out dt))
                 {
                     dt = DateTime.Today;
                 }
 
-                // The back-date check uses the date typed on screen, falling back to today if it
-                // cannot be parsed.
+                // The back-date check uses the stored voucher date; without one it uses the date
+                // on screen, falling back to today if it cannot be parsed.
                 var lastVchDate = CommonFnc.getLastVchDate();
                 var backDateResult = BackDatePolicy.canCreateBackDateVch(
                     (int)_vchType, _vchSeriesCode, dt, lastVchDate, GlobalVars.curFy).Invoke();
