@@ -88,13 +88,13 @@ namespace Presentation.ViewModels
                 m_GrdTopVal    = (b && _inputMode != 1 ? 300 : 0);
                 m_CheckSetGrid = false;
                 DateTime tmpVchDate;
-                if (Date != null)
+                if (p_CopyRec && Date != null)
                 {
                     tmpVchDate = Date.GetValueOrDefault();
                 }
                 else
                 {
-                    // Uses the date already on screen when there is one, so a copied record keeps
+                    // Uses the date already on screen when copying, so a copied record keeps
                     // the date the user typed; otherwise the saved date, and DateTime.MinValue (an
                     // unset date) falls back to today.
                     tmpVchDate = udtObj.Date != DateTime.MinValue ? udtObj.Date : DateTime.Today;
