@@ -575,9 +575,8 @@ namespace Presentation.ViewModels
                     // dialog.
                     var enc = new BmpBitmapEncoder();
                     enc.Frames.Add(BitmapFrame.Create(src));
-                    // OpenWrite does not truncate, so a larger existing file keeps its trailing
-                    // bytes after the new data.
-                    using (var fs = File.OpenWrite(dlg.FileName))
+                    // Create truncates an existing target file, so only the encoded data remains.
+                    using (var fs = File.Create(dlg.FileName))
                     {
                         enc.Save(fs);
                     }

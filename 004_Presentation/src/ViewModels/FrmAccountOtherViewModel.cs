@@ -993,9 +993,8 @@ namespace Presentation.ViewModels
 
                     var encoder = new System.Windows.Media.Imaging.BmpBitmapEncoder();
                     encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(srcBmp));
-                    // OpenWrite does not truncate the file. If the target is larger than the new
-                    // BMP, its trailing bytes remain after the written data.
-                    using (var stream = System.IO.File.OpenWrite(sfd.FileName))
+                    // Create truncates an existing target file, so only the encoded data remains.
+                    using (var stream = System.IO.File.Create(sfd.FileName))
                         encoder.Save(stream);
                 }
             }

@@ -62,9 +62,8 @@ namespace Presentation.ViewModels
                     var encoder = new System.Windows.Media.Imaging.BmpBitmapEncoder();
                     encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(image));
 
-                    // OpenWrite does not truncate, so if the target file already exists and is
-                    // longer than the new BMP, its trailing bytes stay after the encoded data.
-                    using (var stream = System.IO.File.OpenWrite(lobjOpenFileDialog.FileName))
+                    // Create truncates an existing target file, so only the encoded data remains.
+                    using (var stream = System.IO.File.Create(lobjOpenFileDialog.FileName))
                     {
                         encoder.Save(stream);
                     }
