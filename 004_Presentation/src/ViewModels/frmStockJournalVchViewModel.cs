@@ -439,8 +439,6 @@ namespace Presentation.ViewModels
                 bool _deny = !new VoucherSyncEntitlementService().UserHasAccessToVoucherSyncAction(_vchType, saSJ, (long)code, _nVchCode, _orig, out string _smsg);
                 if (_deny)
                 {
-                    m_OldVchSeriesCode = _vchSeriesCode;
-                    _vchSeriesCode = code;
                     PopupService.Instance.ShowWarning("Can't Create !", _smsg, null);
                     return false;
                 }
