@@ -1206,6 +1206,9 @@ namespace Presentation.ViewModels
             }
             /* Blank the last row */
             initUdtTDSData(DeductionRows[DeductionRows.Count - 1]);
+            _adjRefRows.Remove(rowIdx);
+            for (int i = 0; i < _adjRefRows.Count; i++)
+                if (_adjRefRows[i] > rowIdx) _adjRefRows[i]--;
             DeductionRows[DeductionRows.Count - 1].SrNo = (short)DeductionRows.Count;
 
             updateTotals();
@@ -1223,6 +1226,12 @@ namespace Presentation.ViewModels
             }
             initUdtTDSData(DeductionRows[rowIdx]);
             DeductionRows[rowIdx].SrNo = (short)(rowIdx + 1);
+            for (int i = _adjRefRows.Count - 1; i >= 0; i--)
+            {
+                if (_adjRefRows[i] < rowIdx) continue;
+                if (_adjRefRows[i] + 1 >= DeductionRows.Count) _adjRefRows.RemoveAt(i);
+                else _adjRefRows[i]++;
+            }
             updateTotals();
         }
 
