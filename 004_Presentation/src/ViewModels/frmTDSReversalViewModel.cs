@@ -776,6 +776,11 @@ namespace Presentation.ViewModels
             // Clear the last row
             ReversalRows[ReversalRows.Count - 1] = new ReversalRow { SrNo = (short)ReversalRows.Count };
 
+            // Adjusted-row indices follow their rows up.
+            _adjRefRows.Remove(rowIdx);
+            for (int i = 0; i < _adjRefRows.Count; i++)
+                if (_adjRefRows[i] > rowIdx) _adjRefRows[i]--;
+
             updateTotals();
         }
 
