@@ -8,6 +8,7 @@ namespace Presentation.Views
     public partial class ConfigSettingsPopup : Page
     {
         private ConfigSettingsPopupViewModel viewModel;
+        private System.Windows.Window? hostWindow;
 
         public ConfigSettingsPopup()
         {
@@ -54,6 +55,7 @@ namespace Presentation.Views
             if (window != null)
             {
                 window.Deactivated += Window_Deactivated;
+                hostWindow = window;
             }
             
             // Forms with no toggle, such as PrintingOfDocuments, match no case and get no initial
@@ -107,7 +109,8 @@ namespace Presentation.Views
 
         private void ConfigSettingsPopup_Unloaded(object sender, System.Windows.RoutedEventArgs e)
         {
-            var window = System.Windows.Window.GetWindow(this);
+            var window = hostWindow;
+            hostWindow = null;
             if (window != null)
             {
                 // The window can outlive this page. Without this, it keeps a reference to the page
