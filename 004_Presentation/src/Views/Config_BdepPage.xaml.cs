@@ -13,27 +13,23 @@ namespace Presentation.Views
     public partial class Config_BdepPage : Page
     {
         private BdepConfigViewModel vm;
-        public Config_BdepPage()
+        public Config_BdepPage() : this(false)
         {
-            InitializeComponent();
-
-            vm = new BdepConfigViewModel(false);
-            DataContext = vm;
-
-            InitializeControls();
-            // The GSTIN filter needs TxtGstin, which exists only after InitializeComponent; both
-            // constructors attach it.
-            CommonFunctions.AttachGSTINInputFilter(TxtGstin);
         }
 
         /// <summary>
-        /// A call with no arguments binds to the parameterless constructor, not this one. This one
-        /// does not keep the view model in vm and does not run InitializeControls.
+        /// A call with no arguments binds to the parameterless constructor, which passes false to
+        /// this one.
         /// </summary>
         public Config_BdepPage(bool isPopupMode = false)
         {
             InitializeComponent();
-            DataContext = new BdepConfigViewModel(isPopupMode);
+
+            vm = new BdepConfigViewModel(isPopupMode);
+            DataContext = vm;
+
+            InitializeControls();
+            // The GSTIN filter needs TxtGstin, which exists only after InitializeComponent.
             CommonFunctions.AttachGSTINInputFilter(TxtGstin);
         }
 
