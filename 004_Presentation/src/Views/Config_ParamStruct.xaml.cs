@@ -372,6 +372,7 @@ namespace Presentation.Views
                 _vm.StructureList.Add(structureName);
 
             _vm.BCNStructure = structureName;
+            _lastLoadedStructure = structureName;
 
             clearGrid();
 
