@@ -203,6 +203,23 @@ namespace Tests.Presentation
             Assert.False(svc.createSubUser(new UserProfileDTO { userName = "br1" }, null, null, null, null, null, null, null, null, null, true, 1, null, "X", true, ref msg));
             Assert.Equal(0, svc.loadSubUserConfiguration("Nobody", ref pwd).userProfile.userId);
         }
+
+        [Fact]
+        public void BackDateScreen_ElevenSavedEntries_OkKeepsAllEleven()
+        {
+            // The screen's data steps as its constructor runs them (its top bar holds WPF images): rows for the
+            // saved entries, the entries loaded into them, then OK writes the rows back into the caller's list.
+            int[] types = { 9, 2, 3, 10, 19, 14, 16, 15, 17, 18, 12 };
+            var saved = types.Select((t, i) => new UserBackDateDTO { orderOfEntity = i + 1, vchtype = t, vchSeriesCode = 1, maxBackDateDays = i + 1, allowBackDateEntry = true, checkWithSystemDate = true }).ToList();
+            var vm = Bare.bare<global::Presentation.ViewModels.Config_UserBackDateViewModel>();
+            typeof(global::Presentation.ViewModels.Config_UserBackDateViewModel).GetField("_existingDataRef", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(vm, saved);
+            Bare.call(vm, "initializeData", saved.Count);
+            Bare.call(vm, "loadExistingData", saved.ToList());
+            Bare.call(vm, "executeOkCommand", (object)null);
+
+            Assert.Equal(11, saved.Count);
+            Assert.Equal(11, saved.Single(x => x.vchtype == 12).maxBackDateDays);
+        }
     }
 
     public class BarcodeFormatTests

@@ -111,9 +111,9 @@ namespace Presentation.ViewModels
             initializeCommands();
             initializeTopMenu();
             initializeVoucherTypeOptions(voucherTypeList);
-            // initializeData must run before loadExistingData, because loading writes into the ten
-            // blank rows it creates.
-            initializeData();
+            // initializeData must run before loadExistingData, because loading writes into the
+            // blank rows it creates (at least ten, more when there are more saved entries).
+            initializeData(existingData?.Count ?? 0);
 
             if (existingData != null && existingData.Count > 0)
             {
@@ -171,7 +171,7 @@ namespace Presentation.ViewModels
             VoucherTypeOptions = voucherTypes;
         }
 
-        private void initializeData()
+        private void initializeData(int savedCount)
         {
             DateBasisOptions = new ObservableCollection<string>
             {
@@ -191,9 +191,8 @@ namespace Presentation.ViewModels
             VoucherSeriesOptions = new List<string> { "All Series" };
 
             BackDateEntries = new ObservableCollection<BackDateEntryItem>();
-            // The grid always has exactly ten rows, and saved data beyond the tenth entry is
-            // dropped on load.
-            for (int i = 0; i < 10; i++)
+            // The grid has at least ten rows, and one row for each saved entry beyond the tenth.
+            for (int i = 0; i < Math.Max(10, savedCount); i++)
             {
                 BackDateEntries.Add(new BackDateEntryItem
                 {

@@ -126,15 +126,17 @@ namespace Presentation.Views
                     MaxDecimal = 0
                 }
             };
-            // Exactly 10 rows are created. The numbering loop below assumes the same count.
-            grdBackDateEntries.AddRows(10);
+            // One grid row per view model row: at least 10, more when there are more saved
+            // entries. The numbering loop below uses the same count.
+            int rowCount = viewModel.BackDateEntries.Count;
+            grdBackDateEntries.AddRows(rowCount);
             // The "#" definition is skipped, and column 0 is set up by hand. With 4 definitions,
             // GetRange(1, 3) loads Voucher Type, Voucher Series and Back Day(s) Allowed as grid
             // columns 1 to 3.
             grdBackDateEntries.LoadColumns(allCols.GetRange(1, allCols.Count - 1));
             grdBackDateEntries.SetColumnHeader(0, "#");
             grdBackDateEntries.SetColumnWidth(0, 50);
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < rowCount; i++)
             {
                 grdBackDateEntries.SetGridText(i, 0, (i + 1).ToString());
             }
