@@ -544,8 +544,7 @@ namespace Presentation.Views
             {
                 // Applies only when the item is not batch, serial or parameter tracked and MRP is
                 // configured to act as the sale price.
-                if (!CompSettings.BatchByBatch &&
-                    !item.tmpItemMast.BatchByBatch &&
+                if (!(CompSettings.BatchByBatch && item.tmpItemMast.BatchByBatch) &&
                     !(CompSettings.EnableSerialNoTracking && item.tmpItemMast.MaintainItemSrNoTracking) &&
                     !(CompSettings.EnableMultiParamStock && item.tmpItemMast.EnableMultiParamStock) &&
                     CompSettings.MakeMRPAsSalePrice)
