@@ -61,13 +61,13 @@ namespace Presentation.Views
             //the code which was existing forgot to take the free qty into account - Hence Creating seperate method
             UpdateMarkupAmount(p_Row, itemVm);
 
-            if (markupStructDetails.DSType == 0)
+            if (markupStructDetails?.DSType == 0)
             {
                 itemVm.CompoundMarkup =
                     CommonFunctions.GetCompoundDiscFromSimpleDisc(markupStructDetails, itemVm.Markup, itemVm.MarkupAmt);
             }
 
-            if (markupStructDetails.DSType == 0)
+            if (markupStructDetails == null || markupStructDetails.DSType == 0)
             {
                 if (valMarkupBasis != 0)
                 {
@@ -119,7 +119,7 @@ namespace Presentation.Views
 
             // The taxable cell is only overwritten for per-quantity markup (basis 1 shown as 5) on
             // non-amount structures, and only when some markup was actually applied.
-            if (markupStructDetails.DSType != 2 && valMarkupBasis == 1 && basisForView == 5 &&!CommonFnc.IfZero(totMkpAmt))
+            if (markupStructDetails?.DSType != 2 && valMarkupBasis == 1 && basisForView == 5 &&!CommonFnc.IfZero(totMkpAmt))
             {
                 grdItem.SetGridText(p_Row, CONTROL_TAXABLEAMT,
                     CommonFnc.FormatNum(tmpDiscountMarkupAmt, CONTROL_COSTPRICE, CompSettings.CurDecimal, true));
@@ -339,8 +339,8 @@ namespace Presentation.Views
                     double freeQty = itemVm.ItemDescInfo?.FreeQty ?? 0;
                     double qty = CompSettings.TaxOnFreeQty ? absQty + Math.Abs(freeQty) : absQty;
 
-                    // This product is rounded to QtyDecimal, not CurDecimal.
-                    double adjValue = Math.Round(itemVm.MRP * qty, CompSettings.QtyDecimal);
+                    // This product is rounded to CurDecimal.
+                    double adjValue = Math.Round(itemVm.MRP * qty, CompSettings.CurDecimal);
 
                     if (!tmpSTPTMast.MRPOverNAbove && itemVm.tmpItemMast?.MRPOverNAbove != true)
                     {
@@ -571,7 +571,7 @@ namespace Presentation.Views
                     int basisForView;
                     int valDiscBasis = GetValidDiscountBasis(itemVm.DiscountStructure, out basisForView);
 
-                    if (discountStruct.DSType != 2)
+                    if (discountStruct?.DSType != 2)
                     {
                         if (valDiscBasis == 0 || (valDiscBasis == 1 && basisForView == 5))
                         {
@@ -619,7 +619,7 @@ namespace Presentation.Views
                     int basisForView;
                     int valMkpBasis = GetValidMarkupBasis(itemVm.MarkupStructure, out basisForView);
 
-                    if (tmpMkpStruct.DSType != 2)
+                    if (tmpMkpStruct?.DSType != 2)
                     {
                         if (valMkpBasis == 0 || (valMkpBasis == 1 && basisForView == 5))
                         {
