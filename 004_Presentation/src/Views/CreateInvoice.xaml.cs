@@ -34,6 +34,7 @@ namespace Presentation.Views
             _inCase1ItemNameCommit = true;
             try
             {
+            string prevAliasName = itemVm?.MultiAliasName ?? "";
             //Changes to fetch the code of item from alias.
             //MultiAlias Item
             if (!string.IsNullOrWhiteSpace(p_Contents) && !m_LoadingDataFromDB)
@@ -132,9 +133,9 @@ namespace Presentation.Views
             {
                 // Only process when item name actually changed
                 string oldName = oldItemNameOverride ?? itemVm.ItemName;
-                // The old alias is read before the row is updated, so the alias test below
-                // compares previous against new.
-                string oldAlias = itemVm.MultiAliasName;
+                // The alias the row had on entry, saved at the top before the alias lookup cleared
+                // or replaced it, so the alias test below compares previous against new.
+                string oldAlias = prevAliasName;
                 // oldItemNameOverride lets a caller supply the name the row had before the grid
                 // wrote the new text. Without it, old and new would already be equal and nothing
                 // would reload.
