@@ -13,6 +13,7 @@ namespace Presentation.Views
     public partial class CreatePhysicalStock : Page
     {
         public CreatePhysicalStockViewModel ViewModel { get; set; }
+        private bool _isInitialized;
         public CreatePhysicalStock()
         {
             InitializeComponent();
@@ -52,6 +53,8 @@ namespace Presentation.Views
         /// </summary>
         private void CreatePhysicalStock_Loaded(object sender, RoutedEventArgs e)
         {
+            if (_isInitialized) { return; }
+            _isInitialized = true;
             this.InitializeGrid();
 
             this.InitializeDropdowns();
@@ -138,8 +141,7 @@ namespace Presentation.Views
             if (LstSub.SelectedItem != null)
             {
                 TxtSub.Text = LstSub.SelectedItem.ToString();
-                // The list stays collapsed after a pick until InitializeDropdowns sets it Visible
-                // again.
+                // The text box makes the list visible again the next time it shows it.
                 LstSub.Visibility = Visibility.Collapsed;
             }
         }
@@ -216,7 +218,6 @@ namespace Presentation.Views
         /// </summary>
         private void InitializeDropdowns()
         {
-            // Makes the list visible again in case a double-click collapsed it.
             LstSub.Visibility = Visibility.Visible;
             LstSub.Items.Clear();
             TxtSub.BoxType = 4;
