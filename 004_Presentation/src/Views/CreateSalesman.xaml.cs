@@ -477,7 +477,7 @@ namespace Presentation.Views
                             // The space at the break is replaced by the line break, not kept.
                             string postText = box.Text.Substring(absoluteWordBreak + 1);
                             box.Text = preText + Environment.NewLine + postText;
-                            box.CaretIndex = preText.Length + Environment.NewLine.Length + postText.Length;
+                            box.CaretIndex = caretPos <= absoluteWordBreak ? caretPos : caretPos - 1 + Environment.NewLine.Length;
                         }
                         else
                         {
