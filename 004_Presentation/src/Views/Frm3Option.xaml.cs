@@ -83,7 +83,7 @@ namespace Presentation.Views
             else if (e.Key == Key.F2)
             {
                 // F2 = Accept/Confirm — same action as primary button
-                vm.PrimaryCommand?.Execute(null);
+                PrimaryButton_Click(PrimaryButton, e);
                 e.Handled = true;
             }
         }
