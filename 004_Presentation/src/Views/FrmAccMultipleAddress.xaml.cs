@@ -361,6 +361,7 @@ namespace Presentation.Views
                 _vm.Addresses = getDataFromGrid();
                 _vm.AdditionalInformation = TxtAdditionalInfo.Text;
                 switchGridBasedOnSelection(TxtAdditionalInfo.Text);
+                loadDataToGrid();
             };
 
             // After the dropdown closes, WPF may return focus to the text box. This flag lets the
