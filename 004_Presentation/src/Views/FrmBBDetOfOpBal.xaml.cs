@@ -195,7 +195,7 @@ namespace Presentation.Views
                 string datedStr = GrdBBDetails.GetGridText(i, colIndex++);
                 // A blank or unparseable date becomes null and an unparseable amount becomes 0, so
                 // partly typed cells never throw.
-                if (DateTime.TryParse(datedStr, out var dated))
+                if (tryParseGridDate(datedStr, out var dated))
                     vm.BBDetails[i].Dated = dated;
                 else
                     vm.BBDetails[i].Dated = null;
@@ -212,7 +212,7 @@ namespace Presentation.Views
 
                 // Due Date
                 string dueDateStr = GrdBBDetails.GetGridText(i, colIndex++);
-                if (DateTime.TryParse(dueDateStr, out var dueDate))
+                if (tryParseGridDate(dueDateStr, out var dueDate))
                     vm.BBDetails[i].DueDate = dueDate;
                 else
                     vm.BBDetails[i].DueDate = null;
@@ -227,6 +227,16 @@ namespace Presentation.Views
                     vm.BBDetails[i].Narration = narration;
                 }
             }
+        }
+
+        /// <summary>
+        /// Reads a date cell day first, as the grid writes it, unless the company puts the month
+        /// first; other text falls back to the current culture.
+        /// </summary>
+        private static bool tryParseGridDate(string text, out DateTime date)
+        {
+            return (CompSettings.DateFormat != 2 && DateTime.TryParseExact(text, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date))
+                || DateTime.TryParse(text, out date);
         }
 
         /// <summary>
@@ -586,9 +596,9 @@ namespace Presentation.Views
                     if (string.IsNullOrEmpty(GrdBBDetails.GetGridText(row, 2 + 3)))
                     {
                         DateTime datedVal;
-                        // Due Date uses the typed text parsed with the current culture. If it does
-                        // not parse, Due Date stays empty.
-                        if (DateTime.TryParse(contents, out datedVal))
+                        // Due Date uses the typed text. If it does not parse, Due Date stays
+                        // empty.
+                        if (tryParseGridDate(contents, out datedVal))
                         {
                             DateTime newDueDate = datedVal.AddDays(_creditDays);
                             string newDueDateStr = newDueDate.ToString("dd/MM/yyyy");
