@@ -225,9 +225,10 @@ namespace Presentation.Views
                 // F2 → Save
                 if (e.Key == Key.F2)
                 {
-                    // Unlike the window-level fallback, this runs SaveCommand without checking
-                    // CanExecute.
-                    vm?.SaveCommand?.Execute(null);
+                    // As in the window-level fallback, SaveCommand runs only when CanExecute
+                    // allows it.
+                    if (vm?.SaveCommand != null && vm.SaveCommand.CanExecute(null))
+                        vm.SaveCommand.Execute(null);
                     e.Handled = true;
                     return;
                 }
