@@ -120,17 +120,7 @@ namespace Presentation.Views
                     this.focusQuaraNex(TxtSelectGSTR2BStatus);
             };
 
-            TxtSelectReturnPeriod.EntryDone += (s, e) =>
-            {
-                // A rejected month keeps focus on the field. Validation may ask a yes/no question
-                // through the supplied prompt.
-                if (!viewModel.validateMonthEntry(viewModel.SelectReturnPeriod, PopupService.Instance.AskYesNo))
-                {
-                    this.focusQuaraNex(TxtSelectReturnPeriod);
-                    return;
-                }
-                this.focusQuaraNex(TxtSelectGSTR2BStatus);
-            };
+            TxtSelectReturnPeriod.EntryDone += (s, e) => this.navigateFromReturnPeriod();
 
             TxtSelectGSTR2BStatus.EntryDone += (s, e) =>
             {
@@ -147,18 +137,7 @@ namespace Presentation.Views
                 }
             };
 
-            TxtSelectGSTR2BPeriod.EntryDone += (s, e) =>
-            {
-                if (!viewModel.isValidMonthSelection(viewModel.SelectGSTR2BPeriod))
-                {
-                    // An invalid period is cleared before refocusing, so the next attempt starts
-                    // empty.
-                    viewModel.SelectGSTR2BPeriod = "";
-                    this.focusQuaraNex(TxtSelectGSTR2BPeriod);
-                    return;
-                }
-                this.saveAndClose();
-            };
+            TxtSelectGSTR2BPeriod.EntryDone += (s, e) => this.saveFromGSTR2BPeriod();
 
             // Initial focus goes through the deferred focusQuaraNex, so it lands after the first
             // layout pass.
@@ -256,12 +235,7 @@ namespace Presentation.Views
             else if (TxtSelectReturnPeriod.IsKeyboardFocusWithin || LstSelectReturnPeriod.IsKeyboardFocusWithin)
             {
                 pickListItem(TxtSelectReturnPeriod, LstSelectReturnPeriod, PopupSelectReturnPeriod);
-                if (!viewModel.validateMonthEntry(viewModel.SelectReturnPeriod, PopupService.Instance.AskYesNo))
-                {
-                    this.focusQuaraNex(TxtSelectReturnPeriod);
-                    return;
-                }
-                this.focusQuaraNex(TxtSelectGSTR2BStatus);
+                this.navigateFromReturnPeriod();
             }
             else if (TxtSelectGSTR2BStatus.IsKeyboardFocusWithin || LstSelectGSTR2BStatus.IsKeyboardFocusWithin)
             {
@@ -450,9 +424,21 @@ namespace Presentation.Views
                 {
                     TxtSelectReturnPeriod.Text = val;
                     PopupSelectReturnPeriod.IsOpen = false;
-                    this.focusQuaraNex(TxtSelectGSTR2BStatus);
+                    this.navigateFromReturnPeriod();
                 }
             }
+        }
+
+        private void navigateFromReturnPeriod()
+        {
+            // A rejected month keeps focus on the field. Validation may ask a yes/no question
+            // through the supplied prompt.
+            if (!viewModel.validateMonthEntry(viewModel.SelectReturnPeriod, PopupService.Instance.AskYesNo))
+            {
+                this.focusQuaraNex(TxtSelectReturnPeriod);
+                return;
+            }
+            this.focusQuaraNex(TxtSelectGSTR2BStatus);
         }
 
 
@@ -531,10 +517,23 @@ namespace Presentation.Views
                 {
                     TxtSelectGSTR2BPeriod.Text = val;
                     PopupSelectGSTR2BPeriod.IsOpen = false;
-                    // Picking a period by mouse saves at once.
-                    this.saveAndClose();
+                    // Picking a valid period by mouse saves at once.
+                    this.saveFromGSTR2BPeriod();
                 }
             }
+        }
+
+        private void saveFromGSTR2BPeriod()
+        {
+            if (!viewModel.isValidMonthSelection(viewModel.SelectGSTR2BPeriod))
+            {
+                // An invalid period is cleared before refocusing, so the next attempt starts
+                // empty.
+                viewModel.SelectGSTR2BPeriod = "";
+                this.focusQuaraNex(TxtSelectGSTR2BPeriod);
+                return;
+            }
+            this.saveAndClose();
         }
 
 
