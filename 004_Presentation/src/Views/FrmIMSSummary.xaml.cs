@@ -12,6 +12,7 @@ namespace Presentation.Views
     public partial class FrmIMSSummary : Page
     {
         FrmIMSSummaryViewModel? viewModel;
+        Window? hookedWindow;
 
         /// <summary>
         /// Raised in place of back navigation when subscribed.
@@ -33,14 +34,20 @@ namespace Presentation.Views
             {
                 var window = Window.GetWindow(this);
                 if (window != null)
+                {
+                    if (hookedWindow != null)
+                        hookedWindow.PreviewKeyDown -= Page_PreviewKeyDown;
                     window.PreviewKeyDown += Page_PreviewKeyDown;
+                    hookedWindow = window;
+                }
             };
             Unloaded += (s, ev) =>
             {
-                var window = Window.GetWindow(this);
+                var window = hookedWindow ?? Window.GetWindow(this);
 
                 if (window != null)
                     window.PreviewKeyDown -= Page_PreviewKeyDown;
+                hookedWindow = null;
             };
         }
 
