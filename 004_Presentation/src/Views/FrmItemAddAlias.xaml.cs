@@ -133,10 +133,10 @@ namespace Presentation.Views
 
             string selectOptions = vm?.SelectOptions ?? "None";
 
-            // This loop always walks all MAX_ROW_INGRID rows, so AliasItems must hold at least 100
-            // entries or the indexer throws. loadDataToGrid guards with Math.Min, but this loop
-            // does not.
-            for (int row = 0; row < MAX_ROW_INGRID; row++)
+            // Like loadDataToGrid, this loop walks at most MAX_ROW_INGRID rows and never more rows
+            // than AliasItems holds.
+            int count = Math.Min(MAX_ROW_INGRID, vm.AliasItems.Count);
+            for (int row = 0; row < count; row++)
             {
                 var item = vm.AliasItems[row];
 
