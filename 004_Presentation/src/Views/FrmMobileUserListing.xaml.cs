@@ -74,7 +74,7 @@ namespace Presentation.Views
                 }
                 e.Handled = true;
             }
-            else if (e.Key == Key.F12 && Keyboard.Modifiers == ModifierKeys.Alt)
+            else if ((e.Key == Key.F12 || (e.Key == Key.System && e.SystemKey == Key.F12)) && Keyboard.Modifiers == ModifierKeys.Alt)
             {
                 var clipData = FrmMobileUserViewModel.GetClipboardData();
                 if (clipData != null)
