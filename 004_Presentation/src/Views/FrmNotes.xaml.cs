@@ -117,6 +117,8 @@ namespace Presentation.Views
                 e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up ||
                 e.Key == Key.Down || e.Key == Key.Home || e.Key == Key.End ||
                 e.Key == Key.PageUp || e.Key == Key.PageDown ||
+                e.Key == Key.LeftShift || e.Key == Key.RightShift || e.Key == Key.CapsLock ||
+                e.Key == Key.Escape || (e.Key >= Key.F1 && e.Key <= Key.F24) ||
                 Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
             {
                 return;
