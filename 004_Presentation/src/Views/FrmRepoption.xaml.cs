@@ -488,11 +488,11 @@ namespace Presentation.Views
                     }
                     quaraNex.BoxType = 4;
                     quaraNex.UpdateListBox(listBox);
-                    // An empty field defaults to STANDARD, including when the list holds only a
-                    // frozen format name.
+                    // An empty field defaults to the first listed format, which is the frozen
+                    // format name when one is configured.
                     if (string.IsNullOrEmpty(quaraNex.Text))
                     {
-                        quaraNex.Text = "STANDARD";
+                        quaraNex.Text = listBox.Items[0]?.ToString() ?? "STANDARD";
                     }
                 }
             }
