@@ -85,7 +85,8 @@ namespace Presentation.Views
             // Items must be emptied before ItemsSource is assigned. WPF throws
             // InvalidOperationException if Items is changed while ItemsSource is set, so this line
             // cannot move below the assignment.
-            listBox.Items.Clear();
+            if (listBox.ItemsSource == null)
+                listBox.Items.Clear();
 
             // 🔍 Enable Search-like behavior (List_Searchable)
             textBox.BoxType = QuaraNex.BoxTypeEnum.List_Searchable;
