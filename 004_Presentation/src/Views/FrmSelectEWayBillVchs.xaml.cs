@@ -173,6 +173,8 @@ namespace Presentation.Views
             {
                 if (!LstVchSeriesGroup.IsKeyboardFocusWithin)
                     PopupVchSeriesGroup.IsOpen = false;
+                else
+                    return;
 
                 // A blank group is only reported while the field is visible.
                 if (vm.IsVchSeriesGroupVisible &&
