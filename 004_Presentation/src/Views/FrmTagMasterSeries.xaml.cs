@@ -16,6 +16,7 @@ namespace Presentation.Views
     {
         private FrmTagMasterSeriesViewModel viewModel;
         private int categoryType;
+        private bool gridFilledFromViewModel;
 
         /// <summary>
         /// The parameterless form uses category type 1.
@@ -40,7 +41,7 @@ namespace Presentation.Views
             // from them, and the grid is redrawn.
             IsVisibleChanged += (s, ev) =>
             {
-                if ((bool)ev.NewValue)
+                if ((bool)ev.NewValue && gridFilledFromViewModel)
                 {
                     refreshNamesFromCodes();
                 }
@@ -59,6 +60,7 @@ namespace Presentation.Views
         private void pageLoaded(object sender, RoutedEventArgs e)
         {
             reloadGridFromViewModel();
+            gridFilledFromViewModel = true;
             // Focus is deferred to Loaded priority so the DataGrid inside BusyGrid is in the
             // visual tree when it is searched for.
             this.Dispatcher.BeginInvoke(new Action(() =>
