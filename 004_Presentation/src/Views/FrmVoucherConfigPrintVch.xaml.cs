@@ -115,6 +115,10 @@ namespace Presentation.Views
 
             initializeControls();
 
+            // The page must be focusable for the Loaded fallback below to focus it, so F2 reaches
+            // the page when the first field is hidden
+            Focusable = true;
+
             // Subscribe to collection changes to refresh format name dropdown when collection is updated
             // This ensures saved format names are displayed in the dropdown list
             if (vm.FormatSelectionList != null)
