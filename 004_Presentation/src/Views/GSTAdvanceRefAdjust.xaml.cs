@@ -506,7 +506,8 @@ namespace Presentation.Views
                     // number begins the entered text. For example, "AB12 X" matches "AB12", and
                     // the cell is rewritten to "AB12".
                     matchingRef = _viewModel.PendingRefs?.FirstOrDefault(r => 
-                        enteredValue.StartsWith(r.OrgVchNo?.Trim() ?? "", StringComparison.OrdinalIgnoreCase));
+                        !string.IsNullOrWhiteSpace(r.OrgVchNo) &&
+                        enteredValue.StartsWith(r.OrgVchNo.Trim(), StringComparison.OrdinalIgnoreCase));
                     if (matchingRef != null)
                     {
                         // Auto-correct to exact RefNo match
