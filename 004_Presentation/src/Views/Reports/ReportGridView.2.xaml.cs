@@ -95,7 +95,7 @@ namespace Presentation.Views.Reports
                     (!string.IsNullOrEmpty(h2) && h2.TrimStart().StartsWith("From ")) ||
                     (!string.IsNullOrEmpty(h3) && h3.TrimStart().StartsWith("From ")) ||
                     (!string.IsNullOrEmpty(h4) && h4.TrimStart().StartsWith("From ")) ||
-                    (!string.IsNullOrEmpty(h5));
+                    (!string.IsNullOrEmpty(h5) && h5.TrimStart().StartsWith("From "));
                 // The CSV gets a date line only for range reports whose date filter is shown.
                 if (!hasDateInHeaders && _viewModel != null && !_viewModel.IsSingleDateReport && !_viewModel.HideDateFilter)
                 {
@@ -118,7 +118,7 @@ namespace Presentation.Views.Reports
                 // Data rows
                 if (table != null)
                 {
-                    foreach (DataRow row in table.Rows)
+                    foreach (DataRowView row in _viewModel.ReportData)
                     {
                         var rowValues = visibleColumns.Select(h =>
                         {
@@ -350,7 +350,7 @@ namespace Presentation.Views.Reports
                 (!string.IsNullOrEmpty(h2) && h2.TrimStart().StartsWith("From ")) ||
                 (!string.IsNullOrEmpty(h3) && h3.TrimStart().StartsWith("From ")) ||
                 (!string.IsNullOrEmpty(h4) && h4.TrimStart().StartsWith("From ")) ||
-                (!string.IsNullOrEmpty(h5));
+                (!string.IsNullOrEmpty(h5) && h5.TrimStart().StartsWith("From "));
 
             // The sheet picks between a date range line and an "As on" line using the view model's
             // Show flags. The CSV uses IsSingleDateReport and HideDateFilter instead.
