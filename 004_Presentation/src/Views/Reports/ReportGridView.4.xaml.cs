@@ -31,29 +31,33 @@ namespace Presentation.Views.Reports
                 if (dateValue <= VB6DefaultDate || dateValue == default(DateTime)) {
                     return string.Empty;
                 }
-                string? formatStr = parameter as string;
-                if (string.IsNullOrEmpty(formatStr)) {
-                    // With no ConverterParameter the format comes from company settings, and a
-                    // null separator falls back to "-".
-                    string dateSeparator = Controller.Constants.CompSettings.DateSeperator ?? "-";
-                    // DateFormat 2 puts the month first and any other value puts the day first;
-                    // with "-" that gives "MM-dd-yyyy" or "dd-MM-yyyy".
-                    formatStr = Controller.Constants.CompSettings.DateFormat == 2 ? "MM" + dateSeparator + "dd" + dateSeparator + "yyyy" : "dd" + dateSeparator + "MM" + dateSeparator + "yyyy";
-                }
                 // No format provider is passed, so if the separator is "/", the current culture's
                 // date separator is printed in its place.
-                return dateValue.ToString(formatStr);
+                return dateValue.ToString(dateFormat(parameter));
             }
             return value?.ToString() ?? string.Empty;
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string? strValue = value as string;
-            if (strValue != null && DateTime.TryParse(strValue, out DateTime dt)) {
+            if (strValue != null && (DateTime.TryParseExact(strValue, dateFormat(parameter), CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime dt) || DateTime.TryParse(strValue, out dt))) {
                 return dt;
             }
             // Text that does not parse as a date is handed back unchanged.
             return value;
+        }
+        private static string dateFormat(object parameter)
+        {
+            string? formatStr = parameter as string;
+            if (string.IsNullOrEmpty(formatStr)) {
+                // With no ConverterParameter the format comes from company settings, and a
+                // null separator falls back to "-".
+                string dateSeparator = Controller.Constants.CompSettings.DateSeperator ?? "-";
+                // DateFormat 2 puts the month first and any other value puts the day first;
+                // with "-" that gives "MM-dd-yyyy" or "dd-MM-yyyy".
+                formatStr = Controller.Constants.CompSettings.DateFormat == 2 ? "MM" + dateSeparator + "dd" + dateSeparator + "yyyy" : "dd" + dateSeparator + "MM" + dateSeparator + "yyyy";
+            }
+            return formatStr;
         }
     }
     public class NumberFormatConverter : IValueConverter
@@ -156,11 +160,12 @@ namespace Presentation.Views.Reports
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value is string str) {
-                // Removing the suffix drops the side, so "5.00 Dr" and "5.00 Cr" both come back as
-                // a positive 5.
+                // A " Dr" suffix marks a negative balance, so "5.00 Dr" comes back as -5 and
+                // "5.00 Cr" as 5.
+                bool isDebit = str.Contains(" Dr");
                 str = str.Replace(" Dr", "").Replace(" Cr", "").Trim();
                 NumberFormatInfo nfi = Controller.Helpers.CommonFnc.getCompanyNumberFormat();
-                if (decimal.TryParse(str, NumberStyles.Any, nfi, out decimal dv)) return dv;
+                if (decimal.TryParse(str, NumberStyles.Any, nfi, out decimal dv)) return isDebit ? -dv : dv;
             }
             return value;
         }
