@@ -442,8 +442,9 @@ namespace Presentation.Views.Reports
                         opt251.RecType    = 4;
                         if (!_isInitialLoad) opt251.StringValue = "";
                         // The browse box is rebound before the option becomes visible, so it opens
-                        // on item groups (5/4) rather than on the previous master type.
-                        updateMasterName1QuaraNex(opt251);
+                        // on item groups (5/4) rather than on the previous master type. The rebind
+                        // clears the box, so it is skipped on the initial load to keep the saved group.
+                        if (!_isInitialLoad) updateMasterName1QuaraNex(opt251);
                         opt251.IsVisible  = true;
                     }
                     if (_viewModel.RepOpt != null)

@@ -67,7 +67,8 @@ namespace Presentation.Views.Reports
                             key251Control.StringValue = "";
                         // The lookup is rebound after MasterType and RecType are set, because
                         // updateMasterName1QuaraNex copies both from the control.
-                        updateMasterName1QuaraNex(key251Control);
+                        if (!_isInitialLoad)
+                            updateMasterName1QuaraNex(key251Control);
                         // The control is made visible only after its label and lookup are set, so
                         // it never appears with the previous binding.
                         key251Control.IsVisible = true;
@@ -136,7 +137,8 @@ namespace Presentation.Views.Reports
                         key252Control.RecType = 10;
                         if (!_isInitialLoad)
                             key252Control.StringValue = "";
-                        updateMasterName2QuaraNex(key252Control);
+                        if (!_isInitialLoad)
+                            updateMasterName2QuaraNex(key252Control);
                         key252Control.IsVisible = true;
                     }
                     if (_repOptionsVM.RepOpt != null)
@@ -162,7 +164,8 @@ namespace Presentation.Views.Reports
                         key252Control.RecType = 14;
                         if (!_isInitialLoad)
                             key252Control.StringValue = "";
-                        updateMasterName2QuaraNex(key252Control);
+                        if (!_isInitialLoad)
+                            updateMasterName2QuaraNex(key252Control);
                         key252Control.IsVisible = true;
                     }
                     if (_repOptionsVM.RepOpt != null)
