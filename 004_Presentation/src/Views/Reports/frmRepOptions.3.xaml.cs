@@ -96,6 +96,7 @@ namespace Presentation.Views.Reports
                 // neither account nor group. As a result, 4 shows the !isAccount options but hides
                 // the group-only ones.
                 bool isGroup = accRange == 2 || accRange == 3; // Group selection
+                bool applyAfterUpdate = false;
 
                 if (option251 != null)
                 {
@@ -167,8 +168,7 @@ namespace Presentation.Views.Reports
                                     // Open popup to select
                                     if (openSelectAccDialog())
                                     {
-                                        this.Applied = true;
-                                        this.ApplyClicked?.Invoke(this, EventArgs.Empty);
+                                        applyAfterUpdate = true;
                                     }
                                 }
                             }
@@ -349,6 +349,12 @@ namespace Presentation.Views.Reports
                 else if (option251 != null && accRange != 4 && !_isInitialLoad)
                 {
                     updateMasterName1QuaraNex(option251);
+                }
+
+                if (applyAfterUpdate)
+                {
+                    this.Applied = true;
+                    this.ApplyClicked?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
