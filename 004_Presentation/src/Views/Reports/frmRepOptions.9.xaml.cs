@@ -177,8 +177,8 @@ namespace Presentation.Views.Reports
                 _repOptionsVM.RepOpt.strMasterName1 = isGroupForMaster ? "Group Name" : "Account Name";
                 // These report parameters are set even when no master-name control exists, so the
                 // report still gets a consistent type.
-                _repOptionsVM.RepOpt.tmpMasterType1 = isGroupForMaster ? 1 : 2;
-                _repOptionsVM.RepOpt.tmpRecType1 = isGroupForMaster ? 2 : 107;
+                _repOptionsVM.RepOpt.tmpMasterType1 = (isGroupForMaster || masterRange == 2) ? 1 : 2;
+                _repOptionsVM.RepOpt.tmpRecType1 = (isGroupForMaster || masterRange == 2) ? 2 : 107;
 
                 // Int1 and Int3 both follow the Account/Group choice: 1 for Account and 2 for
                 // Group. handleMonthlySummaryVerticalRangeChange reads Int1 to tell which one is
@@ -472,6 +472,8 @@ namespace Presentation.Views.Reports
                             updateMasterName1QuaraNex(accountMasterControl);
                         }
                     }
+                    _repOptionsVM.RepOpt.tmpMasterType1 = isAccountForMaster ? 2 : 1;
+                    _repOptionsVM.RepOpt.tmpRecType1 = isAccountForMaster ? 107 : 2;
                     break;
                 case 2: // Group of Accounts/Groups
                     if (accountMasterControl != null)
