@@ -1128,7 +1128,7 @@ public partial class frmRepOptionsDialog : Window
                             if (idx >= 0 && idx < control.DropdownItemValues.Count)
                                 repOpt.Int1 = control.DropdownItemValues[idx];
                         }
-                        else if (repOpt.RepID == 63 || repOpt.RepID == 80 /* StPriceUpReg, StSalesValReg */)
+                        if (repOpt.RepID == 63 || repOpt.RepID == 80 /* StPriceUpReg, StSalesValReg */)
                         {
                             // Int1 = pn_GenListPos ListIndex + 1 (only these RepIDs)
                             if (control.DropdownItems != null)
@@ -1976,7 +1976,8 @@ public partial class frmRepOptionsDialog : Window
                         }
                         else
                         {
-                            // Blank SaleType is only legal in GSTR2A (CA2=1 "Ignore SaleType")
+                            // A blank name is refused only while the range asks for one sale type
+                            // by name (CA2 = 1) and the field is shown
                             if (repOpt.CustomAction2Value == 1 && control.IsVisible)
                             {
                                 errMsg = $"Invalid {stLabel} Name.";
@@ -2117,7 +2118,7 @@ public partial class frmRepOptionsDialog : Window
         if (repOpt.CsrName == "CSR_AccAgeing_FIFO" || repOpt.CsrName == "CSR_AccAgeingFIFO")
         {
             // VB: Case 1 (FIFO, InclMaster=0) clears MasterName1; Case 4 (OnBalance) does NOT
-            if (repOpt.Int1 == 1 || repOpt.Int1 == 4 || repOpt.Int2 == 2)
+            if (repOpt.Int1 == 1 || repOpt.Int2 == 2)
             {
                 repOpt.MasterName1 = "";
                 repOpt.tmpMasterCode1 = 0;
