@@ -520,10 +520,11 @@ namespace Presentation.Views.Reports
                 else
                 {
                     // When the stored range is not in the new list, the range resets to the first
-                    // entry. This expects both lists to be non-null and to have at least one
-                    // entry.
-                    _repOptionsVM.RepOpt.ItemRange = _repOptionsVM.RepOpt.ItemRangeValues[0];
-                    generalModeControl.IntValue    = _repOptionsVM.RepOpt.ItemRangeValues[0];
+                    // entry. Without a values list the value is the one-based position, so the
+                    // first entry is 1.
+                    int firstValue = _repOptionsVM.RepOpt.ItemRangeValues?[0] ?? 1;
+                    _repOptionsVM.RepOpt.ItemRange = firstValue;
+                    generalModeControl.IntValue    = firstValue;
                     generalModeControl.StringValue = _repOptionsVM.RepOpt.ItemRangeItems[0];
                 }
 

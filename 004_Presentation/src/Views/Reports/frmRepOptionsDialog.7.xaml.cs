@@ -109,9 +109,11 @@ namespace Presentation.Views.Reports
                     }
                     else
                     {
-                        // Reset to first item
-                        _viewModel.RepOpt.ItemRange = _viewModel.RepOpt.ItemRangeValues[0];
-                        itemRangeCombo.IntValue = _viewModel.RepOpt.ItemRangeValues[0];
+                        // Reset to first item. Without a values list the value is the one-based
+                        // position, so the first item is 1.
+                        int firstValue = _viewModel.RepOpt.ItemRangeValues?[0] ?? 1;
+                        _viewModel.RepOpt.ItemRange = firstValue;
+                        itemRangeCombo.IntValue = firstValue;
                         itemRangeCombo.StringValue = _viewModel.RepOpt.ItemRangeItems[0];
                     }
                     
