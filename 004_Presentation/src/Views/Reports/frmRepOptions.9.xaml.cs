@@ -375,6 +375,7 @@ namespace Presentation.Views.Reports
                     _repOptionsVM.RepOpt.strAccRange = "Account Range";
                     _repOptionsVM.RepOpt.AccRange = 1;
                     _repOptionsVM.RepOpt.MasterRange = 1;
+                    _repOptionsVM.RepOpt.RepSubID = 1;
                     if (accountMasterControl != null)
                     {
                         accountMasterControl.Label = "Account Name";
@@ -406,6 +407,7 @@ namespace Presentation.Views.Reports
                     _repOptionsVM.RepOpt.strAccRange = "Group Range";
                     _repOptionsVM.RepOpt.AccRange = 1;
                     _repOptionsVM.RepOpt.MasterRange = 1;
+                    _repOptionsVM.RepOpt.RepSubID = 1;
                     // Set Account Master Name with Group type
                     if (accountMasterControl != null)
                     {

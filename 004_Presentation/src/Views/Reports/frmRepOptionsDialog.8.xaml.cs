@@ -147,8 +147,8 @@ namespace Presentation.Views.Reports
                 }
 
                 _viewModel.RepOpt.strMasterName1 = isGroupMode ? "Group Name" : "Account Name";
-                _viewModel.RepOpt.tmpMasterType1 = isGroupMode ? 1 : 2;
-                _viewModel.RepOpt.tmpRecType1 = isGroupMode ? 2 : 107;
+                _viewModel.RepOpt.tmpMasterType1 = isGroupMode || masterChs == 2 ? 1 : 2;
+                _viewModel.RepOpt.tmpRecType1 = isGroupMode || masterChs == 2 ? 2 : 107;
                 // Int1 records the account/group mode as 1 or 2.
                 // handleMonthlySummaryVerticalRangeChange reads Int1 == 1 as account mode.
                 _viewModel.RepOpt.Int1 = isGroupMode ? 2 : 1;
@@ -317,6 +317,7 @@ namespace Presentation.Views.Reports
                     _viewModel.RepOpt.strAccRange = "Account Range";
                     _viewModel.RepOpt.AccRange = 1;
                     _viewModel.RepOpt.MasterRange = 1;
+                    _viewModel.RepOpt.RepSubID = 1;
                     
                     if (option251Item != null)
                     {
@@ -351,6 +352,7 @@ namespace Presentation.Views.Reports
                     _viewModel.RepOpt.strAccRange = "Group Range";
                     _viewModel.RepOpt.AccRange = 1;
                     _viewModel.RepOpt.MasterRange = 1;
+                    _viewModel.RepOpt.RepSubID = 1;
                     
                     if (option251Item != null)
                     {
@@ -418,6 +420,9 @@ namespace Presentation.Views.Reports
             switch (rangeValue)
             {
                 case 1:
+                    _viewModel.RepOpt.tmpMasterType1 = isAccountMode ? 2 : 1;
+                    _viewModel.RepOpt.tmpRecType1 = isAccountMode ? 107 : 2;
+                    _viewModel.RepOpt.strMasterName1 = isAccountMode ? "Account Name" : "Group Name";
                     if (option251Item != null)
                     {
                         option251Item.IsVisible = true;
