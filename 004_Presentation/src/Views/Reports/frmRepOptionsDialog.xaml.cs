@@ -427,7 +427,7 @@ namespace Presentation.Views.Reports
         {
             // Reset flag when cancelling
             DialogConfirmed = false;
-            DialogResult = false;
+            try { DialogResult = false; } catch { }
         
             Close();
         }
