@@ -232,12 +232,9 @@ namespace Presentation.Views
                     break;
 
                 case 2: // Amount
-                    // Text that does not parse leaves the previous Amount in place, so the totals
-                    // keep the last valid value.
-                    if (decimal.TryParse(content, out decimal amount))
-                    {
-                        item.Amount = amount;
-                    }
+                    // Text that does not parse, or an empty cell, counts as zero, so the totals
+                    // match what the grid shows.
+                    item.Amount = decimal.TryParse(content, out decimal amount) ? amount : 0;
                     break;
 
                 case 3: // Narration
