@@ -72,6 +72,7 @@ namespace Presentation.Views
                 // reopen the list.
                 if (!PopupType.IsOpen && e.Key != Key.Tab && e.Key != Key.Return && e.Key != Key.Escape)
                 {
+                    PopupType.Visibility = Visibility.Visible;
                     PopupType.IsOpen = true;
                 }
             };
@@ -91,6 +92,7 @@ namespace Presentation.Views
 
         private void TxtType_GotFocus(object sender, RoutedEventArgs e)
         {
+            PopupType.Visibility = Visibility.Visible;
             PopupType.IsOpen = true;
         }
 
@@ -102,9 +104,11 @@ namespace Presentation.Views
                 // This runs at Background priority so focus has already landed. If focus moved
                 // into LstType, the list stays open for a pick.
                 if (!LstType.IsKeyboardFocusWithin)
+                {
                     PopupType.IsOpen = false;
 
-                PopupType.Visibility = Visibility.Collapsed;
+                    PopupType.Visibility = Visibility.Collapsed;
+                }
             }), DispatcherPriority.Background);
         }
 
