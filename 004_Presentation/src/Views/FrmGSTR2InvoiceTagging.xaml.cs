@@ -12,6 +12,7 @@ namespace Presentation.Views
     public partial class FrmGSTR2InvoiceTagging : Page
     {
         private FrmGSTR2InvoiceTaggingViewModel viewModel;
+        private Window hookedWindow;
 
         /// <summary>
         /// When a host subscribes, closing raises this event instead of navigating back, so the
@@ -54,15 +55,15 @@ namespace Presentation.Views
             this.Loaded += (s, ev) =>
             {
                 var win = Window.GetWindow(this);
-                if (win != null) win.PreviewKeyDown += Page_PreviewKeyDown;
+                if (win != null) { win.PreviewKeyDown += Page_PreviewKeyDown; hookedWindow = win; }
             };
 
             // Unsubscribing on unload stops a window that outlives the page from calling into it.
             // Since Loaded can fire again, the pair keeps at most one subscription.
             this.Unloaded += (s, ev) =>
             {
-                var win = Window.GetWindow(this);
-                if (win != null) win.PreviewKeyDown -= Page_PreviewKeyDown;
+                if (hookedWindow != null) hookedWindow.PreviewKeyDown -= Page_PreviewKeyDown;
+                hookedWindow = null;
             };
 
             // This must follow view-model creation, since the list sources are read from it.

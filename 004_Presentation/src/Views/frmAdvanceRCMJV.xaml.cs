@@ -75,10 +75,10 @@ namespace Presentation.Views
 
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
-            System.Windows.Window window = System.Windows.Window.GetWindow(this);
-            if (window != null)
+            if (_attachedWindow != null)
             {
-                window.PreviewKeyDown -= Window_PreviewKeyDown;
+                _attachedWindow.PreviewKeyDown -= Window_PreviewKeyDown;
+                _attachedWindow = null;
             }
         }
 
