@@ -360,10 +360,16 @@ namespace Presentation.Views
             TxtItemRange.PreviewLostKeyboardFocus += OnTxtItemRange_PreviewLostKeyboardFocus;
         }
 
-        /// <summary>While we redirect focus after a programmatic clear, block WPF from going to the next tab stop.</summary>
+        /// <summary>While we redirect focus after a programmatic clear, block WPF from going to the next tab stop.
+        /// Focus moving into the item or group box is the redirect itself and is let through.</summary>
         private void OnTxtItemRange_PreviewLostKeyboardFocus(object sender, System.Windows.Input.KeyboardFocusChangedEventArgs e)
         {
-            if (_pendingItemRangeFocusRedirect)
+            if (!_pendingItemRangeFocusRedirect)
+                return;
+            var newFocus = e.NewFocus as DependencyObject;
+            while (newFocus != null && !ReferenceEquals(newFocus, TxtItemName) && !ReferenceEquals(newFocus, TxtItemGroupName))
+                newFocus = (newFocus is Visual ? VisualTreeHelper.GetParent(newFocus) : null) ?? LogicalTreeHelper.GetParent(newFocus);
+            if (newFocus == null)
                 e.Handled = true;
         }
 
@@ -492,9 +498,12 @@ namespace Presentation.Views
 
         private void TxtVoucherSeries_GotFocus(object sender, RoutedEventArgs e)
         {
-            // The list is rebuilt on every focus, which also resets the chosen series to "ALL" or
-            // the first entry.
+            // The list is rebuilt on every focus. The chosen series is kept when it is still
+            // listed, otherwise it resets to "ALL" or the first entry.
+            var chosen = _vm.voucherSeries;
             RefreshVoucherSeriesList();
+            if (chosen != null && LstVoucherSeries.Items.Contains(chosen))
+                _vm.voucherSeries = chosen;
             PopupVoucherSeries.IsOpen = true;
         }
 
@@ -533,7 +542,8 @@ namespace Presentation.Views
 
         private void OpenDatePicker(string currentText, Action<DateTime> apply, FrameworkElement target)
         {
-            // Text that does not parse opens the dialog with no minimum or reference date.
+            // The dialog opens with no minimum. Text that does not parse also gives no reference
+            // date.
             DateTime? current = null;
             if (DateTime.TryParseExact(currentText, "dd-MM-yyyy",
                     System.Globalization.CultureInfo.InvariantCulture,
@@ -543,7 +553,7 @@ namespace Presentation.Views
             var dialog = new Presentation.Controls.CustomDateRangeDialog(
                 initialFrom: current,
                 singleDateMode: true,
-                minDate: current,
+                minDate: null,
                 title: "Select Date");
 
             // Only the from-date of the dialog is used. Cancelling leaves the field unchanged.
