@@ -10,6 +10,7 @@ namespace Presentation.Views
     public partial class frmCheckInvoiceIn2A : Page
     {
         private frmCheckInvoiceIn2AViewModel viewModel;
+        private Window hookedWindow;
 
         public long PrevYrVCode { get; set; }
         public long VchCode { get; set; }
@@ -28,15 +29,20 @@ namespace Presentation.Views
             {
                 var window = Window.GetWindow(this);
                 if (window != null)
+                {
                     window.PreviewKeyDown += Page_PreviewKeyDown;
+                    hookedWindow = window;
+                }
             };
             // Unhooks from the same window, so the window keeps no reference to this page after it
             // leaves.
             this.Unloaded += (s, ev) =>
             {
-                var window = Window.GetWindow(this);
-                if (window != null)
-                    window.PreviewKeyDown -= Page_PreviewKeyDown;
+                if (hookedWindow != null)
+                {
+                    hookedWindow.PreviewKeyDown -= Page_PreviewKeyDown;
+                    hookedWindow = null;
+                }
             };
 
             viewModel = new frmCheckInvoiceIn2AViewModel();
