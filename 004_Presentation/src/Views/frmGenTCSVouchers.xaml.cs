@@ -239,12 +239,20 @@ namespace Presentation.Views
             {
                 return;
             }
+            // Keys meant for another window on this thread are left to that window.
+            if (_hostWindow != null && !_hostWindow.IsActive)
+            {
+                return;
+            }
             int vk = msg.wParam.ToInt32();
             // 0x71 is the F2 virtual-key code and 0x1B is Escape. Setting handled keeps WPF from
             // routing the key, so the PreviewKeyDown handler does not see it.
-            if (vk == 0x71)
+            if (vk == 0x71 && Keyboard.Modifiers == ModifierKeys.None)
             {
-                _vm?.OkCommand?.Execute(null);
+                if (_vm?.OkCommand != null && _vm.OkCommand.CanExecute(null))
+                {
+                    _vm.OkCommand.Execute(null);
+                }
                 handled = true;
             }
             else if (vk == 0x1B)
@@ -256,9 +264,9 @@ namespace Presentation.Views
                     PopupVoucherSeries.IsOpen = false;
                     PopupTcsAccount.IsOpen = false;
                 }
-                else
+                else if (_vm?.QuitCommand != null && _vm.QuitCommand.CanExecute(null))
                 {
-                    _vm?.QuitCommand?.Execute(null);
+                    _vm.QuitCommand.Execute(null);
                 }
                 handled = true;
             }
