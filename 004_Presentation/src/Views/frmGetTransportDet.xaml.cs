@@ -167,7 +167,7 @@ public partial class frmGetTransportDet : Page
         {
             // Not marked handled, so the QuaraNex can close its list first. The page closes only
             // on a later Esc.
-            if (vm != null && vm.IsPopupOpen)
+            if ((vm != null && vm.IsPopupOpen) || PopupTransporter.IsOpen || PopupModeOfTransport.IsOpen)
                 return; // list popup open — let the QuaraNex collapse it first
             Window host = Window.GetWindow(this);
             // The main window is never closed from here. When the page sits inside it, closing
