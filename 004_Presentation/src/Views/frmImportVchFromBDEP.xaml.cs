@@ -56,8 +56,11 @@ namespace Presentation.Views
         private void InitializeControls()
         {
             TxtVoucherToBeSavedAs.BoxType = 0;
-            // WPF throws if ItemsSource is set while Items still holds entries, so the list is
-            // emptied first.
+            // Loaded runs again after navigating back, when the list is still bound, and Items
+            // cannot be cleared while ItemsSource is set, so the old source is detached first.
+            // WPF also throws if ItemsSource is set while Items still holds entries, so the list
+            // is emptied before the new source is set.
+            LstSelectSeries.ItemsSource = null;
             LstSelectSeries.Items.Clear();
             TxtSelectSeries.BoxType = 4;
             TxtSelectSeries.MaxElmt = 10;
