@@ -213,16 +213,18 @@ namespace Presentation.ViewModels
 
         private void SelectAllItems(bool isChecked)
         {
+            // Rows are ticked from top to bottom and unticked from bottom to top, so the view's
+            // check that ticked rows form a block from the top never finds a gap and asks.
             // Update all master items
-            foreach (var item in MasterItems)
+            for (int k = 0; k < MasterItems.Count; k++)
             {
-                item.IsSelected = isChecked;
+                MasterItems[isChecked ? k : MasterItems.Count - 1 - k].IsSelected = isChecked;
             }
 
             // Update all transaction items
-            foreach (var item in TransactionItems)
+            for (int k = 0; k < TransactionItems.Count; k++)
             {
-                item.IsSelected = isChecked;
+                TransactionItems[isChecked ? k : TransactionItems.Count - 1 - k].IsSelected = isChecked;
             }
 
             // Update CanSave state when all items are checked

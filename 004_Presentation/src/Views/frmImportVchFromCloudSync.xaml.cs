@@ -20,6 +20,8 @@ namespace Presentation.Views
         private int _pendingMasterCode;
         private int _pendingMasterSelectedIndex;
         private bool _masterSaved;
+        private bool _masterCheckboxHandlersWired;
+        private bool _transactionCheckboxHandlersWired;
 
         public Action OnFormClosed { get; set; }
 
@@ -193,9 +195,13 @@ namespace Presentation.Views
                 WireTransactionCheckboxHandlers();
             }
 
+            lvMasters.MouseDoubleClick -= LvMasters_MouseDoubleClick;
             lvMasters.MouseDoubleClick += LvMasters_MouseDoubleClick;
+            lvMasters.PreviewKeyDown -= LvMasters_PreviewKeyDown;
             lvMasters.PreviewKeyDown += LvMasters_PreviewKeyDown;
+            lvTransactions.MouseDoubleClick -= LvTransactions_MouseDoubleClick;
             lvTransactions.MouseDoubleClick += LvTransactions_MouseDoubleClick;
+            lvTransactions.PreviewKeyDown -= LvTransactions_PreviewKeyDown;
             lvTransactions.PreviewKeyDown += LvTransactions_PreviewKeyDown;
 
             // DataLoaded fires after every reload, including each return from an opened form. The
@@ -476,6 +482,11 @@ namespace Presentation.Views
 
         private void WireMasterCheckboxHandlers()
         {
+            // DataLoaded calls this after every reload and refresh. Once wired, rows added later
+            // get the handler through CollectionChanged, so wiring again would make one tick
+            // run the ordering check, and its prompt, more than once.
+            if (_masterCheckboxHandlersWired) return;
+            _masterCheckboxHandlersWired = true;
             foreach (var row in viewModel.MasterItems)
             {
                 row.PropertyChanged += MasterItem_PropertyChanged;
@@ -496,6 +507,8 @@ namespace Presentation.Views
 
         private void WireTransactionCheckboxHandlers()
         {
+            if (_transactionCheckboxHandlersWired) return;
+            _transactionCheckboxHandlersWired = true;
             foreach (var row in viewModel.TransactionItems)
             {
                 row.PropertyChanged += TransactionItem_PropertyChanged;
@@ -625,7 +638,7 @@ namespace Presentation.Views
                     {
                         if (PopupService.Instance.AskYesNo("All entries above this need to be selected first for selecting this. Do you want to do it automatically ?", "Invalid Selection!"))
                         {
-                            for (int j = rowIndex - 1; j >= 0; j--)
+                            for (int j = 0; j < rowIndex; j++)
                                 viewModel.MasterItems[j].IsSelected = true;
                             break;
                         }
@@ -642,7 +655,7 @@ namespace Presentation.Views
                     {
                         if (PopupService.Instance.AskYesNo("All entries below this need to be unselected first for unselecting this. Do you want to do it automatically ?", "Invalid Selection!"))
                         {
-                            for (int j = rowIndex + 1; j < viewModel.MasterItems.Count; j++)
+                            for (int j = viewModel.MasterItems.Count - 1; j > rowIndex; j--)
                                 viewModel.MasterItems[j].IsSelected = false;
                             break;
                         }
@@ -684,7 +697,7 @@ namespace Presentation.Views
                     {
                         if (PopupService.Instance.AskYesNo("All entries above this need to be selected first for selecting this. Do you want to do it automatically ?", "Invalid Selection!"))
                         {
-                            for (int j = rowIndex - 1; j >= 0; j--)
+                            for (int j = 0; j < rowIndex; j++)
                                 viewModel.TransactionItems[j].IsSelected = true;
                             break;
                         }
@@ -701,7 +714,7 @@ namespace Presentation.Views
                     {
                         if (PopupService.Instance.AskYesNo("All entries below this need to be unselected first for unselecting this. Do you want to do it automatically ?", "Invalid Selection!"))
                         {
-                            for (int j = rowIndex + 1; j < viewModel.TransactionItems.Count; j++)
+                            for (int j = viewModel.TransactionItems.Count - 1; j > rowIndex; j--)
                                 viewModel.TransactionItems[j].IsSelected = false;
                             break;
                         }
@@ -747,17 +760,20 @@ namespace Presentation.Views
             // sender to each named header box.
             if (source == ChkSelectAllMastersHeader)
             {
-                // Rows are set from top to bottom. When ticking, each row's predecessors are
-                // therefore already ticked by the time its change handler checks them.
-                foreach (var item in viewModel.MasterItems)
+                // Rows are ticked from top to bottom and unticked from bottom to top. When ticking,
+                // each row's predecessors are therefore already ticked by the time its change
+                // handler checks them.
+                for (int k = 0; k < viewModel.MasterItems.Count; k++)
                 {
+                    var item = viewModel.MasterItems[isChecked ? k : viewModel.MasterItems.Count - 1 - k];
                     item.IsSelected = isChecked;
                 }
             }
             else if (source == ChkSelectAllTransactionsHeader)
             {
-                foreach (var item in viewModel.TransactionItems)
+                for (int k = 0; k < viewModel.TransactionItems.Count; k++)
                 {
+                    var item = viewModel.TransactionItems[isChecked ? k : viewModel.TransactionItems.Count - 1 - k];
                     item.IsSelected = isChecked;
                 }
             }
