@@ -512,8 +512,8 @@ namespace Presentation.Views
 
             if (!CommonFnc.BlankStr(prodCenter))
             {
-                // Compares against the ViewModel records of every other row, using this row's
-                // stored tmpMCCode.
+                // Compares against the ViewModel records of every other row, using the code of
+                // the warehouse entered in this row.
                 if (compareUdt(rowNo, prodCenter))
                 {
                     e.Cancel = true;
@@ -774,7 +774,7 @@ namespace Presentation.Views
                 records.Add(new MCWiseCriticalInfo());
             }
 
-            long currentProdCenterCode = records[currentRow].tmpMCCode;
+            long currentProdCenterCode = MasterHelper.masterName2CodeIfExist(prodCenter, Controller.Constants.MasterConstants.MC_MAST);
 
             for (int row = 0; row < _gridRowCount; row++)
             {
