@@ -273,12 +273,17 @@ namespace Presentation.Views
                     refreshComponentListForRow(e.NewRow);
             };
 
-            // Capture typed values into the VM whenever the Save button is clicked.
+            // Capture typed values into the VM whenever the Save button is clicked or activated from the keyboard.
             if (BtnSave != null)
             {
                 // PreviewMouseLeftButtonDown runs before the button's Click, so Save sees the
                 // current grid text.
                 BtnSave.PreviewMouseLeftButtonDown += (s, e) => syncGridToVm();
+                BtnSave.PreviewKeyDown += (s, e) =>
+                {
+                    if (e.Key == Key.Space || e.Key == Key.Return)
+                        syncGridToVm();
+                };
             }
         }
 
