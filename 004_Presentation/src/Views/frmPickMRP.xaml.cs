@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -291,7 +292,7 @@ namespace Presentation.Views
                 // Quantities at or below 1e-9, negatives included, are skipped unless
                 // zero-quantity MRPs are to be shown. sno counts only added rows, so S.N. runs
                 // without gaps.
-                if (mrpDetail.QtyInMainUnit > 0.000000001 || CompSettings.ShowZeroQtyMRPAlso)
+                if (isShownInGrid(mrpDetail))
                 {
                     // Available quantity can go below zero when earlier rows took more than the
                     // entry holds. It is shown and added to the total as is.
@@ -368,17 +369,19 @@ namespace Presentation.Views
         }
 
         /// <summary>
-        /// The index is stored for the Loaded handler because the grid may not hold that many items
-        /// yet. SelectedIndex is set now only when it does. The prices come from mrpPendingStock,
-        /// not from the grid row.
+        /// rowIndex indexes mrpPendingStock; the grid row is found by counting the entries before it
+        /// that the grid shows. The grid index is stored for the Loaded handler because the grid may
+        /// not hold that many items yet. SelectedIndex is set now only when it does. The prices come
+        /// from mrpPendingStock, not from the grid row.
         /// </summary>
         private void selectGridRow(int rowIndex)
         {
             if (rowIndex >= 0 && rowIndex < mrpPendingStock.Count)
             {
-                _autoSelectedRow = rowIndex;
-                if (rowIndex < GrdMRPData.Items.Count)
-                    GrdMRPData.SelectedIndex = rowIndex;
+                int gridIndex = mrpPendingStock.Take(rowIndex).Count(isShownInGrid);
+                _autoSelectedRow = gridIndex;
+                if (gridIndex < GrdMRPData.Items.Count)
+                    GrdMRPData.SelectedIndex = gridIndex;
 
                 var mrpDetail = mrpPendingStock[rowIndex];
                 viewModel.MRP = mrpDetail.ItemMRP.ToString("F" + CompSettings.CurDecimal);
@@ -386,6 +389,12 @@ namespace Presentation.Views
                     viewModel.SalePrice = mrpDetail.SalesPrice.ToString("F" + CompSettings.CurDecimal);
             }
         }
+
+        /// <summary>
+        /// Whether populateMRPGrid shows this pending-stock entry as a grid row.
+        /// </summary>
+        private static bool isShownInGrid(MRPDetails mrpDetail)
+            => mrpDetail.QtyInMainUnit > 0.000000001 || CompSettings.ShowZeroQtyMRPAlso;
 
         // Stubs for controller-layer lookups
         private ItemDTO getItemMastDataStub(string itemName)
