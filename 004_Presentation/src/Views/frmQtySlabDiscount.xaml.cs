@@ -720,7 +720,14 @@ namespace Presentation.Views
             };
 
             // ── Save button ────────────────────────────────────────────────────
+            // PreviewMouseLeftButtonDown and PreviewKeyDown run before the button's command, so
+            // Save sees the current grid text whether clicked or activated from the keyboard.
             BtnSave.PreviewMouseLeftButtonDown += (s, e) => syncGridToVm();
+            BtnSave.PreviewKeyDown += (s, e) =>
+            {
+                if (e.Key == Key.Space || e.Key == Key.Return)
+                    syncGridToVm();
+            };
         }
 
         /// <summary>
@@ -911,22 +918,11 @@ namespace Presentation.Views
                 }
                 else if (vm.IsBottomSectionEnabled)
                 {
-                    int col = grdSlabs.CurrentEditCol;
-                    // In these columns F2 is swallowed without saving. In MRP, MarkUp and Compound
-                    // MarkUp it saves.
-                    bool needsListFinalise = col == COL_QTY
-                                          || col == COL_PRICE
-                                          || col == COL_DISC
-                                          || col == COL_COMP_DISC;
-
-                    if (!needsListFinalise)
-                    {
-                        // The grid is copied into the view model before saving, so unsaved cell
-                        // text reaches SaveCommand.
-                        syncGridToVm();
-                        if (vm.SaveCommand.CanExecute(null))
-                            vm.SaveCommand.Execute(null);
-                    }
+                    // The grid is copied into the view model before saving (syncGridToVm commits
+                    // the live editor first), so unsaved cell text reaches SaveCommand.
+                    syncGridToVm();
+                    if (vm.SaveCommand.CanExecute(null))
+                        vm.SaveCommand.Execute(null);
                 }
                 // F2 is always marked handled, even when nothing was saved or focused.
                 e.Handled = true;
