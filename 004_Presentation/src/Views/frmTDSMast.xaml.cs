@@ -296,10 +296,11 @@ namespace Presentation.Views
             // grid's own handling.
             if (GrdTDSDetails.CurrentEditCol >= 0) return; // Already in edit-mode
             
-            // Grid is 0-indexed for editable columns (#=0, Category=1...)
+            // Editable columns count from 0 after the fixed "#" column: Category is 0, while "#"
+            // itself gives -1 and opens nothing.
             int dispCol = GrdTDSDetails.CurrentDisplayCol;
             int gridCol = dispCol - GrdTDSDetails.FixedCols;
-            if (gridCol < 1) return;
+            if (gridCol < 0) return;
 
             var innerGrid = FindChild<DataGrid>(GrdTDSDetails);
             if (innerGrid == null) return;
