@@ -317,7 +317,6 @@ namespace Presentation.Views
                     e.Handled = true;
                     return;
                 }
-                _isClosing = true;
                 if (vm?.QuitCommand != null && vm.QuitCommand.CanExecute(null))
                     vm.QuitCommand.Execute(null);
                 e.Handled = true;
