@@ -305,6 +305,13 @@ namespace Presentation.Views
 
         private void page_Loaded(object sender, RoutedEventArgs e)
         {
+            if (vm != null)
+            {
+                vm.RequestClose -= vm_RequestClose;
+                vm.RequestClose += vm_RequestClose;
+                vm.PendingRefsChanged -= vm_PendingRefsChanged;
+                vm.PendingRefsChanged += vm_PendingRefsChanged;
+            }
             initializeGrid();
             loadDataToGrid();
             refreshRefList(0);
