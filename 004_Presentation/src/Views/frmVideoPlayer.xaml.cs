@@ -15,6 +15,11 @@ namespace Presentation.Views
         /// once.
         /// </summary>
         private bool isWebViewInitialized = false;
+        /// <summary>
+        /// Set when disposal is asked for before the core exists; Loaded then disposes the web view
+        /// as soon as initialization ends.
+        /// </summary>
+        private bool isDisposePending = false;
         private string videoUrl;
 
         public FrmVideoPlayer(string url)
@@ -37,6 +42,11 @@ namespace Presentation.Views
                 // after it.
                 await VideoWebView.EnsureCoreWebView2Async();
                 isWebViewInitialized = true;
+                if (isDisposePending)
+                {
+                    disposeWebView();
+                    return;
+                }
 
                 VideoWebView.CoreWebView2.Settings.AreDefaultContextMenusEnabled = false;
                 VideoWebView.CoreWebView2.Settings.AreDevToolsEnabled = false;
@@ -103,6 +113,11 @@ namespace Presentation.Views
 
         private string buildPlayerHtml(string embedUrl)
         {
+            // Only an http or https address goes into the page, HTML-encoded so that a quote cannot
+            // end the src attribute; any other link (a javascript: one, say) gives a blank frame.
+            bool isWebAddress = Uri.TryCreate(embedUrl, UriKind.Absolute, out Uri parsedUrl)
+                && (parsedUrl.Scheme == Uri.UriSchemeHttps || parsedUrl.Scheme == Uri.UriSchemeHttp);
+            string safeUrl = isWebAddress ? System.Net.WebUtility.HtmlEncode(embedUrl) : "about:blank";
             // Doubled braces are literal CSS braces inside the interpolated string.
             return $@"<!DOCTYPE html>
 <html>
@@ -116,7 +131,7 @@ namespace Presentation.Views
 </head>
 <body>
 <iframe
-    src='{embedUrl}'
+    src='{safeUrl}'
     title='Video Player'
     frameborder='0'
     allow='accelerometer; autoplay; clipboard-write; encrypted-media; gyroscope; picture-in-picture; web-share'
@@ -176,7 +191,10 @@ namespace Presentation.Views
         private void disposeWebView()
         {
             if (!isWebViewInitialized)
+            {
+                isDisposePending = true;
                 return;
+            }
             try
             {
                 // A blank page replaces the player before Dispose.
