@@ -163,6 +163,12 @@ namespace Presentation.Views
         private void page_Loaded(object sender, RoutedEventArgs e)
         {
             Title = vm.Title;
+            vm.RequestClose -= vm_RequestClose;
+            vm.RequestClose += vm_RequestClose;
+            vm.GridCapacityChanged -= vm_GridCapacityChanged;
+            vm.GridCapacityChanged += vm_GridCapacityChanged;
+            vm.RowDisplayBlankRequested -= vm_RowDisplayBlankRequested;
+            vm.RowDisplayBlankRequested += vm_RowDisplayBlankRequested;
             initializeGrid();
             loadDataToGrid();
 
@@ -657,7 +663,6 @@ namespace Presentation.Views
                     e.Handled = true;
                     return;
                 }
-                _isClosing = true;
                 if (vm?.QuitCommand?.CanExecute(null) == true)
                     vm.QuitCommand.Execute(null);
                 // Escape is marked handled even when QuitCommand cannot run, so it goes no
