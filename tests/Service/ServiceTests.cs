@@ -66,5 +66,19 @@ namespace Tests.Service
                 "the retry to reach the engine");
             fx.WaitFor(() => !ServiceFixture.ReadShared(Receiver).Contains("VCH-77"), 10, "DataReceiver.txt to drop VCH-77");
         }
+
+        [Fact]
+        public void LineAfterAFailingLineInDataReceiverStillReachesTheEngine()
+        {
+            // nobody has no company, so its line fails on every try; the line after it must not wait behind it.
+            File.AppendAllText(Receiver, "nobody,VCH-91\nco-recv,VCH-92\n");
+
+            fx.WaitFor(() => ServiceFixture.ReadShared(fx.EngineFile).Contains("0002|2026|1|VCH-92"), 30,
+                "VCH-92 to reach the engine past the failing line");
+            fx.WaitFor(() => ServiceFixture.ReadShared(Receiver).Trim() == "nobody,VCH-91", 20,
+                "DataReceiver.txt to keep only the failing line");
+            Assert.Contains("No DB info found for user nobody", fx.Log());
+            File.WriteAllText(Receiver, "");
+        }
     }
 }

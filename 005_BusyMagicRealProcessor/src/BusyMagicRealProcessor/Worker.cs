@@ -835,6 +835,13 @@ namespace BusyMagicRealProcessor
                             retry--;
                         }
                     }
+
+                    if (!written)
+                    {
+                        File.WriteAllLines(tempFile, failedLines);
+                        Log("ERROR", "Could not write back unsent lines; kept in " + tempFile);
+                        return;
+                    }
                 }
 
                 try
@@ -947,7 +954,7 @@ namespace BusyMagicRealProcessor
                     if (!OnMessageReceived2(fromXmppUser, message))
                     {
                         Log("INFO", "Processing failed for " + fromXmppUser + ", will retry later.");
-                        remainingLines.Insert(0, firstLine);
+                        remainingLines.Add(firstLine);
                     }
                     else
                     {
@@ -959,6 +966,7 @@ namespace BusyMagicRealProcessor
                 if (remainingLines.Count > 0)
                 {
                     int attempts = 5;
+                    bool written = false;
                     while (attempts-- > 0)
                     {
                         try
@@ -973,12 +981,20 @@ namespace BusyMagicRealProcessor
                             foreach (var line in remainingLines)
                                 writer.WriteLine(line);
 
+                            written = true;
                             break;
                         }
                         catch (IOException)
                         {
                             Thread.Sleep(100);
                         }
+                    }
+
+                    if (!written)
+                    {
+                        File.WriteAllLines(tempFile, remainingLines);
+                        Log("ERROR", "Could not write back receiver lines; kept in " + tempFile);
+                        tempFile = null;
                     }
                 }
             }
