@@ -45,7 +45,7 @@ namespace CrossCutting.PrintModule.DOSPrinting
         /// 2 set through the variable-spacing command.
         /// </summary>
         private static readonly byte[] LineSpacing36 = new byte[] { 0x1B, 0x33, 36 };   // ESC 3 n = n/216" spacing
-        private static readonly byte[] BoldOn = new byte[] { 0x1B, 0x39 };       // ESC 9 Bold on
+        private static readonly byte[] BoldOn = new byte[] { 0x1B, 0x45 };       // ESC E Bold on
 
         private const char BoxHorizontal = '─';
         private const char BoxVertical = '│';
