@@ -89,8 +89,8 @@ namespace CrossCutting.Security.Cryptography
             byte[] key = CachedKey.Value;
             byte[] combined = Convert.FromBase64String(cipherTextBase64);
 
-            // Anything shorter than 29 bytes is rejected before GCM sees it.
-            const int minAcceptedLength = NonceSize + TagSize + 1;
+            // Anything shorter than 28 bytes is rejected before GCM sees it.
+            const int minAcceptedLength = NonceSize + TagSize;
             if (combined.Length < minAcceptedLength)
                 throw new CryptographicException(
                     $"malformed AES-GCM ciphertext: length={combined.Length}, expected at least {minAcceptedLength} bytes");
