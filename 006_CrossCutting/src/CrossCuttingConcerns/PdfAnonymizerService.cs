@@ -57,9 +57,9 @@ namespace CrossCuttingConcerns
                 for (int pageNum = 1; pageNum <= totalPages; pageNum++)
                 {
                     PdfPage page = pdfDoc.GetPage(pageNum);
-                    // Drawing goes into a content stream placed before the existing one, so the
-                    // mask is painted underneath the original page content.
-                    PdfCanvas pdfCanvas = new PdfCanvas(page.NewContentStreamBefore(), page.GetResources(), modifiedDoc);
+                    // Drawing goes into a content stream placed after the existing one, so the
+                    // mask is painted over the original page content.
+                    PdfCanvas pdfCanvas = new PdfCanvas(page.NewContentStreamAfter(), page.GetResources(), modifiedDoc);
                     
                     switch (options.AnonymizeType)
                     {
@@ -154,7 +154,7 @@ namespace CrossCuttingConcerns
             String cypher_input = "";
 
             // Tagged documents take the text to find from the widget's Alt entry; untagged ones
-            // take it from the DA entry.
+            // take it from the V entry.
             if(doc.IsTagged())
             {
                 var debitorInfo = referenceToUse.GetPdfObject();
@@ -165,7 +165,7 @@ namespace CrossCuttingConcerns
             }
             else
             {
-                cypher_input = referenceToUse.GetPdfObject().GetAsString(PdfName.DA)?.ToString();
+                cypher_input = referenceToUse.GetPdfObject().GetAsString(PdfName.V)?.ToString();
             }
             var rectangle = referenceToUse.GetRectangle().ToRectangle();
 
@@ -186,8 +186,10 @@ namespace CrossCuttingConcerns
                     .ShowText(replacement)
                     .EndText();
 
-            // A null cypher_input makes Regex.Escape throw ArgumentNullException, so both sources
-            // must yield a value.
+            // A null cypher_input leaves the page text as is.
+            if(cypher_input == null) {
+                return;
+            }
             var indexes = FindOccurrences(pageText, Regex.Escape(cypher_input));
             
             if(indexes == null || indexes.Count == 0) {
@@ -198,7 +200,7 @@ namespace CrossCuttingConcerns
 
             // Replaces as many characters as the overlay string has (nine) with "-", starting at
             // the first match.
-            for(int i = 0; i < replacement.Length; i++)
+            for(int i = 0; i < replacement.Length && cypher_index + i < pageText.Length; i++)
             {
                 pageText = pageText.Remove(cypher_index+i,1);
                 pageText = pageText.Insert(cypher_index+i,"-");
