@@ -26,7 +26,8 @@ namespace Domain.DTOs
         /// Defaults to empty, and the length check treats empty as valid; only non-empty values
         /// need 3 to 10 characters.
         /// </summary>
-        [StringLength(10, MinimumLength = 3)]
+        [StringLength(10)]
+        [RegularExpression(@"^[\s\S]{3,}$", ErrorMessage = "Category must be at least 3 characters when provided")]
         public string Category { get; set; } = string.Empty;
 
         public Guid? LibraryId { get; set; }
