@@ -85,7 +85,7 @@ namespace Presentation.Views
 
         /// <summary>
         /// On a sale, a party without PAN for the amount SRAmt or more (SaleReceiptPAN setting), picked as the account
-        /// vouchers pick it (CreateAccVchSingleEntryViewModel.6.cs): a PAN-applicable group, dealer type 5 exempt, a party
+        /// vouchers pick it (CreateAccVchSingleEntryViewModel.SaveGates.cs): a PAN-applicable group, dealer type 5 exempt, a party
         /// of another country skipped.
         /// </summary>
         private bool ValidateSaleReceiptPAN()
