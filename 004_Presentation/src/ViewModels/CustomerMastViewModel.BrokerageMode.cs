@@ -1,5 +1,5 @@
 // Written: codes of an account's brokerage mode (AccountDTO.BrokerageMode) as the account screens
-// store them ("1 for Amount, 0 for Percentage", CustomerMastViewModel.4.cs).
+// store them ("1 for Amount, 0 for Percentage", CustomerMastViewModel.DetailPopups.cs).
 namespace Presentation.ViewModels
 {
     internal static class BrokerageMode
