@@ -5,15 +5,15 @@ namespace Presentation.ViewModels
     /// <summary>
     /// Code names the item master screen compares with, by the numbers the rest of the screen and the
     /// program use for the same things: master kinds (MasterConstants: 5 item group, 6 item, 8 unit,
-    /// 11 material centre - the MC lookups in ItemMastViewModel.7/.10 pass 11), serial/batch number
-    /// types (1 manual, 2 automatic, as ItemMastViewModel.2/.3/.6 read and write them), conversion
+    /// 11 material centre - the MC lookups in ItemMastViewModel.SaveProcessing/.PopupChain pass 11), serial/batch number
+    /// types (1 manual, 2 automatic, as ItemMastViewModel.LoadExisting/.LoadFields/.Saving read and write them), conversion
     /// factor types (1 multiply = "Alt/Main", 2 divide = "Main/Alt", as GetCFMode and LoadItem read
     /// them), input modes (1 add, 2 modify), opening stock as the opening-balance voucher type,
-    /// brokerage at item level (1, as ItemMastViewModel.7 reads CompSettings.BrokerageLevel), master
+    /// brokerage at item level (1, as ItemMastViewModel.SaveProcessing reads CompSettings.BrokerageLevel), master
     /// images (MasterConstants.MASTER_IMAGE, as frmUploadImages reads image type 1), batch date formats
     /// (0 full date, 1 month, 2 none: CompConfigInv), "do not maintain stock" chosen per item (0 "At
     /// Item Level": CompConfigInv), discount/markup types (1 simple, 2 compound, 3 not required:
-    /// CommonFnc.InvConfig), the unit "N.A." (code 455, ItemMastViewModel.7), the price entry forms by
+    /// CommonFnc.InvConfig), the unit "N.A." (code 455, ItemMastViewModel.SaveProcessing), the price entry forms by
     /// voucher type (9 sale, 2 purchase, as ShowItemPricesPopupIfNeeded reads them) and tax categories
     /// (kept under their master type 25, as CreateTaxCategory saves them).
     /// </summary>
