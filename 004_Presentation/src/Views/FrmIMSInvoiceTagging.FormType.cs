@@ -1,7 +1,7 @@
 namespace Presentation.Views
 {
     /// <summary>
-    /// How the IMS invoice tagging screen is opened from the menu (MainWindowViewModel.7.cs): party-wise
+    /// How the IMS invoice tagging screen is opened from the menu (MainWindowViewModel.CommonPages.cs): party-wise
     /// or date-wise.
     /// </summary>
     public enum IMSInvoiceTaggingFormType
