@@ -1,5 +1,5 @@
 // Stand-in for the e-invoice / e-way bill utility SreeGSTR2 (another program, not in this tree), which the report
-// options screen hands over to after its GST error grid (RepOptionsViewModel.3.cs showGSTErrorList). Plain placeholders
+// options screen hands over to after its GST error grid (RepOptionsViewModel.GstReturnChecks.cs showGSTErrorList). Plain placeholders
 // with only the members that screen calls: its pages say the utility is not available; nothing is generated or saved.
 using System;
 using System.Collections.Generic;
