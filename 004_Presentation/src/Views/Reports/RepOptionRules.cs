@@ -1,6 +1,6 @@
 // The stock status, GST expense and invalid-tax-rate option rules that both report option windows
-// (frmRepOptionsDialog and frmRepOptions) apply to their view model: the methods of frmRepOptionsDialog.11
-// and .7, moved here so that the two windows share one copy. Each window hands in its view model, its
+// (frmRepOptionsDialog and frmRepOptions) apply to their view model: the methods of frmRepOptionsDialog.CustomAction2
+// and .FifoAgeing, moved here so that the two windows share one copy. Each window hands in its view model, its
 // setOptionVisibility and whether it is still loading.
 using System;
 using System.Collections.Generic;

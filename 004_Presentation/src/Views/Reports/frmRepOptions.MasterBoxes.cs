@@ -2,7 +2,7 @@
 // (MasterQuaraNex_Loaded, frmRepOptions.CustomAction2) and frmRepOptionsDialog to its third master box; the first
 // commit attaches them but declares none. frmRepOptions' boxes run the rules of its handler class aep
 // (frmRepOptions.AddMasterRules); the dialog's box follows the rule the dialog's own master boxes apply
-// (frmRepOptionsDialog.3): with one of the sale/purchase voucher types selected, the account form
+// (frmRepOptionsDialog.CopyHelpers): with one of the sale/purchase voucher types selected, the account form
 // opens in its add-from-voucher mode, flagged as purchase for the purchase types.
 using System;
 using System.Windows;
