@@ -1,4 +1,4 @@
-// Written (issue 15): the members of the missing CreateInvoiceViewModel that the CreateInvoice view
+// The members of CreateInvoiceViewModel that the CreateInvoice view
 // pieces read and call: the voucher series and its configuration, the header pick lists, the sale
 // type (STPT master), the bill sundries, the scheme rows, the image panels and the modal popups.
 // Data comes through the Controller services (InvoiceService, VchSeriesConfigService, STPTMastService,

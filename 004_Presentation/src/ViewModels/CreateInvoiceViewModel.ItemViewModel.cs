@@ -1,4 +1,4 @@
-// CreateInvoiceViewModel is missing from the first commit (issue 15). This piece holds its item-grid row,
+// This piece of CreateInvoiceViewModel holds its item-grid row,
 // ItemViewModel, with the members the invoice view pieces and frmStockJournalVchViewModel read and set;
 // its fields follow Controller.DTOs.ItemDetail, which the rows are loaded from and saved to.
 using Controller.DTOs;
@@ -107,7 +107,7 @@ namespace Presentation.ViewModels
             public List<ParamStockDetails> ParamStockEntries { get; set; }
             /// <summary>The orders the row takes (Adjustment Against Orders, FrmOrderDet), saved in InvoiceDTO.AO.</summary>
             public List<ReferenceDTO> OrderRefs { get; set; }
-            // Written (issue 15): the row members the view pieces read besides the above.
+            // The row members the view pieces read besides the above.
             private short _priceCategory;
             private string _batchNo;
             private double _itemMRPAltCur;

@@ -1,4 +1,4 @@
-// Written (issue 15): the code tables and grid column numbers the CreateInvoice pieces name and no
+// The code tables and grid column numbers the CreateInvoice pieces name and no
 // file declares. The column numbers are those the pieces give in their comments (ClearSchemeFreeRowsInGrid:
 // 1 item, 2 item code, 3 alias, 4 qty editor, 5 qty, 6 free qty, 7 unit, 8 alt qty, 9 alt unit,
 // 10 con. factor, 11 batch ... 26 amount). The voucher type codes are VoucherConstants'.

@@ -1,4 +1,4 @@
-// Written (issue 15): the state and the item-grid members of CreateInvoice that its first-commit
+// The state and the item-grid members of CreateInvoice that its other
 // pieces call and no piece declares: the loading flags, the services, the grid's columns and its
 // text-changed dispatch (column 1 item, 5 quantity, 7 unit, as the pieces' handlers are named; 11 batch,
 // 17 price, 18-21 discount and markup, 24 tax rate, 26 a service item's amount), and the row updates

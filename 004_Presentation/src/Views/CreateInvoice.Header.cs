@@ -1,4 +1,4 @@
-// Written (issue 15): the handlers PopulateTopComboBoxes attaches to the Type box. The type chosen
+// The handlers PopulateTopComboBoxes attaches to the Type box. The type chosen
 // sets the voucher's tran type (its place in the view model's TypeOptions: 0 normal, then the challan
 // types the options list).
 using System.Windows;

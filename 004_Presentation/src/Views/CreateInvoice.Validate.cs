@@ -1,4 +1,4 @@
-// Written (issue 15): the save-time checks ProcessAtVchSaving calls and no piece declares. Each
+// The save-time checks ProcessAtVchSaving calls and no piece declares. Each
 // returns false to stop the save. They follow the company's warnings configuration
 // (WarningAlarmService, WarningConfigPage: 1 no action, 2 warning only, 3 don't allow) and work on
 // the data the tree keeps (the party master, its address and balance, item stock levels, the stock of

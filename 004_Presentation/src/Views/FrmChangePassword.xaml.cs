@@ -1,4 +1,4 @@
-// Written for issue 13 (the first commit lacks this view): hosts FrmChangePasswordViewModel and hands
+// Hosts FrmChangePasswordViewModel and hands
 // the three password boxes' text to it, since a PasswordBox cannot be bound.
 using Presentation.Services;
 using Presentation.ViewModels;

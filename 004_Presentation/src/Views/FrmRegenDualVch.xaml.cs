@@ -1,4 +1,4 @@
-// Written for issue 13 (the first commit lacks this view): hosts FrmRegenDualVchViewModel, loads the
+// Hosts FrmRegenDualVchViewModel, loads the
 // feature flags and the series lists the view model leaves to its view (public loadFeatureFlags /
 // populateSeriesList, with the voucher types its own processing maps), and answers close and Escape.
 using Presentation.Services;

@@ -1,4 +1,4 @@
-// The stock journal page's two item grids (issue 86), as the invoice page loads its grid (CreateInvoice.Grid.cs):
+// The stock journal page's two item grids, as the invoice page loads its grid (CreateInvoice.Grid.cs):
 // their columns and editors, what is typed in a cell taken into the view model's side (takeItemGridEntry), a row
 // deleted or inserted there with its line, and both sides drawn from the view model when it loads, clears or
 // changes series (RequestRefreshItemGrid, RequestRefreshItemList).

@@ -1,4 +1,4 @@
-// Written for issue 13 (the first commit lacks this view): hosts frmRestoreViewModel and, like
+// Hosts frmRestoreViewModel and, like
 // frmBackupMaster, answers its close and login requests (the login page runs in the popup).
 using Presentation.Services;
 using Presentation.ViewModels;
