@@ -1,4 +1,4 @@
-// A company opened as the company screen opens it takes the dates of its own year (issue 73).
+// A company opened as the company screen opens it takes the dates of its own year.
 using System;
 using Controller.Constants;
 using Controller.Services;

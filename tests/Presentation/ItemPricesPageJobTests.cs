@@ -1,4 +1,4 @@
-// The item page's price boxes (issue 108): the prices typed there reach the item master its save writes, and the
+// The item page's price boxes: the prices typed there reach the item master its save writes, and the
 // sale's item lookup offers the sale price. The view model's constructor builds its top bar (WPF images), so its own
 // PopulateDTO runs on an uninitialised instance with the properties the boxes bind set.
 using System;

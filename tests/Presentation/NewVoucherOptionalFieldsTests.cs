@@ -1,4 +1,4 @@
-// A new voucher's optional fields (issue 106): the payment and stock journal pages start with a bare VchOtherInfoDTO
+// A new voucher's optional fields: the payment and stock journal pages start with a bare VchOtherInfoDTO
 // (CreateAccVchSingleEntryViewModel's VchOtherInfoDetails, frmStockJournalVchViewModel's _vchOtherInfo); the popup's
 // boxes are typed and its Save writes them into that DTO (OptionalFieldsViewModel.saveValuesToVchOtherInfo, as the
 // pages' SaveRequested handlers call it). The popup's constructor and setupFieldsFromVchConfig reach WPF, so its rows are

@@ -1,4 +1,4 @@
-// Jobs whose inputs the pages now show (issue 101): the masters export run on its Items toggle alone, and the user
+// Jobs whose inputs the pages now show: the masters export run on its Items toggle alone, and the user
 // profile's "Allowed Price Change" popup whose cleared voucher type is saved with the user and shown cleared again.
 // The view models' constructors build their top bars (WPF images), so their own methods run on uninitialised instances.
 using System.Collections.Generic;

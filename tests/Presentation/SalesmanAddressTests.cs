@@ -1,4 +1,4 @@
-// Issue 87: a salesman keeps its address through BrokerMastService. (The account page's group prompts run in
+// A salesman keeps its address through BrokerMastService. (The account page's group prompts run in
 // FrmAccountOtherViewModel, which holds a WPF Page and cannot load under Mono: followed in code.)
 using Controller.DTOs;
 using Controller.Services;

@@ -1,5 +1,5 @@
 // The jobs of the handlers and inputs that the original sale/purchase, TDS payment, invoice and batch details pages
-// now wire and show (issues 107, 108), through the view models those pages call. The view models' constructors that
+// now wire and show, through the view models those pages call. The view models' constructors that
 // build top bars (WPF images) are skipped: their own methods run on uninitialised instances.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Inputs the pages now show (issue 109): the settlement configuration's mode caption, can-change-account, default mode
+// Inputs the pages now show: the settlement configuration's mode caption, can-change-account, default mode
 // and print-after-saving choices saved with the series configuration and read back; the master import's "Retain
 // Existing Master Series Group" choice when it modifies an existing item.
 using System.Collections.Generic;

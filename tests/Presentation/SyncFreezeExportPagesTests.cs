@@ -1,4 +1,4 @@
-// The jobs of the bulk transactions / masters, data freezing and XML export pages (issue 98). Their OK and Save run
+// The jobs of the bulk transactions / masters, data freezing and XML export pages. Their OK and Save run
 // through PopupService and the WPF dispatcher, which do not load under Mono: the bulk pages' selections go to the writers
 // as the view models build them; the freezing page's loader and the export page's form-to-info step run on the view models.
 using System;

@@ -11,7 +11,7 @@ namespace Tests.Printing
 {
     /// <summary>
     /// Page Settings of a format on the format configuration screen keeps that format's page, the sales invoice's
-    /// staying as they were (issue 88).
+    /// staying as they were.
     /// </summary>
     [Collection("ContextFactory")]
     public class FormatPageSetupTests : VoucherTestData

@@ -1,5 +1,5 @@
 // The report header screen's Preview (frmConfigPrintReportsViewModel.Preview) draws the header being entered, not yet
-// saved, onto the format preview PDF that PrintPreviewPage shows (issue 94).
+// saved, onto the format preview PDF that PrintPreviewPage shows.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -20,7 +20,7 @@ namespace Tests.Services
 {
     /// <summary>
     /// Company settings that a job reads come back from where the program keeps them, and the settings screens'
-    /// saves come back as saved (issue 73).
+    /// saves come back as saved.
     /// </summary>
     [Collection("ContextFactory")]
     public class CompanySettingsReachReadersTests : VoucherTestData

@@ -18,8 +18,8 @@ namespace Tests.Services
     /// <summary>
     /// The login cache an open applies over the settings (CompLoginServices, as MainWindowViewModel's open runs
     /// it: loadFromCache, then the background setup's cache saves and stale refresh) gives the settings saved
-    /// since the first login (issue 88), and the saves made while a company is open (Edit Company, the inventory
-    /// settings) come back at the next open (issue 94).
+    /// since the first login, and the saves made while a company is open (Edit Company, the inventory
+    /// settings) come back at the next open.
     /// </summary>
     [Collection("ContextFactory")]
     public class LoginCacheTests : VoucherTestData

@@ -73,7 +73,7 @@ namespace Tests.Services
                     repo.LoadAccountFreezeRows().Select(e => $"{e.MasterName} {e.MasterType} {e.FrzeDate:dd-MM-yyyy}"));
 
                 FreezingService.ReloadFreezeConfig();
-                CompSettings.DataFreezed4Account = repo.LoadDataFreezed4Account();   // as issue 73's reload sets it
+                CompSettings.DataFreezed4Account = repo.LoadDataFreezed4Account();   // as the login's reload sets it
                 CompSettings.FREEZE_INFO_COLL = null;
                 Assert.True(FreezingService.CheckVoucherAccountsFrozen(new DateTime(2025, 9, 1), new[] { 13, 12 }, out string msg));
                 Assert.Equal("Balance of Sundry Debtors has been frozen up to 30-09-2025.", msg);
