@@ -1,6 +1,6 @@
 // The nested types, fields and helpers that the MessageProcessor parts use and no part
 // declares: the value kinds built by Handle.FromObject, the number base, the 128-bit product,
-// the value channel and the operand source. Written from what the parts call; no decoder.
+// the value channel and the operand source, each with only what the parts call; no decoder.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,6 +1,6 @@
 // The nested types, fields and helpers that the OD95A718 parts use and no part declares: the
 // value base class and its kinds, the operand stream, the value stack, the address reference,
-// the 128-bit product and the token resolver. Written from what the parts call; no decoder.
+// the 128-bit product and the token resolver, each with only what the parts call; no decoder.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
