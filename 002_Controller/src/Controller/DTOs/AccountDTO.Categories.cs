@@ -6,7 +6,7 @@ namespace Controller.DTOs
     public partial class AccountDTO
     {
         /// <summary>
-        /// Code of the account's GST tax category (the first commit's _localTaxCategoryCode); when
+        /// Code of the account's GST tax category (the _localTaxCategoryCode field); when
         /// it was not filled in, the code of the category named TaxCategoryName.
         /// </summary>
         public int tmpTaxCategoryCode

@@ -2,7 +2,7 @@ namespace Controller.DTOs
 {
     public partial class AddressDTO
     {
-        /// <summary>Code of the address's country master (the first commit's _countryCode field).</summary>
+        /// <summary>Code of the address's country master (the _countryCode field).</summary>
         public long CountryCode { get => _countryCode; set => _countryCode = value; }
     }
 }

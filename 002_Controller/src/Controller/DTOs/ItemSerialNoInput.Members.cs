@@ -4,7 +4,7 @@ using System.Linq;
 namespace Controller.DTOs
 {
     /// <summary>
-    /// ItemSerialNoInput is the first commit's other name for an ItemSerialNoInputDTO: it carries the same members,
+    /// ItemSerialNoInput is another name for an ItemSerialNoInputDTO: it carries the same members,
     /// but its serial lists hold ItemSerialNoDetail rows, as the screens and the master repository that take it expect.
     /// </summary>
     public partial class ItemSerialNoInput : ItemSerialNoInputDTO

@@ -5,7 +5,7 @@ namespace Controller.Helpers
 {
     /// <summary>
     /// Names and numbers of the report option choices as the report option screens list them
-    /// (written for them; each table is the one the screen's own list or comment gives).
+    /// (each table is the one the screen's own list or comment gives).
     /// </summary>
     public static partial class CommonFnc
     {

@@ -3,7 +3,7 @@ using System;
 namespace Controller.Helpers
 {
     /// <summary>
-    /// Choice names of two report options (written for the option screens): the summary type (282) and
+    /// Choice names of two report options (as the option screens name them): the summary type (282) and
     /// how an account or item is shown (269 / item info). Their numbers are what the reports read.
     /// </summary>
     public partial class OtherServices

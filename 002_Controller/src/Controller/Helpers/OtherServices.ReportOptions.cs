@@ -6,7 +6,7 @@ using Controller.Constants;
 namespace Controller.Helpers
 {
     /// <summary>
-    /// Lists and choice names of the report option screens (written for them).
+    /// Lists and choice names of the report option screens.
     /// </summary>
     public partial class OtherServices
     {

@@ -5,7 +5,7 @@ using Controller.DTOs;
 
 namespace Controller.Reports
 {
-    // The catalogue of fields a columnar register's print format offers (written: the first commit keeps only
+    // The catalogue of fields a columnar register's print format offers (ColumnarFieldCatalog.cs holds only
     // the cache fields). The tree holds no list of these fields beyond the names the register column screen's
     // own rules test (FrmAccRegColsViewModel: the PDC header fields and the account body fields), so the
     // catalogue is those fields, numbered in that order within their field type (6 header, 7 body); the

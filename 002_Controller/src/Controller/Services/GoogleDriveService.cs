@@ -1,5 +1,5 @@
 // GoogleDriveService: the program's client of Google Drive (v3) and Google Sheets (v4), over their REST
-// endpoints with an OAuth access token. Written from its callers (report export to Google Sheets,
+// endpoints with an OAuth access token, as its callers use them (report export to Google Sheets,
 // voucher document upload, Google Drive authorisation in General Settings).
 // Sign-in is a plain stand-in: the interactive Gmail consent (authoriseGmailIDForGoogleDrive) is a
 // sign-in service and is not rebuilt here - it always refuses. refreshAccessToken exchanges a stored
