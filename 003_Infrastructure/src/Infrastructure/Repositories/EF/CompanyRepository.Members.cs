@@ -1,4 +1,4 @@
-// The members of CompanyRepository (ICompanyRepository), written for the build from the interface and its callers in
+// The members of CompanyRepository (ICompanyRepository), following the interface and its callers in
 // 004 (SelectCompanyViewModel, CompLoginServices, CompanyKeepAliveService, TopBarViewModel, frmBackupMasterViewModel).
 // Company list: on SQL Server one database per company and year (ContextFactory's naming), on Access one folder per
 // company under the data path with one file per year (ContextFactory.GetAccessFilePath). The company's own records
