@@ -1,6 +1,6 @@
 // Members of the interpreter class F2309ABE that its files use but no file declares: the evaluation
 // frame, the instruction reader's operand reads, the value holders and the holder conversions.
-// Written from how the handler files use them; nothing here decodes the interpreted code.
+// Each is what the handler files use; nothing here decodes the interpreted code.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,5 +1,5 @@
 // Box-type names the screens assign to their entry boxes (QuaraNex.BoxType, an int code: 0 plain text,
-// 1 number, 2 date, 4 list - the codes QuaraNex.ValidateKey switches on). Written for the build.
+// 1 number, 2 date, 4 list - the codes QuaraNex.ValidateKey switches on).
 namespace CrossCutting.Enum
 {
     public static class enmBoxType
