@@ -1,6 +1,6 @@
 // The parts of the interpreter class da that its other files use but no file declares: the operand
 // base members, the operand stack (doh), the instruction reader (C6B59C2F), token resolution (evh)
-// and the operand holders the handlers create. Written from the calls in da*.cs only; it decodes
+// and the operand holders the handlers create, only as the calls in da*.cs use them; it decodes
 // nothing and holds no instruction stream of its own.
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 namespace Domain.DTO
 {
     /// <summary>
-    /// First-commit files import Domain.DTO (and read no member of it yet), so the namespace holds this
+    /// Other files import Domain.DTO (and read no member of it yet), so the namespace holds this
     /// one type; members come when a caller needs them.
     /// </summary>
     public static class DTONamespace

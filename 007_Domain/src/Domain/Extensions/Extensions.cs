@@ -1,7 +1,7 @@
 namespace Domain.Extensions
 {
     /// <summary>
-    /// First-commit files import Domain.Extensions (and read no member of it yet), so the namespace holds this
+    /// Other files import Domain.Extensions (and read no member of it yet), so the namespace holds this
     /// one type; members come when a caller needs them.
     /// </summary>
     public static class ExtensionsNamespace

@@ -1,7 +1,7 @@
 namespace Domain.Issues
 {
     /// <summary>
-    /// First-commit files import Domain.Issues (and read no member of it yet), so the namespace holds this
+    /// Other files import Domain.Issues (and read no member of it yet), so the namespace holds this
     /// one type; members come when a caller needs them.
     /// </summary>
     public static class IssuesNamespace

@@ -1,7 +1,7 @@
 namespace Domain.Services
 {
     /// <summary>
-    /// First-commit files import Domain.Services (and read no member of it yet), so the namespace holds this
+    /// Other files import Domain.Services (and read no member of it yet), so the namespace holds this
     /// one type; members come when a caller needs them.
     /// </summary>
     public static class ServicesNamespace

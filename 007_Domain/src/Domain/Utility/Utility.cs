@@ -1,7 +1,7 @@
 namespace Domain.Utility
 {
     /// <summary>
-    /// First-commit files import Domain.Utility (and read no member of it yet), so the namespace holds this
+    /// Other files import Domain.Utility (and read no member of it yet), so the namespace holds this
     /// one type; members come when a caller needs them.
     /// </summary>
     public static class UtilityNamespace
