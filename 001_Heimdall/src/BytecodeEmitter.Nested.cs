@@ -1,6 +1,6 @@
 // The nested types and fields that the BytecodeEmitter parts use and no part declares: the
-// operand base and its kinds, the chunk list, the reader base and the operand reader. Written
-// from what the parts call; no decoder.
+// operand base and its kinds, the chunk list, the reader base and the operand reader, each
+// with only what the parts call; no decoder.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
