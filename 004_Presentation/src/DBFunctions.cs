@@ -1,4 +1,4 @@
-// The database helpers CBrHelp1 calls (written for the build from CBrHelp1's calls): the provider of
+// The database helpers CBrHelp1 calls: the provider of
 // the open data (GlobalVars.provider: 1 Access, 2 SQL Server, 3 PostgreSQL - the one CBrHelp1 queries
 // with ILIKE -, 4 SQLite) and a query run on the open company's database as an ADODB recordset, through
 // the common repository Infrastructure registers.

@@ -1,4 +1,4 @@
-// The program-wide records CBrHelp1 keeps (written for the build from CBrHelp1's use of them): a
+// The program-wide records CBrHelp1 keeps: a
 // master series' configuration (its master type, which names/aliases a search matches, and the number
 // of additional-info lines for up to three boxes) and the part of the user profile the browse uses
 // (the user's branch). udtMastConfig is a value type: CBrHelp1.MastConfig hands out copies.

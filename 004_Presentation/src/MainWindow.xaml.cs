@@ -1,4 +1,4 @@
-// The program's main window (written for the build; the first commit used it without its files). It
+// The program's main window. It
 // hands its frame to NavigationService, lets MainWindowViewModel open the first page, and holds the
 // licence state the activation screens and the licence page publish. Keys go to the page, its popups and boxes first;
 // the window's key map acts on the keys they leave.

@@ -1,4 +1,4 @@
-// Which of a master's names a browse search matches (written for the build): the same values as
+// Which of a master's names a browse search matches: the same values as
 // CBrHelp1's NA_BOTH .. NA_MULTIPLE_ALIAS constants.
 public enum enNAType
 {

@@ -1,4 +1,4 @@
-// Command for async handlers (written for the build): it stays disabled while its task runs.
+// Command for async handlers: it stays disabled while its task runs.
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;

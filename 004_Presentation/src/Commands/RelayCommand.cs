@@ -1,5 +1,5 @@
-// The command class the view models bind their buttons to (written for the build; the first commit
-// used it without declaring it, apart from a private copy in FrmOFPrintingVchSeriesViewModel).
+// The command class the view models bind their buttons to (apart from a private copy
+// in FrmOFPrintingVchSeriesViewModel).
 using System;
 using System.Windows.Input;
 

@@ -1,5 +1,5 @@
-// The editable entry grid of the screens (written for the build; the first commit used it from 59 code
-// files and 74 XAML elements without declaring it). It sits on WPF's own DataGrid: every cell holds text,
+// The editable entry grid of the screens (used from 59 code
+// files and 74 XAML elements). It sits on WPF's own DataGrid: every cell holds text,
 // the first FixedCols columns are fixed (serial numbers and the like), and each of the other columns is
 // edited through the QuaraNex editor handed to it by AssignEditors (given what the column's GridColDef sets and
 // the editor leaves at its default), or one made from the GridColDef. Only the members the screens use.
@@ -781,7 +781,7 @@ namespace Presentation.Controls
             }
             else if (key == Key.F9 && Keyboard.Modifiers == ModifierKeys.None)
             {
-                // F9 deletes the row (the first commit's key: "Delete Row = F9").
+                // F9 deletes the row ("Delete Row = F9").
                 e.Handled = true;
                 deleteCurrentRow();
             }

@@ -1,4 +1,4 @@
-// ButtonControl members that the views set in XAML (written for the build): Command is the screens'
+// ButtonControl members that the views set in XAML: Command is the screens'
 // name for MainCommand (setting it sets MainCommand, so it runs on click/Enter like MainCommand);
 // ButtonClick is raised when the button is clicked or activated by Enter/Space; BusyTip is a
 // second tip text kept beside ToolTip. A text set as Content (Content="Save (F2)") is the button's

@@ -1,4 +1,4 @@
-// Looks of ButtonControl (written for the build): Primary is the default, Secondary follows the theme
+// Looks of ButtonControl: Primary is the default, Secondary follows the theme
 // resources; the other looks the screens name are drawn like Primary by ButtonControl.ApplyButtonStyle.
 namespace Presentation.Controls
 {

@@ -1,4 +1,4 @@
-// QuaraNex's box types by name (written for the build): the same codes QuaraNex.ValidateKey switches on
+// QuaraNex's box types by name: the same codes QuaraNex.ValidateKey switches on
 // (1 BT_NUM, 2 BT_DATE, 3 BT_CHOICE, 4 BT_LIST, 5 BT_BROWSE1, 6 BT_YESNO, 7 BT_CAPITALDEP (D/C),
 // 8 WITH_DATE, 9 WITH_TIME; 0 is plain text).
 namespace Presentation.Controls

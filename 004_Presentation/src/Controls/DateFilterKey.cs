@@ -1,4 +1,4 @@
-// The date ranges DateFilterControl offers (written for the build from the names the control, the
+// The date ranges DateFilterControl offers (the names the control, the
 // dashboards and the voucher listing use).
 namespace Presentation.Controls
 {

@@ -1,4 +1,4 @@
-// The box-type names the screens assign to QuaraNex.BoxType (written for the build). BoxType is the
+// The box-type names the screens assign to QuaraNex.BoxType. BoxType is the
 // int code QuaraNex.ValidateKey switches on (see CConstants.quaraNexBoxType): 0 plain text, 1 number,
 // 2 date, 3 choice, 4 list, 5 master browse, 6 yes/no, 7 D/C, 8 date with day, 9 time. Each name
 // below stands for the code its meaning gives (text-like names 0, number-like 1, date-like 2,

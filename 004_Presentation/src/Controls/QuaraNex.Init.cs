@@ -1,5 +1,5 @@
-// QuaraNex's layout (written for the build): the first commit has QuaraNex.xaml.cs, which declares the
-// named elements root, innerTextBox and DropdownArrow and calls InitializeComponent, but no QuaraNex.xaml.
+// QuaraNex's layout: QuaraNex.xaml.cs declares the
+// named elements root, innerTextBox and DropdownArrow and calls InitializeComponent, but there is no QuaraNex.xaml.
 // This builds the same three elements in code: the entry box and the arrow button that opens the list.
 using System.Windows;
 using System.Windows.Controls;

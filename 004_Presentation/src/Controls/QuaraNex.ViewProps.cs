@@ -1,5 +1,5 @@
-// QuaraNex members that the views set in XAML (written for the build): the screens set these
-// attributes on QuaraNex but no first-commit file declares them. Border sets the box's border
+// QuaraNex members that the views set in XAML: the screens set these
+// attributes on QuaraNex but no other file declares them. Border sets the box's border
 // thickness, MaximumLength is the MaxChar limit under the screens' other name, Pasting is the inner
 // text box's DataObject.Pasting bubbling up to the box; the rest are kept as plain values.
 using System.Windows;

@@ -1,4 +1,4 @@
-// A drop-down entry of the top bar menus (written for the build; PopupService calls
+// A drop-down entry of the top bar menus (PopupService calls
 // TopBarMenuItem.CloseAllOpenMenus() before it shows a popup so no menu stays open over it).
 using System;
 using System.Collections.Generic;

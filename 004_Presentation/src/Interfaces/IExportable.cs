@@ -1,5 +1,5 @@
-// A page whose content the top bar's export, print and e-mail buttons can hand out (written for the
-// build from TopBarMenuMaster, which calls these on the nearest page implementing it).
+// A page whose content the top bar's export, print and e-mail buttons can hand out
+// (TopBarMenuMaster calls these on the nearest page implementing it).
 namespace Presentation.Interfaces
 {
     public interface IExportable

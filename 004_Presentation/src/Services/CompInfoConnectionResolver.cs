@@ -1,4 +1,4 @@
-// Where the CompInfo licence record is kept (written for the build from its callers: the activation
+// Where the CompInfo licence record is kept (its callers: the activation
 // screens, the licence page, MainWindow and DataManagementViewModel). Provider 1 (the Access file
 // database) keeps it in CompInfo.mdb in the data folder; a SQL Server installation keeps it in the
 // CompInfo database of the server named in the SQL credentials file.

@@ -1,4 +1,4 @@
-// Marks this Windows user as registered for the demo (written for the build from its callers:
+// Marks this Windows user as registered for the demo (its callers:
 // frmValidateOtpForActivationViewModel writes it once the demo OTP is confirmed, frmActivateViewModel
 // hides the demo link once it is there, MainWindow starts in demo mode while its day runs). It lives under
 // the same registry root the program keeps its other settings in.

@@ -1,4 +1,4 @@
-// What a screen's view model offers the main window's keyboard handling (written for the build from
+// What a screen's view model offers the main window's keyboard handling (see
 // MainWindowViewModel's globalKeyDownHandler/formKeyDownHandler and the 77 view models implementing it).
 namespace Presentation.Services
 {

@@ -1,4 +1,4 @@
-// The navigation contract view models are handed (written for the build, extracted from NavigationService,
+// The navigation contract view models are handed (taken from NavigationService,
 // which implements every member).
 using System;
 using System.Windows.Controls;

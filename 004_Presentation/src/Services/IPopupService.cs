@@ -1,5 +1,5 @@
-// The message popups a view model can be handed instead of PopupService.Instance (written for the
-// build; PopupService implements it, DiscountMasterViewModel and CreateTaxCategoryViewModel use it).
+// The message popups a view model can be handed instead of PopupService.Instance
+// (PopupService implements it, DiscountMasterViewModel and CreateTaxCategoryViewModel use it).
 using System;
 using Presentation.ViewModels;
 

@@ -1,4 +1,4 @@
-// What an approval entry is about (written for the build from the members its callers use).
+// What an approval entry is about (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum ApprovalEntityType

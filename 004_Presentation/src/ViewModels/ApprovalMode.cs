@@ -1,4 +1,4 @@
-// Which approval list is shown (written for the build from the members its callers use).
+// Which approval list is shown (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum ApprovalMode

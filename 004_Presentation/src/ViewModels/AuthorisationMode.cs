@@ -1,4 +1,4 @@
-// Whether masters or vouchers are being authorised (written for the build from the members its callers use).
+// Whether masters or vouchers are being authorised (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum AuthorisationMode

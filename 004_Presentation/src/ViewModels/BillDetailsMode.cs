@@ -1,4 +1,4 @@
-// Which bill details page is shown (written for the build from the members its callers use).
+// Which bill details page is shown (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum BillDetailsMode

@@ -1,4 +1,4 @@
-// Whether a configuration file is read or written (written for the build from the members its callers use).
+// Whether a configuration file is read or written (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum ConfigFileMode

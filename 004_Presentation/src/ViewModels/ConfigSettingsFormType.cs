@@ -1,4 +1,4 @@
-// Which configuration settings popup is shown (written for the build from the members its callers use).
+// Which configuration settings popup is shown (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum ConfigSettingsFormType

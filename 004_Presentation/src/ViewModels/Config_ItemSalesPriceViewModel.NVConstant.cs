@@ -1,6 +1,6 @@
 // Codes of the item "sale price from purchase price" settings (ItemDTO.SPFromPPLevel/Mode and the
 // round-off and purchase-price basis) that Config_ItemSalesPriceViewModel maps to and from its
-// display names (written: declared nowhere in the first commit). Each code is the option's position
+// display names. Each code is the option's position
 // in the screen's list (buildLevelOptions / modeOptions / roundOffOptions / ppBasisOptions).
 namespace Presentation.ViewModels
 {

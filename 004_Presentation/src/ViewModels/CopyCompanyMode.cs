@@ -1,4 +1,4 @@
-// What is copied from another company (written for the build from the members its callers use).
+// What is copied from another company (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum CopyCompanyMode

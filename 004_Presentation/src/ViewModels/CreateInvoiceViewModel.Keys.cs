@@ -1,4 +1,4 @@
-// Written: the invoice as the main window's key handler (IKeyHandler), as the other voucher screens
+// The invoice as the main window's key handler (IKeyHandler), as the other voucher screens
 // are: F2 saves through the view's Save path (SaveRequested, the Save button's checks first), the
 // print key prints a saved voucher. The invoice screen has no delete, copy or record browsing, so
 // those keys do nothing.

@@ -1,4 +1,4 @@
-// Written: reads a voucher opened for modification, through InvoiceService.getInvoiceByCode in the
+// Reads a voucher opened for modification, through InvoiceService.getInvoiceByCode in the
 // form its other callers (CreateAccVch*EntryViewModel, frmStockJournalVchViewModel,
 // DuplicateVchHelper) use: (vchCode, vchType) -> InvoiceDTO; a previous-year voucher
 // (IsPrevFyView) through getInvoiceFromOtherFY from its year's data (PrevFyYear). The orders its rows take (AO) go back

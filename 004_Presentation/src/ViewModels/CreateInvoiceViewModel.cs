@@ -1,4 +1,4 @@
-// CreateInvoiceViewModel is missing from the first commit. This main part (written) holds the
+// The main part of CreateInvoiceViewModel holds the
 // invoice's header and item rows and the members the other screens call on it: the menus and the
 // voucher listings open it through CreateInvoice, DuplicateVchHelper and the cloud-sync import
 // preload a voucher with loadPreDefinedVchData, the OCR batch scan queues its result with

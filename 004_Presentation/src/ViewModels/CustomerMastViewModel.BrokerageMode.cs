@@ -1,4 +1,4 @@
-// Written: codes of an account's brokerage mode (AccountDTO.BrokerageMode) as the account screens
+// Codes of an account's brokerage mode (AccountDTO.BrokerageMode) as the account screens
 // store them ("1 for Amount, 0 for Percentage", CustomerMastViewModel.DetailPopups.cs).
 namespace Presentation.ViewModels
 {

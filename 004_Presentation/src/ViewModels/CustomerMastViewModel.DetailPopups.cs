@@ -504,7 +504,7 @@ namespace Presentation.ViewModels
             finally { PropertyChanged -= OnParentPropertyChanged; }
             return isConfirmed;
 
-            // Local helpers (written: the first commit's method uses them without declaring them),
+            // Local helpers the method uses,
             // in the pattern of the series popup above.
             void OnParentPropertyChanged(object sender, PropertyChangedEventArgs e)
             {
@@ -608,7 +608,7 @@ namespace Presentation.ViewModels
             p_OpBal = opBalFromPopup;
             return entryDone;
 
-            // Local helpers (written, as above).
+            // Local helpers (as above).
             void OnParentPropertyChanged(object sender, PropertyChangedEventArgs e)
             {
                 if (e.PropertyName == nameof(IsPopupOpen) && !IsPopupOpen)
@@ -703,7 +703,7 @@ namespace Presentation.ViewModels
             finally { PropertyChanged -= OnParentPropertyChanged; }
             return entryDone;
 
-            // Local helpers (written, as above): a saved popup replaces this branch's references.
+            // Local helpers (as above): a saved popup replaces this branch's references.
             void OnParentPropertyChanged(object sender, PropertyChangedEventArgs e)
             {
                 if (e.PropertyName == nameof(IsPopupOpen) && !IsPopupOpen)

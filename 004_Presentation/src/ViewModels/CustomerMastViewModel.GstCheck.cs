@@ -1,5 +1,5 @@
-// Written: the handler of the Check GSTIN button (CheckGSTINCommand), declared nowhere in the first
-// commit; it runs the screen's own GSTIN check on the entered number.
+// The handler of the Check GSTIN button (CheckGSTINCommand):
+// it runs the screen's own GSTIN check on the entered number.
 using System.Threading.Tasks;
 
 namespace Presentation.ViewModels

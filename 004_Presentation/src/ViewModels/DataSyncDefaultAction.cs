@@ -1,4 +1,4 @@
-// What a data-sync screen does by default (written for the build from the members its callers use).
+// What a data-sync screen does by default (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum DataSyncDefaultAction

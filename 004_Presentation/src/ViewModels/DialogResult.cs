@@ -1,4 +1,4 @@
-// Which button closed a two-option or three/four-option dialog (written for the build).
+// Which button closed a two-option or three/four-option dialog.
 namespace Presentation.ViewModels
 {
     public enum DialogResult

@@ -1,4 +1,4 @@
-// Which GST document form is shown (written for the build from the members its callers use).
+// Which GST document form is shown (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum EWayBillFormType

@@ -1,4 +1,4 @@
-// Written: the codes FrmAccMultipleAddressViewModel stores in AddressDTO.Mode for an account alias
+// The codes FrmAccMultipleAddressViewModel stores in AddressDTO.Mode for an account alias
 // ("Mode '0' = None, '11' = Address, GSTIN and Contact Details", as the view model's own comment says).
 namespace Presentation.ViewModels
 {

@@ -12,8 +12,8 @@ using Presentation.Commands;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// Account-wise opening balances of a cost centre (popup of the cost centre master). Written
-    /// because the first commit has the view (FrmCCAccOpBals) but not its view model: it holds the
+    /// Account-wise opening balances of a cost centre (popup of the cost centre master). The view
+    /// model of the view FrmCCAccOpBals: it holds the
     /// rows the page harvests from its grid, their total, and whether balances may change.
     /// </summary>
     public class FrmCCAccOpBalsViewModel : INotifyPropertyChanged

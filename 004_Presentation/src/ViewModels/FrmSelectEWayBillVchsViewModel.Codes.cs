@@ -1,4 +1,4 @@
-// Code tables the e-way bill / e-invoice voucher selection names (written for the build). The voucher type codes are
+// Code tables the e-way bill / e-invoice voucher selection names. The voucher type codes are
 // those of Controller.Constants.VoucherConstants; the screen's other names are the vouchers that move goods under
 // the code that carries them: a proforma sale invoice is a sale quotation, an advance receipt a receipt, a receipt
 // note the material receipt (GRN), a rejection out the purchase return, and a packing list (multi-godown companies)

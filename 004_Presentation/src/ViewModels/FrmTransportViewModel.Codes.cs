@@ -1,4 +1,4 @@
-// Voucher type codes the transport details screen names (written for the build): the codes of
+// Voucher type codes the transport details screen names: the codes of
 // Controller.Constants.VoucherConstants. Service vouchers are the notes without items, which share the note codes
 // (the screen's own comment: "Service voucher (17/18)"). Local purchase and the MRP-wise sale and purchase have no
 // voucher type code in this tree; their values are no voucher type's, so no voucher matches them.

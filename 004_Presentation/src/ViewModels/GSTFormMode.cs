@@ -1,4 +1,4 @@
-// Which GST documents the e-way bill / e-invoice voucher selection produces (written for the build from the members its callers use).
+// Which GST documents the e-way bill / e-invoice voucher selection produces (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum GSTFormMode

@@ -1,4 +1,4 @@
-// What frmGetText asks for (written for the build from the members its callers use).
+// What frmGetText asks for (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum GetTextFormType

@@ -1,4 +1,4 @@
-// Which short master the transport screens open (written for the build from the members its callers use).
+// Which short master the transport screens open (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum MasterFormType

@@ -1,4 +1,4 @@
-// Kinds of message the option dialogs (Frm2Option, Frm3Option...) colour themselves by (written for the build).
+// Kinds of message the option dialogs (Frm2Option, Frm3Option...) colour themselves by.
 namespace Presentation.ViewModels
 {
     public enum MessageBoxType

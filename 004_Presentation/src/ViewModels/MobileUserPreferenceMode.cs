@@ -1,4 +1,4 @@
-// Which mobile-user preference page is shown (written for the build from the members its callers use).
+// Which mobile-user preference page is shown (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum MobileUserPreferenceMode

@@ -1,4 +1,4 @@
-// Kind of input an option row takes (written for the build from the members its callers use).
+// Kind of input an option row takes (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum OptionInputType

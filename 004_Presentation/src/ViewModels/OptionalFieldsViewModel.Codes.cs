@@ -2,7 +2,7 @@ using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
-    // Codes the optional-fields screen names (written for the build), from the master constants.
+    // Codes the optional-fields screen names, from the master constants.
     public partial class OptionalFieldsViewModel
     {
         /// <summary>Company date type (CompSettings.DateType): 2 = Bikram Sambat (Nepali) dates, as

@@ -1,4 +1,4 @@
-// Which master the images/notes options page configures (written for the build from the members its callers use).
+// Which master the images/notes options page configures (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum OptionsFormType

@@ -1,4 +1,4 @@
-// State of a bank statement line in reconciliation (written for the build from the members its callers use).
+// State of a bank statement line in reconciliation (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum ReconRowState

@@ -1,4 +1,4 @@
-// Kinds of input a report option offers (written for the build from the members its callers use).
+// Kinds of input a report option offers (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum RepOptionControlType

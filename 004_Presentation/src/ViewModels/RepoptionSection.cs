@@ -1,4 +1,4 @@
-// Which screen the printing/report options dialog is opened for (written for the build from the members its callers use).
+// Which screen the printing/report options dialog is opened for (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum RepoptionSection

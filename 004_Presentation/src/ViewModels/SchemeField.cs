@@ -1,4 +1,4 @@
-// Fields of the scheme screen focus moves between (written for the build from the members its callers use).
+// Fields of the scheme screen focus moves between (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum SchemeField

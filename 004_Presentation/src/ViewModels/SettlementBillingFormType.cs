@@ -1,4 +1,4 @@
-// How the settlement and billing details input is keyed (written for the build from the members its callers use).
+// How the settlement and billing details input is keyed (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum SettlementBillingFormType

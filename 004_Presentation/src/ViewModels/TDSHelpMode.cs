@@ -1,4 +1,4 @@
-// The voucher kind the TDS help is opened from (written for the build from the members its callers use).
+// The voucher kind the TDS help is opened from (with the members its callers use).
 namespace Presentation.ViewModels
 {
     public enum TDSHelpMode

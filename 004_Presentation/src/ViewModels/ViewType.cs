@@ -1,4 +1,4 @@
-// How the voucher listing shows its rows (written for the build): one row per voucher or per item.
+// How the voucher listing shows its rows: one row per voucher or per item.
 namespace Presentation.ViewModels
 {
     public enum ViewType

@@ -4,7 +4,7 @@ using Presentation.Helpers;
 
 namespace Presentation.ViewModels
 {
-	// The constructor the parameterless one chains to (this(6)); the first commit lacks it.
+	// The constructor the parameterless one chains to (this(6)).
 	public partial class frmImportExcelViewModel
 	{
 		/// <summary>

@@ -1,4 +1,4 @@
-// Codes the stock journal names (written for the build): the material centre master type and the reserved main
+// Codes the stock journal names: the material centre master type and the reserved main
 // store, the centre that totals the stock of a company that keeps no separate godowns (MasterConstants).
 using Controller.Constants;
 

@@ -1,4 +1,4 @@
-// Code tables the TDS reversal screen names (written for the build). Reference methods are those of
+// Code tables the TDS reversal screen names. Reference methods are those of
 // Controller.Constants.VoucherConstants (new reference 1, adjustment of an old one 2; 0 is a blank row, as
 // frmTDSNewRef clears it); the amount kinds are the round-off factors of TDSService.getTDSAmtRoundedOff (TDS 1,
 // surcharge 2, cess 3, SHE cess 4); the masters are the TDS category and account masters of MasterConstants. An

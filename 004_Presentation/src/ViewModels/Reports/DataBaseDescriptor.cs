@@ -4,7 +4,7 @@ namespace Presentation.ViewModels.Reports
 {
     /// <summary>
     /// The engine's codes under the names the report option screen uses (DataBaseDescriptor.X.Y).
-    /// Written for the option screen: each value is taken from the Controller constants it stands
+    /// Each value is taken from the Controller constants it stands
     /// for (VoucherConstants, MasterConstants, the H1_ help record types, the RepIDs print ids and
     /// the stock valuation codes of CommonFnc.stockValInt2Str), so lists built from these codes
     /// match what the rest of the program stores. Only the members the screen uses are listed.

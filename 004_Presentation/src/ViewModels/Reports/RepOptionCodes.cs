@@ -3,7 +3,7 @@ using Controller.Constants;
 namespace Presentation.ViewModels.Reports
 {
     // Option ids, report ids and master codes under the names the report option screen uses.
-    // Written for the option screen. Each name takes the value of the Controller constant it stands
+    // Each name takes the value of the Controller constant it stands
     // for (RepOptions.OPT_*, RepIDs.RID_*, MasterConstants, or the code its caller's own comment
     // gives). A name for which this program has no option, report or action takes a negative value
     // that no option list, report or action carries, so its branch never fires (the names differ,

@@ -8,8 +8,8 @@ using Presentation.Views;
 
 namespace Presentation.ViewModels.Reports
 {
-    // Written for the build: the GST return file checks the option screen's custom actions call
-    // but the first commit does not declare. A saved return file is a GeneralDTO whose I1 is the
+    // The GST return file checks the option screen's custom actions call.
+    // A saved return file is a GeneralDTO whose I1 is the
     // financial month it covers (quarterly files sit on the quarter's last month, 3/6/9/12, as the
     // save screen FrmSaveGSTR2A lists them).
     public partial class RepOptionsViewModel

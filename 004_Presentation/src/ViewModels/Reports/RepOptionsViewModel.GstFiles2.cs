@@ -14,7 +14,7 @@ using Presentation.Views;
 namespace Presentation.ViewModels.Reports
 {
     /// <summary>
-    /// GST file checks and the e-invoice / e-way bill error grid pieces of the options screen (written for the build,
+    /// GST file checks and the e-invoice / e-way bill error grid pieces of the options screen (modelled
     /// after the neighbouring custom actions: customAction_GSTR2Reconcile, customAction_GSTR1_3B_Reconcile,
     /// SaveGSTR2AViewModel.saveRec).
     /// </summary>

@@ -7,7 +7,7 @@ namespace Presentation.ViewModels.Reports;
 /// Return filing status report (3999): the party selection (option 337, its position kept in Int2) decides
 /// which of the account name (559) and month (253) controls are shown: 1 one party - the party's name is asked
 /// and all its periods are listed, no month; any other choice (2, all parties, the default) - a month is asked,
-/// no party. Written for the build from wirePartyFilingStatusVisibility.
+/// no party (see wirePartyFilingStatusVisibility).
 /// </summary>
 public partial class RepOptionsViewModel : ViewModelBase
 {

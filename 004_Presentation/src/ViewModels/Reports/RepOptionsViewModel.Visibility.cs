@@ -3,7 +3,7 @@ namespace Presentation.ViewModels.Reports
     public partial class RepOptionsViewModel
     {
         /// <summary>
-        /// Written for the build (wireGSTR3BInterestDetailsVisibility calls it): the interest detail
+        /// Called by wireGSTR3BInterestDetailsVisibility: the interest detail
         /// fields of the GSTR-3B reports (amounts 201/202, rate 203, option 211) are shown only while
         /// the interest checkbox (407) is ticked. Missing controls are skipped.
         /// </summary>
