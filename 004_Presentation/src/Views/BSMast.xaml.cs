@@ -7,7 +7,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// BSMastViewModel, which does the loading, validation and saving, and goes back when the view
     /// model asks to close.
     /// </summary>

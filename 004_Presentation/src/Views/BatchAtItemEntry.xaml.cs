@@ -4,7 +4,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// Batch-wise opening stock popup (written: the first commit has only BatchAtItemEntryViewModel).
+    /// Batch-wise opening stock popup over BatchAtItemEntryViewModel.
     /// The caller seeds the view model with SetData and takes the result on RequestClose.
     /// </summary>
     public partial class BatchAtItemEntry : Page

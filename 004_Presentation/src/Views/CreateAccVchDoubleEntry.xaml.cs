@@ -6,7 +6,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// Accounting voucher page (written: the first commit has only its view model). The page shows
+    /// Accounting voucher page. The page shows
     /// the view model's header, entry grid, totals and narration; the view model does the work
     /// and opens its popups in CurrentPopupPage. F2 saves; the print, e-mail and SMS its series
     /// sets follow a save.
@@ -52,8 +52,8 @@ namespace Presentation.Views
             showColumns();
             ViewModel.PropertyChanged += (s, e) => showColumns();
             // Where the entry goes next: a header box the view model names, the narration once the voucher
-            // balances (or after the last row), Save, a grid cell ((row, column) counted as the entry grid of
-            // the first commit counts them: row 1 is the first entry, column 2 the account), and the series
+            // balances (or after the last row), Save, a grid cell ((row, column) counted as the entry grid
+            // counts them: row 1 is the first entry, column 2 the account), and the series
             // again when the page is cleared for the next voucher. The grid follows Entries by its binding.
             ViewModel.FocusRequested += (s, field) => FieldFocus.To(this, field == "Series" ? "SeriesName" : field == "VchNo" ? "InvoiceNumber" : field, grdEntries);
             ViewModel.RequestFocusToNextRow += (s, row) => FieldFocus.To(this, "Narration", grdEntries);

@@ -6,7 +6,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// Accounting voucher page (written: the first commit has only its view model). The page shows
+    /// Accounting voucher page. The page shows
     /// the view model's header, entry grid, totals and narration; the view model does the work
     /// and opens its popups in CurrentPopupPage. F2 saves; the print, e-mail and SMS its series
     /// sets follow a save.

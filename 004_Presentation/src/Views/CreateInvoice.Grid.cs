@@ -124,7 +124,7 @@ namespace Presentation.Views
             grdItem.MaxRows = MAX_ROW_INGRID_ITEM;   // Enter past the last row opens another, up to the maximum
             grdItem.SetColumnVisibility(2, false);
             grdItem.SetColumnVisibility(4, false);
-            // SetGridText raises the change too (the first commit's grid); the page's own writes apply through
+            // SetGridText raises the change too; the page's own writes apply through
             // setGridTextAndApply only, so the cells it shows (amounts, discounts, the row drawn) are not taken as typed.
             grdItem.MyGridTextChanged += (s, e) =>
             {

@@ -4,7 +4,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// Main part of the invoice page (written with CreateInvoice.xaml: the first commit has only
+    /// Main part of the invoice page (beside CreateInvoice.xaml and
     /// the other pieces of this class). The constructor takes the forms the menus, listings and
     /// helpers call: (vchType, mode[, vchCode, asChallan, prevYear, prevFyYear, usedForDuplicate,
     /// tag]). The view model holds the voucher.

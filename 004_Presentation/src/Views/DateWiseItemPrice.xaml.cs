@@ -10,7 +10,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// DateWiseItemPriceViewModel (date-wise prices of an item, opened by ItemMast): the grid edits the rows the
     /// view model builds in SetItemDTO / SetData1; before the view model saves, the rows go back to it.
     /// </summary>

@@ -1,5 +1,5 @@
-// Plain view over FrmBBdetailsViewModel: the first commit has the view model (opened from the
-// voucher screens as a popup and from menu M10-17-06) but no view.
+// Plain view over FrmBBdetailsViewModel (opened from the
+// voucher screens as a popup and from menu M10-17-06).
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.ViewModels;

@@ -1,5 +1,5 @@
-// Plain view over FrmDataFreezSelectiveViewModel: the first commit has the view model (partial
-// data freezing, opened from the data-freezing menu) but no view.
+// Plain view over FrmDataFreezSelectiveViewModel (partial
+// data freezing, opened from the data-freezing menu).
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.ViewModels;

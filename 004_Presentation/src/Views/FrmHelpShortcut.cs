@@ -145,7 +145,7 @@ namespace Presentation.Views
         }
 
         /// <summary>
-        /// Writes the help page's shortcut lists to a PDF (written for the build): the title and
+        /// Writes the help page's shortcut lists to a PDF: the title and
         /// release version on top, then the left list and the right list in two columns of
         /// action / key rows, continued on further pages as needed.
         /// </summary>

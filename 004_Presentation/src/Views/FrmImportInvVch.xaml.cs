@@ -1,5 +1,5 @@
-// Plain view over FrmImportInvVchViewModel: the first commit has the view model (import of
-// vouchers from Excel, opened from the import menu) but no view.
+// Plain view over FrmImportInvVchViewModel (import of
+// vouchers from Excel, opened from the import menu).
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.Services;

@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts
+// This is the screen's plainest working form. It hosts
 // FrmInputSettlementAndBillingDetViewModel in the form type the menu asks for (voucher-wise or date-wise),
 // with the updation type when given, picks the voucher series when the type changes, and goes back when
 // the view model asks to close.

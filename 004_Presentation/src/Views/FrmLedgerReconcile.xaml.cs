@@ -1,4 +1,4 @@
-// The first commit has no view for this popup: its plainest working form. The report grid seeds it with
+// This is the popup's plainest working form. The report grid seeds it with
 // SetData, waits for RequestClose (sender, saved) and then reads ReconcileEntry and Remarks.
 using System;
 using System.Windows;

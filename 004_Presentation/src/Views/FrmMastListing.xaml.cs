@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts FrmMastListingViewModel
+// This is the screen's plainest working form. It hosts FrmMastListingViewModel
 // for one master type: the grid's columns come from the listing's configuration (ColumnHeaders: caption,
 // binding path, width), a double-click or Enter opens the master in its modify form and Create opens the
 // add form (MasterFormHelper), and the list loads when the page opens. A header click sorts the whole list

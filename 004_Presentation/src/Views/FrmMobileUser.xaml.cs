@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts FrmMobileUserViewModel
+// This is the screen's plainest working form. It hosts FrmMobileUserViewModel
 // for adding (input mode 1) or modifying (2) a mobile app user, as FrmMobileUserListing opens it, and goes
 // back when the view model asks to close.
 using System.Windows;

@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts
+// This is the screen's plainest working form. It hosts
 // FrmMultiBoolOptionsViewModel and goes back when the view model asks to close.
 using System.Windows.Controls;
 using Presentation.Services;

@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts
+// This is the screen's plainest working form. It hosts
 // MultiStockParamInputViewModel (the caller fills it through SetData / SetDataFromInput before the page
 // loads): on loading, the grid gets the view model's column definitions and one row per parameter row;
 // typed cells go to updateGridCell and OnColEntryDone, and the view model's requests to write a cell, a

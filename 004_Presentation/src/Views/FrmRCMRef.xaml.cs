@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts FrmRCMRefViewModel
+// This is the screen's plainest working form. It hosts FrmRCMRefViewModel
 // (menu: MainWindowViewModel.openRCMRef; popup: CreateAccVchDoubleEntryViewModel.OpenRCMRefPopup), shows
 // the RCM rows in a grid, recalculates a row's tax when its taxable value or rate is edited and keeps the
 // footer totals in step.

@@ -13,7 +13,7 @@ namespace Presentation.Views
     /// </summary>
     public partial class FrmRebuild : Page
     {
-        /// <summary>The XAML's ButtonClick handler of its buttons (written: declared nowhere): the clicked button
+        /// <summary>The XAML's ButtonClick handler of its buttons: the clicked button
         /// takes the keyboard focus, so its focus stroke shows.</summary>
         private void BtnFocusStroke(object sender, RoutedEventArgs e) => (sender as UIElement)?.Focus();
 

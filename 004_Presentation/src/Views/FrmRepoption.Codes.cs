@@ -2,7 +2,7 @@ using Controller.Constants;
 
 namespace Presentation.Views
 {
-    // Codes under the names the print options screen (FrmRepoption) uses. Written for the build;
+    // Codes under the names the print options screen (FrmRepoption) uses;
     // each value is the one its neighbours give.
 
     /// <summary>Custom actions of the print options (RepoptionViewModel: 62 e-mail, 63 SMS).</summary>

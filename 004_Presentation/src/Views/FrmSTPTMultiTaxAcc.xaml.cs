@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts STPTMultiTaxAccViewModel:
+// This is the screen's plainest working form. It hosts STPTMultiTaxAccViewModel:
 // the grid edits the view model's 15 rows (MultiTaxData[1..15]); OK resolves the account names typed in each
 // row to their codes, lets the view model gather the filled rows (GridUDT2Col) and reports a saved close.
 // Opened from the menu (not as a popup), the page goes back when it closes.

@@ -12,7 +12,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// FrmSchemeMastViewModel, which does the loading, validation and saving, and goes back when the view
     /// model asks to close or a save is done. The date ranges, the detail rows and the selected series are
     /// the view's; it hands them to the view model through its delegates.

@@ -1,4 +1,4 @@
-// The rest of the stock journal page that the first commit lacks beside its FrmStockJournalVch.xaml.cs and the
+// The rest of the stock journal page beside its FrmStockJournalVch.xaml.cs and the
 // committed generated part (FrmStockJournalVch.g.cs): the constructors the menus, the voucher listing, the
 // duplicate-voucher helper and the cloud import call, the view model field, the previous-year view flag, the
 // pages the after-save steps open and the small helpers FrmStockJournalVch.xaml.cs calls.

@@ -8,7 +8,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// FrmUserMasterControlsViewModel (voucher types and their series as a tree) and opens
     /// FrmVchConfigControlMaster for the chosen series when the view model asks for it. Closing is left to the
     /// view model (its back command, or the caller's RequestClose handler when shown as a popup).

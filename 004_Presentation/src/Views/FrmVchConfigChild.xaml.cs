@@ -6,7 +6,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// FrmVchConfigChildViewModel (the configuration of one voucher series; code 0 = a new one), shows the view
     /// model's popups (the series' grid configuration among them), runs its progress bar and goes back when the view
     /// model asks to.

@@ -6,7 +6,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// FrmVchNumConfigBulkViewModel (numbering of all voucher series of a series group in one grid): the grid
     /// edits ConfigItems in place, so a sync before saving only commits the open edit.
     /// </summary>

@@ -10,7 +10,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// MCOpStockViewModel (warehouse-wise split of an item's opening stock): the grid edits the warehouse rows of
     /// the item given with SetItemDTO; before the view model saves, the rows go back to it with their totals.
     /// </summary>

@@ -11,7 +11,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// MrpWiseStockViewModel (MRP-wise split of a warehouse's opening stock of an item): the grid edits the MRP
     /// rows given with SetData; on Save the rows go back to the view model, the main quantity must add up to the
     /// opening stock (the same rule as the warehouse split), and the view model confirms and closes.

@@ -15,7 +15,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// MultiplePymtRcptViewModel (Import Bank Statement): the header is validated by the view model when the user
     /// moves down to the data stage (▼) and is opened again with ▲; Browse picks the statement file. Load reads
     /// the statement (Excel or Google sheet) through the chosen bank format's columns into the grid, where each

@@ -1,4 +1,4 @@
-// Written for the build: the first commit lacks this page (see PrintPreviewPage.xaml). Preview shows the PDF in a
+// Print preview page (see PrintPreviewPage.xaml). Preview shows the PDF in a
 // WebView2 inside the main frame; silent print loads it in a WebView2 of a hidden window and prints it to the configured
 // Windows driver with the configured number of copies; the print dialog is WebView2's system dialog.
 using System;

@@ -3,7 +3,7 @@ using Presentation.Controls;
 
 namespace Presentation.Views
 {
-    // Codes SelectMast's group browse names (written for the build). The page is opened with a master
+    // Codes SelectMast's group browse names. The page is opened with a master
     // type as its "ledger type" (callers pass 2 = ACC_MAST, 6 = ITEM_MAST, MastTag.BILLSUNDRY, ...; see
     // SelectMastViewModel.initializeForLedgerType). Every account kind below (party, cash/bank, fixed
     // assets, liquid, investment, stock, loan ledgers) is a master of type ACC_MAST, and each group the

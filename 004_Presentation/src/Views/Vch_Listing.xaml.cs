@@ -1,5 +1,5 @@
-// Voucher list page: the first commit names it (NavigationService, MainWindowViewModel, FrmDashboard2ViewModel)
-// but lacks it; written in its plainest working form around Vch_ListingViewModel.
+// Voucher list page, which NavigationService, MainWindowViewModel and FrmDashboard2ViewModel open,
+// in its plainest working form around Vch_ListingViewModel.
 using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;

@@ -1,4 +1,4 @@
-// Written: what a saved voucher's after-save steps open, shared by the invoice, the accounting voucher and
+// What a saved voucher's after-save steps open, shared by the invoice, the accounting voucher and
 // the stock journal pages: the print options page (FrmRepoption) for a document format, the accounts voucher,
 // the e-mail (62) or the SMS (63); any other page (the voucher's item barcodes, a new barcode format) the
 // same way; and the upload of the voucher's document to Google Drive, as the accounting vouchers'

@@ -18,7 +18,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form, the host of
+    /// This is the screen's plainest working form, the host of
     /// frmAIBankRecoListingViewModel. On opening, the bank account's entries in the books (IBankRecoExportRepository)
     /// are sent to the statement, the service pairs them with its transactions, and the listing shows them. A row's
     /// action opens the match page (frmAIBankRecoMatchTxn), from which a voucher is matched or created

@@ -8,7 +8,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form over
+    /// This is the screen's plainest working form over
     /// frmAIBankRecoMatchTxnViewModel, the vouchers offered for one statement line (Suggested and All, as the host
     /// hands them in SetCandidates). Match and Close go through the view model's events; Create Voucher asks the host
     /// (CreateVoucherRequested) for a new voucher for the line.

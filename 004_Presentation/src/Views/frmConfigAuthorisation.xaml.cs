@@ -1,5 +1,5 @@
-// Plain view over frmConfigAuthorisationViewModel: the first commit has the view model (voucher /
-// master approval configuration, opened from the configuration menu) but no view. The view model
+// Plain view over frmConfigAuthorisationViewModel (voucher /
+// master approval configuration, opened from the configuration menu). The view model
 // saves through PersistHandler; this view loads and saves the rows through MasterService.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Plain view over frmGSTINDetViewModel: the first commit has the view model (GSTIN validation,
-// opened from the GST utilities menu, Billing/Shipping and the transport screen) but no view.
+// Plain view over frmGSTINDetViewModel (GSTIN validation,
+// opened from the GST utilities menu, Billing/Shipping and the transport screen).
 // The callers hand the stored GSTIN details to the page's fields and read them back with
 // GetDataCol.
 using System;

@@ -1,5 +1,5 @@
-// Plain view over frmGSTInDrCrNoteViewModel: the first commit has the view model (opened as a
-// popup by the voucher screens and from the GST menu) but no view.
+// Plain view over frmGSTInDrCrNoteViewModel (opened as a
+// popup by the voucher screens and from the GST menu).
 using System.Windows.Controls;
 using System.Windows.Input;
 using Controller.DTOs;

@@ -1,5 +1,5 @@
-// Plain view over frmGetItemPriceBranchWiseViewModel: the first commit has the view model
-// (branch-wise item prices, opened from the item master as a popup and from the menu) but no view.
+// Plain view over frmGetItemPriceBranchWiseViewModel
+// (branch-wise item prices, opened from the item master as a popup and from the menu).
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.Services;

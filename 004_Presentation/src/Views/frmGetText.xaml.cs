@@ -1,4 +1,4 @@
-// Written for the build: the first commit lacks this view (see frmGetText.xaml). It hosts frmGetTextViewModel;
+// The frmGetText view (see frmGetText.xaml). It hosts frmGetTextViewModel;
 // as a page it goes back when the view model asks to close, as a popup its caller closes it.
 using System;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-// Names this screen uses for its entry boxes (written for the build): BusyBox is the QuaraNex.BoxType
+// Names this screen uses for its entry boxes: BusyBox is the QuaraNex.BoxType
 // code (0 plain text, 1 number, 2 date, 4 list, 5 master browse - the codes QuaraNex.ValidateKey
 // switches on); the transporter is browsed among the account masters.
 namespace Presentation.Views

@@ -1,5 +1,5 @@
-// Plain view over frmImportExcelViewModel: the first commit has the view model (import masters
-// from Excel / Google Sheet, menus M10-11-01-01/02 and the import menu) but no view.
+// Plain view over frmImportExcelViewModel (import masters
+// from Excel / Google Sheet, menus M10-11-01-01/02 and the import menu).
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.ViewModels;

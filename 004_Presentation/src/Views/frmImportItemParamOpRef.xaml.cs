@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts
+// This is the screen's plainest working form. It hosts
 // frmImportItemParamOpRefViewModel, which reads the sheet and creates or updates the items' parameterized
 // opening stock; the page offers the field and column lists for the mapping grid and a file picker.
 using System.Windows;

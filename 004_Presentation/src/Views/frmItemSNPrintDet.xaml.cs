@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts
+// This is the screen's plainest working form. It hosts
 // frmItemSNPrintDetViewModel, which loads and saves the printing configuration of the mode it is given
 // (the menus pass one PrintConfigMode per document/report configuration; without one it opens the item
 // serial number configuration for documents, the enum's first value).

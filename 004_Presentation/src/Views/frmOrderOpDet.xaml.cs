@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts frmOrderOpDetViewModel
+// This is the screen's plainest working form. It hosts frmOrderOpDetViewModel
 // (opening pending orders / party opening stock): the header selects the party (and item), the grid's
 // edits go to the view model's updateGridData, which works out amounts, then the totals are refreshed.
 using System.Windows;

@@ -20,7 +20,7 @@ namespace Presentation.Views
 {
     public partial class frmOrgSalePurcDet : Page
     {
-        /// <summary>The XAML's ButtonClick handler of its buttons (written: declared nowhere): the clicked button
+        /// <summary>The XAML's ButtonClick handler of its buttons: the clicked button
         /// takes the keyboard focus, so its focus stroke shows.</summary>
         private void BtnFocusStroke(object sender, RoutedEventArgs e) => (sender as UIElement)?.Focus();
 

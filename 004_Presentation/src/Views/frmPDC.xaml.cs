@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts frmPDCViewModel
+// This is the screen's plainest working form. It hosts frmPDCViewModel
 // (post-dated cheque regularization): the list loads on opening from the view model's report options,
 // and the Filter button reloads it for the dates chosen on the page.
 using System.Windows;

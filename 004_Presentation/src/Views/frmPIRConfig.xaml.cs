@@ -1,4 +1,4 @@
-// The first commit has no view for this screen: its plainest working form. It hosts frmPIRConfigViewModel
+// This is the screen's plainest working form. It hosts frmPIRConfigViewModel
 // (party-wise item prices, discounts and mark-ups) and gives it the grid hooks it calls: the rows to show
 // (InsertItemIntoGrid), the typed cell texts it saves (GridCellText / GridRowCount / CurrentGridRow), focus
 // moves, and the selected-items picker. Grid column 0 is the serial number; columns 1.. follow setgrdItem.

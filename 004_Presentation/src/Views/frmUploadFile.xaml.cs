@@ -14,7 +14,7 @@ using Presentation.ViewModels;
 namespace Presentation.Views
 {
     /// <summary>
-    /// The first commit has no view for this screen: this is its plainest working form. It hosts
+    /// This is the screen's plainest working form. It hosts
     /// frmUploadFileViewModel (the bank-reconciliation landing page: totals and the uploaded statements, filled by
     /// ApplyLanding from the service each time the page shows) and the steps of a statement through BankRecoService:
     /// Import uploads the file and opens its details (frmAIBankRecoDetails), Save &amp; Next saves them and opens the

@@ -3,7 +3,7 @@ using Controller.Constants;
 namespace Presentation.Views.Reports
 {
     // Master, record and range codes under the names the report option views (frmRepOptions,
-    // frmRepOptionsDialog) use. Written for the build; each value is the Controller constant it
+    // frmRepOptionsDialog) use. Each value is the Controller constant it
     // stands for, or the number the views' own comments give (MasterType.Account 2 / Group 1,
     // RecType.Account 107 / Group 2, BalanceType 2 = "Opening Balance", ranges 1 one / 2 group / 3 all).
 

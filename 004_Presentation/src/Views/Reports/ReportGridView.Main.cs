@@ -19,8 +19,8 @@ using PdfSharp.Pdf;
 namespace Presentation.Views.Reports
 {
     /// <summary>
-    /// The report grid page (written for the build: the first commit has its other pieces but not
-    /// this one nor the .xaml). Shows the rows of a ReportGridViewModel, one column per column
+    /// The report grid page (the main piece, beside its other pieces and
+    /// the .xaml). Shows the rows of a ReportGridViewModel, one column per column
     /// definition, and goes back when the view model asks to close.
     /// </summary>
     public partial class ReportGridView : Page, IExportable

@@ -11,8 +11,8 @@ using Controller.Constants;
 namespace Presentation.Views.Reports
 {
     /// <summary>
-    /// Helpers of the CSV and Google Sheets exports (ReportGridView.Exports): Sheets batchUpdate requests,
-    /// cell text of an exported value, column names (written for the build, from their callers).
+    /// Helpers of the CSV and Google Sheets exports (ReportGridView.2): Sheets batchUpdate requests,
+    /// cell text of an exported value, column names (as their callers use them).
     /// </summary>
     public partial class ReportGridView : Page, IExportable
     {

@@ -7,8 +7,8 @@ using Presentation.ViewModels.Reports;
 namespace Presentation.Views.Reports
 {
     /// <summary>
-    /// The window side of Controller.Reports.ReportLauncher (written for the build: the first commit
-    /// sets ReportLauncher.Presenter nowhere). Install() is called once at start; a launched report
+    /// The window side of Controller.Reports.ReportLauncher (Install() sets
+    /// ReportLauncher.Presenter). Install() is called once at start; a launched report
     /// then opens its options dialog (which shows the grid on OK), or straight into the grid.
     /// </summary>
     public static class ReportPresenter

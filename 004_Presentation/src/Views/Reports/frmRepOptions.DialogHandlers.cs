@@ -1,4 +1,4 @@
-// Written for the build: the stock status, GST expense and invalid-tax-rate option handlers that
+// The stock status, GST expense and invalid-tax-rate option handlers that
 // frmRepOptions calls; they apply the rules that frmRepOptionsDialog applies too (RepOptionRules),
 // over this view's view model (_repOptionsVM).
 using Presentation.ViewModels.Reports;
