@@ -10,8 +10,8 @@ using SkiaSharp;
 namespace Presentation.ViewModels
 {
     /// <summary>
-    /// The area, scatter and polar charts of the chart page, which the constructor builds and no file declared:
-    /// written in the manner of the other charts, from the figures DashboardPOCData keeps for them.
+    /// The area, scatter and polar charts of the chart page, which the constructor builds:
+    /// built in the manner of the other charts, from the figures DashboardPOCData keeps for them.
     /// </summary>
     public partial class frmDashboardPOCViewModel
     {
