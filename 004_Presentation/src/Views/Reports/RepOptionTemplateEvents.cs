@@ -1,6 +1,6 @@
 // Joins the event handlers of the report option templates of frmRepOptions
 // to the view. frmRepOptions' generated style connector
-// (frmRepOptions.15, IStyleConnector.Connect with connection ids 1-10) is kept apart from its XAML; the
+// (frmRepOptions.StyleConnector, IStyleConnector.Connect with connection ids 1-10) is kept apart from its XAML; the
 // frmRepOptions.xaml names each template element's connection id with ConnectionId, and
 // this helper hands the element to that Connect once, when it first loads. LoadedHandler names a
 // handler of the view that runs on the element's Loaded event (as Loaded="..." would).

@@ -10,7 +10,7 @@ using Presentation.Interfaces;
 namespace Presentation.Views.Reports
 {
     /// <summary>
-    /// Column widths of the report grid (ApplyColumnWidths in ReportGridView.3): uniform, auto-fit, and the
+    /// Column widths of the report grid (ApplyColumnWidths in ReportGridView.LayoutHelpers): uniform, auto-fit, and the
     /// widths the user set, kept per report in the company data ("header=width;...").
     /// Also the ledger reconcile write of the F4 action (ReportGridView.xaml.cs).
     /// </summary>

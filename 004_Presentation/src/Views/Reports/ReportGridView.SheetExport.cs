@@ -11,7 +11,7 @@ using Controller.Constants;
 namespace Presentation.Views.Reports
 {
     /// <summary>
-    /// Helpers of the CSV and Google Sheets exports (ReportGridView.2): Sheets batchUpdate requests,
+    /// Helpers of the CSV and Google Sheets exports (ReportGridView.Exports): Sheets batchUpdate requests,
     /// cell text of an exported value, column names (as their callers use them).
     /// </summary>
     public partial class ReportGridView : Page, IExportable

@@ -1,8 +1,8 @@
 // The handlers frmRepOptions attaches to its master name boxes
-// (MasterQuaraNex_Loaded, frmRepOptions.14) and frmRepOptionsDialog to its third master box; the
+// (MasterQuaraNex_Loaded, frmRepOptions.CustomAction2) and frmRepOptionsDialog to its third master box; the
 // other pieces attach them but declare none. frmRepOptions' boxes run the rules of its handler class aep
-// (frmRepOptions.16); the dialog's box follows the rule the dialog's own master boxes apply
-// (frmRepOptionsDialog.3): with one of the sale/purchase voucher types selected, the account form
+// (frmRepOptions.AddMasterRules); the dialog's box follows the rule the dialog's own master boxes apply
+// (frmRepOptionsDialog.CopyHelpers): with one of the sale/purchase voucher types selected, the account form
 // opens in its add-from-voucher mode, flagged as purchase for the purchase types.
 using System;
 using System.Windows;
@@ -14,7 +14,7 @@ namespace Presentation.Views.Reports
 {
     public partial class frmRepOptions
     {
-        // The add-master rules of the handler class aep (frmRepOptions.16): the
+        // The add-master rules of the handler class aep (frmRepOptions.AddMasterRules): the
         // account boxes (options 251, 252) use its account rule, the third box its item rule.
         private aep _masterActions;
         private aep masterActions => _masterActions ?? (_masterActions = new aep { mch = this });
