@@ -1,5 +1,5 @@
-public partial class OD95A718 {
-    private void C726C310() {
+public partial class StackInterpreter {
+    private void CompareReferencesB() {
         ushort temp = default;
         // Reads two items from the stack and pushes an int result; the comparison of the two
         // object values is by reference, so two distinct but equal boxed values do not count as
@@ -8,7 +8,7 @@ public partial class OD95A718 {
         byte aux = default;
         int result = default;
         object rightValue = default;
-        OD95A718.G80B888A right = default;
+        StackInterpreter.StackValue right = default;
         byte state = 255;
         if (state >> 31 <= ~state * state) {
             goto L3;
@@ -32,7 +32,7 @@ public partial class OD95A718 {
         state = (byte) (574739241 + (state + -574739022));
         // The first item taken from the stack is the right-hand operand, because it was pushed
         // last; the item taken after it becomes the left-hand side.
-        right = KA26D994.PD29141B();
+        right = valueStack.Pop();
         state = (byte) ((int) (417044018U / state & 1143652501U) + state / -414495381);
         if (state >= (byte) ((179352878 == state ? 1 : 0) - state) + state) {
             goto L3;
@@ -41,9 +41,9 @@ public partial class OD95A718 {
         goto L0;
     L1:
         state = (byte) (((ushort) (state ^ state) + 579380738) * 1603408515 ^ -1296230522);
-        leftValue = KA26D994.PD29141B().F49EC70F();
+        leftValue = valueStack.Pop().ToObject();
     L2:
-        rightValue = right.F49EC70F();
+        rightValue = right.ToObject();
     L3:
         temp = (ushort) ((byte) ((uint) (-state) % 3592657849U) & -state % (-357948124 * state | state));
         result = temp >>> (ushort) (-2027426153 >> state);
@@ -83,7 +83,7 @@ public partial class OD95A718 {
         state = (byte) (-1048257277 - (aux << 11) ^ -1048519293);
         // Exactly one int result is pushed back, so the stack shrinks by one item overall: two
         // items are taken and one comes back.
-        KA26D994.L996C304(new OD95A718.O4265C12(result));
+        valueStack.Push(new StackInterpreter.Int32Value(result));
         if ((1631243175 ^ 55095 * aux) << -1086697690 % state == 0) {
             goto L6;
         }
@@ -99,7 +99,7 @@ public partial class OD95A718 {
     /// Reads a byte operand and then an int operand from the instruction stream, in that order, and
     /// pushes one item for each of them.
     /// </summary>
-    private void F38EE802() {
+    private void LoadByteThenLoadIntA() {
         byte byteOperand = default;
         short temp = default;
         byte aux = default;
@@ -123,20 +123,20 @@ public partial class OD95A718 {
         state = (uint) ((int) (~state << (int) (state / (uint) (short) state)) >> (int) state ^ -1077312642);
         // The byte operand must be read before the int operand; reading them in the other order
         // would shift every later read in the stream.
-        byteOperand = EBBE0C39.C5B9020E();
+        byteOperand = operands.ReadByteB();
     L1:
-        KA26D994.L996C304(new OD95A718.OE84CEA1(byteOperand));
+        valueStack.Push(new StackInterpreter.ByteValue(byteOperand));
         temp = (short) (-(int) (state | state / state));
         state = (state ^ 2654925825U) + 3246848782U;
         goto L0;
     L2:
         state = (uint) (temp - -1077202949);
     L3:
-        intOperand = EBBE0C39.E810A48C();
+        intOperand = operands.ReadInt32B();
         aux = (byte) ((uint) ~(-(int) state % -232691796) % (uint) temp);
         goto L0;
     L4:
-        KA26D994.L996C304(new OD95A718.O4265C12(intOperand));
+        valueStack.Push(new StackInterpreter.Int32Value(intOperand));
         if (-(temp >> aux) / -1 == ((short) (aux << aux == aux ? 1 : 0) & -1423914576)) {
             goto L3;
         }
@@ -150,14 +150,14 @@ public partial class OD95A718 {
     /// Takes a type and a value from the stack, wraps the value, converts it to that type, and
     /// pushes int sums made from the converted result and an operand read from the stream.
     /// </summary>
-    private void K29EC5B8() {
-        OD95A718.G80B888A current = default;
+    private void ConvertThenAdd() {
+        StackInterpreter.StackValue current = default;
         int first = default, temp = default;
-        OD95A718.G80B888A target = default;
+        StackInterpreter.StackValue target = default;
         sbyte small = default;
         uint mix = default;
         int second = default;
-        OD95A718.G80B888A wrapped = default, copy = default, converted = default;
+        StackInterpreter.StackValue wrapped = default, copy = default, converted = default;
         ushort state = 5142;
         state = (ushort) (-1943105876 * state + 1356492267);
         while (true) {
@@ -187,7 +187,7 @@ public partial class OD95A718 {
             }
             state = (ushort) ((2067996101 >> state) % (490581029 | state) - -1673976250 ^ 1673985332);
         L0:
-            current = KA26D994.PD29141B();
+            current = valueStack.Pop();
         L1:
             state = (ushort) (-348227157 * ((1527674521 << state) - -73257828 * state) | 1074804030 & (state & state));
         L2:
@@ -205,7 +205,7 @@ public partial class OD95A718 {
             state = (ushort) (-905969665 / ~(0 >> ((ushort) temp ^ state)) - 905953379);
             // A copy is taken from the item before it is converted, so the item that came off the
             // stack is not itself passed to the conversion.
-            copy = current.E7B65804();
+            copy = current.CopyForLoad();
             if (~-state == ((uint) ((int) mix >> temp) > mix << state ? 1 : 0) % (int) ~((uint) ((int) (mix % 1186421007U) % state) / (uint) ~temp)) {
                 goto L13;
             }
@@ -213,13 +213,13 @@ public partial class OD95A718 {
             continue;
         L4:
             state = (ushort) (-420397154 ^ (temp | 355940232 << state));
-            first = EBBE0C39.G00A768A();
+            first = operands.ReadInt32C();
             state = (ushort) ((state + 623379101) * ((short) mix + 1612252676));
             small = (sbyte) (state + state >>> ~state ^ state | (int) mix);
             temp = 606202416 + small / -1719237205;
             continue;
         L5:
-            wrapped = new OD95A718.P4AE3F9C(A00E2594(first));
+            wrapped = new StackInterpreter.ObjectValue(ResolveToken(first));
             temp = (state | -1887587112) * temp / -1;
             if ((-259530823 | state) == (875087127 | temp)) {
                 goto L0;
@@ -265,8 +265,8 @@ public partial class OD95A718 {
         L14:
             state = (ushort) (14867 + (-1 - small));
             // Converts to the runtime type that was popped from the stack; how a failed conversion
-            // is reported depends on CD3BE315.
-            converted = target.CD3BE315((System.Type) current.F49EC70F());
+            // is reported depends on ConvertTo.
+            converted = target.ConvertTo((System.Type) current.ToObject());
             mix = 1268014747U + ((2778276410U << ((int) mix >>> (int) mix)) - 2987618340U);
             if ((temp & 109192467 ^ small + small) >= (ushort) (mix / state)) {
                 goto L17;
@@ -277,11 +277,11 @@ public partial class OD95A718 {
         L15:
             state = (ushort) (-1902951114 % (378448441 << (state | -593433462)) - -1902988234);
             do {
-                OD95A718.G80B888A item = converted;
-                // Both sides go through P93319A6 as int, and their sum can overflow; in the
+                StackInterpreter.StackValue item = converted;
+                // Both sides go through ToInt32 as int, and their sum can overflow; in the
                 // default unchecked context it wraps around instead of throwing.
-                first = KA26D994.PD29141B().P93319A6();
-                second = item.P93319A6();
+                first = valueStack.Pop().ToInt32();
+                second = item.ToInt32();
                 temp = ((int) mix << 22) + (int) ((uint) small % 1991042482U % (state | mix) % 3316432273U);
             } while (((int) (3808792882U & mix) | state >>> 2) == 0);
             state = (ushort) (-1055240859 + temp);
@@ -289,7 +289,7 @@ public partial class OD95A718 {
         L16:
             state = (ushort) ((-21961 | small) + 37185);
         L17:
-            KA26D994.L996C304(new OD95A718.O4265C12(first + second));
+            valueStack.Push(new StackInterpreter.Int32Value(first + second));
             if ((uint) (-(int) (mix | 505721520U)) < (uint) ((-1005889634 + state > state ? 1 : 0) / ~((int) (mix + 3191441850U | 4245263018U) / (temp % 1144298509)))) {
                 goto L1;
             }
@@ -297,7 +297,7 @@ public partial class OD95A718 {
             continue;
         L18:
             state = (ushort) (37119U + (uint) (0 % (int) (mix >> 15) ^ -18125) / (uint) ((int) mix ^ small));
-            second = EBBE0C39.G00A768A();
+            second = operands.ReadInt32C();
             temp = (int) ((uint) (((int) mix + temp) * 121512988) % (uint) (-619483590 >> ~state)) / (2092116403 / state / small);
             if ((uint) ((int) mix ^ temp / state - -1264389624 >>> small) <= 513999497U / ~(mix / state << ~state << small)) {
                 goto L8;
@@ -308,25 +308,25 @@ public partial class OD95A718 {
         state = (ushort) ((short) ~temp - -12373);
     // On this path only the second operand is pushed, without any addition.
     L20:
-        KA26D994.L996C304(new OD95A718.O4265C12(second));
+        valueStack.Push(new StackInterpreter.Int32Value(second));
     }
 
     /// <summary>
     /// Stores the top of the stack into a slot chosen by a short index read from the stream, then
-    /// loads that same slot and pushes it after passing it through GE01E5A5.
+    /// loads that same slot and pushes it after passing it through Copy.
     /// </summary>
-    private void KDAE9DB7() {
+    private void StoreLocalThenLoadLocal() {
         sbyte shift = default;
-        OD95A718.G80B888A value = default;
+        StackInterpreter.StackValue value = default;
         int temp = default;
         byte mask = default;
         int first = default, second = default;
-        OD95A718.G80B888A created = default;
+        StackInterpreter.StackValue created = default;
     L0:
         while (true) {
             // The slot index is read from the stream before anything is taken off the stack, so
             // the operand bytes are used up whichever path runs next.
-            short index = EBBE0C39.BE876712();
+            short index = operands.ReadInt16D();
             byte operand;
             int state = 0;
             if ((int) ((uint) state % (uint) ~state) >> state <= state) {
@@ -345,7 +345,7 @@ public partial class OD95A718 {
                     case 5:
                         goto L7;
                     }
-                    value = KA26D994.PD29141B();
+                    value = valueStack.Pop();
                     shift = (sbyte) (-(-(state * state)));
                     state = shift + -217258485;
                     continue;
@@ -353,25 +353,25 @@ public partial class OD95A718 {
                     state = shift;
                     // The store happens before the reload, so the value loaded back from the slot
                     // is the one just stored, unless the index has been changed in between.
-                    KA26D994.KC35F019(index, value);
+                    valueStack.StoreLocal(index, value);
                     state = shift - ((-1482306894 & state) - -593005268 >> -(short) state);
                     if ((uint) (-2 * shift) > (uint) ~((uint) (597203083 ^ state >>> state) < 0U ? 1 : 0)) {
                         goto L0;
                     }
                     continue;
                 L2:
-                    operand = EBBE0C39.HC9C5806();
+                    operand = operands.ReadByteF();
                     shift = (sbyte) (1697622157 >> shift);
                     // The operand byte is reinterpreted as sbyte, so values from 128 to 255 turn
                     // into negative numbers; for example 200 becomes -56.
-                    created = new OD95A718.B4A2FB8F((sbyte) operand);
+                    created = new StackInterpreter.SByteValue((sbyte) operand);
                     temp = shift;
                 L3:
                     temp = ~(int) ((uint) (shift ^ shift) / ~(28194U / (uint) shift));
                 L4:
-                    OD95A718.G80B888A item = created;
-                    first = KA26D994.PD29141B().P93319A6();
-                    second = item.P93319A6();
+                    StackInterpreter.StackValue item = created;
+                    first = valueStack.Pop().ToInt32();
+                    second = item.ToInt32();
                     mask = (byte) (-796725460 * (1798660762 % ~(~temp >> 20)));
                     if ((mask & 16844808) < -(-(-1649703807 << temp))) {
                         goto L3;
@@ -381,7 +381,7 @@ public partial class OD95A718 {
                 L5:
                     state = -593005268 + (1997882933 >>> (2106129041 >>> state)) / (1185434139 * (-1348699206 & state) >>> (224661 << (temp & 739549356)));
                     // Pushes the popped item's int value plus the sign-extended byte operand.
-                    KA26D994.L996C304(new OD95A718.O4265C12(first + second));
+                    valueStack.Push(new StackInterpreter.Int32Value(first + second));
                     shift = (sbyte) (-1624427377 | (state >>> 25) % 1787324443);
                     temp = -69 | 3 / ~(state * mask) & shift;
                     temp = ~state << temp / (shift - state);
@@ -394,15 +394,15 @@ public partial class OD95A718 {
                     continue;
                 L6:
                     state = (1546900535 | state) - -7575661;
-                    // Loads the slot again, which can be the one just written, and GE01E5A5 is
+                    // Loads the slot again, which can be the one just written, and Copy is
                     // applied to it before the push.
-                    value = KA26D994.L61A96BD(index);
+                    value = valueStack.LoadLocal(index);
                     mask = (byte) (1821404562 - temp >> (temp ^ -shift));
                     state = 203400349 % temp ^ -852484038;
                 }
             L7:
                 state = -((sbyte) (mask | state) & state) - 1646855725;
-                KA26D994.L996C304(value.GE01E5A5());
+                valueStack.Push(value.Copy());
             }
             break;
         }
@@ -412,13 +412,13 @@ public partial class OD95A718 {
     /// Compares two floats taken from the stack and pushes an int result; the top of the stack is
     /// the right-hand side.
     /// </summary>
-    private void GA1A4F9C() {
+    private void CompareSingle() {
         byte aux = default;
         float left, right;
         int result, state;
-        OD95A718.G80B888A top = KA26D994.PD29141B();
-        left = KA26D994.PD29141B().L1138023();
-        right = top.L1138023();
+        StackInterpreter.StackValue top = valueStack.Pop();
+        left = valueStack.Pop().ToSingle();
+        right = top.ToSingle();
         state = 0;
         result = (byte) (-2018517984 >>> state) - 32;
         if (((state & (-1575197917 == state ? 1 : 0)) * state | state / ~state) != 0) {
@@ -470,7 +470,7 @@ public partial class OD95A718 {
         goto L0;
     L6:
         state = 574653253 ^ ~state;
-        KA26D994.L996C304(new OD95A718.O4265C12(result));
+        valueStack.Push(new StackInterpreter.Int32Value(result));
         if ((state - -419081545) * (1506119914 & aux) == 0) {
             goto L2;
         }
@@ -483,20 +483,20 @@ public partial class OD95A718 {
     /// <summary>
     /// Reads a short operand from the stream and pushes it as its own item type.
     /// </summary>
-    private void C19D6D2A() {
-        short operand = EBBE0C39.I7909207();
-        KA26D994.L996C304(new OD95A718.J9B71609(operand));
+    private void LoadInt16Constant() {
+        short operand = operands.ReadInt16E();
+        valueStack.Push(new StackInterpreter.Int16Value(operand));
     }
 
     /// <summary>
     /// Pops a value and stores it into a slot given by a short index read from the stream; there is
-    /// also a path that loads the slot and pushes it after passing it through GE01E5A5.
+    /// also a path that loads the slot and pushes it after passing it through Copy.
     /// </summary>
-    private void N2AAFCB5() {
+    private void StoreLocalD() {
         int temp = default;
         ushort aux = default;
         short index = default;
-        OD95A718.G80B888A value = default;
+        StackInterpreter.StackValue value = default;
         short state = 2312;
         if ((int) ((uint) (state - state) % 563519551U) - ((state | 180069168) >> state) + state == 0) {
             goto L5;
@@ -520,8 +520,8 @@ public partial class OD95A718 {
             goto L9;
         }
         state = (short) (state - state ^ 2312);
-        // The index is read from the stream before the value is popped, just as in KDAE9DB7.
-        index = EBBE0C39.EDA03F87();
+        // The index is read from the stream before the value is popped, just as in StoreLocalThenLoadLocal.
+        index = operands.ReadInt16F();
         aux = (ushort) ((((uint) state < 2267838377U ? 1 : 0) & 219732635) > state ? 1 : 0);
         if ((state | 1622816146) == 0) {
             goto L8;
@@ -530,11 +530,11 @@ public partial class OD95A718 {
         goto L0;
     L1:
         state = (short) (-38308169 ^ ((aux + state | 1972767630 | -843628737) ^ aux + aux));
-        value = KA26D994.PD29141B();
+        value = valueStack.Pop();
         aux = (ushort) (aux & -aux | ~state / ((int) (3777063615U % (uint) ~aux) * state));
         goto L0;
     L2:
-        KA26D994.KC35F019(index, value);
+        valueStack.StoreLocal(index, value);
         if ((uint) ((int) (2970382002U / (uint) state / 2425375543U / (uint) (-1207225079 << aux)) - (2021970180 >> (-675870841 | aux))) < (uint) (1418652421 == aux * (aux | 2013815226) ? 1 : 0) % ((uint) (state & state) % (uint) ~aux)) {
             goto L10;
         }
@@ -543,7 +543,7 @@ public partial class OD95A718 {
     L3:
         state = (short) (-23552 + (state & 1688134968));
     L4:
-        KA26D994.PD29141B();
+        valueStack.Pop();
         if ((uint) (17104 >> (aux > 548453405 ? 1 : 0) % -366641128) >= (uint) (-1904059106 >> (int) ((uint) state % 1099526568U)) / (uint) state - 1788890499U) {
             goto L10;
         }
@@ -561,7 +561,7 @@ public partial class OD95A718 {
         goto L0;
     L6:
         state = (short) (aux * 0 ^ 2312);
-        value = KA26D994.L61A96BD(index);
+        value = valueStack.LoadLocal(index);
         aux = (ushort) (-((int) (3845861525U % ~(aux % (uint) ~aux)) | state));
         if ((1611860488 & aux >> 11) + temp == (ushort) ((state & -1835837293) - 0)) {
             goto L10;
@@ -571,7 +571,7 @@ public partial class OD95A718 {
     L7:
         state = (short) (2308U + ~(4294967291U ^ (uint) temp % (uint) temp));
     L8:
-        KA26D994.L996C304(value.GE01E5A5());
+        valueStack.Push(value.Copy());
         if ((941708211 & state) == temp + (int) (378471586U ^ 3467715212U - aux / (uint) temp)) {
             goto L2;
         }
@@ -585,16 +585,16 @@ public partial class OD95A718 {
 
     /// <summary>
     /// Reads a byte operand and an int operand, in that order, and pushes an item for each; the
-    /// layout is the same as in F38EE802.
+    /// layout is the same as in LoadByteThenLoadIntA.
     /// </summary>
-    private void J0206A39() {
+    private void LoadByteThenLoadIntB() {
         ushort aux = default;
         sbyte mix = default;
         int intOperand = default;
         byte byteOperand;
         int state;
         do {
-            byteOperand = EBBE0C39.E899262B();
+            byteOperand = operands.ReadByteC();
             state = 1155395438;
         } while ((uint) ~(-1181341539 + ((int) ((uint) state % 1703563803U) + state * 1897492755)) <= (uint) (state % state & 835604480 % state >>> (-1406329548 << state >>> 31)));
         state = (short) ((byte) state >>> (int) ((uint) state % ~((uint) state % (uint) state))) - -932221600;
@@ -611,17 +611,17 @@ public partial class OD95A718 {
             }
             state = 2031661745 + (-1808487907 << ((int) ((uint) state % (uint) state) ^ 20884320)) % (-(int) ((uint) state % (uint) state) ^ state);
         L0:
-            KA26D994.L996C304(new OD95A718.OE84CEA1(byteOperand));
+            valueStack.Push(new StackInterpreter.ByteValue(byteOperand));
             mix = (sbyte) (3106413326U % (uint) ~(state == (int) ((uint) state % (uint) state) ? 1 : 0) / (uint) ~state);
             state = -248866795 + -(47 == state ? 1 : 0) / 2077340400;
             continue;
         L1:
             state = 388159768 ^ (1409234550 >> (mix | mix & -224876655)) - (mix * state - (sbyte) (-727666544 & mix));
-            intOperand = EBBE0C39.G232AD00();
+            intOperand = operands.ReadInt32D();
             aux = (ushort) state;
             continue;
         L2:
-            KA26D994.L996C304(new OD95A718.O4265C12(intOperand));
+            valueStack.Push(new StackInterpreter.Int32Value(intOperand));
             if ((int) ((uint) (-905346935 * mix) / 2131142658U - 1889863959U) % 378114239 < ~(-1799847277 + aux * aux)) {
                 goto L0;
             }
@@ -635,10 +635,10 @@ public partial class OD95A718 {
     /// Compares two long values taken from the stack and pushes an int result; the top of the stack
     /// is the right-hand side.
     /// </summary>
-    private void IF94B09B() {
-        OD95A718.G80B888A leftItem = default;
+    private void CompareInt64C() {
+        StackInterpreter.StackValue leftItem = default;
         long left = default;
-        OD95A718.G80B888A rightItem = default;
+        StackInterpreter.StackValue rightItem = default;
         short temp = default;
         int result = default;
         long right = default;
@@ -668,7 +668,7 @@ public partial class OD95A718 {
             goto L17;
         }
     L1:
-        rightItem = KA26D994.PD29141B();
+        rightItem = valueStack.Pop();
         if (state >> (1453060372 >>> state) == state * -1994661570) {
             goto L14;
         }
@@ -677,10 +677,10 @@ public partial class OD95A718 {
     L2:
         state -= -469406730;
     L3:
-        leftItem = KA26D994.PD29141B();
-        // Items of the G8BAC79D kind are read through P93319A6 as int and then widened to long;
-        // all other items are read as long through I801858B.
-        if (OD95A718.G80B888A.G8BAC79D == ~(-358875083 & state) - -9175094) {
+        leftItem = valueStack.Pop();
+        // Items of the G8BAC79D kind are read through ToInt32 as int and then widened to long;
+        // all other items are read as long through ToInt64.
+        if (StackInterpreter.StackValue.G8BAC79D == ~(-358875083 & state) - -9175094) {
             goto L5;
         }
         state = state + (int) ((uint) (1327434280 + state) / (uint) (state + state)) >>> ((state & -89960181) << 0);
@@ -693,10 +693,10 @@ public partial class OD95A718 {
         state = 5746678 + (-452984832 >> (state / (1024326303 % state) | 810985450));
         // Reading the value as long keeps 64-bit values whole; reading it through the int accessor
         // would cut them down.
-        long leftRaw = leftItem.I801858B();
+        long leftRaw = leftItem.ToInt64();
         goto L6;
     L5:
-        leftRaw = leftItem.P93319A6();
+        leftRaw = leftItem.ToInt32();
         state -= 5746620;
     L6:
         left = leftRaw;
@@ -706,8 +706,8 @@ public partial class OD95A718 {
     L7:
         state = -1419776004 + ((uint) (1844117369 >> state) < (uint) state ? 1 : 0);
         long rightRaw;
-        if (OD95A718.G80B888A.G8BAC79D != (-1437595642 ^ -(state >>> (int) (1470196641U % (uint) state)) >> (state * state | state) + -(byte) state)) {
-            rightRaw = rightItem.I801858B();
+        if (StackInterpreter.StackValue.G8BAC79D != (-1437595642 ^ -(state >>> (int) (1470196641U % (uint) state)) >> (state * state | state) + -(byte) state)) {
+            rightRaw = rightItem.ToInt64();
             goto L9;
         }
         state = (state & (int) (1564009745U / (uint) state) % -1297067376) - (state ^ (int) (2467108398U / (uint) state) | -1197918672);
@@ -718,7 +718,7 @@ public partial class OD95A718 {
         goto L0;
     L8:
         state = (state >>> (int) ((uint) state % (uint) state) >> ((int) (1236575131U % (uint) state) - state >>> -591510372 * (931150994 | state))) - -1142947843;
-        rightRaw = rightItem.P93319A6();
+        rightRaw = rightItem.ToInt32();
         state -= -1732243450;
     L9:
         right = rightRaw;
@@ -760,7 +760,7 @@ public partial class OD95A718 {
     L16:
         state = (int) ((uint) (temp / state) / (uint) temp);
         // Exactly one int is pushed, which replaces the two items that were taken from the stack.
-        KA26D994.L996C304(new OD95A718.O4265C12(result));
+        valueStack.Push(new StackInterpreter.Int32Value(result));
         if ((uint) (~state - 246500242) <= (uint) ((int) ((uint) ((state | state) == temp ? 1 : 0) / 2343532430U) / temp)) {
             goto L5;
         }

@@ -1,19 +1,19 @@
-public partial class OD95A718 {
-	private void A8ADD920() {
+public partial class StackInterpreter {
+	private void CompareInt64A() {
 		long rightValue;
 
 		// The right operand is popped first, so the value beneath it becomes the left operand.
-		G80B888A right = KA26D994.PD29141B();
+		StackValue right = valueStack.Pop();
 
 		byte seed = 179;
 
 		long leftValue = 0;
 
 		if ((uint)(seed + -571473921) >= (uint)((sbyte)(seed >>> 27) >>> (-~seed << seed + seed))) {
-			leftValue = KA26D994.PD29141B().I801858B();
+			leftValue = valueStack.Pop().ToInt64();
 		}
 
-		rightValue = right.I801858B();
+		rightValue = right.ToInt64();
 
 		int result = -1 ^ ((int)(seed / 2358114087u) ^ ~(int)(2785290795u < (uint)(1715045769 << seed) ? 1 : 0));
 
@@ -25,16 +25,16 @@ public partial class OD95A718 {
 			result = 1314417937 + (int)(2132550681 / ~(int)(seed > 2014208432u ? 1 : 0) << 11);
 		}
 
-		KA26D994.L996C304(new O4265C12(result));
+		valueStack.Push(new Int32Value(result));
 	}
 
-	private void J09C9F83() {
-		G80B888A right = KA26D994.PD29141B();
+	private void CompareInt32() {
+		StackValue right = valueStack.Pop();
 
 		// Popped after the right operand, so this is the left one.
-		int leftValue = KA26D994.PD29141B().P93319A6();
+		int leftValue = valueStack.Pop().ToInt32();
 
-		int rightValue = right.P93319A6();
+		int rightValue = right.ToInt32();
 
 		int result = 0;
 
@@ -48,24 +48,24 @@ public partial class OD95A718 {
 			}
 		}
 
-		KA26D994.L996C304(new O4265C12(result));
+		valueStack.Push(new Int32Value(result));
 	}
 
 	/// <summary>
 	/// Each index is read immediately before its load, so the two stored values are pushed in the
 	/// order their indexes appear.
 	/// </summary>
-	private void L6A5EF18() {
-		short index = EBBE0C39.L72346AF();
+	private void LoadLocalThenLoadLocal() {
+		short index = operands.ReadInt16C();
 
-		G80B888A value = KA26D994.L61A96BD(index);
+		StackValue value = valueStack.LoadLocal(index);
 
-		KA26D994.L996C304(value.GE01E5A5());
+		valueStack.Push(value.Copy());
 
-		index = EBBE0C39.L72346AF();
+		index = operands.ReadInt16C();
 
-		value = KA26D994.L61A96BD(index);
+		value = valueStack.LoadLocal(index);
 
-		KA26D994.L996C304(value.GE01E5A5());
+		valueStack.Push(value.Copy());
 	}
 }

@@ -1,20 +1,20 @@
-public partial class OD95A718
+public partial class StackInterpreter
 {
     private void LoadLongConstant()
     {
-        long value = this.EBBE0C39.O3AD3B87();
-        this.KA26D994.L996C304(new OD95A718.NABDC5AE(value));
+        long value = this.operands.ReadInt64A();
+        this.valueStack.Push(new StackInterpreter.Int64Value(value));
     }
     private void StoreLocalAndLoadInt()
     {
         // Operands are read in stream order: the slot index first, then the constant, so
         // reordering these reads would misparse the instruction.
-        short index = this.EBBE0C39.AAB42505();
-        OD95A718.G80B888A value = this.KA26D994.PD29141B();
+        short index = this.operands.ReadInt16A();
+        StackInterpreter.StackValue value = this.valueStack.Pop();
         // The popped value goes into the slot before the constant is pushed.
-        this.KA26D994.KC35F019(index, value);
-        int constant = this.EBBE0C39.E0079428();
-        this.KA26D994.L996C304(new OD95A718.O4265C12(constant));
+        this.valueStack.StoreLocal(index, value);
+        int constant = this.operands.ReadInt32A();
+        this.valueStack.Push(new StackInterpreter.Int32Value(constant));
     }
     private void ShiftLeft()
     {
@@ -24,28 +24,28 @@ public partial class OD95A718
         {
             // The top of the stack is the shift count and the value beneath it is shifted, so the
             // pops must stay in this order.
-            OD95A718.G80B888A top = this.KA26D994.PD29141B();
-            value = this.KA26D994.PD29141B().P93319A6();
-            shift = top.P93319A6();
+            StackInterpreter.StackValue top = this.valueStack.Pop();
+            value = this.valueStack.Pop().ToInt32();
+            shift = top.ToInt32();
             if (((-1615397880 >>> (-(int)seed <= (int)seed ? 1 : 0)) & (int)(3440643504u | seed)) < (int)(4294927169u * seed))
             {
-                this.KA26D994.L996C304(new OD95A718.O4265C12(value << (shift & (int)seed * -1627158731 - (int)(seed % (uint)(873745333 >>> (int)seed)) + 1664928595)));
+                this.valueStack.Push(new StackInterpreter.Int32Value(value << (shift & (int)seed * -1627158731 - (int)(seed % (uint)(873745333 >>> (int)seed)) + 1664928595)));
             }
         }
     }
     private void LoadByteConstant()
     {
         sbyte marker = 1;
-        byte value = this.EBBE0C39.B735BABB();
+        byte value = this.operands.ReadByteA();
         if (((ushort)marker - (4288830728u > (uint)marker ? 1 : 0) < 385879453 ? 1 : 0) << 2 != 0)
         {
-            this.KA26D994.L996C304(new OD95A718.OE84CEA1(value));
+            this.valueStack.Push(new StackInterpreter.ByteValue(value));
         }
     }
     private void LoadUInt16Constant()
     {
-        short value = this.EBBE0C39.I2A4781E();
+        short value = this.operands.ReadInt16B();
         // The operand is read as signed and reinterpreted, so -1 is pushed as 65535.
-        this.KA26D994.L996C304(new OD95A718.MF87D420((ushort)value));
+        this.valueStack.Push(new StackInterpreter.UInt16Value((ushort)value));
     }
 }
