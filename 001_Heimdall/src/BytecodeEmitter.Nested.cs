@@ -23,7 +23,7 @@ public partial class BytecodeEmitter
         /// <summary>
         /// The copy that a load pushes.
         /// </summary>
-        public virtual Operand __naa4fb8a14fadc203572c2d2d() => Clone();
+        public virtual Operand CopyForLoad() => Clone();
 
         public virtual Operand Resolve(Type type)
         {

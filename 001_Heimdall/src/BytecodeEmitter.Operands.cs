@@ -10,55 +10,55 @@ public partial class BytecodeEmitter
 	{
 		public unsafe override void WriteValue(object value)
 		{
-			var va = value as BytecodeEmitter.Operand;
-			if (va != null)
+			var operand = value as BytecodeEmitter.Operand;
+			if (operand != null)
 			{
-				value = va.Resolve(targetType).GetValue();
+				value = operand.Resolve(targetType).GetValue();
 			}
 			// Value types are marshalled as a whole structure, so the type-code switch below only
 			// sees reference types; fDeleteOld is false, so nothing already at the address is
 			// freed first.
-			var s = (IntPtr) this.address;
+			var pointer = (IntPtr) this.address;
 			if (targetType.IsValueType)
 			{
-				Marshal.StructureToPtr(value, s, false);
+				Marshal.StructureToPtr(value, pointer, false);
 				return;
 			}
-			TypeCode tc = Type.GetTypeCode(targetType);
-			switch (tc)
+			TypeCode typeCode = Type.GetTypeCode(targetType);
+			switch (typeCode)
 			{
 				case TypeCode.Char:
-					*(char*) (void*) s = Convert.ToChar(value);
+					*(char*) (void*) pointer = Convert.ToChar(value);
 					break;
 				case TypeCode.SByte:
-					*(sbyte*) (void*) s = Convert.ToSByte(value);
+					*(sbyte*) (void*) pointer = Convert.ToSByte(value);
 					break;
 				case TypeCode.Byte:
-					*(byte*) (void*) s = Convert.ToByte(value);
+					*(byte*) (void*) pointer = Convert.ToByte(value);
 					break;
 				case TypeCode.Int16:
-					*(short*) (void*) s = Convert.ToInt16(value);
+					*(short*) (void*) pointer = Convert.ToInt16(value);
 					break;
 				case TypeCode.UInt16:
-					*(ushort*) (void*) s = Convert.ToUInt16(value);
+					*(ushort*) (void*) pointer = Convert.ToUInt16(value);
 					break;
 				case TypeCode.Int32:
-					*(int*) (void*) s = Convert.ToInt32(value);
+					*(int*) (void*) pointer = Convert.ToInt32(value);
 					break;
 				case TypeCode.UInt32:
-					*(int*) (void*) s = (int) Convert.ToUInt32(value);
+					*(int*) (void*) pointer = (int) Convert.ToUInt32(value);
 					break;
 				case TypeCode.Int64:
-					*(long*) (void*) s = Convert.ToInt64(value);
+					*(long*) (void*) pointer = Convert.ToInt64(value);
 					break;
 				case TypeCode.UInt64:
-					*(long*) (void*) s = (long) Convert.ToUInt64(value);
+					*(long*) (void*) pointer = (long) Convert.ToUInt64(value);
 					break;
 				case TypeCode.Single:
-					*(float*) (void*) s = Convert.ToSingle(value);
+					*(float*) (void*) pointer = Convert.ToSingle(value);
 					break;
 				case TypeCode.Double:
-					*(double*) (void*) s = Convert.ToDouble(value);
+					*(double*) (void*) pointer = Convert.ToDouble(value);
 					break;
 				default:
 					throw new ArgumentException();
@@ -71,8 +71,8 @@ public partial class BytecodeEmitter
 			{
 				return Marshal.PtrToStructure((IntPtr) this.address, targetType);
 			}
-			TypeCode tc = Type.GetTypeCode(targetType);
-			switch (tc)
+			TypeCode typeCode = Type.GetTypeCode(targetType);
+			switch (typeCode)
 			{
 				case TypeCode.Char:
 					// A char is read as its 16-bit code unit and converted back, the inverse of
@@ -112,21 +112,21 @@ public partial class BytecodeEmitter
 	{
 		public override void Apply(object value)
 		{
-			int num = Convert.ToInt32(value);
+			int count = Convert.ToInt32(value);
 			// A negative count pops that many operands from the end, so -2 removes the last two; a
 			// count larger than the stack hits Pop on an empty list.
-			if (num < 0)
+			if (count < 0)
 			{
-				while (num != 0)
+				while (count != 0)
 				{
 					this.items.Pop();
-					num++;
+					count++;
 				}
 				return;
 			}
 			// A non-negative count becomes the threshold and inserts that many null slots at the
 			// front, so Run and Trim act on those leading slots.
-			this.threshold = num;
+			this.threshold = count;
 			for (int i = 0; i < this.threshold; i++)
 			{
 				this.items.InsertAt(0, null);
@@ -141,16 +141,16 @@ public partial class BytecodeEmitter
 			{
 				index += this.items.Count();
 			}
-			BytecodeEmitter.Operand e = this.items.Get(index);
+			BytecodeEmitter.Operand slot = this.items.Get(index);
 			// An empty slot takes the operand itself; an occupied one has the value written
 			// through it, so existing references stay in place.
-			if (e == null)
+			if (slot == null)
 			{
 				this.items.Set(index, value);
 			}
 			else
 			{
-				e.WriteValue(value);
+				slot.WriteValue(value);
 			}
 		}
 
@@ -184,10 +184,10 @@ public partial class BytecodeEmitter
 			// Only the first threshold slots are released, and empty slots are skipped.
 			for (int i = 0; i < this.threshold; i++)
 			{
-				BytecodeEmitter.Operand e = this.items.Get(i);
-				if (e != null)
+				BytecodeEmitter.Operand slot = this.items.Get(i);
+				if (slot != null)
 				{
-					e.ReleaseHandle();
+					slot.ReleaseHandle();
 				}
 			}
 		}

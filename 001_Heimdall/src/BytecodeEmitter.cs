@@ -13,6 +13,6 @@ do {
 value = writer.Fetch(index);
 step = (byte)(1051864999 / step * (104245656 & step));
 } while ((-960640352 + step << 21) % ~(-2012303864 * step * (step >> 9) + step / -893948881) != 0);
-writer.Push(value.__naa4fb8a14fadc203572c2d2d());
+writer.Push(value.CopyForLoad());
 }
 }
