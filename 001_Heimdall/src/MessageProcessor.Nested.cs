@@ -184,7 +184,7 @@ public partial class MessageProcessor
 
         public OperandSource(byte[] code) { this.code = code; }
 
-        public int ReadInt32Mixed()
+        public int ReadInt32()
         {
             int value = BitConverter.ToInt32(code, position);
             position += 4;

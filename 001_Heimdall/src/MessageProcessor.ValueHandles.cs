@@ -7,11 +7,11 @@ public partial class MessageProcessor
 	private sealed partial class LongValue : NumberBase
 	{
 		/// <summary>
-		/// Despite the name, this multiplies the operands as unsigned 64-bit values. Only the low
+		/// Multiplies the operands as unsigned 64-bit values. Only the low
 		/// word is kept, and a nonzero high word sets a nonzero flag. For example, 2^32 * 2^32
 		/// gives low 0 and high 1.
 		/// </summary>
-		public static Handle SumWide(Handle left, Handle right)
+		public static Handle MultiplyWideB(Handle left, Handle right)
 		{
 			ulong leftValue = left.AsUInt64();
 			ulong rightValue = right.AsUInt64();
@@ -40,7 +40,7 @@ public partial class MessageProcessor
 			return new ConvertedValue(new LongValue((long)accumulator.Low), (accumulator.High != 0) ? 478355619 : 0);
 		}
 
-		public static Handle DifferenceWide(Handle left, Handle right)
+		public static Handle MultiplyWideC(Handle left, Handle right)
 		{
 			ulong leftValue = left.AsUInt64();
 			ulong rightValue = right.AsUInt64();
@@ -49,7 +49,7 @@ public partial class MessageProcessor
 			return new ConvertedValue(new LongValue((long)accumulator.Low), (accumulator.High != 0) ? 272043672 : 0);
 		}
 
-		public static Handle DivideWide(Handle left, Handle right)
+		public static Handle MultiplySignedWide(Handle left, Handle right)
 		{
 			long leftValue = left.AsInt64();
 			long rightValue = right.AsInt64();
@@ -62,7 +62,7 @@ public partial class MessageProcessor
 			return new ConvertedValue(new LongValue((long)accumulator.Low), ((long)accumulator.High != expectedHigh) ? -323086063 : 0);
 		}
 
-		public static Handle XorWide(Handle left, Handle right)
+		public static Handle MultiplyWideD(Handle left, Handle right)
 		{
 			ulong leftValue = left.AsUInt64();
 			ulong rightValue = right.AsUInt64();

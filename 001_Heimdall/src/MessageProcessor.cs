@@ -1,11 +1,11 @@
 public partial class MessageProcessor
 {
-    private void EmitConvertedValue3()
+    private void PopThenLoadToken()
     {
         // Top value is discarded; the resolved token object takes its place.
         channel.PopHandle();
 
-        int token = source.ReadInt32Mixed();
+        int token = source.ReadInt32();
 
         channel.Add(new ObjectValue(ResolveToken(token)));
     }
