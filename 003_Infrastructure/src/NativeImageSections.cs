@@ -5,18 +5,18 @@ internal static partial class NativeImageSections
     /// <summary>
     /// Filled and read by code outside this file; nothing here assigns it.
     /// </summary>
-    private static readonly A6BA69A6.B18EFF9A[] Sections;
+    private static readonly ImageSectionTable.SectionEntry[] Sections;
 
     [System.Runtime.InteropServices.DllImport("ntdll.dll", EntryPoint = "NtQueryVirtualMemory")]
     private static extern uint NtQueryVirtualMemory(nint processHandle, nint baseAddress, uint informationClass, nint buffer, uint bufferLength, out uint returnLength);
 
     /// <summary>
-    /// Returns the address of the pinned field NCA47932, not a value queried from the OS; the
+    /// Returns the address of the pinned field imageBaseAnchor, not a value queried from the OS; the
     /// address is only stable while pinned, so it is valid only as a number after return.
     /// </summary>
     public static unsafe long GetImageBase()
     {
-        fixed (byte* a = &NCA47932) {
+        fixed (byte* a = &imageBaseAnchor) {
             return (long)a;
         }
     }
@@ -27,7 +27,7 @@ internal static partial class NativeImageSections
 
         public static string GetString()
         {
-            return (string)new G7985C09().IABB1B1D(null, 10244527);
+            return (string)new MethodInterpreter().Run(null, 10244527);
         }
 
         /// <summary>

@@ -1,12 +1,12 @@
-public partial class G7985C09
+public partial class MethodInterpreter
 {
     private void CompareUnsigned()
     {
         ulong right, left;
         int result;
-        G7985C09.O89AD2BA top = I71DEC18.H3163D01();
-        left = I71DEC18.H3163D01().M80ADF0D();
-        right = top.M80ADF0D();
+        MethodInterpreter.StackValue top = frame.Pop();
+        left = frame.Pop().ToUInt64();
+        right = top.ToUInt64();
         result = 0;
         if (left == right)
         {
@@ -20,6 +20,6 @@ public partial class G7985C09
             }
         }
 
-        I71DEC18.HC972B21(new G7985C09.I9849D3C(result));
+        frame.Push(new MethodInterpreter.Int32Value(result));
     }
 }

@@ -1,19 +1,19 @@
-public partial class G7985C09
+public partial class MethodInterpreter
 {
     /// <summary>
-    /// Handler that reads an int operand, wraps it with BC3BBC04 into an LDA47AAB, reads a short
-    /// slot index, and stores the new value into that slot through J618BC10. The state arithmetic
+    /// Handler that reads an int operand, wraps it with ResolveToken into an ObjectValue, reads a short
+    /// slot index, and stores the new value into that slot through SetLocal. The state arithmetic
     /// only chooses the order in which the labelled steps run.
     /// </summary>
     private void EC19CB9D()
     {
         short index = default;
         ushort guard = default;
-        O89AD2BA value = default, created = default;
+        StackValue value = default, created = default;
         Restart: ;
         // The operand is read before the slot index. This order has to match the order in which
         // the instruction stream encodes them.
-        int operand = J0309DA9.PE919CAD();
+        int operand = instructions.ReadInt10();
         ushort state = 60923;
         state = (ushort)(-((-214202862 | state) / (674697519 * state)) * -1909121534);
         if ((uint)((int)(state / 2919394440u) % ((uint)(1958613428 << state) > 5u ? 1 : 0)) > (uint)(state & -565996462))
@@ -32,8 +32,8 @@ public partial class G7985C09
             case 3:
                 goto Finish;
         }
-        created = new LDA47AAB(BC3BBC04(operand));
-        index = J0309DA9.FA13E128();
+        created = new ObjectValue(ResolveToken(operand));
+        index = instructions.ReadShort5();
         // This loop compares state with itself and changes nothing observable. It exists only as
         // part of the scrambled flow.
         Spin: ;
@@ -54,7 +54,7 @@ public partial class G7985C09
         state ^= 51374;
         // The slot write uses whatever `index` and `value` hold when this label is reached. Both
         // are assigned only in the blocks above.
-        I71DEC18.J618BC10(index, value);
+        frame.SetLocal(index, value);
         if ((int)((uint)(-state >>> state) / (uint)(-(-703119847 | -476427380 % ~guard))) < (guard & 1))
         {
             goto Restart;
@@ -66,7 +66,7 @@ public partial class G7985C09
     }
     
     /// <summary>
-    /// Pops two values and pushes their int sum as an I9849D3C. The first pop is the top of the
+    /// Pops two values and pushes their int sum as an Int32Value. The first pop is the top of the
     /// stack; `left` is the value that was beneath it.
     /// </summary>
     private void D6B89B06()
@@ -74,32 +74,32 @@ public partial class G7985C09
         int left;
         sbyte junk;
         byte seed = 7;
-        O89AD2BA top = I71DEC18.H3163D01();
+        StackValue top = frame.Pop();
         // Addition is commutative, so the pop order does not change the result. Both pops still
         // have to happen, so that the stack shrinks by two.
-        left = I71DEC18.H3163D01().MA985E96();
-        int right = top.MA985E96();
+        left = frame.Pop().ToInt32();
+        int right = top.ToInt32();
         junk = (sbyte)seed;
         // The sum wraps on overflow in C#'s default unchecked context. For example, int.MaxValue +
         // 1 gives int.MinValue.
-        I71DEC18.HC972B21(new I9849D3C(left + right));
+        frame.Push(new Int32Value(left + right));
     }
     
     /// <summary>
-    /// Loads a slot and pushes its D99D589A result. It then reads an int operand, pops two values
+    /// Loads a slot and pushes its Copy result. It then reads an int operand, pops two values
     /// and pushes the AND of their complements.
     /// </summary>
     private void B82BE328()
     {
         short noise = default, count = default;
         int other = default;
-        O89AD2BA copy = default;
-        short slot = J0309DA9.N2A20481();
-        O89AD2BA entry = I71DEC18.DE9D2F3D(slot);
+        StackValue copy = default;
+        short slot = instructions.ReadShort8();
+        StackValue entry = frame.GetLocal(slot);
         // This push happens unconditionally before any state-driven block. The later pops can
         // therefore see this entry.
-        I71DEC18.HC972B21(entry.D99D589A());
-        int value = J0309DA9.M6293D80();
+        frame.Push(entry.Copy());
+        int value = instructions.ReadInt7();
         byte state = 33;
         state = (byte)(state / (uint)~(state >>> 15) + 60u);
         while (true)
@@ -121,14 +121,14 @@ public partial class G7985C09
             }
             state = (byte)(-27 + state % (-1584358850 ^ state));
             PushValue: ;
-            I71DEC18.HC972B21(new I9849D3C(value));
+            frame.Push(new Int32Value(value));
             state = (byte)((-2052307924 >> state) % state);
             state = (byte)((uint)state % (uint)state - 2260005901u ^ 2034961232u);
             continue;
             Reload: ;
             state = (byte)((int)(48u / ~(state / 3207382679u)) * (state / -861347830 >>> state) - -236);
             ReadSlot: ;
-            slot = J0309DA9.N2A20481();
+            slot = instructions.ReadShort8();
             count = (short)(-(2 << state) / 715058215);
             if (((uint)(count >> -750833003 / ~count) % (state % 1069415615u) ^ (byte)(431524999 * state - state)) == 0u)
             {
@@ -136,7 +136,7 @@ public partial class G7985C09
             }
             continue;
             Fetch: ;
-            entry = I71DEC18.DE9D2F3D(slot);
+            entry = frame.GetLocal(slot);
             noise = (short)((int)(3642612365u / (uint)~count) & (-477588036 ^ state * -542862939) & -(sbyte)(count * count));
             state = (byte)(state ^ -736000210);
             if ((uint)((uint)(59840918 >> ((1687044411 ^ count) << noise % ~noise)) < (uint)(state + -count) ? 1 : 0) >= (uint)(-1293029034 & state))
@@ -147,7 +147,7 @@ public partial class G7985C09
             continue;
             Copy: ;
             state = (byte)(37543261 + (noise | -37543067));
-            copy = entry.D99D589A();
+            copy = entry.Copy();
             count = (short)(1413805408 | noise);
             Check: ;
             if (count >>> state == (int)(~((uint)(count / 1336948912) % (uint)(-90952407 | state)) / 4248992892u))
@@ -163,11 +163,11 @@ public partial class G7985C09
             continue;
             Combine: ;
             state = (byte)((((uint)(state == -1968948212 ? 1 : 0) | (uint)noise % (uint)count) ^ 3516826670u) + 778140820u);
-            O89AD2BA source = copy;
+            StackValue source = copy;
             // `value` and `other` hold complemented operands, so the pushed `value & other` equals
             // ~(a | b). For example, with a = 0b0101 and b = 0b0011, ~a & ~b = ~0b0111.
-            value = ~I71DEC18.H3163D01().MA985E96();
-            other = ~source.MA985E96();
+            value = ~frame.Pop().ToInt32();
+            other = ~source.ToInt32();
             noise = (short)(count - count);
             state = (byte)((uint)(noise >> 17) / (uint)(892186023 >>> noise % 142659842) + 161u);
         }
@@ -175,11 +175,11 @@ public partial class G7985C09
         state = (byte)((noise >>> (int)(718449561u / (uint)~noise % uint.MaxValue)) - -194);
         // `value` may still hold the int operand read earlier, depending on which blocks ran. The
         // pushed result is whatever the two variables hold on exit.
-        I71DEC18.HC972B21(new I9849D3C(value & other));
+        frame.Push(new Int32Value(value & other));
     }
     
     /// <summary>
-    /// Pops a target and then an entry, and assigns the entry into the target through PDA1EA38. The
+    /// Pops a target and then an entry, and assigns the entry into the target through Assign. The
     /// first pop is the target, so swapping the two calls reverses the assignment.
     /// </summary>
     private void B1819FA9()
@@ -187,9 +187,9 @@ public partial class G7985C09
         short slot = default;
         int noise = default;
         byte operand = default, counter = default;
-        O89AD2BA target = I71DEC18.H3163D01();
-        O89AD2BA entry = I71DEC18.H3163D01();
-        target.PDA1EA38(entry);
+        StackValue target = frame.Pop();
+        StackValue entry = frame.Pop();
+        target.Assign(entry);
         Restart: ;
         while (true)
         {
@@ -215,7 +215,7 @@ public partial class G7985C09
                         goto Done;
                 }
                 state = (byte)(1789797386 ^ -(int)(1292628882u % ~(state % (uint)~state)) ^ -665180095);
-                counter = J0309DA9.J53BD192();
+                counter = instructions.ReadByte6();
                 Test: ;
                 if ((state | (state | 620766614) >> (state << (-1332181230 ^ state))) >= state + ((state ^ 2064135614) + state))
                 {
@@ -229,7 +229,7 @@ public partial class G7985C09
                 continue;
                 Discard: ;
                 state = (byte)((state | (1747402386 >> state) % state - 285380639) - -285380662);
-                I71DEC18.H3163D01();
+                frame.Pop();
                 noise = -state | state;
                 continue;
                 Decrement: ;
@@ -252,7 +252,7 @@ public partial class G7985C09
                 Load: ;
                 do
                 {
-                    entry = I71DEC18.DE9D2F3D(slot);
+                    entry = frame.GetLocal(slot);
                     state = (byte)(764196633u % (uint)~noise / (uint)(state - noise >>> noise));
                 }
                 while ((uint)(1u > state ? 1 : 0) / (uint)(1956406059 / ~(noise % -794318290 >> (noise >> 20))) > (uint)((395009802 & state) % ~noise));
@@ -260,7 +260,7 @@ public partial class G7985C09
                 continue;
                 PushEntry: ;
                 state = (byte)((noise | 0) - -139);
-                I71DEC18.HC972B21(entry.D99D589A());
+                frame.Push(entry.Copy());
                 if ((uint)(noise | -306188889) < (uint)((int)((uint)(state * 1983499782) % (uint)~(noise % ~noise)) % ~~~noise))
                 {
                     goto Restart;
@@ -269,7 +269,7 @@ public partial class G7985C09
                 continue;
                 ReadOperand: ;
                 state = (byte)((int)(state / (uint)(574213281 + noise)) / -276282999 ^ 139);
-                operand = J0309DA9.J53BD192();
+                operand = instructions.ReadByte6();
                 if (139 * noise != 0)
                 {
                     goto Decrement;
@@ -277,18 +277,18 @@ public partial class G7985C09
             }
         }
         Done: ;
-        // `operand` is the byte last read by J53BD192, or 0 if no read happened on the path taken.
-        I71DEC18.HC972B21(new JB1A5A37(operand));
+        // `operand` is the byte last read by ReadByte6, or 0 if no read happened on the path taken.
+        frame.Push(new ByteValue(operand));
     }
     
     /// <summary>
     /// Handler whose result path pops two values and pushes ~a | ~b, which equals ~(a &amp; b).
-    /// Other blocks read slot indices and push the D99D589A result of each loaded entry.
+    /// Other blocks read slot indices and push the Copy result of each loaded entry.
     /// </summary>
     private void H99B3A9D()
     {
         short slot = default;
-        O89AD2BA entry = default;
+        StackValue entry = default;
         int left = default, right = default;
         byte counter = default;
         int state = 373290526;
@@ -319,7 +319,7 @@ public partial class G7985C09
                     goto Done;
             }
             state = (152732948 / state + (state + state)) / (int)(1948189198u % (uint)(-1891942601 & (state | -1667442117))) - -373290526;
-            counter = J0309DA9.HA01CA26();
+            counter = instructions.ReadByte5();
             Mix: ;
             state = -166703090 * (short)state & -(state >> 4) - -342797151;
             state += 3372;
@@ -332,7 +332,7 @@ public partial class G7985C09
             Flip: ;
             state = 365889709 ^ -state;
             ReadSlot: ;
-            slot = J0309DA9.O53A24A7();
+            slot = instructions.ReadShort10();
             if (((int)((uint)((uint)(state - state) > 1966940709u ? 1 : 0) / 2886615075u) | state / ~(state - state) - (1570574338 << state - state)) == 0)
             {
                 goto Load;
@@ -341,7 +341,7 @@ public partial class G7985C09
             continue;
             Fetch: ;
             state = -804512183 ^ state >> 8 & (1069026187 ^ state);
-            entry = I71DEC18.DE9D2F3D(slot);
+            entry = frame.GetLocal(slot);
             state -= state + -(949405349 / state);
             if ((1329282330 % (int)(850794889u / (uint)state) & -1858139239 >> (-2102346715 | state) - -1480783487) == 0)
             {
@@ -349,7 +349,7 @@ public partial class G7985C09
             }
             continue;
             PushEntry: ;
-            I71DEC18.HC972B21(entry.D99D589A());
+            frame.Push(entry.Copy());
             if (state * state <= (-44943 ^ state))
             {
                 goto Reset;
@@ -382,17 +382,17 @@ public partial class G7985C09
             continue;
             PopPair: ;
             state = 1631745573 + (state == (int)((uint)(461902377 % (state + 1016694433)) / (uint)~(short)((uint)state < (uint)state ? 1 : 0)) ? 1 : 0);
-            O89AD2BA top = I71DEC18.H3163D01();
+            StackValue top = frame.Pop();
             // Both operands are complemented before they are combined. For example, a = 6 and b =
             // 3 give ~6 | ~3 = ~(6 & 3) = ~2.
-            left = ~I71DEC18.H3163D01().MA985E96();
-            right = ~top.MA985E96();
+            left = ~frame.Pop().ToInt32();
+            right = ~top.ToInt32();
             state = (ushort)(state >>> 10);
             continue;
             PushResult: ;
             // This pushes the combined value. It relies on PopPair having run first; otherwise
             // `left` and `right` are still 0 and the push is ~0's counterpart, 0 | 0.
-            I71DEC18.HC972B21(new I9849D3C(left | right));
+            frame.Push(new Int32Value(left | right));
             Scramble: ;
             state = (int)(1319998363u % (uint)((((uint)state > (uint)state ? 1 : 0) + -351742848) * state));
             if (state + ((int)((uint)state % (uint)(-state)) + state) < (int)((uint)~((int)((uint)state / (uint)state) < -1476056702 ? 1 : 0) / uint.MaxValue))
@@ -410,8 +410,8 @@ public partial class G7985C09
             Scale: ;
             state = state * 240 - 84416256;
             Load: ;
-            entry = I71DEC18.DE9D2F3D(slot);
-            I71DEC18.HC972B21(entry.D99D589A());
+            entry = frame.GetLocal(slot);
+            frame.Push(entry.Copy());
             if (state >> 26 > (int)((uint)state % (uint)~(state >> 1 & -934473492)))
             {
                 goto ReadSlot;
@@ -430,12 +430,12 @@ public partial class G7985C09
     {
         sbyte mix = default;
         ushort width = default;
-        O89AD2BA top = I71DEC18.H3163D01();
+        StackValue top = frame.Pop();
         sbyte state;
         // The second pop is taken first into `left` after `top`, so `top` is the former top of the
         // stack. AND is commutative, so this order affects only which value is popped first.
-        int left = ~I71DEC18.H3163D01().MA985E96();
-        int right = ~top.MA985E96();
+        int left = ~frame.Pop().ToInt32();
+        int right = ~top.ToInt32();
         Restart: ;
         while (true)
         {
@@ -454,10 +454,10 @@ public partial class G7985C09
                 }
                 state = (sbyte)(24u + (uint)state / (uint)state);
                 short slot;
-                O89AD2BA value;
+                StackValue value;
                 // The result is computed once per pass from the values popped at entry. Later
                 // passes reuse the same operands.
-                O89AD2BA result = new I9849D3C(left & right);
+                StackValue result = new Int32Value(left & right);
                 do
                 {
                     if ((uint)((sbyte)(-state) >>> 18 & state) < (uint)((state > (state & (state & -1112989144)) ? 1 : 0) * (-1750525398 + state / 1694979739 + -494501468 % state)))
@@ -469,7 +469,7 @@ public partial class G7985C09
                 }
                 while ((int)((uint)state / (2332071071u / width)) % 79912057 != 0);
                 value = result;
-                I71DEC18.J618BC10(slot, value);
+                frame.SetLocal(slot, value);
                 if (state >>> 23 << (state & mix) >> width == 42219 >>> (mix << (width << 3)))
                 {
                     goto Done;
@@ -478,7 +478,7 @@ public partial class G7985C09
                 Discard: ;
                 // This pop discards a stack value. It changes the stack depth without using the
                 // value.
-                I71DEC18.H3163D01();
+                frame.Pop();
                 if ((-1744058496 > (state & state) + (width & -1356629240) ? 1 : 0) * ((-1378621239 & state) / ~(-652471394 == mix % 1554617018 ? 1 : 0)) != 0)
                 {
                     goto Restart;
@@ -492,14 +492,14 @@ public partial class G7985C09
     }
     
     /// <summary>
-    /// Reads int operands, wraps one with BC3BBC04 into an LDA47AAB, builds a CA30F9A2 from its
-    /// AEAF2E86 result and `this`, and assigns a boxed I9849D3C into that holder through PDA1EA38.
+    /// Reads int operands, wraps one with ResolveToken into an ObjectValue, builds a StaticFieldValue from its
+    /// ToObject result and `this`, and assigns a boxed Int32Value into that holder through Assign.
     /// </summary>
     private void D91C0683()
     {
         int operand = default;
         ushort mask = default;
-        O89AD2BA source = default, wrapped = default, holder = default, boxed = default;
+        StackValue source = default, wrapped = default, holder = default, boxed = default;
         byte state = 143;
         state = (byte)((int)((uint)(688901430 == state ? 1 : 0) % 153134111u) % 93223441 - state - -155);
         while (true)
@@ -521,8 +521,8 @@ public partial class G7985C09
             }
             state = (byte)(142 + ((uint)(-1188874438 << state == (int)(state / (uint)(1890469777 >> state)) ? 1 : 0) < (uint)(-1935050832 / state >> -191302901 + state) % 713280309u ? 1 : 0));
             // This pop discards the current top of the stack before the first operand is read.
-            I71DEC18.H3163D01();
-            operand = J0309DA9.F4B98D18();
+            frame.Pop();
+            operand = instructions.ReadInt3();
             Twist: ;
             state = (byte)(~(-1674476626 * state) >> state >> state);
             if ((~(state >>> state) >> 5) % ~(((int)(state / 3653185675u) < 1184523060 ? 1 : 0) >> state) != 0)
@@ -535,8 +535,8 @@ public partial class G7985C09
             state = (byte)(state / 3508037770u - 4294967041u);
             // The operand is boxed before the next read overwrites `operand`. The boxed value and
             // the wrapped value therefore come from two different reads.
-            boxed = new I9849D3C(operand);
-            operand = J0309DA9.F4B98D18();
+            boxed = new Int32Value(operand);
+            operand = instructions.ReadInt3();
             Mask: ;
             mask = (ushort)(-1072392853 + (state >> -65198288 - state));
             mask = (ushort)(mask ^ -1742700110);
@@ -550,7 +550,7 @@ public partial class G7985C09
             Rotate: ;
             state = (byte)(73 + (state >> ~(mask | -1137712367)) * ((int)(state % ((uint)mask % (uint)state)) >> state));
             Wrap: ;
-            wrapped = new LDA47AAB(BC3BBC04(operand));
+            wrapped = new ObjectValue(ResolveToken(operand));
             state = (byte)(1 << (int)(2955195561u % (uint)(1544107426 & mask)) | mask << (int)(state % 196501310u));
             if (-1257906403 << (state >> 2) == 0)
             {
@@ -578,7 +578,7 @@ public partial class G7985C09
                 goto Mask;
             }
             Create: ;
-            holder = new CA30F9A2(source.AEAF2E86(), this);
+            holder = new StaticFieldValue(source.ToObject(), this);
             Fold: ;
             state = (byte)((uint)(1125019059 + mask) / 2734298750u);
             mask = (ushort)(state ^ (1629920773 + mask) % ~(mask / 210387970) | 1287343415);
@@ -591,11 +591,11 @@ public partial class G7985C09
             Spin: ;
             state = (byte)((-state ^ (-2135790560 + state & -595412442 | -1565556550 * mask >>> mask * state)) - 2138951709);
             Assign: ;
-            O89AD2BA target = holder;
+            StackValue target = holder;
             source = boxed;
             // If Create has not run, `holder` is still null and this call throws
             // NullReferenceException.
-            target.PDA1EA38(source);
+            target.Assign(source);
             if (mask % (mask << ~mask) <= ((int)(3660832060u / mask) >> (((uint)mask > (uint)state ? 1 : 0) ^ -1817794917)) % (short)(mask % 3892428094u << state))
             {
                 goto Wrap;
@@ -607,21 +607,21 @@ public partial class G7985C09
     }
     
     /// <summary>
-    /// Reads a byte counter and an int operand, pops values, builds an F43B1A92 from an entry's
-    /// AEAF2E86 result and the popped top, and pushes that holder's KBA61129 result. Slot entries
+    /// Reads a byte counter and an int operand, pops values, builds an InstanceFieldValue from an entry's
+    /// ToObject result and the popped top, and pushes that holder's GetAddress result. Slot entries
     /// may also be loaded and pushed.
     /// </summary>
     private void LD3CDC23()
     {
         short noise = default;
         int operand = default;
-        O89AD2BA entry = default, top = default;
+        StackValue entry = default, top = default;
         ushort mask = default;
-        O89AD2BA holder = default;
+        StackValue holder = default;
         Restart: ;
         sbyte state;
         short slot;
-        byte counter = J0309DA9.BB28712E();
+        byte counter = instructions.ReadByte1();
         Reset: ;
         state = 23;
         if ((state & -608203477) - (state | -1952793328 / state) <= state - -656 || -829563250 >> (int)(1678378496u / (uint)state) > state)
@@ -652,7 +652,7 @@ public partial class G7985C09
                 goto Done;
         }
         state = (sbyte)((state & 942157083 ^ ((state << state) - -628414798) * state) - -1079650737);
-        operand = J0309DA9.D5AA75B6();
+        operand = instructions.ReadInt1();
         mask = (ushort)(state << state);
         if (mask << mask != 0)
         {
@@ -662,7 +662,7 @@ public partial class G7985C09
         goto Dispatch;
         PushOperand: ;
         state = (sbyte)(mask - -23);
-        I71DEC18.HC972B21(new LDA47AAB(BC3BBC04(operand)));
+        frame.Push(new ObjectValue(ResolveToken(operand)));
         noise = (short)((mask == 596079645u % (uint)state % 655634359u ? 1 : 0) - ((mask + -384795867) / ~mask | mask));
         state = (sbyte)(~~(state * mask) + 47);
         goto Dispatch;
@@ -682,7 +682,7 @@ public partial class G7985C09
             goto Reset;
         }
         PopEntry: ;
-        entry = I71DEC18.H3163D01();
+        entry = frame.Pop();
         if ((uint)(-(646318259 | noise + -1274924639)) >= (uint)~((state >> 20) * noise))
         {
             goto Restart;
@@ -692,7 +692,7 @@ public partial class G7985C09
         Skew: ;
         state = (sbyte)(-728241608 * -(1786848648 + state) + -634658145);
         PopTop: ;
-        top = I71DEC18.H3163D01();
+        top = frame.Pop();
         noise = (short)((mask & noise) / 1371773145);
         if ((uint)state / (uint)~mask != 0u)
         {
@@ -703,7 +703,7 @@ public partial class G7985C09
         Create: ;
         // Uses `entry` and `top` from earlier pops. If either pop has not run, the corresponding
         // value is still null.
-        holder = new F43B1A92(entry.AEAF2E86(), top);
+        holder = new InstanceFieldValue(entry.ToObject(), top);
         if ((-821066339 ^ (mask | mask % ~mask)) > (sbyte)(noise ^ 188380554))
         {
             goto Restart;
@@ -719,8 +719,8 @@ public partial class G7985C09
         Store: ;
         state -= 37;
         entry = holder;
-        // Pushes KBA61129 of the holder, not the holder itself.
-        I71DEC18.HC972B21(entry.KBA61129());
+        // Pushes GetAddress of the holder, not the holder itself.
+        frame.Push(entry.GetAddress());
         mask = (ushort)((-74191 - mask % -1405430898) / ~(-1852875498 * (mask >> 1)));
         state = (sbyte)((1301581846u & 1020792294u % (byte)mask) * (622058680u & (uint)(mask + -1936126938) % (uint)state));
         if ((state & (int)(1697054764u / mask)) != 0)
@@ -728,7 +728,7 @@ public partial class G7985C09
             goto Create;
         }
         slot = (short)((state + noise << noise) - -65532);
-        entry = I71DEC18.DE9D2F3D(slot);
+        entry = frame.GetLocal(slot);
         mask = (ushort)((short)((mask >>> 24) - -309288810) % (int)~((uint)((noise << 11) / (mask ^ -804334960)) / (658128548u / (uint)~state + mask)));
         if ((uint)(-1733067230 + mask) <= (uint)(0 >>> noise))
         {
@@ -738,7 +738,7 @@ public partial class G7985C09
         goto Dispatch;
         PushEntry: ;
         state = (sbyte)((722285234 & state) - 48);
-        I71DEC18.HC972B21(entry.D99D589A());
+        frame.Push(entry.Copy());
         if ((mask ^ -14956381) < 817220249 / ~(state % -1582467823) >>> noise % ~(state | -mask))
         {
             goto PopEntry;
@@ -750,7 +750,7 @@ public partial class G7985C09
     }
     
     /// <summary>
-    /// Reads a short slot index and pushes the D99D589A result of that slot's entry. The seed test
+    /// Reads a short slot index and pushes the Copy result of that slot's entry. The seed test
     /// is always non-zero, so the body always runs.
     /// </summary>
     private void BAAF53B9()
@@ -759,15 +759,15 @@ public partial class G7985C09
         short seed = -31276;
         if ((548352650 | seed) != 0)
         {
-            slot = J0309DA9.N5310727();
-            O89AD2BA entry = I71DEC18.DE9D2F3D(slot);
-            I71DEC18.HC972B21(entry.D99D589A());
+            slot = instructions.ReadShort9();
+            StackValue entry = frame.GetLocal(slot);
+            frame.Push(entry.Copy());
         }
     }
     
     /// <summary>
     /// Pops two values and pushes the AND of their complements. It also reads a byte operand and
-    /// pushes it as a JB1A5A37, which may happen more than once depending on the state path.
+    /// pushes it as a ByteValue, which may happen more than once depending on the state path.
     /// </summary>
     private void C0AE7E2D()
     {
@@ -794,11 +794,11 @@ public partial class G7985C09
                 goto Finish;
         }
         state = (short)((state - (state | 1974578061) << (state >>> state)) - -1974587396);
-        O89AD2BA top = I71DEC18.H3163D01();
+        StackValue top = frame.Pop();
         // Complementing both operands makes the pushed value equal ~(a | b). For example, a = 1
         // and b = 2 give ~3.
-        left = ~I71DEC18.H3163D01().MA985E96();
-        right = ~top.MA985E96();
+        left = ~frame.Pop().ToInt32();
+        right = ~top.ToInt32();
         noise = -1542115062 * (state - 564);
         if ((uint)(-noise * -1148231122 << 14) <= (uint)(((state & -468903934 | state) ^ state) % 378838174))
         {
@@ -808,7 +808,7 @@ public partial class G7985C09
         goto Dispatch;
         PushAnd: ;
         state = (short)(19583 + -1590550094 / ((int)(3961276688u - 2788090906u / (uint)noise) % 1271651265));
-        I71DEC18.HC972B21(new I9849D3C(left & right));
+        frame.Push(new Int32Value(left & right));
         noise = state - 7;
         if ((state == -217459807 << (1270680842 ^ noise) ? 1 : 0) % ((noise >> (state >>> 13)) + 242745344) <= (int)~((uint)(noise % (noise * noise)) / (uint)(noise >> state)))
         {
@@ -816,7 +816,7 @@ public partial class G7985C09
         }
         goto Dispatch;
         ReadOperand: ;
-        operand = J0309DA9.JBA5BFAC();
+        operand = instructions.ReadByte8();
         if ((uint)noise > (uint)(~(state ^ -402095314 ^ 1699935834) - noise))
         {
             goto Done;
@@ -828,7 +828,7 @@ public partial class G7985C09
         PushOperand: ;
         do
         {
-            I71DEC18.HC972B21(new JB1A5A37(operand));
+            frame.Push(new ByteValue(operand));
         }
         while (noise + 41089 == ((int)((uint)noise / 489577016u >> (state & state)) > noise << noise / noise ? 1 : 0));
         state -= 6488;
@@ -839,25 +839,25 @@ public partial class G7985C09
     }
     
     /// <summary>
-    /// Reads a slot index, pushes that slot's D99D589A result, then reads an int operand and pushes
-    /// it wrapped by BC3BBC04 as an LDA47AAB. The two stream reads must stay in this order.
+    /// Reads a slot index, pushes that slot's Copy result, then reads an int operand and pushes
+    /// it wrapped by ResolveToken as an ObjectValue. The two stream reads must stay in this order.
     /// </summary>
     private void C42FECBA()
     {
-        short slot = J0309DA9.N5310727();
+        short slot = instructions.ReadShort9();
         short seed;
-        O89AD2BA entry = I71DEC18.DE9D2F3D(slot);
+        StackValue entry = frame.GetLocal(slot);
         // `seed` is fixed at 17097 inside the loop. The loop condition depends only on that
         // constant.
         do
         {
-            I71DEC18.HC972B21(entry.D99D589A());
+            frame.Push(entry.Copy());
             seed = 17097;
         }
         while (seed / ~(1150195086 & (324067139 & seed)) == seed);
         short junk;
-        int operand = J0309DA9.EB3172B3();
+        int operand = instructions.ReadInt2();
         junk = (short)(797293366u / (uint)seed);
-        I71DEC18.HC972B21(new LDA47AAB(BC3BBC04(operand)));
+        frame.Push(new ObjectValue(ResolveToken(operand)));
     }
 }

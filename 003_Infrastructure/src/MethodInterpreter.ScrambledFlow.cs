@@ -1,4 +1,4 @@
-public partial class G7985C09
+public partial class MethodInterpreter
 {
     /// <summary>
     /// This handler is a state machine. State -1 picks the next state from flow modulo 10, and each
@@ -11,8 +11,8 @@ public partial class G7985C09
         ushort mix = 0;
         int left = 0, right = 0;
         short index = 0;
-        O89AD2BA stored = null, copy = null, combined = null, result = null;
-        O89AD2BA top;
+        StackValue stored = null, copy = null, combined = null, result = null;
+        StackValue top;
         int flow = -1771162143;
         // In the default unchecked context, the overflowing products and shifts in the flow
         // arithmetic wrap instead of throwing. Changing any constant here changes which states
@@ -40,14 +40,14 @@ public partial class G7985C09
                     }
                     break;
 
-                // Two values are taken. The first H3163D01 result (top) becomes right and the
+                // Two values are taken. The first Pop result (top) becomes right and the
                 // second becomes left. Both are complemented so that later states get NOR from &
                 // and NAND from |.
                 case 20:
                     flow = (int)((uint)(flow << (flow | 1444919171)) >> (ushort)((flow | flow) - -1407405673)) - 1776298333;
-                    top = I71DEC18.H3163D01();
-                    left = ~I71DEC18.H3163D01().MA985E96();
-                    right = ~top.MA985E96();
+                    top = frame.Pop();
+                    left = ~frame.Pop().ToInt32();
+                    right = ~top.ToInt32();
                     if ((int)((uint)flow / (uint)~(-854337110 % flow * -451058654 & 0 >> (flow >> flow))) >= (int)((uint)(755696044 >> (2730215478u > (uint)flow ? 1 : 0)) / 3241274159u) - flow)
                     {
                         step = 6;
@@ -61,7 +61,7 @@ public partial class G7985C09
                     flow = -917019836 - flow - -885130584;
                     // ~a & ~b equals ~(a | b). For example, a = 12 and b = 10 give ~12 & ~10 = ~14
                     // = -15.
-                    I71DEC18.HC972B21(new I9849D3C(left & right));
+                    frame.Push(new Int32Value(left & right));
                     flow = (short)((uint)(flow + 1304311427 + flow) % (uint)((flow << flow) - 1898114095));
                     if ((int)(2468529076u / (uint)(sbyte)(flow - -2084954208)) / (flow % 176303526) != 0)
                     {
@@ -74,9 +74,9 @@ public partial class G7985C09
 
                 case 1:
                     flow = -42233405 + ((0 << flow) - ((flow & flow | -914873730) - (flow >> 15) / flow));
-                    // index is a short read through J0309DA9. It picks the slot that DE9D2F3D
-                    // loads and J618BC10 writes.
-                    index = J0309DA9.A3211539();
+                    // index is a short read through instructions. It picks the slot that GetLocal
+                    // loads and SetLocal writes.
+                    index = instructions.ReadShort1();
                     flow *= (int)((uint)(-1145309525 / (-591612775 << flow)) / (uint)(flow << 13));
                     flow = ((int)((uint)(flow / -1835161328) / 2537274275u) & (flow | flow - flow) * (flow % 1949450667)) - 1675453633;
                     step = -1;
@@ -85,7 +85,7 @@ public partial class G7985C09
                 case 2:
                     flow = 1108589972 * (flow % flow - (flow + flow)) ^ -681084632;
                     // This loads slot index. If state 1 has not run yet, index is still 0.
-                    stored = I71DEC18.DE9D2F3D(index);
+                    stored = frame.GetLocal(index);
                     flow = (int)((uint)(flow | 0) / (uint)~(flow | flow));
                     mix = (ushort)flow;
                     step = 3;
@@ -94,7 +94,7 @@ public partial class G7985C09
                 case 3:
                     // copy is kept apart from stored, so state 6 can still use it after state 16
                     // replaces stored with result.
-                    copy = stored.D99D589A();
+                    copy = stored.Copy();
                     flow = (flow ^ 1268963225) >> ((mix >> flow | mix * -1926872959) << (int)((uint)(mix ^ -266197328) >> 22));
                     if ((int)(mix % (uint)~(mix >> 11)) / -609781072 != 0)
                     {
@@ -123,8 +123,8 @@ public partial class G7985C09
                 case 6:
                     // One more value is taken, and its complement is paired with the complement of
                     // copy.
-                    left = ~I71DEC18.H3163D01().MA985E96();
-                    right = ~copy.MA985E96();
+                    left = ~frame.Pop().ToInt32();
+                    right = ~copy.ToInt32();
                     step = 7;
                     break;
 
@@ -153,7 +153,7 @@ public partial class G7985C09
                 case 9:
                     // ~x | ~y equals ~(x & y). For example, x = 12 and y = 10 give ~12 | ~10 = ~8
                     // = -9.
-                    combined = new I9849D3C(left | right);
+                    combined = new Int32Value(left | right);
                     flow = 313255942 | (short)(-1465050822 / flow + -1247574395);
                     if ((uint)(flow - -1429917855) <= mix)
                     {
@@ -169,8 +169,8 @@ public partial class G7985C09
                     flow = (sbyte)(1485329058u % (uint)(flow - mix)) - -91;
                     // A newly taken value is paired with combined, so state 9 must already have
                     // set combined.
-                    left = ~I71DEC18.H3163D01().MA985E96();
-                    right = ~combined.MA985E96();
+                    left = ~frame.Pop().ToInt32();
+                    right = ~combined.ToInt32();
                     flow = (-836092414 * (mix == 2007467013 ? 1 : 0) ^ flow) - flow;
                     if ((uint)(1045843 * flow) % (uint)~(mix > 1462912545 ? 1 : 0) % (uint)(~(sbyte)flow + ((mix >> 4) - flow)) != 0u)
                     {
@@ -189,7 +189,7 @@ public partial class G7985C09
 
                 case 12:
                     // When this follows state 10, result is ~(x & combined).
-                    result = new I9849D3C(left | right);
+                    result = new Int32Value(left | right);
                     step = 13;
                     break;
 
@@ -241,7 +241,7 @@ public partial class G7985C09
                 case 18:
                     // Writes stored into slot index and ends the handler. The only other exit is
                     // the return in state 8.
-                    I71DEC18.J618BC10(index, stored);
+                    frame.SetLocal(index, stored);
                     return;
             }
         }
@@ -256,10 +256,10 @@ public partial class G7985C09
         short twist = 0;
         ushort shift = 0;
         short fold = 0, index = 0;
-        O89AD2BA value = null, current = null, created = null;
-        O89AD2BA top = I71DEC18.H3163D01();
-        int first = ~I71DEC18.H3163D01().MA985E96();
-        int second = ~top.MA985E96();
+        StackValue value = null, current = null, created = null;
+        StackValue top = frame.Pop();
+        int first = ~frame.Pop().ToInt32();
+        int second = ~top.ToInt32();
         ushort flow;
 
         // The body runs exactly once. flow becomes 1, 1 % 1 is 0, and the loop test 1 < 0 is
@@ -300,7 +300,7 @@ public partial class G7985C09
 
                 case 0:
                     // ~a & ~b equals ~(a | b), as in the other handlers.
-                    current = new I9849D3C(first & second);
+                    current = new Int32Value(first & second);
                     twist = (short)(193287192 & flow);
                     twist = (short)(flow * (twist << twist));
                     if ((uint)(1605688249 >> (-844726734 ^ flow)) / flow / 2240934799u < (uint)((int)(1989453568u % (uint)(flow - -twist)) >> flow + (1 & twist)))
@@ -314,8 +314,8 @@ public partial class G7985C09
                 case 1:
                     // second is taken without a complement, and first is the value of current.
                     // State 3 then adds the two.
-                    second = I71DEC18.H3163D01().MA985E96();
-                    first = current.MA985E96();
+                    second = frame.Pop().ToInt32();
+                    first = current.ToInt32();
                     step = 2;
                     break;
 
@@ -340,7 +340,7 @@ public partial class G7985C09
                 case 3:
                     // The sum is unchecked and wraps. For example, int.MaxValue + 1 becomes
                     // int.MinValue.
-                    created = new I9849D3C(second + first);
+                    created = new Int32Value(second + first);
                     shift = (byte)((uint)twist >> (-2037897307 ^ (twist ^ 429059089)));
                     if ((uint)(-1819342330 / ~((int)(flow / 2064123557u) >> flow)) >= (uint)((int)(shift % (uint)~(flow % flow)) ^ (2006328207 >> flow + -1282114513 ^ (twist ^ -670989399))))
                     {
@@ -353,8 +353,8 @@ public partial class G7985C09
 
                 case 4:
                     flow = (ushort)(450426104 ^ (450421873 | flow));
-                    // index comes from O53A24A7 and picks the slot written in state 9.
-                    index = J0309DA9.O53A24A7();
+                    // index comes from ReadShort10 and picks the slot written in state 9.
+                    index = instructions.ReadShort10();
                     step = 5;
                     break;
 
@@ -399,7 +399,7 @@ public partial class G7985C09
                     flow = (ushort)(-((-1290777213 == fold ? 1 : 0) + 1512331158) ^ -1512331157);
                     // This writes value, which is either created (from state 8) or current (from
                     // state 16), whichever of those states ran last.
-                    I71DEC18.J618BC10(index, value);
+                    frame.SetLocal(index, value);
                     if ((-710354145 | (short)flow) / (shift ^ 336752189 | 1932567819) % ~-(shift + shift) > fold + 602695875)
                     {
                         step = 5;
@@ -411,9 +411,9 @@ public partial class G7985C09
 
                 case 10:
                     flow = (ushort)(fold ^ -26450);
-                    // first is replaced by an int operand here, and state 14 wraps BC3BBC04 of it
-                    // in LDA47AAB.
-                    first = J0309DA9.N4147033();
+                    // first is replaced by an int operand here, and state 14 wraps ResolveToken of it
+                    // in ObjectValue.
+                    first = instructions.ReadInt8();
                     step = 11;
                     break;
 
@@ -440,7 +440,7 @@ public partial class G7985C09
                     break;
 
                 case 14:
-                    current = new LDA47AAB(BC3BBC04(first));
+                    current = new ObjectValue(ResolveToken(first));
                     if ((uint)(11133844 | flow) <= (uint)(-(-157477061 == flow ? 1 : 0) & twist))
                     {
                         step = 11;
@@ -475,9 +475,9 @@ public partial class G7985C09
 
                 case 17:
                     flow = (ushort)(flow % 1814036126u / flow - 4294941265u);
-                    // Pushes a CA30F9A2 built from value and this G7985C09 instance. value must
+                    // Pushes a StaticFieldValue built from value and this MethodInterpreter instance. value must
                     // already be set by state 8 or 16.
-                    I71DEC18.HC972B21(new CA30F9A2(value.AEAF2E86(), this));
+                    frame.Push(new StaticFieldValue(value.ToObject(), this));
                     if ((twist | 1351514127) == 0)
                     {
                         step = 12;
@@ -497,9 +497,9 @@ public partial class G7985C09
     {
         byte code = 0;
         short index = 0;
-        O89AD2BA value = null;
+        StackValue value = null;
         int number = 0;
-        O89AD2BA wrapped = null;
+        StackValue wrapped = null;
         byte flow = 147;
         // ~147 is -148. As a uint, it is shifted right by 147 * 147 = 21609, whose low five bits
         // give 9, which yields 8388607. XOR with 8388451 leaves 156, and 156 % 6 is 0, so the
@@ -530,7 +530,7 @@ public partial class G7985C09
                     break;
 
                 case 0:
-                    code = J0309DA9.F6B2C319();
+                    code = instructions.ReadByte4();
                     step = 1;
                     break;
 
@@ -548,9 +548,9 @@ public partial class G7985C09
                         step = 3;
                         break;
                     }
-                    // JB1A5A37 wraps the byte code read in state 0. value takes it in state 3, and
+                    // ByteValue wraps the byte code read in state 0. value takes it in state 3, and
                     // state 5 writes it to slot index.
-                    wrapped = new JB1A5A37(code);
+                    wrapped = new ByteValue(code);
                     flow = (byte)(sbyte)(239036989 % (flow * flow) >> flow % (flow ^ 436225070));
                     flow = (byte)((268435456 * flow ^ flow) - -(-1975343924 & flow) - 1073741963);
                     step = -1;
@@ -558,7 +558,7 @@ public partial class G7985C09
 
                 case 2:
                     flow = (byte)(~(631985422 - flow >> (flow & flow) ^ -516892905) - 516818270);
-                    index = J0309DA9.ED13AC95();
+                    index = instructions.ReadShort4();
                     flow = (byte)((uint)(-(flow > -215450711 ? 1 : 0)) % flow);
                     if ((uint)(((flow ^ flow) % flow ^ flow % 1714340409) & -(int)(flow & 1060083604u % flow)) < flow)
                     {
@@ -581,7 +581,7 @@ public partial class G7985C09
                     break;
 
                 case 5:
-                    I71DEC18.J618BC10(index, value);
+                    frame.SetLocal(index, value);
                     flow = (byte)((uint)(flow * flow << 0 >> 19) % (uint)~(flow / 1740627729 >> 21) + 129u);
                     step = -1;
                     break;
@@ -592,7 +592,7 @@ public partial class G7985C09
                     {
                         // Each pass reads again, so the number pushed in state 7 is the last one
                         // read.
-                        number = J0309DA9.LBA607BD();
+                        number = instructions.ReadInt6();
                     }
                     while (-(int)((byte)(-710742239 >> flow) % (uint)~flow) == 0);
                     flow = (byte)((1042373791 & flow) - -148);
@@ -602,7 +602,7 @@ public partial class G7985C09
                 case 7:
                     flow = (byte)(flow / 1444084242);
                     // If state 6 has not run, number is 0.
-                    I71DEC18.HC972B21(new I9849D3C(number));
+                    frame.Push(new Int32Value(number));
                     if (2726574131u - 1343091768u % (uint)~flow * 1052716045u == 0u)
                     {
                         step = 1;
@@ -626,7 +626,7 @@ public partial class G7985C09
     private void FABD38AB()
     {
         byte low = 0;
-        O89AD2BA value = null;
+        StackValue value = null;
         short index = 0;
         ushort flow = 10842;
 
@@ -648,25 +648,25 @@ public partial class G7985C09
                 {
                     // Each pass of this loop takes another value, so the loop test decides how
                     // many values are consumed. Only the last one is stored.
-                    value = I71DEC18.H3163D01();
+                    value = frame.Pop();
                 }
                 while (-(low / flow) / ~(int)((uint)(low * 956761856) >> low >> flow / 5) != 0);
                 flow = (ushort)(65324u + (uint)(low % ~(byte)flow) / (uint)~(sbyte)(flow / 1960527833));
             }
             else
             {
-                index = J0309DA9.N2A20481();
+                index = instructions.ReadShort8();
                 low = (byte)flow;
                 flow = (ushort)(15944 ^ -64 & flow);
             }
         }
 
         // Stores the last value taken into the slot read by the most recent selector-0 pass.
-        I71DEC18.J618BC10(index, value);
+        frame.SetLocal(index, value);
     }
 
     /// <summary>
-    /// Reads a byte code and pushes it as a signed byte through M0A4F1A8. Returns are possible at
+    /// Reads a byte code and pushes it as a signed byte through SByteValue. Returns are possible at
     /// two points.
     /// </summary>
     private void H6163D03()
@@ -698,7 +698,7 @@ public partial class G7985C09
                 do
                 {
                     // The (sbyte) cast reinterprets code, so 200 is pushed as -56.
-                    I71DEC18.HC972B21(new M0A4F1A8((sbyte)code));
+                    frame.Push(new SByteValue((sbyte)code));
                 }
                 while (-3 / number % (int)~(flow / 2242056341u) < (flow & -1591986136) * 990402323);
                 // With number at 55896014, this gives 158. 158 % 3 is 2, so the loop ends after
@@ -708,7 +708,7 @@ public partial class G7985C09
             else
             {
                 flow = (byte)((((-441230330 ^ flow) << 1) % 1116173069 & 68504806) - 264149);
-                code = J0309DA9.BB28712E();
+                code = instructions.ReadByte1();
                 // & binds tighter than |, so the left part is 0 and number is always 55896014.
                 number = 0 & ((1897957306u > flow ? 1 : 0) & -368671314) | 55896014;
                 if ((uint)(-(-536247665 >> number >> 31)) < (uint)(((number >> flow) + number % -793069933) % ~(flow * (flow / flow) > flow ? 1 : 0)))
@@ -728,11 +728,11 @@ public partial class G7985C09
     {
         uint spin = 0;
         byte code = 0;
-        O89AD2BA wrapped = null, combined = null;
-        O89AD2BA top = I71DEC18.H3163D01();
-        int first = ~I71DEC18.H3163D01().MA985E96();
+        StackValue wrapped = null, combined = null;
+        StackValue top = frame.Pop();
+        int first = ~frame.Pop().ToInt32();
         ushort flow = 0;
-        int second = ~top.MA985E96();
+        int second = ~top.ToInt32();
         int step = 0;
 
         while (true)
@@ -748,7 +748,7 @@ public partial class G7985C09
                         step = 2;
                         break;
                     }
-                    combined = new I9849D3C(first & second);
+                    combined = new Int32Value(first & second);
                     // flow % flow is 0, so the quotient is 0. With flow at 0, both products in the
                     // next test are 0, so step 1 follows, and 0 % 3 reads code.
                     flow = (ushort)((uint)(flow % flow << flow) % (uint)~(flow >> (int)(3207655997u / flow)) / (uint)(-~(flow | -1013327345)));
@@ -770,7 +770,7 @@ public partial class G7985C09
                             step = 4;
                             break;
                         default:
-                            code = J0309DA9.E5809B83();
+                            code = instructions.ReadByte3();
                             step = 2;
                             break;
                     }
@@ -786,8 +786,8 @@ public partial class G7985C09
 
                 case 3:
                     flow = (ushort)(-929226994 / (int)((spin | 1276614461u) >> flow) + 61212);
-                    // JB1A5A37 wraps the byte code. State 4 adds its MA985E96 to that of combined.
-                    wrapped = new JB1A5A37(code);
+                    // ByteValue wraps the byte code. State 4 adds its ToInt32 to that of combined.
+                    wrapped = new ByteValue(code);
                     if ((uint)((629729596 >> (sbyte)flow | (int)(spin >> flow)) < flow ? 1 : 0) >= (uint)(-flow))
                     {
                         step = 0;
@@ -803,15 +803,15 @@ public partial class G7985C09
                     flow = (ushort)(((uint)(flow > 1982224427u ? 1 : 0) & flow % 2969845050u) * ((3507179150u - spin) / 3261240131u | flow) - 4294964110u);
                     // first now holds ~(a | b) from combined, no longer the complemented value
                     // taken on entry.
-                    first = combined.MA985E96();
-                    second = wrapped.MA985E96();
+                    first = combined.ToInt32();
+                    second = wrapped.ToInt32();
                     step = 5;
                     break;
 
                 case 5:
                     // An unchecked sum. When state 0 jumps here directly, this is ~a + ~b, which
                     // equals -(a + b) - 2. For example, a = 3 and b = 4 give -9.
-                    I71DEC18.HC972B21(new I9849D3C(first + second));
+                    frame.Push(new Int32Value(first + second));
                     return;
             }
         }
@@ -819,18 +819,18 @@ public partial class G7985C09
 
     /// <summary>
     /// The states fetch a value, a slot, a byte code and an operand wrapper. The final state pushes
-    /// a K998B337 that pairs a newly taken value with value.
+    /// a ArrayElementValue that pairs a newly taken value with value.
     /// </summary>
     private void FAB4E83B()
     {
         int spin = 0;
-        O89AD2BA value = null;
+        StackValue value = null;
         short index = 0;
         byte code = 0;
         uint mask = 0;
         int left = 0, right = 0;
-        O89AD2BA wrapped = null, copy = null, combined = null;
-        O89AD2BA top;
+        StackValue wrapped = null, copy = null, combined = null;
+        StackValue top;
         bool repeat;
         byte flow = 0;
         int step = -1;
@@ -857,7 +857,7 @@ public partial class G7985C09
                 case 20:
                     // flow starts at 0, so the first dispatch comes here. spin becomes 0 and flow
                     // becomes 136 + 0 / -1 = 136. 136 % 9 is 1, which leads to state 0.
-                    value = I71DEC18.H3163D01();
+                    value = frame.Pop();
                     spin = (flow >> flow) / (909167412 >> flow);
                     flow = (byte)(136 + (flow >> 0 >> spin) / ~(sbyte)spin);
                     step = -1;
@@ -865,8 +865,8 @@ public partial class G7985C09
 
                 case 0:
                     flow = (byte)(spin - 21762 - -21762);
-                    // Pushes KBA61129 of the value just taken.
-                    I71DEC18.HC972B21(value.KBA61129());
+                    // Pushes GetAddress of the value just taken.
+                    frame.Push(value.GetAddress());
                     step = 1;
                     break;
 
@@ -899,7 +899,7 @@ public partial class G7985C09
                 case 4:
                     // index comes from flow in state 2, so the slot loaded here follows the flow
                     // arithmetic and not an operand.
-                    value = I71DEC18.DE9D2F3D(index);
+                    value = frame.GetLocal(index);
                     mask = (uint)(663750836 - (-804557252 + spin >> 8)) + ((uint)(spin | (short)spin) | 4104679818u << spin >> (flow >> 23));
                     if ((ushort)spin == 0)
                     {
@@ -916,7 +916,7 @@ public partial class G7985C09
                     break;
 
                 case 5:
-                    copy = value.D99D589A();
+                    copy = value.Copy();
                     mask = (uint)~-~(int)((uint)spin >> 2);
                     if (~(flow % flow) == 0)
                     {
@@ -929,7 +929,7 @@ public partial class G7985C09
 
                 case 6:
                     flow = (byte)(spin / (int)~((uint)(spin == 867185942 ? 1 : 0) % mask) ^ 254);
-                    code = J0309DA9.JBA5BFAC();
+                    code = instructions.ReadByte8();
                     step = 7;
                     break;
 
@@ -942,7 +942,7 @@ public partial class G7985C09
 
                 case 8:
                     flow = (byte)(spin + (spin / 705128980 & 2022661050) ^ 1207956786);
-                    wrapped = new JB1A5A37(code);
+                    wrapped = new ByteValue(code);
                     step = 9;
                     break;
 
@@ -959,8 +959,8 @@ public partial class G7985C09
                     break;
 
                 case 11:
-                    left = copy.MA985E96();
-                    right = wrapped.MA985E96();
+                    left = copy.ToInt32();
+                    right = wrapped.ToInt32();
                     if (2492213139u % (uint)(2114842028 / spin + 1034266644) <= (uint)spin >> (int)(mask | (uint)spin % flow) % (int)(6756960u % (uint)(flow << 24)))
                     {
                         step = 9;
@@ -977,7 +977,7 @@ public partial class G7985C09
                     do
                     {
                         // left + right wraps on overflow.
-                        combined = new I9849D3C(left + right);
+                        combined = new Int32Value(left + right);
                         spin = -(876122 << (361514931 >> flow));
                         if (~(flow * (mask / (uint)spin << 7)) < 2034056225u % (uint)((959037873 ^ flow) & -1634655229) >> flow + ~(int)mask)
                         {
@@ -1010,9 +1010,9 @@ public partial class G7985C09
                     break;
 
                 case 14:
-                    top = I71DEC18.H3163D01();
-                    // AEAF2E86 of a value taken only now is paired with the int held by value.
-                    I71DEC18.HC972B21(new K998B337(top.AEAF2E86(), value.MA985E96()));
+                    top = frame.Pop();
+                    // ToObject of a value taken only now is paired with the int held by value.
+                    frame.Push(new ArrayElementValue(top.ToObject(), value.ToInt32()));
                     return;
             }
         }
@@ -1026,8 +1026,8 @@ public partial class G7985C09
         int second = 0, scratch = 0;
         ushort mix = 0;
         short index = 0;
-        O89AD2BA stored = null, operand = null, copy = null;
-        int first = J0309DA9.N4147033();
+        StackValue stored = null, operand = null, copy = null;
+        int first = instructions.ReadInt8();
         short flow = 0;
         uint spin = 0;
         int step = 0;
@@ -1067,7 +1067,7 @@ public partial class G7985C09
                         default:
                             // When flow modulo 6 is 0, the operand read on entry is wrapped so
                             // that state 3 can complement it.
-                            operand = new I9849D3C(first);
+                            operand = new Int32Value(first);
                             step = 2;
                             break;
                     }
@@ -1087,9 +1087,9 @@ public partial class G7985C09
 
                 case 3:
                     flow = (short)(-((int)spin % 848661789) - -400196249);
-                    first = ~I71DEC18.H3163D01().MA985E96();
+                    first = ~frame.Pop().ToInt32();
                     // ~x | ~operand equals ~(x & operand), and state 4 pushes that value.
-                    second = ~operand.MA985E96();
+                    second = ~operand.ToInt32();
                     if (((uint)flow >> 31 >> 1157332213 + flow) < ((uint)(-106571370 / (int)spin) >> 691398439 % mix) / spin)
                     {
                         step = 2;
@@ -1101,7 +1101,7 @@ public partial class G7985C09
 
                 case 4:
                     flow = (short)(1597168063 + flow - 1597190349);
-                    I71DEC18.HC972B21(new I9849D3C(first | second));
+                    frame.Push(new Int32Value(first | second));
                     mix = (ushort)(-(-945498105 / ~flow ^ 170833798 | 37749118 - flow));
                     if (256 >> -((int)(mix / 3047602580u) >> (mix << mix)) == 0)
                     {
@@ -1133,7 +1133,7 @@ public partial class G7985C09
                     break;
 
                 case 6:
-                    stored = I71DEC18.DE9D2F3D(index);
+                    stored = frame.GetLocal(index);
                     scratch = (int)(918028288u % (2300160947u % (uint)~scratch));
                     step = 7;
                     break;
@@ -1141,7 +1141,7 @@ public partial class G7985C09
                 case 7:
                     // copy is what state 10 pairs with a newly taken value, so state 6 must have
                     // loaded stored first.
-                    copy = stored.D99D589A();
+                    copy = stored.Copy();
                     step = 9;
                     break;
 
@@ -1154,8 +1154,8 @@ public partial class G7985C09
 
                 case 10:
                     flow = (short)(spin - 4294964903u + 4294964904u);
-                    second = ~I71DEC18.H3163D01().MA985E96();
-                    first = ~copy.MA985E96();
+                    second = ~frame.Pop().ToInt32();
+                    first = ~copy.ToInt32();
                     if ((sbyte)(mix % (2242811400u < spin ? 1 : 0) % (int)spin) != 0)
                     {
                         step = 9;
@@ -1168,7 +1168,7 @@ public partial class G7985C09
                 case 11:
                     flow = (short)(-(int)(spin + 3535305783u) % (int)((uint)flow >> (-903022922 << flow ^ -scratch)) + -11618);
                     // Pushes ~y | ~copy, which is ~(y & copy).
-                    I71DEC18.HC972B21(new I9849D3C(second | first));
+                    frame.Push(new Int32Value(second | first));
                     return;
             }
         }
@@ -1176,25 +1176,25 @@ public partial class G7985C09
 
     private void D621BA85()
     {
-        // Reads an int operand and pushes it unchanged in an I9849D3C.
-        int number = J0309DA9.LBA607BD();
-        I71DEC18.HC972B21(new I9849D3C(number));
+        // Reads an int operand and pushes it unchanged in an Int32Value.
+        int number = instructions.ReadInt6();
+        frame.Push(new Int32Value(number));
     }
 
     private void K73E5986()
     {
-        O89AD2BA first = I71DEC18.H3163D01();
-        O89AD2BA second = I71DEC18.H3163D01();
-        // The arguments go in reverse order of the calls. The later H3163D01 result is the first
-        // argument, which matters whenever A2101B9A is not symmetric.
-        I71DEC18.HC972B21(NC26A32D.A2101B9A(second, first));
+        StackValue first = frame.Pop();
+        StackValue second = frame.Pop();
+        // The arguments go in reverse order of the calls. The later Pop result is the first
+        // argument, which matters whenever MultiplyCheckedUnsigned3 is not symmetric.
+        frame.Push(NativeIntValue.MultiplyCheckedUnsigned3(second, first));
     }
 
     private void I4172DBB()
     {
         byte low = 0;
         int left = 0, right = 0;
-        O89AD2BA top;
+        StackValue top;
         byte flow = 0;
 
         // flow starts at 0, so the first pass takes two values and sets low to 0 and flow to 13.
@@ -1211,7 +1211,7 @@ public partial class G7985C09
             if (selector == 1u)
             {
                 flow = (byte)(low & 44166);
-                I71DEC18.HC972B21(new I9849D3C(left & right));
+                frame.Push(new Int32Value(left & right));
                 if ((int)((uint)~(low - -1709782507) / (uint)~flow) % ~(low >> 16 ^ flow) < -(387233295 % (int)~(low / 4197048240u)) - (int)(low / (uint)(-197667710 | flow) % (uint)(low + 1583365874)))
                 {
                     return;
@@ -1220,16 +1220,16 @@ public partial class G7985C09
             }
             else
             {
-                top = I71DEC18.H3163D01();
-                left = ~I71DEC18.H3163D01().MA985E96();
-                right = ~top.MA985E96();
+                top = frame.Pop();
+                left = ~frame.Pop().ToInt32();
+                right = ~top.ToInt32();
                 low = (byte)((sbyte)(2803586731u % (uint)~flow) / -72126180);
                 flow = (byte)(((uint)((flow | low) % ~low) > (uint)(-1565776879 + flow) ? 1 : 0) - -13);
             }
         }
 
         // After the loop, an int operand is read and pushed on its own.
-        right = J0309DA9.M6293D80();
-        I71DEC18.HC972B21(new I9849D3C(right));
+        right = instructions.ReadInt7();
+        frame.Push(new Int32Value(right));
     }
 }
