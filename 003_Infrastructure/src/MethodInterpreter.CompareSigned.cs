@@ -2,7 +2,7 @@ using System;
 
 public partial class MethodInterpreter
 {
-    private void E7B456B5()
+    private void ConvertThenStoreResultAndFlag()
     {
         StackValue targetType = frame.Pop();
         StackValue value = frame.Pop();
@@ -18,7 +18,7 @@ public partial class MethodInterpreter
         frame.SetLocal(successIndex, success);
     }
 
-    private void F5287783()
+    private void PushElementAddressAtByteOffset()
     {
         byte operand = instructions.ReadByte1();
         StackValue operandValue = new ByteValue(operand);
@@ -67,7 +67,7 @@ public partial class MethodInterpreter
         frame.Push(new Int32Value(flags));
     }
 
-    private void FB8E0D81()
+    private void StoreLocalThenStoreTokenThenLoadLocal()
     {
         short storeIndex = instructions.ReadShort1();
         StackValue value = frame.Pop();
@@ -82,7 +82,7 @@ public partial class MethodInterpreter
         frame.Push(loaded.Copy());
     }
 
-    private void OB9F3D99()
+    private void AddLocal()
     {
         short index = instructions.ReadShort9();
         StackValue local = frame.GetLocal(index);
@@ -92,7 +92,7 @@ public partial class MethodInterpreter
         frame.Push(new Int32Value(top + added));
     }
 
-    private void DF19BA24()
+    private void NandToReservedThenPushTwoTokens()
     {
         StackValue right = frame.Pop();
         // Inverting both operands and OR-ing them gives ~(left & right) by De Morgan, e.g. 6 and 3
@@ -109,7 +109,7 @@ public partial class MethodInterpreter
         frame.Push(new ObjectValue(ResolveToken(secondToken)));
     }
 
-    private void KF3A77BB()
+    private void StoreLocalAndPop2()
     {
         short index = instructions.ReadShort10();
         StackValue value = frame.Pop();
@@ -117,7 +117,7 @@ public partial class MethodInterpreter
         frame.Pop();
     }
 
-    private void G19CBF1A()
+    private void CompareUnsigned64()
     {
         StackValue right = frame.Pop();
         // Unsigned comparison: as ulong, a value of -1 counts as the largest possible number, not
@@ -137,7 +137,7 @@ public partial class MethodInterpreter
         frame.Push(new Int32Value(flags));
     }
 
-    private void LCB21CBF()
+    private void PushInt16Operand()
     {
         short value = instructions.ReadShort2();
         frame.Push(new Int16Value(value));

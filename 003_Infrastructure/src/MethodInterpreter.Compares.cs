@@ -60,7 +60,7 @@
             frame.Push(new Int32Value(left & right));
         }
 
-        private void D221C49F()
+        private void StoreFieldAddressThenPushInt32()
         {
             int token = instructions.ReadInt10();
             StackValue resolved = new ObjectValue(ResolveToken(token));
@@ -73,7 +73,7 @@
             frame.Push(new Int32Value(value));
         }
 
-        private void K18F482F()
+        private void NorAddSByteThenLoadLocal()
         {
             StackValue top = frame.Pop();
             int left = ~frame.Pop().ToInt32();
@@ -90,13 +90,13 @@
             frame.Push(slot.Copy());
         }
 
-        private void AC9F9C94()
+        private void PushInt64Operand2()
         {
             long value = instructions.ReadLong2();
             frame.Push(new Int64Value(value));
         }
 
-        private void K3233023()
+        private void CompareReferences()
         {
             StackValue top = frame.Pop();
             object left = frame.Pop().ToObject();
@@ -111,7 +111,7 @@
             frame.Push(new Int32Value(result));
         }
 
-        private void J41F0883()
+        private void StoreLocalThenReadInt32()
         {
             short index = instructions.ReadShort9();
             StackValue value = frame.Pop();
@@ -120,7 +120,7 @@
             new Int32Value(number);
         }
 
-        private void B58AD70B()
+        private void AddThenStoreLocal()
         {
             StackValue top = frame.Pop();
             int left = frame.Pop().ToInt32();
@@ -156,7 +156,7 @@
             frame.Push(new Int32Value(result));
         }
 
-        private void FC8D130F()
+        private void PushAddressOfAddressThenToken()
         {
             StackValue original = frame.Pop();
             StackValue copy = original.GetAddress();

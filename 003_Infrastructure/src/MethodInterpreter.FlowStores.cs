@@ -69,7 +69,7 @@ public partial class MethodInterpreter
     /// Pops two values and pushes their int sum as an Int32Value. The first pop is the top of the
     /// stack; `left` is the value that was beneath it.
     /// </summary>
-    private void D6B89B06()
+    private void AddInt32()
     {
         int left;
         sbyte junk;
@@ -753,7 +753,7 @@ public partial class MethodInterpreter
     /// Reads a short slot index and pushes the Copy result of that slot's entry. The seed test
     /// is always non-zero, so the body always runs.
     /// </summary>
-    private void BAAF53B9()
+    private void LoadLocal()
     {
         short slot;
         short seed = -31276;
@@ -842,7 +842,7 @@ public partial class MethodInterpreter
     /// Reads a slot index, pushes that slot's Copy result, then reads an int operand and pushes
     /// it wrapped by ResolveToken as an ObjectValue. The two stream reads must stay in this order.
     /// </summary>
-    private void C42FECBA()
+    private void LoadLocalThenPushToken2()
     {
         short slot = instructions.ReadShort9();
         short seed;

@@ -1,7 +1,7 @@
 using System;
 
 public partial class MethodInterpreter {
-    private void E015AF13() {
+    private void StoreLocalThenPushToken() {
         short localIndex = instructions.ReadShort7();
         StackValue value = frame.Pop();
         frame.SetLocal(localIndex, value);
@@ -13,7 +13,7 @@ public partial class MethodInterpreter {
     /// Pops one value and pushes ~value | ~operand, which equals ~(value &amp; operand); for
     /// example, 6 and 3 give ~2.
     /// </summary>
-    private void J019B61A() {
+    private void NandByteOperand() {
         byte operand = instructions.ReadByte1();
         StackValue constant = new ByteValue(operand);
         int left = ~frame.Pop().ToInt32();
@@ -25,7 +25,7 @@ public partial class MethodInterpreter {
     /// Pops three values a, b and c, top first, and pushes ~c &amp; (a &amp; b). For example, a=6,
     /// b=3, c=0 gives 2.
     /// </summary>
-    private void HC062418() {
+    private void NandThenNor() {
         StackValue top = frame.Pop();
         int first = ~frame.Pop().ToInt32();
         int second = ~top.ToInt32();
@@ -36,7 +36,7 @@ public partial class MethodInterpreter {
         frame.Push(new Int32Value(second & first));
     }
 
-    private void P3A3D095() {
+    private void PopCountThenPushInt32AndStaticField() {
         byte count = instructions.ReadByte5();
         // The loop pops once before testing the count, so a count of 0 wraps the byte to 255 and
         // discards 256 values instead of none.
@@ -51,7 +51,7 @@ public partial class MethodInterpreter {
         frame.Push(new StaticFieldValue(target.ToObject(), this));
     }
 
-    private void O291831D() {
+    private void LoadLocalThenPushToken() {
         short localIndex = instructions.ReadShort5();
         StackValue local = frame.GetLocal(localIndex);
         frame.Push(local.Copy());
@@ -59,7 +59,7 @@ public partial class MethodInterpreter {
         frame.Push(new ObjectValue(ResolveToken(operand)));
     }
 
-    private void CB3CB2B1() {
+    private void StoreLocalThenPushSByte() {
         short localIndex = instructions.ReadShort6();
         StackValue value = frame.Pop();
         frame.SetLocal(localIndex, value);
@@ -68,7 +68,7 @@ public partial class MethodInterpreter {
         frame.Push(new SByteValue((sbyte)operand));
     }
 
-    private void NF2AE03A() {
+    private void NandWithReservedLocal() {
         // Slot -1 is a fixed index and is not read from the instruction stream.
         StackValue local = frame.GetLocal(-1);
         StackValue loaded = local.Copy();
@@ -78,7 +78,7 @@ public partial class MethodInterpreter {
         frame.Push(new Int32Value(left | right));
     }
 
-    private void N22C218A() {
+    private void AddLocalThenLoadReservedAndTwoLocals() {
         short localIndex = instructions.ReadShort6();
         StackValue local = frame.GetLocal(localIndex);
         StackValue loaded = local.Copy();
@@ -97,12 +97,12 @@ public partial class MethodInterpreter {
         frame.Push(local.Copy());
     }
 
-    private void D434B2AD() {
+    private void PushToken() {
         int operand = instructions.ReadInt6();
         frame.Push(new ObjectValue(ResolveToken(operand)));
     }
 
-    private void IE295D8B() {
+    private void AddSByteThenNandLocalWithInt32() {
         byte operand = instructions.ReadByte8();
         StackValue constant = new SByteValue((sbyte)operand);
         int left = frame.Pop().ToInt32();
@@ -119,7 +119,7 @@ public partial class MethodInterpreter {
         frame.Push(new Int32Value(right | left));
     }
 
-    private void AD29CE86() {
+    private void StoreLoadLocalThenPushByte() {
         short localIndex = instructions.ReadShort1();
         StackValue value = frame.Pop();
         frame.SetLocal(localIndex, value);
@@ -130,7 +130,7 @@ public partial class MethodInterpreter {
         frame.Push(new ByteValue(operand));
     }
 
-    private void L49BEC8B() {
+    private void ConvertAddThenPushInt32() {
         // The type must be on top of the stack, with the value to convert beneath it and the
         // addend beneath that.
         StackValue typeValue = frame.Pop();
@@ -144,7 +144,7 @@ public partial class MethodInterpreter {
         frame.Push(new Int32Value(left));
     }
 
-    private void KF347F8C() {
+    private void LoadLocalThenPushInt32() {
         short localIndex = instructions.ReadShort2();
         StackValue local = frame.GetLocal(localIndex);
         frame.Push(local.Copy());

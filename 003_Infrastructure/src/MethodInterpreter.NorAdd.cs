@@ -1,5 +1,5 @@
 public partial class MethodInterpreter {
-    private void FB9E0886() {
+    private void NorAddThenLoadReserved() {
         // The first pop is the top of the stack. Order matters only for the sums; the bitwise
         // parts are symmetric.
         StackValue first = frame.Pop();
@@ -16,7 +16,7 @@ public partial class MethodInterpreter {
         StackValue local = frame.GetLocal(index);
         frame.Push(local.Copy());
     }
-    private void J31F39A3() {
+    private void StoreStaticField() {
         StackValue value = frame.Pop();
         // The popped value's ToObject result wraps the target. The next pop is the value stored
         // into it.
@@ -24,7 +24,7 @@ public partial class MethodInterpreter {
         value = frame.Pop();
         target.Assign(value);
     }
-    private void D33C4429() {
+    private void AddNorThenPushByte() {
         StackValue first = frame.Pop();
         int second = frame.Pop().ToInt32();
         StackValue sum = new Int32Value(second + first.ToInt32());
@@ -35,7 +35,7 @@ public partial class MethodInterpreter {
         byte operand = instructions.ReadByte7();
         frame.Push(new ByteValue(operand));
     }
-    private void CAA4B815() {
+    private void NandAddStoreLocalThenPushStaticField() {
         StackValue first = frame.Pop();
         int left = ~frame.Pop().ToInt32();
         int right = ~first.ToInt32();
@@ -49,7 +49,7 @@ public partial class MethodInterpreter {
         StackValue value = new ObjectValue(ResolveToken(operand));
         frame.Push(new StaticFieldValue(value.ToObject(), this));
     }
-    private void D13CE694() {
+    private void NorTwiceThenStoreLocal() {
         StackValue first = frame.Pop();
         int left = ~frame.Pop().ToInt32();
         int right = ~first.ToInt32();
@@ -61,7 +61,7 @@ public partial class MethodInterpreter {
         short index = instructions.ReadShort7();
         frame.SetLocal(index, result);
     }
-    private void K195AC02() {
+    private void NandStoreLocalThenAddSByteThenLoadLocal() {
         StackValue first = frame.Pop();
         int left = ~frame.Pop().ToInt32();
         int right = ~first.ToInt32();
@@ -77,7 +77,7 @@ public partial class MethodInterpreter {
         StackValue local = frame.GetLocal(index);
         frame.Push(local.Copy());
     }
-    private void J6B12808() {
+    private void NandInt64Operand() {
         long operand = instructions.ReadLong1();
         StackValue constant = new Int64Value(operand);
         long left = ~frame.Pop().ToInt64();
@@ -85,7 +85,7 @@ public partial class MethodInterpreter {
         // This is ~(popped & operand), a 64-bit NAND against the immediate.
         frame.Push(new Int64Value(left | right));
     }
-    private void I5AF9E8F() {
+    private void LoadReservedThenLoadLocal() {
         short index = -3;
         StackValue local = frame.GetLocal(index);
         frame.Push(local.Copy());
@@ -93,13 +93,13 @@ public partial class MethodInterpreter {
         local = frame.GetLocal(index);
         frame.Push(local.Copy());
     }
-    private void C9B9E921() {
+    private void AddInt32Operand() {
         int operand = instructions.ReadInt2();
         StackValue constant = new Int32Value(operand);
         int top = frame.Pop().ToInt32();
         frame.Push(new Int32Value(top + constant.ToInt32()));
     }
-    private void C90A011E() {
+    private void PushElementAddressOfLocal() {
         short index = instructions.ReadShort1();
         StackValue local = frame.GetLocal(index);
         StackValue value = local.Copy();
@@ -108,7 +108,7 @@ public partial class MethodInterpreter {
         StackValue result = new ArrayElementValue(value.ToObject(), constant.ToInt32());
         frame.Push(result.GetAddress());
     }
-    private void JB963C0E() {
+    private void LoadLocalPushInt32ThenLoadTwoLocals() {
         // Each load reads its own index, so the instruction carries three index operands and one
         // int operand, in that order.
         short index = instructions.ReadShort9();

@@ -1,11 +1,11 @@
 public partial class MethodInterpreter
 {
-    private void P1A8F903()
+    private void PushInt64Operand3()
     {
         long operand = instructions.ReadLong3();
         frame.Push(new Int64Value(operand));
     }
-    private void J3B4C511()
+    private void StoreLocalThenPushToken2()
     {
         // Operands are consumed in stream order, so the slot index must be read before the integer
         // operand.

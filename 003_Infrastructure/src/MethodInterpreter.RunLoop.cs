@@ -3,7 +3,7 @@ using System.Reflection;
 
 public partial class MethodInterpreter
 {
-    private void F3324299()
+    private void ConvertThenNorReservedLocals()
     {
         MethodInterpreter.StackValue type = frame.Pop();
         MethodInterpreter.StackValue value = frame.Pop();
@@ -18,7 +18,7 @@ public partial class MethodInterpreter
         frame.Push(new MethodInterpreter.Int32Value(left & right));
     }
 
-    private void KA21A2AB()
+    private void ReplaceWithToken()
     {
         // The popped value is discarded; only the resolved token is pushed.
         frame.Pop();
@@ -26,7 +26,7 @@ public partial class MethodInterpreter
         frame.Push(new MethodInterpreter.ObjectValue(ResolveToken(token)));
     }
 
-    private void I6324927()
+    private void NorThenAdd()
     {
         MethodInterpreter.StackValue first = frame.Pop();
         int left = ~frame.Pop().ToInt32();
@@ -38,7 +38,7 @@ public partial class MethodInterpreter
         frame.Push(new MethodInterpreter.Int32Value(third + mask));
     }
 
-    private void M626D6BC()
+    private void PushInstanceField()
     {
         int token = instructions.ReadInt6();
         MethodInterpreter.StackValue constant = new MethodInterpreter.ObjectValue(ResolveToken(token));
@@ -46,7 +46,7 @@ public partial class MethodInterpreter
         frame.Push(new MethodInterpreter.InstanceFieldValue(constant.ToObject(), value));
     }
 
-    private void MA0C6E21()
+    private void DivideByByteAddThenLoadTwoLocals()
     {
         byte kind = instructions.ReadByte8();
         MethodInterpreter.StackValue operand = new MethodInterpreter.ByteValue(kind);
@@ -64,7 +64,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void B70A9394()
+    private void StoreLocalAddSByteLoadLocalThenPushInt32()
     {
         short index = instructions.ReadShort3();
         MethodInterpreter.StackValue value = frame.Pop();
@@ -82,7 +82,7 @@ public partial class MethodInterpreter
         frame.Push(new MethodInterpreter.Int32Value(number));
     }
 
-    private void J2108302()
+    private void AddInt32ToLocalThenNor()
     {
         short index = instructions.ReadShort8();
         MethodInterpreter.StackValue local = frame.GetLocal(index);
@@ -150,7 +150,7 @@ public partial class MethodInterpreter
         return result;
     }
 
-    private void CE11E592()
+    private void AddCountTimesThenStoreAndLoadLocal()
     {
         // The do-while always runs once, and the byte wraps on decrement, so a count of 0 runs 256
         // additions.

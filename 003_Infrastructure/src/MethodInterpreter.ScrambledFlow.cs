@@ -1174,14 +1174,14 @@ public partial class MethodInterpreter
         }
     }
 
-    private void D621BA85()
+    private void PushInt32Operand()
     {
         // Reads an int operand and pushes it unchanged in an Int32Value.
         int number = instructions.ReadInt6();
         frame.Push(new Int32Value(number));
     }
 
-    private void K73E5986()
+    private void MultiplyCheckedUnsigned3Native()
     {
         StackValue first = frame.Pop();
         StackValue second = frame.Pop();

@@ -1,6 +1,6 @@
 public partial class MethodInterpreter
 {
-    private void I9936404()
+    private void PopThenLoadLocalsThenPushToken()
     {
         // The popped value is discarded, which drops the top entry before the loads below.
         frame.Pop();
@@ -13,7 +13,7 @@ public partial class MethodInterpreter
         frame.Push(new ObjectValue(ResolveToken(operand)));
     }
 
-    private void B71D8F03()
+    private void RemainderUnsignedInt64()
     {
         // The right operand sits on top of the stack, so it must be popped before the left one.
         StackValue right = frame.Pop();
@@ -21,7 +21,7 @@ public partial class MethodInterpreter
         frame.Push(Int64Value.RemainderUnsigned(left, right));
     }
 
-    private void H83ECD2C()
+    private void PushCountTokensThenFieldAddress()
     {
         byte count = instructions.ReadByte4();
         // This is a do-while on a byte, so the body always runs at least once. A count of 0 wraps
@@ -40,7 +40,7 @@ public partial class MethodInterpreter
         frame.Push(result.GetAddress());
     }
 
-    private void MAAFE593()
+    private void StoreIndirectThenLoadLocalThenPushZero()
     {
         StackValue target = frame.Pop();
         StackValue value = frame.Pop();
@@ -52,7 +52,7 @@ public partial class MethodInterpreter
         frame.Push(new ByteValue(initial));
     }
 
-    private void A5032D93()
+    private void PopThree()
     {
         // These three pops discard the top three stack entries.
         frame.Pop();
@@ -60,7 +60,7 @@ public partial class MethodInterpreter
         frame.Pop();
     }
 
-    private void FA9BD501()
+    private void AddThenLoadTwoLocals()
     {
         StackValue right = frame.Pop();
         int leftValue = frame.Pop().ToInt32();
@@ -77,7 +77,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void CBB5FF19()
+    private void CompareSigned32()
     {
         StackValue right = frame.Pop();
         int leftValue = frame.Pop().ToInt32();
@@ -102,7 +102,7 @@ public partial class MethodInterpreter
         frame.Push(new Int32Value(result));
     }
 
-    private void P63A312D()
+    private void ShiftLocalLeftThenLoadLocal()
     {
         short slot = instructions.ReadShort9();
         StackValue local = frame.GetLocal(slot);
@@ -121,7 +121,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void G20ABCB6()
+    private void NorThenLoadLocalAndAddLocal()
     {
         StackValue right = frame.Pop();
         // ~a & ~b equals ~(a | b), a NOR. For example, 5 and 3 give ~7, which is -8.
@@ -169,14 +169,14 @@ public partial class MethodInterpreter
         frame.SetLocal(target, result);
     }
 
-    private void JA3D8DA0()
+    private void MultiplyChecked5Int32()
     {
         StackValue right = frame.Pop();
         StackValue left = frame.Pop();
         frame.Push(Int32Value.MultiplyChecked5(left, right));
     }
 
-    private void HE98D405()
+    private void LoadLocalThenNorLocal()
     {
         short slot = instructions.ReadShort10();
         StackValue local = frame.GetLocal(slot);

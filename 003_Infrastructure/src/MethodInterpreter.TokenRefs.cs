@@ -6,7 +6,7 @@ public partial class MethodInterpreter
     /// Pops a value and stores it into the popped target, then pushes a type-token reference, a
     /// copy of a local and a second type-token reference, in that order.
     /// </summary>
-    private void M7BADD9B()
+    private void StoreIndirectThenTokenLocalToken()
     {
         StackValue target = frame.Pop();
         StackValue value = frame.Pop();
@@ -20,7 +20,7 @@ public partial class MethodInterpreter
         frame.Push(new ObjectValue(ResolveToken(token)));
     }
 
-    private void D5AE648E()
+    private void RemainderUnsignedInt32()
     {
         // The right operand is on top, so it is popped first. Swapping these two pops would
         // reverse the operand order for non-commutative combiners.
@@ -29,7 +29,7 @@ public partial class MethodInterpreter
         frame.Push(Int32Value.RemainderUnsigned(left, right));
     }
 
-    private void D720A209()
+    private void AddThree()
     {
         StackValue first = frame.Pop();
         int second = frame.Pop().ToInt32();
@@ -42,7 +42,7 @@ public partial class MethodInterpreter
         frame.Push(new Int32Value(third + sumValue));
     }
 
-    private void M92F7FBD()
+    private void PushAddressThenByte()
     {
         StackValue value = frame.Pop();
         frame.Push(value.GetAddress());
@@ -50,7 +50,7 @@ public partial class MethodInterpreter
         frame.Push(new ByteValue(operand));
     }
 
-    private void HEBE7E0F()
+    private void ConvertToTokenTypeThenPushByte()
     {
         int token = instructions.ReadInt5();
         StackValue typeRef = new ObjectValue(ResolveToken(token));
@@ -60,7 +60,7 @@ public partial class MethodInterpreter
         frame.Push(new ByteValue(operand));
     }
 
-    private void PF3F489F()
+    private void StoreStaticField2()
     {
         StackValue source = frame.Pop();
         // The wrapper is built over the first popped value. It then receives the next popped
@@ -70,7 +70,7 @@ public partial class MethodInterpreter
         wrapper.Assign(source);
     }
 
-    private void M3BAF69A()
+    private void NorInt64LocalThenLoadLocal()
     {
         short index = instructions.ReadShort8();
         StackValue local = frame.GetLocal(index);
@@ -85,7 +85,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void F4BDB629()
+    private void PushInt32ThenStaticField()
     {
         int token = instructions.ReadInt5();
         frame.Push(new Int32Value(token));
@@ -94,14 +94,14 @@ public partial class MethodInterpreter
         frame.Push(new StaticFieldValue(typeRef.ToObject(), this));
     }
 
-    private void ID139D84()
+    private void PushUInt16Operand()
     {
         short operand = instructions.ReadShort9();
         // The short operand is reinterpreted as unsigned, so -1 becomes 65535.
         frame.Push(new UInt16Value((ushort)operand));
     }
 
-    private void EA1CB684()
+    private void NorShiftRightThenPushSByte()
     {
         StackValue first = frame.Pop();
         // The complement-and-AND of the two popped ints yields ~(first | second), a NOR. For 5 and
@@ -121,7 +121,7 @@ public partial class MethodInterpreter
         frame.Push(new SByteValue((sbyte)operand));
     }
 
-    private void P68A75B9()
+    private void PushElementOfLocal()
     {
         short index = instructions.ReadShort2();
         StackValue local = frame.GetLocal(index);
@@ -131,7 +131,7 @@ public partial class MethodInterpreter
         frame.Push(new ArrayElementValue(copy.ToObject(), operandValue.ToInt32()));
     }
 
-    private void H21B4126()
+    private void StoreLocalThenLoadTwoLocals()
     {
         short index = instructions.ReadShort5();
         StackValue value = frame.Pop();
@@ -146,7 +146,7 @@ public partial class MethodInterpreter
         frame.Push(value.Copy());
     }
 
-    private void M99C4726()
+    private void NorThenLoadTwoLocals()
     {
         StackValue first = frame.Pop();
         int second = ~frame.Pop().ToInt32();
@@ -160,7 +160,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void DE8C928F()
+    private void StoreStaticFieldThenPushConvertedByte()
     {
         StackValue source = frame.Pop();
         StackValue wrapper = new StaticFieldValue(source.ToObject(), this);
@@ -173,7 +173,7 @@ public partial class MethodInterpreter
         frame.Push(operandValue.ConvertTo((Type)typeRef.ToObject()));
     }
 
-    private void O63F3F2A()
+    private void PushInt32ThenLoadReservedAndLocal()
     {
         int constant = instructions.ReadInt10();
         frame.Push(new Int32Value(constant));
@@ -186,7 +186,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void ND29D328()
+    private void MultiplyChecked8Int32()
     {
         StackValue right = frame.Pop();
         StackValue left = frame.Pop();

@@ -2,7 +2,7 @@ using System;
 
 public partial class MethodInterpreter
 {
-    private void J880513C()
+    private void ConvertThenLoadTwoLocals()
     {
         StackValue typeValue = frame.Pop();
         // The type was pushed after the value, so it comes off the stack first.
@@ -16,7 +16,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void E4BD40BF()
+    private void StoreInt32OperandToStaticField()
     {
         int operand = instructions.ReadInt1();
         StackValue argument = new Int32Value(operand);
@@ -26,7 +26,7 @@ public partial class MethodInterpreter
         target.Assign(argument);
     }
 
-    private void FF9FDC92()
+    private void PushTokenThenByte()
     {
         int token = instructions.ReadInt6();
         frame.Push(new ObjectValue(ResolveToken(token)));
@@ -34,7 +34,7 @@ public partial class MethodInterpreter
         frame.Push(new ByteValue(value));
     }
 
-    private void A6055097()
+    private void CopyLocalThenReadInt32()
     {
         short index = instructions.ReadShort7();
         StackValue local = frame.GetLocal(index);
@@ -47,7 +47,7 @@ public partial class MethodInterpreter
         new Int32Value(number);
     }
 
-    private void EF2BF427()
+    private void PushInstanceFieldAddress()
     {
         StackValue source = frame.Pop();
         StackValue target = frame.Pop();
@@ -55,7 +55,7 @@ public partial class MethodInterpreter
         frame.Push(combined.GetAddress());
     }
 
-    private void BC248D82()
+    private void MultiplyChecked8Native()
     {
         // The right operand is popped first because it was pushed last; swapping these breaks
         // non-commutative operations.
@@ -64,7 +64,7 @@ public partial class MethodInterpreter
         frame.Push(NativeIntValue.MultiplyChecked8(left, right));
     }
 
-    private void A49FEBA0()
+    private void ReplaceWithByteThenPushInt32()
     {
         // The popped value is dropped; only the stack depth changes.
         frame.Pop();
@@ -74,7 +74,7 @@ public partial class MethodInterpreter
         frame.Push(new Int32Value(number));
     }
 
-    private void M93C3BB6()
+    private void NorInt64ThenStoreLocal()
     {
         StackValue right = frame.Pop();
         // ~a & ~b is NOR by De Morgan, so the result is ~(left | right); 0b1100 and 0b1010 give
@@ -86,7 +86,7 @@ public partial class MethodInterpreter
         frame.SetLocal(index, result);
     }
 
-    private void F00B610B()
+    private void NandByteNorLocalThenPushToken()
     {
         byte value = instructions.ReadByte10();
         StackValue constant = new ByteValue(value);
@@ -105,13 +105,13 @@ public partial class MethodInterpreter
         frame.Push(new ObjectValue(ResolveToken(token)));
     }
 
-    private void O812F483()
+    private void PushInt64Operand4()
     {
         long value = instructions.ReadLong4();
         frame.Push(new Int64Value(value));
     }
 
-    private void B29EC195()
+    private void PushZeroLoadLocalsNorThenLoadReserved()
     {
         byte initial = 0;
         frame.Push(new ByteValue(initial));

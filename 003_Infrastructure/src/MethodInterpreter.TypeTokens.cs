@@ -2,7 +2,7 @@ using System;
 
 public partial class MethodInterpreter
 {
-    private void MB370398()
+    private void StoreLocalThenStoreConvertedByte()
     {
         // Operands are read in stream order, so the source slot index comes before the constant
         // and the type token; reordering these reads would desynchronize the instruction pointer.
@@ -18,7 +18,7 @@ public partial class MethodInterpreter
         frame.SetLocal(targetIndex, converted);
     }
 
-    private void ME2B48A2()
+    private void MultiplyThenPushByteThenLoadLocal()
     {
         MethodInterpreter.StackValue right = frame.Pop();
         // The right operand is popped first because it sits on top of the stack; swapping these
@@ -32,7 +32,7 @@ public partial class MethodInterpreter
         frame.Push(local.Copy());
     }
 
-    private void B38BDBAC()
+    private void ConvertAddressToTokenType()
     {
         MethodInterpreter.StackValue value = frame.Pop();
         MethodInterpreter.StackValue copy = value.GetAddress();
@@ -41,7 +41,7 @@ public partial class MethodInterpreter
         frame.Push(copy.ConvertTo((System.Type)typeValue.ToObject()));
     }
 
-    private void EA3AA21D()
+    private void NorNorLocalThenLoadLocal()
     {
         MethodInterpreter.StackValue right = frame.Pop();
         // Both operands are bitwise-complemented before combining, so left & inverted equals
@@ -58,7 +58,7 @@ public partial class MethodInterpreter
         frame.Push(frame.GetLocal(index).Copy());
     }
 
-    private void G6966E03()
+    private void PushFieldElementAddress()
     {
         MethodInterpreter.StackValue value = frame.Pop();
         MethodInterpreter.StackValue target = frame.Pop();
@@ -72,28 +72,28 @@ public partial class MethodInterpreter
         frame.Push(result.GetAddress());
     }
 
-    private void GAA02538()
+    private void PushLocalReference()
     {
         short index = instructions.ReadShort6();
         MethodInterpreter.StackValue local = frame.GetLocal(index);
         frame.Push(new MethodInterpreter.LocalReference(local));
     }
 
-    private void MCB7B186()
+    private void MultiplyCheckedUnsigned3Int64()
     {
         MethodInterpreter.StackValue right = frame.Pop();
         MethodInterpreter.StackValue left = frame.Pop();
         frame.Push(MethodInterpreter.Int64Value.MultiplyCheckedUnsigned3(left, right));
     }
 
-    private void M0A30380()
+    private void StoreLocal2()
     {
         short index = instructions.ReadShort6();
         MethodInterpreter.StackValue value = frame.Pop();
         frame.SetLocal(index, value);
     }
 
-    private void CB037BAE()
+    private void NandByteNorReservedThenLoadLocal()
     {
         byte constant = instructions.ReadByte4();
         MethodInterpreter.StackValue constantValue = new MethodInterpreter.ByteValue(constant);
@@ -115,7 +115,7 @@ public partial class MethodInterpreter
         frame.Push(frame.GetLocal(index).Copy());
     }
 
-    private void L921512A()
+    private void StoreByteConstantThenPushInt32AndToken()
     {
         // The constant is fixed in the handler rather than read from the stream; only the slot
         // index and two ints are consumed.
@@ -129,7 +129,7 @@ public partial class MethodInterpreter
         frame.Push(new MethodInterpreter.ObjectValue(ResolveToken(token)));
     }
 
-    private void CB908C39()
+    private void ConvertThenLoadLocalThenPushByte()
     {
         // The type is expected on top of the stack, above the value to convert, and is cast to
         // System.Type, so any other object fails the cast.

@@ -6,7 +6,7 @@ public partial class MethodInterpreter
     /// Each local read goes through Copy before its value is used, so the arithmetic never
     /// works on the slot object itself.
     /// </summary>
-    private void PE23300A()
+    private void NorLocalAddThenNandLocal()
     {
         short index = this.instructions.ReadShort2();
         StackValue local = this.frame.GetLocal(index);
@@ -28,7 +28,7 @@ public partial class MethodInterpreter
         this.frame.Push(new Int32Value(left | right));
     }
 
-    private void O90227A0()
+    private void ConvertAddressThenStoreLocal()
     {
         StackValue value = this.frame.Pop();
         StackValue converted = value.GetAddress();
@@ -65,7 +65,7 @@ public partial class MethodInterpreter
         this.frame.Push(new Int32Value((int)(bits >> distance)));
     }
 
-    private void H418DA0C()
+    private void NorThenPushByte()
     {
         StackValue top = this.frame.Pop();
         int left = ~this.frame.Pop().ToInt32();
@@ -75,7 +75,7 @@ public partial class MethodInterpreter
         this.frame.Push(new ByteValue(operand));
     }
 
-    private void P409A98C()
+    private void ConvertAddLocalThenLoadLocal()
     {
         int token = this.instructions.ReadInt5();
         StackValue typeValue = new ObjectValue(ResolveToken(token));
@@ -92,7 +92,7 @@ public partial class MethodInterpreter
         this.frame.Push(local.Copy());
     }
 
-    private void L6296C3B()
+    private void CopyLocal4ToLocal()
     {
         StackValue local = this.frame.GetLocal(4);
         StackValue copy = local.Copy();
@@ -100,13 +100,13 @@ public partial class MethodInterpreter
         this.frame.SetLocal(index, copy);
     }
 
-    private void BE9D9B1E()
+    private void PushInt64Operand5()
     {
         long operand = this.instructions.ReadLong6();
         this.frame.Push(new Int64Value(operand));
     }
 
-    private void H0389289()
+    private void CompareReferences2()
     {
         StackValue top = this.frame.Pop();
         // The == test here compares object references, not values, so two equal boxed values can
@@ -129,7 +129,7 @@ public partial class MethodInterpreter
         this.frame.Push(new Int32Value(result));
     }
 
-    private void D6B98517()
+    private void PushTokenAddressThenToken()
     {
         int token = this.instructions.ReadInt2();
         StackValue typeValue = new ObjectValue(ResolveToken(token));
