@@ -31,7 +31,7 @@ public partial class MethodInterpreter
         frame.Push(reference.GetAddress());
     }
 
-    private void DBB20A32()
+    private void CompareSignedNative()
     {
         // The right operand is popped first because it was pushed last; swapping the pops would
         // invert the less-than result.

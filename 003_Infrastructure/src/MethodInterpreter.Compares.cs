@@ -1,6 +1,6 @@
     public partial class MethodInterpreter
     {
-        private void K3A4933B()
+        private void CompareTokenThenShiftRightThenPushOne()
         {
             int token = instructions.ReadInt10();
             // The token is read before any pop, so this operand comes first in the instruction
@@ -30,7 +30,7 @@
             frame.Push(new ByteValue((byte)1));
         }
 
-        private void N4AFBABF()
+        private void NorThenLoadLocalsThenNorTwice()
         {
             StackValue top = frame.Pop();
             // ~a & ~b is the NOR of the two popped values. For example, 0b1010 NOR 0b0110 gives
@@ -130,7 +130,7 @@
             frame.SetLocal(index, sum);
         }
 
-        private void CF0A1E28()
+        private void CompareUnsignedNative()
         {
             // The first pop is the right operand. The value pushed earlier is the left one.
             StackValue top = frame.Pop();

@@ -141,7 +141,7 @@ public partial class MethodInterpreter
         frame.Push(new Int32Value(leftValue + rightValue));
     }
 
-    private void B28EE02F()
+    private void LoadLocalsNandNorThenStoreLocal()
     {
         byte count = instructions.ReadByte8();
         // A count of 0 wraps to 255 after the decrement, so this loads 256 slots, not none.

@@ -38,7 +38,7 @@ public partial class MethodInterpreter
         this.frame.SetLocal(15, result);
     }
 
-    private void E7A804B8()
+    private void LoadLocalsNandThenShiftRight()
     {
         byte count = this.instructions.ReadByte7();
         // A do-while loop runs its body before it tests the count, so a count byte of zero still
