@@ -1,6 +1,6 @@
 using System;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private void B09983BA()
     {

@@ -1,4 +1,4 @@
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private void LDBCCB96() {
         E5349B3B shiftOperand = M0BBCEBC.O18C4A84();

@@ -3,13 +3,13 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
-    private sealed partial class OFA1DCBE : F2309ABE.E3210E2A
+    private sealed partial class OFA1DCBE : OpcodeInterpreter.E3210E2A
     {
         public override void DE841B2C(object value)
         {
-            F2309ABE.E5349B3B other = value as F2309ABE.E5349B3B;
+            OpcodeInterpreter.E5349B3B other = value as OpcodeInterpreter.E5349B3B;
             if (other != null)
             {
                 D93CFE0C = other.F82BF415();
@@ -28,16 +28,16 @@ public partial class F2309ABE
             return (ulong)D93CFE0C;
         }
 
-        public static F2309ABE.E5349B3B FF261A03(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B FF261A03(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             uint dividend = left.G20FC002();
             uint divisor = right.G20FC002();
             // Both operands are reinterpreted as unsigned before dividing, so -1 acts as
             // 4294967295 and -1 / 2 gives 2147483647. A zero divisor throws DivideByZeroException.
-            return new F2309ABE.OFA1DCBE((int)(dividend / divisor));
+            return new OpcodeInterpreter.OFA1DCBE((int)(dividend / divisor));
         }
 
-        public static F2309ABE.E5349B3B JD034EB5(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B JD034EB5(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             ulong first = left.G20FC002();
             ulong second = right.G20FC002();
@@ -46,18 +46,18 @@ public partial class F2309ABE
             // means the product does not fit in 32 unsigned bits. For example, 0x10000 * 0x10000 =
             // 0x100000000 truncates to 0 and carries the nonzero code; a product that fits carries
             // 0.
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (uint)product ? 1342376096 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 1342376096 : 0);
         }
 
-        public static F2309ABE.E5349B3B FFBC5413(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B FFBC5413(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             ulong first = left.G20FC002();
             ulong second = right.G20FC002();
             ulong product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (uint)product ? 213804617 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 213804617 : 0);
         }
 
-        public static F2309ABE.E5349B3B MCA060A7(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B MCA060A7(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             long first = left.F82BF415();
             long second = right.F82BF415();
@@ -65,23 +65,23 @@ public partial class F2309ABE
             // Signed variant: the product is formed in 64 bits and flagged when it falls outside
             // int range. For example, 65536 * 32768 = 2147483648 is flagged, while -65536 * 32768
             // = -2147483648 fits and gets 0.
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (int)product ? -1632781291 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? -1632781291 : 0);
         }
 
-        public static F2309ABE.E5349B3B A7B7B621(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B A7B7B621(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             long first = left.F82BF415();
             long second = right.F82BF415();
             long product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (int)product ? 163562504 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 163562504 : 0);
         }
 
-        public static F2309ABE.E5349B3B A3972087(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B A3972087(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             ulong first = left.G20FC002();
             ulong second = right.G20FC002();
             ulong product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (uint)product ? 1107601924 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 1107601924 : 0);
         }
 
         public override sbyte MEB46924()
@@ -90,35 +90,35 @@ public partial class F2309ABE
             return (sbyte)D93CFE0C;
         }
 
-        public override F2309ABE.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
         {
             // The int is copied, so changing the copy leaves this value untouched.
-            return new F2309ABE.OFA1DCBE(D93CFE0C);
+            return new OpcodeInterpreter.OFA1DCBE(D93CFE0C);
         }
 
-        public static F2309ABE.E5349B3B DF27CA1F(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B DF27CA1F(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             uint dividend = left.G20FC002();
             uint divisor = right.G20FC002();
             // Unsigned remainder with the same reinterpretation: -1 % 10 gives 5. A zero divisor
             // throws DivideByZeroException.
-            return new F2309ABE.OFA1DCBE((int)(dividend % divisor));
+            return new OpcodeInterpreter.OFA1DCBE((int)(dividend % divisor));
         }
 
-        public static F2309ABE.E5349B3B P78A4018(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B P78A4018(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             ulong first = left.G20FC002();
             ulong second = right.G20FC002();
             ulong product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (uint)product ? -173767160 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? -173767160 : 0);
         }
 
-        public static F2309ABE.E5349B3B H7121819(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B H7121819(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             long first = left.F82BF415();
             long second = right.F82BF415();
             long product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (int)product ? -753747440 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? -753747440 : 0);
         }
 
         public override bool GE339E0F()
@@ -127,20 +127,20 @@ public partial class F2309ABE
             return D93CFE0C != 0;
         }
 
-        public static F2309ABE.E5349B3B D923511D(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B D923511D(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             ulong first = left.G20FC002();
             ulong second = right.G20FC002();
             ulong product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (uint)product ? 1778451623 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 1778451623 : 0);
         }
 
-        public static F2309ABE.E5349B3B N6231628(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B N6231628(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             ulong first = left.G20FC002();
             ulong second = right.G20FC002();
             ulong product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (uint)product ? -1482310630 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? -1482310630 : 0);
         }
 
         public override float G38A3C97()
@@ -150,12 +150,12 @@ public partial class F2309ABE
             return D93CFE0C;
         }
 
-        public static F2309ABE.E5349B3B KE1B49BB(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B KE1B49BB(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             long first = left.F82BF415();
             long second = right.F82BF415();
             long product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (int)product ? 422757508 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 422757508 : 0);
         }
 
         public override byte ED9A8731()
@@ -164,12 +164,12 @@ public partial class F2309ABE
             return (byte)D93CFE0C;
         }
 
-        public static F2309ABE.E5349B3B I00ABAA6(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B I00ABAA6(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             long first = left.F82BF415();
             long second = right.F82BF415();
             long product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (int)product ? 1580478998 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 1580478998 : 0);
         }
 
         public override ushort A7235E0C()
@@ -188,29 +188,29 @@ public partial class F2309ABE
             return (char)D93CFE0C;
         }
 
-        public static F2309ABE.E5349B3B CB0BA599(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B CB0BA599(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             int dividend = left.F82BF415();
             int divisor = right.F82BF415();
             // Signed division truncates toward zero, so -7 / 2 gives -3. A zero divisor throws,
             // and int.MinValue / -1 throws OverflowException.
-            return new F2309ABE.OFA1DCBE(dividend / divisor);
+            return new OpcodeInterpreter.OFA1DCBE(dividend / divisor);
         }
 
-        public static F2309ABE.E5349B3B A126AEB5(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B A126AEB5(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             ulong first = left.G20FC002();
             ulong second = right.G20FC002();
             ulong product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (uint)product ? 2124517140 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 2124517140 : 0);
         }
 
-        public static F2309ABE.E5349B3B CEBA28BC(F2309ABE.E5349B3B left, F2309ABE.E5349B3B right)
+        public static OpcodeInterpreter.E5349B3B CEBA28BC(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
         {
             long first = left.F82BF415();
             long second = right.F82BF415();
             long product = first * second;
-            return new F2309ABE.M52B79AB(new F2309ABE.OFA1DCBE((int)product), product != (int)product ? 958729820 : 0);
+            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 958729820 : 0);
         }
 
         public override uint G20FC002()
@@ -252,10 +252,10 @@ public partial class F2309ABE
         }
     }
 
-    private partial class K426E91D : F2309ABE.E5349B3B
+    private partial class K426E91D : OpcodeInterpreter.E5349B3B
     {
-        private F2309ABE.EAB46A9F inner;
-        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, F2309ABE.K426E91D.AddressReader> readers;
+        private OpcodeInterpreter.EAB46A9F inner;
+        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.K426E91D.AddressReader> readers;
 
         public override unsafe void F6993ABA(void* address, System.Type type)
         {
@@ -272,7 +272,7 @@ public partial class F2309ABE
             return inner.I23F8D9B();
         }
 
-        public override F2309ABE.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
         {
             // Returns this instance rather than a copy, so callers share the same underlying
             // holder.
@@ -281,12 +281,12 @@ public partial class F2309ABE
 
         static K426E91D()
         {
-            readers = new System.Collections.Concurrent.ConcurrentDictionary<System.Type, F2309ABE.K426E91D.AddressReader>();
+            readers = new System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.K426E91D.AddressReader>();
         }
 
         public override void DE841B2C(object value)
         {
-            F2309ABE.E5349B3B wrapped = value as F2309ABE.E5349B3B;
+            OpcodeInterpreter.E5349B3B wrapped = value as OpcodeInterpreter.E5349B3B;
             if (wrapped != null)
             {
                 // Wrapped values are converted to the inner holder's type before being stored, so
@@ -304,7 +304,7 @@ public partial class F2309ABE
         private unsafe delegate nint AddressReader(void* address);
     }
 
-    private sealed class BC2570AF : F2309ABE.CA8A6825
+    private sealed class BC2570AF : OpcodeInterpreter.CA8A6825
     {
         private object storedValue;
 
@@ -325,18 +325,18 @@ public partial class F2309ABE
         }
     }
 
-    private sealed partial class G6BD8495 : F2309ABE.E5349B3B
+    private sealed partial class G6BD8495 : OpcodeInterpreter.E5349B3B
     {
         private System.Type O3A96E86;
         private nint LCA7DDB3;
-        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, F2309ABE.G6BD8495.G13876A7> E1132F1D;
+        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.G6BD8495.G13876A7> E1132F1D;
 
         public override nint DDA78F83()
         {
             long address;
             // When PABE36A5 is 4, the address comes from a 32-bit read that is sign-extended to
             // long. Otherwise P10D33B7 supplies it.
-            if (F2309ABE.E5349B3B.PABE36A5 == 4)
+            if (OpcodeInterpreter.E5349B3B.PABE36A5 == 4)
             {
                 address = F82BF415();
             }
@@ -369,11 +369,11 @@ public partial class F2309ABE
             return *(int*)(void*)(System.IntPtr)LCA7DDB3;
         }
 
-        public override F2309ABE.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
         {
             // The copy points at the same address, so a write through either instance is seen by
             // both.
-            return new F2309ABE.G6BD8495(O3A96E86, LCA7DDB3);
+            return new OpcodeInterpreter.G6BD8495(O3A96E86, LCA7DDB3);
         }
 
         public override unsafe char DA942514()
@@ -383,7 +383,7 @@ public partial class F2309ABE
 
         public override void DE841B2C(object value)
         {
-            F2309ABE.E5349B3B wrapped = value as F2309ABE.E5349B3B;
+            OpcodeInterpreter.E5349B3B wrapped = value as OpcodeInterpreter.E5349B3B;
             if (wrapped != null)
             {
                 // A wrapped interpreter value is first converted to the type bound to this

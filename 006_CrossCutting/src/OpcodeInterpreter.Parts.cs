@@ -1,4 +1,4 @@
-// Members of the interpreter class F2309ABE that its files use but no file declares: the evaluation
+// Members of the interpreter class OpcodeInterpreter that its files use but no file declares: the evaluation
 // frame, the instruction reader's operand reads, the value holders and the holder conversions.
 // Each is what the handler files use; nothing here decodes the interpreted code.
 using System;
@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private readonly H50CC501 N2385DA9;
     private readonly Frame M0BBCEBC = new Frame();
@@ -14,25 +14,25 @@ public partial class F2309ABE
     private readonly HandlerFrames ND2B412F = new HandlerFrames();
 
     /// <summary>The handlers in declaration order; an instruction's number indexes this table.</summary>
-    private static readonly Action<F2309ABE>[] O98F3D99 = BuildHandlerTable();
+    private static readonly Action<OpcodeInterpreter>[] O98F3D99 = BuildHandlerTable();
 
-    public F2309ABE(byte[] code)
+    public OpcodeInterpreter(byte[] code)
     {
         N2385DA9 = new H50CC501(code);
     }
 
-    private static Action<F2309ABE>[] BuildHandlerTable()
+    private static Action<OpcodeInterpreter>[] BuildHandlerTable()
     {
-        var handlers = new List<Action<F2309ABE>>();
-        foreach (var m in typeof(F2309ABE).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        var handlers = new List<Action<OpcodeInterpreter>>();
+        foreach (var m in typeof(OpcodeInterpreter).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             if (m.ReturnType == typeof(void) && m.GetParameters().Length == 0)
-                handlers.Add((Action<F2309ABE>)Delegate.CreateDelegate(typeof(Action<F2309ABE>), m));
+                handlers.Add((Action<OpcodeInterpreter>)Delegate.CreateDelegate(typeof(Action<OpcodeInterpreter>), m));
         handlers.Sort((a, b) => a.Method.MetadataToken.CompareTo(b.Method.MetadataToken));
         return handlers.ToArray();
     }
 
     /// <summary>Resolves a metadata token of this module to its type, field or method.</summary>
-    private object FB0205AE(int token) => typeof(F2309ABE).Module.ResolveMember(token);
+    private object FB0205AE(int token) => typeof(OpcodeInterpreter).Module.ResolveMember(token);
 
     /// <summary>Evaluation stack and local slots of one run; a negative slot counts from the last local.</summary>
     private sealed class Frame
@@ -291,8 +291,8 @@ public partial class F2309ABE
     private sealed class AD9E5D28 : E5349B3B
     {
         private readonly FieldInfo _field;
-        private readonly F2309ABE _owner;
-        public AD9E5D28(object field, F2309ABE owner) { _field = (FieldInfo)field; _owner = owner; }
+        private readonly OpcodeInterpreter _owner;
+        public AD9E5D28(object field, OpcodeInterpreter owner) { _field = (FieldInfo)field; _owner = owner; }
         public override object K510751F() => _field.GetValue(null);
         public override E5349B3B IC8A9FAE() => this;
         public override void DE841B2C(object value) =>

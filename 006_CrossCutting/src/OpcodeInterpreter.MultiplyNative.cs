@@ -1,4 +1,4 @@
-public partial class F2309ABE {
+public partial class OpcodeInterpreter {
  private void J120FDB9() {
   E5349B3B left;
   // The first value taken is the top of the stack, so it becomes the right operand.

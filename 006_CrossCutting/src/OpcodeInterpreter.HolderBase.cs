@@ -2,9 +2,9 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
-    private partial class I100F41D : F2309ABE.E5349B3B
+    private partial class I100F41D : OpcodeInterpreter.E5349B3B
     {
         public I100F41D(M307249E holder)
         {
@@ -24,7 +24,7 @@ public partial class F2309ABE
             return C20062AA.KA8F4327();
         }
 
-        public override F2309ABE.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
         {
             return new I100F41D(
                 C20062AA.OE292F83());
@@ -78,7 +78,7 @@ public partial class F2309ABE
         }
     }
 
-    private sealed class N7BC9B16 : F2309ABE.E3210E2A
+    private sealed class N7BC9B16 : OpcodeInterpreter.E3210E2A
     {
         public N7BC9B16(uint value)
         {
@@ -132,11 +132,11 @@ public partial class F2309ABE
             return (sbyte)JD370F87;
         }
 
-        public override F2309ABE.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
         {
             // The copy is an int holder built from the same bits, not a new uint holder, so the
             // unsigned kind is not kept. 0xFFFFFFFF becomes -1.
-            return new F2309ABE.OFA1DCBE((int)JD370F87);
+            return new OpcodeInterpreter.OFA1DCBE((int)JD370F87);
         }
 
         public override int F82BF415()
@@ -158,7 +158,7 @@ public partial class F2309ABE
         }
     }
 
-    private sealed class N5848602 : F2309ABE.E3210E2A
+    private sealed class N5848602 : OpcodeInterpreter.E3210E2A
     {
         public N5848602(char value)
         {
@@ -188,10 +188,10 @@ public partial class F2309ABE
             return (short)CE8E6C15;
         }
 
-        public override F2309ABE.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
         {
             // The copy of a char holder is an int holder over the code point.
-            return new F2309ABE.OFA1DCBE(CE8E6C15);
+            return new OpcodeInterpreter.OFA1DCBE(CE8E6C15);
         }
 
         public override sbyte MEB46924()
@@ -225,7 +225,7 @@ public partial class F2309ABE
     {
         public abstract object K510751F();
 
-        public abstract F2309ABE.E5349B3B IC8A9FAE();
+        public abstract OpcodeInterpreter.E5349B3B IC8A9FAE();
 
         public abstract void DE841B2C(object value);
 
@@ -276,7 +276,7 @@ public partial class F2309ABE
         /// The value type of <paramref name="value"/>.
         /// </param>
         /// <returns>The wrapper.</returns>
-        public static unsafe F2309ABE.E5349B3B HB3CD88D(
+        public static unsafe OpcodeInterpreter.E5349B3B HB3CD88D(
             object value,
             Type valueType)
         {
@@ -291,51 +291,51 @@ public partial class F2309ABE
                     value = Enum.ToObject(valueType, value);
                 }
 
-                return new F2309ABE.I100F41D(value);
+                return new OpcodeInterpreter.I100F41D(value);
             }
 
             switch (Type.GetTypeCode(valueType))
             {
                 case TypeCode.Boolean:
-                    return new F2309ABE.L48A9290(
+                    return new OpcodeInterpreter.L48A9290(
                         Convert.ToBoolean(value));
                 case TypeCode.Char:
-                    return new F2309ABE.N5848602(
+                    return new OpcodeInterpreter.N5848602(
                         Convert.ToChar(value));
                 case TypeCode.SByte:
-                    return new F2309ABE.OC9FB726(
+                    return new OpcodeInterpreter.OC9FB726(
                         Convert.ToSByte(value));
                 case TypeCode.Byte:
-                    return new F2309ABE.H49D813E(
+                    return new OpcodeInterpreter.H49D813E(
                         Convert
                             .ToByte(value));
                 case TypeCode.Int16:
-                    return new F2309ABE.BB3B6B92(
+                    return new OpcodeInterpreter.BB3B6B92(
                         Convert
                             .ToInt16(value));
                 case TypeCode.UInt16:
-                    return new F2309ABE.H7920CA3(
+                    return new OpcodeInterpreter.H7920CA3(
                         Convert
                             .ToUInt16(value));
                 case TypeCode.Int32:
-                    return new F2309ABE.OFA1DCBE(
+                    return new OpcodeInterpreter.OFA1DCBE(
                         Convert
                             .ToInt32(value));
                 case TypeCode.UInt32:
-                    return new F2309ABE.N7BC9B16(
+                    return new OpcodeInterpreter.N7BC9B16(
                         Convert
                             .ToUInt32(value));
                 case TypeCode.Int64:
-                    return new F2309ABE.D2BD5F04(Convert.ToInt64(value));
+                    return new OpcodeInterpreter.D2BD5F04(Convert.ToInt64(value));
                 case TypeCode.UInt64:
-                    return new F2309ABE.C322409E(
+                    return new OpcodeInterpreter.C322409E(
                         Convert
                             .ToUInt64(value));
                 case TypeCode.Single:
-                    return new F2309ABE.D893A6BC(
+                    return new OpcodeInterpreter.D893A6BC(
                         Convert.ToSingle(value));
                 case TypeCode.Double:
-                    return new F2309ABE.AB0C0D93(
+                    return new OpcodeInterpreter.AB0C0D93(
                         Convert
                             .ToDouble(value));
             }
@@ -344,21 +344,21 @@ public partial class F2309ABE
             // must be tested after it.
             if (valueType == typeof(nint))
             {
-                return new F2309ABE.PE161CBE(
+                return new OpcodeInterpreter.PE161CBE(
                     (nint)value);
             }
 
             if (valueType == typeof(nuint))
             {
-                return new F2309ABE.PE142894(
+                return new OpcodeInterpreter.PE142894(
                     (nuint)value);
             }
 
             // By-ref types are tested before IsValueType so that they go to the address holder
             // rather than the structure holder.
-            if (valueType.IsByRef || valueType == typeof(F2309ABE.AC09C220))
+            if (valueType.IsByRef || valueType == typeof(OpcodeInterpreter.AC09C220))
             {
-                return new F2309ABE.AC09C220(
+                return new OpcodeInterpreter.AC09C220(
                     (nint)value);
             }
 
@@ -366,7 +366,7 @@ public partial class F2309ABE
             // native integer, so it goes to the structure holder.
             if (valueType.IsValueType)
             {
-                return new F2309ABE.E01BA182(
+                return new OpcodeInterpreter.E01BA182(
                     valueType,
                     value);
             }
@@ -375,34 +375,34 @@ public partial class F2309ABE
             // the raw address.
             if (valueType.IsPointer)
             {
-                return new F2309ABE.PE161CBE(
+                return new OpcodeInterpreter.PE161CBE(
                     new IntPtr(
                         Pointer
                             .Unbox(
                                 value)));
             }
 
-            if (valueType == typeof(F2309ABE.K426E91D))
+            if (valueType == typeof(OpcodeInterpreter.K426E91D))
             {
-                return new F2309ABE.K426E91D(
+                return new OpcodeInterpreter.K426E91D(
                     (nint)value);
             }
 
-            if (valueType == typeof(F2309ABE.M989809B))
+            if (valueType == typeof(OpcodeInterpreter.M989809B))
             {
-                return new F2309ABE.M989809B(
+                return new OpcodeInterpreter.M989809B(
                     value);
             }
 
-            if (valueType == typeof(F2309ABE.J30CB38A))
+            if (valueType == typeof(OpcodeInterpreter.J30CB38A))
             {
-                return new F2309ABE.J30CB38A(
+                return new OpcodeInterpreter.J30CB38A(
                     value);
             }
 
             // Everything not matched above, including ordinary reference types, goes to the
             // general object holder.
-            return new F2309ABE.C71F71A5(
+            return new OpcodeInterpreter.C71F71A5(
                 value);
         }
 
@@ -441,7 +441,7 @@ public partial class F2309ABE
             return Convert.ToInt64(K510751F());
         }
 
-        public virtual F2309ABE.E5349B3B J2834D8A()
+        public virtual OpcodeInterpreter.E5349B3B J2834D8A()
         {
             throw new InvalidOperationException();
         }

@@ -17,7 +17,7 @@ using Org.BouncyCastle.X509;
 using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Crypto.Signers;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     /// <summary>
     /// Only when the count reported by F50090AF exceeds 3 are the summaries older than 15 minutes

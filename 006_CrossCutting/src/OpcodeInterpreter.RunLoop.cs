@@ -1,6 +1,6 @@
 using System;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private void B69B6387()
     {
@@ -15,13 +15,13 @@ public partial class F2309ABE
         }
         while (count != 0);
         value = N2385DA9.OD9359B4();
-        M0BBCEBC.JF88D9AC(new F2309ABE.OFA1DCBE(value));
+        M0BBCEBC.JF88D9AC(new OpcodeInterpreter.OFA1DCBE(value));
     }
 
     public object OBAC2B19(object argument, int position)
     {
         N2385DA9.D416D836((object)position);
-        M0BBCEBC.JF88D9AC(new F2309ABE.C71F71A5(argument));
+        M0BBCEBC.JF88D9AC(new OpcodeInterpreter.C71F71A5(argument));
         object result;
         try
         {
@@ -71,6 +71,6 @@ public partial class F2309ABE
         long bits = N2385DA9.A43F6E8D();
         // The 64 raw bits are reinterpreted, not converted, so NaN payloads and negative zero come
         // through unchanged.
-        M0BBCEBC.JF88D9AC(new F2309ABE.AB0C0D93(BitConverter.Int64BitsToDouble(bits)));
+        M0BBCEBC.JF88D9AC(new OpcodeInterpreter.AB0C0D93(BitConverter.Int64BitsToDouble(bits)));
     }
 }

@@ -1,6 +1,6 @@
 using Domain;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private void D9395221()
     {
@@ -10,10 +10,10 @@ public partial class F2309ABE
         {
             // The first pop is the top of stack and becomes the right operand; the second becomes
             // the left.
-            F2309ABE.E5349B3B top = M0BBCEBC.O18C4A84();
+            OpcodeInterpreter.E5349B3B top = M0BBCEBC.O18C4A84();
             left = M0BBCEBC.O18C4A84().A6A50E1E();
             right = top.A6A50E1E();
-            M0BBCEBC.JF88D9AC(new F2309ABE.AB0C0D93(left * right));
+            M0BBCEBC.JF88D9AC(new OpcodeInterpreter.AB0C0D93(left * right));
         }
     }
 }

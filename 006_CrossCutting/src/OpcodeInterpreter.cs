@@ -1,9 +1,9 @@
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private void ID01FB9F()
     {
         short index;
-        F2309ABE.E5349B3B local;
+        OpcodeInterpreter.E5349B3B local;
         byte c = 172;
         c = (byte)(640298652 >> (int)(c % 3070318978u) >> 8);
         index = (short)((4254213532u % (uint)~(c - c) > (uint)(c + (c | -1967960287) << (688107298 ^ c) - c) ? 1 : 0) - -65533);
@@ -11,18 +11,18 @@ public partial class F2309ABE
         if (8 - c != 0)
         {
             int top, value;
-            F2309ABE.E5349B3B copy = local.IC8A9FAE();
-            F2309ABE.E5349B3B operand = copy;
+            OpcodeInterpreter.E5349B3B copy = local.IC8A9FAE();
+            OpcodeInterpreter.E5349B3B operand = copy;
             // This pops the top value, and the sum is pushed in its place.
             top = this.M0BBCEBC.O18C4A84().F82BF415();
             value = operand.F82BF415();
-            this.M0BBCEBC.JF88D9AC(new F2309ABE.OFA1DCBE(top + value));
+            this.M0BBCEBC.JF88D9AC(new OpcodeInterpreter.OFA1DCBE(top + value));
         }
     }
 
     private void N791558B()
     {
-        F2309ABE.E5349B3B right, left;
+        OpcodeInterpreter.E5349B3B right, left;
         short c;
         // The body runs exactly once, because c / c is 1, 1 & 127419831 is 1, anything % 1 is 0,
         // so the loop condition is always false.
@@ -32,7 +32,7 @@ public partial class F2309ABE
             // Popped second, so left was below right and keeps its operand order in the combine.
             left = this.M0BBCEBC.O18C4A84();
             c = 25082;
-            this.M0BBCEBC.JF88D9AC(F2309ABE.PE161CBE.NC8916BC(left, right));
+            this.M0BBCEBC.JF88D9AC(OpcodeInterpreter.PE161CBE.NC8916BC(left, right));
         }
         while (((c > c - c ? 1 : 0) << 9) * ((int)(2771939117u / (uint)c) % (c / c & 127419831)) != 0);
     }

@@ -1,15 +1,15 @@
 using System;
 using Newtonsoft.Json;
 
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private void B615769F()
     {
         byte num = N2385DA9.M735B1A1();
-        F2309ABE.E5349B3B value = new H49D813E(num);
+        OpcodeInterpreter.E5349B3B value = new H49D813E(num);
         int token = N2385DA9.N41D4095();
         Type targetType = (Type)new C71F71A5(FB0205AE(token)).K510751F();
-        F2309ABE.E5349B3B converted = value.BE334D95(targetType);
+        OpcodeInterpreter.E5349B3B converted = value.BE334D95(targetType);
         this.M0BBCEBC.J6218C35(N2385DA9.K52DF70F(), converted);
         this.M0BBCEBC.JF88D9AC(new H49D813E(N2385DA9.M735B1A1()));
     }
@@ -30,7 +30,7 @@ public partial class F2309ABE
 
     private void OC2764A9()
     {
-        F2309ABE.E5349B3B first = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B first = this.M0BBCEBC.O18C4A84();
         // ~a | ~b equals ~(a & b), a NAND. For example, 12 and 10 give ~8, which is -9. The first
         // pop is the right operand.
         int left = ~this.M0BBCEBC.O18C4A84().F82BF415();
@@ -38,7 +38,7 @@ public partial class F2309ABE
         this.M0BBCEBC.JF88D9AC(new OFA1DCBE(left | right));
         this.M0BBCEBC.JF88D9AC(new OFA1DCBE(this.N2385DA9.IB08DD05()));
         this.M0BBCEBC.JF88D9AC(this.M0BBCEBC.NF84C5A4(this.N2385DA9.KA38A89C()).IC8A9FAE());
-        F2309ABE.E5349B3B local = this.M0BBCEBC.NF84C5A4(this.N2385DA9.KA38A89C()).IC8A9FAE();
+        OpcodeInterpreter.E5349B3B local = this.M0BBCEBC.NF84C5A4(this.N2385DA9.KA38A89C()).IC8A9FAE();
         // Repeats the NAND on the value under the top and the local just read.
         left = ~this.M0BBCEBC.O18C4A84().F82BF415();
         right = ~local.F82BF415();
@@ -47,17 +47,17 @@ public partial class F2309ABE
 
     private void E98ED11A()
     {
-        F2309ABE.E5349B3B first = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B first = this.M0BBCEBC.O18C4A84();
         // ~a & ~b equals ~(a | b), a NOR. For 12 and 10 the result is ~14, which is -15.
         int left = ~this.M0BBCEBC.O18C4A84().F82BF415();
         int right = ~first.F82BF415();
-        F2309ABE.E5349B3B nor = new OFA1DCBE(left & right);
+        OpcodeInterpreter.E5349B3B nor = new OFA1DCBE(left & right);
         left = ~this.M0BBCEBC.O18C4A84().F82BF415();
         // This NANDs the next stack value with the NOR result.
         right = ~nor.F82BF415();
         this.M0BBCEBC.JF88D9AC(new OFA1DCBE(left | right));
         // Slot index -1 is passed as it stands. The slot index is not read from the stream here.
-        F2309ABE.E5349B3B local = this.M0BBCEBC.NF84C5A4(-1).IC8A9FAE();
+        OpcodeInterpreter.E5349B3B local = this.M0BBCEBC.NF84C5A4(-1).IC8A9FAE();
         left = ~this.M0BBCEBC.O18C4A84().F82BF415();
         right = ~local.F82BF415();
         this.M0BBCEBC.JF88D9AC(new OFA1DCBE(left & right));
@@ -79,9 +79,9 @@ public partial class F2309ABE
     private void FF3B69AF()
     {
         // The index is on top, so the array must have been pushed before it.
-        F2309ABE.E5349B3B index = this.M0BBCEBC.O18C4A84();
-        F2309ABE.E5349B3B array = this.M0BBCEBC.O18C4A84();
-        F2309ABE.E5349B3B element = new JFA787A8(array.K510751F(), index.F82BF415());
+        OpcodeInterpreter.E5349B3B index = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B array = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B element = new JFA787A8(array.K510751F(), index.F82BF415());
         this.M0BBCEBC.JF88D9AC(element.J2834D8A());
     }
 
@@ -94,9 +94,9 @@ public partial class F2309ABE
             num--;
         }
         while (num != 0);
-        F2309ABE.E5349B3B first = this.M0BBCEBC.O18C4A84();
-        F2309ABE.E5349B3B second = this.M0BBCEBC.O18C4A84();
-        F2309ABE.E5349B3B member = new J1BCD621(first.K510751F(), second);
+        OpcodeInterpreter.E5349B3B first = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B second = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B member = new J1BCD621(first.K510751F(), second);
         this.M0BBCEBC.JF88D9AC(member.J2834D8A());
         this.M0BBCEBC.JF88D9AC(new H49D813E(N2385DA9.JD01AEAF()));
     }
@@ -105,7 +105,7 @@ public partial class F2309ABE
     {
         // The shift count is on top. C# masks an int shift count to its low 5 bits, so a count of
         // 33 shifts by 1.
-        F2309ABE.E5349B3B shift = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B shift = this.M0BBCEBC.O18C4A84();
         int num = this.M0BBCEBC.O18C4A84().F82BF415();
         int num2 = shift.F82BF415();
         this.M0BBCEBC.JF88D9AC(new OFA1DCBE(num << num2));
@@ -123,7 +123,7 @@ public partial class F2309ABE
         }
         while (b != 0);
         short index = this.N2385DA9.C78CB584();
-        F2309ABE.E5349B3B local = this.M0BBCEBC.NF84C5A4(index).IC8A9FAE();
+        OpcodeInterpreter.E5349B3B local = this.M0BBCEBC.NF84C5A4(index).IC8A9FAE();
         int num = ~this.M0BBCEBC.O18C4A84().F82BF415();
         int num2 = ~local.F82BF415();
         this.M0BBCEBC.JF88D9AC(new OFA1DCBE(num & num2));
@@ -134,8 +134,8 @@ public partial class F2309ABE
     private void F1A3478B()
     {
         // The type sits above the value to convert.
-        F2309ABE.E5349B3B typeHolder = this.M0BBCEBC.O18C4A84();
-        F2309ABE.E5349B3B value = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B typeHolder = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B value = this.M0BBCEBC.O18C4A84();
         this.M0BBCEBC.JF88D9AC(value.BE334D95((Type)typeHolder.K510751F()));
         this.M0BBCEBC.JF88D9AC(new H49D813E(N2385DA9.M735B1A1()));
         this.M0BBCEBC.JF88D9AC(new C71F71A5(FB0205AE(N2385DA9.N41D4095())));
@@ -148,10 +148,10 @@ public partial class F2309ABE
 
     private void E93ECE84()
     {
-        F2309ABE.E5349B3B first = this.M0BBCEBC.O18C4A84();
+        OpcodeInterpreter.E5349B3B first = this.M0BBCEBC.O18C4A84();
         int left = ~this.M0BBCEBC.O18C4A84().F82BF415();
         int right = ~first.F82BF415();
-        F2309ABE.E5349B3B nor = new OFA1DCBE(left & right);
+        OpcodeInterpreter.E5349B3B nor = new OFA1DCBE(left & right);
         // This NORs the next stack value with the first NOR result.
         left = ~this.M0BBCEBC.O18C4A84().F82BF415();
         right = ~nor.F82BF415();

@@ -1,4 +1,4 @@
-public partial class F2309ABE
+public partial class OpcodeInterpreter
 {
     private void PushByteOperand()
     {

@@ -1,6 +1,6 @@
 using System;
 
-public partial class F2309ABE {
+public partial class OpcodeInterpreter {
     private void C6291AB7() {
         E5349B3B target = M0BBCEBC.O18C4A84();
         E5349B3B value = M0BBCEBC.O18C4A84();
