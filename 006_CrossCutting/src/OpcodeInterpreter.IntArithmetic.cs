@@ -224,29 +224,29 @@ public partial class OpcodeInterpreter
         }
     }
 
-    private sealed class A217EE23
+    private sealed class ExceptionHandlerRecord
     {
         private int firstValue;
         private int secondValue;
         private int thirdValue;
         private byte flagValue;
 
-        public int N83C209A()
+        public int GetFirstValue()
         {
             return firstValue;
         }
 
-        public int L9313F0B()
+        public int GetThirdValue()
         {
             return thirdValue;
         }
 
-        public int BF233488()
+        public int GetSecondValue()
         {
             return secondValue;
         }
 
-        public uint E9970212()
+        public uint GetFlagValue()
         {
             return flagValue;
         }
@@ -304,22 +304,22 @@ public partial class OpcodeInterpreter
         private unsafe delegate nint AddressReader(void* address);
     }
 
-    private sealed class BC2570AF : OpcodeInterpreter.CA8A6825
+    private sealed class ObjectStore : OpcodeInterpreter.ValueStore
     {
         private object storedValue;
 
-        public override void D416D836(object value)
+        public override void Set(object value)
         {
             // Stores the reference or boxed value as given. Null is accepted and returned
             // unchanged.
             storedValue = value;
         }
 
-        public BC2570AF()
+        public ObjectStore()
         {
         }
 
-        public override object AB02C2BA()
+        public override object Get()
         {
             return storedValue;
         }

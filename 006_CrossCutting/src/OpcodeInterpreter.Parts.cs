@@ -8,17 +8,17 @@ using System.Runtime.InteropServices;
 
 public partial class OpcodeInterpreter
 {
-    private readonly H50CC501 N2385DA9;
-    private readonly Frame M0BBCEBC = new Frame();
-    private readonly CA8A6825 AD0CA7A5 = new BC2570AF();
-    private readonly HandlerFrames ND2B412F = new HandlerFrames();
+    private readonly InstructionReader _reader;
+    private readonly Frame _frame = new Frame();
+    private readonly ValueStore _exceptionStore = new ObjectStore();
+    private readonly HandlerFrames _handlerFrames = new HandlerFrames();
 
     /// <summary>The handlers in declaration order; an instruction's number indexes this table.</summary>
-    private static readonly Action<OpcodeInterpreter>[] O98F3D99 = BuildHandlerTable();
+    private static readonly Action<OpcodeInterpreter>[] Handlers = BuildHandlerTable();
 
     public OpcodeInterpreter(byte[] code)
     {
-        N2385DA9 = new H50CC501(code);
+        _reader = new InstructionReader(code);
     }
 
     private static Action<OpcodeInterpreter>[] BuildHandlerTable()
@@ -32,7 +32,7 @@ public partial class OpcodeInterpreter
     }
 
     /// <summary>Resolves a metadata token of this module to its type, field or method.</summary>
-    private object FB0205AE(int token) => typeof(OpcodeInterpreter).Module.ResolveMember(token);
+    private object ResolveToken(int token) => typeof(OpcodeInterpreter).Module.ResolveMember(token);
 
     /// <summary>Evaluation stack and local slots of one run; a negative slot counts from the last local.</summary>
     private sealed class Frame
@@ -40,11 +40,11 @@ public partial class OpcodeInterpreter
         private readonly Stack<E5349B3B> _stack = new Stack<E5349B3B>();
         private readonly List<E5349B3B> _locals = new List<E5349B3B>();
 
-        public E5349B3B O18C4A84() => _stack.Pop();
-        public void JF88D9AC(E5349B3B value) => _stack.Push(value);
+        public E5349B3B Pop() => _stack.Pop();
+        public void Push(E5349B3B value) => _stack.Push(value);
 
-        public E5349B3B NF84C5A4(short index) => _locals[Slot(index)];
-        public void J6218C35(short index, E5349B3B value) => _locals[Slot(index)] = value;
+        public E5349B3B GetLocal(short index) => _locals[Slot(index)];
+        public void SetLocal(short index, E5349B3B value) => _locals[Slot(index)] = value;
 
         private int Slot(int index)
         {
@@ -54,63 +54,63 @@ public partial class OpcodeInterpreter
         }
 
         /// <summary>Drops the evaluation stack (after an exception).</summary>
-        public void K2A35304() => _stack.Clear();
+        public void ClearStack() => _stack.Clear();
 
         /// <summary>Releases stack and locals at the end of a run.</summary>
-        public void L80C571F() { _stack.Clear(); _locals.Clear(); }
+        public void ClearAll() { _stack.Clear(); _locals.Clear(); }
     }
 
-    /// <summary>The exception-handler records (A217EE23) active in a run.</summary>
-    private sealed class HandlerFrames : Stack<A217EE23>
+    /// <summary>The exception-handler records (ExceptionHandlerRecord) active in a run.</summary>
+    private sealed class HandlerFrames : Stack<ExceptionHandlerRecord>
     {
-        public void H885540D() => Clear();
+        public void Reset() => Clear();
     }
 
-    /// <summary>Instruction reader: little-endian operands read from H22CBC3D at NE94A73A.</summary>
-    private sealed partial class H50CC501
+    /// <summary>Instruction reader: little-endian operands read from _code at _position.</summary>
+    private sealed partial class InstructionReader
     {
-        private readonly byte[] H22CBC3D;
-        private int NE94A73A;
+        private readonly byte[] _code;
+        private int _position;
         private object _pending;
 
-        public H50CC501(byte[] code) { H22CBC3D = code ?? Array.Empty<byte>(); }
+        public InstructionReader(byte[] code) { _code = code ?? Array.Empty<byte>(); }
 
-        private byte U8() => H22CBC3D[NE94A73A++];
-        private short I16() { short v = BitConverter.ToInt16(H22CBC3D, NE94A73A); NE94A73A += 2; return v; }
-        private int I32() { int v = BitConverter.ToInt32(H22CBC3D, NE94A73A); NE94A73A += 4; return v; }
+        private byte U8() => _code[_position++];
+        private short I16() { short v = BitConverter.ToInt16(_code, _position); _position += 2; return v; }
+        private int I32() { int v = BitConverter.ToInt32(_code, _position); _position += 4; return v; }
 
-        public byte C9099CB8() => U8(); public byte F131F68E() => U8(); public byte I4AD2615() => U8();
-        public byte JD01AEAF() => U8(); public byte K9A37F20() => U8(); public byte LAAC62B0() => U8();
-        public byte LD138609() => U8(); public byte M735B1A1() => U8(); public byte OA34300B() => U8();
-        public byte OEA8B032() => U8();
-        public short B80EA508() => I16(); public short C78CB584() => I16(); public short F50CED1F() => I16();
-        public short K52DF70F() => I16(); public short K9214F8A() => I16(); public short KA38A89C() => I16();
-        public short L8BC8239() => I16(); public short O016E88A() => I16();
-        public int A2872208() => I32(); public int G839E7BB() => I32(); public int HF0C0F80() => I32();
-        public int I70B8C8B() => I32(); public int IB08DD05() => I32(); public int J2BE441F() => I32();
-        public int L8258F01() => I32(); public int N41D4095() => I32(); public int OD9359B4() => I32();
-        public int H2216096() => I32();
-        public long A43F6E8D() { long v = BitConverter.ToInt64(H22CBC3D, NE94A73A); NE94A73A += 8; return v; }
+        public byte ReadByte1() => U8(); public byte ReadByte2() => U8(); public byte ReadByte3() => U8();
+        public byte ReadByte4() => U8(); public byte ReadByte5() => U8(); public byte ReadByte6() => U8();
+        public byte ReadByte7() => U8(); public byte ReadByte8() => U8(); public byte ReadByte9() => U8();
+        public byte ReadByte10() => U8();
+        public short ReadShort1() => I16(); public short ReadShort2() => I16(); public short ReadShort3() => I16();
+        public short ReadShort4() => I16(); public short ReadShort5() => I16(); public short ReadShort6() => I16();
+        public short ReadShort7() => I16(); public short ReadShort8() => I16();
+        public int ReadInt1() => I32(); public int ReadInt2() => I32(); public int ReadInt3() => I32();
+        public int ReadInt4() => I32(); public int ReadInt5() => I32(); public int ReadInt6() => I32();
+        public int ReadInt7() => I32(); public int ReadInt8() => I32(); public int ReadInt9() => I32();
+        public int ReadInt10() => I32();
+        public long ReadLong() { long v = BitConverter.ToInt64(_code, _position); _position += 8; return v; }
 
         /// <summary>Number of the next instruction.</summary>
-        public int I681A898() => (int)ReadCompressedUInt32();
+        public int ReadOpcode() => (int)ReadCompressedUInt32();
 
         /// <summary>True when the code is used up.</summary>
-        public bool L62186A5() => NE94A73A >= H22CBC3D.Length;
+        public bool IsAtEnd() => _position >= _code.Length;
 
         /// <summary>An int moves the reader to that offset; anything else is kept as the pending exception.</summary>
-        public void D416D836(object value)
+        public void MoveTo(object value)
         {
-            if (value is int offset) NE94A73A = offset; else _pending = value;
+            if (value is int offset) _position = offset; else _pending = value;
         }
 
-        public object EB9E511A() => _pending;
+        public object GetPending() => _pending;
     }
 
-    private abstract class CA8A6825
+    private abstract class ValueStore
     {
-        public abstract void D416D836(object value);
-        public abstract object AB02C2BA();
+        public abstract void Set(object value);
+        public abstract object Get();
     }
 
     private abstract partial class E5349B3B

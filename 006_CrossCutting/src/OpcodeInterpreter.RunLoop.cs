@@ -7,21 +7,21 @@ public partial class OpcodeInterpreter
         int value;
         // The count is read as a byte, so it ranges from 0 to 255. A count of 0 still pops once,
         // and the decrement then wraps it to 255.
-        byte count = N2385DA9.LAAC62B0();
+        byte count = _reader.ReadByte6();
         do
         {
-            M0BBCEBC.O18C4A84();
+            _frame.Pop();
             count--;
         }
         while (count != 0);
-        value = N2385DA9.OD9359B4();
-        M0BBCEBC.JF88D9AC(new OpcodeInterpreter.OFA1DCBE(value));
+        value = _reader.ReadInt9();
+        _frame.Push(new OpcodeInterpreter.OFA1DCBE(value));
     }
 
-    public object OBAC2B19(object argument, int position)
+    public object Run(object argument, int position)
     {
-        N2385DA9.D416D836((object)position);
-        M0BBCEBC.JF88D9AC(new OpcodeInterpreter.C71F71A5(argument));
+        _reader.MoveTo((object)position);
+        _frame.Push(new OpcodeInterpreter.C71F71A5(argument));
         object result;
         try
         {
@@ -29,8 +29,8 @@ public partial class OpcodeInterpreter
             {
                 try
                 {
-                    O98F3D99[N2385DA9.I681A898()].Invoke(this);
-                    if (N2385DA9.L62186A5())
+                    Handlers[_reader.ReadOpcode()].Invoke(this);
+                    if (_reader.IsAtEnd())
                     {
                         break;
                     }
@@ -39,28 +39,28 @@ public partial class OpcodeInterpreter
                 {
                     // The exception is only recorded when nothing is pending, so the original
                     // error is kept through nested unwinding.
-                    if (N2385DA9.EB9E511A() == null)
+                    if (_reader.GetPending() == null)
                     {
                         if (exception is System.Reflection.TargetInvocationException)
                         {
                             exception = exception.InnerException;
                         }
 
-                        AD0CA7A5.D416D836(exception);
+                        _exceptionStore.Set(exception);
                     }
 
-                    M0BBCEBC.K2A35304();
-                    N2385DA9.D416D836(AD0CA7A5.AB02C2BA());
+                    _frame.ClearStack();
+                    _reader.MoveTo(_exceptionStore.Get());
                 }
             }
 
-            result = M0BBCEBC.O18C4A84().K510751F();
+            result = _frame.Pop().K510751F();
         }
         finally
         {
             // The cleanup runs even when the loop throws.
-            M0BBCEBC.L80C571F();
-            ND2B412F.H885540D();
+            _frame.ClearAll();
+            _handlerFrames.Reset();
         }
 
         return result;
@@ -68,9 +68,9 @@ public partial class OpcodeInterpreter
 
     private void E3ADC8B6()
     {
-        long bits = N2385DA9.A43F6E8D();
+        long bits = _reader.ReadLong();
         // The 64 raw bits are reinterpreted, not converted, so NaN payloads and negative zero come
         // through unchanged.
-        M0BBCEBC.JF88D9AC(new OpcodeInterpreter.AB0C0D93(BitConverter.Int64BitsToDouble(bits)));
+        _frame.Push(new OpcodeInterpreter.AB0C0D93(BitConverter.Int64BitsToDouble(bits)));
     }
 }

@@ -419,110 +419,110 @@ public partial class OpcodeInterpreter
 
     private void L2292828()
     {
-        E5349B3B targetType = M0BBCEBC.O18C4A84();
-        E5349B3B value = M0BBCEBC.O18C4A84();
-        M0BBCEBC.JF88D9AC(value.BE334D95((Type)targetType.K510751F()));
-        short index = N2385DA9.O016E88A();
-        E5349B3B local = M0BBCEBC.NF84C5A4(index);
-        M0BBCEBC.JF88D9AC(local.IC8A9FAE());
-        index = N2385DA9.O016E88A();
-        local = M0BBCEBC.NF84C5A4(index);
+        E5349B3B targetType = _frame.Pop();
+        E5349B3B value = _frame.Pop();
+        _frame.Push(value.BE334D95((Type)targetType.K510751F()));
+        short index = _reader.ReadShort8();
+        E5349B3B local = _frame.GetLocal(index);
+        _frame.Push(local.IC8A9FAE());
+        index = _reader.ReadShort8();
+        local = _frame.GetLocal(index);
         E5349B3B copy = local.IC8A9FAE();
         // ~a | ~b equals ~(a & b). Example: a=6, b=3 gives ~2 = -3.
-        int left = ~M0BBCEBC.O18C4A84().F82BF415();
+        int left = ~_frame.Pop().F82BF415();
         int right = ~copy.F82BF415();
-        M0BBCEBC.JF88D9AC(new OFA1DCBE(left | right));
+        _frame.Push(new OFA1DCBE(left | right));
     }
 
     private void AA8E1F92()
     {
-        E5349B3B top = M0BBCEBC.O18C4A84();
-        int left = ~M0BBCEBC.O18C4A84().F82BF415();
+        E5349B3B top = _frame.Pop();
+        int left = ~_frame.Pop().F82BF415();
         int right = ~top.F82BF415();
         E5349B3B combined = new OFA1DCBE(left | right);
         // The NAND result is added to the next popped value, with normal int wraparound on
         // overflow.
-        int addend = M0BBCEBC.O18C4A84().F82BF415();
+        int addend = _frame.Pop().F82BF415();
         int combinedValue = combined.F82BF415();
-        M0BBCEBC.JF88D9AC(new OFA1DCBE(addend + combinedValue));
-        short index = N2385DA9.O016E88A();
-        E5349B3B local = M0BBCEBC.NF84C5A4(index);
+        _frame.Push(new OFA1DCBE(addend + combinedValue));
+        short index = _reader.ReadShort8();
+        E5349B3B local = _frame.GetLocal(index);
         E5349B3B copy = local.IC8A9FAE();
-        int popped = ~M0BBCEBC.O18C4A84().F82BF415();
+        int popped = ~_frame.Pop().F82BF415();
         int localBits = ~copy.F82BF415();
-        M0BBCEBC.JF88D9AC(new OFA1DCBE(popped | localBits));
+        _frame.Push(new OFA1DCBE(popped | localBits));
         // Index -1 is passed as it stands.
-        local = M0BBCEBC.NF84C5A4(-1);
-        M0BBCEBC.JF88D9AC(local.IC8A9FAE());
+        local = _frame.GetLocal(-1);
+        _frame.Push(local.IC8A9FAE());
     }
 
     private void MDA8A820()
     {
-        E5349B3B top = M0BBCEBC.O18C4A84();
-        int left = M0BBCEBC.O18C4A84().F82BF415();
+        E5349B3B top = _frame.Pop();
+        int left = _frame.Pop().F82BF415();
         int right = top.F82BF415();
         // Sum of the two popped ints, stored through a reference built from the token's resolved
         // target.
         E5349B3B sum = new OFA1DCBE(left + right);
-        int token = N2385DA9.A2872208();
-        E5349B3B target = new C71F71A5(FB0205AE(token));
+        int token = _reader.ReadInt1();
+        E5349B3B target = new C71F71A5(ResolveToken(token));
         E5349B3B reference = new AD9E5D28(target.K510751F(), this);
         reference.DE841B2C(sum);
     }
 
     private void N4BB1A9F()
     {
-        E5349B3B top = M0BBCEBC.O18C4A84();
-        int left = ~M0BBCEBC.O18C4A84().F82BF415();
+        E5349B3B top = _frame.Pop();
+        int left = ~_frame.Pop().F82BF415();
         int right = ~top.F82BF415();
         E5349B3B combined = new OFA1DCBE(left | right);
-        short index = N2385DA9.K9214F8A();
-        M0BBCEBC.J6218C35(index, combined);
+        short index = _reader.ReadShort5();
+        _frame.SetLocal(index, combined);
         // The popped value here is discarded.
-        M0BBCEBC.O18C4A84();
-        index = N2385DA9.K9214F8A();
-        E5349B3B value = M0BBCEBC.O18C4A84();
-        M0BBCEBC.J6218C35(index, value);
-        index = N2385DA9.K9214F8A();
-        value = M0BBCEBC.NF84C5A4(index);
-        M0BBCEBC.JF88D9AC(value.IC8A9FAE());
+        _frame.Pop();
+        index = _reader.ReadShort5();
+        E5349B3B value = _frame.Pop();
+        _frame.SetLocal(index, value);
+        index = _reader.ReadShort5();
+        value = _frame.GetLocal(index);
+        _frame.Push(value.IC8A9FAE());
     }
 
     private void NE833B3E()
     {
-        short index = N2385DA9.K52DF70F();
-        E5349B3B local = M0BBCEBC.NF84C5A4(index);
+        short index = _reader.ReadShort4();
+        E5349B3B local = _frame.GetLocal(index);
         E5349B3B copy = local.IC8A9FAE();
-        index = N2385DA9.K52DF70F();
-        M0BBCEBC.J6218C35(index, copy);
+        index = _reader.ReadShort4();
+        _frame.SetLocal(index, copy);
     }
 
     private void I62AA8BA()
     {
-        int constant = N2385DA9.IB08DD05();
-        M0BBCEBC.JF88D9AC(new OFA1DCBE(constant));
-        short index = N2385DA9.KA38A89C();
-        E5349B3B local = M0BBCEBC.NF84C5A4(index);
+        int constant = _reader.ReadInt5();
+        _frame.Push(new OFA1DCBE(constant));
+        short index = _reader.ReadShort6();
+        E5349B3B local = _frame.GetLocal(index);
         E5349B3B copy = local.IC8A9FAE();
-        int popped = ~M0BBCEBC.O18C4A84().F82BF415();
+        int popped = ~_frame.Pop().F82BF415();
         int localBits = ~copy.F82BF415();
-        M0BBCEBC.JF88D9AC(new OFA1DCBE(popped | localBits));
+        _frame.Push(new OFA1DCBE(popped | localBits));
     }
 
     private void HD23318A()
     {
-        int token = N2385DA9.HF0C0F80();
-        E5349B3B firstType = new C71F71A5(FB0205AE(token));
-        E5349B3B value = M0BBCEBC.O18C4A84();
+        int token = _reader.ReadInt3();
+        E5349B3B firstType = new C71F71A5(ResolveToken(token));
+        E5349B3B value = _frame.Pop();
         E5349B3B converted = value.BE334D95((Type)firstType.K510751F());
-        token = N2385DA9.HF0C0F80();
-        E5349B3B secondType = new C71F71A5(FB0205AE(token));
-        M0BBCEBC.JF88D9AC(converted.BE334D95((Type)secondType.K510751F()));
+        token = _reader.ReadInt3();
+        E5349B3B secondType = new C71F71A5(ResolveToken(token));
+        _frame.Push(converted.BE334D95((Type)secondType.K510751F()));
     }
 
     private void A6926B3C()
     {
-        int constant = N2385DA9.L8258F01();
+        int constant = _reader.ReadInt7();
         // The constant is read to advance past the operand. The created value is not used.
         new OFA1DCBE(constant);
     }
@@ -531,8 +531,8 @@ public partial class OpcodeInterpreter
     {
         // The right operand is popped first, so the operands reach PC09DEA9 in their original
         // order.
-        E5349B3B right = M0BBCEBC.O18C4A84();
-        E5349B3B left = M0BBCEBC.O18C4A84();
-        M0BBCEBC.JF88D9AC(PE161CBE.PC09DEA9(left, right));
+        E5349B3B right = _frame.Pop();
+        E5349B3B left = _frame.Pop();
+        _frame.Push(PE161CBE.PC09DEA9(left, right));
     }
 }

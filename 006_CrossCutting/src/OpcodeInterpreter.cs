@@ -7,16 +7,16 @@ public partial class OpcodeInterpreter
         byte c = 172;
         c = (byte)(640298652 >> (int)(c % 3070318978u) >> 8);
         index = (short)((4254213532u % (uint)~(c - c) > (uint)(c + (c | -1967960287) << (688107298 ^ c) - c) ? 1 : 0) - -65533);
-        local = this.M0BBCEBC.NF84C5A4(index);
+        local = this._frame.GetLocal(index);
         if (8 - c != 0)
         {
             int top, value;
             OpcodeInterpreter.E5349B3B copy = local.IC8A9FAE();
             OpcodeInterpreter.E5349B3B operand = copy;
             // This pops the top value, and the sum is pushed in its place.
-            top = this.M0BBCEBC.O18C4A84().F82BF415();
+            top = this._frame.Pop().F82BF415();
             value = operand.F82BF415();
-            this.M0BBCEBC.JF88D9AC(new OpcodeInterpreter.OFA1DCBE(top + value));
+            this._frame.Push(new OpcodeInterpreter.OFA1DCBE(top + value));
         }
     }
 
@@ -28,11 +28,11 @@ public partial class OpcodeInterpreter
         // so the loop condition is always false.
         do
         {
-            right = this.M0BBCEBC.O18C4A84();
+            right = this._frame.Pop();
             // Popped second, so left was below right and keeps its operand order in the combine.
-            left = this.M0BBCEBC.O18C4A84();
+            left = this._frame.Pop();
             c = 25082;
-            this.M0BBCEBC.JF88D9AC(OpcodeInterpreter.PE161CBE.NC8916BC(left, right));
+            this._frame.Push(OpcodeInterpreter.PE161CBE.NC8916BC(left, right));
         }
         while (((c > c - c ? 1 : 0) << 9) * ((int)(2771939117u / (uint)c) % (c / c & 127419831)) != 0);
     }
