@@ -2,29 +2,29 @@ public partial class OpcodeInterpreter
 {
     private void ExecuteShiftLeftInt64StoreAndLoadLocal()
     {
-        E5349B3B first = _frame.Pop();
-        int secondInverted = ~_frame.Pop().F82BF415();
-        int firstInverted = ~first.F82BF415();
+        ValueHolder first = _frame.Pop();
+        int secondInverted = ~_frame.Pop().ToInt32();
+        int firstInverted = ~first.ToInt32();
         // De Morgan: ~a & ~b equals ~(a | b), so the shift count is the NOR of the two popped
         // values.
-        E5349B3B shiftMask = new OFA1DCBE(secondInverted & firstInverted);
-        long value = _frame.Pop().P10D33B7();
-        int shift = shiftMask.F82BF415();
+        ValueHolder shiftMask = new Int32Holder(secondInverted & firstInverted);
+        long value = _frame.Pop().ToInt64();
+        int shift = shiftMask.ToInt32();
         // Only the low six bits of the shift count are used, so a count of 64 shifts by 0 and 65
         // shifts by 1.
-        E5349B3B result = new D2BD5F04(value << (shift & 63));
+        ValueHolder result = new Int64Holder(value << (shift & 63));
         // The shifted result goes into slot 8 before slot 4 is pushed; swapping these steps would
         // change nothing only if slots 4 and 8 were distinct.
         _frame.SetLocal(8, result);
-        _frame.Push(_frame.GetLocal(4).IC8A9FAE());
+        _frame.Push(_frame.GetLocal(4).Copy());
     }
 
     private void ExecuteCompareUInt32First()
     {
-        E5349B3B right = _frame.Pop();
+        ValueHolder right = _frame.Pop();
         // The left operand sits below the right one, so the right value is popped first.
-        uint left = _frame.Pop().G20FC002();
-        uint rightValue = right.G20FC002();
+        uint left = _frame.Pop().ToUInt32();
+        uint rightValue = right.ToUInt32();
         int result = 0;
         // Unordered results are three arbitrary constants per handler, so callers must decode with
         // the matching set; greater-than always yields 0.
@@ -36,14 +36,14 @@ public partial class OpcodeInterpreter
         {
             result = -1333171435;
         }
-        _frame.Push(new OFA1DCBE(result));
+        _frame.Push(new Int32Holder(result));
     }
 
     private void ExecuteCompareUInt32Second()
     {
-        E5349B3B right = _frame.Pop();
-        uint left = _frame.Pop().G20FC002();
-        uint rightValue = right.G20FC002();
+        ValueHolder right = _frame.Pop();
+        uint left = _frame.Pop().ToUInt32();
+        uint rightValue = right.ToUInt32();
         int result = 0;
         if (left == rightValue)
         {
@@ -53,19 +53,19 @@ public partial class OpcodeInterpreter
         {
             result = 436556294;
         }
-        _frame.Push(new OFA1DCBE(result));
+        _frame.Push(new Int32Holder(result));
     }
 
     private void ExecutePushInt16()
     {
         short value = _reader.ReadShort4();
-        _frame.Push(new BB3B6B92(value));
+        _frame.Push(new Int16Holder(value));
     }
 
     private void ExecutePushByteSkipInt32()
     {
         byte value = _reader.ReadByte10();
-        _frame.Push(new H49D813E(value));
+        _frame.Push(new ByteHolder(value));
         // The skipped four-byte operand must still be consumed so the next instruction starts at
         // the right offset.
         _reader.ReadInt10();
@@ -73,45 +73,45 @@ public partial class OpcodeInterpreter
 
     private void ExecuteBinaryOperation()
     {
-        E5349B3B right = _frame.Pop();
-        E5349B3B left = _frame.Pop();
-        _frame.Push(OFA1DCBE.H7121819(left, right));
+        ValueHolder right = _frame.Pop();
+        ValueHolder left = _frame.Pop();
+        _frame.Push(Int32Holder.MultiplyFlagged3(left, right));
     }
 
     private void ExecuteLoadLocalPushInt32LoadLocal()
     {
         short firstIndex = _reader.ReadShort6();
-        _frame.Push(_frame.GetLocal(firstIndex).IC8A9FAE());
+        _frame.Push(_frame.GetLocal(firstIndex).Copy());
         int constant = _reader.ReadInt5();
-        _frame.Push(new OFA1DCBE(constant));
+        _frame.Push(new Int32Holder(constant));
         short secondIndex = _reader.ReadShort6();
-        _frame.Push(_frame.GetLocal(secondIndex).IC8A9FAE());
+        _frame.Push(_frame.GetLocal(secondIndex).Copy());
     }
 
     private void ExecuteLoadLocal()
     {
         short index = _reader.ReadShort2();
-        E5349B3B local = _frame.GetLocal(index);
-        _frame.Push(local.IC8A9FAE());
+        ValueHolder local = _frame.GetLocal(index);
+        _frame.Push(local.Copy());
     }
 
     private void ExecuteLocalNandAdd()
     {
-        E5349B3B local = _frame.GetLocal(-1).IC8A9FAE();
-        int topInverted = ~_frame.Pop().F82BF415();
-        int localInverted = ~local.F82BF415();
+        ValueHolder local = _frame.GetLocal(-1).Copy();
+        int topInverted = ~_frame.Pop().ToInt32();
+        int localInverted = ~local.ToInt32();
         // ~a | ~b equals ~(a & b), a NAND of the top value and the last local slot.
-        E5349B3B nand = new OFA1DCBE(topInverted | localInverted);
-        int second = _frame.Pop().F82BF415();
-        int nandValue = nand.F82BF415();
+        ValueHolder nand = new Int32Holder(topInverted | localInverted);
+        int second = _frame.Pop().ToInt32();
+        int nandValue = nand.ToInt32();
         // The sum wraps on overflow, as C# integer addition is unchecked by default.
-        _frame.Push(new OFA1DCBE(second + nandValue));
+        _frame.Push(new Int32Holder(second + nandValue));
     }
 
     private void ExecuteStoreLocalLoadThreeLocals()
     {
         short index = _reader.ReadShort6();
-        E5349B3B value = _frame.Pop();
+        ValueHolder value = _frame.Pop();
         _frame.SetLocal(index, value);
         // Exactly three local indices follow the store index in the instruction stream, each
         // pushed in read order.
@@ -119,24 +119,24 @@ public partial class OpcodeInterpreter
         {
             index = _reader.ReadShort6();
             value = _frame.GetLocal(index);
-            _frame.Push(value.IC8A9FAE());
+            _frame.Push(value.Copy());
         }
     }
 
     private void ExecuteConvertWithByteOperand()
     {
         byte operand = _reader.ReadByte5();
-        E5349B3B operandValue = new H49D813E(operand);
-        E5349B3B value = _frame.Pop();
-        E5349B3B result = new JFA787A8(value.K510751F(), operandValue.F82BF415());
-        _frame.Push(result.J2834D8A());
+        ValueHolder operandValue = new ByteHolder(operand);
+        ValueHolder value = _frame.Pop();
+        ValueHolder result = new ArrayElementHolder(value.GetValue(), operandValue.ToInt32());
+        _frame.Push(result.Dereference());
     }
 
     private void ExecuteCompareSingle()
     {
-        E5349B3B right = _frame.Pop();
-        float left = _frame.Pop().G38A3C97();
-        float rightValue = right.G38A3C97();
+        ValueHolder right = _frame.Pop();
+        float left = _frame.Pop().ToSingle();
+        float rightValue = right.ToSingle();
         int result = 0;
         // A NaN operand fails both tests and yields 0, the same code as greater-than.
         if (left == rightValue)
@@ -147,26 +147,26 @@ public partial class OpcodeInterpreter
         {
             result = 19233169;
         }
-        _frame.Push(new OFA1DCBE(result));
+        _frame.Push(new Int32Holder(result));
     }
 
     private void ExecuteLocalNandSequence()
     {
         short index = _reader.ReadShort1();
-        E5349B3B local = _frame.GetLocal(index).IC8A9FAE();
-        int topInverted = ~_frame.Pop().F82BF415();
-        int localInverted = ~local.F82BF415();
+        ValueHolder local = _frame.GetLocal(index).Copy();
+        int topInverted = ~_frame.Pop().ToInt32();
+        int localInverted = ~local.ToInt32();
         // The NAND result stays on the stack and becomes the top operand for the second NAND
         // below.
-        _frame.Push(new OFA1DCBE(topInverted | localInverted));
+        _frame.Push(new Int32Holder(topInverted | localInverted));
 
         index = _reader.ReadShort1();
-        _frame.Push(_frame.GetLocal(index).IC8A9FAE());
+        _frame.Push(_frame.GetLocal(index).Copy());
 
         index = _reader.ReadShort1();
-        local = _frame.GetLocal(index).IC8A9FAE();
-        topInverted = ~_frame.Pop().F82BF415();
-        localInverted = ~local.F82BF415();
-        _frame.Push(new OFA1DCBE(topInverted | localInverted));
+        local = _frame.GetLocal(index).Copy();
+        topInverted = ~_frame.Pop().ToInt32();
+        localInverted = ~local.ToInt32();
+        _frame.Push(new Int32Holder(topInverted | localInverted));
     }
 }

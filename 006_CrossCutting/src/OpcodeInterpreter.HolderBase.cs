@@ -4,56 +4,56 @@ using System.Runtime.InteropServices;
 
 public partial class OpcodeInterpreter
 {
-    private partial class I100F41D : OpcodeInterpreter.E5349B3B
+    private partial class EnumHolder : OpcodeInterpreter.ValueHolder
     {
-        public I100F41D(M307249E holder)
+        public EnumHolder(ITypedBox holder)
         {
-            C20062AA = holder;
+            _box = holder;
         }
 
-        public I100F41D(object value)
+        public EnumHolder(object value)
         {
             // The holder is built over the runtime type of the value, not a declared type, so a
             // boxed enum gets a holder of its exact enum type. A null value throws here.
-            var holderType = typeof(G387283C<>).MakeGenericType(value.GetType());
-            C20062AA = (M307249E)Activator.CreateInstance(holderType, new object[] { value });
+            var holderType = typeof(TypedBox<>).MakeGenericType(value.GetType());
+            _box = (ITypedBox)Activator.CreateInstance(holderType, new object[] { value });
         }
 
-        public override object K510751F()
+        public override object GetValue()
         {
-            return C20062AA.KA8F4327();
+            return _box.GetValue();
         }
 
-        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.ValueHolder Copy()
         {
-            return new I100F41D(
-                C20062AA.OE292F83());
+            return new EnumHolder(
+                _box.Copy());
         }
 
-        public override void DE841B2C(
+        public override void SetValue(
             object value)
         {
             // When the value is itself a holder, it is first converted to the type stored in this
             // holder and then unwrapped, so the stored type stays the same.
-            var initializer = value as E5349B3B;
+            var initializer = value as ValueHolder;
             if (initializer != null)
             {
-                value = initializer.BE334D95(C20062AA.P11FD53D()).K510751F();
+                value = initializer.ConvertTo(_box.GetValueType()).GetValue();
             }
 
-            C20062AA.P217433D(value);
+            _box.SetValue(value);
         }
 
-        public override unsafe void F6993ABA(
+        public override unsafe void WriteTo(
             void* destination,
             Type pointerType)
         {
-            C20062AA.D8886F97(destination);
+            _box.WriteTo(destination);
         }
 
-        public override long P10D33B7()
+        public override long ToInt64()
         {
-            var value = K510751F();
+            var value = GetValue();
             // Convert.ToInt64 throws for ulong values above long.MaxValue, so ulong is read as
             // unsigned and its bits are kept. For example ulong.MaxValue gives -1.
             if (Type.GetTypeCode(value.GetType()) == TypeCode.UInt64)
@@ -64,9 +64,9 @@ public partial class OpcodeInterpreter
             return Convert.ToInt64(value);
         }
 
-        public override int F82BF415()
+        public override int ToInt32()
         {
-            var value = K510751F();
+            var value = GetValue();
             // As with longs, a uint above int.MaxValue is cast bit for bit instead of going
             // through Convert.ToInt32, which would throw. For example 0xFFFFFFFF gives -1.
             if (Type.GetTypeCode(value.GetType()) == TypeCode.UInt32)
@@ -78,194 +78,194 @@ public partial class OpcodeInterpreter
         }
     }
 
-    private sealed class N7BC9B16 : OpcodeInterpreter.E3210E2A
+    private sealed class UInt32Holder : OpcodeInterpreter.PrimitiveHolder
     {
-        public N7BC9B16(uint value)
+        public UInt32Holder(uint value)
         {
-            JD370F87 = value;
+            _value = value;
         }
 
-        public override uint G20FC002()
+        public override uint ToUInt32()
         {
-            return JD370F87;
+            return _value;
         }
 
-        public override void DE841B2C(object value)
+        public override void SetValue(object value)
         {
             // A holder argument is read through its uint getter, so any holder kind can be
             // assigned without unwrapping to an object first.
-            var initializer = value as E5349B3B;
+            var initializer = value as ValueHolder;
             if (initializer != null)
             {
-                JD370F87 = initializer.G20FC002();
+                _value = initializer.ToUInt32();
                 return;
             }
 
-            JD370F87 = Convert.ToUInt32(value);
+            _value = Convert.ToUInt32(value);
         }
 
-        public override ulong N406D722()
+        public override ulong ToUInt64()
         {
-            return JD370F87;
+            return _value;
         }
 
-        public override object K510751F()
+        public override object GetValue()
         {
-            return JD370F87;
+            return _value;
         }
 
         /// <summary>
         /// The narrowing getters cut off the high bits with unchecked casts, so they never throw.
         /// For example 0x12345 read as ushort gives 0x2345.
         /// </summary>
-        public override ushort A7235E0C()
+        public override ushort ToUInt16()
         {
-            return (ushort)JD370F87;
+            return (ushort)_value;
         }
-        public override short A60FDB0B()
+        public override short ToInt16()
         {
-            return (short)JD370F87;
-        }
-
-        public override sbyte MEB46924()
-        {
-            return (sbyte)JD370F87;
+            return (short)_value;
         }
 
-        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
+        public override sbyte ToSByte()
+        {
+            return (sbyte)_value;
+        }
+
+        public override OpcodeInterpreter.ValueHolder Copy()
         {
             // The copy is an int holder built from the same bits, not a new uint holder, so the
             // unsigned kind is not kept. 0xFFFFFFFF becomes -1.
-            return new OpcodeInterpreter.OFA1DCBE((int)JD370F87);
+            return new OpcodeInterpreter.Int32Holder((int)_value);
         }
 
-        public override int F82BF415()
+        public override int ToInt32()
         {
-            return (int)JD370F87;
+            return (int)_value;
         }
 
-        public override long P10D33B7()
+        public override long ToInt64()
         {
             // A uint always fits in a long, so it widens with no sign change.
-            return JD370F87;
+            return _value;
         }
 
-        private uint JD370F87;
+        private uint _value;
 
-        public override byte ED9A8731()
+        public override byte ToByte()
         {
-            return (byte)JD370F87;
+            return (byte)_value;
         }
     }
 
-    private sealed class N5848602 : OpcodeInterpreter.E3210E2A
+    private sealed class CharHolder : OpcodeInterpreter.PrimitiveHolder
     {
-        public N5848602(char value)
+        public CharHolder(char value)
         {
-            CE8E6C15 = value;
+            _value = value;
         }
 
-        public override int F82BF415()
+        public override int ToInt32()
         {
-            return CE8E6C15;
+            return _value;
         }
 
-        public override byte ED9A8731()
+        public override byte ToByte()
         {
-            return (byte)CE8E6C15;
+            return (byte)_value;
         }
-        public override uint G20FC002()
+        public override uint ToUInt32()
         {
-            return CE8E6C15;
+            return _value;
         }
-        public override ushort A7235E0C()
+        public override ushort ToUInt16()
         {
-            return CE8E6C15;
-        }
-
-        public override short A60FDB0B()
-        {
-            return (short)CE8E6C15;
+            return _value;
         }
 
-        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
+        public override short ToInt16()
+        {
+            return (short)_value;
+        }
+
+        public override OpcodeInterpreter.ValueHolder Copy()
         {
             // The copy of a char holder is an int holder over the code point.
-            return new OpcodeInterpreter.OFA1DCBE(CE8E6C15);
+            return new OpcodeInterpreter.Int32Holder(_value);
         }
 
-        public override sbyte MEB46924()
+        public override sbyte ToSByte()
         {
-            return (sbyte)CE8E6C15;
+            return (sbyte)_value;
         }
 
-        public override object K510751F()
+        public override object GetValue()
         {
-            return CE8E6C15;
+            return _value;
         }
 
-        public override void DE841B2C(object value)
+        public override void SetValue(object value)
         {
-            var initializer = value as E5349B3B;
+            var initializer = value as ValueHolder;
             if (initializer != null)
             {
                 // A holder argument is read through its char getter; any other value goes through
                 // Convert.ToChar, which throws on a number outside the char range.
-                CE8E6C15 = initializer.DA942514();
+                _value = initializer.ToChar();
                 return;
             }
 
-            CE8E6C15 = Convert.ToChar(value);
+            _value = Convert.ToChar(value);
         }
 
-        private char CE8E6C15;
+        private char _value;
     }
 
-    private abstract partial class E5349B3B
+    private abstract partial class ValueHolder
     {
-        public abstract object K510751F();
+        public abstract object GetValue();
 
-        public abstract OpcodeInterpreter.E5349B3B IC8A9FAE();
+        public abstract OpcodeInterpreter.ValueHolder Copy();
 
-        public abstract void DE841B2C(object value);
+        public abstract void SetValue(object value);
 
         /// <summary>
         /// The default getters convert the boxed value with Convert, which throws OverflowException
         /// when the value is out of range, unlike the unchecked casts in the sealed number holders.
         /// </summary>
-        public virtual byte ED9A8731()
+        public virtual byte ToByte()
         {
-            return Convert.ToByte(K510751F());
+            return Convert.ToByte(GetValue());
         }
 
-        public virtual ulong N406D722()
+        public virtual ulong ToUInt64()
         {
-            return Convert.ToUInt64(K510751F());
+            return Convert.ToUInt64(GetValue());
         }
 
-        public virtual double A6A50E1E()
+        public virtual double ToDouble()
         {
-            return Convert.ToDouble(K510751F());
+            return Convert.ToDouble(GetValue());
         }
 
-        public virtual bool GE339E0F()
+        public virtual bool ToBoolean()
         {
-            return Convert.ToBoolean(K510751F());
+            return Convert.ToBoolean(GetValue());
         }
 
-        public virtual int F82BF415()
+        public virtual int ToInt32()
         {
-            return Convert.ToInt32(K510751F());
+            return Convert.ToInt32(GetValue());
         }
 
-        public virtual uint G20FC002()
+        public virtual uint ToUInt32()
         {
-            return Convert.ToUInt32(K510751F());
+            return Convert.ToUInt32(GetValue());
         }
 
-        public virtual char DA942514()
+        public virtual char ToChar()
         {
-            return Convert.ToChar(K510751F());
+            return Convert.ToChar(GetValue());
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ public partial class OpcodeInterpreter
         /// The value type of <paramref name="value"/>.
         /// </param>
         /// <returns>The wrapper.</returns>
-        public static unsafe OpcodeInterpreter.E5349B3B HB3CD88D(
+        public static unsafe OpcodeInterpreter.ValueHolder Wrap(
             object value,
             Type valueType)
         {
@@ -291,51 +291,51 @@ public partial class OpcodeInterpreter
                     value = Enum.ToObject(valueType, value);
                 }
 
-                return new OpcodeInterpreter.I100F41D(value);
+                return new OpcodeInterpreter.EnumHolder(value);
             }
 
             switch (Type.GetTypeCode(valueType))
             {
                 case TypeCode.Boolean:
-                    return new OpcodeInterpreter.L48A9290(
+                    return new OpcodeInterpreter.BooleanHolder(
                         Convert.ToBoolean(value));
                 case TypeCode.Char:
-                    return new OpcodeInterpreter.N5848602(
+                    return new OpcodeInterpreter.CharHolder(
                         Convert.ToChar(value));
                 case TypeCode.SByte:
-                    return new OpcodeInterpreter.OC9FB726(
+                    return new OpcodeInterpreter.SByteHolder(
                         Convert.ToSByte(value));
                 case TypeCode.Byte:
-                    return new OpcodeInterpreter.H49D813E(
+                    return new OpcodeInterpreter.ByteHolder(
                         Convert
                             .ToByte(value));
                 case TypeCode.Int16:
-                    return new OpcodeInterpreter.BB3B6B92(
+                    return new OpcodeInterpreter.Int16Holder(
                         Convert
                             .ToInt16(value));
                 case TypeCode.UInt16:
-                    return new OpcodeInterpreter.H7920CA3(
+                    return new OpcodeInterpreter.UInt16Holder(
                         Convert
                             .ToUInt16(value));
                 case TypeCode.Int32:
-                    return new OpcodeInterpreter.OFA1DCBE(
+                    return new OpcodeInterpreter.Int32Holder(
                         Convert
                             .ToInt32(value));
                 case TypeCode.UInt32:
-                    return new OpcodeInterpreter.N7BC9B16(
+                    return new OpcodeInterpreter.UInt32Holder(
                         Convert
                             .ToUInt32(value));
                 case TypeCode.Int64:
-                    return new OpcodeInterpreter.D2BD5F04(Convert.ToInt64(value));
+                    return new OpcodeInterpreter.Int64Holder(Convert.ToInt64(value));
                 case TypeCode.UInt64:
-                    return new OpcodeInterpreter.C322409E(
+                    return new OpcodeInterpreter.UInt64Holder(
                         Convert
                             .ToUInt64(value));
                 case TypeCode.Single:
-                    return new OpcodeInterpreter.D893A6BC(
+                    return new OpcodeInterpreter.SingleHolder(
                         Convert.ToSingle(value));
                 case TypeCode.Double:
-                    return new OpcodeInterpreter.AB0C0D93(
+                    return new OpcodeInterpreter.DoubleHolder(
                         Convert
                             .ToDouble(value));
             }
@@ -344,21 +344,21 @@ public partial class OpcodeInterpreter
             // must be tested after it.
             if (valueType == typeof(nint))
             {
-                return new OpcodeInterpreter.PE161CBE(
+                return new OpcodeInterpreter.NativeIntHolder(
                     (nint)value);
             }
 
             if (valueType == typeof(nuint))
             {
-                return new OpcodeInterpreter.PE142894(
+                return new OpcodeInterpreter.NativeUIntHolder(
                     (nuint)value);
             }
 
             // By-ref types are tested before IsValueType so that they go to the address holder
             // rather than the structure holder.
-            if (valueType.IsByRef || valueType == typeof(OpcodeInterpreter.AC09C220))
+            if (valueType.IsByRef || valueType == typeof(OpcodeInterpreter.AddressHolder))
             {
-                return new OpcodeInterpreter.AC09C220(
+                return new OpcodeInterpreter.AddressHolder(
                     (nint)value);
             }
 
@@ -366,7 +366,7 @@ public partial class OpcodeInterpreter
             // native integer, so it goes to the structure holder.
             if (valueType.IsValueType)
             {
-                return new OpcodeInterpreter.E01BA182(
+                return new OpcodeInterpreter.StructHolder(
                     valueType,
                     value);
             }
@@ -375,16 +375,16 @@ public partial class OpcodeInterpreter
             // the raw address.
             if (valueType.IsPointer)
             {
-                return new OpcodeInterpreter.PE161CBE(
+                return new OpcodeInterpreter.NativeIntHolder(
                     new IntPtr(
                         Pointer
                             .Unbox(
                                 value)));
             }
 
-            if (valueType == typeof(OpcodeInterpreter.K426E91D))
+            if (valueType == typeof(OpcodeInterpreter.SharedBoxHolder))
             {
-                return new OpcodeInterpreter.K426E91D(
+                return new OpcodeInterpreter.SharedBoxHolder(
                     (nint)value);
             }
 
@@ -402,7 +402,7 @@ public partial class OpcodeInterpreter
 
             // Everything not matched above, including ordinary reference types, goes to the
             // general object holder.
-            return new OpcodeInterpreter.C71F71A5(
+            return new OpcodeInterpreter.ObjectHolder(
                 value);
         }
 
@@ -411,11 +411,11 @@ public partial class OpcodeInterpreter
             return false;
         }
 
-        public virtual void EB1D0E04(
+        public virtual void SetFieldValue(
             FieldInfo field,
             object value)
         {
-            var target = K510751F();
+            var target = GetValue();
             if (target != null &&
                 field.DeclaringType.IsValueType &&
                 target.GetType().IsPrimitive)
@@ -423,7 +423,7 @@ public partial class OpcodeInterpreter
                 // A primitive target is taken as an address of the structure that declares the
                 // field: the structure is copied out of memory, changed, and written back, so the
                 // change reaches the pointed-to memory and not a boxed copy.
-                var address = DDA78F83();
+                var address = ToNativeInt();
                 target = Marshal.PtrToStructure(address, field.DeclaringType);
                 field.SetValue(target, value);
                 // The last argument is false, so the old contents at the address are not released
@@ -436,46 +436,46 @@ public partial class OpcodeInterpreter
             // boxed structure is changed only in this box.
             field.SetValue(target, value);
         }
-        public virtual long P10D33B7()
+        public virtual long ToInt64()
         {
-            return Convert.ToInt64(K510751F());
+            return Convert.ToInt64(GetValue());
         }
 
-        public virtual OpcodeInterpreter.E5349B3B J2834D8A()
+        public virtual OpcodeInterpreter.ValueHolder Dereference()
         {
             throw new InvalidOperationException();
         }
 
-        public virtual sbyte MEB46924()
+        public virtual sbyte ToSByte()
         {
-            return Convert.ToSByte(K510751F());
+            return Convert.ToSByte(GetValue());
         }
 
-        public virtual ushort A7235E0C()
+        public virtual ushort ToUInt16()
         {
-            return Convert.ToUInt16(K510751F());
+            return Convert.ToUInt16(GetValue());
         }
 
-        public virtual float G38A3C97()
+        public virtual float ToSingle()
         {
-            return Convert.ToSingle(K510751F());
+            return Convert.ToSingle(GetValue());
         }
 
-        public virtual nint DDA78F83()
+        public virtual nint ToNativeInt()
         {
             throw new InvalidOperationException();
         }
 
-        public virtual object I412550A(FieldInfo field)
+        public virtual object GetFieldValue(FieldInfo field)
         {
-            var target = K510751F();
+            var target = GetValue();
             if (target != null &&
                 field.DeclaringType.IsValueType &&
                 target.GetType().IsPrimitive)
             {
                 target =
                     Marshal
-                        .PtrToStructure(DDA78F83(),
+                        .PtrToStructure(ToNativeInt(),
                             field.DeclaringType);
             }
 
@@ -485,21 +485,21 @@ public partial class OpcodeInterpreter
         {
         }
 
-        public virtual short A60FDB0B()
+        public virtual short ToInt16()
         {
-            return Convert.ToInt16(K510751F());
+            return Convert.ToInt16(GetValue());
         }
 
-        public virtual unsafe void F6993ABA(void* destination, Type pointerType)
+        public virtual unsafe void WriteTo(void* destination, Type pointerType)
         {
             throw new InvalidOperationException();
         }
 
         public static readonly System.Reflection.MethodInfo O6B384A2;
 
-        public static readonly int PABE36A5;
+        public static readonly int PointerSize;
 
-        protected E5349B3B()
+        protected ValueHolder()
         {
         }
     }

@@ -5,222 +5,222 @@ using System.Runtime.InteropServices;
 
 public partial class OpcodeInterpreter
 {
-    private sealed partial class OFA1DCBE : OpcodeInterpreter.E3210E2A
+    private sealed partial class Int32Holder : OpcodeInterpreter.PrimitiveHolder
     {
-        public override void DE841B2C(object value)
+        public override void SetValue(object value)
         {
-            OpcodeInterpreter.E5349B3B other = value as OpcodeInterpreter.E5349B3B;
+            OpcodeInterpreter.ValueHolder other = value as OpcodeInterpreter.ValueHolder;
             if (other != null)
             {
-                D93CFE0C = other.F82BF415();
+                _value = other.ToInt32();
             }
             else
             {
                 // Non-interpreter input goes through Convert.ToInt32. Null yields 0, doubles round
                 // half to even (2.5 gives 2), and out-of-range or non-convertible values throw.
-                D93CFE0C = System.Convert.ToInt32(value);
+                _value = System.Convert.ToInt32(value);
             }
         }
 
-        public override ulong N406D722()
+        public override ulong ToUInt64()
         {
             // Converting int to ulong sign-extends, so -1 becomes 0xFFFFFFFFFFFFFFFF.
-            return (ulong)D93CFE0C;
+            return (ulong)_value;
         }
 
-        public static OpcodeInterpreter.E5349B3B FF261A03(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder DivideUnsigned(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            uint dividend = left.G20FC002();
-            uint divisor = right.G20FC002();
+            uint dividend = left.ToUInt32();
+            uint divisor = right.ToUInt32();
             // Both operands are reinterpreted as unsigned before dividing, so -1 acts as
             // 4294967295 and -1 / 2 gives 2147483647. A zero divisor throws DivideByZeroException.
-            return new OpcodeInterpreter.OFA1DCBE((int)(dividend / divisor));
+            return new OpcodeInterpreter.Int32Holder((int)(dividend / divisor));
         }
 
-        public static OpcodeInterpreter.E5349B3B JD034EB5(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyUnsignedFlagged1(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            ulong first = left.G20FC002();
-            ulong second = right.G20FC002();
+            ulong first = left.ToUInt32();
+            ulong second = right.ToUInt32();
             ulong product = first * second;
             // Both operands are widened to 64 bits, so their product can never wrap. Overflow
             // means the product does not fit in 32 unsigned bits. For example, 0x10000 * 0x10000 =
             // 0x100000000 truncates to 0 and carries the nonzero code; a product that fits carries
             // 0.
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 1342376096 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (uint)product ? 1342376096 : 0);
         }
 
-        public static OpcodeInterpreter.E5349B3B FFBC5413(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyUnsignedFlagged2(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            ulong first = left.G20FC002();
-            ulong second = right.G20FC002();
+            ulong first = left.ToUInt32();
+            ulong second = right.ToUInt32();
             ulong product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 213804617 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (uint)product ? 213804617 : 0);
         }
 
-        public static OpcodeInterpreter.E5349B3B MCA060A7(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyFlagged1(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            long first = left.F82BF415();
-            long second = right.F82BF415();
+            long first = left.ToInt32();
+            long second = right.ToInt32();
             long product = first * second;
             // Signed variant: the product is formed in 64 bits and flagged when it falls outside
             // int range. For example, 65536 * 32768 = 2147483648 is flagged, while -65536 * 32768
             // = -2147483648 fits and gets 0.
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? -1632781291 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (int)product ? -1632781291 : 0);
         }
 
-        public static OpcodeInterpreter.E5349B3B A7B7B621(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyFlagged2(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            long first = left.F82BF415();
-            long second = right.F82BF415();
+            long first = left.ToInt32();
+            long second = right.ToInt32();
             long product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 163562504 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (int)product ? 163562504 : 0);
         }
 
-        public static OpcodeInterpreter.E5349B3B A3972087(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyUnsignedFlagged3(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            ulong first = left.G20FC002();
-            ulong second = right.G20FC002();
+            ulong first = left.ToUInt32();
+            ulong second = right.ToUInt32();
             ulong product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 1107601924 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (uint)product ? 1107601924 : 0);
         }
 
-        public override sbyte MEB46924()
+        public override sbyte ToSByte()
         {
             // Keeps the low 8 bits as signed: 200 gives -56.
-            return (sbyte)D93CFE0C;
+            return (sbyte)_value;
         }
 
-        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.ValueHolder Copy()
         {
             // The int is copied, so changing the copy leaves this value untouched.
-            return new OpcodeInterpreter.OFA1DCBE(D93CFE0C);
+            return new OpcodeInterpreter.Int32Holder(_value);
         }
 
-        public static OpcodeInterpreter.E5349B3B DF27CA1F(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder RemainderUnsigned(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            uint dividend = left.G20FC002();
-            uint divisor = right.G20FC002();
+            uint dividend = left.ToUInt32();
+            uint divisor = right.ToUInt32();
             // Unsigned remainder with the same reinterpretation: -1 % 10 gives 5. A zero divisor
             // throws DivideByZeroException.
-            return new OpcodeInterpreter.OFA1DCBE((int)(dividend % divisor));
+            return new OpcodeInterpreter.Int32Holder((int)(dividend % divisor));
         }
 
-        public static OpcodeInterpreter.E5349B3B P78A4018(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyUnsignedFlagged4(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            ulong first = left.G20FC002();
-            ulong second = right.G20FC002();
+            ulong first = left.ToUInt32();
+            ulong second = right.ToUInt32();
             ulong product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? -173767160 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (uint)product ? -173767160 : 0);
         }
 
-        public static OpcodeInterpreter.E5349B3B H7121819(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyFlagged3(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            long first = left.F82BF415();
-            long second = right.F82BF415();
+            long first = left.ToInt32();
+            long second = right.ToInt32();
             long product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? -753747440 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (int)product ? -753747440 : 0);
         }
 
-        public override bool GE339E0F()
+        public override bool ToBoolean()
         {
             // Any nonzero value, negative ones included, counts as true.
-            return D93CFE0C != 0;
+            return _value != 0;
         }
 
-        public static OpcodeInterpreter.E5349B3B D923511D(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyUnsignedFlagged5(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            ulong first = left.G20FC002();
-            ulong second = right.G20FC002();
+            ulong first = left.ToUInt32();
+            ulong second = right.ToUInt32();
             ulong product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 1778451623 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (uint)product ? 1778451623 : 0);
         }
 
-        public static OpcodeInterpreter.E5349B3B N6231628(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyUnsignedFlagged6(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            ulong first = left.G20FC002();
-            ulong second = right.G20FC002();
+            ulong first = left.ToUInt32();
+            ulong second = right.ToUInt32();
             ulong product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? -1482310630 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (uint)product ? -1482310630 : 0);
         }
 
-        public override float G38A3C97()
+        public override float ToSingle()
         {
             // A float has a 24-bit mantissa, so large values lose precision: 16777217 becomes
             // 16777216.
-            return D93CFE0C;
+            return _value;
         }
 
-        public static OpcodeInterpreter.E5349B3B KE1B49BB(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyFlagged4(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            long first = left.F82BF415();
-            long second = right.F82BF415();
+            long first = left.ToInt32();
+            long second = right.ToInt32();
             long product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 422757508 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (int)product ? 422757508 : 0);
         }
 
-        public override byte ED9A8731()
+        public override byte ToByte()
         {
             // Keeps only the low 8 bits: 300 gives 44, and -1 gives 255.
-            return (byte)D93CFE0C;
+            return (byte)_value;
         }
 
-        public static OpcodeInterpreter.E5349B3B I00ABAA6(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyFlagged5(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            long first = left.F82BF415();
-            long second = right.F82BF415();
+            long first = left.ToInt32();
+            long second = right.ToInt32();
             long product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 1580478998 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (int)product ? 1580478998 : 0);
         }
 
-        public override ushort A7235E0C()
+        public override ushort ToUInt16()
         {
             // Keeps the low 16 bits: -1 gives 65535.
-            return (ushort)D93CFE0C;
+            return (ushort)_value;
         }
 
-        public override int F82BF415()
+        public override int ToInt32()
         {
-            return D93CFE0C;
+            return _value;
         }
 
-        public override char DA942514()
+        public override char ToChar()
         {
-            return (char)D93CFE0C;
+            return (char)_value;
         }
 
-        public static OpcodeInterpreter.E5349B3B CB0BA599(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder Divide(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            int dividend = left.F82BF415();
-            int divisor = right.F82BF415();
+            int dividend = left.ToInt32();
+            int divisor = right.ToInt32();
             // Signed division truncates toward zero, so -7 / 2 gives -3. A zero divisor throws,
             // and int.MinValue / -1 throws OverflowException.
-            return new OpcodeInterpreter.OFA1DCBE(dividend / divisor);
+            return new OpcodeInterpreter.Int32Holder(dividend / divisor);
         }
 
-        public static OpcodeInterpreter.E5349B3B A126AEB5(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyUnsignedFlagged7(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            ulong first = left.G20FC002();
-            ulong second = right.G20FC002();
+            ulong first = left.ToUInt32();
+            ulong second = right.ToUInt32();
             ulong product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (uint)product ? 2124517140 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (uint)product ? 2124517140 : 0);
         }
 
-        public static OpcodeInterpreter.E5349B3B CEBA28BC(OpcodeInterpreter.E5349B3B left, OpcodeInterpreter.E5349B3B right)
+        public static OpcodeInterpreter.ValueHolder MultiplyFlagged6(OpcodeInterpreter.ValueHolder left, OpcodeInterpreter.ValueHolder right)
         {
-            long first = left.F82BF415();
-            long second = right.F82BF415();
+            long first = left.ToInt32();
+            long second = right.ToInt32();
             long product = first * second;
-            return new OpcodeInterpreter.M52B79AB(new OpcodeInterpreter.OFA1DCBE((int)product), product != (int)product ? 958729820 : 0);
+            return new OpcodeInterpreter.OverflowResultHolder(new OpcodeInterpreter.Int32Holder((int)product), product != (int)product ? 958729820 : 0);
         }
 
-        public override uint G20FC002()
+        public override uint ToUInt32()
         {
-            return (uint)D93CFE0C;
+            return (uint)_value;
         }
 
-        public OFA1DCBE(int value)
+        public Int32Holder(int value)
         {
-            D93CFE0C = value;
+            _value = value;
         }
     }
 
@@ -252,53 +252,53 @@ public partial class OpcodeInterpreter
         }
     }
 
-    private partial class K426E91D : OpcodeInterpreter.E5349B3B
+    private partial class SharedBoxHolder : OpcodeInterpreter.ValueHolder
     {
-        private OpcodeInterpreter.EAB46A9F inner;
-        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.K426E91D.AddressReader> readers;
+        private OpcodeInterpreter.ObjectBox inner;
+        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.SharedBoxHolder.AddressReader> readers;
 
-        public override unsafe void F6993ABA(void* address, System.Type type)
+        public override unsafe void WriteTo(void* address, System.Type type)
         {
-            inner.GE86E3BA(address);
+            inner.WriteTo(address);
         }
 
-        public override void EB1D0E04(System.Reflection.FieldInfo field, object value)
+        public override void SetFieldValue(System.Reflection.FieldInfo field, object value)
         {
-            inner.M4AA4E12(field, value);
+            inner.SetFieldValue(field, value);
         }
 
-        public override object K510751F()
+        public override object GetValue()
         {
-            return inner.I23F8D9B();
+            return inner.GetValue();
         }
 
-        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.ValueHolder Copy()
         {
             // Returns this instance rather than a copy, so callers share the same underlying
             // holder.
             return this;
         }
 
-        static K426E91D()
+        static SharedBoxHolder()
         {
-            readers = new System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.K426E91D.AddressReader>();
+            readers = new System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.SharedBoxHolder.AddressReader>();
         }
 
-        public override void DE841B2C(object value)
+        public override void SetValue(object value)
         {
-            OpcodeInterpreter.E5349B3B wrapped = value as OpcodeInterpreter.E5349B3B;
+            OpcodeInterpreter.ValueHolder wrapped = value as OpcodeInterpreter.ValueHolder;
             if (wrapped != null)
             {
                 // Wrapped values are converted to the inner holder's type before being stored, so
                 // the holder never keeps an interpreter wrapper.
-                value = wrapped.BE334D95(inner.K6B3B5A2()).K510751F();
+                value = wrapped.ConvertTo(inner.GetValueType()).GetValue();
             }
-            inner.P91638AE(value);
+            inner.SetValue(value);
         }
 
-        public override object I412550A(System.Reflection.FieldInfo field)
+        public override object GetFieldValue(System.Reflection.FieldInfo field)
         {
-            return inner.H1801E97(field);
+            return inner.GetFieldValue(field);
         }
 
         private unsafe delegate nint AddressReader(void* address);
@@ -325,85 +325,85 @@ public partial class OpcodeInterpreter
         }
     }
 
-    private sealed partial class G6BD8495 : OpcodeInterpreter.E5349B3B
+    private sealed partial class MemoryHolder : OpcodeInterpreter.ValueHolder
     {
-        private System.Type O3A96E86;
-        private nint LCA7DDB3;
-        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.G6BD8495.G13876A7> E1132F1D;
+        private System.Type _type;
+        private nint _address;
+        private static System.Collections.Concurrent.ConcurrentDictionary<System.Type, OpcodeInterpreter.MemoryHolder.AddressReader> readers;
 
-        public override nint DDA78F83()
+        public override nint ToNativeInt()
         {
             long address;
-            // When PABE36A5 is 4, the address comes from a 32-bit read that is sign-extended to
-            // long. Otherwise P10D33B7 supplies it.
-            if (OpcodeInterpreter.E5349B3B.PABE36A5 == 4)
+            // When PointerSize is 4, the address comes from a 32-bit read that is sign-extended to
+            // long. Otherwise ToInt64 supplies it.
+            if (OpcodeInterpreter.ValueHolder.PointerSize == 4)
             {
-                address = F82BF415();
+                address = ToInt32();
             }
             else
             {
-                address = P10D33B7();
+                address = ToInt64();
             }
             return new System.IntPtr(address);
         }
 
-        public override unsafe ulong N406D722()
+        public override unsafe ulong ToUInt64()
         {
             // Every read dereferences the stored address directly. It must stay valid and hold at
             // least as many bytes as the primitive being read.
-            return (ulong)(*(long*)(void*)(System.IntPtr)LCA7DDB3);
+            return (ulong)(*(long*)(void*)(System.IntPtr)_address);
         }
 
-        public override unsafe double A6A50E1E()
+        public override unsafe double ToDouble()
         {
-            return *(double*)(void*)(System.IntPtr)LCA7DDB3;
+            return *(double*)(void*)(System.IntPtr)_address;
         }
 
-        public override unsafe uint G20FC002()
+        public override unsafe uint ToUInt32()
         {
-            return *(uint*)(void*)(System.IntPtr)LCA7DDB3;
+            return *(uint*)(void*)(System.IntPtr)_address;
         }
 
-        public override unsafe int F82BF415()
+        public override unsafe int ToInt32()
         {
-            return *(int*)(void*)(System.IntPtr)LCA7DDB3;
+            return *(int*)(void*)(System.IntPtr)_address;
         }
 
-        public override OpcodeInterpreter.E5349B3B IC8A9FAE()
+        public override OpcodeInterpreter.ValueHolder Copy()
         {
             // The copy points at the same address, so a write through either instance is seen by
             // both.
-            return new OpcodeInterpreter.G6BD8495(O3A96E86, LCA7DDB3);
+            return new OpcodeInterpreter.MemoryHolder(_type, _address);
         }
 
-        public override unsafe char DA942514()
+        public override unsafe char ToChar()
         {
-            return (char)(*(ushort*)(void*)(System.IntPtr)LCA7DDB3);
+            return (char)(*(ushort*)(void*)(System.IntPtr)_address);
         }
 
-        public override void DE841B2C(object value)
+        public override void SetValue(object value)
         {
-            OpcodeInterpreter.E5349B3B wrapped = value as OpcodeInterpreter.E5349B3B;
+            OpcodeInterpreter.ValueHolder wrapped = value as OpcodeInterpreter.ValueHolder;
             if (wrapped != null)
             {
                 // A wrapped interpreter value is first converted to the type bound to this
                 // address, so the bytes written match that layout.
-                value = wrapped.BE334D95(O3A96E86).K510751F();
+                value = wrapped.ConvertTo(_type).GetValue();
             }
             // Only value types are written, so a reference type throws before any memory is
             // touched. The conversion above still runs first.
-            if (!O3A96E86.IsValueType)
+            if (!_type.IsValueType)
             {
                 throw new System.ArgumentException();
             }
             // Passing false means whatever the target memory held before is not released before it
             // is overwritten.
-            System.Runtime.InteropServices.Marshal.StructureToPtr(value, LCA7DDB3, false);
+            System.Runtime.InteropServices.Marshal.StructureToPtr(value, _address, false);
         }
 
-        public override unsafe short A60FDB0B()
+        public override unsafe short ToInt16()
         {
-            return *(short*)(void*)(System.IntPtr)LCA7DDB3;
+            return *(short*)(void*)(System.IntPtr)_address;
         }
     }
 }

@@ -10,10 +10,10 @@ public partial class OpcodeInterpreter
         {
             // The first pop is the top of stack and becomes the right operand; the second becomes
             // the left.
-            OpcodeInterpreter.E5349B3B top = _frame.Pop();
-            left = _frame.Pop().A6A50E1E();
-            right = top.A6A50E1E();
-            _frame.Push(new OpcodeInterpreter.AB0C0D93(left * right));
+            OpcodeInterpreter.ValueHolder top = _frame.Pop();
+            left = _frame.Pop().ToDouble();
+            right = top.ToDouble();
+            _frame.Push(new OpcodeInterpreter.DoubleHolder(left * right));
         }
     }
 }

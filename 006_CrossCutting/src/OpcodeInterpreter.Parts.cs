@@ -37,19 +37,19 @@ public partial class OpcodeInterpreter
     /// <summary>Evaluation stack and local slots of one run; a negative slot counts from the last local.</summary>
     private sealed class Frame
     {
-        private readonly Stack<E5349B3B> _stack = new Stack<E5349B3B>();
-        private readonly List<E5349B3B> _locals = new List<E5349B3B>();
+        private readonly Stack<ValueHolder> _stack = new Stack<ValueHolder>();
+        private readonly List<ValueHolder> _locals = new List<ValueHolder>();
 
-        public E5349B3B Pop() => _stack.Pop();
-        public void Push(E5349B3B value) => _stack.Push(value);
+        public ValueHolder Pop() => _stack.Pop();
+        public void Push(ValueHolder value) => _stack.Push(value);
 
-        public E5349B3B GetLocal(short index) => _locals[Slot(index)];
-        public void SetLocal(short index, E5349B3B value) => _locals[Slot(index)] = value;
+        public ValueHolder GetLocal(short index) => _locals[Slot(index)];
+        public void SetLocal(short index, ValueHolder value) => _locals[Slot(index)] = value;
 
         private int Slot(int index)
         {
             if (index < 0) return _locals.Count + index;
-            while (_locals.Count <= index) _locals.Add(new C71F71A5(null));
+            while (_locals.Count <= index) _locals.Add(new ObjectHolder(null));
             return index;
         }
 
@@ -113,214 +113,214 @@ public partial class OpcodeInterpreter
         public abstract object Get();
     }
 
-    private abstract partial class E5349B3B
+    private abstract partial class ValueHolder
     {
-        /// <summary>PABE36A5 is the pointer size (G6BD8495 reads 32-bit addresses when it is 4).</summary>
-        static E5349B3B()
+        /// <summary>PointerSize is the pointer size (MemoryHolder reads 32-bit addresses when it is 4).</summary>
+        static ValueHolder()
         {
-            PABE36A5 = IntPtr.Size;
+            PointerSize = IntPtr.Size;
         }
 
         /// <summary>This value converted to <paramref name="type"/>, in the holder for that type.</summary>
-        public virtual E5349B3B BE334D95(Type type) => HB3CD88D(K510751F(), type);
+        public virtual ValueHolder ConvertTo(Type type) => Wrap(GetValue(), type);
     }
 
-    private abstract class E3210E2A : E5349B3B
+    private abstract class PrimitiveHolder : ValueHolder
     {
     }
 
-    private interface M307249E
+    private interface ITypedBox
     {
-        object KA8F4327();
-        M307249E OE292F83();
-        Type P11FD53D();
-        void P217433D(object value);
-        unsafe void D8886F97(void* destination);
+        object GetValue();
+        ITypedBox Copy();
+        Type GetValueType();
+        void SetValue(object value);
+        unsafe void WriteTo(void* destination);
     }
 
-    private sealed class G387283C<T> : M307249E
+    private sealed class TypedBox<T> : ITypedBox
     {
         private T _value;
-        public G387283C(T value) { _value = value; }
-        public object KA8F4327() => _value;
-        public M307249E OE292F83() => new G387283C<T>(_value);
-        public Type P11FD53D() => typeof(T);
-        public void P217433D(object value) { _value = (T)value; }
-        public unsafe void D8886F97(void* destination) => Marshal.StructureToPtr(_value, (IntPtr)destination, false);
+        public TypedBox(T value) { _value = value; }
+        public object GetValue() => _value;
+        public ITypedBox Copy() => new TypedBox<T>(_value);
+        public Type GetValueType() => typeof(T);
+        public void SetValue(object value) { _value = (T)value; }
+        public unsafe void WriteTo(void* destination) => Marshal.StructureToPtr(_value, (IntPtr)destination, false);
     }
 
-    private partial class I100F41D
+    private partial class EnumHolder
     {
-        private M307249E C20062AA;
+        private ITypedBox _box;
     }
 
-    /// <summary>A boxed value that K426E91D reads and writes.</summary>
-    private sealed class EAB46A9F
+    /// <summary>A boxed value that SharedBoxHolder reads and writes.</summary>
+    private sealed class ObjectBox
     {
         private object _value;
-        public EAB46A9F(object value) { _value = value; }
-        public object I23F8D9B() => _value;
-        public Type K6B3B5A2() => _value?.GetType() ?? typeof(object);
-        public void P91638AE(object value) { _value = value; }
-        public void M4AA4E12(FieldInfo field, object value) => field.SetValue(_value, value);
-        public object H1801E97(FieldInfo field) => field.GetValue(_value);
-        public unsafe void GE86E3BA(void* destination) => Marshal.StructureToPtr(_value, (IntPtr)destination, false);
+        public ObjectBox(object value) { _value = value; }
+        public object GetValue() => _value;
+        public Type GetValueType() => _value?.GetType() ?? typeof(object);
+        public void SetValue(object value) { _value = value; }
+        public void SetFieldValue(FieldInfo field, object value) => field.SetValue(_value, value);
+        public object GetFieldValue(FieldInfo field) => field.GetValue(_value);
+        public unsafe void WriteTo(void* destination) => Marshal.StructureToPtr(_value, (IntPtr)destination, false);
     }
 
-    private partial class K426E91D
+    private partial class SharedBoxHolder
     {
-        public K426E91D(nint value) { inner = new EAB46A9F(value); }
+        public SharedBoxHolder(nint value) { inner = new ObjectBox(value); }
     }
 
-    private sealed partial class G6BD8495
+    private sealed partial class MemoryHolder
     {
-        private delegate object G13876A7(nint address);
+        private delegate object AddressReader(nint address);
 
-        public G6BD8495(Type type, nint address) { O3A96E86 = type; LCA7DDB3 = address; }
+        public MemoryHolder(Type type, nint address) { _type = type; _address = address; }
 
-        public override object K510751F() => Marshal.PtrToStructure(LCA7DDB3, O3A96E86);
+        public override object GetValue() => Marshal.PtrToStructure(_address, _type);
     }
 
-    private sealed partial class OFA1DCBE
+    private sealed partial class Int32Holder
     {
-        private int D93CFE0C;
-        public override object K510751F() => D93CFE0C;
+        private int _value;
+        public override object GetValue() => _value;
     }
 
     /// <summary>Holder of one number of type T.</summary>
-    private abstract class NumberHolder<T> : E3210E2A where T : struct
+    private abstract class NumberHolder<T> : PrimitiveHolder where T : struct
     {
         protected T V;
-        public override object K510751F() => V;
-        public override void DE841B2C(object value)
+        public override object GetValue() => V;
+        public override void SetValue(object value)
         {
-            V = (T)Convert.ChangeType(value is E5349B3B holder ? holder.K510751F() : value, typeof(T));
+            V = (T)Convert.ChangeType(value is ValueHolder holder ? holder.GetValue() : value, typeof(T));
         }
     }
 
-    private sealed class L48A9290 : NumberHolder<bool> { public L48A9290(bool v) { V = v; } public override E5349B3B IC8A9FAE() => new L48A9290(V); }
-    private sealed class OC9FB726 : NumberHolder<sbyte> { public OC9FB726(sbyte v) { V = v; } public override E5349B3B IC8A9FAE() => new OC9FB726(V); }
-    private sealed class H49D813E : NumberHolder<byte> { public H49D813E(byte v) { V = v; } public override E5349B3B IC8A9FAE() => new H49D813E(V); }
-    private sealed class BB3B6B92 : NumberHolder<short> { public BB3B6B92(short v) { V = v; } public override E5349B3B IC8A9FAE() => new BB3B6B92(V); }
-    private sealed class H7920CA3 : NumberHolder<ushort> { public H7920CA3(ushort v) { V = v; } public override E5349B3B IC8A9FAE() => new H7920CA3(V); }
-    private sealed class C322409E : NumberHolder<ulong> { public C322409E(ulong v) { V = v; } public override E5349B3B IC8A9FAE() => new C322409E(V); }
-    private sealed class D893A6BC : NumberHolder<float> { public D893A6BC(float v) { V = v; } public override E5349B3B IC8A9FAE() => new D893A6BC(V); }
-    private sealed class AB0C0D93 : NumberHolder<double> { public AB0C0D93(double v) { V = v; } public override E5349B3B IC8A9FAE() => new AB0C0D93(V); }
+    private sealed class BooleanHolder : NumberHolder<bool> { public BooleanHolder(bool v) { V = v; } public override ValueHolder Copy() => new BooleanHolder(V); }
+    private sealed class SByteHolder : NumberHolder<sbyte> { public SByteHolder(sbyte v) { V = v; } public override ValueHolder Copy() => new SByteHolder(V); }
+    private sealed class ByteHolder : NumberHolder<byte> { public ByteHolder(byte v) { V = v; } public override ValueHolder Copy() => new ByteHolder(V); }
+    private sealed class Int16Holder : NumberHolder<short> { public Int16Holder(short v) { V = v; } public override ValueHolder Copy() => new Int16Holder(V); }
+    private sealed class UInt16Holder : NumberHolder<ushort> { public UInt16Holder(ushort v) { V = v; } public override ValueHolder Copy() => new UInt16Holder(V); }
+    private sealed class UInt64Holder : NumberHolder<ulong> { public UInt64Holder(ulong v) { V = v; } public override ValueHolder Copy() => new UInt64Holder(V); }
+    private sealed class SingleHolder : NumberHolder<float> { public SingleHolder(float v) { V = v; } public override ValueHolder Copy() => new SingleHolder(V); }
+    private sealed class DoubleHolder : NumberHolder<double> { public DoubleHolder(double v) { V = v; } public override ValueHolder Copy() => new DoubleHolder(V); }
 
-    private sealed class D2BD5F04 : NumberHolder<long>
+    private sealed class Int64Holder : NumberHolder<long>
     {
-        public D2BD5F04(long v) { V = v; }
-        public override E5349B3B IC8A9FAE() => new D2BD5F04(V);
-        /// <summary>Signed 64-bit division, as OFA1DCBE.CB0BA599 is for 32 bits.</summary>
-        public static E5349B3B NB1A419C(E5349B3B left, E5349B3B right) => new D2BD5F04(left.P10D33B7() / right.P10D33B7());
+        public Int64Holder(long v) { V = v; }
+        public override ValueHolder Copy() => new Int64Holder(V);
+        /// <summary>Signed 64-bit division, as Int32Holder.Divide is for 32 bits.</summary>
+        public static ValueHolder Divide(ValueHolder left, ValueHolder right) => new Int64Holder(left.ToInt64() / right.ToInt64());
     }
 
     /// <summary>A native integer; the three operations are subtraction, addition and multiplication.</summary>
-    private sealed class PE161CBE : NumberHolder<long>
+    private sealed class NativeIntHolder : NumberHolder<long>
     {
-        public PE161CBE(nint v) { V = v; }
-        public override E5349B3B IC8A9FAE() => new PE161CBE((nint)V);
-        public override nint DDA78F83() => (nint)V;
-        public static E5349B3B F29ACD3C(E5349B3B left, E5349B3B right) => new PE161CBE((nint)(left.P10D33B7() - right.P10D33B7()));
-        public static E5349B3B NC8916BC(E5349B3B left, E5349B3B right) => new PE161CBE((nint)(left.P10D33B7() + right.P10D33B7()));
-        public static E5349B3B FCA52814(E5349B3B left, E5349B3B right) => new PE161CBE((nint)(left.P10D33B7() * right.P10D33B7()));
+        public NativeIntHolder(nint v) { V = v; }
+        public override ValueHolder Copy() => new NativeIntHolder((nint)V);
+        public override nint ToNativeInt() => (nint)V;
+        public static ValueHolder Subtract(ValueHolder left, ValueHolder right) => new NativeIntHolder((nint)(left.ToInt64() - right.ToInt64()));
+        public static ValueHolder Add(ValueHolder left, ValueHolder right) => new NativeIntHolder((nint)(left.ToInt64() + right.ToInt64()));
+        public static ValueHolder Multiply(ValueHolder left, ValueHolder right) => new NativeIntHolder((nint)(left.ToInt64() * right.ToInt64()));
     }
 
-    private sealed class PE142894 : NumberHolder<ulong>
+    private sealed class NativeUIntHolder : NumberHolder<ulong>
     {
-        public PE142894(nuint v) { V = v; }
-        public override E5349B3B IC8A9FAE() => new PE142894((nuint)V);
+        public NativeUIntHolder(nuint v) { V = v; }
+        public override ValueHolder Copy() => new NativeUIntHolder((nuint)V);
     }
 
     /// <summary>An address (by-ref value).</summary>
-    private sealed class AC09C220 : NumberHolder<long>
+    private sealed class AddressHolder : NumberHolder<long>
     {
-        public AC09C220(nint v) { V = v; }
-        public override E5349B3B IC8A9FAE() => new AC09C220((nint)V);
-        public override nint DDA78F83() => (nint)V;
+        public AddressHolder(nint v) { V = v; }
+        public override ValueHolder Copy() => new AddressHolder((nint)V);
+        public override nint ToNativeInt() => (nint)V;
     }
 
     /// <summary>An object reference.</summary>
-    private class C71F71A5 : E5349B3B
+    private class ObjectHolder : ValueHolder
     {
         protected object Value;
-        public C71F71A5(object value) { Value = value; }
-        public override object K510751F() => Value;
-        public override E5349B3B IC8A9FAE() => new C71F71A5(Value);
-        public override void DE841B2C(object value) { Value = value is E5349B3B holder ? holder.K510751F() : value; }
+        public ObjectHolder(object value) { Value = value; }
+        public override object GetValue() => Value;
+        public override ValueHolder Copy() => new ObjectHolder(Value);
+        public override void SetValue(object value) { Value = value is ValueHolder holder ? holder.GetValue() : value; }
     }
 
-    private sealed class M989809B : C71F71A5 { public M989809B(object value) : base(value) { } }
-    private sealed class J30CB38A : C71F71A5 { public J30CB38A(object value) : base(value) { } }
+    private sealed class M989809B : ObjectHolder { public M989809B(object value) : base(value) { } }
+    private sealed class J30CB38A : ObjectHolder { public J30CB38A(object value) : base(value) { } }
 
     /// <summary>A structure value; the copy is a new box.</summary>
-    private sealed class E01BA182 : C71F71A5
+    private sealed class StructHolder : ObjectHolder
     {
         private readonly Type _type;
-        public E01BA182(Type type, object value) : base(value) { _type = type; }
-        public override E5349B3B IC8A9FAE() => new E01BA182(_type, System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(Value));
+        public StructHolder(Type type, object value) : base(value) { _type = type; }
+        public override ValueHolder Copy() => new StructHolder(_type, System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(Value));
     }
 
     /// <summary>An element of an array.</summary>
-    private sealed class JFA787A8 : E5349B3B
+    private sealed class ArrayElementHolder : ValueHolder
     {
         private readonly Array _array;
         private readonly int _index;
-        public JFA787A8(object array, int index) { _array = (Array)array; _index = index; }
-        public override object K510751F() => _array.GetValue(_index);
-        public override E5349B3B IC8A9FAE() => this;
-        public override void DE841B2C(object value) =>
-            _array.SetValue(value is E5349B3B holder ? holder.BE334D95(_array.GetType().GetElementType()).K510751F() : value, _index);
-        public override E5349B3B J2834D8A() => HB3CD88D(K510751F(), _array.GetType().GetElementType());
+        public ArrayElementHolder(object array, int index) { _array = (Array)array; _index = index; }
+        public override object GetValue() => _array.GetValue(_index);
+        public override ValueHolder Copy() => this;
+        public override void SetValue(object value) =>
+            _array.SetValue(value is ValueHolder holder ? holder.ConvertTo(_array.GetType().GetElementType()).GetValue() : value, _index);
+        public override ValueHolder Dereference() => Wrap(GetValue(), _array.GetType().GetElementType());
     }
 
     /// <summary>A field of the object held by the target.</summary>
-    private sealed class J1BCD621 : E5349B3B
+    private sealed class InstanceFieldHolder : ValueHolder
     {
         private readonly FieldInfo _field;
-        private readonly E5349B3B _target;
-        public J1BCD621(object field, E5349B3B target) { _field = (FieldInfo)field; _target = target; }
-        public override object K510751F() => _target.I412550A(_field);
-        public override E5349B3B IC8A9FAE() => this;
-        public override void DE841B2C(object value) =>
-            _target.EB1D0E04(_field, value is E5349B3B holder ? holder.BE334D95(_field.FieldType).K510751F() : value);
-        public override E5349B3B J2834D8A() => HB3CD88D(K510751F(), _field.FieldType);
+        private readonly ValueHolder _target;
+        public InstanceFieldHolder(object field, ValueHolder target) { _field = (FieldInfo)field; _target = target; }
+        public override object GetValue() => _target.GetFieldValue(_field);
+        public override ValueHolder Copy() => this;
+        public override void SetValue(object value) =>
+            _target.SetFieldValue(_field, value is ValueHolder holder ? holder.ConvertTo(_field.FieldType).GetValue() : value);
+        public override ValueHolder Dereference() => Wrap(GetValue(), _field.FieldType);
     }
 
     /// <summary>A static field.</summary>
-    private sealed class AD9E5D28 : E5349B3B
+    private sealed class StaticFieldHolder : ValueHolder
     {
         private readonly FieldInfo _field;
         private readonly OpcodeInterpreter _owner;
-        public AD9E5D28(object field, OpcodeInterpreter owner) { _field = (FieldInfo)field; _owner = owner; }
-        public override object K510751F() => _field.GetValue(null);
-        public override E5349B3B IC8A9FAE() => this;
-        public override void DE841B2C(object value) =>
-            _field.SetValue(null, value is E5349B3B holder ? holder.BE334D95(_field.FieldType).K510751F() : value);
-        public override E5349B3B J2834D8A() => HB3CD88D(K510751F(), _field.FieldType);
+        public StaticFieldHolder(object field, OpcodeInterpreter owner) { _field = (FieldInfo)field; _owner = owner; }
+        public override object GetValue() => _field.GetValue(null);
+        public override ValueHolder Copy() => this;
+        public override void SetValue(object value) =>
+            _field.SetValue(null, value is ValueHolder holder ? holder.ConvertTo(_field.FieldType).GetValue() : value);
+        public override ValueHolder Dereference() => Wrap(GetValue(), _field.FieldType);
     }
 
     /// <summary>A reference to a local slot's holder.</summary>
-    private sealed class E2AE4C9F : E5349B3B
+    private sealed class LocalReferenceHolder : ValueHolder
     {
-        private readonly E5349B3B _local;
-        public E2AE4C9F(E5349B3B local) { _local = local; }
-        public override object K510751F() => _local.K510751F();
-        public override E5349B3B IC8A9FAE() => this;
-        public override void DE841B2C(object value) => _local.DE841B2C(value);
-        public override E5349B3B J2834D8A() => _local.IC8A9FAE();
+        private readonly ValueHolder _local;
+        public LocalReferenceHolder(ValueHolder local) { _local = local; }
+        public override object GetValue() => _local.GetValue();
+        public override ValueHolder Copy() => this;
+        public override void SetValue(object value) => _local.SetValue(value);
+        public override ValueHolder Dereference() => _local.Copy();
     }
 
     /// <summary>A result with its overflow code (0 when the result fits).</summary>
-    private sealed class M52B79AB : E5349B3B
+    private sealed class OverflowResultHolder : ValueHolder
     {
-        private readonly E5349B3B _value;
+        private readonly ValueHolder _value;
         private readonly int _overflowCode;
-        public M52B79AB(E5349B3B value, int overflowCode) { _value = value; _overflowCode = overflowCode; }
-        public override object K510751F() => _value.K510751F();
-        public override E5349B3B IC8A9FAE() => new M52B79AB(_value.IC8A9FAE(), _overflowCode);
-        public override void DE841B2C(object value) => _value.DE841B2C(value);
-        public override int F82BF415() => _value.F82BF415();
-        public override long P10D33B7() => _value.P10D33B7();
+        public OverflowResultHolder(ValueHolder value, int overflowCode) { _value = value; _overflowCode = overflowCode; }
+        public override object GetValue() => _value.GetValue();
+        public override ValueHolder Copy() => new OverflowResultHolder(_value.Copy(), _overflowCode);
+        public override void SetValue(object value) => _value.SetValue(value);
+        public override int ToInt32() => _value.ToInt32();
+        public override long ToInt64() => _value.ToInt64();
     }
 }

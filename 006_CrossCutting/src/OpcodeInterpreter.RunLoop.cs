@@ -15,13 +15,13 @@ public partial class OpcodeInterpreter
         }
         while (count != 0);
         value = _reader.ReadInt9();
-        _frame.Push(new OpcodeInterpreter.OFA1DCBE(value));
+        _frame.Push(new OpcodeInterpreter.Int32Holder(value));
     }
 
     public object Run(object argument, int position)
     {
         _reader.MoveTo((object)position);
-        _frame.Push(new OpcodeInterpreter.C71F71A5(argument));
+        _frame.Push(new OpcodeInterpreter.ObjectHolder(argument));
         object result;
         try
         {
@@ -54,7 +54,7 @@ public partial class OpcodeInterpreter
                 }
             }
 
-            result = _frame.Pop().K510751F();
+            result = _frame.Pop().GetValue();
         }
         finally
         {
@@ -71,6 +71,6 @@ public partial class OpcodeInterpreter
         long bits = _reader.ReadLong();
         // The 64 raw bits are reinterpreted, not converted, so NaN payloads and negative zero come
         // through unchanged.
-        _frame.Push(new OpcodeInterpreter.AB0C0D93(BitConverter.Int64BitsToDouble(bits)));
+        _frame.Push(new OpcodeInterpreter.DoubleHolder(BitConverter.Int64BitsToDouble(bits)));
     }
 }

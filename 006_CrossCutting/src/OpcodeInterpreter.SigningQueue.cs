@@ -419,80 +419,80 @@ public partial class OpcodeInterpreter
 
     private void L2292828()
     {
-        E5349B3B targetType = _frame.Pop();
-        E5349B3B value = _frame.Pop();
-        _frame.Push(value.BE334D95((Type)targetType.K510751F()));
+        ValueHolder targetType = _frame.Pop();
+        ValueHolder value = _frame.Pop();
+        _frame.Push(value.ConvertTo((Type)targetType.GetValue()));
         short index = _reader.ReadShort8();
-        E5349B3B local = _frame.GetLocal(index);
-        _frame.Push(local.IC8A9FAE());
+        ValueHolder local = _frame.GetLocal(index);
+        _frame.Push(local.Copy());
         index = _reader.ReadShort8();
         local = _frame.GetLocal(index);
-        E5349B3B copy = local.IC8A9FAE();
+        ValueHolder copy = local.Copy();
         // ~a | ~b equals ~(a & b). Example: a=6, b=3 gives ~2 = -3.
-        int left = ~_frame.Pop().F82BF415();
-        int right = ~copy.F82BF415();
-        _frame.Push(new OFA1DCBE(left | right));
+        int left = ~_frame.Pop().ToInt32();
+        int right = ~copy.ToInt32();
+        _frame.Push(new Int32Holder(left | right));
     }
 
     private void AA8E1F92()
     {
-        E5349B3B top = _frame.Pop();
-        int left = ~_frame.Pop().F82BF415();
-        int right = ~top.F82BF415();
-        E5349B3B combined = new OFA1DCBE(left | right);
+        ValueHolder top = _frame.Pop();
+        int left = ~_frame.Pop().ToInt32();
+        int right = ~top.ToInt32();
+        ValueHolder combined = new Int32Holder(left | right);
         // The NAND result is added to the next popped value, with normal int wraparound on
         // overflow.
-        int addend = _frame.Pop().F82BF415();
-        int combinedValue = combined.F82BF415();
-        _frame.Push(new OFA1DCBE(addend + combinedValue));
+        int addend = _frame.Pop().ToInt32();
+        int combinedValue = combined.ToInt32();
+        _frame.Push(new Int32Holder(addend + combinedValue));
         short index = _reader.ReadShort8();
-        E5349B3B local = _frame.GetLocal(index);
-        E5349B3B copy = local.IC8A9FAE();
-        int popped = ~_frame.Pop().F82BF415();
-        int localBits = ~copy.F82BF415();
-        _frame.Push(new OFA1DCBE(popped | localBits));
+        ValueHolder local = _frame.GetLocal(index);
+        ValueHolder copy = local.Copy();
+        int popped = ~_frame.Pop().ToInt32();
+        int localBits = ~copy.ToInt32();
+        _frame.Push(new Int32Holder(popped | localBits));
         // Index -1 is passed as it stands.
         local = _frame.GetLocal(-1);
-        _frame.Push(local.IC8A9FAE());
+        _frame.Push(local.Copy());
     }
 
     private void MDA8A820()
     {
-        E5349B3B top = _frame.Pop();
-        int left = _frame.Pop().F82BF415();
-        int right = top.F82BF415();
+        ValueHolder top = _frame.Pop();
+        int left = _frame.Pop().ToInt32();
+        int right = top.ToInt32();
         // Sum of the two popped ints, stored through a reference built from the token's resolved
         // target.
-        E5349B3B sum = new OFA1DCBE(left + right);
+        ValueHolder sum = new Int32Holder(left + right);
         int token = _reader.ReadInt1();
-        E5349B3B target = new C71F71A5(ResolveToken(token));
-        E5349B3B reference = new AD9E5D28(target.K510751F(), this);
-        reference.DE841B2C(sum);
+        ValueHolder target = new ObjectHolder(ResolveToken(token));
+        ValueHolder reference = new StaticFieldHolder(target.GetValue(), this);
+        reference.SetValue(sum);
     }
 
     private void N4BB1A9F()
     {
-        E5349B3B top = _frame.Pop();
-        int left = ~_frame.Pop().F82BF415();
-        int right = ~top.F82BF415();
-        E5349B3B combined = new OFA1DCBE(left | right);
+        ValueHolder top = _frame.Pop();
+        int left = ~_frame.Pop().ToInt32();
+        int right = ~top.ToInt32();
+        ValueHolder combined = new Int32Holder(left | right);
         short index = _reader.ReadShort5();
         _frame.SetLocal(index, combined);
         // The popped value here is discarded.
         _frame.Pop();
         index = _reader.ReadShort5();
-        E5349B3B value = _frame.Pop();
+        ValueHolder value = _frame.Pop();
         _frame.SetLocal(index, value);
         index = _reader.ReadShort5();
         value = _frame.GetLocal(index);
-        _frame.Push(value.IC8A9FAE());
+        _frame.Push(value.Copy());
     }
 
     private void NE833B3E()
     {
         short index = _reader.ReadShort4();
-        E5349B3B local = _frame.GetLocal(index);
-        E5349B3B copy = local.IC8A9FAE();
+        ValueHolder local = _frame.GetLocal(index);
+        ValueHolder copy = local.Copy();
         index = _reader.ReadShort4();
         _frame.SetLocal(index, copy);
     }
@@ -500,39 +500,39 @@ public partial class OpcodeInterpreter
     private void I62AA8BA()
     {
         int constant = _reader.ReadInt5();
-        _frame.Push(new OFA1DCBE(constant));
+        _frame.Push(new Int32Holder(constant));
         short index = _reader.ReadShort6();
-        E5349B3B local = _frame.GetLocal(index);
-        E5349B3B copy = local.IC8A9FAE();
-        int popped = ~_frame.Pop().F82BF415();
-        int localBits = ~copy.F82BF415();
-        _frame.Push(new OFA1DCBE(popped | localBits));
+        ValueHolder local = _frame.GetLocal(index);
+        ValueHolder copy = local.Copy();
+        int popped = ~_frame.Pop().ToInt32();
+        int localBits = ~copy.ToInt32();
+        _frame.Push(new Int32Holder(popped | localBits));
     }
 
     private void HD23318A()
     {
         int token = _reader.ReadInt3();
-        E5349B3B firstType = new C71F71A5(ResolveToken(token));
-        E5349B3B value = _frame.Pop();
-        E5349B3B converted = value.BE334D95((Type)firstType.K510751F());
+        ValueHolder firstType = new ObjectHolder(ResolveToken(token));
+        ValueHolder value = _frame.Pop();
+        ValueHolder converted = value.ConvertTo((Type)firstType.GetValue());
         token = _reader.ReadInt3();
-        E5349B3B secondType = new C71F71A5(ResolveToken(token));
-        _frame.Push(converted.BE334D95((Type)secondType.K510751F()));
+        ValueHolder secondType = new ObjectHolder(ResolveToken(token));
+        _frame.Push(converted.ConvertTo((Type)secondType.GetValue()));
     }
 
     private void A6926B3C()
     {
         int constant = _reader.ReadInt7();
         // The constant is read to advance past the operand. The created value is not used.
-        new OFA1DCBE(constant);
+        new Int32Holder(constant);
     }
 
     private void NF2A7B2E()
     {
         // The right operand is popped first, so the operands reach PC09DEA9 in their original
         // order.
-        E5349B3B right = _frame.Pop();
-        E5349B3B left = _frame.Pop();
-        _frame.Push(PE161CBE.PC09DEA9(left, right));
+        ValueHolder right = _frame.Pop();
+        ValueHolder left = _frame.Pop();
+        _frame.Push(NativeIntHolder.PC09DEA9(left, right));
     }
 }

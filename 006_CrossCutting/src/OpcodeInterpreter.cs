@@ -3,7 +3,7 @@ public partial class OpcodeInterpreter
     private void ID01FB9F()
     {
         short index;
-        OpcodeInterpreter.E5349B3B local;
+        OpcodeInterpreter.ValueHolder local;
         byte c = 172;
         c = (byte)(640298652 >> (int)(c % 3070318978u) >> 8);
         index = (short)((4254213532u % (uint)~(c - c) > (uint)(c + (c | -1967960287) << (688107298 ^ c) - c) ? 1 : 0) - -65533);
@@ -11,18 +11,18 @@ public partial class OpcodeInterpreter
         if (8 - c != 0)
         {
             int top, value;
-            OpcodeInterpreter.E5349B3B copy = local.IC8A9FAE();
-            OpcodeInterpreter.E5349B3B operand = copy;
+            OpcodeInterpreter.ValueHolder copy = local.Copy();
+            OpcodeInterpreter.ValueHolder operand = copy;
             // This pops the top value, and the sum is pushed in its place.
-            top = this._frame.Pop().F82BF415();
-            value = operand.F82BF415();
-            this._frame.Push(new OpcodeInterpreter.OFA1DCBE(top + value));
+            top = this._frame.Pop().ToInt32();
+            value = operand.ToInt32();
+            this._frame.Push(new OpcodeInterpreter.Int32Holder(top + value));
         }
     }
 
     private void N791558B()
     {
-        OpcodeInterpreter.E5349B3B right, left;
+        OpcodeInterpreter.ValueHolder right, left;
         short c;
         // The body runs exactly once, because c / c is 1, 1 & 127419831 is 1, anything % 1 is 0,
         // so the loop condition is always false.
@@ -32,7 +32,7 @@ public partial class OpcodeInterpreter
             // Popped second, so left was below right and keeps its operand order in the combine.
             left = this._frame.Pop();
             c = 25082;
-            this._frame.Push(OpcodeInterpreter.PE161CBE.NC8916BC(left, right));
+            this._frame.Push(OpcodeInterpreter.NativeIntHolder.Add(left, right));
         }
         while (((c > c - c ? 1 : 0) << 9) * ((int)(2771939117u / (uint)c) % (c / c & 127419831)) != 0);
     }
