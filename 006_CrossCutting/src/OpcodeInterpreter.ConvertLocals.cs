@@ -2,21 +2,21 @@ using System;
 
 public partial class OpcodeInterpreter
 {
-    private void B09983BA()
+    private void ExecuteLoadFieldElementByteIndex()
     {
         ValueHolder first = _frame.Pop();
         ValueHolder second = _frame.Pop();
-        // The value popped first goes into the pair unwrapped, while the second goes in as it was
+        // The value popped first goes into the field holder unwrapped, while the second goes in as it was
         // popped.
-        ValueHolder pair = new InstanceFieldHolder(first.GetValue(), second);
-        ValueHolder pairCopy = pair.Dereference();
+        ValueHolder fieldHolder = new InstanceFieldHolder(first.GetValue(), second);
+        ValueHolder fieldValue = fieldHolder.Dereference();
         byte operand = _reader.ReadByte2();
         ValueHolder operandValue = new ByteHolder(operand);
-        ValueHolder result = new ArrayElementHolder(pairCopy.GetValue(), operandValue.ToInt32());
+        ValueHolder result = new ArrayElementHolder(fieldValue.GetValue(), operandValue.ToInt32());
         _frame.Push(result.Dereference());
     }
 
-    private void DE03B481()
+    private void ExecuteLoadLocalDereferenceConvert()
     {
         short localIndex = _reader.ReadShort7();
         ValueHolder local = _frame.GetLocal(localIndex);
@@ -29,7 +29,7 @@ public partial class OpcodeInterpreter
         _frame.Push(value.ConvertTo((Type)typeValue.GetValue()));
     }
 
-    private void K7843607()
+    private void ExecuteShiftLeftInt32PushOne()
     {
         ValueHolder shiftValue = _frame.Pop();
         int value = _frame.Pop().ToInt32();
@@ -42,7 +42,7 @@ public partial class OpcodeInterpreter
         _frame.Push(new ByteHolder(1));
     }
 
-    private void MBBAFF9F()
+    private void ExecuteDereferenceConvertPushByteInt32()
     {
         ValueHolder value = _frame.Pop();
         ValueHolder valueCopy = value.Dereference();
@@ -57,7 +57,7 @@ public partial class OpcodeInterpreter
         _frame.Push(new Int32Holder(number));
     }
 
-    private void DAAD6487()
+    private void ExecuteStoreSlotFourLoadLocalElement()
     {
         short slot = 4;
         ValueHolder value = _frame.Pop();
@@ -73,7 +73,7 @@ public partial class OpcodeInterpreter
         _frame.Push(result.Dereference());
     }
 
-    private void P8AE0B87()
+    private void ExecuteStoreLastLocalPushInt32LoadTwoLocals()
     {
         short slot = -1;
         ValueHolder value = _frame.Pop();
@@ -90,7 +90,7 @@ public partial class OpcodeInterpreter
         _frame.Push(secondLocal.Copy());
     }
 
-    private void FAAD0BAB()
+    private void ExecuteLoadTwoLocals()
     {
         short firstIndex = _reader.ReadShort6();
         ValueHolder firstLocal = _frame.GetLocal(firstIndex);

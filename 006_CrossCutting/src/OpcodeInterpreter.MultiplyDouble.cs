@@ -2,7 +2,7 @@ using Domain;
 
 public partial class OpcodeInterpreter
 {
-    private void D9395221()
+    private void ExecuteMultiplyDouble()
     {
         double right, left;
         short guard = -1526;

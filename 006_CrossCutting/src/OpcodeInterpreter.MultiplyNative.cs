@@ -1,5 +1,5 @@
 public partial class OpcodeInterpreter {
- private void J120FDB9() {
+ private void ExecuteMultiplyNativeInt() {
   ValueHolder left;
   // The first value taken is the top of the stack, so it becomes the right operand.
   ValueHolder right = _frame.Pop();

@@ -3,10 +3,10 @@ using Newtonsoft.Json;
 
 public partial class OpcodeInterpreter
 {
-    private void B615769F()
+    private void ExecuteConvertByteStoreLocalPushByte()
     {
-        byte num = _reader.ReadByte8();
-        OpcodeInterpreter.ValueHolder value = new ByteHolder(num);
+        byte constant = _reader.ReadByte8();
+        OpcodeInterpreter.ValueHolder value = new ByteHolder(constant);
         int token = _reader.ReadInt8();
         Type targetType = (Type)new ObjectHolder(ResolveToken(token)).GetValue();
         OpcodeInterpreter.ValueHolder converted = value.ConvertTo(targetType);
@@ -14,21 +14,21 @@ public partial class OpcodeInterpreter
         this._frame.Push(new ByteHolder(_reader.ReadByte8()));
     }
 
-    private void J21315BC()
+    private void ExecuteConvertDoubleToInt64Second()
     {
-        double num = this._frame.Pop().ToDouble();
+        double value = this._frame.Pop().ToDouble();
         // Out-of-range values get the nonzero tag instead of 0. Casting such a double to long in
         // an unchecked context gives an unspecified result, so the tag is the only reliable
         // signal.
-        if (num > -9.2233720368547779E+18 && num < 9.2233720368547758E+18)
+        if (value > -9.2233720368547779E+18 && value < 9.2233720368547758E+18)
         {
-            this._frame.Push(new OverflowResultHolder(new Int64Holder((long)num), 0));
+            this._frame.Push(new OverflowResultHolder(new Int64Holder((long)value), 0));
             return;
         }
-        this._frame.Push(new OverflowResultHolder(new Int64Holder((long)num), 1982243252));
+        this._frame.Push(new OverflowResultHolder(new Int64Holder((long)value), 1982243252));
     }
 
-    private void OC2764A9()
+    private void ExecuteNandPushInt32LoadLocalNandLocal()
     {
         OpcodeInterpreter.ValueHolder first = this._frame.Pop();
         // ~a | ~b equals ~(a & b), a NAND. For example, 12 and 10 give ~8, which is -9. The first
@@ -45,7 +45,7 @@ public partial class OpcodeInterpreter
         this._frame.Push(new Int32Holder(left | right));
     }
 
-    private void E98ED11A()
+    private void ExecuteNorNandNorLastLocal()
     {
         OpcodeInterpreter.ValueHolder first = this._frame.Pop();
         // ~a & ~b equals ~(a | b), a NOR. For 12 and 10 the result is ~14, which is -15.
@@ -63,20 +63,20 @@ public partial class OpcodeInterpreter
         this._frame.Push(new Int32Holder(left & right));
     }
 
-    private void K42AA31D()
+    private void ExecuteStoreIndirect()
     {
         // The first pop is the receiver and the second pop is the argument, so swapping the pushes
         // reverses the roles.
         this._frame.Pop().SetValue(this._frame.Pop());
     }
 
-    private void M2036E34()
+    private void ExecutePushByte()
     {
-        byte num = _reader.ReadByte3();
-        this._frame.Push(new ByteHolder(num));
+        byte value = _reader.ReadByte3();
+        this._frame.Push(new ByteHolder(value));
     }
 
-    private void FF3B69AF()
+    private void ExecuteLoadElement()
     {
         // The index is on top, so the array must have been pushed before it.
         OpcodeInterpreter.ValueHolder index = this._frame.Pop();
@@ -85,15 +85,15 @@ public partial class OpcodeInterpreter
         this._frame.Push(element.Dereference());
     }
 
-    private void D194333A()
+    private void ExecutePushMembersLoadFieldPushByte()
     {
-        byte num = _reader.ReadByte4();
+        byte count = _reader.ReadByte4();
         do
         {
             this._frame.Push(new ObjectHolder(ResolveToken(_reader.ReadInt5())));
-            num--;
+            count--;
         }
-        while (num != 0);
+        while (count != 0);
         OpcodeInterpreter.ValueHolder first = this._frame.Pop();
         OpcodeInterpreter.ValueHolder second = this._frame.Pop();
         OpcodeInterpreter.ValueHolder member = new InstanceFieldHolder(first.GetValue(), second);
@@ -101,37 +101,37 @@ public partial class OpcodeInterpreter
         this._frame.Push(new ByteHolder(_reader.ReadByte4()));
     }
 
-    private void I8A7010F()
+    private void ExecuteShiftLeftInt32LoadLocal()
     {
         // The shift count is on top. C# masks an int shift count to its low 5 bits, so a count of
         // 33 shifts by 1.
         OpcodeInterpreter.ValueHolder shift = this._frame.Pop();
-        int num = this._frame.Pop().ToInt32();
-        int num2 = shift.ToInt32();
-        this._frame.Push(new Int32Holder(num << num2));
+        int value = this._frame.Pop().ToInt32();
+        int shiftCount = shift.ToInt32();
+        this._frame.Push(new Int32Holder(value << shiftCount));
         short index = this._reader.ReadShort2();
         this._frame.Push(this._frame.GetLocal(index).Copy());
     }
 
-    private void H0070533()
+    private void ExecutePushBytesNorLocalLoadLocal()
     {
-        byte b = this._reader.ReadByte10();
+        byte count = this._reader.ReadByte10();
         do
         {
             this._frame.Push(new ByteHolder(this._reader.ReadByte10()));
-            b--;
+            count--;
         }
-        while (b != 0);
+        while (count != 0);
         short index = this._reader.ReadShort2();
         OpcodeInterpreter.ValueHolder local = this._frame.GetLocal(index).Copy();
-        int num = ~this._frame.Pop().ToInt32();
-        int num2 = ~local.ToInt32();
-        this._frame.Push(new Int32Holder(num & num2));
+        int left = ~this._frame.Pop().ToInt32();
+        int right = ~local.ToInt32();
+        this._frame.Push(new Int32Holder(left & right));
         index = this._reader.ReadShort2();
         this._frame.Push(this._frame.GetLocal(index).Copy());
     }
 
-    private void F1A3478B()
+    private void ExecuteConvertPushBytePushMember()
     {
         // The type sits above the value to convert.
         OpcodeInterpreter.ValueHolder typeHolder = this._frame.Pop();
@@ -141,12 +141,12 @@ public partial class OpcodeInterpreter
         this._frame.Push(new ObjectHolder(ResolveToken(_reader.ReadInt8())));
     }
 
-    private void E507FA01()
+    private void ExecutePushMember()
     {
         this._frame.Push(new ObjectHolder(ResolveToken(_reader.ReadInt1())));
     }
 
-    private void E93ECE84()
+    private void ExecuteNorTwice()
     {
         OpcodeInterpreter.ValueHolder first = this._frame.Pop();
         int left = ~this._frame.Pop().ToInt32();

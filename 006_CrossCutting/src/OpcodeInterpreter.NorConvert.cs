@@ -1,7 +1,7 @@
 using System;
 
 public partial class OpcodeInterpreter {
-    private void C6291AB7() {
+    private void ExecuteConvertStoreSlotZeroPopLoadLocal() {
         ValueHolder target = _frame.Pop();
         ValueHolder value = _frame.Pop();
         ValueHolder converted = value.ConvertTo((Type)target.GetValue());
@@ -14,19 +14,19 @@ public partial class OpcodeInterpreter {
         _frame.Push(local.Copy());
     }
 
-    private void C29823B3() {
+    private void ExecutePopTwoFirst() {
         _frame.Pop();
         _frame.Pop();
     }
 
-    private void O6AA3506() {
+    private void ExecuteConvertToTokenType() {
         int token = _reader.ReadInt2();
         ValueHolder type = new ObjectHolder(ResolveToken(token));
         ValueHolder value = _frame.Pop();
         _frame.Push(value.ConvertTo((Type)type.GetValue()));
     }
 
-    private void P5BCCFA1() {
+    private void ExecuteDivideDouble() {
         // The divisor is on top of the stack, so it is popped before the dividend. Swapping these
         // pops would invert the quotient.
         ValueHolder divisor = _frame.Pop();
@@ -37,7 +37,7 @@ public partial class OpcodeInterpreter {
         _frame.Push(new DoubleHolder(dividendValue / divisorValue));
     }
 
-    private void F13D568C() {
+    private void ExecuteConvertDoubleToInt64First() {
         double value = _frame.Pop().ToDouble();
         // NaN fails both comparisons, so it is flagged out of range. The bounds sit at the edge of
         // the long range as doubles, so only values whose cast to long fits stay unflagged.
@@ -45,7 +45,7 @@ public partial class OpcodeInterpreter {
         _frame.Push(new OverflowResultHolder(new Int64Holder((long)value), outOfRange ? 262605474 : 0));
     }
 
-    private void C717421D() {
+    private void ExecuteShiftRightUnsignedNorLoadLocal() {
         ValueHolder shiftOperand = _frame.Pop();
         // The value is read as uint, so the right shift fills with zeros. For example, 0x80000000
         // >> 4 gives 0x08000000, not a sign-filled value.
@@ -63,7 +63,7 @@ public partial class OpcodeInterpreter {
         _frame.Push(local.Copy());
     }
 
-    private void J78C46BD() {
+    private void ExecuteLoadLocalsNorLoadTwoLocals() {
         byte count = _reader.ReadByte4();
         // The body runs at least once. Because count is a byte, a count of 0 wraps to 255, so the
         // loop runs 256 times.
@@ -84,7 +84,7 @@ public partial class OpcodeInterpreter {
         _frame.Push(_frame.GetLocal(lastIndex).Copy());
     }
 
-    private void AA0A4D0C() {
+    private void ExecutePushInt32NorLocal() {
         int constant = _reader.ReadInt8();
         _frame.Push(new Int32Holder(constant));
         short index = _reader.ReadShort4();
@@ -94,7 +94,7 @@ public partial class OpcodeInterpreter {
         _frame.Push(new Int32Holder(left & right));
     }
 
-    private void LE91B038() {
+    private void ExecuteStoreStaticFieldInt32() {
         int raw = _reader.ReadInt5();
         ValueHolder value = new Int32Holder(raw);
         int token = _reader.ReadInt5();
@@ -103,21 +103,21 @@ public partial class OpcodeInterpreter {
         target.SetValue(value);
     }
 
-    private void F731CB19() {
-        byte code = _reader.ReadByte9();
-        ValueHolder operand = new ByteHolder(code);
-        ValueHolder type = _frame.Pop();
-        ValueHolder result = new ArrayElementHolder(type.GetValue(), operand.ToInt32());
+    private void ExecuteLoadElementByteIndex() {
+        byte index = _reader.ReadByte9();
+        ValueHolder operand = new ByteHolder(index);
+        ValueHolder array = _frame.Pop();
+        ValueHolder result = new ArrayElementHolder(array.GetValue(), operand.ToInt32());
         _frame.Push(result.Dereference());
     }
 
-    private void E6B296BF() {
+    private void ExecuteStoreLocal() {
         short index = _reader.ReadShort8();
         ValueHolder value = _frame.Pop();
         _frame.SetLocal(index, value);
     }
 
-    private void C197A29C() {
+    private void ExecuteNorInt64StoreLocalConvert() {
         ValueHolder rightOperand = _frame.Pop();
         // This is the same NOR as the int handlers, applied to 64-bit values.
         long left = ~_frame.Pop().ToInt64();
@@ -131,16 +131,16 @@ public partial class OpcodeInterpreter {
         _frame.Push(value.ConvertTo((Type)type.GetValue()));
     }
 
-    private void P62B64B6() {
+    private void ExecutePopTwoSecond() {
         _frame.Pop();
         _frame.Pop();
     }
 
-    private void P499682E() {
+    private void ExecutePop() {
         _frame.Pop();
     }
 
-    private void M4329F89() {
+    private void ExecuteNorInt32() {
         ValueHolder rightOperand = _frame.Pop();
         int left = ~_frame.Pop().ToInt32();
         int right = ~rightOperand.ToInt32();

@@ -2,7 +2,7 @@ using System;
 
 public partial class OpcodeInterpreter
 {
-    private void B69B6387()
+    private void ExecutePopManyPushInt32()
     {
         int value;
         // The count is read as a byte, so it ranges from 0 to 255. A count of 0 still pops once,
@@ -66,7 +66,7 @@ public partial class OpcodeInterpreter
         return result;
     }
 
-    private void E3ADC8B6()
+    private void ExecutePushDouble()
     {
         long bits = _reader.ReadLong();
         // The 64 raw bits are reinterpreted, not converted, so NaN payloads and negative zero come

@@ -1,6 +1,6 @@
 public partial class OpcodeInterpreter
 {
-    private void LDBCCB96() {
+    private void ExecuteShiftLeftInt64() {
         ValueHolder shiftOperand = _frame.Pop();
         byte shiftMask;
         long value = _frame.Pop().ToInt64();

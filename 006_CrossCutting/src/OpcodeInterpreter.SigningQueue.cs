@@ -417,7 +417,7 @@ public partial class OpcodeInterpreter
         HttpContext.Current.Application["lockSignDocumentdlp"] = dlpFiles;
     }
 
-    private void L2292828()
+    private void ExecuteConvertLoadLocalNandLocal()
     {
         ValueHolder targetType = _frame.Pop();
         ValueHolder value = _frame.Pop();
@@ -434,7 +434,7 @@ public partial class OpcodeInterpreter
         _frame.Push(new Int32Holder(left | right));
     }
 
-    private void AA8E1F92()
+    private void ExecuteNandAddNandLocalLoadLastLocal()
     {
         ValueHolder top = _frame.Pop();
         int left = ~_frame.Pop().ToInt32();
@@ -456,7 +456,7 @@ public partial class OpcodeInterpreter
         _frame.Push(local.Copy());
     }
 
-    private void MDA8A820()
+    private void ExecuteAddStoreStaticField()
     {
         ValueHolder top = _frame.Pop();
         int left = _frame.Pop().ToInt32();
@@ -470,7 +470,7 @@ public partial class OpcodeInterpreter
         reference.SetValue(sum);
     }
 
-    private void N4BB1A9F()
+    private void ExecuteNandStoreLocalPopStoreLoadLocal()
     {
         ValueHolder top = _frame.Pop();
         int left = ~_frame.Pop().ToInt32();
@@ -488,7 +488,7 @@ public partial class OpcodeInterpreter
         _frame.Push(value.Copy());
     }
 
-    private void NE833B3E()
+    private void ExecuteCopyLocal()
     {
         short index = _reader.ReadShort4();
         ValueHolder local = _frame.GetLocal(index);
@@ -497,7 +497,7 @@ public partial class OpcodeInterpreter
         _frame.SetLocal(index, copy);
     }
 
-    private void I62AA8BA()
+    private void ExecutePushInt32NandLocal()
     {
         int constant = _reader.ReadInt5();
         _frame.Push(new Int32Holder(constant));
@@ -509,7 +509,7 @@ public partial class OpcodeInterpreter
         _frame.Push(new Int32Holder(popped | localBits));
     }
 
-    private void HD23318A()
+    private void ExecuteConvertTwice()
     {
         int token = _reader.ReadInt3();
         ValueHolder firstType = new ObjectHolder(ResolveToken(token));
@@ -520,7 +520,7 @@ public partial class OpcodeInterpreter
         _frame.Push(converted.ConvertTo((Type)secondType.GetValue()));
     }
 
-    private void A6926B3C()
+    private void ExecuteSkipInt32()
     {
         int constant = _reader.ReadInt7();
         // The constant is read to advance past the operand. The created value is not used.

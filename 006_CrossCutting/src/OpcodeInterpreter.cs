@@ -1,6 +1,6 @@
 public partial class OpcodeInterpreter
 {
-    private void ID01FB9F()
+    private void ExecuteAddFixedLocal()
     {
         short index;
         OpcodeInterpreter.ValueHolder local;
@@ -20,7 +20,7 @@ public partial class OpcodeInterpreter
         }
     }
 
-    private void N791558B()
+    private void ExecuteAddNativeInt()
     {
         OpcodeInterpreter.ValueHolder right, left;
         short c;

@@ -1,6 +1,6 @@
     public partial class OpcodeInterpreter
     {
-        private void NA0AE580()
+        private void ExecuteDivideUnsignedLoadElementPushMember()
         {
             // The first value taken is the right operand and the second is the left, so swapping
             // these two reads reverses non-commutative operations.
@@ -14,7 +14,7 @@
             _frame.Push(new ObjectHolder(ResolveToken(index)));
         }
 
-        private void LB98069D()
+        private void ExecuteStoreLocalPopPushByte()
         {
             short slot = _reader.ReadShort4();
             ValueHolder value = _frame.Pop();
@@ -27,13 +27,13 @@
             new Int32Holder(index);
         }
 
-        private void KC27E420()
+        private void ExecutePushUInt16()
         {
             short value = _reader.ReadShort3();
             _frame.Push(new UInt16Holder((ushort)value));
         }
 
-        private void H715468C()
+        private void ExecuteNandInt32PushByte()
         {
             ValueHolder first = _frame.Pop();
             // By De Morgan's law, ~a | ~b equals ~(a & b), so this pushes the 32-bit NAND of the
@@ -45,7 +45,7 @@
             _frame.Push(new ByteHolder(constant));
         }
 
-        private void NDB25D1E()
+        private void ExecuteRepeatNorInt64StoreLoadLocal()
         {
             byte count = _reader.ReadByte7();
             // This is a do-while, so a count of zero still runs the body once. The byte then wraps
@@ -70,7 +70,7 @@
             _frame.Push(loaded.Copy());
         }
 
-        private void J53D712A()
+        private void ExecuteAddByteLoadLocalPushInt32()
         {
             byte constant = _reader.ReadByte1();
             ValueHolder operand = new ByteHolder(constant);
@@ -86,14 +86,14 @@
             _frame.Push(new Int32Holder(value));
         }
 
-        private void H6881F31()
+        private void ExecuteDivideInt64()
         {
             ValueHolder right = _frame.Pop();
             ValueHolder left = _frame.Pop();
             _frame.Push(Int64Holder.Divide(left, right));
         }
 
-        private void BF3D08BB()
+        private void ExecuteNorLocalAddLocalInt32()
         {
             short slot = _reader.ReadShort7();
             ValueHolder first = _frame.GetLocal(slot).Copy();
@@ -112,7 +112,7 @@
             _frame.Push(new Int32Holder(augend + addend));
         }
 
-        private void O597ADB1()
+        private void ExecuteAddInt64PushSByteLoadField()
         {
             ValueHolder first = _frame.Pop();
             long left = _frame.Pop().ToInt64();
@@ -132,7 +132,7 @@
             _frame.Push(new InstanceFieldHolder(secondField.GetValue(), firstField));
         }
 
-        private void N7968825()
+        private void ExecuteSubtractNativeInt()
         {
             ValueHolder right = _frame.Pop();
             ValueHolder left = _frame.Pop();
