@@ -1,13 +1,13 @@
-public partial class da {
+public partial class CodeInterpreter {
   private void OrComplementHandler() {
 	  ushort guard;
 	  uint left, seed;
 	  byte mask;
 	  uint right;
 	  do {
-	    da.er top = doh.B725188A();
-	    left = ~doh.B725188A().D115032C();
-	    right = ~top.D115032C();
+	    CodeInterpreter.Operand top = stack.Pop();
+	    left = ~stack.Pop().AsUInt32();
+	    right = ~top.AsUInt32();
 	    seed = 4294967294u;
 	    guard = (ushort) (1874480562 >> ~(int) (seed / 3406052225u));
 	  } while ((uint) ((-2070761926 ^ (255153566 | guard)) % -1232964937 ^ guard) < (uint)
@@ -15,37 +15,37 @@ public partial class da {
 	    (uint) (guard >> ((int) seed << 12))));
 	  // By De Morgan, the AND of the two complements is the complement of (top OR second), so this
 	  // holds NOT(top OR second).
-	  da.er combined = new da.dq((int) (left & right));
+	  CodeInterpreter.Operand combined = new CodeInterpreter.Int32Operand((int) (left & right));
 	  mask = (byte) (guard - (int) ((uint) (-(int) seed) >> guard));
-	  da.er pending = combined;
-	  right = ~doh.B725188A().D115032C();
+	  CodeInterpreter.Operand pending = combined;
+	  right = ~stack.Pop().AsUInt32();
 	  // Complementing again gives back top OR second. The value pushed below is therefore (top OR
 	  // second) OR NOT third.
-	  left = ~pending.D115032C();
+	  left = ~pending.AsUInt32();
 	  if (((short) ((mask >> guard) / -452493394) ^ -1788283447) != 0) {
-	    doh.fuu(new da.dq((int) (right | left)));
+	    stack.Push(new CodeInterpreter.Int32Operand((int) (right | left)));
 	  }
   }
 
   private void StoreElementHandler() {
 	  // The first value popped is the index, so the caller pushed it last.
-	  da.er index = doh.B725188A();
+	  CodeInterpreter.Operand index = stack.Pop();
 	  sbyte guard = 0;
 	  short seed = 0;
-	  da.er target, element = default;
+	  CodeInterpreter.Operand target, element = default;
 	  do {
-	    target = doh.B725188A();
+	    target = stack.Pop();
 	    if ((short) (-(byte) (2703788187u > (uint) seed ? 1 : 0)) != 0) {
 	      // The element is built from the second value popped together with the index.
-	      element = new da.dg(target.fks(), index.fkv());
+	      element = new CodeInterpreter.ArrayElementOperand(target.AsObject(), index.AsInt32());
 	      guard = (sbyte) (((seed | seed) / ~seed ^ seed) / ~seed);
 	    }
 	  } while ((guard / ~seed | (int) ((uint) guard >> (638882733u > (uint) seed ? 1 : 0))) / -1172099411
 	  != (int) ((uint) seed / (uint) ~guard << 18) >> seed % ~guard);
-	  da.er slot = element;
+	  CodeInterpreter.Operand slot = element;
 	  // The value to store is popped only after the element is built, so it sits deepest of the
 	  // three on the stack.
-	  target = doh.B725188A();
-	  slot.fku(target);
+	  target = stack.Pop();
+	  slot.Assign(target);
   }
 }

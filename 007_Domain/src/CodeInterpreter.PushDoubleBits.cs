@@ -1,4 +1,4 @@
-public partial class da
+public partial class CodeInterpreter
     {
         private unsafe void efp()
         {
@@ -8,19 +8,19 @@ public partial class da
             {
                 do
                 {
-                    bits = C6B59C2F.fql();
+                    bits = reader.ReadInt32K();
                 } while ((-2147105500 & (-1213510306 - seed > seed - seed ? 1 : 0)) != 0);
                 // The 64-bit operand's raw bits are reinterpreted as a double, not numerically
                 // converted, before being pushed.
-                doh.fuu(new da.ef(*(double*)(&bits)));
+                stack.Push(new CodeInterpreter.DoubleOperand(*(double*)(&bits)));
             }
         }
         private void efq()
         {
-            da.er value;
+            CodeInterpreter.Operand value;
             // The local index operand is read from the stream before the stack is popped.
-            short index = C6B59C2F.frd();
-            value = doh.B725188A();
-            doh.fus(index, value);
+            short index = reader.ReadInt16I();
+            value = stack.Pop();
+            stack.SetLocal(index, value);
         }
     }

@@ -1,10 +1,10 @@
 using System.ComponentModel.DataAnnotations;
 
-public partial class da {
+public partial class CodeInterpreter {
     private void due() {
         // Operand is read as signed 16-bit; the next line reinterprets its bits.
-        short value = C6B59C2F.frc();
+        short value = reader.ReadInt16H();
         // Cast keeps the bits, so -1 becomes 65535 when pushed.
-        doh.fuu(new da.db((ushort)value));
+        stack.Push(new CodeInterpreter.UInt16Operand((ushort)value));
     }
 }

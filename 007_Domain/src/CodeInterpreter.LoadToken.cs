@@ -1,4 +1,4 @@
-public partial class da
+public partial class CodeInterpreter
 {
     private void FD3AEDAF()
     {
@@ -7,17 +7,17 @@ public partial class da
         // Marker is always zero, so this body runs exactly once.
         do
         {
-            operand = C6B59C2F.B687A724();
+            operand = reader.ReadInt32F();
             marker = 0;
         }
         while (((byte)marker) != 0);
-        doh.fuu(new da.dl(evh(operand)));
+        stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(operand)));
     }
     private void eha()
     {
         // Right was pushed last, so pop it first; swapping breaks non-commutative operations.
-        da.er right = doh.B725188A();
-        da.er left = doh.B725188A();
-        doh.fuu(da.ew.CF377417(left, right));
+        CodeInterpreter.Operand right = stack.Pop();
+        CodeInterpreter.Operand left = stack.Pop();
+        stack.Push(CodeInterpreter.NativeIntOperand.CF377417(left, right));
     }
 }

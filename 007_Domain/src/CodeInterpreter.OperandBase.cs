@@ -1,133 +1,133 @@
 using System;
 using System.Reflection;
 
-public partial class da {
+public partial class CodeInterpreter {
 
-    private abstract partial class er {
+    private abstract partial class Operand {
 
-        public static unsafe er A3B30E96(
-                object e, Type @as) {
+        public static unsafe Operand FromObject(
+                object value, Type type) {
             // Enums are handled before the type-code switch because Type.GetTypeCode reports an
             // enum's underlying integral code, which would otherwise produce a plain integer
             // holder.
-            if (@as.IsEnum) {
-                if (e is not Enum) {
+            if (type.IsEnum) {
+                if (value is not Enum) {
                     // A raw integral value is converted to the enum type so that the holder always
                     // stores a real enum instance.
-                    e = Enum.ToObject(@as, e);
+                    value = Enum.ToObject(type, value);
                 }
 
-                return new dt(e);
+                return new EnumOperand(value);
             }
 
             // The Convert calls throw on out-of-range or unconvertible input. A null value yields
             // zero or false. Decimal, DateTime, String and Object codes fall through to the checks
             // below.
-            switch (Type.GetTypeCode(@as)) {
+            switch (Type.GetTypeCode(type)) {
                 default:
                     break;
 
                 case TypeCode.Boolean:
-                    return new ek(Convert.ToBoolean(e));
+                    return new BooleanOperand(Convert.ToBoolean(value));
 
                 case TypeCode.Char:
-                    return new ev(Convert.ToChar(e));
+                    return new CharOperand(Convert.ToChar(value));
 
                 case TypeCode.SByte:
-                    return new dh(Convert.ToSByte(e));
+                    return new SByteOperand(Convert.ToSByte(value));
 
                 case TypeCode.Byte:
-                    return new B4ADE732(Convert.ToByte(e));
+                    return new ByteOperand(Convert.ToByte(value));
 
                 case TypeCode.Int16:
-                    return new D7861704(Convert.ToInt16(e));
+                    return new Int16Operand(Convert.ToInt16(value));
 
                 case TypeCode.UInt16:
-                    return new db(Convert.ToUInt16(e));
+                    return new UInt16Operand(Convert.ToUInt16(value));
 
                 case TypeCode.Int32:
-                    return new dq(Convert.ToInt32(e));
+                    return new Int32Operand(Convert.ToInt32(value));
 
                 case TypeCode.UInt32:
-                    return new dn(Convert.ToUInt32(e));
+                    return new UInt32Operand(Convert.ToUInt32(value));
 
                 case TypeCode.Int64:
-                    return new E526B01C(Convert.ToInt64(e));
+                    return new Int64Operand(Convert.ToInt64(value));
 
                 case TypeCode.UInt64:
-                    return new ey(Convert.ToUInt64(e));
+                    return new UInt64Operand(Convert.ToUInt64(value));
 
                 case TypeCode.Single:
-                    return new ep(Convert.ToSingle(e));
+                    return new SingleOperand(Convert.ToSingle(value));
 
                 case TypeCode.Double:
-                    return new ef(Convert.ToDouble(e));
+                    return new DoubleOperand(Convert.ToDouble(value));
             }
 
             // nint and nuint report TypeCode.Object and are value types, so they must be tested
             // before the general IsValueType branch.
-            if (@as == typeof(nint)) {
-                return new ew((nint)e);
+            if (type == typeof(nint)) {
+                return new NativeIntOperand((nint)value);
             }
 
-            if (@as == typeof(nuint)) {
-                return new F122E61E((nuint)e);
+            if (type == typeof(nuint)) {
+                return new NativeUIntOperand((nuint)value);
             }
 
-            if (@as.IsValueType) {
-                return new ee(@as, e);
+            if (type.IsValueType) {
+                return new ValueTypeOperand(type, value);
             }
 
             // Pointer types are not value types, so they reach this point. The boxed pointer is
             // unwrapped to its address.
-            if (@as.IsPointer) {
-                return new ew(new IntPtr(Pointer.Unbox(e)));
+            if (type.IsPointer) {
+                return new NativeIntOperand(new IntPtr(Pointer.Unbox(value)));
             }
 
-            if (@as == typeof(ei)) {
-                return new ei((nint)e);
+            if (type == typeof(ei)) {
+                return new ei((nint)value);
             }
 
-            if (@as == typeof(dx)) {
-                return new dx((nint)e);
+            if (type == typeof(dx)) {
+                return new dx((nint)value);
             }
 
-            if (@as == typeof(ej)) {
-                return new ej(e);
+            if (type == typeof(ej)) {
+                return new ej(value);
             }
 
-            if (@as == typeof(DA8B662B)) {
-                return new DA8B662B(e);
+            if (type == typeof(DA8B662B)) {
+                return new DA8B662B(value);
             }
 
             // Any other reference type gets the generic holder.
-            return new dl(e);
+            return new ReferenceOperand(value);
         }
 
-        public virtual nint flg() {
+        public virtual nint AsNativeInt() {
             throw new InvalidOperationException();
         }
 
-        public virtual long fkt() {
-            return Convert.ToInt64(fks());
+        public virtual long AsInt64() {
+            return Convert.ToInt64(AsObject());
         }
 
-        public virtual char fkw() {
-            return Convert.ToChar(fks());
+        public virtual char AsChar() {
+            return Convert.ToChar(AsObject());
         }
 
         /// <summary>
-        /// Caches the size of a native pointer, and the first public method of er that takes a
+        /// Caches the size of a native pointer, and the first public method of Operand that takes a
         /// single void* parameter. GetMethods returns methods in no guaranteed order, so exactly
         /// one such method should exist.
         /// </summary>
-        static er() {
+        static Operand() {
             MethodInfo[] methods;
             MethodInfo m;
             ParameterInfo[] parameters;
 
-            frt = IntPtr.Size;
-            methods = typeof(er).GetMethods()
+            PointerSize = IntPtr.Size;
+            methods = typeof(Operand).GetMethods()
                 ;
             for (var i = 0; i < methods.Length; i++) {
                 m = methods[i];
@@ -140,7 +140,7 @@ public partial class da {
                     continue;
                 }
 
-                C72BDBBC = m;
+                voidPointerMethod = m;
                 return;
             }
         }
@@ -149,7 +149,7 @@ public partial class da {
     /// <summary>
     /// A growable array list. Only the first count slots are live.
     /// </summary>
-    private sealed class et<T> {
+    private sealed class GrowableList<T> {
         private int count;
 
         private T[] items;
@@ -173,10 +173,10 @@ public partial class da {
         }
 
         /// <summary>
-        /// Inserting at e equal to count appends. Later items shift one slot right to open slot e.
+        /// Inserting at index equal to count appends. Later items shift one slot right to open slot index.
         /// </summary>
-        public void ftc(int e, T @as) {
-            if (e > items.Length) {
+        public void Insert(int index, T item) {
+            if (index > items.Length) {
                 throw new IndexOutOfRangeException();
             }
 
@@ -184,29 +184,29 @@ public partial class da {
                 EnsureCapacity(count + 1);
             }
 
-            if (e < count) {
+            if (index < count) {
                 Array.Copy(
                         items,
-                        e,
+                        index,
                         items,
-                        e + 1,
-                        count - e);
+                        index + 1,
+                        count - index);
             }
 
-            items[e] = @as;
+            items[index] = item;
             count = count + 1;
         }
 
-        public void BF2B6E9B(T e) {
+        public void Add(T item) {
             if (items.Length == count) {
                 EnsureCapacity(count + 1);
             }
 
-            items[count] = e;
+            items[count] = item;
             count = count + 1;
         }
 
-        public T ftd() {
+        public T Last() {
             if (count == 0) {
                 throw new IndexOutOfRangeException();
             }
@@ -218,7 +218,7 @@ public partial class da {
         /// An index at or beyond count is ignored silently. Later items shift one slot left over
         /// the removed one.
         /// </summary>
-        public void fte(int index) {
+        public void RemoveAt(int index) {
             if (index >= count) {
                 return;
             }
@@ -235,7 +235,7 @@ public partial class da {
             }
         }
 
-        public int ftf()
+        public int Count()
             => count;
 
         /// <summary>
@@ -243,25 +243,25 @@ public partial class da {
         /// below minimum.
         /// </summary>
         private void EnsureCapacity(int minimum) {
-            int by;
+            int capacity;
 
             if (items.Length >= minimum) {
                 return;
             }
 
-            by = items.Length == 0 ? 4 : 2 * items.Length;
-            if (by > 2146435071) {
-                by = 2146435071;
+            capacity = items.Length == 0 ? 4 : 2 * items.Length;
+            if (capacity > 2146435071) {
+                capacity = 2146435071;
             }
 
-            if (by < minimum) {
-                by = minimum;
+            if (capacity < minimum) {
+                capacity = minimum;
             }
 
-            Array.Resize(ref items, by);
+            Array.Resize(ref items, capacity);
         }
 
-        public void E835CB8C() {
+        public void Clear() {
             if (count > 0) {
                 Array.Clear(items, 0, count);
                 count = 0;
@@ -271,84 +271,84 @@ public partial class da {
         /// <summary>
         /// The search is limited to the live range, so stale slots past count never match.
         /// </summary>
-        public int EE0EEBA3(T e)
+        public int IndexOf(T item)
             => Array.IndexOf<T>(
                     items,
-                    e,
+                    item,
                     0,
                     count);
 
         /// <summary>
         /// Pops the last item. Its slot is reset to default so that no reference stays held.
         /// </summary>
-        public T EFA07AB1() {
-            int @as;
+        public T Pop() {
+            int last;
 
             if (count == 0) {
                 throw new IndexOutOfRangeException();
             }
 
-            @as = count - 1;
+            last = count - 1;
 
-            var item = items[@as];
-            count = @as;
-            items[@as] = default;
+            var item = items[last];
+            count = last;
+            items[last] = default;
             return item;
         }
 
-        public et() {
+        public GrowableList() {
             items = new T[0];
         }
     }
 
-    private sealed partial class F122E61E : eh {
-        private UIntPtr DA97E413;
+    private sealed partial class NativeUIntOperand : PrimitiveOperand {
+        private UIntPtr number;
 
         /// <summary>
         /// Values above long.MaxValue wrap to negative.
         /// </summary>
-        public override long fkt() {
-            return (long)DA97E413.ToUInt64();
+        public override long AsInt64() {
+            return (long)number.ToUInt64();
         }
 
-        public override ulong F335E5B9() {
-            return DA97E413.ToUInt64();
+        public override ulong AsUInt64() {
+            return number.ToUInt64();
         }
 
         /// <summary>
         /// The narrowing accessors keep only the low bits. On a 64-bit process UIntPtr.ToUInt32
         /// throws OverflowException when the value exceeds uint.MaxValue.
         /// </summary>
-        public override byte CD3EC824() {
-            return (byte)DA97E413.ToUInt32();
+        public override byte AsByte() {
+            return (byte)number.ToUInt32();
         }
 
-        public override int fkv() {
-            return (int)DA97E413.ToUInt32();
+        public override int AsInt32() {
+            return (int)number.ToUInt32();
         }
 
-        public override bool CC99F50D() {
-            return DA97E413 != UIntPtr.Zero;
+        public override bool AsBoolean() {
+            return number != UIntPtr.Zero;
         }
 
-        public override short CE8355B7() {
-            return (short)DA97E413.ToUInt32();
+        public override short AsInt16() {
+            return (short)number.ToUInt32();
         }
 
-        public override er A516953F() {
-            return new F122E61E(DA97E413);
+        public override Operand Copy() {
+            return new NativeUIntOperand(number);
         }
 
-        public override float flh() {
-            return DA97E413.ToUInt64();
+        public override float AsSingle() {
+            return number.ToUInt64();
         }
 
-        public override ushort EB8460BF() {
-            return (ushort)DA97E413.ToUInt32();
+        public override ushort AsUInt16() {
+            return (ushort)number.ToUInt32();
         }
 
-        public override object fks() {
-            return DA97E413;
+        public override object AsObject() {
+            return number;
         }
     }
 }

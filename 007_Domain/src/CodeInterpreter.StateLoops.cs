@@ -1,4 +1,4 @@
-public partial class da {
+public partial class CodeInterpreter {
     /// <summary>
     /// Every handler here runs as a loop over `step`. The next case depends only on `state`, which
     /// is computed from the literals and the earlier values of `state`. Changing any literal or
@@ -6,20 +6,20 @@ public partial class da {
     /// </summary>
     private void esg() {
         short value = default;
-        da.er operand = default, result = default, top = default, saved = default;
+        CodeInterpreter.Operand operand = default, result = default, top = default, saved = default;
         uint first = 0u, second = 0u, state = 0u;
         int step = 0;
         while (true) {
             switch (step) {
             case 0:
                 // The top entry is popped first, so `top` is the right-hand operand and the next
-                // `B725188A()` call yields the entry beneath it.
-                top = this.doh.B725188A();
+                // `Pop()` call yields the entry beneath it.
+                top = this.stack.Pop();
                 // Both operands are complemented before they are combined. `~a | ~b` equals `~(a &
                 // b)`, a NAND. For example, a = 6 and b = 3 give a & b = 2, so the pushed value is
                 // ~2 = -3.
-                first = ~this.doh.B725188A().D115032C();
-                second = ~top.D115032C();
+                first = ~this.stack.Pop().AsUInt32();
+                second = ~top.AsUInt32();
                 state = 46662258u;
                 state = (uint)(short)(state >> ((int)(state ^ state) << (int)state));
                 if ((389811765u | state) == 0u) {
@@ -70,7 +70,7 @@ public partial class da {
             case 2:
                 // The NAND of the two popped values is wrapped but not pushed here. It is kept in
                 // `result` for the later store or re-read.
-                result = new da.dq((int)(first | second));
+                result = new CodeInterpreter.Int32Operand((int)(first | second));
                 if ((uint)((int)state % (int)(state ^ 2911227281u)) < (uint)((int)state - (short)(807922871u / state) >> ~(ushort)state)) {
                     step = 0;
                     continue;
@@ -80,9 +80,9 @@ public partial class da {
                 continue;
             case 3:
                 state = 4026532466u ^ 800513831u * (2469802793u << (int)(1720083241u % (state >> 7)));
-                // The 16-bit immediate read here becomes the slot index for `fus` and `BE9367A9`.
+                // The 16-bit immediate read here becomes the slot index for `SetLocal` and `GetLocal`.
                 // It must be read before case 7 or case 10 use `value`.
-                value = C6B59C2F.frc();
+                value = reader.ReadInt16H();
                 state = (uint)(-(int)state) - state * state;
                 if (-2017988050 / -((int)~state >> 10) == (-868965337 == ((-(int)state & (int)state) == -508757086 ? 1 : 0) ? 1 : 0)) {
                     step = 2;
@@ -123,7 +123,7 @@ public partial class da {
             case 7:
                 // The store uses whatever `value` and `operand` hold at this point. Both must be
                 // assigned on the path taken before this case runs, or the defaults are stored.
-                this.doh.fus(value, operand);
+                this.stack.SetLocal(value, operand);
                 state = (uint)((4038180775u & state) - 202088960u > state ? 1 : 0);
                 state = ((uint)(847062131u < (1956132021u & state * 2030637580u) ? 1 : 0) | state - (uint)(state < 4155427101u ? 1 : 0) << (int)state) - 2332014409u;
                 step = 1;
@@ -131,7 +131,7 @@ public partial class da {
             case 8:
                 state = 2267339542u * state + 2150501980u;
                 // The popped entry is discarded. This pop only shifts the stack depth by one.
-                this.doh.B725188A();
+                this.stack.Pop();
                 if ((1603910925u ^ state) == 0u) {
                     step = 7;
                     continue;
@@ -141,14 +141,14 @@ public partial class da {
                 continue;
             case 9:
                 state = 1295764397u ^ 54669u + state;
-                value = C6B59C2F.frc();
+                value = reader.ReadInt16H();
                 state = (uint)(1713876492u > state ? 1 : 0) - 2024957197u;
                 step = 1;
                 continue;
             case 10:
                 // This loads the entry at index `value`. Case 12 then derives `result` from it
-                // through `A516953F()`.
-                operand = this.doh.BE9367A9(value);
+                // through `Copy()`.
+                operand = this.stack.GetLocal(value);
                 state = (uint)(-((int)state >> 30));
                 state /= state << (int)(2133224853u * state) / (int)state;
                 state = (uint)(((int)state / -2087813082 >>> (int)state) - -1253541120);
@@ -159,7 +159,7 @@ public partial class da {
                 step = 12;
                 continue;
             case 12:
-                result = operand.A516953F();
+                result = operand.Copy();
                 state = (uint)(((int)(state % ~state) > (int)(state / ~state) ? 1 : 0) ^ (int)state / -2119586410);
                 if ((int)(1497038507u - state) % 29 * 1571535781 == 0) {
                     step = 5;
@@ -177,8 +177,8 @@ public partial class da {
                 // This is a second NAND round. It pops one more entry and combines it with the
                 // current `result`, so the stack shrinks by one again.
                 saved = result;
-                first = ~this.doh.B725188A().D115032C();
-                second = ~saved.D115032C();
+                first = ~this.stack.Pop().AsUInt32();
+                second = ~saved.AsUInt32();
                 state = (uint)(966293122 / ~((int)(state & state) % -2128593646) / (int)(33652736u & 2299599132u + state));
                 if ((int)((uint)(-(int)state) % (state % 3812157448u - 773597618u << 30)) == 121 >>> (int)state % 1094498951 << 6) {
                     step = 12;
@@ -194,7 +194,7 @@ public partial class da {
             case 16:
                 // The pushed value is the NAND of the operands most recently loaded into `first`
                 // and `second`, so this line must follow the latest reload in case 0 or case 14.
-                this.doh.fuu(new da.dq((int)(first | second)));
+                this.stack.Push(new CodeInterpreter.Int32Operand((int)(first | second)));
                 if ((state & state) / (uint)(37359542 >>> ((int)state & -1774300879)) / (1361906328u * state) != 0u) {
                     step = 12;
                     continue;
@@ -219,13 +219,13 @@ public partial class da {
         ushort state = 0;
         // `entry` is the top of the stack and is popped before `left`, so `left` is the deeper
         // operand.
-        da.er entry = this.doh.B725188A();
+        CodeInterpreter.Operand entry = this.stack.Pop();
         int step = 0;
         while (true) {
             switch (step) {
             case 0:
-                left = this.doh.B725188A().D115032C();
-                right = entry.D115032C();
+                left = this.stack.Pop().AsUInt32();
+                right = entry.AsUInt32();
                 // The flag starts at 0, which is the result when both operands are equal.
                 flag = 0;
                 state = 16816;
@@ -281,7 +281,7 @@ public partial class da {
                 state = (ushort)(((mask & (uint)(mask == 2894849338u ? 1 : 0)) < mask >> (int)mask ? 1 : 0) / 1828680654 - -1);
                 // Exactly one value is pushed in place of the two popped, so the net stack change
                 // is -1.
-                this.doh.fuu(new da.dq(flag));
+                this.stack.Push(new CodeInterpreter.Int32Operand(flag));
                 return;
             }
         }
@@ -294,7 +294,7 @@ public partial class da {
         int value = 0;
         uint left = 0u, right = 0u;
         sbyte small = 0;
-        da.er item = default, pending = default;
+        CodeInterpreter.Operand item = default, pending = default;
         ushort state = 21252;
         int step = 0;
         if (468462002 * (state + -1816613195) >> -(state + state) == 0) {
@@ -315,7 +315,7 @@ public partial class da {
                 continue;
             case 1:
                 // The immediate comes from the instruction stream, not from the stack.
-                value = C6B59C2F.C1AFEEA5();
+                value = reader.ReadInt32E();
                 if ((state >> 28) / 49483 != 0) {
                     step = 4;
                     continue;
@@ -328,7 +328,7 @@ public partial class da {
                 step = 2;
                 continue;
             case 2:
-                item = new da.dq(value);
+                item = new CodeInterpreter.Int32Operand(value);
                 step = 3;
                 continue;
             case 3:
@@ -353,8 +353,8 @@ public partial class da {
                 pending = item;
                 // Only one stack entry is popped. The other operand is the immediate wrapped in
                 // `pending`.
-                left = ~this.doh.B725188A().D115032C();
-                right = ~pending.D115032C();
+                left = ~this.stack.Pop().AsUInt32();
+                right = ~pending.AsUInt32();
                 state = (ushort)((uint)(-811813925 % (small ^ ((uint)small < state ? 1 : 0))) % (uint)small);
                 if (-1305884377 * small == 0) {
                     step = 1;
@@ -367,7 +367,7 @@ public partial class da {
                 state = (byte)(-(state >> state));
                 // `~left | ~right` is `~(top & immediate)`. With top = 0xFF and immediate = 0x0F
                 // the result is ~0x0F, which is 0xFFFFFFF0.
-                this.doh.fuu(new da.dq((int)(left | right)));
+                this.stack.Push(new CodeInterpreter.Int32Operand((int)(left | right)));
                 return;
             }
         }
@@ -380,7 +380,7 @@ public partial class da {
     private void CE8DCC02() {
         uint left = 0u, right = 0u;
         short index = 0;
-        da.er result = default, top = default, holder = default, pending = default;
+        CodeInterpreter.Operand result = default, top = default, holder = default, pending = default;
         sbyte state = -54;
         state = (sbyte)(state - -83513949 - (int)((uint)state / (uint)state << (state == (state ^ state) ? 1 : 0)) ^ 83513898);
         int step = 0;
@@ -407,9 +407,9 @@ public partial class da {
                 state = (sbyte)((sbyte)(state + (50374824 >> state)) - 76);
                 // The pop order is top first, so `right` holds the former top and `left` the entry
                 // below it.
-                top = this.doh.B725188A();
-                left = this.doh.B725188A().D115032C();
-                right = top.D115032C();
+                top = this.stack.Pop();
+                left = this.stack.Pop().AsUInt32();
+                right = top.AsUInt32();
                 state = (sbyte)(-(state - state));
                 if ((uint)state % (uint)(268441752 - ((state & -1165900099) << 8)) != 0u) {
                     step = 5;
@@ -422,7 +422,7 @@ public partial class da {
                 state = (sbyte)(-1 ^ (state ^ state & state << 23 | -1));
                 // The addition is unchecked 32-bit arithmetic on `uint`, so overflow wraps. For
                 // example, 0xFFFFFFFF + 2 gives 1.
-                this.doh.fuu(new da.dq((int)(left + right)));
+                this.stack.Push(new CodeInterpreter.Int32Operand((int)(left + right)));
                 state = (sbyte)(925466521 + state);
                 state = (sbyte)(57 + (state >> (state | (state | state))));
                 step = 0;
@@ -433,7 +433,7 @@ public partial class da {
                 continue;
             case 3:
                 // The 16-bit index read here selects the slot that case 4 loads.
-                index = C6B59C2F.fqf();
+                index = reader.ReadInt16E();
                 state *= 7;
                 if (state + -32355 == 0) {
                     step = 5;
@@ -446,8 +446,8 @@ public partial class da {
                 state += 44;
                 // The slot is read only after `index` is set in case 3, so case 3 must come first
                 // on any path that reaches case 4.
-                holder = this.doh.BE9367A9(index);
-                result = holder.A516953F();
+                holder = this.stack.GetLocal(index);
+                result = holder.Copy();
                 step = 5;
                 continue;
             case 5:
@@ -469,8 +469,8 @@ public partial class da {
                     pending = result;
                     // This pops the current top and NANDs it with the loaded slot value held in
                     // `pending`.
-                    left = ~this.doh.B725188A().D115032C();
-                    right = ~pending.D115032C();
+                    left = ~this.stack.Pop().AsUInt32();
+                    right = ~pending.AsUInt32();
                     state = (sbyte)(byte)(4004168615u / (uint)state + 0u);
                 } while ((int)((uint)((1326760711 / state == -2138701414 ? 1 : 0) < state / 126189060 ? 1 : 0) * (3769873677u % (uint)state)) > (ushort)(-state));
                 state = (sbyte)(72u % (uint)(238850980 / (state % -1995309675) >> 31) - 49u);
@@ -482,7 +482,7 @@ public partial class da {
                 continue;
             case 8:
                 // The pushed value is the NAND of the values last stored in `left` and `right`.
-                this.doh.fuu(new da.dq((int)(left | right)));
+                this.stack.Push(new CodeInterpreter.Int32Operand((int)(left | right)));
                 return;
             }
         }
@@ -490,8 +490,8 @@ public partial class da {
 
     /// <summary>
     /// This handler reads a count and a code from the instruction stream. It builds entries with
-    /// `dl(evh(count))`, may store one into a slot, and pushes either a `B4ADE732` built from the
-    /// code or a new `dl` entry.
+    /// `ReferenceOperand(ResolveToken(count))`, may store one into a slot, and pushes either a `ByteOperand` built from the
+    /// code or a new `ReferenceOperand` entry.
     /// </summary>
     private void esi() {
         int count = 0;
@@ -500,7 +500,7 @@ public partial class da {
         short index = 0;
         ushort mix = 0;
         byte code = 0;
-        da.er item = default;
+        CodeInterpreter.Operand item = default;
         uint state = 2531658983u;
         state = 4192037443u ^ (1283210197u | state);
         int step = 0;
@@ -528,9 +528,9 @@ public partial class da {
                 step = 1;
                 continue;
             case 1:
-                // `count` is taken from the instruction stream and passed to `evh` to build the
-                // `dl` entry.
-                count = C6B59C2F.frj();
+                // `count` is taken from the instruction stream and passed to `ResolveToken` to build the
+                // `ReferenceOperand` entry.
+                count = reader.ReadInt32D();
                 value = ~(1008063028 - (806350271 >>> (int)state));
                 step = 2;
                 continue;
@@ -550,7 +550,7 @@ public partial class da {
             case 3:
                 state = (2773352447u & mix) - 1763312525u;
                 while (true) {
-                    item = new da.dl(evh(count));
+                    item = new CodeInterpreter.ReferenceOperand(ResolveToken(count));
                     low = (byte)(((uint)value < (uint)(1941280394u > state ? 1 : 0) ? 1 : 0) % mix);
                     if (682450208u + state >= 2818945832u % (uint)~low) {
                         if ((int)((uint)(value - (int)state) / ~(low / (uint)value / (uint)~low)) >> (mix & low) != 0) {
@@ -571,7 +571,7 @@ public partial class da {
                 state = 2004648294u ^ ~(2290323248u - mix);
                 // The store uses `index`, which is set only inside the loop in case 3. The loop
                 // must run before this case or index 0 is used.
-                this.doh.fus(index, item);
+                this.stack.SetLocal(index, item);
                 if ((uint)(-1911159914 ^ value) <= (uint)(low ^ 789967875)) {
                     step = 2;
                     continue;
@@ -581,8 +581,8 @@ public partial class da {
                 continue;
             case 5:
                 state = (uint)((low > 1362620850u ? 1 : 0) >> 5 | (int)state) / (951571645u % (uint)(289101619 + low));
-                // The byte code read here feeds the `B4ADE732` pushed in case 7.
-                code = C6B59C2F.frp();
+                // The byte code read here feeds the `ByteOperand` pushed in case 7.
+                code = reader.ReadByteF();
                 state = (323211622u | (3946240821u | state)) / (uint)(short)(value | -1154208101);
                 if ((uint)(~value * (mix < (uint)value ? 1 : 0)) < (uint)((mix | mix) - -500549088 >>> (int)(state % (uint)value / (uint)(mix == mix ? 1 : 0)) * ((1352638082 >>> value) - -192929239))) {
                     step = 1;
@@ -596,20 +596,20 @@ public partial class da {
                 step = 7;
                 continue;
             case 7:
-                this.doh.fuu(new da.B4ADE732(code));
+                this.stack.Push(new CodeInterpreter.ByteOperand(code));
                 step = 8;
                 continue;
             case 8:
-                // A second count is read, so the `dl` built in case 9 uses the later operand, not
+                // A second count is read, so the `ReferenceOperand` built in case 9 uses the later operand, not
                 // the first.
-                count = C6B59C2F.frj();
+                count = reader.ReadInt32D();
                 if (1027244469u % ~(650286182u / (uint)value) >= (uint)(-1255133162 * value)) {
                     return;
                 }
                 step = 0;
                 continue;
             case 9:
-                this.doh.fuu(new da.dl(evh(count)));
+                this.stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(count)));
                 return;
             }
         }
@@ -621,7 +621,7 @@ public partial class da {
     private void CE83DF8B() {
         byte code = 0;
         uint left = 0u, right = 0u;
-        da.er holder = default;
+        CodeInterpreter.Operand holder = default;
         bool reload = false;
         sbyte state = 76;
         // The whole handler body runs only when this guard holds. When it fails, nothing is popped
@@ -652,7 +652,7 @@ public partial class da {
                 case 1:
                     // The byte immediate is read before case 2 wraps it, so case 1 must precede
                     // case 2.
-                    code = C6B59C2F.C53278A2();
+                    code = reader.ReadByteJ();
                     if (state - 1318828729 == 0) {
                         step = 1;
                         continue;
@@ -660,7 +660,7 @@ public partial class da {
                     step = 0;
                     continue;
                 case 2:
-                    holder = new da.B4ADE732(code);
+                    holder = new CodeInterpreter.ByteOperand(code);
                     reload = false;
                     do {
                         if (state == 0) {
@@ -680,8 +680,8 @@ public partial class da {
                     state = (sbyte)((1035272448 & state) - 50);
                     // Only one stack entry is popped here. The second addend is the wrapped
                     // immediate.
-                    left = this.doh.B725188A().D115032C();
-                    right = holder.D115032C();
+                    left = this.stack.Pop().AsUInt32();
+                    right = holder.AsUInt32();
                     state ^= state;
                     state = (sbyte)((-state & state >> state - state >> state * state) + 28);
                     step = 0;
@@ -689,7 +689,7 @@ public partial class da {
                 case 4:
                     state = (sbyte)(1698848835 + (state | -1698848851));
                     // The sum wraps in 32 bits, for example 0xFFFFFFFF + 1 gives 0.
-                    this.doh.fuu(new da.dq((int)(left + right)));
+                    this.stack.Push(new CodeInterpreter.Int32Operand((int)(left + right)));
                     if (-((uint)(state << state >> -1979199597 + state) > 1812754972u ? 1 : 0) != 0) {
                         step = 1;
                         continue;
@@ -711,12 +711,12 @@ public partial class da {
     /// </summary>
     private void esj() {
         short index = 0;
-        da.er item = default;
-        da.er top = this.doh.B725188A();
+        CodeInterpreter.Operand item = default;
+        CodeInterpreter.Operand top = this.stack.Pop();
         // The operands are complemented first, so `left & right` is `~(a | b)`. For example, a = 5
         // and b = 2 give ~7, which is -8.
-        uint left = ~this.doh.B725188A().D115032C();
-        uint right = ~top.D115032C();
+        uint left = ~this.stack.Pop().AsUInt32();
+        uint right = ~top.AsUInt32();
         ushort state = 41942;
         state /= state;
         state = (ushort)(state - ~state ^ 14650);
@@ -733,7 +733,7 @@ public partial class da {
                     continue;
                 }
                 state = (ushort)((uint)((state * state | -1223743531) & 43847443) / 3636155310u - uint.MaxValue);
-                item = new da.dq((int)(left & right));
+                item = new CodeInterpreter.Int32Operand((int)(left & right));
                 step = 1;
                 continue;
             case 1:
@@ -752,7 +752,7 @@ public partial class da {
                 state = (ushort)((state & 2065315756 >>> state) + 32735);
                 // The net stack effect is -2, because two entries are popped and nothing is
                 // pushed.
-                this.doh.fus(index, item);
+                this.stack.SetLocal(index, item);
                 if (1 >>> state == state * 1796604186) {
                     step = 1;
                     continue;
@@ -768,16 +768,16 @@ public partial class da {
     }
 
     /// <summary>
-    /// This handler reads two 32-bit immediates and builds a `DF8F620E` entry from them.
+    /// This handler reads two 32-bit immediates and builds a `InstanceFieldOperand` entry from them.
     /// </summary>
     private void DBAA6CB7() {
         int mix = 0;
-        da.er source = default, target = default, pending = default, item = default;
+        CodeInterpreter.Operand source = default, target = default, pending = default, item = default;
         bool again = false;
         byte state;
         // The first immediate is read before the dispatch loop starts, so it is consumed on every
         // run.
-        int value = C6B59C2F.C1AFEEA5();
+        int value = reader.ReadInt32E();
         uint seed = 4181470685u;
         state = (byte)seed;
         state = (byte)((uint)(-677421428 >> (-759754573 ^ state >>> 11)) / (ushort)seed ^ 365663u);
@@ -807,7 +807,7 @@ public partial class da {
                 continue;
             case 1:
                 // `item` is built from the first immediate and later becomes `target`.
-                item = new da.dl(evh(value));
+                item = new CodeInterpreter.ReferenceOperand(ResolveToken(value));
                 if ((int)seed > ((int)seed / (short)(state + 2133097240) > ((1849083318 >> (int)seed & -1636690935) > 630047758 ? 1 : 0) ? 1 : 0)) {
                     step = 8;
                     continue;
@@ -822,7 +822,7 @@ public partial class da {
             case 3:
                 // This overwrites `value` with a second immediate, so `pending` in case 5 uses the
                 // second one.
-                value = C6B59C2F.C1AFEEA5();
+                value = reader.ReadInt32E();
                 step = 4;
                 continue;
             case 4:
@@ -841,7 +841,7 @@ public partial class da {
                 continue;
             case 5:
                 state = (byte)((2074919321 ^ -(int)seed << (state & state) << (mix >>> state)) + -1487716540);
-                pending = new da.dl(evh(value));
+                pending = new CodeInterpreter.ReferenceOperand(ResolveToken(value));
                 again = false;
                 do {
                     if ((uint)((int)(seed * 1769248475u) ^ (int)seed >> 2) <= (ushort)(-583853800 >>> (int)seed)) {
@@ -883,10 +883,10 @@ public partial class da {
                 continue;
             case 9:
                 state = (byte)(state - -(mix >> 26 | mix) ^ 2097302);
-                // `source.fks()` is called on the entry built from the second immediate, and
+                // `source.AsObject()` is called on the entry built from the second immediate, and
                 // `target` is the one from the first. Swapping them changes the operand order of
                 // the pushed entry.
-                this.doh.fuu(new da.DF8F620E(source.fks(), target));
+                this.stack.Push(new CodeInterpreter.InstanceFieldOperand(source.AsObject(), target));
                 if (13u / (uint)~((4221307167u - seed > 1989022260u ? 1 : 0) / (int)seed) != 0u) {
                     step = 8;
                     continue;
@@ -902,13 +902,13 @@ public partial class da {
     }
 
     /// <summary>
-    /// This handler loads a slot, derives a value from it and pushes a `DF8F620E` built from a
-    /// fresh `dl` entry and that derived value.
+    /// This handler loads a slot, derives a value from it and pushes a `InstanceFieldOperand` built from a
+    /// fresh `ReferenceOperand` entry and that derived value.
     /// </summary>
     private void esk() {
-        da.er source = default;
+        CodeInterpreter.Operand source = default;
         int value = 0;
-        da.er target = default, item = default, next = default;
+        CodeInterpreter.Operand target = default, item = default, next = default;
         short index = 0;
         int state = 1;
         state = -1102078402 ^ (83533700 | state);
@@ -935,7 +935,7 @@ public partial class da {
                 continue;
             case 1:
                 // The popped entry is discarded, so this path lowers the stack depth by one.
-                this.doh.B725188A();
+                this.stack.Pop();
                 state |= 1738159924;
                 if (-((uint)(state % state) > 3971970226u ? 1 : 0) > (state ^ 34936817)) {
                     step = 7;
@@ -948,8 +948,8 @@ public partial class da {
                 state = (state == -1332620376 ? 1 : 0) - -1738159925;
                 // The slot index comes from the instruction stream, and the loaded entry is
                 // replaced later in case 7.
-                index = C6B59C2F.fqh();
-                source = this.doh.BE9367A9(index);
+                index = reader.ReadInt16F();
+                source = this.stack.GetLocal(index);
                 step = 3;
                 continue;
             case 3:
@@ -969,8 +969,8 @@ public partial class da {
             case 4:
                 // `next` is derived from the loaded slot before `value` is read. It later becomes
                 // the second argument of the pushed entry.
-                next = source.A516953F();
-                value = C6B59C2F.BB002A9A();
+                next = source.Copy();
+                value = reader.ReadInt32A();
                 step = 5;
                 continue;
             case 5:
@@ -989,7 +989,7 @@ public partial class da {
                 continue;
             case 6:
                 state = (short)state * (1762413575 + -state ^ ~(state / 2005557147)) + -779076651;
-                item = new da.dl(evh(value));
+                item = new CodeInterpreter.ReferenceOperand(ResolveToken(value));
                 state = -1471883832 ^ (int)((uint)(state % 1092753452) / (uint)state);
                 if ((state < (int)(2u / (uint)state) ? 1 : 0) == 300271341 * state * ((int)((uint)state % (uint)state) - state) << state) {
                     step = 5;
@@ -1008,7 +1008,7 @@ public partial class da {
                 continue;
             case 8:
                 state = (-1189134710 | state) % -281677426 * 559208143 ^ -876867569;
-                this.doh.fuu(new da.DF8F620E(source.fks(), target));
+                this.stack.Push(new CodeInterpreter.InstanceFieldOperand(source.AsObject(), target));
                 return;
             }
         }
@@ -1021,7 +1021,7 @@ public partial class da {
     /// </summary>
     private void esl() {
         short count = 0, index = 0;
-        da.er item = default, pending = default, result = default, top = default;
+        CodeInterpreter.Operand item = default, pending = default, result = default, top = default;
         byte shift = 0;
         uint state = 0u, left = 0u, right = 0u;
         bool flush = false;
@@ -1029,11 +1029,11 @@ public partial class da {
         while (true) {
             switch (step) {
             case 0:
-                top = this.doh.B725188A();
+                top = this.stack.Pop();
                 // This complemented pair feeds the NAND in the loop at case 1 and the AND in case
                 // 3. `~a & ~b` is `~(a | b)`.
-                left = ~this.doh.B725188A().D115032C();
-                right = ~top.D115032C();
+                left = ~this.stack.Pop().AsUInt32();
+                right = ~top.AsUInt32();
                 shift = 35;
                 state = ~(3791706156u >> shift * 120301473);
                 if (-(((-1876663654 | shift) < -1238818276 + shift ? 1 : 0) * 1636733369) > -(int)(3190614846u & 3200019213u / shift)) {
@@ -1063,7 +1063,7 @@ public partial class da {
                 }
                 state = (uint)(~(shift % (int)state) - 473963234);
                 do {
-                    pending = new da.dq((int)(left | right));
+                    pending = new CodeInterpreter.Int32Operand((int)(left | right));
                     shift = (byte)(-268435456 ^ (shift | shift));
                 } while ((uint)(((-869727102 >>> (shift | shift)) + 7408) / ~((state > 666533262u ? 1 : 0) == ((int)state >> 8) / 1513978532 ? 1 : 0)) < (uint)((int)(~state + shift) - (shift / shift ^ (ushort)state)) % 3332088484u);
                 count = (short)(1605877646u + state / shift << 3 >> 1);
@@ -1072,8 +1072,8 @@ public partial class da {
                 continue;
             case 2:
                 state = (uint)(-473963288 + (count >> (~(int)state ^ ((int)state & count) / (int)(state - 990071208u))));
-                left = ~this.doh.B725188A().D115032C();
-                right = ~pending.D115032C();
+                left = ~this.stack.Pop().AsUInt32();
+                right = ~pending.AsUInt32();
                 state = (uint)(1313905687 ^ (shift >> (1663799339 & count) ^ 830162572));
                 step = 1;
                 continue;
@@ -1081,7 +1081,7 @@ public partial class da {
                 state = (uint)((int)(state ^ 2814143491u) % -22585307 ^ -1616784758);
                 // `result` holds the NOR of the last loaded pair and is copied into `item` inside
                 // the case 4 loop.
-                result = new da.dq((int)(left & right));
+                result = new CodeInterpreter.Int32Operand((int)(left & right));
                 step = 4;
                 continue;
             case 4:
@@ -1114,7 +1114,7 @@ public partial class da {
             case 6:
                 // `index` and `item` are both assigned only inside the case 4 loop. Reaching this
                 // line without that loop stores default values.
-                this.doh.fus(index, item);
+                this.stack.SetLocal(index, item);
                 count = (short)(-((int)(3165553442u + state) & count / -207950321 ^ -1450562810));
                 state = (uint)(-((state > 1169672121u ? 1 : 0) * -(int)(161211435u >> shift)) ^ -284228952);
                 step = 1;
@@ -1123,9 +1123,9 @@ public partial class da {
                 state = (uint)(count ^ -11014);
                 // Here the first pop goes to `left` and the second to `right`. The order is the
                 // reverse of case 0, but the sum does not depend on it.
-                top = this.doh.B725188A();
-                right = this.doh.B725188A().D115032C();
-                left = top.D115032C();
+                top = this.stack.Pop();
+                right = this.stack.Pop().AsUInt32();
+                left = top.AsUInt32();
                 if ((int)state % (1 < shift * 404387712 ? 1 : 0) - (-911767936 >>> (195909001 ^ (int)state)) > (count - shift | 1334182328) / (int)~state >> (count >>> (int)state) - 94913436) {
                     step = 0;
                     continue;
@@ -1137,7 +1137,7 @@ public partial class da {
                 state = (uint)(-1815071161 ^ ~((shift >> shift) + 1815071156));
                 // The unsigned addition wraps in 32 bits before it is converted to int for the
                 // pushed entry.
-                this.doh.fuu(new da.dq((int)(right + left)));
+                this.stack.Push(new CodeInterpreter.Int32Operand((int)(right + left)));
                 return;
             }
         }
@@ -1150,9 +1150,9 @@ public partial class da {
     private void esm() {
         short value;
         do {
-            this.doh.B725188A();
+            this.stack.Pop();
             value = 430;
         } while ((int)((uint)value / (uint)value) / value / ~((value > -1138027238 ? 1 : 0) > value ? 1 : 0) - (value + 236208778) == 0);
-        this.doh.B725188A();
+        this.stack.Pop();
     }
 }

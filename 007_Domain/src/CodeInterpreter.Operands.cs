@@ -4,24 +4,24 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Reflection.Emit;
 
-public partial class da
+public partial class CodeInterpreter
 {
-    private sealed partial class dg : da.er
+    private sealed partial class ArrayElementOperand : CodeInterpreter.Operand
     {
         /// <summary>
         /// Stores a value into the wrapped array slot, first coercing it to the array's element
         /// type so that SetValue does not reject a mismatched boxed type.
         /// </summary>
-        public override void fku(object value)
+        public override void Assign(object value)
         {
-            System.Type elementType = E704E08B.GetType().GetElementType();
+            System.Type elementType = targetArray.GetType().GetElementType();
 
-            da.er operand = value as da.er;
+            CodeInterpreter.Operand operand = value as CodeInterpreter.Operand;
             if (operand != null)
             {
                 // A wrapped operand is converted to the element type and then unwrapped, so the
                 // switch below only ever sees a plain boxed value.
-                value = operand.fmb(elementType).fks();
+                value = operand.ConvertTo(elementType).AsObject();
             }
 
             // Only integral and char element types are coerced here. Any other element type gets
@@ -61,28 +61,28 @@ public partial class da
 
             // The value is written at the index given to the constructor. A bad index surfaces
             // here as an exception from SetValue.
-            E704E08B.SetValue(value, D5A0703B);
+            targetArray.SetValue(value, elementIndex);
         }
 
         /// <summary>
         /// Returns the same instance rather than a copy, so later writes through the result still
         /// land in the array slot.
         /// </summary>
-        public override da.er A516953F()
+        public override CodeInterpreter.Operand Copy()
         {
             return
                 this;
         }
 
-        public dg(object array, int index)
+        public ArrayElementOperand(object array, int index)
         {
             // The cast throws InvalidCastException at construction if the object is not an array.
-            E704E08B =
+            targetArray =
                 (
                     System.
                     Array)array;
 
-            D5A0703B = index;
+            elementIndex = index;
         }
 
         internal unsafe delegate void eu(void* p0,
@@ -95,38 +95,38 @@ public partial class da
     /// Operand holding a signed 8-bit value. Widening reads keep the sign, and unsigned reads
     /// reinterpret the bits.
     /// </summary>
-    private sealed class dh : da.eh
+    private sealed class SByteOperand : CodeInterpreter.PrimitiveOperand
     {
         private sbyte number;
 
-        public dh(sbyte number)
+        public SByteOperand(sbyte number)
         {
             this.number = number;
         }
 
-        public override sbyte fkx()
+        public override sbyte AsSByte()
         {
             return number;
         }
 
-        public override int fkv()
+        public override int AsInt32()
         {
             return number;
         }
 
-        public override long fkt()
+        public override long AsInt64()
         {
             return number;
         }
 
         public override short
-CE8355B7()
+AsInt16()
         {
             return number;
         }
 
         public override ushort
-EB8460BF()
+AsUInt16()
         {
             // Casting to an unsigned type sign-extends first, so -1 reads as 0xFFFF here,
             // 0xFFFFFFFF below and ulong.MaxValue after that.
@@ -134,27 +134,27 @@ EB8460BF()
         }
 
         public override uint
-D115032C()
+AsUInt32()
         {
             return (uint)number;
         }
 
         public override ulong
-F335E5B9()
+AsUInt64()
         {
             return (ulong)number;
         }
 
-        public override void fku(
+        public override void Assign(
 object
 value)
         {
-            da.er operand =
-                value as da.er;
+            CodeInterpreter.Operand operand =
+                value as CodeInterpreter.Operand;
             if (operand != null)
             {
                 number =
-                    operand.fkx();
+                    operand.AsSByte();
                 return;
             }
 
@@ -163,43 +163,43 @@ value)
         }
 
         public override byte
-CD3EC824()
+AsByte()
         {
             return (byte)number;
         }
 
-        public override da.er A516953F()
+        public override CodeInterpreter.Operand Copy()
         {
             // The copy is widened to a 32-bit operand, so a duplicate of this value is no longer
             // an sbyte operand.
             return
-                new da.dq(number);
+                new CodeInterpreter.Int32Operand(number);
         }
 
-        public override object fks()
+        public override object AsObject()
         {
             return number;
         }
     }
 
-    private partial class dl : da.er
+    private partial class ReferenceOperand : CodeInterpreter.Operand
     {
         private object target;
 
         private static System.Collections.Concurrent.
         ConcurrentDictionary<
             System.Type,
-            da.dl.dw>
+            CodeInterpreter.ReferenceOperand.dw>
         delegateCache = new System.Collections.Concurrent.
         ConcurrentDictionary<
             System.Type,
-            da.dl.dw>();
+            CodeInterpreter.ReferenceOperand.dw>();
 
         /// <summary>
         /// Maps a reflection object to its runtime handle wrapper. For an array it maps to the
         /// array's length instead. Any other target, including null, throws.
         /// </summary>
-        public override da.er fll()
+        public override CodeInterpreter.Operand fll()
         {
             System.Type type =
                 target as
@@ -211,7 +211,7 @@ CD3EC824()
                 null
             ) {
                 return
-                    new da.dl(
+                    new CodeInterpreter.ReferenceOperand(
                         (object)
                         type.
                         TypeHandle);
@@ -225,7 +225,7 @@ CD3EC824()
                 null
             ) {
                 return
-                    new da.dl(
+                    new CodeInterpreter.ReferenceOperand(
                         (object)
                         method.
                         MethodHandle);
@@ -239,7 +239,7 @@ CD3EC824()
                 null
             ) {
                 return
-                    new da.dl(
+                    new CodeInterpreter.ReferenceOperand(
                         (object)
                         field.
                         FieldHandle);
@@ -253,7 +253,7 @@ CD3EC824()
             ) {
                 // For arrays the result is the element count as a 32-bit operand, not a handle.
                 return
-                    new da.dq(array.Length);
+                    new CodeInterpreter.Int32Operand(array.Length);
             }
 
             throw
@@ -263,7 +263,7 @@ CD3EC824()
         /// <summary>
         /// Only a method target yields a function pointer. Every other target throws.
         /// </summary>
-        public override nint flg()
+        public override nint AsNativeInt()
         {
             System.Reflection.MethodBase method =
                 target as
@@ -281,7 +281,7 @@ CD3EC824()
             return handle.GetFunctionPointer();
         }
 
-        public override da.er fmb(System.Type type)
+        public override CodeInterpreter.Operand ConvertTo(System.Type type)
         {
             // A method that is asked for as nint is turned into its function pointer. Any other
             // target, or any other requested type, goes to the general conversion below.
@@ -297,43 +297,43 @@ CD3EC824()
                     System.RuntimeMethodHandle handle =
                         method.MethodHandle;
                     return
-                        new da.ew(
+                        new CodeInterpreter.NativeIntOperand(
                             handle.
                             GetFunctionPointer());
                 }
             }
 
             return
-                da.er.
-                A3B30E96(
+                CodeInterpreter.Operand.
+                FromObject(
                     target,
                     type);
         }
 
-        public override void fku(object value)
+        public override void Assign(object value)
         {
-            da.er operand =
+            CodeInterpreter.Operand operand =
                 value as
-                da.er;
+                CodeInterpreter.Operand;
             if (operand !=
                 null
             ) {
                 // A wrapped operand is unwrapped, so target always holds a raw object and never
                 // another operand.
-                value = operand.fks();
+                value = operand.AsObject();
             }
 
             target =
                 value;
         }
 
-        public override da.er A516953F()
+        public override CodeInterpreter.Operand Copy()
         {
             return
-                new da.dl(target);
+                new CodeInterpreter.ReferenceOperand(target);
         }
 
-        public override object fks()
+        public override object AsObject()
         {
             return
                 target;
@@ -346,41 +346,41 @@ CD3EC824()
     /// Wrapper that forwards every read and write to the inner operand, so writes through it change
     /// the inner one.
     /// </summary>
-    private class dm : da.er
+    private class ForwardingOperand : CodeInterpreter.Operand
     {
-        private da.er inner;
+        private CodeInterpreter.Operand inner;
 
-        public override object fmc(
+        public override object GetFieldValue(
 System.Reflection.FieldInfo field)
         {
             return
-                inner.fmc(field);
+                inner.GetFieldValue(field);
         }
 
-        public override void fku(object value)
+        public override void Assign(object value)
         {
-            inner.fku(value);
+            inner.Assign(value);
         }
 
-        public override void flk(
+        public override void SetFieldValue(
         System.Reflection.FieldInfo
         field,
 
         object value)
         {
-            inner.flk(field,
+            inner.SetFieldValue(field,
 
                 value);
         }
 
-        public override object fks()
+        public override object AsObject()
         {
             return
                 inner.
-                fks();
+                AsObject();
         }
 
-        public override da.er A516953F()
+        public override CodeInterpreter.Operand Copy()
         {
             // Returns the wrapper itself rather than a duplicate, so the result keeps sharing the
             // inner operand.
@@ -396,7 +396,7 @@ System.Reflection.FieldInfo field)
                 type);
         }
 
-        public dm(da.er value)
+        public ForwardingOperand(CodeInterpreter.Operand value)
         {
             inner = value;
         }
@@ -405,39 +405,39 @@ System.Reflection.FieldInfo field)
     /// <summary>
     /// Operand holding an unsigned 32-bit value. Narrowing reads keep only the low bits.
     /// </summary>
-    private sealed class dn : da.eh
+    private sealed class UInt32Operand : CodeInterpreter.PrimitiveOperand
     {
         private uint number;
 
         public override ushort
-EB8460BF()
+AsUInt16()
         {
             return (ushort)number;
         }
 
-        public override object fks()
+        public override object AsObject()
         {
             return
                 number;
         }
 
-        public override sbyte fkx()
+        public override sbyte AsSByte()
         {
             // Truncates to the low 8 bits. For example, 0x1FF reads as -1.
             return (sbyte)number;
         }
 
-        public override void fku(
+        public override void Assign(
         object value)
         {
-            da.er operand =
+            CodeInterpreter.Operand operand =
                 value as
-                da.er;
+                CodeInterpreter.Operand;
             if (operand !=
                 null
             ) {
                 number =
-                    operand.D115032C();
+                    operand.AsUInt32();
                 return;
             }
 
@@ -447,62 +447,62 @@ EB8460BF()
                     value);
         }
 
-        public override long fkt()
+        public override long AsInt64()
         {
             return
                 number;
         }
 
-        public override da.er A516953F()
+        public override CodeInterpreter.Operand Copy()
         {
             // The duplicate is a signed 32-bit operand. Values above int.MaxValue wrap, so
             // 0xFFFFFFFF becomes -1.
             return
-                new da.dq(
+                new CodeInterpreter.Int32Operand(
                     (int)number);
         }
 
         public override short
-CE8355B7()
+AsInt16()
         {
             return (short)number;
         }
 
         public override byte
-CD3EC824()
+AsByte()
         {
             return (byte)number;
         }
 
-        public override int fkv()
+        public override int AsInt32()
         {
             return (int)number;
         }
 
         public override ulong
-F335E5B9()
+AsUInt64()
         {
             return number;
         }
 
         public override uint
-D115032C()
+AsUInt32()
         {
             return number;
         }
 
-        public dn(uint value)
+        public UInt32Operand(uint value)
         {
             number = value;
         }
     }
 
-    private sealed partial class dq : da.eh
+    private sealed partial class Int32Operand : CodeInterpreter.PrimitiveOperand
     {
         /// <summary>
         /// The signed 32-bit payload. Every narrower or unsigned read below is a plain cast of it.
         /// </summary>
-        private int fmf;
+        private int number;
 
         /// <summary>
         /// Signed multiply with overflow detection. Both factors are widened to long, and the
@@ -510,20 +510,20 @@ D115032C()
         /// exact. For example, 65536 * 65536 = 2^32 truncates to 0 and is flagged. The result
         /// carries the low 32 bits plus a nonzero code on overflow, or 0 otherwise.
         /// </summary>
-        public static da.er fmg(da.er left,
-        da.er right)
+        public static CodeInterpreter.Operand MultiplySignedCheckedA(CodeInterpreter.Operand left,
+        CodeInterpreter.Operand right)
         {
-            long first = left.fkv();
+            long first = left.AsInt32();
 
             long second =
-                right.fkv();
+                right.AsInt32();
 
             long product =
                 first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (int)
@@ -538,20 +538,20 @@ D115032C()
         /// 0x10000 * 0x10000 is flagged and leaves 0. The remaining multiply methods follow either
         /// this pattern or the signed one and differ only in the code they attach.
         /// </summary>
-        public static da.er fmh(da.er left,
-        da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedA(CodeInterpreter.Operand left,
+        CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
             ulong second =
-                right.D115032C();
+                right.AsUInt32();
 
             ulong product =
                 first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -563,25 +563,25 @@ D115032C()
         /// <summary>
         /// Ints above 2^24 can lose precision here; for example, 16777217 becomes 16777216f.
         /// </summary>
-        public override float flh()
+        public override float AsSingle()
         {
-            return fmf;
+            return number;
         }
 
-        public static da.er EE15DF27(da.er left,
-        da.er right)
+        public static CodeInterpreter.Operand MultiplySignedCheckedB(CodeInterpreter.Operand left,
+        CodeInterpreter.Operand right)
         {
-            long first = left.fkv();
+            long first = left.AsInt32();
 
             long second =
-                right.fkv();
+                right.AsInt32();
 
             long product =
                 first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (int)
@@ -594,38 +594,38 @@ D115032C()
         /// Signed integer division truncates toward zero. A zero divisor throws
         /// DivideByZeroException, and int.MinValue / -1 throws OverflowException.
         /// </summary>
-        public static da.er fmi(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand Divide(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
             int dividend =
-                    left.fkv();
+                    left.AsInt32();
 
-            int divisor = right.fkv();
+            int divisor = right.AsInt32();
 
             return
-                new da.dq(
+                new CodeInterpreter.Int32Operand(
                     dividend / divisor);
         }
 
-        public override sbyte fkx()
+        public override sbyte AsSByte()
         {
             return
-                (sbyte)fmf;
+                (sbyte)number;
         }
 
-        public static da.er fmj(da.er left,
-        da.er right)
+        public static CodeInterpreter.Operand MultiplySignedCheckedC(CodeInterpreter.Operand left,
+        CodeInterpreter.Operand right)
         {
-            long first = left.fkv();
+            long first = left.AsInt32();
 
             long second =
-                    right.fkv();
+                    right.AsInt32();
 
             long product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (int)
@@ -634,46 +634,46 @@ D115032C()
                         : 0);
         }
 
-        public override char fkw()
+        public override char AsChar()
         {
             return
-                (char)fmf;
+                (char)number;
         }
 
-        public override void fku(object value)
+        public override void Assign(object value)
         {
-            da.er operand = value as da.er;
+            CodeInterpreter.Operand operand = value as CodeInterpreter.Operand;
 
             if (operand !=
                 null
             ) {
                 // A wrapped operand is read through its 32-bit view, so a wider value is truncated
-                // by that operand's own fkv.
-                fmf =
-                    operand.fkv();
+                // by that operand's own AsInt32.
+                number =
+                    operand.AsInt32();
                 return;
             }
 
             // Convert.ToInt32 rounds fractional input to the nearest even integer and throws
             // OverflowException when the value is out of int range.
-            fmf =
+            number =
                 System.Convert.ToInt32(
                     value);
         }
 
-        public static da.er CD91F499(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedB(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
             ulong second =
-                right.D115032C();
+                right.AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -682,25 +682,25 @@ D115032C()
                     : 0);
         }
 
-        public override long fkt()
+        public override long AsInt64()
         {
-            return fmf;
+            return number;
         }
 
-        public static da.er E1238895(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedC(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
             ulong second =
                     right.
-                    D115032C();
+                    AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -709,19 +709,19 @@ D115032C()
                         : 0);
         }
 
-        public static da.er fmk(da.er left,
-        da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedD(CodeInterpreter.Operand left,
+        CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
             ulong second =
-                right.D115032C();
+                right.AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -731,20 +731,20 @@ D115032C()
                     : 0);
         }
 
-        public static da.er CC25D5B1(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand MultiplySignedCheckedD(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
-            long first = left.fkv();
+            long first = left.AsInt32();
 
             long second =
-                        right.fkv();
+                        right.AsInt32();
 
             long product =
                 first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (int)
@@ -754,18 +754,18 @@ D115032C()
                     : 0);
         }
 
-        public static da.er fml(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand MultiplySignedCheckedE(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
-            long first = left.fkv();
+            long first = left.AsInt32();
 
-            long second = right.fkv();
+            long second = right.AsInt32();
 
             long product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (int)
@@ -774,18 +774,18 @@ D115032C()
                     : 0);
         }
 
-        public static da.er fmm(da.er left,
-        da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedE(CodeInterpreter.Operand left,
+        CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
-            ulong second = right.D115032C();
+            ulong second = right.AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -795,19 +795,19 @@ D115032C()
                     : 0);
         }
 
-        public static da.er B42A2B3E(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedF(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
             ulong second =
-                right.D115032C();
+                right.AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -816,18 +816,18 @@ D115032C()
                         : 0);
         }
 
-        public static da.er fmn(da.er left,
-        da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedG(CodeInterpreter.Operand left,
+        CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
-            ulong second = right.D115032C();
+            ulong second = right.AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -836,44 +836,44 @@ D115032C()
                     : 0);
         }
 
-        public override da.er A516953F()
+        public override CodeInterpreter.Operand Copy()
         {
             return
-                new da.dq(fmf);
+                new CodeInterpreter.Int32Operand(number);
         }
 
         /// <summary>
         /// Unsigned division on the bit patterns. A zero divisor throws DivideByZeroException. The
         /// quotient is reinterpreted as int, so 0xFFFFFFFF / 1 becomes -1.
         /// </summary>
-        public static da.er fmo(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand DivideUnsigned(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
-            uint dividend = left.D115032C();
+            uint dividend = left.AsUInt32();
 
             uint divisor =
-                right.D115032C();
+                right.AsUInt32();
 
             return
-                new da.dq(
+                new CodeInterpreter.Int32Operand(
                     (int)(dividend /
                         divisor));
         }
 
-        public static da.er fmp(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedH(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
             ulong second =
                     right.
-                    D115032C();
+                    AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -883,31 +883,31 @@ D115032C()
         }
 
         public override short
-CE8355B7()
+AsInt16()
         {
             return
-                (short)fmf;
+                (short)number;
         }
 
-        public override int fkv()
+        public override int AsInt32()
         {
             return
-                fmf;
+                number;
         }
 
-        public static da.er fmq(da.er
-        left, da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedI(CodeInterpreter.Operand
+        left, CodeInterpreter.Operand right)
         {
             ulong first =
-                    left.D115032C();
+                    left.AsUInt32();
 
-            ulong second = right.D115032C();
+            ulong second = right.AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
@@ -920,25 +920,25 @@ CE8355B7()
         /// The negative payload is sign-extended, so -1 reads as ulong.MaxValue.
         /// </summary>
         public override ulong
-F335E5B9()
+AsUInt64()
         {
             return
-                (ulong)fmf;
+                (ulong)number;
         }
 
-        public static da.er B1B03B00(
-da.er left, da.er right)
+        public static CodeInterpreter.Operand MultiplyUnsignedCheckedJ(
+CodeInterpreter.Operand left, CodeInterpreter.Operand right)
         {
-            ulong first = left.D115032C();
+            ulong first = left.AsUInt32();
 
             ulong second =
-                right.D115032C();
+                right.AsUInt32();
 
             ulong product = first * second;
 
             return
-                new da.EC1C53AD(
-                    new da.dq(
+                new CodeInterpreter.CheckedResultOperand(
+                    new CodeInterpreter.Int32Operand(
                         (int)product),
                     product !=
                     (uint)
