@@ -2,7 +2,7 @@ using System;
 
 public partial class CodeInterpreter
 {
-    private void CC10FA09()
+    private void NorRepeatedThenLoadLocalAndNorLocal()
     {
         byte count = reader.ReadByteB();
         // A do-while runs the body before testing, so a count of 0 wraps the byte to 255 and runs
@@ -33,7 +33,7 @@ public partial class CodeInterpreter
         stack.Push(new Int32Operand((int)(popped & local)));
     }
 
-    private void dxv()
+    private void LoadLocalConvertThenLoadToken()
     {
         short index = reader.ReadInt16G();
         Operand copy = stack.GetLocal(index).Copy();
@@ -45,7 +45,7 @@ public partial class CodeInterpreter
         stack.Push(new ReferenceOperand(ResolveToken(token)));
     }
 
-    private void CF1AD2A4()
+    private void ConvertLoadLocalsThenStoreElement()
     {
         Operand top = stack.Pop();
         Operand below = stack.Pop();
@@ -68,13 +68,13 @@ public partial class CodeInterpreter
         reference.Assign(stack.Pop());
     }
 
-    private void dxw()
+    private void PushInt16B()
     {
         short value = reader.ReadInt16J();
         stack.Push(new Int16Operand(value));
     }
 
-    private void F62BC2B8()
+    private void StoreElementThenPopTwo()
     {
         Operand top = stack.Pop();
         Operand below = stack.Pop();
@@ -86,7 +86,7 @@ public partial class CodeInterpreter
         stack.Pop();
     }
 
-    private void A934C7B8()
+    private void AddThenLoadElement()
     {
         Operand top = stack.Pop();
         uint below = stack.Pop().AsUInt32();
@@ -98,7 +98,7 @@ public partial class CodeInterpreter
         stack.Push(new ArrayElementOperand(target.AsObject(), sum.AsInt32()));
     }
 
-    private void dxx()
+    private void NorThenLoadLocal()
     {
         Operand top = stack.Pop();
         uint below = ~stack.Pop().AsUInt32();
@@ -109,14 +109,14 @@ public partial class CodeInterpreter
         stack.Push(stack.GetLocal(index).Copy());
     }
 
-    private void dxy()
+    private void LoadElement()
     {
         Operand top = stack.Pop();
         Operand below = stack.Pop();
         stack.Push(new ArrayElementOperand(below.AsObject(), top.AsInt32()));
     }
 
-    private void dxz()
+    private void LoadElementThenConvertReservedLocal()
     {
         Operand top = stack.Pop();
         Operand below = stack.Pop();
@@ -128,7 +128,7 @@ public partial class CodeInterpreter
         stack.Push(copy.ConvertTo((Type)target.AsObject()));
     }
 
-    private void C615B98B()
+    private void CompareReferencesA()
     {
         Operand top = stack.Pop();
         object left = stack.Pop().AsObject();

@@ -1,6 +1,6 @@
 public partial class CodeInterpreter {
 
-	private void fgz()
+	private void CompareNativeIntA()
 	{
 		// Operands are popped in reverse: the right one was pushed last, so it comes off the stack
 		// first.
@@ -24,7 +24,7 @@ public partial class CodeInterpreter {
 		stack.Push(new CodeInterpreter.Int32Operand(flags));
 	}
 
-	private void E984E0B9()
+	private void CompareDouble()
 	{
 		CodeInterpreter.Operand right = stack.Pop();
 		// The left operand is popped inline after right, so the pop order still matches the push
@@ -44,14 +44,14 @@ public partial class CodeInterpreter {
 		stack.Push(new CodeInterpreter.Int32Operand(flags));
 	}
 
-	private void DB3BC7B9()
+	private void ConvertAndBox()
 	{
 		CodeInterpreter.Operand typeHolder = stack.Pop();
 		CodeInterpreter.Operand value = stack.Pop();
 		stack.Push(new CodeInterpreter.ReferenceOperand(value.ConvertTo((System.Type)typeHolder.AsObject()).AsObject()));
 	}
 
-	private void BE20CF23()
+	private void NorRepeatedThenStoreLocalPopAndLoadToken()
 	{
 		byte count = reader.ReadByteB();
 		// This is a do-while, so the body runs at least once, and a count of zero wraps the byte
@@ -74,7 +74,7 @@ public partial class CodeInterpreter {
 		stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(argument)));
 	}
 
-	private void fha()
+	private void NandAddThenNorLocal()
 	{
 		CodeInterpreter.Operand right = stack.Pop();
 		uint left = ~stack.Pop().AsUInt32();
@@ -94,19 +94,19 @@ public partial class CodeInterpreter {
 		stack.Push(new CodeInterpreter.Int32Operand((int)(popped & loaded)));
 	}
 
-	private void fhb()
+	private void PopThenPushUInt16Max()
 	{
 		stack.Pop();
 		stack.Push(new CodeInterpreter.UInt16Operand(ushort.MaxValue));
 	}
 
-	private void fhc()
+	private void PushByte()
 	{
 		byte value = reader.ReadByteD();
 		stack.Push(new CodeInterpreter.ByteOperand(value));
 	}
 
-	private void fhd()
+	private void StoreLocalsRepeatedThenLoadLocals()
 	{
 		byte count = reader.ReadByteD();
 		do
@@ -125,13 +125,13 @@ public partial class CodeInterpreter {
 		stack.Push(local.Copy());
 	}
 
-	private void fhe()
+	private void PushSByteC()
 	{
 		byte value = reader.ReadByteJ();
 		stack.Push(new CodeInterpreter.SByteOperand((sbyte)value));
 	}
 
-	private void fhf()
+	private void CompareNativeIntB()
 	{
 		CodeInterpreter.Operand right = stack.Pop();
 		CodeInterpreter.Operand left = stack.Pop();
@@ -149,7 +149,7 @@ public partial class CodeInterpreter {
 		stack.Push(new CodeInterpreter.Int32Operand(flags));
 	}
 
-	private void fhg()
+	private void LoadLocal7AndLocalReferenceThenLoadToken()
 	{
 		short firstIndex = 7;
 		CodeInterpreter.Operand local = stack.GetLocal(firstIndex);
@@ -161,7 +161,7 @@ public partial class CodeInterpreter {
 		stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(argument)));
 	}
 
-	private void fhh()
+	private void StoreStaticFieldFromStack()
 	{
 		CodeInterpreter.Operand source = stack.Pop();
 		CodeInterpreter.Operand target = new CodeInterpreter.StaticFieldOperand(source.AsObject(), this);

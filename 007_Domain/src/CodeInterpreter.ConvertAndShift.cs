@@ -2,14 +2,14 @@
 using System;
 
 public partial class CodeInterpreter {
-	private void fhp() {
+	private void ConvertToTokenType() {
 		int token = reader.ReadInt32H();
 		Operand type = new ReferenceOperand(ResolveToken(token));
 		Operand value = stack.Pop();
 		stack.Push(value.ConvertTo((Type)type.AsObject()));
 	}
 
-	private void A59052A9() {
+	private void CompareReferencesB() {
 		// The right operand is popped first because it sits on top of the stack.
 		Operand right = stack.Pop();
 		object leftValue = stack.Pop().AsObject();
@@ -25,14 +25,14 @@ public partial class CodeInterpreter {
 		stack.Push(new Int32Operand(result));
 	}
 
-	private void fhq() {
+	private void PushByteAndToken() {
 		byte index = reader.ReadByteG();
 		stack.Push(new ByteOperand(index));
 		int token = reader.ReadInt32G();
 		stack.Push(new ReferenceOperand(ResolveToken(token)));
 	}
 
-	private void fhr() {
+	private void ShiftRightUnsignedNorThenNorLocal() {
 		Operand shiftOperand = stack.Pop();
 		uint value = stack.Pop().AsUInt32();
 		int shift = shiftOperand.AsInt32();
@@ -52,7 +52,7 @@ public partial class CodeInterpreter {
 		stack.Push(new Int32Operand((int)(first & second)));
 	}
 
-	private void A92EE9AE() {
+	private void ConvertByteToTokenType() {
 		byte index = reader.ReadByteC();
 		Operand local = new ByteOperand(index);
 		int token = reader.ReadInt32B();
@@ -60,7 +60,7 @@ public partial class CodeInterpreter {
 		stack.Push(local.ConvertTo((Type)type.AsObject()));
 	}
 
-	private void fhs() {
+	private void ShiftLeftByByte() {
 		byte index = reader.ReadByteE();
 		Operand local = new ByteOperand(index);
 		int value = stack.Pop().AsInt32();
@@ -68,7 +68,7 @@ public partial class CodeInterpreter {
 		stack.Push(new Int32Operand(value << (shift & 31)));
 	}
 
-	private void fht() {
+	private void AddNandByteThenLoadLocal() {
 		Operand right = stack.Pop();
 		uint left = stack.Pop().AsUInt32();
 		uint rightValue = right.AsUInt32();
@@ -86,7 +86,7 @@ public partial class CodeInterpreter {
 		stack.Push(handler.Copy());
 	}
 
-	private void ED0AF48D() {
+	private void PushUInt16B() {
 		short value = reader.ReadInt16F();
 		stack.Push(new UInt16Operand((ushort)value));
 	}
@@ -97,7 +97,7 @@ public partial class CodeInterpreter {
 		stack.Push(NativeIntOperand.EEB42D81(left, right));
 	}
 
-	private void fhw() {
+	private void AddByteThenAdd() {
 		byte index = reader.ReadByteE();
 		Operand local = new ByteOperand(index);
 		uint top = stack.Pop().AsUInt32();
@@ -108,7 +108,7 @@ public partial class CodeInterpreter {
 		stack.Push(new Int32Operand((int)(next + sumValue)));
 	}
 
-	private void fhx() {
+	private void LoadElementThenConvertLocal() {
 		Operand right = stack.Pop();
 		Operand left = stack.Pop();
 		stack.Push(new ArrayElementOperand(left.AsObject(), right.AsInt32()));
@@ -120,7 +120,7 @@ public partial class CodeInterpreter {
 		stack.Push(value.ConvertTo((Type)type.AsObject()));
 	}
 
-	private void fhy() {
+	private void NandLoadLocalsRepeatedThenNandNor() {
 		Operand second = stack.Pop();
 		uint first = ~stack.Pop().AsUInt32();
 		uint other = ~second.AsUInt32();

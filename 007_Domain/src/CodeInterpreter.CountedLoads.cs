@@ -2,7 +2,7 @@ using System.ComponentModel.DataAnnotations;
 
 public partial class CodeInterpreter
 {
-    private void efu()
+    private void NandLoadLocalsRepeatedNorThenLoadLocal()
     {
         // The right operand is on top of the stack, so it must be popped before the left one.
         CodeInterpreter.Operand right = stack.Pop();
@@ -42,7 +42,7 @@ public partial class CodeInterpreter
         stack.Push(CodeInterpreter.Int32Operand.D896231E(copy, operand));
     }
 
-    private void efv()
+    private void LoadLocal8PushByteThenNandReservedLocal()
     {
         // Slot 8 is fixed rather than read from the instruction stream.
         CodeInterpreter.Operand local = stack.GetLocal(8);
@@ -56,7 +56,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand((int)(top | copyInverted)));
     }
 
-    private void efw()
+    private void MultiplySingle()
     {
         CodeInterpreter.Operand right = stack.Pop();
         float left = stack.Pop().AsSingle();
@@ -64,7 +64,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.SingleOperand(left * rightValue));
     }
 
-    private void efx()
+    private void AssignPopThenSkipInt32()
     {
         // Target is on top of the stack, source below it, and a third value is discarded after the
         // copy.
@@ -75,14 +75,14 @@ public partial class CodeInterpreter
         reader.ReadInt32H();
     }
 
-    private void efy()
+    private void PopThenPushInt32()
     {
         stack.Pop();
         int value = reader.ReadInt32D();
         stack.Push(new CodeInterpreter.Int32Operand(value));
     }
 
-    private void efz()
+    private void AddPushInt32LoadLocalThenNorReservedLocal()
     {
         CodeInterpreter.Operand right = stack.Pop();
         uint left = stack.Pop().AsUInt32();
@@ -101,13 +101,13 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand((int)(left & rightValue)));
     }
 
-    private void ega()
+    private void PopTwo()
     {
         stack.Pop();
         stack.Pop();
     }
 
-    private void egb()
+    private void NandInt64LoadLocalsRepeatedThenNandNorInt64()
     {
         CodeInterpreter.Operand right = stack.Pop();
         ulong left = ~stack.Pop().AsUInt64();
@@ -133,7 +133,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int64Operand((long)(popped & combinedInverted)));
     }
 
-    private void egc()
+    private void CompareNativeUInt()
     {
         CodeInterpreter.Operand right = stack.Pop();
         CodeInterpreter.Operand left = stack.Pop();
@@ -154,7 +154,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand(result));
     }
 
-    private void egd()
+    private void PushInt64()
     {
         long value = reader.ReadInt64B();
         stack.Push(new CodeInterpreter.Int64Operand(value));

@@ -1,12 +1,12 @@
 public partial class CodeInterpreter
 {
-    private void fdk()
+    private void Duplicate()
     {
         CodeInterpreter.Operand value = stack.Peek();
         stack.Push(value.Copy());
     }
 
-    private void fdm()
+    private void MultiplyInt32UnsignedChecked()
     {
         // Pop order matters: the right operand sits on top, so swapping these lines reverses the
         // operands.
@@ -22,7 +22,7 @@ public partial class CodeInterpreter
         stack.Push(CodeInterpreter.Int64Operand.A204C022(left, right));
     }
 
-    private void E1B9CA22()
+    private void CompareUInt64()
     {
         // The top of the stack holds the right operand, so it is popped before the left one.
         CodeInterpreter.Operand right = stack.Pop();

@@ -1,19 +1,19 @@
 public partial class CodeInterpreter {
-    private void eps() {
+    private void DivideSingle() {
         // The divisor is on top of the stack, so it is popped before the dividend.
         CodeInterpreter.Operand divisorValue = stack.Pop();
         float dividend = stack.Pop().AsSingle();
         float divisor = divisorValue.AsSingle();
         stack.Push(new CodeInterpreter.SingleOperand(dividend / divisor));
     }
-    private void epx() {
+    private void Nor() {
         CodeInterpreter.Operand rightValue = stack.Pop();
         // By De Morgan, ~a & ~b equals ~(a | b), which gives NOR.
         uint left = ~stack.Pop().AsUInt32();
         uint right = ~rightValue.AsUInt32();
         stack.Push(new CodeInterpreter.Int32Operand((int)(left & right)));
     }
-    private void C99316AD() {
+    private void ShiftRightUnsignedThenPushSByte() {
         CodeInterpreter.Operand shiftValue = stack.Pop();
         uint value = stack.Pop().AsUInt32();
         int shift = shiftValue.AsInt32();

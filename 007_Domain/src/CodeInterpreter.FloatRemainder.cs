@@ -1,5 +1,5 @@
 public partial class CodeInterpreter {
-    private void E9964018() {
+    private void AddThenNor() {
         CodeInterpreter.Operand top = stack.Pop();
         int check;
         uint left = stack.Pop().AsUInt32();
@@ -18,7 +18,7 @@ public partial class CodeInterpreter {
         stack.Push(new CodeInterpreter.Int32Operand((int)(left & right)));
         return;
     }
-    private void CEBE1C0A() {
+    private void RemainderSingle() {
         CodeInterpreter.Operand top = stack.Pop();
         float divisor;
         // The first pop is the divisor. A zero divisor yields NaN, and the result takes the

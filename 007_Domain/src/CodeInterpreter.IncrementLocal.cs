@@ -2,7 +2,7 @@ using System;
 
 public partial class CodeInterpreter
 {
-    private void F00ECB11()
+    private void AddByteToLocal()
     {
         short index = reader.ReadInt16G();
         CodeInterpreter.Operand local = stack.GetLocal(index);
@@ -18,7 +18,7 @@ public partial class CodeInterpreter
         stack.SetLocal(index, sum);
     }
 
-    private void drf()
+    private void NandNorLocalThenLoadLocal()
     {
         CodeInterpreter.Operand first = stack.Pop();
         // The right operand is popped first, so the stack order is left below right. ~a | ~b
@@ -40,7 +40,7 @@ public partial class CodeInterpreter
         stack.Push(local.Copy());
     }
 
-    private void E1B3E8AE()
+    private void ConvertToTokenTypeThenLoadToken()
     {
         int token = reader.ReadInt32J();
         CodeInterpreter.Operand targetType = new CodeInterpreter.ReferenceOperand(ResolveToken(token));
@@ -50,7 +50,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(token)));
     }
 
-    private void F4A26E91()
+    private void PopThenPushZeroByteAndInt32()
     {
         // The popped value is discarded; only the pushes that follow reach the stack.
         stack.Pop();
@@ -59,7 +59,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand(value));
     }
 
-    private void F81E149D()
+    private void CompareSingle()
     {
         CodeInterpreter.Operand right = stack.Pop();
         float leftValue = stack.Pop().AsSingle();
@@ -77,7 +77,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand(result));
     }
 
-    private void drg()
+    private void CopyLocalThenReadInt32()
     {
         short index = reader.ReadInt16E();
         CodeInterpreter.Operand local = stack.GetLocal(index);
@@ -88,7 +88,7 @@ public partial class CodeInterpreter
         new CodeInterpreter.Int32Operand(operand);
     }
 
-    private void drh()
+    private void AddSByteLoadReservedLocalThenPushInt32()
     {
         byte operand = reader.ReadByteF();
         // The byte operand is reinterpreted as signed, so 0xFF adds -1 rather than 255.
@@ -104,7 +104,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand(value));
     }
 
-    private void D6BCED85()
+    private void StoreLocalThenShiftLeftInt64ToLocal()
     {
         short index = reader.ReadInt16D();
         CodeInterpreter.Operand value = stack.Pop();

@@ -1,10 +1,10 @@
 public partial class CodeInterpreter {
-	private void dsb() {
+	private void ReadInt32Unpushed() {
 		var s = reader.ReadInt32E();
 		new CodeInterpreter.Int32Operand(s);
 	}
 
-	private void dsc() {
+	private void AssignThenLoadReservedLocalAndPushByte() {
 		CodeInterpreter.Operand target = stack.Pop();
 		CodeInterpreter.Operand value = stack.Pop();
 		target.Assign(value);
@@ -17,12 +17,12 @@ public partial class CodeInterpreter {
 		stack.Push(new CodeInterpreter.ByteOperand(operand));
 	}
 
-	private void dsd() {
+	private void PushInt16A() {
 		short operand = reader.ReadInt16F();
 		stack.Push(new CodeInterpreter.Int16Operand(operand));
 	}
 
-	private void dsf() {
+	private void AssignThenPushByteAndToken() {
 		CodeInterpreter.Operand target = stack.Pop();
 		CodeInterpreter.Operand value = stack.Pop();
 		target.Assign(value);

@@ -2,7 +2,7 @@ using System;
 
 public partial class CodeInterpreter
 {
-    private void far()
+    private void LoadLocalPushByteThenLoadLocal()
     {
         short index = reader.ReadInt16G();
         CodeInterpreter.Operand value = stack.GetLocal(index);
@@ -14,7 +14,7 @@ public partial class CodeInterpreter
         stack.Push(value.Copy());
     }
 
-    private void fas()
+    private void NandThenLoadLocal()
     {
         CodeInterpreter.Operand first = stack.Pop();
         // The first pop takes the top of the stack, and this one takes the value beneath it. OR is
@@ -29,7 +29,7 @@ public partial class CodeInterpreter
         stack.Push(value.Copy());
     }
 
-    private void F21927B2()
+    private void ConvertLocalToTokenTypeThenLoadLocals()
     {
         short index = reader.ReadInt16H();
         CodeInterpreter.Operand local = stack.GetLocal(index);
@@ -45,7 +45,7 @@ public partial class CodeInterpreter
         stack.Push(local.Copy());
     }
 
-    private void E20CF437()
+    private void StoreSumToLocalThenPushInt32()
     {
         CodeInterpreter.Operand first = stack.Pop();
         // The sum is computed unsigned and cast back to int, so overflow wraps around instead of
@@ -59,7 +59,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand(value));
     }
 
-    private void fat()
+    private void NandTwice()
     {
         CodeInterpreter.Operand first = stack.Pop();
         uint left = ~stack.Pop().AsUInt32();
@@ -72,7 +72,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand((int)(left | right)));
     }
 
-    private void E1802EAD()
+    private void LoadElementAtByte()
     {
         CodeInterpreter.Operand target = stack.Pop();
         CodeInterpreter.Operand owner = target.fll();
@@ -81,7 +81,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.ArrayElementOperand(owner.AsObject(), value.AsInt32()));
     }
 
-    private void fav()
+    private void StoreLocalLoadLocalsThenLoadToken()
     {
         short index = reader.ReadInt16B();
         CodeInterpreter.Operand value = stack.Pop();
@@ -96,7 +96,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(token)));
     }
 
-    private void faw()
+    private void StoreFieldTargetToLocalThenPushInt32()
     {
         CodeInterpreter.Operand target = stack.Pop();
         CodeInterpreter.Operand value = stack.Pop();
@@ -110,7 +110,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand(result));
     }
 
-    private void fax()
+    private void StoreStaticFieldFromToken()
     {
         int token = reader.ReadInt32I();
         CodeInterpreter.Operand type = new CodeInterpreter.ReferenceOperand(ResolveToken(token));
@@ -119,7 +119,7 @@ public partial class CodeInterpreter
         handler.Assign(value);
     }
 
-    private void fay()
+    private void LoadLocalThenPushInt32()
     {
         short index = reader.ReadInt16H();
         CodeInterpreter.Operand value = stack.GetLocal(index);
@@ -128,7 +128,7 @@ public partial class CodeInterpreter
         stack.Push(new CodeInterpreter.Int32Operand(constant));
     }
 
-    private unsafe void AF12658A()
+    private unsafe void PushSingleBitsB()
     {
         int bits = reader.ReadInt32A();
         // This reinterprets the raw bit pattern without any numeric conversion. For example,

@@ -1,6 +1,6 @@
 public partial class CodeInterpreter
 {
-    private void FD3AEDAF()
+    private void LoadToken()
     {
         ushort marker;
         int operand;

@@ -11,7 +11,7 @@ public partial class CodeInterpreter
         this.stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(code)));
     }
 
-    private void eip()
+    private void NandLocalThenAdd()
     {
         short index = this.reader.ReadInt16A();
         CodeInterpreter.Operand value = this.stack.GetLocal(index).Copy();
@@ -27,7 +27,7 @@ public partial class CodeInterpreter
         this.stack.Push(new CodeInterpreter.Int32Operand((int)(top + other)));
     }
 
-    private void eiq()
+    private void PopRepeatedPushInt32ThenLoadLocal()
     {
         byte count = this.reader.ReadByteD();
         // This is a do-while on a byte, so at least one value is always popped; a count of 0 wraps
@@ -44,7 +44,7 @@ public partial class CodeInterpreter
         this.stack.Push(item.Copy());
     }
 
-    private void CA9FB32C()
+    private void NandToLocalPopThenLoadTwoTokens()
     {
         CodeInterpreter.Operand first = this.stack.Pop();
         // The top value is popped first and becomes the right operand, so the operand order
@@ -69,7 +69,7 @@ public partial class CodeInterpreter
         this.stack.Push(CodeInterpreter.Int32Operand.A13DE784(left, right));
     }
 
-    private void C23A161A()
+    private void MultiplyInt32SignedCheckedThenPushByte()
     {
         CodeInterpreter.Operand right = this.stack.Pop();
         CodeInterpreter.Operand left = this.stack.Pop();
@@ -78,7 +78,7 @@ public partial class CodeInterpreter
         this.stack.Push(new CodeInterpreter.ByteOperand(value));
     }
 
-    private void eis()
+    private void LoadLocalThenPushByte()
     {
         short index = this.reader.ReadInt16E();
         CodeInterpreter.Operand item = this.stack.GetLocal(index);
@@ -87,7 +87,7 @@ public partial class CodeInterpreter
         this.stack.Push(new CodeInterpreter.ByteOperand(value));
     }
 
-    private void eit()
+    private void PopThenLoadTwoTokens()
     {
         this.stack.Pop();
         int code = this.reader.ReadInt32A();
@@ -96,7 +96,7 @@ public partial class CodeInterpreter
         this.stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(code)));
     }
 
-    private void eiu()
+    private void NandToLocal()
     {
         CodeInterpreter.Operand first = this.stack.Pop();
         uint left = ~this.stack.Pop().AsUInt32();
@@ -106,7 +106,7 @@ public partial class CodeInterpreter
         this.stack.SetLocal(index, combined);
     }
 
-    private void C603E8AF()
+    private void CompareReferencesC()
     {
         CodeInterpreter.Operand first = this.stack.Pop();
         object left = this.stack.Pop().AsObject();
@@ -129,7 +129,7 @@ public partial class CodeInterpreter
         this.stack.Push(new CodeInterpreter.Int32Operand(result));
     }
 
-    private void eiw()
+    private void StoreSumToLocalThenLoadToken()
     {
         CodeInterpreter.Operand first = this.stack.Pop();
         uint left = this.stack.Pop().AsUInt32();
@@ -142,7 +142,7 @@ public partial class CodeInterpreter
         this.stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(code)));
     }
 
-    private void F508C0A3()
+    private void LoadLocalsRepeatedThenDivideUnsigned()
     {
         byte count = this.reader.ReadByteA();
         // As a do-while on a byte, at least one slot is always pushed; a count of 0 wraps and

@@ -1,13 +1,13 @@
 public partial class CodeInterpreter
 {
-	private void CEBB5E8C()
+	private void PushTokenAndByte()
 	{
 		int value = reader.ReadInt32J();
 		stack.Push(new CodeInterpreter.ReferenceOperand(ResolveToken(value)));
 		byte operand = reader.ReadByteI();
 		stack.Push(new CodeInterpreter.ByteOperand(operand));
 	}
-	private void dzk()
+	private void StoreLocalThenPushInt32()
 	{
 		short index = reader.ReadInt16E();
 		// The value is popped before the store, so the constant pushed next never lands in the
@@ -17,12 +17,12 @@ public partial class CodeInterpreter
 		int constant = reader.ReadInt32C();
 		stack.Push(new CodeInterpreter.Int32Operand(constant));
 	}
-	private void dzn()
+	private void PushInt32()
 	{
 		int value = reader.ReadInt32D();
 		stack.Push(new CodeInterpreter.Int32Operand(value));
 	}
-	private void A096D8B1()
+	private void PushSByteB()
 	{
 		byte value = reader.ReadByteG();
 		// The raw byte is reinterpreted as signed, so values 128 to 255 become -128 to -1 before

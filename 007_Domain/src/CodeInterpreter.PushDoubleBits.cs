@@ -1,6 +1,6 @@
 public partial class CodeInterpreter
     {
-        private unsafe void efp()
+        private unsafe void PushDoubleBits()
         {
             long bits;
             short seed = 15489;
@@ -15,7 +15,7 @@ public partial class CodeInterpreter
                 stack.Push(new CodeInterpreter.DoubleOperand(*(double*)(&bits)));
             }
         }
-        private void efq()
+        private void StoreLocal()
         {
             CodeInterpreter.Operand value;
             // The local index operand is read from the stream before the stack is popped.

@@ -213,7 +213,7 @@ public partial class CodeInterpreter {
     /// <summary>
     /// This comparison handler pops two values and pushes a single int flag.
     /// </summary>
-    private void EB8295AD() {
+    private void CompareUInt32() {
         uint mask = 0u, left = 0u, right = 0u;
         int flag = 0;
         ushort state = 0;
@@ -290,7 +290,7 @@ public partial class CodeInterpreter {
     /// <summary>
     /// This handler combines an inline 32-bit immediate with the top of the stack using NAND.
     /// </summary>
-    private void esh() {
+    private void NandInt32Immediate() {
         int value = 0;
         uint left = 0u, right = 0u;
         sbyte small = 0;
@@ -618,7 +618,7 @@ public partial class CodeInterpreter {
     /// <summary>
     /// This handler adds an inline byte immediate to the popped top of the stack.
     /// </summary>
-    private void CE83DF8B() {
+    private void AddByteImmediate() {
         byte code = 0;
         uint left = 0u, right = 0u;
         CodeInterpreter.Operand holder = default;
@@ -709,7 +709,7 @@ public partial class CodeInterpreter {
     /// This handler pops two values, computes their NOR and stores it into a slot without pushing
     /// anything.
     /// </summary>
-    private void esj() {
+    private void NorToLocal() {
         short index = 0;
         CodeInterpreter.Operand item = default;
         CodeInterpreter.Operand top = this.stack.Pop();
@@ -770,7 +770,7 @@ public partial class CodeInterpreter {
     /// <summary>
     /// This handler reads two 32-bit immediates and builds a `InstanceFieldOperand` entry from them.
     /// </summary>
-    private void DBAA6CB7() {
+    private void PushFieldOfTokens() {
         int mix = 0;
         CodeInterpreter.Operand source = default, target = default, pending = default, item = default;
         bool again = false;
@@ -1147,7 +1147,7 @@ public partial class CodeInterpreter {
     /// This handler pops and discards stack entries. The first pop sits inside a loop, so the total
     /// number of pops depends on how many times the loop condition repeats.
     /// </summary>
-    private void esm() {
+    private void PopInLoopThenPop() {
         short value;
         do {
             this.stack.Pop();

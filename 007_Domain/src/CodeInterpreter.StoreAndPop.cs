@@ -1,12 +1,12 @@
 public partial class CodeInterpreter {
-	private void elt() {
+	private void StoreLocalAndPop() {
 		short index = reader.ReadInt16D();
 		CodeInterpreter.Operand value = stack.Pop();
 		// Stores the value popped before this line at the index read from the instruction stream.
 		stack.SetLocal(index, value);
 		stack.Pop();
 	}
-	private void C01ADA07() {
+	private void AssignAndPop() {
 		CodeInterpreter.Operand target = stack.Pop();
 		CodeInterpreter.Operand argument = stack.Pop();
 		target.Assign(argument);

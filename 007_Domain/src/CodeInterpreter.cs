@@ -1,6 +1,6 @@
 public partial class CodeInterpreter
 {
-    private void dqo()
+    private void PushUInt16AndLoadLocal()
     {
         short operand = this.reader.ReadInt16F();
         // The ushort cast keeps the bits, so operand -1 becomes 65535.
@@ -10,7 +10,7 @@ public partial class CodeInterpreter
         this.stack.Push(local.Copy());
     }
 
-    private void dqp()
+    private void NandWithLocal()
     {
         short operand = this.reader.ReadInt16H();
         CodeInterpreter.Operand local = this.stack.GetLocal(operand);
