@@ -380,7 +380,7 @@ namespace Presentation.Helpers
                 batchParam.AutoNumFreq = itemMast.ItemBatchNoFrequency;
                 batchParam.AutoNumStructure = itemMast.ItemBatchNoStructure;
                 batchParam.ListPrice = itemData.Price;
-                batchParam.tmpIGRPCode = (long)itemMast.tmpGroupCode;
+                batchParam.tmpIGRPCode = itemMast.tmpGroupCode;
                 batchParam.tmpMasterCode2 = mcCode;
                 batchParam.tmpPartyCode = partyCode;
                 batchParam.tmpPGRPCode = partyGrpCode;
@@ -498,7 +498,7 @@ namespace Presentation.Helpers
                     serialData.AutoNumVal = (long)itemMast.ItemAutoSrNum;
                     serialData.AutoNumFreq = itemMast.ItemSrNoFrequency;
                     serialData.AutoNumStructure = itemMast.ItemSrNoStructure ?? string.Empty;
-                    serialData.tmpIGRPCode = (long)itemMast.tmpGroupCode;
+                    serialData.tmpIGRPCode = itemMast.tmpGroupCode;
 
                     // The party code is passed only when a party name is present, because the
                     // auto-number structure may depend on the party.
@@ -563,7 +563,7 @@ namespace Presentation.Helpers
 
             serialData.VchDate = vchDate;
             serialData.tmpMCCode = mcCode;
-            serialData.VchType = (int)itemData.VchType;
+            serialData.VchType = itemData.VchType;
             serialData.VchNo = vchNo ?? string.Empty;
             serialData.tmpItemCode = (long)(itemMast.tmpCode != 0 ? itemMast.tmpCode : itemMast.Code);
             serialData.VchItemSN = itemData.SrNo;
@@ -674,7 +674,7 @@ namespace Presentation.Helpers
             }
 
             // Determine SVM for item
-            svmCode = CommonFnc.getSVMForItem((int)itemMast.StockValMethod);
+            svmCode = CommonFnc.getSVMForItem(itemMast.StockValMethod);
             p_SVM = svmCode;
 
             // SVM codes other than 6 and 7 read a stored price for the item and MC. Codes 6 and 7
@@ -691,7 +691,7 @@ namespace Presentation.Helpers
                         itemMast.tmpCode,
                         (int)p_MCCode,
                         p_VchDate,
-                        (int)itemMast.StockValMethod,
+                        itemMast.StockValMethod,
                         itemMast.StockValPrice,
                         0.0,
                         0);
@@ -741,7 +741,7 @@ namespace Presentation.Helpers
                     itemMast.tmpCode,
                     p_MCCode,
                     p_VchDate,
-                    (int)itemMast.StockValMethod,
+                    itemMast.StockValMethod,
                     mcQty,
                     p_ItemData.QtyMainUnit,
                     p_Vchcode);

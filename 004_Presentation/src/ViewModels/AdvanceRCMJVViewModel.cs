@@ -2328,16 +2328,16 @@ namespace Presentation.ViewModels
             var packet = new AdvanceVchConfigDTO
             {
                 L1 = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(seriesVchType, JournalVoucherSeries ?? ""), (int)MasterHelper.MasterTypes.ACC_SERIS),
-                L2 = (int)MasterHelper.MasterName2CodeIfExist(IGSTInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L3 = (int)MasterHelper.MasterName2CodeIfExist(IGSTPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L4 = (int)MasterHelper.MasterName2CodeIfExist(CGSTInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L5 = (int)MasterHelper.MasterName2CodeIfExist(CGSTPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L6 = (int)MasterHelper.MasterName2CodeIfExist(SGSTInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L7 = (int)MasterHelper.MasterName2CodeIfExist(SGSTPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L8 = (int)MasterHelper.MasterName2CodeIfExist(CessInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L9 = (int)MasterHelper.MasterName2CodeIfExist(CessPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L11 = (int)MasterHelper.MasterName2CodeIfExist(ACessInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
-                L12 = (int)MasterHelper.MasterName2CodeIfExist(ACessPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L2 = MasterHelper.MasterName2CodeIfExist(IGSTInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L3 = MasterHelper.MasterName2CodeIfExist(IGSTPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L4 = MasterHelper.MasterName2CodeIfExist(CGSTInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L5 = MasterHelper.MasterName2CodeIfExist(CGSTPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L6 = MasterHelper.MasterName2CodeIfExist(SGSTInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L7 = MasterHelper.MasterName2CodeIfExist(SGSTPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L8 = MasterHelper.MasterName2CodeIfExist(CessInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L9 = MasterHelper.MasterName2CodeIfExist(CessPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L11 = MasterHelper.MasterName2CodeIfExist(ACessInputAvailable, (int)MasterHelper.MasterTypes.ACC_LEDG),
+                L12 = MasterHelper.MasterName2CodeIfExist(ACessPayable, (int)MasterHelper.MasterTypes.ACC_LEDG),
                 L13 = VoucherTypeName == "Payment"
                     ? (int)TVchType.Payment
                     : (int)TVchType.Receipt
@@ -2359,7 +2359,7 @@ namespace Presentation.ViewModels
             }
             // The series must exist under the selected voucher type. A Journal series name checked
             // as a Payment series fails here.
-            if ((int)MasterHelper.MasterName2CodeIfExist(
+            if (MasterHelper.MasterName2CodeIfExist(
                     MasterHelper.series2MasterName(VoucherTypeName == "Payment" ? (int)TVchType.Payment : (int)TVchType.Receipt, JournalVoucherSeries),
                     (int)MasterHelper.MasterTypes.ACC_SERIS) == 0)
             {
@@ -2612,7 +2612,7 @@ namespace Presentation.ViewModels
         private Controller.DTOs.InvoiceDTO buildAdvanceDTO(DateTime vchDate)
         {
             string seriesName = JournalVoucherSeries ?? "";
-            int vchSeriesCode = (int)MasterHelper.MasterName2CodeIfExist(
+            int vchSeriesCode = MasterHelper.MasterName2CodeIfExist(
                 MasterHelper.series2MasterName((int)TVchType.Receipt, seriesName), (int)MasterHelper.MasterTypes.ACC_SERIS);
 
             var dto = new InvoiceDTO
@@ -2771,7 +2771,7 @@ namespace Presentation.ViewModels
         private InvoiceDTO buildRCMConsolidatedDTO(DateTime vchDate)
         {
             string seriesName = JournalVoucherSeries ?? "";
-            int vchSeriesCode = (int)MasterHelper.MasterName2CodeIfExist(
+            int vchSeriesCode = MasterHelper.MasterName2CodeIfExist(
                 MasterHelper.series2MasterName((int)TVchType.Receipt, seriesName), (int)MasterHelper.MasterTypes.ACC_SERIS);
 
             var dto = new InvoiceDTO
@@ -2900,7 +2900,7 @@ namespace Presentation.ViewModels
                     if (item is Controller.DTOs.ItemGstDetDTO det)
                     {
                         // LocType = ZeroTaxType keeps the bill/ledger tag intact.
-                        det.LocType = (short)det.ZeroTaxType;
+                        det.LocType = det.ZeroTaxType;
                         dto.VchGstSumAcc.ItemGstDet.Add(det);
                     }
                 }
@@ -2981,7 +2981,7 @@ namespace Presentation.ViewModels
             if (!Controller.Constants.CompSettings.DoubleEntry && udtJV.VchType == (short)TVchType.Payment)
             {
                 udtJV.MasterName1 = IGSTPayable;
-                var singleEntryForm = new CreateAccVchSingleEntry((int)udtJV.VchType, 1);
+                var singleEntryForm = new CreateAccVchSingleEntry(udtJV.VchType, 1);
                 var vm = (CreateAccVchSingleEntryViewModel)singleEntryForm.DataContext;
                 vm.loadPreDefinedVchData(udtJV);
                 vm.QuitAfterSaving = true;
@@ -2989,7 +2989,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                var newForm = new CreateAccVchDoubleEntry((int)udtJV.VchType, 1);
+                var newForm = new CreateAccVchDoubleEntry(udtJV.VchType, 1);
                 var newVm = (CreateAccVchDoubleEntryViewModel)newForm.DataContext;
                 newVm.loadPreDefinedVchData(udtJV);
                 newVm.QuitAfterSaving = true;
@@ -3019,13 +3019,13 @@ namespace Presentation.ViewModels
             Page navPage = null;
             if (!Controller.Constants.CompSettings.DoubleEntry && modifyDto.VchType == (short)TVchType.Payment)
             {
-                var singleEntryForm = new CreateAccVchSingleEntry((int)modifyDto.VchType, 2, existingVchCode);
+                var singleEntryForm = new CreateAccVchSingleEntry(modifyDto.VchType, 2, existingVchCode);
                 ((CreateAccVchSingleEntryViewModel)singleEntryForm.DataContext).loadPreDefinedVchData(modifyDto);
                 navPage = singleEntryForm;
             }
             else
             {
-                var modifyForm = new CreateAccVchDoubleEntry((int)modifyDto.VchType, 2, existingVchCode);
+                var modifyForm = new CreateAccVchDoubleEntry(modifyDto.VchType, 2, existingVchCode);
                 ((CreateAccVchDoubleEntryViewModel)modifyForm.DataContext).loadPreDefinedVchData(modifyDto);
                 navPage = modifyForm;
             }
@@ -3045,7 +3045,7 @@ namespace Presentation.ViewModels
             // Journal (Receipt).
             short vchType = (short)(VoucherTypeName == "Payment" ? TVchType.Payment : TVchType.Receipt);
             string seriesName = JournalVoucherSeries ?? "";
-            int vchSeriesCode = (int)MasterHelper.MasterName2CodeIfExist(
+            int vchSeriesCode = MasterHelper.MasterName2CodeIfExist(
                 MasterHelper.series2MasterName(vchType, seriesName), (int)MasterHelper.MasterTypes.ACC_SERIS);
 
             var dto = new InvoiceDTO
@@ -3225,7 +3225,7 @@ namespace Presentation.ViewModels
             int mClaimFor = (col1 != null && col1.Count >= 11) ? Convert.ToInt32(col1[10]) : 1;
             int autoGenType = (mClaimFor == 1) ? 18 : 19;
 
-            int vchSeriesCode = (int)MasterHelper.MasterName2CodeIfExist(
+            int vchSeriesCode = MasterHelper.MasterName2CodeIfExist(
                 MasterHelper.series2MasterName((int)TVchType.Receipt, JournalVoucherSeries ?? ""), (int)MasterHelper.MasterTypes.ACC_SERIS);
 
             long existingVchCode = 0;
@@ -3280,7 +3280,7 @@ namespace Presentation.ViewModels
         private InvoiceDTO buildITCClaimDTO(System.DateTime vchDate, int autoGenType)
         {
             string seriesName = JournalVoucherSeries ?? "";
-            int vchSeriesCode = (int)MasterHelper.MasterName2CodeIfExist(
+            int vchSeriesCode = MasterHelper.MasterName2CodeIfExist(
                 MasterHelper.series2MasterName((int)TVchType.Receipt, seriesName), (int)MasterHelper.MasterTypes.ACC_SERIS);
 
             var dto = new InvoiceDTO
@@ -3342,7 +3342,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private Controller.DTOs.AccDetail createAccEntry(DateTime date, int srNo, string accountName, int amountType, double amount, int vchSeriesCode, int vchType = 16)
         {
-            int accCode = (int)MasterHelper.MasterName2CodeIfExist(accountName, (int)MasterHelper.MasterTypes.ACC_LEDG);
+            int accCode = MasterHelper.MasterName2CodeIfExist(accountName, (int)MasterHelper.MasterTypes.ACC_LEDG);
             var accMast = Controller.Helpers.MasterHelper.getAccountDTO(accCode);
             return new Controller.DTOs.AccDetail
             {

@@ -572,7 +572,7 @@ namespace Presentation.ViewModels
 				}
 				else if (v > 24)
 				{
-					warnAndClamp("Font Size", v.ToString("0.#", CultureInfo.InvariantCulture), (24.0).ToString("0", CultureInfo.InvariantCulture), "Font Size cannot exceed " + ((int)24) + ".");
+					warnAndClamp("Font Size", v.ToString("0.#", CultureInfo.InvariantCulture), (24.0).ToString("0", CultureInfo.InvariantCulture), "Font Size cannot exceed " + 24 + ".");
 					v = 24;
 				}
 				FontSize = v;

@@ -651,7 +651,7 @@ namespace Presentation.ViewModels
                         int nDay = 0, nMonth = 0;
                         double dblVal = Controller.Constants.CompSettings.CurFY.ToOADate();
                         CommonFnc.GetDayMonthYear(ref nDay, ref nMonth, ref m_CurFY, dblVal, Controller.Constants.CompSettings.DateType);
-                        m_ChangeFY.CurFY = (int)m_CurFY;
+                        m_ChangeFY.CurFY = m_CurFY;
                         m_ChangeFY.DontCarryAccBals = m_DontCarryAccBal;
                         m_ChangeFY.DontCarryItemBals = m_DontCarryItemBal;
                         m_ChangeFY.AccToBeCarried = m_AccounttobeCarried;

@@ -240,7 +240,7 @@ namespace Presentation.ViewModels
             voucherTypesList.Clear();
 
             var series = _masterService.loadAllVchSeries(true);
-            int currentGroupCode = _currentConfig != null ? (int)_currentConfig.TmpVchSerGrpCode : 0;
+            int currentGroupCode = _currentConfig != null ? _currentConfig.TmpVchSerGrpCode : 0;
 
             // Build the "tagged" set once rather than per row.
             var taggedSet = hideTaggedSeries
@@ -260,7 +260,7 @@ namespace Presentation.ViewModels
                 voucherTypesList.Add(new VoucherTypeItem
                 {
                     isSelected = false,
-                    voucherType = Controller.Helpers.CommonFnc.vchType2FullName((int)item.VchType),
+                    voucherType = Controller.Helpers.CommonFnc.vchType2FullName(item.VchType),
                     seriesName = item.SeriesName,
                     Code = item.TmpCode
                 });
@@ -555,7 +555,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            int groupCode = (int)_currentConfig.TmpVchSerGrpCode;
+            int groupCode = _currentConfig.TmpVchSerGrpCode;
             string errMsg = "";
             if (_masterService.isTranExistForMaster(groupCode, 51, ref errMsg))
             {

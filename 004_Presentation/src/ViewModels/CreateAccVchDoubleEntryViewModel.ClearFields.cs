@@ -540,7 +540,7 @@ namespace Presentation.ViewModels
             }
             sb.AppendLine("[ACC-SAVE] -----------------------------------------------------------------------------");
             sb.AppendLine("[ACC-SAVE]   " + "MACHINE work (real save cost)".PadRight(46) + " " + machineOnly.ToString().PadLeft(7) + " ms");
-            sb.AppendLine("[ACC-SAVE]   " + "USER / dialog wait (excluded from save cost)".PadRight(46) + " " + ((long)user).ToString().PadLeft(7) + " ms");
+            sb.AppendLine("[ACC-SAVE]   " + "USER / dialog wait (excluded from save cost)".PadRight(46) + " " + user.ToString().PadLeft(7) + " ms");
             sb.AppendLine("[ACC-SAVE]   " + "TOTAL".PadRight(46) + " " + total.ToString().PadLeft(7) + " ms");
             sb.AppendLine("[ACC-SAVE] =============================================================================");
 

@@ -916,9 +916,9 @@ namespace Presentation.ViewModels
 
       // Step 3: Check user permission for this account
       if (!MasterControlPolicy.canUseMaster(
-            (int)MastType.tAccount, (int)accMast.tmpCode,
+            (int)MastType.tAccount, accMast.tmpCode,
             (int)_vchType, _vchSeriesCode,
-            true, (int)accMast.tmpParentGrpCode).Invoke())
+            true, accMast.tmpParentGrpCode).Invoke())
       {
         error = "Data Entry with this Account - '" + accountName + "' is not allowed to user - " + (UserSession.userContext?.profile?.userName ?? "current user") + ".";
         return false;
@@ -927,7 +927,7 @@ namespace Presentation.ViewModels
       // Step 4: Check series-level master control (Order 2)
       string seriesError;
       // The series message from this check is not passed on; a fixed message is used instead.
-      if (!ValidateSeriesLevelMasterControl((int)accMast.tmpCode, isCreditSide, out seriesError))
+      if (!ValidateSeriesLevelMasterControl(accMast.tmpCode, isCreditSide, out seriesError))
       {
         error = "Data Entry with this Account - '" + accountName + "' is not allowed in this Voucher Series.";
         return false;

@@ -542,7 +542,7 @@ namespace Presentation.ViewModels
 
             double _taxableAmt = 0.0, _totTaxAmt = 0.0;
             // The first item's section decides e-invoice eligibility for the whole voucher.
-            short _sectionOfAct = (short)_vchGstSumAcc.ItemGstDet[0].DCNoteSection;
+            short _sectionOfAct = _vchGstSumAcc.ItemGstDet[0].DCNoteSection;
             foreach (var x in _vchGstSumAcc.ItemGstDet)
             {
                 _taxableAmt += x.TaxableAmt;

@@ -436,11 +436,11 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
         // below varies by side.
         var masterPolicy = MasterControlPolicy.canUseMaster(
             inputAsPerMaster : 2,
-            mastCode         : (int)accMast.tmpCode,
+            mastCode         : accMast.tmpCode,
             vchType          : _vchType,
             series           : _vchSeriesCode,
             isCreditSide     : true,
-            accMastGrpCode   : (int)accMast.tmpParentGrpCode
+            accMastGrpCode   : accMast.tmpParentGrpCode
         );
 
         if (!masterPolicy())
@@ -452,7 +452,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
         var accSide = _vchType == 14;
         // The series check runs only after the user policy passes, so a user-policy message wins
         // when both would fail.
-        if (!ValidateSeriesLevelMasterControl((int)accMast.tmpCode, accSide, out _))
+        if (!ValidateSeriesLevelMasterControl(accMast.tmpCode, accSide, out _))
         {
             error = $"Data Entry with this Account - '{accountName}' is not allowed in this Voucher Series.";
             return false;

@@ -962,7 +962,7 @@ namespace Presentation.ViewModels
                 if (result == 1)
                 {
                     string msg = "";
-                    if (new MasterService().deleteMasterByCode((int)dto.tmpCode, ref msg))
+                    if (new MasterService().deleteMasterByCode(dto.tmpCode, ref msg))
                     {
                         PopupService.Instance.ShowSuccess("Deleted", "Tax Category deleted successfully.", () => RequestClose?.Invoke(this, EventArgs.Empty));
                     }

@@ -339,7 +339,7 @@ namespace Presentation.ViewModels
             // hand or fixed deposits.
             bool hideAddressInfo = MasterHelper.ifChild(grpCode, (int)EnumHelper.StockMaster.BankAccounts) ||
                                     MasterHelper.ifChild(grpCode, (int)EnumHelper.StockMaster.CashInHand) ||
-                                    MasterHelper.ifChild(grpCode, (int)EnumHelper.StockMaster.FixedDepositAccounts);
+                                    MasterHelper.ifChild(grpCode, EnumHelper.StockMaster.FixedDepositAccounts);
             IsAddressInfoEnabled = !hideAddressInfo;
 
             // Default Dr/Cr based on account group — only for new records with no existing balance

@@ -447,7 +447,7 @@ namespace Presentation.ViewModels
                 return false;
 
             bool ifExists = false;
-            int groupCode = (int)MasterHelper.masterName2CodeIfExist(SelectedGroup, 1, ref ifExists);
+            int groupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1, ref ifExists);
             if (groupCode <= 0)
                 return false;
 
@@ -473,7 +473,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                int oldGroupCode = (int)MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, 1, ref ifExists);
+                int oldGroupCode = MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, 1, ref ifExists);
                 // In modify mode, keeping the same group is never blocked. When the group changes,
                 // both the old group and the new group must be unfrozen.
                 if (groupCode == oldGroupCode)
@@ -640,8 +640,8 @@ namespace Presentation.ViewModels
                     openAmt = -openAmt;
 
                 bool ifExists = false;
-                int newGroupCode = (int)MasterHelper.masterName2CodeIfExist(SelectedGroup ?? string.Empty, 1, ref ifExists);
-                int oldGroupCode = _mode == 2 ? (int)MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, 1, ref ifExists) : 0;
+                int newGroupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup ?? string.Empty, 1, ref ifExists);
+                int oldGroupCode = _mode == 2 ? MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, 1, ref ifExists) : 0;
 
                 if (!FreezingService.CanSaveAccountMaster(_mode == 2, _accountCode, newGroupCode, oldGroupCode, openAmt, _oldOpBal, _oldGroupName, SelectedGroup, ref message))
                 {

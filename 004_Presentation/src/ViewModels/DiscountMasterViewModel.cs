@@ -1053,7 +1053,7 @@ namespace Presentation.ViewModels
 
         public string FormTag => "MASTER";
         public int FormState => 0;
-        int IKeyHandler.InputMode => _mode == 2 ? (int)2 : (int)1; // Add = 1, Modify = 2
+        int IKeyHandler.InputMode => _mode == 2 ? 2 : 1; // Add = 1, Modify = 2
         private bool _keyPressed;
         public bool KeyPressed { get => _keyPressed; set => _keyPressed = value; }
         public bool AllowCopyRec => _mode == 2;
@@ -1090,7 +1090,7 @@ namespace Presentation.ViewModels
             // The record's own code is used when positive; otherwise the code is looked up from
             // the name. A non-positive result stops the delete.
             int code = dsMast.TmpCode > 0
-                        ? (int)dsMast.TmpCode
+                        ? dsMast.TmpCode
                         : CommonFnc.masterName2Code(_oldName, _masterType);
 
             if (code <= 0)

@@ -1531,8 +1531,8 @@ namespace Presentation.ViewModels
                 if (string.Equals(DrCr, "D", StringComparison.OrdinalIgnoreCase)) newOpBal = -newOpBal;
 
                 bool ifNew = false;
-                int groupCode = (int)MasterHelper.masterName2CodeIfExist(Group ?? "", (short)MasterType.Group, ref ifNew);
-                int oldGroupCode = _mode == 2 ? (int)MasterHelper.masterName2CodeIfExist(_oldGroupName ?? "", (short)MasterType.Group, ref ifNew) : 0;
+                int groupCode = MasterHelper.masterName2CodeIfExist(Group ?? "", (short)MasterType.Group, ref ifNew);
+                int oldGroupCode = _mode == 2 ? MasterHelper.masterName2CodeIfExist(_oldGroupName ?? "", (short)MasterType.Group, ref ifNew) : 0;
 
                 if (!FreezingService.CanSaveAccountMaster(_mode == 2, _accountCode, groupCode, oldGroupCode, newOpBal, _oldOpBal, _oldGroupName, Group, ref freezeMsg))
                 {
@@ -3224,7 +3224,7 @@ namespace Presentation.ViewModels
             if (string.IsNullOrWhiteSpace(Group)) return false;
 
             bool ifNew = false;
-            int groupCode = (int)MasterHelper.masterName2CodeIfExist(Group, (short)MasterType.Group, ref ifNew);
+            int groupCode = MasterHelper.masterName2CodeIfExist(Group, (short)MasterType.Group, ref ifNew);
             if (groupCode <= 0) return false;
 
             if (_mode != 2)
@@ -3244,7 +3244,7 @@ namespace Presentation.ViewModels
                 return false;
             }
 
-            int oldGroupCode = (int)MasterHelper.masterName2CodeIfExist(_oldGroupName ?? "", (short)MasterType.Group, ref ifNew);
+            int oldGroupCode = MasterHelper.masterName2CodeIfExist(_oldGroupName ?? "", (short)MasterType.Group, ref ifNew);
 
             if (groupCode == oldGroupCode) return false;
 
@@ -4001,7 +4001,7 @@ namespace Presentation.ViewModels
             {
                 if (bb.tmpBranchCode == 0 && !string.IsNullOrEmpty(bb.BranchName))
                 {
-                    bb.tmpBranchCode = (int)MasterHelper.MasterName2CodeIfExist(bb.BranchName, 24);
+                    bb.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(bb.BranchName, 24);
                 }
             }
 
@@ -4011,7 +4011,7 @@ namespace Presentation.ViewModels
                 _opBalsBranchwise = dto.OpBalsBranchwise ?? new List<AccOpBalMultiCurrDTO>();
                 foreach (var obw in _opBalsBranchwise)
                 {
-                    obw.tmpBranchCode = (int)MasterHelper.MasterName2CodeIfExist(obw.BranchName, 24);
+                    obw.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(obw.BranchName, 24);
                 }
             }
             else

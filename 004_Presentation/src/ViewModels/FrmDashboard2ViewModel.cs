@@ -2207,7 +2207,7 @@ namespace Presentation.ViewModels
         {
             // The policy returns a series group name, which is looked up as a code. The int cast
             // narrows whatever the lookup returns.
-            vchSeriesGrpCode = (int)MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), 51);
+            vchSeriesGrpCode = MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), 51);
         }
     }
 }

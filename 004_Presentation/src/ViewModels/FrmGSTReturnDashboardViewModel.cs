@@ -1396,7 +1396,7 @@ namespace Presentation.ViewModels
             else
             {
                 VoucherNumberingService vchserv = new VoucherNumberingService();
-                m_RepOpt.tmpVchSeriesGrpCode = (long)vchserv.getVchSeriesGrpCodeForCurUser();
+                m_RepOpt.tmpVchSeriesGrpCode = vchserv.getVchSeriesGrpCodeForCurUser();
                 m_RepOpt.VchSeriesGrpName = MasterHelper.masterCode2NameIfExist(m_RepOpt.tmpVchSeriesGrpCode);
             }
 

@@ -2805,7 +2805,7 @@ namespace Presentation.ViewModels
             Column2Rows.Clear();
             if (string.IsNullOrEmpty(payload)) return;
 
-            string[] recs = payload.Split((char)REC_SEP);
+            string[] recs = payload.Split(REC_SEP);
             int idx = 0;
             foreach (var rec in recs)
             {
@@ -2815,10 +2815,10 @@ namespace Presentation.ViewModels
                 if (idx >= MAX_BILL_SUNDRIES) break;
 
                 string bsName = string.Empty, basis = string.Empty, col = string.Empty;
-                foreach (var kv in rec.Split((char)FLD_SEP))
+                foreach (var kv in rec.Split(FLD_SEP))
                 {
                     if (string.IsNullOrEmpty(kv)) continue;
-                    var p = kv.Split((char)VAL_SEP);
+                    var p = kv.Split(VAL_SEP);
                     if (p.Length < 2) continue;
                     switch (p[0])
                     {
@@ -2876,16 +2876,16 @@ namespace Presentation.ViewModels
         private void readItemDataStr(string payload, bool p_PickFromItem)
         {
             if (string.IsNullOrEmpty(payload)) return;
-            string[] recs = payload.Split((char)REC_SEP);
+            string[] recs = payload.Split(REC_SEP);
             int idx = 0;
             foreach (var rec in recs)
             {
                 if (string.IsNullOrEmpty(rec)) continue;
                 bool? val = null;
-                foreach (var kv in rec.Split((char)FLD_SEP))
+                foreach (var kv in rec.Split(FLD_SEP))
                 {
                     if (string.IsNullOrEmpty(kv)) continue;
-                    var p = kv.Split((char)VAL_SEP);
+                    var p = kv.Split(VAL_SEP);
                     if (p.Length < 2) continue;
                     if (p[0] == FID_PICK_ITEM_DATA_V || p[0] == FID_AUTO_CALC_V)
                         val = p[1].Trim() == "1";

@@ -761,7 +761,7 @@ namespace Presentation.ViewModels
                 if (success)
                 {
                     // After deletion: push master data as Deleted
-                    queueDeletedMasterForCloudSync((int)rowItem.L2, (int)rowItem.L1, masterXmlData);
+                    queueDeletedMasterForCloudSync(rowItem.L2, (int)rowItem.L1, masterXmlData);
                     Services.PopupService.Instance.ShowSuccess("Success", $"{rowItem.C1} deleted successfully.");
                     RefreshData();
                 }

@@ -429,13 +429,13 @@ namespace Presentation.ViewModels
                         }
                         else if (checkTaskResult.Item2 == (int)CloudSyncService.DataUploadStatus.TransferFailed)
                         {
-                            InfoText1 = $"Data Sync Status : {GetBulkUploadStatusStr((int)checkTaskResult.Item2)}";
+                            InfoText1 = $"Data Sync Status : {GetBulkUploadStatusStr(checkTaskResult.Item2)}";
                             InfoText2 = "(Something went wrong. Contact support : +00-5550100100.)";
                             InfoText2FontSize = 7;
                         }
                         else
                         {
-                            InfoText1 = $"Data Sync Status : {GetBulkUploadStatusStr((int)checkTaskResult.Item2)}";
+                            InfoText1 = $"Data Sync Status : {GetBulkUploadStatusStr(checkTaskResult.Item2)}";
                             InfoText2 = "";
                             InfoText2FontSize = 11;
                         }

@@ -1346,7 +1346,7 @@ namespace Presentation.ViewModels
                     target.VchCode,
                     reasonData.ReasonCode,
                     reasonData.ReasonRemark,
-                    (int)target.VchTypeCode,
+                    target.VchTypeCode,
                     target.VchSeries ?? "",
                     target.VchNo ?? "",
                     target.Date ?? DateTime.MinValue,
@@ -1374,7 +1374,7 @@ namespace Presentation.ViewModels
                         var ctx = service.getCancelContext(target.VchCode);
                         bool updated = service.reconcileAlreadyCancelled(
                             target.VchCode,
-                            (int)target.VchTypeCode,
+                            target.VchTypeCode,
                             target.VchNo ?? "",
                             target.Date ?? DateTime.MinValue,
                             target.PartyName ?? "",

@@ -249,7 +249,7 @@ namespace Presentation.ViewModels
 
                     var cm = masterService.getMasterCode(seriesItems[i].Name.Trim(), (int)cmGroup);
 
-                    seriesItems[i].Code = (int)cm;
+                    seriesItems[i].Code = cm;
                     if (cm == 0) seriesItems[i].Name = "";
                 }
             }

@@ -916,7 +916,7 @@ namespace Presentation.ViewModels
             {
                 // The row's master type is used as is. A row switched to a group by its scope is
                 // only treated as a group if its master type itself is a group type.
-                row.rowCode = (int)MasterHelper.masterName2CodeIfExist(row.c4_masterName, row.mastertype);
+                row.rowCode = MasterHelper.masterName2CodeIfExist(row.c4_masterName, row.mastertype);
                 bool isGroup = ifGrp(row.mastertype);
                 MasterControl masterControl = new MasterControl
                 {

@@ -703,7 +703,7 @@ namespace Presentation.ViewModels
             string mess = "";
             // Deletion is blocked while any transaction refers to this master. The service's own
             // message is shown when it gives one.
-            if (_masterService.isTranExistForMaster((int)dto.Code, GrpType, ref mess))
+            if (_masterService.isTranExistForMaster(dto.Code, GrpType, ref mess))
             {
                 PopupService.Instance.ShowError(
                     "Cannot Delete",
@@ -721,7 +721,7 @@ namespace Presentation.ViewModels
                     if (result == 1)
                     {
                         string delError = "";
-                        if (_masterService.deleteMasterByCode((int)dto.Code, ref delError))
+                        if (_masterService.deleteMasterByCode(dto.Code, ref delError))
                         {
                             PopupService.Instance.ShowSuccess("Deleted", "Group deleted successfully.", () =>
                             {
@@ -1027,7 +1027,7 @@ namespace Presentation.ViewModels
                         try
                         {
                             bool updated = new MasterService().updateSchedule3TaggingToAllChilds(
-                                choice, (int)dto.Code, dto.tmpBSScheduleIIIAcCode, dto.tmpPLScheduleIIIAcCode);
+                                choice, dto.Code, dto.tmpBSScheduleIIIAcCode, dto.tmpPLScheduleIIIAcCode);
                             if (updated)
                                 PopupService.Instance.ShowSuccess("Tag Updation !!", "Tags updated successfully");
                             else

@@ -191,7 +191,7 @@ namespace Presentation.ViewModels
                         srNoInput.AutoNumVal = dto.ItemAutoSrNum;
                         srNoInput.AutoNumFreq = dto.ItemSrNoFrequency;
                         srNoInput.AutoNumStructure = dto.ItemSrNoStructure ?? "";
-                        srNoInput.tmpIGRPCode = (int)MasterHelper.masterName2CodeIfExist(SelectedGroup, (int)ADa.MasterType.ItemGroup);
+                        srNoInput.tmpIGRPCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, (int)ADa.MasterType.ItemGroup);
                     }
                     else
                     {

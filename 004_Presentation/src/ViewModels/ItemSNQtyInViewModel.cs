@@ -686,7 +686,7 @@ namespace Presentation.ViewModels
                 DefaultPricesAppliedOnPurc = input.DefaultPricesAppliedOnPurc,
                 AutoNumReq = input.AutoNumReq,
                 AutoNumStructure = input.AutoNumStructure,
-                AutoNumVal = (long)input.AutoNumVal,
+                AutoNumVal = input.AutoNumVal,
                 AutoNumFreq = input.AutoNumFreq,
                 MainQty = input.MainQty,
                 AltQty = input.AltQty,
@@ -721,7 +721,7 @@ namespace Presentation.ViewModels
                     SalesPrice = d.SalesPrice,
                     MainUnitPrice = d.MainUnitPrice,
                     AltUnitPrice = d.AltUnitPrice,
-                    WarrantyMonth = (short)d.WarrantyMonth,
+                    WarrantyMonth = d.WarrantyMonth,
                     WarrantyExpDate = d.WarrantyExpDate,
                     Remark = d.Remark,
                     Desc = ConvertDescriptionsToArray(d.Descriptions)
@@ -748,7 +748,7 @@ namespace Presentation.ViewModels
                     SalesPrice = d.SalesPrice,
                     MainUnitPrice = d.MainUnitPrice,
                     AltUnitPrice = d.AltUnitPrice,
-                    WarrantyMonth = (short)d.WarrantyMonth,
+                    WarrantyMonth = d.WarrantyMonth,
                     WarrantyExpDate = d.WarrantyExpDate,
                     Remark = d.Remark,
                     Desc = ConvertDescriptionsToArray(d.Descriptions)
@@ -1448,7 +1448,7 @@ namespace Presentation.ViewModels
                         VchType = dto.VchType,
                         VchNo = dto.VchNo,
                         ItemCode = (int)dto.ItemCode,
-                        MCCode = (int)dto.MCCode,
+                        MCCode = dto.MCCode,
                         VchItemSN = dto.VchItemSN,
                         Descriptions = dto.Descriptions == null ? null : new Descriptions
                         {

@@ -938,7 +938,7 @@ namespace Presentation.ViewModels
                             Date = d.Date,
                             MRP = d.MRP,
                             SalesPrice = d.SalesPrice,
-                            WarrantyMonth = (short)d.WarrantyMonth,
+                            WarrantyMonth = d.WarrantyMonth,
                             tmpItemCode = _inputData.tmpItemCode,
                             tmpMCCode = (long)d.MCCode
                         };

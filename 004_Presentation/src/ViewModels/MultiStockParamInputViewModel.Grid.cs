@@ -28,8 +28,8 @@ namespace Presentation.ViewModels
             totQty = 0;
             // Read the typed quantities before Qty is zeroed, so GetTotQty(row) below does not
             // count this row towards the total.
-            dblQty = (double)(decimal)rowModel.Qty;
-            altQty1 = (double)(decimal)rowModel.AltQty;
+            dblQty = (double)rowModel.Qty;
+            altQty1 = (double)rowModel.AltQty;
             // This row must hold zero while GetTotQty runs, or maxQty would take off its own
             // quantity twice.
             rowModel.Qty = 0;
@@ -63,7 +63,7 @@ namespace Presentation.ViewModels
 
             // Qty was set to zero above, so this branch is always taken. The else-if below cannot
             // run while that reset stays in place.
-            if (CommonFnc.IfZero((double)(decimal)rowModel.Qty))
+            if (CommonFnc.IfZero((double)rowModel.Qty))
             {
                 // Inward entry in manual mode takes the whole open balance. Otherwise the row gets
                 // the smaller of its typed quantity and the balance. A balance of zero or less
@@ -81,7 +81,7 @@ namespace Presentation.ViewModels
                     OnSetGridTextRequested?.Invoke(row, 9, CommonFnc.FormatNum(newMainQty, 16, CompSettings.QtyDecimal, true));
                 }
             }
-            else if ((double)(decimal)rowModel.Qty > dblQty)
+            else if ((double)rowModel.Qty > dblQty)
             {
                 rowModel.Qty = (decimal)dblQty;
                 OnSetGridTextRequested?.Invoke(row, 9, CommonFnc.FormatNum(dblQty, 16, CompSettings.QtyDecimal, true));
@@ -91,15 +91,15 @@ namespace Presentation.ViewModels
             {
                 // A zero alternate quantity is worked out again from the main quantity. A non-zero
                 // one is shown as it is.
-                if (CommonFnc.IfZero((double)(decimal)rowModel.AltQty))
+                if (CommonFnc.IfZero((double)rowModel.AltQty))
                     UpdateAltQtyInRow(row, false);
                 else
-                    OnSetGridTextRequested?.Invoke(row, CONTROL_ALT_QTY, CommonFnc.FormatNum((double)(decimal)rowModel.AltQty, 16, CompSettings.QtyDecimal, true));
+                    OnSetGridTextRequested?.Invoke(row, CONTROL_ALT_QTY, CommonFnc.FormatNum((double)rowModel.AltQty, 16, CompSettings.QtyDecimal, true));
             }
 
             if (CompSettings.MaintainMRPwithParam)
             {
-                mrp = (double)(decimal)rowModel.MRP;
+                mrp = (double)rowModel.MRP;
                 OnSetGridTextRequested?.Invoke(row, 7, CommonFnc.FormatNum(mrp, 16, CompSettings.CurDecimal, true));
             }
 
@@ -121,12 +121,12 @@ namespace Presentation.ViewModels
                     {
                         if (_paramStockInput?.ApplyPriceOnAltUnit == true)
                         {
-                            if (CommonFnc.IfNotZero((double)(decimal)udtParamDet.ListPriceAlt))
+                            if (CommonFnc.IfNotZero((double)udtParamDet.ListPriceAlt))
                                 rowModel.SalesPrice = udtParamDet.ListPriceAlt;
                         }
                         else
                         {
-                            if (CommonFnc.IfNotZero((double)(decimal)udtParamDet.ListPriceMain))
+                            if (CommonFnc.IfNotZero((double)udtParamDet.ListPriceMain))
                                 rowModel.SalesPrice = udtParamDet.ListPriceMain;
                         }
 
@@ -137,18 +137,18 @@ namespace Presentation.ViewModels
                     {
                         if (_paramStockInput?.ApplyPriceOnAltUnit == true)
                         {
-                            if (CommonFnc.IfNotZero((double)(decimal)udtParamDet.AltUnitPrice))
+                            if (CommonFnc.IfNotZero((double)udtParamDet.AltUnitPrice))
                                 rowModel.SalesPrice = udtParamDet.AltUnitPrice;
                         }
                         else
                         {
-                            if (CommonFnc.IfNotZero((double)(decimal)udtParamDet.MainUnitPrice))
+                            if (CommonFnc.IfNotZero((double)udtParamDet.MainUnitPrice))
                                 rowModel.SalesPrice = udtParamDet.MainUnitPrice;
                         }
                     }
 
                     if (CompSettings.MaintainMultipleMRPwithBCN)
-                        OnSetGridTextRequested?.Invoke(row, 7, CommonFnc.FormatNum((double)(decimal)udtParamDet.MRP, 16, CompSettings.CurDecimal, true));
+                        OnSetGridTextRequested?.Invoke(row, 7, CommonFnc.FormatNum((double)udtParamDet.MRP, 16, CompSettings.CurDecimal, true));
                 }
 
                 if (CompSettings.MaintainSalesPricewithParam)
@@ -161,19 +161,19 @@ namespace Presentation.ViewModels
                     {
                         if (CompSettings.EnableParamDisc || CompSettings.EnableParamMarkup)
                         {
-                            double amt = (double)(decimal)rowModel.Amount;
+                            double amt = (double)rowModel.Amount;
                             if (_paramStockInput?.ApplyPriceOnAltUnit == true)
-                                altQty1 = (double)(decimal)rowModel.AltQty;
+                                altQty1 = (double)rowModel.AltQty;
                             else
-                                altQty1 = (double)(decimal)rowModel.Qty;
+                                altQty1 = (double)rowModel.Qty;
 
                             conFact = CommonFnc.DivideNum(amt, altQty1);
                             conFact = Math.Abs(conFact);
 
                             // A stored list price wins. Otherwise the derived unit price also
                             // fills the list-price column.
-                            if (CommonFnc.IfNotZero((double)(decimal)rowModel.ListPrice))
-                                OnSetGridTextRequested?.Invoke(row, CONTROL_LIST_PRICE, CommonFnc.FormatNum((double)(decimal)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
+                            if (CommonFnc.IfNotZero((double)rowModel.ListPrice))
+                                OnSetGridTextRequested?.Invoke(row, CONTROL_LIST_PRICE, CommonFnc.FormatNum((double)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
                             else
                                 OnSetGridTextRequested?.Invoke(row, CONTROL_LIST_PRICE, CommonFnc.FormatNum(conFact, 16, CompSettings.CurDecimal, true));
 
@@ -194,11 +194,11 @@ namespace Presentation.ViewModels
                         }
                         else
                         {
-                            double amt = (double)(decimal)rowModel.Amount;
+                            double amt = (double)rowModel.Amount;
                             if (_paramStockInput?.ApplyPriceOnAltUnit == true)
-                                altQty1 = (double)(decimal)rowModel.AltQty;
+                                altQty1 = (double)rowModel.AltQty;
                             else
-                                altQty1 = (double)(decimal)rowModel.Qty;
+                                altQty1 = (double)rowModel.Qty;
 
                             conFact = CommonFnc.DivideNum(amt, altQty1);
                             conFact = Math.Abs(conFact);
@@ -211,7 +211,7 @@ namespace Presentation.ViewModels
                         // A stored sale price is shown in column 8. Inward manual entry that is
                         // not a sale return shows the list price or unit price instead, so each
                         // row keeps its own price.
-                        salePrice = (double)(decimal)rowModel.SalesPrice;
+                        salePrice = (double)rowModel.SalesPrice;
                         if (!CommonFnc.IfZero(salePrice))
                         {
                             OnSetGridTextRequested?.Invoke(row, 8, CommonFnc.FormatNum(salePrice, 16, CompSettings.CurDecimal, true));
@@ -224,21 +224,21 @@ namespace Presentation.ViewModels
                             {
                                 if (_paramStockInput?.ApplyPriceOnAltUnit == true)
                                 {
-                                    if (CommonFnc.IfNotZero((double)(decimal)rowModel.ListPriceAlt))
-                                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)(decimal)rowModel.ListPriceAlt, 16, CompSettings.CurDecimal, true));
+                                    if (CommonFnc.IfNotZero((double)rowModel.ListPriceAlt))
+                                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.ListPriceAlt, 16, CompSettings.CurDecimal, true));
                                 }
                                 else
                                 {
-                                    if (CommonFnc.IfNotZero((double)(decimal)rowModel.ListPrice))
-                                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)(decimal)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
+                                    if (CommonFnc.IfNotZero((double)rowModel.ListPrice))
+                                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
                                 }
                             }
                             else
                             {
                                 if (_paramStockInput?.ApplyPriceOnAltUnit == true)
-                                    OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)(decimal)rowModel.AltUnitPrice, 16, CompSettings.CurDecimal, true));
+                                    OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.AltUnitPrice, 16, CompSettings.CurDecimal, true));
                                 else
-                                    OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)(decimal)rowModel.MainUnitPrice, 16, CompSettings.CurDecimal, true));
+                                    OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.MainUnitPrice, 16, CompSettings.CurDecimal, true));
                             }
                         }
                         else if (!IsQtyIn() || !_manualMode || IsSaleReturn())
@@ -259,11 +259,11 @@ namespace Presentation.ViewModels
                     }
                     else if (_vchType == 5)
                     {
-                        double amt = (double)(decimal)rowModel.Amount;
+                        double amt = (double)rowModel.Amount;
                         if (_paramStockInput?.ApplyPriceOnAltUnit == true)
-                            altQty1 = (double)(decimal)rowModel.AltQty;
+                            altQty1 = (double)rowModel.AltQty;
                         else
-                            altQty1 = (double)(decimal)rowModel.Qty;
+                            altQty1 = (double)rowModel.Qty;
 
                         conFact = CommonFnc.DivideNum(amt, altQty1);
                         conFact = Math.Abs(conFact);
@@ -278,12 +278,12 @@ namespace Presentation.ViewModels
                 // amount, so the return matches the original value.
                 if (CompSettings.EnableParamDisc || CompSettings.EnableParamMarkup)
                 {
-                    OnSetGridTextRequested?.Invoke(row, CONTROL_LIST_PRICE, CommonFnc.FormatNum((double)(decimal)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
-                    double amt = (double)(decimal)rowModel.Amount;
+                    OnSetGridTextRequested?.Invoke(row, CONTROL_LIST_PRICE, CommonFnc.FormatNum((double)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
+                    double amt = (double)rowModel.Amount;
                     if (_paramStockInput?.ApplyPriceOnAltUnit == true)
-                        altQty1 = (double)(decimal)rowModel.AltQty;
+                        altQty1 = (double)rowModel.AltQty;
                     else
-                        altQty1 = (double)(decimal)rowModel.Qty;
+                        altQty1 = (double)rowModel.Qty;
 
                     conFact = CommonFnc.DivideNum(amt, altQty1);
                     conFact = Math.Abs(conFact);
@@ -292,11 +292,11 @@ namespace Presentation.ViewModels
                 }
                 else
                 {
-                    double amt = (double)(decimal)rowModel.Amount;
+                    double amt = (double)rowModel.Amount;
                     if (_paramStockInput?.ApplyPriceOnAltUnit == true)
-                        altQty1 = (double)(decimal)rowModel.AltQty;
+                        altQty1 = (double)rowModel.AltQty;
                     else
-                        altQty1 = (double)(decimal)rowModel.Qty;
+                        altQty1 = (double)rowModel.Qty;
 
                     conFact = CommonFnc.DivideNum(amt, altQty1);
                     conFact = Math.Abs(conFact);
@@ -418,7 +418,7 @@ namespace Presentation.ViewModels
                     itemCode, mcCode,
                     rowModel.Param1 ?? "", rowModel.Param2 ?? "", rowModel.Param3 ?? "",
                     rowModel.Param4 ?? "", rowModel.Param5 ?? "",
-                    mastCode, vchDate, stockParamCount, (double)(decimal)rowModel.MRP);
+                    mastCode, vchDate, stockParamCount, (double)rowModel.MRP);
 
                 if (result != null)
                 {
@@ -551,10 +551,10 @@ namespace Presentation.ViewModels
                 if (!_ifConsumedGoods)
                 {
                     if (isUsed && CompSettings.MaintainMRPwithParam)
-                        isUsed = CommonFnc.EqualNums((double)(decimal)rowModel.MRP, paramData.MRP);
+                        isUsed = CommonFnc.EqualNums((double)rowModel.MRP, paramData.MRP);
 
                     if (isUsed && CompSettings.MaintainSalesPricewithParam)
-                        isUsed = CommonFnc.EqualNums((double)(decimal)rowModel.SalesPrice, salePrice);
+                        isUsed = CommonFnc.EqualNums((double)rowModel.SalesPrice, salePrice);
                 }
 
                 if (isUsed && _enableParamBCNGeneration && !IsSaleOrder() && !_ifConsumedGoods)
@@ -567,7 +567,7 @@ namespace Presentation.ViewModels
 
                 if (isUsed && CompSettings.MaintainAltQtyWithParam)
                 {
-                    if (CommonFnc.EqualNums((double)(decimal)rowModel.ConFactor, paramData.tmpConFactor))
+                    if (CommonFnc.EqualNums((double)rowModel.ConFactor, paramData.tmpConFactor))
                         isUsed = true;
                     else
                         isUsed = false;

@@ -1068,7 +1068,7 @@ namespace Presentation.ViewModels
                 {
                     // Packing text is added only when packing is required, a packing unit name
                     // exists and the conversion returns text.
-                    string packingQtyStr = GetPackagingUnitStr((long)_paramStockInput.tmpItemCode,
+                    string packingQtyStr = GetPackagingUnitStr(_paramStockInput.tmpItemCode,
                         Math.Abs((double)Qty), mainUnit, _paramStockInput.PackingUnitName);
                     if (!string.IsNullOrEmpty(packingQtyStr))
                     {

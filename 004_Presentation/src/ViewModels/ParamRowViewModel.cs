@@ -199,7 +199,7 @@ namespace Presentation.ViewModels
             // call calculateAmount again and recurse.
             if (ListPrice > 0 && CompSettings.EnableParamDisc && _price <= 0)
             {
-                _price = Math.Round(discountedPrice, (int)CompSettings.CurDecimal);
+                _price = Math.Round(discountedPrice, CompSettings.CurDecimal);
                 onPropertyChanged(nameof(Price));
             }
 
@@ -207,9 +207,9 @@ namespace Presentation.ViewModels
             // decimals gives 540.00. A zero or negative price falls back to the discounted base,
             // and with no positive value Amount is 0.
             if (_price > 0)
-                _amount = Math.Round(Qty * _price, (int)CompSettings.CurDecimal);
+                _amount = Math.Round(Qty * _price, CompSettings.CurDecimal);
             else if (discountedPrice > 0)
-                _amount = Math.Round(Qty * discountedPrice, (int)CompSettings.CurDecimal);
+                _amount = Math.Round(Qty * discountedPrice, CompSettings.CurDecimal);
             else
                 _amount = 0;
 
@@ -232,7 +232,7 @@ namespace Presentation.ViewModels
             }
             // The Price setter already runs calculateAmount, so the call below runs it a second
             // time with the same inputs.
-            Price = Math.Round(priceValue, (int)CompSettings.CurDecimal);
+            Price = Math.Round(priceValue, CompSettings.CurDecimal);
             calculateAmount();
         }
 

@@ -616,7 +616,7 @@ namespace Presentation.ViewModels
             string error = string.Empty;
             // A salesman with transactions cannot be deleted. When no error text is returned, a
             // generic message is shown.
-            if (new MasterService().isTranExistForMaster((int)_dto.tmpCode, (int)bmMaster.bmSalesman, ref error))
+            if (new MasterService().isTranExistForMaster(_dto.tmpCode, (int)bmMaster.bmSalesman, ref error))
             {
                 Services.PopupService.Instance.ShowError("Cannot Delete", string.IsNullOrEmpty(error) ? "Transactions exist for this master." : error);
                 return;
@@ -630,7 +630,7 @@ namespace Presentation.ViewModels
                     if (result == 1)
                     {
                         string delError = string.Empty;
-                        if (new MasterService().deleteMasterByCode((int)_dto.tmpCode, ref delError))
+                        if (new MasterService().deleteMasterByCode(_dto.tmpCode, ref delError))
                         {
                             Services.PopupService.Instance.ShowSuccess("Deleted", "Salesman deleted successfully.", () =>
                             {

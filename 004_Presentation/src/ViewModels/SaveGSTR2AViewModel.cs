@@ -815,7 +815,7 @@ namespace Presentation.ViewModels
                 {
                     // Converts the financial month back to a calendar month to find the row. A
                     // result outside 1..12 is skipped.
-                    int actualMonth = CommonFnc.Fin2ActualMonth(finMonth, CompSettings.BegFY, (int)CompSettings.DateType);
+                    int actualMonth = CommonFnc.Fin2ActualMonth(finMonth, CompSettings.BegFY, CompSettings.DateType);
                     if (actualMonth >= 1 && actualMonth <= 12)
                     {
                         // Find the month row
@@ -960,7 +960,7 @@ namespace Presentation.ViewModels
                                 m_returnIsFiled = true;
                                 m_repAPIVersion = 1;
                                 gspCode = await gwsService.gspSelectionService(m_recType, withMessage: true);
-                                (retVal, errStr, doNotShowGWSErr) = await getGSTRetDetFromGWS((int)CompSettings.MonthOfMar, gspCode, m_otp);
+                                (retVal, errStr, doNotShowGWSErr) = await getGSTRetDetFromGWS(CompSettings.MonthOfMar, gspCode, m_otp);
                                 if (!retVal)
                                 {
                                     m_downloaded = false;
@@ -978,7 +978,7 @@ namespace Presentation.ViewModels
                                 m_returnIsFiled = true;
                                 m_repAPIVersion = 1;
                                 gspCode = await gwsService.gspSelectionService(m_recType, withMessage: true);
-                                (retVal, errStr, doNotShowGWSErr) = await getGSTRetDetFromGWS((int)CompSettings.MonthOfMar, gspCode, m_otp);
+                                (retVal, errStr, doNotShowGWSErr) = await getGSTRetDetFromGWS(CompSettings.MonthOfMar, gspCode, m_otp);
                                 if (!retVal)
                                 {
                                     m_downloaded = false;
@@ -2222,7 +2222,7 @@ namespace Presentation.ViewModels
                     int mNo = indexToMonth(idx);
                     MonthRows[idx].IsDownloadVisible = false;
                     // Only the March row stays visible for annual returns
-                    if (mNo != (int)CompSettings.MonthOfMar)
+                    if (mNo != CompSettings.MonthOfMar)
                         MonthRows[idx].IsRowVisible = false;
                 }
 
@@ -2233,7 +2233,7 @@ namespace Presentation.ViewModels
                 // March row is the single active period row
                 for (int idx = 0; idx < 12; idx++)
                 {
-                    if (MonthRows[idx].MonthNo == (int)CompSettings.MonthOfMar)
+                    if (MonthRows[idx].MonthNo == CompSettings.MonthOfMar)
                     {
                         MonthRows[idx].IsRowVisible = true;
                         MonthRows[idx].IsDownloadVisible = true;
@@ -2463,7 +2463,7 @@ namespace Presentation.ViewModels
                     m_recType == RECTYPE_GSTR9TABLE8A ||
                     m_recType == RECTYPE_TDSTCSCREDIT)
                 {
-                    int finMonth = CommonFnc.Actual2FinMonth((int)CompSettings.MonthOfMar, CompSettings.CurFY, 0);
+                    int finMonth = CommonFnc.Actual2FinMonth(CompSettings.MonthOfMar, CompSettings.CurFY, 0);
                     CommonFnc.GetFinMonthStartDateEndDate(finMonth, CompSettings.CurFY, out DateTime dtFinMonStart, out DateTime dtFinMonEnd);
                     string retPeriod = "03" + dtFinMonStart.Year.ToString();
                     bool saveChk = retVal;

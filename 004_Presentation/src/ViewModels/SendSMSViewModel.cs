@@ -327,7 +327,7 @@ namespace Presentation.ViewModels
                                             var num = split.Trim();
                                             if (!string.IsNullOrWhiteSpace(num) && !_mobileToMasterCode.ContainsKey(num))
                                             {
-                                                _mobileToMasterCode[num] = (int)pCode;
+                                                _mobileToMasterCode[num] = pCode;
                                             }
                                         }
                                     }
@@ -337,7 +337,7 @@ namespace Presentation.ViewModels
                                         // A party with no number is queued for
                                         // promptForMissingMobiles. A name that cannot be found is
                                         // shown as an empty string.
-                                        _missingMobileMasters.Add(((int)pCode, masterName ?? ""));
+                                        _missingMobileMasters.Add((pCode, masterName ?? ""));
                                     }
                                 }
                             }

@@ -376,7 +376,7 @@ namespace Presentation.ViewModels
                 (short)MasterType.UnitMeasurements,
                 UnitName,
                 _oldUnitName,
-                (short)Mode,
+                Mode,
                 _code,
                 out string unitError,
                 "Unit Name"))
@@ -391,7 +391,7 @@ namespace Presentation.ViewModels
                     (short)MasterType.UnitMeasurements,
                     Alias,
                     _oldAlias,
-                    (short)Mode,
+                    Mode,
                     _code,
                     out string aliasError,
                     "Alias"))
@@ -608,7 +608,7 @@ namespace Presentation.ViewModels
                 (short)MasterType.UnitMeasurements,
                 UnitName?.Trim(),
                 _oldUnitName?.Trim(),
-                (short)Mode,
+                Mode,
                 _code,
                 out string error,
                 "Unit Name"))
@@ -654,7 +654,7 @@ namespace Presentation.ViewModels
                     (short)MasterType.UnitMeasurements,
                     Alias?.Trim(),
                     _oldAlias?.Trim(),
-                    (short)Mode,
+                    Mode,
                     _code,
                     out string error,
                     "Alias"))

@@ -407,7 +407,7 @@ namespace Presentation.ViewModels
         {
             // The code is looked up once, when the view model is built. Reports read it only when
             // the permission check in createRepoptions allows it.
-            vchSeriesGrpCode = (int)MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), 51);
+            vchSeriesGrpCode = MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), 51);
         }
 
         // Oldest Tran3 date, fetched once and cached for the VM's lifetime.
@@ -1045,8 +1045,8 @@ namespace Presentation.ViewModels
                     Name = "riser", Values = new double[] { 0, netValue, 0 }, Fill = new SolidColorPaint(SKColors.Transparent),
                     MaxBarWidth = 92, IsHoverable = false, IsVisibleAtLegend = false
                 },
-                waterfallBar("Receipts", new[] { (double)receipts, 0, 0 }, colTeal, unit),
-                waterfallBar("Payments", new[] { 0, (double)payments, 0 }, colCoral, unit),
+                waterfallBar("Receipts", new[] { receipts, 0, 0 }, colTeal, unit),
+                waterfallBar("Payments", new[] { 0, payments, 0 }, colCoral, unit),
                 waterfallBar("Net", new[] { 0, 0, netValue }, colBlue, unit),
             };
 

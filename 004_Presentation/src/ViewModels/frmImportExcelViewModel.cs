@@ -993,7 +993,7 @@ namespace Presentation.ViewModels
 					long curModes = Controller.BusyObjects.BusyObj.busyExt.GetSelectedSalaryModesFromConfig(currentMode);
 					if (curModes != 0)
 					{
-						SalaryMode = Controller.BusyObjects.BusyObj.busyExt.SalaryModeNum2String((int)cfg.EmpSalaryMode);
+						SalaryMode = Controller.BusyObjects.BusyObj.busyExt.SalaryModeNum2String(cfg.EmpSalaryMode);
 						IsSalaryModeVisible = true;
 					}
 				}

@@ -594,10 +594,10 @@ namespace Presentation.ViewModels
                         connectedStrings.Add(sb.ToString());
                 }
 
-                int parentGroupCode = !string.IsNullOrWhiteSpace(ParentGroup) ? (int)MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), 5) : 0;
-                int unitCode = !string.IsNullOrWhiteSpace(Unit) ? (int)MasterHelper.masterName2CodeIfExist(Unit.Trim(), 8) : 0;
-                int altUnitCode = !string.IsNullOrWhiteSpace(AltUnit) ? (int)MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), 8) : 0;
-                int mcCode = !string.IsNullOrWhiteSpace(Warehouse) ? (int)MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), 11) : 0;
+                int parentGroupCode = !string.IsNullOrWhiteSpace(ParentGroup) ? MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), 5) : 0;
+                int unitCode = !string.IsNullOrWhiteSpace(Unit) ? MasterHelper.masterName2CodeIfExist(Unit.Trim(), 8) : 0;
+                int altUnitCode = !string.IsNullOrWhiteSpace(AltUnit) ? MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), 8) : 0;
+                int mcCode = !string.IsNullOrWhiteSpace(Warehouse) ? MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), 11) : 0;
 
                 short cfMode = 0;
                 if (!string.IsNullOrWhiteSpace(ConType))

@@ -539,10 +539,10 @@ namespace Presentation.ViewModels
 
 				// Names that don't resolve are saved as code 0; loadSavedConfig skips codes ≤ 0,
 				// so those controls load empty next time.
-				int parsedParentGroup = (!string.IsNullOrWhiteSpace(ParentGroup)) ? (int)MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), 5) : 0;
-				int parsedUnit = (!string.IsNullOrWhiteSpace(Unit)) ? (int)MasterHelper.masterName2CodeIfExist(Unit.Trim(), 8) : 0;
-				int parsedAltUnit = (!string.IsNullOrWhiteSpace(AltUnit)) ? (int)MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), 8) : 0;
-				int parsedWarehouse = (!string.IsNullOrWhiteSpace(Warehouse)) ? (int)MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), 11) : 0;
+				int parsedParentGroup = (!string.IsNullOrWhiteSpace(ParentGroup)) ? MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), 5) : 0;
+				int parsedUnit = (!string.IsNullOrWhiteSpace(Unit)) ? MasterHelper.masterName2CodeIfExist(Unit.Trim(), 8) : 0;
+				int parsedAltUnit = (!string.IsNullOrWhiteSpace(AltUnit)) ? MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), 8) : 0;
+				int parsedWarehouse = (!string.IsNullOrWhiteSpace(Warehouse)) ? MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), 11) : 0;
 
 				int parsedConFactor = 0;
 				if (!string.IsNullOrWhiteSpace(ConType))

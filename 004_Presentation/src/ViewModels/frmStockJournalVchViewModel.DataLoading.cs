@@ -443,7 +443,7 @@ namespace Presentation.ViewModels
                     break;
                 case COL_MC:
                     line.ItemMCName = text;
-                    line.tmpMCCode = (int)MasterHelper.masterName2CodeIfExist(text, 11);
+                    line.tmpMCCode = MasterHelper.masterName2CodeIfExist(text, 11);
                     break;
             }
             prepareSaveItemDetails();
@@ -455,7 +455,7 @@ namespace Presentation.ViewModels
                 detail.ItemSerialNoDet = new List<ItemSerialNoDataDTO>();
                 detail.MultiParamStockDet = new List<object>();
                 applyItemMasterDefaults(detail);
-                line.tmpMCCode = (int)detail.tmpMCCode;
+                line.tmpMCCode = detail.tmpMCCode;
                 line.ItemMCName = detail.ItemMCName ?? "";
             }
             updateMainUnitQty(detail);
@@ -520,7 +520,7 @@ namespace Presentation.ViewModels
                 Amount       = d.Amt,
                 Discount     = d.DiscountPercent,
                 DiscAmt      = d.Discount,
-                tmpMCCode    = (int)d.tmpMCCode, // Per-item warehouse code.
+                tmpMCCode    = d.tmpMCCode, // Per-item warehouse code.
                 ItemMCName   = d.ItemMCName ?? string.Empty,
                 ItemMRP      = d.ItemMRP,
                 SalesPrice   = d.SalesPrice,
@@ -575,7 +575,7 @@ namespace Presentation.ViewModels
         void reInitVars()
         {
             // ── Per-voucher identity ──────────────────────────────────
-            _vchCode            = (int)0;
+            _vchCode            = 0;
             // Mode 1 means a new voucher and mode 2 means modify; other checks in this file depend
             // on these values (grid offset, cancelled flag, renumbering, image menu).
             _inputMode          = 1;

@@ -558,7 +558,7 @@ namespace Presentation.ViewModels
                     _ItemData.tmpItemMast.tmpCode == 0)
                     continue;
 
-                long _ItemSVM = Controller.Helpers.CommonFnc.getSVMForItem((int)_ItemData.tmpItemMast.StockValMethod);
+                long _ItemSVM = Controller.Helpers.CommonFnc.getSVMForItem(_ItemData.tmpItemMast.StockValMethod);
                 // Only items whose valuation method maps to 6 or 7 are priced here. Rows with zero
                 // main quantity are skipped because the price depends on the quantity.
                 if (_ItemSVM != 6 && _ItemSVM != 7) continue;
@@ -574,7 +574,7 @@ namespace Presentation.ViewModels
                 {
                     _ItemPrice = _TranService.getItemMCPriceForQty(
                         _ItemData.tmpItemMast.tmpCode, _MCCode, vchDate,
-                        (int)_ItemData.tmpItemMast.StockValMethod, 0, _ItemData.QtyMainUnit, VchCode);
+                        _ItemData.tmpItemMast.StockValMethod, 0, _ItemData.QtyMainUnit, VchCode);
                 }
                 catch { continue; }
 

@@ -167,7 +167,7 @@ namespace Presentation.ViewModels
                     SavePerfMark($"cancel: writeData2Object ({swCancelW2O.ElapsedMilliseconds} ms)");
                     // writeData2Object does not carry the voucher code for cancellation, so it is
                     // set here; without it the save would not target the loaded row.
-                    cancelDto.tmpVchCode = (long)_vchCode; // force Modify path for cancellation
+                    cancelDto.tmpVchCode = _vchCode; // force Modify path for cancellation
                     string cancelErr = "";
                     swCancelW2O.Restart();
                     // The cancel reuses createInvoice with isModify=true and address 5, the same
@@ -311,7 +311,7 @@ namespace Presentation.ViewModels
                     // Address 5 and the loaded voucher code select the Modify path of
                     // createInvoice; Add keeps 0 and no code.
                     address = 5;
-                    dto.tmpVchCode = (long)_vchCode;
+                    dto.tmpVchCode = _vchCode;
                 }
 
                 // The concurrency check runs after all popups and the confirm dialog, so an edit

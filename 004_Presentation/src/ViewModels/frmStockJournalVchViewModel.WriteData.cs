@@ -550,7 +550,7 @@ private static System.Collections.Generic.List<Controller.DTOs.ItemSerialNoDataD
             SalesPrice = s.SalesPrice,
             MainUnitPrice = s.MainUnitPrice,
             AltUnitPrice = s.AltUnitPrice,
-            WarrantyMonth = (short)s.WarrantyMonth,
+            WarrantyMonth = s.WarrantyMonth,
             WarrantyExpDate = s.WarrantyExpDate,
             Remark = s.Remark ?? string.Empty,
             AutoSrNo = s.AutoSrNo,

@@ -417,8 +417,8 @@ namespace Presentation.ViewModels
             // In prev-FY view, any non-blank name is accepted without looking up the series, and
             // no configuration is loaded.
             if (_isPrevFyView) { return true; }
-            int code = (int)Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                Controller.Helpers.MasterHelper.series2MasterName((short)_vchType, trimmed), 21);
+            int code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
+                Controller.Helpers.MasterHelper.series2MasterName(_vchType, trimmed), 21);
             if (code == 0)
             {
                 PopupService.Instance.FieldInvalidMsg("Invalid Voucher Series.", "Invalid Data !!");
@@ -724,7 +724,7 @@ namespace Presentation.ViewModels
             // code changes. The initial key of -1 makes sure the first call always loads.
             if (_controlMastersCacheSeries == _vchSeriesCode)
                 return _controlMastersCache;
-            try { _controlMastersCache = new Controller.Services.VchSeriesConfigService().getControlMastersInVch((int)_vchSeriesCode); }
+            try { _controlMastersCache = new Controller.Services.VchSeriesConfigService().getControlMastersInVch(_vchSeriesCode); }
             catch { _controlMastersCache = null; }
             _controlMastersCacheSeries = _vchSeriesCode;
             return _controlMastersCache;
@@ -798,7 +798,7 @@ namespace Presentation.ViewModels
             if (_isPrevFyView)
             {
                 string pfyVchLabel;
-                try { pfyVchLabel = new TranServices().VchType2FullName((short)_vchType); }
+                try { pfyVchLabel = new TranServices().VchType2FullName(_vchType); }
                 catch { pfyVchLabel = "Stock Journal"; }
                 Labels.PageTitle = $"View {pfyVchLabel}";
                 _saveDisabled = true;
@@ -849,7 +849,7 @@ namespace Presentation.ViewModels
             if (Controller.Constants.CompSettings.EnableVchAudit && auditLockedView)
             {
                 string auditVchLabel;
-                try { auditVchLabel = new TranServices().VchType2FullName((short)_vchType); }
+                try { auditVchLabel = new TranServices().VchType2FullName(_vchType); }
                 catch { auditVchLabel = "Stock Journal"; }
                 Labels.PageTitle = $"View {auditVchLabel} Voucher";
             }

@@ -511,7 +511,7 @@ namespace Presentation.ViewModels
                             if (_preCalculatedTDSRate == 0)
                             {
                                 _preCalculatedTDSRate = bs.PercentVal;
-                                _preCalculatedTDSAssessmentAmt = (double)bs.PercentOperatedOn;
+                                _preCalculatedTDSAssessmentAmt = bs.PercentOperatedOn;
                             }
 
                             // A party named on the entry replaces the party found among account
@@ -521,7 +521,7 @@ namespace Presentation.ViewModels
                                 _accName = CommonFnc.BlankStr(bs.AccName2)
                                     ? (bs.tmpBSMast?.PartyPurcAccName ?? string.Empty)
                                     : bs.AccName2;
-                                _accAmt = (double)bs.PercentOperatedOn;
+                                _accAmt = bs.PercentOperatedOn;
                                 string itpan2 = _tdsRepo?.getITPANForMastercode(MasterHelper.masterName2CodeIfExist(_accName, 2)) ?? string.Empty;
                                 buildHeaderCaption(_accName, itpan2);
                             }

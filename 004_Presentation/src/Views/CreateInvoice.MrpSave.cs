@@ -342,7 +342,7 @@ namespace Presentation.Views
                         r_WhName,
                         _inputMode == 2 ? viewModel.VchCode : 0,
                         _inputMode,
-                        (int)viewModel.ConsignmentType,
+                        viewModel.ConsignmentType,
                         viewModel.TranCurSymbol,
                         out rowAdded,
                         new InvoiceService.ShowPickMRPDialogDelegate(ShowPickMRPDialog)

@@ -740,7 +740,7 @@ namespace Presentation.Views
 
                 DateTime asOfDate = viewModel?.Date ?? DateTime.Today;
                 double costPrice = dashboardRepo.getItemMCPrice(itemMast.tmpCode, (int)mcCode, asOfDate,
-                    (int)itemMast.StockValMethod, itemMast.StockValPrice, itemVm.QtyMainUnit, 0);
+                    itemMast.StockValMethod, itemMast.StockValPrice, itemVm.QtyMainUnit, 0);
                 double fromValuation = costPrice;
                 // A zero valuation price falls back to the item master purchase price; if that is
                 // also zero, cost stays 0.

@@ -2316,7 +2316,7 @@ namespace Presentation.ViewModels.Reports
                         if (itemCatList != null)
                         {
                             foreach (var tuple in itemCatList)
-                                info.DropdownItems.Add((string)tuple.Item1);
+                                info.DropdownItems.Add(tuple.Item1);
                         }
                     }
                     catch { }
@@ -2344,7 +2344,7 @@ namespace Presentation.ViewModels.Reports
                         if (accCatList != null)
                         {
                             foreach (var tuple in accCatList)
-                                info.DropdownItems.Add((string)tuple.Item1);
+                                info.DropdownItems.Add(tuple.Item1);
                         }
                     }
                     catch { }
@@ -2385,7 +2385,7 @@ namespace Presentation.ViewModels.Reports
                     info.Label = m_Repopt.strGeneralList ?? "Select GST Nature";
                     info.ControlType = RepOptionControlType.Dropdown;
                     // VB: PopulateCombWithCol(cmbMenu, GeneralListCol)
-                    info.DropdownItems = _generalListDropdownItems ?? ((List<object>)m_Repopt.GeneralListCol)
+                    info.DropdownItems = _generalListDropdownItems ?? m_Repopt.GeneralListCol
                         .Where(x => x != null).Select(x => x.ToString()).ToList();
                     // VB: cmbMenu.ListIndex = tmpGeneralListPos - 1
                     if (m_Repopt.tmpGeneralListPos > 0 && info.DropdownItems.Count > 0)
@@ -2949,7 +2949,7 @@ namespace Presentation.ViewModels.Reports
                         var list = masterService.getMastersNameList((int)DataBaseDescriptor.MasterType.ItemWarehouseGroup, 0, 0, 0);
                         if (list != null)
                         {
-                            foreach (var tuple in list) info.DropdownItems.Add((string)tuple.Item1);
+                            foreach (var tuple in list) info.DropdownItems.Add(tuple.Item1);
                         }
                     }
                     catch { }

@@ -257,10 +257,10 @@ namespace Presentation.ViewModels.Reports
                 // The casts rely on GeneralListCol and GeneralList1ColObj having been filled with
                 // List<object> by the ToList calls above. That always holds when _actionResult is
                 // still true at this point.
-                if (_actionResult && !checkMonthWiseFileExists((List<object>)m_Repopt.GeneralListCol, m_Repopt.StartMonth, m_Repopt.EndMonth, "GSTR-2A", 135, fileFlg2A))
+                if (_actionResult && !checkMonthWiseFileExists(m_Repopt.GeneralListCol, m_Repopt.StartMonth, m_Repopt.EndMonth, "GSTR-2A", 135, fileFlg2A))
                     _actionResult = false;
                 string fileFlg2B = m_Repopt.Chs2 == "M" ? "Manual" : "Automatic";
-                if (_actionResult && !checkMonthWiseFileExists((List<object>)m_Repopt.GeneralList1ColObj, m_Repopt.StartMonth, m_Repopt.EndMonth, "GSTR-2B", 143, fileFlg2B))
+                if (_actionResult && !checkMonthWiseFileExists(m_Repopt.GeneralList1ColObj, m_Repopt.StartMonth, m_Repopt.EndMonth, "GSTR-2B", 143, fileFlg2B))
                     _actionResult = false;
                 return _actionResult;
             }
@@ -292,7 +292,7 @@ namespace Presentation.ViewModels.Reports
                 if (filesTDS.Count > 0) { m_Repopt.Chs1 = "A"; m_Repopt.GeneralListCol = filesTDS.Cast<object>().ToList(); }
                 else { m_Repopt.Chs1 = ""; if (PopupService.Instance.AskYesNo("TDS & TCS JSON files not found for the specified period. Do you want to download/save now?", "JSON Files Not Found!!")) navigateToSaveGSTR2AFormSync(191, "Automatic"); return false; }
                 string fileFlgTDS = "Automatic";
-                if (!checkMonthWiseFileExists((List<object>)m_Repopt.GeneralListCol, m_Repopt.StartMonth, m_Repopt.EndMonth, "TDS & TCS", 191, fileFlgTDS)) return false;
+                if (!checkMonthWiseFileExists(m_Repopt.GeneralListCol, m_Repopt.StartMonth, m_Repopt.EndMonth, "TDS & TCS", 191, fileFlgTDS)) return false;
                 return true;
             }
 
@@ -509,7 +509,7 @@ namespace Presentation.ViewModels.Reports
                         // The voucher type comes from Int3. Credit and debit notes open the note
                         // variant of the E-Invoice page, and all other types open the standard
                         // page.
-                        string vt = FetchHandler.BusyVchType2Str((int)capturedRepOpt.Int3);
+                        string vt = FetchHandler.BusyVchType2Str(capturedRepOpt.Int3);
                         if (vt == "Credit Note" || vt == "Debit Note") NavigationService.Instance.NavigateTo(new EInvPage(isCNote: true));
                         else NavigationService.Instance.NavigateTo(new EInvPage());
                         // Pre-populate buyer email AFTER navigation so the fresh EInvPage uses

@@ -583,12 +583,12 @@ namespace Presentation.ViewModels.Reports
             {
                 // This cast holds because every branch that reaches here filled GeneralListCol by
                 // ToList() on a List<object>.
-                if (!checkQuarterWiseFileExists((List<object>)m_Repopt.GeneralListCol, m_Repopt.StartQuarter, m_Repopt.EndQuarter, gstrCaption, repID, jsonType))
+                if (!checkQuarterWiseFileExists(m_Repopt.GeneralListCol, m_Repopt.StartQuarter, m_Repopt.EndQuarter, gstrCaption, repID, jsonType))
                     return false;
             }
             else
             {
-                if (!checkMonthWiseFileExists((List<object>)m_Repopt.GeneralListCol, m_Repopt.StartMonth, m_Repopt.EndMonth, gstrCaption, repID, jsonType))
+                if (!checkMonthWiseFileExists(m_Repopt.GeneralListCol, m_Repopt.StartMonth, m_Repopt.EndMonth, gstrCaption, repID, jsonType))
                     return false;
             }
 

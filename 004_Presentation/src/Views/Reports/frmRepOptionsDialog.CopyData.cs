@@ -1215,7 +1215,7 @@ public partial class frmRepOptionsDialog : Window
                             long vchNoVchCode = 0, vchNoBCode = 0;
                             int vchNoRecType = 0;
                             bool isFound = new InvoiceService().vchNoExistInSeries(
-                                (int)repOpt.tmpVchSeriesCode, repOpt.VchNo,
+                                repOpt.tmpVchSeriesCode, repOpt.VchNo,
                                 ref vchNoVchDate, ref vchNoVchCode,
                                 ref vchNoBCode, 0, 0, ref vchNoRecType);
                             // The lookup can report success but still leave the date unset. Both
