@@ -594,13 +594,13 @@ namespace Presentation.Helpers
         public static int GetPricingModeApplicableToVal(int vchType, int tranType = 0)
         {
             // Sales voucher types or PO (tranType3) / PPLN (tranType4)
-            if (vchType == 9 || vchType == 3 || vchType == 12 || vchType == 26 ||
-                (vchType == 11 && (tranType == 3)) || (vchType == 4 && (tranType == 4)))
+            if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.SALE_QUOTATION ||
+                (vchType == VoucherConstants.MATERIAL_ISSUE && (tranType == 3)) || (vchType == VoucherConstants.MATERIAL_RECEIPT && (tranType == 4)))
                 return CompSettings.PricingModeApplicableTo;
 
             // Purchase voucher types or POR (tranType4) / ChallanIn (tranType3)
-            if (vchType == 2 || vchType == 10 || vchType == 13 || vchType == 27 ||
-                (vchType == 11 && (tranType == 4)) || (vchType == 4 && (tranType == 3)))
+            if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.PURCHASE_QUOTATION ||
+                (vchType == VoucherConstants.MATERIAL_ISSUE && (tranType == 4)) || (vchType == VoucherConstants.MATERIAL_RECEIPT && (tranType == 3)))
                 return CompSettings.PricingModeApplicableToForPurc;
 
             return 0;
@@ -619,13 +619,13 @@ namespace Presentation.Helpers
             // to.
             bool enableChallan = CompSettings.EnableChallan;
             // Sales voucher types or PO (tranType3) / PPLN (tranType4)
-            if (vchType == 9 || vchType == 3 || vchType == 12 || vchType == 26 ||
-                (vchType == 11 && (!enableChallan || tranType == 3)) || (vchType == 4 && enableChallan && (tranType == 4)))
+            if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.SALE_QUOTATION ||
+                (vchType == VoucherConstants.MATERIAL_ISSUE && (!enableChallan || tranType == 3)) || (vchType == VoucherConstants.MATERIAL_RECEIPT && enableChallan && (tranType == 4)))
                 return CompSettings.BrokerageEnableInSales;
 
             // Purchase voucher types or POR (tranType4) / ChallanIn (tranType3)
-            if (vchType == 2 || vchType == 10 || vchType == 13 || vchType == 27 || vchType == 31 ||
-                (vchType == 4 && (!enableChallan || tranType == 3)) || (vchType == 11 && enableChallan && (tranType == 4)))
+            if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.PURCHASE_INDENT ||
+                (vchType == VoucherConstants.MATERIAL_RECEIPT && (!enableChallan || tranType == 3)) || (vchType == VoucherConstants.MATERIAL_ISSUE && enableChallan && (tranType == 4)))
                 return CompSettings.BrokerageEnableInpurchase;
 
             return false;
@@ -642,21 +642,21 @@ namespace Presentation.Helpers
         {
             // For voucher type 12, consignmentType 1 or 2 moves it from the sales rules to the
             // purchase rules below. The default of 0 keeps it on the sales side.
-            if ((vchType == 9) || // Sales
-                 (vchType == 3) || // ExpDisp
-                 ((vchType == 12) && !(consignmentType == 2 || consignmentType == 1)) || // ChallanOut
-                 (vchType == 26) || // Estimate
-                 ((vchType == 11) && (tranType == 3)) || //PO
-                 ((vchType == 4) && (tranType == 4))) //PPLN
+            if ((vchType == VoucherConstants.SALE) || // Sales
+                 (vchType == VoucherConstants.SALE_RETURN) || // ExpDisp
+                 ((vchType == VoucherConstants.SALE_ORDER) && !(consignmentType == 2 || consignmentType == 1)) || // ChallanOut
+                 (vchType == VoucherConstants.SALE_QUOTATION) || // Estimate
+                 ((vchType == VoucherConstants.MATERIAL_ISSUE) && (tranType == 3)) || //PO
+                 ((vchType == VoucherConstants.MATERIAL_RECEIPT) && (tranType == 4))) //PPLN
                 return CompSettings.PricingMode;
 
-            if ((vchType == 2) || // Purchase
-                      (vchType == 10) || // ImpExp
-                      ((vchType == 12) && (consignmentType == 2 || consignmentType == 1)) || // PrincipalChallan
-                      (vchType == 13) || // Purchase Return
-                      ((vchType == 4) && (tranType == 3)) || //Chnin
-                      ((vchType == 11) && (tranType == 4)) || //POR
-                      (vchType == 27)) // jobwork
+            if ((vchType == VoucherConstants.PURCHASE) || // Purchase
+                      (vchType == VoucherConstants.PURCHASE_RETURN) || // ImpExp
+                      ((vchType == VoucherConstants.SALE_ORDER) && (consignmentType == 2 || consignmentType == 1)) || // PrincipalChallan
+                      (vchType == VoucherConstants.PURCHASE_ORDER) || // Purchase Return
+                      ((vchType == VoucherConstants.MATERIAL_RECEIPT) && (tranType == 3)) || //Chnin
+                      ((vchType == VoucherConstants.MATERIAL_ISSUE) && (tranType == 4)) || //POR
+                      (vchType == VoucherConstants.PURCHASE_QUOTATION)) // jobwork
                 return CompSettings.PricingModeForPurc;
 
             return 0;
@@ -685,15 +685,15 @@ namespace Presentation.Helpers
                 case 5: // Quotation
                     switch (vchType)
                     {
-                        case 9: // Sales
-                        case 12: // Challan Out
-                        case 11: // PO
+                        case VoucherConstants.SALE: // Sales
+                        case VoucherConstants.SALE_ORDER: // Challan Out
+                        case VoucherConstants.MATERIAL_ISSUE: // PO
                             pricingMode = CompSettings.SaleQtnRefPricePickingMode;
                             break;
 
-                        case 2: // Purchase
-                        case 13: // Purchase Return
-                        case 4: // Challan In
+                        case VoucherConstants.PURCHASE: // Purchase
+                        case VoucherConstants.PURCHASE_ORDER: // Purchase Return
+                        case VoucherConstants.MATERIAL_RECEIPT: // Challan In
                             pricingMode = CompSettings.PurcQtnRefPricePickingMode;
                             break;
                     }
@@ -794,8 +794,8 @@ namespace Presentation.Helpers
         public static int GetPricingCategory(int vchType, int tranType, bool pcWithParty)
         {
             // Sales voucher types or PO (tranType3) / PPLN (tranType4)
-            if (vchType == 9 || vchType == 3 || vchType == 12 || vchType == 26 ||
-                (vchType == 11 && (tranType == 3)) || (vchType == 4 && (tranType == 4)))
+            if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.SALE_QUOTATION ||
+                (vchType == VoucherConstants.MATERIAL_ISSUE && (tranType == 3)) || (vchType == VoucherConstants.MATERIAL_RECEIPT && (tranType == 4)))
             {
                 // The two flags point in opposite directions. With pcWithParty false,
                 // InputPCWithItem set gives 1. With pcWithParty true, InputPCWithParty set gives
@@ -807,8 +807,8 @@ namespace Presentation.Helpers
             }
 
             // Purchase voucher types or POR (tranType4) / ChallanIn (tranType3)
-            if (vchType == 2 || vchType == 10 || vchType == 13 || vchType == 27 ||
-                (vchType == 11 && (tranType == 4)) || (vchType == 4 && (tranType == 3)))
+            if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.PURCHASE_QUOTATION ||
+                (vchType == VoucherConstants.MATERIAL_ISSUE && (tranType == 4)) || (vchType == VoucherConstants.MATERIAL_RECEIPT && (tranType == 3)))
             {
                 if (pcWithParty == false)
                     return CompSettings.InputPCWithItemForPurc ? 1 : 0;
@@ -845,10 +845,10 @@ namespace Presentation.Helpers
 
             if (itemMast == null)
                 return result;
-            if (vchType == 9 || vchType == 3 || vchType == 12 || vchType == 26 ||
-                   (vchType == 11 && tranType == 3) || (vchType == 4 && tranType == 4))
+            if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.SALE_QUOTATION ||
+                   (vchType == VoucherConstants.MATERIAL_ISSUE && tranType == 3) || (vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 4))
             {
-                baseVchType = 9;
+                baseVchType = VoucherConstants.SALE;
 
                 // DefaultPricesAppliedOn 2 fills both prices, 1 fills only PriceDU, and any other
                 // value fills only Price.
@@ -881,7 +881,7 @@ namespace Presentation.Helpers
             {
                 // Any voucher type not on the sales list, including unknown ones, takes purchase
                 // prices.
-                baseVchType = 2;
+                baseVchType = VoucherConstants.PURCHASE;
 
                 if (itemMast.DefaultPricesAppliedOnPurc == 2)
                 {
@@ -1303,8 +1303,8 @@ namespace Presentation.Helpers
             // party's last-price setting and mode 5 uses the item's.
             if (priceMode == 1 || priceMode == 5)
             {
-                if (vchType == 9 || vchType == 3 || vchType == 12 || vchType == 26 ||
-                (vchType == 11 && tranType == 3) || (vchType == 4 && tranType == 4)) // For sales voucher types
+                if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.SALE_QUOTATION ||
+                (vchType == VoucherConstants.MATERIAL_ISSUE && tranType == 3) || (vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 4)) // For sales voucher types
                 {
                     if (priceMode == 1)
                     {
@@ -1317,8 +1317,8 @@ namespace Presentation.Helpers
                             return true;
                     }
                 }
-                else if (vchType == 2 || vchType == 10 || vchType == 13 || vchType == 27 ||
-                (vchType == 11 && tranType == 4) || (vchType == 4 && tranType == 3)) // For purchase voucher types
+                else if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.PURCHASE_QUOTATION ||
+                (vchType == VoucherConstants.MATERIAL_ISSUE && tranType == 4) || (vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 3)) // For purchase voucher types
                 {
                     if (priceMode == 1)
                     {
@@ -1431,7 +1431,7 @@ namespace Presentation.Helpers
         {
             // Voucher types 12, 13, 26 and 27 always pass, without looking up the e-invoice
             // status.
-            if (vchType == 12 || vchType == 13 || vchType == 26 || vchType == 27) // ignore this check for these voucher types
+            if (vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.PURCHASE_QUOTATION) // ignore this check for these voucher types
                 return true;
 
             // If there is no session or profile, the user counts as a sub-user.

@@ -140,8 +140,8 @@ namespace Presentation.Helpers
             paramData.EnableBCN = itemMast.EnableBCN;
 
             // Handle transaction type nuances
-            if (itemData.VchType == 11 && tranType == 5) qtyIn = false;
-            else if (itemData.VchType == 4 && tranType == 5) paramData.ManualMode = true;
+            if (itemData.VchType == VoucherConstants.MATERIAL_ISSUE && tranType == 5) qtyIn = false;
+            else if (itemData.VchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 5) paramData.ManualMode = true;
 
             paramData.QtyIn = qtyIn;
 
@@ -483,7 +483,7 @@ namespace Presentation.Helpers
                 DefaultPricesAppliedOnSales = (int)itemMast.DefaultPricesAppliedOnSales
             };
 
-            if (itemData.VchType == 4 && tranType == 5)
+            if (itemData.VchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 5)
                 serialData.ManualNumbering = true;
 
             // 2. Logic branching for Inward (QtyIn) vs Outward
@@ -491,8 +491,8 @@ namespace Presentation.Helpers
             {
                 // Auto-Numbering logic
                 if (itemMast.ItemSrNoType == 2 &&
-                   itemData.VchType != 3 &&
-                  !(itemData.VchType == 4 && tranType == 4))
+                   itemData.VchType != VoucherConstants.SALE_RETURN &&
+                  !(itemData.VchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 4))
                 {
                     serialData.AutoNumReq = true;
                     serialData.AutoNumVal = (long)itemMast.ItemAutoSrNum;
@@ -516,8 +516,8 @@ namespace Presentation.Helpers
 
                 // Warranty months are pre-filled only for VchType 2 with tranType 0, or VchType 4
                 // with tranType 3, on the inward side. Every other inward case starts at zero.
-                if ((itemData.VchType == 2 && tranType == 0) ||
-                    (itemData.VchType == 4 && tranType == 3))
+                if ((itemData.VchType == VoucherConstants.PURCHASE && tranType == 0) ||
+                    (itemData.VchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 3))
                 {
                     serialData.WarrantyMonths = itemMast.WarrantyMonths;
                 }
@@ -533,8 +533,8 @@ namespace Presentation.Helpers
 
                 // On the outward side, warranty months are pre-filled only for VchType 9 with
                 // tranType 0, or VchType 11 with tranType 3.
-                if ((itemData.VchType == 9 && tranType == 0) ||
-                    (itemData.VchType == 11 && tranType == 3))
+                if ((itemData.VchType == VoucherConstants.SALE && tranType == 0) ||
+                    (itemData.VchType == VoucherConstants.MATERIAL_ISSUE && tranType == 3))
                 {
                     serialData.WarrantyMonths = itemMast.WarrantyMonths;
                 }
@@ -545,9 +545,9 @@ namespace Presentation.Helpers
             }
 
             // VchTypes 6, 7 and 8 never ask for warranty, whatever the item and company flags say.
-            if (itemData.VchType == 6 ||
-                itemData.VchType == 8 ||
-                itemData.VchType == 7)
+            if (itemData.VchType == VoucherConstants.PRODUCTION ||
+                itemData.VchType == VoucherConstants.STOCK_JOURNAL ||
+                itemData.VchType == VoucherConstants.UNASSEMBLE)
             {
                 serialData.WarrantyRequired = false;
             }
@@ -723,7 +723,7 @@ namespace Presentation.Helpers
                     }
 
                     // Handle transaction type adjustments
-                    if (p_VchType == 4 &&
+                    if (p_VchType == VoucherConstants.MATERIAL_RECEIPT &&
                         (p_TranType == 0 ||
                          p_TranType == 2))
                     {
@@ -747,8 +747,8 @@ namespace Presentation.Helpers
                     p_Vchcode);
 
                 // Convert price to the selected unit
-                bool isSalesOrCR = (p_VchType == 6 ||
-                                   p_VchType == 7);
+                bool isSalesOrCR = (p_VchType == VoucherConstants.PRODUCTION ||
+                                   p_VchType == VoucherConstants.UNASSEMBLE);
 
                 // For VchType 6 or 7, where the grid unit is not the main unit, the main-unit
                 // price is scaled up to the selected unit. Example: a main price of 4 with
@@ -1203,15 +1203,15 @@ namespace Presentation.Helpers
                 {
                     // Sale-side vouchers and challans show the warning only when it is enabled for
                     // sales. Receipts, VchType 14, show it only when it is enabled for receipts.
-                    bool req1 = (p_VchType == 9 ||
-                                 p_VchType == 3 ||
+                    bool req1 = (p_VchType == VoucherConstants.SALE ||
+                                 p_VchType == VoucherConstants.SALE_RETURN ||
                                  Controller.Helpers.VchHelper.ifSaleChallan(p_VchType, p_TranType) ||
                                  Controller.Helpers.VchHelper.ifSRChallan(p_VchType, p_TranType) ||
-                                 p_VchType == 12 ||
-                                 p_VchType == 26)
+                                 p_VchType == VoucherConstants.SALE_ORDER ||
+                                 p_VchType == VoucherConstants.SALE_QUOTATION)
                                  && CompSettings.ShowTCSWarningInSale;
 
-                    bool req2 = (p_VchType == 14) && CompSettings.ShowTCSWarningInRcpt;
+                    bool req2 = (p_VchType == VoucherConstants.RECEIPT) && CompSettings.ShowTCSWarningInRcpt;
 
                     // 2. Verify if Account is a Party
                     if ((req1 || req2) && MasterHelper.ifParty(p_AccCode))
@@ -1242,7 +1242,7 @@ namespace Presentation.Helpers
                         }
 
                         // Format based on VchType (14 uses Newline)
-                        if (p_VchType == 14)
+                        if (p_VchType == VoucherConstants.RECEIPT)
                             s = s + "\n" + statusInfo;
                         else
                             s = s + ", " + statusInfo;
@@ -1271,15 +1271,15 @@ namespace Presentation.Helpers
 
             // 1. Check if VchType is Purchase or Payment
             // VchType 2, 10, 13, 27, or Purchase / PR Challan
-            bool isPurcOrPRC = (p_VchType == 2 ||
-                                p_VchType == 10 ||
-                                p_VchType == 13 ||
-                                p_VchType == 27 ||
+            bool isPurcOrPRC = (p_VchType == VoucherConstants.PURCHASE ||
+                                p_VchType == VoucherConstants.PURCHASE_RETURN ||
+                                p_VchType == VoucherConstants.PURCHASE_ORDER ||
+                                p_VchType == VoucherConstants.PURCHASE_QUOTATION ||
                                 Controller.Helpers.VchHelper.ifPurcChallan(p_VchType, p_TranType) ||
                                 Controller.Helpers.VchHelper.ifPRChallan(p_VchType, p_TranType)) &&
                                CompSettings.ShowTDSWarningInPurc;
 
-            bool isPymt = (p_VchType == 19) && CompSettings.ShowTDSWarningInPymt;
+            bool isPymt = (p_VchType == VoucherConstants.PAYMENT) && CompSettings.ShowTDSWarningInPymt;
 
             // 2. Check Company Settings and Fiscal Year
             if ((isPurcOrPRC || isPymt) && CompSettings.TDSReports)
@@ -1315,7 +1315,7 @@ namespace Presentation.Helpers
                         }
 
                         // 6. Apply Format based on VchType (19 uses Newline)
-                        if (p_VchType == 19)
+                        if (p_VchType == VoucherConstants.PAYMENT)
                             s = s + "\n" + statusInfo;
                         else
                             s = s + ", " + statusInfo;

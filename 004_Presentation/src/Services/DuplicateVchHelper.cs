@@ -23,7 +23,7 @@ namespace Presentation.Services
             if (navigationService == null || vchCode <= 0) return;
 
             // Type 28 is refused outright with a warning, before any data is loaded.
-            if (vchType == 28)
+            if (vchType == VoucherConstants.SALARY_CALCULATION)
             {
                 PopupService.Instance.ShowWarning("Can't Duplicate !!", "Cannot Duplicate Salary Voucher.");
                 return;
@@ -55,9 +55,9 @@ namespace Presentation.Services
 
             // Multi-series vouchers in multi-series mode go through the same-series reconcile flow.
             bool supportsDupReconcile =
-                vchData.VchType == 19 || vchData.VchType == 14 || vchData.VchType == 9 ||
-                vchData.VchType == 12 || vchData.VchType == 26 || vchData.VchType == 3 ||
-                vchData.VchType == 2 || vchData.VchType == 10;
+                vchData.VchType == VoucherConstants.PAYMENT || vchData.VchType == VoucherConstants.RECEIPT || vchData.VchType == VoucherConstants.SALE ||
+                vchData.VchType == VoucherConstants.SALE_ORDER || vchData.VchType == VoucherConstants.SALE_QUOTATION || vchData.VchType == VoucherConstants.SALE_RETURN ||
+                vchData.VchType == VoucherConstants.PURCHASE || vchData.VchType == VoucherConstants.PURCHASE_RETURN;
             // This check runs before the type switch, so the reconcile form is shown before the
             // create form is opened. If a review is already in progress, the duplicate is
             // abandoned.
@@ -81,8 +81,8 @@ namespace Presentation.Services
 
             switch (vchData.VchType)
             {
-                case 19:
-                case 14:
+                case VoucherConstants.PAYMENT:
+                case VoucherConstants.RECEIPT:
                     // Types 19 and 14 follow the company's entry style: the single-entry form when
                     // double entry is off, otherwise the double-entry form.
                     if (!CompSettings.DoubleEntry)
@@ -99,40 +99,40 @@ namespace Presentation.Services
                     }
                     break;
 
-                case 15:
-                case 16:
-                case 17:
-                case 18:
+                case VoucherConstants.CONTRA:
+                case VoucherConstants.JOURNAL:
+                case VoucherConstants.DR_NOTE:
+                case VoucherConstants.CR_NOTE:
                     CreateAccVchDoubleEntry vwAccDouble = new CreateAccVchDoubleEntry(vchData.VchType, 1);
                     setDuplicateData((CreateAccVchDoubleEntryViewModel)vwAccDouble.DataContext, vchData);
                     NavigationService.Instance.NavigateTo(vwAccDouble);
                     break;
 
                 // Types 6 and 7 show a warning and open no form.
-                case 6:
-                case 7:
+                case VoucherConstants.PRODUCTION:
+                case VoucherConstants.UNASSEMBLE:
                     PopupService.Instance.ShowWarning("Duplicate Voucher",
                         "Production / Unassemble duplicate not yet supported.");
                     break;
 
-                case 8:
+                case VoucherConstants.STOCK_JOURNAL:
                     frmStockJournalVch vwSJ = new frmStockJournalVch(1);
                     setDuplicateData((frmStockJournalVchViewModel)vwSJ.DataContext, vchData);
                     NavigationService.Instance.NavigateTo(vwSJ);
                     break;
 
-                case 2:
-                case 3:
-                case 4:
-                case 5:
-                case 9:
-                case 10:
-                case 11:
-                case 12:
-                case 13:
-                case 26:
-                case 27:
-                case 31:
+                case VoucherConstants.PURCHASE:
+                case VoucherConstants.SALE_RETURN:
+                case VoucherConstants.MATERIAL_RECEIPT:
+                case VoucherConstants.STOCK_TRANSFER:
+                case VoucherConstants.SALE:
+                case VoucherConstants.PURCHASE_RETURN:
+                case VoucherConstants.MATERIAL_ISSUE:
+                case VoucherConstants.SALE_ORDER:
+                case VoucherConstants.PURCHASE_ORDER:
+                case VoucherConstants.SALE_QUOTATION:
+                case VoucherConstants.PURCHASE_QUOTATION:
+                case VoucherConstants.PURCHASE_INDENT:
                     CreateInvoice vwInv = new CreateInvoice((short)vchData.VchType, 1, 0, false, false, 0, true, null);
                     setDuplicateData((CreateInvoiceViewModel)vwInv.DataContext, vchData);
                     NavigationService.Instance.NavigateTo(vwInv);

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Presentation.Views;
+using Controller.Constants;
 
 namespace Presentation.Services
 {
@@ -510,8 +511,8 @@ namespace Presentation.Services
         private static bool IsSameSeriesGuardedVchType(int vchType)
         {
             // Voucher types that go through the temporary-voucher review when opening their list.
-            return vchType == 9 || vchType == 2 || vchType == 3 || vchType == 10
-                || vchType == 19 || vchType == 14 || vchType == 12 || vchType == 26;
+            return vchType == VoucherConstants.SALE || vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.PURCHASE_RETURN
+                || vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.SALE_QUOTATION;
         }
 
         public void NavigateToAndOnReturn(Page page, Action onReturn)
