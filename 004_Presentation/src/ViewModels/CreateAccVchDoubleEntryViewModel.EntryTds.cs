@@ -794,7 +794,7 @@ namespace Presentation.ViewModels
 
         private bool isTDSInScopeForVchType()
         {
-            return _vchType != 17 && _vchType != 18;
+            return _vchType != VoucherConstants.DR_NOTE && _vchType != VoucherConstants.CR_NOTE;
         }
 
         private void tryFireTDSHookOnAccountCommit(int row)

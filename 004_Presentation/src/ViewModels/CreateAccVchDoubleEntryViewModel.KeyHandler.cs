@@ -313,7 +313,7 @@ namespace Presentation.ViewModels
             // Types 17 and 18 need the first row to be a party account. This is only checked when
             // that row holds a resolved account (tmpCode not 0). A blank first row or an
             // unresolved one is allowed through.
-            if (newVchType == 17 || newVchType == 18)
+            if (newVchType == VoucherConstants.DR_NOTE || newVchType == VoucherConstants.CR_NOTE)
             {
                 var firstEntry = Entries != null && Entries.Count > 0 ? Entries[0] : null;
                 if (firstEntry != null && !string.IsNullOrWhiteSpace(firstEntry.AccountName) && firstEntry.tmpAccMast != null
@@ -328,10 +328,10 @@ namespace Presentation.ViewModels
             _vchType = newVchType;
 
             // Interchangeable voucher types: flip Dr/Cr and swap the column values.
-            if ((_vchType == 19 && (oldVchType == 14 || oldVchType == 18)) ||
-                (_vchType == 14 && (oldVchType == 19 || oldVchType == 17)) ||
-                (oldVchType == 17 && _vchType == 18) ||
-                (oldVchType == 18 && _vchType == 17))
+            if ((_vchType == VoucherConstants.PAYMENT && (oldVchType == VoucherConstants.RECEIPT || oldVchType == VoucherConstants.CR_NOTE)) ||
+                (_vchType == VoucherConstants.RECEIPT && (oldVchType == VoucherConstants.PAYMENT || oldVchType == VoucherConstants.DR_NOTE)) ||
+                (oldVchType == VoucherConstants.DR_NOTE && _vchType == VoucherConstants.CR_NOTE) ||
+                (oldVchType == VoucherConstants.CR_NOTE && _vchType == VoucherConstants.DR_NOTE))
             {
                 // The swap only writes the column for the new side. The old column keeps its
                 // value, so each row's DC must stay the field that says which amount counts.
@@ -432,7 +432,7 @@ namespace Presentation.ViewModels
         public void showEmail()
         {
             if (_inputMode != 2) return;
-            if (_vchType == 16 || _vchType == 15)
+            if (_vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.CONTRA)
             {
                 PopupService.Instance.ShowWarning("Can't Send E-mail", "Email is not available for Journal/Contra vouchers.");
                 return;
@@ -445,7 +445,7 @@ namespace Presentation.ViewModels
         public void sendSMS()
         {
             if (_inputMode != 2) return;
-            if (_vchType == 16 || _vchType == 15)
+            if (_vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.CONTRA)
             {
                 PopupService.Instance.ShowWarning("Can't Send SMS !", "SMS is not available for this voucher type.");
                 return;
@@ -568,7 +568,7 @@ namespace Presentation.ViewModels
 
             if (_vchConfig.PrintDocument) _pendingSteps.Enqueue(AfterSaveActionType.PrintDocument);
             if (_vchConfig.PrintFaVch) _pendingSteps.Enqueue(AfterSaveActionType.PrintAccVch);
-            bool emailSmsAllowed = _vchType != 16 && _vchType != 15;
+            bool emailSmsAllowed = _vchType != VoucherConstants.JOURNAL && _vchType != VoucherConstants.CONTRA;
             if (emailSmsAllowed && _vchConfig.PrintEmail) _pendingSteps.Enqueue(AfterSaveActionType.Email);
             if (emailSmsAllowed && _vchConfig.PrintSms) _pendingSteps.Enqueue(AfterSaveActionType.SMS);
         }
@@ -577,12 +577,12 @@ namespace Presentation.ViewModels
         {
             switch (_vchType)
             {
-                case 17:  return "Debit Note";
-                case 18: return "Credit Note";
-                case 16:  return "Journal Voucher";
-                case 15:   return "Contra Voucher";
-                case 14:  return "Receipt";
-                case 19:  return "Payment";
+                case VoucherConstants.DR_NOTE:  return "Debit Note";
+                case VoucherConstants.CR_NOTE: return "Credit Note";
+                case VoucherConstants.JOURNAL:  return "Journal Voucher";
+                case VoucherConstants.CONTRA:   return "Contra Voucher";
+                case VoucherConstants.RECEIPT:  return "Receipt";
+                case VoucherConstants.PAYMENT:  return "Payment";
                 default: return "Voucher";
             }
         }

@@ -312,7 +312,7 @@ namespace Presentation.ViewModels
 
                 if (CompSettings.ApplicableGSTIndia)
                 {
-                    if ((_vchType == 17 || _vchType == 18 || _vchType == 16 || _vchType == 19))
+                    if ((_vchType == VoucherConstants.DR_NOTE || _vchType == VoucherConstants.CR_NOTE || _vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.PAYMENT))
                     {
                         // _isVchTaxable stays true once set. Rows after the first taxable match
                         // can therefore add to _taxableAmt even though earlier rows were evaluated
@@ -355,7 +355,7 @@ namespace Presentation.ViewModels
 
                 if (CompSettings.ApplicableVATUAE)
                 {
-                    if (_vchType == 16 || _vchType == 19)
+                    if (_vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.PAYMENT)
                     {
                         if (_accTaxTypeLocal == 63)
                             _isVchTaxable = true;
@@ -375,7 +375,7 @@ namespace Presentation.ViewModels
                 }
 
                 if ((CompSettings.ApplicableGSTIndia || CompSettings.ApplicableVATUAE) &&
-                    (_vchType == 14 || _vchType == 19))
+                    (_vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.PAYMENT))
                 {
                     // Natures 56, 57, 67 and 68 on vouchers of type 14 or 19 mark the voucher as
                     // reverse charge. Their tax rows are added to the same totals the taxable
@@ -554,7 +554,7 @@ namespace Presentation.ViewModels
 
             // Taxable natures open the GST summary or adjustment path, which always returns false
             // at its end. Any other nature goes to the GST info form instead.
-            if (CompSettings.ApplicableGSTIndia && _isVchTaxable && (_vchType == 17 || _vchType == 18 || _vchType == 16 || _vchType == 19))
+            if (CompSettings.ApplicableGSTIndia && _isVchTaxable && (_vchType == VoucherConstants.DR_NOTE || _vchType == VoucherConstants.CR_NOTE || _vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.PAYMENT))
             {
                 if (_accTaxTypeLocal == 51 || _accTaxTypeLocal == 52 || _accTaxTypeLocal == 53 || _accTaxTypeLocal == 54 || _accTaxTypeLocal == 63)
                 {
@@ -807,12 +807,12 @@ namespace Presentation.ViewModels
                     return false;
             }
 
-            if (CompSettings.SalesTaxReports && _vchType != 17 && _vchType != 18 &&
+            if (CompSettings.SalesTaxReports && _vchType != VoucherConstants.DR_NOTE && _vchType != VoucherConstants.CR_NOTE &&
                 !_isVchRCM && !_isVchTaxable && CompSettings.Country == 1)
             {
                 // Natures 1 and 2, and nature 61 on type 16, open a separate popup and stop this
                 // save. The flags set here record that the popup is still pending.
-                if (_vchType == 16 || _vchType == 19)
+                if (_vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.PAYMENT)
                 {
                     int intRecType = GSTRecTypeStr2Num(GSTNature);
                     if (intRecType == 1 || intRecType == 2)
@@ -822,7 +822,7 @@ namespace Presentation.ViewModels
                         OpenGstInfoPopup(intRecType);
                         return false;
                     }
-                    else if (intRecType == 61 && _vchType == 16)
+                    else if (intRecType == 61 && _vchType == VoucherConstants.JOURNAL)
                     {
                         _waitingForRcmRefPopup = true;
                         _rcmRefCompleted = false;

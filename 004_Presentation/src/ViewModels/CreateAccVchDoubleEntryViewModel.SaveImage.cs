@@ -775,9 +775,9 @@ namespace Presentation.ViewModels
                     prid = CommonFnc.vchType2PRID(_vchType, true);
 
                 string docName;
-                if (_vchType == 16)
+                if (_vchType == VoucherConstants.JOURNAL)
                     docName = "Journal";
-                else if (_vchType == 15)
+                else if (_vchType == VoucherConstants.CONTRA)
                     docName = "Contra";
                 else
                     docName = CommonFnc.prid2Name(prid);
@@ -951,7 +951,7 @@ namespace Presentation.ViewModels
                     }
                     // 15 is the Contra type (see handleGoogleDriveUpload); each filled row must be
                     // a cash or bank account.
-                    if (_vchType == 15 && !entry.tmpIfCashBank)
+                    if (_vchType == VoucherConstants.CONTRA && !entry.tmpIfCashBank)
                     {
                         PopupService.Instance.ShowError("Validation Error",
                             string.Format("Row {0}: Only Cash or Bank accounts are allowed in Contra Vouchers.", rowNo));

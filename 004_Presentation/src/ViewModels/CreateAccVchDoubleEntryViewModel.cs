@@ -434,7 +434,7 @@ namespace Presentation.ViewModels
         public bool ShowInstrumentColumns =>
             CompSettings.MaintainBankInstrumentDet &&
             (_vchConfig?.MaintainInstrumentDetails ?? false) &&
-            (_vchType == 19 || _vchType == 16 || _vchType == 14 || _vchType == 15);
+            (_vchType == VoucherConstants.PAYMENT || _vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.CONTRA);
 
         public bool ShowShortNarrationColumn => !(_vchConfig?.SkipShortNarration ?? false);
 
@@ -677,8 +677,8 @@ namespace Presentation.ViewModels
 
             // The listed voucher types are the ones that go through same-series review under cloud
             // sync with SeriesType 1.
-            bool isReviewVchType = _vchType == 9 || _vchType == 2 || _vchType == 3 || _vchType == 10 ||
-                                   _vchType == 12 || _vchType == 26 || _vchType == 14 || _vchType == 19;
+            bool isReviewVchType = _vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.SALE_RETURN || _vchType == VoucherConstants.PURCHASE_RETURN ||
+                                   _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION || _vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.PAYMENT;
 
             if (CompSettings.EnableCloudSync && CompSettings.SeriesType == 1 && isReviewVchType)
             {
@@ -1068,7 +1068,7 @@ namespace Presentation.ViewModels
         // ---- AI OCR scan ----
 
         public bool ShowScanOcrButton =>
-            (_vchType == 14 || _vchType == 19) &&
+            (_vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.PAYMENT) &&
             _inputMode == 1 &&
             GeneralPermissionPolicy.allowCreateVchWithAI()() &&
             !GlobalVars.DEMO_COPY;

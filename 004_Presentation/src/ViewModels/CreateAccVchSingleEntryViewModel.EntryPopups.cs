@@ -316,7 +316,7 @@ namespace Presentation.ViewModels
                      // Amount type 1 is used for voucher type 19, and 2 is used otherwise. This
                      // must match the sign flip done in mapSubLedgerItemsToSubAccDetails for type
                      // 2.
-                     int amtType = _vchType == 19 ? 1 : 2;
+                     int amtType = _vchType == VoucherConstants.PAYMENT ? 1 : 2;
                      ShowSubLedgerDetails(row, tmpData, 0, (Date ?? DateTime.Today), "", 1, amtType);
                   }
                   else
@@ -337,7 +337,7 @@ namespace Presentation.ViewModels
                // For voucher type 19 the row amount is added back as a negative, so the displayed
                // balance excludes this row's own effect in the right direction.
                amtDiff = tmpData.Amount;
-               if (this._vchType == 19)
+               if (this._vchType == VoucherConstants.PAYMENT)
                   amtDiff = CommonFnc.forceNegative(tmpData.Amount);
 
                UpdateAccCurBal(tmpData.AccountName, Date ?? DateTime.Today, amtDiff);
@@ -398,7 +398,7 @@ namespace Presentation.ViewModels
             return;
 
          var entry = Entries[row];
-         double amtDiff = this._vchType == 19 ? CommonFnc.forceNegative(entry.Amount) : entry.Amount;
+         double amtDiff = this._vchType == VoucherConstants.PAYMENT ? CommonFnc.forceNegative(entry.Amount) : entry.Amount;
          UpdateAccCurBal(entry.AccountName, Date ?? DateTime.Today, amtDiff);
       }
 

@@ -115,7 +115,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
 
         // Type 14 is scanned as a receipt; every other voucher type this window handles is scanned
         // as a payment.
-        var ocrType = _vchType == 14 ? "receipt" : "payment";
+        var ocrType = _vchType == VoucherConstants.RECEIPT ? "receipt" : "payment";
 
         // The busy flag and inline-scan registration are set before the connectivity check; each
         // early return below must undo both.
@@ -293,7 +293,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
         // The scanned party name is cleared so that the entries the next step sets decide the
         // account, not the OCR header.
         dto.MasterName1 = string.Empty;
-        var credit = _vchType == 14;
+        var credit = _vchType == VoucherConstants.RECEIPT;
         // Receipts (type 14) are the credit side; the unmapped data decides whether the scan is
         // posted as one opposite party or as separate entries.
         if (OCRService.isOcrOppositeMoneyVch(unmapped, credit))
@@ -337,7 +337,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             OcrMasterMappingService.applyRememberedMappings(dto);
             // Type 14 (receipt) is passed as the cheque-payment flag for building the money
             // account pass.
-            bool argChqPaymentVch = _vchType == 14;
+            bool argChqPaymentVch = _vchType == VoucherConstants.RECEIPT;
             var data = OcrMasterMappingService.buildMoneyAccountPass(dto, argChqPaymentVch, false);
             if (data is null || !data.HasAny)
                 return true;   // nothing left to map
@@ -449,7 +449,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             return false;
         }
 
-        var accSide = _vchType == 14;
+        var accSide = _vchType == VoucherConstants.RECEIPT;
         // The series check runs only after the user policy passes, so a user-policy message wins
         // when both would fail.
         if (!ValidateSeriesLevelMasterControl(accMast.tmpCode, accSide, out _))
@@ -714,7 +714,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             __gstRecTypes.Add(70);
             __gstRecTypes.Add(71);
         }
-        else if (p_VchType == 17)
+        else if (p_VchType == VoucherConstants.DR_NOTE)
         {
             if (AppAcct != 2)
                 __gstRecTypes.Add(51);
@@ -722,7 +722,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             __gstRecTypes.Add(0);
 
         }
-        else if (p_VchType == 18)
+        else if (p_VchType == VoucherConstants.CR_NOTE)
         {
             if (AppAcct != 2)
                 __gstRecTypes.Add(52);
@@ -730,7 +730,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             __gstRecTypes.Add(0);
 
         }
-        else if (p_VchType == 14)
+        else if (p_VchType == VoucherConstants.RECEIPT)
         {
             __gstRecTypes.Add(0);
             // Advance Receipt (56) is offered only when GST on advance receipts is enabled in
@@ -738,7 +738,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             if (isAdvanceRecGst)
                 __gstRecTypes.Add(56);
         }
-        else if (p_VchType == 16)
+        else if (p_VchType == VoucherConstants.JOURNAL)
         {
             __gstRecTypes.Add(0);
             __gstRecTypes.Add(63);
@@ -753,7 +753,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             __gstRecTypes.Add(2);
             __gstRecTypes.Add(1);
         }
-        else if (p_VchType == 19)
+        else if (p_VchType == VoucherConstants.PAYMENT)
         {
             __gstRecTypes.Add(0);
             __gstRecTypes.Add(63);
@@ -792,7 +792,7 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
             case 0:
                 // Code 0 reads "Not Applicable" for these five money voucher types and "Not
                 // Applicable/Non-GST" for any other; GSTRecTypeStr2Num maps both back to 0.
-                if (p_VchType == 14 || p_VchType == 17 || p_VchType == 18 || p_VchType == 19 || p_VchType == 16)
+                if (p_VchType == VoucherConstants.RECEIPT || p_VchType == VoucherConstants.DR_NOTE || p_VchType == VoucherConstants.CR_NOTE || p_VchType == VoucherConstants.PAYMENT || p_VchType == VoucherConstants.JOURNAL)
                     return "Not Applicable";
                 else
                     return "Not Applicable/Non-GST";

@@ -530,10 +530,10 @@ namespace Presentation.ViewModels
         {
             switch (_vchType)
             {
-                case 14: return "Receipt";
-                case 19: return "Payment";
-                case 17: return "Debit Note";
-                case 18: return "Credit Note";
+                case VoucherConstants.RECEIPT: return "Receipt";
+                case VoucherConstants.PAYMENT: return "Payment";
+                case VoucherConstants.DR_NOTE: return "Debit Note";
+                case VoucherConstants.CR_NOTE: return "Credit Note";
                 default: return "Voucher";
             }
         }
@@ -804,8 +804,8 @@ namespace Presentation.ViewModels
         {
             switch (_vchType)
             {
-                case 14: return "Receipt Voucher";
-                case 19: return "Payment Voucher";
+                case VoucherConstants.RECEIPT: return "Receipt Voucher";
+                case VoucherConstants.PAYMENT: return "Payment Voucher";
                 default: return "Voucher";
             }
         }

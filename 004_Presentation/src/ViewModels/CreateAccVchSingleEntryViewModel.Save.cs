@@ -104,7 +104,7 @@ namespace Presentation.ViewModels
                     int recType = GSTRecTypeStr2Num(GSTNature);
                     // The GST advance form is offered only for these two voucher types with an
                     // advance nature, and only under GST India or VAT UAE.
-                    bool isAdvanceNature = (_vchType == 14 || _vchType == 19) && isGSTAdvanceNature(recType);
+                    bool isAdvanceNature = (_vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.PAYMENT) && isGSTAdvanceNature(recType);
                     if ((CompSettings.ApplicableGSTIndia || CompSettings.ApplicableVATUAE) && isAdvanceNature
                         && !showGstAdvanceForm(0d, 0d, 0d, 0d, recType))
                     {

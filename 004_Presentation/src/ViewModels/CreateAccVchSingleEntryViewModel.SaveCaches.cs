@@ -34,8 +34,8 @@ namespace Presentation.ViewModels
             if (!CompSettings.EnableCloudSync || CompSettings.SeriesType != 1) return;
             if (_inputMode == 2) return;
 
-            if ((_vchType == 9 || _vchType == 2 || _vchType == 3 || _vchType == 10 ||
-                 _vchType == 12 || _vchType == 26 || _vchType == 14 || _vchType == 19) && VchSeriesCode > 0)
+            if ((_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.SALE_RETURN || _vchType == VoucherConstants.PURCHASE_RETURN ||
+                 _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION || _vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.PAYMENT) && VchSeriesCode > 0)
             {
                 if (OtherServicesExt.LoadVchReconcileFlag()) return;
 

@@ -234,7 +234,7 @@ namespace Presentation.ViewModels
                     if (ifExpenseCached(accMast.tmpParentGrpCode)) isFAAccount = true;
                 }
 
-                if (CompSettings.ApplicableGSTIndia && (_vchType == 19 || _vchType == 14))
+                if (CompSettings.ApplicableGSTIndia && (_vchType == VoucherConstants.PAYMENT || _vchType == VoucherConstants.RECEIPT))
                 {
                     if (gstrectype == 51 || gstrectype == 52 || gstrectype == 53 ||
                         gstrectype == 54 || gstrectype == 63)
@@ -346,7 +346,7 @@ namespace Presentation.ViewModels
             }
 
             // Input tax credit natures → GST Info popup.
-            if (CompSettings.ApplicableGSTIndia && isITCAccount && (_vchType == 19 || _vchType == 14))
+            if (CompSettings.ApplicableGSTIndia && isITCAccount && (_vchType == VoucherConstants.PAYMENT || _vchType == VoucherConstants.RECEIPT))
             {
                 string info = "", quantity = "";
                 bool show = ShowGSTInfoForm(Math.Abs(totalDutySGSTImportAmtITC), Math.Abs(totalInputCGST),
@@ -366,7 +366,7 @@ namespace Presentation.ViewModels
             // Sales nature on this voucher type → frmGSTInfo.
             else if (CompSettings.SalesTaxReports
                 && CompSettings.ApplicableGSTIndia
-                && _vchType == 19
+                && _vchType == VoucherConstants.PAYMENT
                 && GSTRecTypeStr2Num(GSTNature) == 1)
             {
                 int _recType = 1;

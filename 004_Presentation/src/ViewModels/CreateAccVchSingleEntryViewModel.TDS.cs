@@ -53,7 +53,7 @@ namespace Presentation.ViewModels
 
             // The TDS popups apply only to voucher type 19; any other type, or no TDS account,
             // passes silently.
-            if (!tdsAccMastUsed || _vchType != 19)
+            if (!tdsAccMastUsed || _vchType != VoucherConstants.PAYMENT)
             {
                 _tdsApplicableForSave = false;
                 return true;

@@ -164,9 +164,9 @@ namespace Presentation.ViewModels
                     reportId = CommonFnc.vchType2PRID(_vchType, true);
 
                 string docName;
-                if (_vchType == 16)
+                if (_vchType == VoucherConstants.JOURNAL)
                     docName = "Journal";
-                else if (_vchType == 15)
+                else if (_vchType == VoucherConstants.CONTRA)
                     docName = "Contra";
                 else
                     docName = CommonFnc.prid2Name(reportId);
@@ -330,7 +330,7 @@ namespace Presentation.ViewModels
 
             if (CompSettings.EnablePDC)
             {
-                if ((_vchType == 19 || _vchType == 14) && string.Equals(pdcType2Str(1), Type, StringComparison.OrdinalIgnoreCase))
+                if ((_vchType == VoucherConstants.PAYMENT || _vchType == VoucherConstants.RECEIPT) && string.Equals(pdcType2Str(1), Type, StringComparison.OrdinalIgnoreCase))
                 {
                     if (PDCDate == null || PDCDate == DateTime.MinValue)
                     {
@@ -399,7 +399,7 @@ namespace Presentation.ViewModels
                 if (!string.IsNullOrWhiteSpace(entry.AccountName))
                 {
                     // Contra specific validation
-                    if (_vchType == 15 && !entry.tmpIfCashBank)
+                    if (_vchType == VoucherConstants.CONTRA && !entry.tmpIfCashBank)
                     {
                         PopupService.Instance.ShowError("Validation Error", $"Row {i + 1}: Only Cash or Bank accounts are allowed in Contra Vouchers.");
                         return false;
@@ -428,7 +428,7 @@ namespace Presentation.ViewModels
 
 
             // Enforce negative cash warning
-            if (_warningAlarms != null && _warningAlarms.NegativeCash != 1 && _vchType == 19)
+            if (_warningAlarms != null && _warningAlarms.NegativeCash != 1 && _vchType == VoucherConstants.PAYMENT)
             {
                 if (paymentModeAccount != null && paymentModeAccount.tmpCode != 0 && MasterHelper.ifCash(paymentModeAccount.tmpCode))
                 {
@@ -519,7 +519,7 @@ namespace Presentation.ViewModels
 
             // --- PDC Settings ---
             if (CompSettings.EnablePDC && string.Equals(pdcType2Str(1), Type, StringComparison.OrdinalIgnoreCase)
-                && (_vchType == 19 || _vchType == 14))
+                && (_vchType == VoucherConstants.PAYMENT || _vchType == VoucherConstants.RECEIPT))
             {
                 dto.TranType = 1; // 1 = PDC
                 dto.PDCDate = PDCDate ?? DateTime.MinValue;
@@ -581,7 +581,7 @@ namespace Presentation.ViewModels
                 // Type 19 puts the payment-mode leg on amount type 2, and every other type uses 1.
                 // The grid rows take their side from the row itself, or from getAmountType when
                 // the row has none set.
-                if (_vchType == 19)
+                if (_vchType == VoucherConstants.PAYMENT)
                 {
                     paymentAcDet.AmountType = 2;
                 }

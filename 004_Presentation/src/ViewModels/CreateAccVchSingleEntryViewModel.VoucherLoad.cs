@@ -73,7 +73,7 @@ namespace Presentation.ViewModels
             // The Regular/PDC type choice exists only for payments (19) and receipts (14), and
             // only when PDC is enabled.
             ShowType = CompSettings.EnablePDC
-                       && (_vchType == 19 || _vchType == 14)
+                       && (_vchType == VoucherConstants.PAYMENT || _vchType == VoucherConstants.RECEIPT)
                        && TypeOptions != null
                        && TypeOptions.Count > 1;
 
@@ -81,9 +81,9 @@ namespace Presentation.ViewModels
             // need GST on advance receipt enabled as well.
             bool gstEnabled = CompSettings.SalesTaxReports && CompSettings.Country == 1;
             bool gstApplicable = false;
-            if (_vchType == 14)
+            if (_vchType == VoucherConstants.RECEIPT)
                 gstApplicable = CompSettings.GSTOnAdvanceReceipt;
-            else if (_vchType == 17 || _vchType == 18 || _vchType == 16 || _vchType == 19)
+            else if (_vchType == VoucherConstants.DR_NOTE || _vchType == VoucherConstants.CR_NOTE || _vchType == VoucherConstants.JOURNAL || _vchType == VoucherConstants.PAYMENT)
                 gstApplicable = true;
 
             if (gstEnabled)
@@ -132,7 +132,7 @@ namespace Presentation.ViewModels
             if (_warningAlarms == null || _warningAlarms.NegativeCash == 1) return true;
             // Only payment vouchers (type 19) reach the balance check; every other voucher type
             // passes.
-            if (_vchType != 19) return true;
+            if (_vchType != VoucherConstants.PAYMENT) return true;
 
             long accCode = _invoiceService.getAccountCode(_paymentMode);
             if (accCode <= 0 || !MasterHelper.ifCash(accCode)) return true;
@@ -167,27 +167,27 @@ namespace Presentation.ViewModels
 
             switch (vchType)
             {
-                case 15:
+                case VoucherConstants.CONTRA:
                     Labels.PageTitle = mode + " Contra";
                     Labels.PaymentModeCaption = "Payment Mode:";
                     break;
-                case 19:
+                case VoucherConstants.PAYMENT:
                     Labels.PageTitle = mode + " Payment";
                     Labels.PaymentModeCaption = "Payment Mode:";
                     break;
-                case 14:
+                case VoucherConstants.RECEIPT:
                     Labels.PageTitle = mode + " Receipt";
                     Labels.PaymentModeCaption = "Receipt Mode:";
                     break;
-                case 16:
+                case VoucherConstants.JOURNAL:
                     Labels.PageTitle = mode + " Journal";
                     Labels.PaymentModeCaption = "Payment Mode:";
                     break;
-                case 17:
+                case VoucherConstants.DR_NOTE:
                     Labels.PageTitle = mode + " Debit Note";
                     Labels.PaymentModeCaption = "Payment Mode:";
                     break;
-                case 18:
+                case VoucherConstants.CR_NOTE:
                     Labels.PageTitle = mode + " Credit Note";
                     Labels.PaymentModeCaption = "Payment Mode:";
                     break;
@@ -381,7 +381,7 @@ namespace Presentation.ViewModels
             // several matches the order is left alone.
             if (_isPrevFyView && dto.AccEntries != null && dto.AccEntries.Count > 1)
             {
-                int pmType = _vchType == 19 ? 2 : 1;
+                int pmType = _vchType == VoucherConstants.PAYMENT ? 2 : 1;
                 if (dto.AccEntries[0].AmountType != pmType)
                 {
                     List<AccDetail> pmEntries = dto.AccEntries.FindAll(d => d.AmountType == pmType);
@@ -550,16 +550,16 @@ namespace Presentation.ViewModels
             if (amount != 0d)
             {
                 bool negative = amount < -1e-09;
-                if (vchType == 19)
+                if (vchType == VoucherConstants.PAYMENT)
                     return negative ? 2 : 1;
                 return negative ? 1 : 2;
             }
-            return vchType == 19 ? 1 : 2;
+            return vchType == VoucherConstants.PAYMENT ? 1 : 2;
         }
 
         private void updatePartyWiseBrokerage(AccEntryViewModel entry)
         {
-            if (((_vchType == 19 && CompSettings.BrokerageInPayment) || (_vchType == 14 && CompSettings.BrokerageInReceipt))
+            if (((_vchType == VoucherConstants.PAYMENT && CompSettings.BrokerageInPayment) || (_vchType == VoucherConstants.RECEIPT && CompSettings.BrokerageInReceipt))
                 && entry.BrokerInvolved
                 && CommonFnc.getBrokerageStr2Type(entry.BrokerageMode) == 0)
             {
@@ -598,7 +598,7 @@ namespace Presentation.ViewModels
 
             // For payments the transaction amount is forced negative, so bill allocations must
             // carry the same sign to match.
-            double tranAmt = _vchType == 19
+            double tranAmt = _vchType == VoucherConstants.PAYMENT
                 ? CommonFnc.forceNegative(entry.Amount)
                 : Math.Abs(entry.Amount);
 

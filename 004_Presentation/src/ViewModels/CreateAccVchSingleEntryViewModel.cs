@@ -828,10 +828,10 @@ namespace Presentation.ViewModels
             }
 
             // Cloud-sync review gate for vouchers in same-series mode.
-            bool vchAffected = _vchType == 9 || _vchType == 2
-                || _vchType == 3 || _vchType == 10
-                || _vchType == 12 || _vchType == 26
-                || _vchType == 14 || _vchType == 19;
+            bool vchAffected = _vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE
+                || _vchType == VoucherConstants.SALE_RETURN || _vchType == VoucherConstants.PURCHASE_RETURN
+                || _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION
+                || _vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.PAYMENT;
             if (Controller.Constants.CompSettings.EnableCloudSync && Controller.Constants.CompSettings.SeriesType == 1 && vchAffected)
             {
                 if (Controller.Services.OtherServicesExt.LoadVchReconcileFlag())
@@ -1163,7 +1163,7 @@ namespace Presentation.ViewModels
         /// when the user may create vouchers with AI and this is not a demo copy.
         /// </summary>
         public bool ShowScanOcrButton =>
-            (_vchType == 14 || _vchType == 19)
+            (_vchType == VoucherConstants.RECEIPT || _vchType == VoucherConstants.PAYMENT)
             && _inputMode == (int)VchProcess.CreateVoucher
             && Domain.Users.Policies.GeneralPermissionPolicy.allowCreateVchWithAI()()
             && !Controller.Constants.GlobalVars.DEMO_COPY;
