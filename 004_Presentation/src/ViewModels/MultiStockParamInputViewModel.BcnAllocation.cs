@@ -138,7 +138,7 @@ namespace Presentation.ViewModels
                                 // Voucher type 1 splits NettAmount and the others split Amount.
                                 // The per-unit value is made positive with Abs. Amount 300 over
                                 // Qty 3 gives 100 per row.
-                                if (_vchType != 1)
+                                if (_vchType != VoucherConstants.OP_BAL)
                                 {
                                     amountPerUnit = (decimal)Math.Abs(CommonFnc.DivideNum((double)srcRow.Amount, (double)srcRow.Qty));
                                 }
@@ -224,7 +224,7 @@ namespace Presentation.ViewModels
                                         target.SalesPrice = srcRow.SalesPrice;
                                         target.ListPrice = srcRow.ListPrice;
                                         target.Price = srcRow.Price;
-                                        if (_vchType != 1)
+                                        if (_vchType != VoucherConstants.OP_BAL)
                                         {
                                             target.Amount = amountPerUnit;
                                         }

@@ -54,7 +54,7 @@ namespace Presentation.ViewModels
                     // Below the free quantity the amount is forced to 0 instead of turning
                     // negative, except for voucher type 1.
                     if (paramRow.AltQty < (decimal)(_paramStockInput?.AltFreeQty ?? 0) && 
-                        _paramStockInput?.VchType != 1)
+                        _paramStockInput?.VchType != VoucherConstants.OP_BAL)
                     {
                         paramRow.Amount = decimal.Zero;
                         OnSetGridTextRequested?.Invoke(row, CONTROL_AMOUNT,
@@ -332,8 +332,8 @@ namespace Presentation.ViewModels
             // when every listed company and item setting allows it.
             if (!_allocateUniqueBCN)
             {
-                if (_vchType == 2 ||
-                    (_vchType == 4 && _paramStockInput?.TranType == 3))
+                if (_vchType == VoucherConstants.PURCHASE ||
+                    (_vchType == VoucherConstants.MATERIAL_RECEIPT && _paramStockInput?.TranType == 3))
                 {
                     if (CompSettings.EnableItemSPFromPP && CompSettings.EnableMultiParamStock &&
                         CompSettings.MaintainSalesPricewithParam && CompSettings.InputPriceValueForParam)
@@ -411,7 +411,7 @@ namespace Presentation.ViewModels
 			// Voucher type 1 does not derive a price from the amount; there the amount is taken as
 			// the nett amount, and only in the beginning financial year, where opening balance
 			// entry is allowed.
-			if (_vchType != 1)
+			if (_vchType != VoucherConstants.OP_BAL)
 			{
 				var currAmount = (double)paramRow.Amount;
                 paramRow.Amount = (decimal)CommonFnc.Text2Dbl(value);
@@ -520,10 +520,10 @@ namespace Presentation.ViewModels
             {
                 // Item-level prices replace the row's only outside the listed voucher and
                 // transaction types and when barcode generation by parameter is off.
-                if (!((_vchType == 2 || _vchType == 13 ||
-                       _vchType == 27 || _vchType == 10) ||
-                      (_vchType == 4 && _tranType == 3) ||
-                      (_vchType == 11 && _tranType == 4)) &&
+                if (!((_vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.PURCHASE_ORDER ||
+                       _vchType == VoucherConstants.PURCHASE_QUOTATION || _vchType == VoucherConstants.PURCHASE_RETURN) ||
+                      (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 3) ||
+                      (_vchType == VoucherConstants.MATERIAL_ISSUE && _tranType == 4)) &&
                     !_enableParamBCNGeneration)
                 {
                     this.ReplacePurcSaleMRP(paramRow, row, true, true);
@@ -669,8 +669,8 @@ namespace Presentation.ViewModels
                 {
                     // For voucher type 9 with price input per parameter, the looked-up sales price
                     // becomes the row price; otherwise it only fills a zero sales price.
-                    if (_vchType == 9 && CompSettings.InputPriceValueForParam &&
-                        !CommonFnc.IfZero(col2) && !_dropdownMode && _vchType != 1)
+                    if (_vchType == VoucherConstants.SALE && CompSettings.InputPriceValueForParam &&
+                        !CommonFnc.IfZero(col2) && !_dropdownMode && _vchType != VoucherConstants.OP_BAL)
                     {
                         paramRow.Price = (decimal)col2;
                     }

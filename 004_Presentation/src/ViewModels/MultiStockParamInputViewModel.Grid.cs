@@ -157,7 +157,7 @@ namespace Presentation.ViewModels
                     // using the alternate quantity when prices are in the alternate unit. For
                     // example, amount -500 over 4 gives 125. A zero result is not written into the
                     // price column.
-                    if (_vchType == 5)
+                    if (_vchType == VoucherConstants.STOCK_TRANSFER)
                     {
                         if (CompSettings.EnableParamDisc || CompSettings.EnableParamMarkup)
                         {
@@ -257,7 +257,7 @@ namespace Presentation.ViewModels
                     {
                         OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum(_paramStockInput?.SalesPrice ?? 0, 16, CompSettings.CurDecimal, true));
                     }
-                    else if (_vchType == 5)
+                    else if (_vchType == VoucherConstants.STOCK_TRANSFER)
                     {
                         double amt = (double)rowModel.Amount;
                         if (_paramStockInput?.ApplyPriceOnAltUnit == true)

@@ -322,10 +322,10 @@ namespace Presentation.ViewModels
             bool restrictValueChgForUtility = true;
             // For these voucher and transaction combinations the utility lookup is skipped and
             // every price comes directly from the pending stock.
-            if (_vchType == 5 || _vchType == 8 || _vchType == 6 || _vchType == 7 ||
-                (_vchType == 4 && _tranType == 0) ||
+            if (_vchType == VoucherConstants.STOCK_TRANSFER || _vchType == VoucherConstants.STOCK_JOURNAL || _vchType == VoucherConstants.PRODUCTION || _vchType == VoucherConstants.UNASSEMBLE ||
+                (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 0) ||
                 (_vchType == CONTROL_LIST_PRICE && _tranType == 0) ||
-                (_vchType == 4 && _tranType == 2) || (_vchType == CONTROL_LIST_PRICE && _tranType == 2))
+                (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 2) || (_vchType == CONTROL_LIST_PRICE && _tranType == 2))
             {
                 restrictValueChgForUtility = false;
             }
@@ -689,7 +689,7 @@ namespace Presentation.ViewModels
                             CommonFnc.FormatNum(item.SalesPrice, CONTROL_BCN_PURC, CompSettings.CurDecimal, true, false));
                     }
 
-                    if (_vchType == 5 || (_vchType == CONTROL_LIST_PRICE && (_tranType == 0 || _tranType == 2)))
+                    if (_vchType == VoucherConstants.STOCK_TRANSFER || (_vchType == CONTROL_LIST_PRICE && (_tranType == 0 || _tranType == 2)))
                     {
                         if (GetParamNewRefPrice(ParamRows[row].Param1, ParamRows[row].Param2,
                             ParamRows[row].Param3, ParamRows[row].Param4, ParamRows[row].Param5,
@@ -812,7 +812,7 @@ namespace Presentation.ViewModels
         {
             // Negative stock is allowed only when barcode generation is off and the voucher type
             // is 1.
-            if (!_enableParamBCNGeneration && _vchType == 1)
+            if (!_enableParamBCNGeneration && _vchType == VoucherConstants.OP_BAL)
             {
                 return true;
             }
@@ -1038,7 +1038,7 @@ namespace Presentation.ViewModels
             // The warehouse is shown only with multiple warehouses, and not for consumed goods,
             // job-work opening or voucher type 5.
             if (!_ifConsumedGoods && !_ifJobWorkOpening &&
-                CompSettings.MultiGodown && _vchType != 5)
+                CompSettings.MultiGodown && _vchType != VoucherConstants.STOCK_TRANSFER)
             {
                 headerItemText += " ; Warehouse: " + WarehouseName;
             }
@@ -1050,7 +1050,7 @@ namespace Presentation.ViewModels
             if (_ifConsumedGoods || (_ifJobWorkOpening && _vchType != CONTROL_DISC))
                 txtQtyIn = "Qty. to be Consumed";
             else if (!IsQtyIn())
-                txtQtyIn = _vchType == 1 ? "Qty. In" : "Qty. Out";
+                txtQtyIn = _vchType == VoucherConstants.OP_BAL ? "Qty. In" : "Qty. Out";
             else
                 txtQtyIn = "Qty. In";
 

@@ -675,7 +675,7 @@ namespace Presentation.ViewModels
 		else
 		{
 			// Item param values based
-			DateTime vchDate = _vchType == 1 ? CompSettings.CurFY : (_paramStockInput?.VchDate ?? CompSettings.CurFY);
+			DateTime vchDate = _vchType == VoucherConstants.OP_BAL ? CompSettings.CurFY : (_paramStockInput?.VchDate ?? CompSettings.CurFY);
 			barcodeNo = GenerateBCNFromItemParamVal(rowNo, vchDate);
 			autoBCN = 0;
 		}
@@ -719,7 +719,7 @@ namespace Presentation.ViewModels
 		}
 
 		// For purchase: also scan temp item master
-		if (_vchType == 1 && _tmpItemMastArr != null)
+		if (_vchType == VoucherConstants.OP_BAL && _tmpItemMastArr != null)
 		{
 			foreach (var itemStock in _tmpItemMastArr)
 			{

@@ -221,7 +221,7 @@ namespace Presentation.ViewModels
 
             ParamRowViewModel rowData = ParamRows[row];
             // Voucher type 9 and sale challans share the barcode-specific lookup below.
-            bool isSaleDelNote = _vchType == 9 || CommonFnc.IfSaleChallan(_vchType, _tranType);
+            bool isSaleDelNote = _vchType == VoucherConstants.SALE || CommonFnc.IfSaleChallan(_vchType, _tranType);
             bool paramValuesNotBlank = !IfParamValuesBlankInRow(row);
             bool bcnBlank = string.IsNullOrEmpty(rowData.BarcodeNo);
 

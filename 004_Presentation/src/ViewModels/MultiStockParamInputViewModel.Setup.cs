@@ -119,7 +119,7 @@ namespace Presentation.ViewModels
             AltQtyHeader = (decimal)mcStock.OPStockAltUnit;
             _mainQty = mcStock.OPStockMainUnit;
             _altQty = mcStock.OPStockAltUnit;
-            if (vchType == 1)
+            if (vchType == VoucherConstants.OP_BAL)
             {
                 // For voucher type 1 the unit prices come from the stored amount divided by the
                 // quantity, with the sign dropped. For example, an amount of -500 over 10 main
@@ -256,7 +256,7 @@ namespace Presentation.ViewModels
             ColHeaderSalePrice = "Sales Price (" + curUnitName + ")";
             ColHeaderListPrice = "List Price (" + defaultRatePerQtyCurUnit + ")";
             ColHeaderPrice = "Price (" + defaultRatePerQtyCurUnit + ")";
-            if (_vchType != 1)
+            if (_vchType != VoucherConstants.OP_BAL)
             {
                 ColHeaderAmount = "Amount";
             }
@@ -286,15 +286,15 @@ namespace Presentation.ViewModels
             {
                 _colVisibleAltQty = false;
             }
-            if (!CompSettings.MaintainMRPwithParam || _vchType == 31)
+            if (!CompSettings.MaintainMRPwithParam || _vchType == VoucherConstants.PURCHASE_INDENT)
             {
                 _colVisibleMRP = false;
             }
-            if (!CompSettings.MaintainSalesPricewithParam || (!IsQtyIn() && _vchType != 1) || (IsQtyIn() && IsSaleReturn()) || _vchType == 31)
+            if (!CompSettings.MaintainSalesPricewithParam || (!IsQtyIn() && _vchType != VoucherConstants.OP_BAL) || (IsQtyIn() && IsSaleReturn()) || _vchType == VoucherConstants.PURCHASE_INDENT)
             {
                 _colVisibleSalePrice = false;
             }
-            if (!CompSettings.InputPriceValueForParam || _vchType == 31)
+            if (!CompSettings.InputPriceValueForParam || _vchType == VoucherConstants.PURCHASE_INDENT)
             {
                 _colVisibleListPrice = false;
                 _colVisibleDisc = false;
@@ -302,7 +302,7 @@ namespace Presentation.ViewModels
                 _colVisiblePrice = false;
                 _colVisibleAmount = false;
             }
-            else if (_vchType == 1 || _vchType == 6 || _vchType == 8 || _vchType == 7)
+            else if (_vchType == VoucherConstants.OP_BAL || _vchType == VoucherConstants.PRODUCTION || _vchType == VoucherConstants.STOCK_JOURNAL || _vchType == VoucherConstants.UNASSEMBLE)
             {
                 _colVisibleListPrice = false;
                 _colVisibleDisc = false;
@@ -326,7 +326,7 @@ namespace Presentation.ViewModels
             }
             // With barcode generation on, only one of the two barcode columns shows. Incoming
             // stock hides the sale-side column, and outgoing stock hides the purchase-side column.
-            if (_enableParamBCNGeneration && !IsSaleOrder() && !IsPurcOrder() && !_ifConsumedGoods && _vchType != 31)
+            if (_enableParamBCNGeneration && !IsSaleOrder() && !IsPurcOrder() && !_ifConsumedGoods && _vchType != VoucherConstants.PURCHASE_INDENT)
             {
                 if (IsQtyIn())
                 {
@@ -577,7 +577,7 @@ namespace Presentation.ViewModels
             _dropdownMode = false;
             _dropdownModeQtyIn = false;
             bool isMfg = (_vchType == 3);
-            bool isDiscStd = (_vchType == CONTROL_DISC || _vchType == 26);
+            bool isDiscStd = (_vchType == CONTROL_DISC || _vchType == VoucherConstants.SALE_QUOTATION);
             bool isMkpStd = (_vchType == CONTROL_MARKUP);
             // Manufacturing vouchers always take manual barcode entry. Other incoming stock takes
             // it from the company generation mode, where 1 means manual. For discount, markup and
@@ -607,7 +607,7 @@ namespace Presentation.ViewModels
             }
             // Dropdown selection never applies when picking by barcode, for voucher type 1, or for
             // job work openings. Consumed goods always use the incoming-stock dropdown.
-            if (!_pickFromBarCode && _vchType != 1 && !_ifJobWorkOpening)
+            if (!_pickFromBarCode && _vchType != VoucherConstants.OP_BAL && !_ifJobWorkOpening)
             {
                 if (!IsQtyIn())
                 {
@@ -652,8 +652,8 @@ namespace Presentation.ViewModels
             // Purchase-side vouchers take the purchase structure names, and all others take the
             // sale names. The general structure name is the fallback when the chosen one is blank,
             // and after that the master with code 501 (markup uses 526).
-            bool isPur = (_vchType == 2 || _vchType == CONTROL_MARKUP || _vchType == 27 || _vchType == CONTROL_ALT_QTY ||
-                          (_vchType == 4 && _tranType == 3) || (_vchType == CONTROL_LIST_PRICE && _tranType == 4));
+            bool isPur = (_vchType == VoucherConstants.PURCHASE || _vchType == CONTROL_MARKUP || _vchType == VoucherConstants.PURCHASE_QUOTATION || _vchType == CONTROL_ALT_QTY ||
+                          (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 3) || (_vchType == CONTROL_LIST_PRICE && _tranType == 4));
             if (isPur)
             {
                 discStructName = input.PurcDiscStructName ?? "";
@@ -679,8 +679,8 @@ namespace Presentation.ViewModels
                 }
             }
             string markupStructName = "";
-            isPur = (_vchType == 2 || _vchType == CONTROL_MARKUP || _vchType == 27 || _vchType == CONTROL_ALT_QTY ||
-                          (_vchType == 4 && _tranType == 3) || (_vchType == CONTROL_LIST_PRICE && _tranType == 4));
+            isPur = (_vchType == VoucherConstants.PURCHASE || _vchType == CONTROL_MARKUP || _vchType == VoucherConstants.PURCHASE_QUOTATION || _vchType == CONTROL_ALT_QTY ||
+                          (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 3) || (_vchType == CONTROL_LIST_PRICE && _tranType == 4));
             if (isPur)
             {
                 markupStructName = input.PurcMarkupStructName ?? "";

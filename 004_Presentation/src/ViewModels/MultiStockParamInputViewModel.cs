@@ -363,7 +363,7 @@ namespace Presentation.ViewModels
                 ? Visibility.Visible : Visibility.Collapsed;
 
             // Dropdown button: visible when NOT picking from barcode, NOT sales return (vchType!=1), NOT creating new JW.
-            if (!_pickFromBarCode && _vchType != 1 && !_ifJobWorkOpening)
+            if (!_pickFromBarCode && _vchType != VoucherConstants.OP_BAL && !_ifJobWorkOpening)
             {
                 // When inputMode is QtyIn: show only if BCN generation is off OR if ifConsumedGoods.
                 if (!IsQtyIn())
@@ -390,8 +390,8 @@ namespace Presentation.ViewModels
             // 2. NOT discount or markup voucher AND
             // 3. NOT ifJobWorkOpening AND
             // 4. NOT ifConsumedGoods
-            bool isDiscVchType = (_vchType == 12 || _vchType == 26);
-            bool isMarkupVchType = (_vchType == 13);
+            bool isDiscVchType = (_vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION);
+            bool isMarkupVchType = (_vchType == VoucherConstants.PURCHASE_ORDER);
 
             // Manual mode and Regenerate are only ever offered when BCN generation is on. They are
             // withheld for discount and markup vouchers, consumed goods and job-work opening.
@@ -467,8 +467,8 @@ namespace Presentation.ViewModels
         /// </summary>
         private void SetFormsControl()
         {
-            bool isDiscVchType = (_vchType == 12 || _vchType == 26);
-            bool isMarkupVchType = (_vchType == 13);
+            bool isDiscVchType = (_vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION);
+            bool isMarkupVchType = (_vchType == VoucherConstants.PURCHASE_ORDER);
 
             CurStockLabelVisibility = Visibility.Visible;
             TotalAmtLabelVisibility = Visibility.Visible;

@@ -31,9 +31,9 @@ namespace Presentation.ViewModels
             // and 11 when the transaction type is 0 or 2. Type 4 with transaction type 3 and type
             // 11 with transaction type 4 still pass through and are treated as purchase-side
             // further down.
-            if (vchTypeInt == 5 || vchTypeInt == 8 || vchTypeInt == 6 || vchTypeInt == 7 ||
-                (vchTypeInt == 4 && tranTypeInt == 0) || (vchTypeInt == 11 && tranTypeInt == 0) ||
-                (vchTypeInt == 4 && tranTypeInt == 2) || (vchTypeInt == 11 && tranTypeInt == 2))
+            if (vchTypeInt == VoucherConstants.STOCK_TRANSFER || vchTypeInt == VoucherConstants.STOCK_JOURNAL || vchTypeInt == VoucherConstants.PRODUCTION || vchTypeInt == VoucherConstants.UNASSEMBLE ||
+                (vchTypeInt == VoucherConstants.MATERIAL_RECEIPT && tranTypeInt == 0) || (vchTypeInt == VoucherConstants.MATERIAL_ISSUE && tranTypeInt == 0) ||
+                (vchTypeInt == VoucherConstants.MATERIAL_RECEIPT && tranTypeInt == 2) || (vchTypeInt == VoucherConstants.MATERIAL_ISSUE && tranTypeInt == 2))
             {
                 shouldReplace = false;
             }
@@ -77,8 +77,8 @@ namespace Presentation.ViewModels
                     bool applyPriceOnAlt = _paramStockInput?.ApplyPriceOnAltUnit ?? false;
 
                     // Replace Sale and Purchase Prices
-                    if (vchTypeInt == 2 || vchTypeInt == 13 || vchTypeInt == 27 || vchTypeInt == 10 ||
-                        (vchTypeInt == 4 && tranTypeInt == 3) || (vchTypeInt == 11 && tranTypeInt == 4))
+                    if (vchTypeInt == VoucherConstants.PURCHASE || vchTypeInt == VoucherConstants.PURCHASE_ORDER || vchTypeInt == VoucherConstants.PURCHASE_QUOTATION || vchTypeInt == VoucherConstants.PURCHASE_RETURN ||
+                        (vchTypeInt == VoucherConstants.MATERIAL_RECEIPT && tranTypeInt == 3) || (vchTypeInt == VoucherConstants.MATERIAL_ISSUE && tranTypeInt == 4))
                     {
                         // Purchase-side vouchers show the purchase discount and markup, and every
                         // other type shows the sale ones. All four raw values are still stored on
@@ -759,7 +759,7 @@ namespace Presentation.ViewModels
 
             // Only these outgoing voucher types copy the typed sale price into the row's price. A
             // zero price never overwrites the price.
-            bool hasNewRate = _vchType == 9 || IsSaleReturn() || _vchType == 12 || _vchType == 26 || IsSaleChallan();
+            bool hasNewRate = _vchType == VoucherConstants.SALE || IsSaleReturn() || _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION || IsSaleChallan();
             if (CompSettings.MaintainSalesPricewithParam && hasNewRate && paramRow.SalesPrice != 0)
             {
                 string formattedPrice = CommonFnc.FormatNum((double)paramRow.SalesPrice, CONTROL_BCN_PURC, CompSettings.CurDecimal, true, false);
@@ -875,7 +875,7 @@ namespace Presentation.ViewModels
                             if (row == 0)
                             {
                                 decimal rowVal = (decimal)(_paramStockInput?.AltFreeQty ?? 0);
-                                if (paramRow.AltQty < rowVal && _vchType != 1)
+                                if (paramRow.AltQty < rowVal && _vchType != VoucherConstants.OP_BAL)
                                     amountRow = 0;
                                 else
                                     amountRow = (paramRow.AltQty - rowVal) * priceNet;
@@ -888,7 +888,7 @@ namespace Presentation.ViewModels
                             if (row == 0)
                             {
                                 decimal rowVal = (decimal)(_paramStockInput?.MainFreeQty ?? 0);
-                                if (paramRow.Qty < rowVal && _vchType != 1)
+                                if (paramRow.Qty < rowVal && _vchType != VoucherConstants.OP_BAL)
                                     amountRow = 0;
                                 else
                                     amountRow = (paramRow.Qty - rowVal) * priceNet;

@@ -4,6 +4,7 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Registry;
 using Controller.Interfaces;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -103,7 +104,7 @@ namespace Presentation.ViewModels
                             // from being reused when discount or markup is enabled. The voucher
                             // and transaction types listed in this condition keep the copied
                             // values.
-                            if ((Controller.Constants.CompSettings.EnableParamDisc == true || Controller.Constants.CompSettings.EnableParamMarkup == true) && this._vchType != 2 && this._vchType != 27 && this._vchType != 13 && !((this._vchType == 4) && (this._paramStockInput?.TranType == 3 || this._paramStockInput?.TranType == 5)) && this._vchType != 10)
+                            if ((Controller.Constants.CompSettings.EnableParamDisc == true || Controller.Constants.CompSettings.EnableParamMarkup == true) && this._vchType != VoucherConstants.PURCHASE && this._vchType != VoucherConstants.PURCHASE_QUOTATION && this._vchType != VoucherConstants.PURCHASE_ORDER && !((this._vchType == VoucherConstants.MATERIAL_RECEIPT) && (this._paramStockInput?.TranType == 3 || this._paramStockInput?.TranType == 5)) && this._vchType != VoucherConstants.PURCHASE_RETURN)
                             {
                                 paramRow.DiscountStr = "";
                                 paramRow.MarkupStr = "";
@@ -201,7 +202,7 @@ namespace Presentation.ViewModels
                             this.CopyParamDataToRow(pa, paramRow);
                             // This condition matches the one in the out-quantity path, except that
                             // it does not exclude _vchType 10.
-                            if (((Controller.Constants.CompSettings.EnableParamDisc == true || Controller.Constants.CompSettings.EnableParamMarkup == true) && this._vchType != 2 && this._vchType != 27 && this._vchType != 13 && !((this._vchType == 4) && (this._paramStockInput?.TranType == 3 || this._paramStockInput?.TranType == 5))))
+                            if (((Controller.Constants.CompSettings.EnableParamDisc == true || Controller.Constants.CompSettings.EnableParamMarkup == true) && this._vchType != VoucherConstants.PURCHASE && this._vchType != VoucherConstants.PURCHASE_QUOTATION && this._vchType != VoucherConstants.PURCHASE_ORDER && !((this._vchType == VoucherConstants.MATERIAL_RECEIPT) && (this._paramStockInput?.TranType == 3 || this._paramStockInput?.TranType == 5))))
                             {
                                 paramRow.DiscountStr = "";
                                 paramRow.MarkupStr = "";
@@ -397,10 +398,10 @@ namespace Presentation.ViewModels
             int vchType = this._paramStockInput?.VchType ?? 0;
             int tranType = this._paramStockInput?.TranType ?? 0;
             
-            bool cond1 = (vchType == 2 || vchType == 27 || vchType == 13 || vchType == 4 || vchType == 10);
+            bool cond1 = (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.MATERIAL_RECEIPT || vchType == VoucherConstants.PURCHASE_RETURN);
             // Voucher types 4 and 10 with transaction type 0 or 2 are excluded. Any other voucher
             // type not listed in cond1 is skipped as well.
-            bool cond2 = !((vchType == 4 && tranType == 0) || (vchType == 10 && tranType == 0) || (vchType == 4 && tranType == 2) || (vchType == 10 && tranType == 2));
+            bool cond2 = !((vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 0) || (vchType == VoucherConstants.PURCHASE_RETURN && tranType == 0) || (vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 2) || (vchType == VoucherConstants.PURCHASE_RETURN && tranType == 2));
             
             if (!(cond1 && cond2)) return;
 
@@ -421,7 +422,7 @@ namespace Presentation.ViewModels
             // On these purchase-side transactions, only non-zero purchase discount and markup
             // replace the row text. Zero keeps what the user entered. Every other transaction
             // always takes the sale values, zero included.
-            if (vchType == 4 && tranType == 3 || vchType == 10 && tranType == 4)
+            if (vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 3 || vchType == VoucherConstants.PURCHASE_RETURN && tranType == 4)
             {
                 if (CommonFnc.IfNotZero(priceData.PurcDisc))
                     pRow.DiscountStr = priceData.PurcDisc.ToString();
