@@ -153,13 +153,13 @@ namespace Presentation.ViewModels
         /// BS section is shown for every voucher type except those that don't carry
         /// a Bill Sundry concept (vch types 14, 15, 16, 17, 18, 19 and 31).
         /// </summary>
-        public bool IsBSVisible => _currentVchType != 17
-                                && _currentVchType != 18
-                                && _currentVchType != 19
-                                && _currentVchType != 14
-                                && _currentVchType != 16
-                                && _currentVchType != 15
-                                && _currentVchType != 31;
+        public bool IsBSVisible => _currentVchType != VoucherConstants.DR_NOTE
+                                && _currentVchType != VoucherConstants.CR_NOTE
+                                && _currentVchType != VoucherConstants.PAYMENT
+                                && _currentVchType != VoucherConstants.RECEIPT
+                                && _currentVchType != VoucherConstants.JOURNAL
+                                && _currentVchType != VoucherConstants.CONTRA
+                                && _currentVchType != VoucherConstants.PURCHASE_INDENT;
 
         // -----------------------------------------------------------------
         // Layout warning: shown when Auto "Create Party Reference" is on for
@@ -695,8 +695,8 @@ namespace Presentation.ViewModels
             // The master type depends on the voucher side: 14 for purchase-side vouchers, 13 for
             // sales-side. Voucher type 4 counts as purchase only when challans are enabled. This
             // must stay in step with the same choice in populateMasterCodesIntoUdtGen.
-            short stptType = (short)((_currentVchType == 2 || _currentVchType == 10 || _currentVchType == 13
-                                       || _currentVchType == 27 || (_currentVchType == 4 && CompSettings.EnableChallan))
+            short stptType = (short)((_currentVchType == VoucherConstants.PURCHASE || _currentVchType == VoucherConstants.PURCHASE_RETURN || _currentVchType == VoucherConstants.PURCHASE_ORDER
+                                       || _currentVchType == VoucherConstants.PURCHASE_QUOTATION || (_currentVchType == VoucherConstants.MATERIAL_RECEIPT && CompSettings.EnableChallan))
                                         ? 14 /* Purchase */ : 13 /* Sales */);
             try
             {
@@ -1108,14 +1108,14 @@ namespace Presentation.ViewModels
             buildFormatList(vchType);
 
             // Party / Executive label switch.
-            PartyLabel = vchType == 31 ? "Executive" : "Party Name";
+            PartyLabel = vchType == VoucherConstants.PURCHASE_INDENT ? "Executive" : "Party Name";
 
             IsInvVch    = CommonFnc.invVch(vchType);
             if (!IsInvVch)
             {
                 // Vch types 14 / 18 reference the credit account;
                 // every other accounting vch the debit account.
-                bool isIsInVCh = vchType == 14 || vchType == 18;
+                bool isIsInVCh = vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.CR_NOTE;
                 ReferencesFor = isIsInVCh ? REFERENCES_FOR_CREDIT : REFERENCES_FOR_DEBIT;
             }
             else ReferencesFor = string.Empty;
@@ -1141,8 +1141,8 @@ namespace Presentation.ViewModels
         {
             // For these voucher types, rows with zero quantity are always skipped and the user
             // cannot change that. This list must match the one in recomputeSkip0QtyItemEnabled.
-            if (_currentVchType == 12 || _currentVchType == 13 || _currentVchType == 5 || _currentVchType == 26
-                || _currentVchType == 27 || _currentVchType == 11 || _currentVchType == 4 || _currentVchType == 31)
+            if (_currentVchType == VoucherConstants.SALE_ORDER || _currentVchType == VoucherConstants.PURCHASE_ORDER || _currentVchType == VoucherConstants.STOCK_TRANSFER || _currentVchType == VoucherConstants.SALE_QUOTATION
+                || _currentVchType == VoucherConstants.PURCHASE_QUOTATION || _currentVchType == VoucherConstants.MATERIAL_ISSUE || _currentVchType == VoucherConstants.MATERIAL_RECEIPT || _currentVchType == VoucherConstants.PURCHASE_INDENT)
             {
                 Skip0QtyItem       = true;
                 IsSkip0QtyItemEnabled = false;
@@ -1187,14 +1187,14 @@ namespace Presentation.ViewModels
 
             if (CommonFnc.invVch(_currentVchType))
             {
-                if (_currentVchType != 5 && _currentVchType != 31)
+                if (_currentVchType != VoucherConstants.STOCK_TRANSFER && _currentVchType != VoucherConstants.PURCHASE_INDENT)
                 {
                     _requiredKeyFields.Add("PARTY_NAME");
                     // Party name and alias both count as required. isHeaderRequiredAndUnmapped
                     // treats a mapping of either one as covering the party.
                     _requiredKeyFields.Add("PARTY_ALIAS");
                 }
-                if (_currentVchType == 31 && CompSettings.EnableExecutiveInIndent)
+                if (_currentVchType == VoucherConstants.PURCHASE_INDENT && CompSettings.EnableExecutiveInIndent)
                 {
                     _requiredKeyFields.Add("EXECUTIVE_NAME");
                 }
@@ -1202,7 +1202,7 @@ namespace Presentation.ViewModels
                 {
                     // Stock Journal (type 5) always needs a header warehouse, even when warehouses
                     // are tracked at item level.
-                    if (!CompSettings.MCAtItemLevel || _currentVchType == 5)
+                    if (!CompSettings.MCAtItemLevel || _currentVchType == VoucherConstants.STOCK_TRANSFER)
                     {
                         _requiredKeyFields.Add("MC_NAME");
                     }
@@ -1211,23 +1211,23 @@ namespace Presentation.ViewModels
                         _requiredKeyFields.Add("ITEM_MC_NAME");
                     }
                 }
-                if (_currentVchType == 5 && CompSettings.MultiGodown)
+                if (_currentVchType == VoucherConstants.STOCK_TRANSFER && CompSettings.MultiGodown)
                 {
                     _requiredKeyFields.Add("TARGET_MC_NAME");
                 }
-                if (_currentVchType == 11 || _currentVchType == 4)   // TranType needed
+                if (_currentVchType == VoucherConstants.MATERIAL_ISSUE || _currentVchType == VoucherConstants.MATERIAL_RECEIPT)   // TranType needed
                 {
                     _requiredKeyFields.Add("TRAN_TYPE");
                 }
                 // Sale/purchase type applies to types 11 and 4 only when challans are enabled. It
                 // never applies to types 5 and 31, and it needs sales-tax reports on.
-                if (_currentVchType != 5 && _currentVchType != 31 && (CompSettings.EnableChallan || (_currentVchType != 11 && _currentVchType != 4))
+                if (_currentVchType != VoucherConstants.STOCK_TRANSFER && _currentVchType != VoucherConstants.PURCHASE_INDENT && (CompSettings.EnableChallan || (_currentVchType != VoucherConstants.MATERIAL_ISSUE && _currentVchType != VoucherConstants.MATERIAL_RECEIPT))
                     && CompSettings.SalesTaxReports)
                 {
                     _requiredKeyFields.Add("SALE/PURC_TYPE");
                 }
             }
-            else if (_currentVchType == 19 || _currentVchType == 14)
+            else if (_currentVchType == VoucherConstants.PAYMENT || _currentVchType == VoucherConstants.RECEIPT)
             {
                 // Payment / Receipt
                 if (CompSettings.EnablePDC)
@@ -1262,8 +1262,8 @@ namespace Presentation.ViewModels
             int repId = vchTypeToImportPrid(_currentVchType);
             if (repId <= 0) return;
 
-            bool isSalesOrPurchOrCredNote = _currentVchType == 9 || _currentVchType == 2 || _currentVchType == 3 || _currentVchType == 10
-                                            || _currentVchType == 12 || _currentVchType == 13 || _currentVchType == 26 || _currentVchType == 27;
+            bool isSalesOrPurchOrCredNote = _currentVchType == VoucherConstants.SALE || _currentVchType == VoucherConstants.PURCHASE || _currentVchType == VoucherConstants.SALE_RETURN || _currentVchType == VoucherConstants.PURCHASE_RETURN
+                                            || _currentVchType == VoucherConstants.SALE_ORDER || _currentVchType == VoucherConstants.PURCHASE_ORDER || _currentVchType == VoucherConstants.SALE_QUOTATION || _currentVchType == VoucherConstants.PURCHASE_QUOTATION;
 
             // Auto-create party-ref-in-sales/purchase gate. When ANY of the four
             // bill-reference fields is mapped on this format, the import is refused.
@@ -1330,8 +1330,8 @@ namespace Presentation.ViewModels
 
             // Auto-create gate - only Sales (9) / Purchase (2) vouchers care.
             if (_currentVchType == 0 || string.IsNullOrWhiteSpace(_selectFormat)) return;
-            bool isInvCandidate = (_currentVchType == 9 && CompSettings.AutoCreatePartyRefInSalesVch)
-                                 || (_currentVchType == 2 && CompSettings.AutoCreatePartyRefInPurcVch);
+            bool isInvCandidate = (_currentVchType == VoucherConstants.SALE && CompSettings.AutoCreatePartyRefInSalesVch)
+                                 || (_currentVchType == VoucherConstants.PURCHASE && CompSettings.AutoCreatePartyRefInPurcVch);
             if (!isInvCandidate) return;
 
             // Every conflicting field gets its own popup, so a format mapping all four shows four
@@ -1421,11 +1421,11 @@ namespace Presentation.ViewModels
 
             // --- TranType (vch types 11 / 4 only) ---
             IsTranTypeEnabled = isHeaderRequiredAndUnmapped("TRAN_TYPE")
-                                  && (_currentVchType == 11 || _currentVchType == 4);
+                                  && (_currentVchType == VoucherConstants.MATERIAL_ISSUE || _currentVchType == VoucherConstants.MATERIAL_RECEIPT);
 
             // --- SaleType ---
-            bool isSalePurcApplicable = (_currentVchType != 5 && _currentVchType != 31
-                                          && (CompSettings.EnableChallan || (_currentVchType != 11 && _currentVchType != 4)));
+            bool isSalePurcApplicable = (_currentVchType != VoucherConstants.STOCK_TRANSFER && _currentVchType != VoucherConstants.PURCHASE_INDENT
+                                          && (CompSettings.EnableChallan || (_currentVchType != VoucherConstants.MATERIAL_ISSUE && _currentVchType != VoucherConstants.MATERIAL_RECEIPT)));
             // Sale type is enabled either for the sales-tax sale/purchase type or for the
             // PDC/Regular choice. Only one of those two fields is ever in the required set for a
             // given voucher type.
@@ -1444,8 +1444,8 @@ namespace Presentation.ViewModels
                           || isHeaderRequiredAndUnmapped("EXECUTIVE_NAME");
             // Stock Journal never enables the party field. Type 31 enables it, as the executive,
             // only when executives are enabled in indents.
-            bool notStockJ = _currentVchType != 5;
-            bool notIsUnOrParCondition = _currentVchType != 31 || CompSettings.EnableExecutiveInIndent;
+            bool notStockJ = _currentVchType != VoucherConstants.STOCK_TRANSFER;
+            bool notIsUnOrParCondition = _currentVchType != VoucherConstants.PURCHASE_INDENT || CompSettings.EnableExecutiveInIndent;
             IsPartyNameEnabled = accReq && notStockJ && notIsUnOrParCondition;
 
             // --- Warehouse ---
@@ -1455,12 +1455,12 @@ namespace Presentation.ViewModels
             bool itemMcReq = _requiredKeyFields.Contains("ITEM_MC_NAME") &&
                    !_formatMappedBodyFields.Contains("ITEM_MC_NAME") &&
                    CompSettings.MultiGodown &&
-                   CompSettings.MCAtItemLevel && !(_currentVchType == 5);
+                   CompSettings.MCAtItemLevel && !(_currentVchType == VoucherConstants.STOCK_TRANSFER);
             IsWarehouseEnabled = mcReq || itemMcReq;
 
             // --- TargetWarehouse (StockJournal only) ---
             IsTargetWarehouseEnabled = isHeaderRequiredAndUnmapped("TARGET_MC_NAME")
-                                          && _currentVchType == 5 && CompSettings.MultiGodown;
+                                          && _currentVchType == VoucherConstants.STOCK_TRANSFER && CompSettings.MultiGodown;
 
             // --- PaymtRecptMode ---
             IsPaymtRecptModeEnabled = isHeaderRequiredAndUnmapped("PAYMENT/RECEIPT_MODE") &&
@@ -1483,7 +1483,7 @@ namespace Presentation.ViewModels
             bool whTeamIUC = _requiredKeyFields.Contains("ITEM_MC_NAME") &&
                  _formatMappedBodyFields.Contains("ITEM_MC_NAME") &&
                  CompSettings.MultiGodown &&
-                 CompSettings.MCAtItemLevel && !(_currentVchType == 5);
+                 CompSettings.MCAtItemLevel && !(_currentVchType == VoucherConstants.STOCK_TRANSFER);
             IsWarehouseVisible        = !(isHeaderRequiredAndMapped("MC_NAME") || whTeamIUC);
             IsTargetWarehouseVisible  = !isHeaderRequiredAndMapped("TARGET_MC_NAME");
             IsPaymtRecptModeVisible      = !isHeaderRequiredAndMapped("PAYMENT/RECEIPT_MODE");
@@ -1496,7 +1496,7 @@ namespace Presentation.ViewModels
         private void recomputeItemFieldFlags()
         {
             bool invVch = CommonFnc.invVch(_currentVchType);
-            bool isNormalTrader = invVch && _currentVchType != 31;
+            bool isNormalTrader = invVch && _currentVchType != VoucherConstants.PURCHASE_INDENT;
 
             bool stRateMcatView = isNormalTrader && CompSettings.SalesTaxReports;
             bool stAmtView      = stRateMcatView && CompSettings.STSurcharge;
@@ -1604,8 +1604,8 @@ namespace Presentation.ViewModels
         /// </summary>
         private void recomputeSkip0QtyItemEnabled()
         {
-            if (_currentVchType == 12 || _currentVchType == 13 || _currentVchType == 5 || _currentVchType == 26
-                || _currentVchType == 27 || _currentVchType == 11 || _currentVchType == 4 || _currentVchType == 31)
+            if (_currentVchType == VoucherConstants.SALE_ORDER || _currentVchType == VoucherConstants.PURCHASE_ORDER || _currentVchType == VoucherConstants.STOCK_TRANSFER || _currentVchType == VoucherConstants.SALE_QUOTATION
+                || _currentVchType == VoucherConstants.PURCHASE_QUOTATION || _currentVchType == VoucherConstants.MATERIAL_ISSUE || _currentVchType == VoucherConstants.MATERIAL_RECEIPT || _currentVchType == VoucherConstants.PURCHASE_INDENT)
             {
                 Skip0QtyItem          = true;
                 IsSkip0QtyItemEnabled = false;
@@ -1622,10 +1622,10 @@ namespace Presentation.ViewModels
         {
             // This mapping differs from the inline one in refreshSaleAccEnableFromSaleTypeMaster.
             // Here type 4 is always purchase-side and order and quotation types give 0.
-            if (vchType == 9 || vchType == 3 || vchType == 11)                              // Sales side
+            if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.MATERIAL_ISSUE)                              // Sales side
                 return 13;
-            if (vchType == 2 || vchType == 10
-                || (vchType == 4))                                                            // Purchase side
+            if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN
+                || (vchType == VoucherConstants.MATERIAL_RECEIPT))                                                            // Purchase side
                 return 14;
             return 0;
         }
@@ -1676,7 +1676,7 @@ namespace Presentation.ViewModels
             _showUnit = false;
 
             bool invVch       = CommonFnc.invVch(_currentVchType);
-            bool isStockJounr = _currentVchType == 5;
+            bool isStockJounr = _currentVchType == VoucherConstants.STOCK_TRANSFER;
             bool mcAtIgrp     = CompSettings.MCAtItemLevel;
 
             bool itemGroupFound = false, unitFound = false, mcGroupFound = false, accGrpFound=false;
@@ -1777,24 +1777,24 @@ namespace Presentation.ViewModels
         {
             switch (vchType)
             {
-                case 31: return 19;
-                case 26: return 14;
-                case 27: return 15;
-                case 12: return 257;
-                case 13: return 258;
-                case 9:  return 240;    // Sales
-                case 2:  return 241;    // Purchase
-                case 3:  return 242;    // Sales Return
-                case 10: return 243;
-                case 5:  return 244;    // Stock Journal
-                case 11: return 245;
-                case 4:  return 246;
-                case 19:  return 247;    // Payment
-                case 14:  return 248;   // Receipt
-                case 16: return 249;
-                case 15: return 250;
-                case 17: return 251;
-                case 18: return 252;
+                case VoucherConstants.PURCHASE_INDENT: return 19;
+                case VoucherConstants.SALE_QUOTATION: return 14;
+                case VoucherConstants.PURCHASE_QUOTATION: return 15;
+                case VoucherConstants.SALE_ORDER: return 257;
+                case VoucherConstants.PURCHASE_ORDER: return 258;
+                case VoucherConstants.SALE:  return 240;    // Sales
+                case VoucherConstants.PURCHASE:  return 241;    // Purchase
+                case VoucherConstants.SALE_RETURN:  return 242;    // Sales Return
+                case VoucherConstants.PURCHASE_RETURN: return 243;
+                case VoucherConstants.STOCK_TRANSFER:  return 244;    // Stock Journal
+                case VoucherConstants.MATERIAL_ISSUE: return 245;
+                case VoucherConstants.MATERIAL_RECEIPT:  return 246;
+                case VoucherConstants.PAYMENT:  return 247;    // Payment
+                case VoucherConstants.RECEIPT:  return 248;   // Receipt
+                case VoucherConstants.JOURNAL: return 249;
+                case VoucherConstants.CONTRA: return 250;
+                case VoucherConstants.DR_NOTE: return 251;
+                case VoucherConstants.CR_NOTE: return 252;
                 default: return 0;
             }
         }
@@ -1821,7 +1821,7 @@ namespace Presentation.ViewModels
             TranTypeList.Clear();
             // Challan tran types (3, 4, 5) come first when challans are on. Then the two fixed
             // types 0 and 2, then the job-work types if they are enabled.
-            if (vchType == 11 || vchType == 4) // MIMR tran types
+            if (vchType == VoucherConstants.MATERIAL_ISSUE || vchType == VoucherConstants.MATERIAL_RECEIPT) // MIMR tran types
             {
                 if (CompSettings.EnableChallan)
                 {
@@ -1837,7 +1837,7 @@ namespace Presentation.ViewModels
                     if (CompSettings.EnableJobWorkFromOutside) TranTypeList.Add(CommonFnc.mimrTranType2Str(8, vchType));
                 }
             }
-            else if (vchType == 9 || vchType == 2 || vchType == 3 || vchType == 10) // SPSRPR
+            else if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.PURCHASE_RETURN) // SPSRPR
             {
                 if (CompSettings.EnableChallan)
                 {
@@ -1855,7 +1855,7 @@ namespace Presentation.ViewModels
 
             if (!CommonFnc.invVch(vchType))
             {
-                if ((vchType == 19 || vchType == 14) && CompSettings.EnablePDC)
+                if ((vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT) && CompSettings.EnablePDC)
                 {
                     SaleTypeList.Add("PDC");
                     SaleTypeList.Add("Regular");
@@ -1873,7 +1873,7 @@ namespace Presentation.ViewModels
             // Purchase-side vouchers get the purchase captions.
             switch (vchType)
             {
-                case 2:  case 10: case 13: case 27:
+                case VoucherConstants.PURCHASE:  case VoucherConstants.PURCHASE_RETURN: case VoucherConstants.PURCHASE_ORDER: case VoucherConstants.PURCHASE_QUOTATION:
                 case 4  when CompSettings.EnableChallan:
                     SaleTypeLabel = "Purc. Type";
                     SaleAccLabel = "Purc. Acc.";
@@ -1994,8 +1994,8 @@ namespace Presentation.ViewModels
             string cFileName;
             // Only Payment and Receipt have their own sample, chosen by entry mode. Every other
             // voucher type gets the sales sample.
-            if (_currentVchType == 19 /*Payment*/)       cFileName = cPath + "Payment_"  + cMode + ".xlsx";
-            else if (_currentVchType == 14 /*Receipt*/)  cFileName = cPath + "Receipt_"  + cMode + ".xlsx";
+            if (_currentVchType == VoucherConstants.PAYMENT /*Payment*/)       cFileName = cPath + "Payment_"  + cMode + ".xlsx";
+            else if (_currentVchType == VoucherConstants.RECEIPT /*Receipt*/)  cFileName = cPath + "Receipt_"  + cMode + ".xlsx";
             else                                      cFileName = ApiConfig.getUrl(ApiServiceType.ExportExcel) + "DownExcelFile/Sample_SaleVch.xlsx";
 
             if (!NetworkInterface.GetIsNetworkAvailable())
@@ -2198,11 +2198,11 @@ namespace Presentation.ViewModels
             }
             if (IsPartyNameEnabled && string.IsNullOrWhiteSpace(PartyName))
             {
-                return _currentVchType != 31 ? "Party name can not be blank." : "Executive name cannot be blank.";
+                return _currentVchType != VoucherConstants.PURCHASE_INDENT ? "Party name can not be blank." : "Executive name cannot be blank.";
             }
             if (IsWarehouseEnabled && string.IsNullOrWhiteSpace(Warehouse))
             {
-                return _currentVchType != 5 ? "WH Name can not be blank."
+                return _currentVchType != VoucherConstants.STOCK_TRANSFER ? "WH Name can not be blank."
                         : "Source WH Name can not be blank.";
             }
             if (IsTargetWarehouseEnabled)
@@ -2211,7 +2211,7 @@ namespace Presentation.ViewModels
                     return "Target WH Name can not be blank.";
                 // Source and target warehouse are compared without case and trimmed, so "Main "
                 // and "main" count as the same warehouse.
-                if (_currentVchType == 5
+                if (_currentVchType == VoucherConstants.STOCK_TRANSFER
                     && !string.IsNullOrWhiteSpace(Warehouse)
                     && string.Equals(Warehouse.Trim(), TargetWarehouse.Trim(), StringComparison.OrdinalIgnoreCase))
                     return "Source and target warehouses should be different.";
@@ -2283,7 +2283,7 @@ namespace Presentation.ViewModels
 
         private string validateSourceTargetMCDiffer()
         {
-            if (_currentVchType != 5 /*StockJournal*/) return null;
+            if (_currentVchType != VoucherConstants.STOCK_TRANSFER /*StockJournal*/) return null;
             string src = (Warehouse  ?? string.Empty).Trim();
             string tgt = (TargetWarehouse  ?? string.Empty).Trim();
             if (src.Length == 0 || tgt.Length == 0) return null;
@@ -2407,9 +2407,9 @@ namespace Presentation.ViewModels
                 // SaleAcc is restored on the next line.
                 SaleType  = MasterHelper.masterCode2NameIfExist(dto.L3);
                 SaleAcc   = MasterHelper.masterCode2NameIfExist(dto.L9);
-                if (_currentVchType == 31)
+                if (_currentVchType == VoucherConstants.PURCHASE_INDENT)
                     PartyName = MasterHelper.masterCode2NameIfExist(dto.L4); // executive code is stored in L4
-                else if (_currentVchType == 5)
+                else if (_currentVchType == VoucherConstants.STOCK_TRANSFER)
                 {
                     Warehouse  = MasterHelper.masterCode2NameIfExist(dto.L2);
                     TargetWarehouse = MasterHelper.masterCode2NameIfExist(dto.L4);
@@ -2423,7 +2423,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                bool isPDC = (_currentVchType == 19 || _currentVchType == 14) && CompSettings.EnablePDC;
+                bool isPDC = (_currentVchType == VoucherConstants.PAYMENT || _currentVchType == VoucherConstants.RECEIPT) && CompSettings.EnablePDC;
                 SaleType   = isPDC ? pdcType2Str(dto.I4) : string.Empty;
                 PaymtRecptMode = MasterHelper.masterCode2NameIfExist(dto.L6);
             }
@@ -2683,9 +2683,9 @@ namespace Presentation.ViewModels
         {
             string s = (TranType ?? string.Empty).Trim();
             if (string.IsNullOrEmpty(s)) return 0;
-            if (_currentVchType == 11 || _currentVchType == 4)
+            if (_currentVchType == VoucherConstants.MATERIAL_ISSUE || _currentVchType == VoucherConstants.MATERIAL_RECEIPT)
                 return CommonFnc.mimrTranStr2Type(s);
-            if (_currentVchType == 9 || _currentVchType == 2 || _currentVchType == 3 || _currentVchType == 10)
+            if (_currentVchType == VoucherConstants.SALE || _currentVchType == VoucherConstants.PURCHASE || _currentVchType == VoucherConstants.SALE_RETURN || _currentVchType == VoucherConstants.PURCHASE_RETURN)
                 return CommonFnc.spsrprTranStr2Type(s);
             // Remaining voucher types have no tran type.
             return 0;
@@ -2695,9 +2695,9 @@ namespace Presentation.ViewModels
         private string getTranTypeStrForVch(int t)
         {
             if (t == 0) return string.Empty;
-            if (_currentVchType == 11 || _currentVchType == 4)
+            if (_currentVchType == VoucherConstants.MATERIAL_ISSUE || _currentVchType == VoucherConstants.MATERIAL_RECEIPT)
                 return CommonFnc.mimrTranType2Str(t, _currentVchType);
-            if (_currentVchType == 9 || _currentVchType == 2 || _currentVchType == 3 || _currentVchType == 10)
+            if (_currentVchType == VoucherConstants.SALE || _currentVchType == VoucherConstants.PURCHASE || _currentVchType == VoucherConstants.SALE_RETURN || _currentVchType == VoucherConstants.PURCHASE_RETURN)
                 return CommonFnc.spsrprTranType2Str(t);
             return string.Empty;   // Types that don't use the TranType combo
         }
@@ -2726,8 +2726,8 @@ namespace Presentation.ViewModels
             {
                 if (!string.IsNullOrWhiteSpace(SaleType))
                 {
-                    int mstType  = (_currentVchType == 2 || _currentVchType == 10 || _currentVchType == 13
-                                    || _currentVchType == 27 || (_currentVchType == 4 && CompSettings.EnableChallan))
+                    int mstType  = (_currentVchType == VoucherConstants.PURCHASE || _currentVchType == VoucherConstants.PURCHASE_RETURN || _currentVchType == VoucherConstants.PURCHASE_ORDER
+                                    || _currentVchType == VoucherConstants.PURCHASE_QUOTATION || (_currentVchType == VoucherConstants.MATERIAL_RECEIPT && CompSettings.EnableChallan))
                                      ? 14 /* Purchase */ : 13 /* Sales */;
                     m_udtGen.L3 = MasterHelper.MasterName2CodeIfExist(SaleType.Trim(), mstType);
                 }
@@ -2735,13 +2735,13 @@ namespace Presentation.ViewModels
                 {
                     m_udtGen.L9 = MasterHelper.MasterName2CodeIfExist(SaleAcc.Trim(), 2 /* "Ledger" */);
                 }
-                if (_currentVchType == 31)
+                if (_currentVchType == VoucherConstants.PURCHASE_INDENT)
                 {
                     // Executive picker: L4 = executive code.
                     if (!string.IsNullOrWhiteSpace(PartyName))
                         m_udtGen.L4 = MasterHelper.MasterName2CodeIfExist(PartyName.Trim(), 33 /* Executive */);
                 }
-                else if (_currentVchType == 5)
+                else if (_currentVchType == VoucherConstants.STOCK_TRANSFER)
                 {
                     if (!string.IsNullOrWhiteSpace(Warehouse))
                         m_udtGen.L2 = MasterHelper.MasterName2CodeIfExist(Warehouse.Trim(), 11 /* WH */);
