@@ -55,7 +55,7 @@ namespace Presentation.ViewModels.Reports
                 return "Acc. Vouchers";
 
             // tmpVchType 2 means purchase, and any other value means sales.
-            string vchLabel = repopt.tmpVchType == 2 ? "Purchase" : "Sales";
+            string vchLabel = repopt.tmpVchType == VoucherConstants.PURCHASE ? "Purchase" : "Sales";
             string localCentralLabel;
             switch (repopt.Int1)
             {

@@ -438,7 +438,7 @@ namespace Presentation.ViewModels.Reports
                     // type 2 gives the purchase title and any other type gives the sales title.
                     if (!m_Repopt.Bool7)
                     {
-                        m_Repopt.RepTitle = (m_Repopt.tmpVchType == 2) ? "Cash / Credit Purchase Summary" : "Cash / Credit Sales Summary";
+                        m_Repopt.RepTitle = (m_Repopt.tmpVchType == VoucherConstants.PURCHASE) ? "Cash / Credit Purchase Summary" : "Cash / Credit Sales Summary";
                         m_Repopt.Caption = m_Repopt.RepTitle;
                     }
                 }

@@ -290,24 +290,24 @@ namespace Presentation.ViewModels.Reports
         {
             switch (vchType)
             {
-                case 9: return 226;
-                case 2: return 227;
-                case 3: return 228;
-                case 10: return 229;
-                case 12: return 230;
-                case 13: return 231;
-                case 5: return 234;
-                case 11: return 232;
-                case 4: return 233;
-                case 19: return 235;
-                case 14: return 236;
-                case 16: return 253;
-                case 15: return 254;
-                case 17: return 255;
-                case 18: return 256;
-                case 31: return 403;
-                case 26: return 401;
-                case 27: return 402;
+                case VoucherConstants.SALE: return 226;
+                case VoucherConstants.PURCHASE: return 227;
+                case VoucherConstants.SALE_RETURN: return 228;
+                case VoucherConstants.PURCHASE_RETURN: return 229;
+                case VoucherConstants.SALE_ORDER: return 230;
+                case VoucherConstants.PURCHASE_ORDER: return 231;
+                case VoucherConstants.STOCK_TRANSFER: return 234;
+                case VoucherConstants.MATERIAL_ISSUE: return 232;
+                case VoucherConstants.MATERIAL_RECEIPT: return 233;
+                case VoucherConstants.PAYMENT: return 235;
+                case VoucherConstants.RECEIPT: return 236;
+                case VoucherConstants.JOURNAL: return 253;
+                case VoucherConstants.CONTRA: return 254;
+                case VoucherConstants.DR_NOTE: return 255;
+                case VoucherConstants.CR_NOTE: return 256;
+                case VoucherConstants.PURCHASE_INDENT: return 403;
+                case VoucherConstants.SALE_QUOTATION: return 401;
+                case VoucherConstants.PURCHASE_QUOTATION: return 402;
                 default: return 226;
             }
         }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -421,7 +422,7 @@ namespace Presentation.Views.Reports
                 _viewModel.RepOpt.CsrName = "CSR_ReconVchWiseVAT";
                 
                 // Map purchase/sales choices to voucher types: Purchase (3) = 2, otherwise Sales = 9
-                _viewModel.RepOpt.tmpVchType = (vchTypeChoice == 3) ? 2 : 9; // VchType.Purch=2, VchType.Sales=9
+                _viewModel.RepOpt.tmpVchType = (vchTypeChoice == 3) ? VoucherConstants.PURCHASE : VoucherConstants.SALE; // VchType.Purch=2, VchType.Sales=9
                 
                 // Dynamically set caption based on voucher type selection
                 string vchTypeName = (vchTypeChoice == 3) ? "Purchase" : "Sales";

@@ -337,9 +337,9 @@ public partial class ReportGridView : IExportable
         string vchNo = "";
         DateTime vchDate = DateTime.MinValue;
         if (!VchHelper.getVchTypeNoDateFromVchCode(vchCode, ref vchType, ref vchNo, ref vchDate) || vchType == 0) return;
-        Page page = vchType == 19 || vchType == 14 || vchType == 16 || vchType == 15 || vchType == 17 || vchType == 18
-            ? (!CompSettings.DoubleEntry && (vchType == 19 || vchType == 14) ? new CreateAccVchSingleEntry((short)vchType, 2, vchCode) : new CreateAccVchDoubleEntry((short)vchType, 2, vchCode))
-            : vchType == 8 ? new frmStockJournalVch(2, vchCode) : new CreateInvoice((short)vchType, 2, vchCode);
+        Page page = vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.JOURNAL || vchType == VoucherConstants.CONTRA || vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE
+            ? (!CompSettings.DoubleEntry && (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT) ? new CreateAccVchSingleEntry((short)vchType, 2, vchCode) : new CreateAccVchDoubleEntry((short)vchType, 2, vchCode))
+            : vchType == VoucherConstants.STOCK_JOURNAL ? new frmStockJournalVch(2, vchCode) : new CreateInvoice((short)vchType, 2, vchCode);
         Presentation.Services.NavigationService.Instance.NavigateToAndOnReturn(page, () => _viewModel.LastModifiedVchCode = vchCode);
     }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using Presentation.Controls;
 using Presentation.Services;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace Presentation.Views.Reports;
@@ -36,7 +37,7 @@ public partial class frmRepOptions : UserControl
             // Option 676 outranks the voucher type: its text containing "Purchase" in any case
             // decides, and a null value counts as a sale.
             MasterFormHelper.IsPurchaseVoucher = (saleRateOption == null
-                ? vchType == 13
+                ? vchType == VoucherConstants.PURCHASE_ORDER
                 : (saleRateOption.StringValue ?? "").IndexOf("Purchase", StringComparison.OrdinalIgnoreCase) >= 0);
         }
     }

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Presentation.ViewModels.Reports;
 using Presentation.Controls;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -497,7 +498,7 @@ namespace Presentation.Views.Reports
                 // purchase title and any other gives the sales title.
                 if (!repOpt.Bool7)
                 {
-                    repOpt.RepTitle = repOpt.tmpVchType == 2 ? "Cash / Credit Purchase Summary" : "Cash / Credit Sales Summary";
+                    repOpt.RepTitle = repOpt.tmpVchType == VoucherConstants.PURCHASE ? "Cash / Credit Purchase Summary" : "Cash / Credit Sales Summary";
                     repOpt.Caption = repOpt.RepTitle;
                 }
             }

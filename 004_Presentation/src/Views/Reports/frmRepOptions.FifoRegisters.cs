@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -63,7 +64,7 @@ namespace Presentation.Views.Reports
                     setOptionVisibility(584, false);
                     // Option 269 is only ever turned on here, for voucher types 3 and 10; for
                     // other types its visibility is left as it was.
-                    if (_repOptionsVM.RepOpt?.tmpVchType == 3 || _repOptionsVM.RepOpt?.tmpVchType == 10)
+                    if (_repOptionsVM.RepOpt?.tmpVchType == VoucherConstants.SALE_RETURN || _repOptionsVM.RepOpt?.tmpVchType == VoucherConstants.PURCHASE_RETURN)
                     {
                         setOptionVisibility(269, true);
                     }
@@ -97,7 +98,7 @@ namespace Presentation.Views.Reports
                     setOptionVisibility(600, true);
                     setOptionVisibility(601, true);
                     setOptionVisibility(584, true);
-                    if (_repOptionsVM.RepOpt?.tmpVchType == 3 || _repOptionsVM.RepOpt?.tmpVchType == 10)
+                    if (_repOptionsVM.RepOpt?.tmpVchType == VoucherConstants.SALE_RETURN || _repOptionsVM.RepOpt?.tmpVchType == VoucherConstants.PURCHASE_RETURN)
                     {
                         setOptionVisibility(269, true);
                     }
@@ -126,7 +127,7 @@ namespace Presentation.Views.Reports
                     setOptionVisibility(600, true);
                     setOptionVisibility(601, true);
                     setOptionVisibility(584, true);
-                    if (_repOptionsVM.RepOpt?.tmpVchType == 3 || _repOptionsVM.RepOpt?.tmpVchType == 10)
+                    if (_repOptionsVM.RepOpt?.tmpVchType == VoucherConstants.SALE_RETURN || _repOptionsVM.RepOpt?.tmpVchType == VoucherConstants.PURCHASE_RETURN)
                     {
                         setOptionVisibility(269, true);
                     }

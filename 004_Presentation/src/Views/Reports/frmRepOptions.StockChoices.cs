@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Controls;
 using Presentation.Controls;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -473,7 +474,7 @@ namespace Presentation.Views.Reports
             int vchType = _repOptionsVM.RepOpt?.tmpVchType ?? 0;
             // Voucher types 11 and 4 select the party record types. For example, tmpVchType 4
             // gives ledger 103 and group 203, while tmpVchType 0 gives 104 and 205.
-            bool isPartyInvoice = (vchType == 11 || vchType == 4);
+            bool isPartyInvoice = (vchType == VoucherConstants.MATERIAL_ISSUE || vchType == VoucherConstants.MATERIAL_RECEIPT);
 
             // Dynamic RecTypes for Ledger
             int dynLedgerRecType = isPartyInvoice

@@ -4,6 +4,7 @@ using System.Windows;
 using Presentation.Controls;
 using Presentation.ViewModels.Reports;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -35,7 +36,7 @@ namespace Presentation.Views.Reports
                 // An account is only flagged when the voucher type is 12 or 13 or option 676 is
                 // present. Any other case leaves AddAccountFormMode and IsPurchaseVoucher
                 // unchanged from before.
-                if (vchType == 12 || vchType == 13 || idOpt != null)
+                if (vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.PURCHASE_ORDER || idOpt != null)
                 {
                     Presentation.Services.MasterFormHelper.AddAccountFormMode = 1;
                     // Option 676 takes precedence over the voucher type. Its text is matched
@@ -43,7 +44,7 @@ namespace Presentation.Views.Reports
                     // Without that option, only type 13 is treated as a purchase.
                     Presentation.Services.MasterFormHelper.IsPurchaseVoucher = idOpt != null
                         ? (idOpt.StringValue ?? "").IndexOf("Purchase", StringComparison.OrdinalIgnoreCase) >= 0
-                        : vchType == 13;
+                        : vchType == VoucherConstants.PURCHASE_ORDER;
                 }
             }
         }
