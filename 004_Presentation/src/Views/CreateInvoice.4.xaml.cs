@@ -59,7 +59,7 @@ namespace Presentation.Views
                 long warehouse;
                 // Voucher type 5 always uses the selected warehouse, even when material centres
                 // are kept at item level.
-                if (_vchType == 5)
+                if (_vchType == VoucherConstants.STOCK_TRANSFER)
                     warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(viewModel?.SelectedWarehouse ?? "", 11);
                 else if (m_MCAtItemLevel)
                     warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(item.DefaultMCName ?? "", 11);
@@ -77,7 +77,7 @@ namespace Presentation.Views
                 // the item enables defaults for that side.
                 if (viewModel?.VchConfig != null && !viewModel.VchConfig.ItemwiseDiscount && !viewModel.VchConfig.ItemwiseMarkup) 
                 { 
-                    if((item.DefaultPricesAppliedOnPurc == 1 && _vchType == 2) || (item.DefaultPricesAppliedOnSales == 1 && _vchType == 9))
+                    if((item.DefaultPricesAppliedOnPurc == 1 && _vchType == VoucherConstants.PURCHASE) || (item.DefaultPricesAppliedOnSales == 1 && _vchType == VoucherConstants.SALE))
                     {
                         if (CommonFnc.alternateCurrency(viewModel?.TranCurSymbol))
                             row.PriceAltUnitAltCur = pinfo.PriceDU;
@@ -97,7 +97,7 @@ namespace Presentation.Views
                 if (CommonFnc.PricingModeApplicableForVchType(_vchType, viewModel.TranType) && row.tmpPricingModeEntryFound)
                 {
                     UpdateItemMRPInItemData(pinfo.MRP, row, viewModel?.TranCurSymbol);
-                    if (_vchType == 11)
+                    if (_vchType == VoucherConstants.MATERIAL_ISSUE)
                     {
                         // Voucher type 11 with TranType 3 is a sale challan and TranType 4 a
                         // purchase challan. This matches isSaleTypeVoucher.
@@ -105,7 +105,7 @@ namespace Presentation.Views
                             || (viewModel.TranType == 4 && CompSettings.SkipDefaultPriceInPurcChallan))
                             pinfo.Price = 0.0;
                     }
-                    else if (_vchType == 4)
+                    else if (_vchType == VoucherConstants.MATERIAL_RECEIPT)
                     {
                         // Voucher type 4 maps TranType the other way round: 4 is the sale challan
                         // and 3 the purchase challan. This matches isSaleTypeVoucher.
@@ -156,10 +156,10 @@ namespace Presentation.Views
         /// </summary>
         private bool isSaleTypeVoucher()
         {
-            if (_vchType == 9 || _vchType == 3
-                || _vchType == 12 || _vchType == 26
-                || (_vchType == 11 && viewModel?.TranType == 3)
-                || (_vchType == 4 && viewModel?.TranType == 4))
+            if (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.SALE_RETURN
+                || _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION
+                || (_vchType == VoucherConstants.MATERIAL_ISSUE && viewModel?.TranType == 3)
+                || (_vchType == VoucherConstants.MATERIAL_RECEIPT && viewModel?.TranType == 4))
                 return true;
             else
                 return false;
@@ -180,17 +180,17 @@ namespace Presentation.Views
         {
             if (viewModel == null) return;
 
-            bool isGridVchType = _vchType == 9
-                || _vchType == 3
-                || _vchType == 12
-                || _vchType == 26
-                || _vchType == 2
-                || _vchType == 10
-                || _vchType == 13
-                || _vchType == 27;
+            bool isGridVchType = _vchType == VoucherConstants.SALE
+                || _vchType == VoucherConstants.SALE_RETURN
+                || _vchType == VoucherConstants.SALE_ORDER
+                || _vchType == VoucherConstants.SALE_QUOTATION
+                || _vchType == VoucherConstants.PURCHASE
+                || _vchType == VoucherConstants.PURCHASE_RETURN
+                || _vchType == VoucherConstants.PURCHASE_ORDER
+                || _vchType == VoucherConstants.PURCHASE_QUOTATION;
 
             // Challans count only with TranType 3 or 4.
-            bool isSaleChallan = (_vchType == 11 || _vchType == 4) && (viewModel.TranType == 3 || viewModel.TranType == 4);
+            bool isSaleChallan = (_vchType == VoucherConstants.MATERIAL_ISSUE || _vchType == VoucherConstants.MATERIAL_RECEIPT) && (viewModel.TranType == 3 || viewModel.TranType == 4);
 
             if (!isGridVchType && !isSaleChallan) return;
 

@@ -476,7 +476,7 @@ namespace Presentation.Views
         {
             // Any voucher type listed here always counts as carrying quantity; DespatchAdvice does
             // so unless the tran type is 4, and RepairIssue only for its repair-issue tran type.
-            if (vchType == 1 || vchType == 2 || vchType == 3 || vchType == 6 || vchType == 7 || vchType == 13 || vchType == 27 || vchType == 31)
+            if (vchType == VoucherConstants.OP_BAL || vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.PRODUCTION || vchType == VoucherConstants.UNASSEMBLE || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.PURCHASE_INDENT)
                 return true;
             else if (vchType == (short)VchType.DespatchAdvice)
                 return !(tranType == 4);

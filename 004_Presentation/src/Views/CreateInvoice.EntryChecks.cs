@@ -391,16 +391,16 @@ namespace Presentation.Views
                 if (CompSettings.BatchByBatch &&
                     item.tmpItemMast?.BatchByBatch == true &&
                     viewModel.VchType != CONTROL_NETTAMT &&
-                    viewModel.VchType != 27 &&
+                    viewModel.VchType != VoucherConstants.PURCHASE_QUOTATION &&
                     viewModel.VchType != CONTROL_EXPIRY &&
                     viewModel.VchType != CONTROL_BCN &&
-                    viewModel.VchType != 31)
+                    viewModel.VchType != VoucherConstants.PURCHASE_INDENT)
                 {
                     // Sale and purchase types 2, 9, 3 and 10 with transaction type 6 may leave the
                     // batch number blank, even for batch-by-batch items.
                     bool isSaleCnOrPurchaseRn =
-                        (viewModel.VchType == 2 || viewModel.VchType == 9 ||
-                         viewModel.VchType == 3 || viewModel.VchType == 10) &&
+                        (viewModel.VchType == VoucherConstants.PURCHASE || viewModel.VchType == VoucherConstants.SALE ||
+                         viewModel.VchType == VoucherConstants.SALE_RETURN || viewModel.VchType == VoucherConstants.PURCHASE_RETURN) &&
                         viewModel.TranType == 6;
 
                     if (!isSaleCnOrPurchaseRn && string.IsNullOrWhiteSpace(item.BatchNo))

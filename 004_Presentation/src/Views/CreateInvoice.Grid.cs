@@ -454,7 +454,7 @@ namespace Presentation.Views
         {
             var help = new CBrHelp1 { MaxElmt = 10, ShowAllMasters = false, RecType = 1 };
             txtParty.MasterType = 2;
-            if (vchType == 5)
+            if (vchType == VoucherConstants.STOCK_TRANSFER)
             {
                 help.RecType = 10;
                 help.ShowAllMastForUser = true;

@@ -3,6 +3,7 @@
 // types the options list).
 using System.Windows;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -28,7 +29,7 @@ namespace Presentation.Views
             if (viewModel == null) return;
             int idx = viewModel.TypeOptions.FindIndex(t => string.Equals(t, (text ?? "").Trim(), System.StringComparison.OrdinalIgnoreCase));
             if (idx < 0) return;
-            var codes = _vchType == 11 || _vchType == 4 ? typeOptionCodesMimr : typeOptionCodesSale;
+            var codes = _vchType == VoucherConstants.MATERIAL_ISSUE || _vchType == VoucherConstants.MATERIAL_RECEIPT ? typeOptionCodesMimr : typeOptionCodesSale;
             viewModel.TypeName = viewModel.TypeOptions[idx];
             viewModel.TranType = idx < codes.Length ? codes[idx] : (short)0;
         }

@@ -69,13 +69,13 @@ namespace Presentation.Views
 
             // Voucher types 9, 3, 26 and 12 browse master type 13 and record type 12. Types 2, 13,
             // 27, 10 and 4 browse 14 and 13. Any other type uses the first pair.
-            if (vchType == 9 || vchType == 3 || vchType == 26 || vchType == 12)
+            if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.SALE_ORDER)
             {
                 txtSaleType.MaxChar = 30;
                 txtSaleType.MasterType = 13;
                 lApp.RecType = 12;
             }
-            else if (vchType == 2 || vchType == 13 || vchType == 27 || vchType == 10 || vchType == 4)
+            else if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.PURCHASE_RETURN || vchType == VoucherConstants.MATERIAL_RECEIPT)
             {
                 txtSaleType.MaxChar = 30;
                 txtSaleType.MasterType = 14;
@@ -119,10 +119,10 @@ namespace Presentation.Views
             lApp2.MaxElmt = 9;
             lApp2.ShowAllMasters = false;
             // Voucher type 5 lists every warehouse master available to the user.
-            if (vchType == 5)
+            if (vchType == VoucherConstants.STOCK_TRANSFER)
                 lApp2.ShowAllMastForUser = true;
             // Voucher type 31 browses a different master and record type for the warehouse box.
-            if (vchType == 31)
+            if (vchType == VoucherConstants.PURCHASE_INDENT)
             {
                 lApp2.RecType = 28;
                 txtWarehouse.MasterType = 33;
@@ -291,7 +291,7 @@ namespace Presentation.Views
             bool showMrpDialog = false;
 
             // Determine if MRP dialog should be shown
-            if (_vchType == 2 || _vchType == 3 || _vchType == 4 || _vchType == 13 || _vchType == 27)
+            if (_vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.SALE_RETURN || _vchType == VoucherConstants.MATERIAL_RECEIPT || _vchType == VoucherConstants.PURCHASE_ORDER || _vchType == VoucherConstants.PURCHASE_QUOTATION)
             {
                 // True when the item keeps its MRP with batch, parameter or serial stock. In that
                 // case InputMrp alone does not open the dialog.
@@ -308,8 +308,8 @@ namespace Presentation.Views
                 showMrpDialog = (CompSettings.EnableMRPWiseStock && item.tmpItemMast.EnableMRPWiseStock) ||
                                 (vchConfig.InputMrp && !maintainMrpCheck);
             }
-            else if ((_vchType == 9 || _vchType == 10) && viewModel.TranType == 0 ||
-                     _vchType == 11 || _vchType == 5 || _vchType == 12 || _vchType == 26 || _vchType == 31)
+            else if ((_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE_RETURN) && viewModel.TranType == 0 ||
+                     _vchType == VoucherConstants.MATERIAL_ISSUE || _vchType == VoucherConstants.STOCK_TRANSFER || _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION || _vchType == VoucherConstants.PURCHASE_INDENT)
             {
                 if (CompSettings.EnableMRPWiseStock && item.tmpItemMast.EnableMRPWiseStock)
                 {
@@ -317,7 +317,7 @@ namespace Presentation.Views
                     // Voucher types 5 and 31 look up stock under the party name. Other types use
                     // the item-level material centre when that is enabled, and the header
                     // warehouse otherwise.
-                    if (_vchType == 5 || _vchType == 31)
+                    if (_vchType == VoucherConstants.STOCK_TRANSFER || _vchType == VoucherConstants.PURCHASE_INDENT)
                         r_WhName = viewModel.SelectedParty ?? string.Empty;
                     else if (m_MCAtItemLevel)
                         r_WhName = MasterHelper.masterCode2NameIfExist((long)item.tmpMCCode);
@@ -420,7 +420,7 @@ namespace Presentation.Views
 
             // TranType 6 suppresses the dialog for types 9, 2, 3 and 10, overriding every decision
             // made above.
-            if (_vchType == 9 || _vchType == 2 || _vchType == 3 || _vchType == 10)
+            if (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.SALE_RETURN || _vchType == VoucherConstants.PURCHASE_RETURN)
             {
                 if (viewModel.TranType == 6)
                     showMrpDialog = false;
@@ -462,8 +462,8 @@ namespace Presentation.Views
 
                     // Types 2, 3, 4, 13 and 27 keep their column 17 value. Only the other types
                     // take the sales price from the dialog and recalculate here.
-                    if (_vchType != 2 && _vchType != 3 && _vchType != 4 &&
-                        _vchType != 13 && _vchType != 27)
+                    if (_vchType != VoucherConstants.PURCHASE && _vchType != VoucherConstants.SALE_RETURN && _vchType != VoucherConstants.MATERIAL_RECEIPT &&
+                        _vchType != VoucherConstants.PURCHASE_ORDER && _vchType != VoucherConstants.PURCHASE_QUOTATION)
                     {
                         setGridTextAndApply(p_Row, 17,
                             itemDetail.SalesPrice.ToString(
@@ -475,8 +475,8 @@ namespace Presentation.Views
                     // reports that a unit conversion took place.
                     if (ucCalled)
                     {
-                        if (_vchType == 9 || _vchType == 26 || _vchType == 12 ||
-                            (_vchType == 11 && viewModel.TranType == 3))
+                        if (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.SALE_QUOTATION || _vchType == VoucherConstants.SALE_ORDER ||
+                            (_vchType == VoucherConstants.MATERIAL_ISSUE && viewModel.TranType == 3))
                         {
                             if (CompSettings.MakeMRPAsSalePrice)
                             {
@@ -538,9 +538,9 @@ namespace Presentation.Views
                     return;
                 }
             }
-            else if ((_vchType == 9 && viewModel.TranType == 0) ||
-                     (_vchType == 11 && viewModel.TranType == 3) ||
-                     _vchType == 12 || _vchType == 26)
+            else if ((_vchType == VoucherConstants.SALE && viewModel.TranType == 0) ||
+                     (_vchType == VoucherConstants.MATERIAL_ISSUE && viewModel.TranType == 3) ||
+                     _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION)
             {
                 // Applies only when the item is not batch, serial or parameter tracked and MRP is
                 // configured to act as the sale price.
@@ -663,10 +663,10 @@ namespace Presentation.Views
             {
                 // The 16-character warning applies only to voucher types 9, 3, 2 and 10 under
                 // Indian GST.
-                if (viewModel.VchType == 9 ||
-                    viewModel.VchType == 3 ||
-                    viewModel.VchType == 2 ||
-                    viewModel.VchType == 10)
+                if (viewModel.VchType == VoucherConstants.SALE ||
+                    viewModel.VchType == VoucherConstants.SALE_RETURN ||
+                    viewModel.VchType == VoucherConstants.PURCHASE ||
+                    viewModel.VchType == VoucherConstants.PURCHASE_RETURN)
                 {
                     // A null number is treated as empty, and surrounding spaces are not counted
                     // toward the 16-character limit.
