@@ -8,6 +8,7 @@ using System.Windows.Media.Animation;
 using Presentation.Controls;
 using Presentation.ViewModels;
 using Presentation.Helpers;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -241,7 +242,7 @@ namespace Presentation.Views
         /// <summary>
         /// Creates a BillingShipping page for hosting in a popup.
         /// </summary>
-        public static BillingShipping CreateForPopup(Controller.DTOs.BillingDetDTO billingData, int inputMode = 0, int repBasisConfig = 0, int vchType = 9, bool ignoreExcise = false, int keyField = 0, long partyCode = 0, long partyStateCode = 0, string? accMultiAliasName = null)
+        public static BillingShipping CreateForPopup(Controller.DTOs.BillingDetDTO billingData, int inputMode = 0, int repBasisConfig = 0, int vchType = VoucherConstants.SALE, bool ignoreExcise = false, int keyField = 0, long partyCode = 0, long partyStateCode = 0, string? accMultiAliasName = null)
         {
             var vm = new BillingShippingViewModel(billingData, inputMode, repBasisConfig, vchType, ignoreExcise, keyField, partyCode, partyStateCode, accMultiAliasName);
             return new BillingShipping(vm);
@@ -264,7 +265,7 @@ namespace Presentation.Views
             Controller.DTOs.BillingDetDTO billingData,
             int inputMode = 0,
             int repBasisConfig = 0,
-            int vchType = 9,
+            int vchType = VoucherConstants.SALE,
             bool ignoreExcise = false,
             int keyField = 0,
             long partyCode = 0,

@@ -295,14 +295,14 @@ namespace Presentation.Views
         {
             switch (vchType)
             {
-                case 9: return "Sales";
-                case 3: return "Sales Return";
-                case 2: return "Purchase";
-                case 10: return "Purchase Return";
-                case 19: return "Payment";
-                case 14: return "Receipt";
-                case 12: return "Sales Order";
-                case 26: return "Sales Quotation";
+                case VoucherConstants.SALE: return "Sales";
+                case VoucherConstants.SALE_RETURN: return "Sales Return";
+                case VoucherConstants.PURCHASE: return "Purchase";
+                case VoucherConstants.PURCHASE_RETURN: return "Purchase Return";
+                case VoucherConstants.PAYMENT: return "Payment";
+                case VoucherConstants.RECEIPT: return "Receipt";
+                case VoucherConstants.SALE_ORDER: return "Sales Order";
+                case VoucherConstants.SALE_QUOTATION: return "Sales Quotation";
                 default: return "Voucher";
             }
         }

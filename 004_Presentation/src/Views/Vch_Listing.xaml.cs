@@ -248,11 +248,11 @@ namespace Presentation.Views
         {
             int vchType = ViewModel.VoucherType;
             Page page;
-            if (vchType == 19 || vchType == 14 || vchType == 16 || vchType == 15 || vchType == 17 || vchType == 18)
-                page = (!CompSettings.DoubleEntry && (vchType == 19 || vchType == 14))
+            if (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.JOURNAL || vchType == VoucherConstants.CONTRA || vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE)
+                page = (!CompSettings.DoubleEntry && (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT))
                     ? (Page)new CreateAccVchSingleEntry(vchType, mode, vchCode)
                     : new CreateAccVchDoubleEntry(vchType, mode, vchCode);
-            else if (vchType == 8)
+            else if (vchType == VoucherConstants.STOCK_JOURNAL)
                 page = new frmStockJournalVch(mode, vchCode);
             else
                 page = new CreateInvoice((short)vchType, mode, vchCode, ViewModel.IsChallanMode);

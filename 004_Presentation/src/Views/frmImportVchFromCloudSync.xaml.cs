@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Presentation.Controls;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -361,7 +362,7 @@ namespace Presentation.Views
                 // Types 19 and 14 follow the company's double entry setting. Types 15 to 18 always
                 // use the double entry form. Type 8 uses the stock journal. Types 6 and 7 are
                 // refused. Every other type opens the invoice form.
-                if (vchType == 19 || vchType == 14)
+                if (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT)
                 {
                     if (Controller.Constants.CompSettings.DoubleEntry)
                     {
@@ -372,11 +373,11 @@ namespace Presentation.Views
                         targetPage = CreateSingleEntryPage(vchType, e);
                     }
                 }
-                else if (vchType == 16 || vchType == 17 || vchType == 18 || vchType == 15)
+                else if (vchType == VoucherConstants.JOURNAL || vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE || vchType == VoucherConstants.CONTRA)
                 {
                     targetPage = CreateDoubleEntryPage(vchType, e);
                 }
-                else if (vchType == 8)
+                else if (vchType == VoucherConstants.STOCK_JOURNAL)
                 {
                     int inputMode = e.InputMode;
                     // An existing voucher code is passed only in mode 2. New stock journals start
@@ -390,7 +391,7 @@ namespace Presentation.Views
                         vm.loadPreDefinedVchData(e.DTO);
                     }
                 }
-                else if (vchType == 6 || vchType == 7)
+                else if (vchType == VoucherConstants.PRODUCTION || vchType == VoucherConstants.UNASSEMBLE)
                 {
                     PopupService.Instance.ShowError("Not Supported", "Production / Unassemble voucher type is not yet supported in the new UI. Please use batch save.", null);
                     e.VchCodeResult = 0;
@@ -458,7 +459,7 @@ namespace Presentation.Views
             vm.QuitAfterSaving = true;
             // Only type 14 is flagged as loaded from the mobile app. In CreateInvoicePage every
             // type is flagged.
-            if (vchType == 14)
+            if (vchType == VoucherConstants.RECEIPT)
                 vm.LoadDataFromCSMobileApp = true;
 
             vm.loadPreDefinedVchData(e.DTO);
@@ -473,7 +474,7 @@ namespace Presentation.Views
                 return null;
 
             vm.QuitAfterSaving = true;
-            if (vchType == 14)
+            if (vchType == VoucherConstants.RECEIPT)
                 vm.LoadDataFromCSMobileApp = true;
 
             vm.loadPreDefinedVchData(e.DTO);

@@ -12,6 +12,7 @@ using Presentation.Data;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -21,7 +22,7 @@ namespace Presentation.Views
         private List<PirColumn> cols = new List<PirColumn>();
         private int currentRow;
 
-        public frmPIRConfig(int vchType = 9)
+        public frmPIRConfig(int vchType = VoucherConstants.SALE)
         {
             InitializeComponent();
             ThemeManager.Attach(this);

@@ -51,7 +51,7 @@ namespace Presentation.Views
             this.DataContext = vm;
 
             // Voucher type 2 is treated as purchase. Every other value is treated as sale.
-            string vchTypeName = (_vchType == 2) ? "Purchase Voucher" : "Sale Voucher";
+            string vchTypeName = (_vchType == VoucherConstants.PURCHASE) ? "Purchase Voucher" : "Sale Voucher";
             this.Title = "Item Quantity-wise Price / Discount Structure for " + vchTypeName;
 
             // ── VM events
@@ -301,7 +301,7 @@ namespace Presentation.Views
                 },
                 // col 3
                 new Presentation.Data.GridColDef {
-                    Name       = (_vchType == 2 ? "Purc. Price" : "Sale Price"),
+                    Name       = (_vchType == VoucherConstants.PURCHASE ? "Purc. Price" : "Sale Price"),
                     Width      = 100,
                     EditorType = "QuaraNex",
                     BoxType    = 1,
