@@ -17,6 +17,7 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -3340,7 +3341,7 @@ namespace Presentation.ViewModels
         /// <summary>
         /// Helper: creates an AccDetail entry for the JV forms.
         /// </summary>
-        private Controller.DTOs.AccDetail createAccEntry(DateTime date, int srNo, string accountName, int amountType, double amount, int vchSeriesCode, int vchType = 16)
+        private Controller.DTOs.AccDetail createAccEntry(DateTime date, int srNo, string accountName, int amountType, double amount, int vchSeriesCode, int vchType = VoucherConstants.JOURNAL)
         {
             int accCode = MasterHelper.MasterName2CodeIfExist(accountName, (int)MasterHelper.MasterTypes.ACC_LEDG);
             var accMast = Controller.Helpers.MasterHelper.getAccountDTO(accCode);

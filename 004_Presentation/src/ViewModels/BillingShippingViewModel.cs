@@ -17,6 +17,7 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -442,7 +443,7 @@ namespace Presentation.ViewModels
 
         public bool ShowGstReportBasis =>
             Controller.Constants.CompSettings.ApplicableGSTIndia &&
-            (_vchType == 9 || _vchType == 3 || _vchType == 2 || _vchType == 10);
+            (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.SALE_RETURN || _vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.PURCHASE_RETURN);
 
         #endregion
 
@@ -467,7 +468,7 @@ namespace Presentation.ViewModels
             _repBasisConfig = 0;  // 0=Both allowed
             // Set before InitializeForm so that ShowGstReportBasis already has a valid voucher
             // type on the first binding.
-            _vchType = 9;         // Sale vchtype (safe default - used for default values)
+            _vchType = VoucherConstants.SALE;         // Sale vchtype (safe default - used for default values)
             _ignoreExcise = false;
             _keyField = 0;
 

@@ -967,7 +967,7 @@ namespace Presentation.ViewModels
                     {
                         // Value2 is changed only when alternate units are enabled. Otherwise it
                         // goes to the store exactly as it was read.
-                        if (temp.VchType == 12 || temp.VchType == 26 || temp.VchType == 11 || temp.VchType == 9 || temp.VchType == 10)
+                        if (temp.VchType == VoucherConstants.SALE_ORDER || temp.VchType == VoucherConstants.SALE_QUOTATION || temp.VchType == VoucherConstants.MATERIAL_ISSUE || temp.VchType == VoucherConstants.SALE || temp.VchType == VoucherConstants.PURCHASE_RETURN)
                         {
                             // For this group of voucher types, the cancelling amount is the
                             // negated pending amount plus what has already been cancelled. For
@@ -977,7 +977,7 @@ namespace Presentation.ViewModels
                             if (CompSettings.AlternateUnit)
                                 temp.Value2 = CommonFnc.negative(temp.Value2) + tmpValue2;
                         }
-                        else if (temp.VchType == 13 || temp.VchType == 27 || temp.VchType == 4 || temp.VchType == 2 || temp.VchType == 3 || temp.VchType == 31)
+                        else if (temp.VchType == VoucherConstants.PURCHASE_ORDER || temp.VchType == VoucherConstants.PURCHASE_QUOTATION || temp.VchType == VoucherConstants.MATERIAL_RECEIPT || temp.VchType == VoucherConstants.PURCHASE || temp.VchType == VoucherConstants.SALE_RETURN || temp.VchType == VoucherConstants.PURCHASE_INDENT)
                         {
                             // For this second group, the sign of the existing cancelled value is
                             // flipped before it is added, and the sum is negated. For example,

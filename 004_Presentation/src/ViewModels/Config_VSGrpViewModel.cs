@@ -278,18 +278,18 @@ namespace Presentation.ViewModels
         {
             switch (vchType)
             {
-                case 5:
+                case VoucherConstants.STOCK_TRANSFER:
                     return CompSettings.MultiGodown;
-                case 6:
-                case 7:
+                case VoucherConstants.PRODUCTION:
+                case VoucherConstants.UNASSEMBLE:
                     return false;
-                case 28:
+                case VoucherConstants.SALARY_CALCULATION:
                     return CompSettings.EnablePayroll;
-                case 29:
-                case 30:
-                case 32:
+                case VoucherConstants.CALL_RECEIPT:
+                case VoucherConstants.CALL_ALLOCATION:
+                case VoucherConstants.CALL_REPORT:
                     return CompSettings.EnableCRMEnquiryMgmt || CompSettings.EnableCRMSupportMgmt;
-                case 31:
+                case VoucherConstants.PURCHASE_INDENT:
                     return CompSettings.EnableIndentMgmt;
                 default:
                     return true;

@@ -151,7 +151,7 @@ namespace Presentation.ViewModels
             {
                 if (_stptMast == null && !string.IsNullOrWhiteSpace(SaleType))
                 {
-                    short mastType = (short)(VchType == 2 || VchType == 13 || VchType == 27 || VchType == 10 || VchType == 4 ? 14 : 13);
+                    short mastType = (short)(VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_ORDER || VchType == VoucherConstants.PURCHASE_QUOTATION || VchType == VoucherConstants.PURCHASE_RETURN || VchType == VoucherConstants.MATERIAL_RECEIPT ? 14 : 13);
                     try { _stptMast = new STPTMastService().getStPtMasterByName(mastType, SaleType); } catch { _stptMast = null; }
                 }
                 return _stptMast;

@@ -10,6 +10,7 @@ using Controller.Registry;
 using Controller.Helpers;
 using Presentation.Commands;
 using Presentation.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -1110,12 +1111,12 @@ namespace Presentation.ViewModels
                 // is forced negative and type 13 positive. Other types keep the sign as entered.
                 if (recType == 5 && reference.Method == MethodAdjust)
                 {
-                    if (reference.VchType == 12)
+                    if (reference.VchType == VoucherConstants.SALE_ORDER)
                     {
                         reference.Value1 = -Math.Abs(reference.Value1);
                         reference.Value2 = -Math.Abs(reference.Value2);
                     }
-                    else if (reference.VchType == 13)
+                    else if (reference.VchType == VoucherConstants.PURCHASE_ORDER)
                     {
                         reference.Value1 = Math.Abs(reference.Value1);
                         reference.Value2 = Math.Abs(reference.Value2);

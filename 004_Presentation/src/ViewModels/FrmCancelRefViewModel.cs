@@ -305,8 +305,8 @@ namespace Presentation.ViewModels
                 // Determine negative-sale / purchase flags from vchtype
                 if (_allowNegative)
                 {
-                    if (_srVchType == 12 || _srVchType == 26) _allowNeg4Sale = true;
-                    if (_srVchType == 13 || _srVchType == 27 || _srVchType == 31) _allowNeg4Purc = true;
+                    if (_srVchType == VoucherConstants.SALE_ORDER || _srVchType == VoucherConstants.SALE_QUOTATION) _allowNeg4Sale = true;
+                    if (_srVchType == VoucherConstants.PURCHASE_ORDER || _srVchType == VoucherConstants.PURCHASE_QUOTATION || _srVchType == VoucherConstants.PURCHASE_INDENT) _allowNeg4Purc = true;
                 }
 
                 dbgLog($"[loadRefDetails][ADD] amtType={_amtType} allowNeg4Sale={_allowNeg4Sale} allowNeg4Purc={_allowNeg4Purc}");
@@ -324,7 +324,7 @@ namespace Presentation.ViewModels
                 // A stored clearing row always carries tmpVchCode -1300 and VchType 51.
                 // setCaptions therefore falls back to repID for the heading in Modify mode.
                 _refData.tmpVchCode     = -1300;
-                _refData.VchType        = 51;
+                _refData.VchType        = VoucherConstants.CANCEL_REF;
 
                 if (_repo.getCancelRefDateNarration(_srRefCode, out DateTime rDate, out string rNarr))
                 {
@@ -351,8 +351,8 @@ namespace Presentation.ViewModels
 
                 if (_allowNegative && vchTypeForFlags != 0)
                 {
-                    bool isSale     = (vchTypeForFlags == 12 || vchTypeForFlags == 26);
-                    bool isPurchase = (vchTypeForFlags == 13 || vchTypeForFlags == 27 || vchTypeForFlags == 31);
+                    bool isSale     = (vchTypeForFlags == VoucherConstants.SALE_ORDER || vchTypeForFlags == VoucherConstants.SALE_QUOTATION);
+                    bool isPurchase = (vchTypeForFlags == VoucherConstants.PURCHASE_ORDER || vchTypeForFlags == VoucherConstants.PURCHASE_QUOTATION || vchTypeForFlags == VoucherConstants.PURCHASE_INDENT);
                     // In Modify mode both flags are set together, and only when the stored sign is
                     // the unusual one for that side. That is a positive clearing on a sale, or a
                     // negative clearing on a purchase.
@@ -413,7 +413,7 @@ namespace Presentation.ViewModels
                 _paramRefData.OrgDate   = origDate;
                 _paramRefData.Date      = _srRefDate;
                 _paramRefData.VchNo     = "Ref. Cleared";
-                _paramRefData.VchType   = 51;
+                _paramRefData.VchType   = VoucherConstants.CANCEL_REF;
                 _paramRefData.Param1    = _srStr3;
                 _paramRefData.Param2    = _srStr4;
                 _paramRefData.Param3    = _srStr5;
@@ -426,7 +426,7 @@ namespace Presentation.ViewModels
 
                 // Only voucher type 13 stores parametrised clearing quantities negated when
                 // saveRec runs.
-                _negativeParam = (_srVchType == 13);
+                _negativeParam = (_srVchType == VoucherConstants.PURCHASE_ORDER);
 
                 // A fresh DTO stops any state from an earlier load leaking into the refCode-level
                 // clearing that is saved next to the parametrised row.
@@ -447,7 +447,7 @@ namespace Presentation.ViewModels
                     _srVchCode, _srVchItemGridSN,
                     _srStr3, _srStr4, _srStr5, _srStr6, _srStr7);
 
-                _negativeParam = (paramVchType == 13);
+                _negativeParam = (paramVchType == VoucherConstants.PURCHASE_ORDER);
 
                 _refData = new ReferenceDTO();
                 loadRefDetails();
@@ -468,15 +468,15 @@ namespace Presentation.ViewModels
             {
                 switch (effectiveVchType)
                 {
-                    case 12: case 13:
+                    case VoucherConstants.SALE_ORDER: case VoucherConstants.PURCHASE_ORDER:
                         captionHeading = "Clear Pending Order";
                         captionOrderNo = "Order No.";
                         break;
-                    case 26: case 27:
+                    case VoucherConstants.SALE_QUOTATION: case VoucherConstants.PURCHASE_QUOTATION:
                         captionHeading = "Clear Pending Quotation";
                         captionOrderNo = "Quotation No.";
                         break;
-                    case 31:
+                    case VoucherConstants.PURCHASE_INDENT:
                         captionHeading = "Clear Pending Indent";
                         captionOrderNo = "Indent No.";
                         break;

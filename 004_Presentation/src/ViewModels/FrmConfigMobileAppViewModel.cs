@@ -1627,14 +1627,14 @@ namespace Presentation.ViewModels
             int existingSeriesCode = 0;
             switch (vchType)
             {
-                case 9: existingSeriesCode = _seriesData.SaleVchSeriesCode; break;
-                case 14: existingSeriesCode = _seriesData.ReceiptVchSeriesCode; break;
-                case 3: existingSeriesCode = _seriesData.SRVchSeriesCode; break;
-                case 19: existingSeriesCode = _seriesData.PaymentVchSeriesCode; break;
-                case 2: existingSeriesCode = _seriesData.PurcVchSeriesCode; break;
-                case 10: existingSeriesCode = _seriesData.PRVchSeriesCode; break;
-                case 12: existingSeriesCode = _seriesData.SOVchSeriesCode; break;
-                case 26: existingSeriesCode = _seriesData.SQVchSeriesCode; break;
+                case VoucherConstants.SALE: existingSeriesCode = _seriesData.SaleVchSeriesCode; break;
+                case VoucherConstants.RECEIPT: existingSeriesCode = _seriesData.ReceiptVchSeriesCode; break;
+                case VoucherConstants.SALE_RETURN: existingSeriesCode = _seriesData.SRVchSeriesCode; break;
+                case VoucherConstants.PAYMENT: existingSeriesCode = _seriesData.PaymentVchSeriesCode; break;
+                case VoucherConstants.PURCHASE: existingSeriesCode = _seriesData.PurcVchSeriesCode; break;
+                case VoucherConstants.PURCHASE_RETURN: existingSeriesCode = _seriesData.PRVchSeriesCode; break;
+                case VoucherConstants.SALE_ORDER: existingSeriesCode = _seriesData.SOVchSeriesCode; break;
+                case VoucherConstants.SALE_QUOTATION: existingSeriesCode = _seriesData.SQVchSeriesCode; break;
             }
 
             if (!_bdepService.ValidateVchSeries4CSUser(seriesName, vchType, _inputMode, existingSeriesCode, out errMessage))

@@ -3,6 +3,7 @@ using Presentation.Commands;
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -135,8 +136,8 @@ namespace Presentation.ViewModels
             _seriesCode = seriesCode;
 
             // Amount-only validation — hide Item-Level sections entirely for these vch types
-            bool isAmountOnly = vchType == 19 || vchType == 14 || vchType == 16 || vchType == 15 ||
-                                vchType == 17 || vchType == 18;
+            bool isAmountOnly = vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.JOURNAL || vchType == VoucherConstants.CONTRA ||
+                                vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE;
 
             // Must be set before the alternate-unit visibility, which reads this property.
             IsItemLevelVisible = !isAmountOnly;
@@ -146,8 +147,8 @@ namespace Presentation.ViewModels
             IsAltQtyVisible = IsItemLevelVisible && Controller.Constants.CompSettings.AlternateUnit;
 
             // Item-level qty checkboxes are disabled for certain voucher types
-            bool isItemQtyLocked = vchType == 12 || vchType == 13 || vchType == 26 || vchType == 27 ||
-                                   vchType == 11 || vchType == 4;
+            bool isItemQtyLocked = vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.PURCHASE_QUOTATION ||
+                                   vchType == VoucherConstants.MATERIAL_ISSUE || vchType == VoucherConstants.MATERIAL_RECEIPT;
             // Locked checkboxes are only disabled. Their stored value is still loaded and written
             // back unchanged on OK.
             IsZeroItemQtyEnabled    = !isItemQtyLocked;

@@ -2129,7 +2129,7 @@ namespace Presentation.ViewModels
                     // Sales and purchases share report 21. The registry entry for each tile's menu
                     // code supplies the defaults before the dashboard dates and caption are
                     // applied.
-                    if (vchType == 9)
+                    if (vchType == VoucherConstants.SALE)
                     {
                         var options = new RepOptionsDTO { RepID = repid };
                         ReportRegistry.GetByMenuCode("M09-02-05")?.InitializeOptions?.Invoke(options);
@@ -2142,7 +2142,7 @@ namespace Presentation.ViewModels
                         options.Bool4 = true;
                         return options;
                     }
-                    else if (vchType == 2)
+                    else if (vchType == VoucherConstants.PURCHASE)
                     {
                         var options = new RepOptionsDTO { RepID = repid };
                         ReportRegistry.GetByMenuCode("M09-02-06")?.InitializeOptions?.Invoke(options);
@@ -2160,7 +2160,7 @@ namespace Presentation.ViewModels
                 case 17:
                     // Receipts and payments share report 17 and are told apart by vchType 14 or
                     // 19, each with its own menu code for default initialisation.
-                    if (vchType == 14)
+                    if (vchType == VoucherConstants.RECEIPT)
                     {
                         var options = new RepOptionsDTO { RepID = repid };
                         ReportRegistry.GetByMenuCode("M09-02-10")?.InitializeOptions?.Invoke(options);
@@ -2172,7 +2172,7 @@ namespace Presentation.ViewModels
                         options.tmpVchSeriesGrpCode = vchSeriesGrpDefault;
                         return options;
                     }
-                    else if (vchType == 19)
+                    else if (vchType == VoucherConstants.PAYMENT)
                     {
                         var options = new RepOptionsDTO { RepID = repid };
                         ReportRegistry.GetByMenuCode("M09-02-09")?.InitializeOptions?.Invoke(options);

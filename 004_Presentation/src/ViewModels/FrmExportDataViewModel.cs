@@ -45,7 +45,7 @@ namespace Presentation.ViewModels
             /// Stock transfer rows also carry the MC range and code in the saved config and the
             /// export info.
             /// </summary>
-            public bool IsStockTransfer => VchType == 5;
+            public bool IsStockTransfer => VchType == VoucherConstants.STOCK_TRANSFER;
         }
 
         private bool _saleQuotation;
@@ -501,7 +501,7 @@ namespace Presentation.ViewModels
                 XMLVchDetDTO detail = new XMLVchDetDTO { VchType = row.VchType };
 
                 // Types 22 and 21 are exported without a series, so their code is always 0.
-                if (row.VchType != 22 && row.VchType != 21)
+                if (row.VchType != VoucherConstants.FORMS_ISSUED && row.VchType != VoucherConstants.FORMS_RECEIVED)
                 {
                     string seriesStr = (row.GetSeries() ?? "").Trim();
                     detail.VchSeriesCode = MasterHelper.masterName2CodeIfExist(
@@ -689,7 +689,7 @@ namespace Presentation.ViewModels
 
                     // The stock transfer entry also restores the MC settings. The MC code is taken
                     // only if it still resolves to a master name, otherwise it stays 0.
-                    if (row.VchType == 5)
+                    if (row.VchType == VoucherConstants.STOCK_TRANSFER)
                     {
                         m_MasterRange = vchDet.MCMasterRange;
                         if (!string.IsNullOrEmpty(MasterHelper.masterCode2NameIfExist(vchDet.MCCode)))
@@ -734,7 +734,7 @@ namespace Presentation.ViewModels
                         MasterHelper.series2MasterName(row.VchType, (row.GetSeries() ?? "").Trim()),
                         21)
                 };
-                if (row.VchType == 5)
+                if (row.VchType == VoucherConstants.STOCK_TRANSFER)
                 {
                     det.MCCode = m_MCCode;
                     det.MCMasterRange = m_MasterRange;
@@ -905,7 +905,7 @@ namespace Presentation.ViewModels
             {
                 // Rows of types 22 and 21 are checked by Select All only when CompSettings.Country
                 // is 1.
-                if (r.VchType == 22 || r.VchType == 21)
+                if (r.VchType == VoucherConstants.FORMS_ISSUED || r.VchType == VoucherConstants.FORMS_RECEIVED)
                 {
                     if (CompSettings.Country == 1) r.SetChecked(true);
                 }

@@ -481,7 +481,7 @@ namespace Presentation.ViewModels
 
                     // Voucher types 2 and 10 are the same pair that getInputTypeStr uses to choose
                     // the shorter labels.
-                    bool isPos = vchType == 2 || vchType == 10;
+                    bool isPos = vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN;
 
                     // errExec is shared across the loop, and any non-empty value after a call
                     // stops the save at that voucher.
@@ -637,7 +637,7 @@ namespace Presentation.ViewModels
             if (inputType == 1 || inputType == 4 || inputType == 5)
                 return itcType2StringForHeader(inputType);
 
-            if (vchType == 2 || vchType == 10)
+            if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN)
                 return itcType2String(inputType);
 
             return itcType2StringForHeader(inputType);

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Presentation.Commands;
 using Presentation.Services;
 using Presentation.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -187,8 +188,8 @@ namespace Presentation.ViewModels
             // Types 2, 3, 4, 5, 9 to 13, 26 and 27 form one group, and any of them can convert to
             // any other. This check runs before the DoubleEntry branch, so that setting never
             // affects this group.
-            if ((currentVchType == 9 || currentVchType == 2 || currentVchType == 12 || currentVchType == 13 || currentVchType == 3 || currentVchType == 10 || currentVchType == 5 || currentVchType == 11 || currentVchType == 4 || currentVchType == 26 || currentVchType == 27) &&
-                (tmpVchType == 9 || tmpVchType == 2 || tmpVchType == 3 || tmpVchType == 12 || tmpVchType == 10 || tmpVchType == 13 || tmpVchType == 11 || tmpVchType == 4 || tmpVchType == 5 || tmpVchType == 26 || tmpVchType == 27))
+            if ((currentVchType == VoucherConstants.SALE || currentVchType == VoucherConstants.PURCHASE || currentVchType == VoucherConstants.SALE_ORDER || currentVchType == VoucherConstants.PURCHASE_ORDER || currentVchType == VoucherConstants.SALE_RETURN || currentVchType == VoucherConstants.PURCHASE_RETURN || currentVchType == VoucherConstants.STOCK_TRANSFER || currentVchType == VoucherConstants.MATERIAL_ISSUE || currentVchType == VoucherConstants.MATERIAL_RECEIPT || currentVchType == VoucherConstants.SALE_QUOTATION || currentVchType == VoucherConstants.PURCHASE_QUOTATION) &&
+                (tmpVchType == VoucherConstants.SALE || tmpVchType == VoucherConstants.PURCHASE || tmpVchType == VoucherConstants.SALE_RETURN || tmpVchType == VoucherConstants.SALE_ORDER || tmpVchType == VoucherConstants.PURCHASE_RETURN || tmpVchType == VoucherConstants.PURCHASE_ORDER || tmpVchType == VoucherConstants.MATERIAL_ISSUE || tmpVchType == VoucherConstants.MATERIAL_RECEIPT || tmpVchType == VoucherConstants.STOCK_TRANSFER || tmpVchType == VoucherConstants.SALE_QUOTATION || tmpVchType == VoucherConstants.PURCHASE_QUOTATION))
             {
                 return true;
             }
@@ -198,28 +199,28 @@ namespace Presentation.ViewModels
             // groups, so 19 can only become 14.
             if (Controller.Constants.CompSettings.DoubleEntry)
             {
-                if ((currentVchType == 19 || currentVchType == 14 || currentVchType == 16 || currentVchType == 15 || currentVchType == 17 || currentVchType == 18) &&
-                    (tmpVchType == 19 || tmpVchType == 14 || tmpVchType == 16 || tmpVchType == 15 || tmpVchType == 17 || tmpVchType == 18))
+                if ((currentVchType == VoucherConstants.PAYMENT || currentVchType == VoucherConstants.RECEIPT || currentVchType == VoucherConstants.JOURNAL || currentVchType == VoucherConstants.CONTRA || currentVchType == VoucherConstants.DR_NOTE || currentVchType == VoucherConstants.CR_NOTE) &&
+                    (tmpVchType == VoucherConstants.PAYMENT || tmpVchType == VoucherConstants.RECEIPT || tmpVchType == VoucherConstants.JOURNAL || tmpVchType == VoucherConstants.CONTRA || tmpVchType == VoucherConstants.DR_NOTE || tmpVchType == VoucherConstants.CR_NOTE))
                 {
                     return true;
                 }
             }
             else
             {
-                if ((currentVchType == 16 || currentVchType == 15 || currentVchType == 17 || currentVchType == 18) &&
-                    (tmpVchType == 16 || tmpVchType == 15 || tmpVchType == 17 || tmpVchType == 18))
+                if ((currentVchType == VoucherConstants.JOURNAL || currentVchType == VoucherConstants.CONTRA || currentVchType == VoucherConstants.DR_NOTE || currentVchType == VoucherConstants.CR_NOTE) &&
+                    (tmpVchType == VoucherConstants.JOURNAL || tmpVchType == VoucherConstants.CONTRA || tmpVchType == VoucherConstants.DR_NOTE || tmpVchType == VoucherConstants.CR_NOTE))
                 {
                     return true;
                 }
-                if ((currentVchType == 19 || currentVchType == 14) &&
-                    (tmpVchType == 19 || tmpVchType == 14))
+                if ((currentVchType == VoucherConstants.PAYMENT || currentVchType == VoucherConstants.RECEIPT) &&
+                    (tmpVchType == VoucherConstants.PAYMENT || tmpVchType == VoucherConstants.RECEIPT))
                 {
                     return true;
                 }
             }
 
-            if ((currentVchType == 6 || currentVchType == 7 || currentVchType == 8) &&
-                (tmpVchType == 6 || tmpVchType == 7 || tmpVchType == 8))
+            if ((currentVchType == VoucherConstants.PRODUCTION || currentVchType == VoucherConstants.UNASSEMBLE || currentVchType == VoucherConstants.STOCK_JOURNAL) &&
+                (tmpVchType == VoucherConstants.PRODUCTION || tmpVchType == VoucherConstants.UNASSEMBLE || tmpVchType == VoucherConstants.STOCK_JOURNAL))
             {
                 return true;
             }
@@ -233,16 +234,16 @@ namespace Presentation.ViewModels
         /// </summary>
         private bool isFeatureEnabled(int vchType)
         {
-            if (vchType == 12 || vchType == 13) {
+            if (vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.PURCHASE_ORDER) {
                 return Controller.Constants.CompSettings.OrderProcessing;
             }
-            if (vchType == 26) {
+            if (vchType == VoucherConstants.SALE_QUOTATION) {
                 return Controller.Constants.CompSettings.EnableSaleQuotation;
             }
-            if (vchType == 27) {
+            if (vchType == VoucherConstants.PURCHASE_QUOTATION) {
                 return Controller.Constants.CompSettings.EnablePurchaseQuotation;
             }
-            if (vchType == 5) {
+            if (vchType == VoucherConstants.STOCK_TRANSFER) {
                 return Controller.Constants.CompSettings.MultiGodown;
             }
             return true;

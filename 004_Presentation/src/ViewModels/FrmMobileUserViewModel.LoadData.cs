@@ -459,7 +459,7 @@ namespace Presentation.ViewModels
             }
 
             // Voucher types 2 and 10 only require a non-blank value.
-            if (vchType == 2 || vchType == 10) return true;
+            if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_RETURN) return true;
 
             // Voucher types not listed in the switch pass a master code of 0 to the service.
             long masterCode = 0;

@@ -13,6 +13,7 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
 using Microsoft.Web.WebView2.Wpf;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -77,7 +78,7 @@ namespace Presentation.ViewModels
                 var vchType = CommonFnc.fullName2VchType(voucherTypeStr);
                 // Type 6 is never offered for bulk series creation; it is filtered out here, so
                 // SelectAll and the save loop never see it.
-                if (vchType == 6)
+                if (vchType == VoucherConstants.PRODUCTION)
                     continue;
 
                 VoucherTypeList.Add(new VoucherTypeItem

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Domain.DTOs;
 using Presentation.Commands;
 using Presentation.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -354,14 +355,14 @@ namespace Presentation.ViewModels
         /// </summary>
         public bool IsTransportFieldsVisible =>
             !Controller.Helpers.CommonFnc.checkFaVchByRepId(_vchType)
-            && _vchType != 12
-            && _vchType != 3
-            && _vchType != 4
-            && _vchType != 5
-            && _vchType != 16
-            && _vchType != 17
-            && _vchType != 18
-            && _vchType != 19;
+            && _vchType != VoucherConstants.SALE_ORDER
+            && _vchType != VoucherConstants.SALE_RETURN
+            && _vchType != VoucherConstants.MATERIAL_RECEIPT
+            && _vchType != VoucherConstants.STOCK_TRANSFER
+            && _vchType != VoucherConstants.JOURNAL
+            && _vchType != VoucherConstants.DR_NOTE
+            && _vchType != VoucherConstants.CR_NOTE
+            && _vchType != VoucherConstants.PAYMENT;
 
         /// <summary>
         /// Unlike the other setters, this one has no equality check. Setting the same value again

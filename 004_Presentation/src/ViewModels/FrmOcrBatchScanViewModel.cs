@@ -383,7 +383,7 @@ namespace Presentation.ViewModels
             Action applyOcr;
             // Types 14 and 19 (Receipt and Payment) use the single-entry voucher form; every other
             // type goes to the invoice form.
-            if (vchType == 14 || vchType == 19)
+            if (vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.PAYMENT)
             {
                 var singleEntryPage = new CreateAccVchSingleEntry(vchType, 1, 0, false);
                 var single = singleEntryPage.DataContext as CreateAccVchSingleEntryViewModel;
@@ -416,11 +416,11 @@ namespace Presentation.ViewModels
         {
             switch (vchType)
             {
-                case 9: return TYPE_SALES_INVOICE;
-                case 3: return TYPE_SALES_RETURN;
-                case 10: return TYPE_PURCHASE_RETURN;
-                case 14: return TYPE_RECEIPT;
-                case 19: return TYPE_PAYMENT;
+                case VoucherConstants.SALE: return TYPE_SALES_INVOICE;
+                case VoucherConstants.SALE_RETURN: return TYPE_SALES_RETURN;
+                case VoucherConstants.PURCHASE_RETURN: return TYPE_PURCHASE_RETURN;
+                case VoucherConstants.RECEIPT: return TYPE_RECEIPT;
+                case VoucherConstants.PAYMENT: return TYPE_PAYMENT;
                 // Any unknown voucher type falls back to Purchase Invoice, so the default label is
                 // always one of the six options.
                 default: return TYPE_PURCHASE_INVOICE; // 2 and anything else
@@ -434,27 +434,27 @@ namespace Presentation.ViewModels
             switch (label)
             {
                 case TYPE_SALES_INVOICE:
-                    vchType = 9;
+                    vchType = VoucherConstants.SALE;
                     ocrType = "sale";
                     return true;
                 case TYPE_PURCHASE_INVOICE:
-                    vchType = 2;
+                    vchType = VoucherConstants.PURCHASE;
                     ocrType = "purchase";
                     return true;
                 case TYPE_SALES_RETURN:
-                    vchType = 3;
+                    vchType = VoucherConstants.SALE_RETURN;
                     ocrType = "sale_return";
                     return true;
                 case TYPE_PURCHASE_RETURN:
-                    vchType = 10;
+                    vchType = VoucherConstants.PURCHASE_RETURN;
                     ocrType = "purchase_return";
                     return true;
                 case TYPE_RECEIPT:
-                    vchType = 14;
+                    vchType = VoucherConstants.RECEIPT;
                     ocrType = "receipt";
                     return true;
                 case TYPE_PAYMENT:
-                    vchType = 19;
+                    vchType = VoucherConstants.PAYMENT;
                     ocrType = "payment";
                     return true;
                 default:

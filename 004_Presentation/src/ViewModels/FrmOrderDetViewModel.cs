@@ -326,16 +326,16 @@ namespace Presentation.ViewModels
                 // Determine direction
                 if (_recType == REC_QUOTATION)
                 {
-                    isPlace = (_vchType == 9 || _vchType == 12 || _vchType == 11 || _vchType == 10);
+                    isPlace = (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.MATERIAL_ISSUE || _vchType == VoucherConstants.PURCHASE_RETURN);
                     dirctn = isPlace ? 1 : 2;
                 }
                 else if (_recType == REC_ORDER)
                 {
-                    dirctn = (_vchType == 9 || _vchType == 11 || _vchType == 10) ? 1 : 2;
+                    dirctn = (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.MATERIAL_ISSUE || _vchType == VoucherConstants.PURCHASE_RETURN) ? 1 : 2;
                 }
                 else if (_recType == REC_CHALLAN)
                 {
-                    dirctn = (_vchType == 9 || _vchType == 10 || _vchType == 4) ? 2 : 1;
+                    dirctn = (_vchType == VoucherConstants.SALE || _vchType == VoucherConstants.PURCHASE_RETURN || _vchType == VoucherConstants.MATERIAL_RECEIPT) ? 2 : 1;
                 }
                 else
                 {

@@ -13,6 +13,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -55,7 +56,7 @@ namespace Presentation.ViewModels
         private const int OPT_SERIES = 257;
         private const int OPT_FROM = 1;
         private const int OPT_TO = 2;
-        private const int PURCHASE_VCH_TYPE = 2;
+        private const int PURCHASE_VCH_TYPE = VoucherConstants.PURCHASE;
 
         private RepOptionsViewModel _repOptionsVM;
         private bool _isPopupOpen;

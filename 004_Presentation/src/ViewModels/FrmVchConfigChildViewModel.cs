@@ -4142,7 +4142,7 @@ namespace Presentation.ViewModels
                     break;
             }
             // Lock Save on Google Drive toggle for voucher type 28
-            if (vchType == 28)
+            if (vchType == VoucherConstants.SALARY_CALCULATION)
             {
                 IsSaveOnGoogleDriveEnabled = false;
             }
@@ -4588,7 +4588,7 @@ namespace Presentation.ViewModels
             }
             
             // Stock journal and production-type vouchers (types 6, 7 and 8)
-            if (vchType == 6 || vchType == 7 || vchType == 8)
+            if (vchType == VoucherConstants.PRODUCTION || vchType == VoucherConstants.UNASSEMBLE || vchType == VoucherConstants.STOCK_JOURNAL)
             {
                 IsRoundOffRowVisible = false;
                 IsItemSortingRowVisible = false;
@@ -4606,7 +4606,7 @@ namespace Presentation.ViewModels
                 PrintInvVchLabel = "Print Voucher";
 
                 // Hide Config Grid button only for type 8
-                if (vchType == 8)
+                if (vchType == VoucherConstants.STOCK_JOURNAL)
                 {
                     IsGridConfigButtonVisible = false;
                 }
@@ -4627,7 +4627,7 @@ namespace Presentation.ViewModels
                 
                 // Type 8 also drops the party and salesman rows and the right-hand header of
                 // Advanced Billing.
-                if (vchType == 8)
+                if (vchType == VoucherConstants.STOCK_JOURNAL)
                 {
                     IsPartyRowVisible = false;
                     IsSalesmanRowVisible = false;
@@ -4661,7 +4661,7 @@ namespace Presentation.ViewModels
             }
             
             // Consider Scheme only for Material Receipt, Material Issue, and Stock Transfer
-            if (vchType == 11 || vchType == 4 || vchType == 5)
+            if (vchType == VoucherConstants.MATERIAL_ISSUE || vchType == VoucherConstants.MATERIAL_RECEIPT || vchType == VoucherConstants.STOCK_TRANSFER)
             {
                 IsConsiderSchemeRowVisible = CompSettings.EnableScheme;
             }

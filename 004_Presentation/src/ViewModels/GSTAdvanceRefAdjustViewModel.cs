@@ -282,9 +282,9 @@ namespace Presentation.ViewModels
             // is passed to every pending and adjusted lookup, so it must be set before
             // loadPendingReferences and populateRefAdjCol.
             if (RecType == 56 || RecType == 60 || RecType == 57)  // Receipt / Sales / Credit Note
-                NewRefVchType = 14;
+                NewRefVchType = VoucherConstants.RECEIPT;
             else
-                NewRefVchType = 19;
+                NewRefVchType = VoucherConstants.PAYMENT;
 
             // For Sales, the summary is rebuilt item-wise from the voucher data when both the
             // voucher data and StPtMast are present. The caller's SalesTaxSummary is used when

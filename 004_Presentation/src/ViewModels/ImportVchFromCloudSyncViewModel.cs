@@ -910,7 +910,7 @@ namespace Presentation.ViewModels
                     {
                     if (alreadyExist)
                     {
-                        if(vchType == 9 && dto.tmpVchCode != 0)
+                        if(vchType == VoucherConstants.SALE && dto.tmpVchCode != 0)
                         {
                             try
                             {
@@ -972,7 +972,7 @@ namespace Presentation.ViewModels
                     dto.VchNo = dto.tmpOldVchNo;
                 }
 
-                if (vchType == 19 || vchType == 14)
+                if (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT)
                 {
                     if (!CompSettings.DoubleEntry && dto.AccEntries != null && dto.AccEntries.Count > 1 && dto.Cancelled == false) 
                     {
@@ -985,12 +985,12 @@ namespace Presentation.ViewModels
                         {
                             foreach (var acc in dto.AccEntries)
                             {
-                                if (acc.AmountType == 1 && vchType == 14)
+                                if (acc.AmountType == 1 && vchType == VoucherConstants.RECEIPT)
                                 {
                                     acc.AmtMainCur = Math.Abs(acc.AmtMainCur) * -1;
                                     acc.AmtAltCur = Math.Abs(acc.AmtAltCur) * -1;
                                 }
-                                if (acc.AmountType == 2 && vchType == 19)
+                                if (acc.AmountType == 2 && vchType == VoucherConstants.PAYMENT)
                                 {
                                     acc.AmtMainCur = Math.Abs(acc.AmtMainCur) * -1;
                                     acc.AmtAltCur = Math.Abs(acc.AmtAltCur) * -1;

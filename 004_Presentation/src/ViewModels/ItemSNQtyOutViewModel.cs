@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Controller.Constants;
 
 using BasicIfc = Controller;
 
@@ -913,7 +914,7 @@ namespace Presentation.ViewModels
 
             // When serials may come from every godown, the godown code is set to 0 to search all
             // of them, except for voucher type 5, which keeps its own godown.
-            if (BasicIfc.Constants.CompSettings.PickSrNoFromAllMC && _inputData.VchType != 5) tmpMCCode = 0;
+            if (BasicIfc.Constants.CompSettings.PickSrNoFromAllMC && _inputData.VchType != VoucherConstants.STOCK_TRANSFER) tmpMCCode = 0;
 
             if (_masterRepository != null)
             {
@@ -1019,7 +1020,7 @@ namespace Presentation.ViewModels
                 // A shortfall blocks saving only when full allocation is enforced and the voucher
                 // type is not 1; otherwise the user may confirm. With no confirmation handler
                 // attached, the result is treated as No.
-                if (BasicIfc.Constants.CompSettings.EnforceFullQtyAllocationSrNo && _inputData.VchType != 1)
+                if (BasicIfc.Constants.CompSettings.EnforceFullQtyAllocationSrNo && _inputData.VchType != VoucherConstants.OP_BAL)
                 {
                     retVal = false;
                     ShowMessage?.Invoke(this, "Adjusted Serial No. is less than available quantity.");

@@ -155,7 +155,7 @@ namespace Presentation.ViewModels
         }
 
         // Config: Make and Update Voucher and Billing Details on Multiple Vouchers Simultaneously  
-        private void openInputSettlementBillingDet(int updationType, int defaultVchType = 9)
+        private void openInputSettlementBillingDet(int updationType, int defaultVchType = VoucherConstants.SALE)
         {
             // The form always starts voucher-wise. The caller's updationType is passed through,
             // and defaultVchType is only a preferred starting selection.
@@ -189,7 +189,7 @@ namespace Presentation.ViewModels
         }
         
         // Config: Update Transport Details
-        private void openUpdateTransportDet(int defaultVchType = 9)
+        private void openUpdateTransportDet(int defaultVchType = VoucherConstants.SALE)
         {
             var view = new FrmUpdateTransportDet();
             if (view.DataContext is FrmUpdateTransportDetViewModel vm)

@@ -21,8 +21,8 @@ namespace Presentation.ViewModels
 {
     public class MultiplePymtRcptViewModel : INotifyPropertyChanged, IDataErrorInfo
     {
-        private const int PaymentVchType = 19;
-        private const int ReceiptVchType = 14;
+        private const int PaymentVchType = VoucherConstants.PAYMENT;
+        private const int ReceiptVchType = VoucherConstants.RECEIPT;
         private const int MasterTableType = 2;
         private const int VchSeriesTableType = 21;
 

@@ -14,6 +14,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -467,41 +468,41 @@ namespace Presentation.ViewModels
         {
             if (reftype == 3) // Challan
             {
-                if (vchtype == 11 && trantype == 3)
+                if (vchtype == VoucherConstants.MATERIAL_ISSUE && trantype == 3)
                 {
                     return "Sales Challan";
                 }
-                else if (vchtype == 4 && trantype == 3)
+                else if (vchtype == VoucherConstants.MATERIAL_RECEIPT && trantype == 3)
                 {
                     return "Purchase Challan";
                 }
-                else if (vchtype == 3 && trantype == 4) // Sales Return
+                else if (vchtype == VoucherConstants.SALE_RETURN && trantype == 4) // Sales Return
                 {
                     return "Sales Return Challan";
                 }
-                else if (vchtype == 10 && trantype == 4) // Purchase Return
+                else if (vchtype == VoucherConstants.PURCHASE_RETURN && trantype == 4) // Purchase Return
                 {
                     return "Purchase Return Challan";
                 }
             }
             else if (reftype == 4) // Order
             {
-                if (vchtype == 12) // Sales Order
+                if (vchtype == VoucherConstants.SALE_ORDER) // Sales Order
                 {
                     return "Sales Order";
                 }
-                else if (vchtype == 13) // Purchase Order
+                else if (vchtype == VoucherConstants.PURCHASE_ORDER) // Purchase Order
                 {
                     return "Purchase Order";
                 }
             }
             else if (reftype == 5) // Quotation
             {
-                if (vchtype == 26) // Sales Quotation
+                if (vchtype == VoucherConstants.SALE_QUOTATION) // Sales Quotation
                 {
                     return "Sales Quotation";
                 }
-                else if (vchtype == 27) // Purchase Quotation
+                else if (vchtype == VoucherConstants.PURCHASE_QUOTATION) // Purchase Quotation
                 {
                     return "Purchase Quotation";
                 }

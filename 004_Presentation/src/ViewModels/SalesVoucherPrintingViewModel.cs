@@ -5,6 +5,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -174,7 +175,7 @@ namespace Presentation.ViewModels
         {
             // Only vchtype 9 has a name; every other value, including the default 0, yields an
             // empty string.
-            return vchtype == 9 ? "Sale" : "";
+            return vchtype == VoucherConstants.SALE ? "Sale" : "";
         }
     }
 }

@@ -16,6 +16,7 @@ using Domain.Entities;
 using Presentation.Views;
 using Presentation.Services;
 using Presentation.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -613,7 +614,7 @@ namespace Presentation.ViewModels
 
                 // Here the manual-voucher test uses voucher types 19 and 14, while elsewhere it
                 // uses report ids 12 and 3. With print style 2 the amount shown is zero.
-                bool hasManualVoucher = (vchType == 19 || vchType == 14);
+                bool hasManualVoucher = (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT);
                 if (hasManualVoucher && _accPrintStyle == 2)
                 {
                     totalAmount = 0;

@@ -271,15 +271,15 @@ namespace Presentation.ViewModels
             bool btoShowDetails = !UserSession.userContext.general.hideValOfItemsInReports;
             // Voucher types 9, 3, 12 and 26 count as sales, and 2, 10, 13 and 27 as purchases. Any
             // other type leaves the title unchanged and _noOfTran at 0, which then becomes 5.
-            bool isSale = VchType == 9 || VchType == 3 || VchType == 12 || VchType == 26;
-            bool isPurc = VchType == 2 || VchType == 10 || VchType == 13 || VchType == 27;
+            bool isSale = VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN || VchType == VoucherConstants.SALE_ORDER || VchType == VoucherConstants.SALE_QUOTATION;
+            bool isPurc = VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN || VchType == VoucherConstants.PURCHASE_ORDER || VchType == VoucherConstants.PURCHASE_QUOTATION;
 
-            if (VchType == 9)
+            if (VchType == VoucherConstants.SALE)
             {
                 TitleText = "Sales Transactions";
                 _noOfTran = CompSettings.NoOfLastTranForSale;
             }
-            else if (VchType == 2)
+            else if (VchType == VoucherConstants.PURCHASE)
             {
                 TitleText = "Purchase Transactions";
                 _noOfTran = CompSettings.NoOfLastTranForPurc;
@@ -305,11 +305,11 @@ namespace Presentation.ViewModels
             // the default "Show Purchase Transactions".
             if (bSuperUser || bSales || bPurc)
             {
-                if (VchType == 9 || VchType == 3)
+                if (VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN)
                 {
                     SalePurcButtonText = "Show Purchase Transactions";
                 }
-                else if (VchType == 2 || VchType == 10)
+                else if (VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN)
                 {
                     SalePurcButtonText = "Show Sales Transactions";
                 }
@@ -415,11 +415,11 @@ namespace Presentation.ViewModels
                 // Types 10 and 3 are read as their base types 2 and 9. The query then returns
                 // purchases or sales, not only that exact voucher type.
                 int vType = VchType;
-                if (VchType == 10)
+                if (VchType == VoucherConstants.PURCHASE_RETURN)
                 {
                     vType = 2;
                 }
-                else if (VchType == 3)
+                else if (VchType == VoucherConstants.SALE_RETURN)
                 {
                     vType = 9;
                 }
@@ -544,11 +544,11 @@ namespace Presentation.ViewModels
 
             // A sale or purchase type picks the matching row count. Any other type keeps the
             // previous count.
-            if (_voucherType == 9 || VchType == 9 || VchType == 3)
+            if (_voucherType == 9 || VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN)
             {
                 _noOfTran = CompSettings.NoOfLastTranForSale;
             }
-            else if (_voucherType == 2 || VchType == 2 || VchType == 10)
+            else if (_voucherType == 2 || VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN)
             {
                 _noOfTran = CompSettings.NoOfLastTranForPurc;
             }
@@ -607,13 +607,13 @@ namespace Presentation.ViewModels
                     PartiesButtonText = "Show Current Party";
                     // An empty party name queries all parties. AccName is set only after the
                     // query, so it is not part of that call.
-                    getRecordForItemTransactions("", VoucherCode, VchType == 10 ? 2 : VchType == 3 ? 9 : VchType);
+                    getRecordForItemTransactions("", VoucherCode, VchType == VoucherConstants.PURCHASE_RETURN ? 2 : VchType == VoucherConstants.SALE_RETURN ? 9 : VchType);
                     AccName = "";
                 }
                 else
                 {
                     PartiesButtonText = "Show All Parties";
-                    getRecordForItemTransactions(PartyName, VoucherCode, VchType == 10 ? 2 : VchType == 3 ? 9 : VchType);
+                    getRecordForItemTransactions(PartyName, VoucherCode, VchType == VoucherConstants.PURCHASE_RETURN ? 2 : VchType == VoucherConstants.SALE_RETURN ? 9 : VchType);
                     AccName = PartyName;
                 }
             }
@@ -639,8 +639,8 @@ namespace Presentation.ViewModels
             ShowSalePurc = true;
             ToShow = true;
 
-            bool isSale = VchType == 9 || VchType == 3 || VchType == 12 || VchType == 26;
-            bool isPurc = VchType == 2 || VchType == 10 || VchType == 13 || VchType == 27;
+            bool isSale = VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN || VchType == VoucherConstants.SALE_ORDER || VchType == VoucherConstants.SALE_QUOTATION;
+            bool isPurc = VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN || VchType == VoucherConstants.PURCHASE_ORDER || VchType == VoucherConstants.PURCHASE_QUOTATION;
 
             // If VchType is neither sale nor purchase, _voucherType stays as before (initially 0).
             if (_captionForSalePurc)
@@ -676,22 +676,22 @@ namespace Presentation.ViewModels
                 // case the title and button text are set to empty strings.
                 if (CompSettings.ShowLastTranForSale || CompSettings.ShowLastTranForPurc)
                 {
-                    if ((VchType == 9 || VchType == 3) && _voucherType == 2)
+                    if ((VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN) && _voucherType == 2)
                     {
                         salePurcTitle = "Purchase Transactions";
                         salePurcButton = "Show Sales Transactions";
                     }
-                    else if ((VchType == 2 || VchType == 10) && _voucherType == 2)
+                    else if ((VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN) && _voucherType == 2)
                     {
                         salePurcTitle = "Purchase Transactions";
                         salePurcButton = "Show Sales Transactions";
                     }
-                    else if ((VchType == 2 || VchType == 10) && _voucherType == 9)
+                    else if ((VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN) && _voucherType == 9)
                     {
                         salePurcTitle = "Sales Transactions";
                         salePurcButton = "Show Purchase Transactions";
                     }
-                    else if ((VchType == 9 || VchType == 3) && _voucherType == 9)
+                    else if ((VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN) && _voucherType == 9)
                     {
                         salePurcTitle = "Sales Transactions";
                         salePurcButton = "Show Purchase Transactions";

@@ -338,7 +338,7 @@ namespace Presentation.ViewModels
         {
             // The label is built only in single-entry mode and only for voucher types 19 and 14;
             // every other case clears it.
-            if (CompSettings.DoubleEntry || (VchType != 19 && VchType != 14))
+            if (CompSettings.DoubleEntry || (VchType != VoucherConstants.PAYMENT && VchType != VoucherConstants.RECEIPT))
             {
                 InfoLabel = "";
                 return;

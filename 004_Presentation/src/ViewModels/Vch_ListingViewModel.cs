@@ -158,43 +158,43 @@ namespace Presentation.ViewModels
         {
             switch (vchType)
             {
-                case 9:
+                case VoucherConstants.SALE:
                     return "M02-01";
-                case 3:
+                case VoucherConstants.SALE_RETURN:
                     return "M02-02";
-                case 26:
+                case VoucherConstants.SALE_QUOTATION:
                     return "M02-03";
-                case 12:
+                case VoucherConstants.SALE_ORDER:
                     return "M02-04";
-                case 11:
+                case VoucherConstants.MATERIAL_ISSUE:
                     return isChallanMode ? "M02-05" : "M08-01";
-                case 2:
+                case VoucherConstants.PURCHASE:
                     return "M03-01";
-                case 10:
+                case VoucherConstants.PURCHASE_RETURN:
                     return "M03-02";
-                case 27:
+                case VoucherConstants.PURCHASE_QUOTATION:
                     return "M03-03";
-                case 13:
+                case VoucherConstants.PURCHASE_ORDER:
                     return "M03-04";
-                case 4:
+                case VoucherConstants.MATERIAL_RECEIPT:
                     return isChallanMode ? "M03-05" : "M08-02";
-                case 31:
+                case VoucherConstants.PURCHASE_INDENT:
                     return "M10-05";
-                case 5:
+                case VoucherConstants.STOCK_TRANSFER:
                     return "M08-03";
-                case 8:
+                case VoucherConstants.STOCK_JOURNAL:
                     return "M08-04";
-                case 14:
+                case VoucherConstants.RECEIPT:
                     return "M06-02";
-                case 19:
+                case VoucherConstants.PAYMENT:
                     return "M06-03";
-                case 16:
+                case VoucherConstants.JOURNAL:
                     return "M10-01";
-                case 15:
+                case VoucherConstants.CONTRA:
                     return "M10-02";
-                case 17:
+                case VoucherConstants.DR_NOTE:
                     return "M10-03";
-                case 18:
+                case VoucherConstants.CR_NOTE:
                     return "M10-04";
                 default:
                     return null;
@@ -2463,7 +2463,7 @@ namespace Presentation.ViewModels
             int vchType = _config?.VoucherType ?? 9; // Default to Sale
 
             // Map tab names to counts based on voucher type
-            if (vchType == 3 || vchType == 10) // Sale Return / Purchase Return
+            if (vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.PURCHASE_RETURN) // Sale Return / Purchase Return
             {
                 if (tabName.Equals("New Ref", StringComparison.OrdinalIgnoreCase))
                     return OverdueCount;
@@ -2472,7 +2472,7 @@ namespace Presentation.ViewModels
                 if (tabName.Equals("On Acc", StringComparison.OrdinalIgnoreCase))
                     return PartialCount;
             }
-            else if (vchType == 9 || vchType == 2) // Sale / Purchase
+            else if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.PURCHASE) // Sale / Purchase
             {
                 if (tabName.Equals("Pending", StringComparison.OrdinalIgnoreCase))
                     return PendingCount;
@@ -2483,7 +2483,7 @@ namespace Presentation.ViewModels
                 if (tabName.Equals("On Acc", StringComparison.OrdinalIgnoreCase))
                     return PartialCount;
             }
-            else if (vchType == 26 || vchType == 27 || vchType == 12 || vchType == 13 || vchType == 11 || vchType == 4) // Quotation / Order & Challan
+            else if (vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.MATERIAL_ISSUE || vchType == VoucherConstants.MATERIAL_RECEIPT) // Quotation / Order & Challan
             {
                 if (tabName.Equals("Pending", StringComparison.OrdinalIgnoreCase))
                     return PendingCount;
@@ -2492,7 +2492,7 @@ namespace Presentation.ViewModels
                 if (tabName.Equals("Cleared", StringComparison.OrdinalIgnoreCase))
                     return ClearedCount;
             }
-            else if (vchType == 14 || vchType == 19) // Bank Receipt / Payment
+            else if (vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.PAYMENT) // Bank Receipt / Payment
             {
                 if (_dbTotalsSnapshot != null)
                 {
@@ -2503,7 +2503,7 @@ namespace Presentation.ViewModels
                 if (tabName.Equals("PDC", StringComparison.OrdinalIgnoreCase)) return srcBankTxn.Count(i => !string.IsNullOrWhiteSpace(i.C1) && !string.IsNullOrWhiteSpace(i.C16) && i.C16.Equals("PDC", StringComparison.OrdinalIgnoreCase));
                 if (tabName.Equals("Regular", StringComparison.OrdinalIgnoreCase)) return srcBankTxn.Count(i => !string.IsNullOrWhiteSpace(i.C1) && !string.IsNullOrWhiteSpace(i.C16) && i.C16.Equals("Regular", StringComparison.OrdinalIgnoreCase));
             }
-            else if (vchType == 17 || vchType == 18) // Receipt WDC / Payment WDC
+            else if (vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE) // Receipt WDC / Payment WDC
             {
                 if (_dbTotalsSnapshot != null)
                 {
@@ -3244,27 +3244,27 @@ namespace Presentation.ViewModels
                 AllCount = _totalCount > 0 ? _totalCount : source.Count(i => i.C8 != "Hold");
 
             // Count based on voucher type and status
-            if (vchType == 3 || vchType == 10) // Sale Return / Purchase Return
+            if (vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.PURCHASE_RETURN) // Sale Return / Purchase Return
             {
                 OverdueCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("New Ref", StringComparison.OrdinalIgnoreCase));
                 PendingCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("Adjusted", StringComparison.OrdinalIgnoreCase));
                 PartialCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("On Acc", StringComparison.OrdinalIgnoreCase));
                 ClearedCount = 0;
             }
-            else if (vchType == 9 || vchType == 2) // Sale / Purchase
+            else if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.PURCHASE) // Sale / Purchase
             {
                 PendingCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("Pending", StringComparison.OrdinalIgnoreCase));
                 OverdueCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("Overdue", StringComparison.OrdinalIgnoreCase));
                 ClearedCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("Cleared", StringComparison.OrdinalIgnoreCase));
                 PartialCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("On Acc", StringComparison.OrdinalIgnoreCase));
             }
-            else if (vchType == 26 || vchType == 27 || vchType == 12 || vchType == 13 || vchType == 11 || vchType == 4) // Quotation / Order & Challan
+            else if (vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.MATERIAL_ISSUE || vchType == VoucherConstants.MATERIAL_RECEIPT) // Quotation / Order & Challan
             {
                 PendingCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("Pending", StringComparison.OrdinalIgnoreCase));
                 OverdueCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("Partial", StringComparison.OrdinalIgnoreCase));
                 ClearedCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals("Cleared", StringComparison.OrdinalIgnoreCase));
             }
-            else if (vchType == 17 || vchType == 18) // Receipt WDC / Payment WDC
+            else if (vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE) // Receipt WDC / Payment WDC
             {
                 PendingCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C1) && !string.IsNullOrWhiteSpace(i.C15) && i.C15.Equals("Pending", StringComparison.OrdinalIgnoreCase));
                 OverdueCount = source.Count(i => !string.IsNullOrWhiteSpace(i.C1) && !string.IsNullOrWhiteSpace(i.C15) && i.C15.Equals("Partial", StringComparison.OrdinalIgnoreCase));
@@ -3296,15 +3296,15 @@ namespace Presentation.ViewModels
                 string filterValue = ActiveFilter.Trim();
 
                 // Different status checks based on voucher type
-                if (vchType == 9 || vchType == 2) // Sale / Purchase
+                if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.PURCHASE) // Sale / Purchase
                 {
                     filteredQuery = filteredQuery.Where(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals(filterValue, StringComparison.OrdinalIgnoreCase));
                 }
-                else if (vchType == 3 || vchType == 10) // Sale Return / Purchase Return
+                else if (vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.PURCHASE_RETURN) // Sale Return / Purchase Return
                 {
                     filteredQuery = filteredQuery.Where(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals(filterValue, StringComparison.OrdinalIgnoreCase));
                 }
-                else if (vchType == 26 || vchType == 27 || vchType == 12 || vchType == 13 || vchType == 11 || vchType == 4) // Quotation / Order & Challan
+                else if (vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.SALE_ORDER || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.MATERIAL_ISSUE || vchType == VoucherConstants.MATERIAL_RECEIPT) // Quotation / Order & Challan
                 {
                     // The tab caption "Partially" matches the stored status "Partial".
                     // dbStatusFilter does the same translation for queries.
@@ -3317,11 +3317,11 @@ namespace Presentation.ViewModels
                         filteredQuery = filteredQuery.Where(i => !string.IsNullOrWhiteSpace(i.C8) && i.C8.Equals(filterValue, StringComparison.OrdinalIgnoreCase));
                     }
                 }
-                else if (vchType == 14 || vchType == 19) // Bank Receipt / Payment
+                else if (vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.PAYMENT) // Bank Receipt / Payment
                 {
                     filteredQuery = filteredQuery.Where(i => !string.IsNullOrWhiteSpace(i.C16) && i.C16.Equals(filterValue, StringComparison.OrdinalIgnoreCase));
                 }
-                else if (vchType == 17 || vchType == 18) // Receipt WDC / Payment WDC
+                else if (vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE) // Receipt WDC / Payment WDC
                 {
                     if (filterValue.Equals("Partially", StringComparison.OrdinalIgnoreCase))
                     {
@@ -3337,7 +3337,7 @@ namespace Presentation.ViewModels
                         filteredQuery = filteredQuery.Where(i => !string.IsNullOrWhiteSpace(i.C15) && i.C15.Equals(filterValue, StringComparison.OrdinalIgnoreCase));
                     }
                 }
-                else if (vchType == 31 || vchType == 5 || vchType == 8)
+                else if (vchType == VoucherConstants.PURCHASE_INDENT || vchType == VoucherConstants.STOCK_TRANSFER || vchType == VoucherConstants.STOCK_JOURNAL)
                 {
                     if (filterValue.Equals("Hold", StringComparison.OrdinalIgnoreCase))
                     {
@@ -3599,7 +3599,7 @@ namespace Presentation.ViewModels
             if (_currentViewType == ViewType.ItemWise) return false;
             int vchType = _config?.VoucherType ?? 0;
             if (isAccountingVch(vchType)) return false;
-            if (vchType == 5 || vchType == 8) return false;
+            if (vchType == VoucherConstants.STOCK_TRANSFER || vchType == VoucherConstants.STOCK_JOURNAL) return false;
             return true;
         }
 
@@ -3623,21 +3623,21 @@ namespace Presentation.ViewModels
         // Accounting voucher types (14, 15, 16, 17, 18, 19)
         private bool isAccountingVch(int vchType)
         {
-            return vchType == 16 || vchType == 14 || vchType == 19 ||
-                   vchType == 15 || vchType == 17 || vchType == 18;
+            return vchType == VoucherConstants.JOURNAL || vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.PAYMENT ||
+                   vchType == VoucherConstants.CONTRA || vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE;
         }
 
         private bool isAccountingVchWithDoubleEntry(int vchType)
         {
-            return CompanyConfig.doubleEntry && (vchType == 14 || vchType == 19);
+            return CompanyConfig.doubleEntry && (vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.PAYMENT);
         }
 
         // True for the voucher types whose rows are grouped (one voucher spans several rows).
         public bool isDoubleEntryGroupedVch()
         {
             int vchType = _config?.VoucherType ?? 0;
-            return vchType == 16 || vchType == 15 ||
-                   ((vchType == 19 || vchType == 14) && CompSettings.DoubleEntry);
+            return vchType == VoucherConstants.JOURNAL || vchType == VoucherConstants.CONTRA ||
+                   ((vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT) && CompSettings.DoubleEntry);
         }
 
         /// <summary>
@@ -3648,9 +3648,9 @@ namespace Presentation.ViewModels
         {
             int vchType = _config?.VoucherType ?? 9;
             string title;
-            if (!_isChallanMode && vchType == 11)
+            if (!_isChallanMode && vchType == VoucherConstants.MATERIAL_ISSUE)
                 title = "Material Issues";
-            else if (!_isChallanMode && vchType == 4)
+            else if (!_isChallanMode && vchType == VoucherConstants.MATERIAL_RECEIPT)
                 title = "Material Receipts";
             else
                 title = CommonFnc.VchType2Name(vchType);

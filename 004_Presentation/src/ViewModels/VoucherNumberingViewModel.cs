@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using Presentation.Services;
+using Controller.Constants;
 
 
 namespace Presentation.ViewModels
@@ -790,7 +791,7 @@ namespace Presentation.ViewModels
             {
                 if (_vchType == (int)enuVoucherType.Quotation ||
                     _vchType == (int)enuVoucherType.SalesQuotation ||
-                    _vchType == 29)
+                    _vchType == VoucherConstants.CALL_RECEIPT)
                 {
                     SelectedDuplicateVoucherNo = _service.duplicateActionNum2Str((int)enuDuplicateActionType.ErrorIfDuplicated);
                     SelectedBlankVoucherNo = _service.blankActionNum2Str((int)enuBlankActionType.ErrorIfBlank);
@@ -881,7 +882,7 @@ namespace Presentation.ViewModels
             if (!IsAutomaticFieldsVisible) return true;
 
             // For Call Receipt (vchType 29), embedding is compulsory.
-            if (_service.embedDateStr2Num(SelectedEmbedDate) == (int)enuEmbedDateType.NoEmbedding && _vchType == 29)
+            if (_service.embedDateStr2Num(SelectedEmbedDate) == (int)enuEmbedDateType.NoEmbedding && _vchType == VoucherConstants.CALL_RECEIPT)
             {
                 PopupService.Instance.FieldInvalidMsg(
                     "Embedding is must in Call Receipt voucher.",

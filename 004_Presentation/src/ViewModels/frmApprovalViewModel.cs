@@ -440,7 +440,7 @@ namespace Presentation.ViewModels
             {
                 NavigationService.Instance.NavigateToAndOnReturn(new CreateInvoice((short)vchType, 2, vchCode), reloadOnReturn);
             }
-            else if ((vchType == 19 || vchType == 14) && !CompSettings.DoubleEntry)
+            else if ((vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT) && !CompSettings.DoubleEntry)
             {
                 NavigationService.Instance.NavigateToAndOnReturn(
                     new CreateAccVchSingleEntry((short)vchType, 2, vchCode), reloadOnReturn);
@@ -605,7 +605,7 @@ namespace Presentation.ViewModels
             if (CommonFnc.invVch(vchType)) { return CommonFnc.FormatNum(Math.Abs(amt), 16, dec).Trim(); }
             if (isAccVch(vchType)) { return CommonFnc.formatAmountWithDC(amt, 16, dec).Trim(); }
             if (Math.Abs(amt) < 0.000000001d) { return ""; }
-            bool useRaw = vchType == 5 || vchType == 8 || vchType == 7 || vchType == 6;
+            bool useRaw = vchType == VoucherConstants.STOCK_TRANSFER || vchType == VoucherConstants.STOCK_JOURNAL || vchType == VoucherConstants.UNASSEMBLE || vchType == VoucherConstants.PRODUCTION;
             return (CommonFnc.FormatNum(useRaw ? amt : Math.Abs(amt), 16, dec) + " Units").Trim();
         }
         private static bool isAccVch(int vt)

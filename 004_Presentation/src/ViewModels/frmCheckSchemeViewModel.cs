@@ -1116,12 +1116,12 @@ namespace Presentation.ViewModels
                         // Voucher types 2/10 take the purchase flags and 9/3 take the sale flags.
                         // Both flags must be set for a sundry to change the party amount. Other
                         // voucher types never adjust it.
-                        if (m_VchType == 2 || m_VchType == 10)
+                        if (m_VchType == VoucherConstants.PURCHASE || m_VchType == VoucherConstants.PURCHASE_RETURN)
                         {
                             if (bsData.tmpBSMast.AdjustPurcInPartyAmt && bsData.tmpBSMast.AffectAccountingInPurc)
                                 modifyParty = true;
                         }
-                        if (m_VchType == 9 || m_VchType == 3)
+                        if (m_VchType == VoucherConstants.SALE || m_VchType == VoucherConstants.SALE_RETURN)
                         {
                             if (bsData.tmpBSMast.AdjustSaleInPartyAmt && bsData.tmpBSMast.AffectAccountingInSale)
                                 modifyParty = true;

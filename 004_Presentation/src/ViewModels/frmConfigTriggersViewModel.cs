@@ -550,11 +550,11 @@ namespace Presentation.ViewModels
                     // The credit-limit condition needs the credit limits setting plus one of: type
                     // 9, type 12 with limits applied in orders, or type 10 with the PostAccSRPR
                     // setting.
-                    if ((vchType == 9 || (vchType == 12 && cl) || (vchType == 10 && postAccSRPR)) && credit)
+                    if ((vchType == VoucherConstants.SALE || (vchType == VoucherConstants.SALE_ORDER && cl) || (vchType == VoucherConstants.PURCHASE_RETURN && postAccSRPR)) && credit)
                         names.Add("Party Credit Limit Crossed");
                     break;
                 }
-                case 31:
+                case VoucherConstants.PURCHASE_INDENT:
                 {
                     names.Add("Material Centre");
                     names.Add("MC Group");
@@ -580,7 +580,7 @@ namespace Presentation.ViewModels
                 {
                     names.Add("Material Centre");
                     names.Add("MC Group");
-                    if (vchType != 8) names.Add("Bill Of Material");
+                    if (vchType != VoucherConstants.STOCK_JOURNAL) names.Add("Bill Of Material");
                     names.Add("Item");
                     names.Add("Item Group");
                     names.Add("Total Value");
@@ -591,7 +591,7 @@ namespace Presentation.ViewModels
                     names.Add("Item Amount");
                     break;
                 }
-                case 5:
+                case VoucherConstants.STOCK_TRANSFER:
                 {
                     names.Add("Material Centre");
                     names.Add("MC Group");
@@ -631,7 +631,7 @@ namespace Presentation.ViewModels
                     names.Add("Bill Sundry");
                     names.Add("Bill Sundry Amt");
                     names.Add("Bill Sundry Percent");
-                    if (vchType == 11 && billByBill) names.Add("Pending Due Bills");
+                    if (vchType == VoucherConstants.MATERIAL_ISSUE && billByBill) names.Add("Pending Due Bills");
                     names.Add("Total Value");
                     names.Add("Total Qty");
                     if (credit) names.Add("Party Credit Limit Crossed");
@@ -644,7 +644,7 @@ namespace Presentation.ViewModels
                     names.Add("Contact");
                     names.Add("Contact Group");
                     names.Add("Next Action");
-                    if (vchType == 29)
+                    if (vchType == VoucherConstants.CALL_RECEIPT)
                     {
                         names.Add("Source");
                         names.Add("Support Call Category");
@@ -652,7 +652,7 @@ namespace Presentation.ViewModels
                     }
                     if (vchType is 29 or 32) names.Add("Close Sub Status");
                     names.Add("Open Sub Status");
-                    if (vchType != 32) names.Add("Executive");
+                    if (vchType != VoucherConstants.CALL_REPORT) names.Add("Executive");
                     break;
                 }
             }

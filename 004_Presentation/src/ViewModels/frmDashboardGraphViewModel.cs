@@ -474,7 +474,7 @@ namespace Presentation.ViewModels
                         BlockAccVchInReportForCustomColumn = true, tmpVchSeriesGrpCode = localVchSeriesGrpCode
                     };
                 case 21:
-                    if(vchType == 2)
+                    if(vchType == VoucherConstants.PURCHASE)
                     {
                         RepOptionsDTO purchaseRegOptionsDTO = new RepOptionsDTO { RepID = repid};
                         // The registry defaults are applied first, and the dashboard period and
@@ -491,7 +491,7 @@ namespace Presentation.ViewModels
                         purchaseRegOptionsDTO.Bool4 = true;
                         return purchaseRegOptionsDTO;
                     }
-                    else if(vchType == 9)
+                    else if(vchType == VoucherConstants.SALE)
                     {
                         RepOptionsDTO salesRegOptionsDTO = new RepOptionsDTO { RepID = repid };
                         var grepSaleRegisterStruct = ReportRegistry.GetByMenuCode("M09-02-05");

@@ -762,7 +762,7 @@ namespace Presentation.ViewModels
                 int vchType = _vchGstSumData?.VchType ?? 0;
                 // The place and PIN checks apply only with e-invoicing and voucher types 17 or 18.
                 // A short place only warns, but a bad PIN always stops the save.
-                if (CompSettings.EInvoiceReq && (vchType == 17 || vchType == 18))
+                if (CompSettings.EInvoiceReq && (vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE))
                 {
                     string place = (Place ?? "").Trim();
                     if (CommonFnc.BlankStr(place))
@@ -933,8 +933,8 @@ namespace Presentation.ViewModels
                     int nVchType = 0;
                     // Notes of types 52 and 51 look up the original in voucher type 9, and types
                     // 53 and 54 in type 2. Other types, such as 63, do no section lookup.
-                    if (_recType == 52 || _recType == 51) nVchType = 9;
-                    else if (_recType == 54 || _recType == 53) nVchType = 2;
+                    if (_recType == 52 || _recType == 51) nVchType = VoucherConstants.SALE;
+                    else if (_recType == 54 || _recType == 53) nVchType = VoucherConstants.PURCHASE;
 
                     int orgSection = 0;
                     if (nVchType != 0 && !CommonFnc.BlankStr(orgNo) && !CommonFnc.ifZeroDate(orgDate))
@@ -1699,12 +1699,12 @@ namespace Presentation.ViewModels
 
                     if (bSendingReceipt)
                     {
-                        nVchType = 10;
+                        nVchType = VoucherConstants.PURCHASE_RETURN;
                         nSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(2, orgSeries), 21);
                     }
                     else
                     {
-                        nVchType = 3;
+                        nVchType = VoucherConstants.SALE_RETURN;
                         nSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(9, orgSeries), 21);
                     }
 
@@ -2030,8 +2030,8 @@ namespace Presentation.ViewModels
                 return 0;
 
             int nVchType = 0;
-            if (_recType == 52 || _recType == 51) nVchType = 9;
-            else if (_recType == 54 || _recType == 53) nVchType = 2;
+            if (_recType == 52 || _recType == 51) nVchType = VoucherConstants.SALE;
+            else if (_recType == 54 || _recType == 53) nVchType = VoucherConstants.PURCHASE;
 
             if (nVchType == 0 || CommonFnc.BlankStr(orgVchNo))
                 return 0;

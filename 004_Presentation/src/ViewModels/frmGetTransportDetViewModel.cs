@@ -15,6 +15,7 @@ using Controller.Interfaces;
 using Newtonsoft.Json;
 using EnumVchType = Controller.Constants.EnumVchType;
 using Newtonsoft.Json.Linq;
+using Controller.Constants;
 
 
 namespace Presentation.ViewModels
@@ -319,7 +320,7 @@ namespace Presentation.ViewModels
 
             // Only for voucher type 5 with a blank stored station: both Station and PINCode are
             // taken from mcCode1, even if a PIN was already stored.
-            if (_vchType == 5 && String.IsNullOrWhiteSpace(station) && _mcCode1 != 0)
+            if (_vchType == VoucherConstants.STOCK_TRANSFER && String.IsNullOrWhiteSpace(station) && _mcCode1 != 0)
             {
                 var data = _gstRepository.getFromPlacePINFromMCMast(_mcCode1);
                 station = data.Item1;

@@ -1100,7 +1100,7 @@ namespace Presentation.ViewModels
 
                 var entry = new BillByBillDetDto
                 {
-                    Method = 1, VchType = 1, tmpRecType = 5,
+                    Method = 1, VchType = VoucherConstants.OP_BAL, tmpRecType = 5,
                     RefNo = actualRefNo, Date = refDate, DueDate = dueDate,
                     Value1 = signedAmount, RefNarration = narration, RefGroup = refGroup,
                     tmpBrokerName = brokerName,

@@ -1156,7 +1156,7 @@ namespace Presentation.ViewModels
                         QtyAltUnit = altQty,
                         ItemMRP = mrp,
                         SalesPrice = salesPrice,
-                        VchType = 1,
+                        VchType = VoucherConstants.OP_BAL,
                         MainUnitPrice = qty != 0d ? amount / qty : 0d,
                         AltUnitPrice = altQty != 0d ? amount / altQty : 0d,
                         TotalAmt = amount,

@@ -1235,7 +1235,7 @@ namespace Presentation.ViewModels
 						SalePrice = salePrice,
 						BCN = bcn,
 						MCName = mcName,
-						VchType = 1,
+						VchType = VoucherConstants.OP_BAL,
 						Date = CompSettings.CurFY,
 					};
 

@@ -1619,7 +1619,7 @@ namespace Presentation.ViewModels
                         SerialNo = srNoValue,
                         AutoSrNo = 0,
                         Date = CompSettings.CurFY,
-                        VchType = 1,
+                        VchType = VoucherConstants.OP_BAL,
                         MainQty = 1,
                         AltQty = altQty,
                         MRP = mrp,

@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Reflection;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -443,8 +444,8 @@ namespace Presentation.ViewModels
         private void pickAFExecute()
         {
             // Determine RecType from _vchType (matches VB6: If txtDataType.Text = "6" Then IIf(VouID=30, 27, 15))
-            int recType = _vchType == 30 ? 27 : 15; // 27 = Call AddField; 15 = Item AddField
-            string caption = _vchType == 30 ? "Call Add. Field" : "Item Add. Field";
+            int recType = _vchType == VoucherConstants.CALL_ALLOCATION ? 27 : 15; // 27 = Call AddField; 15 = Item AddField
+            string caption = _vchType == VoucherConstants.CALL_ALLOCATION ? "Call Add. Field" : "Item Add. Field";
 
             RequestPickAF?.Invoke(this, new PickDescEventArgs
             {
@@ -545,7 +546,7 @@ namespace Presentation.ViewModels
             {
                 TitleText = "Item - Serial No. Description";
             }
-            else if (input.VchType == 30)
+            else if (input.VchType == VoucherConstants.CALL_ALLOCATION)
             {
                 TitleText = "Call Add. Field / Description";
             }
@@ -555,7 +556,7 @@ namespace Presentation.ViewModels
             }
 
             // Set item/call name info (matches VB6: "Item : abc (S.No. 1)" or "Call : abc (S.No. 1)" or "(Item Sizing Info. : From Line 13 To Line 16)")
-            string prefix = input.VchType == 30 ? "Call : " : "Item : ";
+            string prefix = input.VchType == VoucherConstants.CALL_ALLOCATION ? "Call : " : "Item : ";
             
             if (input.ItemSizingRequired && !input.ItemSerialNoDescRequired)
             {

@@ -497,7 +497,7 @@ namespace Presentation.ViewModels
             else
             {
                 newRepOpt.tmpGeneralList = CommonFnc.gstRecTypeNum2Str(61);
-                newRepOpt.tmpVchType = 16;
+                newRepOpt.tmpVchType = VoucherConstants.JOURNAL;
                 // Narrows the period to the start date alone, for both the report range and the
                 // Any range.
                 newRepOpt.EndDate = newRepOpt.StartDate;

@@ -13,6 +13,7 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -109,7 +110,7 @@ namespace Presentation.ViewModels
             get
             {
                 // Type 31 is labelled Warehouse here too, to match PartyLabel.
-                string label = _vchType == 31 ? "Warehouse" : "Party";
+                string label = _vchType == VoucherConstants.PURCHASE_INDENT ? "Warehouse" : "Party";
                 return "(" + label + " : " + SelectedParty + ")";
             }
         }
@@ -182,8 +183,8 @@ namespace Presentation.ViewModels
 
             // Types 4 and 11 edit per-party opening stock with no item header; every other type
             // edits references per party and item.
-            IsPartyOpStockMode = vchType == 4
-                              || vchType == 11;
+            IsPartyOpStockMode = vchType == VoucherConstants.MATERIAL_RECEIPT
+                              || vchType == VoucherConstants.MATERIAL_ISSUE;
 
             _service = new OpeningRefService();
             if (IsPartyOpStockMode) _partyOpStockService = new PartyOpStockService();
@@ -199,7 +200,7 @@ namespace Presentation.ViewModels
 
             // Type 31 selects a warehouse instead of a party, with different record and master
             // types.
-            if (vchType == 31)
+            if (vchType == VoucherConstants.PURCHASE_INDENT)
             {
                 PartyLabel = "Warehouse";
                 PartyHint = MC_HINT;
@@ -242,7 +243,7 @@ namespace Presentation.ViewModels
             // Moving down is ignored once the header is locked; OnNavigateUp must run first.
             if (HeaderLocked) return;
 
-            string hint    = _vchType == 31 ? MC_HINT   : PARTY_HINT;
+            string hint    = _vchType == VoucherConstants.PURCHASE_INDENT ? MC_HINT   : PARTY_HINT;
             string itemHint = "Select Item";
             // Text still equal to the hint string counts as empty, whatever its case.
             bool partyEmpty = string.IsNullOrWhiteSpace(SelectedParty) ||
@@ -630,9 +631,9 @@ namespace Presentation.ViewModels
 
         private bool IsOrderRestricted()
         {
-            if (_vchType == 12)
+            if (_vchType == VoucherConstants.SALE_ORDER)
                 return Controller.Constants.CompSettings.RestrictSaleOrderModification;
-            if (_vchType == 13)
+            if (_vchType == VoucherConstants.PURCHASE_ORDER)
                 return Controller.Constants.CompSettings.RestrictPurcOrderModification;
             return true;
         }
@@ -997,7 +998,7 @@ namespace Presentation.ViewModels
             if (row < 0 || row >= GridData.Count) return;
             // Type 31 resolves warehouses with master type 33; all others use 11. An unknown name
             // stores code 0.
-            int mcType = _vchType == 31 ? 33 : 11;
+            int mcType = _vchType == VoucherConstants.PURCHASE_INDENT ? 33 : 11;
             GridData[row].WarehouseCode = MasterHelper.MasterName2CodeIfExist(mcName, mcType);
         }
 
@@ -1041,17 +1042,17 @@ namespace Presentation.ViewModels
         {
             switch (vchType)
             {
-                case 12: return "Pending Sales Orders";
-                case 13: return "Pending Purchase Orders";
-                case 26: return "Pending Sales Quotations";
-                case 27: return "Pending Purchase Quotations";
-                case 9:  return "Pending Challan - Sales";
-                case 2:  return "Pending Challan - Purchase";
-                case 3:  return "Pending Challan - Sales Return";
-                case 10: return "Pending Challan - Purchase Return";
-                case 31: return "Purchase Indent";
-                case 11: return "Material Returnable";
-                case 4:  return "Material Receivable";
+                case VoucherConstants.SALE_ORDER: return "Pending Sales Orders";
+                case VoucherConstants.PURCHASE_ORDER: return "Pending Purchase Orders";
+                case VoucherConstants.SALE_QUOTATION: return "Pending Sales Quotations";
+                case VoucherConstants.PURCHASE_QUOTATION: return "Pending Purchase Quotations";
+                case VoucherConstants.SALE:  return "Pending Challan - Sales";
+                case VoucherConstants.PURCHASE:  return "Pending Challan - Purchase";
+                case VoucherConstants.SALE_RETURN:  return "Pending Challan - Sales Return";
+                case VoucherConstants.PURCHASE_RETURN: return "Pending Challan - Purchase Return";
+                case VoucherConstants.PURCHASE_INDENT: return "Purchase Indent";
+                case VoucherConstants.MATERIAL_ISSUE: return "Material Returnable";
+                case VoucherConstants.MATERIAL_RECEIPT:  return "Material Receivable";
                 default:  return "Opening Information";
             }
         }

@@ -52,7 +52,7 @@ namespace Presentation.ViewModels
         private bool _canDisconnect;
         private long m_PartyCode;
 
-        public frmPIRConfigViewModel(int vchType = 9)
+        public frmPIRConfigViewModel(int vchType = VoucherConstants.SALE)
         {
             VchType = vchType;
             FieldInBusyList = new ObservableCollection<string>();
@@ -368,7 +368,7 @@ namespace Presentation.ViewModels
             int lDecimal = CompSettings.CurDecimal;
             int lItemDecimal = CompSettings.ItemwiseDiscDecimal;
             // VchType 2 shows purchase price headers. Any other value shows sale price headers.
-            bool isSales = VchType == 2;
+            bool isSales = VchType == VoucherConstants.PURCHASE;
             string lPriceHdr = isSales ? "Purc. Price" : "Sale Price";
             string lPriceDUHdr = isSales ? "Purc. Price(DU)" : "Sale Price(DU)";
             string lPricePUHdr = isSales ? "Purc. Price(Pckg.)" : "Sale Price(Pckg.)";
@@ -1126,14 +1126,14 @@ namespace Presentation.ViewModels
         public void SetInputControls()
         {
             // VchType 9 is sales. Any other value gets the purchase wording.
-            if (VchType == 9) { PriceNote = "(To Pick Default Sale Price/MRP From Item Master, Leave Sale Price/MRP. Blank.)"; }
+            if (VchType == VoucherConstants.SALE) { PriceNote = "(To Pick Default Sale Price/MRP From Item Master, Leave Sale Price/MRP. Blank.)"; }
             else { PriceNote = "(To Pick Default Purchase Price From Item Master, Leave Purchase Price Blank.)"; }
 
             TopMenu[0].TitleText = buildCaption();
 
             int pirModeSaved = CompSettings.PIRMode;
             // Sales (VchType 9) and purchase read separate price-mode preferences.
-            m_PIRPriceMode = VchType == 9 ? CompSettings.PIRPriceMode : CompSettings.PIRPriceModeForPurc;
+            m_PIRPriceMode = VchType == VoucherConstants.SALE ? CompSettings.PIRPriceMode : CompSettings.PIRPriceModeForPurc;
 
             // A set price mode enables only that mode; otherwise the saved mode is selected.
             if (m_PIRPriceMode == 4) { ModePartyItemGroupEnabled = false; ModePartyGroupItemGroupEnabled = false; ModePartyGroupItemEnabled = false; IsPartyItemWise = true; }
@@ -1195,7 +1195,7 @@ namespace Presentation.ViewModels
         {
             // VchType 2 gives the "Purchase" caption, anything else "Sales". Mark-up type 3 drops
             // "MarkUp" from the title.
-            string voucherName = VchType == 2 ? "Purchase" : "Sales";
+            string voucherName = VchType == VoucherConstants.PURCHASE ? "Purchase" : "Sales";
             string structureName = CompSettings.ItemWiseMarkupType == 3 ? "Price / Discount Structure" : "Price/Discount/MarkUp Structure";
             return $"Party-Item-wise {voucherName} {structureName}";
         }
@@ -1831,7 +1831,7 @@ namespace Presentation.ViewModels
             bool lIsFixedMarkUp = (CompSettings.ItemWiseMarkupType == 1);
             bool mAltOrPackingUnit = CompSettings.AlternateUnit;
             bool mPckgUnitPrice = CompSettings.PackagingUnit;
-            bool isSale = VchType == 9;
+            bool isSale = VchType == VoucherConstants.SALE;
 
             void addPriceCols()
             {

@@ -67,7 +67,7 @@ namespace Presentation.ViewModels
             get
             {
                 if (ForPartyCodes) return "Party - Item Codes to be exported for";
-                return VchType == 9
+                return VchType == VoucherConstants.SALE
                     ? " Sales Price / Discount Structure to be exported for "
                     : " Purchase Price / Discount Structure to be exported for ";
             }
@@ -411,10 +411,10 @@ namespace Presentation.ViewModels
 
             if (docVchType != vchType)
             {
-                var msg = vchType == 9
+                var msg = vchType == VoucherConstants.SALE
                     ? "Data belongs to Purchase. Do you want to Import Purchase Price Structure in Sales ? "
                     : "Data belongs to Sales. Do you want to Import Sales Price Structure in Purchase ? ";
-                var title = vchType == 9 ? "Sales Type" : "Purchase Type";
+                var title = vchType == VoucherConstants.SALE ? "Sales Type" : "Purchase Type";
                 if (!PopupService.Instance.AskYesNo(msg, title))
                     return;
             }
@@ -1178,14 +1178,14 @@ namespace Presentation.ViewModels
             if (ForDataSync)
             {
                 FormTitle = IsExport
-                    ? (VchType == 9 ? "Sales Price / Discount Structure - Send Data" : "Purchase Price / Discount Structure - Send Data")
-                    : (VchType == 9 ? "Sales Price / Discount Structure - Receive Data" : "Purchase Price / Discount Structure - Receive Data");
+                    ? (VchType == VoucherConstants.SALE ? "Sales Price / Discount Structure - Send Data" : "Purchase Price / Discount Structure - Send Data")
+                    : (VchType == VoucherConstants.SALE ? "Sales Price / Discount Structure - Receive Data" : "Purchase Price / Discount Structure - Receive Data");
                 return;
             }
             if (IsExport)
-                FormTitle = VchType == 9 ? "Export Sales Price / Discount Structure" : "Export Purchase Price / Discount Structure";
+                FormTitle = VchType == VoucherConstants.SALE ? "Export Sales Price / Discount Structure" : "Export Purchase Price / Discount Structure";
             else
-                FormTitle = VchType == 9 ? "Import Party-Item-wise Sales Price/Discount Structure" : "Import Party-Item-wise Purchase Price/Discount Structure";
+                FormTitle = VchType == VoucherConstants.SALE ? "Import Party-Item-wise Sales Price/Discount Structure" : "Import Party-Item-wise Purchase Price/Discount Structure";
         }
 
         private void setModeLabel()

@@ -56,7 +56,7 @@ namespace Presentation.ViewModels
             QuitCommand = new RelayCommand(quit);
 
             // ---- Title bar ----
-            string vchLabel = (_vchType == 2) ? "Purchase" : "Sale";
+            string vchLabel = (_vchType == VoucherConstants.PURCHASE) ? "Purchase" : "Sale";
             // Markup type 3 turns off markup, so the title names the voucher type and leaves
             // markup out.
             string titleText = CompSettings.ItemWiseMarkupType == 3
@@ -76,7 +76,7 @@ namespace Presentation.ViewModels
                 }
             };
 
-            string rateStr = (_vchType == 2) ? "Purchase Price" : "Sale Price";
+            string rateStr = (_vchType == VoucherConstants.PURCHASE) ? "Purchase Price" : "Sale Price";
             // This note tells the user that a blank price means the default from the Item Master
             // is used.
             _noteText = $"( To pick default {rateStr} from Item Master, leave {rateStr} blank. )";

@@ -513,7 +513,7 @@ namespace Presentation.ViewModels
                 double amt = t.SalePurcAmt, bill = t.BillAmt;
                 // These voucher types are subtracted in the totals, but the grid cells below still
                 // show the unsigned amounts.
-                if (t.VchType == 3 || t.VchType == 10) { amt = -amt; bill = -bill; }
+                if (t.VchType == VoucherConstants.SALE_RETURN || t.VchType == VoucherConstants.PURCHASE_RETURN) { amt = -amt; bill = -bill; }
                 amtSum += amt;
                 billAmtSum += bill;
                 TransactionResults.Add(new[]
@@ -583,14 +583,14 @@ namespace Presentation.ViewModels
             // example, a current year of 2024 gives 2023.
             if (prevYear) fyForPrevYear = date != System.DateTime.MinValue ? Controller.Helpers.VchHelper.getFyFromDate(date) : CompSettings.CurFY.Year - 1;
             Page page;
-            if (vchType == 19 || vchType == 14 || vchType == 16 || vchType == 15 || vchType == 17 || vchType == 18)
+            if (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT || vchType == VoucherConstants.JOURNAL || vchType == VoucherConstants.CONTRA || vchType == VoucherConstants.DR_NOTE || vchType == VoucherConstants.CR_NOTE)
             {
                 // Single entry is used only when double entry is off and the type is 19 or 14.
-                page = (!CompSettings.DoubleEntry && (vchType == 19 || vchType == 14))
+                page = (!CompSettings.DoubleEntry && (vchType == VoucherConstants.PAYMENT || vchType == VoucherConstants.RECEIPT))
                     ? (Page)new CreateAccVchSingleEntry((short)vchType, 2, vchCode, prevYear, fyForPrevYear, null)
                     : (Page)new CreateAccVchDoubleEntry((short)vchType, 2, vchCode, prevYear, fyForPrevYear, null);
             }
-            else if (vchType == 8)
+            else if (vchType == VoucherConstants.STOCK_JOURNAL)
                 page = new frmStockJournalVch(2, vchCode, prevYear, fyForPrevYear);
             else
                 page = new CreateInvoice((short)vchType, 2, vchCode, false, prevYear, fyForPrevYear, false, null);

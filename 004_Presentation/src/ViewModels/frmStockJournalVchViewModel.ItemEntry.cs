@@ -455,7 +455,7 @@ namespace Presentation.ViewModels
                 {
                     // For these four voucher types, parameter stock is tracked as Param even when
                     // BCN generation is enabled; every other type uses BCN.
-                    if (p_VchType == 12 || p_VchType == 13 || p_VchType == 26 || p_VchType == 27)
+                    if (p_VchType == VoucherConstants.SALE_ORDER || p_VchType == VoucherConstants.PURCHASE_ORDER || p_VchType == VoucherConstants.SALE_QUOTATION || p_VchType == VoucherConstants.PURCHASE_QUOTATION)
                         enabled.Add("Param");
                     else
                         enabled.Add("BCN");

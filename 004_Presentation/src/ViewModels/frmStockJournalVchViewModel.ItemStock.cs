@@ -540,7 +540,7 @@ namespace Presentation.ViewModels
         // with a quantity. generatedSide=true → items rows; false → RM rows.
         public void updateItemsPricesFromMC(bool generatedSide, DateTime vchDate)
         {
-            if (_vchType != 6 && _vchType != 7) return;
+            if (_vchType != VoucherConstants.PRODUCTION && _vchType != VoucherConstants.UNASSEMBLE) return;
 
             var _ItemDetails = generatedSide ? m_udtItemData : m_udtRMData;
             if (_ItemDetails == null) return;

@@ -150,7 +150,7 @@ namespace Presentation.ViewModels
         private readonly int _prevFyYear = 0;
 
         public StockJournalLabels Labels { get; } = new();
-        private readonly short _vchType = 8;
+        private readonly short _vchType = VoucherConstants.STOCK_JOURNAL;
         bool isStarred = false;
 
         private string _repeatVchSeriesName = string.Empty;

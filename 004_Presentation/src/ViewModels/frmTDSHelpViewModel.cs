@@ -556,10 +556,10 @@ namespace Presentation.ViewModels
 
             // Voucher type 2 always starts with calculation off. Other types start on only when
             // the threshold is crossed.
-            if (input.VchType != 2)
+            if (input.VchType != VoucherConstants.PURCHASE)
                 CalculateTDS = IsThresholdCrossed;
 
-            if (input.VchType == 2)
+            if (input.VchType == VoucherConstants.PURCHASE)
                 CalculateTDS = false;
 
             // The backing field is written directly so that the grid is not reloaded through the
@@ -935,7 +935,7 @@ namespace Presentation.ViewModels
             _suspendValidation = true;
             try
             {
-            if (_input.VchType != 2)
+            if (_input.VchType != VoucherConstants.PURCHASE)
             {
                 if (CommonFnc.BlankStr(TDSAccountName) && _tdsRepo != null)
                     TDSAccountName = _tdsRepo.getTDSAccountFromTDSCatCode(_input.ExpTDSCatCode);
