@@ -1077,8 +1077,8 @@ namespace Presentation.ViewModels
 
         // Report launchers save the current dashboard period key first, so the launched
         // report's date-filter bar shows the period the user picked here.
-        private void viewReceipts()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(17, createRepoptions(17, vchType: 14)); }
-        private void viewPayments()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(17, createRepoptions(17, vchType: 19)); }
+        private void viewReceipts()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(17, createRepoptions(17, vchType: VoucherConstants.RECEIPT)); }
+        private void viewPayments()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(17, createRepoptions(17, vchType: VoucherConstants.PAYMENT)); }
         /// <summary>
         /// Bound, but do nothing yet, so clicking these tiles has no effect.
         /// </summary>
@@ -1850,8 +1850,8 @@ namespace Presentation.ViewModels
             }
         }
 
-        private void viewSalesReport()    { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(21,    createRepoptions(21,    vchType: 9)); }
-        private void viewPurchasesReport(){ ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(21,    createRepoptions(21,    vchType: 2)); }
+        private void viewSalesReport()    { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(21,    createRepoptions(21,    vchType: VoucherConstants.SALE)); }
+        private void viewPurchasesReport(){ ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(21,    createRepoptions(21,    vchType: VoucherConstants.PURCHASE)); }
         /// <summary>
         /// The cash and bank reports use the same report and differ only in the account group code
         /// passed as tmpMasterCode1.

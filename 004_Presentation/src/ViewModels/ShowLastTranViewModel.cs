@@ -544,11 +544,11 @@ namespace Presentation.ViewModels
 
             // A sale or purchase type picks the matching row count. Any other type keeps the
             // previous count.
-            if (_voucherType == 9 || VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN)
+            if (_voucherType == VoucherConstants.SALE || VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN)
             {
                 _noOfTran = CompSettings.NoOfLastTranForSale;
             }
-            else if (_voucherType == 2 || VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN)
+            else if (_voucherType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN)
             {
                 _noOfTran = CompSettings.NoOfLastTranForPurc;
             }
@@ -607,13 +607,13 @@ namespace Presentation.ViewModels
                     PartiesButtonText = "Show Current Party";
                     // An empty party name queries all parties. AccName is set only after the
                     // query, so it is not part of that call.
-                    getRecordForItemTransactions("", VoucherCode, VchType == VoucherConstants.PURCHASE_RETURN ? 2 : VchType == VoucherConstants.SALE_RETURN ? 9 : VchType);
+                    getRecordForItemTransactions("", VoucherCode, VchType == VoucherConstants.PURCHASE_RETURN ? VoucherConstants.PURCHASE : VchType == VoucherConstants.SALE_RETURN ? VoucherConstants.SALE : VchType);
                     AccName = "";
                 }
                 else
                 {
                     PartiesButtonText = "Show All Parties";
-                    getRecordForItemTransactions(PartyName, VoucherCode, VchType == VoucherConstants.PURCHASE_RETURN ? 2 : VchType == VoucherConstants.SALE_RETURN ? 9 : VchType);
+                    getRecordForItemTransactions(PartyName, VoucherCode, VchType == VoucherConstants.PURCHASE_RETURN ? VoucherConstants.PURCHASE : VchType == VoucherConstants.SALE_RETURN ? VoucherConstants.SALE : VchType);
                     AccName = PartyName;
                 }
             }
@@ -647,22 +647,22 @@ namespace Presentation.ViewModels
             {
                 if (isSale)
                 {
-                    _voucherType = 2;
+                    _voucherType = VoucherConstants.PURCHASE;
                 }
                 else if (isPurc)
                 {
-                    _voucherType = 9;
+                    _voucherType = VoucherConstants.SALE;
                 }
             }
             else
             {
                 if (isSale)
                 {
-                    _voucherType = 9;
+                    _voucherType = VoucherConstants.SALE;
                 }
                 else if (isPurc)
                 {
-                    _voucherType = 2;
+                    _voucherType = VoucherConstants.PURCHASE;
                 }
             }
 
@@ -676,22 +676,22 @@ namespace Presentation.ViewModels
                 // case the title and button text are set to empty strings.
                 if (CompSettings.ShowLastTranForSale || CompSettings.ShowLastTranForPurc)
                 {
-                    if ((VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN) && _voucherType == 2)
+                    if ((VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN) && _voucherType == VoucherConstants.PURCHASE)
                     {
                         salePurcTitle = "Purchase Transactions";
                         salePurcButton = "Show Sales Transactions";
                     }
-                    else if ((VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN) && _voucherType == 2)
+                    else if ((VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN) && _voucherType == VoucherConstants.PURCHASE)
                     {
                         salePurcTitle = "Purchase Transactions";
                         salePurcButton = "Show Sales Transactions";
                     }
-                    else if ((VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN) && _voucherType == 9)
+                    else if ((VchType == VoucherConstants.PURCHASE || VchType == VoucherConstants.PURCHASE_RETURN) && _voucherType == VoucherConstants.SALE)
                     {
                         salePurcTitle = "Sales Transactions";
                         salePurcButton = "Show Purchase Transactions";
                     }
-                    else if ((VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN) && _voucherType == 9)
+                    else if ((VchType == VoucherConstants.SALE || VchType == VoucherConstants.SALE_RETURN) && _voucherType == VoucherConstants.SALE)
                     {
                         salePurcTitle = "Sales Transactions";
                         salePurcButton = "Show Purchase Transactions";
@@ -707,11 +707,11 @@ namespace Presentation.ViewModels
                 }
             }
 
-            if (_voucherType == 9)
+            if (_voucherType == VoucherConstants.SALE)
             {
                 _noOfTran = CompSettings.NoOfLastTranForSale;
             }
-            else if (_voucherType == 2)
+            else if (_voucherType == VoucherConstants.PURCHASE)
             {
                 _noOfTran = CompSettings.NoOfLastTranForPurc;
             }
