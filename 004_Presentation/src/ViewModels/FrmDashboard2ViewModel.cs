@@ -1077,20 +1077,20 @@ namespace Presentation.ViewModels
 
         // Report launchers save the current dashboard period key first, so the launched
         // report's date-filter bar shows the period the user picked here.
-        private void viewReceipts()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(17, createRepoptions(17, vchType: VoucherConstants.RECEIPT)); }
-        private void viewPayments()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(17, createRepoptions(17, vchType: VoucherConstants.PAYMENT)); }
+        private void viewReceipts()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_ACC_REGISTER_PYMT_RCPT, createRepoptions(RepIDs.RID_ACC_REGISTER_PYMT_RCPT, vchType: VoucherConstants.RECEIPT)); }
+        private void viewPayments()  { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_ACC_REGISTER_PYMT_RCPT, createRepoptions(RepIDs.RID_ACC_REGISTER_PYMT_RCPT, vchType: VoucherConstants.PAYMENT)); }
         /// <summary>
         /// Bound, but do nothing yet, so clicking these tiles has no effect.
         /// </summary>
         private void viewSalesOrders() { }
         private void viewDeliveryChallans() { }
-        private void viewStockAgeing() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(1064, createRepoptions(1064)); }
-        private void viewStockUnmoved() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(1061, createRepoptions(1061)); }
+        private void viewStockAgeing() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_STOCK_AGEING_SUM, createRepoptions(1064)); }
+        private void viewStockUnmoved() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_ITEM_UNMOVEDSUM, createRepoptions(1061)); }
         private void viewPurchaseOrders() { }
         private void viewPurchaseChallans() { }
-        private void viewEwayBill() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(3763, createRepoptions(3763)); }
-        private void viewEInvoices() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(4035, createRepoptions(4035)); }
-        private void viewLowStock() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(1065, createRepoptions(1065)); }
+        private void viewEwayBill() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_GST_EWAY_BILL_AUDIT_DET, createRepoptions(3763)); }
+        private void viewEInvoices() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_GST_EINVOICE_AUDIT_DET, createRepoptions(4035)); }
+        private void viewLowStock() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_MINIMUM_LEVEL, createRepoptions(1065)); }
         /// <summary>
         /// The result always starts with "₹ " regardless of sign. Negative values are marked red
         /// through amtBrush, not through this text.
@@ -1850,8 +1850,8 @@ namespace Presentation.ViewModels
             }
         }
 
-        private void viewSalesReport()    { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(21,    createRepoptions(21,    vchType: VoucherConstants.SALE)); }
-        private void viewPurchasesReport(){ ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(21,    createRepoptions(21,    vchType: VoucherConstants.PURCHASE)); }
+        private void viewSalesReport()    { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_ACC_REGISTER,    createRepoptions(RepIDs.RID_ACC_REGISTER,    vchType: VoucherConstants.SALE)); }
+        private void viewPurchasesReport(){ ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_ACC_REGISTER,    createRepoptions(RepIDs.RID_ACC_REGISTER,    vchType: VoucherConstants.PURCHASE)); }
         /// <summary>
         /// The cash and bank reports use the same report and differ only in the account group code
         /// passed as tmpMasterCode1.
@@ -1868,26 +1868,26 @@ namespace Presentation.ViewModels
             ReportGridView.SaveDateFilterKey(_currentDateFilterKey);
             bool billByBill = CompSettings.BillByBill;
             if (billByBill)
-                ReportLauncher.LaunchSubReport(201,  createRepoptions(201,  new OptionsDTO{ isPayable = false, isPending = true }));
+                ReportLauncher.LaunchSubReport(RepIDs.RID_BILLS_RECPAY,  createRepoptions(RepIDs.RID_BILLS_RECPAY,  new OptionsDTO{ isPayable = false, isPending = true }));
             else
-                ReportLauncher.LaunchSubReport(200, createRepoptions(200, new OptionsDTO{ isPayable = false }));
+                ReportLauncher.LaunchSubReport(RepIDs.RID_AMOUNT_RECPAY, createRepoptions(RepIDs.RID_AMOUNT_RECPAY, new OptionsDTO{ isPayable = false }));
         }
         private void viewPayablesAlert()
         {
             ReportGridView.SaveDateFilterKey(_currentDateFilterKey);
             bool billByBill = CompSettings.BillByBill;
             if (billByBill)
-                ReportLauncher.LaunchSubReport(201,  createRepoptions(201,  new OptionsDTO{ isPayable = true, isPending = true }));
+                ReportLauncher.LaunchSubReport(RepIDs.RID_BILLS_RECPAY,  createRepoptions(RepIDs.RID_BILLS_RECPAY,  new OptionsDTO{ isPayable = true, isPending = true }));
             else
-                ReportLauncher.LaunchSubReport(200, createRepoptions(200, new OptionsDTO{ isPayable = true }));
+                ReportLauncher.LaunchSubReport(RepIDs.RID_AMOUNT_RECPAY, createRepoptions(RepIDs.RID_AMOUNT_RECPAY, new OptionsDTO{ isPayable = true }));
         }
 
         /// <summary>
         /// isPending = false maps to EntryStatus 2 in createRepoptions. The amount-tile handlers
         /// above pass true, which maps to EntryStatus 1.
         /// </summary>
-        private void viewOverdueReceivables() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(201, createRepoptions(201, new OptionsDTO{ isPayable = false, isPending = false })); }
-        private void viewOverduePayables()    { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(201, createRepoptions(201, new OptionsDTO{ isPayable = true, isPending = false })); }
+        private void viewOverdueReceivables() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_BILLS_RECPAY, createRepoptions(RepIDs.RID_BILLS_RECPAY, new OptionsDTO{ isPayable = false, isPending = false })); }
+        private void viewOverduePayables()    { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_BILLS_RECPAY, createRepoptions(RepIDs.RID_BILLS_RECPAY, new OptionsDTO{ isPayable = true, isPending = false })); }
 
         // --- Support Commands ---
         private void callPhoneSupport()
@@ -1939,7 +1939,7 @@ namespace Presentation.ViewModels
                         tmpVchSeriesGrpCode = vchSeriesGrpDefault
                     };
 
-                case 200:
+                case RepIDs.RID_AMOUNT_RECPAY:
                     return new RepOptionsDTO
                     {
                         RepID = repid,
@@ -1970,7 +1970,7 @@ namespace Presentation.ViewModels
                 // The order matters: InitializeOptions and DefaultOptions run first, and the
                 // assignments below overwrite whatever they set for the same fields. A missing
                 // registry entry leaves only these explicit values.
-                case 201:
+                case RepIDs.RID_BILLS_RECPAY:
                     {
                         // Seed defaults from the report's InitializeOptions callback before
                         // overriding specific fields.
@@ -2014,7 +2014,7 @@ namespace Presentation.ViewModels
                         options.tmpVchSeriesGrpCode = vchSeriesGrpDefault;
                         return options;
                     }
-                case 1061:
+                case RepIDs.RID_ITEM_UNMOVEDSUM:
                 {
                     // StockAnalysisOfUnmovedStock
                     return new RepOptionsDTO
@@ -2039,7 +2039,7 @@ namespace Presentation.ViewModels
                     };
                 }
 
-                case 1065:
+                case RepIDs.RID_MINIMUM_LEVEL:
                 {
                     // StockBelowMinStockLevel
                     return new RepOptionsDTO
@@ -2074,7 +2074,7 @@ namespace Presentation.ViewModels
                     };
                 }
 
-                case 1064:
+                case RepIDs.RID_STOCK_AGEING_SUM:
                 {
                     // StockAgeingCategoryWise — fixed configuration for dashboard context.
                     return new RepOptionsDTO
@@ -2113,19 +2113,19 @@ namespace Presentation.ViewModels
                         tmpVchSeriesGrpCode = vchSeriesGrpDefault,
                     };
                 }
-                case 3763:
+                case RepIDs.RID_GST_EWAY_BILL_AUDIT_DET:
                 {
                     // The dates combine two sources: StartDate and EndDate follow the dashboard,
                     // while the Any* dates span the full current FY starting at
                     // CompSettings.CurFY. The series group is always 0 here and does not take
                     // vchSeriesGrpDefault.
-                    return new RepOptionsDTO { RepID = 3763, Caption = "E-Way Bill Audit Report", ExternalReport = true, DLLName = "BS121", ProjectName = "BS121", CsrName = "CSR_GST_eWayBillAudit", StartDate = currStartDate, EndDate = currEndDate, QuarterNo = 4, StartQuarter = 1, EndQuarter = 4, AccOFName = "---None---", AccountInfoChoice = 1, AllowAllCurrencies = true, AllowAllSeries = true, AllowAllUsers = true, AllowDuplicationFromRepListView = true, AllowTitleChange = true, AltUnitText = "Units", AnyStartDate = CompSettings.CurFY, AnyEndDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), AnyRepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), ApplyEffects = true, ApprovalStatus = 3, BatchEntryStatus = 1, BlockCallAllocationVchInReportForCustomColumn = true, BlockCallRcptVchInReportForCustomColumn = true, BlockCallReportVchInReportForCustomColumn = true, BlockContactMastInReportForCustomCol = true, BlockEmpMastInReportForCustomColumn = true, CallStatus = 2, CurType = 2, CurTypeAllowBoth = true, DaysInYear = 365, EmployeeInfoChoice = 1, EmpOFName = "---None---", EndMonth = 12, EntryStatus = 1, RegionType = 2, FinMonthNo = 12, FormAmtType = 4, tmpGeneralListPos = 1, tmpGeneralList1Pos = 1, tmpGeneralList2Pos = 1, IncludeAllAnalysisType = true, InitRow = 1, Int1 = 1, InterestCalType = 3, InterestType = 3, ItemInfoChoice = 1, ItemOFName = "---None---", lvwAllowSorting = true, MCOFName = "---None---", NoCopies = 1, PaymentModeChoice = 5, PrintNar = true, PrintPageNo = true, PrintStartPageNoFrom = 1, PrintVchNo = true, RepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), RepEMailMsg = "Sending eMail", RepExportMsg = "Creating Export File", ReportFormatName = "STANDARD", RepPrintMsg = "Printing Report", RepSMSMsg = "Sending SMS", RepTitle = "E-Way Bill Audit Report", RoundingOffChoice = 3, RoundOffUptoAmt = 1, ShowOnLV = true, SignDate = System.DateTime.Now, SmallFont = true, SpecialCharacter = "~`!@#$%^&*(){}[]:;',?<>/\\-\"_+=", StartMonth = 1, StartPageNo = 1, EmailSMSNotificationSendToParty = true, AnyStartDateCr = CompSettings.CurFY, AnyEndDateCr = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), WinFonts = true, UnitText = "Units", BlockCallRcptBodyInReportForCustomCol = true, BlockCallAllocationBodyInReportForCustomCol = true, SVMType = 5, TranType = -1, SummaryType = 2, tmpCurTranCode = -1, BusyAppThruReports = true, tmpVchSeriesCode = 0, tmpVchSeriesGrpCode = 0, tmpMCCode = 0, tmpMCGRPCode = 0, tmpBranchCode = 0, tmpMastSeriesGrpCode = 0, DoNotLoadSavedRepopt = true, VchPurcBillDateChs = "V", Text1Len = 20, Text2Len = 20, Text3Len = 20, Text4Len = 20, Text5Len = 20, Text6Len = 20, Text7Len = 20, Text8Len = 20, Text9Len = 20, Text10Len = 20, UnitTextLen = 10, UsedForSyteRia = true, tmpRecType = 0, tmpMasterType1 = 0, tmpRecType1 = 0, tmpMasterType2 = 0, tmpRecType2 = 0, tmpMasterType3 = 0, tmpRecType3 = 0, tmpMasterType4 = 0, tmpRecType4 = 0, tmpMasterType5 = 0, tmpRecType5 = 0, tmpMasterType6 = 0, tmpRecType6 = 0, tmpAGRPCode = 0L, tmpMasterCode1 = 0L, tmpMasterCode2 = 0L, tmpMasterCode3 = 0L, tmpMasterCode4 = 0L, tmpMasterCode5 = 0L, tmpMasterCode6 = 0L, tmpAccCode = 0L, tmpOFMasterType1 = 0, tmpOFMasterType2 = 0, tmpRefGroupCode = 0, tmpRefcode = 0L, tmpVchCode = 0L, tmpItemCategoryCode = 0, tmpAccCategoryCode = 0, tmpOrgRepID = 3763, tmpAmtType = 0, RepOptions = new System.Collections.Generic.List<int> { 275, 1, 2 }, tmpPOType = 0, tmpVchType = 0, tmpOpTrial = false, tmpGenralListPos = 1 };
+                    return new RepOptionsDTO { RepID = RepIDs.RID_GST_EWAY_BILL_AUDIT_DET, Caption = "E-Way Bill Audit Report", ExternalReport = true, DLLName = "BS121", ProjectName = "BS121", CsrName = "CSR_GST_eWayBillAudit", StartDate = currStartDate, EndDate = currEndDate, QuarterNo = 4, StartQuarter = 1, EndQuarter = 4, AccOFName = "---None---", AccountInfoChoice = 1, AllowAllCurrencies = true, AllowAllSeries = true, AllowAllUsers = true, AllowDuplicationFromRepListView = true, AllowTitleChange = true, AltUnitText = "Units", AnyStartDate = CompSettings.CurFY, AnyEndDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), AnyRepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), ApplyEffects = true, ApprovalStatus = 3, BatchEntryStatus = 1, BlockCallAllocationVchInReportForCustomColumn = true, BlockCallRcptVchInReportForCustomColumn = true, BlockCallReportVchInReportForCustomColumn = true, BlockContactMastInReportForCustomCol = true, BlockEmpMastInReportForCustomColumn = true, CallStatus = 2, CurType = 2, CurTypeAllowBoth = true, DaysInYear = 365, EmployeeInfoChoice = 1, EmpOFName = "---None---", EndMonth = 12, EntryStatus = 1, RegionType = 2, FinMonthNo = 12, FormAmtType = 4, tmpGeneralListPos = 1, tmpGeneralList1Pos = 1, tmpGeneralList2Pos = 1, IncludeAllAnalysisType = true, InitRow = 1, Int1 = 1, InterestCalType = 3, InterestType = 3, ItemInfoChoice = 1, ItemOFName = "---None---", lvwAllowSorting = true, MCOFName = "---None---", NoCopies = 1, PaymentModeChoice = 5, PrintNar = true, PrintPageNo = true, PrintStartPageNoFrom = 1, PrintVchNo = true, RepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), RepEMailMsg = "Sending eMail", RepExportMsg = "Creating Export File", ReportFormatName = "STANDARD", RepPrintMsg = "Printing Report", RepSMSMsg = "Sending SMS", RepTitle = "E-Way Bill Audit Report", RoundingOffChoice = 3, RoundOffUptoAmt = 1, ShowOnLV = true, SignDate = System.DateTime.Now, SmallFont = true, SpecialCharacter = "~`!@#$%^&*(){}[]:;',?<>/\\-\"_+=", StartMonth = 1, StartPageNo = 1, EmailSMSNotificationSendToParty = true, AnyStartDateCr = CompSettings.CurFY, AnyEndDateCr = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), WinFonts = true, UnitText = "Units", BlockCallRcptBodyInReportForCustomCol = true, BlockCallAllocationBodyInReportForCustomCol = true, SVMType = 5, TranType = -1, SummaryType = 2, tmpCurTranCode = -1, BusyAppThruReports = true, tmpVchSeriesCode = 0, tmpVchSeriesGrpCode = 0, tmpMCCode = 0, tmpMCGRPCode = 0, tmpBranchCode = 0, tmpMastSeriesGrpCode = 0, DoNotLoadSavedRepopt = true, VchPurcBillDateChs = "V", Text1Len = 20, Text2Len = 20, Text3Len = 20, Text4Len = 20, Text5Len = 20, Text6Len = 20, Text7Len = 20, Text8Len = 20, Text9Len = 20, Text10Len = 20, UnitTextLen = 10, UsedForSyteRia = true, tmpRecType = 0, tmpMasterType1 = 0, tmpRecType1 = 0, tmpMasterType2 = 0, tmpRecType2 = 0, tmpMasterType3 = 0, tmpRecType3 = 0, tmpMasterType4 = 0, tmpRecType4 = 0, tmpMasterType5 = 0, tmpRecType5 = 0, tmpMasterType6 = 0, tmpRecType6 = 0, tmpAGRPCode = 0L, tmpMasterCode1 = 0L, tmpMasterCode2 = 0L, tmpMasterCode3 = 0L, tmpMasterCode4 = 0L, tmpMasterCode5 = 0L, tmpMasterCode6 = 0L, tmpAccCode = 0L, tmpOFMasterType1 = 0, tmpOFMasterType2 = 0, tmpRefGroupCode = 0, tmpRefcode = 0L, tmpVchCode = 0L, tmpItemCategoryCode = 0, tmpAccCategoryCode = 0, tmpOrgRepID = RepIDs.RID_GST_EWAY_BILL_AUDIT_DET, tmpAmtType = 0, RepOptions = new System.Collections.Generic.List<int> { 275, 1, 2 }, tmpPOType = 0, tmpVchType = 0, tmpOpTrial = false, tmpGenralListPos = 1 };
                 }
-                case 4035:
+                case RepIDs.RID_GST_EINVOICE_AUDIT_DET:
                 {
-                    return new RepOptionsDTO { RepID = 4035, Caption = "E-Invoice Audit Report", ExternalReport = true, DLLName = "BS121", ProjectName = "BS121", CsrName = "CSR_EInvoiceAudit", StartDate = currStartDate, EndDate = currEndDate, QuarterNo = 4, StartQuarter = 1, EndQuarter = 4, AccOFName = "---None---", AccountInfoChoice = 1, AllowAllCurrencies = true, AllowAllSeries = true, AllowAllUsers = true, AllowDuplicationFromRepListView = true, AllowTitleChange = true, AltUnitText = "Units", AnyStartDate = CompSettings.CurFY, AnyEndDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), AnyRepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), ApplyEffects = true, ApprovalStatus = 3, BatchEntryStatus = 1, BlockCallAllocationVchInReportForCustomColumn = true, BlockCallRcptVchInReportForCustomColumn = true, BlockCallReportVchInReportForCustomColumn = true, BlockContactMastInReportForCustomCol = true, BlockEmpMastInReportForCustomColumn = true, CallStatus = 2, CurType = 2, CurTypeAllowBoth = true, DaysInYear = 365, EmployeeInfoChoice = 1, EmpOFName = "---None---", EndMonth = 12, EntryStatus = 1, RegionType = 2, FinMonthNo = 12, FormAmtType = 4, tmpGeneralListPos = 1, tmpGeneralList1Pos = 1, tmpGeneralList2Pos = 1, IncludeAllAnalysisType = true, InitRow = 1, Int1 = 1, InterestCalType = 3, InterestType = 3, ItemInfoChoice = 1, ItemOFName = "---None---", lvwAllowSorting = true, MCOFName = "---None---", NoCopies = 1, PaymentModeChoice = 5, PrintNar = true, PrintPageNo = true, PrintStartPageNoFrom = 1, PrintVchNo = true, RepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), RepEMailMsg = "Sending eMail", RepExportMsg = "Creating Export File", ReportFormatName = "STANDARD", RepPrintMsg = "Printing Report", RepSMSMsg = "Sending SMS", RepTitle = "E-Invoice Audit Report", RoundingOffChoice = 3, RoundOffUptoAmt = 1, ShowOnLV = true, SignDate = System.DateTime.Now, SmallFont = true, SpecialCharacter = "~`!@#$%^&*(){}[]:;',?<>/\\-\"_+=", StartMonth = 1, StartPageNo = 1, EmailSMSNotificationSendToParty = true, AnyStartDateCr = CompSettings.CurFY, AnyEndDateCr = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), WinFonts = true, UnitText = "Units", BlockCallRcptBodyInReportForCustomCol = true, BlockCallAllocationBodyInReportForCustomCol = true, SVMType = 5, TranType = -1, SummaryType = 2, tmpCurTranCode = -1, BusyAppThruReports = true, tmpVchSeriesCode = 0, tmpVchSeriesGrpCode = 0, tmpMCCode = 0, tmpMCGRPCode = 0, tmpBranchCode = 0, tmpMastSeriesGrpCode = 0, DoNotLoadSavedRepopt = true, VchPurcBillDateChs = "V", Text1Len = 20, Text2Len = 20, Text3Len = 20, Text4Len = 20, Text5Len = 20, Text6Len = 20, Text7Len = 20, Text8Len = 20, Text9Len = 20, Text10Len = 20, UnitTextLen = 10, UsedForSyteRia = true, tmpRecType = 0, tmpMasterType1 = 0, tmpRecType1 = 0, tmpMasterType2 = 0, tmpRecType2 = 0, tmpMasterType3 = 0, tmpRecType3 = 0, tmpMasterType4 = 0, tmpRecType4 = 0, tmpMasterType5 = 0, tmpRecType5 = 0, tmpMasterType6 = 0, tmpRecType6 = 0, tmpAGRPCode = 0L, tmpMasterCode1 = 0L, tmpMasterCode2 = 0L, tmpMasterCode3 = 0L, tmpMasterCode4 = 0L, tmpMasterCode5 = 0L, tmpMasterCode6 = 0L, tmpAccCode = 0L, tmpOFMasterType1 = 0, tmpOFMasterType2 = 0, tmpRefGroupCode = 0, tmpRefcode = 0L, tmpVchCode = 0L, tmpItemCategoryCode = 0, tmpAccCategoryCode = 0, tmpOrgRepID = 4035, tmpAmtType = 0, RepOptions = new System.Collections.Generic.List<int> { 275, 1, 2 }, tmpPOType = 0, tmpVchType = 0, tmpOpTrial = false, tmpGenralListPos = 1 };
+                    return new RepOptionsDTO { RepID = RepIDs.RID_GST_EINVOICE_AUDIT_DET, Caption = "E-Invoice Audit Report", ExternalReport = true, DLLName = "BS121", ProjectName = "BS121", CsrName = "CSR_EInvoiceAudit", StartDate = currStartDate, EndDate = currEndDate, QuarterNo = 4, StartQuarter = 1, EndQuarter = 4, AccOFName = "---None---", AccountInfoChoice = 1, AllowAllCurrencies = true, AllowAllSeries = true, AllowAllUsers = true, AllowDuplicationFromRepListView = true, AllowTitleChange = true, AltUnitText = "Units", AnyStartDate = CompSettings.CurFY, AnyEndDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), AnyRepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), ApplyEffects = true, ApprovalStatus = 3, BatchEntryStatus = 1, BlockCallAllocationVchInReportForCustomColumn = true, BlockCallRcptVchInReportForCustomColumn = true, BlockCallReportVchInReportForCustomColumn = true, BlockContactMastInReportForCustomCol = true, BlockEmpMastInReportForCustomColumn = true, CallStatus = 2, CurType = 2, CurTypeAllowBoth = true, DaysInYear = 365, EmployeeInfoChoice = 1, EmpOFName = "---None---", EndMonth = 12, EntryStatus = 1, RegionType = 2, FinMonthNo = 12, FormAmtType = 4, tmpGeneralListPos = 1, tmpGeneralList1Pos = 1, tmpGeneralList2Pos = 1, IncludeAllAnalysisType = true, InitRow = 1, Int1 = 1, InterestCalType = 3, InterestType = 3, ItemInfoChoice = 1, ItemOFName = "---None---", lvwAllowSorting = true, MCOFName = "---None---", NoCopies = 1, PaymentModeChoice = 5, PrintNar = true, PrintPageNo = true, PrintStartPageNoFrom = 1, PrintVchNo = true, RepDate = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), RepEMailMsg = "Sending eMail", RepExportMsg = "Creating Export File", ReportFormatName = "STANDARD", RepPrintMsg = "Printing Report", RepSMSMsg = "Sending SMS", RepTitle = "E-Invoice Audit Report", RoundingOffChoice = 3, RoundOffUptoAmt = 1, ShowOnLV = true, SignDate = System.DateTime.Now, SmallFont = true, SpecialCharacter = "~`!@#$%^&*(){}[]:;',?<>/\\-\"_+=", StartMonth = 1, StartPageNo = 1, EmailSMSNotificationSendToParty = true, AnyStartDateCr = CompSettings.CurFY, AnyEndDateCr = new System.DateTime(CompSettings.CurFY.Year + 1, 3, 31), WinFonts = true, UnitText = "Units", BlockCallRcptBodyInReportForCustomCol = true, BlockCallAllocationBodyInReportForCustomCol = true, SVMType = 5, TranType = -1, SummaryType = 2, tmpCurTranCode = -1, BusyAppThruReports = true, tmpVchSeriesCode = 0, tmpVchSeriesGrpCode = 0, tmpMCCode = 0, tmpMCGRPCode = 0, tmpBranchCode = 0, tmpMastSeriesGrpCode = 0, DoNotLoadSavedRepopt = true, VchPurcBillDateChs = "V", Text1Len = 20, Text2Len = 20, Text3Len = 20, Text4Len = 20, Text5Len = 20, Text6Len = 20, Text7Len = 20, Text8Len = 20, Text9Len = 20, Text10Len = 20, UnitTextLen = 10, UsedForSyteRia = true, tmpRecType = 0, tmpMasterType1 = 0, tmpRecType1 = 0, tmpMasterType2 = 0, tmpRecType2 = 0, tmpMasterType3 = 0, tmpRecType3 = 0, tmpMasterType4 = 0, tmpRecType4 = 0, tmpMasterType5 = 0, tmpRecType5 = 0, tmpMasterType6 = 0, tmpRecType6 = 0, tmpAGRPCode = 0L, tmpMasterCode1 = 0L, tmpMasterCode2 = 0L, tmpMasterCode3 = 0L, tmpMasterCode4 = 0L, tmpMasterCode5 = 0L, tmpMasterCode6 = 0L, tmpAccCode = 0L, tmpOFMasterType1 = 0, tmpOFMasterType2 = 0, tmpRefGroupCode = 0, tmpRefcode = 0L, tmpVchCode = 0L, tmpItemCategoryCode = 0, tmpAccCategoryCode = 0, tmpOrgRepID = RepIDs.RID_GST_EINVOICE_AUDIT_DET, tmpAmtType = 0, RepOptions = new System.Collections.Generic.List<int> { 275, 1, 2 }, tmpPOType = 0, tmpVchType = 0, tmpOpTrial = false, tmpGenralListPos = 1 };
                 }
-                case 21:
+                case RepIDs.RID_ACC_REGISTER:
                     // Sales and purchases share report 21. The registry entry for each tile's menu
                     // code supplies the defaults before the dashboard dates and caption are
                     // applied.
@@ -2157,7 +2157,7 @@ namespace Presentation.ViewModels
                     }
                     break;
 
-                case 17:
+                case RepIDs.RID_ACC_REGISTER_PYMT_RCPT:
                     // Receipts and payments share report 17 and are told apart by vchType 14 or
                     // 19, each with its own menu code for default initialisation.
                     if (vchType == VoucherConstants.RECEIPT)
