@@ -457,8 +457,8 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Fills in a BCN only for inward stock with generation enabled, and never for CONTROL_DISC
-        /// or CONTROL_MARKUP voucher types. It never overwrites an existing BarcodeNo, and an
+        /// Fills in a BCN only for inward stock with generation enabled, and never for sale order
+        /// or purchase order voucher types. It never overwrites an existing BarcodeNo, and an
         /// out-of-range index does nothing.
         /// </summary>
         public void AutoAssignBCN(int rowIndex)
@@ -469,7 +469,7 @@ namespace Presentation.ViewModels
             if (!IsQtyIn())
                 return;
 
-            if (_vchType == CONTROL_DISC || _vchType == CONTROL_MARKUP)
+            if (_vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.PURCHASE_ORDER)
                 return;
 
             if (rowIndex >= 0 && rowIndex < ParamRows.Count)
@@ -548,7 +548,7 @@ namespace Presentation.ViewModels
                 if (_vchType == (short)(int)VchType.PURCHASE || 
                     _vchType == (short)(int)VchType.BRK_PURC ||
                     _vchType == (short)(int)VchType.SALE_RETURN ||
-                    _vchType == CONTROL_MARKUP ||
+                    _vchType == VoucherConstants.PURCHASE_ORDER ||
                     _vchType == (short)(int)VchType.PURC_ORDER ||
                     _vchType == (short)(int)VchType.PURC_ORDER_RECEIPT)
                     return true;
@@ -579,7 +579,7 @@ namespace Presentation.ViewModels
                 _vchType == (short)(int)VchType.CST_PURC_RETURN_CM)
                 return true;
             // For this voucher type, transaction types 0, 2 and 5 are treated as challan returns.
-            if (_vchType == CONTROL_LIST_PRICE && (_tranType == 0 || _tranType == 2 || _tranType == 5)) // challan return
+            if (_vchType == VoucherConstants.MATERIAL_ISSUE && (_tranType == 0 || _tranType == 2 || _tranType == 5)) // challan return
                 return true;
             if (_vchType == (short)(int)VchType.CMEMO)
                 return true;
@@ -588,12 +588,12 @@ namespace Presentation.ViewModels
 
         public bool IsSaleOrder()
         {
-            return _vchType == CONTROL_DISC || _vchType == (short)(int)VchType.SO_ISSUE;
+            return _vchType == VoucherConstants.SALE_ORDER || _vchType == (short)(int)VchType.SO_ISSUE;
         }
 
         public bool IsPurcOrder()
         {
-            return _vchType == CONTROL_MARKUP || 
+            return _vchType == VoucherConstants.PURCHASE_ORDER || 
                    _vchType == (short)(int)VchType.PURC_ORDER ||
                    _vchType == (short)(int)VchType.PURC_ORDER_RECEIPT;
         }
@@ -609,7 +609,7 @@ namespace Presentation.ViewModels
                     _vchType == (short)(int)VchType.CST_PURC_RETURN_CM ||
                     _vchType == (short)(int)VchType.CST_PURC_RETURN ||
                     _vchType == (short)(int)VchType.CST_PURC_RETURN_BILL ||
-                    _vchType == CONTROL_LIST_PRICE ||
+                    _vchType == VoucherConstants.MATERIAL_ISSUE ||
                     _vchType == (short)(int)(VchType.BRK_PURC))
                 {
                     return true;
@@ -625,7 +625,7 @@ namespace Presentation.ViewModels
 
         public bool IsSaleChallan()
         {
-            return _vchType == CONTROL_LIST_PRICE && _tranType == 3;
+            return _vchType == VoucherConstants.MATERIAL_ISSUE && _tranType == 3;
         }
 
         #endregion

@@ -24,7 +24,7 @@ namespace Presentation.ViewModels
             var rowModel = ParamRows[row];
 
             double totQty, maxQty = 0, altQty1 = 0, mrp = 0, conFact = 0, dblQty, salePrice = 0;
-            int controlYpe = 0;
+            int controlType = 0;
             totQty = 0;
             // Read the typed quantities before Qty is zeroed, so GetTotQty(row) below does not
             // count this row towards the total.
@@ -107,9 +107,9 @@ namespace Presentation.ViewModels
             // price comes from discount and markup. Without them, it goes straight to the price
             // column.
             if (CompSettings.EnableParamDisc || CompSettings.EnableParamMarkup)
-                controlYpe = CONTROL_LIST_PRICE;
+                controlType = CONTROL_LIST_PRICE;
             else
-                controlYpe = CONTROL_PRICE;
+                controlType = CONTROL_PRICE;
 
             if (!IsPurcReturn())
             {
@@ -203,7 +203,7 @@ namespace Presentation.ViewModels
                             conFact = CommonFnc.DivideNum(amt, altQty1);
                             conFact = Math.Abs(conFact);
                             if (!CommonFnc.IfZero(conFact))
-                                OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum(conFact, 16, CompSettings.CurDecimal, true));
+                                OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum(conFact, 16, CompSettings.CurDecimal, true));
                         }
                     }
                     else
@@ -218,34 +218,34 @@ namespace Presentation.ViewModels
 
                             if (!IsQtyIn() || !_manualMode || IsSaleReturn())
                             {
-                                OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum(salePrice, 16, CompSettings.CurDecimal, true));
+                                OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum(salePrice, 16, CompSettings.CurDecimal, true));
                             }
                             else if (CompSettings.EnableParamDisc || CompSettings.EnableParamMarkup)
                             {
                                 if (_paramStockInput?.ApplyPriceOnAltUnit == true)
                                 {
                                     if (CommonFnc.IfNotZero((double)rowModel.ListPriceAlt))
-                                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.ListPriceAlt, 16, CompSettings.CurDecimal, true));
+                                        OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum((double)rowModel.ListPriceAlt, 16, CompSettings.CurDecimal, true));
                                 }
                                 else
                                 {
                                     if (CommonFnc.IfNotZero((double)rowModel.ListPrice))
-                                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
+                                        OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum((double)rowModel.ListPrice, 16, CompSettings.CurDecimal, true));
                                 }
                             }
                             else
                             {
                                 if (_paramStockInput?.ApplyPriceOnAltUnit == true)
-                                    OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.AltUnitPrice, 16, CompSettings.CurDecimal, true));
+                                    OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum((double)rowModel.AltUnitPrice, 16, CompSettings.CurDecimal, true));
                                 else
-                                    OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum((double)rowModel.MainUnitPrice, 16, CompSettings.CurDecimal, true));
+                                    OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum((double)rowModel.MainUnitPrice, 16, CompSettings.CurDecimal, true));
                             }
                         }
                         else if (!IsQtyIn() || !_manualMode || IsSaleReturn())
                         {
                             // With no row price, the item's default sale price is used, but only
                             // outside inward manual entry.
-                            OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum(_paramStockInput?.SalesPrice ?? 0, 16, CompSettings.CurDecimal, true));
+                            OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum(_paramStockInput?.SalesPrice ?? 0, 16, CompSettings.CurDecimal, true));
                         }
                     }
                 }
@@ -255,7 +255,7 @@ namespace Presentation.ViewModels
                     // falls back to amount over quantity when there is no default price.
                     if (CommonFnc.IfNotZero(_paramStockInput?.SalesPrice ?? 0))
                     {
-                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum(_paramStockInput?.SalesPrice ?? 0, 16, CompSettings.CurDecimal, true));
+                        OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum(_paramStockInput?.SalesPrice ?? 0, 16, CompSettings.CurDecimal, true));
                     }
                     else if (_vchType == VoucherConstants.STOCK_TRANSFER)
                     {
@@ -268,7 +268,7 @@ namespace Presentation.ViewModels
                         conFact = CommonFnc.DivideNum(amt, altQty1);
                         conFact = Math.Abs(conFact);
                         if (!CommonFnc.IfZero(conFact))
-                            OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum(conFact, 16, CompSettings.CurDecimal, true));
+                            OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum(conFact, 16, CompSettings.CurDecimal, true));
                     }
                 }
             }
@@ -301,7 +301,7 @@ namespace Presentation.ViewModels
                     conFact = CommonFnc.DivideNum(amt, altQty1);
                     conFact = Math.Abs(conFact);
                     if (!CommonFnc.IfZero(conFact))
-                        OnSetGridTextRequested?.Invoke(row, controlYpe, CommonFnc.FormatNum(conFact, 16, CompSettings.CurDecimal, true));
+                        OnSetGridTextRequested?.Invoke(row, controlType, CommonFnc.FormatNum(conFact, 16, CompSettings.CurDecimal, true));
                 }
             }
 
@@ -616,10 +616,9 @@ namespace Presentation.ViewModels
             if (count > 4) paramStr += " " + CommonFnc.PadRight(paramData.Param5 ?? "", paramCol[4].ParamMaxChar);
 
             string tmpStr1 = "";
-            // CONTROL_ALT_QTY is passed here as the field width of the number.
-            tmpStr1 += " " + CommonFnc.FormatNum(paramData.tmpBalance1, CONTROL_ALT_QTY, CompSettings.QtyDecimal, false, true) + " " + CommonFnc.PadRight(_paramStockInput?.MainCurUnitName ?? "", 5);
+            tmpStr1 += " " + CommonFnc.FormatNum(paramData.tmpBalance1, 10, CompSettings.QtyDecimal, false, true) + " " + CommonFnc.PadRight(_paramStockInput?.MainCurUnitName ?? "", 5);
             if (_paramStockInput?.AltCurUnitReq == true)
-                tmpStr1 += " " + CommonFnc.FormatNum(paramData.tmpBalance2, CONTROL_ALT_QTY, CompSettings.QtyDecimal, false, true) + " " + CommonFnc.PadRight(_paramStockInput?.AltCurUnitName ?? "", 5);
+                tmpStr1 += " " + CommonFnc.FormatNum(paramData.tmpBalance2, 10, CompSettings.QtyDecimal, false, true) + " " + CommonFnc.PadRight(_paramStockInput?.AltCurUnitName ?? "", 5);
 
             if (CompSettings.PackagingUnit && _paramStockInput?.PackingUnitReq == true)
             {
@@ -633,10 +632,10 @@ namespace Presentation.ViewModels
             if (!_ifConsumedGoods)
             {
                 if (CompSettings.MaintainMRPwithParam)
-                    tmpStr1 += " | M.R.P.: " + CommonFnc.FormatNum(paramData.MRP, CONTROL_ALT_QTY, CompSettings.CurDecimal, false, true);
+                    tmpStr1 += " | M.R.P.: " + CommonFnc.FormatNum(paramData.MRP, 10, CompSettings.CurDecimal, false, true);
 
                 if (CompSettings.MaintainSalesPricewithParam)
-                    tmpStr1 += " | Sale Price: " + CommonFnc.FormatNum(latestSP, CONTROL_ALT_QTY, CompSettings.CurDecimal, false, true);
+                    tmpStr1 += " | Sale Price: " + CommonFnc.FormatNum(latestSP, 10, CompSettings.CurDecimal, false, true);
             }
 
             // Balances and prices are left off for inward dropdown entry, except for sale returns

@@ -324,8 +324,8 @@ namespace Presentation.ViewModels
             // every price comes directly from the pending stock.
             if (_vchType == VoucherConstants.STOCK_TRANSFER || _vchType == VoucherConstants.STOCK_JOURNAL || _vchType == VoucherConstants.PRODUCTION || _vchType == VoucherConstants.UNASSEMBLE ||
                 (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 0) ||
-                (_vchType == CONTROL_LIST_PRICE && _tranType == 0) ||
-                (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 2) || (_vchType == CONTROL_LIST_PRICE && _tranType == 2))
+                (_vchType == VoucherConstants.MATERIAL_ISSUE && _tranType == 0) ||
+                (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 2) || (_vchType == VoucherConstants.MATERIAL_ISSUE && _tranType == 2))
             {
                 restrictValueChgForUtility = false;
             }
@@ -670,7 +670,7 @@ namespace Presentation.ViewModels
                         double selectQty = (IsSaleReturn() || availQty <= item1Qty) ? availQty : item1Qty;
                         ParamRows[row].Qty = (decimal)selectQty;
                         OnSetGridTextRequested?.Invoke(row, 9,
-                            CommonFnc.FormatNum(selectQty, CONTROL_DISC, CompSettings.QtyDecimal, true, false));
+                            CommonFnc.FormatNum(selectQty, 12, CompSettings.QtyDecimal, true, false));
                     }
 
                     // MRP and sales price are pushed only when the stock value is nonzero and
@@ -689,7 +689,7 @@ namespace Presentation.ViewModels
                             CommonFnc.FormatNum(item.SalesPrice, CONTROL_BCN_PURC, CompSettings.CurDecimal, true, false));
                     }
 
-                    if (_vchType == VoucherConstants.STOCK_TRANSFER || (_vchType == CONTROL_LIST_PRICE && (_tranType == 0 || _tranType == 2)))
+                    if (_vchType == VoucherConstants.STOCK_TRANSFER || (_vchType == VoucherConstants.MATERIAL_ISSUE && (_tranType == 0 || _tranType == 2)))
                     {
                         if (GetParamNewRefPrice(ParamRows[row].Param1, ParamRows[row].Param2,
                             ParamRows[row].Param3, ParamRows[row].Param4, ParamRows[row].Param5,
@@ -862,7 +862,7 @@ namespace Presentation.ViewModels
                     {
                         paramRow.Qty = (decimal)Math.Abs(remQty);
                         OnSetGridTextRequested?.Invoke(row, 9,
-                            CommonFnc.FormatNum(Math.Abs(remQty), CONTROL_DISC, CompSettings.QtyDecimal, true, false));
+                            CommonFnc.FormatNum(Math.Abs(remQty), 12, CompSettings.QtyDecimal, true, false));
                     }
                 }
                 else
@@ -871,7 +871,7 @@ namespace Presentation.ViewModels
                     {
                         paramRow.Qty = (decimal)remQty;
                         OnSetGridTextRequested?.Invoke(row, 9,
-                            CommonFnc.FormatNum(remQty, CONTROL_DISC, CompSettings.QtyDecimal, true, false));
+                            CommonFnc.FormatNum(remQty, 12, CompSettings.QtyDecimal, true, false));
                     }
                 }
             }
@@ -1047,7 +1047,7 @@ namespace Presentation.ViewModels
             string txtQtyIn;
             // Consumed goods, and job-work opening except for that voucher type, use the
             // consumption label before any in or out choice.
-            if (_ifConsumedGoods || (_ifJobWorkOpening && _vchType != CONTROL_DISC))
+            if (_ifConsumedGoods || (_ifJobWorkOpening && _vchType != VoucherConstants.SALE_ORDER))
                 txtQtyIn = "Qty. to be Consumed";
             else if (!IsQtyIn())
                 txtQtyIn = _vchType == VoucherConstants.OP_BAL ? "Qty. In" : "Qty. Out";

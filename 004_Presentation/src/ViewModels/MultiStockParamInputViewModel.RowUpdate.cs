@@ -76,7 +76,7 @@ namespace Presentation.ViewModels
             // The main-unit balance is always part of the balance text. Whether that text is shown
             // at all is decided further down.
             stockBalDetail += " " + CommonFnc.FormatNum(
-                paramData.tmpBalance1, CONTROL_ALT_QTY, 
+                paramData.tmpBalance1, 10, 
                 CompSettings.QtyDecimal, false, true) + " ";
             stockBalDetail += CommonFnc.PadRight(_paramStockInput?.MainCurUnitName ?? "", 5);
 
@@ -84,7 +84,7 @@ namespace Presentation.ViewModels
             if (_paramStockInput?.AltCurUnitReq ?? false)
             {
                 stockBalDetail += " " + CommonFnc.FormatNum(
-                    paramData.tmpBalance2, CONTROL_ALT_QTY, 
+                    paramData.tmpBalance2, 10, 
                     CompSettings.QtyDecimal, false, true) + " ";
                 stockBalDetail += CommonFnc.PadRight(_paramStockInput?.AltCurUnitName ?? "", 5);
             }
@@ -110,7 +110,7 @@ namespace Presentation.ViewModels
             if (CompSettings.MaintainMRPwithParam)
             {
                 stockBalDetail += "MRP=" + CommonFnc.FormatNum(
-                    paramData.MRP, CONTROL_ALT_QTY, 
+                    paramData.MRP, 10, 
                     CompSettings.CurDecimal, false, true);
             }
 
@@ -123,7 +123,7 @@ namespace Presentation.ViewModels
             if (CompSettings.MaintainSalesPricewithParam)
             {
                 stockBalDetail += "SP=" + CommonFnc.FormatNum(
-                    latestSP, CONTROL_ALT_QTY, 
+                    latestSP, 10, 
                     CompSettings.CurDecimal, false, true) + ")";
             }
             else if (CompSettings.MaintainMRPwithParam)

@@ -577,8 +577,8 @@ namespace Presentation.ViewModels
             _dropdownMode = false;
             _dropdownModeQtyIn = false;
             bool isMfg = (_vchType == 3);
-            bool isDiscStd = (_vchType == CONTROL_DISC || _vchType == VoucherConstants.SALE_QUOTATION);
-            bool isMkpStd = (_vchType == CONTROL_MARKUP);
+            bool isDiscStd = (_vchType == VoucherConstants.SALE_ORDER || _vchType == VoucherConstants.SALE_QUOTATION);
+            bool isMkpStd = (_vchType == VoucherConstants.PURCHASE_ORDER);
             // Manufacturing vouchers always take manual barcode entry. Other incoming stock takes
             // it from the company generation mode, where 1 means manual. For discount, markup and
             // consumed-goods cases the earlier manual mode is left unchanged.
@@ -652,8 +652,8 @@ namespace Presentation.ViewModels
             // Purchase-side vouchers take the purchase structure names, and all others take the
             // sale names. The general structure name is the fallback when the chosen one is blank,
             // and after that the master with code 501 (markup uses 526).
-            bool isPur = (_vchType == VoucherConstants.PURCHASE || _vchType == CONTROL_MARKUP || _vchType == VoucherConstants.PURCHASE_QUOTATION || _vchType == CONTROL_ALT_QTY ||
-                          (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 3) || (_vchType == CONTROL_LIST_PRICE && _tranType == 4));
+            bool isPur = (_vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.PURCHASE_ORDER || _vchType == VoucherConstants.PURCHASE_QUOTATION || _vchType == VoucherConstants.PURCHASE_RETURN ||
+                          (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 3) || (_vchType == VoucherConstants.MATERIAL_ISSUE && _tranType == 4));
             if (isPur)
             {
                 discStructName = input.PurcDiscStructName ?? "";
@@ -679,8 +679,8 @@ namespace Presentation.ViewModels
                 }
             }
             string markupStructName = "";
-            isPur = (_vchType == VoucherConstants.PURCHASE || _vchType == CONTROL_MARKUP || _vchType == VoucherConstants.PURCHASE_QUOTATION || _vchType == CONTROL_ALT_QTY ||
-                          (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 3) || (_vchType == CONTROL_LIST_PRICE && _tranType == 4));
+            isPur = (_vchType == VoucherConstants.PURCHASE || _vchType == VoucherConstants.PURCHASE_ORDER || _vchType == VoucherConstants.PURCHASE_QUOTATION || _vchType == VoucherConstants.PURCHASE_RETURN ||
+                          (_vchType == VoucherConstants.MATERIAL_RECEIPT && _tranType == 3) || (_vchType == VoucherConstants.MATERIAL_ISSUE && _tranType == 4));
             if (isPur)
             {
                 markupStructName = input.PurcMarkupStructName ?? "";

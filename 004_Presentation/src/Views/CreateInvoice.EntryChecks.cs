@@ -390,10 +390,10 @@ namespace Presentation.Views
                 // Batch No (batch-by-batch items, only for applicable voucher types)
                 if (CompSettings.BatchByBatch &&
                     item.tmpItemMast?.BatchByBatch == true &&
-                    viewModel.VchType != CONTROL_NETTAMT &&
+                    viewModel.VchType != VoucherConstants.SALE_QUOTATION &&
                     viewModel.VchType != VoucherConstants.PURCHASE_QUOTATION &&
-                    viewModel.VchType != CONTROL_EXPIRY &&
-                    viewModel.VchType != CONTROL_BCN &&
+                    viewModel.VchType != VoucherConstants.SALE_ORDER &&
+                    viewModel.VchType != VoucherConstants.PURCHASE_ORDER &&
                     viewModel.VchType != VoucherConstants.PURCHASE_INDENT)
                 {
                     // Sale and purchase types 2, 9, 3 and 10 with transaction type 6 may leave the

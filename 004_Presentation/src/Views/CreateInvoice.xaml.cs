@@ -634,7 +634,7 @@ namespace Presentation.Views
 
                     // In modify mode (2), the quantity-based price update is skipped for these
                     // voucher types, so the stored price is kept.
-                    if (!(_inputMode == 2 && (_vchType == CONTROL_BATCHNO || _vchType == VoucherConstants.MATERIAL_RECEIPT)))
+                    if (!(_inputMode == 2 && (_vchType == VoucherConstants.MATERIAL_ISSUE || _vchType == VoucherConstants.MATERIAL_RECEIPT)))
                     {
                         UpdatePriceFromQty(p_Row, itemVm);
                     }
