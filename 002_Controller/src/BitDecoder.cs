@@ -5,33 +5,33 @@ internal struct BitDecoder
 	/// </summary>
 	private uint Probability;
 
-	public uint Decode(G69C5690 rangeDecoder)
+	public uint Decode(RangeDecoder rangeDecoder)
 	{
 		// Splits the range in proportion to Probability; a range of 2^32-1 with Probability 1024
 		// gives a bound near 2^31.
-		uint bound = (rangeDecoder.OFA32D1F >> 11) * Probability;
-		if (rangeDecoder.P307D018 < bound)
+		uint bound = (rangeDecoder.Range >> 11) * Probability;
+		if (rangeDecoder.Code < bound)
 		{
-			rangeDecoder.OFA32D1F = bound;
+			rangeDecoder.Range = bound;
 			// Moves Probability 1/32 of the way toward its limit, so it stays strictly between 0
 			// and 2048.
 			Probability += (2048 - Probability) >> 5;
 			// Below 2^24 the range is too narrow for the next split, so one input byte is shifted
 			// in.
-			if (rangeDecoder.OFA32D1F < 16777216)
+			if (rangeDecoder.Range < 16777216)
 			{
-				rangeDecoder.P307D018 = (rangeDecoder.P307D018 << 8) | (byte)rangeDecoder.CEA8B42C.ReadByte();
-				rangeDecoder.OFA32D1F <<= 8;
+				rangeDecoder.Code = (rangeDecoder.Code << 8) | (byte)rangeDecoder.Stream.ReadByte();
+				rangeDecoder.Range <<= 8;
 			}
 			return 0u;
 		}
-		rangeDecoder.OFA32D1F -= bound;
-		rangeDecoder.P307D018 -= bound;
+		rangeDecoder.Range -= bound;
+		rangeDecoder.Code -= bound;
 		Probability -= Probability >> 5;
-		if (rangeDecoder.OFA32D1F < 16777216)
+		if (rangeDecoder.Range < 16777216)
 		{
-			rangeDecoder.P307D018 = (rangeDecoder.P307D018 << 8) | (byte)rangeDecoder.CEA8B42C.ReadByte();
-			rangeDecoder.OFA32D1F <<= 8;
+			rangeDecoder.Code = (rangeDecoder.Code << 8) | (byte)rangeDecoder.Stream.ReadByte();
+			rangeDecoder.Range <<= 8;
 		}
 		return 1u;
 	}

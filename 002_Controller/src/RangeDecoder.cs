@@ -2,28 +2,28 @@
 // only the fields BitDecoder uses, and the start every LZMA range decoder makes.
 using System.IO;
 
-internal class G69C5690
+internal class RangeDecoder
 {
     /// <summary>Current range width.</summary>
-    public uint OFA32D1F;
+    public uint Range;
 
     /// <summary>Code value read so far, always below the range.</summary>
-    public uint P307D018;
+    public uint Code;
 
     /// <summary>Compressed input.</summary>
-    public Stream CEA8B42C;
+    public Stream Stream;
 
     /// <summary>
     /// Starts decoding stream: full range, and the code from its first five bytes.
     /// </summary>
-    public G69C5690(Stream stream)
+    public RangeDecoder(Stream stream)
     {
-        CEA8B42C = stream;
-        OFA32D1F = uint.MaxValue;
-        P307D018 = 0;
+        Stream = stream;
+        Range = uint.MaxValue;
+        Code = 0;
         for (int i = 0; i < 5; i++)
         {
-            P307D018 = (P307D018 << 8) | (byte)CEA8B42C.ReadByte();
+            Code = (Code << 8) | (byte)Stream.ReadByte();
         }
     }
 }
