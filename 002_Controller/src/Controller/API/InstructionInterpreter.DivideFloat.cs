@@ -1,5 +1,5 @@
 namespace Controller.API;
-public partial class JFAA46B9 {
+public partial class InstructionInterpreter {
     private void H6A01B0F() {
         // Divisor is on top, so pop it first.
         H3093623 divisorEntry = G9B1699A.O1A3C883();

@@ -1,5 +1,5 @@
 namespace Controller.API;
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
     private void A78FC521()
     {

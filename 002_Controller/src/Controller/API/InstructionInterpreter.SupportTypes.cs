@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using Object = System.Object;
 namespace Controller.API;
 
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
     private sealed partial class B889883E : G1B91D2F
     {

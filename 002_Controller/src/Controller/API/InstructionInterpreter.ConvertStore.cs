@@ -2,7 +2,7 @@ using System;
 
 namespace Controller.API
 {
-    public partial class JFAA46B9
+    public partial class InstructionInterpreter
     {
         private void D5A02A1A()
         {

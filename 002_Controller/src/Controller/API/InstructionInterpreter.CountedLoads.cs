@@ -1,7 +1,7 @@
 using System;
 namespace Controller.API;
 
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
     private void G72315A9()
     {

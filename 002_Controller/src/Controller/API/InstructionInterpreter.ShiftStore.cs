@@ -1,25 +1,25 @@
 namespace Controller.API;
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
     private void D18B4018()
     {
         // The shift count sits on top of the stack, so it is popped before the value. Swapping
         // these two pops would shift the count by the value.
-        JFAA46B9.H3093623 shiftOperand = G9B1699A.O1A3C883();
+        InstructionInterpreter.H3093623 shiftOperand = G9B1699A.O1A3C883();
         int state;
         // Holding the value as uint makes the right shift fill with zero bits, so a negative input
         // comes out non-negative.
         uint value = G9B1699A.O1A3C883().P51CE184();
         int shiftCount = shiftOperand.I71CC295();
         short localIndex;
-        JFAA46B9.H3093623 stored, shifted;
+        InstructionInterpreter.H3093623 stored, shifted;
         while (true)
         {
             state = -541131475;
             state = (byte)((uint)((state & state) / (state & state)) > (uint)(state % -365389280 >> state / 1949184516) ? 1 : 0);
             if ((state + -282696528 | state + (int)((uint)(93218315 / ~state) / 1455230768u)) != 0)
             {
-                shifted = new JFAA46B9.OB903235((int)(value >> (shiftCount & ((int)((uint)state >> 0) >> state) - -31)));
+                shifted = new InstructionInterpreter.OB903235((int)(value >> (shiftCount & ((int)((uint)state >> 0) >> state) - -31)));
                 state |= -1986602220;
                 localIndex = M192F589.M41A0E9A();
                 state = 21812 | state;
@@ -43,7 +43,7 @@ public partial class JFAA46B9
     {
         while (true)
         {
-            JFAA46B9.H3093623 local;
+            InstructionInterpreter.H3093623 local;
             sbyte state;
             short localIndex = M192F589.A03ADB8E();
             state = -67;
@@ -52,7 +52,7 @@ public partial class JFAA46B9
                 local = G9B1699A.C60C15B0(localIndex);
                 // The slot's content is pushed wrapped in a new L3A3678A, not as the value that
                 // was read.
-                G9B1699A.MC1E5C17(new JFAA46B9.L3A3678A(local));
+                G9B1699A.MC1E5C17(new InstructionInterpreter.L3A3678A(local));
                 if (((uint)(state | state + state % 1411984004) >> (int)(2356683128u >> -(state + -1648969814))) != 0)
                 {
                     break;

@@ -4,7 +4,7 @@ using System.Reflection.Emit;
 using System.Runtime.InteropServices;
 namespace Controller.API;
 
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
     private sealed partial class N53DFB1E : G1B91D2F
     {

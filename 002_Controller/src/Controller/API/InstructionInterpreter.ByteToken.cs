@@ -1,5 +1,5 @@
 namespace Controller.API;
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
     /// <summary>
     /// Pushes two entries in a fixed order: an NA34A51B wrapping the byte operand, then an O409CD26

@@ -1,4 +1,4 @@
-// Nested types and members of the interpreter class JFAA46B9 that its own pieces use but do not
+// Nested types and members of the interpreter class InstructionInterpreter that its own pieces use but do not
 // declare, each with only what those pieces call, worked out from how they are called. Nothing
 // here decodes a hidden program, string or resource: the interpreter is built over the operand
 // bytes it is given, and no dispatch table is written (the pieces hold none).
@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 namespace Controller.API;
 
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
     /// <summary>
     /// Operand stream the handlers read their inline operands from.
@@ -20,7 +20,7 @@ public partial class JFAA46B9
     /// </summary>
     private readonly N101EB15 G9B1699A = new N101EB15();
 
-    public JFAA46B9(byte[] code)
+    public InstructionInterpreter(byte[] code)
     {
         M192F589 = new P19D289C(code);
     }
@@ -30,7 +30,7 @@ public partial class JFAA46B9
     /// </summary>
     private object JBABBCA9(int token)
     {
-        Module module = typeof(JFAA46B9).Module;
+        Module module = typeof(InstructionInterpreter).Module;
         if ((token & 0xFF000000) == 0x70000000)
         {
             return module.ResolveString(token);
@@ -375,9 +375,9 @@ public partial class JFAA46B9
     private sealed class F902CDB5 : H3093623
     {
         private readonly FieldInfo field;
-        private readonly JFAA46B9 owner;
+        private readonly InstructionInterpreter owner;
 
-        public F902CDB5(object member, JFAA46B9 owner)
+        public F902CDB5(object member, InstructionInterpreter owner)
         {
             field = (FieldInfo)member;
             this.owner = owner;

@@ -1,5 +1,5 @@
 namespace Controller.API;
-public partial class JFAA46B9
+public partial class InstructionInterpreter
 {
 	private void F823F419()
 	{
@@ -8,16 +8,16 @@ public partial class JFAA46B9
 		// runs 256 times.
 		do
 		{
-			JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+			InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 			int left = ~this.G9B1699A.O1A3C883().I71CC295();
 			int inverted = ~right.I71CC295();
 			// ~a & ~b is ~(a | b). For example, 5 and 3 give ~7 = -8.
-			this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(left & inverted));
+			this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(left & inverted));
 			count--;
 		}
 		while (count != 0);
 		short index = this.M192F589.GD043329();
-		JFAA46B9.H3093623 local = this.G9B1699A.C60C15B0(index);
+		InstructionInterpreter.H3093623 local = this.G9B1699A.C60C15B0(index);
 		this.G9B1699A.MC1E5C17(local.J0AC49B1());
 		index = -3;
 		local = this.G9B1699A.C60C15B0(index);
@@ -28,27 +28,27 @@ public partial class JFAA46B9
 	{
 		this.G9B1699A.O1A3C883();
 		int value = this.M192F589.HF2A7B09();
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(value));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(value));
 		value = this.M192F589.HF2A7B09();
-		this.G9B1699A.MC1E5C17(new JFAA46B9.O409CD26(this.JBABBCA9(value)));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.O409CD26(this.JBABBCA9(value)));
 	}
 
 	private void J28072B2()
 	{
-		JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+		InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 		int left = this.G9B1699A.O1A3C883().I71CC295();
 		int rightValue = right.I71CC295();
-		JFAA46B9.H3093623 sum = new JFAA46B9.OB903235(left + rightValue);
+		InstructionInterpreter.H3093623 sum = new InstructionInterpreter.OB903235(left + rightValue);
 		short index = -1;
 		this.G9B1699A.JEB90837(index, sum);
 		int token = this.M192F589.N308688F();
-		JFAA46B9.H3093623 resolved = new JFAA46B9.O409CD26(this.JBABBCA9(token));
-		this.G9B1699A.MC1E5C17(new JFAA46B9.F902CDB5(resolved.LA903506(), this));
+		InstructionInterpreter.H3093623 resolved = new InstructionInterpreter.O409CD26(this.JBABBCA9(token));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.F902CDB5(resolved.LA903506(), this));
 	}
 
 	private void E9BEB33D()
 	{
-		JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+		InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 		float left = this.G9B1699A.O1A3C883().I782EB27();
 		float rightValue = right.I782EB27();
 		int result = 0;
@@ -62,57 +62,57 @@ public partial class JFAA46B9
 		{
 			result = -2095717735;
 		}
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(result));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(result));
 	}
 
 	private void IB99391C()
 	{
-		JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+		InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 		int left = this.G9B1699A.O1A3C883().I71CC295();
 		int rightValue = right.I71CC295();
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(left + rightValue));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(left + rightValue));
 		short index = this.M192F589.GD043329();
-		JFAA46B9.H3093623 local = this.G9B1699A.C60C15B0(index);
-		JFAA46B9.H3093623 copy = local.J0AC49B1();
+		InstructionInterpreter.H3093623 local = this.G9B1699A.C60C15B0(index);
+		InstructionInterpreter.H3093623 copy = local.J0AC49B1();
 		int top = ~this.G9B1699A.O1A3C883().I71CC295();
 		int inverted = ~copy.I71CC295();
 		// ~x | ~y is ~(x & y).
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(top | inverted));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(top | inverted));
 	}
 
 	private void L835ECA6()
 	{
-		JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+		InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 		int left = ~this.G9B1699A.O1A3C883().I71CC295();
 		int inverted = ~right.I71CC295();
-		JFAA46B9.H3093623 combined = new JFAA46B9.OB903235(left | inverted);
+		InstructionInterpreter.H3093623 combined = new InstructionInterpreter.OB903235(left | inverted);
 		left = ~this.G9B1699A.O1A3C883().I71CC295();
 		inverted = ~combined.I71CC295();
 		// combined is ~(a & b), so this yields ~c & a & b.
-		JFAA46B9.H3093623 result = new JFAA46B9.OB903235(left & inverted);
+		InstructionInterpreter.H3093623 result = new InstructionInterpreter.OB903235(left & inverted);
 		short index = -1;
 		this.G9B1699A.JEB90837(index, result);
 		int value = this.M192F589.I4A38189();
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(value));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(value));
 		index = this.M192F589.CF0F8FB7();
-		JFAA46B9.H3093623 local = this.G9B1699A.C60C15B0(index);
+		InstructionInterpreter.H3093623 local = this.G9B1699A.C60C15B0(index);
 		this.G9B1699A.MC1E5C17(local.J0AC49B1());
 	}
 
 	private void KA13CB9B()
 	{
-		JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+		InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 		int left = ~this.G9B1699A.O1A3C883().I71CC295();
 		int inverted = ~right.I71CC295();
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(left & inverted));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(left & inverted));
 		short index = this.M192F589.G93A760D();
-		JFAA46B9.H3093623 local = this.G9B1699A.C60C15B0(index);
+		InstructionInterpreter.H3093623 local = this.G9B1699A.C60C15B0(index);
 		this.G9B1699A.MC1E5C17(local.J0AC49B1());
 	}
 
 	private void J90E5B10()
 	{
-		JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+		InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 		int left = this.G9B1699A.O1A3C883().I71CC295();
 		int rightValue = right.I71CC295();
 		int result = 0;
@@ -124,18 +124,18 @@ public partial class JFAA46B9
 		{
 			result = -1959995384;
 		}
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235(result));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235(result));
 	}
 
 	private void B02F4326()
 	{
 		byte value = this.M192F589.E7A176A3();
-		JFAA46B9.H3093623 item = new JFAA46B9.NA34A51B(value);
+		InstructionInterpreter.H3093623 item = new InstructionInterpreter.NA34A51B(value);
 		short index = this.M192F589.I5AC782E();
 		this.G9B1699A.JEB90837(index, item);
 		int token = this.M192F589.F71D90B8();
-		item = new JFAA46B9.O409CD26(this.JBABBCA9(token));
-		this.G9B1699A.MC1E5C17(new JFAA46B9.F902CDB5(item.LA903506(), this));
+		item = new InstructionInterpreter.O409CD26(this.JBABBCA9(token));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.F902CDB5(item.LA903506(), this));
 	}
 
 	private void A1A060B0()
@@ -146,19 +146,19 @@ public partial class JFAA46B9
 		// -2^63 itself passes. NaN fails both tests and is flagged. Out of range, the cast's
 		// result is unspecified.
 		int overflow = !(value > -9.223372036854778E+18) || !(value < 9.223372036854776E+18) ? -1693708284 : 0;
-		this.G9B1699A.MC1E5C17(new JFAA46B9.B6B11414(new JFAA46B9.M6A18202(converted), overflow));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.B6B11414(new InstructionInterpreter.M6A18202(converted), overflow));
 	}
 
 	private void J6954019()
 	{
-		JFAA46B9.H3093623 right = this.G9B1699A.O1A3C883();
+		InstructionInterpreter.H3093623 right = this.G9B1699A.O1A3C883();
 		uint value = this.G9B1699A.O1A3C883().P51CE184();
 		int shift = right.I71CC295();
 		// The shift is logical because the value is unsigned, so -8 >> 1 gives 0x7FFFFFFC. C# uses
 		// only the low five bits of the count, so 33 shifts by 1.
-		this.G9B1699A.MC1E5C17(new JFAA46B9.OB903235((int)(value >> shift)));
+		this.G9B1699A.MC1E5C17(new InstructionInterpreter.OB903235((int)(value >> shift)));
 		short index = this.M192F589.M41A0E9A();
-		JFAA46B9.H3093623 local = this.G9B1699A.C60C15B0(index);
+		InstructionInterpreter.H3093623 local = this.G9B1699A.C60C15B0(index);
 		this.G9B1699A.MC1E5C17(local.J0AC49B1());
 	}
 }
