@@ -3,7 +3,7 @@ public partial class InstructionInterpreter
 {
     /// <summary>
     /// Pushes two entries in a fixed order: an NA34A51B wrapping the byte operand, then an O409CD26
-    /// wrapping JBABBCA9 of a 32-bit value.
+    /// wrapping ResolveToken of a 32-bit value.
     /// </summary>
     private void AC30772A()
     {
@@ -32,7 +32,7 @@ public partial class InstructionInterpreter
                       state)
                   )) < -1193717760 >> ~(state + flag) %
                     (flag % 614344496)) break;
-            G9B1699A.MC1E5C17(new NA34A51B(operand));
+            frame.Push(new NA34A51B(operand));
             state = (state - 1745588614) * 965339429 == -1936538320
                 ? 1 : 0;
             if ((uint) (short) (
@@ -51,9 +51,9 @@ public partial class InstructionInterpreter
 
         // This read follows the loop, so its converted entry always lands above the NA34A51B
         // entry.
-        int value = M192F589.I4A38189();
-        G9B1699A.MC1E5C17(new O409CD26(
-                              JBABBCA9(value)
+        int value = operands.ReadInt32E();
+        frame.Push(new O409CD26(
+                              ResolveToken(value)
                           ));
     }
 }

@@ -13,22 +13,22 @@ public partial class InstructionInterpreter
     /// <summary>
     /// Operand stream the handlers read their inline operands from.
     /// </summary>
-    private readonly P19D289C M192F589;
+    private readonly OperandReader operands;
 
     /// <summary>
     /// Local slots (the first entries) and evaluation stack of the running method.
     /// </summary>
-    private readonly N101EB15 G9B1699A = new N101EB15();
+    private readonly Frame frame = new Frame();
 
     public InstructionInterpreter(byte[] code)
     {
-        M192F589 = new P19D289C(code);
+        operands = new OperandReader(code);
     }
 
     /// <summary>
     /// The member, type or string a metadata token of this module stands for.
     /// </summary>
-    private object JBABBCA9(int token)
+    private object ResolveToken(int token)
     {
         Module module = typeof(InstructionInterpreter).Module;
         if ((token & 0xFF000000) == 0x70000000)
@@ -41,73 +41,73 @@ public partial class InstructionInterpreter
     /// <summary>
     /// Little-endian reader over the operand bytes; every read of a given width is the same read.
     /// </summary>
-    private sealed partial class P19D289C
+    private sealed partial class OperandReader
     {
-        public P19D289C(byte[] code)
+        public OperandReader(byte[] code)
         {
-            C22292A6 = code ?? new byte[0];
+            bytes = code ?? new byte[0];
         }
 
-        private short i16() => (short)(P1ACB2BB() | (P1ACB2BB() << 8));
-        private int i32() => P1ACB2BB() | (P1ACB2BB() << 8) | (P1ACB2BB() << 16) | (P1ACB2BB() << 24);
+        private short i16() => (short)(NextByte() | (NextByte() << 8));
+        private int i32() => NextByte() | (NextByte() << 8) | (NextByte() << 16) | (NextByte() << 24);
         private long i64() => (uint)i32() | ((long)i32() << 32);
 
-        public byte A6992881() => P1ACB2BB();
-        public byte DB13600E() => P1ACB2BB();
-        public byte DDB9D115() => P1ACB2BB();
-        public byte E7A176A3() => P1ACB2BB();
-        public byte H43EF20A() => P1ACB2BB();
-        public byte I01EE03F() => P1ACB2BB();
-        public byte IE3FD51E() => P1ACB2BB();
-        public byte JBBAFAB8() => P1ACB2BB();
-        public byte M62CCB31() => P1ACB2BB();
+        public byte ReadByteA() => NextByte();
+        public byte ReadByteB() => NextByte();
+        public byte ReadByteC() => NextByte();
+        public byte ReadByteD() => NextByte();
+        public byte ReadByteE() => NextByte();
+        public byte ReadByteF() => NextByte();
+        public byte ReadByteG() => NextByte();
+        public byte ReadByteH() => NextByte();
+        public byte ReadByteI() => NextByte();
 
-        public short A03ADB8E() => i16();
-        public short CF0F8FB7() => i16();
-        public short F5235D2D() => i16();
-        public short F813FA99() => i16();
-        public short G93A760D() => i16();
-        public short GD043329() => i16();
-        public short I5AC782E() => i16();
-        public short J80AAB1A() => i16();
-        public short M12B231F() => i16();
-        public short M41A0E9A() => i16();
+        public short ReadInt16A() => i16();
+        public short ReadInt16B() => i16();
+        public short ReadInt16C() => i16();
+        public short ReadInt16D() => i16();
+        public short ReadInt16E() => i16();
+        public short ReadInt16F() => i16();
+        public short ReadInt16G() => i16();
+        public short ReadInt16H() => i16();
+        public short ReadInt16I() => i16();
+        public short ReadInt16J() => i16();
 
-        public int A1826EAF() => i32();
-        public int F71D90B8() => i32();
-        public int G6ABF619() => i32();
-        public int HF2A7B09() => i32();
-        public int I4A38189() => i32();
-        public int JF10F789() => i32();
-        public int N308688F() => i32();
-        public int N9866407() => i32();
-        public int O91E263D() => i32();
+        public int ReadInt32A() => i32();
+        public int ReadInt32B() => i32();
+        public int ReadInt32C() => i32();
+        public int ReadInt32D() => i32();
+        public int ReadInt32E() => i32();
+        public int ReadInt32F() => i32();
+        public int ReadInt32G() => i32();
+        public int ReadInt32H() => i32();
+        public int ReadInt32I() => i32();
 
-        public long A18E351A() => i64();
-        public long F7227EA1() => i64();
+        public long ReadInt64A() => i64();
+        public long ReadInt64B() => i64();
     }
 
     /// <summary>
     /// List under the local slots and the evaluation stack.
     /// </summary>
-    private sealed class F9871F84<T>
+    private sealed class SlotList<T>
     {
         private readonly List<T> items = new List<T>();
 
-        public int BC2AFA0B() => items.Count;
+        public int Count() => items.Count;
 
-        public void H0A8830A(T item) => items.Add(item);
+        public void Add(T item) => items.Add(item);
 
-        public void IE0F61B5(int index, T item) => items.Insert(index, item);
+        public void Insert(int index, T item) => items.Insert(index, item);
 
-        public T NC21799A(int index) => items[index];
+        public T Get(int index) => items[index];
 
-        public void J0AE9014(int index, T item) => items[index] = item;
+        public void Set(int index, T item) => items[index] = item;
 
-        public T A88EADB2() => items[items.Count - 1];
+        public T Last() => items[items.Count - 1];
 
         /// <summary>Removes and returns the last item.</summary>
-        public T CFA7BA99()
+        public T RemoveLast()
         {
             if (items.Count == 0)
             {
@@ -120,13 +120,13 @@ public partial class InstructionInterpreter
     }
 
     /// <summary>
-    /// Base of the frame N101EB15: N935EFB0 sizes the local slots, NC1A590E gives the frame.
+    /// Base of the frame Frame: SizeLocals sizes the local slots, GetFrame gives the frame.
     /// </summary>
-    private abstract class D7BA33A2
+    private abstract class FrameBase
     {
-        public abstract void N935EFB0(object value);
+        public abstract void SizeLocals(object value);
 
-        public abstract object NC1A590E();
+        public abstract object GetFrame();
     }
 
     /// <summary>

@@ -5,11 +5,11 @@ public partial class InstructionInterpreter
     {
         // The shift count sits on top of the stack, so it is popped before the value. Swapping
         // these two pops would shift the count by the value.
-        InstructionInterpreter.H3093623 shiftOperand = G9B1699A.O1A3C883();
+        InstructionInterpreter.H3093623 shiftOperand = frame.Pop();
         int state;
         // Holding the value as uint makes the right shift fill with zero bits, so a negative input
         // comes out non-negative.
-        uint value = G9B1699A.O1A3C883().P51CE184();
+        uint value = frame.Pop().P51CE184();
         int shiftCount = shiftOperand.I71CC295();
         short localIndex;
         InstructionInterpreter.H3093623 stored, shifted;
@@ -21,7 +21,7 @@ public partial class InstructionInterpreter
             {
                 shifted = new InstructionInterpreter.OB903235((int)(value >> (shiftCount & ((int)((uint)state >> 0) >> state) - -31)));
                 state |= -1986602220;
-                localIndex = M192F589.M41A0E9A();
+                localIndex = operands.ReadInt16J();
                 state = 21812 | state;
                 if (-(ushort)state != 0)
                 {
@@ -35,7 +35,7 @@ public partial class InstructionInterpreter
         {
             // The shifted result goes into the local slot read before the loop exits. Nothing is
             // pushed back onto the stack.
-            G9B1699A.JEB90837(localIndex, stored);
+            frame.SetSlot(localIndex, stored);
         } while (state - 1200 < (1863899288 & (state << state) + state) - ((120708890 >> state | (-1021749979 | state)) - 831994539));
     }
 
@@ -45,14 +45,14 @@ public partial class InstructionInterpreter
         {
             InstructionInterpreter.H3093623 local;
             sbyte state;
-            short localIndex = M192F589.A03ADB8E();
+            short localIndex = operands.ReadInt16A();
             state = -67;
             if ((uint)state % 4294967255u != 0u)
             {
-                local = G9B1699A.C60C15B0(localIndex);
+                local = frame.GetSlot(localIndex);
                 // The slot's content is pushed wrapped in a new L3A3678A, not as the value that
                 // was read.
-                G9B1699A.MC1E5C17(new InstructionInterpreter.L3A3678A(local));
+                frame.Push(new InstructionInterpreter.L3A3678A(local));
                 if (((uint)(state | state + state % 1411984004) >> (int)(2356683128u >> -(state + -1648969814))) != 0)
                 {
                     break;

@@ -212,14 +212,14 @@ public partial class InstructionInterpreter
         }
     }
 
-    private sealed partial class P19D289C
+    private sealed partial class OperandReader
     {
-        private int GEBB3B31;
-        private byte[] C22292A6;
+        private int position;
+        private byte[] bytes;
 
         /// <summary>
         /// There is no bound check, so reading past the end throws IndexOutOfRangeException.
         /// </summary>
-        public byte P1ACB2BB(){ return this.C22292A6[this.GEBB3B31++];}
+        public byte NextByte(){ return this.bytes[this.position++];}
     }
 }

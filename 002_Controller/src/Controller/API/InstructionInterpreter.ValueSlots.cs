@@ -115,18 +115,18 @@ public partial class InstructionInterpreter
         }
     }
 
-    private sealed class N101EB15 : D7BA33A2
+    private sealed class Frame : FrameBase
     {
         private int capacity;
 
         /// <summary>
         /// Pops items until no more than capacity remain.
         /// </summary>
-        public void E016F4B0()
+        public void PopToLocals()
         {
-            while (items.BC2AFA0B() > capacity)
+            while (items.Count() > capacity)
             {
-                items.CFA7BA99();
+                items.RemoveLast();
             }
         }
 
@@ -135,48 +135,48 @@ public partial class InstructionInterpreter
         /// is set and that many null placeholders are inserted at position 0. For example, -3 pops
         /// three items, and 2 inserts two nulls.
         /// </summary>
-        public override void N935EFB0(object value)
+        public override void SizeLocals(object value)
         {
             int count = Convert.ToInt32(value);
             if (count < 0)
             {
                 for (; count != 0; count++)
                 {
-                    items.CFA7BA99();
+                    items.RemoveLast();
                 }
                 return;
             }
             capacity = count;
             for (int i = 0; i < capacity; i++)
             {
-                items.IE0F61B5(0, null);
+                items.Insert(0, null);
             }
         }
 
-        public override object NC1A590E()
+        public override object GetFrame()
         {
             return this;
         }
 
-        public H3093623 N02EC0AB()
+        public H3093623 Peek()
         {
-            return items.A88EADB2();
+            return items.Last();
         }
 
-        public H3093623 O1A3C883()
+        public H3093623 Pop()
         {
-            return items.CFA7BA99();
+            return items.RemoveLast();
         }
 
         /// <summary>
         /// Visits only the first capacity entries and skips the null placeholders.
         /// </summary>
-        public void O52B259F()
+        public void ReleaseLocals()
         {
             int index = 0;
             while (index < capacity)
             {
-                H3093623 item = items.NC21799A(index);
+                H3093623 item = items.Get(index);
                 if (item != null)
                 {
                     item.KE8CB135();
@@ -185,26 +185,26 @@ public partial class InstructionInterpreter
             }
         }
 
-        public void MC1E5C17(H3093623 item)
+        public void Push(H3093623 item)
         {
-            items.H0A8830A(item);
+            items.Add(item);
         }
 
         /// <summary>
         /// Negative indexes count from the end: -1 with 5 items reads index 4.
         /// </summary>
-        public H3093623 C60C15B0(int index)
+        public H3093623 GetSlot(int index)
         {
             if (index < 0)
             {
-                index += items.BC2AFA0B();
+                index += items.Count();
             }
-            return items.NC21799A(index);
+            return items.Get(index);
         }
 
-        private F9871F84<H3093623> items = new F9871F84<H3093623>();
+        private SlotList<H3093623> items = new SlotList<H3093623>();
 
-        public N101EB15()
+        public Frame()
         {
         }
 
@@ -213,27 +213,27 @@ public partial class InstructionInterpreter
         /// writes into an existing slot, so holders of that slot see the new value; only an empty
         /// entry is replaced.
         /// </summary>
-        public void JEB90837(int index, H3093623 value)
+        public void SetSlot(int index, H3093623 value)
         {
             if (index < 0)
             {
-                index += items.BC2AFA0B();
+                index += items.Count();
             }
             else
             {
-                H3093623 current = items.NC21799A(index);
+                H3093623 current = items.Get(index);
                 if (current != null)
                 {
                     current.NFB5153E(value);
                     return;
                 }
             }
-            items.J0AE9014(index, value);
+            items.Set(index, value);
         }
 
-        public int P3A6BD14()
+        public int Count()
         {
-            return items.BC2AFA0B();
+            return items.Count();
         }
     }
 
