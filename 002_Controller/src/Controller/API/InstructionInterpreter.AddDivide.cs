@@ -8,130 +8,130 @@ public partial class InstructionInterpreter
         var first = frame.Pop();
         var second = frame.Pop();
         // The first value popped was the top of the stack, so the deeper value is passed first.
-        InstructionInterpreter.H3093623 combined = InstructionInterpreter.OB903235.EB1A3002(second, first);
-        int left = frame.Pop().I71CC295();
-        int right = combined.I71CC295();
-        InstructionInterpreter.H3093623 sum = new InstructionInterpreter.OB903235(left + right);
+        InstructionInterpreter.StackValue combined = InstructionInterpreter.Int32Value.MultiplyCheckedC(second, first);
+        int left = frame.Pop().ToInt32();
+        int right = combined.ToInt32();
+        InstructionInterpreter.StackValue sum = new InstructionInterpreter.Int32Value(left + right);
         short index = operands.ReadInt16B();
         frame.SetSlot(index, sum);
-        InstructionInterpreter.H3093623 local = frame.GetSlot(1);
-        frame.Push(local.J0AC49B1());
+        InstructionInterpreter.StackValue local = frame.GetSlot(1);
+        frame.Push(local.Copy());
     }
 
     private void MB252832()
     {
         int operand = operands.ReadInt32B();
-        new InstructionInterpreter.OB903235(operand);
+        new InstructionInterpreter.Int32Value(operand);
         byte value = operands.ReadByteD();
-        frame.Push(new InstructionInterpreter.NA34A51B(value));
+        frame.Push(new InstructionInterpreter.ByteValue(value));
     }
 
     private void HAA04203()
     {
         int operand = operands.ReadInt32B();
-        InstructionInterpreter.H3093623 offset = new InstructionInterpreter.OB903235(operand);
-        int value = frame.Pop().I71CC295();
-        int delta = offset.I71CC295();
-        InstructionInterpreter.H3093623 result = new InstructionInterpreter.OB903235(value + delta);
+        InstructionInterpreter.StackValue offset = new InstructionInterpreter.Int32Value(operand);
+        int value = frame.Pop().ToInt32();
+        int delta = offset.ToInt32();
+        InstructionInterpreter.StackValue result = new InstructionInterpreter.Int32Value(value + delta);
         int token = operands.ReadInt32B();
-        InstructionInterpreter.H3093623 target = new InstructionInterpreter.O409CD26(ResolveToken(token));
-        InstructionInterpreter.H3093623 wrapper = new InstructionInterpreter.F902CDB5(target.LA903506(), this);
-        wrapper.NFB5153E(result);
+        InstructionInterpreter.StackValue target = new InstructionInterpreter.ObjectValue(ResolveToken(token));
+        InstructionInterpreter.StackValue wrapper = new InstructionInterpreter.StaticFieldValue(target.ToObject(), this);
+        wrapper.Assign(result);
     }
 
     private void F89C1A11()
     {
         int operand = operands.ReadInt32G();
-        frame.Push(new InstructionInterpreter.OB903235(operand));
+        frame.Push(new InstructionInterpreter.Int32Value(operand));
         short index = operands.ReadInt16J();
-        InstructionInterpreter.H3093623 local = frame.GetSlot(index);
-        frame.Push(local.J0AC49B1());
+        InstructionInterpreter.StackValue local = frame.GetSlot(index);
+        frame.Push(local.Copy());
         local = frame.GetSlot(-1);
-        frame.Push(local.J0AC49B1());
+        frame.Push(local.Copy());
     }
 
     private void LD025F32()
     {
-        InstructionInterpreter.H3093623 type = frame.Pop();
-        InstructionInterpreter.H3093623 value = frame.Pop();
-        frame.Push(value.E9A416A3((System.Type)type.LA903506()));
+        InstructionInterpreter.StackValue type = frame.Pop();
+        InstructionInterpreter.StackValue value = frame.Pop();
+        frame.Push(value.ConvertTo((System.Type)type.ToObject()));
         long operand = operands.ReadInt64A();
-        frame.Push(new InstructionInterpreter.M6A18202(operand));
+        frame.Push(new InstructionInterpreter.Int64Value(operand));
         short index = operands.ReadInt16J();
-        InstructionInterpreter.H3093623 local = frame.GetSlot(index);
-        InstructionInterpreter.H3093623 copy = local.J0AC49B1();
+        InstructionInterpreter.StackValue local = frame.GetSlot(index);
+        InstructionInterpreter.StackValue copy = local.Copy();
         // ~a & ~b equals ~(a | b), so this pushes the bitwise NOR of the two values; for 1 and 2
         // it pushes ~3, which is -4.
-        long left = ~frame.Pop().B403AAB2();
-        long right = ~copy.B403AAB2();
-        frame.Push(new InstructionInterpreter.M6A18202(left & right));
+        long left = ~frame.Pop().ToInt64();
+        long right = ~copy.ToInt64();
+        frame.Push(new InstructionInterpreter.Int64Value(left & right));
     }
 
     private void ND1625B1()
     {
-        InstructionInterpreter.H3093623 top = frame.Pop();
-        int left = frame.Pop().I71CC295();
-        int right = top.I71CC295();
-        frame.Push(new InstructionInterpreter.OB903235(left + right));
+        InstructionInterpreter.StackValue top = frame.Pop();
+        int left = frame.Pop().ToInt32();
+        int right = top.ToInt32();
+        frame.Push(new InstructionInterpreter.Int32Value(left + right));
         short index = operands.ReadInt16C();
-        InstructionInterpreter.H3093623 local = frame.GetSlot(index);
-        frame.Push(local.J0AC49B1());
+        InstructionInterpreter.StackValue local = frame.GetSlot(index);
+        frame.Push(local.Copy());
         int token = operands.ReadInt32A();
-        InstructionInterpreter.H3093623 target = new InstructionInterpreter.O409CD26(ResolveToken(token));
+        InstructionInterpreter.StackValue target = new InstructionInterpreter.ObjectValue(ResolveToken(token));
         index = operands.ReadInt16C();
         frame.SetSlot(index, target);
     }
 
     private void I3027CA4()
     {
-        InstructionInterpreter.H3093623 top = frame.Pop();
-        int left = frame.Pop().I71CC295();
-        int right = top.I71CC295();
-        frame.Push(new InstructionInterpreter.OB903235(left + right));
+        InstructionInterpreter.StackValue top = frame.Pop();
+        int left = frame.Pop().ToInt32();
+        int right = top.ToInt32();
+        frame.Push(new InstructionInterpreter.Int32Value(left + right));
         short index = operands.ReadInt16B();
-        InstructionInterpreter.H3093623 local = frame.GetSlot(index);
-        InstructionInterpreter.H3093623 copy = local.J0AC49B1();
+        InstructionInterpreter.StackValue local = frame.GetSlot(index);
+        InstructionInterpreter.StackValue copy = local.Copy();
         // ~a | ~b equals ~(a & b), so this pushes the bitwise NAND; for 6 and 3 it pushes ~2,
         // which is -3.
-        int first = ~frame.Pop().I71CC295();
-        int second = ~copy.I71CC295();
-        frame.Push(new InstructionInterpreter.OB903235(first | second));
+        int first = ~frame.Pop().ToInt32();
+        int second = ~copy.ToInt32();
+        frame.Push(new InstructionInterpreter.Int32Value(first | second));
     }
 
     private void J504CFBD()
     {
-        InstructionInterpreter.H3093623 top = frame.Pop();
+        InstructionInterpreter.StackValue top = frame.Pop();
         // Bitwise NOR of the two top values, computed as ~a & ~b.
-        int left = ~frame.Pop().I71CC295();
-        int right = ~top.I71CC295();
-        frame.Push(new InstructionInterpreter.OB903235(left & right));
+        int left = ~frame.Pop().ToInt32();
+        int right = ~top.ToInt32();
+        frame.Push(new InstructionInterpreter.Int32Value(left & right));
     }
 
     private void B2066399()
     {
         // The right operand was pushed last, so it is popped first.
-        InstructionInterpreter.H3093623 right = frame.Pop();
-        InstructionInterpreter.H3093623 left = frame.Pop();
-        frame.Push(InstructionInterpreter.N53DFB1E.P0A80332(left, right));
+        InstructionInterpreter.StackValue right = frame.Pop();
+        InstructionInterpreter.StackValue left = frame.Pop();
+        frame.Push(InstructionInterpreter.IntPtrValue.MultiplyCheckedUnsigned(left, right));
     }
 
     private void P4A64F28()
     {
-        InstructionInterpreter.H3093623 divisor = frame.Pop();
+        InstructionInterpreter.StackValue divisor = frame.Pop();
         // The division is done in double, so a zero divisor gives infinity or NaN rather than
         // throwing.
-        double dividend = frame.Pop().G6A59CB5();
-        double divisorValue = divisor.G6A59CB5();
-        frame.Push(new InstructionInterpreter.FA2D5E3B(dividend / divisorValue));
+        double dividend = frame.Pop().ToDouble();
+        double divisorValue = divisor.ToDouble();
+        frame.Push(new InstructionInterpreter.DoubleValue(dividend / divisorValue));
     }
 
     private void HF134789()
     {
-        InstructionInterpreter.H3093623 top = frame.Pop();
+        InstructionInterpreter.StackValue top = frame.Pop();
         // The comparison is unsigned, so a value with the top bit set ranks above every value
         // without it.
-        uint left = frame.Pop().P51CE184();
-        uint right = top.P51CE184();
+        uint left = frame.Pop().ToUInt32();
+        uint right = top.ToUInt32();
         int result;
         // Each of the three outcomes (equal, greater, less) pushes its own fixed code.
         if (left == right)
@@ -147,18 +147,18 @@ public partial class InstructionInterpreter
             result = 1989632838;
         }
 
-        frame.Push(new InstructionInterpreter.OB903235(result));
+        frame.Push(new InstructionInterpreter.Int32Value(result));
     }
 
     private void NF835FAB()
     {
-        InstructionInterpreter.H3093623 top = frame.Pop();
-        int left = frame.Pop().I71CC295();
-        int right = top.I71CC295();
-        InstructionInterpreter.H3093623 sum = new InstructionInterpreter.OB903235(left + right);
+        InstructionInterpreter.StackValue top = frame.Pop();
+        int left = frame.Pop().ToInt32();
+        int right = top.ToInt32();
+        InstructionInterpreter.StackValue sum = new InstructionInterpreter.Int32Value(left + right);
         // The target lies beneath the two summed operands on the stack.
-        InstructionInterpreter.H3093623 target = frame.Pop();
-        InstructionInterpreter.H3093623 result = new InstructionInterpreter.BA0C36A6(target.LA903506(), sum.I71CC295());
-        frame.Push(result.B01D1E04());
+        InstructionInterpreter.StackValue target = frame.Pop();
+        InstructionInterpreter.StackValue result = new InstructionInterpreter.ArrayElementValue(target.ToObject(), sum.ToInt32());
+        frame.Push(result.Dereference());
     }
 }

@@ -2,7 +2,7 @@ namespace Controller.API;
 public partial class InstructionInterpreter
 {
     /// <summary>
-    /// Pushes two entries in a fixed order: an NA34A51B wrapping the byte operand, then an O409CD26
+    /// Pushes two entries in a fixed order: a ByteValue wrapping the byte operand, then an ObjectValue
     /// wrapping ResolveToken of a 32-bit value.
     /// </summary>
     private void AC30772A()
@@ -32,7 +32,7 @@ public partial class InstructionInterpreter
                       state)
                   )) < -1193717760 >> ~(state + flag) %
                     (flag % 614344496)) break;
-            frame.Push(new NA34A51B(operand));
+            frame.Push(new ByteValue(operand));
             state = (state - 1745588614) * 965339429 == -1936538320
                 ? 1 : 0;
             if ((uint) (short) (
@@ -49,10 +49,10 @@ public partial class InstructionInterpreter
             break;
         } while (true);
 
-        // This read follows the loop, so its converted entry always lands above the NA34A51B
+        // This read follows the loop, so its converted entry always lands above the ByteValue
         // entry.
         int value = operands.ReadInt32E();
-        frame.Push(new O409CD26(
+        frame.Push(new ObjectValue(
                               ResolveToken(value)
                           ));
     }

@@ -6,50 +6,50 @@ public partial class InstructionInterpreter
     private void G72315A9()
     {
         int token = this.operands.ReadInt32C();
-        new OB903235(token);
+        new Int32Value(token);
         byte code = this.operands.ReadByteG();
-        this.frame.Push(new NA34A51B(code));
+        this.frame.Push(new ByteValue(code));
         token = this.operands.ReadInt32C();
-        H3093623 member = new O409CD26(this.ResolveToken(token));
-        this.frame.Push(new F902CDB5(member.LA903506(), this));
+        StackValue member = new ObjectValue(this.ResolveToken(token));
+        this.frame.Push(new StaticFieldValue(member.ToObject(), this));
     }
     private void LC1BCF07()
     {
         byte operand = this.operands.ReadByteG();
-        H3093623 first = new NA34A51B(operand);
-        uint value = this.frame.Pop().P51CE184();
-        int count = first.I71CC295();
+        StackValue first = new ByteValue(operand);
+        uint value = this.frame.Pop().ToUInt32();
+        int count = first.ToInt32();
         // The shift is on a uint, so it fills with zeros, and C# uses only the low five bits of
         // count: 0x80000000 >> 4 gives 0x08000000, and a count of 33 acts as 1.
-        H3093623 shifted = new OB903235((int)(value >> count));
+        StackValue shifted = new Int32Value((int)(value >> count));
         short slot = this.operands.ReadInt16A();
         this.frame.SetSlot(slot, shifted);
         operand = this.operands.ReadByteG();
         // Casting to sbyte sign-extends the byte, so 0xFF becomes a step of -1.
-        H3093623 second = new J589CB39((sbyte)operand);
-        int current = this.frame.Pop().I71CC295();
-        int step = second.I71CC295();
-        this.frame.Push(new OB903235(current + step));
+        StackValue second = new SByteValue((sbyte)operand);
+        int current = this.frame.Pop().ToInt32();
+        int step = second.ToInt32();
+        this.frame.Push(new Int32Value(current + step));
     }
     private void M0A0DBAB()
     {
         byte operand = this.operands.ReadByteD();
-        this.frame.Push(new NA34A51B(operand));
+        this.frame.Push(new ByteValue(operand));
         short index = this.operands.ReadInt16G();
-        H3093623 item = this.frame.GetSlot(index);
-        this.frame.Push(item.J0AC49B1());
+        StackValue item = this.frame.GetSlot(index);
+        this.frame.Push(item.Copy());
     }
     private void F1215F92()
     {
         sbyte flags;
         int token = this.operands.ReadInt32D();
-        this.frame.Push(new OB903235(token));
+        this.frame.Push(new Int32Value(token));
         flags = 41;
         do
         {
             token = this.operands.ReadInt32D();
         } while ((flags & 506820764) == 0);
-        this.frame.Push(new O409CD26(this.ResolveToken(token)));
+        this.frame.Push(new ObjectValue(this.ResolveToken(token)));
     }
     private void F52BE914()
     {
@@ -59,43 +59,43 @@ public partial class InstructionInterpreter
         do
         {
             short index = this.operands.ReadInt16C();
-            H3093623 item = this.frame.GetSlot(index);
-            this.frame.Push(item.J0AC49B1());
+            StackValue item = this.frame.GetSlot(index);
+            this.frame.Push(item.Copy());
             count--;
         } while (count != 0);
-        H3093623 top = this.frame.Pop();
-        this.frame.Push(top.B01D1E04());
+        StackValue top = this.frame.Pop();
+        this.frame.Push(top.Dereference());
         int token = this.operands.ReadInt32A();
-        this.frame.Push(new O409CD26(this.ResolveToken(token)));
+        this.frame.Push(new ObjectValue(this.ResolveToken(token)));
     }
     private void BEAC0F00()
     {
-        H3093623 source = this.frame.Pop();
-        H3093623 member = new F902CDB5(source.LA903506(), this);
+        StackValue source = this.frame.Pop();
+        StackValue member = new StaticFieldValue(source.ToObject(), this);
         source = this.frame.Pop();
-        member.NFB5153E(source);
+        member.Assign(source);
         short index = this.operands.ReadInt16F();
-        H3093623 item = this.frame.GetSlot(index);
-        this.frame.Push(item.J0AC49B1());
+        StackValue item = this.frame.GetSlot(index);
+        this.frame.Push(item.Copy());
     }
     private void F8A78E86()
     {
         // The right operand is popped first because it was pushed last.
-        H3093623 right = this.frame.Pop();
-        H3093623 left = this.frame.Pop();
+        StackValue right = this.frame.Pop();
+        StackValue left = this.frame.Pop();
         long leftValue;
         long rightValue;
-        // When K915479D equals 4, the operands are compared as I71CC295 values widened to long,
-        // otherwise as B403AAB2 values. Both comparisons are signed.
-        if (H3093623.K915479D == 4)
+        // When PointerSize equals 4, the operands are compared as ToInt32 values widened to long,
+        // otherwise as ToInt64 values. Both comparisons are signed.
+        if (StackValue.PointerSize == 4)
         {
-            leftValue = left.I71CC295();
-            rightValue = right.I71CC295();
+            leftValue = left.ToInt32();
+            rightValue = right.ToInt32();
         }
         else
         {
-            leftValue = left.B403AAB2();
-            rightValue = right.B403AAB2();
+            leftValue = left.ToInt64();
+            rightValue = right.ToInt64();
         }
         // The result stays 0 when left is greater than right.
         int result = 0;
@@ -107,7 +107,7 @@ public partial class InstructionInterpreter
         {
             result = -2018867832;
         }
-        this.frame.Push(new OB903235(result));
+        this.frame.Push(new Int32Value(result));
     }
     private void MD8AC71A()
     {
@@ -119,37 +119,37 @@ public partial class InstructionInterpreter
             count--;
         } while (count != 0);
         int value = this.operands.ReadInt32F();
-        this.frame.Push(new OB903235(value));
+        this.frame.Push(new Int32Value(value));
     }
     private void A8339B0C()
     {
         this.frame.Pop();
         byte operand = this.operands.ReadByteA();
-        H3093623 item = new NA34A51B(operand);
+        StackValue item = new ByteValue(operand);
         this.frame.SetSlot(6, item);
     }
     private void FC0D739B()
     {
         short index = this.operands.ReadInt16C();
-        H3093623 item = this.frame.GetSlot(index);
-        H3093623 copy = item.J0AC49B1();
-        H3093623 target = copy.B01D1E04();
+        StackValue item = this.frame.GetSlot(index);
+        StackValue copy = item.Copy();
+        StackValue target = copy.Dereference();
         int token = this.operands.ReadInt32A();
-        H3093623 member = new O409CD26(this.ResolveToken(token));
-        // The cast throws InvalidCastException if LA903506 returns something that is not a Type.
-        this.frame.Push(target.E9A416A3((Type)member.LA903506()));
+        StackValue member = new ObjectValue(this.ResolveToken(token));
+        // The cast throws InvalidCastException if ToObject returns something that is not a Type.
+        this.frame.Push(target.ConvertTo((Type)member.ToObject()));
         index = this.operands.ReadInt16C();
         item = this.frame.GetSlot(index);
-        this.frame.Push(item.J0AC49B1());
+        this.frame.Push(item.Copy());
     }
     private void F8294EB2()
     {
-        H3093623 item;
+        StackValue item;
         short index = this.operands.ReadInt16C();
         // A negative index wraps here, so -1 becomes 65535.
-        this.frame.Push(new P1071484((ushort)index));
+        this.frame.Push(new UInt16Value((ushort)index));
         index = this.operands.ReadInt16C();
         item = this.frame.GetSlot(index);
-        this.frame.Push(item.J0AC49B1());
+        this.frame.Push(item.Copy());
     }
 }

@@ -5,14 +5,14 @@ public partial class InstructionInterpreter {
     private unsafe void LoadFloatConstant() {
         int a = operands.ReadInt32D();
         // Reinterprets the int's bits as a float, not a numeric conversion.
-        frame.Push(new InstructionInterpreter.FDAD9225(*(float*) (&a)));
+        frame.Push(new InstructionInterpreter.SingleValue(*(float*) (&a)));
     }
 
     private void ApplyBinaryOperation() {
-        InstructionInterpreter.H3093623 a;
+        InstructionInterpreter.StackValue a;
         // Right operand is on top, so it pops first.
-        InstructionInterpreter.H3093623 b = frame.Pop();
+        InstructionInterpreter.StackValue b = frame.Pop();
         a = frame.Pop();
-        frame.Push(InstructionInterpreter.N53DFB1E.OFABAB93(a, b));
+        frame.Push(InstructionInterpreter.IntPtrValue.MultiplyChecked(a, b));
     }
 }

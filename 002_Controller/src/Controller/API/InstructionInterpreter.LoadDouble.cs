@@ -5,6 +5,6 @@ public partial class InstructionInterpreter
     {
         long bits = operands.ReadInt64B();
         // Copies the bits without converting the value: 0x3FF0000000000000 pushes 1.0, not 4.6e18.
-        frame.Push(new FA2D5E3B(*(double*)&bits));
+        frame.Push(new DoubleValue(*(double*)&bits));
     }
 }

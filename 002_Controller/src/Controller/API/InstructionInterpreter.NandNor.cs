@@ -5,156 +5,156 @@ public partial class InstructionInterpreter
 {
     private void ExecuteConvertThenPushByteAndInt()
     {
-        H3093623 typeValue = frame.Pop();
-        H3093623 value = frame.Pop();
+        StackValue typeValue = frame.Pop();
+        StackValue value = frame.Pop();
         // The type entry is read before the value it converts.
-        frame.Push(value.E9A416A3((Type)typeValue.LA903506()));
+        frame.Push(value.ConvertTo((Type)typeValue.ToObject()));
 
         byte byteOperand = operands.ReadByteA();
-        frame.Push(new NA34A51B(byteOperand));
+        frame.Push(new ByteValue(byteOperand));
 
         int intOperand = operands.ReadInt32E();
-        frame.Push(new OB903235(intOperand));
+        frame.Push(new Int32Value(intOperand));
     }
 
     private void ExecuteStoreThroughReference()
     {
-        H3093623 address = frame.Pop();
-        H3093623 target = new F902CDB5(address.LA903506(), this);
-        H3093623 value = frame.Pop();
-        target.NFB5153E(value);
+        StackValue address = frame.Pop();
+        StackValue target = new StaticFieldValue(address.ToObject(), this);
+        StackValue value = frame.Pop();
+        target.Assign(value);
     }
 
     private void ExecuteLocalNandNorThenLoadLocal()
     {
         short index = operands.ReadInt16J();
-        H3093623 local = frame.GetSlot(index);
-        H3093623 copy = local.J0AC49B1();
+        StackValue local = frame.GetSlot(index);
+        StackValue copy = local.Copy();
         // ~a | ~b equals ~(a & b), a NAND. For a = 12 and b = 10 the result is ~8 = -9.
-        int left = ~frame.Pop().I71CC295();
-        int right = ~copy.I71CC295();
-        frame.Push(new OB903235(left | right));
+        int left = ~frame.Pop().ToInt32();
+        int right = ~copy.ToInt32();
+        frame.Push(new Int32Value(left | right));
 
         // This slot index is fixed in the handler, not read from the operand stream.
         local = frame.GetSlot(-1);
-        copy = local.J0AC49B1();
-        left = ~frame.Pop().I71CC295();
-        right = ~copy.I71CC295();
+        copy = local.Copy();
+        left = ~frame.Pop().ToInt32();
+        right = ~copy.ToInt32();
         // ~a & ~b equals ~(a | b), a NOR. For a = 12 and b = 10 the result is ~14 = -15.
-        frame.Push(new OB903235(left & right));
+        frame.Push(new Int32Value(left & right));
 
         index = operands.ReadInt16J();
         local = frame.GetSlot(index);
-        frame.Push(local.J0AC49B1());
+        frame.Push(local.Copy());
     }
 
     private void ExecuteConstantLocalNor()
     {
         int constant = operands.ReadInt32G();
-        frame.Push(new OB903235(constant));
+        frame.Push(new Int32Value(constant));
 
         short index = operands.ReadInt16J();
-        H3093623 local = frame.GetSlot(index);
-        H3093623 copy = local.J0AC49B1();
-        int left = ~frame.Pop().I71CC295();
-        int right = ~copy.I71CC295();
-        frame.Push(new OB903235(left & right));
+        StackValue local = frame.GetSlot(index);
+        StackValue copy = local.Copy();
+        int left = ~frame.Pop().ToInt32();
+        int right = ~copy.ToInt32();
+        frame.Push(new Int32Value(left & right));
     }
 
     private void ExecuteNandNorThenLocalNor()
     {
-        H3093623 top = frame.Pop();
-        int left = ~frame.Pop().I71CC295();
-        int right = ~top.I71CC295();
-        H3093623 nand = new OB903235(left | right);
+        StackValue top = frame.Pop();
+        int left = ~frame.Pop().ToInt32();
+        int right = ~top.ToInt32();
+        StackValue nand = new Int32Value(left | right);
 
         // This is a NOR of the next entry with the NAND above, giving ~x & (a & b).
-        right = ~frame.Pop().I71CC295();
-        left = ~nand.I71CC295();
-        frame.Push(new OB903235(right & left));
+        right = ~frame.Pop().ToInt32();
+        left = ~nand.ToInt32();
+        frame.Push(new Int32Value(right & left));
 
         short index = operands.ReadInt16E();
-        H3093623 local = frame.GetSlot(index);
-        frame.Push(local.J0AC49B1());
+        StackValue local = frame.GetSlot(index);
+        frame.Push(local.Copy());
 
         local = frame.GetSlot(-3);
-        H3093623 copy = local.J0AC49B1();
-        left = ~frame.Pop().I71CC295();
-        right = ~copy.I71CC295();
-        frame.Push(new OB903235(left & right));
+        StackValue copy = local.Copy();
+        left = ~frame.Pop().ToInt32();
+        right = ~copy.ToInt32();
+        frame.Push(new Int32Value(left & right));
     }
 
     private void ExecuteLocalNandInt64()
     {
         short index = operands.ReadInt16J();
-        H3093623 local = frame.GetSlot(index);
-        H3093623 copy = local.J0AC49B1();
-        // This is the same NAND on 64-bit values, so the result is wrapped as M6A18202 rather than
-        // OB903235.
-        long left = ~frame.Pop().B403AAB2();
-        long right = ~copy.B403AAB2();
-        frame.Push(new M6A18202(left | right));
+        StackValue local = frame.GetSlot(index);
+        StackValue copy = local.Copy();
+        // This is the same NAND on 64-bit values, so the result is wrapped as Int64Value rather than
+        // Int32Value.
+        long left = ~frame.Pop().ToInt64();
+        long right = ~copy.ToInt64();
+        frame.Push(new Int64Value(left | right));
     }
 
     private void ExecuteNorOrThenLocalNorAdd()
     {
-        H3093623 top = frame.Pop();
-        int left = ~frame.Pop().I71CC295();
-        int right = ~top.I71CC295();
-        H3093623 nor = new OB903235(left & right);
+        StackValue top = frame.Pop();
+        int left = ~frame.Pop().ToInt32();
+        int right = ~top.ToInt32();
+        StackValue nor = new Int32Value(left & right);
 
         // This is a NAND of the next entry with the NOR above, giving ~x | (a | b).
-        left = ~frame.Pop().I71CC295();
-        right = ~nor.I71CC295();
-        frame.Push(new OB903235(left | right));
+        left = ~frame.Pop().ToInt32();
+        right = ~nor.ToInt32();
+        frame.Push(new Int32Value(left | right));
 
         short index = operands.ReadInt16F();
-        H3093623 local = frame.GetSlot(index);
-        H3093623 copy = local.J0AC49B1();
-        left = ~frame.Pop().I71CC295();
-        right = ~copy.I71CC295();
-        H3093623 localNor = new OB903235(left & right);
+        StackValue local = frame.GetSlot(index);
+        StackValue copy = local.Copy();
+        left = ~frame.Pop().ToInt32();
+        right = ~copy.ToInt32();
+        StackValue localNor = new Int32Value(left & right);
 
-        int addend = frame.Pop().I71CC295();
-        int norValue = localNor.I71CC295();
+        int addend = frame.Pop().ToInt32();
+        int norValue = localNor.ToInt32();
         // In an unchecked context the sum wraps, so int.MaxValue + 1 gives int.MinValue.
-        frame.Push(new OB903235(addend + norValue));
+        frame.Push(new Int32Value(addend + norValue));
     }
 
     private void ExecuteStoreLocalPushConstantLoadLocal()
     {
         short index = operands.ReadInt16C();
-        H3093623 value = frame.Pop();
+        StackValue value = frame.Pop();
         frame.SetSlot(index, value);
 
         int constant = operands.ReadInt32A();
-        frame.Push(new OB903235(constant));
+        frame.Push(new Int32Value(constant));
 
         index = operands.ReadInt16C();
-        H3093623 local = frame.GetSlot(index);
-        frame.Push(local.J0AC49B1());
+        StackValue local = frame.GetSlot(index);
+        frame.Push(local.Copy());
     }
 
     private void ExecuteLoadLocalThenLocalNand()
     {
         short index = operands.ReadInt16E();
-        H3093623 local = frame.GetSlot(index);
-        frame.Push(local.J0AC49B1());
+        StackValue local = frame.GetSlot(index);
+        frame.Push(local.Copy());
 
         index = operands.ReadInt16E();
         local = frame.GetSlot(index);
-        H3093623 copy = local.J0AC49B1();
-        int left = ~frame.Pop().I71CC295();
-        int right = ~copy.I71CC295();
-        frame.Push(new OB903235(left | right));
+        StackValue copy = local.Copy();
+        int left = ~frame.Pop().ToInt32();
+        int right = ~copy.ToInt32();
+        frame.Push(new Int32Value(left | right));
     }
 
     private void ExecuteInt32Operation()
     {
-        // The right operand is read before the left one, so the pair reaches C99BE0A7 in its
+        // The right operand is read before the left one, so the pair reaches MultiplyCheckedUnsigned in its
         // original order, which matters for operations that are not commutative.
-        H3093623 right = frame.Pop();
-        H3093623 left = frame.Pop();
-        frame.Push(OB903235.C99BE0A7(left, right));
+        StackValue right = frame.Pop();
+        StackValue left = frame.Pop();
+        frame.Push(Int32Value.MultiplyCheckedUnsigned(left, right));
     }
 }

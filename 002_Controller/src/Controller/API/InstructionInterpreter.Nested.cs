@@ -120,7 +120,7 @@ public partial class InstructionInterpreter
     }
 
     /// <summary>
-    /// Base of the frame Frame: SizeLocals sizes the local slots, GetFrame gives the frame.
+    /// Base of Frame: SizeLocals sizes the local slots, GetFrame gives the frame.
     /// </summary>
     private abstract class FrameBase
     {
@@ -130,69 +130,69 @@ public partial class InstructionInterpreter
     }
 
     /// <summary>
-    /// Storage of one value of a known type, read and written as object (BF830B23 wraps it).
+    /// Storage of one value of a known type, read and written as object (ContainerValue wraps it).
     /// </summary>
-    private interface IF2B993D
+    private interface IValueContainer
     {
-        object KE02B79E();
+        object GetValue();
 
-        void C2376185(object value);
+        void SetValue(object value);
 
-        Type KDAB10AD();
+        Type GetValueType();
 
-        IF2B993D AF221C93();
+        IValueContainer Clone();
 
-        unsafe void JA375425(void* target);
+        unsafe void WriteTo(void* target);
     }
 
-    private sealed class C82265A4<T> : IF2B993D
+    private sealed class ValueContainer<T> : IValueContainer
     {
         private T value;
 
-        public C82265A4(T value)
+        public ValueContainer(T value)
         {
             this.value = value;
         }
 
-        public object KE02B79E() => value;
+        public object GetValue() => value;
 
-        public void C2376185(object newValue) => value = (T)newValue;
+        public void SetValue(object newValue) => value = (T)newValue;
 
-        public Type KDAB10AD() => typeof(T);
+        public Type GetValueType() => typeof(T);
 
-        public IF2B993D AF221C93() => new C82265A4<T>(value);
+        public IValueContainer Clone() => new ValueContainer<T>(value);
 
-        public unsafe void JA375425(void* target) => Marshal.StructureToPtr(value, (IntPtr)target, false);
+        public unsafe void WriteTo(void* target) => Marshal.StructureToPtr(value, (IntPtr)target, false);
     }
 
     /// <summary>
     /// A value on the evaluation stack or in a local slot. Each reading converts the held object
-    /// (LA903506) to the asked type, wrapping as the CLI conversions do; value kinds override the
+    /// (ToObject) to the asked type, wrapping as the CLI conversions do; value kinds override the
     /// readings they hold natively.
     /// </summary>
-    private abstract class H3093623
+    private abstract class StackValue
     {
         /// <summary>
         /// Pointer size of the process: 4 selects the 32-bit operators, anything else the 64-bit ones.
         /// </summary>
-        public static readonly int K915479D = IntPtr.Size;
+        public static readonly int PointerSize = IntPtr.Size;
 
-        public abstract object LA903506();
+        public abstract object ToObject();
 
         /// <summary>A copy of the value, as a load from a slot pushes it.</summary>
-        public abstract H3093623 J0AC49B1();
+        public abstract StackValue Copy();
 
-        public virtual void NFB5153E(object value)
+        public virtual void Assign(object value)
         {
             throw new InvalidOperationException("The value cannot be assigned.");
         }
 
         /// <summary>The value a reference (field, element) points at; a plain value is itself.</summary>
-        public virtual H3093623 B01D1E04() => this;
+        public virtual StackValue Dereference() => this;
 
-        public virtual long B403AAB2()
+        public virtual long ToInt64()
         {
-            object value = LA903506();
+            object value = ToObject();
             switch (value)
             {
                 case null: return 0;
@@ -205,63 +205,63 @@ public partial class InstructionInterpreter
             }
         }
 
-        public virtual int I71CC295() => unchecked((int)B403AAB2());
-        public virtual uint P51CE184() => unchecked((uint)B403AAB2());
-        public virtual ulong D2ABD137() => unchecked((ulong)B403AAB2());
-        public virtual short A43AD082() => unchecked((short)B403AAB2());
-        public virtual ushort B8A5739C() => unchecked((ushort)B403AAB2());
-        public virtual byte FDBF602E() => unchecked((byte)B403AAB2());
-        public virtual sbyte F88757B1() => unchecked((sbyte)B403AAB2());
-        public virtual char DAAA852B() => unchecked((char)B403AAB2());
-        public virtual double G6A59CB5() => Convert.ToDouble(LA903506());
-        public virtual float I782EB27() => Convert.ToSingle(LA903506());
-        public virtual bool D59F1734() => Convert.ToBoolean(LA903506());
+        public virtual int ToInt32() => unchecked((int)ToInt64());
+        public virtual uint ToUInt32() => unchecked((uint)ToInt64());
+        public virtual ulong ToUInt64() => unchecked((ulong)ToInt64());
+        public virtual short ToInt16() => unchecked((short)ToInt64());
+        public virtual ushort ToUInt16() => unchecked((ushort)ToInt64());
+        public virtual byte ToByte() => unchecked((byte)ToInt64());
+        public virtual sbyte ToSByte() => unchecked((sbyte)ToInt64());
+        public virtual char ToChar() => unchecked((char)ToInt64());
+        public virtual double ToDouble() => Convert.ToDouble(ToObject());
+        public virtual float ToSingle() => Convert.ToSingle(ToObject());
+        public virtual bool ToBoolean() => Convert.ToBoolean(ToObject());
 
-        public virtual IntPtr GE0BD20F() => LA903506() is IntPtr p ? p : new IntPtr(B403AAB2());
+        public virtual IntPtr ToIntPtr() => ToObject() is IntPtr p ? p : new IntPtr(ToInt64());
 
         /// <summary>
         /// Releases what the value holds pinned; a plain value holds nothing.
         /// </summary>
-        public virtual void KE8CB135()
+        public virtual void Release()
         {
         }
 
         /// <summary>
         /// Writes the value into unmanaged memory at target as the given type.
         /// </summary>
-        public virtual unsafe void CA1D8318(void* target, Type type)
+        public virtual unsafe void WriteTo(void* target, Type type)
         {
-            Marshal.StructureToPtr(E9A416A3(type).LA903506(), (IntPtr)target, false);
+            Marshal.StructureToPtr(ConvertTo(type).ToObject(), (IntPtr)target, false);
         }
 
         /// <summary>
         /// The value converted to type (numeric types as the unchecked CLI conversions).
         /// </summary>
-        public virtual H3093623 E9A416A3(Type type)
+        public virtual StackValue ConvertTo(Type type)
         {
-            object value = LA903506();
+            object value = ToObject();
             if (type == null || value == null || type.IsInstanceOfType(value))
             {
-                return L908DA99(value, type);
+                return Create(value, type);
             }
             object converted;
             switch (Type.GetTypeCode(type))
             {
-                case TypeCode.Boolean: converted = D59F1734(); break;
-                case TypeCode.Char: converted = DAAA852B(); break;
-                case TypeCode.SByte: converted = F88757B1(); break;
-                case TypeCode.Byte: converted = FDBF602E(); break;
-                case TypeCode.Int16: converted = A43AD082(); break;
-                case TypeCode.UInt16: converted = B8A5739C(); break;
-                case TypeCode.Int32: converted = I71CC295(); break;
-                case TypeCode.UInt32: converted = P51CE184(); break;
-                case TypeCode.Int64: converted = B403AAB2(); break;
-                case TypeCode.UInt64: converted = D2ABD137(); break;
-                case TypeCode.Single: converted = I782EB27(); break;
-                case TypeCode.Double: converted = G6A59CB5(); break;
+                case TypeCode.Boolean: converted = ToBoolean(); break;
+                case TypeCode.Char: converted = ToChar(); break;
+                case TypeCode.SByte: converted = ToSByte(); break;
+                case TypeCode.Byte: converted = ToByte(); break;
+                case TypeCode.Int16: converted = ToInt16(); break;
+                case TypeCode.UInt16: converted = ToUInt16(); break;
+                case TypeCode.Int32: converted = ToInt32(); break;
+                case TypeCode.UInt32: converted = ToUInt32(); break;
+                case TypeCode.Int64: converted = ToInt64(); break;
+                case TypeCode.UInt64: converted = ToUInt64(); break;
+                case TypeCode.Single: converted = ToSingle(); break;
+                case TypeCode.Double: converted = ToDouble(); break;
                 default:
-                    if (type == typeof(IntPtr)) converted = GE0BD20F();
-                    else if (type == typeof(UIntPtr)) converted = new UIntPtr(D2ABD137());
+                    if (type == typeof(IntPtr)) converted = ToIntPtr();
+                    else if (type == typeof(UIntPtr)) converted = new UIntPtr(ToUInt64());
                     else converted = Convert.ChangeType(value, type);
                     break;
             }
@@ -269,39 +269,39 @@ public partial class InstructionInterpreter
             {
                 converted = System.Enum.ToObject(type, converted);
             }
-            return L908DA99(converted, type);
+            return Create(converted, type);
         }
 
         /// <summary>
         /// A new stack value holding value as type (its own type when type is null).
         /// </summary>
-        public static H3093623 L908DA99(object value, Type type)
+        public static StackValue Create(object value, Type type)
         {
             if (value == null)
             {
-                return new O409CD26(null);
+                return new ObjectValue(null);
             }
             if (type == null || type == typeof(object) || !type.IsValueType)
             {
                 type = value.GetType();
             }
-            if (type == typeof(IntPtr)) return new N53DFB1E((IntPtr)value);
-            if (type == typeof(UIntPtr)) return new B889883E((UIntPtr)value);
+            if (type == typeof(IntPtr)) return new IntPtrValue((IntPtr)value);
+            if (type == typeof(UIntPtr)) return new UIntPtrValue((UIntPtr)value);
             switch (Type.GetTypeCode(type))
             {
-                case TypeCode.Boolean: return new OB903235(Convert.ToBoolean(value) ? 1 : 0);
-                case TypeCode.Char: return new OB903235(Convert.ToChar(value));
-                case TypeCode.SByte: return new J589CB39(Convert.ToSByte(value));
-                case TypeCode.Byte: return new NA34A51B(Convert.ToByte(value));
-                case TypeCode.Int16: return new IF21B237(Convert.ToInt16(value));
-                case TypeCode.UInt16: return new P1071484(Convert.ToUInt16(value));
-                case TypeCode.Int32: return new OB903235(Convert.ToInt32(value));
-                case TypeCode.UInt32: return new OB903235(unchecked((int)Convert.ToUInt32(value)));
-                case TypeCode.Int64: return new M6A18202(Convert.ToInt64(value));
-                case TypeCode.UInt64: return new M6A18202(unchecked((long)Convert.ToUInt64(value)));
-                case TypeCode.Single: return new FDAD9225(Convert.ToSingle(value));
-                case TypeCode.Double: return new FA2D5E3B(Convert.ToDouble(value));
-                default: return new O409CD26(value);
+                case TypeCode.Boolean: return new Int32Value(Convert.ToBoolean(value) ? 1 : 0);
+                case TypeCode.Char: return new Int32Value(Convert.ToChar(value));
+                case TypeCode.SByte: return new SByteValue(Convert.ToSByte(value));
+                case TypeCode.Byte: return new ByteValue(Convert.ToByte(value));
+                case TypeCode.Int16: return new Int16Value(Convert.ToInt16(value));
+                case TypeCode.UInt16: return new UInt16Value(Convert.ToUInt16(value));
+                case TypeCode.Int32: return new Int32Value(Convert.ToInt32(value));
+                case TypeCode.UInt32: return new Int32Value(unchecked((int)Convert.ToUInt32(value)));
+                case TypeCode.Int64: return new Int64Value(Convert.ToInt64(value));
+                case TypeCode.UInt64: return new Int64Value(unchecked((long)Convert.ToUInt64(value)));
+                case TypeCode.Single: return new SingleValue(Convert.ToSingle(value));
+                case TypeCode.Double: return new DoubleValue(Convert.ToDouble(value));
+                default: return new ObjectValue(value);
             }
         }
     }
@@ -309,30 +309,30 @@ public partial class InstructionInterpreter
     /// <summary>
     /// A numeric stack value.
     /// </summary>
-    private abstract class G1B91D2F : H3093623
+    private abstract class NumericValue : StackValue
     {
     }
 
     /// <summary>
     /// An object reference (or boxed value) on the stack.
     /// </summary>
-    private sealed class O409CD26 : H3093623
+    private sealed class ObjectValue : StackValue
     {
         private object value;
 
-        public O409CD26(object value)
+        public ObjectValue(object value)
         {
             this.value = value;
         }
 
-        public override object LA903506() => value;
+        public override object ToObject() => value;
 
-        public override H3093623 J0AC49B1() => new O409CD26(value);
+        public override StackValue Copy() => new ObjectValue(value);
 
-        public override void NFB5153E(object newValue)
+        public override void Assign(object newValue)
         {
-            H3093623 wrapped = newValue as H3093623;
-            value = wrapped != null ? wrapped.LA903506() : newValue;
+            StackValue wrapped = newValue as StackValue;
+            value = wrapped != null ? wrapped.ToObject() : newValue;
         }
     }
 
@@ -340,18 +340,18 @@ public partial class InstructionInterpreter
     /// Result of an overflow-checked operation: the value, and a non-zero code when it overflowed.
     /// Reading it throws OverflowException in that case.
     /// </summary>
-    private sealed class B6B11414 : H3093623
+    private sealed class OverflowCheckedValue : StackValue
     {
-        private readonly H3093623 value;
+        private readonly StackValue value;
         private readonly int overflow;
 
-        public B6B11414(H3093623 value, int overflow)
+        public OverflowCheckedValue(StackValue value, int overflow)
         {
             this.value = value;
             this.overflow = overflow;
         }
 
-        private H3093623 checkedValue()
+        private StackValue checkedValue()
         {
             if (overflow != 0)
             {
@@ -360,272 +360,272 @@ public partial class InstructionInterpreter
             return value;
         }
 
-        public override object LA903506() => checkedValue().LA903506();
-        public override H3093623 J0AC49B1() => checkedValue().J0AC49B1();
-        public override int I71CC295() => checkedValue().I71CC295();
-        public override long B403AAB2() => checkedValue().B403AAB2();
-        public override uint P51CE184() => checkedValue().P51CE184();
-        public override ulong D2ABD137() => checkedValue().D2ABD137();
-        public override double G6A59CB5() => checkedValue().G6A59CB5();
+        public override object ToObject() => checkedValue().ToObject();
+        public override StackValue Copy() => checkedValue().Copy();
+        public override int ToInt32() => checkedValue().ToInt32();
+        public override long ToInt64() => checkedValue().ToInt64();
+        public override uint ToUInt32() => checkedValue().ToUInt32();
+        public override ulong ToUInt64() => checkedValue().ToUInt64();
+        public override double ToDouble() => checkedValue().ToDouble();
     }
 
     /// <summary>
     /// A static field (member) read and written through the running interpreter.
     /// </summary>
-    private sealed class F902CDB5 : H3093623
+    private sealed class StaticFieldValue : StackValue
     {
         private readonly FieldInfo field;
         private readonly InstructionInterpreter owner;
 
-        public F902CDB5(object member, InstructionInterpreter owner)
+        public StaticFieldValue(object member, InstructionInterpreter owner)
         {
             field = (FieldInfo)member;
             this.owner = owner;
         }
 
-        public override object LA903506() => field.GetValue(null);
+        public override object ToObject() => field.GetValue(null);
 
-        public override H3093623 J0AC49B1() => L908DA99(LA903506(), field.FieldType);
+        public override StackValue Copy() => Create(ToObject(), field.FieldType);
 
-        public override H3093623 B01D1E04() => L908DA99(LA903506(), field.FieldType);
+        public override StackValue Dereference() => Create(ToObject(), field.FieldType);
 
-        public override void NFB5153E(object value)
+        public override void Assign(object value)
         {
-            H3093623 wrapped = value as H3093623;
-            field.SetValue(null, wrapped != null ? wrapped.E9A416A3(field.FieldType).LA903506() : value);
+            StackValue wrapped = value as StackValue;
+            field.SetValue(null, wrapped != null ? wrapped.ConvertTo(field.FieldType).ToObject() : value);
         }
     }
 
     /// <summary>
     /// A field (member) of the object the instance value holds.
     /// </summary>
-    private sealed class J09AA4A2 : H3093623
+    private sealed class InstanceFieldValue : StackValue
     {
         private readonly FieldInfo field;
         private readonly object instance;
 
-        public J09AA4A2(object member, H3093623 owner)
+        public InstanceFieldValue(object member, StackValue owner)
         {
             field = (FieldInfo)member;
-            instance = owner?.LA903506();
+            instance = owner?.ToObject();
         }
 
-        public override object LA903506() => field.GetValue(instance);
+        public override object ToObject() => field.GetValue(instance);
 
-        public override H3093623 J0AC49B1() => L908DA99(LA903506(), field.FieldType);
+        public override StackValue Copy() => Create(ToObject(), field.FieldType);
 
-        public override H3093623 B01D1E04() => L908DA99(LA903506(), field.FieldType);
+        public override StackValue Dereference() => Create(ToObject(), field.FieldType);
 
-        public override void NFB5153E(object value)
+        public override void Assign(object value)
         {
-            H3093623 wrapped = value as H3093623;
-            field.SetValue(instance, wrapped != null ? wrapped.E9A416A3(field.FieldType).LA903506() : value);
+            StackValue wrapped = value as StackValue;
+            field.SetValue(instance, wrapped != null ? wrapped.ConvertTo(field.FieldType).ToObject() : value);
         }
     }
 
     /// <summary>
     /// A reference to a local slot's value: reads and writes go to the value held in the slot.
     /// </summary>
-    private sealed class L3A3678A : H3093623
+    private sealed class LocalReference : StackValue
     {
-        private readonly H3093623 local;
+        private readonly StackValue local;
 
-        public L3A3678A(H3093623 local)
+        public LocalReference(StackValue local)
         {
             this.local = local;
         }
 
-        public override object LA903506() => local.LA903506();
+        public override object ToObject() => local.ToObject();
 
-        public override H3093623 J0AC49B1() => this;
+        public override StackValue Copy() => this;
 
-        public override H3093623 B01D1E04() => local.J0AC49B1();
+        public override StackValue Dereference() => local.Copy();
 
-        public override void NFB5153E(object value) => local.NFB5153E(value);
+        public override void Assign(object value) => local.Assign(value);
     }
 
-    private sealed partial class OB903235
+    private sealed partial class Int32Value
     {
-        public OB903235(int value)
+        public Int32Value(int value)
         {
-            F49CED1E = value;
+            intValue = value;
         }
 
-        public override object LA903506() => F49CED1E;
+        public override object ToObject() => intValue;
 
-        public override H3093623 J0AC49B1() => new OB903235(F49CED1E);
+        public override StackValue Copy() => new Int32Value(intValue);
 
-        public override long B403AAB2() => F49CED1E;
+        public override long ToInt64() => intValue;
 
-        public override uint P51CE184() => unchecked((uint)F49CED1E);
+        public override uint ToUInt32() => unchecked((uint)intValue);
 
-        public override ulong D2ABD137() => unchecked((ulong)F49CED1E);
+        public override ulong ToUInt64() => unchecked((ulong)intValue);
 
-        public override void NFB5153E(object value)
+        public override void Assign(object value)
         {
-            H3093623 wrapped = value as H3093623;
-            F49CED1E = wrapped != null ? wrapped.I71CC295() : Convert.ToInt32(value);
+            StackValue wrapped = value as StackValue;
+            intValue = wrapped != null ? wrapped.ToInt32() : Convert.ToInt32(value);
         }
 
-        // The operator families these pieces define (C99BE0A7, JEBA0D36, N406CCB3) are
+        // The operator families these pieces define (MultiplyCheckedUnsigned, MultiplyChecked, MultiplyCheckedB) are
         // overflow-checked products; the operators below, called only from handlers, are taken
         // as the unsigned and the signed checked product.
-        public static H3093623 FF0EBCA0(H3093623 first, H3093623 second) => JEBA0D36(first, second);
-        public static H3093623 LA26640A(H3093623 first, H3093623 second) => C99BE0A7(first, second);
-        public static H3093623 EB1A3002(H3093623 first, H3093623 second) => N406CCB3(first, second);
-        public static H3093623 G0205238(H3093623 first, H3093623 second) => C99BE0A7(first, second);
+        public static StackValue MultiplyCheckedA(StackValue first, StackValue second) => MultiplyChecked(first, second);
+        public static StackValue MultiplyCheckedUnsignedA(StackValue first, StackValue second) => MultiplyCheckedUnsigned(first, second);
+        public static StackValue MultiplyCheckedC(StackValue first, StackValue second) => MultiplyCheckedB(first, second);
+        public static StackValue MultiplyCheckedUnsignedB(StackValue first, StackValue second) => MultiplyCheckedUnsigned(first, second);
     }
 
     /// <summary>
     /// A 64-bit integer value.
     /// </summary>
-    private sealed class M6A18202 : G1B91D2F
+    private sealed class Int64Value : NumericValue
     {
         private long value;
 
-        public M6A18202(long value)
+        public Int64Value(long value)
         {
             this.value = value;
         }
 
-        public override object LA903506() => value;
+        public override object ToObject() => value;
 
-        public override H3093623 J0AC49B1() => new M6A18202(value);
+        public override StackValue Copy() => new Int64Value(value);
 
-        public override long B403AAB2() => value;
+        public override long ToInt64() => value;
 
-        public override double G6A59CB5() => value;
+        public override double ToDouble() => value;
 
-        public override float I782EB27() => value;
+        public override float ToSingle() => value;
 
-        public override void NFB5153E(object newValue)
+        public override void Assign(object newValue)
         {
-            H3093623 wrapped = newValue as H3093623;
-            value = wrapped != null ? wrapped.B403AAB2() : Convert.ToInt64(newValue);
+            StackValue wrapped = newValue as StackValue;
+            value = wrapped != null ? wrapped.ToInt64() : Convert.ToInt64(newValue);
         }
 
-        /// <summary>Signed product with overflow check, through the 128-bit product E8910B2B.</summary>
-        private static H3093623 mulOvf(H3093623 first, H3093623 second)
+        /// <summary>Signed product with overflow check, through the 128-bit product WideProduct.</summary>
+        private static StackValue mulOvf(StackValue first, StackValue second)
         {
-            long left = first.B403AAB2();
-            long right = second.B403AAB2();
-            var product = new E8910B2B();
-            product.K19CCCB4(left, right);
-            long low = unchecked((long)product.I9904DB2);
+            long left = first.ToInt64();
+            long right = second.ToInt64();
+            var product = new WideProduct();
+            product.MultiplySigned(left, right);
+            long low = unchecked((long)product.Low);
             // The product fits when the high word is the sign extension of the low word.
-            bool fits = product.O300C733 == (low < 0 ? ulong.MaxValue : 0UL);
-            return new B6B11414(new M6A18202(low), fits ? 0 : 1);
+            bool fits = product.High == (low < 0 ? ulong.MaxValue : 0UL);
+            return new OverflowCheckedValue(new Int64Value(low), fits ? 0 : 1);
         }
 
         /// <summary>Unsigned product with overflow check.</summary>
-        private static H3093623 mulOvfUn(H3093623 first, H3093623 second)
+        private static StackValue mulOvfUn(StackValue first, StackValue second)
         {
-            var product = new E8910B2B();
-            product.FF24C0A3(first.D2ABD137(), second.D2ABD137());
-            return new B6B11414(new M6A18202(unchecked((long)product.I9904DB2)), product.O300C733 != 0 ? 1 : 0);
+            var product = new WideProduct();
+            product.MultiplyUnsigned(first.ToUInt64(), second.ToUInt64());
+            return new OverflowCheckedValue(new Int64Value(unchecked((long)product.Low)), product.High != 0 ? 1 : 0);
         }
 
-        // The 64-bit counterparts of the OB903235 operators they are paired with in N53DFB1E.
-        public static H3093623 D19F9CB6(H3093623 first, H3093623 second) => mulOvf(first, second);
-        public static H3093623 H72D0022(H3093623 first, H3093623 second) => mulOvfUn(first, second);
-        public static H3093623 E4BBD017(H3093623 first, H3093623 second) => mulOvf(first, second);
-        public static H3093623 H507250C(H3093623 first, H3093623 second) => mulOvfUn(first, second);
-        public static H3093623 IF25693B(H3093623 first, H3093623 second) => mulOvf(first, second);
+        // The 64-bit counterparts of the Int32Value operators they are paired with in IntPtrValue.
+        public static StackValue MultiplyCheckedA(StackValue first, StackValue second) => mulOvf(first, second);
+        public static StackValue MultiplyCheckedUnsignedA(StackValue first, StackValue second) => mulOvfUn(first, second);
+        public static StackValue MultiplyChecked(StackValue first, StackValue second) => mulOvf(first, second);
+        public static StackValue MultiplyCheckedUnsigned(StackValue first, StackValue second) => mulOvfUn(first, second);
+        public static StackValue MultiplyCheckedB(StackValue first, StackValue second) => mulOvf(first, second);
     }
 
     /// <summary>
     /// A native-size integer value.
     /// </summary>
-    private sealed partial class N53DFB1E
+    private sealed partial class IntPtrValue
     {
-        private nint N6A6809C;
+        private nint nativeValue;
 
-        public override object LA903506() => (IntPtr)N6A6809C;
+        public override object ToObject() => (IntPtr)nativeValue;
 
-        public override H3093623 J0AC49B1() => new N53DFB1E(N6A6809C);
+        public override StackValue Copy() => new IntPtrValue(nativeValue);
 
-        public override long B403AAB2() => ((IntPtr)N6A6809C).ToInt64();
+        public override long ToInt64() => ((IntPtr)nativeValue).ToInt64();
 
-        public override IntPtr GE0BD20F() => N6A6809C;
+        public override IntPtr ToIntPtr() => nativeValue;
 
-        public override void NFB5153E(object value)
+        public override void Assign(object value)
         {
-            H3093623 wrapped = value as H3093623;
-            N6A6809C = wrapped != null ? wrapped.GE0BD20F() : (IntPtr)value;
+            StackValue wrapped = value as StackValue;
+            nativeValue = wrapped != null ? wrapped.ToIntPtr() : (IntPtr)value;
         }
 
-        // Pointer-size dispatch as HE9AB23F and HFB38000 do.
-        public static H3093623 OFABAB93(H3093623 left, H3093623 right)
-            => K915479D == 4 ? OB903235.JEBA0D36(left, right) : M6A18202.E4BBD017(left, right);
+        // Pointer-size dispatch as MultiplyCheckedA and MultiplyCheckedUnsignedA do.
+        public static StackValue MultiplyChecked(StackValue left, StackValue right)
+            => PointerSize == 4 ? Int32Value.MultiplyChecked(left, right) : Int64Value.MultiplyChecked(left, right);
 
-        public static H3093623 P0A80332(H3093623 left, H3093623 right)
-            => K915479D == 4 ? OB903235.C99BE0A7(left, right) : M6A18202.H507250C(left, right);
+        public static StackValue MultiplyCheckedUnsigned(StackValue left, StackValue right)
+            => PointerSize == 4 ? Int32Value.MultiplyCheckedUnsigned(left, right) : Int64Value.MultiplyCheckedUnsigned(left, right);
     }
 
-    private sealed partial class B889883E
+    private sealed partial class UIntPtrValue
     {
-        private UIntPtr CB120321;
+        private UIntPtr nativeValue;
     }
 
-    private sealed partial class FDAD9225
+    private sealed partial class SingleValue
     {
-        public FDAD9225(float value)
+        public SingleValue(float value)
         {
-            OE2B6A34 = value;
+            floatValue = value;
         }
     }
 
     /// <summary>
     /// A double value.
     /// </summary>
-    private sealed class FA2D5E3B : G1B91D2F
+    private sealed class DoubleValue : NumericValue
     {
         private double value;
 
-        public FA2D5E3B(double value)
+        public DoubleValue(double value)
         {
             this.value = value;
         }
 
-        public override object LA903506() => value;
+        public override object ToObject() => value;
 
-        public override H3093623 J0AC49B1() => new FA2D5E3B(value);
+        public override StackValue Copy() => new DoubleValue(value);
 
-        public override double G6A59CB5() => value;
+        public override double ToDouble() => value;
 
-        public override float I782EB27() => (float)value;
+        public override float ToSingle() => (float)value;
 
-        public override long B403AAB2() => (long)value;
+        public override long ToInt64() => (long)value;
 
-        public override void NFB5153E(object newValue)
+        public override void Assign(object newValue)
         {
-            H3093623 wrapped = newValue as H3093623;
-            value = wrapped != null ? wrapped.G6A59CB5() : Convert.ToDouble(newValue);
+            StackValue wrapped = newValue as StackValue;
+            value = wrapped != null ? wrapped.ToDouble() : Convert.ToDouble(newValue);
         }
     }
 
     /// <summary>
     /// A signed byte value.
     /// </summary>
-    private sealed class J589CB39 : G1B91D2F
+    private sealed class SByteValue : NumericValue
     {
         private sbyte value;
 
-        public J589CB39(sbyte value)
+        public SByteValue(sbyte value)
         {
             this.value = value;
         }
 
-        public override object LA903506() => value;
+        public override object ToObject() => value;
 
-        public override H3093623 J0AC49B1() => new OB903235(value);
+        public override StackValue Copy() => new Int32Value(value);
 
-        public override long B403AAB2() => value;
+        public override long ToInt64() => value;
 
-        public override void NFB5153E(object newValue)
+        public override void Assign(object newValue)
         {
-            H3093623 wrapped = newValue as H3093623;
-            value = wrapped != null ? wrapped.F88757B1() : Convert.ToSByte(newValue);
+            StackValue wrapped = newValue as StackValue;
+            value = wrapped != null ? wrapped.ToSByte() : Convert.ToSByte(newValue);
         }
     }
 }

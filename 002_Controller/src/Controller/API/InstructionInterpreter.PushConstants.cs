@@ -4,21 +4,21 @@ public partial class InstructionInterpreter
    private void PB35D5B5()
    {
       short slot = -1;
-      H3093623 local = frame.GetSlot(slot);
-      H3093623 second = local.J0AC49B1();
+      StackValue local = frame.GetSlot(slot);
+      StackValue second = local.Copy();
       // Bitwise NOR of the two values, since ~a & ~b equals ~(a | b). For a=5 and b=3 the result
       // is ~7, which is -8.
-      int left = ~frame.Pop().I71CC295();
-      int right = ~second.I71CC295();
-      frame.Push(new OB903235(left & right));
+      int left = ~frame.Pop().ToInt32();
+      int right = ~second.ToInt32();
+      frame.Push(new Int32Value(left & right));
       int operand = operands.ReadInt32E();
-      frame.Push(new OB903235(operand));
+      frame.Push(new Int32Value(operand));
       slot = operands.ReadInt16B();
       local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      frame.Push(local.Copy());
       slot = operands.ReadInt16B();
       local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      frame.Push(local.Copy());
    }
 
    private unsafe void G0888827()
@@ -26,124 +26,124 @@ public partial class InstructionInterpreter
       int bits = operands.ReadInt32F();
       // Reinterprets the operand's raw bits as an IEEE 754 float with no numeric conversion, so
       // bits 0x3F800000 give 1.0f.
-      frame.Push(new FDAD9225(*(float*)(&bits)));
+      frame.Push(new SingleValue(*(float*)(&bits)));
    }
 
    private void CA38F105()
    {
       int first = operands.ReadInt32G();
-      H3093623 firstValue = new O409CD26(ResolveToken(first));
+      StackValue firstValue = new ObjectValue(ResolveToken(first));
       int second = operands.ReadInt32G();
-      H3093623 secondValue = new O409CD26(ResolveToken(second));
+      StackValue secondValue = new ObjectValue(ResolveToken(second));
       // Operands are read in stream order, but the second one's value comes first in the result.
-      frame.Push(new J09AA4A2(secondValue.LA903506(), firstValue));
+      frame.Push(new InstanceFieldValue(secondValue.ToObject(), firstValue));
    }
 
    private void IF9C1409()
    {
       short slot = operands.ReadInt16J();
-      H3093623 local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      StackValue local = frame.GetSlot(slot);
+      frame.Push(local.Copy());
       slot = operands.ReadInt16J();
       local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      frame.Push(local.Copy());
       byte operand = operands.ReadByteB();
-      frame.Push(new NA34A51B(operand));
+      frame.Push(new ByteValue(operand));
    }
 
    private void B09B8923()
    {
-      double value = frame.Pop().G6A59CB5();
+      double value = frame.Pop().ToDouble();
       // Both comparisons are strict, and NaN and infinities fail them. Such inputs get the nonzero
       // second argument.
       bool inRange = value > -9.223372036854778E+18 && value < 9.223372036854776E+18;
       // Outside the long range, the unchecked cast gives an unspecified value, so inRange is the
       // only reliable signal.
-      frame.Push(new B6B11414(new M6A18202((long)value), inRange ? 0 : -810133372));
+      frame.Push(new OverflowCheckedValue(new Int64Value((long)value), inRange ? 0 : -810133372));
    }
 
    private void F20DF4BB()
    {
       frame.Pop();
       int operand = operands.ReadInt32E();
-      frame.Push(new OB903235(operand));
+      frame.Push(new Int32Value(operand));
    }
 
    private void EDB1B619()
    {
       int operand = operands.ReadInt32B();
-      frame.Push(new O409CD26(ResolveToken(operand)));
+      frame.Push(new ObjectValue(ResolveToken(operand)));
       byte flag = 0;
-      frame.Push(new NA34A51B(flag));
+      frame.Push(new ByteValue(flag));
    }
 
    private void IE8F949D()
    {
       int operand = operands.ReadInt32G();
-      new OB903235(operand);
+      new Int32Value(operand);
       operand = operands.ReadInt32G();
-      frame.Push(new O409CD26(ResolveToken(operand)));
+      frame.Push(new ObjectValue(ResolveToken(operand)));
       operand = operands.ReadInt32G();
-      frame.Push(new O409CD26(ResolveToken(operand)));
+      frame.Push(new ObjectValue(ResolveToken(operand)));
    }
 
    private void MB194C2C()
    {
       short slot = -2;
-      H3093623 local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      StackValue local = frame.GetSlot(slot);
+      frame.Push(local.Copy());
       slot = operands.ReadInt16B();
       local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      frame.Push(local.Copy());
    }
 
    private void G22EA627()
    {
       short slot = 0;
-      H3093623 local = frame.GetSlot(slot);
-      H3093623 element = local.J0AC49B1();
+      StackValue local = frame.GetSlot(slot);
+      StackValue element = local.Copy();
       int operand = operands.ReadInt32F();
-      H3093623 value = new O409CD26(ResolveToken(operand));
-      H3093623 combined = new J09AA4A2(value.LA903506(), element);
-      frame.Push(combined.B01D1E04());
+      StackValue value = new ObjectValue(ResolveToken(operand));
+      StackValue combined = new InstanceFieldValue(value.ToObject(), element);
+      frame.Push(combined.Dereference());
       operand = operands.ReadInt32F();
-      frame.Push(new O409CD26(ResolveToken(operand)));
+      frame.Push(new ObjectValue(ResolveToken(operand)));
    }
 
    private void AB89EC27()
    {
       int operand = operands.ReadInt32H();
-      frame.Push(new O409CD26(ResolveToken(operand)));
+      frame.Push(new ObjectValue(ResolveToken(operand)));
    }
 
    private void B9A08E04()
    {
       short slot = -3;
-      H3093623 local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      StackValue local = frame.GetSlot(slot);
+      frame.Push(local.Copy());
       slot = operands.ReadInt16B();
       local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      frame.Push(local.Copy());
       slot = operands.ReadInt16B();
       local = frame.GetSlot(slot);
-      frame.Push(local.J0AC49B1());
+      frame.Push(local.Copy());
    }
 
    private void MC01132B()
    {
       int operand = operands.ReadInt32I();
-      H3093623 value = new O409CD26(ResolveToken(operand));
-      frame.Push(new F902CDB5(value.LA903506(), this));
+      StackValue value = new ObjectValue(ResolveToken(operand));
+      frame.Push(new StaticFieldValue(value.ToObject(), this));
    }
 
    private void AB9D4A10()
    {
-      H3093623 top = frame.Pop();
+      StackValue top = frame.Pop();
       // Bitwise NAND, since ~a | ~b equals ~(a & b). For a=6 and b=3 the result is ~2, which is
       // -3.
-      int left = ~frame.Pop().I71CC295();
-      int right = ~top.I71CC295();
-      H3093623 result = new OB903235(left | right);
+      int left = ~frame.Pop().ToInt32();
+      int right = ~top.ToInt32();
+      StackValue result = new Int32Value(left | right);
       short slot = operands.ReadInt16A();
       // The result goes into a local slot instead of onto the stack.
       frame.SetSlot(slot, result);

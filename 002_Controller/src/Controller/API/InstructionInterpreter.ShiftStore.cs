@@ -5,21 +5,21 @@ public partial class InstructionInterpreter
     {
         // The shift count sits on top of the stack, so it is popped before the value. Swapping
         // these two pops would shift the count by the value.
-        InstructionInterpreter.H3093623 shiftOperand = frame.Pop();
+        InstructionInterpreter.StackValue shiftOperand = frame.Pop();
         int state;
         // Holding the value as uint makes the right shift fill with zero bits, so a negative input
         // comes out non-negative.
-        uint value = frame.Pop().P51CE184();
-        int shiftCount = shiftOperand.I71CC295();
+        uint value = frame.Pop().ToUInt32();
+        int shiftCount = shiftOperand.ToInt32();
         short localIndex;
-        InstructionInterpreter.H3093623 stored, shifted;
+        InstructionInterpreter.StackValue stored, shifted;
         while (true)
         {
             state = -541131475;
             state = (byte)((uint)((state & state) / (state & state)) > (uint)(state % -365389280 >> state / 1949184516) ? 1 : 0);
             if ((state + -282696528 | state + (int)((uint)(93218315 / ~state) / 1455230768u)) != 0)
             {
-                shifted = new InstructionInterpreter.OB903235((int)(value >> (shiftCount & ((int)((uint)state >> 0) >> state) - -31)));
+                shifted = new InstructionInterpreter.Int32Value((int)(value >> (shiftCount & ((int)((uint)state >> 0) >> state) - -31)));
                 state |= -1986602220;
                 localIndex = operands.ReadInt16J();
                 state = 21812 | state;
@@ -43,16 +43,16 @@ public partial class InstructionInterpreter
     {
         while (true)
         {
-            InstructionInterpreter.H3093623 local;
+            InstructionInterpreter.StackValue local;
             sbyte state;
             short localIndex = operands.ReadInt16A();
             state = -67;
             if ((uint)state % 4294967255u != 0u)
             {
                 local = frame.GetSlot(localIndex);
-                // The slot's content is pushed wrapped in a new L3A3678A, not as the value that
+                // The slot's content is pushed wrapped in a new LocalReference, not as the value that
                 // was read.
-                frame.Push(new InstructionInterpreter.L3A3678A(local));
+                frame.Push(new InstructionInterpreter.LocalReference(local));
                 if (((uint)(state | state + state % 1411984004) >> (int)(2356683128u >> -(state + -1648969814))) != 0)
                 {
                     break;

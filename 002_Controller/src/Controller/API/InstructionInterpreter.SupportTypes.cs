@@ -8,130 +8,130 @@ namespace Controller.API;
 
 public partial class InstructionInterpreter
 {
-    private sealed partial class B889883E : G1B91D2F
+    private sealed partial class UIntPtrValue : NumericValue
     {
-        public B889883E(UIntPtr value) => CB120321 = value;
+        public UIntPtrValue(UIntPtr value) => nativeValue = value;
 
-        public override double G6A59CB5() => CB120321.ToUInt64();
+        public override double ToDouble() => nativeValue.ToUInt64();
 
-        public override unsafe void NFB5153E(Object value)
+        public override unsafe void Assign(Object value)
         {
-            var hf = value as H3093623;
-            if (hf != null) CB120321 = (UIntPtr)hf.GE0BD20F().ToPointer();
+            var hf = value as StackValue;
+            if (hf != null) nativeValue = (UIntPtr)hf.ToIntPtr().ToPointer();
             else
             {
                 // Anything else must be a boxed UIntPtr, or the unboxing cast throws
                 // InvalidCastException.
-                CB120321 = (UIntPtr)value;
+                nativeValue = (UIntPtr)value;
             }
         }
-        public override bool D59F1734() => CB120321 != UIntPtr.Zero;
+        public override bool ToBoolean() => nativeValue != UIntPtr.Zero;
 
         /// <summary>
         /// On a 64-bit process ToUInt32 is checked, so values above uint.MaxValue throw
         /// OverflowException instead of truncating.
         /// </summary>
-        public override byte FDBF602E() => (byte)CB120321.ToUInt32();
+        public override byte ToByte() => (byte)nativeValue.ToUInt32();
 
-        public override ulong D2ABD137() => CB120321.ToUInt64();
+        public override ulong ToUInt64() => nativeValue.ToUInt64();
 
-        public override uint P51CE184() => CB120321.ToUInt32();
+        public override uint ToUInt32() => nativeValue.ToUInt32();
 
-        public override int I71CC295() => (int)CB120321.ToUInt32();
+        public override int ToInt32() => (int)nativeValue.ToUInt32();
 
         /// <summary>
         /// Values above 2^24 may round, for example 16777217 becomes 16777216.
         /// </summary>
-        public override float I782EB27() => (float)CB120321.ToUInt64();
+        public override float ToSingle() => (float)nativeValue.ToUInt64();
 
-        public override object LA903506() => CB120321;
+        public override object ToObject() => nativeValue;
 
-        public override short A43AD082() => (short)CB120321.ToUInt32();
+        public override short ToInt16() => (short)nativeValue.ToUInt32();
 
-        public override long B403AAB2() => (long)CB120321.ToUInt64();
+        public override long ToInt64() => (long)nativeValue.ToUInt64();
 
-        public override ushort B8A5739C() => (ushort)CB120321.ToUInt32();
+        public override ushort ToUInt16() => (ushort)nativeValue.ToUInt32();
 
-        public override sbyte F88757B1() => (sbyte)CB120321.ToUInt32();
+        public override sbyte ToSByte() => (sbyte)nativeValue.ToUInt32();
 
-        public override H3093623 J0AC49B1() => new B889883E(CB120321);
+        public override StackValue Copy() => new UIntPtrValue(nativeValue);
     }
 
-    public sealed unsafe class H62AC31C
+    public sealed unsafe class UnmanagedPointer
     {
         private static readonly ConcurrentDictionary<Type, ValueWriter> ValueWriters;
 
         private void* pointer;
 
-        static H62AC31C() => ValueWriters = new ConcurrentDictionary<Type, ValueWriter>();
+        static UnmanagedPointer() => ValueWriters = new ConcurrentDictionary<Type, ValueWriter>();
 
-        public void* M4125CB4() => pointer;
+        public void* GetPointer() => pointer;
 
-        public H62AC31C(void* pointer) => this.pointer = pointer;
+        public UnmanagedPointer(void* pointer) => this.pointer = pointer;
 
         private delegate void ValueWriter(void* target, object value);
     }
 
-    private sealed class NA34A51B : G1B91D2F
+    private sealed class ByteValue : NumericValue
     {
         private byte value;
 
-        public NA34A51B(byte initial) => value = initial;
+        public ByteValue(byte initial) => value = initial;
 
-        public override byte FDBF602E() => value;
+        public override byte ToByte() => value;
 
-        public override ulong D2ABD137() => value;
-        public override long B403AAB2() => value;
+        public override ulong ToUInt64() => value;
+        public override long ToInt64() => value;
 
-        public override uint P51CE184() => value;
+        public override uint ToUInt32() => value;
 
-        public override object LA903506() => value;
-        public override ushort B8A5739C() => value;
+        public override object ToObject() => value;
+        public override ushort ToUInt16() => value;
 
-        public override int I71CC295() => value;
+        public override int ToInt32() => value;
 
-        public override short A43AD082() => value;
+        public override short ToInt16() => value;
 
         /// <summary>
         /// Bytes above 127 wrap, for example 200 becomes -56.
         /// </summary>
-        public override sbyte F88757B1() => (sbyte)value;
+        public override sbyte ToSByte() => (sbyte)value;
 
-        public override void NFB5153E(Object source)
+        public override void Assign(Object source)
         {
-            var b = source as H3093623;
+            var b = source as StackValue;
             // Convert.ToByte returns 0 for null and throws OverflowException for out-of-range
             // values such as 300.
             if (b == null) value = Convert.ToByte(source);
             else
             {
-                value = b.FDBF602E();
+                value = b.ToByte();
             }
         }
 
-        public override H3093623 J0AC49B1() => new OB903235(value);
+        public override StackValue Copy() => new Int32Value(value);
     }
 
-    private sealed class E8910B2B
+    private sealed class WideProduct
     {
-        public ulong O300C733;
-        public ulong I9904DB2;
+        public ulong High;
+        public ulong Low;
 
-        public void I22EB71E()
+        public void Negate()
         {
-            var previousLow = I9904DB2;
+            var previousLow = Low;
             // Two's-complement negation of the 128-bit pair. The high word becomes -high when the
             // low word was 0, and ~high otherwise, because only a zero low word borrows.
-            I9904DB2 = (ulong)(-(long)I9904DB2);
+            Low = (ulong)(-(long)Low);
             if (previousLow == 0)
             {
-                this.O300C733 -= 1;
+                this.High -= 1;
             }
 
-            this.O300C733 = ~O300C733;
+            this.High = ~High;
         }
 
-        public void FF24C0A3(ulong left, ulong right)
+        public void MultiplyUnsigned(ulong left, ulong right)
         {
             var leftWords = new uint[2];
             var rightWords = new uint[2];
@@ -164,11 +164,11 @@ public partial class InstructionInterpreter
 
             // For example, 0xFFFFFFFFFFFFFFFF squared gives a low word of 1 and a high word of
             // 0xFFFFFFFFFFFFFFFE.
-            this.I9904DB2 = product[0] + (((ulong)product[1]) << 32);
-            this.O300C733 = product[2] + (((ulong)product[3]) << 32);
+            this.Low = product[0] + (((ulong)product[1]) << 32);
+            this.High = product[2] + (((ulong)product[3]) << 32);
 
         }
-        public void K19CCCB4(long left, long right)
+        public void MultiplySigned(long left, long right)
         {
             bool leftNegative = left < 0;
             if (leftNegative)
@@ -184,13 +184,13 @@ public partial class InstructionInterpreter
                 right = -(right);
             }
 
-            FF24C0A3((ulong) left, (ulong) right);
+            MultiplyUnsigned((ulong) left, (ulong) right);
 
             // A zero product with mixed signs also negates, and that still yields zero in both
             // words.
             if (leftNegative != rightNegative)
             {
-                I22EB71E();
+                Negate();
             }
         }
 

@@ -6,55 +6,55 @@ namespace Controller.API;
 
 public partial class InstructionInterpreter
 {
-    private sealed partial class N53DFB1E : G1B91D2F
+    private sealed partial class IntPtrValue : NumericValue
     {
-        public override sbyte F88757B1()
+        public override sbyte ToSByte()
         {
             // IntPtr.ToInt32 throws OverflowException on 64-bit when the pointer does not fit in
             // 32 bits. Only the low 8 bits survive the sbyte cast.
-            return (sbyte)((IntPtr)N6A6809C).ToInt32();
+            return (sbyte)((IntPtr)nativeValue).ToInt32();
         }
 
-        public static H3093623 HE9AB23F(H3093623 left, H3093623 right)
+        public static StackValue MultiplyCheckedA(StackValue left, StackValue right)
         {
-            if (H3093623.K915479D == 4)
+            if (StackValue.PointerSize == 4)
             {
-                return OB903235.FF0EBCA0(left, right);
+                return Int32Value.MultiplyCheckedA(left, right);
             }
-            return M6A18202.D19F9CB6(left, right);
+            return Int64Value.MultiplyCheckedA(left, right);
         }
 
-        public override float I782EB27()
+        public override float ToSingle()
         {
             // The long result is rounded to float, so values above 2^24 lose precision: 16777217
             // becomes 16777216.
-            return ((IntPtr)N6A6809C).ToInt64();
+            return ((IntPtr)nativeValue).ToInt64();
         }
 
-        public override short A43AD082()
+        public override short ToInt16()
         {
             // Can throw like the sbyte read. The cast then keeps the low 16 bits.
-            return (short)((IntPtr)N6A6809C).ToInt32();
+            return (short)((IntPtr)nativeValue).ToInt32();
         }
 
-        public static H3093623 HFB38000(H3093623 left, H3093623 right)
+        public static StackValue MultiplyCheckedUnsignedA(StackValue left, StackValue right)
         {
-            return H3093623.K915479D == 4 ? OB903235.LA26640A(left, right) : M6A18202.H72D0022(left, right);
+            return StackValue.PointerSize == 4 ? Int32Value.MultiplyCheckedUnsignedA(left, right) : Int64Value.MultiplyCheckedUnsignedA(left, right);
         }
 
-        public N53DFB1E(nint pointer)
+        public IntPtrValue(nint pointer)
         {
-            N6A6809C = pointer;
+            nativeValue = pointer;
         }
     }
 
-    private class BF830B23 : H3093623
+    private class ContainerValue : StackValue
     {
-        private IF2B993D inner;
+        private IValueContainer inner;
 
-        public override long B403AAB2()
+        public override long ToInt64()
         {
-            object value = LA903506();
+            object value = ToObject();
             // A UInt64 is cast rather than passed to Convert.ToInt64, which would throw above
             // long.MaxValue. With the default unchecked cast, ulong.MaxValue reads as -1.
             if (Type.GetTypeCode(value.GetType()) == TypeCode.UInt64)
@@ -64,19 +64,19 @@ public partial class InstructionInterpreter
             return Convert.ToInt64(value);
         }
 
-        public override H3093623 J0AC49B1()
+        public override StackValue Copy()
         {
-            return new BF830B23(inner.AF221C93());
+            return new ContainerValue(inner.Clone());
         }
 
-        public override object LA903506()
+        public override object ToObject()
         {
-            return inner.KE02B79E();
+            return inner.GetValue();
         }
 
-        public override int I71CC295()
+        public override int ToInt32()
         {
-            object value = LA903506();
+            object value = ToObject();
             // Same reinterpretation for UInt32: 4294967295 reads as -1 instead of throwing.
             if (Type.GetTypeCode(value.GetType()) == TypeCode.UInt32)
             {
@@ -85,33 +85,33 @@ public partial class InstructionInterpreter
             return Convert.ToInt32(value);
         }
 
-        public BF830B23(IF2B993D container)
+        public ContainerValue(IValueContainer container)
         {
             inner = container;
         }
 
-        public override void NFB5153E(object value)
+        public override void Assign(object value)
         {
-            H3093623 wrapped = value as H3093623;
+            StackValue wrapped = value as StackValue;
             if (wrapped != null)
             {
                 // A slot argument is first converted to the type the container reports, then its
                 // raw value is stored.
-                value = wrapped.E9A416A3(inner.KDAB10AD()).LA903506();
+                value = wrapped.ConvertTo(inner.GetValueType()).ToObject();
             }
-            inner.C2376185(value);
+            inner.SetValue(value);
         }
 
-        public override unsafe void CA1D8318(void* target, Type type)
+        public override unsafe void WriteTo(void* target, Type type)
         {
-            inner.JA375425(target);
+            inner.WriteTo(target);
         }
 
-        public BF830B23(object value)
+        public ContainerValue(object value)
         {
-            // Wraps the value in C82265A4 closed over its runtime type. A null value fails at
+            // Wraps the value in ValueContainer closed over its runtime type. A null value fails at
             // GetType.
-            inner = (IF2B993D)Activator.CreateInstance(typeof(C82265A4<>).MakeGenericType(new Type[] { value.GetType() }), new object[] { value });
+            inner = (IValueContainer)Activator.CreateInstance(typeof(ValueContainer<>).MakeGenericType(new Type[] { value.GetType() }), new object[] { value });
         }
     }
 
@@ -158,12 +158,12 @@ public partial class InstructionInterpreter
             return this;
         }
 
-        public H3093623 Peek()
+        public StackValue Peek()
         {
             return items.Last();
         }
 
-        public H3093623 Pop()
+        public StackValue Pop()
         {
             return items.RemoveLast();
         }
@@ -176,16 +176,16 @@ public partial class InstructionInterpreter
             int index = 0;
             while (index < capacity)
             {
-                H3093623 item = items.Get(index);
+                StackValue item = items.Get(index);
                 if (item != null)
                 {
-                    item.KE8CB135();
+                    item.Release();
                 }
                 index++;
             }
         }
 
-        public void Push(H3093623 item)
+        public void Push(StackValue item)
         {
             items.Add(item);
         }
@@ -193,7 +193,7 @@ public partial class InstructionInterpreter
         /// <summary>
         /// Negative indexes count from the end: -1 with 5 items reads index 4.
         /// </summary>
-        public H3093623 GetSlot(int index)
+        public StackValue GetSlot(int index)
         {
             if (index < 0)
             {
@@ -202,7 +202,7 @@ public partial class InstructionInterpreter
             return items.Get(index);
         }
 
-        private SlotList<H3093623> items = new SlotList<H3093623>();
+        private SlotList<StackValue> items = new SlotList<StackValue>();
 
         public Frame()
         {
@@ -213,7 +213,7 @@ public partial class InstructionInterpreter
         /// writes into an existing slot, so holders of that slot see the new value; only an empty
         /// entry is replaced.
         /// </summary>
-        public void SetSlot(int index, H3093623 value)
+        public void SetSlot(int index, StackValue value)
         {
             if (index < 0)
             {
@@ -221,10 +221,10 @@ public partial class InstructionInterpreter
             }
             else
             {
-                H3093623 current = items.Get(index);
+                StackValue current = items.Get(index);
                 if (current != null)
                 {
-                    current.NFB5153E(value);
+                    current.Assign(value);
                     return;
                 }
             }
@@ -237,31 +237,31 @@ public partial class InstructionInterpreter
         }
     }
 
-    private sealed class P1071484 : G1B91D2F
+    private sealed class UInt16Value : NumericValue
     {
         private ushort value;
 
-        public override H3093623 J0AC49B1()
+        public override StackValue Copy()
         {
-            return new OB903235(value);
+            return new Int32Value(value);
         }
 
-        public override ulong D2ABD137()
-        {
-            return value;
-        }
-
-        public override ushort B8A5739C()
+        public override ulong ToUInt64()
         {
             return value;
         }
 
-        public override int I71CC295()
+        public override ushort ToUInt16()
         {
             return value;
         }
 
-        public override uint P51CE184()
+        public override int ToInt32()
+        {
+            return value;
+        }
+
+        public override uint ToUInt32()
         {
             return value;
         }
@@ -269,22 +269,22 @@ public partial class InstructionInterpreter
         /// <summary>
         /// Keeps the low 8 bits: 300 reads as 44.
         /// </summary>
-        public override sbyte F88757B1()
+        public override sbyte ToSByte()
         {
             return (sbyte)value;
         }
 
-        public override object LA903506()
+        public override object ToObject()
         {
             return value;
         }
 
-        public override void NFB5153E(object newValue)
+        public override void Assign(object newValue)
         {
-            H3093623 wrapped = newValue as H3093623;
+            StackValue wrapped = newValue as StackValue;
             if (wrapped != null)
             {
-                value = wrapped.B8A5739C();
+                value = wrapped.ToUInt16();
             }
             else
             {
@@ -294,12 +294,12 @@ public partial class InstructionInterpreter
             }
         }
 
-        public override long B403AAB2()
+        public override long ToInt64()
         {
             return value;
         }
 
-        public override byte FDBF602E()
+        public override byte ToByte()
         {
             return (byte)value;
         }
@@ -307,42 +307,42 @@ public partial class InstructionInterpreter
         /// <summary>
         /// Values above 32767 wrap: 65535 reads as -1.
         /// </summary>
-        public override short A43AD082()
+        public override short ToInt16()
         {
             return (short)value;
         }
 
-        public override char DAAA852B()
+        public override char ToChar()
         {
             return (char)value;
         }
 
-        public P1071484(ushort initialValue)
+        public UInt16Value(ushort initialValue)
         {
             value = initialValue;
         }
     }
 
-    private sealed class IF21B237 : G1B91D2F
+    private sealed class Int16Value : NumericValue
     {
         private short value;
 
-        public override long B403AAB2()
+        public override long ToInt64()
         {
             return value;
         }
 
-        public override byte FDBF602E()
+        public override byte ToByte()
         {
             return (byte)value;
         }
 
-        public override object LA903506()
+        public override object ToObject()
         {
             return value;
         }
 
-        public override sbyte F88757B1()
+        public override sbyte ToSByte()
         {
             return (sbyte)value;
         }
@@ -350,17 +350,17 @@ public partial class InstructionInterpreter
         /// <summary>
         /// -1 reads as 65535.
         /// </summary>
-        public override ushort B8A5739C()
+        public override ushort ToUInt16()
         {
             return (ushort)value;
         }
 
-        public override char DAAA852B()
+        public override char ToChar()
         {
             return (char)value;
         }
 
-        public override int I71CC295()
+        public override int ToInt32()
         {
             return value;
         }
@@ -368,27 +368,27 @@ public partial class InstructionInterpreter
         /// <summary>
         /// Sign-extends: -1 reads as 18446744073709551615.
         /// </summary>
-        public override ulong D2ABD137()
+        public override ulong ToUInt64()
         {
             return (ulong)value;
         }
 
-        public override H3093623 J0AC49B1()
+        public override StackValue Copy()
         {
-            return new OB903235(value);
+            return new Int32Value(value);
         }
 
-        public override short A43AD082()
+        public override short ToInt16()
         {
             return value;
         }
 
-        public override void NFB5153E(object newValue)
+        public override void Assign(object newValue)
         {
-            H3093623 wrapped = newValue as H3093623;
+            StackValue wrapped = newValue as StackValue;
             if (wrapped != null)
             {
-                value = wrapped.A43AD082();
+                value = wrapped.ToInt16();
             }
             else
             {
@@ -397,129 +397,129 @@ public partial class InstructionInterpreter
             }
         }
 
-        public override uint P51CE184()
+        public override uint ToUInt32()
         {
             return (uint)value;
         }
 
-        public IF21B237(short initialValue)
+        public Int16Value(short initialValue)
         {
             value = initialValue;
         }
     }
 
-    private sealed partial class FDAD9225 : G1B91D2F
+    private sealed partial class SingleValue : NumericValue
     {
-        private float OE2B6A34;
+        private float floatValue;
 
-        public override byte FDBF602E()
+        public override byte ToByte()
         {
-            return (byte)OE2B6A34;
+            return (byte)floatValue;
         }
 
-        public override char DAAA852B()
+        public override char ToChar()
         {
-            return (char)OE2B6A34;
+            return (char)floatValue;
         }
 
-        public override object LA903506()
+        public override object ToObject()
         {
-            return OE2B6A34;
+            return floatValue;
         }
 
         /// <summary>
         /// Casts truncate toward zero: 3.9 reads as 3, and -3.9 as -3.
         /// </summary>
-        public override int I71CC295()
+        public override int ToInt32()
         {
-            return (int)OE2B6A34;
+            return (int)floatValue;
         }
 
-        public override ulong D2ABD137()
+        public override ulong ToUInt64()
         {
-            return (ulong)OE2B6A34;
+            return (ulong)floatValue;
         }
 
-        public override H3093623 J0AC49B1()
+        public override StackValue Copy()
         {
-            return new FDAD9225(OE2B6A34);
+            return new SingleValue(floatValue);
         }
 
-        public override short A43AD082()
+        public override short ToInt16()
         {
-            return (short)OE2B6A34;
+            return (short)floatValue;
         }
 
         /// <summary>
         /// Any nonzero value, including NaN, reads as true.
         /// </summary>
-        public override bool D59F1734()
+        public override bool ToBoolean()
         {
-            return Convert.ToBoolean(OE2B6A34);
+            return Convert.ToBoolean(floatValue);
         }
 
-        public override ushort B8A5739C()
+        public override ushort ToUInt16()
         {
-            return (ushort)OE2B6A34;
+            return (ushort)floatValue;
         }
 
-        public override double G6A59CB5()
+        public override double ToDouble()
         {
-            return OE2B6A34;
+            return floatValue;
         }
 
-        public override long B403AAB2()
+        public override long ToInt64()
         {
-            return (long)OE2B6A34;
+            return (long)floatValue;
         }
 
-        public override void NFB5153E(object newValue)
+        public override void Assign(object newValue)
         {
-            H3093623 wrapped = newValue as H3093623;
+            StackValue wrapped = newValue as StackValue;
             if (wrapped != null)
             {
-                OE2B6A34 = wrapped.I782EB27();
+                floatValue = wrapped.ToSingle();
             }
             else
             {
                 // Large integers are rounded to the nearest float: 16777217 is stored as 16777216.
-                OE2B6A34 = Convert.ToSingle(newValue);
+                floatValue = Convert.ToSingle(newValue);
             }
         }
 
-        public override float I782EB27()
+        public override float ToSingle()
         {
-            return OE2B6A34;
+            return floatValue;
         }
 
-        public override sbyte F88757B1()
+        public override sbyte ToSByte()
         {
-            return (sbyte)OE2B6A34;
+            return (sbyte)floatValue;
         }
 
-        public override uint P51CE184()
+        public override uint ToUInt32()
         {
-            return (uint)OE2B6A34;
+            return (uint)floatValue;
         }
     }
 
-    private sealed class BA0C36A6 : H3093623
+    private sealed class ArrayElementValue : StackValue
     {
         private int index;
         private System.Array array;
 
-        static BA0C36A6()
+        static ArrayElementValue()
         {
             writers = new ConcurrentDictionary<Type, ValueWriter>();
         }
 
-        public override void NFB5153E(object value)
+        public override void Assign(object value)
         {
             Type elementType = array.GetType().GetElementType();
-            H3093623 wrapped = value as H3093623;
+            StackValue wrapped = value as StackValue;
             if (wrapped != null)
             {
-                value = wrapped.E9A416A3(elementType).LA903506();
+                value = wrapped.ConvertTo(elementType).ToObject();
             }
             // Array.SetValue only performs widening primitive conversions. Integer and char values
             // are coerced to the exact element type first, and out-of-range input throws
@@ -561,21 +561,21 @@ public partial class InstructionInterpreter
         /// Builds a new slot from the element's current value, so later writes to the array do not
         /// change it.
         /// </summary>
-        public override H3093623 B01D1E04()
+        public override StackValue Dereference()
         {
-            return H3093623.L908DA99(LA903506(), array.GetType().GetElementType());
+            return StackValue.Create(ToObject(), array.GetType().GetElementType());
         }
 
         /// <summary>
         /// This method does not pin the array. The returned address is only meaningful while the
         /// array stays pinned elsewhere.
         /// </summary>
-        public override nint GE0BD20F()
+        public override nint ToIntPtr()
         {
             return Marshal.UnsafeAddrOfPinnedArrayElement(array, index);
         }
 
-        public override object LA903506()
+        public override object ToObject()
         {
             return array.GetValue(index);
         }
@@ -584,12 +584,12 @@ public partial class InstructionInterpreter
         /// A copy of an element slot is the same slot, so writes through either one reach the same
         /// array element.
         /// </summary>
-        public override H3093623 J0AC49B1()
+        public override StackValue Copy()
         {
             return this;
         }
 
-        public BA0C36A6(object target, int elementIndex)
+        public ArrayElementValue(object target, int elementIndex)
         {
             array = (System.Array)target;
             index = elementIndex;
@@ -599,56 +599,56 @@ public partial class InstructionInterpreter
         private static ConcurrentDictionary<Type, ValueWriter> writers;
     }
 
-    private sealed partial class OB903235 : G1B91D2F
+    private sealed partial class Int32Value : NumericValue
     {
-        private int F49CED1E;
+        private int intValue;
 
-        public override int I71CC295()
+        public override int ToInt32()
         {
-            return F49CED1E;
+            return intValue;
         }
 
-        public override ushort B8A5739C()
+        public override ushort ToUInt16()
         {
-            return (ushort)F49CED1E;
+            return (ushort)intValue;
         }
 
-        public static H3093623 C99BE0A7(H3093623 first, H3093623 second)
+        public static StackValue MultiplyCheckedUnsigned(StackValue first, StackValue second)
         {
-            ulong left = first.P51CE184();
-            ulong right = second.P51CE184();
+            ulong left = first.ToUInt32();
+            ulong right = second.ToUInt32();
             ulong product = left * right;
             // Both operands are widened to 64 bits, and (2^32 - 1)^2 still fits in a ulong, so the
             // product itself never wraps. The int keeps only the low 32 bits, and the flag is
             // nonzero when the upper bits are lost: 65536 * 65536 = 4294967296 stores 0 and sets
             // the flag.
-            return new B6B11414(new OB903235((int)product), product != (uint)product ? -996541175 : 0);
+            return new OverflowCheckedValue(new Int32Value((int)product), product != (uint)product ? -996541175 : 0);
         }
 
-        public static H3093623 JEBA0D36(H3093623 first, H3093623 second)
+        public static StackValue MultiplyChecked(StackValue first, StackValue second)
         {
-            long left = first.I71CC295();
-            long right = second.I71CC295();
+            long left = first.ToInt32();
+            long right = second.ToInt32();
             long product = left * right;
             // A product of two ints is at most 2^62 in magnitude, so the long product is exact.
             // The flag is set only when it falls outside the int range: 46341 * 46341 = 2147488281
             // exceeds 2147483647.
-            return new B6B11414(new OB903235((int)product), product != (int)product ? 1922927650 : 0);
+            return new OverflowCheckedValue(new Int32Value((int)product), product != (int)product ? 1922927650 : 0);
         }
 
-        public static H3093623 N406CCB3(H3093623 first, H3093623 second)
+        public static StackValue MultiplyCheckedB(StackValue first, StackValue second)
         {
-            long left = first.I71CC295();
-            long right = second.I71CC295();
+            long left = first.ToInt32();
+            long right = second.ToInt32();
             long product = left * right;
             // Same check as the signed helper above; only the nonzero code placed in the flag
             // differs.
-            return new B6B11414(new OB903235((int)product), product != (int)product ? -377029233 : 0);
+            return new OverflowCheckedValue(new Int32Value((int)product), product != (int)product ? -377029233 : 0);
         }
 
-        public override double G6A59CB5()
+        public override double ToDouble()
         {
-            return F49CED1E;
+            return intValue;
         }
     }
 }

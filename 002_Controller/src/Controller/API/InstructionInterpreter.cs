@@ -10,13 +10,13 @@ public partial class InstructionInterpreter
             value = (short)operands.ReadInt16E();
         }
         // The signed operand is reinterpreted as unsigned, so -1 is pushed as 65535.
-        frame.Push(new P1071484((ushort)value));
+        frame.Push(new UInt16Value((ushort)value));
     }
     private void P7B11EA8()
     {
         // The right operand was pushed last, so it must be popped first.
-        H3093623 right = frame.Pop();
-        H3093623 left = frame.Pop();
-        frame.Push(M6A18202.E4BBD017(left, right));
+        StackValue right = frame.Pop();
+        StackValue left = frame.Pop();
+        frame.Push(Int64Value.MultiplyChecked(left, right));
     }
 }
