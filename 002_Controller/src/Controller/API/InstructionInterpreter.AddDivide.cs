@@ -3,7 +3,7 @@ namespace Controller.API;
 
 public partial class InstructionInterpreter
 {
-    private void M9972324()
+    private void MultiplyCheckedAddStoreLocalLoadSlot1()
     {
         var first = frame.Pop();
         var second = frame.Pop();
@@ -18,7 +18,7 @@ public partial class InstructionInterpreter
         frame.Push(local.Copy());
     }
 
-    private void MB252832()
+    private void SkipInt32PushByte()
     {
         int operand = operands.ReadInt32B();
         new InstructionInterpreter.Int32Value(operand);
@@ -26,7 +26,7 @@ public partial class InstructionInterpreter
         frame.Push(new InstructionInterpreter.ByteValue(value));
     }
 
-    private void HAA04203()
+    private void AddInt32StoreStaticField()
     {
         int operand = operands.ReadInt32B();
         InstructionInterpreter.StackValue offset = new InstructionInterpreter.Int32Value(operand);
@@ -39,7 +39,7 @@ public partial class InstructionInterpreter
         wrapper.Assign(result);
     }
 
-    private void F89C1A11()
+    private void PushInt32LoadLocalDup()
     {
         int operand = operands.ReadInt32G();
         frame.Push(new InstructionInterpreter.Int32Value(operand));
@@ -50,7 +50,7 @@ public partial class InstructionInterpreter
         frame.Push(local.Copy());
     }
 
-    private void LD025F32()
+    private void ConvertPushInt64NorLocal()
     {
         InstructionInterpreter.StackValue type = frame.Pop();
         InstructionInterpreter.StackValue value = frame.Pop();
@@ -67,7 +67,7 @@ public partial class InstructionInterpreter
         frame.Push(new InstructionInterpreter.Int64Value(left & right));
     }
 
-    private void ND1625B1()
+    private void AddLoadLocalStoreToken()
     {
         InstructionInterpreter.StackValue top = frame.Pop();
         int left = frame.Pop().ToInt32();
@@ -82,7 +82,7 @@ public partial class InstructionInterpreter
         frame.SetSlot(index, target);
     }
 
-    private void I3027CA4()
+    private void AddNandLocal()
     {
         InstructionInterpreter.StackValue top = frame.Pop();
         int left = frame.Pop().ToInt32();
@@ -98,7 +98,7 @@ public partial class InstructionInterpreter
         frame.Push(new InstructionInterpreter.Int32Value(first | second));
     }
 
-    private void J504CFBD()
+    private void Nor()
     {
         InstructionInterpreter.StackValue top = frame.Pop();
         // Bitwise NOR of the two top values, computed as ~a & ~b.
@@ -107,7 +107,7 @@ public partial class InstructionInterpreter
         frame.Push(new InstructionInterpreter.Int32Value(left & right));
     }
 
-    private void B2066399()
+    private void MultiplyCheckedUnsignedNative()
     {
         // The right operand was pushed last, so it is popped first.
         InstructionInterpreter.StackValue right = frame.Pop();
@@ -115,7 +115,7 @@ public partial class InstructionInterpreter
         frame.Push(InstructionInterpreter.IntPtrValue.MultiplyCheckedUnsigned(left, right));
     }
 
-    private void P4A64F28()
+    private void DivideDouble()
     {
         InstructionInterpreter.StackValue divisor = frame.Pop();
         // The division is done in double, so a zero divisor gives infinity or NaN rather than
@@ -125,7 +125,7 @@ public partial class InstructionInterpreter
         frame.Push(new InstructionInterpreter.DoubleValue(dividend / divisorValue));
     }
 
-    private void HF134789()
+    private void CompareUInt32()
     {
         InstructionInterpreter.StackValue top = frame.Pop();
         // The comparison is unsigned, so a value with the top bit set ranks above every value
@@ -150,7 +150,7 @@ public partial class InstructionInterpreter
         frame.Push(new InstructionInterpreter.Int32Value(result));
     }
 
-    private void NF835FAB()
+    private void AddLoadElement()
     {
         InstructionInterpreter.StackValue top = frame.Pop();
         int left = frame.Pop().ToInt32();

@@ -1,6 +1,6 @@
 namespace Controller.API;
 public partial class InstructionInterpreter {
-    private void I0392484() {
+    private void AddDouble() {
         InstructionInterpreter.StackValue top = frame.Pop();
         double topValue;
         // Second-from-top value, taken off before the top value is read.

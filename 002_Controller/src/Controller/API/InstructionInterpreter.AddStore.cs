@@ -1,7 +1,7 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-    private void E8B2BA2E()
+    private void ShiftRightUnsignedToSlotMinus4LoadTwoLocals()
     {
         // The top of the stack is the shift count, and the value to shift lies beneath it.
         StackValue shiftOperand = frame.Pop();
@@ -20,7 +20,7 @@ public partial class InstructionInterpreter
         frame.Push(local.Copy());
     }
 
-    private void CDBABE87()
+    private void NorStoreLocalPopNandLocal()
     {
         StackValue right = frame.Pop();
         int left = ~frame.Pop().ToInt32();
@@ -39,14 +39,14 @@ public partial class InstructionInterpreter
         frame.Push(new Int32Value(left | rightInverted));
     }
 
-    private void E31EC68A()
+    private void StoreLocal()
     {
         short index = operands.ReadInt16D();
         StackValue value = frame.Pop();
         frame.SetSlot(index, value);
     }
 
-    private void ID961238()
+    private void PopPushByteDupStoreToken()
     {
         frame.Pop();
         byte constant = operands.ReadByteB();
@@ -60,7 +60,7 @@ public partial class InstructionInterpreter
         frame.SetSlot(index, value);
     }
 
-    private void G38D3611()
+    private void CompareUInt64()
     {
         StackValue right = frame.Pop();
         ulong left = frame.Pop().ToUInt64();
@@ -79,7 +79,7 @@ public partial class InstructionInterpreter
         frame.Push(new Int32Value(flags));
     }
 
-    private void P13B0105()
+    private void AddStoreLocalLoadTwoLocals()
     {
         StackValue right = frame.Pop();
         int left = frame.Pop().ToInt32();
@@ -96,7 +96,7 @@ public partial class InstructionInterpreter
         frame.Push(local.Copy());
     }
 
-    private void J02F1F91()
+    private void AddMultiplyLocalByByteLoadLocal()
     {
         StackValue right = frame.Pop();
         int left = frame.Pop().ToInt32();
@@ -112,7 +112,7 @@ public partial class InstructionInterpreter
         frame.Push(local.Copy());
     }
 
-    private void D8BC6221()
+    private void AddInt32()
     {
         int operand = operands.ReadInt32G();
         StackValue operandValue = new Int32Value(operand);
@@ -121,7 +121,7 @@ public partial class InstructionInterpreter
         frame.Push(new Int32Value(value + addend));
     }
 
-    private void A68FA5A7()
+    private void PushSumOfSByteAndByte()
     {
         byte first = operands.ReadByteB();
         // Casting to sbyte sign-extends the first byte, so 0xFF counts as -1. The second byte

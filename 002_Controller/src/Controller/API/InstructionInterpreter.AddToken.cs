@@ -1,6 +1,6 @@
 namespace Controller.API;
 public partial class InstructionInterpreter {
-    private void D4208DA1() {
+    private void AddPushToken() {
         // The first value taken off is the top, the right operand.
         InstructionInterpreter.StackValue top = frame.Pop();
         int leftValue = frame.Pop().ToInt32();

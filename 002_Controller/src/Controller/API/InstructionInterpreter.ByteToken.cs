@@ -5,7 +5,7 @@ public partial class InstructionInterpreter
     /// Pushes two entries in a fixed order: a ByteValue wrapping the byte operand, then an ObjectValue
     /// wrapping ResolveToken of a 32-bit value.
     /// </summary>
-    private void AC30772A()
+    private void PushByteThenToken()
     {
         int state = -70;
         byte operand;

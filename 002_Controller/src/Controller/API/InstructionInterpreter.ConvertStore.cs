@@ -4,7 +4,7 @@ namespace Controller.API
 {
     public partial class InstructionInterpreter
     {
-        private void D5A02A1A()
+        private void StoreLocalPopLoadLocalPushToken()
         {
             short index = operands.ReadInt16F();
             StackValue value = frame.Pop();
@@ -17,7 +17,7 @@ namespace Controller.API
             frame.Push(new ObjectValue(ResolveToken(token)));
         }
 
-        private void F43032B9()
+        private void PopPushZeroByteSkipInt32()
         {
             frame.Pop();
             byte flag = 0;
@@ -26,7 +26,7 @@ namespace Controller.API
             new Int32Value(operand);
         }
 
-        private void N9163C29()
+        private void NorNandLocalB()
         {
             StackValue top = frame.Pop();
             // The value taken first is the right operand. ~a & ~b equals ~(a | b): with a = 12
@@ -42,7 +42,7 @@ namespace Controller.API
             frame.Push(new Int32Value(left | right));
         }
 
-        private void MC965907()
+        private void ConvertToSlot7StoreTokenPushByte()
         {
             // The first value taken supplies the target type. The cast throws InvalidCastException
             // if that value is not a Type.
@@ -58,7 +58,7 @@ namespace Controller.API
             frame.Push(new ByteValue(flag));
         }
 
-        private void A5A7AF80()
+        private void DereferenceConvertToSlot1Pop()
         {
             StackValue source = frame.Pop();
             StackValue target = source.Dereference();
@@ -69,7 +69,7 @@ namespace Controller.API
             frame.Pop();
         }
 
-        private void D530DFAB()
+        private void CopyLocalConvertToTokenLoadLocal()
         {
             short index = operands.ReadInt16J();
             StackValue copy = frame.GetSlot(index).Copy();
@@ -83,7 +83,7 @@ namespace Controller.API
             frame.Push(frame.GetSlot(index).Copy());
         }
 
-        private void M78622A5()
+        private void NorLoadTwoLocals()
         {
             StackValue top = frame.Pop();
             // The same ~(a | b) combination, with the value taken first as the right operand.
@@ -96,7 +96,7 @@ namespace Controller.API
             frame.Push(frame.GetSlot(index).Copy());
         }
 
-        private void F1AAE7AF()
+        private void ShiftLeftByByte()
         {
             byte amount = operands.ReadByteC();
             StackValue shift = new ByteValue(amount);
@@ -107,7 +107,7 @@ namespace Controller.API
             frame.Push(new Int32Value(value << (count & 31)));
         }
 
-        private void N806CF91()
+        private void ConvertLoadSlotMinus2()
         {
             StackValue typeSource = frame.Pop();
             StackValue value = frame.Pop();
@@ -122,7 +122,7 @@ namespace Controller.API
         /// last branch. Both null counts as equal and takes the first branch, so the order of tests
         /// matters.
         /// </summary>
-        private void OF9D0F33()
+        private void CompareReferences()
         {
             StackValue top = frame.Pop();
             object below = frame.Pop().ToObject();

@@ -3,7 +3,7 @@ namespace Controller.API;
 
 public partial class InstructionInterpreter
 {
-    private void G72315A9()
+    private void SkipInt32PushBytePushStaticField()
     {
         int token = this.operands.ReadInt32C();
         new Int32Value(token);
@@ -13,7 +13,7 @@ public partial class InstructionInterpreter
         StackValue member = new ObjectValue(this.ResolveToken(token));
         this.frame.Push(new StaticFieldValue(member.ToObject(), this));
     }
-    private void LC1BCF07()
+    private void ShiftRightByByteStoreLocalAddSByte()
     {
         byte operand = this.operands.ReadByteG();
         StackValue first = new ByteValue(operand);
@@ -31,7 +31,7 @@ public partial class InstructionInterpreter
         int step = second.ToInt32();
         this.frame.Push(new Int32Value(current + step));
     }
-    private void M0A0DBAB()
+    private void PushByteLoadLocal()
     {
         byte operand = this.operands.ReadByteD();
         this.frame.Push(new ByteValue(operand));
@@ -39,7 +39,7 @@ public partial class InstructionInterpreter
         StackValue item = this.frame.GetSlot(index);
         this.frame.Push(item.Copy());
     }
-    private void F1215F92()
+    private void PushInt32PushToken()
     {
         sbyte flags;
         int token = this.operands.ReadInt32D();
@@ -51,7 +51,7 @@ public partial class InstructionInterpreter
         } while ((flags & 506820764) == 0);
         this.frame.Push(new ObjectValue(this.ResolveToken(token)));
     }
-    private void F52BE914()
+    private void LoadLocalsDereferencePushToken()
     {
         // The do-while runs its body before testing, so a count of 0 wraps to 255 on the first
         // decrement and loads 256 slots, not none.
@@ -68,7 +68,7 @@ public partial class InstructionInterpreter
         int token = this.operands.ReadInt32A();
         this.frame.Push(new ObjectValue(this.ResolveToken(token)));
     }
-    private void BEAC0F00()
+    private void StoreStaticFieldLoadLocal()
     {
         StackValue source = this.frame.Pop();
         StackValue member = new StaticFieldValue(source.ToObject(), this);
@@ -78,7 +78,7 @@ public partial class InstructionInterpreter
         StackValue item = this.frame.GetSlot(index);
         this.frame.Push(item.Copy());
     }
-    private void F8A78E86()
+    private void CompareNative()
     {
         // The right operand is popped first because it was pushed last.
         StackValue right = this.frame.Pop();
@@ -109,7 +109,7 @@ public partial class InstructionInterpreter
         }
         this.frame.Push(new Int32Value(result));
     }
-    private void MD8AC71A()
+    private void PopManyPushInt32()
     {
         // As above, a count of 0 pops 256 values.
         byte count = this.operands.ReadByteE();
@@ -121,14 +121,14 @@ public partial class InstructionInterpreter
         int value = this.operands.ReadInt32F();
         this.frame.Push(new Int32Value(value));
     }
-    private void A8339B0C()
+    private void PopStoreByteToSlot6()
     {
         this.frame.Pop();
         byte operand = this.operands.ReadByteA();
         StackValue item = new ByteValue(operand);
         this.frame.SetSlot(6, item);
     }
-    private void FC0D739B()
+    private void LoadLocalDereferenceConvertLoadLocal()
     {
         short index = this.operands.ReadInt16C();
         StackValue item = this.frame.GetSlot(index);
@@ -142,7 +142,7 @@ public partial class InstructionInterpreter
         item = this.frame.GetSlot(index);
         this.frame.Push(item.Copy());
     }
-    private void F8294EB2()
+    private void PushUInt16LoadLocal()
     {
         StackValue item;
         short index = this.operands.ReadInt16C();

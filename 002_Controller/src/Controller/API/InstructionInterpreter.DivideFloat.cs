@@ -1,6 +1,6 @@
 namespace Controller.API;
 public partial class InstructionInterpreter {
-    private void H6A01B0F() {
+    private void DivideSingle() {
         // Divisor is on top, so pop it first.
         StackValue divisorEntry = frame.Pop();
         float dividend = frame.Pop().ToSingle(), divisor = divisorEntry.ToSingle();

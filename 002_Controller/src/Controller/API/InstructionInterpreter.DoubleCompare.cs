@@ -1,13 +1,13 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-  private void I2A635BE()
+  private void PopTwo()
   {
     this.frame.Pop();
     this.frame.Pop();
   }
 
-  private void M0AC85A3()
+  private void CompareDouble()
   {
     // The right operand is on top of the stack, so it is popped before the left.
     InstructionInterpreter.StackValue right = this.frame.Pop();
@@ -22,7 +22,7 @@ public partial class InstructionInterpreter
     this.frame.Push(new InstructionInterpreter.Int32Value(result));
   }
 
-  private void F916E223()
+  private void NorShiftRightUnsigned()
   {
     InstructionInterpreter.StackValue second = this.frame.Pop();
     // ~a & ~b equals ~(a | b), giving the bitwise NOR of the two popped values.
@@ -39,7 +39,7 @@ public partial class InstructionInterpreter
     this.frame.Push(new InstructionInterpreter.Int32Value((int)(value >> shift)));
   }
 
-  private void O61AE4BC()
+  private void NorPushByte()
   {
     InstructionInterpreter.StackValue second = this.frame.Pop();
     int first = ~this.frame.Pop().ToInt32();
@@ -49,7 +49,7 @@ public partial class InstructionInterpreter
     this.frame.Push(new InstructionInterpreter.ByteValue(operand));
   }
 
-  private void L52A2B94()
+  private void StoreLocalB()
   {
     short slot = this.operands.ReadInt16E();
     InstructionInterpreter.StackValue value = this.frame.Pop();

@@ -8,7 +8,7 @@ public partial class InstructionInterpreter {
         frame.Push(new InstructionInterpreter.SingleValue(*(float*) (&a)));
     }
 
-    private void ApplyBinaryOperation() {
+    private void MultiplyCheckedNative() {
         InstructionInterpreter.StackValue a;
         // Right operand is on top, so it pops first.
         InstructionInterpreter.StackValue b = frame.Pop();

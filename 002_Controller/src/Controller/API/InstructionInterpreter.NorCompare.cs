@@ -1,7 +1,7 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-	private void F823F419()
+	private void RepeatNorLoadLocalLoadSlotMinus3()
 	{
 		byte count = this.operands.ReadByteF();
 		// The loop runs at least once. A count of 0 wraps to 255 on the first decrement, so it
@@ -24,7 +24,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(local.Copy());
 	}
 
-	private void A219E733()
+	private void PopPushInt32PushToken()
 	{
 		this.frame.Pop();
 		int value = this.operands.ReadInt32D();
@@ -33,7 +33,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(new InstructionInterpreter.ObjectValue(this.ResolveToken(value)));
 	}
 
-	private void J28072B2()
+	private void AddStoreLastPushStaticField()
 	{
 		InstructionInterpreter.StackValue right = this.frame.Pop();
 		int left = this.frame.Pop().ToInt32();
@@ -46,7 +46,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(new InstructionInterpreter.StaticFieldValue(resolved.ToObject(), this));
 	}
 
-	private void E9BEB33D()
+	private void CompareSingle()
 	{
 		InstructionInterpreter.StackValue right = this.frame.Pop();
 		float left = this.frame.Pop().ToSingle();
@@ -65,7 +65,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(new InstructionInterpreter.Int32Value(result));
 	}
 
-	private void IB99391C()
+	private void AddNandLocalB()
 	{
 		InstructionInterpreter.StackValue right = this.frame.Pop();
 		int left = this.frame.Pop().ToInt32();
@@ -80,7 +80,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(new InstructionInterpreter.Int32Value(top | inverted));
 	}
 
-	private void L835ECA6()
+	private void NandNorStoreLastPushInt32LoadLocal()
 	{
 		InstructionInterpreter.StackValue right = this.frame.Pop();
 		int left = ~this.frame.Pop().ToInt32();
@@ -99,7 +99,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(local.Copy());
 	}
 
-	private void KA13CB9B()
+	private void NorLoadLocal()
 	{
 		InstructionInterpreter.StackValue right = this.frame.Pop();
 		int left = ~this.frame.Pop().ToInt32();
@@ -110,7 +110,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(local.Copy());
 	}
 
-	private void J90E5B10()
+	private void CompareInt32()
 	{
 		InstructionInterpreter.StackValue right = this.frame.Pop();
 		int left = this.frame.Pop().ToInt32();
@@ -127,7 +127,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(new InstructionInterpreter.Int32Value(result));
 	}
 
-	private void B02F4326()
+	private void StoreByteToLocalPushStaticField()
 	{
 		byte value = this.operands.ReadByteD();
 		InstructionInterpreter.StackValue item = new InstructionInterpreter.ByteValue(value);
@@ -138,7 +138,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(new InstructionInterpreter.StaticFieldValue(item.ToObject(), this));
 	}
 
-	private void A1A060B0()
+	private void ConvertDoubleToInt64Checked()
 	{
 		double value = this.frame.Pop().ToDouble();
 		long converted = (long)value;
@@ -149,7 +149,7 @@ public partial class InstructionInterpreter
 		this.frame.Push(new InstructionInterpreter.OverflowCheckedValue(new InstructionInterpreter.Int64Value(converted), overflow));
 	}
 
-	private void J6954019()
+	private void ShiftRightUnsignedLoadLocal()
 	{
 		InstructionInterpreter.StackValue right = this.frame.Pop();
 		uint value = this.frame.Pop().ToUInt32();

@@ -1,6 +1,6 @@
 namespace Controller.API;
 public partial class InstructionInterpreter {
-    private void FE1E5A1F() {
+    private void NorLoadLocalB() {
         StackValue first = frame.Pop();
         int left = ~frame.Pop().ToInt32();
         int right = ~first.ToInt32();

@@ -1,7 +1,7 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-   private void PB35D5B5()
+   private void NorLastPushInt32LoadTwoLocals()
    {
       short slot = -1;
       StackValue local = frame.GetSlot(slot);
@@ -21,7 +21,7 @@ public partial class InstructionInterpreter
       frame.Push(local.Copy());
    }
 
-   private unsafe void G0888827()
+   private unsafe void LoadFloatConstantB()
    {
       int bits = operands.ReadInt32F();
       // Reinterprets the operand's raw bits as an IEEE 754 float with no numeric conversion, so
@@ -29,7 +29,7 @@ public partial class InstructionInterpreter
       frame.Push(new SingleValue(*(float*)(&bits)));
    }
 
-   private void CA38F105()
+   private void PushInstanceFieldOfTokens()
    {
       int first = operands.ReadInt32G();
       StackValue firstValue = new ObjectValue(ResolveToken(first));
@@ -39,7 +39,7 @@ public partial class InstructionInterpreter
       frame.Push(new InstanceFieldValue(secondValue.ToObject(), firstValue));
    }
 
-   private void IF9C1409()
+   private void LoadTwoLocalsPushByte()
    {
       short slot = operands.ReadInt16J();
       StackValue local = frame.GetSlot(slot);
@@ -51,7 +51,7 @@ public partial class InstructionInterpreter
       frame.Push(new ByteValue(operand));
    }
 
-   private void B09B8923()
+   private void ConvertDoubleToInt64CheckedB()
    {
       double value = frame.Pop().ToDouble();
       // Both comparisons are strict, and NaN and infinities fail them. Such inputs get the nonzero
@@ -62,14 +62,14 @@ public partial class InstructionInterpreter
       frame.Push(new OverflowCheckedValue(new Int64Value((long)value), inRange ? 0 : -810133372));
    }
 
-   private void F20DF4BB()
+   private void PopPushInt32()
    {
       frame.Pop();
       int operand = operands.ReadInt32E();
       frame.Push(new Int32Value(operand));
    }
 
-   private void EDB1B619()
+   private void PushTokenPushZeroByte()
    {
       int operand = operands.ReadInt32B();
       frame.Push(new ObjectValue(ResolveToken(operand)));
@@ -77,7 +77,7 @@ public partial class InstructionInterpreter
       frame.Push(new ByteValue(flag));
    }
 
-   private void IE8F949D()
+   private void SkipInt32PushTwoTokens()
    {
       int operand = operands.ReadInt32G();
       new Int32Value(operand);
@@ -87,7 +87,7 @@ public partial class InstructionInterpreter
       frame.Push(new ObjectValue(ResolveToken(operand)));
    }
 
-   private void MB194C2C()
+   private void LoadSlotMinus2LoadTwoLocals()
    {
       short slot = -2;
       StackValue local = frame.GetSlot(slot);
@@ -97,7 +97,7 @@ public partial class InstructionInterpreter
       frame.Push(local.Copy());
    }
 
-   private void G22EA627()
+   private void LoadInstanceFieldOfSlot0PushToken()
    {
       short slot = 0;
       StackValue local = frame.GetSlot(slot);
@@ -110,13 +110,13 @@ public partial class InstructionInterpreter
       frame.Push(new ObjectValue(ResolveToken(operand)));
    }
 
-   private void AB89EC27()
+   private void PushToken()
    {
       int operand = operands.ReadInt32H();
       frame.Push(new ObjectValue(ResolveToken(operand)));
    }
 
-   private void B9A08E04()
+   private void LoadSlotMinus3LoadTwoLocals()
    {
       short slot = -3;
       StackValue local = frame.GetSlot(slot);
@@ -129,14 +129,14 @@ public partial class InstructionInterpreter
       frame.Push(local.Copy());
    }
 
-   private void MC01132B()
+   private void PushStaticField()
    {
       int operand = operands.ReadInt32I();
       StackValue value = new ObjectValue(ResolveToken(operand));
       frame.Push(new StaticFieldValue(value.ToObject(), this));
    }
 
-   private void AB9D4A10()
+   private void NandStoreLocalPop()
    {
       StackValue top = frame.Pop();
       // Bitwise NAND, since ~a | ~b equals ~(a & b). For a=6 and b=3 the result is ~2, which is

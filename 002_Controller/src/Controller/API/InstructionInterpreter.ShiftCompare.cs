@@ -1,7 +1,7 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-  private void BF002692()
+  private void AddLoadLocal()
   {
     InstructionInterpreter.StackValue right = this.frame.Pop();
     int leftValue = this.frame.Pop().ToInt32();
@@ -12,7 +12,7 @@ public partial class InstructionInterpreter
     this.frame.Push(local.Copy());
   }
 
-  private void G5A4180B()
+  private void NandLastNor()
   {
     InstructionInterpreter.StackValue operand = this.frame.GetSlot((short) -1).Copy();
     int first = ~this.frame.Pop().ToInt32();
@@ -25,7 +25,7 @@ public partial class InstructionInterpreter
     this.frame.Push(new InstructionInterpreter.Int32Value(first & second));
   }
 
-  private void I6325F0B()
+  private void ShiftRightUnsignedStoreLocalLoadLocal()
   {
     InstructionInterpreter.StackValue top = this.frame.Pop();
     uint value = this.frame.Pop().ToUInt32();
@@ -40,7 +40,7 @@ public partial class InstructionInterpreter
     this.frame.Push(local.Copy());
   }
 
-  private void M507B206()
+  private void StoreLocalAddSByte()
   {
     short index = this.operands.ReadInt16D();
     InstructionInterpreter.StackValue value = this.frame.Pop();
@@ -53,7 +53,7 @@ public partial class InstructionInterpreter
     this.frame.Push(new InstructionInterpreter.Int32Value(leftValue + rightValue));
   }
 
-  private void F5AF5DA2()
+  private void NorLocalNorStoreLocal()
   {
     short index = this.operands.ReadInt16B();
     InstructionInterpreter.StackValue local = this.frame.GetSlot(index);
@@ -69,7 +69,7 @@ public partial class InstructionInterpreter
     this.frame.SetSlot(index, result);
   }
 
-  private void LD0880A8()
+  private void CompareNativeB()
   {
     InstructionInterpreter.StackValue right = this.frame.Pop();
     InstructionInterpreter.StackValue left = this.frame.Pop();
@@ -97,7 +97,7 @@ public partial class InstructionInterpreter
     this.frame.Push(new InstructionInterpreter.Int32Value(result));
   }
 
-  private void HEBFE7A2()
+  private void NorShiftRightByByteNandLocal()
   {
     InstructionInterpreter.StackValue top = this.frame.Pop();
     int first = ~this.frame.Pop().ToInt32();
@@ -119,20 +119,20 @@ public partial class InstructionInterpreter
     this.frame.Push(new InstructionInterpreter.Int32Value(first | second));
   }
 
-  private void J7B34F24()
+  private void MultiplyCheckedInt64B()
   {
     InstructionInterpreter.StackValue right = this.frame.Pop();
     InstructionInterpreter.StackValue left = this.frame.Pop();
     this.frame.Push(InstructionInterpreter.Int64Value.MultiplyCheckedB(left, right));
   }
 
-  private void G31D2A87()
+  private void PushTokenB()
   {
     int operand = this.operands.ReadInt32I();
     this.frame.Push(new InstructionInterpreter.ObjectValue(ResolveToken(operand)));
   }
 
-  private void B7813E2D()
+  private void CompareUInt32B()
   {
     InstructionInterpreter.StackValue right = this.frame.Pop();
     // Unsigned comparison: -1 reads as 4294967295 and ranks above 1.

@@ -1,7 +1,7 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-    private void D18B4018()
+    private void ShiftRightUnsignedStoreLocal()
     {
         // The shift count sits on top of the stack, so it is popped before the value. Swapping
         // these two pops would shift the count by the value.
@@ -39,7 +39,7 @@ public partial class InstructionInterpreter
         } while (state - 1200 < (1863899288 & (state << state) + state) - ((120708890 >> state | (-1021749979 | state)) - 831994539));
     }
 
-    private void M836E615()
+    private void LoadLocalAddress()
     {
         while (true)
         {

@@ -1,7 +1,7 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-    private void A78FC521()
+    private void MultiplyCheckedUnsignedInt64()
     {
         // The right operand sits on top and is popped first. Swapping these two pops would reverse
         // the operand order.
@@ -10,7 +10,7 @@ public partial class InstructionInterpreter
         frame.Push(Int64Value.MultiplyCheckedUnsigned(left, right));
     }
 
-    private void E6134180()
+    private void AddLocalLoadElementPushToken()
     {
         short index = operands.ReadInt16E();
         StackValue local = frame.GetSlot(index);
@@ -25,7 +25,7 @@ public partial class InstructionInterpreter
         frame.Push(new ObjectValue(ResolveToken(token)));
     }
 
-    private void AF2CFA2F()
+    private void LoadSlot1PushToken()
     {
         short index = 1;
         StackValue local = frame.GetSlot(index);
@@ -34,7 +34,7 @@ public partial class InstructionInterpreter
         frame.Push(new ObjectValue(ResolveToken(token)));
     }
 
-    private void K505D6A9()
+    private void LoadLocalNorLocal()
     {
         short index = operands.ReadInt16I();
         StackValue local = frame.GetSlot(index);
@@ -49,7 +49,7 @@ public partial class InstructionInterpreter
         frame.Push(new Int32Value(left & right));
     }
 
-    private void O32823A7()
+    private void NorNandLocal()
     {
         StackValue top = frame.Pop();
         int left = ~frame.Pop().ToInt32();
@@ -65,7 +65,7 @@ public partial class InstructionInterpreter
         frame.Push(new Int32Value(right | left));
     }
 
-    private void ABAC0D16()
+    private void CompareReferencesB()
     {
         StackValue top = frame.Pop();
         object left = frame.Pop().ToObject();
@@ -88,7 +88,7 @@ public partial class InstructionInterpreter
         frame.Push(new Int32Value(result));
     }
 
-    private void JD926FB4()
+    private void PushTokensLoadInstanceField()
     {
         byte count = operands.ReadByteA();
         // This is a do-while, so at least one token is always pushed. A count of 0 wraps to 255 on
@@ -105,14 +105,14 @@ public partial class InstructionInterpreter
         frame.Push(result.Dereference());
     }
 
-    private void DC149D1B()
+    private void PushSByte()
     {
         byte value = operands.ReadByteA();
         // The cast reinterprets the byte as signed, so 200 becomes -56.
         frame.Push(new SByteValue((sbyte) value));
     }
 
-    private void G184E19B()
+    private void ClearSlot0LoadLocal()
     {
         short index = 0;
         StackValue stored = null;
@@ -124,7 +124,7 @@ public partial class InstructionInterpreter
         frame.Push(local.Copy());
     }
 
-    private void D399A905()
+    private void AddStoreLocalLoadElementPushToken()
     {
         StackValue top = frame.Pop();
         int left = frame.Pop().ToInt32();
@@ -142,14 +142,14 @@ public partial class InstructionInterpreter
         frame.Push(new ObjectValue(ResolveToken(token)));
     }
 
-    private void G7AC4783()
+    private void PopPushToken()
     {
         frame.Pop();
         int token = operands.ReadInt32E();
         frame.Push(new ObjectValue(ResolveToken(token)));
     }
 
-    private void MD9C8B0A()
+    private void LoadLocalPushByteLoadLocal()
     {
         short index = operands.ReadInt16H();
         StackValue local = frame.GetSlot(index);

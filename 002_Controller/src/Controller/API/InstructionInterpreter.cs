@@ -1,7 +1,7 @@
 namespace Controller.API;
 public partial class InstructionInterpreter
 {
-    private void KA2AB520()
+    private void PushUInt16Operand()
     {
         short value = 0;
         sbyte seed = 39;
@@ -12,7 +12,7 @@ public partial class InstructionInterpreter
         // The signed operand is reinterpreted as unsigned, so -1 is pushed as 65535.
         frame.Push(new UInt16Value((ushort)value));
     }
-    private void P7B11EA8()
+    private void MultiplyCheckedInt64()
     {
         // The right operand was pushed last, so it must be popped first.
         StackValue right = frame.Pop();
