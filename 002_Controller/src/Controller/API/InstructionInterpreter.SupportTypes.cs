@@ -16,8 +16,8 @@ public partial class InstructionInterpreter
 
         public override unsafe void Assign(Object value)
         {
-            var hf = value as StackValue;
-            if (hf != null) nativeValue = (UIntPtr)hf.ToIntPtr().ToPointer();
+            var wrapped = value as StackValue;
+            if (wrapped != null) nativeValue = (UIntPtr)wrapped.ToIntPtr().ToPointer();
             else
             {
                 // Anything else must be a boxed UIntPtr, or the unboxing cast throws
@@ -99,13 +99,13 @@ public partial class InstructionInterpreter
 
         public override void Assign(Object source)
         {
-            var b = source as StackValue;
+            var wrapped = source as StackValue;
             // Convert.ToByte returns 0 for null and throws OverflowException for out-of-range
             // values such as 300.
-            if (b == null) value = Convert.ToByte(source);
+            if (wrapped == null) value = Convert.ToByte(source);
             else
             {
-                value = b.ToByte();
+                value = wrapped.ToByte();
             }
         }
 
