@@ -685,15 +685,15 @@ namespace Presentation.Helpers
                 case 5: // Quotation
                     switch (vchType)
                     {
-                        case VoucherConstants.SALE: // Sales
-                        case VoucherConstants.SALE_ORDER: // Challan Out
-                        case VoucherConstants.MATERIAL_ISSUE: // PO
+                        case VoucherConstants.SALE:
+                        case VoucherConstants.SALE_ORDER:
+                        case VoucherConstants.MATERIAL_ISSUE:
                             pricingMode = CompSettings.SaleQtnRefPricePickingMode;
                             break;
 
-                        case VoucherConstants.PURCHASE: // Purchase
-                        case VoucherConstants.PURCHASE_ORDER: // Purchase Return
-                        case VoucherConstants.MATERIAL_RECEIPT: // Challan In
+                        case VoucherConstants.PURCHASE:
+                        case VoucherConstants.PURCHASE_ORDER:
+                        case VoucherConstants.MATERIAL_RECEIPT:
                             pricingMode = CompSettings.PurcQtnRefPricePickingMode;
                             break;
                     }
