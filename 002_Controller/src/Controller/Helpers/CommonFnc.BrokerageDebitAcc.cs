@@ -1,4 +1,5 @@
 using System;
+using Controller.Constants;
 
 namespace Controller.Helpers
 {
@@ -14,7 +15,7 @@ namespace Controller.Helpers
             switch (mode)
             {
                 case 1: return "Party A/c";
-                case 2: return vchType == 2 ? "Purchase A/c" : "Sales A/c";
+                case 2: return vchType == VoucherConstants.PURCHASE ? "Purchase A/c" : "Sales A/c";
                 default: return "Specified A/c";
             }
         }
@@ -24,8 +25,8 @@ namespace Controller.Helpers
         {
             string n = (name ?? "").Trim();
             for (int mode = 1; mode <= 2; mode++)
-                if (string.Equals(n, getBrokerageDebitAccFromNum2Str(mode, 9), StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(n, getBrokerageDebitAccFromNum2Str(mode, 2), StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(n, getBrokerageDebitAccFromNum2Str(mode, VoucherConstants.SALE), StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(n, getBrokerageDebitAccFromNum2Str(mode, VoucherConstants.PURCHASE), StringComparison.OrdinalIgnoreCase))
                     return mode;
             return 0;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using Controller.Constants;
 
 namespace Controller.Helpers
 {
@@ -15,12 +16,12 @@ namespace Controller.Helpers
         /// </summary>
         private static readonly Dictionary<int, string> VchTypeFullNames = new Dictionary<int, string>
         {
-            { 2, "Purchase" }, { 3, "Sales Return" }, { 4, "Mat. Rcvd. from Party" }, { 5, "Stock Transfer" },
-            { 6, "Production" }, { 7, "Unassemble" }, { 8, "Stock Journal" }, { 9, "Sales" },
-            { 10, "Purchase Return" }, { 11, "Mat. Issued to Party" }, { 12, "Sales Order" },
-            { 13, "Purchase Order" }, { 14, "Receipt" }, { 15, "Contra" }, { 16, "Journal" },
-            { 17, "Dr. Note" }, { 18, "Cr. Note" }, { 19, "Payment" }, { 26, "Sales Quotation" },
-            { 27, "Purchase Quotation" }
+            { VoucherConstants.PURCHASE, "Purchase" }, { VoucherConstants.SALE_RETURN, "Sales Return" }, { VoucherConstants.MATERIAL_RECEIPT, "Mat. Rcvd. from Party" }, { VoucherConstants.STOCK_TRANSFER, "Stock Transfer" },
+            { VoucherConstants.PRODUCTION, "Production" }, { VoucherConstants.UNASSEMBLE, "Unassemble" }, { VoucherConstants.STOCK_JOURNAL, "Stock Journal" }, { VoucherConstants.SALE, "Sales" },
+            { VoucherConstants.PURCHASE_RETURN, "Purchase Return" }, { VoucherConstants.MATERIAL_ISSUE, "Mat. Issued to Party" }, { VoucherConstants.SALE_ORDER, "Sales Order" },
+            { VoucherConstants.PURCHASE_ORDER, "Purchase Order" }, { VoucherConstants.RECEIPT, "Receipt" }, { VoucherConstants.CONTRA, "Contra" }, { VoucherConstants.JOURNAL, "Journal" },
+            { VoucherConstants.DR_NOTE, "Dr. Note" }, { VoucherConstants.CR_NOTE, "Cr. Note" }, { VoucherConstants.PAYMENT, "Payment" }, { VoucherConstants.SALE_QUOTATION, "Sales Quotation" },
+            { VoucherConstants.PURCHASE_QUOTATION, "Purchase Quotation" }
         };
 
         /// <summary>
@@ -163,7 +164,7 @@ namespace Controller.Helpers
         /// </summary>
         public static bool invVch(int vchType)
         {
-            return (vchType >= 2 && vchType <= 13) || vchType == 26 || vchType == 27;
+            return (vchType >= VoucherConstants.PURCHASE && vchType <= VoucherConstants.PURCHASE_ORDER) || vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.PURCHASE_QUOTATION;
         }
 
         /// <summary>
@@ -171,12 +172,12 @@ namespace Controller.Helpers
         /// </summary>
         public static bool isAccountingVchType(int vchType)
         {
-            return vchType >= 14 && vchType <= 19;
+            return vchType >= VoucherConstants.RECEIPT && vchType <= VoucherConstants.PAYMENT;
         }
 
-        public static bool IfSaleReturn(int vchType, int tranType = 0) => vchType == 3;
+        public static bool IfSaleReturn(int vchType, int tranType = 0) => vchType == VoucherConstants.SALE_RETURN;
 
-        public static bool IfPurcReturn(int vchType, int tranType = 0) => vchType == 10;
+        public static bool IfPurcReturn(int vchType, int tranType = 0) => vchType == VoucherConstants.PURCHASE_RETURN;
 
         /// <summary>
         /// A currency symbol other than the company's own.

@@ -37,24 +37,24 @@ namespace Controller.Helpers
         {
             switch (prid)
             {
-                case 19: return 31;
-                case 14: return 26;
-                case 15: return 27;
-                case RepIDs.PRID_IMPORT_SALEORDER_FROM_EXCEL: return 12;
-                case RepIDs.PRID_IMPORT_PURCORDER_FROM_EXCEL: return 13;
-                case RepIDs.PRID_IMPORT_SALE_VOUCHER_FROM_EXCEL: return 9;
-                case RepIDs.PRID_IMPORT_PURC_VOUCHER_FROM_EXCEL: return 2;
-                case 242: return 3;
-                case 243: return 10;
-                case 244: return 5;
-                case 245: return 11;
-                case 246: return 4;
-                case RepIDs.PRID_IMPORT_PAYMENT_VOUCHER_FROM_EXCEL: return 19;
-                case 248: return 14;
-                case 249: return 16;
-                case 250: return 15;
-                case 251: return 17;
-                case RepIDs.PRID_IMPORT_CREDIT_NOTE_FROM_EXCEL: return 18;
+                case 19: return VoucherConstants.PURCHASE_INDENT;
+                case 14: return VoucherConstants.SALE_QUOTATION;
+                case 15: return VoucherConstants.PURCHASE_QUOTATION;
+                case RepIDs.PRID_IMPORT_SALEORDER_FROM_EXCEL: return VoucherConstants.SALE_ORDER;
+                case RepIDs.PRID_IMPORT_PURCORDER_FROM_EXCEL: return VoucherConstants.PURCHASE_ORDER;
+                case RepIDs.PRID_IMPORT_SALE_VOUCHER_FROM_EXCEL: return VoucherConstants.SALE;
+                case RepIDs.PRID_IMPORT_PURC_VOUCHER_FROM_EXCEL: return VoucherConstants.PURCHASE;
+                case 242: return VoucherConstants.SALE_RETURN;
+                case 243: return VoucherConstants.PURCHASE_RETURN;
+                case 244: return VoucherConstants.STOCK_TRANSFER;
+                case 245: return VoucherConstants.MATERIAL_ISSUE;
+                case 246: return VoucherConstants.MATERIAL_RECEIPT;
+                case RepIDs.PRID_IMPORT_PAYMENT_VOUCHER_FROM_EXCEL: return VoucherConstants.PAYMENT;
+                case 248: return VoucherConstants.RECEIPT;
+                case 249: return VoucherConstants.JOURNAL;
+                case 250: return VoucherConstants.CONTRA;
+                case 251: return VoucherConstants.DR_NOTE;
+                case RepIDs.PRID_IMPORT_CREDIT_NOTE_FROM_EXCEL: return VoucherConstants.CR_NOTE;
                 default: return 0;
             }
         }

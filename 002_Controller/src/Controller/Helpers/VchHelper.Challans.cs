@@ -1,3 +1,5 @@
+using Controller.Constants;
+
 namespace Controller.Helpers
 {
     public static partial class VchHelper
@@ -7,15 +9,15 @@ namespace Controller.Helpers
         // with tran type 4; the purchase side is 4 with tran type 3 and 11 with tran type 4.
 
         /// <summary>A delivery challan against a sale (goods out to a customer).</summary>
-        public static bool ifSaleChallan(int vchType, int tranType) => vchType == 11 && tranType == 3;
+        public static bool ifSaleChallan(int vchType, int tranType) => vchType == VoucherConstants.MATERIAL_ISSUE && tranType == 3;
 
         /// <summary>A receipt challan for goods a customer returns (sales return).</summary>
-        public static bool ifSRChallan(int vchType, int tranType) => vchType == 4 && tranType == 4;
+        public static bool ifSRChallan(int vchType, int tranType) => vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 4;
 
         /// <summary>A receipt challan against a purchase (goods in from a supplier).</summary>
-        public static bool ifPurcChallan(int vchType, int tranType) => vchType == 4 && tranType == 3;
+        public static bool ifPurcChallan(int vchType, int tranType) => vchType == VoucherConstants.MATERIAL_RECEIPT && tranType == 3;
 
         /// <summary>A delivery challan for goods returned to a supplier (purchase return).</summary>
-        public static bool ifPRChallan(int vchType, int tranType) => vchType == 11 && tranType == 4;
+        public static bool ifPRChallan(int vchType, int tranType) => vchType == VoucherConstants.MATERIAL_ISSUE && tranType == 4;
     }
 }
