@@ -11,9 +11,9 @@ namespace Controller.Constants
         {
             switch (prid)
             {
-                case 3: case 4: case 5: case 12: case 25:
-                case 150: case 151: case 152: case 153: case 154: case 155:
-                case 200: case 201: case 205:
+                case PRID_RECEIPT: case PRID_DR_NOTE: case PRID_CR_NOTE: case PRID_PAYMENT: case PRID_CRM_CALL_REPORT:
+                case PRID_PAYMENT_REMINDER: case PRID_STATEMENT_OFAC: case PRID_FORM_REMINDER: case PRID_CONFIRMATION: case PRID_CONFIRMATION_OF_VAT: case PRID_CONFIRMATION_OF_GST:
+                case PRID_ACC_LABEL: case PRID_ITEM_LABEL: case PRID_EMP_LABEL:
                     return true;
                 default:
                     return false;

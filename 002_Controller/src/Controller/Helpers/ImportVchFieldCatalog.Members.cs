@@ -37,23 +37,23 @@ namespace Controller.Helpers
         {
             switch (prid)
             {
-                case 19: return VoucherConstants.PURCHASE_INDENT;
-                case 14: return VoucherConstants.SALE_QUOTATION;
-                case 15: return VoucherConstants.PURCHASE_QUOTATION;
+                case RepIDs.PRID_PURCHASE_INDENT: return VoucherConstants.PURCHASE_INDENT;
+                case RepIDs.PRID_SALE_QUOTATION: return VoucherConstants.SALE_QUOTATION;
+                case RepIDs.PRID_PURCHASE_QUOTATION: return VoucherConstants.PURCHASE_QUOTATION;
                 case RepIDs.PRID_IMPORT_SALEORDER_FROM_EXCEL: return VoucherConstants.SALE_ORDER;
                 case RepIDs.PRID_IMPORT_PURCORDER_FROM_EXCEL: return VoucherConstants.PURCHASE_ORDER;
                 case RepIDs.PRID_IMPORT_SALE_VOUCHER_FROM_EXCEL: return VoucherConstants.SALE;
                 case RepIDs.PRID_IMPORT_PURC_VOUCHER_FROM_EXCEL: return VoucherConstants.PURCHASE;
-                case 242: return VoucherConstants.SALE_RETURN;
-                case 243: return VoucherConstants.PURCHASE_RETURN;
-                case 244: return VoucherConstants.STOCK_TRANSFER;
-                case 245: return VoucherConstants.MATERIAL_ISSUE;
-                case 246: return VoucherConstants.MATERIAL_RECEIPT;
+                case RepIDs.PRID_IMPORT_SALERET_VOUCHER_FROM_EXCEL: return VoucherConstants.SALE_RETURN;
+                case RepIDs.PRID_IMPORT_PURCRET_VOUCHER_FROM_EXCEL: return VoucherConstants.PURCHASE_RETURN;
+                case RepIDs.PRID_IMPORT_STKTFR_VOUCHER_FROM_EXCEL: return VoucherConstants.STOCK_TRANSFER;
+                case RepIDs.PRID_IMPORT_MATISSUE_VOUCHER_FROM_EXCEL: return VoucherConstants.MATERIAL_ISSUE;
+                case RepIDs.PRID_IMPORT_MATRCPT_VOUCHER_FROM_EXCEL: return VoucherConstants.MATERIAL_RECEIPT;
                 case RepIDs.PRID_IMPORT_PAYMENT_VOUCHER_FROM_EXCEL: return VoucherConstants.PAYMENT;
-                case 248: return VoucherConstants.RECEIPT;
-                case 249: return VoucherConstants.JOURNAL;
-                case 250: return VoucherConstants.CONTRA;
-                case 251: return VoucherConstants.DR_NOTE;
+                case RepIDs.PRID_IMPORT_RECEIPT_VOUCHER_FROM_EXCEL: return VoucherConstants.RECEIPT;
+                case RepIDs.PRID_IMPORT_JOURNAL_VOUCHER_FROM_EXCEL: return VoucherConstants.JOURNAL;
+                case RepIDs.PRID_IMPORT_CONTRA_VOUCHER_FROM_EXCEL: return VoucherConstants.CONTRA;
+                case RepIDs.PRID_IMPORT_DEBIT_NOTE_FROM_EXCEL: return VoucherConstants.DR_NOTE;
                 case RepIDs.PRID_IMPORT_CREDIT_NOTE_FROM_EXCEL: return VoucherConstants.CR_NOTE;
                 default: return 0;
             }
