@@ -15,7 +15,7 @@ namespace Controller.Helpers
         /// <summary>The full path of the master's image, or "" when there is none.</summary>
         public static string getMasterImagePath(int inputCode, string txt1, string txt2)
         {
-            string folder = inputCode == 2 ? Controller.Constants.CompSettings.AccMastImageFolderPath : Controller.Constants.CompSettings.ItemMastImageFolderPath;
+            string folder = inputCode == Controller.Constants.MasterConstants.ACC_MAST ? Controller.Constants.CompSettings.AccMastImageFolderPath : Controller.Constants.CompSettings.ItemMastImageFolderPath;
             if (string.IsNullOrWhiteSpace(folder) || !Directory.Exists(folder)) return "";
             foreach (string text in new[] { txt1, txt2 })
             {

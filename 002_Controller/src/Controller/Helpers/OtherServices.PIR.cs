@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Controller.DTOs;
+using Controller.Constants;
 
 namespace Controller.Helpers
 {
@@ -20,7 +21,7 @@ namespace Controller.Helpers
             long partyCode, DateTime? toDate, bool onlyLatest, List<long> itemCodes, long itemGroupCode)
         {
             if ((itemCodes == null || itemCodes.Count == 0) && itemGroupCode > 0)
-                itemCodes = masterRepository().getAllChildArr(itemGroupCode, 6);
+                itemCodes = masterRepository().getAllChildArr(itemGroupCode, MasterConstants.ITEM_MAST);
             return masterRepository().loadPIR(pirType, code, vchType, date, -1L, allDates, branchCode, toDate, onlyLatest, itemCodes, partyCode);
         }
 

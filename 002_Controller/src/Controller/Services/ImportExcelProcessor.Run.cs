@@ -7,6 +7,7 @@ using System.Reflection;
 using Controller.DTOs;
 using Controller.Helpers;
 using NPOI.SS.UserModel;
+using Controller.Constants;
 
 namespace Controller.Services
 {
@@ -86,8 +87,8 @@ namespace Controller.Services
             string packagingUnit = null, string masterSeriesGrp = null, string conType = null)
         {
             var result = new ImportResult();
-            bool isItem = masterType == 6;
-            if (!isItem && masterType != 2)
+            bool isItem = masterType == MasterConstants.ITEM_MAST;
+            if (!isItem && masterType != MasterConstants.ACC_MAST)
                 throw new NotSupportedException("Master type " + masterType + " has no importable field list.");
             var itemSvc = isItem ? new ItemService() : null;
             var accSvc = isItem ? null : new AccountService();

@@ -1,5 +1,6 @@
 using System;
 using Controller.DTOs;
+using Controller.Constants;
 
 namespace Controller.Services
 {
@@ -40,7 +41,7 @@ namespace Controller.Services
             if (itemDetail == null || string.IsNullOrWhiteSpace(itemDetail.ItemName) || pickMRP == null) return true;
             ItemMRPInput input = PrepareMRPInput(row, vchType, tranType, itemDetail, vchConfig, 0, vchDate, tranCurSymbol);
             input.tmpMCCode = string.IsNullOrWhiteSpace(warehouseName) ? input.tmpMCCode
-                : Helpers.MasterHelper.masterName2CodeIfExist(warehouseName, 11);
+                : Helpers.MasterHelper.masterName2CodeIfExist(warehouseName, MasterConstants.MC_MAST);
             if (!pickMRP(input)) return true;
             if (Helpers.CommonFnc.alternateCurrency(tranCurSymbol)) itemDetail.ItemMRPAltCur = input.ItemMRP;
             else itemDetail.ItemMRP = input.ItemMRP;

@@ -61,7 +61,7 @@ namespace Controller.Services
                     {
                         var series = new VchSeriesIDDTO { SeriesName = name, VchType = vchType };
                         string msg = "";
-                        if (!saveVchSeries(series, 1, null, 21, ref msg))
+                        if (!saveVchSeries(series, 1, null, MasterConstants.SERIES_MAST, ref msg))
                         {
                             err = msg;
                             return false;
@@ -92,7 +92,7 @@ namespace Controller.Services
             {
                 var grp = new VchSeriesIDDTO { SeriesName = baseName };
                 string msg = "";
-                if (!saveVchSeries(grp, 1, null, 51, ref msg))
+                if (!saveVchSeries(grp, 1, null, MasterConstants.VCH_SERIES_GRP_MAST, ref msg))
                 {
                     err = msg;
                     return false;

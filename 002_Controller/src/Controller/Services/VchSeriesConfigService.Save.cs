@@ -13,7 +13,7 @@ namespace Controller.Services
         public bool saveVchSeries(VchSeriesIDDTO dto, int enumMode, string seriesCode, int masterType, ref string msg)
         {
             string name = (dto.SeriesName ?? "").Trim();
-            string what = masterType == 51 ? "Voucher Series Group" : "Series";
+            string what = masterType == MasterConstants.VCH_SERIES_GRP_MAST ? "Voucher Series Group" : "Series";
             if (name.Length == 0)
             {
                 msg = what + " name can't be blank.";
@@ -22,7 +22,7 @@ namespace Controller.Services
             if (enumMode == 2 && dto.VchSeriesID == 0) dto.VchSeriesID = dto.TmpCode;
 
             int code;
-            if (masterType == 51)
+            if (masterType == MasterConstants.VCH_SERIES_GRP_MAST)
             {
                 code = vchSeriesConfigRepository.saveGroupMaster(new VchSeriesGroupDTO
                 {
