@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Constants;
 
 namespace Controller.Services
 {
@@ -28,7 +29,7 @@ namespace Controller.Services
                 {
                     AccountName = a.AccountName,
                     AmountType = a.AmountType,
-                    AmtMainCur = a.AmountType == 1 ? -Math.Abs(a.AmtMainCur) : Math.Abs(a.AmtMainCur),
+                    AmtMainCur = a.AmountType == VoucherConstants.DEBIT ? -Math.Abs(a.AmtMainCur) : Math.Abs(a.AmtMainCur),
                     SrNo = a.SrNo,
                     tmpAccCode = a.tmpAccCode,
                     tmpAccMast = a.tmpAccMast,

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Constants;
 
 namespace Controller.Services
 {
@@ -119,8 +120,8 @@ namespace Controller.Services
                                     {
                                         string text = cell(r, col(f));
                                         // AMOUNT_DR / AMOUNT_CR give the amount and its side (AmountType 1 debit, 2 credit, as the screens use it).
-                                        if (string.Equals(f.FieldName, "AMOUNT_DR", StringComparison.OrdinalIgnoreCase) && text.Length > 0) { ad.AmtMainCur = toDouble(text, f.FieldName); ad.AmountType = 1; }
-                                        else if (string.Equals(f.FieldName, "AMOUNT_CR", StringComparison.OrdinalIgnoreCase) && text.Length > 0) { ad.AmtMainCur = toDouble(text, f.FieldName); ad.AmountType = 2; }
+                                        if (string.Equals(f.FieldName, "AMOUNT_DR", StringComparison.OrdinalIgnoreCase) && text.Length > 0) { ad.AmtMainCur = toDouble(text, f.FieldName); ad.AmountType = VoucherConstants.DEBIT; }
+                                        else if (string.Equals(f.FieldName, "AMOUNT_CR", StringComparison.OrdinalIgnoreCase) && text.Length > 0) { ad.AmtMainCur = toDouble(text, f.FieldName); ad.AmountType = VoucherConstants.CREDIT; }
                                         else if (!f.FieldName.StartsWith("AMOUNT_", StringComparison.OrdinalIgnoreCase)) set(ad, f.FieldName, text, AccAliases);
                                     }
                                     dto.AccDets.Add(ad);
