@@ -22,7 +22,7 @@ namespace Controller.Services
         /// </summary>
         public static bool isFeatureEnabledForCompany()
         {
-            return CompSettings.ApplicableGSTIndia && CompSettings.EWayBillReqd && CompSettings.TypeOfDealer != 1;
+            return CompSettings.ApplicableGSTIndia && CompSettings.EWayBillReqd && CompSettings.TypeOfDealer != __enGSTCompType.dtComposition;
         }
 
         /// <summary>

@@ -233,7 +233,7 @@ namespace Controller.Reports.ReportRegistry
             Add("M07-06-08", RepIDs.RID_INWARD_SUPPLY_REG, "Supply Inward Register", "CSR_GST_SupIn_Reg", options: PERIOD);
             Add("M07-06-09", RepIDs.RID_GST_R2A_REGISTER_PARTYWISE, "GSTR-2A Register", "CSR_GSTR2ARegister", null, o =>
             {
-                if (CompSettings.TypeOfDealer != 0) o.Caption = o.RepTitle = "GSTR-4A Register";
+                if (CompSettings.TypeOfDealer != __enGSTCompType.dtRegular) o.Caption = o.RepTitle = "GSTR-4A Register";
             }, options: PERIOD);
             Add("M07-06-13", RepIDs.RID_GST_MONTHLY_ITC_TAGGING_PARTY_WISE_2B, "Monthly ITC Tagging (2B)", "CSR_MonthlyITCTagging_2B", options: PERIOD);
             Add("M07-06-14", RepIDs.RID_GST_INPUT_CLAIM_SUMMARY, "ITC Claimed Summary", "CSR_GSTInputClaimSummary", options: PERIOD);
