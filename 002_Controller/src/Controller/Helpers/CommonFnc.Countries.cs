@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Controller.Constants;
 
 namespace Controller.Helpers
 {
@@ -51,7 +52,7 @@ namespace Controller.Helpers
         /// </summary>
         public static ObservableCollection<string> getStatesList(int countryCode, bool includeOtherTerritory = true)
         {
-            IEnumerable<string> states = countryCode == 1 ? IndiaStates : countryCode == 13 ? UaeEmirates : new string[0];
+            IEnumerable<string> states = countryCode == COUNTRY.INDIA ? IndiaStates : countryCode == 13 ? UaeEmirates : new string[0];
             if (!includeOtherTerritory) states = states.Where(s => s != "Other Territory");
             return new ObservableCollection<string>(states);
         }

@@ -79,7 +79,7 @@ namespace Controller.Services
         public string GetWhatsAppNoFromMobileNo(string mobileNo, int country)
         {
             string digits = new string((mobileNo ?? "").Where(char.IsDigit).ToArray());
-            if (country == 1 && digits.Length == 10) return "91" + digits;
+            if (country == COUNTRY.INDIA && digits.Length == 10) return "91" + digits;
             return digits;
         }
     }

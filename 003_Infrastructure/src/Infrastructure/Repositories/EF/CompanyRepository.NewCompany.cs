@@ -126,13 +126,13 @@ namespace Infrastructure.Repositories.EF
             setElements(ctx, RECTYPE_COMP_SETTINGS, "CompSettings", new Dictionary<string, object>
             {
                 { "BegFY", begFy }, { "CurFY", curFy }, { "SalesTaxType", gst ? 1 : 0 }, { "SalesTaxReports", vatGstReports },
-                { "ApplicableGST", gst }, { "ApplicableGSTIndia", gst && country == 1 }, { "ApplicableVATUAE", gst && country == 13 },
+                { "ApplicableGST", gst }, { "ApplicableGSTIndia", gst && country == COUNTRY.INDIA }, { "ApplicableVATUAE", gst && country == 13 },
                 { "TypeOfDealer", string.Equals((string)vatGst.Element("TypeOfDealer"), "Composition", StringComparison.OrdinalIgnoreCase) ? 1 : 0 }
             });
             setElements(ctx, RECTYPE_COMPANY_CONFIG, "CompanyConfig", new Dictionary<string, object>
             {
                 { "compGUID", Guid.NewGuid().ToString().ToUpperInvariant() }, { "fyBeginningFrom", ddMMyyyy(begFy) }, { "curFY", ddMMyyyy(curFy) },
-                { "applicableGSTIndia", gst && country == 1 }
+                { "applicableGSTIndia", gst && country == COUNTRY.INDIA }
             });
             setConfigValue(ctx, RECTYPE_COMP_FLAGS, FLAG_BUSYMAGIC, "1");
         }
@@ -275,7 +275,7 @@ namespace Infrastructure.Repositories.EF
                 masters.Add(new Master1Entity
                 {
                     Code = FIRST_STATE_CODE + i, MasterType = MasterConstants.STATE_MAST, Name = states[i], PrintName = states[i],
-                    Alias = countryCode != 1 ? null : states[i] == "Other Territory" ? "97" : (i + 1).ToString("00"), CreatedOn = DateTime.Now
+                    Alias = countryCode != COUNTRY.INDIA ? null : states[i] == "Other Territory" ? "97" : (i + 1).ToString("00"), CreatedOn = DateTime.Now
                 });
             var taken = new HashSet<int>(ctx.Master1Set.Select(m => m.Code).ToList());
             ctx.Master1Set.AddRange(masters.Where(m => !taken.Contains(m.Code)));
