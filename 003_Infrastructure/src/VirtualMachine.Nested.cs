@@ -82,11 +82,11 @@ public partial class VirtualMachine
 
     private sealed partial class IntValue
     {
-        private readonly int KFA8FC0C;
-        public override object ToObject() => KFA8FC0C;
-        public override int ToInt32() => KFA8FC0C;
-        public override long ToInt64() => KFA8FC0C;
-        public override uint ToUInt32() => unchecked((uint)KFA8FC0C);
+        private readonly int _value;
+        public override object ToObject() => _value;
+        public override int ToInt32() => _value;
+        public override long ToInt64() => _value;
+        public override uint ToUInt32() => unchecked((uint)_value);
     }
 
     private sealed partial class DoubleValue

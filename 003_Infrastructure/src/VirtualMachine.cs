@@ -20,17 +20,17 @@ public partial class VirtualMachine
 
         public override sbyte ToSByte()
         {
-            return (sbyte)KFA8FC0C;
+            return (sbyte)_value;
         }
 
         public override ushort ToUInt16()
         {
-            return (ushort)KFA8FC0C;
+            return (ushort)_value;
         }
 
         public override double ToDouble()
         {
-            return KFA8FC0C;
+            return _value;
         }
 
         public static VmValue MultiplySigned(VmValue left, VmValue right)
@@ -44,12 +44,12 @@ public partial class VirtualMachine
 
         public override char ToChar()
         {
-            return (char)KFA8FC0C;
+            return (char)_value;
         }
 
         public override float ToSingle()
         {
-            return KFA8FC0C;
+            return _value;
         }
 
         public static VmValue MultiplyUnsignedChecked(VmValue left, VmValue right)
@@ -60,7 +60,7 @@ public partial class VirtualMachine
 
         public override short ToInt16()
         {
-            return (short)KFA8FC0C;
+            return (short)_value;
         }
 
         public static VmValue MultiplyUnsignedOverflow(VmValue left, VmValue right)
@@ -71,7 +71,7 @@ public partial class VirtualMachine
 
         public IntValue(int value)
         {
-            KFA8FC0C = value;
+            _value = value;
         }
     }
 
