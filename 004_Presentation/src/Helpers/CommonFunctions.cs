@@ -142,7 +142,7 @@ namespace Presentation.Helpers
 
 
         // =============================================
-        // BLANK STRING OPERATIONS (Phase 1.1)
+        // BLANK STRING OPERATIONS
         // =============================================
 
         public static bool toBool(string input)
@@ -219,7 +219,7 @@ namespace Presentation.Helpers
         }
 
         // =============================================
-        // PRICING STRING OPERATIONS (Phase 1.2)
+        // PRICING STRING OPERATIONS
         // =============================================
 
         public static int PricingStr2Type(string p_Str)
@@ -262,7 +262,7 @@ namespace Presentation.Helpers
         }
 
         // =============================================
-        // MODEL SELECTION (Phase 1 Integration)
+        // MODEL SELECTION
         // =============================================
 
         public static void SetModelFromParameter(string p_Param)
@@ -463,7 +463,7 @@ namespace Presentation.Helpers
         }
 
         // =============================================
-        // MESSAGE BOX HELPERS (Phase 1.4)
+        // MESSAGE BOX HELPERS
         // =============================================
 
         public static void NavigateToUpdateMasterBalances(int recType = 0, int masterType = 0)
@@ -547,7 +547,7 @@ namespace Presentation.Helpers
         }
 
         // =============================================
-        // INPUT DIALOG HELPERS (Phase 1.3)
+        // INPUT DIALOG HELPERS
         // =============================================
 
         public static string GetModifiedNarration(string currentNarration)
@@ -559,7 +559,7 @@ namespace Presentation.Helpers
         }
 
         // =============================================
-        // ADDRESS HELPERS (Phase 1.3)
+        // ADDRESS HELPERS
         // =============================================
 
         public static string combineAddress(string ad1, string ad2, string ad3, string ad4)
@@ -583,7 +583,7 @@ namespace Presentation.Helpers
         }
 
         // =============================================
-        // PRICING MODE HELPERS (Phase 1.3)
+        // PRICING MODE HELPERS
         // =============================================
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// C2-protection: returns true (and shows error) when a Modify save targets a row that
+        /// Concurrent-change protection: returns true (and shows error) when a Modify save targets a row that
         /// has been deleted or whose DB stamp has advanced since this entry VM loaded it —
         /// another frm entry VM (or another user) committed a change under us. Surfaces the
         /// otherwise-generic "Could not save" COM error with a clear "reload and retry" message.
@@ -161,7 +161,7 @@ namespace Presentation.ViewModels
                     // A cancel is a Modify save, so it goes through the same stamp check as a
                     // normal save; a stale or deleted row stops the cancel before anything is
                     // written.
-                    if (blockIfConcurrentlyChanged()) return; // C2-protection
+                    if (blockIfConcurrentlyChanged()) return; // concurrent-change protection
                     var swCancelW2O = System.Diagnostics.Stopwatch.StartNew();
                     var cancelDto = writeData2Object();
                     SavePerfMark($"cancel: writeData2Object ({swCancelW2O.ElapsedMilliseconds} ms)");
@@ -316,7 +316,7 @@ namespace Presentation.ViewModels
 
                 // The concurrency check runs after all popups and the confirm dialog, so an edit
                 // committed by someone else while the user was answering them is still caught.
-                if (blockIfConcurrentlyChanged()) return; // C2-protection
+                if (blockIfConcurrentlyChanged()) return; // concurrent-change protection
 
                 bool ok2 = _invoiceService.createInvoice(dto, ref err, isModify, address, ref _vchCode);
                 // createInvoice runs only after every gate above has passed; a false return leaves
@@ -409,7 +409,7 @@ namespace Presentation.ViewModels
         /// </summary>
         public void copyRec()
         {
-            // C2-prev-FY.4 — View mode rejects duplicate (creates a new row).
+            // Previous-FY view mode rejects duplicate (creates a new row).
             if (blockedInPrevFyView(false)) return;
             // A cancelled voucher has no item rows to copy.
             if (IsCancelledVoucher)
@@ -492,7 +492,7 @@ namespace Presentation.ViewModels
         /// </summary>
         public void cancelVoucher()
         {
-            // C2-prev-FY.4 — View mode rejects cancel-toggle (would write to disk).
+            // Previous-FY view mode rejects cancel-toggle (would write to disk).
             if (blockedInPrevFyView(false)) return;
             if (_inputMode != 2) return;
             // Cancelling or activating compares the on-screen series, number and date with the
@@ -590,7 +590,7 @@ namespace Presentation.ViewModels
         }
         private void navigateRec(bool forward)
         {
-            // C2-prev-FY.3 — stay on current voucher when no prev/next exists in loaded FY.
+            // Previous FY: stay on current voucher when no prev/next exists in loaded FY.
             if (blockedInPrevFyView(false)) return;
 
             bool isSuper = UserPolicy.isSuperUser().Invoke();
@@ -633,7 +633,7 @@ namespace Presentation.ViewModels
 
         public void deleteRec()
         {
-            // C2-prev-FY.2 — block delete in View of a prev-FY voucher (delete is a write op).
+            // Previous FY: block delete in View of a prev-FY voucher (delete is a write op).
             if (blockedInPrevFyView(false)) return;
 
             if (_inputMode != 2)
