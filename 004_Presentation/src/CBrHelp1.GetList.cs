@@ -190,10 +190,10 @@ public partial class CBrHelp1
                     {
                         if (DBFunctions.g_Provider == 3)
                         {
-                            var str1 = "Select * From Help1 Where MASTERSERIES = " + Conversions.ToString(m_MSCode) + " AND RECTYPE = " + Conversions.ToString(m_nRecType) + qryStr + " And NameAlias ILike " + g_CL.MakeQueryStr(m_LikeQryChar + CheckSpecialChar(p_TextBoxStr) + m_LikeQryChar) +
+                            var queryHead = "Select * From Help1 Where MASTERSERIES = " + Conversions.ToString(m_MSCode) + " AND RECTYPE = " + Conversions.ToString(m_nRecType) + qryStr + " And NameAlias ILike " + g_CL.MakeQueryStr(m_LikeQryChar + CheckSpecialChar(p_TextBoxStr) + m_LikeQryChar) +
                                                 " And NameAlias Not IN " + MakeInQryStrForExistingList(retCol) + " And NameAlias Not ILike ";
-                            var str2 = g_CL.MakeQueryStr(CheckSpecialChar(p_TextBoxStr) + m_LikeQryChar);
-                            SelectList = str1 + str2;
+                            var notLikeValue = g_CL.MakeQueryStr(CheckSpecialChar(p_TextBoxStr) + m_LikeQryChar);
+                            SelectList = queryHead + notLikeValue;
                             SelectList = SelectList + MatchWdFullStr + " Order By NameAlias Fetch First " + currentCount + " Rows Only";
 
                         }

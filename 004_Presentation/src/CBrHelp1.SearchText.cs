@@ -3,33 +3,33 @@ public partial class CBrHelp1
 {
 	public string GetActualValue(string p_ValueSelected, ref bool p_IfItemMultiAlias)
 	{
-		ADODB.Recordset a;
-		string b = string.Empty;
-		string c = p_ValueSelected;
+		ADODB.Recordset rs;
+		string statusFilter = string.Empty;
+		string actualValue = p_ValueSelected;
 		BlankStr(m_ShowAllMasters ? "" : "dummy");
 		if (!m_ShowAllMasters)
 		{
-			b = " AND STATUS = " + m_Status.ToString();
+			statusFilter = " AND STATUS = " + m_Status.ToString();
 		}
 		if (DBFunctions.g_Provider == DBProvider.Common) {
-			a = GetRecordSet("SELECT CODE, NAMEORALIAS FROM HELP1 WHERE RECTYPE = " + m_nRecType.ToString() + " AND NAMEALIAS = " + g_CL.MakeQueryStr(p_ValueSelected) + " AND MasterSeries = " + m_MSCode + b + " FETCH FIRST 1 ROW ONLY");
+			rs = GetRecordSet("SELECT CODE, NAMEORALIAS FROM HELP1 WHERE RECTYPE = " + m_nRecType.ToString() + " AND NAMEALIAS = " + g_CL.MakeQueryStr(p_ValueSelected) + " AND MasterSeries = " + m_MSCode + statusFilter + " FETCH FIRST 1 ROW ONLY");
 		} else {
-			a = GetRecordSet("SELECT TOP 1 CODE, NAMEORALIAS FROM HELP1 WHERE RECTYPE = " + m_nRecType.ToString() + " AND NAMEALIAS = " + g_CL.MakeQueryStr(p_ValueSelected) + " AND MasterSeries = " + m_MSCode + b);
+			rs = GetRecordSet("SELECT TOP 1 CODE, NAMEORALIAS FROM HELP1 WHERE RECTYPE = " + m_nRecType.ToString() + " AND NAMEALIAS = " + g_CL.MakeQueryStr(p_ValueSelected) + " AND MasterSeries = " + m_MSCode + statusFilter);
 		}
-		if (a != null)
+		if (rs != null)
 		{
-			if (!a.EOF)
+			if (!rs.EOF)
 			{
 				if (!m_ShowAliasAsActualValue)
 				{
 					// A NAMEORALIAS of 1 leaves the selected text as it is; any other value is
 					// mapped to the master name through CODE.
-					if (Convert.ToInt32(GetFldVal(a.Fields["NAMEORALIAS"])) != 1)
+					if (Convert.ToInt32(GetFldVal(rs.Fields["NAMEORALIAS"])) != 1)
 					{
-						c = g_MS.MasterCode2Name(GetFldVal(a.Fields["CODE"]));
+						actualValue = g_MS.MasterCode2Name(GetFldVal(rs.Fields["CODE"]));
 						// A value of 4 sets the caller's multi-alias flag, which is never reset
 						// here.
-						if (Convert.ToInt32(GetFldVal(a.Fields["NAMEORALIAS"])) == 4)
+						if (Convert.ToInt32(GetFldVal(rs.Fields["NAMEORALIAS"])) == 4)
 						{
 							p_IfItemMultiAlias = true;
 						}
@@ -37,19 +37,19 @@ public partial class CBrHelp1
 				}
 				else
 				{
-					if (Convert.ToInt32(GetFldVal(a.Fields["NAMEORALIAS"])) != 2)
+					if (Convert.ToInt32(GetFldVal(rs.Fields["NAMEORALIAS"])) != 2)
 					{
-						c = g_MS.MasterCode2Alias(GetFldVal(a.Fields["CODE"]), m_MasterType);
-						if (Convert.ToInt32(GetFldVal(a.Fields["NAMEORALIAS"])) == 4)
+						actualValue = g_MS.MasterCode2Alias(GetFldVal(rs.Fields["CODE"]), m_MasterType);
+						if (Convert.ToInt32(GetFldVal(rs.Fields["NAMEORALIAS"])) == 4)
 						{
 							p_IfItemMultiAlias = true;
 						}
 					}
 				}
 			}
-			a = null;
+			rs = null;
 		}
-		return c;
+		return actualValue;
 	}
 	public bool MultiWord(string p_Text)
 	{
@@ -94,8 +94,8 @@ public partial class CBrHelp1
 	public string GetMultiWordQryStr(string p_Text, bool p_SkipInitialWildChar)
 	{
 		//    Replace multiple spaces with wild character
-		string a = CheckSpecialChar(p_Text.Trim()).Replace(" ", m_LikeQryChar);
-		string b = p_SkipInitialWildChar ? string.Empty : m_LikeQryChar;
-		return g_CL.MakeQueryStr(b + a + m_LikeQryChar);
+		string pattern = CheckSpecialChar(p_Text.Trim()).Replace(" ", m_LikeQryChar);
+		string leadingWild = p_SkipInitialWildChar ? string.Empty : m_LikeQryChar;
+		return g_CL.MakeQueryStr(leadingWild + pattern + m_LikeQryChar);
 	}
 }

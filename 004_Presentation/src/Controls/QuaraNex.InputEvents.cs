@@ -440,12 +440,12 @@ public partial class QuaraNex : UserControl
 					}
 					else
 					{
-						int num = m_Listbox1.SelectedIndex - 6;
-						if (num < 0)
+						int newIndex = m_Listbox1.SelectedIndex - 6;
+						if (newIndex < 0)
 						{
-							num = 0;
+							newIndex = 0;
 						}
-						m_Listbox1.SelectedIndex = num;
+						m_Listbox1.SelectedIndex = newIndex;
 					}
 				}
 			}
@@ -503,15 +503,15 @@ public partial class QuaraNex : UserControl
 	{
 		foreach (object child in LogicalTreeHelper.GetChildren(root))
 		{
-			if (child is QuaraNex quaraNex && quaraNex.Parent is Grid grid2)
+			if (child is QuaraNex quaraNex && quaraNex.Parent is Grid parentGrid)
 			{
 				int borderCol = Grid.GetColumn(quaraNex);
 				int borderRow = Grid.GetRow(quaraNex);
 				TextBlock labelTb = null;
 				int bestCol = -1;
-				foreach (UIElement child2 in grid2.Children)
+				foreach (UIElement sibling in parentGrid.Children)
 				{
-					if (child2 is TextBlock tb && Grid.GetRow(tb) == borderRow)
+					if (sibling is TextBlock tb && Grid.GetRow(tb) == borderRow)
 					{
 						int tbCol = Grid.GetColumn(tb);
 						if (tbCol < borderCol && tbCol > bestCol)
@@ -533,9 +533,9 @@ public partial class QuaraNex : UserControl
 					};
 				}
 			}
-			if (child is DependencyObject root2)
+			if (child is DependencyObject childNode)
 			{
-				SetupLabelClickToFocus(root2);
+				SetupLabelClickToFocus(childNode);
 			}
 		}
 	}

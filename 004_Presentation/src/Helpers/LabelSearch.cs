@@ -64,9 +64,9 @@ namespace Presentation.Helpers
 
         private static SolidColorBrush CreateFrozen(Color c)
         {
-            var b = new SolidColorBrush(c);
-            b.Freeze();
-            return b;
+            var brush = new SolidColorBrush(c);
+            brush.Freeze();
+            return brush;
         }
 
         public static bool GetEnabled(DependencyObject o) => (bool)o.GetValue(EnabledProperty);

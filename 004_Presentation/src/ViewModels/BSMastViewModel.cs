@@ -2219,11 +2219,11 @@ namespace Presentation.ViewModels
                 double temp;
                 if (trimmed.StartsWith("L"))
                 {
-                    int num;
+                    int lineNo;
                     // A token that starts with 'L' must be followed by a whole number inside the
                     // allowed range. "L0", "L21" and "LX" all fail. "L05" passes, because
                     // int.TryParse reads it as 5.
-                    if (!int.TryParse(trimmed.Substring(1), out num) || num < startLine || num > endLine)
+                    if (!int.TryParse(trimmed.Substring(1), out lineNo) || lineNo < startLine || lineNo > endLine)
                     {
                         errorMsg = "Only Line Numbers " + lineRange + " or +,-,*,/,(,) Operators are allowed in Formula.";
                         return false;

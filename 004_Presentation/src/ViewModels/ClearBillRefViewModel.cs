@@ -676,17 +676,17 @@ namespace Presentation.ViewModels
                         StartProgressRequested?.Invoke(TimeSpan.FromSeconds(10));
                         try
                         {
-                            var flag = saveRec(ClearingDate);
+                            var anySaved = saveRec(ClearingDate);
 
                             // _processing is always true after saveRec, so the "Process Aborted"
                             // branch is reached only if the flag is cleared elsewhere during the
                             // run.
-                            if (flag && _processing)
+                            if (anySaved && _processing)
                             {
                                 PopupService.Instance.ShowSuccess("References Cleared !", "References Cleared successfully.");
                                 saveUserLog();
                             }
-                            else if (!flag && _processing)
+                            else if (!anySaved && _processing)
                                 PopupService.Instance.ShowInfo("Clear Pending References !", "No pending references found !!");
                             else if (!_processing)
                                 PopupService.Instance.ShowInfo("Clear Pending References !", "Process Aborted!!");
@@ -911,7 +911,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private bool saveRec(DateTime clearDate)
         {
-            var flag = false;
+            var anySaved = false;
             _processing = true;
 
             // An empty list returns false with _processing still true, which the caller reports as
@@ -946,7 +946,7 @@ namespace Presentation.ViewModels
                 // amount.
                 if (!repo.ifCancelRefExist(tmpRefCode, ref tmpValue1, ref tmpValue2))
                 {
-                    // A zero pending amount writes no row. It also does not change flag, which is
+                    // A zero pending amount writes no row. It also does not change anySaved, which is
                     // the value that makes the caller report "No pending references found".
                     if (tempRefAmount != 0)
                     {
@@ -957,7 +957,7 @@ namespace Presentation.ViewModels
                         }
                         temp.tmpRefCode = tmpRefCode;
 
-                        flag = true;
+                        anySaved = true;
                         repo.saveCanceledRef(temp);
                     }
                 }
@@ -990,14 +990,14 @@ namespace Presentation.ViewModels
                         }
 
                         temp.tmpRefCode = tmpRefCode;
-                        flag = true;
+                        anySaved = true;
                         repo.saveCanceledRef(temp);
                     }
                 }
 
-                // flag stays true once any row has been saved. Only rows saved in this pass,
+                // anySaved stays true once any row has been saved. Only rows saved in this pass,
                 // that is rows with a non-zero pending amount, are queued for sync.
-                if (flag && tempRefAmount != 0 && CompSettings.EnableCloudSync)
+                if (anySaved && tempRefAmount != 0 && CompSettings.EnableCloudSync)
                 {
                     try
                     {
@@ -1019,7 +1019,7 @@ namespace Presentation.ViewModels
                     catch { }
                 }
             }
-            return flag;
+            return anySaved;
         }
 
         /// <summary>
@@ -1124,7 +1124,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private bool AdjustAllAccRef(ref string errMsg, int accRange, long mastCode = 0, bool raiseEvent = false, bool retainOpRefs = false, long branchCode = 0)
         {
-            var flag = true;
+            var allAdjusted = true;
             var service = new MasterService();
             // The account group list is refreshed into shared state before the group-membership
             // checks below, because they read CommonFnc.g_Agrps.
@@ -1166,7 +1166,7 @@ namespace Presentation.ViewModels
                 }
             }
 
-            if (flag)
+            if (allAdjusted)
             {
                 for (int i = 0; i < mastCodes.Count; i++)
                 {
@@ -1174,13 +1174,13 @@ namespace Presentation.ViewModels
                     // adjusted.
                     if (!BusyObj.cRefAutoAdjust.AutoAdjustAccRef(ref errMsg, mastCodes[i], branchCode, raiseEvent, retainOpRefs))
                     {
-                        flag = false;
+                        allAdjusted = false;
                         break;
                     }
                 }
             }
 
-            return flag;
+            return allAdjusted;
         }
 
         // ── AdjustAllItemRef() ─────────────────────────────────────────
@@ -1190,7 +1190,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private bool AdjustAllItemRef(ref string errMsg, dynamic mcCodes, int itemRange, int mcRange, long itemCode = 0, bool raiseEvent = false, bool retainOpRefs = false)
         {
-            var flag = true;
+            var allAdjusted = true;
             var itemCodes = new List<long>();
             var wareHouseCodes = new List<long>();
 
@@ -1232,11 +1232,11 @@ namespace Presentation.ViewModels
                 }
             }
 
-            if (flag)
+            if (allAdjusted)
             {
                 for (int i = 0; i < itemCodes.Count; i++)
                 {
-                    if (!flag) break;
+                    if (!allAdjusted) break;
 
                     // When mcCodes is null or empty, no item is adjusted and the method still
                     // returns true.
@@ -1244,14 +1244,14 @@ namespace Presentation.ViewModels
                     {
                         if (!BusyObj.cRefAutoAdjust.AutoAdjustItemRef(ref errMsg, itemCodes[i], wareHouseCodes[j], raiseEvent, retainOpRefs))
                         {
-                            flag = false;
+                            allAdjusted = false;
                             break;
                         }
                     }
                 }
             }
 
-            return flag;
+            return allAdjusted;
         }
 
         // ── AdjustAllOrderRef() ────────────────────────────────────────
@@ -1262,7 +1262,7 @@ namespace Presentation.ViewModels
         private bool AdjustAllOrderRef(ref string errMsg, dynamic itemCodes, int accRange, int orderType, 
                                        long accCode = 0, bool raiseEvent = false, bool retainOpRefs = false, bool vchTillDate = false)
         {
-            var flag = true;
+            var allAdjusted = true;
             var service = new MasterService();
             CommonFnc.g_Agrps = service.updateGrpList(1);
 
@@ -1310,7 +1310,7 @@ namespace Presentation.ViewModels
             // adjusted, and errMsg holds the message from the failing call.
             for (int i = 0; i < mastCodes.Count; i++)
             {
-                if (!flag) break;
+                if (!allAdjusted) break;
 
                 for (int j = 0; j < wareHouseCodes.Count; j++)
                 {
@@ -1318,13 +1318,13 @@ namespace Presentation.ViewModels
                     // reports success.
                     if (!BusyObj.cRefAutoAdjust.AutoAdjustOrderRef(ref errMsg, mastCodes[i], wareHouseCodes[j], orderType, raiseEvent, retainOpRefs, vchTillDate))
                     {
-                        flag = false;
+                        allAdjusted = false;
                         break;
                     }
                 }
             }
 
-            return flag;
+            return allAdjusted;
         }
 
         /// <summary>

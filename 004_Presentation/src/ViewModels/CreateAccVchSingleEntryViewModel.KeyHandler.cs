@@ -162,7 +162,7 @@ namespace Presentation.ViewModels
         {
             try
             {
-                string numStr = ""; long num = 0;
+                string numStr = ""; long leadingNum = 0;
                 string ret = "";
                 int numLen = 0;
 
@@ -181,11 +181,11 @@ namespace Presentation.ViewModels
                     }
                 }
                 if (!CommonFunctions.BlankStr(numStr))
-                    long.TryParse(numStr, out num);
+                    long.TryParse(numStr, out leadingNum);
 
-                // With no leading digits, num stays 0 and numLen 0, so nextStr is "1", no padding
+                // With no leading digits, leadingNum stays 0 and numLen 0, so nextStr is "1", no padding
                 // is added and the empty numStr skips the suffix branch, giving an empty result.
-                string nextStr = (num + 1).ToString().Trim();
+                string nextStr = (leadingNum + 1).ToString().Trim();
                 // Keeps the original width by padding with zeros: "0099" gives numLen 4 and
                 // nextStr "100", so one "0" is added and the result is "0100". When the number
                 // grows past the width, for example "99" to "100", the loop runs zero times and
@@ -201,7 +201,7 @@ namespace Presentation.ViewModels
                     // incremented number.
                     if (numLen < p_LastRG23DSrNo.Length)
                         endStr = p_LastRG23DSrNo.Substring(numLen);
-                    ret += (num + 1).ToString() + endStr;
+                    ret += (leadingNum + 1).ToString() + endStr;
                 }
                 return ret;
             }

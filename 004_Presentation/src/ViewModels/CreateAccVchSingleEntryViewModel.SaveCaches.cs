@@ -230,9 +230,9 @@ namespace Presentation.ViewModels
         {
             if (_invoiceService.getVchClearingStatus(_vchCode) != 0)
             {
-                string str4 = "(VchNo: " + InvoiceNumber + ")";
+                string vchNoText = "(VchNo: " + InvoiceNumber + ")";
                 return PopupService.Instance.AskYesNo("Bank Reconciled Entries!!",
-                    "Bank entry " + str4 + " has been reconciled. Would you like to continue?");
+                    "Bank entry " + vchNoText + " has been reconciled. Would you like to continue?");
             }
             return true;
         }

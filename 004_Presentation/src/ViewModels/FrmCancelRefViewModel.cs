@@ -911,7 +911,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private static string buildClearOrAutoAdjRefJson(Controller.DTOs.ReferenceDTO d)
         {
-            var obj = new Newtonsoft.Json.Linq.JObject
+            var json = new Newtonsoft.Json.Linq.JObject
             {
                 ["tmpRefCode"]      = d.tmpRefCode,
                 ["Vchcode"]         = -1300,
@@ -943,7 +943,7 @@ namespace Presentation.ViewModels
                 ["RefNarration"]    = d.RefNarration ?? "",
                 ["tmpBranchCode"]   = d.tmpBranchCode,
             };
-            return Newtonsoft.Json.JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None);
+            return Newtonsoft.Json.JsonConvert.SerializeObject(json, Newtonsoft.Json.Formatting.None);
         }
 
         /// <summary>

@@ -267,7 +267,7 @@ namespace Presentation.ViewModels
             if (validateData(ref invalidMsg, ref focusField))
             {
                 writeData2Object();
-                bool flag = false;
+                bool userSaved = false;
                 if (m_EnableCloudSync)
                 {
                     // The duplicate-name check is skipped only when editing (mode 2) and the
@@ -277,7 +277,7 @@ namespace Presentation.ViewModels
                     string errMsg = "";
                     if (chkExist && MobileUserHelper.ChkCloudSyncUserExist(UserName?.Trim() ?? "", ref errMsg))
                     {
-                        flag = false;
+                        userSaved = false;
                         invalidMsg = errMsg;
                     }
                     else
@@ -285,7 +285,7 @@ namespace Presentation.ViewModels
                         // When editing, the name the record was loaded under identifies the row to
                         // update, so a rename replaces that user.
                         string oldUserName = m_InputMode == 2 ? m_RecordUserName : UserName;
-                        flag = MobileUserHelper.SaveCloudSyncUser(m_InputMode, oldUserName, m_DataSyncUser, ref invalidMsg);
+                        userSaved = MobileUserHelper.SaveCloudSyncUser(m_InputMode, oldUserName, m_DataSyncUser, ref invalidMsg);
                     }
                 }
                 else
@@ -296,17 +296,17 @@ namespace Presentation.ViewModels
                     string errMsg = "";
                     if (chkExist && MobileUserHelper.ChkMobileUserExist(UserName?.Trim() ?? "", ref errMsg))
                     {
-                        flag = false;
+                        userSaved = false;
                         invalidMsg = errMsg;
                     }
                     else
                     {
                         string oldUserName = m_InputMode == 2 ? m_RecordUserName : UserName;
-                        flag = MobileUserHelper.SaveMobileUser(m_InputMode, oldUserName, m_udtData, ref invalidMsg);
+                        userSaved = MobileUserHelper.SaveMobileUser(m_InputMode, oldUserName, m_udtData, ref invalidMsg);
                     }
                 }
 
-                if (!flag)
+                if (!userSaved)
                 {
                     PopupService.Instance.ShowWarning("Save !!", invalidMsg);
                 }

@@ -296,8 +296,8 @@ namespace Presentation.ViewModels
             // only when the list has none.
             this._hoPriceInfo = this._masterService.buildPriceInfoFromItemDTO(dto, 0L);
 
-            bool flag2 = Controller.Constants.CompSettings.MaintainMultiBranchDet || Controller.Constants.CompSettings.EnableDatewisePricing;
-            if (flag2)
+            bool branchOrDatewisePricing = Controller.Constants.CompSettings.MaintainMultiBranchDet || Controller.Constants.CompSettings.EnableDatewisePricing;
+            if (branchOrDatewisePricing)
             {
                 if (!anyBranchMastersAdded)
                 {

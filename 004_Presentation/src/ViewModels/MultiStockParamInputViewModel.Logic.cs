@@ -433,7 +433,7 @@ namespace Presentation.ViewModels
             // values are not reprocessed.
             if (_loadingDb) return;
 
-            bool flag = false;
+            bool combinationFound = false;
             // When the params are not configured, maxParams falls back to the company's param
             // count. It is never less than 1, so the end-of-row price check can still fire.
             int maxParams = _stockParamCol?.Count ?? CompSettings.NoOfStockParam;
@@ -528,7 +528,7 @@ namespace Presentation.ViewModels
                             if (foundMatch)
                             {
                                 OnUpdateRowInGridRequested?.Invoke(row);
-                                flag = true;
+                                combinationFound = true;
 
                                 if (IfParamDetPickedFromParamUtility(paramRow))
                                 {
@@ -550,7 +550,7 @@ namespace Presentation.ViewModels
                     else
                     {
                         // Textbox mode - check if param combination exists
-                        flag = CheckIfParamCombinationExists(row);
+                        combinationFound = CheckIfParamCombinationExists(row);
                     }
                 }
                 else
@@ -588,7 +588,7 @@ namespace Presentation.ViewModels
                                 OnUpdateRowInGridRequested?.Invoke(row);
                                 // A purchase dropdown match never triggers the factor and quantity
                                 // recalculation below, unlike the outgoing case above.
-                                flag = false;
+                                combinationFound = false;
 
                                 if (IfParamDetPickedFromParamUtility(paramRow))
                                 {
@@ -607,17 +607,17 @@ namespace Presentation.ViewModels
                     {
                         // A sale return checks the combination like textbox mode does. Any other
                         // incoming voucher never recalculates on a param change.
-                        flag = CheckIfParamCombinationExists(row);
+                        combinationFound = CheckIfParamCombinationExists(row);
                     }
                     else
                     {
-                        flag = false;
+                        combinationFound = false;
                     }
                 }
             }
             else
             {
-                flag = false;
+                combinationFound = false;
             }
 
             // Check if param changed
@@ -630,7 +630,7 @@ namespace Presentation.ViewModels
                     OnUpdateBCNInGridRequested?.Invoke(row, IsQtyIn() ? CONTROL_BCN_PURC : 1);
                 }
 
-                if (flag)
+                if (combinationFound)
                 {
                     // The order matters: the factor is reset first, then rebuilt from the params,
                     // then the main quantity, the row alt quantity and finally the total alt
@@ -671,7 +671,7 @@ namespace Presentation.ViewModels
 
             if (!CommonFnc.EqualNums((double)currentVal, (double)paramRow.MRP))
             {
-                bool flag = false;
+                bool loadFromBarcode = false;
                 if (!IsQtyIn())
                 {
                     if (!_dropdownMode)
@@ -680,7 +680,7 @@ namespace Presentation.ViewModels
                         // barcode's own params and prices. Otherwise the combination and the
                         // closing stock are checked again.
                         if (_enableParamBCNGeneration && CompSettings.MaintainMultipleMRPwithBCN)
-                            flag = true;
+                            loadFromBarcode = true;
                         else
                         {
                             CheckIfParamCombinationExists(row);
@@ -688,15 +688,15 @@ namespace Presentation.ViewModels
                         }
                     }
                     else if (_enableParamBCNGeneration && CompSettings.MaintainMultipleMRPwithBCN)
-                        flag = true;
+                        loadFromBarcode = true;
                 }
                 else
                 {
                     if (_enableParamBCNGeneration && CompSettings.MaintainMultipleMRPwithBCN && _manualMode)
-                        flag = true;
+                        loadFromBarcode = true;
                 }
 
-                if (flag)
+                if (loadFromBarcode)
                 {
                     if (GetParamDetailsFromBCN(paramRow.BarcodeNo, row, out var parDetBCN, out var Qty))
                     {

@@ -2563,8 +2563,8 @@ namespace Presentation.ViewModels
             }
 
             // Validate format
-            bool b = section.ShowFormatForInvoicePrinting;
-            if (b)
+            bool showFormatForInvoice = section.ShowFormatForInvoicePrinting;
+            if (showFormatForInvoice)
             {
                 if (string.IsNullOrEmpty(section.FormatForInvoicePrinting))
                 {

@@ -325,10 +325,10 @@ namespace Presentation.ViewModels
                                         addUniqueNumbers(phoneNumbers, mobVal.Trim());
                                         foreach (var split in mobVal.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
                                         {
-                                            var num = split.Trim();
-                                            if (!string.IsNullOrWhiteSpace(num) && !_mobileToMasterCode.ContainsKey(num))
+                                            var mobileNo = split.Trim();
+                                            if (!string.IsNullOrWhiteSpace(mobileNo) && !_mobileToMasterCode.ContainsKey(mobileNo))
                                             {
-                                                _mobileToMasterCode[num] = pCode;
+                                                _mobileToMasterCode[mobileNo] = pCode;
                                             }
                                         }
                                     }
@@ -418,8 +418,8 @@ namespace Presentation.ViewModels
 
                 // The Send SMS To list offers the numbers found for the voucher's parties.
                 SendSmsToList.Clear();
-                foreach (var num in phoneNumbers)
-                    SendSmsToList.Add(num);
+                foreach (var mobileNo in phoneNumbers)
+                    SendSmsToList.Add(mobileNo);
             }
             catch (Exception)
             {
@@ -534,10 +534,10 @@ namespace Presentation.ViewModels
             var splits = source.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var split in splits)
             {
-                var num = split.Trim();
-                if (string.IsNullOrWhiteSpace(num)) continue;
+                var mobileNo = split.Trim();
+                if (string.IsNullOrWhiteSpace(mobileNo)) continue;
 
-                var normalizedNum = normalizeIndianMobile(num);
+                var normalizedNum = normalizeIndianMobile(mobileNo);
 
                 bool alreadyExists = false;
                 foreach (var existing in list)
@@ -553,7 +553,7 @@ namespace Presentation.ViewModels
                 }
 
                 if (!alreadyExists)
-                    list.Add(num);
+                    list.Add(mobileNo);
             }
         }
 

@@ -25,24 +25,24 @@ namespace Presentation.ViewModels {
         /// user must answer Yes, else nothing opens.
         /// </summary>
         private void adminCommand(INavigationService navigationService, object o) {
-	            bool flag1 = true;
+	            bool openPatch = true;
 
-                bool flag2 = true;
+                bool workingOnServer = true;
                 if (GlobalVars.provider == 2) {
 	            // Only provider 2 checks WorkingOnServer; for other providers the warning is never
 	            // shown.
 	            if ((bool)BusyObj.os.WorkingOnServer == false) {
-	                flag2 = false;
+	                workingOnServer = false;
 	            }
                 }
-	            if (!flag2) {
+	            if (!workingOnServer) {
 	            int resultYesNo = PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Warning, "Warning !", "It is recommended to run this process only from the server system. Would you like to continue?", "Yes", "No", false);
 	            // Any result other than 1 (the Yes button) cancels the patch.
 	            if (resultYesNo != 1) {
-		            flag1 = false;
+		            openPatch = false;
 	            }
 	            }
-	            if (flag1) {
+	            if (openPatch) {
 	                navigationService?.NavigateTo(new frmGetText(GetTextFormType.ApplyDataPatch, false));
 	            }
         }

@@ -492,12 +492,12 @@ namespace Presentation.ViewModels
 
                 bool blnExistInGridUDT = false;
                 ItemDetail pItemDataInGridUDT = null;
-                foreach (ItemDetail ItemData1 in m_ItemsInGridCol)
+                foreach (ItemDetail gridItem in m_ItemsInGridCol)
                 {
-                    if (ItemData1.SrNo == pItemData.SrNo)
+                    if (gridItem.SrNo == pItemData.SrNo)
                     {
                         blnExistInGridUDT = true;
-                        pItemDataInGridUDT = ItemData1;
+                        pItemDataInGridUDT = gridItem;
                         break;
                     }
                 }

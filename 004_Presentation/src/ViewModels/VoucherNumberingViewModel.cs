@@ -685,7 +685,7 @@ namespace Presentation.ViewModels
                 SampleVoucherNo = "-";
                 return;
             }
-            string num = "";
+            string sampleNo = "";
             // Thousands separators are stripped so that a typed "1,000" previews as "1000",
             // matching what parseNum saves.
             string startStr = string.IsNullOrWhiteSpace(StartingNo) ? "1" : StartingNo.Replace(",", "");
@@ -752,32 +752,32 @@ namespace Presentation.ViewModels
 
                 if (embedDate == (int)enuEmbedDateType.BeforeNo)
                 {
-                    num = embedStr;
-                    if (!string.IsNullOrWhiteSpace(DateVchSeparator)) num += DateVchSeparator;
-                    num += padding + startStr;
+                    sampleNo = embedStr;
+                    if (!string.IsNullOrWhiteSpace(DateVchSeparator)) sampleNo += DateVchSeparator;
+                    sampleNo += padding + startStr;
                     // Suffix is compared with SuffixHint so that hint text which ends up in the
                     // field is not shown as a real suffix.
-                    if (!string.IsNullOrWhiteSpace(Suffix) && Suffix != SuffixHint) num += Suffix.Trim();
+                    if (!string.IsNullOrWhiteSpace(Suffix) && Suffix != SuffixHint) sampleNo += Suffix.Trim();
                 }
                 else if (embedDate == (int)enuEmbedDateType.AfterNo)
                 {
-                    if (!string.IsNullOrWhiteSpace(Prefix)) num = Prefix.Trim();
-                    num += padding + startStr;
-                    if (!string.IsNullOrWhiteSpace(DateVchSeparator)) num += DateVchSeparator;
-                    num += embedStr;
+                    if (!string.IsNullOrWhiteSpace(Prefix)) sampleNo = Prefix.Trim();
+                    sampleNo += padding + startStr;
+                    if (!string.IsNullOrWhiteSpace(DateVchSeparator)) sampleNo += DateVchSeparator;
+                    sampleNo += embedStr;
                 }
             }
             else
             {
-                if (!string.IsNullOrWhiteSpace(Prefix)) num = Prefix.Trim();
-                num += padding + startStr;
-                if (!string.IsNullOrWhiteSpace(Suffix) && Suffix != SuffixHint) num += Suffix.Trim();
+                if (!string.IsNullOrWhiteSpace(Prefix)) sampleNo = Prefix.Trim();
+                sampleNo += padding + startStr;
+                if (!string.IsNullOrWhiteSpace(Suffix) && Suffix != SuffixHint) sampleNo += Suffix.Trim();
             }
 
             // Limit sample to 25 characters similar to voucher max length
-            if (num.Length > 25) num = num.Substring(0, 25);
+            if (sampleNo.Length > 25) sampleNo = sampleNo.Substring(0, 25);
 
-            SampleVoucherNo = string.IsNullOrWhiteSpace(num) ? "-" : num;
+            SampleVoucherNo = string.IsNullOrWhiteSpace(sampleNo) ? "-" : sampleNo;
         }
 
         /// <summary>
@@ -1041,14 +1041,14 @@ namespace Presentation.ViewModels
             // layout even if validateStartingNo did not run.
             long stNoVal = parseNum(StartingNo, 1);
 
-            string num = stNoVal.ToString();
+            string startNo = stNoVal.ToString();
             string padding = "";
 
             if (FixLengthEnabled && int.TryParse(Length, out int lenDigits) && lenDigits > 0)
             {
-                if (num.Length < lenDigits)
+                if (startNo.Length < lenDigits)
                 {
-                    padding = new string(string.IsNullOrWhiteSpace(PadChar) ? ' ' : PadChar[0], lenDigits - num.Length);
+                    padding = new string(string.IsNullOrWhiteSpace(PadChar) ? ' ' : PadChar[0], lenDigits - startNo.Length);
                 }
             }
 
@@ -1066,16 +1066,16 @@ namespace Presentation.ViewModels
                 {
                     // Unlike the preview, the prefix and suffix are counted here without trimming,
                     // so surrounding spaces add to the length.
-                    finalStr = embedStr + DateVchSeparator + padding + num + Suffix;
+                    finalStr = embedStr + DateVchSeparator + padding + startNo + Suffix;
                 }
                 else
                 {
-                    finalStr = Prefix + padding + num + DateVchSeparator + embedStr;
+                    finalStr = Prefix + padding + startNo + DateVchSeparator + embedStr;
                 }
             }
             else
             {
-                finalStr = Prefix + padding + num + Suffix;
+                finalStr = Prefix + padding + startNo + Suffix;
             }
 
             if (finalStr.Length > 25)

@@ -191,9 +191,9 @@ public class frmCheckInvoiceIn2AViewModel : INotifyPropertyChanged
             // A positive vchCode selects the current-year voucher and alteration mode. Zero or a
             // negative value switches to prevYrVCode with isAlteration false.
             bool isAlteration = vchCode > 0;
-            long flag = isAlteration ? vchCode : prevYrVCode;
+            long lookupVchCode = isAlteration ? vchCode : prevYrVCode;
             var results = gstRepo.getGSTR2ADet4VchCode(
-                flag,
+                lookupVchCode,
                 out bool isDataFound,
                 out string errMsg,
                 isAlteration,
@@ -272,9 +272,9 @@ public class frmCheckInvoiceIn2AViewModel : INotifyPropertyChanged
             // This uses the same selection rule as the 2A lookup, so both statements are queried
             // for the same voucher.
             bool isAlteration = vchCode > 0;
-            long flag = isAlteration ? vchCode : prevYrVCode;
+            long lookupVchCode = isAlteration ? vchCode : prevYrVCode;
             var results = gstRepo.getGSTR2BDet4VchCode(
-                flag,
+                lookupVchCode,
                 out bool isDataFound,
                 out string errMsg,
                 isAlteration,

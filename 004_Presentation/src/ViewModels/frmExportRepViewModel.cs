@@ -393,8 +393,8 @@ namespace Presentation.ViewModels
             try
             {
                 var ctrl = ServiceRegistry.Resolve<IMasterServiceRepository>();
-                short num = ctrl.getSilentConfigExportType();
-                string savedFormat = exportTypeNum2Str(num);
+                short exportType = ctrl.getSilentConfigExportType();
+                string savedFormat = exportTypeNum2Str(exportType);
 
                 // If the saved format is available in this form, use it
                 if (!string.IsNullOrEmpty(savedFormat) && DataFormatOptions.Contains(savedFormat))
@@ -419,12 +419,12 @@ namespace Presentation.ViewModels
         {
             try
             {
-                short num = exportTypeStr2Num(DataFormat);
+                short exportType = exportTypeStr2Num(DataFormat);
                 // Zero means an unrecognised format, so nothing is written.
-                if (num > 0)
+                if (exportType > 0)
                 {
                     var ctrl = ServiceRegistry.Resolve<IMasterServiceRepository>();
-                    ctrl.updateSilentConfigExportType(num);
+                    ctrl.updateSilentConfigExportType(exportType);
                 }
             }
             catch (Exception)

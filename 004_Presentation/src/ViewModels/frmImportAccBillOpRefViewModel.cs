@@ -1291,19 +1291,19 @@ namespace Presentation.ViewModels
                             if (branchTotals.Count > 0)
                             {
                                 existingAccount.OpBalsBranchwise = new List<AccOpBalMultiCurrDTO>();
-                                foreach (var kv2 in branchTotals)
+                                foreach (var branchTotal in branchTotals)
                                 {
                                     string branchName = "";
                                     // If a branch name lookup fails, the entry is still added with
                                     // an empty BranchName.
-                                    try { branchName = _masterService.MasterCode2Name(kv2.Key); } catch { }
+                                    try { branchName = _masterService.MasterCode2Name(branchTotal.Key); } catch { }
                                     existingAccount.OpBalsBranchwise.Add(new AccOpBalMultiCurrDTO
                                     {
                                         Name = CompSettings.CurSymbol,
                                         BranchName = branchName,
-                                        tmpBranchCode = kv2.Key,
-                                        BaseCurOpBal = kv2.Value,
-                                        DCType = kv2.Value >= 0 ? "C" : "D"
+                                        tmpBranchCode = branchTotal.Key,
+                                        BaseCurOpBal = branchTotal.Value,
+                                        DCType = branchTotal.Value >= 0 ? "C" : "D"
                                     });
                                 }
                             }

@@ -84,8 +84,8 @@ namespace Presentation.ViewModels
                 // ── Grid offset for check-list/approval panels ─────────
                 // When the check-list or approval details are configured to show,
                 // the item grid is pushed down by 300 px (not for new vouchers).
-                bool b = (CompSettings.ShowCheckListDet || CompSettings.ShowApprovalDet);
-                m_GrdTopVal    = (b && _inputMode != 1 ? 300 : 0);
+                bool showCheckListOrApproval = (CompSettings.ShowCheckListDet || CompSettings.ShowApprovalDet);
+                m_GrdTopVal    = (showCheckListOrApproval && _inputMode != 1 ? 300 : 0);
                 m_CheckSetGrid = false;
                 DateTime tmpVchDate;
                 if (p_CopyRec && Date != null)

@@ -889,9 +889,9 @@ namespace Presentation.ViewModels
                     var itemBatchNos = new List<(string BatchNo, int Index)>();
                     for (int i = 0; i < item.tmpItemBatchesDet.Count; i++)
                     {
-                        string b = item.tmpItemBatchesDet[i]?.BatchNo?.Trim();
-                        if (!string.IsNullOrEmpty(b))
-                            itemBatchNos.Add((b, i));
+                        string batchNo = item.tmpItemBatchesDet[i]?.BatchNo?.Trim();
+                        if (!string.IsNullOrEmpty(batchNo))
+                            itemBatchNos.Add((batchNo, i));
                     }
 
                     var batchNosToProcess = itemBatchNos.Select(x => x.BatchNo).ToList();

@@ -457,9 +457,9 @@ namespace Presentation.ViewModels
         {
             try
             {
-                var obj = BusyObj.ms?.MasterCode2NameIfExist(masterCode);
+                var name = BusyObj.ms?.MasterCode2NameIfExist(masterCode);
                 // A null lookup result or any exception becomes an empty string, never null.
-                return Convert.ToString(obj)?.Trim() ?? string.Empty;
+                return Convert.ToString(name)?.Trim() ?? string.Empty;
             }
             catch { return string.Empty; }
         }

@@ -411,14 +411,14 @@ namespace Presentation.Views
         {
             // Example: rows of 500 D and 200 C give -500 + 200 = -300. A null or C side counts as
             // positive.
-            double b = 0;
+            double total = 0;
             for (int k = 0; k < vm.BBDetails.Count; k++)
             {
                 double tmpAmount = vm.BBDetails[k].Amount;
                 if ((vm.BBDetails[k].DC ?? "") == "D") tmpAmount = -tmpAmount;
-                b += tmpAmount;
+                total += tmpAmount;
             }
-            return b;
+            return total;
         }
 
         private void GrdBBDetails_MyColEntryDone(object sender, BusyGrid.MyColEntryDoneEventArgs e)

@@ -101,13 +101,13 @@ public partial class FrmBrokerDetails : Page
         TxtBrokerName.MaxElmt = 10;
         TxtBrokerName.ShowListAtStartup = true;
 
-        var obj = new CBrHelp1();
-        obj.MaxElmt = 10;
-        obj.ShowAllMasters = false;
-        obj.RecType = 15;
+        var browse = new CBrHelp1();
+        browse.MaxElmt = 10;
+        browse.ShowAllMasters = false;
+        browse.RecType = 15;
 
         TxtBrokerName.MasterType = 19;
-        TxtBrokerName.UpdateBrowse(obj, false);
+        TxtBrokerName.UpdateBrowse(browse, false);
         TxtBrokerName.UpdateListBox(LstBrokerName);
         TxtBrokerName.BoxType = 5;
 

@@ -83,7 +83,7 @@ namespace Presentation.Views
         {
             // Values of zero or below fall back to defaults: record type 107, master type 2, 40
             // characters.
-            var obj = new global::CBrHelp1
+            var browse = new global::CBrHelp1
             {
                 MaxElmt = vm.MaxElmt,
                 ShowAllMasters = false
@@ -92,13 +92,13 @@ namespace Presentation.Views
             // not positive.
             if (vm.RecType1 > 0)
             {
-                obj.RecType1 = vm.RecType1;
-                obj.RecType2 = vm.RecType2;
-                obj.RecType3 = vm.RecType3;
+                browse.RecType1 = vm.RecType1;
+                browse.RecType2 = vm.RecType2;
+                browse.RecType3 = vm.RecType3;
             }
             else
             {
-                obj.RecType = vm.RecType > 0 ? vm.RecType : 107;
+                browse.RecType = vm.RecType > 0 ? vm.RecType : 107;
             }
 
             txtSearch.MasterType = vm.MasterType > 0 ? vm.MasterType : 2;
@@ -106,7 +106,7 @@ namespace Presentation.Views
             txtSearch.MaxChar = vm.MaxChar > 0 ? vm.MaxChar : 40;
             txtSearch.MaxElmt = vm.MaxElmt;
             txtSearch.Hint = vm.SearchHint;
-            txtSearch.UpdateBrowse(obj, false);
+            txtSearch.UpdateBrowse(browse, false);
             txtSearch.UpdateListBox(lstSearch);
             txtSearch.ShowListAtStartup = vm.ShowListAtStartup;
 

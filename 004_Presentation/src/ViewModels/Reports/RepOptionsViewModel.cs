@@ -450,12 +450,12 @@ namespace Presentation.ViewModels.Reports
 
             // Source 0 is auto-downloaded JSON and 1 is manually downloaded; Chs1 records the
             // choice as "A" or "M".
-            List<Controller.DTOs.GeneralDTO> list1 = svc.loadGSTR2AFileNew(sMonth, eMonth, 0, repID, isQuarterlyFlow);
-            List<Controller.DTOs.GeneralDTO> list2 = svc.loadGSTR2AFileNew(sMonth, eMonth, 1, repID, isQuarterlyFlow);
+            List<Controller.DTOs.GeneralDTO> autoFiles = svc.loadGSTR2AFileNew(sMonth, eMonth, 0, repID, isQuarterlyFlow);
+            List<Controller.DTOs.GeneralDTO> manualFiles = svc.loadGSTR2AFileNew(sMonth, eMonth, 1, repID, isQuarterlyFlow);
 
             // When both sources have files the user picks one, and any other answer cancels the
             // report.
-            if (list1.Count > 0 && list2.Count > 0)
+            if (autoFiles.Count > 0 && manualFiles.Count > 0)
             {
                 var lst = new List<string> { "Auto Downloaded", "Manually-Downloaded" };
                 string caption = isQuarterlyFlow ? "GSTR-4A" : "GSTR-2A";
@@ -464,25 +464,25 @@ namespace Presentation.ViewModels.Reports
                 if (resAns == 1)
                 {
                     m_Repopt.Chs1 = "A";
-                    m_Repopt.GeneralListCol = list1.Cast<object>().ToList();
+                    m_Repopt.GeneralListCol = autoFiles.Cast<object>().ToList();
                 }
                 else if (resAns == 2)
                 {
                     m_Repopt.Chs1 = "M";
-                    m_Repopt.GeneralListCol = list2.Cast<object>().ToList();
+                    m_Repopt.GeneralListCol = manualFiles.Cast<object>().ToList();
                 }
                 else
                     return false;
             }
-            else if (list1.Count > 0)
+            else if (autoFiles.Count > 0)
             {
                 m_Repopt.Chs1 = "A";
-                m_Repopt.GeneralListCol = list1.Cast<object>().ToList();
+                m_Repopt.GeneralListCol = autoFiles.Cast<object>().ToList();
             }
-            else if (list2.Count > 0)
+            else if (manualFiles.Count > 0)
             {
                 m_Repopt.Chs1 = "M";
-                m_Repopt.GeneralListCol = list2.Cast<object>().ToList();
+                m_Repopt.GeneralListCol = manualFiles.Cast<object>().ToList();
             }
             else
             {

@@ -20,21 +20,21 @@ namespace Presentation.ViewModels.Reports
             Task<bool> tskTrue = Task.FromResult(true);
             Task<bool> tskFalse = Task.FromResult(false);
 
-            DateTime dt2; int i1, i2; DateTime dt1; DateTime dt3;
+            DateTime innerBound; int startActualMonth, endActualMonth; DateTime startDate; DateTime endDate;
             if (m_Repopt.ReportDateMode == 1)
             {
-                CommonFnc.GetFinMonthStartDateEndDate(m_Repopt.StartMonth, CompSettings.CurFY, out dt1, out dt2);
-                // dt2 is overwritten here on purpose: the range takes the start of the first month
+                CommonFnc.GetFinMonthStartDateEndDate(m_Repopt.StartMonth, CompSettings.CurFY, out startDate, out innerBound);
+                // innerBound is overwritten here on purpose: the range takes the start of the first month
                 // and the end of the last, so the inner bounds are discarded.
-                CommonFnc.GetFinMonthStartDateEndDate(m_Repopt.EndMonth, CompSettings.CurFY, out dt2, out dt3);
-                m_Repopt.StartDate = dt1;
-                m_Repopt.EndDate = dt3;
+                CommonFnc.GetFinMonthStartDateEndDate(m_Repopt.EndMonth, CompSettings.CurFY, out innerBound, out endDate);
+                m_Repopt.StartDate = startDate;
+                m_Repopt.EndDate = endDate;
                 // Month numbers are positions in the financial year, so they are converted to
                 // calendar months before a name is looked up.
-                i1 = CommonFnc.Fin2ActualMonth(m_Repopt.StartMonth, CompSettings.CurFY);
-                i2 = CommonFnc.Fin2ActualMonth(m_Repopt.EndMonth, CompSettings.CurFY);
-                m_Repopt.StartMonthName = CommonFnc.GetFullMonthStr(i1);
-                m_Repopt.EndMonthName = CommonFnc.GetFullMonthStr(i2);
+                startActualMonth = CommonFnc.Fin2ActualMonth(m_Repopt.StartMonth, CompSettings.CurFY);
+                endActualMonth = CommonFnc.Fin2ActualMonth(m_Repopt.EndMonth, CompSettings.CurFY);
+                m_Repopt.StartMonthName = CommonFnc.GetFullMonthStr(startActualMonth);
+                m_Repopt.EndMonthName = CommonFnc.GetFullMonthStr(endActualMonth);
             }
             else if (m_Repopt.ReportDateMode == 2)
             {
@@ -44,11 +44,11 @@ namespace Presentation.ViewModels.Reports
                 int iEndMonth = m_Repopt.EndQuarter * 3;
                 m_Repopt.StartMonth = iStartMonth;
                 m_Repopt.EndMonth = iEndMonth;
-                // dt2 is only a discard target for the unused end of the first month and the
+                // innerBound is only a discard target for the unused end of the first month and the
                 // unused start of the last; the range runs from the start of the first month to
                 // the end of the last.
-                CommonFnc.GetFinMonthStartDateEndDate(iStartMonth, CompSettings.CurFY, out DateTime dtQuarterStart, out dt2);
-                CommonFnc.GetFinMonthStartDateEndDate(iEndMonth, CompSettings.CurFY, out dt2, out DateTime dtQuarterEnd);
+                CommonFnc.GetFinMonthStartDateEndDate(iStartMonth, CompSettings.CurFY, out DateTime dtQuarterStart, out innerBound);
+                CommonFnc.GetFinMonthStartDateEndDate(iEndMonth, CompSettings.CurFY, out innerBound, out DateTime dtQuarterEnd);
                 m_Repopt.StartDate = dtQuarterStart;
                 m_Repopt.EndDate = dtQuarterEnd;
                 int iStrtActualMonth = CommonFnc.Fin2ActualMonth(iStartMonth, CompSettings.CurFY);

@@ -33,10 +33,10 @@ namespace Presentation.Views.Reports
             _viewModel.RepOpt.CustomAction1Value = formatType;
             // A CustomAction3Value of 0 or less counts as view 1, so the detailed view is chosen
             // only when it is exactly 2.
-            bool flag = ((_viewModel.RepOpt.CustomAction3Value > 0) ? _viewModel.RepOpt.CustomAction3Value : 1) == 2;
+            bool isDetailedView = ((_viewModel.RepOpt.CustomAction3Value > 0) ? _viewModel.RepOpt.CustomAction3Value : 1) == 2;
             if (formatType == 1)
             {
-                if (flag)
+                if (isDetailedView)
                 {
                     _viewModel.RepOpt.CsrName = "CSR_ItemConSum";
                     _viewModel.RepOpt.RepID = 1054;
@@ -53,7 +53,7 @@ namespace Presentation.Views.Reports
                     _viewModel.RepOpt.SmallFont = false;
                 }
 
-                _viewModel.RepOpt.FullDet = flag;
+                _viewModel.RepOpt.FullDet = isDetailedView;
             }
             else if (formatType == 2)
             {
@@ -61,15 +61,15 @@ namespace Presentation.Views.Reports
                 _viewModel.RepOpt.RepID = 501;
                 _viewModel.RepOpt.FullDet = false;
                 _viewModel.RepOpt.SmallFont = false;
-                // The grouped format has no detailed view, so the view is reset to 1 and flag is
+                // The grouped format has no detailed view, so the view is reset to 1 and isDetailedView is
                 // cleared to keep the option fields in step.
                 _viewModel.RepOpt.CustomAction3Value = 1;
-                flag = false;
+                isDetailedView = false;
                 _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
-                bool num = _viewModel.RepOpt.CustomAction2Value == 2;
+                bool isOpeningBalance = _viewModel.RepOpt.CustomAction2Value == 2;
                 // Balance type 2 is the opening balance, so the date is read as the start of the
                 // period. Otherwise it is read as the end.
-                _viewModel.RepOpt.strRepDate = (num ? "At the Start of" : "At the End of");
+                _viewModel.RepOpt.strRepDate = (isOpeningBalance ? "At the Start of" : "At the End of");
             }
 
             // Format 1 always uses a plain report date. Other format values change neither the CSR
@@ -79,7 +79,7 @@ namespace Presentation.Views.Reports
                 _viewModel.RepOpt.strRepDate = "Report Date";
             }
 
-            updateStockStatusOptionsForFormat(formatType, flag);
+            updateStockStatusOptionsForFormat(formatType, isDetailedView);
         }
 
         internal void handleStockStatusBalanceTypeChange(int balanceType)
@@ -90,11 +90,11 @@ namespace Presentation.Views.Reports
             }
 
             _viewModel.RepOpt.CustomAction2Value = balanceType;
-            bool flag = balanceType == 2;
-            _viewModel.RepOpt.tmpOpTrial = flag;
+            bool isOpeningBalance = balanceType == 2;
+            _viewModel.RepOpt.tmpOpTrial = isOpeningBalance;
             // The opening-balance type forces the summary view and returns to the non-detailed CSR
             // for the current format. A format of 0 or less is treated as 1.
-            if (flag)
+            if (isOpeningBalance)
             {
                 _viewModel.RepOpt.CustomAction3Value = 1;
                 _viewModel.RepOpt.FullDet = false;
@@ -116,15 +116,15 @@ namespace Presentation.Views.Reports
 
             // Option 134 is hidden for the opening balance here, and again in
             // updateStockStatusOptionsForFormat, which also looks at the format and view.
-            setOptionVisibility(134, !flag);
-            int num = ((_viewModel.RepOpt.CustomAction1Value > 0) ? _viewModel.RepOpt.CustomAction1Value : 1);
-            if (num == 2)
+            setOptionVisibility(134, !isOpeningBalance);
+            int formatType = ((_viewModel.RepOpt.CustomAction1Value > 0) ? _viewModel.RepOpt.CustomAction1Value : 1);
+            if (formatType == 2)
             {
-                _viewModel.RepOpt.strRepDate = (flag ? "At the Start of" : "At the End of");
+                _viewModel.RepOpt.strRepDate = (isOpeningBalance ? "At the Start of" : "At the End of");
             }
 
-            int num2 = ((_viewModel.RepOpt.CustomAction3Value > 0) ? _viewModel.RepOpt.CustomAction3Value : 1);
-            updateStockStatusOptionsForFormat(num, num2 == 2);
+            int reportView = ((_viewModel.RepOpt.CustomAction3Value > 0) ? _viewModel.RepOpt.CustomAction3Value : 1);
+            updateStockStatusOptionsForFormat(formatType, reportView == 2);
         }
 
         internal void handleStockStatusReportViewChange(int reportView)
@@ -135,11 +135,11 @@ namespace Presentation.Views.Reports
             }
 
             _viewModel.RepOpt.CustomAction3Value = reportView;
-            bool flag = reportView == 2;
-            int num = ((_viewModel.RepOpt.CustomAction1Value > 0) ? _viewModel.RepOpt.CustomAction1Value : 1);
-            if (num == 1)
+            bool isDetailed = reportView == 2;
+            int formatType = ((_viewModel.RepOpt.CustomAction1Value > 0) ? _viewModel.RepOpt.CustomAction1Value : 1);
+            if (formatType == 1)
             {
-                if (flag)
+                if (isDetailed)
                 {
                     _viewModel.RepOpt.CsrName = "CSR_ItemConSum";
                     _viewModel.RepOpt.RepID = 1054;
@@ -168,12 +168,12 @@ namespace Presentation.Views.Reports
                     _viewModel.RepOpt.SmallFont = false;
                 }
 
-                _viewModel.RepOpt.FullDet = flag;
+                _viewModel.RepOpt.FullDet = isDetailed;
             }
-            else if (num == 2)
+            else if (formatType == 2)
             {
                 _viewModel.RepOpt.CsrName = "CSR_StockGrouped";
-                if (flag)
+                if (isDetailed)
                 {
                     // The grouped detailed view has its own RepID (506) and shares the CSR with
                     // 501.
@@ -191,7 +191,7 @@ namespace Presentation.Views.Reports
                 _viewModel.RepOpt.MasterRange = _viewModel.RepOpt.MCRange;
             }
 
-            updateStockStatusOptionsForFormat(num, flag);
+            updateStockStatusOptionsForFormat(formatType, isDetailed);
         }
 
         /// <summary>
@@ -201,11 +201,11 @@ namespace Presentation.Views.Reports
         /// </summary>
         internal void updateStockStatusOptionsForFormat(int formatType, bool isDetailed)
         {
-            bool flag = formatType == 2;
-            bool flag2 = _viewModel?.RepOpt?.CustomAction2Value == 2;
-            int num = _viewModel?.RepOpt?.MCRange ?? 3;
-            setOptionVisibility(702, !flag && !flag2);
-            if (flag)
+            bool isGrouped = formatType == 2;
+            bool isOpeningBalance = _viewModel?.RepOpt?.CustomAction2Value == 2;
+            int mcRange = _viewModel?.RepOpt?.MCRange ?? 3;
+            setOptionVisibility(702, !isGrouped && !isOpeningBalance);
+            if (isGrouped)
             {
                 isDetailed = false;
             }
@@ -219,7 +219,7 @@ namespace Presentation.Views.Reports
             Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo2 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 110);
             if (repOptionControlInfo2 != null)
             {
-                repOptionControlInfo2.Label = (flag ? "Show Zero Balance Items/Groups ?" : "Show Zero Stock Items ?");
+                repOptionControlInfo2.Label = (isGrouped ? "Show Zero Balance Items/Groups ?" : "Show Zero Stock Items ?");
             }
 
             Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo3 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 401);
@@ -228,30 +228,30 @@ namespace Presentation.Views.Reports
                 repOptionControlInfo3.Label = (isDetailed ? "Show Sale/Purchase Separately ?" : "Show MRP Also ?");
             }
 
-            setOptionVisibility(602, !flag);
-            setOptionVisibility(603, !flag);
-            setOptionVisibility(583, !flag);
-            setOptionVisibility(116, !flag);
+            setOptionVisibility(602, !isGrouped);
+            setOptionVisibility(603, !isGrouped);
+            setOptionVisibility(583, !isGrouped);
+            setOptionVisibility(116, !isGrouped);
             // Option 163 shows only for the non-grouped summary view. Option 134 additionally
             // needs a balance type other than 2.
-            setOptionVisibility(163, !flag && !isDetailed);
-            setOptionVisibility(401, !flag);
-            setOptionVisibility(134, !flag && !isDetailed && !flag2);
-            int num2 = _viewModel?.RepOpt?.IUT ?? 0;
-            setOptionVisibility(160, !flag && num2 == 2);
+            setOptionVisibility(163, !isGrouped && !isDetailed);
+            setOptionVisibility(401, !isGrouped);
+            setOptionVisibility(134, !isGrouped && !isDetailed && !isOpeningBalance);
+            int iut = _viewModel?.RepOpt?.IUT ?? 0;
+            setOptionVisibility(160, !isGrouped && iut == 2);
             setOptionVisibility(1, isDetailed);
-            setOptionVisibility(2, isDetailed || flag);
-            setOptionVisibility(3, !isDetailed && !flag);
+            setOptionVisibility(2, isDetailed || isGrouped);
+            setOptionVisibility(3, !isDetailed && !isGrouped);
             // Option 400 shows only for the detailed view with MCRange 3.
-            setOptionVisibility(400, isDetailed && num == 3);
-            setOptionVisibility(282, isDetailed && !flag);
-            setOptionVisibility(149, isDetailed && !flag);
-            bool num3 = _viewModel?.RepOpt?.ApplyTaxRateFilter == true;
-            setOptionVisibility(205, isDetailed && !flag && num3);
+            setOptionVisibility(400, isDetailed && mcRange == 3);
+            setOptionVisibility(282, isDetailed && !isGrouped);
+            setOptionVisibility(149, isDetailed && !isGrouped);
+            bool applyTaxRateFilter = _viewModel?.RepOpt?.ApplyTaxRateFilter == true;
+            setOptionVisibility(205, isDetailed && !isGrouped && applyTaxRateFilter);
             // Option 351 shows in every summary view except the non-grouped one with MCRange 1.
-            setOptionVisibility(351, !isDetailed && (flag || num != 1));
+            setOptionVisibility(351, !isDetailed && (isGrouped || mcRange != 1));
             setOptionVisibility(110, !isDetailed);
-            if (flag || isDetailed)
+            if (isGrouped || isDetailed)
             {
                 Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo4 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 553);
                 if (repOptionControlInfo4 != null)
@@ -285,7 +285,7 @@ namespace Presentation.Views.Reports
             Presentation.ViewModels.Reports.RepOptionControlInfo repOptionControlInfo6 = _viewModel?.OptionControls?.FirstOrDefault((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 555);
             // The grouped format drops "Group of WH" (2) and forces MCRange 2 to 3. The values are
             // 3, 1 and 2 in that order, not positions in the list.
-            if (repOptionControlInfo6 != null && flag)
+            if (repOptionControlInfo6 != null && isGrouped)
             {
                 repOptionControlInfo6.DropdownItems = new List<string> { "All WH", "One WH" };
                 repOptionControlInfo6.DropdownItemValues = new List<int> { 3, 1 };
@@ -295,17 +295,17 @@ namespace Presentation.Views.Reports
                     repOptionControlInfo6.IntValue = 3;
                 }
             }
-            else if (repOptionControlInfo6 != null && !flag && repOptionControlInfo6.DropdownItems != null && repOptionControlInfo6.DropdownItems.Count == 2)
+            else if (repOptionControlInfo6 != null && !isGrouped && repOptionControlInfo6.DropdownItems != null && repOptionControlInfo6.DropdownItems.Count == 2)
             {
                 repOptionControlInfo6.DropdownItems = new List<string> { "All WH", "One WH", "Group of WH" };
                 repOptionControlInfo6.DropdownItemValues = new List<int> { 3, 1, 2 };
             }
 
-            int num4 = _viewModel?.RepOpt?.Int1 ?? 1;
-            bool num5 = num4 == 3;
+            int itemRange = _viewModel?.RepOpt?.Int1 ?? 1;
+            bool isOneItem = itemRange == 3;
             // Option 292 is hidden only when the single-item range (Int1 3) is combined with
             // MCRange 1.
-            setOptionVisibility(292, !num5 || num != 1);
+            setOptionVisibility(292, !isOneItem || mcRange != 1);
         }
 
         // Method: handleGSTExpenseMasterChsChange

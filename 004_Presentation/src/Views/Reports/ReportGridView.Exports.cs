@@ -532,9 +532,9 @@ namespace Presentation.Views.Reports
                 for (int ci = 0; ci < visibleColumns.Count; ci++)
                 {
                     var boundCol = visibleColumns[ci] as DataGridBoundColumn;
-                    var b = boundCol?.Binding as Binding;
-                    string path = b?.Path?.Path ?? visibleColumns[ci].SortMemberPath;
-                    var conv = b?.Converter;
+                    var binding = boundCol?.Binding as Binding;
+                    string path = binding?.Path?.Path ?? visibleColumns[ci].SortMemberPath;
+                    var conv = binding?.Converter;
                     bool isFmt;
                     // The column's converter decides first. Number converters are always
                     // formatted; balance and date converters never are. Without a converter,

@@ -92,9 +92,9 @@ namespace Presentation.Views.Reports
             if (rawVal == null || rawVal == DBNull.Value) return "";
             bool isNum = rawVal is double || rawVal is decimal || rawVal is float || rawVal is int || rawVal is long || rawVal is short;
             if (isNum && Convert.ToDouble(rawVal) == 0) return replaceZeroWith.ToString(CultureInfo.InvariantCulture);
-            var b = (col as DataGridBoundColumn)?.Binding as Binding;
-            if (b?.Converter != null)
-                return Convert.ToString(b.Converter.Convert(rawVal, typeof(string), b.ConverterParameter, CultureInfo.CurrentCulture)) ?? "";
+            var binding = (col as DataGridBoundColumn)?.Binding as Binding;
+            if (binding?.Converter != null)
+                return Convert.ToString(binding.Converter.Convert(rawVal, typeof(string), binding.ConverterParameter, CultureInfo.CurrentCulture)) ?? "";
             if (rawVal is DateTime dt) return Controller.Helpers.CommonFnc.formatDate(dt);
             return Convert.ToString(rawVal).Trim();
         }

@@ -129,9 +129,9 @@ namespace Presentation.Views.Reports
 
             // Stored format options apply only when option 616 is absent from the dialog. When it
             // is present they are ignored and the legacy handlers below take over.
-            bool flag4 = _viewModel.OptionControls?.Any((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 616) == true;
+            bool hasOption616 = _viewModel.OptionControls?.Any((Presentation.ViewModels.Reports.RepOptionControlInfo c) => c.OptionId == 616) == true;
             List<Controller.Reports.ReportRegistry.ReportFormatOption> storedFormatOptions = _viewModel.RepOpt.StoredFormatOptions;
-            if (!flag4 && storedFormatOptions != null && storedFormatOptions.Count > 0)
+            if (!hasOption616 && storedFormatOptions != null && storedFormatOptions.Count > 0)
             {
                 // Matches on FormatChoice. If no stored option matches the choice, control falls
                 // through to the handlers below with RepID unchanged.
@@ -236,7 +236,7 @@ namespace Presentation.Views.Reports
             }
 
             // Generic fallback: 1 gives the detailed bills report and 2 the summary. Other values
-            // keep the current CSR but still show the detail-only fields, because flag5 is false
+            // keep the current CSR but still show the detail-only fields, because isSummary is false
             // for them.
             switch (sumChs)
             {
@@ -250,12 +250,12 @@ namespace Presentation.Views.Reports
                     break;
             }
 
-            bool flag5 = sumChs == 2;
-            setOptionVisibility(402, !flag5);
-            setOptionVisibility(407, !flag5);
-            setOptionVisibility(154, !flag5);
-            setOptionVisibility(105, !flag5);
-            setOptionVisibility(104, !flag5);
+            bool isSummary = sumChs == 2;
+            setOptionVisibility(402, !isSummary);
+            setOptionVisibility(407, !isSummary);
+            setOptionVisibility(154, !isSummary);
+            setOptionVisibility(105, !isSummary);
+            setOptionVisibility(104, !isSummary);
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace Presentation.Views.Reports
 
             _viewModel.RepOpt.CustomAction1Value = mode;
             // A CCRange of 0 or less is treated as 3.
-            int num = ((_viewModel.RepOpt.CCRange > 0) ? _viewModel.RepOpt.CCRange : 3);
+            int ccRange = ((_viewModel.RepOpt.CCRange > 0) ? _viewModel.RepOpt.CCRange : 3);
             if (mode == 1)
             {
                 _viewModel.RepOpt.CsrName = "CSR_CCTrialBal";
@@ -397,11 +397,11 @@ namespace Presentation.Views.Reports
                 rebuildCCRangeDropdown();
                 // Type 6 removes range 1 from the dropdown, so a current range of 1 is moved to 3
                 // and the field visibility is redone to match.
-                if (num == 1)
+                if (ccRange == 1)
                 {
-                    num = 3;
+                    ccRange = 3;
                     _viewModel.RepOpt.CCRange = 3;
-                    handleCCRangeChange(num);
+                    handleCCRangeChange(ccRange);
                 }
 
                 setOptionVisibility(3, true);
@@ -428,7 +428,7 @@ namespace Presentation.Views.Reports
                 setOptionVisibility(2, true);
                 setOptionVisibility(110, false);
                 setOptionVisibility(3, false);
-                applyCCTrialDetailedVisibility(num);
+                applyCCTrialDetailedVisibility(ccRange);
             }
         }
 
@@ -463,9 +463,9 @@ namespace Presentation.Views.Reports
 
             int ignoreCCRangeType = _viewModel.RepOpt.IgnoreCCRangeType;
             List<string> list = new List<string>();
-            bool flag = ignoreCCRangeType == 1 || ignoreCCRangeType == 6;
-            bool flag2 = ignoreCCRangeType == 4 || ignoreCCRangeType == 6;
-            if (!flag)
+            bool removesRange1 = ignoreCCRangeType == 1 || ignoreCCRangeType == 6;
+            bool removesRange4 = ignoreCCRangeType == 4 || ignoreCCRangeType == 6;
+            if (!removesRange1)
             {
                 list.Add(Controller.Helpers.OtherServices.masterRange2Name(1));
             }
@@ -480,7 +480,7 @@ namespace Presentation.Views.Reports
                 list.Add(Controller.Helpers.OtherServices.masterRange2Name(3));
             }
 
-            if (!flag2)
+            if (!removesRange4)
             {
                 list.Add(Controller.Helpers.OtherServices.masterRange2Name(4));
             }
@@ -488,9 +488,9 @@ namespace Presentation.Views.Reports
             repOptionControlInfo.DropdownItems = list;
             // The selected value is not checked against the rebuilt list. A CCRange that was just
             // removed stays selected unless the caller resets it, as mode 1 does for range 1.
-            int num = ((_viewModel.RepOpt.CCRange > 0) ? _viewModel.RepOpt.CCRange : 3);
-            repOptionControlInfo.IntValue = num;
-            repOptionControlInfo.StringValue = Controller.Helpers.OtherServices.masterRange2Name(num);
+            int ccRange = ((_viewModel.RepOpt.CCRange > 0) ? _viewModel.RepOpt.CCRange : 3);
+            repOptionControlInfo.IntValue = ccRange;
+            repOptionControlInfo.StringValue = Controller.Helpers.OtherServices.masterRange2Name(ccRange);
         }
 
         /// <summary>
