@@ -243,16 +243,16 @@ namespace Infrastructure.Database.DatabaseContext
 
         public static string GetSqlConnectionString(string company, int year)
         {
-            var b = new SqlConnectionStringBuilder(string.Format(sqlConnectionTemplate, company, year));
+            var builder = new SqlConnectionStringBuilder(string.Format(sqlConnectionTemplate, company, year));
             Controller.DTOs.SqlDTO server = Controller.Helpers.FileReader.getSqlCredentials();
-            if (!string.IsNullOrWhiteSpace(server?.serverName)) b.DataSource = server.serverName;
+            if (!string.IsNullOrWhiteSpace(server?.serverName)) builder.DataSource = server.serverName;
             if (!string.IsNullOrWhiteSpace(server?.sqlUserName))
             {
-                b.IntegratedSecurity = false;
-                b.UserID = server.sqlUserName;
-                b.Password = server.sqlPassword ?? "";
+                builder.IntegratedSecurity = false;
+                builder.UserID = server.sqlUserName;
+                builder.Password = server.sqlPassword ?? "";
             }
-            return b.ConnectionString;
+            return builder.ConnectionString;
         }
 
         /// <summary>
@@ -267,15 +267,15 @@ namespace Infrastructure.Database.DatabaseContext
         /// </summary>
         public static string GetSqlMasterConnectionString(string serverName = "", string login = "", string password = "")
         {
-            var b = new SqlConnectionStringBuilder(GetSqlConnectionString("", 0)) { InitialCatalog = "master" };
-            if (!string.IsNullOrEmpty(serverName)) b.DataSource = serverName;
+            var builder = new SqlConnectionStringBuilder(GetSqlConnectionString("", 0)) { InitialCatalog = "master" };
+            if (!string.IsNullOrEmpty(serverName)) builder.DataSource = serverName;
             if (!string.IsNullOrEmpty(login))
             {
-                b.IntegratedSecurity = false;
-                b.UserID = login;
-                b.Password = password ?? "";
+                builder.IntegratedSecurity = false;
+                builder.UserID = login;
+                builder.Password = password ?? "";
             }
-            return b.ConnectionString;
+            return builder.ConnectionString;
         }
 
         /// <summary>

@@ -123,17 +123,17 @@ namespace Infrastructure.Repositories.Common
         {
             errorMessage = "";
             string server = string.IsNullOrWhiteSpace(portNo) ? serverName : serverName + "," + portNo.Trim();
-            var b = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = "master", ConnectTimeout = 15 };
+            var builder = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = "master", ConnectTimeout = 15 };
             if (string.IsNullOrEmpty(inputLogin))
-                b.IntegratedSecurity = true;
+                builder.IntegratedSecurity = true;
             else
             {
-                b.UserID = inputLogin;
-                b.Password = inputPassword ?? "";
+                builder.UserID = inputLogin;
+                builder.Password = inputPassword ?? "";
             }
             try
             {
-                using (var conn = new SqlConnection(b.ConnectionString))
+                using (var conn = new SqlConnection(builder.ConnectionString))
                     conn.Open();
                 return true;
             }

@@ -34,13 +34,13 @@ namespace Infrastructure.Repositories.EF
         {
             int code = (int)vchCode;
             if (billingDet == null || header(code) == null) return false;
-            var b = oDbcontext.BillingDetSet.FirstOrDefault(r => r.VchCode == code);
-            if (b == null) b = oDbcontext.BillingDetSet.Add(new BillingDetEntity { VchCode = code });
-            b.PartyName = billingDet.PartyName; b.Address1 = billingDet.Address1; b.Address2 = billingDet.Address2; b.Address3 = billingDet.Address3;
-            b.Address4 = billingDet.Address4; b.MobileNo = billingDet.MobileNo; b.Email = billingDet.Email; b.GSTNo = billingDet.GSTNo; b.STNo = billingDet.STNo;
-            b.CSTNo = billingDet.CSTNo; b.ITPAN = billingDet.ITPAN; b.AdharNo = billingDet.AdharNo; b.StateCode = (int)billingDet.StateCode;
-            b.DrugLicenceNo1 = billingDet.DrugLicenceNo1; b.DrugLicenceNo2 = billingDet.DrugLicenceNo2; b.FSSAINo = billingDet.FSSAINo;
-            b.UdyamNo = billingDet.UdyamNo; b.MSMEType = billingDet.MSMEType; b.TypeOfDealer = billingDet.TypeOfDealer; b.GSTRepBasis = billingDet.GSTRepBasis;
+            var entity = oDbcontext.BillingDetSet.FirstOrDefault(r => r.VchCode == code);
+            if (entity == null) entity = oDbcontext.BillingDetSet.Add(new BillingDetEntity { VchCode = code });
+            entity.PartyName = billingDet.PartyName; entity.Address1 = billingDet.Address1; entity.Address2 = billingDet.Address2; entity.Address3 = billingDet.Address3;
+            entity.Address4 = billingDet.Address4; entity.MobileNo = billingDet.MobileNo; entity.Email = billingDet.Email; entity.GSTNo = billingDet.GSTNo; entity.STNo = billingDet.STNo;
+            entity.CSTNo = billingDet.CSTNo; entity.ITPAN = billingDet.ITPAN; entity.AdharNo = billingDet.AdharNo; entity.StateCode = (int)billingDet.StateCode;
+            entity.DrugLicenceNo1 = billingDet.DrugLicenceNo1; entity.DrugLicenceNo2 = billingDet.DrugLicenceNo2; entity.FSSAINo = billingDet.FSSAINo;
+            entity.UdyamNo = billingDet.UdyamNo; entity.MSMEType = billingDet.MSMEType; entity.TypeOfDealer = billingDet.TypeOfDealer; entity.GSTRepBasis = billingDet.GSTRepBasis;
             oDbcontext.SaveChanges();
             return true;
         }

@@ -77,9 +77,9 @@ namespace Infrastructure.Repositories.EF
             => oDbcontext.ItemSerialNoSet.Where(r => r.VoucherCode == vchCode && r.RecordType == ItemRepository.RECORD_BATCH).ToList()
                 .GroupBy(r => (int)r.ItemSrNo).ToDictionary(g => g.Key, g => g.Select(r =>
                 {
-                    var b = ItemRepository.toBatchRef(r, Math.Abs(r.Quantity ?? 0));
-                    b.QtyAltUnit = Math.Abs(r.AltQuantity ?? 0);
-                    return b;
+                    var batchRef = ItemRepository.toBatchRef(r, Math.Abs(r.Quantity ?? 0));
+                    batchRef.QtyAltUnit = Math.Abs(r.AltQuantity ?? 0);
+                    return batchRef;
                 }).ToList());
 
         /// <summary>The voucher's parameter rows by item line (its SrNo), in entry order, quantities unsigned.</summary>

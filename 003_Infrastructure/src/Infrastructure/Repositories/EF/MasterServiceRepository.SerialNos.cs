@@ -61,7 +61,7 @@ public partial class MasterServiceRepository
         long partyCode, long itemGroupCode, string vchNo, double qty, double price)
     {
         if (itemGroupCode <= 0) itemGroupCode = byCode(itemCode)?.ParentGroupCode ?? 0;
-        var text = new System.Text.StringBuilder();
+        var composed = new System.Text.StringBuilder();
         foreach (var c in structure?.ComponentEntries ?? new List<CompDetails>())
         {
             bool number = true;
@@ -88,9 +88,9 @@ public partial class MasterServiceRepository
             if (c.Width > 0 && part.Length > c.Width) part = number ? part.Substring(part.Length - c.Width) : part.Substring(0, c.Width);
             char pad = string.IsNullOrEmpty(c.PadChar) ? ' ' : c.PadChar[0];
             if (c.Width > 0) part = c.PadAling == MC.ITEM_SRNO_STRUCT_COMP_PAD_LEFT ? part.PadLeft(c.Width, pad) : part.PadRight(c.Width, pad);
-            text.Append(part);
+            composed.Append(part);
         }
-        return text.ToString();
+        return composed.ToString();
     }
 
     private long lastAutoSrNo(long itemCode, DateTime date, int frequency, long exclVchCode)

@@ -52,17 +52,17 @@ namespace Infrastructure.Repositories.EF
 
         private TDSRefBalanceDTO balance(TDSEntity r, bool original, int exceptVchCode = 0)
         {
-            var b = new TDSRefBalanceDTO { VchAmt = Math.Abs(r.GrossAmount), TdsAmt = Math.Abs(r.TdsAmount), SurchargeAmt = Math.Abs(r.SurchargeAmount), CessAmt = Math.Abs(r.CessAmount), SHECessAmt = Math.Abs(r.EducationCessAmount) };
-            if (original) return b;
+            var result = new TDSRefBalanceDTO { VchAmt = Math.Abs(r.GrossAmount), TdsAmt = Math.Abs(r.TdsAmount), SurchargeAmt = Math.Abs(r.SurchargeAmount), CessAmt = Math.Abs(r.CessAmount), SHECessAmt = Math.Abs(r.EducationCessAmount) };
+            if (original) return result;
             foreach (var a in adjustments(r.RefCode, exceptVchCode))
             {
-                b.VchAmt -= Math.Abs(a.GrossAmount);
-                b.TdsAmt -= Math.Abs(a.TdsAmount);
-                b.SurchargeAmt -= Math.Abs(a.SurchargeAmount);
-                b.CessAmt -= Math.Abs(a.CessAmount);
-                b.SHECessAmt -= Math.Abs(a.EducationCessAmount);
+                result.VchAmt -= Math.Abs(a.GrossAmount);
+                result.TdsAmt -= Math.Abs(a.TdsAmount);
+                result.SurchargeAmt -= Math.Abs(a.SurchargeAmount);
+                result.CessAmt -= Math.Abs(a.CessAmount);
+                result.SHECessAmt -= Math.Abs(a.EducationCessAmount);
             }
-            return b;
+            return result;
         }
 
         /// <summary>
@@ -129,12 +129,12 @@ namespace Infrastructure.Repositories.EF
             foreach (var r in refs)
             {
                 var d = dtoOf(r);
-                var b = balance(r, false);
-                d.VchAmt = b.VchAmt;
-                d.TdsAmt = b.TdsAmt;
-                d.SurchargeAmt = b.SurchargeAmt;
-                d.CessAmt = b.CessAmt;
-                d.SHECessAmt = b.SHECessAmt;
+                var pendingBal = balance(r, false);
+                d.VchAmt = pendingBal.VchAmt;
+                d.TdsAmt = pendingBal.TdsAmt;
+                d.SurchargeAmt = pendingBal.SurchargeAmt;
+                d.CessAmt = pendingBal.CessAmt;
+                d.SHECessAmt = pendingBal.SHECessAmt;
                 result.Add(d);
             }
             return result;
