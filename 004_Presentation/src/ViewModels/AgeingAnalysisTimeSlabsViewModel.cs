@@ -55,7 +55,7 @@ namespace Presentation.ViewModels
                 // anyway makes the bound control re-read the old value and revert what the user
                 // typed. Non-numeric, zero or negative text is stored and is only rejected in
                 // ValidateSlabs.
-                if (int.TryParse(value, out int num) && num > MAX_SLABS)
+                if (int.TryParse(value, out int slabCount) && slabCount > MAX_SLABS)
                 {
                     PopupService.Instance.ShowWarning("Invalid Data !", $"Maximum {MAX_SLABS} slabs allowed.");
                     OnPropertyChanged(nameof(NoOfSlabs));
@@ -338,9 +338,9 @@ namespace Presentation.ViewModels
             else if (slabs >= 2) lastTo = Slab2To;
             else if (slabs >= 1) lastTo = Slab1To;
 
-            if (int.TryParse(lastTo, out int num))
+            if (int.TryParse(lastTo, out int lastToValue))
             {
-                Slab6DisplayText = ">= " + (num + 1);
+                Slab6DisplayText = ">= " + (lastToValue + 1);
             }
             else
             {

@@ -668,9 +668,9 @@ public partial class CreateAccVchSingleEntryViewModel : INotifyPropertyChanged, 
 
         List<int> gstRecTypes = getGSTNatureListCol(_vchType);
         GSTNatureOptions = new ObservableCollection<string>();
-        foreach (int num in gstRecTypes)
+        foreach (int recType in gstRecTypes)
         {
-            GSTNatureOptions.Add(gstRecTypeNum2Str(num, _vchType));
+            GSTNatureOptions.Add(gstRecTypeNum2Str(recType, _vchType));
         }
 
         PaymentModeOptions = new ObservableCollection<string>

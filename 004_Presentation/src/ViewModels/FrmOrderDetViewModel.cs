@@ -802,14 +802,14 @@ namespace Presentation.ViewModels
                     break;
                 case 3: // Qty
                     double existingQty = item.Qty;
-                    double.TryParse(contents, out double val3);
+                    double.TryParse(contents, out double enteredQty);
                     
                     // The row qty takes the sign of the item quantity, so totals and the
                     // cancellation handling stay consistent whichever way the user typed it.
                     if (_inputData?.Value1 < -0.000000001)
-                        item.Qty = -Math.Abs(val3);
+                        item.Qty = -Math.Abs(enteredQty);
                     else
-                        item.Qty = Math.Abs(val3);
+                        item.Qty = Math.Abs(enteredQty);
 
                     if (_inputData?.AltCurUnitReq == true)
                     {
@@ -827,22 +827,22 @@ namespace Presentation.ViewModels
                     updateTotal();
                     break;
                 case 4: // New Ref Price
-                    double.TryParse(contents, out double val4);
-                    item.NewRefPrice = Math.Abs(val4);
+                    double.TryParse(contents, out double enteredPrice);
+                    item.NewRefPrice = Math.Abs(enteredPrice);
                     item.NewRefAmount = item.Qty * item.NewRefPrice;
                     updateTotal();
                     break;
                 case 5: // New Ref Amount
-                    double.TryParse(contents, out double val5);
-                    item.NewRefAmount = Math.Abs(val5);
+                    double.TryParse(contents, out double enteredAmount);
+                    item.NewRefAmount = Math.Abs(enteredAmount);
                     updateTotal();
                     break;
                 case 6: // Alt. Qty
-                    double.TryParse(contents, out double val6);
+                    double.TryParse(contents, out double enteredAltQty);
                     if (_inputData?.Value1 < -0.000000001)
-                        item.AltQty = -Math.Abs(val6);
+                        item.AltQty = -Math.Abs(enteredAltQty);
                     else
-                        item.AltQty = Math.Abs(val6);
+                        item.AltQty = Math.Abs(enteredAltQty);
                     updateTotal();
                     break;
                 case 7: // Due Date

@@ -116,9 +116,9 @@ namespace Presentation.ViewModels
                 m_udtRMData.Clear();
                 // ItemEntries1 is a list of object; rows that are not ItemDetail are skipped
                 // rather than failing the whole load.
-                foreach (var obj in udtObj.ItemEntries1 ?? new List<object>())
+                foreach (var entry in udtObj.ItemEntries1 ?? new List<object>())
                 {
-                    var itemData = obj as ItemDetail;
+                    var itemData = entry as ItemDetail;
                     if (itemData == null) continue;
 
                     hydrateItemMast(itemData, tmpVchDate);
