@@ -258,7 +258,7 @@ namespace Presentation.ViewModels
                 // Master mode has no series, so the folder comes straight from CompSettings: code
                 // 6 (Item) uses the item folder and anything else uses the account folder; a null
                 // folder becomes "".
-                ImagePath = (vchType == VoucherConstants.PRODUCTION)  // ItemMast vs AccMast
+                ImagePath = (vchType == 6)  // ItemMast vs AccMast
                     ? CompSettings.ItemMastImageFolderPath ?? ""
                     : CompSettings.AccMastImageFolderPath  ?? "";
                 return;
