@@ -1786,7 +1786,7 @@ namespace Presentation.ViewModels
                 case VoucherConstants.PURCHASE:  return 241;    // Purchase
                 case VoucherConstants.SALE_RETURN:  return 242;    // Sales Return
                 case VoucherConstants.PURCHASE_RETURN: return 243;
-                case VoucherConstants.STOCK_TRANSFER:  return 244;    // Stock Journal
+                case VoucherConstants.STOCK_TRANSFER:  return 244;    // Stock Transfer
                 case VoucherConstants.MATERIAL_ISSUE: return 245;
                 case VoucherConstants.MATERIAL_RECEIPT:  return 246;
                 case VoucherConstants.PAYMENT:  return 247;    // Payment
