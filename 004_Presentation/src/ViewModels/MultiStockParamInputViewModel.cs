@@ -362,7 +362,7 @@ namespace Presentation.ViewModels
             BCNImageButtonVisibility = CompSettings.MaintainBCNImage && _enableParamBCNGeneration 
                 ? Visibility.Visible : Visibility.Collapsed;
 
-            // Dropdown button: visible when NOT picking from barcode, NOT sales return (vchType!=1), NOT creating new JW.
+            // Dropdown button: visible when NOT picking from barcode, NOT opening balance (vchType!=1), NOT creating new JW.
             if (!_pickFromBarCode && _vchType != VoucherConstants.OP_BAL && !_ifJobWorkOpening)
             {
                 // When inputMode is QtyIn: show only if BCN generation is off OR if ifConsumedGoods.
