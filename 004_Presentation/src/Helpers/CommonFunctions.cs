@@ -653,7 +653,7 @@ namespace Presentation.Helpers
             if ((vchType == VoucherConstants.PURCHASE) || // Purchase
                       (vchType == VoucherConstants.PURCHASE_RETURN) || // ImpExp
                       ((vchType == VoucherConstants.SALE_ORDER) && (consignmentType == 2 || consignmentType == 1)) || // PrincipalChallan
-                      (vchType == VoucherConstants.PURCHASE_ORDER) || // Purchase Return
+                      (vchType == VoucherConstants.PURCHASE_ORDER) || // Purchase Order
                       ((vchType == VoucherConstants.MATERIAL_RECEIPT) && (tranType == 3)) || //Chnin
                       ((vchType == VoucherConstants.MATERIAL_ISSUE) && (tranType == 4)) || //POR
                       (vchType == VoucherConstants.PURCHASE_QUOTATION)) // jobwork
