@@ -1084,13 +1084,13 @@ namespace Presentation.ViewModels
         /// </summary>
         private void viewSalesOrders() { }
         private void viewDeliveryChallans() { }
-        private void viewStockAgeing() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_STOCK_AGEING_SUM, createRepoptions(1064)); }
-        private void viewStockUnmoved() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_ITEM_UNMOVEDSUM, createRepoptions(1061)); }
+        private void viewStockAgeing() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_STOCK_AGEING_SUM, createRepoptions(RepIDs.RID_STOCK_AGEING_SUM)); }
+        private void viewStockUnmoved() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_ITEM_UNMOVEDSUM, createRepoptions(RepIDs.RID_ITEM_UNMOVEDSUM)); }
         private void viewPurchaseOrders() { }
         private void viewPurchaseChallans() { }
-        private void viewEwayBill() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_GST_EWAY_BILL_AUDIT_DET, createRepoptions(3763)); }
-        private void viewEInvoices() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_GST_EINVOICE_AUDIT_DET, createRepoptions(4035)); }
-        private void viewLowStock() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_MINIMUM_LEVEL, createRepoptions(1065)); }
+        private void viewEwayBill() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_GST_EWAY_BILL_AUDIT_DET, createRepoptions(RepIDs.RID_GST_EWAY_BILL_AUDIT_DET)); }
+        private void viewEInvoices() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_GST_EINVOICE_AUDIT_DET, createRepoptions(RepIDs.RID_GST_EINVOICE_AUDIT_DET)); }
+        private void viewLowStock() { ReportGridView.SaveDateFilterKey(_currentDateFilterKey); ReportLauncher.LaunchSubReport(RepIDs.RID_MINIMUM_LEVEL, createRepoptions(RepIDs.RID_MINIMUM_LEVEL)); }
         /// <summary>
         /// The result always starts with "₹ " regardless of sign. Negative values are marked red
         /// through amtBrush, not through this text.
