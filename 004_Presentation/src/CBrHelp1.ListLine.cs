@@ -1,4 +1,5 @@
 using System;
+using Controller.Constants;
 
 public partial class CBrHelp1
 {
@@ -36,9 +37,9 @@ public partial class CBrHelp1
                 {
                     // With currency at item level, master types 6 and 11 get a currency-aware
                     // balance. Every other type gets the plain balance with a currency code of 0.
-                    if (g_CC.MCAtItemLevel && (m_MasterType == 6 || m_MasterType == 11))
+                    if (g_CC.MCAtItemLevel && (m_MasterType == MasterConstants.ITEM_MAST || m_MasterType == MasterConstants.MC_MAST))
                     {
-                        if (m_MasterType == 6)
+                        if (m_MasterType == MasterConstants.ITEM_MAST)
                         {
                             // The name is padded to 40 characters so that the balances line up in
                             // a column.
@@ -47,7 +48,7 @@ public partial class CBrHelp1
                                                               g_OS.GetFldVal(p_rst.Fields["Code"]),
                                                               g_OS.GetFldVal(p_rst.Fields["DefaultMCCode"]));
                         }
-                        else if (m_MasterType == 11)
+                        else if (m_MasterType == MasterConstants.MC_MAST)
                         {
                             l_Str = g_CL.PadRight((string)p_rst.Fields["NAMEALIAS"].Value, 40)
                                   + ShowItemBalanceWithMC(g_OS.GetFldVal(p_rst.Fields["Code"]));
@@ -66,16 +67,16 @@ public partial class CBrHelp1
             {
                 // This branch repeats the filtered branch above without the status check, so
                 // change both together.
-                if (g_CC.MCAtItemLevel && (m_MasterType == 6 || m_MasterType == 11))
+                if (g_CC.MCAtItemLevel && (m_MasterType == MasterConstants.ITEM_MAST || m_MasterType == MasterConstants.MC_MAST))
                 {
-                    if (m_MasterType == 6)
+                    if (m_MasterType == MasterConstants.ITEM_MAST)
                     {
                         l_Str = g_CL.PadRight((string)p_rst.Fields["NAMEALIAS"].Value, 40)
                               + CalculateBalInAddnInfoStr(g_OS.GetFldVal(p_rst.Fields["AdditionalInfo"]),
                                                           g_OS.GetFldVal(p_rst.Fields["Code"]),
                                                           g_OS.GetFldVal(p_rst.Fields["DefaultMCCode"]));
                     }
-                    else if (m_MasterType == 11)
+                    else if (m_MasterType == MasterConstants.MC_MAST)
                     {
                         l_Str = g_CL.PadRight((string)p_rst.Fields["NAMEALIAS"].Value, 40)
                               + ShowItemBalanceWithMC(g_OS.GetFldVal(p_rst.Fields["Code"]));

@@ -484,8 +484,8 @@ using System; using System.Collections.Generic; using System.ComponentModel; usi
             if (string.Equals(SelectedRange, "Group", StringComparison.OrdinalIgnoreCase))
             {
                 // Map leaf type → its group type for code lookup
-                if (_currentMasterType == 2) return 1; // Account        → AccountGroup
-                if (_currentMasterType == 6) return 5; // Item         → ItemGroup
+                if (_currentMasterType == Controller.Constants.MasterConstants.ACC_MAST) return Controller.Constants.MasterConstants.AGRP_MAST; // Account        → AccountGroup
+                if (_currentMasterType == Controller.Constants.MasterConstants.ITEM_MAST) return Controller.Constants.MasterConstants.IGRP_MAST; // Item         → ItemGroup
             }
             // Range = "One" → use the leaf type directly
             return _currentMasterType;

@@ -19,6 +19,7 @@ using System.Windows.Controls.Primitives;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Microsoft.VisualBasic;
+using Controller.Constants;
 using Clipboard = System.Windows.Clipboard;
 using Button = System.Windows.Controls.Button;
 using ComboBox = System.Windows.Controls.ComboBox;
@@ -706,7 +707,7 @@ public partial class QuaraNex : UserControl
 		// An account code under group 116 opens the customer form and under group 117 the supplier
 		// form. Names that are not found, or belong to neither group, fall through to the general
 		// modify page.
-		if (m_nMasterType == 2)
+		if (m_nMasterType == MasterConstants.ACC_MAST)
 		{
 			string sName = innerTextBox.Text;
 			long lMCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(sName, 2);

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Controls;
 using Controller.Helpers;
+using Controller.Constants;
 
 namespace Presentation.Services
 {
@@ -97,7 +98,7 @@ namespace Presentation.Services
         {
             // Type 2 = Account: open the customer/supplier form directly when called from voucher Alt+M
             // (AddAccountFormMode == 1 means voucher Alt+M, not grid)
-            if (masterType == 2 && AddAccountFormMode == 1)
+            if (masterType == MasterConstants.ACC_MAST && AddAccountFormMode == 1)
             {
                 // 117 and 116 are the AccountType values passed for supplier and customer, chosen
                 // by IsPurchaseVoucher.
@@ -108,7 +109,7 @@ namespace Presentation.Services
                 return;
             }
             // From any grid (AddAccountFormMode == 2) or from a voucher grid (AddAccountFormMode == 3): show options menu.
-            if (masterType == 2 && (AddAccountFormMode == 2 || (AddAccountFormMode == 3 && fromGrid))
+            if (masterType == MasterConstants.ACC_MAST && (AddAccountFormMode == 2 || (AddAccountFormMode == 3 && fromGrid))
                 && ShowPopupInVoucherOverlay != null)
             {
                 int choice = 0;
