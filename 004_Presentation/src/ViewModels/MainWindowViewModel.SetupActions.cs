@@ -728,11 +728,11 @@ namespace Presentation.ViewModels
                 short masterType = 0;
                 if (keyHandler is ItemMastViewModel)
                 {
-                    masterType = 6;
+                    masterType = MasterConstants.ITEM_MAST;
                 }
                 else if (keyHandler is CustomerMastViewModel)
                 {
-                    masterType = 2;
+                    masterType = MasterConstants.ACC_MAST;
                 }
                 else if (keyHandler is GroupMastViewModel gmv)
                 {
@@ -742,11 +742,11 @@ namespace Presentation.ViewModels
                 }
                 else if (keyHandler is BSMastViewModel)
                 {
-                    masterType = 9;
+                    masterType = MasterConstants.BS_MAST;
                 }
                 else if (keyHandler is Mast_MCViewModel)
                 {
-                    masterType = 11;
+                    masterType = MasterConstants.MC_MAST;
                 }
                 else if (keyHandler is CountryMasterViewModel cmv)
                 {
@@ -754,7 +754,7 @@ namespace Presentation.ViewModels
                 }
                 else if (keyHandler is StateMasterViewModel)
                 {
-                    masterType = 56;
+                    masterType = MasterConstants.STATE_MAST;
                 }
                 else if (keyHandler is FrmShortMasterViewModel fsm)
                 {
@@ -762,11 +762,11 @@ namespace Presentation.ViewModels
                 }
                 else if (keyHandler is UnitMasterViewModel)
                 {
-                    masterType = 8;
+                    masterType = MasterConstants.UNIT_MAST;
                 }
                 else if (keyHandler is CreateTaxCategoryViewModel)
                 {
-                    masterType = 25;
+                    masterType = MasterConstants.TAX_CATEGORY_MAST;
                 }
                 else if (keyHandler is CreateSaleTypeViewModel stv)
                 {
@@ -774,30 +774,30 @@ namespace Presentation.ViewModels
                 }
                 else if (keyHandler is DiscountMasterViewModel)
                 {
-                    masterType = 30;
+                    masterType = MasterConstants.DS_MAST;
                 }
                 else if (keyHandler is frmTDSMastViewModel)
                 {
-                    masterType = 22;
+                    masterType = MasterConstants.TDS_MAST;
                 }
                 else if (keyHandler is SeriesMasterViewModel)
                 {
-                    masterType = 21;
+                    masterType = MasterConstants.SERIES_MAST;
                 }
                 else if (keyHandler is SalesmanViewModel)
                 {
-                    masterType = 19;
+                    masterType = MasterConstants.BROKER_MAST;
                 }
 
                 if (masterType > 0)
                 {
                     // An account opened under a known parent group lists only that group.
                     // Otherwise the account listing runs with groups 116 and 117 excluded.
-                    if (masterType == 2 && keyHandler is CustomerMastViewModel cust && cust.ParentGrpCode.HasValue)
+                    if (masterType == MasterConstants.ACC_MAST && keyHandler is CustomerMastViewModel cust && cust.ParentGrpCode.HasValue)
                     {
                         openAccountMasterList(cust.ParentGrpCode.Value);
                     }
-                    else if (masterType == 2)
+                    else if (masterType == MasterConstants.ACC_MAST)
                     {
                         openAccountMasterList(null, new List<int> { 116, 117 });
                     }

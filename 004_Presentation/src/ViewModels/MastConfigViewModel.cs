@@ -284,9 +284,9 @@ namespace Presentation.ViewModels
             if (masterType > 0)
             {
                 CanSave = true;
-                IsAddnInfoVisible = (masterType == 2 || masterType == 6 || masterType == 27 || masterType == 36);
+                IsAddnInfoVisible = (masterType == MasterConstants.ACC_MAST || masterType == MasterConstants.ITEM_MAST || masterType == MasterConstants.EMPLOYEE_MAST || masterType == MasterConstants.CONTACT_MAST);
 
-                if (masterType == 2 || masterType == 27)
+                if (masterType == MasterConstants.ACC_MAST || masterType == MasterConstants.EMPLOYEE_MAST)
                 {
                     WidthLimitMessage = "(Total width of fields can not be greater than 60 characters)";
                 }
@@ -558,15 +558,15 @@ namespace Presentation.ViewModels
 
         private bool showRegenerateMsg()
         {
-            if (_currentMasterType == 2)
+            if (_currentMasterType == MasterConstants.ACC_MAST)
                 return _showMsgForAccMast;
-            else if (_currentMasterType == 6)
+            else if (_currentMasterType == MasterConstants.ITEM_MAST)
                 return _showMsgForItemMast;
-            else if (_currentMasterType == 27)
+            else if (_currentMasterType == MasterConstants.EMPLOYEE_MAST)
                 return _showMsgForEmpMast;
-            else if (_currentMasterType == 36)
+            else if (_currentMasterType == MasterConstants.CONTACT_MAST)
                 return _showMsgForContactMast;
-            else if (_currentMasterType == 11)
+            else if (_currentMasterType == MasterConstants.MC_MAST)
                 return _showMsgForMCMast;
             else
                 return false;
@@ -574,15 +574,15 @@ namespace Presentation.ViewModels
 
         private void setRegenerateMsg(bool toShow)
         {
-            if (_currentMasterType == 2)
+            if (_currentMasterType == MasterConstants.ACC_MAST)
                 _showMsgForAccMast = toShow;
-            else if (_currentMasterType == 6)
+            else if (_currentMasterType == MasterConstants.ITEM_MAST)
                 _showMsgForItemMast = toShow;
-            else if (_currentMasterType == 27)
+            else if (_currentMasterType == MasterConstants.EMPLOYEE_MAST)
                 _showMsgForEmpMast = toShow;
-            else if (_currentMasterType == 36)
+            else if (_currentMasterType == MasterConstants.CONTACT_MAST)
                 _showMsgForContactMast = toShow;
-            else if (_currentMasterType == 11)
+            else if (_currentMasterType == MasterConstants.MC_MAST)
                 _showMsgForMCMast = toShow;
         }
 

@@ -369,7 +369,7 @@ namespace Presentation.ViewModels
 
             // Any value other than 13 gets the purchase wording. Only 13 and 14 reach here from
             // getConfig.
-            string placeholder = masterType == 13 ? "Search Sale Type..." : "Search Purchase Type...";
+            string placeholder = masterType == MasterConstants.ST_MAST ? "Search Sale Type..." : "Search Purchase Type...";
             return new Mast_ListingConfig
             {
                 SearchPlaceholder = placeholder,

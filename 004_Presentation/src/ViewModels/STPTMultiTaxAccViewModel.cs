@@ -156,18 +156,18 @@ namespace Presentation.ViewModels
             {
                 // The fallback applies only to master types 13 and 14. For any other value the
                 // default stays empty. The master codes 4 and 5 are passed as given.
-                if (_masterType == 13)
+                if (_masterType == MasterConstants.ST_MAST)
                     DefaultSalesAccount = MasterHelper.masterCode2NameIfExist(4); // Sales account
-                else if (_masterType == 14)
+                else if (_masterType == MasterConstants.PT_MAST)
                     DefaultSalesAccount = MasterHelper.masterCode2NameIfExist(5); // Purchase account
             }
 
             // Default service account if empty and not multi-tax
             if (!_multiTax && string.IsNullOrEmpty(DefaultServiceAccount))
             {
-                if (_masterType == 13)
+                if (_masterType == MasterConstants.ST_MAST)
                     DefaultServiceAccount = MasterHelper.masterCode2NameIfExist(4);
-                else if (_masterType == 14)
+                else if (_masterType == MasterConstants.PT_MAST)
                     DefaultServiceAccount = MasterHelper.masterCode2NameIfExist(5);
             }
 
@@ -336,8 +336,8 @@ namespace Presentation.ViewModels
         /// <summary>
         /// Any master type other than 13 gets the purchase wording, not only 14.
         /// </summary>
-        public string DefaultSalesLabel => _masterType == 13 ? "Default Sales Account" : "Default Purchase Account";
-        public string DefaultSalesHint => _masterType == 13 ? "Select Sales Account" : "Select Purchase Account";
+        public string DefaultSalesLabel => _masterType == MasterConstants.ST_MAST ? "Default Sales Account" : "Default Purchase Account";
+        public string DefaultSalesHint => _masterType == MasterConstants.ST_MAST ? "Select Sales Account" : "Select Purchase Account";
 
         private string _defaultSalesAccount;
         public string DefaultSalesAccount

@@ -7,6 +7,7 @@ using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -52,7 +53,7 @@ namespace Presentation.ViewModels
         public event EventHandler RequestClose;
         public void OnRequestClose() => RequestClose?.Invoke(this, EventArgs.Empty);
 
-        public SeriesMasterViewModel(int vchType, int inputMode = 1, int seriesCode = 0, string seriesName = "", int masterType = 21)
+        public SeriesMasterViewModel(int vchType, int inputMode = 1, int seriesCode = 0, string seriesName = "", int masterType = MasterConstants.SERIES_MAST)
         {
             _vchSeriesConfigService = new VchSeriesConfigService();
             VchType = vchType;
@@ -68,7 +69,7 @@ namespace Presentation.ViewModels
                 var series = _vchSeriesConfigService.getVchSeriesByCode(SeriesCode);
                 if (series != null)
                 {
-                    SeriesName = MasterType == 51 ? series.SeriesName : CommonFnc.masterName2Series(series.SeriesName);
+                    SeriesName = MasterType == MasterConstants.VCH_SERIES_GRP_MAST ? series.SeriesName : CommonFnc.masterName2Series(series.SeriesName);
                     _oldSeriesName = SeriesName;
                 }
             }
@@ -78,9 +79,9 @@ namespace Presentation.ViewModels
                 _oldSeriesName = seriesName;
             }
 
-            if (MasterType == 21)
+            if (MasterType == MasterConstants.SERIES_MAST)
                 TitleText = InputMode == 1 ? "Create Series" : "Modify Series";
-            else if (MasterType == 51)
+            else if (MasterType == MasterConstants.VCH_SERIES_GRP_MAST)
                 TitleText = InputMode == 1 ? "Create Voucher Series Group" : "Modify Voucher Series Group";
             else
                 TitleText = InputMode == 1 ? "Create Master" : "Modify Master";
@@ -107,7 +108,7 @@ namespace Presentation.ViewModels
 
                 string errorSource = string.Empty;
                 bool success = _vchSeriesConfigService.saveVchSeries(series, InputMode, _oldSeriesName, MasterType, ref errorSource);
-                string objDesc = MasterType == 51 ? "Voucher Series Group" : "Series";
+                string objDesc = MasterType == MasterConstants.VCH_SERIES_GRP_MAST ? "Voucher Series Group" : "Series";
 
                 if (success)
                 {
@@ -230,7 +231,7 @@ namespace Presentation.ViewModels
                 {
                     // As in the constructor, group names stay raw; series names go through
                     // masterName2Series.
-                    SeriesName = MasterType == 51 ? dt.SeriesName : CommonFnc.masterName2Series(dt.SeriesName);
+                    SeriesName = MasterType == MasterConstants.VCH_SERIES_GRP_MAST ? dt.SeriesName : CommonFnc.masterName2Series(dt.SeriesName);
                     _oldSeriesName = SeriesName ?? "";
                 }
             }
@@ -251,7 +252,7 @@ namespace Presentation.ViewModels
                 var dt = _vchSeriesConfigService.getVchSeriesByCode(SeriesCode);
                 if (dt != null)
                 {
-                    SeriesName = MasterType == 51 ? dt.SeriesName : CommonFnc.masterName2Series(dt.SeriesName);
+                    SeriesName = MasterType == MasterConstants.VCH_SERIES_GRP_MAST ? dt.SeriesName : CommonFnc.masterName2Series(dt.SeriesName);
                     _oldSeriesName = SeriesName ?? "";
                 }
             }
