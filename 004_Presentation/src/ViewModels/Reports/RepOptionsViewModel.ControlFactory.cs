@@ -271,7 +271,7 @@ namespace Presentation.ViewModels.Reports
                     info.PropertyName = "Bool6";
                     // VB: If CustomAction1Items has exactly 2 items and master type is 19, Bool6 visible when Index=2
                     if (m_Repopt.CustomAction1Items != null && m_Repopt.CustomAction1Items.Count == 2
-                        && m_Repopt.tmpMasterType1 == 19)
+                        && m_Repopt.tmpMasterType1 == MasterConstants.BROKER_MAST)
                     {
                         // With two items and master type 19, Bool6 is shown only when the first
                         // action is 2. In every other case it keeps its default visibility.
@@ -628,7 +628,7 @@ namespace Presentation.ViewModels.Reports
                             : m_Repopt.CustomAction1Value;
 
                         info.HasBrowseButton = true;
-                        info.MasterType = 22;
+                        info.MasterType = MasterConstants.TDS_MAST;
                         info.RecType = 19;
                         // VB: default only when user explicitly picked "Commission
                         // or Brokerage" (value 2).
@@ -644,7 +644,7 @@ namespace Presentation.ViewModels.Reports
                         {
                             info.StringValue = "Commission or Brokerage";
                             m_Repopt.MasterName1 = info.StringValue;
-                            m_Repopt.tmpMasterType1 = 22;
+                            m_Repopt.tmpMasterType1 = MasterConstants.TDS_MAST;
                             m_Repopt.tmpRecType1 = 19;
                             // The code is looked up by name under master type 22. If no master has
                             // this name, the result comes from MasterHelper and is not checked
@@ -683,11 +683,11 @@ namespace Presentation.ViewModels.Reports
                                 if (m_Repopt.Int2 == 2)
                                 {
                                     info.Label = "Specify the Group Name";
-                                    info.MasterType = 5;
+                                    info.MasterType = MasterConstants.IGRP_MAST;
                                     info.RecType = 4;
                                     // The group types are written back so that the browse opened
                                     // later uses the group master.
-                                    m_Repopt.tmpMasterType1 = 5;
+                                    m_Repopt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                                     m_Repopt.tmpRecType1 = 4;
                                 }
                                 else
@@ -702,15 +702,15 @@ namespace Presentation.ViewModels.Reports
                             else if (m_Repopt.Int1 == 2) // Group
                             {
                                 info.Label = "Specify the Group Name";
-                                info.MasterType = 5;
+                                info.MasterType = MasterConstants.IGRP_MAST;
                                 info.RecType = 4;
-                                m_Repopt.tmpMasterType1 = 5;
+                                m_Repopt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                                 m_Repopt.tmpRecType1 = 4;
                             }
                             else if (m_Repopt.Int1 == 3) // One
                             {
                                 info.Label = "Specify the Item Name";
-                                info.MasterType = 6;
+                                info.MasterType = MasterConstants.ITEM_MAST;
                                 info.RecType = 3;
                             }
                         }
@@ -775,7 +775,7 @@ namespace Presentation.ViewModels.Reports
                             // For master type 19 with two items, value 2 hides this picker. Option
                             // 405 shows Bool6 under that same condition, so exactly one of the two
                             // is shown.
-                            if (m_Repopt.tmpMasterType1 == 19)
+                            if (m_Repopt.tmpMasterType1 == MasterConstants.BROKER_MAST)
                             {
                                 info.IsVisible = (m_Repopt.CustomAction1Value != 2); // Hide if 2
                             }
@@ -842,9 +842,9 @@ namespace Presentation.ViewModels.Reports
                     info.MasterType = m_Repopt.tmpMasterType2;
                     info.RecType = m_Repopt.tmpRecType2;
                     // Master types 56, 19 and 11 get no browse button.
-                    info.HasBrowseButton = (m_Repopt.tmpMasterType2 != 56
-                        && m_Repopt.tmpMasterType2 != 19
-                        && m_Repopt.tmpMasterType2 != 11);
+                    info.HasBrowseButton = (m_Repopt.tmpMasterType2 != MasterConstants.STATE_MAST
+                        && m_Repopt.tmpMasterType2 != MasterConstants.BROKER_MAST
+                        && m_Repopt.tmpMasterType2 != MasterConstants.MC_MAST);
                     info.PropertyName = "MasterName2";
                     // VB LnwAccountInfoChanged: visible only when
                     // picker 2 is selected.
@@ -871,18 +871,18 @@ namespace Presentation.ViewModels.Reports
                             if (m_Repopt.MCRange == 2)
                             {
                                 info.Label = "Warehouse Group Name";
-                                info.MasterType = 10;
+                                info.MasterType = MasterConstants.MCGRP_MAST;
                                 info.RecType = 14;
-                                m_Repopt.tmpMasterType2 = 10;
+                                m_Repopt.tmpMasterType2 = MasterConstants.MCGRP_MAST;
                                 m_Repopt.tmpRecType2 = 14;
                                 m_Repopt.strMasterName2 = "Warehouse Group Name";
                             }
                             else if (m_Repopt.MCRange == 1)
                             {
                                 info.Label = "Warehouse Name";
-                                info.MasterType = 11;
+                                info.MasterType = MasterConstants.MC_MAST;
                                 info.RecType = 10;
-                                m_Repopt.tmpMasterType2 = 11;
+                                m_Repopt.tmpMasterType2 = MasterConstants.MC_MAST;
                                 m_Repopt.tmpRecType2 = 10;
                                 m_Repopt.strMasterName2 = "Warehouse Name";
                             }
@@ -896,13 +896,13 @@ namespace Presentation.ViewModels.Reports
                             if (m_Repopt.ItemRange == 2)
                             {
                                 info.Label = "Select Item Group";
-                                info.MasterType = 5;
+                                info.MasterType = MasterConstants.IGRP_MAST;
                                 info.RecType = 4;
                             }
                             else if (m_Repopt.ItemRange == 3)
                             {
                                 info.Label = "Select Item";
-                                info.MasterType = 6;
+                                info.MasterType = MasterConstants.ITEM_MAST;
                                 info.RecType = 3;
                             }
                             else
@@ -923,13 +923,13 @@ namespace Presentation.ViewModels.Reports
                                 if (m_Repopt.CustomAction1Value == 2)
                                 {
                                     info.Label = "Select Group";
-                                    info.MasterType = 1; // MasterType.Group
+                                    info.MasterType = MasterConstants.AGRP_MAST; // MasterType.Group
                                     info.RecType = 205;
                                 }
                                 else
                                 {
                                     info.Label = "Select Account";
-                                    info.MasterType = 2; // MasterType.Account
+                                    info.MasterType = MasterConstants.ACC_MAST; // MasterType.Account
                                     info.RecType = 104;
                                 }
                             }
@@ -952,7 +952,7 @@ namespace Presentation.ViewModels.Reports
                                 // Any group
                                 info.IsVisible = true;
                                 info.Label = "Select Group";
-                                info.MasterType = 1; // MasterType.Group
+                                info.MasterType = MasterConstants.AGRP_MAST; // MasterType.Group
                                 info.RecType = 205;
                             }
                             else
@@ -960,7 +960,7 @@ namespace Presentation.ViewModels.Reports
                                 // Any account (incl. SUNDRY DEBTORS / SUNDRY CREDITORS)
                                 info.IsVisible = true;
                                 info.Label = "Select Account";
-                                info.MasterType = 2; // MasterType.Account
+                                info.MasterType = MasterConstants.ACC_MAST; // MasterType.Account
                                 info.RecType = 104;
                             }
                         }
@@ -974,7 +974,7 @@ namespace Presentation.ViewModels.Reports
                     info.MasterType = m_Repopt.tmpMasterType3;
                     info.RecType = m_Repopt.tmpRecType3;
                     // VB: HasBrowseButton = Not (tmpMasterType3 = 56)
-                    info.HasBrowseButton = (m_Repopt.tmpMasterType3 != 56);
+                    info.HasBrowseButton = (m_Repopt.tmpMasterType3 != MasterConstants.STATE_MAST);
                     info.PropertyName = "MasterName3";
                     // The third master picker is shown only when the secondary range is above 1,
                     // that is "Group of Accounts" or "One Account".
@@ -1385,7 +1385,7 @@ namespace Presentation.ViewModels.Reports
                         }
                     }
                     else if (m_Repopt.CustomAction1Items != null && m_Repopt.CustomAction1Items.Count == 2
-                        && m_Repopt.tmpMasterType1 == 19)
+                        && m_Repopt.tmpMasterType1 == MasterConstants.BROKER_MAST)
                     {
                         // For master type 19 with two items, this picker shows only when the first
                         // action is 1.

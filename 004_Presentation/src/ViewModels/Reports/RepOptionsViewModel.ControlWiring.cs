@@ -3,6 +3,7 @@ using System.Linq;
 using CrossCutting;
 using Controller;
 using Controller.DTOs;
+using Controller.Constants;
 
 namespace Presentation.ViewModels.Reports;
 
@@ -275,14 +276,14 @@ public partial class RepOptionsViewModel : ViewModelBase
                 // Switching a selection changes the master lookup itself and not just the label.
                 // MasterType and RecType are set together with the label, so the picker and its
                 // caption stay matched.
-                if (masterName2Ctrl != null) { masterName2Ctrl.IsVisible = true; masterName2Ctrl.Label = "Select Item Group"; masterName2Ctrl.MasterType = 5; masterName2Ctrl.RecType = 4; }
+                if (masterName2Ctrl != null) { masterName2Ctrl.IsVisible = true; masterName2Ctrl.Label = "Select Item Group"; masterName2Ctrl.MasterType = MasterConstants.IGRP_MAST; masterName2Ctrl.RecType = 4; }
                 if (bool1Ctrl != null) bool1Ctrl.IsVisible = true;
                 if (includeMaster1Ctrl != null) includeMaster1Ctrl.IsVisible = true;
                 if (masterName1Ctrl != null) masterName1Ctrl.IsVisible = includeMaster1Ctrl?.BoolValue ?? true;
             }
             else if (selected == "One Item")
             {
-                if (masterName2Ctrl != null) { masterName2Ctrl.IsVisible = true; masterName2Ctrl.Label = "Select Item"; masterName2Ctrl.MasterType = 6; masterName2Ctrl.RecType = 3; }
+                if (masterName2Ctrl != null) { masterName2Ctrl.IsVisible = true; masterName2Ctrl.Label = "Select Item"; masterName2Ctrl.MasterType = MasterConstants.ITEM_MAST; masterName2Ctrl.RecType = 3; }
                 if (bool1Ctrl != null) bool1Ctrl.IsVisible = false;
                 if (includeMaster1Ctrl != null) includeMaster1Ctrl.IsVisible = false;
                 if (masterName1Ctrl != null) masterName1Ctrl.IsVisible = false;

@@ -8,6 +8,7 @@ using Controller.Helpers;
 using Controller.Reports;
 using Controller.Reports.ReportRegistry;
 using Domain.Users.Core;
+using Controller.Constants;
 
 namespace Presentation.ViewModels.Reports
 {
@@ -498,13 +499,13 @@ namespace Presentation.ViewModels.Reports
                 if (objectType == 2)
                 {
                     m_Repopt.strMasterName1 = "Select Account";
-                    m_Repopt.tmpMasterType1 = 2;
+                    m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                     m_Repopt.tmpRecType1 = 1;
                 }
                 else
                 {
                     m_Repopt.strMasterName1 = "Select Item";
-                    m_Repopt.tmpMasterType1 = 6;
+                    m_Repopt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                     m_Repopt.tmpRecType1 = 3;
                 }
                 var masterCtrl = m_OptionControls?.FirstOrDefault(c => c.OptionId == 251);

@@ -467,7 +467,7 @@ namespace Presentation.ViewModels.Reports
             {
                 // In account mode, report 1157 uses a fixed master type and record type. A name
                 // that does not resolve leaves the old code in place.
-                m_Repopt.tmpMasterType1 = 22;
+                m_Repopt.tmpMasterType1 = MasterConstants.TDS_MAST;
                 m_Repopt.tmpRecType1 = 19;
                 if (!string.IsNullOrEmpty(m_Repopt.MasterName1))
                 {
@@ -541,12 +541,12 @@ namespace Presentation.ViewModels.Reports
                 int party = m_Repopt.AccRange;
                 if (party == 2)
                 {
-                    m_Repopt.tmpMasterType1 = 1;
+                    m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                     m_Repopt.tmpRecType1 = 2;
                 }
                 else if (party == 1)
                 {
-                    m_Repopt.tmpMasterType1 = 2;
+                    m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                     m_Repopt.tmpRecType1 = 107;
                 }
             }
@@ -560,12 +560,12 @@ namespace Presentation.ViewModels.Reports
                 {
                     case 1: // Customer
                         m_Repopt.tmpRecType1 = 107;
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.MasterRange = 1;
                         break;
                     case 2: // Supplier
                         m_Repopt.tmpRecType1 = 2;
-                        m_Repopt.tmpMasterType1 = 1;
+                        m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         m_Repopt.MasterRange = 2;
                         break;
                     case 3: // Both
@@ -573,7 +573,7 @@ namespace Presentation.ViewModels.Reports
                         break;
                     case 4: // Staff
                         m_Repopt.tmpRecType1 = 1;
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.MasterRange = 4;
                         break;
                 }
@@ -587,7 +587,7 @@ namespace Presentation.ViewModels.Reports
                     case 2: // Customer
                         m_Repopt.MasterRange = 2;
                         m_Repopt.AccRange = 2;
-                        m_Repopt.tmpMasterType1 = 1;
+                        m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         // The customer record type depends on the incoming one: 104 becomes 205,
                         // anything else becomes 203.
                         m_Repopt.tmpRecType1 = m_Repopt.tmpRecType1 == 104 ? 205 : 203;
@@ -631,11 +631,11 @@ namespace Presentation.ViewModels.Reports
                 switch (m_Repopt.CustomAction1Value)
                 {
                     case 1: // Sales
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.tmpRecType1 = 1;
                         break;
                     case 2: // Purchase
-                        m_Repopt.tmpMasterType1 = 1;
+                        m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         m_Repopt.tmpRecType1 = 2;
                         break;
                     case 3: // Both
@@ -664,14 +664,14 @@ namespace Presentation.ViewModels.Reports
                 switch (m_Repopt.CustomAction1Value)
                 {
                     case 1: // Customer
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         // Bill-by-bill for all accounts changes the record type used for the party
                         // list.
                         m_Repopt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 1 : 111;
                         m_Repopt.MasterRange = 1;
                         break;
                     case 2: // Supplier
-                        m_Repopt.tmpMasterType1 = 1;
+                        m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         m_Repopt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 2 : 204;
                         m_Repopt.MasterRange = 2;
                         break;
@@ -692,7 +692,7 @@ namespace Presentation.ViewModels.Reports
                     switch (m_Repopt.CustomAction1Value)
                     {
                         case 1: // Customer
-                            m_Repopt.tmpMasterType1 = 2;
+                            m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                             m_Repopt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 104 : 111;
                             m_Repopt.MasterRange = 1;
                             m_Repopt.ShowVal = false;
@@ -702,7 +702,7 @@ namespace Presentation.ViewModels.Reports
                             m_Repopt.CustomAction2Value = 1;
                             break;
                         case 2: // Supplier
-                            m_Repopt.tmpMasterType1 = 1;
+                            m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                             m_Repopt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 205 : 204;
                             m_Repopt.MasterRange = 2;
                             m_Repopt.Bool7 = false;
@@ -744,7 +744,7 @@ namespace Presentation.ViewModels.Reports
                 switch (m_Repopt.CustomAction1Value)
                 {
                     case 1: // Customer
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.tmpRecType1 = 103;
                         m_Repopt.MasterRange = 1;
                         // Choosing customers forces FIFO Bills Outstanding (213) in the switch
@@ -752,7 +752,7 @@ namespace Presentation.ViewModels.Reports
                         m_Repopt.CustomAction2Value = 1;
                         break;
                     case 2: // Supplier
-                        m_Repopt.tmpMasterType1 = 1;
+                        m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         m_Repopt.tmpRecType1 = 203;
                         m_Repopt.MasterRange = 2;
                         break;
@@ -779,14 +779,14 @@ namespace Presentation.ViewModels.Reports
                     case 1: // Customer
                         m_Repopt.CsrName = "CSR_Ageing";
                         m_Repopt.RepID = 204;
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 1 : 111;
                         m_Repopt.MasterRange = 1;
                         break;
                     case 2: // Supplier
                         m_Repopt.CsrName = "CSR_AgeingSum";
                         m_Repopt.RepID = 205;
-                        m_Repopt.tmpMasterType1 = 1;
+                        m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         m_Repopt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 2 : 204;
                         m_Repopt.MasterRange = 2;
                         break;
@@ -804,12 +804,12 @@ namespace Presentation.ViewModels.Reports
                 switch (m_Repopt.CustomAction1Value)
                 {
                     case 1: // Customer
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.tmpRecType1 = 107;
                         m_Repopt.MasterRange = 1;
                         break;
                     case 2: // Supplier
-                        m_Repopt.tmpMasterType1 = 1;
+                        m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         m_Repopt.tmpRecType1 = 2;
                         m_Repopt.MasterRange = 2;
                         break;
@@ -817,7 +817,7 @@ namespace Presentation.ViewModels.Reports
                         m_Repopt.MasterRange = 3;
                         break;
                     case 4: // Staff
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.tmpRecType1 = 1;
                         m_Repopt.MasterRange = 4;
                         break;
@@ -829,12 +829,12 @@ namespace Presentation.ViewModels.Reports
                 switch (m_Repopt.CustomAction1Value)
                 {
                     case 1:
-                        m_Repopt.tmpMasterType2 = 2;
+                        m_Repopt.tmpMasterType2 = MasterConstants.ACC_MAST;
                         m_Repopt.tmpRecType2 = 104;
                         m_Repopt.MasterRange = 1;
                         break;
                     case 2:
-                        m_Repopt.tmpMasterType2 = 1;
+                        m_Repopt.tmpMasterType2 = MasterConstants.AGRP_MAST;
                         m_Repopt.tmpRecType2 = 205;
                         m_Repopt.MasterRange = 2;
                         break;
@@ -894,12 +894,12 @@ namespace Presentation.ViewModels.Reports
                 int mc = m_Repopt.MCRange; // 1=Misc Only, 2=Commodity Only, else Both
                 if (mc == 1) // Misc Only
                 {
-                    m_Repopt.tmpMasterType2 = 11;
+                    m_Repopt.tmpMasterType2 = MasterConstants.MC_MAST;
                     m_Repopt.tmpRecType2 = 10;
                 }
                 else if (mc == 2) // Commodity Only
                 {
-                    m_Repopt.tmpMasterType2 = 10;
+                    m_Repopt.tmpMasterType2 = MasterConstants.MCGRP_MAST;
                     m_Repopt.tmpRecType2 = 14;
                 }
                 else // Both
@@ -918,8 +918,8 @@ namespace Presentation.ViewModels.Reports
                     // A CustomAction2 of 0 means both (3). Values above 3 are also treated as
                     // both.
                     int mc = m_Repopt.CustomAction2Value > 0 ? m_Repopt.CustomAction2Value : 3; // default both
-                    if (mc == 1) { m_Repopt.tmpMasterType2 = 11; m_Repopt.tmpRecType2 = 10; m_Repopt.MasterRange = mc; }
-                    else if (mc == 2) { m_Repopt.tmpMasterType2 = 10; m_Repopt.tmpRecType2 = 14; m_Repopt.MasterRange = mc; }
+                    if (mc == 1) { m_Repopt.tmpMasterType2 = MasterConstants.MC_MAST; m_Repopt.tmpRecType2 = 10; m_Repopt.MasterRange = mc; }
+                    else if (mc == 2) { m_Repopt.tmpMasterType2 = MasterConstants.MCGRP_MAST; m_Repopt.tmpRecType2 = 14; m_Repopt.MasterRange = mc; }
                     else { m_Repopt.tmpMasterType2 = 0; m_Repopt.tmpRecType2 = 0; m_Repopt.tmpMasterCode2 = 0; m_Repopt.MasterRange = 3; }
                 }
             }
@@ -1024,12 +1024,12 @@ namespace Presentation.ViewModels.Reports
                             switch (m_Repopt.CustomAction2Value)
                             {
                                 case 1: // Item Wise
-                                    m_Repopt.tmpMasterType1 = 6;
+                                    m_Repopt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                                     m_Repopt.tmpRecType1 = 3;
                                     m_Repopt.Int1 = 3;
                                     break;
                                 case 2: // Item Group Wise
-                                    m_Repopt.tmpMasterType1 = 5;
+                                    m_Repopt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                                     m_Repopt.tmpRecType1 = 4;
                                     m_Repopt.Int1 = 2;
                                     break;
@@ -1060,8 +1060,8 @@ namespace Presentation.ViewModels.Reports
                 switch (m_Repopt.CustomAction1Value)
                 {
                     case 1: m_Repopt.tmpMasterType1 = 0; m_Repopt.tmpRecType1 = 0; break;
-                    case 2: m_Repopt.tmpMasterType1 = 1; m_Repopt.tmpRecType1 = 2; break;
-                    case 3: m_Repopt.tmpMasterType1 = 2; m_Repopt.tmpRecType1 = 107; break;
+                    case 2: m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST; m_Repopt.tmpRecType1 = 2; break;
+                    case 3: m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST; m_Repopt.tmpRecType1 = 107; break;
                 }
             }
 
@@ -1093,8 +1093,8 @@ namespace Presentation.ViewModels.Reports
                         m_Repopt.DirectChildOnly = false;
                         switch (m_Repopt.CustomAction2Value)
                         {
-                            case 1: m_Repopt.tmpMasterType1 = 2; m_Repopt.tmpRecType1 = 103; m_Repopt.Int1 = 3; m_Repopt.MasterRange = 1; break; // Customer
-                            case 2: m_Repopt.tmpMasterType1 = 1; m_Repopt.tmpRecType1 = 203; m_Repopt.Int1 = 2; m_Repopt.MasterRange = 2; break; // Supplier
+                            case 1: m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST; m_Repopt.tmpRecType1 = 103; m_Repopt.Int1 = 3; m_Repopt.MasterRange = 1; break; // Customer
+                            case 2: m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST; m_Repopt.tmpRecType1 = 203; m_Repopt.Int1 = 2; m_Repopt.MasterRange = 2; break; // Supplier
                             // Any party value other than 1 or 2 means all parties: master type 0
                             // and Int1 1. The record type is left as it was.
                             default: m_Repopt.tmpMasterType1 = 0; m_Repopt.Int1 = 1; break; // All
@@ -1157,7 +1157,7 @@ namespace Presentation.ViewModels.Reports
                     case 1: // Detailed
                         m_Repopt.RepID = 65;
                         m_Repopt.CsrName = "CSR_PDCDet";
-                        m_Repopt.tmpMasterType1 = 2;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         m_Repopt.tmpRecType1 = 108;
                         break;
                     case 2: // Summary
@@ -1260,12 +1260,12 @@ namespace Presentation.ViewModels.Reports
                     }
                     else if (itemText.Contains("GROUP"))
                     {
-                        m_Repopt.tmpMasterType1 = 5;
+                        m_Repopt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         m_Repopt.tmpRecType1 = 4;
                     }
                     else if (itemText.Contains("ONE") || itemText.Contains("ITEM"))
                     {
-                        m_Repopt.tmpMasterType1 = 6;
+                        m_Repopt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         m_Repopt.tmpRecType1 = 3;
                     }
                 }
@@ -1299,7 +1299,7 @@ namespace Presentation.ViewModels.Reports
             {
                  // This runs after all the master-type remaps above, so CustomAction4 value 2
                  // overrides them.
-                 m_Repopt.tmpMasterType1 = 1;
+                 m_Repopt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                  m_Repopt.tmpRecType1 = 2;
             }
 
