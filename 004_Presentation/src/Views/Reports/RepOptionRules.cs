@@ -383,12 +383,12 @@ namespace Presentation.Views.Reports
                         break;
 
                     case 2: // Account Group
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 2;
                         break;
 
                     case 3: // Account
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 107;
                         break;
                 }

@@ -9,6 +9,7 @@ using Controller.DTOs;
 using Controller.Services;
 using Presentation.Services;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -109,7 +110,7 @@ namespace Presentation.Views.Reports
                             option251.IsVisible = true;
                             option251.IsEnabled = true;
                             option251.Label = "Select Account";
-                            option251.MasterType = 2; // Account only
+                            option251.MasterType = MasterConstants.ACC_MAST; // Account only
                             option251.RecType = 107;
                             option251.ShowAsDropdown = false;
                             option251.DropdownItems = null;
@@ -124,7 +125,7 @@ namespace Presentation.Views.Reports
                             option251.IsVisible = true;
                             option251.IsEnabled = true;
                             option251.Label = "Select Account Group Name";
-                            option251.MasterType = 1; // Group only
+                            option251.MasterType = MasterConstants.AGRP_MAST; // Group only
                             option251.ShowAsDropdown = false;
                             option251.DropdownItems = null;
                             // A stored tmpRecType1 takes priority, and 2 is used as the fallback
@@ -232,7 +233,7 @@ namespace Presentation.Views.Reports
                             report.lvwAllowSorting = true;
                             report.BlockItemMastInReportForCustomColumn = false;
                         }
-                        report.tmpMasterType1 = 2; // Account
+                        report.tmpMasterType1 = MasterConstants.ACC_MAST; // Account
                         bool isSubLedgerRecTypeExclusion = report.RepID == 74 ||
                             report.RepID == 1610 || report.RepID == 1609 || report.RepID == 1612 || report.RepID == 1620;
                         // These reports keep their own tmpRecType1, and the same list appears
@@ -253,7 +254,7 @@ namespace Presentation.Views.Reports
                         }
                         if (accRange == 2)
                         {
-                            report.tmpMasterType1 = 1; // Group
+                            report.tmpMasterType1 = MasterConstants.AGRP_MAST; // Group
                             // Account ledgers and RepID 3801, 3870, 5231 use 2 (Account Group Name); others prefer tmpRecType1 or 2
                             if (!isAcLedger && report.RepID != 3801 && report.RepID != 3870 && report.RepID != 5231)
                                 report.tmpRecType1 = report.tmpRecType1 != 0 ? report.tmpRecType1 : 2;
@@ -288,7 +289,7 @@ namespace Presentation.Views.Reports
                             {
                                 report.CsrName = "CSR_IntBills";
                                 report.RepID = 251;
-                                report.tmpMasterType1 = 2;
+                                report.tmpMasterType1 = MasterConstants.ACC_MAST;
                                 report.tmpRecType1 = 111;
                                 report.strMasterName1 = "Select Account";
                                 report.lvwAllowSorting = true;
@@ -299,7 +300,7 @@ namespace Presentation.Views.Reports
                                 report.RepID = 253;
                                 if (accRange == 2)
                                 {
-                                    report.tmpMasterType1 = 1;
+                                    report.tmpMasterType1 = MasterConstants.AGRP_MAST;
                                     report.tmpRecType1 = 204;
                                     report.strMasterName1 = "Select Group";
                                 }
@@ -312,7 +313,7 @@ namespace Presentation.Views.Reports
                             {
                                 report.CsrName = "CSR_IntProd";
                                 report.RepID = 250;
-                                report.tmpMasterType1 = 2;
+                                report.tmpMasterType1 = MasterConstants.ACC_MAST;
                                 report.tmpRecType1 = 107;
                                 report.strMasterName1 = "Select Account";
                                 report.lvwAllowSorting = true;
@@ -323,7 +324,7 @@ namespace Presentation.Views.Reports
                                 report.RepID = 252;
                                 if (accRange == 2)
                                 {
-                                    report.tmpMasterType1 = 1;
+                                    report.tmpMasterType1 = MasterConstants.AGRP_MAST;
                                     report.tmpRecType1 = 2;
                                     report.strMasterName1 = "Select Group";
                                 }

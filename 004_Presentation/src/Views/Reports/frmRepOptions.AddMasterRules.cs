@@ -14,7 +14,7 @@ public partial class frmRepOptions : UserControl
     {
         internal void OnAccountItemAdded(object s, MasterActionEventArgs e)
         {
-            if (!(e.ActionType == "Add" && e.MasterType == 2)) return;
+            if (!(e.ActionType == "Add" && e.MasterType == MasterConstants.ACC_MAST)) return;
             var tmpVchType = this.mch._repOptionsVM?.RepOpt?.tmpVchType;
             var vchType = tmpVchType ?? 0;
             // A missing voucher type becomes 0, which is not in this list, so nothing is flagged.

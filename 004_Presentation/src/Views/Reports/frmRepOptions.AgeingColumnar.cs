@@ -1,5 +1,6 @@
 using System.Linq;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -34,7 +35,7 @@ namespace Presentation.Views.Reports
                     {
                         acAcc.IsVisible = true;
                         acAcc.Label = "Select Account";
-                        acAcc.MasterType = 2;
+                        acAcc.MasterType = MasterConstants.ACC_MAST;
                         // The RecType shown on the control must equal tmpRecType1 set below, or
                         // browsing and the stored selection would use different record filters.
                         acAcc.RecType = Controller.Constants.CompSettings.BillByBillForAllAcc ? 1 : 111;
@@ -54,7 +55,7 @@ namespace Presentation.Views.Reports
                         // MasterRange.
                         _repOptionsVM.RepOpt.RepID = 204;
                         _repOptionsVM.RepOpt.MasterRange = 1;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 2;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 1 : 111;
                         if (!_isInitialLoad)
                         {
@@ -84,7 +85,7 @@ namespace Presentation.Views.Reports
                     {
                         acAcc.IsVisible = true;
                         acAcc.Label = "Group Name";
-                        acAcc.MasterType = 1;
+                        acAcc.MasterType = MasterConstants.AGRP_MAST;
                         acAcc.RecType = Controller.Constants.CompSettings.BillByBillForAllAcc ? 2 : 204;
                         if (!_isInitialLoad)
                         {
@@ -97,7 +98,7 @@ namespace Presentation.Views.Reports
                         _repOptionsVM.RepOpt.CsrName = "CSR_AgeingSum";
                         _repOptionsVM.RepOpt.RepID = 205;
                         _repOptionsVM.RepOpt.MasterRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 2 : 204;
                         if (!_isInitialLoad)
                         {
@@ -176,7 +177,7 @@ namespace Presentation.Views.Reports
                         optCtrl1.ShowAsDropdown = false;
                         optCtrl1.HasBrowseButton = true;
                         optCtrl1.Label = "Select Account";
-                        optCtrl1.MasterType = 2;
+                        optCtrl1.MasterType = MasterConstants.ACC_MAST;
                         optCtrl1.RecType = 107;
                         if (!_isInitialLoad)
                         {
@@ -188,7 +189,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 1;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 2;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 107;
                         if (!_isInitialLoad)
                         {
@@ -210,7 +211,7 @@ namespace Presentation.Views.Reports
                         optCtrl1.ShowAsDropdown = false;
                         optCtrl1.HasBrowseButton = true;
                         optCtrl1.Label = "Select Account";
-                        optCtrl1.MasterType = 2;
+                        optCtrl1.MasterType = MasterConstants.ACC_MAST;
                         optCtrl1.RecType = 1;
                         if (!_isInitialLoad)
                         {
@@ -222,7 +223,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 4;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 2;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 1;
                         if (!_isInitialLoad)
                         {
@@ -239,7 +240,7 @@ namespace Presentation.Views.Reports
                         optCtrl1.ShowAsDropdown = false;
                         optCtrl1.HasBrowseButton = true;
                         optCtrl1.Label = "Select Group";
-                        optCtrl1.MasterType = 1;
+                        optCtrl1.MasterType = MasterConstants.AGRP_MAST;
                         optCtrl1.RecType = 2;
                         if (!_isInitialLoad)
                         {
@@ -251,7 +252,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 2;
                         if (!_isInitialLoad)
                         {
@@ -334,7 +335,7 @@ namespace Presentation.Views.Reports
                 else if (partyChs == 2)
                 {
                     optCtrl2.Label = "Select Group";
-                    optCtrl2.MasterType = 1;
+                    optCtrl2.MasterType = MasterConstants.AGRP_MAST;
                     optCtrl2.RecType = 205;
                     if (!_isInitialLoad)
                         optCtrl2.StringValue = "";
@@ -347,7 +348,7 @@ namespace Presentation.Views.Reports
                 else if (partyChs == 3)
                 {
                     optCtrl2.Label = "Select Account";
-                    optCtrl2.MasterType = 2;
+                    optCtrl2.MasterType = MasterConstants.ACC_MAST;
                     optCtrl2.RecType = 104;
                     if (!_isInitialLoad)
                         optCtrl2.StringValue = "";
@@ -365,12 +366,12 @@ namespace Presentation.Views.Reports
                 _repOptionsVM.RepOpt.MasterRange = ctrlIndex;
                 if (partyChs == 2)
                 {
-                    _repOptionsVM.RepOpt.tmpMasterType2 = 1;
+                    _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.AGRP_MAST;
                     _repOptionsVM.RepOpt.tmpRecType2 = 205;
                 }
                 else if (partyChs == 3)
                 {
-                    _repOptionsVM.RepOpt.tmpMasterType2 = 2;
+                    _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.ACC_MAST;
                     _repOptionsVM.RepOpt.tmpRecType2 = 104;
                 }
                 if (!_isInitialLoad)
@@ -419,7 +420,7 @@ namespace Presentation.Views.Reports
                 else if (repType == 2) //Account
                 {
                     optCtrl1.Label      = "Account Name"; 
-                    optCtrl1.MasterType = 2;          
+                    optCtrl1.MasterType = MasterConstants.ACC_MAST;          
                     optCtrl1.RecType    = 101;         
                     if (!_isInitialLoad)
                         optCtrl1.StringValue = "";

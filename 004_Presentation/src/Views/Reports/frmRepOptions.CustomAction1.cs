@@ -7,6 +7,7 @@ using Controller.DTOs;
 using CrossCutting;
 using Presentation.Helpers;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -126,8 +127,8 @@ namespace Presentation.Views.Reports
             {
                 // The flags are worked out before the inner chain so that the two-item branches
                 // below can combine them with hasDueType.
-                bool masterType1Is6Or5 = _repOptionsVM.RepOpt != null && (_repOptionsVM.RepOpt.tmpMasterType1 == 6 || _repOptionsVM.RepOpt.tmpMasterType1 == 5);
-                bool masterType1Is19 = _repOptionsVM.RepOpt != null && _repOptionsVM.RepOpt.tmpMasterType1 == 19;
+                bool masterType1Is6Or5 = _repOptionsVM.RepOpt != null && (_repOptionsVM.RepOpt.tmpMasterType1 == MasterConstants.ITEM_MAST || _repOptionsVM.RepOpt.tmpMasterType1 == MasterConstants.IGRP_MAST);
+                bool masterType1Is19 = _repOptionsVM.RepOpt != null && _repOptionsVM.RepOpt.tmpMasterType1 == MasterConstants.BROKER_MAST;
                 bool repIdIs209or210 = _repOptionsVM.RepOpt != null && (_repOptionsVM.RepOpt.RepID == 209 || _repOptionsVM.RepOpt.RepID == 210);
                 bool repIdIs65or64 = _repOptionsVM.RepOpt != null && (_repOptionsVM.RepOpt.RepID == 65 || _repOptionsVM.RepOpt.RepID == 64);
 
@@ -372,7 +373,7 @@ namespace Presentation.Views.Reports
                         ledCustomerControl.IsVisible = true;
                         // Setting MasterType 2 and RecType 1 repoints the picker at HSN/SAC
                         // masters. tmpMasterType2 and tmpRecType2 below are kept in step with it.
-                        ledCustomerControl.MasterType = 2;
+                        ledCustomerControl.MasterType = MasterConstants.ACC_MAST;
                         ledCustomerControl.RecType = 1;
                     }
                     if (generalModeControl != null)
@@ -382,7 +383,7 @@ namespace Presentation.Views.Reports
                     }
                     if (_repOptionsVM.RepOpt != null)
                     {
-                        _repOptionsVM.RepOpt.tmpMasterType2 = 2;
+                        _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.ACC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType2 = 1;
                         // Outside the initial load, the previously chosen master is cleared
                         // because its code belongs to a different master type.
@@ -579,7 +580,7 @@ namespace Presentation.Views.Reports
                         // The label and master type are set before the control is shown, so it
                         // appears already pointing at account groups.
                         ledSupplierControl.Label = "Group Name";
-                        ledSupplierControl.MasterType = 1;
+                        ledSupplierControl.MasterType = MasterConstants.AGRP_MAST;
                         ledSupplierControl.RecType = 2;
                         if (!_isInitialLoad) ledSupplierControl.StringValue = "";
                         ledSupplierControl.IsVisible = true;
@@ -592,7 +593,7 @@ namespace Presentation.Views.Reports
                         _repOptionsVM.RepOpt.MasterRange = 2;
                         // tmpMasterType1 and tmpRecType1 mirror the control's MasterType and
                         // RecType, so the chosen group is read as an account group.
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 2;
                         if (!_isInitialLoad)
                         {

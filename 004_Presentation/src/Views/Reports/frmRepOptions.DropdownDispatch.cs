@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -314,7 +315,7 @@ namespace Presentation.Views.Reports
                     // The code is resolved from the selected text with master type 11, the same
                     // type stored in tmpMasterType2.
                     _repOptionsVM.RepOpt.tmpMasterCode2 = Controller.Helpers.CommonFnc.masterName2Code(selectedItem, 11);
-                    _repOptionsVM.RepOpt.tmpMasterType2 = 11;
+                    _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                     _repOptionsVM.RepOpt.tmpRecType2 = 10;
                 }
             }

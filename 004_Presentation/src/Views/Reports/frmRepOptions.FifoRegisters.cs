@@ -33,7 +33,7 @@ namespace Presentation.Views.Reports
                         // change clears the typed value, so a restored report opens with its
                         // previous account.
                         if (!_isInitialLoad) customAction1Control.StringValue = "";
-                        customAction1Control.MasterType = 2;
+                        customAction1Control.MasterType = MasterConstants.ACC_MAST;
                         customAction1Control.RecType = 104;
                         // The quaranex is refreshed only after a user change, because during the
                         // initial load the field still holds its restored value.
@@ -47,7 +47,7 @@ namespace Presentation.Views.Reports
                         // The tmp master and record types mirror the values just set on the
                         // control, so a later lookup searches the same master list the field
                         // shows.
-                        _repOptionsVM.RepOpt.tmpMasterType2 = 2;
+                        _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.ACC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType2 = 104;
                         if (!_isInitialLoad)
                         {
@@ -76,7 +76,7 @@ namespace Presentation.Views.Reports
                         customAction1Control.IsVisible = true;
                         customAction1Control.Label = "Select Group";
                         if (!_isInitialLoad) customAction1Control.StringValue = "";
-                        customAction1Control.MasterType = 1;
+                        customAction1Control.MasterType = MasterConstants.AGRP_MAST;
                         customAction1Control.RecType = 205;
                         if (!_isInitialLoad) updateMasterName2QuaraNex(customAction1Control);
                         customAction1Control.ShowAsDropdown = false;
@@ -85,7 +85,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType2 = 1;
+                        _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.AGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType2 = 205;
                         if (!_isInitialLoad)
                         {
@@ -293,7 +293,7 @@ namespace Presentation.Views.Reports
                     {
                         customAction1Control.IsVisible = true;
                         customAction1Control.Label = "Select Party Group";
-                        customAction1Control.MasterType = 1;
+                        customAction1Control.MasterType = MasterConstants.AGRP_MAST;
                         customAction1Control.RecType = 203;
                         customAction1Control.ShowAsDropdown = false;
                         customAction1Control.HasBrowseButton = true;
@@ -311,7 +311,7 @@ namespace Presentation.Views.Reports
                     {
                         _repOptionsVM.RepOpt.Int1 = 2;
                         _repOptionsVM.RepOpt.MasterRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 203;
                         if (!_isInitialLoad)
                         {
@@ -328,7 +328,7 @@ namespace Presentation.Views.Reports
                     {
                         customAction1Control.IsVisible = true;
                         customAction1Control.Label = "Select Party";
-                        customAction1Control.MasterType = 2;
+                        customAction1Control.MasterType = MasterConstants.ACC_MAST;
                         customAction1Control.RecType = 103;
                         customAction1Control.ShowAsDropdown = false;
                         customAction1Control.HasBrowseButton = true;
@@ -348,7 +348,7 @@ namespace Presentation.Views.Reports
                     {
                         _repOptionsVM.RepOpt.Int1 = 3;
                         _repOptionsVM.RepOpt.MasterRange = 1;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 2;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 103;
                         if (!_isInitialLoad)
                         {
@@ -472,7 +472,7 @@ namespace Presentation.Views.Reports
                     {
                         customAction1Control.IsVisible = true;
                         customAction1Control.Label = "Select Party Group";
-                        customAction1Control.MasterType = 1;
+                        customAction1Control.MasterType = MasterConstants.AGRP_MAST;
                         customAction1Control.RecType = 203;
                         customAction1Control.ShowAsDropdown = false;
                         customAction1Control.HasBrowseButton = true;
@@ -486,7 +486,7 @@ namespace Presentation.Views.Reports
                     {
                         _repOptionsVM.RepOpt.Int1 = 2;
                         _repOptionsVM.RepOpt.MasterRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 203;
                         if (!_isInitialLoad)
                         {
@@ -504,7 +504,7 @@ namespace Presentation.Views.Reports
                     {
                         customAction1Control.IsVisible = true;
                         customAction1Control.Label = "Select Party";
-                        customAction1Control.MasterType = 2;
+                        customAction1Control.MasterType = MasterConstants.ACC_MAST;
                         customAction1Control.RecType = 103;
                         customAction1Control.ShowAsDropdown = false;
                         customAction1Control.HasBrowseButton = true;
@@ -518,7 +518,7 @@ namespace Presentation.Views.Reports
                     {
                         _repOptionsVM.RepOpt.Int1 = 3;
                         _repOptionsVM.RepOpt.MasterRange = 1;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 2;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 103;
                         if (!_isInitialLoad)
                         {
@@ -617,7 +617,7 @@ namespace Presentation.Views.Reports
                     {
                         customAction1Control.IsVisible = true;
                         customAction1Control.Label = "Select Item Group";
-                        customAction1Control.MasterType = 5;
+                        customAction1Control.MasterType = MasterConstants.IGRP_MAST;
                         customAction1Control.RecType = 4;
                         customAction1Control.ShowAsDropdown = false;
                         customAction1Control.HasBrowseButton = true;
@@ -630,7 +630,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.Int1 = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 5;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 4;
                         if (!_isInitialLoad)
                         {
@@ -650,7 +650,7 @@ namespace Presentation.Views.Reports
                     {
                         customAction1Control.IsVisible = true;
                         customAction1Control.Label = "Select Item";
-                        customAction1Control.MasterType = 6;
+                        customAction1Control.MasterType = MasterConstants.ITEM_MAST;
                         customAction1Control.RecType = 3;
                         customAction1Control.ShowAsDropdown = false;
                         customAction1Control.HasBrowseButton = true;
@@ -663,7 +663,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.Int1 = 3;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 6;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 3;
                         if (!_isInitialLoad)
                         {

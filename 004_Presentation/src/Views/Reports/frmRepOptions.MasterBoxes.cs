@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using Presentation.Controls;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -62,7 +63,7 @@ namespace Presentation.Views.Reports
     {
         internal static void OnAddAccount(MasterActionEventArgs args, RepOptionsViewModel vm)
         {
-            if (args.ActionType != "Add" || args.MasterType != 2) return;
+            if (args.ActionType != "Add" || args.MasterType != MasterConstants.ACC_MAST) return;
             int vType = vm?.RepOpt?.tmpVchType ?? 0;
             if (vType == 9 || vType == 3 || vType == 2 || vType == 10 || vType == 12 || vType == 13 || vType == 26 || vType == 27)
             {

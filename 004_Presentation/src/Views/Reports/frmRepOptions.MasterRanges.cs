@@ -12,6 +12,7 @@ using Controller;
 using Domain;
 
 using CrossCutting;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -118,9 +119,9 @@ namespace Presentation.Views.Reports
                             // For POType 1 or 2: Item → MasterType=6, RecType=3
                         masterName1Option.IsVisible = true;
                         masterName1Option.Label = "Select Item";
-                        masterName1Option.MasterType = 6; // Item
+                        masterName1Option.MasterType = MasterConstants.ITEM_MAST; // Item
                         masterName1Option.RecType = 3; // Item
-                        repOpt.tmpMasterType1 = 6;
+                        repOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         repOpt.tmpRecType1 = 3;
                         break;
 
@@ -128,9 +129,9 @@ namespace Presentation.Views.Reports
                             // For POType 1 or 2: Item Group → MasterType=5, RecType=4
                         masterName1Option.IsVisible = true;
                         masterName1Option.Label = "Select Item Group";
-                        masterName1Option.MasterType = 5; // Item Group
+                        masterName1Option.MasterType = MasterConstants.IGRP_MAST; // Item Group
                         masterName1Option.RecType = 4; // Item Group
-                        repOpt.tmpMasterType1 = 5;
+                        repOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         repOpt.tmpRecType1 = 4;
                         break;
 
@@ -142,9 +143,9 @@ namespace Presentation.Views.Reports
                             // For POType 1 or 2: Item → MasterType=6, RecType=3
                         masterName1Option.IsVisible = true;
                         masterName1Option.Label = "Select Items";
-                        masterName1Option.MasterType = 6; // Item
+                        masterName1Option.MasterType = MasterConstants.ITEM_MAST; // Item
                         masterName1Option.RecType = 3; // Item
-                        repOpt.tmpMasterType1 = 6;
+                        repOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         repOpt.tmpRecType1 = 3;
                         break;
                 }
@@ -312,9 +313,9 @@ namespace Presentation.Views.Reports
                     case 2: // Account Group
                         masterName3Option.IsVisible = true;
                         masterName3Option.Label = "Select Account Group";
-                        masterName3Option.MasterType = 1; // Account Group
+                        masterName3Option.MasterType = MasterConstants.AGRP_MAST; // Account Group
                         masterName3Option.RecType = 205; // Account Group
-                        repOpt.tmpMasterType3 = 1;
+                        repOpt.tmpMasterType3 = MasterConstants.AGRP_MAST;
                         repOpt.tmpRecType3 = 205;
                         masterName3Option.ShowAsDropdown = false;
                         masterName3Option.HasBrowseButton = true;
@@ -323,9 +324,9 @@ namespace Presentation.Views.Reports
                     case 3: // Account
                         masterName3Option.IsVisible = true;
                         masterName3Option.Label = "Select Account";
-                        masterName3Option.MasterType = 2; // Master Account
+                        masterName3Option.MasterType = MasterConstants.ACC_MAST; // Master Account
                         masterName3Option.RecType = 104; // Master Account
-                        repOpt.tmpMasterType3 = 2;
+                        repOpt.tmpMasterType3 = MasterConstants.ACC_MAST;
                         repOpt.tmpRecType3 = 104;
                         masterName3Option.ShowAsDropdown = false;
                         masterName3Option.HasBrowseButton = true;
@@ -336,9 +337,9 @@ namespace Presentation.Views.Reports
                     case 4: // Accounts
                         masterName3Option.IsVisible = true;
                         masterName3Option.Label = "Select Accounts";
-                        masterName3Option.MasterType = 2; // Master Account
+                        masterName3Option.MasterType = MasterConstants.ACC_MAST; // Master Account
                         masterName3Option.RecType = 104; // Master Account
-                        repOpt.tmpMasterType3 = 2;
+                        repOpt.tmpMasterType3 = MasterConstants.ACC_MAST;
                         repOpt.tmpRecType3 = 104;
                         break;
                 }

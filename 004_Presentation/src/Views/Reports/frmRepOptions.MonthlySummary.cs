@@ -143,7 +143,7 @@ namespace Presentation.Views.Reports
                         // the group the user picks acts as the parent of the groups being
                         // reported.
                         accountMasterControl.Label = isGroupForMaster ? "Select Parent Group" : "Select Group";
-                        accountMasterControl.MasterType = 1;
+                        accountMasterControl.MasterType = MasterConstants.AGRP_MAST;
                         accountMasterControl.RecType = 2;
                     }
                     else // Account range
@@ -271,14 +271,14 @@ namespace Presentation.Views.Reports
                     {
                         accountMasterControl.IsVisible = true;
                         accountMasterControl.Label = "Select Group";
-                        accountMasterControl.MasterType = 1;
+                        accountMasterControl.MasterType = MasterConstants.AGRP_MAST;
                         accountMasterControl.RecType = 2;
                     }
                 }
 
                 // Set Report report parameters
                 _repOptionsVM.RepOpt.strMasterName1 = "Select Group";
-                _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+                _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                 _repOptionsVM.RepOpt.tmpRecType1 = 2;
 
                 // Set visibility of Parent and Child Accounts Only checkboxes
@@ -326,11 +326,11 @@ namespace Presentation.Views.Reports
                     {
                         accountMasterControl.IsVisible = true;
                         accountMasterControl.Label = "Select Group";
-                        accountMasterControl.MasterType = 1;
+                        accountMasterControl.MasterType = MasterConstants.AGRP_MAST;
                         accountMasterControl.RecType = 2;
                     }
                     _repOptionsVM.RepOpt.strMasterName1 = "Select Group";
-                    _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+                    _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                     _repOptionsVM.RepOpt.tmpRecType1 = 2;
                     break;
             }
@@ -360,7 +360,7 @@ namespace Presentation.Views.Reports
                     // Restore the account range to original value
                     _repOptionsVM.RepOpt.Int2 = 2;
                     // Restore tmp vars
-                    _repOptionsVM.RepOpt.tmpMasterType1 = 2; // MasterType.Account
+                    _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST; // MasterType.Account
                     _repOptionsVM.RepOpt.tmpRecType1 = 107; // RecType.Account
                     _repOptionsVM.RepOpt.strMasterName1 = "Account Name";
                     if (rangeControl != null)
@@ -379,7 +379,7 @@ namespace Presentation.Views.Reports
                     if (accountMasterControl != null)
                     {
                         accountMasterControl.Label = "Account Name";
-                        accountMasterControl.MasterType = 2; // MasterType.Account
+                        accountMasterControl.MasterType = MasterConstants.ACC_MAST; // MasterType.Account
                         accountMasterControl.RecType = 107; // RecType.Account
                         accountMasterControl.IsVisible = true;
                         // Clear existing value only if not initial load
@@ -394,7 +394,7 @@ namespace Presentation.Views.Reports
                 case 2: // Group
                     _repOptionsVM.RepOpt.Int2 = 1;
                     // Restore tmp vars
-                    _repOptionsVM.RepOpt.tmpMasterType1 = 1; // MasterType.Group
+                    _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST; // MasterType.Group
                     _repOptionsVM.RepOpt.tmpRecType1 = 2; // RecType.Group
                     _repOptionsVM.RepOpt.strMasterName1 = "Group Name";
                     if (rangeControl != null)
@@ -412,7 +412,7 @@ namespace Presentation.Views.Reports
                     if (accountMasterControl != null)
                     {
                         accountMasterControl.Label = "Group Name";
-                        accountMasterControl.MasterType = 1; // MasterType.Group
+                        accountMasterControl.MasterType = MasterConstants.AGRP_MAST; // MasterType.Group
                         accountMasterControl.RecType = 2; // RecType.Group
                         accountMasterControl.IsVisible = true;
                         // Clear existing value only if not initial load
@@ -457,13 +457,13 @@ namespace Presentation.Views.Reports
                         if (isAccountForMaster)
                         {
                             accountMasterControl.Label = "Account Name";
-                            accountMasterControl.MasterType = 2; // MasterType.Account
+                            accountMasterControl.MasterType = MasterConstants.ACC_MAST; // MasterType.Account
                             accountMasterControl.RecType = 107; // RecType.Account
                         }
                         else
                         {
                             accountMasterControl.Label = "Group Name";
-                            accountMasterControl.MasterType = 1; // MasterType.Group
+                            accountMasterControl.MasterType = MasterConstants.AGRP_MAST; // MasterType.Group
                             accountMasterControl.RecType = 2; // RecType.Group
                         }
                         // Clear existing value only if not initial load
@@ -486,7 +486,7 @@ namespace Presentation.Views.Reports
                         // Range 2 always asks for a group. Under the Group format, that group is
                         // the parent of the groups reported.
                         accountMasterControl.Label = isAccountForMaster ? "Select Group" : "Select Parent Group";
-                        accountMasterControl.MasterType = 1; // MasterType.Group
+                        accountMasterControl.MasterType = MasterConstants.AGRP_MAST; // MasterType.Group
                         accountMasterControl.RecType = 2; // RecType.Group
                         // Clear existing value only if not initial load
                         if (!_isInitialLoad)
@@ -497,7 +497,7 @@ namespace Presentation.Views.Reports
                         }
                     }
                     // Update Report report params
-                    _repOptionsVM.RepOpt.tmpMasterType1 = 1; // MasterType.Group
+                    _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST; // MasterType.Group
                     _repOptionsVM.RepOpt.tmpRecType1 = 2; // RecType.Group
                     break;
                 case 3: // All Masters
@@ -704,14 +704,14 @@ namespace Presentation.Views.Reports
                     {
                         accountMasterControlHorizontal.IsVisible = true;
                         accountMasterControlHorizontal.Label = "Select Group";
-                        accountMasterControlHorizontal.MasterType = 5; // Item Group
+                        accountMasterControlHorizontal.MasterType = MasterConstants.IGRP_MAST; // Item Group
                         accountMasterControlHorizontal.RecType = 4; // Item Group
                     }
                 }
 
                 // Set report parameters
                 _repOptionsVM.RepOpt.strMasterName1 = "Select Group";
-                _repOptionsVM.RepOpt.tmpMasterType1 = 5; // Item Group
+                _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST; // Item Group
                 _repOptionsVM.RepOpt.tmpRecType1 = 4; // Item Group
                 // The horizontal layout always allows Both, so all three IUT values are listed.
                 // The current IUT stays valid.
@@ -780,11 +780,11 @@ namespace Presentation.Views.Reports
                     {
                         accountMasterControl.IsVisible = true;
                         accountMasterControl.Label = "Select Group";
-                        accountMasterControl.MasterType = 5; // Item Group type
+                        accountMasterControl.MasterType = MasterConstants.IGRP_MAST; // Item Group type
                         accountMasterControl.RecType = 4; // Item Group rec type
                     }
                     _repOptionsVM.RepOpt.strMasterName1 = "Select Group";
-                    _repOptionsVM.RepOpt.tmpMasterType1 = 5; // Item Group
+                    _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST; // Item Group
                     _repOptionsVM.RepOpt.tmpRecType1 = 4; // Item Group
                     break;
             }

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Controller.DTOs;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -32,7 +33,7 @@ namespace Presentation.Views.Reports
                     {
                         masterCtrl.IsVisible = true;
                         masterCtrl.Label = "Select Account";
-                        masterCtrl.MasterType = 2;
+                        masterCtrl.MasterType = MasterConstants.ACC_MAST;
                         masterCtrl.RecType = 1;
                         // During initial load the saved selection is kept. Clearing happens only
                         // when the user changes the choice afterwards.
@@ -51,7 +52,7 @@ namespace Presentation.Views.Reports
                         // 1 to 3.
                         repOpt.MasterRange = 1;
                         repOpt.AccRange = 1;
-                        repOpt.tmpMasterType1 = 2;
+                        repOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         repOpt.tmpRecType1 = 1;
                         if (!_isInitialLoad)
                         {
@@ -66,7 +67,7 @@ namespace Presentation.Views.Reports
                     {
                         masterCtrl.IsVisible = true;
                         masterCtrl.Label = "Select Group";
-                        masterCtrl.MasterType = 1;
+                        masterCtrl.MasterType = MasterConstants.AGRP_MAST;
                         masterCtrl.RecType = 2;
                         if (!_isInitialLoad)
                         {
@@ -79,7 +80,7 @@ namespace Presentation.Views.Reports
                     {
                         repOpt.MasterRange = 2;
                         repOpt.AccRange = 2;
-                        repOpt.tmpMasterType1 = 1;
+                        repOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         repOpt.tmpRecType1 = 2;
                         if (!_isInitialLoad)
                         {
@@ -256,10 +257,10 @@ namespace Presentation.Views.Reports
                 case 2:
                     // In this report, tmpMasterType is 1 only for the all-accounts choice (case
                     // 3). Every other choice sets it to 2.
-                    repOpt.tmpMasterType = 2;
+                    repOpt.tmpMasterType = MasterConstants.ACC_MAST;
                     repOpt.MasterRange = 2;
                     repOpt.strMasterName1 = "Account Group";
-                    repOpt.tmpMasterType1 = 1;
+                    repOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                     repOpt.tmpRecType1 = 206;
                     if (masterCtrl != null)
                     {
@@ -286,7 +287,7 @@ namespace Presentation.Views.Reports
                     break;
 
                 case 3:
-                    repOpt.tmpMasterType = 1;
+                    repOpt.tmpMasterType = MasterConstants.AGRP_MAST;
                     repOpt.MasterRange = 3;
                     if (masterCtrl != null)
                     {
@@ -307,7 +308,7 @@ namespace Presentation.Views.Reports
                     break;
 
                 default:
-                    repOpt.tmpMasterType = 2;
+                    repOpt.tmpMasterType = MasterConstants.ACC_MAST;
                     repOpt.MasterRange = 3;
                     if (masterCtrl != null)
                     {
@@ -458,7 +459,7 @@ namespace Presentation.Views.Reports
                             masterCtrl.StringValue = "";
                         }
 
-                        masterCtrl.MasterType = 2;
+                        masterCtrl.MasterType = MasterConstants.ACC_MAST;
                         masterCtrl.RecType = billByBillForAll ? 104 : 111;
                         if (!_isInitialLoad)
                         {
@@ -470,7 +471,7 @@ namespace Presentation.Views.Reports
                     {
                         repOpt.MasterRange = 1;
                         repOpt.ShowVal = false;
-                        repOpt.tmpMasterType1 = 2;
+                        repOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         repOpt.tmpRecType1 = billByBillForAll ? 104 : 111;
                         // A single account turns Bool7 and Bool1 on and ShowVal off. The group and
                         // all-accounts choices turn them off and ShowVal on.
@@ -517,7 +518,7 @@ namespace Presentation.Views.Reports
                             masterCtrl.StringValue = "";
                         }
 
-                        masterCtrl.MasterType = 1;
+                        masterCtrl.MasterType = MasterConstants.AGRP_MAST;
                         masterCtrl.RecType = billByBillForAll ? 205 : 204;
                         if (!_isInitialLoad)
                         {
@@ -529,7 +530,7 @@ namespace Presentation.Views.Reports
                     {
                         repOpt.MasterRange = 2;
                         repOpt.ShowVal = true;
-                        repOpt.tmpMasterType1 = 1;
+                        repOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         repOpt.tmpRecType1 = billByBillForAll ? 205 : 204;
                         repOpt.Bool7 = false;
                         repOpt.Bool1 = false;
@@ -669,7 +670,7 @@ namespace Presentation.Views.Reports
                     {
                         masterCtrl.IsVisible = true;
                         masterCtrl.Label = "Select Account";
-                        masterCtrl.MasterType = 2;
+                        masterCtrl.MasterType = MasterConstants.ACC_MAST;
                         // Here the account filter is 1 when bill-by-bill applies to all accounts
                         // and 111 otherwise. The group filter is 2 or 204.
                         masterCtrl.RecType = billByBillForAll ? 1 : 111;
@@ -684,7 +685,7 @@ namespace Presentation.Views.Reports
                     {
                         repOpt.MasterRange = 1;
                         repOpt.ShowVal = false;
-                        repOpt.tmpMasterType1 = 2;
+                        repOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         repOpt.tmpRecType1 = billByBillForAll ? 1 : 111;
                         repOpt.Bool7 = true;
                         repOpt.Bool1 = true;
@@ -707,7 +708,7 @@ namespace Presentation.Views.Reports
                     {
                         masterCtrl.IsVisible = true;
                         masterCtrl.Label = "Select Group";
-                        masterCtrl.MasterType = 1;
+                        masterCtrl.MasterType = MasterConstants.AGRP_MAST;
                         masterCtrl.RecType = billByBillForAll ? 2 : 204;
                         if (!_isInitialLoad)
                         {
@@ -720,7 +721,7 @@ namespace Presentation.Views.Reports
                     {
                         repOpt.MasterRange = 2;
                         repOpt.ShowVal = true;
-                        repOpt.tmpMasterType1 = 1;
+                        repOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         repOpt.tmpRecType1 = billByBillForAll ? 2 : 204;
                         repOpt.Bool7 = false;
                         repOpt.Bool1 = false;
@@ -777,7 +778,7 @@ namespace Presentation.Views.Reports
                     {
                         masterCtrl.IsVisible = true;
                         masterCtrl.Label = "Select Account";
-                        masterCtrl.MasterType = 2;
+                        masterCtrl.MasterType = MasterConstants.ACC_MAST;
                         masterCtrl.RecType = billByBillForAll ? 1 : 111;
                         if (!_isInitialLoad)
                         {
@@ -790,7 +791,7 @@ namespace Presentation.Views.Reports
                     {
                         repOpt.MasterRange = 4;
                         repOpt.ShowVal = true;
-                        repOpt.tmpMasterType1 = 2;
+                        repOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         repOpt.tmpRecType1 = billByBillForAll ? 1 : 111;
                         repOpt.Bool7 = false;
                         repOpt.Bool1 = false;
@@ -814,7 +815,7 @@ namespace Presentation.Views.Reports
                     {
                         masterCtrl.IsVisible = true;
                         masterCtrl.Label = "Select Group";
-                        masterCtrl.MasterType = 1;
+                        masterCtrl.MasterType = MasterConstants.AGRP_MAST;
                         masterCtrl.RecType = billByBillForAll ? 2 : 204;
                         if (!_isInitialLoad)
                         {
@@ -827,7 +828,7 @@ namespace Presentation.Views.Reports
                     {
                         repOpt.MasterRange = 5;
                         repOpt.ShowVal = true;
-                        repOpt.tmpMasterType1 = 1;
+                        repOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         repOpt.tmpRecType1 = billByBillForAll ? 2 : 204;
                         repOpt.Bool7 = false;
                         repOpt.Bool1 = false;

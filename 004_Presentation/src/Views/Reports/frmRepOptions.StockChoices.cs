@@ -62,7 +62,7 @@ namespace Presentation.Views.Reports
                     if (key251Control != null)
                     {
                         key251Control.Label = "Specify the Item Group";
-                        key251Control.MasterType = 5;
+                        key251Control.MasterType = MasterConstants.IGRP_MAST;
                         key251Control.RecType = 4;
                         if (!_isInitialLoad)
                             key251Control.StringValue = "";
@@ -76,7 +76,7 @@ namespace Presentation.Views.Reports
                     }
                     if (_repOptionsVM.RepOpt != null)
                     {
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 5;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 4;
                         if (!_isInitialLoad)
                         {
@@ -134,7 +134,7 @@ namespace Presentation.Views.Reports
                     if (key252Control != null)
                     {
                         key252Control.Label = "Specify the Warehouse";
-                        key252Control.MasterType = 11;
+                        key252Control.MasterType = MasterConstants.MC_MAST;
                         key252Control.RecType = 10;
                         if (!_isInitialLoad)
                             key252Control.StringValue = "";
@@ -144,7 +144,7 @@ namespace Presentation.Views.Reports
                     }
                     if (_repOptionsVM.RepOpt != null)
                     {
-                        _repOptionsVM.RepOpt.tmpMasterType2 = 11;
+                        _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                         _repOptionsVM.RepOpt.tmpRecType2 = 10;
                         if (!_isInitialLoad)
                         {
@@ -161,7 +161,7 @@ namespace Presentation.Views.Reports
                     if (key252Control != null)
                     {
                         key252Control.Label = "Specify the WH Group";
-                        key252Control.MasterType = 10;
+                        key252Control.MasterType = MasterConstants.MCGRP_MAST;
                         key252Control.RecType = 14;
                         if (!_isInitialLoad)
                             key252Control.StringValue = "";
@@ -171,7 +171,7 @@ namespace Presentation.Views.Reports
                     }
                     if (_repOptionsVM.RepOpt != null)
                     {
-                        _repOptionsVM.RepOpt.tmpMasterType2 = 10;
+                        _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.MCGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType2 = 14;
                         if (!_isInitialLoad)
                         {
@@ -379,7 +379,7 @@ namespace Presentation.Views.Reports
                             masterName1Control.StringValue = "";
                         // In this handler, updateMasterName1QuaraNex is called only after the
                         // initial load, because it clears the typed text and StringValue.
-                        masterName1Control.MasterType = 6; // M_STK_ITEM
+                        masterName1Control.MasterType = MasterConstants.ITEM_MAST; // M_STK_ITEM
                         masterName1Control.RecType = 3;    // M_STK_ITEM
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(masterName1Control);
@@ -387,7 +387,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 1;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 6;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 3;
                         if (!_isInitialLoad)
                         {
@@ -412,7 +412,7 @@ namespace Presentation.Views.Reports
                         masterName1Control.Label = "Select Group";
                         if (!_isInitialLoad)
                             masterName1Control.StringValue = "";
-                        masterName1Control.MasterType = 5; // M_STK_GROUP
+                        masterName1Control.MasterType = MasterConstants.IGRP_MAST; // M_STK_GROUP
                         masterName1Control.RecType = 4;    // M_STK_GROUP
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(masterName1Control);
@@ -420,7 +420,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 5;
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _repOptionsVM.RepOpt.tmpRecType1 = 4;
                         if (!_isInitialLoad)
                         {
@@ -501,7 +501,7 @@ namespace Presentation.Views.Reports
                     {
                         _repOptionsVM.RepOpt.MasterRange = 1;
                         _repOptionsVM.RepOpt.AccRange = 1;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 2; // ledger
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST; // ledger
                         _repOptionsVM.RepOpt.tmpRecType1 = dynLedgerRecType;
                         if (!_isInitialLoad)
                         {
@@ -520,7 +520,7 @@ namespace Presentation.Views.Reports
                         masterName1Control.Label = "Select Group";
                         if (!_isInitialLoad)
                             masterName1Control.StringValue = "";
-                        masterName1Control.MasterType = 1; // group
+                        masterName1Control.MasterType = MasterConstants.AGRP_MAST; // group
                         masterName1Control.RecType = dynGroupRecType;
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(masterName1Control);
@@ -529,7 +529,7 @@ namespace Presentation.Views.Reports
                     {
                         _repOptionsVM.RepOpt.MasterRange = 2;
                         _repOptionsVM.RepOpt.AccRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 1; // group
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST; // group
                         _repOptionsVM.RepOpt.tmpRecType1 = dynGroupRecType;
                         if (!_isInitialLoad)
                         {
@@ -548,7 +548,7 @@ namespace Presentation.Views.Reports
                         if (!_isInitialLoad)
                             masterName1Control.StringValue = "";
                         // "All" reuses the ledger lookup, with the label "Select Account".
-                        masterName1Control.MasterType = 2; // ledger
+                        masterName1Control.MasterType = MasterConstants.ACC_MAST; // ledger
                         masterName1Control.RecType = dynLedgerRecType;
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(masterName1Control);
@@ -557,7 +557,7 @@ namespace Presentation.Views.Reports
                     {
                         _repOptionsVM.RepOpt.MasterRange = 3;
                         _repOptionsVM.RepOpt.AccRange = 3;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 2; // ledger
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST; // ledger
                         _repOptionsVM.RepOpt.tmpRecType1 = dynLedgerRecType;
                         if (!_isInitialLoad)
                         {
@@ -624,7 +624,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1Control.IsVisible = true;
                         masterName1Control.Label = "Specify the Group Name";
-                        masterName1Control.MasterType = 5; // M_STK_GROUP
+                        masterName1Control.MasterType = MasterConstants.IGRP_MAST; // M_STK_GROUP
                         masterName1Control.RecType = 4;    // M_STK_GROUP
                         
                         // Here StringValue is cleared only after the initial load, together with
@@ -639,7 +639,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 2;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 5; // M_STK_GROUP
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST; // M_STK_GROUP
                         _repOptionsVM.RepOpt.tmpRecType1 = 4;    // M_STK_GROUP
                         if (!_isInitialLoad)
                         {
@@ -655,7 +655,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1Control.IsVisible = true;
                         masterName1Control.Label = "Specify the Item Name";
-                        masterName1Control.MasterType = 6; // M_STK_ITEM
+                        masterName1Control.MasterType = MasterConstants.ITEM_MAST; // M_STK_ITEM
                         masterName1Control.RecType = 3;   // M_STK_ITEM
                         
                         if (!_isInitialLoad)
@@ -668,7 +668,7 @@ namespace Presentation.Views.Reports
                     if (_repOptionsVM.RepOpt != null)
                     {
                         _repOptionsVM.RepOpt.MasterRange = 1;
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 6; // M_STK_ITEM
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST; // M_STK_ITEM
                         _repOptionsVM.RepOpt.tmpRecType1 = 3;  // M_STK_ITEM
                         if (!_isInitialLoad)
                         {
@@ -747,7 +747,7 @@ namespace Presentation.Views.Reports
             if (selectedText == "Item Group")
             {
                 _repOptionsVM.RepOpt.ItemRange = 2;
-                _repOptionsVM.RepOpt.tmpMasterType2 = 5; // M_STK_GROUP
+                _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.IGRP_MAST; // M_STK_GROUP
                 _repOptionsVM.RepOpt.tmpRecType2 = 4;    // M_STK_GROUP
                 _repOptionsVM.RepOpt.strMasterName2 = "Select Item Group";
                 if (masterName2Control != null)
@@ -758,7 +758,7 @@ namespace Presentation.Views.Reports
             else if (selectedText == "One Item")
             {
                 _repOptionsVM.RepOpt.ItemRange = 3;
-                _repOptionsVM.RepOpt.tmpMasterType2 = 6; // M_STK_ITEM
+                _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.ITEM_MAST; // M_STK_ITEM
                 _repOptionsVM.RepOpt.tmpRecType2 = 3;    // M_STK_ITEM
                 _repOptionsVM.RepOpt.strMasterName2 = "Select Item";
                 if (masterName2Control != null)
@@ -770,7 +770,7 @@ namespace Presentation.Views.Reports
             {
                 // Default to All Items
                 _repOptionsVM.RepOpt.ItemRange = 1;
-                _repOptionsVM.RepOpt.tmpMasterType2 = 5;
+                _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.IGRP_MAST;
                 _repOptionsVM.RepOpt.tmpRecType2 = 4;
                 _repOptionsVM.RepOpt.strMasterName2 = "Select Item Group";
             }
@@ -853,7 +853,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1Control.IsVisible = true;
                         masterName1Control.Label = "Specify the Group Name";
-                        masterName1Control.MasterType = 1; // M_ACC_GROUP
+                        masterName1Control.MasterType = MasterConstants.AGRP_MAST; // M_ACC_GROUP
                         // The group lookup is bound here without rebuilding the autocomplete, so
                         // the popup keeps its previous browse helper until it is refreshed
                         // elsewhere.
@@ -933,7 +933,7 @@ namespace Presentation.Views.Reports
                     if (masterName1Control != null)
                     {
                         masterName1Control.Label = "Specify the Group Name";
-                        masterName1Control.MasterType = 1; // M_ACC_GROUP
+                        masterName1Control.MasterType = MasterConstants.AGRP_MAST; // M_ACC_GROUP
                         masterName1Control.RecType = 2;    // M_ACC_GROUP
                         if (!_isInitialLoad)
                         {
@@ -957,7 +957,7 @@ namespace Presentation.Views.Reports
                         }
                         // Choice 1 does not reset the master type, so a group type set earlier
                         // remains in RepOpt after switching back to All Accounts.
-                        _repOptionsVM.RepOpt.tmpMasterType1 = 1; // M_ACC_GROUP
+                        _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST; // M_ACC_GROUP
                         _repOptionsVM.RepOpt.tmpRecType1 = 2;    // M_ACC_GROUP
                         if (!_isInitialLoad)
                         {

@@ -40,16 +40,16 @@ namespace Presentation.Views.Reports
       switch (masterChs)
       {
         case 1:
-          _repOptionsVM.RepOpt.tmpMasterType1 = 6;
+          _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
           _repOptionsVM.RepOpt.tmpRecType1 = 3;
           _repOptionsVM.RepOpt.strMasterName1 = "Item Name";
-          _repOptionsVM.RepOpt.tmpMasterType = 6;
+          _repOptionsVM.RepOpt.tmpMasterType = MasterConstants.ITEM_MAST;
           _repOptionsVM.RepOpt.IUTAllowBoth = true;
 
           if (masterTypeOption != null)
           {
             masterTypeOption.Label = "Item Name";
-            masterTypeOption.MasterType = 6;
+            masterTypeOption.MasterType = MasterConstants.ITEM_MAST;
             masterTypeOption.RecType = 3;
             masterTypeOption.IsVisible = true;
             if (!_isInitialLoad) { masterTypeOption.StringValue = ""; updateMasterName1QuaraNex(masterTypeOption); }
@@ -75,16 +75,16 @@ namespace Presentation.Views.Reports
           break;
 
         case 2:
-          _repOptionsVM.RepOpt.tmpMasterType1 = 5;
+          _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
           _repOptionsVM.RepOpt.tmpRecType1 = 4;
           _repOptionsVM.RepOpt.strMasterName1 = "Group Name";
-          _repOptionsVM.RepOpt.tmpMasterType = 5;
+          _repOptionsVM.RepOpt.tmpMasterType = MasterConstants.IGRP_MAST;
           _repOptionsVM.RepOpt.IUTAllowBoth = false;
 
           if (masterTypeOption != null)
           {
             masterTypeOption.Label = "Group Name";
-            masterTypeOption.MasterType = 5;
+            masterTypeOption.MasterType = MasterConstants.IGRP_MAST;
             masterTypeOption.RecType = 4;
             masterTypeOption.IsVisible = true;
             if (!_isInitialLoad) { masterTypeOption.StringValue = ""; updateMasterName1QuaraNex(masterTypeOption); }
@@ -261,7 +261,7 @@ namespace Presentation.Views.Reports
             // Int1 records which vertical range was picked: 2 for group, 1 for a single cost
             // centre.
             _repOptionsVM.RepOpt.Int1 = 2; // IUTType_CostCentreGrp
-            _repOptionsVM.RepOpt.tmpMasterType1 = 3;
+            _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.CCGRP_MAST;
             _repOptionsVM.RepOpt.tmpRecType1 = 6;
             _repOptionsVM.RepOpt.strMasterName1 = "Select Cost Centre Group";
 
@@ -269,14 +269,14 @@ namespace Presentation.Views.Reports
             {
               masterName1Option.IsVisible = true;
               masterName1Option.Label = "Select Cost Centre Group";
-              masterName1Option.MasterType = 3;
+              masterName1Option.MasterType = MasterConstants.CCGRP_MAST;
               masterName1Option.RecType = 6;
             }
           }
           else // Cost Centre
           {
             _repOptionsVM.RepOpt.Int1 = 1;
-            _repOptionsVM.RepOpt.tmpMasterType1 = 4;
+            _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.CC_MAST;
             _repOptionsVM.RepOpt.tmpRecType1 = 5;
             _repOptionsVM.RepOpt.strMasterName1 = "Select Cost Centre";
 
@@ -284,7 +284,7 @@ namespace Presentation.Views.Reports
             {
               masterName1Option.IsVisible = true;
               masterName1Option.Label = "Select Cost Centre";
-              masterName1Option.MasterType = 4;
+              masterName1Option.MasterType = MasterConstants.CC_MAST;
               masterName1Option.RecType = 5;
             }
           }
@@ -306,7 +306,7 @@ namespace Presentation.Views.Reports
           }
           else // Cost Centre Group
           {
-            _repOptionsVM.RepOpt.tmpMasterType1 = 3;
+            _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.CCGRP_MAST;
             _repOptionsVM.RepOpt.tmpRecType1 = 6;
             _repOptionsVM.RepOpt.strMasterName1 = "Select Cost Centre Group";
 
@@ -314,7 +314,7 @@ namespace Presentation.Views.Reports
             {
               masterName1Option.IsVisible = true;
               masterName1Option.Label = "Select Cost Centre Group";
-              masterName1Option.MasterType = 3;
+              masterName1Option.MasterType = MasterConstants.CCGRP_MAST;
               masterName1Option.RecType = 6;
             }
           }
@@ -455,7 +455,7 @@ namespace Presentation.Views.Reports
           if (masterName1Option != null)
           {
             masterName1Option.Label = "Bank Name";
-            masterName1Option.MasterType = 2;
+            masterName1Option.MasterType = MasterConstants.ACC_MAST;
             masterName1Option.RecType = 108;
             // The field is cleared and its browse is rebound only when the user switches mode. On
             // load, the saved bank stays.
@@ -476,7 +476,7 @@ namespace Presentation.Views.Reports
             _repOptionsVM.RepOpt.lvwAllowSorting = true;
             // The RepOpt master type and record type match the control's values (2 and 108), so
             // the bank the user picks is looked up in the same list.
-            _repOptionsVM.RepOpt.tmpMasterType1 = 2; // Bank
+            _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST; // Bank
             _repOptionsVM.RepOpt.tmpRecType1 = 108; // Banks
             if (!_isInitialLoad)
             {
@@ -654,7 +654,7 @@ namespace Presentation.Views.Reports
         {
           masterName1Option.IsVisible = true;
           masterName1Option.Label = "Specify the Account Group Name";
-          masterName1Option.MasterType = 1; // MasterType 1 = Account Group
+          masterName1Option.MasterType = MasterConstants.AGRP_MAST; // MasterType 1 = Account Group
           masterName1Option.RecType = 205; // RecType 205 = Account Groups
           if (!_isInitialLoad) masterName1Option.StringValue = "";
           if (!_isInitialLoad)
@@ -667,7 +667,7 @@ namespace Presentation.Views.Reports
           // 3 for all groups.
           _repOptionsVM.RepOpt.MasterRange = 2;  // Account Group
           _repOptionsVM.RepOpt.AccRange = 2;     // Account Group Range
-          _repOptionsVM.RepOpt.tmpMasterType1 = 1;
+          _repOptionsVM.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
           _repOptionsVM.RepOpt.tmpRecType1 = 205;
           // On load, the saved group code and name are kept. When the user switches mode they are
           // cleared, so an earlier group is not carried into the new range.

@@ -39,15 +39,15 @@ namespace Presentation.Views.Reports
             switch (masterChs)
             {
                 case 1:
-                    _viewModel.RepOpt.tmpMasterType1 = 6;
+                    _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                     _viewModel.RepOpt.tmpRecType1    = 3;
                     _viewModel.RepOpt.strMasterName1 = "Item Name";
-                    _viewModel.RepOpt.tmpMasterType  = 6;
+                    _viewModel.RepOpt.tmpMasterType  = MasterConstants.ITEM_MAST;
                     _viewModel.RepOpt.IUTAllowBoth   = true;
                     if (opt251 != null)
                     {
                         opt251.Label      = "Item Name";
-                        opt251.MasterType = 6;
+                        opt251.MasterType = MasterConstants.ITEM_MAST;
                         opt251.RecType    = 3;
                         opt251.IsVisible  = true;
                         // _isInitialLoad is always false here because of the early return, so a
@@ -70,15 +70,15 @@ namespace Presentation.Views.Reports
                     if (opt120i != null) opt120i.BoolValue = _viewModel.RepOpt.IncludeMaster2;
                     break;
                 case 2:
-                    _viewModel.RepOpt.tmpMasterType1 = 5;
+                    _viewModel.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                     _viewModel.RepOpt.tmpRecType1    = 4;
                     _viewModel.RepOpt.strMasterName1 = "Group Name";
-                    _viewModel.RepOpt.tmpMasterType  = 5;
+                    _viewModel.RepOpt.tmpMasterType  = MasterConstants.IGRP_MAST;
                     _viewModel.RepOpt.IUTAllowBoth   = false;
                     if (opt251 != null)
                     {
                         opt251.Label      = "Group Name";
-                        opt251.MasterType = 5;
+                        opt251.MasterType = MasterConstants.IGRP_MAST;
                         opt251.RecType    = 4;
                         opt251.IsVisible  = true;
                         if (!_isInitialLoad) { opt251.StringValue = ""; updateMasterName1QuaraNex(opt251); }
@@ -277,7 +277,7 @@ namespace Presentation.Views.Reports
                 {
                     // Filter remains visible, but dynamically shifts to Cost Centre Groups
                     _viewModel.RepOpt.Int1 = 2;
-                    _viewModel.RepOpt.tmpMasterType1 = 3; 
+                    _viewModel.RepOpt.tmpMasterType1 = MasterConstants.CCGRP_MAST; 
                     _viewModel.RepOpt.tmpRecType1 = 6;
                     _viewModel.RepOpt.strMasterName1 = "Select Cost Centre Group";
 
@@ -285,7 +285,7 @@ namespace Presentation.Views.Reports
                     {
                         opt251.IsVisible = true;
                         opt251.Label = "Select Cost Centre Group";
-                        opt251.MasterType = 3;
+                        opt251.MasterType = MasterConstants.CCGRP_MAST;
                         opt251.RecType = 6;
                     }
                 }
@@ -293,7 +293,7 @@ namespace Presentation.Views.Reports
                 {
                     // Default Filter remains visible, but shifts to specific Cost Centres
                     _viewModel.RepOpt.Int1 = 1;
-                    _viewModel.RepOpt.tmpMasterType1 = 4; 
+                    _viewModel.RepOpt.tmpMasterType1 = MasterConstants.CC_MAST; 
                     _viewModel.RepOpt.tmpRecType1 = 5;
                     _viewModel.RepOpt.strMasterName1 = "Select Cost Centre";
 
@@ -301,7 +301,7 @@ namespace Presentation.Views.Reports
                     {
                         opt251.IsVisible = true;
                         opt251.Label = "Select Cost Centre";
-                        opt251.MasterType = 4;
+                        opt251.MasterType = MasterConstants.CC_MAST;
                         opt251.RecType = 5;
                     }
                 }
@@ -326,7 +326,7 @@ namespace Presentation.Views.Reports
                 else
                 {
                     // Cost Centre Group selected -> Show input box
-                    _viewModel.RepOpt.tmpMasterType1 = 3; 
+                    _viewModel.RepOpt.tmpMasterType1 = MasterConstants.CCGRP_MAST; 
                     _viewModel.RepOpt.tmpRecType1 = 6;
                     _viewModel.RepOpt.strMasterName1 = "Select Cost Centre Group";
 
@@ -334,7 +334,7 @@ namespace Presentation.Views.Reports
                     {
                         opt251.IsVisible = true;
                         opt251.Label = "Select Cost Centre Group";
-                        opt251.MasterType = 3;
+                        opt251.MasterType = MasterConstants.CCGRP_MAST;
                         opt251.RecType = 6;
                     }
                 }
@@ -438,7 +438,7 @@ namespace Presentation.Views.Reports
                     if (opt251 != null)
                     {
                         opt251.Label      = "Specify the Item Group";
-                        opt251.MasterType = 5;
+                        opt251.MasterType = MasterConstants.IGRP_MAST;
                         opt251.RecType    = 4;
                         if (!_isInitialLoad) opt251.StringValue = "";
                         // The browse box is rebound before the option becomes visible, so it opens
@@ -449,7 +449,7 @@ namespace Presentation.Views.Reports
                     }
                     if (_viewModel.RepOpt != null)
                     {
-                        _viewModel.RepOpt.tmpMasterType1 = 5;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1    = 4;
                         if (!_isInitialLoad)
                         {
@@ -498,7 +498,7 @@ namespace Presentation.Views.Reports
                     if (opt252 != null)
                     {
                         opt252.Label      = "Specify the Warehouse";
-                        opt252.MasterType = 11;
+                        opt252.MasterType = MasterConstants.MC_MAST;
                         opt252.RecType    = 10;
                         // Unlike the first master, the browse box for option 252 is not rebound
                         // here; only the option's master and record types change.
@@ -507,7 +507,7 @@ namespace Presentation.Views.Reports
                     }
                     if (_viewModel.RepOpt != null)
                     {
-                        _viewModel.RepOpt.tmpMasterType2 = 11;
+                        _viewModel.RepOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                         _viewModel.RepOpt.tmpRecType2    = 10;
                         if (!_isInitialLoad)
                         {
@@ -522,14 +522,14 @@ namespace Presentation.Views.Reports
                     if (opt252 != null)
                     {
                         opt252.Label      = "Specify the WH Group";
-                        opt252.MasterType = 10;
+                        opt252.MasterType = MasterConstants.MCGRP_MAST;
                         opt252.RecType    = 14;
                         if (!_isInitialLoad) opt252.StringValue = "";
                         opt252.IsVisible  = true;
                     }
                     if (_viewModel.RepOpt != null)
                     {
-                        _viewModel.RepOpt.tmpMasterType2 = 10;
+                        _viewModel.RepOpt.tmpMasterType2 = MasterConstants.MCGRP_MAST;
                         _viewModel.RepOpt.tmpRecType2    = 14;
                         if (!_isInitialLoad)
                         {
@@ -731,7 +731,7 @@ namespace Presentation.Views.Reports
                     if (opt251 != null)
                     {
                         opt251.Label      = "Group Name";
-                        opt251.MasterType = 1;
+                        opt251.MasterType = MasterConstants.AGRP_MAST;
                         opt251.RecType    = 2;
                         if (!_isInitialLoad) opt251.StringValue = "";
                         opt251.IsVisible  = true;
@@ -743,7 +743,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange    = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1    = 2;
                         if (!_isInitialLoad)
                         {
@@ -801,7 +801,7 @@ namespace Presentation.Views.Reports
                                 // The second browse box is bound to master type 19 and record type
                                 // 15 only after a user change. During the initial load the
                                 // existing binding is kept.
-                                _masterName2QuaraNex.MasterType = 19;
+                                _masterName2QuaraNex.MasterType = MasterConstants.BROKER_MAST;
                                 if (_masterName2BrHelp != null)
                                 {
                                     _masterName2BrHelp.RecType = 15;

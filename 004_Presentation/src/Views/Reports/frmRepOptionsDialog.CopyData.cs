@@ -1443,14 +1443,14 @@ public partial class frmRepOptionsDialog : Window
                             // Item Group range: master 2 resolves as type 5, record type 4, both
                             // in RepOpt and on the control.
                             repOpt.ItemRange = 2;
-                            repOpt.tmpMasterType2 = 5; // MT_IGRP
+                            repOpt.tmpMasterType2 = MasterConstants.IGRP_MAST; // MT_IGRP
                             repOpt.tmpRecType2 = 4; // RT_IGRP
                             repOpt.strMasterName2 = "Select Item Group";
                             if (itemRangeCtrl != null)
                             {
                                 itemRangeCtrl.IsVisible = true;
                                 itemRangeCtrl.Label = "Select Item Group";
-                                itemRangeCtrl.MasterType = 5;
+                                itemRangeCtrl.MasterType = MasterConstants.IGRP_MAST;
                                 itemRangeCtrl.RecType = 4;
                             }
                             if (chkIncremental != null) chkIncremental.IsVisible = true;
@@ -1459,14 +1459,14 @@ public partial class frmRepOptionsDialog : Window
                         else if (itemRangeStr == "One Item")
                         {
                             repOpt.ItemRange = 3;
-                            repOpt.tmpMasterType2 = 6; // MT_ITEM
+                            repOpt.tmpMasterType2 = MasterConstants.ITEM_MAST; // MT_ITEM
                             repOpt.tmpRecType2 = 3; // RT_ITEM
                             repOpt.strMasterName2 = "Select Item";
                             if (itemRangeCtrl != null)
                             {
                                 itemRangeCtrl.IsVisible = true;
                                 itemRangeCtrl.Label = "Select Item";
-                                itemRangeCtrl.MasterType = 6;
+                                itemRangeCtrl.MasterType = MasterConstants.ITEM_MAST;
                                 itemRangeCtrl.RecType = 3;
                             }
                             // Picking a single item drops the child-item and incremental choices,
@@ -1492,7 +1492,7 @@ public partial class frmRepOptionsDialog : Window
                         {
                             // All Items clears the master-2 selection and hides its name control.
                             repOpt.ItemRange = 1;
-                            repOpt.tmpMasterType2 = 5; // MT_IGRP
+                            repOpt.tmpMasterType2 = MasterConstants.IGRP_MAST; // MT_IGRP
                             repOpt.tmpRecType2 = 4; // RT_IGRP
                             repOpt.strMasterName2 = "Select Item Group";
                             // Hiding control 252 here only helps if 252 comes later in the list.
@@ -1533,7 +1533,7 @@ public partial class frmRepOptionsDialog : Window
                                 repOpt.MCRange = 1; // As per Master Control
                                 repOpt.MasterName2 = control.StringValue;
                                 repOpt.tmpMasterCode2 = CommonFnc.masterName2Code(control.StringValue, 11);
-                                repOpt.tmpMasterType2 = 11;
+                                repOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                                 repOpt.tmpRecType2 = 10; // RT_POS
                             }
                         }

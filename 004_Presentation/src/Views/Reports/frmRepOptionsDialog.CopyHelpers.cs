@@ -12,6 +12,7 @@ using Presentation.ViewModels;
 using Controller.DTOs;
 using Presentation.Services;
 using Microsoft.VisualBasic;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -47,7 +48,7 @@ namespace Presentation.Views.Reports
                 }
                 return true;
             }
-            if (repOpt.tmpMasterCode1 != 0 && repOpt.tmpMasterType1 == 11)
+            if (repOpt.tmpMasterCode1 != 0 && repOpt.tmpMasterType1 == MasterConstants.MC_MAST)
             {
                 if (!branchMCCodes.Contains(repOpt.tmpMasterCode1))
                 {
@@ -56,7 +57,7 @@ namespace Presentation.Views.Reports
                 }
                 return true;
             }
-            if (repOpt.tmpMasterCode2 != 0 && repOpt.tmpMasterType2 == 11)
+            if (repOpt.tmpMasterCode2 != 0 && repOpt.tmpMasterType2 == MasterConstants.MC_MAST)
             {
                 if (!branchMCCodes.Contains(repOpt.tmpMasterCode2))
                 {
@@ -65,7 +66,7 @@ namespace Presentation.Views.Reports
                 }
                 return true;
             }
-            if (repOpt.tmpMasterCode3 != 0 && repOpt.tmpMasterType3 == 11)
+            if (repOpt.tmpMasterCode3 != 0 && repOpt.tmpMasterType3 == MasterConstants.MC_MAST)
             {
                 if (!branchMCCodes.Contains(repOpt.tmpMasterCode3))
                 {
@@ -74,7 +75,7 @@ namespace Presentation.Views.Reports
                 }
                 return true;
             }
-            if (repOpt.tmpMasterCode4 != 0 && repOpt.tmpMasterType4 == 11)
+            if (repOpt.tmpMasterCode4 != 0 && repOpt.tmpMasterType4 == MasterConstants.MC_MAST)
             {
                 if (!branchMCCodes.Contains(repOpt.tmpMasterCode4))
                 {
@@ -83,7 +84,7 @@ namespace Presentation.Views.Reports
                 }
                 return true;
             }
-            if (repOpt.tmpMasterCode5 != 0 && repOpt.tmpMasterType5 == 11)
+            if (repOpt.tmpMasterCode5 != 0 && repOpt.tmpMasterType5 == MasterConstants.MC_MAST)
             {
                 if (!branchMCCodes.Contains(repOpt.tmpMasterCode5))
                 {
@@ -92,7 +93,7 @@ namespace Presentation.Views.Reports
                 }
                 return true;
             }
-            if (repOpt.tmpMasterCode6 != 0 && repOpt.tmpMasterType6 == 11)
+            if (repOpt.tmpMasterCode6 != 0 && repOpt.tmpMasterType6 == MasterConstants.MC_MAST)
             {
                 if (!branchMCCodes.Contains(repOpt.tmpMasterCode6))
                 {
@@ -403,7 +404,7 @@ namespace Presentation.Views.Reports
                     // Only adding an account master (master type 2) while one of the listed
                     // voucher types is selected sets the add-account form mode; other types leave
                     // the shared helper settings as they were.
-                    if (args.ActionType == "Add" && args.MasterType == 2)
+                    if (args.ActionType == "Add" && args.MasterType == MasterConstants.ACC_MAST)
                     {
                         // With no view model or options the voucher type reads as 0, which is not
                         // in the list, so nothing is changed.
@@ -436,7 +437,7 @@ namespace Presentation.Views.Reports
 
                 bt.RequestMasterAction += (s, args) =>
                 {
-                    if (args.ActionType == "Add" && args.MasterType == 2)
+                    if (args.ActionType == "Add" && args.MasterType == MasterConstants.ACC_MAST)
                     {
                         int vType = _viewModel?.RepOpt?.tmpVchType ?? 0;
                         if (vType == 9 || vType == 3 || vType == 2 || vType == 10 || vType == 12 || vType == 13 || vType == 26 || vType == 27)

@@ -5,6 +5,7 @@ using Controller.DTOs;
 using Domain.Models;
 using Presentation.Controls;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -35,7 +36,7 @@ namespace Presentation.Views.Reports
                     case 1: // Warehouse
                         mcControl.IsVisible = true;
                         mcControl.Label = "Select Warehouse";
-                        mcControl.MasterType = 11;
+                        mcControl.MasterType = MasterConstants.MC_MAST;
                         mcControl.RecType = 10;
                         if (!isInit) mcControl.StringValue = "";
 
@@ -49,7 +50,7 @@ namespace Presentation.Views.Reports
                     case 2: // Warehouse Group
                         mcControl.IsVisible = true;
                         mcControl.Label = "Select Warehouse Group";
-                        mcControl.MasterType = 10;
+                        mcControl.MasterType = MasterConstants.MCGRP_MAST;
                         mcControl.RecType = 14;
                         if (!isInit) mcControl.StringValue = "";
 
@@ -105,12 +106,12 @@ namespace Presentation.Views.Reports
                 // Sync hidden MasterType2 / RecType2 properties so RepOpt.MasterRange2/RecType2 helper properties resolve accurately
                 if (mcRange == 1)
                 {
-                    _viewModel.RepOpt.tmpMasterType2 = 11;
+                    _viewModel.RepOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                     _viewModel.RepOpt.tmpRecType2 = 10;
                 }
                 else if (mcRange == 2)
                 {
-                    _viewModel.RepOpt.tmpMasterType2 = 10;
+                    _viewModel.RepOpt.tmpMasterType2 = MasterConstants.MCGRP_MAST;
                     _viewModel.RepOpt.tmpRecType2 = 14;
                 }
                 else if (mcRange == 3)
@@ -464,7 +465,7 @@ namespace Presentation.Views.Reports
                     return;
                 }
 
-                if (_viewModel.RepOpt != null && (_viewModel.RepOpt.tmpMasterType1 == 6 || _viewModel.RepOpt.tmpMasterType1 == 5))
+                if (_viewModel.RepOpt != null && (_viewModel.RepOpt.tmpMasterType1 == MasterConstants.ITEM_MAST || _viewModel.RepOpt.tmpMasterType1 == MasterConstants.IGRP_MAST))
                 {
                     handleBatchWiseStockMasterChsChange(masterChs, modeControl);
                     return;
@@ -624,7 +625,7 @@ namespace Presentation.Views.Reports
                 {
                     mcControl.IsVisible = true;
                     mcControl.Label = "Select Group";
-                    mcControl.MasterType = 1;
+                    mcControl.MasterType = MasterConstants.AGRP_MAST;
                     mcControl.RecType = 205;
                     if (!_isInitialLoad)
                     {
@@ -635,7 +636,7 @@ namespace Presentation.Views.Reports
                 {
                     mcControl.IsVisible = true;
                     mcControl.Label = "Select Account";
-                    mcControl.MasterType = 2;
+                    mcControl.MasterType = MasterConstants.ACC_MAST;
                     mcControl.RecType = 104;
                     if (!_isInitialLoad)
                     {
@@ -652,12 +653,12 @@ namespace Presentation.Views.Reports
 
                 if (repIntVal == 2)
                 {
-                    _viewModel.RepOpt.tmpMasterType2 = 1; // Group
+                    _viewModel.RepOpt.tmpMasterType2 = MasterConstants.AGRP_MAST; // Group
                     _viewModel.RepOpt.tmpRecType2 = 205;
                 }
                 else if (repIntVal == 1)
                 {
-                    _viewModel.RepOpt.tmpMasterType2 = 2; // Account
+                    _viewModel.RepOpt.tmpMasterType2 = MasterConstants.ACC_MAST; // Account
                     _viewModel.RepOpt.tmpRecType2 = 104;
                 }
 
@@ -740,7 +741,7 @@ namespace Presentation.Views.Reports
                 {
                     // For wh-request: Group is item 2
                     mcControl.Label = "Select Group";
-                    mcControl.MasterType = 1;
+                    mcControl.MasterType = MasterConstants.AGRP_MAST;
                     mcControl.RecType = 205;
                     if (!_isInitialLoad)
                     {
@@ -759,7 +760,7 @@ namespace Presentation.Views.Reports
 
                     if (!_isInitialLoad && _masterName2QuaraNex != null)
                     {
-                        _masterName2QuaraNex.MasterType = 1;
+                        _masterName2QuaraNex.MasterType = MasterConstants.AGRP_MAST;
                         if (_masterName2BrHelp != null)
                         {
                             _masterName2BrHelp.RecType = 205;
@@ -772,7 +773,7 @@ namespace Presentation.Views.Reports
                 {
                     // For wh-request: Individual is item 1
                     mcControl.Label = "Select Account";
-                    mcControl.MasterType = 2;
+                    mcControl.MasterType = MasterConstants.ACC_MAST;
                     mcControl.RecType = 104;
                     if (!_isInitialLoad)
                     {
@@ -787,7 +788,7 @@ namespace Presentation.Views.Reports
 
                     if (!_isInitialLoad && _masterName2QuaraNex != null)
                     {
-                        _masterName2QuaraNex.MasterType = 2;
+                        _masterName2QuaraNex.MasterType = MasterConstants.ACC_MAST;
                         if (_masterName2BrHelp != null)
                         {
                             _masterName2BrHelp.RecType = 104;
@@ -805,12 +806,12 @@ namespace Presentation.Views.Reports
 
                 if (partyChs == 2)
                 {
-                    _viewModel.RepOpt.tmpMasterType2 = 1; // Group
+                    _viewModel.RepOpt.tmpMasterType2 = MasterConstants.AGRP_MAST; // Group
                     _viewModel.RepOpt.tmpRecType2 = 205;
                 }
                 else if (partyChs == 3)
                 {
-                    _viewModel.RepOpt.tmpMasterType2 = 2; // Account
+                    _viewModel.RepOpt.tmpMasterType2 = MasterConstants.ACC_MAST; // Account
                     _viewModel.RepOpt.tmpRecType2 = 104;
                 }
 

@@ -296,7 +296,7 @@ namespace Presentation.Views.Reports
                         _viewModel.RepOpt.MCRange = 1; // Force specific primary master
                         _viewModel.RepOpt.MasterName2 = selectedStr;
                         _viewModel.RepOpt.tmpMasterCode2 = CommonFnc.masterName2Code(selectedStr, 11);
-                        _viewModel.RepOpt.tmpMasterType2 = 11;
+                        _viewModel.RepOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                         _viewModel.RepOpt.tmpRecType2 = 10;
                     }
                 }
@@ -810,7 +810,7 @@ namespace Presentation.Views.Reports
                         control.IsVisible = true;
                         control.IsEnabled = true;
                         control.Label = "Select Account";
-                        control.MasterType = 2;      // Account master
+                        control.MasterType = MasterConstants.ACC_MAST;      // Account master
                         control.RecType = 107;        // Account type
                         // Clearing only on user changes keeps a saved name when the report is
                         // opened.
@@ -821,7 +821,7 @@ namespace Presentation.Views.Reports
                         control.IsVisible = true;
                         control.IsEnabled = true;
                         control.Label = "Select Account Group Name";
-                        control.MasterType = 1;      // Account Group master
+                        control.MasterType = MasterConstants.AGRP_MAST;      // Account Group master
                         // A group record type that is already set is kept; otherwise group record
                         // type 2 is used.
                         control.RecType = _viewModel.RepOpt?.tmpRecType1 != 0 ? _viewModel.RepOpt!.tmpRecType1 : 2; // Use dynamic group filter from VFP statement drill-down
@@ -903,7 +903,7 @@ namespace Presentation.Views.Reports
                     }
                     // Report 74 keeps its own record type filter, so only the master type is
                     // forced here.
-                    _viewModel.RepOpt.tmpMasterType1 = 2;
+                    _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                     if (_viewModel.RepOpt.RepID != 74)
                     {
                         _viewModel.RepOpt.tmpRecType1 = 107;
@@ -923,7 +923,7 @@ namespace Presentation.Views.Reports
                     // drill-down, an existing group record type is kept.
                     if (accRange == 2) // Grp Range (GRUP)
                     {
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         if (!isStatementDrilldown)
                         {
                             _viewModel.RepOpt.tmpRecType1 = _viewModel.RepOpt.tmpRecType1 != 0 ? _viewModel.RepOpt.tmpRecType1 : 2;
@@ -957,7 +957,7 @@ namespace Presentation.Views.Reports
                         // Detailed reports are 250 (products) and 251 (bills); the summarized
                         // versions below are 252 and 253.
                         _viewModel.RepOpt.RepID = isBills ? 251 : 250;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = isBills ? 111 : 107;
                         _viewModel.RepOpt.strMasterName1 = "Select Account";
                         _viewModel.RepOpt.lvwAllowSorting = true;
@@ -971,7 +971,7 @@ namespace Presentation.Views.Reports
                         // master type and record type.
                         if (accRange == 2) // Grp Range (GRUP)
                         {
-                            _viewModel.RepOpt.tmpMasterType1 = 1;
+                            _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                             _viewModel.RepOpt.tmpRecType1 = isBills ? 204 : 2; // 204=AC_GRP, 2=Statutory
                             _viewModel.RepOpt.strMasterName1 = "Select Group";
                         }

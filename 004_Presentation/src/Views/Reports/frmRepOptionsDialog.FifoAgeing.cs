@@ -50,7 +50,7 @@ namespace Presentation.Views.Reports
                 {
                     // Show Account Group Name for summarised report
                     accGrNameControl.Label = "Account Name";
-                    accGrNameControl.MasterType = 2; // Account
+                    accGrNameControl.MasterType = MasterConstants.ACC_MAST; // Account
                     accGrNameControl.RecType = 101;  // Account Ledger
                     // On initial load the restored selection is kept. Only an interactive switch
                     // clears it.
@@ -264,7 +264,7 @@ namespace Presentation.Views.Reports
                 case 2: // Group
                     masterName3.IsVisible = true;
                     masterName3.Label = "Select Group";
-                    masterName3.MasterType = 1; // Account Group
+                    masterName3.MasterType = MasterConstants.AGRP_MAST; // Account Group
                     masterName3.RecType = 2; // Account Group
                     break;
             }
@@ -348,7 +348,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1.IsVisible = true;
                         masterName1.Label = "Select Party Group";
-                        masterName1.MasterType = 1; // Account Group
+                        masterName1.MasterType = MasterConstants.AGRP_MAST; // Account Group
                         masterName1.RecType = 203; // Account Group for selection
                         masterName1.ShowAsDropdown = false;
                         masterName1.HasBrowseButton = true;
@@ -375,7 +375,7 @@ namespace Presentation.Views.Reports
                         _viewModel.RepOpt.Int1 = 2;
                         // VB6: MasterRange = Chs (2 = Group)
                         _viewModel.RepOpt.MasterRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 203;  // Account Group
                         
                         // VB6: Clear MasterName when switching to group (only in interactive mode, not initial load)
@@ -399,7 +399,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1.IsVisible = true;
                         masterName1.Label = "Select Party";
-                        masterName1.MasterType = 2; // Account
+                        masterName1.MasterType = MasterConstants.ACC_MAST; // Account
                         masterName1.RecType = 103; // Account Ledger for selection
                         masterName1.ShowAsDropdown = false;
                         masterName1.HasBrowseButton = true;
@@ -423,7 +423,7 @@ namespace Presentation.Views.Reports
                         _viewModel.RepOpt.Int1 = 3;
                         // VB6: MasterRange = 1 (Party)
                         _viewModel.RepOpt.MasterRange = 1;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 103; // Account Ledger
                         
                         // VB6: Clear MasterName when switching to party (only in interactive mode, not initial load)
@@ -584,7 +584,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1.IsVisible = true;
                         masterName1.Label = "Select Party Group";
-                        masterName1.MasterType = 1; // Account Group
+                        masterName1.MasterType = MasterConstants.AGRP_MAST; // Account Group
                         masterName1.RecType = 203;
                         masterName1.ShowAsDropdown = false;
                         masterName1.HasBrowseButton = true;
@@ -597,7 +597,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 2; // Group
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 203;
                         if (!_isInitialLoad)
                         {
@@ -620,7 +620,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1.IsVisible = true;
                         masterName1.Label = "Select Party";
-                        masterName1.MasterType = 2; // Account
+                        masterName1.MasterType = MasterConstants.ACC_MAST; // Account
                         masterName1.RecType = 103;
                         masterName1.ShowAsDropdown = false;
                         masterName1.HasBrowseButton = true;
@@ -633,7 +633,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 1; // Party
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 103;
                         if (!_isInitialLoad)
                         {
@@ -758,7 +758,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1.IsVisible = true;
                         masterName1.Label = "Select Item Group";
-                        masterName1.MasterType = 5; // Item Group
+                        masterName1.MasterType = MasterConstants.IGRP_MAST; // Item Group
                         masterName1.RecType = 4;    // Item Group
                         masterName1.ShowAsDropdown = false;
                         masterName1.HasBrowseButton = true;
@@ -771,7 +771,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.Int1 = 2; // Item group wise
-                        _viewModel.RepOpt.tmpMasterType1 = 5;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 4;
                         if (!_isInitialLoad)
                         {
@@ -792,7 +792,7 @@ namespace Presentation.Views.Reports
                     {
                         masterName1.IsVisible = true;
                         masterName1.Label = "Select Item";
-                        masterName1.MasterType = 6; // Item
+                        masterName1.MasterType = MasterConstants.ITEM_MAST; // Item
                         masterName1.RecType = 3;    // Item
                         masterName1.ShowAsDropdown = false;
                         masterName1.HasBrowseButton = true;
@@ -805,7 +805,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.Int1 = 3; // Item wise
-                        _viewModel.RepOpt.tmpMasterType1 = 6;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 3;
                         if (!_isInitialLoad)
                         {

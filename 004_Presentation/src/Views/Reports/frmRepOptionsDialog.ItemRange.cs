@@ -7,6 +7,7 @@ using Controller.DTOs;
 using Presentation.Controls;
 using Presentation.ViewModels;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -177,7 +178,7 @@ namespace Presentation.Views.Reports
                         masterNameControl.IsVisible = true;
                         masterNameControl.HasBrowseButton = false; 
                         masterNameControl.Label = "Specify the Group Name";
-                        masterNameControl.MasterType = 5;
+                        masterNameControl.MasterType = MasterConstants.IGRP_MAST;
                         masterNameControl.RecType = 4;
                         masterNameControl.StringValue = "";
                     }
@@ -186,7 +187,7 @@ namespace Presentation.Views.Reports
                         masterNameControl.IsVisible = true;
                         masterNameControl.HasBrowseButton = false; 
                         masterNameControl.Label = "Specify the Item Name";
-                        masterNameControl.MasterType = 6;
+                        masterNameControl.MasterType = MasterConstants.ITEM_MAST;
                         masterNameControl.RecType = 3;
                         masterNameControl.StringValue = "";
                     }
@@ -202,7 +203,7 @@ namespace Presentation.Views.Reports
                             masterNameControl.IsVisible = true;
                             masterNameControl.HasBrowseButton = false; 
                             masterNameControl.Label = "Specify the Item Name";
-                            masterNameControl.MasterType = 6;
+                            masterNameControl.MasterType = MasterConstants.ITEM_MAST;
                             masterNameControl.RecType = 3;
                             masterNameControl.StringValue = "";
                             break;
@@ -210,7 +211,7 @@ namespace Presentation.Views.Reports
                             masterNameControl.IsVisible = true;
                             masterNameControl.HasBrowseButton = false; 
                             masterNameControl.Label = "Specify the Group Name";
-                            masterNameControl.MasterType = 5;
+                            masterNameControl.MasterType = MasterConstants.IGRP_MAST;
                             masterNameControl.RecType = 4;
                             masterNameControl.StringValue = "";
                             break;
@@ -312,12 +313,12 @@ namespace Presentation.Views.Reports
                 {
                     if (itemRange == 3) 
                     {
-                        _viewModel.RepOpt.tmpMasterType1 = 6;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 3;
                     }
                     else if (itemRange == 2) 
                     {
-                        _viewModel.RepOpt.tmpMasterType1 = 5;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 4;
                     }
                     else 
@@ -331,12 +332,12 @@ namespace Presentation.Views.Reports
                     
                     if (itemRange == 1) 
                     {
-                        _viewModel.RepOpt.tmpMasterType1 = 6;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 3;
                     }
                     else if (itemRange == 2) 
                     {
-                        _viewModel.RepOpt.tmpMasterType1 = 5;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 4;
                     }
                     else if (itemRange == 3) 

@@ -229,17 +229,17 @@ namespace Presentation.Views.Reports
                 if (useItemMasterFlow)
                 {
                     repOpt.strMasterName1 = "Select Item";
-                    repOpt.tmpMasterType1 = 6; repOpt.tmpRecType1 = 3; // Item Master
+                    repOpt.tmpMasterType1 = MasterConstants.ITEM_MAST; repOpt.tmpRecType1 = 3; // Item Master
                     masterNameCtrl.Label = "Select Item";
-                    masterNameCtrl.MasterType = 6;
+                    masterNameCtrl.MasterType = MasterConstants.ITEM_MAST;
                     masterNameCtrl.RecType = 3;
                 }
                 else
                 {
                     repOpt.strMasterName1 = "Select Account";
-                    repOpt.tmpMasterType1 = 2; repOpt.tmpRecType1 = 103; // Account Master
+                    repOpt.tmpMasterType1 = MasterConstants.ACC_MAST; repOpt.tmpRecType1 = 103; // Account Master
                     masterNameCtrl.Label = "Select Account";
-                    masterNameCtrl.MasterType = 2;
+                    masterNameCtrl.MasterType = MasterConstants.ACC_MAST;
                     masterNameCtrl.RecType = 103;
                 }
                 // Reset Value on switch
@@ -252,17 +252,17 @@ namespace Presentation.Views.Reports
                 if (useItemMasterFlow)
                 {
                     repOpt.strMasterName3 = "Select Account";
-                    repOpt.tmpMasterType3 = 2; repOpt.tmpRecType3 = 103; // Account Master
+                    repOpt.tmpMasterType3 = MasterConstants.ACC_MAST; repOpt.tmpRecType3 = 103; // Account Master
                     masterName3Ctrl.Label = "Select Account";
-                    masterName3Ctrl.MasterType = 2;
+                    masterName3Ctrl.MasterType = MasterConstants.ACC_MAST;
                     masterName3Ctrl.RecType = 103;
                 }
                 else
                 {
                     repOpt.strMasterName3 = "Select Item";
-                    repOpt.tmpMasterType3 = 6; repOpt.tmpRecType3 = 3; // Item Master
+                    repOpt.tmpMasterType3 = MasterConstants.ITEM_MAST; repOpt.tmpRecType3 = 3; // Item Master
                     masterName3Ctrl.Label = "Select Item";
-                    masterName3Ctrl.MasterType = 6;
+                    masterName3Ctrl.MasterType = MasterConstants.ITEM_MAST;
                     masterName3Ctrl.RecType = 3;
                 }
                 // Reset Value on switch
@@ -337,17 +337,17 @@ namespace Presentation.Views.Reports
                         if (isItemsMode)
                         {
                             masterNameCtrl.Label = "Select Item";
-                            masterNameCtrl.MasterType = 6;
+                            masterNameCtrl.MasterType = MasterConstants.ITEM_MAST;
                             masterNameCtrl.RecType = 3;
-                            repOpt.tmpMasterType1 = 6;
+                            repOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                             repOpt.tmpRecType1 = 3;
                         }
                         else
                         {
                             masterNameCtrl.Label = "Select Account";
-                            masterNameCtrl.MasterType = 2;
+                            masterNameCtrl.MasterType = MasterConstants.ACC_MAST;
                             masterNameCtrl.RecType = 103;
-                            repOpt.tmpMasterType1 = 2;
+                            repOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                             repOpt.tmpRecType1 = 103;
                         }
                         break;
@@ -359,9 +359,9 @@ namespace Presentation.Views.Reports
                         if (isItemsMode)
                         {
                             masterNameCtrl.Label = "Select Item Group";
-                            masterNameCtrl.MasterType = 5;
+                            masterNameCtrl.MasterType = MasterConstants.IGRP_MAST;
                             masterNameCtrl.RecType = 4;
-                            repOpt.tmpMasterType1 = 5;
+                            repOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                             repOpt.tmpRecType1 = 4;
                             
                             // LOR 1103/1104: Don't open dialog — show fixed dropdown with "General"
@@ -377,9 +377,9 @@ namespace Presentation.Views.Reports
                         else
                         {
                             masterNameCtrl.Label = "Select Account Group";
-                            masterNameCtrl.MasterType = 1;
+                            masterNameCtrl.MasterType = MasterConstants.AGRP_MAST;
                             masterNameCtrl.RecType = 2;
-                            repOpt.tmpMasterType1 = 1;
+                            repOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                             repOpt.tmpRecType1 = 2;
 
                             // For Accounts, create dropdown with Bank Accounts and Cash-in-Hand
@@ -423,9 +423,9 @@ namespace Presentation.Views.Reports
                         if (isItemsMode)
                         {
                             masterNameCtrl.Label = "Select Items";
-                            masterNameCtrl.MasterType = 6;
+                            masterNameCtrl.MasterType = MasterConstants.ITEM_MAST;
                             masterNameCtrl.RecType = 3;
-                            repOpt.tmpMasterType1 = 6;
+                            repOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                             repOpt.tmpRecType1 = 3;
                         }
                         else
@@ -502,17 +502,17 @@ namespace Presentation.Views.Reports
                         if (isItems || isItemsMode)
                         {
                             masterName3Ctrl.Label = "Select Account Group";
-                            masterName3Ctrl.MasterType = 1;
+                            masterName3Ctrl.MasterType = MasterConstants.AGRP_MAST;
                             masterName3Ctrl.RecType = 205;
-                            repOpt.tmpMasterType3 = 1;
+                            repOpt.tmpMasterType3 = MasterConstants.AGRP_MAST;
                             repOpt.tmpRecType3 = 205;
                         }
                         else
                         {
                             masterName3Ctrl.Label = "Select Item Group";
-                            masterName3Ctrl.MasterType = 5;
+                            masterName3Ctrl.MasterType = MasterConstants.IGRP_MAST;
                             masterName3Ctrl.RecType = 4;
-                            repOpt.tmpMasterType3 = 5;
+                            repOpt.tmpMasterType3 = MasterConstants.IGRP_MAST;
                             repOpt.tmpRecType3 = 4;
                         }
                         break;
@@ -524,17 +524,17 @@ namespace Presentation.Views.Reports
                         if (isItems || isItemsMode)
                         {
                             masterName3Ctrl.Label = "Select Account";
-                            masterName3Ctrl.MasterType = 2;
+                            masterName3Ctrl.MasterType = MasterConstants.ACC_MAST;
                             masterName3Ctrl.RecType = 104;
-                            repOpt.tmpMasterType3 = 2;
+                            repOpt.tmpMasterType3 = MasterConstants.ACC_MAST;
                             repOpt.tmpRecType3 = 104;
                         }
                         else
                         {
                             masterName3Ctrl.Label = "Select Item";
-                            masterName3Ctrl.MasterType = 6;
+                            masterName3Ctrl.MasterType = MasterConstants.ITEM_MAST;
                             masterName3Ctrl.RecType = 3;
-                            repOpt.tmpMasterType3 = 6;
+                            repOpt.tmpMasterType3 = MasterConstants.ITEM_MAST;
                             repOpt.tmpRecType3 = 3;
                         }
                         break;
@@ -544,9 +544,9 @@ namespace Presentation.Views.Reports
                         if (isItems || isItemsMode)
                         {
                             masterName3Ctrl.Label = "Select Accounts";
-                            masterName3Ctrl.MasterType = 2;
+                            masterName3Ctrl.MasterType = MasterConstants.ACC_MAST;
                             masterName3Ctrl.RecType = 104;
-                            repOpt.tmpMasterType3 = 2;
+                            repOpt.tmpMasterType3 = MasterConstants.ACC_MAST;
                             repOpt.tmpRecType3 = 104;
                         }
                         else
@@ -631,10 +631,10 @@ namespace Presentation.Views.Reports
             // earlier choice is never used with the new one.
             if (masterChs == 2)//Selected in dropdown: "Account Group"
             {
-                repOpt.tmpMasterType = 2; // MasterType = "GLAC"
+                repOpt.tmpMasterType = MasterConstants.ACC_MAST; // MasterType = "GLAC"
                 repOpt.MasterRange = 2;
                 repOpt.strMasterName1 = "Account Group";
-                repOpt.tmpMasterType1 = 1;
+                repOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                 repOpt.tmpRecType1 = 206;
                 if (option251Ctrl != null)
                 {
@@ -653,7 +653,7 @@ namespace Presentation.Views.Reports
             }
             else if (masterChs == 3)//Selected in dropdown: "Parties"
             {
-                repOpt.tmpMasterType = 1; // MasterType = "BSTA/PLST"
+                repOpt.tmpMasterType = MasterConstants.AGRP_MAST; // MasterType = "BSTA/PLST"
                 repOpt.MasterRange = 3;
                 if (option251Ctrl != null)
                 {
@@ -671,7 +671,7 @@ namespace Presentation.Views.Reports
             }
             else//Selected in dropdown: "One or more Accounts", "One or More Items"
             {
-                repOpt.tmpMasterType = 2; // MasterType = "GLAC"
+                repOpt.tmpMasterType = MasterConstants.ACC_MAST; // MasterType = "GLAC"
                 repOpt.MasterRange = 3;
                 if (option251Ctrl != null)
                 {

@@ -7,6 +7,7 @@ using Controller;
 using Presentation.ViewModels.Reports;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -58,7 +59,7 @@ namespace Presentation.Views.Reports
                         // lookup type.
                         if (!_isInitialLoad)
                             accControl.StringValue = "";
-                        accControl.MasterType = 2;
+                        accControl.MasterType = MasterConstants.ACC_MAST;
                         // The lookup type depends on the company setting: 104 when
                         // BillByBillForAllAcc is on, 111 when it is off. Line 59 must use the same
                         // test, or RepOpt and the control would disagree.
@@ -72,7 +73,7 @@ namespace Presentation.Views.Reports
                     {
                         _viewModel.RepOpt.MasterRange = 1;
                         _viewModel.RepOpt.ShowVal = false;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 104 : 111;
                         // The account name and code are cleared together. A zero code with an
                         // empty name is the "nothing picked" state that every branch writes.
@@ -112,7 +113,7 @@ namespace Presentation.Views.Reports
                         accControl.Label = "Select Group";
                         if (!_isInitialLoad)
                             accControl.StringValue = "";
-                        accControl.MasterType = 1;
+                        accControl.MasterType = MasterConstants.AGRP_MAST;
                         // Group lookups use 205 when BillByBillForAllAcc is on and 204 when it is
                         // off. The same pair is repeated on line 100.
                         accControl.RecType = Controller.Constants.CompSettings.BillByBillForAllAcc ? 205 : 204;
@@ -122,7 +123,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel?.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = Controller.Constants.CompSettings.BillByBillForAllAcc ? 205 : 204;
                         if (!_isInitialLoad)
                         {
@@ -227,7 +228,7 @@ namespace Presentation.Views.Reports
                         itemNameControl.Label = "Item Name";
                         if (!_isInitialLoad)
                             itemNameControl.StringValue = "";
-                        itemNameControl.MasterType = 6;
+                        itemNameControl.MasterType = MasterConstants.ITEM_MAST;
                         itemNameControl.RecType = 3;
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(itemNameControl);
@@ -235,7 +236,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel?.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 1;
-                        _viewModel.RepOpt.tmpMasterType1 = 6;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 3;
                         if (!_isInitialLoad)
                         {
@@ -261,7 +262,7 @@ namespace Presentation.Views.Reports
                         itemNameControl.Label = "Select Group";
                         if (!_isInitialLoad)
                             itemNameControl.StringValue = "";
-                        itemNameControl.MasterType = 5;
+                        itemNameControl.MasterType = MasterConstants.IGRP_MAST;
                         itemNameControl.RecType = 4;
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(itemNameControl);
@@ -269,7 +270,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel?.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 5;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 4;
                         if (!_isInitialLoad)
                         {
@@ -347,7 +348,7 @@ namespace Presentation.Views.Reports
                     {
                         _viewModel.RepOpt.MasterRange = 1;
                         _viewModel.RepOpt.AccRange = 1;
-                        _viewModel.RepOpt.tmpMasterType1 = 2; // AccountMast
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST; // AccountMast
                         _viewModel.RepOpt.tmpRecType1 = tmpRecType1;
                         if (!_isInitialLoad)
                         {
@@ -367,7 +368,7 @@ namespace Presentation.Views.Reports
                         accName1Control.Label = "Select Group";
                         if (!_isInitialLoad)
                             accName1Control.StringValue = "";
-                        accName1Control.MasterType = 1; // AccGroup
+                        accName1Control.MasterType = MasterConstants.AGRP_MAST; // AccGroup
                         accName1Control.RecType = tmpRecType2;
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(accName1Control);
@@ -376,7 +377,7 @@ namespace Presentation.Views.Reports
                     {
                         _viewModel.RepOpt.MasterRange = 2;
                         _viewModel.RepOpt.AccRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 1; // AccGroup
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST; // AccGroup
                         _viewModel.RepOpt.tmpRecType1 = tmpRecType2;
                         if (!_isInitialLoad)
                         {
@@ -394,7 +395,7 @@ namespace Presentation.Views.Reports
                         accName1Control.Label = "Select Account";
                         if (!_isInitialLoad)
                             accName1Control.StringValue = "";
-                        accName1Control.MasterType = 2; // AccountMast
+                        accName1Control.MasterType = MasterConstants.ACC_MAST; // AccountMast
                         accName1Control.RecType = tmpRecType1;
                         if (!_isInitialLoad)
                             updateMasterName1QuaraNex(accName1Control);
@@ -403,7 +404,7 @@ namespace Presentation.Views.Reports
                     {
                         _viewModel.RepOpt.MasterRange = 3;
                         _viewModel.RepOpt.AccRange = 3;
-                        _viewModel.RepOpt.tmpMasterType1 = 2; // AccountMast
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST; // AccountMast
                         _viewModel.RepOpt.tmpRecType1 = tmpRecType1;
                         if (!_isInitialLoad)
                         {
@@ -464,7 +465,7 @@ namespace Presentation.Views.Reports
                         // The label and lookup type are set even during the first load. Only the
                         // text reset and the quaranex update wait until the load has finished.
                         itemNameControl.Label = "Specify the Group Name";
-                        itemNameControl.MasterType = 5;
+                        itemNameControl.MasterType = MasterConstants.IGRP_MAST;
                         itemNameControl.RecType = 4;
                         if (!_isInitialLoad)
                         {
@@ -475,7 +476,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel?.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 5;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.IGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 4;
                         if (!_isInitialLoad)
                         {
@@ -496,7 +497,7 @@ namespace Presentation.Views.Reports
                     {
                         itemNameControl.IsVisible = true;
                         itemNameControl.Label = "Specify the Item Name";
-                        itemNameControl.MasterType = 6;
+                        itemNameControl.MasterType = MasterConstants.ITEM_MAST;
                         itemNameControl.RecType = 3;
                         if (!_isInitialLoad)
                         {
@@ -507,7 +508,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel?.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 1;
-                        _viewModel.RepOpt.tmpMasterType1 = 6;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ITEM_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 3;
                         if (!_isInitialLoad)
                         {
@@ -542,7 +543,7 @@ namespace Presentation.Views.Reports
                         accControl.ShowAsDropdown = false;
                         accControl.HasBrowseButton = true;
                         accControl.Label = "Select Account";
-                        accControl.MasterType = 2;
+                        accControl.MasterType = MasterConstants.ACC_MAST;
                         accControl.RecType = 107;
                         if (!_isInitialLoad)
                         {
@@ -553,7 +554,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 1;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 107;
                         if (!_isInitialLoad)
                         {
@@ -570,7 +571,7 @@ namespace Presentation.Views.Reports
                         accControl.ShowAsDropdown = false;
                         accControl.HasBrowseButton = true;
                         accControl.Label = "Select Group";
-                        accControl.MasterType = 1;
+                        accControl.MasterType = MasterConstants.AGRP_MAST;
                         accControl.RecType = 2;
                         if (!_isInitialLoad)
                         {
@@ -581,7 +582,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 2;
                         if (!_isInitialLoad)
                         {
@@ -618,7 +619,7 @@ namespace Presentation.Views.Reports
                         accControl.ShowAsDropdown = false;
                         accControl.HasBrowseButton = true;
                         accControl.Label = "Select Account";
-                        accControl.MasterType = 2;
+                        accControl.MasterType = MasterConstants.ACC_MAST;
                         accControl.RecType = 1;
                         if (!_isInitialLoad)
                         {
@@ -629,7 +630,7 @@ namespace Presentation.Views.Reports
                     if (_viewModel.RepOpt != null)
                     {
                         _viewModel.RepOpt.MasterRange = 4;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 1;
                         if (!_isInitialLoad)
                         {

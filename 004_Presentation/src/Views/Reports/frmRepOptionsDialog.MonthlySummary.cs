@@ -126,7 +126,7 @@ namespace Presentation.Views.Reports
                     if (masterChs == 2)
                     {
                         option251Item.Label = isGroupMode ? "Select Parent Group" : "Select Group";
-                        option251Item.MasterType = 1;
+                        option251Item.MasterType = Controller.Constants.MasterConstants.AGRP_MAST;
                         option251Item.RecType = 2;
                     }
                     else
@@ -221,13 +221,13 @@ namespace Presentation.Views.Reports
                     {
                         option251Item.IsVisible = true;
                         option251Item.Label = "Select Group";
-                        option251Item.MasterType = 1;
+                        option251Item.MasterType = Controller.Constants.MasterConstants.AGRP_MAST;
                         option251Item.RecType = 2;
                     }
                 }
 
                 _viewModel.RepOpt.strMasterName1 = "Select Group";
-                _viewModel.RepOpt.tmpMasterType1 = 1;
+                _viewModel.RepOpt.tmpMasterType1 = Controller.Constants.MasterConstants.AGRP_MAST;
                 _viewModel.RepOpt.tmpRecType1 = 2;
                 setOptionVisibility(269, true);
                 setOptionVisibility(294, false);
@@ -272,11 +272,11 @@ namespace Presentation.Views.Reports
                 {
                     option251Item.IsVisible = true;
                     option251Item.Label = "Select Group";
-                    option251Item.MasterType = 1;
+                    option251Item.MasterType = Controller.Constants.MasterConstants.AGRP_MAST;
                     option251Item.RecType = 2;
                 }
                 _viewModel.RepOpt.strMasterName1 = "Select Group";
-                _viewModel.RepOpt.tmpMasterType1 = 1;
+                _viewModel.RepOpt.tmpMasterType1 = Controller.Constants.MasterConstants.AGRP_MAST;
                 _viewModel.RepOpt.tmpRecType1 = 2;
             }
         }
@@ -303,7 +303,7 @@ namespace Presentation.Views.Reports
             {
                 case 1:
                     _viewModel.RepOpt.Int2 = 2;
-                    _viewModel.RepOpt.tmpMasterType1 = 2;
+                    _viewModel.RepOpt.tmpMasterType1 = Controller.Constants.MasterConstants.ACC_MAST;
                     _viewModel.RepOpt.tmpRecType1 = 107;
                     _viewModel.RepOpt.strMasterName1 = "Account Name";
                     
@@ -323,7 +323,7 @@ namespace Presentation.Views.Reports
                     {
                         option251Item.IsVisible = true;
                         option251Item.Label = "Account Name";
-                        option251Item.MasterType = 2;
+                        option251Item.MasterType = Controller.Constants.MasterConstants.ACC_MAST;
                         option251Item.RecType = 107;
                         option251Item.ShowAsDropdown = false;
                         option251Item.DropdownItems = null;
@@ -338,7 +338,7 @@ namespace Presentation.Views.Reports
                     
                 case 2:
                     _viewModel.RepOpt.Int2 = 1;
-                    _viewModel.RepOpt.tmpMasterType1 = 1;
+                    _viewModel.RepOpt.tmpMasterType1 = Controller.Constants.MasterConstants.AGRP_MAST;
                     _viewModel.RepOpt.tmpRecType1 = 2;
                     _viewModel.RepOpt.strMasterName1 = "Group Name";
                     
@@ -358,7 +358,7 @@ namespace Presentation.Views.Reports
                     {
                         option251Item.IsVisible = true;
                         option251Item.Label = "Group Name";
-                        option251Item.MasterType = 1;
+                        option251Item.MasterType = Controller.Constants.MasterConstants.AGRP_MAST;
                         option251Item.RecType = 2;
                         option251Item.ShowAsDropdown = false;
                         option251Item.DropdownItems = null;
@@ -431,13 +431,13 @@ namespace Presentation.Views.Reports
                         if (isAccountMode)
                         {
                             option251Item.Label = "Account Name";
-                            option251Item.MasterType = 2;
+                            option251Item.MasterType = Controller.Constants.MasterConstants.ACC_MAST;
                             option251Item.RecType = 107;
                         }
                         else
                         {
                             option251Item.Label = "Group Name";
-                            option251Item.MasterType = 1;
+                            option251Item.MasterType = Controller.Constants.MasterConstants.AGRP_MAST;
                             option251Item.RecType = 2;
                         }
                         if (!_isInitialLoad)
@@ -458,7 +458,7 @@ namespace Presentation.Views.Reports
                         // selects the group that contains the accounts. Either way, the lookup is
                         // a group lookup (MasterType 1, RecType 2).
                         option251Item.Label = isAccountMode ? "Select Group" : "Select Parent Group";
-                        option251Item.MasterType = 1;
+                        option251Item.MasterType = Controller.Constants.MasterConstants.AGRP_MAST;
                         option251Item.RecType = 2;
                         if (!_isInitialLoad)
                         {
@@ -466,7 +466,7 @@ namespace Presentation.Views.Reports
                             updateMasterName1QuaraNex(option251Item);
                         }
                     }
-                    _viewModel.RepOpt.tmpMasterType1 = 1;
+                    _viewModel.RepOpt.tmpMasterType1 = Controller.Constants.MasterConstants.AGRP_MAST;
                     _viewModel.RepOpt.tmpRecType1 = 2;
                     break;
 
@@ -655,13 +655,13 @@ namespace Presentation.Views.Reports
                     {
                         option251Item.IsVisible = true;
                         option251Item.Label = "Select Group";
-                        option251Item.MasterType = 5;
+                        option251Item.MasterType = Controller.Constants.MasterConstants.IGRP_MAST;
                         option251Item.RecType = 4;
                     }
                 }
 
                 _viewModel.RepOpt.strMasterName1 = "Select Group";
-                _viewModel.RepOpt.tmpMasterType1 = 5;
+                _viewModel.RepOpt.tmpMasterType1 = Controller.Constants.MasterConstants.IGRP_MAST;
                 _viewModel.RepOpt.tmpRecType1 = 4;
                 // The horizontal layout always allows all three IUT choices and restores the full
                 // list.
@@ -727,11 +727,11 @@ namespace Presentation.Views.Reports
                 {
                     option251Item.IsVisible = true;
                     option251Item.Label = "Select Group";
-                    option251Item.MasterType = 5;
+                    option251Item.MasterType = Controller.Constants.MasterConstants.IGRP_MAST;
                     option251Item.RecType = 4;
                 }
                 _viewModel.RepOpt.strMasterName1 = "Select Group";
-                _viewModel.RepOpt.tmpMasterType1 = 5;
+                _viewModel.RepOpt.tmpMasterType1 = Controller.Constants.MasterConstants.IGRP_MAST;
                 _viewModel.RepOpt.tmpRecType1 = 4;
             }
         }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using Controller;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 using Constants = Controller.Constants;
 namespace Presentation.Views.Reports
@@ -30,7 +31,7 @@ namespace Presentation.Views.Reports
                         // tmpRecType1 set below (2 and 108). Otherwise the picker lists one kind
                         // of master while the report filters on another.
                         bankControl.Label = "Bank Name";
-                        bankControl.MasterType = 2; // Account type
+                        bankControl.MasterType = MasterConstants.ACC_MAST; // Account type
                         bankControl.RecType = 108;
                         // On the first load the saved pick is kept. Only a later change of
                         // selector clears it, so reopening the dialog does not wipe the user's
@@ -59,7 +60,7 @@ namespace Presentation.Views.Reports
                         _viewModel.RepOpt.SmallFont = true;
                         _viewModel.RepOpt.ApplyEffects = true;
                         _viewModel.RepOpt.lvwAllowSorting = true;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 108;
                         if (!_isInitialLoad)
                         {
@@ -146,7 +147,7 @@ namespace Presentation.Views.Reports
                     {
                         accountControl.IsVisible = true;
                         accountControl.Label = "Select Account";
-                        accountControl.MasterType = 2;
+                        accountControl.MasterType = MasterConstants.ACC_MAST;
                         // BillByBillForAllAcc switches the record type between 1 and 111. The same
                         // test is repeated for tmpRecType1 so the picker and the report stay in
                         // step.
@@ -164,7 +165,7 @@ namespace Presentation.Views.Reports
                         // MasterRange carries the choice to the report: 1 = account, 2 = group, 3
                         // = all.
                         _viewModel.RepOpt.MasterRange = 1;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = Constants.CompSettings.BillByBillForAllAcc ? 1 : 111;
                         if (!_isInitialLoad)
                         {
@@ -201,7 +202,7 @@ namespace Presentation.Views.Reports
                     {
                         accountControl.IsVisible = true;
                         accountControl.Label = "Group Name";
-                        accountControl.MasterType = 1;
+                        accountControl.MasterType = MasterConstants.AGRP_MAST;
                         // For groups the record type is 2 or 204, chosen by the same company
                         // setting as for accounts.
                         accountControl.RecType = Constants.CompSettings.BillByBillForAllAcc ? 2 : 204;
@@ -218,7 +219,7 @@ namespace Presentation.Views.Reports
                         // 3) tells them apart.
                         _viewModel.RepOpt.RepID = 205;
                         _viewModel.RepOpt.MasterRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = Constants.CompSettings.BillByBillForAllAcc ? 2 : 204;
                         if (!_isInitialLoad)
                         {
@@ -315,7 +316,7 @@ namespace Presentation.Views.Reports
                 {
                     accountControl.IsVisible = true;
                     accountControl.Label = "Specify the Account Group Name";
-                    accountControl.MasterType = 1; // 1 = Group
+                    accountControl.MasterType = MasterConstants.AGRP_MAST; // 1 = Group
                     // Record type 205 is used for both the picker and tmpRecType1 so the two
                     // agree.
                     accountControl.RecType = 205;
@@ -331,7 +332,7 @@ namespace Presentation.Views.Reports
                     // MasterRange and AccRange are set to the same value, 2 for a group and 3 for
                     // all.
                     _viewModel.RepOpt.AccRange = 2;
-                    _viewModel.RepOpt.tmpMasterType1 = 1; // Group type
+                    _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST; // Group type
                     _viewModel.RepOpt.tmpRecType1 = 205;
                     if (!_isInitialLoad)
                     {
@@ -382,7 +383,7 @@ namespace Presentation.Views.Reports
                     {
                         accountControl.IsVisible = true;
                         accountControl.Label = "Select Account";
-                        accountControl.MasterType = 2;
+                        accountControl.MasterType = MasterConstants.ACC_MAST;
                         // Record type 1 is fixed here. It does not depend on BillByBillForAllAcc
                         // as it does for ageing.
                         accountControl.RecType = 1;
@@ -398,7 +399,7 @@ namespace Presentation.Views.Reports
                         // AccRange mirrors MasterRange in every case so both range fields give the
                         // same scope.
                         _viewModel.RepOpt.AccRange = 1;
-                        _viewModel.RepOpt.tmpMasterType1 = 2;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.ACC_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 1;
                         if (!_isInitialLoad)
                         {
@@ -412,7 +413,7 @@ namespace Presentation.Views.Reports
                     {
                         accountControl.IsVisible = true;
                         accountControl.Label = "Select Group";
-                        accountControl.MasterType = 1;
+                        accountControl.MasterType = MasterConstants.AGRP_MAST;
                         // Groups use record type 2, matched by tmpRecType1 below.
                         accountControl.RecType = 2;
                         if (!_isInitialLoad)
@@ -425,7 +426,7 @@ namespace Presentation.Views.Reports
                     {
                         _viewModel.RepOpt.MasterRange = 2;
                         _viewModel.RepOpt.AccRange = 2;
-                        _viewModel.RepOpt.tmpMasterType1 = 1;
+                        _viewModel.RepOpt.tmpMasterType1 = MasterConstants.AGRP_MAST;
                         _viewModel.RepOpt.tmpRecType1 = 2;
                         if (!_isInitialLoad)
                         {
