@@ -5,6 +5,7 @@ using Presentation.ViewModels;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Controller.Constants;
 
 
 namespace Presentation.Views
@@ -154,7 +155,7 @@ namespace Presentation.Views
                     HasList = true,
                     BoxType = 5,
                     MaxChar = 40,
-                    MasterType = 6,
+                    MasterType = MasterConstants.ITEM_MAST,
                     RecType = 3,
                     MaxElmt = 10,
                     ShowAllMasters = false,

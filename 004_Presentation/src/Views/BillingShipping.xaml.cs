@@ -104,7 +104,7 @@ namespace Presentation.Views
             TxtState.BoxType = 5;
             TxtState.MaxChar = 40;
             // This uses the same value as the browse helper's RecType.
-            TxtState.MasterType = 56;
+            TxtState.MasterType = MasterConstants.STATE_MAST;
             TxtState.UpdateBrowse(stateBrHelp, false);
             TxtState.UpdateListBox(LstState);
             stateBrHelp = null;

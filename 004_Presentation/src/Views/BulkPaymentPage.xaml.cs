@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Presentation.Controls;
 using Presentation.Data;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -74,7 +75,7 @@ namespace Presentation.Views
             var columns = new System.Collections.Generic.List<GridColDef>
             {
                 new GridColDef { Name = "S.No", Width = 50 },
-                new GridColDef { Name = "Party", Width = 150, EditorType = "QuaraNex", Hint = "Select Party", HasList = true, BoxType = 5, MaxChar = 40, MasterType = 2, RecType = 103, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true },
+                new GridColDef { Name = "Party", Width = 150, EditorType = "QuaraNex", Hint = "Select Party", HasList = true, BoxType = 5, MaxChar = 40, MasterType = MasterConstants.ACC_MAST, RecType = 103, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true },
                 new GridColDef { Name = "Ref. No.", Width = 80, EditorType = "QuaraNex", Hint = "Ref No", HasList = false, BoxType = 0 },
                 new GridColDef { Name = "Ref. Date", Width = 90, EditorType = "QuaraNex", Hint = "DD-MM-YYYY", HasList = false, BoxType = 2 },
                 new GridColDef { Name = "Due Date", Width = 90, EditorType = "QuaraNex", Hint = "DD-MM-YYYY", HasList = false, BoxType = 2 },

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Presentation.Controls;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -207,13 +208,13 @@ namespace Presentation.Views
                 if (isGroup)
                 {
                     TxtName.RecType = 4;
-                    TxtName.MasterType = 5;
+                    TxtName.MasterType = MasterConstants.IGRP_MAST;
                     helper.RecType = 4;
                 }
                 else
                 {
                     TxtName.RecType = 3;
-                    TxtName.MasterType = 6;
+                    TxtName.MasterType = MasterConstants.ITEM_MAST;
                     helper.RecType = 3;
                 }
             }
@@ -222,7 +223,7 @@ namespace Presentation.Views
                 if (isGroup)
                 {
                     TxtName.RecType = Controller.Constants.CompSettings.BillByBillForAllAcc ? 2 : 204;
-                    TxtName.MasterType = 1;
+                    TxtName.MasterType = MasterConstants.AGRP_MAST;
                     // The helper copies the box's RecType, so both always use the same value from
                     // the 2/204 or 1/111 pair.
                     helper.RecType = TxtName.RecType;
@@ -230,7 +231,7 @@ namespace Presentation.Views
                 else
                 {
                     TxtName.RecType = Controller.Constants.CompSettings.BillByBillForAllAcc ? 1 : 111;
-                    TxtName.MasterType = 2;
+                    TxtName.MasterType = MasterConstants.ACC_MAST;
                     helper.RecType = TxtName.RecType;
                 }
             }
@@ -319,14 +320,14 @@ namespace Presentation.Views
             {
                 // M/C Group
                 TxtMCName.RecType = 14;
-                TxtMCName.MasterType = 10;
+                TxtMCName.MasterType = MasterConstants.MCGRP_MAST;
                 helper.RecType = 14;
             }
             else
             {
                 // M/C
                 TxtMCName.RecType = 10;
-                TxtMCName.MasterType = 11;
+                TxtMCName.MasterType = MasterConstants.MC_MAST;
                 helper.RecType = 10;
             }
 
@@ -385,14 +386,14 @@ namespace Presentation.Views
             {
                 // Item Group
                 TxtItemName.RecType = 4;
-                TxtItemName.MasterType = 5;
+                TxtItemName.MasterType = MasterConstants.IGRP_MAST;
                 helper.RecType = 4;
             }
             else
             {
                 // Item
                 TxtItemName.RecType = 3;
-                TxtItemName.MasterType = 6;
+                TxtItemName.MasterType = MasterConstants.ITEM_MAST;
                 helper.RecType = 3;
             }
 

@@ -12,6 +12,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Automation;
 using System.Windows;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -21,7 +22,7 @@ namespace Presentation.Views
         /// This master type is used for every series group lookup on this page: validation, Alt+M
         /// modify and the saved-check on close.
         /// </summary>
-        private const int SeriesGroupMasterType = 51;
+        private const int SeriesGroupMasterType = MasterConstants.VCH_SERIES_GRP_MAST;
 
         public Config_VSGrp(int vchType = 0)
         {

@@ -113,7 +113,7 @@ namespace Presentation.Views
             foreach (string name in itemColNames) defs.Add(new GridColDef { Name = name });
             // The item cell picks from the item masters as the physical stock grid's does (the grid makes each
             // column's editor from its definition).
-            defs[0] = new GridColDef { Name = "Item", HasList = true, BoxType = 5, MaxChar = 40, MasterType = 6, RecType = 3, MaxElmt = 10, ShowListAtStartup = true };
+            defs[0] = new GridColDef { Name = "Item", HasList = true, BoxType = 5, MaxChar = 40, MasterType = MasterConstants.ITEM_MAST, RecType = 3, MaxElmt = 10, ShowListAtStartup = true };
             grdItem.FixedCols = 1;                 // column 0: S.N.; the named columns are 1 to 26
             grdItem.LoadColumns(defs);
             grdItem.SetColumnHeader(0, "S.N.");
@@ -453,12 +453,12 @@ namespace Presentation.Views
         private void applyPartyMasterForVchType(short vchType)
         {
             var help = new CBrHelp1 { MaxElmt = 10, ShowAllMasters = false, RecType = 1 };
-            txtParty.MasterType = 2;
+            txtParty.MasterType = MasterConstants.ACC_MAST;
             if (vchType == VoucherConstants.STOCK_TRANSFER)
             {
                 help.RecType = 10;
                 help.ShowAllMastForUser = true;
-                txtParty.MasterType = 11;
+                txtParty.MasterType = MasterConstants.MC_MAST;
             }
             txtParty.UpdateBrowse(help, false);
             txtParty.UpdateListBox(lstParty);

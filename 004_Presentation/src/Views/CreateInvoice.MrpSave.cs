@@ -72,19 +72,19 @@ namespace Presentation.Views
             if (vchType == VoucherConstants.SALE || vchType == VoucherConstants.SALE_RETURN || vchType == VoucherConstants.SALE_QUOTATION || vchType == VoucherConstants.SALE_ORDER)
             {
                 txtSaleType.MaxChar = 30;
-                txtSaleType.MasterType = 13;
+                txtSaleType.MasterType = MasterConstants.ST_MAST;
                 lApp.RecType = 12;
             }
             else if (vchType == VoucherConstants.PURCHASE || vchType == VoucherConstants.PURCHASE_ORDER || vchType == VoucherConstants.PURCHASE_QUOTATION || vchType == VoucherConstants.PURCHASE_RETURN || vchType == VoucherConstants.MATERIAL_RECEIPT)
             {
                 txtSaleType.MaxChar = 30;
-                txtSaleType.MasterType = 14;
+                txtSaleType.MasterType = MasterConstants.PT_MAST;
                 lApp.RecType = 13;
             }
             else
             {
                 txtSaleType.MaxChar = 30;
-                txtSaleType.MasterType = 13;
+                txtSaleType.MasterType = MasterConstants.ST_MAST;
                 lApp.RecType = 12;
             }
 
@@ -100,7 +100,7 @@ namespace Presentation.Views
             txtSalePurcAcc.MaxChar = 40;
             txtSalePurcAcc.MaxElmt = 10;
             txtSalePurcAcc.ShowListAtStartup = true;
-            txtSalePurcAcc.MasterType = 2;
+            txtSalePurcAcc.MasterType = MasterConstants.ACC_MAST;
             var lApp1 = new CBrHelp1();
             lApp1.MaxElmt = 10;
             lApp1.ShowAllMasters = false;
@@ -125,12 +125,12 @@ namespace Presentation.Views
             if (vchType == VoucherConstants.PURCHASE_INDENT)
             {
                 lApp2.RecType = 28;
-                txtWarehouse.MasterType = 33;
+                txtWarehouse.MasterType = MasterConstants.EXECUTIVE_MAST;
             }
             else
             {
                 lApp2.RecType = 10;
-                txtWarehouse.MasterType = 11;
+                txtWarehouse.MasterType = MasterConstants.MC_MAST;
             }
             txtWarehouse.UpdateBrowse(lApp2, false);
             txtWarehouse.UpdateListBox(lstWarehouse);
@@ -157,7 +157,7 @@ namespace Presentation.Views
             lApp3.MaxElmt = 10;
             lApp3.ShowAllMasters = false;
             lApp3.RecType = 15;
-            txtSalesman.MasterType = 19;
+            txtSalesman.MasterType = MasterConstants.BROKER_MAST;
             txtSalesman.UpdateBrowse(lApp3, false);
             txtSalesman.UpdateListBox(lstSalesman);
             txtSalesman.BoxType = 5;

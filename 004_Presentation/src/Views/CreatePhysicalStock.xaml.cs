@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using System.Windows.Threading;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -74,7 +75,7 @@ namespace Presentation.Views
             var columns = new List<GridColDef>
             {
                 new (){ Name = "#" , Width = 60 },
-                new () { Name = "Item Name"  				, Width = 350, EditorType = "QuaraNex", Hint = "Enter Item Name" 	, HasList = true, BoxType = 5, MaxChar = 40 , MasterType = 6, RecType = 3, MaxElmt = 10, ShowAllMasters = false , ShowListAtStartup = true	},
+                new () { Name = "Item Name"  				, Width = 350, EditorType = "QuaraNex", Hint = "Enter Item Name" 	, HasList = true, BoxType = 5, MaxChar = 40 , MasterType = MasterConstants.ITEM_MAST, RecType = 3, MaxElmt = 10, ShowAllMasters = false , ShowListAtStartup = true	},
                 new () { Name = "Physical Stock Main"		, Width = 120 , Hint = "Enter Value"		, HasList = false, BoxType = 1 },
                 new () { Name = "Physical Stock Alt." 		, Width = 120 , Hint = "Enter Value"		, HasList = false, BoxType = 1 	},
                 new () { Name = "Book Stock Main"			, Width = 120 , Hint = "Enter Value"		, HasList = false, BoxType = 1 	},

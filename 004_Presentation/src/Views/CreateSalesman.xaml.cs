@@ -3,6 +3,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -159,7 +160,7 @@ namespace Presentation.Views
             brAccHead.RecType = 107;
 
             // Credit A/C
-            txtCreditAcc.MasterType = 2;
+            txtCreditAcc.MasterType = MasterConstants.ACC_MAST;
             lstCreditAcc.Visibility = System.Windows.Visibility.Visible;
             txtCreditAcc.BoxType = 5;
             txtCreditAcc.MaxChar = 40;
@@ -170,7 +171,7 @@ namespace Presentation.Views
             txtCreditAcc.ShowListAtStartup = true;
 
             // Debit A/C (Sale)
-            txtDebitAccSale.MasterType = 2;
+            txtDebitAccSale.MasterType = MasterConstants.ACC_MAST;
             lstDebitAccSale.Visibility = System.Windows.Visibility.Visible;
             txtDebitAccSale.BoxType = 5;
             txtDebitAccSale.MaxChar = 40;
@@ -181,7 +182,7 @@ namespace Presentation.Views
             txtDebitAccSale.UpdateListBox(lstDebitAccSale);
 
             // Debit A/C (Purchase)
-            txtDebitAccPurchase.MasterType = 2;
+            txtDebitAccPurchase.MasterType = MasterConstants.ACC_MAST;
             lstDebitAccPurchase.Visibility = System.Windows.Visibility.Visible;
             txtDebitAccPurchase.BoxType = 5;
             txtDebitAccPurchase.MaxChar = 40;

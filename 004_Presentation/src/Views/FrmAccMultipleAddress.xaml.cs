@@ -522,7 +522,7 @@ namespace Presentation.Views
                 new GridColDef {
                     Name = ColName_State, Width = Width_State, EditorType = "QuaraNex",
                     Hint = "Select State", HasList = true, BoxType = 5, MaxChar = 40,
-                    MasterType = 56, RecType = 56, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true
+                    MasterType = MasterConstants.STATE_MAST, RecType = 56, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true
                 },
                 new GridColDef { Name = ColName_Station, Width = Width_Station, EditorType = "QuaraNex", BoxType = 0, MaxChar = 50 },
                 new GridColDef { Name = ColName_Distance, Width = Width_Distance, EditorType = "QuaraNex", BoxType = 1, MaxChar = 10 },
@@ -554,7 +554,7 @@ namespace Presentation.Views
             _editorState = new QuaraNex();
             _editorState.BoxType = 5;
             _editorState.MaxChar = 40;
-            _editorState.MasterType = 56;
+            _editorState.MasterType = MasterConstants.STATE_MAST;
             _editorState.MaxElmt = 10;
             _editorState.ShowListAtStartup = true;
             _editorState.Hint = "Select State";

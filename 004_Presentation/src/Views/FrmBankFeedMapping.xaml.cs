@@ -7,6 +7,7 @@ using Controller.Services;
 using Presentation.Commands;
 using Presentation.Controls;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -93,7 +94,7 @@ namespace Presentation.Views
             LstAccount.Visibility = Visibility.Visible;
             LstAccount.Items.Clear();
             TxtAccount.BoxType = 5;
-            TxtAccount.MasterType = 2;
+            TxtAccount.MasterType = MasterConstants.ACC_MAST;
             TxtAccount.MaxChar = 40;
             TxtAccount.MaxElmt = 8;
             // The filter's element count matches the box's MaxElmt of 8.

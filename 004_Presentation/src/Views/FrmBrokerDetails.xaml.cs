@@ -106,7 +106,7 @@ public partial class FrmBrokerDetails : Page
         browse.ShowAllMasters = false;
         browse.RecType = 15;
 
-        TxtBrokerName.MasterType = 19;
+        TxtBrokerName.MasterType = MasterConstants.BROKER_MAST;
         TxtBrokerName.UpdateBrowse(browse, false);
         TxtBrokerName.UpdateListBox(LstBrokerName);
         TxtBrokerName.BoxType = 5;

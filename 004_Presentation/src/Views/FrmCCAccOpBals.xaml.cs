@@ -11,6 +11,7 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -98,7 +99,7 @@ namespace Presentation.Views
             var colDef = new List<GridColDef>
             {
                 new GridColDef { Name = "#",            Width = 50 },
-                new GridColDef { Name = "Account Name",  Width = 300, EditorType = "QuaraNex",   Hint = "Select Account",  HasList = true, BoxType = 5, MaxChar = 40, MasterType = 2, RecType = 1, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true },
+                new GridColDef { Name = "Account Name",  Width = 300, EditorType = "QuaraNex",   Hint = "Select Account",  HasList = true, BoxType = 5, MaxChar = 40, MasterType = MasterConstants.ACC_MAST, RecType = 1, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true },
                 new GridColDef { Name = "D/C",           Width = 70,  Hint = "D/C",                MaxChar = 1,  BoxType = 7 },
                 new GridColDef { Name = "Op Bal.",       Width = 150, Hint = "0.00",               BoxType = 1 },
             };
@@ -119,7 +120,7 @@ namespace Presentation.Views
 
             grdCCOpBal.AssignEditors(new List<QuaraNex>
             {
-                new QuaraNex { BoxType = 5, Hint = "Select Account", MaxChar = 40, MasterType = 2 },
+                new QuaraNex { BoxType = 5, Hint = "Select Account", MaxChar = 40, MasterType = MasterConstants.ACC_MAST },
                 new QuaraNex { BoxType = 7, Hint = "D/C",           MaxChar = 1 },
                 new QuaraNex { BoxType = 1, Hint = "0.00" },
             });

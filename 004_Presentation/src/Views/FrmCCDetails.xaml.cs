@@ -196,7 +196,7 @@ namespace Presentation.Views
             {
                 new GridColDef { Name = "#",             Width = 50 },
                 new GridColDef { Name = "Cost Centre",   Width = 240, EditorType = "QuaraNex", Hint = "Select Cost Centre",
-                                 HasList = true, BoxType = 5, MaxChar = 40, MasterType = 4, RecType = 5,
+                                 HasList = true, BoxType = 5, MaxChar = 40, MasterType = MasterConstants.CC_MAST, RecType = 5,
                                  MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true },
                 new GridColDef { Name = "Amount ( Rs. )", Width = 130, Hint = "0.00",        BoxType = 1 },
                 new GridColDef { Name = "D/C",            Width = 70,  Hint = "D/C", MaxChar = 1, BoxType = 7 },
@@ -226,7 +226,7 @@ namespace Presentation.Views
                 BoxType = 5,                      // CCName
                 Hint = "Select Cost Centre",
                 MaxChar = 40,
-                MasterType = 4
+                MasterType = MasterConstants.CC_MAST
             };
             // Unsubscribe before subscribing so running this setup again never attaches a handler
             // twice.

@@ -111,7 +111,7 @@ namespace Presentation.Views
             CBrHelp1 cBrHelp1 = new CBrHelp1 { MaxElmt = 5, RecType = 102 };
             LstAdjustmentAccount.Visibility = Visibility.Visible;
             TxtAdjustmentAccount.BoxType = 5;
-            TxtAdjustmentAccount.MasterType = 2;
+            TxtAdjustmentAccount.MasterType = MasterConstants.ACC_MAST;
             TxtAdjustmentAccount.MaxChar = 40;
             TxtAdjustmentAccount.MaxElmt = 5;
             TxtAdjustmentAccount.UpdateBrowse(cBrHelp1);

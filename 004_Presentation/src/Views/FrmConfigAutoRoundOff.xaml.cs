@@ -199,7 +199,7 @@ namespace Presentation.Views
             TxtBillSundryUpper.MaxElmt = 10;
             TxtBillSundryUpper.ShowListAtStartup = true;
 
-            TxtBillSundryUpper.MasterType = 9;
+            TxtBillSundryUpper.MasterType = MasterConstants.BS_MAST;
             CBrHelp1 cBrHelp1 = new CBrHelp1();
             cBrHelp1.MaxElmt = 10;
             cBrHelp1.ShowAllMasters = false;
@@ -243,7 +243,7 @@ namespace Presentation.Views
             TxtBillSundryLower.MaxElmt = 10;
             TxtBillSundryLower.ShowListAtStartup = true;
 
-            TxtBillSundryLower.MasterType = 9;
+            TxtBillSundryLower.MasterType = MasterConstants.BS_MAST;
             CBrHelp1 cBrHelp1 = new CBrHelp1();
             cBrHelp1.MaxElmt = 10;
             cBrHelp1.ShowAllMasters = false;

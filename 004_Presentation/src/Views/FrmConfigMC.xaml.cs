@@ -7,6 +7,7 @@ using Controller.Helpers;
 using Presentation.Commands;
 using Presentation.Controls;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -82,7 +83,7 @@ namespace Presentation.Views
         CBrHelp1 hlpMC = new CBrHelp1 { MaxElmt = 5, RecType = 10 };
         TxtOneMC.BoxType         = 5;
         TxtOneMC.MaxChar         = 40;
-        TxtOneMC.MasterType      = 11;
+        TxtOneMC.MasterType      = MasterConstants.MC_MAST;
         TxtOneMC.RecType         = 10;
         TxtOneMC.ShowListAtStartup = true;
         TxtOneMC.UpdateBrowse(hlpMC);
@@ -92,7 +93,7 @@ namespace Presentation.Views
         CBrHelp1 hlpGrp = new CBrHelp1 { MaxElmt = 5, RecType = 14 };
         TxtMCGroup.BoxType         = 5;
         TxtMCGroup.MaxChar         = 40;
-        TxtMCGroup.MasterType      = 10;
+        TxtMCGroup.MasterType      = MasterConstants.MCGRP_MAST;
         TxtMCGroup.RecType         = 14;
         TxtMCGroup.ShowListAtStartup = true;
         TxtMCGroup.UpdateBrowse(hlpGrp);

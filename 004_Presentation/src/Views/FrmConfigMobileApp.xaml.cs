@@ -136,7 +136,7 @@ namespace Presentation.Views
             LstWarehouse.Items.Clear();
 
             TxtWarehouse.BoxType = 5;
-            TxtWarehouse.MasterType = 11;
+            TxtWarehouse.MasterType = MasterConstants.MC_MAST;
             TxtWarehouse.MaxElmt = 3;
             TxtWarehouse.UpdateBrowse(brWareHouseHelper, false);
             TxtWarehouse.UpdateListBox(LstWarehouse);
@@ -157,7 +157,7 @@ namespace Presentation.Views
                 lst.Items.Add(s);
 
             txt.BoxType = 4;
-            txt.MasterType = 21;
+            txt.MasterType = MasterConstants.SERIES_MAST;
             txt.MaxElmt = 3;
             txt.UpdateListBox(lst);
             txt.ShowListAtStartup = true;

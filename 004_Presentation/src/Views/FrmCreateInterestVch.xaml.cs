@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Presentation.Controls;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -138,7 +139,7 @@ namespace Presentation.Views
                 RecType = 102,
             };
             LstPayableParty.Visibility = Visibility.Visible;
-            TxtIntPayableAcc.MasterType    = 2;
+            TxtIntPayableAcc.MasterType    = MasterConstants.ACC_MAST;
             TxtIntPayableAcc.BoxType       = 5;
             TxtIntPayableAcc.MaxChar       = 40;
             TxtIntPayableAcc.MaxElmt       = 5;
@@ -153,7 +154,7 @@ namespace Presentation.Views
                 RecType = 102,
             };
             LstParty.Visibility = Visibility.Visible;
-            TxtIntRecAcc.MasterType    = 2;
+            TxtIntRecAcc.MasterType    = MasterConstants.ACC_MAST;
             TxtIntRecAcc.BoxType       = 5;
             TxtIntRecAcc.MaxChar       = 40;
             TxtIntRecAcc.MaxElmt       = 5;
@@ -181,7 +182,7 @@ namespace Presentation.Views
                 RecType = 102,
             };
             LstTDSAccount.Visibility = Visibility.Visible;
-            TxtTDSAccount.MasterType = 2;
+            TxtTDSAccount.MasterType = MasterConstants.ACC_MAST;
             TxtTDSAccount.BoxType    = 5;
             TxtTDSAccount.MaxChar    = 40;
             TxtTDSAccount.MaxElmt    = 5;

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.Controls;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -95,7 +96,7 @@ namespace Presentation.Views
             // only while ItemsSource is unset.
             LstAccountGroup.Items.Clear();
             TxtAccountGroup.BoxType = CustomTextBoxType.Master;
-            TxtAccountGroup.MasterType = 1;
+            TxtAccountGroup.MasterType = MasterConstants.AGRP_MAST;
             TxtAccountGroup.UpdateBrowse(accountGroupHelp, false);
             TxtAccountGroup.UpdateListBox(LstAccountGroup);
 
@@ -120,7 +121,7 @@ namespace Presentation.Views
 
             LstItemGroup.Items.Clear();
             TxtItemGroup.BoxType = CustomTextBoxType.Master;
-            TxtItemGroup.MasterType = 5;
+            TxtItemGroup.MasterType = MasterConstants.IGRP_MAST;
             TxtItemGroup.UpdateBrowse(itemGroupHelp, false);
             TxtItemGroup.UpdateListBox(LstItemGroup);
 
@@ -144,7 +145,7 @@ namespace Presentation.Views
 
             LstWarehouseGroup.Items.Clear();
             TxtWarehouseGroup.BoxType = CustomTextBoxType.Master;
-            TxtWarehouseGroup.MasterType = 10;
+            TxtWarehouseGroup.MasterType = MasterConstants.MCGRP_MAST;
             TxtWarehouseGroup.UpdateBrowse(warehouseGroupHelp, false);
             TxtWarehouseGroup.UpdateListBox(LstWarehouseGroup);
 

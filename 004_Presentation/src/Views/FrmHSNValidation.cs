@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Presentation.Controls;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -40,7 +41,7 @@ namespace Presentation.Views
 
             TxtGroup.BoxType = 5;
             TxtGroup.MaxChar = 40;
-            TxtGroup.MasterType = 5;
+            TxtGroup.MasterType = MasterConstants.IGRP_MAST;
             // The help object is configured before UpdateBrowse receives it.
             var objHelp = new CBrHelp1();
             objHelp.MaxElmt = 10;

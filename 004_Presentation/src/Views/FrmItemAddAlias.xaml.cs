@@ -9,6 +9,7 @@ using Presentation.Data;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -249,7 +250,7 @@ namespace Presentation.Views
                         HasList = true,
                         BoxType = 5,
                         MaxChar = 10,
-                        MasterType = 8,
+                        MasterType = MasterConstants.UNIT_MAST,
                         RecType = 7,
                         MaxElmt = 10,
                         ShowAllMasters = false,

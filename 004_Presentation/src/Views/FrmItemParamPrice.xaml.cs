@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -33,7 +34,7 @@ namespace Presentation.Views
             // Initialize input fields
             TxtItemName.BoxType = (int)Controls.QuaraNex.Types.Alphanum;
             TxtItemName.MaxChar = 40;
-            TxtItemName.MasterType = 6;
+            TxtItemName.MasterType = MasterConstants.ITEM_MAST;
             TxtWefDate.BoxType = (int)Controls.QuaraNex.Types.Date;
             TxtWefDate.MaxChar = 10;
             TxtDate.BoxType = (int)Controls.QuaraNex.Types.Date;

@@ -11,6 +11,7 @@ using Presentation.Controls;
 using Presentation.Data;
 using Presentation.Views;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -72,7 +73,7 @@ namespace Presentation.Views
 
             TxtSpecifyItem.BoxType = 5;
             TxtSpecifyItem.MaxChar = 40;
-            TxtSpecifyItem.MasterType = 6;
+            TxtSpecifyItem.MasterType = MasterConstants.ITEM_MAST;
 
             brSpecifyItemH1.MaxElmt = 10;
             brSpecifyItemH1.RecType = 3;
@@ -99,7 +100,7 @@ namespace Presentation.Views
 
             TxtSelectWarehouse.BoxType = 5;
             TxtSelectWarehouse.MaxChar = 20;
-            TxtSelectWarehouse.MasterType = 11;
+            TxtSelectWarehouse.MasterType = MasterConstants.MC_MAST;
 
             CBrHelp1 brWarehouseH1 = new CBrHelp1();
             brWarehouseH1.MaxElmt = 10;

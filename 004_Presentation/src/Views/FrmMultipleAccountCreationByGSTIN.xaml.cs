@@ -11,6 +11,7 @@ using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
 using Controller.Helpers;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -348,7 +349,7 @@ namespace Presentation.Views
             TxtParentGroup.ShowListAtStartup = true;
             TxtParentGroup.UpdateBrowse(objBrowse, false);
             TxtParentGroup.UpdateListBox(LstParentGroup, PopupParentGroup);
-            TxtParentGroup.MasterType = 1;
+            TxtParentGroup.MasterType = MasterConstants.AGRP_MAST;
 
             TxtParentGroup.ValidateEntry += txtGroup_ValidateEntry;
             // Once the user has actually confirmed a selection, propagate it to
@@ -410,7 +411,7 @@ namespace Presentation.Views
                 new GridColDef { Name = "S.No", Width = 50, IsReadOnly = true },
                 new GridColDef { Name = "GSTIN", Width = 160, BoxType = 0, MaxChar = 15 },
                 new GridColDef { Name = "Party Name", Width = 300, BoxType = 0, MaxChar = 40 },
-                new GridColDef { Name = "Parent Group", Width = 200, BoxType = 5, HasList = true, MaxChar = 40, MasterType = 1, RecType = 2, MaxElmt = 10, ShowListAtStartup = true },
+                new GridColDef { Name = "Parent Group", Width = 200, BoxType = 5, HasList = true, MaxChar = 40, MasterType = MasterConstants.AGRP_MAST, RecType = 2, MaxElmt = 10, ShowListAtStartup = true },
                 new GridColDef { Name = "Type of Dealer", Width = 120, BoxType = 4, HasList = true, MaxChar = 40, ShowListAtStartup = true, FixedListItems = dealerTypes },
                 new GridColDef { Name = "Address1", Width = 260, BoxType = 0, MaxChar = 40 },
                 new GridColDef { Name = "Address2", Width = 260, BoxType = 0, MaxChar = 40 },

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Controls;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -78,7 +79,7 @@ namespace Presentation.Views
             TxtGroupOfAccounts.MaxElmt = 100;
             TxtGroupOfAccounts.ShowListAtStartup = true;
             TxtGroupOfAccounts.RecType = 2;
-            TxtGroupOfAccounts.MasterType = 1;
+            TxtGroupOfAccounts.MasterType = MasterConstants.AGRP_MAST;
             var help = new CBrHelp1 { MaxElmt = 100, ShowAllMasters = false, RecType = 2 };
             TxtGroupOfAccounts.UpdateBrowse(help, false);
             TxtGroupOfAccounts.UpdateListBox(LstGroupOfAccounts);
@@ -103,17 +104,17 @@ namespace Presentation.Views
             // Matching ignores case. Any other text, including an empty string, falls back to the
             // Account settings.
             if (string.Equals(vm.SelectedMasterType, "Account", System.StringComparison.OrdinalIgnoreCase))
-            { TxtGroupOfAccounts.RecType = 2;  TxtGroupOfAccounts.MasterType = 1;  help.RecType = 2;  }
+            { TxtGroupOfAccounts.RecType = 2;  TxtGroupOfAccounts.MasterType = MasterConstants.AGRP_MAST;  help.RecType = 2;  }
             else if (string.Equals(vm.SelectedMasterType, "Item", System.StringComparison.OrdinalIgnoreCase))
-            { TxtGroupOfAccounts.RecType = 4;  TxtGroupOfAccounts.MasterType = 5;  help.RecType = 4;  }
+            { TxtGroupOfAccounts.RecType = 4;  TxtGroupOfAccounts.MasterType = MasterConstants.IGRP_MAST;  help.RecType = 4;  }
             else if (string.Equals(vm.SelectedMasterType, "Warehouse", System.StringComparison.OrdinalIgnoreCase))
-            { TxtGroupOfAccounts.RecType = 10; TxtGroupOfAccounts.MasterType = 11; help.RecType = 10; }
+            { TxtGroupOfAccounts.RecType = 10; TxtGroupOfAccounts.MasterType = MasterConstants.MC_MAST; help.RecType = 10; }
             else if (string.Equals(vm.SelectedMasterType, "Cost Centre", System.StringComparison.OrdinalIgnoreCase))
-            { TxtGroupOfAccounts.RecType = 6;  TxtGroupOfAccounts.MasterType = 3;  help.RecType = 6;  }
+            { TxtGroupOfAccounts.RecType = 6;  TxtGroupOfAccounts.MasterType = MasterConstants.CCGRP_MAST;  help.RecType = 6;  }
             else if (string.Equals(vm.SelectedMasterType, "Contact", System.StringComparison.OrdinalIgnoreCase))
-            { TxtGroupOfAccounts.RecType = 27; TxtGroupOfAccounts.MasterType = 34; help.RecType = 27; }
+            { TxtGroupOfAccounts.RecType = 27; TxtGroupOfAccounts.MasterType = MasterConstants.CONT_GRP_MAST; help.RecType = 27; }
             else
-            { TxtGroupOfAccounts.RecType = 2;  TxtGroupOfAccounts.MasterType = 1;  help.RecType = 2;  }
+            { TxtGroupOfAccounts.RecType = 2;  TxtGroupOfAccounts.MasterType = MasterConstants.AGRP_MAST;  help.RecType = 2;  }
 
             // The browse source is replaced before the list box is refreshed from it.
             TxtGroupOfAccounts.UpdateBrowse(help, false);

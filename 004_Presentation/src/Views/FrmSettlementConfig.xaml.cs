@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using Controller.Constants;
 using Key   = System.Windows.Input.Key;
 using TextBox = System.Windows.Controls.TextBox;
 
@@ -129,7 +130,7 @@ namespace Presentation.Views
 			textBox.MaxElmt           = 100;
 			textBox.ShowListAtStartup = true;
 			textBox.RecType           = 1;
-			textBox.MasterType        = 2;
+			textBox.MasterType        = MasterConstants.ACC_MAST;
 
 			// Configure Help
 			CBrHelp1 help = new CBrHelp1();

@@ -33,12 +33,12 @@ namespace Presentation.Views
                 grid.SetColumnHeader(0, "S.N.");
                 grid.AssignEditors(new List<QuaraNex>
                 {
-                    new QuaraNex { BoxType = 5, Hint = "Select Item", MaxChar = 40, MasterType = 6, RecType = MasterConstants.H1_ITEM },
+                    new QuaraNex { BoxType = 5, Hint = "Select Item", MaxChar = 40, MasterType = MasterConstants.ITEM_MAST, RecType = MasterConstants.H1_ITEM },
                     new QuaraNex { BoxType = 1, MaxDecimal = CompSettings.QtyDecimal },
                     new QuaraNex { BoxType = 0, MaxChar = 40 },
                     new QuaraNex { BoxType = 1, MaxDecimal = CompSettings.CurDecimal },
                     new QuaraNex { BoxType = 1, MaxDecimal = CompSettings.CurDecimal },
-                    new QuaraNex { BoxType = 5, Hint = "Select Warehouse", MaxChar = 40, MasterType = 11, RecType = MasterConstants.H1_MC }
+                    new QuaraNex { BoxType = 5, Hint = "Select Warehouse", MaxChar = 40, MasterType = MasterConstants.MC_MAST, RecType = MasterConstants.H1_MC }
                 });
                 // A warehouse per item only where the company keeps them so; else each side has its own above the grid.
                 grid.SetColumnVisibility(SJ.COL_MC, CompSettings.MultiGodown && vm.m_MCAtItemLevel);

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Controller;
 using Constants = Controller.Constants;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -152,7 +153,7 @@ namespace Presentation.Views
             LstTDSCategory.Visibility = Visibility.Visible;
 
             TxtTDSCategory.BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters;
-            TxtTDSCategory.MasterType = 22;
+            TxtTDSCategory.MasterType = MasterConstants.TDS_MAST;
             TxtTDSCategory.MaxChar = 40;
             TxtTDSCategory.MaxElmt = 5;
             TxtTDSCategory.ShowListAtStartup = true;

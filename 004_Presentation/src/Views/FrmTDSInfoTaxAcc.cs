@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.ViewModels;
 using Presentation.Controls;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -48,7 +49,7 @@ namespace Presentation.Views
         {
             LstTDSCategory.Visibility = System.Windows.Visibility.Visible;
             TxtTDSCategory.BoxType = 5;
-            TxtTDSCategory.MasterType = 22;
+            TxtTDSCategory.MasterType = MasterConstants.TDS_MAST;
             TxtTDSCategory.MaxChar = 40;
             TxtTDSCategory.MaxElmt = 5;
             TxtTDSCategory.ShowListAtStartup = true;

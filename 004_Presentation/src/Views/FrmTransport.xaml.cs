@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Navigation;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -380,7 +381,7 @@ namespace Presentation.Views
                 LstState.Items.Clear();
                 TxtState.BoxType = 5;
                 TxtState.MaxChar = 40;
-                TxtState.MasterType = 56;
+                TxtState.MasterType = MasterConstants.STATE_MAST;
                 TxtState.UpdateBrowse(cObjBrhelp2);
                 TxtState.UpdateListBox(LstState);
                 cObjBrhelp2 = null;

@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Interop;
+using Controller.Constants;
 namespace Presentation.Views
 {
     public partial class FrmTransporterID : Page
@@ -283,7 +284,7 @@ namespace Presentation.Views
                     HasList = true,
                     BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters,
                     RecType = 56,
-                    MasterType = 56,
+                    MasterType = MasterConstants.STATE_MAST,
                     MaxElmt = 50,
                     ShowListAtStartup = true
                 },
@@ -424,7 +425,7 @@ namespace Presentation.Views
                     HasList = true,
                     BoxType = Presentation.Controls.QuaraNex.InputBoxType.Masters,
                     RecType = 56,
-                    MasterType = 56,
+                    MasterType = MasterConstants.STATE_MAST,
                     MaxElmt = 50,
                     ShowListAtStartup = true
                 }

@@ -15,6 +15,7 @@ using Presentation.Data;
 using Presentation.Services;
 using Presentation.ViewModels;
 using Presentation.Views.Reports;
+using Controller.Constants;
 namespace Presentation.Views
 {
     public partial class FrmUpdateTransportDet : Page
@@ -163,7 +164,7 @@ namespace Presentation.Views
                 new GridColDef { Name = "Date", Width = 100, EditorType = "QuaraNex", BoxType = 2, Hint = "DD-MM-YYYY", IsReadOnly = true },
                 new GridColDef { Name = "Vch./Bill No", Width = 110, EditorType = "QuaraNex", BoxType = 0, Hint = "Enter Vch No", IsReadOnly = true },
                 new GridColDef { Name = "Party Name", Width = 150, EditorType = "QuaraNex", BoxType = 0, Hint = "Enter Party Name", IsReadOnly = true },
-                new GridColDef { Name = "Transporter", Width = 150, EditorType = "QuaraNex", BoxType = 5, HasList = true, MasterType = 33, MaxChar = 30, ShowListAtStartup = true },
+                new GridColDef { Name = "Transporter", Width = 150, EditorType = "QuaraNex", BoxType = 5, HasList = true, MasterType = MasterConstants.EXECUTIVE_MAST, MaxChar = 30, ShowListAtStartup = true },
                 new GridColDef { Name = "GR/RR No.", Width = 130, EditorType = "QuaraNex", BoxType = 0 },
                 new GridColDef { Name = "GR Date", Width = 110, EditorType = "QuaraNex", BoxType = 2, Hint = "DD-MM-YYYY" },
                 new GridColDef { Name = "Vehicle No.", Width = 120, EditorType = "QuaraNex", BoxType = 0 },

@@ -8,6 +8,7 @@ using Presentation.Controls;
 using Presentation.Services;
 using System.Windows.Threading;
 using Heimdall;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -196,7 +197,7 @@ namespace Presentation.Views
             LstBranchForUser.Items.Clear();
             TxtBranchForUser.BoxType = 5;
             TxtBranchForUser.MaxChar = 20;
-            TxtBranchForUser.MasterType = 24;
+            TxtBranchForUser.MasterType = MasterConstants.BRANCH_MAST;
             TxtBranchForUser.MaxElmt = 5;
             TxtBranchForUser.UpdateBrowse(cbrHelpBranch, false);
             TxtBranchForUser.UpdateListBox(LstBranchForUser);

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Presentation.Controls;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -60,7 +61,7 @@ namespace Presentation.Views
             LstSelectGroup.Visibility = Visibility.Visible;
             TxtSelectGroup.BoxType = ControlType.BoxMaster;
             TxtSelectGroup.MaxChar = 40;
-            TxtSelectGroup.MasterType = 2;
+            TxtSelectGroup.MasterType = MasterConstants.ACC_MAST;
             TxtSelectGroup.UpdateBrowse(helpGroup, false);
             TxtSelectGroup.UpdateListBox(LstSelectGroup);
             TxtSelectGroup.ShowListAtStartup = true;

@@ -5,6 +5,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -76,7 +77,7 @@ namespace Presentation.Views
             TxtWarehouseName.MaxElmt    = 100;
             TxtWarehouseName.ShowListAtStartup = true;
             TxtWarehouseName.RecType    = 10;
-            TxtWarehouseName.MasterType = 11;
+            TxtWarehouseName.MasterType = MasterConstants.MC_MAST;
 
             // The browse tag's RecType must match the text box's RecType of 10.
             var lfTag = new CBrHelp1 { MaxElmt = 100, ShowAllMasters = false, RecType = 10 };
@@ -103,13 +104,13 @@ namespace Presentation.Views
                     StringComparison.OrdinalIgnoreCase))
             {
                 TxtAccountName.RecType    = 2;
-                TxtAccountName.MasterType = 1;
+                TxtAccountName.MasterType = MasterConstants.AGRP_MAST;
                 lfTag.RecType = 2;
             }
             else
             {
                 TxtAccountName.RecType    = 1;
-                TxtAccountName.MasterType = 2;
+                TxtAccountName.MasterType = MasterConstants.ACC_MAST;
                 lfTag.RecType = 1;
             }
 
@@ -135,13 +136,13 @@ namespace Presentation.Views
                     StringComparison.OrdinalIgnoreCase))
             {
                 TxtItemName.RecType    = 4;
-                TxtItemName.MasterType = 5;
+                TxtItemName.MasterType = MasterConstants.IGRP_MAST;
                 lfTag.RecType = 4;
             }
             else
             {
                 TxtItemName.RecType    = 3;
-                TxtItemName.MasterType = 6;
+                TxtItemName.MasterType = MasterConstants.ITEM_MAST;
                 lfTag.RecType = 3;
             }
 

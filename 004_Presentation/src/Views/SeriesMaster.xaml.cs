@@ -4,6 +4,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Presentation.Controls;
+using Controller.Constants;
 
 
 namespace Presentation.Views
@@ -16,7 +17,7 @@ namespace Presentation.Views
         /// Defaults are inputMode 0, seriesCode 0 and masterType 21, with no close callback, so
         /// closing falls back to navigation.
         /// </summary>
-        public SeriesMaster(int vchType, int inputMode = 0, int seriesCode = 0, int masterType = 21)
+        public SeriesMaster(int vchType, int inputMode = 0, int seriesCode = 0, int masterType = MasterConstants.SERIES_MAST)
             : this(vchType, inputMode, seriesCode, masterType, null) { }
 
         public SeriesMaster(int vchType, int inputMode, int seriesCode, int masterType, Action onCloseCallback)

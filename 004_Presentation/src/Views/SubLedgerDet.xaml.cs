@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -106,7 +107,7 @@ namespace Presentation.Views
                     HasList = true,
                     BoxType = 5, // Select (QuaraNex)
                     MaxChar = 40,
-                    MasterType = 2, // SubLedger
+                    MasterType = MasterConstants.ACC_MAST, // SubLedger
                     RecType = 103, // RecordType.SubAccount
                     MaxElmt = 10,
                     ShowAllMasters = false,

@@ -213,7 +213,7 @@ namespace Presentation.Views
             // IGST Account (Index = 22) - using QuaraNex
             TxtIGSTAcc.MaxChar = 40;
             TxtIGSTAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtIGSTAcc.MasterType = 2; // Ledger
+            TxtIGSTAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtIGSTAcc.ShowAddnInfo = false;
             TxtIGSTAcc.ShowAddnInfoBt = false;
             TxtIGSTAcc.MaxElmt = 5;
@@ -227,7 +227,7 @@ namespace Presentation.Views
             // IGST Adv Account (Index = 32) - using QuaraNex
             TxtIGSTAdvAcc.MaxChar = 40;
             TxtIGSTAdvAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtIGSTAdvAcc.MasterType = 2; // Ledger
+            TxtIGSTAdvAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtIGSTAdvAcc.ShowAddnInfo = false;
             TxtIGSTAdvAcc.ShowAddnInfoBt = false;
             TxtIGSTAdvAcc.MaxElmt = 5;
@@ -239,7 +239,7 @@ namespace Presentation.Views
             // CGST Account (Index = 24) - using QuaraNex
             TxtCGSTAcc.MaxChar = 40;
             TxtCGSTAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtCGSTAcc.MasterType = 2; // Ledger
+            TxtCGSTAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtCGSTAcc.ShowAddnInfo = false;
             TxtCGSTAcc.ShowAddnInfoBt = false;
             TxtCGSTAcc.MaxElmt = 5;
@@ -251,7 +251,7 @@ namespace Presentation.Views
             // CGST Adv Account (Index = 28) - using QuaraNex
             TxtCGSTAdvAcc.MaxChar = 40;
             TxtCGSTAdvAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtCGSTAdvAcc.MasterType = 2; // Ledger
+            TxtCGSTAdvAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtCGSTAdvAcc.ShowAddnInfo = false;
             TxtCGSTAdvAcc.ShowAddnInfoBt = false;
             TxtCGSTAdvAcc.MaxElmt = 5;
@@ -263,7 +263,7 @@ namespace Presentation.Views
             // SGST Account (Index = 26) - using QuaraNex
             TxtSGSTAcc.MaxChar = 40;
             TxtSGSTAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtSGSTAcc.MasterType = 2; // Ledger
+            TxtSGSTAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtSGSTAcc.ShowAddnInfo = false;
             TxtSGSTAcc.ShowAddnInfoBt = false;
             TxtSGSTAcc.MaxElmt = 5;
@@ -275,7 +275,7 @@ namespace Presentation.Views
             // SGST Adv Account (Index = 30) - using QuaraNex
             TxtSGSTAdvAcc.MaxChar = 40;
             TxtSGSTAdvAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtSGSTAdvAcc.MasterType = 2; // Ledger
+            TxtSGSTAdvAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtSGSTAdvAcc.ShowAddnInfo = false;
             TxtSGSTAdvAcc.ShowAddnInfoBt = false;
             TxtSGSTAdvAcc.MaxElmt = 5;
@@ -287,7 +287,7 @@ namespace Presentation.Views
             // Cess Account (Index = 51) - using QuaraNex
             TxtCessAcc.MaxChar = 40;
             TxtCessAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtCessAcc.MasterType = 2; // Ledger
+            TxtCessAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtCessAcc.ShowAddnInfo = false;
             TxtCessAcc.ShowAddnInfoBt = false;
             TxtCessAcc.MaxElmt = 5;
@@ -299,7 +299,7 @@ namespace Presentation.Views
             // Cess Adv Account (Index = 47) - using QuaraNex
             TxtCessAdvAcc.MaxChar = 40;
             TxtCessAdvAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtCessAdvAcc.MasterType = 2; // Ledger
+            TxtCessAdvAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtCessAdvAcc.ShowAddnInfo = false;
             TxtCessAdvAcc.ShowAddnInfoBt = false;
             TxtCessAdvAcc.MaxElmt = 5;
@@ -318,7 +318,7 @@ namespace Presentation.Views
             // ACess Account (Index = 54) - using QuaraNex
             TxtACessAcc.MaxChar = 40;
             TxtACessAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtACessAcc.MasterType = 2; // Ledger
+            TxtACessAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtACessAcc.ShowAddnInfo = false;
             TxtACessAcc.ShowAddnInfoBt = false;
             TxtACessAcc.MaxElmt = 5;
@@ -330,7 +330,7 @@ namespace Presentation.Views
             // ACess Adv Account (Index = 45) - using QuaraNex
             TxtACessAdvAcc.MaxChar = 40;
             TxtACessAdvAcc.BoxType = Presentation.Controls.QuaraNex.boxTypes.Browse;
-            TxtACessAdvAcc.MasterType = 2; // Ledger
+            TxtACessAdvAcc.MasterType = MasterConstants.ACC_MAST; // Ledger
             TxtACessAdvAcc.ShowAddnInfo = false;
             TxtACessAdvAcc.ShowAddnInfoBt = false;
             TxtACessAdvAcc.MaxElmt = 5;

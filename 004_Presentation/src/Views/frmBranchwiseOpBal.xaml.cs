@@ -142,7 +142,7 @@ namespace Presentation.Views
                 Name = COL_BRANCH, Width = 240,
                 BoxType        = 5,
                 HasList        = true,
-                MasterType     = 24,
+                MasterType     = MasterConstants.BRANCH_MAST,
                 RecType        = 59,
                 MaxChar        = 20,
                 MaxElmt        = 5,

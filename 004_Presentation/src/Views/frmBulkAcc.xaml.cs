@@ -11,6 +11,7 @@ using Presentation.Controls;
 using System.Linq;
 using Presentation.Models;
 using Presentation.Data;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -148,7 +149,7 @@ namespace Presentation.Views
                     HasList = true,            // shows menu/list button
                     BoxType = 5,               // opens Master List popup
                     MaxChar = 40,
-                    MasterType = 25,
+                    MasterType = MasterConstants.TAX_CATEGORY_MAST,
                     RecType = 60,
                     MaxElmt = 5,
                     ShowAllMasters = false,

@@ -5,6 +5,7 @@ using Presentation.ViewModels;
 using System;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -152,7 +153,7 @@ namespace Presentation.Views
                 };
                 TxtGroup.BoxType = QuaraNex.Types.Autocomplete;
                 TxtGroup.MaxChar = 40;
-                TxtGroup.MasterType = 3;
+                TxtGroup.MasterType = MasterConstants.CCGRP_MAST;
                 TxtGroup.UpdateBrowse(cBrHelp1, false);
                 TxtGroup.UpdateListBox(LstGroup);
                 TxtGroup.ShowListAtStartup = true;

@@ -7,6 +7,7 @@ using Presentation.Data;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -33,7 +34,7 @@ namespace Presentation.Views
             };
 
             // Account 1
-            TxtAccount1.MasterType = 2;
+            TxtAccount1.MasterType = MasterConstants.ACC_MAST;
             LstAccount1.Visibility = Visibility.Visible;
             TxtAccount1.BoxType = 5;
             TxtAccount1.MaxChar = 40;
@@ -44,7 +45,7 @@ namespace Presentation.Views
             TxtAccount1.ShowListAtStartup = true;
 
             // Account 2
-            TxtAccount2.MasterType = 2;
+            TxtAccount2.MasterType = MasterConstants.ACC_MAST;
             LstAccount2.Visibility = Visibility.Visible;
             TxtAccount2.BoxType = 5;
             TxtAccount2.MaxChar = 40;
@@ -54,7 +55,7 @@ namespace Presentation.Views
             TxtAccount2.ShowListAtStartup = true;
 
             // Account 3
-            TxtAccount3.MasterType = 2;
+            TxtAccount3.MasterType = MasterConstants.ACC_MAST;
             LstAccount3.Visibility = Visibility.Visible;
             TxtAccount3.BoxType = 5;
             TxtAccount3.MaxChar = 40;
@@ -64,7 +65,7 @@ namespace Presentation.Views
             TxtAccount3.ShowListAtStartup = true;
 
             // Account 4
-            TxtAccount4.MasterType = 2;
+            TxtAccount4.MasterType = MasterConstants.ACC_MAST;
             LstAccount4.Visibility = Visibility.Visible;
             TxtAccount4.BoxType = 5;
             TxtAccount4.MaxChar = 40;
@@ -74,7 +75,7 @@ namespace Presentation.Views
             TxtAccount4.ShowListAtStartup = true;
 
             // Account 5
-            TxtAccount5.MasterType = 2;
+            TxtAccount5.MasterType = MasterConstants.ACC_MAST;
             LstAccount5.Visibility = Visibility.Visible;
             TxtAccount5.BoxType = 5;
             TxtAccount5.MaxChar = 40;

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Presentation.Controls;
 using Presentation.Data;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -118,7 +119,7 @@ namespace Presentation.Views
             {
                 new GridColDef { Name = "#", Width = 50, IsReadOnly = true },
                 new GridColDef { Name = "HSN/SAC Code", Width = 150, EditorType = "QuaraNex", Hint = "Enter HSN/SAC Code", BoxType = 0, MaxChar = 10 },
-                new GridColDef { Name = "Unit Name", Width = 150, EditorType = "QuaraNex", Hint = "Enter Unit Name", HasList = true, BoxType = 5, MaxChar = 10, MasterType = 8, RecType = 7, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true },
+                new GridColDef { Name = "Unit Name", Width = 150, EditorType = "QuaraNex", Hint = "Enter Unit Name", HasList = true, BoxType = 5, MaxChar = 10, MasterType = MasterConstants.UNIT_MAST, RecType = 7, MaxElmt = 10, ShowAllMasters = false, ShowListAtStartup = true },
                 new GridColDef { Name = "Description", Width = 450, EditorType = "QuaraNex", Hint = "Enter Description", BoxType = 0, MaxChar = 30 },
             };
 

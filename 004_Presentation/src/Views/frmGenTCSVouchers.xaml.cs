@@ -6,6 +6,7 @@ using System.Windows.Interop;
 using Controller.DTOs;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -155,7 +156,7 @@ namespace Presentation.Views
         {
             CBrHelp1 cbrHelp = new CBrHelp1 { MaxElmt = 5, RecType = 102 };
             LstTcsAccount.Visibility = Visibility.Visible;
-            TxtTcsAccount.MasterType = 2;
+            TxtTcsAccount.MasterType = MasterConstants.ACC_MAST;
             TxtTcsAccount.BoxType = 5;
             TxtTcsAccount.MaxChar = 40;
             TxtTcsAccount.MaxElmt = 5;

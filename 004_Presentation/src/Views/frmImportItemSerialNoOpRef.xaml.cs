@@ -8,6 +8,7 @@ using Presentation.Data;
 using Presentation.Services;
 using Presentation.ViewModels;
 using Microsoft.Win32;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -127,7 +128,7 @@ namespace Presentation.Views
             LstParentGroup.Items.Clear();
             TxtParentGroup.BoxType = 5;
             TxtParentGroup.MaxChar = 40;
-            TxtParentGroup.MasterType = 5;
+            TxtParentGroup.MasterType = MasterConstants.IGRP_MAST;
             TxtParentGroup.MaxElmt = 10;
             TxtParentGroup.ShowListAtStartup = true;
             TxtParentGroup.UpdateBrowse(help, false);
@@ -139,7 +140,7 @@ namespace Presentation.Views
             LstUnit.Items.Clear();
             TxtUnit.BoxType = 5;
             TxtUnit.MaxChar = 10;
-            TxtUnit.MasterType = 8;
+            TxtUnit.MasterType = MasterConstants.UNIT_MAST;
             TxtUnit.MaxElmt = 10;
             TxtUnit.ShowListAtStartup = true;
             TxtUnit.UpdateBrowse(help, false);
@@ -151,7 +152,7 @@ namespace Presentation.Views
             LstAltUnit.Items.Clear();
             TxtAltUnit.BoxType = 5;
             TxtAltUnit.MaxChar = 10;
-            TxtAltUnit.MasterType = 8;
+            TxtAltUnit.MasterType = MasterConstants.UNIT_MAST;
             TxtAltUnit.MaxElmt = 10;
             TxtAltUnit.ShowListAtStartup = true;
             TxtAltUnit.UpdateBrowse(help, false);
@@ -173,7 +174,7 @@ namespace Presentation.Views
             LstWarehouse.Items.Clear();
             TxtWarehouse.BoxType = 5;
             TxtWarehouse.MaxChar = 40;
-            TxtWarehouse.MasterType = 11;
+            TxtWarehouse.MasterType = MasterConstants.MC_MAST;
             TxtWarehouse.MaxElmt = 20;
             TxtWarehouse.ShowListAtStartup = true;
             TxtWarehouse.UpdateBrowse(help, false);

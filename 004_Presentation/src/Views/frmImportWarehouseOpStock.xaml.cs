@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -208,7 +209,7 @@ namespace Presentation.Views
             TxtWarehouse.MaxChar = 40;
             TxtWarehouse.MaxElmt = 10;
             TxtWarehouse.ShowListAtStartup = true;
-            TxtWarehouse.MasterType = 11;
+            TxtWarehouse.MasterType = MasterConstants.MC_MAST;
             var browse = new CBrHelp1();
             browse.MaxElmt = 10;
             browse.ShowAllMasters = false;

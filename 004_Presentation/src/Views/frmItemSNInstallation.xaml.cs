@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -31,7 +32,7 @@ namespace Presentation.Views
         {
             TxtItemName.BoxType = QuaraNex.TextBoxTypes.Language;
             TxtItemName.MaxChar = 40;
-            TxtItemName.MasterType = 6; // Productcode Master
+            TxtItemName.MasterType = MasterConstants.ITEM_MAST; // Productcode Master
             CBrHelp1 BrHelp = new CBrHelp1();
             BrHelp.MaxElmt = 10;
             BrHelp.RecType = 3; // Productcode Master
@@ -59,7 +60,7 @@ namespace Presentation.Views
             BrHelp.RecType = 104; // Dealer Master
             TxtDealerName.BoxType = QuaraNex.TextBoxTypes.Language;
             TxtDealerName.MaxChar = 40;
-            TxtDealerName.MasterType = 2;
+            TxtDealerName.MasterType = MasterConstants.ACC_MAST;
             TxtDealerName.UpdateBrowse(BrHelp, false);
             TxtDealerName.UpdateListBox(LstDealerName);
             TxtDealerName.ShowListAtStartup = true;
@@ -85,7 +86,7 @@ namespace Presentation.Views
             LstCountry.Items.Clear();
             TxtCountry.BoxType = QuaraNex.TextBoxTypes.Language;
             TxtCountry.MaxChar = 40;
-            TxtCountry.MasterType = 55;// Country
+            TxtCountry.MasterType = MasterConstants.COUNTRY_MAST;// Country
             // Country and state each get their own helper, both with RecType 1.
             CBrHelp1 cBrHelp = new CBrHelp1();
             cBrHelp.MaxElmt = 10;
@@ -98,7 +99,7 @@ namespace Presentation.Views
             LstState.Items.Clear();
             TxtState.BoxType = QuaraNex.TextBoxTypes.Language;
             TxtState.MaxChar = 40;
-            TxtState.MasterType = 56;  // State
+            TxtState.MasterType = MasterConstants.STATE_MAST;  // State
             CBrHelp1 cBrHelp1 = new CBrHelp1();
             cBrHelp1.MaxElmt = 10;
             cBrHelp1.RecType = 1;

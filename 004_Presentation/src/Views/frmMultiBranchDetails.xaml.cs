@@ -15,6 +15,7 @@ using System.Windows.Input;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Navigation;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -312,7 +313,7 @@ namespace Presentation.Views
             // Branch Name
             TxtBranchName.BoxType = 5;
             TxtBranchName.MaxChar = 20;
-            TxtBranchName.MasterType = 24;
+            TxtBranchName.MasterType = MasterConstants.BRANCH_MAST;
             TxtBranchName.UpdateBrowse(new CBrHelp1 { MaxElmt = 5, ShowAllMasters = false, RecType = 59 }, false);
             TxtBranchName.UpdateListBox(LstBranchName);
 
@@ -372,7 +373,7 @@ namespace Presentation.Views
             // Series groups
             TxtVoucherSeriesGroup.BoxType = 5;
             TxtVoucherSeriesGroup.MaxChar = 40;
-            TxtVoucherSeriesGroup.MasterType = 51;
+            TxtVoucherSeriesGroup.MasterType = MasterConstants.VCH_SERIES_GRP_MAST;
             TxtVoucherSeriesGroup.UpdateBrowse(new CBrHelp1 { MaxElmt = 5, ShowAllMasters = false, RecType = 51 }, false);
             TxtVoucherSeriesGroup.UpdateListBox(LstVoucherSeriesGroup);
 
@@ -381,7 +382,7 @@ namespace Presentation.Views
 
             TxtMasterSeriesGroup.BoxType = 5;
             TxtMasterSeriesGroup.MaxChar = 40;
-            TxtMasterSeriesGroup.MasterType = 26;
+            TxtMasterSeriesGroup.MasterType = MasterConstants.MAST_SERIES_GRP_MAST;
             TxtMasterSeriesGroup.UpdateBrowse(new CBrHelp1 { MaxElmt = 5, ShowAllMasters = false, RecType = 58 }, false);
             TxtMasterSeriesGroup.UpdateListBox(LstMasterSeriesGroup);
 
@@ -406,7 +407,7 @@ namespace Presentation.Views
                     Hint = "Enter warehouse name",
                     BoxType = 5,
                     HasList = true,
-                    MasterType = 11,
+                    MasterType = MasterConstants.MC_MAST,
                     RecType = 10,
                     MaxElmt = 5,
                     ShowAllMasters = false,

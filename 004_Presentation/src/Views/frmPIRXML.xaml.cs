@@ -10,6 +10,7 @@ using Presentation.Controls;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -122,7 +123,7 @@ namespace Presentation.Views
         {
             TxtParty.BoxType         = 5;
             TxtParty.MaxChar         = 40;
-            TxtParty.MasterType      = 2;
+            TxtParty.MasterType      = MasterConstants.ACC_MAST;
             TxtParty.ShowListAtStartup = true;
 
             var partyHelp = new CBrHelp1 { MaxElmt = 5, RecType = 104 };
@@ -131,7 +132,7 @@ namespace Presentation.Views
 
             TxtPGrp.BoxType          = 5;
             TxtPGrp.MaxChar          = 40;
-            TxtPGrp.MasterType       = 1;
+            TxtPGrp.MasterType       = MasterConstants.AGRP_MAST;
             TxtPGrp.ShowListAtStartup = true;
 
             var pgrpHelp = new CBrHelp1 { MaxElmt = 5, RecType = 201 };

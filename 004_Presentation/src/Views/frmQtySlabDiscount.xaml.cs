@@ -830,7 +830,7 @@ namespace Presentation.Views
             // it.
             txtItemName.BoxType = 5;
             txtItemName.MaxChar = 40;
-            txtItemName.MasterType = 6; // item master
+            txtItemName.MasterType = MasterConstants.ITEM_MAST; // item master
             txtItemName.MaxElmt = 10;
             txtItemName.ShowListAtStartup = true;
             txtItemName.UpdateBrowse(oBr, false);
@@ -850,7 +850,7 @@ namespace Presentation.Views
 
             txtItemGroup.BoxType = 5;
             txtItemGroup.MaxChar = 40;
-            txtItemGroup.MasterType = 5; // item group master
+            txtItemGroup.MasterType = MasterConstants.IGRP_MAST; // item group master
             txtItemGroup.MaxElmt = 10;
             txtItemGroup.ShowListAtStartup = true;
             txtItemGroup.UpdateBrowse(oBr, false);

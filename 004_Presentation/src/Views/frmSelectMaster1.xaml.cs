@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -74,7 +75,7 @@ namespace Presentation.Views
             browse.ShowAllMasters = false;
             browse.RecType = 1;
             txtSelectAccount.RecType = 1;
-            txtSelectAccount.MasterType = 2; // Account Master Type
+            txtSelectAccount.MasterType = MasterConstants.ACC_MAST; // Account Master Type
             txtSelectAccount.UpdateBrowse(browse, false);
             txtSelectAccount.UpdateListBox(lstSelectAccounts);
 

@@ -14,6 +14,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Navigation;
+using Controller.Constants;
 
 
 namespace Presentation.Views
@@ -79,7 +80,7 @@ namespace Presentation.Views
             // TDS account name (top)
             LstTDSAccountNameTop.Visibility = Visibility.Visible;
             TxtTDSAccountNameTop.BoxType = 4;
-            TxtTDSAccountNameTop.MasterType = 2;
+            TxtTDSAccountNameTop.MasterType = MasterConstants.ACC_MAST;
             TxtTDSAccountNameTop.MaxChar = 50;
             TxtTDSAccountNameTop.MaxElmt = 5;
             LstTDSAccountNameTop.ItemsSource = vm.TDSAccountList;

@@ -92,7 +92,7 @@ namespace Presentation.Views
 
             TxtTDSCategory.BoxType = 5;
             TxtTDSCategory.MaxChar = 40;
-            TxtTDSCategory.MasterType = 22;
+            TxtTDSCategory.MasterType = MasterConstants.TDS_MAST;
 
             var hp = new CBrHelp1();
             hp.MaxElmt = 8;

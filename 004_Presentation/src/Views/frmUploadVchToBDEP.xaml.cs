@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
+using Controller.Constants;
 
 namespace Presentation.Views {
     public partial class frmUploadVchToBDEP : Page {
@@ -60,7 +61,7 @@ namespace Presentation.Views {
             TxtParty.MaxChar = 40;
             TxtParty.MaxElmt = 10;
             TxtParty.ShowListAtStartup = true;
-            TxtParty.MasterType = 11;
+            TxtParty.MasterType = MasterConstants.MC_MAST;
             var help = new CBrHelp1(); help.MaxElmt = 10; help.ShowAllMasters = false; help.RecType = 10;
             // The browse helper is set before the list is attached, the same order Mast_Block uses
             // for its name box.

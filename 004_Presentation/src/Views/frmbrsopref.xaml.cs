@@ -138,7 +138,7 @@ namespace Presentation.Views
                 new GridColDef { Name = "Date",            Width = 120, EditorType = "QuaraNex", BoxType = 2, HasList = false },
                 new GridColDef { Name = "Vch. No.",        Width = 120, EditorType = "QuaraNex", BoxType = 0, MaxChar = 20, HasList = false },
                 new GridColDef { Name = "Account",         Width = 300, EditorType = "QuaraNex", BoxType = 5,
-                                 MasterType = 2, RecType = 1, MaxChar = 40, MaxElmt = 10, ShowAllMasters = false, HasList = true, ShowListAtStartup = true},
+                                 MasterType = MasterConstants.ACC_MAST, RecType = 1, MaxChar = 40, MaxElmt = 10, ShowAllMasters = false, HasList = true, ShowListAtStartup = true},
                 new GridColDef { Name = "Amount",          Width = 120, EditorType = "QuaraNex", BoxType = 1, MaxChar = 16, HasList = false },
                 new GridColDef { Name = "Short Narration", Width = 200, EditorType = "QuaraNex", BoxType = 0, MaxChar = 40, HasList = false },
                 new GridColDef { Name = "Inst. Type",      Width = 120, EditorType = "QuaraNex", BoxType = 4, MaxChar = 15, HasList = true, ShowListAtStartup = true,

@@ -145,7 +145,7 @@ namespace Presentation.Views
             TxtParentGroup.MaxChar = 40;
             TxtParentGroup.MaxElmt = 5;
             TxtParentGroup.ShowListAtStartup = true;
-            TxtParentGroup.MasterType = 1;
+            TxtParentGroup.MasterType = MasterConstants.AGRP_MAST;
             // Each browse helper's MaxElmt matches the MaxElmt set on its text box.
             var brHelpPG = new CBrHelp1();
             brHelpPG.MaxElmt = 5;
@@ -161,7 +161,7 @@ namespace Presentation.Views
             TxtBranch.MaxChar = 40;
             TxtBranch.MaxElmt = 4;
             TxtBranch.ShowListAtStartup = true;
-            TxtBranch.MasterType = 24;
+            TxtBranch.MasterType = MasterConstants.BRANCH_MAST;
             var brHelpBr = new CBrHelp1();
             brHelpBr.MaxElmt = 4;
             brHelpBr.RecType = 59;

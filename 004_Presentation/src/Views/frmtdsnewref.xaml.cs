@@ -123,7 +123,7 @@ namespace Presentation.Views
             // The limits for the category box are set before its list is assigned.
             TxtTDSCategory.MaxChar = 40;
             TxtTDSCategory.MaxElmt = 8;
-            TxtTDSCategory.MasterType = 22;
+            TxtTDSCategory.MasterType = MasterConstants.TDS_MAST;
             LstTDSCategory.ItemsSource = vm.TDSCategoryList;
             TxtTDSCategory.UpdateListBox(LstTDSCategory);
             TxtTDSCategory.ShowListAtStartup = false;
