@@ -710,7 +710,7 @@ public partial class QuaraNex : UserControl
 		if (m_nMasterType == MasterConstants.ACC_MAST)
 		{
 			string sName = innerTextBox.Text;
-			long lMCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(sName, 2);
+			long lMCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(sName, MasterConstants.ACC_MAST);
 			if (lMCode != 0L)
 			{
 				bool isCustomer = Controller.Helpers.MasterHelper.ifChild(lMCode, 116L);

@@ -98,7 +98,7 @@ namespace Presentation.Helpers
                                 var masterService = ServiceRegistry.Resolve<IMasterServiceRepository>();
                                 if (masterService != null)
                                 {
-                                    int grpCode = masterService.getMasterCodeByNameOrAlias(groupName, 5);
+                                    int grpCode = masterService.getMasterCodeByNameOrAlias(groupName, MasterConstants.IGRP_MAST);
 
                                     if (grpCode > 0)
                                     {
@@ -979,7 +979,7 @@ namespace Presentation.Helpers
                         // Check for secondary currency balance
                         if (!string.IsNullOrEmpty(p_CurName))
                         {
-                            long curCode = MasterHelper.masterName2CodeIfExist(p_CurName, 7);
+                            long curCode = MasterHelper.masterName2CodeIfExist(p_CurName, MasterConstants.CUR_MAST);
                             double unused = 0.0;
                             double secondaryBalance = 0.0;
 
@@ -1095,7 +1095,7 @@ namespace Presentation.Helpers
                             currentBalance.formatAmountWithDC(16, CompSettings.CurDecimal, false, true, false);
 
                         // Handle Tax Threshold Info (TCS/TDS)
-                        long accGLCode = MasterHelper.masterName2CodeIfExist(p_AccMast.GLName ?? string.Empty, 2);
+                        long accGLCode = MasterHelper.masterName2CodeIfExist(p_AccMast.GLName ?? string.Empty, MasterConstants.ACC_MAST);
 
                         // Resolve ITPAN
                         var tdsService = ServiceRegistry.Resolve<ITDSRepository>();

@@ -211,32 +211,32 @@ namespace Presentation.Services
         {
             switch (masterType)
             {
-                case 2: return new Views.FrmAccountOther("Account", 1);
-                case 6: return new Views.ItemMast(1);
-                case 1: return new Views.GroupMast(1, 1);
-                case 5: return new Views.GroupMast(5, 1);
-                case 4: return new Views.frmCCMast(1);
-                case 3: return new Views.GroupMast(3, 1);
-                case 10: return new Views.GroupMast(10, 1);
-                case 9: return new Views.BSMast(1);
-                case 13: return new Views.CreateSaleType(13, 1);
-                case 14: return new Views.CreateSaleType(14, 1);
-                case 8: return new Views.UnitMaster(1);
-                case 11: return new Views.Mast_MC(1);
-                case 25: return new Views.CreateTaxCategory(1);
-                case 19: return new Views.CreateSalesman(1);
-                case 22: return new Views.frmTDSMast(1, "");
-                case 70: return new Views.FrmShortMaster((short)70, 0, 1);
-                case 69: return new Views.FrmShortMaster((short)69, 0, 1);
-                case 55: return new Views.FrmShortMaster((short)55, 0, 1);
-                case 56: return new Views.FrmShortMaster((short)56, 0, 1);
-                case 30: return new Views.DiscountMaster(30, 1);
-                case 31: return new Views.DiscountMaster(31, 1);
-                case 32: return new Views.FrmSchemeMast(1);
-                case 52: return new Views.FrmShortMaster((short)52, 0, 1);
-                case 26: return new Views.FrmShortMaster((short)26, 0, 1);
-                case 51: return new Views.SeriesMaster(0, 1, masterType: 51);
-                case 33: return new Views.FrmShortMaster((short)0, 33, 1);
+                case MasterConstants.ACC_MAST: return new Views.FrmAccountOther("Account", 1);
+                case MasterConstants.ITEM_MAST: return new Views.ItemMast(1);
+                case MasterConstants.AGRP_MAST: return new Views.GroupMast(MasterConstants.AGRP_MAST, 1);
+                case MasterConstants.IGRP_MAST: return new Views.GroupMast(MasterConstants.IGRP_MAST, 1);
+                case MasterConstants.CC_MAST: return new Views.frmCCMast(1);
+                case MasterConstants.CCGRP_MAST: return new Views.GroupMast(MasterConstants.CCGRP_MAST, 1);
+                case MasterConstants.MCGRP_MAST: return new Views.GroupMast(MasterConstants.MCGRP_MAST, 1);
+                case MasterConstants.BS_MAST: return new Views.BSMast(1);
+                case MasterConstants.ST_MAST: return new Views.CreateSaleType(MasterConstants.ST_MAST, 1);
+                case MasterConstants.PT_MAST: return new Views.CreateSaleType(MasterConstants.PT_MAST, 1);
+                case MasterConstants.UNIT_MAST: return new Views.UnitMaster(1);
+                case MasterConstants.MC_MAST: return new Views.Mast_MC(1);
+                case MasterConstants.TAX_CATEGORY_MAST: return new Views.CreateTaxCategory(1);
+                case MasterConstants.BROKER_MAST: return new Views.CreateSalesman(1);
+                case MasterConstants.TDS_MAST: return new Views.frmTDSMast(1, "");
+                case MasterConstants.ACC_CATEGORY_MAST: return new Views.FrmShortMaster(MasterConstants.ACC_CATEGORY_MAST, 0, 1);
+                case MasterConstants.ITEM_CATEGORY_MAST: return new Views.FrmShortMaster(MasterConstants.ITEM_CATEGORY_MAST, 0, 1);
+                case MasterConstants.COUNTRY_MAST: return new Views.FrmShortMaster(MasterConstants.COUNTRY_MAST, 0, 1);
+                case MasterConstants.STATE_MAST: return new Views.FrmShortMaster(MasterConstants.STATE_MAST, 0, 1);
+                case MasterConstants.DS_MAST: return new Views.DiscountMaster(MasterConstants.DS_MAST, 1);
+                case MasterConstants.MS_MAST: return new Views.DiscountMaster(MasterConstants.MS_MAST, 1);
+                case MasterConstants.SCHEME_MAST: return new Views.FrmSchemeMast(1);
+                case MasterConstants.BILL_REFGRP_MAST: return new Views.FrmShortMaster(MasterConstants.BILL_REFGRP_MAST, 0, 1);
+                case MasterConstants.MAST_SERIES_GRP_MAST: return new Views.FrmShortMaster(MasterConstants.MAST_SERIES_GRP_MAST, 0, 1);
+                case MasterConstants.VCH_SERIES_GRP_MAST: return new Views.SeriesMaster(0, 1, masterType: MasterConstants.VCH_SERIES_GRP_MAST);
+                case MasterConstants.EXECUTIVE_MAST: return new Views.FrmShortMaster((short)0, 33, 1);
                 default:
                     // getOFRecType is checked before the 1000–5000 custom range; the two ranges do
                     // not overlap.
@@ -255,48 +255,48 @@ namespace Presentation.Services
                 return null;
             switch (masterType)
             {
-                case 2:
-                    long accCode = MasterHelper.masterName2CodeIfExist(masterName, 2);
+                case MasterConstants.ACC_MAST:
+                    long accCode = MasterHelper.masterName2CodeIfExist(masterName, MasterConstants.ACC_MAST);
                     // Accounts that are parties open the customer form and others the general
                     // account form, so the same name can open different pages depending on its
                     // code.
                     return (accCode != 0 && MasterHelper.ifParty(accCode))
                         ? (Page)new Views.CustomerMast("Account", 2, masterName)
                         : new Views.FrmAccountOther("Account", 2, masterName);
-                case 6: return new Views.ItemMast(2, masterName);
-                case 4: return new Views.frmCCMast(2, masterName);
-                case 1: return new Views.GroupMast(1, 2, masterName);
-                case 5: return new Views.GroupMast(5, 2, masterName);
-                case 3: return new Views.GroupMast(3, 2, masterName);
-                case 10: return new Views.GroupMast(10, 2, masterName);
-                case 9: return new Views.BSMast(2, masterName);
-                case 32: return new Views.FrmSchemeMast(2, masterName);
-                case 13: return new Views.CreateSaleType(13, 2, masterName);
-                case 14: return new Views.CreateSaleType(14, 2, masterName);
-                case 8: return new Views.UnitMaster(2, masterName);
-                case 11: return new Views.Mast_MC(2, masterName);
-                case 25: return new Views.CreateTaxCategory(2, masterName);
-                case 19: return new Views.CreateSalesman(2, masterName);
-                case 22: return new Views.frmTDSMast(2, masterName);
-                case 70:
-                case 69:
-                case 55:
-                case 56:
-                case 26:
-                case 52:
+                case MasterConstants.ITEM_MAST: return new Views.ItemMast(2, masterName);
+                case MasterConstants.CC_MAST: return new Views.frmCCMast(2, masterName);
+                case MasterConstants.AGRP_MAST: return new Views.GroupMast(MasterConstants.AGRP_MAST, 2, masterName);
+                case MasterConstants.IGRP_MAST: return new Views.GroupMast(MasterConstants.IGRP_MAST, 2, masterName);
+                case MasterConstants.CCGRP_MAST: return new Views.GroupMast(MasterConstants.CCGRP_MAST, 2, masterName);
+                case MasterConstants.MCGRP_MAST: return new Views.GroupMast(MasterConstants.MCGRP_MAST, 2, masterName);
+                case MasterConstants.BS_MAST: return new Views.BSMast(2, masterName);
+                case MasterConstants.SCHEME_MAST: return new Views.FrmSchemeMast(2, masterName);
+                case MasterConstants.ST_MAST: return new Views.CreateSaleType(MasterConstants.ST_MAST, 2, masterName);
+                case MasterConstants.PT_MAST: return new Views.CreateSaleType(MasterConstants.PT_MAST, 2, masterName);
+                case MasterConstants.UNIT_MAST: return new Views.UnitMaster(2, masterName);
+                case MasterConstants.MC_MAST: return new Views.Mast_MC(2, masterName);
+                case MasterConstants.TAX_CATEGORY_MAST: return new Views.CreateTaxCategory(2, masterName);
+                case MasterConstants.BROKER_MAST: return new Views.CreateSalesman(2, masterName);
+                case MasterConstants.TDS_MAST: return new Views.frmTDSMast(2, masterName);
+                case MasterConstants.ACC_CATEGORY_MAST:
+                case MasterConstants.ITEM_CATEGORY_MAST:
+                case MasterConstants.COUNTRY_MAST:
+                case MasterConstants.STATE_MAST:
+                case MasterConstants.MAST_SERIES_GRP_MAST:
+                case MasterConstants.BILL_REFGRP_MAST:
                     {
                         long shortCode = MasterHelper.masterName2CodeIfExist(masterName, masterType);
                         if (shortCode == 0) return null;
                         return new Views.FrmShortMaster((short)masterType, 0, 2, shortCode);
                     }
-                case 30: return new Views.DiscountMaster(30, 2, masterName);
-                case 31: return new Views.DiscountMaster(31, 2, masterName);
-                case 51:
+                case MasterConstants.DS_MAST: return new Views.DiscountMaster(MasterConstants.DS_MAST, 2, masterName);
+                case MasterConstants.MS_MAST: return new Views.DiscountMaster(MasterConstants.MS_MAST, 2, masterName);
+                case MasterConstants.VCH_SERIES_GRP_MAST:
                     {
                         long seriesCode = MasterHelper.masterName2CodeIfExist(masterName, masterType);
                         if (seriesCode == 0) return null;
                         // Casts the code to int, so it assumes series codes fit in 32 bits.
-                        return new Views.SeriesMaster(0, 2, (int)seriesCode, 51);
+                        return new Views.SeriesMaster(0, 2, (int)seriesCode, MasterConstants.VCH_SERIES_GRP_MAST);
                     }
                 default:
                     int modifyOfRecType = getOFRecType(masterType);

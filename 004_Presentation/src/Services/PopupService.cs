@@ -1594,7 +1594,7 @@ namespace Presentation.Services
                     {
                         try
                         {
-                            result.VchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(selectedGroup, 51); // VchSeriesGroup = 51
+                            result.VchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(selectedGroup, MasterConstants.VCH_SERIES_GRP_MAST); // VchSeriesGroup = 51
                             result.VchSeriesGrpName = selectedGroup;
                         }
                         catch
