@@ -996,7 +996,7 @@ namespace Presentation.ViewModels
                     openMastListing((int)DbTables.tblocationMast);
                     break;
                 case "M10-15-07":  // Warehouse Master
-                    openMastListing(3);
+                    openMastListing(MasterConstants.CCGRP_MAST);
                     break;
                 case "M10-15-04":  // Cost Center Master
                     openMastListing((int)DbTables.tccMast);
@@ -1056,10 +1056,10 @@ namespace Presentation.ViewModels
                     openMastListing((int)DbTables.tlotnoMast);
                     break;
                 case "M10-16-06":  // Batch Config Master
-                    openMastListing(32);
+                    openMastListing(MasterConstants.SCHEME_MAST);
                     break;
                 case "M10-16-07":  // Param Master
-                    openMastListing(30);
+                    openMastListing(MasterConstants.DS_MAST);
                     break;
                 case "M10-15-29":  // Item Opening Values
                     openFrmCompConfigInv();

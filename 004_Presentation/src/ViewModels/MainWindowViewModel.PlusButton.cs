@@ -131,10 +131,10 @@ namespace Presentation.ViewModels
                 case "M10-15-18":
                     // The first argument selects the sale/purchase type variant: 14 for this code
                     // and 13 for "M10-15-19". Both open in the add mode signalled by 1.
-                    createStptType(14, 1);
+                    createStptType(Controller.Constants.MasterConstants.PT_MAST, 1);
                     break;
                 case "M10-15-19":
-                    createStptType(13, 1);
+                    createStptType(Controller.Constants.MasterConstants.ST_MAST, 1);
                     break;
                 case "M10-15-25":
                     createTaxCategory(1);
@@ -160,16 +160,16 @@ namespace Presentation.ViewModels
                 case "M10-15-14":
                     // Four group-master codes share openGroupMaster and differ only in the first
                     // argument: 5, 10, 3 and 1.
-                    openGroupMaster(5, 1);
+                    openGroupMaster(Controller.Constants.MasterConstants.IGRP_MAST, 1);
                     break;
                 case "M10-15-17":
-                    openGroupMaster(10, 1);
+                    openGroupMaster(Controller.Constants.MasterConstants.MCGRP_MAST, 1);
                     break;
                 case "M10-15-07":
-                    openGroupMaster(3, 1);
+                    openGroupMaster(Controller.Constants.MasterConstants.CCGRP_MAST, 1);
                     break;
                 case "M10-15-02":
-                    openGroupMaster(1, 1);
+                    openGroupMaster(Controller.Constants.MasterConstants.AGRP_MAST, 1);
                     break;
                 case "M10-15-04":
                     openBsMaster();
@@ -193,7 +193,7 @@ namespace Presentation.ViewModels
                     break;
                 case "M10-16-07":
                     // "M10-15-33" reaches this same call with 30, and "M10-15-34" uses 31.
-                    openDiscountMaster(30, 1);
+                    openDiscountMaster(Controller.Constants.MasterConstants.DS_MAST, 1);
                     break;
                 case "M10-16-08":
                     openFrmCompConfigAccounts();
@@ -306,28 +306,28 @@ namespace Presentation.ViewModels
                     // The short-master codes all call openFrmShortMaster(x, 0, 1, 0) and differ
                     // only in the first value: 55, 56, 70, 69, 26 or 52. "M10-16-80-16" calls the
                     // overload with no arguments.
-                    openFrmShortMaster(55, 0, 1, 0);
+                    openFrmShortMaster(Controller.Constants.MasterConstants.COUNTRY_MAST, 0, 1, 0);
                     break;
                 case "M10-15-23":
-                    openFrmShortMaster(56, 0, 1, 0);
+                    openFrmShortMaster(Controller.Constants.MasterConstants.STATE_MAST, 0, 1, 0);
                     break;
                 case "M10-15-30":
-                    openFrmShortMaster(70, 0, 1, 0);
+                    openFrmShortMaster(Controller.Constants.MasterConstants.ACC_CATEGORY_MAST, 0, 1, 0);
                     break;
                 case "M10-15-31":
-                    openFrmShortMaster(69, 0, 1, 0);
+                    openFrmShortMaster(Controller.Constants.MasterConstants.ITEM_CATEGORY_MAST, 0, 1, 0);
                     break;
                 case "M10-15-15":
-                    openFrmShortMaster(26, 0, 1, 0);
+                    openFrmShortMaster(Controller.Constants.MasterConstants.MAST_SERIES_GRP_MAST, 0, 1, 0);
                     break;
                 case "M10-15-32":
-                    openFrmShortMaster(52, 0, 1, 0);
+                    openFrmShortMaster(Controller.Constants.MasterConstants.BILL_REFGRP_MAST, 0, 1, 0);
                     break;
                 case "M10-15-33":
-                    openDiscountMaster(30, 1);
+                    openDiscountMaster(Controller.Constants.MasterConstants.DS_MAST, 1);
                     break;
                 case "M10-15-34":
-                    openDiscountMaster(31, 1);
+                    openDiscountMaster(Controller.Constants.MasterConstants.MS_MAST, 1);
                     break;
                 case "M10-15-16":
                     openMcMast(1);

@@ -636,16 +636,16 @@ namespace Presentation.ViewModels
 
         #region Masters
             // Master: Account Master Listing
-            private void openAccountMasterList(int? groupCode = null, List<int> excludingGroups = null) => openMastListing(2, groupCode, excludingGroups);
+            private void openAccountMasterList(int? groupCode = null, List<int> excludingGroups = null) => openMastListing(MasterConstants.ACC_MAST, groupCode, excludingGroups);
 
             // Master: Product Master Listing
-            private void openItemMasterList() => openMastListing(6, null);
+            private void openItemMasterList() => openMastListing(MasterConstants.ITEM_MAST, null);
 
             // Master Group: Account Group Listing
-            private void openAccountGroupList() => openMastListing(1, null);
+            private void openAccountGroupList() => openMastListing(MasterConstants.AGRP_MAST, null);
 
             // Master Group: Product Group Listing
-            private void openItemGroupList() => openMastListing(5, null);
+            private void openItemGroupList() => openMastListing(MasterConstants.IGRP_MAST, null);
 
             // Launcher for any master listing
             private void openMastListing(int masterType, int? groupCode = null,
@@ -663,11 +663,11 @@ namespace Presentation.ViewModels
 
         #region Modify Masters
         // config: Standard Document Configuration
-        private void openModifyMasterFrmForStdDocConfiguration() { navigationService.NavigateTo(new frmModifyMaster(1008, "Standard Document Configuration")); }
+        private void openModifyMasterFrmForStdDocConfiguration() { navigationService.NavigateTo(new frmModifyMaster(MasterConstants.STD_DOC_CONFIG_ID, "Standard Document Configuration")); }
         // config: Copy Title Configuration
-        private void openModifyMasterFrmForCopyTitleConfiguration() { navigationService.NavigateTo(new frmModifyMaster(1007, "Copy Title Configuration")); }
+        private void openModifyMasterFrmForCopyTitleConfiguration() { navigationService.NavigateTo(new frmModifyMaster(MasterConstants.COPY_TITLE_CONFIG_ID, "Copy Title Configuration")); }
         // config: Standard FA Vch Config
-        private void openModifyMasterFrmForFAVchStdConfiguration() { navigationService.NavigateTo(new frmModifyMaster(1009, "Accounting Voucher Printing - Standard")); }
+        private void openModifyMasterFrmForFAVchStdConfiguration() { navigationService.NavigateTo(new frmModifyMaster(MasterConstants.FA_VCH_STD_CONFIG_ID, "Accounting Voucher Printing - Standard")); }
         #endregion
 
         #region Keyboard Shortcut Handling

@@ -466,7 +466,7 @@ namespace Presentation.ViewModels
         {
             // Only the mode varies between callers. The remaining constructor arguments are fixed
             // for this menu entry.
-            this.navigationService.NavigateTo(new FrmSTPTMultiTaxAcc(mode, 13, 0, false, false, null));
+            this.navigationService.NavigateTo(new FrmSTPTMultiTaxAcc(mode, MasterConstants.ST_MAST, 0, false, false, null));
         }
 
         private void openFrmSystemInfo()

@@ -146,7 +146,7 @@ namespace Presentation.ViewModels
             if (mcStock != null && mcStock.tmpIGRPCode != 0)
             {
                 itemGroupName = MasterHelper.masterCode2NameIfExist(mcStock.tmpIGRPCode) ?? "";
-                itemGroupAlias = MasterHelper.masterCode2Alias(mcStock.tmpIGRPCode, 5) ?? "";
+                itemGroupAlias = MasterHelper.masterCode2Alias(mcStock.tmpIGRPCode, MasterConstants.IGRP_MAST) ?? "";
             }
             double conFactor = mcStock.ConFactor;
             // The conversion factor is derived only when none is stored, an alternate unit is

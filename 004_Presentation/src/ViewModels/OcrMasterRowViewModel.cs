@@ -10,6 +10,7 @@ using Controller.OCR;
 using Controller.Services;
 using Domain.Masters;
 using Microsoft.VisualBasic;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -504,7 +505,7 @@ namespace Presentation.ViewModels
             if (AliasEqualsName()) return "Account Name and Alias cannot be the same.";
             // A blank group is tolerated in the live alert. validateAccount is the check that
             // rejects it.
-            if (!string.IsNullOrWhiteSpace(ParentGroup) && !ParentGroupExists(1)) return "Invalid Parent Group.";
+            if (!string.IsNullOrWhiteSpace(ParentGroup) && !ParentGroupExists(MasterConstants.AGRP_MAST)) return "Invalid Parent Group.";
             if (!string.IsNullOrWhiteSpace(StateName) && !ListContains(StateList, StateName) && !couldStillMatch(StateList, StateName)) return "Invalid State.";
             if (DealerTypeCode() == 0 && !string.IsNullOrWhiteSpace(GSTNo))
                 return "GSTIN is set, but 'Type of Dealer' is Un-Registered.";
@@ -644,7 +645,7 @@ namespace Presentation.ViewModels
                 return "Item Name and Alias cannot be the same.";
             if (string.IsNullOrWhiteSpace(ParentGroup)) return "Please select a Group.";
             // Items probe their group with master type 5, while accounts use 1.
-            if (!ParentGroupExists(5)) return "Invalid item group name.";
+            if (!ParentGroupExists(MasterConstants.IGRP_MAST)) return "Invalid item group name.";
 
             if (string.IsNullOrWhiteSpace(MainUnit)) return "Main Unit is required.";
             if (ShowAltUnit && string.IsNullOrWhiteSpace(AltUnit)) return "Alt Unit is required.";
@@ -675,7 +676,7 @@ namespace Presentation.ViewModels
             // 3 Group Name can't be blank
             if (string.IsNullOrWhiteSpace(ParentGroup)) return "Group Name can't be blank";
             // 4 Invalid group name
-            if (!ParentGroupExists(1)) return "Invalid Parent Group.";
+            if (!ParentGroupExists(MasterConstants.AGRP_MAST)) return "Invalid Parent Group.";
 
             // 5 State is required
             if (string.IsNullOrWhiteSpace(StateName)) return "State is required.";

@@ -1991,7 +1991,7 @@ namespace Presentation.ViewModels
                     // A blank name or a name that does not resolve yields an empty list, which the
                     // callers report as "no items".
                     if (string.IsNullOrWhiteSpace(oneItemName)) return new List<BCItemDetDTO>();
-                    int oneItemCode = MasterHelper.MasterName2CodeIfExist(oneItemName, 6);
+                    int oneItemCode = MasterHelper.MasterName2CodeIfExist(oneItemName, MasterConstants.ITEM_MAST);
                     if (oneItemCode == 0) return new List<BCItemDetDTO>();
                     return new List<BCItemDetDTO>
                     {
@@ -2004,7 +2004,7 @@ namespace Presentation.ViewModels
                 {
                     string groupName = section?.GroupName ?? "";
                     if (string.IsNullOrWhiteSpace(groupName)) return new List<BCItemDetDTO>();
-                    int groupCode = MasterHelper.MasterName2CodeIfExist(groupName, 5);
+                    int groupCode = MasterHelper.MasterName2CodeIfExist(groupName, MasterConstants.IGRP_MAST);
                     if (groupCode == 0) return new List<BCItemDetDTO>();
                     // Collect every item code under the picked group and filter the
                     // item list by that set.
@@ -2013,7 +2013,7 @@ namespace Presentation.ViewModels
                     List<int> subHeadList;
                     // Only the matching codes are used; the sub-head list is filled but not read
                     // here.
-                    dashRepo.getMasterCodesUnderGroupFast(groupCode, (short)6, (short)5, out var groupMatchingCodes, out subHeadList, false);
+                    dashRepo.getMasterCodesUnderGroupFast(groupCode, (short)6, MasterConstants.IGRP_MAST, out var groupMatchingCodes, out subHeadList, false);
                     if (groupMatchingCodes == null || groupMatchingCodes.Count == 0) return new List<BCItemDetDTO>();
 
                     List<BCItemDetDTO> all = new Controller.Printing.Barcode_Printing.Services.BarCodeService().getItemList();

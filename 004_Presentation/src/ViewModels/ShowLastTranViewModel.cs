@@ -258,11 +258,11 @@ namespace Presentation.ViewModels
             {
                 // A missing party or item name leaves its code at 0. Multi-currency checks and the
                 // stock price lookup then run against code 0.
-                _partyCode = CommonFnc.masterName2Code(PartyName, 2);
+                _partyCode = CommonFnc.masterName2Code(PartyName, MasterConstants.ACC_MAST);
             }
             if (!string.IsNullOrEmpty(ItemName))
             {
-                _itemCode = CommonFnc.masterName2Code(ItemName, 6);
+                _itemCode = CommonFnc.masterName2Code(ItemName, MasterConstants.ITEM_MAST);
             }
 
             bool bSuperUser = UserSession.userContext.profile.isSuperUser || UserSession.userContext.profile.noUserExists;

@@ -620,7 +620,7 @@ namespace Presentation.ViewModels
 
             // Type 2 is the master kind used for sub-ledger accounts throughout this class; an
             // unknown name gives a code of 0 or less and clears the display.
-            int subAccCode = CommonFnc.masterName2Code(accountName, 2);
+            int subAccCode = CommonFnc.masterName2Code(accountName, MasterConstants.ACC_MAST);
             if (subAccCode <= 0)
             {
                 CurrentBalance = "";
@@ -697,7 +697,7 @@ namespace Presentation.ViewModels
             if (CommonFnc.blankStr(accountName))
                 return true; // Blank entries are allowed
 
-            var masterCode = CommonFnc.masterName2Code(accountName, 2);
+            var masterCode = CommonFnc.masterName2Code(accountName, MasterConstants.ACC_MAST);
             if (masterCode <= 0)
             {
                 errorMessage = $"Account '{accountName}' not found";
@@ -722,7 +722,7 @@ namespace Presentation.ViewModels
             if (CommonFnc.blankStr(accountName))
                 return 0;
 
-            return CommonFnc.masterName2Code(accountName, 2);
+            return CommonFnc.masterName2Code(accountName, MasterConstants.ACC_MAST);
         }
 
 

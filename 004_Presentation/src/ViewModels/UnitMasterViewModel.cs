@@ -729,7 +729,7 @@ namespace Presentation.ViewModels
             string edittedBy = "";
             // Deletion is refused while transactions still refer to this code; when edittedBy is
             // filled in, it replaces the generic text.
-            if (new MasterService().isTranExistForMaster(_code, 8, ref edittedBy))
+            if (new MasterService().isTranExistForMaster(_code, MasterConstants.UNIT_MAST, ref edittedBy))
             {
                 PopupService.Instance.ShowError("Cannot Delete", string.IsNullOrEmpty(edittedBy) ? "Transactions exist for this master." : edittedBy);
                 return;

@@ -652,7 +652,7 @@ namespace Presentation.ViewModels.Reports
                             m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper
                                 .MasterName2CodeIfExist(
                                     info.StringValue,
-                                    22);
+                                    MasterConstants.TDS_MAST);
                         }
                         // For these three reports, visibility depends only on the picker being 2.
                         // None of the range checks in the else branch apply.

@@ -235,14 +235,14 @@ namespace Presentation.ViewModels.Reports
                 // "<<-ALL->>" marks no filter, so no code lookup is done for it. The name is
                 // resolved to a code only when the option is shown.
                 if (m_Options.Contains(OptionType.VchSeriesGroup) && !string.IsNullOrEmpty(m_Repopt.VchSeriesGrpName) && m_Repopt.VchSeriesGrpName != "<<-ALL->>")
-                    m_Repopt.tmpVchSeriesGrpCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.VchSeriesGrpName, 51);
+                    m_Repopt.tmpVchSeriesGrpCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.VchSeriesGrpName, MasterConstants.VCH_SERIES_GRP_MAST);
 
                 if (m_Options.Contains(OptionType.BranchName) && !string.IsNullOrEmpty(m_Repopt.BranchName) && m_Repopt.BranchName != "<<-ALL->>")
                 {
                     // An existing branch code is kept. A name lookup happens only when the code is
                     // still 0.
                     if (m_Repopt.tmpBranchCode == 0)
-                        m_Repopt.tmpBranchCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.BranchName, 24);
+                        m_Repopt.tmpBranchCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.BranchName, MasterConstants.BRANCH_MAST);
                     if (m_Repopt.tmpBranchCode != 0)
                     {
                         // Any failure while reading the branch is ignored, and the series-group
@@ -278,7 +278,7 @@ namespace Presentation.ViewModels.Reports
                 // The name is resolved only while the code is still 0, so a code set by the branch
                 // above wins.
                 if (m_Options.Contains(OptionType.ScreenMastSeriesGroup) && !string.IsNullOrEmpty(m_Repopt.MastSeriesGrpName) && m_Repopt.MastSeriesGrpName != "<<-ALL->>" && m_Repopt.tmpMastSeriesGrpCode == 0)
-                    m_Repopt.tmpMastSeriesGrpCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MastSeriesGrpName, 26);
+                    m_Repopt.tmpMastSeriesGrpCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MastSeriesGrpName, MasterConstants.MAST_SERIES_GRP_MAST);
 
                 if (m_Options.Contains(OptionType.VchSeries) && !string.IsNullOrEmpty(m_Repopt.strVchSeries) && m_Repopt.strVchSeries != "<<-All->>")
                 {
@@ -289,7 +289,7 @@ namespace Presentation.ViewModels.Reports
                     {
                         // The series master name is built from the voucher type and the series
                         // text. A zero result leaves any earlier tmpVchSeriesCode unchanged.
-                        int seriesCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(Controller.Helpers.MasterHelper.series2MasterName(m_Repopt.tmpVchType, m_Repopt.strVchSeries), 21);
+                        int seriesCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(Controller.Helpers.MasterHelper.series2MasterName(m_Repopt.tmpVchType, m_Repopt.strVchSeries), MasterConstants.SERIES_MAST);
                         if (seriesCode != 0)
                             m_Repopt.tmpVchSeriesCode = seriesCode;
                     }
@@ -300,11 +300,11 @@ namespace Presentation.ViewModels.Reports
                 if (m_Options.Contains(OptionType.Master_2) && !string.IsNullOrEmpty(m_Repopt.MasterName2) && m_Repopt.tmpMasterType2 != 0)
                     m_Repopt.tmpMasterCode2 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName2, m_Repopt.tmpMasterType2);
                 if (m_Options.Contains(OptionType.SchemeName) && !string.IsNullOrEmpty(m_Repopt.SchemeName))
-                    m_Repopt.tmpSchemeCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.SchemeName, 32);
+                    m_Repopt.tmpSchemeCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.SchemeName, MasterConstants.SCHEME_MAST);
 
                 // Broker row
                 if (m_Options.Contains(OptionType.BrokerList) && m_Repopt.BrokerRange == 1 && !string.IsNullOrEmpty(m_Repopt.BrokerName))
-                    m_Repopt.tmpMasterCode3 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.BrokerName, 19);
+                    m_Repopt.tmpMasterCode3 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.BrokerName, MasterConstants.BROKER_MAST);
 
                 // Market Report - apply MCRange to Int2
                 if (m_Repopt.RepID == 1107 || m_Repopt.tmpOrgRepID == 1107)
@@ -340,9 +340,9 @@ namespace Presentation.ViewModels.Reports
                     // Only the code that matches the current CCRange is refreshed: 2 refreshes the
                     // group, 1 refreshes the single cost centre.
                     if (m_Repopt.CCRange == 2 && !string.IsNullOrEmpty(m_Repopt.CCGRPName))
-                        m_Repopt.tmpCCGRPCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.CCGRPName, 3);
+                        m_Repopt.tmpCCGRPCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.CCGRPName, MasterConstants.CCGRP_MAST);
                     if (m_Repopt.CCRange == 1 && !string.IsNullOrEmpty(m_Repopt.CCName))
-                        m_Repopt.tmpCCCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.CCName, 4);
+                        m_Repopt.tmpCCCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.CCName, MasterConstants.CC_MAST);
                 }
 
                 // Statement of Expenses (80) - View By (CustomAction1) and Amount Type (CustomAction2: 2=Non-Cumulative)
@@ -471,7 +471,7 @@ namespace Presentation.ViewModels.Reports
                 m_Repopt.tmpRecType1 = 19;
                 if (!string.IsNullOrEmpty(m_Repopt.MasterName1))
                 {
-                    long acCd = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, 22);
+                    long acCd = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, MasterConstants.TDS_MAST);
                     if (acCd != 0)
                         m_Repopt.tmpMasterCode1 = acCd;
                 }
@@ -595,7 +595,7 @@ namespace Presentation.ViewModels.Reports
                         {
                             // The code is looked up as master type 1. When found, the same name
                             // and code also fill the account-group fields.
-                            m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, 1);
+                            m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, MasterConstants.AGRP_MAST);
                             if (m_Repopt.tmpMasterCode1 != 0)
                             {
                                 m_Repopt.AGRPName = m_Repopt.MasterName1;
@@ -610,7 +610,7 @@ namespace Presentation.ViewModels.Reports
                         {
                             // The supplier code is looked up as master type 2 and is copied to
                             // tmpAccCode even when the lookup returns 0.
-                            m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, 2);
+                            m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, MasterConstants.ACC_MAST);
                             m_Repopt.tmpAccCode = m_Repopt.tmpMasterCode1;
                         }
                         break;
@@ -968,22 +968,22 @@ namespace Presentation.ViewModels.Reports
 
                 // Resolve item/group code from name
                 if (m_Repopt.ItemRange == 1 && m_Repopt.tmpItemCode == 0 && !string.IsNullOrEmpty(m_Repopt.ItemName))
-                    m_Repopt.tmpItemCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.ItemName, 6);
+                    m_Repopt.tmpItemCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.ItemName, MasterConstants.ITEM_MAST);
                 if (m_Repopt.ItemRange == 2 && m_Repopt.tmpIGRPCode == 0 && !string.IsNullOrEmpty(m_Repopt.IGRPName))
-                    m_Repopt.tmpIGRPCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.IGRPName, 5);
+                    m_Repopt.tmpIGRPCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.IGRPName, MasterConstants.IGRP_MAST);
 
                 // Resolve account code for Pending Statement (Doc Wise)
                 if (m_Repopt.AccRange == 1)
                 {
                     if (m_Repopt.tmpMasterCode1 == 0 && !string.IsNullOrEmpty(m_Repopt.MasterName1))
-                        m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, 2);
+                        m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, MasterConstants.ACC_MAST);
                     if (m_Repopt.tmpMasterCode1 != 0 && m_Repopt.tmpAccCode == 0)
                         m_Repopt.tmpAccCode = m_Repopt.tmpMasterCode1;
                 }
                 else if (m_Repopt.AccRange == 2)
                 {
                     if (m_Repopt.tmpMasterCode1 == 0 && !string.IsNullOrEmpty(m_Repopt.MasterName1))
-                        m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, 1);
+                        m_Repopt.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(m_Repopt.MasterName1, MasterConstants.AGRP_MAST);
                     if (m_Repopt.tmpMasterCode1 != 0)
                     {
                         if (string.IsNullOrEmpty(m_Repopt.AGRPName)) m_Repopt.AGRPName = m_Repopt.MasterName1;
