@@ -68,7 +68,7 @@ namespace Presentation.Views.Reports
                 // The master code is filled from the name only when the code is missing. An
                 // existing code is never overwritten.
                 if (r != null && !string.IsNullOrEmpty(r.MasterName1) && r.tmpMasterCode1 == 0)
-                    r.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(r.MasterName1, 4);
+                    r.tmpMasterCode1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(r.MasterName1, MasterConstants.CC_MAST);
             }
             else if (isCCAccountSummaryReport()) // Cost center account summary report
             {

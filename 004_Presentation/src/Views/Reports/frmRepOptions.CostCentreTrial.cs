@@ -8,6 +8,7 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Presentation.Controls;
 using Presentation.ViewModels.Reports;
+using Controller.Constants;
 
 namespace Presentation.Views.Reports
 {
@@ -546,9 +547,9 @@ namespace Presentation.Views.Reports
             if (masterChs == 2)
             {
                 if (isAccountBrowse)
-                    setCCSummaryMasterBrowse("Select Group", 1, 2);
+                    setCCSummaryMasterBrowse("Select Group", MasterConstants.AGRP_MAST, 2);
                 else
-                    setCCSummaryMasterBrowse("Select Group", 3, 6);
+                    setCCSummaryMasterBrowse("Select Group", MasterConstants.CCGRP_MAST, 6);
             }
             else if (masterChs == 3)
             {
@@ -559,9 +560,9 @@ namespace Presentation.Views.Reports
             else
             {
                 if (isAccountBrowse)
-                    setCCSummaryMasterBrowse("Select Account", 2, 1);
+                    setCCSummaryMasterBrowse("Select Account", MasterConstants.ACC_MAST, 1);
                 else
-                    setCCSummaryMasterBrowse("Select Cost Centre", 4, 5);
+                    setCCSummaryMasterBrowse("Select Cost Centre", MasterConstants.CC_MAST, 5);
             }
 
             applyCCSummaryVisibility();

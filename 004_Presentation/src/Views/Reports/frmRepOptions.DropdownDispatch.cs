@@ -314,7 +314,7 @@ namespace Presentation.Views.Reports
                     _repOptionsVM.RepOpt.MasterName2 = selectedItem;
                     // The code is resolved from the selected text with master type 11, the same
                     // type stored in tmpMasterType2.
-                    _repOptionsVM.RepOpt.tmpMasterCode2 = Controller.Helpers.CommonFnc.masterName2Code(selectedItem, 11);
+                    _repOptionsVM.RepOpt.tmpMasterCode2 = Controller.Helpers.CommonFnc.masterName2Code(selectedItem, MasterConstants.MC_MAST);
                     _repOptionsVM.RepOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                     _repOptionsVM.RepOpt.tmpRecType2 = 10;
                 }
@@ -794,7 +794,7 @@ namespace Presentation.Views.Reports
                     {
                         // The branch name is looked up as master type 24 (Branch); when the name
                         // is unknown the code stays 0 and nothing cascades.
-                        _repOptionsVM.RepOpt.tmpBranchCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(branchName, 24); // "Branch"=24
+                        _repOptionsVM.RepOpt.tmpBranchCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(branchName, MasterConstants.BRANCH_MAST); // "Branch"=24
 
                         // Cascade: look up branch's series/master group from database
                         if (_repOptionsVM.RepOpt.tmpBranchCode != 0)
@@ -868,7 +868,7 @@ namespace Presentation.Views.Reports
                 {
                     _repOptionsVM.RepOpt.MastSeriesGrpName = grpName;
                     _repOptionsVM.RepOpt.tmpMastSeriesGrpCode = string.IsNullOrEmpty(grpName) || grpName == "<<-ALL->>"
-                        ? 0L : (long)Controller.Helpers.MasterHelper.MasterName2CodeIfExist(grpName, 26); // "Series Group"=26
+                        ? 0L : (long)Controller.Helpers.MasterHelper.MasterName2CodeIfExist(grpName, MasterConstants.MAST_SERIES_GRP_MAST); // "Series Group"=26
                 }
             }
         }

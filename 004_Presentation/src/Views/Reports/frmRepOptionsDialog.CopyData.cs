@@ -937,12 +937,12 @@ public partial class frmRepOptionsDialog : Window
                         if (!string.IsNullOrEmpty(control.StringValue) && repOpt.tmpVchType > 0)
                         {
                             string seriesName = MasterHelper.series2MasterName(repOpt.tmpVchType, control.StringValue);
-                            repOpt.tmpVchSeriesCode = MasterHelper.MasterName2CodeIfExist(seriesName, 21); // MT_Series=21
+                            repOpt.tmpVchSeriesCode = MasterHelper.MasterName2CodeIfExist(seriesName, MasterConstants.SERIES_MAST); // MT_Series=21
                         }
                         break;
                     case 275: // pn_VchSeriesGrpName
                         repOpt.VchSeriesGrpName = control.StringValue ?? "";
-                        repOpt.tmpVchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 51); // MT_VGS
+                        repOpt.tmpVchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.VCH_SERIES_GRP_MAST); // MT_VGS
                         break;
                     case 294: // cb_BranchName
                         repOpt.BranchName = control.StringValue ?? "";
@@ -958,7 +958,7 @@ public partial class frmRepOptionsDialog : Window
                         }
                         else
                         {
-                            repOpt.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 24); // MT_Branch
+                            repOpt.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.BRANCH_MAST); // MT_Branch
                             // Only a branch that resolves pulls in its series groups. For a name
                             // that does not resolve, tmpBranchCode is 0 and the series-group
                             // fields are left as they were.
@@ -985,7 +985,7 @@ public partial class frmRepOptionsDialog : Window
                         break;
                     case 292: // cb_MastSeriesGrpName
                         repOpt.MastSeriesGrpName = control.StringValue ?? "";
-                        repOpt.tmpMastSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 26); // MT_MastSeriesGrp
+                        repOpt.tmpMastSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.MAST_SERIES_GRP_MAST); // MT_MastSeriesGrp
                         break;
                     case 254: // pn_DocFormt (No Formats Configured = none)
                         var docFormat = control.StringValue ?? "";
@@ -1192,7 +1192,7 @@ public partial class frmRepOptionsDialog : Window
                         }
                         else
                         {
-                            long code = MasterHelper.MasterName2CodeIfExist(control.StringValue, 52); // MT_RG
+                            long code = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.BILL_REFGRP_MAST); // MT_RG
                             // The long code is narrowed to int for tmpRefGroupCode.
                             repOpt.tmpRefGroupCode = (int)code;
                         }
@@ -1532,7 +1532,7 @@ public partial class frmRepOptionsDialog : Window
                             {
                                 repOpt.MCRange = 1; // As per Master Control
                                 repOpt.MasterName2 = control.StringValue;
-                                repOpt.tmpMasterCode2 = CommonFnc.masterName2Code(control.StringValue, 11);
+                                repOpt.tmpMasterCode2 = CommonFnc.masterName2Code(control.StringValue, MasterConstants.MC_MAST);
                                 repOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                                 repOpt.tmpRecType2 = 10; // RT_POS
                             }
@@ -1557,7 +1557,7 @@ public partial class frmRepOptionsDialog : Window
                         // The account code is resolved only for the listed reports. For other
                         // reports tmpAccCode keeps whatever master 1 or an earlier pass set.
                         if (repOpt.RepID is 3856 or 3857 or 3999 or 1251 or 150 or 156) // OrdinaryRep: PDC(3856), Approvals(3857), ItemWiseSaleError(3999), FinanceCostSummary(1251), AccountPL(150), DayBook(156)
-                            repOpt.tmpAccCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 2); // MT_Acc
+                            repOpt.tmpAccCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.ACC_MAST); // MT_Acc
                         // The Day Book with a single-account range needs a name that resolves.
                         // AccRange comes from option 551.
                         if (repOpt.RepID == 156 && repOpt.AccRange == 1 && repOpt.tmpAccCode == 0)
@@ -1570,7 +1570,7 @@ public partial class frmRepOptionsDialog : Window
                     case 560: // pn_AGRPName
                         repOpt.AGRPName = control.StringValue ?? "";
                         if (repOpt.RepID is 3856 or 3857 or 1251 or 150 or 156) // OrdinaryRep: PDC(3856), Approvals(3857), FinanceCostSummary(1251), AccountPL(150), DayBook(156)
-                            repOpt.tmpAGRPCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 1); // MT_AccGrp
+                            repOpt.tmpAGRPCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.AGRP_MAST); // MT_AccGrp
                         // The Day Book with an account-group range needs a group name that
                         // resolves.
                         if (repOpt.RepID == 156 && repOpt.AccRange == 2 && repOpt.tmpAGRPCode == 0)
@@ -1586,7 +1586,7 @@ public partial class frmRepOptionsDialog : Window
                         // other range clears it to 0.
                         if (repOpt.RepID is 1610 or 1609 or 1612 or 1620 or 1251) // StatementReports, FinanceCostPer
                             repOpt.tmpItemCode = (repOpt.ItemRange == 1 && control.IsVisible)
-                                ? MasterHelper.MasterName2CodeIfExist(control.StringValue, 6) : 0; // MT_Item
+                                ? MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.ITEM_MAST) : 0; // MT_Item
                         break;
                     case 562: // pn_IGRPName
                         repOpt.IGRPName = control.StringValue ?? "";
@@ -1594,7 +1594,7 @@ public partial class frmRepOptionsDialog : Window
                         // other range clears it to 0.
                         if (repOpt.RepID is 1610 or 1609 or 1612 or 1620 or 1251) // StatementReports, FinanceCostPer
                             repOpt.tmpIGRPCode = (repOpt.ItemRange == 2 && control.IsVisible)
-                                ? MasterHelper.MasterName2CodeIfExist(control.StringValue, 5) : 0; // MT_ItemGrp
+                                ? MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.IGRP_MAST) : 0; // MT_ItemGrp
                         break;
                     case 563: // pn_MasterName  (If MCRange==2 the group name is resolved, else the master name)
                         if (!control.IsVisible)
@@ -1619,7 +1619,7 @@ public partial class frmRepOptionsDialog : Window
                             repOpt.MCGRPName = control.StringValue ?? "";
                             if (!string.IsNullOrEmpty(control.StringValue))
                             {
-                                long code6b = MasterHelper.MasterName2CodeIfExist(control.StringValue, 10); // MT_PlaceGrp
+                                long code6b = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.MCGRP_MAST); // MT_PlaceGrp
                                 if (code6b != 0)
                                 {
                                     repOpt.MasterName2 = control.StringValue;
@@ -1632,7 +1632,7 @@ public partial class frmRepOptionsDialog : Window
                             repOpt.MCName = control.StringValue ?? "";
                             if (!string.IsNullOrEmpty(control.StringValue))
                             {
-                                long code6b = MasterHelper.MasterName2CodeIfExist(control.StringValue, 11); // MT_Place
+                                long code6b = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.MC_MAST); // MT_Place
                                 if (code6b != 0)
                                 {
                                     repOpt.MasterName2 = control.StringValue;
@@ -1646,7 +1646,7 @@ public partial class frmRepOptionsDialog : Window
                         // Blank or "<<-ALL->>" clears the group code, meaning no group filter.
                         if (!string.IsNullOrEmpty(control.StringValue) && control.StringValue != "<<-ALL->>")
                         {
-                            long code6c = MasterHelper.MasterName2CodeIfExist(control.StringValue, 10); // MT_PlaceGrp
+                            long code6c = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.MCGRP_MAST); // MT_PlaceGrp
                             repOpt.tmpMasterCode2 = code6c;
                         }
                         else
@@ -1657,7 +1657,7 @@ public partial class frmRepOptionsDialog : Window
                     case 660: // pn_SchemeName → tmpSchemeCode
                         // A scheme that does not resolve is refused before any scheme field is
                         // written.
-                        long schemeCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 32); // MT_Scheme
+                        long schemeCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.SCHEME_MAST); // MT_Scheme
                         if (schemeCode == 0)
                         {
                             errMsg = "Please Select a valid Scheme Name";
@@ -1680,12 +1680,12 @@ public partial class frmRepOptionsDialog : Window
                         // A blank name keeps the previous tmpCCCode unless the check below clears
                         // it.
                         if (!string.IsNullOrEmpty(repOpt.CCName))
-                            repOpt.tmpCCCode = MasterHelper.MasterName2CodeIfExist(repOpt.CCName, 4); // MT_CC
+                            repOpt.tmpCCCode = MasterHelper.MasterName2CodeIfExist(repOpt.CCName, MasterConstants.CC_MAST); // MT_CC
                         // Report 157 with an individual cost-centre range requires a name that
                         // resolves. CCRange comes from option 557.
                         if (repOpt.RepID == 157 && repOpt.CCRange == 1) // cc_Ind
                         {
-                            if ((CommonFunctions.BlankStr(repOpt.CCName) ? 0L : MasterHelper.MasterName2CodeIfExist(repOpt.CCName, 4)) == 0)
+                            if ((CommonFunctions.BlankStr(repOpt.CCName) ? 0L : MasterHelper.MasterName2CodeIfExist(repOpt.CCName, MasterConstants.CC_MAST)) == 0)
                             {
                                 repOpt.tmpCCCode = 0;
                                 errMsg = "Invalid Cost Centre Name.";
@@ -1697,12 +1697,12 @@ public partial class frmRepOptionsDialog : Window
                     case 566: // pn_CCGRPName
                         repOpt.CCGRPName = control.StringValue ?? "";
                         if (!string.IsNullOrEmpty(repOpt.CCGRPName))
-                            repOpt.tmpCCGRPCode = MasterHelper.MasterName2CodeIfExist(repOpt.CCGRPName, 3); // MT_CCGrp
+                            repOpt.tmpCCGRPCode = MasterHelper.MasterName2CodeIfExist(repOpt.CCGRPName, MasterConstants.CCGRP_MAST); // MT_CCGrp
                         // Report 157 with a group range requires a cost-centre group name that
                         // resolves.
                         if (repOpt.RepID == 157 && repOpt.CCRange == 2) // cc_AccGrp
                         {
-                            if ((CommonFunctions.BlankStr(repOpt.CCGRPName) ? 0L : MasterHelper.MasterName2CodeIfExist(repOpt.CCGRPName, 3)) == 0)
+                            if ((CommonFunctions.BlankStr(repOpt.CCGRPName) ? 0L : MasterHelper.MasterName2CodeIfExist(repOpt.CCGRPName, MasterConstants.CCGRP_MAST)) == 0)
                             {
                                 repOpt.tmpCCGRPCode = 0;
                                 errMsg = "Invalid Cost Centre Group Name.";
@@ -1726,7 +1726,7 @@ public partial class frmRepOptionsDialog : Window
                         // master 3. Whichever option is processed later wins.
                         if (!string.IsNullOrEmpty(control.StringValue))
                         {
-                            long brCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 19); // MT_Master
+                            long brCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.BROKER_MAST); // MT_Master
                             repOpt.tmpMasterCode3 = brCode;
                         }
                         else
@@ -1998,7 +1998,7 @@ public partial class frmRepOptionsDialog : Window
                         else
                         {
                             repOpt.strItemCategoryName = control.StringValue;
-                            repOpt.tmpItemCategoryCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, 69); // MT_ItemCategory
+                            repOpt.tmpItemCategoryCode = MasterHelper.MasterName2CodeIfExist(control.StringValue, MasterConstants.ITEM_CATEGORY_MAST); // MT_ItemCategory
                         }
                         break;
 

@@ -295,7 +295,7 @@ namespace Presentation.Views.Reports
                         // saved as master type 11 with record type 10.
                         _viewModel.RepOpt.MCRange = 1; // Force specific primary master
                         _viewModel.RepOpt.MasterName2 = selectedStr;
-                        _viewModel.RepOpt.tmpMasterCode2 = CommonFnc.masterName2Code(selectedStr, 11);
+                        _viewModel.RepOpt.tmpMasterCode2 = CommonFnc.masterName2Code(selectedStr, MasterConstants.MC_MAST);
                         _viewModel.RepOpt.tmpMasterType2 = MasterConstants.MC_MAST;
                         _viewModel.RepOpt.tmpRecType2 = 10;
                     }
@@ -494,7 +494,7 @@ namespace Presentation.Views.Reports
                     else
                     {
                         // Get branch code 
-                        _viewModel.RepOpt.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(branchName, 24);
+                        _viewModel.RepOpt.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(branchName, MasterConstants.BRANCH_MAST);
 
                         // VFP line 1004: Reading Primary Series Group mapped to this Branch
                         if (_viewModel.RepOpt.tmpBranchCode != 0)
@@ -591,7 +591,7 @@ namespace Presentation.Views.Reports
                     // Master type 26 is used to look up the code.
                     _viewModel.RepOpt.tmpMastSeriesGrpCode = string.IsNullOrEmpty(itemGroupName) || itemGroupName == "<<-ALL->>"
                         ? 0
-                        : MasterHelper.MasterName2CodeIfExist(itemGroupName, 26); // Master Series Group
+                        : MasterHelper.MasterName2CodeIfExist(itemGroupName, MasterConstants.MAST_SERIES_GRP_MAST); // Master Series Group
                 }
             }
             // Handle Option 700 (Print Item Info. Line#1)
@@ -785,7 +785,7 @@ namespace Presentation.Views.Reports
                 // existing code is never overwritten. The lookup uses master type 4.
                 if (!string.IsNullOrEmpty(repOpt.MasterName1) && repOpt.tmpMasterCode1 == 0)
                 {
-                    repOpt.tmpMasterCode1 = MasterHelper.MasterName2CodeIfExist(repOpt.MasterName1, 4);
+                    repOpt.tmpMasterCode1 = MasterHelper.MasterName2CodeIfExist(repOpt.MasterName1, MasterConstants.CC_MAST);
                 }
 
                 // P&L stops here: the visibility rules and RepID switching below do not apply to

@@ -394,7 +394,7 @@ namespace Presentation.Views.Reports
                             try
                             {
                                 var masterService = new MasterService();
-                                var accountGroups = masterService.getMastersNameList(1, 0); // 1 = Account Group
+                                var accountGroups = masterService.getMastersNameList(MasterConstants.AGRP_MAST, 0); // 1 = Account Group
                                 if (accountGroups != null)
                                 {
                                     foreach (var group in accountGroups)
