@@ -60,11 +60,11 @@ namespace Presentation.Views
                 // Voucher type 5 always uses the selected warehouse, even when material centres
                 // are kept at item level.
                 if (_vchType == VoucherConstants.STOCK_TRANSFER)
-                    warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(viewModel?.SelectedWarehouse ?? "", 11);
+                    warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(viewModel?.SelectedWarehouse ?? "", MasterConstants.MC_MAST);
                 else if (m_MCAtItemLevel)
-                    warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(item.DefaultMCName ?? "", 11);
+                    warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(item.DefaultMCName ?? "", MasterConstants.MC_MAST);
                 else
-                    warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(viewModel?.SelectedWarehouse ?? "", 11);
+                    warehouse = Controller.Helpers.MasterHelper.masterName2CodeIfExist(viewModel?.SelectedWarehouse ?? "", MasterConstants.MC_MAST);
 
                 string party = viewModel.Party;
                 int ratebestmatchfor = 0;

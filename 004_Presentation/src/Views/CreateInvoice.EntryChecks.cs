@@ -156,7 +156,7 @@ namespace Presentation.Views
             if (string.IsNullOrWhiteSpace(partyName))
                 return true;
 
-            long partyCode = MasterHelper.masterName2CodeIfExist(partyName, 2);
+            long partyCode = MasterHelper.masterName2CodeIfExist(partyName, MasterConstants.ACC_MAST);
             if (partyCode <= 0)
                 return true;
                 

@@ -294,7 +294,7 @@ namespace Presentation.Views
         {
             if (row < 0 || row >= viewModel.Items.Count) return;
             var itemVm = viewModel.Items[row];
-            long item = MasterHelper.masterName2CodeIfExist(itemVm.ItemName, 6), party = viewModel.getPartyCode();
+            long item = MasterHelper.masterName2CodeIfExist(itemVm.ItemName, MasterConstants.ITEM_MAST), party = viewModel.getPartyCode();
             if (item <= 0 || party <= 0 || CommonFnc.IfZero(itemVm.Qty)) return;
             foreach (int kind in refKindsTaken())
             {
@@ -362,7 +362,7 @@ namespace Presentation.Views
             if (!batches && !(item.MaintainSerialNoTracking && CompSettings.EnableSerialNoTracking)) return;
             m_ItemPopupsTriggeredForRow = -1;
             var line = viewModel.itemDetailOf(itemVm, row + 1);
-            long mc = itemVm.tmpMCCode > 0 ? itemVm.tmpMCCode : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse, 11);
+            long mc = itemVm.tmpMCCode > 0 ? itemVm.tmpMCCode : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse, MasterConstants.MC_MAST);
             string mcName = MasterHelper.masterCode2NameIfExist(mc);
             DateTime date = viewModel.Date ?? DateTime.Today;
             bool qtyIn = IsQtyInVoucher(_vchType, viewModel.TranType);
@@ -819,7 +819,7 @@ namespace Presentation.Views
             var repo = mode == 2 || mode == 3 ? Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceRepository>() : null;
             int side = isSaleTypeVoucher() ? VoucherConstants.SALE : VoucherConstants.PURCHASE;
             DateTime onDate = viewModel?.Date ?? DateTime.Today;
-            if (mode == 2 && repo.getPIRPrice1(side, item.tmpCode, MasterHelper.masterName2CodeIfExist(party ?? "", 2), warehouse, 0, ref pinfo, onDate, !CompSettings.EnableDatewisePricing)
+            if (mode == 2 && repo.getPIRPrice1(side, item.tmpCode, MasterHelper.masterName2CodeIfExist(party ?? "", MasterConstants.ACC_MAST), warehouse, 0, ref pinfo, onDate, !CompSettings.EnableDatewisePricing)
                 || mode == 3 && repo.getIQDPrice(side, item.tmpCode, 0, row.Qty, onDate, ref pinfo))
                 rateBestMatchFor = mode;
             return pinfo;

@@ -96,7 +96,7 @@ namespace Presentation.Views
             if (acc == null || !MasterHelper.ifPANApplicable(acc.tmpParentGrpCode)) return true;
             int.TryParse(acc.TypeOfDealerGST, out int dealerType);
             if (dealerType == 5) return true;
-            if (CompSettings.Country == 1 && acc.Address != null && acc.Address.CountryCode != MasterHelper.masterName2CodeIfExist(CommonFnc.countryCode2Name(1), 55)) return true;
+            if (CompSettings.Country == 1 && acc.Address != null && acc.Address.CountryCode != MasterHelper.masterName2CodeIfExist(CommonFnc.countryCode2Name(1), MasterConstants.COUNTRY_MAST)) return true;
             if (!CommonFnc.blankStr(acc.Address?.ITPAN) || Math.Abs(viewModel.GrandTotal) < cfg.SRAmt) return true;
             return warnOrStop(cfg.SaleReceiptPAN,
                 $"You should not transact with Account - {acc.Name} for Amount >= {CommonFnc.formatNum(cfg.SRAmt, 15, CompSettings.CurDecimal, false, false)} , due to unavailability of PAN.",
@@ -217,15 +217,15 @@ namespace Presentation.Views
         }
 
         private static long rowItemCode(ViewModels.CreateInvoiceViewModel.ItemViewModel row)
-            => row.tmpItemMast == null ? MasterHelper.masterName2CodeIfExist(row.ItemName ?? "", 6)
+            => row.tmpItemMast == null ? MasterHelper.masterName2CodeIfExist(row.ItemName ?? "", MasterConstants.ITEM_MAST)
                 : row.tmpItemMast.tmpCode > 0 ? row.tmpItemMast.tmpCode : row.tmpItemMast.Code;
 
         /// <summary>The row's warehouse: a stock transfer's source (its Party box), else the row's own with material
         /// centres at item level, else the voucher's.</summary>
         private long rowMC(ViewModels.CreateInvoiceViewModel.ItemViewModel row)
-            => _vchType == VoucherConstants.STOCK_TRANSFER ? MasterHelper.masterName2CodeIfExist(viewModel.Party ?? "", 11)
-             : m_MCAtItemLevel ? MasterHelper.masterName2CodeIfExist(row.ItemMCName ?? "", 11)
-                               : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse ?? "", 11);
+            => _vchType == VoucherConstants.STOCK_TRANSFER ? MasterHelper.masterName2CodeIfExist(viewModel.Party ?? "", MasterConstants.MC_MAST)
+             : m_MCAtItemLevel ? MasterHelper.masterName2CodeIfExist(row.ItemMCName ?? "", MasterConstants.MC_MAST)
+                               : MasterHelper.masterName2CodeIfExist(viewModel.SelectedWarehouse ?? "", MasterConstants.MC_MAST);
 
         /// <summary>The item's stock in the row's warehouse after this voucher.</summary>
         private double closingAfter(ViewModels.CreateInvoiceViewModel.ItemViewModel row)

@@ -50,10 +50,10 @@ namespace Presentation.Views
                     // When the typed text is an alias, the row switches to the resolved item name.
                     // From here on p_Contents holds that name, so the approval check, the master
                     // lookup and the change test all work on the real item, not the alias.
-                    if (Controller.Helpers.MasterHelper.masterMultipleAlias2CodeIfExist(p_Contents, 6, out string ItemName) != 0 && !string.IsNullOrWhiteSpace(ItemName))
+                    if (Controller.Helpers.MasterHelper.masterMultipleAlias2CodeIfExist(p_Contents, MasterConstants.ITEM_MAST, out string ItemName) != 0 && !string.IsNullOrWhiteSpace(ItemName))
                     {
                         itemVm.MultiAliasName = p_Contents;
-                        int itemCodeFromAlias = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(ItemName, 6);
+                        int itemCodeFromAlias = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(ItemName, MasterConstants.ITEM_MAST);
                         if (itemCodeFromAlias != 0)
                         {
                             m_MultiAliasItemData = Controller.Helpers.MasterHelper.GetDetailsFromMultipleAliasofItem(itemCodeFromAlias, p_Contents);
@@ -69,7 +69,7 @@ namespace Presentation.Views
                         // The typed text is not an alias, but the row had one before. Keep the old
                         // alias only while it still returns details for this item; otherwise the
                         // row ends up with no alias.
-                        int itemCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(p_Contents, 6);
+                        int itemCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(p_Contents, MasterConstants.ITEM_MAST);
                         if (itemCode != 0)
                         {
                             var oldAliasDetails = Controller.Helpers.MasterHelper.GetDetailsFromMultipleAliasofItem(itemCode, OldMultiAliasName);
@@ -86,7 +86,7 @@ namespace Presentation.Views
                 // came from an alias is not rewritten a second time.
                 if (string.IsNullOrWhiteSpace(itemVm?.MultiAliasName))
                 {
-                    int itemCodeFromName = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(p_Contents, 6);
+                    int itemCodeFromName = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(p_Contents, MasterConstants.ITEM_MAST);
                     if (itemCodeFromName != 0)
                     {
                         string canonicalName = Controller.Helpers.MasterHelper.masterCode2NameIfExist(itemCodeFromName);

@@ -329,7 +329,7 @@ namespace Presentation.Views
             string strError;
             // Editing is refused with the returned message whenever the opening balance may not be
             // changed.
-            if (!Controller.Helpers.CommonFnc.CanChangeOpBal(2, out strError))
+            if (!Controller.Helpers.CommonFnc.CanChangeOpBal(MasterConstants.ACC_MAST, out strError))
             {
                 e.Cancel = true;
                 e.strError = strError;

@@ -131,7 +131,7 @@ namespace Presentation.Views
 
             // Uses master type 2, the same type the account box browses, so only an existing
             // account name passes.
-            if (CommonFnc.masterName2Code(accountName, 2) <= 0)
+            if (CommonFnc.masterName2Code(accountName, MasterConstants.ACC_MAST) <= 0)
             {
                 PopupService.Instance.FieldInvalidMsg("Invalid Account Name", "Invalid Data !!");
                 TxtAccount.Focus();

@@ -206,7 +206,7 @@ namespace Presentation.Views
                 txt = grdCCOpBal.GetGridText(e.p_RowNo, COL_ACCNAME) ?? "";
             if (string.IsNullOrWhiteSpace(txt)) dropStaleAccListValue();
             // The trimmed text must match an existing master of type 2, or the edit is cancelled.
-            if (!MasterHelper.MasterNameExist(txt.Trim(), 2)) e.Cancel = true;
+            if (!MasterHelper.MasterNameExist(txt.Trim(), MasterConstants.ACC_MAST)) e.Cancel = true;
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace Presentation.Views
             {
                 case COL_ACCNAME:
                     row.AccName = txt;
-                    row.tmpAccCode = MasterHelper.masterName2CodeIfExist(txt, 2);
+                    row.tmpAccCode = MasterHelper.masterName2CodeIfExist(txt, MasterConstants.ACC_MAST);
                     break;
                 case COL_DC:
                     // The balance's sign is encoded by D/C, so re-sign the stored amount.
@@ -350,7 +350,7 @@ namespace Presentation.Views
             if (m_udtCCOpBal == null) return;
 
             // Resolved once as a type 4 master and stamped on every harvested row.
-            long tmpCCCode = MasterHelper.masterName2CodeIfExist(_vm.CCName, 4);
+            long tmpCCCode = MasterHelper.masterName2CodeIfExist(_vm.CCName, MasterConstants.CC_MAST);
             bool anyDataFound = false;
 
             for (int i = Math.Min(_vm.MaxRowInGrid, m_udtCCOpBal.Length) - 1; i >= 0; i--)

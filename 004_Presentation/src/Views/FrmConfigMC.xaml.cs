@@ -154,7 +154,7 @@ namespace Presentation.Views
                 return;
             }
             // A code of 0 is taken as "not found" for master type 10.
-            mcGrpCode = MasterHelper.masterName2CodeIfExist(grpName, 10);
+            mcGrpCode = MasterHelper.masterName2CodeIfExist(grpName, MasterConstants.MCGRP_MAST);
             if (mcGrpCode == 0)
             {
                 PopupService.Instance.ShowError("Invalid MC Group", "This MC Group does not exist");
@@ -171,7 +171,7 @@ namespace Presentation.Views
                 PopupService.Instance.ShowError("Invalid Data", "Material Center name is Blank.");
                 return;
             }
-            mcCode = MasterHelper.masterName2CodeIfExist(mcName, 11);
+            mcCode = MasterHelper.masterName2CodeIfExist(mcName, MasterConstants.MC_MAST);
             if (mcCode == 0)
             {
                 PopupService.Instance.ShowError("Invalid MC", "This Material Center does not exist");

@@ -104,28 +104,28 @@ namespace Presentation.Views
             TxtLocalSaleType.ShowListAtStartup = true;
             // The second argument is 0 for the local lists and 1 for the central ones. The third
             // is 13 for sale types and 14 for purchase types.
-            UpdateSTPTListBox4CSUser(LstLocalSaleType, 0, 13);
+            UpdateSTPTListBox4CSUser(LstLocalSaleType, 0, MasterConstants.ST_MAST);
 
             TxtCentralSaleType.BoxType = 4;
             TxtCentralSaleType.MaxChar = 30;
             TxtCentralSaleType.MaxElementInStaticList = 4;
             TxtCentralSaleType.UpdateListBox(LstCentralSaleType);
             TxtCentralSaleType.ShowListAtStartup = true;
-            UpdateSTPTListBox4CSUser(LstCentralSaleType, 1, 13);
+            UpdateSTPTListBox4CSUser(LstCentralSaleType, 1, MasterConstants.ST_MAST);
 
             TxtLocalPurchaseType.BoxType = 4;
             TxtLocalPurchaseType.MaxChar = 30;
             TxtLocalPurchaseType.MaxElementInStaticList = 4;
             TxtLocalPurchaseType.UpdateListBox(LstLocalPurchaseType);
             TxtLocalPurchaseType.ShowListAtStartup = true;
-            UpdateSTPTListBox4CSUser(LstLocalPurchaseType, 0, 14);
+            UpdateSTPTListBox4CSUser(LstLocalPurchaseType, 0, MasterConstants.PT_MAST);
 
             TxtCentralPurchaseType.BoxType = 4;
             TxtCentralPurchaseType.MaxChar = 30;
             TxtCentralPurchaseType.MaxElementInStaticList = 4;
             TxtCentralPurchaseType.UpdateListBox(LstCentralPurchaseType);
             TxtCentralPurchaseType.ShowListAtStartup = true;
-            UpdateSTPTListBox4CSUser(LstCentralPurchaseType, 1, 14);
+            UpdateSTPTListBox4CSUser(LstCentralPurchaseType, 1, MasterConstants.PT_MAST);
 
             var brWareHouseHelper = new CBrHelp1();
             brWareHouseHelper.MaxElmt = 5;

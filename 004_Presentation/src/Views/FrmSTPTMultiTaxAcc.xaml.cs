@@ -10,6 +10,7 @@ using Controller.DTOs;
 using Controller.Helpers;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -68,6 +69,6 @@ namespace Presentation.Views
         }
 
         // Account master (type 2); a blank or unknown name gives 0.
-        private static int accCode(string name) => string.IsNullOrWhiteSpace(name) ? 0 : MasterHelper.MasterName2CodeIfExist(name.Trim(), 2);
+        private static int accCode(string name) => string.IsNullOrWhiteSpace(name) ? 0 : MasterHelper.MasterName2CodeIfExist(name.Trim(), MasterConstants.ACC_MAST);
     }
 }

@@ -222,7 +222,7 @@ namespace Presentation.Views
 
             string mcName = ((generatedSide ? vm.MatCentreGenerated : vm.MatCentreConsumed) ?? string.Empty).Trim();
             // A blank name yields 0 and is handled like an unknown name.
-            long mcCode = CommonFnc.BlankStr(mcName) ? 0L : MasterHelper.masterName2CodeIfExist(mcName, 11);
+            long mcCode = CommonFnc.BlankStr(mcName) ? 0L : MasterHelper.masterName2CodeIfExist(mcName, MasterConstants.MC_MAST);
             if (mcCode == 0L)
             {
                 PopupService.Instance.FieldInvalidMsg("Invalid Warehouse Name.", "Invalid Data !!");

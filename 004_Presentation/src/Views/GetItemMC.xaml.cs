@@ -8,6 +8,7 @@ using Presentation.Commands;
 using Presentation.Controls;
 using Presentation.Services;
 using Presentation.ViewModels;
+using Controller.Constants;
 
 namespace Presentation.Views
 {
@@ -134,7 +135,7 @@ namespace Presentation.Views
             string txtMCName = ExtractMCName(TxtWarehouse.GetInnerText());
 
             // Blank names are rejected before the master lookup is run.
-            if (!string.IsNullOrWhiteSpace(txtMCName) && Controller.Helpers.MasterHelper.MasterNameExist(txtMCName, 11, false))
+            if (!string.IsNullOrWhiteSpace(txtMCName) && Controller.Helpers.MasterHelper.MasterNameExist(txtMCName, MasterConstants.MC_MAST, false))
             {
                 // SelectedWarehouse is set before OkCommand runs, so the command sees the chosen
                 // name.

@@ -182,7 +182,7 @@ namespace Presentation.Views
         {
             double left = line.AmtMainCur;
             var refs = new BillReferenceService(Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IInvoiceRepository>());
-            foreach (var (bill, _) in refs.GetPendingReferencesForDisplay(CommonFnc.masterName2Code(line.AccountName, 2), side, null, 0, 0, 0, false))
+            foreach (var (bill, _) in refs.GetPendingReferencesForDisplay(CommonFnc.masterName2Code(line.AccountName, MasterConstants.ACC_MAST), side, null, 0, 0, 0, false))
             {
                 if (left <= VoucherConstants.ZERO_VAL) break;
                 double take = Math.Min(left, Math.Abs(bill.tmpBalance1));

@@ -320,7 +320,7 @@ namespace Presentation.Views
             {
                 // 24 matches the MasterType of the Branch column, so the name is checked against
                 // the same master list the picker shows.
-                if (!MasterHelper.MasterNameExist(txt.Trim(), 24, false))
+                if (!MasterHelper.MasterNameExist(txt.Trim(), MasterConstants.BRANCH_MAST, false))
                     e.Cancel = true;
             }
             else if (e.p_ColNo == getColIdx(COL_BASE_OPBAL))

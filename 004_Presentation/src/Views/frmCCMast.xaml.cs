@@ -203,7 +203,7 @@ namespace Presentation.Views
             {
                 // Only a plain F5 opens the listing; the 4 matches the number used in the rights
                 // checks.
-                Presentation.Services.NavigationService.Instance.NavigateTo(new FrmMastListing(4));
+                Presentation.Services.NavigationService.Instance.NavigateTo(new FrmMastListing(MasterConstants.CC_MAST));
                 e.Handled = true;
             }
         }

@@ -236,7 +236,7 @@ namespace Presentation.Views
                 // looked up by name.
                 if (parentGrpCode == 0 && !string.IsNullOrEmpty(dto.ParentGroup))
                 {
-                    parentGrpCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(dto.ParentGroup, 1);
+                    parentGrpCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(dto.ParentGroup, MasterConstants.AGRP_MAST);
                 }
 
                 // Only these two parent group codes open CustomerMast. All other groups open

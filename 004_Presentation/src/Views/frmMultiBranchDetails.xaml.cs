@@ -114,7 +114,7 @@ namespace Presentation.Views
             if (string.IsNullOrWhiteSpace(val)) return;
 
             // Same master type as the column definition's MasterType.
-            if (!MasterHelper.MasterNameExist(val.Trim(), 11, false))
+            if (!MasterHelper.MasterNameExist(val.Trim(), MasterConstants.MC_MAST, false))
             {
                 e.Cancel = true;
                 e.ErrorMessage = "Invalid Warehouse.";

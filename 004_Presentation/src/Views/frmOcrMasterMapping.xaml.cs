@@ -11,6 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Controller.Constants;
 using CommonFunctions = Controller.Helpers.CommonFnc;
 
 namespace Presentation.Views
@@ -208,10 +209,10 @@ namespace Presentation.Views
                 var sel = ViewModel?.SelectedRow;
                 if (sel != null)
                     wireBrowse(TxtMapTo, LstMapTo, PopMapTo, sel.MapMasterType, sel.MapRecType);
-                wireBrowse(TxtItemGroup, LstItemGroup, PopItemGroup, 5, 4);
-                wireBrowse(TxtMainUnit, LstMainUnit, PopMainUnit, 8, 7);
-                wireBrowse(TxtAltUnit, LstAltUnit, PopAltUnit, 8, 7);
-                wireBrowse(TxtTaxCategory, LstTaxCategory, PopTaxCategory, 25, 60);
+                wireBrowse(TxtItemGroup, LstItemGroup, PopItemGroup, MasterConstants.IGRP_MAST, 4);
+                wireBrowse(TxtMainUnit, LstMainUnit, PopMainUnit, MasterConstants.UNIT_MAST, 7);
+                wireBrowse(TxtAltUnit, LstAltUnit, PopAltUnit, MasterConstants.UNIT_MAST, 7);
+                wireBrowse(TxtTaxCategory, LstTaxCategory, PopTaxCategory, MasterConstants.TAX_CATEGORY_MAST, 60);
             }
             catch (Exception ex)
             {

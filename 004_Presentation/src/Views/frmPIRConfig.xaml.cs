@@ -45,7 +45,7 @@ namespace Presentation.Views
             vm.PickSelectedItems = done =>
             {
                 var codes = new List<long>();
-                if (CommonFunctions.GetSelectedMasters(6, 0, codes)) done(codes);
+                if (CommonFunctions.GetSelectedMasters(MasterConstants.ITEM_MAST, 0, codes)) done(codes);
             };
             vm.RequestClose += (s, e) =>
             {
