@@ -7,6 +7,7 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Controller.DTOs;
 using Controller.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -178,7 +179,7 @@ namespace Presentation.ViewModels
                 long accCode = 0;
                 if (!string.IsNullOrWhiteSpace(row.MasterName2))
                 {
-                    accCode = MasterHelper.masterName2CodeIfExist(row.MasterName2, 2);
+                    accCode = MasterHelper.masterName2CodeIfExist(row.MasterName2, MasterConstants.ACC_MAST);
                 }
 
                 // A blank name and a name with no matching master both end here with code 0, so
@@ -228,7 +229,7 @@ namespace Presentation.ViewModels
             // An empty name is accepted so that a blank row can be left without an error.
             if (string.IsNullOrEmpty(accountName)) return true;
 
-            long accCode = MasterHelper.masterName2CodeIfExist(accountName, 2);
+            long accCode = MasterHelper.masterName2CodeIfExist(accountName, MasterConstants.ACC_MAST);
             
             if (accCode <= 0)
             {

@@ -210,7 +210,7 @@ namespace Presentation.ViewModels
             {
                 // A payment's debit line adjusts the party's credit bills (side -1), as the bill-by-bill popup lists them.
                 var refs = new BillReferenceService(ServiceRegistry.Resolve<IInvoiceRepository>());
-                var bill = refs.GetPendingReferencesForDisplay(CommonFnc.masterName2Code(line.AccountName, 2), -1, null, 0, 0, 0, false)
+                var bill = refs.GetPendingReferencesForDisplay(CommonFnc.masterName2Code(line.AccountName, MasterConstants.ACC_MAST), -1, null, 0, 0, 0, false)
                     .Select(p => p.reference).FirstOrDefault(b => string.Equals(b.No?.Trim(), row.RefNo.Trim(), StringComparison.OrdinalIgnoreCase));
                 if (bill != null)
                 {

@@ -491,7 +491,7 @@ namespace Presentation.ViewModels
                 else if (mcRangeText.IndexOf("One", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     if (CompSettings.MultiGodown)
-                        mcCode = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), 11);
+                        mcCode = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), MasterConstants.MC_MAST);
                     else
                         mcCode = 201; // Main Store
 
@@ -517,13 +517,13 @@ namespace Presentation.ViewModels
                     }
                     else if (accRangeText.IndexOf("Group", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        accCode = MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), 1); // Account Group
+                        accCode = MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), MasterConstants.AGRP_MAST); // Account Group
                         if (accCode == 0) { isValid = false; PopupService.Instance.FieldInvalidMsg("Invalid Account Group Name.", "Invalid Data !!"); }
                         else { accRange = 2; } // Group of Accounts
                     }
                     else if (accRangeText.IndexOf("One", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        accCode = MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), 2); // Account Name
+                        accCode = MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), MasterConstants.ACC_MAST); // Account Name
                         if (accCode == 0) { isValid = false; PopupService.Instance.FieldInvalidMsg("Invalid Account Name.", "Invalid Data !!"); }
                         else { accRange = 1; } // One Account
                     }
@@ -539,13 +539,13 @@ namespace Presentation.ViewModels
                     }
                     else if (itemRangeText.IndexOf("Group", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        var itemGrpCode = MasterHelper.MasterName2CodeIfExist(SelectedItemName?.Trim(), 5);
+                        var itemGrpCode = MasterHelper.MasterName2CodeIfExist(SelectedItemName?.Trim(), MasterConstants.IGRP_MAST);
                         if (itemGrpCode == 0) { isValid = false; PopupService.Instance.FieldInvalidMsg("Invalid Item Group Name.", "Invalid Data !!"); }
                         else { itemRange = 2; itemCode = itemGrpCode; }
                     }
                     else if (itemRangeText.IndexOf("One", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        var itemCodeTmp = MasterHelper.MasterName2CodeIfExist(SelectedItemName?.Trim(), 6);
+                        var itemCodeTmp = MasterHelper.MasterName2CodeIfExist(SelectedItemName?.Trim(), MasterConstants.ITEM_MAST);
                         if (itemCodeTmp == 0) { isValid = false; PopupService.Instance.FieldInvalidMsg("Invalid Item Name.", "Invalid Data !!"); }
                         else { itemRange = 1; itemCode = itemCodeTmp; }
                     }
@@ -569,7 +569,7 @@ namespace Presentation.ViewModels
                         else if (mcRangeText.IndexOf("Single", StringComparison.OrdinalIgnoreCase) >= 0 ||
                                  mcRangeText.IndexOf("One", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
-                            mcCode = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), 11);
+                            mcCode = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), MasterConstants.MC_MAST);
                             if (mcCode == 0) { isValid = false; PopupService.Instance.FieldInvalidMsg("Invalid WH Name.", "Invalid Data !!"); }
                             else
                             {
@@ -601,13 +601,13 @@ namespace Presentation.ViewModels
                         }
                         else if (mcRangeText.IndexOf("Group", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
-                            var mcGrp = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), 10);
+                            var mcGrp = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), MasterConstants.MCGRP_MAST);
                             if (mcGrp == 0) { PopupService.Instance.FieldInvalidMsg("Invalid WH Group Name.", "Invalid Data !!"); isValid = false; }
                             else { mcCodes = BusyObj.ms.getallmc(mcGrp, false); mcRange = 2; itemName = SelectedMCName?.Trim() + " Group"; }
                         }
                         else if (mcRangeText.IndexOf("Single", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
-                            mcCode = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), 11);
+                            mcCode = MasterHelper.MasterName2CodeIfExist(SelectedMCName?.Trim(), MasterConstants.MC_MAST);
                             if (mcCode == 0) { PopupService.Instance.FieldInvalidMsg("Invalid WH Name.", "Invalid Data !!"); isValid = false; }
                             else
                             {
@@ -629,7 +629,7 @@ namespace Presentation.ViewModels
             // ── Order References auto adjust works on all item codes ──
             if (isValid && _refType == 4 && IsAutoAdjust)
             {
-                itemCodes = BusyObj.os.GetAllMasterCode((short)6, 0);
+                itemCodes = BusyObj.os.GetAllMasterCode(MasterConstants.ITEM_MAST, 0);
                 itemRange = 3;
             }
 
@@ -828,8 +828,8 @@ namespace Presentation.ViewModels
                                 // The group or account code is looked up again here by name. It
                                 // was not checked earlier for bill references, so a zero code can
                                 // reach the adjust call.
-                                case 1: isSuccess = AdjustAllAccRef(ref errMsg, 2, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), 1), true, allOk, _branchCode); break;
-                                case 2: isSuccess = AdjustAllAccRef(ref errMsg, 1, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), 2), true, allOk, _branchCode); break;
+                                case 1: isSuccess = AdjustAllAccRef(ref errMsg, 2, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), MasterConstants.AGRP_MAST), true, allOk, _branchCode); break;
+                                case 2: isSuccess = AdjustAllAccRef(ref errMsg, 1, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), MasterConstants.ACC_MAST), true, allOk, _branchCode); break;
                             }
                         }
 
@@ -849,8 +849,8 @@ namespace Presentation.ViewModels
                             switch (rangeIndex)
                             {
                                 case 0: isSuccess = AdjustAllOrderRef(ref errMsg, itemCodes, 3, _orderType, 0, true, allOk, vchTillDt); break;
-                                case 1: isSuccess = AdjustAllOrderRef(ref errMsg, itemCodes, 2, _orderType, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), 1), true, allOk, vchTillDt); break;
-                                case 2: isSuccess = AdjustAllOrderRef(ref errMsg, itemCodes, 1, _orderType, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), 2), true, allOk, vchTillDt); break;
+                                case 1: isSuccess = AdjustAllOrderRef(ref errMsg, itemCodes, 2, _orderType, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), MasterConstants.AGRP_MAST), true, allOk, vchTillDt); break;
+                                case 2: isSuccess = AdjustAllOrderRef(ref errMsg, itemCodes, 1, _orderType, MasterHelper.MasterName2CodeIfExist(SelectedName?.Trim(), MasterConstants.ACC_MAST), true, allOk, vchTillDt); break;
                             }
                         }
 

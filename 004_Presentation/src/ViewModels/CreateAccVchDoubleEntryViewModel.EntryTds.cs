@@ -321,7 +321,7 @@ namespace Presentation.ViewModels
                     string glName = accM.GLName;
                     if (!string.IsNullOrEmpty(glName))
                     {
-                        long code = MasterHelper.masterName2CodeIfExist(glName, 2);
+                        long code = MasterHelper.masterName2CodeIfExist(glName, MasterConstants.ACC_MAST);
                         if (code > 0)
                         {
                             var mast = MasterHelper.getAccountDTO(code);

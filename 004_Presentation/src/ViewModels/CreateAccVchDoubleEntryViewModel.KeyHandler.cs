@@ -371,7 +371,7 @@ namespace Presentation.ViewModels
             if (!String.IsNullOrEmpty(capturedSeries))
             {
                 string seriesMasterName = Controller.Helpers.MasterHelper.series2MasterName((int)_vchType, capturedSeries);
-                long seriesMasterCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(seriesMasterName, 21);
+                long seriesMasterCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(seriesMasterName, MasterConstants.SERIES_MAST);
                 if (seriesMasterCode != 0)
                 {
                     _seriesName = null;

@@ -140,7 +140,7 @@ namespace Presentation.ViewModels
                 var _checkedPANAccIds = new HashSet<long>();
                 // When Country is 1, this looks up the code of country 1 in master type 55. Party
                 // accounts whose address carries a different country code are skipped below.
-                long _vchNaIndiaCodePAN = CompSettings.Country == 1 ? MasterHelper.masterName2CodeIfExist(CommonFnc.countryCode2Name(1), 55) : 0;
+                long _vchNaIndiaCodePAN = CompSettings.Country == 1 ? MasterHelper.masterName2CodeIfExist(CommonFnc.countryCode2Name(1), MasterConstants.COUNTRY_MAST) : 0;
                 for (int _panI = 0; _panI < Entries.Count; _panI++)
                 {
                     var _panEntry = Entries[_panI];
@@ -597,7 +597,7 @@ namespace Presentation.ViewModels
                         {
                             foreach (var tmpSubLedger in _gstPartyEntry.SubLedgerCol)
                             {
-                                int tmpPartyAccCode = MasterHelper.MasterName2CodeIfExist(tmpSubLedger.Account, 2);
+                                int tmpPartyAccCode = MasterHelper.MasterName2CodeIfExist(tmpSubLedger.Account, MasterConstants.ACC_MAST);
                                 if (MasterHelper.ifParty(tmpPartyAccCode))
                                 {
                                     _vchGSTSumAcc.PartyCode = tmpPartyAccCode;

@@ -382,10 +382,10 @@ namespace Presentation.ViewModels
             {
                 // 2 is passed as the master type in both lookups and in getMasterImagePath. An
                 // unknown name gives a code <= 0 and an empty alias.
-                int mastCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(partyName, 2);
+                int mastCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(partyName, MasterConstants.ACC_MAST);
                 string alias = "";
                 if (mastCode > 0)
-                    alias = Controller.Helpers.MasterHelper.masterCode2Alias(mastCode, 2) ?? "";
+                    alias = Controller.Helpers.MasterHelper.masterCode2Alias(mastCode, MasterConstants.ACC_MAST) ?? "";
 
                 var p = Controller.Helpers.ImageHelper.getMasterImagePath(2, partyName, alias);
                 if (!string.IsNullOrEmpty(p))

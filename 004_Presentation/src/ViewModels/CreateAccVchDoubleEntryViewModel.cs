@@ -601,7 +601,7 @@ namespace Presentation.ViewModels
                     return;
 
                 long seriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                    Controller.Helpers.MasterHelper.series2MasterName(_vchType, seriesName), 21);
+                    Controller.Helpers.MasterHelper.series2MasterName(_vchType, seriesName), MasterConstants.SERIES_MAST);
                 if (seriesCode == 0)
                 {
                     _vchNumbering = new VoucherNumberingDTO { NumberingType = 2 };

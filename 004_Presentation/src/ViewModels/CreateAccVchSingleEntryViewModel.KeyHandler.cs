@@ -329,7 +329,7 @@ namespace Presentation.ViewModels
                     string masterName = MasterHelper.series2MasterName(_vchType, currentSeries);
                     // The series is looked up again under the new voucher type. If it does not
                     // exist as a master, it is cleared and focus moves to the Series field.
-                    if (MasterHelper.masterName2CodeIfExist(masterName, 21) != 0)
+                    if (MasterHelper.masterName2CodeIfExist(masterName, MasterConstants.SERIES_MAST) != 0)
                     {
                         // Clears the backing field first so that assigning the same series name
                         // still runs the setter logic; an equal value might otherwise be skipped.

@@ -117,7 +117,7 @@ namespace Presentation.ViewModels
                 var accountsCheckedforPAN = new HashSet<long>();
                 // Resolves the code of the India country master once, for comparing against party
                 // addresses; it stays 0 when the company country is not 1.
-                long countryIndia = CompSettings.Country == 1 ? MasterHelper.masterName2CodeIfExist(CommonFnc.countryCode2Name(1), 55) : 0;
+                long countryIndia = CompSettings.Country == 1 ? MasterHelper.masterName2CodeIfExist(CommonFnc.countryCode2Name(1), MasterConstants.COUNTRY_MAST) : 0;
                 for (int r = 0; r < Entries.Count; r++)
                 {
                     var dr = Entries[r];

@@ -755,7 +755,7 @@ namespace Presentation.ViewModels
                     // added.
                     if (!string.IsNullOrEmpty(glName))
                     {
-                        long glCode = MasterHelper.masterName2CodeIfExist(glName, 2);
+                        long glCode = MasterHelper.masterName2CodeIfExist(glName, MasterConstants.ACC_MAST);
                         if (glCode > 0)
                         {
                             var glAcc = MasterHelper.getAccountDTO(glCode);

@@ -489,7 +489,7 @@ namespace Presentation.ViewModels
             {
                 // A known account name is replaced by its stored spelling. Unknown text is kept as
                 // typed.
-                if (!string.IsNullOrEmpty(value) && MasterHelper.MasterNameExist(value, 2, out string exactName))
+                if (!string.IsNullOrEmpty(value) && MasterHelper.MasterNameExist(value, MasterConstants.ACC_MAST, out string exactName))
                     entry.AccountName = exactName;
                 else
                     entry.AccountName = value;
@@ -725,10 +725,10 @@ namespace Presentation.ViewModels
 
             try
             {
-                int masterCode = MasterHelper.MasterName2CodeIfExist(partyName, 2);
+                int masterCode = MasterHelper.MasterName2CodeIfExist(partyName, MasterConstants.ACC_MAST);
                 string alias = "";
                 if (masterCode > 0)
-                    alias = MasterHelper.masterCode2Alias(masterCode, 2) ?? "";
+                    alias = MasterHelper.masterCode2Alias(masterCode, MasterConstants.ACC_MAST) ?? "";
 
                 // A file-system image takes precedence; the image stored in the database is
                 // written to a temporary file only as a fallback.

@@ -753,7 +753,7 @@ namespace Presentation.ViewModels
                 if (_isPrevFyView) return;
 
                 var masterName = MasterHelper.series2MasterName((int)_vchType, seriesName);
-                long vchSeriesCode = MasterHelper.masterName2CodeIfExist(masterName, 21); // 21 = vchSeries
+                long vchSeriesCode = MasterHelper.masterName2CodeIfExist(masterName, MasterConstants.SERIES_MAST); // 21 = vchSeries
                 if (vchSeriesCode == 0)
                 {
                     _vchNumbering = new VoucherNumberingDTO { NumberingType = 2 };

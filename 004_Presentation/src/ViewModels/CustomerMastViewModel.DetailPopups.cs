@@ -551,7 +551,7 @@ namespace Presentation.ViewModels
                     // duplicate check below; the balance is left unchanged when the change is not
                     // allowed.
                     if (CommonFnc.CanChangeOpBal(
-                        2,
+                        MasterConstants.ACC_MAST,
                         out string errString
                     ))
                     {
@@ -957,7 +957,7 @@ namespace Presentation.ViewModels
         {
             // Shared validation: master name rules
             if (!_validatorService.validateMasterName(
-                2,
+                MasterConstants.ACC_MAST,
                 name,
                 oldName,
                 _mode,
@@ -972,7 +972,7 @@ namespace Presentation.ViewModels
             // Customer-specific: duplicate check in database
             if (_masterService.nameOrAliasExists(
                 name,
-                2,
+                MasterConstants.ACC_MAST,
                 _accountCode
             ))
             {

@@ -24,7 +24,7 @@ namespace Presentation.ViewModels
         {
             // For non-expense groups, or when TDS reports are off, this popup is skipped and the
             // chain moves on to the next validation popup.
-            if (!MasterHelper.ifExpense(MasterHelper.masterName2CodeIfExist(SelectedGroup, 1)) || !CompSettings.TDSReports)
+            if (!MasterHelper.ifExpense(MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST)) || !CompSettings.TDSReports)
             {
                 ProcessNextValidationPopup();
                 return;
@@ -293,14 +293,14 @@ namespace Presentation.ViewModels
             // The checks run in a fixed order: policy rights, HoBo rights, mode and code, existing
             // transactions, then freezing. Only after all of them pass is the user asked to
             // confirm, so the deletion runs only after every check has passed.
-            if (!Domain.Users.Policies.MasterPolicy.canDelete(2)())
+            if (!Domain.Users.Policies.MasterPolicy.canDelete(MasterConstants.ACC_MAST)())
             {
                 PopupService.Instance.ShowError("Can't Proceed !!", "You are not allowed to delete this master.");
                 return;
             }
             // HoBoMasterRights is given the name the record was loaded with (_oldAccName), not a
             // name the user may have edited since.
-            if (!Presentation.Services.HoBoMasterRights.canDelete(2, _oldAccName)) return;
+            if (!Presentation.Services.HoBoMasterRights.canDelete(MasterConstants.ACC_MAST, _oldAccName)) return;
 
             if (_mode != 2 || _accountCode <= 0)
             {
@@ -308,7 +308,7 @@ namespace Presentation.ViewModels
             }
 
             string deleteRestrictionMessage = "";
-            if (_masterService.isTranExistForMaster(_accountCode, 2, ref deleteRestrictionMessage))
+            if (_masterService.isTranExistForMaster(_accountCode, MasterConstants.ACC_MAST, ref deleteRestrictionMessage))
             {
                 
                 // If the service flags transactions but returns no text, this falls back to a
@@ -410,7 +410,7 @@ namespace Presentation.ViewModels
 
             // Navigation is keyed on the loaded name. A returned code of 0 means there is no
             // neighbour in that direction.
-            long prevCode = _masterService.getPrevMaster(_oldAccName, 2);
+            long prevCode = _masterService.getPrevMaster(_oldAccName, MasterConstants.ACC_MAST);
             if (prevCode != 0)
             {
                 // The code is cast to int for the name lookup, so a code beyond the int range
@@ -434,7 +434,7 @@ namespace Presentation.ViewModels
         {
             if (_mode != 2 || _accountCode <= 0) return;
 
-            long nextCode = _masterService.getNextMaster(_oldAccName, 2);
+            long nextCode = _masterService.getNextMaster(_oldAccName, MasterConstants.ACC_MAST);
             if (nextCode != 0)
             {
                 string nextName = CommonFnc.masterCode2Name((int)nextCode);

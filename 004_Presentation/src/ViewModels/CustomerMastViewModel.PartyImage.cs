@@ -420,7 +420,7 @@ namespace Presentation.ViewModels
             // Input mode 1 uploads a new image and 2 overwrites the one already stored, matching
             // the two prompts in saveImage and runSaveTimeImageDbPromptSync.
             var popup = new Presentation.Views.frmUploadImages(true);
-            popup.ViewModel.SetData(p_code, (int)Controller.Constants.GlobalVars.ImageSrc.Master, p_inputMode, 2);
+            popup.ViewModel.SetData(p_code, (int)Controller.Constants.GlobalVars.ImageSrc.Master, p_inputMode, MasterConstants.ACC_MAST);
             // Blocks here until the upload popup is closed by the popup service or
             // PopupForceClosed becomes true, so callers can continue as if the upload were a modal
             // call.

@@ -64,7 +64,7 @@ namespace Presentation.ViewModels
                 if (string.IsNullOrWhiteSpace(aliasName))
                     continue;
 
-                long code = Controller.Helpers.MasterHelper.masterAlias2Code(aliasName, 2);
+                long code = Controller.Helpers.MasterHelper.masterAlias2Code(aliasName, MasterConstants.ACC_MAST);
 
                 // A code of 0 means the name was not found, so only another existing account
                 // counts as a clash.
@@ -86,7 +86,7 @@ namespace Presentation.ViewModels
                     continue;
 
                 bool created = false;
-                long code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(aliasName, 2, ref created);
+                long code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(aliasName, MasterConstants.ACC_MAST, ref created);
 
                 if (code != 0 && currentMasterCode != code)
                 {
@@ -104,7 +104,7 @@ namespace Presentation.ViewModels
                     continue;
 
 
-                long code = Controller.Helpers.MasterHelper.masterMultipleAlias2CodeIfExist(aliasName, 2, out _);
+                long code = Controller.Helpers.MasterHelper.masterMultipleAlias2CodeIfExist(aliasName, MasterConstants.ACC_MAST, out _);
 
                 if (code != 0 && currentMasterCode != code)
                 {
@@ -199,7 +199,7 @@ namespace Presentation.ViewModels
 
             return new Controller.DTOs.AccountDTO
             {
-                MasterType = 2,
+                MasterType = MasterConstants.ACC_MAST,
                 Name = this.AccName,
                 Alias = this.Alias,
                 PrintName = this.PrintName,

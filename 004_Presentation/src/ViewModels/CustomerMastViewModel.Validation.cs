@@ -110,7 +110,7 @@ namespace Presentation.ViewModels
 
             // Code 1 is used as the master type for account groups in every group lookup in this
             // file.
-            bool valid = MasterHelper.MasterNameExist(SelectedGroup, 1, false);
+            bool valid = MasterHelper.MasterNameExist(SelectedGroup, MasterConstants.AGRP_MAST, false);
             if (!valid)
             {
                 if (showMessage && !_isShowingMessage)
@@ -127,7 +127,7 @@ namespace Presentation.ViewModels
 
             // Caches the resolved group code. This happens after the existence check, so _grpCode
             // is never set from an unknown name.
-            _grpCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1);
+            _grpCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST);
             if (_mode == 2)
             {
                 if (!string.Equals((SelectedGroup ?? "").Trim(), (_oldGroupName ?? "").Trim(), StringComparison.OrdinalIgnoreCase))
@@ -138,7 +138,7 @@ namespace Presentation.ViewModels
                     // when a saved account (code > 0) has transactions. With || the transaction
                     // lookup is skipped when the opening balance is already non-zero. A new
                     // account, with code 0, never queries transactions.
-                    bool opBalExist = curOpBal != 0 || _accountCode > 0 && _masterService.isTranExistForMaster(_accountCode, 2, ref tranMsg);
+                    bool opBalExist = curOpBal != 0 || _accountCode > 0 && _masterService.isTranExistForMaster(_accountCode, MasterConstants.ACC_MAST, ref tranMsg);
                     if (!FreezingService.CanChangeGroup(opBalExist, out string changeMsg))
                     {
                         if (showMessage && !_isShowingMessage)
@@ -179,7 +179,7 @@ namespace Presentation.ViewModels
 
                 if (!CompSettings.MaintainSubLedger && CompSettings.CostCentres)
                 {
-                    long groupCode99 = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1);
+                    long groupCode99 = MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST);
                     // Cost centre applicability is switched on only once per form, and only while
                     // creating, for groups under code 109. _ccApplicableDefaultVal, set just
                     // below, stops a later group change from forcing it back on after the user has
@@ -193,7 +193,7 @@ namespace Presentation.ViewModels
                 if (CompSettings.EnableAccMastNotes && !_notesConfirmed)
                     _validationPopupQueue.Enqueue(() => RequestShowNotes?.Invoke());
 
-                long groupCode100 = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1);
+                long groupCode100 = MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST);
                 if ((MasterHelper.ifChild(groupCode100, 116L) || MasterHelper.ifChild(groupCode100, 117L)) && !_tagSeriesConfirmed)
                     _validationPopupQueue.Enqueue(() => ShowTagMasterSeries());
 
@@ -333,7 +333,7 @@ namespace Presentation.ViewModels
                 // With no group selected, groupCode stays 0 and is passed to ifParty as 0.
                 int groupCode = 0;
                 if (!string.IsNullOrEmpty(SelectedGroup))
-                    groupCode = CommonFnc.masterName2Code(SelectedGroup, 1);
+                    groupCode = CommonFnc.masterName2Code(SelectedGroup, MasterConstants.AGRP_MAST);
 
                 bool isParty = MasterHelper.ifParty(groupCode);
 
@@ -447,7 +447,7 @@ namespace Presentation.ViewModels
                 return false;
 
             bool ifExists = false;
-            int groupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1, ref ifExists);
+            int groupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST, ref ifExists);
             if (groupCode <= 0)
                 return false;
 
@@ -473,7 +473,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                int oldGroupCode = MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, 1, ref ifExists);
+                int oldGroupCode = MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, MasterConstants.AGRP_MAST, ref ifExists);
                 // In modify mode, keeping the same group is never blocked. When the group changes,
                 // both the old group and the new group must be unfrozen.
                 if (groupCode == oldGroupCode)
@@ -515,10 +515,10 @@ namespace Presentation.ViewModels
             // Party check
             int groupCode = 0;
             if (!string.IsNullOrEmpty(SelectedGroup))
-                groupCode = CommonFnc.masterName2Code(SelectedGroup, 1);
+                groupCode = CommonFnc.masterName2Code(SelectedGroup, MasterConstants.AGRP_MAST);
             if (!MasterHelper.ifParty(groupCode)) return true;
 
-            long gstinState = CommonFnc.masterName2Code(SelectedState, 56);
+            long gstinState = CommonFnc.masterName2Code(SelectedState, MasterConstants.STATE_MAST);
             int typeOfDealerInt = accountService.getTypeOfDealer(SelectedDealerType);
             string msg = "";
             bool valid = true;
@@ -563,7 +563,7 @@ namespace Presentation.ViewModels
 
             int groupCode = 0;
             if (!string.IsNullOrEmpty(SelectedGroup))
-                groupCode = CommonFnc.masterName2Code(SelectedGroup, 1);
+                groupCode = CommonFnc.masterName2Code(SelectedGroup, MasterConstants.AGRP_MAST);
             if (!MasterHelper.ifParty(groupCode)) return true;
 
             string existingParty = accountService?.IsTin_GSTAlreadyExist(TIN, false, _accountCode);
@@ -588,7 +588,7 @@ namespace Presentation.ViewModels
                 return true;
 
             bool ifExists = false;
-            long groupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1, ref ifExists);
+            long groupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST, ref ifExists);
             if (!MasterHelper.ifParty(groupCode)) return true;
 
             if (string.IsNullOrWhiteSpace(Station))
@@ -640,8 +640,8 @@ namespace Presentation.ViewModels
                     openAmt = -openAmt;
 
                 bool ifExists = false;
-                int newGroupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup ?? string.Empty, 1, ref ifExists);
-                int oldGroupCode = _mode == 2 ? MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, 1, ref ifExists) : 0;
+                int newGroupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup ?? string.Empty, MasterConstants.AGRP_MAST, ref ifExists);
+                int oldGroupCode = _mode == 2 ? MasterHelper.masterName2CodeIfExist(_oldGroupName ?? string.Empty, MasterConstants.AGRP_MAST, ref ifExists) : 0;
 
                 if (!FreezingService.CanSaveAccountMaster(_mode == 2, _accountCode, newGroupCode, oldGroupCode, openAmt, _oldOpBal, _oldGroupName, SelectedGroup, ref message))
                 {
@@ -654,7 +654,7 @@ namespace Presentation.ViewModels
             if (okToProcess && CompSettings.Country == 1)
             {
                 bool ifExists = false;
-                var groupCodeLong = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1, ref ifExists);
+                var groupCodeLong = MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST, ref ifExists);
                 if (groupCodeLong > 0 && MasterHelper.ifPartyCashBank(groupCodeLong))
                 {
                     var accSvc = new AccountService();
@@ -689,7 +689,7 @@ namespace Presentation.ViewModels
             if (okToProcess)
             {
                 bool ifExists = false;
-                var groupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, 1, ref ifExists);
+                var groupCode = MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.AGRP_MAST, ref ifExists);
                 if (CompSettings.Brokers && CompSettings.BrokerageLevel == 0 && MasterHelper.ifPartyCashBank(groupCode))
                 {
                     okToProcess = showBrokerDetails();
@@ -782,18 +782,18 @@ namespace Presentation.ViewModels
         private void save(object obj)
         {
             // === Permission: block save if creating/modifying a master the user can't touch ===
-            if (_mode == 1 && !Domain.Users.Policies.MasterPolicy.canCreate(2)())
+            if (_mode == 1 && !Domain.Users.Policies.MasterPolicy.canCreate(MasterConstants.ACC_MAST)())
             {
                 PopupService.Instance.ShowError("Can't Proceed !!",  "You are not allowed to create this master.");
                 return;
             }
-            if (_mode == 2 && !Domain.Users.Policies.MasterPolicy.canModify(2)())
+            if (_mode == 2 && !Domain.Users.Policies.MasterPolicy.canModify(MasterConstants.ACC_MAST)())
             {
                 PopupService.Instance.ShowError("Can't Proceed !!",  "You are not allowed to modify this master.");
                 return;
             }
             // A HO/BO rights refusal returns without a message here.
-            if (_mode == 2 && !HoBoMasterRights.canSaveModify(2, _oldAccName))
+            if (_mode == 2 && !HoBoMasterRights.canSaveModify(MasterConstants.ACC_MAST, _oldAccName))
             {
                 return;
             }

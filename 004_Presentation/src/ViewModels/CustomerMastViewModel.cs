@@ -270,7 +270,7 @@ namespace Presentation.ViewModels
                 AccountDTO existing = accountService.getAccountByName(_modifyAccName);
                 if (!(existing is null) && !string.IsNullOrEmpty(existing.ParentGroup))
                 {
-                    long parentCode = CommonFnc.masterName2Code(existing.ParentGroup, 1);
+                    long parentCode = CommonFnc.masterName2Code(existing.ParentGroup, MasterConstants.AGRP_MAST);
                     if (MasterHelper.ifChild(parentCode, 116L))
                         ParentGrpCode = 116;
                     else if (MasterHelper.ifChild(parentCode, 117L))
@@ -453,7 +453,7 @@ namespace Presentation.ViewModels
                     _oldAccName = dto.Name;
                     // The code is looked up from the name with type 2. It is needed before the
                     // image load below, which uses _accountCode.
-                    _accountCode = CommonFnc.masterName2Code(dto.Name, 2);
+                    _accountCode = CommonFnc.masterName2Code(dto.Name, MasterConstants.ACC_MAST);
                     _oldAlias = dto.Alias;
                     // Seeding the last validated name with the stored name stops the name check
                     // from raising a duplicate popup against the account itself.
@@ -588,7 +588,7 @@ namespace Presentation.ViewModels
                     BranchwiseBalReq = dto.BranchwiseBalReq ? "Y" : "N";
                     _opBalsBranchwise = dto.OpBalsBranchwise ?? new List<AccOpBalMultiCurrDTO>();
                     foreach (AccOpBalMultiCurrDTO branchBal in _opBalsBranchwise)
-                        branchBal.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(branchBal.BranchName, 24);
+                        branchBal.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(branchBal.BranchName, MasterConstants.BRANCH_MAST);
                 }
                 else
                 {
@@ -626,7 +626,7 @@ namespace Presentation.ViewModels
                         // Only rows with no branch code yet are resolved, so codes that are
                         // already set are left unchanged.
                         if (bill.tmpBranchCode == 0 && !string.IsNullOrEmpty(bill.BranchName))
-                            bill.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(bill.BranchName, 24);
+                            bill.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(bill.BranchName, MasterConstants.BRANCH_MAST);
                     }
                 }
                 if (_bbDetailsData != null && _bbDetailsData.Count > 0)

@@ -1863,7 +1863,7 @@ namespace Presentation.ViewModels
                 if (CommonFnc.IfZero(double.TryParse(OpBal, out opb) ? opb : 0) || !CommonFnc.EqualNums(m_LastBal, branchOpBal))
                 {
                     string reason;
-                    if (CommonFnc.CanChangeOpBal(2, out reason))
+                    if (CommonFnc.CanChangeOpBal(MasterConstants.ACC_MAST, out reason))
                     {
                         OpBal = Math.Abs(branchOpBal).ToString("F2");
                         // A positive total is a credit, following the sign rule used elsewhere
@@ -2286,7 +2286,7 @@ namespace Presentation.ViewModels
         {
             try
             {
-                MastConfigDTO config = new MastConfigService().Load(2);
+                MastConfigDTO config = new MastConfigService().Load(MasterConstants.ACC_MAST);
                 if (config == null || config.NoOfFld == 0)
                     return;
 
@@ -2720,7 +2720,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            if (_mode == 2 && !HoBoMasterRights.canSaveModify(2, _oldName))
+            if (_mode == 2 && !HoBoMasterRights.canSaveModify(MasterConstants.ACC_MAST, _oldName))
                 return;
 
             if (_isProcessingSave)
@@ -3294,7 +3294,7 @@ namespace Presentation.ViewModels
                 return true;
 
             // Master type 56 is used for the state lookup.
-            long stateCode = MasterHelper.masterName2CodeIfExist(State, 56);
+            long stateCode = MasterHelper.masterName2CodeIfExist(State, MasterConstants.STATE_MAST);
             int gstType = accountService.getTypeOfDealer(GSTType);
 
             string errorMessage = "";
@@ -4001,7 +4001,7 @@ namespace Presentation.ViewModels
             {
                 if (bb.tmpBranchCode == 0 && !string.IsNullOrEmpty(bb.BranchName))
                 {
-                    bb.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(bb.BranchName, 24);
+                    bb.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(bb.BranchName, MasterConstants.BRANCH_MAST);
                 }
             }
 
@@ -4011,7 +4011,7 @@ namespace Presentation.ViewModels
                 _opBalsBranchwise = dto.OpBalsBranchwise ?? new List<AccOpBalMultiCurrDTO>();
                 foreach (var obw in _opBalsBranchwise)
                 {
-                    obw.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(obw.BranchName, 24);
+                    obw.tmpBranchCode = MasterHelper.MasterName2CodeIfExist(obw.BranchName, MasterConstants.BRANCH_MAST);
                 }
             }
             else
@@ -4156,7 +4156,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            if (!HoBoMasterRights.canDelete(2, _oldName)) return;
+            if (!HoBoMasterRights.canDelete(MasterConstants.ACC_MAST, _oldName)) return;
 
             if (_mode != 2 || _accountCode <= 0) return;
 

@@ -376,7 +376,7 @@ namespace Presentation.ViewModels
                 try
                 {
                     var masterSvc = Controller.Registry.ServiceRegistry.Resolve<Controller.Services.MasterService>();
-                    code = masterSvc.getMasterCode(_inputData.MasterName1, 2); // 2 = Account master
+                    code = masterSvc.getMasterCode(_inputData.MasterName1, MasterConstants.ACC_MAST); // 2 = Account master
                     if (code > 0) _inputData.tmpMasterCode1 = code;
                 }
                 catch (Exception) { }
@@ -1088,7 +1088,7 @@ namespace Presentation.ViewModels
                                 var newMaster = new Controller.DTOs.ShortMasterDTO
                                 {
                                     Name = reference.RefGrpName,
-                                    MasterType = 52
+                                    MasterType = MasterConstants.BILL_REFGRP_MAST
                                 };
                                 if (shortSvc.createShortMaster(newMaster, ref newCode))
                                 {
@@ -1253,7 +1253,7 @@ namespace Presentation.ViewModels
             try
             {
                 var masterSvc = Controller.Registry.ServiceRegistry.Resolve<Controller.Services.MasterService>();
-                return masterSvc.getMasterCode(refGrpName, 52);
+                return masterSvc.getMasterCode(refGrpName, MasterConstants.BILL_REFGRP_MAST);
             }
             catch { return 0; }
         }
@@ -1292,7 +1292,7 @@ namespace Presentation.ViewModels
                 long accountCode = _inputData.tmpMasterCode1;
                 if (accountCode == 0 && !string.IsNullOrWhiteSpace(_inputData.MasterName1))
                 {
-                    accountCode = Controller.Registry.ServiceRegistry.Resolve<Controller.Services.MasterService>().getMasterCode(_inputData.MasterName1, 2);
+                    accountCode = Controller.Registry.ServiceRegistry.Resolve<Controller.Services.MasterService>().getMasterCode(_inputData.MasterName1, MasterConstants.ACC_MAST);
                 }
 
                 bool isExist = refService.NewRefExist(1, accountCode, _inputData.tmpMasterCode2, refNo, out tmpVchCode, out tmpVchType, out tmpVchDate, out tmpVchNo);
@@ -1448,7 +1448,7 @@ namespace Presentation.ViewModels
                 long accountCode = _inputData.tmpMasterCode1;
                 if (accountCode == 0 && !string.IsNullOrWhiteSpace(_inputData.MasterName1))
                 {
-                    accountCode = Controller.Registry.ServiceRegistry.Resolve<Controller.Services.MasterService>().getMasterCode(_inputData.MasterName1, 2);
+                    accountCode = Controller.Registry.ServiceRegistry.Resolve<Controller.Services.MasterService>().getMasterCode(_inputData.MasterName1, MasterConstants.ACC_MAST);
                 }
 
                 bool isExist = refService.NewRefExist(

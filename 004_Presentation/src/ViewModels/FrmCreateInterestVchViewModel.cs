@@ -10,6 +10,7 @@ using Controller.Services;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -473,12 +474,12 @@ namespace Presentation.ViewModels
 
                 // Names are turned back into master codes before saving. The series goes through
                 // series2MasterName with group 21, and accounts use group 2.
-                var seriesCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(Controller.Helpers.MasterHelper.series2MasterName(16, VchSeries ?? ""), 21);
-                var payCode    = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(IntPayableAcc ?? "", 2);
-                var recCode    = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(IntRecAcc ?? "",     2);
+                var seriesCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(Controller.Helpers.MasterHelper.series2MasterName(16, VchSeries ?? ""), MasterConstants.SERIES_MAST);
+                var payCode    = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(IntPayableAcc ?? "", MasterConstants.ACC_MAST);
+                var recCode    = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(IntRecAcc ?? "",     MasterConstants.ACC_MAST);
                 // An empty TDS account is stored as 0, which loadSavedConfig treats as "not set".
                 var tdsCode    = string.IsNullOrWhiteSpace(TdsAccount) ? 0
-                                 : Controller.Helpers.MasterHelper.MasterName2CodeIfExist(TdsAccount, 2);
+                                 : Controller.Helpers.MasterHelper.MasterName2CodeIfExist(TdsAccount, MasterConstants.ACC_MAST);
 
                 var cfg = new Controller.DTOs.AdvanceVchConfigDTO
                 {
@@ -582,7 +583,7 @@ namespace Presentation.ViewModels
             {
                 // VB's createInterestVoucher: objHeader.L1 = getMasterCodeByName(txtTdsAccount.Text, False);
                 // objHeader.L2 = tdsHRepo.getTDSCatCode(objHeader.L1)
-                objHeader.L1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(TdsAccount.Trim(), 2);
+                objHeader.L1 = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(TdsAccount.Trim(), MasterConstants.ACC_MAST);
                 var tdsRepo = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.ITDSRepository>();
                 // The category code returned by the repository is narrowed to int.
                 objHeader.L2 = tdsRepo != null ? (int)tdsRepo.getTDSCatCode(objHeader.L1) : 0;

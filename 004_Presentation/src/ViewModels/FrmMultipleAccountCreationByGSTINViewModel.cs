@@ -511,7 +511,7 @@ namespace Presentation.ViewModels
 
                 var dto = new AccountDTO
                 {
-                    MasterType = 2,
+                    MasterType = MasterConstants.ACC_MAST,
                     Name = acName,
                     PrintName = acName,
                     ParentGroup = parentGrp,
@@ -551,7 +551,7 @@ namespace Presentation.ViewModels
                     string stateName = masterService.GetStateFromTINDigit(tinDigit);
                     dto.Address.StateName = stateName ?? "";
                     if (!string.IsNullOrWhiteSpace(stateName))
-                        dto.Address.StateCode = MasterHelper.MasterName2CodeIfExist(stateName, 56);
+                        dto.Address.StateCode = MasterHelper.MasterName2CodeIfExist(stateName, MasterConstants.STATE_MAST);
                 }
 
                 return accountService.saveAccMast4BulkCreationByGSTIN(dto, ref errMsg);

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -548,7 +549,7 @@ namespace Presentation.ViewModels
                 {
                     return false;
                 }
-                long partyCode = MasterHelper.MasterName2CodeIfExist(partyName, 2);
+                long partyCode = MasterHelper.MasterName2CodeIfExist(partyName, MasterConstants.ACC_MAST);
                 if (partyCode == 0)
                 {
                     return false;
@@ -821,7 +822,7 @@ namespace Presentation.ViewModels
                 var masterRepo = ServiceRegistry.Resolve<IMasterServiceRepository>();
                 if (masterRepo != null)
                 {
-                    return masterRepo.getMasterCode(partyName.Trim(), 2);
+                    return masterRepo.getMasterCode(partyName.Trim(), MasterConstants.ACC_MAST);
                 }
             }
             catch { }
@@ -842,7 +843,7 @@ namespace Presentation.ViewModels
                 var masterRepo = ServiceRegistry.Resolve<IMasterServiceRepository>();
                 if (masterRepo != null)
                 {
-                    return masterRepo.getMasterCode(accName.Trim(), 2);
+                    return masterRepo.getMasterCode(accName.Trim(), MasterConstants.ACC_MAST);
                 }
             }
             catch { }
@@ -864,7 +865,7 @@ namespace Presentation.ViewModels
                 if (masterRepo != null)
                 {
                     // MasterType 8 = Unit
-                    return masterRepo.getMasterCode(unitName.Trim(), 8);
+                    return masterRepo.getMasterCode(unitName.Trim(), MasterConstants.UNIT_MAST);
                 }
             }
             catch { }

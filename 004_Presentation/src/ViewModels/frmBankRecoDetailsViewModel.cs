@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Presentation.Commands;
 using Controller.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -249,7 +250,7 @@ namespace Presentation.ViewModels
 
                 // Only names typed outside the loaded list reach this lookup. A result of 0 or
                 // less blocks Save & Next, with the reason "not found in this company".
-                return CommonFnc.masterName2Code(acc, 2);
+                return CommonFnc.masterName2Code(acc, MasterConstants.ACC_MAST);
             }
         }
 

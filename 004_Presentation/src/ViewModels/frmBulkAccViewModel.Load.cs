@@ -6,6 +6,7 @@ using Controller.Helpers;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -185,14 +186,14 @@ namespace Presentation.ViewModels
             // than falling back to ALL.
             if (range == "GROUP" && !System.String.IsNullOrWhiteSpace(groupName))
             {
-                long grpCode = MasterHelper.masterName2CodeIfExist(groupName, 5);
+                long grpCode = MasterHelper.masterName2CodeIfExist(groupName, MasterConstants.IGRP_MAST);
                 itemNames = new List<string>();
                 if (grpCode != 0)
                 {
                     try
                     {
                         dynamic result0 = Controller.BusyObjects.BusyObj.os.GetAllMasterCode(
-                            (short)6, grpCode);
+                            MasterConstants.ITEM_MAST, grpCode);
                         if (result0 != null)
                         {
                             foreach (var code in (System.Collections.IEnumerable)result0)
@@ -212,7 +213,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                itemNames = repo.getMasterList(6);
+                itemNames = repo.getMasterList(MasterConstants.ITEM_MAST);
                 if (itemNames == null) return result;
             }
 

@@ -188,7 +188,7 @@ namespace Presentation.ViewModels
                         // master type 25.
                         dto.tmpTaxCategoryCode = string.IsNullOrEmpty(editedTaxCat)
                             ? 0
-                            : MasterHelper.masterName2CodeIfExist(editedTaxCat, 25);
+                            : MasterHelper.masterName2CodeIfExist(editedTaxCat, MasterConstants.TAX_CATEGORY_MAST);
                     }
 
                     string err = "";

@@ -96,7 +96,7 @@ namespace Presentation.ViewModels
                 var repo = ServiceRegistry.Resolve<IMasterServiceRepository>();
                 if (repo != null)
                 {
-                    var cats = repo.getMasterList(25);
+                    var cats = repo.getMasterList(MasterConstants.TAX_CATEGORY_MAST);
                     if (cats != null)
                         foreach (var c in cats)
                             if (!string.IsNullOrWhiteSpace(c) && !pageVm.TaxCategoryList.Contains(c))
@@ -160,7 +160,7 @@ namespace Presentation.ViewModels
                 OptionId = 252,
                 Label = "Select Item Group Name",
                 ControlType = RepOptionControlType.MasterBrowse,
-                MasterType = 5,
+                MasterType = MasterConstants.IGRP_MAST,
                 RecType = 4,
                 StringValue = FilterItemGroupName,
                 IsEnabled = true,   // revisited by applyRangeVisibility below
@@ -174,7 +174,7 @@ namespace Presentation.ViewModels
                 OptionId = 561,
                 Label = "Select Item Name",
                 ControlType = RepOptionControlType.MasterBrowse,
-                MasterType = 6,
+                MasterType = MasterConstants.ITEM_MAST,
                 RecType = 3,
                 StringValue = FilterItemName,
                 IsEnabled = false,  // revisited by applyRangeVisibility below

@@ -183,7 +183,7 @@ namespace Presentation.ViewModels
                 // names found in the master.
                 if (SetProperty(ref _partyPickerName, value) && !string.IsNullOrWhiteSpace(value) && _vchGstSumData != null)
                 {
-                    _vchGstSumData.PartyCode = MasterHelper.MasterName2CodeIfExist(value, 2);
+                    _vchGstSumData.PartyCode = MasterHelper.MasterName2CodeIfExist(value, MasterConstants.ACC_MAST);
                 }
             }
         }
@@ -716,7 +716,7 @@ namespace Presentation.ViewModels
 
                 // A blank State falls back to a fixed state code so the region lookup and GSTIN
                 // check still get a value.
-                long stateCode = string.IsNullOrEmpty(State) ? 302 : MasterHelper.MasterName2CodeIfExist(State, 56);
+                long stateCode = string.IsNullOrEmpty(State) ? 302 : MasterHelper.MasterName2CodeIfExist(State, MasterConstants.STATE_MAST);
                 int nTempLocType = MasterHelper.GetStateLocType(stateCode);
 
                 // The warnings compare the entered state's region with the tax already on the
@@ -1365,7 +1365,7 @@ namespace Presentation.ViewModels
                         // Resolve AccCode from S1
                         if (!string.IsNullOrEmpty(item.S1))
                         {
-                            itemVM.ItemCode = MasterHelper.MasterName2CodeIfExist(item.S1, 2);
+                            itemVM.ItemCode = MasterHelper.MasterName2CodeIfExist(item.S1, MasterConstants.ACC_MAST);
                         }
 
                         // Date from UdtInput.Date1
@@ -1700,17 +1700,17 @@ namespace Presentation.ViewModels
                     if (bSendingReceipt)
                     {
                         nVchType = VoucherConstants.PURCHASE_RETURN;
-                        nSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(2, orgSeries), 21);
+                        nSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(2, orgSeries), MasterConstants.SERIES_MAST);
                     }
                     else
                     {
                         nVchType = VoucherConstants.SALE_RETURN;
-                        nSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(9, orgSeries), 21);
+                        nSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(9, orgSeries), MasterConstants.SERIES_MAST);
                     }
 
                     // The party code comes from the voucher's party name, not PartyCode. A party
                     // changed on this screen without updating PartyName is not used here.
-                    long partyCode = MasterHelper.MasterName2CodeIfExist(_vchGstSumData?.PartyName ?? "", 2);
+                    long partyCode = MasterHelper.MasterName2CodeIfExist(_vchGstSumData?.PartyName ?? "", MasterConstants.ACC_MAST);
                     DateTime foundDate = DateTime.MinValue;
                     string foundHSN = "";
                     string foundUnit = "";
@@ -1810,7 +1810,7 @@ namespace Presentation.ViewModels
             locTypeChanged = false;
 
             // An unknown party name returns false, so the caller can undo the selection.
-            long nAccCode = MasterHelper.MasterName2CodeIfExist(partyName ?? "", 2);
+            long nAccCode = MasterHelper.MasterName2CodeIfExist(partyName ?? "", MasterConstants.ACC_MAST);
             if (nAccCode <= 0) return false;
 
             long nState;
@@ -1888,7 +1888,7 @@ namespace Presentation.ViewModels
                 {
                     if (!string.IsNullOrWhiteSpace(_vchGstSumData?.PartyName))
                     {
-                        nAccCode = MasterHelper.MasterName2CodeIfExist(_vchGstSumData.PartyName, 2);
+                        nAccCode = MasterHelper.MasterName2CodeIfExist(_vchGstSumData.PartyName, MasterConstants.ACC_MAST);
                     }
                 }
 
@@ -2136,7 +2136,7 @@ namespace Presentation.ViewModels
 
             try
             {
-                long stateCode = MasterHelper.MasterName2CodeIfExist(State, 56);
+                long stateCode = MasterHelper.MasterName2CodeIfExist(State, MasterConstants.STATE_MAST);
                 if (stateCode <= 0) return;
 
                 int nTempLocType = MasterHelper.GetStateLocType(stateCode);
@@ -2163,7 +2163,7 @@ namespace Presentation.ViewModels
             // block below is skipped.
             GetLocType4Composition();
 
-            long stateCode = MasterHelper.MasterName2CodeIfExist(State, 56);
+            long stateCode = MasterHelper.MasterName2CodeIfExist(State, MasterConstants.STATE_MAST);
             if (stateCode > 0 && CompSettings.TypeOfDealer == 0)
             {
                 int nTempLocType = MasterHelper.GetStateLocType(stateCode);
@@ -2229,7 +2229,7 @@ namespace Presentation.ViewModels
                 PartyNameDisplay = displayText;
 
                 // Update place of supply display (summary bar)
-                long stateCode = MasterHelper.MasterName2CodeIfExist(State, 56);
+                long stateCode = MasterHelper.MasterName2CodeIfExist(State, MasterConstants.STATE_MAST);
                 string region = IsLocalType ? "Local" : "Inter-State";
                 string strTIN = stateCode > 0 ? MasterHelper.stateCode2TinDigit(stateCode) : "";
                 RegionDisplay = region;
@@ -2252,7 +2252,7 @@ namespace Presentation.ViewModels
             // A failed check with no message is accepted without asking.
             if (dealerType != 0)
             {
-                long stateCode = MasterHelper.MasterName2CodeIfExist(State, 56);
+                long stateCode = MasterHelper.MasterName2CodeIfExist(State, MasterConstants.STATE_MAST);
                 if (!MasterHelper.GSTINValidation(GSTIN, stateCode, out string errorMsg, false, dealerType))
                 {
                     if (!string.IsNullOrEmpty(errorMsg))

@@ -497,7 +497,7 @@ namespace Presentation.ViewModels
                 // A series name that does not resolve to a master code makes numInfo null, which
                 // skips the prompt.
                 Controller.DTOs.VoucherNumberingDTO numInfo = VchHelper.getVchNumInfoData(
-                    MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(VchType, VoucherSeries ?? ""), 21));
+                    MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(VchType, VoucherSeries ?? ""), MasterConstants.SERIES_MAST));
                 // The prompt is skipped for TDS vouchers when CompSettings.SkipTDSRefs is on.
                 // Otherwise a series with numbering type 3 needs the user to confirm, defaulting
                 // to No.

@@ -298,7 +298,7 @@ namespace Presentation.ViewModels
             _repOpt.AnyStartDate = CompSettings.BegDate;
             // When no PDC voucher date is found, the range ends at the books' start date.
             _repOpt.AnyEndDate = OtherServices.getLastPDCVchDate() ?? CompSettings.BegDate;
-            _repOpt.tmpMasterType1 = 2;   // PDC Bank A/c Master Type
+            _repOpt.tmpMasterType1 = MasterConstants.ACC_MAST;   // PDC Bank A/c Master Type
             _repOpt.tmpRecType1 = 108;
 
             _repOpt.BypassMasterControlReporting = true;

@@ -543,7 +543,7 @@ namespace Presentation.ViewModels
             // A YearFlag of -1 marks a previous-year record. Such masters are refused, while
             // vouchers open in previous-year mode.
             bool prevYear = r.YearFlag == -1;
-            if (r.MasterType == 2)
+            if (r.MasterType == MasterConstants.ACC_MAST)
             {
                 if (prevYear)
                 {

@@ -847,7 +847,7 @@ namespace Presentation.ViewModels
         {
             if (CommonFnc.BlankStr(tdsCatName) || _tdsRepo == null) return "";
 
-            long tdsCatCode = MasterHelper.MasterName2CodeIfExist(tdsCatName, 2);
+            long tdsCatCode = MasterHelper.MasterName2CodeIfExist(tdsCatName, MasterConstants.ACC_MAST);
             if (tdsCatCode == 0) return "";
 
             long payeeCatCode = _tdsRepo.getExpTDSCategoryCode(tdsCatCode);
@@ -1189,7 +1189,7 @@ namespace Presentation.ViewModels
                 return;
             _lastValidatedTDSAccount = TDSAccountName;
 
-            long tdsCatCode = MasterHelper.MasterName2CodeIfExist(TDSAccountName, 2);
+            long tdsCatCode = MasterHelper.MasterName2CodeIfExist(TDSAccountName, MasterConstants.ACC_MAST);
             long expCatCode = _tdsRepo.getExpTDSCategoryCode(tdsCatCode);
 
             // No category means the account stays invalid, which blocks OK until a valid account

@@ -522,7 +522,7 @@ namespace Presentation.ViewModels
                                     ? (bs.tmpBSMast?.PartyPurcAccName ?? string.Empty)
                                     : bs.AccName2;
                                 _accAmt = bs.PercentOperatedOn;
-                                string itpan2 = _tdsRepo?.getITPANForMastercode(MasterHelper.masterName2CodeIfExist(_accName, 2)) ?? string.Empty;
+                                string itpan2 = _tdsRepo?.getITPANForMastercode(MasterHelper.masterName2CodeIfExist(_accName, MasterConstants.ACC_MAST)) ?? string.Empty;
                                 buildHeaderCaption(_accName, itpan2);
                             }
                         }
