@@ -964,7 +964,7 @@ namespace Presentation.ViewModels {
                 
                 if (_vchType == (int)VchTypes.StockItemOpening)
                 {
-                    canEdit = CommonFnc.CanChangeOpBal(6, out string _);
+                    canEdit = CommonFnc.CanChangeOpBal(MasterConstants.ITEM_MAST, out string _);
                 }
                 else if (DataEntryMode == DATA_ENTRY_MODE_ADJUST)
                 {

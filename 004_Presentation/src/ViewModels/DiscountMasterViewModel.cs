@@ -43,7 +43,7 @@ namespace Presentation.ViewModels
         /// Master type 31 is the markup variant. Every other type shows discount captions and
         /// lists.
         /// </summary>
-        public bool IsMarkupMode => _masterType == 31;
+        public bool IsMarkupMode => _masterType == MasterConstants.MS_MAST;
         /// <summary>
         /// Compound types are offered only when the company setting for this variant equals 1.
         /// Otherwise DiscountTypes holds just the simple entry.

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -118,7 +119,7 @@ namespace Presentation.ViewModels
 
         /// <summary>The company's items (for Selected Items; an item group's name is typed for Item Group).</summary>
         public ObservableCollection<string> ItemOptions { get; } = new ObservableCollection<string>(
-            Controller.Helpers.OtherServices.getMasterNamesList(6, 0) ?? new System.Collections.Generic.List<string>());
+            Controller.Helpers.OtherServices.getMasterNamesList(MasterConstants.ITEM_MAST, 0) ?? new System.Collections.Generic.List<string>());
 
         public ICommand ProceedCommand { get; }
 
@@ -206,7 +207,7 @@ namespace Presentation.ViewModels
                 {
                     System.Collections.Generic.List<int> inGroup = null, codes;
                     Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IDashboardRepository>()?
-                        .getMasterCodesUnderGroupFast(code, 6, 5, out inGroup, out codes, false);
+                        .getMasterCodesUnderGroupFast(code, 6, MasterConstants.IGRP_MAST, out inGroup, out codes, false);
                     if (inGroup == null || inGroup.Count == 0) { warn("No items found under group '" + SelectItem + "'."); return; }
                     req.itemCodes.AddRange(inGroup);
                 }
@@ -218,7 +219,7 @@ namespace Presentation.ViewModels
             var vouchers = listing?.getVchList4VchWise(vchType, from, to) ?? new System.Collections.Generic.List<Domain.Entities.Tran1Entity>();
             if (!string.IsNullOrWhiteSpace(VoucherSeries) && VoucherSeries != "ALL")
             {
-                int seriesCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(Controller.Helpers.MasterHelper.series2MasterName(vchType, VoucherSeries), 21);
+                int seriesCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(Controller.Helpers.MasterHelper.series2MasterName(vchType, VoucherSeries), MasterConstants.SERIES_MAST);
                 if (seriesCode == 0) { warn("Series '" + VoucherSeries + "' does not exist."); return; }
                 vouchers = vouchers.Where(v => v.VchSeriesCode == seriesCode).ToList();
             }

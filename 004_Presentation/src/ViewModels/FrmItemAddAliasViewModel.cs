@@ -614,8 +614,8 @@ namespace Presentation.ViewModels
             {
                 // Unit names are turned into master codes with master type 8 before the conversion
                 // lookup.
-                long p_MainUnitLink = MasterHelper.masterName2CodeIfExist(_inputData?.MainUnitName, 8);
-                long p_LinkedUnitCode = MasterHelper.masterName2CodeIfExist(p_UnitName, 8);
+                long p_MainUnitLink = MasterHelper.masterName2CodeIfExist(_inputData?.MainUnitName, MasterConstants.UNIT_MAST);
+                long p_LinkedUnitCode = MasterHelper.masterName2CodeIfExist(p_UnitName, MasterConstants.UNIT_MAST);
 
                 var masterService = new Controller.Services.MasterService();
                 if (masterService.ifUnitConExist(p_MainUnitLink, p_LinkedUnitCode, 16))

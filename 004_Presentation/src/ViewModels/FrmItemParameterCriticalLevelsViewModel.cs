@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Presentation.Commands;
 using Presentation.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -131,11 +132,11 @@ namespace Presentation.ViewModels
         private bool resolve(out long itemCode, out long mcCode)
         {
             mcCode = 0;
-            itemCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(SelectedItem, 6);
+            itemCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(SelectedItem, MasterConstants.ITEM_MAST);
             string error = itemCode == 0 ? "Item '" + SelectedItem + "' does not exist." : null;
             if (error == null && !string.IsNullOrWhiteSpace(SelectedWarehouse))
             {
-                mcCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(SelectedWarehouse, 11);
+                mcCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(SelectedWarehouse, MasterConstants.MC_MAST);
                 if (mcCode == 0) error = "Warehouse '" + SelectedWarehouse + "' does not exist.";
             }
             if (error != null)

@@ -756,7 +756,7 @@ namespace Presentation.ViewModels
                 string tmpStr = "";
                 // Once transactions reference this scheme, the time filter is locked so existing
                 // postings are not reinterpreted.
-                bool tranExists = new MasterService().isTranExistForMaster((int)_schemeCode, 32, ref tmpStr);
+                bool tranExists = new MasterService().isTranExistForMaster((int)_schemeCode, MasterConstants.SCHEME_MAST, ref tmpStr);
                 FilterOnTimeEditable = !tranExists;
             }
         }
@@ -827,7 +827,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            if (_mode == 2 && !HoBoMasterRights.canSaveModify(32, _oldName)) return;
+            if (_mode == 2 && !HoBoMasterRights.canSaveModify(MasterConstants.SCHEME_MAST, _oldName)) return;
 
             var dto = buildDto();
             string msg = "";
@@ -1537,7 +1537,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            if (!HoBoMasterRights.canDelete(32, _oldName))
+            if (!HoBoMasterRights.canDelete(MasterConstants.SCHEME_MAST, _oldName))
             {
                 return;
             }
@@ -1550,7 +1550,7 @@ namespace Presentation.ViewModels
             }
 
             string tmpStr = "";
-            bool tranExists = new MasterService().isTranExistForMaster((int)_schemeCode, 32, ref tmpStr);
+            bool tranExists = new MasterService().isTranExistForMaster((int)_schemeCode, MasterConstants.SCHEME_MAST, ref tmpStr);
             if (tranExists)
             {
                 PopupService.Instance.ShowError("Cannot Delete", string.IsNullOrEmpty(tmpStr) ? "Transactions exist for this master." : tmpStr);

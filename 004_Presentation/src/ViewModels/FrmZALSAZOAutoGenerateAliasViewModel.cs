@@ -15,6 +15,7 @@ using Application = System.Windows.Application;
 
 
 using Controller.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -117,7 +118,7 @@ namespace Presentation.ViewModels
             try
             {
                 List<string> groups = ServiceRegistry.Resolve<IMasterServiceRepository>()
-                    .getMasterList(5);
+                    .getMasterList(MasterConstants.IGRP_MAST);
                 if (groups != null)
                 {
                     foreach (string itemGroup in groups)
@@ -163,7 +164,7 @@ namespace Presentation.ViewModels
                 }
                 // The 5 passed here must match the master type used to fill ItemGroupList,
                 // otherwise names shown in the list would not resolve to a code.
-                itemGroupCode = MasterHelper.MasterName2CodeIfExist(ItemGroup, 5);
+                itemGroupCode = MasterHelper.MasterName2CodeIfExist(ItemGroup, MasterConstants.IGRP_MAST);
                 // A code of 0 means the typed or selected name has no master entry, so nothing is
                 // generated for an unknown group.
                 if (itemGroupCode == 0)

@@ -109,7 +109,7 @@ namespace Presentation.ViewModels
                 // The name is looked up with master type 11, the same type used to skip
                 // deactivated warehouses when the list is loaded. A name that does not resolve
                 // yields whatever MasterName2CodeIfExist returns for a missing master.
-                SelectedMCCode = MasterHelper.MasterName2CodeIfExist(possibleName, 11);
+                SelectedMCCode = MasterHelper.MasterName2CodeIfExist(possibleName, MasterConstants.MC_MAST);
                 return;
 
             }
@@ -196,7 +196,7 @@ namespace Presentation.ViewModels
                 var allWarehouseCodes = _invoiceService.GetAllMC(0, false, parentCode, 0);
                 // The item is resolved by name with master type 6, so ItemName must be set before
                 // loading. ItemCode is not used here.
-                long selectedItemCode = MasterHelper.MasterName2CodeIfExist(ItemName, 6);
+                long selectedItemCode = MasterHelper.MasterName2CodeIfExist(ItemName, MasterConstants.ITEM_MAST);
                 string itemMainUnitName = _masterService.MasterCode2Name(selectedItemCode);
                 // The unit text is looked up only when the item name is non-blank. Otherwise it
                 // stays empty and each line ends with a trailing space.

@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -27,7 +28,7 @@ namespace Presentation.ViewModels
         public const string STATUS_ALL = "All";
         public const string STATUS_NOT_VALIDATED = "Not Validated";
 
-        private const int ITEM_GROUP_MASTER_TYPE = 5;
+        private const int ITEM_GROUP_MASTER_TYPE = MasterConstants.IGRP_MAST;
         private const int KEY_ESCAPE = 27;   // System.Windows.Forms.Keys.Escape
         private const int KEY_F2 = 113;      // System.Windows.Forms.Keys.F2
 

@@ -6,6 +6,7 @@ using Domain.Users.Policies;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -153,7 +154,7 @@ namespace Presentation.ViewModels
             try
             {
                 var cfgService = new MastConfigService();
-                var config = cfgService.Load(6);
+                var config = cfgService.Load(MasterConstants.ITEM_MAST);
                 // A missing config or zero configured fields skips the popup but still lets the
                 // caller continue.
                 if (config == null || config.NoOfFld == 0)
@@ -299,9 +300,9 @@ namespace Presentation.ViewModels
             // The permission delegate is evaluated first; HO/BO rights are checked on the old name
             // after that. Delete then proceeds only in modify mode for a saved record with code
             // greater than 0.
-            if (MasterPolicy.canDelete(6)())
+            if (MasterPolicy.canDelete(MasterConstants.ITEM_MAST)())
             {
-                if (!HoBoMasterRights.canDelete(6, _oldAccName)) return;
+                if (!HoBoMasterRights.canDelete(MasterConstants.ITEM_MAST, _oldAccName)) return;
 
                 if (_mode == 2 && _code > 0)
                 {
@@ -400,7 +401,7 @@ namespace Presentation.ViewModels
             {
                 // A return of 0 means there is no neighbour. The code is narrowed to int for the
                 // name lookup, and an empty name silently leaves the current item loaded.
-                long prevCode = _masterService.getPrevMaster(_oldAccName, (short)6);
+                long prevCode = _masterService.getPrevMaster(_oldAccName, MasterConstants.ITEM_MAST);
                 if (prevCode != 0)
                 {
                     string name = Controller.Helpers.CommonFnc.masterCode2Name((int)prevCode);
@@ -414,7 +415,7 @@ namespace Presentation.ViewModels
         {
             if (_mode == 2 && _code > 0)
             {
-                long nextCode = _masterService.getNextMaster(_oldAccName, (short)6);
+                long nextCode = _masterService.getNextMaster(_oldAccName, MasterConstants.ITEM_MAST);
                 if (nextCode != 0)
                 {
                     string name = Controller.Helpers.CommonFnc.masterCode2Name((int)nextCode);

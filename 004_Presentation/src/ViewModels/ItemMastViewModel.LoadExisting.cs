@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 using Controller.DTOs;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -55,7 +56,7 @@ namespace Presentation.ViewModels
                 _invalidMsg = "";
 
                 // 3. Check if transactions exist for this item
-                _tranExist = _masterService.isTranExistForMaster(_code, 6, ref _invalidMsg);
+                _tranExist = _masterService.isTranExistForMaster(_code, MasterConstants.ITEM_MAST, ref _invalidMsg);
 
                 // ControlMaster runs only when no transactions exist. When they do, _controlMaster
                 // keeps whatever value it already had.
@@ -182,7 +183,7 @@ namespace Presentation.ViewModels
                         {
                             // The MC name is mapped to its code, and 0 means no match. Entries
                             // with no match keep their existing ParamStockEntries.
-                            long mcCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(op.MCName, 11);
+                            long mcCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(op.MCName, MasterConstants.MC_MAST);
                             if (mcCode != 0)
                             {
                                 op.ParamStockEntries = _multiParamStockOpDet

@@ -7,6 +7,7 @@ using Controller.DTOs;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -60,7 +61,7 @@ namespace Presentation.ViewModels
                 var mcStock = mcStockDetails[currentMCIndex];
 
                 // Resolve MC name to code
-                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, 11);
+                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, MasterConstants.MC_MAST);
                 mcStock.tmpMCCode = tmpMCCode;
 
                 // Locations whose name does not resolve to a code, or that have no opening
@@ -167,7 +168,7 @@ namespace Presentation.ViewModels
             {
                 var mcStock = mcStockDetails[i];
 
-                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, 11);
+                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, MasterConstants.MC_MAST);
                 mcStock.tmpMCCode = tmpMCCode;
 
                 if (tmpMCCode == 0 || mcStock.OPStockMainUnit == 0)
@@ -388,7 +389,7 @@ namespace Presentation.ViewModels
                 }
 
                 var mcStock = mcStockDetails[currentMCIndex];
-                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, 11);
+                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, MasterConstants.MC_MAST);
 
                 // Unlike the MRP path, tmpMCCode is not saved on the location here. Skipped
                 // locations also keep their parameter entries.
@@ -406,7 +407,7 @@ namespace Presentation.ViewModels
                                         && !string.Equals(SelectedUnit, SelectedAltUnit, StringComparison.OrdinalIgnoreCase);
                 mcStock.DefaultPricesAppliedOnSales = DefaultPricesAppliedOnSales;
                 mcStock.ItemAlias = Alias ?? "";
-                mcStock.tmpIGRPCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectedGroup, 5);
+                mcStock.tmpIGRPCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.IGRP_MAST);
                 mcStock.VchDate = Controller.Constants.CompSettings.CurFY;
 
                 int cfMode = GetCFMode(SelectedConFactType);
@@ -476,7 +477,7 @@ namespace Presentation.ViewModels
                 // Only codes that are still unset are resolved. A name that does not resolve stays
                 // at 0.
                 if (mcStock.tmpMCCode == 0 && !string.IsNullOrEmpty(mcStock.MCName))
-                    mcStock.tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, 11);
+                    mcStock.tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, MasterConstants.MC_MAST);
             }
 
             // Group param stock entries by MCCode and assign to matching OPMCStockDetail
@@ -588,7 +589,7 @@ namespace Presentation.ViewModels
                 }
 
                 var mcStock = mcStockDetails[currentMCIndex];
-                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, 11);
+                long tmpMCCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, MasterConstants.MC_MAST);
 
                 if (tmpMCCode == 0 || mcStock.OPStockMainUnit == 0)
                 {
@@ -609,7 +610,7 @@ namespace Presentation.ViewModels
                 mcStock.AutoNumVal = (long)dto.ItemAutoBatchNum;
                 mcStock.AutoNumFreq = dto.ItemBatchNoFrequency;
                 mcStock.ItemAlias = Alias ?? "";
-                mcStock.tmpIGRPCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectedGroup, 5);
+                mcStock.tmpIGRPCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectedGroup, MasterConstants.IGRP_MAST);
                 mcStock.InputMode = _mode;
                 mcStock.tmpBatchDataEntryMode = 1; // Multiple/opening batch entry
 

@@ -583,7 +583,7 @@ namespace Presentation.ViewModels
 
             foreach (var mcStock in opStockDetails)
             {
-                long mcCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, (short)11);
+                long mcCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(mcStock.MCName, MasterConstants.MC_MAST);
                 // Only cost centres that resolve to a master code and have a non-zero main-unit
                 // opening stock get the parameter popup. All others are skipped without affecting
                 // the result.
@@ -599,7 +599,7 @@ namespace Presentation.ViewModels
                     mcStock.DefaultPricesAppliedOnSales = this.DefaultPricesAppliedOnSales;
                     mcStock.ItemAlias = this.Alias ?? "";
 
-                    mcStock.tmpIGRPCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(this.SelectedGroup, (short)5);
+                    mcStock.tmpIGRPCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(this.SelectedGroup, MasterConstants.IGRP_MAST);
                     mcStock.VchDate = Controller.Constants.CompSettings.CurFY;
 
                     bool isComplete = false;
@@ -613,7 +613,7 @@ namespace Presentation.ViewModels
                         List<StockParamDetail> stockParamConfig = null;
                         if (!string.IsNullOrWhiteSpace(_selectedGroup))
                         {
-                            int groupCode = _masterService.getMasterCodeByNameOrAlias(_selectedGroup, 5);
+                            int groupCode = _masterService.getMasterCodeByNameOrAlias(_selectedGroup, MasterConstants.IGRP_MAST);
                             if (groupCode > 0)
                             {
                                 var grpMast = new GroupService().GetGroupByName(5, _selectedGroup);

@@ -115,7 +115,7 @@ namespace Presentation.ViewModels
             {
                 // The unit code 455 and the literal "N.A." both mean no real unit, so no stock
                 // balance is kept for the item.
-                if (MasterHelper.masterName2CodeIfExist(SelectedUnit, 8) == 455 || string.Equals(SelectedUnit?.Trim(), "N.A.", StringComparison.OrdinalIgnoreCase))
+                if (MasterHelper.masterName2CodeIfExist(SelectedUnit, MasterConstants.UNIT_MAST) == 455 || string.Equals(SelectedUnit?.Trim(), "N.A.", StringComparison.OrdinalIgnoreCase))
                 {
                     DoNotMaintainStkBal = true;
                 }
@@ -234,14 +234,14 @@ namespace Presentation.ViewModels
                                 var listMCCode = new HashSet<long>();
                                 foreach (var op in dto.OPStockDetails)
                                 {
-                                    long mcCode = MasterHelper.masterName2CodeIfExist(op.MCName, 11);
+                                    long mcCode = MasterHelper.masterName2CodeIfExist(op.MCName, MasterConstants.MC_MAST);
                                     if (mcCode != 0) listMCCode.Add(mcCode);
                                 }
                                 foreach (var op in dto.OPStockDetails)
                                 {
                                     if (op.ItemSerialNoEntries != null)
                                     {
-                                        MasterHelper.masterName2CodeIfExist(op.MCName, 11);
+                                        MasterHelper.masterName2CodeIfExist(op.MCName, MasterConstants.MC_MAST);
                                     }
                                 }
                             }
@@ -294,7 +294,7 @@ namespace Presentation.ViewModels
                             var listMCCode = new HashSet<long>();
                             foreach (var op in dto.OPStockDetails)
                             {
-                                long mcCode = MasterHelper.masterName2CodeIfExist(op.MCName, 11);
+                                long mcCode = MasterHelper.masterName2CodeIfExist(op.MCName, MasterConstants.MC_MAST);
                                 if (mcCode != 0) listMCCode.Add(mcCode);
                             }
                         }
@@ -392,7 +392,7 @@ namespace Presentation.ViewModels
                 {
                     if (salesOptionNo != 0)
                     {
-                        if (!MasterHelper.MasterNameExist(AccPostingForSale?.Trim() ?? "", 2, false))
+                        if (!MasterHelper.MasterNameExist(AccPostingForSale?.Trim() ?? "", MasterConstants.ACC_MAST, false))
                         {
                             blnFlag = false;
                             PopupService.Instance.FieldInvalidMsg("Invalid Sales Account.", "Invalid Data !!");
@@ -403,7 +403,7 @@ namespace Presentation.ViewModels
                 {
                     if (salesOptionNo == 1)
                     {
-                        if (!MasterHelper.MasterNameExist(AccPostingForSale?.Trim() ?? "", 2, false))
+                        if (!MasterHelper.MasterNameExist(AccPostingForSale?.Trim() ?? "", MasterConstants.ACC_MAST, false))
                         {
                             blnFlag = false;
                             PopupService.Instance.FieldInvalidMsg("Invalid Sales Account.", "Invalid Data !!");
@@ -414,7 +414,7 @@ namespace Presentation.ViewModels
 
             if (blnFlag && CommonFunctions.GetSpecifyTypeStr2No(AccPostingOptionForPurc) == 1)
             {
-                if (!MasterHelper.MasterNameExist(AccPostingForPurc?.Trim() ?? "", 2, false))
+                if (!MasterHelper.MasterNameExist(AccPostingForPurc?.Trim() ?? "", MasterConstants.ACC_MAST, false))
                 {
                     blnFlag = false;
                     PopupService.Instance.FieldInvalidMsg("Invalid Purchase Account.", "Invalid Data !!");
@@ -423,7 +423,7 @@ namespace Presentation.ViewModels
 
             if (blnFlag && CompSettings.MCAtItemLevel && AssignDefaultMC)
             {
-                if (!MasterHelper.MasterNameExist(DefaultMCName?.Trim() ?? "", 11, false))
+                if (!MasterHelper.MasterNameExist(DefaultMCName?.Trim() ?? "", MasterConstants.MC_MAST, false))
                 {
                     blnFlag = false;
                     PopupService.Instance.FieldInvalidMsg("Invalid Warehouse !", "Invalid Data !!");
@@ -658,7 +658,7 @@ namespace Presentation.ViewModels
                     string aliasVal = item?.Alias;
                     if (CommonFnc.BlankStr(aliasVal)) continue;
 
-                    long mstCode = MasterHelper.masterAlias2Code(aliasVal, 6);
+                    long mstCode = MasterHelper.masterAlias2Code(aliasVal, MasterConstants.ITEM_MAST);
                     // A match with the item's own code (_code) is allowed, so editing an item does
                     // not clash with itself.
                     if (mstCode != 0 && mstCode != _code)
@@ -676,7 +676,7 @@ namespace Presentation.ViewModels
                     string aliasVal = item?.Alias;
                     if (CommonFnc.BlankStr(aliasVal)) continue;
 
-                    long mstCodeName = MasterHelper.masterName2CodeIfExist(aliasVal, 6);
+                    long mstCodeName = MasterHelper.masterName2CodeIfExist(aliasVal, MasterConstants.ITEM_MAST);
                     if (mstCodeName != 0 && mstCodeName != _code)
                     {
                         invalidMsg = "Item Multiple Alias (" + aliasVal + ") already exist in \'" + MasterHelper.masterCode2NameIfExist(mstCodeName) + "\'.";
@@ -693,7 +693,7 @@ namespace Presentation.ViewModels
                     if (CommonFnc.BlankStr(aliasVal)) continue;
 
                     string currMstName;
-                    long currCode = MasterHelper.masterMultipleAlias2CodeIfExist(aliasVal, 6, out currMstName);
+                    long currCode = MasterHelper.masterMultipleAlias2CodeIfExist(aliasVal, MasterConstants.ITEM_MAST, out currMstName);
 
                     if (currCode != 0 && currCode != _code)
                     {

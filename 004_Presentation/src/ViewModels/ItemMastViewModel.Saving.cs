@@ -23,7 +23,7 @@ namespace Presentation.ViewModels
         private ItemDTO PopulateDTO()
         {
             var dto = new ItemDTO();
-            dto.MasterType = 6;
+            dto.MasterType = MasterConstants.ITEM_MAST;
             dto.Name = Name?.Trim();
             dto.Alias = Alias?.Trim();
             dto.PrintName = PrintName?.Trim();
@@ -446,19 +446,19 @@ namespace Presentation.ViewModels
         /// </summary>
         private async void Save(object obj)
         {
-            if (_mode == 1 && !Domain.Users.Policies.MasterPolicy.canCreate(6).Invoke())
+            if (_mode == 1 && !Domain.Users.Policies.MasterPolicy.canCreate(MasterConstants.ITEM_MAST).Invoke())
             {
                 PopupService.Instance.ShowError("Can't Proceed !!", "You are not allowed to create this master.");
                 return;
             }
 
-            if (_mode == 2 && !Domain.Users.Policies.MasterPolicy.canModify(6).Invoke())
+            if (_mode == 2 && !Domain.Users.Policies.MasterPolicy.canModify(MasterConstants.ITEM_MAST).Invoke())
             {
                 PopupService.Instance.ShowError("Can't Proceed !!", "You are not allowed to modify this master.");
                 return;
             }
 
-            if (_mode == 2 && !HoBoMasterRights.canSaveModify(6, _oldAccName))
+            if (_mode == 2 && !HoBoMasterRights.canSaveModify(MasterConstants.ITEM_MAST, _oldAccName))
                 return;
 
             if (!lockedUnitFieldsUnchanged())

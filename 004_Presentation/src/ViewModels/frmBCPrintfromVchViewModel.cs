@@ -18,6 +18,7 @@ using System.Windows.Input;
 using System.Linq;
 using System.Globalization;
 using System.Collections.ObjectModel;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -412,7 +413,7 @@ namespace Presentation.ViewModels
                     }
                     // 6 and 5 are the master kinds passed for items and item groups. A return of 0
                     // means the name was not found.
-                    int itemCode = MasterHelper.MasterName2CodeIfExist(itemName, 6);
+                    int itemCode = MasterHelper.MasterName2CodeIfExist(itemName, MasterConstants.ITEM_MAST);
                     if (itemCode == 0)
                     {
                         PopupService.Instance.FieldInvalidMsg("Item '" + itemName + "' does not exist.", "Invalid Data !!");
@@ -427,7 +428,7 @@ namespace Presentation.ViewModels
                         PopupService.Instance.FieldInvalidMsg("Kindly select an Item Group Name to proceed further.", "Invalid Data !!");
                         return;
                     }
-                    int groupCode = MasterHelper.MasterName2CodeIfExist(itemGroupName, 5);
+                    int groupCode = MasterHelper.MasterName2CodeIfExist(itemGroupName, MasterConstants.IGRP_MAST);
                     if (groupCode == 0)
                     {
                         PopupService.Instance.FieldInvalidMsg("Item Group '" + itemGroupName + "' does not exist.", "Invalid Data !!");
@@ -444,7 +445,7 @@ namespace Presentation.ViewModels
                     List<int>? chkCodesArr;
                     List<int>? codesArr;
                     // Only chkCodesArr is used as the group's item list.
-                    dataRepo.getMasterCodesUnderGroupFast(groupCode, 6, 5, out chkCodesArr, out codesArr, false);
+                    dataRepo.getMasterCodesUnderGroupFast(groupCode, 6, MasterConstants.IGRP_MAST, out chkCodesArr, out codesArr, false);
 
                     if (chkCodesArr == null || chkCodesArr.Count == 0)
                     {
@@ -547,7 +548,7 @@ namespace Presentation.ViewModels
                 if (!string.IsNullOrWhiteSpace(voucherSeries) && voucherSeries != "ALL")
                 {
                     string seriesMasterName = MasterHelper.series2MasterName(typeCode, voucherSeries);
-                    int seriesCode = MasterHelper.MasterName2CodeIfExist(seriesMasterName, 21);
+                    int seriesCode = MasterHelper.MasterName2CodeIfExist(seriesMasterName, MasterConstants.SERIES_MAST);
                     // A series name that does not resolve leaves the list unfiltered instead of
                     // empty.
                     if (seriesCode != 0)

@@ -864,7 +864,7 @@ namespace Presentation.ViewModels
             var bsData = new BSDetail();
             bsData.BSName = bsName;
 
-            int bsMastCode = MasterHelper.MasterName2CodeIfExist(bsName, 9);
+            int bsMastCode = MasterHelper.MasterName2CodeIfExist(bsName, MasterConstants.BS_MAST);
             if (bsMastCode != 0)
             {
                 var bsMastService = new BSMastService();

@@ -5,6 +5,7 @@ using Presentation.Commands;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -136,7 +137,7 @@ namespace Presentation.ViewModels
             if (m_udtInput.tmpOpBal)
             {
                 string msg = "";
-                if (!CommonFnc.CanChangeOpBal(6, out msg))
+                if (!CommonFnc.CanChangeOpBal(MasterConstants.ITEM_MAST, out msg))
                 {
                     CanChangeMrp = false;
                     CanChangeSalesPrice = false;

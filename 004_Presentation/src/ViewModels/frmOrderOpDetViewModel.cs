@@ -205,14 +205,14 @@ namespace Presentation.ViewModels
                 PartyLabel = "Warehouse";
                 PartyHint = MC_HINT;
                 PartyRecType = 10;
-                PartyMasterType = 11;
+                PartyMasterType = MasterConstants.MC_MAST;
             }
             else
             {
                 PartyLabel = "Party";
                 PartyHint = PARTY_HINT;
                 PartyRecType = 104;
-                PartyMasterType = 2; // Party type
+                PartyMasterType = MasterConstants.ACC_MAST; // Party type
             }
 
             GridData = new ObservableCollection<OrderOpDetGridRow>();
@@ -302,7 +302,7 @@ namespace Presentation.ViewModels
             if (_itemCode == 0)
             {
                 // Master type 6 is used for item names here and in collectPartyOpStockData.
-                _itemCode = MasterHelper.MasterName2CodeIfExist(SelectedItem, 6);
+                _itemCode = MasterHelper.MasterName2CodeIfExist(SelectedItem, MasterConstants.ITEM_MAST);
             }
 
             if (_partyCode == 0)
@@ -780,7 +780,7 @@ namespace Presentation.ViewModels
                 int itemCode = row.WarehouseCode;
                 if (itemCode <= 0 && !string.IsNullOrWhiteSpace(itemName))
                 {
-                    itemCode = MasterHelper.MasterName2CodeIfExist(itemName, 6);
+                    itemCode = MasterHelper.MasterName2CodeIfExist(itemName, MasterConstants.ITEM_MAST);
                 }
                 if (itemCode <= 0)
                 {

@@ -493,7 +493,7 @@ namespace Presentation.ViewModels
             // previous value.
             if (this.BranchText != _otherServices.GetHeadOfficeStr(true))
             {
-                m_BranchCode = MasterHelper.masterName2CodeIfExist(this.BranchText, 24);
+                m_BranchCode = MasterHelper.masterName2CodeIfExist(this.BranchText, MasterConstants.BRANCH_MAST);
                 m_MSCode = _masterService.getMastSeriesGrpCodeForBranch(m_BranchCode);
             }
             else
@@ -690,14 +690,14 @@ namespace Presentation.ViewModels
             int rowNo = CurrentGridRow?.Invoke() ?? 0;
             // Grid column 1 holds the item name, looked up as an item master (type 6). An unknown
             // name gives 0 and nothing is shown.
-            long itemCode = MasterHelper.masterName2CodeIfExist(GridCellText != null ? GridCellText(rowNo, 1) : "", 6);
+            long itemCode = MasterHelper.masterName2CodeIfExist(GridCellText != null ? GridCellText(rowNo, 1) : "", MasterConstants.ITEM_MAST);
             long partyCode = 0;
             // The party is resolved as a party (2) or party group (1) to match the mode. Other
             // modes pass 0.
             if (IsPartyItemWise)
-                partyCode = MasterHelper.masterName2CodeIfExist(Party, 2);
+                partyCode = MasterHelper.masterName2CodeIfExist(Party, MasterConstants.ACC_MAST);
             else if (IsPartyGroupItemWise)
-                partyCode = MasterHelper.masterName2CodeIfExist(Party, 1);
+                partyCode = MasterHelper.masterName2CodeIfExist(Party, MasterConstants.AGRP_MAST);
             if (itemCode > 0)
                 showItemPriceDetailsDateWiseFromPIR(m_Rectype, itemCode, VchType, fromDate, m_BranchCode, toDate, true, partyCode);
         }
@@ -710,16 +710,16 @@ namespace Presentation.ViewModels
             Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
             try
             {
-                long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+                long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
                 List<PIRData> pirRows = _otherServices.loadPIR(m_Rectype, m_MasterCode, VchType, new Nullable<DateTime>(WEFDate), branchCode, false, 0L, null, false, null, 0L) ?? new List<PIRData>();
                 if (IsPartyItemWise)
-                    SetOptions(6, 2);
+                    SetOptions(MasterConstants.ITEM_MAST, MasterConstants.ACC_MAST);
                 else if (IsPartyItemGroupWise)
-                    SetOptions(5, 2);
+                    SetOptions(MasterConstants.IGRP_MAST, MasterConstants.ACC_MAST);
                 else if (IsPartyGroupItemWise)
-                    SetOptions(6, 1);
+                    SetOptions(MasterConstants.ITEM_MAST, MasterConstants.AGRP_MAST);
                 else if (IsPartyGroupItemGroupWise)
-                    SetOptions(5, 1);
+                    SetOptions(MasterConstants.IGRP_MAST, MasterConstants.AGRP_MAST);
 
                 List<PIRData> gridRows = buildGridRows(pirRows);
                 // The grid shows at most 32000 rows, so larger scopes are refused and nothing is
@@ -746,7 +746,7 @@ namespace Presentation.ViewModels
             // the branch entered. The head office uses master series 0.
             if (BranchText != _otherServices.GetHeadOfficeStr(true))
             {
-                m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+                m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
                 m_MSCode = _masterService.getMastSeriesGrpCodeForBranch(m_BranchCode);
             }
             else
@@ -774,13 +774,13 @@ namespace Presentation.ViewModels
         {
             // --- grid mode ---
             if (IsPartyItemWise)
-                SetOptions(6, 2);
+                SetOptions(MasterConstants.ITEM_MAST, MasterConstants.ACC_MAST);
             else if (IsPartyItemGroupWise)
-                SetOptions(5, 2);
+                SetOptions(MasterConstants.IGRP_MAST, MasterConstants.ACC_MAST);
             else if (IsPartyGroupItemWise)
-                SetOptions(6, 1);
+                SetOptions(MasterConstants.ITEM_MAST, MasterConstants.AGRP_MAST);
             else if (IsPartyGroupItemGroupWise)
-                SetOptions(5, 1);
+                SetOptions(MasterConstants.IGRP_MAST, MasterConstants.AGRP_MAST);
 
             // --- branch validation ---
             if (CompSettings.MaintainMultiBranchDet && string.IsNullOrWhiteSpace(BranchText))
@@ -793,16 +793,16 @@ namespace Presentation.ViewModels
             // --- party / party-group validation ---
             if (IsPartyItemWise || IsPartyItemGroupWise)
             {
-                if (!MasterHelper.MasterNameExist(Party, 2, false)) { PopupService.Instance.FieldInvalidMsg("Invalid Party Name.", "Invalid Data !!"); FocusParty?.Invoke(); return; }
+                if (!MasterHelper.MasterNameExist(Party, MasterConstants.ACC_MAST, false)) { PopupService.Instance.FieldInvalidMsg("Invalid Party Name.", "Invalid Data !!"); FocusParty?.Invoke(); return; }
             }
             if (IsPartyGroupItemWise || IsPartyGroupItemGroupWise)
             {
-                if (!MasterHelper.MasterNameExist(Party, 1, false)) { PopupService.Instance.FieldInvalidMsg("Invalid Party Group Name.", "Invalid Data !!"); FocusParty?.Invoke(); return; }
+                if (!MasterHelper.MasterNameExist(Party, MasterConstants.AGRP_MAST, false)) { PopupService.Instance.FieldInvalidMsg("Invalid Party Group Name.", "Invalid Data !!"); FocusParty?.Invoke(); return; }
             }
             // --- item-group validation ---
-            if (IsItemsGroup && !MasterHelper.MasterNameExist(GroupText, 5, false))
+            if (IsItemsGroup && !MasterHelper.MasterNameExist(GroupText, MasterConstants.IGRP_MAST, false))
             { PopupService.Instance.FieldInvalidMsg("Invalid Item Group Name.", "Invalid Data !!"); FocusGroup?.Invoke(IsItemsGroup); return; }
-            if (IsItemsOne && !MasterHelper.MasterNameExist(GroupText, 6, false))
+            if (IsItemsOne && !MasterHelper.MasterNameExist(GroupText, MasterConstants.ITEM_MAST, false))
             { PopupService.Instance.FieldInvalidMsg("Invalid Item Name.", "Invalid Data !!"); FocusGroup?.Invoke(false); return; }
 
             m_Processing = true;
@@ -822,7 +822,7 @@ namespace Presentation.ViewModels
                 WEFDate = DateTime.Today;
 
             // --- branch and its master series ---
-            m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+            m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
             m_MSCode = _masterService.getMastSeriesGrpCodeForBranch(m_BranchCode);
 
             // scope for single-item / item-group / selected modes
@@ -830,13 +830,13 @@ namespace Presentation.ViewModels
             List<long> itemCodes = null;
             if (IsItemsOne)
             {
-                long lItemCode = MasterHelper.masterName2CodeIfExist(GroupText, 6);
+                long lItemCode = MasterHelper.masterName2CodeIfExist(GroupText, MasterConstants.ITEM_MAST);
                 if (lItemCode != 0)
                     itemCodes = new List<long> { lItemCode };
             }
             else if (IsItemsGroup)
             {
-                lItemGroupCode = MasterHelper.masterName2CodeIfExist(GroupText, 5);
+                lItemGroupCode = MasterHelper.masterName2CodeIfExist(GroupText, MasterConstants.IGRP_MAST);
             }
             else if (IsItemsSelected)           // Selected-Item: use the picked codes
             {
@@ -894,7 +894,7 @@ namespace Presentation.ViewModels
                 // are kept. Otherwise branch 0 is used.
                 if (CompSettings.MaintainMultiBranchDet)
                 {
-                    m_BranchCode = MasterHelper.masterName2CodeIfExist(this.BranchText, 24);
+                    m_BranchCode = MasterHelper.masterName2CodeIfExist(this.BranchText, MasterConstants.BRANCH_MAST);
                     lBranchCode = m_BranchCode;
                 }
                 DateTime? lastEntry = _otherServices.GetLastDateForIQDAndPIR(m_Rectype, m_MasterCode, VchType, lBranchCode);
@@ -929,7 +929,7 @@ namespace Presentation.ViewModels
             }
             else if (IsItemsOne)            // single selected item
             {
-                long lItemCode = MasterHelper.masterName2CodeIfExist(GroupText, 6);
+                long lItemCode = MasterHelper.masterName2CodeIfExist(GroupText, MasterConstants.ITEM_MAST);
                 if (lItemCode != 0) scope.Add((lItemCode, GroupText));
             }
             else if (IsItemsSelected)       // explicit selected-item list
@@ -941,7 +941,7 @@ namespace Presentation.ViewModels
             {
                 // Expands the picked item group into all its child items (master type 6), not just
                 // direct members.
-                foreach (long code in _masterService.getAllChildArr(_lastGrpCode, (short)6))
+                foreach (long code in _masterService.getAllChildArr(_lastGrpCode, MasterConstants.ITEM_MAST))
                     scope.Add((code, MasterHelper.masterCode2NameIfExist(code)));
             }
             else                            // all items
@@ -1001,7 +1001,7 @@ namespace Presentation.ViewModels
                 FocusParty?.Invoke();
             }
             m_Flag = true;
-            SetOptions(6, 2);
+            SetOptions(MasterConstants.ITEM_MAST, MasterConstants.ACC_MAST);
             m_PIRMode = 4;
             RebuildPartyBrowse?.Invoke();
         }
@@ -1021,7 +1021,7 @@ namespace Presentation.ViewModels
                 FocusParty?.Invoke();
             }
             m_Flag = true;
-            SetOptions(5, 2);
+            SetOptions(MasterConstants.IGRP_MAST, MasterConstants.ACC_MAST);
             m_PIRMode = 3;
             RebuildPartyBrowse?.Invoke();
         }
@@ -1039,7 +1039,7 @@ namespace Presentation.ViewModels
                 FocusParty?.Invoke();
             }
             m_Flag = true;
-            SetOptions(5, 1);
+            SetOptions(MasterConstants.IGRP_MAST, MasterConstants.AGRP_MAST);
             m_PIRMode = 1;
             RebuildPartyBrowse?.Invoke();
         }
@@ -1055,7 +1055,7 @@ namespace Presentation.ViewModels
                 FocusParty?.Invoke();
             }
             m_Flag = true;
-            SetOptions(6, 1);
+            SetOptions(MasterConstants.ITEM_MAST, MasterConstants.AGRP_MAST);
             m_PIRMode = 2;
             RebuildPartyBrowse?.Invoke();
         }
@@ -1065,23 +1065,23 @@ namespace Presentation.ViewModels
         {
             // Master types: 6 = item, 5 = item group for the first argument; 2 = party, 1 = party
             // group for the second. The price note shows only for items.
-            if (pMastType1 == 6)
+            if (pMastType1 == MasterConstants.ITEM_MAST)
             {
                 PriceNoteVisible = true;
                 ItemColHeader = "Item";
                 ItemMasterType = pMastType1;
             }
-            else if (pMastType1 == 5)
+            else if (pMastType1 == MasterConstants.IGRP_MAST)
             {
                 PriceNoteVisible = false;
                 ItemColHeader = "Item Group";
                 ItemMasterType = pMastType1;
             }
-            if (pMastType2 == 2)
+            if (pMastType2 == MasterConstants.ACC_MAST)
             {
                 PartyLabel = "Party : ";
             }
-            else if (pMastType2 == 1)
+            else if (pMastType2 == MasterConstants.AGRP_MAST)
             {
                 PartyLabel = "Party Group : ";
             }
@@ -1110,9 +1110,9 @@ namespace Presentation.ViewModels
             if (IsPartyItemGroupWise) m_Rectype = 3;
             if (IsPartyGroupItemGroupWise) m_Rectype = 1;
             if (IsPartyGroupItemGroupWise || IsPartyGroupItemWise)
-                m_MasterCode = CommonFnc.masterName2Code(Party, 1);
+                m_MasterCode = CommonFnc.masterName2Code(Party, MasterConstants.AGRP_MAST);
             if (IsPartyItemGroupWise || IsPartyItemWise)
-                m_MasterCode = CommonFnc.masterName2Code(Party, 2);
+                m_MasterCode = CommonFnc.masterName2Code(Party, MasterConstants.ACC_MAST);
         }
 
         public long BranchCode { get { return m_BranchCode; } }
@@ -1213,7 +1213,7 @@ namespace Presentation.ViewModels
             int count = GridRowCount?.Invoke() ?? 0;
             for (int r = 0; r < count; r++)
             {
-                long code = MasterHelper.masterName2CodeIfExist(GridCellText(r, 1) ?? "", 6);
+                long code = MasterHelper.masterName2CodeIfExist(GridCellText(r, 1) ?? "", MasterConstants.ITEM_MAST);
                 PIRData values = code == 0 ? null : defaults.Find(d => d.MasterCode == code);
                 if (values != null) rows.Add((r, values));
             }
@@ -1289,7 +1289,7 @@ namespace Presentation.ViewModels
             try
             {
                 SetMasterCodeAndRecType();
-                long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+                long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
                 // Without date-wise pricing every record carries the financial year value from
                 // CompSettings.CurFY as its WEF date.
                 DateTime wefDate = CompSettings.EnableDatewisePricing ? WEFDate : CompSettings.CurFY;
@@ -1320,7 +1320,7 @@ namespace Presentation.ViewModels
                     string itemName = GridCellText(row, 1);
                     if (IsPartyItemWise || IsPartyGroupItemWise)
                     {
-                        pir.MasterCode = MasterHelper.masterName2CodeIfExist(itemName, 6);
+                        pir.MasterCode = MasterHelper.masterName2CodeIfExist(itemName, MasterConstants.ITEM_MAST);
                         // Explicit item codes are collected only for the single-item and
                         // selected-item scopes. The group and all-items scopes are identified by
                         // itemScope and itemGroupCode instead.
@@ -1329,7 +1329,7 @@ namespace Presentation.ViewModels
                     }
                     else
                     {
-                        pir.MasterCode = MasterHelper.masterName2CodeIfExist(itemName, 5);
+                        pir.MasterCode = MasterHelper.masterName2CodeIfExist(itemName, MasterConstants.IGRP_MAST);
                     }
                     pir.BranchCode = branchCode;
                     pir.PIRWEF = wefDate;
@@ -1423,12 +1423,12 @@ namespace Presentation.ViewModels
                     itemScope = 2;
                     // GrpText, not GroupText, is used here. DisplayItemsIntoGrid copies the picker
                     // text into GrpText, so saving uses the scope the grid was loaded for.
-                    itemGroupCode = CommonFnc.masterName2Code(GrpText, 5);
+                    itemGroupCode = CommonFnc.masterName2Code(GrpText, MasterConstants.IGRP_MAST);
                 }
                 else if (IsItemsOne)
                 {
                     itemScope = 1;
-                    itemCode = CommonFnc.masterName2Code(GrpText, 6);
+                    itemCode = CommonFnc.masterName2Code(GrpText, MasterConstants.ITEM_MAST);
                 }
                 else if (IsItemsSelected)
                     itemScope = 4;
@@ -1494,7 +1494,7 @@ namespace Presentation.ViewModels
             // Without date-wise pricing the exchange uses the zero date from ConvertHelper instead
             // of the WEF date.
             DateTime exportDate = CompSettings.EnableDatewisePricing ? WEFDate : ConvertHelper.GetZeroDate();
-            m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+            m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
             if (PIRModeChanged || Changed)
             {
                 if (!m_Processing)
@@ -1533,7 +1533,7 @@ namespace Presentation.ViewModels
         public void mnuExpXML_click()
         {
             DateTime exportDate = CompSettings.EnableDatewisePricing ? WEFDate : ConvertHelper.GetZeroDate();
-            m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+            m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
             if (PIRModeChanged || Changed)
             {
                 if (!m_Processing)
@@ -1581,12 +1581,12 @@ namespace Presentation.ViewModels
                     long itemGroupCode = 0;
                     List<long> itemCodes = new List<long>();
                     if (IsItemsGroup)
-                        itemGroupCode = CommonFnc.masterName2Code(GrpText, 5);
+                        itemGroupCode = CommonFnc.masterName2Code(GrpText, MasterConstants.IGRP_MAST);
                     if (IsItemsOne)
-                        itemCodes.Add(MasterHelper.masterName2CodeIfExist(GroupText, 6));
+                        itemCodes.Add(MasterHelper.masterName2CodeIfExist(GroupText, MasterConstants.ITEM_MAST));
                     if (IsItemsSelected)
                         itemCodes = new List<long>(m_RstCol);
-                    m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+                    m_BranchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
                     List<PIRData> defaults;
                     // The item-only default lookup is used only without multi-branch details and
                     // without date-wise pricing. Every other combination asks per branch, with
@@ -2225,33 +2225,33 @@ namespace Presentation.ViewModels
                         // An unknown party name creates a new party master rather than skipping
                         // the row. The same applies to party groups, items and item groups below,
                         // so a misspelt name adds a master.
-                        m_PartyCode = MasterHelper.masterName2CodeIfExist(excelValue, 2);
+                        m_PartyCode = MasterHelper.masterName2CodeIfExist(excelValue, MasterConstants.ACC_MAST);
                         if (m_PartyCode == 0)
-                            m_PartyCode = _masterService.createDefaultMaster(2, excelValue, 0, 0, "", 0);
+                            m_PartyCode = _masterService.createDefaultMaster(MasterConstants.ACC_MAST, excelValue, 0, 0, "", 0);
                     }
                     break;
                 case "PARTY_GROUP_NAME":
                     if (excelValue != "")
                     {
-                        m_PartyCode = MasterHelper.masterName2CodeIfExist(excelValue, 1);
+                        m_PartyCode = MasterHelper.masterName2CodeIfExist(excelValue, MasterConstants.AGRP_MAST);
                         if (m_PartyCode == 0)
-                            m_PartyCode = _masterService.createDefaultMaster(1, excelValue, 0, 0, "", 0);
+                            m_PartyCode = _masterService.createDefaultMaster(MasterConstants.AGRP_MAST, excelValue, 0, 0, "", 0);
                     }
                     break;
                 case "ITEM_NAME":
                     if (excelValue != "")
                     {
-                        m_PIRData.MasterCode = MasterHelper.masterName2CodeIfExist(excelValue, 6);
+                        m_PIRData.MasterCode = MasterHelper.masterName2CodeIfExist(excelValue, MasterConstants.ITEM_MAST);
                         if (m_PIRData.MasterCode == 0)
-                            m_PIRData.MasterCode = _masterService.createDefaultMaster(6, excelValue, 0, 0, "", 0);
+                            m_PIRData.MasterCode = _masterService.createDefaultMaster(MasterConstants.ITEM_MAST, excelValue, 0, 0, "", 0);
                     }
                     break;
                 case "ITEM_GROUP_NAME":
                     if (excelValue != "")
                     {
-                        m_PIRData.MasterCode = MasterHelper.masterName2CodeIfExist(excelValue, 5);
+                        m_PIRData.MasterCode = MasterHelper.masterName2CodeIfExist(excelValue, MasterConstants.IGRP_MAST);
                         if (m_PIRData.MasterCode == 0)
-                            m_PIRData.MasterCode = _masterService.createDefaultMaster(5, excelValue, 0, 0, "", 0);
+                            m_PIRData.MasterCode = _masterService.createDefaultMaster(MasterConstants.IGRP_MAST, excelValue, 0, 0, "", 0);
                     }
                     break;
                 case "ITEM_SALE_PRICE":
@@ -2375,7 +2375,7 @@ namespace Presentation.ViewModels
             if (string.IsNullOrWhiteSpace(ExcelFilePath) || !System.IO.File.Exists(ExcelFilePath))
             { PopupService.Instance.ShowError("Invalid File Path", "File Specified Does Not Exist"); FocusPath?.Invoke(); return false; }
 
-            long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+            long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
 
             // highest mapped Excel column — used for end-row detection
             int maxCol = 1;
@@ -2444,7 +2444,7 @@ namespace Presentation.ViewModels
             if (string.IsNullOrWhiteSpace(ExcelFilePath))
             { PopupService.Instance.ShowError("Invalid Data !", "Please provide the url for google sheet !"); FocusPath?.Invoke(); return false; }
 
-            long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, 24);
+            long branchCode = MasterHelper.masterName2CodeIfExist(BranchText, MasterConstants.BRANCH_MAST);
             bool impInDB = false;
             Controller.Helpers.ImportErrorLogger log = new Controller.Helpers.ImportErrorLogger();
             log.Begin();

@@ -311,7 +311,7 @@ namespace Presentation.ViewModels
 
                 // MainUnit is written only for master type 6 items, because import reads it back
                 // only when creating a missing type 6 master.
-                if (mastType == 6)
+                if (mastType == MasterConstants.ITEM_MAST)
                     node.Add(new XElement("MainUnit", getItemMainUnitName(itemName)));
 
                 node.Add(new XElement("MRP", dto.MRP));
@@ -454,7 +454,7 @@ namespace Presentation.ViewModels
                 // from the row's MainUnit element or empty.
                 if (itemCode == 0 && !string.IsNullOrEmpty(itemName))
                 {
-                    var mainUnit = mastType2 == 6 ? reqNode.Element("MainUnit")?.Value ?? "" : "";
+                    var mainUnit = mastType2 == MasterConstants.ITEM_MAST ? reqNode.Element("MainUnit")?.Value ?? "" : "";
                     itemCode = (int)_masterService.createDefaultMaster(mastType2, itemName, (int)MasterCodes.ItemParent1, 0, mainUnit);
                 }
 
@@ -974,11 +974,11 @@ namespace Presentation.ViewModels
         {
             switch (recType)
             {
-                case 4: mastType1 = 2; mastType2 = 6; break; // PartyAcc, ItemCode
-                case 3: mastType1 = 2; mastType2 = 5; break; // PartyAcc, Item
-                case 2: mastType1 = 1; mastType2 = 6; break; // PartyAccGroup, ItemCode
-                case 1: mastType1 = 1; mastType2 = 5; break; // PartyAccGroup, Item
-                default: mastType1 = 2; mastType2 = 6; break;
+                case 4: mastType1 = MasterConstants.ACC_MAST; mastType2 = MasterConstants.ITEM_MAST; break; // PartyAcc, ItemCode
+                case 3: mastType1 = MasterConstants.ACC_MAST; mastType2 = MasterConstants.IGRP_MAST; break; // PartyAcc, Item
+                case 2: mastType1 = MasterConstants.AGRP_MAST; mastType2 = MasterConstants.ITEM_MAST; break; // PartyAccGroup, ItemCode
+                case 1: mastType1 = MasterConstants.AGRP_MAST; mastType2 = MasterConstants.IGRP_MAST; break; // PartyAccGroup, Item
+                default: mastType1 = MasterConstants.ACC_MAST; mastType2 = MasterConstants.ITEM_MAST; break;
             }
         }
 

@@ -482,7 +482,7 @@ namespace Presentation.ViewModels
                 string itemVal = ItemValue?.Trim() ?? "";
                 // Item names are looked up with record type 6. Item groups skip this check, so a
                 // group reaches save with whatever code moveDown resolved.
-                if (MasterHelper.MasterName2CodeIfExist(itemVal, 6) == 0)
+                if (MasterHelper.MasterName2CodeIfExist(itemVal, MasterConstants.ITEM_MAST) == 0)
                 {
                     showError("Invalid Item Name");
                     return false;

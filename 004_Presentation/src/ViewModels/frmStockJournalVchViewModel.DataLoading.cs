@@ -178,12 +178,12 @@ namespace Presentation.ViewModels
                 // record is not seen as changed.
                 if (m_GenMCCode == 0 && !CommonFnc.BlankStr(m_OldGenMCName))
                 {
-                    long c = MasterHelper.masterName2CodeIfExist(m_OldGenMCName, 11);
+                    long c = MasterHelper.masterName2CodeIfExist(m_OldGenMCName, MasterConstants.MC_MAST);
                     if (c > 0) { m_OldGenMCCode = (int)c; m_GenMCCode = (int)c; }
                 }
                 if (m_ConMCCode == 0 && !CommonFnc.BlankStr(m_OldConMCName))
                 {
-                    long c = MasterHelper.masterName2CodeIfExist(m_OldConMCName, 11);
+                    long c = MasterHelper.masterName2CodeIfExist(m_OldConMCName, MasterConstants.MC_MAST);
                     if (c > 0) { m_OldConMCCode = (int)c; m_ConMCCode = (int)c; }
                 }
                 _extraExpense = udtObj.ExtraExpenseInBOM;
@@ -443,7 +443,7 @@ namespace Presentation.ViewModels
                     break;
                 case COL_MC:
                     line.ItemMCName = text;
-                    line.tmpMCCode = MasterHelper.masterName2CodeIfExist(text, 11);
+                    line.tmpMCCode = MasterHelper.masterName2CodeIfExist(text, MasterConstants.MC_MAST);
                     break;
             }
             prepareSaveItemDetails();
@@ -942,10 +942,10 @@ namespace Presentation.ViewModels
             {
                 // Master type 6 is used for items here. The alias is only looked up when the item
                 // exists, and it is passed to the image path lookup.
-                int itemMastCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(itemName, 6);
+                int itemMastCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(itemName, MasterConstants.ITEM_MAST);
                 string alias     = "";
                 if (itemMastCode > 0)
-                    alias = Controller.Helpers.MasterHelper.masterCode2Alias(itemMastCode, 6) ?? "";
+                    alias = Controller.Helpers.MasterHelper.masterCode2Alias(itemMastCode, MasterConstants.ITEM_MAST) ?? "";
                 string path      = Controller.Helpers.ImageHelper.getMasterImagePath(6, itemName, alias);
                 if (!string.IsNullOrEmpty(path))
                 {

@@ -210,7 +210,7 @@ namespace Presentation.ViewModels
 
             // Initialize MatCentreList from master service
             List<string>? mcList = null;
-            try { mcList = ServiceRegistry.Resolve<IMasterServiceRepository>().getMasterList(11); }
+            try { mcList = ServiceRegistry.Resolve<IMasterServiceRepository>().getMasterList(MasterConstants.MC_MAST); }
             catch { mcList = null; }
             // A failed or empty store lookup falls back to a single "Main Store" entry, so
             // MatCentreList[0] is always valid.
@@ -231,7 +231,7 @@ namespace Presentation.ViewModels
             var defaultStore = MatCentreList.Contains("Main Store") ? "Main Store" : MatCentreList[0];
             matCentreConsumed  = defaultStore;
             matCentreGenerated = defaultStore;
-            long defaultStoreCode = MasterHelper.masterName2CodeIfExist(defaultStore, 11);
+            long defaultStoreCode = MasterHelper.masterName2CodeIfExist(defaultStore, MasterConstants.MC_MAST);
             // The codes and the "old" values are set only when the default store exists as a
             // master. Otherwise they stay 0 and empty.
             if (defaultStoreCode != 0L)
@@ -418,7 +418,7 @@ namespace Presentation.ViewModels
             // no configuration is loaded.
             if (_isPrevFyView) { return true; }
             int code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                Controller.Helpers.MasterHelper.series2MasterName(_vchType, trimmed), 21);
+                Controller.Helpers.MasterHelper.series2MasterName(_vchType, trimmed), MasterConstants.SERIES_MAST);
             if (code == 0)
             {
                 PopupService.Instance.FieldInvalidMsg("Invalid Voucher Series.", "Invalid Data !!");
