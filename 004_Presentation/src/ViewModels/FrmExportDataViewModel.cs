@@ -505,7 +505,7 @@ namespace Presentation.ViewModels
                 {
                     string seriesStr = (row.GetSeries() ?? "").Trim();
                     detail.VchSeriesCode = MasterHelper.masterName2CodeIfExist(
-                        MasterHelper.series2MasterName(row.VchType, seriesStr), 21);
+                        MasterHelper.series2MasterName(row.VchType, seriesStr), MasterConstants.SERIES_MAST);
 
                     // "--ALL--" resolves to series code 0. Code 0 is accepted only when the text
                     // really is "--ALL--"; any other name that resolves to 0 is rejected.
@@ -732,7 +732,7 @@ namespace Presentation.ViewModels
                     VchApplicable = row.GetChecked(),
                     VchSeriesCode = MasterHelper.masterName2CodeIfExist(
                         MasterHelper.series2MasterName(row.VchType, (row.GetSeries() ?? "").Trim()),
-                        21)
+                        MasterConstants.SERIES_MAST)
                 };
                 if (row.VchType == VoucherConstants.STOCK_TRANSFER)
                 {

@@ -549,22 +549,22 @@ namespace Presentation.ViewModels
         {
             _mastRows = new List<MastRow>
             {
-                mrow(2,   () => AccountEnabled,           v => AccountEnabled = v,           () => IsAccountGroupVisible ? AccountSelectGroup : "", g => { SelectedAccountScope = "Group"; AccountSelectGroup = g; }, 1),
-                mrow(6,   () => ItemEnabled,             v => ItemEnabled = v,             () => IsItemGroupVisible    ? ItemSelectGroup : "",    g => { SelectedItemScope    = "Group"; ItemSelectGroup    = g; }, 5),
-                mrow(11,  () => WarehouseEnabled,        v => WarehouseEnabled = v,        () => IsWarehouseGroupVisible ? WarehouseSelectGroup : "", g => { SelectedWarehouseScope = "Group"; WarehouseSelectGroup = g; }, 10),
-                mrow(1,   () => AccountGroupEnabled,      v => AccountGroupEnabled = v,     null, null, 0),
-                mrow(5,   () => ItemGroupEnabled,        v => ItemGroupEnabled = v,        null, null, 0),
-                mrow(10,  () => WarehouseGroupEnabled,   v => WarehouseGroupEnabled = v,   null, null, 0),
-                mrow(9,   () => BillSundryEnabled,       v => BillSundryEnabled = v,       null, null, 0),
-                mrow(19,  () => SalesmanEnabled,         v => SalesmanEnabled = v,         null, null, 0),
-                mrow(30,  () => DiscStructureEnabled,    v => DiscStructureEnabled = v,    null, null, 0),
-                mrow(32,  () => SchemeEnabled,           v => SchemeEnabled = v,           null, null, 0),
-                mrow(31,  () => MarkupStructureEnabled,  v => MarkupStructureEnabled = v,  null, null, 0),
-                mrow(8,   () => UnitEnabled,             v => UnitEnabled = v,             null, null, 0),
-                mrow(13,  () => SalesTypeEnabled,        v => SalesTypeEnabled = v,        null, null, 0),
-                mrow(14,  () => PurchaseTypeEnabled,     v => PurchaseTypeEnabled = v,     null, null, 0),
-                mrow(22,  () => TdsCategoryEnabled,      v => TdsCategoryEnabled = v,      null, null, 0),
-                mrow(25,  () => TaxCategoryEnabled,      v => TaxCategoryEnabled = v,      null, null, 0)
+                mrow(MasterConstants.ACC_MAST,   () => AccountEnabled,           v => AccountEnabled = v,           () => IsAccountGroupVisible ? AccountSelectGroup : "", g => { SelectedAccountScope = "Group"; AccountSelectGroup = g; }, MasterConstants.AGRP_MAST),
+                mrow(MasterConstants.ITEM_MAST,   () => ItemEnabled,             v => ItemEnabled = v,             () => IsItemGroupVisible    ? ItemSelectGroup : "",    g => { SelectedItemScope    = "Group"; ItemSelectGroup    = g; }, MasterConstants.IGRP_MAST),
+                mrow(MasterConstants.MC_MAST,  () => WarehouseEnabled,        v => WarehouseEnabled = v,        () => IsWarehouseGroupVisible ? WarehouseSelectGroup : "", g => { SelectedWarehouseScope = "Group"; WarehouseSelectGroup = g; }, MasterConstants.MCGRP_MAST),
+                mrow(MasterConstants.AGRP_MAST,   () => AccountGroupEnabled,      v => AccountGroupEnabled = v,     null, null, 0),
+                mrow(MasterConstants.IGRP_MAST,   () => ItemGroupEnabled,        v => ItemGroupEnabled = v,        null, null, 0),
+                mrow(MasterConstants.MCGRP_MAST,  () => WarehouseGroupEnabled,   v => WarehouseGroupEnabled = v,   null, null, 0),
+                mrow(MasterConstants.BS_MAST,   () => BillSundryEnabled,       v => BillSundryEnabled = v,       null, null, 0),
+                mrow(MasterConstants.BROKER_MAST,  () => SalesmanEnabled,         v => SalesmanEnabled = v,         null, null, 0),
+                mrow(MasterConstants.DS_MAST,  () => DiscStructureEnabled,    v => DiscStructureEnabled = v,    null, null, 0),
+                mrow(MasterConstants.SCHEME_MAST,  () => SchemeEnabled,           v => SchemeEnabled = v,           null, null, 0),
+                mrow(MasterConstants.MS_MAST,  () => MarkupStructureEnabled,  v => MarkupStructureEnabled = v,  null, null, 0),
+                mrow(MasterConstants.UNIT_MAST,   () => UnitEnabled,             v => UnitEnabled = v,             null, null, 0),
+                mrow(MasterConstants.ST_MAST,  () => SalesTypeEnabled,        v => SalesTypeEnabled = v,        null, null, 0),
+                mrow(MasterConstants.PT_MAST,  () => PurchaseTypeEnabled,     v => PurchaseTypeEnabled = v,     null, null, 0),
+                mrow(MasterConstants.TDS_MAST,  () => TdsCategoryEnabled,      v => TdsCategoryEnabled = v,      null, null, 0),
+                mrow(MasterConstants.TAX_CATEGORY_MAST,  () => TaxCategoryEnabled,      v => TaxCategoryEnabled = v,      null, null, 0)
             };
         }
 
@@ -1049,29 +1049,29 @@ namespace Presentation.ViewModels
             };
 
             // Account — group is optional, validated when scope = Group.
-            if (!addMaster(dto, AccountEnabled, 2, IsAccountGroupVisible ? AccountSelectGroup : null, 1, "Account group"))
+            if (!addMaster(dto, AccountEnabled, MasterConstants.ACC_MAST, IsAccountGroupVisible ? AccountSelectGroup : null, MasterConstants.AGRP_MAST, "Account group"))
                 return null;
             // Account Group master has no parent-group choice.
-            if (!addMaster(dto, AccountGroupEnabled, 1, null, 0, null)) return null;
-            if (!addMaster(dto, SalesmanEnabled, 19, null, 0, null)) return null;
+            if (!addMaster(dto, AccountGroupEnabled, MasterConstants.AGRP_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, SalesmanEnabled, MasterConstants.BROKER_MAST, null, 0, null)) return null;
 
             // Item — group is optional, validated when scope = Group.
-            if (!addMaster(dto, ItemEnabled, 6, IsItemGroupVisible ? ItemSelectGroup : null, 5, "Item Group")) return null;
-            if (!addMaster(dto, ItemGroupEnabled, 5, null, 0, null)) return null;
+            if (!addMaster(dto, ItemEnabled, MasterConstants.ITEM_MAST, IsItemGroupVisible ? ItemSelectGroup : null, MasterConstants.IGRP_MAST, "Item Group")) return null;
+            if (!addMaster(dto, ItemGroupEnabled, MasterConstants.IGRP_MAST, null, 0, null)) return null;
 
             // Warehouse — group is optional, validated when scope = Group.
-            if (!addMaster(dto, WarehouseEnabled, 11, IsWarehouseGroupVisible ? WarehouseSelectGroup : null, 10, "Material Center Group")) return null;
-            if (!addMaster(dto, WarehouseGroupEnabled, 10, null, 0, null)) return null;
+            if (!addMaster(dto, WarehouseEnabled, MasterConstants.MC_MAST, IsWarehouseGroupVisible ? WarehouseSelectGroup : null, MasterConstants.MCGRP_MAST, "Material Center Group")) return null;
+            if (!addMaster(dto, WarehouseGroupEnabled, MasterConstants.MCGRP_MAST, null, 0, null)) return null;
 
-            if (!addMaster(dto, BillSundryEnabled, 9, null, 0, null)) return null;
-            if (!addMaster(dto, UnitEnabled, 8, null, 0, null)) return null;
-            if (!addMaster(dto, SalesTypeEnabled, 13, null, 0, null)) return null;
-            if (!addMaster(dto, PurchaseTypeEnabled, 14, null, 0, null)) return null;
-            if (!addMaster(dto, TdsCategoryEnabled, 22, null, 0, null)) return null;
-            if (!addMaster(dto, TaxCategoryEnabled, 25, null, 0, null)) return null;
-            if (!addMaster(dto, DiscStructureEnabled, 30, null, 0, null)) return null;
-            if (!addMaster(dto, MarkupStructureEnabled, 31, null, 0, null)) return null;
-            if (!addMaster(dto, SchemeEnabled, 32, null, 0, null)) return null;
+            if (!addMaster(dto, BillSundryEnabled, MasterConstants.BS_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, UnitEnabled, MasterConstants.UNIT_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, SalesTypeEnabled, MasterConstants.ST_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, PurchaseTypeEnabled, MasterConstants.PT_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, TdsCategoryEnabled, MasterConstants.TDS_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, TaxCategoryEnabled, MasterConstants.TAX_CATEGORY_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, DiscStructureEnabled, MasterConstants.DS_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, MarkupStructureEnabled, MasterConstants.MS_MAST, null, 0, null)) return null;
+            if (!addMaster(dto, SchemeEnabled, MasterConstants.SCHEME_MAST, null, 0, null)) return null;
 
             if (dto.MasterDetCol.Count < 1)
             {

@@ -2050,7 +2050,7 @@ namespace Presentation.ViewModels
                 return true;
             // Series names are looked up as masters of type 21 after series2MasterName builds the
             // stored name. "-- ALL --" skips the lookup and is accepted.
-            int code = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(_currentVchType, s), 21);
+            int code = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(_currentVchType, s), MasterConstants.SERIES_MAST);
             if (code <= 0)
             {
                 PopupService.Instance.ShowError("Invalid Data !", "Invalid voucher series.");
@@ -2176,7 +2176,7 @@ namespace Presentation.ViewModels
                 string srname = SeriesName.Trim();
                 if (!string.Equals(srname, "-- ALL --", StringComparison.OrdinalIgnoreCase))
                 {
-                    int code = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(_currentVchType, srname), 21);
+                    int code = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(_currentVchType, srname), MasterConstants.SERIES_MAST);
                     if (code <= 0) return "Invalid voucher series.";
                 }
             }
@@ -2979,7 +2979,7 @@ namespace Presentation.ViewModels
                     if (string.IsNullOrWhiteSpace(srName)) continue;
                     int code = MasterHelper.MasterName2CodeIfExist(
                         MasterHelper.series2MasterName(_currentVchType, srName),
-                        21);
+                        MasterConstants.SERIES_MAST);
                     if (code <= 0) continue;
                     int origType;
                     try { origType = repo.GetVchNumberingType(code); } catch { origType = 0; }
@@ -3085,13 +3085,13 @@ namespace Presentation.ViewModels
                 // The rights checks here use masters 2, 11 and 6, but never look at the create and
                 // modify flags.
                 if ((_formatMappedHeaderFields.Contains("PARTY_NAME") || _formatMappedBodyFields.Contains("ACC_NAME"))
-                    && !checkMasterCreationOrModificationRights(2, "import vouchers", true, false))
+                    && !checkMasterCreationOrModificationRights(MasterConstants.ACC_MAST, "import vouchers", true, false))
                     return;
                 if (_formatMappedHeaderFields.Contains("MC_NAME")
-                    && !checkMasterCreationOrModificationRights(11, "import vouchers", true, false))
+                    && !checkMasterCreationOrModificationRights(MasterConstants.MC_MAST, "import vouchers", true, false))
                     return;
                 if (CommonFnc.invVch(_currentVchType)
-                    && !checkMasterCreationOrModificationRights(6, "import vouchers", true, false))
+                    && !checkMasterCreationOrModificationRights(MasterConstants.ITEM_MAST, "import vouchers", true, false))
                     return;
             }
             actionOnImportFromExcel();

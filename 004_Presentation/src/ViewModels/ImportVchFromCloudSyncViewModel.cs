@@ -854,7 +854,7 @@ namespace Presentation.ViewModels
                 try
                 {
                     string seriesName = (string)BusyObj.os.Series2MasterName(vchType, dto.VchSeriesName ?? "");
-                    dto.tmpVchSeriesCode = (int)BusyObj.ms.MasterName2CodeIfExist(seriesName, (short)21);
+                    dto.tmpVchSeriesCode = (int)BusyObj.ms.MasterName2CodeIfExist(seriesName, MasterConstants.SERIES_MAST);
                 }
                 catch
                 {
@@ -1112,11 +1112,11 @@ namespace Presentation.ViewModels
 
                 }
 
-                if (mastType == 2)
+                if (mastType == MasterConstants.ACC_MAST)
                 {
                     // account master processing
                     var dto = CloudSyncJsonParser.ParseAccountMaster(jsonStr);
-                    if (MasterHelper.MasterNameExist(dto.Name, 2))
+                    if (MasterHelper.MasterNameExist(dto.Name, MasterConstants.ACC_MAST))
                     {
                         HandleCloudSyncMasterSaved(autocode, compCode1, selectedIndex);
                         return;
@@ -1135,11 +1135,11 @@ namespace Presentation.ViewModels
 
                     RequestOpenAccountForm?.Invoke(this, args);
                 }
-                else if (mastType == 6)
+                else if (mastType == MasterConstants.ITEM_MAST)
                 {
                     // item master processing
                     var dto = CloudSyncJsonParser.ParseItemMaster(jsonStr);
-                    if (MasterHelper.MasterNameExist(dto.Name, 6))
+                    if (MasterHelper.MasterNameExist(dto.Name, MasterConstants.ITEM_MAST))
                     {
                         HandleCloudSyncMasterSaved(autocode, compCode1, selectedIndex);
                         return;

@@ -497,21 +497,21 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
 
     List<string> LoadItemGroupNames() {
         try {
-            var (items, _) = new MastListingService().getMastListPaged(5, 0, 5000, null, null, null, null, nameof(ItemGrpLedBrowseDTO.Name), true);
+            var (items, _) = new MastListingService().getMastListPaged(MasterConstants.IGRP_MAST, 0, 5000, null, null, null, null, nameof(ItemGrpLedBrowseDTO.Name), true);
             return items.Select(d => d.C1).Where(n => !string.IsNullOrWhiteSpace(n)).OrderBy(n => n).ToList();
         } catch { return new(); }
     }
 
     List<string> LoadUnitNames() {
         try {
-            var (items, _) = new MastListingService().getMastListPaged(8, 0, 5000, null, null, null, null, nameof(ItemGrpLedBrowseDTO.Name), true);
+            var (items, _) = new MastListingService().getMastListPaged(MasterConstants.UNIT_MAST, 0, 5000, null, null, null, null, nameof(ItemGrpLedBrowseDTO.Name), true);
             return items.Select(d => d.C1).Where(n => !string.IsNullOrWhiteSpace(n)).OrderBy(n => n).ToList();
         } catch { return new(); }
     }
 
     List<string> LoadWarehouseNames() {
         try {
-            var (items, _) = new MastListingService().getMastListPaged(11, 0, 5000, null, null, null, null, nameof(ItemGrpLedBrowseDTO.Name), true);
+            var (items, _) = new MastListingService().getMastListPaged(MasterConstants.MC_MAST, 0, 5000, null, null, null, null, nameof(ItemGrpLedBrowseDTO.Name), true);
             return items.Select(d => d.C1).Where(n => !string.IsNullOrWhiteSpace(n)).OrderBy(n => n).ToList();
         } catch { return new(); }
     }
@@ -519,7 +519,7 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
     void LoadConfigFromDb() {
         try {
             var repo = Controller.Registry.ServiceRegistry.Resolve<Controller.Interfaces.IImportExcelConfigRepository>();
-            var config = repo?.Read(6, 80);
+            var config = repo?.Read(MasterConstants.ITEM_MAST, 80);
             if (config == null) return;
 
             // A saved start row of 0 or less keeps the default "1", but the end row is always
@@ -638,7 +638,7 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
             }
 
             var dto = new ImportExcelConfigDTO {
-                MasterType  = 6,
+                MasterType  = MasterConstants.ITEM_MAST,
                 StartingRow = sRow,
                 EndingRow   = eRow,
                 ParentGroup = parentGroupCode,
@@ -680,7 +680,7 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
     }
 
     bool ValidParentGroup() {
-        if (string.IsNullOrWhiteSpace(ParentGroup) || !masterNameResolves(ParentGroup, 5)) {
+        if (string.IsNullOrWhiteSpace(ParentGroup) || !masterNameResolves(ParentGroup, MasterConstants.IGRP_MAST)) {
             PopupService.Instance.FieldInvalidMsg(" Specify Parent Group.", "Invalid Data !!");
             FocusRequested?.Invoke(this, "ParentGroup");
             return false;
@@ -689,7 +689,7 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
     }
 
     bool ValidUnit() {
-        if (string.IsNullOrWhiteSpace(Unit) || !masterNameResolves(Unit, 8)) {
+        if (string.IsNullOrWhiteSpace(Unit) || !masterNameResolves(Unit, MasterConstants.UNIT_MAST)) {
             PopupService.Instance.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
             FocusRequested?.Invoke(this, "Unit");
             return false;
@@ -699,7 +699,7 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
 
     bool ValidAltUnit() {
         if (!IsAltUnitVisible) return true;
-        if (string.IsNullOrWhiteSpace(AltUnit) || !masterNameResolves(AltUnit, 8)) {
+        if (string.IsNullOrWhiteSpace(AltUnit) || !masterNameResolves(AltUnit, MasterConstants.UNIT_MAST)) {
             PopupService.Instance.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
             FocusRequested?.Invoke(this, "AltUnit");
             return false;
@@ -812,8 +812,8 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
 
             // Both create and modify rights are required, since missing items are created and
             // existing ones modified.
-            bool canCreate = MasterPolicy.canCreate(6)();
-            bool canModify = MasterPolicy.canModify(6)();
+            bool canCreate = MasterPolicy.canCreate(MasterConstants.ITEM_MAST)();
+            bool canModify = MasterPolicy.canModify(MasterConstants.ITEM_MAST)();
             if (!canCreate || !canModify) {
                 string msg = !canCreate && !canModify
                     ? "You cannot import as you don't have rights to create/modify Item Master."
@@ -1280,7 +1280,7 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
         if (itemName.Length > 40) itemName = itemName.Substring(0, 40);
 
         return new ItemDTO {
-            MasterType  = 6,
+            MasterType  = MasterConstants.ITEM_MAST,
             Name        = itemName,
             Alias       = "",
             PrintName   = itemName,
@@ -1386,13 +1386,13 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
 
         // Cache miss — look the MC up once and remember it.
         int mcCode = 0;
-        try { mcCode = MasterHelper.MasterName2CodeIfExist(trimmed, 11); }
+        try { mcCode = MasterHelper.MasterName2CodeIfExist(trimmed, MasterConstants.MC_MAST); }
         catch (Exception) { }
         if (mcCode > 0) { _knownExistingMcs?.Add(trimmed); return; }
 
         // MC not in the DB — create it and cache on success.
         var newMc = new MCMastDTO {
-            MasterType = 11,
+            MasterType = MasterConstants.MC_MAST,
             Name = trimmed,
             PrintName = trimmed,
             StockBelongsToYou = true
@@ -1456,7 +1456,7 @@ public class ImportWarehouseOpStockViewModel : INotifyPropertyChanged {
         // Use the master-table spelling when the MC exists, otherwise the trimmed input.
         string trimmed = mcName.Trim();
         try {
-            long code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(trimmed, 11);
+            long code = Controller.Helpers.MasterHelper.masterName2CodeIfExist(trimmed, MasterConstants.MC_MAST);
             if (code <= 0) return trimmed;
             string canonical = Controller.Helpers.MasterHelper.masterCode2NameIfExist(code);
             return string.IsNullOrEmpty(canonical) ? trimmed : canonical;

@@ -389,7 +389,7 @@ namespace Presentation.ViewModels
         {
             if (string.IsNullOrEmpty(Series) || Series == "--All--" || m_VchType == 0)
                 return 0;
-            return MasterHelper.masterName2CodeIfExist(MasterHelper.series2MasterName(m_VchType, Series), 21);
+            return MasterHelper.masterName2CodeIfExist(MasterHelper.series2MasterName(m_VchType, Series), MasterConstants.SERIES_MAST);
         }
 
         private bool canLoad()

@@ -429,7 +429,7 @@ namespace Presentation.ViewModels
 
                 // Master type 2 with id 174 identifies this screen's saved config. saveConfigToDb
                 // writes to the same pair.
-                var c = svc.Read((short)2, 174);
+                var c = svc.Read(MasterConstants.ACC_MAST, 174);
                 if (c == null) return;
 
                 StartRow = c.StartingRow > 0 ? ((int)c.StartingRow).ToString() : "1";
@@ -533,7 +533,7 @@ namespace Presentation.ViewModels
                 int parentGroupCode = 0;
                 if (!string.IsNullOrWhiteSpace(ParentGroup))
                 {
-                    try { parentGroupCode = _masterService.getMasterCodeByNameOrAlias(ParentGroup.Trim(), 1); }
+                    try { parentGroupCode = _masterService.getMasterCodeByNameOrAlias(ParentGroup.Trim(), MasterConstants.AGRP_MAST); }
                     catch { parentGroupCode = 0; }
                 }
 
@@ -544,7 +544,7 @@ namespace Presentation.ViewModels
                 short.TryParse(ExcelSheetNo, out var ignoreErr);
                 var dto = new ImportExcelConfigDTO
                 {
-                    MasterType = 2,
+                    MasterType = MasterConstants.ACC_MAST,
                     StartingRow = documentNoStart,
                     EndingRow = documentNoEnd,
                     ParentGroup = parentGroupCode,
@@ -597,7 +597,7 @@ namespace Presentation.ViewModels
             {
                 var svc = new Controller.Services.MastListingService();
                 var rows = svc.getMastListPaged(
-                    mastType: 1,
+                    mastType: MasterConstants.AGRP_MAST,
                     page: 0, pageSize: 5000,
                     searchText: null, nameStartsWith: null, categoryFilter: null,
                     mastTypes: null, orderBy: "Name", asc: true).Item1;
@@ -630,7 +630,7 @@ namespace Presentation.ViewModels
             {
                 var svc = new Controller.Services.MastListingService();
                 var rows = svc.getMastListPaged(
-                    mastType: 24,
+                    mastType: MasterConstants.BRANCH_MAST,
                     page: 0, pageSize: 5000,
                     searchText: null, nameStartsWith: null, categoryFilter: null,
                     mastTypes: null, orderBy: "Name", asc: true).Item1;
@@ -753,7 +753,7 @@ namespace Presentation.ViewModels
             try
             {
                 // Either create or modify rights are enough, since the import may do both.
-                if (!MasterPolicy.canCreate(2).Invoke() && !MasterPolicy.canModify(2).Invoke())
+                if (!MasterPolicy.canCreate(MasterConstants.ACC_MAST).Invoke() && !MasterPolicy.canModify(MasterConstants.ACC_MAST).Invoke())
                 {
                     PopupService.Instance.ShowWarning("Access Denied", "You are not allowed to import bill references (no create or modify rights on Account master).");
                     return;
@@ -872,7 +872,7 @@ namespace Presentation.ViewModels
             int parentGroupCode = 0;
             try
             {
-                parentGroupCode = _masterService.getMasterCodeByNameOrAlias(ParentGroup.Trim(), 1);
+                parentGroupCode = _masterService.getMasterCodeByNameOrAlias(ParentGroup.Trim(), MasterConstants.AGRP_MAST);
             }
             catch
             {
@@ -1105,7 +1105,7 @@ namespace Presentation.ViewModels
                     Value1 = signedAmount, RefNarration = narration, RefGroup = refGroup,
                     tmpBrokerName = brokerName,
                     BranchName = ImportBranchWise ? Branch : "",
-                    tmpBranchCode = ImportBranchWise && !string.IsNullOrEmpty(Branch) ? _masterService.getMasterCodeByNameOrAlias(Branch, 24) : 0,
+                    tmpBranchCode = ImportBranchWise && !string.IsNullOrEmpty(Branch) ? _masterService.getMasterCodeByNameOrAlias(Branch, MasterConstants.BRANCH_MAST) : 0,
                     MfgDate = refDate
                 };
 
@@ -1166,14 +1166,14 @@ namespace Presentation.ViewModels
                         }
                         if (!string.IsNullOrWhiteSpace(rec.RefGroup))
                         {
-                            ShortMasterDTO existingGlSh = _shortSvc.getShortMasterByName(rec.RefGroup, (short)52);
+                            ShortMasterDTO existingGlSh = _shortSvc.getShortMasterByName(rec.RefGroup, MasterConstants.BILL_REFGRP_MAST);
                             if (existingGlSh == null || string.IsNullOrWhiteSpace(existingGlSh.Name))
                             {
                                 string returnStatus = "";
                                 var newGlSh = new ShortMasterDTO
                                 {
                                     Name = rec.RefGroup,
-                                    MasterType = (short)52
+                                    MasterType = MasterConstants.BILL_REFGRP_MAST
                                 };
                                 _shortSvc.createShortMaster(newGlSh, ref returnStatus);
                             }
@@ -1195,7 +1195,7 @@ namespace Presentation.ViewModels
                         // ---- Create Account ----
                         var newAccount = new AccountDTO
                         {
-                            MasterType = 2,
+                            MasterType = MasterConstants.ACC_MAST,
                             Name = accountName,
                             Alias = "",
                             PrintName = accountName,
@@ -1209,7 +1209,7 @@ namespace Presentation.ViewModels
                         // Create the Branch-wise Op Bal from the total of all records
                         if (ImportBranchWise && !string.IsNullOrEmpty(Branch))
                         {
-                            int branchCode = _masterService.getMasterCodeByNameOrAlias(Branch, 24);
+                            int branchCode = _masterService.getMasterCodeByNameOrAlias(Branch, MasterConstants.BRANCH_MAST);
                             if (branchCode != 0)
                             {
                                 double totalBranchOpBal = 0;

@@ -15,6 +15,7 @@ using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
 using Presentation.Views;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -751,7 +752,7 @@ namespace Presentation.ViewModels
         private static string mastLabel(short mastType, string fallback)
         {
             // Master type 10 always shows "MC Grp.", others come from the engine
-            if (mastType == 10) return "MC Grp.";
+            if (mastType == MasterConstants.MCGRP_MAST) return "MC Grp.";
             try
             {
                 string name = (string)((dynamic)BusyObj.os).MasterType2Name(mastType);

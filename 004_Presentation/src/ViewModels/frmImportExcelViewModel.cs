@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Presentation.Helpers;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -132,14 +133,14 @@ namespace Presentation.ViewModels
 			testForDateFields();
 			testForKeyFields();
 			// Salary mode applies only to master type 27.
-			if (MasterType == 27) testForSalaryMode();
+			if (MasterType == MasterConstants.EMPLOYEE_MAST) testForSalaryMode();
 		}
 
 		private void testForDateFields()
 		{
-			IsDateWisePricingEnabled = AddNewMasters && MasterType == 6
+			IsDateWisePricingEnabled = AddNewMasters && MasterType == MasterConstants.ITEM_MAST
 				&& Controller.Constants.CompSettings.EnableDatewisePricing;
-			IsDateWiseHSNEnabled = AddNewMasters && (MasterType == 6 || MasterType == 2)
+			IsDateWiseHSNEnabled = AddNewMasters && (MasterType == MasterConstants.ITEM_MAST || MasterType == MasterConstants.ACC_MAST)
 				&& Controller.Constants.CompSettings.ApplicableGSTIndia;
 		}
 
@@ -163,10 +164,10 @@ namespace Presentation.ViewModels
 			string fieldName;
 			switch (MasterType)
 			{
-				case 2: fieldName = "ACC_GROUP"; break;
-				case 6: fieldName = "ITEM_GROUP"; break;
-				case 27: fieldName = "EMP_GROUP_NAME"; break;
-				case 36: fieldName = "CONTACT_GROUP"; break;
+				case MasterConstants.ACC_MAST: fieldName = "ACC_GROUP"; break;
+				case MasterConstants.ITEM_MAST: fieldName = "ITEM_GROUP"; break;
+				case MasterConstants.EMPLOYEE_MAST: fieldName = "EMP_GROUP_NAME"; break;
+				case MasterConstants.CONTACT_MAST: fieldName = "CONTACT_GROUP"; break;
 				default: IsGroupVisible = false; return;
 			}
 			// A mapped group column supplies the group per row, so the default group input is
@@ -178,27 +179,27 @@ namespace Presentation.ViewModels
 		{
 			// Unit, alternate unit, conversion type and packing unit defaults apply only to master
 			// type 6.
-			if (MasterType != 6 || !AddNewMasters) { IsUnitVisible = false; return; }
+			if (MasterType != MasterConstants.ITEM_MAST || !AddNewMasters) { IsUnitVisible = false; return; }
 			IsUnitVisible = !isFieldPicked("ITEM_MAIN_UNIT");
 		}
 
 		private void testForAltUnit()
 		{
-			if (MasterType != 6 || !AddNewMasters) { IsAltUnitVisible = false; return; }
+			if (MasterType != MasterConstants.ITEM_MAST || !AddNewMasters) { IsAltUnitVisible = false; return; }
 			if (!Controller.Constants.CompSettings.AlternateUnit) { IsAltUnitVisible = false; return; }
 			IsAltUnitVisible = !isFieldPicked("ITEM_ALT_UNIT");
 		}
 
 		private void testForConType()
 		{
-			if (MasterType != 6 || !AddNewMasters) { IsConTypeVisible = false; return; }
+			if (MasterType != MasterConstants.ITEM_MAST || !AddNewMasters) { IsConTypeVisible = false; return; }
 			if (!Controller.Constants.CompSettings.AlternateUnit) { IsConTypeVisible = false; return; }
 			IsConTypeVisible = !isFieldPicked("CON_FACTOR_TYPE");
 		}
 
 		private void testForPackingUnit()
 		{
-			if (MasterType != 6 || !AddNewMasters) { IsPackagingUnitVisible = false; return; }
+			if (MasterType != MasterConstants.ITEM_MAST || !AddNewMasters) { IsPackagingUnitVisible = false; return; }
 			if (!Controller.Constants.CompSettings.PackagingUnit) { IsPackagingUnitVisible = false; return; }
 			IsPackagingUnitVisible = !isFieldPicked("ITEM_PACKING_UNIT_NAME");
 		}
@@ -520,24 +521,24 @@ namespace Presentation.ViewModels
 		/// The label flags depend only on MasterType, which has no change notification, so they are
 		/// expected to be read after MasterType is fixed.
 		/// </summary>
-		public bool IsAltUnitLabelVisible => MasterType == 6;
-		public bool IsConTypeLabelVisible => MasterType == 6;
-		public bool IsPackagingUnitLabelVisible => MasterType == 6;
-		public bool IsDateWisePricingLabelVisible => MasterType == 2 || MasterType == 6;
-		public bool IsDateWiseHSNLabelVisible => MasterType == 2 || MasterType == 6;
-		public bool IsMasterSeriesGrpLabelVisible => MasterType == 2 || MasterType == 6 || MasterType == 27 || MasterType == 15;
+		public bool IsAltUnitLabelVisible => MasterType == MasterConstants.ITEM_MAST;
+		public bool IsConTypeLabelVisible => MasterType == MasterConstants.ITEM_MAST;
+		public bool IsPackagingUnitLabelVisible => MasterType == MasterConstants.ITEM_MAST;
+		public bool IsDateWisePricingLabelVisible => MasterType == MasterConstants.ACC_MAST || MasterType == MasterConstants.ITEM_MAST;
+		public bool IsDateWiseHSNLabelVisible => MasterType == MasterConstants.ACC_MAST || MasterType == MasterConstants.ITEM_MAST;
+		public bool IsMasterSeriesGrpLabelVisible => MasterType == MasterConstants.ACC_MAST || MasterType == MasterConstants.ITEM_MAST || MasterType == MasterConstants.EMPLOYEE_MAST || MasterType == MasterConstants.BOM_MAST;
 		public bool IsKeyFieldLabelVisible => true;
-		public bool IsPredefinedMastersWarningVisible => MasterType == 2;
+		public bool IsPredefinedMastersWarningVisible => MasterType == MasterConstants.ACC_MAST;
 
 		public string FieldsLabel => MasterType switch
 		{
-			2 => "Account Fields",
-			6 => "Item Fields",
-			19 => "Broker Fields",
-			20 => "Author Fields",
-			27 => "Employee Fields",
-			36 => "Contact Fields",
-			15 => "BOM Fields",
+			MasterConstants.ACC_MAST => "Account Fields",
+			MasterConstants.ITEM_MAST => "Item Fields",
+			MasterConstants.BROKER_MAST => "Broker Fields",
+			MasterConstants.AUTHOR_MAST => "Author Fields",
+			MasterConstants.EMPLOYEE_MAST => "Employee Fields",
+			MasterConstants.CONTACT_MAST => "Contact Fields",
+			MasterConstants.BOM_MAST => "BOM Fields",
 			_ => "Fields"
 		};
 
@@ -678,7 +679,7 @@ namespace Presentation.ViewModels
 		{
 			// Types 6 and 2 come from static field definitions and never touch COM. As a result,
 			// the case 2 in the switch below is never reached.
-			if (MasterType == 6)
+			if (MasterType == MasterConstants.ITEM_MAST)
 			{
 				var fieldNames = Controller.Helpers.ItemFieldDefinitions.ImportableNames;
 				ItemFieldsOptions = new ObservableCollection<string>(fieldNames);
@@ -687,7 +688,7 @@ namespace Presentation.ViewModels
 			}
 
 			// Account master: the two fixed address lines (ACC_ADD(2_LINE)_LINE1/LINE2) are hidden.
-			if (MasterType == 2)
+			if (MasterType == MasterConstants.ACC_MAST)
 			{
 				// The two fixed address-line fields are removed from every catalog source, so they
 				// can never be mapped.
@@ -703,12 +704,12 @@ namespace Presentation.ViewModels
 				int fCount;
 				switch (MasterType)
 				{
-					case 2:  fCount = 200; break;
-					case 19: fCount = 206; break;
-					case 20: fCount = 207; break;
-					case 27: fCount = 205; break;
-					case 36: fCount = 208; break;
-					case 15: fCount = 213; break;
+					case MasterConstants.ACC_MAST:  fCount = 200; break;
+					case MasterConstants.BROKER_MAST: fCount = 206; break;
+					case MasterConstants.AUTHOR_MAST: fCount = 207; break;
+					case MasterConstants.EMPLOYEE_MAST: fCount = 205; break;
+					case MasterConstants.CONTACT_MAST: fCount = 208; break;
+					case MasterConstants.BOM_MAST: fCount = 213; break;
 					// Types without a field-set number keep whatever catalog initializeCollections
 					// built, and the method reports success.
 					default: return true;
@@ -756,7 +757,7 @@ namespace Presentation.ViewModels
 				}
 
 				// For BOM master type, also add the item-type field names.
-				if (MasterType == 15)
+				if (MasterType == MasterConstants.BOM_MAST)
 				{
 					try
 					{
@@ -802,7 +803,7 @@ namespace Presentation.ViewModels
 				}
 
 				// Final fallback: use full item field catalog
-				if (MasterType == 6)
+				if (MasterType == MasterConstants.ITEM_MAST)
 				{
 					var fieldNames = Controller.Helpers.ItemFieldDefinitions.ImportableNames;
 					if (fieldNames != null && fieldNames.Count > 0)
@@ -816,7 +817,7 @@ namespace Presentation.ViewModels
 			}
 			catch
 			{
-				if (MasterType == 6)
+				if (MasterType == MasterConstants.ITEM_MAST)
 				{
 					var fieldNames = Controller.Helpers.ItemFieldDefinitions.ImportableNames;
 					if (fieldNames != null && fieldNames.Count > 0)
@@ -1008,7 +1009,7 @@ namespace Presentation.ViewModels
 			// means Name. The reverse mapping is in saveConfigToDb.
 			if (cfg.KeyField == 2)
 			{
-				OnTheBasisOf = (MasterType == 27) ? "Code" : "Alias";
+				OnTheBasisOf = (MasterType == MasterConstants.EMPLOYEE_MAST) ? "Code" : "Alias";
 				IsKeyFieldVisible = true;
 			}
 			else if (cfg.KeyField == 1)
@@ -1060,7 +1061,7 @@ namespace Presentation.ViewModels
 				}
 				else config.KeyField = 0;
 
-				if (MasterType == 2)
+				if (MasterType == MasterConstants.ACC_MAST)
 				{
 					// Account
 					if (IsGroupVisible)
@@ -1072,7 +1073,7 @@ namespace Presentation.ViewModels
 						}
 						// The group master type here (1, 5, 28, 34) must match getGroupMastType,
 						// which validGroup uses.
-						int grpCode = masterName2Code(ParentGroup, 1);
+						int grpCode = masterName2Code(ParentGroup, MasterConstants.AGRP_MAST);
 						if (grpCode == 0)
 						{
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
@@ -1082,9 +1083,9 @@ namespace Presentation.ViewModels
 					}
 					// An unknown series group name silently stores 0 instead of failing, unlike
 					// the group and unit inputs.
-					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, (short)26) : 0;
+					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, MasterConstants.MAST_SERIES_GRP_MAST) : 0;
 				}
-				else if (MasterType == 6)
+				else if (MasterType == MasterConstants.ITEM_MAST)
 				{
 					// Item
 					if (IsGroupVisible)
@@ -1094,7 +1095,7 @@ namespace Presentation.ViewModels
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
 							return false;
 						}
-						int grpCode = masterName2Code(ParentGroup, (short)5);
+						int grpCode = masterName2Code(ParentGroup, MasterConstants.IGRP_MAST);
 						if (grpCode == 0)
 						{
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
@@ -1102,7 +1103,7 @@ namespace Presentation.ViewModels
 						}
 						config.ParentGroup = grpCode;
 					}
-					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, (short)26) : 0;
+					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, MasterConstants.MAST_SERIES_GRP_MAST) : 0;
 					if (IsUnitVisible)
 					{
 						if (string.IsNullOrEmpty(MainUnit))
@@ -1110,7 +1111,7 @@ namespace Presentation.ViewModels
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
 							return false;
 						}
-						int unitCode = masterName2Code(MainUnit, (short)8);
+						int unitCode = masterName2Code(MainUnit, MasterConstants.UNIT_MAST);
 						if (unitCode == 0)
 						{
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
@@ -1125,7 +1126,7 @@ namespace Presentation.ViewModels
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
 							return false;
 						}
-						int altCode = masterName2Code(AltUnit, (short)8);
+						int altCode = masterName2Code(AltUnit, MasterConstants.UNIT_MAST);
 						if (altCode == 0)
 						{
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
@@ -1140,7 +1141,7 @@ namespace Presentation.ViewModels
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Packing Unit.", "Invalid Data !!");
 							return false;
 						}
-						int packCode = masterName2Code(PackagingUnit, (short)8);
+						int packCode = masterName2Code(PackagingUnit, MasterConstants.UNIT_MAST);
 						if (packCode == 0)
 						{
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Packing Unit.", "Invalid Data !!");
@@ -1161,7 +1162,7 @@ namespace Presentation.ViewModels
 						config.CFMode = (short)Controller.Helpers.ImportFieldMapper.ConversionTypeStr2Num(ConType);
 					}
 				}
-				else if (MasterType == 27)
+				else if (MasterType == MasterConstants.EMPLOYEE_MAST)
 				{
 					// Employee
 					if (IsGroupVisible)
@@ -1171,7 +1172,7 @@ namespace Presentation.ViewModels
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
 							return false;
 						}
-						int grpCode = masterName2Code(ParentGroup, (short)28);
+						int grpCode = masterName2Code(ParentGroup, MasterConstants.EMP_GRP_MAST);
 						if (grpCode == 0)
 						{
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
@@ -1193,7 +1194,7 @@ namespace Presentation.ViewModels
 						catch { config.EmpSalaryMode = 0; }
 					}
 				}
-				else if (MasterType == 36)
+				else if (MasterType == MasterConstants.CONTACT_MAST)
 				{
 					if (IsGroupVisible)
 					{
@@ -1202,7 +1203,7 @@ namespace Presentation.ViewModels
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
 							return false;
 						}
-						int grpCode = masterName2Code(ParentGroup, (short)34);
+						int grpCode = masterName2Code(ParentGroup, MasterConstants.CONT_GRP_MAST);
 						if (grpCode == 0)
 						{
 							Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
@@ -1210,12 +1211,12 @@ namespace Presentation.ViewModels
 						}
 						config.ParentGroup = grpCode;
 					}
-					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, (short)26) : 0;
+					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, MasterConstants.MAST_SERIES_GRP_MAST) : 0;
 				}
-				else if (MasterType == 15)
+				else if (MasterType == MasterConstants.BOM_MAST)
 				{
 					// BOM
-					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, (short)26) : 0;
+					config.MSGroup = IsMasterSeriesGrpVisible ? masterName2Code(MasterSeriesGrp, MasterConstants.MAST_SERIES_GRP_MAST) : 0;
 				}
 
 				// Column mappings — "fieldName Col"
@@ -1280,10 +1281,10 @@ namespace Presentation.ViewModels
 		{
 			return MasterType switch
 			{
-				2  => (short)1,
-				6  => (short)5,
-				27 => (short)28,
-				36 => (short)34,
+				MasterConstants.ACC_MAST  => MasterConstants.AGRP_MAST,
+				MasterConstants.ITEM_MAST  => MasterConstants.IGRP_MAST,
+				MasterConstants.EMPLOYEE_MAST => MasterConstants.EMP_GRP_MAST,
+				MasterConstants.CONTACT_MAST => MasterConstants.CONT_GRP_MAST,
 				_  => (short)0,
 			};
 		}
@@ -1292,13 +1293,13 @@ namespace Presentation.ViewModels
 		{
 			return masterType switch
 			{
-				2  => "Import Account Masters From Excel/Google Sheet",
-				6  => "Import Item Masters From Excel/Google Sheet",
-				19 => "Import Broker Masters From Excel/Google Sheet",
-				20 => "Import Author Masters From Excel/Google Sheet",
-				27 => "Import Employee Masters From Excel/Google Sheet",
-				36 => "Import Contact Masters From Excel/Google Sheet",
-				15 => "Import BOM Masters From Excel/Google Sheet",
+				MasterConstants.ACC_MAST  => "Import Account Masters From Excel/Google Sheet",
+				MasterConstants.ITEM_MAST  => "Import Item Masters From Excel/Google Sheet",
+				MasterConstants.BROKER_MAST => "Import Broker Masters From Excel/Google Sheet",
+				MasterConstants.AUTHOR_MAST => "Import Author Masters From Excel/Google Sheet",
+				MasterConstants.EMPLOYEE_MAST => "Import Employee Masters From Excel/Google Sheet",
+				MasterConstants.CONTACT_MAST => "Import Contact Masters From Excel/Google Sheet",
+				MasterConstants.BOM_MAST => "Import BOM Masters From Excel/Google Sheet",
 				_  => "Import From Excel/Google Sheet",
 			};
 		}
@@ -1307,13 +1308,13 @@ namespace Presentation.ViewModels
 		{
 			return masterType switch
 			{
-				2  => "Accounts Masters Imported Successfully",
-				6  => "Item Masters Imported Successfully",
-				19 => "Broker Masters Imported Successfully",
-				20 => "Author Masters Imported Successfully",
-				27 => "Employee Masters Imported Successfully",
-				36 => "Contact Masters Imported Successfully.",
-				15 => "BOM Masters Imported Successfully.",
+				MasterConstants.ACC_MAST  => "Accounts Masters Imported Successfully",
+				MasterConstants.ITEM_MAST  => "Item Masters Imported Successfully",
+				MasterConstants.BROKER_MAST => "Broker Masters Imported Successfully",
+				MasterConstants.AUTHOR_MAST => "Author Masters Imported Successfully",
+				MasterConstants.EMPLOYEE_MAST => "Employee Masters Imported Successfully",
+				MasterConstants.CONTACT_MAST => "Contact Masters Imported Successfully.",
+				MasterConstants.BOM_MAST => "BOM Masters Imported Successfully.",
 				_  => "Masters Imported Successfully",
 			};
 		}
@@ -1382,7 +1383,7 @@ namespace Presentation.ViewModels
 				// Only types 2 and 6 have catalogs here. Every other type starts with the item
 				// catalog until loadFieldCatalogFromCom replaces it.
 				System.Collections.Generic.IReadOnlyDictionary<string, int> fieldCatalog =
-					MasterType == 2
+					MasterType == MasterConstants.ACC_MAST
 						? Controller.Helpers.AccountFieldCatalog.GetAll()
 						: Controller.Helpers.ItemFieldCatalog.GetAll();
 				if (fieldCatalog != null && fieldCatalog.Count > 0)
@@ -1393,7 +1394,7 @@ namespace Presentation.ViewModels
 
 			if (ItemFieldsOptions.Count == 0)
 			{
-				var defaultFields = MasterType == 2
+				var defaultFields = MasterType == MasterConstants.ACC_MAST
 					? new[] { "ACC_NAME", "ACC_ALIAS", "ACC_PRINT_NAME", "ACC_GROUP", "ACC_OP_BAL",
 					          "ACC_ADD1", "ACC_CITY", "ACC_STATE", "ACC_PIN", "ACC_GSTIN", "ACC_MOBILE",
 					          "ACC_EMAIL", "ACC_HSN" }
@@ -1432,10 +1433,10 @@ namespace Presentation.ViewModels
 		{
 			short grpType = MasterType switch
 			{
-				2 => (short)1,    // Account master
-				27 => (short)28,	// Employee master
-				36 => (short)34,	// Contact master
-				_ => (short)5,    // Item master
+				MasterConstants.ACC_MAST => MasterConstants.AGRP_MAST,    // Account master
+				MasterConstants.EMPLOYEE_MAST => MasterConstants.EMP_GRP_MAST,	// Employee master
+				MasterConstants.CONTACT_MAST => MasterConstants.CONT_GRP_MAST,	// Contact master
+				_ => MasterConstants.IGRP_MAST,    // Item master
 			};
 
 			try
@@ -1461,7 +1462,7 @@ namespace Presentation.ViewModels
 			{
 				// Take C1 (the Name column) from each row of the paged master list.
 				var (rows, _) = new Controller.Services.MastListingService()
-					.getMastListPaged((short)8, 0, 5000, null, null, null, null, "Name", true);
+					.getMastListPaged(MasterConstants.UNIT_MAST, 0, 5000, null, null, null, null, "Name", true);
 				return rows
 					.Select(d => d.C1)
 					.Where(n => !string.IsNullOrWhiteSpace(n))
@@ -1676,11 +1677,11 @@ namespace Presentation.ViewModels
 				{
 					switch (MasterType)
 					{
-						case 19: SuccessMessage = "Broker Masters Modified Successfully"; break;
-						case 20: SuccessMessage = "Author Masters Modified Successfully"; break;
-						case 27: SuccessMessage = "Employee Masters Modified Successfully"; break;
-						case 36: SuccessMessage = "Contact Masters Modified Successfully."; break;
-						case 15: SuccessMessage = "BOM Masters Modified Successfully."; break;
+						case MasterConstants.BROKER_MAST: SuccessMessage = "Broker Masters Modified Successfully"; break;
+						case MasterConstants.AUTHOR_MAST: SuccessMessage = "Author Masters Modified Successfully"; break;
+						case MasterConstants.EMPLOYEE_MAST: SuccessMessage = "Employee Masters Modified Successfully"; break;
+						case MasterConstants.CONTACT_MAST: SuccessMessage = "Contact Masters Modified Successfully."; break;
+						case MasterConstants.BOM_MAST: SuccessMessage = "BOM Masters Modified Successfully."; break;
 					}
 				}
 
@@ -1907,7 +1908,7 @@ namespace Presentation.ViewModels
 				Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
 				return false;
 			}
-			int unitCode = masterName2Code(MainUnit, 8);
+			int unitCode = masterName2Code(MainUnit, MasterConstants.UNIT_MAST);
 			if (unitCode == 0)
 			{
 				Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
@@ -1924,7 +1925,7 @@ namespace Presentation.ViewModels
 				Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
 				return false;
 			}
-			int unitCode = masterName2Code(AltUnit, 8);
+			int unitCode = masterName2Code(AltUnit, MasterConstants.UNIT_MAST);
 			if (unitCode == 0)
 			{
 				Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
@@ -1941,7 +1942,7 @@ namespace Presentation.ViewModels
 				Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Packing Unit.", "Invalid Data !!");
 				return false;
 			}
-			int unitCode = masterName2Code(PackagingUnit, 8);
+			int unitCode = masterName2Code(PackagingUnit, MasterConstants.UNIT_MAST);
 			if (unitCode == 0)
 			{
 				Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Packing Unit.", "Invalid Data !!");
@@ -2063,7 +2064,7 @@ namespace Presentation.ViewModels
 				// Clearing IsProcessing is what the running processor sees through
 				// importOptions.IsProcessing.
 				IsProcessing = false;
-				if (MasterType == 2 || MasterType == 6 || MasterType == 27 || MasterType == 36)
+				if (MasterType == MasterConstants.ACC_MAST || MasterType == MasterConstants.ITEM_MAST || MasterType == MasterConstants.EMPLOYEE_MAST || MasterType == MasterConstants.CONTACT_MAST)
 					SuccessMessage = "Data Import Terminated";
 				else
 					SuccessMessage = "Process Aborted by User.";
@@ -2080,15 +2081,15 @@ namespace Presentation.ViewModels
 				string masterName;
 				switch (MasterType)
 				{
-					case 2:  actionCode = "M02-05-01-02-02"; masterName = "Account";  break;
-					case 6:  actionCode = "M02-05-01-02-01"; masterName = "Item";     break;
-					case 19: actionCode = "M02-05-01-02-03"; masterName = "Broker";   break;
-					case 20: actionCode = "M02-05-01-02-04"; masterName = "Author";   break;
-					case 27: actionCode = "M02-05-01-02-05"; masterName = "Employee"; break;
-					case 36: actionCode = "M02-05-01-02-06"; masterName = "Contact";  break;
+					case MasterConstants.ACC_MAST:  actionCode = "M02-05-01-02-02"; masterName = "Account";  break;
+					case MasterConstants.ITEM_MAST:  actionCode = "M02-05-01-02-01"; masterName = "Item";     break;
+					case MasterConstants.BROKER_MAST: actionCode = "M02-05-01-02-03"; masterName = "Broker";   break;
+					case MasterConstants.AUTHOR_MAST: actionCode = "M02-05-01-02-04"; masterName = "Author";   break;
+					case MasterConstants.EMPLOYEE_MAST: actionCode = "M02-05-01-02-05"; masterName = "Employee"; break;
+					case MasterConstants.CONTACT_MAST: actionCode = "M02-05-01-02-06"; masterName = "Contact";  break;
 					// The BOM code uses underscores, unlike the other codes, and is written
 					// exactly as given.
-					case 15: actionCode = "M02_05_01_02_06"; masterName = "BOM";      break;
+					case MasterConstants.BOM_MAST: actionCode = "M02_05_01_02_06"; masterName = "BOM";      break;
 					default: return;
 				}
 
@@ -2113,12 +2114,12 @@ namespace Presentation.ViewModels
 				string message;
 				// Only types 6 and 2 have a sample file. For every other type the command does
 				// nothing.
-				if (MasterType == 6) // ItemMaster
+				if (MasterType == MasterConstants.ITEM_MAST) // ItemMaster
 				{
 					url = CrossCutting.Configuration.ApiConfig.getUrl(CrossCutting.Configuration.ApiServiceType.Files) + "DownExcelFile/Sample_ItemMaster.xlsx";
 					message = "Sample for Item Master.Would you like to Download?";
 				}
-				else if (MasterType == 2) // AccMaster
+				else if (MasterType == MasterConstants.ACC_MAST) // AccMaster
 				{
 					url = CrossCutting.Configuration.ApiConfig.getUrl(CrossCutting.Configuration.ApiServiceType.Files) + "DownExcelFile/Sample_AccMaster.xlsx";
 					message = "Sample for Account Master.Would you like to Download?";

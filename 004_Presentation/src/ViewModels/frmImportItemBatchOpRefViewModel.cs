@@ -423,7 +423,7 @@ namespace Presentation.ViewModels
             try
             {
                 return new MastListingService()
-                    .getMastListPaged(5, 0, 5000, null, null, null, null, "Name", true, null)
+                    .getMastListPaged(MasterConstants.IGRP_MAST, 0, 5000, null, null, null, null, "Name", true, null)
                     .Item1
                     .Select(d => d.C1)
                     .Where(n => !string.IsNullOrWhiteSpace(n))
@@ -441,7 +441,7 @@ namespace Presentation.ViewModels
             try
             {
                 return new MastListingService()
-                    .getMastListPaged(8, 0, 5000, null, null, null, null, "Name", true, null)
+                    .getMastListPaged(MasterConstants.UNIT_MAST, 0, 5000, null, null, null, null, "Name", true, null)
                     .Item1
                     .Select(d => d.C1)
                     .Where(n => !string.IsNullOrWhiteSpace(n))
@@ -459,7 +459,7 @@ namespace Presentation.ViewModels
             try
             {
                 return new MastListingService()
-                    .getMastListPaged(11, 0, 5000, null, null, null, null, "Name", true, null)
+                    .getMastListPaged(MasterConstants.MC_MAST, 0, 5000, null, null, null, null, "Name", true, null)
                     .Item1
                     .Select(d => d.C1)
                     .Where(n => !string.IsNullOrWhiteSpace(n))
@@ -481,7 +481,7 @@ namespace Presentation.ViewModels
                 IImportExcelConfigRepository repo = ServiceRegistry.Resolve<IImportExcelConfigRepository>();
                 if (repo == null) return;
 
-                ImportExcelConfigDTO config = repo.Read(6, 83);
+                ImportExcelConfigDTO config = repo.Read(MasterConstants.ITEM_MAST, 83);
                 if (config == null) return;
 
                 if (config.StartingRow > 0d)
@@ -594,10 +594,10 @@ namespace Presentation.ViewModels
                         connectedStrings.Add(sb.ToString());
                 }
 
-                int parentGroupCode = !string.IsNullOrWhiteSpace(ParentGroup) ? MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), 5) : 0;
-                int unitCode = !string.IsNullOrWhiteSpace(Unit) ? MasterHelper.masterName2CodeIfExist(Unit.Trim(), 8) : 0;
-                int altUnitCode = !string.IsNullOrWhiteSpace(AltUnit) ? MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), 8) : 0;
-                int mcCode = !string.IsNullOrWhiteSpace(Warehouse) ? MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), 11) : 0;
+                int parentGroupCode = !string.IsNullOrWhiteSpace(ParentGroup) ? MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), MasterConstants.IGRP_MAST) : 0;
+                int unitCode = !string.IsNullOrWhiteSpace(Unit) ? MasterHelper.masterName2CodeIfExist(Unit.Trim(), MasterConstants.UNIT_MAST) : 0;
+                int altUnitCode = !string.IsNullOrWhiteSpace(AltUnit) ? MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), MasterConstants.UNIT_MAST) : 0;
+                int mcCode = !string.IsNullOrWhiteSpace(Warehouse) ? MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), MasterConstants.MC_MAST) : 0;
 
                 short cfMode = 0;
                 if (!string.IsNullOrWhiteSpace(ConType))
@@ -610,7 +610,7 @@ namespace Presentation.ViewModels
 
                 var config = new ImportExcelConfigDTO
                 {
-                    MasterType = 6,
+                    MasterType = MasterConstants.ITEM_MAST,
                     StartingRow = startRow,
                     EndingRow = endRow,
                     ExcelSheetNo = sheetNo,
@@ -729,19 +729,19 @@ namespace Presentation.ViewModels
                 return false;
             }
 
-            if (string.IsNullOrWhiteSpace(ParentGroup) || !masterNameResolves(ParentGroup, 5))
+            if (string.IsNullOrWhiteSpace(ParentGroup) || !masterNameResolves(ParentGroup, MasterConstants.IGRP_MAST))
             {
                 Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
                 return false;
             }
-            if (string.IsNullOrWhiteSpace(Unit) || !masterNameResolves(Unit, 8))
+            if (string.IsNullOrWhiteSpace(Unit) || !masterNameResolves(Unit, MasterConstants.UNIT_MAST))
             {
                 Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
                 return false;
             }
             // The alt unit, conversion type and warehouse are required only while their controls
             // are visible. The warehouse is hidden when MC_NAME is mapped from a column.
-            if (IsAltUnitVisible && (string.IsNullOrWhiteSpace(AltUnit) || !masterNameResolves(AltUnit, 8)))
+            if (IsAltUnitVisible && (string.IsNullOrWhiteSpace(AltUnit) || !masterNameResolves(AltUnit, MasterConstants.UNIT_MAST)))
             {
                 Presentation.Services.PopupService.Instance.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
                 return false;
@@ -1367,7 +1367,7 @@ namespace Presentation.ViewModels
 
             if (isNew)
             {
-                if (!MasterPolicy.canCreate(6)())
+                if (!MasterPolicy.canCreate(MasterConstants.ITEM_MAST)())
                 {
                     log.WriteLine(string.Format("Item -You are not allowed to create Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
                     return;
@@ -1396,7 +1396,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            if (!MasterPolicy.canModify(6)())
+            if (!MasterPolicy.canModify(MasterConstants.ITEM_MAST)())
             {
                 log.WriteLine(string.Format("Item -You are not allowed to modify Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
                 return;
@@ -1487,7 +1487,7 @@ namespace Presentation.ViewModels
 
             return new ItemDTO
             {
-                MasterType = 6,
+                MasterType = MasterConstants.ITEM_MAST,
                 Name = itemName,
                 PrintName = itemName,
                 ParentGroup = ParentGroup?.Trim() ?? "",
@@ -1528,7 +1528,7 @@ namespace Presentation.ViewModels
 
             var mc = new MCMastDTO
             {
-                MasterType = 11,
+                MasterType = MasterConstants.MC_MAST,
                 Name = mcName,
                 PrintName = mcName,
                 StockBelongsToYou = true

@@ -429,7 +429,7 @@ namespace Presentation.ViewModels
 			{
 				var repo = ServiceRegistry.Resolve<IImportExcelConfigRepository>();
 				if (repo == null) return;
-				var dto = repo.Read((short)6, (short)81);
+				var dto = repo.Read(MasterConstants.ITEM_MAST, (short)81);
 				if (dto == null) return;
 
 				// Go through the int cast so the stored doubles render as whole numbers.
@@ -539,10 +539,10 @@ namespace Presentation.ViewModels
 
 				// Names that don't resolve are saved as code 0; loadSavedConfig skips codes ≤ 0,
 				// so those controls load empty next time.
-				int parsedParentGroup = (!string.IsNullOrWhiteSpace(ParentGroup)) ? MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), 5) : 0;
-				int parsedUnit = (!string.IsNullOrWhiteSpace(Unit)) ? MasterHelper.masterName2CodeIfExist(Unit.Trim(), 8) : 0;
-				int parsedAltUnit = (!string.IsNullOrWhiteSpace(AltUnit)) ? MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), 8) : 0;
-				int parsedWarehouse = (!string.IsNullOrWhiteSpace(Warehouse)) ? MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), 11) : 0;
+				int parsedParentGroup = (!string.IsNullOrWhiteSpace(ParentGroup)) ? MasterHelper.masterName2CodeIfExist(ParentGroup.Trim(), MasterConstants.IGRP_MAST) : 0;
+				int parsedUnit = (!string.IsNullOrWhiteSpace(Unit)) ? MasterHelper.masterName2CodeIfExist(Unit.Trim(), MasterConstants.UNIT_MAST) : 0;
+				int parsedAltUnit = (!string.IsNullOrWhiteSpace(AltUnit)) ? MasterHelper.masterName2CodeIfExist(AltUnit.Trim(), MasterConstants.UNIT_MAST) : 0;
+				int parsedWarehouse = (!string.IsNullOrWhiteSpace(Warehouse)) ? MasterHelper.masterName2CodeIfExist(Warehouse.Trim(), MasterConstants.MC_MAST) : 0;
 
 				int parsedConFactor = 0;
 				if (!string.IsNullOrWhiteSpace(ConType))
@@ -557,7 +557,7 @@ namespace Presentation.ViewModels
 
 				var dto = new ImportExcelConfigDTO
 				{
-					MasterType = (short)6,
+					MasterType = MasterConstants.ITEM_MAST,
 					EndingRow = endRowBuf,
 					ExcelFilePath = ExcelFilePath ?? "",
 					ImportType = importTypeBuf,
@@ -610,7 +610,7 @@ namespace Presentation.ViewModels
 			try
 			{
 				return new MastListingService()
-					.getMastListPaged(5, 0, 5000, null, null, null, null, "Name", true)
+					.getMastListPaged(MasterConstants.IGRP_MAST, 0, 5000, null, null, null, null, "Name", true)
 					.Item1
 					.Select(d => d.C1)
 					.Where(n => !string.IsNullOrWhiteSpace(n))
@@ -628,7 +628,7 @@ namespace Presentation.ViewModels
 			try
 			{
 				return new MastListingService()
-					.getMastListPaged(8, 0, 5000, null, null, null, null, "Name", true)
+					.getMastListPaged(MasterConstants.UNIT_MAST, 0, 5000, null, null, null, null, "Name", true)
 					.Item1
 					.Select(d => d.C1)
 					.Where(n => !string.IsNullOrWhiteSpace(n))
@@ -646,7 +646,7 @@ namespace Presentation.ViewModels
 			try
 			{
 				return new MastListingService()
-					.getMastListPaged(11, 0, 5000, null, null, null, null, "Name", true)
+					.getMastListPaged(MasterConstants.MC_MAST, 0, 5000, null, null, null, null, "Name", true)
 					.Item1
 					.Select(d => d.C1)
 					.Where(n => !string.IsNullOrWhiteSpace(n))
@@ -758,14 +758,14 @@ namespace Presentation.ViewModels
 
 			// Resolution is checked as well as emptiness, because free text that isn't a real
 			// master would fail later at item creation.
-			if (string.IsNullOrWhiteSpace(ParentGroup) || !masterNameResolves(ParentGroup, 5))
+			if (string.IsNullOrWhiteSpace(ParentGroup) || !masterNameResolves(ParentGroup, MasterConstants.IGRP_MAST))
 			{
 				PopupService.Instance.FieldInvalidMsg("Specify Parent Group.", "Invalid Data !!");
 				FocusRequested?.Invoke(this, nameof(ParentGroup));
 				return false;
 			}
 
-			if (string.IsNullOrWhiteSpace(Unit) || !masterNameResolves(Unit, 8))
+			if (string.IsNullOrWhiteSpace(Unit) || !masterNameResolves(Unit, MasterConstants.UNIT_MAST))
 			{
 				PopupService.Instance.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
 				return false;
@@ -773,7 +773,7 @@ namespace Presentation.ViewModels
 
 			if (IsAltUnitVisible)
 			{
-				if (string.IsNullOrWhiteSpace(AltUnit) || !masterNameResolves(AltUnit, 8))
+				if (string.IsNullOrWhiteSpace(AltUnit) || !masterNameResolves(AltUnit, MasterConstants.UNIT_MAST))
 				{
 					PopupService.Instance.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
 					return false;
@@ -1360,7 +1360,7 @@ namespace Presentation.ViewModels
 				var warehouseRows = kv.Value;
 				// Resolved after ensureMcExists ran, so a warehouse created for this batch already
 				// has a code here.
-				long mcCode = MasterHelper.masterName2CodeIfExist(mcName, 11);
+				long mcCode = MasterHelper.masterName2CodeIfExist(mcName, MasterConstants.MC_MAST);
 
 				double totalMainQty = 0, totalAltQty = 0, totalNettOpValue = 0;
 				var paramEntries = new List<ParamStockDetails>();
@@ -1440,7 +1440,7 @@ namespace Presentation.ViewModels
 
 			if (isNew)
 			{
-				if (!MasterPolicy.canCreate(6)())
+				if (!MasterPolicy.canCreate(MasterConstants.ITEM_MAST)())
 				{
 					log.WriteLine(string.Format("Item -You are not allowed to create Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
 					return;
@@ -1472,7 +1472,7 @@ namespace Presentation.ViewModels
 			}
 			else
 			{
-				if (!MasterPolicy.canModify(6)())
+				if (!MasterPolicy.canModify(MasterConstants.ITEM_MAST)())
 				{
 					log.WriteLine(string.Format("Item -You are not allowed to modify Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
 					return;
@@ -1512,7 +1512,7 @@ namespace Presentation.ViewModels
 				int groupCode = 0;
 				if (!string.IsNullOrWhiteSpace(parentGroupName))
 				{
-					long parsedCode = MasterHelper.masterName2CodeIfExist(parentGroupName.Trim(), 5);
+					long parsedCode = MasterHelper.masterName2CodeIfExist(parentGroupName.Trim(), MasterConstants.IGRP_MAST);
 					if (parsedCode > 0) groupCode = (int)parsedCode;
 				}
 
@@ -1660,7 +1660,7 @@ namespace Presentation.ViewModels
 
 			var dto = new ItemDTO
 			{
-				MasterType = (short)6,
+				MasterType = MasterConstants.ITEM_MAST,
 				Name = itemName,
 				PrintName = itemName,
 				ParentGroup = ParentGroup?.Trim() ?? "",
@@ -1703,7 +1703,7 @@ namespace Presentation.ViewModels
 
 			var dto = new MCMastDTO
 			{
-				MasterType = (short)11,
+				MasterType = MasterConstants.MC_MAST,
 				Name = mcName,
 				PrintName = mcName,
 				StockBelongsToYou = true,
@@ -1755,7 +1755,7 @@ namespace Presentation.ViewModels
 			{
 				// Anything the lookup cannot resolve, or that throws, keeps the trimmed sheet
 				// spelling, and that name is created as a new warehouse later.
-				long code = MasterHelper.masterName2CodeIfExist(typed, 11);
+				long code = MasterHelper.masterName2CodeIfExist(typed, MasterConstants.MC_MAST);
 				if (code <= 0) return typed;
 				string canonical = MasterHelper.masterCode2NameIfExist(code);
 				return string.IsNullOrEmpty(canonical) ? typed : canonical;

@@ -613,7 +613,7 @@ namespace Presentation.ViewModels
                 var svc = new MastListingService();
 
                 // 5 = MasterType.Group
-                const int masterTypeGroup = 5;
+                const int masterTypeGroup = MasterConstants.IGRP_MAST;
                 // Only the first 5000 records, sorted by name, are listed. Blank names are dropped
                 // and the list is sorted again locally.
                 var rows = svc.getMastListPaged(masterTypeGroup, 0, 5000, null, null, null, null, "Name", true, null);
@@ -637,7 +637,7 @@ namespace Presentation.ViewModels
                 var svc = new MastListingService();
 
                 // 8 = MasterType.Unit
-                const int masterTypeUnit = 8;
+                const int masterTypeUnit = MasterConstants.UNIT_MAST;
                 var rows = svc.getMastListPaged(masterTypeUnit, 0, 5000, null, null, null, null, "Name", true, null);
 
                 return rows.Item1
@@ -659,7 +659,7 @@ namespace Presentation.ViewModels
                 var svc = new MastListingService();
 
                 // 11 = MasterType.Godown
-                const int masterTypeGodown = 11;
+                const int masterTypeGodown = MasterConstants.MC_MAST;
                 var rows = svc.getMastListPaged(masterTypeGodown, 0, 5000, null, null, null, null, "Name", true, null);
 
                 return rows.Item1
@@ -883,7 +883,7 @@ namespace Presentation.ViewModels
                     popups.FieldInvalidMsg(" Specify Parent Group.", "Invalid Data !!");
                     return false;
                 }
-                else if (resolveMasterCode(ParentGroup, 5) == 0)
+                else if (resolveMasterCode(ParentGroup, MasterConstants.IGRP_MAST) == 0)
                 {
                     popups.FieldInvalidMsg(" Specify Parent Group.", "Invalid Data !!");
                     return false;
@@ -897,7 +897,7 @@ namespace Presentation.ViewModels
                     popups.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
                     return false;
                 }
-                else if (resolveMasterCode(Unit, 8) == 0)
+                else if (resolveMasterCode(Unit, MasterConstants.UNIT_MAST) == 0)
                 {
                     popups.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
                     return false;
@@ -911,7 +911,7 @@ namespace Presentation.ViewModels
                     popups.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
                     return false;
                 }
-                else if (resolveMasterCode(AltUnit, 8) == 0)
+                else if (resolveMasterCode(AltUnit, MasterConstants.UNIT_MAST) == 0)
                 {
                     popups.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
                     return false;
@@ -942,7 +942,7 @@ namespace Presentation.ViewModels
                 if (repo == null) return;
 
                 // This is the same slot saveConfigToDb writes with CFormType 82.
-                var cfg = repo.Read(6, 82); // MasterType=6 (Item), CFormType=82(Item SrNo Ops)
+                var cfg = repo.Read(MasterConstants.ITEM_MAST, 82); // MasterType=6 (Item), CFormType=82(Item SrNo Ops)
 
                 if (cfg == null) return;
                 // A record with no field mappings counts as "never saved", and the form keeps its
@@ -1103,9 +1103,9 @@ namespace Presentation.ViewModels
                         connectedStrings.Add(sb.ToString());
                 }
 
-                int parentGroupCode = IsParentGroupVisible ? resolveMasterCode(ParentGroup, 5) : 0;
-                int unitCode = IsUnitVisible ? resolveMasterCode(Unit, 8) : 0;
-                int altUnitCode = IsAltUnitVisible ? resolveMasterCode(AltUnit, 8) : 0;
+                int parentGroupCode = IsParentGroupVisible ? resolveMasterCode(ParentGroup, MasterConstants.IGRP_MAST) : 0;
+                int unitCode = IsUnitVisible ? resolveMasterCode(Unit, MasterConstants.UNIT_MAST) : 0;
+                int altUnitCode = IsAltUnitVisible ? resolveMasterCode(AltUnit, MasterConstants.UNIT_MAST) : 0;
                 short cfMode = 0;
                 if (IsConTypeVisible && !string.IsNullOrWhiteSpace(ConType))
                     cfMode = ConType.StartsWith("Main", StringComparison.OrdinalIgnoreCase) ? (short)2 : (short)1;
@@ -1128,7 +1128,7 @@ namespace Presentation.ViewModels
 
                 var dto = new ImportExcelConfigDTO
                 {
-                    MasterType = 6,
+                    MasterType = MasterConstants.ITEM_MAST,
                     StartingRow = effectiveStartRow,
                     EndingRow = endRow,
                     ParentGroup = parentGroupCode,
@@ -1225,7 +1225,7 @@ namespace Presentation.ViewModels
             try
             {
                 // MasterType 6 = Item: the import creates or modifies Item master records.
-                if (!MasterPolicy.canCreate(6).Invoke() && !MasterPolicy.canModify(6).Invoke())
+                if (!MasterPolicy.canCreate(MasterConstants.ITEM_MAST).Invoke() && !MasterPolicy.canModify(MasterConstants.ITEM_MAST).Invoke())
                 {
                     PopupService.Instance.ShowWarning("Data Import !", "You are not allowed to import Serial No. references (no create or modify rights on Item master).");
                     return;
@@ -1568,7 +1568,7 @@ namespace Presentation.ViewModels
                                 // A name typed in the cell is replaced by the warehouse master's
                                 // own spelling when it matches a name or alias. Rows then group
                                 // under one name, not under variant spellings.
-                                int mcCode = _masterService.getMasterCodeByNameOrAlias(cellMc, 11); // MasterType.Godown
+                                int mcCode = _masterService.getMasterCodeByNameOrAlias(cellMc, MasterConstants.MC_MAST); // MasterType.Godown
                                 if (mcCode > 0)
                                 {
                                     string canonicalName = _masterService.MasterCode2Name(mcCode);
@@ -1801,7 +1801,7 @@ namespace Presentation.ViewModels
                 int mcCode = 0;
                 // The master code is 0 when the warehouse cannot be resolved. That can happen if
                 // ensureMcExists failed for it.
-                try { mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, 11); }
+                try { mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, MasterConstants.MC_MAST); }
                 catch { mcCode = 0; }
 
                 // Aggregate stock fields from serial bundles
@@ -1908,7 +1908,7 @@ namespace Presentation.ViewModels
             // Create or modify.
             if (isNewItem)
             {
-                if (!MasterPolicy.canCreate(6).Invoke())
+                if (!MasterPolicy.canCreate(MasterConstants.ITEM_MAST).Invoke())
                 {
                     logError($"Item -You are not allowed to create Item master( Row No.-{boundaryRow} Of {sourceLabel})");
                     return;
@@ -1933,7 +1933,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                if (!MasterPolicy.canModify(6).Invoke())
+                if (!MasterPolicy.canModify(MasterConstants.ITEM_MAST).Invoke())
                 {
                     logError($"Item -You are not allowed to modify Item master( Row No.-{boundaryRow} Of {sourceLabel})");
                     return;
@@ -1970,7 +1970,7 @@ namespace Presentation.ViewModels
 
             return new ItemDTO
             {
-                MasterType = 6,
+                MasterType = MasterConstants.ITEM_MAST,
                 Name = itemName,
                 PrintName = itemName,
                 ParentGroup = ParentGroup?.Trim() ?? "",
@@ -1995,7 +1995,7 @@ namespace Presentation.ViewModels
             MCMastDTO existingMc = null;
             try
             {
-                existingMc = _mcMastService.getMCMasterByName((short)11, mcName);
+                existingMc = _mcMastService.getMCMasterByName(MasterConstants.MC_MAST, mcName);
             }
             catch (Exception)
             {
@@ -2010,7 +2010,7 @@ namespace Presentation.ViewModels
             // Create new warehouse; save errors come back in errStr.
             var newMc = new MCMastDTO
             {
-                MasterType = 11,
+                MasterType = MasterConstants.MC_MAST,
                 Name = mcName,
                 PrintName = mcName,
                 StockBelongsToYou = true

@@ -518,7 +518,7 @@ namespace Presentation.ViewModels
             try
             {
                 return new MastListingService()
-                    .getMastListPaged(5, 0, 5000, null, null, null, null, "Name", true, null).Item1
+                    .getMastListPaged(MasterConstants.IGRP_MAST, 0, 5000, null, null, null, null, "Name", true, null).Item1
                     .Select(d => d.C1)
                     .Where(n => !string.IsNullOrWhiteSpace(n))
                     .OrderBy(n => n)
@@ -535,7 +535,7 @@ namespace Presentation.ViewModels
             try
             {
                 return new MastListingService()
-                    .getMastListPaged(8, 0, 5000, null, null, null, null, "Name", true, null).Item1
+                    .getMastListPaged(MasterConstants.UNIT_MAST, 0, 5000, null, null, null, null, "Name", true, null).Item1
                     .Select(d => d.C1)
                     .Where(n => !string.IsNullOrWhiteSpace(n))
                     .OrderBy(n => n)
@@ -552,7 +552,7 @@ namespace Presentation.ViewModels
             try
             {
                 return new MastListingService()
-                    .getMastListPaged(11, 0, 5000, null, null, null, null, "Name", true, null).Item1
+                    .getMastListPaged(MasterConstants.MC_MAST, 0, 5000, null, null, null, null, "Name", true, null).Item1
                     .Select(d => d.C1)
                     .Where(n => !string.IsNullOrWhiteSpace(n))
                     .OrderBy(n => n)
@@ -735,7 +735,7 @@ namespace Presentation.ViewModels
 
             if (IsParentGroupVisible)
             {
-                if (string.IsNullOrWhiteSpace(ParentGroup) || resolveMasterCode(ParentGroup, 5) == 0)
+                if (string.IsNullOrWhiteSpace(ParentGroup) || resolveMasterCode(ParentGroup, MasterConstants.IGRP_MAST) == 0)
                 {
                     popup.FieldInvalidMsg(" Specify Parent Group.", "Invalid Data !!");
                     return false;
@@ -744,7 +744,7 @@ namespace Presentation.ViewModels
 
             if (IsUnitVisible)
             {
-                if (string.IsNullOrWhiteSpace(Unit) || resolveMasterCode(Unit, 8) == 0)
+                if (string.IsNullOrWhiteSpace(Unit) || resolveMasterCode(Unit, MasterConstants.UNIT_MAST) == 0)
                 {
                     popup.FieldInvalidMsg("Specify Unit.", "Invalid Data !!");
                     return false;
@@ -753,7 +753,7 @@ namespace Presentation.ViewModels
 
             if (IsAltUnitVisible)
             {
-                if (string.IsNullOrWhiteSpace(AltUnit) || resolveMasterCode(AltUnit, 8) == 0)
+                if (string.IsNullOrWhiteSpace(AltUnit) || resolveMasterCode(AltUnit, MasterConstants.UNIT_MAST) == 0)
                 {
                     popup.FieldInvalidMsg("Specify Alternate Unit.", "Invalid Data !!");
                     return false;
@@ -773,7 +773,7 @@ namespace Presentation.ViewModels
                     popup.FieldInvalidMsg("Specify Default Warehouse", " Invalid Data");
                     return false;
                 }
-                int mcCode = resolveMasterCode(Warehouse, 11);
+                int mcCode = resolveMasterCode(Warehouse, MasterConstants.MC_MAST);
                 // Only a warehouse that resolves to an existing code is checked against the
                 // branch. An unknown name passes here and is created during the import.
                 if (mcCode > 0 && !isValidMcForLoggedInBranch(mcCode, out string errorMsg))
@@ -794,7 +794,7 @@ namespace Presentation.ViewModels
                 if (repository == null)
                     return;
 
-                ImportExcelConfigDTO config = repository.Read(6, 110);
+                ImportExcelConfigDTO config = repository.Read(MasterConstants.ITEM_MAST, 110);
                 if (config == null)
                     return;
                 // A configuration with no field mappings counts as nothing saved, and none of its
@@ -956,9 +956,9 @@ namespace Presentation.ViewModels
                         connectedStrings.Add(builder.ToString());
                 }
 
-                int parentGroupCode = IsParentGroupVisible ? resolveMasterCode(ParentGroup, 5) : 0;
-                int unitCode = IsUnitVisible ? resolveMasterCode(Unit, 8) : 0;
-                int altUnitCode = IsAltUnitVisible ? resolveMasterCode(AltUnit, 8) : 0;
+                int parentGroupCode = IsParentGroupVisible ? resolveMasterCode(ParentGroup, MasterConstants.IGRP_MAST) : 0;
+                int unitCode = IsUnitVisible ? resolveMasterCode(Unit, MasterConstants.UNIT_MAST) : 0;
+                int altUnitCode = IsAltUnitVisible ? resolveMasterCode(AltUnit, MasterConstants.UNIT_MAST) : 0;
                 short cfMode = 0;
                 if (IsConTypeVisible && !string.IsNullOrWhiteSpace(ConType))
                     cfMode = ConType.StartsWith("Main", StringComparison.OrdinalIgnoreCase) ? (short)2 : (short)1;
@@ -975,7 +975,7 @@ namespace Presentation.ViewModels
 
                 var config = new ImportExcelConfigDTO
                 {
-                    MasterType = 6,
+                    MasterType = MasterConstants.ITEM_MAST,
                     StartingRow = startingRow,
                     EndingRow = endRow,
                     ParentGroup = parentGroupCode,
@@ -1065,7 +1065,7 @@ namespace Presentation.ViewModels
                 // Importing needs create or modify rights on the item master, and either one is
                 // enough to start; a new item then needs the create right, an existing one the
                 // modify right.
-                if (!MasterPolicy.canCreate(6)() && !MasterPolicy.canModify(6)())
+                if (!MasterPolicy.canCreate(MasterConstants.ITEM_MAST)() && !MasterPolicy.canModify(MasterConstants.ITEM_MAST)())
                 {
                     PopupService.Instance.ShowWarning("Data Import !", "You are not allowed to import MRP-wise Stock (no create or modify rights on Item master).", null);
                     return;
@@ -1359,7 +1359,7 @@ namespace Presentation.ViewModels
                                 mcName = cellMcName;
                                 try
                                 {
-                                    int code = _masterService.getMasterCodeByNameOrAlias(cellMcName, 11);
+                                    int code = _masterService.getMasterCodeByNameOrAlias(cellMcName, MasterConstants.MC_MAST);
                                     if (code > 0)
                                     {
                                         string canonicalName = _masterService.MasterCode2Name(code);
@@ -1401,7 +1401,7 @@ namespace Presentation.ViewModels
                         int mcCode;
                         try
                         {
-                            mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, 11);
+                            mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, MasterConstants.MC_MAST);
                         }
                         catch
                         {
@@ -1415,7 +1415,7 @@ namespace Presentation.ViewModels
                             try
                             {
                                 ensureMcExists(mcName, ref mcError);
-                                mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, 11);
+                                mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, MasterConstants.MC_MAST);
                             }
                             catch
                             {
@@ -1588,7 +1588,7 @@ namespace Presentation.ViewModels
                 int mcCode;
                 try
                 {
-                    mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, 11);
+                    mcCode = _masterService.getMasterCodeByNameOrAlias(mcName, MasterConstants.MC_MAST);
                 }
                 catch
                 {
@@ -1676,7 +1676,7 @@ namespace Presentation.ViewModels
             // log the item's last data row.
             if (isNew)
             {
-                if (!MasterPolicy.canCreate(6)())
+                if (!MasterPolicy.canCreate(MasterConstants.ITEM_MAST)())
                 {
                     logError(string.Format("Item -You are not allowed to create Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
                     return;
@@ -1700,7 +1700,7 @@ namespace Presentation.ViewModels
                 return;
             }
 
-            if (!MasterPolicy.canModify(6)())
+            if (!MasterPolicy.canModify(MasterConstants.ITEM_MAST)())
             {
                 logError(string.Format("Item -You are not allowed to modify Item master( Row No.-{0} Of {1})", boundaryRow, sourceLabel));
                 return;
@@ -1731,7 +1731,7 @@ namespace Presentation.ViewModels
 
             return new ItemDTO
             {
-                MasterType = 6,
+                MasterType = MasterConstants.ITEM_MAST,
                 Name = itemName,
                 PrintName = itemName,
                 ParentGroup = ParentGroup?.Trim() ?? "",
@@ -1767,7 +1767,7 @@ namespace Presentation.ViewModels
 
             var mcMaster = new MCMastDTO
             {
-                MasterType = 11,
+                MasterType = MasterConstants.MC_MAST,
                 Name = mcName,
                 PrintName = mcName,
                 StockBelongsToYou = true
