@@ -9,6 +9,7 @@ using Controller.Registry;
 using Presentation.Helpers;
 using Presentation.Services;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -162,7 +163,7 @@ namespace Presentation.ViewModels
                     udtData[row].S3 = (contents ?? "").Trim();
                     // The unit text is resolved to a code with lookup kind 8 on every edit, so L1
                     // always follows the current S3 text.
-                    udtData[row].L1 = MasterHelper.MasterName2CodeIfExist(udtData[row].S3, 8);
+                    udtData[row].L1 = MasterHelper.MasterName2CodeIfExist(udtData[row].S3, MasterConstants.UNIT_MAST);
                     break;
                 case 3: //Description
                     udtData[row].S2 = (contents ?? "").Trim();

@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -111,7 +112,7 @@ namespace Presentation.ViewModels
 
             // Type 55 shows "Country", any other type shows "State"; any mode other than 1 is
             // titled "Modify".
-            TitleText = (_mode == 1 ? "Create" : "Modify") + " " + (_mastType == 55 ? "Country" : "State");
+            TitleText = (_mode == 1 ? "Create" : "Modify") + " " + (_mastType == MasterConstants.COUNTRY_MAST ? "Country" : "State");
 
             SaveCommand = new RelayCommand(_ => save());
             SaveAndNewCommand = new RelayCommand(_ => saveAndNew());
@@ -192,7 +193,7 @@ namespace Presentation.ViewModels
             }
 
             string errorMsg;
-            bool isValid = _validatorService.validateMasterName(55, CountryName, _oldName, _mode, 0, out errorMsg, "Name");
+            bool isValid = _validatorService.validateMasterName(MasterConstants.COUNTRY_MAST, CountryName, _oldName, _mode, 0, out errorMsg, "Name");
             if (!isValid)
             {
                 showValidationMessage("master already exist");
@@ -406,7 +407,7 @@ namespace Presentation.ViewModels
             string tranCheckMsg = "";
             // A master used by any transaction cannot be deleted; if the service gives no reason,
             // a general one is shown.
-            bool tranExist = new MasterService().isTranExistForMaster(dto.Code, 55, ref tranCheckMsg);
+            bool tranExist = new MasterService().isTranExistForMaster(dto.Code, MasterConstants.COUNTRY_MAST, ref tranCheckMsg);
             if (tranExist)
             {
                 PopupService.Instance.ShowError("Cannot Delete", string.IsNullOrEmpty(tranCheckMsg) ? "Transactions exist for this master." : tranCheckMsg);

@@ -147,7 +147,7 @@ namespace Presentation.ViewModels
             _validator    = new MasterValidatorService();
 
             var modeStr1 = (_mode == 1) ? "Create" : "Modify";
-            if (_masterType == 13)
+            if (_masterType == MasterConstants.ST_MAST)
                 TitleText = modeStr1 + " Sale Type";
             else
                 TitleText = modeStr1 + " Purchase Type";
@@ -171,7 +171,7 @@ namespace Presentation.ViewModels
                 "Non GST", "Zero Rated", "Reverse Charge"
             };
             // Composition is offered for purchase types, and for sale types only outside India.
-            if (_masterType != 13 || CompSettings.Country != COUNTRY.INDIA) TaxationTypeList.Add("Composition");
+            if (_masterType != MasterConstants.ST_MAST || CompSettings.Country != COUNTRY.INDIA) TaxationTypeList.Add("Composition");
             if (CompSettings.ApplicableGSTIndia) TaxationTypeList.Add("Nil Rated");
 
             TaxCalculationTypeList = new ObservableCollection<string>
@@ -193,7 +193,7 @@ namespace Presentation.ViewModels
 
             // Set initial visibility for both modes (Add and Modify)
             IsTagSalesAccSectionVisible = (CompSettings.SalePurcAccWith == 0);
-            IsECommerceSectionVisible = (_masterType == 13 && CompSettings.ApplicableGSTIndia);
+            IsECommerceSectionVisible = (_masterType == MasterConstants.ST_MAST && CompSettings.ApplicableGSTIndia);
 
             if (_mode == 1)
             {
@@ -294,7 +294,7 @@ namespace Presentation.ViewModels
 
         /// <summary>Returns the appropriate label for the "normal" INTRA/IMPORT export type.</summary>
         private string normalExportImportCaption =>
-            _masterType == 13 ? "Export(Normal)" : "Import(Normal)";
+            _masterType == MasterConstants.ST_MAST ? "Export(Normal)" : "Import(Normal)";
 
         /// <summary>
         /// Changing region rebuilds the allowed types and clears the selection, so a type valid
@@ -311,7 +311,7 @@ namespace Presentation.ViewModels
             if (_region.Equals("Local", StringComparison.OrdinalIgnoreCase))
             {
                 TypeList.Add("Stock Transfer");
-                if (_masterType == 13 && CompSettings.ApplicableGSTIndia) TypeList.Add("Deemed Export");
+                if (_masterType == MasterConstants.ST_MAST && CompSettings.ApplicableGSTIndia) TypeList.Add("Deemed Export");
                 TypeList.Add("Others");
             }
             else if (_region.Equals("Central", StringComparison.OrdinalIgnoreCase))
@@ -909,13 +909,13 @@ namespace Presentation.ViewModels
             // visibility but do not touch the account text.
             CGSTAccount = dto.TaxAccName;
             SGSTAccount = dto.TaxAccName1;
-            if (_masterType == 13) AccountNameGoods = dto.SaleAccount;
+            if (_masterType == MasterConstants.ST_MAST) AccountNameGoods = dto.SaleAccount;
             else AccountNameGoods = dto.PurchaseAccount;
             AccountNameService = dto.ServiceAccName;
             // When no service account is stored, this falls back to the name of a fixed master
             // code, chosen by whether this is a sale or a purchase type.
             if (string.IsNullOrWhiteSpace(AccountNameService))
-                AccountNameService = new MasterService().MasterCode2Name(_masterType == 13 ? 4 : 5) ?? "";
+                AccountNameService = new MasterService().MasterCode2Name(_masterType == MasterConstants.ST_MAST ? 4 : 5) ?? "";
 
             // Rate
             if (dto.Type == 0 /* LOCAL */)
@@ -1178,7 +1178,7 @@ namespace Presentation.ViewModels
 
             // For a GST sale type, the e-commerce options are mutually exclusive. Supplies under
             // 9(5) also force the Exempt taxation type.
-            if (CompSettings.ApplicableGSTIndia && _masterType == 13)
+            if (CompSettings.ApplicableGSTIndia && _masterType == MasterConstants.ST_MAST)
             {
                 if (IsECommerceSale == "Y" && SuppliesU95 == "Y")
                 {
@@ -1409,7 +1409,7 @@ namespace Presentation.ViewModels
             else if (TagSalesAccount == "Specify in Vch.") 
                 dto.SpecifySalePurcAccType = 2;
             
-            if (_masterType == 13)
+            if (_masterType == MasterConstants.ST_MAST)
             {
                 dto.SaleAccount = AccountNameGoods ?? "";
                 dto.ServiceAccName = AccountNameService ?? "";
@@ -1787,7 +1787,7 @@ namespace Presentation.ViewModels
         private void updateDynamicLabels()
         {
             bool isGst = (CompSettings.Country == COUNTRY.INDIA && CompSettings.SalesTaxType == VAT_GST_TYPE.GST_TYPE);
-            bool isSale = (_masterType == 13);
+            bool isSale = (_masterType == MasterConstants.ST_MAST);
 
             TagSalesAccLabel = isSale ? "Tag Sales Acc." : "Tag Purchase Acc.";
             FreezeTaxSalesLabel = isSale ? "Freeze Tax in Sales" : "Freeze Tax in Purchase";
@@ -1865,7 +1865,7 @@ namespace Presentation.ViewModels
             if (CompSettings.State == 18)
             {
                 // State 18: only Local region of a Sale Type
-                if (_masterType == 13 &&
+                if (_masterType == MasterConstants.ST_MAST &&
                     !string.IsNullOrEmpty(Region) &&
                     Region.Equals("Local", StringComparison.OrdinalIgnoreCase))
                     _stateCessToBeApplied = true;

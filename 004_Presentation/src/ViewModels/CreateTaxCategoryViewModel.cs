@@ -366,7 +366,7 @@ namespace Presentation.ViewModels
 
         public CreateTaxCategoryViewModel()
         {
-            _masterType = 25;
+            _masterType = MasterConstants.TAX_CATEGORY_MAST;
             _taxService = new TaxCategoryService();
             _validator = new MasterValidatorService();
             _popupService = PopupService.Instance;

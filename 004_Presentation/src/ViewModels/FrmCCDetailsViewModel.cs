@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels;
 
@@ -362,7 +363,7 @@ public partial class FrmCCDetailsViewModel : ViewModelBase
         // error itself, and that text is returned unchanged.
         if (ControlMasters is not null
             && !new Controller.Helpers.OtherServices().checkMasterControlValidation(ControlMasters, ccName,
-                (int)DBConstants.MasterType.CreditCardCompany, 4, rowNo, ref error, false))
+                (int)DBConstants.MasterType.CreditCardCompany, MasterConstants.CC_MAST, rowNo, ref error, false))
             return false;
 
         // Clears any text the validation call may have written on success, so a passing row always

@@ -275,7 +275,7 @@ namespace Presentation.ViewModels
             int gc = groupCode ?? 0;
             switch (masterType)
             {
-                case 2:
+                case MasterConstants.ACC_MAST:
                     // This assignment is always overwritten by the if/else below, which already
                     // maps 0 to the same title.
                     if (gc == 0) TitleText = "Account Master Listing"; // default when no group context
@@ -284,30 +284,30 @@ namespace Presentation.ViewModels
                     else TitleText = "Account Master Listing";
                     break;
 
-                case 6: TitleText = "Item Master Listing"; break;
-                case 1: TitleText = "Account Group Listing"; break;
-                case 5: TitleText = "Item Group Listing"; break;
-                case 8: TitleText = "Unit Listing"; break;
-                case 70: TitleText = "Account Category Listing"; break;
-                case 69: TitleText = "Item Category Listing"; break;
-                case 52: TitleText = "Reference Group Listing"; break;
-                case 26: TitleText = "Master Series Group Listing"; break;
-                case 11: TitleText = "Warehouse Listing"; break;
-                case 10: TitleText = "Warehouse Group Listing"; break;
-                case 56: TitleText = "State Listing"; break;
-                case 55: TitleText = "Country Listing"; break;
-                case 30: TitleText = "Discount Structure Listing"; break;
-                case 31: TitleText = "Markup Structure Listing"; break;
-                case 13: TitleText = "Sale Type Listing"; break;
-                case 14: TitleText = "Purchase Type Listing"; break;
-                case 9: TitleText = "Bill Sundry Listing"; break;
-                case 4: TitleText = "Cost Centre Listing"; break;
-                case 3: TitleText = "Cost Centre Group Listing"; break;
-                case 25: TitleText = "Tax Category Listing"; break;
-                case 19: TitleText = "Broker Listing"; break;
+                case MasterConstants.ITEM_MAST: TitleText = "Item Master Listing"; break;
+                case MasterConstants.AGRP_MAST: TitleText = "Account Group Listing"; break;
+                case MasterConstants.IGRP_MAST: TitleText = "Item Group Listing"; break;
+                case MasterConstants.UNIT_MAST: TitleText = "Unit Listing"; break;
+                case MasterConstants.ACC_CATEGORY_MAST: TitleText = "Account Category Listing"; break;
+                case MasterConstants.ITEM_CATEGORY_MAST: TitleText = "Item Category Listing"; break;
+                case MasterConstants.BILL_REFGRP_MAST: TitleText = "Reference Group Listing"; break;
+                case MasterConstants.MAST_SERIES_GRP_MAST: TitleText = "Master Series Group Listing"; break;
+                case MasterConstants.MC_MAST: TitleText = "Warehouse Listing"; break;
+                case MasterConstants.MCGRP_MAST: TitleText = "Warehouse Group Listing"; break;
+                case MasterConstants.STATE_MAST: TitleText = "State Listing"; break;
+                case MasterConstants.COUNTRY_MAST: TitleText = "Country Listing"; break;
+                case MasterConstants.DS_MAST: TitleText = "Discount Structure Listing"; break;
+                case MasterConstants.MS_MAST: TitleText = "Markup Structure Listing"; break;
+                case MasterConstants.ST_MAST: TitleText = "Sale Type Listing"; break;
+                case MasterConstants.PT_MAST: TitleText = "Purchase Type Listing"; break;
+                case MasterConstants.BS_MAST: TitleText = "Bill Sundry Listing"; break;
+                case MasterConstants.CC_MAST: TitleText = "Cost Centre Listing"; break;
+                case MasterConstants.CCGRP_MAST: TitleText = "Cost Centre Group Listing"; break;
+                case MasterConstants.TAX_CATEGORY_MAST: TitleText = "Tax Category Listing"; break;
+                case MasterConstants.BROKER_MAST: TitleText = "Broker Listing"; break;
                 // This title depends on the TDS caption set in company settings.
-                case 22: TitleText = $"{CompSettings.TDSCaption} Category Listing"; break;
-                case 32: TitleText = "Scheme Listing"; break;
+                case MasterConstants.TDS_MAST: TitleText = $"{CompSettings.TDSCaption} Category Listing"; break;
+                case MasterConstants.SCHEME_MAST: TitleText = "Scheme Listing"; break;
             }
 
             // Re-apply user's persisted sort preference for this master's listing.
@@ -361,9 +361,9 @@ namespace Presentation.ViewModels
             {
                 case "C1": return "Name";
                 case "C2":
-                    return (_currentMasterType == 56
-                        || _currentMasterType == 55
-                        || _currentMasterType == 22) ? "C1" : "Alias";
+                    return (_currentMasterType == MasterConstants.STATE_MAST
+                        || _currentMasterType == MasterConstants.COUNTRY_MAST
+                        || _currentMasterType == MasterConstants.TDS_MAST) ? "C1" : "Alias";
                 // Other columns the service cannot sort by map to Name.
                 default:
                     return _config?.ColumnHeaders?.Any(h => h.BindingPath == bindingPath && h.ColumnType == "Status") == true ? "Status" : "Name";
@@ -817,10 +817,10 @@ namespace Presentation.ViewModels
 
             int count = targets.Count;
             int masterType = _currentMasterType;
-            bool isShortMaster = masterType == 70
-                || masterType == 69
-                || masterType == 52
-                || masterType == 26;
+            bool isShortMaster = masterType == MasterConstants.ACC_CATEGORY_MAST
+                || masterType == MasterConstants.ITEM_CATEGORY_MAST
+                || masterType == MasterConstants.BILL_REFGRP_MAST
+                || masterType == MasterConstants.MAST_SERIES_GRP_MAST;
 
             string itemWord = count == 1 ? "master" : "masters";
             PopupService.Instance.ShowMessageWithResult(

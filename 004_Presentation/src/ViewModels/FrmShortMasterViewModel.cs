@@ -86,15 +86,15 @@ private void initializeForm()
 m_TitleStr="";IsCallSubStatusSuccess=true;
 LblNameCaption="Name";LblCodeCaption="Code";
 // The success or failure choice is shown only for master type 62.
-IsCallSubStatusRadioVisible=MasterType==62;
+IsCallSubStatusRadioVisible=MasterType==MasterConstants.CALL_CLOSE_SUB_STATUS_MAST;
 // Country and state masters use the compact layout.
-IsCompactLayout=MasterType==55||MasterType==56;
+IsCompactLayout=MasterType==MasterConstants.COUNTRY_MAST||MasterType==MasterConstants.STATE_MAST;
 // For India, Code field visible for State (56)
-if(MasterType==56&&CompSettings.Country==1)IsCodeVisible=true;
+if(MasterType==MasterConstants.STATE_MAST&&CompSettings.Country==1)IsCodeVisible=true;
 // For India, Country (55) Code is visible if EInvoice is required
-if(MasterType==55&&CompSettings.Country==1&&CompSettings.EInvoiceReq){IsCodeVisible=true;LblCodeCaption="Country Code";}
+if(MasterType==MasterConstants.COUNTRY_MAST&&CompSettings.Country==1&&CompSettings.EInvoiceReq){IsCodeVisible=true;LblCodeCaption="Country Code";}
 // Initialize master DTO
-if(MasterType!=102&&MasterType!=103)m_SMast=new ShortMasterDTO{MasterType=MasterType};
+if(MasterType!=MasterConstants.FAQ_GRP_ENQUIRY_MAST&&MasterType!=MasterConstants.FAQ_GRP_SUPPORT_MAST)m_SMast=new ShortMasterDTO{MasterType=MasterType};
 else{m_udtFAQGrpMast=new FAQGroupDTO{MasterType=MasterType};m_udtOldFAQGrpMast=new FAQGroupDTO();}
 m_LastAdded="";
 setInputControls();
@@ -116,11 +116,11 @@ AllowPrevRec=true;AllowNextRec=true;AllowCopyRec=false;
 // The transporter ID and validate button appear only when e-way bills are required.
 if(ifTransporterDet()){if(CompSettings.EWayBillReqd)IsTransporterIDVisible=true;IsValidateVisible=CompSettings.EWayBillReqd;}
 // Max name length for reference group
-if(MasterType==52)NameMaxLength=10;
-else if(MasterType==55||MasterType==56||MasterType==57||MasterType==59||MasterType==26||MasterType==58||MasterType==60||MasterType==68||MasterType==69||MasterType==70)
+if(MasterType==MasterConstants.BILL_REFGRP_MAST)NameMaxLength=10;
+else if(MasterType==MasterConstants.COUNTRY_MAST||MasterType==MasterConstants.STATE_MAST||MasterType==MasterConstants.CITY_MAST||MasterType==MasterConstants.AREA_MAST||MasterType==MasterConstants.MAST_SERIES_GRP_MAST||MasterType==MasterConstants.REGION_MAST||MasterType==MasterConstants.CONT_DEPT_MAST||MasterType==MasterConstants.TRADE_MAST||MasterType==MasterConstants.ITEM_CATEGORY_MAST||MasterType==MasterConstants.ACC_CATEGORY_MAST)
 NameMaxLength=40;else NameMaxLength=30;
 // State master note for Others
-if(MasterType==56&&CompSettings.Country!=13&&CompSettings.Country!=16)
+if(MasterType==MasterConstants.STATE_MAST&&CompSettings.Country!=13&&CompSettings.Country!=16)
 {IsNoteVisible=true;NoteText="For '---Others---' State Code should be 97";}
 else IsNoteVisible=false;
 if(ifTransporterDet())LblNameCaption="Transporter Name";
@@ -130,26 +130,26 @@ private void setFormTitle()
 {
 switch(MasterType)
 {
-case 52:m_TitleStr="Reference Group Master";break;
-case 55:m_TitleStr="Country Master";break;
-case 56:m_TitleStr=CompSettings.Country==13?"Emirates":"State Master";break;
-case 57:m_TitleStr="City Master";break;
-case 59:m_TitleStr="Area Master";break;
-case 64:m_TitleStr="Salutation Master";break;
-case 63:m_TitleStr="Next Action Master";break;
-case 62:m_TitleStr="Sub Status Close Master";break;
-case 65:m_TitleStr="Sub Status Open Master";break;
-case 60:m_TitleStr="Cont. Dept. Master";break;
-case 61:m_TitleStr="Source Master";break;
-case 26:m_TitleStr="Master Series Group Master";break;
-case 58:m_TitleStr="Region Master";break;
-case 66:m_TitleStr="Enquiry Call Category";break;
-case 67:m_TitleStr="Support Call Category";break;
-case 103:m_TitleStr="Support FAQ Group";break;
-case 102:m_TitleStr="Enquiry FAQ Group";break;
-case 68:m_TitleStr="Type of Trade Master";break;
-case 69:m_TitleStr=CompSettings.ItemCategoryCaption;break;
-case 70:m_TitleStr=CompSettings.AccCategoryCaption;break;
+case MasterConstants.BILL_REFGRP_MAST:m_TitleStr="Reference Group Master";break;
+case MasterConstants.COUNTRY_MAST:m_TitleStr="Country Master";break;
+case MasterConstants.STATE_MAST:m_TitleStr=CompSettings.Country==13?"Emirates":"State Master";break;
+case MasterConstants.CITY_MAST:m_TitleStr="City Master";break;
+case MasterConstants.AREA_MAST:m_TitleStr="Area Master";break;
+case MasterConstants.SALUTATION_MAST:m_TitleStr="Salutation Master";break;
+case MasterConstants.NEXT_ACTION_MAST:m_TitleStr="Next Action Master";break;
+case MasterConstants.CALL_CLOSE_SUB_STATUS_MAST:m_TitleStr="Sub Status Close Master";break;
+case MasterConstants.CALL_OPEN_SUB_STATUS_MAST:m_TitleStr="Sub Status Open Master";break;
+case MasterConstants.CONT_DEPT_MAST:m_TitleStr="Cont. Dept. Master";break;
+case MasterConstants.CRM_SOURCE_MAST:m_TitleStr="Source Master";break;
+case MasterConstants.MAST_SERIES_GRP_MAST:m_TitleStr="Master Series Group Master";break;
+case MasterConstants.REGION_MAST:m_TitleStr="Region Master";break;
+case MasterConstants.CALL_CATEGORY_ENQUIRY_MAST:m_TitleStr="Enquiry Call Category";break;
+case MasterConstants.CALL_CATEGORY_SUPPORT_MAST:m_TitleStr="Support Call Category";break;
+case MasterConstants.FAQ_GRP_SUPPORT_MAST:m_TitleStr="Support FAQ Group";break;
+case MasterConstants.FAQ_GRP_ENQUIRY_MAST:m_TitleStr="Enquiry FAQ Group";break;
+case MasterConstants.TRADE_MAST:m_TitleStr="Type of Trade Master";break;
+case MasterConstants.ITEM_CATEGORY_MAST:m_TitleStr=CompSettings.ItemCategoryCaption;break;
+case MasterConstants.ACC_CATEGORY_MAST:m_TitleStr=CompSettings.AccCategoryCaption;break;
 default:
 // These ranges take their title from GetOFName and 1000 to 5000 from GetVchOFName; other unlisted
 // types keep an empty title.
@@ -175,7 +175,7 @@ Name="";Code="";TransporterID="";TransporterDet=null;m_KeyPressed=false;
 private void loadVars()
 {
 string FAQGrpName="";
-if(MasterType!=102&&MasterType!=103)
+if(MasterType!=MasterConstants.FAQ_GRP_ENQUIRY_MAST&&MasterType!=MasterConstants.FAQ_GRP_SUPPORT_MAST)
 {
 // Records are looked up by name, so the code is first turned into its name.
 var TmpStr=Controller.Helpers.MasterHelper.masterCode2NameIfExist(m_Code);
@@ -184,9 +184,9 @@ if(m_SMast!=null)
 {
 Name=m_SMast.Name;
 // For India, State Code
-if(MasterType==56&&CompSettings.Country==1)Code=m_SMast.TinDigit;
+if(MasterType==MasterConstants.STATE_MAST&&CompSettings.Country==1)Code=m_SMast.TinDigit;
 // For India, Country Code (only if EInvoice required)
-if(MasterType==55&&CompSettings.Country==1&&CompSettings.EInvoiceReq)Code=m_SMast.TinDigit;
+if(MasterType==MasterConstants.COUNTRY_MAST&&CompSettings.Country==1&&CompSettings.EInvoiceReq)Code=m_SMast.TinDigit;
 // AddInfo 1 selects the failure option and 0 the success option; other values leave the radio
 // buttons unchanged.
 if(m_SMast.AddInfo==(short)1)IsCallSubStatusFailure=true;
@@ -206,8 +206,8 @@ m_udtOldFAQGrpMast=new FAQGroupDTO{Code=m_udtFAQGrpMast.Code,Name=m_udtFAQGrpMas
 }
 }
 // State master Others=state 302 note
-if(MasterType==56&&m_Code==302)IsNoteVisible=true;
-else if(MasterType==56)IsNoteVisible=false;
+if(MasterType==MasterConstants.STATE_MAST&&m_Code==302)IsNoteVisible=true;
+else if(MasterType==MasterConstants.STATE_MAST)IsNoteVisible=false;
 m_KeyPressed=false;
 }
 
@@ -215,7 +215,7 @@ public bool validateName()
 {
 if(!ifTransporterDet())
 {
-if(MasterType!=102&&MasterType!=103)
+if(MasterType!=MasterConstants.FAQ_GRP_ENQUIRY_MAST&&MasterType!=MasterConstants.FAQ_GRP_SUPPORT_MAST)
 {
 if(string.IsNullOrWhiteSpace(Name)){showValidationMessage("Master name is blank.");return false;}
 // On modify, keeping the same name with only a case change skips the duplicate lookup, so the
@@ -229,7 +229,7 @@ m_udtFAQGrpMast.Name=Name.Trim();
 if(!_faqGroupService.validateFAQGroup(m_udtFAQGrpMast,m_InputMode,m_udtOldFAQGrpMast.Name,ref m_StrError)){showValidationMessage(m_StrError);return false;}
 }
 // For India, State/Country code validation
-if(MasterType==56)
+if(MasterType==MasterConstants.STATE_MAST)
 {
 // When the stored and entered codes are both blank, a code is derived from the state name before
 // the numeric and duplicate checks run.
@@ -237,7 +237,7 @@ if(IsCodeVisible&&m_InputMode==2)
 if(string.IsNullOrWhiteSpace(m_SMast?.TinDigit)&&string.IsNullOrWhiteSpace(Code))
 Code=Controller.Helpers.CommonFnc.stateName2TinDigit(Name.Trim());
 }
-else if(MasterType==55&&CompSettings.Country==1&&CompSettings.EInvoiceReq)
+else if(MasterType==MasterConstants.COUNTRY_MAST&&CompSettings.Country==1&&CompSettings.EInvoiceReq)
 {
 if(IsCodeVisible&&m_InputMode==2)
 if(string.IsNullOrWhiteSpace(m_SMast?.TinDigit)&&string.IsNullOrWhiteSpace(Code))
@@ -252,11 +252,11 @@ public bool validateCode()
 {
 if(!string.IsNullOrWhiteSpace(Code))
 {
-if(MasterType==56)
+if(MasterType==MasterConstants.STATE_MAST)
 {
 if(!int.TryParse(Code,out int IAscii)){showValidationMessage("State Code should be Numeric.");return false;}
 }
-else if(MasterType==55&&CompSettings.Country==1&&CompSettings.EInvoiceReq)
+else if(MasterType==MasterConstants.COUNTRY_MAST&&CompSettings.Country==1&&CompSettings.EInvoiceReq)
 {if(!Controller.Helpers.CommonFnc.IsAlphabetic(Code)){showValidationMessage("Country Code should be alphabetic.");return false;}}
 // Check for Code Duplicate in Master Table
 if(!validateCodeNotDuplicate()) return false;
@@ -273,14 +273,14 @@ var masterSvc=ServiceRegistry.Resolve<Controller.Interfaces.IMasterServiceReposi
 if(masterSvc==null)return true;
 var code=Code.Trim();
 int existingCode=0;
-if(MasterType==56) existingCode=masterSvc.tinDigit2StateCode(code);
+if(MasterType==MasterConstants.STATE_MAST) existingCode=masterSvc.tinDigit2StateCode(code);
 // Country master does not have tin_digit column (error 1054), skip check
 if(existingCode!=0)
 {
 // Finding the record's own code is not a duplicate when modifying it.
 if(m_InputMode==2&&existingCode==m_Code)return true;
 var existingName=masterSvc.getMasterName(existingCode);
-string typeName=MasterType==56?"State":"Country";
+string typeName=MasterType==MasterConstants.STATE_MAST?"State":"Country";
 showValidationMessage(typeName+" Code already exists in Master '"+existingName+"'.");return false;
 }
 }
@@ -346,15 +346,15 @@ if(string.IsNullOrWhiteSpace(Name)){showValidationMessage("Name can not be blank
 if(!validateName())return;
 if(IsCodeVisible&&!validateCode())return;
 // State Code required for India
-if(MasterType==56&&string.IsNullOrWhiteSpace(Code)&&CompSettings.Country==1)
+if(MasterType==MasterConstants.STATE_MAST&&string.IsNullOrWhiteSpace(Code)&&CompSettings.Country==1)
 {
 if(m_Code==302)showValidationMessage("Please specify a valid State Code (For '---Others---' State Code is '97').");
 else showValidationMessage("Please specify a valid State Code.");return;
 }
 // Country Code required when EInvoice required in India
-if(MasterType==55&&string.IsNullOrWhiteSpace(Code)&&CompSettings.Country==1&&CompSettings.EInvoiceReq)
+if(MasterType==MasterConstants.COUNTRY_MAST&&string.IsNullOrWhiteSpace(Code)&&CompSettings.Country==1&&CompSettings.EInvoiceReq)
 {showValidationMessage("Please specify a valid Country Code.");return;}
-if(MasterType!=102&&MasterType!=103)
+if(MasterType!=MasterConstants.FAQ_GRP_ENQUIRY_MAST&&MasterType!=MasterConstants.FAQ_GRP_SUPPORT_MAST)
 {
 // A record that failed to load on modify is replaced by a new object so the save still has
 // something to fill.
@@ -363,10 +363,10 @@ m_SMast.Name=Name.Trim();
 m_SMast.MasterType=MasterType;
 m_SMast.RecType=RecType;
 // For India, set tin_digit for State and Country
-if(MasterType==56&&CompSettings.Country==1)m_SMast.TinDigit=Code?.Trim()??"";
-if(MasterType==55&&CompSettings.Country==1&&CompSettings.EInvoiceReq)m_SMast.TinDigit=Code?.Trim()??"";
+if(MasterType==MasterConstants.STATE_MAST&&CompSettings.Country==1)m_SMast.TinDigit=Code?.Trim()??"";
+if(MasterType==MasterConstants.COUNTRY_MAST&&CompSettings.Country==1&&CompSettings.EInvoiceReq)m_SMast.TinDigit=Code?.Trim()??"";
 // Only master type 62 stores the success or failure choice; other types leave AddInfo as loaded.
-if(MasterType==62)
+if(MasterType==MasterConstants.CALL_CLOSE_SUB_STATUS_MAST)
 m_SMast.AddInfo=(short)(IsCallSubStatusFailure?1:0);
 bool saved;
 if(m_InputMode==2)saved=_shortMasterService.modifyShortMaster(m_OldMasterName,m_SMast,ref m_StrError);
@@ -405,7 +405,7 @@ private void deleteRec()
 {
 if(!MasterPolicy.canDelete(MasterType)()){PopupService.Instance.ShowError("Can't Proceed !!","You are not allowed to delete this master.",null);return;}
 if(!HoBoMasterRights.canDelete(MasterType,m_OldMasterName))return;
-if(MasterType!=102&&MasterType!=103)
+if(MasterType!=MasterConstants.FAQ_GRP_ENQUIRY_MAST&&MasterType!=MasterConstants.FAQ_GRP_SUPPORT_MAST)
 {
 string TempStr="";
 // Any transactions using the master block deletion, with the service message when one is given.
@@ -442,7 +442,7 @@ FormState=0;
 private void prevRec()
 {
 long prevCode=0;string tempStr;
-if(MasterType!=102&&MasterType!=103)
+if(MasterType!=MasterConstants.FAQ_GRP_ENQUIRY_MAST&&MasterType!=MasterConstants.FAQ_GRP_SUPPORT_MAST)
 {tempStr=Controller.Helpers.MasterHelper.masterCode2NameIfExist(m_Code);prevCode=_masterService.getPrevMaster(tempStr,MasterType);}
 else{tempStr=_faqGroupService.faqGroupCode2Name((int)m_Code);prevCode=_faqGroupService.getPrevFAQGroup(tempStr,MasterType);}
 // A zero code means there is no neighbouring record; the current record stays loaded.
@@ -452,7 +452,7 @@ if(prevCode!=0){m_Code=prevCode;loadVars();}else showValidationMessage("No more 
 private void nextRec()
 {
 long nextCode=0;string tempStr;
-if(MasterType!=102&&MasterType!=103)
+if(MasterType!=MasterConstants.FAQ_GRP_ENQUIRY_MAST&&MasterType!=MasterConstants.FAQ_GRP_SUPPORT_MAST)
 {tempStr=Controller.Helpers.MasterHelper.masterCode2NameIfExist(m_Code);nextCode=_masterService.getNextMaster(tempStr,MasterType);}
 else{tempStr=_faqGroupService.faqGroupCode2Name((int)m_Code);nextCode=_faqGroupService.getNextFAQGroup(tempStr,MasterType);}
 if(nextCode!=0){m_Code=nextCode;loadVars();}else showValidationMessage("No more next records in "+m_TitleStr+".");

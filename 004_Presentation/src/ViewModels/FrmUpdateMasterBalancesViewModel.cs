@@ -120,20 +120,20 @@ namespace Presentation.ViewModels
 
         public bool IsAccOnlySelected
         {
-            get => MasterType == 2;
-            set { if (value) MasterType = 2; }
+            get => MasterType == MasterConstants.ACC_MAST;
+            set { if (value) MasterType = MasterConstants.ACC_MAST; }
         }
 
         public bool IsItemOnlySelected
         {
-            get => MasterType == 6;
-            set { if (value) MasterType = 6; }
+            get => MasterType == MasterConstants.ITEM_MAST;
+            set { if (value) MasterType = MasterConstants.ITEM_MAST; }
         }
 
         public bool IsSTPTOnlySelected
         {
-            get => MasterType == 13;
-            set { if (value) MasterType = 13; }
+            get => MasterType == MasterConstants.ST_MAST;
+            set { if (value) MasterType = MasterConstants.ST_MAST; }
         }
         #endregion
 
@@ -367,17 +367,17 @@ namespace Presentation.ViewModels
 
         public void SelectAccOnly()
         {
-            MasterType = 2;
+            MasterType = MasterConstants.ACC_MAST;
         }
 
         public void SelectItemOnly()
         {
-            MasterType = 6;
+            MasterType = MasterConstants.ITEM_MAST;
         }
 
         public void SelectSTPTOnly()
         {
-            MasterType = 13;
+            MasterType = MasterConstants.ST_MAST;
         }
 
         #endregion
@@ -639,10 +639,10 @@ namespace Presentation.ViewModels
                         // Type 13 is regenerated together with type 14 in two calls. Every other
                         // master type, including 0 for all masters, is passed through once as it
                         // stands.
-                        if (targetMasterType == 13)
+                        if (targetMasterType == MasterConstants.ST_MAST)
                         {
-                            BusyObj.cRewrite.RegenHelp1(ref strMsg, (short)13, true, true);
-                            BusyObj.cRewrite.RegenHelp1(ref strMsg, (short)14, true, true);
+                            BusyObj.cRewrite.RegenHelp1(ref strMsg, MasterConstants.ST_MAST, true, true);
+                            BusyObj.cRewrite.RegenHelp1(ref strMsg, MasterConstants.PT_MAST, true, true);
                         }
                         else
                         {

@@ -22,7 +22,7 @@ namespace Presentation.ViewModels
     {
         private readonly int _mode;
         private readonly string _oldName;
-        private readonly short _masterType = 4;
+        private readonly short _masterType = MasterConstants.CC_MAST;
         private readonly MasterValidatorService _validator = new MasterValidatorService();
         private readonly CCMastService _ccService = new CCMastService();
 
@@ -226,12 +226,12 @@ namespace Presentation.ViewModels
             if (groupChanged)
             {
                 bool anySingleGrp;
-                try { anySingleGrp = BusyObj.os.IfMasterSeriesTaggingEnableInMasterType((short)3); }
+                try { anySingleGrp = BusyObj.os.IfMasterSeriesTaggingEnableInMasterType(MasterConstants.CCGRP_MAST); }
                 catch { anySingleGrp = false; }
 
                 if (anySingleGrp)
                 {
-                    long grpCodeN = MasterHelper.masterName2CodeIfExist(GroupName?.Trim(), 3);
+                    long grpCodeN = MasterHelper.masterName2CodeIfExist(GroupName?.Trim(), MasterConstants.CCGRP_MAST);
                     MasterSeriesGroupCol = seriesNameStrFromCol(tryGetCol(() => BusyObj.ms.GetAllMasterSeriesGrpColByMasterCode(grpCodeN, (short)3)));
                 }
             }
@@ -443,7 +443,7 @@ namespace Presentation.ViewModels
                 return false;
             }
 
-            if (MasterHelper.masterName2CodeIfExist(GroupName, 3) <= 0)
+            if (MasterHelper.masterName2CodeIfExist(GroupName, MasterConstants.CCGRP_MAST) <= 0)
             {
                 if (showMessage)
                     showValidationMessage("Invalid Parent Group name.",

@@ -154,10 +154,10 @@ namespace Presentation.ViewModels
         {
             switch (_masterType)
             {
-                case 2: return "Select Account to Modify";
-                case 6: return "Select Item to Modify";
-                case 1: return "Select Account Group to Modify";
-                case 5: return "Select Item Group to Modify";
+                case MasterConstants.ACC_MAST: return "Select Account to Modify";
+                case MasterConstants.ITEM_MAST: return "Select Item to Modify";
+                case MasterConstants.AGRP_MAST: return "Select Account Group to Modify";
+                case MasterConstants.IGRP_MAST: return "Select Item Group to Modify";
                 case 1007: return "Select Title Copy Configuration";
                 case 1008: return "Select Standard Document Configuration";
                 case 1009: return "Select Accounting Voucher Configuration";

@@ -687,7 +687,7 @@ namespace Presentation.ViewModels
         private void executeMasterAction(long masterCode, int masterType)
         {
             // Master type 32 opens its own form and ignores the code.
-            if (masterType == 32)
+            if (masterType == MasterConstants.SCHEME_MAST)
             {
                 var page = new frmComCodeDesc();
                 NavigationService.Instance.NavigateTo(page);

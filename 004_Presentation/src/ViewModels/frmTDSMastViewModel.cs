@@ -200,7 +200,7 @@ namespace Presentation.ViewModels
 
         public frmTDSMastViewModel()
         {
-            _masterType = 22;
+            _masterType = MasterConstants.TDS_MAST;
 
             _tdsService = new TDSMastService();
             _validator = new MasterValidatorService();
@@ -282,7 +282,7 @@ namespace Presentation.ViewModels
                 // Code lookup uses the fixed master type 22, the same value as _masterType;
                 // prev/next, delete and date reload all return early while this stays zero or
                 // less.
-                _code = CommonFnc.masterName2Code(dto.TDSCatName, 22);
+                _code = CommonFnc.masterName2Code(dto.TDSCatName, MasterConstants.TDS_MAST);
                 _oldName = dto.TDSCatName;
             }
             _masterBlocked = dto.MasterBlocked;
@@ -749,7 +749,7 @@ namespace Presentation.ViewModels
             if (_mode != 2 || _code <= 0) return;
             string tranExistsMsg = "";
             // Any transaction that uses this category blocks both kinds of delete.
-            if (new MasterService().isTranExistForMaster(_code, 22, ref tranExistsMsg))
+            if (new MasterService().isTranExistForMaster(_code, MasterConstants.TDS_MAST, ref tranExistsMsg))
             {
                 PopupService.Instance.ShowError("Cannot Delete", string.IsNullOrEmpty(tranExistsMsg) ? "Transactions exist for this master." : tranExistsMsg);
                 return;
@@ -845,7 +845,7 @@ namespace Presentation.ViewModels
             if (_mode == 2)
             {
                 if (string.IsNullOrEmpty(_oldName)) return;
-                long currentcode = CommonFnc.masterName2Code(_oldName, 22);
+                long currentcode = CommonFnc.masterName2Code(_oldName, MasterConstants.TDS_MAST);
                 // Codes 1 to 999 are treated as predefined masters and cannot be copied.
                 if (currentcode > 0 && currentcode < 1000) { PopupService.Instance.ShowError("Can't Duplicate !", "Pre-defined masters can not be copied."); return; }
                 var dto = _tdsService.getTDSMastByName(_masterType, _oldName);
@@ -866,7 +866,7 @@ namespace Presentation.ViewModels
             var masSrv = new MasterService();
             // A return of 0 means there is no neighbour. Codes are narrowed to int before the name
             // lookup.
-            long prevCode = masSrv.getPrevMaster(_oldName, (short)22);
+            long prevCode = masSrv.getPrevMaster(_oldName, MasterConstants.TDS_MAST);
             if (prevCode != 0)
             {
                 string prevName = CommonFnc.masterCode2Name((int)prevCode);
@@ -888,7 +888,7 @@ namespace Presentation.ViewModels
         {
             if (_mode != 2 || _code <= 0) return;
             var masSrv = new MasterService();
-            long nextCode = masSrv.getNextMaster(_oldName, (short)22);
+            long nextCode = masSrv.getNextMaster(_oldName, MasterConstants.TDS_MAST);
             if (nextCode != 0)
             {
                 string nextName = CommonFnc.masterCode2Name((int)nextCode);

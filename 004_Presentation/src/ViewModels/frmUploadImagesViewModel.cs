@@ -174,11 +174,11 @@ namespace Presentation.ViewModels
         {
             string folderPath = "";
 
-            if (_masterType == 6)
+            if (_masterType == MasterConstants.ITEM_MAST)
             {
                 folderPath = CompSettings.ItemMastImageFolderPath ?? "";
             }
-            else if (_masterType == 2)
+            else if (_masterType == MasterConstants.ACC_MAST)
             {
                 folderPath = CompSettings.AccMastImageFolderPath ?? "";
             }
