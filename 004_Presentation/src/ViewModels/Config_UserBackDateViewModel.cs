@@ -300,7 +300,7 @@ namespace Presentation.ViewModels
 
             if (typeDigits.Length == 1) typeDigits = "0" + typeDigits;
 
-            return MasterHelper.MasterName2CodeIfExist(typeDigits + voucherSeries, 21);
+            return MasterHelper.MasterName2CodeIfExist(typeDigits + voucherSeries, MasterConstants.SERIES_MAST);
         }
 
         /// <summary>

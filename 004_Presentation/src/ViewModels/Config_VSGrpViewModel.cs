@@ -385,7 +385,7 @@ namespace Presentation.ViewModels
             {
                 // A new group configuration is looked up by name under master type 51, the same
                 // type used when the group is added or deleted.
-                long groupCode = _masterService.getMasterCode(selectedVoucherSeriesGroup, 51);
+                long groupCode = _masterService.getMasterCode(selectedVoucherSeriesGroup, MasterConstants.VCH_SERIES_GRP_MAST);
                 _currentConfig = new VchSeriesGrpConfigDTO
                 {
                     TmpVchSerGrpCode = (int)groupCode,
@@ -456,7 +456,7 @@ namespace Presentation.ViewModels
                 VchType = (short)_vchType,
                 InputMode = 1,   // EntryMode.Add
                 Code = 0,
-                MasterType = 51
+                MasterType = MasterConstants.VCH_SERIES_GRP_MAST
             });
         }
 
@@ -474,7 +474,7 @@ namespace Presentation.ViewModels
                 _selectedVoucherSeriesGroup = newGroupName;
                 OnPropertyChanged(nameof(selectedVoucherSeriesGroup));
 
-                int groupCode = _masterService.getMasterCode(newGroupName, 51);
+                int groupCode = _masterService.getMasterCode(newGroupName, MasterConstants.VCH_SERIES_GRP_MAST);
                 if (groupCode > 0)
                 {
                     string errMsg = "";
@@ -557,7 +557,7 @@ namespace Presentation.ViewModels
 
             int groupCode = _currentConfig.TmpVchSerGrpCode;
             string errMsg = "";
-            if (_masterService.isTranExistForMaster(groupCode, 51, ref errMsg))
+            if (_masterService.isTranExistForMaster(groupCode, MasterConstants.VCH_SERIES_GRP_MAST, ref errMsg))
             {
                 PopupService.Instance.ShowError("Cannot Delete",
                     string.IsNullOrEmpty(errMsg) ? "Transactions exist for this master." : errMsg);

@@ -1660,46 +1660,46 @@ namespace Presentation.ViewModels
             {
                 // Resolve names to codes
                 string n = (string)BusyObj.os.Series2MasterName(9, SalesSeries ?? "");
-                seriesDto.SaleVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                seriesDto.SaleVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
 
                 n = (string)BusyObj.os.Series2MasterName(14, ReceiptSeries ?? "");
-                seriesDto.ReceiptVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                seriesDto.ReceiptVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
 
                 if (ShowSalesOrder)
                 {
                     n = (string)BusyObj.os.Series2MasterName(12, SalesOrderSeries ?? "");
-                    seriesDto.SOVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                    seriesDto.SOVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
                 }
 
                 if (ShowSalesQuotation)
                 {
                     n = (string)BusyObj.os.Series2MasterName(26, SalesQuotationSeries ?? "");
-                    seriesDto.SQVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                    seriesDto.SQVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
                 }
 
                 n = (string)BusyObj.os.Series2MasterName(3, SalesReturnSeries ?? "");
-                seriesDto.SRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                seriesDto.SRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
 
                 n = (string)BusyObj.os.Series2MasterName(19, PaymentSeries ?? "");
-                seriesDto.PaymentVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                seriesDto.PaymentVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
 
                 n = (string)BusyObj.os.Series2MasterName(2, PurchaseSeries ?? "");
-                seriesDto.PurcVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                seriesDto.PurcVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
 
                 n = (string)BusyObj.os.Series2MasterName(10, PurchaseReturnSeries ?? "");
-                seriesDto.PRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, 21);
+                seriesDto.PRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(n, MasterConstants.SERIES_MAST);
 
                 if (ShowSaleType && !string.IsNullOrWhiteSpace(LocalSaleType))
-                    seriesDto.LocalSTCode = MasterHelper.MasterName2CodeIfExist(LocalSaleType, 13);
+                    seriesDto.LocalSTCode = MasterHelper.MasterName2CodeIfExist(LocalSaleType, MasterConstants.ST_MAST);
                 if (ShowSaleType && !string.IsNullOrWhiteSpace(CentralSaleType))
-                    seriesDto.CentralSTCode = MasterHelper.MasterName2CodeIfExist(CentralSaleType, 13);
+                    seriesDto.CentralSTCode = MasterHelper.MasterName2CodeIfExist(CentralSaleType, MasterConstants.ST_MAST);
                 if (ShowSaleType && !string.IsNullOrWhiteSpace(LocalPurchaseType))
-                    seriesDto.LocalPTCode = MasterHelper.MasterName2CodeIfExist(LocalPurchaseType, 14);
+                    seriesDto.LocalPTCode = MasterHelper.MasterName2CodeIfExist(LocalPurchaseType, MasterConstants.PT_MAST);
                 if (ShowSaleType && !string.IsNullOrWhiteSpace(CentralPurchaseType))
-                    seriesDto.CentralPTCode = MasterHelper.MasterName2CodeIfExist(CentralPurchaseType, 14);
+                    seriesDto.CentralPTCode = MasterHelper.MasterName2CodeIfExist(CentralPurchaseType, MasterConstants.PT_MAST);
 
                 if (ShowWarehouse && !string.IsNullOrWhiteSpace(Warehouse))
-                    seriesDto.MCCode = MasterHelper.MasterName2CodeIfExist(Warehouse, 11);
+                    seriesDto.MCCode = MasterHelper.MasterName2CodeIfExist(Warehouse, MasterConstants.MC_MAST);
                 else if (!ShowWarehouse)
                     seriesDto.MCCode = 201;  // GUID_0201
 
@@ -2080,7 +2080,7 @@ namespace Presentation.ViewModels
             foreach (var (vchType, label) in vchTypes)
             {
                 string? seriesNameStr = (string?)BusyObj.os.Series2MasterName(vchType, seriesNameTrimmed);
-                int existingCode = MasterHelper.MasterName2CodeIfExist(seriesNameStr, 21);
+                int existingCode = MasterHelper.MasterName2CodeIfExist(seriesNameStr, MasterConstants.SERIES_MAST);
 
                 int newCode = (int)BusyObj.fi1.SaveVchSeriesForMultiSeriesCreation(seriesNameTrimmed, vchType);
 
@@ -2164,7 +2164,7 @@ namespace Presentation.ViewModels
             foreach (var (vchType, label) in vchTypes)
             {
                 string? seriesNameStr = (string?)BusyObj.os.Series2MasterName(vchType, seriesNameTrimmed);
-                int existingCode = MasterHelper.MasterName2CodeIfExist(seriesNameStr, 21);
+                int existingCode = MasterHelper.MasterName2CodeIfExist(seriesNameStr, MasterConstants.SERIES_MAST);
 
                 int newCode = (int)BusyObj.fi1.SaveVchSeriesForMultiSeriesCreation(seriesNameTrimmed, vchType);
 

@@ -12,6 +12,7 @@ using Controller.Interfaces;
 using Presentation.Commands;
 using Presentation.Views;
 using Presentation.Helpers;
+using Controller.Constants;
 using Constants = Controller.Constants;
 using Registry = Controller.Registry;
 using FreezingService = Controller.Services.FreezingService;
@@ -383,7 +384,7 @@ namespace Presentation.ViewModels
 
         public static string MapAccBalTypeText(int masterType)
         {
-            return masterType == 1 ? "Acc.Group" : "Account";
+            return masterType == MasterConstants.AGRP_MAST ? "Acc.Group" : "Account";
         }
 
         public Func<IList<AccountFreezeEntryDTO>> AccBalRowsReader { get; set; }

@@ -20,6 +20,7 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -199,7 +200,7 @@ namespace Presentation.ViewModels
                 OptionId = 251,
                 Label = "Select Account Name",
                 ControlType = RepOptionControlType.MasterBrowse,
-                MasterType = 2,
+                MasterType = MasterConstants.ACC_MAST,
                 StringValue = "",
                 IsEnabled = false,
                 IsVisible = false
@@ -362,7 +363,7 @@ namespace Presentation.ViewModels
             {
                 case 1:
                     accountNameControl.Label = "Select Account Name";
-                    accountNameControl.MasterType = 2;
+                    accountNameControl.MasterType = MasterConstants.ACC_MAST;
                     accountNameControl.IsEnabled = true;
                     accountNameControl.IsVisible = true;
                     // clearValue is false when the controls are merely being reshown, so the
@@ -372,7 +373,7 @@ namespace Presentation.ViewModels
 
                 case 2:
                     accountNameControl.Label = "Select Account Group Name";
-                    accountNameControl.MasterType = 1;
+                    accountNameControl.MasterType = MasterConstants.AGRP_MAST;
                     accountNameControl.IsEnabled = true;
                     accountNameControl.IsVisible = true;
                     if (clearValue) accountNameControl.StringValue = "";
@@ -496,7 +497,7 @@ namespace Presentation.ViewModels
                     foreach (var seriesName in seriesList)
                     {
                         long seriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                            Controller.Helpers.MasterHelper.series2MasterName(vchTypeInt, seriesName), 21);
+                            Controller.Helpers.MasterHelper.series2MasterName(vchTypeInt, seriesName), MasterConstants.SERIES_MAST);
 
                         // A series name that has no master code is skipped rather than rejected.
                         if (seriesCode > 0)
@@ -515,7 +516,7 @@ namespace Presentation.ViewModels
             else
             {
                 long seriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                    Controller.Helpers.MasterHelper.series2MasterName(vchTypeInt, selectedSeries), 21);
+                    Controller.Helpers.MasterHelper.series2MasterName(vchTypeInt, selectedSeries), MasterConstants.SERIES_MAST);
 
                 if (seriesCode > 0)
                 {
@@ -593,7 +594,7 @@ namespace Presentation.ViewModels
             if (!string.IsNullOrEmpty(DateWiseSeries) && DateWiseSeries != "<<-ALL->>")
             {
                 string seriesMasterName = Controller.Helpers.MasterHelper.series2MasterName(_vchTypeInt, DateWiseSeries);
-                _vchSeriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(seriesMasterName, 21);
+                _vchSeriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(seriesMasterName, MasterConstants.SERIES_MAST);
             }
             else
             {
@@ -1068,9 +1069,9 @@ namespace Presentation.ViewModels
                 // account group (master type 1). Any other range, or an empty name, passes account
                 // code 0.
                 if (_dateWiseAccRange == 1 && !string.IsNullOrEmpty(_dateWiseAccountName))
-                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, 2);
+                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, MasterConstants.ACC_MAST);
                 else if (_dateWiseAccRange == 2 && !string.IsNullOrEmpty(_dateWiseAccountName))
-                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, 1);
+                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, MasterConstants.AGRP_MAST);
 
                 IGSTRepository gstrRepo = Controller.Registry.ServiceRegistry.Resolve<IGSTRepository>();
 
@@ -1106,9 +1107,9 @@ namespace Presentation.ViewModels
             {
                 long accCode = 0;
                 if (_dateWiseAccRange == 1 && !string.IsNullOrEmpty(_dateWiseAccountName))
-                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, 2);
+                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, MasterConstants.ACC_MAST);
                 else if (_dateWiseAccRange == 2 && !string.IsNullOrEmpty(_dateWiseAccountName))
-                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, 1);
+                    accCode = MasterHelper.masterName2CodeIfExist(_dateWiseAccountName, MasterConstants.AGRP_MAST);
 
                 IInvoiceRepository invoiceRepo = Controller.Registry.ServiceRegistry.Resolve<IInvoiceRepository>();
                 IMasterServiceRepository masterRepo = Controller.Registry.ServiceRegistry.Resolve<IMasterServiceRepository>();
@@ -1319,7 +1320,7 @@ namespace Presentation.ViewModels
                 // The state name is trimmed and looked up as master type 56. A blank name or a
                 // missing repository stores state code 0.
                 bd.StateCode = (!string.IsNullOrEmpty(row.State) && masterService != null)
-                    ? masterService.getMasterCode(row.State.Trim(), 56) : 0;
+                    ? masterService.getMasterCode(row.State.Trim(), MasterConstants.STATE_MAST) : 0;
 
                 bd.MobileNo = row.Mobile ?? "";
                 bd.Email  = row.EmailId ?? "";
@@ -1474,7 +1475,7 @@ namespace Presentation.ViewModels
 
                     string seriesMasterName = Controller.Helpers.MasterHelper.series2MasterName(vchType, VchSeries);
                     _vchSeriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                        seriesMasterName, 21);
+                        seriesMasterName, MasterConstants.SERIES_MAST);
 
                     // Load the last voucher number in this series
                     if (_vchSeriesCode != 0)
@@ -1660,7 +1661,7 @@ namespace Presentation.ViewModels
             // The placeholder "Select State" and blank or whitespace input both store state code
             // 0.
             bd.StateCode = (!string.IsNullOrWhiteSpace(State) && State != "Select State" && masterService != null)
-                ? masterService.getMasterCode(State.Trim(), 56) : 0;
+                ? masterService.getMasterCode(State.Trim(), MasterConstants.STATE_MAST) : 0;
 
             // Preserve hidden fields that were loaded from DB
             if (_currentBillingDet != null)
@@ -1723,7 +1724,7 @@ namespace Presentation.ViewModels
             if (!string.IsNullOrEmpty(VchSeries))
             {
                 long seriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                    Controller.Helpers.MasterHelper.series2MasterName(_vchTypeInt, VchSeries), 21);
+                    Controller.Helpers.MasterHelper.series2MasterName(_vchTypeInt, VchSeries), MasterConstants.SERIES_MAST);
                 if (seriesCode > 0) _vchSeriesCode = seriesCode;
             }
 
@@ -1929,7 +1930,7 @@ namespace Presentation.ViewModels
                 #region RESOLVE SERIES CODE
                 long seriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
                     Controller.Helpers.MasterHelper.series2MasterName(_vchTypeInt, seriesName),
-                    21);
+                    MasterConstants.SERIES_MAST);
                 _vchSeriesCode = seriesCode;
                 DateWiseSeries = seriesName;  // keep date-wise filter in sync with voucher-wise series
                 #endregion
@@ -2055,7 +2056,7 @@ namespace Presentation.ViewModels
             if (!string.IsNullOrEmpty(VchSeries))
             {
                 long seriesCode = Controller.Helpers.MasterHelper.masterName2CodeIfExist(
-                    Controller.Helpers.MasterHelper.series2MasterName(_vchTypeInt, VchSeries), 21);
+                    Controller.Helpers.MasterHelper.series2MasterName(_vchTypeInt, VchSeries), MasterConstants.SERIES_MAST);
                 if (seriesCode > 0) _vchSeriesCode = seriesCode;
             }
             try

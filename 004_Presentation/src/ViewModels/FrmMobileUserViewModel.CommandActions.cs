@@ -640,7 +640,7 @@ namespace Presentation.ViewModels
                 // Looks up any existing series for this voucher type first. If the code returned
                 // by the save differs from it, the series is counted as newly created; an equal
                 // code means it already existed.
-                int existingCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(vchType.VchType, seriesName), 21);
+                int existingCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(vchType.VchType, seriesName), MasterConstants.SERIES_MAST);
                 long savedCode = VchHelper.SaveVchSeriesForMultiSeriesCreation(seriesName, vchType.VchType);
                 if (existingCode != savedCode)
                     createdCol.Add(vchType.Caption);

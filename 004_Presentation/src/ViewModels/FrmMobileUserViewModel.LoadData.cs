@@ -253,7 +253,7 @@ namespace Presentation.ViewModels
                     IsAccNameLabelVisible    = false;
                     IsSelectAccountVisible   = false;
                     // The argument differs per list: 2 here, 6 for items, 19 for brokers.
-                    updateLabelForSelected(2);
+                    updateLabelForSelected(MasterConstants.ACC_MAST);
                 }
                 else
                 {
@@ -278,7 +278,7 @@ namespace Presentation.ViewModels
                     IsItemCountVisible        = true;
                     IsItemNameLabelVisible    = false;
                     IsSelectItemVisible       = false;
-                    updateLabelForSelected(6);
+                    updateLabelForSelected(MasterConstants.ITEM_MAST);
                 }
                 else
                 {
@@ -310,7 +310,7 @@ namespace Presentation.ViewModels
                         IsSelectedBrokerListVisible = true;
                         IsBrokerCountVisible        = true;
                         IsSelectSalesmanVisible     = false;
-                        updateLabelForSelected(19);
+                        updateLabelForSelected(MasterConstants.BROKER_MAST);
                     }
                     else
                     {

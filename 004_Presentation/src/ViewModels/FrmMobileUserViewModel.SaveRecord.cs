@@ -45,7 +45,7 @@ namespace Presentation.ViewModels
             {
                 // The series name is first turned into a master name for its document type, then
                 // looked up. MasterName2CodeIfExist is used, so an unknown name does not throw.
-                m_DataSyncUser.SaleVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(9, SalesSeries ?? ""), 21);
+                m_DataSyncUser.SaleVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(9, SalesSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelSale = SalesCancelEnabled;
             }
             else
@@ -56,7 +56,7 @@ namespace Presentation.ViewModels
 
             if (m_DataSyncUser.EnableReceiptVchSeries)
             {
-                m_DataSyncUser.ReceiptVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(14, ReceiptSeries ?? ""), 21);
+                m_DataSyncUser.ReceiptVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(14, ReceiptSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelReceipt = ReceiptCancelEnabled;
             }
             else
@@ -66,7 +66,7 @@ namespace Presentation.ViewModels
             }
             if (m_DataSyncUser.EnableSOVchSeries)
             {
-                m_DataSyncUser.SOVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(12, SOrderSeries ?? ""), 21);
+                m_DataSyncUser.SOVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(12, SOrderSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelSO = SOrderCancelEnabled;
             }
             else
@@ -76,7 +76,7 @@ namespace Presentation.ViewModels
             }
             if (m_DataSyncUser.EnableSQVchSeries)
             {
-                m_DataSyncUser.SQVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(26, SQuotationSeries ?? ""), 21);
+                m_DataSyncUser.SQVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(26, SQuotationSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelSQ = SQuotationCancelEnabled;
             }
             else
@@ -85,16 +85,16 @@ namespace Presentation.ViewModels
                 m_DataSyncUser.CancelSQ = false;
             }
 
-            m_DataSyncUser.LocalSTCode = MasterHelper.MasterName2CodeIfExist(LocalTaxIncl ?? "", 13);
-            m_DataSyncUser.CentralSTCode = MasterHelper.MasterName2CodeIfExist(CentralTaxIncl ?? "", 13);
-            m_DataSyncUser.LocalPTCode = MasterHelper.MasterName2CodeIfExist(LocalPurchaseType ?? "", 14);
-            m_DataSyncUser.CentralPTCode = MasterHelper.MasterName2CodeIfExist(CentralPurchaseType ?? "", 14);
+            m_DataSyncUser.LocalSTCode = MasterHelper.MasterName2CodeIfExist(LocalTaxIncl ?? "", MasterConstants.ST_MAST);
+            m_DataSyncUser.CentralSTCode = MasterHelper.MasterName2CodeIfExist(CentralTaxIncl ?? "", MasterConstants.ST_MAST);
+            m_DataSyncUser.LocalPTCode = MasterHelper.MasterName2CodeIfExist(LocalPurchaseType ?? "", MasterConstants.PT_MAST);
+            m_DataSyncUser.CentralPTCode = MasterHelper.MasterName2CodeIfExist(CentralPurchaseType ?? "", MasterConstants.PT_MAST);
 
             // Without multiple stock locations, the fixed code 201 is stored and whatever
             // MaterialCentre holds is ignored.
             if (CompSettings.MultiGodown)
             {
-                m_DataSyncUser.MCCode = MasterHelper.MasterName2CodeIfExist(MaterialCentre ?? "", 11);
+                m_DataSyncUser.MCCode = MasterHelper.MasterName2CodeIfExist(MaterialCentre ?? "", MasterConstants.MC_MAST);
             }
             else
             {
@@ -119,9 +119,9 @@ namespace Presentation.ViewModels
             {
                 m_SelectedAccCol = new List<long>();
                 if (m_DataSyncUser.AccRange == 2)
-                    m_SelectedAccCol.Add(MasterHelper.MasterName2CodeIfExist(SelectAccount ?? "", 1));
+                    m_SelectedAccCol.Add(MasterHelper.MasterName2CodeIfExist(SelectAccount ?? "", MasterConstants.AGRP_MAST));
                 else if (m_DataSyncUser.AccRange == 1)
-                    m_SelectedAccCol.Add(MasterHelper.MasterName2CodeIfExist(SelectAccount ?? "", 2));
+                    m_SelectedAccCol.Add(MasterHelper.MasterName2CodeIfExist(SelectAccount ?? "", MasterConstants.ACC_MAST));
                 m_DataSyncUser.SelectedAccCol = new List<long>(m_SelectedAccCol);
             }
             else if (m_DataSyncUser.AccRange == 4)
@@ -135,9 +135,9 @@ namespace Presentation.ViewModels
             {
                 m_SelectedItemCol = new List<long>();
                 if (m_DataSyncUser.ItemRange == 2)
-                    m_SelectedItemCol.Add(MasterHelper.MasterName2CodeIfExist(SelectItem ?? "", 5));
+                    m_SelectedItemCol.Add(MasterHelper.MasterName2CodeIfExist(SelectItem ?? "", MasterConstants.IGRP_MAST));
                 else if (m_DataSyncUser.ItemRange == 1)
-                    m_SelectedItemCol.Add(MasterHelper.MasterName2CodeIfExist(SelectItem ?? "", 6));
+                    m_SelectedItemCol.Add(MasterHelper.MasterName2CodeIfExist(SelectItem ?? "", MasterConstants.ITEM_MAST));
                 m_DataSyncUser.SelectedItemCol = new List<long>(m_SelectedItemCol);
             }
             else if (m_DataSyncUser.ItemRange == 4)
@@ -149,7 +149,7 @@ namespace Presentation.ViewModels
             if (m_DataSyncUser.BrokerRange == 1)
             {
                 m_SelectedBrokerCol = new List<long>();
-                m_SelectedBrokerCol.Add(MasterHelper.MasterName2CodeIfExist(SelectSalesman ?? "", 19));
+                m_SelectedBrokerCol.Add(MasterHelper.MasterName2CodeIfExist(SelectSalesman ?? "", MasterConstants.BROKER_MAST));
                 m_DataSyncUser.SelectedBrokerCol = new List<long>(m_SelectedBrokerCol);
             }
             else if (m_DataSyncUser.BrokerRange == 4)
@@ -205,7 +205,7 @@ namespace Presentation.ViewModels
             m_DataSyncUser.EnableSRVchSeries = SReturnEnabled;
             if (m_DataSyncUser.EnableSRVchSeries)
             {
-                m_DataSyncUser.SRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(3, SReturnSeries ?? ""), 21);
+                m_DataSyncUser.SRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(3, SReturnSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelSR = SReturnCancelEnabled;
             }
             else
@@ -218,7 +218,7 @@ namespace Presentation.ViewModels
             m_DataSyncUser.EnablePaymentVchSeries = PaymentEnabled;
             if (m_DataSyncUser.EnablePaymentVchSeries)
             {
-                m_DataSyncUser.PaymentVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(19, PaymentSeries ?? ""), 21);
+                m_DataSyncUser.PaymentVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(19, PaymentSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelPayment = PaymentCancelEnabled;
             }
             else
@@ -234,7 +234,7 @@ namespace Presentation.ViewModels
             m_DataSyncUser.EnablePurcVchSeries = PurchaseEnabled;
             if (m_DataSyncUser.EnablePurcVchSeries)
             {
-                m_DataSyncUser.PurcVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(2, PurchaseSeries ?? ""), 21);
+                m_DataSyncUser.PurcVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(2, PurchaseSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelPurc = PurchaseCancelEnabled;
             }
             else
@@ -247,7 +247,7 @@ namespace Presentation.ViewModels
             m_DataSyncUser.EnablePRVchSeries = PurchaseReturnEnabled;
             if (m_DataSyncUser.EnablePRVchSeries)
             {
-                m_DataSyncUser.PRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(10, PurchaseReturnSeries ?? ""), 21);
+                m_DataSyncUser.PRVchSeriesCode = MasterHelper.MasterName2CodeIfExist(MasterHelper.series2MasterName(10, PurchaseReturnSeries ?? ""), MasterConstants.SERIES_MAST);
                 m_DataSyncUser.CancelPR = PurchaseReturnCancelEnabled;
             }
             else

@@ -165,7 +165,7 @@ namespace Presentation.ViewModels
                 int accountRange = (int)BusyObj.os.Name2MasterRange(Accounts ?? "");
                 if (accountRange == 1
                     && !string.IsNullOrWhiteSpace(SelectAccount)
-                    && MasterHelper.MasterName2CodeIfExist(SelectAccount, 2) == 0)
+                    && MasterHelper.MasterName2CodeIfExist(SelectAccount, MasterConstants.ACC_MAST) == 0)
                 {
                     validated = false;
                     errMsg = "Invalid Account.";
@@ -174,7 +174,7 @@ namespace Presentation.ViewModels
                 if (validated
                     && accountRange == 2
                     && !string.IsNullOrWhiteSpace(SelectAccount)
-                    && MasterHelper.MasterName2CodeIfExist(SelectAccount, 1) == 0)
+                    && MasterHelper.MasterName2CodeIfExist(SelectAccount, MasterConstants.AGRP_MAST) == 0)
                 {
                     validated = false;
                     errMsg = "Invalid Account Group.";
@@ -187,7 +187,7 @@ namespace Presentation.ViewModels
                 if (validated
                     && itemRange == 1
                     && !string.IsNullOrWhiteSpace(SelectItem)
-                    && MasterHelper.MasterName2CodeIfExist(SelectItem, 6) == 0)
+                    && MasterHelper.MasterName2CodeIfExist(SelectItem, MasterConstants.ITEM_MAST) == 0)
                 {
                     validated = false;
                     errMsg = "Invalid Item.";
@@ -196,7 +196,7 @@ namespace Presentation.ViewModels
                 if (validated
                     && itemRange == 2
                     && !string.IsNullOrWhiteSpace(SelectItem)
-                    && MasterHelper.MasterName2CodeIfExist(SelectItem, 5) == 0)
+                    && MasterHelper.MasterName2CodeIfExist(SelectItem, MasterConstants.IGRP_MAST) == 0)
                 {
                     validated = false;
                     errMsg = "Invalid Item Group.";
@@ -212,7 +212,7 @@ namespace Presentation.ViewModels
                 if (validated
                     && salesmanRange == 1
                     && !string.IsNullOrWhiteSpace(SelectSalesman)
-                    && MasterHelper.MasterName2CodeIfExist(SelectSalesman, 19) == 0)
+                    && MasterHelper.MasterName2CodeIfExist(SelectSalesman, MasterConstants.BROKER_MAST) == 0)
                 {
                     validated = false;
                     errMsg = "Invalid Broker.";

@@ -13,6 +13,7 @@ using Presentation.Commands;
 using Presentation.Services;
 using Controller.BusyObjects;
 using Domain;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -628,7 +629,7 @@ namespace Presentation.ViewModels
                     // a code. Whatever code comes back, including 0, is stored as it is.
                     serCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(
                                   Controller.Helpers.MasterHelper.series2MasterName(m.vchType, serName),
-                                  21);
+                                  MasterConstants.SERIES_MAST);
                 }
                 result[m.vchType] = serCode;
             }
@@ -656,19 +657,19 @@ namespace Presentation.ViewModels
             {
                 case "Sale Type":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 13);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.ST_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT Tran1.VchCode From Tran1 WHERE Tran1.CM1=" + code + ")" + tmpStr;
                     break;
                 }
                 case "Purchase Type":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 14);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.PT_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT Tran1.VchCode From Tran1 WHERE Tran1.CM1=" + code + ")" + tmpStr;
                     break;
                 }
                 case "Account":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 2);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.ACC_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT Tran1.VchCode From Tran1, Tran2 WHERE "
                               + "((Tran1.Mastercode1=" + code + ") OR (Tran1.Mastercode2=" + code + ") "
                               + "OR (Tran2.Mastercode1=" + code + ") OR (Tran2.Mastercode2=" + code + ")) "
@@ -677,13 +678,13 @@ namespace Presentation.ViewModels
                 }
                 case "Item":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 6);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.ITEM_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT VchCode From Tran2 WHERE (Tran2.Mastercode1=" + code + ")) " + tmpStr;
                     break;
                 }
                 case "Warehouse":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 11);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.MC_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT Tran1.VchCode From Tran1, Tran2 WHERE "
                               + "((Tran1.Mastercode1=" + code + ") OR (Tran1.Mastercode2=" + code + ") "
                               + "OR (Tran2.Mastercode1=" + code + ") OR (Tran2.Mastercode2=" + code + ")) "
@@ -692,26 +693,26 @@ namespace Presentation.ViewModels
                 }
                 case "Bill Sundry":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 9);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.BS_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT VchCode From Tran2 WHERE (Tran2.Mastercode1=" + code + ")) " + tmpStr;
                     break;
                 }
                 case "Broker":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 19);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.BROKER_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT Tran1.VchCode From Tran1, Tran2 WHERE "
                               + "((Tran1.CM4=" + code + ") OR (Tran2.CM6=" + code + ") AND (Tran1.VchCode = Tran2.VchCode) )) " + tmpStr;
                     break;
                 }
                 case "Discount Structure":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 30);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.DS_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT VchCode From Tran2 WHERE (Tran2.CM7=" + code + ")) " + tmpStr;
                     break;
                 }
                 case "Markup Structure":
                 {
-                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, 31);
+                    int code = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(sv, MasterConstants.MS_MAST);
                     sqlQuery += "VchCode in (SELECT DISTINCT VchCode From Tran2 WHERE (Tran2.CM8=" + code + ")) " + tmpStr;
                     break;
                 }

@@ -8,6 +8,7 @@ using Controller.Helpers;
 using Controller.DTOs;
 using Presentation.Commands;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -502,7 +503,7 @@ namespace Presentation.ViewModels
             {
                 // A code of zero is treated as "no such account", so a blank or unknown name fails
                 // here.
-                tmpCashAccCode = MasterHelper.masterName2CodeIfExist(CashAccName, 2);
+                tmpCashAccCode = MasterHelper.masterName2CodeIfExist(CashAccName, MasterConstants.ACC_MAST);
                 if (tmpCashAccCode == 0)
                 {
                     PopupService.Instance.FieldInvalidMsg("Please specify a valid Account Name for Cash Settlement mode.", "Validation Error");
@@ -527,7 +528,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                tmpCCAccCode1 = MasterHelper.masterName2CodeIfExist(CreditCard1AccName, 2);
+                tmpCCAccCode1 = MasterHelper.masterName2CodeIfExist(CreditCard1AccName, MasterConstants.ACC_MAST);
                 if (tmpCCAccCode1 == 0)
                 {
                     PopupService.Instance.FieldInvalidMsg("Please specify a valid Account Name for Credit Card 1 Settlement mode.", "Validation Error");
@@ -550,7 +551,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                tmpCCAccCode2 = MasterHelper.masterName2CodeIfExist(CreditCard2AccName, 2);
+                tmpCCAccCode2 = MasterHelper.masterName2CodeIfExist(CreditCard2AccName, MasterConstants.ACC_MAST);
                 if (tmpCCAccCode2 == 0)
                 {
                     PopupService.Instance.FieldInvalidMsg("Please specify a valid Account Name for Credit Card 2 Settlement mode.", "Validation Error");
@@ -573,7 +574,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                tmpCCAccCode3 = MasterHelper.masterName2CodeIfExist(CreditCard3AccName, 2);
+                tmpCCAccCode3 = MasterHelper.masterName2CodeIfExist(CreditCard3AccName, MasterConstants.ACC_MAST);
                 if (tmpCCAccCode3 == 0)
                 {
                     PopupService.Instance.FieldInvalidMsg("Please specify a valid Account Name for Credit Card 3 Settlement mode.", "Validation Error");
@@ -596,7 +597,7 @@ namespace Presentation.ViewModels
             }
             else
             {
-                tmpChequeAccCode = MasterHelper.masterName2CodeIfExist(ChequeAccName, 2);
+                tmpChequeAccCode = MasterHelper.masterName2CodeIfExist(ChequeAccName, MasterConstants.ACC_MAST);
                 if (tmpChequeAccCode == 0)
                 {
                     PopupService.Instance.FieldInvalidMsg("Please specify a valid Account Name for Cheque Settlement mode.", "Validation Error");

@@ -710,7 +710,7 @@ namespace Presentation.ViewModels
                     // The row's State text is mapped back to a code through master group 56, and
                     // StateCode on the item is not read. A name that is not found leaves whatever
                     // the helper returns, and status is ignored.
-                    stateCode = MasterHelper.masterName2CodeIfExist(item.State, 56, ref status);
+                    stateCode = MasterHelper.masterName2CodeIfExist(item.State, MasterConstants.STATE_MAST, ref status);
                 }
 
                 GeneralDTO dto = new GeneralDTO
@@ -754,7 +754,7 @@ namespace Presentation.ViewModels
                 if (!string.IsNullOrWhiteSpace(item.State))
                 {
                     bool status = false;
-                    stateCode = MasterHelper.masterName2CodeIfExist(item.State, 56, ref status);
+                    stateCode = MasterHelper.masterName2CodeIfExist(item.State, MasterConstants.STATE_MAST, ref status);
                 }
 
                 GeneralDTO dto = new GeneralDTO

@@ -190,7 +190,7 @@ namespace Presentation.ViewModels
             var rows = new List<TransportDetRow>();
             try
             {
-                int seriesCode = _selectedSeries == ALL ? 0 : MasterHelper.masterName2CodeIfExist(_selectedSeries, 21);
+                int seriesCode = _selectedSeries == ALL ? 0 : MasterHelper.masterName2CodeIfExist(_selectedSeries, MasterConstants.SERIES_MAST);
                 var invRepo = ServiceRegistry.Resolve<IInvoiceRepository>();
                 var gstRepo = ServiceRegistry.Resolve<IGSTRepository>();
 

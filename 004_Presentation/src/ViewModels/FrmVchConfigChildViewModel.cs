@@ -961,7 +961,7 @@ namespace Presentation.ViewModels
             {
                 // The second argument is the master type the name is looked up in. An empty
                 // structure name skips the lookup entirely.
-                if (!_masterService.masterNameExists(ItemWiseDiscountValue, 30))
+                if (!_masterService.masterNameExists(ItemWiseDiscountValue, MasterConstants.DS_MAST))
                 {
                     errorMessage = "Invalid Discount Structure name.";
                     isValid = false;
@@ -970,7 +970,7 @@ namespace Presentation.ViewModels
 
             if (isValid && boolVal(ItemWiseMarkup) && !string.IsNullOrWhiteSpace(ItemWiseMarkupValue))
             {
-                if (!_masterService.masterNameExists(ItemWiseMarkupValue, 31))
+                if (!_masterService.masterNameExists(ItemWiseMarkupValue, MasterConstants.MS_MAST))
                 {
                     errorMessage = "Invalid Markup Structure name.";
                     isValid = false;

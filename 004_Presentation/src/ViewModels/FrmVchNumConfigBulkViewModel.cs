@@ -16,6 +16,7 @@ using Domain.Users.Core;
 using Presentation.Commands;
 using Presentation.Helpers;
 using Presentation.Services;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -339,11 +340,11 @@ namespace Presentation.ViewModels
                 else
                 {
                     // 51 = voucher series group master category
-                    if (_masterRepository.masterNameExists(51, groupName))
+                    if (_masterRepository.masterNameExists(MasterConstants.VCH_SERIES_GRP_MAST, groupName))
                     {
                         // Argument order differs from masterNameExists: the name comes first here
                         // and the category second.
-                        int groupCode = _masterRepository.getMasterCode(groupName, 51);
+                        int groupCode = _masterRepository.getMasterCode(groupName, MasterConstants.VCH_SERIES_GRP_MAST);
                         showDataIngridForOne(groupCode);
                     }
                     else

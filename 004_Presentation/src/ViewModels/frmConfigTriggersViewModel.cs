@@ -373,13 +373,13 @@ namespace Presentation.ViewModels
             string low = (masterTypeName ?? "").ToLowerInvariant();
             if (low.Contains("account"))
             {
-                masterTypeCode = 2;
+                masterTypeCode = MasterConstants.ACC_MAST;
                 MasterRangeAllLabel = "All Accounts";
                 MasterRangeGroupLabel = "Group of Accounts";
             }
             else if (low.Contains("item"))
             {
-                masterTypeCode = 6;
+                masterTypeCode = MasterConstants.ITEM_MAST;
                 MasterRangeAllLabel = "All Items";
                 MasterRangeGroupLabel = "Group of Items";
             }
@@ -408,8 +408,8 @@ namespace Presentation.ViewModels
         /// <summary>Group master type for a master type.</summary>
         private static int groupTypeFor(int masterType)
         {
-            if (masterType == 2) return 1;
-            if (masterType == 6) return 5;
+            if (masterType == MasterConstants.ACC_MAST) return MasterConstants.AGRP_MAST;
+            if (masterType == MasterConstants.ITEM_MAST) return MasterConstants.IGRP_MAST;
             return 0;
         }
 

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using Controller.Constants;
 
 namespace Presentation.ViewModels
 {
@@ -120,7 +121,7 @@ namespace Presentation.ViewModels
             {
                 // Any failure while loading the master list yields an empty list, so the dialog
                 // still opens with no options.
-                return OtherServices.getMasterNamesList(21, 0) ?? new List<string>();
+                return OtherServices.getMasterNamesList(MasterConstants.SERIES_MAST, 0) ?? new List<string>();
             }
             catch
             {

@@ -231,7 +231,7 @@ namespace Presentation.ViewModels
             // A ticked branch whose name resolves to code 0 is dropped silently. If every ticked
             // branch is dropped this way, the warning below is shown.
             var branches = Branches.Where(b => b.IsChecked)
-                                   .Select(b => new SyncBranchRef { Code = MasterHelper.MasterName2CodeIfExist(b.Name, 24), Name = b.Name })
+                                   .Select(b => new SyncBranchRef { Code = MasterHelper.MasterName2CodeIfExist(b.Name, MasterConstants.BRANCH_MAST), Name = b.Name })
                                    .Where(b => b.Code != 0).ToList();
             var branchCodes = branches.Select(b => b.Code).ToList();
             if (branchCodes.Count < 1)
@@ -588,7 +588,7 @@ namespace Presentation.ViewModels
             if (IsHeadOffice)
             {
                 //HO only lists series its targeted branch(es) can actually receive
-                var selectedBranches = Branches.Where(b => b.IsChecked).Select(b => (long)MasterHelper.MasterName2CodeIfExist(b.Name, 24)).Where(c => c != 0).ToList();
+                var selectedBranches = Branches.Where(b => b.IsChecked).Select(b => (long)MasterHelper.MasterName2CodeIfExist(b.Name, MasterConstants.BRANCH_MAST)).Where(c => c != 0).ToList();
                 if (selectedBranches.Count == 0)
                 {
                     PopupService.Instance.ShowWarning("Invalid Data !!", "Please select valid Branch name.");

@@ -434,7 +434,7 @@ namespace Presentation.ViewModels
 
             MasterFormHelper.PendingMasterCallback = onCreated;
             MasterFormHelper.OpenAddMasterForm(
-                26,
+                MasterConstants.MAST_SERIES_GRP_MAST,
                 false,
                 () =>
                 {
@@ -523,7 +523,7 @@ namespace Presentation.ViewModels
             {
                 // The branch code is looked up again here because, during the save chain, the
                 // branch may not yet exist and _branchCode may be 0.
-                int rbCode = MasterHelper.MasterName2CodeIfExist((p_BranchName ?? "").Trim(), 24);
+                int rbCode = MasterHelper.MasterName2CodeIfExist((p_BranchName ?? "").Trim(), MasterConstants.BRANCH_MAST);
                 bool tagged = ifBranchTaggedInAnyUser(rbCode, out string taggedUsers);
                 tagLog($"createUserForBranch CLOSE: branch='{p_BranchName}' codeNow={rbCode} taggedNow={tagged} users='{taggedUsers}' formBranchName='{BranchName}'");
                 if (!string.IsNullOrWhiteSpace(BranchName))
@@ -699,7 +699,7 @@ namespace Presentation.ViewModels
         /// </summary>
         private void writeData2Object()
         {
-            _branchMast.MasterType        = (short)24;
+            _branchMast.MasterType        = MasterConstants.BRANCH_MAST;
             _branchMast.BranchName        = (BranchName ?? "").Trim();
             _branchMast.BranchAlias       = Alias ?? "";
             _branchMast.StateCode         = CommonFnc.stateName2Code(SpecifyState);
@@ -709,7 +709,7 @@ namespace Presentation.ViewModels
             if (_branchMast.SpecifyVchSeriesGrp)
             {
                 _branchMast.VchSeriesGrpName = VoucherSeriesGroup ?? "";
-                _branchMast.VchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(VoucherSeriesGroup ?? "", 51);
+                _branchMast.VchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(VoucherSeriesGroup ?? "", MasterConstants.VCH_SERIES_GRP_MAST);
                 _branchMast.DisableVchSeriesFilterOnReport = DisableVoucherSeriesGroupFilter == "Y";
             }
             else
@@ -723,7 +723,7 @@ namespace Presentation.ViewModels
             // itself is stored empty.
             if (_branchMast.SpecifyMasterSeriesGrp)
             {
-                _branchMast.MasterSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(MasterSeriesGroup ?? "", 26);
+                _branchMast.MasterSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(MasterSeriesGroup ?? "", MasterConstants.MAST_SERIES_GRP_MAST);
                 _branchMast.MastSeriesGrpName = "";
                 _branchMast.DisableMastSeriesFilterOnReport = DisableMasterSeriesGroupFilter == "Y";
             }
@@ -806,7 +806,7 @@ namespace Presentation.ViewModels
                 dto.MCNameCol.Add(_mcName);
             foreach (var mc in dto.MCNameCol)
             {
-                int mcCode = MasterHelper.MasterName2CodeIfExist(mc, 11);
+                int mcCode = MasterHelper.MasterName2CodeIfExist(mc, MasterConstants.MC_MAST);
                 if (mcCode != 0) MaterialCentreNames.Add(mc);    // filter mc that no longer exists in master
             }
             CompanyName = dto.CompName;
@@ -858,7 +858,7 @@ namespace Presentation.ViewModels
         /// </summary>
         public void validateBranchName()
         {
-            _branchCode = MasterHelper.MasterName2CodeIfExist((BranchName ?? "").Trim(), 24);
+            _branchCode = MasterHelper.MasterName2CodeIfExist((BranchName ?? "").Trim(), MasterConstants.BRANCH_MAST);
             if (!string.IsNullOrWhiteSpace(BranchName))
             {
                 checkForBranchTaggedinUser();
@@ -965,7 +965,7 @@ namespace Presentation.ViewModels
 
         public void recomputeBranchCode()
         {
-            _branchCode = MasterHelper.MasterName2CodeIfExist((BranchName ?? "").Trim(), 24);
+            _branchCode = MasterHelper.MasterName2CodeIfExist((BranchName ?? "").Trim(), MasterConstants.BRANCH_MAST);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace Presentation.ViewModels
                 TitleText = "Branch Master - Modify";
                 BranchName = branchName;
                 _originalBranchName = branchName;
-                _code = MasterHelper.MasterName2CodeIfExist(branchName ?? "", 24);
+                _code = MasterHelper.MasterName2CodeIfExist(branchName ?? "", MasterConstants.BRANCH_MAST);
             }
         }
 
@@ -160,7 +160,7 @@ namespace Presentation.ViewModels
                 {
                     var dto = new BranchDTO
                     {
-                        MasterType = 24,
+                        MasterType = MasterConstants.BRANCH_MAST,
                         BranchName = branchName,
                         StateCode = CompSettings.State,
                         ITCTaggingReq = true
@@ -170,7 +170,7 @@ namespace Presentation.ViewModels
                 else
                 {
                     var existing = _branchService.getBranch(_originalBranchName) ?? new BranchDTO();
-                    existing.MasterType = 24;
+                    existing.MasterType = MasterConstants.BRANCH_MAST;
                     existing.BranchName = branchName;
                     ok = _branchService.modifyBranch(_originalBranchName, existing, ref msg);
                 }
@@ -294,7 +294,7 @@ namespace Presentation.ViewModels
             var gen = userData.generalPermissions ?? (userData.generalPermissions = new UserGeneralPermissionsDTO());
 
             // Link voucher series group if it exists
-            if (MasterHelper.MasterName2CodeIfExist(branchName, 51) != 0)
+            if (MasterHelper.MasterName2CodeIfExist(branchName, MasterConstants.VCH_SERIES_GRP_MAST) != 0)
             {
                 gen.specifyVchSeriesGrp = true;
                 gen.vchSeriesGrpName = branchName;
@@ -336,7 +336,7 @@ namespace Presentation.ViewModels
 
         private void createMC(string branchName)
         {
-            if (MasterHelper.MasterName2CodeIfExist(branchName, 11) != 0) return;
+            if (MasterHelper.MasterName2CodeIfExist(branchName, MasterConstants.MC_MAST) != 0) return;
 
             int curStockGrp = 0;
             try { curStockGrp = Convert.ToInt32(Controller.BusyObjects.BusyObj.os.GetFirstMasterCode((short)10)); } catch { curStockGrp = 0; }
@@ -347,7 +347,7 @@ namespace Presentation.ViewModels
 
             var mcDto = new MCMastDTO
             {
-                MasterType = 11,
+                MasterType = MasterConstants.MC_MAST,
                 Code = 0,
                 Name = branchName,
                 Alias = "",
@@ -376,13 +376,13 @@ namespace Presentation.ViewModels
             var branch = _branchService.getBranch(branchName);
             if (branch == null) return;
 
-            branch.MasterType = 24;
+            branch.MasterType = MasterConstants.BRANCH_MAST;
 
             if (seriesGrpCreated)
             {
                 branch.SpecifyVchSeriesGrp = true;
                 branch.VchSeriesGrpName = branchName;
-                branch.VchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(branchName, 51);
+                branch.VchSeriesGrpCode = MasterHelper.MasterName2CodeIfExist(branchName, MasterConstants.VCH_SERIES_GRP_MAST);
             }
 
             if (mcCreated)
