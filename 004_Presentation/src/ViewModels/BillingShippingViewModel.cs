@@ -550,7 +550,7 @@ namespace Presentation.ViewModels
                     // before form display is prepared.
                     if (_billingData.StateCode == 0 && !string.IsNullOrWhiteSpace(_billingData.tmpStateName))
                     {
-                        _billingData.StateCode = masterRepo.getMasterCode(_billingData.tmpStateName.Trim(), 56);
+                        _billingData.StateCode = masterRepo.getMasterCode(_billingData.tmpStateName.Trim(), MasterConstants.STATE_MAST);
                     }
                     else if (_billingData.StateCode == 0 && _partyStateCode > 0)
                     {
@@ -810,7 +810,7 @@ namespace Presentation.ViewModels
                         .Resolve<Controller.Interfaces.IMasterServiceRepository>();
                     if (masterRepo != null)
                     {
-                        _billingData.StateCode = masterRepo.getMasterCode(SelectedState.Trim(), 56);
+                        _billingData.StateCode = masterRepo.getMasterCode(SelectedState.Trim(), MasterConstants.STATE_MAST);
                         // Store state name alongside the code
                         _billingData.tmpStateName = SelectedState.Trim();
                     }
@@ -990,7 +990,7 @@ namespace Presentation.ViewModels
             {
                 // Returns the result of masterName2CodeIfExist for the trimmed name.
                 // ValidateGSTINAgainstState skips the check for any code of 0 or less.
-                return Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectedState.Trim(), 56);
+                return Controller.Helpers.MasterHelper.masterName2CodeIfExist(SelectedState.Trim(), MasterConstants.STATE_MAST);
             }
             return 0;
         }
@@ -1062,7 +1062,7 @@ namespace Presentation.ViewModels
                 }
 
                 // Configure for Account Master selection
-                viewModel.MasterType = 2;  // Account master
+                viewModel.MasterType = MasterConstants.ACC_MAST;  // Account master
                 viewModel.RecType = 104;   // Select2 mode
                 viewModel.SearchHint = "Select Party Account";
                 viewModel.MaxElmt = 10;
@@ -1810,7 +1810,7 @@ namespace Presentation.ViewModels
                                 // found keeps stateCode at 0, so the DTO's state is left alone.
                                 stateCode = Controller.Helpers.MasterHelper.MasterName2CodeIfExist(
                                     account.Address.StateName, 
-                                    56);
+                                    MasterConstants.STATE_MAST);
                             }
                         }
 

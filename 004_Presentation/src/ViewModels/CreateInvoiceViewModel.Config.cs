@@ -76,7 +76,7 @@ namespace Presentation.ViewModels
             if (_vchConfig != null && string.Equals(_configSeries, series, StringComparison.OrdinalIgnoreCase)) return;
             _configSeries = series;
             _vchSeriesCode = string.IsNullOrWhiteSpace(series) ? 0
-                : MasterHelper.masterName2CodeIfExist(MasterHelper.series2MasterName(VchType, series), 21);
+                : MasterHelper.masterName2CodeIfExist(MasterHelper.series2MasterName(VchType, series), MasterConstants.SERIES_MAST);
             try { _vchConfig = new VchSeriesConfigService().loadConfig((int)_vchSeriesCode); }
             catch { _vchConfig = null; }
             if (_vchConfig == null) _vchConfig = new VchConfigDTO();
@@ -234,7 +234,7 @@ namespace Presentation.ViewModels
         public bool ShowSettlement { get; set; }
 
         /// <summary>Master code of the party in the party box (0 when not a master).</summary>
-        public long getPartyCode() => string.IsNullOrWhiteSpace(Party) ? 0 : MasterHelper.masterName2CodeIfExist(Party, 2);
+        public long getPartyCode() => string.IsNullOrWhiteSpace(Party) ? 0 : MasterHelper.masterName2CodeIfExist(Party, MasterConstants.ACC_MAST);
 
         /// <summary>The voucher has been audited (modify mode): the save asks first.</summary>
         public bool AuditWarningAtSave => CompSettings.EnableVchAudit && InputMode == 2 && VchCode > 0 && invoiceService.getAuditStatus(VchCode) == 1;
@@ -305,7 +305,7 @@ namespace Presentation.ViewModels
         {
             if (string.IsNullOrWhiteSpace(unitName)) return 0;
             if (!_unitCodes.TryGetValue(unitName, out long code))
-                _unitCodes[unitName] = code = MasterHelper.masterName2CodeIfExist(unitName, 8);
+                _unitCodes[unitName] = code = MasterHelper.masterName2CodeIfExist(unitName, MasterConstants.UNIT_MAST);
             return code;
         }
 
@@ -399,7 +399,7 @@ namespace Presentation.ViewModels
                 dto.ItemEntries.Add(itemDetailOf(r, ++srNo));
                 if (!CommonFnc.IfZero(r.TaxAmt + r.SchgAmt + r.AddSchgAmt)) gstRows.Add(gstRowOf(r, srNo));
                 if (r.OrderRefs?.Count > 0)
-                    dto.AO.Add(new AORADTO { MasterCode1 = MasterHelper.masterName2CodeIfExist(r.ItemName, 6), RefArr = r.OrderRefs.Select(o => { o.ItemSrNo = srNo; return o; }).ToList() });
+                    dto.AO.Add(new AORADTO { MasterCode1 = MasterHelper.masterName2CodeIfExist(r.ItemName, MasterConstants.ITEM_MAST), RefArr = r.OrderRefs.Select(o => { o.ItemSrNo = srNo; return o; }).ToList() });
             }
             foreach (var bs in BillSundries.Where(b => !string.IsNullOrWhiteSpace(b.BSName)))
                 dto.BSDetails.Add(new BSDetail { BSName = bs.BSName, Amt = bs.Amount, PercentVal = bs.Percent });
@@ -665,9 +665,9 @@ namespace Presentation.ViewModels
             return path.Length > 0 ? path : null;
         }
 
-        public void loadItemImage(string itemName) => ItemImagePath = masterImage(itemName, 6);
+        public void loadItemImage(string itemName) => ItemImagePath = masterImage(itemName, MasterConstants.ITEM_MAST);
 
-        public void loadPartyImage(string partyName) => PartyImagePath = masterImage(partyName, 2);
+        public void loadPartyImage(string partyName) => PartyImagePath = masterImage(partyName, MasterConstants.ACC_MAST);
 
         /// <summary>The voucher's image: the file named after its voucher number, as it is attached.</summary>
         public void RefreshVoucherImage()

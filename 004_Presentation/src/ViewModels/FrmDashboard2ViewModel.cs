@@ -1962,7 +1962,7 @@ namespace Presentation.ViewModels
                     },
                         CustomAction1Values = new List<int> { 1, 2 },
                         tmpAmtType = optionsDTO.isPayable ? 2 : 1,
-                        tmpMasterType1 = 1,
+                        tmpMasterType1 = MasterConstants.AGRP_MAST,
                         tmpRecType1 = 2,
                         tmpVchSeriesGrpCode = vchSeriesGrpDefault,
                     };
@@ -2001,11 +2001,11 @@ namespace Presentation.ViewModels
                         options.CustomAction2Value = 1; // All Bills - Default
                         options.Bool5 = false;
                         options.Bool7 = false;
-                        options.tmpMasterType1 = 1;                                // Account level
+                        options.tmpMasterType1 = MasterConstants.AGRP_MAST;                                // Account level
                         // The record type depends on whether bill-by-bill tracking covers all
                         // accounts.
                         options.tmpRecType1    = CompSettings.BillByBillForAllAcc ? 205 : 204;
-                        options.tmpMasterType3 = 56;
+                        options.tmpMasterType3 = MasterConstants.STATE_MAST;
                         options.tmpRecType3    = 56;
                         options.tmpAmtType     = optionsDTO.isPayable ? 2 : 1;     // Payable / Receivable
                         options.tmpVchType     = optionsDTO.isPayable ? 2 : 9;
@@ -2060,9 +2060,9 @@ namespace Presentation.ViewModels
                         CustomAction2Items = new List<string> { "One WH", "Group of WH", "All WH" },
                         CustomAction2Values= new List<int>    { 1, 2, 3 },
                         MasterRange        = 3,
-                        tmpMasterType1     = 5,   // ItemGroup
+                        tmpMasterType1     = MasterConstants.IGRP_MAST,   // ItemGroup
                         tmpRecType1        = 4,   // Product / Stock Item
-                        tmpMasterType2     = 11,  // Warehouse
+                        tmpMasterType2     = MasterConstants.MC_MAST,  // Warehouse
                         tmpRecType2        = 10,
                         Chs1               = "T",
                         tmpChsList         = "TtBb",
@@ -2097,9 +2097,9 @@ namespace Presentation.ViewModels
                         CustomAction2Items  = new List<string> { "All Items", "Group of Items", "One Item" },
                         CustomAction2Values = new List<int>    { 3, 2, 1 },
                         MCRange                    = 3,
-                        tmpMasterType1             = 5,    // ItemGroup
+                        tmpMasterType1             = MasterConstants.IGRP_MAST,    // ItemGroup
                         tmpRecType1                = 4,    // Product / Stock Item
-                        tmpMasterType2             = 11,   // Warehouse
+                        tmpMasterType2             = MasterConstants.MC_MAST,   // Warehouse
                         tmpRecType2                = 10,
                         IUT                        = 0,
                         Chs1                       = "A",
@@ -2207,7 +2207,7 @@ namespace Presentation.ViewModels
         {
             // The policy returns a series group name, which is looked up as a code. The int cast
             // narrows whatever the lookup returns.
-            vchSeriesGrpCode = MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), 51);
+            vchSeriesGrpCode = MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), MasterConstants.VCH_SERIES_GRP_MAST);
         }
     }
 }

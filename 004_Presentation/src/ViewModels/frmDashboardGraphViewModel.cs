@@ -407,7 +407,7 @@ namespace Presentation.ViewModels
         {
             // The code is looked up once, when the view model is built. Reports read it only when
             // the permission check in createRepoptions allows it.
-            vchSeriesGrpCode = MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), 51);
+            vchSeriesGrpCode = MasterHelper.masterName2CodeIfExist(GeneralPermissionPolicy.vchSeriesGrpName().Invoke(), MasterConstants.VCH_SERIES_GRP_MAST);
         }
 
         // Oldest Tran3 date, fetched once and cached for the VM's lifetime.
@@ -441,7 +441,7 @@ namespace Presentation.ViewModels
                         AnyStartDate = getTran3OldestDate(), AnyEndDate = currEndDate, AnyRepDate = currEndDate, AccRange = 3, ShowVal = true,
                         FixFilterAmtType = true, StrCustomAction1 = optionsDTO.isPayable ? "Amount Payable for": "Amount Receivable for", CustomAction1Value = 1,
                         CustomAction1Items = new List<string> { "All Accounts", "Group of Accounts" }, CustomAction1Values = new List<int> { 1, 2 },
-                        tmpAmtType = optionsDTO.isPayable ? 2 : 1, tmpMasterType1 = 1, tmpRecType1 = 2, tmpVchSeriesGrpCode = localVchSeriesGrpCode
+                        tmpAmtType = optionsDTO.isPayable ? 2 : 1, tmpMasterType1 = MasterConstants.AGRP_MAST, tmpRecType1 = 2, tmpVchSeriesGrpCode = localVchSeriesGrpCode
                     };
                 case 201:
                     return new RepOptionsDTO
@@ -450,8 +450,8 @@ namespace Presentation.ViewModels
                         AnyStartDate = getTran3OldestDate(), AnyEndDate = currEndDate, AnyRepDate = currEndDate, MasterRange = 3, ShowVal = true,
                         CustomAction1Value = 3,  CustomAction1Items = new List<string> { "One Account", "Group of Account", "All Account" },
                          CustomAction2Value = 1, Bool5 = false, Bool7 = false,
-                        tmpMasterType1 = 1, tmpRecType1 = CompSettings.BillByBillForAllAcc ? 205 : 204,
-                        tmpMasterType3 = 56 ,tmpRecType3 = 56,
+                        tmpMasterType1 = MasterConstants.AGRP_MAST, tmpRecType1 = CompSettings.BillByBillForAllAcc ? 205 : 204,
+                        tmpMasterType3 = MasterConstants.STATE_MAST ,tmpRecType3 = 56,
                         tmpAmtType = optionsDTO.isPayable ? 2 : 1, tmpVchType = optionsDTO.isPayable ? 2 : 9,
                         EntryStatus = optionsDTO.isPending ? 1 : 2, Chs1 = "D", tmpVchSeriesGrpCode = localVchSeriesGrpCode
                     };
@@ -469,7 +469,7 @@ namespace Presentation.ViewModels
                         RepID = repid, StartDate = currStartDate, EndDate = currEndDate, RepDate = currEndDate, AnyStartDate = currStartDate,
                         AnyEndDate = currEndDate, FormatType = 1, CustomAction1Value = 1, CustomAction1Items = new List<string> { "All Items", "Group of Items", "Selected Items" },
                         CustomAction1Values = new List<int> { 1, 2, 3 }, Int1 = 1, CustomAction2Value = 3, CustomAction2Items = new List<string> { "One WH", "Group of WH", "All WH" },
-                        CustomAction2Values = new List<int> { 1, 2, 3 }, MasterRange = 3, tmpMasterType1 = 5, tmpRecType1 = 4, tmpMasterType2 = 11, tmpRecType2 = 10,
+                        CustomAction2Values = new List<int> { 1, 2, 3 }, MasterRange = 3, tmpMasterType1 = MasterConstants.IGRP_MAST, tmpRecType1 = 4, tmpMasterType2 = MasterConstants.MC_MAST, tmpRecType2 = 10,
                         Chs1 = "T", tmpChsList = "TtBb", BlockAccMastInReportForCustomColumn = true, BlockInvVchInReportForCustomColumn = true,
                         BlockAccVchInReportForCustomColumn = true, tmpVchSeriesGrpCode = localVchSeriesGrpCode
                     };
