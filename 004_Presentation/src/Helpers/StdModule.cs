@@ -747,14 +747,14 @@ namespace Presentation.Helpers
                     p_Vchcode);
 
                 // Convert price to the selected unit
-                bool isSalesOrCR = (p_VchType == VoucherConstants.PRODUCTION ||
+                bool isProductionOrUnassemble = (p_VchType == VoucherConstants.PRODUCTION ||
                                    p_VchType == VoucherConstants.UNASSEMBLE);
 
                 // For VchType 6 or 7, where the grid unit is not the main unit, the main-unit
                 // price is scaled up to the selected unit. Example: a main price of 4 with
                 // tmpMainUCFactor 12 gives 48. This is applied only for items with an alt or
                 // packing unit.
-                if (isSalesOrCR &&
+                if (isProductionOrUnassemble &&
                     CommonFnc.CompareStr(p_ItemData.UnitName, itemMast.MainUnitName, false) != 0)
                 {
                     if (itemMast.AltUnitReq || itemMast.PackingUnitReq)

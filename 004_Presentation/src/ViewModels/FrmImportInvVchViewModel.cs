@@ -1444,9 +1444,9 @@ namespace Presentation.ViewModels
                           || isHeaderRequiredAndUnmapped("EXECUTIVE_NAME");
             // Stock Journal never enables the party field. Type 31 enables it, as the executive,
             // only when executives are enabled in indents.
-            bool notStockJ = _currentVchType != VoucherConstants.STOCK_TRANSFER;
+            bool notStockTransfer = _currentVchType != VoucherConstants.STOCK_TRANSFER;
             bool notIsUnOrParCondition = _currentVchType != VoucherConstants.PURCHASE_INDENT || CompSettings.EnableExecutiveInIndent;
-            IsPartyNameEnabled = accReq && notStockJ && notIsUnOrParCondition;
+            IsPartyNameEnabled = accReq && notStockTransfer && notIsUnOrParCondition;
 
             // --- Warehouse ---
             bool mcReq = isHeaderRequiredAndUnmapped("MC_NAME") && CompSettings.MultiGodown;

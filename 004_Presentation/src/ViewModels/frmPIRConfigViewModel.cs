@@ -368,10 +368,10 @@ namespace Presentation.ViewModels
             int lDecimal = CompSettings.CurDecimal;
             int lItemDecimal = CompSettings.ItemwiseDiscDecimal;
             // VchType 2 shows purchase price headers. Any other value shows sale price headers.
-            bool isSales = VchType == VoucherConstants.PURCHASE;
-            string lPriceHdr = isSales ? "Purc. Price" : "Sale Price";
-            string lPriceDUHdr = isSales ? "Purc. Price(DU)" : "Sale Price(DU)";
-            string lPricePUHdr = isSales ? "Purc. Price(Pckg.)" : "Sale Price(Pckg.)";
+            bool isPurchase = VchType == VoucherConstants.PURCHASE;
+            string lPriceHdr = isPurchase ? "Purc. Price" : "Sale Price";
+            string lPriceDUHdr = isPurchase ? "Purc. Price(DU)" : "Sale Price(DU)";
+            string lPricePUHdr = isPurchase ? "Purc. Price(Pckg.)" : "Sale Price(Pckg.)";
             string lItemHdr = (IsPartyItemWise || IsPartyGroupItemWise) ? "Item" : "Item Group";
 
             List<PirColumn> item = new List<PirColumn>
