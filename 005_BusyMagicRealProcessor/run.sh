@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts the BusyMagicRealProcessor service here under Mono, with what it talks to, all on 127.0.0.1:
 #   - prosody (Debian's package) as the XMPP server, on 127.0.0.1:5222, host name 127.0.0.1, with a user for each
-#     line of the company folders' BusyMagicReal/UserMapping.txt and the receiving user mapp-user;
+#     line of the company folders' BusyMagicReal/UserMapping.txt and the receiving user mapp-user; it offers STARTTLS
+#     with a certificate for 127.0.0.1 ($RUN/prosody/certs), which the service trusts in its own Mono store ($RUN/mono-config);
 #   - the config API stand-in (stubs/XmppConfigApi) on the APIBaseUrl of App.config, answering 127.0.0.1:5222;
 #   - the service itself with mono-service (Debian's mono-4.0-service), from a copy of its build in $RUN/service
 #     whose Datapath.txt and SharedFolderPath.txt point at the folders $RUN/company and $RUN/shared.
@@ -45,10 +46,13 @@ if [ ! -s "$MAP" ]; then
   echo "0001~|~Demo Company~|~2026~|~0~|~demo-company~|~demo-pass~|~1~|~$RUN/engine~|~$RUN/company/data" > "$MAP"
 fi
 [ -f "$RUN/mapp-user.txt" ] || echo "mapp-pass" > "$RUN/mapp-user.txt"
+[ -f "$RUN/prosody/certs/$HOST.crt" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=$HOST" \
+  -addext "subjectAltName=IP:$HOST" -keyout "$RUN/prosody/certs/$HOST.key" -out "$RUN/prosody/certs/$HOST.crt" 2>/dev/null
+XDG_CONFIG_HOME="$RUN/mono-config" cert-sync --user "$RUN/prosody/certs/$HOST.crt" >/dev/null
 
 CFG="$RUN/prosody/prosody.cfg.lua"
 cat > "$CFG" <<EOF
--- prosody for BusyMagicRealProcessor: plain c2s on $HOST:$XMPP_PORT only (no TLS, no s2s), PLAIN sign-in.
+-- prosody for BusyMagicRealProcessor: c2s on $HOST:$XMPP_PORT only (STARTTLS, no s2s), PLAIN sign-in.
 run_as_root = true
 pidfile = "$RUN/prosody/prosody.pid"
 data_path = "$RUN/prosody/data"
@@ -58,8 +62,8 @@ interfaces = { "$HOST" }
 c2s_ports = { $XMPP_PORT }
 c2s_direct_tls_ports = { }
 s2s_ports = { }
-modules_enabled = { "roster"; "saslauth"; "disco"; "ping"; "offline"; "posix" }
-modules_disabled = { "s2s"; "tls" }
+modules_enabled = { "roster"; "saslauth"; "tls"; "disco"; "ping"; "offline"; "posix" }
+modules_disabled = { "s2s" }
 authentication = "internal_plain"
 c2s_require_encryption = false
 allow_unencrypted_plain_auth = true
@@ -84,5 +88,5 @@ for i in $(seq 50); do
   (exec 3<>/dev/tcp/$HOST/$XMPP_PORT) 2>/dev/null && (exec 3<>/dev/tcp/127.0.0.1/8787) 2>/dev/null && break
   sleep 0.2
 done
-mono-service -l:"$RUN/service.lock" -d:"$RUN/service" -m:BusyMagicRealProcessor "$RUN/service/BusyMagicRealProcessor.exe"
+XDG_CONFIG_HOME="$RUN/mono-config" mono-service -l:"$RUN/service.lock" -d:"$RUN/service" -m:BusyMagicRealProcessor "$RUN/service/BusyMagicRealProcessor.exe"
 echo "started: prosody on $HOST:$XMPP_PORT, config API on $API_PREFIX, service in $RUN/service (stop: $0 stop)"

@@ -55,17 +55,22 @@ namespace Tests.Service
             File.WriteAllLines(Path.Combine(SameSeries, "UserMapping.txt"), users.Select(u =>
                 string.Join("~|~", u[0], "Company " + u[0], "2026", "0", u[1], u[2], "1", engine, u[3])));
 
-            // prosody: plain c2s on 127.0.0.1 only, PLAIN sign-in, the users above and mapp-user.
+            // prosody: c2s on 127.0.0.1 only, STARTTLS with a certificate for 127.0.0.1 that the service trusts (its own
+            // Mono store, XDG_CONFIG_HOME below), PLAIN sign-in, the users above and mapp-user.
             XmppPort = FreePort();
             string cfg = Path.Combine(Root, "prosody", "prosody.cfg.lua");
             string p = Path.Combine(Root, "prosody");
+            string trust = Path.Combine(Root, "mono-config");
+            Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN={Host} -addext subjectAltName=IP:{Host} " +
+                $"-keyout \"{p}/certs/{Host}.key\" -out \"{p}/certs/{Host}.crt\"");
+            Run("env", $"XDG_CONFIG_HOME=\"{trust}\" cert-sync --user \"{p}/certs/{Host}.crt\"");
             File.WriteAllText(cfg,
                 "run_as_root = true\n" +
                 $"pidfile = \"{p}/prosody.pid\"\ndata_path = \"{p}/data\"\ncertificates = \"{p}/certs\"\n" +
                 $"log = {{ info = \"{p}/prosody.log\"; error = \"{p}/prosody.err\" }}\n" +
                 $"interfaces = {{ \"{Host}\" }}\nc2s_ports = {{ {XmppPort} }}\nc2s_direct_tls_ports = {{ }}\ns2s_ports = {{ }}\n" +
-                "modules_enabled = { \"roster\"; \"saslauth\"; \"disco\"; \"ping\"; \"offline\"; \"posix\" }\n" +
-                "modules_disabled = { \"s2s\"; \"tls\" }\nauthentication = \"internal_plain\"\n" +
+                "modules_enabled = { \"roster\"; \"saslauth\"; \"tls\"; \"disco\"; \"ping\"; \"offline\"; \"posix\" }\n" +
+                "modules_disabled = { \"s2s\" }\nauthentication = \"internal_plain\"\n" +
                 "c2s_require_encryption = false\nallow_unencrypted_plain_auth = true\n" +
                 $"VirtualHost \"{Host}\"\n");
             Run("prosodyctl", $"--config \"{cfg}\" register {MappUser} {Host} {MappPassword}");
@@ -97,6 +102,7 @@ namespace Tests.Service
             var psi = new ProcessStartInfo("mono-service",
                 $"--no-daemon -l:\"{Path.Combine(Root, "service.lock")}\" -d:\"{dir}\" \"{Path.Combine(dir, "BusyMagicRealProcessor.exe")}\"");
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            psi.EnvironmentVariables["XDG_CONFIG_HOME"] = trust;
             service = Launch(psi);
             WaitFor(() => users.All(u => Log().Contains("Connected XMPP user: " + u[1])), 60, "the service to sign in its users");
         }

@@ -41,6 +41,18 @@ namespace Tests.Service
         }
 
         [Fact]
+        public void CompanyUsersSignInOverAnEncryptedStream()
+        {
+            // prosody logs "<date> <session>\tinfo\tStream encrypted (...)" for each session that took STARTTLS.
+            string[] log = ServiceFixture.ReadShared(Path.Combine(fx.Root, "prosody", "prosody.log")).Split('\n');
+            string Session(string line) => line.Split('\t')[0].Split(' ').Last();
+            var encrypted = log.Where(l => l.Contains("\tStream encrypted")).Select(Session).ToList();
+            var signIns = log.Where(l => l.Contains("\tAuthenticated as co-")).Select(Session).ToList();
+            Assert.NotEmpty(signIns);
+            Assert.All(signIns, s => Assert.Contains(s, encrypted));
+        }
+
+        [Fact]
         public void MessageToCompanyUserReachesEngineWithItsBody()
         {
             using (var mapp = fx.ConnectMappUser())

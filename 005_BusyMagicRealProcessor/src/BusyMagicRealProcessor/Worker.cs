@@ -1216,7 +1216,7 @@ namespace BusyMagicRealProcessor
                     LoadXMPPConfigFromAPI();
                 }
 
-                XmppClient newClient = new XmppClient(xmppHost, xmppUser, password, xmppPort, false);
+                XmppClient newClient = new XmppClient(xmppHost, xmppUser, password, xmppPort, true);
                 newClient.Connect();
 
                 newClient.Message += (s, e) =>
