@@ -18,6 +18,7 @@ namespace Infrastructure.Migrations
                 .Index(t => t.Name, unique: true);
             
             AddColumn("dbo.Users", "UserRoleRoleId", c => c.Int(nullable: false));
+            Sql("IF EXISTS (SELECT 1 FROM dbo.Users) BEGIN INSERT INTO dbo.UserRoles (Name) VALUES ('User'); UPDATE dbo.Users SET UserRoleRoleId = SCOPE_IDENTITY() END");
             CreateIndex("dbo.Users", "UserRoleRoleId");
             AddForeignKey("dbo.Users", "UserRoleRoleId", "dbo.UserRoles", "RoleId", cascadeDelete: true);
         }
