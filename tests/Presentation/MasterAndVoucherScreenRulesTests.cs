@@ -1,6 +1,6 @@
 // Rules below the screens: the voucher configuration's stored codes (FrmVchConfigChild), the inward serial-number
 // entry (ItemSNQtyIn), the advance-reference adjustment (GSTAdvanceRefAdjust), the import screens' master lists,
-// the OCR bill sundry defaults and a stock parameter row's price (MultiStockParamInput).
+// the OCR bill sundry defaults, a stock parameter row's price (MultiStockParamInput) and the copy vouchers dates.
 using System.Collections.Generic;
 using System.Linq;
 using Controller.Authorization.AuthServices;
@@ -134,6 +134,18 @@ namespace Tests.Presentation
             Assert.Equal(OcrBsOptions.AppliedOnTaxable, OcrBsOptions.DefaultAppliedOn(OcrBsOptions.NatureIGST, OcrBsOptions.BasisPercentage));
             Assert.Equal(OcrBsOptions.AppliedOnNettBill, OcrBsOptions.DefaultAppliedOn(OcrBsOptions.NatureDiscount, OcrBsOptions.BasisPercentage));
             Assert.Equal("", OcrBsOptions.DefaultAppliedOn(OcrBsOptions.NatureIGST, OcrBsOptions.BasisAbsolute));
+        }
+
+        [Fact]
+        public void CopyVouchers_OpensWithTheDatesOfItsRange()
+        {
+            // The constructor builds the top bar (WPF images), so the defaults run on a bare instance.
+            var vm = Bare.bare<global::Presentation.ViewModels.CopyVouchersViewModel>();
+            Bare.call(vm, "initializeDefaults");
+            var today = System.DateTime.Today;
+            Assert.Equal("This Month", vm.Range);
+            Assert.Equal(new System.DateTime(today.Year, today.Month, 1).ToString("dd/MM/yyyy"), vm.StartDate);
+            Assert.Equal(today.ToString("dd/MM/yyyy"), vm.EndDate);
         }
     }
 

@@ -166,16 +166,15 @@ namespace Presentation.ViewModels
         {
             SourceTranType = "Direct";
             TargetTranType = "Direct";
-            // Setting Range runs updateDateRange and fills StartDate and EndDate. Lines 160-161
-            // run after it and overwrite both dates with today, so the screen opens with today to
-            // today.
-            Range = "This Month";
             FilterOnSaleType = true;
             FilterOnParty = true;
             FilterOnWH = true;
             SourceTargetSame = true;
             StartDate = System.DateTime.Today.ToString("dd/MM/yyyy");
             EndDate = System.DateTime.Today.ToString("dd/MM/yyyy");
+            // Setting Range runs updateDateRange and fills StartDate and EndDate, so it comes
+            // last and the screen opens with the dates of the range it shows.
+            Range = "This Month";
         }
 
         private bool canExecuteShow(object parameter)
