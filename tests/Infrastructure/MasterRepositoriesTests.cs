@@ -1,10 +1,14 @@
 using System.Collections.Generic;
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Controller.DTOs;
+using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Database.DatabaseContext;
 using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
 using Xunit;
 
 namespace Tests.Infrastructure
@@ -26,6 +30,25 @@ namespace Tests.Infrastructure
             Assert.Contains("already exists", msg);
             Assert.False(repo.createCountry(new Master1Entity { Name = " " }, out _));
             Assert.Null(repo.getCountryByName("Nepal"));
+        }
+
+        [Fact]
+        public void Country_ModifyScreenSave_RenamesTheLoadedRecord()
+        {
+            var svc = new CountryService(new CountryRepository(new InMemoryMasterDbContext()));
+            Assert.True(svc.createCountry(new CountryDTO { Name = "Burma" }, out _));
+            // The modify screen after loading "Burma" (its constructor builds WPF images, so its fields are set here).
+            var vm = (CountryMasterViewModel)FormatterServices.GetUninitializedObject(typeof(CountryMasterViewModel));
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            vm.GetType().GetField("_countryService", flags).SetValue(vm, svc);
+            vm.GetType().GetField("_mode", flags).SetValue(vm, 2);
+            vm.GetType().GetField("_oldName", flags).SetValue(vm, "Burma");
+            vm.CountryName = "Myanmar";
+
+            var dto = (CountryDTO)vm.GetType().GetMethod("populateDTO", flags).Invoke(vm, null);
+            Assert.True(svc.createCountry(dto, out string msg), msg);
+            Assert.Null(svc.getCountryByName("Burma"));
+            Assert.Equal(1001, svc.getCountryByName("Myanmar").Code);
         }
 
         [Fact]

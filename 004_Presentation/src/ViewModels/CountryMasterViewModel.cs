@@ -246,14 +246,15 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Code 0 is always sent, together with the screen's own master type.
+        /// Modify mode sends the code of the record loaded under the old name, so the service
+        /// updates it; create mode sends code 0. The screen's own master type goes with it.
         /// </summary>
         private CountryDTO populateDTO()
         {
             return new CountryDTO
             {
                 Name = CountryName,
-                Code = 0,
+                Code = _mode == 2 ? (_countryService.getCountryByName(_oldName)?.Code ?? 0) : 0,
                 MasterType = _mastType,
                 AddInfo = AddInfo,
                 TinDigit = TinDigit
