@@ -156,10 +156,6 @@ namespace Presentation.ViewModels
 
         private void loginExecute(object obj)
         {
-            // Set before validation, so once login has been attempted, even with empty fields,
-            // notifyClosed no longer closes the company.
-            _loginCompleted = true;
-
             // Only trailing whitespace is removed; leading spaces stay part of the password.
             Password = (Password?.TrimEnd() ?? "");
 
@@ -345,8 +341,8 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Called when the view closes; if login was neither completed nor attempted in full mode,
-        /// the open company is closed.
+        /// Called when the view closes; if login was not completed in full mode, the open company
+        /// is closed.
         /// </summary>
         public void notifyClosed()
         {
