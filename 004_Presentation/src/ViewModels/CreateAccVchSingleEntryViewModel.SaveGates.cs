@@ -125,8 +125,8 @@ namespace Presentation.ViewModels
 
                     var accMast = getCachedAccMast(dr);
                     if (accMast == null) continue;
-                    // Each account is checked only once; with two rows of one account, only the
-                    // first row's amount is compared with the limit.
+                    // Each account is flagged only once: it is marked checked on its first row that
+                    // reaches the limit without a PAN, so a smaller earlier row does not hide a later one.
                     if (accountsCheckedforPAN.Contains(accMast.tmpCode)) continue;
                     if (!MasterHelper.ifPANApplicable(accMast.tmpParentGrpCode)) continue;
 
@@ -143,12 +143,12 @@ namespace Presentation.ViewModels
                         if (accMast.Address.CountryCode != countryIndia) continue;
                     }
 
-                    accountsCheckedforPAN.Add(accMast.tmpCode);
                     var amt = Math.Abs(dr.Amount);
                     // The limit is inclusive: with SRAmt 50000, a row of exactly 50000 without a
                     // PAN triggers the popup.
                     if (CommonFnc.blankStr(accMast.Address?.ITPAN) && amt >= _warningAlarms.SRAmt)
                     {
+                        accountsCheckedforPAN.Add(accMast.tmpCode);
                         string srAmtStr = CommonFnc.formatNum(_warningAlarms.SRAmt, 15, CompSettings.CurDecimal, false, false);
                         // Setting 2 lets the user continue past the warning; any other value other
                         // than 1 blocks the save outright.
