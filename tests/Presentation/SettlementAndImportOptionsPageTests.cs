@@ -55,6 +55,21 @@ namespace Tests.Presentation
         }
 
         [Fact]
+        public void SpecifySettlementDetailsTickedIsStoredAndShownOnReopen()
+        {
+            var config = new VchConfigDTO();
+            var page = new FrmSettlementConfigViewModel();
+            page.SetData(config);
+            page.SpecifySettlementDetails = true;
+            page.OkCommand.Execute(null);
+            Assert.True(page.GetData().AddSettlementDetailsFromUtilityOnly);
+
+            var reopened = new FrmSettlementConfigViewModel();
+            reopened.SetData(new VchConfigDTO { SettlementConfig = page.GetData() });
+            Assert.True(reopened.SpecifySettlementDetails);
+        }
+
+        [Fact]
         public void ModifyingAnItemKeepsItsMasterSeriesGroupOnlyWhenRetainIsTicked()
         {
             var db = new InMemoryMasterDbContext();

@@ -362,9 +362,9 @@ namespace Presentation.ViewModels
             ChequeCanChangeAcc = _settlementConfig.CanChangeChequeAcc;
             ChequeEnforceNarr = _settlementConfig.EnforceChequeNarr;
 
-            // Specify-details always starts unticked (it is saved as off); the print flag shows the
-            // saved TagPrintFormat.
-            SpecifySettlementDetails = false;
+            // Specify-details and the print flag show the saved AddSettlementDetailsFromUtilityOnly
+            // and TagPrintFormat.
+            SpecifySettlementDetails = _settlementConfig.AddSettlementDetailsFromUtilityOnly;
             EnforceFullAdjustment = _settlementConfig.EnforceCompleteAmountAdjustment;
             DefaultSettlementMode = CommonFnc.posDefaultSettlementMode2Str(_settlementConfig.DefaultSettlementMode);
             PostSettlementWithParty = _settlementConfig.PostSettlementWithParty;
@@ -638,7 +638,7 @@ namespace Presentation.ViewModels
 
             _settlementConfig.PostSettlementWithParty = PostSettlementWithParty;
             
-            _settlementConfig.AddSettlementDetailsFromUtilityOnly = false;
+            _settlementConfig.AddSettlementDetailsFromUtilityOnly = SpecifySettlementDetails;
             _settlementConfig.TagPrintFormat = PrintInvoiceAfterSaving;
             
             // The format number is taken only when printing after save is ticked. Otherwise
