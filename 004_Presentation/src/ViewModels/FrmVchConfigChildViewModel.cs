@@ -4690,6 +4690,16 @@ namespace Presentation.ViewModels
                 // First populate the DTO from UI values
                 populateDTO();
                 
+                // Check if can be saved
+                string err = "";
+                // The service gets the last word before anything is written. Its message is shown
+                // as it is returned.
+                if (!_vchSeriesConfigService.canBeSaved(vchConfigDTO, ref err))
+                {
+                    PopupService.Instance.FieldInvalidMsg(err, "Cannot Save");
+                    return;
+                }
+                
                 // Handle optional fields reduction
                 int newNoOfFld = vchConfigDTO.NoOfFld;
                 // Shrinking the optional-field count destroys data already typed into the dropped
@@ -4711,16 +4721,6 @@ namespace Presentation.ViewModels
                     // The baseline moves to the new count, so a second save in the same session
                     // does not ask again or reset the same columns again.
                     _loadedNoOfFld = newNoOfFld;
-                }
-                
-                // Check if can be saved
-                string err = "";
-                // The service gets the last word before anything is written. Its message is shown
-                // as it is returned.
-                if (!_vchSeriesConfigService.canBeSaved(vchConfigDTO, ref err))
-                {
-                    PopupService.Instance.FieldInvalidMsg(err, "Cannot Save");
-                    return;
                 }
                 
                 // Save VchSeriesConfig
