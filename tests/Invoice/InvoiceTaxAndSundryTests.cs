@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Services;
@@ -81,6 +83,20 @@ namespace Tests.Invoice
             var freight = open.BillSundries.First();
             Assert.Equal(("Freight", 2.0, 11.8, false), (freight.BSName, freight.Percent, freight.Amount, freight.AmtOverridden));
             Assert.Equal(("Discount", 1.8, true), (open.BillSundries[1].BSName, open.BillSundries[1].Amount, open.BillSundries[1].AmtOverridden));
+        }
+
+        [Fact]
+        public void SchemeSundryPerMainQty_IsTheRateTimesTheBillQuantity()
+        {
+            // As the check-scheme screen works out a bill scheme's sundry at 3 per main quantity on 10 pens worth 500
+            // (its constructor loads WPF images, so the screen is made without it).
+            var vm = (frmCheckSchemeViewModel)FormatterServices.GetUninitializedObject(typeof(frmCheckSchemeViewModel));
+            const BindingFlags priv = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(frmCheckSchemeViewModel).GetField("_newItemCol", priv).SetValue(vm, new List<ItemDetail> { new ItemDetail { Qty = 10, QtyMainUnit = 10 } });
+            var bs = new BSDetail { tmpBSMast = new BSMastDTO { AmountBasis = 2 }, PercentVal = 3 };
+            typeof(frmCheckSchemeViewModel).GetMethod("UpdateTotalQty", priv).Invoke(vm, null);
+            typeof(frmCheckSchemeViewModel).GetMethod("UpdateBSAmt", priv).Invoke(vm, new object[] { bs, 500.0 });
+            Assert.Equal(30, bs.Amt);
         }
 
         [Fact]

@@ -882,7 +882,7 @@ namespace Presentation.ViewModels
 
         /// <summary>
         /// AmountBasis 0 is a fixed amount, where the scheme value becomes the amount itself. For
-        /// every other basis the value is a rate and the amount is derived from totalAmt.
+        /// every other basis the value is a rate and UpdateBSAmt derives the amount from it.
         /// </summary>
         private void UpdateBSPercentVals(BSDetail bsData, SchemeDetailDTO schemeDet, double totalAmt)
         {
@@ -908,13 +908,16 @@ namespace Presentation.ViewModels
                 return;
 
             double amt = 0;
-            double percentOperatedOn = totalAmt;
+            // Main and alt. quantity bases operate on the bill's quantity totals (UpdateTotalQty);
+            // the others, packaging quantity included, on totalAmt, as the rows carry no packaging
+            // quantity.
+            double percentOperatedOn = bsData.tmpBSMast.AmountBasis == 2 ? m_TotalMainQty
+                : bsData.tmpBSMast.AmountBasis == 3 ? m_TotalAltQty : totalAmt;
             bsData.PercentOperatedOn = percentOperatedOn;
 
             switch (bsData.tmpBSMast.AmountBasis)
             {
-                // Quantity bases multiply the rate by totalAmt directly, so the caller passes a
-                // quantity here rather than a money amount.
+                // Quantity bases multiply the rate by the quantity operated on.
                 case 2: // Main Qty
                 case 3: // Alt. Qty
                 case 5: // Packaging Qty
