@@ -25,7 +25,6 @@ namespace Presentation.Views
             PopulateDropdowns();
 
             // Set BoxType for Custom Controls
-            TxtAmountApplicable.BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.Amount;
             TxtPinCode.MaxChar = 8;
             TxtAmountB2BB2C.BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.Amount;
             TxtAmountB2BB2C2.BoxType = Presentation.Controls.QuaraNex.BoxTypeEnum.Amount;
