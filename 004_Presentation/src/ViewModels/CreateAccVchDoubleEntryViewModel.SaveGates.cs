@@ -134,9 +134,9 @@ namespace Presentation.ViewModels
             // whether to continue. Any other value blocks the save.
             if (_warningAlarms != null && _warningAlarms.SaleReceiptPAN != 1)
             {
-                // Each account is checked at most once, so a party that appears on several rows
-                // gets only one prompt. Only the first row that passes the filters is measured
-                // against the threshold.
+                // Each account is flagged at most once, so a party that appears on several rows
+                // gets only one prompt: it is marked checked on its first row that reaches the
+                // threshold without a PAN, so a smaller earlier row does not hide a later one.
                 var _checkedPANAccIds = new HashSet<long>();
                 // When Country is 1, this looks up the code of country 1 in master type 55. Party
                 // accounts whose address carries a different country code are skipped below.
@@ -156,13 +156,13 @@ namespace Presentation.ViewModels
                     // An account with no address is not skipped by the country filter, so it still
                     // reaches the PAN test.
                     if (CompSettings.Country == 1 && _panAccMast.Address != null && _panAccMast.Address.CountryCode != _vchNaIndiaCodePAN) continue;
-                    _checkedPANAccIds.Add(_panAccMast.tmpCode);
                     // The threshold is compared on the absolute debit amount, or the credit amount
                     // when debit is not positive. For example, with SRAmt = 50000, a 50000 credit
                     // row with a blank PAN triggers the rule because the test is >=.
                     double _panTransAmt = Math.Abs(_panEntry.Debit > 0 ? _panEntry.Debit : _panEntry.Credit);
                     if (CommonFnc.blankStr(_panAccMast.Address?.ITPAN) && _panTransAmt >= _warningAlarms.SRAmt)
                     {
+                        _checkedPANAccIds.Add(_panAccMast.tmpCode);
                         var _panAmtStr = CommonFnc.formatNum(_warningAlarms.SRAmt, 15, CompSettings.CurDecimal, false, false);
                         if (_warningAlarms.SaleReceiptPAN == 2)
                         {
