@@ -49,6 +49,15 @@ namespace Tests.Heimdall
             Assert.Throws<ArgumentException>(() => new SubjectName("o", "a__taskkeyvalue=K").TransformedName);
         }
 
+        [Fact]
+        public void ElementPositionsFollowTheNamingOrder()
+        {
+            Assert.Equal(0, SubjectNameElement.FromString("project=proj").Position);
+            Assert.Equal(2, SubjectNameElement.FromString("task=t1").Position);
+            Assert.Equal(5, SubjectNameElement.FromString("dateofgeneration=d").Position);
+            Assert.Equal(6, SubjectNameElement.FromString("x=y").Position);
+        }
+
         /// <summary>
         /// The writer names its file after the time and puts it at the program folder's path; where
         /// that path lacks its closing separator (Mono) the file lands beside the folder, its name

@@ -14,7 +14,7 @@ namespace Heimdall.SubjectNaming.Domain
             IEnumerable<Transformation> sequence, SubjectNameElementType elementType)
         {
             var indexInSequence = sequence.ToList()
-                .FindIndex(trans => trans.Is(elementType) || trans.Value == elementType.ToString().ToLower());
+                .FindIndex(trans => trans.Is(elementType) || trans.Value == new Transformation(elementType).Value);
 
             if (indexInSequence == -1)
                 indexInSequence = sequence.Count();
