@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Controller.DTOs;
 using Controller.Services;
 using Domain.Entities;
@@ -38,14 +37,14 @@ namespace Tests.Infrastructure
             var svc = new CountryService(new CountryRepository(new InMemoryMasterDbContext()));
             Assert.True(svc.createCountry(new CountryDTO { Name = "Burma" }, out _));
             // The modify screen after loading "Burma" (its constructor builds WPF images, so its fields are set here).
-            var vm = (CountryMasterViewModel)FormatterServices.GetUninitializedObject(typeof(CountryMasterViewModel));
+            var vm = Tests.Presentation.Bare.bare<CountryMasterViewModel>();
             var flags = BindingFlags.NonPublic | BindingFlags.Instance;
             vm.GetType().GetField("_countryService", flags).SetValue(vm, svc);
             vm.GetType().GetField("_mode", flags).SetValue(vm, 2);
             vm.GetType().GetField("_oldName", flags).SetValue(vm, "Burma");
             vm.CountryName = "Myanmar";
 
-            var dto = (CountryDTO)vm.GetType().GetMethod("populateDTO", flags).Invoke(vm, null);
+            var dto = (CountryDTO)Tests.Presentation.Bare.call(vm, "populateDTO");
             Assert.True(svc.createCountry(dto, out string msg), msg);
             Assert.Null(svc.getCountryByName("Burma"));
             Assert.Equal(1001, svc.getCountryByName("Myanmar").Code);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Services;
@@ -90,12 +89,12 @@ namespace Tests.Invoice
         {
             // As the check-scheme screen works out a bill scheme's sundry at 3 per main quantity on 10 pens worth 500
             // (its constructor loads WPF images, so the screen is made without it).
-            var vm = (frmCheckSchemeViewModel)FormatterServices.GetUninitializedObject(typeof(frmCheckSchemeViewModel));
+            var vm = Tests.Presentation.Bare.bare<frmCheckSchemeViewModel>();
             const BindingFlags priv = BindingFlags.NonPublic | BindingFlags.Instance;
             typeof(frmCheckSchemeViewModel).GetField("_newItemCol", priv).SetValue(vm, new List<ItemDetail> { new ItemDetail { Qty = 10, QtyMainUnit = 10 } });
             var bs = new BSDetail { tmpBSMast = new BSMastDTO { AmountBasis = 2 }, PercentVal = 3 };
-            typeof(frmCheckSchemeViewModel).GetMethod("UpdateTotalQty", priv).Invoke(vm, null);
-            typeof(frmCheckSchemeViewModel).GetMethod("UpdateBSAmt", priv).Invoke(vm, new object[] { bs, 500.0 });
+            Tests.Presentation.Bare.call(vm, "UpdateTotalQty");
+            Tests.Presentation.Bare.call(vm, "UpdateBSAmt", bs, 500.0);
             Assert.Equal(30, bs.Amt);
         }
 
