@@ -2352,16 +2352,16 @@ namespace Presentation.ViewModels
 
             if (currentValue == 2) // Changed to Not Applicable
             {
-                var confirmPage = new FrmOptions("Update default value in all items for not maintaining stock as", "Applicable", "Cancel", "", true);
+                var confirmPage = new FrmOptions("Update default value in all items for not maintaining stock as", "Not Applicable", "Cancel", "", true);
                 object confirmPageData = confirmPage.DataContext;
 
                 if (confirmPageData is FrmOptionsViewModel vm)
                 {
                     vm.RequestClose += (s, e) =>
                     {
-                        // Option 1 is the first button ("Applicable"). Any other answer, including
+                        // Option 1 is the first button ("Not Applicable"). Any other answer, including
                         // cancel, restores the previous selection.
-                        if (vm.SelectedOption == 1) // Applicable
+                        if (vm.SelectedOption == 1) // Not Applicable
                         {
                             try
                             {
