@@ -146,6 +146,8 @@ namespace Presentation.Controls
             // Work that depends on DataContext waits for Loaded, since the DataContext is usually
             // not inherited yet while the constructor runs.
             this.Loaded += TopBarMenuMaster_Loaded;
+            // Leaving the tree detaches the bar's favourite handlers; Loaded attaches them again.
+            this.Unloaded += (s, e) => getTopBarViewModel()?.ListenToFavorites(false);
         }
 
         private void BackButton_Click(object sender, RoutedEventArgs e)
@@ -173,6 +175,7 @@ namespace Presentation.Controls
             // below is skipped.
             if (vm != null)
             {
+                vm.ListenToFavorites(true);
                 vm.UpdateStarState();
                 return;
             }
@@ -186,6 +189,7 @@ namespace Presentation.Controls
                 {
                     if (item is TopBarMenuMasterViewModel itemVm)
                     {
+                        itemVm.ListenToFavorites(true);
                         itemVm.UpdateStarState();
                         break;
                     }

@@ -307,8 +307,20 @@ namespace Presentation.ViewModels
             // Listen for favorite changes from anywhere in the app.
             // This keeps the TopBar star icon in sync when the bookmark is removed elsewhere.
             FavoritesService.FavoriteRemoved += OnFavoriteRemoved;
-            // The handlers are attached to static events and are never detached here. As a result,
-            // the service keeps each instance alive and goes on calling it.
+            // The events are static, so the bar control detaches the handlers when it is unloaded
+            // (ListenToFavorites) and the service does not keep a closed form's bar alive.
+            FavoritesService.FavoriteAdded += OnFavoriteAdded;
+        }
+
+        /// <summary>
+        /// Attaches (true) or detaches (false) the favourite handlers; attaching again keeps one pair.
+        /// </summary>
+        public void ListenToFavorites(bool listen)
+        {
+            FavoritesService.FavoriteRemoved -= OnFavoriteRemoved;
+            FavoritesService.FavoriteAdded -= OnFavoriteAdded;
+            if (!listen) return;
+            FavoritesService.FavoriteRemoved += OnFavoriteRemoved;
             FavoritesService.FavoriteAdded += OnFavoriteAdded;
         }
 
