@@ -210,8 +210,8 @@ namespace MasterBarCodeInfra
             // before it is stored. The updates and the log insert run only when a ComponentMaster
             // row exists for @CommonCompAttID at @Location; otherwise nothing beyond the optional
             // insert is written. When no common-attribute option exists, @ErrorDesc stays NULL and
-            // ISNULL logs an empty description. The insert's MSD digit columns are read from
-            // MSD_NoOfDigitsAfterDecimalPoint and MSD_NoOfOccurenceIndicator, exactly as selected.
+            // ISNULL logs an empty description. The insert's MSD digit columns are read from the
+            // same-named MSD_NoOfDigitsBeforeDecimalPoint and MSD_NoOfDigitsAfterDecimalPoint.
             // The ELSE branches of the CASE expressions fall back to type 1 and the unit Qty when
             // no rule matches. Because a user named SuperUser also triggers the debug PRINT, that
             // message can show up without debug mode being set.
@@ -347,8 +347,8 @@ namespace MasterBarCodeInfra
 				DECLARE @MSD_NoOfDigitsBeforeDecimalPoint INT;
 		        DECLARE @MSD_NoOfDigitsAfterDecimalPoint INT;
 
-				SELECT @MSD_NoOfDigitsBeforeDecimalPoint = MSD.MSD_NoOfDigitsAfterDecimalPoint,
-						@MSD_NoOfDigitsAfterDecimalPoint = MSD.MSD_NoOfOccurenceIndicator
+				SELECT @MSD_NoOfDigitsBeforeDecimalPoint = MSD.MSD_NoOfDigitsBeforeDecimalPoint,
+						@MSD_NoOfDigitsAfterDecimalPoint = MSD.MSD_NoOfDigitsAfterDecimalPoint
 				FROM [dbo].[MasStockDetails] MSD WITH(NOLOCK)
 				WHERE MSD.MSD_StockParaID = @CompID
 					AND MSD.MSD_StockParaType = 3
