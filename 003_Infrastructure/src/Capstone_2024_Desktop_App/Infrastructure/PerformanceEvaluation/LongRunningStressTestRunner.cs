@@ -44,10 +44,7 @@ namespace Capstone_2024_Desktop_App.Infrastructure.PerformanceEvaluation
                         if (DateTime.UtcNow >= deadline)
                         {
                             Console.WriteLine("Maximum duration reached. Ending the test.");
-                            // On timeout the full operationsPerThread is added, not the number
-                            // left, so the count can exceed the calls made: 2 done of 5 adds 5,
-                            // counting 7.
-                            Interlocked.Add(ref operationsCompleted, operationsPerThread);
+                            // The calls left are not made, so nothing more is counted.
                             return;
                         }
 
