@@ -24,10 +24,9 @@ namespace NorroTo.Services
         }
 
         /// <summary>
-        /// Two writes that are not atomic: the client's status goes to Archive through its own
-        /// connection, then the archive record is created through the repository. If the second
-        /// write fails, the client stays archived with no TransferArchive row, and the catch prints
-        /// the error and rethrows it.
+        /// Two writes: the client's status goes to Archive through its own connection, then the
+        /// archive record is created through the repository. If the second write fails, the client
+        /// is written back as it was read, and the catch prints the error and rethrows it.
         /// </summary>
         public async Task TransferToArchive(int id, DateTime date, int reasonId, DateTime dateReason, 
                                             string info, DateTime datePasport, string personId)
@@ -56,16 +55,25 @@ namespace NorroTo.Services
                 var client = result.AdaptDTO();
                 await dataBase.DoSqlAsync(ClientSql.UpdateClient , client);
                 
-                await _service.CreateTransferToArchive(new TransferArchive
+                try
                 {
-                    ClientId = id,
-                    Date = date,
-                    ReasonId = reasonId,
-                    DateAppearance = dateReason,
-                    Info = info,
-                    DatePassport = datePasport,
-                    PersonId = personId
-                });
+                    await _service.CreateTransferToArchive(new TransferArchive
+                    {
+                        ClientId = id,
+                        Date = date,
+                        ReasonId = reasonId,
+                        DateAppearance = dateReason,
+                        Info = info,
+                        DatePassport = datePasport,
+                        PersonId = personId
+                    });
+                }
+                catch
+                {
+                    // No archive record: the client goes back to the status and date it was read with.
+                    await dataBase.DoSqlAsync(ClientSql.UpdateClient, res.FirstOrDefault());
+                    throw;
+                }
 
                 await dataBase.CloseConnection();
             }
