@@ -2557,7 +2557,7 @@ namespace Presentation.Services
                         // navigation goes back one page.
                         if (statusStr == "P")
                         {
-                            await gwsService.saveGSTReturnDetInGWS(retPrd, 136, "U", 3, jsonStr, 0.0, 0.0);
+                            await gwsService.saveGSTReturnDetInGWS(retPrd, recType, "U", 3, jsonStr, 0.0, 0.0);
                             PopupService.Instance.ShowInfo($"Upload {reportStr} !", $"{reportStr} Uploaded successfully.");
                             NavigationService.Instance.GoBack();
                             break;
