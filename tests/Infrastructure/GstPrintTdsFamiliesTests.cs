@@ -131,6 +131,20 @@ namespace Tests.Infrastructure
         }
 
         [Fact]
+        public void HsnDescriptionScreen_RowWithCodeAndUnitButNoDescription_NotPassed()
+        {
+            var vm = Tests.Presentation.Bare.bare<global::Presentation.ViewModels.ComCodeDescViewModel>();
+            var rows = Enumerable.Range(0, 999).Select(_ => new GeneralDTO()).ToArray();
+            rows[0] = new GeneralDTO { S1 = "9608", S3 = "Pcs", S2 = "" };
+            vm.GetType().GetField("udtData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(vm, rows);
+            // The refusal's message is a WPF popup, which does not load under Mono.
+            bool passed;
+            try { passed = (bool)Tests.Presentation.Bare.call(vm, "validData", (object)null); }
+            catch (System.Reflection.TargetInvocationException e) when (e.InnerException is FileNotFoundException) { passed = false; }
+            Assert.False(passed);
+        }
+
+        [Fact]
         public void ImsTagging_ActionsCountedPerTypeAndTheVouchersITCFollowsItsInputType()
         {
             var db = company();

@@ -394,7 +394,7 @@ namespace Presentation.ViewModels
             {
                 if (!blankEntry(udtData[i]))
                 {
-                    if (string.IsNullOrWhiteSpace(udtData[i].S1) && string.IsNullOrWhiteSpace(udtData[i].S2))
+                    if (string.IsNullOrWhiteSpace(udtData[i].S2))
                     {
                         PopupService.Instance.FieldInvalidMsg("Description can not be blank for Entry ( Row No. - " + (i + 1).ToString() + " ).", "Invalid Data !!");
                         hasMandatoryValue = false;
