@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Controller.DTOs;
+using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
 using Xunit;
 
 namespace Tests.Infrastructure
@@ -98,6 +101,19 @@ namespace Tests.Infrastructure
             Assert.True(repo.isBCNAutoStructureExists("main"));
             Assert.True(repo.deleteBCNAutoStructure("Main"));
             Assert.Null(repo.loadBCNAutoStructConfig("Main"));
+        }
+
+        [Fact]
+        public void BCNAutoStruct_NewStructureForFiveParams_WithinTwentyCharacters()
+        {
+            var repo = new BCNAutoStructRepository(new InMemoryMasterDbContext());
+            var vm = Tests.Presentation.Bare.bare<Config_ParamStructViewModel>();
+            vm.GetType().GetField("_service", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, new BCNAutoStructService(repo));
+            vm.NoOfParam = 5;
+            Assert.True(vm.CreateAndSaveStructure("Std", out string err), err);
+            var widths = repo.loadBCNAutoStructConfig("Std").ComponentEntries.Select(c => c.Width).ToList();
+            Assert.Equal(6, widths.Count);
+            Assert.True(widths.Sum() <= 20, string.Join(",", widths));
         }
     
         [Fact]

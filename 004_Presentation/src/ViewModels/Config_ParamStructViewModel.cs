@@ -803,14 +803,15 @@ namespace Presentation.ViewModels
             cdto1.PadAlign = AlignmentStr2Num("LEFT");
             dto.ComponentEntries.Add(cdto1);
 
-            // Add default params up to NoOfParam (max 5)
+            // Add default params up to NoOfParam (max 5), each 5 wide or, with 4 or 5 params, an
+            // even share of what the 20-character limit leaves after the alias (3 each)
             int limit = NoOfParam;
             if (limit > 5) limit = 5;
             for (int i = 1; i <= limit; i++)
             {
                 BCNStructComponentDTO cdto = new BCNStructComponentDTO();
                 cdto.Component = ComponentStr2Num("PARAM" + i);
-                cdto.Width = 5;
+                cdto.Width = Math.Min(5, (MAX_TOTAL_WIDTH - cdto1.Width) / limit);
                 cdto.PadChar = "0";
                 cdto.PadAlign = AlignmentStr2Num("LEFT");
                 dto.ComponentEntries.Add(cdto);

@@ -351,8 +351,9 @@ namespace Presentation.Views
 
         /// <summary>
         /// On failure, onComplete goes to the error popup, so the embedded dialog closes once the
-        /// error is dismissed. On success the grid is prefilled with ITEM_ALIAS, then PARAM1 up to
-        /// PARAM5 by NoOfParam, each with width 5, pad "0" and LEFT. For example, NoOfParam 3 fills
+        /// error is dismissed. On success the grid is prefilled with ITEM_ALIAS (width 5), then PARAM1 up
+        /// to PARAM5 by NoOfParam, each with width 5 (3 with 4 or 5 params, as CreateAndSaveStructure
+        /// saves them, to stay within 20), pad "0" and LEFT. For example, NoOfParam 3 fills
         /// rows 0 to 3 with ITEM_ALIAS, PARAM1, PARAM2 and PARAM3. A value of 0 or less gives
         /// ITEM_ALIAS only, and anything above 5 stops at PARAM5.
         /// </summary>
@@ -387,10 +388,11 @@ namespace Presentation.Views
             rowIndex++;
 
             // Add PARAM rows based on NoOfParam (1 → PARAM1, 2 → PARAM1+PARAM2, etc.)
+            string paramWidth = Math.Min(5, 15 / Math.Min(Math.Max(_vm.NoOfParam, 1), 5)).ToString();
             if (_vm.NoOfParam > 0)
             {
                 GrdBCNStructure.SetGridText(rowIndex, 1, "PARAM1");
-                GrdBCNStructure.SetGridText(rowIndex, 2, "5");
+                GrdBCNStructure.SetGridText(rowIndex, 2, paramWidth);
                 GrdBCNStructure.SetGridText(rowIndex, 3, "0");
                 GrdBCNStructure.SetGridText(rowIndex, 4, "LEFT");
                 rowIndex++;
@@ -398,7 +400,7 @@ namespace Presentation.Views
             if (_vm.NoOfParam > 1)
             {
                 GrdBCNStructure.SetGridText(rowIndex, 1, "PARAM2");
-                GrdBCNStructure.SetGridText(rowIndex, 2, "5");
+                GrdBCNStructure.SetGridText(rowIndex, 2, paramWidth);
                 GrdBCNStructure.SetGridText(rowIndex, 3, "0");
                 GrdBCNStructure.SetGridText(rowIndex, 4, "LEFT");
                 rowIndex++;
@@ -406,7 +408,7 @@ namespace Presentation.Views
             if (_vm.NoOfParam > 2)
             {
                 GrdBCNStructure.SetGridText(rowIndex, 1, "PARAM3");
-                GrdBCNStructure.SetGridText(rowIndex, 2, "5");
+                GrdBCNStructure.SetGridText(rowIndex, 2, paramWidth);
                 GrdBCNStructure.SetGridText(rowIndex, 3, "0");
                 GrdBCNStructure.SetGridText(rowIndex, 4, "LEFT");
                 rowIndex++;
@@ -414,7 +416,7 @@ namespace Presentation.Views
             if (_vm.NoOfParam > 3)
             {
                 GrdBCNStructure.SetGridText(rowIndex, 1, "PARAM4");
-                GrdBCNStructure.SetGridText(rowIndex, 2, "5");
+                GrdBCNStructure.SetGridText(rowIndex, 2, paramWidth);
                 GrdBCNStructure.SetGridText(rowIndex, 3, "0");
                 GrdBCNStructure.SetGridText(rowIndex, 4, "LEFT");
                 rowIndex++;
@@ -422,7 +424,7 @@ namespace Presentation.Views
             if (_vm.NoOfParam > 4)
             {
                 GrdBCNStructure.SetGridText(rowIndex, 1, "PARAM5");
-                GrdBCNStructure.SetGridText(rowIndex, 2, "5");
+                GrdBCNStructure.SetGridText(rowIndex, 2, paramWidth);
                 GrdBCNStructure.SetGridText(rowIndex, 3, "0");
                 GrdBCNStructure.SetGridText(rowIndex, 4, "LEFT");
                 rowIndex++;
