@@ -3,12 +3,14 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Controller.BusyObjects;
+using Controller.Constants;
 using Controller.DTOs;
 using Controller.Interfaces;
 using Controller.Registry;
 using Controller.Services;
 using Domain.Entities;
 using Infrastructure.Initializer;
+using Presentation.ViewModels;
 using Tests.Infrastructure;
 using Xunit;
 
@@ -71,6 +73,23 @@ namespace Tests.Reports
             var ex = Assert.Throws<TargetInvocationException>(() => updateClearingDate(day, code, 10));
             Assert.IsType<COMException>(ex.InnerException);
             Assert.Equal(0, new InvoiceService().getVchClearingStatus(code));
+        }
+
+        [Fact]
+        public void ClearedRowsSelectedTogether_WithAFrozenClearingDate_AreLocked()
+        {
+            receipt();
+            var saved = CompSettings.FREEZE_INFO;
+            CompSettings.FREEZE_INFO = new FreezeConfigDTO { DataFreezed = true, FreezeDate = day.AddDays(5) };
+            try
+            {
+                var vm = Tests.Presentation.Bare.bare<FrmClrDateViewModel>();
+                vm.ClearingDateCanBeChanged = vm.ClearEntryCanBeChanged = true;   // as its field initialisers set them
+                vm.SetDataMultiple(new() { 1, 2 }, new() { Bank, Bank }, new() { 1, 1 }, new() { 14, 14 }, new() { day, day },
+                    new() { "R-1", "R-2" }, new() { 14, 14 }, new() { 0, 0 }, Bank, day.AddDays(3));
+                Assert.False(vm.ClearingDateCanBeChanged || vm.ClearEntryCanBeChanged);
+            }
+            finally { CompSettings.FREEZE_INFO = saved; }
         }
     }
 }

@@ -256,7 +256,7 @@ namespace Presentation.ViewModels
                         DateTime freezeDate = (DateTime)comp.FreezConfig.FreezeDate;
                         
                         // Only an existing date on or before the freeze date locks both the date
-                        // and the checkbox. The multiple-selection path never applies this lock.
+                        // and the checkbox.
                         if (clearingDate <= freezeDate)
                         {
                             string msg = "Can't change this field as data has been freezed upto " + freezeDate.ToString("dd-MM-yyyy");
@@ -329,6 +329,25 @@ namespace Presentation.ViewModels
                 ShowClearEntry = true;
                 ClearingDate = clearingDate;
                 ClearFullVoucher = isInvoiceVoucher(vmType);
+
+                // Check if data has been freezed upto clearDate
+                try
+                {
+                    dynamic comp = BusyObj.comp;
+                    bool dataFreezed = (bool)comp.FreezConfig.DataFreezed;
+                    if (dataFreezed)
+                    {
+                        DateTime freezeDate = (DateTime)comp.FreezConfig.FreezeDate;
+                        if (clearingDate <= freezeDate)
+                        {
+                            string msg = "Can't change this field as data has been freezed upto " + freezeDate.ToString("dd-MM-yyyy");
+                            ClearingDateCanBeChanged = false;
+                            ClearEntryCanBeChanged = false;
+                            FreezeMessage = msg;
+                        }
+                    }
+                }
+                catch { }
             }
 
             updateVisibility();
