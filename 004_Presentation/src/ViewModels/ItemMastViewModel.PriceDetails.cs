@@ -377,13 +377,14 @@ namespace Presentation.ViewModels
                     // back.
                     _branchWisePriceCol = this._branchWisePriceInfo.Where(p => !datewisePricesToEdit.Any(e => object.ReferenceEquals(e, p))).ToList();
 
-                    // When the user's branch has no dated rows yet, the existing head-office rows
-                    // are used as the starting set instead.
+                    // When the user's branch has no dated rows yet, copies of the existing
+                    // head-office rows are used as the starting set instead, so saving them under
+                    // the user's branch leaves the head-office rows in _branchWisePriceCol as they are.
                     if (datewisePricesToEdit.Count == 0)
                     {
                         foreach (var item in _branchWisePriceInfo)
                         {
-                            if (item.tmpBranchCode == 0) datewisePricesToEdit.Add(item);
+                            if (item.tmpBranchCode == 0) datewisePricesToEdit.Add(item.Copy());
                         }
                     }
 

@@ -29,5 +29,8 @@ namespace Controller.DTOs
         public DateTime WEFDate { get; set; }
         public long tmpBranchCode { get; set; }
         public int tmpItemCode { get; set; }
+
+        /// <summary>A separate row with the same values.</summary>
+        public BranchWisePriceInfo Copy() => (BranchWisePriceInfo)MemberwiseClone();
     }
 }
