@@ -453,11 +453,11 @@ namespace Presentation.ViewModels
 
          double curBal;
          var dblAltCurBal = 0.0;
-         var altCurSym = "";
+         var altCurSym = CompSettings.CurSymbol;
 
          var AltCurSym = string.Empty;
-         // AltCurSym is passed by value as an empty string. The alternate-currency symbol
-         // therefore stays empty unless the helper returns it some other way.
+         // This voucher has no currency of its own (its rows are saved with AltCurCode 0), so
+         // AltCurSym stays empty and the balance is shown in the company currency, with its symbol.
          if (alternateCurrency(AltCurSym))
          {
             altCurSym = AltCurSym;
