@@ -1058,8 +1058,8 @@ namespace Presentation.ViewModels
                 bool uploadSuccess = Controller.Helpers.CommonFnc.uploadSMSFileThroughAWS(
                     Path.GetFileName(pdfFilePath), pdfFilePath, ref smsFileURL, ref uploadErr);
 
-                // Remove the local PDF after upload
-                try { if (File.Exists(pdfFilePath)) File.Delete(pdfFilePath); } catch { }
+                // Remove the local PDF after a successful upload; a failed one keeps it for the next Send
+                try { if (uploadSuccess && !string.IsNullOrWhiteSpace(smsFileURL) && File.Exists(pdfFilePath)) File.Delete(pdfFilePath); } catch { }
 
                 // A failed upload stops the whole send before any recipient is contacted, instead
                 // of sending messages without the link.
