@@ -1033,8 +1033,8 @@ namespace Presentation.ViewModels
             {
                 var mob = mobArray[i].Trim();
 
-                // Add 91 prefix for 10-digit numbers
-                if (mob.Length == 10 && !mob.StartsWith("91"))
+                // Add 91 prefix for 10-digit numbers (a 12-digit 91... number already has it)
+                if (mob.Length == 10)
                 {
                     mob = "91" + mob;
                 }
