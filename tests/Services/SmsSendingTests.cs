@@ -7,7 +7,11 @@ using System.Threading.Tasks;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
+using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
+using Tests.Infrastructure;
 using Xunit;
+using static Tests.Presentation.Bare;
 using static Tests.Services.LoopbackHttp;
 
 namespace Tests.Services
@@ -71,6 +75,37 @@ namespace Tests.Services
             finally
             {
                 listener.Close();
+            }
+        }
+
+        [Fact]
+        public void SendScreen_KeepsThePdfOnAFailedUpload_PrefixesEvery10DigitNumber_EscapesTheJsonMessage()
+        {
+            var listener = listen(out string url);
+            var body = answer(listener, (q, b) => "ok");
+            var repo = new SmsApiConfigRepository(new InMemoryMasterDbContext());
+            string err = "", pdf = Path.GetTempFileName();
+            repo.SaveSmsApiConfig(new SmsApiDTO { apiName = "File", uploadFileToServer = 1, smsApi = url }, 1, ref err);
+            repo.SaveSmsApiConfig(new SmsApiDTO { apiName = "Json", uploadFileToServer = 2, mobileParameter = "#MOB#", messageParameter = "#MSG#", smsApi = url + "|||{\"to\":\"#MOB#\",\"msg\":\"#MSG#\"}" }, 1, ref err);
+            var vm = bare<SendSMSViewModel>();
+            void set(string f, object v) => typeof(SendSMSViewModel).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(vm, v);
+            set("_smsApiRepo", repo); set("_whatsappNo", "9123456789"); set("_messageBodyText", "Say \"hi\"\nbye"); set("pdfFilePath", pdf);
+            try
+            {
+                // The send ends in the screen's popup (WPF, not in Mono): the first call stops where the method
+                // is compiled, the next runs up to the popup. The upload stand-in fails: the PDF stays for a new Send.
+                set("_smsApi", "File");
+                for (int i = 0; i < 2; i++) Record.Exception(() => call(vm, "sendSms"));
+                Assert.True(File.Exists(pdf));
+                set("_smsApi", "Json");
+                Record.Exception(() => call(vm, "sendSms"));
+                Assert.True(body.Wait(5000));
+                Assert.Equal("{\"to\":\"919123456789\",\"msg\":\"Say \\\"hi\\\"\\nbye\"}", body.Result);
+            }
+            finally
+            {
+                listener.Close();
+                File.Delete(pdf);
             }
         }
     }

@@ -1177,8 +1177,10 @@ namespace Presentation.ViewModels
                         // text is therefore replaced too.
                         if (!string.IsNullOrEmpty(smsInfo.mobileParameter))
                             originalBody = originalBody.Replace(smsInfo.mobileParameter, mob);
+                        // The message goes in JSON-escaped (quotes, backslashes, line breaks), without its outer quotes.
+                        var jsonMsg = Newtonsoft.Json.JsonConvert.ToString(sendSmsMsg);
                         if (!string.IsNullOrEmpty(smsInfo.messageParameter))
-                            originalBody = originalBody.Replace(smsInfo.messageParameter, sendSmsMsg);
+                            originalBody = originalBody.Replace(smsInfo.messageParameter, jsonMsg.Substring(1, jsonMsg.Length - 2));
                         if (smsInfo.parameterInfo != null)
                         {
                             for (int pi = 0; pi < smsInfo.parameterInfo.Length && pi < 3; pi++)
