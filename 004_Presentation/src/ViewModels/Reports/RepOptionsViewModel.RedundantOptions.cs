@@ -417,7 +417,7 @@ namespace Presentation.ViewModels.Reports
 
                     case repOption.alt_unit_detail:
                     case repOption.alt_unit_info:
-                        if (Controller.Constants.CompSettings.Country == 1 || Controller.Constants.CompSettings.Country == 13)
+                        if (Controller.Constants.CompSettings.AlternateUnit)
                             break;
                         removeOption = true;
                         break;
