@@ -2,6 +2,10 @@ using Controller.Constants;
 using Controller.DTOs;
 using Controller.Helpers;
 using Controller.Services;
+using Domain.Entities;
+using Infrastructure.Repositories.EF;
+using Presentation.ViewModels;
+using Tests.Infrastructure;
 using Xunit;
 
 namespace Tests.Invoice
@@ -116,6 +120,25 @@ namespace Tests.Invoice
                 Assert.Equal(120, d.ItemMRP);
             }
             finally { CompSettings.MakeMRPAsSalePrice = oldMake; CompSettings.CurSymbol = oldSym; }
+        }
+
+        [Fact]
+        public void MRPDialogOpenedOnAnMRPFillsItsLastSalePriceOrHintsAtADifferentOne()
+        {
+            var db = new InMemoryMasterDbContext();
+            db.ItemSerialNoSet.Add(new ItemSerialNoEntity { ItemCode = 5, VoucherType = VoucherConstants.SALE, VoucherCode = 1, Date = new System.DateTime(2025, 4, 1), Mrp = 100, Price = 90 });
+            frmItemMRPViewModel opened(double salePrice)
+            {
+                var vm = Tests.Presentation.Bare.bare<frmItemMRPViewModel>();   // its constructor builds the top bar (WPF images)
+                typeof(frmItemMRPViewModel).GetField("_invoiceService", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(vm, new InvoiceService(new InvoiceRepository(db)));
+                vm.Initialize(new ItemMRPInput { ItemName = "Pen", ItemMRP = 100, SalePrice = salePrice, SalesPriceReq = true, QtyIn = true, tmpItemCode = 5, VchDate = new System.DateTime(2025, 4, 5) });
+                return vm;
+            }
+            Assert.Equal(90, ConvertHelper.string2Double(opened(0).SalesPrice, 0));
+            var differing = opened(95);
+            Assert.Equal(95, ConvertHelper.string2Double(differing.SalesPrice, 0));
+            Assert.True(differing.IsLastSalesPriceInfoVisible);
         }
 
         [Fact]

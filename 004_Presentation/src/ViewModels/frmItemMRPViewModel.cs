@@ -164,8 +164,8 @@ namespace Presentation.ViewModels
 
             // With CurDecimal 2 the format is "N2", so 1234.5 is shown as "1,234.50".
             string fmt = "N" + Controller.Constants.CompSettings.CurDecimal.ToString();
-            MRP = ConvertHelper.double2String((double?)m_udtInput.ItemMRP, fmt);
             SalesPrice = ConvertHelper.double2String((double?)m_udtInput.SalePrice, fmt);
+            MRP = ConvertHelper.double2String((double?)m_udtInput.ItemMRP, fmt);
 
             // A sales price that is already set is locked unless the line is an inward quantity.
             if (!CommonFnc.ifZero(m_udtInput.SalePrice) && !m_udtInput.QtyIn)
