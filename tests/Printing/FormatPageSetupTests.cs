@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Reflection;
 using System.Runtime.Serialization;
 using Controller.Constants;
 using Controller.Interfaces;
@@ -40,6 +43,21 @@ namespace Tests.Printing
             var invoiceShown = screen();
             PageSetupValues.Load(invoiceShown, RepIDs.PRID_SALE_INVOICE);
             Assert.Equal(("23", null), (invoiceShown.NoOfLinesHeader, invoiceShown.EjectInvoice));
+        }
+
+        [Fact]
+        public void RegisterBodyItemRowWiderThan60_OpensWithItsSavedSize()
+        {
+            var repo = new PrintRepository(db, new MasterServiceRepository(db));
+            register<IMasterServiceRepository>(new MasterServiceRepository(db));
+            // An Item row saved with its bifurcation total 20 + 20 + 25 as its size, in the body screen's 44-character layout.
+            repo.savePrFormat(5, 226, "Monthly", new List<string> { string.Format("{0,6}{1,12}{2,6}{3,20}", 4, 10, 65, "Pen") }, new List<int> { 20 }, false);
+            var page = Tests.Presentation.Bare.bare<FrmAccRegColsViewModel>();   // its constructor builds the top bar (WPF images)
+            foreach (var (name, value) in new (string, object)[] { ("_printRepository", repo), ("_repid", 226), ("_formatName", "Monthly") })
+                typeof(FrmAccRegColsViewModel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, value);
+            page.Columns = new ObservableCollection<AccRegColItem>();
+            Tests.Presentation.Bare.call(page, "loadExistingColumns");
+            Assert.Equal(65, Assert.Single(page.Columns).FieldSize);
         }
     }
 }

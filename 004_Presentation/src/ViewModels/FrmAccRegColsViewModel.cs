@@ -606,8 +606,9 @@ namespace Presentation.ViewModels
                         int fldType = parseIntFromPadded(fld, 0, 6);
                         int fldCode = parseIntFromPadded(fld, 6, 12);
                         int fldSize = parseIntFromPadded(fld, 18, 6);
-                        // Stored sizes are clamped to 60, so a saved size of 75 loads as 60.
-                        if (fldSize > 60) fldSize = 60;
+                        // Stored sizes are clamped to 60, so a saved size of 75 loads as 60. An Item
+                        // row keeps its size, which must equal its bifurcation total.
+                        if (fldSize > 60 && fldType != 4) fldSize = 60;
                         string caption = fld.Substring(24, 20).Trim();
 
                         if (!isMasterPickerType(fldType))
