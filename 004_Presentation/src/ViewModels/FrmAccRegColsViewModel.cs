@@ -1236,7 +1236,7 @@ namespace Presentation.ViewModels
                 // forced 0 when the company hides the alternate quantity.
                 List<int> prFormatWidths = new List<int> { MainQtyWidth, AlternateUnitAvailable ? AltQtyWidth : 0, PriceWidth, AmountWidth };
 
-                _printRepository.savePrFormat(_repid, 3, _formatName, prFormatLines, prFormatWidths, false);
+                _printRepository.savePrFormat(_configType, _repid, _formatName, prFormatLines, prFormatWidths, false);
                 logConfigChange("Change Body Flds");
 
                 PopupService.Instance.ShowMessageWithResultSync(MessageBoxType.Success, "Saved",
