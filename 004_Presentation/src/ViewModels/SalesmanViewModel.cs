@@ -459,9 +459,8 @@ namespace Presentation.ViewModels
             if (CompSettings.Country == (int)Domain.Enums.bmCountry.bmcIndia)
             {
                 // For India, a bare 10-digit number gets the 91 country prefix, so 9876543210
-                // becomes 919876543210. Numbers of any other length, or already starting with 91,
-                // are stored as typed.
-                if (!string.IsNullOrEmpty(WhatsApp) && WhatsApp.Length == 10 && !WhatsApp.StartsWith("91"))
+                // becomes 919876543210. Numbers of any other length are stored as typed.
+                if (!string.IsNullOrEmpty(WhatsApp) && WhatsApp.Length == 10)
                     _dto.Address.WhatsAppNo = "91" + WhatsApp;
                 else
                     _dto.Address.WhatsAppNo = WhatsApp;
