@@ -43,11 +43,12 @@ namespace Tests.Infrastructure
             vm.GetType().GetField("_mode", flags).SetValue(vm, 2);
             vm.GetType().GetField("_oldName", flags).SetValue(vm, "Burma");
             vm.CountryName = "Myanmar";
+            vm.TinDigit = "MM";
 
             var dto = (CountryDTO)Tests.Presentation.Bare.call(vm, "populateDTO");
             Assert.True(svc.createCountry(dto, out string msg), msg);
             Assert.Null(svc.getCountryByName("Burma"));
-            Assert.Equal(1001, svc.getCountryByName("Myanmar").Code);
+            Assert.Equal((1001, "MM"), (svc.getCountryByName("Myanmar").Code, svc.getCountryByName("Myanmar").TinDigit));
         }
 
         [Fact]

@@ -6,8 +6,8 @@ using Domain.Entities;
 namespace Controller.Services
 {
     /// <summary>
-    /// Country masters (CountryMaster screen) over ICountryRepository: the DTO's code and name go
-    /// to the master record; the repository reads a country back as its code and name.
+    /// Country masters (CountryMaster screen) over ICountryRepository: the DTO's code, name, TinDigit
+    /// (in Alias) and AddInfo (in Option1) go to the master record, as for other short masters.
     /// </summary>
     public class CountryService : ICountryService
     {
@@ -27,12 +27,14 @@ namespace Controller.Services
             {
                 Code = itemCountryDTO.Code,
                 Name = itemCountryDTO.Name,
-                PrintName = itemCountryDTO.Name
+                PrintName = itemCountryDTO.Name,
+                Alias = itemCountryDTO.TinDigit,
+                Option1 = itemCountryDTO.AddInfo
             };
             return _repository.createCountry(entity, out message);
         }
 
-        /// <summary>The country of that name (code and name), or null.</summary>
+        /// <summary>The country of that name (code, name, TinDigit and AddInfo), or null.</summary>
         public CountryDTO getCountryByName(string strCountryName)
         {
             var dto = _repository.getCountryByName(strCountryName);

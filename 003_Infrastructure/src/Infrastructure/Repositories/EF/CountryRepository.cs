@@ -61,6 +61,7 @@ namespace Infrastructure.Repositories.EF
                     existing.Name = name;
                     existing.Alias = inputEntity.Alias;
                     existing.PrintName = inputEntity.PrintName;
+                    existing.Option1 = inputEntity.Option1;
                     existing.ModifiedOn = DateTime.Now;
                     Help1Store.Keep(oDbcontext, existing);
                 }
@@ -81,7 +82,7 @@ namespace Infrastructure.Repositories.EF
             short countryType = Controller.Constants.MasterConstants.COUNTRY_MAST;
             var row = oDbcontext.Master1Set.FirstOrDefault(m => m.MasterType == countryType && m.Name == name);
             if (row == null) return null;
-            return new Controller.DTOs.CountryDTO { COUNTRYID = row.Code, COUNTRYNAME = row.Name };
+            return new Controller.DTOs.CountryDTO { COUNTRYID = row.Code, COUNTRYNAME = row.Name, TinDigit = row.Alias, AddInfo = row.Option1 ?? 0 };
         }
     }
 }
