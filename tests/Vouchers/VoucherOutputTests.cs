@@ -80,6 +80,27 @@ namespace Tests.Vouchers
             Assert.Equal("9876543210", sms.WhatsappNo);
             Assert.Equal(new[] { "9876543210" }, sms.SendSmsToList);   // the Send SMS To list
             Assert.Equal(new List<(int, string)> { (14, "Mohan Stores") }, (List<(int, string)>)typeof(SendSMSViewModel).GetField("_missingMobileMasters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sms));
+
+            // Sent with no typed message, each party's built message is cut to the API's length like a typed one.
+            var listener = LoopbackHttp.listen(out string url);
+            var body = LoopbackHttp.answer(listener, (q, b) => "ok");
+            var apis = new SmsApiConfigRepository(new InMemoryMasterDbContext());
+            string err = "";
+            apis.SaveSmsApiConfig(new SmsApiDTO { apiName = "Json", uploadFileToServer = 2, smsLength = 17, messageParameter = "#MSG#", smsApi = url + "|||{\"msg\":\"#MSG#\"}" }, 1, ref err);
+            typeof(SendSMSViewModel).GetField("_smsApiRepo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sms, apis);
+            typeof(SendSMSViewModel).GetField("_smsApi", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sms, "Json");
+            try
+            {
+                // The send ends in the screen's popup (WPF, not in Mono); a first call in the run stops where the method is compiled.
+                Record.Exception(() => run(sms, "sendSms"));
+                if (!body.Wait(2000)) Record.Exception(() => run(sms, "sendSms"));
+                Assert.True(body.Wait(5000));
+                Assert.Equal("{\"msg\":\"Dear Ravi Traders\"}", body.Result);
+            }
+            finally
+            {
+                listener.Close();
+            }
         }
 
         [Fact]

@@ -1110,6 +1110,11 @@ namespace Presentation.ViewModels
                 {
                     var partyMasterCode = lookupMasterCodeByMobile(mob);
                     sendSmsMsg = generateMessageForParty(partyMasterCode);
+                    // The party's message gets the same line-feed removal and length cut as a typed one (step 4).
+                    if (smsInfo.removeLineFeed)
+                        sendSmsMsg = smsStub.removeLineFeedFromStringLast(sendSmsMsg);
+                    if (smsInfo.smsLength > 0 && sendSmsMsg.Length > smsInfo.smsLength)
+                        sendSmsMsg = sendSmsMsg.Substring(0, smsInfo.smsLength);
 
                     // Re-append file URL if uploaded
                     if (!string.IsNullOrWhiteSpace(smsFileURL))
