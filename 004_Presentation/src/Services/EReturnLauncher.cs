@@ -1133,12 +1133,14 @@ namespace Presentation.Services
                 repOpt.ProjectName = "BMBS1";
                 repOpt.CsrName = "CSR_GST_R1_wefAug2020";
                 
-                // The caller's dates are used only when both are given. SetDefaultDates below
-                // overwrites them anyway.
+                // The caller's dates are used only when both are given, and then SetDefaultDates
+                // below is skipped. The month and quarter pickers open on the caller's period.
                 if (startDate.HasValue && endDate.HasValue)
                 {
                     repOpt.StartDate = startDate.Value;
                     repOpt.EndDate = endDate.Value;
+                    repOpt.FinMonthNo = CommonFnc.Actual2FinMonth(startDate.Value.Month, CompSettings.BegDate);
+                    repOpt.QuarterNo = (repOpt.FinMonthNo - 1) / 3 + 1;
                 }
                 
                 repOpt.Caption = "IFF (Invoice Furnishing Facility) eReturn";
@@ -1186,7 +1188,8 @@ namespace Presentation.Services
                     repOpt.strStartMonthName = "For the Month";
                 }
                 
-                SetDefaultDates(repOpt);
+                if (!startDate.HasValue || !endDate.HasValue)
+                    SetDefaultDates(repOpt);
                 
                 options.Add((int)Enums.RepOptions.SpecialChrAndForce);
                 
@@ -1652,10 +1655,14 @@ namespace Presentation.Services
                 repOpt.ProjectName = "BMBS1";
                 repOpt.CsrName = "CSR_GST_R1_wefAug2020";
                 
+                // The caller's dates are kept, and SetDefaultDates below is then skipped. The
+                // month and quarter pickers open on the caller's period.
                 if (startDate.HasValue && endDate.HasValue)
                 {
                     repOpt.StartDate = startDate.Value;
                     repOpt.EndDate = endDate.Value;
+                    repOpt.FinMonthNo = CommonFnc.Actual2FinMonth(startDate.Value.Month, CompSettings.BegDate);
+                    repOpt.QuarterNo = (repOpt.FinMonthNo - 1) / 3 + 1;
                 }
                 
                 // Bool8 and Bool12 are fixed on for GSTR-1 and copied into every error-list
@@ -1769,7 +1776,8 @@ namespace Presentation.Services
                         repOpt.strStartMonthName = "For the Month";
                     }                    
                     
-                    SetDefaultDates(repOpt);
+                    if (!startDate.HasValue || !endDate.HasValue)
+                        SetDefaultDates(repOpt);
                     
                     options.Add((int)Enums.RepOptions.SpecialChrAndForce);
                     
@@ -2030,8 +2038,12 @@ namespace Presentation.Services
                             else if (!string.IsNullOrEmpty(outputPath))
                             {
                                 // Without a file, a non-empty outputPath is shown as the error
-                                // text. errorMsg alone is not shown on this path.
+                                // text.
                                 PopupService.Instance.ShowError("Error", outputPath);
+                            }
+                            else if (!string.IsNullOrEmpty(errorMsg))
+                            {
+                                PopupService.Instance.ShowError("Error", errorMsg);
                             }
                             
                             repOptionsVM.OnProcessingComplete?.Invoke();
