@@ -125,6 +125,18 @@ namespace Tests.Services
         }
 
         [Fact]
+        public void SalesmanReportingScreen_RateThatIsNotANumber_IsRefusedBeforeAnySettingIsWritten()
+        {
+            var screen = (FrmBrokerConfigViewModel)FormatterServices.GetUninitializedObject(typeof(FrmBrokerConfigViewModel));
+            MethodInfo write = typeof(FrmBrokerConfigViewModel).GetMethod("WriteToCompSettings", BindingFlags.NonPublic | BindingFlags.Instance);
+            screen.SalesmanBroker = "Agent"; screen.CommissionRate = "2.5";
+            write.Invoke(screen, null);
+            screen.SalesmanBroker = "Broker"; screen.CommissionRate = "2.5%";
+            Assert.IsType<FormatException>(Record.Exception(() => write.Invoke(screen, null)).InnerException);
+            Assert.Equal(("Agent", 2.5), (CompSettings.BrokerRepStr, CompSettings.Brokerage));
+        }
+
+        [Fact]
         public void HardwarePage_ValuesComeBackAsTyped()
         {
             register<IPrintRepository>(new PrintRepository(db, new MasterServiceRepository(db)));

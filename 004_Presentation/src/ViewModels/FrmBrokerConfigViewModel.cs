@@ -271,6 +271,11 @@ namespace Presentation.ViewModels
 
         private void WriteToCompSettings()
         {
+            // A blank rate is saved as 0; any other rate that does not parse stops the save
+            // before a setting is written, and the screen shows it.
+            double commissionVal = 0;
+            if (!string.IsNullOrWhiteSpace(CommissionRate) && !double.TryParse(CommissionRate, out commissionVal))
+                throw new FormatException("Commission rate must be a number.");
             CompSettings.BrokerRepStr = SalesmanBroker;
             CompSettings.BrokerageRepStr = CommissionBrokerage;
             // Any value other than "Voucher Level", including null, is saved as item level (1).
@@ -283,8 +288,6 @@ namespace Presentation.ViewModels
             CompSettings.DefaultBrokerageSpecified = SpecifyDefaultCommission;
             CompSettings.DefaultBrokerageSpecifiedAt = CommonFnc.defaultBrokerageSpecifiedAtName2Code(DefaultPickedFrom);
             CompSettings.BrokerageMode = CommonFnc.brokerageModeMode2Code(CommissionMode);
-            // If the rate does not parse, it is saved as 0 with no message to the user.
-            double.TryParse(CommissionRate, out double commissionVal);
             CompSettings.Brokerage = commissionVal;
             CompSettings.BrokerageInVch = SeparateCommissionInEachVch;
             CompSettings.PostBrokerage = PostCommissionInAccounts;
