@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -725,7 +726,8 @@ namespace Presentation.Views
                 }
             }
 
-            // With no voucher row ticked, save is disabled and the select-all box is cleared.
+            // With no voucher row and no master row ticked, save is disabled and the select-all
+            // box is cleared.
             bool atLeastOneSelected = false;
             for (int i = 0; i < viewModel.TransactionItems.Count; i++)
             {
@@ -736,7 +738,7 @@ namespace Presentation.Views
                     break;
                 }
             }
-            if (!atLeastOneSelected)
+            if (!atLeastOneSelected && !viewModel.MasterItems.Any(m => m.IsSelected))
             {
                 viewModel.CanSaveEnabled = false;
                 viewModel.SelectAllChecked = false;
