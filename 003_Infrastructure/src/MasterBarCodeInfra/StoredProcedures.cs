@@ -16,18 +16,14 @@ namespace MasterBarCodeInfra
             return Query;
         }
 
-        /// <summary>
-        /// Despite its name, this method returns atsp_BizRuleValidate, the same name as the method
-        /// above.
-        /// </summary>
         public static List<string> Sp_InvIndRptFetch()
         {
             List<string> _ListOfQuery = new List<string>();
-            string fName = "atsp_BizRuleValidate";
+            string fName = "Sp_InvIndRptFetch";
             switch (fName)
             {
-                case "atsp_BizRuleValidate":
-                    _ListOfQuery.Add("atsp_BizRuleValidate");
+                case "Sp_InvIndRptFetch":
+                    _ListOfQuery.Add("Sp_InvIndRptFetch");
                     break;
 
             }
