@@ -1161,7 +1161,7 @@ namespace Presentation.ViewModels
         public string GSTIN
         {
             get => gstin;
-            set => SetProperty(ref gstin, value);
+            set { if (SetProperty(ref gstin, value)) _gstinContinueAck = false; }
         }
 
         private string itPan;
@@ -1189,7 +1189,7 @@ namespace Presentation.ViewModels
         public string WhatsApp
         {
             get => whatsApp;
-            set => SetProperty(ref whatsApp, value);
+            set { if (SetProperty(ref whatsApp, value)) _whatsAppContinueAck = false; }
         }
 
         private string pin;
@@ -3289,7 +3289,7 @@ namespace Presentation.ViewModels
             }
 
             // Once the user chooses to continue past a GSTIN warning, later checks on this screen
-            // skip it, even if the GSTIN changes.
+            // skip it until the GSTIN changes.
             if (_gstinContinueAck)
                 return true;
 
