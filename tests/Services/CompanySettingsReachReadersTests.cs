@@ -132,7 +132,8 @@ namespace Tests.Services
             screen.SalesmanBroker = "Agent"; screen.CommissionRate = "2.5";
             write.Invoke(screen, null);
             screen.SalesmanBroker = "Broker"; screen.CommissionRate = "2.5%";
-            Assert.IsType<FormatException>(Record.Exception(() => write.Invoke(screen, null)).InnerException);
+            var refused = Record.Exception(() => write.Invoke(screen, null));
+            Assert.IsType<FormatException>(refused?.InnerException);
             Assert.Equal(("Agent", 2.5), (CompSettings.BrokerRepStr, CompSettings.Brokerage));
         }
 
