@@ -101,6 +101,16 @@ namespace Tests.Services
                 Record.Exception(() => call(vm, "sendSms"));
                 Assert.True(body.Wait(5000));
                 Assert.Equal("{\"to\":\"919123456789\",\"msg\":\"Say \\\"hi\\\"\\nbye\"}", body.Result);
+                // A plain URL API gets its user name, password and sender ID filled in.
+                string sentUrl = "";
+                body = answer(listener, (q, b) => { sentUrl = q.Url.PathAndQuery; return "ok"; });
+                repo.SaveSmsApiConfig(new SmsApiDTO { apiName = "Plain", mobileParameter = "#MOB#", smsApi = url + "send?u=#U#&p=#P#&s=#S#&to=#MOB#",
+                    uid = new SmsParameterInfoDTO { parameterName = "#U#", parameterValue = "acme" }, pwd = new SmsParameterInfoDTO { parameterName = "#P#", parameterValue = "pw" },
+                    senderId = new SmsParameterInfoDTO { parameterName = "#S#", parameterValue = "ACMEIN" } }, 1, ref err);
+                set("_smsApi", "Plain");
+                Record.Exception(() => call(vm, "sendSms"));
+                Assert.True(body.Wait(5000));
+                Assert.Equal("/send?u=acme&p=pw&s=ACMEIN&to=919123456789", sentUrl);
             }
             finally
             {

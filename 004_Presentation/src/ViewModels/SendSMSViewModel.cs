@@ -1155,6 +1155,13 @@ namespace Presentation.ViewModels
                     }
                 }
 
+                // The user name, password and sender ID go into the URL, where the API check
+                // requires their names (a JSON API sends user name and password as its sign-in).
+                if (smsInfo.uploadFileToServer != 2)
+                    foreach (var login in new[] { smsInfo.uid, smsInfo.pwd, smsInfo.senderId })
+                        if (!string.IsNullOrEmpty(login?.parameterName))
+                            smsInfo.smsApi = smsInfo.smsApi.Replace(login.parameterName, login.parameterValue ?? "");
+
                 // ── Per-recipient SMS call ──────────────────────────────────
                 bool result;
                 if (Controller.Helpers.CommonFnc.checkIfWhatsAppAPI(smsInfo.smsApi))
