@@ -302,6 +302,10 @@ namespace Presentation.ViewModels
             try
             {
                 WriteToCompSettings();
+                // Opened as a page, no parent screen stores the settings, so they are stored here.
+                string err = "";
+                if (!IsPopupMode && !new Controller.Services.CompanyService().saveCompSettings(ref err))
+                    throw new InvalidOperationException(err);
                 RequestClose?.Invoke(this, EventArgs.Empty);
             }
             catch (Exception ex)
