@@ -1380,6 +1380,11 @@ namespace Presentation.Services
                             {
                                 PopupService.Instance.ShowWarning("IFF eReturn", errorMsg);
                             }
+                            else if (!string.IsNullOrEmpty(outputPath))
+                            {
+                                // Without a file, a non-empty outputPath is the error text.
+                                PopupService.Instance.ShowWarning("IFF eReturn", outputPath);
+                            }
                             
                             repOptionsVM.OnProcessingComplete?.Invoke();
                         });
@@ -2755,6 +2760,11 @@ namespace Presentation.Services
                         else if (!string.IsNullOrEmpty(errorMsg))
                         {
                             PopupService.Instance.ShowError("Error", errorMsg);
+                        }
+                        else if (!string.IsNullOrEmpty(outputPath))
+                        {
+                            // Without a file, a non-empty outputPath is the error text.
+                            PopupService.Instance.ShowError("Error", outputPath);
                         }
                     });
                 }
