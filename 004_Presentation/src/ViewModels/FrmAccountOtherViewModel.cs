@@ -721,8 +721,8 @@ namespace Presentation.ViewModels
         }
 
         /// <summary>
-        /// Changing the name always overwrites PrintName. A custom print name has to be entered
-        /// after the name, or it is lost.
+        /// Changing the name carries it into PrintName while the print name is empty or still the
+        /// name, so a custom print name is kept.
         /// </summary>
         private string name;
         public string Name
@@ -730,7 +730,8 @@ namespace Presentation.ViewModels
             get => name;
             set
             {
-                if (SetProperty(ref name, value))
+                string oldName = name;
+                if (SetProperty(ref name, value) && (string.IsNullOrEmpty(PrintName) || PrintName == oldName))
                 {
                     PrintName = value;
                 }
