@@ -2663,6 +2663,7 @@ namespace Presentation.ViewModels
                     Station = dto.Address.Station ?? "";
                     Transport = dto.Address.Transport ?? "";
                     Mobile = dto.Address.Mobile ?? "";
+                    WhatsApp = dto.Address.WhatsAppNo ?? "";
                     Email = dto.Address.Email ?? "";
                     GSTIN = dto.Address.GSTNo ?? "";
                     ITPAN = dto.Address.ITPAN ?? "";
